@@ -1,0 +1,16 @@
+namespace RALROVO.EvaluationEngine.FBD
+{
+	/// <summary>
+	/// Kind of a message produced during compilation.
+	/// </summary>
+	public enum CompilerMessageType
+	{
+		/// <summary>
+		/// Plain output that is neither an error, a warning nor a hint.
+		/// </summary>
+		Text,
+		Error,
+		Warning,
+		Hint
+	}
+}

@@ -1,0 +1,18 @@
+namespace RALROVO.EvaluationEngine.FBD
+{
+    /// <summary>
+    /// Determines the reason why InitializeVariablesFromCommunicator is called.
+    /// </summary>
+	public enum InitializationReason
+	{
+ 
+        /// <summary>
+        /// Reason for the function call is a new variable compiling
+        /// </summary>
+		Compile,
+        /// <summary>
+        /// Reason for the function call is a program start
+        /// </summary>
+        ProgramStart
+	}
+}

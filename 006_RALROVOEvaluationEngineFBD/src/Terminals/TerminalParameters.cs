@@ -1,0 +1,54 @@
+using System;
+using RALROVO.EvaluationEngine.FBD.Variables;
+
+namespace RALROVO.EvaluationEngine.FBD.Terminals
+{
+    public struct TerminalParameters
+    {
+        public FunctionNode ParentNode;
+        public string Name;
+        public IVariable Variable;
+        public IVariable DefaultValue;
+        public TerminalStatus Status;
+        public TerminalPresence Presence;
+        public Type[] AllowedConnectionTypes;
+        public int TerminalOrder;
+
+        /// <summary>
+        /// Convenience overload that sets TerminalOrder to 0.
+        /// </summary>
+        public static TerminalParameters CreateParameters(FunctionNode parent_node,
+                                                          string name,
+                                                          IVariable variable,
+                                                          IVariable default_value,
+                                                          TerminalStatus status,
+                                                          TerminalPresence presence,
+                                                          Type[] allowed_connection_types)
+        {
+            return CreateParameters(parent_node, name, variable, default_value, status, presence, allowed_connection_types, 0);
+        }
+
+        public static TerminalParameters CreateParameters(FunctionNode parent_node,
+                                                          string name,
+                                                          IVariable variable,
+                                                          IVariable default_value,
+                                                          TerminalStatus status,
+                                                          TerminalPresence presence,
+                                                          Type[] allowed_connection_types, int TerminalOrder)
+        {
+            // All fields must be assigned before the struct can be returned, because it is not
+            // initialised with new.
+            TerminalParameters parameters;
+            parameters.ParentNode = parent_node;
+            parameters.Name = name;
+            parameters.Variable = variable;
+            parameters.DefaultValue = default_value;
+            parameters.Status = status;
+            parameters.Presence = presence;
+            parameters.AllowedConnectionTypes = allowed_connection_types;
+
+            parameters.TerminalOrder = TerminalOrder;
+            return parameters;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace RALROVO.EvaluationEngine.FBD.Terminals
+{
+    /// <summary>
+    /// Specifies the availability of parameter/input in the FBD editor.
+    /// </summary>
+    public enum TerminalPresence
+    {
+        /// <summary>
+        /// Terminal is presented only with default values. It cannot be changed in the FBD editor.
+        /// </summary>
+        OnlyDefault,
+        /// <summary>
+        /// Terminal can be changed in the FBD editor.
+        /// </summary>
+        NotRestricted
+    };
+}

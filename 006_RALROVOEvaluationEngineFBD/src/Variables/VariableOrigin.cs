@@ -1,0 +1,17 @@
+namespace RALROVO.EvaluationEngine.FBD.Variables
+{
+	public enum VariableOrigin
+	{
+		SW,
+		HW,
+		/// <summary>
+		/// Default values come from the terminal definition, not from a device.
+		/// </summary>
+		InputDefault,
+		ParameterDefault,
+		OutputManualValue,
+		OutputAutomaticValue,
+		OutputMode,
+		HWBlockControl
+	} // enum VariableOrigin
+}

@@ -1,0 +1,12 @@
+namespace RALROVO.EvaluationEngine.FBD.Variables
+{
+	public enum WritingState
+	{
+		None,
+		/// <summary>
+		/// The device value must be read before a new value can be sent.
+		/// </summary>
+		WaitingForRead,	// Variable has to be read (before a new value can be set to the device) 
+		WaitingForWrite	// Variable has to be written (new value has to be sent to a device)
+	}
+}

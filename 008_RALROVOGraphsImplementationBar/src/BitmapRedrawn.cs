@@ -1,0 +1,7 @@
+namespace RALROVO.Graphs.Implementation.Bar
+{
+    /// <summary>
+    /// Called with the graph whose bitmap was redrawn.
+    /// </summary>
+    public delegate void BitmapRedrawn(BarGraph sender);
+}

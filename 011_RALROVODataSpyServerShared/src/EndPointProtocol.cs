@@ -1,0 +1,9 @@
+namespace RALROVO.DataSpy.Server.Shared
+{
+    public enum EndPointProtocol
+    {
+        Tcp,
+        Udp
+    }
+
+}

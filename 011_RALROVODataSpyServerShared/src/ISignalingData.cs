@@ -1,0 +1,8 @@
+namespace RALROVO.DataSpy.Server.Shared
+{
+    public interface ISignalingData
+    {
+        SignalingFunction RequestId { get; }
+    }
+
+}

@@ -1,0 +1,4 @@
+namespace RALROVO.DataSpy.Server.Shared
+{
+    public delegate bool RegisterAndStartInAnotherTaskTcpServerConnectionDelegate(CreateConnectionRequest request);
+}

@@ -1,0 +1,4 @@
+namespace RALROVO.DataSpy.Server.Shared
+{
+    public delegate bool SetClientConfigurationDelegate(SetClientConfigurationRequest request);
+}

@@ -1,0 +1,27 @@
+namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora
+{
+    /// <summary>
+    /// Each value is the command number sent on the wire, so values must match the protocol exactly
+    /// and never be renumbered.
+    /// </summary>
+    public enum Command
+    {
+        StateRequest                = 50,
+        MeasureRequest              = 59,
+        FlagsSwitchReading			= 67,
+        CumFloatEnergyReading       = 68,
+        DateTimeReading      		= 70,
+        CumEnergyReading            = 78,
+        TimersCounterReadReset		= 80,
+        LastFourAlarms              = 86,
+        MonitorJunctionBoxStatus    = 103,
+        WindTableParamRead			= 110,
+        ReadPartnerDeviceRam		= 116,
+        PowerReduction				= 151,
+        CosFiRequest				= 152,
+        NewStateRequest				= 153,
+        JunctionBoxStateRequest     = 200,
+        JunctionBoxValueRequest     = 201,
+        JunctionBoxDIRequest        = 221
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
+
+namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
+{
+    /// <summary>
+    /// Holds the gateway connection settings and polling period; a new instance starts at
+    /// localhost, port 80 and a 2000 ms read period.
+    /// </summary>
+    public class DaikinDriverParameters : IDriverParameters
+    {
+        private const int DefaultPort = 80;
+        private static readonly TimeSpan DefaultReadPeriod = TimeSpan.FromMilliseconds(2000);
+
+        private string m_Host;
+        private int m_Port;
+        private TimeSpan m_ReadPeriod;
+
+        public string Host
+        {
+            get
+            {
+                return m_Host;
+            }
+            set
+            {
+                m_Host = value;
+            }
+        }
+
+        public int Port
+        {
+            get
+            {
+                return m_Port;
+            }
+            set
+            {
+                m_Port = value;
+            }
+        }
+
+        /// <summary>
+        /// No range check is applied here, so a zero or negative period passes through unchanged to
+        /// whatever uses it.
+        /// </summary>
+        public TimeSpan ReadPeriod
+        {
+            get
+            {
+                return m_ReadPeriod;
+            }
+            set
+            {
+                m_ReadPeriod = value;
+            }
+        }
+
+        public DaikinDriverParameters()
+        {
+            m_Host = "localhost";
+            m_Port = DefaultPort;
+            m_ReadPeriod = DefaultReadPeriod;
+        }
+    }
+}

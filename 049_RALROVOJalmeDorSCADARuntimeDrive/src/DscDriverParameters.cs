@@ -1,0 +1,97 @@
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.ExceptionHandling;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Events;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage.Options;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage.Backup;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage.Tables;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Components;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Components.Database;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Helpers;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Tools;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Applications;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Security;
+using Evaluation=RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.Evaluation;
+
+namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc.Editor
+{
+	/// <summary>
+	/// One selectable panel value: its display name, how its address is given, and a fixed
+	/// parameter.
+	/// </summary>
+	internal class DscVariableItem
+	{
+		#region Member Variables
+		private string  m_VariableDescription;
+                private int m_Parameter;
+		private AddressType m_AddressType;
+
+		#endregion
+		#region Accessors
+
+		public string VariableDescription
+		{
+			get {return m_VariableDescription;}
+			set {m_VariableDescription=value;}
+		}
+
+		public int Parameter
+		{
+			get {return m_Parameter;}
+			set {m_Parameter=value;}
+		}
+
+		public AddressType AddressType
+    {
+			get {return m_AddressType;}
+			set {m_AddressType=value;}
+		}
+		#endregion
+		/// <summary>
+		/// The list shows this text for each entry, so it must not be null.
+		/// </summary>
+		public override string ToString()
+		{
+			return VariableDescription;
+		}
+
+		public DscVariableItem(string variableDescription, AddressType addressType, int parameter)
+		{
+		  this.VariableDescription=variableDescription;
+	     this.AddressType=addressType;
+			this.Parameter=parameter;
+		}
+
+
+	}
+
+	/// <summary>
+	/// Holds the fixed table of readable panel values; the constructor does nothing and all use is
+	/// through the static array.
+	/// </summary>
+	internal class DscVariableDefinition
+	{
+		public DscVariableDefinition()
+		{
+		}
+		/// <summary>
+		/// Entries appear in this order in the editor's variable list. Zone and partition rows
+		/// carry 0 because the number is chosen per point; the set-point rows carry a fixed value
+		/// that the point uses unchanged.
+		/// </summary>
+		public static DscVariableItem[] VarItems = {
+              new DscVariableItem("Zone",AddressType.ZoneNumber,0),
+              new DscVariableItem("Partition",AddressType.PartitionNumber,0),
+              new DscVariableItem("Panel Battery",AddressType.SetPoint,800),
+              new DscVariableItem("Panel AC",AddressType.SetPoint,802),
+              new DscVariableItem("System Bell",AddressType.SetPoint,806),
+              new DscVariableItem("Trouble LED",AddressType.SetPoint,840),
+                                        };
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
+
+namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
+{
+	/// <summary>
+	/// Serial link timing and reply-checking options for the whole driver.
+	/// </summary>
+	public class ModbusDriverParameters: IDriverParameters
+	{ 
+		/// <summary>
+		/// Longest a single telegram exchange may take, 70 ms unless it is configured.
+		/// </summary>
+		public static readonly TimeSpan DefaultMaxTelegramDuration = TimeSpan.FromMilliseconds(70);
+    public static readonly TimeSpan DefaultPauseBetweenTelegrams = TimeSpan.FromMilliseconds(0);
+
+		private TimeSpan mMaxTelegramDuration;
+    /// <summary>
+    /// Time interval from end of write/read telegram to beginning of the next one
+    /// </summary>
+    private TimeSpan mPauseBetweenTelegrams;
+
+		private bool m_CheckResponseAddress;
+
+		public TimeSpan MaxTelegramDuration
+		{
+			get
+			{
+				return this.mMaxTelegramDuration;
+			}
+			set
+			{
+				this.mMaxTelegramDuration = value;
+			}
+		}	
+
+		/// <summary>
+		/// Time interval from end of write/read telegram to beginning of the next one
+		/// </summary>
+		public TimeSpan PauseBetweenTelegrams
+		{
+			get
+			{
+				return this.mPauseBetweenTelegrams;
+			}
+			set
+			{
+				this.mPauseBetweenTelegrams = value;
+			}
+		}
+
+		public bool CheckResponseAddress
+		{
+			get { return m_CheckResponseAddress; }
+			set { m_CheckResponseAddress = value; }
+		}
+
+		public ModbusDriverParameters()
+		{
+			this.mMaxTelegramDuration = DefaultMaxTelegramDuration;
+			this.mPauseBetweenTelegrams = DefaultPauseBetweenTelegrams;
+			// Off unless configured, so replies from any station number are accepted.
+			m_CheckResponseAddress = false;
+		}
+	} 
+} 

@@ -1,0 +1,11 @@
+namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SBus
+{
+	/// <summary>
+	/// Mode of bus operation for the driver.
+	/// </summary>
+	public enum DriverMode
+	{
+    Parity,
+		Data
+	}
+}

@@ -1,0 +1,29 @@
+using RALROVO.SCADA.Shared;
+using RALROVO.SCADA.Shared.Data;
+using RALROVO.SCADA.Shared.Plugins.DPProperties;
+
+
+namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
+{
+    public class ApplyChangesActionPropertyDescription : DPPropertyDescription
+    {
+        public ApplyChangesActionPropertyDescription()
+            : base("Apply changes")
+        {
+        }
+
+        public override bool IsActionProperty
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Expects the name at index 0 and the parent data point at index 1; other shapes throw on
+        /// the cast.
+        /// </summary>
+        public override DPProperty CreateInstance(params object[] creationParameters)
+        {
+            return new ApplyChangesActionProperty((string)creationParameters[0], (DataPoint)creationParameters[1]);
+        }
+    }
+}

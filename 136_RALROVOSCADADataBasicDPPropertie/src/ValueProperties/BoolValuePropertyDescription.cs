@@ -1,0 +1,25 @@
+using System.Windows;
+
+using RALROVO.Core;
+using RALROVO.Core.Persistence;
+using RALROVO.SCADA.Shared.Data;
+using RALROVO.SCADA.Shared.Plugins;
+using RALROVO.SCADA.Shared.Plugins.DPProperties;
+
+namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties {
+    /// <summary>
+    /// Describes the boolean property to the plugin host.
+    /// </summary>
+    public class BoolValuePropertyDescription : DPPropertyDescription {
+        public BoolValuePropertyDescription() : base("Boolean variable") { }
+
+        public override bool IsActionProperty {
+            get { return false; }
+        }
+
+        public override DPProperty CreateInstance(params object[] creationParameters) {
+            // creationParameters: index 0 is the name string, index 1 the parent DataPoint.
+            return new BoolValueProperty((string)creationParameters[0], string.Empty, (DataPoint)creationParameters[1]);
+        }
+    }
+}

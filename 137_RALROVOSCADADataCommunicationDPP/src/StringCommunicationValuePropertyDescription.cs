@@ -1,0 +1,25 @@
+using RALROVO.SCADA.Shared.Data;
+using RALROVO.SCADA.Shared.Plugins.DPProperties;
+
+namespace RALROVO.SCADA.Data.CommunicationDPProperties
+{
+    public class StringCommunicationValuePropertyDescription : DPPropertyDescription
+    {
+        public StringCommunicationValuePropertyDescription()
+            : base("String comm variable")
+        {
+        }
+
+        public override bool IsActionProperty
+        {
+            get { return false; }
+        }
+
+        public override DPProperty CreateInstance(params object[] creationParameters)
+        {
+            // Expects creationParameters[0] to be the name and [1] the parent DataPoint; other
+            // types throw InvalidCastException.
+            return new StringCommunicationValueProperty((string)creationParameters[0], string.Empty, (DataPoint)creationParameters[1]);
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using RALROVO.Core.License;
+
+namespace RALROVO.SCADA.Shared.Authorization
+{
+	/// <summary>
+	/// List of possible SCADA permissions codes that can be exported to an external Project Storage.
+	/// <br />
+	/// NET-1059: The special structure of taken strings, where the name is always preceded with "ralrovo.perm.scada." string
+	/// is used in CC to identify SCADA permission codes - adding anything different is a nontrivial task.
+	/// </summary>
+	public enum ScadaExternaPermissions
+	{
+		/// <summary>
+		/// Members are paired as Domain_ and System_ scopes of the same permission. Values come
+		/// from declaration order, so inserting or reordering members shifts every later value.
+		/// </summary>
+		Domain_Project_View,
+		System_Project_View,
+
+		Domain_Project_ViewInChartView,
+		System_Project_ViewInChartView,
+
+		Domain_Project_ViewInGenericTextView,
+		System_Project_ViewInGenericTextView,
+
+		Domain_Project_Edit,
+		System_Project_Edit,
+
+		Domain_Project_Delete,
+		System_Project_Delete,
+
+		Domain_Project_AlarmSettings,
+		System_Project_AlarmSettings,
+
+		Domain_Project_Control,
+		System_Project_Control,
+
+		Domain_Datapoint_View,
+		System_Datapoint_View,
+
+		Domain_Datapoint_UseActionProperties,
+		System_Datapoint_UseActionProperties,
+
+		Domain_Datapoint_ExecuteAlarmActions,
+		System_Datapoint_ExecuteAlarmActions,
+
+		Domain_Datapoint_SetDataPointHistory,
+		System_Datapoint_SetDataPointHistory,
+
+		Domain_Datapoint_DeleteHistory,
+		System_Datapoint_DeleteHistory,
+
+		Domain_Chart_View,
+		System_Chart_View,
+
+		Domain_Chart_Edit,
+		System_Chart_Edit,
+
+		Domain_Chart_Delete,
+		System_Chart_Delete,
+
+		Domain_Schema_View,
+		System_Schema_View,
+
+		Domain_Schema_Edit,
+		System_Schema_Edit,
+
+		Domain_Schema_Delete,
+		System_Schema_Delete,
+
+		Domain_Audit_View,
+		System_Audit_View,
+
+		/// <summary>
+		/// Unlike the others, this has only a System_ variant.
+		/// </summary>
+		System_Licence_View,
+	}
+}

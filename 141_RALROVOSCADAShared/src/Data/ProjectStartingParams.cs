@@ -1,0 +1,5 @@
+using RALROVO.SCADA.Shared.Diagnostics;
+
+namespace RALROVO.SCADA.Shared.Data
+{
+}

@@ -1,0 +1,25 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.Globalization;
+using RALROVO.ApplicationModel.Commands;
+using RALROVO.ApplicationModel.Infrastructure.Manager;
+using RALROVO.ApplicationModel.Infrastructure.Visual;
+using RALROVO.ApplicationModel.View.Dialog;
+using RALROVO.Core;
+
+namespace RALROVO.SharkPLC.IDE.Views.Dialog
+{
+    /// <summary>
+    /// Dialog that returns a bool result; it adds no behaviour of its own beyond DialogLogicBase.
+    /// </summary>
+    public class AttachSensorIdDialog: DialogLogicBase<bool>, ILocallyCommandable, ICommandable
+    {
+        public AttachSensorIdDialog()
+        {
+            
+        }
+        
+    }
+}

@@ -1,0 +1,79 @@
+using RALROVO.Core.Extensions;
+using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules;
+
+
+namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
+{
+    /// <summary>
+    /// Chooses the data point kind a variable gets by default, based on its type.
+    /// </summary>
+    public static class DataPointTypeMapper
+    {
+        /// <summary>
+        /// Accepts a variable or a Type; returns NotSet when no rule matches.
+        /// </summary>
+        public static DataPointType GetDefaultDataPointTypeForVariable(
+            object target)
+        {
+            // Uses the variable's type when one can be resolved, and otherwise treats the target
+            // itself as a Type. If neither applies, variableType stays null and the method ends
+            // with NotSet.
+            Type variableType = target.GetVariableType(true) ?? target as Type;
+
+            // Function blocks map to Tpg only when their registered descriptor has a bool, float
+            // or ushort value type. Any other function block falls through to the checks below and
+            // ends at NotSet.
+            if (variableType is FunctionBlockType)
+            {
+                var ftyp = PropertyGridDescriptorManager.Current.TryGetDescriptor(variableType);
+
+                if (ftyp != null)
+                {
+                    if (ftyp is ITpgTypeDescriptor)
+                    {
+                        var descriptorType = (ftyp as ITpgTypeDescriptor).ValueType;
+                        if (descriptorType.Equals(typeof(bool)))
+                            return DataPointType.Tpg;
+                        else if (descriptorType.Equals(typeof(float)))
+                            return DataPointType.Tpg;
+                        else if (descriptorType.Equals(typeof(ushort)))
+                            return DataPointType.Tpg;
+                    }
+                }
+            }
+
+            // Enumerated values are shown as digital inputs, the same as bool.
+            if (variableType is EnumeratedType)
+                return DataPointType.DigitalInput;
+
+            // Elementary types are checked in a fixed order, and the first match wins.
+            if (variableType is ElementaryType)
+            {
+                if (variableType.IsBoolVariableType())
+                    return DataPointType.DigitalInput;
+
+                if (variableType.IsRealVariableType())
+                    return DataPointType.AnalogInput;
+
+                if (variableType.IsIntegerVariableType())
+                    return DataPointType.AnalogInput;
+
+                // Time and time of day both map to the same timespan input.
+                if (variableType.IsTimeOfDayVariableType() ||
+                    variableType.IsTimeVariableType())
+                    return DataPointType.TimeSpanInput;
+
+                if (variableType.IsDateTimeVariableType() ||
+                    variableType.IsDateVariableType())
+                    return DataPointType.DateTimeInput;
+            }
+
+            // Strings are checked separately from elementary types.
+            if (variableType is StringType)
+                return DataPointType.StringInput;
+
+            return DataPointType.NotSet;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel.Oceanic
+{
+    using RALROVO.ApplicationModel.Infrastructure.Document;
+    using RALROVO.Core.Gettext;
+    using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
+    using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
+    using RALROVO.SharkPLC.IDE.HmiEditor.MK;
+    using System.ComponentModel.Composition;
+    using System.Resources;
+
+    /// <summary>
+    /// HmiPropertyDefaultValueGenerators used by the <see cref="IHmiGadgetDefinition">Gadgets</see> of the Oceanic system part.
+    /// </summary>
+    public partial class DefaultPropertyValueGenerators
+    {
+        /// <summary>
+        /// The Name property default value generator for <see cref="HorizontalAnalogSetter_Definition_Oceanic"/> gadgets.
+        /// </summary>
+        [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
+        [HmiPropertyDefaultValueGeneratorExportAttribute("ew_HorizontalAnalogSetter_Oceanic", 10)]
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator HorizontalAnalogSetter_NameDefaultGenerator =
+            new ConstantDefaultPropertyValueGenerator<string>(
+                GadgetProperties.NameProperty,
+                GT._("Horizontal Analog Setter - Oceanic"));
+
+        /// <summary>
+        /// The Width property default value generator for <see cref="HorizontalAnalogSetter_Definition_Oceanic"/> gadgets.
+        /// </summary>
+        [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
+        [HmiPropertyDefaultValueGeneratorExportAttribute("ew_HorizontalAnalogSetter_Oceanic", 10)]
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator HorizontalAnalogSetter_WidthDefaultGenerator =
+            new GridSizeDefaultPropertyValueGenerator(
+                GadgetProperties.WidthProperty, 12);
+
+        /// <summary>
+        /// The Height property default value generator for <see cref="HorizontalAnalogSetter_Definition_Oceanic"/> gadgets.
+        /// </summary>
+        [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
+        [HmiPropertyDefaultValueGeneratorExportAttribute("ew_HorizontalAnalogSetter_Oceanic", 10)]
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator HorizontalAnalogSetter_HeightDefaultGenerator =
+            new GridSizeDefaultPropertyValueGenerator(
+                GadgetProperties.HeightProperty, 3);
+    }
+}

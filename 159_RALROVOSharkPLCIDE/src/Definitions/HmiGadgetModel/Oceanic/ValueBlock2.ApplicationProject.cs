@@ -1,0 +1,55 @@
+namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel.Oceanic
+{
+    using RALROVO.ApplicationModel.Infrastructure.Document;
+    using RALROVO.Core.Gettext;
+    using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
+    using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
+    using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
+    using RALROVO.SharkPLC.IDE.HmiEditor.MK;
+    using System.ComponentModel.Composition;
+    using System.Resources;
+
+    /// <summary>
+    /// HmiPropertyDefaultValueGenerators used by the <see cref="IHmiGadgetDefinition">Gadgets</see> of the Oceanic system part.
+    /// </summary>
+    public partial class DefaultPropertyValueGenerators
+    {
+        /// <summary>
+        /// The Name property default value generator for <see cref="ValueBlock2_Definition_Oceanic"/> gadgets.
+        /// </summary>
+        [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
+        [HmiPropertyDefaultValueGeneratorExportAttribute("ew_ValueBlock2_Oceanic", 10)]
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator ValueBlock2_NameDefaultGenerator =
+            new ConstantDefaultPropertyValueGenerator<string>(
+                GadgetProperties.NameProperty,
+                GT._("Value Block 2 - Oceanic"));
+
+        /// <summary>
+        /// The Width property default value generator for <see cref="ValueBlock2_Definition_Oceanic"/> gadgets.
+        /// </summary>
+        [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
+        [HmiPropertyDefaultValueGeneratorExportAttribute("ew_ValueBlock2_Oceanic", 10)]
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator ValueBlock2_WidthDefaultGenerator =
+            new GridSizeDefaultPropertyValueGenerator(
+                GadgetProperties.WidthProperty, 5);
+
+        /// <summary>
+        /// The Height property default value generator for <see cref="ValueBlock2_Definition_Oceanic"/> gadgets.
+        /// </summary>
+        [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
+        [HmiPropertyDefaultValueGeneratorExportAttribute("ew_ValueBlock2_Oceanic", 10)]
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator ValueBlock2_HeightDefaultGenerator =
+            new GridSizeDefaultPropertyValueGenerator(
+                GadgetProperties.HeightProperty, 2);
+
+        /// <summary>
+        /// The Format property default value generator for <see cref="ValueBlock2_Definition_Oceanic"/> gadgets.
+        /// </summary>
+        [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
+        [HmiPropertyDefaultValueGeneratorExportAttribute("ew_ValueBlock2_Oceanic", 10)]
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator ValueBlock2_FormatDefaultGenerator =
+            new ConstantDefaultPropertyValueGenerator<string>(
+                (PropertyDefinitionBase<string>)EwMkGadgetProperties.FormatProperty,
+                "##");
+    }
+}

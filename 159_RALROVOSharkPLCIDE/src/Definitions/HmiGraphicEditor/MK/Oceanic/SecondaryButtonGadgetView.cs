@@ -1,0 +1,100 @@
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.SharkPLC.IDE.HmiEditor.MK;
+using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
+using RALROVO.SharkPLC.IDE.HmiGraphicEditor;
+
+namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic
+{
+    /// <summary>
+    ///   Represents a view of the secondary button gadget.
+    /// </summary>
+    public class SecondaryButtonGadgetView
+        : ButtonGadgetBaseView
+    {
+        /// <summary>
+        ///   Initializes a new instance of the <see cref="SecondaryButtonGadgetView"/> class.
+        /// </summary>
+        /// <param name="parent">
+        ///   The reference to the parent object.
+        /// </param>
+        public SecondaryButtonGadgetView(object parent)
+            : this(new GadgetBase("ew_SecondaryButton_Oceanic"), parent)
+        {
+        }
+
+        /// <summary>
+        ///   Initializes a new instance of the <see cref="SecondaryButtonGadgetView"/> class.
+        /// </summary>
+        /// <param name="gadgetBase">
+        ///   The wrapped item for this view.
+        /// </param>
+        /// <param name="parent">
+        ///   The reference to the parent object.
+        /// </param>
+        public SecondaryButtonGadgetView(GadgetBase gadgetBase, object parent)
+            : base(gadgetBase, parent)
+        {
+        }
+
+        /// <inheritdoc/>
+        protected override void InitializeView_Part_BackgroundRectangle()
+        {
+            base.InitializeView_Part_BackgroundRectangle();
+            // The base call creates the rectangle, so it must run before the fill is set.
+            m_Part_BackgroundRectangle!.Fill = BrushesMK_Oceanic.GadgetBackground;
+        }
+
+        /// <inheritdoc/>
+        protected override void InitializeView_Part_TextBlock()
+        {
+            base.InitializeView_Part_TextBlock();
+            // The base call creates the text block, so it must run before the colour is set.
+            m_Part_TextBlock!.Color = BrushesMK_Oceanic.White;
+        }
+
+        /// <inheritdoc/>
+        protected override void UpdateGadget_Icon()
+        {
+            // Lookup the icon info for the icon
+            var iconInfo = IconManager.Current.GetIconInfo(EwMkGadgetProperties.IconIdProperty.Get(WrappedItem));
+
+            // Set the image source
+            m_Part_Image!.SetImageSource(iconInfo?.Image);
+
+            // The gadget's own Width and Height follow the icon's grid size, so changing the icon
+            // resizes the whole button.
+            if (iconInfo is not null)
+            {
+                // A 2x2 icon gets a 3x3 gadget while the image stays 2x2; with a grid size of 10
+                // that is a 30x30 button around a 20x20 image.
+                if (iconInfo.GridWidth == 2 && iconInfo.GridHeight == 2)
+                {
+                    // Special case: A icon which has 2x2 layout, does not fit to the button gadget
+                    // which will need 3x3.
+                    Width = 3 * WrappedItem.GetGridSize();
+                    Height = 3 * WrappedItem.GetGridSize();
+                }
+                else
+                {
+                    // Other sizes match the icon exactly; for example a 4x2 icon on a grid of 10
+                    // gives a 40x20 gadget.
+                    Width = iconInfo.GridWidth * WrappedItem.GetGridSize();
+                    Height = iconInfo.GridHeight * WrappedItem.GetGridSize();
+                }
+
+                // Change the size of the icon image
+                SetSize_Part_Image(
+                    iconInfo.GridWidth * WrappedItem.GetGridSize(),
+                    iconInfo.GridHeight * WrappedItem.GetGridSize());
+            }
+            else
+            {
+                // Use the default size in case there is no icon with the specified id
+                Width = GadgetProperties.WidthProperty.DefaultValue;
+                // The image source was already cleared above, so an unknown id shows an empty
+                // button at the default size.
+                Height = GadgetProperties.HeightProperty.DefaultValue;
+            }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Resources;
+using System.Reflection;
+using System.Collections;
+using System.Drawing;
+
+using RALROVO.EvaluationEngine.FBD.UI;
+using RALROVO.EvaluationEngine.FBD;
+
+namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
+{
+    /// <summary>
+    /// Editor plug-in for the B18 block. It supplies a fixed drawing, a fixed icon and help text
+    /// for each terminal, and has no custom dialog.
+    /// </summary>
+    public class B18_ID_TransferNodeEditor : RALROVO.EvaluationEngine.FBD.UI.IFBDEditor
+    {
+        private EditorAccess m_EditorAccess = null;
+
+        private Hashtable m_terminal_strings;
+        private Image m_image;
+        private Image m_SMALL_image;
+        private System.Resources.ResourceManager m_resources;
+
+        /// <summary>
+        /// Every resource load below is caught on its own. A missing image or help set leaves that
+        /// field null instead of failing construction, so the editor is always created.
+        /// </summary>
+        public B18_ID_TransferNodeEditor(EditorAccess m_EditorAccess)
+        {
+            this.m_EditorAccess = m_EditorAccess;
+            
+            // This table starts empty and is handed to EditorHelper on every help lookup, so the
+            // same instance is reused for the life of the editor.
+            m_terminal_strings = new Hashtable();
+            
+            // load the image for the box
+            try { m_image = ResourceAccess.GetImageResource("B18_ID_TransferNode.png"); }
+            catch { m_image = null; }
+
+            // load a small version of the image for the box
+            try { m_SMALL_image = ResourceAccess.GetImageResource("SMALL_B18_ID_TransferNode.gif"); }
+            catch { m_SMALL_image = null; }
+            
+            // load the help
+            try { m_resources = new ResourceManager("RALROVO.AlvoTix.FBDBoxes.Interface.WinForms.IntegratedHelp.B18", Assembly.GetExecutingAssembly()); }
+            catch { m_resources = null; }
+        }
+
+        #region Drawing related members
+
+        /// <summary>
+        /// The bitmap must be a Bitmap. Any other type makes the cast yield null, and
+        /// Graphics.FromImage then throws outside the try. If m_image is null, DrawImage throws
+        /// inside the try and the box stays blank.
+        /// </summary>
+        public void DrawBox(/*Bitmap*/ object bitmap, FunctionNode box)
+        {
+            Graphics g = Graphics.FromImage(bitmap as Bitmap);
+            // The drawing is stretched to the full bitmap size. A 40x60 bitmap gets the image
+            // scaled into the rectangle (0,0,40,60).
+            try { g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); }
+            catch { }
+        }
+
+        /* you shouldn't: call DrawBox from GetSmallImage */
+        public object GetSmallImage(FunctionNode box)                  { return m_SMALL_image; }
+        /// <summary>
+        /// Group images come from the shared editor access, not from this block's resources.
+        /// </summary>
+        public object GetGroupImage(string name)                       { return m_EditorAccess.GetGroupImage(name); }
+
+        #endregion
+
+        #region Context Help related members
+
+        public string GetTerminalDescription(FunctionNode box,
+                                             string terminal_name)
+        {
+            // ResourceManager only opens the resource set when it is first read, so a missing help
+            // set surfaces here. Any failure ends in an empty description.
+            try { return EditorHelper.GetTerminalDescription(m_terminal_strings, terminal_name, m_resources); }
+            catch { }
+            return "";
+        }
+
+        #endregion
+
+        #region Custom Editor dialog related members
+
+        /// <summary>
+        /// Returning null means this block has no custom dialog.
+        /// </summary>
+        public IDisposable CustomDialog(FunctionNode box, CustomEditorExtendedParams extended_params) { return null; }
+
+        #endregion
+    }
+}

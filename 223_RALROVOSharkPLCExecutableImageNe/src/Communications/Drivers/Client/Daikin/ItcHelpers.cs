@@ -1,0 +1,83 @@
+namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.Client.Daikin
+  {
+  using System;
+
+  public static class ItcHelpers
+    {
+    /// <summary>
+    /// Maps each property kind to the ST type of its point. Adding an enum member without a case
+    /// makes this throw.
+    /// </summary>
+    public static StTargetType GetStType(ItcPropertyKind propertyKind)
+      {
+      switch(propertyKind)
+        {
+        case ItcPropertyKind.ShortName:
+        case ItcPropertyKind.LongName:
+          return StTargetType.VAR_INPUT_SC;
+        case ItcPropertyKind.Type:
+        case ItcPropertyKind.InnerType:
+          return StTargetType.VAR_INPUT_SINT;
+        default:
+          throw new ArgumentOutOfRangeException($"Unknown {nameof(ItcPropertyKind)}: {propertyKind}");
+        }
+      }
+
+    public static StTargetType GetStType(ItcStatusKind variableKind)
+      {
+      switch(variableKind)
+        {
+        // Status, OnOffControl and the mode and amount kinds all map to SINT. They sit in two case
+        // groups but give the same result.
+        case ItcStatusKind.Status:
+          return StTargetType.VAR_INPUT_SINT;
+        case ItcStatusKind.MalfunctionCode:
+          return StTargetType.VAR_INPUT_UDINT;
+        case ItcStatusKind.OnOffControl:
+        case ItcStatusKind.OperationMode:
+        case ItcStatusKind.VentilationMode:
+        case ItcStatusKind.VentilationAmount:
+          return StTargetType.VAR_INPUT_SINT;
+        case ItcStatusKind.TemperatureSetpoint:
+        case ItcStatusKind.RoomTemperature:
+          return StTargetType.VAR_INPUT_REAL;
+        case ItcStatusKind.FanSpeed:
+        case ItcStatusKind.FanDirection:
+          return StTargetType.VAR_INPUT_BOOL;
+        case ItcStatusKind.FilterSign:
+          return StTargetType.VAR_INPUT_UINT;
+        // EnableDisableTemperature has no case here, so asking for its type throws, even though
+        // IsWriteable accepts it.
+        default:
+          throw new ArgumentOutOfRangeException($"Unknown {nameof(ItcStatusKind)}: {variableKind}");
+        }
+      }
+
+    /// <summary>
+    /// Tells which status points may be written to the unit. Every enum member is listed, so the
+    /// default only catches values cast from outside the enum.
+    /// </summary>
+    public static bool IsWriteable(ItcStatusKind statusKind)
+      {
+      switch(statusKind)
+        {
+        case ItcStatusKind.OnOffControl:
+        case ItcStatusKind.OperationMode:
+        case ItcStatusKind.VentilationMode:
+        case ItcStatusKind.VentilationAmount:
+        case ItcStatusKind.TemperatureSetpoint:
+        case ItcStatusKind.FanSpeed:
+        case ItcStatusKind.FanDirection:
+        case ItcStatusKind.FilterSign:
+          return true;
+        case ItcStatusKind.Status:
+        case ItcStatusKind.MalfunctionCode:
+        case ItcStatusKind.EnableDisableTemperature:
+        case ItcStatusKind.RoomTemperature:
+          return false;
+        default:
+          throw new ArgumentOutOfRangeException($"Unknown {nameof(ItcStatusKind)}: {statusKind}");
+        }
+      }
+    }
+  }

@@ -1,0 +1,18 @@
+using System;
+
+namespace RALROVO.Core.ServerMonitor.Core
+{
+    /// <summary>
+    /// Plain average: every value counts with weight 1.
+    /// </summary>
+    public class ValueItemRateAverage : ValueItemRateWeightedAverage
+    {
+
+        public ValueItemRateAverage(string id, TimeSpan rateInterval, string unit) : base(id, rateInterval, unit) { }
+
+        public void RateIt(double value)
+        {
+            RateIt(value, 1);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.Core.StringHelper
+{
+    /// <summary>
+    /// Chooses how several filter results are combined.
+    /// </summary>
+    internal enum FilterOperation { AND, OR }
+}

@@ -1,0 +1,6 @@
+namespace RALROVO.NotificationGate.Shared.RemoteData
+{
+    public class GetPublicConfigurationRequest
+    {
+    }
+}

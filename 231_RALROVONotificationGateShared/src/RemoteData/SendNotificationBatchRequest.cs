@@ -1,0 +1,7 @@
+namespace RALROVO.NotificationGate.Shared.RemoteData
+{
+    public class SendNotificationBatchRequest
+    {
+        public SendNotificationRequest[] Notifications { get; set; }
+    }
+}

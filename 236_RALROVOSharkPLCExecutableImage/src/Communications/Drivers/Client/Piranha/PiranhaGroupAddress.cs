@@ -1,0 +1,38 @@
+using System.IO;
+using RALROVO.Core.Parsing;
+using RALROVO.Core.Platforms;
+using RALROVO.SharkPLC.ImageParser.Model;
+
+namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
+{
+    /////////////////////////////////////////////////////////////////////////////
+    //
+    //
+    public class PiranhaGroupAddress : GroupAddress
+    {
+        ////////////////////////////fields/////////////////////////////////////
+        //
+        //
+        private int m_GroupOffset;
+
+
+        /////////////////////////////////////////////////////////////////////
+        //
+        //
+        public PiranhaGroupAddress(VariableGroup group, int groupOffset)
+            :base(group)
+        {
+            m_GroupOffset = groupOffset;
+        }
+
+
+        /////////////////////////////////////////////////////////////////////
+        //
+        //
+        public override void Write(BinaryWriter bw, ImagePartSimpleInfo partInfo)
+        {
+            // The group address is only this 32-bit offset, written with the image endianness.
+            GenericBitConverter.WriteInt32(this.Image.Endianness, m_GroupOffset, bw);
+        }
+    }
+}

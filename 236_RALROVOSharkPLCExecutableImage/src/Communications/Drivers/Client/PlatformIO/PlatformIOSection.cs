@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.IO;
+
+using RALROVO.Core.Platforms;
+using RALROVO.Core.Text;
+
+namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.PlatformIO
+{
+    public class PlatformIOSection : ClientDriverSection
+    {
+        ////////////////////////////fields/////////////////////////////////////
+        //
+        //
+        private Dictionary<ulong, PlatformIODeviceConfiguration> m_DeviceConfiguration = new Dictionary<ulong, PlatformIODeviceConfiguration>();
+
+        /////////////////////////////////////////////////////////////////////
+        //
+        //
+        public Dictionary<ulong, PlatformIODeviceConfiguration> DeviceConfiguration
+        {
+            get
+            {
+                return m_DeviceConfiguration;
+            }
+        }
+
+
+        /////////////////////////////////////////////////////////////////////
+        //
+        //
+        public PlatformIOSection(SharkExecutableImage image, string commErrorVariableFqName, string prioRefreshVariableFqName, ulong sectionCustomDataLikeVersion)
+            : base(image, commErrorVariableFqName, prioRefreshVariableFqName, sectionCustomDataLikeVersion, 1146112335u)
+        {
+        }
+
+
+        /////////////////////////////////////////////////////////////////////
+        //
+        //
+        protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
+        {
+            // The device table comes before the base section content, so the base data can only be
+            // found after all device entries are consumed.
+            GenericBitConverter.WriteUInt16(this.Image.Endianness, (ushort) m_DeviceConfiguration.Count, bw);
+            foreach (KeyValuePair<ulong, PlatformIODeviceConfiguration> deviceConfig in m_DeviceConfiguration)
+            {
+                GenericBitConverter.WriteUInt64(this.Image.Endianness, deviceConfig.Key, bw);
+                // The fraction is dropped and the value wraps above 65535 ms, e.g. 70000 ms is
+                // stored as 4464.
+                GenericBitConverter.WriteUInt16(this.Image.Endianness, (ushort) deviceConfig.Value.InitializationDelay.TotalMilliseconds, bw);
+                GenericBitConverter.WriteUInt8(this.Image.Endianness, (byte)deviceConfig.Value.InitializationMode, bw);
+
+                byte value = 0;
+                if (deviceConfig.Value.NonRegisteredDevice)
+                {
+                    value |= 0x01;
+                }
+                GenericBitConverter.WriteUInt8(this.Image.Endianness, value, bw);
+
+                // Write Extension
+                //
+                if (deviceConfig.Value.DriverExtension != null)
+                {
+                    deviceConfig.Value.DriverExtension.Write(this.Image.Endianness, bw);
+                }
+                else
+                {
+                    GenericBitConverter.WriteUInt8(this.Image.Endianness, (byte)0, bw);
+                }
+
+
+                // Write specific Device configuration registers
+                //
+                GenericBitConverter.WriteUInt16(this.Image.Endianness, (ushort) deviceConfig.Value.RegistersContent.Count, bw);
+                foreach (KeyValuePair<ushort, byte[]> regContent in deviceConfig.Value.RegistersContent)
+                {
+                    GenericBitConverter.WriteUInt16(this.Image.Endianness, regContent.Key, bw);
+                    GenericBitConverter.WriteUInt32(this.Image.Endianness, (uint) regContent.Value.Length, bw);
+                    GenericBitConverter.WriteBytes(regContent.Value, bw);
+                }
+            }
+
+            base.WriteContent(bw, uidMapper);
+        }
+
+
+        /////////////////////////////////////////////////////////////////////
+        //
+        //
+        public override void ReadContent(BinaryReader br, uint sectionLength, bool strippedImage = false)
+        {
+            // Cleared first so reading the same section twice does not hit duplicate keys in Add.
+            m_DeviceConfiguration.Clear();
+
+            // Read takes no extension bytes between the flag byte and the register count, so an
+            // image written with an extension or its zero byte does not line up with this read.
+            ushort bufferCount = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+            for (ushort i = 0; i < bufferCount; i++)
+            {
+                ulong address = GenericBitConverter.ReadUInt64(this.Image.Endianness, br);
+                // Add throws if the image lists the same device address twice.
+                m_DeviceConfiguration.Add(address, new PlatformIODeviceConfiguration());
+
+                ushort millis = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+                m_DeviceConfiguration[address].InitializationDelay = System.TimeSpan.FromMilliseconds(millis);
+                m_DeviceConfiguration[address].InitializationMode = (DeviceInitializationType) GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
+
+                byte value = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
+                m_DeviceConfiguration[address].NonRegisteredDevice = (value & 0x01) != 0;
+
+                ushort regCount = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+                for (ushort j = 0; j < regCount; j++)
+                {
+                    ushort regAdr = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+                    uint contentLength = GenericBitConverter.ReadUInt32(this.Image.Endianness, br);
+                    byte[] regContent = GenericBitConverter.ReadBytes(br, (int) contentLength);
+
+                    m_DeviceConfiguration[address].RegistersContent.Add(new KeyValuePair<ushort, byte[]>(regAdr, regContent));
+                }
+            }
+
+            base.ReadContent(br, sectionLength, strippedImage);
+        }
+    }
+}

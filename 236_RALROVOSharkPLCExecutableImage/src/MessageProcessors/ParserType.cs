@@ -1,0 +1,19 @@
+namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors;
+
+/// <summary>
+/// The numeric values follow the declaration order, so only add new members at the end.
+/// </summary>
+public enum ParserType : byte
+{
+    None,
+    Integer,
+    FloatingPoint,
+    Hexadecimal,
+    Date,
+    Time,
+    DateTime,
+    Mapping,
+    Length,
+    Raw,
+    LocalBlob
+}

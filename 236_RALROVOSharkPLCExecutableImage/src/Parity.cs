@@ -1,0 +1,14 @@
+namespace RALROVO.SharkPLC.ExecutableImage
+{
+	/// <summary>
+	/// None is 0. The other members follow in declaration order.
+	/// </summary>
+	public enum Parity
+	{
+		None = 0,
+		Odd,
+		Even,
+		Mark,
+		Space
+	}
+}

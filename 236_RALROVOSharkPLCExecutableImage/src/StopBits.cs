@@ -1,0 +1,13 @@
+namespace RALROVO.SharkPLC.ExecutableImage
+{
+	public enum StopBits
+	{
+		/// <summary>
+		/// None is 0, and OnePointFive comes last at 3.
+		/// </summary>
+		None = 0,
+		One,
+		Two,
+		OnePointFive
+	}
+}

@@ -1,0 +1,13 @@
+namespace RALROVO.SharkPLC.IDE.HmiData
+{
+    /// <summary>
+    /// If values are stored as numbers, reordering the members changes what they mean.
+    /// </summary>
+    public enum VerticalAlignment
+    {
+        Bottom,
+        Center,
+        Stretch,
+        Top
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using RALROVO.Core.Platforms;
+using RALROVO.SharkPLC.ImageParser.TypeModel;
+
+namespace RALROVO.SharkPLC.ImageParser
+{
+  /// <summary>
+  /// Represents an ADR section of the image.
+  /// </summary>
+  [DebuggerDisplay("addr")]
+  public class AddressSection : PrimitiveTypeSection, INumericType, IPrimitiveType<ulong>
+  {
+    public AddressSection()
+    {
+      UID = 0x0B;
+
+      Size = 8;
+      Name = "addr";
+      // An address is an unsigned 8-byte value whose default is zero.
+      DefaultValue = Value.Create<ulong>(null, this, 0UL, 0);
+    }
+    
+    public override void DecodeData(Endianness kind, ReadOnlySpan<byte> buffer, int valueOffset, out Value value)
+    {
+      value = Value.Create<ulong>(null, this,
+        GenericBitConverter.ReadUInt64(kind, buffer),
+        valueOffset);
+    }
+
+    public override void EncodeData(Endianness kind, Span<byte> buffer, Value value)
+    {
+      // Data must already be a boxed ulong, or the unboxing cast throws.
+      GenericBitConverter.WriteUInt64(kind, buffer, (ulong)value.Data);
+    }
+
+    bool INumericType.IsSigned => false;
+    bool INumericType.IsInteger => true;
+
+    Type IPrimitiveType.ClrType => typeof(ulong);
+
+    bool INumericType.TryFromDecimal(decimal decimalValue, out object typeValue)
+    {
+      // Negative or fractional decimals are converted by a plain cast, and the method always
+      // reports success.
+      var num = (ulong)decimalValue;
+      typeValue = num;
+      return true;
+    }
+
+    bool INumericType.TryToDecimal(object typeValue, out decimal decimalValue)
+    {
+      var num = (ulong)typeValue;
+      decimalValue = num;
+      return true;
+    }
+
+    TResult IPrimitiveType.DispatchTo<TDispatcher, TResult>(ref TDispatcher dispatcher)
+    {
+      return dispatcher.Dispatch(this);
+    }
+
+    void IPrimitiveType.DispatchTo<TDispatcher>(ref TDispatcher dispatcher)
+    {
+      dispatcher.Dispatch(this);
+    }
+  }
+
+}

@@ -1,0 +1,34 @@
+using System;
+
+namespace RALROVO.SharkPLC.ImageParser
+{
+	[Flags]
+	public enum Flags : UInt32
+	{
+		None = 0,
+
+		/// <summary>
+		/// These bits are not in order of value: Retain is bit 1 and NonRetain is bit 0.
+		/// </summary>
+		Retain            = 1 << 1,
+		NonRetain         = 1 << 0,
+
+		In                = 1 << 4,
+		Out               = 1 << 5,
+
+		Readonly          = 1 << 2,
+		Writeonly         = 1 << 3,
+
+		/// <summary>
+		/// Bit 31 does not fit in a signed int, so the unsigned literal is needed.
+		/// </summary>
+		Binding           = 1u << 31,
+
+		Tls               = 1 << 27,
+
+		Synchronized      = 1 << 26,
+		ProxyAddr         = 1 << 25,
+
+		SystemVmt         = 1 << 30
+	}
+}

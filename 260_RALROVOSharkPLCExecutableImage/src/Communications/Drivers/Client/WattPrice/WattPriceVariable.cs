@@ -1,0 +1,44 @@
+using RALROVO.Core.Platforms;
+using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net;
+
+namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.WattPrice;
+
+public class WattPriceVariable(
+    CommunicationGroup group,
+    FqNameAndOffset variableAndOffset,
+    IEnumerable<string> userMappedVariables,
+    IOBinaryParsingBaseParameters.VariableType variableType,
+    StTargetType targetType)
+    : IntegrationNetVariableAddress(group, variableAndOffset, userMappedVariables, variableType, targetType)
+{
+    /// <summary>
+    /// Written after the base variable fields in every section version.
+    /// </summary>
+    public string VariableIdentifier { get; set; }
+
+    /// <summary>
+    /// Field order must match Read: base fields first, then VariableIdentifier.
+    /// </summary>
+    public override void Write(BinaryWriter binaryWriter, UidMapper uidMapper, ImagePartSimpleInfo partInfo)
+    {
+        base.Write(binaryWriter, uidMapper, partInfo);
+        GenericBitConverter.WriteTerminatedString(this.Image.Endianness, this.VariableIdentifier, true, binaryWriter);
+    }
+
+    /// <summary>
+    /// The version is checked before the base read, so an unsupported version consumes nothing from
+    /// the stream.
+    /// </summary>
+    public override void Read(BinaryReader binaryReader, ImagePartSimpleInfo partInfo)
+    {
+        if (partInfo.SectionVersion > 3)
+        {
+            throw new ExecutableImageException("Unsupported Section Version");
+        }
+
+        base.Read(binaryReader, partInfo);
+        // The identifier is read in every supported version, because no version condition guards
+        // it in Write.
+        this.VariableIdentifier = GenericBitConverter.ReadTerminatedString(this.Image.Endianness, true, binaryReader);
+    }
+}

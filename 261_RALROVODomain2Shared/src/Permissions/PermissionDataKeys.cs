@@ -1,0 +1,223 @@
+namespace RALROVO.Domain2.Shared.Permissions
+{
+    /// <summary>
+    /// Unique keys for computable (not in memory) objects
+    /// </summary>
+    public class PermissionDataKeys
+    {
+        public PermissionDataKeys()
+        {
+        }
+
+        /// <summary>
+        /// Locally used objects
+        /// </summary>
+        public enum PermissionContext
+        {
+            /// <summary>
+            /// Members carry implicit values from their position, so inserting or reordering
+            /// entries changes every later value; add new operations at the end if values are
+            /// stored or sent as numbers.
+            /// </summary>
+            System_START,
+            IsChange,
+            Authenticate,
+            AuthenticateImperson,
+            Logout,
+            GetTokenInfo,
+            ResetPassword_phase1,
+            ResetPassword_phase2,
+            GetDomainDefaultSetting,
+            SetDomainDefaultSetting,
+            GetRoleDefaultSetting,
+            SetRoleDefaultSetting,
+            GetRoleLimitSetting,
+            SetRoleLimitSetting,
+            GetPermissionList,
+            GetDomainUsedPermissionList,
+            GetDomainPermissionUsersAndGroups,
+            GetDefaultDomainName,
+            GetDomainDefaultSettingBasedOnLinkCode,
+            SetDomain,
+            GetDomainInfo,
+            DeleteDomain,
+            SetContactInfo,
+            DeleteContactInfo,
+            SetAddressInfo,
+            DeleteAddressInfo,
+            GetDomainExternalUsers,
+            GetDomainExternalUsersVer2,
+            GetDomainExternalGroups,
+            RegisterDomain_phase1,
+            RegisterDomain_phase2,
+            SetUser,
+            DeleteUser,
+            GetUserInfo,
+            GetUserBaseInfo,
+            GetUserFullInfo,
+            MoveUserToAnotherDomain,
+            AssignUserToGroup,
+            RemoveUserFromGroup,
+            AddUserPermission,
+            RemoveUserPermission,
+            ChangeUsersPermission,
+            GetUserPermissionListForDomain,
+            AddUserToDomain,
+            ChangeUserDomainRole,
+            RemoveUserFromDomain,
+            SetGroup,
+            DeleteGroup,
+            GetGroupInfo,
+            GetGenericGroupInfo,
+            GetGroupUsersAndGroups,
+            SetGroupUsersAndGroups,
+            MoveGroupToAnotherDomain,
+            AssignGroupToGroup,
+            RemoveGroupFromGroup,
+            AddGroupPermission,
+            RemoveGroupPermission,
+            ChangeGroupsPermission,
+            AddGroupToDomain,
+            ChangeGroupDomainRole,
+            RemoveGroupFromDomain,
+            SetMetadata,
+            DeleteMetadata,
+            GetLogInfo,
+            GetMetrics,
+            SetDevice,
+            RemoveDevice,
+            GetUserDevices,
+            GetSystemLimits,
+            SetSystemLimits,
+        }; // PermissionContext
+
+        /// <summary>
+        /// Groups of permissions
+        /// </summary>
+        public enum PermissionGroupKeys
+        {
+            /// <summary>
+            /// Group.Name is built from these member names with ToString, so renaming a member
+            /// changes the group's Name and its hash code.
+            /// </summary>
+            SystemAdmin,
+            Domain,
+            User,
+        } // PermissionGroupKeys
+
+        /// <summary>
+        /// Known permissions
+        /// </summary>
+        public enum PermissionKeys
+        {
+            /// <summary>
+            /// Only this key makes Permission take its Name from the external key string instead of
+            /// the enum member name.
+            /// </summary>
+            EXTERNAL_AppPermission,
+            DENIED_AT_ALL,
+            ENABLED_AT_ALL,
+
+            // DS
+            User_PLACEHOLDER_NoRights,
+            /// <summary>
+            /// Permission.Name comes from the member name here, so renaming a key changes stored
+            /// names and hash codes; appending keeps the implicit numeric values of earlier
+            /// members.
+            /// </summary>
+            SystemAdmin_ReadDomainDefault,
+            SystemAdmin_UpdateDomainDefault,
+            SystemAdmin_ReadRoleDefault,
+            SystemAdmin_UpdateRoleDefault,
+            SystemAdmin_ManageAnyDomain,
+            SystemAdmin_ReadAnyDomain,
+            SystemAdmin_AuthenticateImperson,
+            Domain_AuthenticateImperson,
+            Domain_ReadRoleDefault,
+            Domain_UpdateRoleDefault,
+            Domain_CreateDomain,
+            Domain_ReadDomain,
+            Domain_UpdateDomain,
+            Domain_DeleteDomain,
+            Domain_ReadAddress,
+            Domain_ManageAddress,
+            Domain_ReadContact,
+            Domain_ManageContact,
+            Domain_ReadDomainAdmins,
+            Domain_ManageDomainAdmins,
+            Domain_ReadAuthTypePolicy,
+            Domain_ManageAuthTypePolicy,
+            Domain_ReadLimitations,
+            Domain_ManageLimitations,
+            Domain_ChangeValidTo,
+            Domain_ChangeState,
+            Domain_CreateUser,
+            Domain_DeleteUser,
+            Domain_DeleteStdUser,
+            Domain_DeleteTmpUser,
+            User_ReadBaseInfoNotSelf,
+            User_UpdateBaseInfoSelf,
+            User_UpdateBaseInfoNotSelf,
+            User_ReadDetailInfoNotSelf,
+            User_UpdateDetailInfoSelf,
+            User_UpdateDetailInfoNotSelf,
+            User_ReadFullInfoNotSelf,
+            User_CreateMetadataInfoSelf,
+            User_CreateMetadataInfoNotSelf,
+            User_ReadMetadataInfoSelf,
+            User_ReadMetadataInfoNotSelf,
+            User_UpdateMetadataInfoSelf,
+            User_UpdateMetadataInfoNotSelf,
+            User_DeleteMetadataInfoSelf,
+            User_DeleteMetadataInfoNotSelf,
+            User_ChangeValidTo,
+            User_CanBlock,
+            User_CanUnblock,
+            User_CanChangeMaxTmpUsers,
+            User_ReadAuthInfoNotSelf,
+            User_CanChangeAuthInfoSelf,
+            User_CanChangeAuthInfoNotSelf,
+            Domain_CreateGroup,
+            Domain_UpdateGroup,
+            Domain_DeleteGroup,
+            User_ReadGroupInfoNotSelf,
+            User_CanChangeGroupInfoSelf,
+            User_CanChangeGroupInfoNotSelf,
+            User_ReadPermissionNotSelf,
+            User_CanChangePermissionSelf,
+            User_CanChangePermissionNotSelf,
+            Domain_CanChangeGroupPermissionStd,
+            Domain_CanChangeGroupPermissionAdm,
+
+            // Devices
+            User_CanManageDevicesSelf,
+            User_CanManageDevicesNotSelf,
+        }; // PermissionKeys
+
+        /// <summary>
+        /// Well known permission types
+        /// </summary>
+        public enum PermissionTypes
+        {
+            /// <summary>
+            /// The members come in pairs, each base type followed by its _SELF form; their numeric
+            /// values depend on this order.
+            /// </summary>
+            AUTH,
+            LOGOUT,
+
+            READ,
+            READ_SELF,
+
+            UPDATE,
+            UPDATE_SELF,
+
+            DELETE,
+            DELETE_SELF,
+
+            CREATE,
+            CREATE_SELF,
+        } // PermissionTypes
+
+    } // PermissionDataKeys
+} // RALROVO.Domain2.Shared.Permissions

@@ -1,0 +1,52 @@
+using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using System;
+
+namespace RALROVO.Domain2.Shared.Permissions
+{
+    public static class PermissionHelpers
+    {
+        public static Boolean IsStringGuid(String value)
+        {
+            return value.Equals("Guid", StringComparison.InvariantCultureIgnoreCase);
+        }
+        public static Boolean IsPermissionType_SELF(PermissionTypes type)
+        {
+            return IsPermissionType_SELF(type.ToString());
+        }
+        public static Boolean IsPermissionType_SELF(String type)
+        {
+            return type.EndsWith("_SELF");
+        }
+        public static Boolean IsPermissionType_WithoutSelfOrNotSelf(PermissionTypes type)
+        {
+            return type == PermissionTypes.PLACEHOLDER_NoRights || type == PermissionTypes.LOGOUT;
+        }
+        /// <summary>
+        /// Only the text before the first underscore is kept, so a key whose base name itself holds
+        /// an underscore would not parse back.
+        /// </summary>
+        public static PermissionTypes GetPermissionWithoutSELF(PermissionTypes type)
+        {
+            if (!IsPermissionType_WithoutSelfOrNotSelf(type) && IsPermissionType_SELF(type))
+            {
+                String x = type.ToString();
+                // Enum.Parse throws if the stripped name is not a member of PermissionTypes.
+                return (PermissionTypes)Enum.Parse(typeof(PermissionTypes), x.Substring(0, x.IndexOf('_')));
+            }
+            else return type;
+        }
+        /// <summary>
+        /// Appends "_SELF" to a non-self type; throws if no such member exists.
+        /// PLACEHOLDER_NoRights and LOGOUT come back unchanged.
+        /// </summary>
+        public static PermissionTypes GetPermissionWithSELF(PermissionTypes type)
+        {
+            if (!IsPermissionType_WithoutSelfOrNotSelf(type) && !IsPermissionType_SELF(type))
+            {
+                String x = type.ToString();
+                return (PermissionTypes)Enum.Parse(typeof(PermissionTypes), x + "_SELF");
+            }
+            else return type;
+        }
+    }
+}

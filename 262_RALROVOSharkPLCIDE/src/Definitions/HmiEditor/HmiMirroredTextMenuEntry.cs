@@ -1,0 +1,61 @@
+using RALROVO.ApplicationModel.Proxies;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel;
+using RALROVO.SharkPLC.IDE.Hmi.Common.Model;
+using RALROVO.SharkPLC.IDE.Definitions.Common.Model;
+using RALROVO.Core.Extensions;
+using RALROVO.ApplicationModel.Definitions.MenuSystem;
+using RALROVO.SharkPLC.IDE.Transformations.InstanceHeaders;
+using RALROVO.ApplicationModel.Infrastructure.Root;
+using RALROVO.ApplicationModel.Infrastructure.Configuration;
+using RALROVO.SharkPLC.IDE.Definitions.Common;
+using System.Windows;
+using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
+using RALROVO.SharkPLC.IDE.Definitions.Common.Model.Renderer;
+using RALROVO.SharkPLC.IDE.Definitions.Common.Model.Layouter;
+using RALROVO.Core.Persistence.Versioning;
+using RALROVO.Core.Persistence.Serialization;
+using RALROVO.Core.Math;
+using RALROVO.SharkPLC.IDE.Hmi.Common.Model.Layouter;
+using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
+using RALROVO.SharkPLC.IDE.Definitions;
+using RALROVO.ApplicationModel.Infrastructure.Visual;
+using RALROVO.SharkPLC.IDE.VtyGenerator;
+using RALROVO.SharkPLC.IDE.Hmi.Common;
+using RALROVO.Core.Text;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.SharkPLC.IDE.Definitions.FbdEditor.Fbd;
+using RALROVO.SharkPLC.IDE.Validators.Hmi;
+using RALROVO.Core.Logging;
+using RALROVO.SharkPLC.IDE.Hmi.Common.Fonts;
+using RALROVO.SharkPLC.IDE.Hmi;
+
+namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
+{
+    /// <summary>
+    /// A copy of an entry that cannot be edited: IsLocked is always true and no children can be
+    /// added under it.
+    /// </summary>
+    public class HmiMirroredTextMenuEntry : HmiTextMenuEntry, IImmutable
+    {
+        /// <summary>
+        /// The mirror argument is accepted here but not passed on; null goes to the base
+        /// constructor in its place.
+        /// </summary>
+        protected HmiMirroredTextMenuEntry(HmiTextMenuEntry parent, HmiTextEntryMirror mirror, int? insertionIndex = null, bool selectOnInit = false) :
+            base(parent, null, insertionIndex, selectOnInit)
+        { }
+
+        public static HmiMirroredTextMenuEntry Create(HmiTextMenuEntry parentEntry, HmiTextEntryMirror mirror, int insertionIndex, bool selectOnInit)
+        {
+            return new HmiMirroredTextMenuEntry(parent: parentEntry, mirror: mirror, insertionIndex: insertionIndex, selectOnInit);
+        }
+
+        #region Overrides
+        #region Structure
+        public override bool IsLocked => true;
+        public override bool CanAddChildren => false;
+        #endregion
+        #endregion
+    }
+}

@@ -1,0 +1,433 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using RALROVO.Domain2.Shared.Exception;
+using RALROVO.Domain2.Shared.DataModel.Stored;
+using RALROVO.Domain2.Shared.DataModel; using RALROVO.Domain2.Shared.CryptRSA;
+using RALROVO.Domain2.Shared.Audit;
+using RALROVO.Domain2.Shared;
+using RALROVO.Domain2.Shared.Permissions;
+using RALROVO.Domain2.Store.Rules;
+using RALROVO.Domain2.Store.Changes;
+using Newtonsoft.Json;
+using Microsoft.Extensions.Logging;
+using RALROVO.Domain2.Shared.DebugDiagnostic;
+
+namespace RALROVO.Domain2.Store
+{
+    public partial class Store
+    {
+        private static object m_constructorLock = new object();
+        public static bool SaveMonitoringToStatServer_StoreExtraStats = false;
+
+
+        public async Task ClearUserDiffPermissionsAsync(Guid userGuid, Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
+        {
+            try
+            {
+                // A transaction is opened only when the caller has none. The isTransactionSet flag
+                // decides whether this method commits or rolls back, so a transaction the caller
+                // owns is left for the caller to finish.
+                bool isTransactionSet = IsTransactionSet(transactionName);
+                if (!isTransactionSet)
+                {
+                    transactionName = "ClearUserDiffPermissionsAsync_" + Guid.NewGuid().ToString();
+                    StartTransaction(transactionName);
+                }
+
+                using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "ClearUserDiffPermissions", auditMessageCtx))
+                {
+                    TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, ("Store.ClearUserDiffPermissions"), null);
+                    try
+                    {
+                        // The audit row is written before the delete in the same transaction, so a
+                        // failure later in the method rolls it back together with the change.
+                        await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "User DIFF permissions cleared", transactionName, auditDataBefore: null, auditDataAfter: null, auditDatasBeforeAdditional: null, auditDatasAfterAdditional: null);
+
+                        await StoreProvider.GetProvider().GetStore().ClearUserDiffPermissionsAsync(userGuid, domainGuid, transactionName, auditMessageCtx);
+
+                        // The cache is cleared and the change is raised only after the store call
+                        // succeeds. If the store call throws, the cache and listeners are not
+                        // touched.
+                        m_UserCache.ClearCachedItem(userGuid, null, transactionName);
+
+                        Changes.ChangeController.Instance.UserChanged(domainGuid, userGuid, ChangeController.ChangeRegisterType.All);
+
+                        if (!isTransactionSet)
+                        {
+                            CommitTransaction(transactionName);
+                        }
+                    }
+                    catch
+                    {
+                        if (!isTransactionSet)
+                        {
+                            RollbackTransaction(transactionName);
+                        }
+                        throw;
+                    }
+                    finally
+                    {
+                        TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.ClearUserDiffPermissions", null);
+                    }
+                } //using (new StoreStatisticsOperator(transactionName, "ClearUserDiffPermissions", auditMessageCtx))
+            }
+            catch (DomainException ex)
+            {
+                // Using "throw ex" resets the stack trace. Any other exception is wrapped as
+                // UnexpectedException, so callers only ever see DomainException.
+                throw ex;
+            }
+            catch (Exception ex)
+            {
+                throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+            }
+        }
+
+        public async Task RemoveUserFromDomainAsync(UserInfoBase userInfoBase, Guid domain, string transactionName, AuditMessageCtx auditMessageCtx)
+        {
+            using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "RemoveUserFromDomain", auditMessageCtx))
+            {
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, ("Store.RemoveUserFromDomain"), null);
+                try
+                {
+                    // The user needs a Guid and a current role, because the Guid.Value later on
+                    // dereferences it; a missing value is reported as UnexpectedException rather
+                    // than as a validation error.
+                    if (userInfoBase.Guid.HasValue == false ||
+                    userInfoBase.DomainInfoRole == null ||
+                    userInfoBase.DomainInfoRole.Role.HasValue == false)
+                    {
+                        throw new DomainException(DomainExceptionType.UnexpectedException, "domainInfoRole can't be null on Remove");
+                    }
+
+                    DomainInfoRole.DomainInfoRoleKeys_Role domainInfoRoleCode = userInfoBase.DomainInfoRole.Role.Value;
+
+                    // When the domain is not the user's owner domain, the user must already hold a
+                    // role there through external domains, otherwise the removal is refused as
+                    // invalid input. This check runs without a transaction of its own, so the
+                    // lookup opens and commits its own transaction when transactionName is not
+                    // set.
+                    if (userInfoBase.OwnerContext_Domain != domain)
+                    {
+                        var userExternalDomainsRoles = await GetUserExternalDomainsAsync(userInfoBase, false, transactionName, auditMessageCtx);
+                        DomainInfoRole externalDomainRole = userExternalDomainsRoles.FirstOrDefault(x => x.OwnerContext_Domain == domain);
+                        if (externalDomainRole == null)
+                        {
+                            throw new DomainException(DomainExceptionType.ParseItemsError_Invalid, "User hasn't role in this domain yet");
+                        }
+
+                        // If the matching entry has a null Role, this line throws
+                        // InvalidOperationException, which is wrapped as UnexpectedException.
+                        var externalDomainCode = externalDomainRole.Role.Value;
+                    }
+
+                    await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, $"User {userInfoBase.Guid.ToString()} role in domain {domain.ToString()} cleared", transactionName, auditDataBefore: null, auditDataAfter: null, auditDatasBeforeAdditional: null, auditDatasAfterAdditional: null);
+
+                    await StoreProvider.GetProvider().GetStore().RemoveUserFromDomainAsync(userInfoBase, domain,
+                        transactionName, auditMessageCtx);
+
+                    // The user cache, change notifications and permission cache are all refreshed
+                    // only after the store removal succeeds. The domain is flagged as changed too,
+                    // because its membership changed.
+                    m_UserCache.ClearCachedItem(userInfoBase, transactionName);
+
+                    Changes.ChangeController.Instance.UserChanged(domain, userInfoBase.Guid.Value,
+                        ChangeController.ChangeRegisterType.All);
+
+                    Changes.ChangeController.Instance.DomainChanged(domain, ChangeController.ChangeRegisterType.All);
+
+                    PermissionManager.RemoveUsersCachedData(userInfoBase, domain);
+                }
+                catch (DomainException ex)
+                {
+                    throw ex;
+                }
+                catch (Exception ex)
+                {
+                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                }
+                finally
+                {
+                    TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.RemoveUserFromDomain", null);
+                }
+            } //using (new StoreStatisticsOperator(transactionName, "RemoveUserFromDomain", auditMessageCtx))
+        }
+
+        #region Read Group
+
+        /// <summary>
+        /// The call passes straight through to the provider store and only adds statistics, timing
+        /// and wrapping of exceptions into DomainException. The meaning of the two dictionaries is
+        /// set by the provider.
+        /// </summary>
+        public async Task<Tuple<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>,
+            Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>>> GetDomainExternalUsersAsync(
+            Guid domainGuid, string transactionName,
+            AuditMessageCtx auditMessageCtx)
+        {
+            using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "GetDomainExternalUsers", auditMessageCtx))
+            {
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, ("Store.GetDomainExternalUsers"), null);
+                try
+                {
+                    return await StoreProvider.GetProvider().GetStore().
+                        GetDomainExternalUsersAsync(domainGuid, transactionName,
+                            auditMessageCtx);
+                }
+                catch (DomainException ex)
+                {
+                    throw ex;
+                }
+                catch (Exception ex)
+                {
+                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                }
+                finally
+                {
+                    TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.GetDomainExternalUsers", null);
+                }
+            } //using (new StoreStatisticsOperator(transactionName, "GetDomainExternalUsers", auditMessageCtx))
+        }
+
+        public async Task<Tuple<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>,
+            Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>>> GetDomainExternalGroupsAsync(Guid domainGuid, string transactionName,
+            AuditMessageCtx auditMessageCtx)
+        {
+            using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "GetDomainExternalGroups", auditMessageCtx))
+            {
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, ("Store.GetDomainExternalGroups"), null);
+                try
+                {
+                    return await StoreProvider.GetProvider().GetStore().
+                        GetDomainExternalGroupsAsync(domainGuid, transactionName,
+                            auditMessageCtx);
+                }
+                catch (DomainException ex)
+                {
+                    throw ex;
+                }
+                catch (Exception ex)
+                {
+                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                }
+                finally
+                {
+                    TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.GetDomainExternalGroups", null);
+                }
+            } //using (new StoreStatisticsOperator(transactionName, "GetDomainExternalGroups", auditMessageCtx))
+        }
+        #endregion
+
+        //Get all entities
+        public async Task<Permission[]> GetPermissionListAsync(string[] appNames, string transactionName)
+        {
+            // No audit context is passed here, so statistics for this call are recorded without
+            // one.
+            using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "GetPermissionList", null))
+            {
+                try
+                {
+                    return await StoreProvider.GetProvider().GetStore().GetPermissionListAsync(appNames, transactionName);
+                }
+                catch (DomainException ex)
+                {
+                    throw ex;
+                }
+                catch (Exception ex)
+                {
+                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                }
+            }
+        }
+
+        //Auth
+        private async Task<List<UserInfoBase>> GetUserInfoBaseInternalAsync(Guid? domainGuid, Guid? userGuid,
+                                                 Dictionary<string,string> filter,
+                                                 Dictionary<string,string> orderBy,
+                                                 uint? pageFrom, uint? pageTo,
+                                                 bool includingDomainInfoDetail,
+                                                 bool includingUserInfoBaseData,
+                                                 bool includingUserInfoDetail,
+                                                 bool includingPermissions,
+                                                 string transactionName, AuditMessageCtx auditMessageCtx)
+        {
+            // The store is always asked without domain detail (false). When
+            // includingDomainInfoDetail is set, that detail is loaded here per user instead.
+            var users = await StoreProvider.GetProvider().GetStore().GetUserInfoBaseAsync(domainGuid, userGuid, filter,
+                                                        orderBy, pageFrom, pageTo, false,
+                                                        includingUserInfoBaseData, includingUserInfoDetail,
+                                                        includingPermissions, transactionName, auditMessageCtx).ConfigureAwait(false);
+
+            if (includingDomainInfoDetail)
+            {
+                bool isTransactionSet = IsTransactionSet(transactionName);
+                if (!isTransactionSet)
+                {
+                    transactionName = "GetGroupInfoInternalAsync_" + Guid.NewGuid().ToString();
+                    // A transaction opened here uses the query flag and is always committed in
+                    // finally, even after a failure, because this path only reads.
+                    StartTransaction(transactionName, useTransactionQuery: true);
+                }
+
+                try
+                {
+
+                    foreach (var user in users)
+                    {
+                        var domainInfoRole = user.DomainInfoRole;
+                        // Each user triggers one domain lookup, so N users cost N queries.
+                        // Indexing [0] assumes the lookup returns at least one entry, and
+                        // DomainInfoRole must be non-null.
+                        var domainInfoDetail = await GetDomainInfoDetailAsync(user.OwnerContext_Domain, null, null, null, null, transactionName, auditMessageCtx, true);
+                        domainInfoRole.DomainInfo = domainInfoDetail[0];
+                    }
+                }
+                finally
+                {
+                    if (!isTransactionSet)
+                    {
+                        CommitTransaction(transactionName);
+                    }
+                }
+            }
+
+            return users;
+        }
+
+        private bool IsConcreteLogin(string login)
+        {
+            // A login counts as concrete when it contains none of the characters that
+            // DataModelHelpers treats as filter characters.
+            return DataModelHelpers.CheckIfStringContainsCharsForFilter(login) == false;
+        }
+
+        public async Task<List<DomainInfoRole>> GetUserExternalDomainsAsync(UserInfoBase user, bool returnAllDomainsWhenSysAdminPermission,
+            string transactionName, AuditMessageCtx auditMessageCtx)
+        {
+            using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "GetUserExternalDomains", auditMessageCtx))
+            {
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, ("Store.GetUserExternalDomains"), null);
+                try
+                {
+                    bool isTransactionSet = IsTransactionSet(transactionName);
+                    if (!isTransactionSet)
+                    {
+                        transactionName = "GetUserExternalDomain_" + Guid.NewGuid().ToString();
+                        StartTransaction(transactionName);
+                    }
+                    // When the lookup throws, the finally block still commits a transaction this
+                    // method started, before the exception is wrapped.
+                    var result = new List<DomainInfoRole>();
+                    try
+                    {
+
+                        //default
+                        var externalDomains = await StoreProvider.GetProvider().GetStore().GetDomainInfoDetailAsync(
+                            null, null, null,
+                            orderBy: new Dictionary<string, string>() { { DomainInfoDetail.DomainInfoDetailKeys.N.ToString(), DomainInfoDetail.DomainInfoDetailKeys.N.GetIsAscString() } },
+                            pageFrom: null, pageTo: null,
+                            transactionName: transactionName, auditMessageCtx);
+                        // Every domain except the user's own owner domain starts with the User
+                        // role; the later steps can only raise it to Administrator or overwrite it
+                        // from group roles, so a domain with no matching group stays at User.
+                        result = externalDomains.Where(x => x.Guid.Value != user.OwnerContext_Domain).Select(x => { var domainInfoRole = new DomainInfoRole() { Role = DomainInfoRole.DomainInfoRoleKeys_Role.User, Guid = x.Guid }; domainInfoRole.OwnerContext_Domain = x.OwnerContext_Domain; domainInfoRole.DomainInfo = x; return domainInfoRole; }).ToList();
+
+                        // The system user always gets Administrator on every listed domain. Other
+                        // users get it only when the caller asks for it and the permission check
+                        // passes, and that check is made inside the same transaction.
+                        if (user.Guid.Value == Session.SystemUserGuid ||
+                            (returnAllDomainsWhenSysAdminPermission && PermissionManager.IsUserHasRightsForAction(PermissionManager.ActionCodes.SystemAdministrator, user.Guid.Value, null, null, transactionName, auditMessageCtx)))
+                        {
+                            // for system user or user with permission "Administrator" take all domains with max rights
+                            result.ForEach(x => x.Role = DomainInfoRole.DomainInfoRoleKeys_Role.Administrator);
+                        }
+                        else
+                        {
+                            // This check is always true here, because the system user is handled
+                            // by the branch above.
+                            if (user.Guid.Value != Session.SystemUserGuid)
+                            {
+                                //add all external
+                                var groups = await GetUserExternalGroupsAsync(user, transactionName, auditMessageCtx);
+                                Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role> domainsRoles = new Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>();
+
+                                foreach (var group in groups)
+                                {
+                                    // Groups whose domain metadata or role is null are skipped, so
+                                    // they add no role; if a group's DomainInfoRole or DomainInfo
+                                    // is null, this line throws instead.
+                                    if (group.DomainInfoRole.DomainInfo.DomainInfoDetailMetadata != null &&
+                                group.DomainInfoRole.DomainInfo.DomainInfoDetailMetadata.Role != null)
+                                    {
+                                        var roleId = group.DomainInfoRole.DomainInfo.DomainInfoDetailMetadata.Role.Value;
+                                        // The role id is round-tripped through its string form;
+                                        // Enum.Parse throws ArgumentException when the text names
+                                        // no member, and that surfaces to the caller as an
+                                        // UnexpectedException DomainException.
+                                        DomainInfoRole.DomainInfoRoleKeys_Role role = (DomainInfoRole.DomainInfoRoleKeys_Role)Enum.Parse(typeof(DomainInfoRole.DomainInfoRoleKeys_Role), roleId.ToString());
+                                        DomainInfoRole.DomainInfoRoleKeys_Role roleExisting;
+                                        if (domainsRoles.TryGetValue(group.OwnerContext_Domain, out roleExisting))
+                                        {
+                                            // Higher enum values win, so the loop keeps the
+                                            // largest role per domain across the user's groups.
+                                            // This relies on the declaration order of
+                                            // DomainInfoRoleKeys_Role running from weaker to
+                                            // stronger roles; reordering the enum changes which
+                                            // role is kept.
+                                            if (roleExisting < role)
+                                            {
+                                                domainsRoles[group.OwnerContext_Domain] = role;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            domainsRoles.Add(group.OwnerContext_Domain, role);
+                                        }
+                                    }
+                                }
+
+                                result.ForEach(x =>
+                                {
+                                    DomainInfoRole.DomainInfoRoleKeys_Role roleCodes;
+                                    // Groups are keyed by their OwnerContext_Domain and matched
+                                    // against each result entry's OwnerContext_Domain, so only
+                                    // entries whose owner domain has a group role get that role.
+                                    if (domainsRoles.TryGetValue(x.OwnerContext_Domain, out roleCodes))
+                                    {
+                                        x.Role = roleCodes;
+                                    }
+
+                                });
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        if (!isTransactionSet)
+                        {
+                            CommitTransaction(transactionName);
+                        }
+                    }
+
+                    return result;
+
+                }
+                catch (DomainException ex)
+                {
+                    throw ex;
+                }
+                catch (Exception ex)
+                {
+                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                }
+                finally
+                {
+                    TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.GetUserExternalDomains", null);
+                }
+            } //using (new StoreStatisticsOperator(transactionName, "GetUserExternalDomains", auditMessageCtx))
+        }
+    }
+}

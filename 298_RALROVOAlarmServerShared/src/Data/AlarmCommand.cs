@@ -1,0 +1,26 @@
+using System;
+
+namespace RALROVO.AlarmServer.Shared.Data
+{
+    /// <summary>
+    /// Specifies alarm commands.
+    /// </summary>
+    [Flags]
+    public enum AlarmCommand
+    {
+        /// <summary>
+        /// No command.
+        /// </summary>
+        NoCommand = 0,
+
+        /// <summary>
+        /// Acknowledge command.
+        /// </summary>
+        Acknowledge = 1,
+
+        /// <summary>
+        /// Reset command.
+        /// </summary>
+        Reset = 2
+    }
+}

@@ -1,0 +1,13 @@
+namespace RALROVO.Core.Access.Control
+{
+    /// <summary>
+    /// Represents a container which holds an object with permissions.
+    /// </summary>
+    public interface IContainerOfObjectWithPermission
+    {
+        /// <summary>
+        /// Returns the contained object with permissions.
+        /// </summary>
+        object ObjectWithPermission { get; }
+    }
+}

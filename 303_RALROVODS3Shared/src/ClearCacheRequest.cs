@@ -1,0 +1,79 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Text.Json;
+using RALROVO.Service.Shared;
+using RALROVO.Service.Shared.Rest.V3;
+using RALROVO.Service.Shared.SerializationStj;
+
+namespace RALROVO.DS3.Shared
+{
+	/// <summary>
+	/// The request has no properties, so the index table is empty.
+	/// </summary>
+	public static class ClearCacheRequest_Def
+	{
+		public const string Name = "ClearCacheRequest";
+
+		public static readonly ReadOnlyDictionary<string, int> Properties = new ReadOnlyDictionary<string, int>
+		(
+			new System.Collections.Generic.Dictionary<string, int>
+			{
+			}
+		);
+	}
+
+	public class ClearCacheRequest : IStjSerializable
+	{
+		#region ctor
+		public ClearCacheRequest()
+		{
+		}
+		#endregion
+
+		#region New shared serializer (StjSerializable)
+		public virtual string GetAlias() => "ClearCacheRequest";
+		public virtual ReadOnlyDictionary<string, int> GetDefinition() => ClearCacheRequest_Def.Properties;
+		/// <summary>
+		/// Accepts any object and skips all of its properties. Any token other than StartObject
+		/// throws.
+		/// </summary>
+		public virtual void Read(ref Utf8JsonReader reader, StjReadContext context)
+		{
+			string propName = null;
+			try
+			{
+				if (reader.TokenType != JsonTokenType.StartObject)
+					throw new JsonException($"Expected StartObject token but found {reader.TokenType}.");
+				reader.Read();
+				while (reader.TokenType == JsonTokenType.PropertyName)
+				{
+					propName = reader.GetString();
+					reader.Read();
+					switch (propName)
+					{
+						default:
+							reader.Skip();
+							break;
+					}
+					propName = null;
+					reader.Read();
+				}
+			}
+			catch (Exception ex)
+			{
+				// Reports the failure with this type's alias and the property name, which is null
+				// outside a value.
+				context.RethrowException(ex, $"ClearCacheRequest", propName);
+			}
+		}
+		/// <summary>
+		/// Always writes an empty object.
+		/// </summary>
+		public virtual void Write(Utf8JsonWriter writer, StjWriteContext context)
+		{
+			writer.WriteStartObject();
+			writer.WriteEndObject();
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,83 @@
+using RALROVO.Service.Shared.SerializationStj;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Text.Json;
+
+namespace RALROVO.DS3.Shared
+{
+    /// <summary>
+    /// Definition for a request with no parameters.
+    /// </summary>
+    public static class GetAllDevicesRequest_Def
+    {
+        public const string Name = "GetAllDevicesRequest";
+
+        public readonly static ReadOnlyDictionary<string, int> Properties = new ReadOnlyDictionary<string, int>(
+            new Dictionary<string, int>
+            {
+            });
+    }
+
+    /// <summary>
+    /// Request with no parameters that asks for all devices. It still has to travel as a JSON
+    /// object.
+    /// </summary>
+    public class GetAllDevicesRequest : IStjSerializable
+    {
+        public GetAllDevicesRequest()
+        {
+        }
+        
+        public virtual string GetAlias()
+        {
+            return $"GetAllDevicesRequest";
+        }
+        
+        public virtual ReadOnlyDictionary<string, int> GetDefinition()
+        {
+            return GetAllDevicesRequest_Def.Properties;
+        }
+                                                                        
+        public virtual void Read(ref Utf8JsonReader reader, StjReadContext context)
+        {
+            string propName = null;
+            try {
+                if (reader.TokenType != JsonTokenType.StartObject) {
+                    throw new JsonException(string.Format("Expected StartObject token but found {0}.", reader.TokenType));
+                }
+            
+                reader.Read();
+            
+                while (reader.TokenType == JsonTokenType.PropertyName)
+                {
+                    propName = reader.GetString();
+                    reader.Read();
+            
+                    // Any property is skipped, so extra fields from a sender are ignored.
+                    reader.Skip();
+
+                    // Cleared so a failure while moving on is not blamed on the skipped property.
+                    propName = null;
+                    //read into next prop name or end of this object
+
+                    reader.Read();
+                }
+            }
+                        
+            catch (Exception ex)
+            {
+                context.RethrowException(ex, "GetAllDevicesRequest", propName);
+            }
+        }
+        
+        public virtual void Write(Utf8JsonWriter writer, StjWriteContext context)
+        {
+            // The output is always "{}".
+            writer.WriteStartObject();
+            
+
+            writer.WriteEndObject();
+        }
+    }
+}

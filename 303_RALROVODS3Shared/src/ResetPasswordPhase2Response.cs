@@ -1,0 +1,91 @@
+using RALROVO.Service.Shared;
+using RALROVO.Service.Shared.Serialization;
+using RALROVO.Service.Shared.SerializationStj;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+
+namespace RALROVO.DS3.Shared
+{
+        /// <summary>
+        /// ResetPasswordPhase2Response carries no fields.
+        /// </summary>
+        public static class ResetPasswordPhase2Response_Def
+        {
+            public const string Name = "ResetPasswordPhase2Response";
+            public static readonly ReadOnlyDictionary<string, int> Properties = new ReadOnlyDictionary<string, int>(new Dictionary<string, int>
+            {
+            });
+        }
+
+    public class ResetPasswordPhase2Response : IStjSerializable
+    {
+
+        public ResetPasswordPhase2Response()
+        {
+        }
+
+        public virtual String GetAlias()
+        {
+            return "ResetPasswordPhase2Response";
+        }
+
+        public virtual ReadOnlyDictionary<String, int> GetDefinition()
+        {
+            return ResetPasswordPhase2Response_Def.Properties;
+        }
+
+
+        /// <summary>
+        /// Any property given is skipped; the reader ends on the EndObject.
+        /// </summary>
+        public virtual void Read(ref Utf8JsonReader reader, StjReadContext context)
+        {
+            string currProp = null;
+            try
+            {
+                if (reader.TokenType != JsonTokenType.StartObject)
+                {
+                    throw new JsonException(string.Format("Expected StartObject token but found {0}.", reader.TokenType));
+                }
+
+                reader.Read();
+
+                while (reader.TokenType == JsonTokenType.PropertyName)
+                {
+                    currProp = reader.GetString();
+                    reader.Read();
+
+                    switch (currProp)
+                    {
+                        default:
+                            reader.Skip();
+                            break;
+                    }
+                    currProp = null;
+
+                    reader.Read();
+                }
+            }
+            catch (Exception ex)
+            {
+                context.RethrowException(ex, "ResetPasswordPhase2Response", currProp);
+            }
+        }
+
+
+        /// <summary>
+        /// Always writes {}.
+        /// </summary>
+        public virtual void Write(Utf8JsonWriter writer, StjWriteContext context)
+        {
+            writer.WriteStartObject();
+
+            writer.WriteEndObject();
+        }
+    }
+}

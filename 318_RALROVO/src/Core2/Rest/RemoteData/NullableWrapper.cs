@@ -1,0 +1,124 @@
+using Newtonsoft.Json;
+using System;
+
+namespace RALROVO.Core2.Rest.RemoteData
+{
+    /// <summary>
+    /// Lets a JSON field distinguish "not sent" (wrapper is null) from "sent as null" (wrapper
+    /// holding null).
+    /// </summary>
+    [JsonConverter(typeof(NullableWrapperConverter))]
+    public class NullableWrapper<T>
+    {
+        public T Value { get; set; }
+
+        [JsonConstructor]
+        NullableWrapper(T value)
+        {
+            Value = value;
+        }
+
+        /// <summary>
+        /// A null value yields no wrapper, so New cannot create the "explicit null" state; that
+        /// state only arises from deserialization.
+        /// </summary>
+        public static NullableWrapper<T> New(T value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            else
+            {
+                return new NullableWrapper<T>(value);
+            }
+        }
+    }
+
+    public static class NullableWrapperExtensions
+    {
+        public static NullableWrapperStatus GetStatus<T>(this NullableWrapper<T> n)
+        {
+            if (n == null)
+            {
+                return NullableWrapperStatus.Missing;
+            }
+            else if (n.Value == null)
+            {
+                return NullableWrapperStatus.Null;
+            }
+            else
+            {
+                return NullableWrapperStatus.Value;
+            }
+        }
+
+        public static bool IsSet<T>(this NullableWrapper<T> n)
+        {
+            return n != null;
+        }
+
+        public static string ToLogString<T>(this NullableWrapper<T> n)
+        {
+            if (n == null)
+            {
+                return "N/A";
+            }
+            else if (n.Value == null)
+            {
+                return "null";
+            }
+            else
+            {
+                return n.Value.ToString();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Write-only converter: reading falls back to default deserialization through the
+    /// JsonConstructor.
+    /// </summary>
+    public class NullableWrapperConverter : JsonConverter
+    {
+        public override Boolean CanRead
+        {
+            get { return false; }
+        }
+
+        public override Boolean CanWrite
+        {
+            get { return true; }
+        }
+
+        public override Boolean CanConvert(Type objectType)
+        {
+            // Only reached when registered globally; attribute use via JsonConverter skips
+            // CanConvert.
+            throw new NotSupportedException();
+        }
+
+        public override Object ReadJson(JsonReader reader, Type objectType, Object existingValue, JsonSerializer serializer)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void WriteJson(JsonWriter writer, Object value, JsonSerializer serializer)
+        {
+            // Reflection is used because the converter is not generic; it serializes the inner
+            // value in place of the wrapper object.
+            var attrValue = value == null ? null : value.GetType().GetProperty("Value").GetValue(value);
+
+            if (attrValue != null)
+            {
+                // write value
+                serializer.Serialize(writer, attrValue);
+            }
+            else
+            {
+                // write NULL
+                writer.WriteNull();
+            }
+        }
+    }
+}

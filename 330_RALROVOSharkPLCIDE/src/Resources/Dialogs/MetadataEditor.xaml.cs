@@ -1,0 +1,9 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Resources.Dialogs
+{
+    public partial class MetadataEditor : ResourceDictionary
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace RALROVO.SharkPLC.IDE.Views
+{
+    /// <summary>
+    /// Selects MultiseriesChart or VerticallyStackedAxesChart for plotting.
+    /// </summary>
+    public enum ChartType
+    {
+        MultiSeries,
+        VerticallyStacked
+    }
+}

@@ -1,0 +1,15 @@
+namespace RALROVO.Drivers.SscpParser
+{
+    /// <summary>
+    /// An enumeration of all optional features. 
+    /// </summary>
+    public enum LicenceFeature
+    {
+        /// <summary>
+        /// None is what TryGetKnownFeature returns for an unrecognised key.
+        /// </summary>
+        None = 0,
+        Mqtt = 1,
+        Iec_60870_5_104 = 2
+    }
+}

@@ -1,0 +1,514 @@
+using System;
+
+namespace RALROVO.Drivers.SscpParser
+{
+    public enum ErrorCodes : uint
+    {
+        NoError                     = 0,
+
+        /// <summary>
+        /// Unknown is 0xFFF and sits apart from the other codes, so it does not clash with the
+        /// 0x1xx or 0x8xx ranges.
+        /// </summary>
+        Unknown                     = 0x00fff,
+
+        NoResponse                  = 0x00001,
+        FailedToConnect             = 0x00002,
+        NotImplemented              = 0x00003,
+        InvalidFunctionReceived     = 0x00004,
+        WrongDateTimeKind           = 0x00005,
+        Disconnected                = 0x00006,
+        Cancelled                   = 0x00007,
+
+        /// <summary>
+        /// Codes counting down from 0xFFFF make up a separate range.
+        /// </summary>
+        InsufficientRights          = 0x0ffff,
+        InvalidFunction             = 0x0fffe,
+        InvalidVersion              = 0x0fffd,
+        DeviceNotInitialized        = 0x0fffc,
+
+        WrongLogin                  = 0x00101,
+        NoSuchFile                  = 0x00102,
+        NoSuchVariable              = 0x00103,
+        NoSuchTask                  = 0x00104,
+        WrongOrder                  = 0x00105,
+        WrongParameter              = 0x00106,
+        InvalidGroupId              = 0x00107,
+        TransmissionInProgress      = 0x00108,
+        /// <summary>
+        /// Out of sequence: 0x11F, placed after InsufficientSpace (0x11E) in value.
+        /// </summary>
+        TransmissionInProgressEx    = 0x0011f,
+        NotRegistered               = 0x00109,
+        WriteFailed                 = 0x0010a,
+        NotAllDataReceived          = 0x0010b,
+        InvalidCrc                  = 0x0010c,
+        DataTooLong                 = 0x0010d,
+        TooLongUseFileTransfer      = 0x0010e,
+        FileNameTooLong             = 0x0010f,
+        VariableCountLimitExceed    = 0x00110,
+        OutOfBounds                 = 0x00111,
+
+        ReadChunkFailed             = 0x0011a,
+        WriteChunkFailed            = 0x0011b,
+
+        InsufficientSpace           = 0x0011e,
+
+        SysCmd_NewImage             = 0x00801,
+        SysCmd_InvalidImageArea     = 0x00802,
+        SysCmd_CreateBootImage      = 0x00803,
+
+        SysCmd_WarmReboot           = 0x00804,
+        SysCmd_ColdReboot           = 0x00805,
+
+        SysCmd_StartPlc             = 0x00806,
+        SysCmd_StopPlc              = 0x00807,
+        SysCmd_Timeout              = 0x00809,
+        SysCmdRequestActive         = 0x0080c,
+        SysCmdWaitTimeout           = 0x0080d,
+        AlreadyRunning              = 0x0080a,
+        AlreadyStopped              = 0x0080b,
+
+        InvalidState                = 0x00115,
+        SizeMismatch                = 0x00112,
+        OperationDenied             = 0x00113,
+        NotLogged                   = 0x00114,
+
+        UnknownChannel              = 0x00116,
+
+        DriverCommandTimeout        = 0x00117,
+        UnknownDriverCommand        = 0x00118,
+
+        DriverCommandProtocolError  = 0x00121,
+
+        NoResourcesAvailable        = 0x00119,
+
+        NoSuchMetadata              = 0x0011c,
+
+        Async                       = 0x0011d,
+
+        BusError                    = 0x00120,
+    };
+
+    /// <summary>
+    /// Requests that can be sent with command 0xFF.
+    /// </summary>
+    public enum SystemCommand : byte
+    {
+        WarmRestart             = 0x0,
+        ColdRestart             = 0x1,
+        AcceptNewImage          = 0x2,
+        CreateBootProject       = 0x3,
+        SetActivePartition      = 0x4,
+        StartPlcApplication     = 0x5,
+        StopPlcApplication      = 0x6,
+        SetMacAddress           = 0x7,
+        ClearDirectory          = 0x8,
+        FormatFileSystem        = 0x9,
+        ResetToFactoryDefaults  = 0xa,
+        PortMonitorControl      = 0xc,
+        DeleteBootProject       = 0xd,
+        DummyQuery              = 0xFF
+    }
+
+    public enum DriverCommandResult
+    {
+        Ok, // 0x00
+        Async, // 0x01
+        Busy, // 0x02
+        Unknown, // 0x03
+    }
+
+    public enum DebugCommand
+    {
+        StepInto            = 0,
+        StepOver            = 1,
+        RunUntilReturn      = 2,
+        Run                 = 3,
+        Enable              = 4,
+        Disable             = 5,
+        Break               = 6,
+        GetStack            = 7,
+        Halt                = 8,
+        ResumeNormalTasks   = 9
+    };
+
+    public enum GetStacksError
+    {
+        NoError                 = 0,
+        InvalidTask             = 1,
+        InvalidStackType        = 2,
+        OffsetOutOfRange        = 3
+    };
+
+    public enum ExceptionCategory
+    {
+        Format          = (1 << 24),
+        BuiltIn         = (1 << 25),
+        Interpret       = (1 << 26)
+    };
+
+    public enum ExceptionErrorCode
+    {
+        NoError                         = 0,
+        /// <summary>
+        /// Format uses bit 25, the same value as BuiltIn and as ExceptionCategory.BuiltIn, not
+        /// ExceptionCategory.Format (bit 24). Both names therefore parse to one value.
+        /// </summary>
+        Format                          = (1 << 25),
+        BuiltIn                         = (1 << 25),
+        /// <summary>
+        /// The interpreter codes OR a sequence number into bit 26, so the low bits give the index
+        /// within that category.
+        /// </summary>
+        StackOverflow                   = (int)ExceptionCategory.Interpret | 0,
+        InvalidOpcode                   = (int)ExceptionCategory.Interpret | 1,
+        InvalidOperands                 = (int)ExceptionCategory.Interpret | 2,
+        TwoOperandsRequired             = (int)ExceptionCategory.Interpret | 3,
+        OperandRequired                 = (int)ExceptionCategory.Interpret | 4,
+        AddrUIDsDoNotMatch              = (int)ExceptionCategory.Interpret | 5,
+        NonexistentStackEntry           = (int)ExceptionCategory.Interpret | 6,
+        AddressRequired                 = (int)ExceptionCategory.Interpret | 7,
+        InvalidAddress                  = (int)ExceptionCategory.Interpret | 8,
+        OffsetOutOfRange                = (int)ExceptionCategory.Interpret | 9,
+        InvalidParameter                = (int)ExceptionCategory.Interpret | 10,
+        ParamCountMismatch              = (int)ExceptionCategory.Interpret | 11,
+        IntegerRequired                 = (int)ExceptionCategory.Interpret | 12,
+        ParamMissing                    = (int)ExceptionCategory.Interpret | 13,
+        InvalidCALLParameter            = (int)ExceptionCategory.Interpret | 14,
+        ParamSizeMismatch               = (int)ExceptionCategory.Interpret | 15,
+        InvalidReturnValue              = (int)ExceptionCategory.Interpret | 16,
+        NoReturnValue                   = (int)ExceptionCategory.Interpret | 17,
+        SizeMismatch                    = (int)ExceptionCategory.Interpret | 18,
+        HaltedProgram                   = (int)ExceptionCategory.Interpret | 19,
+        DivideByZero                    = (int)ExceptionCategory.Interpret | 20,
+        BadStackOnReturn                = (int)ExceptionCategory.Interpret | 21,
+        ThreeOperandsRequired           = (int)ExceptionCategory.Interpret | 22,
+        UserException                   = (int)ExceptionCategory.Interpret | 23,
+        OutOfBounds                     = (int)ExceptionCategory.Interpret | 24
+    };
+
+    public enum EvaluatorState
+    {
+        Stopped                         = 0x00,
+        RunningNormalTasks              = 0x01,
+        StoppingExecution               = 0x02,
+        RunningExceptionStateTask       = 0x03,
+        ExceptionStateTaskFailed        = 0x04,
+        NoExceptionStateTaskDefined     = 0x05,
+        Commissioning                   = 0x06,
+        InvalidImage                    = 0x07,
+        NoImage                         = 0x08,
+        WaitingForDebugger              = 0x09,
+        PreparedForStart                = 0x0a,
+        LoadingImage                    = 0x0b,
+    };
+
+    public enum StackType : byte
+    {
+        CallStack           = 0,
+        CompStack           = 1,
+        /// <summary>
+        /// Bit 7 selects the exception-time copy of the same stack kind.
+        /// </summary>
+        ExceptionCallStack  = 0x80,
+        ExceptionCompStack  = 0x81
+    };
+
+    public enum StartupFlags
+    {
+        PowerOnReset        = 0x00001,
+        BrownOutReset       = 0x00002,
+        ExtPinReset         = 0x00004,
+        SwReset             = 0x00008,
+        IndependentWDT      = 0x00010,
+        WindowWDT           = 0x00020,
+        LowPowerReset       = 0x00040,
+        HardFault           = 0x00080,
+        StackOverflow       = 0x00100,
+        SwWdt               = 0x00200,
+        Assertion           = 0x00400,
+
+        /// <summary>
+        /// The top four bits carry start context; the low bits give the reset cause.
+        /// </summary>
+        AfterDeploy             = 0x10000000,
+        FirstRunAfterPowerOn    = 0x20000000,
+        OnlineChanges           = 0x40000000,
+        /// <summary>
+        /// unchecked is needed because 0x80000000 does not fit in the enum's int base type.
+        /// </summary>
+        ColdStart               = unchecked((int)0x80000000)
+    };
+
+    public enum AlarmCommand
+    {
+        Acknowledge = 0,
+        Reset = 1
+    };
+
+    /// <summary>
+    /// This is a non-SSCP enumeration of tags that should be supported by all SSCP drivers,
+    /// it doesn't define any part of the protocol.
+    /// </summary>
+    public enum TagType
+    {
+        Opening,
+        Closing,
+        Value
+    };
+
+    public enum TimeSetupCommand
+    {
+        GetUTC              = 0x1,
+        GetLocal            = 0x2,
+        SetUTC              = 0x10,
+        SetLocal            = 0x11,
+        GetTZOffset         = 0x20,
+        GetDSTOffset        = 0x21
+    };
+
+    public enum DeviceId
+    {
+        Generic             =  0,
+        uPLC_100            =  1,
+        uPLC_HT             =  2,
+        uPLC_M007           =  3,
+        uPLC_150            =  4,
+        uPLC_iMIO100        =  5,
+        uPLC_Mark120        =  6,
+        uPLC_Mark125        =  7,
+        uPLC_Mark150_485s   =  8,
+        uPLC_Mark150        =  9,
+        uPLC_Mark150_485    = 10,
+        uPLC_Mark100        = 11,
+        uPLC_iMIO105        = 12,
+        uPLC_iCIO200        = 13,
+        uPLC_iCIO205        = 14,
+        Linux_iPLC5xx       = 15,
+        Linux_Mxio          = 16,
+        Linux_iPLC_P100     = 17,
+        Linux_iPLC220       = 18,
+        Linux_iPLC320       = 19,
+        Linux_iPLC520       = 20,
+        Linux_RaspberryPi   = 21,
+        Linux_ralrovo001        = 22,
+        Linux_Mark325       = 23,
+        Linux_UniPi         = 24,
+        Linux_UniPi_Rpi2    = 25,
+    }
+
+    public enum PlatformId : uint
+    {
+        /// <summary>
+        /// Platform ids step by 0x10000, so the platform sits in the upper 16 bits and the low half
+        /// stays zero.
+        /// </summary>
+        Windows     = 0x0010000,
+        Linux       = 0x0020000,
+        uPLC        = 0x0030000,
+        CaldelioOblerio   = 0x0040000,
+        Generic05   = 0x0050000,
+        Generic06   = 0x0060000,
+        Generic07   = 0x0070000,
+        Generic08   = 0x0080000,
+        Generic09   = 0x0090000,
+        Generic10   = 0x00A0000,
+        Generic11   = 0x00B0000,
+        Generic12   = 0x00C0000,
+        Generic13   = 0x00D0000,
+        Generic14   = 0x00E0000,
+        Generic15   = 0x00F0000,
+        Generic16   = 0x0100000,
+        Generic17   = 0x0110000,
+        Generic18   = 0x0120000,
+        Generic19   = 0x0130000,
+        Generic20   = 0x0140000,
+        Generic21   = 0x0150000,
+        Generic22   = 0x0160000,
+        Generic23   = 0x0170000,
+        Generic24   = 0x0180000,
+        Generic25   = 0x0190000,
+        Generic26   = 0x01A0000,
+        Generic27   = 0x01B0000,
+        Generic28   = 0x01C0000,
+        Generic29   = 0x01D0000,
+        Generic30   = 0x01E0000,
+        Generic31   = 0x01F0000,
+        Devel       = 0xFFFE0000,
+        Unknown     = 0xFFFFFFFF,
+    }
+
+    public enum ConnectionRights
+    {
+        Nothing         = 0,
+        ReadOnly        = 0x10,
+        FullControl     = 0x80,
+        Engineering     = 0xFF
+    }
+
+    public enum TcpClientStatus
+    {
+        Disabled            = 0,
+        NotUsed             = 1,
+        Idle                = 2,
+        Connected           = 3,
+        Unathorized         = 4,
+        NotAvailable        = 5,
+        FailedToConnect     = 6,
+        HostNotFound        = 7,
+        Connecting          = 8,
+        PageNotFound        = 9,
+        DbError             = 10,
+        SslHandshakeError   = 11,
+        NoMoreData          = 12
+    };
+
+    public enum HistoryStorage
+    {
+        Unknown = 0,
+        Internal = 1,
+        SD = 2,
+        InternalSDUnavail = 3,
+        NotAvailable = 4,
+    };
+
+    public enum StatisticsBlockType
+    {
+        Runtime = 0,
+        Memory = 1,
+        Sections = 2,
+        TorsaRix = 3,
+        Proxy = 4,
+        License = 5,
+        /// <summary>
+        /// Last is one past the highest block type and can serve as a count.
+        /// </summary>
+        Last = 6
+    };
+
+    public enum PortMonitorCommand
+    {
+        Enable          = 0,
+        Disable         = 1,
+        Clear           = 2,
+        GetStatus       = 3
+    };
+
+    public enum VariableMetadataFlags
+    {
+        CommError       = 0x00001,
+        ManualMode      = 0x00002,
+        Writable        = 0x00004
+    }
+
+    public enum ProjectMetadataId
+    {
+        All             = 0,
+        Guid            = 1,
+        BuildNumber     = 2,
+        Name            = 3,
+        Author          = 4,
+        /// <summary>
+        /// Last is an alias of Author (4) and marks the highest valid id.
+        /// </summary>
+        Last            = 4,
+    }
+
+    public enum RunMode
+    {
+        FullRun                     = 0,
+        CommunicationOnly           = 1,
+        /// <summary>
+        /// Declared out of numeric order; the values, not the order of declaration, are what count.
+        /// </summary>
+        CommunicationWithTransform  = 4,
+        EvaluationOnly              = 2,
+        Commissioning               = 3,
+        PrepareOnly                 = 5,
+        /// <summary>
+        /// Values from 32 up report why a run did not start, not a run mode that was chosen.
+        /// </summary>
+        StartDisabledBySwitch       = 32,
+        InvalidImageVersion         = 33,
+        NoMemoryForImage            = 34,
+    };
+
+    public enum DeviceClass
+    {
+        Unknown     = 0,
+        Controller  = 1,
+        Terminal    = 2,
+        Gateway     = 3
+    };
+
+    public enum CompStackElementType
+    {
+        U32         = 0,
+        S32         = 1,
+        U64         = 2,
+        S64         = 3,
+        ADDR        = 4,
+        F32         = 5,
+        F64         = 6,
+        INVALID     = 7,
+    };
+
+    public enum PlcBasicInfoFwMaturity
+    {
+        Alpha       = 0x0,
+        /// <summary>
+        /// Spaced 0x0, 0x5, 0xA, 0xF across the 4-bit field, so comparing raw values keeps maturity
+        /// order.
+        /// </summary>
+        Beta        = 0x5,
+        RC          = 0xa,
+        Final       = 0xf
+    };
+
+    public enum KnownDirectoryId
+    {
+        Web         = 0,
+        HmiText     = 1,
+        HmiGui      = 2,
+        CertStore   = 3,
+        Storage     = 4,
+        DynPar      = 5,
+    }
+
+    public enum KnownFilesystemId
+    {
+        System      = 0,
+        User        = 1
+    }
+
+    public enum ValueTransferFlags : byte
+    {
+        /// <summary>
+        /// The low values 0-4 select the transfer mode, and the high bits from 0x10 up are option
+        /// flags ORed onto it.
+        /// </summary>
+        GetAllValues                        = 0,
+        GetAllValuesWithMetadata            = 1,
+        GetChangedValues                    = 2,
+        GetChangedValuesWithMetadata        = 3,
+        GetCompactValues                    = 4,
+
+        TaskIdPresent                       = 0x10,
+        WriteLargeData                      = 0x20,
+        UseVmUid                            = 0x40,
+        UseOffsetAndLength                  = 0x80
+    };
+
+    public enum LicenseStatus
+    {
+        Unknown         = 0,
+        Ok              = 1,
+        NotLicensed     = 2,
+        Expired         = 3,
+        Invalid         = 4,
+        WrongProduct    = 5,
+        WrongHw         = 6
+    };
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace RALROVO.AlarmServer2.Shared.RemoteData
+{
+    /// <summary>
+    /// Insert or update of one graph inside the group given by AlarmGroupId.
+    /// </summary>
+    public class AlarmGroupGraphSetRequest
+    {
+        public Guid AlarmGroupId { get; set; }
+        public NotificationLibrary.Alarm.Data.AlarmGraph AlarmGraphObj { get; set; }
+        
+        /// <summary>
+        /// If true, then server will run the SET immediately, despite an interval for checking changes. This property is recommended for UI clients.
+        /// </summary>
+        public bool DoItImmediately { get; set; }
+
+        /// <summary>
+        /// This value defines an interval in which HSAS will not generate actions and won't store history changes, which will avoid to process Flapping.
+        /// </summary>
+        public TimeSpan? TimeSpanForSkippingActions { get; set; }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Controls;
+using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel.View.PropertyGridOld;
+using RALROVO.Core.Extensions;
+using RALROVO.Core.Gettext;
+using RALROVO.Core.Text;
+using RALROVO.SharkPLC.Compiler;
+using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
+using RALROVO.SharkPLC.IDE.Definitions.Settings;
+using RALROVO.SharkPLC.IDE.View.PropertyGrid;
+using RALROVO.SharkPLC.IDE.View.PropertyGrid.EditorControl;
+
+namespace RALROVO.SharkPLC.IDE.Definitions
+{
+	using PGUtil = PropertyGridController.Util;
+	using Util = PropertyGridUtil;
+	using ApplicationModel.View.SimplePropertyGrid;
+	using RALROVO.SharkPLC.Compiler.C3DBG;
+	using Images = SharkPLC.Infrastructure.Definitions.Images;
+    using PropertyGrid = SharkPLC.IDE.View.PropertyGrid;
+    using Controls = SharkPLC.IDE.Controls;
+
+    static class PropertyGridRulesController
+	{
+        //Hide the persistent variable id map of a controller
+        [ItemDefinition]
+        [Definition(ItemDefinitions.Controller)]
+        static SimplePropertyGridPart m_ConnectionTypeRules = SimplePropertyGridPart.CreateHide((controller, property) =>
+            property == CompilationProperties.PersistentVariableIdMapProperty);
+    }
+}

@@ -1,0 +1,34 @@
+using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel.Hmi;
+using RALROVO.ApplicationModel.Model.ObjectModel;
+using RALROVO.SharkPLC.IDE.Definitions;
+using RALROVO.SharkPLC.IDE.Definitions.NetworkModel;
+using TagBindings = RALROVO.Core.Persistence.SerializationHelpers.PersistentHashtable<string, bool>;
+
+namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
+{
+    /// <summary>
+    /// Tag bindings per controller or terminal; read-only in the grid and shown as a wide text
+    /// column.
+    /// </summary>
+    public static class DeployProperties
+    {
+        #region Exported Code
+
+        [ItemDefinition]
+        [Definition(ControllerProperties.TypeId)]
+        [Definition(TerminalProperties.TypeId)]
+        public static readonly PropertyDefinitionBase<TagBindings> Deploy = PropertyDefinitions.DefineAggregable<TagBindings>
+        (
+            "Deploy.DeployProperty",
+            null,
+            null,
+            PropertyFlags.WideColumn
+            | PropertyFlags.WideColumnValueIsText
+            | PropertyFlags.WideColumnValueIsEditable
+            | PropertyFlags.ReadOnly
+        );
+        #endregion
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using RALROVO.JalmeDor.Mathematical.Evaluation;
+using RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing;
+using RALROVO.AlarmServer.Messaging.EngineV2.Channels;
+using RALROVO.AlarmServer.Shared.Definition;
+using RALROVO.AlarmServer.Shared.Data;
+
+namespace RALROVO.AlarmServer.Messaging.EngineV2.Actions {
+	public class AlarmAcknowledge: EvaluationPart {
+		public const string LogCat = "ALARM_ACKNOWLEDGE";
+		private MessagingTraceLogOp_ m_Trace;
+
+		protected MessagingTraceLogOp_ Trace {
+			get { return m_Trace; }
+		}
+
+		public AlarmAcknowledge()
+			: base( "ack_alarms" ) {
+			m_Trace = new MessagingTraceLogOp_( MessagingTraces.Engine, this, Id, Id );
+		}
+
+		public override int Action(int i) {
+			int result = base.Action( i );
+			NextIssueTime = TimeSpan.FromSeconds( 5 );
+
+			var orchestrator = ParentEvaluation.GetEnginePartByName<EngineOrchestrator>("orchestrator");
+			var engineAlarmRefresher = ParentEvaluation.GetEnginePartByName<AlarmsStateRefresher>("as_update");
+			var channelAccess = ParentEvaluation.GetEnginePartByName<ChannelAccess>("channel_access");
+			if ( ParentEvaluation.CurrentState == ParentEvaluation.CallerStates.WORKING ) {
+				foreach ( AlarmPoint ap in orchestrator.AlarmPointManager.PrivatePoints.Values ) {
+					if (
+						ap.CurrentRecord.Command == AlarmCommand.ACTIVATE &&
+						ap.CurrentRecord.GenericState == State.ACTIVE_NOT_CONFIRMED ) {
+						var record = orchestrator.AlarmPointManager.CreateChangeStateRecord( ap );
+
+						record.GenericState = State.ACTIVE_CONFIRMED;
+
+						engineAlarmRefresher.PushChange(record, null);
+					}
+				}
+			}
+			return result;
+		}
+	}
+}

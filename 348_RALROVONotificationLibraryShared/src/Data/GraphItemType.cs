@@ -1,0 +1,21 @@
+namespace RALROVO.NotificationLibrary.Shared.Data
+{
+    /// <summary>
+    /// For fast tree creation...
+    /// </summary>
+    public enum GraphItemType
+    {
+        /// <summary>
+        /// PredefinedObject(true)
+        /// </summary>
+        Start,
+        /// <summary>
+        /// PredefinedObject(false) , Object
+        /// </summary>
+        Middle,
+        /// <summary>
+        /// Action
+        /// </summary>
+        End
+    }
+}

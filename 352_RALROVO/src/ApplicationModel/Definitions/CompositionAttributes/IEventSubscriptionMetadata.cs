@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
+{
+    public interface IEventSubscriptionMetadata
+    {
+        string Id { get; }
+    }
+}

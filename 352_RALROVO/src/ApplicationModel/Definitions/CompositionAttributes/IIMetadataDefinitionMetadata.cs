@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
+{
+    public interface IIMetadataDefinitionMetadata
+    {
+        string[][] ItemType { get; }
+    }
+}

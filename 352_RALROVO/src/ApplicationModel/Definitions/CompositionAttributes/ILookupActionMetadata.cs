@@ -1,0 +1,9 @@
+namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
+{
+    public interface ILookupActionMetadata
+    {
+        string Key { get; }
+
+        string Id { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
+{
+    public interface IToolViewMetadata
+    {
+        string RegionName { get; }
+    }
+}

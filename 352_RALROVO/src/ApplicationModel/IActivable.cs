@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel
+{
+    public interface IActivable
+    {
+        bool IsActive { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel
+{
+    public interface IChild<out T>
+    {
+        IParentInfo<T> ParentInfo { get; }
+    }
+}

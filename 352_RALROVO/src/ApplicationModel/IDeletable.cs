@@ -1,0 +1,9 @@
+namespace RALROVO.ApplicationModel
+{
+    public interface IDeletable
+    {
+        void Delete();
+
+        bool CanDelete();
+    }
+}

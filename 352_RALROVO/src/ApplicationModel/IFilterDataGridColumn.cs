@@ -1,0 +1,9 @@
+using RALROVO.ApplicationModel.View.Filtering;
+
+namespace RALROVO.ApplicationModel
+{
+    public interface IFilterDataGridColumn
+    {
+        FilterBase Filter { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel
+{
+    public interface IFocusable
+    {
+        bool IsFocused { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel
+{
+    public interface IHiddeable
+    {
+        bool IsVisible { get; set; }
+    }
+}

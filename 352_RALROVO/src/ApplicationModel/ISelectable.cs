@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using RALROVO.ApplicationModel.View.Sorting;
+
+namespace RALROVO.ApplicationModel
+{
+    public interface ISortDataGridColumn
+    {
+        SortBase Sort { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel
+{
+    public interface IUndoTransactionDocumentContext : IDocumentContext
+    {
+        void TransactionTreatment();
+    }
+}

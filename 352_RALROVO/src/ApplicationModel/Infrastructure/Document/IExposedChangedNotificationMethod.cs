@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.Infrastructure.Document
+{
+    public interface IExposedChangedNotificationMethod
+    {
+        void RaisePropertyChanged(string propertyName);
+    }
+}

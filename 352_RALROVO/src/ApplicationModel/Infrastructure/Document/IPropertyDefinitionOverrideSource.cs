@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.Infrastructure.Document
+{
+    public interface IPropertyDefinitionOverrideSource
+    {
+        IPropertyDefinitionOverride GetOverrideFor(object target);
+    }
+}

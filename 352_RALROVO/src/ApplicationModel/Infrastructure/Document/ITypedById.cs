@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.Infrastructure.Document
+{
+    public interface ITypedById
+    {
+        string TypeId { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace RALROVO.ApplicationModel.Infrastructure
+{
+    public interface IVersionable
+    {
+        long Version { get; }
+        long SavedVersion { get; }
+    }
+}

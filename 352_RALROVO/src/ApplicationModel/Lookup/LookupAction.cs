@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
+
+namespace RALROVO.ApplicationModel.Lookup
+{
+    public delegate void LookupAction<T>(IEnumerable<T> data, NotifyCollectionChangedEventArgs args);
+}

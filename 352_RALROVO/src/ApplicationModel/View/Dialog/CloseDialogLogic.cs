@@ -1,0 +1,29 @@
+using System;
+using System.Linq;
+using RALROVO.Core.Utility;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Localization;
+
+namespace RALROVO.ApplicationModel.View.Dialog
+{
+	public class CloseDialogLogic<T> : DialogLogicWrapperBase<T>, ICommandable, ICloseDialogLogic
+	{
+		public String CloseButtonLabel { get; private set; }
+
+		public bool HideWindowTitleButtons { get; private set; }
+
+		/// <summary>
+		/// Disposes every dialog registered under "IDialog" in the UI context lookup; ToArray takes
+		/// a snapshot because disposing removes entries.
+		/// </summary>
+		protected override void OnDisposed()
+		{
+			foreach (var dialog in GlobalContext.LookupManager.UIContextLookup["IDialog"]
+				.OfType<IDialogLogic>()
+				.ToArray())
+			{
+				dialog.Dispose();
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.View.Filtering
+{
+    public interface IValueFilterBase
+    {
+        bool IsFiltering { get; }
+    }
+}

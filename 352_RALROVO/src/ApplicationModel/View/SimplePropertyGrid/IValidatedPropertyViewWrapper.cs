@@ -1,0 +1,9 @@
+using System;
+
+namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
+{
+    public interface IValidatedPropertyViewWrapper
+    {
+        Exception ThrownException { get; }
+    }
+}

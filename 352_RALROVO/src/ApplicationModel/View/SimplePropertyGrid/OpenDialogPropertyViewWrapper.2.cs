@@ -1,0 +1,51 @@
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.Core.Extensions;
+using RALROVO.Core.Gettext;
+using Microsoft.Practices.Composite.Presentation.Commands;
+using System;
+
+namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
+{
+    /// <summary>
+    /// Property grid entry whose open command shows a dialog yielding a Td and passes that result
+    /// to a callback that writes it to the target.
+    /// </summary>
+    public class OpenDialogPropertyViewWrapper<T, Td> : OpenDialogPropertyViewWrapper<T>
+    {
+    	/// <summary>
+    	/// The factory runs on every execution of the command, so each opening gets a new dialog
+    	/// logic.
+    	/// </summary>
+    	public OpenDialogPropertyViewWrapper(object target, SimplePropertyGridRules<T> rules, Func<IDialogLogic<Td>> dialogFactory, string invokeLabel = "", string title = "", string displayName = " ???", Action<object, SimplePropertyGridRules<T>, Td> onResult = null, Action<object, SimplePropertyGridRules<T>> onCancel = null, string okButtonLabel = " ???", string cancelButtonLabel = " ???", bool invokeDirectly = false)
+    	    : base(target, rules, invokeLabel, displayName)
+    	{
+    	    // DisplayName is read when the command runs, not when it is built. With an empty title
+    	    // and DisplayName "Width" the caption is the translated "Edit" followed by " Width".
+    	    // RefreshValue runs after either callback so the grid shows what the callback wrote.
+    	    OpenCommand = new DelegateCommand<object>(
+    	        x => DialogLogicExtension.Show<Td>(
+    	            dialogFactory(),
+    	            string.IsNullOrEmpty(title) ? GT._("Edit") + " " + DisplayName : title,
+    	            result => { onResult(WrappedItem, Rules, result); RefreshValue(); },
+    	            () => { onCancel(WrappedItem, Rules); RefreshValue(); },
+    	            okButtonLabel, cancelButtonLabel, invokeDirectly),
+    	        x => IsWritable);
+    	}
+    	/// <summary>
+    	/// Same as above, except the factory receives the wrapped target and rules so the dialog
+    	/// can start from the current value.
+    	/// </summary>
+    	public OpenDialogPropertyViewWrapper(object target, SimplePropertyGridRules<T> rules, Func<object, SimplePropertyGridRules<T>, IDialogLogic<Td>> dialogFactory, string invokeLabel = "", string title = "", string displayName = " ???", Action<object, SimplePropertyGridRules<T>, Td> onResult = null, Action<object, SimplePropertyGridRules<T>> onCancel = null, string okButtonLabel = " ???", string cancelButtonLabel = " ???", bool invokeDirectly = false)
+    	    : base(target, rules, invokeLabel, displayName)
+    	{
+    	    OpenCommand = new DelegateCommand<object>(
+    	        x => DialogLogicExtension.Show<Td>(
+    	            dialogFactory(WrappedItem, Rules),
+    	            string.IsNullOrEmpty(title) ? GT._("Edit") + " " + DisplayName : title,
+    	            result => { onResult(WrappedItem, Rules, result); RefreshValue(); },
+    	            () => { onCancel(WrappedItem, Rules); RefreshValue(); },
+    	            okButtonLabel, cancelButtonLabel, invokeDirectly),
+    	        x => IsWritable);
+    	}
+    }
+}

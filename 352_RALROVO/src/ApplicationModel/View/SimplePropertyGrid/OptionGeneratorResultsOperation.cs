@@ -1,0 +1,7 @@
+namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
+{
+    public enum OptionGeneratorResultsOperation
+    {
+        ConcatDistinct, Intersect
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
+{
+    [Flags]
+    public enum SensitivityRefreshAction
+    {
+        /// <summary>
+        /// No member is zero, so default(SensitivityRefreshAction) has no name.
+        /// </summary>
+        DefaultRefresh = 1,
+        RefreshValue = 2,
+        RefreshVisual = 4,
+    }
+}

@@ -1,0 +1,8 @@
+namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
+{
+    public enum SimplePropertyGridFilterKind
+    {
+        SkipProcessing = 0,
+        HideFromView = 1,
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace RALROVO.ApplicationModel.View
+{
+	public class ValidationException : Exception
+	{
+		public ValidationException(string msg) : base(msg)
+		{
+		}
+	}
+}

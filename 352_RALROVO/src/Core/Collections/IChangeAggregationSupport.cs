@@ -1,0 +1,13 @@
+using System;
+
+namespace RALROVO.Core.Collections
+{
+    public interface IChangeAggregationSupport
+    {
+        IDisposable Aggregate();
+
+        bool IsAggregating { get; }
+
+        event Action<bool> AggregationBeginEndEvent;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace RALROVO.Core.Collections
+{
+    public interface INotifyDictionaryChanged<Tkey, Tvalue>
+    {
+        event EventHandler<NotifyDictionaryChangedEventArgs<Tkey, Tvalue>> ItemChanged;
+    }
+}

@@ -1,0 +1,7 @@
+namespace RALROVO.Core.Collections
+{
+    public interface IWeakReferenceProvider
+    {
+        bool IsAlive { get; }
+    }
+}

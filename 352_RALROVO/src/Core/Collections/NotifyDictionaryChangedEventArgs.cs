@@ -1,0 +1,23 @@
+using System;
+using RALROVO.Core.Utility;
+
+namespace RALROVO.Core.Collections
+{
+    public class NotifyDictionaryChangedEventArgs<Tkey, Tvalue> : EventArgs
+    {
+        public readonly Tkey Key;
+        public readonly Option<Tvalue> PreviousValue;
+        public readonly Option<Tvalue> NewValue;
+
+        /// <summary>
+        /// Each present flag decides whether its value is stored, so a missing value and a default
+        /// value stay distinct.
+        /// </summary>
+        public NotifyDictionaryChangedEventArgs(Tkey path, bool oldpresent, Tvalue oldval, bool newpresent, Tvalue newval)
+        {
+            this.Key = path;
+            this.PreviousValue = oldpresent ? Option.Create(oldval) : Option.Create<Tvalue>();
+            this.NewValue = newpresent ? Option.Create(newval) : Option.Create<Tvalue>();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace RALROVO.Core.Utility
+{
+    public enum ExceptionHandlingOption
+    {
+        Abort,
+        Retry
+    }
+}

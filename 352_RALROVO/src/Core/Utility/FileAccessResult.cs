@@ -1,0 +1,7 @@
+namespace RALROVO.Core.Utility
+{
+    public enum FileAccessResult
+    {
+        Abort, Sucess
+    }
+}

@@ -1,0 +1,6 @@
+namespace RALROVO.SCADA.Orchestrator.Shared
+{
+	public class GetStructuredStorageInfoInput
+	{
+	}
+}

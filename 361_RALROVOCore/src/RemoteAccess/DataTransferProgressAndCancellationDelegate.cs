@@ -1,0 +1,4 @@
+namespace RALROVO.Core.RemoteAccess
+{
+    public delegate bool DataTransferProgressAndCancellationDelegate(DataTransferInfoObsolete dataTransferInfo);
+}

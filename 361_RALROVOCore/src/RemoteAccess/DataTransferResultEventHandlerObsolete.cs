@@ -1,0 +1,4 @@
+namespace RALROVO.Core.RemoteAccess
+{
+    public delegate void DataTransferResultEventHandlerObsolete(string transferId, DataTransferResultObsolete result);
+}

@@ -1,0 +1,22 @@
+namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
+{
+    /// <summary>
+    /// BacnetNetAddressType
+    /// </summary>
+    public enum BacnetNetAddressType
+    {
+        /// <summary>
+        /// These are library-side kinds, not the length octet read from frames: length 6 maps to
+        /// Ethernet = 0 and length 1 to MasterSlave = 2.
+        /// </summary>
+        Ethernet = 0,
+        Arcnet = 1,
+        MasterSlave = 2,
+        LonTalkDomainBroadcast = 3,
+        LonTalkMulticast = 4,
+        LonTalkUnicast = 5,
+        LonTalkNeuronId = 6,
+        Broadcast = 7,
+        None = 8
+    }
+}

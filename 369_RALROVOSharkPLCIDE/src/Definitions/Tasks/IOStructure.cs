@@ -1,0 +1,3 @@
+namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
+{
+}

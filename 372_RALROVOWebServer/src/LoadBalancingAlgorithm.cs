@@ -1,0 +1,10 @@
+namespace RALROVO.WebServer
+{
+	/// <summary>
+	/// Only round robin is defined.
+	/// </summary>
+	public enum LoadBalancingAlgorithm
+	{
+		RoundRobin
+	}
+}

@@ -1,0 +1,9 @@
+namespace Resources.Dialogs
+{
+    /// <summary>
+    /// Interaction logic for DialogAttachHwCapabilities.xaml
+    /// </summary>
+    public partial class DialogAttachHwCapabilities
+    {
+    }
+}

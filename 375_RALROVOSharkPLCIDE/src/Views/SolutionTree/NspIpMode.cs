@@ -1,0 +1,21 @@
+namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
+{
+    /// <summary>
+    /// How NspIP address should be used
+    /// </summary>
+    public enum NspIpMode
+    {
+        /// <summary>
+        /// NspIP should use DHCP to obtain address
+        /// </summary>
+        Dhcp,
+        /// <summary>
+        /// NspIP should use it's defined properties for communication
+        /// </summary>
+        Static,
+        /// <summary>
+        /// NspIP is not used for direct bindings but used through routing interface
+        /// </summary>
+        RoutingTable
+    }
+}

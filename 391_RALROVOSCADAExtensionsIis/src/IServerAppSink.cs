@@ -1,0 +1,34 @@
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using System.Runtime.Serialization.Json;
+using System.Xml.XPath;
+using System.Web;
+using RALROVO.Core.Access.Client;
+using RALROVO.SCADA.Shared.IDomain;
+using RALROVO.SCADA.Shared.RemoteAccess;
+using RALROVO.SCADA.Shared.RemoteAccess.Client;
+using RALROVO.SCADA.Shared.RemoteAccess.ClusterConfiguration;
+using RALROVO.SCADA.Shared.Data;
+using RALROVO.SCADA.ServerAccess;
+using SimpExpr = System.Linq.Expressions.Expression<System.Func<RALROVO.SCADA.Shared.Domain.ITag, bool>>;
+
+namespace RALROVO.SCADA.Extensions.Iis
+{
+    /// <summary>
+    /// Contract for reaching monitoring servers for a project.
+    /// </summary>
+    public interface IServerAppSink
+    {
+        /// <summary>
+        /// Handles a request that carries a project id.
+        /// </summary>
+        Task ProcessRequestWithProjectId(HttpContext context);
+        /// <summary>
+        /// Resolves access to the server holding projId for the given credentials; see
+        /// ScadaServerAccess for the returned fields.
+        /// </summary>
+        Task<ScadaServerAccess> GetScadaServerAccess(ServerCredentials credentials, Guid projId);
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Reflection;
+using RALROVO.AlarmServer.Messaging.DataModel.HelperClasses;
+using RALROVO.Core.Collections.Tree;
+using RALROVO.Core.Access.Tree;
+using RALROVO.DataModel.Validation;
+using RALROVO.AlarmServer.Messaging.DataModel.Resources;
+using RALROVO.AlarmServer.Shared.Data;
+
+namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
+{
+    class TreePathValidation : PropertyValidation<string>
+    {
+
+        public TreePathValidation(PropertyInfo pi) : base(pi) { }
+
+        protected override string GetErrorInfoCore(int flag)
+        {
+            string s = Messages.UnknownError;
+            switch(flag)
+            {
+                case 1: s = Messages.PathInvalidSyntax;
+                    break;
+                case 2: s = Messages.PathDoesntExist;
+                    break;
+            }
+            return s;
+        }
+
+        /// <summary>
+        /// Returns 1 when the syntax is invalid and 2 when the path is not found in the matching
+        /// tree. A missing tree is not reported.
+        /// </summary>
+        protected override int ValidateCore(object target, string value)
+        {
+            int flag = 0;
+            var tg = target as ISourcePathPropertyTarget;
+            if(tg != null && tg.Context is ConfigurationDocument)
+            {
+                var doc = ((ConfigurationDocument)tg.Context);
+                try
+                {
+                        TreeNode<AlarmPointTreeItem>.ParsePath(value);
+                        var trees = doc.AlarmServerTrees;
+                        if(trees != null)
+                        {
+                            PermissionItemTree<AlarmPointTreeItem> tree = null;
+                            // When several trees share the name, the last one wins.
+                            foreach (PermissionItemTree<AlarmPointTreeItem> treeitem in trees)
+                            {
+                                if (treeitem.Name == tg.TreeId)
+                                {
+                                    tree = treeitem;
+                                }
+                            }
+
+                            if (tree != null)
+                            {
+                                try
+                                {
+                                    // Used only for its exception, which signals a path that does
+                                    // not exist.
+                                    tree.GetPathSubNodes(value, (x) => { return x.Path; });
+                                }
+                                catch (Exception)
+                                {
+                                    flag = 2;
+                                }
+                            }
+                        }
+                }
+                catch
+                {
+                        flag = 1;
+                }
+
+                
+            }
+            return flag;
+        }
+    }
+}

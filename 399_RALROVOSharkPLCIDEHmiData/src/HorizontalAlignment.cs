@@ -1,0 +1,13 @@
+namespace RALROVO.SharkPLC.IDE.HmiData
+{
+    /// <summary>
+    /// Stretch fills the available width.
+    /// </summary>
+    public enum HorizontalAlignment
+    {
+        Center,
+        Left,
+        Right,
+        Stretch
+    }
+}

@@ -1,0 +1,12 @@
+using RALROVO.Core.Persistence.Serialization;
+
+namespace RALROVO.SharkPLC.IDE.HmiData
+{
+    /// <summary>
+    /// State definition whose value is a string, used by ScadaTpgSetValueAction.
+    /// </summary>
+    [SerializationGuid("FFCDE6D4-9C64-4429-9384-2348D4990337")]
+    public class ScadaTpgState : TpgStateDefinition<string>
+    {
+    }
+}

@@ -1,0 +1,17 @@
+namespace RALROVO.Db.Server.Infrastructure
+{
+    /// <summary>
+    /// Represents compression methods.
+    /// </summary>
+    public enum CompressionMethod
+    {
+        /// <summary>
+        /// No compression.
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// Deflate compression.
+        /// </summary>
+        Deflate = 1
+    }
+}

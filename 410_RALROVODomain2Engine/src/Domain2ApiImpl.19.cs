@@ -1,0 +1,168 @@
+#nullable enable
+
+using System;
+using System.Threading.Tasks;
+using Microsoft.Extensions.Logging;
+
+using RALROVO.Domain2.Shared.Exception;
+using RALROVO.Domain2.Shared.Logging;
+using RALROVO.Domain2.Shared.Audit;
+using RALROVO.Domain2.Shared.RemoteData;
+using RALROVO.Domain2.Shared.DebugDiagnostic;
+using RALROVO.Domain2.Shared.Permissions;
+using RALROVO.Domain2.Shared.Cryptography;
+using RALROVO.Domain2.Shared.DataModel;
+using RALROVO.Domain2.Shared.Information;
+using RALROVO.Domain2.Shared.Debugging;
+using RALROVO.Domain2.Shared.Jwt;
+using static RALROVO.Domain2.Shared.RemoteData.ConstantValues.RequestMessagePolicy;
+
+namespace RALROVO.Domain2.Engine
+{
+    using Settings;
+    using Store;
+    using Store.MongoDb;
+    using API;
+    using Auth;
+    using Engine.Extensions;
+    using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+    using RALROVO.Domain2.Shared.Permissions.Extension;
+    using RALROVO.Domain2.Shared.Permissions;
+    using RALROVO.Domain2.Shared.Cryptography.Certificate;
+
+    using RALROVO.Domain2.Shared;
+    using static RALROVO.Domain2.Shared.GlobalSettings;
+    using static RALROVO.Domain2.Shared.GlobalSettings.Audit;
+    using static RALROVO.Domain2.Shared.RemoteData.AuditLogRequest;
+    using static RALROVO.Domain2.Shared.RemoteData.ConstantValues.Cryptography;
+    using static RALROVO.Domain2.Shared.Permissions.PermissionHelpers;
+    using static RALROVO.Domain2.Shared.Debugging.Constants;
+    using static RALROVO.Domain2.Shared.GlobalSettings.JwtToken;
+    
+    public partial class Domain2ApiImpl: IDisposable
+    {
+        #region === GetTokenInfo ===
+        public async Task<GetTokenInfoResponse> GetTokenInfo(GetTokenInfoRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
+        {
+            #region == Debugging area ==
+            req.ForeignToken.CheckInputValue(
+                nameof(req.ForeignToken),
+                EngineExtensions.CheckInputsNotNullOrEmtyPredicate);
+            #endregion
+
+            // Comparing the two tokens decides the permission scope: asking about one's own token
+            // is SELF, any other token needs GET. The audit record takes this same value.
+            var authenticatedUserPermType = (req.ForeignToken == req.Token) ?
+                PermissionTypes.SELF :
+                PermissionTypes.GET;
+            auditMessageCtx.PermType = authenticatedUserPermType;
+
+            // If this is the case, user must change password
+            if (authUserChangeAfter1stLogin && !authenticatedUserPermType.IsPermissionType_SELF())
+                throw new DomainException(DomainExceptionType.P_AuthenticateFailed_PasswordExpired, "User must change his authentication");
+
+            // This request is built only to look up the owner of ForeignToken. It carries the
+            // caller's AppId but not the caller's token.
+            var foreignAuthRequest = new AuthRequest()
+            {
+                AppId = req.AppId,
+                Token = req.ForeignToken
+            };
+            // The foreign token is authenticated on its own, so its owner is resolved from that
+            // token and not from the caller. A failure on that path ends the request before any
+            // response is built.
+            var (foreignAuthUser, _, _) = await foreignAuthRequest.CheckBaseInputsGetAuthUserAsync(
+                Logger, this.permissionCtx,
+                auditMessageCtx: auditMessageCtx);
+
+            // Do not return the computed information:
+            // - PermissionInfo_Diff
+            // - PermissionInfo_Effective
+            foreignAuthUser.PermissionInfo_Diff = null;
+            foreignAuthUser.PermissionInfo_Effective = null;
+
+            #region == Debugging area ==
+            // The Stop call below uses this same id and label. The two calls must stay paired, or
+            // the timing entry for this request stays open.
+            TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Response");
+            #endregion
+
+            var res = new GetTokenInfoResponse();
+
+            // Prepare response message and return
+            var isReqHasPermissionDenied = false;
+            // The response is filled field by field against the caller's permission. The flag is
+            // set when at least one piece was refused, and the partial data still goes back along
+            // with the Forbidden result.
+            res.SetUserBaseInfo_CheckPermission(
+                foreignAuthUser, authUser, authenticatedUserPermType, 
+                ref isReqHasPermissionDenied, permissionCtx);
+
+            // An expired password wins over a permission denial. The password-expired code is set
+            // even when isReqHasPermissionDenied is also true. At this point the permission type
+            // can only be SELF, because the other case threw above.
+            if (authUserChangeAfter1stLogin)
+            {
+                res.GlobalResult = new GlobalResult()
+                {
+                    Result = (uint)ResultCodes_And_ErrMess.BadRequest_PasswordExpired.result
+                };
+            }
+            else if (isReqHasPermissionDenied)
+            {
+                res.GlobalResult = new GlobalResult()
+                {
+                    Result = (uint)RALROVO.Domain2.Shared.RemoteData.ConstantValues.RequestMessagePolicy.ResultCodes_And_ErrMess.Forbidden_PermissionDenied.result
+                };
+            }
+
+
+            #region == Debugging area ==
+            TimePerformanceVer2.GetInstance.Stop(debugDiagnostic.DebugDiagnosticId, "Engine.Response");
+            #endregion
+
+            return res;
+        }
+        #endregion
+
+        #region === GetUserDevices ===
+        public async Task<GetUserDevicesResponse> GetUserDevices(GetUserDevicesRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
+        {
+            // Determine proper permission type for the authenticated user
+            PermissionTypes authenticatedUserPermType =
+                authUser.DeterminePermissionType(
+                    this.permissionCtx, req.Guid, req.Domain);
+            // The audit record takes the permission type that was worked out for this user, Guid
+            // and Domain, before the store is read.
+            auditMessageCtx.PermType = authenticatedUserPermType;
+
+            var deviceInfoList = await RALROVO.Domain2.Store.Store.GetInstance().GetDeviceInfoAsync(req.Guid, req.Domain, req.Application, auditMessageCtx: auditMessageCtx);
+            
+            // Identifiers are cleared unless the request flag is exactly true. A null flag hides
+            // them as well.
+            if (req.IncludingDeviceIdentifier_WWIQXS2W != true)
+            {
+                // Hide DeviceIdentifier from response
+                deviceInfoList?.ForEach(x => x.DeviceIdentifier = null);
+            }
+
+            // Prepare response message and return
+            var res = new GetUserDevicesResponse();
+            var isReqHasPermissionDenied = false;
+            // The null-conditional ForEach above lets a null list pass, but ToArray here still
+            // needs a non-null list from the store.
+            res.SetDeviceInfo_CheckPermission(deviceInfoList.ToArray(), authUser, authenticatedUserPermType, ref isReqHasPermissionDenied, permissionCtx);
+            // A denial does not clear the device data already set on the response. It only adds
+            // the Forbidden result code.
+            if (isReqHasPermissionDenied)
+            {
+                res.GlobalResult = new GlobalResult()
+                {
+                    Result = (uint)RALROVO.Domain2.Shared.RemoteData.ConstantValues.RequestMessagePolicy.ResultCodes_And_ErrMess.Forbidden_PermissionDenied.result
+                };
+            }
+            return res;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Threading.Tasks;
+using RALROVO.Domain2.Engine.Extensions;
+using RALROVO.Domain2.Shared.Audit;
+using RALROVO.Domain2.Shared.DataModel;
+using RALROVO.Domain2.Shared.DebugDiagnostic;
+using RALROVO.Domain2.Shared.Exception;
+using RALROVO.Domain2.Shared.Permissions;
+using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using RALROVO.Domain2.Shared.RemoteData;
+
+namespace RALROVO.Domain2.Engine
+{
+    public partial class Domain2ApiImpl
+    {
+        /// <summary>
+        /// Runs only the shared request handling and permission context of BaseResponseCreator; the
+        /// body performs no store change and returns an empty response.
+        /// </summary>
+        public async Task<AddGroupToDomainResponse> AddGroupToDomainAsync(AddGroupToDomainRequest addGroupToDomainRequest, DebugDiagnostic debugDiagnostic)
+        {
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GROUP_ADD_REMOTE;
+            return await BaseResponseCreator(
+                addGroupToDomainRequest,
+                Logger,
+                permissionCtx,
+                debugDiagnostic,
+                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
+                {
+                    return new AddGroupToDomainResponse() { };
+                });
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using RALROVO.Domain2.Engine.Extensions;
+using RALROVO.Domain2.Shared.Audit;
+using RALROVO.Domain2.Shared.DataModel;
+using RALROVO.Domain2.Shared.DebugDiagnostic;
+using RALROVO.Domain2.Shared.Permissions;
+using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using RALROVO.Domain2.Shared.RemoteData;
+using System;
+using System.Threading.Tasks;
+
+namespace RALROVO.Domain2.Engine
+{
+    public partial class Domain2ApiImpl
+    {
+        /// <summary>
+        /// Runs only the shared request handling and permission context of BaseResponseCreator; the
+        /// body performs no store change and returns an empty response.
+        /// </summary>
+        public async Task<ChangeGroupDomainRoleResponse> ChangeGroupDomainRoleAsync(ChangeGroupDomainRoleRequest ChangeGroupDomainRoleRequest, DebugDiagnostic debugDiagnostic)
+        {
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GROUP_CHANGE_DOMAIN_ROLE;
+            return await BaseResponseCreator(
+                ChangeGroupDomainRoleRequest,
+                Logger,
+                permissionCtx,
+                debugDiagnostic,
+                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
+                {
+                    return new ChangeGroupDomainRoleResponse() { };
+                });
+        }
+    }
+}

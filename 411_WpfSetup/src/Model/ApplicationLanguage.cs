@@ -1,0 +1,11 @@
+namespace WpfSetup.Model
+{
+    /// <summary>
+    /// Languages offered by the wizard.
+    /// </summary>
+    public enum ApplicationLanguage
+    {
+        Czech,
+        English
+    }
+}

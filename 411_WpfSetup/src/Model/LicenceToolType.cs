@@ -1,0 +1,11 @@
+namespace WpfSetup.Model
+{
+    /// <summary>
+    /// Enumerates types of product - licence controllers 
+    /// </summary>
+    public enum LicenceToolType
+    {
+        ZalnofenLicenceTool,
+        JalmeDorLicenceTool
+    }
+}

@@ -1,0 +1,3 @@
+namespace RALROVO.SCADA.Shared.Data
+{
+}

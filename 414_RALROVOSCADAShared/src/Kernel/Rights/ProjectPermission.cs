@@ -1,0 +1,16 @@
+namespace RALROVO.SCADA.Shared.Kernel.Rights
+{
+    /// <summary>
+    /// Numbered from zero in order, so insert new permissions only at the end.
+    /// </summary>
+    public enum ProjectPermission
+    {
+        Nothing = 0,
+        View,
+        Edit,
+        Delete,
+        ViewInGenericTextView,
+        ViewInChartView,
+        AlarmSettings,
+    }
+}

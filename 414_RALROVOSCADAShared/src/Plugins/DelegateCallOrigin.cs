@@ -1,0 +1,12 @@
+namespace RALROVO.SCADA.Shared.Plugins
+{
+    /// <summary>
+    /// Tells a delegate whether it runs while a lock is held, so it must not take the same lock
+    /// again.
+    /// </summary>
+    public enum DelegateCallOrigin
+    {
+        FromWithinOfLock = 0,
+        OutsideOfLock
+    }
+}

@@ -1,0 +1,14 @@
+using RALROVO.Core.Access.Client;
+using RALROVO.Core.Persistence.Serialization;
+using System.Runtime.Serialization;
+
+namespace RALROVO.SCADA.Shared.RemoteAccess
+{
+    /// <summary>
+    /// Uchovává data obsluhy zpráv typu getProjectList
+    /// </summary>
+    [DataContract(Name = "getProjectListRequest")]
+    public class GetProjectListRequest : RequestBase
+    {
+    }
+}

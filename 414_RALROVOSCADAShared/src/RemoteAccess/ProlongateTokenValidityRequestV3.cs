@@ -1,0 +1,21 @@
+using RALROVO.Core2;
+using RALROVO.Core2.Rest.RemoteData;
+using Newtonsoft.Json;
+
+namespace RALROVO.SCADA.Shared.RemoteAccess
+{
+  /// <summary>
+  /// Request with no fields; the token being prolonged is not carried here, and validation always
+  /// passes.
+  /// </summary>
+  public class ProlongateTokenValidityRequestV3 : BaseRequestDataV3, ISimpleValidatable
+  {
+    public void SimpleValidate(string path, SimpleValidator validator)
+    { 
+      { 
+      }
+    }
+
+    
+  }
+}

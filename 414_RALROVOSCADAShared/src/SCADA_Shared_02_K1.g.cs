@@ -1,0 +1,36 @@
+using System.Text.Json;
+using RALROVO.Service.Shared.Rest.V3;
+using RALROVO.Service.Shared.SerializationStj;
+
+namespace RALROVO.SCADA.Shared;
+
+public partial class AmLinearAnalogInputAlarmSettingsData:
+    AmAbstractAlarmSettingsData,
+    IStjSerializable,
+    IReducible<AmLinearAnalogInputAlarmSettingsData>
+{
+    public virtual NullableStruct<double> LAlr { get; set; }
+
+    public virtual NullableStruct<double> HAlr { get; set; }
+
+    public virtual NullableStruct<bool> LAlrAct { get; set; }
+
+    public virtual NullableStruct<bool> HAlrAct { get; set; }
+
+    public virtual bool HasAnySubValue =>
+        LAlr.HasAnySubValue ||
+        HAlr.HasAnySubValue ||
+        LAlrAct.HasAnySubValue ||
+        HAlrAct.HasAnySubValue;
+
+    public virtual NullableStruct<AmLinearAnalogInputAlarmSettingsData> Reduce()
+    {
+        return HasAnySubValue ? new AmLinearAnalogInputAlarmSettingsData()
+        {
+            LAlr = LAlr.Reduce(),
+            HAlr = HAlr.Reduce(),
+            LAlrAct = LAlrAct.Reduce(),
+            HAlrAct = HAlrAct.Reduce()
+        } : NullableStruct<AmLinearAnalogInputAlarmSettingsData>.NoValue;
+    }
+}

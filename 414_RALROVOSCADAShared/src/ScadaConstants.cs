@@ -1,0 +1,10 @@
+namespace RALROVO.SCADA.Shared {
+	/// <summary>
+	/// Shared identifiers for SCADA sources and the key used to request SCADA permissions.
+	/// </summary>
+	public static class ScadaConstants
+	{
+		public const string SourceType = "SCADA";
+		public const string ScadaExternalPermissonsKey = "Scada";
+	}
+}

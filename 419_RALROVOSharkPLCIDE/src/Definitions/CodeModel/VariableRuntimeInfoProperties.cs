@@ -1,0 +1,41 @@
+using RALROVO.ApplicationModel.Infrastructure.Document;
+
+using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
+using RALROVO.Core.Text;
+
+namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
+{
+    public static class VariableRuntimeInfoProperties
+    {
+        /// <summary> Lazy accessor to retrieve the value model of a variable. </summary>
+        [ItemDefinition]
+        [Definition(typeof(VariableRuntimeInfo))]
+        public static readonly PropertyDefinitionBase<ValueModel>
+            VariableValueModel = PropertyDefinitions.DefineSimple<ValueModel>
+            (
+                name: "VariableModel.VariableValueModel",
+                source: x =>
+                {
+                    // Created lazily on first access, one per runtime info, from the info's
+                    // controller and variable.
+                    VariableRuntimeInfo item = x as VariableRuntimeInfo;
+                    return new ValueModel(item.Controller, item.Variable);
+                },
+                flags: PropertyFlags.TemporaryObject
+            );
+        [ItemDefinition]
+        [Definition(typeof(VariableRuntimeInfo))]
+        public static readonly PropertyDefinitionBase<VariableFlagsModel>
+            VariableFlagsModel = PropertyDefinitions.DefineSimple<VariableFlagsModel>
+            (
+                name: "VariableModel.VariableFlagsModel",
+                source: x =>
+                {
+                    // A new flags model with default state, created lazily per runtime info like
+                    // the value model.
+                    return new VariableFlagsModel();                    
+                },
+                flags: PropertyFlags.TemporaryObject
+            );
+    }
+}

@@ -1,0 +1,28 @@
+namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
+{
+    /// <summary>
+    /// Role of an attribute data point; the DriverSpecific slots are left for drivers to give
+    /// meaning to.
+    /// </summary>
+    public enum DataPointAttributeRole
+    {
+        Error,
+        Timestamp,
+        CommunicationBlock,
+        PriorityRefresh,
+		ForceComm,
+		/// <summary>
+		/// Ten reserved driver slots; inserting members above them renumbers the later values.
+		/// </summary>
+		DriverSpecific01,
+		DriverSpecific02,
+		DriverSpecific03,
+		DriverSpecific04,
+		DriverSpecific05,
+		DriverSpecific06,
+		DriverSpecific07,
+		DriverSpecific08,
+		DriverSpecific09,
+		DriverSpecific10
+	}
+}

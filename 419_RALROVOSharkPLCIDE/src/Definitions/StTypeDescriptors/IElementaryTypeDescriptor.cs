@@ -1,0 +1,10 @@
+namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
+{
+	public interface IElementaryTypeDescriptor
+	{
+		/// <summary>
+		/// Elementary ST kind that the descriptor stands for.
+		/// </summary>
+		Compiler.STLib.ElementaryType.Kind GetKind();
+	}
+}

@@ -1,0 +1,14 @@
+namespace Resources.Dialogs
+{
+    using System.Windows;
+
+    public partial class AlarmGsmChannelCommandsEditor : ResourceDictionary
+    {
+        /// <summary>
+        /// Nothing to set up here.
+        /// </summary>
+        public AlarmGsmChannelCommandsEditor()
+        {
+        }
+    }
+}

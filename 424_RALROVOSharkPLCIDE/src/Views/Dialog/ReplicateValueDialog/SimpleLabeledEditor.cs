@@ -1,0 +1,73 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Windows;
+
+
+using RALROVO.Core.Collections;
+using RALROVO.Core.Unicore2.Scada;
+
+using RALROVO.Core.Gettext;
+
+using RALROVO.Core.Extensions;
+using RALROVO.Core.Extensions.Collections;
+using RALROVO.Core.Dispatcher;
+using RALROVO.Core.Dispatcher.Collection;
+using RALROVO.Core.Logical;
+
+using IDispatcherUIContext = RALROVO.Core.Dispatcher.IDispatcherUIContext;
+using DispatcherTimerContext = RALROVO.Core.Dispatcher.DispatcherTimerContext;
+using RALROVO.ApplicationModel.Lookup;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.View.Dialog;
+using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel.Infrastructure.Theme;
+using RALROVO.ApplicationModel.L10N;
+using RALROVO.ApplicationModel.View.Wpf.Components.Icons;
+using RALROVO.ApplicationModel.View.Wpf.GraphicsTools;
+
+using System.Xml.Serialization;
+using DispatcherTimer = RALROVO.Core.Logical.DispatcherTimer;
+using JetBrains.Annotations;
+using RALROVO.Core.Text;
+using RALROVO.Core.Annotations;
+using RALROVO.Core.Collections.Observable;
+using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel;
+using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
+using RALROVO.SharkPLC.IDE.Definitions.AddressView;
+using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView;
+using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+using RALROVO.SharkPLC.IDE.Definitions.Commands;
+using RALROVO.SharkPLC.IDE.Definitions.Hw;
+using RALROVO.SharkPLC.IDE.SolutionManager;
+using RALROVO.SharkPLC.IDE.Definitions.ExtensionLocator;
+using RALROVO.Drivers.SscpParser;
+using RALROVO.SharkPLC.ExecutableImage.Model;
+using RALROVO.SharkPLC.IDE.SolutionManager.ExtensionLocator;
+using RALROVO.SharkPLC.ImageParser.ValueWrapper;
+
+namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
+{
+    /// <summary>
+    /// Pairs a label with an editor view model; cleanup is handed to the owner through the
+    /// callback.
+    /// </summary>
+    internal sealed class SimpleLabeledEditor : ILabeledEditor
+    {
+        public string Label { get; set; }
+
+        public IViewModel Editor { get; set; }
+
+        public Action<IViewModel> DisposeCallback { get; set; }
+
+        /// <summary>
+        /// Disposing does nothing unless a callback was set; the editor is passed to the callback
+        /// so the owner can release it.
+        /// </summary>
+        public void Dispose()
+        {
+            DisposeCallback?.Invoke(Editor);
+        }
+    }
+}
