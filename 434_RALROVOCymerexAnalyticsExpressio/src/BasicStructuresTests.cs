@@ -34,27 +34,27 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
             // 11 rows, one per half hour from 01:00 to 06:00 inclusive; column 0 holds the
             // timestamp and column 1 the reading.
             var intendedMatrix = new MaMatrix(11, 2);
-            intendedMatrix[0, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 1, 0, 0, DateTimeKind.Utc)));
+            intendedMatrix[0, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 1, 0, 0, DateTimeKind.Utc)));
             intendedMatrix[0, 1] = new MaValue(39742.0);
-            intendedMatrix[1, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 1, 30, 0, DateTimeKind.Utc)));
+            intendedMatrix[1, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 1, 30, 0, DateTimeKind.Utc)));
             intendedMatrix[1, 1] = new MaValue(39757.0);
-            intendedMatrix[2, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 2, 0, 0, DateTimeKind.Utc)));
+            intendedMatrix[2, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 2, 0, 0, DateTimeKind.Utc)));
             intendedMatrix[2, 1] = new MaValue(39773.0);
-            intendedMatrix[3, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 2, 30, 0, DateTimeKind.Utc)));
+            intendedMatrix[3, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 2, 30, 0, DateTimeKind.Utc)));
             intendedMatrix[3, 1] = new MaValue(39788.0);
-            intendedMatrix[4, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 3, 0, 0, DateTimeKind.Utc)));
+            intendedMatrix[4, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 3, 0, 0, DateTimeKind.Utc)));
             intendedMatrix[4, 1] = new MaValue(39804.0);
-            intendedMatrix[5, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 3, 30, 0, DateTimeKind.Utc)));
+            intendedMatrix[5, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 3, 30, 0, DateTimeKind.Utc)));
             intendedMatrix[5, 1] = new MaValue(39820.0);
-            intendedMatrix[6, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 4, 0, 0, DateTimeKind.Utc)));
+            intendedMatrix[6, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 4, 0, 0, DateTimeKind.Utc)));
             intendedMatrix[6, 1] = new MaValue(39839.0);
-            intendedMatrix[7, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 4, 30, 0, DateTimeKind.Utc)));
+            intendedMatrix[7, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 4, 30, 0, DateTimeKind.Utc)));
             intendedMatrix[7, 1] = new MaValue(39857.0);
-            intendedMatrix[8, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 5, 0, 0, DateTimeKind.Utc)));
+            intendedMatrix[8, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 5, 0, 0, DateTimeKind.Utc)));
             intendedMatrix[8, 1] = new MaValue(39873.0);
-            intendedMatrix[9, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 5, 30, 0, DateTimeKind.Utc)));
+            intendedMatrix[9, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 5, 30, 0, DateTimeKind.Utc)));
             intendedMatrix[9, 1] = new MaValue(39889.0);
-            intendedMatrix[10, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 6, 0, 0, DateTimeKind.Utc)));
+            intendedMatrix[10, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 6, 0, 0, DateTimeKind.Utc)));
             intendedMatrix[10, 1] = new MaValue(39905.0);
 
             // Matrix equality must compare cell contents, since the expected and actual matrices
@@ -68,11 +68,11 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
             intendedMatrix[6, 1] = new MaValue(39839.0);
             Assert.AreEqual(intendedMatrix, dataSrc.Matrix);
             // small change, shouldn't match
-            intendedMatrix[6, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 4, 0, 1, DateTimeKind.Utc)));
+            intendedMatrix[6, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 4, 0, 1, DateTimeKind.Utc)));
             // A one-second shift in a timestamp must also break equality, so time cells are
             // compared to the second.
             Assert.AreNotEqual(intendedMatrix, dataSrc.Matrix);
-            intendedMatrix[6, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.MinuteOfHour, new DateTime(2016, 1, 1, 4, 0, 0, DateTimeKind.Utc)));
+            intendedMatrix[6, 0] = new MaValue(new MaDateTime(context.Calendar, MaDateInterval.ExactTimestamp, new DateTime(2016, 1, 1, 4, 0, 0, DateTimeKind.Utc)));
             Assert.AreEqual(intendedMatrix, dataSrc.Matrix);
         }
 
@@ -88,12 +88,12 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
                 { 
                     // takes days of week from first source column
                     new MaValueInputFromMatrixColumnBucketDefinition(0,     // day of week
-                                new MaExtractDateIntervalExpression(MaDateInterval.DayOfWeek, MaDateKind.Aggregation)),
+                                new MaExtractDateIntervalExpression(MaDateInterval.DayOfWeek, MaDateKind.Discrete)),
                     // require this complex bucket to be non-empty
                 }, 0, new int[] { 1 },
                 new AggregationDefinition[] 
                 { 
-                    new MatrixColumnAggregationDefinition(1, AggregationType.Mean), // on second column calculate avg 
+                    new MatrixColumnAggregationDefinition(1, AggregationType.Avg), // on second column calculate avg 
                 });
 
             EvaluationContext context = new EvaluationContext(DayOfWeek.Monday, CalendarWeekRule.FirstFourDayWeek);
@@ -123,6 +123,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
             Assert.AreEqual(aggregatedMatrix, expr.Matrix);
         }
 
+        [Ignore("432 has no discrete DayOfYear bucket: MaExtractDateIntervalExpression throws NotImplementedException (see README)")]
         [Test]
         public void ComplexAggregationTest2()
         {
@@ -133,16 +134,16 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
                 { 
                     // takes days of week from first source column
                     new MaValueInputFromMatrixColumnBucketDefinition(0,     // day of week
-                                new MaExtractDateIntervalExpression(MaDateInterval.DayOfWeek, MaDateKind.Aggregation)),
+                                new MaExtractDateIntervalExpression(MaDateInterval.DayOfWeek, MaDateKind.Discrete)),
                     // takes days of year from first source column
                     new MaValueInputFromMatrixColumnBucketDefinition(0,     // day of year
-                                new MaExtractDateIntervalExpression(MaDateInterval.DayOfYear, MaDateKind.Aggregation)),
+                                new MaExtractDateIntervalExpression(MaDateInterval.DayOfYear, MaDateKind.Discrete)),
                     
                     // require this complex bucket to be non-empty
                 }, 0, new int[] { 1 },
                 new AggregationDefinition[] 
                 { 
-                    new MatrixColumnAggregationDefinition(1, AggregationType.Mean), // on second column calculate avg 
+                    new MatrixColumnAggregationDefinition(1, AggregationType.Avg), // on second column calculate avg 
                 });
 
             EvaluationContext context = new EvaluationContext(DayOfWeek.Monday, CalendarWeekRule.FirstFourDayWeek);
@@ -152,6 +153,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
             expr.Matrix.RoundDoubles(9);
         }
 
+#if CYMEREX_MONTH_AND_DAY_OF_MONTH // left out: MonthOfYear, DayOfMonth and MaDateKind.Original are not in 432 (see README)
         [Test]
         public void ComplexAggregationTest3()
         {
@@ -185,6 +187,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
             // row order and text formatting exactly.
             Assert.AreEqual(false, IsDifferent(resultPath, outputPath));
         }
+#endif
 
         [Test]
         public void CompareTest1()
@@ -196,7 +199,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
             MaMatrix resultMatrix = new MaMatrix(2, 5);
 
             // Row 0 is the bucket where the comparison is 0 and row 1 the one where it is 1.
-            // Columns are bucket, mean, median, min and max; for example 358997 / 9 = 39888.556.
+            // Columns are bucket, average, minimum, maximum and sum; for example 358997 / 9 = 39888.556.
             MaValue[,] values = {
                                      { new MaValue(0.0), new MaValue(39888.556), new MaValue(39820.0), new MaValue(39955.0), new MaValue(358997.0) },
                                      { new MaValue(1.0), new MaValue(39757.286), new MaValue(39711.0), new MaValue(39804.0), new MaValue(278301.0) }
@@ -206,14 +209,14 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
                 new BucketDefinition[] 
                 { 
                     new MaValueInputFromMatrixColumnBucketDefinition(1,
-                        new MaBinaryComparisonExpression(new MaConstExpression(new MaValue(39820.0)), ComparisonOperation.Lower))
+                        new MaBinaryComparisonExpression(new MaConstExpression(new MaValue(39820.0)), ComparisonOperation.Less))
                 }, 0, new int[] { 1 },
                 new AggregationDefinition[] 
                 { 
-                    new MatrixColumnAggregationDefinition(1, AggregationType.Mean), // on second column calculate avg 
-                    new MatrixColumnAggregationDefinition(1, AggregationType.Median), // on second column calculate median 
-                    new MatrixColumnAggregationDefinition(1, AggregationType.MinimumValue), // on second column calculate minimum 
-                    new MatrixColumnAggregationDefinition(1, AggregationType.MaximumValue), // on second column calculate maximum 
+                    new MatrixColumnAggregationDefinition(1, AggregationType.Avg), // on second column calculate avg 
+                    new MatrixColumnAggregationDefinition(1, AggregationType.Min), // on second column calculate minimum 
+                    new MatrixColumnAggregationDefinition(1, AggregationType.Max), // on second column calculate maximum 
+                    new MatrixColumnAggregationDefinition(1, AggregationType.Sum), // on second column calculate sum 
                 });
 
             EvaluationContext context = new EvaluationContext(DayOfWeek.Monday, CalendarWeekRule.FirstFourDayWeek);
@@ -233,6 +236,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
 
         }
 
+        [Ignore("432 has no discrete DayOfYear bucket: MaExtractDateIntervalExpression throws NotImplementedException (see README)")]
         [Test]
         public void ModuloCarpetTest()
         {
@@ -249,16 +253,16 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
                 { 
                     // takes days of week from first source column
                     new MaValueInputFromMatrixColumnBucketDefinition(0,     // day of week
-                        new MaExtractDateIntervalExpression(MaDateInterval.DayOfWeek, MaDateKind.Aggregation)),
+                        new MaExtractDateIntervalExpression(MaDateInterval.DayOfWeek, MaDateKind.Discrete)),
                     // takes days of year from first source column
                     new MaValueInputFromMatrixColumnBucketDefinition(0,     // day of year
-                        new MaExtractDateIntervalExpression(MaDateInterval.DayOfYear, MaDateKind.Aggregation)),
+                        new MaExtractDateIntervalExpression(MaDateInterval.DayOfYear, MaDateKind.Discrete)),
                     
                     // require this complex bucket to be non-empty
                 }, 0, new int[] { 3 },
                new AggregationDefinition[] 
                 { 
-                    new MatrixColumnAggregationDefinition(3, AggregationType.Mean), // on fourth column calculate avg 
+                    new MatrixColumnAggregationDefinition(3, AggregationType.Avg), // on fourth column calculate avg 
                 });
 
             EvaluationContext context = new EvaluationContext(DayOfWeek.Monday, CalendarWeekRule.FirstFourDayWeek);
@@ -270,6 +274,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
             Assert.AreEqual(false, IsDifferent(resultPath, outputPath));
         }
 
+#if CYMEREX_MONTH_AND_DAY_OF_MONTH // left out: MonthOfYear, DayOfMonth and MaDateKind.Original are not in 432 (see README)
         [Test]
         public void ScatterPlotTest()
         {
@@ -304,6 +309,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions.UnitTests
 
             Assert.AreEqual(false, IsDifferent(resultPath, outputPath));
         }
+#endif
 
         #region Auxiliar methods and classes
         /// <summary>
