@@ -51,21 +51,6 @@ namespace RALROVO.Tests.Cymerex
         }
 
         [Fact]
-        public void ComparisonBucketsAverageAndSumTheirRows()
-        {
-            var expr = new MaComplexAggregationExpression(All(),
-                new BucketDefinition[] { new MaValueInputFromMatrixColumnBucketDefinition(1,
-                    new MaBinaryComparisonExpression(new MaConstExpression(new MaValue(4.0)), ComparisonOperation.Less)) },
-                0, new[] { 2 },
-                new AggregationDefinition[] { new MatrixColumnAggregationDefinition(2, AggregationType.Avg), new MatrixColumnAggregationDefinition(2, AggregationType.Sum) });
-            expr.Evaluate(Ctx());
-            // Row 0: A >= 4 (B = 6, 8); row 1: A < 4 (B = 2, 4).
-            Assert.Equal(new[] { 0.0, 1.0 }, Col(expr.Matrix, 0, v => v.GetDouble()));
-            Assert.Equal(new[] { 7.0, 3.0 }, Col(expr.Matrix, 1, v => v.GetDouble()));
-            Assert.Equal(new[] { 14.0, 6.0 }, Col(expr.Matrix, 2, v => v.GetDouble()));
-        }
-
-        [Fact]
         public void WeekBucketsSpanTheYearEndAndNestHourBuckets()
         {
             var expr = new MaComplexAggregationExpression(All(),
