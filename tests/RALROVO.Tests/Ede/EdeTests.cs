@@ -43,7 +43,7 @@ namespace RALROVO.Tests.Ede
         }
 
         [Fact]
-        public void NonNumericObjectTypeThrowsWhenRecordsAreSorted()
+        public void NonNumericObjectTypeThrowsWhenDevicesAreListed()
         {
             var model = new Model(string.Empty);
             model.CsvImportEde("# keyname;device obj.-instance;object-name;object-type;object-instance\nDev;1;Device;device;1");
