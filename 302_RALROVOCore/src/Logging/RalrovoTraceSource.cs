@@ -6,8 +6,22 @@ namespace RALROVO.Core.Logging
 
     #endregion
 
-    public abstract class RalrovoTraceSource
+    public class RalrovoTraceSource
     {
+        /// <summary>
+        /// Set only by the name constructor; the subclasses bring their own target.
+        /// </summary>
+        private readonly System.Diagnostics.TraceSource m_TraceSource;
+
+        protected RalrovoTraceSource()
+        {
+        }
+
+        public RalrovoTraceSource(String name)
+        {
+            m_TraceSource = new System.Diagnostics.TraceSource(ValidateName(name));
+        }
+
         /// <summary>
         /// Highest name length passed through ValidateName by any source in the process; it only
         /// grows.
@@ -44,13 +58,13 @@ namespace RALROVO.Core.Logging
             }
         }
 
-        public abstract void TraceEvent(System.Diagnostics.TraceEventType eventType, Int32 id);
-        public abstract void TraceEvent(System.Diagnostics.TraceEventType eventType, Int32 id, String message);
-        public abstract void TraceEvent(System.Diagnostics.TraceEventType eventType, Int32 id, String format, params object[] args);
+        public virtual void TraceEvent(System.Diagnostics.TraceEventType eventType, Int32 id) => m_TraceSource?.TraceEvent(eventType, id);
+        public virtual void TraceEvent(System.Diagnostics.TraceEventType eventType, Int32 id, String message) => m_TraceSource?.TraceEvent(eventType, id, message);
+        public virtual void TraceEvent(System.Diagnostics.TraceEventType eventType, Int32 id, String format, params object[] args) => m_TraceSource?.TraceEvent(eventType, id, format, args);
 
-        public abstract void TraceInformation(String message);
-        public abstract void TraceInformation(String format, params object[] args);
+        public virtual void TraceInformation(String message) => m_TraceSource?.TraceInformation(message);
+        public virtual void TraceInformation(String format, params object[] args) => m_TraceSource?.TraceInformation(format, args);
 
-        public abstract void Flush();
+        public virtual void Flush() => m_TraceSource?.Flush();
     }
 }

@@ -17,5 +17,13 @@ namespace RALROVO.Core.Platforms
 		/// The little endianness represents the least significant byte stored at the smallest address.
 		/// </summary>
 		LittleEndian = 1,
+
+		// Other names the callers use for the same two orders.
+		Big = BigEndian,
+		Network = BigEndian,
+		Little = LittleEndian,
+		Intel = LittleEndian,
+		/// <summary>The byte order of the platform the suite runs on (x86/x64).</summary>
+		OS = LittleEndian,
 	}
 }
