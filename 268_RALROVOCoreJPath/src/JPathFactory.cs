@@ -1356,7 +1356,7 @@ namespace RALROVO.Core.JPath
                         if (content[offset] == EqualSign)
                         {
                             offset++;
-                            numberFunction = NumberCompareFunction.LowerEqual;
+                            numberFunction = NumberCompareFunction.LowerOrEqual;
                         }
                         else
                         {
@@ -1370,7 +1370,7 @@ namespace RALROVO.Core.JPath
                         if (content[offset] == EqualSign)
                         {
                             offset++;
-                            numberFunction = NumberCompareFunction.GreaterEqual;
+                            numberFunction = NumberCompareFunction.GreaterOrEqual;
                         }
                         else
                         {

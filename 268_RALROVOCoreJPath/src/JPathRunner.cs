@@ -2,7 +2,6 @@ using RALROVO.Core.JPath.Tokens;
 using RALROVO.Core.Nt.Collections;
 using System;
 using System.Collections.Generic;
-using static RALROVO.Core.Nt.Constants;
 
 namespace RALROVO.Core.JPath
 {

@@ -24,7 +24,7 @@ namespace RALROVO.Core.BackgroundWorker
         {
             // The loop ends when the cycle's task completes. Exceptions from it surface when the
             // service stops and awaits the task.
-            await m_BackgroundCycle.BackgroundCycleAsync(cancellationToken);
+            await m_BackgroundCycle.ProcessCycleAsync(cancellationToken);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using RALROVO.Core.DataType;
-using RALROVO.Core.Validation;
 
 namespace RALROVO.Core.IO
 {

@@ -1,4 +1,3 @@
-using RALROVO.Core.JPath.Properties;
 using RALROVO.Core.JPath.Tokens;
 using RALROVO.Core.JPath.Utility;
 using RALROVO.Core.Nt.Collections;

@@ -1,5 +1,4 @@
 using System;
-using static RALROVO.Core.Nt.Constants;
 using System.Text.Json;
 
 namespace RALROVO.Core.JPath.Utility
@@ -232,7 +231,7 @@ namespace RALROVO.Core.JPath.Utility
         /// <param name="arrayOffset">Offset for the Json array itself. Must be an opening '['.</param>
         /// <param name="arraySize">Receives the size of the array.</param>
         /// <returns>Returns true if the size of the array was able to be determined.</returns>
-        public static bool TryGetJsonArraySize(ReadOnlySpan<byte> document, int arrayOffset, out int arraySize)
+        public static bool TryGetJsonArraySize(this ReadOnlySpan<byte> document, int arrayOffset, out int arraySize)
         {
             var reader = new Utf8JsonReader(document.Slice(arrayOffset), DefaultOptions);
 
@@ -298,7 +297,7 @@ namespace RALROVO.Core.JPath.Utility
         /// <param name="reader">Reader that will point to the contents of the attribute in which we want on success.</param>
         /// <returns>Returns true if the attribute was able to be found in the Json Object. (It matched the specified name).</returns>
         public static bool TryGetJsonAttribute(
-            ReadOnlySpan<byte> document,
+            this ReadOnlySpan<byte> document,
             int objectOffset,
             ReadOnlySpan<byte> name,
             out Utf8JsonReader reader)

@@ -1,3 +1,7 @@
+using System.Linq;
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.IO.Packaging;
 
 namespace RALROVO.Core.Archives;

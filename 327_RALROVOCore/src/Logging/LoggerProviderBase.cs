@@ -42,7 +42,15 @@ namespace RALROVO.Core.Logging
                     // reload; the previous registration is disposed first.
                     m_RegisteredChangeToken = m_ConfigChangeToken.RegisterChangeCallback(LoadConfig, 1);
                 }
+                OnConfigChange(m_Settings);
             }
+        }
+
+        /// <summary>
+        /// Called after every (re)load of the settings.
+        /// </summary>
+        protected virtual void OnConfigChange(LoggerSettings loggerSettings)
+        {
         }
 
         public ILogger CreateLogger(string category)

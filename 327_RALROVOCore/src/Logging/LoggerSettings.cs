@@ -13,6 +13,7 @@ namespace RALROVO.Core.Logging
         public LoggerSettingsConsole    Console         { get; set; }
         public LoggerSettingsLevels     Levels          { get; set; }
         public LoggerSettingsScopes     Scopes          { get; set; }
+        public LoggerSettingsSyslog     Syslog          { get; set; }
 
         internal static LoggerSettings Load(IConfigurationSection config)
         {
@@ -43,6 +44,11 @@ namespace RALROVO.Core.Logging
             {
                 Console = new LoggerSettingsConsole();
                 Console.Format = new LoggerSettingsFormat();
+            }
+
+            if (Syslog == null)
+            {
+                Syslog = new LoggerSettingsSyslog();
             }
 
             if (Scopes == null)

@@ -94,7 +94,7 @@ namespace RALROVO.Core.Access.Authentication
     /// <summary>
     /// Represents identity of the logged user.
     /// </summary>
-    public class Identity : IRalrovoIdentity
+    public partial class Identity : IRalrovoIdentity
     {
         private DomainEntityKey m_Key;
 

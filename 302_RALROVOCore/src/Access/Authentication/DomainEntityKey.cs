@@ -6,6 +6,7 @@ using RALROVO.Core.Utility;
 
 namespace RALROVO.Core.Access.Authentication
 {
+	using StringHelper = RALROVO.Core.Utility.StringHelper;
 	public struct DomainEntityKey
 	{
 		/// <summary>

@@ -1,5 +1,4 @@
 using RALROVO.Core.Access.Authentication;
-using RALROVO.Core.Localization.Collections;
 using System;
 
 

@@ -8,7 +8,7 @@ namespace RALROVO.Core.Access.Authentication
     /// <summary>
     /// Base class of authenticated users with roles and external permissions.
     /// </summary>
-    public abstract class PrincipalBase : IRalrovoPrincipal
+    public abstract partial class PrincipalBase : IRalrovoPrincipal
     {
         private List<Group> m_Groups;
         private List<ExternalPermission> m_ExternalPermissions;

@@ -7,7 +7,7 @@ namespace RALROVO.Core.Access.Authentication
     /// Represents authenticated user with roles.
     /// </summary>
     [Obsolete("Used only by AS v1")]
-    public class SessionPrincipal : PrincipalBase
+    public partial class SessionPrincipal : PrincipalBase
     {
         /// <summary>
         /// Returns session ID or null for clients.
@@ -38,7 +38,7 @@ namespace RALROVO.Core.Access.Authentication
     /// <param name="id">Unique identification for the object this principal is created for.</param>
     /// <param name="roles">List of roles the user is in.</param>
     /// <param name="externalPermissions">List of external permissions the user is in.</param>
-    public class SessionLessPrincipal : PrincipalBase
+    public partial class SessionLessPrincipal : PrincipalBase
     {
         /// <summary>
         /// This base constructor receives the external permissions, while SessionPrincipal always

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using RALROVO.Core.Collections;
 
 namespace RALROVO.Core.Access.Control;

@@ -62,6 +62,12 @@ namespace RALROVO.Core.Access.Control
 		#region Public abstract methods
 		public abstract bool EqualsButOmittingAllowFlag(PermissionItem anotherItem);
 
+		/// <summary>
+		/// Hash that agrees with EqualsButOmittingAllowFlag: the subclasses compare fields of their
+		/// own, so all items of one type share it (the comparer adds the type's hash).
+		/// </summary>
+		public virtual int GetHashCodeButOmittingAllowFlag() => 0;
+
 		public abstract PermissionItem DeepClone();
 		#endregion
 

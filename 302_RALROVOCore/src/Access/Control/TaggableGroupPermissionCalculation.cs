@@ -1,4 +1,3 @@
-using ArrayExtensions = RALROVO.Core.Extensions.ArrayExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -186,7 +185,7 @@ namespace RALROVO.Core.Access.Control
 							}
 
 							// pokud je to klasicke externi opravneni, prochaz ho pouze pokud souhlasi domena
-							if (extPermissionInfo.PermissionType == ExternalPermissionType.External && DomainEntityKey.DomainsEqualsOfPersistentEntities(extPermissionInfo.Domain, objectDomain))
+							if (extPermissionInfo.PermissionType == ExternalPermissionType.Domain && DomainEntityKey.DomainsEqualsOfPersistentEntities(extPermissionInfo.Domain, objectDomain))
 							{
 								// External rights apply only when their domain matches the
 								// object's domain. Both sides get default-domain substitution

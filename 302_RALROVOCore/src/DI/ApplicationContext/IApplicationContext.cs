@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace RALROVO.Core.DI.ApplicationContext;

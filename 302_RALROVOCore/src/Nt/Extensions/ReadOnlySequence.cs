@@ -15,7 +15,7 @@ public static class ReadOnlySequence
     {
         var toSlice = backupBuffer.Length;
 
-        var span = sequence.FirstSpan;
+        var span = sequence.First.Span;
 
         // When the first segment already holds a full chunk it is returned without copying;
         // otherwise the chunk spans segments.

@@ -13,7 +13,7 @@ public static class StreamExtensions
         // A single segment is written with one call, skipping the enumerator.
         if (sequence.IsSingleSegment)
         {
-            stream.Write(sequence.FirstSpan);
+            stream.Write(sequence.First.Span);
         }
         else
         {

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 namespace RALROVO.Core.Nt.Access.Authentication;
 
 /// <summary>
@@ -34,7 +36,7 @@ public class ApplicationPermissionsMapping<TPerm, TPermItem>
     /// When the name is not found, the permission is default(TPerm) and the flag is false, so check
     /// the flag before using it.
     /// </summary>
-    public (TPerm, bool) GetApplicationPermission(string externalPermissionName)
+    public (TPerm apName, bool itemFound) GetApplicationPermission(string externalPermissionName)
     {
         bool found = false;
         if (m_Mapping.TryGetValue(externalPermissionName, out var permType))

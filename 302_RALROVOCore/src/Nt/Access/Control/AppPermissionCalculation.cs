@@ -1,3 +1,6 @@
+using System.Linq;
+using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using RALROVO.Core.Access.Control;
 using RALROVO.Core.Extensions;

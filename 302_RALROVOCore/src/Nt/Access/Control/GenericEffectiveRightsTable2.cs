@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using RALROVO.Core.Access.Control;
 
 namespace RALROVO.Core.Nt.Access.Control;

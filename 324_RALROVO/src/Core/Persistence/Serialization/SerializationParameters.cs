@@ -27,6 +27,8 @@ namespace RALROVO.Core.Persistence.Serialization
 			}
 		}
 
+		public T GetData<T>(string key) => GetData(key, default(T));
+
 		public T GetData<T>(string key, T defaultValue)
 		{
 			object result;

@@ -1654,7 +1654,7 @@ namespace RALROVO.Core.Persistence.Xml
             {
                 // For primitives ConvertValue returns null and the raw value is used. Null items
                 // are skipped entirely, unlike object lists, so positions are not kept.
-                object convVal = ConvertValue(val) ?? val;
+                object convVal = (object)ConvertValue(val) ?? val;
 
                 if (val != null && convVal != null)
                 {

@@ -1,3 +1,4 @@
+using RALROVO.Core.Nt.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.IO;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 namespace RALROVO.Core.Nt.Access.Authentication.Extended;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace RALROVO.Core.Nt.Access.Authentication.Extended;
 
 public interface IExtendedAppPermissions
