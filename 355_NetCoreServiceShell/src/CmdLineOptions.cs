@@ -2,7 +2,6 @@ using System;
 using CommandLine;
 using CommandLine.Text;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.ConsoleExt;
 
 namespace NetCoreServiceShell
 {
