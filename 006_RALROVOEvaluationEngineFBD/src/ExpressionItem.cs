@@ -5,7 +5,6 @@ using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Security;
 
 namespace RALROVO.EvaluationEngine.FBD
 {
@@ -366,7 +365,7 @@ namespace RALROVO.EvaluationEngine.FBD
                     {
                         string name = Auxiliary.StringFromXMLAttribute(terminal_definitions_reader, "Name");
                         
-                        BasicTerminal lastpart = Terminal.SafeTypeCastToBasicTerminal(terminals[name]);
+                        Terminal lastpart = Terminal.SafeTypeCastToBasicTerminal(terminals[name]);
 
                         while (Auxiliary.ReadAndMoveToContent(terminal_definitions_reader))
                         {

@@ -36,6 +36,10 @@ namespace RALROVO.EvaluationEngine.FBD
                 m_text_description = text;
 			}
 
+        public ExpressionItemsList() : this("")
+        {
+        }
+
         public ExpressionItemsList(string name) : this(name, "")
         {
         }

@@ -10,6 +10,7 @@ namespace RALROVO.EvaluationEngine.FBD
         /// Reason for the function call is a new variable compiling
         /// </summary>
 		Compile,
+		Compilation = Compile,
         /// <summary>
         /// Reason for the function call is a program start
         /// </summary>

@@ -6,6 +6,7 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
 		/// In Manual mode the output takes the manual value instead of the evaluated one.
 		/// </summary>
 		Automatic,
-		Manual
+		Manual,
+		NotCalc = Manual
 	}
 }

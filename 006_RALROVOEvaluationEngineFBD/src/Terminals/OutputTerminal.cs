@@ -1,5 +1,4 @@
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Xml;
 using RALROVO.EvaluationEngine.FBD.Variables;
 
 namespace RALROVO.EvaluationEngine.FBD.Terminals

@@ -1,5 +1,4 @@
 using System;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Xml;
 
 namespace RALROVO.EvaluationEngine.FBD.UI
 {

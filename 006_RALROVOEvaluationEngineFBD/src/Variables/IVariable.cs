@@ -57,9 +57,7 @@ public abstract class IVariable
   /// <param name="guid"> unique id for a variable</param>
   public IVariable(FunctionNode parent_node, string name, string unit, Guid guid)
   {
-    // A variable starts with BadConfiguration quality until a setter supplies other attributes, so
-    // readers can tell it was never written.
-    m_value_attributes.RuntimeAttributes.Quality = ValueQuality.BadConfiguration; // default pro promenou, kde se nenastavi neco jineho
+    m_value_attributes.RuntimeAttributes.Quality = ValueQuality.Good; // default pro promenou, kde se nenastavi neco jineho
     m_value_attributes.RuntimeAttributes.Time = DateTime.UtcNow;
 
     m_parent_node = parent_node;
@@ -275,9 +273,9 @@ public abstract class IVariable
   protected void TryToReplaceQuality(bool replace_bad_comm_quality)
   {
     // The staged attributes replace the current ones when the caller forces it, or when the
-    // current quality lacks BadFlag. So a bad quality is kept unless replace_bad_comm_quality is
+    // current quality lacks CommError. So a comm error quality is kept unless replace_bad_comm_quality is
     // true.
-    if (replace_bad_comm_quality || ((m_value_attributes.RuntimeAttributes.Quality & ValueQuality.BadFlag) != ValueQuality.BadFlag))
+    if (replace_bad_comm_quality || ((m_value_attributes.RuntimeAttributes.Quality & ValueQuality.CommError) != ValueQuality.CommError))
     {      
         m_value_attributes = m_temp_value_attributes;      
     }

@@ -9,6 +9,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         /// Not a registered system variable
         /// </summary>
         None,
+        Regular = None,
         /// <summary>
         /// Software system time
         /// </summary>

@@ -13,6 +13,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		ValueLess     =  1,
 		ValueEqual    =  2,
 		ValueGreater  =  4,
+		ValueNotEqual = ValueLess | ValueGreater,
+		ValueSame = ValueEqual, ValueUnequal = ValueNotEqual, ValueDifferent = ValueNotEqual,
 		
 		/// <summary>
 		/// Update flags start at 8 so they can be ORed with a value flag.

@@ -3,6 +3,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 	public enum VariableOrigin
 	{
 		SW,
+		Regular = SW,
 		HW,
 		/// <summary>
 		/// Default values come from the terminal definition, not from a device.

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Xml;
 using RALROVO.EvaluationEngine.FBD.Terminals;
-using RALROVO.RcWare.SCADA.Runtime.Shared.Data;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
 namespace RALROVO.EvaluationEngine.FBD.Variables
 {

@@ -13,7 +13,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 	{
 		None					= 0x00,
 		Read               		= 0x01,
-		Write					= 0x02
+		Write					= 0x02,
+		ReadWrite				= Read | Write
 	};
 	#endregion
 
@@ -47,7 +48,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// set by UpdaterItem.SetPenalties.
 		/// </summary>
 		LastKnown	= 0x10,
-		CommError	= 0x20
+		CommError	= 0x20,
+		GoodManual	= Good | Manual
 	}
 	#endregion
 
@@ -95,7 +97,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// <summary>
 		/// Perform only reverse logical enhancement of the value. For example, struct-to-bitmap collapsion of string-to-bitmap packing
 		/// </summary>
-		Reverse
+		Reverse,
+		// Other names the callers use for None.
+		Default = None, Id = None
 	}
 	#endregion
 
@@ -114,7 +118,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// <summary>
 		/// Values to be sent to device
 		/// </summary>
-		Output
+		Output,
+		// Other names the callers use for Input.
+		CurrentValue = Input, Basic = Input, Value = Input, RegularValue = Input, Act = Input, WrittenValue = Input
 	}
 	#endregion
 

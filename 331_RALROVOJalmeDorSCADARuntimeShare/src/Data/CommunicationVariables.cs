@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Xml;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Mechanisms.Persistance;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 {

@@ -21,6 +21,10 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         /// Holds the temporary byte array value
         /// </summary>
         private ByteArrayValue m_temp_value;
+        /// <summary>
+        /// Value at the start of the cycle; XChangedDuringEvaluationAndNewValue compares against it.
+        /// </summary>
+        private ByteArrayValue m_CycleInitValue;
 
         /// <summary>
 		/// Creates a new object.
@@ -405,6 +409,17 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		/// Get the string value 
 		/// </summary>
 		/// <returns>Returns the value as string</returns>
+		public override bool XChangedDuringEvaluationAndNewValue()
+		{
+			lock (m_value_access_lock)
+			{
+				bool changed = m_value.ArrayIdentification != m_CycleInitValue.ArrayIdentification || m_value.DataArray != m_CycleInitValue.DataArray;
+				if (changed)
+					m_CycleInitValue = m_value;
+				return changed;
+			}
+		}
+
 		public override string GetStringForStorage()
 		{
 			lock (m_value_access_lock)
@@ -429,7 +444,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		/// from VariableManager and FileStorageManager classes.
 		/// </summary>
 		/// <param name="val">val The new value. Must be convertable to variable type.</param>
-		protected override void SetFromStorageString(string val)
+		public override void SetFromStorageString(string val)
 		{
 			lock (m_value_access_lock)
 			{

@@ -213,7 +213,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 
 		#region protected fields
 
-		protected object SyncRoot = new object();
+		protected static object SyncRoot = new object();
 
 		protected RuntimeValueAttributes m_input_value_data;
 		protected RuntimeValueAttributes m_output_value_data;
@@ -510,6 +510,19 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		{
 			ArrayIdentification = id;
 			DataArray = byte_array;
+		}
+
+		public static ByteArrayValue LoadFromXML( XmlNode node )
+		{
+			ByteArrayValue bv = new ByteArrayValue();
+			foreach( XmlNode child in node )
+			{
+				if( child.Name == "ID" )
+					bv.ArrayIdentification = new Guid( child.InnerText );
+				if( child.Name == "Data" )
+					bv.DataArray = Convert.FromBase64String( child.InnerText );
+			}
+			return bv;
 		}
 
 		public void SaveToXML( XmlWriter writer )
