@@ -2,17 +2,21 @@ using System.Runtime.InteropServices;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Stopwatch {
     /// <summary>
-    /// A wrapper over the Windows high-resolution counter; the results of the native calls are not
-    /// checked.
+    /// A wrapper over the high-resolution counter, read through System.Diagnostics.Stopwatch
+    /// timestamps (Kernel32 QueryPerformanceCounter on Windows, the monotonic clock under Mono).
     /// </summary>
     public class Stopwatch {
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceCounter(
-            out long lpPerformanceCount);
+        private static bool QueryPerformanceCounter(
+            out long lpPerformanceCount) {
+            lpPerformanceCount = System.Diagnostics.Stopwatch.GetTimestamp();
+            return true;
+        }
 
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceFrequency(
-            out long lpFrequency);
+        private static bool QueryPerformanceFrequency(
+            out long lpFrequency) {
+            lpFrequency = System.Diagnostics.Stopwatch.Frequency;
+            return true;
+        }
 
         private bool m_stopped;
         private long m_start_time;
