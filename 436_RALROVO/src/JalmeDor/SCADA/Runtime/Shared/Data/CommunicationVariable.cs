@@ -495,6 +495,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		#endregion
 	}
 
+#if false // repeat of 331 Data/ByteArrayValue.cs, which is built (172 and ByteArrayVariable call its Read, ReadNonBlock and LoadFromXML)
 	/// <summary>
 	/// A byte payload tagged with an identifying Guid. Empty has an all-zero Guid and a null array.
 	/// </summary>
@@ -510,19 +511,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		{
 			ArrayIdentification = id;
 			DataArray = byte_array;
-		}
-
-		public static ByteArrayValue LoadFromXML( XmlNode node )
-		{
-			ByteArrayValue bv = new ByteArrayValue();
-			foreach( XmlNode child in node )
-			{
-				if( child.Name == "ID" )
-					bv.ArrayIdentification = new Guid( child.InnerText );
-				if( child.Name == "Data" )
-					bv.DataArray = Convert.FromBase64String( child.InnerText );
-			}
-			return bv;
 		}
 
 		public void SaveToXML( XmlWriter writer )
@@ -548,6 +536,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 			else writer.Write( (int) 0 );
 		}
 	}
+#endif
 
 	/// <summary>
 	/// Byte-array variable. Only GetValue, GetByteArrayValue and SetByteArrayValue work; every
