@@ -139,7 +139,7 @@ namespace RALROVO.AlvoTix.DataAccess.Client
 			}
 			set
 			{
-				RTCRequest rtc_req = new RTCRequest(RTCCommand.SetTime, DateTime.UtcNow, m_socket_client.ConnectedVersion);
+				RTCRequest rtc_req = new RTCRequest(RTCCommand.SetTime, value, m_socket_client.ConnectedVersion);
 				m_socket_client.SendObject(rtc_req, true);
 			}
 		}
