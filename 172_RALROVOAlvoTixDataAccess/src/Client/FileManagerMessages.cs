@@ -7,14 +7,17 @@ using RALROVO.EvaluationEngine.FBD.Platforms;
 
 namespace RALROVO.AlvoTix.DataAccess.Client
 {
+    /// <summary>The IDE's file manager names some commands differently; the aliases keep each name.</summary>
     public enum FileManagerCommandType
     {
         None,
         GetLogicalDrives,
         GetDeviceEnvironment,
         GetLocalPathContents,
+        ScanFiles = GetLocalPathContents,
         GetLastFileOperationResult,
         DeleteFile,
+        DeleteFileAtServer = DeleteFile,
         PrepareFileToSend,
         DoDirectoryOperation,
     }
@@ -22,6 +25,7 @@ namespace RALROVO.AlvoTix.DataAccess.Client
     public enum FileManagerErrorCode
     {
         OK,
+        NoError = OK,
         IOError,
     }
 

@@ -32,13 +32,10 @@ namespace RALROVO.AlvoTix.DataAccess.Server
 		public RemoteAccess.IMessageObject LastReceivedMessage { set { } }
 
 		/// <summary>
-		/// Reads a string, then a bool and a second string if the bool is true. Send writes only
-		/// the bool and the optional string, so the two layouts differ and a stream from Send
-		/// cannot be read back by this method.
+		/// Reads a bool and the string if the bool is true, as Send writes them.
 		/// </summary>
 		public void Read(BinaryReader reader)
 		{
-			m_value = reader.ReadString();
 			if (reader.ReadBoolean())
 				m_value = reader.ReadString();
 			else m_value = null;
@@ -46,9 +43,6 @@ namespace RALROVO.AlvoTix.DataAccess.Server
 
         public async System.Threading.Tasks.Task ReadNonBlock(Core.Networking.Tcp.Server.IDataCommunicator dataCommunicator, AlvoTixProxy.Engine.MemoryStreamWithDifferentReadAndWritePosition stream)
         {
-            m_value = await JalmeDor.SCADA.Runtime.Shared.Helpers.ReadStringFromStream(dataCommunicator, stream);
-            // The flag byte must be buffered before ReadBool, because the helper only guarantees
-            // the bytes of the string itself.
             await JalmeDor.SCADA.Runtime.Shared.Helpers.EnsureByteCount(dataCommunicator, stream, 1);
             if (Core.Platforms.GenericBitConverter.ReadBool(Core.Platforms.Endianness.LittleEndian, stream))
                 m_value = await JalmeDor.SCADA.Runtime.Shared.Helpers.ReadStringFromStream(dataCommunicator, stream);

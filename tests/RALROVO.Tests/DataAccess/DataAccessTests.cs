@@ -149,6 +149,27 @@ namespace RALROVO.Tests.DataAccess
         }
 
         [Fact]
+        public void DataRequestOverThePlatformLimitIsSplitAndTheRepliesJoined()
+        {
+            using (TestRuntime runtime = new TestRuntime())
+            {
+                Guid other = Guid.NewGuid();
+                runtime.Values[VarGuid] = Image(1.0);
+                runtime.Values[other] = new VariableImage(other, "text", VariableType.VT_String, ValueAttributes.NowAndGood);
+                SocketClient client = new SocketClient("127.0.0.1", runtime.Port);
+                client.ConnectedPlatform = new GeneralLimitationPlatform(false, 1, 1);
+                client.Connect(true);
+                DeviceAccess access = new DeviceAccess(client);
+                Assert.True(access.AlvoTixDeviceConfiguration.Login(LoginAlgorithm.Normal, "admin", "rw").Success);
+                VariableImageList list = access.AlvoTixDataStorage.GetVariablesByGUIDs(new[] { VarGuid, other });
+                Assert.Equal(2, list.Count);
+                Assert.Equal(1.0, (double)list[0].Value);
+                Assert.Equal("text", list[1].Value);
+                client.Close();
+            }
+        }
+
+        [Fact]
         public void UnauthenticatedRequestAndVanishedServerRaiseSocketClientException()
         {
             TestRuntime runtime = new TestRuntime();
