@@ -6,6 +6,7 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
 		/// Disabled is the first value, so it is the default.
 		/// </summary>
 		Disabled,
-		Enabled
+		Enabled,
+		Used = Enabled
 	}
 }

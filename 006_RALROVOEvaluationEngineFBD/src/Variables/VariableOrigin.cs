@@ -13,6 +13,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		OutputManualValue,
 		OutputAutomaticValue,
 		OutputMode,
-		HWBlockControl
+		HWBlockControl,
+		// Names 172 uses for the origins of output-terminal variables.
+		InputVariable = OutputManualValue, OutputVariable = OutputAutomaticValue, LocalVariable = OutputMode
 	} // enum VariableOrigin
 }
