@@ -4,8 +4,10 @@ using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading;
+using System.Xml;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Variables;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins;
@@ -83,6 +85,32 @@ namespace RALROVO.Tests.Engine
             Thread.Sleep(200);
             evaluation.EvaluateAllExpressions();
             Assert.InRange(evaluation.TotalSimulationTime, 0.15, 10);
+        }
+
+        [Fact]
+        public void SavedEngineLoadsBackItsVariablesAndTimeZone()
+        {
+            var saved = new Evaluation();
+            var level = new DoubleVariable("level", "m", Guid.NewGuid(), 2.5);
+            saved.Variables.InsertVariable(level.GUID, new VariableItem(level));
+            saved.TimeTransformations = TimeTransformations.CreateDefaultTransformation(2030, 2030);
+            saved.TimeTransformations.Name = "Plant zone";
+            saved.TimeTransformations.UTCOffset = TimeSpan.FromHours(3);
+            var text = new StringWriter();
+            using (var writer = new XmlTextWriter(text))
+                saved.SaveToXML(writer, null);
+
+            var loaded = new Evaluation();
+            var reader = new XmlTextReader(new StringReader(text.ToString()));
+            reader.MoveToContent();
+            loaded.LoadFromXML(new NodeCreationParameters { Engine = loaded }, reader);
+
+            Assert.Equal(2.5, loaded.Variables.GetVariableItem(level.GUID).EngineVariable.GetDoubleValue());
+            Assert.Equal("Plant zone", loaded.TimeTransformations.Name);
+            Assert.Equal(TimeSpan.FromHours(3), loaded.TimeTransformations.UTCOffset);
+            // Saving prolonged the table from this year on, so today converts.
+            loaded.TimeTransformations.GetLocalTime(DateTime.UtcNow, out bool converted);
+            Assert.True(converted);
         }
 
         [Fact]
