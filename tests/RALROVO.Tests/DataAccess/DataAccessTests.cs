@@ -80,14 +80,20 @@ namespace RALROVO.Tests.DataAccess
         public FileManagerCommandResult ExecuteFileManagerCommand(FileManagerCommand c, CancelFileTransferDelegate d) { throw new NotImplementedException(); }
         public void SetHwPriorityUpdate(Guid[] g, TimeSpan p) { }
         public VariableDescriptionList ListAvailableVariables(VariableSelection s) { throw new NotImplementedException(); }
-        public VariableDescriptionList GetDescriptionsByName(string[] n) { throw new NotImplementedException(); }
+        public VariableDescriptionList GetDescriptionsByName(string[] names)
+        {
+            VariableDescriptionList list = new VariableDescriptionList(Version);
+            if (Array.IndexOf(names, "Tank.Level") >= 0)
+                list.AddDescription(new VariableDescription(Version, DataAccessTests.VarGuid, "Level", "Tank", "m", VariableType.VT_Double));
+            return list;
+        }
         public VariableImageList GetVariablesByGUIDs(Guid[] g, int o, int l) { throw new NotImplementedException(); }
         public void SetEverythingToAutomat() { }
     }
 
     public class DataAccessTests
     {
-        static readonly Guid VarGuid = new Guid("DEA651C3-8748-4D0D-B0A4-FA64AF79BED4");
+        internal static readonly Guid VarGuid = new Guid("DEA651C3-8748-4D0D-B0A4-FA64AF79BED4");
 
         static VariableImage Image(double value)
         {
@@ -166,6 +172,16 @@ namespace RALROVO.Tests.DataAccess
                 Assert.Equal(1.0, (double)list[0].Value);
                 Assert.Equal("text", list[1].Value);
                 client.Close();
+            }
+        }
+
+        [Fact]
+        public void VariableNamesResolveToGuidsThroughTheRuntime()
+        {
+            using (TestRuntime runtime = new TestRuntime())
+            {
+                Guid[] guids = RuntimeConnection.GetGuidsFromNames(LoginAlgorithm.Normal, "127.0.0.1", runtime.Port, "admin", "rw", new[] { "Tank.Level", "Tank.Missing" });
+                Assert.Equal(new[] { VarGuid, Guid.Empty }, guids);
             }
         }
 
