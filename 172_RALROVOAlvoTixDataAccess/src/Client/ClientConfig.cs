@@ -14,7 +14,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
     ///   &lt;credentials&gt;&lt;user&gt;admin&lt;/user&gt;&lt;password&gt;rw&lt;/password&gt;&lt;/credentials&gt;
     ///   &lt;performance&gt;&lt;refreshRate&gt;1000&lt;/refreshRate&gt;&lt;maxItemsInOneTelegram&gt;100&lt;/maxItemsInOneTelegram&gt;&lt;/performance&gt;
     ///   &lt;timeouts&gt;&lt;read&gt;30000&lt;/read&gt;&lt;write&gt;30000&lt;/write&gt;&lt;/timeouts&gt;
-    ///   &lt;platform&gt;&lt;tcpNative&gt;&lt;simplifiedLogin&gt;false&lt;/simplifiedLogin&gt;&lt;/tcpNative&gt;&lt;/platform&gt;
+    ///   &lt;platform&gt;&lt;tcpNative&gt;&lt;simplifiedLogin&gt;false&lt;/simplifiedLogin&gt;
+    ///     &lt;maxDataRequestLen&gt;1000&lt;/maxDataRequestLen&gt;&lt;maxSetValueRequestLen&gt;1000&lt;/maxSetValueRequestLen&gt;&lt;/tcpNative&gt;&lt;/platform&gt;
     /// &lt;/connection&gt;
     /// </code>
     /// (times in milliseconds). Elements in other namespaces are client-specific nodes: under the root
@@ -86,9 +87,12 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             public TimeSpan Write = TimeSpan.FromSeconds(30);
         }
 
+        /// <summary>Limits of the runtime platform; the defaults are the full runtime's.</summary>
         public class TCPNativeConfigData
         {
             public bool SimplifiedLogin;
+            public int MaxDataRequestLen = 1000;
+            public int MaxSetValueRequestLen = 1000;
         }
 
         public class PlatformConfig
@@ -150,7 +154,12 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                     case "platform":
                         foreach (XmlNode p in child.ChildNodes)
                             if (p.LocalName == "tcpNative")
-                                Platform.TCPNativeConfig.SimplifiedLogin = XmlConvert.ToBoolean(Value(p, "simplifiedLogin", "false"));
+                            {
+                                TCPNativeConfigData tcp = Platform.TCPNativeConfig;
+                                tcp.SimplifiedLogin = XmlConvert.ToBoolean(Value(p, "simplifiedLogin", "false"));
+                                tcp.MaxDataRequestLen = XmlConvert.ToInt32(Value(p, "maxDataRequestLen", XmlConvert.ToString(tcp.MaxDataRequestLen)));
+                                tcp.MaxSetValueRequestLen = XmlConvert.ToInt32(Value(p, "maxSetValueRequestLen", XmlConvert.ToString(tcp.MaxSetValueRequestLen)));
+                            }
                         break;
                 }
             }

@@ -178,7 +178,7 @@ namespace RALROVO.AlvoTix.DataAccess.Client
         }
 
         public GeneralLimitationPlatform(ConnectionConfig connection)
-            : this(connection.Platform.TCPNativeConfig.SimplifiedLogin, connection.Performance.MaxItemsInOneTelegram, connection.Performance.MaxItemsInOneTelegram)
+            : this(connection.Platform.TCPNativeConfig.SimplifiedLogin, connection.Platform.TCPNativeConfig.MaxDataRequestLen, connection.Platform.TCPNativeConfig.MaxSetValueRequestLen)
         {
         }
 
