@@ -14,6 +14,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.GenericChannel
     /// </summary>
     public class GenericChannel : IDataUpdateChannel
     {
+        public string DefaultName => "genericChannel";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         /// <summary>
         /// Выставляеться к true когда драйвер хочет монитора порт,
         /// ставиться к false, когда хочет не мониторить порт

@@ -16,6 +16,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.OPCUpdateChannel
 	/// </summary>
 	public class OPCUpdateChannel : IDataUpdateChannel
 	{
+		public string DefaultName => "oPCUpdateChannel";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		private HostType m_host_type;
 		private OpcServer m_server;
 

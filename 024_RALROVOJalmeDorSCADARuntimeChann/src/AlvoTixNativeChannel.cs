@@ -62,6 +62,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.AlvoTixChannel
 
 	public class AlvoTixNativeChannel : IDataUpdateChannel
 	{
+		public string DefaultName => "alvoTixNativeChannel";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		HostType m_host_type;
 
 		LoginResult m_login_result;

@@ -11,6 +11,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.UDPChannel
 {
     public class UdpChannel : IClientDataUpdateChannel
     {
+        public string DefaultName => "udpChannel";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         public static readonly Guid ChannelGUID = new Guid("E6A0EFBB-22D8-479e-8779-D7631F86B878");
         private static int m_InstanceCounter = 0;
         /// <summary>

@@ -28,6 +28,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Advantech4000
     /// </summary>
     public class AdvantechHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "advantechHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private string m_station_number;                // dwa znaki dziesiętne, adres modułu AD
         private char m_delimiter_out;                   // znak jaki jest wysyłany na początku transmisji - do komputera
         private string m_command_out;                   // komenda, która jest wysłana do sterownika
@@ -437,6 +441,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Advantech4000
 
     public class AdvantechUpdateDriver : IClientUpdatesDriver
     {
+        public void CancelAllAsyncOperations() { }
+        public bool SupportsAsync => false;
+        public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+        public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+        public string DefaultName => "advantechUpdateDriver";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => DriverGUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         public static readonly Guid DriverGUID = new Guid( "0B9A2341-1C44-4b43-A69D-8D1CA6731231" );
 
         private IClientDataUpdateChannel m_client_channel;

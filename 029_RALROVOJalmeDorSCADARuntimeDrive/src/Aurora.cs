@@ -11,6 +11,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora
 
 	public class AuroraHWAddress : ICommunicationParameters
 		{
+		public string DefaultName => "auroraHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		#region DECLARATIONS
 
 		private int m_Address = 0;
@@ -188,6 +192,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora
 
 	public class AuroraDriverParameters : IDriverParameters
 		{
+		public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new AuroraDriver(), this, reader);
+		public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new AuroraDriver(), this, writer);
+		public string DefaultName => "auroraDriverParameters";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		#region DECLARATIONS
 
 		private int m_ReadTimeout = 1500;

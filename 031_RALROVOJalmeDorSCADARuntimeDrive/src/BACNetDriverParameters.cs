@@ -14,6 +14,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
   /// </summary>
   public class BACNetDriverParameters : IDriverParameters
   {
+      public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new BACNetDriverImplementation(), this, reader);
+      public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new BACNetDriverImplementation(), this, writer);
+      public string DefaultName => "bACNetDriverParameters";
+      public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+      public System.Guid TypeId => GetType().GUID;
+      public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
       /// <summary>
       /// By default, change-of-value subscriptions are renewed every ten minutes.
       /// </summary>

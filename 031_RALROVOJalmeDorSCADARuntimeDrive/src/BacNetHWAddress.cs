@@ -14,6 +14,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
     /// </summary>
     public class BACNetHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "bACNetHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         #region Внутренние переменные
         private BacnetFullAddress m_bacnetAddress;
         private string m_deviceName;

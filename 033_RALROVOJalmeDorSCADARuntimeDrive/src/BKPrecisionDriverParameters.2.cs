@@ -7,6 +7,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BKPrecision
     /// </summary>
     public class BKPrecisionDriverParameters : IDriverParameters
     {
+        public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new BKPrecisionDriver(), this, reader);
+        public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new BKPrecisionDriver(), this, writer);
+        public string DefaultName => "bKPrecisionDriverParameters";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         /// <summary>
         /// Čas pro timeout odpovědi
         /// </summary>

@@ -14,6 +14,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus {
     /// Logamatic.
     /// </summary>
     public class BuderusDriverParameters : IDriverParameters {
+        public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new BuderusDriver(), this, reader);
+        public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new BuderusDriver(), this, writer);
+        public string DefaultName => "buderusDriverParameters";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         private BuderusDeviceType m_deviceType;
 
         public BuderusDeviceType DeviceType {

@@ -23,6 +23,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus
 	/// </summary>
 	public class BuderusHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "buderusHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		#region Class implementation
 		
 		public BuderusHWAddress() 

@@ -13,6 +13,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 	[System.Diagnostics.DebuggerDisplay("Addr:{Address}, Id:{CommObjectId}, Len:{Length}, Type:{CommObjectDataType}")]
 	public class FenteVoPXHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "fenteVoPXHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		public FenteVoPXHWAddress()
 		{
 		}

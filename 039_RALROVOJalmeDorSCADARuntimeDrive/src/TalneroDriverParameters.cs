@@ -10,6 +10,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Talnero
     /// </summary>
     public class TalneroDriverParameters : IDriverParameters
     {
+        public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new TalneroDriver(), this, reader);
+        public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new TalneroDriver(), this, writer);
+        public string DefaultName => "talneroDriverParameters";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         private const int DefaultReceiveTimeout = 5000;
         private const int DefaultPauseBetweenRequests = 100;
         private int m_ReceiveTimeout;

@@ -23,6 +23,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Talnero
     /// </summary>
     public class TalneroAddress : ICommunicationParameters
     {
+        public string DefaultName => "talneroAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         DeviceType m_DeviceType;
         int m_NodeId;
         int m_DeviceId;

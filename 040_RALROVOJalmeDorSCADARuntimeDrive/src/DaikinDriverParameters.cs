@@ -11,6 +11,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
     /// </summary>
     public class DaikinDriverParameters : IDriverParameters
     {
+        public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new DaikinDriver(), this, reader);
+        public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new DaikinDriver(), this, writer);
+        public string DefaultName => "daikinDriverParameters";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         private const int DefaultPort = 80;
         private static readonly TimeSpan DefaultReadPeriod = TimeSpan.FromMilliseconds(2000);
 

@@ -17,6 +17,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DALI
     #region DaliUpdateDriver Class
     public class DALIUpdateDriver : IClientUpdatesDriver
     {
+        public void CancelAllAsyncOperations() { }
+        public bool SupportsAsync => false;
+        public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+        public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+        public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new DALIDriverParams();
+        public string DefaultName => "dALIUpdateDriver";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => DriverGUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         public static readonly Guid DriverGUID = new Guid("233a8acc-6a46-4024-9a2f-ccd10d36a993");
 
         private IClientDataUpdateChannel m_ClientChannel = null;
@@ -460,6 +469,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DALI
     /// </summary>
     public class DALIHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "dALIHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         #region Address Members
         private DALIAddressType m_AddressType;
         private byte m_Address;

@@ -32,6 +32,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta
     /// </summary>
     public class DeltaHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "deltaHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         // конкретные настраиваемые параметры
         
         private byte m_Address;

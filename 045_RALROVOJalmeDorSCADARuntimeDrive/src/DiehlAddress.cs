@@ -16,6 +16,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Diehl
     /// </summary>
     public class DiehlAddress : ICommunicationParameters
     {
+        public string DefaultName => "diehlAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		//==========================================================================================
 		//	Diehl Data Members
 		//==========================================================================================

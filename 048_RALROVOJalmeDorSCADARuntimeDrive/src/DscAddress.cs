@@ -31,6 +31,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc
 	/// </summary>
     public class DscAddress: ICommunicationParameters
     {
+        public string DefaultName => "dscAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private AddressType m_AddressType;
 		private int m_Parameter;
 

@@ -15,6 +15,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Eesa
 	/// </summary>
 	public class EesaDriver : IClientUpdatesDriver
 	{
+		public void CancelAllAsyncOperations() { }
+		public bool SupportsAsync => false;
+		public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+		public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+		public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new EesaDriverParameters();
+		public string DefaultName => "eesaDriver";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => DriverGUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		private EesaDriverParameters m_DriverParameters;
 		private IClientDataUpdateChannel m_ClientChannel;
 		private UpdaterItemsList m_RegisteredItems;
@@ -666,6 +675,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Eesa
 	/// </summary>
 	public class EesaHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "eesaHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 
 		private int m_Address;
 		private int m_ValueId;
@@ -862,6 +875,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Eesa
 
 	public class EesaDriverParameters : IDriverParameters
 	{
+		public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new EesaDriver(), this, reader);
+		public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new EesaDriver(), this, writer);
+		public string DefaultName => "eesaDriverParameters";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		private ushort m_ResponseTimeout;
 		private ushort m_PauseBetweenRequests;
 

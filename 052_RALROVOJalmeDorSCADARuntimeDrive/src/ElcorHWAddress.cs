@@ -11,6 +11,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
     /// </summary>
     public class ElcorHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "elcorHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         byte m_Address; /// network address of Elcor unit
         byte m_Group; /// group number
         byte m_Offset; /// offset inside the group

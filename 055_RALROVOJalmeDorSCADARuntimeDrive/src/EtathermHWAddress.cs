@@ -22,6 +22,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Etatherm
 	/// </summary>
 	public class EtathermHWAddress : ICommunicationParameters
     {
+		public string DefaultName => "etathermHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 	    int m_RtuAddress;
         EtathermVariableKind m_VariableKind;
         int m_ValveAddress;

@@ -12,6 +12,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
     /// </summary>
     public class FroniusHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "froniusHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private byte m_Address;
         public byte Address
         {

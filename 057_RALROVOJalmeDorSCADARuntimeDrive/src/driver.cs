@@ -13,6 +13,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
 
 	public class FroniusDriver : IClientUpdatesDriver
 	{
+		public void CancelAllAsyncOperations() { }
+		public bool SupportsAsync => false;
+		public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+		public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+		public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new FroniusDriverParameters();
+		public string DefaultName => "froniusDriver";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => DriverGUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		public static readonly System.Guid DriverGUID = new System.Guid("1a3735bd-9ddf-4bdd-a338-b77d7449908d");
 
 		private FroniusDriverParameters m_DriverParameters;
@@ -454,6 +463,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
 
 	public class FroniusDriverParameters : IDriverParameters
 	{
+		public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new FroniusDriver(), this, reader);
+		public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new FroniusDriver(), this, writer);
+		public string DefaultName => "froniusDriverParameters";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		UInt16 m_ResponseTimeout;
 		UInt16 m_PauseBetweenRequests;
 

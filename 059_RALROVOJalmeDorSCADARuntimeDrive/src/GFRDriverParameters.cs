@@ -4,6 +4,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.GFR
 {
 	public class GFRDriverParameters : IDriverParameters
 	{
+		public string DefaultName => "gFRDriverParameters";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		/// <summary>
 		/// Waiting time from sending a command to the start of the response.
 		/// </summary>

@@ -13,6 +13,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.GFR
 	/// </summary>
 	public class GFRHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "gFRHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private int m_station_address=0;		
 		
 		private bool	m_NtType = false;

@@ -61,6 +61,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Hauser
     /// </summary>
     public class HauserHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "hauserHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         #region Variables
 
         private int m_Address;

@@ -12,6 +12,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.HMP64M
 	/// </summary>
 	public class HMP64MHWAddress : ICommunicationParameters, IXmlPersistable
 	{
+		public string DefaultName => "hMP64MHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		#region Public parameters
 		public CommunicationType CommunicationType = CommunicationType.REQ_RSP;
 		public VariableType VariableType = VariableType.UserDefined;

@@ -17,6 +17,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IChecker
     /// </summary>
     public class ICheckerAddress : ICommunicationParameters
     {
+        public string DefaultName => "iCheckerAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         #region Member variables
 
         private byte m_Address;                 // The address to read the value from

@@ -7,6 +7,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
 {
 	public class CosemHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "cosemHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private int			m_DestinationAddress;
 		private string		m_OBISIdentifier = "";
 		private ClassId	m_Class;

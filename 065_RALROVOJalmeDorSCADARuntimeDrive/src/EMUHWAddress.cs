@@ -8,6 +8,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
 {
     public class EMUHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "eMUHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private string m_station_number;
         /// <summary>
         /// Values longer than 32 characters, and null, are replaced by the default "FECE001" rather

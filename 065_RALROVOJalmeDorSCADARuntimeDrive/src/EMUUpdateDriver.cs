@@ -11,6 +11,15 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056 {
    //*******************************************************************
    public class EMUUpdateDriver: IClientUpdatesDriver, IDataUpdatingDriver {
+       public void CancelAllAsyncOperations() { }
+       public bool SupportsAsync => false;
+       public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+       public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+       public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new EMUDriverParams();
+       public string DefaultName => "eMUUpdateDriver";
+       public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+       public System.Guid TypeId => DriverGUID;
+       public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
       private IClientDataUpdateChannel        m_client_channel = null;
       public  static readonly Guid DriverGUID = new Guid("B95A4550-A488-4ed1-8E95-DE77B9C09144");
       private static readonly char[] m_value_delimiters = new char[] { ')', '*','#' };

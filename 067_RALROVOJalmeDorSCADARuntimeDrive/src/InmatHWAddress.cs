@@ -10,6 +10,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Inmat
 {
 	public class InmatHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "inmatHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private int m_SourceAddress;
 		private int m_DestinationAddress;
 		private int m_ValueOffset;

@@ -10,6 +10,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
 
 	public class JCHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "jCHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private ProtocolKind m_protocol;
 		private int m_station_address;
 		private int m_base_address;

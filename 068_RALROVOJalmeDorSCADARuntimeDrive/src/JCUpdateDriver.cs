@@ -22,6 +22,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
   /// </summary>
   public class JCUpdateDriver : IClientUpdatesDriver
   {
+      public void CancelAllAsyncOperations() { }
+      public bool SupportsAsync => false;
+      public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+      public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+      public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new JCDriverParameters();
+      public string DefaultName => "jCUpdateDriver";
+      public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+      public System.Guid TypeId => DriverGUID;
+      public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 
     /// <summary>
     /// Station addresses are bytes, so 256 covers every station and indexes m_N2OpenInitialized

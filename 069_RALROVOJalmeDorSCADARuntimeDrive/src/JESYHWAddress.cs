@@ -11,6 +11,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JESY
 	/// </summary>
 	public class JESYHWAddress : RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ICommunicationParameters
 	{
+		public string DefaultName => "jESYHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private int m_station_address;
 		private char m_parameter;
 		private int m_index;

@@ -7,6 +7,10 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO {
     #region KACOHWAddress
     public class KACOHWAddress : ICommunicationParameters {
+        public string DefaultName => "kACOHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         #region Private vars
         private KACODeviceType m_DeviceType;
         private byte m_DeviceAddress;
@@ -192,6 +196,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO {
     /// range is enforced on set.
     /// </summary>
     public class KACODriverParams : IDriverParameters {
+        public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new KACOUpdateDriver(), this, reader);
+        public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new KACOUpdateDriver(), this, writer);
+        public string DefaultName => "kACODriverParams";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		#region Private vars
 		private int m_ResponseTimeout = 1500;
         private int m_DelayBetweenTelegrams = 500;

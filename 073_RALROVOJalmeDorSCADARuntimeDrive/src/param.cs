@@ -15,6 +15,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Kostal
       /// </summary>
       public class KostalDriverParameters : IDriverParameters
       {
+          public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new KostalDriver(), this, reader);
+          public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new KostalDriver(), this, writer);
+          public string DefaultName => "kostalDriverParameters";
+          public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+          public System.Guid TypeId => GetType().GUID;
+          public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
             /// <summary>
             /// Communication timeout.
             /// </summary>
@@ -55,6 +61,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Kostal
 
       public class KostalHWAddress : ICommunicationParameters
       {
+          public string DefaultName => "kostalHWAddress";
+          public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+          public System.Guid TypeId => GetType().GUID;
+          public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
             private byte m_Address;
             private TelegramType m_TelegramType;			
             private int m_Offset;

@@ -13,6 +13,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.LG_PI485
     /// </summary>
     public class LG_PI485Address: ICommunicationParameters
     {
+        public string DefaultName => "lG_PI485Address";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         // kom. adresa hladaneho prvku
         private byte m_Address;
         // typ prvku

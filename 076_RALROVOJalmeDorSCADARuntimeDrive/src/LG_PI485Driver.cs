@@ -17,6 +17,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.LG_PI485
     /// </summary>
     public class LG_PI485Driver : IClientUpdatesDriver, IDataUpdatingDriver
     {
+        public void CancelAllAsyncOperations() { }
+        public bool SupportsAsync => false;
+        public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+        public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+        public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new LG_PI485DriverParameters();
+        public string DefaultName => "lG_PI485Driver";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => DriverGUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         // driver parametry
         private LG_PI485DriverParameters m_DriverParameters;
         // read buffer

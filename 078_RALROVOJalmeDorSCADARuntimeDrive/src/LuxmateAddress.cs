@@ -325,6 +325,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
     /// </remarks>
     public class LuxmateHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "luxmateHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         /// <summary>
         /// Always set by SetDefaultValues, so it is non-null after construction or loading unless a
         /// caller assigns null.

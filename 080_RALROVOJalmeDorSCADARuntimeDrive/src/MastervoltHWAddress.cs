@@ -12,6 +12,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Mastervolt
     /// </summary>
     public class MastervoltHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "mastervoltHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         /// <summary>
         /// Bus device number; only its low 12 bits reach the request frame, split across the first
         /// two bytes with SubId in the lowest nibble.

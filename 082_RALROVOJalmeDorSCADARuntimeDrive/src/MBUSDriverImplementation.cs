@@ -15,6 +15,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
 {
     public partial class MBusDriverImplementation : DataUpdating.IClientUpdatesDriver, DataUpdating.IDataUpdatingDriver
     {
+        public void CancelAllAsyncOperations() { }
+        public bool SupportsAsync => false;
+        public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+        public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+        public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new MBusDriverParameters();
+        public string DefaultName => "mBusDriverImplementation";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => DriverGUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         // GUID M-Bus driver-a ...
         public static readonly Guid DriverGUID = new Guid( "E442736F-2689-41b4-B9C5-EA4C6B5C8B27" );
 

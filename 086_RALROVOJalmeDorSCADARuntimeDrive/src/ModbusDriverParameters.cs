@@ -8,6 +8,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
 	/// </summary>
 	public class ModbusDriverParameters: IDriverParameters
 	{ 
+		public string DefaultName => "modbusDriverParameters";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		/// <summary>
 		/// Longest a single telegram exchange may take, 70 ms unless it is configured.
 		/// </summary>

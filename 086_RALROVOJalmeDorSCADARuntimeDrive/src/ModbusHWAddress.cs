@@ -11,6 +11,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
 	/// </summary>
 	public class ModbusHWAddress: ICommunicationParameters
 	{
+		public string DefaultName => "modbusHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		/// <summary>
 		/// Registers per value, indexed by the AnalogType ordinal; any new AnalogType member needs
 		/// an entry here or RealReadQuantity and RealWriteQuantity index past the end.

@@ -29,6 +29,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MTSensor
     /// </summary>
     public class MTSensorAddress : ICommunicationParameters
     {
+        public string DefaultName => "mTSensorAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         int dataOrder;
         int address;
 

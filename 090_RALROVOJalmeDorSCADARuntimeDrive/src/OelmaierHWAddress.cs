@@ -29,6 +29,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Oelmaier
 
     public class OelmaierHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "oelmaierHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private byte m_StationAddress;
         private MeasurementType m_Parameter;
         /// <summary>

@@ -14,6 +14,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
     [XmlTypeAttribute(Namespace = "http://dev.scada-driver.example/drivers/opc", TypeName="opcItemAddr")]
     public class OPCItemAddress : ICommunicationParameters
     {
+        public string DefaultName => "oPCItemAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         public OPCItemAddress() {
             this.m_item_name = "";
         }

@@ -10,6 +10,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
     /// </summary>
     public class OpcDriverParameters:IDriverParameters
     {
+        public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new OPCDAUpdateDriver(), this, reader);
+        public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new OPCDAUpdateDriver(), this, writer);
+        public string DefaultName => "opcDriverParameters";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 
         private bool m_UseServerTimestamp;
         public bool UseServerTimestamp { get { return m_UseServerTimestamp; } set { m_UseServerTimestamp = value; } }

@@ -13,6 +13,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.PecontSSK
     /// </summary>
     public class PecontSSKHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "pecontSSKHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private int m_Address;
         private SSK_Function m_Function;
         private int m_Offset;

@@ -15,6 +15,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RcFiles
     /// </summary>
     public class RcFilesHwAddress : ICommunicationParameters
     {
+        public string DefaultName => "rcFilesHwAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private string[,] m_HttpHeaders;
         public string[,] HttpHeaders
         {

@@ -14,6 +14,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RcWeather
     /// </summary>
     public class RcWeatherHwAddress : ICommunicationParameters
     {
+        public string DefaultName => "rcWeatherHwAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         public RcWeatherHwAddress()
         {
             m_Variable = "TMAX";

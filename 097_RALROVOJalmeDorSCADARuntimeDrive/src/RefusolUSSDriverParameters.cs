@@ -5,6 +5,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RefusolUSS
 {
 	public class RefusolUSSDriverParameters : IDriverParameters
 	{
+		public string DefaultName => "refusolUSSDriverParameters";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		public static readonly TimeSpan DefaultResponseTimeoutDuration = TimeSpan.FromMilliseconds(100.0);
 		public static readonly TimeSpan DefaultResponseRequestDelay = TimeSpan.FromMilliseconds(5.0);
 		public static readonly TimeSpan DefaultDelayBeforeWrite = TimeSpan.FromMilliseconds(500.0);

@@ -9,6 +9,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RefusolUSS
 {
 	public class RefusolUSSHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "refusolUSSHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private byte m_Address;
 		private Int32 m_Index;
 		private Int32 m_SubIndex;

@@ -29,6 +29,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SmartServer
 	/// </summary>
 	public class SmartServerHWAddress : ICommunicationParameters
 	{
+		public string DefaultName => "smartServerHWAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private int m_x;
 		private int m_y;
 		private int m_z;

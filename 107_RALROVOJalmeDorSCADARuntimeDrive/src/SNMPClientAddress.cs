@@ -12,6 +12,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient
     /// </summary>
     public class SNMPClientAddress : ICommunicationParameters
     {
+        public string DefaultName => "sNMPClientAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         #region Fields
         /// <summary>
         /// The variable to store the object identifier used to access data in SNMP Client address.

@@ -12,6 +12,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SolarMax
 	/// </summary>
 	public class SolarMaxAddress : ICommunicationParameters
 	{
+		public string DefaultName => "solarMaxAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		byte m_Address;
 		string m_Key;
 		SolarMaxInverterType m_InverterType;

@@ -8,6 +8,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SolarMax
 	/// </summary>
 	public class SolarMaxDriverParams : IDriverParameters
 	{
+		public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new SolarMaxDriver(), this, reader);
+		public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new SolarMaxDriver(), this, writer);
+		public string DefaultName => "solarMaxDriverParams";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         int m_ResponseTimeout;
 		bool m_WritePQLimitWithBroadcast;
 		bool m_PassiveMode;

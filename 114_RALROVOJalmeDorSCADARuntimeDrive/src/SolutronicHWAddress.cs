@@ -11,6 +11,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Solutronic
     /// </summary>
     public class SolutronicHWAddress : ICommunicationParameters
 	{
+        public string DefaultName => "solutronicHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         /// <summary>
         /// A new address points at device zero, parameter zero until set or loaded.
         /// </summary>

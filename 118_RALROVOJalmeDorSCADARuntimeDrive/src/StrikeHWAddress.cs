@@ -26,6 +26,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Strike
    /// </summary>
    public class StrikeHWAddress : ICommunicationParameters
    {
+       public string DefaultName => "strikeHWAddress";
+       public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+       public System.Guid TypeId => GetType().GUID;
+       public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
       DeviceType  m_DeviceType;
 
       public DeviceType DeviceType

@@ -46,6 +46,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SunnyWebBox
     /// </summary>
     public class SunnyAddress : ICommunicationParameters
     {
+        public string DefaultName => "sunnyAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private DeviceType m_DeviceType = DeviceType.WebBox;//Тип устройства, к которому производится запрос
         private string m_DeviceKey;
         private string m_Meta;

@@ -10,6 +10,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Teco
     /// </summary>
     public class TecoAddress : ICommunicationParameters
     {
+        public string DefaultName => "tecoAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         /// <summary>
         /// Уникальный идентификатор драйвера, который поддерживает данные параметры связи
         /// </summary>

@@ -15,6 +15,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolClient
     /// </summary>
     public class TelecontrolClientHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "telecontrolClientHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         #region fields
         /// <summary>
         /// Stored as int regardless of the 16 or 24 bit profile; no range check is made here.

@@ -12,6 +12,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
     /// </summary>
     public class TelecontrolServerHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "telecontrolServerHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         int m_InformationObjectAddress=0;
         ASDU_Types m_TelegramType;
         int m_Group=0;

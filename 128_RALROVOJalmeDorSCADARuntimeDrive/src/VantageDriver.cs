@@ -11,6 +11,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.VantageMeteo
 	#region Driver parameters
 	public class VantageDriverParams : IDriverParameters
 	{
+		public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new VantageDriver(), this, reader);
+		public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new VantageDriver(), this, writer);
+		public string DefaultName => "vantageDriverParams";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		private int m_ResponseTimeout = 400;
 
 		public int ResponseTimeout
@@ -27,6 +33,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.VantageMeteo
 	#endregion
 	public class VantageDriver: IClientUpdatesDriver
 	{
+		public void CancelAllAsyncOperations() { }
+		public bool SupportsAsync => false;
+		public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+		public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+		public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new VantageDriverParams();
+		public string DefaultName => "vantageDriver";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => DriverGUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		public static readonly Guid DriverGUID = new Guid( "efb4aa35-a39a-4e67-9fa5-97f320c1d583");
 
 		IClientDataUpdateChannel m_ClientChannel;
@@ -494,6 +509,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.VantageMeteo
 
 	public class VantageAddress : ICommunicationParameters
 	{
+		public string DefaultName => "vantageAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private CommandId			m_CommandId;
 		private int					m_Offset;
 		private int					m_Length;

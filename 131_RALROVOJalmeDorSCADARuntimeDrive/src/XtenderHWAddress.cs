@@ -23,6 +23,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Xtender
     /// </summary>
     public class XtenderHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "xtenderHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private uint m_Address;
         public uint Address
         {

@@ -10,6 +10,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Zepadig
     /// </summary>
     public class ZepadigHWAddress : RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ICommunicationParameters
     {
+        public string DefaultName => "zepadigHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         private byte m_DeviceAddress;
         private byte m_ChannelNo;
         /// <summary>

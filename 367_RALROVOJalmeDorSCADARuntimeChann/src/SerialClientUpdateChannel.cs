@@ -94,6 +94,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
     [SerializationGuid("2974506A-1C82-4423-ACA9-761A6629E2DE")]
     public partial class SerialClientUpdateChannel : RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels.IClientDataUpdateChannel, IRalrovoSerializable    
     {
+        public string DefaultName => "serialClientUpdateChannel";
         /// <summary>
         /// Serial attributes share the namespace used by the other channels. Changing it orphans
         /// the portName and baudRate data that has already been saved.
