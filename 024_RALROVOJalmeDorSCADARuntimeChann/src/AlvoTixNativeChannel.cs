@@ -6,7 +6,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.AlvoTixChannel
 	using System.Threading;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-	using RALROVO.JalmeDor.SCADA.Runtime.Shared.Variables;
 	using RALROVO.AlvoTix.DataAccess;
 	using RALROVO.AlvoTix.DataAccess.Server;
 	using RALROVO.AlvoTix.DataAccess.Client;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Common;
 
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet

@@ -2,10 +2,8 @@ using System;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Common;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Logging;
 using System.Xml;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet

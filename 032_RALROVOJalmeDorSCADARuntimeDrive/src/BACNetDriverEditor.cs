@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Components;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.AlvoTix.Engine.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet;

@@ -2,11 +2,8 @@ using System.Net.Sockets;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Alerter;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Network;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Formulas;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus {
     /// <summary>

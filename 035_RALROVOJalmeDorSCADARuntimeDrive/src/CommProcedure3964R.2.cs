@@ -3,7 +3,6 @@ using System.IO.Ports;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Builders;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 

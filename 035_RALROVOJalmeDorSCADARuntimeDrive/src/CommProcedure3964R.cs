@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Serial;
 using System.Threading;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 

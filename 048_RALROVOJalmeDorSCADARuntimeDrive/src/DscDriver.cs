@@ -6,7 +6,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.EventLogging;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc
 {

@@ -5,20 +5,8 @@ using System.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.ExceptionHandling;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Events;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage.Options;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage.Backup;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Storage.Tables;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Components;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Components.Database;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Helpers;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Tools;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Applications;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Security;
 using Evaluation=RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.Evaluation;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc.Editor

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Events;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using System.Collections.Generic;
 using System.Threading;

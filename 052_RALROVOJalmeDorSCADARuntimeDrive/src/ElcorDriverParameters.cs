@@ -1,7 +1,6 @@
 using System.Xml.XPath;
 using System.Xml.Serialization;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.ComLink;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94

@@ -5,7 +5,6 @@ using System.Threading;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Auxiliary;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius

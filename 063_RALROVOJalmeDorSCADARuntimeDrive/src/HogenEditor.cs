@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Com;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Serialization;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;

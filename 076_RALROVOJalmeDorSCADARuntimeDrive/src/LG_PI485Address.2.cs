@@ -1,8 +1,6 @@
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Configuration;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Globalization;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Utilities;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.LG_PI485
 {

@@ -9,7 +9,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Engine;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 
 using CellValueType = RALROVO.EvaluationEngine.FBD.Data.CellValueType;

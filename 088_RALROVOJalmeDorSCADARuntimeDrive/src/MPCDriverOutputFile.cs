@@ -4,8 +4,6 @@ using System.IO;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Calculations;
-using RALROVO.EvaluationEngine.FBD.Data;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.TorsaRix;

@@ -9,7 +9,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using System.Threading;
 using System.Net;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Validation;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RcWeather
 {

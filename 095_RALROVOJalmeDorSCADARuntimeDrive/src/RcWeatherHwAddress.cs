@@ -1,7 +1,5 @@
 using System;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataExchange;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Validation;
 using System.Xml;
 using System.Runtime.InteropServices;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;

@@ -9,7 +9,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.RcWeather;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather;
-using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather.Gui;
 
 #endregion 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Localization;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SBus
 {

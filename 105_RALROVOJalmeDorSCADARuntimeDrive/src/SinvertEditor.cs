@@ -5,9 +5,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Communication;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.Storage;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.SystemTag;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Sinvert.Editor
 {

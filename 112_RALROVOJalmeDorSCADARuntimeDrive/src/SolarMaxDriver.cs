@@ -6,7 +6,6 @@ using System.Xml;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Communication;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 

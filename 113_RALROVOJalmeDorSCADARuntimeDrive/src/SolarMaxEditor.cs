@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Services;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;

@@ -1,10 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using RALROVO.JalmeDor.SCADA.Runtime.Core;
-using RALROVO.JalmeDor.SCADA.Runtime.TagProcessing;
-using RALROVO.JalmeDor.SCADA.Drawing;
-using RALROVO.JalmeDor.SCADA.Shared;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP.Editor
 {

@@ -7,7 +7,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using System.Xml;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.DllIntegration;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using System.Collections;
 using System.Collections.Generic;

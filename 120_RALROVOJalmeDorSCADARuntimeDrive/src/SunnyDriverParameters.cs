@@ -1,7 +1,6 @@
 using System;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.DllIntegration;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SunnyWebBox

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Functions;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol;
 

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Sockets;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using System.Collections;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Items.Configuration;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;

@@ -7,7 +7,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.TelecontrolTools;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol;
 using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;
 

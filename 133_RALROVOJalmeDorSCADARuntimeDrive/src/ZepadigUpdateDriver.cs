@@ -5,7 +5,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Indication;
 using System.Xml;
 using System.Threading;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using RALROVO.JalmeDor.SCADA.Runtime.Channels.GenericChannel.UI;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.GenericChannel.Editor

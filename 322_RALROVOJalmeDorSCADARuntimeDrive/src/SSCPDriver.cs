@@ -11,11 +11,9 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using System.Threading.Tasks;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Helpers;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using System.Threading;
 
-using RALROVO.Core.Multithreading.AsyncSleep;
 using RALROVO.Drivers.SscpParser;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;

@@ -1,4 +1,3 @@
-using RALROVO.ErrorHandling;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP

@@ -1,7 +1,5 @@
 using System;
 using System.Xml;
-using RALROVO.ErrorHandling;
-using RALROVO.EventCommunication.EventSource;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.Core.Persistence.Serialization;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
-using RALROVO.Core.Multithreading.AsyncSleep;
 using RALROVO.Core.License;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.JalmeDor.RT2Com.Shared;

@@ -9,7 +9,6 @@ using RALROVO.Core.Platforms;
 using System;
 using System.Linq;
 using System.Text;
-using RALROVO.JalmeDor.SCADA.RT2Com.Drivers.Splc;
 
 namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
 {

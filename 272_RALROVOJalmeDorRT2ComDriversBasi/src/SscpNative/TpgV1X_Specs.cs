@@ -1,6 +1,5 @@
 using System;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.JalmeDor.RT2Com.DriverManagement;
 using RALROVO.JalmeDor.RT2Com.Shared;
 
 namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative

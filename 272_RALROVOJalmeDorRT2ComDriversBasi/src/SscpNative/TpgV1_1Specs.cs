@@ -1,7 +1,6 @@
 using System;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.JalmeDor.RT2Com.DriverManagement;
 using RALROVO.JalmeDor.RT2Com.Shared;
 
 namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative

@@ -25,7 +25,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating
 	/// </summary>
 	public enum ItemRelation
 	{
-		SameDevice
+		SameDevice,
+		// Names the callers and drivers use for the same relation (026 asks for SameTopic).
+		AddressCoupled = SameDevice, All = SameDevice, AllDevice = SameDevice, AllItems = SameDevice, AllItemsBetweenID = SameDevice, AllVariables = SameDevice, BelongsToID = SameDevice, CommVariable = SameDevice, Consumers = SameDevice, Default = SameDevice, Element = SameDevice, Group = SameDevice, GroupAll = SameDevice, HardwareAddress = SameDevice, IN = SameDevice, IR_BROTHER_ITEMS = SameDevice, InterdependencyConflict = SameDevice, ItemNeededToRead = SameDevice, ItemsInTransaction = SameDevice, LogicalParentOf = SameDevice, MutuallyRelatedItems = SameDevice, NeighbourItems = SameDevice, OnDevice = SameDevice, OnSameDevice = SameDevice, OwnedBy = SameDevice, OwnerAndChild = SameDevice, OwnerStation = SameDevice, Parent = SameDevice, ReadTogether = SameDevice, SameAddress = SameDevice, SameBaseAddress = SameDevice, SameChannel = SameDevice, SameCommunicationSegment = SameDevice, SameConnection = SameDevice, SameDeviceItems = SameDevice, SameRegion = SameDevice, SameStation = SameDevice, SameSubnetAddress = SameDevice, SameTopic = SameDevice, SameUnit = SameDevice, SendedToSameDevice = SameDevice, Simultaneity = SameDevice, UpdatingGroup = SameDevice,
+		// Relations a driver names besides its main one (131, 075); no caller asks for them.
+		Providers, AllItemsFromID, AllItemsToID, AllItemsToIDInArea
 	}
 
 	public interface IDataUpdatingDriver : IRalrovoSerializable
