@@ -16,6 +16,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.OPCUpdateChannel
 	/// </summary>
 	public class OPCUpdateChannel : IDataUpdateChannel
 	{
+		public void CancelAllAsyncOperations() { }
+		public System.Threading.Tasks.Task OpenAsync() { Open(); return System.Threading.Tasks.Task.FromResult(true); }
 		public string DefaultName => "oPCUpdateChannel";
 		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
 		public System.Guid TypeId => GetType().GUID;

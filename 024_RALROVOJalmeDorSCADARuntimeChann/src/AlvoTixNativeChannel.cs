@@ -61,6 +61,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.AlvoTixChannel
 
 	public class AlvoTixNativeChannel : IDataUpdateChannel
 	{
+		public void CancelAllAsyncOperations() { }
+		public System.Threading.Tasks.Task OpenAsync() { Open(); return System.Threading.Tasks.Task.FromResult(true); }
 		public string DefaultName => "alvoTixNativeChannel";
 		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
 		public System.Guid TypeId => GetType().GUID;

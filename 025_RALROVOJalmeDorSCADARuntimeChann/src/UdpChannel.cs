@@ -11,6 +11,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.UDPChannel
 {
     public class UdpChannel : IClientDataUpdateChannel
     {
+        public System.Threading.Tasks.Task<int> ReadAsync(byte[] buffer, int offset, int max_length) => System.Threading.Tasks.Task.FromResult(Read(buffer, offset, max_length));
+        public System.Threading.Tasks.Task<int> ReadBlockAsync(byte[] buffer, int offset, int max_length) => System.Threading.Tasks.Task.FromResult(ReadBlock(buffer, offset, max_length, System.Threading.Timeout.InfiniteTimeSpan));
+        public System.Threading.Tasks.Task WriteAsync(byte[] buffer, int offset, int length) { Write(buffer, offset, length); return System.Threading.Tasks.Task.FromResult(true); }
+        public void CancelAllAsyncOperations() { }
+        public System.Threading.Tasks.Task OpenAsync() { Open(); return System.Threading.Tasks.Task.FromResult(true); }
         public string DefaultName => "udpChannel";
         public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
         public System.Guid TypeId => GetType().GUID;

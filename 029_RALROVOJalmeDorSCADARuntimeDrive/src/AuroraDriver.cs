@@ -465,7 +465,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora
                     // bytes 2..5 a big-endian 32-bit payload.
                     TransmissionState transState = (TransmissionState)buffer[0];
 
-                    if (transState == TransmissionState.OK)
+                    if (transState == TransmissionState.Ok)
                     {
 
                         GlobalState gState = (GlobalState)buffer[1];

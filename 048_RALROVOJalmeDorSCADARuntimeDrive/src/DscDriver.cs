@@ -537,7 +537,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc
 						// ====================================================
 						RuntimeValueAttributes attributes = m_RegisteredItems[0].CommVariable.GetValueData(ValueSelection.Normal);
 
-						if ((attributes.Quality & ValueQuality.CommFailure) == ValueQuality.CommFailure)
+						if ((attributes.Quality & ValueQuality.CommError) == ValueQuality.CommError)
 						{
 							ClearCommErrors();
 						}

@@ -8,6 +8,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Inmat
 {
 	public class InmatDriver : IClientUpdatesDriver
 	{
+		public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => null;
 		public void CancelAllAsyncOperations() { }
 		public bool SupportsAsync => false;
 		public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }

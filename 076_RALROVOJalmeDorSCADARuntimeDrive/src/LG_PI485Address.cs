@@ -184,7 +184,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.LG_PI485
         }
 	    public CommunicationDataTypeDescription GetTypeDescription() 
 	    {
-	        return null;
+	        return new CommunicationDataTypeDescription();
 	    }
 
 	    #endregion

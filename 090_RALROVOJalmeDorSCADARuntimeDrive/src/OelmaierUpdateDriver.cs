@@ -231,7 +231,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Oelmaier
                             // Values are hex; an unparsable value leaves that item unchanged while
                             // others still update.
                             long value = long.Parse(valuestr, System.Globalization.NumberStyles.HexNumber);
-                            m_RegisteredItems[i].CommVariable.SetInt64Value(ValueSelection.Runtime, (long)value);
+                            m_RegisteredItems[i].CommVariable.SetInt64Value(ValueSelection.Runtime, (long)value, RuntimeValueAttributes.NowAndGood, ValueTransformation.Direct);
                         }
                         catch { }
                     }

@@ -94,6 +94,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
     [SerializationGuid("2974506A-1C82-4423-ACA9-761A6629E2DE")]
     public partial class SerialClientUpdateChannel : RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels.IClientDataUpdateChannel, IRalrovoSerializable    
     {
+        public System.Threading.Tasks.Task<int> ReadAsync(byte[] buffer, int offset, int max_length) => System.Threading.Tasks.Task.FromResult(Read(buffer, offset, max_length));
+        public System.Threading.Tasks.Task<int> ReadBlockAsync(byte[] buffer, int offset, int max_length) => System.Threading.Tasks.Task.FromResult(ReadBlock(buffer, offset, max_length, System.Threading.Timeout.InfiniteTimeSpan));
+        public System.Threading.Tasks.Task WriteAsync(byte[] buffer, int offset, int length) { Write(buffer, offset, length); return System.Threading.Tasks.Task.FromResult(true); }
         public string DefaultName => "serialClientUpdateChannel";
         /// <summary>
         /// Serial attributes share the namespace used by the other channels. Changing it orphans

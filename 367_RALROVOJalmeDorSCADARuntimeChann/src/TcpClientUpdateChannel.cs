@@ -23,6 +23,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
     [SerializationGuid("A03EEA23-7859-44d4-9EE1-3765CC91AEE8")]
 	public class TcpClientUpdateChannel: IClientDataUpdateChannel, IRalrovoSerializable
 	{
+		public System.Threading.Tasks.Task<int> ReadAsync(byte[] buffer, int offset, int max_length) => System.Threading.Tasks.Task.FromResult(Read(buffer, offset, max_length));
         /// GUID of update channel instance
         private System.Guid m_instance_guid;
         /// Name of update channel
