@@ -17,7 +17,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	{
 		Read,
 		Write,
-		JustComment
+		JustComment,
+		// Names the channels use for the same directions.
+		Input = Read, In = Read, ReceivedData = Read, Output = Write, Out = Write, SentData = Write
 	}
 	
 	/// <summary>
@@ -60,6 +62,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		/// <summary>
 		/// A comment-only entry carries no data in either direction.
 		/// </summary>
+		// The serial channel (367) reports raw data without a comment.
+		public TransmittedDataDescription(TransmittedDataDirection direction, byte[] rawData, int rawDataOffset, int rawDataLength)
+			: this(direction, rawData, rawDataOffset, rawDataLength, null) { }
+
 		public TransmittedDataDescription(string comment)
 		{
 			Direction = TransmittedDataDirection.JustComment;
@@ -82,7 +88,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	/// </summary>
 	public enum HostType
 	{
-		Runtime, Development
+		Runtime, Development,
+		// Names the channels use for the same hosts.
+		Real = Runtime, Release = Runtime, TestingModeller = Development
 	}
 
 
