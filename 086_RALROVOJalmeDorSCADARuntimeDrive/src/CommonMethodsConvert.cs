@@ -28,7 +28,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
                 m_pos1 = 2;
                 m_pos2 = 3;
             }
-            else if (modbus_type == ModbusType.Tcp)
+            else if (modbus_type == ModbusType.TCP)
             {
                 m_pos1 = 8;
                 m_pos2 = 9;

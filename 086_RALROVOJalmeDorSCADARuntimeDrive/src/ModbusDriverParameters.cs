@@ -8,6 +8,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
 	/// </summary>
 	public class ModbusDriverParameters: IDriverParameters
 	{ 
+		public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new ModbusUpdateDriver(), this, reader);
+		public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new ModbusUpdateDriver(), this, writer);
 		public string DefaultName => "modbusDriverParameters";
 		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
 		public System.Guid TypeId => GetType().GUID;

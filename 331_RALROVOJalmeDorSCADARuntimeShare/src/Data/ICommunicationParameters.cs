@@ -8,7 +8,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 	/// <summary>
 	/// A value travels either as a single built-in type or as an array.
 	/// </summary>
-	public enum CommunicationDataTypeType {BuiltIn, Array};
+	public enum CommunicationDataTypeType {BuiltIn, Array, Analog = BuiltIn /* the name 086 uses */};
 
 	/// <summary>
 	/// Flags, so a block can allow reading and writing together, with the value 3.
