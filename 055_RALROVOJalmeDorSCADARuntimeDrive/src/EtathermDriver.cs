@@ -1,4 +1,5 @@
 using System;
+using VariableCommunicationBlockType = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 using System.Xml;
 using System.Runtime.CompilerServices;
 using System.Collections;

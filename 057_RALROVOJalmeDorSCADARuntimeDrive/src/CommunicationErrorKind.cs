@@ -6,6 +6,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
     public enum CommunicationErrorKind
     {
         LinkLayerError,
-        UnexpectedValueEncodingError
+        UnexpectedValueEncodingError,
+        // The state 057 asks for before it updates an item.
+        NoError
     }
 }

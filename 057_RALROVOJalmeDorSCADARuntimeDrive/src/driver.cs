@@ -324,7 +324,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
 			m_DriverParameters = new FroniusDriverParameters();
 			// Parsing starts from fresh defaults, so settings missing from the XML keep their
 			// default values.
-			while (reader.ReadAndMoveToContent())
+			while (Auxiliary.ReadAndMoveToContent(reader))
 			{
 				if (reader.NodeType == System.Xml.XmlNodeType.Element && !reader.IsEmptyElement)
 				{

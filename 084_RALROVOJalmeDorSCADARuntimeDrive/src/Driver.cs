@@ -357,7 +357,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MelsecA1S
             //Стойността на записвания бит
             if (hw_addr.CurrentDeviceType == DeviceType.Bit)
             {
-                bool dataToWrite = item_to_write.CommVariable.GetBool(ValueSelection.Ideal, out attr);
+                bool dataToWrite = item_to_write.CommVariable.GetBool(ValueSelection.Ideal, out attr, ValueTransformation.Reverse);
                 // A bit value travels in the high nibble of the data byte: 0x10 for on, 0 for off.
                 // The telegram is therefore 13 bytes long.
                 m_WriteBuffer[12] = (byte)(dataToWrite == true ? 0x10 : 0x0);
@@ -367,7 +367,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MelsecA1S
             //Стойността на записваната дума
             if (hw_addr.CurrentDeviceType == DeviceType.Word)
             {
-                Int64 dataToWrite = item_to_write.CommVariable.GetInt64(ValueSelection.Ideal, out attr);
+                Int64 dataToWrite = item_to_write.CommVariable.GetInt64(ValueSelection.Ideal, out attr, ValueTransformation.Reverse);
                 // Only the low 16 bits of the value are sent, low byte first, which makes a
                 // 14-byte telegram.
                 m_WriteBuffer[12] = (byte)(dataToWrite & 0xff);

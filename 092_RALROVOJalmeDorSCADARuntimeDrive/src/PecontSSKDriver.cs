@@ -1,4 +1,5 @@
 using System;
+using CommunicationBlockingOptions = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 using System.Text;
 using System.IO.Ports;
 using System.Collections;

@@ -1,4 +1,5 @@
 using System;
+using CommunicationBlock = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 using System.Collections;
 using System.Text;
 using System.Globalization;

@@ -1,6 +1,7 @@
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SolarlogMeteo
 {
 	using System;
+	using CommunicationBlock = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
     using System.Threading;
     using System.Globalization;
     using System.Text;

@@ -90,7 +90,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	{
 		Runtime, Development,
 		// Names the channels use for the same hosts.
-		Real = Runtime, Release = Runtime, TestingModeller = Development
+		Real = Runtime, Release = Runtime, TestingModeller = Development, Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development
 	}
 
 

@@ -49,7 +49,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// </summary>
 		LastKnown	= 0x10,
 		CommError	= 0x20,
-		GoodManual	= Good | Manual
+		GoodManual	= Good | Manual,
+		// The name 027 uses for a bad value of a device that does not answer.
+		Bad_NotConnected = Bad | CommError
 	}
 	#endregion
 

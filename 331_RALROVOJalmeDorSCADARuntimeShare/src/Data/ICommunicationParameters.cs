@@ -18,7 +18,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 	{
 		None = 0,
 		ReadBlock = 1,
-		WriteBlock = 2
+		WriteBlock = 2,
+		// Names the drivers use when they skip items whose reading is blocked.
+		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock, Write = ReadBlock
 	}
 	#endregion
 
