@@ -11,6 +11,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
     /// </summary>
     public class TelecontrolSharedDriverParameters : IDriverParameters
     {
+        public void SaveToXML(XmlWriter writer) => WriteParameters(writer);
+        public void LoadFromXML(XmlReader reader)
+        {
+            while (RALROVO.JalmeDor.SCADA.Runtime.Shared.Auxiliary.ReadAndMoveToContent(reader) && !(reader.LocalName == "DriverParams" && reader.NodeType == XmlNodeType.EndElement))
+                if (reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement)
+                    ReadParameter(reader.LocalName, reader);
+        }
+        public string DefaultName => "telecontrolDriverParameters";
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
 
         #region Private properties
         /// <summary>

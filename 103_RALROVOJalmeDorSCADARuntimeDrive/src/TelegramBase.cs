@@ -1,5 +1,6 @@
 using System;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+using RuntimeValueQuality = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
 {

@@ -2,7 +2,9 @@ using System;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
 {
-    public enum APDU_Format {I=0, U=1, S=2};
+    public enum APDU_Format {I=0, U=1, S=2,
+        // Names the server (125) uses for the same formats.
+        FormatI = I, FormatU = U, I_Format = I, U_Format = U, S_Format = S};
     /// <summary>
     /// The flags are tested one by one and mapped to the U-frame bits. The numeric values are not
     /// the wire bits.
@@ -15,7 +17,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
         STOPDT = 0x0004,
         STARTDT = 0x0008,
         con = 0x0010,
-        act = 0x0020
+        act = 0x0020,
+        // Names the server (125) uses.
+        ACT = act, CON = con
     }
     /// <summary>
     /// These are quality bits in the high nibble of the quality descriptor, so they can be ORed
@@ -49,7 +53,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
         C_BO_NA_1 = 51,
 
         //Unknown type
-        UNKNOWN_TYPE = 256
+        UNKNOWN_TYPE = 256,
+        // Names the server (125) uses.
+        C_IC = C_IC_NA_1, C_DC_NA = C_DC_NA_1, Invalid = UNKNOWN_TYPE
     }
 
     /// <summary>
@@ -68,5 +74,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
         UNKNOWN_TYPE = 44,
         SPONTANEOUS = 3,
         ACQUISITION_GROUP_0 = 20,
+        // Names the server (125) uses.
+        Activation = ACT, Activation_Con = ACT_ACK, Activation_Conf = ACT_ACK, Spontaneous = SPONTANEOUS, UnknownInformationObjAddr = WRONG_ASDU_ADDRESS,
     }
 }

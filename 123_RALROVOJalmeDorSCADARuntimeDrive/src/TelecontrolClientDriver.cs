@@ -14,6 +14,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolClient
     public  class TelecontrolClientDriver : IClientUpdatesDriver
 
     {
+        public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => null;
         public void CancelAllAsyncOperations() { }
         public bool SupportsAsync => false;
         public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }

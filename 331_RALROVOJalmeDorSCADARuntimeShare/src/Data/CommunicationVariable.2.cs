@@ -51,7 +51,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		CommError	= 0x20,
 		GoodManual	= Good | Manual,
 		// The name 027 uses for a bad value of a device that does not answer.
-		Bad_NotConnected = Bad | CommError
+		Bad_NotConnected = Bad | CommError,
+		// The name 103 uses for a bad value.
+		Invalid = Bad
 	}
 	#endregion
 
@@ -104,8 +106,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		Default = None, Id = None,
 		// Names the driver parts use for the same values.
 		AsIs = None, CommunicationRawToSCADARaw = None, Inherited = None, Native = None, NoCalc = None, NoChange = None, NoTransform = None, NoTransformation = None, NoTransformationNoScaling = None, No_Transformation = None, RAW = None, Raw = None, RawValue = None, SCADARawToCommunicationRaw = None, SemiRaw = None, StrictRaw = None, StructureValue = None, WithoutTransformation = None, _NOT_TRANSFORMED = None, _UNSPECIFIED = None, vtRaw = None,
-		ClientDirect = Direct, AddScaling1 = Direct, ApplyFactor = Direct, ApplyMultiplierAndOffset = Direct, ApplyTransformation = Direct, Convert = Direct, ConvertAndApplyValueAttributes = Direct, Converted = Direct, DriverToClient = Direct, FixBitValue = Direct, Forward = Direct, FromDevice = Direct, Full = Direct, GOT_As_Source = Direct, Input = Direct, Normal = Direct, OPCCommunicationVariableSettings = Direct, PerformTransformation = Direct, Pre = Direct, RangeLimited = Direct, RawToDisplay = Direct, RawToEngineering = Direct, Read = Direct, Scale = Direct, Scaled = Direct, Signal = Direct, Standard = Direct, Standardize = Direct, ToRealUnits = Direct, TransformationAndScaling = Direct, USE_ALWAYS = Direct, UseTransformation = Direct, User = Direct, UserToRuntime = Direct, ValueTransformation_ClientAccess = Direct, ValueTransformed = Direct, vtScaled = Direct,
-		ClientToDriver = Reverse, Destandardize = Reverse, DisplayToRaw = Reverse, DriverToRaw = Reverse, EngineeringToRaw = Reverse, FromRealUnits = Reverse, FullTransformation = Reverse, Inverse = Reverse, InverseTransformation = Reverse, InvertSignAndApplyFactor = Reverse, OPCCommunicationVariableSettingsReverse = Reverse, Output = Reverse, PhysicalToInternal = Reverse, Post = Reverse, RawToDriver = Reverse, RemoveMultiplierAndOffset = Reverse, ScaleByDecimal = Reverse, ScaledValue = Reverse, TRANSFORMED = Reverse, ToDevice = Reverse, ToDriverData = Reverse, Transformation = Reverse, Transformed = Reverse, UnTransform = Reverse, Unscale = Reverse, WriteValue = Reverse
+		ClientDirect = Direct, AddScaling1 = Direct, ApplyFactor = Direct, ApplyMultiplierAndOffset = Direct, ApplyTransformation = Direct, Convert = Direct, ConvertAndApplyValueAttributes = Direct, Converted = Direct, DriverToClient = Direct, FixBitValue = Direct, Forward = Direct, FromDevice = Direct, Full = Direct, GOT_As_Source = Direct, Input = Direct, Normal = Direct, OPCCommunicationVariableSettings = Direct, PerformTransformation = Direct, Pre = Direct, RangeLimited = Direct, RawToDisplay = Direct, RawToEngineering = Direct, Read = Direct, Scale = Direct, Scaled = Direct, Signal = Direct, Standard = Direct, Standardize = Direct, ToRealUnits = Direct, TransformationAndScaling = Direct, USE_ALWAYS = Direct, UseTransformation = Direct, User = Direct, UserToRuntime = Direct, ValueTransformation_ClientAccess = Direct, ValueTransformed = Direct, vtScaled = Direct, ConfiguredByUserScaling = Direct,
+		ClientToDriver = Reverse, Destandardize = Reverse, DisplayToRaw = Reverse, DriverToRaw = Reverse, EngineeringToRaw = Reverse, FromRealUnits = Reverse, FullTransformation = Reverse, Inverse = Reverse, InverseTransformation = Reverse, InvertSignAndApplyFactor = Reverse, OPCCommunicationVariableSettingsReverse = Reverse, Output = Reverse, PhysicalToInternal = Reverse, Post = Reverse, RawToDriver = Reverse, RemoveMultiplierAndOffset = Reverse, ScaleByDecimal = Reverse, ScaledValue = Reverse, TRANSFORMED = Reverse, ToDevice = Reverse, ToDriverData = Reverse, Transformation = Reverse, Transformed = Reverse, UnTransform = Reverse, Unscale = Reverse, WriteValue = Reverse, Transform = Reverse
 	}
 	#endregion
 
@@ -129,7 +131,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		CurrentValue = Input, Basic = Input, Value = Input, RegularValue = Input, Act = Input, WrittenValue = Input,
 		// Names the driver parts use for the same values.
 		Actual = Input, ActualValue = Input, AlarmingValue = Input, Cached = Input, CommunicationValue = Input, Current = Input, Default = Input, Device = Input, DriverValue = Input, EngineeringValue = Input, First = Input, FromDevice = Input, FromDriver = Input, InputValue = Input, InternalValue = Input, MainValue = Input, ManualIfExists = Input, Max = Input, Measured = Input, Min = Input, Most = Input, Normal = Input, OriginalValue = Input, PresentInputValue = Input, PresentValue = Input, PrimaryValue = Input, Processed = Input, QualityOnly = Input, RAW = Input, Raw = Input, RawOrCurrentValue = Input, RawValue = Input, ReadValue = Input, Real = Input, RealTimeValue = Input, RealtimeData = Input, RegisteredValue = Input, Runtime = Input, ValueData = Input, ValueOnly = Input, ValueSelection_Value = Input, VsCurrent = Input, VsRefresh = Input, Working = Input, _VALUE_RAW = Input,
-		Control = Output, Desired = Output, DownloadedValue = Output, ExecutionValue = Output, Ideal = Output, Login = Output, Manipulated = Output, ModifiedValue = Output, NewValue = Output, OutputValue = Output, PresentOutputValue = Output, Requested = Output, SetValue = Output, Setpoint = Output, Target = Output, UpdateValue = Output, WorkValue = Output, Write = Output, WriteValue = Output, Written = Output
+		Control = Output, Desired = Output, DownloadedValue = Output, ExecutionValue = Output, Ideal = Output, Login = Output, Manipulated = Output, ModifiedValue = Output, NewValue = Output, OutputValue = Output, PresentOutputValue = Output, Requested = Output, SetValue = Output, Setpoint = Output, Target = Output, UpdateValue = Output, WorkValue = Output, Write = Output, WriteValue = Output, Written = Output, ValueRaw = Input
 	}
 	#endregion
 
