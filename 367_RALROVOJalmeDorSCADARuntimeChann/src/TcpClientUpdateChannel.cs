@@ -845,6 +845,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
         }
 
         /// <summary>
+        /// Reads what the stream has, at most max_length bytes.
+        /// </summary>
+        public Task<int> ReadAsync(byte[] buffer, int offset, int max_length)
+        {
+            return m_client_socket_stream.ReadAsync(buffer, offset, max_length);
+        }
+
+        /// <summary>
         /// Fills exactly max_length bytes or throws; a zero-byte read means the peer closed the
         /// connection and is reported as ConnectionAborted. No timeout applies.
         /// </summary>

@@ -17,7 +17,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	{
 		Read,
 		Write,
-		JustComment
+		JustComment,
+		// The names the serial and TCP channels (367) use for the same directions.
+		ReceivedData = Read, Input = Read,
+		SentData = Write, Output = Write
 	}
 	
 	/// <summary>
@@ -43,6 +46,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 			RawDataLength = rawDataLength;
 			FormattedData = null;
 			Comment = comment;
+		}
+
+		public TransmittedDataDescription(TransmittedDataDirection direction, byte[] rawData, int rawDataOffset, int rawDataLength)
+			: this(direction, rawData, rawDataOffset, rawDataLength, null)
+		{
 		}
 
 		/// <summary>
@@ -82,7 +90,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	/// </summary>
 	public enum HostType
 	{
-		Runtime, Development
+		Runtime, Development,
+		// The names the serial and TCP channels (367) use for the same hosts.
+		Real = Runtime, Release = Runtime, TestingModeller = Development
 	}
 
 
