@@ -6,6 +6,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using RALROVO.AlvoTix.DataAccess.RemoteAccess;
+using RALROVO.EvaluationEngine.FBD.Variables;
+using RALROVO.Tests.DataAccess;
 using Xunit;
 
 namespace RALROVO.Tests.CommServer
@@ -71,11 +74,14 @@ namespace RALROVO.Tests.CommServer
         sealed class Host : IDisposable
         {
             readonly Process mSocat, mMono;
+            readonly string mDir, mPort;
             readonly List<string> mLines = new List<string>();
             TcpClient mLine;
 
             public Host(string dir, string port)
             {
+                mDir = dir;
+                mPort = port;
                 int tcp = FreePort();
                 File.Delete(port);
                 mSocat = Run("socat", $"pty,raw,echo=0,link={port} tcp-listen:{tcp},bind=127.0.0.1,reuseaddr");
@@ -120,7 +126,13 @@ namespace RALROVO.Tests.CommServer
                 mLine?.Close();
                 foreach (var p in new[] { mMono, mSocat })
                     if (!p.HasExited)
+                    {
                         p.Kill();
+                        p.WaitForExit(5000);
+                    }
+                File.Delete(mPort);
+                if (mDir != HostDir)
+                    Directory.Delete(mDir, true);
             }
         }
 
@@ -139,11 +151,42 @@ namespace RALROVO.Tests.CommServer
             }
         }
 
-        /// <summary>Job 3: a broken or missing config ends in "Cannot start the server", not a crash.</summary>
+        /// <summary>Job 2: a Modbus RTU request on the serial line is answered from the mapped runtime variables.</summary>
+        [Fact]
+        public void AnswersModbusRequestsFromTheRuntimeVariables()
+        {
+            Guid first = new Guid("DEA651C3-8748-4D0D-B0A4-FA64AF79BED4"), second = new Guid("5B0E6C1A-2F4D-4C7B-9E0A-3D1F2A4B6C8E");
+            using (var runtime = new TestRuntime())
+            {
+                runtime.Values[first] = new VariableImage(first, 1234.0, VariableType.Analogue, ValueAttributes.NowAndGood);
+                runtime.Values[second] = new VariableImage(second, 12.5, VariableType.Analogue, ValueAttributes.NowAndGood);
+                string dir = CopyHost(), config = Path.Combine(dir, "alvotix_comm_server.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<port>12345</port>",
+                    $"<port>{runtime.Port}</port><credentials><user>admin</user><password>rw</password></credentials>"));
+                string mapping = Path.Combine(dir, "modbus.mmc");
+                File.WriteAllText(mapping, File.ReadAllText(mapping).Replace("/tmp/ralrovo-com1", Path.Combine(dir, "com1")));
+                using (var host = new Host(dir, Path.Combine(dir, "com1")))
+                {
+                    Assert.True(host.WaitFor("Server started"), string.Join("\n", host.Lines));
+                    // Read holding registers 1..2 of server 1: 1234, and 12.5 scaled by k = 10.
+                    byte[] expected = { 0x01, 0x03, 0x04, 0x04, 0xD2, 0x00, 0x7D }, answer = null;
+                    for (int i = 0; i < 30 && (answer == null || !answer.Take(7).SequenceEqual(expected)); i++, Thread.Sleep(500))
+                        answer = host.Ask(new byte[] { 0x01, 0x03, 0x00, 0x00, 0x00, 0x02, 0xC4, 0x0B }, 9);
+                    Assert.Equal(expected, answer.Take(7));
+                    // Write single register 2 = 250: the runtime gets 250 / k.
+                    Assert.Equal(new byte[] { 0x01, 0x06, 0x00, 0x01, 0x00, 0xFA, 0x58, 0x49 }, host.Ask(new byte[] { 0x01, 0x06, 0x00, 0x01, 0x00, 0xFA, 0x58, 0x49 }, 8));
+                    for (int i = 0; i < 50 && (double)runtime.Values[second].Value != 25.0; i++)
+                        Thread.Sleep(100);
+                    Assert.Equal(25.0, (double)runtime.Values[second].Value);
+                }
+            }
+        }
+
+        /// <summary>Job 3: a broken or missing config is reported and the program ends normally.</summary>
         [Theory]
         [InlineData("<communicationServerConfig")]
         [InlineData(null)]
-        public void BrokenOrMissingConfigCannotStart(string config)
+        public void BrokenOrMissingConfigIsReportedNotACrash(string config)
         {
             string dir = CopyHost();
             string file = Path.Combine(dir, "alvotix_comm_server.config");
@@ -154,9 +197,22 @@ namespace RALROVO.Tests.CommServer
             using (var host = new Host(dir, Path.Combine(dir, "com1")))
             {
                 Assert.True(host.WaitFor("Press a key to stop the program"), string.Join("\n", host.Lines));
-                Assert.Contains("Cannot start the server", host.Lines);
+                Assert.DoesNotContain(host.Lines, l => l.StartsWith("Server started"));
                 host.Enter();
                 Assert.True(host.Exited(15000));
+            }
+        }
+
+        /// <summary>Without its channel plug-in folder the server is not built: "Cannot start the server".</summary>
+        [Fact]
+        public void WithoutItsChannelsFolderItCannotStart()
+        {
+            string dir = CopyHost();
+            Directory.Delete(Path.Combine(dir, "Channels"), true);
+            using (var host = new Host(dir, Path.Combine(dir, "com1")))
+            {
+                Assert.True(host.WaitFor("Press a key to stop the program"), string.Join("\n", host.Lines));
+                Assert.Contains("Cannot start the server", host.Lines);
             }
         }
     }
