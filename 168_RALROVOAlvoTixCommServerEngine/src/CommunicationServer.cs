@@ -244,5 +244,7 @@ namespace RALROVO.AlvoTix.CommServer.Engine
         void WriteLine(string text, params object[] parms);
 
         void WriteLine(string text);
+
+        void WriteLine(string text, EventLogEntryType type);
     }
 }
