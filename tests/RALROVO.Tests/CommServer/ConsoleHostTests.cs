@@ -178,6 +178,8 @@ namespace RALROVO.Tests.CommServer
                     for (int i = 0; i < 50 && (double)runtime.Values[second].Value != 25.0; i++)
                         Thread.Sleep(100);
                     Assert.Equal(25.0, (double)runtime.Values[second].Value);
+                    // Registers past the device's 2048 answer "illegal data address".
+                    Assert.Equal(new byte[] { 0x01, 0x83, 0x02, 0xC0, 0xF1 }, host.Ask(new byte[] { 0x01, 0x03, 0x07, 0xFE, 0x00, 0x02, 0xA4, 0x8F }, 5));
                 }
             }
         }
