@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+using System.Web.Hosting;
+using Xunit;
+
+namespace RALROVO.Tests.WebServer
+{
+    // The handler runs in the ASP.NET pipeline of an application built from the shipped web.config
+    // sample (ApplicationHost, as XSP hosts it; Debian's xsp4 itself fails to start on this Mono),
+    // forwarding to a backend listening on 127.0.0.1.
+    public class TransparentBumperTests
+    {
+        public class Site : MarshalByRefObject
+        {
+            public string Get(string path, string query)
+            {
+                var writer = new StringWriter();
+                var request = new Request(path, query, writer);
+                HttpRuntime.ProcessRequest(request);
+                if (!request.Done.Wait(20000))
+                    return "timeout";
+                return request.Status + " " + writer;
+            }
+        }
+
+        class Request : SimpleWorkerRequest
+        {
+            public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+            public int Status;
+            public Request(string page, string query, TextWriter output) : base(page, query, output) { }
+            public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
+            public override void EndOfRequest() { base.EndOfRequest(); Done.Set(); }
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        // Backend on loopback answering "backend:" + the path and query it was asked for.
+        static HttpListener StartBackend(int port)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var ctx = listener.GetContext();
+                    var body = System.Text.Encoding.UTF8.GetBytes("backend:" + ctx.Request.Url.PathAndQuery);
+                    ctx.Response.ContentType = "text/plain";
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        // The web.config sample with the backend port and the limits this test asks for.
+        static Site StartSite(int backendPort, string ipProtection)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "bumper_" + Guid.NewGuid().ToString("N"));
+            var bin = Directory.CreateDirectory(Path.Combine(dir, "bin")).FullName;
+            var here = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var f in new[] { "RALROVO.dll", "RALROVO.Tests.dll", "System.Data.SQLite.dll" })
+                File.Copy(Path.Combine(here, f), Path.Combine(bin, f));
+            var config = File.ReadAllText(Path.Combine(here, "WebServer", "web.config")).Replace("127.0.0.1:8081", "127.0.0.1:" + backendPort);
+            if (ipProtection != null)
+                config = config.Replace("interval=\"00:00:10\" maxLimit=\"5\" blockTime=\"00:01:00\"", ipProtection);
+            File.WriteAllText(Path.Combine(dir, "web.config"), config);
+            return (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", dir);
+        }
+
+        [Fact]
+        public void ForwardsToBackend_AndBlocksPastLimit()
+        {
+            int port = FreePort();
+            var backend = StartBackend(port);
+            try
+            {
+                var site = StartSite(port, null);
+                Assert.Equal("200 backend:/data/index.txt?x=1", site.Get("api/data/index.txt", "x=1"));
+                for (int i = 2; i <= 5; i++)
+                    Assert.Equal("200 backend:/a", site.Get("api/a", ""));
+                // The sixth request within 10 s is past maxLimit 5: the handler answers nothing.
+                Assert.Equal("200 ", site.Get("api/a", ""));
+            }
+            finally { backend.Stop(); }
+        }
+
+        [Fact]
+        public void BlockEndsAfterBlockTime()
+        {
+            int port = FreePort();
+            var backend = StartBackend(port);
+            try
+            {
+                var site = StartSite(port, "interval=\"00:00:01\" maxLimit=\"1\" blockTime=\"00:00:01\"");
+                Assert.Equal("200 backend:/a", site.Get("api/a", ""));
+                Assert.Equal("200 ", site.Get("api/a", ""));
+                Thread.Sleep(2100);
+                Assert.Equal("200 backend:/a", site.Get("api/a", ""));
+            }
+            finally { backend.Stop(); }
+        }
+
+        [Fact]
+        public void UnknownPrefix_IsAnError()
+        {
+            int port = FreePort();
+            var backend = StartBackend(port);
+            try
+            {
+                var answer = StartSite(port, null).Get("other/a", "");
+                Assert.StartsWith("500 ", answer);
+                Assert.Contains("Uknown forwarding for /other/a", answer);
+            }
+            finally { backend.Stop(); }
+        }
+    }
+}
