@@ -17,10 +17,10 @@ namespace RALROVO.Tests.WebServer
     {
         public class Site : MarshalByRefObject
         {
-            public string Get(string path, string query)
+            public string Get(string path, string query, string postBody = null)
             {
                 var writer = new StringWriter();
-                var request = new Request(path, query, writer);
+                var request = new Request(path, query, writer) { Body = postBody };
                 HttpRuntime.ProcessRequest(request);
                 if (!request.Done.Wait(20000))
                     return "timeout";
@@ -32,6 +32,16 @@ namespace RALROVO.Tests.WebServer
         {
             public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
             public int Status;
+            public string Body;
+            public override string GetHttpVerbName() { return Body == null ? "GET" : "POST"; }
+            public override byte[] GetPreloadedEntityBody() { return Body == null ? null : System.Text.Encoding.UTF8.GetBytes(Body); }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (Body != null && index == HeaderContentLength) return Body.Length.ToString();
+                if (Body != null && index == HeaderContentType) return "text/plain";
+                return base.GetKnownRequestHeader(index);
+            }
             public Request(string page, string query, TextWriter output) : base(page, query, output) { }
             public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
             public override void EndOfRequest() { base.EndOfRequest(); Done.Set(); }
@@ -46,7 +56,7 @@ namespace RALROVO.Tests.WebServer
             return port;
         }
 
-        // Backend on loopback answering "backend:" + the path and query it was asked for.
+        // Backend on loopback answering with the method, path, query and body it was sent.
         static HttpListener StartBackend(int port)
         {
             var listener = new HttpListener();
@@ -57,7 +67,8 @@ namespace RALROVO.Tests.WebServer
                 while (listener.IsListening)
                 {
                     var ctx = listener.GetContext();
-                    var body = System.Text.Encoding.UTF8.GetBytes("backend:" + ctx.Request.Url.PathAndQuery);
+                    var posted = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    var body = System.Text.Encoding.UTF8.GetBytes(ctx.Request.HttpMethod + " backend:" + ctx.Request.Url.PathAndQuery + posted);
                     ctx.Response.ContentType = "text/plain";
                     ctx.Response.OutputStream.Write(body, 0, body.Length);
                     ctx.Response.Close();
@@ -89,9 +100,10 @@ namespace RALROVO.Tests.WebServer
             try
             {
                 var site = StartSite(port, null);
-                Assert.Equal("200 backend:/data/index.txt?x=1", site.Get("api/data/index.txt", "x=1"));
-                for (int i = 2; i <= 5; i++)
-                    Assert.Equal("200 backend:/a", site.Get("api/a", ""));
+                Assert.Equal("200 GET backend:/data/index.txt?x=1", site.Get("api/data/index.txt", "x=1"));
+                Assert.Equal("200 POST backend:/form{\"a\":1}", site.Get("api/form", "", "{\"a\":1}"));
+                for (int i = 3; i <= 5; i++)
+                    Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
                 // The sixth request within 10 s is past maxLimit 5: the handler answers nothing.
                 Assert.Equal("200 ", site.Get("api/a", ""));
             }
@@ -106,10 +118,10 @@ namespace RALROVO.Tests.WebServer
             try
             {
                 var site = StartSite(port, "interval=\"00:00:01\" maxLimit=\"1\" blockTime=\"00:00:01\"");
-                Assert.Equal("200 backend:/a", site.Get("api/a", ""));
+                Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
                 Assert.Equal("200 ", site.Get("api/a", ""));
                 Thread.Sleep(2100);
-                Assert.Equal("200 backend:/a", site.Get("api/a", ""));
+                Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
             }
             finally { backend.Stop(); }
         }
