@@ -78,7 +78,7 @@ namespace RALROVO.Tests.WebServer
         }
 
         // The web.config sample with the backend port and the limits this test asks for.
-        static Site StartSite(int backendPort, string ipProtection)
+        static Site StartSite(int backendPort, string ipProtection, string fwdItem = null)
         {
             var dir = Path.Combine(Path.GetTempPath(), "bumper_" + Guid.NewGuid().ToString("N"));
             var bin = Directory.CreateDirectory(Path.Combine(dir, "bin")).FullName;
@@ -88,6 +88,8 @@ namespace RALROVO.Tests.WebServer
             var config = File.ReadAllText(Path.Combine(here, "WebServer", "web.config")).Replace("127.0.0.1:8081", "127.0.0.1:" + backendPort);
             if (ipProtection != null)
                 config = config.Replace("interval=\"00:00:10\" maxLimit=\"5\" blockTime=\"00:01:00\"", ipProtection);
+            if (fwdItem != null)
+                config = System.Text.RegularExpressions.Regex.Replace(config, "<item .*/>", fwdItem);
             File.WriteAllText(Path.Combine(dir, "web.config"), config);
             return (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", dir);
         }
@@ -117,11 +119,28 @@ namespace RALROVO.Tests.WebServer
             var backend = StartBackend(port);
             try
             {
-                var site = StartSite(port, "interval=\"00:00:01\" maxLimit=\"1\" blockTime=\"00:00:01\"");
+                var site = StartSite(port, "interval=\"00:00:02\" maxLimit=\"1\" blockTime=\"00:00:02\"");
                 Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
                 Assert.Equal("200 ", site.Get("api/a", ""));
-                Thread.Sleep(2100);
+                Thread.Sleep(2500);
                 Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
+            }
+            finally { backend.Stop(); }
+        }
+
+        [Fact]
+        public void LoadBalancing_RoundRobin_StartsAtSecondPath()
+        {
+            int port = FreePort();
+            var backend = StartBackend(port);
+            try
+            {
+                var b = "http://127.0.0.1:" + port;
+                var site = StartSite(port, null, "<item pathPrefix=\"/api/\" fwdPath=\"" + b + "/\" useLoadBalancing=\"true\"><loadBalancing><forwarding>"
+                    + "<i fwdPath=\"" + b + "/one/\" /><i fwdPath=\"" + b + "/two/\" /></forwarding></loadBalancing></item>");
+                Assert.Equal("200 GET backend:/two/a", site.Get("api/a", ""));
+                Assert.Equal("200 GET backend:/one/a", site.Get("api/a", ""));
+                Assert.Equal("200 GET backend:/two/a", site.Get("api/a", ""));
             }
             finally { backend.Stop(); }
         }
