@@ -8,6 +8,7 @@ namespace RALROVO.WinControls.Graphs
 	using System.Windows.Forms;
 	using RALROVO.Graphs.Implementation.Base;
 	using RALROVO.Graphs.Implementation.Bar;
+	using GraphValue = RALROVO.Graphs.Implementation.Bar.GraphValue;
 	#region Interfaces
 	#endregion
 

@@ -208,7 +208,7 @@ namespace RALROVO.WinControls.TimeGraph
                 if (m_graph_implementation != null && m_graph_implementation.LinesBuffer != null) {
                     return m_graph_implementation.LinesBuffer.DefaultLineDrawingStyle;
                 }
-                return GraphLine.GraphLineDrawingStyle.Normal;
+                return GraphLine.GraphLineDrawingStyle.Spline;
             }
             set
             {
@@ -1135,7 +1135,7 @@ namespace RALROVO.WinControls.TimeGraph
 
             if (gv == null || gl == null) return;
 
-            gl.DrawLineHighlited(m_graphics, GraphLine.HighlitStyle.Normal);
+            gl.DrawLineHighlited(m_graphics, GraphLine.HighlitStyle.NearestToMouse);
 
             m_cursor_info_box.Text = m_graph_implementation.GetInfoBoxString(gv.X, gv.Y, gl) + gl.GetAllMarkedIntervalsTexts((long)gv.X);
 

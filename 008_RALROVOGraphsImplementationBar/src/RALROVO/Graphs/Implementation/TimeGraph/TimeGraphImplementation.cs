@@ -194,7 +194,7 @@ namespace RALROVO.Graphs.Implementation.TimeGraph
 			m_x_axis.PixelsOrientationIsSameAsValuesOrientation = true;
 			// The y axis counts from bottom to top, opposite to the screen's pixel direction.
 			m_y_axis.PixelsOrientationIsSameAsValuesOrientation = false;
-			m_y_axis.Orientation = ValueAxis.AxisOrientation.BtoT;
+			m_y_axis.Orientation = ValueAxis.AxisOrientation.Vertical;
 			m_back_legend_color = Color.WhiteSmoke;
 			m_back_legend_brush = new SolidBrush(m_back_legend_color);
 			m_back_grid_color = Color.White;
@@ -440,7 +440,7 @@ namespace RALROVO.Graphs.Implementation.TimeGraph
 					{
 						// A grid value counts as zero after rounding to a tenth of the smallest
 						// step. Near-zero values such as 1e-15 still get the emphasized line.
-						m_graphics.DrawLine(BaseFunctions.AdvancedRound(m_y_axis.SmallestValue/10,lp.Value)==0 ? zero_line : big_grid_line, // zeru zdurazni linii
+						m_graphics.DrawLine(BaseFunctions.AdvancedRound(m_y_axis.SmallestValue/10,(double)lp.Value)==0 ? zero_line : big_grid_line, // zeru zdurazni linii
 							m_x_axis.PixelMin, lp.Position, 
 							m_x_axis.PixelMax, lp.Position);
 
@@ -587,7 +587,7 @@ namespace RALROVO.Graphs.Implementation.TimeGraph
 		{
 			foreach(GraphLine gl in m_lines)
 				if(gl.Selected)
-					gl.DrawLineHighlited(m_graphics, GraphLine.HighlitStyle.Color);
+					gl.DrawLineHighlited(m_graphics, GraphLine.HighlitStyle.SelectedLine);
 		}
 		#endregion
 
