@@ -10,7 +10,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 	{
 		Overlaping,
 		Exclusive,
-		StateSwitching
+		StateSwitching,
+		VERTICAL
 	}
 
 	/// <summary>
@@ -19,7 +20,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 	public enum SchedulerSelectionType
 	{
 		Rectangle,
-		TimeContinuous
+		TimeContinuous,
+		TimeDaysMatrix
 	}
 
 

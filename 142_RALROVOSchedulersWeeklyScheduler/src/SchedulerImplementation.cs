@@ -6,7 +6,6 @@ using System.Collections;
 
 namespace RALROVO.Schedulers.WeeklyScheduler
 {
-	public delegate void BitmapRedrawn(SchedulerImplementation sender);
 
 	/// <summary>
 	/// Draws the week grid and its events into an owned bitmap. Times are seconds from the start of

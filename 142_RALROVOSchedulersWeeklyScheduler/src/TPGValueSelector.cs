@@ -145,7 +145,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
         public void CreateDefaultGeneralTPG()
         {
             m_tpg_setup = new RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup();
-            m_tpg_setup.Type = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.GENERAL;
+            m_tpg_setup.Type = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Universal;
             m_tpg_setup.SelectorItems.Add(new RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.SelectorItem(true, "", Color.Green.ToArgb()));
             m_tpg_setup.SelectorItems.Add(new RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.SelectorItem(false, "", Color.Red.ToArgb()));
             SetUpTPGControl(m_tpg_setup);
@@ -170,8 +170,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
         {
             if (tpg_setup != null)
             {
-                this.tbValue.Enabled = m_tpg_setup.Type == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.DOUBLE ||
-                    m_tpg_setup.Type == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.GENERAL;
+                this.tbValue.Enabled = m_tpg_setup.Type == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Double ||
+                    m_tpg_setup.Type == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Universal;
                 // Starts the text box at 0 pulled into range, e.g. Min 5 gives 5 and Max -3 gives
                 // -3.
                 double newValue = 0;
@@ -188,7 +188,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 
                 //update location of itemSelector - based on usage of tbValue
                 this.itemSelector.Left = this.tbValue.Enabled ? (this.tbValue.Right + 10) : this.tbValue.Left;
-                this.itemSelector.Visible = !(m_tpg_setup.Type == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.DOUBLE);
+                this.itemSelector.Visible = !(m_tpg_setup.Type == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Double);
                 //initialize itemSelector - based on its usage
                 if (itemSelector.Enabled)
                 {
@@ -230,7 +230,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
             {
                 switch (m_tpg_setup.Type)
                 {
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.BOOLEAN:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Bool:
                         // Casts assume the selector values are bool for BOOLEAN and GENERAL and
                         // int for INTEGER; a missing active button ends in the
                         // NullReferenceException catch with the item left partly updated.
@@ -242,7 +242,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
                         m_actual_item.Int64Value = itemSelector_val ? 1 : 0;
                         m_actual_item.StringValue = this.itemSelector.ActiveItem.Label;
                         break;
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.INTEGER:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Int:
                         int int_val = (int)this.itemSelector.ActiveItem.Value;
                         // Only the value 1 counts as true; 2 gives false.
                         m_actual_item.BoolValue = int_val == 1;
@@ -250,7 +250,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
                         m_actual_item.Int64Value = int_val;
                         m_actual_item.StringValue = this.itemSelector.ActiveItem.Label;
                         break;
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.DOUBLE:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Double:
                         try
                         {
                             double double_val = double.Parse(this.tbValue.Text);
@@ -262,7 +262,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
                         }
                         catch (FormatException) { }
                         break;
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.GENERAL:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Universal:
                         bool itemSelector_val_a = (bool)itemSelector.ActiveItem.Value;
                         m_actual_item.BoolValue = itemSelector_val_a;
                         try
@@ -298,15 +298,15 @@ namespace RALROVO.Schedulers.WeeklyScheduler
             {
                 switch (m_tpg_setup.Type)
                 {
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.DOUBLE:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Double:
                         break;
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.GENERAL:
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.BOOLEAN:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Universal:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Bool:
                         // GENERAL restores only the switch; its number comes from the text box
                         // line above.
                         itemSelector.SetActiveButton(new_active_item.BoolValue);
                         break;
-                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.INTEGER:
+                    case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Int:
                         itemSelector.SetActiveButton((int)new_active_item.Int64Value);
                         break;
                 }
@@ -399,12 +399,12 @@ namespace RALROVO.Schedulers.WeeklyScheduler
         {
             switch (m_tpg_setup.Type)
             {
-                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.DOUBLE:
+                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Double:
                     return tpg_item.DoubleValue.ToString();
-                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.BOOLEAN:
-                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.INTEGER:
+                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Bool:
+                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Int:
                     return GetSelectorLabel(tpg_item);
-                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.GENERAL:
+                case RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions.TPGSetup.TPGType.Universal:
                 default:
                     return String.Format("{0}, {1}", tpg_item.DoubleValue.ToString(), GetSelectorLabel(tpg_item));
             }

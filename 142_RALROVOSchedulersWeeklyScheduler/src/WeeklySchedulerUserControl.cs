@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions;
+using static RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions;
 
 namespace RALROVO.Schedulers.WeeklyScheduler
 {
@@ -41,7 +41,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 		private System.Windows.Forms.Button btSpecialEvents;
 		private List<TPGItem> m_SpecialEvents;
 
-		private TPGSetup.TPGType tpgType = TPGSetup.TPGType.GENERAL;
+		private TPGSetup.TPGType tpgType = TPGSetup.TPGType.Universal;
 
 		private SchedulerControl.EditingWhenReadonlyDelegate _OnEditingWhenReadonly;
 		/// <summary>
@@ -559,11 +559,11 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 		{
 			switch (tpgValueSelector.TPG_setup.Type)
 			{
-				case TPGSetup.TPGType.BOOL:
+				case TPGSetup.TPGType.Bool:
 					return (actual_value.BoolValue) ? 1 : 0;
-				case TPGSetup.TPGType.DOUBLE:
+				case TPGSetup.TPGType.Double:
 					return schTPGValue.SchedulerEvents.GetTagID(actual_value);
-				case TPGSetup.TPGType.INT32:
+				case TPGSetup.TPGType.Int:
 					return (int) actual_value.Int64Value;
 				default:
 					return TPGItem.GetBackwardCompatibilityID(actual_value);
@@ -615,7 +615,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 		/// </summary>
 		public bool CanClose()
 		{
-			if (tpgType == TPGSetup.TPGType.DOUBLE)
+			if (tpgType == TPGSetup.TPGType.Double)
 			{
 				if (tpgValueSelector.TPG_setup.MaxApplied)
 				{

@@ -177,6 +177,21 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 				writer.Write(StringValue);
 			writer.Write(ID);
 		}
+
+		/// <summary>
+		/// Read the item from the stream, in the order Write wrote it
+		/// </summary>
+		/// <param name="reader">Stream</param>
+		public void Read(BinaryReader reader)
+		{
+			Start = new TimeSpan(reader.ReadInt64());
+			End = new TimeSpan(reader.ReadInt64());
+			BoolValue = reader.ReadBoolean();
+			DoubleValue = reader.ReadDouble();
+			Int64Value = reader.ReadInt64();
+			StringValue = reader.ReadBoolean() ? reader.ReadString() : null;
+			ID = reader.ReadInt32();
+		}
 		#region IComparable Members
 
 		/// <summary>
