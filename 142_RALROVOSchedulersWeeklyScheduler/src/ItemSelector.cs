@@ -7,7 +7,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 {
 	/// <summary>
 	/// A row of buttons, one per selectable item (written from TPGValueSelector, its caller).
-	/// Clicking a button makes its item active and raises ItemSelected; SetActiveButton does not.
+	/// No item is active until a button is clicked (raising ItemSelected) or SetActiveButton
+	/// picks one (raising nothing).
 	/// </summary>
 	public class ItemSelector : System.Windows.Forms.UserControl
 	{
@@ -62,8 +63,6 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 			}
 			Width = 2 * Margin_ + m_buttons.Count * m_button_size.Width;
 			Height = 2 * Margin_ + m_button_size.Height;
-			if (items.Count > 0)
-				Activate(items[0] as Item);
 		}
 
 		public void RemoveAllButtons()
