@@ -5,13 +5,17 @@ using System.Xml;
 
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+#if JALMEDOR_RUNTIME_DRIVERS
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.AlvoTix;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.RcLink;
+#endif
 using System.Drawing;
+#if JALMEDOR_RUNTIME_DRIVERS
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.SBus;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Zalrator;
+#endif
 
 namespace RALROVO.Vision.Proxy.Shared.VisionDataModel
 {
@@ -83,6 +87,7 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel
 			// m_TypeId picks the address class. A GUID matching none of the drivers leaves
 			// CommParams null, and WriteTo then writes only the three attributes. Each branch
 			// opens its own XmlReader and disposes it once the parameters are loaded.
+#if JALMEDOR_RUNTIME_DRIVERS // the JalmeDor runtime drivers are not in the library: every GUID reads as unknown
 			if (m_TypeId == AlvoTixNativeDriver.DriverGUID)
 			{
 				m_CommParams = new AlvoTixHWAddress ();
@@ -131,6 +136,7 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel
 					m_CommParams.LoadCommunicationParametersFromXML(xmlReader);
 				}
 			}
+#endif
 		}
 
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.JalmeDor.DataDefinitions;
 
 namespace RALROVO.Vision.Proxy.Shared.VisionDataModel.Groups
 {

@@ -1,5 +1,4 @@
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.JalmeDor.DataDefinitions;
 
 namespace RALROVO.Vision.Proxy.Shared.VisionDataModel.VisualSchema
 {

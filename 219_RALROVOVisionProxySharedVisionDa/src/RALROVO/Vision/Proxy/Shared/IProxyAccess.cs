@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Web;
-using RALROVO.JalmeDor.DataDefinitions;
 using RALROVO.Vision.Proxy.Shared.VisionDataModel;
 using RALROVO.Vision.Proxy.Shared.VisionDataModel.Groups;
 
