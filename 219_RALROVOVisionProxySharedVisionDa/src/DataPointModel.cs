@@ -306,8 +306,8 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel
             // a new instance, and the caller cannot tell a bad list from an empty one.
             try
             {
-                Mapping = reader.ReadListOfObjects<GraphVisualMapping>
-                               (Namespaces.Basic.RalrovoVisionProxy, SerializationElements.Rw.GraphMapping);
+                Mapping = new List<GraphVisualMapping>(reader.ReadListOfObjects<GraphVisualMapping>
+                               (Namespaces.Basic.RalrovoVisionProxy, SerializationElements.Rw.GraphMapping));
             }
             catch
             {

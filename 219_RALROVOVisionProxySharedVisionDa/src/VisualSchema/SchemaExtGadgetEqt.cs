@@ -133,7 +133,7 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel.VisualSchema
 
             // The list is copied into a new List, and a missing lines element is passed to the
             // reader with a null default.
-            this.Lines = new List<SchemaExtGadgetEqtLine>(reader.ReadListOfObjects<SchemaExtGadgetEqtLine>(Namespace, @"lines", null));
+            this.Lines = new List<SchemaExtGadgetEqtLine>(reader.ReadListOfObjects<SchemaExtGadgetEqtLine>(Namespace, @"lines", (object[])null));
         }
 
         public System.Guid TypeId => SerializationGuidAttribute.GetTypeGuid(this.GetType());

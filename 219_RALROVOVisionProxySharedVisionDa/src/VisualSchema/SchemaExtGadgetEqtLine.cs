@@ -40,7 +40,7 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel.VisualSchema
             this.LineColor = SchemaGadget.StringToColor(reader.ReadValueAsAttribute(Namespace, @"lColor", ""));
             this.PointColor = SchemaGadget.StringToColor(reader.ReadValueAsAttribute(Namespace, @"pColor", ""));
             // The list is copied into a new List, so Points is not the reader's own collection.
-            this.Points = new List<SchemaExtGadgetEqtPoint>(reader.ReadListOfObjects<SchemaExtGadgetEqtPoint>(Namespace, @"points", null));
+            this.Points = new List<SchemaExtGadgetEqtPoint>(reader.ReadListOfObjects<SchemaExtGadgetEqtPoint>(Namespace, @"points", (object[])null));
         }
 
         public System.Guid TypeId => SerializationGuidAttribute.GetTypeGuid(this.GetType());

@@ -86,7 +86,7 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel.VisualSchema
                     DataPointAddress.Number = reader.ReadValueAsAttribute<uint>("http://dev.jalmedor.eu/vision-proxy", "number", 0);
                     // A new list is built from the reader's result, so later edits to States never
                     // touch the sequence the reader returned.
-                    States = new List<ConnectedDataPointState>(reader.ReadListOfObjects<ConnectedDataPointState>("http://dev.jalmedor.eu/vision-proxy", "states", null));
+                    States = new List<ConnectedDataPointState>(reader.ReadListOfObjects<ConnectedDataPointState>("http://dev.jalmedor.eu/vision-proxy", "states", (object[])null));
                 }
 
                 public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer)
@@ -122,7 +122,7 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel.VisualSchema
                 {
                     Id = reader.ReadValueAsAttribute<int>("http://dev.jalmedor.eu/vision-proxy", "id", 0);
                     Description = reader.ReadValueAsAttribute<string>("http://dev.jalmedor.eu/vision-proxy", "description", "");
-                    Frames = new List<AnimationFrame>(reader.ReadListOfObjects<AnimationFrame>("http://dev.jalmedor.eu/vision-proxy", "frames", null));
+                    Frames = new List<AnimationFrame>(reader.ReadListOfObjects<AnimationFrame>("http://dev.jalmedor.eu/vision-proxy", "frames", (object[])null));
                 }
 
                 public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer)
@@ -201,8 +201,8 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel.VisualSchema
             m_MixGadgetData.Script = reader.ReadValueAsElement<string>("http://dev.jalmedor.eu/vision-proxy", "script", "");
             // New lists are built from the reader's results for the animations and the connected
             // data points.
-            m_MixGadgetData.Animations = new List<MixGadgetData.AnimationData>(reader.ReadListOfObjects<MixGadgetData.AnimationData>("http://dev.jalmedor.eu/vision-proxy", "animations", null));
-            m_MixGadgetData.ConnectedDataPoints = new List<MixGadgetData.ConnectedDataPointInfo>(reader.ReadListOfObjects<MixGadgetData.ConnectedDataPointInfo>("http://dev.jalmedor.eu/vision-proxy", "connectedDataPoints", null));
+            m_MixGadgetData.Animations = new List<MixGadgetData.AnimationData>(reader.ReadListOfObjects<MixGadgetData.AnimationData>("http://dev.jalmedor.eu/vision-proxy", "animations", (object[])null));
+            m_MixGadgetData.ConnectedDataPoints = new List<MixGadgetData.ConnectedDataPointInfo>(reader.ReadListOfObjects<MixGadgetData.ConnectedDataPointInfo>("http://dev.jalmedor.eu/vision-proxy", "connectedDataPoints", (object[])null));
         }
 
         public override void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer)
