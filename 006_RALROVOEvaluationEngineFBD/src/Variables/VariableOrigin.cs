@@ -3,6 +3,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 	public enum VariableOrigin
 	{
 		SW,
+		Regular = SW,
 		HW,
 		/// <summary>
 		/// Default values come from the terminal definition, not from a device.
@@ -12,6 +13,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		OutputManualValue,
 		OutputAutomaticValue,
 		OutputMode,
-		HWBlockControl
+		HWBlockControl,
+		// Names 172 uses for the origins of output-terminal variables.
+		InputVariable = OutputManualValue, OutputVariable = OutputAutomaticValue, LocalVariable = OutputMode
 	} // enum VariableOrigin
 }

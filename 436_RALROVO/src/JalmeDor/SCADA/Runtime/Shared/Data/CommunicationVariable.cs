@@ -213,7 +213,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 
 		#region protected fields
 
-		protected object SyncRoot = new object();
+		protected static object SyncRoot = new object();
 
 		protected RuntimeValueAttributes m_input_value_data;
 		protected RuntimeValueAttributes m_output_value_data;
@@ -495,6 +495,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		#endregion
 	}
 
+#if false // repeat of 331 Data/ByteArrayValue.cs, which is built (172 and ByteArrayVariable call its Read, ReadNonBlock and LoadFromXML)
 	/// <summary>
 	/// A byte payload tagged with an identifying Guid. Empty has an all-zero Guid and a null array.
 	/// </summary>
@@ -535,6 +536,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 			else writer.Write( (int) 0 );
 		}
 	}
+#endif
 
 	/// <summary>
 	/// Byte-array variable. Only GetValue, GetByteArrayValue and SetByteArrayValue work; every
