@@ -13,6 +13,9 @@ namespace RALROVO.Core.Logging
         /// <summary>
         /// Detailed informations of the object.
         /// </summary>
-        FullInfo
+        FullInfo,
+
+        /// <summary>Also the items only customization needs (e.g. a request timeout).</summary>
+        Customization
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using RALROVO.Core.RemoteAccess;
 using RALROVO.Service.Shared.Persistence;
 
 namespace RALROVO.Service.Shared.RemoteAccess

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using RALROVO.Service.Shared.Rest.V3;
-using RALROVO.Service.Shared.Rest.V3.Caas;
-using RALROVO.Service.Shared.Rest.V3.Common.Meta.Abstraction;
 
 namespace RALROVO.Service.Shared.SerializationStj
 {

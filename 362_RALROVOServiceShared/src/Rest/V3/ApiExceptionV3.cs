@@ -122,7 +122,7 @@ namespace RALROVO.Service.Shared.Rest.V3
             }
             else if (exception is OperationCanceledException)
             {
-                result.Code = (int)V3BaseResultCode.Canceled;
+                result.Code = (int)V3BaseResultCode.Cancelled;
                 result.Message = string.Empty;
             }
 

@@ -31,17 +31,17 @@ namespace RALROVO.Service.Shared.Rest.V3
 
         // Konstruktoren
 
-        public NullableStruct (Boolean hasValue) : this(hasValue, default(T))
+        public NullableStruct (Boolean isDefined) : this(isDefined, default(T))
         {
         }
 
-        public NullableStruct (Boolean hasValue, T value)
+        public NullableStruct (Boolean isDefined, T value)
         {
-            m_HasValue = hasValue;
+            m_HasValue = isDefined;
 
-            // A value passed with hasValue false is dropped, so a hollow instance never keeps
+            // A value passed with isDefined false is dropped, so a hollow instance never keeps
             // stale data.
-            m_Value    = hasValue ? value : default(T);
+            m_Value    = isDefined ? value : default(T);
         }
 
 

@@ -14,6 +14,9 @@ namespace RALROVO.Service.Shared.Rest.V3
 		public string Property { get; set; }
 
 		public Object Value { get; set; }
+
+		/// <summary>Key of the value when Property names a dictionary.</summary>
+		public string Key { get; set; }
 	}
 
 	/// <summary>

@@ -67,7 +67,7 @@ namespace RALROVO.Service.Shared.Rest.V3
             var mainResult = ResultCollectionHelper.CreateMainResult(m_ContextedResults);
             // After this only failed items remain in the serialized "results", so calling
             // BuildResponse twice would count only failures the second time.
-            m_ContextedResults = m_ContextedResults.Where(o => o.Result.Code != V3BaseResultCode.Ok).ToList();
+            m_ContextedResults = m_ContextedResults.Where(o => o.Result.Code != (int)V3BaseResultCode.Ok).ToList();
             return new ResponseV3<ResultCollection>(mainResult, this);
         }
     }
@@ -88,7 +88,7 @@ namespace RALROVO.Service.Shared.Rest.V3
                 for (int i = 0; i < contextedResults.Count; i++)
                 {
                     var ci = contextedResults[i] as ContextedResult;
-                    if (ci?.Result?.Code == V3BaseResultCode.Ok)
+                    if (ci?.Result?.Code == (int)V3BaseResultCode.Ok)
                     {
                         total++;
                     }

@@ -10,5 +10,11 @@ namespace RALROVO.StatServer.Shared
         VERSION_THREE = 3u,
         VERSION_FOUR = 4u,
         VERSION_FIVE = 5u,
+
+        // The names Message uses for the same versions.
+        ProtocolVersion_2 = VERSION_TWO,
+        ProtocolVersion_3 = VERSION_THREE,
+        ProtocolVersion_4 = VERSION_FOUR,
+        ProtocolVersion_5 = VERSION_FIVE,
     }
 }

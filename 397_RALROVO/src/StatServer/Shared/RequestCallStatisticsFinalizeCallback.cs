@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Http.Features;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using static RALROVO.Core.Utils.StringExtensions;
 
 namespace RALROVO.StatServer.Shared
 {

@@ -1,4 +1,3 @@
-using RALROVO.Core.DependencyInjection;
 using RALROVO.StatServer.Shared;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;

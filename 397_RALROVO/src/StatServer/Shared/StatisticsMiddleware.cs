@@ -4,7 +4,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using System;
 using System.Threading.Tasks;
-using static RALROVO.Core.Utils.StringExtensions;
 
 namespace RALROVO.StatServer.Shared
 {

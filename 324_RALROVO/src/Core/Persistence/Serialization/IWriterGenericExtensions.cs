@@ -2,7 +2,8 @@ namespace RALROVO.Core.Persistence.Serialization
 {
     /// <summary>
     /// The type-argument forms of IWriter.WriteObject/WriteRoot that callers use
-    /// (e.g. <c>writer.WriteObject&lt;PermissionOwner&gt;(ns, "owner", owner)</c>).
+    /// (e.g. <c>writer.WriteObject&lt;PermissionOwner&gt;(ns, "owner", owner)</c>) and the
+    /// two-argument IReader.ReadValueAsAttribute&lt;T&gt;.
     /// </summary>
     public static class IWriterGenericExtensions
     {
@@ -11,5 +12,11 @@ namespace RALROVO.Core.Persistence.Serialization
 
         public static void WriteRoot<T>(this IWriter writer, string ns, string keyName, T obj) where T : IRalrovoSerializable
             => writer.WriteRoot(ns, keyName, obj);
+
+        /// <summary>
+        /// The attribute's value, or default(T) when it is missing.
+        /// </summary>
+        public static T ReadValueAsAttribute<T>(this IReader reader, string ns, string keyName)
+            => reader.ReadValueAsAttribute(ns, keyName, default(T));
     }
 }

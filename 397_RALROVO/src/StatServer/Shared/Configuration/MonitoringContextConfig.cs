@@ -1,5 +1,3 @@
-using RALROVO.Core.DependencyInjection;
-using RALROVO.Core.Types;
 using Microsoft.Extensions.Configuration;
 using System.Collections.Generic;
 using System.Linq;

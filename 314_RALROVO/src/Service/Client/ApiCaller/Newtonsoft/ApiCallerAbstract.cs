@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using RALROVO.Core.Extensions;
-using RALROVO.Service.Client.ClientAccess;
 using RALROVO.Service.Shared.General.Obsolete;
 using Microsoft.Extensions.Logging;
 
