@@ -75,6 +75,7 @@ namespace RALROVO.Tests.CommServer
         {
             readonly Process mSocat, mMono;
             readonly string mDir, mPort;
+            readonly int mTcpPort;
             readonly List<string> mLines = new List<string>();
             TcpClient mLine;
 
@@ -92,8 +93,6 @@ namespace RALROVO.Tests.CommServer
                 mMono.BeginOutputReadLine();
                 mTcpPort = tcp;
             }
-
-            readonly int mTcpPort;
 
             public string[] Lines { get { lock (mLines) return mLines.ToArray(); } }
 
@@ -116,8 +115,8 @@ namespace RALROVO.Tests.CommServer
                     mLine = new TcpClient("127.0.0.1", mTcpPort) { ReceiveTimeout = 5000 };
                 mLine.GetStream().Write(telegram, 0, telegram.Length);
                 var answer = new byte[count];
-                for (int read = 0; read < count;)
-                    read += mLine.GetStream().Read(answer, read, count - read);
+                for (int read = 0, n = 1; read < count && n > 0; read += n)
+                    n = mLine.GetStream().Read(answer, read, count - read);
                 return answer;
             }
 
