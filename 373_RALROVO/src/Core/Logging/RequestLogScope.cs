@@ -102,7 +102,7 @@ namespace RALROVO.Core.Logging
 						{
 							m_LogScopeItemsUsedCount++;
 							var logScopeItemsTarget = new LogScopeItems();
-							m_LogScopeItems.AddLogScopeItems(LogScopeLevel.Full, logScopeItemsTarget);
+							m_LogScopeItems.AddLogScopeItems(LogScopeLevel.FullInfo, logScopeItemsTarget);
 							return ComputeToString(logScopeItemsTarget.ToString(m_Prefix, m_Suffix));
 						}
 						// else fallback to the precomputed to string at the bottom
