@@ -14,7 +14,7 @@ using Microsoft.Extensions.Primitives;
 
 namespace RALROVO.Core.RemoteAccess
 {
-    public static class WebServerUtilities
+    public static partial class WebServerUtilities
     {
         public const string FileTransferExceptionHeader = "RALROVO.exception";
         public const string ContentEncodingHeader = "Content-Encoding";
