@@ -69,11 +69,11 @@ namespace RALROVO.Service.Client.ApiCaller.Newtonsoft
             ResultV3? result = CallResult switch
             {
                 Ok => m_ReceivedResultV3,
-                InternalError => new ResultV3(V3BaseResultCode.ClientInternalError, CallMessage),
-                RequestProblem => new ResultV3(V3BaseResultCode.ClientRequestProblem, CallMessage),
-                TransmitProblem => new ResultV3(V3BaseResultCode.ClientTransmitProblem, CallMessage),
-                ResponseProblem => new ResultV3(V3BaseResultCode.ClientResponseProblem, CallMessage), 
-                _ => new ResultV3(V3BaseResultCode.GeneralFailure, $"{CallResult}: {CallMessage}") // Adds context
+                InternalError => new ResultV3(V3BaseResultCode.ByClient_InternalError, CallMessage),
+                RequestProblem => new ResultV3(V3BaseResultCode.ByClient_RequestProblem, CallMessage),
+                TransmitProblem => new ResultV3(V3BaseResultCode.ByClient_TransmitProblem, CallMessage),
+                ResponseProblem => new ResultV3(V3BaseResultCode.ByClient_ResponseProblem, CallMessage), 
+                _ => new ResultV3(V3BaseResultCode.ByClient_InternalError, $"{CallResult}: {CallMessage}") // Adds context
             };
             result.InnerResultContext = context;
             return result;
