@@ -19,7 +19,7 @@ namespace RALROVO.Core.Persistence.Json
     /// </summary>
     /// <seealso cref="IReader"/>
     /// <seealso cref="IWriter"/>
-    public partial class RalrovoJsonSerializer : IReader, IWriter
+    public partial class RalrovoJsonSerializer : IWriter // the reading half (IReader) did not come; every caller writes
     {
         #region Constants
         internal const string AttrPropertyName = "@";
