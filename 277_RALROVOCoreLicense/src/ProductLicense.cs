@@ -37,7 +37,7 @@ namespace RALROVO.Core.License
 		/// The vendor key for the checks that name no key (FindLicenseOnDiskAndCheckIt(),
 		/// CheckModuleLicense): it did not come with the source, so those checks find no valid licence.
 		/// </summary>
-		internal static string DefaultDsaPublicKeyXml = null;
+		private static readonly string DefaultDsaPublicKeyXml = null;
 
 		private List<ProductFeature> m_Features = new List<ProductFeature>();
 		private List<HwInfoLicenseFeature> m_HwFeatures = new List<HwInfoLicenseFeature>();
