@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using RALROVO.Core.Access.Control;
 
 namespace RALROVO.Core.Nt.Access.Authentication.Register;

@@ -1,3 +1,4 @@
+using RALROVO.Core2.Rest.Launcher;
 using RALROVO.Core2.Rest.RemoteData;
 using RALROVO.Core2.Rest.Utils;
 using RALROVO.Core2.Rest.Validation;
