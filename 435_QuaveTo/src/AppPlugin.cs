@@ -832,24 +832,24 @@ namespace QuaveTo
     }
 
     /// <summary>
-    /// Maps PLC quality to OPC: Valid gives 192 (good) and anything else gives 0 (bad).
+    /// Maps PLC quality to OPC: Good gives 192 (good) and anything else gives 0 (bad).
     /// </summary>
     public static short GetOPCQuality(ValueQuality quality)
     {
-      if ((quality & ValueQuality.Valid) == ValueQuality.Valid)
+      if ((quality & ValueQuality.Good) == ValueQuality.Good)
         return 192;
       else
         return 0;
     }
 
     /// <summary>
-    /// Any OPC quality with both 192 bits set counts as Valid; everything else counts as Fail.
+    /// Any OPC quality with both 192 bits set counts as Good; everything else counts as Bad.
     /// </summary>
     public static ValueQuality GetValueQuality(short opc_quality)
     {
       if ((opc_quality & 192) == 192)
-        return ValueQuality.Valid;
-      return ValueQuality.Fail;
+        return ValueQuality.Good;
+      return ValueQuality.Bad;
     }
 
     /// <summary>
