@@ -79,7 +79,8 @@ namespace RALROVO.Tests.DataAccess
         public void Stop(AlvoTixEngineStoppedDelegate d, bool s) { }
         public FileManagerCommandResult ExecuteFileManagerCommand(FileManagerCommand c, CancelFileTransferDelegate d) { throw new NotImplementedException(); }
         public void SetHwPriorityUpdate(Guid[] g, TimeSpan p) { }
-        public VariableDescriptionList ListAvailableVariables(VariableSelection s) { throw new NotImplementedException(); }
+        public VariableDescriptionList Descriptions;
+        public VariableDescriptionList ListAvailableVariables(VariableSelection s) { return Descriptions; }
         public VariableDescriptionList GetDescriptionsByName(string[] names)
         {
             VariableDescriptionList list = new VariableDescriptionList(Version);
