@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 using QuaveTo;
 using System;
 
-public class AppCallback
+public partial class AppCallback
 {
     public int mDeleteItem(int AppItemHandle)
     {
@@ -25,25 +25,28 @@ public class AppCallback
         char* temp = (char*)(void*)(System.IntPtr)Marshal.StringToHGlobalAuto(reason);
         Module1.ShutdownServer(temp, true);
     }
-    public int mGetRefreshNeed(int mode, int maxAge, ref int numHnd, ref IntPtr AppItemHandles)
+    public int mGetRefreshNeed(int mode, int maxAge, out int numHnd, out IntPtr AppItemHandles)
     {
         int result;
+        numHnd = 0; AppItemHandles = IntPtr.Zero;
         int m_retVal;
         m_retVal = -1073478650;
         result = m_retVal;
         return result;
     }
-    public int mGetServerInfo(ref int state, ref int InstanceCount, ref IntPtr groupCounts)
+    public int mGetServerInfo(out int state, out int InstanceCount, out IntPtr groupCounts)
     {
         int result;
+        state = 0; InstanceCount = 0; groupCounts = IntPtr.Zero;
         int m_retVal;
         m_retVal = -1073478650;
         result = m_retVal;
         return result;
     }
-    public int mGetServerInstanceInfo(int clientHandle, ref int count, ref IntPtr info)
+    public int mGetServerInstanceInfo(int clientHandle, out int count, out IntPtr info)
     {
         int result;
+        count = 0; info = IntPtr.Zero;
         result = -1073478650;
         return result;
     }
