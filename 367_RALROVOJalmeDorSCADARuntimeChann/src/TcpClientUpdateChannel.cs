@@ -23,7 +23,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
     [SerializationGuid("A03EEA23-7859-44d4-9EE1-3765CC91AEE8")]
 	public class TcpClientUpdateChannel: IClientDataUpdateChannel, IRalrovoSerializable
 	{
-		public System.Threading.Tasks.Task<int> ReadAsync(byte[] buffer, int offset, int max_length) => System.Threading.Tasks.Task.FromResult(Read(buffer, offset, max_length));
         /// GUID of update channel instance
         private System.Guid m_instance_guid;
         /// Name of update channel
@@ -843,6 +842,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
                 System.Threading.Thread.Sleep(1000);
                 throw new ClientDataUpdateChannelException(ex.Message, ex.InnerException);
             }
+        }
+
+        /// <summary>
+        /// Reads what the stream has, at most max_length bytes.
+        /// </summary>
+        public Task<int> ReadAsync(byte[] buffer, int offset, int max_length)
+        {
+            return m_client_socket_stream.ReadAsync(buffer, offset, max_length);
         }
 
         /// <summary>

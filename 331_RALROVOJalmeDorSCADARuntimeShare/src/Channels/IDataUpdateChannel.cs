@@ -47,6 +47,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 			Comment = comment;
 		}
 
+		public TransmittedDataDescription(TransmittedDataDirection direction, byte[] rawData, int rawDataOffset, int rawDataLength)
+			: this(direction, rawData, rawDataOffset, rawDataLength, null)
+		{
+		}
+
 		/// <summary>
 		/// Describes data already formatted as text, with no raw buffer.
 		/// </summary>
@@ -62,10 +67,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		/// <summary>
 		/// A comment-only entry carries no data in either direction.
 		/// </summary>
-		// The serial channel (367) reports raw data without a comment.
-		public TransmittedDataDescription(TransmittedDataDirection direction, byte[] rawData, int rawDataOffset, int rawDataLength)
-			: this(direction, rawData, rawDataOffset, rawDataLength, null) { }
-
 		public TransmittedDataDescription(string comment)
 		{
 			Direction = TransmittedDataDirection.JustComment;

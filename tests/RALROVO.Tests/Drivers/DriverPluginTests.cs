@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Xml;
+using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
@@ -16,7 +17,8 @@ namespace RALROVO.Tests.Drivers
 {
     /// <summary>
     /// The driver and channel plug-ins as the runtime finds them: DriversManager/ChannelsManager over
-    /// the plugins/Drivers and plugins/Channels folders the plug-in projects build into.
+    /// the plugins/Drivers and plugins/Channels folders the plug-in projects build into. The TCP and
+    /// serial client channels (367) are in the library (170 builds on them), so they are made here.
     /// </summary>
     public class DriverPluginTests
     {
@@ -50,7 +52,7 @@ namespace RALROVO.Tests.Drivers
             Assert.Subset(drivers.ToHashSet(), new[] { "ModbusUpdateDriver", "EesaDriver", "KostalDriver", "LandisDriver",
                 "SolarMaxDriver", "XtenderDriver", "DaikinDriver", "AuroraDriver" }.ToHashSet());
             Assert.Equal(drivers.Count, drivers.Distinct().Count());
-            Assert.Subset(channels.ToHashSet(), new[] { "TcpClientUpdateChannel", "SerialClientUpdateChannel" }.ToHashSet());
+            Assert.Subset(channels.ToHashSet(), new[] { "GenericChannel", "UdpChannel" }.ToHashSet());
         }
 
         /// <summary>
@@ -121,7 +123,7 @@ namespace RALROVO.Tests.Drivers
             using (var peer = new ModbusPeer())
             {
                 peer.Registers[4] = 1234;
-                var channel = new ChannelsManager(PluginFolder("Channels")).CreateChannelInstance(TcpChannel, "tcp", Guid.NewGuid());
+                IDataUpdateChannel channel = new TcpClientUpdateChannel { Name = "tcp", InstanceGUID = Guid.NewGuid() };
                 channel.LoadFromXML(Xml($"<ChannelParams><Host>127.0.0.1</Host><Port>{peer.Port}</Port></ChannelParams>"));
                 var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ModbusDriver, channel);
                 Assert.True(driver.SupportsChannel(TcpChannel));
@@ -153,7 +155,7 @@ namespace RALROVO.Tests.Drivers
         {
             using (var peer = new ModbusPeer())
             {
-                var channel = new ChannelsManager(PluginFolder("Channels")).CreateChannelInstance(TcpChannel, "tcp", Guid.NewGuid());
+                IDataUpdateChannel channel = new TcpClientUpdateChannel { Name = "tcp", InstanceGUID = Guid.NewGuid() };
                 channel.LoadFromXML(Xml($"<ChannelParams><Host>127.0.0.1</Host><Port>{peer.Port}</Port></ChannelParams>"));
                 var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ModbusDriver, channel);
                 var variable = new DoubleCommunicationVariable("reg", "", ValueAccess.ReadWrite, 7, Guid.NewGuid());

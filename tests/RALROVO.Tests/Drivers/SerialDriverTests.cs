@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
@@ -37,7 +38,7 @@ namespace RALROVO.Tests.Drivers
         [Fact]
         public void EesaDriverReportsACommunicationErrorWhenThePortWontOpen()
         {
-            var channel = new ChannelsManager(PluginFolder("Channels")).CreateChannelInstance(SerialChannel, "com", Guid.NewGuid());
+            IDataUpdateChannel channel = new SerialClientUpdateChannel { Name = "com", InstanceGUID = Guid.NewGuid() };
             string missing = Path.Combine(Path.GetTempPath(), "no-such-port-" + Guid.NewGuid().ToString("N"));
             channel.LoadFromXML(Xml($"<ChannelParams><PortName>{missing}</PortName><BaudRate>9600</BaudRate></ChannelParams>"));
             var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(EesaDriver, channel);
