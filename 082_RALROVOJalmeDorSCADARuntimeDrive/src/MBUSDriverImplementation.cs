@@ -72,7 +72,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
         //
         // Komunikacioni kanal za komunikaciju sa M-Bus uredjajima
         //
-        private Channels.IClientDataUpdateChannel mClientChannel;
+        private Shared.Channels.IClientDataUpdateChannel mClientChannel;
 
         //
         // Registrovane komunikacione promenljive
@@ -542,7 +542,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
         /// <summary>
         /// Gets or sets associated communication channel.
         /// </summary>                
-        public Channels.IDataUpdateChannel AssociatedChannel
+        public Shared.Channels.IDataUpdateChannel AssociatedChannel
         {
             get
             {
