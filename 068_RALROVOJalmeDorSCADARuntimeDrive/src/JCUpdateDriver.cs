@@ -945,8 +945,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
             {
               byte tmp1;
               byte tmp2;
-              tmp1 = hw_addr.StationAddress;
-              tmp2 = add_hw_addr.StationAddress;
+              tmp1 = (byte)hw_addr.StationAddress;
+              tmp2 = (byte)add_hw_addr.StationAddress;
             }
           }
           break;
