@@ -6,6 +6,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SBus
 	public enum DriverMode
 	{
     Parity,
-		Data
+		Data,
+		// Names the driver uses for parity mode: its telegrams have fixed lengths and it sets the
+		// parity bit per byte (IoControl parity) when sending.
+		FixedLength = Parity, Text = Parity
 	}
 }
