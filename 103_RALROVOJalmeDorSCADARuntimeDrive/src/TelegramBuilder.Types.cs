@@ -75,6 +75,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
         SPONTANEOUS = 3,
         ACQUISITION_GROUP_0 = 20,
         // Names the server (125) uses.
-        Activation = ACT, Activation_Con = ACT_ACK, Activation_Conf = ACT_ACK, Spontaneous = SPONTANEOUS, UnknownInformationObjAddr = WRONG_ASDU_ADDRESS,
+        Activation = ACT, Activation_Con = ACT_ACK, Activation_Conf = ACT_TERM, Spontaneous = SPONTANEOUS, UnknownInformationObjAddr = WRONG_ASDU_ADDRESS,
     }
 }

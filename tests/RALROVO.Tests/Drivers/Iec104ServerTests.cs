@@ -15,7 +15,8 @@ namespace RALROVO.Tests.Drivers
 {
     /// <summary>
     /// The IEC 60870-5-104 server driver (125) listens on the TCP channel's address; a stand-in
-    /// controlling station on loopback starts data transfer and runs a test frame.
+    /// controlling station on loopback starts data transfer, runs a test frame and a general
+    /// interrogation that brings the registered value.
     /// </summary>
     public class Iec104ServerTests
     {
@@ -29,6 +30,13 @@ namespace RALROVO.Tests.Drivers
             throw new DirectoryNotFoundException("plugins/" + kind);
         }
 
+        static XmlReader XmlOf(string xml)
+        {
+            var reader = XmlReader.Create(new StringReader(xml));
+            reader.MoveToContent();
+            return reader;
+        }
+
         static byte[] Exchange(NetworkStream stream, byte control)
         {
             stream.Write(new byte[] { 0x68, 0x04, control, 0, 0, 0 }, 0, 6);
@@ -38,8 +46,28 @@ namespace RALROVO.Tests.Drivers
             return reply;
         }
 
+        /// <summary>The next I-format APDU; S-format acknowledgements are passed over.</summary>
+        static byte[] ReadApdu(NetworkStream stream)
+        {
+            while (true)
+            {
+                var head = new byte[2];
+                Fill(stream, head);
+                var apdu = new byte[2 + head[1]];
+                head.CopyTo(apdu, 0);
+                Fill(stream, apdu, 2);
+                if ((apdu[2] & 0x01) == 0) return apdu;
+            }
+        }
+
+        static void Fill(NetworkStream stream, byte[] buffer, int from = 0)
+        {
+            for (int read = from, n; read < buffer.Length; read += n)
+                if ((n = stream.Read(buffer, read, buffer.Length - read)) == 0) throw new EndOfStreamException();
+        }
+
         [Fact]
-        public void ServerConfirmsStartOfDataTransferAndTestFrames()
+        public void ServerConfirmsStartOfDataTransferAndAnswersAGeneralInterrogation()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -47,12 +75,12 @@ namespace RALROVO.Tests.Drivers
             free.Stop();
 
             IDataUpdateChannel channel = new TcpClientUpdateChannel { Name = "iec104", InstanceGUID = Guid.NewGuid() };
-            var reader = XmlReader.Create(new StringReader($"<ChannelParams><Host>127.0.0.1</Host><Port>{port}</Port></ChannelParams>"));
-            reader.MoveToContent();
-            channel.LoadFromXML(reader);
+            channel.LoadFromXML(XmlOf($"<ChannelParams><Host>127.0.0.1</Host><Port>{port}</Port></ChannelParams>"));
             var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ServerDriver, channel);
             var variable = new DoubleCommunicationVariable("p", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
-            driver.CreateCommunicationParameters(variable);
+            driver.LoadCommunicationParametersFromXML(variable, XmlOf("<CommParams><InformationObjectAddress>100</InformationObjectAddress><TelegramType>M_ME_NC_1</TelegramType></CommParams>"));
+            // The value the runtime hands the driver; the update cycle takes it over when the station connects.
+            variable.SetDoubleValue(ValueSelection.Output, 21.5, RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
             var item = new UpdaterItem(variable);
             var items = new UpdaterItemsList();
             items.Add(item);
@@ -77,6 +105,18 @@ namespace RALROVO.Tests.Drivers
 
                     Assert.Equal(new byte[] { 0x68, 0x04, 0x0B, 0, 0, 0 }, Exchange(stream, 0x07)); // STARTDT act -> con
                     Assert.Equal(new byte[] { 0x68, 0x04, 0x83, 0, 0, 0 }, Exchange(stream, 0x43)); // TESTFR act -> con
+
+                    // C_IC_NA_1 (100), activation (cause 6), common address 1, object 0, station interrogation (20).
+                    var interrogation = new byte[] { 0x68, 0x0E, 0, 0, 0, 0, 100, 1, 6, 0, 1, 0, 0, 0, 0, 20 };
+                    stream.Write(interrogation, 0, interrogation.Length);
+                    var confirmation = ReadApdu(stream);
+                    Assert.Equal(new byte[] { 100, 7 }, new[] { confirmation[6], confirmation[8] }); // activation confirmed
+                    var values = ReadApdu(stream);
+                    Assert.Equal(13, values[6]); // M_ME_NC_1, short float
+                    Assert.Equal(100, values[12] | values[13] << 8 | values[14] << 16);
+                    Assert.Equal(21.5f, BitConverter.ToSingle(values, 15));
+                    var termination = ReadApdu(stream);
+                    Assert.Equal(new byte[] { 100, 10 }, new[] { termination[6], termination[8] }); // activation terminated
                 }
             }
             finally { driver.StopDriver(); }
