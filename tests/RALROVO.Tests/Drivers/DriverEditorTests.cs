@@ -59,5 +59,41 @@ namespace RALROVO.Tests.Drivers
             Assert.Contains("<Address>7</Address>", xml.ToString());
             Assert.Contains("<ValueId>54</ValueId>", xml.ToString());
         }
+
+        static readonly Guid EtathermDriver = new Guid("E0F0010F-156C-4b08-8410-2107D8CE6CDC");
+
+        /// <summary>Answers the next modal dialog: sets a property of what its grid edits, then presses the button.</summary>
+        static void AnswerDialog(string property, object value, bool ok)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                timer.Stop();
+                var edited = dialog.Controls.OfType<PropertyGrid>().First().SelectedObject;
+                edited.GetType().GetProperty(property).SetValue(edited, value);
+                ((Button)(ok ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void DriverParametersDialogKeepsEditsOnOkAndDropsThemOnCancel()
+        {
+            var editor = new DriverEditorsManager(PluginFolder("Editors")).GetEditor(EtathermDriver);
+            var driver = new DriversManager(PluginFolder("Drivers")).GetFactoryInstance(EtathermDriver);
+
+            AnswerDialog("ResponseTimeout", (ushort)900, ok: false);
+            editor.SetDriverParameter(driver, null, null);
+            Assert.NotEqual((ushort)900, driver.DriverParameters.GetType().GetProperty("ResponseTimeout").GetValue(driver.DriverParameters));
+
+            AnswerDialog("ResponseTimeout", (ushort)900, ok: true);
+            editor.SetDriverParameter(driver, null, null);
+            var xml = new StringBuilder();
+            using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment }))
+                driver.SaveToXML(writer);
+            Assert.Contains("900", xml.ToString());
+        }
     }
 }
