@@ -5,7 +5,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
-using Evaluation=RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.Evaluation;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc.Editor
 {
