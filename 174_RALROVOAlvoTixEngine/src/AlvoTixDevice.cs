@@ -6,7 +6,7 @@ using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.AlvoTix.DataAccess;
 using RALROVO.AlvoTix.DataAccess.Server;
 using RALROVO.AlvoTix.Engine.Shared;
-using RALROVO.AlvoTix.Engine.Shared.Auxiliary;
+using static RALROVO.AlvoTix.Engine.Shared.Auxiliary;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;

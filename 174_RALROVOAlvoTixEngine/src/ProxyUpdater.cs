@@ -1,11 +1,9 @@
 using System;
 using System.Timers;
-using RALROVO.AlvoTix.Engine.ClientUpdaterService;
 using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.DataAccess.Server;
 using RALROVO.AlvoTix.DataAccess.RemoteAccess;
 using RALROVO.AlvoTix.Engine.AlvoTixProxy;
-using RALROVO.AlvoTix.DataAccess.Generic;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;

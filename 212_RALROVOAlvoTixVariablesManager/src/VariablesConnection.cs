@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Symbols;
 using System.Windows.Forms;
 
 

@@ -8,7 +8,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Tags;
 
 using RALROVO.EvaluationEngine.FBD.Variables;
 
