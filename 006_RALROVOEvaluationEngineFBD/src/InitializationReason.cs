@@ -14,6 +14,8 @@ namespace RALROVO.EvaluationEngine.FBD
         /// <summary>
         /// Reason for the function call is a program start
         /// </summary>
-        ProgramStart
+        ProgramStart,
+		// The AlvoTix engine's names: a program download compiles, an evaluation start starts it.
+		InitialProgramDownload = Compile, RuntimeEvaluationStartup = ProgramStart
 	}
 }

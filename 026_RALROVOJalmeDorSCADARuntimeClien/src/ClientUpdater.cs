@@ -4,6 +4,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
 
 	using RALROVO.EvaluationEngine.FBD.Variables;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
+	using eVariableAccess = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueAccess;
 
 	public class ClientUpdater : IClientUpdater
 	{

@@ -8,6 +8,8 @@ using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
+using VariableAccess = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueAccess;
+using VariableQualityFlags = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
 {
@@ -369,7 +371,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
                                 RuntimeValueAttributes valueData = comm_var.GetValueData(ValueSelection.Read);
                                 // The channel shows an error if any unblocked item's last Read
                                 // value carries the BAD flag.
-                                chanErrSts |= ((valueData.Quality & (UInt32)VariableQualityFlags.BAD) == (UInt32)VariableQualityFlags.BAD); 
+                                chanErrSts |= (((UInt32)valueData.Quality & (UInt32)VariableQualityFlags.BAD) == (UInt32)VariableQualityFlags.BAD); 
 
                                 
                                 if (lowQueue)
@@ -664,7 +666,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
                 {
                     // Ergo si no es GOOD, esta INVALID, y 
                     // la escritura fracasaria. No es asi con READ.
-                    if (((item.CommVariable.GetValueData(ValueSelection.Read).Quality & (UInt32)VariableQualityFlags.BAD) != (UInt32)VariableQualityFlags.BAD) || blockRead)
+                    if ((((UInt32)item.CommVariable.GetValueData(ValueSelection.Read).Quality & (UInt32)VariableQualityFlags.BAD) != (UInt32)VariableQualityFlags.BAD) || blockRead)
                     {
                         m_write_queue.AddToEnd(item, false);
                     }

@@ -128,6 +128,8 @@ namespace RALROVO.AlvoTix.DataAccess
         public char DirectorySeparator;
         public string Name;
         public string Location;
+        /// <summary>The engine's settings load/save lock, filled only by an in-process runtime (not sent).</summary>
+        [NonSerialized] public object LoadSaveLockFillJustOnRuntime;
     }
 
     public enum DeviceStatus

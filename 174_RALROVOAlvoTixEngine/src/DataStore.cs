@@ -155,7 +155,7 @@ namespace RALROVO.AlvoTix.Engine
 
         internal void SetSystemTimeWrapper(DateTime dt)
         {
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            if (System.Environment.OSVersion.Platform == PlatformID.Unix)
             {
                 string date = String.Format("{0:D2}{1:D2}{2:D2}{3:D2}{4:D4}.{5:D2}", dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Year, dt.Second);
                 if (System.IO.File.Exists("/sbin/dateset"))

@@ -19,6 +19,7 @@ using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.DataAccess.RemoteAccess;
 using RALROVO.AlvoTix.DataAccess.Server;
 using RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater;
+using VariableAccess = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueAccess;
 
 namespace RALROVO.AlvoTix.Engine
 {
@@ -162,7 +163,7 @@ namespace RALROVO.AlvoTix.Engine
       string execution_dir_path = System.IO.Path.GetDirectoryName(Assembly.GetCallingAssembly().GetName().CodeBase);
       execution_dir_path = execution_dir_path.Substring("file:/".Length);
 
-      if(Environment.OSVersion.Platform == PlatformID.Unix)
+      if(System.Environment.OSVersion.Platform == PlatformID.Unix)
       {
        execution_dir_path = System.IO.Path.DirectorySeparatorChar +execution_dir_path;
       }

@@ -9,6 +9,7 @@ namespace RALROVO.AlvoTix.Engine
   using RALROVO.AlvoTix.DataAccess.RemoteAccess;
   using RALROVO.AlvoTix.DataAccess.Server;
   using RALROVO.AlvoTix.Engine.TorsaRixAccess;
+  using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
   /// <summary>
   /// Runs one background thread that resends buffered data and then, every save interval or on a

@@ -91,7 +91,8 @@ namespace RALROVO.GSMSMS
         General = 2,
         SierraAirLinkFXT0009 = 3,
         SiemensES75 = 4,
-        GemaltoCinterionBGS5 = 5
+        GemaltoCinterionBGS5 = 5,
+        SAGEM_MC75 = General // the alarms repository's (166) default modem
     }
 
     ///////////////////////////////////////////////
@@ -99,7 +100,8 @@ namespace RALROVO.GSMSMS
     public enum OperatorFormat
     {
         Alphanumeric = 0,
-        GsmLocalAreaId = 2
+        GsmLocalAreaId = 2,
+        MobileCountryCodeAndMobileNetworkCode = GsmLocalAreaId // the numeric operator code, 166's name
     }
 
     ///////////////////////////////////////////////
@@ -813,7 +815,7 @@ namespace RALROVO.GSMSMS
             return SendSMS(number, text, maxLength);
         }
 
-        public bool ReadSMS(int slot, out string number, out string text, SmsEncodingType encoding)
+        public bool ReadSMS(int slot, out string number, out string text, SmsEncodingType encoding = SmsEncodingType.Default)
         {
             bool x = false;
             return ReadSMS(slot, out number, out text, out x, encoding);

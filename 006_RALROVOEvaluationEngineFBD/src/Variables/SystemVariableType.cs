@@ -21,6 +21,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         /// <summary>
         /// HW dependent system time
         /// </summary>
-        HWDependent
+        HWDependent,
+        // The channel variables the AlvoTix channels (175) add.
+        SystemChannelCommunicationError = HWCommError, SystemChannelPriorityRefresh = HWDependent
     }
 }

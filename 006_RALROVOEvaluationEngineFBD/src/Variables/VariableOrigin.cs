@@ -15,6 +15,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		OutputMode,
 		HWBlockControl,
 		// Names 172 uses for the origins of output-terminal variables.
-		InputVariable = OutputManualValue, OutputVariable = OutputAutomaticValue, LocalVariable = OutputMode
+		InputVariable = OutputManualValue, OutputVariable = OutputAutomaticValue, LocalVariable = OutputMode,
+		// Names the AlvoTix engine (174/175) uses.
+		Hw = HW, Mode = OutputMode, BLOCK_MODE_ENGINE_VARIABLE = HWBlockControl
 	} // enum VariableOrigin
 }

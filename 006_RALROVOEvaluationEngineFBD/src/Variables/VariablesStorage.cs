@@ -35,6 +35,12 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 	    public static readonly Guid RCWARE_DB_SAVING_ENABLED = new Guid("FEE04DD6-1509-4085-9741-AC2BFEBFA8B6");
 	    public static readonly Guid RCWARE_DB_SAVE_NOW = new Guid("8A274314-E1C5-4136-8E78-53FDEB274554");
 
+	    // The AlvoTix engine's names of the proxy and history database status variables.
+	    public static readonly Guid ALVOTIX_PROXY_STATUS_GUID = SOFTPLC_PROXY_STATUS_GUID;
+	    public static readonly Guid JALMEDOR_DB_STATUS_GUID = RCWARE_DB_STATUS_GUID;
+	    public static readonly Guid JALMEDOR_DB_SAVING_ENABLED = RCWARE_DB_SAVING_ENABLED;
+	    public static readonly Guid JALMEDOR_DB_SAVE_NOW = RCWARE_DB_SAVE_NOW;
+
 	    public static readonly Guid RUN_MODE_GUID = new Guid("E332BD69-FFDA-4509-93B5-A795EE73434E");
 
 		public static readonly Guid COMM_BLOCK_GUID = new Guid("112C4CAB-4725-4e01-B717-1E3DC6579EED");

@@ -63,6 +63,38 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                     m_connections.Add(new ConnectionConfig(node));
             }
         }
+
+        /// <summary>Writes the connections as FillConfig reads them, into the element the writer is in.</summary>
+        public void SaveToXML(XmlWriter writer)
+        {
+            foreach (ConnectionConfig c in m_connections)
+            {
+                writer.WriteStartElement("connection", XMLNS);
+                writer.WriteAttributeString("cid", c.CID);
+                writer.WriteElementString("host", XMLNS, c.Host);
+                writer.WriteElementString("port", XMLNS, XmlConvert.ToString(c.Port));
+                writer.WriteStartElement("credentials", XMLNS);
+                writer.WriteElementString("user", XMLNS, c.Credentials.User);
+                writer.WriteElementString("password", XMLNS, c.Credentials.Password);
+                writer.WriteEndElement();
+                writer.WriteStartElement("performance", XMLNS);
+                writer.WriteElementString("refreshRate", XMLNS, XmlConvert.ToString((int)c.Performance.RefreshRate.TotalMilliseconds));
+                writer.WriteElementString("maxItemsInOneTelegram", XMLNS, XmlConvert.ToString(c.Performance.MaxItemsInOneTelegram));
+                writer.WriteEndElement();
+                writer.WriteStartElement("timeouts", XMLNS);
+                writer.WriteElementString("read", XMLNS, XmlConvert.ToString((int)c.Timeouts.Read.TotalMilliseconds));
+                writer.WriteElementString("write", XMLNS, XmlConvert.ToString((int)c.Timeouts.Write.TotalMilliseconds));
+                writer.WriteEndElement();
+                writer.WriteStartElement("platform", XMLNS);
+                writer.WriteStartElement("tcpNative", XMLNS);
+                writer.WriteElementString("simplifiedLogin", XMLNS, XmlConvert.ToString(c.Platform.TCPNativeConfig.SimplifiedLogin));
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+                for (int i = 0; i < c.ClientSpecificNodesCount; i++)
+                    c.GetClientSpecificNode(i).WriteTo(writer);
+                writer.WriteEndElement();
+            }
+        }
     }
 
     /// <summary>One connection of a ClientConfig.</summary>

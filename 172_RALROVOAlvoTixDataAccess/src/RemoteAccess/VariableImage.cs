@@ -17,11 +17,11 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
     public enum VariableType
     {
         VT_None = 0,
-        UndefinedVariable = VT_None,
+        UndefinedVariable = VT_None, Scada = VT_None,
         VT_Bool = 1,
         Bool = VT_Bool, BOOL = VT_Bool, Boolean = VT_Bool, BoolVariable = VT_Bool,
         VT_Int64 = 2,
-        Int64 = VT_Int64, Integer = VT_Int64, INT = VT_Int64, LONGINT = VT_Int64, UDINT = VT_Int64, IntVariable = VT_Int64,
+        Int64 = VT_Int64, Integer = VT_Int64, INT = VT_Int64, LONGINT = VT_Int64, UDINT = VT_Int64, DINT = VT_Int64, IntVariable = VT_Int64,
         VT_Double = 3,
         Double = VT_Double, DOUBLE = VT_Double, Real = VT_Double, REAL = VT_Double, Analogue = VT_Double, FloatingPoint = VT_Double, DoubleVariable = VT_Double,
         VT_String = 4,
@@ -192,6 +192,7 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
 
         public int Count { get { return m_images.Count; } }
         public VariableImage this[int index] { get { return m_images[index] as VariableImage; } }
+        public System.Collections.IEnumerator GetEnumerator() { return m_images.GetEnumerator(); }
 
         public void AddVariable(VariableImage image)
         {

@@ -17,6 +17,7 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 
 namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 {
+	using Auxiliary = RALROVO.JalmeDor.SCADA.Runtime.Shared.Auxiliary; // the XML helpers, not Shared.Auxiliary of this part
 	public delegate IDataUpdater UpdaterCreatorDelegate(IDataUpdatingDriver driver);
 
 	/// <summary>
@@ -247,7 +248,7 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 					// loaded or stamped, so a runtime save keeps the authoring identity.
 					if (saveMode == SaveMode.Authoring)
 					{
-						m_EditedBy = Environment.UserName;
+						m_EditedBy = System.Environment.UserName;
 						m_EditedTime = DateTime.UtcNow;
 
 						xmltr.WriteAttributeString("EditedBy", m_EditedBy);

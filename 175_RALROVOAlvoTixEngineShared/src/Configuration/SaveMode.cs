@@ -8,5 +8,6 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 		Runtime = 0,
 		Authoring = 1,
 		ValuesOnly = 2,
+		CurrentValues = ValuesOnly, // the engine's name: the current values file
 	}
 }

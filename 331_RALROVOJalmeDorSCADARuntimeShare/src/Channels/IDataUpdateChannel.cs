@@ -20,7 +20,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		JustComment,
 		// The names the serial and TCP channels (367) use for the same directions.
 		ReceivedData = Read, Input = Read,
-		SentData = Write, Output = Write
+		SentData = Write, Output = Write,
+		Signal = JustComment // the client updater's (026) name
 	}
 	
 	/// <summary>
@@ -92,7 +93,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	{
 		Runtime, Development,
 		// The names the serial and TCP channels (367) use for the same hosts.
-		Real = Runtime, Release = Runtime, TestingModeller = Development
+		Real = Runtime, Release = Runtime, TestingModeller = Development,
+		// The AlvoTix engine's default host and the Windows service host (310).
+		None = Runtime, Service = Runtime
 	}
 
 

@@ -14,7 +14,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		None					= 0x00,
 		Read               		= 0x01,
 		Write					= 0x02,
-		ReadWrite				= Read | Write
+		ReadWrite				= Read | Write,
+		eTagRead = Read // the client updater's (026) name
 	};
 	#endregion
 
@@ -49,7 +50,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// </summary>
 		LastKnown	= 0x10,
 		CommError	= 0x20,
-		GoodManual	= Good | Manual
+		GoodManual	= Good | Manual,
+		// Names the client updater (026) and the AlvoTix engine use.
+		BAD = Bad, LastKnownValue = LastKnown
 	}
 	#endregion
 
@@ -99,7 +102,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// </summary>
 		Reverse,
 		// Other names the callers use for None.
-		Default = None, Id = None
+		Default = None, Id = None, UseNone = None
 	}
 	#endregion
 
@@ -120,7 +123,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// </summary>
 		Output,
 		// Other names the callers use for Input.
-		CurrentValue = Input, Basic = Input, Value = Input, RegularValue = Input, Act = Input, WrittenValue = Input
+		CurrentValue = Input, Basic = Input, Value = Input, RegularValue = Input, Act = Input, WrittenValue = Input,
+		Read = Input, DeviceValue = Input, NoSelection = Input,
+		// Names the client updater (026) and the AlvoTix engine use for Output (the value written to the device).
+		Write = Output, Last = Output, EngineValue = Output, AlvoTix = Output
 	}
 	#endregion
 

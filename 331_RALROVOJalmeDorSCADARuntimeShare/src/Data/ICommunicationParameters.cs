@@ -18,7 +18,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 	{
 		None = 0,
 		ReadBlock = 1,
-		WriteBlock = 2
+		WriteBlock = 2,
+		// The names the client updater (026) and the AlvoTix engine use.
+		Read = ReadBlock, Write = WriteBlock
 	}
 	#endregion
 

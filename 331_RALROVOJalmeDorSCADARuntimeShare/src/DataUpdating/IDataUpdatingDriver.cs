@@ -25,7 +25,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating
 	/// </summary>
 	public enum ItemRelation
 	{
-		SameDevice
+		SameDevice,
+		SameTopic = SameDevice // the client updater's (026) name
 	}
 
 	public interface IDataUpdatingDriver : IRalrovoSerializable

@@ -146,6 +146,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		public string Unit{ get{ return m_unit; } set{ m_unit = value; } }
 		public TimeSpan UpdatePeriod{ get{ return m_update_period; } set{ m_update_period = value; } }
 
+		/// <summary>When the engine last queued a write of this variable (forced writes repeat after a period).</summary>
+		public DateTime LastAppendWriteQueue { get; set; }
+
 		public CommunicationBlockStatus CommunicationBlock
 		{
 			get
