@@ -1,0 +1,60 @@
+// Janus.Windows.UI.Tab stand-in: a TabControl raising the Janus tab events.
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Janus.Windows.UI.Tab
+{
+    public enum TabVisualStyle { Standard, Office, VS, Office2003, Office2007, VS2005 }
+    public enum TextOrientation { Horizontal, VerticalLeft, VerticalRight }
+    public class TabEventArgs : EventArgs
+    {
+        public TabEventArgs(UITabPage page, UITabPage previous) { Page = page; PreviousPage = previous; }
+        public UITabPage Page { get; }
+        public UITabPage PreviousPage { get; }
+    }
+    public delegate void TabEventHandler(object sender, TabEventArgs e);
+    public class TabCancelEventArgs : CancelEventArgs
+    {
+        public TabCancelEventArgs(UITabPage page) { Page = page; }
+        public UITabPage Page { get; }
+    }
+    public delegate void TabCancelEventHandler(object sender, TabCancelEventArgs e);
+
+    public class UITabPage : TabPage
+    {
+        public bool TabVisible { get; set; } = true;
+    }
+
+    public class UITab : TabControl, ISupportInitialize
+    {
+        UITabPage m_previous;
+        public bool MultiLine { get => Multiline; set => Multiline = value; }
+        public bool ShowCloseButton { get; set; }
+        public TabVisualStyle VisualStyle { get; set; }
+        public TextOrientation TextOrientation { get; set; }
+        public event TabEventHandler SelectedTabChanged;
+        public event TabCancelEventHandler ClosingTab;
+        public event TabEventHandler TabClosed;
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            base.OnSelectedIndexChanged(e);
+            var page = SelectedTab as UITabPage;
+            SelectedTabChanged?.Invoke(this, new TabEventArgs(page, m_previous));
+            m_previous = page;
+        }
+        /// <summary>Closes a page as the close button does: ClosingTab may cancel, TabClosed follows.</summary>
+        public void CloseTab(UITabPage page)
+        {
+            var args = new TabCancelEventArgs(page);
+            ClosingTab?.Invoke(this, args);
+            if (args.Cancel) return;
+            TabPages.Remove(page);
+            TabClosed?.Invoke(this, new TabEventArgs(page, null));
+        }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+
+    public class UITabLayoutConverter : TypeConverter { }
+}
