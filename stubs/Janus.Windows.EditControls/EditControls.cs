@@ -26,8 +26,24 @@ namespace Janus.Windows.EditControls
         public override string ToString() => Text;
     }
 
+    /// <summary>The combo's items; an item is also found by its text.</summary>
+    public class UIComboBoxItemCollection : System.Collections.IEnumerable
+    {
+        readonly ComboBox.ObjectCollection m_items;
+        internal UIComboBoxItemCollection(ComboBox.ObjectCollection items) { m_items = items; }
+        public int Count => m_items.Count;
+        public UIComboBoxItem this[int index] => m_items[index] as UIComboBoxItem;
+        public UIComboBoxItem this[string text] { get { foreach (object o in m_items) if (o is UIComboBoxItem i && i.Text == text) return i; return null; } }
+        public int Add(object item) => m_items.Add(item);
+        public void AddRange(UIComboBoxItem[] items) { m_items.AddRange(items); }
+        public void Clear() { m_items.Clear(); }
+        public int IndexOf(object item) => m_items.IndexOf(item);
+        public System.Collections.IEnumerator GetEnumerator() => m_items.GetEnumerator();
+    }
+
     public class UIComboBox : ComboBox
     {
+        public new UIComboBoxItemCollection Items => new UIComboBoxItemCollection(base.Items);
         public ComboStyle ComboStyle { get => DropDownStyle == ComboBoxStyle.DropDownList ? ComboStyle.DropDownList : ComboStyle.Combo; set => DropDownStyle = value == ComboStyle.DropDownList ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown; }
         public Janus.Windows.UI.BorderStyle BorderStyle { get; set; }
         public Janus.Windows.UI.VisualStyle VisualStyle { get; set; }
