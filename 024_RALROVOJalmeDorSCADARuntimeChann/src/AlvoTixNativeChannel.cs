@@ -6,7 +6,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.AlvoTixChannel
 	using System.Threading;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-	using RALROVO.JalmeDor.SCADA.Runtime.Shared.Variables;
 	using RALROVO.AlvoTix.DataAccess;
 	using RALROVO.AlvoTix.DataAccess.Server;
 	using RALROVO.AlvoTix.DataAccess.Client;
@@ -60,7 +59,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.AlvoTixChannel
 		}
 	};
 
-	public class AlvoTixNativeChannel : IDataUpdateChannel
+	public partial class AlvoTixNativeChannel : IDataUpdateChannel
 	{
 		HostType m_host_type;
 

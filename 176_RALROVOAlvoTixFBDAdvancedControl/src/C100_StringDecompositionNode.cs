@@ -119,7 +119,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
         /// again. Some subclases can override this method for initializing special variables.
         /// </summary>
         /// <param name="environment">FBD environment information</param>
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
         }
 
@@ -151,7 +151,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
         /// Evaluate the logic of this function node
         /// </summary>
         /// <param name="environment">FBD environment information</param>
-        public override void Evaluate(Environment environment)
+        public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
             Boolean succeed = true;
             

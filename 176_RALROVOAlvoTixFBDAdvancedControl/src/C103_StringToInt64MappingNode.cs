@@ -4,7 +4,6 @@ using System.Text;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.EvaluationEngine.FBD.Terminals;
-using RALROVO.EvaluationEngine.Simulators;
 
 namespace RALROVO.AlvoTix.FBDAdvancedControl
 {
@@ -114,7 +113,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
         /// again. Some subclases can override this method for initializing special variables.
         /// </summary>
         /// <param name="environment">FBD environment information</param>
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
                 // Clearing the cached mapping text forces the dictionary to be rebuilt on the
                 // first Evaluate after initialisation.
@@ -150,7 +149,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
         /// Evaluate the logic of this function node
         /// </summary>
         /// <param name="environment">FBD environment information</param>
-        public override void Evaluate(Environment environment)
+        public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
             // The dictionary is parsed again only when the mapping text changes, so map_err is
             // written only on those cycles.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine;
 using RALROVO.EvaluationEngine.FBD.Terminals;
-using RALROVO.EvaluationEngine.Symbols;
 
 namespace RALROVO.AlvoTix.FBDAdvancedControl
 {

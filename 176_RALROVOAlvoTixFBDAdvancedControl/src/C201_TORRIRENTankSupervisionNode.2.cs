@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Nodes;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 

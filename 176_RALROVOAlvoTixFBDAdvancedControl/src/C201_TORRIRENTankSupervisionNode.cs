@@ -2,16 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using RALROVO.AlvoTix.FBDAdvancedControl.C101_LevelSetpointTypeBox;
-using RALROVO.AlvoTix.FBDAdvancedControl.C102_PHSetpointTypeBox;
-using RALROVO.AlvoTix.FBDAdvancedControl.C103_FlowSetpointTypeBox;
-using RALROVO.AlvoTix.FBDAdvancedControl.C104_TemperatureSetpointTypeBox;
-using RALROVO.AlvoTix.FBDAdvancedControl.C105_PressureSetpointTypeBox;
 
 
-using RALROVO.EvaluationEngine.Workspace;
-using RALROVO.EvaluationEngine.Utility;
-using RALROVO.EvaluationEngine.Serialization;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using RALROVO.EvaluationEngine.Attributes;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;

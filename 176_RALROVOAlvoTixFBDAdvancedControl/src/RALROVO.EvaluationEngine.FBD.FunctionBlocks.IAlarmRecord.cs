@@ -1,5 +1,4 @@
 using System;
-using RALROVO.EvaluationEngine.Attributes;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;

@@ -94,7 +94,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
         #endregion constructor
 
         #region init_and_eval
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
             mbx.Initialize(Inputs["bx"].Variable.GetBoolValue());
             // Clearing the flag also ends a running continuous loop at its next check and allows a
@@ -146,7 +146,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 
         #endregion variable declarations
                 
-        public override void Evaluate(Environment environment)
+        public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {            
             double deltat = Parameters["deltat"].Variable.GetDoubleValue();
             if (deltat > 0)

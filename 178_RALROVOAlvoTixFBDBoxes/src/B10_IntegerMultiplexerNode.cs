@@ -108,7 +108,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
         #endregion constructor
 
         #region init_and_eval
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
             // When sel is unusable, Evaluate indexes TerminalsList with validsel, so validsel must
             // be 1 to 16 before the first scan. A kept value must still point at a connected
@@ -139,7 +139,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
             get { return m_parameters; }
         }
 
-        public override void Evaluate(Environment environment)
+        public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
             long index = Inputs["sel"].Variable.GetInt64Value();
             // A selection counts only when it is 1 to 16 and that input is connected. Example: sel

@@ -103,7 +103,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
         private BoolVariableMemory m_brmem;
         private double[] m_ymem;
 
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
             m_brmem.Initialize(Inputs["br"].Variable.GetBoolValue());
 
@@ -134,7 +134,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
             get { return m_parameters; }
         }
 
-        public override void Evaluate(Environment environment)
+        public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
             // Shifts only on a rising edge of br. Holding br true does not shift again on later
             // scans.

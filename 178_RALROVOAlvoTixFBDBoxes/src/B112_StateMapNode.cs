@@ -210,7 +210,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
       return newfbd;
     }
 
-    public override byte[] GetNodeSpecificData()
+    public byte[] GetNodeSpecificData()
     {
       // Four bytes per cell in the machine's byte order, as BitConverter gives, for 1024 bytes in
       // total.

@@ -62,7 +62,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
         /// <summary>
         /// Holds no state between scans, so there is nothing to initialize.
         /// </summary>
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
         }
 
@@ -90,7 +90,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
             }
         }
 
-        public override void Evaluate(Environment environment)
+        public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
             long sel = base.Inputs["sel"].Variable.GetInt64Value();
             // A sel outside 1..16 is treated as 1, so x is routed to y1 rather than to no output.

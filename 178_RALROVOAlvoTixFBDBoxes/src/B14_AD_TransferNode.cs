@@ -1,9 +1,7 @@
 using System;
 
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Database;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Properties;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 
 namespace RALROVO.AlvoTix.FBDBoxes
@@ -72,7 +70,7 @@ public class B14_AD_TransferNode : FunctionNode
 
     public B14_AD_TransferNode() : this(Guid.Empty) { }
 
-    public override void Initialize (Environment environment, InitializationReason reason)
+    public override void Initialize (RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
 	{
 	}
 
@@ -95,7 +93,7 @@ public class B14_AD_TransferNode : FunctionNode
 	/// Evaluates the function node in the given environment.
 	/// </summary>
 	/// <param name="environment">Required world state at the time of evaluation.</param>
-	public override void Evaluate(Environment environment)
+	public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
 	{
 		// Logic for the box
 		bool	by = false;

@@ -1,6 +1,5 @@
 using System;
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Registry;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 namespace RALROVO.AlvoTix.FBDBoxes

@@ -6,7 +6,6 @@ namespace RALROVO.AlvoTix.FBDBoxes
 	using RALROVO.EvaluationEngine.FBD.Terminals;
 	using RALROVO.EvaluationEngine.FBD.Variables;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared;
-	using RALROVO.JalmeDor.SCADA.Runtime.Shared.Dependency;
 
 	using Environment = RALROVO.EvaluationEngine.FBD.Environment;
 

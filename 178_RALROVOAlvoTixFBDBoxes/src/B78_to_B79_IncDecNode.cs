@@ -5,7 +5,6 @@ using System.Xml;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Exceptions;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using Environment = RALROVO.EvaluationEngine.FBD.Environment;

@@ -1,6 +1,5 @@
 using System;
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Objects;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using Environment = RALROVO.EvaluationEngine.FBD.Environment;

@@ -52,7 +52,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
         {
         }
 
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
             // The cycle starts at zero phase at initialization time.
             this.m_start = environment.CurrentSimulationTime;
@@ -92,7 +92,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
             }
         }
         
-        public override void Evaluate(Environment environment)
+        public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
             double T = base.Parameters["T"].Variable.GetDoubleValue();
             double MIN = base.Parameters["MIN"].Variable.GetDoubleValue();

@@ -14,7 +14,6 @@ namespace RALROVO.AlvoTix.FBDBoxes
 	using RALROVO.EvaluationEngine.FBD;
 	using RALROVO.EvaluationEngine.FBD.Terminals;
 	using RALROVO.EvaluationEngine.FBD.Variables;
-	using RALROVO.EvaluationEngine.FBD.Exceptions;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 	using Environment = RALROVO.EvaluationEngine.FBD.Environment;
 	
@@ -262,7 +261,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 			return clone;
 		}
 
-		public override byte[] GetNodeSpecificData()
+		public byte[] GetNodeSpecificData()
 		{
 			// Four bytes per entry in BitConverter order, which follows the machine's endianness.
 			byte[] rslt = new byte[this.m_Results.Length * 4];

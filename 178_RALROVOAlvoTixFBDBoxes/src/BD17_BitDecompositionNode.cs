@@ -1,15 +1,7 @@
 using System;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.EvaluationEngine.FBD.Terminals;
-using RALROVO.EvaluationEngine.FBD.Exceptions;
-using RALROVO.EvaluationEngine.FBD.Execution;
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Utils;
-using RALROVO.EvaluationEngine.FBD.CompilationLayer;
-using RALROVO.EvaluationEngine.FBD.Compiling;
-using RALROVO.EvaluationEngine.FBD.RuntimeLib;
-using RALROVO.EvaluationEngine.FBD.Values;
-using RALROVO.EvaluationEngine.FBD.Attributes;
 
 namespace RALROVO.AlvoTix.FBDBoxes
 {

@@ -3,7 +3,6 @@ using System;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Exceptions;
 using Environment = RALROVO.EvaluationEngine.FBD.Environment;
 
 namespace RALROVO.AlvoTix.FBDBoxes

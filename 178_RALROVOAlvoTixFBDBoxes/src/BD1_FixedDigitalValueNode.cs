@@ -1,9 +1,7 @@
 using System;
 
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Database;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Properties;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 
 namespace RALROVO.AlvoTix.FBDBoxes
@@ -60,7 +58,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 		/// Is called when the box is executed for the first time (i.e. when you click the run button).
 		/// </summary>
 		/// <param name="environment">The variable environment used to evaluate the parent script.</param>
-		public override void Initialize(Environment environment, InitializationReason reason)
+		public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
 		{
 		}
 
@@ -83,7 +81,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 		/// Evaluates the function node in the given environment.
 		/// </summary>
 		/// <param name="environment">Required world state at the time of evaluation.</param>
-		public override void Evaluate(Environment environment)
+		public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
 		{
 			// Logic for the box
 			bool	by = Parameters["val"].Variable.GetBoolValue();

@@ -2,8 +2,6 @@ using System;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Utility;
-using RALROVO.EvaluationEngine.FBD.Exceptions;
 using Environment = RALROVO.EvaluationEngine.FBD.Environment;
 
 namespace RALROVO.AlvoTix.FBDBoxes

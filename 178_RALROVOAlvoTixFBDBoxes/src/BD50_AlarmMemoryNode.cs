@@ -2,10 +2,6 @@ using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using System;
 using RALROVO.EvaluationEngine.FBD.Terminals;
-using RALROVO.EvaluationEngine.FBD.RuntimeLib;
-using RALROVO.EvaluationEngine.FBD.Exceptions;
-using RALROVO.EvaluationEngine.FBD.Values;
-using RALROVO.EvaluationEngine.FBD.Attributes;
 
 namespace RALROVO.AlvoTix.FBDBoxes
 {

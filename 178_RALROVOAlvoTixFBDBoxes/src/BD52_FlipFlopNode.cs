@@ -1,9 +1,7 @@
 using System;
 
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Database;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Properties;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 
 namespace RALROVO.AlvoTix.FBDBoxes
@@ -109,7 +107,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
         /// (i.e. when you open a script file from user interface or when you click on the start button).
         /// </summary>
         /// <param name="environment">The variable environment used to evaluate the parent script.</param>
-        public override void Initialize(Environment environment, InitializationReason reason)
+        public override void Initialize(RALROVO.EvaluationEngine.FBD.Environment environment, InitializationReason reason)
         {
 			// Only inputs whose status is Mandatory are sampled. Seeding the previous value from
 			// the current input keeps an input that is already high or low at start from counting
@@ -143,7 +141,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 		/// Evaluates the function node in the given environment.
 		/// </summary>
 		/// <param name="environment">Required world state at the time of evaluation.</param>
-		public override void Evaluate(Environment environment)
+		public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
 		{
 			// Logic for the box
 			bool by;

@@ -1,4 +1,3 @@
-using RALROVO.EvaluationEngine.Collectives;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;

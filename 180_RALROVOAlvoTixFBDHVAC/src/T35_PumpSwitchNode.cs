@@ -2,8 +2,6 @@ using System;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.WindowPresenters;
-using RALROVO.EvaluationEngine.FBD.Evaluation;
 
 namespace RALROVO.AlvoTix.FBDHVAC
 {

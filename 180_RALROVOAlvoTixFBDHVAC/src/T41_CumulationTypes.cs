@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 
 using RALROVO.EvaluationEngine.FBD;
-using RALROVO.EvaluationEngine.FBD.Pins;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.UINodes;
 using RALROVO.EvaluationEngine.FBD.Terminals;
-using RALROVO.EvaluationEngine.FBD.Services;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.AlvoTix.Engine;
 using Environment = RALROVO.EvaluationEngine.FBD.Environment;

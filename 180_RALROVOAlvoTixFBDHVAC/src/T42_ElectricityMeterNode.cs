@@ -4,7 +4,6 @@ using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using System.Xml;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Xml;
 using System.Xml.Serialization;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using System.IO.Compression;

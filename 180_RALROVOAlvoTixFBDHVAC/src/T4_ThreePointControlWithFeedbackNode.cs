@@ -1,11 +1,7 @@
 using System;
-using RALROVO.EvaluationEngine.Building;
-using RALROVO.EvaluationEngine.Building.Parameters;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.Sites.Plants;
-using RALROVO.EvaluationEngine.Sites;
 using System.Linq;
 using Environment = RALROVO.EvaluationEngine.FBD.Environment;
 

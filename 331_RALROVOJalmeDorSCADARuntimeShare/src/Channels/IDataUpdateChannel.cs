@@ -95,7 +95,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		// The names the serial and TCP channels (367) use for the same hosts.
 		Real = Runtime, Release = Runtime, TestingModeller = Development,
 		// The AlvoTix engine's default host and the Windows service host (310).
-		None = Runtime, Service = Runtime
+		None = Runtime, Service = Runtime,
+		host_Closed = Runtime // the AlvoTix native channel's (024) default
 	}
 
 
