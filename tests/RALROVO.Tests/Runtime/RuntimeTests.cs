@@ -57,6 +57,8 @@ namespace RALROVO.Tests.Runtime
         public void WinFormsHostRunsThePlainProjectAndServesItsVariables()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvotix-rt-" + Guid.NewGuid().ToString("N"));
+            foreach (string d in Directory.GetDirectories(HostDir, "*", SearchOption.AllDirectories))
+                Directory.CreateDirectory(Path.Combine(dir, d.Substring(HostDir.Length + 1)));
             foreach (string f in Directory.GetFiles(HostDir, "*", SearchOption.AllDirectories))
             {
                 string to = Path.Combine(dir, f.Substring(HostDir.Length + 1));
