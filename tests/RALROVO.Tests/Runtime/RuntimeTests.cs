@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
 using System.Threading;
 using RALROVO.AlvoTix.DataAccess;
 using RALROVO.AlvoTix.DataAccess.Client;
@@ -9,6 +10,7 @@ using RALROVO.AlvoTix.DataAccess.RemoteAccess;
 using RALROVO.AlvoTix.DataAccess.Server;
 using RALROVO.AlvoTix.Engine;
 using RALROVO.AlvoTix.Host.WinService;
+using RALROVO.AlvoTix.Licenses.Check;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using Xunit;
 
@@ -114,6 +116,62 @@ namespace RALROVO.Tests.Runtime
                 service.StopDevice();
             }
             Assert.Equal(DeviceRunMode.None, DeviceOf(service).AlvoTixDeviceConfiguration.RunMode);
+        }
+
+        [Fact]
+        public void UnlicensedDeviceOnlySleepsAfterItsDemoHour()
+        {
+            AlvoTixService service = new AlvoTixService();
+            service.StartDevice();
+            try
+            {
+                AlvoTixDevice device = DeviceOf(service);
+                DeviceAccess access = Login(out SocketClient client);
+                Assert.Equal(1.0, WriteSetpointAndReadOutput(access, 1.0));
+                // Up for more than 3600 s: the loop no longer evaluates the program.
+                typeof(DeviceStatistics).GetMethod("SetStartupTime", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(device.AlvoTixStatistics, new object[] { DateTime.UtcNow.AddHours(-2) });
+                Thread.Sleep(1500);
+                Assert.Equal(1.0, WriteSetpointAndReadOutput(access, 2.0));
+                client.Close();
+            }
+            finally
+            {
+                service.StopDevice();
+            }
+        }
+
+        [Fact]
+        public void ForeignActivationAndMissingDongleLeaveTheServiceUnlicensed()
+        {
+            // An activation in the .licact layout (length, data, DSA signature) signed by another key.
+            string licact = Path.Combine(TestDir, "foreign.licact");
+            using (DSACryptoServiceProvider foreign = new DSACryptoServiceProvider())
+            using (BinaryWriter w = new BinaryWriter(File.Create(licact)))
+            {
+                byte[] data = new byte[64];
+                w.Write(data.Length);
+                w.Write(data);
+                w.Write(foreign.SignData(data));
+            }
+            AlvoTixService service = new AlvoTixService();
+            try
+            {
+                using (FileStream f = File.OpenRead(licact))
+                    Assert.Null(Activation.LoadFromStream(f));
+                Assert.False(HWAuthentication.CheckSerialHWKey(out string key, 9));
+                Assert.Equal("0000-0000-0000-0000-0000", key);
+
+                service.StartDevice();
+                LicenseInfo licence = DeviceOf(service).AlvoTixDeviceConfiguration.LicensingInfo;
+                Assert.False(licence.Authorized);
+                Assert.Equal("0000-0000-0000-0000-0000", licence.LicenseNumber);
+            }
+            finally
+            {
+                service.StopDevice();
+                File.Delete(licact);
+            }
         }
     }
 }
