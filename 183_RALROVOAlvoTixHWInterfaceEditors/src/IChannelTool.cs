@@ -5,7 +5,9 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors
     public enum ChannelType
     {
         Bus,
-        PointToPoint
+        PointToPoint,
+        Remote,
+        Local
     }
 
     /// <summary>

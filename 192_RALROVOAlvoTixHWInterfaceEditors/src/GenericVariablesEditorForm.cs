@@ -11,7 +11,7 @@ using RALROVO.AlvoTix.Engine.Shared;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Errors;
+using Auxiliary = RALROVO.JalmeDor.SCADA.Runtime.Shared.Auxiliary; // the helpers it calls (type names, XML reading) are the JalmeDor ones; no part declares a ...Shared.Errors namespace
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 
 using System.Text;
