@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Configuration.Install;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using RALROVO.AlvoTix.HW.Interface.Editors;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins;
+using Xunit;
+
+namespace RALROVO.Tests.Ide
+{
+    /// <summary>
+    /// The IDE (205) finds its hardware editors by scanning HWEditors/ beside its exe with the runtime's
+    /// plug-in loader; its setup's custom action (206) points the plug-in folder settings at the install folder.
+    /// </summary>
+    public class IdePluginTests
+    {
+        static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "RALROVO.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return dir;
+        }
+
+        static readonly string HWEditors = Path.Combine(Root, "205_RALROVOAlvoTixIDE", "bin", "Debug", "net48", "HWEditors");
+
+        [Fact]
+        public void HWEditorsFolderYieldsTheChannelAndDeviceTools()
+        {
+            var channels = Plugins.LoadTypesImplementingTypes(typeof(IChannelTool), HWEditors, "*.dll")
+                .Select(p => (IChannelTool)Activator.CreateInstance(p.ImplementingType)).ToList();
+            Assert.Equal(7, channels.Count);
+            Assert.Contains(channels, c => c.Type == ChannelType.Remote);
+            Assert.Contains(channels, c => c.Type == ChannelType.Local);
+
+            var devices = Plugins.LoadTypesImplementingTypes(typeof(IDeviceTool), HWEditors, "*.dll")
+                .Select(p => (IDeviceTool)Activator.CreateInstance(p.ImplementingType)).ToList();
+            var generic = Assert.Single(devices);
+            Assert.Equal("Generic variables generator", generic.DeviceDescription);
+            Assert.Null(generic.CreateDynamicTools()); // the host then lists the tool itself
+        }
+
+        [Fact]
+        public void SetupCommitPointsThePluginFoldersAtTheInstallFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-setup-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string config = Path.Combine(dir, "RALROVO.AlvoTix.IDE.exe.config");
+            File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><appSettings>" +
+                "<add key=\"DEVICE_TOOLS_PATH\" value=\"x\"/><add key=\"LANGUAGE\" value=\"en\"/></appSettings></configuration>");
+
+            var installer = new RALROVO.AlvoTix.IDE.InstallConfig.IDEInstaller();
+            installer.Context = new InstallContext(); // as the setup fills it (Mono's InstallContext parses no command line)
+            installer.Context.Parameters["assemblypath"] = Path.Combine(dir, "RALROVO.AlvoTix.IDE.InstallConfig.dll");
+            var state = new Hashtable();
+            installer.Install(state);
+            installer.Commit(state);
+
+            var xml = new XmlDocument();
+            xml.Load(config);
+            Assert.Equal(dir + "\\hweditors", xml.SelectSingleNode("//add[@key='DEVICE_TOOLS_PATH']/@value").Value);
+            Assert.Equal("en", xml.SelectSingleNode("//add[@key='LANGUAGE']/@value").Value); // keys it doesn't know stay
+            Directory.Delete(dir, true);
+        }
+    }
+}
