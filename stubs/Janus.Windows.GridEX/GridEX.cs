@@ -272,16 +272,13 @@ namespace Janus.Windows.GridEX
             };
             Grid.MouseUp += (s, e) => OnMouseUp(e);
             Grid.MouseDown += (s, e) => OnMouseDown(e);
-            Grid.DataBindingComplete += (s, e) => ApplyFilter();
         }
 
         public object DataSource
         {
             get => m_source;
-            set { m_source = value; m_checked.Clear(); Grid.DataSource = value; }
+            set { m_source = value; m_checked.Clear(); Grid.DataSource = null; ApplyFilter(); }
         }
-        public string DataMember { get => Grid.DataMember; set => Grid.DataMember = value; }
-        public void SetDataBinding(object source, string member) { DataSource = source; DataMember = member; }
         public GridEXTable RootTable { get; }
         public GridEXSelectedItemCollection SelectedItems { get; }
         public GridEXLayout DesignTimeLayout { get; set; }
@@ -297,7 +294,6 @@ namespace Janus.Windows.GridEX
         public VisualStyle VisualStyle { get; set; }
         public ScrollBars ScrollBars { get; set; }
         public SelectionMode SelectionMode { get => Grid.MultiSelect ? SelectionMode.MultipleSelection : SelectionMode.SingleSelection; set => Grid.MultiSelect = value == SelectionMode.MultipleSelection; }
-        public InheritableBoolean AllowEdit { get => Grid.ReadOnly ? InheritableBoolean.False : InheritableBoolean.True; set => Grid.ReadOnly = value == InheritableBoolean.False; }
         public int RowCount => Grid.Rows.Count;
         public int RecordCount => Grid.Rows.Count;
         /// <summary>The filter row's cells (the grid shows no filter row; its cells keep what the code writes).</summary>
@@ -326,7 +322,6 @@ namespace Janus.Windows.GridEX
         public GridEXRow[] GetCheckedRows() => Grid.Rows.Cast<DataGridViewRow>().Where(IsRowChecked).Select(r => new GridEXRow(r, this)).ToArray();
         public GridEXRow[] GetUncheckedRows() => Grid.Rows.Cast<DataGridViewRow>().Where(r => !IsRowChecked(r)).Select(r => new GridEXRow(r, this)).ToArray();
         public object GetValue(GridEXColumn column) => Row >= 0 ? Grid.Rows[Row].Cells[column.Column.Index].Value : null;
-        public object GetValue(string key) => GetValue(RootTable.Columns[key]);
         public void CheckAllRecords() { foreach (DataGridViewRow r in Grid.Rows) SetRowChecked(r, true); }
         public void UnCheckAllRecords() { foreach (DataGridViewRow r in Grid.Rows) SetRowChecked(r, false); }
         internal bool IsRowChecked(DataGridViewRow r) => m_checked.Contains(r.DataBoundItem ?? r);
@@ -337,17 +332,12 @@ namespace Janus.Windows.GridEX
         public GridEXLayout GetLayout() => DesignTimeLayout ?? new GridEXLayout();
         public void LoadLayout(GridEXLayout layout) { DesignTimeLayout = layout; }
 
-        /// <summary>Asks ApplyingFilter for the filter, then hides the rows the RootTable filter leaves out.</summary>
+        /// <summary>Shows the DataSource's items that the RootTable filter keeps (all of them without a filter).</summary>
         internal void ApplyFilter()
         {
-            var cm = m_source != null && BindingContext != null ? BindingContext[m_source] as CurrencyManager : null;
-            cm?.SuspendBinding();
-            foreach (DataGridViewRow r in Grid.Rows)
-            {
-                try { r.Visible = RootTable.FilterCondition == null || RootTable.FilterCondition.Matches(r.DataBoundItem); }
-                catch (InvalidOperationException) { }
-            }
-            cm?.ResumeBinding();
+            GridEXFilterCondition filter = RootTable.FilterCondition;
+            object shown = filter == null || !(m_source is IEnumerable items) ? m_source : items.Cast<object>().Where(filter.Matches).ToList();
+            if (!ReferenceEquals(Grid.DataSource, shown)) Grid.DataSource = shown;
         }
 
         public event ColumnActionEventHandler CellValueChanged;

@@ -210,7 +210,7 @@ namespace Janus.Windows.UI.CommandBars
     public class UICommandBarsLayout
     {
         public string Key { get; set; }
-        public string XmlString { get; set; }
+        internal string XmlString { get; set; }
         public string GetXmlString() => XmlString;
         public static UICommandBarsLayout FromXMLString(string xml) => new UICommandBarsLayout { XmlString = xml };
     }

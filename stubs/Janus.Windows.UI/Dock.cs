@@ -85,7 +85,7 @@ namespace Janus.Windows.UI.Dock
     /// <summary>A saved arrangement of the panels (kept as the XML text it came from).</summary>
     public class UIPanelLayout
     {
-        public string XmlString { get; set; }
+        internal string XmlString { get; set; }
         public string GetXmlString() => XmlString;
         public static UIPanelLayout FromXMLString(string xml) => new UIPanelLayout { XmlString = xml };
     }

@@ -71,14 +71,13 @@ namespace Northwoods.Go
         public PointF DocPoint { get; set; }
         public MouseButtons Buttons { get; set; }
         public Keys Modifiers { get; set; }
-        public Keys Key { get; set; }
+        internal Keys Key { get; set; }
         public MouseEventArgs MouseEventArgs { get; set; }
         public KeyEventArgs KeyEventArgs { get; set; }
         public bool DoubleClick { get; set; }
-        public int Delta { get; set; }
+        internal int Delta { get; set; }
         public bool Alt => (Modifiers & Keys.Alt) != 0;
         public bool Control => (Modifiers & Keys.Control) != 0;
-        public bool Shift => (Modifiers & Keys.Shift) != 0;
     }
     public delegate void GoInputEventHandler(object sender, GoInputEventArgs e);
 
@@ -130,9 +129,9 @@ namespace Northwoods.Go
     /// <summary>The base of everything drawn: bounds, flags, parent group, layer, observers and change notification.</summary>
     public class GoObject
     {
-        public const int NoSpot = 0, Middle = 1;
-        public const int ChangedBounds = 1001, ChangedVisible = 1003, ChangedSelectable = 1004, ChangedZOrder = 1026;
-        public const int RepaintAll = 900, InsertedObject = 902, RemovedObject = 903;
+        public const int Middle = 1;
+        public const int ChangedBounds = 1001;
+        internal const int NoSpot = 0, ChangedVisible = 1003, InsertedObject = 902, RemovedObject = 903;
 
         RectangleF m_bounds = new RectangleF(0, 0, 10, 10);
         bool m_visible = true;
@@ -167,14 +166,13 @@ namespace Northwoods.Go
         public float Left { get => Bounds.Left; set => Position = new PointF(value, Top); }
         public float Top { get => Bounds.Top; set => Position = new PointF(Left, value); }
         public float Right => Bounds.Right;
-        public float Bottom => Bounds.Bottom;
 
         public virtual bool Visible
         {
             get => m_visible;
             set { if (m_visible == value) return; m_visible = value; Changed(ChangedVisible, 0, null, Bounds, 0, null, Bounds); }
         }
-        public bool CanView() => Visible && (Parent == null || Parent.CanView());
+        internal bool CanView() => Visible && (Parent == null || Parent.CanView());
         public bool Selectable { get; set; } = true;
         public bool Movable { get; set; } = true;
         public bool Resizable { get; set; } = true;
@@ -189,7 +187,7 @@ namespace Northwoods.Go
         public bool InvalidBounds { get; set; }
 
         public GoGroup Parent => m_parent;
-        public GoObject TopLevelObject { get { GoObject o = this; while (o.Parent != null) o = o.Parent; return o; } }
+        internal GoObject TopLevelObject { get { GoObject o = this; while (o.Parent != null) o = o.Parent; return o; } }
         public GoLayer Layer => TopLevelObject.m_layer;
         public GoDocument Document => Layer?.Document;
         public GoView View => Layer?.View;
@@ -453,7 +451,6 @@ namespace Northwoods.Go
         protected readonly List<PointF> m_points = new List<PointF>();
         public GoStrokeStyle Style { get; set; }
         public bool FromArrow { get; set; }
-        public bool ToArrow { get; set; }
         public int PointsCount => m_points.Count;
         public PointF GetPoint(int i) => m_points[i];
         public virtual void SetPoint(int i, PointF p) { m_points[i] = p; PointsChanged(); }
@@ -539,8 +536,8 @@ namespace Northwoods.Go
         public GoPortLinkEnumerator Links => new GoPortLinkEnumerator(LinkList);
         public int LinksCount => LinkList.Count;
         public GoObject Node => ParentNode;
-        public void AddLink(IGoLink l) { if (!LinkList.Contains(l)) LinkList.Add(l); }
-        public void RemoveLink(IGoLink l) { LinkList.Remove(l); }
+        internal void AddLink(IGoLink l) { if (!LinkList.Contains(l)) LinkList.Add(l); }
+        internal void RemoveLink(IGoLink l) { LinkList.Remove(l); }
         public virtual bool IsValidLink(IGoPort toPort) => toPort != null && toPort != this;
         public virtual bool CanLinkFrom() => true;
         public virtual bool CanLinkTo() => true;
@@ -611,7 +608,6 @@ namespace Northwoods.Go
         internal GoLayerCollection(GoDocument document, GoView view) { m_document = document; m_view = view; }
         public int Count => List.Count;
         public GoLayer Bottom => List.FirstOrDefault();
-        public GoLayer Top => List.LastOrDefault();
         GoLayer Create() => new GoLayer(m_document, m_view);
         /// <summary>The layer <paramref name="dir"/> places after (positive) or before (negative) <paramref name="layer"/>, null past the ends.</summary>
         public GoLayer NextLayer(GoLayer layer, int dir)
@@ -651,7 +647,7 @@ namespace Northwoods.Go
         public object Identifier { get; set; }
         public bool AllowSelect { get; set; } = true;
         public bool AllowPrint { get; set; } = true;
-        public bool AllowView { get; set; } = true;
+        internal bool AllowView { get; set; } = true;
         public int Count => m_objects.Count;
         public void Add(GoObject obj)
         {
@@ -718,7 +714,7 @@ namespace Northwoods.Go
             LinksLayer = DefaultLayer;
         }
         public GoLayerCollection Layers { get; }
-        public GoLayer DefaultLayer { get; set; }
+        internal GoLayer DefaultLayer { get; set; }
         public GoLayer LinksLayer { get; set; }
         public GoUndoManager UndoManager { get; set; }
         public bool SkipsUndoManager { get; set; }
@@ -767,7 +763,6 @@ namespace Northwoods.Go
         public GoView View { get; }
         public int Count => m_objects.Count;
         public GoObject First => m_objects.FirstOrDefault();
-        public GoObject Primary => First;
         public bool Contains(GoObject obj) => m_objects.Contains(obj);
         public GoObject Add(GoObject obj)
         {
@@ -785,7 +780,7 @@ namespace Northwoods.Go
             View?.Invalidate();
         }
         public void Clear() { foreach (GoObject o in m_objects.ToArray()) Remove(o); }
-        public void Select(GoObject obj) { Clear(); Add(obj); }
+        internal void Select(GoObject obj) { Clear(); Add(obj); }
         internal void AddHandle(GoObject obj, IGoHandle h)
         {
             if (!Handles.TryGetValue(obj, out var list)) Handles[obj] = list = new List<IGoHandle>();
@@ -803,6 +798,6 @@ namespace Northwoods.Go
     public class GoGrid
     {
         public GoViewSnapStyle SnapDrag { get; set; }
-        public SizeF CellSize { get; set; } = new SizeF(10, 10);
+        internal SizeF CellSize { get; set; } = new SizeF(10, 10);
     }
 }

@@ -53,7 +53,7 @@ namespace Northwoods.Go
         public GoGrid Grid { get; }
         public IList MouseDownTools { get; }
         public IList MouseMoveTools { get; }
-        public IList MouseUpTools { get; }
+        internal IList MouseUpTools { get; }
         public GoInputEventArgs LastInput { get; } = new GoInputEventArgs();
         internal readonly GoInputEventArgs FirstInput = new GoInputEventArgs();
         public IGoTool DefaultTool { get => m_defaultTool; set => m_defaultTool = value; }
@@ -70,8 +70,8 @@ namespace Northwoods.Go
             }
         }
 
-        public virtual PointF DocPosition { get => m_docPosition; set { m_docPosition = LimitDocPosition(value); Invalidate(); } }
-        public virtual float DocScale { get => m_docScale; set { m_docScale = LimitDocScale(value); Invalidate(); } }
+        public virtual PointF DocPosition { get => m_docPosition; set { m_docPosition = LimitDocPosition(value); Invalidate(); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DocPosition))); } }
+        public virtual float DocScale { get => m_docScale; set { m_docScale = LimitDocScale(value); Invalidate(); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DocScale))); } }
         public virtual PointF LimitDocPosition(PointF p) => ShowsNegativeCoordinates ? p : new PointF(Math.Max(p.X, Math.Min(0, DocumentTopLeft.X)), Math.Max(p.Y, Math.Min(0, DocumentTopLeft.Y)));
         public virtual float LimitDocScale(float s) => Math.Max(0.05f, Math.Min(s, 20f));
         public virtual SizeF DocumentSize => Document?.Size ?? SizeF.Empty;
@@ -80,7 +80,6 @@ namespace Northwoods.Go
         public RectangleF DocExtent => new RectangleF(DocPosition, DocExtentSize);
         public PointF ConvertViewToDoc(Point p) => new PointF(p.X / DocScale + DocPosition.X, p.Y / DocScale + DocPosition.Y);
         public PointF ConvertViewToDoc(PointF p) => new PointF(p.X / DocScale + DocPosition.X, p.Y / DocScale + DocPosition.Y);
-        public Point ConvertDocToView(PointF p) => Point.Round(new PointF((p.X - DocPosition.X) * DocScale, (p.Y - DocPosition.Y) * DocScale));
 
         public bool AllowSelect { get; set; } = true;
         public bool AllowMove { get; set; } = true;
@@ -115,7 +114,6 @@ namespace Northwoods.Go
         public bool ShowsNegativeCoordinates { get; set; } = true;
 
         public event GoObjectEventHandler ObjectDoubleClicked;
-        public event GoObjectEventHandler ObjectSingleClicked;
         public event GoInputEventHandler BackgroundSingleClicked;
         public event GoSelectionEventHandler ObjectGotSelection;
         public event EventHandler SelectionStarting;
@@ -128,7 +126,6 @@ namespace Northwoods.Go
         {
             Invalidate();
         }
-        protected void RaisePropertyChanged(string name) { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name)); }
 
         /// <summary>The top object at <paramref name="p"/>: the view's layers first, then the document's, front to back.</summary>
         public GoObject PickObject(bool doc, bool view, PointF p, bool selectableOnly)
@@ -171,7 +168,7 @@ namespace Northwoods.Go
         internal void RaiseSingleClicked(GoObject obj, GoInputEventArgs e)
         {
             if (obj == null) BackgroundSingleClicked?.Invoke(this, e);
-            else if (!obj.OnSingleClick(e, this)) ObjectSingleClicked?.Invoke(this, new GoObjectEventArgs(obj, e));
+            else obj.OnSingleClick(e, this);
         }
         internal void RaiseDoubleClicked(GoObject obj, GoInputEventArgs e)
         {
@@ -404,7 +401,7 @@ namespace Northwoods.Go
         {
             m_last = View.FirstInput.DocPoint;
             GoObject hit = View.PickObject(true, false, m_last, true);
-            if (!Selection.Contains(hit)) { View.RaiseSelectionStarting(); DoSelect(LastInput); View.RaiseSelectionFinished(); }
+            if (!Selection.Contains(hit)) { View.RaiseSelectionStarting(); DoSelect(View.FirstInput); View.RaiseSelectionFinished(); }
             StartTransaction();
         }
         public override void DoMouseMove()
