@@ -30,7 +30,10 @@ namespace Northwoods.Go
             MouseMoveTools = new ArrayList { new GoToolDragging(this) };
             MouseUpTools = new ArrayList { new GoToolSelecting(this) };
             m_defaultTool = new GoToolManager(this);
-            Document = new GoDocument();
+            // a document of its own until one is given (set directly: Document is overridden by callers)
+            m_document = new GoDocument();
+            m_document.Views.Add(this);
+            m_document.Changed += OnDocumentChanged;
         }
 
         public virtual GoDocument Document
