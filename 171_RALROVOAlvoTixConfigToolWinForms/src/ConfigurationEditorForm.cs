@@ -26,6 +26,8 @@ namespace RALROVO.AlvoTix.ConfigTool.WinForms
         {
             m_config_path = config_path;
             m_directory_separator = directory_separator;
+            // Sized first, so the anchored controls keep the places given them below.
+            ClientSize = new Size(520, 361);
 
             dgSettings = new DataGridView();
             dgSettings.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -62,7 +64,6 @@ namespace RALROVO.AlvoTix.ConfigTool.WinForms
             Controls.AddRange(new Control[] { dgSettings, btPerformance, btOK, btCancel });
             AcceptButton = btOK;
             CancelButton = btCancel;
-            ClientSize = new Size(520, 361);
             StartPosition = FormStartPosition.CenterParent;
             Text = "Options - " + m_config_path;
 
