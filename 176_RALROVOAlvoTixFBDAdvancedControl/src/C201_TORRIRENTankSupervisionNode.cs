@@ -7,7 +7,6 @@ using System.IO;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 
-using TimerBase = RALROVO.EvaluationEngine.FBD.TimerBase;
 using FunctionNode = RALROVO.EvaluationEngine.FBD.FunctionNode;
 namespace RALROVO.AlvoTix.FBDAdvancedControl
 {
