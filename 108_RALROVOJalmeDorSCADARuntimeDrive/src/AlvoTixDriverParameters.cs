@@ -3,7 +3,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.AlvoTix
 	/// <summary>
 	/// Driver-wide settings: the batch size for each read and the pause between assigning values.
 	/// </summary>
-	public class AlvoTixDriverParameters : RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters
+	public partial class AlvoTixDriverParameters : RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters
 	{
 		int m_variable_count;
 		int m_pause;

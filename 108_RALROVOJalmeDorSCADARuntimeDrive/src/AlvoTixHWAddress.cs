@@ -10,7 +10,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.AlvoTix
 	/// Per-variable address: the variable GUID identifies the controller variable, and Name is used
 	/// as both the read and the write address string.
 	/// </summary>
-	public class AlvoTixHWAddress : ICommunicationParameters
+	public partial class AlvoTixHWAddress : ICommunicationParameters
 	{
 		Guid m_guid;
 		string m_name;

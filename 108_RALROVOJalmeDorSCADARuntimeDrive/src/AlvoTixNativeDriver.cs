@@ -9,7 +9,7 @@ using System.Xml;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.AlvoTix
 {
-	public class AlvoTixNativeDriver : IClientUpdatesDriver
+	public partial class AlvoTixNativeDriver : IClientUpdatesDriver
 	{
 		#region Private data members
 

@@ -93,7 +93,17 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
 
         public static VariableType GetVariableType(IVariable variable)
         {
-            Type t = variable.UnderlyingType;
+            return GetVariableType(variable.UnderlyingType);
+        }
+
+        /// <summary>The same for a communication variable (the AlvoTix native driver writes them).</summary>
+        public static VariableType GetVariableType(RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable variable)
+        {
+            return GetVariableType(variable.UnderlyingType);
+        }
+
+        private static VariableType GetVariableType(Type t)
+        {
             if (t == typeof(bool)) return VariableType.VT_Bool;
             if (t == typeof(long) || t.IsEnum) return VariableType.VT_Int64;
             if (t == typeof(double)) return VariableType.VT_Double;

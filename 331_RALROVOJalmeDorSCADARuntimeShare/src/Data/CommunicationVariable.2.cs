@@ -52,7 +52,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		CommError	= 0x20,
 		GoodManual	= Good | Manual,
 		// Names the client updater (026) and the AlvoTix engine use.
-		BAD = Bad, LastKnownValue = LastKnown
+		BAD = Bad, LastKnownValue = LastKnown,
+		// The AlvoTix native driver's (108) names.
+		GOOD = Good, COMM_ERROR = Bad | CommError
 	}
 	#endregion
 
@@ -102,7 +104,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// </summary>
 		Reverse,
 		// Other names the callers use for None.
-		Default = None, Id = None, UseNone = None
+		Default = None, Id = None, UseNone = None,
+		// The AlvoTix native driver's (108) names: reads are enhanced, writes taken unscaled.
+		Scaled = Direct, Raw = None
 	}
 	#endregion
 
@@ -124,9 +128,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		Output,
 		// Other names the callers use for Input.
 		CurrentValue = Input, Basic = Input, Value = Input, RegularValue = Input, Act = Input, WrittenValue = Input,
-		Read = Input, DeviceValue = Input, NoSelection = Input,
+		Read = Input, DeviceValue = Input, NoSelection = Input, Current = Input,
 		// Names the client updater (026) and the AlvoTix engine use for Output (the value written to the device).
-		Write = Output, Last = Output, EngineValue = Output, AlvoTix = Output
+		Write = Output, Last = Output, EngineValue = Output, AlvoTix = Output, Desired = Output
 	}
 	#endregion
 

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading;
@@ -53,6 +54,16 @@ namespace RALROVO.Tests.Runtime
                 output = (double)access.AlvoTixDataStorage.GetVariablesByGUIDs(new[] { Output })[0].Value;
             }
             return output;
+        }
+
+        [Fact]
+        public void DeviceManagersFindTheDriverAndChannelPluginsBesideTheHost()
+        {
+            // The folders DeviceConfiguration scans beside RALROVO.dll in the host's bin/.
+            var drivers = new RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers.DriversManager(Path.Combine(HostDir, "Drivers") + Path.DirectorySeparatorChar);
+            var channels = new RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels.ChannelsManager(Path.Combine(HostDir, "Channels") + Path.DirectorySeparatorChar);
+            Assert.Contains(drivers.Cast<System.Collections.DictionaryEntry>(), e => ((RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers.DriversManager.DriverInfo)e.Value).DriverType.Name == "AlvoTixNativeDriver");
+            Assert.Contains(channels.Cast<System.Collections.DictionaryEntry>(), e => ((RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels.ChannelsManager.ChannelInfo)e.Value).ChannelType.Name == "AlvoTixNativeChannel");
         }
 
         [Fact]
