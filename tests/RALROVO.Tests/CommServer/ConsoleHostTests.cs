@@ -59,7 +59,7 @@ namespace RALROVO.Tests.CommServer
         }
 
         /// <summary>A copy of the program folder, to run it with other config files.</summary>
-        static string CopyHost()
+        internal static string CopyHost()
         {
             string dir = Path.Combine(Path.GetTempPath(), "ralrovo-host-" + Guid.NewGuid().ToString("N"));
             foreach (string file in Directory.GetFiles(HostDir, "*", SearchOption.AllDirectories))
@@ -71,7 +71,7 @@ namespace RALROVO.Tests.CommServer
             return dir;
         }
 
-        sealed class Host : IDisposable
+        internal sealed class Host : IDisposable
         {
             readonly Process mSocat, mMono;
             readonly string mDir, mPort;

@@ -184,5 +184,38 @@ namespace RALROVO.Tests.Runtime
                 File.Delete(licact);
             }
         }
+
+        [Fact]
+        public void CommServerServesALiveRuntimeValueOverModbusRtu()
+        {
+            AlvoTixService service = new AlvoTixService();
+            service.StartDevice();
+            string dir = RALROVO.Tests.CommServer.ConsoleHostTests.CopyHost();
+            try
+            {
+                // The comm server (001) logs in to this runtime; register 1 is Output, register 2 Setpoint (k = 10).
+                string config = Path.Combine(dir, "alvotix_comm_server.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<port>12345</port>",
+                    "<port>12345</port><credentials><user>admin</user><password>CHANGE_ME</password></credentials>"));
+                string mapping = Path.Combine(dir, "modbus.mmc");
+                File.WriteAllText(mapping, File.ReadAllText(mapping).Replace("/tmp/ralrovo-com1", Path.Combine(dir, "com1"))
+                    .Replace("DEA651C3-8748-4D0D-B0A4-FA64AF79BED4", Output.ToString()).Replace("5B0E6C1A-2F4D-4C7B-9E0A-3D1F2A4B6C8E", Setpoint.ToString()));
+                using (var host = new RALROVO.Tests.CommServer.ConsoleHostTests.Host(dir, Path.Combine(dir, "com1")))
+                {
+                    Assert.True(host.WaitFor("Server started"), string.Join("\n", host.Lines));
+                    // Write single register 2 = 250: Setpoint becomes 25, the program copies it to Output.
+                    Assert.Equal(new byte[] { 0x01, 0x06, 0x00, 0x01, 0x00, 0xFA, 0x58, 0x49 }, host.Ask(new byte[] { 0x01, 0x06, 0x00, 0x01, 0x00, 0xFA, 0x58, 0x49 }, 8));
+                    // Read holding register 1 of server 1 until it answers Output = 25.
+                    byte[] expected = { 0x01, 0x03, 0x02, 0x00, 0x19 }, answer = null;
+                    for (int i = 0; i < 30 && (answer == null || !answer.Take(5).SequenceEqual(expected)); i++, Thread.Sleep(500))
+                        answer = host.Ask(new byte[] { 0x01, 0x03, 0x00, 0x00, 0x00, 0x01, 0x84, 0x0A }, 7);
+                    Assert.Equal(expected, answer.Take(5));
+                }
+            }
+            finally
+            {
+                service.StopDevice();
+            }
+        }
     }
 }
