@@ -7,7 +7,9 @@ namespace RALROVO.AlvoTix.DataAccess.Server
 {
     /// <summary>
     /// Accepts DataAccess clients on the device's TCP port on a background thread and starts one
-    /// SocketServer for each; a server removes itself when its connection ends.
+    /// SocketServer for each; a server removes itself when its connection ends. It listens on the
+    /// address DATA_ACCESS_TCP_ADDRESS of the alvotix.config beside the library names, on all
+    /// interfaces when there is none.
     /// </summary>
     public class Listener : IListener
     {
@@ -24,7 +26,16 @@ namespace RALROVO.AlvoTix.DataAccess.Server
         public Listener(int port, IAlvoTixDevice alvotix_device)
         {
             m_alvotix_device = alvotix_device;
-            m_tcp_listener = new TcpListener(IPAddress.Any, port);
+            IPAddress address = IPAddress.Any;
+            try
+            {
+                string config = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Listener).Assembly.Location), "alvotix.config");
+                string setting = new RALROVO.JalmeDor.SCADA.Runtime.Shared.Configuration.ConfigurationReader(config)["DATA_ACCESS_TCP_ADDRESS"];
+                if (!string.IsNullOrEmpty(setting))
+                    address = IPAddress.Parse(setting);
+            }
+            catch { }
+            m_tcp_listener = new TcpListener(address, port);
             m_tcp_listener.Start();
             Thread t = new Thread(WaitForConnection);
             t.IsBackground = true;
