@@ -65,7 +65,7 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
         private ValueAttributes m_value_attrs;
 
         public Guid GUID { get { return m_guid; } }
-        public object Value { get { return m_value; } }
+        public object Value { get { return m_value; } set { m_value = value; } }
         public VariableType VariableType { get { return m_variable_type; } }
         public ValueAttributes ValueAttrs { get { return m_value_attrs; } set { m_value_attrs = value; } }
 
@@ -93,7 +93,17 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
 
         public static VariableType GetVariableType(IVariable variable)
         {
-            Type t = variable.UnderlyingType;
+            return GetVariableType(variable.UnderlyingType);
+        }
+
+        /// <summary>The same for a communication variable (the AlvoTix native driver writes them).</summary>
+        public static VariableType GetVariableType(RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable variable)
+        {
+            return GetVariableType(variable.UnderlyingType);
+        }
+
+        private static VariableType GetVariableType(Type t)
+        {
             if (t == typeof(bool)) return VariableType.VT_Bool;
             if (t == typeof(long) || t.IsEnum) return VariableType.VT_Int64;
             if (t == typeof(double)) return VariableType.VT_Double;
