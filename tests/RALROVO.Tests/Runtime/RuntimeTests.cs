@@ -19,7 +19,8 @@ namespace RALROVO.Tests.Runtime
 {
     /// <summary>
     /// The AlvoTix runtime with the plain project that ships with it (383's plain.splcproj: its
-    /// program copies Setpoint to Output each scan), served on 12345 as alvotix.config says.
+    /// program copies Setpoint to Output each scan) and its alvotix.config, whose port (12345) the
+    /// tests move to a free one.
     /// </summary>
     public class RuntimeTests
     {
@@ -27,10 +28,24 @@ namespace RALROVO.Tests.Runtime
         static readonly Guid Output = new Guid("2c1f5b9f-8d3e-4a7b-8f42-6e9d3c8b5a02");
         static readonly string TestDir = AppDomain.CurrentDomain.BaseDirectory;
         static readonly string HostDir = Path.GetFullPath(Path.Combine(TestDir, "../../../../../383_RALROVOAlvoTixHostWinForms/bin/Debug/net48"));
+        static readonly int Port = FreePortConfig(TestDir);
+
+        /// <summary>Sets a free loopback port in the alvotix.config of the folder.</summary>
+        static int FreePortConfig(string dir)
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            string config = Path.Combine(dir, "alvotix.config");
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(HostDir, "alvotix.config"))
+                .Replace("\"DATA_ACCESS_TCP_PORT\" value=\"12345\"", "\"DATA_ACCESS_TCP_PORT\" value=\"" + port + "\""));
+            return port;
+        }
 
         static DeviceAccess Login(out SocketClient client)
         {
-            client = new SocketClient("127.0.0.1", 12345);
+            client = new SocketClient("127.0.0.1", Port);
             for (int i = 0; ; i++)
             {
                 try { client.Connect(true); break; }
@@ -78,6 +93,7 @@ namespace RALROVO.Tests.Runtime
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(f, to);
             }
+            File.Copy(Path.Combine(TestDir, "alvotix.config"), Path.Combine(dir, "alvotix.config"), true);
             Process xvfb = null;
             ProcessStartInfo psi = new ProcessStartInfo("mono", "WinRuntimeMainForm.exe RUN FORCESTART") { WorkingDirectory = dir, UseShellExecute = false };
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
@@ -196,7 +212,7 @@ namespace RALROVO.Tests.Runtime
                 // The comm server (001) logs in to this runtime; register 1 is Output, register 2 Setpoint (k = 10).
                 string config = Path.Combine(dir, "alvotix_comm_server.config");
                 File.WriteAllText(config, File.ReadAllText(config).Replace("<port>12345</port>",
-                    "<port>12345</port><credentials><user>admin</user><password>CHANGE_ME</password></credentials>"));
+                    "<port>" + Port + "</port><credentials><user>admin</user><password>CHANGE_ME</password></credentials>"));
                 string mapping = Path.Combine(dir, "modbus.mmc");
                 File.WriteAllText(mapping, File.ReadAllText(mapping).Replace("/tmp/ralrovo-com1", Path.Combine(dir, "com1"))
                     .Replace("DEA651C3-8748-4D0D-B0A4-FA64AF79BED4", Output.ToString()).Replace("5B0E6C1A-2F4D-4C7B-9E0A-3D1F2A4B6C8E", Setpoint.ToString()));
