@@ -12,7 +12,7 @@ namespace RALROVO.JalmeDor.Domain.Client
 {
     public class DomainServerEditorClient : IDisposable
     {
-        ServerIdentity m_ServerIdentity = null;
+        ServerIdentity m_ServerIdentity;
         IDomainEditor m_DomainEditorChannel = null;
 
         public DomainServerEditorClient(ServerIdentity identity)
