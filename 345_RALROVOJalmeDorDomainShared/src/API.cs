@@ -63,7 +63,7 @@ namespace RALROVO.JalmeDor.Domain.Shared
     /// Stateless service: there are no sessions, so every call carries its own credentials or
     /// token.
     /// </summary>
-    [ServiceContract(Namespace = "http://dev.example/domain-service", SessionMode = SessionMode.NotAllowed)]
+    [ServiceContract(Namespace = "http://services.example/domain-service", SessionMode = SessionMode.NotAllowed)]
     public interface IDomain
     {
         [OperationContract]

@@ -10,7 +10,7 @@ namespace RALROVO.JalmeDor.Domain.Shared
     #region IDomainEditor
 
     /// <summary>Defines a WCF service interface for editing the users and groups of the domain server</summary>
-    [ServiceContract(Namespace = "http://dev.example/domain-editor", SessionMode = SessionMode.Required)]
+    [ServiceContract(Namespace = "http://services.example/domain-editor", SessionMode = SessionMode.Required)]
     public interface IDomainEditor
     {
         /// <summary>

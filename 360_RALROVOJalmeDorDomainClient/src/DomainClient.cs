@@ -10,17 +10,17 @@ namespace RALROVO.JalmeDor.Domain.Client
 {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.MessageContractAttribute(WrapperName = "AuthenticateUser", WrapperNamespace = "http://dev.jalmedor.eu/domain-service", IsWrapped = true)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName = "AuthenticateUser", WrapperNamespace = "http://services.example/domain-service", IsWrapped = true)]
     public class AuthenticateUserRequest
     {
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 0)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 0)]
         public string name;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 1)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 1)]
         public string password;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 2)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 2)]
         public bool fillGroups;
 
         public AuthenticateUserRequest()
@@ -37,17 +37,17 @@ namespace RALROVO.JalmeDor.Domain.Client
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.MessageContractAttribute(WrapperName = "AuthenticateUserResponse", WrapperNamespace = "http://dev.jalmedor.eu/domain-service", IsWrapped = true)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName = "AuthenticateUserResponse", WrapperNamespace = "http://services.example/domain-service", IsWrapped = true)]
     public class AuthenticateUserResponse
     {
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 0)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 0)]
         public RALROVO.JalmeDor.Domain.Shared.RemoteAccess.UserInfo AuthenticateUserResult;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 1)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 1)]
         public RALROVO.JalmeDor.Domain.Shared.RemoteAccess.GroupInfo[] groups;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 2)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 2)]
         public System.Guid revisionHash;
 
         public AuthenticateUserResponse()
@@ -64,20 +64,20 @@ namespace RALROVO.JalmeDor.Domain.Client
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.MessageContractAttribute(WrapperName = "GetUserFromPartialInformation", WrapperNamespace = "http://dev.jalmedor.eu/domain-service", IsWrapped = true)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName = "GetUserFromPartialInformation", WrapperNamespace = "http://services.example/domain-service", IsWrapped = true)]
     public class GetUserFromPartialInformationRequest
     {
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 0)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 0)]
         public string name;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 1)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 1)]
         public string password;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 2)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 2)]
         public RALROVO.JalmeDor.Domain.Shared.RemoteAccess.UserInfo partialInformation;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 3)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 3)]
         public bool fillGroups;
 
         public GetUserFromPartialInformationRequest()
@@ -95,17 +95,17 @@ namespace RALROVO.JalmeDor.Domain.Client
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.MessageContractAttribute(WrapperName = "GetUserFromPartialInformationResponse", WrapperNamespace = "http://dev.jalmedor.eu/domain-service", IsWrapped = true)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName = "GetUserFromPartialInformationResponse", WrapperNamespace = "http://services.example/domain-service", IsWrapped = true)]
     public class GetUserFromPartialInformationResponse
     {
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 0)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 0)]
         public RALROVO.JalmeDor.Domain.Shared.RemoteAccess.UserInfo GetUserFromPartialInformationResult;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 1)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 1)]
         public RALROVO.JalmeDor.Domain.Shared.RemoteAccess.GroupInfo[] groups;
 
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://dev.jalmedor.eu/domain-service", Order = 2)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace = "http://services.example/domain-service", Order = 2)]
         public System.Guid revisionHash;
 
         public GetUserFromPartialInformationResponse()
