@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Design;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using RALROVO.JalmeDor.SCADA.Shared.Config;
 
 namespace RALROVO.JalmeDor.SCADA.BasicGadgets
 {

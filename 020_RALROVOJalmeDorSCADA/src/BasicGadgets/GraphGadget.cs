@@ -6,10 +6,7 @@ using System.ComponentModel;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.AccessoryClasses;
 using RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses;
-using RALROVO.JalmeDor.SCADA.Shared.Config;
 using System.Drawing.Design;
-using RALROVO.AlvoTix.DataAccess.Exceptions;
-using RALROVO.AlvoTix.DataAccess.Plc;
 
 
 namespace RALROVO.JalmeDor.SCADA.BasicGadgets

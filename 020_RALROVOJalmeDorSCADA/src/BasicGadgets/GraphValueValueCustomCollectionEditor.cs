@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel.Design;
-using RALROVO.JalmeDor.SCADA.Shared.Config;
 
 namespace RALROVO.JalmeDor.SCADA.BasicGadgets
 {

@@ -9,7 +9,6 @@ using System.Xml;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.AccessoryClasses;
-using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.Editors;
 using RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses;
 
 namespace RALROVO.JalmeDor.SCADA.BasicGadgets
@@ -76,7 +75,7 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
             {
                 // The loader fills the bitmap and the loaded flag through out parameters and
                 // returns the path to keep, so all three stay consistent after one call.
-                m_bitmapPath = TouchEditImageLoader.SelectBitmap(this, value, out m_bitmap, m_stretch, out m_bitmapLoaded);
+                m_bitmapPath = TouchEditImageLoader.SelectBitmap(this, value, ref m_bitmap, m_stretch, ref m_bitmapLoaded);
                 GadgetChanged();
             }
         }
@@ -159,7 +158,7 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
                             imagePath = Directory.GetCurrentDirectory() + "\\images\\" + Path.GetFileName(currentNode.Attributes["Value"].Value);
                         }
 
-                        newGadget.m_bitmapPath = TouchEditImageLoader.LoadBitmap(imagePath, out newGadget.m_bitmap, out newGadget.m_bitmapLoaded);
+                        newGadget.m_bitmapPath = TouchEditImageLoader.LoadBitmap(imagePath, ref newGadget.m_bitmap, ref newGadget.m_bitmapLoaded);
 
                         break;
                     case "StretchImage":
@@ -198,7 +197,7 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
             // text, or the image file name when a path was set but no bitmap could be loaded.
             if (m_bitmapLoaded)
             {
-                RectangleF paintZone = new RectangleF(Geometry.X, Geometry.Y, Geometry.Width, Geometry.Height);
+                RectangleF paintZone = Geometry.BoundsF;
                 if (m_stretch == true)
                 {
                     g.DrawImage(m_bitmap, paintZone);

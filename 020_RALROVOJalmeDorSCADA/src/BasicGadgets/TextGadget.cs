@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 using RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets;
-using RALROVO.JalmeDor.SCADA.BasicGadgets.PropertyGridImplementaion;
+using RALROVO.JalmeDor.SCADA.BasicGadgets.PropertyGridImplementation;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.AccessoryClasses;
 

@@ -49,6 +49,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
         public ConnectionConfig this[int index] { get { return (ConnectionConfig)m_connections[index]; } }
         public int ClientSpecificNodesCount { get { return m_client_specific_nodes.Count; } }
         public XmlNode GetClientSpecificNode(int index) { return (XmlNode)m_client_specific_nodes[index]; }
+        /// <summary>Adds a connection made in code (020/173 build a project's config from its variable connections).</summary>
+        public void AddConnection(ConnectionConfig connection) { m_connections.Add(connection); }
 
         public void FillConfig(XmlDocument doc)
         {
@@ -125,6 +127,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             public bool SimplifiedLogin;
             public int MaxDataRequestLen = 1000;
             public int MaxSetValueRequestLen = 1000;
+            /// <summary>TPG (time program) event limits; 020 sets them low for a MiniPLC login.</summary>
+            public int MaxTPGDailyEvents, MaxTPGTotalEvents;
         }
 
         public class PlatformConfig

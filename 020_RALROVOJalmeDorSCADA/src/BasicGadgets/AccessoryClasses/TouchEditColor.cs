@@ -48,6 +48,11 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses
 			}
 		}
 
+		public static implicit operator Color(TouchEditColor color)
+		{
+			return color.Color;
+		}
+
 		public TouchEditColor(Color color)
 		{
 			m_color = color;

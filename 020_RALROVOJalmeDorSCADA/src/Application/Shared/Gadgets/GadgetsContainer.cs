@@ -11,7 +11,6 @@ using System.IO;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Schemas;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.Comparers;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.AccessoryClasses;
-using RALROVO.JalmeDor.SCADA.Shared;
 using RALROVO.JalmeDor.SCADA.BasicGadgets;
 using RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses;
 

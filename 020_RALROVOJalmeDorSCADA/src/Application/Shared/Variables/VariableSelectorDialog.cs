@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Expressions;
 using System.Xml.Serialization;
 using System.Xml;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
