@@ -88,6 +88,7 @@ namespace RALROVO.GSMSMS
     {
         Wavecom = 0,
         SiemensTC35i = 1,
+        Siemens = SiemensTC35i, // the prototype's (173) reaction settings default
         General = 2,
         SierraAirLinkFXT0009 = 3,
         SiemensES75 = 4,

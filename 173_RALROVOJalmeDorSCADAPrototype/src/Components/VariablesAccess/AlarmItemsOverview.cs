@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Janus.Windows.GridEX;
-using RALROVO.AlvoTix.DataAccess.Variables;
 using RALROVO.AlvoTix.DataAccess;
 using RALROVO.JalmeDor.SCADA.Prototype;
 using RALROVO.JalmeDor.SCADA.Prototype.Dialogs;
