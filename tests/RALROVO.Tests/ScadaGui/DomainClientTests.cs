@@ -13,6 +13,11 @@ using Xunit;
 
 namespace RALROVO.Tests.ScadaGui
 {
+    // Run alone: started beside the Runtime tests, Mono's WCF host start-up made their in-process service's device fail to start.
+    [CollectionDefinition("DomainClient", DisableParallelization = true)]
+    public class DomainClientCollection { }
+
+    [Collection("DomainClient")]
     public class DomainClientTests
     {
         // A domain server on loopback answering the shared contract as 365's bridge does.
