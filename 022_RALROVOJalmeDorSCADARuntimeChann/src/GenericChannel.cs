@@ -14,6 +14,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.GenericChannel
     /// </summary>
     public class GenericChannel : IDataUpdateChannel
     {
+        public void CancelAllAsyncOperations() { }
+        public System.Threading.Tasks.Task OpenAsync() { Open(); return System.Threading.Tasks.Task.FromResult(true); }
+        public string DefaultName => "genericChannel";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         /// <summary>
         /// Выставляеться к true когда драйвер хочет монитора порт,
         /// ставиться к false, когда хочет не мониторить порт

@@ -6,7 +6,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.EventLogging;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc
 {
@@ -15,6 +14,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc
     /// </summary>
     public class DscDriver : IClientUpdatesDriver
     {
+        public void CancelAllAsyncOperations() { }
+        public bool SupportsAsync => false;
+        public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+        public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+        public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new DscDriverParameters();
+        public string DefaultName => "dscDriver";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+        public System.Guid TypeId => DriverGUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         public static readonly Guid DriverGUID = new Guid("6158663f-fed5-4809-a268-31ee4656d9b1");
         #region Private fields
 
@@ -529,7 +537,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc
 						// ====================================================
 						RuntimeValueAttributes attributes = m_RegisteredItems[0].CommVariable.GetValueData(ValueSelection.Normal);
 
-						if ((attributes.Quality & ValueQuality.CommFailure) == ValueQuality.CommFailure)
+						if ((attributes.Quality & ValueQuality.CommError) == ValueQuality.CommError)
 						{
 							ClearCommErrors();
 						}

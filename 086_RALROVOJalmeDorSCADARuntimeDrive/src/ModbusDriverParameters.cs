@@ -8,6 +8,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
 	/// </summary>
 	public class ModbusDriverParameters: IDriverParameters
 	{ 
+		public void LoadFromXML(System.Xml.XmlReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.LoadParameters(new ModbusUpdateDriver(), this, reader);
+		public void SaveToXML(System.Xml.XmlWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.SaveParameters(new ModbusUpdateDriver(), this, writer);
+		public string DefaultName => "modbusDriverParameters";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		/// <summary>
 		/// Longest a single telegram exchange may take, 70 ms unless it is configured.
 		/// </summary>

@@ -7,7 +7,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.TelecontrolTools;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol;
 using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;
 
@@ -15,6 +14,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
 {
 	public class TelecontrolServerDriver : IClientUpdatesDriver
 	{
+		public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => null;
+		public void CancelAllAsyncOperations() { }
+		public bool SupportsAsync => false;
+		public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
+		public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
+		public string DefaultName => "telecontrolServerDriver";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
+		public System.Guid TypeId => DriverGUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
 		public TelecontrolServerDriver()
 		{
 			m_DriverParameters	= new TelecontrolServerDriverParameters ();

@@ -21,7 +21,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		// The names the serial and TCP channels (367) use for the same directions.
 		ReceivedData = Read, Input = Read,
 		SentData = Write, Output = Write,
-		Signal = JustComment // the client updater's (026) name
+		Signal = JustComment, // the client updater's (026) name
+		// Names the channels use for the same directions.
+		In = Read, Out = Write
 	}
 	
 	/// <summary>
@@ -96,7 +98,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		Real = Runtime, Release = Runtime, TestingModeller = Development,
 		// The AlvoTix engine's default host and the Windows service host (310).
 		None = Runtime, Service = Runtime,
-		host_Closed = Runtime // the AlvoTix native channel's (024) default
+		host_Closed = Runtime, // the AlvoTix native channel's (024) default
+		// Names the channels use for the same hosts.
+		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development
 	}
 
 

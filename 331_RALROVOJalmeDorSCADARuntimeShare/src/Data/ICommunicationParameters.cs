@@ -8,7 +8,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 	/// <summary>
 	/// A value travels either as a single built-in type or as an array.
 	/// </summary>
-	public enum CommunicationDataTypeType {BuiltIn, Array};
+	public enum CommunicationDataTypeType {BuiltIn, Array, Analog = BuiltIn /* the name 086 uses */};
 
 	/// <summary>
 	/// Flags, so a block can allow reading and writing together, with the value 3.
@@ -20,7 +20,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		ReadBlock = 1,
 		WriteBlock = 2,
 		// The names the client updater (026) and the AlvoTix engine use.
-		Read = ReadBlock, Write = WriteBlock
+		Read = ReadBlock, Write = WriteBlock,
+		// Names the drivers use when they skip items whose reading is blocked.
+		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock
 	}
 	#endregion
 
