@@ -17,11 +17,11 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
     public enum VariableType
     {
         VT_None = 0,
-        UndefinedVariable = VT_None,
+        UndefinedVariable = VT_None, Scada = VT_None,
         VT_Bool = 1,
         Bool = VT_Bool, BOOL = VT_Bool, Boolean = VT_Bool, BoolVariable = VT_Bool,
         VT_Int64 = 2,
-        Int64 = VT_Int64, Integer = VT_Int64, INT = VT_Int64, LONGINT = VT_Int64, UDINT = VT_Int64, IntVariable = VT_Int64,
+        Int64 = VT_Int64, Integer = VT_Int64, INT = VT_Int64, LONGINT = VT_Int64, UDINT = VT_Int64, DINT = VT_Int64, IntVariable = VT_Int64,
         VT_Double = 3,
         Double = VT_Double, DOUBLE = VT_Double, Real = VT_Double, REAL = VT_Double, Analogue = VT_Double, FloatingPoint = VT_Double, DoubleVariable = VT_Double,
         VT_String = 4,
@@ -93,7 +93,17 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
 
         public static VariableType GetVariableType(IVariable variable)
         {
-            Type t = variable.UnderlyingType;
+            return GetVariableType(variable.UnderlyingType);
+        }
+
+        /// <summary>The same for a communication variable (the AlvoTix native driver writes them).</summary>
+        public static VariableType GetVariableType(RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable variable)
+        {
+            return GetVariableType(variable.UnderlyingType);
+        }
+
+        private static VariableType GetVariableType(Type t)
+        {
             if (t == typeof(bool)) return VariableType.VT_Bool;
             if (t == typeof(long) || t.IsEnum) return VariableType.VT_Int64;
             if (t == typeof(double)) return VariableType.VT_Double;
@@ -192,6 +202,7 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
 
         public int Count { get { return m_images.Count; } }
         public VariableImage this[int index] { get { return m_images[index] as VariableImage; } }
+        public System.Collections.IEnumerator GetEnumerator() { return m_images.GetEnumerator(); }
 
         public void AddVariable(VariableImage image)
         {

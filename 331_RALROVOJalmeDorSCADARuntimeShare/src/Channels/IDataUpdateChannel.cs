@@ -18,8 +18,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		Read,
 		Write,
 		JustComment,
+		// The names the serial and TCP channels (367) use for the same directions.
+		ReceivedData = Read, Input = Read,
+		SentData = Write, Output = Write,
+		Signal = JustComment, // the client updater's (026) name
 		// Names the channels use for the same directions.
-		Input = Read, In = Read, ReceivedData = Read, Output = Write, Out = Write, SentData = Write
+		In = Read, Out = Write
 	}
 	
 	/// <summary>
@@ -90,8 +94,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	public enum HostType
 	{
 		Runtime, Development,
+		// The names the serial and TCP channels (367) use for the same hosts.
+		Real = Runtime, Release = Runtime, TestingModeller = Development,
+		// The AlvoTix engine's default host and the Windows service host (310).
+		None = Runtime, Service = Runtime,
+		host_Closed = Runtime, // the AlvoTix native channel's (024) default
 		// Names the channels use for the same hosts.
-		Real = Runtime, Release = Runtime, TestingModeller = Development, Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development
+		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development
 	}
 
 

@@ -19,8 +19,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		None = 0,
 		ReadBlock = 1,
 		WriteBlock = 2,
+		// The names the client updater (026) and the AlvoTix engine use.
+		Read = ReadBlock, Write = WriteBlock,
 		// Names the drivers use when they skip items whose reading is blocked.
-		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock, Write = ReadBlock
+		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock
 	}
 	#endregion
 
