@@ -50,6 +50,12 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
         ReadMonitoredVariables = OPC,
         Alarms = 4,
         ReadAlarms = Alarms,
+        // The variable lists the MiniPLC platform (209) keeps per compile: the whole data model and
+        // the variables of the output terminals by origin (local, output, input).
+        DataModelVariables = 5,
+        LocalVariables = 6,
+        OutputVariables = 7,
+        InputVariables = 8,
     }
 
     /// <summary>
