@@ -211,7 +211,7 @@ namespace RALROVO.AlvoTix.Platforms.MiniPLC
                     RALROVOFtpClient ftpClient = new RALROVOFtpClient(host, userName, password, usePassiveMode);
 
                     FtpStatusCode failureReason;
-                    List<String> files = ftpClient.ListFiles("/", out failureReason);
+                    var files = ftpClient.ListFiles("/", out failureReason);
 
                     if (failureReason != FtpStatusCode.NotLoggedIn)
                     {
