@@ -154,14 +154,14 @@ namespace RALROVO.Tests.CommServer
         [Fact]
         public void AnswersModbusRequestsFromTheRuntimeVariables()
         {
-            Guid first = new Guid("DEA651C3-8748-4D0D-B0A4-FA64AF79BED4"), second = new Guid("5B0E6C1A-2F4D-4C7B-9E0A-3D1F2A4B6C8E");
+            Guid first = new Guid("2c1f5b9f-8d3e-4a7b-8f42-6e9d3c8b5a02"), second = new Guid("1b0e4a8e-7c2d-4f6a-9e31-5d8c2b7a4f01");
             using (var runtime = new TestRuntime())
             {
                 runtime.Values[first] = new VariableImage(first, 1234.0, VariableType.Analogue, ValueAttributes.NowAndGood);
                 runtime.Values[second] = new VariableImage(second, 12.5, VariableType.Analogue, ValueAttributes.NowAndGood);
                 string dir = CopyHost(), config = Path.Combine(dir, "alvotix_comm_server.config");
-                File.WriteAllText(config, File.ReadAllText(config).Replace("<port>12345</port>",
-                    $"<port>{runtime.Port}</port><credentials><user>admin</user><password>rw</password></credentials>"));
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<port>12345</port>", $"<port>{runtime.Port}</port>")
+                    .Replace("CHANGE_ME", "rw"));
                 string mapping = Path.Combine(dir, "modbus.mmc");
                 File.WriteAllText(mapping, File.ReadAllText(mapping).Replace("/tmp/ralrovo-com1", Path.Combine(dir, "com1")));
                 using (var host = new Host(dir, Path.Combine(dir, "com1")))

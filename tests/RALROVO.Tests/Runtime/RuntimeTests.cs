@@ -211,11 +211,9 @@ namespace RALROVO.Tests.Runtime
             {
                 // The comm server (001) logs in to this runtime; register 1 is Output, register 2 Setpoint (k = 10).
                 string config = Path.Combine(dir, "alvotix_comm_server.config");
-                File.WriteAllText(config, File.ReadAllText(config).Replace("<port>12345</port>",
-                    "<port>" + Port + "</port><credentials><user>admin</user><password>CHANGE_ME</password></credentials>"));
+                File.WriteAllText(config, File.ReadAllText(config).Replace("<port>12345</port>", "<port>" + Port + "</port>"));
                 string mapping = Path.Combine(dir, "modbus.mmc");
-                File.WriteAllText(mapping, File.ReadAllText(mapping).Replace("/tmp/ralrovo-com1", Path.Combine(dir, "com1"))
-                    .Replace("DEA651C3-8748-4D0D-B0A4-FA64AF79BED4", Output.ToString()).Replace("5B0E6C1A-2F4D-4C7B-9E0A-3D1F2A4B6C8E", Setpoint.ToString()));
+                File.WriteAllText(mapping, File.ReadAllText(mapping).Replace("/tmp/ralrovo-com1", Path.Combine(dir, "com1")));
                 using (var host = new RALROVO.Tests.CommServer.ConsoleHostTests.Host(dir, Path.Combine(dir, "com1")))
                 {
                     Assert.True(host.WaitFor("Server started"), string.Join("\n", host.Lines));
