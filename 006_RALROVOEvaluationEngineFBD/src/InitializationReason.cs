@@ -16,6 +16,8 @@ namespace RALROVO.EvaluationEngine.FBD
         /// </summary>
         ProgramStart,
 		// The AlvoTix engine's names: a program download compiles, an evaluation start starts it.
-		InitialProgramDownload = Compile, RuntimeEvaluationStartup = ProgramStart
+		InitialProgramDownload = Compile, RuntimeEvaluationStartup = ProgramStart,
+		// 176's name: the engine initializes a node only at ProgramStart, once its program is loaded.
+		AfterLoad = ProgramStart
 	}
 }

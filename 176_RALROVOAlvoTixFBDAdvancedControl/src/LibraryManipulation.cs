@@ -69,7 +69,9 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
             m_available_boxes.Add(new AlvoTixAdvancedControlBoxesDescription(ADVANCED_CONTROL_GROUP, "String multiplexer (C102)", GetResourceString(res_man, "C102_DESC"), "C102", new C102_StringMultiplexer(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixAdvancedControlBoxesDescription(ADVANCED_CONTROL_GROUP, "String to Int64 mapping (C103)", GetResourceString(res_man, "C103_DESC"), "C103", new C103_StringToInt64MappingNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixAdvancedControlBoxesDescription(ADVANCED_CONTROL_GROUP, "TORRIREN Tank Control (C200)", GetResourceString(res_man, "C200_DESC"), "C200", new C200_TORRIRENTankControlNode(Guid.Empty)));
+#if C201_TERMINALS // C201 is left out of the build: its CreateTerminals never came
             m_available_boxes.Add(new AlvoTixAdvancedControlBoxesDescription(ADVANCED_CONTROL_GROUP, "TORRIREN Tank Supervision (C201)", GetResourceString(res_man, "C201_DESC"), "C201", new C201_TORRIRENTankSupervisionNode(Guid.Empty)));
+#endif
             m_available_boxes.Add(new AlvoTixAdvancedControlBoxesDescription(ADVANCED_CONTROL_GROUP, "TORRIREN Tank Selection (C202)", GetResourceString(res_man, "C202_DESC"), "C202", new C202_TORRIRENTankSelectionNode(Guid.Empty)));
         }
 

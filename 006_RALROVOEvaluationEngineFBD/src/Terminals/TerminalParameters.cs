@@ -23,7 +23,7 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
                                                           IVariable default_value,
                                                           TerminalStatus status,
                                                           TerminalPresence presence,
-                                                          Type[] allowed_connection_types)
+                                                          params Type[] allowed_connection_types)
         {
             return CreateParameters(parent_node, name, variable, default_value, status, presence, allowed_connection_types, 0);
         }

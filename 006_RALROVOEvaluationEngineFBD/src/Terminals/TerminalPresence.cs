@@ -12,6 +12,9 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
         /// <summary>
         /// Terminal can be changed in the FBD editor.
         /// </summary>
-        NotRestricted
+        NotRestricted,
+        // names the box libraries (176) use: a terminal whose status is fixed / one the user may switch on or off
+        MANDATORY = OnlyDefault, Mandatory = OnlyDefault, MainTerminal = OnlyDefault, Essential = OnlyDefault,
+        CONDITIONAL = NotRestricted, Optional = NotRestricted, SecondaryTerminal = NotRestricted
     };
 }

@@ -7,6 +7,9 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
 		/// </summary>
 		Disabled,
 		Enabled,
-		Used = Enabled
+		Used = Enabled,
+		// names the box libraries (176) use: a terminal in use (must be connected) / left to its default value
+		ENABLE = Enabled, NecessaryToSolve = Enabled, Required = Enabled, RequiredNotExternal = Enabled, Visible = Enabled, Good = Enabled, CreationLocked = Enabled,
+		DISABLE = Disabled, OptionalForSolution = Disabled, NotRequired = Disabled, HiddenForever = Disabled, Unassigned = Disabled, None = Disabled
 	}
 }
