@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Linq;
+using RALROVO.EvaluationEngine.FBD;
+using RALROVO.EvaluationEngine.FBD.Variables;
+using Xunit;
+
+namespace RALROVO.Tests.Boxes
+{
+    /// <summary>
+    /// The FBD box libraries built into FBoxLibrary/ beside the runtime host (383), loaded as
+    /// DeviceConfiguration loads them (BoxPluginsManipulation over that folder).
+    /// </summary>
+    public class BoxLibraryTests
+    {
+        static readonly string FBoxLibrary = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+            "../../../../../383_RALROVOAlvoTixHostWinForms/bin/Debug/net48/FBoxLibrary"));
+        static readonly Guid AdvancedControl = new Guid("E60A1B90-977C-4a3e-BE38-28CA7A3506B7");
+
+        [Fact]
+        public void HostsBoxFolderYieldsTheBoxLibraries()
+        {
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            var libraries = Enumerable.Range(0, boxes.Count).Select(i => boxes[i].LibraryAccessor).ToList();
+            IFBDLibraryAccessor advanced = Assert.Single(libraries, l => l.LibraryGUID == AdvancedControl);
+            Assert.Equal("Advanced control blocks", advanced.LibraryName);
+            Assert.Equal("String multiplexer", advanced.GetFBD("Special Control Boxes", "String multiplexer (C102)").Description);
+        }
+
+        [Fact]
+        public void MultiplexerPassesTheSelectedUsedInputAndKeepsTheLastValidSelection()
+        {
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            FunctionNode mux = boxes.CreateNode(AdvancedControl, "RALROVO.AlvoTix.FBDAdvancedControl.C102_StringMultiplexer", Guid.NewGuid());
+            var sel = new Int64Variable("sel", "", Guid.NewGuid(), 2L);
+            mux.Inputs["sel"].AttachedVariable = sel;
+            mux.Inputs["x1"].AttachedVariable = new StringVariable("a", "", Guid.NewGuid(), "first");
+            mux.Inputs["x2"].AttachedVariable = new StringVariable("b", "", Guid.NewGuid(), "second");
+            var list = new ExpressionItemsList("main");
+            list.AddExpression("mux", mux);
+            var group = new ExpressionGroup("group");
+            group.AddExpressionsList(list);
+            var evaluation = new Evaluation();
+            evaluation.ExpressionGroups.AddGroup(group);
+            evaluation.InitializeExpressions(InitializationReason.ProgramStart, null);
+
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal("second", mux.Outputs["y"].Variable.GetStringValue(""));
+
+            // x5 is not in use (created Unassigned): the selection is refused, x2 stays selected.
+            sel.SetInt64Value(5L, ValueAttributes.NowAndGood);
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal(2L, mux.Outputs["validsel"].Variable.GetInt64Value());
+            Assert.Equal("second", mux.Outputs["y"].Variable.GetStringValue(""));
+        }
+    }
+}
