@@ -64,17 +64,27 @@ namespace RALROVO.AlvoTix.FBDHVAC
 			// the Bool Scheduler.
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Time program\\OLD Universal Scheduler (T16)", this.GetResourceString(res_man, "T17_DESC"), "T16", new T10_TPGNode(Guid.Empty)));
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Time program\\Bool Scheduler (T17)", this.GetResourceString(res_man, "T17_DESC"), "T17", new T17_BoolTPGNode(Guid.Empty)));
+#if HVAC_T18_DOUBLETPGNODE // T18_DoubleTPGNode: left out of the build (see the project file)
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Time program\\Double Scheduler (T18)", this.GetResourceString(res_man, "T18_DESC"), "T18", new T18_DoubleTPGNode(Guid.Empty)));
+#endif
+#if HVAC_T19_INTEGERTPGNODE // T19_IntegerTPGNode: never came
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Time program\\Integer Scheduler (T19)", this.GetResourceString(res_man, "T19_DESC"), "T19", new T19_IntegerTPGNode(Guid.Empty)));
+#endif
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Time program\\Optimal Start Stop Control (T20)", this.GetResourceString(res_man, "T20_DESC"), "T20", new T20_OSSCNode(Guid.Empty)));
+#if HVAC_T21_DYNAMICSIDENTIFICATION // T21_DynamicsIdentification: left out of the build (see the project file)
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Time program\\Dynamics Identification (T21)", this.GetResourceString(res_man, "T21_DESC"), "T21", new T21_DynamicsIdentification(Guid.Empty)));
+#endif
+#if HVAC_T28_DEWPOINTNODE // T28_DewPointNode: left out of the build (see the project file)
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Physics\\Dew Point (T28)", this.GetResourceString(res_man, "T28_DESC"), "T28", new T28_DewPointNode(Guid.Empty)));
+#endif
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Physics\\Enthalpy (T29)", this.GetResourceString(res_man, "T29_DESC"), "T29", new T29_EnthalpyNode(Guid.Empty)));
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Physics\\Solar Calculator (T40)", this.GetResourceString(res_man, "T40_DESC"), "T40", new T40_SolarCalculatorNode(Guid.Empty)));
 			// The OLD entries keep older node types registered under distinct names (T32_OLD,
 			// T33_OLD), so diagrams built with them can still be resolved while the new types sit
 			// alongside under the plain names.
+#if HVAC_T18_OPERATINGHOURSNODE // T18_OperatingHoursNode: never came
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Others\\OLD Operating Hours (T32)", this.GetResourceString(res_man, "T32_DESC"), "T32_OLD", new T18_OperatingHoursNode(Guid.Empty)));
+#endif
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Others\\Operating Hours (T32)", this.GetResourceString(res_man, "T32_DESC"), "T32", new T18_NEWOperatingHoursNode(Guid.Empty)));
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Others\\OLD Min/Max Controller (T33)", this.GetResourceString(res_man, "T33_DESC"), "T33_OLD", new T23_MinMaxControllerNode(Guid.Empty)));
 			m_available_boxes.Add(new AlvoTixHVACBoxesDescription(HVAC_GROUP, "Others\\Min/Max Controller (T33)", this.GetResourceString(res_man, "T33_DESC"), "T33", new T23_NEWMinMaxControllerNode(Guid.Empty)));

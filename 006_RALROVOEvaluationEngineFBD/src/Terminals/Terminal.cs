@@ -224,7 +224,8 @@ public abstract class Terminal
 
     text_writer.WriteStartElement("Terminal");
       text_writer.WriteAttributeString("Name", m_name);
-      text_writer.WriteAttributeString("Status", m_status.ToString());
+      // the enum carries the box libraries' other names for its two values: write the engine's own
+      text_writer.WriteAttributeString("Status", m_status == TerminalStatus.Disabled ? "Disabled" : "Enabled");
 
       if (isNegated)
       {

@@ -15,6 +15,9 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
         NotRestricted,
         // names the box libraries (176) use: a terminal whose status is fixed / one the user may switch on or off
         MANDATORY = OnlyDefault, Mandatory = OnlyDefault, MainTerminal = OnlyDefault, Essential = OnlyDefault,
-        CONDITIONAL = NotRestricted, Optional = NotRestricted, SecondaryTerminal = NotRestricted
+        CONDITIONAL = NotRestricted, Optional = NotRestricted, SecondaryTerminal = NotRestricted,
+        // 180's names
+        Simple = OnlyDefault, MustBeConnected = OnlyDefault, VariableOnly = OnlyDefault, Necessary = OnlyDefault, Always = OnlyDefault, Required = OnlyDefault, Recommended = OnlyDefault,
+        AVAILABLE = NotRestricted, OptionallyConnected = NotRestricted, VariableOrConstant = NotRestricted, Visible = NotRestricted, Inactive = NotRestricted, MandatoryInstance = NotRestricted
     };
 }

@@ -25,6 +25,8 @@ namespace RALROVO.Tests.Boxes
             IFBDLibraryAccessor advanced = Assert.Single(libraries, l => l.LibraryGUID == AdvancedControl);
             Assert.Equal("Advanced control blocks", advanced.LibraryName);
             Assert.Equal("String multiplexer", advanced.GetFBD("Special Control Boxes", "String multiplexer (C102)").Description);
+            IFBDLibraryAccessor hvac = Assert.Single(libraries, l => l.LibraryGUID == new Guid("2BB319EE-3702-41eb-8A46-901978A1227B"));
+            Assert.Equal("Heating Curve", hvac.GetFBD("HVAC", "Heating Curve (T1)").Description);
         }
 
         [Fact]
