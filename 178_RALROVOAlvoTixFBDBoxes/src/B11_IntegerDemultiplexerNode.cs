@@ -92,13 +92,13 @@ namespace RALROVO.AlvoTix.FBDBoxes
 
         public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
-            long sel = base.Inputs["sel"].Variable.GetInt64Value();
+            long sel = Inputs["sel"].Variable.GetInt64Value();
             // A sel outside 1..16 is treated as 1, so x is routed to y1 rather than to no output.
             if ((sel < 1L) || (sel > 16L))
             {
                 sel = 1L;
             }
-            long defaultvalue = base.Parameters["default"].Variable.GetInt64Value();
+            long defaultvalue = Parameters["default"].Variable.GetInt64Value();
             for (int i = 1; i <= 16; i++)
             {
                 // Positional lookup that assumes the output list still holds y1..y16 in creation
@@ -108,7 +108,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
                 {
                     // Only the selected output gets x. All the others get the default parameter,
                     // so each output is written on every scan.
-                    outputs.Variable.SetInt64Value(base.Inputs["x"].Variable.GetInt64Value(), ValueAttributes.NowAndGood);
+                    outputs.Variable.SetInt64Value(Inputs["x"].Variable.GetInt64Value(), ValueAttributes.NowAndGood);
                     continue;
                 }
                 else

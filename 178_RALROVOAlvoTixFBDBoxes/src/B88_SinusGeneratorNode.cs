@@ -56,11 +56,11 @@ namespace RALROVO.AlvoTix.FBDBoxes
         {
             // The cycle starts at zero phase at initialization time.
             this.m_start = environment.CurrentSimulationTime;
-            if (base.Inputs["enable"].Status == TerminalStatus.VARIABLE)
+            if (Inputs["enable"].Status == TerminalStatus.VARIABLE)
             {
                 // Seeds the edge memory with the current input, so a scan that is already enabled
                 // at start does not count as a rising edge.
-                this.m__enable.Initialize(base.Inputs["enable"].Variable.GetBoolValue());
+                this.m__enable.Initialize(Inputs["enable"].Variable.GetBoolValue());
             }
             else
             {
@@ -94,47 +94,47 @@ namespace RALROVO.AlvoTix.FBDBoxes
         
         public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
-            double T = base.Parameters["T"].Variable.GetDoubleValue();
-            double MIN = base.Parameters["MIN"].Variable.GetDoubleValue();
-            double MAX = base.Parameters["MAX"].Variable.GetDoubleValue();
+            double T = Parameters["T"].Variable.GetDoubleValue();
+            double MIN = Parameters["MIN"].Variable.GetDoubleValue();
+            double MAX = Parameters["MAX"].Variable.GetDoubleValue();
 
             // These checks run before enable is read, so bad parameters override pausing and
             // resetting. T<=0 would make the modulo and division below meaningless.
             if ((MAX < MIN) || (T <= 0))
             {
                 // incorrect parameters
-                base.Outputs["y"].Variable.SetDoubleValue(Math.Min(MIN, MAX), ValueAttributes.NowAndGood);
-                base.Outputs["Tres"].Variable.SetDoubleValue(0, ValueAttributes.NowAndGood);
+                Outputs["y"].Variable.SetDoubleValue(Math.Min(MIN, MAX), ValueAttributes.NowAndGood);
+                Outputs["Tres"].Variable.SetDoubleValue(0, ValueAttributes.NowAndGood);
                 return;
             }
 
             // With a constant enable the block always runs from m_start and never pauses or
             // resets.
-            if (base.Inputs["enable"].Status == TerminalStatus.VARIABLE)
+            if (Inputs["enable"].Status == TerminalStatus.VARIABLE)
             {
-                this.m__enable.Val = base.Inputs["enable"].Variable.GetBoolValue();
+                this.m__enable.Val = Inputs["enable"].Variable.GetBoolValue();
                 if (this.m__enable.Val == false)
                 {
                     // While paused, y is not written and keeps its last value. Tres keeps the
                     // value from the last running scan.
-                    if (base.Parameters["pausing"].Variable.GetBoolValue())
+                    if (Parameters["pausing"].Variable.GetBoolValue())
                     {
                         // Pause => Keep last position
-                        base.Outputs["Tres"].Variable.SetDoubleValue(this.Tres, ValueAttributes.NowAndGood);
+                        Outputs["Tres"].Variable.SetDoubleValue(this.Tres, ValueAttributes.NowAndGood);
                         return;
                     }
                     else
                     {
                         // Set output to central position, and reset time to 0
-                        base.Outputs["y"].Variable.SetDoubleValue(0.5 * (MIN+MAX), ValueAttributes.NowAndGood);
-                        base.Outputs["Tres"].Variable.SetDoubleValue(0, ValueAttributes.NowAndGood);
+                        Outputs["y"].Variable.SetDoubleValue(0.5 * (MIN+MAX), ValueAttributes.NowAndGood);
+                        Outputs["Tres"].Variable.SetDoubleValue(0, ValueAttributes.NowAndGood);
                         return;
                     }
                 }
                 // the block will run because m__enable.Val == true
                 if (this.m__enable.IsRisingEdge)
                 {
-                    if (base.Parameters["pausing"].Variable.GetBoolValue())
+                    if (Parameters["pausing"].Variable.GetBoolValue())
                     {
                         //restore at the position before the block was paused
                         m_start = environment.CurrentSimulationTime - (T - this.Tres); 
@@ -155,10 +155,10 @@ namespace RALROVO.AlvoTix.FBDBoxes
             // Time left in the cycle. With T=5 and t=2, Tres=3. It is stored so that a pause can
             // report it and a resume can rebuild m_start from it.
             this.Tres = T - t;
-            base.Outputs["Tres"].Variable.SetDoubleValue(this.Tres, ValueAttributes.NowAndGood);
+            Outputs["Tres"].Variable.SetDoubleValue(this.Tres, ValueAttributes.NowAndGood);
             // Sine centred on (MIN+MAX)/2 with amplitude (MAX-MIN)/2, so y stays between MIN and
             // MAX. Example: MIN=0, MAX=1, t=T/4 gives y=1.
-            base.Outputs["y"].Variable.SetDoubleValue(0.5 * (MIN + MAX+(MAX-MIN) * Math.Sin((2.0 * Math.PI) * t / T)), ValueAttributes.NowAndGood);
+            Outputs["y"].Variable.SetDoubleValue(0.5 * (MIN + MAX+(MAX-MIN) * Math.Sin((2.0 * Math.PI) * t / T)), ValueAttributes.NowAndGood);
         }
 
         public override FunctionNode VirtualClone(Guid guid)

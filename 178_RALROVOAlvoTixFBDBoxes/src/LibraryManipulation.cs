@@ -66,7 +66,9 @@ namespace RALROVO.AlvoTix.FBDBoxes
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Type Casts\Double64 -> Integer64 (B16)",GetResourceString(res_man,"B16_DESC"),"B16",new B16_AI_TransferNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Type Casts\Integer64 -> Double64 (B17)",GetResourceString(res_man,"B17_DESC"),"B17",new B17_IA_TransferNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Type Casts\Integer64 -> Boolean (B18)",GetResourceString(res_man,"B18_DESC"),"B18",new B18_ID_TransferNode(Guid.Empty)));
+#if BOXES_B19_DI_TRANSFERNODE // B19_DI_TransferNode: never came
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Type Casts\Boolean -> Integer64 (B19)",GetResourceString(res_man,"B19_DESC"),"B19",new B19_DI_TransferNode(Guid.Empty)));
+#endif
 
             // This entry and the next share the code "B30", the B30_DESC text and the same group,
             // but wrap different node classes. The same holds for B31, B107 and B108 further down.
@@ -95,7 +97,9 @@ namespace RALROVO.AlvoTix.FBDBoxes
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Mathematics - Real\Multiplier (B51)",GetResourceString(res_man,"B51_DESC"),"B51",new NodeActivation(new object[] { B55_to_B56_MultiplierNode.ModeType.multiplier }),new B55_to_B56_MultiplierNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Mathematics - Real\Linear Function (B52)",GetResourceString(res_man,"B52_DESC"),"B52",new NodeActivation(new object[] { B55_to_B56_MultiplierNode.ModeType.linear_function }),new B55_to_B56_MultiplierNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Mathematics - Real\Abs (B53)",GetResourceString(res_man,"B53_DESC"),"B53",new B57_AbsNode(Guid.Empty)));
+#if BOXES_B58_DIVNODE // B58_DivNode: left out of the build (see the project file)
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Mathematics - Real\Div (B54)",GetResourceString(res_man,"B54_DESC"),"B54",new B58_DivNode(Guid.Empty)));
+#endif
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Mathematics - Real\Signum (B55)",GetResourceString(res_man,"B55_DESC"),"B55",new B60_SgnNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Mathematics - Real\Truncation (B56)",GetResourceString(res_man,"B56_DESC"),"B56",new B61_TruncationNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_ANALOGUE_GROUP,@"Mathematics - Real\Sign Reverse (B57)",GetResourceString(res_man,"B57_DESC"),"B57",new B62_SignReverseNode(Guid.Empty)));
@@ -150,7 +154,9 @@ namespace RALROVO.AlvoTix.FBDBoxes
 
             // Boolean boxes
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Sources\Fixed Value (BD1)",GetResourceString(res_man,"BD1_DESC"),"BD1",new BD1_FixedDigitalValueNode(Guid.Empty)));
+#if BOXES_BD25_PULSEGENERATORNODE // BD25_PulseGeneratorNode: left out of the build (see the project file)
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Sources\Pulse Generator (BD2)",GetResourceString(res_man,"BD2_DESC"),"BD2",new BD25_PulseGeneratorNode(Guid.Empty)));
+#endif
 
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Logical Operations\NOT (BD3)",GetResourceString(res_man,"BD3_DESC"),"BD3",new BD2_NOTNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Logical Operations\OR (BD4)",GetResourceString(res_man,"BD4_DESC"),"BD4",new NodeActivation(new object[] { BD3_to_BD7_LogicalOperationsNode.OperationType.OR }),new BD3_to_BD7_LogicalOperationsNode(Guid.Empty)));
@@ -173,7 +179,9 @@ namespace RALROVO.AlvoTix.FBDBoxes
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Composition/Decomposition\OLD Decomposition Node (BD17)",GetResourceString(res_man,"BD17_DESC"),"BD17",new BD17_BitDecompositionNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Composition/Decomposition\Composition Node (BD18)",GetResourceString(res_man,"BD18_DESC"),"BD18",new BD18_Bit_CompositionNode(Guid.Empty)));
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Composition/Decomposition\Decomposition Node (BD19)",GetResourceString(res_man,"BD19_DESC"),"BD19",new BD19_Bit_DecompositionNode(Guid.Empty)));
+#if BOXES_BD54_INT_DECOMPOSITIONNODE // BD54_Int_DecompositionNode: left out of the build (see the project file)
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Composition/Decomposition\Int decomposition (BD54)",GetResourceString(res_man,"BD54_DESC"),"BD54",new BD54_Int_DecompositionNode(Guid.Empty)));
+#endif
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Composition/Decomposition\Int composition (BD55)",GetResourceString(res_man,"BD55_DESC"),"BD55",new BD55_Int_CompositionNode(Guid.Empty)));
 
             m_available_boxes.Add(new AlvoTixBasicBoxesDescription(BASIC_DIGITAL_GROUP,@"Counters\Counter (BD30)",GetResourceString(res_man,"BD30_DESC"),"BD30",new BD30_CounterNode(Guid.Empty)));

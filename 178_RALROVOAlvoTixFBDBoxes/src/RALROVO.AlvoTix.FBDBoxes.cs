@@ -1,4 +1,5 @@
 using System;
+using Node = RALROVO.EvaluationEngine.FBD.FunctionNode; // the name BD12 gives its owner node
 
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;

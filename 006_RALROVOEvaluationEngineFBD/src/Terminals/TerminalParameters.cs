@@ -28,6 +28,22 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
             return CreateParameters(parent_node, name, variable, default_value, status, presence, allowed_connection_types, 0);
         }
 
+        /// <summary>
+        /// Shapes 178's boxes call: the default value is the given variable (the terminal's own when
+        /// none is given) under the default name, as the other boxes build it with IVariable.CreateVariable.
+        /// </summary>
+        public static TerminalParameters CreateParameters(FunctionNode parent_node, string name, IVariable variable, string default_name,
+                                                          TerminalStatus status, TerminalPresence presence, params Type[] allowed_connection_types)
+        {
+            return CreateParameters(parent_node, name, variable, IVariable.CreateVariable(variable, default_name), status, presence, allowed_connection_types);
+        }
+
+        public static TerminalParameters CreateParameters(FunctionNode parent_node, string name, IVariable variable, IVariable default_variable, string default_name,
+                                                          TerminalStatus status, TerminalPresence presence, params Type[] allowed_connection_types)
+        {
+            return CreateParameters(parent_node, name, variable, IVariable.CreateVariable(default_variable, default_name), status, presence, allowed_connection_types);
+        }
+
         public static TerminalParameters CreateParameters(FunctionNode parent_node,
                                                           string name,
                                                           IVariable variable,

@@ -15,6 +15,7 @@ namespace RALROVO.Tests.Boxes
     {
         static readonly string FBoxLibrary = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
             "../../../../../383_RALROVOAlvoTixHostWinForms/bin/Debug/net48/FBoxLibrary"));
+        static readonly Guid Basic = new Guid("66D0C7AE-559A-4d50-8954-FB6F502DC094");
         static readonly Guid AdvancedControl = new Guid("E60A1B90-977C-4a3e-BE38-28CA7A3506B7");
 
         [Fact]
@@ -27,6 +28,7 @@ namespace RALROVO.Tests.Boxes
             Assert.Equal("String multiplexer", advanced.GetFBD("Special Control Boxes", "String multiplexer (C102)").Description);
             IFBDLibraryAccessor hvac = Assert.Single(libraries, l => l.LibraryGUID == new Guid("2BB319EE-3702-41eb-8A46-901978A1227B"));
             Assert.Equal("Heating Curve", hvac.GetFBD("HVAC", "Heating Curve (T1)").Description);
+            Assert.Contains(libraries, l => l.LibraryGUID == Basic && l.LibraryName == "Basic blocks");
         }
 
         [Fact]
@@ -54,6 +56,27 @@ namespace RALROVO.Tests.Boxes
             evaluation.EvaluateAllExpressions();
             Assert.Equal(2L, mux.Outputs["validsel"].Variable.GetInt64Value());
             Assert.Equal("second", mux.Outputs["y"].Variable.GetStringValue(""));
+        }
+    
+
+        [Fact]
+        public void MinimumCountsOnlyTheInputsInUse()
+        {
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            FunctionNode min = boxes.CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes.B50_to_B52_MinMaxAverageValueNode", Guid.NewGuid());
+            min.Inputs["x1"].AttachedVariable = new DoubleVariable("a", "", Guid.NewGuid(), 4.0);
+            min.Inputs["x2"].AttachedVariable = new DoubleVariable("b", "", Guid.NewGuid(), 7.0);
+            var list = new ExpressionItemsList("main");
+            list.AddExpression("min", min);
+            var group = new ExpressionGroup("group");
+            group.AddExpressionsList(list);
+            var evaluation = new Evaluation();
+            evaluation.ExpressionGroups.AddGroup(group);
+            evaluation.InitializeExpressions(InitializationReason.ProgramStart, null);
+
+            evaluation.EvaluateAllExpressions();
+            // x3..x16 are not in use (their default 0 would be the minimum)
+            Assert.Equal(4.0, min.Outputs["y"].Variable.GetDoubleValue());
         }
     }
 }
