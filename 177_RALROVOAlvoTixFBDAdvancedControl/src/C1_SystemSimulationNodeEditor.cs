@@ -5,7 +5,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Drawing;
 using RALROVO.EvaluationEngine;
-using RALROVO.AlvoTix.FBDAdvancedControl.Generators;
 using RALROVO.EvaluationEngine.FBD.UI;
 
 using A=RALROVO.EvaluationEngine.FBD;

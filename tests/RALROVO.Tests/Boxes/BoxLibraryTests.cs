@@ -29,6 +29,10 @@ namespace RALROVO.Tests.Boxes
             IFBDLibraryAccessor hvac = Assert.Single(libraries, l => l.LibraryGUID == new Guid("2BB319EE-3702-41eb-8A46-901978A1227B"));
             Assert.Equal("Heating Curve", hvac.GetFBD("HVAC", "Heating Curve (T1)").Description);
             Assert.Contains(libraries, l => l.LibraryGUID == Basic && l.LibraryName == "Basic blocks");
+            // the IDE's editors of the advanced control boxes lie beside them
+            var editors = RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins.Plugins.LoadTypesImplementingTypes(typeof(RALROVO.EvaluationEngine.FBD.UI.IFBDEditorAccess), FBoxLibrary, "*.dll");
+            var access = (RALROVO.EvaluationEngine.FBD.UI.IFBDEditorAccess)Activator.CreateInstance(Assert.Single(editors).ImplementingType);
+            Assert.NotNull(access.GetEditor(advanced.CreateNode("RALROVO.AlvoTix.FBDAdvancedControl.C1_SystemSimulationNode", Guid.Empty).GetType()));
         }
 
         [Fact]
