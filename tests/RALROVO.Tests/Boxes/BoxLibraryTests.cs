@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using RALROVO.EvaluationEngine.FBD;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using Xunit;
 
@@ -64,23 +67,47 @@ namespace RALROVO.Tests.Boxes
     
 
         [Fact]
-        public void MinimumCountsOnlyTheInputsInUse()
+        public void ProjectWithAMinimumBoxLoadsAndCountsOnlyTheInputsInUse()
         {
+            // The program is saved and loaded back through AlvoTixSettings, as the device loads its project.
             var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            string none = Path.Combine(Path.GetTempPath(), "boxes-none-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(none);
+            AlvoTixSettings New() => new AlvoTixSettings(new DriversManager(none), new ChannelsManager(none), boxes, Guid.NewGuid(), Guid.Empty);
+            AlvoTixSettings saved = New();
             FunctionNode min = boxes.CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes.B50_to_B52_MinMaxAverageValueNode", Guid.NewGuid());
-            min.Inputs["x1"].AttachedVariable = new DoubleVariable("a", "", Guid.NewGuid(), 4.0);
-            min.Inputs["x2"].AttachedVariable = new DoubleVariable("b", "", Guid.NewGuid(), 7.0);
-            var list = new ExpressionItemsList("main");
+            saved.Evaluation.Variables.RegisterNodeVariables(min); // as the IDE places a box
+            foreach (var (input, value) in new[] { ("x1", 4.0), ("x2", 7.0) })
+            {
+                var v = new DoubleVariable(input, "", Guid.NewGuid(), value);
+                saved.Evaluation.Variables.InsertVariable(v.GUID, new VariableItem(v));
+                min.Inputs[input].AttachedVariable = v;
+            }
+            var list = new ExpressionItemsList("Program");
             list.AddExpression("min", min);
-            var group = new ExpressionGroup("group");
+            var group = new ExpressionGroup("Main");
             group.AddExpressionsList(list);
-            var evaluation = new Evaluation();
-            evaluation.ExpressionGroups.AddGroup(group);
-            evaluation.InitializeExpressions(InitializationReason.ProgramStart, null);
+            saved.Evaluation.ExpressionGroups.AddGroup(group);
+            string file = Path.Combine(none, "min.splcproj");
+            // AlvoTixSettings.SaveToXML stamps the entry assembly's version, which the test host lacks:
+            // the same document written from its parts
+            using (var writer = new System.Xml.XmlTextWriter(file, System.Text.Encoding.UTF8))
+            {
+                writer.WriteStartElement("AlvoTixSettings", "http://splcproj.example/xml/splcproj1.0");
+                writer.WriteAttributeString("Version", "1.0");
+                writer.WriteAttributeString("ProjectGUID", Guid.NewGuid().ToString());
+                writer.WriteAttributeString("ProjectSaveTime", "0");
+                saved.Channels.SaveToXML(writer);
+                saved.Evaluation.SaveToXML(writer, boxes);
+                writer.WriteEndElement();
+            }
 
-            evaluation.EvaluateAllExpressions();
+            AlvoTixSettings loaded = New();
+            Assert.True(loaded.LoadFromXML(file, true, true, out string message), message);
+            loaded.Evaluation.InitializeExpressions(InitializationReason.RuntimeEvaluationStartup, null);
+            loaded.Evaluation.EvaluateAllExpressions();
             // x3..x16 are not in use (their default 0 would be the minimum)
-            Assert.Equal(4.0, min.Outputs["y"].Variable.GetDoubleValue());
+            Assert.Equal(4.0, loaded.Evaluation.ExpressionGroups["Main"]["Program"]["min"].Outputs["y"].Variable.GetDoubleValue());
         }
     }
 }
