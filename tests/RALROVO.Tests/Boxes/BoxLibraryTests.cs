@@ -64,7 +64,6 @@ namespace RALROVO.Tests.Boxes
             Assert.Equal(2L, mux.Outputs["validsel"].Variable.GetInt64Value());
             Assert.Equal("second", mux.Outputs["y"].Variable.GetStringValue(""));
         }
-    
 
         [Fact]
         public void ProjectWithAMinimumBoxLoadsAndCountsOnlyTheInputsInUse()
