@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Data;
 using System.Windows.Forms;
-using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
+using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client;

@@ -4,7 +4,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.FenteVoPX {
   using System.Collections.Generic;
   using RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX;
   using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-  using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
+  using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
   using Janus.Windows.GridEX;
   using System.Windows.Forms;
 

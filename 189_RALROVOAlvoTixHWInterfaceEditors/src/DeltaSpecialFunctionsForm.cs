@@ -1,5 +1,5 @@
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
-using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
+using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
 using RALROVO.AlvoTix.Engine.Shared.Library;
 using RALROVO.AlvoTix.HW.Interface.Editors.dgWare.Utils;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.AlvoTix.HW.Interface.Editors;
-using RALROVO.AlvoTix.HW.Interface.Editors.Fronius.Common;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 

@@ -6,7 +6,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
-using RALROVO.AlvoTix.HW.Interface.Shared;
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.Landis
 {

@@ -6,12 +6,11 @@ using System.Windows.Forms;
 using System.Xml;
 
 using RALROVO.AlvoTix.Engine.Shared;
-using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
+using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis;
-using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis.Editor;
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.Landis
 {

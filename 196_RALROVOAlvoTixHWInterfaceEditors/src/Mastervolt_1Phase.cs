@@ -8,7 +8,6 @@ using RALROVO.AlvoTix.HW.Interface;
 using RALROVO.AlvoTix.HW.Interface.Editors;
 using Janus.Windows.GridEX;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
-using RALROVO.AlvoTix.Engine.Logging;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Mastervolt;
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.Mastervolt

@@ -5,10 +5,9 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Galsavel
 	using System.Collections;
 	using System.ComponentModel;
 	using System.Windows.Forms;
-	using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
+	using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 
-	using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixDevices;
 		
 
 	/// <summary>

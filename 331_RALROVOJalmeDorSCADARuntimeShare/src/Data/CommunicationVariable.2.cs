@@ -15,7 +15,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		Read               		= 0x01,
 		Write					= 0x02,
 		ReadWrite				= Read | Write,
-		eTagRead = Read // the client updater's (026) name
+		eTagRead = Read, // the client updater's (026) name
+		ReadOnly = Read // the AlvoTix native device tool's (202) name
 	};
 	#endregion
 

@@ -22,7 +22,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The names the client updater (026) and the AlvoTix engine use.
 		Read = ReadBlock, Write = WriteBlock,
 		// Names the drivers use when they skip items whose reading is blocked.
-		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock
+		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock,
+		// Names the device tools (191, 203) use: a variable read and written, or one given no block.
+		ReadWrite = None, Undefined = None
 	}
 	#endregion
 
