@@ -12,6 +12,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis
         KL,
         PA_DTIM,
         KL_DTIM,
-        KL_DTIMLONG
+        KL_DTIMLONG,
+        // The names the Landis device tool (195) gives them when it reads a meter's listing: PAValue
+        // first, KLValue first, either with DELTATIME, and DELTATIMELONG.
+        None = PA, ValueOnly = KL, DeltaTimeRelative = PA_DTIM, ValueRelative = KL_DTIM, DeltaTimeLong = KL_DTIMLONG
     }
 }
