@@ -34,6 +34,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
         /// </summary>
         WritePowerLimit = 40705,
         WriteCosPhi = 40706,
-        InverterStatus = 55
+        InverterStatus = 55,
+        // The names the Fronius device tools (191) give the same commands.
+        DeviceType = DeviceTypeCode, DeviceId = DeviceID, ActualAcPower = PowerNow, DayEnergy = EnergyDay, YearEnergy = EnergyYear,
+        TotalEnergy = EnergyTotal, AcCurrent = CurrentAC, AcVoltage = VoltageAC, Frequency = FrequencyAC, DcCurrent = CurrentDC,
+        DcVoltage = VoltageDC, OperationHours = OperatingHoursTotal, Current1 = CurrentPhase1, Current2 = CurrentPhase2,
+        Current3 = CurrentPhase3, Voltage1 = VoltagePhase1, Voltage2 = VoltagePhase2, Voltage3 = VoltagePhase3,
+        PowerLimit = WritePowerLimit, CosPhi = WriteCosPhi, SensorData11 = TemperatureChannel1, SensorData12 = TemperatureChannel2,
+        SensorData13 = Irradiance, SensorData1F = DigitalChannel1, SensorData20 = DigitalChannel2
     }
 }

@@ -9,13 +9,18 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
         UnsignedFloat16,
         Byte,
         Identification,
-        WriteOnly
+        WriteOnly,
+        // The device tools' (191) names: measured numbers, signed sensor values, the device's
+        // identification codes, the status byte and the written limits.
+        Number = UnsignedFloat16, Decimal = SignedFloat16, AsciiCode = Identification, StatusCode = Byte, Threshold = WriteOnly
     }
 
     public enum FroniusDeviceType
     {
         InterfaceCard,
         Inverter,
-        SensorCard
+        SensorCard,
+        // The models the device tools (191) let the user pick; the address keeps the name.
+        Inverter_1phase, IG, Symo, Symo_Plus, Meter
     }
 }
