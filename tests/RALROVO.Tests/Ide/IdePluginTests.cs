@@ -37,9 +37,15 @@ namespace RALROVO.Tests.Ide
             Assert.Contains(channels, c => c.Type == ChannelType.Remote);
             Assert.Contains(channels, c => c.Type == ChannelType.Local);
 
+            // As the IDE starts: the drivers first (the driver plug-ins land in plugins/Drivers), then the
+            // device tools, whose driver classes (addresses, parameters) then resolve to those drivers.
+            new RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers.DriversManager(Path.Combine(Root, "plugins", "Drivers"));
             var devices = Plugins.LoadTypesImplementingTypes(typeof(IDeviceTool), HWEditors, "*.dll")
                 .Select(p => (IDeviceTool)Activator.CreateInstance(p.ImplementingType)).ToList();
-            var generic = Assert.Single(devices);
+            var parts = devices.Select(d => d.GetType().Assembly.GetName().Name.Substring("RALROVO.AlvoTix.HW.Interface.Editors.".Length)).Distinct();
+            Assert.Equal(new[] { "AlvoTixNative", "Fronius", "Generic", "Landis", "Solutronic" }, parts.OrderBy(n => n));
+            Assert.All(devices, d => Assert.NotNull(d.DeviceDescription));
+            var generic = Assert.Single(devices, d => d.GetType().Name == "GenericVariablesTool");
             Assert.Equal("Generic variables generator", generic.DeviceDescription);
             Assert.Null(generic.CreateDynamicTools()); // the host then lists the tool itself
         }
