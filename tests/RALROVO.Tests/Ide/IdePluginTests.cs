@@ -3,6 +3,8 @@ using System.Collections;
 using System.Configuration.Install;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Windows.Forms;
 using System.Xml;
 using RALROVO.AlvoTix.HW.Interface.Editors;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins;
@@ -48,6 +50,55 @@ namespace RALROVO.Tests.Ide
             var generic = Assert.Single(devices, d => d.GetType().Name == "GenericVariablesTool");
             Assert.Equal("Generic variables generator", generic.DeviceDescription);
             Assert.Null(generic.CreateDynamicTools()); // the host then lists the tool itself
+        }
+
+        [Fact]
+        public void SolutronicToolEditsAndTheIdeSavesTheDeviceSettings()
+        {
+            new RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers.DriversManager(Path.Combine(Root, "plugins", "Drivers"));
+            var tool = Plugins.LoadTypesImplementingTypes(typeof(IDeviceTool), HWEditors, "*.dll")
+                .Where(p => p.ImplementingType.Name == "Solplus25_55")
+                .Select(p => (IDeviceTool)Activator.CreateInstance(p.ImplementingType)).Single();
+            var variables = tool.CreateVariables(new HelperEditDelegates());
+            string first = variables[0].Name;
+
+            // The user (under Xvfb) sets device address 12, renames the first value and presses OK.
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                timer.Stop();
+                ((NumericUpDown)dialog.Controls.Find("udDeviceAddress", true).Single()).Value = 12;
+                FindText(dialog, first).Text = "Inverter power";
+                ((Button)dialog.AcceptButton).PerformClick();
+            };
+            timer.Start();
+            tool.EditVariables(variables, new HelperEditDelegates());
+
+            Assert.Equal("Inverter power", variables[0].Name);
+            foreach (var variable in variables)
+            {
+                var xml = new StringBuilder();
+                using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                {
+                    writer.WriteStartElement("CommParams");
+                    variable.CommunicationParameters.SaveCommunicationParametersToXML(writer);
+                    writer.WriteEndElement();
+                }
+                Assert.Contains("<Address>12</Address>", xml.ToString());
+            }
+        }
+
+        static Control FindText(Control parent, string text)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is TextBox && c.Text == text) return c;
+                var found = FindText(c, text);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         [Fact]
