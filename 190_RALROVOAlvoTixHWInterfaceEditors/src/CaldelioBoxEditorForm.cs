@@ -1,8 +1,6 @@
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using RALROVO.AlvoTix.Engine.Shared.Caldelio;
-using RALROVO.AlvoTix.HW.BoxInterface;
 using RALROVO.AlvoTix.HW.Interface.Editors;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
@@ -710,7 +708,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 						// measurement type stored in the variable.
 						if (deviceType == DeviceType.M700)
 						{
-							M700 mod700 = device_tool as RALROVO.AlvoTix.Engine.Shared.Caldelio.M700;
+							M700 mod700 = device_tool as M700;
 							if (mod700 != null)
 							{
 								writeLimitationsAndTransforms.m_trans_combos[i].Items.AddRange(mod700.GetTransformationWrappers());
@@ -720,7 +718,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 						}
 						if (deviceType == DeviceType.M710)
 						{
-							M710 mod710 = device_tool as RALROVO.AlvoTix.Engine.Shared.Caldelio.M710;
+							M710 mod710 = device_tool as M710;
 							if (mod710 != null)
 							{
 								writeLimitationsAndTransforms.m_trans_combos[i].Items.AddRange(mod710.GetTransformationWrappers());

@@ -10,6 +10,7 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus;
 using System.Xml;
+using DataQualities = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality; // the quality flags under their older name
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 {

@@ -34,6 +34,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
         PBUS,
         R220,
         R330,
-        M313
+        M313,
+        PbusModule = PBUS // the P-Bus module tool's (200) name
     }
 }

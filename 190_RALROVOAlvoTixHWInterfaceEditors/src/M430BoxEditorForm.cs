@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using RALROVO.AlvoTix.HW.Interface;
 using RALROVO.AlvoTix.HW.Interface.Editors;
-using RALROVO.AlvoTix.Engine.Shared.HardwareConfiguration;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using Janus.Windows.GridEX;

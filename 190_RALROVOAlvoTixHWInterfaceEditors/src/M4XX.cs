@@ -96,7 +96,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 			return M200.AcceptsDriver(driver_type_guid);
 		}
 
-		public RALROVO.AlvoTix.Engine.Shared.Configuration.ISpecialTool SpecialTool
+		public ISpecialTool SpecialTool
 		{
 			get { return null; }
 		}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
-using RALROVO.AlvoTix.Engine.Shared.Devices;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Xml;
-using RALROVO.AlvoTix.HW.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 {

@@ -100,7 +100,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		None = Runtime, Service = Runtime,
 		host_Closed = Runtime, // the AlvoTix native channel's (024) default
 		// Names the channels use for the same hosts.
-		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development
+		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development,
+		Controlling = Runtime // the Caldelio detection (190) drives the real bus
 	}
 
 

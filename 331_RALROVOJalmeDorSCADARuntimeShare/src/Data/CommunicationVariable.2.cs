@@ -16,7 +16,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		Write					= 0x02,
 		ReadWrite				= Read | Write,
 		eTagRead = Read, // the client updater's (026) name
-		ReadOnly = Read // the AlvoTix native device tool's (202) name
+		ReadOnly = Read, // the AlvoTix native device tool's (202) name
+		// The Caldelio device tools' (190) names: the runtime reads, or reads and writes, the point.
+		ReadAccess = Read, WriteAccess = Write, ServerRead = Read, ServerReadWrite = ReadWrite, Full = ReadWrite, WriteMaster = ReadWrite
 	};
 	#endregion
 
@@ -142,7 +144,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		Write = Output, Last = Output, EngineValue = Output, AlvoTix = Output, Desired = Output,
 		// Names the driver parts use for the same values.
 		Actual = Input, ActualValue = Input, AlarmingValue = Input, Cached = Input, CommunicationValue = Input, Default = Input, Device = Input, DriverValue = Input, EngineeringValue = Input, First = Input, FromDevice = Input, FromDriver = Input, InputValue = Input, InternalValue = Input, MainValue = Input, ManualIfExists = Input, Max = Input, Measured = Input, Min = Input, Most = Input, Normal = Input, OriginalValue = Input, PresentInputValue = Input, PresentValue = Input, PrimaryValue = Input, Processed = Input, QualityOnly = Input, RAW = Input, Raw = Input, RawOrCurrentValue = Input, RawValue = Input, ReadValue = Input, Real = Input, RealTimeValue = Input, RealtimeData = Input, RegisteredValue = Input, Runtime = Input, ValueData = Input, ValueOnly = Input, ValueSelection_Value = Input, VsCurrent = Input, Working = Input, _VALUE_RAW = Input,
-		Control = Output, DownloadedValue = Output, ExecutionValue = Output, Ideal = Output, Login = Output, Manipulated = Output, ModifiedValue = Output, NewValue = Output, OutputValue = Output, PresentOutputValue = Output, Requested = Output, SetValue = Output, Setpoint = Output, Target = Output, UpdateValue = Output, WorkValue = Output, WriteValue = Output, Written = Output, ValueRaw = Input, VsRefresh = Output
+		Control = Output, DownloadedValue = Output, ExecutionValue = Output, Ideal = Output, Login = Output, Manipulated = Output, ModifiedValue = Output, NewValue = Output, OutputValue = Output, PresentOutputValue = Output, Requested = Output, SetValue = Output, Setpoint = Output, Target = Output, UpdateValue = Output, WorkValue = Output, WriteValue = Output, Written = Output, ValueRaw = Input, VsRefresh = Output,
+		// The Caldelio detection's (190) names: the value read, the value requested to be written.
+		Variable = Input, WriteRequest = Output
 	}
 	#endregion
 

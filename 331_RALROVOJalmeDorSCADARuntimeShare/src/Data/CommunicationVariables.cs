@@ -18,6 +18,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 			get { return m_DefaultBadComm; }
 		}
 
+		// The Caldelio detection (190) makes its scratch variables without an id: they get a new one.
+		public Int64CommunicationVariable(string name, string unit, ValueAccess value_access, Int64 init_value)
+			: this(name, unit, value_access, init_value, Guid.NewGuid()) { }
+
 		public Int64CommunicationVariable(string name, string unit, ValueAccess value_access, Int64 init_value, Guid guid)
 			: base(name, unit, value_access, guid)
 		{
