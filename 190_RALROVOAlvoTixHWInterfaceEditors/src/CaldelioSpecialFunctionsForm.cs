@@ -4,12 +4,13 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Janus.Windows.GridEX;
-using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
+using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus;
 using System.Xml;
+using DataQualities = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality; // the quality flags under their older name
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 {
