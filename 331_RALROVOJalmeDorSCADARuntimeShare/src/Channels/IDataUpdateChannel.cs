@@ -17,7 +17,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	{
 		Read,
 		Write,
-		JustComment
+		JustComment,
+		// The names the serial and TCP channels (367) use for the same directions.
+		ReceivedData = Read, Input = Read,
+		SentData = Write, Output = Write,
+		Signal = JustComment // the client updater's (026) name
 	}
 	
 	/// <summary>
@@ -43,6 +47,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 			RawDataLength = rawDataLength;
 			FormattedData = null;
 			Comment = comment;
+		}
+
+		public TransmittedDataDescription(TransmittedDataDirection direction, byte[] rawData, int rawDataOffset, int rawDataLength)
+			: this(direction, rawData, rawDataOffset, rawDataLength, null)
+		{
 		}
 
 		/// <summary>
@@ -82,7 +91,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 	/// </summary>
 	public enum HostType
 	{
-		Runtime, Development
+		Runtime, Development,
+		// The names the serial and TCP channels (367) use for the same hosts.
+		Real = Runtime, Release = Runtime, TestingModeller = Development,
+		// The AlvoTix engine's default host and the Windows service host (310).
+		None = Runtime, Service = Runtime
 	}
 
 
