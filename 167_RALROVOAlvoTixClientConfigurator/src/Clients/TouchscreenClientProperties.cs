@@ -7,6 +7,10 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
 	/// </summary>
 	public class TouchscreenClientProperties : IClientConfigurationProperties
 	{
+		/// <summary>Namespace and common node name the touchscreen settings are saved under (XmlNameSpace, XmlCommonNodeName).</summary>
+		public const string TOUCHSCREEN_CLIENT_XMLNS = "http://dev.jalmedor.net/xml/config/client/touchscreen";
+		public const string TOUCHSCREEN_XML_COMMON_NODE_NAME = "touchscreenCommonProperties";
+
 		/// <summary>
 		/// One static edit panel is shared by every instance, so all touchscreen entries show the
 		/// same control object.

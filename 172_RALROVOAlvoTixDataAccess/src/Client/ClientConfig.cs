@@ -15,7 +15,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
     ///   &lt;performance&gt;&lt;refreshRate&gt;1000&lt;/refreshRate&gt;&lt;maxItemsInOneTelegram&gt;100&lt;/maxItemsInOneTelegram&gt;&lt;/performance&gt;
     ///   &lt;timeouts&gt;&lt;read&gt;30000&lt;/read&gt;&lt;write&gt;30000&lt;/write&gt;&lt;/timeouts&gt;
     ///   &lt;platform&gt;&lt;tcpNative&gt;&lt;simplifiedLogin&gt;false&lt;/simplifiedLogin&gt;
-    ///     &lt;maxDataRequestLen&gt;1000&lt;/maxDataRequestLen&gt;&lt;maxSetValueRequestLen&gt;1000&lt;/maxSetValueRequestLen&gt;&lt;/tcpNative&gt;&lt;/platform&gt;
+    ///     &lt;maxDataRequestLen&gt;1000&lt;/maxDataRequestLen&gt;&lt;maxSetValueRequestLen&gt;1000&lt;/maxSetValueRequestLen&gt;
+    ///     &lt;maxTPGDailyEvents&gt;1000&lt;/maxTPGDailyEvents&gt;&lt;maxTPGTotalEvents&gt;10000&lt;/maxTPGTotalEvents&gt;&lt;/tcpNative&gt;&lt;/platform&gt;
     /// &lt;/connection&gt;
     /// </code>
     /// (times in milliseconds). Elements in other namespaces are client-specific nodes: under the root
@@ -65,9 +66,30 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             }
         }
 
+        /// <summary>Writes the client's own settings when the config is saved (before the connections).</summary>
+        public event ConnectionConfig.SaveToXMLDelegate SaveClientCommonSpecificToXml;
+
+        /// <summary>The connection with this id, or null.</summary>
+        public ConnectionConfig this[string cid]
+        {
+            get
+            {
+                foreach (ConnectionConfig c in m_connections)
+                    if (c.CID == cid)
+                        return c;
+                return null;
+            }
+        }
+
+        public void AddConnection(ConnectionConfig connection) { m_connections.Add(connection); }
+
+        public void RemoveConnection(string cid) { m_connections.Remove(this[cid]); }
+
         /// <summary>Writes the connections as FillConfig reads them, into the element the writer is in.</summary>
         public void SaveToXML(XmlWriter writer)
         {
+            if (SaveClientCommonSpecificToXml != null)
+                SaveClientCommonSpecificToXml(writer);
             foreach (ConnectionConfig c in m_connections)
             {
                 writer.WriteStartElement("connection", XMLNS);
@@ -89,10 +111,13 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                 writer.WriteStartElement("platform", XMLNS);
                 writer.WriteStartElement("tcpNative", XMLNS);
                 writer.WriteElementString("simplifiedLogin", XMLNS, XmlConvert.ToString(c.Platform.TCPNativeConfig.SimplifiedLogin));
+                writer.WriteElementString("maxDataRequestLen", XMLNS, XmlConvert.ToString(c.Platform.TCPNativeConfig.MaxDataRequestLen));
+                writer.WriteElementString("maxSetValueRequestLen", XMLNS, XmlConvert.ToString(c.Platform.TCPNativeConfig.MaxSetValueRequestLen));
+                writer.WriteElementString("maxTPGDailyEvents", XMLNS, XmlConvert.ToString(c.Platform.TCPNativeConfig.MaxTPGDailyEvents));
+                writer.WriteElementString("maxTPGTotalEvents", XMLNS, XmlConvert.ToString(c.Platform.TCPNativeConfig.MaxTPGTotalEvents));
                 writer.WriteEndElement();
                 writer.WriteEndElement();
-                for (int i = 0; i < c.ClientSpecificNodesCount; i++)
-                    c.GetClientSpecificNode(i).WriteTo(writer);
+                c.SaveClientSpecificToXML(writer);
                 writer.WriteEndElement();
             }
         }
@@ -125,6 +150,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             public bool SimplifiedLogin;
             public int MaxDataRequestLen = 1000;
             public int MaxSetValueRequestLen = 1000;
+            public int MaxTPGDailyEvents = 1000;
+            public int MaxTPGTotalEvents = 10000;
         }
 
         public class PlatformConfig
@@ -191,6 +218,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                                 tcp.SimplifiedLogin = XmlConvert.ToBoolean(Value(p, "simplifiedLogin", "false"));
                                 tcp.MaxDataRequestLen = XmlConvert.ToInt32(Value(p, "maxDataRequestLen", XmlConvert.ToString(tcp.MaxDataRequestLen)));
                                 tcp.MaxSetValueRequestLen = XmlConvert.ToInt32(Value(p, "maxSetValueRequestLen", XmlConvert.ToString(tcp.MaxSetValueRequestLen)));
+                                tcp.MaxTPGDailyEvents = XmlConvert.ToInt32(Value(p, "maxTPGDailyEvents", XmlConvert.ToString(tcp.MaxTPGDailyEvents)));
+                                tcp.MaxTPGTotalEvents = XmlConvert.ToInt32(Value(p, "maxTPGTotalEvents", XmlConvert.ToString(tcp.MaxTPGTotalEvents)));
                             }
                         break;
                 }
@@ -207,5 +236,20 @@ namespace RALROVO.AlvoTix.DataAccess.Client
 
         public int ClientSpecificNodesCount { get { return m_client_specific_nodes.Count; } }
         public XmlNode GetClientSpecificNode(int index) { return (XmlNode)m_client_specific_nodes[index]; }
+
+        public delegate void SaveToXMLDelegate(XmlWriter writer);
+
+        /// <summary>Writes the client's settings of this connection when it is saved.</summary>
+        public event SaveToXMLDelegate SaveClientConnectionSpecificToXml;
+
+        /// <summary>Without a handler, the client-specific nodes read with the connection are written back.</summary>
+        internal void SaveClientSpecificToXML(XmlWriter writer)
+        {
+            if (SaveClientConnectionSpecificToXml != null)
+                SaveClientConnectionSpecificToXml(writer);
+            else
+                for (int i = 0; i < ClientSpecificNodesCount; i++)
+                    GetClientSpecificNode(i).WriteTo(writer);
+        }
     }
 }

@@ -50,6 +50,8 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
         ReadMonitoredVariables = OPC,
         Alarms = 4,
         ReadAlarms = Alarms,
+        /// <summary>The OPC client's fallback when its setting does not parse; the server has no set of its own for it and lists all.</summary>
+        WriteOnly = 5,
     }
 
     /// <summary>

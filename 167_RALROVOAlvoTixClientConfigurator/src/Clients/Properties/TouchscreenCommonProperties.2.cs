@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using RALROVO.AlvoTix.Client;
 using RALROVO.AlvoTix.Client.Configurator;
-using RALROVO.AlvoTix.Client.Configurator.Types;
 using RALROVO.AlvoTix.DataAccess;
 
 namespace RALROVO.AlvoTix.Client.Configurator.Clients.Properties

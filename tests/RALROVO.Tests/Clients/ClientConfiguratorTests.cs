@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using RALROVO.AlvoTix.Client.Configurator;
+using RALROVO.AlvoTix.DataAccess.Client;
+using Xunit;
+
+namespace RALROVO.Tests.Clients
+{
+    public class ClientConfiguratorTests
+    {
+        // 167's new / add connection / save / open, as its form wires the manager; the DataAccess
+        // reader then reads the connection back. Its edit controls need a display (Xvfb).
+        [Theory]
+        [InlineData("Touchscreen")]
+        [InlineData("OPC")]
+        [InlineData("Web")]
+        [InlineData("CommServer")]
+        [InlineData("General")]
+        public void NewConfiguration_SavedAndReadBack(string clientId)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "clientcfg_" + Guid.NewGuid().ToString("N") + ".config");
+            var manager = new ClientConfigurationManager();
+            foreach (IClientConfigurationProperties client in manager.GetClients())
+                if (client.ID == clientId)
+                    manager.ClientConfiguration.ClientConfigurationProperties = client;
+            ClientConfig cc = manager.ClientConfiguration.ClientConfig;
+            cc.SaveClientCommonSpecificToXml += manager.ClientConfiguration.ClientCommon.SaveToXML;
+            manager.CreateNewConnection("First", "127.0.0.1", 12346, "admin", "rw");
+            cc["First"].Performance.RefreshRate = TimeSpan.FromMilliseconds(500);
+            cc["First"].Platform.TCPNativeConfig.MaxTPGDailyEvents = 10;
+            Assert.True(manager.SaveConfiguration(file));
+
+            var read = new ClientConfig(file);
+            Assert.Equal(1, read.Count);
+            Assert.Equal("127.0.0.1", read["First"].Host);
+            Assert.Equal(12346, read["First"].Port);
+            Assert.Equal("rw", read["First"].Credentials.Password);
+            Assert.Equal(500, read["First"].Performance.RefreshRate.TotalMilliseconds);
+            Assert.Equal(10, read["First"].Platform.TCPNativeConfig.MaxTPGDailyEvents);
+
+            var reopened = new ClientConfigurationManager();
+            Assert.True(reopened.LoadConfiguration(file));
+            Assert.Equal(clientId, reopened.ClientConfiguration.ClientConfigurationProperties.ID);
+            Assert.Equal("First", (string)reopened.GetConnections()[0]);
+            File.Delete(file);
+        }
+    }
+}
