@@ -18,6 +18,7 @@ namespace RALROVO.Tests.Runtime
     /// The AlvoTix runtime with the plain project that ships with it (383's plain.splcproj: its
     /// program copies Setpoint to Output each scan), served on 12345 as alvotix.config says.
     /// </summary>
+    [Collection("AlvoTix runtime on 12345")]
     public class RuntimeTests
     {
         static readonly Guid Setpoint = new Guid("1b0e4a8e-7c2d-4f6a-9e31-5d8c2b7a4f01");

@@ -343,7 +343,9 @@ namespace RALROVO.AlvoTix.ServiceManager
 			// 
 			// svcControl
 			// 
-			this.svcControl.ServiceName = "AlvoTix Service";
+			// Mono has no service control manager: its ServiceController stores the name, then throws
+			// NotImplementedException (as it does on every status read, which the refresh shows).
+			try { this.svcControl.ServiceName = "AlvoTix Service"; } catch (NotImplementedException) { }
 			// 
 			// ServiceManagerForm
 			// 
@@ -459,10 +461,10 @@ namespace RALROVO.AlvoTix.ServiceManager
 				// refreshing runtime status
 				bool active = false;
 				// ServiceController caches Status, so without Refresh the text box would keep
-				// showing the first status read.
-				svcControl.Refresh();
+				// showing the first status read; a failing refresh is shown like a failing read.
 				try
 				{
+					svcControl.Refresh();
 					ServiceControllerStatus svcStatus = svcControl.Status;
 					tbServiceStatus.Text = svcStatus.ToString();
 
