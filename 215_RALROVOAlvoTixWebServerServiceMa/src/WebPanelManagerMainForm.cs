@@ -282,7 +282,9 @@ namespace RALROVO.AlvoTix.WebServer.ServiceManager
 			// 
 			// svcControl
 			// 
-			this.svcControl.ServiceName = "AlvoTixWebPanel";
+			// Mono has no service control manager: its ServiceController stores the name, then throws
+			// NotImplementedException (as it does on every status read, which shows "Unknown").
+			try { this.svcControl.ServiceName = "AlvoTixWebPanel"; } catch (NotImplementedException) { }
 			// 
 			// tmRefresh
 			// 

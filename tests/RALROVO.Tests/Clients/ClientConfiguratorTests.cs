@@ -6,6 +6,7 @@ using Xunit;
 
 namespace RALROVO.Tests.Clients
 {
+    [Collection("AlvoTix runtime on 12345")] // one WinForms test at a time: Mono's X11 driver can deadlock on forms made on two threads at once
     public class ClientConfiguratorTests
     {
         // 167's new / add connection / save / open, as its form wires the manager; the DataAccess
