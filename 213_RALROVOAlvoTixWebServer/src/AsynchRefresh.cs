@@ -5,8 +5,6 @@ using System.Collections;
 using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.DataAccess;
 using RALROVO.AlvoTix.DataAccess.Server;
-using RALROVO.EvaluationEngine.FBD.Types;
-using RALROVO.EvaluationEngine.FBD.Types.ReferenceEntries;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.EvaluationEngine.FBD.Platforms;
 using RALROVO.AlvoTix.DataAccess.RemoteAccess;

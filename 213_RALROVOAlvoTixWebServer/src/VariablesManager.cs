@@ -10,7 +10,9 @@ namespace RALROVO.AlvoTix.WebServer
 	internal enum ValueValidity
 	{
 		Valid = 0,
-		Invalid = 1
+		Invalid = 1,
+		// What the TPG answer calls them: the whole value, or only the GUID (unresolved).
+		All = Valid, GUID = Invalid
 	}
 
 	internal class VariableImageAndDescription

@@ -67,7 +67,7 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
         private ValueAttributes m_value_attrs;
 
         public Guid GUID { get { return m_guid; } }
-        public object Value { get { return m_value; } }
+        public object Value { get { return m_value; } set { m_value = value; } }
         public VariableType VariableType { get { return m_variable_type; } }
         public ValueAttributes ValueAttrs { get { return m_value_attrs; } set { m_value_attrs = value; } }
 

@@ -45,6 +45,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		/// </summary>
 		Manual = 0x04,
 		/// <summary>
+		/// No data available (the web panel keeps such values out of its graph history).
+		/// </summary>
+		DataNA = 0x08,
+		/// <summary>
 		/// These combine with Bad, for example Bad together with CommError gives 0x22, the value
 		/// set by UpdaterItem.SetPenalties.
 		/// </summary>
