@@ -23,7 +23,7 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
         /// </summary>
         public const string WEB_SERVER_XML_COMMON_NODE_NAME = "login";
 
-        public const string WEB_SERVER_XMLNS = "http://dev.vendor.example/xml/config/client/ws";
+        public const string WEB_SERVER_XMLNS = "http://dev.jalmedor.net/xml/config/client/ws";
 
 
 

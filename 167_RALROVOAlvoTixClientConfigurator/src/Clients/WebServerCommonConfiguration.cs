@@ -35,7 +35,7 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
         {
             if (writer != null)
             {
-                writer.WriteStartElement("serverStartup", "http://dev.vendor.example/xml/config/client/ws");
+                writer.WriteStartElement("serverStartup", "http://dev.jalmedor.net/xml/config/client/ws");
                 writer.WriteElementString("webServerPort", XmlConvert.ToString(m_port));
                 writer.WriteElementString("secure", XmlConvert.ToString(m_secure));
                 writer.WriteElementString("keyFile", m_key_file);
@@ -45,7 +45,7 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
                 // Nesting is login/webServerAccess/users/user with name and password, then
                 // login/generalApplicationWriteAccess with pin and timeout; LoadLoginInformation
                 // expects exactly this shape.
-                writer.WriteStartElement("login", "http://dev.vendor.example/xml/config/client/ws");
+                writer.WriteStartElement("login", "http://dev.jalmedor.net/xml/config/client/ws");
                 writer.WriteStartElement("webServerAccess");
                 writer.WriteStartElement("users");
                 writer.WriteStartElement("user");
