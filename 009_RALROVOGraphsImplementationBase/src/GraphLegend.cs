@@ -15,7 +15,9 @@ namespace RALROVO.Graphs.Implementation.Base
 			LeftTop = 0,
 			RightTop = 1,
 			RightBottom = 2,
-			LeftBottom = 3
+			LeftBottom = 3,
+			/// <summary>No legend (the touchscreen's graphs).</summary>
+			None = -1
 		}
 
 		// Velikost naposledy vykreslene legendy

@@ -385,7 +385,9 @@ namespace RALROVO.Graphs.Implementation.Base
 			Stairs,
 			Bars,
 			Integral,
-			AreaSetByLine
+			AreaSetByLine,
+			// Names the touchscreen (211) uses.
+			LineOnly = Linear, Step = Stairs
 		}
 
 		/// <summary>

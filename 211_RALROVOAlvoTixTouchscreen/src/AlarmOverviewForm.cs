@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Collections;
 
 using RALROVO.AlvoTix.DataAccess;
-using RALROVO.AlvoTix.DataAccess.Libraries;
 using RALROVO.AlvoTix.AlarmsRepository.Runtime;
 
 namespace RALROVO.AlvoTix.Touchscreen

@@ -18,7 +18,7 @@ namespace RALROVO.AlvoTix.Touchscreen
         public Color HighlightedForeColor;
 		public Color HighlightedBackColor;
         private OnDigitalButtonPressedDelegate	m_on_digital_button_pressed;
-        private StatesDescription				m_states_description = null;
+        private StatesDescription				m_states_description;
 
         public event OnDigitalButtonPressedDelegate OnDigitalButtonPressed
 		{

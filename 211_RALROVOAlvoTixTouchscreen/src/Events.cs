@@ -16,11 +16,6 @@ namespace RALROVO.AlvoTix.Touchscreen
     /// </summary>
     public delegate void OnDigitalButtonPressedDelegate(DigitalSetter sender, StateDescription state);
 
-    /// <summary>
-    /// Go to a panel e.g. switch to a panel.
-    /// </summary>
-    public delegate void OnSwitchPanelButtonPressedDelegate(ButtonGadget sender,Guid target_panel_guid);
-
 
     /// <summary>
     /// Delegate 

@@ -13,8 +13,8 @@ namespace RALROVO.AlvoTix.Touchscreen
 	{
 		private Control m_win_control = null;
 		private VisualsManipulation m_value_provider;
-		private ObjectLocation m_location = null;
-		private ObjectVisualAttributes m_visual_attributes = null;
+		private ObjectLocation m_location;
+		private ObjectVisualAttributes m_visual_attributes;
 		private string m_panel_name = "";
 		private Guid m_panel_guid = Guid.Empty;
 		internal static string CANNOT_CHANGE_VALUE_STRING = "You have to login to be able to set values.";

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using RALROVO.Graphs.Implementation.TimeGraph;
 using RALROVO.Graphs.Implementation.Base;
-using RALROVO.Schedulers.WeeklyScheduler.Implementation;
-using RALROVO.AlvoTix.DataAccess.Curves;
 
 namespace RALROVO.AlvoTix.Touchscreen
 {

@@ -9,16 +9,11 @@ namespace RALROVO.AlvoTix.Touchscreen
 
 	using RALROVO.JalmeDor.SCADA;
 	using RALROVO.JalmeDor.SCADA.Runtime.Shared;
-	using RALROVO.JalmeDor.SCADA.Runtime.Base;
 	using RALROVO.AlvoTix.DataAccess;
 	using RALROVO.AlvoTix.DataAccess.RemoteAccess;
 	using RALROVO.Graphs.Implementation.Base;
-	using RALROVO.Graphs.Implementation.StatisticsGraph;
 	using RALROVO.Graphs.Implementation.TimeGraph;
 	 
-	using RALROVO.JalmeDor.SCADA.Runtime.PlugIns.Base;
-	using RALROVO.JalmeDor.SCADA.Runtime.PlugIns.Implementation;
-	using RALROVO.JalmeDor.SCADA.Runtime.PlugIns.Wrapping;
 	 
 	 
 	using RALROVO.AlvoTix.GeneralRuntimeAccessor;
@@ -605,7 +600,7 @@ namespace RALROVO.AlvoTix.Touchscreen
 
 						if (m_auto_scroll)
 						{
-							TimeSpan ts = ValueProvider.ProjectTime - TimeSpan.FromSeconds(m_data_show_length);
+							DateTime ts = ValueProvider.ProjectTime - TimeSpan.FromSeconds(m_data_show_length);
 							// The left edge is pushed back by a hundredth of the shown span as a
 							// margin; with 21600 seconds shown this adds 216 seconds before the
 							// oldest visible point.
@@ -728,7 +723,7 @@ namespace RALROVO.AlvoTix.Touchscreen
 							}
 						}						
 
-						TimeSpan ts = ValueProvider.ProjectTime - TimeSpan.FromSeconds(m_data_show_length);
+						DateTime ts = ValueProvider.ProjectTime - TimeSpan.FromSeconds(m_data_show_length);
 						// The quarter-hour chart keeps the X axis fixed from the period start over
 						// the shown length, whatever the auto-scroll setting is.
 						GetGraphImplementation().XAxis.ShownDataMin = NT;

@@ -7,12 +7,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 {
 	public struct ObjectLocation
 	{
-		public double X;
-		public double Y;
-		public double W;
-		public double H;
+		public float X;
+		public float Y;
+		public float W;
+		public float H;
 
-		public ObjectLocation(double x, double y, double w, double h)
+		public ObjectLocation(float x, float y, float w, float h)
 		{
 			this.X = x;
 			this.Y = y;
@@ -62,16 +62,16 @@ namespace RALROVO.AlvoTix.Touchscreen
 						switch(reader.LocalName)
 						{
 							case "X":
-								_result.X = XmlConvert.ToDouble(reader.ReadString());
+								_result.X = XmlConvert.ToSingle(reader.ReadString());
 								break;
 							case "Y":
-								_result.Y = XmlConvert.ToDouble(reader.ReadString());
+								_result.Y = XmlConvert.ToSingle(reader.ReadString());
 								break;
 							case "W":
-								_result.W = XmlConvert.ToDouble(reader.ReadString());
+								_result.W = XmlConvert.ToSingle(reader.ReadString());
 								break;
 							case "H":
-								_result.H = XmlConvert.ToDouble(reader.ReadString());
+								_result.H = XmlConvert.ToSingle(reader.ReadString());
 								break;
 						}
 					}

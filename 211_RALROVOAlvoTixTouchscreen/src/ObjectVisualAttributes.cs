@@ -21,7 +21,7 @@ namespace RALROVO.AlvoTix.Touchscreen
 		/// </summary>
 		public static bool		AnyTransparency = false;
 
-		public double			FontSize;
+		public float			FontSize;
 		public string			FontFace;
 		public FontStyle		FontStyle;
 		public GraphicsUnit		FontUnit;

@@ -143,8 +143,4 @@ namespace RALROVO.AlvoTix.Touchscreen
 		}
 	}
 
-	/// <summary>
-	/// Business logic for accept button.
-	/// </summary>
-	public delegate void OnTPGSetDelegate(object sender, TPGValue value);
 }

@@ -5,7 +5,6 @@ using System.IO;
 using RALROVO.AlvoTix.DataAccess;
 using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.GeneralRuntimeAccessor;
-using RALROVO.AlvoTix.DataAccess.Provider.Native;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.AlvoTix.AlarmsRepository;
 

@@ -33,7 +33,9 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime {
 		public enum GSMState {
 			OK,
 			Error,
-			NoGSM
+			NoGSM,
+			// States the touchscreen (211) shows.
+			PowerSaving, OutOfService, Initializing
 		}
 		
 		// flag, if changed the values are refreshed

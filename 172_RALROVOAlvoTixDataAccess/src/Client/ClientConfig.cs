@@ -83,6 +83,9 @@ namespace RALROVO.AlvoTix.DataAccess.Client
 
         public void AddConnection(ConnectionConfig connection) { m_connections.Add(connection); }
 
+        /// <summary>Forgets the connections and client-specific nodes read.</summary>
+        public void Clear() { m_connections.Clear(); m_client_specific_nodes.Clear(); }
+
         public void RemoveConnection(string cid) { m_connections.Remove(this[cid]); }
 
         /// <summary>Writes the connections as FillConfig reads them, into the element the writer is in.</summary>

@@ -19,7 +19,7 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
         VT_None = 0,
         UndefinedVariable = VT_None, Scada = VT_None,
         VT_Bool = 1,
-        Bool = VT_Bool, BOOL = VT_Bool, Boolean = VT_Bool, BoolVariable = VT_Bool,
+        Bool = VT_Bool, BOOL = VT_Bool, Boolean = VT_Bool, BoolVariable = VT_Bool, DigitalType = VT_Bool,
         VT_Int64 = 2,
         Int64 = VT_Int64, Integer = VT_Int64, INT = VT_Int64, LONGINT = VT_Int64, UDINT = VT_Int64, DINT = VT_Int64, IntVariable = VT_Int64,
         VT_Double = 3,
