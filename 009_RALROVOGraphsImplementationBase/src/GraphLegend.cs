@@ -99,9 +99,9 @@ namespace RALROVO.Graphs.Implementation.Base
 		/// <param name="drawable_area">Oblast ve ktere se kresli</param>
 		public void DrawLegend(Graphics g, Rectangle drawable_area)
 		{
-			// Nothing is drawn when disabled, with no Graphics, with an empty area or with no
-			// lines.
-			if (!m_is_enabled || g == null || drawable_area.IsEmpty || m_lines_buff.LinesCount == 0)
+			// Nothing is drawn when disabled, placed nowhere, with no Graphics, with an empty area
+			// or with no lines.
+			if (!m_is_enabled || g == null || drawable_area.IsEmpty || m_lines_buff.LinesCount == 0 || m_placemen == Placement.None)
 			{
 				return;
 			}
