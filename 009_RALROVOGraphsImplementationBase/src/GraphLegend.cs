@@ -15,7 +15,9 @@ namespace RALROVO.Graphs.Implementation.Base
 			LeftTop = 0,
 			RightTop = 1,
 			RightBottom = 2,
-			LeftBottom = 3
+			LeftBottom = 3,
+			/// <summary>No legend (the touchscreen's graphs).</summary>
+			None = -1
 		}
 
 		// Velikost naposledy vykreslene legendy
@@ -97,9 +99,9 @@ namespace RALROVO.Graphs.Implementation.Base
 		/// <param name="drawable_area">Oblast ve ktere se kresli</param>
 		public void DrawLegend(Graphics g, Rectangle drawable_area)
 		{
-			// Nothing is drawn when disabled, with no Graphics, with an empty area or with no
-			// lines.
-			if (!m_is_enabled || g == null || drawable_area.IsEmpty || m_lines_buff.LinesCount == 0)
+			// Nothing is drawn when disabled, placed nowhere, with no Graphics, with an empty area
+			// or with no lines.
+			if (!m_is_enabled || g == null || drawable_area.IsEmpty || m_lines_buff.LinesCount == 0 || m_placemen == Placement.None)
 			{
 				return;
 			}

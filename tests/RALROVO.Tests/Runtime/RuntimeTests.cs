@@ -22,6 +22,7 @@ namespace RALROVO.Tests.Runtime
     /// program copies Setpoint to Output each scan) and its alvotix.config, whose port (12345) the
     /// tests move to a free one.
     /// </summary>
+    [Collection("AlvoTix runtime on 12345")]
     public class RuntimeTests
     {
         static readonly Guid Setpoint = new Guid("1b0e4a8e-7c2d-4f6a-9e31-5d8c2b7a4f01");
