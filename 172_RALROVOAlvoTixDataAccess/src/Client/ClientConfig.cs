@@ -83,8 +83,6 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             }
         }
 
-        public void AddConnection(ConnectionConfig connection) { m_connections.Add(connection); }
-
         /// <summary>Forgets the connections and client-specific nodes read.</summary>
         public void Clear() { m_connections.Clear(); m_client_specific_nodes.Clear(); }
 
@@ -156,7 +154,6 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             public int MaxDataRequestLen = 1000;
             public int MaxSetValueRequestLen = 1000;
             /// <summary>TPG (time program) event limits; 020 sets them low for a MiniPLC login.</summary>
-            public int MaxTPGDailyEvents, MaxTPGTotalEvents;
             public int MaxTPGDailyEvents = 1000;
             public int MaxTPGTotalEvents = 10000;
         }
