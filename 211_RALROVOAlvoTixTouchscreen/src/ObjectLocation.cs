@@ -57,7 +57,13 @@ namespace RALROVO.AlvoTix.Touchscreen
 					try
 					{
 						if(reader.NodeType == XmlNodeType.EndElement)
+						{
+							// Its own end tag ends the location (a plain continue would read on
+							// into the gadget's other elements).
+							if(reader.LocalName == "Location")
+								break;
 							continue;
+						}
 
 						switch(reader.LocalName)
 						{
