@@ -61,7 +61,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 					try
 					{
 						if(reader.NodeType == XmlNodeType.EndElement)
+						{
+							// Its own end tag ends it (a plain continue would skip the check below).
+							if(reader.LocalName == "State")
+								break;
 							continue;
+						}
 
 						switch(reader.LocalName)
 						{
@@ -124,7 +129,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 										try
 										{
 											if(reader.NodeType == XmlNodeType.EndElement)
+											{
+												// Its own end tag ends it (a plain continue would skip the check below).
+												if(reader.LocalName == "ShownValue")
+													break;
 												continue;
+											}
 
 											string _value_id;
 

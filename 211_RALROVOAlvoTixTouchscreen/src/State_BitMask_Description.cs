@@ -27,7 +27,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 					try
 					{
 						if(reader.NodeType == XmlNodeType.EndElement)
+						{
+							// Its own end tag ends it (a plain continue would skip the check below).
+							if(reader.LocalName == "TimeButton")
+								break;
 							continue;
+						}
 
 						switch(reader.LocalName)
 						{
@@ -182,7 +187,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 					try
 					{
 						if(reader.NodeType == XmlNodeType.EndElement)
+						{
+							// Its own end tag ends it (a plain continue would skip the check below).
+							if(reader.LocalName == "bitConfig")
+								break;
 							continue;
+						}
 
 						switch(reader.LocalName)
 						{
@@ -220,7 +230,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 					try
 					{
 						if(reader.NodeType == XmlNodeType.EndElement)
+						{
+							// Its own end tag ends it (a plain continue would skip the check below).
+							if(reader.LocalName == "BitMask")
+								break;
 							continue;
+						}
 
 						switch(reader.LocalName)
 						{

@@ -25,7 +25,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 					try
 					{
 						if(reader.NodeType == XmlNodeType.EndElement)
+						{
+							// Its own end tag ends it (a plain continue would skip the check below).
+							if(reader.LocalName == "StatesDescription")
+								break;
 							continue;
+						}
 
 						switch(reader.LocalName)
 						{
