@@ -1,5 +1,13 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Threading;
+using RALROVO.AlvoTix.DataAccess;
+using RALROVO.AlvoTix.DataAccess.Client;
+using RALROVO.AlvoTix.DataAccess.RemoteAccess;
+using RALROVO.AlvoTix.DataAccess.Server;
+using RALROVO.AlvoTix.Host.WinService;
+using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.AlvoTix.Client.Configurator;
 using RALROVO.AlvoTix.Touchscreen;
 using Xunit;
@@ -33,6 +41,53 @@ namespace RALROVO.Tests.Clients
             Assert.Equal(1, touchscreen.ClientsConfig.Count);
             Assert.Equal(12345, touchscreen.ClientsConfig["AlvoTix"].Port);
             File.Delete(file);
+        }
+    
+        // A visual definition (Setpoint setter, Output indicator) on the runtime service's plain
+        // project: the touchscreen's own connection brings the runtime's value to its gadget.
+        [Fact]
+        public void VisualDefinitionShowsTheRuntimeValue()
+        {
+            string config = Path.Combine(Path.GetTempPath(), "touch_" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(config, "<touchscreenConfig xmlns='http://dev.jalmedor.net/xml/config/client/tcp'><connection cid='AlvoTix'><host>127.0.0.1</host><port>12345</port>" +
+                "<credentials><user>admin</user><password>CHANGE_ME</password></credentials></connection></touchscreenConfig>");
+            TouchscreenConfiguration.CurrentConfiguration.Load(config);
+            AlvoTixService runtime = new AlvoTixService();
+            runtime.StartDevice();
+            VisualsManipulation visuals = new VisualsManipulation();
+            try
+            {
+                visuals.LoadVisuals(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "touchscreen_visuals.xml"));
+                Assert.True(visuals.StartCommunication()); // as the form starts it
+                SocketClient client = new SocketClient("127.0.0.1", 12345);
+                client.Connect(true);
+                DeviceAccess access = new DeviceAccess(client);
+                Assert.True(access.AlvoTixDeviceConfiguration.Login(LoginAlgorithm.Normal, "admin", "CHANGE_ME").Success);
+                VariableImageList list = new VariableImageList();
+                list.AddVariable(new VariableImage(new Guid("1b0e4a8e-7c2d-4f6a-9e31-5d8c2b7a4f01"), 7.0, VariableType.Double, ValueAttributes.NowAndGood));
+                access.AlvoTixDataStorage.SetVariables(list, new RemoteVersion(0, 7, 0, 0));
+                client.Close();
+
+                IndicatorGadget indicator = null;
+                foreach (object g in (System.Collections.ArrayList)typeof(VisualsManipulation).GetField("m_gadgets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(visuals))
+                    if (g is IndicatorGadget)
+                        indicator = (IndicatorGadget)g;
+                string name = (string)typeof(IndicatorGadget).GetField("m_value_name", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(indicator);
+                Assert.Equal("svc://AlvoTix/2c1f5b9f-8d3e-4a7b-8f42-6e9d3c8b5a02", name);
+                VariableImage image = null;
+                for (int i = 0; i < 50 && (image == null || !7.0.Equals(image.Value)); i++)
+                {
+                    Thread.Sleep(200);
+                    image = visuals.GetValueImage(name);
+                }
+                Assert.Equal(7.0, image.Value);
+            }
+            finally
+            {
+                visuals.StopCommunication();
+                runtime.StopDevice();
+                File.Delete(config);
+            }
         }
     }
 }
