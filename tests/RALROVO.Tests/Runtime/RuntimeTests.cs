@@ -19,8 +19,7 @@ namespace RALROVO.Tests.Runtime
 {
     /// <summary>
     /// The AlvoTix runtime with the plain project that ships with it (383's plain.splcproj: its
-    /// program copies Setpoint to Output each scan) and its alvotix.config, whose port (12345) the
-    /// tests move to a free one.
+    /// program copies Setpoint to Output each scan) and its alvotix.config (port 12345).
     /// </summary>
     [Collection("AlvoTix runtime on 12345")]
     public class RuntimeTests
@@ -29,20 +28,8 @@ namespace RALROVO.Tests.Runtime
         static readonly Guid Output = new Guid("2c1f5b9f-8d3e-4a7b-8f42-6e9d3c8b5a02");
         static readonly string TestDir = AppDomain.CurrentDomain.BaseDirectory;
         static readonly string HostDir = Path.GetFullPath(Path.Combine(TestDir, "../../../../../383_RALROVOAlvoTixHostWinForms/bin/Debug/net48"));
-        static readonly int Port = FreePortConfig(TestDir);
-
-        /// <summary>Sets a free loopback port in the alvotix.config of the folder.</summary>
-        static int FreePortConfig(string dir)
-        {
-            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            string config = Path.Combine(dir, "alvotix.config");
-            File.WriteAllText(config, File.ReadAllText(Path.Combine(HostDir, "alvotix.config"))
-                .Replace("\"DATA_ACCESS_TCP_PORT\" value=\"12345\"", "\"DATA_ACCESS_TCP_PORT\" value=\"" + port + "\""));
-            return port;
-        }
+        // alvotix.config's port; the tests that run a device share one collection, so one at a time.
+        const int Port = 12345;
 
         static DeviceAccess Login(out SocketClient client)
         {
