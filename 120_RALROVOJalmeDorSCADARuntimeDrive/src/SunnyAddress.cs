@@ -13,7 +13,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SunnyWebBox
     {
         WebBox = 0,
         PlantDevice = 1,
-        PowerReducerBox =2
+        PowerReducerBox =2,
+        // The SunnyWebBox device tools' (204) names: the WebBox found itself, an SMA device found behind it.
+        DiscoveredDevice = WebBox, NetworkedDevice = PlantDevice, SMA = PlantDevice
     }
 
     /// <summary>

@@ -268,6 +268,12 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.SunnyWebBox {
             return null;
         }
 
+        // Holds no variables of its own, so the host keeps the ones it has.
+        public System.Collections.Generic.List<CommunicationVariable> ReplaceVariables(CommunicationVariable[] own_variables, CommDataList data_list)
+        {
+            return null;
+        }
+
         /// <summary>
         /// Get unique virtual clone from existing copy device for setting it into channels tool.
         /// </summary>

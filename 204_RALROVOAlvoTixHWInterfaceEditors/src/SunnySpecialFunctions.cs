@@ -6,12 +6,9 @@ using RALROVO.AlvoTix.HW.Interface;
 using RALROVO.AlvoTix.Engine.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Protocols;
-using RALROVO.AlvoTix.HW.Interface.Editors.GenericModbusChannel;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.SunnyWebBox;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
-using RALROVO.AlvoTix.Engine.Shared.Protocol;
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.SunnyWebBox
 {

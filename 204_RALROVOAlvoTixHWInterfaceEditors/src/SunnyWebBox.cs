@@ -3,11 +3,8 @@ using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using System.Windows.Forms;
 using RALROVO.AlvoTix.Engine.Shared;
 using RALROVO.AlvoTix.HW.Interface.Editors.SunnyWebBox;
-using RALROVO.AlvoTix.HW.Interface.Editors.GenericModbusChannel;
-using RALROVO.AlvoTix.Engine.Shared.Protocol;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Server;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.SunnyWebBox;
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.SunnyWebBox
@@ -147,6 +144,12 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.SunnyWebBox
         }
 
         public CommunicationVariable[] GetVariables()
+        {
+            return null;
+        }
+
+        // Holds no variables of its own, so the host keeps the ones it has.
+        public System.Collections.Generic.List<CommunicationVariable> ReplaceVariables(CommunicationVariable[] own_variables, CommDataList data_list)
         {
             return null;
         }
