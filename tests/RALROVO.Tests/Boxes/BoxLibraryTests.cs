@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using RALROVO.AlvoTix.Engine.Shared.Configuration;
+using RALROVO.EvaluationEngine.FBD;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
+using RALROVO.EvaluationEngine.FBD.Variables;
+using Xunit;
+
+namespace RALROVO.Tests.Boxes
+{
+    /// <summary>
+    /// The FBD box libraries built into FBoxLibrary/ beside the runtime host (383), loaded as
+    /// DeviceConfiguration loads them (BoxPluginsManipulation over that folder).
+    /// </summary>
+    public class BoxLibraryTests
+    {
+        static readonly string FBoxLibrary = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+            "../../../../../383_RALROVOAlvoTixHostWinForms/bin/Debug/net48/FBoxLibrary"));
+        static readonly Guid Basic = new Guid("66D0C7AE-559A-4d50-8954-FB6F502DC094");
+        static readonly Guid AdvancedControl = new Guid("E60A1B90-977C-4a3e-BE38-28CA7A3506B7");
+
+        [Fact]
+        public void HostsBoxFolderYieldsTheBoxLibraries()
+        {
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            var libraries = Enumerable.Range(0, boxes.Count).Select(i => boxes[i].LibraryAccessor).ToList();
+            IFBDLibraryAccessor advanced = Assert.Single(libraries, l => l.LibraryGUID == AdvancedControl);
+            Assert.Equal("Advanced control blocks", advanced.LibraryName);
+            Assert.Equal("String multiplexer", advanced.GetFBD("Special Control Boxes", "String multiplexer (C102)").Description);
+            IFBDLibraryAccessor hvac = Assert.Single(libraries, l => l.LibraryGUID == new Guid("2BB319EE-3702-41eb-8A46-901978A1227B"));
+            Assert.Equal("Heating Curve", hvac.GetFBD("HVAC", "Heating Curve (T1)").Description);
+            Assert.Contains(libraries, l => l.LibraryGUID == Basic && l.LibraryName == "Basic blocks");
+            // the IDE's editors of the advanced control boxes lie beside them
+            var editors = RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins.Plugins.LoadTypesImplementingTypes(typeof(RALROVO.EvaluationEngine.FBD.UI.IFBDEditorAccess), FBoxLibrary, "*.dll");
+            var access = (RALROVO.EvaluationEngine.FBD.UI.IFBDEditorAccess)Activator.CreateInstance(Assert.Single(editors).ImplementingType);
+            Assert.NotNull(access.GetEditor(advanced.CreateNode("RALROVO.AlvoTix.FBDAdvancedControl.C1_SystemSimulationNode", Guid.Empty).GetType()));
+        }
+
+        [Fact]
+        public void MultiplexerPassesTheSelectedUsedInputAndKeepsTheLastValidSelection()
+        {
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            FunctionNode mux = boxes.CreateNode(AdvancedControl, "RALROVO.AlvoTix.FBDAdvancedControl.C102_StringMultiplexer", Guid.NewGuid());
+            var sel = new Int64Variable("sel", "", Guid.NewGuid(), 2L);
+            mux.Inputs["sel"].AttachedVariable = sel;
+            mux.Inputs["x1"].AttachedVariable = new StringVariable("a", "", Guid.NewGuid(), "first");
+            mux.Inputs["x2"].AttachedVariable = new StringVariable("b", "", Guid.NewGuid(), "second");
+            var list = new ExpressionItemsList("main");
+            list.AddExpression("mux", mux);
+            var group = new ExpressionGroup("group");
+            group.AddExpressionsList(list);
+            var evaluation = new Evaluation();
+            evaluation.ExpressionGroups.AddGroup(group);
+            evaluation.InitializeExpressions(InitializationReason.ProgramStart, null);
+
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal("second", mux.Outputs["y"].Variable.GetStringValue(""));
+
+            // x5 is not in use (created Unassigned): the selection is refused, x2 stays selected.
+            sel.SetInt64Value(5L, ValueAttributes.NowAndGood);
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal(2L, mux.Outputs["validsel"].Variable.GetInt64Value());
+            Assert.Equal("second", mux.Outputs["y"].Variable.GetStringValue(""));
+        }
+
+        [Fact]
+        public void ProjectWithAMinimumBoxLoadsAndCountsOnlyTheInputsInUse()
+        {
+            // The program is saved and loaded back through AlvoTixSettings, as the device loads its project.
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            string none = Path.Combine(Path.GetTempPath(), "boxes-none-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(none);
+            AlvoTixSettings New() => new AlvoTixSettings(new DriversManager(none), new ChannelsManager(none), boxes, Guid.NewGuid(), Guid.Empty);
+            AlvoTixSettings saved = New();
+            FunctionNode min = boxes.CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes.B50_to_B52_MinMaxAverageValueNode", Guid.NewGuid());
+            saved.Evaluation.Variables.RegisterNodeVariables(min); // as the IDE places a box
+            foreach (var (input, value) in new[] { ("x1", 4.0), ("x2", 7.0) })
+            {
+                var v = new DoubleVariable(input, "", Guid.NewGuid(), value);
+                saved.Evaluation.Variables.InsertVariable(v.GUID, new VariableItem(v));
+                min.Inputs[input].AttachedVariable = v;
+            }
+            var list = new ExpressionItemsList("Program");
+            list.AddExpression("min", min);
+            var group = new ExpressionGroup("Main");
+            group.AddExpressionsList(list);
+            saved.Evaluation.ExpressionGroups.AddGroup(group);
+            string file = Path.Combine(none, "min.splcproj");
+            // AlvoTixSettings.SaveToXML stamps the entry assembly's version, which the test host lacks:
+            // the same document written from its parts
+            using (var writer = new System.Xml.XmlTextWriter(file, System.Text.Encoding.UTF8))
+            {
+                writer.WriteStartElement("AlvoTixSettings", "http://splcproj.example/xml/splcproj1.0");
+                writer.WriteAttributeString("Version", "1.0");
+                writer.WriteAttributeString("ProjectGUID", Guid.NewGuid().ToString());
+                writer.WriteAttributeString("ProjectSaveTime", "0");
+                saved.Channels.SaveToXML(writer);
+                saved.Evaluation.SaveToXML(writer, boxes);
+                writer.WriteEndElement();
+            }
+
+            AlvoTixSettings loaded = New();
+            Assert.True(loaded.LoadFromXML(file, true, true, out string message), message);
+            loaded.Evaluation.InitializeExpressions(InitializationReason.RuntimeEvaluationStartup, null);
+            loaded.Evaluation.EvaluateAllExpressions();
+            // x3..x16 are not in use (their default 0 would be the minimum)
+            Assert.Equal(4.0, loaded.Evaluation.ExpressionGroups["Main"]["Program"]["min"].Outputs["y"].Variable.GetDoubleValue());
+        }
+    }
+}
