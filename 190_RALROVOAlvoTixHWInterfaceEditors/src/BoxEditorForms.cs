@@ -92,7 +92,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
             m_DOTbs = Join(low, high);
             low = AddGroup("DI", 16, out writeLimitsDI_1_16, edit_delegates); high = AddGroup("DI", 16, out writeLimitsDI_17_32, edit_delegates);
             m_DITbs = Join(low, high);
-            m_AITbs = AddGroup("AI", 8, out writeLimitsAI, edit_delegates);
+            m_AITbs = AddGroup("AI", 16, out writeLimitsAI, edit_delegates);
             m_AOTbs = AddGroup("AO", 8, out writeLimitsAO, edit_delegates);
         }
 

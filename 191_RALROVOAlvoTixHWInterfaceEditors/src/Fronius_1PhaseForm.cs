@@ -26,6 +26,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Fronius
         internal void SetControls(CommunicationVariable[] variables, FroniusDeviceType deviceType)
         {
             cbDeviceType.SelectedItem = deviceType.ToString();
+            if (cbDeviceType.SelectedIndex < 0) cbDeviceType.SelectedIndex = 0; // Mono clears the selection for a name not listed (the tool's default model); .NET keeps the first
 
             //   First working variable is used for address
             if (variables[0] != null && variables[0].CommunicationParameters != null)

@@ -22,6 +22,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Fronius
             // The items are enum names, so this selection and the Enum.Parse in GetControls both
             // depend on matching ToString text.
             cbDeviceType.SelectedItem = deviceType.ToString();
+            if (cbDeviceType.SelectedIndex < 0) cbDeviceType.SelectedIndex = 0; // Mono clears the selection for a name not listed (the tool's default model); .NET keeps the first
 
             if (variables[0] != null && variables[0].CommunicationParameters != null)
             {
