@@ -12,10 +12,14 @@ using Xunit;
 
 namespace RALROVO.Tests.Ide
 {
+    [CollectionDefinition("IDE modal dialogs", DisableParallelization = true)]
+    public class IdeModalDialogs { }
+
     /// <summary>
     /// The IDE (205) finds its hardware editors by scanning HWEditors/ beside its exe with the runtime's
     /// plug-in loader; its setup's custom action (206) points the plug-in folder settings at the install folder.
     /// </summary>
+    [Collection("IDE modal dialogs")] // runs alone: other tests close whatever modal dialog is open
     public class IdePluginTests
     {
         static readonly string Root = FindRoot();
@@ -65,7 +69,7 @@ namespace RALROVO.Tests.Ide
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == "Solplus25_55Form");
                 if (dialog == null) return;
                 timer.Stop();
                 ((NumericUpDown)dialog.Controls.Find("udDeviceAddress", true).Single()).Value = 12;
