@@ -59,10 +59,7 @@ namespace RALROVO.Tests.Clients
             {
                 visuals.LoadVisuals(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "touchscreen_visuals.xml"));
                 Assert.True(visuals.StartCommunication()); // as the form starts it
-                SocketClient client = new SocketClient("127.0.0.1", 12345);
-                client.Connect(true);
-                DeviceAccess access = new DeviceAccess(client);
-                Assert.True(access.AlvoTixDeviceConfiguration.Login(LoginAlgorithm.Normal, "admin", "CHANGE_ME").Success);
+                DeviceAccess access = RALROVO.Tests.Runtime.RuntimeTests.Login(out SocketClient client); // retries until the runtime listens
                 VariableImageList list = new VariableImageList();
                 list.AddVariable(new VariableImage(new Guid("1b0e4a8e-7c2d-4f6a-9e31-5d8c2b7a4f01"), 7.0, VariableType.Double, ValueAttributes.NowAndGood));
                 access.AlvoTixDataStorage.SetVariables(list, new RemoteVersion(0, 7, 0, 0));

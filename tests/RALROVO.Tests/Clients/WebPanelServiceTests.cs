@@ -41,10 +41,7 @@ namespace RALROVO.Tests.Clients
             Process service = Process.Start(psi);
             try
             {
-                SocketClient client = new SocketClient("127.0.0.1", 12345);
-                client.Connect(true);
-                DeviceAccess access = new DeviceAccess(client);
-                Assert.True(access.AlvoTixDeviceConfiguration.Login(LoginAlgorithm.Normal, "admin", "CHANGE_ME").Success);
+                DeviceAccess access = RALROVO.Tests.Runtime.RuntimeTests.Login(out SocketClient client); // retries until the runtime listens
                 VariableImageList list = new VariableImageList();
                 list.AddVariable(new VariableImage(Setpoint, 7.0, VariableType.Double, ValueAttributes.NowAndGood));
                 access.AlvoTixDataStorage.SetVariables(list, new RemoteVersion(0, 7, 0, 0));

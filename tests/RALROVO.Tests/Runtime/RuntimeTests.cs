@@ -31,7 +31,7 @@ namespace RALROVO.Tests.Runtime
         // alvotix.config's port; the tests that run a device share one collection, so one at a time.
         const int Port = 12345;
 
-        static DeviceAccess Login(out SocketClient client)
+        internal static DeviceAccess Login(out SocketClient client)
         {
             client = new SocketClient("127.0.0.1", Port);
             for (int i = 0; ; i++)
