@@ -31,9 +31,9 @@ namespace RALROVO.Tests.Runtime
         // alvotix.config's port; the tests that run a device share one collection, so one at a time.
         const int Port = 12345;
 
-        internal static DeviceAccess Login(out SocketClient client)
+        internal static DeviceAccess Login(out SocketClient client, int port = Port)
         {
-            client = new SocketClient("127.0.0.1", Port);
+            client = new SocketClient("127.0.0.1", port);
             for (int i = 0; ; i++)
             {
                 try { client.Connect(true); break; }
@@ -81,7 +81,13 @@ namespace RALROVO.Tests.Runtime
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(f, to);
             }
-            File.Copy(Path.Combine(TestDir, "alvotix.config"), Path.Combine(dir, "alvotix.config"), true);
+            // The host runs apart on a free port: an in-process device of an earlier test may still hold 12345.
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            File.WriteAllText(Path.Combine(dir, "alvotix.config"), File.ReadAllText(Path.Combine(TestDir, "alvotix.config"))
+                .Replace("\"DATA_ACCESS_TCP_PORT\" value=\"12345\"", "\"DATA_ACCESS_TCP_PORT\" value=\"" + port + "\""));
             Process xvfb = null;
             ProcessStartInfo psi = new ProcessStartInfo("mono", "WinRuntimeMainForm.exe RUN FORCESTART") { WorkingDirectory = dir, UseShellExecute = false };
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
@@ -92,7 +98,7 @@ namespace RALROVO.Tests.Runtime
             Process host = Process.Start(psi);
             try
             {
-                DeviceAccess access = Login(out SocketClient client);
+                DeviceAccess access = Login(out SocketClient client, port);
                 Assert.Equal(DeviceRunMode.Monitor, access.AlvoTixDeviceConfiguration.RunMode);
                 Assert.Equal(42.0, WriteSetpointAndReadOutput(access, 42.0));
                 client.Close();
