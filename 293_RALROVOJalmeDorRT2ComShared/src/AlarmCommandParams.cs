@@ -3,6 +3,7 @@ using System;
 using RALROVO.Core.Persistence.Serialization;
 
 namespace RALROVO.JalmeDor.RT2Com.Shared {
+#if false // older AlarmCommandAction; GeneralClasses.cs holds the one 272's SSCP driver uses (Ack, Rst)
 	/// <summary>
 	/// Nop is the first member, so it is the value of a default-initialized Action.
 	/// </summary>
@@ -17,6 +18,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared {
 		SetPeriodicNotification,
 		DisableAutoAcknowledgements,
 	}
+#endif
 
 	public struct AlarmCommandParams {
 		/// <summary>

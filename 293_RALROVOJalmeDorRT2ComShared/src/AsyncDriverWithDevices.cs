@@ -1,4 +1,7 @@
-using RALROVO.NetCore.Shared;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace RALROVO.JalmeDor.RT2Com.Shared;
 
@@ -16,7 +19,7 @@ public abstract class AsyncDriverWithDevices<DT, RGT, RGET, WET> : AsyncDriverBa
     protected uint m_WriteItemsAtOnce = 100;
     private const uint MIN_WRITE_ITEMS_AT_ONCE = 1;
     private const uint MAX_WRITE_ITEMS_AT_ONCE = 10000;
-    protected readonly WriteQueue<RGT,RGET,WET> m_WriteQueue;
+    private protected readonly WriteQueue<RGT,RGET,WET> m_WriteQueue;
     protected readonly List<Tuple<DT, RGT>> m_PriorityList_ReqLock;
 
 

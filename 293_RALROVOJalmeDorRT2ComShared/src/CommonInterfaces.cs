@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.Core.License;
-using RALROVO.Core.NT;
 using RALROVO.Core.Persistence.Serialization;
 
 namespace RALROVO.JalmeDor.RT2Com.Shared

@@ -21,4 +21,10 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 			array[last - 1] = elem;
 		}
 	}
+
+	/// <summary>The XML namespace of the RT2Com serialization (Device, BasicTpgValue, special events).</summary>
+	public static class RT2ComNamespaces
+	{
+		public const string Rt2ComNamespace = Extensions.Rt2ComsXmlNamespace;
+	}
 }

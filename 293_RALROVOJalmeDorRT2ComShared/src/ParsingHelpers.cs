@@ -183,18 +183,18 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 		{
 			return unchecked((short)GetUInt16FromBuffer(buffer, offset, bigEndian));
 		}
-		public static ushort GetUInt16FromBuffer(byte[] buffer, int offset, bool bigEndian)
+		public static ushort GetUInt16FromBuffer(byte[] buffer, int offset, bool bigEndian = false)
 		{
 			if (bigEndian)
 				return unchecked((ushort)((buffer[offset] << 8) + buffer[offset + 1]));
 			else
 				return unchecked((ushort)(buffer[offset] + (buffer[offset + 1] << 8)));
 		}
-		public static int GetInt32FromBuffer(byte[] buffer, int offset, bool bigEndian)
+		public static int GetInt32FromBuffer(byte[] buffer, int offset, bool bigEndian = false)
 		{
 			return unchecked((int)GetUInt32FromBuffer(buffer, offset, bigEndian));
 		}
-		public static uint GetUInt32FromBuffer(byte[] buffer, int offset, bool bigEndian)
+		public static uint GetUInt32FromBuffer(byte[] buffer, int offset, bool bigEndian = false)
 		{
 			if (bigEndian)
 				return unchecked(
@@ -205,7 +205,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 					((uint)buffer[offset] + ((uint)buffer[offset + 1] << 8) +
 						((uint)buffer[offset + 2] << 16) + ((uint)buffer[offset + 3] << 24)));
 		}
-		public static ulong GetUInt64FromBuffer(byte[] buffer, int offset, bool bigEndian)
+		public static ulong GetUInt64FromBuffer(byte[] buffer, int offset, bool bigEndian = false)
 		{
 			uint msb, lsb;
 			if (bigEndian)
@@ -220,7 +220,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 			}
 			return (ulong)msb << 32 | lsb;
 		}
-		public static float GetFloatFromBuffer(byte[] buffer, int offset, bool bigEndian)
+		public static float GetFloatFromBuffer(byte[] buffer, int offset, bool bigEndian = false)
 		{
 			byte[] localBuff = new byte[4];
 			bool requiresByteReversal = !System.BitConverter.IsLittleEndian;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RALROVO.Core.License;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.JalmeDor.RT2Com.Shared;
+using static RALROVO.Core.Multithreading.AsyncSleep;
 
 namespace RALROVO.JalmeDor.RT2Com.Channels.BasicTransport
 {

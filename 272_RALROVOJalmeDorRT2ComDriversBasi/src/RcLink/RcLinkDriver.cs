@@ -288,7 +288,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
 
             // Advances responseOffset past the echoed address and its terminator, so it points at
             // the value record.
-            string sAddr = ParsingHelpers.GetNullTerminatedStringFromBuffer(m_ReadBuffer, 0, ref responseOffset, "windows-1250");
+            string sAddr = ParsingHelpers.GetNullTerminatedStringFromBuffer(m_ReadBuffer, 0, out responseOffset, "windows-1250");
 
             if (address != sAddr)
             {
@@ -503,6 +503,37 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
             }
 
             RcLinkPacketHeader.CreateHeaderForSingleRequest(m_WriteBuffer, m_CurrentID, RcCommands.RCCM_PRESS_BUTTON, (ushort)pos);
+
+            return pos;
+        }
+
+        /// <summary>
+        /// The write half of the data point exchange (RCCM_WRITE_VALUE_TO_INTERFACE): the address
+        /// "connection equipment,group,number,interface", the value length (UInt32) and the value
+        /// laid out as ParseDPValue reads it (analog double, digital UInt32, TPG in the format of
+        /// the address's driver DLL).
+        /// </summary>
+        private int BuildWriteInterfaceRequest(RcLinkElementAddr addr, object value)
+        {
+            int valuePos = ParsingHelpers.PlaceStringToBuffer(m_WriteBuffer, 16, $"{m_ConnectionName} {addr.DPAddress},{addr.InterfaceNo}", true) + 4;
+            int pos;
+            switch (addr.InterfaceType)
+            {
+                case RcInterfaceType.Analog:
+                    pos = ParsingHelpers.PlaceDoubleToBuffer(m_WriteBuffer, valuePos, false, Convert.ToDouble(value));
+                    break;
+                case RcInterfaceType.Digital:
+                    pos = ParsingHelpers.PlaceUInt32ToBuffer(m_WriteBuffer, valuePos, false, Convert.ToUInt32(value));
+                    break;
+                case RcInterfaceType.TPG:
+                    pos = RcLinkHelpers.BuildRcTpg(m_WriteBuffer, valuePos, (LegacyDriverDllId)addr.DriverDllId, ((BasicTpgValue)value).WeekItems, addr.MaxTpgItemsInDay);
+                    break;
+                default:
+                    throw new RcLinkException(RcLinkErrorCodes.UnsupportedInterfaceType, "Unsupported interface type");
+            }
+            ParsingHelpers.PlaceUInt32ToBuffer(m_WriteBuffer, valuePos - 4, false, (uint)(pos - valuePos));
+
+            RcLinkPacketHeader.CreateHeaderForSingleRequest(m_WriteBuffer, m_CurrentID, RcCommands.RCCM_WRITE_VALUE_TO_INTERFACE, (ushort)pos);
 
             return pos;
         }

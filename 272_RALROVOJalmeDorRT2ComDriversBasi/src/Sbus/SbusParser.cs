@@ -222,7 +222,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus
 				length = SubstituteBytes(new[] { buffer[length], buffer[length + 1] }, 0, 1, length, buffer);
 				return length;
 			}
-			else if (mode == DriverMode.NormalCrc)
+			else if (mode == DriverMode.Parity)
 			{
 				crc.CalcCrcAndWriteResultToTheBuffer(buffer, 0, length - 1);
 				return length + 2;

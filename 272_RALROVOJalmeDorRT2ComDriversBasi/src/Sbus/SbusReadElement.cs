@@ -53,21 +53,21 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus {
 
             // Numeric targets are served only for plain and Float32 addresses; clock and time
             // program addresses fall through and come back invalid.
-            if (address.DataType == SbusDataType.None || address.DataType == SbusDataType.Float32) {
+            if (address.DataType == SbusDataType.BasicDataType || address.DataType == SbusDataType.Float32) {
                 switch (address.BinaryparsingParams.Type) {
-                    case IOBinaryParsingBaseParameters.VariableType.BOOL: {
+                    case IOBinaryParsingBaseParameters.VariableType.Bit: {
                             bool val = (bool)varValue.Value;
                             return val ? 1.0 : 0;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.BYTE: {
+                    case IOBinaryParsingBaseParameters.VariableType.UInt8: {
                             byte val = (byte)varValue.Value;
                             return (double)val;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.INT32: {
+                    case IOBinaryParsingBaseParameters.VariableType.SInt32: {
                             int val = (int)varValue.Value;
                             return (double)val;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.FLOAT: {
+                    case IOBinaryParsingBaseParameters.VariableType.Float32: {
                             float val = (float)varValue.Value;
                             return (double)val;
                         }
@@ -83,23 +83,23 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus {
             SbusElementAddress address, ref VariableValue varValue, out bool validConversion) {
             validConversion = true;
 
-            if (address.DataType == SbusDataType.None || address.DataType == SbusDataType.Float32) {
+            if (address.DataType == SbusDataType.BasicDataType || address.DataType == SbusDataType.Float32) {
                 switch (address.BinaryparsingParams.Type) {
-                    case IOBinaryParsingBaseParameters.VariableType.BOOL: {
+                    case IOBinaryParsingBaseParameters.VariableType.Bit: {
                             bool val = (bool)varValue.Value;
                             return val;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.BYTE: {
+                    case IOBinaryParsingBaseParameters.VariableType.UInt8: {
                             byte val = (byte)varValue.Value;
                             // Only exactly 1 counts as true, so 2 or 255 become false rather than
                             // nonzero-is-true.
                             return val == 1;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.INT32: {
+                    case IOBinaryParsingBaseParameters.VariableType.SInt32: {
                             int val = (int)varValue.Value;
                             return val == 1;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.FLOAT: {
+                    case IOBinaryParsingBaseParameters.VariableType.Float32: {
                             float val = (float)varValue.Value;
                             return val == 1;
                         }
@@ -114,21 +114,21 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus {
             SbusElementAddress address, ref VariableValue varValue, out bool validConversion) {
             validConversion = true;
 
-            if (address.DataType == SbusDataType.None || address.DataType == SbusDataType.Float32) {
+            if (address.DataType == SbusDataType.BasicDataType || address.DataType == SbusDataType.Float32) {
                 switch (address.BinaryparsingParams.Type) {
-                    case IOBinaryParsingBaseParameters.VariableType.BOOL: {
+                    case IOBinaryParsingBaseParameters.VariableType.Bit: {
                             bool val = (bool)varValue.Value;
                             return val ? 1L : 0L;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.BYTE: {
+                    case IOBinaryParsingBaseParameters.VariableType.UInt8: {
                             byte val = (byte)varValue.Value;
                             return (long)val;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.INT32: {
+                    case IOBinaryParsingBaseParameters.VariableType.SInt32: {
                             int val = (int)varValue.Value;
                             return (long)val;
                         }
-                    case IOBinaryParsingBaseParameters.VariableType.FLOAT: {
+                    case IOBinaryParsingBaseParameters.VariableType.Float32: {
                             float val = (float)varValue.Value;
                             // Truncates toward zero, so 2.9f becomes 2 and -2.9f becomes -2.
                             return (long)val;
@@ -182,7 +182,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus {
                                         break;
                                     }
                                 case SbusDataType.BasicDataType: {
-                                        if (!Address.m_BinaryparsingParams.TryGetValue(buffer, 0, buffer.Length, ref m_ValueFromDriver.Value)) {
+                                        if (!Address.m_BinaryparsingParams.TryGetValue(buffer, 0, buffer.Length, out m_ValueFromDriver.Value)) {
                                             commError = true;
                                         }
                                         break;
@@ -284,7 +284,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus {
                     case ElementType.F:
                     case ElementType.I:
                     case ElementType.O: {
-                            if (!Address.m_BinaryparsingParams.TryGetValue(buffer, 0, buffer.Length, ref m_ValueFromDriver.Value)) {
+                            if (!Address.m_BinaryparsingParams.TryGetValue(buffer, 0, buffer.Length, out m_ValueFromDriver.Value)) {
                                 commError = true;
                             }
                             break;

@@ -619,7 +619,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
                 var basicSpecialEvent = basicTpgSpecialEvent;
                 // Only individual events are converted. Events of other kinds are left out of the
                 // written schedule.
-                if (basicSpecialEvent.Kind == BasicTpgSpecialEvent.SpecialEventKind.Individual)
+                if (basicSpecialEvent.Kind == BasicTpgSpecialEvent.SpecialEventKind.FixedDay)
                 {
                     // A missing year or month marks a recurring event, which is expanded into
                     // concrete dated items. A full date is written once as it stands.
@@ -732,10 +732,10 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
 
             switch (eventKind)
             {
-                case RALROVO.JalmeDor.RT2Com.Shared.BasicTpgSpecialEvent.SpecialEventKind.Individual: //Individual
+                case RALROVO.JalmeDor.RT2Com.Shared.BasicTpgSpecialEvent.SpecialEventKind.FixedDay: //Individual
                     ret = new DateTime(nYear, nMonth, GetDayOfMonthInCorrectRange(nYear, nMonth, day));
                     break;
-                case RALROVO.JalmeDor.RT2Com.Shared.BasicTpgSpecialEvent.SpecialEventKind.Virtual_DayOfWeek: //Virtual - DayOfWeek - WEEKMASK
+                case RALROVO.JalmeDor.RT2Com.Shared.BasicTpgSpecialEvent.SpecialEventKind.DayAndWeekMask: //Virtual - DayOfWeek - WEEKMASK
                     // For day-of-week events the day comes from the position of a set bit in
                     // dayMask.
                     ret = new DateTime(nYear, nMonth, GetDayOfMonthInCorrectRange(nYear, nMonth, GetSetBitIndex(dayMask, 0)));

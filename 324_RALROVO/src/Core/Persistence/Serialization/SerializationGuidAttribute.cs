@@ -15,6 +15,9 @@ namespace RALROVO.Core.Persistence.Serialization
 			m_TypeGuid = new Guid(typeGuid);
 		}
 
+		/// <summary>The GUID by its parts, as <see cref="Guid(uint, ushort, ushort, byte, byte, byte, byte, byte, byte, byte, byte)"/> takes them (013's ScadaInspector types).</summary>
+		public SerializationGuidAttribute(uint a, ushort b, ushort c, byte d, byte e, byte f, byte g, byte h, byte i, byte j, byte k) => m_TypeGuid = new Guid(a, b, c, d, e, f, g, h, i, j, k);
+
 
 		public Guid TypeGuid
 		{
