@@ -4,6 +4,7 @@ using System.Text;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+using DataBlockSelection = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.CommLynx
 {

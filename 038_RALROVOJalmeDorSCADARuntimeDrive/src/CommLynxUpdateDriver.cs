@@ -5,6 +5,7 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
+using CommBlock = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.CommLynx
@@ -113,10 +114,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.CommLynx
 					this.m_CommLynxLayer.SendCommLynxBroadcastFrameAndTrashResponse(out this.m_DriverState);
 					
 					// fake real write
-					object oValue = itemToWrite.CommVariable.GetValue(ValueSelection.Manipulated, out RuntimeValueAttributes attributes);
+					object oValue = itemToWrite.CommVariable.GetValue(ValueSelection.Manipulated, out RuntimeValueAttributes attributes, ValueTransformation.None);
 					// A broadcast gets no reply. The manipulated value is copied into the measured
 					// value so the write appears to have been confirmed.
-					itemToWrite.CommVariable.SetValue(ValueSelection.Measured, oValue, RuntimeValueAttributes.NowAndGood);
+					itemToWrite.CommVariable.SetValue(ValueSelection.Measured, oValue, RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
 				}
 				else
 				{
@@ -176,10 +177,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.CommLynx
 				if(hwAddress.IsBroadcast() == true)
 				{
 					// fake real read
-					object value = itemToUpdate.CommVariable.GetValue(ValueSelection.Measured, out RuntimeValueAttributes attributes);
+					object value = itemToUpdate.CommVariable.GetValue(ValueSelection.Measured, out RuntimeValueAttributes attributes, ValueTransformation.None);
 					// A broadcast address cannot be read. The measured value is written back with
 					// its own attributes, so the item refreshes without any traffic.
-					itemToUpdate.CommVariable.SetValue(ValueSelection.Measured, value, attributes);
+					itemToUpdate.CommVariable.SetValue(ValueSelection.Measured, value, attributes, ValueTransformation.None);
 					return ;
 				}
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System.Xml;
+using CommunicationBlocks = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 
 
 
@@ -40,7 +41,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta
 		UpdaterItemsList m_RegisteredItems;
 
 		DeltaProtocolLayer m_ProtocolLayer;
-		CommunicationErrorKind m_CommunicationErrorKind;
+		CommunicationErrorKind m_CommunicationErrorKind = CommunicationErrorKind.NoCommunicationError;
 
 		// Handlers of the communication error event
 		CommunicationErrorDelegate CommunicationError;

@@ -460,5 +460,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta
     {
         LinkLayerError = 0,
         UnexpectedValueEncodingError = 1,
+        // The state before any failure, which the driver tests for.
+        NoCommunicationError = 2,
     }
 }

@@ -8,7 +8,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Diehl
     public enum DataType 
     {
         STRING,
-        NUMBER
+        NUMBER,
+        // The name the editor's tables (046) use.
+        Analog = NUMBER
     }
 
     #endregion

@@ -20,6 +20,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Diehl
     {
         public void CancelAllAsyncOperations() { }
         public bool SupportsAsync => false;
+        public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new DiehlDriverParameters();
         public System.Threading.Tasks.Task UpdateItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_update) { UpdateItem(item_to_update); return System.Threading.Tasks.Task.FromResult(true); }
         public System.Threading.Tasks.Task<bool> WriteItemAsync(RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item_to_write) => System.Threading.Tasks.Task.FromResult(WriteItem(item_to_write));
         public string DefaultName => "diehlDriver";
@@ -223,16 +224,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Diehl
                 if (adr.CommunicationType == CommunicationType.WritePowerLimit)
                 {
                     RuntimeValueAttributes srcve_attr;
-                    object value = itemToUpdate.CommVariable.GetValue(ValueSelection.UpdateValue, out srcve_attr);
-                    itemToUpdate.CommVariable.SetValue(ValueSelection.Value, value, srcve_attr);
+                    object value = itemToUpdate.CommVariable.GetValue(ValueSelection.UpdateValue, out srcve_attr, ValueTransformation.None);
+                    itemToUpdate.CommVariable.SetValue(ValueSelection.Value, value, srcve_attr, ValueTransformation.None);
 
                     return;
                 }
                 if (adr.CommunicationType == CommunicationType.WriteCosPhi)
                 {
                     RuntimeValueAttributes srcve_attr;
-                    object value = itemToUpdate.CommVariable.GetValue(ValueSelection.UpdateValue, out srcve_attr);
-                    itemToUpdate.CommVariable.SetValue(ValueSelection.Value, value, srcve_attr);
+                    object value = itemToUpdate.CommVariable.GetValue(ValueSelection.UpdateValue, out srcve_attr, ValueTransformation.None);
+                    itemToUpdate.CommVariable.SetValue(ValueSelection.Value, value, srcve_attr, ValueTransformation.None);
 
                     return;
                 }

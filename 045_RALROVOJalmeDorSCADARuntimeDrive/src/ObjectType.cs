@@ -27,7 +27,19 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Diehl
         PowerReduce = 130,
         OTYPE_MINI_INFO = 144,
         OTYPE_MINI_DATA= 145,
-        OTYPE_MINI_DATA_DET= 146
+        OTYPE_MINI_DATA_DET= 146,
+        // The names the editor's tables (046) use.
+        DcVoltage = DCVoltage,
+        DcCurrent = DCCurrent,
+        DcPower = DCPower,
+        AcVoltage = ACVoltage,
+        AcCurrent = ACCurrent,
+        AcPower = ACPower,
+        PqCosPhi = PhaseShiftAngle,
+        PqReactivePower = ReactivePowerActual,
+        PqPowerLimit = PowerReduce,
+        EasyConnect1 = OTYPE_MINI_DATA,
+        EasyConnect2 = OTYPE_MINI_DATA_DET
     }
     #endregion
 }

@@ -4,6 +4,7 @@ using System.Xml;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Configuration;
+using CommunicationBlock = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;

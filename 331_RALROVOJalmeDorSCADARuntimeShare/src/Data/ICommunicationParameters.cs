@@ -24,7 +24,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// Names the drivers use when they skip items whose reading is blocked.
 		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock,
 		// Names the device tools (191, 203) use: a variable read and written, or one given no block.
-		ReadWrite = None, Undefined = None
+		ReadWrite = None, Undefined = None,
+		// Names 043 Delta and 071 KACO use for items whose reading is blocked.
+		CB_WRITABLE = ReadBlock,
+		ReadOnly = ReadBlock,
+		// 038 CommLynx skips items of this block when it fills values from a reply, as it skips WriteBlock.
+		UpdateOnly = WriteBlock
 	}
 	#endregion
 
