@@ -11,9 +11,8 @@ using Xunit;
 namespace RALROVO.Tests.Drivers
 {
     /// <summary>
-    /// A serial driver (050 Eesa heat meters) through the serial client channel. Under Mono a
-    /// socat pseudo-terminal can't be opened by SerialPort (its DTR ioctl gives ENOTTY on a pty),
-    /// so the path shown is the driver's own answer to a port that won't open.
+    /// A serial driver (050 Eesa heat meters) through the serial client channel: its own answer to
+    /// a port that won't open (PtySerialDriverTests runs serial drivers over socat ptys).
     /// </summary>
     public class SerialDriverTests
     {
