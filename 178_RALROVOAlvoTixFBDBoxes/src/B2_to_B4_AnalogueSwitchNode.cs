@@ -27,6 +27,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
 			basic = 0,
 			plus = 1,
 			minus = 2,
+			// 179's names
+			Basic = basic, Plus = plus, Minus = minus,
 		};
 
 		#region Input/Output/Parameter terminals

@@ -294,6 +294,6 @@ namespace RALROVO.AlvoTix.FBDBoxes
 		/// <summary>
 		/// 正動逆動の制御タイプです
 		/// </summary>
-		public enum ActingType : int {direct, reverse}
+		public enum ActingType : int {direct, reverse, DIRECT = direct, REVERSE = reverse /* 179's names */}
 	}
 }

@@ -14,7 +14,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 {
 	public class B30_to_B31_OnOffControlSequenceNode : FunctionNode
 	{
-		public enum ActingType { direct, reverse };
+		public enum ActingType { direct, reverse, Direct = direct, Reverse = reverse /* 179's names */ };
         private TerminalCollection m_inputs, m_outputs, m_parameters;
         private ActingType m_acting;
 

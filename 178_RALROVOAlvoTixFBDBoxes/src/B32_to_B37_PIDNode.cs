@@ -73,7 +73,9 @@ namespace RALROVO.AlvoTix.FBDBoxes
 		{
 			P,
 			PI,
-			PID
+			PID,
+			// 179's names (its B32..B37 pictures: P, PI, PID)
+			PIDnoWindUps = P, PIwindUps = PI, PIDwindUps = PID
 		}
 
 		public enum ActingType

@@ -22,7 +22,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
         {
             min,
             max,
-            average 
+            average,
+            minimum = min, maximum = max // 179's names
         };
 
         int number_of_inputs;

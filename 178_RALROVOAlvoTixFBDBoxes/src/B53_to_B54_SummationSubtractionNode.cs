@@ -14,7 +14,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 	/// </summary>
 	public class B53_to_B54_SummationSubtractionNode : FunctionNode
 	{
-		public enum ModeType {plus_only,all};
+		public enum ModeType {plus_only,all, Plus = plus_only, PlusMinus = all /* 179's names */};
 
 		/// <summary>
 		/// The plus_only collections hold the same terminal objects as the first entries of the all

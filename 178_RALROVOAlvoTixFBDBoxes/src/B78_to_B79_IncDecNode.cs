@@ -20,7 +20,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 		/// Selects whether Evaluate adds or subtracts one; B78, B79 and B239 in the summary appear
 		/// to share this class as variants of it.
 		/// </summary>
-		public enum OperationType {inc, dec};
+		public enum OperationType {inc, dec, INC = inc, DEC = dec /* 179's names */};
 		#region Constructors
 		///<summary>
 		///Initializes a new instance of the <see cref="B78_to_B79_IncDecNode"/> class.

@@ -42,7 +42,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 			ondelay,
 			offdelay,
 			onoffdelay,
-
+			ONDELAY = ondelay, OFFDELAY = offdelay, ONOFFDELAY = onoffdelay, // 179's names
 		}
 		public TimerType Timer
 		{

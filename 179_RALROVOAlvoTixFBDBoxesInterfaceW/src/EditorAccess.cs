@@ -90,7 +90,9 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
                 ret_val[10] = typeof(B16_AI_TransferNode);
                 ret_val[11] = typeof(B17_IA_TransferNode);
                 ret_val[12] = typeof(B18_ID_TransferNode);
+#if BOXES_B19_DI_TRANSFERNODE // B19_DI_TransferNode: never came (178)
                 ret_val[13] = typeof(B19_DI_TransferNode);
+#endif
                 ret_val[14] = typeof(B30_to_B31_NEWOnOffControlSequenceNode);
                 ret_val[15] = typeof(B30_to_B31_OnOffControlSequenceNode);
                 ret_val[16] = typeof(B32_to_B37_PIDNode);
@@ -98,7 +100,9 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
                 ret_val[18] = typeof(B53_to_B54_SummationSubtractionNode);
                 ret_val[19] = typeof(B55_to_B56_MultiplierNode);
                 ret_val[20] = typeof(B57_AbsNode);
+#if BOXES_B58_DIVNODE // B58_DivNode: left out of 178's build (see its project file)
                 ret_val[21] = typeof(B58_DivNode);
+#endif
                 ret_val[22] = typeof(B58_EqualityNode);
                 ret_val[23] = typeof(B59_SmartAverageNode);
                 ret_val[24] = typeof(B60_SgnNode);
@@ -144,7 +148,9 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
                 ret_val[64] = typeof(BD17_BitDecompositionNode);
                 ret_val[65] = typeof(BD18_Bit_CompositionNode);
                 ret_val[66] = typeof(BD19_Bit_DecompositionNode);
+#if BOXES_BD25_PULSEGENERATORNODE // BD25_PulseGeneratorNode: left out of 178's build (see its project file)
                 ret_val[67] = typeof(BD25_PulseGeneratorNode);
+#endif
                 ret_val[68] = typeof(BD29_DigitalFilterNode);
                 ret_val[69] = typeof(BD30_CounterNode);
                 ret_val[70] = typeof(BD49_SingleAlarmMemoryNode);
@@ -217,10 +223,12 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             {
                 return new B18_ID_TransferNodeEditor(this);
             }
+#if BOXES_B19_DI_TRANSFERNODE // B19_DI_TransferNode: never came (178)
             if (box_type == typeof(B19_DI_TransferNode))
             {
                 return new B19_DI_TransferNodeEditor(this);
             }
+#endif
             if (box_type == typeof(B30_to_B31_NEWOnOffControlSequenceNode))
             {
                 return new B30_to_B31_NEWOnOffControlSequenceNodeEditor(this);
@@ -249,10 +257,12 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             {
                 return new B57_AbsNodeEditor(this);
             }
+#if BOXES_B58_DIVNODE // B58_DivNode: left out of 178's build (see its project file)
             if (box_type == typeof(B58_DivNode))
             {
                 return new B58_DivNodeEditor(this);
             }
+#endif
             if (box_type == typeof(B58_EqualityNode))
             {
                 return new B58_EqualityNodeEditor(this);
@@ -433,10 +443,12 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             {
                 return new BD19_Bit_DecompositionNodeEditor(this);
             }
+#if BOXES_BD25_PULSEGENERATORNODE // BD25_PulseGeneratorNode: left out of 178's build (see its project file)
             if (box_type == typeof(BD25_PulseGeneratorNode))
             {
                 return new BD25_PulseGeneratorNodeEditor(this);
             }
+#endif
             if (box_type == typeof(BD29_DigitalFilterNode))
             {
                 return new BD29_DigitalFilterNodeEditor(this);
