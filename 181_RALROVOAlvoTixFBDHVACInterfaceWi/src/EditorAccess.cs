@@ -61,20 +61,30 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
 				retval[5] = typeof(RALROVO.AlvoTix.FBDHVAC.T10_TPGNode);	
 				retval[6] = typeof(RALROVO.AlvoTix.FBDHVAC.T14_to_T15_BitRotationNode);	
 				retval[7] = typeof(RALROVO.AlvoTix.FBDHVAC.T17_BoolTPGNode);	
+#if HVAC_T18_DOUBLETPGNODE // T18_DoubleTPGNode: left out of 180's build (see its project file)
 				retval[8] = typeof(RALROVO.AlvoTix.FBDHVAC.T18_DoubleTPGNode);	
+#endif
+#if HVAC_T19_INTEGERTPGNODE // T19_IntegerTPGNode: never came (180)
 				retval[9] = typeof(RALROVO.AlvoTix.FBDHVAC.T19_IntegerTPGNode);	
+#endif
 				retval[10] = typeof(RALROVO.AlvoTix.FBDHVAC.T18_NEWOperatingHoursNode);	
+#if HVAC_T18_OPERATINGHOURSNODE // T18_OperatingHoursNode: never came (180)
 				retval[11] = typeof(RALROVO.AlvoTix.FBDHVAC.T18_OperatingHoursNode);	
+#endif
 				retval[12] = typeof(RALROVO.AlvoTix.FBDHVAC.T23_MinMaxControllerNode);	
 				retval[13] = typeof(RALROVO.AlvoTix.FBDHVAC.T23_NEWMinMaxControllerNode);	
 				retval[14] = typeof(RALROVO.AlvoTix.FBDHVAC.T24_EmaxNode);	
+#if HVAC_T28_DEWPOINTNODE // T28_DewPointNode: left out of 180's build (see its project file)
 				retval[15] = typeof(RALROVO.AlvoTix.FBDHVAC.T28_DewPointNode);	
+#endif
 				retval[16] = typeof(RALROVO.AlvoTix.FBDHVAC.T29_EnthalpyNode);	
 				retval[17] = typeof(RALROVO.AlvoTix.FBDHVAC.T35_PumpSwitchNode);	
 				retval[18] = typeof(RALROVO.AlvoTix.FBDHVAC.T36_PowerMeterNode);	
 				retval[19] = typeof(RALROVO.AlvoTix.FBDHVAC.T39_RecuperationNode);	
 				retval[20] = typeof(RALROVO.AlvoTix.FBDHVAC.T20_OSSCNode);	
+#if HVAC_T21_DYNAMICSIDENTIFICATION // T21_DynamicsIdentification: left out of 180's build (see its project file)
 				retval[21] = typeof(RALROVO.AlvoTix.FBDHVAC.T21_DynamicsIdentification);	
+#endif
 				return retval;
 			}
 		}
@@ -121,30 +131,38 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
 			{
 				return new T17_BoolTPGNodeEditor(this);
 			}
+#if HVAC_T18_DOUBLETPGNODE // T18_DoubleTPGNode: left out of 180's build (see its project file)
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T18_DoubleTPGNode))
 			{
 				return new T18_DoubleTPGNodeEditor(this);
 			}
+#endif
+#if HVAC_T19_INTEGERTPGNODE // T19_IntegerTPGNode: never came (180)
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T19_IntegerTPGNode))
 			{
 				return new T19_IntegerTPGNodeEditor(this);
 			}
+#endif
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T18_NEWOperatingHoursNode))
 			{
 				return new T18_NEWOperatingHoursNodeEditor(this);
 			}
+#if HVAC_T18_OPERATINGHOURSNODE // T18_OperatingHoursNode: never came (180)
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T18_OperatingHoursNode))
 			{
 				return new T18_OperatingHoursNodeEditor(this);
 			}
+#endif
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T20_OSSCNode))
 			{
 				return new T20_OSSCNodeEditor(this);
 			}
+#if HVAC_T21_DYNAMICSIDENTIFICATION // T21_DynamicsIdentification: left out of 180's build (see its project file)
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T21_DynamicsIdentification))
 			{
 				return new T21_DynamicsIdentificationNodeEditor(this);
 			}
+#endif
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T23_MinMaxControllerNode))
 			{
 				return new T23_MinMaxControllerNodeEditor(this);
@@ -157,10 +175,12 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
 			{
 				return new T24_EmaxNodeEditor(this);
 			}
+#if HVAC_T28_DEWPOINTNODE // T28_DewPointNode: left out of 180's build (see its project file)
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T28_DewPointNode))
 			{
 				return new T28_DewPointNodeEditor(this);
 			}
+#endif
 			if (box_type == typeof(RALROVO.AlvoTix.FBDHVAC.T29_EnthalpyNode))
 			{
 				return new T29_EnthalpyNodeEditor(this);

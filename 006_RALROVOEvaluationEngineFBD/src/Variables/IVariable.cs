@@ -207,6 +207,11 @@ public abstract class IVariable
   public abstract string GetStringValue(string formatting_string);
 
   /// <summary>
+  /// GetStringValue with no formatting (181's TPG dialogs)
+  /// </summary>
+  public string GetStringValue() { return GetStringValue(null); }
+
+  /// <summary>
   /// GetStringValue, with ValueAttributes
   /// </summary>
   public abstract string GetStringValue(string formatting_string, out ValueAttributes value_attribs);

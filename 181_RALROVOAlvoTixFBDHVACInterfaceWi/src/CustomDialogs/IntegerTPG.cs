@@ -8,7 +8,8 @@ using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.EvaluationEngine.FBD.UI;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions;
+using static RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.TPGSetupToXMLStringConversions;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
 
 namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs

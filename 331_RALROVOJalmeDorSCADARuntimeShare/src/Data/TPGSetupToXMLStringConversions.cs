@@ -15,7 +15,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		{
 			public enum TPGType
 			{
-				Int, Double, Bool, Universal
+				Int, Double, Bool, Universal,
+				INT = Int, // 181's name
 			}
 			/// <summary>
 			/// Defaults give a 0..1 range with neither bound applied and type Universal.
