@@ -34,7 +34,7 @@ namespace RALROVO.Tests.Boxes
             Assert.Contains(libraries, l => l.LibraryGUID == Basic && l.LibraryName == "Basic blocks");
             // the IDE's editors of the advanced control boxes lie beside them
             var editors = RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins.Plugins.LoadTypesImplementingTypes(typeof(RALROVO.EvaluationEngine.FBD.UI.IFBDEditorAccess), FBoxLibrary, "*.dll");
-            var access = (RALROVO.EvaluationEngine.FBD.UI.IFBDEditorAccess)Activator.CreateInstance(Assert.Single(editors).ImplementingType);
+            var access = (RALROVO.EvaluationEngine.FBD.UI.IFBDEditorAccess)Activator.CreateInstance(Assert.Single(editors, e => e.ImplementingType.Namespace.StartsWith("RALROVO.AlvoTix.FBDAdvancedControl")).ImplementingType);
             Assert.NotNull(access.GetEditor(advanced.CreateNode("RALROVO.AlvoTix.FBDAdvancedControl.C1_SystemSimulationNode", Guid.Empty).GetType()));
         }
 
