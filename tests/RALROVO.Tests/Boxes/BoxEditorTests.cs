@@ -48,6 +48,19 @@ namespace RALROVO.Tests.Boxes
             form.Dispose();
         }
 
+        static void EditAndOkLater(string name)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == name && f.Visible);
+                if (form == null) return;
+                timer.Stop();
+                ((Button)form.AcceptButton).PerformClick();
+            };
+            timer.Start();
+        }
+
         [Fact]
         public void StateMapDialogWritesTheTableAndTerminalPlacesBack()
         {
@@ -75,13 +88,18 @@ namespace RALROVO.Tests.Boxes
         {
             var boxes = new BoxPluginsManipulation(FBoxLibrary);
             FunctionNode tpg = boxes.CreateNode(new Guid("2BB319EE-3702-41eb-8A46-901978A1227B"), "RALROVO.AlvoTix.FBDHVAC.T17_BoolTPGNode", Guid.NewGuid());
-            var extended = new CustomEditorExtendedParams { Eval = new Evaluation(), SetValue = (v, val, force) => { v.SetValue(val, ValueAttributes.NowAndGood); v.CommitValue(true, true); } };
+            var written = new System.Collections.Generic.List<IVariable>();
+            var extended = new CustomEditorExtendedParams { Eval = new Evaluation(), SetValue = (v, val, force) => { written.Add(v); v.SetValue(val, ValueAttributes.NowAndGood); v.CommitValue(true, true); } };
 
             EditAndOk(Editor(tpg).CustomDialog(tpg, extended), form =>
             {
                 Assert.Equal("ON", ((TextBox)form.Controls.Find("textBoxTRUE", true).Single()).Text); // read from the box
                 ((TextBox)form.Controls.Find("textBoxTRUE", true).Single()).Text = "Heating";
+                // its time program button opens the weekly scheduler (TPGEditor); OK there writes the program
+                EditAndOkLater("TPGEditor");
+                ((Button)form.Controls.Find("TPGButton", true).Single()).PerformClick();
             });
+            Assert.Contains(tpg.Parameters["TPG"].DefaultValue, written);
 
             string inner = tpg.Parameters["inner_string"].DefaultValue.GetStringValue("");
             Assert.Contains("Heating", inner);
