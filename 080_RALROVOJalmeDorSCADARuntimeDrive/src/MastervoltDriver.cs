@@ -23,6 +23,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Mastervolt
 		UInt24 = 2,
 		UInt48 = 3,
 		SerialNumber = 4,
+		// The Mastervolt device tools' (196) names, by their offsets in the monitor data: 1, 2 and 3 bytes, the serial number text
+		Hex8 = Byte,
+		UnsignedChar = UInt16,
+		Hex32 = UInt24,
+		ASCIIZStr = SerialNumber,
 	}
 
 	public enum DetectionState
@@ -43,6 +48,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Mastervolt
 		CurrentMonitorData = 182,
 		AdditionalSetpoints = 185,
 		QueryAllInverters = 193,
+		// The Mastervolt device tools' (196) names: the monitor data (Par1 selects average or phase), the day's yield, the serial number
+		Measurement = CurrentMonitorData,
+		SpotParameter = DailyProfits,
+		DeviceInfo = SerialNumber,
 	}
 
 	public class MastervoltDriver : IClientUpdatesDriver

@@ -18,7 +18,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		eTagRead = Read, // the client updater's (026) name
 		ReadOnly = Read, // the AlvoTix native device tool's (202) name
 		// The Caldelio device tools' (190) names: the runtime reads, or reads and writes, the point.
-		ReadAccess = Read, WriteAccess = Write, ServerRead = Read, ServerReadWrite = ReadWrite, Full = ReadWrite, WriteMaster = ReadWrite
+		ReadAccess = Read, WriteAccess = Write, ServerRead = Read, ServerReadWrite = ReadWrite, Full = ReadWrite, WriteMaster = ReadWrite,
+		rwReadOnly = Read, // the Mastervolt device tools' (196) name
 	};
 	#endregion
 
