@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using RALROVO.AlvoTix.DataAccess;
@@ -31,6 +32,12 @@ namespace RALROVO.Tests.Clients
             {
                 using (ServiceManagerForm form = new ServiceManagerForm())
                 {
+                    // The refresh reads the service state first; Mono's ServiceController can't, so it
+                    // shows the error and never reaches the runtime part, which runs only for a running service.
+                    Call(form, "tmRefresh_Tick", null, EventArgs.Empty);
+                    Assert.Equal(new NotImplementedException().Message, ((TextBox)Field("tbServiceStatus").GetValue(form)).Text);
+                    Assert.Null(Field("m_connector").GetValue(form));
+
                     // What the refresh does once the service runs (Mono can't read its status):
                     // a connector from alvotix.config, connected and logged in.
                     DeviceConnector connector = new DeviceConnector();
@@ -48,6 +55,21 @@ namespace RALROVO.Tests.Clients
                     // The service is started through 359, which has no service control manager
                     // under Mono and exits 255: not a success.
                     Assert.False((bool)Call(form, "ControlService", "start"));
+                    // Start service: 359 fails, the wait for the running state can't read it, and the
+                    // failure is reported in a message box.
+                    string report = null;
+                    Timer timer = new Timer { Interval = 100 };
+                    timer.Tick += (s, e) =>
+                    {
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                        if (box == null) return;
+                        timer.Stop();
+                        report = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box); // Mono's message box
+                        box.Close();
+                    };
+                    timer.Start();
+                    Call(form, "btServiceStart_Click", null, EventArgs.Empty);
+                    Assert.Equal("Cannot start the service. Check whether the service is installed on this computer.", report);
                 }
             }
             finally
