@@ -743,7 +743,7 @@ namespace Northwoods.Go
             if (x is GoObject o && o.Layer != null) UpdateDocumentBounds(o);
             OnChanged(new GoChangedEventArgs { Hint = hint, SubHint = subhint, Object = x, OldInt = oldI, OldValue = oldVal, OldRect = oldRect, NewInt = newI, NewValue = newVal, NewRect = newRect });
         }
-        public virtual void OnChanged(GoChangedEventArgs e)
+        protected virtual void OnChanged(GoChangedEventArgs e)
         {
             Changed?.Invoke(this, e);
             InvalidateViews();

@@ -21,6 +21,8 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Configuration
 	{
 		None,
 		Individual,
-		Common
+		Common,
+		// the mode a new settings object starts with (the IDE's property grid marks it as default)
+		Default = None
 	}
 }

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.AlvoTix.IDE.FBDAccess;
 using RALROVO.AlvoTix.IDE.FUPLA;
 using RALROVO.AlvoTix.IDE;
 

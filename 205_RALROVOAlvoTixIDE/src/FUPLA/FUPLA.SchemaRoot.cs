@@ -5,9 +5,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
-using RALROVO.AlvoTix.Shared;
 using RALROVO.AlvoTix.IDE.Projects;
-using RALROVO.AlvoTix.IDE.ProjectPackage;
 
 namespace RALROVO.AlvoTix.IDE.FUPLA
 {

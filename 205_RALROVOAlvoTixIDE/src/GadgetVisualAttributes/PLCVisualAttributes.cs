@@ -2,11 +2,8 @@ using Northwoods.Go;
 using RALROVO.AlvoTix.HW.Interface;
 using RALROVO.AlvoTix.Engine;
 
-using RALROVO.AlvoTix.IDE.TreeItems;
 using RALROVO.AlvoTix.IDE.Gadgets;
-using RALROVO.AlvoTix.IDE.GadgetGroups;
 
-using RALROVO.AlvoTix.IDE.Utils;
 using System.Windows.Forms;
 using System.Media;
 

@@ -1,16 +1,8 @@
 using System;
 using System.Collections;
 using RALROVO.AlvoTix.DataAccess;
-using RALROVO.AlvoTix.DataAccess.Interface;
-using RALROVO.AlvoTix.IDE.Common;
 using RALROVO.AlvoTix.IDE.Gadgets;
 using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;
-using RALROVO.AlvoTix.IDE.Networking.GadgetServices;
-using RALROVO.AlvoTix.IDE.PLCObjects.Properties;
-using RALROVO.AlvoTix.IDE.Enums;
-using RALROVO.AlvoTix.IDE.PlatformService;
-using RALROVO.AlvoTix.IDE.Platforms;
-using RALROVO.AlvoTix.IDE.Consts;
 using System.ComponentModel;
 
 

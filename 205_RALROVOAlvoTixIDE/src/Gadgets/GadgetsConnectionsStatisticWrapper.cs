@@ -5,8 +5,6 @@ using System.IO;
 using System.Xml;
 
 using RALROVO.AlvoTix.IDE.Projects;
-using RALROVO.AlvoTix.IDE.Properties;
-using RALROVO.AlvoTix.IDE.Core;
 
 using RALROVO.EvaluationEngine.FBD;
 

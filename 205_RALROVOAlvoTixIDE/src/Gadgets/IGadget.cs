@@ -1,7 +1,6 @@
 using System;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.EvaluationEngine;
-using RALROVO.EvaluationEngine.FBD.DataObjects;
 using RALROVO.EvaluationEngine.FBD.Variables;
 
 

@@ -13,7 +13,6 @@ using Northwoods.Go.Printing;
 using RALROVO.EvaluationEngine.FBD.Variables;
 
 using RALROVO.EvaluationEngine;
-using RALROVO.EvaluationEngine.FBD.DataObjects;
 
 using System.Xml;
 using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;

@@ -1,7 +1,6 @@
 using Northwoods.Go;
 using RALROVO.EvaluationEngine;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Utilities;
 using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;
 using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
 using RALROVO.AlvoTix.IDE.Gadgets.LineRouting;

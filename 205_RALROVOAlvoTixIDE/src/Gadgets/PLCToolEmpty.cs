@@ -3,10 +3,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Northwoods.Go;
 using RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses;
-using RALROVO.AlvoTix.NativeApi.DataExchange;
-using RALROVO.AlvoTix.ProjectManagement;
-using RALROVO.AlvoTix.Graphics;
-using RALROVO.AlvoTix.IDE.Gadgets.Tools.SchemaHelpers;
 
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using RALROVO.AlvoTix.Gadgets.Impl;
 using Northwoods.Go;
 
 namespace RALROVO.AlvoTix.IDE.Gadgets

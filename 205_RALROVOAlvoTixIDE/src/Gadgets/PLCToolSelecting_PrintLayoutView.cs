@@ -1,5 +1,4 @@
 using Northwoods.Go;
-using RALROVO.AlvoTix.Gadgets.Impl;
 
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {

@@ -3,7 +3,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Northwoods.Go;
 using RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses;
-using RALROVO.AlvoTix.Graphics;
 
 using System.Collections;
 

@@ -3,20 +3,11 @@ using System.Collections;
 using System.Windows.Forms;
 
 using RALROVO.AlvoTix.IDE.Gadgets;
-using RALROVO.AlvoTix.IDE.Common;
 using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;
-using RALROVO.AlvoTix.IDE.Networking.GadgetServices;
-using RALROVO.AlvoTix.IDE.PLCObjects.Properties;
-using RALROVO.AlvoTix.IDE.Enums;
-using RALROVO.AlvoTix.IDE.PlatformService;
-using RALROVO.AlvoTix.IDE.Platforms;
-using RALROVO.AlvoTix.IDE.Consts;
 
 using RALROVO.AlvoTix.DataAccess;
-using RALROVO.AlvoTix.DataAccess.Interface;
 
 using Northwoods.Go;
-using RALROVO.AlvoTix.IDE.Networking;
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {
     /// <summary>

@@ -7,7 +7,7 @@ using Northwoods.Go;
 
 using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
 
-using EvaluationEngine;
+using RALROVO.EvaluationEngine;
 
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {

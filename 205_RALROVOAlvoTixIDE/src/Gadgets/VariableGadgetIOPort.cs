@@ -1,7 +1,6 @@
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {
     using RALROVO.EvaluationEngine.FBD.Variables;
-    using RALROVO.AlvoTix.Shared.Gadgets;
     using System;
     using System.Collections.Generic;
 
@@ -184,7 +183,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
         #region IGadgetIOPort Members
 
 
-        public RALROVO.AlvoTix.Shared.Gadgets.IGadget ParentGadget
+        public IGadget ParentGadget
         {
             get
             {
@@ -358,7 +357,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
         public IPLCVisualBox GetVisualBox()
         {
-            RALROVO.AlvoTix.Shared.Gadgets.IGadget gadget_owning_this_port = m_parent_gadget;
+            IGadget gadget_owning_this_port = m_parent_gadget;
 
             return null;
         }

@@ -8,7 +8,7 @@ using System.Xml;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.AlvoTix.IDE.Projects;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
+using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
 
 using RALROVO.AlvoTix.IDE.HWAccess;
 using RALROVO.AlvoTix.IDE.Automation;

@@ -19,22 +19,16 @@ using RALROVO.AlvoTix.IDE.Auxiliary;
 using RALROVO.AlvoTix.IDE.VariablesAccess;
 using RALROVO.AlvoTix.IDE.Gadgets;
 using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;
-using RALROVO.AlvoTix.IDE.FUPLA.Gadgets;
 using RALROVO.AlvoTix.IDE.Automation;
-using RALROVO.AlvoTix.IDE.StructuredText;
 using RALROVO.AlvoTix.IDE.HWAccess;
 
 using RALROVO.EvaluationEngine;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Variables;
-using RALROVO.EvaluationEngine.FBD.Ladder;
-using RALROVO.EvaluationEngine.FBD.NonVisual;
 
 using RALROVO.AlvoTix.IDE.Projects;
 using RALROVO.AlvoTix.IDE.MDIForms;
 using RALROVO.AlvoTix.IDE.DialogsForms;
-using GOTOOLS = RALROVO.AlvoTix.IDE.GoObjects.GOTOOLS;
-using RALROVO.AlvoTix.IDE.FupLa;
 using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
 using RALROVO.AlvoTix.IDE.NodeEditor;
 using RALROVO.AlvoTix.IDE.FUPLA;

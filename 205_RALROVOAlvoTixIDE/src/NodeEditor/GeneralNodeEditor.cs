@@ -7,29 +7,6 @@ using System.Windows.Forms;
 
 namespace RALROVO.AlvoTix.IDE.NodeEditor {
 
-	#region OPCVisibilityRecord
-	/// <summary>
-	/// Summary description for OPCVisibilityRecord.
-	/// </summary>
-	internal class OPCVisibilityRecord {
-		/// <summary>
-		/// Pairs a variable GUID with that variable's OPC visibility flag.
-		/// </summary>
-		internal System.Guid GUID;
-		internal bool OPCVisible;
-
-		/// <summary>
-		/// Initializes a new instance of the OPCVisibilityRecord class.
-		/// </summary>
-		/// <param name="GUID"></param>
-		/// <param name="OPCVisible"></param>
-		public OPCVisibilityRecord(System.Guid GUID, bool OPCVisible) {
-			this.GUID = GUID;
-			this.OPCVisible = OPCVisible;
-		} // OPCVisibilityRecord
-		
-	} // OPCVisibilityRecord
-	#endregion
 
 	
 	/// <summary>

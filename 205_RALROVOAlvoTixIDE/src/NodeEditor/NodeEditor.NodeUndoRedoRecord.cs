@@ -1,8 +1,6 @@
 using System;
 
 using RALROVO.EvaluationEngine;
-using RALROVO.EvaluationEngine.Common;
-using RALROVO.EvaluationEngine.Debug;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.EvaluationEngine.FBD.Variables;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using RALROVO.AlvoTix.DataAccess.RemoteAccess;
 using RALROVO.AlvoTix.IDE.Projects;
-using RALROVO.AlvoTix.IDE.UserControlsEx;
 using RALROVO.EvaluationEngine.FBD.Variables;
 
 namespace RALROVO.AlvoTix.IDE.VariablesAccess

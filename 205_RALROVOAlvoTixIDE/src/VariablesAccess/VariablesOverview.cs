@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 using Janus.Windows.GridEX;
-using RALROVO.AlvoTix.Engine.Functions;
 
 namespace RALROVO.AlvoTix.IDE.VariablesAccess
 {

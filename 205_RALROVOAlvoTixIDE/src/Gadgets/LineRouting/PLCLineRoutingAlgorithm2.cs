@@ -1,7 +1,7 @@
 namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 {
 	#region Using directives
-	using Go;
+	using Northwoods.Go;
 	using System;
 	using System.Collections;
 	using System.Drawing;
