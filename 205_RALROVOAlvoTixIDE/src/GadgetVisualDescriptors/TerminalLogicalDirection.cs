@@ -1,0 +1,13 @@
+namespace RALROVO.AlvoTix.IDE.GadgetVisualDescriptors
+{
+    /// <summary>
+    /// Which way a port passes values: into its box, out of it, or not known yet (a temporary or
+    /// junction port, which takes the direction of the port at the link's other end).
+    /// </summary>
+    public enum TerminalLogicalDirection
+    {
+        IN,
+        OUT,
+        UNKNOWN
+    }
+}
