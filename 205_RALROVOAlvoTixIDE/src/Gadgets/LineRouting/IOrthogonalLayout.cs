@@ -1,4 +1,5 @@
 using System.Drawing;
+using RALROVO.Diagrams.Wpf.Utilities;
 using System.Collections;
 
 namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting

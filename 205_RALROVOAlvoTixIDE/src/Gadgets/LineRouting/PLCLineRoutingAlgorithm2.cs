@@ -5,6 +5,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 	using System;
 	using System.Collections;
 	using System.Drawing;
+	using RALROVO.Diagrams.Wpf.Utilities;
 	using System.Drawing.Drawing2D;
 	using System.Windows.Forms;
 	#endregion 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using RALROVO.Diagrams.Wpf.Utilities;
 using System.Windows.Forms;
 
 namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
