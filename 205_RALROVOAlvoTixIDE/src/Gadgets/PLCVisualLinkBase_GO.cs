@@ -848,5 +848,25 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
         {
             base.DoResize(view, origRect, newPoint, whichHandle, evttype, min, max);
         }
+
+        #region IPLCVisualLinkAux Members
+
+        public abstract void SetGroupHightlight(bool highlighted);
+
+        public abstract void UpdateLinkVisualAppearance(bool tr);
+
+        public abstract bool Highlight { get; set; }
+
+        public abstract Pen HighlightPen { get; set; }
+
+        public abstract float HighlightPenWidth { get; set; }
+
+        public abstract PLCJunctionPort CreateJunctionOnLink(PointF pos, float maxDelta);
+
+        public abstract bool InsertJunctionOnLink(PLCJunctionPort port);
+
+        public abstract PLCJunctionPort CreateJunctionOnLinkGroup(PointF pos, float maxDelta);
+
+        #endregion
     }
 }

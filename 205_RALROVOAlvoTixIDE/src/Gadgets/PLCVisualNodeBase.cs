@@ -27,6 +27,13 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
         public abstract void SaveToXML(XmlWriter p_xml_writer);
         public abstract void LoadFromXML(XmlReader reader, double fileVersion);
+        /// <summary>
+        /// Takes the object off its layer or group, as the wires do.
+        /// </summary>
+        public virtual void RemoveFromDocument()
+        {
+            this.Remove();
+        }
 
         /// <summary>
         /// Визуальные атрибуты, которые используются для формирования внешнего вида объекта

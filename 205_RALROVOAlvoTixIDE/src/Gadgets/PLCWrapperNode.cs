@@ -359,6 +359,17 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                 this.Printable = false;
             }
 
+            // A handle is a transient editing aid like its wrapper node: never saved or loaded.
+            public override void SaveToXML(XmlWriter p_xml_writer)
+            {
+                throw new Exception("this class is not determined to be saved");
+            }
+
+            public override void LoadFromXML(XmlReader reader, double fileVersion)
+            {
+                throw new Exception("this class is not determined to be loaded");
+            }
+
             protected override RectangleF ComputeBounds()
             {
                 return this.Bounds;

@@ -11,7 +11,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses
     /// Handle drawn from a shape given in top-left orientation and mirrored per assigned corner, so
     /// one outline serves all four corners.
     /// </summary>
-    public class PLCCornerManipulator : RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses.PLCVisualManipulatorBase
+    public class PLCCornerManipulator : RALROVO.AlvoTix.IDE.Gadgets.PLCVisualManipulatorBase
     {
         public enum Corner
         {
@@ -175,6 +175,17 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses
             }
 
             g.Transform = orig;
+        }
+
+        // A handle is an editing aid, never saved with the schema (as the print layout's manipulators).
+        public override void SaveToXML(XmlWriter p_xml_writer)
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override void LoadFromXML(XmlReader reader, double fileVersion)
+        {
+            throw new System.NotSupportedException();
         }
     }
 }
