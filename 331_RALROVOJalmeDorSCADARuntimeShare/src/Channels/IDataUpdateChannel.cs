@@ -23,7 +23,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		SentData = Write, Output = Write,
 		Signal = JustComment, // the client updater's (026) name
 		// Names the channels use for the same directions.
-		In = Read, Out = Write
+		In = Read, Out = Write,
+		// The IDE port monitor's (205) names; None is a line with no direction (a comment).
+		Rx = Read,
+		Tx = Write,
+		None = JustComment
 	}
 	
 	/// <summary>
