@@ -11,6 +11,8 @@ namespace RALROVO.EvaluationEngine.FBD
 		Text,
 		Error,
 		Warning,
-		Hint
+		Hint,
+		// the IDE's (205) name for plain output
+		Info = Text
 	}
 }

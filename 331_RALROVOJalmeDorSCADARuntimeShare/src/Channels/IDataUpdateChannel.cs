@@ -105,7 +105,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		host_Closed = Runtime, // the AlvoTix native channel's (024) default
 		// Names the channels use for the same hosts.
 		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development,
-		Controlling = Runtime // the Caldelio detection (190) drives the real bus
+		Controlling = Runtime, // the Caldelio detection (190) drives the real bus
+		// the IDE's (205) in-process device: the program runs in the development environment
+		Win32Process = Development
 	}
 
 

@@ -65,7 +65,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The name 027 uses for a bad value of a device that does not answer.
 		Bad_NotConnected = Bad | CommError,
 		// The name 103 uses for a bad value.
-		Invalid = Bad
+		Invalid = Bad,
+		// the IDE's (205) name for values kept from before the device stopped
+		Old = LastKnown
 	}
 	#endregion
 
