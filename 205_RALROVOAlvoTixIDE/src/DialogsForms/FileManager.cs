@@ -267,7 +267,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 			if (path == "")
 				return;
 
-			FileItem[] items = FileManagerCommand.ScanFiles(path);
+			System.Collections.ArrayList items = FileManagerCommand.ScanFiles(path);
 			m_selected_local = localPanel.FillFiles(items, path,  selection_index); 
 		}
 
