@@ -2,6 +2,9 @@ namespace RALROVO.AlvoTix.IDE.Auxiliary
 {
     using System.IO;
 
+    /// <summary>Loads a layout (Janus) from a stream.</summary>
+    public delegate void LayoutLoaderDelegate(Stream stream);
+
     abstract class JanusAuxiliary
     {
         /// <summary>
