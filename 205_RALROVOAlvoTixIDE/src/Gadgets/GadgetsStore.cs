@@ -15,6 +15,8 @@ using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;
 
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {
+	// the runtime's Auxiliary (XML and type helpers), not the IDE's Auxiliary namespace
+	using Auxiliary = RALROVO.JalmeDor.SCADA.Runtime.Shared.Auxiliary;
 	/// <summary>
 	/// Implements Gadgets storing feature.
 	/// </summary>

@@ -9,6 +9,8 @@ using RALROVO.EvaluationEngine.FBD.Terminals;
 
 namespace RALROVO.AlvoTix.IDE.NodeEditor
 {
+	// the runtime's Auxiliary (XML and type helpers), not the IDE's Auxiliary namespace
+	using Auxiliary = RALROVO.JalmeDor.SCADA.Runtime.Shared.Auxiliary;
 	/// <summary>
     /// A class that is used to keep track of terminal settings
     /// while Property Editor is being used.
