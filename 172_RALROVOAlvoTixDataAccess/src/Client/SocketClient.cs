@@ -18,6 +18,15 @@ namespace RALROVO.AlvoTix.DataAccess.Client
     }
 
     /// <summary>
+    /// The inner exception of a failed request when the connected runtime lacks the function
+    /// (the IDE then says so instead of reporting an error).
+    /// </summary>
+    public class UnsupportedOnConnectedPlatformException : ApplicationException
+    {
+        public UnsupportedOnConnectedPlatformException(string message) : base(message) { }
+    }
+
+    /// <summary>
     /// TCP client of a runtime's SocketServer: sends a request and reads the reply, whose Int32
     /// message type chooses the object that reads the rest.
     /// </summary>

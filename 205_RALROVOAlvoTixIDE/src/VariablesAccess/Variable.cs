@@ -164,7 +164,7 @@ public class Variable
             // The terminal is looked up by the text after the last '.' in the variable name, e.g.
             // "Node1.Out" gives "Out". A name without a dot is used whole.
             EvaluationEngine.FBD.Terminals.OutputTerminal terminal = node.Outputs[m_item.EngineVariable.Name.Substring(m_item.EngineVariable.Name.LastIndexOf('.') + 1)] as EvaluationEngine.FBD.Terminals.OutputTerminal;
-            if(terminal != null && terminal.OutputMode.GetInt64Value() == (long)EvaluationEngine.FBD.Variables.OutputWriteMode.WRITE_MODE)
+            if(terminal != null && terminal.OutputMode.GetInt64Value() == (long)EvaluationEngine.FBD.Terminals.OutputMode.Manual)
               return "M";
           }
           catch{}        
