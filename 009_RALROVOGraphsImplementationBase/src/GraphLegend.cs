@@ -17,7 +17,9 @@ namespace RALROVO.Graphs.Implementation.Base
 			RightBottom = 2,
 			LeftBottom = 3,
 			/// <summary>No legend (the touchscreen's graphs).</summary>
-			None = -1
+			None = -1,
+			// the IDE's (205) name
+			Disabled = None
 		}
 
 		// Velikost naposledy vykreslene legendy

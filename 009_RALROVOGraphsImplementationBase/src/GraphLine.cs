@@ -387,7 +387,11 @@ namespace RALROVO.Graphs.Implementation.Base
 			Integral,
 			AreaSetByLine,
 			// Names the touchscreen (211) uses.
-			LineOnly = Linear, Step = Stairs
+			LineOnly = Linear, Step = Stairs,
+			// Names the IDE's history graph (205) uses: lines (with dots where the measured values are shown), a boolean's steps.
+			Lines = Linear,
+			LinesAndDots = Linear,
+			Line_Bool = Stairs
 		}
 
 		/// <summary>

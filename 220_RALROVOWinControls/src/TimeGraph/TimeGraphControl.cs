@@ -1166,14 +1166,18 @@ namespace RALROVO.WinControls.TimeGraph
             LineSelecting,
             MarkedIntervalSelection,
             PointsMoving,
-            PointsAddingMovingAndDeleting
+            PointsAddingMovingAndDeleting,
+            // the IDE's history graph (205): the mouse moves the view inside the graph
+            InsideGraph = Normal
         }
 
         public enum MouseFreedom
         {
             Full,
             Horizontal,
-            Vertical
+            Vertical,
+            // the IDE's (205) name
+            Both = Full
         }
 
         public enum ZoomingType
@@ -1181,7 +1185,9 @@ namespace RALROVO.WinControls.TimeGraph
             FullZoom,
             TimeZoom,
             ValueZoom,
-            NoZoom
+            NoZoom,
+            // the IDE's (205) name: zoom to the time span selected with the mouse
+            SelectedXPixels = TimeZoom
         }
     }
 }
