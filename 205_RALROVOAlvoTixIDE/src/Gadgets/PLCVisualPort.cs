@@ -412,7 +412,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
         {
             float result = 0;
 
-            if (LogicalDirection == TerminalLogicalDirection.STACKABLE_INPUT)
+            if (LogicalDirection == GadgetVisualDescriptors.TerminalLogicalDirection.STACKABLE_INPUT)
             {
                 result = ActualSchemaVisualAttributes.SchemaGridCellSize;
             }
