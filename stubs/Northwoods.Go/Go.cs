@@ -33,6 +33,8 @@ namespace Northwoods.Go
         IGoPort FromPort { get; set; }
         IGoPort ToPort { get; set; }
         IGoPort GetOtherPort(IGoPort p);
+        IGoNode FromNode { get; }
+        IGoNode ToNode { get; }
     }
     public interface IGoHandle { GoObject GoObject { get; } }
     public interface IGoTool
@@ -582,6 +584,9 @@ namespace Northwoods.Go
             set { (m_to as GoPort)?.RemoveLink(this); m_to = value; (m_to as GoPort)?.AddLink(this); CalculateStroke(); }
         }
         public IGoPort GetOtherPort(IGoPort p) => p == FromPort ? ToPort : p == ToPort ? FromPort : null;
+        /// <summary>The node owning the port at each end (null for a port outside any node).</summary>
+        public IGoNode FromNode => (FromPort?.GoObject)?.ParentNode as IGoNode;
+        public IGoNode ToNode => (ToPort?.GoObject)?.ParentNode as IGoNode;
         public virtual void CalculateStroke()
         {
             if (!(FromPort is GoPort f) || !(ToPort is GoPort t)) return;
