@@ -23,7 +23,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		SentData = Write, Output = Write,
 		Signal = JustComment, // the client updater's (026) name
 		// Names the channels use for the same directions.
-		In = Read, Out = Write
+		In = Read, Out = Write,
+		// The IDE port monitor's (205) names; None is a line with no direction (a comment).
+		Rx = Read,
+		Tx = Write,
+		None = JustComment
 	}
 	
 	/// <summary>
@@ -101,7 +105,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		host_Closed = Runtime, // the AlvoTix native channel's (024) default
 		// Names the channels use for the same hosts.
 		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development,
-		Controlling = Runtime // the Caldelio detection (190) drives the real bus
+		Controlling = Runtime, // the Caldelio detection (190) drives the real bus
+		// the IDE's (205) in-process device: the program runs in the development environment
+		Win32Process = Development
 	}
 
 

@@ -29,7 +29,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		CB_WRITABLE = ReadBlock,
 		ReadOnly = ReadBlock,
 		// 038 CommLynx skips items of this block when it fills values from a reply, as it skips WriteBlock.
-		UpdateOnly = WriteBlock
+		UpdateOnly = WriteBlock,
+		// the IDE's HW editor (205) name
+		NotBlocked = None
 	}
 	#endregion
 

@@ -1,10 +1,11 @@
 namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 {
 	#region Using directives
-	using Go;
+	using Northwoods.Go;
 	using System;
 	using System.Collections;
 	using System.Drawing;
+	using RALROVO.Diagrams.Wpf.Utilities;
 	using System.Drawing.Drawing2D;
 	using System.Windows.Forms;
 	#endregion 
