@@ -460,7 +460,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DALI
         WriteOnlyRisingEdgeSenseBuffered = 1,
         WriteOnly = 2,
         ReadOnly_8 = 3,
-        ReadOnly_16 = 4
+        ReadOnly_16 = 4,
+        // The name the communication thread gives the first write type.
+        Undefined = WriteOnlyRisingEdgeSense
     }
 
     /// <summary>

@@ -96,7 +96,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
 						// Any result other than Oper or Timeout stops the loop at once.
 						if (res == Result.Oper)
 						{
-							item_to_update.CommVariable.SetValue(ValueSelection.Current, dValue, RuntimeValueAttributes.NowAndGood);
+							item_to_update.CommVariable.SetValue(ValueSelection.Current, dValue, RuntimeValueAttributes.NowAndGood, ValueTransformation.Direct);
 							m_client_channel.LaunchDataTransmissionEvent(new TransmittedDataDescription("Response value: '" + dValue + "'"));
 							break;
 						}

@@ -119,7 +119,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
         Error,
         Exception,
         Timeout,
-        DataType
+        DataType,
+        Oper = Ok
     }
 
     /// <summary>

@@ -24,6 +24,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
         public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
         public System.Guid TypeId => DriverGUID;
         public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
+        private bool GetPriorityRefreshStatus() => mRegisteredItems != null && System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<DataUpdating.UpdaterItem>(mRegisteredItems), item => item.PriorityRefresh != 0);
         // GUID M-Bus driver-a ...
         public static readonly Guid DriverGUID = new Guid( "E442736F-2689-41b4-B9C5-EA4C6B5C8B27" );
 

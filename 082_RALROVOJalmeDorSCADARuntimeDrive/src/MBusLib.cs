@@ -11,7 +11,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
         NextTelegramFollow = 0x1F,
         Overflow = -1,
         Unknown = -2,
-        Success = 0
+        Success = 0,
+        Ok = Success
     }
 
     public enum DataField

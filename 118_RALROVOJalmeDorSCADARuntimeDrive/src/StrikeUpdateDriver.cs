@@ -153,7 +153,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Strike
             // bytes 0x34 0x12 give 0x1234 = 4660, and with K = 0.1 the result is 466.0.
             double value = GetInt16ValueFromBuffer(m_ReadBuffer, address.Offset, address.Length) * address.K;
 
-            com_vars.SetDoubleValue(ValueSelection.MainValue, value, RuntimeValueAttributes.NowAndGood);
+            com_vars.SetDoubleValue(ValueSelection.MainValue, value, RuntimeValueAttributes.NowAndGood, ValueTransformation.Direct);
 
          }
       }
@@ -214,7 +214,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Strike
                // reports it.
                double value = (double)Convert.ToInt64(val_as_string, 16) * adr.K;
 
-               com_vars.SetDoubleValue(ValueSelection.MainValue, value, RuntimeValueAttributes.NowAndGood);
+               com_vars.SetDoubleValue(ValueSelection.MainValue, value, RuntimeValueAttributes.NowAndGood, ValueTransformation.Direct);
 
 
             }
@@ -287,7 +287,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Strike
             if (address.Offset + address.Length < receivedLength)
             {
                int value = GetIntFromASCIIByteArray(m_ReadBuffer, address.Offset, address.Length);
-               com_vars.SetInt64Value(ValueSelection.MainValue, (long)value, RuntimeValueAttributes.NowAndGood);
+               com_vars.SetInt64Value(ValueSelection.MainValue, (long)value, RuntimeValueAttributes.NowAndGood, ValueTransformation.Direct);
             }
          }
       }

@@ -65,7 +65,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The name 027 uses for a bad value of a device that does not answer.
 		Bad_NotConnected = Bad | CommError,
 		// The name 103 uses for a bad value.
-		Invalid = Bad
+		Invalid = Bad,
+		// DALI's (041) names: a read that got no answer, a write-type item after a failure.
+		CommunicationFailure = Bad | CommError,
+		Overflow = Bad,
+		// DALI's (041) name for a value set by hand.
+		SimulationSet = Manual,
+		// Strike's (118) names: a value kept from before, and one not available.
+		Uncertain = LastKnown,
+		OutOfService = DataNA
 	}
 	#endregion
 
