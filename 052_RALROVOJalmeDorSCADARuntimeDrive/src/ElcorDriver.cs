@@ -22,6 +22,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
 		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
 		public System.Guid TypeId => DriverGUID;
 		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
+		private bool GetPriorityRefreshStatus() => m_RegisteredItems != null && System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<UpdaterItem>(m_RegisteredItems), item => item.PriorityRefresh != 0);
 		// Drivers GUID
 		public static readonly System.Guid DriverGUID = new System.Guid("872EBB32-7542-4d04-B851-7E3449B4EA1A");
 

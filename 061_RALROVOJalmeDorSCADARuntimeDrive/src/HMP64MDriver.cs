@@ -440,7 +440,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.HMP64M
 			for(int idx = 0; idx < m_RegisteredItems.Count; idx++)
 			{
 				// Nepoužívat ukládací blok
-				if ((m_RegisteredItems[idx].CommVariable.CommunicationBlock & 1) == 1)
+				if (((int)m_RegisteredItems[idx].CommVariable.CommunicationBlock & 1) == 1)
 					continue;
 
 				HMP64MHWAddress itemAddr = m_RegisteredItems[idx].CommVariable.CommunicationParameters as HMP64MHWAddress;

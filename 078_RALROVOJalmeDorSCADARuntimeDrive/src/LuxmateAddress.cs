@@ -16,7 +16,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
     public enum LuxmateReadCommand
     {
         WriteOnly = 0,
-        PollScene = 1
+        PollScene = 1,
+        // The driver's name for an item that is not polled.
+        ReadDisabled = WriteOnly
     }
 
     /// <summary>
@@ -25,7 +27,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
     public enum LuxmateWriteCommand
     {
         ReadOnly = 0,
-        CallUpScene = 1
+        CallUpScene = 1,
+        // The driver's name for an item that is not written.
+        WriteDisabled = ReadOnly
     }
 
     public enum LuxmateErrorType

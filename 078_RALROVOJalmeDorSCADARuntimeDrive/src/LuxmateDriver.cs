@@ -66,6 +66,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
         public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
         public System.Guid TypeId => DriverGUID;
         public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
+        private bool GetPriorityRefreshStatus() => m_RegisteredItems != null && System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<UpdaterItem>(m_RegisteredItems), item => item.PriorityRefresh != 0);
 
         /// <summary>
         /// Instance of driver description structure.
@@ -752,7 +753,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
             for (int i = 0; i < m_RegisteredItems.Count; i++)
             {
                 // skip blocked
-                if ((m_RegisteredItems[i].CommVariable.CommunicationBlock & 1) == 1)
+                if (((int)m_RegisteredItems[i].CommVariable.CommunicationBlock & 1) == 1)
                 {
                     continue;
                 }

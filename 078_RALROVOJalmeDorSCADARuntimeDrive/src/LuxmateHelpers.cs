@@ -12,6 +12,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
     }
 
 
+    /// <summary>
+    /// The ASCII control characters of the BMS line: a telegram runs from STX to ETX, and each
+    /// received telegram is acknowledged with ACK.
+    /// </summary>
+    public enum LuxmateControlCodes : byte
+    {
+        STX = 0x02,
+        ETX = 0x03,
+        ACK = 0x06
+    }
+
     class LuxmateHelpers
     {
         /// <summary>
