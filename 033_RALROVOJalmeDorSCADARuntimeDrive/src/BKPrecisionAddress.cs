@@ -8,6 +8,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BKPrecision
 {
 	public class BKPrecisionAddress : ICommunicationParameters
 	{
+		public string DefaultName => "bKPrecisionAddress";
+		public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+		public System.Guid TypeId => GetType().GUID;
+		public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
 		private CommunicationType m_CommunicationType;
 		public CommunicationType CommunicationType
 		{
