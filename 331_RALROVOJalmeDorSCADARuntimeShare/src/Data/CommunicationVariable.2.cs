@@ -73,7 +73,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		SimulationSet = Manual,
 		// Strike's (118) names: a value kept from before, and one not available.
 		Uncertain = LastKnown,
-		OutOfService = DataNA
+		OutOfService = DataNA,
+		// Buderus' (035) name for a value whose write failed.
+		RWriteIsNotSupported = Bad
 	}
 	#endregion
 
