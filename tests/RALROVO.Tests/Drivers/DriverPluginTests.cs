@@ -50,7 +50,9 @@ namespace RALROVO.Tests.Drivers
 
             // One driver type per driver part built (see README), each with its static DriverGUID.
             Assert.Subset(drivers.ToHashSet(), new[] { "ModbusUpdateDriver", "EesaDriver", "KostalDriver", "LandisDriver",
-                "SolarMaxDriver", "XtenderDriver", "DaikinDriver", "AuroraDriver" }.ToHashSet());
+                "SolarMaxDriver", "XtenderDriver", "DaikinDriver", "AuroraDriver",
+                "BKPrecisionDriver", "BuderusDriver", "DALIUpdateDriver", "ElcorDriver", "HMP64MDriver", "CosemUpdateDriver", "EMUUpdateDriver",
+                "LuxmateDriver", "MBusDriverImplementation", "StrikeUpdateDriver" }.ToHashSet());
             Assert.Equal(drivers.Count, drivers.Distinct().Count());
             Assert.Subset(channels.ToHashSet(), new[] { "GenericChannel", "UdpChannel" }.ToHashSet());
         }

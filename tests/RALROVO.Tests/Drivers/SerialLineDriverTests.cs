@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
+using Xunit;
+
+namespace RALROVO.Tests.Drivers
+{
+    /// <summary>
+    /// Serial drivers as the runtime makes them (DriversManager over plugins/Drivers, the serial
+    /// client channel of 367) on one end of a socat pty pair; a stand-in meter answers on the other.
+    /// The test run preloads the pty modem-line shim (ptymodemlines.c) so Mono's SerialPort opens a pty.
+    /// </summary>
+    public class SerialLineDriverTests
+    {
+        static readonly Guid MBusDriver = new Guid("E442736F-2689-41b4-B9C5-EA4C6B5C8B27");
+
+        static XmlReader Xml(string xml)
+        {
+            var reader = XmlReader.Create(new StringReader(xml));
+            reader.MoveToContent();
+            return reader;
+        }
+
+        static string PluginFolder()
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+                if (Directory.Exists(Path.Combine(dir.FullName, "plugins", "Drivers")))
+                    return Path.Combine(dir.FullName, "plugins", "Drivers") + Path.DirectorySeparatorChar;
+            throw new DirectoryNotFoundException("plugins/Drivers");
+        }
+
+        /// <summary>
+        /// socat's pty pair: the driver's port and the meter's end. The meter reads the line and,
+        /// whenever the bytes read so far make a request, writes what Answer returns for it.
+        /// </summary>
+        sealed class Line : IDisposable
+        {
+            readonly Process m_socat;
+            readonly string m_dir = Path.Combine(Path.GetTempPath(), "ralrovo-pty-" + Guid.NewGuid().ToString("N"));
+            public readonly List<byte[]> Requests = new List<byte[]>();
+            public string Port => Path.Combine(m_dir, "driver");
+
+            public Line(Func<List<byte>, byte[]> answer)
+            {
+                Directory.CreateDirectory(m_dir);
+                string meter = Path.Combine(m_dir, "meter");
+                m_socat = Process.Start(new ProcessStartInfo("socat", $"-d -d pty,raw,echo=0,link={Port} pty,raw,echo=0,link={meter}") { UseShellExecute = false, RedirectStandardError = true });
+                for (int i = 0; i < 50 && !(File.Exists(Port) && File.Exists(meter)); i++)
+                    Thread.Sleep(100);
+                // Apart: Mono's FileStream open for both would write back what it had read.
+                var input = new FileStream(meter, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                var output = new FileStream(meter, FileMode.Open, FileAccess.Write, FileShare.ReadWrite);
+                new Thread(() =>
+                {
+                    var pending = new List<byte>();
+                    try
+                    {
+                        for (int b; (b = input.ReadByte()) >= 0;)
+                        {
+                            pending.Add((byte)b);
+                            byte[] reply = answer(pending);
+                            if (reply == null) continue;
+                            lock (Requests) Requests.Add(pending.ToArray());
+                            pending.Clear();
+                            output.Write(reply, 0, reply.Length);
+                            output.Flush();
+                        }
+                    }
+                    catch (IOException) { }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Dispose()
+            {
+                if (!m_socat.HasExited) m_socat.Kill();
+                m_socat.WaitForExit(5000);
+                Directory.Delete(m_dir, true);
+            }
+        }
+
+        /// <summary>
+        /// An M-Bus meter at primary address 5: E5 to SND_NKE, and to REQ_UD2 an RSP_UD whose
+        /// first record (DIF 04, VIF 13: 32-bit volume) holds 12345; badChecksum spoils its checksum.
+        /// </summary>
+        static byte[] MBusMeter(List<byte> r, bool badChecksum)
+        {
+            if (r.Count < 5 || r[0] != 0x10 || r[r.Count - 1] != 0x16) return null;
+            if (r[1] == 0x40) return new byte[] { 0xE5 };
+            var body = new List<byte> { 0x08, 0x05, 0x72, 0x78, 0x56, 0x34, 0x12, 0x24, 0x40, 0x01, 0x07, 0x13, 0x00, 0x00, 0x00,
+                0x04, 0x13, 0x39, 0x30, 0x00, 0x00 };
+            byte sum = (byte)(body.Sum(b => b) + (badChecksum ? 1 : 0));
+            return new byte[] { 0x68, (byte)body.Count, (byte)body.Count, 0x68 }.Concat(body).Concat(new byte[] { sum, 0x16 }).ToArray();
+        }
+
+        static (IClientUpdatesDriver, UpdaterItem, DoubleCommunicationVariable) MBusReading(Line line)
+        {
+            IDataUpdateChannel channel = new SerialClientUpdateChannel { Name = "mbus", InstanceGUID = Guid.NewGuid() };
+            channel.LoadFromXML(Xml($"<ChannelParams><PortName>{line.Port}</PortName><BaudRate>2400</BaudRate><Parity>Even</Parity></ChannelParams>"));
+            var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder()).CreateDriverInstance(MBusDriver, channel);
+            driver.LoadFromXML(Xml("<DriverParams><AttempsBeforeErrorState>1</AttempsBeforeErrorState><FastRead>true</FastRead></DriverParams>"));
+            var variable = new DoubleCommunicationVariable("volume", "l", ValueAccess.Read, -1, Guid.NewGuid());
+            driver.LoadCommunicationParametersFromXML(variable, Xml("<CommParams><Address>5</Address><Offset>19</Offset><DivVif>0413</DivVif>"
+                + "<TelegramCount>1</TelegramCount><TelegramTimeout>1000</TelegramTimeout></CommParams>"));
+            var item = new UpdaterItem(variable);
+            var items = new UpdaterItemsList();
+            items.Add(item);
+            driver.RegisterData(items);
+            driver.InitDriver(null);
+            return (driver, item, variable);
+        }
+
+        [Fact]
+        public void MBusDriverReadsAMeterOverTheSerialLine()
+        {
+            using (var line = new Line(r => MBusMeter(r, false)))
+            {
+                var (driver, item, variable) = MBusReading(line);
+                try { driver.UpdateItem(item); } finally { driver.StopDriver(); }
+
+                Assert.Equal(12345.0, variable.GetDouble(ValueSelection.Input, out var attributes, ValueTransformation.None));
+                Assert.Equal(ValueQuality.Good, attributes.Quality);
+                // SND_NKE then REQ_UD2 to address 5, each with its checksum (C + A).
+                Assert.Equal(new byte[] { 0x10, 0x40, 0x05, 0x45, 0x16 }, line.Requests[0]);
+                Assert.Equal(new byte[] { 0x10, 0x7B, 0x05, 0x80, 0x16 }, line.Requests[1]);
+            }
+        }
+
+        [Fact]
+        public void MBusDriverRejectsAReplyWithABadChecksum()
+        {
+            using (var line = new Line(r => MBusMeter(r, true)))
+            {
+                var (driver, item, variable) = MBusReading(line);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+                try { driver.UpdateItem(item); } finally { driver.StopDriver(); }
+
+                Assert.Same(item, failed);
+                Assert.Equal(-1.0, variable.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
+            }
+        }
+    }
+}
