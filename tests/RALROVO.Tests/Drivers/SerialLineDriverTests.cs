@@ -22,6 +22,7 @@ namespace RALROVO.Tests.Drivers
     public class SerialLineDriverTests
     {
         static readonly Guid MBusDriver = new Guid("E442736F-2689-41b4-B9C5-EA4C6B5C8B27");
+        static readonly Guid LuxmateDriver = new Guid("5C796D11-9546-4d75-84A3-D7BD2F3998AD");
 
         static XmlReader Xml(string xml)
         {
@@ -146,6 +147,33 @@ namespace RALROVO.Tests.Drivers
 
                 Assert.Same(item, failed);
                 Assert.Equal(-1.0, variable.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
+            }
+        }
+
+        [Fact]
+        public void LuxmateDriverWritesASceneThatTheBusAcknowledges()
+        {
+            // The lighting bus takes a telegram STX ... ETX and acknowledges it with ACK.
+            using (var line = new Line(r => r[r.Count - 1] == 0x03 ? new byte[] { 0x06 } : null))
+            {
+                IDataUpdateChannel channel = new SerialClientUpdateChannel { Name = "bms", InstanceGUID = Guid.NewGuid() };
+                channel.LoadFromXML(Xml($"<ChannelParams><PortName>{line.Port}</PortName><BaudRate>9600</BaudRate></ChannelParams>"));
+                var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder()).CreateDriverInstance(LuxmateDriver, channel);
+                var variable = new Int64CommunicationVariable("scene", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
+                driver.LoadCommunicationParametersFromXML(variable, Xml("<CommParams><DefaultTLR>true</DefaultTLR><Room>3</Room><Group>5</Group>"
+                    + "<DefaultOutput>true</DefaultOutput><DefaultDeviceType>true</DefaultDeviceType><ReadCommand>WriteOnly</ReadCommand>"
+                    + "<WriteCommand>CallUpScene</WriteCommand></CommParams>"));
+                var item = new UpdaterItem(variable);
+                var items = new UpdaterItemsList();
+                items.Add(item);
+                driver.RegisterData(items);
+                driver.InitDriver(null);
+                variable.SetInt64Value(ValueSelection.Output, 4, RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
+                try { Assert.True(driver.WriteItem(item)); } finally { driver.StopDriver(); }
+
+                Assert.Equal("\u0002R3G5S4!\u0003", System.Text.Encoding.ASCII.GetString(line.Requests.Single()));
+                // A write-only item takes the acknowledged value as its value.
+                Assert.Equal(4, variable.GetInt64(ValueSelection.Input, out _, ValueTransformation.None));
             }
         }
     }
