@@ -11,7 +11,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 
-using CellValueType = RALROVO.EvaluationEngine.FBD.Data.CellValueType;
 using System.Diagnostics;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC

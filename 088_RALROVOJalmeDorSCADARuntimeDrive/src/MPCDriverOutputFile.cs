@@ -9,7 +9,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.TorsaRix;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 
-using CellValueType = RALROVO.EvaluationEngine.FBD.Data.CellValueType;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 

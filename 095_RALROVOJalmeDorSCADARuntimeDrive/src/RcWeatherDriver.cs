@@ -22,6 +22,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RcWeather
         public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadFromXML);
         public System.Guid TypeId => DriverGUID;
         public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveToXML);
+        public RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.IDriverParameters CreateDriverParameters() => new RcWeatherParameters();
         public static readonly Guid DriverGUID = new Guid("D59D218E-3C36-4470-9C53-3E68A4F5A377");
         /// <summary>
         /// Shortest gap between two service requests for the same address.

@@ -10,6 +10,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather
     /// </summary>
     public class RcWeatherParameters : IDriverParameters
     {
+        void IDriverParameters.LoadFromXML(XmlReader reader) { RcWeatherParameters loaded = LoadFromXML(reader); foreach (System.Reflection.FieldInfo field in GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)) field.SetValue(this, field.GetValue(loaded)); }
+        public string DefaultName => "rcWeatherParameters";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => LegacyXmlSerialization.ReadFrom(reader, ((IDriverParameters)this).LoadFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => LegacyXmlSerialization.WriteTo(writer, SaveToXML);
         private bool m_Enable100ContinueExpectation;
         private string m_ServerUrl;
         private string m_ServerHttpProxy;

@@ -52,7 +52,7 @@ namespace RALROVO.Tests.Drivers
             Assert.Subset(drivers.ToHashSet(), new[] { "ModbusUpdateDriver", "EesaDriver", "KostalDriver", "LandisDriver",
                 "SolarMaxDriver", "XtenderDriver", "DaikinDriver", "AuroraDriver",
                 "BKPrecisionDriver", "BuderusDriver", "DALIUpdateDriver", "ElcorDriver", "HMP64MDriver", "CosemUpdateDriver", "EMUUpdateDriver",
-                "LuxmateDriver", "MBusDriverImplementation", "StrikeUpdateDriver" }.ToHashSet());
+                "LuxmateDriver", "MBusDriverImplementation", "StrikeUpdateDriver", "MPCDriverImplementation", "RcWeatherDriver" }.ToHashSet());
             Assert.Equal(drivers.Count, drivers.Distinct().Count());
             Assert.Subset(channels.ToHashSet(), new[] { "GenericChannel", "UdpChannel" }.ToHashSet());
         }
