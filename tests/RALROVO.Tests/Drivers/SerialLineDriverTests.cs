@@ -23,6 +23,7 @@ namespace RALROVO.Tests.Drivers
     {
         static readonly Guid MBusDriver = new Guid("E442736F-2689-41b4-B9C5-EA4C6B5C8B27");
         static readonly Guid LuxmateDriver = new Guid("5C796D11-9546-4d75-84A3-D7BD2F3998AD");
+        static readonly Guid CosemDriver = new Guid("819B58AC-8280-400E-A270-E8CB283ED0D1");
 
         static XmlReader Xml(string xml)
         {
@@ -174,6 +175,69 @@ namespace RALROVO.Tests.Drivers
                 Assert.Equal("\u0002R3G5S4!\u0003", System.Text.Encoding.ASCII.GetString(line.Requests.Single()));
                 // A write-only item takes the acknowledged value as its value.
                 Assert.Equal(4, variable.GetInt64(ValueSelection.Input, out _, ValueTransformation.None));
+            }
+        }
+
+        /// <summary>The HDLC frame check sequence of IEC 62056-46 (CRC-16/X.25), sent low byte first.</summary>
+        static ushort Fcs(IEnumerable<byte> bytes)
+        {
+            int fcs = 0xFFFF;
+            foreach (byte b in bytes)
+            {
+                fcs ^= b;
+                for (int bit = 0; bit < 8; bit++)
+                    fcs = (fcs & 1) != 0 ? (fcs >> 1) ^ 0x8408 : fcs >> 1;
+            }
+            return (ushort)~fcs;
+        }
+
+        /// <summary>
+        /// A COSEM meter on HDLC: a request frame whose FCS holds gets an I-frame with the
+        /// GET response "double-long-unsigned 12345", addresses swapped; any other gets nothing.
+        /// </summary>
+        static byte[] CosemMeter(List<byte> r)
+        {
+            if (r.Count < 3 || r.Count < ((r[1] & 7) << 8 | r[2]) + 2) return null;
+            int i = 3;
+            while ((r[i++] & 1) == 0) ;
+            int source = i;
+            while ((r[i++] & 1) == 0) ;
+            if (Fcs(r.Skip(1).Take(r.Count - 4)) != (r[r.Count - 3] | r[r.Count - 2] << 8)) return new byte[0];
+            var info = new byte[] { 0xE6, 0xE7, 0x00, 0xC4, 0x01, 0x81, 0x00, 0x06, 0x00, 0x00, 0x30, 0x39 };
+            var frame = new List<byte> { 0x7E, 0xA0, (byte)(4 + i + info.Length) };
+            frame.AddRange(r.Skip(source).Take(i - source));
+            frame.AddRange(r.Skip(3).Take(source - 3));
+            frame.Add(0x30); // I-frame, N(R) 1, N(S) 0, final
+            ushort hcs = Fcs(frame.Skip(1));
+            frame.AddRange(new[] { (byte)hcs, (byte)(hcs >> 8) }.Concat(info));
+            ushort fcs = Fcs(frame.Skip(1));
+            return frame.Concat(new byte[] { (byte)fcs, (byte)(fcs >> 8), 0x7E }).ToArray();
+        }
+
+        [Fact]
+        public void Iec62056DriverReadsARegisterInFramesWhoseCheckSequencesHold()
+        {
+            Assert.Equal(0x906E, Fcs(System.Text.Encoding.ASCII.GetBytes("123456789"))); // the CRC's check value
+            using (var line = new Line(CosemMeter))
+            {
+                IDataUpdateChannel channel = new SerialClientUpdateChannel { Name = "iec", InstanceGUID = Guid.NewGuid() };
+                channel.LoadFromXML(Xml($"<ChannelParams><PortName>{line.Port}</PortName><BaudRate>9600</BaudRate></ChannelParams>"));
+                var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder()).CreateDriverInstance(CosemDriver, channel);
+                var variable = new DoubleCommunicationVariable("energy", "Wh", ValueAccess.Read, -1, Guid.NewGuid());
+                driver.LoadCommunicationParametersFromXML(variable, Xml("<CommParams><DestinationAddress>17</DestinationAddress><Class>Register</Class>"
+                    + "<OBIS>1.0.1.8.0.255</OBIS><Attribute>2</Attribute></CommParams>"));
+                var item = new UpdaterItem(variable);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+                driver.InitDriver(null);
+                try { driver.UpdateItem(item); } finally { driver.StopDriver(); }
+
+                Assert.Null(failed);
+                Assert.Equal(12345.0, variable.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
+                // The GET request for register 1.0.1.8.0.255, attribute 2, went to server address 17.
+                byte[] request = line.Requests.Single();
+                Assert.Equal(17 << 1 | 1, request[3]);
+                Assert.Equal(new byte[] { 0xC0, 0x01, 0x81, 0x00, 0x03, 1, 0, 1, 8, 0, 255, 2, 0 }, request.Skip(11).Take(13).ToArray());
             }
         }
     }
