@@ -21,6 +21,7 @@ namespace RALROVO.Tests.Drivers
     {
         static readonly Guid GenericChannel = new Guid("EB9C2243-CF38-466b-9EB1-25705D79B8A1");
         static readonly Guid SunnyDriver = new Guid("BFFBB4FB-1848-476e-94CC-49093EDF3706");
+        static readonly Guid RcWeatherDriver = new Guid("D59D218E-3C36-4470-9C53-3E68A4F5A377");
 
         static string PluginFolder(string kind)
         {
@@ -81,6 +82,51 @@ namespace RALROVO.Tests.Drivers
                 Assert.Equal(1234.5, power.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
             }
             finally { webBox.Close(); }
+        }
+
+        /// <summary>
+        /// 095 RcWeather asks the weather forecast web service for a value through 102's SOAP client.
+        /// The vendor's service can't be had: a loopback stand-in takes the request and fails it
+        /// (HTTP 500), which the driver reports as a communication error, keeping the value.
+        /// </summary>
+        [Fact]
+        public void RcWeatherDriverAsksTheWeatherServiceAndReportsItsFailure()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var service = new HttpListener();
+            service.Prefixes.Add($"http://127.0.0.1:{port}/");
+            service.Start();
+            string request = null;
+            var serve = new Thread(() =>
+            {
+                var context = service.GetContext();
+                request = new StreamReader(context.Request.InputStream).ReadToEnd();
+                context.Response.StatusCode = 500;
+                context.Response.Close();
+            }) { IsBackground = true };
+            serve.Start();
+            var channel = new ChannelsManager(PluginFolder("Channels")).CreateChannelInstance(GenericChannel, "http", Guid.NewGuid());
+            var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(RcWeatherDriver, channel);
+            driver.LoadFromXML(Xml($"<DriverParams><WeatherParameters><Url>http://127.0.0.1:{port}/WeatherForecast</Url><FcstPointId>7</FcstPointId></WeatherParameters></DriverParams>"));
+            var temperature = new DoubleCommunicationVariable("temperature", "C", ValueAccess.Read, 20, Guid.NewGuid());
+            driver.LoadCommunicationParametersFromXML(temperature, Xml("<CommParams><Variable>T2m</Variable><FcstHour>3</FcstHour></CommParams>"));
+            var item = new UpdaterItem(temperature);
+            var items = new UpdaterItemsList();
+            items.Add(item);
+            driver.RegisterData(items);
+            UpdaterItem failed = null;
+            driver.OnCommunicationError += (d, i) => failed = i;
+
+            try { driver.UpdateItem(item); } finally { service.Stop(); }
+
+            Assert.True(serve.Join(5000));
+            Assert.Contains("<GetWeatherData xmlns=\"http://tempuri.org/\">", request);
+            Assert.Contains("<fcstPointId>7</fcstPointId><variable>T2m</variable><fcstHour>3</fcstHour>", request);
+            Assert.Same(item, failed);
+            Assert.Equal(20.0, temperature.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
         }
     }
 }
