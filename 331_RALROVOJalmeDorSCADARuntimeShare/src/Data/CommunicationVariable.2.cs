@@ -68,7 +68,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The name 103 uses for a bad value.
 		Invalid = Bad,
 		// the IDE's (205) name for values kept from before the device stopped
-		Old = LastKnown
+		Old = LastKnown,
+		// DALI's (041) names: a read that got no answer, a write-type item after a failure.
+		CommunicationFailure = Bad | CommError,
+		Overflow = Bad,
+		// DALI's (041) name for a value set by hand.
+		SimulationSet = Manual,
+		// Strike's (118) names: a value kept from before, and one not available.
+		Uncertain = LastKnown,
+		OutOfService = DataNA,
+		// Buderus' (035) name for a value whose write failed.
+		RWriteIsNotSupported = Bad
 	}
 	#endregion
 
