@@ -19,7 +19,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
         con = 0x0010,
         act = 0x0020,
         // Names the server (125) uses.
-        ACT = act, CON = con
+        ACT = act, CON = con,
+        // Names the client (123) uses: it ORs a function with act, checks a confirmation as function plus con.
+        START_DT_Act = STARTDT | act, START_DT_Con = STARTDT, TEST_FR_Act = act, TEST_FR_Con = TESTFR, VALIDITY = con
     }
     /// <summary>
     /// These are quality bits in the high nibble of the quality descriptor, so they can be ORed
@@ -76,5 +78,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
         ACQUISITION_GROUP_0 = 20,
         // Names the server (125) uses.
         Activation = ACT, Activation_Con = ACT_ACK, Activation_Conf = ACT_TERM, Spontaneous = SPONTANEOUS, UnknownInformationObjAddr = WRONG_ASDU_ADDRESS,
+        // Names the client (123) uses.
+        ACTIVATION = ACT, ACTIVATION_CON = ACT_ACK, ACTIVATION_TERMINATION = ACT_TERM, DEACTIVATION = DEACT, DEACTIVATION_CON = DEACT_ACK, INTERROGATED_BY_STATION = ACQUISITION_GROUP_0,
     }
 }

@@ -65,7 +65,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The name 027 uses for a bad value of a device that does not answer.
 		Bad_NotConnected = Bad | CommError,
 		// The name 103 uses for a bad value.
-		Invalid = Bad
+		Invalid = Bad,
+		// The name 123 uses for values of a station that is not connected.
+		NotConnected = Bad | CommError
 	}
 	#endregion
 

@@ -25,7 +25,7 @@ namespace RALROVO.Tests.Drivers
         static readonly Guid TcpChannel = new Guid("A03EEA23-7859-44d4-9EE1-3765CC91AEE8");
         static readonly Guid ModbusDriver = new Guid("5B0C3E9E-6A51-4F7B-9C2D-0D7E2A86B3C1");
 
-        static string PluginFolder(string kind)
+        internal static string PluginFolder(string kind)
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
                 if (Directory.Exists(Path.Combine(dir.FullName, "plugins", kind)))
