@@ -30,6 +30,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
     /// </summary>
     public class BACNetHWAddress : ICommunicationParameters
     {
+        public string DefaultName => "bACNetHWAddress";
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.ReadFrom(reader, LoadCommunicationParametersFromXML);
+        public System.Guid TypeId => GetType().GUID;
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) => RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.LegacyXmlSerialization.WriteTo(writer, SaveCommunicationParametersToXML);
         BacnetFullAddress m_BacnetAddress;
         private BacnetPriorityLevel m_Priority; 
         private string m_DeviceName = "";

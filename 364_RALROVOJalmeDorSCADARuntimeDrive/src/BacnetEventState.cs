@@ -9,6 +9,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         Fault = 1,
         OffNormal = 2,
         HighLimit = 3,
-        LowLimit = 4
+        LowLimit = 4,
+        // The names the BACnet driver (031) uses.
+        EVENT_STATE_NORMAL = Normal, EVENT_STATE_FAULT = Fault, EVENT_STATE_OFFNORMAL = OffNormal
+
     }
 }

@@ -46,6 +46,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         /// <summary>
         /// PDU is too big for sending over this device.
         /// </summary>
-        PacketTooLarge = 9
+        PacketTooLarge = 9,
+        // The names the BACnet driver (031) uses.
+        NoError = Ok, Rejected = Reject, Aborted = Abort, NoResponse = Timeout, OtherError = NonBacnetError, BadArgType = InvalidDataType, InvalidInvokeID = InvalidInvokeId
+
     }
 }

@@ -17,6 +17,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         LonTalkUnicast = 5,
         LonTalkNeuronId = 6,
         Broadcast = 7,
-        None = 8
+        None = 8,
+        // The names the BACnet driver (031) uses.
+        BAC_NO_ADDR = None, BAC_LOCAL_ADDR = None, BAC_BROADCAST = Broadcast, BAC_REMOTE_ADDR = LonTalkUnicast, Remote = BAC_REMOTE_ADDR
+
     }
 }

@@ -52,5 +52,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         SiemensPulseConverter = 213,
         SiemensAlarmCollection = 214,
         SiemensUnsigned = 215,
+        // The names the BACnet driver (031) uses.
+        BACNET_OBJECT_TYPE_ANALOG_INPUT = AnalogIn, BACNET_OBJECT_TYPE_DEVICE = Device
     }
 }

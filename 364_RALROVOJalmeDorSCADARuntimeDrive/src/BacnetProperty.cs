@@ -121,6 +121,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         /// Identifiers of 3000 and above have no member here; VE casts them to the vendor enum
         /// (3000 to 3217) for naming.
         /// </summary>
-        WeeklySchedule = 123
+        WeeklySchedule = 123,
+        // The Siemens lists Helpers.EnumerateDeviceObjects walks (SiemensProps HiearchyList 3004, InterfaceList 3002).
+        SiemensLaS_BlockHeirarchyMembers = 1000 + 2004,
+        SiemensLaS_BaseTypeTypeName = 1000 + 2002,
+        // The names the BACnet driver (031) uses.
+        PROP_ACKED_TRANSITIONS = AckedTransitions, PROP_STATUS_FLAGS = StatusFlags, PROP_PRESENT_VALUE = PresentValue, BACNET_PROPERTY_PRESENT_VALUE = PresentValue,
+        PROP_EVENT_TIME_STAMPS = 130, BACNET_PROPERTY_LOCAL_DATE = LocalDate, BACNET_PROPERTY_LOCAL_TIME = LocalTime
+
     }
 }

@@ -29,5 +29,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         bseg480 = 3,
         bseg1024 = 4,
         bseg1476 = 5,
+        // The names the BACnet driver (031) uses.
+        Size5 = bseg1476,
     }
 }

@@ -26,6 +26,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         Time = 0xB0,
         ObjId = 0xC0,
         OpeningTag = 0xE,
-        ClosingTag = 0xF
+        ClosingTag = 0xF,
+        // The names the BACnet driver (031) uses.
+        BACNET_APPLICATION_TAG_NULL = Null, BACNET_APPLICATION_TAG_REAL = Real, BACNET_APPLICATION_TAG_DATE = Date, BACNET_APPLICATION_TAG_TIME = Time
+
     }
 }

@@ -10,6 +10,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         /// </summary>
         OrigUnicast = 0x0a,
         OrigBroadcast = 0x0b,
-        Forwarded = 0x04
+        Forwarded = 0x04,
+        // The names the BACnet driver (031) uses.
+        BvlcNpdu = OrigUnicast
+
     }
 }

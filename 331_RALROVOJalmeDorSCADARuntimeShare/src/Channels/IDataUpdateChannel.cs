@@ -101,7 +101,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		host_Closed = Runtime, // the AlvoTix native channel's (024) default
 		// Names the channels use for the same hosts.
 		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development,
-		Controlling = Runtime // the Caldelio detection (190) drives the real bus
+		Controlling = Runtime, // the Caldelio detection (190) drives the real bus
+		Server = Runtime // the BACnet driver (031) maps device names on the runtime
 	}
 
 
