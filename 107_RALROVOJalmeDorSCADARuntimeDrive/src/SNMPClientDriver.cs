@@ -9,6 +9,8 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using SnmpSharpNet;
+using Quality = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality;
+using CommunicationBlock = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient
 {

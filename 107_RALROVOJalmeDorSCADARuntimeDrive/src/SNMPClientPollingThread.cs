@@ -6,6 +6,8 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using System.Net.Sockets;
 using System.Net;
 using SnmpSharpNet;
+using OPCQuality = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality;
+using VariableCommunicationBlock = RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationBlockStatus;
 using System.Threading;
 
 namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient

@@ -67,7 +67,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The name 103 uses for a bad value.
 		Invalid = Bad,
 		// The name 123 uses for values of a station that is not connected.
-		NotConnected = Bad | CommError
+		NotConnected = Bad | CommError,
+		// The SNMP driver's (107) names: a failed link, a value not known to be good.
+		Comm_FAILURE = CommError, Uncertain = LastKnown
 	}
 	#endregion
 

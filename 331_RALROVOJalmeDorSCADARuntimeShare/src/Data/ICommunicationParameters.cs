@@ -24,7 +24,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// Names the drivers use when they skip items whose reading is blocked.
 		SkipReading = ReadBlock, Item = ReadBlock, WriteOnly = ReadBlock,
 		// Names the device tools (191, 203) use: a variable read and written, or one given no block.
-		ReadWrite = None, Undefined = None
+		ReadWrite = None, Undefined = None,
+		READ = ReadBlock // the SNMP driver (107)
 	}
 	#endregion
 
