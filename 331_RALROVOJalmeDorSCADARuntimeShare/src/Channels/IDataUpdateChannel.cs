@@ -23,7 +23,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		SentData = Write, Output = Write,
 		Signal = JustComment, // the client updater's (026) name
 		// Names the channels use for the same directions.
-		In = Read, Out = Write
+		In = Read, Out = Write,
+		Reading = Read, Writing = Write // the OPC DA driver (091)
 	}
 	
 	/// <summary>

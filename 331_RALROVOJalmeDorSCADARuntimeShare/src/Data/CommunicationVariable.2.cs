@@ -69,7 +69,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The name 123 uses for values of a station that is not connected.
 		NotConnected = Bad | CommError,
 		// The SNMP driver's (107) names: a failed link, a value not known to be good.
-		Comm_FAILURE = CommError, Uncertain = LastKnown
+		Comm_FAILURE = CommError, Uncertain = LastKnown,
+		// The OPC DA driver's (091) names.
+		CommunicationError = Bad | CommError, LogicOverriden = Manual, OutOfServiceLowLimitViolation = Bad, SensorFailure = Bad
 	}
 	#endregion
 

@@ -50,9 +50,10 @@ namespace RALROVO.Tests.Drivers
 
             // One driver type per driver part built (see README), each with its static DriverGUID.
             Assert.Subset(drivers.ToHashSet(), new[] { "ModbusUpdateDriver", "EesaDriver", "KostalDriver", "LandisDriver",
-                "SolarMaxDriver", "XtenderDriver", "DaikinDriver", "AuroraDriver" }.ToHashSet());
+                "SolarMaxDriver", "XtenderDriver", "DaikinDriver", "AuroraDriver",
+                "TelecontrolClientDriver", "BACNetDriverImplementation", "SNMPClientDriver", "OPCDAUpdateDriver" }.ToHashSet());
             Assert.Equal(drivers.Count, drivers.Distinct().Count());
-            Assert.Subset(channels.ToHashSet(), new[] { "GenericChannel", "UdpChannel" }.ToHashSet());
+            Assert.Subset(channels.ToHashSet(), new[] { "GenericChannel", "UdpChannel", "OPCUpdateChannel" }.ToHashSet());
         }
 
         /// <summary>
