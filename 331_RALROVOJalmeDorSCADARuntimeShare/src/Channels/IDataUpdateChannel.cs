@@ -27,7 +27,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		// The IDE port monitor's (205) names; None is a line with no direction (a comment).
 		Rx = Read,
 		Tx = Write,
-		None = JustComment
+		None = JustComment,
+		Reading = Read, Writing = Write // the OPC DA driver (091)
 	}
 	
 	/// <summary>
@@ -107,7 +108,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		Acceptor = Runtime, PLC = Runtime, EmulationInDevelopment = Development,
 		Controlling = Runtime, // the Caldelio detection (190) drives the real bus
 		// the IDE's (205) in-process device: the program runs in the development environment
-		Win32Process = Development
+		Win32Process = Development,
+		Server = Runtime // the BACnet driver (031) maps device names on the runtime
 	}
 
 

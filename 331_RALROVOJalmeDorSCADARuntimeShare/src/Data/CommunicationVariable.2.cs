@@ -78,7 +78,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		Uncertain = LastKnown,
 		OutOfService = DataNA,
 		// Buderus' (035) name for a value whose write failed.
-		RWriteIsNotSupported = Bad
+		RWriteIsNotSupported = Bad,
+		// The name 123 uses for values of a station that is not connected.
+		NotConnected = Bad | CommError,
+		// The SNMP driver's (107) names: a failed link, a value not known to be good.
+		Comm_FAILURE = CommError,
+		// The OPC DA driver's (091) names.
+		CommunicationError = Bad | CommError, LogicOverriden = Manual, OutOfServiceLowLimitViolation = Bad, SensorFailure = Bad
 	}
 	#endregion
 
@@ -160,7 +166,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// Names the client updater (026) and the AlvoTix engine use for Output (the value written to the device).
 		Write = Output, Last = Output, EngineValue = Output, AlvoTix = Output, Desired = Output,
 		// Names the driver parts use for the same values.
-		Actual = Input, ActualValue = Input, AlarmingValue = Input, Cached = Input, CommunicationValue = Input, Default = Input, Device = Input, DriverValue = Input, EngineeringValue = Input, First = Input, FromDevice = Input, FromDriver = Input, InputValue = Input, InternalValue = Input, MainValue = Input, ManualIfExists = Input, Max = Input, Measured = Input, Min = Input, Most = Input, Normal = Input, OriginalValue = Input, PresentInputValue = Input, PresentValue = Input, PrimaryValue = Input, Processed = Input, QualityOnly = Input, RAW = Input, Raw = Input, RawOrCurrentValue = Input, RawValue = Input, ReadValue = Input, Real = Input, RealTimeValue = Input, RealtimeData = Input, RegisteredValue = Input, Runtime = Input, ValueData = Input, ValueOnly = Input, ValueSelection_Value = Input, VsCurrent = Input, Working = Input, _VALUE_RAW = Input,
+		Actual = Input, ActualValue = Input, AlarmingValue = Input, Cached = Input, CommunicationValue = Input, Default = Input, Device = Input, DriverValue = Input, EngineeringValue = Input, First = Input, FromDevice = Input, FromDriver = Input, InputValue = Input, InternalValue = Output, MainValue = Input, ManualIfExists = Input, Max = Input, Measured = Input, Min = Input, Most = Input, Normal = Input, OriginalValue = Input, PresentInputValue = Input, PresentValue = Input, PrimaryValue = Input, Processed = Input, QualityOnly = Input, RAW = Input, Raw = Input, RawOrCurrentValue = Input, RawValue = Input, ReadValue = Input, Real = Input, RealTimeValue = Input, RealtimeData = Input, RegisteredValue = Input, Runtime = Input, ValueData = Input, ValueOnly = Input, ValueSelection_Value = Input, VsCurrent = Input, Working = Input, _VALUE_RAW = Input,
 		Control = Output, DownloadedValue = Output, ExecutionValue = Output, Ideal = Output, Login = Output, Manipulated = Output, ModifiedValue = Output, NewValue = Output, OutputValue = Output, PresentOutputValue = Output, Requested = Output, SetValue = Output, Setpoint = Output, Target = Output, UpdateValue = Output, WorkValue = Output, WriteValue = Output, Written = Output, ValueRaw = Input, VsRefresh = Output,
 		// The Caldelio detection's (190) names: the value read, the value requested to be written.
 		Variable = Input, WriteRequest = Output

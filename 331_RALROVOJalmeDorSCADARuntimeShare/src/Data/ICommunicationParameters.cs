@@ -31,7 +31,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// 038 CommLynx skips items of this block when it fills values from a reply, as it skips WriteBlock.
 		UpdateOnly = WriteBlock,
 		// the IDE's HW editor (205) name
-		NotBlocked = None
+		NotBlocked = None,
+		READ = ReadBlock // the SNMP driver (107)
 	}
 	#endregion
 
