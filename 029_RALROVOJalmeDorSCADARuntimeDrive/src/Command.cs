@@ -22,6 +22,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora
         NewStateRequest				= 153,
         JunctionBoxStateRequest     = 200,
         JunctionBoxValueRequest     = 201,
-        JunctionBoxDIRequest        = 221
+        JunctionBoxDIRequest        = 221,
+        // The names the address editor (030) uses
+        GET_METEO_DATA = StateRequest, GET_DSP_DATA = MeasureRequest, GET_FLOAT_ENERGY = CumFloatEnergyReading, GET_CUMULATED_ENERGY = CumEnergyReading,
+        GET_TIMER_VALUE = TimersCounterReadReset, GET_MONITORING = MonitorJunctionBoxStatus, GET_WIND_TABLE_PARAMETER = WindTableParamRead,
+        GET_VFDINFO = ReadPartnerDeviceRam, GET_JUNCTION_BOX_PARAMETER = JunctionBoxValueRequest,
     }
 }

@@ -361,16 +361,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora.Editor
                     }
                     break;
 
-                case Command.SAVE_INSOLATION_TO_EEPROM:
-                    udSelect.Visible = true;
-                    udSelect.Value = mAuroraAddress.Content & 0xFF;
-                    break;
-
-                case Command.WRITE_WIND_TABLE_PARAMETER:
-                    udSelect.Visible = true;
-                    udSelect.Value = mAuroraAddress.Content;
-                    break;
-
                 case Command.GET_JUNCTION_BOX_PARAMETER:
                     udSelect.Visible = true;
                     udSelect.Value = mAuroraAddress.Content & 0xFF;
@@ -429,11 +419,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora.Editor
                             // Content negative. The load masks this back.
                             mAuroraAddress.Content = ((int)udSelect.Value) | (((int)udSelect2.Value) << 8) | (reverse << 16);
                         }
-                        break;
-
-                    case Command.SAVE_INSOLATION_TO_EEPROM:
-                    case Command.WRITE_WIND_TABLE_PARAMETER:
-                        mAuroraAddress.Content = (int)udSelect.Value;
                         break;
 
                     case Command.GET_CUMULATED_ENERGY:
@@ -509,11 +494,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora.Editor
                     udSelect.Visible = true;
                     udSelect2.Visible = true;
                     udSelect3.Visible = true;
-                    break;
-
-                case Command.SAVE_INSOLATION_TO_EEPROM:
-                case Command.WRITE_WIND_TABLE_PARAMETER:
-                    udSelect.Visible = true;
                     break;
 
                 case Command.GET_JUNCTION_BOX_PARAMETER:

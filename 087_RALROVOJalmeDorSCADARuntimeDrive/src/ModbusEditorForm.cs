@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
+using System.Linq;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
@@ -57,9 +58,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus.Editor
 
 		static ModbusEditorForm()
 		{
-			// Enum.GetNames returns the names sorted by value. The fixed indexes in FillControls
-			// depend on that order, so adding or renumbering a FunctionCode member shifts them.
-			m_combobox_types = Enum.GetNames( typeof(FunctionCode) );
+			// One name per value, sorted by value (the enum also holds other parts' names for the
+			// same codes). The fixed indexes in FillControls depend on that order, so adding or
+			// renumbering a FunctionCode value shifts them.
+			m_combobox_types = Enum.GetValues( typeof(FunctionCode) ).Cast<FunctionCode>().Distinct().Select( c => c.ToString() ).ToArray();
 		}
 
 		public ModbusEditorForm()
