@@ -284,7 +284,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora.Editor
             udAddress.Value = mAuroraAddress.StationAddress;
             // This can raise SelectedValueChanged, which rebinds the sub-lists. The switch below
             // runs afterwards so the saved sub-selections are not lost to that rebinding.
-            cmbCommand.SelectedItem = mAuroraAddress.Command;
+            // (Mono clears the selection for a command the list lacks, e.g. a new address's 0; .NET keeps the first.)
+            if (cmbCommand.Items.Contains(mAuroraAddress.Command)) cmbCommand.SelectedItem = mAuroraAddress.Command;
 
             cmbSelect.Visible = false;
             cmbSelect2.Visible = false;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -94,6 +95,95 @@ namespace RALROVO.Tests.Drivers
             using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment }))
                 driver.SaveToXML(writer);
             Assert.Contains("900", xml.ToString());
+        }
+        /// <summary>Runs what the user does in the next modal dialog of that type (other tests' dialogs may be open).</summary>
+        static void OnDialog(string type, Action<Form> user)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == type);
+                if (dialog == null) return;
+                timer.Stop();
+                user(dialog);
+            };
+            timer.Start();
+        }
+
+        static T Find<T>(Form dialog, string name) where T : Control => (T)dialog.Controls.Find(name, true).Single();
+
+        static string Saved(CommunicationVariable variable)
+        {
+            var xml = new StringBuilder();
+            using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("CommParams");
+                variable.CommunicationParameters.SaveCommunicationParametersToXML(writer);
+                writer.WriteEndElement();
+            }
+            return xml.ToString();
+        }
+
+        [Fact]
+        public void IdeGetsTheEditorOfEachDriverThatHasOne()
+        {
+            var editors = new DriverEditorsManager(PluginFolder("Editors"));
+            var handedOut = new DriversManager(PluginFolder("Drivers")).Cast<DictionaryEntry>()
+                .Select(e => editors.GetEditor((Guid)e.Key)).Where(e => e != null).Select(e => e.GetType().Name).ToHashSet();
+            Assert.Subset(handedOut, new[] { "AdvantechEditor", "LandisEditor" /* Aurora */, "DscEditor", "EesaEditor", "EtathermEditor",
+                "FroniusEditor", "JESYEditor", "KostalEditor", "LG_PI485Editor", "MastervoltEditor", "MelsecEditor", "ModbusEditor",
+                "PecontSSKEditor", "SinvertEditor", "SolarlogMeteoEditor", "SolarMaxEditor", "SolutronicEditor", "TelecontrolEditor",
+                "VantageEditor", "XtenderEditor" }.ToHashSet());
+        }
+
+        static readonly Guid ModbusDriver = new Guid("5B0C3E9E-6A51-4F7B-9C2D-0D7E2A86B3C1");
+
+        [Fact]
+        public void ModbusDialogSavesTheOneBasedRegisterZeroBased()
+        {
+            var editor = new DriverEditorsManager(PluginFolder("Editors")).GetEditor(ModbusDriver);
+            var variable = new DoubleCommunicationVariable("flow", "m3/h", ValueAccess.Read, 0, Guid.NewGuid());
+
+            // Station 5, holding registers ("[03] ...", third in the list) from register 100, two of them.
+            OnDialog("ModbusEditorForm", dialog =>
+            {
+                Find<TextBox>(dialog, "nb_station").Text = "5";
+                Find<ComboBox>(dialog, "comboReadType").SelectedIndex = 2;
+                Find<TextBox>(dialog, "nb_read_addr").Text = "100";
+                Find<TextBox>(dialog, "nb_read_quantity").Text = "2";
+                Find<Button>(dialog, "btOk").PerformClick();
+            });
+            editor.SetCommunicationParameters(variable, null, null);
+
+            var xml = Saved(variable);
+            Assert.Contains("<Station>5</Station>", xml);
+            Assert.Contains("<StartingAddress>99</StartingAddress><QuantityInputs>2</QuantityInputs>", xml);
+        }
+
+        static readonly Guid AuroraDriver = new Guid("AF11C882-4A4F-4271-B5A6-B95C843C240C");
+
+        [Fact]
+        public void AuroraDialogPutsTheGlobalFlagAboveTheDspReading()
+        {
+            var editor = new DriverEditorsManager(PluginFolder("Editors")).GetEditor(AuroraDriver);
+            var driver = new DriversManager(PluginFolder("Drivers")).GetFactoryInstance(AuroraDriver);
+            var variable = new DoubleCommunicationVariable("power", "W", ValueAccess.Read, 0, Guid.NewGuid());
+
+            // Inverter 2, the DSP measure request (59) for the grid power (3), over all inverters (Global).
+            OnDialog("AuroraAddressForm", dialog =>
+            {
+                Find<NumericUpDown>(dialog, "udAddress").Value = 2;
+                var command = Find<ComboBox>(dialog, "cmbCommand");
+                command.SelectedItem = command.Items.Cast<object>().First(c => Convert.ToInt32(c) == 59);
+                var reading = Find<ComboBox>(dialog, "cmbSelect");
+                reading.SelectedItem = reading.Items.Cast<object>().First(r => Convert.ToInt32(r) == 3);
+                Find<CheckBox>(dialog, "cbGlobal").Checked = true;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Assert.True(editor.SetCommunicationParameters(variable, null, driver));
+
+            var xml = Saved(variable);
+            Assert.Contains("<Address>2</Address><Command>59</Command><Content>" + (3 | 1 << 24) + "</Content>", xml);
         }
     }
 }
