@@ -187,6 +187,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO {
         ArgusBox16S = 0x08,
         ArgusBox24S = 0x10,
         Powador_390TL3 = 0x20,
+        // The names the editor (072) uses
+        Powador001XX_02XX = Powador_00xi_01xi_02, Powador000XX = Powador_000xi, Powador100KXP = Powador_100k_XP, PowadorArgus16 = ArgusBox16S, PowadorArgus24 = ArgusBox24S, PowadorTL3 = Powador_390TL3,
     }
 
     #endregion

@@ -158,13 +158,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate.Editor
 		/// </summary>
 		public LuxmateVariableItem(string name, LuxmateReadCommand readCommand, LuxmateWriteCommand writeCommand, string dataPrefix)
 		{
-			// Items built without an error type get Unknown, so only the four error entries carry
+			// Items built without an error type get NoError, so only the four error entries carry
 			// a real fault kind.
 			m_Name = name;
 			m_ReadCommand = readCommand;
 			m_WriteCommand = writeCommand;
 			m_ResponseDataPrefix = dataPrefix;
-			m_ErrorType = LuxmateErrorType.Unknown;
+			m_ErrorType = LuxmateErrorType.NoError;
 		}
 
 		/// <summary>
@@ -205,14 +205,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate.Editor
 		/// </summary>
 		public static LuxmateVariableItem[] VariablesDefinition = new LuxmateVariableItem[]
 		{
-			new LuxmateVariableItem("Scene (Read only)", LuxmateReadCommand.Scene, LuxmateWriteCommand.NoWrite, "S"),
-			new LuxmateVariableItem("Scene (Write only)", LuxmateReadCommand.NoRead, LuxmateWriteCommand.Scene, "S"),
-			new LuxmateVariableItem("Scene (Read/Write)", LuxmateReadCommand.Scene, LuxmateWriteCommand.Scene, "S"),
-			new LuxmateVariableItem("Adjusment", LuxmateReadCommand.Scene, LuxmateWriteCommand.NoWrite, "W"),
-			new LuxmateVariableItem("Error - Device error", LuxmateReadCommand.Scene, LuxmateWriteCommand.NoWrite, "E", LuxmateErrorType.DeviceError),
-			new LuxmateVariableItem("Error - Output error", LuxmateReadCommand.Scene, LuxmateWriteCommand.NoWrite, "E", LuxmateErrorType.OutputError),
-			new LuxmateVariableItem("Error - Sensor error", LuxmateReadCommand.Scene, LuxmateWriteCommand.NoWrite, "E", LuxmateErrorType.Sensor),
-			new LuxmateVariableItem("Error - TLM error", LuxmateReadCommand.Scene, LuxmateWriteCommand.NoWrite, "E", LuxmateErrorType.TLMError)
+			new LuxmateVariableItem("Scene (Read only)", LuxmateReadCommand.PollScene, LuxmateWriteCommand.ReadOnly, "S"),
+			new LuxmateVariableItem("Scene (Write only)", LuxmateReadCommand.WriteOnly, LuxmateWriteCommand.CallUpScene, "S"),
+			new LuxmateVariableItem("Scene (Read/Write)", LuxmateReadCommand.PollScene, LuxmateWriteCommand.CallUpScene, "S"),
+			new LuxmateVariableItem("Adjusment", LuxmateReadCommand.PollScene, LuxmateWriteCommand.ReadOnly, "W"),
+			new LuxmateVariableItem("Error - Device error", LuxmateReadCommand.PollScene, LuxmateWriteCommand.ReadOnly, "E", LuxmateErrorType.DeviceCommError),
+			new LuxmateVariableItem("Error - Output error", LuxmateReadCommand.PollScene, LuxmateWriteCommand.ReadOnly, "E", LuxmateErrorType.OutputError),
+			new LuxmateVariableItem("Error - Sensor error", LuxmateReadCommand.PollScene, LuxmateWriteCommand.ReadOnly, "E", LuxmateErrorType.SensorError),
+			new LuxmateVariableItem("Error - TLM error", LuxmateReadCommand.PollScene, LuxmateWriteCommand.ReadOnly, "E", LuxmateErrorType.TlmError)
 		};
 	}
 	#endregion
