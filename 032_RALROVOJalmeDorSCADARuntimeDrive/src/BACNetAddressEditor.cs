@@ -27,10 +27,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor
             cmbPropType.DataSource = Enum.GetValues(typeof(BacnetValueType));
             cmbPriority.DataSource = Enum.GetValues(typeof(BacnetPriorityLevel));
             m_hw_address = address;
-            cmbObjType.SelectedIndex = cmbObjType.Items.IndexOf(BacnetObject.ANALOG_INPUT);
-            cmbPropId.SelectedIndex = cmbPropId.Items.IndexOf(BacnetProperty.PRESENT_VALUE);
+            cmbObjType.SelectedIndex = cmbObjType.Items.IndexOf(BacnetObject.AnalogIn);
+            cmbPropId.SelectedIndex = cmbPropId.Items.IndexOf(BacnetProperty.PresentValue);
             cmbPropType.SelectedIndex = cmbPropType.Items.IndexOf(BacnetValueType.BACNET_APPLICATION_TAG_REAL);
-            cmbPriority.SelectedIndex = cmbPriority.Items.IndexOf(BacnetPriorityLevel.BACNET_NO_PRIORITY);
+            cmbPriority.SelectedIndex = cmbPriority.Items.IndexOf(BacnetPriorityLevel.None);
 
             if (m_Parameters != null)
             {                
@@ -124,7 +124,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor
             // Set explicitly because SelectedIndexChanged does not fire when the loaded property
             // keeps the default index.
             if (cmbPropId.SelectedItem != null)
-                cbSubscribeCOV.Enabled = (((BacnetProperty)cmbPropId.SelectedItem) == BacnetProperty.PRESENT_VALUE);
+                cbSubscribeCOV.Enabled = (((BacnetProperty)cmbPropId.SelectedItem) == BacnetProperty.PresentValue);
             
         }
 
@@ -139,11 +139,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor
             // including the fallbacks 1 and 257, is stored as remote.
             if ((m_hw_address.BacnetAddress.NetworkAddress.Network == -1) &&
                 (m_hw_address.BacnetAddress.NetworkAddress.LonAddress == 0))
-                m_hw_address.BacnetAddress.NetworkAddress.AddressType = BacnetNetAddressType.NET_ADDRESS_TYPE_LOCAL;
+                m_hw_address.BacnetAddress.NetworkAddress.AddressType = BacnetNetAddressType.BAC_LOCAL_ADDR;
             else
-                m_hw_address.BacnetAddress.NetworkAddress.AddressType = BacnetNetAddressType.NET_ADDRESS_TYPE_REMOTE;
+                m_hw_address.BacnetAddress.NetworkAddress.AddressType = BacnetNetAddressType.BAC_REMOTE_ADDR;
             m_hw_address.BacnetAddress.ObjectName = tbObjName.Text;
-            m_hw_address.BacnetAddress.ObjectInstance = udObjId.Value;
+            m_hw_address.BacnetAddress.ObjectInstance = (int)udObjId.Value;
             // With an enum array as DataSource and no ValueMember, SelectedValue is the enum item
             // itself.
             m_hw_address.BacnetAddress.ObjectType = (BacnetObject)cmbObjType.SelectedValue;
@@ -192,16 +192,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor
 
         private void cmbReadAction_SelectedIndexChanged(object sender, EventArgs e)
         {            
-            // Only SimpleRead lets the user choose the property id and type.
-            cmbPropId.Enabled = ((ReadAction)cmbReadAction.SelectedItem == ReadAction.SimpleRead);            
-            cmbPropType.Enabled = ((ReadAction)cmbReadAction.SelectedItem == ReadAction.SimpleRead);             
+            // Only ReadProperty lets the user choose the property id and type.
+            cmbPropId.Enabled = ((ReadAction)cmbReadAction.SelectedItem == ReadAction.ReadProperty);            
+            cmbPropType.Enabled = ((ReadAction)cmbReadAction.SelectedItem == ReadAction.ReadProperty);             
         }
 
         private void cmbPropId_SelectedIndexChanged_1(object sender, EventArgs e)
         {
             // Subscribing to COV is offered only for PRESENT_VALUE.
             if (cmbPropId.SelectedItem != null)
-                cbSubscribeCOV.Enabled = (((BacnetProperty)cmbPropId.SelectedItem) == BacnetProperty.PRESENT_VALUE);
+                cbSubscribeCOV.Enabled = (((BacnetProperty)cmbPropId.SelectedItem) == BacnetProperty.PresentValue);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor
     /// Edits a BACNetDriverParameters object in place. Timing fields go back only on OK, but the
     /// device list is changed directly.
     /// </summary>
-    public class fmBacnetDriverEditor : Form
+    public partial class fmBacnetDriverEditor : Form
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Button btCancel;
@@ -333,7 +333,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor
                 newDev.NetworkAddress.AddressType = form.AddressType;
                 newDev.NetworkAddress.Network = form.udNetwork.Value;
                 newDev.NetworkAddress.LonAddress = form.udAddress.Value;
-                if (form.AddressType == BacnetNetAddressType.Ip)
+                if (form.AddressType == BacnetNetAddressType.Ethernet)
                 {
                     try
                     {
@@ -354,22 +354,22 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor
                 // default for a new device.
                 switch (form.MaxApduSize)
                 {
-                    case BacnetSegmentationMaxSize.Max50:
+                    case BacnetSegmentationMaxSize.bseg50:
                         newDev.MaxApduSize = 50;
                         break;
-                    case BacnetSegmentationMaxSize.Max128:
+                    case BacnetSegmentationMaxSize.bseg128:
                         newDev.MaxApduSize = 128;
                         break;
-                    case BacnetSegmentationMaxSize.Max206:
+                    case BacnetSegmentationMaxSize.bseg206:
                         newDev.MaxApduSize = 206;
                         break;
-                    case BacnetSegmentationMaxSize.Max480:
+                    case BacnetSegmentationMaxSize.bseg480:
                         newDev.MaxApduSize = 480;
                         break;
-                    case BacnetSegmentationMaxSize.Max1024:
+                    case BacnetSegmentationMaxSize.bseg1024:
                         newDev.MaxApduSize = 1024;
                         break;
-                    case BacnetSegmentationMaxSize.Max1476:
+                    case BacnetSegmentationMaxSize.bseg1476:
                         newDev.MaxApduSize = 1476;
                         break;
                 }
