@@ -134,6 +134,8 @@ namespace RALROVO.Tests.Drivers
                 "FroniusEditor", "JESYEditor", "KostalEditor", "LG_PI485Editor", "MastervoltEditor", "MelsecEditor", "ModbusEditor",
                 "PecontSSKEditor", "SinvertEditor", "SolarlogMeteoEditor", "SolarMaxEditor", "SolutronicEditor", "TelecontrolEditor",
                 "VantageEditor", "XtenderEditor" }.ToHashSet());
+            // The AlvoTix native driver (108) lands beside the runtime host, not in plugins/Drivers.
+            Assert.Equal("AlvoTixEditor", editors.GetEditor(new Guid("4C0D0305-0AFB-4fd1-BA99-52C4B885723A")).GetType().Name);
         }
 
         static readonly Guid ModbusDriver = new Guid("5B0C3E9E-6A51-4F7B-9C2D-0D7E2A86B3C1");
