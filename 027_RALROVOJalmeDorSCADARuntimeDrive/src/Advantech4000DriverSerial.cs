@@ -19,9 +19,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Advantech4000
         D4,
         D5,
         D6,
-        D7,
-        // The names the editor (028) uses
-        VT_ANALOG = Analog, VT_DIGITAL = Digital, VT_D0 = D0, VT_D1 = D1, VT_D2 = D2, VT_D3 = D3, VT_D4 = D4, VT_D5 = D5, VT_D6 = D6, VT_D7 = D7,
+        D7
     }
 
 

@@ -490,16 +490,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Advantech4000.Editor{
 			this.chkAnswerContainsAddress.Checked = this.m_hw_address.ResponseWithAddr;
 			// Only the radio button matching ValueType ends up checked. If no value matches, every
 			// button in the group is left unchecked.
-			this.rbAnalogValue.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_ANALOG);
-			this.rbDigital.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_DIGITAL);
-			this.rbD0.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D0);
-			this.rbD1.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D1);
-			this.rbD2.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D2);
-			this.rbD3.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D3);
-			this.rbD4.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D4);
-			this.rbD5.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D5);
-			this.rbD6.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D6);
-			this.rbD7.Checked = (this.m_hw_address.ValueType == AdvantechValueType.VT_D7);
+			this.rbAnalogValue.Checked = (this.m_hw_address.ValueType == AdvantechValueType.Analog);
+			this.rbDigital.Checked = (this.m_hw_address.ValueType == AdvantechValueType.Digital);
+			this.rbD0.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D0);
+			this.rbD1.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D1);
+			this.rbD2.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D2);
+			this.rbD3.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D3);
+			this.rbD4.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D4);
+			this.rbD5.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D5);
+			this.rbD6.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D6);
+			this.rbD7.Checked = (this.m_hw_address.ValueType == AdvantechValueType.D7);
 			this.chkACKAnswer.Checked = this.m_hw_address.UseAckCmd;
 			this.cmbACKSeparator.Text =  this.m_hw_address.DelimiterAck.ToString();
 			// The acknowledgement address only mirrors StationNumber. GetData never reads it back.
@@ -523,16 +523,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Advantech4000.Editor{
 			this.m_hw_address.ResponseWithAddr=this.chkAnswerContainsAddress.Checked;
 			// All these buttons share gbElement, so at most one is checked. If none is checked,
 			// ValueType keeps its previous value.
-			if (this.rbDigital.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_DIGITAL;
-			if (this.rbAnalogValue.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_ANALOG;
-			if (this.rbD0.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D0;
-			if (this.rbD1.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D1;
-			if (this.rbD2.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D2;
-			if (this.rbD3.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D3;
-			if (this.rbD4.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D4;
-			if (this.rbD5.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D5;
-			if (this.rbD6.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D6;
-			if (this.rbD7.Checked) this.m_hw_address.ValueType = AdvantechValueType.VT_D7;
+			if (this.rbDigital.Checked) this.m_hw_address.ValueType = AdvantechValueType.Digital;
+			if (this.rbAnalogValue.Checked) this.m_hw_address.ValueType = AdvantechValueType.Analog;
+			if (this.rbD0.Checked) this.m_hw_address.ValueType = AdvantechValueType.D0;
+			if (this.rbD1.Checked) this.m_hw_address.ValueType = AdvantechValueType.D1;
+			if (this.rbD2.Checked) this.m_hw_address.ValueType = AdvantechValueType.D2;
+			if (this.rbD3.Checked) this.m_hw_address.ValueType = AdvantechValueType.D3;
+			if (this.rbD4.Checked) this.m_hw_address.ValueType = AdvantechValueType.D4;
+			if (this.rbD5.Checked) this.m_hw_address.ValueType = AdvantechValueType.D5;
+			if (this.rbD6.Checked) this.m_hw_address.ValueType = AdvantechValueType.D6;
+			if (this.rbD7.Checked) this.m_hw_address.ValueType = AdvantechValueType.D7;
 			this.m_hw_address.UseAckCmd = this.chkACKAnswer.Checked;
 			this.m_hw_address.DelimiterAck = AdvantechHWAddress.GetChar(this.cmbACKSeparator.Text,'!');
 			this.m_hw_address.CommandAck  = this.tbACKCommand.Text;

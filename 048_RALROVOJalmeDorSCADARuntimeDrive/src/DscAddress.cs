@@ -11,8 +11,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc
         Zone = 0,
         Partition = 1,
         SystemAlarms = 2,
-        // The names the editor (049) uses
-        ZoneNumber = Zone, PartitionNumber = Partition, SetPoint = SystemAlarms,
     }
 
 

@@ -73,12 +73,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Dsc.Editor
 		/// that the point uses unchanged.
 		/// </summary>
 		public static DscVariableItem[] VarItems = {
-              new DscVariableItem("Zone",AddressType.ZoneNumber,0),
-              new DscVariableItem("Partition",AddressType.PartitionNumber,0),
-              new DscVariableItem("Panel Battery",AddressType.SetPoint,800),
-              new DscVariableItem("Panel AC",AddressType.SetPoint,802),
-              new DscVariableItem("System Bell",AddressType.SetPoint,806),
-              new DscVariableItem("Trouble LED",AddressType.SetPoint,840),
+              new DscVariableItem("Zone",AddressType.Zone,0),
+              new DscVariableItem("Partition",AddressType.Partition,0),
+              new DscVariableItem("Panel Battery",AddressType.SystemAlarms,800),
+              new DscVariableItem("Panel AC",AddressType.SystemAlarms,802),
+              new DscVariableItem("System Bell",AddressType.SystemAlarms,806),
+              new DscVariableItem("Trouble LED",AddressType.SystemAlarms,840),
                                         };
 	}
 }

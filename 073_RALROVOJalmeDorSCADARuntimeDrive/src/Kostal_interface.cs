@@ -30,9 +30,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Kostal
             DayEnergy = 157, //0x9D,
             Status = 87,//0x57,
             Name = 68, //0x44,
-            SerialNumber = 80,
-            // The names the editor (074) uses
-            ProductionData = BasicMetering, EnergyTotal = TotalEnergy, EnergyDay = DayEnergy, DateTimeAndState = Status, Identification = Name, InverterSerialBCD = SerialNumber,
+            SerialNumber = 80
+
       };
 
 
@@ -51,8 +50,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Kostal
             Name = 6,
             UInt16 = 7,
             Byte =8,
-            // The names the editor (074) uses
-            Float = Voltage, DualFloat = Current, ThreeFloat = Power, EnergyValue = Energy, PackedBCD = SerialNumberBCD, AsciiString = SerialNumberASCII, UserString = Name, ByteValue = Byte, ReducedTelegrammData = Byte,
+           
       };
 
 

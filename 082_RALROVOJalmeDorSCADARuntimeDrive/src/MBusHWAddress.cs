@@ -20,8 +20,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
 		{
 			Standard = 0,
 			CF_ECHO_2 = 1,
-			// The name the editor (083) uses: the standard (EN 13757) process
-			en13757skr3 = Standard,
 		}
 
 		/// <summary>

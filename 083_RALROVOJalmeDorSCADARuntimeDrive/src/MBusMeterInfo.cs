@@ -180,7 +180,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus.Editor
         /// </summary>
         public MBusMeterParamsInfo()
         {
-            mCommProcessType = MBusHWAddress.CommunicationProcessType.en13757skr3;
+            mCommProcessType = MBusHWAddress.CommunicationProcessType.Standard;
             mTelegramCount = 0.ToString();
             mTelegramTimeout = 1500.ToString();
             mSend_SND_NKE = true;

@@ -35,7 +35,5 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
         Read_multiple_putput_registers_or_inputs = ReadHoldingRegisters, ReadInputRegisters = ReadInputRegister,
         ForceMultipleCoils = WriteMultipleCoils, WriteMultipleCoil = WriteMultipleCoils, WRITE_MULTIPLE_OUTPUTS = WriteMultipleCoils, WRITE_DOS = WriteMultipleCoils,
         PresetMultipleRegisters = WriteMultipleRegisters, WRITE_MULTIPLE_REGISTERS = WriteMultipleRegisters, Write_multiple_holding_registers = WriteMultipleRegisters, WRITE_AO = WriteMultipleRegisters,
-        // The names the address editor (087) uses
-        Read_Coils_No_Time_Stamp = ReadCoil, Read_Discrete_Inputs = ReadDiscreteInputs, Read_Holding_Registers = ReadHoldingRegisters, Read_Input_Registers = ReadInputRegister,
     }
 }

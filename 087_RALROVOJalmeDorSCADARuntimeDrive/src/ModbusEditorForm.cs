@@ -598,14 +598,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus.Editor
 			string _sReadType = comboReadType.Text.Trim();
 			_sReadType = _sReadType.Substring(_sReadType.IndexOf(' ')+1,_sReadType.Length-(_sReadType.IndexOf(' ')+1));
 
-			if(_sReadType.Equals(FunctionCode.Read_Coils_No_Time_Stamp.ToString()) || _sReadType.Equals(FunctionCode.Read_Discrete_Inputs.ToString()))
+			if(_sReadType.Equals(FunctionCode.ReadCoil.ToString()) || _sReadType.Equals(FunctionCode.ReadDiscreteInputs.ToString()))
 			{
 				// Modbus allows at most 2000 bits per coil or discrete-input read and 125
 				// registers per register read.
 				if(quantity>2000 || quantity <1)
 					return false;
 			}
-			else if(_sReadType.Equals(FunctionCode.Read_Holding_Registers.ToString()) || _sReadType.Equals(FunctionCode.Read_Input_Registers.ToString()))
+			else if(_sReadType.Equals(FunctionCode.ReadHoldingRegisters.ToString()) || _sReadType.Equals(FunctionCode.ReadInputRegister.ToString()))
 			{
 				if((int)Convert.ToInt32( nb_read_quantity.Value ) >125 || (int)Convert.ToInt32( nb_read_quantity.Value ) < 1)
 					return false;

@@ -14,9 +14,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Xtender
         Int16 = 2,
         Enum = 3,
         Int32 = 5,
-        Float = 6,
-        // The names the editor (132) uses
-        xt_bool = Bool, xt_integer = Int32, xt_float = Float,
+        Float = 6
     };
 
     /// <summary>

@@ -130,8 +130,8 @@ namespace RALROVO.Tests.Drivers
             var editors = new DriverEditorsManager(PluginFolder("Editors"));
             var handedOut = new DriversManager(PluginFolder("Drivers")).Cast<DictionaryEntry>()
                 .Select(e => editors.GetEditor((Guid)e.Key)).Where(e => e != null).Select(e => e.GetType().Name).ToHashSet();
-            Assert.Subset(handedOut, new[] { "AdvantechEditor", "LandisEditor" /* Aurora */, "DscEditor", "EesaEditor", "EtathermEditor",
-                "FroniusEditor", "JESYEditor", "KostalEditor", "LG_PI485Editor", "MastervoltEditor", "MelsecEditor", "ModbusEditor",
+            Assert.Subset(handedOut, new[] { "AdvantechEditor", "LandisEditor" /* Aurora */, "DeltaEditor", "DiehlEditor", "DscEditor", "EesaEditor", "EtathermEditor",
+                "FroniusEditor", "JESYEditor", "KACOEditor", "KostalEditor", "LG_PI485Editor", "MastervoltEditor", "MelsecEditor", "ModbusEditor",
                 "PecontSSKEditor", "SinvertEditor", "SolarlogMeteoEditor", "SolarMaxEditor", "SolutronicEditor", "TelecontrolEditor",
                 "VantageEditor", "XtenderEditor" }.ToHashSet());
             // The AlvoTix native driver (108) lands beside the runtime host, not in plugins/Drivers.
