@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
+using System.Linq;
 
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 
@@ -57,9 +58,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus.Editor
 
 		static ModbusEditorForm()
 		{
-			// Enum.GetNames returns the names sorted by value. The fixed indexes in FillControls
-			// depend on that order, so adding or renumbering a FunctionCode member shifts them.
-			m_combobox_types = Enum.GetNames( typeof(FunctionCode) );
+			// One name per value, sorted by value (the enum also holds other parts' names for the
+			// same codes). The fixed indexes in FillControls depend on that order, so adding or
+			// renumbering a FunctionCode value shifts them.
+			m_combobox_types = Enum.GetValues( typeof(FunctionCode) ).Cast<FunctionCode>().Distinct().Select( c => c.ToString() ).ToArray();
 		}
 
 		public ModbusEditorForm()
@@ -596,14 +598,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus.Editor
 			string _sReadType = comboReadType.Text.Trim();
 			_sReadType = _sReadType.Substring(_sReadType.IndexOf(' ')+1,_sReadType.Length-(_sReadType.IndexOf(' ')+1));
 
-			if(_sReadType.Equals(FunctionCode.Read_Coils_No_Time_Stamp.ToString()) || _sReadType.Equals(FunctionCode.Read_Discrete_Inputs.ToString()))
+			if(_sReadType.Equals(FunctionCode.ReadCoil.ToString()) || _sReadType.Equals(FunctionCode.ReadDiscreteInputs.ToString()))
 			{
 				// Modbus allows at most 2000 bits per coil or discrete-input read and 125
 				// registers per register read.
 				if(quantity>2000 || quantity <1)
 					return false;
 			}
-			else if(_sReadType.Equals(FunctionCode.Read_Holding_Registers.ToString()) || _sReadType.Equals(FunctionCode.Read_Input_Registers.ToString()))
+			else if(_sReadType.Equals(FunctionCode.ReadHoldingRegisters.ToString()) || _sReadType.Equals(FunctionCode.ReadInputRegister.ToString()))
 			{
 				if((int)Convert.ToInt32( nb_read_quantity.Value ) >125 || (int)Convert.ToInt32( nb_read_quantity.Value ) < 1)
 					return false;
