@@ -200,13 +200,13 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
             // Addresses are created without a parent driver. It is filled in later when
             // AssociatedChannelTool is assigned.
-            var_task_start.CommunicationParameters = new MPCHwAddress(MPCHwAddress.MPCHwAddressType.TaskStart, null);
+            var_task_start.CommunicationParameters = new MPCHwAddress(MPCHwAddress.MPCHwAddressType.ApplicatonStart, null);
             (var_task_start.CommunicationParameters as MPCHwAddress).Identification = this.m_Identification;
 
             var_exit_code.CommunicationParameters = new MPCHwAddress(MPCHwAddress.MPCHwAddressType.ExitCode, null);
             (var_exit_code.CommunicationParameters as MPCHwAddress).Identification = this.m_Identification;
 
-            var_running.CommunicationParameters = new MPCHwAddress(MPCHwAddress.MPCHwAddressType.Running, null);
+            var_running.CommunicationParameters = new MPCHwAddress(MPCHwAddress.MPCHwAddressType.IsApplicationRunning, null);
             (var_running.CommunicationParameters as MPCHwAddress).Identification = this.m_Identification;
 
             // The order TaskStart, ExitCode, Running matches the order of m_module_descriptions.
@@ -236,7 +236,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
                 // never shown and nothing changes.
                 for (i = 0; i < variables.Length && foundAddress == null; i++) {
                     MPCHwAddress addr = variables[i].CommunicationParameters as MPCHwAddress;
-                    if (addr != null && addr.Type == MPCHwAddress.MPCHwAddressType.TaskStart) {
+                    if (addr != null && addr.Type == MPCHwAddress.MPCHwAddressType.ApplicatonStart) {
                         foundAddress = addr;
                     }
                 }
@@ -304,6 +304,10 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
         /// As our tool is not dynamic, it return null
         /// </summary>
         /// <returns></returns>
+        // Replaces nothing: the host keeps the variables it has (as the other device tools).
+        public System.Collections.Generic.List<RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable> ReplaceVariables(RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable[] own_variables, RALROVO.AlvoTix.Engine.Shared.Configuration.CommDataList data_list) {
+            return null;
+        }
         public IDeviceTool[] CreateDynamicTools() {
             // Null means there are no dynamic tools, not an empty set.
             return null;
