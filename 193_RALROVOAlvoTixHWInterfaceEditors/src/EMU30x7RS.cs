@@ -190,7 +190,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.IEC62056
         /// </summary>
         private CommunicationVariable CreateEMUVariable(string name, string unit, string variable_address, byte order, bool firstUpdate)
         {
-            DoubleCommunicationVariable variable = new DoubleCommunicationVariable(name, unit, ValueAccess.RdOnly, 0, Guid.NewGuid());
+            DoubleCommunicationVariable variable = new DoubleCommunicationVariable(name, unit, ValueAccess.Read, 0, Guid.NewGuid());
 
             EMUHWAddress hw_address = new EMUHWAddress();
             hw_address.StationNumber = "001";
