@@ -16,7 +16,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta
         Identification = 0,
         Monitoring = 1,
         SWVersion = 2,
-        UserDefined = 3
+        UserDefined = 3,
+        // The Delta device tools' (189) names: a command given by its own code, the version request,
+        // and the monitoring request whose reply length gives the data length.
+        NonPublic = UserDefined,
+        SWVersionInformation = SWVersion,
+        Capabilities = Monitoring
     }
 
     [Serializable]

@@ -195,22 +195,22 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 				{
 					switch( devVar.ValueKind )
 					{
-						case ValueKind.Analog:
+						case ValueKind.Number:
 							// Analog values become read-write doubles scaled by the definition's K
 							// and Q transform values.
 							variable = new DoubleCommunicationVariable( devVar.Name, devVar.Unit, ValueAccess.ReadWrite, devVar.DefaultValue , Guid.NewGuid() );
 							( variable as DoubleCommunicationVariable ).KTransform = devVar.KTransform;
 							( variable as DoubleCommunicationVariable ).QTransform = devVar.QTransform;
 							if( devVar.ReadBlock)
-								variable.CommunicationBlock = CommunicationBlockStatus.RegularReading;
+								variable.CommunicationBlock = CommunicationBlockStatus.ReadBlock;
 							break;
 
-						case ValueKind.Discrete:
-						case ValueKind.Status:
+						case ValueKind.Text:
+						case ValueKind.Version:
 							// Discrete and status values become read-only strings starting empty.
 							variable = new StringCommunicationVariable( devVar.Name, devVar.Unit, ValueAccess.ReadOnly, string.Empty,Guid.NewGuid() );
 							if ( devVar.ReadBlock)
-								variable.CommunicationBlock = CommunicationBlockStatus.RegularReading;
+								variable.CommunicationBlock = CommunicationBlockStatus.ReadBlock;
 							break;
 
 						default:

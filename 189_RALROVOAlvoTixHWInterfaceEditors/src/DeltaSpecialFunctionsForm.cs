@@ -1,7 +1,5 @@
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using static RALROVO.AlvoTix.Engine.Shared.Configuration.AlvoTixChannels;
-using RALROVO.AlvoTix.Engine.Shared.Library;
-using RALROVO.AlvoTix.HW.Interface.Editors.dgWare.Utils;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using Janus.Windows.GridEX;

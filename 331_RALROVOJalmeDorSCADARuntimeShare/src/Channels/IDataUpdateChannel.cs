@@ -109,7 +109,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels
 		Controlling = Runtime, // the Caldelio detection (190) drives the real bus
 		// the IDE's (205) in-process device: the program runs in the development environment
 		Win32Process = Development,
-		Server = Runtime // the BACnet driver (031) maps device names on the runtime
+		Server = Runtime, // the BACnet driver (031) maps device names on the runtime
+		Controller = Runtime // the Delta detection (189) drives the real bus
 	}
 
 
