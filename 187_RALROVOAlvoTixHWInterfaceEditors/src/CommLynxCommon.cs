@@ -16,17 +16,17 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
         {
             // A fresh Guid is generated on every call. Calling the Add methods twice therefore
             // yields distinct variables, even with identical names and addresses.
-            DoubleCommunicationVariable variable = new DoubleCommunicationVariable(name, unit, ValueAccess.View | ValueAccess.Edit, 0.0d, Guid.NewGuid());
+            DoubleCommunicationVariable variable = new DoubleCommunicationVariable(name, unit, ValueAccess.ReadWrite, 0.0d, Guid.NewGuid());
             variable.KTransform = k;
             variable.UpdatePeriod = TimeSpan.FromSeconds(updatePeriode);
             CommLynxHWAddress address = new CommLynxHWAddress();
             address.Index = index;
             address.SubIndex = subIndex;
             address.ModuleId = module;
-            address.VariableKindFlag = CommLynxVariableKindFlag.VariableNotSpecified;
+            address.VariableKindFlag = CommLynxVariableKindFlag.ReadWrite;
             address.ExcitedFlag = false;
             address.WriteVariableType = variableType;
-            address.PackedBytesType = CommLynxDataType.Unsinged8Bit;
+            address.PackedBytesType = CommLynxDataType.Unsigned8;
             address.PackedBytesOffset = 0;
             variable.CommunicationParameters = address;
 
@@ -42,16 +42,16 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
         public static CommunicationVariable CreatePackedByteWritableVariable(string name, string unit, double k, byte index, byte subIndex, byte module,
             CommLynxDataType packedBytesType, byte packedOffset, bool excitedFlag, int updatePeriode)
         {
-            DoubleCommunicationVariable variable = new DoubleCommunicationVariable(name, unit, ValueAccess.View | ValueAccess.Edit, 0.0d, Guid.NewGuid());
+            DoubleCommunicationVariable variable = new DoubleCommunicationVariable(name, unit, ValueAccess.ReadWrite, 0.0d, Guid.NewGuid());
             variable.KTransform = k;
             variable.UpdatePeriod = TimeSpan.FromSeconds(updatePeriode);
             CommLynxHWAddress address = new CommLynxHWAddress();
             address.Index = index;
             address.SubIndex = subIndex;
             address.ModuleId = module;
-            address.VariableKindFlag = CommLynxVariableKindFlag.VariableNotSpecified;
+            address.VariableKindFlag = CommLynxVariableKindFlag.ReadWrite;
             address.ExcitedFlag = excitedFlag;
-            address.WriteVariableType = CommLynxDataType.PackedData;
+            address.WriteVariableType = CommLynxDataType.PackedBytes;
             address.PackedBytesType = packedBytesType;
             address.PackedBytesOffset = packedOffset;
             variable.CommunicationParameters = address;
@@ -68,7 +68,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
         {
 
             DoubleCommunicationVariable variable = new
-                DoubleCommunicationVariable(name, unit, ValueAccess.View, 0.0d, Guid.NewGuid());
+                DoubleCommunicationVariable(name, unit, ValueAccess.Read, 0.0d, Guid.NewGuid());
             variable.KTransform = k;
             variable.UpdatePeriod = TimeSpan.FromSeconds(updatePeriode);
             variable.CommunicationParameters = CreateReadOnlyVariableAddress(index, subIndex, module);
@@ -83,7 +83,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
                                                                      int updatePeriode)
         {
             DoubleCommunicationVariable variable =
-                new DoubleCommunicationVariable(name, unit, ValueAccess.View, 0.0d, Guid.NewGuid());
+                new DoubleCommunicationVariable(name, unit, ValueAccess.Read, 0.0d, Guid.NewGuid());
             variable.CommunicationParameters = CreateReadOnlyVariableAddress(index, subIndex, module);
             variable.UpdatePeriod = TimeSpan.FromSeconds(updatePeriode);
             return variable;
@@ -101,18 +101,18 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
             address.ModuleId = 0;
             address.VariableKindFlag = variableKind;
             address.ExcitedFlag = false;
-            address.WriteVariableType = CommLynxDataType.Unsinged8Bit;
-            address.PackedBytesType = CommLynxDataType.Unsinged8Bit;
+            address.WriteVariableType = CommLynxDataType.Unsigned8;
+            address.PackedBytesType = CommLynxDataType.Unsigned8;
             address.PackedBytesOffset = 0;
             StringCommunicationVariable variable = new StringCommunicationVariable(name,
-                                                                                   string.Empty, ValueAccess.View, string.Empty, Guid.NewGuid());
+                                                                                   string.Empty, ValueAccess.Read, string.Empty, Guid.NewGuid());
             variable.CommunicationParameters = address;
             variable.UpdatePeriod = TimeSpan.FromSeconds(updatePeriode);
             return variable;
         }
 
         /// <summary>
-        /// Read-only addresses use kind None, while writable ones use VariableNotSpecified. Callers
+        /// Read-only addresses use kind ReadOnly, while writable ones use ReadWrite. Callers
         /// must not mix these addresses between the two factories.
         /// </summary>
         public static CommLynxHWAddress CreateReadOnlyVariableAddress(byte index, byte subIndex, byte module)
@@ -121,10 +121,10 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
             address.Index = index;
             address.SubIndex = subIndex;
             address.ModuleId = module;
-            address.VariableKindFlag = CommLynxVariableKindFlag.None;
+            address.VariableKindFlag = CommLynxVariableKindFlag.ReadOnly;
             address.ExcitedFlag = false;
-            address.WriteVariableType = CommLynxDataType.Unsinged8Bit;
-            address.PackedBytesType = CommLynxDataType.Unsinged8Bit;
+            address.WriteVariableType = CommLynxDataType.Unsigned8;
+            address.PackedBytesType = CommLynxDataType.Unsigned8;
             address.PackedBytesOffset = 0;
             return address;
         }
@@ -244,8 +244,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
             // A period of 36000 seconds equals 10 hours. The version and identity values are
             // therefore refreshed rarely.
             communicationVariables.Add(CreateReadOnlyDoubleVariable("SW Version", "", 0.01, 50, 40, 8, 36000));
-            communicationVariables.Add(CreateStringVariable("Product number", CommLynxVariableKindFlag.ModelString, 36000));
-            communicationVariables.Add(CreateStringVariable("Serial number", CommLynxVariableKindFlag.SerialNumberString, 36000));
+            communicationVariables.Add(CreateStringVariable("Product number", CommLynxVariableKindFlag.ProductNumber, 36000));
+            communicationVariables.Add(CreateStringVariable("Serial number", CommLynxVariableKindFlag.SerialNumber, 36000));
 
             /*
              * Local measurements
@@ -264,15 +264,15 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
         /// </summary>
         public static void AddTripleLynxBasicWritableVariables(List<CommunicationVariable> communicationVariables)
         {
-            communicationVariables.Add(CreateWritableVariable("Max Power", "%", 0.1d, 23, 1, 8, CommLynxDataType.Unsinged16BitExcited, 0));
-            communicationVariables.Add(CreatePackedByteWritableVariable("Q_abs", "", 0.1d, 23, 2, 8, CommLynxDataType.Signed8Bit, 0, true, 0));
+            communicationVariables.Add(CreateWritableVariable("Max Power", "%", 0.1d, 23, 1, 8, CommLynxDataType.Unsigned16, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("Q_abs", "", 0.1d, 23, 2, 8, CommLynxDataType.Signed8, 0, true, 0));
             // With k = 0.001, the CosPhi value has a step of 0.001 per unit.
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi", "", 0.001d, 23, 3, 8, CommLynxDataType.Signed8Bit, 0, true, 0));
-            communicationVariables.Add(CreateWritableVariable("Reactive power mode", "", 1, 23, 4, 8, CommLynxDataType.Unsinged16BitExcited, 0));
-            communicationVariables.Add(CreateWritableVariable("Frequency stabilization activation", "Hz", 0.01, 20, 3,8, CommLynxDataType.Unsinged16BitExcited, 0));
-            communicationVariables.Add(CreateWritableVariable("Frequency stabilization gradient", "%", 0.01, 20, 3, 8, CommLynxDataType.Unsinged16BitExcited, 0));
-            communicationVariables.Add(CreateWritableVariable("Frequency stabilization deactivation", "Hz", 0.01, 20, 3, 8, CommLynxDataType.Unsinged16BitExcited, 0));
-            communicationVariables.Add(CreateWritableVariable("Frequency stabilization time gradient", "%", 0.01, 20, 3, 8, CommLynxDataType.Unsinged16BitExcited, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi", "", 0.001d, 23, 3, 8, CommLynxDataType.Signed8, 0, true, 0));
+            communicationVariables.Add(CreateWritableVariable("Reactive power mode", "", 1, 23, 4, 8, CommLynxDataType.Unsigned16, 0));
+            communicationVariables.Add(CreateWritableVariable("Frequency stabilization activation", "Hz", 0.01, 20, 3,8, CommLynxDataType.Unsigned16, 0));
+            communicationVariables.Add(CreateWritableVariable("Frequency stabilization gradient", "%", 0.01, 20, 3, 8, CommLynxDataType.Unsigned16, 0));
+            communicationVariables.Add(CreateWritableVariable("Frequency stabilization deactivation", "Hz", 0.01, 20, 3, 8, CommLynxDataType.Unsigned16, 0));
+            communicationVariables.Add(CreateWritableVariable("Frequency stabilization time gradient", "%", 0.01, 20, 3, 8, CommLynxDataType.Unsigned16, 0));
 
         }
 
@@ -284,41 +284,41 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
         public static void AddTripleLynxCosPhiWritableParameters(List<CommunicationVariable> communicationVariables)
         {
             // P1 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint1", "", 0.0001d, 21, 130, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint1", "", 0.0001d, 21, 130, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q1 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint1", "W", 1, 21, 130, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint1", "W", 1, 21, 130, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P2 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint2", "", 0.0001d, 21, 131, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint2", "", 0.0001d, 21, 131, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q2 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint2", "W", 1, 21, 131, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint2", "W", 1, 21, 131, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P3 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint3", "", 0.0001d, 21, 132, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint3", "", 0.0001d, 21, 132, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q3 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint3", "W", 1, 21, 132, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint3", "W", 1, 21, 132, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P4 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint4", "", 0.0001d, 21, 133, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint4", "", 0.0001d, 21, 133, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q4 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint4", "W", 1, 21, 133, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint4", "W", 1, 21, 133, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P5 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint5", "", 0.0001d, 21, 134, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint5", "", 0.0001d, 21, 134, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q5 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint5", "W", 1, 21, 134, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint5", "W", 1, 21, 134, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P6 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint6", "", 0.0001d, 21, 135, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint6", "", 0.0001d, 21, 135, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q6 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint6", "W", 1, 21, 135, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint6", "W", 1, 21, 135, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P7 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint7", "", 0.0001d, 21, 136, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint7", "", 0.0001d, 21, 136, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q7 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint7", "W", 1, 21, 136, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint7", "W", 1, 21, 136, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P8 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint8", "", 0.0001d, 21, 137, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint8", "", 0.0001d, 21, 137, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q8 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint8", "W", 1, 21, 137, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint8", "W", 1, 21, 137, 8, CommLynxDataType.Unsigned16, 0, true, 0));
             // P9 CosPhi value
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint9", "", 0.0001d, 21, 138, 8, CommLynxDataType.Unsinged16BitExcited, 2, false, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi value Setpoint9", "", 0.0001d, 21, 138, 8, CommLynxDataType.Unsigned16, 2, false, 0));
             // Q9 CosPhi power
-            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint9", "W", 1, 21, 138, 8, CommLynxDataType.Unsinged16BitExcited, 0, true, 0));
+            communicationVariables.Add(CreatePackedByteWritableVariable("CosPhi power Setpoint9", "W", 1, 21, 138, 8, CommLynxDataType.Unsigned16, 0, true, 0));
            }
         #endregion
 

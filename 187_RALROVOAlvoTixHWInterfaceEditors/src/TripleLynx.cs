@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
-using RALROVO.AlvoTix.HW.Interface.Editors.Common;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Attributes;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Default;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.CommLynx;
 using System.Windows.Forms;

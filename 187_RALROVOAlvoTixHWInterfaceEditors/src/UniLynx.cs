@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
-using RALROVO.AlvoTix.HW.Interface.Editors.Common;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Attributes;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.Default;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.CommLynx;
 using System.Windows.Forms;
@@ -223,8 +220,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.CommLynx
 					/*20 */ CommLynxCommon.CreateReadOnlyDoubleVariable("PV Current 2"            , "mA"    , 0.1, 2, 46, 13, 0),
 					/*21 */ CommLynxCommon.CreateReadOnlyDoubleVariable("PV Current 3"            , "mA"    , 0.1, 2, 47, 13, 0),
 
-					/*22 */ CommLynxCommon.CreateStringVariable        ("Product number"          , CommLynxVariableKindFlag.ProductNumberInBlocker , 3600 * 10),
-					/*23 */ CommLynxCommon.CreateStringVariable        ("Serial number"           , CommLynxVariableKindFlag.SerialNumberInBlocker  , 3600 * 10),
+					/*22 */ CommLynxCommon.CreateStringVariable        ("Product number"          , CommLynxVariableKindFlag.ProductNumber , 3600 * 10),
+					/*23 */ CommLynxCommon.CreateStringVariable        ("Serial number"           , CommLynxVariableKindFlag.SerialNumber  , 3600 * 10),
 
 					/*24 */ CommLynxCommon.CreateReadOnlyInt64Variable ("Operation Mode"         , ""      , 0xA, 2, 4, 0),
 					/*25 */ CommLynxCommon.CreateReadOnlyInt64Variable ("Operation Mode"         , ""      , 0xA, 0xA, 4, 0),
