@@ -187,6 +187,24 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO {
         ArgusBox16S = 0x08,
         ArgusBox24S = 0x10,
         Powador_390TL3 = 0x20,
+        // The names the driver editor's value table (072) and the device tools (194) use (saved as numbers).
+        Powador001XX_02XX = Powador_00xi_01xi_02,
+        Powador00xi = Powador_00xi_01xi_02,
+        Powador000XX = Powador_000xi,
+        POWADOR_000xi = Powador_000xi,
+        Powador100KXP = Powador_100k_XP,
+        PowadorArgus16 = ArgusBox16S,
+        PowadorArgus16S = ArgusBox16S,
+        PowadorArgus24 = ArgusBox24S,
+        PowadorArgus24S = ArgusBox24S,
+        PowadorTL3 = Powador_390TL3,
+        Powador390TL3 = Powador_390TL3,
+        // Models the device tools' variable switch (194) names that the value table gives no values.
+        BLUEPLANET_3_0 = 0x40,
+        BLUEPLANET_5 = 0x80,
+        POWADOR_127TL_A_D = 0x100,
+        XMC_SENSOR_CONSOLE = 0x200,
+        XMC_SENSOR_BOX = 0x400,
     }
 
     #endregion

@@ -77,7 +77,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.KACO
 				// Keeps read-only entries whose device flags include Powador000xi. The order of
 				// VariableArray sets which row each value lands in, and GetControls must filter
 				// the same way to read back into the same slots.
-				if (((int)p.DeviceType & (int)KACODevice.Powador000xi) == (int)KACODevice.Powador000xi &&
+				if (((int)p.DeviceType & (int)KACODeviceType.POWADOR_000xi) == (int)KACODeviceType.POWADOR_000xi &&
 					p.IsWritable == false)
 				{
 					i++;
@@ -118,7 +118,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.KACO
 			{
 				var p = KACOConstantsDefinition.VariableArray[j];
 
-				if (((int)p.DeviceType & (int)KACODevice.Powador000xi) == (int)KACODevice.Powador000xi &&
+				if (((int)p.DeviceType & (int)KACODeviceType.POWADOR_000xi) == (int)KACODeviceType.POWADOR_000xi &&
 					p.IsWritable == false)
 				{
 					i++;

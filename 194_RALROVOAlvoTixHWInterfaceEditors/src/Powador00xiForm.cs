@@ -62,7 +62,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.KACO
 			int ind=0;
 			for (int i=0; i<KACOConstantsDefinition.VariableArray.Length;i++){
 				KACOValue value = KACOConstantsDefinition.VariableArray[i];
-				if ((value.DeviceType & DevType.GLC) == DevType.GLC && !value.IsWritable){
+				if ((value.DeviceType & KACODeviceType.Powador00xi) == KACODeviceType.Powador00xi && !value.IsWritable){
 					ind++;
 					if (ind<=9){				
 						// The boxes live in gbValues, so the lookup uses their designer Name
@@ -87,7 +87,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.KACO
 			int ind = 0;
 			for (int i=0; i<KACOConstantsDefinition.VariableArray.Length;i++){
 				KACOValue value = KACOConstantsDefinition.VariableArray[i];
-				if ((value.DeviceType & DevType.GLC) == DevType.GLC && !value.IsWritable){
+				if ((value.DeviceType & KACODeviceType.Powador00xi) == KACODeviceType.Powador00xi && !value.IsWritable){
 					ind++;
 					if (ind<=10){
 						TextBox tb = gbValues.Controls["tbValue"+ind] as TextBox;

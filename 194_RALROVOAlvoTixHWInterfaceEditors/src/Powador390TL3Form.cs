@@ -95,7 +95,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.KACO
                 KACOValue value = KACOConstantsDefinition.VariableArray[i];
                 // index counts matching definitions only, so if entries 0 and 3 match, they fill
                 // rows 1 and 2.
-                if ((value.DeviceType & RALROVODeviceType.Powador390TLValue) == RALROVODeviceType.Powador390TLValue)
+                if ((value.DeviceType & KACODeviceType.Powador390TL3) == KACODeviceType.Powador390TL3)
                 {
                     index++;
                     // The form has 21 rows, and matching definitions beyond that are not shown.

@@ -6,7 +6,6 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.AlvoTix.Engine.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.CommVariables;
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.KACO
 {
