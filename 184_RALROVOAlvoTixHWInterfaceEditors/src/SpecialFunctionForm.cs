@@ -12,6 +12,7 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared;
 using RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Editor;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using System.Text;
+using RALROVO.AlvoTix.HW.Interface.Editors.Sbus; // its variable-list viewer (201)
 
 namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
 {
@@ -201,7 +202,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                                             if (variableObjectName != "")
                                                 _comm_param.BacnetAddress.ObjectName = (variableObjectName);
                                             if (variablePropertyId != "")
-                                                _comm_param.BacnetAddress.PropertyId = (BacnetProperty)BACNetHWAddress.GetInt(variablePropertyId, (int)BacnetProperty.PropertyPresentValue);
+                                                _comm_param.BacnetAddress.PropertyId = (BacnetProperty)BACNetHWAddress.GetInt(variablePropertyId, (int)BacnetProperty.PROP_PRESENT_VALUE);
                                             if (variablePropertyType != "")
                                                 _comm_param.BacnetAddress.PropertyType = (BacnetValueType)BACNetHWAddress.GetInt(variablePropertyType, 0);
 
@@ -341,7 +342,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                                     device.SupportCOV = false;
                                     device.DeviceId = 0;
                                     device.MaxApduSize = 206;
-                                    device.Segmentation = BacnetSegmentation.SEGMENTATION_NONE;
+                                    device.Segmentation = BacnetSegmentation.NoSegmentation;
 
                                     // Network 0 with address 0 becomes a broadcast device, network
                                     // 0 with any other address becomes local, and any nonzero
@@ -350,16 +351,16 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                                     {//Local network
                                         if (address.BacnetAddress.NetworkAddress.LonAddress == 0)
                                         {//Broadcast
-                                            device.NetworkAddress.AddressType = BacnetNetAddressType.ADDR_BROADCAST;
+                                            device.NetworkAddress.AddressType = BacnetNetAddressType.BAC_BROADCAST;
                                         }
                                         else
                                         {//Local
-                                            device.NetworkAddress.AddressType = BacnetNetAddressType.ADDR_LOCAL;
+                                            device.NetworkAddress.AddressType = BacnetNetAddressType.BAC_LOCAL_ADDR;
                                         }
                                     }
                                     else
                                     {// Remote network
-                                        device.NetworkAddress.AddressType = BacnetNetAddressType.ADDR_REMOTE;
+                                        device.NetworkAddress.AddressType = BacnetNetAddressType.BAC_REMOTE_ADDR;
                                     }
 
 
@@ -387,7 +388,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
 
                         // Only cyclic-read variables addressing the present value are changed. All
                         // others keep their current subscription without any log entry.
-                        if (address.ReadAction == ReadAction.CyclicRead && address.BacnetAddress.PropertyId == BacnetProperty.PropertyPresentValue)
+                        if (address.ReadAction == ReadAction.ReadProperty && address.BacnetAddress.PropertyId == BacnetProperty.PROP_PRESENT_VALUE)
                             address.SubscribeCOV = cbSubscribeCOV.Checked;
                     }
                     #region Cancel priority

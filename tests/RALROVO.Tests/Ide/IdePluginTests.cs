@@ -49,7 +49,7 @@ namespace RALROVO.Tests.Ide
             var devices = Plugins.LoadTypesImplementingTypes(typeof(IDeviceTool), HWEditors, "*.dll")
                 .Select(p => (IDeviceTool)Activator.CreateInstance(p.ImplementingType)).ToList();
             var parts = devices.Select(d => d.GetType().Assembly.GetName().Name.Substring("RALROVO.AlvoTix.HW.Interface.Editors.".Length)).Distinct();
-            Assert.Equal(new[] { "AlvoTixNative", "Caldelio", "CommLynx", "Delta", "Fronius", "Generic", "IEC62056", "KACO", "Landis", "Mastervolt", "MBus", "MPC", "Pbus", "Solutronic", "SunnyWebBox" }, parts.OrderBy(n => n));
+            Assert.Equal(new[] { "AlvoTixNative", "Bacnet", "Caldelio", "CommLynx", "Delta", "Fronius", "Generic", "IEC62056", "KACO", "Landis", "Mastervolt", "MBus", "MPC", "Pbus", "Solutronic", "SunnyWebBox" }, parts.OrderBy(n => n));
             var generic = Assert.Single(devices, d => d.GetType().Name == "GenericVariablesTool");
             Assert.Equal("Generic variables generator", generic.DeviceDescription);
             Assert.Null(generic.CreateDynamicTools()); // the host then lists the tool itself
