@@ -133,7 +133,8 @@ namespace RALROVO.Tests.Drivers
             Assert.Subset(handedOut, new[] { "AdvantechEditor", "LandisEditor" /* Aurora */, "DeltaEditor", "DiehlEditor", "DscEditor", "EesaEditor", "EtathermEditor",
                 "FroniusEditor", "JESYEditor", "KACOEditor", "KostalEditor", "LG_PI485Editor", "MastervoltEditor", "MelsecEditor", "ModbusEditor",
                 "PecontSSKEditor", "SinvertEditor", "SolarlogMeteoEditor", "SolarMaxEditor", "SolutronicEditor", "TelecontrolEditor",
-                "VantageEditor", "XtenderEditor" }.ToHashSet());
+                "VantageEditor", "XtenderEditor", "BACNetEditor", "DALIEditor", "ElcorEditor", "HMP64MEditor", "LuxmateEditor",
+                "MBusEditor", "RcWeatherEditor", "StrikeEditor", "TecoEditor", "BKPrecisionEditor" }.ToHashSet());
             // The AlvoTix native driver (108) lands beside the runtime host, not in plugins/Drivers.
             Assert.Equal("AlvoTixEditor", editors.GetEditor(new Guid("4C0D0305-0AFB-4fd1-BA99-52C4B885723A")).GetType().Name);
         }
