@@ -102,7 +102,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
       // source that has none yet. With no connections left, the binding node is removed instead.
       if(m_port.IsAnythingConnected())
       {
-        foreach(VariableGadgetIOPort.GadgetIOPortSource source in m_port.PortSources)
+        foreach(GadgetIOPort.GadgetIOPortSource source in m_port.PortSources)
         {
           //First ensure a binding node doesnt already exist
           if(source.Port.GetOwnVariable() != null && m_parent.GetVariableBindingNode(m_port.GetOwnVariable().GUID, source.Port.GetOwnVariable().GUID, false) == null)

@@ -1,0 +1,553 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using System.Collections.Generic;
+using System.Xml;
+using Northwoods.Go;
+using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
+using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;
+
+namespace RALROVO.AlvoTix.IDE.Gadgets
+{
+	/// <summary>
+	/// The view of one FBD schema: shows its PLCSchemaDocument, runs the editing tools and
+	/// passes the gadgets store's requests on to the document. Saved as a VisualSchema element
+	/// holding the boxes' places, the junction/temp ports, the links and the ladder variables.
+	/// </summary>
+	public class PLCVisualSchema : GoView, IPLCVisualSchema
+	{
+		private static readonly string[] s_modes = { "Edit", "Locked" };
+
+		private GadgetsStore m_store;
+		private PLCVisualAttributes m_attributes;
+		private string m_mode = "Edit";
+		private string m_tool = "";
+		private string[] m_tool_modifiers = new string[0];
+		private bool m_balloon_help = true;
+		private bool m_link_values_visible;
+		private bool m_only_mid_labels;
+		private bool m_box_bottom_values = true;
+		private bool m_box_texts_editable = true;
+		private bool m_show_page_borders;
+		private bool m_interacts;
+
+		public event SchemaUserActionDelegate UserActionEvent;
+
+		public PLCVisualSchema(GadgetsStore p_store, PLCVisualAttributes p_attributes)
+		{
+			m_store = p_store;
+			m_attributes = p_attributes;
+			Document = new PLCSchemaDocument(p_store);
+			DefaultTool = new PLCToolStandart(this);
+			GridCellSize = new SizeF(SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize, SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize);
+		}
+
+		// a print view draws without the editing decorations
+		public bool IsPrinting { get; set; }
+
+		public GadgetsStore ParentGadgetsStore { get { return m_store; } }
+
+		public PLCSchemaDocument SchemaDocument { get { return Document as PLCSchemaDocument; } }
+
+		public ISchemaPrintDocument PrintDocument { get { return null; } }
+
+		public void RaiseUserAction(PLCUserActionsEventArgs e)
+		{
+			if (UserActionEvent != null)
+				UserActionEvent(this, e);
+		}
+
+		#region boxes
+
+		public IPLCVisualBox CreateBox(Gadget p_gadget, PLCBoxDescriptor p_descriptor)
+		{
+			PLCVisualBox box = SchemaDocument.CreateEmptyBox(p_descriptor);
+			box.ParentGadget = p_gadget;
+			return box;
+		}
+
+		public IPLCVisualBox CreateBox(PLCBoxDescriptor p_descriptor)
+		{
+			return SchemaDocument.CreateBoxAttached(p_descriptor);
+		}
+
+		public IPLCVisualBox CreateBox(Guid gadget_guid, PLCBoxDescriptor p_descriptor)
+		{
+			return SchemaDocument.CreateBoxAttached(gadget_guid, p_descriptor);
+		}
+
+		public void AttachBoxToEngine(IPLCVisualBox box, Guid gadget_guid)
+		{
+			Gadget gadget = m_store.GetNodeGadget(gadget_guid);
+			box.ParentGadget = gadget;
+			if (gadget != null)
+				gadget.VisualBox = box;
+		}
+
+		public bool RemoveBox(Guid p_node_guid)
+		{
+			PLCVisualBox box = SchemaDocument.GetBoxByGuid(p_node_guid);
+			if (box == null)
+				return false;
+			SchemaDocument.RemoveBox(box);
+			return true;
+		}
+
+		#endregion
+
+		#region ladder variables
+
+		public void CreateVariables(ArrayList p_variables, Side S)
+		{
+			foreach (Guid guid in p_variables)
+				CreateVariable(guid, S);
+		}
+
+		public void CreateVariable(Guid p_variable, Side S)
+		{
+			CreateVariable(VarList(S).Count, p_variable, S);
+		}
+
+		public void CreateVariable(int p_index, Guid p_variable, Side S)
+		{
+			VarList(S).InsertVariable(p_index, p_variable);
+		}
+
+		public void ChangeVariable(Guid p_variable, Side S)
+		{
+			PLCVisualVariableTerminal term = SchemaDocument.GetVariableTerminalByGuid(p_variable, S);
+			if (term != null)
+				term.UpdatePortText();
+		}
+
+		public void RemoveVariable(int p_index, Side S)
+		{
+			VarList(S).RemoveVariable(p_index);
+		}
+
+		private PLCVisualVarList VarList(Side S)
+		{
+			return S == Side.LEFT ? SchemaDocument.LeftVars : SchemaDocument.RightVars;
+		}
+
+		public List<Guid> GetVariablesInSchema(bool includeLeftLadder, bool includeRightLadder)
+		{
+			List<Guid> result = new List<Guid>();
+			if (includeLeftLadder)
+				result.AddRange(SchemaDocument.LeftVars.VariableGuids);
+			if (includeRightLadder)
+				result.AddRange(SchemaDocument.RightVars.VariableGuids);
+			return result;
+		}
+
+		public void DecrementAllVariablesCount() { }
+
+		public void IncrementAllVariablesCount() { }
+
+		public void ShowVariablesAddress(bool showAddress)
+		{
+			PLCVisualVariableTerminal.ShowAddress = showAddress;
+			Invalidate();
+		}
+
+		#endregion
+
+		#region connections
+
+		private PLCVisualPortBase TerminalPort(Guid p_gadget, string p_terminal)
+		{
+			PLCVisualBox box = SchemaDocument.GetBoxByGuid(p_gadget);
+			return box != null ? box.getTerminalById(p_terminal) : null;
+		}
+
+		private PLCVisualPortBase VariablePort(Guid p_variable, Side S)
+		{
+			return SchemaDocument.GetVariableTerminalByGuid(p_variable, S);
+		}
+
+		private void Connect(PLCVisualPortBase p1, PLCVisualPortBase p2)
+		{
+			if (p1 != null && p2 != null && SchemaDocument.LinkManager.GetLink(p1, p2) == null)
+				SchemaDocument.CreateLink(p1, p2);
+		}
+
+		private void Disconnect(PLCVisualPortBase p1, PLCVisualPortBase p2)
+		{
+			if (p1 != null && p2 != null)
+				SchemaDocument.RemoveLink(p1, p2);
+		}
+
+		public void CreateConnection(Guid p_gadget1, string p_terminal1, Guid p_gadget2, string p_terminal2)
+		{
+			Connect(TerminalPort(p_gadget1, p_terminal1), TerminalPort(p_gadget2, p_terminal2));
+		}
+
+		public void CreateConnection(Guid p_gadget, string p_terminal, Guid p_variable_guid)
+		{
+			Connect(TerminalPort(p_gadget, p_terminal), VariablePort(p_variable_guid, Side.RIGHT));
+		}
+
+		public void CreateConnection(Guid p_variable_guid, Guid p_gadget, string p_terminal)
+		{
+			Connect(VariablePort(p_variable_guid, Side.LEFT), TerminalPort(p_gadget, p_terminal));
+		}
+
+		public void CreateConnection(Guid p_variable_guid1, Guid p_variable_guid2)
+		{
+			Connect(VariablePort(p_variable_guid1, Side.LEFT), VariablePort(p_variable_guid2, Side.RIGHT));
+		}
+
+		public void RemoveConnection(Guid p_node_guid1, string p_terminal1, Guid p_node_guid2, string p_terminal2)
+		{
+			Disconnect(TerminalPort(p_node_guid1, p_terminal1), TerminalPort(p_node_guid2, p_terminal2));
+		}
+
+		public void RemoveConnection(Guid p_node_guid, string p_terminal, Guid p_variable_guid)
+		{
+			Disconnect(TerminalPort(p_node_guid, p_terminal), VariablePort(p_variable_guid, Side.RIGHT));
+		}
+
+		public void RemoveConnection(Guid p_variable_guid, Guid p_node_guid, string p_terminal)
+		{
+			Disconnect(VariablePort(p_variable_guid, Side.LEFT), TerminalPort(p_node_guid, p_terminal));
+		}
+
+		public void RemoveConnection(Guid p_variable_guid1, Guid p_variable_guid2)
+		{
+			Disconnect(VariablePort(p_variable_guid1, Side.LEFT), VariablePort(p_variable_guid2, Side.RIGHT));
+		}
+
+		public void ClearSchema()
+		{
+			SchemaDocument.Clear();
+		}
+
+		public void UpdateSchemaValues()
+		{
+			foreach (GoObject obj in SchemaDocument.BoxLayer)
+			{
+				PLCVisualBox box = obj as PLCVisualBox;
+				if (box != null)
+					box.UpdateValues();
+			}
+			Invalidate();
+		}
+
+		public void ShowLinkValue(Guid p_variable_guid, string p_value)
+		{
+			foreach (Side s in new Side[] { Side.LEFT, Side.RIGHT })
+			{
+				PLCVisualVariableTerminal term = SchemaDocument.GetVariableTerminalByGuid(p_variable_guid, s);
+				if (term != null)
+					term.UpdatePortValue();
+			}
+		}
+
+		public void ShowLinkValue(IPLCVisualBox p_gadget, string p_terminal_name, string p_value)
+		{
+			PLCVisualBox box = p_gadget as PLCVisualBox;
+			PLCVisualPort port = box != null ? box.getTerminalById(p_terminal_name) as PLCVisualPort : null;
+			if (port != null)
+				port.UpdatePortValue();
+		}
+
+		#endregion
+
+		#region file system
+
+		public void SaveToXML(XmlTextWriter p_xml_writer)
+		{
+			p_xml_writer.WriteStartElement("VisualSchema");
+			p_xml_writer.WriteAttributeString("width", XmlConvert.ToString(SchemaWidth));
+			p_xml_writer.WriteAttributeString("height", XmlConvert.ToString(SchemaHeight));
+			SaveVariablesToXML(p_xml_writer);
+			p_xml_writer.WriteStartElement("SchemaBoxes");
+			foreach (GoObject obj in SchemaDocument.BoxLayer)
+			{
+				PLCVisualBox box = obj as PLCVisualBox;
+				if (box != null)
+					box.SaveToXML((XmlWriter)p_xml_writer);
+			}
+			p_xml_writer.WriteEndElement();
+			SavePortsToXML(p_xml_writer);
+			SaveLinksToXML(p_xml_writer);
+			p_xml_writer.WriteEndElement();
+		}
+
+		public void SavePortsToXML(XmlTextWriter p_xml_writer)
+		{
+			SchemaDocument.SavePortsToXML(p_xml_writer);
+		}
+
+		public void SaveLinksToXML(XmlTextWriter p_xml_writer)
+		{
+			p_xml_writer.WriteStartElement("SchemaLinks");
+			foreach (IPLCVisualLinkBase link in SchemaDocument.LinksLayer)
+				SchemaDocument.SaveLinkToXML(link, p_xml_writer);
+			p_xml_writer.WriteEndElement();
+		}
+
+		public void SaveVariablesToXML(XmlTextWriter p_xml_writer)
+		{
+			p_xml_writer.WriteStartElement("SchemaVariables");
+			SchemaDocument.LeftVars.SaveToXML(p_xml_writer);
+			SchemaDocument.RightVars.SaveToXML(p_xml_writer);
+			p_xml_writer.WriteEndElement();
+		}
+
+		// The boxes of the store's gadgets get their saved places; the variables, ports and links
+		// follow from their own elements.
+		public void LoadFromXML(XmlReader reader, double fileVersion)
+		{
+			if (!reader.IsStartElement("VisualSchema") && !reader.ReadToFollowing("VisualSchema"))
+				return;
+			string width = reader.GetAttribute("width"), height = reader.GetAttribute("height");
+			if (width != null)
+				SchemaWidth = XmlConvert.ToInt32(width);
+			if (height != null)
+				SchemaHeight = XmlConvert.ToInt32(height);
+
+			XmlReader sub = reader.ReadSubtree();
+			sub.Read();
+			while (sub.Read())
+			{
+				if (sub.IsStartElement("SchemaVariables"))
+					LoadVariablesFromXML(sub);
+				else if (sub.IsStartElement("box"))
+					LoadBoxFromXML(sub, fileVersion);
+				else if (sub.IsStartElement("tport") || sub.IsStartElement("jport"))
+					SchemaDocument.LoadPortFromXML(sub);
+				else if (sub.IsStartElement("link"))
+					SchemaDocument.LoadLinkFromXML(sub, fileVersion);
+			}
+		}
+
+		private void LoadBoxFromXML(XmlReader reader, double fileVersion)
+		{
+			Guid guid = m_store.GetCurrentGuid(XmlConvert.ToGuid(reader.GetAttribute("guid")));
+			Gadget gadget = m_store.GetNodeGadget(guid);
+			if (gadget == null)
+				return;
+			PLCVisualBox box = SchemaDocument.GetBoxByGuid(guid);
+			if (box == null)
+			{
+				box = (PLCVisualBox)CreateBox(gadget, gadget.FillPLCDescriptor(gadget.NodeDescription));
+				gadget.VisualBox = box;
+			}
+			box.LoadFromXML(reader, fileVersion);
+		}
+
+		public bool LoadPortsFromXML(XmlReader reader)
+		{
+			return SchemaDocument.LoadPortsFromXML(reader);
+		}
+
+		public bool LoadLinksFromXML(XmlReader reader, double fileVersion)
+		{
+			if (!reader.IsStartElement("SchemaLinks") && !reader.ReadToFollowing("SchemaLinks"))
+				return false;
+			XmlReader sub = reader.ReadSubtree();
+			while (sub.Read())
+			{
+				if (sub.IsStartElement("link"))
+					SchemaDocument.LoadLinkFromXML(sub, fileVersion);
+			}
+			return true;
+		}
+
+		public bool LoadVariablesFromXML(XmlReader reader)
+		{
+			if (!reader.IsStartElement("SchemaVariables") && !reader.ReadToFollowing("SchemaVariables"))
+				return false;
+			XmlReader sub = reader.ReadSubtree();
+			while (sub.Read())
+			{
+				if (sub.IsStartElement("vars"))
+					(sub.GetAttribute("side") == "LEFT" ? SchemaDocument.LeftVars : SchemaDocument.RightVars).LoadFromXML(sub, 0);
+			}
+			return true;
+		}
+
+		public void AutoLayout()
+		{
+			// boxes without a place yet go in a column left to right
+			float x = SchemaDocument.LeftVars.Bounds.Right + 3 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize, y = 2 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize;
+			foreach (GoObject obj in SchemaDocument.BoxLayer)
+			{
+				PLCVisualBox box = obj as PLCVisualBox;
+				if (box != null && box.Position == PointF.Empty)
+				{
+					box.Position = SchemaDocument.AlignPointWithGrid(new PointF(x, y));
+					y += box.Height + 2 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize;
+				}
+			}
+		}
+
+		public bool SchemaChanged { get { return SchemaDocument.SchemaChanged; } }
+
+		public bool SchemaInteracts { get { return m_interacts; } }
+
+		public void ClearSchemaChangedFlag()
+		{
+			SchemaDocument.ClearSchemaChangedFlag();
+		}
+
+		public void Undo()
+		{
+			if (SchemaDocument.UndoManager != null)
+				((PLCVisualUndoManager)SchemaDocument.UndoManager).Undo();
+		}
+
+		public void Redo()
+		{
+			if (SchemaDocument.UndoManager != null)
+				((PLCVisualUndoManager)SchemaDocument.UndoManager).Redo();
+		}
+
+		public void ResetUndoManager()
+		{
+			if (SchemaDocument.UndoManager != null)
+				((PLCVisualUndoManager)SchemaDocument.UndoManager).Clear();
+		}
+
+		#endregion
+
+		#region selection
+
+		public void MarkBox(Guid box)
+		{
+			PLCVisualBox visual = SchemaDocument.GetBoxByGuid(box);
+			if (visual != null)
+			{
+				Selection.Select(visual);
+				ScrollRectangleToVisible(visual.Bounds);
+			}
+		}
+
+		public void MarkVariable(Guid variable)
+		{
+			PLCVisualVariableTerminal term = SchemaDocument.GetVariableTerminalByGuid(variable, Side.LEFT) ?? SchemaDocument.GetVariableTerminalByGuid(variable, Side.RIGHT);
+			if (term != null)
+				Selection.Select(term);
+		}
+
+		public void UnmarkAll()
+		{
+			Selection.Clear();
+		}
+
+		public void DeselectAll()
+		{
+			Selection.Clear();
+		}
+
+		#endregion
+
+		#region view settings
+
+		public float SchemaScale
+		{
+			get { return DocScale; }
+			set
+			{
+				DocScale = value;
+				RaiseUserAction(new PLCUserActionsEventArgs(PLCUserActionType.CHANGED_SCALE));
+			}
+		}
+
+		public int SchemaWidth
+		{
+			get { return (int)SchemaDocument.RightVars.Position.X; }
+			set { SchemaDocument.RightVars.Position = new PointF(value, SchemaDocument.RightVars.Position.Y); }
+		}
+
+		public int SchemaHeight
+		{
+			get { return (int)SchemaDocument.SchemaBounds.Height; }
+			set { SchemaDocument.LeftVars.listHeight = SchemaDocument.RightVars.listHeight = value; }
+		}
+
+		public bool ScrollBarsVisible
+		{
+			set
+			{
+				ShowHorizontalScrollBar = ShowVerticalScrollBar = value ? GoViewScrollBarVisibility.Show : GoViewScrollBarVisibility.Hide;
+			}
+		}
+
+		public bool BalloonHelpAllowed { get { return m_balloon_help; } set { m_balloon_help = value; } }
+
+		public bool LinkValuesVisible
+		{
+			get { return m_link_values_visible; }
+			set { m_link_values_visible = PLCVisualPort.PortValuesVisible = value; Invalidate(); }
+		}
+
+		public bool ShowOnlyLinksMidLabels { get { return m_only_mid_labels; } set { m_only_mid_labels = value; Invalidate(); } }
+
+		public bool BoxBottomValuesVisible { get { return m_box_bottom_values; } set { m_box_bottom_values = value; Invalidate(); } }
+
+		public bool BoxTextsEditable { get { return m_box_texts_editable; } set { m_box_texts_editable = value; } }
+
+		public bool ShowPageBorders { get { return m_show_page_borders; } set { m_show_page_borders = value; Invalidate(); } }
+
+		public void StartZoomingTool() { m_interacts = false; }
+
+		public void StopZoomingTool() { m_interacts = false; }
+
+		public void FitSchemaToWindow()
+		{
+			RectangleF bounds = SchemaDocument.SchemaExtendedBounds;
+			if (bounds.Width > 0 && bounds.Height > 0 && ClientSize.Width > 0 && ClientSize.Height > 0)
+				SchemaScale = Math.Min(ClientSize.Width / bounds.Width, ClientSize.Height / bounds.Height);
+			DocPosition = bounds.Location;
+		}
+
+		public void AlignSchemaWithView()
+		{
+			DocPosition = SchemaDocument.SchemaExtendedBounds.Location;
+		}
+
+		public object ObjectUnderCursor
+		{
+			get { return PickObject(true, false, LastInput.DocPoint, false); }
+		}
+
+		#endregion
+
+		#region modes and tools
+
+		public string[] SchemaModes { get { return s_modes; } }
+
+		public string[] GetModeTools(string mode)
+		{
+			return mode == "Edit" ? new string[] { "", "UnfoldTextCreatingTool", "JunctionPortCreatingTool" } : new string[] { "" };
+		}
+
+		public string[] GetModeToolModifiers(string mode, string tool)
+		{
+			return new string[0];
+		}
+
+		// Locked shows the schema only: nothing can be moved, linked or deleted.
+		public string CurrentMode
+		{
+			get { return m_mode; }
+			set
+			{
+				m_mode = value;
+				bool edit = value == "Edit";
+				AllowMove = AllowLink = AllowDelete = AllowInsert = AllowReshape = AllowResize = AllowEdit = AllowCopy = edit;
+				m_tool = "";
+			}
+		}
+
+		public string CurrentTool { get { return m_tool; } set { m_tool = value; } }
+
+		public string CurrentToolInEffect { get { return m_tool; } }
+
+		public string[] CurrentToolInEffectModifiers { get { return m_tool_modifiers; } set { m_tool_modifiers = value; } }
+
+		#endregion
+	}
+}

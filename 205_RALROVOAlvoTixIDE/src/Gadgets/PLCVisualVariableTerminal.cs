@@ -1,0 +1,105 @@
+using System;
+using System.Drawing;
+using System.Xml;
+using Northwoods.Go;
+using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
+using RALROVO.AlvoTix.IDE.GadgetVisualDescriptors;
+using RALROVO.EvaluationEngine.FBD.Variables;
+
+namespace RALROVO.AlvoTix.IDE.Gadgets
+{
+	/// <summary>
+	/// A project variable on the left (read by the schema) or right (written by it) ladder, as a
+	/// port: a left variable drives its net, a right one is driven.
+	/// </summary>
+	public class PLCVisualVariableTerminal : PLCVisualPort
+	{
+		public static bool ShowAddress;
+
+		private PLCVisualVariableField m_field;
+		private Guid m_variable_guid;
+		private bool m_probed;
+
+		public PLCVisualVariableTerminal(PLCVisualVariableField p_field, Guid p_variable)
+		{
+			m_field = p_field;
+			m_variable_guid = p_variable;
+			Style = GoPortStyle.Ellipse;
+			Brush = Brushes.Black;
+		}
+
+		public Guid VariableGuId { get { return m_variable_guid; } }
+
+		public int Index { get; set; }
+
+		public Side ParentListSide { get { return m_field.ParentList.ListSide; } }
+
+		public PLCVisualVariableField VariableField { get { return m_field; } }
+
+		private VariableItem Item
+		{
+			get
+			{
+				PLCSchemaDocument doc = m_field.ParentList.ParentSchemaDocument;
+				VariablesStorage storage = doc != null ? doc.AvailableVariables : null;
+				return storage != null ? storage.GetVariableItem(m_variable_guid) : null;
+			}
+		}
+
+		public string VariableText
+		{
+			get
+			{
+				VariableItem item = Item;
+				if (item == null)
+					return m_variable_guid.ToString();
+				return ShowAddress ? item.Name + " (" + item.Address + ")" : item.Name;
+			}
+		}
+
+		public override TerminalLogicalDirection LogicalDirection
+		{
+			get { return ParentListSide == Side.LEFT ? TerminalLogicalDirection.OUT : TerminalLogicalDirection.IN; }
+		}
+
+		public override object GetPortValue()
+		{
+			VariableItem item = Item;
+			return item != null ? item.EngineVariable : null;
+		}
+
+		public override Font PortTextFont { get { return SystemFonts.DefaultFont; } }
+
+		public override float PortTextSize { get { return PortTextFont.Size; } }
+
+		public override Color PortTextColor { get { return Color.Black; } }
+
+		// a left ladder variable links toward the schema on its right
+		public override Side Side
+		{
+			get { return ParentListSide == Side.LEFT ? Side.RIGHT : Side.LEFT; }
+			set { }
+		}
+
+		public override GoObject[] DecorationsObjects { get { return new GoObject[0]; } }
+
+		public override PointF[] DecorationsSpots { get { return new PointF[0]; } }
+
+		public override bool IsProbed { get { return m_probed; } set { m_probed = value; } }
+
+		public override void VariableStateChanged(IVariableAccessor variable_accessor)
+		{
+			UpdatePortValue();
+		}
+
+		protected override void layoutPort() { }
+
+		protected override void layoutDecorations() { }
+
+		protected override void updateDecorationsAppearance() { }
+
+		protected override void updatePortValue() { }
+
+		protected override void updatePortText() { }
+	}
+}
