@@ -168,6 +168,7 @@ namespace Northwoods.Go
         public float Left { get => Bounds.Left; set => Position = new PointF(value, Top); }
         public float Top { get => Bounds.Top; set => Position = new PointF(Left, value); }
         public float Right => Bounds.Right;
+        public float Bottom => Bounds.Bottom;
 
         public virtual bool Visible
         {
@@ -652,7 +653,7 @@ namespace Northwoods.Go
         public object Identifier { get; set; }
         public bool AllowSelect { get; set; } = true;
         public bool AllowPrint { get; set; } = true;
-        internal bool AllowView { get; set; } = true;
+        public bool AllowView { get; set; } = true;
         public int Count => m_objects.Count;
         public void Add(GoObject obj)
         {

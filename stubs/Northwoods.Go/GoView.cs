@@ -58,7 +58,7 @@ namespace Northwoods.Go
         public IList MouseMoveTools { get; }
         internal IList MouseUpTools { get; }
         public GoInputEventArgs LastInput { get; } = new GoInputEventArgs();
-        internal readonly GoInputEventArgs FirstInput = new GoInputEventArgs();
+        public readonly GoInputEventArgs FirstInput = new GoInputEventArgs();
         public IGoTool DefaultTool { get => m_defaultTool; set => m_defaultTool = value; }
         public IGoTool Tool
         {
@@ -178,6 +178,16 @@ namespace Northwoods.Go
             if (obj != null && !obj.OnDoubleClick(e, this)) ObjectDoubleClicked?.Invoke(this, new GoObjectEventArgs(obj, e));
         }
 
+        public event GoObjectEventHandler ObjectSingleClicked;
+        public virtual void RaiseObjectSingleClicked(GoObject obj, GoInputEventArgs e) { ObjectSingleClicked?.Invoke(this, new GoObjectEventArgs(obj, e)); }
+        public virtual void RaiseObjectDoubleClicked(GoObject obj, GoInputEventArgs e) { ObjectDoubleClicked?.Invoke(this, new GoObjectEventArgs(obj, e)); }
+        /// <summary>Hover feedback (tool tips) is not drawn by the stand-in; the mouse-over and enter/leave hooks are for subclasses.</summary>
+        public virtual void DoMouseOver(GoInputEventArgs evt) { }
+        public virtual void DoObjectEnterLeave(GoObject from, GoObject to, GoInputEventArgs evt) { }
+        public virtual void DoHover(GoInputEventArgs evt) { }
+        /// <summary>The wheel scrolls the view vertically.</summary>
+        public virtual void DoWheel(GoInputEventArgs evt) { DocPosition = new PointF(DocPosition.X, DocPosition.Y - evt.Delta / DocScale / 4); }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
@@ -235,7 +245,7 @@ namespace Northwoods.Go
     public class GoTool : IGoTool
     {
         public GoTool(GoView view) { View = view; }
-        public GoView View { get; }
+        public GoView View { get; set; }
         public GoDocument Document => View?.Document;
         public GoSelection Selection => View?.Selection;
         public GoInputEventArgs LastInput => View?.LastInput;
@@ -390,10 +400,12 @@ namespace Northwoods.Go
     }
 
     /// <summary>Moves the selection with the mouse (selecting the movable object pressed on first).</summary>
-    class GoToolDragging : GoTool
+    public class GoToolDragging : GoTool
     {
         PointF m_last;
         public GoToolDragging(GoView view) : base(view) { }
+        public bool SelectsWhenStarts { get; set; } = true;
+        public SizeF MoveOffset { get; set; }
         public override bool CanStart()
         {
             if (LastInput.Buttons != MouseButtons.Left || !View.AllowMove) return false;
@@ -404,7 +416,7 @@ namespace Northwoods.Go
         {
             m_last = View.FirstInput.DocPoint;
             GoObject hit = View.PickObject(true, false, m_last, true);
-            if (!Selection.Contains(hit)) { View.RaiseSelectionStarting(); DoSelect(View.FirstInput); View.RaiseSelectionFinished(); }
+            if (SelectsWhenStarts && !Selection.Contains(hit)) { View.RaiseSelectionStarting(); DoSelect(View.FirstInput); View.RaiseSelectionFinished(); }
             StartTransaction();
         }
         public override void DoMouseMove()
@@ -424,6 +436,28 @@ namespace Northwoods.Go
             TransactionResult = "Move Selection";
         }
         public override void DoMouseUp() { StopTransaction(); StopTool(); }
+    }
+
+    /// <summary>Moves one end of a link (the To end when Forwards) to the port released over.</summary>
+    public class GoToolRelinking : GoTool
+    {
+        public GoToolRelinking(GoView view) : base(view) { }
+        public bool Forwards { get; set; }
+        public IGoLink Link { get; set; }
+        public void InitStart(IGoPort port, IGoLink link) { Link = link; }
+        public override void Start() { StartTransaction(); }
+        public override void DoMouseUp()
+        {
+            GoPort port = View.PickObject(true, false, LastInput.DocPoint, false) as GoPort;
+            GoLink link = Link as GoLink;
+            if (port != null && link != null && port.IsValidLink(Forwards ? link.FromPort : link.ToPort))
+            {
+                if (Forwards) link.ToPort = port; else link.FromPort = port;
+                TransactionResult = "Relink";
+            }
+            StopTransaction();
+            StopTool();
+        }
     }
 }
 

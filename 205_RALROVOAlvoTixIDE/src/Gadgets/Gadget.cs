@@ -178,6 +178,12 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			}
 		}
 
+		// the node's variables are named after the schema it stands in
+		public void SetNodeNamePrefix()
+		{
+			m_node.VariableNamePrefix = m_parent.FUPLASchema.PrefixFullName.Trim('.');
+		}
+
 		public PLCBoxDescriptor FillPLCDescriptor(FBDDescription p_description)
 		{
 			PLCBoxDescriptor descriptor = new PLCBoxDescriptor(p_description);

@@ -242,7 +242,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		public bool IsInManualMode()
 		{
 			OutputTerminal output = m_terminal as OutputTerminal;
-			return output != null && output.OutputMode != null && output.OutputMode.Value != 0;
+			return output != null && output.OutputMode != null && output.OutputMode.GetInt64Value() == (long)OutputMode.Manual;
 		}
 
 		public bool IsNegated()

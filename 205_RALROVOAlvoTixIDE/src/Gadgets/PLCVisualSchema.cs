@@ -38,8 +38,53 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			m_store = p_store;
 			m_attributes = p_attributes;
 			Document = new PLCSchemaDocument(p_store);
+			SchemaManipulatorLayer = Layers.CreateNewLayerAfter(null);
+			toolContextClick = new PLCToolContextClick(this);
+			toolLinkModify = new PLCToolLinkModify(this);
+			toolDragging = new GoToolDragging(this);
+			toolRelinking = new GoToolRelinking(this);
+			MouseMoveTools.Insert(0, toolLinkModify);
+			MouseMoveTools.Insert(1, new PLCToolVariableManipulations(this));
+			MouseMoveTools.Insert(2, new PLCToolMoveView(this));
 			DefaultTool = new PLCToolStandart(this);
 			GridCellSize = new SizeF(SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize, SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize);
+		}
+
+		public PLCToolContextClick toolContextClick;
+		public PLCToolLinkModify toolLinkModify;
+		public GoToolDragging toolDragging;
+		public GoToolRelinking toolRelinking;
+
+		// the view's own layer for the schema resizing handles
+		public GoLayer SchemaManipulatorLayer { get; private set; }
+
+		public PLCSchemaVisualAttributes ActualSchemaVisualAttributes { get { return SchemaDocument.ActualSchemaVisualAttributes; } }
+
+		public GoLayer BoxLayer { get { return SchemaDocument.BoxLayer; } }
+
+		public PLCVisualVarList LeftVarList { get { return SchemaDocument.LeftVars; } }
+
+		public PLCVisualVarList RightVarList { get { return SchemaDocument.RightVars; } }
+
+		public RectangleF SchemaBoxesBounds { get { return SchemaDocument.SchemaBoxesBounds; } }
+
+		public RectangleF SchemaVariablesBounds { get { return SchemaDocument.SchemaVariablesBounds; } }
+
+		public bool SchemaLocked { get { return m_mode == "Locked"; } }
+
+		// the context menu of the object under the mouse (none on empty space)
+		public void SetContextMenu(IJanusContextMenuProvider p_provider)
+		{
+			Janus.Windows.UI.CommandBars.UIContextMenu menu = p_provider != null && p_provider.Adapter != null ? p_provider.Adapter.GetActualContextMenu(this) : null;
+			if (menu != null && menu.CommandManager != null)
+				menu.CommandManager.SetContextMenu(this, menu);
+			else
+				ContextMenuStrip = null;
+		}
+
+		public void RaiseUserActionEvent(PLCUserActionsEventArgs e)
+		{
+			RaiseUserAction(e);
 		}
 
 		// a print view draws without the editing decorations
@@ -105,7 +150,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public void CreateVariable(Guid p_variable, Side S)
 		{
-			CreateVariable(VarList(S).Count, p_variable, S);
+			CreateVariable(VarList(S).FirstEmptyIndex(), p_variable, S);
 		}
 
 		public void CreateVariable(int p_index, Guid p_variable, Side S)
@@ -115,7 +160,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public void ChangeVariable(Guid p_variable, Side S)
 		{
-			PLCVisualVariableTerminal term = SchemaDocument.GetVariableTerminalByGuid(p_variable, S);
+			PLCVisualVariableTerminal term = VariableTerminal(p_variable, S);
 			if (term != null)
 				term.UpdatePortText();
 		}
@@ -123,6 +168,12 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		public void RemoveVariable(int p_index, Side S)
 		{
 			VarList(S).RemoveVariable(p_index);
+		}
+
+		private PLCVisualVariableTerminal VariableTerminal(Guid p_variable, Side S)
+		{
+			PLCVisualVariableField field = VarList(S).GetVariableField(p_variable);
+			return field != null ? field.VariableTerminal : null;
 		}
 
 		private PLCVisualVarList VarList(Side S)
@@ -162,7 +213,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		private PLCVisualPortBase VariablePort(Guid p_variable, Side S)
 		{
-			return SchemaDocument.GetVariableTerminalByGuid(p_variable, S);
+			return VariableTerminal(p_variable, S);
 		}
 
 		private void Connect(PLCVisualPortBase p1, PLCVisualPortBase p2)
@@ -237,7 +288,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		{
 			foreach (Side s in new Side[] { Side.LEFT, Side.RIGHT })
 			{
-				PLCVisualVariableTerminal term = SchemaDocument.GetVariableTerminalByGuid(p_variable_guid, s);
+				PLCVisualVariableTerminal term = VariableTerminal(p_variable_guid, s);
 				if (term != null)
 					term.UpdatePortValue();
 			}
@@ -290,8 +341,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		public void SaveVariablesToXML(XmlTextWriter p_xml_writer)
 		{
 			p_xml_writer.WriteStartElement("SchemaVariables");
-			SchemaDocument.LeftVars.SaveToXML(p_xml_writer);
-			SchemaDocument.RightVars.SaveToXML(p_xml_writer);
+			SchemaDocument.LeftVars.SaveToXML((XmlWriter)p_xml_writer);
+			SchemaDocument.RightVars.SaveToXML((XmlWriter)p_xml_writer);
 			p_xml_writer.WriteEndElement();
 		}
 
@@ -394,20 +445,23 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public void Undo()
 		{
-			if (SchemaDocument.UndoManager != null)
-				((PLCVisualUndoManager)SchemaDocument.UndoManager).Undo();
+			PLCVisualUndoManager undo = SchemaDocument.UndoManager as PLCVisualUndoManager;
+			if (undo != null)
+				undo.Undo();
 		}
 
 		public void Redo()
 		{
-			if (SchemaDocument.UndoManager != null)
-				((PLCVisualUndoManager)SchemaDocument.UndoManager).Redo();
+			PLCVisualUndoManager undo = SchemaDocument.UndoManager as PLCVisualUndoManager;
+			if (undo != null)
+				undo.Redo();
 		}
 
 		public void ResetUndoManager()
 		{
-			if (SchemaDocument.UndoManager != null)
-				((PLCVisualUndoManager)SchemaDocument.UndoManager).Clear();
+			PLCVisualUndoManager undo = SchemaDocument.UndoManager as PLCVisualUndoManager;
+			if (undo != null)
+				undo.Clear();
 		}
 
 		#endregion
@@ -419,16 +473,20 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			PLCVisualBox visual = SchemaDocument.GetBoxByGuid(box);
 			if (visual != null)
 			{
-				Selection.Select(visual);
-				ScrollRectangleToVisible(visual.Bounds);
+				Selection.Clear();
+				Selection.Add(visual);
+				DocPosition = new PointF(visual.Left - ClientSize.Width / DocScale / 4, visual.Top - ClientSize.Height / DocScale / 4);
 			}
 		}
 
 		public void MarkVariable(Guid variable)
 		{
-			PLCVisualVariableTerminal term = SchemaDocument.GetVariableTerminalByGuid(variable, Side.LEFT) ?? SchemaDocument.GetVariableTerminalByGuid(variable, Side.RIGHT);
+			PLCVisualVariableTerminal term = VariableTerminal(variable, Side.LEFT) ?? VariableTerminal(variable, Side.RIGHT);
 			if (term != null)
-				Selection.Select(term);
+			{
+				Selection.Clear();
+				Selection.Add(term);
+			}
 		}
 
 		public void UnmarkAll()
@@ -451,20 +509,31 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			set
 			{
 				DocScale = value;
-				RaiseUserAction(new PLCUserActionsEventArgs(PLCUserActionType.CHANGED_SCALE));
+				RaiseUserAction(new PLCUserActionsEventArgs(PLCUserActionType.CHANGED_SCALE, null, null));
 			}
 		}
 
+		// the right edge of the right ladder
 		public int SchemaWidth
 		{
-			get { return (int)SchemaDocument.RightVars.Position.X; }
-			set { SchemaDocument.RightVars.Position = new PointF(value, SchemaDocument.RightVars.Position.Y); }
+			get { return (int)SchemaDocument.RightVars.Right; }
+			set { SchemaDocument.RightVars.Left = value - SchemaDocument.RightVars.Width; }
 		}
 
+		// a whole number of variable rows on both ladders
 		public int SchemaHeight
 		{
-			get { return (int)SchemaDocument.SchemaBounds.Height; }
-			set { SchemaDocument.LeftVars.listHeight = SchemaDocument.RightVars.listHeight = value; }
+			get { return (int)SchemaDocument.SchemaVariablesBounds.Height; }
+			set
+			{
+				int rows = (int)(value / SchemaDocument.ActualSchemaVisualAttributes.variableHeight);
+				foreach (PLCVisualVarList list in new PLCVisualVarList[] { SchemaDocument.LeftVars, SchemaDocument.RightVars })
+				{
+					list.TrimToUsedVariablesFields(list.Count - rows);
+					if (list.Count < rows)
+						list.AddEmptyVariablesFields(rows - list.Count);
+				}
+			}
 		}
 
 		public bool ScrollBarsVisible

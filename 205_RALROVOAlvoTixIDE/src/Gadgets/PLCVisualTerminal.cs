@@ -26,6 +26,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			Visible = p_descriptor.initialTerminalVisibility;
 		}
 
+		public PLCVisualBox parentBox { get { return Parent as PLCVisualBox; } }
+
 		public string TerminalId { get { return m_descriptor.t_id; } }
 
 		// the gadget port of the node terminal

@@ -6,20 +6,20 @@ using Northwoods.Go;
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {
 	/// <summary>
-	/// One variable on a ladder: its name (and address when shown) with its terminal on the
-	/// schema side of the ladder.
+	/// One row of a ladder: the variable's name in the list body and a line to its terminal on
+	/// the schema side. An empty row has no variable and shows its line only.
 	/// </summary>
 	public class PLCVisualVariableField : PLCVisualGroupBase
 	{
 		private PLCVisualVarList m_list;
 		private PLCVisualVariableTerminal m_terminal;
 
-		public PLCVisualVariableField(PLCVisualVarList p_list, Guid p_variable)
+		public PLCVisualVariableField(PLCVisualVarList p_list)
 		{
 			m_list = p_list;
 			Selectable = true;
 			PickableBackground = true;
-			m_terminal = new PLCVisualVariableTerminal(this, p_variable);
+			m_terminal = new PLCVisualVariableTerminal(this, Guid.Empty);
 			Add(m_terminal);
 		}
 
@@ -32,26 +32,33 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			return Bounds;
 		}
 
+		// the terminal sits at the schema end of the row's line
 		protected override void MoveChildren(RectangleF prevRect)
 		{
 			RectangleF b = Bounds;
-			float size = b.Height / 2;
-			float x = m_list.ListSide == Side.LEFT ? b.Right : b.Left - size;
-			m_terminal.Bounds = new RectangleF(x, b.Top + b.Height / 2 - size / 2, size, size);
+			float size = ActualSchemaVisualAttributes.terminalIconSize;
+			float x = m_list.ListSide == Side.LEFT ? b.Right - size : b.Left;
+			m_terminal.Bounds = new RectangleF(x, b.Top + (b.Height - size) / 2, size, size);
 		}
 
 		public override void Paint(Graphics g, GoView view)
 		{
-			RectangleF b = Bounds;
-			g.FillRectangle(Brushes.LightYellow, b);
-			g.DrawRectangle(Pens.Gray, b.X, b.Y, b.Width, b.Height);
-			using (StringFormat format = new StringFormat())
+			RectangleF b = Bounds, body = m_list.VarListBodyRectangle;
+			body = new RectangleF(body.X, b.Y, body.Width, b.Height);
+			float y = b.Top + b.Height / 2;
+			g.DrawRectangle(Pens.LightGray, body.X, body.Y, body.Width, body.Height);
+			if (m_terminal.VariableGuId != Guid.Empty)
 			{
-				format.LineAlignment = StringAlignment.Center;
-				format.Alignment = m_list.ListSide == Side.LEFT ? StringAlignment.Far : StringAlignment.Near;
-				g.DrawString(m_terminal.VariableText, SystemFonts.DefaultFont, Brushes.Black, b, format);
+				g.DrawLine(Pens.Black, m_list.ListSide == Side.LEFT ? body.Right : b.Left, y, m_list.ListSide == Side.LEFT ? b.Right : body.Left, y);
+				using (StringFormat format = new StringFormat())
+				{
+					format.LineAlignment = StringAlignment.Center;
+					format.Alignment = m_list.ListSide == Side.LEFT ? StringAlignment.Far : StringAlignment.Near;
+					format.Trimming = StringTrimming.EllipsisCharacter;
+					g.DrawString(m_terminal.VariableText, SystemFonts.DefaultFont, Brushes.Black, body, format);
+				}
+				base.Paint(g, view);
 			}
-			base.Paint(g, view);
 		}
 
 		public override void SaveToXML(XmlWriter p_xml_writer) { }

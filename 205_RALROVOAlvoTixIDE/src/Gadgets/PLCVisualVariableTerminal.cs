@@ -28,11 +28,16 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			Brush = Brushes.Black;
 		}
 
-		public Guid VariableGuId { get { return m_variable_guid; } }
+		public Guid VariableGuId { get { return m_variable_guid; } set { m_variable_guid = value; InvalidateViews(); } }
 
 		public int Index { get; set; }
 
 		public Side ParentListSide { get { return m_field.ParentList.ListSide; } }
+
+		// a variable the project still has
+		public bool Used { get { return Item != null; } }
+
+		public IVariableAccessor Descriptor { get { return variableAccessor; } }
 
 		public PLCVisualVariableField VariableField { get { return m_field; } }
 
@@ -53,7 +58,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				VariableItem item = Item;
 				if (item == null)
 					return m_variable_guid.ToString();
-				return ShowAddress ? item.Name + " (" + item.Address + ")" : item.Name;
+				return ShowAddress ? item.EngineVariable.Name + " (" + item.AccessGUID + ")" : item.EngineVariable.Name;
 			}
 		}
 

@@ -62,7 +62,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
       {
         // Each binding node found for this variable is reconnected to the port that drives its
         // "src" input.
-        ArrayList binding_nodes = m_parent.GetVariableBindingNodes(this.m_variable.GUID, false); 
+        EvaluationEngine.FBD.Variables.VariableBindingNode[] binding_nodes = m_parent.GetVariableBindingNodes(this.m_variable.GUID, false); 
         foreach(EvaluationEngine.FBD.Variables.VariableBindingNode node in binding_nodes)
         {
           if(node != null)
