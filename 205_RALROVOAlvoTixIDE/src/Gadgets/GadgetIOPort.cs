@@ -102,7 +102,27 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 			m_port_sources.Add(new GadgetIOPortSource(p_other_port, p_to_ladder));
 			Refresh(p_other_port, p_force);
+			if (p_visual)
+				ShowLink(p_other_port, true);
 			return true;
+		}
+
+		// draws (or removes) the link from p_source to this input on the schema
+		private void ShowLink(IGadgetIOPort p_source, bool p_show)
+		{
+			IPLCVisualSchema schema = m_parent_gadgets_store.VisualDocument;
+			if (schema == null)
+				return;
+			if (p_source.IsVariable())
+			{
+				if (p_show) schema.CreateConnection(p_source.GetParentGuid(), GetParentGuid(), GetTerminalName());
+				else schema.RemoveConnection(p_source.GetParentGuid(), GetParentGuid(), GetTerminalName());
+			}
+			else
+			{
+				if (p_show) schema.CreateConnection(p_source.GetParentGuid(), p_source.GetTerminalName(), GetParentGuid(), GetTerminalName());
+				else schema.RemoveConnection(p_source.GetParentGuid(), p_source.GetTerminalName(), GetParentGuid(), GetTerminalName());
+			}
 		}
 
 		public bool Connect(Guid p_node_guid, string p_term_name, bool p_force, bool p_visual, bool p_save_undo)
@@ -122,6 +142,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				return false;
 			m_port_sources.Remove(source);
 			Refresh(p_other_port, p_force);
+			if (p_visual)
+				ShowLink(p_other_port, false);
 			return true;
 		}
 

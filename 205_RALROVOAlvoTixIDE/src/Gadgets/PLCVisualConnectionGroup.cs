@@ -113,7 +113,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			}
 		}
 
-		// the source is the port that drives the net
+		// The source is the port that drives the net; the gadget ports of the net's destinations
+		// are linked to the source's in the gadgets store (and so in the engine).
 		public void UpdateState()
 		{
 			m_source = null;
@@ -125,6 +126,33 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 					break;
 				}
 			}
+
+			GadgetsStore store = m_manager.Document != null ? m_manager.Document.ParentGadgetStore : null;
+			if (store == null)
+				return;
+			IGadgetIOPort source = EnginePort(store, m_source);
+			foreach (PLCVisualPortBase port in DestPorts)
+			{
+				GadgetIOPort dest = EnginePort(store, port) as GadgetIOPort;
+				if (dest == null)
+					continue;
+				foreach (GadgetIOPort.GadgetIOPortSource old in dest.PortSources.ToArray())
+				{
+					if (old.Port != source)
+						dest.Disconnect(old.Port, true, false, false);
+				}
+				if (source != null && !dest.IsPortConnected(source))
+					dest.Connect(source, true, false, false);
+			}
+		}
+
+		private static IGadgetIOPort EnginePort(GadgetsStore store, PLCVisualPortBase port)
+		{
+			if (port is PLCVisualTerminal)
+				return (port as PLCVisualTerminal).IOPort;
+			if (port is PLCVisualVariableTerminal)
+				return store.GetPort((port as PLCVisualVariableTerminal).VariableGuId);
+			return null;
 		}
 	}
 }
