@@ -104,10 +104,14 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		#region boxes
 
+		// a new box goes right of the boxes there are, at the top of the schema
 		public IPLCVisualBox CreateBox(Gadget p_gadget, PLCBoxDescriptor p_descriptor)
 		{
+			float cell = SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize;
+			float x = SchemaDocument.BoxLayer.Count > 0 ? SchemaDocument.SchemaBoxesBounds.Right : SchemaDocument.SchemaBounds.Left;
 			PLCVisualBox box = SchemaDocument.CreateEmptyBox(p_descriptor);
 			box.ParentGadget = p_gadget;
+			box.Position = SchemaDocument.AlignPointWithGrid(new PointF(x + 3 * cell, 2 * cell));
 			return box;
 		}
 
@@ -352,17 +356,17 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		{
 			if (!reader.IsStartElement("VisualSchema") && !reader.ReadToFollowing("VisualSchema"))
 				return;
-			string width = reader.GetAttribute("width"), height = reader.GetAttribute("height");
-			if (width != null)
-				SchemaWidth = XmlConvert.ToInt32(width);
-			if (height != null)
-				SchemaHeight = XmlConvert.ToInt32(height);
 
 			XmlReader sub = reader.ReadSubtree();
 			sub.Read();
-			while (sub.Read())
+			do
 			{
-				if (sub.IsStartElement("SchemaVariables"))
+				if (sub.IsStartElement("VisualSchema") && sub.GetAttribute("width") != null)
+				{
+					SchemaWidth = XmlConvert.ToInt32(sub.GetAttribute("width"));
+					SchemaHeight = XmlConvert.ToInt32(sub.GetAttribute("height"));
+				}
+				else if (sub.IsStartElement("SchemaVariables"))
 					LoadVariablesFromXML(sub);
 				else if (sub.IsStartElement("box"))
 					LoadBoxFromXML(sub, fileVersion);
@@ -371,6 +375,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				else if (sub.IsStartElement("link"))
 					SchemaDocument.LoadLinkFromXML(sub, fileVersion);
 			}
+			while (sub.Read());
 		}
 
 		private void LoadBoxFromXML(XmlReader reader, double fileVersion)
