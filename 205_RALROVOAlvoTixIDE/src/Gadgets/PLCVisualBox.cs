@@ -62,7 +62,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		{
 			int n = 0;
 			foreach (PLCVisualTerminal term in m_terminals)
-				if (term.Side == side) n++;
+				if (term.Side == side && term.Visible) n++;
 			return n;
 		}
 
@@ -81,8 +81,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		{
 			RectangleF body = BodyRect;
 			int left = 0, right = 0;
+			// a hidden terminal (a terminal not in use) takes no row
 			foreach (PLCVisualTerminal term in m_terminals)
 			{
+				if (!term.Visible)
+					continue;
 				int row = term.Side == Side.LEFT ? ++left : ++right;
 				float y = body.Top + (row * 2 + 1) * Cell - Cell / 2;
 				term.Bounds = term.Side == Side.LEFT ? new RectangleF(body.Left - Cell, y - Cell / 2, Cell, Cell) : new RectangleF(body.Right, y - Cell / 2, Cell, Cell);
