@@ -42,7 +42,7 @@ namespace RALROVO.AlvoTix.IDE
         /// <summary>
         /// Per-user settings file under the local application data folder.
         /// </summary>
-        internal static readonly string SETTINGS_FILE = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + Path.DirectorySeparatorChar +
+        internal static readonly string SETTINGS_FILE = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + Path.DirectorySeparatorChar +
                 "JalmeDor" + Path.DirectorySeparatorChar + "AlvoTix" + Path.DirectorySeparatorChar + "user_settings.xml";
 		#endregion
 
@@ -2831,7 +2831,7 @@ namespace RALROVO.AlvoTix.IDE
 									// same catch block then tears down the half-open connection
 									// and shows one common error.
 									if (!login_result.Success)
-										throw new DataAccess.Client.SocketClientException(new ApplicationException("Invalid credentials"));
+										throw new DataAccess.Client.SocketClientException("Invalid credentials");
 
 									connected_ok = true;
 									SetAllLastKnownForAllValues(project);

@@ -19,6 +19,8 @@ namespace RALROVO.EvaluationEngine.FBD.Terminals
 		NotConnected = Disabled, NotThere = Disabled, Bad = Disabled, CONST = Disabled, Found = Disabled, Inactive = Disabled, Invisible = Disabled, Irrelevant = Disabled, MustNotExist = Disabled, NO = Disabled, NoMatter = Disabled, NoStatus = Disabled, NotEvaluated = Disabled, NotUsed = Disabled, OPTIONAL = Disabled, TerminalOff = Disabled, Unconnected = Disabled, Unused = Disabled, UnDefined = Disabled, NormalStatus = Disabled, UNDEFINED = Disabled, uninitialized = Disabled, notdefined = Disabled, Hide = Disabled, Insecure = Disabled, CanEdit = Disabled, none = Disabled,
 		// 179's names (a terminal shown outside the box to connect / kept inside as a value)
 		Outside = Enabled, OUTSIDE = Enabled, Inside = Disabled, INSIDE = Disabled,
-		NotVisible = Disabled // 181's name (the pair of Visible)
+		NotVisible = Disabled, // 181's name (the pair of Visible)
+		// the IDE's (205): a terminal still being designed
+		DESIGN = 2
 	}
 }

@@ -20,6 +20,9 @@ namespace RALROVO.AlvoTix.DataAccess.Client
         DeleteFileAtServer = DeleteFile,
         PrepareFileToSend,
         DoDirectoryOperation,
+        // the IDE's (205) file transfers: from the device to the client / from the client to the device
+        SendFileToClient,
+        RecvFileFromClient,
     }
 
     public enum FileManagerErrorCode

@@ -143,7 +143,7 @@ namespace RALROVO.AlvoTix.IDE.Projects
 		/// <summary>The solution's one property is its name.</summary>
 		public void MenuProperties()
 		{
-			using (DialogsForms.InputBoxForm dlg = new DialogsForms.InputBoxForm("Solution name", m_name))
+			using (InputBoxForm dlg = new InputBoxForm("Solution name", m_name))
 			{
 				if (dlg.ShowDialog(m_ide_automation.MainForm) == DialogResult.OK && Rename(dlg.tbInput.Text) && m_tree_view_node != null)
 					m_tree_view_node.Text = m_name;

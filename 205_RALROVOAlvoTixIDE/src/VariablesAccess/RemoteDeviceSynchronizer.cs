@@ -42,7 +42,7 @@ namespace RALROVO.AlvoTix.IDE.VariablesAccess
         private AutoResetEvent m_synchronizer_stopped = null;
         private AutoResetEvent m_info_retrieval_stopped = null;
 
-        private RuntimeInfo m_runtime_info = null;
+        private RuntimeInfo m_runtime_info;
         private Thread m_info_retrieval_thread = null;
 
         /// <summary>
