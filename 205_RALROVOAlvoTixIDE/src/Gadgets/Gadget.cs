@@ -207,6 +207,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			extended_params.Eval = m_parent.Engine;
 			extended_params.NodeDescription = m_description;
 			extended_params.Running = (project != null) && (project.DebugMode == Projects.DebugMode.Run);
+			// the dialog's values go where the program runs (MDIForms.VariablesEditor.SetValue)
+			extended_params.SetValue = delegate(IVariable variable, object value, bool force_local_change)
+			{
+				MDIForms.VariablesEditor.SetValue(project, variable, value, force_local_change);
+			};
 
 			Form dialog = (editor != null ? editor.CustomDialog(m_node, extended_params) : null) as Form;
 			if (dialog == null)

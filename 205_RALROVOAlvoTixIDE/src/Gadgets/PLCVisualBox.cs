@@ -120,6 +120,26 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			return hit;
 		}
 
+		// A double click edits the box's parameters: the dialog of its editor plug-in, or the
+		// terminal editor. An accepted edit may show or hide terminals.
+		public override bool OnDoubleClick(GoInputEventArgs evt, GoView view)
+		{
+			PLCVisualSchema schema = view as PLCVisualSchema;
+			if (m_parent_gadget == null || schema == null || schema.SchemaLocked)
+				return false;
+			if (m_parent_gadget.ParentGadgetsStore.InvokeNodeEditor(m_parent_gadget) != null)
+			{
+				foreach (PLCVisualTerminal term in m_terminals)
+				{
+					if (term.IOPort != null)
+						term.Visible = term.IOPort.Terminal.Status == RALROVO.EvaluationEngine.FBD.Terminals.TerminalStatus.Visible;
+				}
+				LayoutTerminals();
+				ParentSchemaDocument.SchemaChanged = true;
+			}
+			return true;
+		}
+
 		public void UpdateValues()
 		{
 			foreach (PLCVisualTerminal term in m_terminals)
