@@ -87,8 +87,9 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				if (!term.Visible)
 					continue;
 				int row = term.Side == Side.LEFT ? ++left : ++right;
-				float y = body.Top + (row * 2 + 1) * Cell - Cell / 2;
+				float y = body.Top + (row * 2 + 1) * Cell;
 				term.Bounds = term.Side == Side.LEFT ? new RectangleF(body.Left - Cell, y - Cell / 2, Cell, Cell) : new RectangleF(body.Right, y - Cell / 2, Cell, Cell);
+				term.LayoutPort();
 			}
 		}
 

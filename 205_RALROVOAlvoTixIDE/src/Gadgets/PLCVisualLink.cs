@@ -14,6 +14,38 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		private bool m_highlight;
 		private Pen m_highlight_pen = new Pen(Color.Red, 2);
 
+		// The wire is routed around the boxes by the document's routing; without a route it
+		// turns once halfway between its ends.
+		public override void CalculateStroke()
+		{
+			PLCVisualPortBase from = FromPort as PLCVisualPortBase, to = ToPort as PLCVisualPortBase;
+			if (from == null || to == null)
+				return;
+			PointF a = from.GetFromLinkPoint(this), b = to.GetToLinkPoint(this);
+			PointF[] route = null;
+			PLCSchemaDocument doc = ParentSchemaDocument;
+			if (doc != null)
+			{
+				doc.UpdateSchemaRoutingAlgorithm();
+				route = doc.FindRoute(from.TerminalLinkDirection, to.TerminalLinkDirection, a, b);
+			}
+			if (route == null || route.Length < 2)
+			{
+				float mid = (a.X + b.X) / 2;
+				route = new PointF[] { a, new PointF(mid, a.Y), new PointF(mid, b.Y), b };
+			}
+			else
+			{
+				System.Collections.Generic.List<PointF> points = new System.Collections.Generic.List<PointF>(route);
+				if (points[0] != a)
+					points.Insert(0, a);
+				if (points[points.Count - 1] != b)
+					points.Add(b);
+				route = points.ToArray();
+			}
+			SetPoints(route);
+		}
+
 		public override void SaveToXML(XmlWriter p_xml_writer)
 		{
 			string[] points = new string[PointsCount];

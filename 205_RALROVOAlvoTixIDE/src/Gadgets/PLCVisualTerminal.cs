@@ -62,7 +62,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			UpdatePortValue();
 		}
 
-		protected override void layoutPort() { }
+		// links end at the terminal's outer end
+		protected override void layoutPort()
+		{
+			endPointSpot = new PointF(m_side == Side.LEFT ? 0 : Width, Height / 2);
+		}
 
 		protected override void layoutDecorations() { }
 

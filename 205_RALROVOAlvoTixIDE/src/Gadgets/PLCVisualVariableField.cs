@@ -39,6 +39,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			float size = ActualSchemaVisualAttributes.terminalIconSize;
 			float x = m_list.ListSide == Side.LEFT ? b.Right - size : b.Left;
 			m_terminal.Bounds = new RectangleF(x, b.Top + (b.Height - size) / 2, size, size);
+			m_terminal.LayoutPort();
 		}
 
 		public override void Paint(Graphics g, GoView view)

@@ -97,7 +97,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			UpdatePortValue();
 		}
 
-		protected override void layoutPort() { }
+		// links end at the terminal's schema side
+		protected override void layoutPort()
+		{
+			endPointSpot = new PointF(ParentListSide == Side.LEFT ? Width : 0, Height / 2);
+		}
 
 		protected override void layoutDecorations() { }
 
