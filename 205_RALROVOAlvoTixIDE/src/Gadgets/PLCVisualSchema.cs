@@ -125,6 +125,26 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			return SchemaDocument.CreateBoxAttached(gadget_guid, p_descriptor);
 		}
 
+		// a box dragged from the library panel is placed where it is dropped
+		protected override void OnDragOver(System.Windows.Forms.DragEventArgs e)
+		{
+			e.Effect = !SchemaLocked && e.Data.GetDataPresent(typeof(RALROVO.EvaluationEngine.FBD.FBDDescription)) ? System.Windows.Forms.DragDropEffects.Copy : System.Windows.Forms.DragDropEffects.None;
+			base.OnDragOver(e);
+		}
+
+		protected override void OnDragDrop(System.Windows.Forms.DragEventArgs e)
+		{
+			RALROVO.EvaluationEngine.FBD.FBDDescription description = e.Data.GetData(typeof(RALROVO.EvaluationEngine.FBD.FBDDescription)) as RALROVO.EvaluationEngine.FBD.FBDDescription;
+			if (description != null && !SchemaLocked)
+			{
+				Gadget gadget = m_store.CreateNodeGadget(m_store.CreateEngineNode(description), true, description);
+				PLCVisualBox box = gadget != null ? gadget.VisualBox as PLCVisualBox : null;
+				if (box != null)
+					box.Position = SchemaDocument.AlignPointWithGrid(ConvertViewToDoc(PointToClient(new Point(e.X, e.Y))));
+			}
+			base.OnDragDrop(e);
+		}
+
 		public void AttachBoxToEngine(IPLCVisualBox box, Guid gadget_guid)
 		{
 			Gadget gadget = m_store.GetNodeGadget(gadget_guid);
