@@ -6,30 +6,48 @@ using Northwoods.Go;
 namespace RALROVO.AlvoTix.IDE.Gadgets
 {
 	/// <summary>
-	/// Draws a link from a ladder variable's terminal: released over a box terminal, the variable
-	/// is linked to it.
+	/// Moves a ladder variable with its links to an empty row of its ladder: pressed on the
+	/// variable's field and released over the row.
 	/// </summary>
 	public class PLCToolVariableManipulations : GoTool
 	{
-		private PLCVisualVariableTerminal m_terminal;
+		private PLCVisualVariableField m_field;
 
 		public PLCToolVariableManipulations(GoView view) : base(view) { }
 
 		private PLCVisualSchema sview { get { return View as PLCVisualSchema; } }
 
+		private static System.Collections.Generic.List<IGoLink> ToList(PLCVisualPortBase port)
+		{
+			System.Collections.Generic.List<IGoLink> links = new System.Collections.Generic.List<IGoLink>();
+			foreach (IGoLink link in port.Links)
+				links.Add(link);
+			return links;
+		}
+
 		public override bool CanStart()
 		{
 			if (sview == null || sview.SchemaLocked || LastInput.Buttons != MouseButtons.Left)
 				return false;
-			m_terminal = View.PickObject(true, false, View.FirstInput.DocPoint, false) as PLCVisualVariableTerminal;
-			return m_terminal != null;
+			m_field = View.PickObject(true, false, View.FirstInput.DocPoint, false) as PLCVisualVariableField;
+			return m_field != null && m_field.VariableTerminal.VariableGuId != Guid.Empty;
 		}
 
 		public override void DoMouseUp()
 		{
-			PLCVisualPortBase target = View.PickObject(true, false, LastInput.DocPoint, false) as PLCVisualPortBase;
-			if (target != null && target != m_terminal && sview.SchemaDocument.CanConnect(m_terminal, target))
-				sview.SchemaDocument.CreateLink(m_terminal, target);
+			PLCVisualVariableField target = View.PickObject(true, false, LastInput.DocPoint, false) as PLCVisualVariableField;
+			if (target != null && target.ParentList == m_field.ParentList && target.VariableTerminal.VariableGuId == Guid.Empty)
+			{
+				PLCVisualVariableTerminal from = m_field.VariableTerminal, to = target.VariableTerminal;
+				StartTransaction();
+				to.VariableGuId = from.VariableGuId;
+				from.VariableGuId = Guid.Empty;
+				// the variable's links go with it
+				foreach (IGoLink link in ToList(from))
+					sview.SchemaDocument.RelinkLink((IPLCVisualLinkBase)link, from, to, false);
+				TransactionResult = "VariableMoved";
+				StopTransaction();
+			}
 			StopTool();
 		}
 	}

@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Northwoods.Go;
+using RALROVO.AlvoTix.Engine.Shared.Configuration;
+using RALROVO.AlvoTix.HW.Interface.Editors;
+using RALROVO.AlvoTix.IDE.Automation;
+using RALROVO.AlvoTix.IDE.Auxiliary;
+using RALROVO.AlvoTix.IDE.DialogsForms;
+using RALROVO.AlvoTix.IDE.FUPLA;
+using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
+using RALROVO.AlvoTix.IDE.Gadgets;
+using RALROVO.AlvoTix.IDE.HWVisuals;
+using RALROVO.AlvoTix.IDE.Projects;
+using RALROVO.EvaluationEngine.FBD;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins;
+using Xunit;
+
+namespace RALROVO.Tests.Ide
+{
+    /// <summary>
+    /// FBD schemas in the IDE (205): boxes from the box libraries placed on a schema view and linked,
+    /// the drawing saved and read back; a box's and a device's settings edited through their plug-ins.
+    /// The objects are wired as the IDE's start (the plug-in folders beside its exe) and its schema
+    /// window (InitializeVisualSchema, AddFBDBox) wire them.
+    /// </summary>
+    [Collection("IDE modal dialogs")]
+    public class IdeSchemaTests
+    {
+        static readonly string Root = FindRoot();
+        static readonly string Bin = Path.Combine(Root, "205_RALROVOAlvoTixIDE", "bin", "Debug", "net48");
+        static readonly Guid Basic = new Guid("66D0C7AE-559A-4d50-8954-FB6F502DC094");
+        const string MinBox = "RALROVO.AlvoTix.FBDBoxes.B50_to_B52_MinMaxAverageValueNode";
+
+        static string FindRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "RALROVO.sln")))
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return dir;
+        }
+
+        static PLCProject NewProject(string dir)
+        {
+            var boxes = new BoxPluginsManipulation(Path.Combine(Bin, "FBoxLibrary"));
+            var automation = new IDEAutomation(null, boxes, new BoxEditorManipulation(Path.Combine(Bin, "FBoxLibrary")),
+                null, null, null, null, null, null, null, null, new UserSettings());
+            var settings = new AlvoTixSettings(new DriversManager(dir), new ChannelsManager(dir), boxes, Guid.NewGuid(), Guid.Empty);
+            return new PLCProject("p", dir, settings, automation);
+        }
+
+        // the schema window's view on a schema
+        static PLCVisualSchema Show(FUPLASchema schema)
+        {
+            var view = new PLCVisualSchema(schema.GadgetsStore, new PLCVisualAttributes()) { Size = new System.Drawing.Size(900, 500) };
+            schema.GadgetsStore.VisualDocument = view;
+            view.CurrentMode = "Edit";
+            return view;
+        }
+
+        // a box dropped from the library panel (AddFBDBox)
+        static Gadget AddBox(FUPLASchema schema, PLCProject project, string type = MinBox)
+        {
+            FBDDescription description = project.FUPLA.IDEAutomation.BoxPlugins.GetNodeDescription(
+                project.FUPLA.IDEAutomation.BoxPlugins.CreateNode(Basic, type, Guid.Empty));
+            return schema.GadgetsStore.CreateNodeGadget(schema.GadgetsStore.CreateEngineNode(description), true, description);
+        }
+
+        [Fact]
+        public void BoxesPlacedAndLinkedOnASchemaComeBackWhenItIsReopened()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-schema-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            PLCProject project = NewProject(dir);
+            FUPLASchema schema = project.FUPLA.AddSchemaNode().Schema;
+            PLCVisualSchema view = Show(schema);
+
+            Gadget first = AddBox(schema, project), second = AddBox(schema, project);
+            var box1 = (PLCVisualBox)first.VisualBox;
+            var box2 = (PLCVisualBox)second.VisualBox;
+            Assert.True(box2.Left > box1.Right); // placed side by side
+            // the user draws a link from the first box's output y to the second's input x1
+            view.SchemaDocument.CreateLink(box1.getTerminalById("y"), box2.getTerminalById("x1"));
+            Assert.Same(first.Node.Outputs["y"].Variable, second.Node.Inputs["x1"].AttachedVariable);
+
+            string file = schema.FindFileName();
+            schema.SaveToXML(file);
+
+            // reopened: a new window on the same schema of the project
+            var reopened = new FUPLASchema(project.FUPLA.IDEAutomation, schema.Name, project.FUPLA.RootNode, schema.GUID, project.Evaluation);
+            PLCVisualSchema view2 = Show(reopened);
+            Assert.True(reopened.LoadFromXML(file));
+            var boxes = view2.SchemaDocument.BoxLayer.OfType<PLCVisualBox>().ToList();
+            Assert.Equal(new[] { box1.Position, box2.Position }, boxes.OrderBy(b => b.Left).Select(b => b.Position));
+            IGoLink link = Assert.Single(view2.SchemaDocument.LinksLayer.OfType<IGoLink>());
+            Assert.Equal("y", ((PLCVisualTerminal)link.FromPort).TerminalId);
+            Assert.Equal(first.GetParentGuid(), ((PLCVisualTerminal)link.FromPort).parentBox.BoxGUID);
+            Assert.Equal("x1", ((PLCVisualTerminal)link.ToPort).TerminalId);
+            Directory.Delete(dir, true);
+        }
+    
+        // the user, under Xvfb, answers the modal dialog named form_type
+        static void Answer(string form_type, Action<Form> answer)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == form_type);
+                if (dialog == null) return;
+                timer.Stop();
+                answer(dialog);
+            };
+            timer.Start();
+        }
+
+        [Fact]
+        public void ADoubleClickedBoxIsEditedInItsLibrarysDialogAndADeviceInItsHWEditor()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-editors-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            PLCProject project = NewProject(dir);
+            FUPLASchema schema = project.FUPLA.AddSchemaNode().Schema;
+            PLCVisualSchema view = Show(schema);
+            Gadget logic = AddBox(schema, project, "RALROVO.AlvoTix.FBDBoxes.BD100_GenericLogicalOperation");
+
+            // 179's dialog of the generic logical operation: input combination 1 gives output bit 0
+            Answer("BD100Dialog", dialog =>
+            {
+                dialog.Controls.Find("tbStateTable", true).Single().Text = "000000000001 | 0000000000000001";
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Assert.True(((PLCVisualBox)logic.VisualBox).OnDoubleClick(new GoInputEventArgs(), view));
+            var results = (int[])logic.Node.GetType().GetProperty("Results").GetValue(logic.Node);
+            Assert.Equal(new[] { 0, 1, 0 }, results.Take(3));
+            Assert.True(view.SchemaChanged);
+
+            // a device of the project's hardware (203's Solutronic tool) set to address 12 in its dialog
+            new DriversManager(Path.Combine(Root, "plugins", "Drivers"));
+            var tool = Plugins.LoadTypesImplementingTypes(typeof(IDeviceTool), Path.Combine(Bin, "HWEditors"), "*.dll")
+                .Where(p => p.ImplementingType.Name == "Solplus25_55")
+                .Select(p => (IDeviceTool)Activator.CreateInstance(p.ImplementingType)).Single();
+            var device = new DeviceBox(tool, project.PLCSettings.Channels, null, project.VisualHWEditor, true);
+            Answer("Solplus25_55Form", dialog =>
+            {
+                ((NumericUpDown)dialog.Controls.Find("udDeviceAddress", true).Single()).Value = 12;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            device.OnDoubleClick(); // as the HW editor's tree passes a double click on the device
+            Assert.NotEmpty(device.ConnectedVariables);
+            Assert.All(device.ConnectedVariables, v => Assert.Contains("<Address>12</Address>", Parameters(v)));
+            Directory.Delete(dir, true);
+        }
+
+        static string Parameters(RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable variable)
+        {
+            var xml = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(xml, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("CommParams");
+                variable.CommunicationParameters.SaveCommunicationParametersToXML(writer);
+                writer.WriteEndElement();
+            }
+            return xml.ToString();
+        }
+    }
+}
