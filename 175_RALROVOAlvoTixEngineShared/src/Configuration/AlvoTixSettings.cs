@@ -236,9 +236,10 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 					xmltr.WriteAttributeString("Version", "1.0"); // XML Format version
 
 					System.Reflection.Assembly assembly = System.Reflection.Assembly.GetEntryAssembly();
-					// GetEntryAssembly returns null when the entry point is unmanaged; the
-					// exception that follows is handled by the catch below.
-					xmltr.WriteAttributeString("AppVersion", assembly.GetName().Version.ToString()); // This application version
+					// GetEntryAssembly returns null when the entry point is unmanaged (or in an
+					// application domain the host created); the file then names no version.
+					if (assembly != null)
+						xmltr.WriteAttributeString("AppVersion", assembly.GetName().Version.ToString()); // This application version
 
 					// Change guid if neccesary (thus made protected access freedom)
 					if (change_project_guid)

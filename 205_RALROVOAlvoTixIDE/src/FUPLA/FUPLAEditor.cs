@@ -62,6 +62,12 @@ namespace RALROVO.AlvoTix.IDE.FUPLA
             m_schema_root.SaveToXML(file_name, project_path, save_as);
         }
 
+        public void FillEvaluation(Evaluation evaluation)
+        {
+            m_schema_root.FillEvaluation(evaluation);
+            m_schema_root.ReorderEvaluation();
+        }
+
         public void LoadFromXML(string file_name)
         {
             m_schema_root = new SchemaRoot(this);

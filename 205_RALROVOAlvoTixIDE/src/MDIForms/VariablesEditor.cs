@@ -116,7 +116,10 @@ namespace RALROVO.AlvoTix.IDE.MDIForms
 				project.RemoteDeviceSynchronizer.SetVariables(images);
 			}
 			if (project_value || project.RemoteDeviceSynchronizer == null)
+			{
 				variable.SetValue(raw_value, ValueAttributes.NowAndGoodManual);
+				variable.CommitValue(true, true);
+			}
 		}
 
 		/// <summary>Edits a variable's name and unit (read only while the project runs).</summary>

@@ -102,6 +102,8 @@ namespace RALROVO.AlvoTix.IDE.Projects
 		{
 			Directory.CreateDirectory(ProjectFolder);
 			m_plc_settings.ProjectFileName = ProjectFile(".splcproj");
+			// the schemas' boxes go into the engine, evaluated in the order of the schema tree
+			m_fupla.FillEvaluation(m_plc_settings.Evaluation);
 			m_plc_settings.SaveToXML(m_plc_settings.ProjectFileName, change_project_guid, false, false, SaveMode.Authoring);
 			m_fupla.SaveToXML(ProjectFile(".fupla"), ProjectFolder, save_as);
 			m_hw_editor.SaveToXML(ProjectFile(".hw"));
