@@ -181,7 +181,7 @@ namespace RALROVO.AlvoTix.IDE.Projects
 		public void MenuProperties()
 		{
 			IIDEPlatformExtension platform = GetPlatformExtension();
-			if (platform != null)
+			if (platform != null && platform.HasConfigDialog)
 				platform.ShowConfigDialog(m_ide_automation.MainForm, ref m_platform_parameters);
 		}
 
