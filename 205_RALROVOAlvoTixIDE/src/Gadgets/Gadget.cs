@@ -263,15 +263,21 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			{
 				if (port.IsInput())
 				{
+					SlaveTerminal slave = port.Terminal as SlaveTerminal;
 					if (port.IsAnythingConnected())
 					{
 						port.Terminal.AttachedVariable = port.PortSources[0].Port.GetOwnVariable();
 						port.LinkedInEngine = true;
+						// a variable of the ladder, not another node's output
+						if (slave != null)
+							slave.AttachedIndirectly = port.PortSources[0].Port.IsVariable();
 					}
 					else if (port.LinkedInEngine)
 					{
 						port.Terminal.AttachedVariable = port.Terminal.DefaultValue;
 						port.LinkedInEngine = false;
+						if (slave != null)
+							slave.AttachedIndirectly = false;
 					}
 				}
 			}

@@ -92,9 +92,9 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			if (p_other_port == null || p_other_port == this || IsPortConnected(p_other_port) || p_other_port.IsPortConnected(this))
 				return false;
 
-			// an output hands the link to the input on the other end
+			// an output hands the link to the input (or variable) on the other end
 			if (!IsInput())
-				return p_other_port.IsInput() && p_other_port.Connect(this, p_force, p_visual, p_save_undo);
+				return (p_other_port.IsInput() || p_other_port.IsVariable()) && p_other_port.Connect(this, p_force, p_visual, p_save_undo);
 
 			// an input has one source only
 			if (!CanConnect(p_other_port) || m_port_sources.Count > 0)
@@ -201,14 +201,15 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			return DisconnectNode(p_guid, p_force, p_visual, p_save_undo);
 		}
 
-		// an input takes an output or a variable whose type its terminal allows
+		// an input takes an output or a variable whose type its terminal allows; an output drives
+		// inputs and (right ladder) variables
 		public bool CanConnect(IGadgetIOPort p_port)
 		{
 			if (p_port == null)
 				return true;
-			if (IsInput() == p_port.IsInput())
-				return false;
-			return IsInput() ? AcceptType(p_port.GetOwnVariable()) : p_port.AcceptType(GetOwnVariable());
+			if (IsInput())
+				return !p_port.IsInput() && AcceptType(p_port.GetOwnVariable());
+			return (p_port.IsInput() || p_port.IsVariable()) && p_port.AcceptType(GetOwnVariable());
 		}
 
 		public bool AcceptType(IVariable p_variable)

@@ -133,10 +133,12 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			IGadgetIOPort source = EnginePort(store, m_source);
 			foreach (PLCVisualPortBase port in DestPorts)
 			{
-				GadgetIOPort dest = EnginePort(store, port) as GadgetIOPort;
-				if (dest == null)
+				IGadgetIOPort dest = EnginePort(store, port);
+				// a box input, or a right ladder variable
+				System.Collections.Generic.List<GadgetIOPort.GadgetIOPortSource> sources = dest is GadgetIOPort ? (dest as GadgetIOPort).PortSources : dest is VariableGadgetIOPort ? (dest as VariableGadgetIOPort).PortSources : null;
+				if (sources == null)
 					continue;
-				foreach (GadgetIOPort.GadgetIOPortSource old in dest.PortSources.ToArray())
+				foreach (GadgetIOPort.GadgetIOPortSource old in sources.ToArray())
 				{
 					if (old.Port != source)
 						dest.Disconnect(old.Port, true, false, false);

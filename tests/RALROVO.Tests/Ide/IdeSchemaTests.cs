@@ -14,6 +14,8 @@ using RALROVO.AlvoTix.IDE.Gadgets;
 using RALROVO.AlvoTix.IDE.HWVisuals;
 using RALROVO.AlvoTix.IDE.Projects;
 using RALROVO.EvaluationEngine.FBD;
+using RALROVO.EvaluationEngine.FBD.Terminals;
+using RALROVO.EvaluationEngine.FBD.Variables;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins;
@@ -102,6 +104,33 @@ namespace RALROVO.Tests.Ide
             Directory.Delete(dir, true);
         }
     
+        [Fact]
+        public void LadderVariablesLinkedToABoxFeedItAndTakeItsOutputThroughABindingNode()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-ladder-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            PLCProject project = NewProject(dir);
+            FUPLASchema schema = project.FUPLA.AddSchemaNode().Schema;
+            PLCVisualSchema view = Show(schema);
+            Gadget min = AddBox(schema, project);
+            var input = new DoubleVariable("in", "", Guid.NewGuid(), 3.0);
+            var output = new DoubleVariable("out", "", Guid.NewGuid(), 0.0);
+            foreach (var v in new[] { input, output })
+                project.Evaluation.Variables.InsertVariable(v.GUID, new VariableItem(v));
+            view.CreateVariable(input.GUID, Side.LEFT);
+            view.CreateVariable(output.GUID, Side.RIGHT);
+
+            var box = (PLCVisualBox)min.VisualBox;
+            view.SchemaDocument.CreateLink(view.SchemaDocument.LeftVars.GetVariableField(input.GUID).VariableTerminal, box.getTerminalById("x1"));
+            view.SchemaDocument.CreateLink(box.getTerminalById("y"), view.SchemaDocument.RightVars.GetVariableField(output.GUID).VariableTerminal);
+            Assert.Same(input, min.Node.Inputs["x1"].AttachedVariable);
+            Assert.True(((SlaveTerminal)min.Node.Inputs["x1"]).AttachedIndirectly); // a ladder link
+            Assert.NotNull(schema.GadgetsStore.GetVariableBindingNode(output.GUID, min.Node.Outputs["y"].Variable.GUID, false));
+            // an output does not drive another output
+            Assert.Throws<Exception>(() => view.SchemaDocument.CreateLink(box.getTerminalById("y"), box.getTerminalById("bs")));
+            Directory.Delete(dir, true);
+        }
+
         // the user, under Xvfb, answers the modal dialog named form_type
         static void Answer(string form_type, Action<Form> answer)
         {
