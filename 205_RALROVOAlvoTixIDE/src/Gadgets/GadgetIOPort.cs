@@ -107,6 +107,13 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			return true;
 		}
 
+		// draws the links this input takes on the schema
+		internal void ShowLinks()
+		{
+			foreach (GadgetIOPortSource source in m_port_sources.ToArray())
+				ShowLink(source.Port, true);
+		}
+
 		// draws (or removes) the link from p_source to this input on the schema
 		private void ShowLink(IGadgetIOPort p_source, bool p_show)
 		{

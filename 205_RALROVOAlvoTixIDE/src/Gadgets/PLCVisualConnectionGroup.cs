@@ -20,7 +20,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		{
 			m_manager = p_manager;
 			Join(p_port);
-			UpdateState();
+			FindSource();
 		}
 
 		private void Join(PLCVisualPortBase p_port)
@@ -114,19 +114,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		}
 
 		// The source is the port that drives the net; the gadget ports of the net's destinations
-		// are linked to the source's in the gadgets store (and so in the engine).
+		// are linked to the source's in the gadgets store (and so in the engine). A new group of
+		// one port only finds its source: the port's links are not touched until it joins a net.
 		public void UpdateState()
 		{
-			m_source = null;
-			foreach (PLCVisualPortBase port in m_ports)
-			{
-				if (port.LogicalDirection == TerminalLogicalDirection.OUT)
-				{
-					m_source = port;
-					break;
-				}
-			}
-
+			FindSource();
 			GadgetsStore store = m_manager.Document != null ? m_manager.Document.ParentGadgetStore : null;
 			if (store == null)
 				return;
@@ -145,6 +137,19 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				}
 				if (source != null && !dest.IsPortConnected(source))
 					dest.Connect(source, true, false, false);
+			}
+		}
+
+		private void FindSource()
+		{
+			m_source = null;
+			foreach (PLCVisualPortBase port in m_ports)
+			{
+				if (port.LogicalDirection == TerminalLogicalDirection.OUT)
+				{
+					m_source = port;
+					break;
+				}
 			}
 		}
 

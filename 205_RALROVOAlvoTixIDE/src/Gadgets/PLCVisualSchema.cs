@@ -444,9 +444,10 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			return true;
 		}
 
+		// A schema without a drawing: its boxes without a place go in a column, and the links the
+		// engine holds between them are drawn.
 		public void AutoLayout()
 		{
-			// boxes without a place yet go in a column left to right
 			float x = SchemaDocument.LeftVars.Bounds.Right + 3 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize, y = 2 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize;
 			foreach (GoObject obj in SchemaDocument.BoxLayer)
 			{
@@ -455,6 +456,32 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				{
 					box.Position = SchemaDocument.AlignPointWithGrid(new PointF(x, y));
 					y += box.Height + 2 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize;
+				}
+			}
+			List<GoObject> boxes = new List<GoObject>(SchemaDocument.BoxLayer);
+			foreach (GoObject obj in boxes)
+			{
+				PLCVisualBox box = obj as PLCVisualBox;
+				if (box != null && box.ParentGadget != null)
+					box.ParentGadget.ConnectPorts(false, false, false);
+			}
+			foreach (GoObject obj in boxes)
+			{
+				PLCVisualBox box = obj as PLCVisualBox;
+				foreach (PLCVisualTerminal term in box != null ? box.Ports : new ArrayList())
+				{
+					if (term.IOPort != null)
+						term.IOPort.ShowLinks();
+				}
+			}
+			// the outputs feeding right ladder variables
+			for (int i = 0; i < m_store.GetVariableGadgetsSize(); i++)
+			{
+				VariableGadget variable = m_store.GetVariableGadget(i);
+				foreach (GadgetIOPort.GadgetIOPortSource source in ((VariableGadgetIOPort)variable.Port).PortSources.ToArray())
+				{
+					if (source.Port is GadgetIOPort)
+						CreateConnection(source.Port.GetParentGuid(), source.Port.GetTerminalName(), variable.Variable.GUID);
 				}
 			}
 		}
