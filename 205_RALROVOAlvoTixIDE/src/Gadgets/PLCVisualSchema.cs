@@ -48,6 +48,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			MouseMoveTools.Insert(2, new PLCToolMoveView(this));
 			DefaultTool = new PLCToolStandart(this);
 			GridCellSize = new SizeF(SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize, SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize);
+			// boxes are dragged from grid point to grid point
+			Grid.SnapDrag = GoViewSnapStyle.Jump;
 		}
 
 		public PLCToolContextClick toolContextClick;
