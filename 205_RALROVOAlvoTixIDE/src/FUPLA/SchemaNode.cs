@@ -149,7 +149,11 @@ namespace RALROVO.AlvoTix.IDE.FUPLA
             SchemaNode node = new SchemaNode(p_node.Attributes["Name"].Value, guid != null ? XmlConvert.ToGuid(guid.Value) : Guid.Empty, m_editor, this);
             m_nodes.Add(node);
             if (node.m_schema != null)
+            {
+                // a schema never shown in an editor has no drawing yet: it counts as new
+                node.m_schema.NewSchema = !File.Exists(p_project_path + Path.DirectorySeparatorChar + XmlConvert.ToString(node.m_schema.GUID) + ".schema");
                 node.m_schema.GadgetsStore.EasyFillGadgets(m_editor.Project.Evaluation, false);
+            }
             foreach (XmlNode child in p_node.ChildNodes)
                 if (child.Name == "FUPLANode")
                     node.LoadFromXML(child, p_project_path, prefix + node.m_name + ".", ide_automation);
