@@ -77,7 +77,7 @@ namespace Northwoods.Go
         public MouseEventArgs MouseEventArgs { get; set; }
         public KeyEventArgs KeyEventArgs { get; set; }
         public bool DoubleClick { get; set; }
-        internal int Delta { get; set; }
+        public int Delta { get; set; }
         public bool Alt => (Modifiers & Keys.Alt) != 0;
         public bool Control => (Modifiers & Keys.Control) != 0;
     }

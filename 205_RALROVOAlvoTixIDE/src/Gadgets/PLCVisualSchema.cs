@@ -29,7 +29,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		private bool m_box_bottom_values = true;
 		private bool m_box_texts_editable = true;
 		private bool m_show_page_borders;
-		private bool m_interacts;
+		private bool m_zooming;
 
 		public event SchemaUserActionDelegate UserActionEvent;
 
@@ -490,7 +490,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public bool SchemaChanged { get { return SchemaDocument.SchemaChanged; } }
 
-		public bool SchemaInteracts { get { return m_interacts; } }
+		// a tool other than the standard one runs (a drag, a link being drawn)
+		public bool SchemaInteracts { get { return Tool != null && Tool != DefaultTool; } }
 
 		public void ClearSchemaChangedFlag()
 		{
@@ -614,9 +615,18 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public bool ShowPageBorders { get { return m_show_page_borders; } set { m_show_page_borders = value; Invalidate(); } }
 
-		public void StartZoomingTool() { m_interacts = false; }
+		public void StartZoomingTool() { m_zooming = true; }
 
-		public void StopZoomingTool() { m_interacts = false; }
+		public void StopZoomingTool() { m_zooming = false; }
+
+		// with the zooming tool on, the wheel zooms while Ctrl is held
+		public override void DoWheel(GoInputEventArgs evt)
+		{
+			if (m_zooming && evt.Control)
+				SchemaScale = evt.Delta > 0 ? SchemaScale * 1.25f : SchemaScale / 1.25f;
+			else
+				base.DoWheel(evt);
+		}
 
 		public void FitSchemaToWindow()
 		{
