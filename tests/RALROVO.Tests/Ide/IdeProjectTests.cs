@@ -81,6 +81,7 @@ namespace RALROVO.Tests.Ide
                 Assert.False(exited, ide.StandardError.ReadToEnd());
                 ide.WaitForExit(5000);
             }
+            Directory.Delete(psi.EnvironmentVariables["HOME"], true);
         }
 
         // a schema with a link drawn from a new variable a to a new variable b
