@@ -20,7 +20,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		{
 			m_manager = p_manager;
 			Join(p_port);
-			UpdateState();
+			FindSource();
 		}
 
 		private void Join(PLCVisualPortBase p_port)
@@ -114,8 +114,33 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		}
 
 		// The source is the port that drives the net; the gadget ports of the net's destinations
-		// are linked to the source's in the gadgets store (and so in the engine).
+		// are linked to the source's in the gadgets store (and so in the engine). A new group of
+		// one port only finds its source: the port's links are not touched until it joins a net.
 		public void UpdateState()
+		{
+			FindSource();
+			GadgetsStore store = m_manager.Document != null ? m_manager.Document.ParentGadgetStore : null;
+			if (store == null)
+				return;
+			IGadgetIOPort source = EnginePort(store, m_source);
+			foreach (PLCVisualPortBase port in DestPorts)
+			{
+				IGadgetIOPort dest = EnginePort(store, port);
+				// a box input, or a right ladder variable
+				System.Collections.Generic.List<GadgetIOPort.GadgetIOPortSource> sources = dest is GadgetIOPort ? (dest as GadgetIOPort).PortSources : dest is VariableGadgetIOPort ? (dest as VariableGadgetIOPort).PortSources : null;
+				if (sources == null)
+					continue;
+				foreach (GadgetIOPort.GadgetIOPortSource old in sources.ToArray())
+				{
+					if (old.Port != source)
+						dest.Disconnect(old.Port, true, false, false);
+				}
+				if (source != null && !dest.IsPortConnected(source))
+					dest.Connect(source, true, false, false);
+			}
+		}
+
+		private void FindSource()
 		{
 			m_source = null;
 			foreach (PLCVisualPortBase port in m_ports)
@@ -125,24 +150,6 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 					m_source = port;
 					break;
 				}
-			}
-
-			GadgetsStore store = m_manager.Document != null ? m_manager.Document.ParentGadgetStore : null;
-			if (store == null)
-				return;
-			IGadgetIOPort source = EnginePort(store, m_source);
-			foreach (PLCVisualPortBase port in DestPorts)
-			{
-				GadgetIOPort dest = EnginePort(store, port) as GadgetIOPort;
-				if (dest == null)
-					continue;
-				foreach (GadgetIOPort.GadgetIOPortSource old in dest.PortSources.ToArray())
-				{
-					if (old.Port != source)
-						dest.Disconnect(old.Port, true, false, false);
-				}
-				if (source != null && !dest.IsPortConnected(source))
-					dest.Connect(source, true, false, false);
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		private bool m_box_bottom_values = true;
 		private bool m_box_texts_editable = true;
 		private bool m_show_page_borders;
-		private bool m_interacts;
+		private bool m_zooming;
 
 		public event SchemaUserActionDelegate UserActionEvent;
 
@@ -48,6 +48,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			MouseMoveTools.Insert(2, new PLCToolMoveView(this));
 			DefaultTool = new PLCToolStandart(this);
 			GridCellSize = new SizeF(SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize, SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize);
+			// boxes are dragged from grid point to grid point
+			Grid.SnapDrag = GoViewSnapStyle.Jump;
 		}
 
 		public PLCToolContextClick toolContextClick;
@@ -444,9 +446,10 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			return true;
 		}
 
+		// A schema without a drawing: its boxes without a place go in a column, and the links the
+		// engine holds between them are drawn.
 		public void AutoLayout()
 		{
-			// boxes without a place yet go in a column left to right
 			float x = SchemaDocument.LeftVars.Bounds.Right + 3 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize, y = 2 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize;
 			foreach (GoObject obj in SchemaDocument.BoxLayer)
 			{
@@ -457,11 +460,38 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 					y += box.Height + 2 * SchemaDocument.ActualSchemaVisualAttributes.SchemaGridCellSize;
 				}
 			}
+			List<GoObject> boxes = new List<GoObject>(SchemaDocument.BoxLayer);
+			foreach (GoObject obj in boxes)
+			{
+				PLCVisualBox box = obj as PLCVisualBox;
+				if (box != null && box.ParentGadget != null)
+					box.ParentGadget.ConnectPorts(false, false, false);
+			}
+			foreach (GoObject obj in boxes)
+			{
+				PLCVisualBox box = obj as PLCVisualBox;
+				foreach (PLCVisualTerminal term in box != null ? box.Ports : new ArrayList())
+				{
+					if (term.IOPort != null)
+						term.IOPort.ShowLinks();
+				}
+			}
+			// the outputs feeding right ladder variables
+			for (int i = 0; i < m_store.GetVariableGadgetsSize(); i++)
+			{
+				VariableGadget variable = m_store.GetVariableGadget(i);
+				foreach (GadgetIOPort.GadgetIOPortSource source in ((VariableGadgetIOPort)variable.Port).PortSources.ToArray())
+				{
+					if (source.Port is GadgetIOPort)
+						CreateConnection(source.Port.GetParentGuid(), source.Port.GetTerminalName(), variable.Variable.GUID);
+				}
+			}
 		}
 
 		public bool SchemaChanged { get { return SchemaDocument.SchemaChanged; } }
 
-		public bool SchemaInteracts { get { return m_interacts; } }
+		// a tool other than the standard one runs (a drag, a link being drawn)
+		public bool SchemaInteracts { get { return Tool != null && Tool != DefaultTool; } }
 
 		public void ClearSchemaChangedFlag()
 		{
@@ -585,9 +615,18 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public bool ShowPageBorders { get { return m_show_page_borders; } set { m_show_page_borders = value; Invalidate(); } }
 
-		public void StartZoomingTool() { m_interacts = false; }
+		public void StartZoomingTool() { m_zooming = true; }
 
-		public void StopZoomingTool() { m_interacts = false; }
+		public void StopZoomingTool() { m_zooming = false; }
+
+		// with the zooming tool on, the wheel zooms while Ctrl is held
+		public override void DoWheel(GoInputEventArgs evt)
+		{
+			if (m_zooming && evt.Control)
+				SchemaScale = evt.Delta > 0 ? SchemaScale * 1.25f : SchemaScale / 1.25f;
+			else
+				base.DoWheel(evt);
+		}
 
 		public void FitSchemaToWindow()
 		{
