@@ -2165,6 +2165,27 @@ namespace RALROVO.AlvoTix.Engine
         }
         break;
 
+        case RALROVO.AlvoTix.DataAccess.Client.FileManagerCommandType.RecvFileFromClient:
+        {
+          // the request has saved the file that came with it
+          command_result.FileOperationResult = RALROVO.AlvoTix.DataAccess.Client.FileOperationResult.CreateFileOperationResult(command.FileOperation.LastException);
+        }
+        break;
+
+        case RALROVO.AlvoTix.DataAccess.Client.FileManagerCommandType.SendFileToClient:
+        {
+          // the response carries the file after it
+          try
+          {
+            command_result.FileOperation = RALROVO.AlvoTix.DataAccess.Client.FileManagerCommand.PrepareFileToSend(command.FileOperation.FileName,command.FileOperation.LocalDirectory,command.FileOperation.RemoteDirectory,true);
+          }
+          catch(Exception ex)
+          {
+            command_result.FileOperationResult = RALROVO.AlvoTix.DataAccess.Client.FileOperationResult.CreateFileOperationResult(ex);
+          }
+        }
+        break;
+
         case RALROVO.AlvoTix.DataAccess.Client.FileManagerCommandType.DoDirectoryOperation:
         {
           System.Exception ex = RALROVO.AlvoTix.DataAccess.Client.FileManagerCommand.DoDirectoryOperation(command.DirectoryOperation);

@@ -199,6 +199,38 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             return null;
         }
 
+        /// <summary>
+        /// The sending side of SaveFile: the file in chunks of an Int16 length and its bytes, the last one
+        /// shorter than 16384 (maybe 0); -1 when cancelled.
+        /// </summary>
+        public static Exception SendFile(FileOperationInfo fo, BinaryWriter writer, bool executed_on_runtime, CancelFileTransferDelegate cancel_file_transfer)
+        {
+            try
+            {
+                using (FileStream fs = new FileStream((executed_on_runtime ? fo.RemoteDirectory : fo.LocalDirectory) + fo.FileName, FileMode.Open, FileAccess.Read))
+                {
+                    byte[] buf = new byte[16384];
+                    short num;
+                    do
+                    {
+                        if (cancel_file_transfer != null && cancel_file_transfer(100.0 * fs.Position / Math.Max(fs.Length, 1)))
+                        {
+                            writer.Write((short)-1);
+                            throw new ApplicationException("File transfer interrupted");
+                        }
+                        num = (short)fs.Read(buf, 0, buf.Length);
+                        writer.Write(num);
+                        writer.Write(buf, 0, num);
+                    } while (num == 16384);
+                }
+            }
+            catch (Exception exc)
+            {
+                return exc;
+            }
+            return null;
+        }
+
         public static Exception DeleteFile(FileOperationInfo fo)
         {
             try

@@ -82,6 +82,7 @@ namespace RALROVO.AlvoTix.DataAccess.Client
     {
         private IAlvoTixDeviceConfiguration m_configuration;
         private CancelFileTransferDelegate m_cancel_file_transfer;
+        private SendDataDelegate m_send_data;
         private FileManagerCommand m_command;
 
         public FileManagerCommandRequest(BinaryReader reader, SendDataDelegate send_data, CancelFileTransferDelegate cancel_file_transfer, IAlvoTixDeviceConfiguration configuration)
@@ -92,6 +93,7 @@ namespace RALROVO.AlvoTix.DataAccess.Client
         public FileManagerCommandRequest(BinaryReader reader, SendDataDelegate send_data, CancelFileTransferDelegate cancel_file_transfer, IAlvoTixDeviceConfiguration configuration, FileManagerCommand command)
         {
             m_cancel_file_transfer = cancel_file_transfer;
+            m_send_data = send_data;
             m_configuration = configuration;
             m_command = command;
         }
@@ -108,6 +110,13 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             doi.RemoteDirectory = reader.ReadString();
             doi.DirectoryName = reader.ReadString();
             m_command.DirectoryOperation = doi;
+            if (m_command.Command == FileManagerCommandType.RecvFileFromClient)
+            {
+                // the file follows the request; the runtime reports how saving it went
+                FileOperationInfo fo = m_command.FileOperation;
+                fo.LastException = FileManagerCommand.SaveFile(fo, reader, m_send_data, true, m_cancel_file_transfer);
+                m_command.FileOperation = fo;
+            }
         }
 
         public override void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)
@@ -119,6 +128,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             writer.Write(m_command.DirectoryOperation.CreateDirectory);
             writer.Write(m_command.DirectoryOperation.RemoteDirectory ?? "");
             writer.Write(m_command.DirectoryOperation.DirectoryName ?? "");
+            if (m_command.Command == FileManagerCommandType.RecvFileFromClient)
+                FileManagerCommand.SendFile(m_command.FileOperation, writer, false, m_cancel_file_transfer);
         }
 
         public override IMessageObject GenerateResponse()
@@ -199,6 +210,9 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             res.ExceptionMessage = reader.ReadString();
             m_value.FileOperationResult = res;
             m_value.FileOperation = ReadFileOperation(reader);
+            // the file follows the response
+            if (m_value.Command == FileManagerCommandType.SendFileToClient && m_value.FileOperationResult.ErrorCode == FileManagerErrorCode.OK)
+                m_value.FileOperationResult = FileOperationResult.CreateFileOperationResult(FileManagerCommand.SaveFile(m_value.FileOperation, reader, null, false, null));
         }
 
         public override void Send(BinaryWriter writer, IPlatform platform, ref ActionAfterSend action_after_send)
@@ -224,6 +238,8 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             writer.Write((int)m_value.FileOperationResult.ErrorCode);
             writer.Write(m_value.FileOperationResult.ExceptionMessage ?? "");
             WriteFileOperation(writer, m_value.FileOperation);
+            if (m_value.Command == FileManagerCommandType.SendFileToClient && m_value.FileOperationResult.ErrorCode == FileManagerErrorCode.OK)
+                FileManagerCommand.SendFile(m_value.FileOperation, writer, true, null);
         }
     }
 }

@@ -75,7 +75,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 			string remote_directory = GetDeviceEnvironment(project).DeviceDirectory;
 			int sent = 0;
 			foreach (string file in ProjectFiles(project))
-				if (FileManager.SendLocalFileToRemoteDevice(ide_automation.MainForm, project.RemoteDeviceSynchronizer, Path.GetFileName(file), project.ProjectFolder, remote_directory))
+				if (FileManager.SendLocalFileToRemoteDevice(ide_automation.MainForm, project.RemoteDeviceSynchronizer, Path.GetFileName(file), project.ProjectFolder + Path.DirectorySeparatorChar, remote_directory))
 					sent++;
 			MessageBox.Show(String.Format("{0} project file(s) uploaded.", sent), "JalmeDor AlvoTix", MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
@@ -89,7 +89,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 			Directory.CreateDirectory(project.ProjectFolder);
 			bool downloaded = true;
 			foreach (string extension in new string[] { ".splcproj", ".fupla", ".hw" })
-				downloaded &= FileManager.GetRemoteFileFromDevice(owner, project.RemoteDeviceSynchronizer, project.Name + extension, remote_directory, project.ProjectFolder);
+				downloaded &= FileManager.GetRemoteFileFromDevice(owner, project.RemoteDeviceSynchronizer, project.Name + extension, remote_directory, project.ProjectFolder + Path.DirectorySeparatorChar);
 			if (downloaded)
 			{
 				project.LoadFromXML();
@@ -105,7 +105,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 				return;
 			DeviceEnvironment environment = GetDeviceEnvironment(project);
 			Directory.CreateDirectory(project.ProjectFolder);
-			FileManager.GetRemoteFileFromDevice(owner, project.RemoteDeviceSynchronizer, environment.ConfigurationFile, environment.DeviceDirectory, project.ProjectFolder);
+			FileManager.GetRemoteFileFromDevice(owner, project.RemoteDeviceSynchronizer, environment.ConfigurationFile, environment.DeviceDirectory, project.ProjectFolder + Path.DirectorySeparatorChar);
 		}
 
 		/// <summary>Sends the configuration file kept in the project's folder to the device.</summary>
@@ -114,7 +114,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 			if (!Connected(project))
 				return;
 			DeviceEnvironment environment = GetDeviceEnvironment(project);
-			FileManager.SendLocalFileToRemoteDevice(owner, project.RemoteDeviceSynchronizer, environment.ConfigurationFile, project.ProjectFolder, environment.DeviceDirectory);
+			FileManager.SendLocalFileToRemoteDevice(owner, project.RemoteDeviceSynchronizer, environment.ConfigurationFile, project.ProjectFolder + Path.DirectorySeparatorChar, environment.DeviceDirectory);
 		}
 
 		public static void SetRemoteRefresh(PLCProject project, bool start)

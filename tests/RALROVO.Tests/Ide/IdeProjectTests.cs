@@ -28,7 +28,7 @@ namespace RALROVO.Tests.Ide
     /// <summary>
     /// The IDE (205) started, and its project model: a solution saved and reopened, a project
     /// compiled through the MiniPLC platform and run in-process, values exchanged with a running
-    /// runtime (383). Objects are wired as MainForm wires them, from the plug-in folders beside its exe.
+    /// runtime (383), its configuration file downloaded and uploaded. Objects are wired as MainForm wires them, from the plug-in folders beside its exe.
     /// </summary>
     [Collection("IDE modal dialogs")]
     public class IdeProjectTests
@@ -192,6 +192,17 @@ namespace RALROVO.Tests.Ide
                     project.RemoteDeviceSynchronizer.SendOrReceiveValues(false);
                 }
                 Assert.Equal(42.0, output.GetDoubleValue());
+
+                // the device's configuration downloaded into the project's folder, grown past one chunk, uploaded, downloaded again
+                string local = Path.Combine(project.ProjectFolder, "alvotix.config");
+                RemoteConfigurationForm.DownloadConfiguration(null, null, project);
+                Assert.Equal(File.ReadAllText(config), File.ReadAllText(local));
+                File.AppendAllText(local, "<!--" + new string('x', 40000) + "-->");
+                RemoteConfigurationForm.DoUploadConfiguration(null, project);
+                Assert.Equal(File.ReadAllText(local), File.ReadAllText(config));
+                File.Delete(local);
+                RemoteConfigurationForm.DownloadConfiguration(null, null, project);
+                Assert.Equal(File.ReadAllText(config), File.ReadAllText(local));
                 project.RemoteDeviceSynchronizer.DisconnectDevice();
             }
             finally
