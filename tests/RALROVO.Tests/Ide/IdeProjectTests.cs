@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using RALROVO.AlvoTix.DataAccess;
+using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.Engine;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using RALROVO.AlvoTix.IDE;
@@ -203,6 +204,12 @@ namespace RALROVO.Tests.Ide
                 File.Delete(local);
                 RemoteConfigurationForm.DownloadConfiguration(null, null, project);
                 Assert.Equal(File.ReadAllText(config), File.ReadAllText(local));
+                // a file the runtime lacks: an error, no content, and the connection goes on
+                FileManagerCommand missing = new FileManagerCommand(FileManagerCommandType.SendFileToClient);
+                missing.FileOperation = new FileOperationInfo { FileName = "missing.txt", LocalDirectory = project.ProjectFolder + "/", RemoteDirectory = dir + "/" };
+                Assert.Equal(FileManagerErrorCode.IOError, project.RemoteDeviceSynchronizer.ExecuteFileManagerCommand(null, missing).FileOperationResult.ErrorCode);
+                Assert.False(File.Exists(Path.Combine(project.ProjectFolder, "missing.txt")));
+                Assert.Equal(dir + "/", project.RemoteDeviceSynchronizer.DeviceEnvironment.DeviceDirectory);
                 project.RemoteDeviceSynchronizer.DisconnectDevice();
             }
             finally
