@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using RALROVO.AlvoTix.DataAccess;
+using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.Engine;
 using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using RALROVO.AlvoTix.IDE;
@@ -28,7 +29,7 @@ namespace RALROVO.Tests.Ide
     /// <summary>
     /// The IDE (205) started, and its project model: a solution saved and reopened, a project
     /// compiled through the MiniPLC platform and run in-process, values exchanged with a running
-    /// runtime (383). Objects are wired as MainForm wires them, from the plug-in folders beside its exe.
+    /// runtime (383), its configuration file downloaded and uploaded. Objects are wired as MainForm wires them, from the plug-in folders beside its exe.
     /// </summary>
     [Collection("IDE modal dialogs")]
     public class IdeProjectTests
@@ -192,6 +193,23 @@ namespace RALROVO.Tests.Ide
                     project.RemoteDeviceSynchronizer.SendOrReceiveValues(false);
                 }
                 Assert.Equal(42.0, output.GetDoubleValue());
+
+                // the device's configuration downloaded into the project's folder, grown past one chunk, uploaded, downloaded again
+                string local = Path.Combine(project.ProjectFolder, "alvotix.config");
+                RemoteConfigurationForm.DownloadConfiguration(null, null, project);
+                Assert.Equal(File.ReadAllText(config), File.ReadAllText(local));
+                File.AppendAllText(local, "<!--" + new string('x', 40000) + "-->");
+                RemoteConfigurationForm.DoUploadConfiguration(null, project);
+                Assert.Equal(File.ReadAllText(local), File.ReadAllText(config));
+                File.Delete(local);
+                RemoteConfigurationForm.DownloadConfiguration(null, null, project);
+                Assert.Equal(File.ReadAllText(config), File.ReadAllText(local));
+                // a file the runtime lacks: an error, no content, and the connection goes on
+                FileManagerCommand missing = new FileManagerCommand(FileManagerCommandType.SendFileToClient);
+                missing.FileOperation = new FileOperationInfo { FileName = "missing.txt", LocalDirectory = project.ProjectFolder + "/", RemoteDirectory = dir + "/" };
+                Assert.Equal(FileManagerErrorCode.IOError, project.RemoteDeviceSynchronizer.ExecuteFileManagerCommand(null, missing).FileOperationResult.ErrorCode);
+                Assert.False(File.Exists(Path.Combine(project.ProjectFolder, "missing.txt")));
+                Assert.Equal(dir + "/", project.RemoteDeviceSynchronizer.DeviceEnvironment.DeviceDirectory);
                 project.RemoteDeviceSynchronizer.DisconnectDevice();
             }
             finally
