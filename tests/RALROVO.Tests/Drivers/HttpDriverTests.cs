@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -84,6 +86,79 @@ namespace RALROVO.Tests.Drivers
             finally { webBox.Close(); }
         }
     
+        /// <summary>
+        /// 040 Daikin POSTs binary frames to a stand-in gateway on loopback: the unit-property and
+        /// status reads (the status record of unit 5 carries the setpoint at 24), then a setpoint
+        /// write for unit 5 (mask 16, value at 48) that the gateway acknowledges with unit 5's bit.
+        /// </summary>
+        [Fact]
+        public void DaikinDriverPollsAndWritesTheSetpointOfAUnit()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var gateway = new HttpListener();
+            gateway.Prefixes.Add($"http://127.0.0.1:{port}/cmd/");
+            gateway.Start();
+            var requests = new List<byte[]>();
+            var serve = new Thread(() =>
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    var context = gateway.GetContext();
+                    var request = new byte[context.Request.ContentLength64];
+                    for (int read = 0; read < request.Length; )
+                        read += context.Request.InputStream.Read(request, read, request.Length - read);
+                    requests.Add(request);
+                    int command = BitConverter.ToInt32(request, 4);
+                    var body = new byte[command == 70002 ? 10784 : command == 70004 ? 64 : 36];
+                    BitConverter.GetBytes(body.Length).CopyTo(body, 0);
+                    BitConverter.GetBytes(command + 1).CopyTo(body, 4);
+                    if (command == 70004)
+                    {
+                        body[32] = 5;
+                        BitConverter.GetBytes(22.5f).CopyTo(body, 32 + 24);
+                    }
+                    if (command == 70006)
+                        body[20] = 1 << 5;
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true };
+            serve.Start();
+            try
+            {
+                var channel = new ChannelsManager(PluginFolder("Channels")).CreateChannelInstance(GenericChannel, "http", Guid.NewGuid());
+                var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(new Guid("f938a622-264a-48a3-822d-4fc76f3e6b2b"), channel);
+                Assert.True(driver.SupportsChannel(GenericChannel));
+                driver.LoadFromXML(Xml($"<DriverParams><Host>127.0.0.1</Host><Port>{port}</Port></DriverParams>"));
+                var setpoint = new DoubleCommunicationVariable("setpoint", "C", ValueAccess.ReadWrite, 0, Guid.NewGuid());
+                driver.LoadCommunicationParametersFromXML(setpoint, Xml("<CommParams><Address>5</Address><VariableKind>SetTemp</VariableKind></CommParams>"));
+                var item = new UpdaterItem(setpoint);
+                var items = new UpdaterItemsList();
+                items.Add(item);
+                driver.RegisterData(items);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+
+                driver.UpdateItem(item);
+                Assert.Equal(22.5, setpoint.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
+                setpoint.SetDoubleValue(ValueSelection.Output, 24.5, RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
+                Assert.True(driver.WriteItem(item));
+
+                Assert.True(serve.Join(5000));
+                Assert.Null(failed);
+                Assert.Equal(32, requests[1].Length);
+                Assert.Equal(1 << 5, requests[1][16]);
+                var write = requests[2];
+                Assert.Equal(new[] { 56, 70006, 1, 0, 0, 0, 0, 0, 5, 16 }, Enumerable.Range(0, 10).Select(n => BitConverter.ToInt32(write, n * 4)));
+                Assert.Equal(24.5f, BitConverter.ToSingle(write, 48));
+            }
+            finally { gateway.Close(); }
+        }
+
         /// <summary>
         /// The Bawit driver (222) asks the energy portal's web service for a data point's last
         /// value through its SOAP proxy; the proxy's endpoint setting points at a stand-in portal
