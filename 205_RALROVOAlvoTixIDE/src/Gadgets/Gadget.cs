@@ -281,7 +281,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 					}
 				}
 			}
-			return GetParentGuid();
+			// it pushes no expression of its own: the store adds the node to the evaluation
+			return Guid.Empty;
 		}
 
 		#endregion

@@ -1482,6 +1482,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
         
         public void ClearSchemaChangedFlag()
         {
+            schemaChanged = false;
         }
         #endregion Other methods
 

@@ -12,6 +12,7 @@ using RALROVO.AlvoTix.IDE.Automation;
 using RALROVO.AlvoTix.IDE.Auxiliary;
 using RALROVO.AlvoTix.IDE.DialogsForms;
 using RALROVO.AlvoTix.IDE.FUPLA;
+using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
 using RALROVO.AlvoTix.IDE.Gadgets;
 using RALROVO.AlvoTix.IDE.MDIForms;
 using RALROVO.AlvoTix.IDE.Projects;
@@ -84,16 +85,28 @@ namespace RALROVO.Tests.Ide
             Directory.Delete(psi.EnvironmentVariables["HOME"], true);
         }
 
-        // a schema with a link drawn from a new variable a to a new variable b
-        static SchemaNode LinkProgram(PLCProject project, out VariableItem a, out VariableItem b)
+        // a Min box dropped from the library panel (AddFBDBox)
+        static Gadget AddMinBox(PLCProject project, GadgetsStore store)
+        {
+            var boxes = project.FUPLA.IDEAutomation.BoxPlugins;
+            FBDDescription description = boxes.GetNodeDescription(boxes.CreateNode(new Guid("66D0C7AE-559A-4d50-8954-FB6F502DC094"), "RALROVO.AlvoTix.FBDBoxes.B50_to_B52_MinMaxAverageValueNode", Guid.Empty));
+            return store.CreateNodeGadget(store.CreateEngineNode(description), true, description);
+        }
+
+        // a schema with a Min box from the library between a new variable a (on both its inputs) and a new variable b
+        static SchemaNode LinkProgram(PLCProject project, out VariableItem a, out VariableItem b, out Gadget box)
         {
             a = AddVariable(project, "a", 5.0);
             b = AddVariable(project, "b", 0.0);
             SchemaNode node = project.FUPLA.AddSchemaNode();
             GadgetsStore store = node.Schema.GadgetsStore;
+            store.VisualDocument = new PLCVisualSchema(store, new PLCVisualAttributes()); // open in its schema window
             store.CreateVariableGadget(a.EngineVariable, project.Evaluation);
             store.CreateVariableGadget(b.EngineVariable, project.Evaluation);
-            store.Connect(a.EngineVariable.GUID, b.EngineVariable.GUID);
+            box = AddMinBox(project, store);
+            store.Connect(box, "x1", a.EngineVariable.GUID);
+            store.Connect(box, "x2", a.EngineVariable.GUID);
+            store.Connect(box.GetParentGuid(), "y", b.EngineVariable.GUID);
             return node;
         }
 
@@ -103,7 +116,10 @@ namespace RALROVO.Tests.Ide
             string dir = TempDir();
             PLCProject project = NewSolutionAndProject(Automation(), dir);
             VariableItem a, b;
-            SchemaNode node = LinkProgram(project, out a, out b);
+            Gadget box;
+            SchemaNode node = LinkProgram(project, out a, out b, out box);
+            Gadget second = AddMinBox(project, node.Schema.GadgetsStore); // fed by the first box only
+            node.Schema.GadgetsStore.Connect(box, "y", second, "x1");
             project.FUPLA.IDEAutomation.Solution.SaveToXML(false, true, null, null);
 
             PLCProjectSolution reopened = PLCProjectSolution.LoadFromXML(Automation(), Path.Combine(dir, "Sln.splcsln"), null);
@@ -111,8 +127,16 @@ namespace RALROVO.Tests.Ide
             Assert.Equal(project.PLCSettings.ProjectGUID, reopened[0].PLCSettings.ProjectGUID);
             SchemaNode reopened_node = Assert.Single(reopened[0].FUPLA.RootNode.Nodes);
             Assert.Equal(new object[] { node.Name, node.Schema.GUID }, new object[] { reopened_node.Name, reopened_node.Schema.GUID });
-            // the link comes back from the engine's project as b's gadget, fed by a
-            Assert.True(reopened_node.Schema.GadgetsStore.IsVariableConnected(b.EngineVariable.GUID));
+            // the boxes and their links come back from the engine's project: b fed by the box, the box by a
+            GadgetsStore store = reopened_node.Schema.GadgetsStore;
+            Assert.True(store.GetNodeGadget(second.GetParentGuid()).GetIOPort("x1").IsPortConnected(box.GetParentGuid(), "y"));
+            Assert.True(store.IsVariableConnected(b.EngineVariable.GUID));
+            // and the schema window shows the box again from the drawing saved with the project
+            var view = new PLCVisualSchema(store, new PLCVisualAttributes());
+            store.VisualDocument = view;
+            Assert.True(reopened_node.Schema.LoadFromXML(reopened_node.Schema.FindFileName()));
+            Assert.False(view.SchemaChanged); // as read: nothing to save before a compile
+            Assert.Equal(new[] { box.GetParentGuid(), second.GetParentGuid() }.OrderBy(g => g), view.SchemaDocument.BoxLayer.OfType<PLCVisualBox>().Select(v => v.BoxGUID).OrderBy(g => g));
             Directory.Delete(dir, true);
         }
 
@@ -122,7 +146,8 @@ namespace RALROVO.Tests.Ide
             IDEAutomation ide = Automation();
             PLCProject project = NewSolutionAndProject(ide, TempDir());
             VariableItem a, b;
-            LinkProgram(project, out a, out b);
+            Gadget box;
+            LinkProgram(project, out a, out b, out box);
 
             // MainForm.Compile: the project saved, the generic pass, then the platform's
             project.SaveToXML(false, false);
