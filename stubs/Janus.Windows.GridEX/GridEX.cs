@@ -54,7 +54,8 @@ namespace Janus.Windows.GridEX
         internal GridEXColumn(DataGridViewColumn column) { Column = column; }
         internal readonly DataGridViewColumn Column;
         public string Key => Column.Name;
-        public string DataMember => Column.DataPropertyName;
+        /// <summary>A column the code binds itself: its grid then shows only the columns the code names (as a layout would).</summary>
+        public string DataMember { get => Column.DataPropertyName; set { Column.DataPropertyName = value; Column.DataGridView.AutoGenerateColumns = false; } }
         public GridEXValueListItemCollection ValueList { get; } = new GridEXValueListItemCollection();
         public bool Visible { get => Column.Visible; set => Column.Visible = value; }
         public EditType EditType { get => Column.ReadOnly ? EditType.NoEdit : EditType.Default; set => Column.ReadOnly = value == EditType.NoEdit; }

@@ -81,6 +81,15 @@ namespace RALROVO.AlvoTix.IDE.NodeEditor {
             dgOutputs.RootTable.Columns["Name"].SortComparer = comparer_output;
             dgParameters.RootTable.Columns["Name"].SortComparer = comparer_parameters;
 
+            // The grids' design-time layouts did not ship: each grid shows the columns this editor
+            // reads by key (below and in the editing handlers), Status showing EditingStatus.
+            foreach (Janus.Windows.GridEX.GridEX grid in new Janus.Windows.GridEX.GridEX[] { dgInputs, dgParameters, dgOutputs }) {
+                grid.RootTable.Columns["Status"].DataMember = "EditingStatus";
+                if (grid != dgOutputs) grid.RootTable.Columns["NOTed"].Visible = true;
+                if (grid != dgInputs) grid.RootTable.Columns["OPCVisible"].Visible = true;
+                grid.RootTable.Columns["DefaultValue"].Visible = true;
+            }
+
 			// While running, presence, NOT and OPC visibility are read-only; default values stay
 			// editable.
 			if (m_project.DebugMode == RALROVO.AlvoTix.IDE.Projects.DebugMode.Run) {

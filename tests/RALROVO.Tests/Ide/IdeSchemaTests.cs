@@ -166,6 +166,19 @@ namespace RALROVO.Tests.Ide
             Assert.Equal(new[] { 0, 1, 0 }, results.Take(3));
             Assert.True(view.SchemaChanged);
 
+            // a Min box has no dialog of its own: the IDE's terminal editor shows the columns its code reads
+            Gadget min = AddBox(schema, project);
+            string[] columns = null;
+            Answer("GeneralNodeEditor", dialog =>
+            {
+                var grid = (Janus.Windows.GridEX.GridEX)dialog.Controls.Find("dgInputs", true).Single();
+                dialog.Refresh(); // painted with its rows
+                columns = Enumerable.Range(0, grid.RootTable.Columns.Count).Select(i => grid.RootTable.Columns[i].Key).Append(grid.RowCount.ToString()).ToArray();
+                dialog.Close();
+            });
+            ((PLCVisualBox)min.VisualBox).OnDoubleClick(new GoInputEventArgs(), view);
+            Assert.Equal(new[] { "Name", "Status", "NOTed", "DefaultValue", "16" }, columns);
+
             // a device of the project's hardware (203's Solutronic tool) set to address 12 in its dialog
             new DriversManager(Path.Combine(Root, "plugins", "Drivers"));
             var tool = Plugins.LoadTypesImplementingTypes(typeof(IDeviceTool), Path.Combine(Bin, "HWEditors"), "*.dll")
