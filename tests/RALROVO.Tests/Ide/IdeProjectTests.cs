@@ -235,6 +235,25 @@ namespace RALROVO.Tests.Ide
                 Assert.Equal(FileManagerErrorCode.IOError, project.RemoteDeviceSynchronizer.ExecuteFileManagerCommand(null, missing).FileOperationResult.ErrorCode);
                 Assert.False(File.Exists(Path.Combine(project.ProjectFolder, "missing.txt")));
                 Assert.Equal(dir + "/", project.RemoteDeviceSynchronizer.DeviceEnvironment.DeviceDirectory);
+                // a program of the IDE's own (b = Min(a, a)) uploaded with the configuration naming it, then the runtime stopped and run from disk
+                VariableItem a, b;
+                Gadget box;
+                LinkProgram(project, out a, out b, out box);
+                File.WriteAllText(local, File.ReadAllText(local).Replace("./plain.splcproj", "./Prj.splcproj"));
+                var ok = new System.Windows.Forms.Timer { Interval = 100 }; // the user closes the message box
+                ok.Tick += (s, e) => { foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToList()) f.Close(); };
+                ok.Start();
+                RemoteConfigurationForm.UploadProject(project.FUPLA.IDEAutomation, project);
+                ok.Dispose();
+                Assert.True(File.Exists(Path.Combine(dir, "Prj.splcproj")));
+                project.RemoteDeviceSynchronizer.StopRemoteProgram();
+                project.RemoteDeviceSynchronizer.RunRemoteProgram(DeviceRunMode.FullRun);
+                for (int i = 0; i < 50 && b.EngineVariable.GetDoubleValue() != 5.0; i++)
+                {
+                    Thread.Sleep(100);
+                    project.RemoteDeviceSynchronizer.SendOrReceiveValues(false);
+                }
+                Assert.Equal(5.0, b.EngineVariable.GetDoubleValue());
                 project.RemoteDeviceSynchronizer.DisconnectDevice();
             }
             finally
