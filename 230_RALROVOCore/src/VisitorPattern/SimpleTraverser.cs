@@ -14,6 +14,12 @@ namespace RALROVO.Core.VisitorPattern
 		{
 		}
 
+		/// <summary>Over a data model graph: a node's children are its Successors.</summary>
+		public SimpleTraverser(IVisitor visitor)
+			: this(visitor, RALROVO.DataModel.VisitorPattern.DataModelTraversal.Successors)
+		{
+		}
+
 		private void CastAndRecurse(Object root)
 		{
 			// OnVisited runs even when OnVisiting returned false, so every node gets both calls

@@ -1,6 +1,6 @@
 using System.ComponentModel.Composition;
 using Microsoft.Practices.Composite.Presentation.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Practices.Composite.Presentation.Regions.Behaviors;
 using System.ComponentModel.Composition.Hosting;
 using Microsoft.Practices.Composite.Regions;

@@ -530,7 +530,7 @@ namespace RALROVO.Core.UndoRedo
 
         // Drops the oldest items beyond UndoQueueSize; for example, 100005 items lose the first 5.
         if (SweepExceedingItems) 
-          for (var exceedingCount = m_UndoQueue.Count - UndoQueueSize, i = 0; i < exceedingCount; i++)
+          for (int exceedingCount = m_UndoQueue.Count - UndoQueueSize, i = 0; i < exceedingCount; i++)
             DoUndoRemoveAt(0);
 
         // After any add the cursor points at the newest item, even when the add merged into an
@@ -640,7 +640,7 @@ namespace RALROVO.Core.UndoRedo
     private void DoBeforeUndoAdd()
     {
       // For example, with 5 items and the cursor at 2, the last 2 items are removed.
-      for (var exceedingCount = m_UndoQueue.Count - (m_CurrentItemIndex + 1) , i = 0; i < exceedingCount; i++)
+      for (int exceedingCount = m_UndoQueue.Count - (m_CurrentItemIndex + 1) , i = 0; i < exceedingCount; i++)
         DoUndoRemoveAt(m_UndoQueue.Count - 1);
     }
 

@@ -20,7 +20,7 @@ using RALROVO.SharkPLC.SimpleMode;
 using RALROVO.SharkPLC.Upgrade;
 using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

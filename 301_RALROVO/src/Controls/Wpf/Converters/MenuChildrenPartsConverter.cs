@@ -14,7 +14,7 @@ using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using JetBrains.Annotations;
 using Microsoft.Practices.Composite.Presentation.Events;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace RALROVO.Controls.Wpf.Converters
 {

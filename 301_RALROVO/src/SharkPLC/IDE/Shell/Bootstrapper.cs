@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Shell
             });
             // The lambda reads Container each time it is called, so ServiceLocator.Current always
             // reflects the container assigned here.
-            Microsoft.Practices.ServiceLocation.ServiceLocator.SetLocatorProvider(() => this.Container.GetExportedValue<Microsoft.Practices.ServiceLocation.IServiceLocator>());
+            CommonServiceLocator.ServiceLocator.SetLocatorProvider(() => this.Container.GetExportedValue<CommonServiceLocator.IServiceLocator>());
             // Region adapters and behaviours must be registered before the shell window is
             // created, because regions are built when the window's region manager is set.
             this.ConfigureRegionAdapterMappings();

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using Microsoft.Practices.Composite.Presentation.Regions;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Xceed.Wpf.AvalonDock;
 
 namespace RALROVO.SharkPLC.IDE.Shell.Regions
