@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using RALROVO.Core.Utility;
 
-namespace RALROVO.Controls.Wpf;
+namespace RALROVO.Controls.Wpf.Commands;
 
 /// <summary>
 /// Command with a delegate as the body of its <see cref="Execute" />

@@ -290,7 +290,7 @@ namespace RALROVO.Controls.Wpf
 
         protected virtual void OnDropFinished(object sender, DragEventArgs e)
         {
-            m_Drop.OnDropFinished(e.Data);
+            m_Drop.OnDropFinished(e.Data, e.GetPosition(m_Target));
         }
 
         /// <summary>

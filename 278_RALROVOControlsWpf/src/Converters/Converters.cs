@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Xml;
 
 using RALROVO.Core.Gettext;
-using RALROVO.Controls.Wpf.WpfUtilities;
 
 namespace RALROVO.Controls.Wpf.Converters
 {

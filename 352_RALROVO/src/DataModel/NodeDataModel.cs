@@ -153,4 +153,10 @@ namespace RALROVO.DataModel
             RaisePropertyChanged("Successors");
         }
     }
+
+    /// <summary>A node of a tree: its one predecessor is its ParentNode.</summary>
+    public class TreeDataModel : NodeDataModel
+    {
+        public TreeDataModel ParentNode { get { return Predecessors.FirstOrDefault() as TreeDataModel; } }
+    }
 }
