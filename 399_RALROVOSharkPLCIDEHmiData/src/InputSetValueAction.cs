@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData
         {
             base.WriteTo(writer);
             // Title is always passed to the writer, even when it is null.
-            writer.WriteValueAsAttribute(HmiConstants.XML_NAMESPACE, name: XML_ATTRIBUTE_title, value: Title);
+            writer.WriteValueAsAttribute(HmiConstants.XML_NAMESPACE, keyName: XML_ATTRIBUTE_title, value: Title);
             writer.WriteValueAsAttribute(HmiConstants.XML_NAMESPACE, XML_ATTRIBUTE_minValue, MinValue);
             writer.WriteValueAsAttribute(HmiConstants.XML_NAMESPACE, XML_ATTRIBUTE_maxValue, MaxValue);
             writer.WriteValueAsAttribute(HmiConstants.XML_NAMESPACE, XML_ATTRIBUTE_step, Step);

@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData
     /// changed in units of Step, all of type T.
     /// </summary>
     [SerializationGuid("9845BC81-2328-49D4-A966-05754D378DCB")]
-    public class TextInputSetValueAction<T> : SetValueAction<T>, ITextInputSetValueAction
+    public class TextInputSetValueAction<T> : SetValueAction<T>, IInputSetValueAction
     {
         public const string XML_ELEMENT_textInputSetValueAction = "textInputSetValueAction";
 

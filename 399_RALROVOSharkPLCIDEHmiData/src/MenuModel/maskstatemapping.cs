@@ -37,6 +37,8 @@ namespace RALROVO.SharkPLC.IDE.HmiData.MenuModel
         /// </summary>
         public bool IsUnknownValue { get; set; } = false;
 
+        public Guid TypeId => SerializationGuidAttribute.GetTypeGuid(GetType());
+
         /// <summary>
         /// Set this property to true if a menu item display should be enabled when a variable is not mapped.
         /// </summary>

@@ -60,14 +60,14 @@ namespace RALROVO.SharkPLC.IDE.HmiData.MenuModel.Gadgets
 			base.ReadFrom(reader);
 
 			// Text and StringFormat are read without defaults, unlike the alarm texts.
-			Text = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_text);
-			StringFormat = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_stringFormat);
+			Text = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_text, null);
+			StringFormat = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_stringFormat, null);
 			ActiveAlarmText = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_activeAlarmText, "ACK");
 			AlarmAcknowledgedText = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_alarmAcknowledgedText, "QUIT");
 			AlarmMemoryText = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_alarmMemoryText, "MEM");
 			ActionAlarmAcknowledge = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_actionAlarmAcknowledge, "ACK");
 			ActionAlarmMemoryReset = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_actionAlarmMemoryReset, "RST");
-			AlarmStatusVariableReference = reader.ReadValueAsElement<Uri>(XML_SCHEMA_namespace, XML_ELEMENT_alarmStatusVariable);
+			AlarmStatusVariableReference = reader.ReadValueAsElement<Uri>(XML_SCHEMA_namespace, XML_ELEMENT_alarmStatusVariable, null);
 		}
 
 		/// <summary>
