@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 
 namespace RALROVO.Core.Extensions
 {
-	public static class Collections
+	public static partial class Collections
 	{
 		public static ICollection<T> AddRange<T>(this ICollection<T> colls, IEnumerable<T> items)
 		{

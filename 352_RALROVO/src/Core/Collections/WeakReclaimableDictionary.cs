@@ -12,7 +12,7 @@ namespace RALROVO.Core.Collections
     /// IsAlive, and dead entries stay until PurgeCollected runs.
     /// </summary>
     public class WeakReclaimableDictionary<Tkey, Tvalue> : IDictionary<Tkey, Tvalue>
-        where Tkey : class, RALROVO.Core.IWeakReferenceProvider
+        where Tkey : class, IWeakReferenceProvider
     {
         private readonly ConcurrentDictionary<Tkey, Tvalue> m_InnerDictionary;
 

@@ -7,7 +7,7 @@ using RALROVO.Core.Utility;
 
 namespace RALROVO.Core.Extensions
 {
-    public static class Collections
+    public static partial class Collections
     {
         public static IObservableEnumerable<T> AsObservable<T>(this IEnumerable<T> coll, bool weak = false)
         {

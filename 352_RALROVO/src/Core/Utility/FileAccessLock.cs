@@ -4,12 +4,6 @@ using System.Threading;
 
 namespace RALROVO.Core.Utility
 {
-    public enum FileAccessResult
-    {
-        Success,
-        Failure
-    }
-
     /// <summary>
     /// File access that waits out a file held by another process: the file is opened again after
     /// a short pause while it is locked (IOException), a few times.
@@ -54,15 +48,15 @@ namespace RALROVO.Core.Utility
             {
                 return Fail(ex, onFinalFailureAction);
             }
-            return stream != null ? FileAccessResult.Success : Fail(openError, onFinalFailureAction);
+            return stream != null ? FileAccessResult.Sucess : Fail(openError, onFinalFailureAction);
         }
 
         private static FileAccessResult Fail(Exception ex, Action<ExceptionHandlingOption, Exception> onFinalFailureAction)
         {
-            if (ex == null) return FileAccessResult.Failure;
+            if (ex == null) return FileAccessResult.Abort;
             if (onFinalFailureAction == null) throw ex;
             onFinalFailureAction(ExceptionHandlingOption.Throw, ex);
-            return FileAccessResult.Failure;
+            return FileAccessResult.Abort;
         }
     }
 }

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace RALROVO.Core.Utility
+{
+    /// <summary>Disposes all its parts (null parts are skipped), once, in the order they were given.</summary>
+    public class CompoundDisposable<T> : IDisposable where T : IDisposable
+    {
+        private List<T> m_Parts;
+
+        public CompoundDisposable() : this(Enumerable.Empty<T>()) { }
+
+        public CompoundDisposable(IEnumerable<T> parts)
+        {
+            m_Parts = parts.Where(x => x != null).ToList();
+        }
+
+        public void Add(T part)
+        {
+            if (part != null) m_Parts.Add(part);
+        }
+
+        public void Dispose()
+        {
+            var parts = m_Parts;
+            m_Parts = new List<T>();
+            foreach (var part in parts) part.Dispose();
+        }
+    }
+
+    public class CompoundDisposable : CompoundDisposable<IDisposable>
+    {
+        public CompoundDisposable() { }
+
+        public CompoundDisposable(IEnumerable<IDisposable> parts) : base(parts) { }
+
+        public static CompoundDisposable<T> Create<T>(IEnumerable<T> parts) where T : IDisposable
+        {
+            return new CompoundDisposable<T>(parts);
+        }
+
+        public static CompoundDisposable<IDisposable> Create(params IDisposable[] parts)
+        {
+            return new CompoundDisposable<IDisposable>(parts);
+        }
+    }
+
+    public static class EqualityComparerFactory
+    {
+        public static IEqualityComparer<T> Create<T>(Func<T, T, bool> equals, Func<T, int> getHashCode)
+        {
+            return new DelegateComparer<T>(equals, getHashCode);
+        }
+
+        private sealed class DelegateComparer<T> : IEqualityComparer<T>
+        {
+            private readonly Func<T, T, bool> m_Equals;
+            private readonly Func<T, int> m_GetHashCode;
+
+            public DelegateComparer(Func<T, T, bool> equals, Func<T, int> getHashCode)
+            {
+                m_Equals = equals;
+                m_GetHashCode = getHashCode;
+            }
+
+            public bool Equals(T x, T y) { return m_Equals(x, y); }
+            public int GetHashCode(T obj) { return m_GetHashCode(obj); }
+        }
+    }
+}
