@@ -63,7 +63,7 @@ namespace RALROVO.Tests.Drivers
         /// A Modbus TCP peer on loopback with ten holding registers: answers reads (3) and single
         /// register writes (6), keeps what was written, and gives exception 2 past its registers.
         /// </summary>
-        sealed class ModbusPeer : IDisposable
+        internal sealed class ModbusPeer : IDisposable
         {
             readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly ushort[] Registers = new ushort[10];

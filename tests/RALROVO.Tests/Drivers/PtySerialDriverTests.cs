@@ -46,7 +46,7 @@ namespace RALROVO.Tests.Drivers
         /// A socat pty linked to a TCP port on 127.0.0.1; the device thread reads what the driver
         /// sends, and for each complete request (answer returns non-null) writes the answer back.
         /// </summary>
-        sealed class PtyDevice : IDisposable
+        internal sealed class PtyDevice : IDisposable
         {
             readonly Process m_Socat;
             readonly TcpClient m_Line = new TcpClient();

@@ -1,0 +1,119 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using RALROVO.AlvoTix.DataAccess.Client;
+using RALROVO.AlvoTix.Engine.Shared.Configuration;
+using RALROVO.EvaluationEngine.FBD;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
+using RALROVO.Tests.Drivers;
+using Xunit;
+
+namespace RALROVO.Tests.RuntimeChannels
+{
+    /// <summary>
+    /// 367's TCP and serial client channels as the runtime host 383 finds them in Channels/ beside it:
+    /// a project with one channel, the Modbus driver (086) on it and a variable on holding register 4,
+    /// written with the engine's own SaveToXML from the host's plug-in folders, run by the host
+    /// (RUN FORCESTART, under xvfb-run); the variable is read back through DataAccess.
+    /// </summary>
+    [Collection("AlvoTix runtime on 12345")]
+    public class ClientChannelRuntimeTests
+    {
+        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../383_RALROVOAlvoTixHostWinForms/bin/Debug/net48"));
+        static readonly Guid ModbusDriver = new Guid("5B0C3E9E-6A51-4F7B-9C2D-0D7E2A86B3C1");
+
+        /// <summary>Runs the host on the project and hands check a reader of the variable that waits (bounded) for a value.</summary>
+        static void RunProject(Guid channelType, string channelParams, Action<Func<double, double>> check)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvotix-ch-" + Guid.NewGuid().ToString("N"));
+            foreach (string f in Directory.GetFiles(HostDir, "*", SearchOption.AllDirectories))
+            {
+                string to = Path.Combine(dir, f.Substring(HostDir.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            var settings = new AlvoTixSettings(new DriversManager(Path.Combine(dir, "Drivers")), new ChannelsManager(Path.Combine(dir, "Channels")),
+                new BoxPluginsManipulation(Path.Combine(dir, "FBoxLibrary")), Guid.NewGuid(), Guid.Empty);
+            IDataUpdateChannel channel = new ChannelsManager(Path.Combine(dir, "Channels")).CreateChannelInstance(channelType, "line", Guid.NewGuid());
+            var reader = XmlReader.Create(new StringReader("<ChannelParams>" + channelParams + "</ChannelParams>"));
+            reader.MoveToContent();
+            channel.LoadFromXML(reader);
+            var driver = (IClientUpdatesDriver)new DriversManager(Path.Combine(dir, "Drivers")).CreateDriverInstance(ModbusDriver, channel);
+            settings.Channels.Add(channel, driver, settings.Evaluation.Variables);
+            var variable = new DoubleCommunicationVariable("reg4", "", ValueAccess.Read, 0, Guid.NewGuid());
+            reader = XmlReader.Create(new StringReader("<CommParams><Station>1</Station><Read><StartingAddress>4</StartingAddress>"
+                + "<QuantityInputs>1</QuantityInputs><FunctionCode>ReadHoldingRegisters</FunctionCode></Read></CommParams>"));
+            reader.MoveToContent();
+            driver.LoadCommunicationParametersFromXML(variable, reader);
+            settings.Channels[channel.InstanceGUID].DataList.Add(variable, null);
+            using (var file = File.Create(Path.Combine(dir, "plain.splcproj")))
+                Assert.True(settings.SaveToXML(file, false, false, SaveMode.Authoring));
+
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string config = Path.Combine(dir, "alvotix.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"DATA_ACCESS_TCP_PORT\" value=\"12345\"", "\"DATA_ACCESS_TCP_PORT\" value=\"" + port + "\""));
+            Process host = Process.Start(new ProcessStartInfo("mono", "WinRuntimeMainForm.exe RUN FORCESTART") { WorkingDirectory = dir, UseShellExecute = false });
+            try
+            {
+                var access = RALROVO.Tests.Runtime.RuntimeTests.Login(out SocketClient client, port);
+                check(expected =>
+                {
+                    object value = null;
+                    for (int i = 0; i < 100 && !Equals(value, expected); i++, Thread.Sleep(100))
+                        value = access.AlvoTixDataStorage.GetVariablesByGUIDs(new[] { variable.GUID })[0].Value;
+                    return Convert.ToDouble(value);
+                });
+                client.Close();
+            }
+            finally
+            {
+                host.Kill();
+                host.WaitForExit(5000);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ModbusTcpDriverOnTheTcpClientChannelRunsInTheRuntime()
+        {
+            using (var peer = new DriverPluginTests.ModbusPeer())
+            {
+                peer.Registers[4] = 1234;
+                RunProject(new Guid("A03EEA23-7859-44d4-9EE1-3765CC91AEE8"), $"<Host>127.0.0.1</Host><Port>{peer.Port}</Port>", read =>
+                {
+                    Assert.Equal(1234.0, read(1234.0));
+                    peer.Registers[4] = 4321;
+                    Assert.Equal(4321.0, read(4321.0));
+                });
+            }
+        }
+
+        [Fact]
+        public void ModbusRtuDriverOnTheSerialClientChannelRunsInTheRuntime()
+        {
+            // Station 1 answers a read of one holding register (RTU: address, function, count, data, CRC-16 low byte first) with 777.
+            byte[] Crc(byte[] frame)
+            {
+                int crc = 0xFFFF;
+                foreach (byte b in frame)
+                {
+                    crc ^= b;
+                    for (int bit = 0; bit < 8; bit++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xA001 : crc >> 1;
+                }
+                return frame.Concat(new[] { (byte)crc, (byte)(crc >> 8) }).ToArray();
+            }
+            using (var device = new PtySerialDriverTests.PtyDevice(r => r[1] == 3 ? Crc(new byte[] { 1, 3, 2, 777 >> 8, 777 & 0xFF }) : null, f => f.Count >= 8))
+                RunProject(new Guid("2974506A-1C82-4423-ACA9-761A6629E2DE"), $"<PortName>{device.Port}</PortName><BaudRate>9600</BaudRate>",
+                    read => Assert.Equal(777.0, read(777.0)));
+        }
+    }
+}
