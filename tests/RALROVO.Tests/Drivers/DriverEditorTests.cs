@@ -31,7 +31,9 @@ namespace RALROVO.Tests.Drivers
         [Fact]
         public void EesaEditorEditsAndTheIdeSavesTheAddress()
         {
-            var editor = new DriverEditorsManager(PluginFolder("Editors")).GetEditor(EesaDriver);
+            // Editors/ beside the IDE's exe, which MainForm hands to DriverEditorsManager.
+            string ideEditors = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../205_RALROVOAlvoTixIDE/bin/Debug/net48/Editors"));
+            var editor = new DriverEditorsManager(ideEditors).GetEditor(EesaDriver);
             Assert.NotNull(editor);
             var variable = new DoubleCommunicationVariable("heat", "kWh", ValueAccess.Read, 0, Guid.NewGuid());
 
