@@ -109,10 +109,11 @@ namespace Janus.Windows.UI.Dock
             if (ContainerControl == null) return;
             panel.Dock = m_dock.TryGetValue(panel.Id, out var d) ? d : DockStyle.Left;
             if (m_size.TryGetValue(panel.Id, out var s) && s.Width > 0) panel.Size = s;
-            ContainerControl.Controls.Add(panel);
+            if (panel.Parent != ContainerControl) ContainerControl.Controls.Add(panel);
         }
         public void BeginPanelInfo() { }
-        public void EndPanelInfo() { foreach (UIPanelBase p in Panels) if (p.Parent == null) Place(p); }
+        /// <summary>The dock information follows the panels' adding: each panel takes its edge and size now.</summary>
+        public void EndPanelInfo() { foreach (UIPanelBase p in Panels) Place(p); }
         static DockStyle ToDock(PanelDockStyle s) => s == PanelDockStyle.Left ? DockStyle.Left : s == PanelDockStyle.Right ? DockStyle.Right : s == PanelDockStyle.Top ? DockStyle.Top : s == PanelDockStyle.Bottom ? DockStyle.Bottom : DockStyle.Fill;
         public void AddDockPanelInfo(Guid id, PanelGroupStyle style, PanelDockStyle dock, bool closed, Size size, bool autoHide)
         { m_dock[id] = ToDock(dock); m_size[id] = size; }
