@@ -58,7 +58,8 @@ namespace Mono.WebServer
             return true;
         }
 
-        public void Stop() { m_listener.Close(); }
+        /// <summary>Stops listening and ends the hosted application (its Application_End runs), as XSP unloads its hosts.</summary>
+        public void Stop() { m_listener.Close(); m_host.Unload(); }
 
         private void OnRequest(IAsyncResult ar)
         {
@@ -94,6 +95,8 @@ namespace Mono.WebServer
     internal class AppHost : MarshalByRefObject
     {
         public override object InitializeLifetimeService() { return null; }
+
+        public void Unload() { HttpRuntime.UnloadAppDomain(); }
 
         public Response Process(string verb, string path, string query, string[] headers, byte[] body)
         {

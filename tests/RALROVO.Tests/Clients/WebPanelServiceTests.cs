@@ -37,7 +37,8 @@ namespace RALROVO.Tests.Clients
         {
             AlvoTixService runtime = new AlvoTixService();
             runtime.StartDevice();
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/mono-service.exe -l:" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock") + " RALROVO.AlvoTix.WebServer.WinService.exe") { WorkingDirectory = ServiceDir, UseShellExecute = false };
+            string lockFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".lock");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/mono-service.exe -l:" + lockFile + " RALROVO.AlvoTix.WebServer.WinService.exe") { WorkingDirectory = ServiceDir, UseShellExecute = false };
             Process service = Process.Start(psi);
             try
             {
@@ -56,10 +57,14 @@ namespace RALROVO.Tests.Clients
                 }
                 Assert.Contains("vId=\"" + Output + "\" time=", answer);
                 Assert.Contains(">7</v>", answer);
+
+                // Stopped as the README says (TERM to the lock's PID): the application ends, its refreshers with it, and so does the process.
+                Process.Start("kill", "-TERM " + File.ReadAllText(lockFile).Trim()).WaitForExit();
+                Assert.True(service.WaitForExit(20000));
             }
             finally
             {
-                service.Kill();
+                if (!service.HasExited) service.Kill();
                 service.WaitForExit(5000);
                 runtime.StopDevice();
             }
