@@ -18,27 +18,5 @@ namespace RALROVO.Db.Server.Shared
         public AggregationType[] Types;
     }
 
-    public enum AggregationType
-    {
-        Min,
-        Max,
-        Integral,
-        WeightedAvg,
-        First,
-        Last,
-        Median
-    }
-
-    /// <summary>
-    /// Names pair how gaps at the range border and gaps inside the range are filled.
-    /// </summary>
-    public enum InterpolationType
-    {
-        None,
-        MissingBorderDefaultInnerDefault,
-        MissingBorderDefaultInnerInterpolate,
-        MissingBorderInterpolateInnerInterpolate,
-        MissingBorderOmittedInnerOmitted,
-        MissingBorderCopyInnerCopy
-    }
+    // AggregationType and InterpolationType: declared once, in 418's HistoryAccess.cs (same members and values).
 }

@@ -1,5 +1,4 @@
 using System;
-using Ralrovo.Core.Nt;
 
 // ReSharper disable once CheckNamespace
 

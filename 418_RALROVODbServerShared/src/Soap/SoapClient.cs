@@ -1,4 +1,3 @@
-using RALROVO.Db.Server.Shared.Types;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,3 @@
-using RALROVO.Core.Nt.Net;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
