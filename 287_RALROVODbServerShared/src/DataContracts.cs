@@ -19,6 +19,9 @@ namespace RALROVO.Db.Server.Shared
         [DataMember] public string Name;
         [DataMember] public string Password;
 
+        /// <summary>No user: what the admin API passes where it names a variable by id.</summary>
+        public static Credentials Empty => new Credentials(string.Empty, string.Empty);
+
         public Credentials() { }
 
         public Credentials(string name, string password)

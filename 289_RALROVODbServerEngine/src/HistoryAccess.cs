@@ -140,19 +140,30 @@ namespace RALROVO.Db.Server.Engine
             return m_Server.DeleteVariables(credentials, null, variableKeys, out returnCode);
         }
 
+        /// <summary>The data of the variables between from and to is deleted, then the records are saved.</summary>
+        public int ReplaceData(Credentials credentials, List<KeyValuePair[]> variableKeys, DateTime from, DateTime to,
+            List<ValueRecord> records, out string returnCode)
+        {
+            if (m_Server.DeleteData(credentials, null, variableKeys, from, to, out returnCode) < 0)
+                return -1;
+            return m_Server.SaveData(credentials, records);
+        }
+
         public int GetServerVersion()
         {
             return m_Server.GetServerVersion();
         }
 
+        /// <summary>An operation of the older history API; this engine has none, so nothing is cleared.</summary>
         public bool ClearDatabase()
         {
-            return m_Server.ClearDatabase();
+            return false;
         }
 
+        /// <summary>An operation of the older history API; this engine has none, so nothing is reset.</summary>
         public bool ResetServer(int daysInOneTable, int minVariablesInTable, int maxRecordsPerTable)
         {
-            return m_Server.ResetServer(daysInOneTable, minVariablesInTable, maxRecordsPerTable);
+            return false;
         }
 
         public void WaitForQueues()

@@ -65,7 +65,7 @@ namespace RALROVO.Db.Server.Engine {
             foreach( KeyValuePair<Guid, User> kvp in m_Users ) {
                 m_UserVariableCache.Add( kvp.Key, new VariableCache( kvp.Key, m_Variables.KeyCache ) );
             }
-            foreach( CachedVariable cv in m_Variables ) {
+            foreach( CachedVariable cv in (IEnumerable<CachedVariable>)m_Variables ) {
                 AddUserVariableMapping( cv );
                 Db.Server.DataStorage.FileBackend.PermanentFileItem.AddVariableToIndexFactory( cv.Id );
             }
@@ -207,7 +207,7 @@ namespace RALROVO.Db.Server.Engine {
                 if( m_UserVariableCache.TryGetValue( user.Id, out userVariables ) ) {
                     string cacheKey = null;
                     foreach( ValueRecord record in records ) {
-                        record.CreateCacheKey( string.Empty, ref cacheKey );
+                        record.CreateCacheKey( string.Empty, out cacheKey );
                         string vcIdStr = null;
                         CachedVariable cv;
                         if( userVariables.TryGetVariableByCacheKey( record.ComputedCacheKey, out cv ) ) {
@@ -261,7 +261,7 @@ namespace RALROVO.Db.Server.Engine {
                     string cacheKey = null;
                     foreach (var variable in variables) {
                         var record = new ValueRecord {Keys = variable.Keys};
-                        record.CreateCacheKey(string.Empty, ref cacheKey);
+                        record.CreateCacheKey(string.Empty, out cacheKey);
                         CachedVariable cv;
                         if (!userVariables.TryGetVariableByCacheKey(record.ComputedCacheKey, out cv)) {
                             if (newVariables == null) newVariables = new Dictionary<string, ValueRecord>();
@@ -1437,12 +1437,12 @@ namespace RALROVO.Db.Server.Engine {
             m_CacheLock.EnterReadLock();
             try {
                 if ( adminVarId != null) {  // admin is always authorized
-                    List<Variable> result = new List<Variable>( 1 );
+                    List<Variable> adminResult = new List<Variable>( 1 );
 
                     CachedVariable cv = m_Variables.GetCached( new VariableId( adminVarId ) );
-                    result.Add( cv.Variable.DeepClone() );
+                    adminResult.Add( cv.Variable.DeepClone() );
                     nextVariableOffset = -1;
-                    return result;
+                    return adminResult;
                 }
                 User user = AuthenticateUser_ReqReadLock( credentials );
                 if (user == null) {
@@ -1600,7 +1600,7 @@ namespace RALROVO.Db.Server.Engine {
                 }
                 DateTime tempTime = DateTime.UtcNow;
                 var timeOut = tempTime.Add(m_GetFunctionsTimeout);
-                var parameters = new GetVariableStatsParameters(Guid.NewGuid(), varInfo, timeOut);
+                var parameters = new GetVariableStatsParameters(varInfo, timeOut);
                 TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>(TaskCreationOptions.None);
                 var callbackParams = new CallbackParams(timeOut);
                 DataStorageCallbackSynchronization getResult = new DataStorageCallbackSynchronization(delegate (object state, object res, object parm1, Exception err) {

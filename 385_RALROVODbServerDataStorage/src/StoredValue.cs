@@ -81,6 +81,22 @@ namespace RALROVO.Db.Server.DataStorage
 			return false;
 		}
 
+		/// <summary>With the 9 bytes before it, the 43-byte header a value chunk of a permanent file starts with (425 PermanentFile).</summary>
+		internal const int HeaderSize = 34;
+
+		internal static bool CompareArrays<T> (T[] a, T[] b)
+		{
+			if (ReferenceEquals (a, b))
+				return true;
+			if (a == null || b == null || a.Length != b.Length)
+				return false;
+			var comparer = System.Collections.Generic.EqualityComparer<T>.Default;
+			for (int i = 0; i < a.Length; i++)
+				if (!comparer.Equals (a[i], b[i]))
+					return false;
+			return true;
+		}
+
 		internal bool ValueEquals (ref StoredValue x)
 		{
 			if (this.Value is byte[])

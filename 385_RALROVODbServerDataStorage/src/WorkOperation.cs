@@ -40,7 +40,12 @@ namespace RALROVO.Db.Server.DataStorage
         /// Force a perma merge
         /// </summary>
         [System.Obsolete]
-        ForcePermFilesMerge = 1000
+        ForcePermFilesMerge = 1000,
+
+        // The names the file storage (425 FileDataStorage) reads the operations by.
+        DeleteDataSelection = DeleteData,
+        [System.Obsolete]
+        ForceRealMerge = ForcePermFilesMerge
         #endregion
     }
 }

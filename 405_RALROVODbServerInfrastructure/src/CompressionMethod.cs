@@ -12,6 +12,11 @@ namespace RALROVO.Db.Server.Infrastructure
         /// <summary>
         /// Deflate compression.
         /// </summary>
-        Deflate = 1
+        Deflate = 1,
+
+        // The names the file storage (425) asks for; the log's QuickLz is the Deflate this buffer has.
+        Uncompressed = None,
+        DeflateNormal = Deflate,
+        QuickLz = Deflate
     }
 }

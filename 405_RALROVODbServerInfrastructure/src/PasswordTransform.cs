@@ -13,6 +13,10 @@ namespace RALROVO.Db.Server.Infrastructure
         /// <summary>
         /// Apply SHA1 transform.
         /// </summary>
-        SHA1 = 1
+        SHA1 = 1,
+
+        // The names the engine (289) and User read the transforms by.
+        Text = ClearText,
+        Standard = SHA1
     }
 }

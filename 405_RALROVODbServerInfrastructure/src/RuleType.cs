@@ -35,6 +35,14 @@ namespace RALROVO.Db.Server.Infrastructure
         /// <summary>
         /// Rule that sets the account expiration time.
         /// </summary>
-        AccountExpiration = 7
+        AccountExpiration = 7,
+
+        // The names the engine (289 DataOwnerRules, UserPermissions, InfrastructureCache) reads the rules by.
+        Unknown = None,
+        CanRead = AllowRead, ReadingAllowed = AllowRead, ReadVariables = AllowRead,
+        CannotRead = DenyRead, ReadingDenied = DenyRead, FullAccess = DenyRead,
+        CannotWrite = DenyWrite, WritingDenied = DenyWrite, OwnerReadVariables = DenyWrite,
+        CannotDelete = DenyDelete, WritingAllowed = DenyDelete, OwnerFullAccess = DenyDelete,
+        ValidUntil = AccountExpiration
     }
 }

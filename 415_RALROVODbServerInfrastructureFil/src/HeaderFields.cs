@@ -31,7 +31,7 @@ namespace RALROVO.Db.Server.Infrastructure.FileBackend
             get { return m_ChecksumOffsetInTheReadStream; } 
         }
 
-        public HeaderFields(Tuple<RcwDbFileHeaderField, object>[] headerFields)
+        public HeaderFields(params Tuple<RcwDbFileHeaderField, object>[] headerFields)
         {
             m_HeaderFields = headerFields;
         }

@@ -18,7 +18,9 @@ namespace RALROVO.Db.Server.Shared
         Int64 = 3,
         NotDefined = 4,
         ISODateTime = 5,
-        Boolean = 6
+        Boolean = 6,
+        // 289 InfrastructureCache reads ISODateTime by this name.
+        DateTime = ISODateTime
     };
 
 
@@ -343,7 +345,15 @@ namespace RALROVO.Db.Server.Shared
         MissingBorderOmittedInnerOmitted = 4,
         // If the computed aggregation function takes more than one value into account, the aggregation function must be omitted, otherwise a the value which is temporally closer.
         // is used. In any other case, the aggregation function is omitted, if the aggregation function (eg. first) only need one value.
-        MissingBorderCopyInnerCopy = 5
+        MissingBorderCopyInnerCopy = 5,
+
+        // The names the aggregation (289 TimeRange) reads the modes by.
+        Default = MissingBorderDefaultInnerDefault,
+        LinearWithDefault = MissingBorderDefaultInnerInterpolate,
+        Linear = MissingBorderInterpolateInnerInterpolate,
+        LinearExtended = MissingBorderInterpolateInnerInterpolate,
+        DoubleProlonged = MissingBorderOmittedInnerOmitted,
+        Copy = MissingBorderCopyInnerCopy
     }
 
     /// Specifies the functions applied to the data for each interval
@@ -392,34 +402,39 @@ namespace RALROVO.Db.Server.Shared
 
 
     /// For a given (presumably) trigger timestamp, specifies which specific, or nearest value or timestamp to return in a time-shifting operation
+    [System.Runtime.Serialization.DataContract]
     public enum ParticularDataSpecification
     {
         // Values and properties pertaining to the first enumerable timestamp (reference timestamp not applied)
-        MinTimestamp,
-
+        [System.Runtime.Serialization.EnumMember] MinTimestamp,
         // Values and properties pertaining to the last enumerable timestamp (reference timestamp not applied)
-        MaxTimestamp,
-
+        [System.Runtime.Serialization.EnumMember] MaxTimestamp,
         // Values and properties pertaining to the last enumerable timestamp that is less than the reference timestamp and whose validity is greater or equal to the reference or still being in the future.
         // That is, the values of the returned multi-value-record start at an enumerable timestamp less than the reference timestamp. Values in the future (that haven't become valid at the time of reading) are also returned.
-        FirstLessThanReferenceDateTime,
-
+        [System.Runtime.Serialization.EnumMember] FirstLessThanReferenceDateTime,
         // Values and properties pertaining to the last enumerable timestamp that is less or equal than the reference timestamp and whose validity is greater or equal to the reference or still being in the future.
         // That is, the values of the returned multi-value-record start at an enumerable timestamp less than the reference timestamp. Values in the future (that haven't become valid at the time of reading) are also returned.
-        FirstLessThanOrEqualThanReferenceTime,
-
+        [System.Runtime.Serialization.EnumMember] FirstLessThanOrEqualThanReferenceTime,
         // Values and properties pertaining to the first timestamp that is greater than the reference timestamp and whose validity is less than the reference). Trends or data files with a rate
         // glitch bigger than the reference value are ignored. We want to look at the first value after the reference timestamp. Since this is true to all values by definition, the operation is a REGULAR operation
         // at first with attention to data rate glitches, thatis the first record is always operated upon. If the first record matches, the operation stops. If not, the next record etc. If no match is found, the operations
         // continue from the start again ( the logger's GoodThrough value is ignored, by the way).
         // This potentially means that (if no match is found) the function even has to pass over the entire logger's trend file to eventually conclude no match is present.
-        FirstGreaterThanReferenceDateTime,
-
+        [System.Runtime.Serialization.EnumMember] FirstGreaterThanReferenceDateTime,
         // Values and properties pertaining to the first timestamp that is greater or equal than the reference timestamp and whose validity is less than the reference.
-        FirstGreaterThanOrEqualThanReferenceTime,
-
+        [System.Runtime.Serialization.EnumMember] FirstGreaterThanOrEqualThanReferenceTime,
         // Values and properties pertaining to the last timestamp for which a statement can be made about the logger's data
-        MaxGoodThroughTime
+        [System.Runtime.Serialization.EnumMember] MaxGoodThroughTime,
+
+        // The storage layers (385 TimeLine, 425 FileDataStorage and PermanentFileSet) name the same seven
+        // specifications their own way; only the names above go on the wire.
+        MinimalTimestamp = MinTimestamp, First = MinTimestamp, FirstAfterQuery = MinTimestamp,
+        MaximalGoodThrough = MaxTimestamp, Last = MaxTimestamp, FirstAfterQueryForGoodThroughValue = MaxTimestamp,
+        ClosestButLessOrEqualToReferenceTime = FirstLessThanReferenceDateTime, NextAfterTimestampExclusive = FirstLessThanReferenceDateTime, ValueIfAvailable = FirstLessThanReferenceDateTime,
+        EqualToTheReferenceTime = FirstLessThanOrEqualThanReferenceTime, NextAfterTimestampInclusive = FirstLessThanOrEqualThanReferenceTime, ValueOrNext = FirstLessThanOrEqualThanReferenceTime,
+        ClosestButGreaterOrEqualToReferenceTime = FirstGreaterThanReferenceDateTime, LastBeforeTimestampExclusive = FirstGreaterThanReferenceDateTime, ValueIfAvailableLessThan = FirstGreaterThanReferenceDateTime,
+        DefinedAsTheReferenceTime = FirstGreaterThanOrEqualThanReferenceTime, LastBeforeTimestampInclusive = FirstGreaterThanOrEqualThanReferenceTime, ValueOrPreceding = FirstGreaterThanOrEqualThanReferenceTime,
+        MaximalGoodThroughFictive = MaxGoodThroughTime, Latest = MaxGoodThroughTime, LastBeforeQueryForGoodThroughValue = MaxGoodThroughTime
     }
 
 

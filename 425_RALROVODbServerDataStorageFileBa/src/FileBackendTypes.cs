@@ -46,7 +46,8 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
   internal enum PermanentFileChunkType
   {
     Eof = 0,
-    TimeLine = 1
+    TimeLine = 1,
+    None = Eof
   }
 
   /// <summary>
@@ -63,6 +64,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
   internal enum PermanentFileValueChunkMarker
   {
     NoChunk = 0,
-    DataChunk = 1
+    DataChunk = 1,
+    None = NoChunk
   }
 }

@@ -1,4 +1,3 @@
-using RALROVO.Db.Server.DB.Entities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.Db.Server.DB.Entities.Index;
 using RALROVO.Db.Server.Infrastructure.FileBackend;
 
 namespace RALROVO.Db.Server.DataStorage.FileBackend

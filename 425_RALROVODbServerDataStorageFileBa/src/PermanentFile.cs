@@ -1428,7 +1428,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
                             throw new ArgumentException("Destination permanent file not available.");
                         }
 
-                        Dictionary<DateTime, StoredValue> values = source.FillData_withPfLocks(timeLineId, DateTime.MinValue, DateTime.MaxValue);
+                        var values = source.FillData_withPfLocks(timeLineId, DateTime.MinValue, DateTime.MaxValue);
 
                         // Prepare data that will be all written in a transaction for each file.
                         foreach (StoredValue value in values.Values)

@@ -154,7 +154,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 				for (int i = 0; i < record.TimeLineIds.Length; ++i)
 				{
 					// WriteStringToBuffer moves index past the string it writes.
-					PersistenceHelpers.WriteStringToBuffer(buffer, index, record.TimeLineIds[i], ref index);
+					PersistenceHelpers.WriteStringToBuffer(buffer, index, record.TimeLineIds[i], out index);
 				}
 
 				PersistenceHelpers.WriteInt64ToBuffer(buffer, index, record.From.Ticks);
@@ -219,7 +219,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 			}
 		}
 
-		internal void ModifyTimeLine(TimeLine timeLineToModify, int maxModificationIndex)
+		internal void ModifyTimeLine(TimeLine timeLineToModify, int maxModificationIndex = int.MaxValue)
 		{
 			if (timeLineToModify == null)
 			{

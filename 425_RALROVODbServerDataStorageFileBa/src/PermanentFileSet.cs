@@ -238,7 +238,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 
 				// Delete partialy dunped physical files
 				RalrovoDbTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Deleting unused permanent file {0}", pfi.PermanentFile.BaseFileName);
-				pfi.PermanentFile.Delete(onlyMarkForDeletion: false);
+				pfi.PermanentFile.Delete(throwException: false);
 				RalrovoDbTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Unused permanent file {0} deleted", pfi.PermanentFile.BaseFileName);
 			}
 
@@ -659,7 +659,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 				m_Files_ReqLock.Remove(destFileItem);
 				try
 				{
-					destFileItem.PermanentFile.Delete(onlyMarkForDeletion: true);    // The file remains on disk until manually deleted.
+					destFileItem.PermanentFile.Delete(throwException: true);    // The file remains on disk until manually deleted.
 				}
 				catch (Exception ex) { RalrovoDbTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Clearing of permanent file {0} failed: {1}", destFileItem.PermanentFile.BaseFileName, ex.ToString()); }
 
@@ -1110,7 +1110,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 
 		internal void ForceMerge(out SourceMergeDescription sourceDesc, out DestinationMergeDescription destDesc, String[] permFileNames)
 		{
-			sourceDesc = destDesc = null;
+			sourceDesc = null; destDesc = null;
 			List<PermanentFileItem> permFiles = new List<PermanentFileItem>(permFileNames.Length);
 
 			lock (m_Files_ReqLock)
@@ -1159,7 +1159,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 
 		private void GetPermanentFilesToMerge_MergeTwoShortest(long pfContentLengthLimit, out SourceMergeDescription sourceDesc, out DestinationMergeDescription destDesc)
 		{
-			sourceDesc = destDesc = null;
+			sourceDesc = null; destDesc = null;
 			int index1 = -1;
 			int index2 = -1;
 			long minSize = long.MaxValue;
@@ -1247,7 +1247,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 			// With the default of 300 seconds, a file last changed at 12:00 becomes eligible at
 			// 12:05.
 			DateTime notEarlierThan = DateTime.UtcNow - DirtyProlongation;
-			sourceDesc = destDesc = null;
+			sourceDesc = null; destDesc = null;
 
 			lock (m_Files_ReqLock)
 			{
@@ -1302,7 +1302,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 		/// </summary>
 		private void GetPermanentFilesToMerge_AddToTheOldestUntilFull(long pfContentLengthLimit, out SourceMergeDescription sourceDesc, out DestinationMergeDescription destDesc)
 		{
-			sourceDesc = destDesc = null;
+			sourceDesc = null; destDesc = null;
 			int index1 = -1;
 			int index2 = -1;
 
@@ -1382,7 +1382,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 						m_Files_ReqLock.Remove(destAsign.PermanentFileItem);
 
 						// Remove the files from disk
-						destAsign.PermanentFileItem.PermanentFile.Delete(onlyMarkForDeletion: false);    // Delete also zero file immediately
+						destAsign.PermanentFileItem.PermanentFile.Delete(throwException: false);    // Delete also zero file immediately
 
 						RalrovoDbTraceSource.Engine.TraceInformation(String.Empty); // Empty line
 						RalrovoDbTraceSource.Engine.TraceInformation("Empty merged file removed: {0}", destAsign.PermanentFileItem.PermanentFile.BaseFileName);
@@ -1426,7 +1426,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 
 					try
 					{
-						sourcePfi.PermanentFileItem.PermanentFile.Delete(onlyMarkForDeletion: true);    // The file remains on disk until manually deleted.
+						sourcePfi.PermanentFileItem.PermanentFile.Delete(throwException: true);    // The file remains on disk until manually deleted.
 					}
 					catch (Exception ex) { RalrovoDbTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Clearing of permanent file {0} failed: {1}", sourcePfi.PermanentFileItem.PermanentFile.BaseFileName, ex.ToString()); }
 				}
@@ -1459,7 +1459,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 
 					try
 					{
-						destAsign.PermanentFileItem.PermanentFile.Delete(onlyMarkForDeletion: true);    // The file remains on disk until manually deleted.
+						destAsign.PermanentFileItem.PermanentFile.Delete(throwException: true);    // The file remains on disk until manually deleted.
 					}
 					catch (Exception ex) { RalrovoDbTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Clearing of permanent file {0} failed: {1}", destAsign.PermanentFileItem.PermanentFile.BaseFileName, ex.ToString()); }
 				}

@@ -1,4 +1,6 @@
 using RALROVO.Db.Server.Engine.Administration.Messages;
+using InputMessage = RALROVO.Db.Server.Engine.Administration.Messages.InputMessage;
+using OutputMessage = RALROVO.Db.Server.Engine.Administration.Messages.OutputMessage;
 using RALROVO.Db.Server.Engine.Administration.Permissions;
 using RALROVO.Db.Server.Engine.Administration.Users;
 using RALROVO.Db.Server.Engine.Administration.Variables;

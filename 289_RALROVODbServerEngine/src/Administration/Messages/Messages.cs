@@ -3,6 +3,7 @@ using RALROVO.Core.ServerMonitor.Shared;
 using RALROVO.Db.Server.Engine.Administration.Permissions;
 using RALROVO.Db.Server.Engine.Administration.Users;
 using RALROVO.Db.Server.Engine.Administration.Variables;
+using RALROVO.Service.Shared.RemoteAccess;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

@@ -14,5 +14,31 @@ namespace RALROVO.Core.RemoteAccess
 
         public static Stream FinishWebRequestResultStream(Stream resultStream) => FinishWebRequestResultStream(OperationContext.Current, resultStream);
 
+        public static Stream GetFileStream(string documentRootPath, string fileMappingRootPath) => GetFileStream(OperationContext.Current, documentRootPath, fileMappingRootPath);
+
+        // The Db server's admin API (289) keeps the web context from before its awaits and finishes
+        // the result through it: the same headers, set on that context's outgoing response.
+        public static Stream FinishWebRequestResultStream(System.ServiceModel.Web.WebOperationContext context, Stream resultStream)
+        {
+            Stream result = resultStream;
+            if (resultStream is System.IO.Compression.DeflateStream deflate)
+            {
+                context.OutgoingResponse.Headers.Add(ContentEncodingHeader, "deflate");
+                result = deflate.BaseStream;
+                deflate.Close();
+            }
+            else if (resultStream is System.IO.Compression.GZipStream gzip)
+            {
+                context.OutgoingResponse.Headers.Add(ContentEncodingHeader, "gzip");
+                result = gzip.BaseStream;
+                gzip.Close();
+            }
+            else if (!(resultStream is MemoryStream))
+                throw new ArgumentNullException();
+            context.OutgoingResponse.Headers.Add("RALROVO.contentLength", global::System.Xml.XmlConvert.ToString(result.Length));
+            result.Position = 0;
+            return result;
+        }
+
     }
 }
