@@ -66,8 +66,8 @@ namespace RALROVO.Db.Server.Infrastructure.FileBackend
 				new HeaderFields(
 					new Tuple<RcwDbFileHeaderField, object>(RcwDbFileHeaderField.Guid, Guid.NewGuid()),
 					new Tuple<RcwDbFileHeaderField, object>(RcwDbFileHeaderField.Timestamp, DateTime.UtcNow),
-					new Tuple<RcwDbFileHeaderField, object>(RcwDbFileHeaderField.ValuesTotal, (long)0),
-					new Tuple<RcwDbFileHeaderField, object>(RcwDbFileHeaderField.ValuesUncompressed, (long)0),
+					new Tuple<RcwDbFileHeaderField, object>(RcwDbFileHeaderField.ContentLength, (long)0),
+					new Tuple<RcwDbFileHeaderField, object>(RcwDbFileHeaderField.PreallocatedDiskSpace, (long)0),
 					new Tuple<RcwDbFileHeaderField, object>(RcwDbFileHeaderField.PermanentFileState, null)
 				);
 

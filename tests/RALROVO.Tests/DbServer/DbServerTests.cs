@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using RALROVO.Core.Multithreading;
+using RALROVO.Core.ServerMonitor.Core;
+using RALROVO.Core.ServerMonitor.Server;
+using RALROVO.Db.Server.Engine;
+using RALROVO.Db.Server.Engine.Administration;
+using RALROVO.Db.Server.Engine.Administration.Messages;
+using RALROVO.Db.Server.Engine.Administration.Users;
+using RALROVO.Db.Server.Infrastructure.FileBackend;
+using RALROVO.Db.Server.Shared;
+using Xunit;
+using KeyValuePair = RALROVO.Db.Server.Shared.KeyValuePair;
+
+namespace RALROVO.Tests.DbServer
+{
+    /// <summary>The history database server (421 over 289) and its file storage.</summary>
+    [Collection("Db server")]
+    public class DbServerTests : IDisposable
+    {
+        static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../421_RALROVODbServerHost/bin/Debug/net48"));
+        readonly string m_Dir = Path.Combine(Path.GetTempPath(), "ralrovo-db-" + Guid.NewGuid().ToString("N"));
+        ServerImplementation m_Server;
+
+        public DbServerTests() => Directory.CreateDirectory(m_Dir);
+
+        public void Dispose()
+        {
+            m_Server?.Stop();
+            Directory.Delete(m_Dir, true);
+        }
+
+        static string RunHost(params string[] args)
+        {
+            var psi = new ProcessStartInfo("mono", "RALROVO.Db.Server.Host.exe " + string.Join(" ", args))
+            { WorkingDirectory = HostDir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var p = Process.Start(psi))
+            {
+                p.StandardInput.Close();
+                var err = p.StandardError.ReadToEndAsync();
+                string output = p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(60000)) p.Kill();
+                return output + err.Result;
+            }
+        }
+
+        [Fact]
+        public void Console_start_refuses_unlicensed_and_without_config_file()
+        {
+            string output = RunHost("--configFile", "RALROVO.Db.Server.Host.exe.config");
+            Assert.Contains("The product is not correctly licensed.", output);
+            Assert.Contains("Stopped...", output);
+
+            output = RunHost();
+            Assert.Contains("Config file (--configFile command-line option) must be specified.", output);
+
+            Assert.Contains("--bogus option is unknown", RunHost("--bogus"));
+        }
+
+        static void Set(Type type, object target, string name, object value) =>
+            type.GetField(name, BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+
+        /// <summary>
+        /// The server as its constructor makes it once the licence has been found (a licence for 1000
+        /// variables, valid a day), its paths pointed at a temp folder, started without network hosts.
+        /// </summary>
+        ServerImplementation StartPastLicence()
+        {
+            var t = typeof(ServerImplementation);
+            foreach (var name in new[] { "InfrastructureDataPath", "LogsPath", "PermanentFilesPath", "IndexFilesPath" })
+            {
+                string path = Path.Combine(m_Dir, name);
+                Directory.CreateDirectory(path);
+                Set(t, null, name, path);
+            }
+            var server = (ServerImplementation)FormatterServices.GetUninitializedObject(t);
+            t.GetMethod("InitAndCheckFileSystem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, null);
+            Set(t, null, "MaxVarCount", (int)(1.1 * 1000));
+            Set(t, null, "MaxInstanceCount", 1);
+            Set(t, null, "LicenseValidity", DateTime.UtcNow.AddDays(1));
+            Set(t, null, "ReadOnlyMode", false);
+            Set(t, server, "m_PendingRequestCounter", new ServerRequestCounter());
+            var monitoring = new ValuesStore("JalmeDor DB Server");
+            Set(t, null, "ServerMonitoringValues", monitoring);
+            Set(t, server, "m_ServerMonitoringDataServer", new DataServer(monitoring, "admin", "rw"));
+            Set(t, server, "m_AdministrationServer", new AdministrationServer(server));
+            Set(t, server, "m_InfrastructureCache", Activator.CreateInstance(t.Assembly.GetType("RALROVO.Db.Server.Engine.InfrastructureCache"), new FileInfrastructureDataPersistence(Path.Combine(m_Dir, "InfrastructureDataPath"))));
+            server.Start(false, true);
+            return m_Server = server;
+        }
+
+        static KeyValuePair[] Keys(string name) => new[] { new KeyValuePair(true, "Name", name) };
+
+        static ValueRecord Record(string name, DateTime stamp, double value) =>
+            new ValueRecord(stamp, value) { Keys = Keys(name), GoodThrough = stamp, Interval = 60 };
+
+        [Fact]
+        public void History_access_saves_reads_aggregates_and_deletes()
+        {
+            var server = StartPastLicence();
+            typeof(ServerImplementation).GetMethod("AddUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new AddUserInputMessage { User = new UserInfo(null, "writer", "secret") } });
+            var history = new HistoryAccess(server);
+            var me = new Credentials("writer", "secret");
+            Assert.True(history.CheckCredentials(me));
+            Assert.False(history.CheckCredentials(new Credentials("writer", "wrong")));
+
+            var t0 = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            var records = Enumerable.Range(0, 6).Select(i => Record("t1", t0.AddMinutes(i), i * 10)).ToList();
+            Assert.Equal(6, history.SaveData(me, records));
+            history.WaitForQueues();
+
+            var variables = new List<KeyValuePair[]> { Keys("t1") };
+            var data = history.GetData(me, variables, t0, t0.AddHours(1), 0, 10, out int nextVar, 0, 1000, out int nextVal, out string rc);
+            Assert.Equal(ReturnCodes.OK, rc);
+            var values = data.Single().Values;
+            Assert.Equal(new double?[] { 0, 10, 20, 30, 40, 50 }, values.Select(v => v.DoubleValue).ToArray());
+
+            var request = new AggregationRequest { From = t0, To = t0.AddMinutes(6), IsoPattern = new[] { "PT3M" }, Types = new[] { AggregationType.Min, AggregationType.Max } };
+            var aggregates = history.GetTransformedData(me, request, variables, 0, 10, out _, 0, 100, out _, out rc);
+            Assert.Equal(ReturnCodes.OK, rc);
+            var intervals = aggregates.Single().Data;
+            Assert.Equal(2, intervals.Length);
+            Assert.Equal(0, intervals[0].Min.Value);
+            Assert.Equal(50, intervals[1].Max.Value);
+
+            var stats = history.GetVariableStats(me, variables, 0, 10, out _, out rc).Single();
+            Assert.Equal(6, stats.ValueCount);
+            Assert.Equal(t0, stats.MinTime);
+
+            Assert.True(history.DeleteData(me, variables, t0, t0.AddMinutes(2).AddSeconds(30), out rc) >= 0);
+            history.WaitForQueues();
+            data = history.GetData(me, variables, t0, t0.AddHours(1), 0, 10, out nextVar, 0, 1000, out nextVal, out rc);
+            Assert.Equal(new double?[] { 30, 40, 50 }, data.Single().Values.Select(v => v.DoubleValue).ToArray());
+
+            Assert.Equal(0, history.SaveData(new Credentials("writer", "wrong"), records));
+        }
+    }
+}
