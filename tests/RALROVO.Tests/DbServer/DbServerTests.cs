@@ -140,5 +140,39 @@ namespace RALROVO.Tests.DbServer
 
             Assert.Equal(0, history.SaveData(new Credentials("writer", "wrong"), records));
         }
+
+        [Fact]
+        public void History_access_answers_over_basic_http_on_loopback()
+        {
+            var server = StartPastLicence();
+            typeof(ServerImplementation).GetMethod("AddUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new AddUserInputMessage { User = new UserInfo(null, "writer", "secret") } });
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string address = "http://127.0.0.1:" + port + "/HistoryDbAccess";
+            var host = new System.ServiceModel.ServiceHost(new HistoryAccess(server));
+            host.AddServiceEndpoint(typeof(IHistoryAccess), new System.ServiceModel.BasicHttpBinding(), address);
+            host.Open();
+            try
+            {
+                var factory = new System.ServiceModel.ChannelFactory<IHistoryAccess>(new System.ServiceModel.BasicHttpBinding(), address);
+                var client = factory.CreateChannel();
+                var me = new Credentials("writer", "secret");
+                Assert.True(client.ServerAlive());
+                Assert.True(client.CheckCredentials(me));
+                var t0 = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                Assert.Equal(2, client.SaveData(me, new List<ValueRecord> { Record("t2", t0, 1.5), Record("t2", t0.AddMinutes(1), 2.5) }));
+                new HistoryAccess(server).WaitForQueues();
+                var data = client.GetData(me, new List<KeyValuePair[]> { Keys("t2") }, t0, t0.AddHours(1), 0, 10, out _, 0, 100, out _, out string rc);
+                Assert.Equal(ReturnCodes.OK, rc);
+                Assert.Equal(new double?[] { 1.5, 2.5 }, data.Single().Values.Select(v => v.DoubleValue).ToArray());
+                factory.Close();
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
     }
 }
