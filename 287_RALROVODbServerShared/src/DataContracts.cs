@@ -70,10 +70,11 @@ namespace RALROVO.Db.Server.Shared
 
         static bool IsReserved(string key) => key == InnerIdKeyName;
 
-        /// <summary>Keys are valid when there are some, none is null or nameless, and (when asked) none is a key the server reserves.</summary>
+        /// <summary>Keys are valid when the set is there, none is null or nameless, and (when asked) none is a key the server reserves;
+        /// an empty set names no condition (all variables).</summary>
         public static bool CheckKeys(KeyValuePair[] keys, bool reservedKeysAreInvalid)
         {
-            if (keys == null || keys.Length == 0)
+            if (keys == null)
                 return false;
             foreach (var k in keys)
             {

@@ -79,6 +79,10 @@ namespace RALROVO.Tests.DbServer
                 Directory.CreateDirectory(path);
                 Set(t, null, name, path);
             }
+            // The config's IndexFactoryType: the disk index (the default index type cannot take the
+            // variables a restart hands it).
+            var item = t.Assembly.GetType("RALROVO.Db.Server.DataStorage.FileBackend.PermanentFileItem");
+            Set(item, null, "m_IndexFactory", Activator.CreateInstance(t.Assembly.GetType("RALROVO.Db.Server.DataStorage.FileBackend.Indexing.DiskIndexFactory"), true));
             var server = (ServerImplementation)FormatterServices.GetUninitializedObject(t);
             t.GetMethod("InitAndCheckFileSystem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, null);
             Set(t, null, "MaxVarCount", (int)(1.1 * 1000));
@@ -139,6 +143,30 @@ namespace RALROVO.Tests.DbServer
             Assert.Equal(new double?[] { 30, 40, 50 }, data.Single().Values.Select(v => v.DoubleValue).ToArray());
 
             Assert.Equal(0, history.SaveData(new Credentials("writer", "wrong"), records));
+        }
+
+        [Fact]
+        public void File_storage_keeps_values_users_and_variables_across_a_restart()
+        {
+            var server = StartPastLicence();
+            typeof(ServerImplementation).GetMethod("AddUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new AddUserInputMessage { User = new UserInfo(null, "writer", "secret") } });
+            var me = new Credentials("writer", "secret");
+            var t0 = new DateTime(2024, 2, 1, 0, 0, 0, DateTimeKind.Utc);
+            var history = new HistoryAccess(server);
+            Assert.Equal(3, history.SaveData(me, new List<ValueRecord> { Record("a", t0, 1), Record("b", t0, 2), Record("a", t0.AddMinutes(1), 3) }));
+            history.WaitForQueues();
+            server.Stop();
+            m_Server = null;
+            Assert.True(File.Exists(Path.Combine(m_Dir, "LogsPath", "plog_0")));
+            Assert.True(File.Exists(Path.Combine(m_Dir, "InfrastructureDataPath", "variables.bak")));
+
+            history = new HistoryAccess(StartPastLicence());
+            Assert.True(history.CheckCredentials(me));
+            var all = history.GetVariables(me, new List<KeyValuePair[]> { new KeyValuePair[0] }, 0, 10, out _, out string rc);
+            Assert.Equal(new[] { "a", "b" }, all.Select(v => v.Keys.First(k => k.Key == "Name").Value).OrderBy(n => n).ToArray());
+            var data = history.GetData(me, new List<KeyValuePair[]> { Keys("a") }, t0, t0.AddHours(1), 0, 10, out _, 0, 100, out _, out rc);
+            Assert.Equal(ReturnCodes.OK, rc);
+            Assert.Equal(new double?[] { 1, 3 }, data.Single().Values.Select(v => v.DoubleValue).ToArray());
         }
 
         [Fact]
