@@ -63,7 +63,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Shared.DataModel
                 LoadFromKVData(t, domainObjectOwner, userObjectOwner, false);
             }
             else
-                throw new DomainException(DomainExceptionType.UnknownException, "Auth.UsrPwd module: bad type: AuthData");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth.UsrPwd module: bad type: AuthData");
         }
     }
 }

@@ -42,19 +42,19 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1.Shared.DataModel
         /// Permission arguments are ignored here: every readable key is returned and the result is
         /// never reported as partly filled.
         /// </summary>
-        public override List<KeyValuePair<string, dynamic>> GetKVData_CheckPermissions(UserInfoBase user, PermissionDataKeys.PermissionTypes type, out bool filledPartly, PermissionDataKeys.PermissionContext? context = null)
+        public override List<KeyValuePair<string, dynamic>> GetKVData_CheckPermissions(UserInfoBase user, PermissionDataKeys.PermissionTypes type, out bool filledPartly, PermissionDataKeys.PermissionContext? context = null, Dictionary<IKVData, List<KeyValuePair<string, object>>> passedDataForCheckStackOverflow = null)
         {
             filledPartly = false;
             return GetKVData(false);
         }
 
-        public override List<KeyValuePair<string, dynamic>> GetKVData_CheckPermissions(List<AuthDataKeys> keySelection, UserInfoBase user, PermissionDataKeys.PermissionTypes type, out bool filledPartly, PermissionDataKeys.PermissionContext? context = null)
+        public override List<KeyValuePair<string, dynamic>> GetKVData_CheckPermissions(List<AuthDataKeys> keySelection, UserInfoBase user, PermissionDataKeys.PermissionTypes type, out bool filledPartly, PermissionDataKeys.PermissionContext? context = null, Dictionary<IKVData, List<KeyValuePair<string, object>>> passedDataForCheckStackOverflow = null)
         {
             filledPartly = false;
             return GetKVData(keySelection, false);
         }
 
-        public override void LoadFromKVData_CheckPermissions(List<KeyValuePair<string, dynamic>> kvdata, UserInfoBase user, PermissionDataKeys.PermissionTypes type, PermissionDataKeys.PermissionContext? context = null, Guid? domainObjectOwner = null, Guid? userObjectOwner = null)
+        public override void LoadFromKVData_CheckPermissions(List<KeyValuePair<string, dynamic>> kvdata, UserInfoBase user, PermissionDataKeys.PermissionTypes type, PermissionDataKeys.PermissionContext? context = null, Guid? domainObjectOwner = null, Guid? userObjectOwner = null, Dictionary<List<KeyValuePair<string, object>>, IKVData> passedDataForCheckStackOverflow = null)
         {
             // Owner ids are passed through, but user, type and context play no part in loading.
             LoadFromKVData(kvdata, domainObjectOwner, userObjectOwner, false);
@@ -85,7 +85,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1.Shared.DataModel
             {
                 // Unreadable input is treated as a malformed network package rather than an
                 // argument error.
-                throw new DomainException(DomainExceptionType.BadNetworkPackage, "Auth.UsrPwd.DS1 module: bad type: AuthData");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth.UsrPwd.DS1 module: bad type: AuthData");
             }
         }
 

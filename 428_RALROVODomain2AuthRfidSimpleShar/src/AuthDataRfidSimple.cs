@@ -31,20 +31,20 @@ namespace RALROVO.Domain2.Auth.RfidSimple.Shared.DataModel
             this.m_WriteOnlyKeys.Add(AuthDataRfidSimpleKeys.ChipNumber);
         }
 
-        public override List<KeyValuePair<string, object>> GetKVData_CheckPermissions(UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, out bool filledPartly, Permissions.PermissionDataKeys.PermissionContext? context = null)
+        public override List<KeyValuePair<string, object>> GetKVData_CheckPermissions(UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, out bool filledPartly, Permissions.PermissionDataKeys.PermissionContext? context = null, Dictionary<IKVData, List<KeyValuePair<string, object>>> passedDataForCheckStackOverflow = null)
         {
             filledPartly = false;
             return GetKVData(false);
         }
 
         public override List<KeyValuePair<string, object>> GetKVData_CheckPermissions(List<AuthDataRfidSimpleKeys> keySelection, UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, 
-            out bool filledPartly, Permissions.PermissionDataKeys.PermissionContext? context = null)
+            out bool filledPartly, Permissions.PermissionDataKeys.PermissionContext? context = null, Dictionary<IKVData, List<KeyValuePair<string, object>>> passedDataForCheckStackOverflow = null)
         {
             filledPartly = false;
             return GetKVData(keySelection, false);
         }
 
-        public override void LoadFromKVData_CheckPermissions(List<KeyValuePair<string, object>> kvdata, UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, Permissions.PermissionDataKeys.PermissionContext? context = null, Guid? domainObjectOwner = null, Guid? userObjectOwner = null)
+        public override void LoadFromKVData_CheckPermissions(List<KeyValuePair<string, object>> kvdata, UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, Permissions.PermissionDataKeys.PermissionContext? context = null, Guid? domainObjectOwner = null, Guid? userObjectOwner = null, Dictionary<List<KeyValuePair<string, object>>, IKVData> passedDataForCheckStackOverflow = null)
         {
             LoadFromKVData(kvdata, domainObjectOwner, userObjectOwner, false);
         }
@@ -66,7 +66,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple.Shared.DataModel
             }
             else
             {
-                throw new Domain2.Shared.Exception.DomainException(Domain2.Shared.Exception.DomainExceptionType.GeneralError, "Auth.RfidSimple module: bad type: AuthData");
+                throw new Domain2.Shared.Exception.DomainException(Domain2.Shared.Exception.DomainExceptionType.INPUT_ERROR, "Auth.RfidSimple module: bad type: AuthData");
             }
         }
     }

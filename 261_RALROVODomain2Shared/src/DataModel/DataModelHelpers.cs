@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Shared.DataModel
       result = ConvertToArrayOfListOfKeyValuePairs(value);
       return result != null;
     }
-    public static List<KeyValuePair<string, object>> ConvertToListOfKeyValuePairs(object value)
+    public static List<KeyValuePair<string, object>> ConvertToListOfKeyValuePairs(this object value)
     {
       List<KeyValuePair<string, object>> result = value as List<KeyValuePair<string, object>>;
       if (result == null)
@@ -89,12 +89,12 @@ namespace RALROVO.Domain2.Shared.DataModel
       }
       return result;
     }
-    public static string DateTimeFormat(DateTime value, bool timeToo)
+    public static string DateTimeFormat(this DateTime value, bool timeToo)
     {
       // The output is always a UTC XML date-time string.
       return System.Xml.XmlConvert.ToString(value, XmlDateTimeSerializationMode.Utc);
     }
-    public static string TimeSpanFormat(TimeSpan value)
+    public static string TimeSpanFormat(this TimeSpan value)
     {
       return System.Xml.XmlConvert.ToString(value);
     }

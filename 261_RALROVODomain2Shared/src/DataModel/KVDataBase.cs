@@ -1,8 +1,5 @@
-using RALROVO.Core.Nt.Tenant.Config.FullConfig;
-using RALROVO.Domain2.Shared.Communication.Responses.Data;
 using RALROVO.Domain2.Shared.DataModel.Extensions;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.History;
 using RALROVO.Domain2.Shared.Permissions;
 using System;
 using System.Collections;
@@ -83,7 +80,7 @@ namespace RALROVO.Domain2.Shared.DataModel
                     {
                         // A null sent for a non-nullable property is treated as a server-side
                         // mapping error, not as bad input.
-                        throw new Exception.DomainException(Exception.DomainExceptionType.INTERNAL_SERVER_ERROR, "Internal server error: Key is not nullable but value is null " + key.ToString());
+                        throw new Exception.DomainException(Exception.DomainExceptionType.UNKNOWN_ERROR, "Internal server error: Key is not nullable but value is null " + key.ToString());
                     }
                     return;
                 }
@@ -300,7 +297,7 @@ namespace RALROVO.Domain2.Shared.DataModel
             }
             else
             {
-                throw new Exception.DomainException(Exception.DomainExceptionType.INTERNAL_SERVER_ERROR, "Internal server error: Key has not image in property: " + key.ToString());
+                throw new Exception.DomainException(Exception.DomainExceptionType.UNKNOWN_ERROR, "Internal server error: Key has not image in property: " + key.ToString());
             }
 
         }
@@ -557,7 +554,7 @@ namespace RALROVO.Domain2.Shared.DataModel
             }
             else
             {
-                throw new Exception.DomainException(Exception.DomainExceptionType.INTERNAL_SERVER_ERROR, "Internal server error: Key has not image in property: " + key.ToString());
+                throw new Exception.DomainException(Exception.DomainExceptionType.UNKNOWN_ERROR, "Internal server error: Key has not image in property: " + key.ToString());
             }
         }
         #endregion

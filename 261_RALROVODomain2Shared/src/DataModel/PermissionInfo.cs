@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using System;
 using System.Diagnostics;
 
@@ -123,7 +123,7 @@ namespace RALROVO.Domain2.Shared.DataModel
                         PermGroup = value.PermGroup.Name;
                         // Permissions with the Unknown key come from an external application, so
                         // their name is taken from the external key, not from the enum.
-                        Name = (value.Key == PermissionDataKeys.PermissionKeys.Unknown) ?
+                        Name = (value.Key == PermissionDataKeys.PermissionKeys.EXTERNAL_AppPermission) ?
                                 value.ExternalAppPermissionKey : value.Key.ToString();
                         Description = value.Description;
                         AppName = value.AppName;

@@ -217,6 +217,10 @@ namespace RALROVO.Domain2.Shared.Permissions
 
             CREATE,
             CREATE_SELF,
+
+            // no pair: SCHEMA reads and loads values without a permission check, PLACEHOLDER_NoRights grants nothing
+            SCHEMA,
+            PLACEHOLDER_NoRights,
         } // PermissionTypes
 
     } // PermissionDataKeys

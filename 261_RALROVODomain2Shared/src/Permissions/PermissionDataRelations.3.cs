@@ -28,16 +28,16 @@ namespace RALROVO.Domain2.Shared.Permissions
                 }
             }
             /// <summary>
-            /// Duplicate entries are not filtered out. A null predicate means the entry always
+            /// Duplicate entries are not filtered out. A null predicate (c) means the entry always
             /// applies to the object.
             /// </summary>
-            public void AddPermission(TEnumKey key, PermissionDataKeys.PermissionTypes type, PermissionDataKeys.PermissionKeys permission, PermissionDataKeys.PermissionContext? context = null, Predicate<T> predicate = null)
+            public void AddPermission(TEnumKey key, PermissionDataKeys.PermissionTypes type, PermissionDataKeys.PermissionKeys permission, PermissionDataKeys.PermissionContext? context = null, Predicate<T> c = null)
             {
                 if (!this.m_PermissionDataRelation[key].ContainsKey(type))
                 {
                     this.m_PermissionDataRelation[key].Add(type, new List<Tuple<PermissionDataKeys.PermissionKeys, PermissionDataKeys.PermissionContext?, Predicate<T>>>());
                 }
-                this.m_PermissionDataRelation[key][type].Add(new Tuple<PermissionDataKeys.PermissionKeys, PermissionDataKeys.PermissionContext?, Predicate<T>>(permission, context, predicate));
+                this.m_PermissionDataRelation[key][type].Add(new Tuple<PermissionDataKeys.PermissionKeys, PermissionDataKeys.PermissionContext?, Predicate<T>>(permission, context, c));
             }
 
             /// <summary>

@@ -1,5 +1,5 @@
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;

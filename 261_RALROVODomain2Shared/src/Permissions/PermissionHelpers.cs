@@ -1,4 +1,4 @@
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using System;
 
 namespace RALROVO.Domain2.Shared.Permissions

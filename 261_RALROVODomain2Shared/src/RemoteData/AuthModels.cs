@@ -338,11 +338,11 @@ namespace RALROVO.Domain2.Shared.RemoteData
         /// Unpacks each list in order into a new T. The output length equals the input length. A
         /// null array throws from LINQ.
         /// </summary>
-        public static T[] UnwrapKVData_CheckPermission<T>(List<KeyValuePair<string, object>>[] kvData, UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, Permissions.PermissionDataKeys.PermissionContext? context = null, Guid? domainObjectOwner = null, Guid? userObjectOwner = null) where T : IKVData, new()
+        public static T[] UnwrapKVData_CheckPermission<T>(this List<KeyValuePair<string, object>>[] kvData, UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, Permissions.PermissionDataKeys.PermissionContext? context = null, Guid? domainObjectOwner = null, Guid? userObjectOwner = null) where T : IKVData, new()
         {
             return kvData.Select(x => UnwrapKVData_CheckPermission<T>(x, user, type, context, domainObjectOwner, userObjectOwner)).ToArray();
         }
-        public static T[] UnwrapKVData<T>(List<KeyValuePair<string, object>>[] kvData, Guid? domainObjectOwner = null, Guid? userObjectOwner = null, bool forceAllKeys = false) where T : IKVData, new()
+        public static T[] UnwrapKVData<T>(this List<KeyValuePair<string, object>>[] kvData, Guid? domainObjectOwner = null, Guid? userObjectOwner = null, bool forceAllKeys = false) where T : IKVData, new()
         {
             return kvData.Select(x => UnwrapKVData<T>(x, domainObjectOwner, userObjectOwner, forceAllKeys)).ToArray();
         }
@@ -351,7 +351,7 @@ namespace RALROVO.Domain2.Shared.RemoteData
         /// first denied key. This loop decides whether a denied item aborts the whole batch or is
         /// only dropped.
         /// </summary>
-        public static List<KeyValuePair<string, object>>[] WrapKVData_CheckPermission<T>(T[] kvDataObject, UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, out bool filledPartly, Permissions.PermissionDataKeys.PermissionContext? context = null, bool throwNoDataRightsExceptionOnFirstOccurence = true) where T : IKVData, new()
+        public static List<KeyValuePair<string, object>>[] WrapKVData_CheckPermission<T>(this T[] kvDataObject, UserInfoBase user, Permissions.PermissionDataKeys.PermissionTypes type, out bool filledPartly, Permissions.PermissionDataKeys.PermissionContext? context = null, bool throwNoDataRightsExceptionOnFirstOccurence = true) where T : IKVData, new()
         {
             // The out value must be set before the loop. It ends true if any item was packed
             // partly or dropped for lack of rights.
@@ -397,7 +397,7 @@ namespace RALROVO.Domain2.Shared.RemoteData
         /// Unlike the checked variant, nothing is dropped. The output has the same length and order
         /// as the input, and a null element becomes a null entry.
         /// </summary>
-        public static List<KeyValuePair<string, object>>[] WrapKVData<T>(T[] kvDataObject, bool forceAllKeys = false) where T : IKVData, new()
+        public static List<KeyValuePair<string, object>>[] WrapKVData<T>(this T[] kvDataObject, bool forceAllKeys = false) where T : IKVData, new()
         {
             return kvDataObject.Select(x => WrapKVData(x, forceAllKeys)).ToArray();
         }

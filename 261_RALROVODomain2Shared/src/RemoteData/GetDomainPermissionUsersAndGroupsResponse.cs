@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using System;
 using System.Collections.Generic;
 

@@ -2,10 +2,7 @@ using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.RALROVO_Core.Internal;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
-using RALROVO.Domain2.Shared.RemoteData.UserGroup;
-using static RALROVO.RALROVO_Core.Internal.Net.Data.NetData;
 
 namespace RALROVO.Domain2.Shared.RemoteData
 {
