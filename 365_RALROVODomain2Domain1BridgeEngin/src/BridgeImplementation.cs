@@ -258,7 +258,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         public List<UserInfo> GetAllUsers()
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo($"Domain1Bridge EDITOR Method called: GetAllUsers, {callId}");
 
@@ -278,8 +278,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
                 var getUsrResp = m_Domain2Client.GetUserBaseInfoAsync(GetUserBaseInfoRequest).Result;
                 // DS_ERROR_PARTIAL_OK is accepted, so the list may hold only part of the users.
-                if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK
-                    || getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_ERROR_PARTIAL_OK))
+                if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.OK
+                    || getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.USR_PART_DATA_RIGHT))
                 {
                     foreach (var usr in getUsrResp.GetUserInfo())
                     {
@@ -307,7 +307,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         public IList<GroupInfo> GetAllGroups(bool includeMembers)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo($"Domain1Bridge EDITOR Method called: GetAllGroups, {callId}");
 
@@ -324,8 +324,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 };
 
                 var getGrpResp = m_Domain2Client.GetGroupInfoAsync(GetGroupInfoRequest).Result;
-                if (getGrpResp.GlobalResult != null && (getGrpResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK
-                    || getGrpResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_ERROR_PARTIAL_OK))
+                if (getGrpResp.GlobalResult != null && (getGrpResp.GlobalResult.Result == (uint)DomainExceptionType.OK
+                    || getGrpResp.GlobalResult.Result == (uint)DomainExceptionType.USR_PART_DATA_RIGHT))
                 {
                     foreach (var grp in getGrpResp.GetGroupInfo())
                     {
@@ -352,8 +352,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                         IncludingGroupGuidsOnly = true,
                     }, null).Result;
 
-                    if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK
-                        || getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_ERROR_PARTIAL_OK))
+                    if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.OK
+                        || getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.USR_PART_DATA_RIGHT))
                     {
                         foreach (var usrInfo in getUsrResp.GetUserInfoFull())
                         {
@@ -456,7 +456,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal ManageTokenResult ManageToken(string name, string password, ManageTokenOperation operation, TokenInfo tokenInfo)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo("Domain1Bridge Method called: ManageToken({1}): login={0}", name, callId);
 
@@ -466,7 +466,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 {
                     switch (operation)
                     {
-                        case ManageTokenOperation.Update:
+                        case ManageTokenOperation.Register:
                             {
                                 // Expiration must be in the future, because the remaining lifetime
                                 // is sent as a positive number of seconds.
@@ -482,7 +482,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                                 };
                                 authReq.SetAuthInfo(new AuthInfo
                                 {
-                                    Type = AuthInfo.AuthInfoKeys_Type.USER_PASSWORD_DS1,
+                                    Type = AuthInfo.AuthInfoKeys_Type.USR_PWD_DS1,
                                     AuthData = new AuthDataDS1
                                     {
                                         Login = name + (m_Engine_TestWithoutLogicAndDB ? "_" + callId : ""),
@@ -499,22 +499,22 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                                 }
 
                                 var authResp = m_Domain2Client.AuthenticateAsync(authReq).Result;
-                                if (authResp.GlobalResult == null || authResp.GlobalResult.Result != (uint)Domain2ResultCode.DS_OK)
+                                if (authResp.GlobalResult == null || authResp.GlobalResult.Result != (uint)DomainExceptionType.OK)
                                 {
                                     throw new Exception($"Auth failed({callId}): login={name}, Result={authResp.GlobalResult.Result}({authResp.GlobalResult.ResultStr})");
                                 }
 
                                 // Caches token to user Guid so that AuthenticateToken can skip the
                                 // token-info call until m_CacheElementValidity runs out.
-                                m_TokenUserGuidCache.SetItem(tokenInfo.Id, authResp.User, m_CacheElementValidity);
+                                m_TokenUserGuidCache.SetItem(tokenInfo.Id, authResp.User, m_CacheElementValidity, true);
                             }
                             break;
 
-                        case ManageTokenOperation.Delete:
+                        case ManageTokenOperation.Unregister:
                             LogoutToken(tokenInfo.Id, callId);
                             // Overwrites the cached entry with Guid.Empty and zero validity, so
                             // the next use of this token goes back to the directory service.
-                            m_TokenUserGuidCache.SetItem(tokenInfo.Id, Guid.Empty, TimeSpan.Zero);
+                            m_TokenUserGuidCache.SetItem(tokenInfo.Id, Guid.Empty, TimeSpan.Zero, true);
                             break;
                     }
 
@@ -541,7 +541,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal AuthenticateTokenResult AuthenticateToken(string tokenId, bool fillGroups, string[] tokenMetadataApps, out string login)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo("Domain1Bridge Method called: AuthenticateToken({1}): token={0}", MaskToken(tokenId), callId);
 
@@ -580,7 +580,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal GetTokenInfoResult GetTokenInfo(string name, string password, string foreignToken, bool isSelfTokenInfo)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
             
             TraceInfo("Domain1Bridge Method called: GetTokenInfo({2}): user={0}, token={1}", name, MaskToken(foreignToken), callId);
 
@@ -599,7 +599,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
                         tokInfoReq.SetAuthInfo(new AuthInfo
                         {
-                            Type = AuthInfo.AuthInfoKeys_Type.USER_PASSWORD,
+                            Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                             AuthData = new AuthData
                             {
                                 Login = name + (m_Engine_TestWithoutLogicAndDB ? "_" + callId : ""),
@@ -636,7 +636,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                         tokInfoResp = m_Domain2Client.GetTokenInfoAsync(tokInfoReq, null).Result;
                     }
                     if (m_IsTest_LogTRACEDebug) TraceInfo($"DEBUG 2.1, {callId}");
-                    if (tokInfoResp.GlobalResult == null || tokInfoResp.GlobalResult.Result != (uint)Domain2ResultCode.DS_OK)
+                    if (tokInfoResp.GlobalResult == null || tokInfoResp.GlobalResult.Result != (uint)DomainExceptionType.OK)
                     {
                         throw new Exception($"Get token info failed({callId}): token={MaskToken(foreignToken)}, Result={tokInfoResp.GlobalResult.Result}({tokInfoResp.GlobalResult.ResultStr})");
                     }
@@ -685,7 +685,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 var tokInfoResp = m_Domain2Client.GetTokenInfoAsync(tokInfoReq, null).Result;
                 if (m_IsTest_LogTRACEDebug) TraceInfo($"DEBUG 5.2, {callId}");
 
-                if (tokInfoResp.GlobalResult == null || tokInfoResp.GlobalResult.Result != (uint)Domain2ResultCode.DS_OK)
+                if (tokInfoResp.GlobalResult == null || tokInfoResp.GlobalResult.Result != (uint)DomainExceptionType.OK)
                 {
                     throw new Exception($"Get token info failed({callId}): token={MaskToken(tokenId)}, Result={tokInfoResp.GlobalResult.Result}({tokInfoResp.GlobalResult.ResultStr})");
                 }
@@ -699,7 +699,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 usrGuid = userBaseInfo.Guid.Value;
                 // The token is cached only after a successful lookup, so failed tokens are queried
                 // again on every call.
-                m_TokenUserGuidCache.SetItem(tokenId, usrGuid, m_CacheElementValidity);
+                m_TokenUserGuidCache.SetItem(tokenId, usrGuid, m_CacheElementValidity, true);
             }
             if (m_IsTest_LogTRACEDebug) TraceInfo($"DEBUG 5.3, {callId}");
             return usrGuid;
@@ -714,7 +714,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
             };
             authReq.SetAuthInfo(new AuthInfo
             {
-                Type = AuthInfo.AuthInfoKeys_Type.USER_PASSWORD,
+                Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                 AuthData = new AuthData
                 {
                     Login = login,
@@ -724,7 +724,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
             });
 
             var authResp = m_Domain2Client.AuthenticateAsync(authReq).Result;
-            if (authResp.GlobalResult == null || authResp.GlobalResult.Result != (uint)Domain2ResultCode.DS_OK)
+            if (authResp.GlobalResult == null || authResp.GlobalResult.Result != (uint)DomainExceptionType.OK)
             {
                 throw new Exception($" >> RALROVO.Domain2.Domain1Bridge Auth failed({callId}): login={login}, Result={authResp.GlobalResult.Result}({authResp.GlobalResult.ResultStr})");
             }
@@ -748,7 +748,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
             });
 
             var authResp = m_Domain2Client.AuthenticateAsync(authReq).Result;
-            if (authResp.GlobalResult == null || authResp.GlobalResult.Result != (uint)Domain2ResultCode.DS_OK)
+            if (authResp.GlobalResult == null || authResp.GlobalResult.Result != (uint)DomainExceptionType.OK)
             {
                 throw new Exception($" >> RALROVO.Domain2.Domain1Bridge Auth failed({callId}): login=RFID, Result={authResp.GlobalResult.Result}({authResp.GlobalResult.ResultStr})");
             }
@@ -759,7 +759,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
         {
             LogoutRequest logoutReq = new LogoutRequest { AppId = DS1_BRIDGE_APP_ID, Token = token };
             var logoutResp = m_Domain2Client.LogoutAsync(logoutReq).Result;
-            if (logoutResp.GlobalResult == null || logoutResp.GlobalResult.Result != (uint)Domain2ResultCode.DS_OK)
+            if (logoutResp.GlobalResult == null || logoutResp.GlobalResult.Result != (uint)DomainExceptionType.OK)
             {
                 throw new Exception($" >> RALROVO.Domain2.Domain1Bridge Logout failed({callId}): token={MaskToken(token)}, Result={logoutResp.GlobalResult.Result}({logoutResp.GlobalResult.ResultStr})");
             }
@@ -832,7 +832,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
         {
             groups = null;
             revisionHash = Guid.Empty;
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo("Domain1Bridge Method called: AuthenticateUser({1}): login={0}", name, callId);
 
@@ -864,7 +864,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal RegisterTokenForRfidAuthenticationResult RegisterTokenForRfidAuthentication(string chipNumber)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo($"Domain1Bridge Method called: RegisterTokenForRfidAuthentication({callId}): chipNum={(string.IsNullOrEmpty(chipNumber) ? "EMPTY" : "NotEmty")}");
                 //login logic
@@ -887,7 +887,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal async Task<GetUserStoreDataResult> GetUserStoreData(ServerCredentials credentials, string[] keys, string[] values)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo($"Domain1Bridge Method called: GetUserStoreData, {callId}");
 
@@ -898,7 +898,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 // password before authenticating.
                 if (!string.IsNullOrEmpty(credentials.Token) && this.IsTokenPersistent(credentials.Token))
                 {
-                    credentialsParam = new ServerCredentials(this.GetUserForPersistentToken(credentials.Token), new Core.Access.Server.PasswordEntry(Core.Access.Server.PasswordEncoding.PlainText, m_DS1PersistentTokensPassword));
+                    credentialsParam = new ServerCredentials(this.GetUserForPersistentToken(credentials.Token), new Core.Access.Server.PasswordEntry(Core.Access.Server.PasswordEncoding.ClearText, m_DS1PersistentTokensPassword));
                 }
 
                 // Only metadata is needed here. Groups and auth info are not requested.
@@ -938,7 +938,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal async Task<SetUserStoreDataResult> SetUserStoreData(ServerCredentials credentials, Core.Persistence.Remote.SimpleKeyValuePair[] data)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo($"Domain1Bridge Method called: SetUserStoreData, {callId}");
 
@@ -950,7 +950,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
             {
                 var pers = AuthenticatePersistentTokenInternal(credentials.Token, out _, callId);
                 userGuid = pers.User.Id;
-                credentialsParam = new ServerCredentials(this.GetUserForPersistentToken(credentials.Token), new Core.Access.Server.PasswordEntry(Core.Access.Server.PasswordEncoding.PlainText, m_DS1PersistentTokensPassword));
+                credentialsParam = new ServerCredentials(this.GetUserForPersistentToken(credentials.Token), new Core.Access.Server.PasswordEntry(Core.Access.Server.PasswordEncoding.ClearText, m_DS1PersistentTokensPassword));
             }else
             {
                 // With no token, the user Guid comes from a password login (cached per login).
@@ -981,7 +981,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 {
                     setMetadataRequest.SetAuthInfo(new AuthInfo
                     {
-                        Type = AuthInfo.AuthInfoKeys_Type.USER_PASSWORD,
+                        Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                         AuthData = new AuthData
                         {
                             Login = credentialsParam.Name,
@@ -999,7 +999,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
                 var smResp = await m_Domain2Client.SetMetadataAsync(setMetadataRequest);
 
-                if (smResp.GlobalResult != null && smResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK)
+                if (smResp.GlobalResult != null && smResp.GlobalResult.Result == (uint)DomainExceptionType.OK)
                 {
                     TraceInfo($" >> OK, {callId}");
                     return new SetUserStoreDataResult { };
@@ -1018,7 +1018,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal ChangePasswordResult ChangePassword(string name, string password, string newPassword)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo($"Domain1Bridge Method called: ChangePassword, {callId}");
             //login logic
@@ -1038,7 +1038,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
                 // The first password-type auth entry is changed, whether it is the DS1 type or the
                 // plain type.
-                var oldAuthInfoOld = authInfoList.FirstOrDefault(x => x.Type == AuthInfo.AuthInfoKeys_Type.USER_PASSWORD_DS1 || x.Type == AuthInfo.AuthInfoKeys_Type.USER_PASSWORD);
+                var oldAuthInfoOld = authInfoList.FirstOrDefault(x => x.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD_DS1 || x.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD);
                 if (oldAuthInfoOld == null)
                 {
                     throw new Exception($"authInfoPwd is null, user probably hasn't this type of authentication, {callId}");
@@ -1047,7 +1047,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 var upadteAuthReq = new SetUserRequest
                 {
                     AppId = DS1_BRIDGE_APP_ID,
-                    OperType = (uint)SetUserOperType.SET_USER,
+                    OperType = 1u, // Domain2 SetUser: 1 edits an existing user
                     Token = token,
                     Domain = m_DS2DomainGuid,
                     Guid = userGuid,
@@ -1061,8 +1061,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                         {
                             Type = oldAuthInfoOld.Type, 
                             Guid = oldAuthInfoOld.Guid, 
-                            AuthData = oldAuthInfoOld.Type == AuthInfo.AuthInfoKeys_Type.USER_PASSWORD_DS1 ? (IKVData) new AuthDataDS1 { Password = newPassword } : new AuthData { Password = newPassword },
-                            OldAuthData = oldAuthInfoOld.Type == AuthInfo.AuthInfoKeys_Type.USER_PASSWORD_DS1 ? (IKVData)new AuthDataDS1 { Password = password } : new AuthData { Password = password },
+                            AuthData = oldAuthInfoOld.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD_DS1 ? (IKVData) new AuthDataDS1 { Password = newPassword } : new AuthData { Password = newPassword },
+                            OldAuthData = oldAuthInfoOld.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD_DS1 ? (IKVData)new AuthDataDS1 { Password = password } : new AuthData { Password = password },
                         }
                     }
                 });
@@ -1071,7 +1071,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 // Logout happens before the result is checked, so the session is released whether
                 // or not the password change succeeded.
                 this.LogoutToken(token, callId);
-                if (changeAuthResp.GlobalResult != null && changeAuthResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK)
+                if (changeAuthResp.GlobalResult != null && changeAuthResp.GlobalResult.Result == (uint)DomainExceptionType.OK)
                 {
                     TraceInfo($" >> OK, {callId}");
                     return new ChangePasswordResult { Ok = true };
@@ -1091,7 +1091,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
 
         internal UserInfo GetUserFromPartialInformation(string name, string password, UserInfo partialInformation, bool fillGroups, out List<GroupInfo> groups, out Guid revisionHash)
         {
-            var callId = CallIdentifier.GetRandomString();
+            var callId = CallIdentifier.GetInstance.GetRandomString();
 
             TraceInfo($"Domain1Bridge Method called: GetUserFromPartialInformation, {callId}");
 
@@ -1150,8 +1150,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                         Guid = partialInformation.Id == Guid.Empty ? (Guid?)null : partialInformation.Id,
                         Filter = partialInformation.Id == Guid.Empty ? serverFilter : null
                     }).Result;
-                    if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK
-                        || getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_ERROR_PARTIAL_OK))
+                    if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.OK
+                        || getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.USR_PART_DATA_RIGHT))
                     {
                         // When several users match the filter, only the first one returned is
                         // used.
@@ -1175,8 +1175,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                         IncludingGroupInfo = fillGroups,
                         IncludingMetadataInfo = true
                     }, null).Result;
-                    if (getUsrFullResp.GlobalResult != null && (getUsrFullResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK
-                        || getUsrFullResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_ERROR_PARTIAL_OK))
+                    if (getUsrFullResp.GlobalResult != null && (getUsrFullResp.GlobalResult.Result == (uint)DomainExceptionType.OK
+                        || getUsrFullResp.GlobalResult.Result == (uint)DomainExceptionType.USR_PART_DATA_RIGHT))
                     {
                         var retUser = getUsrFullResp.GetUserInfoFull()[0];
                         user = retUser.UserInfoBase;
@@ -1281,7 +1281,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                     {
                         getUsrReq.SetAuthInfo(new AuthInfo
                         {
-                            Type = AuthInfo.AuthInfoKeys_Type.USER_PASSWORD,
+                            Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                             AuthData = new AuthData
                             {
                                 Login = credentials.Name + (m_Engine_TestWithoutLogicAndDB ? "_" + callId : ""),
@@ -1296,8 +1296,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                     }
                     var getUsrResp = m_Domain2Client.GetUserBaseInfoAsync(getUsrReq).Result;
                     if (m_IsTest_LogTRACEDebug) TraceInfo($"DEBUG 3.3, {callId}");
-                    if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK
-                        || getUsrResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_ERROR_PARTIAL_OK))
+                    if (getUsrResp.GlobalResult != null && (getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.OK
+                        || getUsrResp.GlobalResult.Result == (uint)DomainExceptionType.USR_PART_DATA_RIGHT))
                     {
                         // Only the first returned user is used. This lookup is keyed by userGuid,
                         // so at most one match is expected.
@@ -1325,7 +1325,7 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                     {
                         getUsrFullReq.SetAuthInfo(new AuthInfo
                         {
-                            Type = AuthInfo.AuthInfoKeys_Type.USER_PASSWORD,
+                            Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                             AuthData = new AuthData
                             {
                                 Login = credentials.Name + (m_Engine_TestWithoutLogicAndDB ? "_" + callId : ""),
@@ -1348,8 +1348,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                         getUsrFullResp = m_Domain2Client.GetUserFullInfoAsync(getUsrFullReq, null).Result;
                     }
                     if (m_IsTest_LogTRACEDebug) TraceInfo($"DEBUG 3.4, {callId}");
-                    if (getUsrFullResp.GlobalResult != null && (getUsrFullResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_OK
-                        || getUsrFullResp.GlobalResult.Result == (uint)Domain2ResultCode.DS_ERROR_PARTIAL_OK))
+                    if (getUsrFullResp.GlobalResult != null && (getUsrFullResp.GlobalResult.Result == (uint)DomainExceptionType.OK
+                        || getUsrFullResp.GlobalResult.Result == (uint)DomainExceptionType.USR_PART_DATA_RIGHT))
                     {
                         var retUser = getUsrFullResp.GetUserInfoFull()[0];
                         user = retUser.UserInfoBase;
@@ -1544,15 +1544,16 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 {
                     // The client exists only when enabled. SendRatingMessage relies on RateIt
                     // having checked the same flag.
-                    m_StatServerClient = new StatServerClient(mtrsDestinationIP, mtrsDestinationPort, mtrsMaxMessageSize);
+                    m_StatServerClient = new StatServerClient(mtrsDestinationIP, mtrsDestinationPort, mtrsMaxMessageSize, ProtocolVersion.VERSION_FIVE);
                 }
 
                 //Configuration
-                m_ContextData = MonitoringContextConfig.GetConfiguration.GetContextConfigAllValues;
+                // monitoring contexts come from a Microsoft.Extensions configuration section, which this host has not
+                m_ContextData = new MonitoringContextConfig(new Microsoft.Extensions.Configuration.ConfigurationBuilder().Build().GetSection("monitoring")).GetContextConfigAllValues;
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.MonitoringError, "Error during Domain2API_Impl init!", ex);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during Domain2API_Impl init!", ex);
             }
         }
 
@@ -1580,37 +1581,37 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                 // Each call reports global counters plus the same set suffixed with "_" and the
                 // method name. For example, GetAllUsers produces
                 // "/apiCall/requestsTotalCount_GetAllUsers".
-                msg.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath, 1, MessageOperation.INC));
-                msg.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1, MessageOperation.AVG_PER_MINUTE));
+                msg.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath, 1, MessageOperation.INCREMENT));
+                msg.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1, MessageOperation.RATE));
 
-                msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath, requestMessageLength, MessageOperation.INC));
-                msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath, requestMessageLength, MessageOperation.AVG_PER_MINUTE));
+                msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath, requestMessageLength, MessageOperation.INCREMENT));
+                msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath, requestMessageLength, MessageOperation.RATE));
 
-                msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath, responseMessageLength, MessageOperation.INC));
-                msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath, responseMessageLength, MessageOperation.AVG_PER_MINUTE));
+                msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath, responseMessageLength, MessageOperation.INCREMENT));
+                msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath, responseMessageLength, MessageOperation.RATE));
 
                 // Both wrappers pass false here, so the sessions-per-minute counter is not sent
                 // from them.
                 if (clientKeyPresent)
-                    msg.MessageData.Add(new MessageData(ServerMonitoringSessionsPerMinuteRatePath, clientKey, MessageOperation.CNT_PER_MINUTE)); //username or ipaddress or ipaddress+port
+                    msg.MessageData.Add(new MessageData(ServerMonitoringSessionsPerMinuteRatePath, clientKey, MessageOperation.RATE_UNIQUE)); //username or ipaddress or ipaddress+port
 
                 msg.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath, messageDuration, MessageOperation.MAX)); //[ms] - Max execution time achieved
-                msg.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath, messageDuration, MessageOperation.AVG)); //[ms]
+                msg.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath, messageDuration, MessageOperation.RATE_AVERAGE)); //[ms]
 
                 //per method counters
                 if (!string.IsNullOrEmpty(apiMethodName))
                 {
-                    msg.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath + "_" + apiMethodName, 1, MessageOperation.INC));
-                    msg.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath + "_" + apiMethodName, 1, MessageOperation.AVG_PER_MINUTE));
+                    msg.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath + "_" + apiMethodName, 1, MessageOperation.INCREMENT));
+                    msg.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath + "_" + apiMethodName, 1, MessageOperation.RATE));
 
-                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath + "_" + apiMethodName, requestMessageLength, MessageOperation.INC));
-                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath + "_" + apiMethodName, requestMessageLength, MessageOperation.AVG_PER_MINUTE));
+                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath + "_" + apiMethodName, requestMessageLength, MessageOperation.INCREMENT));
+                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath + "_" + apiMethodName, requestMessageLength, MessageOperation.RATE));
 
-                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath + "_" + apiMethodName, responseMessageLength, MessageOperation.INC));
-                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath + "_" + apiMethodName, responseMessageLength, MessageOperation.AVG_PER_MINUTE));
+                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath + "_" + apiMethodName, responseMessageLength, MessageOperation.INCREMENT));
+                    msg.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath + "_" + apiMethodName, responseMessageLength, MessageOperation.RATE));
 
                     msg.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath + "_" + apiMethodName, messageDuration, MessageOperation.MAX)); //[ms] - Max execution time achieved
-                    msg.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath + "_" + apiMethodName, messageDuration, MessageOperation.AVG)); //[ms]
+                    msg.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath + "_" + apiMethodName, messageDuration, MessageOperation.RATE_AVERAGE)); //[ms]
                 }
 
                 if (m_ContextData != null)

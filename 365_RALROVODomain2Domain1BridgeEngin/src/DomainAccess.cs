@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
-using RALROVO.Core.Diagnostic;
 using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
 using RALROVO.JalmeDor.Domain.Shared;
 using RALROVO.Core.Access.Client;

@@ -4,7 +4,6 @@ using System.Linq;
 using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
 using RALROVO.JalmeDor.Domain.Shared;
 using System.ServiceModel;
-using RALROVO.Core.Diagnostic;
 using System.Collections;
 
 namespace RALROVO.Domain2.Domain1Bridge.Engine
