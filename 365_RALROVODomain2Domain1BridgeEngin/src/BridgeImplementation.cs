@@ -85,6 +85,9 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
             Configuration oConfig = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             try
             {
+                // call ids are drawn for every API call; the identifier reads its settings from Init
+                CallIdentifier.GetInstance.Init(null, new Shared.Config.CallIdentifierConfig());
+
                 #region Cache init
                 // Both cache settings are read as milliseconds. For example, 300000 gives a
                 // 5-minute element validity.
