@@ -205,6 +205,8 @@ namespace RALROVO.Tests.Domain2
 
                     // the user editor's lists
                     var client = new DomainEditorClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://127.0.0.1:" + editor + "/domainEditor"));
+                    Assert.False(client.Login("admin", "wrong"));
+                    Assert.ThrowsAny<FaultException>(() => client.GetAllUsers());
                     Assert.True(client.Login("admin", "CHANGE_ME"));
                     Assert.Equal(new[] { "admin", "jan" }, client.GetAllUsers().Select(u => u.Name).OrderBy(n => n));
                     var operators = Assert.Single(client.GetAllGroups(true));
