@@ -15,6 +15,7 @@ using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Extensions;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.JalmeDor.Domain.Client;
+using RALROVO.JalmeDor.Domain.Shared;
 using Xunit;
 
 namespace RALROVO.Tests.Domain2
@@ -59,6 +60,7 @@ namespace RALROVO.Tests.Domain2
             readonly HttpListener mListener = new HttpListener();
             readonly Thread mThread;
             public readonly List<string> Paths = new List<string>();
+            public string[] Requests { get { lock (Paths) return Paths.ToArray(); } }
 
             public Domain2Peer(int port)
             {
@@ -81,6 +83,7 @@ namespace RALROVO.Tests.Domain2
             // a value in the request's JSON (camel-case keys), wherever it is nested
             static string Find(JToken token, string key)
             {
+                if (token == null) return null;
                 if (token is JObject o)
                 {
                     if (o.GetValue(key, StringComparison.OrdinalIgnoreCase) is JValue v) return (string)v;
@@ -93,28 +96,47 @@ namespace RALROVO.Tests.Domain2
                 return null;
             }
 
-            static ResponseMessageBase Answer(string path, JObject body)
+            static readonly Dictionary<string, Tuple<string, Guid>> Known = new Dictionary<string, Tuple<string, Guid>> { { "jan", Tuple.Create("pw", JanId) }, { "admin", Tuple.Create("CHANGE_ME", AdminId) } };
+            // tokens Domain2 has issued or registered, and their users
+            readonly Dictionary<string, Guid> mTokens = new Dictionary<string, Guid>();
+
+            ResponseMessageBase Answer(string path, JObject body)
             {
                 var ok = new GlobalResult { Result = (uint)DomainExceptionType.OK };
                 // as Domain2 does, every request is authenticated by its login data or its token
-                var known = new Dictionary<string, Tuple<string, Guid>> { { "jan", Tuple.Create("pw", JanId) }, { "admin", Tuple.Create("CHANGE_ME", AdminId) } };
-                string login = Find(body, "Login"), password = Find(body, "Password"), token = (string)body["token"];
-                bool authenticated = login != null ? known.TryGetValue(login, out var entry) && entry.Item1 == password
-                    : token != null && known.ContainsKey(token.Substring(2));
-                if (!authenticated)
+                string login = Find(body["authInfo"], "Login"), password = Find(body["authInfo"], "Password"), token = (string)body["token"];
+                Guid user = login != null ? (Known.TryGetValue(login, out var entry) && entry.Item1 == password ? entry.Item2 : Guid.Empty)
+                    : token != null && mTokens.TryGetValue(token, out var owner) ? owner : Guid.Empty;
+                if (user == Guid.Empty)
                 {
                     var denied = new GlobalResult { Result = (uint)DomainExceptionType.USR_NO_RIGHT, ResultStr = "bad login" };
-                    if (path == "/admin/json/get/authenticate") return new AuthResponse { GlobalResult = denied };
-                    if (path == "/admin/json/get/userFull") return new GetUserFullInfoResponse { GlobalResult = denied };
-                    if (path == "/admin/json/get/user") return new GetUserBaseInfoResponse { GlobalResult = denied };
-                    return new GetGroupInfoResponse { GlobalResult = denied };
+                    switch (path)
+                    {
+                        case "/admin/json/get/authenticate": return new AuthResponse { GlobalResult = denied };
+                        case "/admin/json/get/tokenInfo": return new GetTokenInfoResponse { GlobalResult = denied };
+                        case "/admin/json/get/userFull": return new GetUserFullInfoResponse { GlobalResult = denied };
+                        case "/admin/json/get/user": return new GetUserBaseInfoResponse { GlobalResult = denied };
+                        default: return new GetGroupInfoResponse { GlobalResult = denied };
+                    }
                 }
                 switch (path)
                 {
                     case "/admin/json/get/authenticate":
-                        return new AuthResponse { GlobalResult = ok, Token = "T-" + login, User = known[login].Item2, Domain = DomainId, Login = login };
+                        {
+                            // the old API's tokens are registered with the login (auth type USR_PWD_DS1)
+                            string issued = Find(body["authInfo"], "Token") ?? "T-" + login;
+                            mTokens[issued] = user;
+                            return new AuthResponse { GlobalResult = ok, Token = issued, User = user, Domain = DomainId, Login = login };
+                        }
                     case "/admin/json/get/logout":
+                        mTokens.Remove(token);
                         return new LogoutResponse { GlobalResult = ok };
+                    case "/admin/json/get/tokenInfo":
+                        {
+                            var resp = new GetTokenInfoResponse { GlobalResult = ok };
+                            resp.SetUserBaseInfo(new[] { User(JanId, "jan"), User(AdminId, "admin") }.First(u => u.Guid == user));
+                            return resp;
+                        }
                     case "/admin/json/get/userFull":
                         {
                             var req = body.JsonToObjectConverter<GetUserFullInfoRequest>();
@@ -151,7 +173,8 @@ namespace RALROVO.Tests.Domain2
                         lock (Paths) Paths.Add(path);
                         using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) text = r.ReadToEnd();
                         lock (Paths) Paths.Add(text);
-                        var answer = Answer(path, JsonConvert.DeserializeObject<JObject>(text));
+                        ResponseMessageBase answer;
+                        lock (mTokens) answer = Answer(path, JsonConvert.DeserializeObject<JObject>(text));
                         ctx.Response.StatusCode = answer == null ? 404 : 200;
                         if (answer != null)
                         {
@@ -168,43 +191,78 @@ namespace RALROVO.Tests.Domain2
             public void Dispose() { mListener.Close(); }
         }
 
-        [Fact]
-        public void OldApiClientAuthenticatesAndListsUsersAndGroupsThroughTheBridge()
+        /// <summary>The bridge program with its own config, pointed at the peer.</summary>
+        sealed class Bridge : IDisposable
         {
-            int ds2 = FreePort(), domain = FreePort(), editor = FreePort();
-            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-bridge-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(BinDir, Exe), Path.Combine(dir, Exe));
-            File.WriteAllText(Path.Combine(dir, Exe + ".config"), File.ReadAllText(Path.Combine(BinDir, Exe + ".config"))
-                .Replace("127.0.0.1:8710", "127.0.0.1:" + ds2).Replace("127.0.0.1:8711", "127.0.0.1:" + domain).Replace("127.0.0.1:8712", "127.0.0.1:" + editor));
-            var psi = new ProcessStartInfo("mono", Exe) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-            psi.EnvironmentVariables["MONO_PATH"] = BinDir;
-            var lines = new List<string>();
-            using (var peer = new Domain2Peer(ds2))
-            using (var bridge = Process.Start(psi))
+            public readonly int DomainPort = FreePort(), EditorPort = FreePort();
+            public readonly Domain2Peer Peer;
+            readonly string mDir = Path.Combine(Path.GetTempPath(), "ralrovo-bridge-" + Guid.NewGuid().ToString("N"));
+            readonly List<string> mLines = new List<string>();
+            readonly Process mProcess;
+
+            public Bridge()
+            {
+                int ds2 = FreePort();
+                Peer = new Domain2Peer(ds2);
+                Directory.CreateDirectory(mDir);
+                File.Copy(Path.Combine(BinDir, Exe), Path.Combine(mDir, Exe));
+                File.WriteAllText(Path.Combine(mDir, Exe + ".config"), File.ReadAllText(Path.Combine(BinDir, Exe + ".config"))
+                    .Replace("127.0.0.1:8710", "127.0.0.1:" + ds2).Replace("127.0.0.1:8711", "127.0.0.1:" + DomainPort).Replace("127.0.0.1:8712", "127.0.0.1:" + EditorPort));
+                var psi = new ProcessStartInfo("mono", Exe) { WorkingDirectory = mDir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+                psi.EnvironmentVariables["MONO_PATH"] = BinDir;
+                mProcess = Process.Start(psi);
+                DataReceivedEventHandler add = (s, e) => { if (e.Data != null) lock (mLines) mLines.Add(e.Data); };
+                mProcess.OutputDataReceived += add;
+                mProcess.ErrorDataReceived += add;
+                mProcess.BeginOutputReadLine();
+                mProcess.BeginErrorReadLine();
+                var until = DateTime.UtcNow.AddSeconds(30);
+                while (DateTime.UtcNow < until && !Output.Any(l => l.Contains("Bridge is running") || l.Contains("cannot be started")))
+                    Thread.Sleep(100);
+            }
+
+            public string[] Output { get { lock (mLines) return mLines.ToArray(); } }
+
+            public string DomainUri { get { return "http://127.0.0.1:" + DomainPort + "/domain"; } }
+
+            /// <summary>Runs the checks; a failure carries the bridge's log and the Domain2 requests.</summary>
+            public void Check(Action checks)
             {
                 try
                 {
-                    DataReceivedEventHandler add = (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-                    bridge.OutputDataReceived += add;
-                    bridge.ErrorDataReceived += add;
-                    bridge.BeginOutputReadLine();
-                    bridge.BeginErrorReadLine();
-                    var until = DateTime.UtcNow.AddSeconds(30);
-                    while (DateTime.UtcNow < until && !lines.ToArray().Any(l => l.Contains("Bridge is running") || l.Contains("cannot be started")))
-                        Thread.Sleep(100);
-                    Assert.Contains(lines.ToArray(), l => l.Contains("Bridge is running"));
+                    Assert.Contains(Output, l => l.Contains("Bridge is running"));
+                    checks();
+                }
+                catch (Exception ex)
+                {
+                    throw new Exception("bridge output:\n" + string.Join("\n", Output) + "\nDomain2 requests:\n" + string.Join("\n", Peer.Requests), ex);
+                }
+            }
 
+            public void Dispose()
+            {
+                if (!mProcess.HasExited) { mProcess.Kill(); mProcess.WaitForExit(5000); }
+                mProcess.Dispose();
+                Peer.Dispose();
+                try { Directory.Delete(mDir, true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void OldApiClientAuthenticatesAndListsUsersAndGroupsThroughTheBridge()
+        {
+            using (var bridge = new Bridge())
+                bridge.Check(() =>
+                {
                     // the alarm server's login (253) through the bridge, answered from Domain2
-                    string uri = "http://127.0.0.1:" + domain + "/domain";
-                    var jan = DomainServerClient.AuthenticateUser(uri, "jan", "pw", true, out var groups, out _);
+                    var jan = DomainServerClient.AuthenticateUser(bridge.DomainUri, "jan", "pw", true, out var groups, out _);
                     Assert.Equal(JanId, jan.Id);
                     Assert.Equal("jan", jan.Name);
                     Assert.Equal("Operators", Assert.Single(groups).Name);
-                    Assert.Null(DomainServerClient.AuthenticateUser(uri, "jan", "wrong", false, out groups, out _));
+                    Assert.Null(DomainServerClient.AuthenticateUser(bridge.DomainUri, "jan", "wrong", false, out groups, out _));
 
                     // the user editor's lists
-                    var client = new DomainEditorClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://127.0.0.1:" + editor + "/domainEditor"));
+                    var client = new DomainEditorClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://127.0.0.1:" + bridge.EditorPort + "/domainEditor"));
                     Assert.False(client.Login("admin", "wrong"));
                     Assert.ThrowsAny<FaultException>(() => client.GetAllUsers());
                     Assert.True(client.Login("admin", "CHANGE_ME"));
@@ -214,18 +272,28 @@ namespace RALROVO.Tests.Domain2
                     Assert.Equal("jan", Assert.Single(operators.Members).Name);
                     client.Logout();
                     client.Close();
-                    lock (peer.Paths) Assert.Contains("/admin/json/get/userFull", peer.Paths);
-                }
-                catch (Exception ex)
+                });
+        }
+
+        [Fact]
+        public void ARegisteredTokenAuthenticatesUntilItIsUnregistered()
+        {
+            using (var bridge = new Bridge())
+                bridge.Check(() =>
                 {
-                    throw new Exception("bridge output:\n" + string.Join("\n", lines.ToArray()) + "\nDomain2 requests:\n" + string.Join("\n", peer.Paths), ex);
-                }
-                finally
-                {
-                    if (!bridge.HasExited) { bridge.Kill(); bridge.WaitForExit(5000); }
-                    try { Directory.Delete(dir, true); } catch (IOException) { }
-                }
-            }
+                    // the synchronous calls: Mono's WCF client sends a Task-based call under its method name (ManageTokenAsync)
+                    var client = new DomainClient(new BasicHttpBinding(), new EndpointAddress(bridge.DomainUri));
+                    var token = new RALROVO.JalmeDor.Domain.Shared.RemoteAccess.TokenInfo { Id = "sso-1", Expiration = DateTime.UtcNow.AddHours(1), RenewOnTokenAuth = TimeSpan.FromMinutes(10) };
+                    Assert.True(client.ManageToken("jan", "pw", ManageTokenOperation.Register, token).Ok);
+                    var auth = client.AuthenticateToken("sso-1", true, null);
+                    Assert.Equal(JanId, auth.User.Id);
+                    Assert.Equal("Operators", Assert.Single(auth.Groups).Name);
+                    Assert.Null(client.AuthenticateToken("unknown", false, null).User);
+
+                    Assert.True(client.ManageToken("jan", "pw", ManageTokenOperation.Unregister, token).Ok);
+                    Assert.Null(client.AuthenticateToken("sso-1", false, null).User);
+                    client.Close();
+                });
         }
     }
 }
