@@ -105,8 +105,11 @@ namespace RALROVO.Tests.Domain2
                 var ok = new GlobalResult { Result = (uint)DomainExceptionType.OK };
                 // as Domain2 does, every request is authenticated by its login data or its token
                 string login = Find(body["authInfo"], "Login"), password = Find(body["authInfo"], "Password"), token = (string)body["token"];
-                Guid user = login != null ? (Known.TryGetValue(login, out var entry) && entry.Item1 == password ? entry.Item2 : Guid.Empty)
-                    : token != null && mTokens.TryGetValue(token, out var owner) ? owner : Guid.Empty;
+                if (Find(body["authInfo"], "ChipNumber") == "0042")  // jan's RFID chip
+                    login = "jan";
+                else if (login != null && !(Known.TryGetValue(login, out var entry) && entry.Item1 == password))
+                    login = null;
+                Guid user = login != null ? Known[login].Item2 : token != null && mTokens.TryGetValue(token, out var owner) ? owner : Guid.Empty;
                 if (user == Guid.Empty)
                 {
                     var denied = new GlobalResult { Result = (uint)DomainExceptionType.USR_NO_RIGHT, ResultStr = "bad login" };
@@ -276,7 +279,7 @@ namespace RALROVO.Tests.Domain2
         }
 
         [Fact]
-        public void ARegisteredTokenAuthenticatesUntilItIsUnregistered()
+        public void RegisteredAndRfidTokensAuthenticateUntilUnregistered()
         {
             using (var bridge = new Bridge())
                 bridge.Check(() =>
@@ -292,6 +295,12 @@ namespace RALROVO.Tests.Domain2
 
                     Assert.True(client.ManageToken("jan", "pw", ManageTokenOperation.Unregister, token).Ok);
                     Assert.Null(client.AuthenticateToken("sso-1", false, null).User);
+
+                    // an RFID chip gets a token of its user
+                    var rfid = client.RegisterTokenForRfidAuthentication("0042");
+                    Assert.Equal("jan", rfid.Login);
+                    Assert.Equal(JanId, client.AuthenticateToken(rfid.TokenId, false, null).User.Id);
+                    Assert.Null(client.RegisterTokenForRfidAuthentication("0099").TokenId);
                     client.Close();
                 });
         }
