@@ -16,6 +16,8 @@ using RALROVO.Domain2.Shared.Extensions;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.JalmeDor.Domain.Client;
 using RALROVO.JalmeDor.Domain.Shared;
+using RALROVO.Core.Access.Client;
+using RALROVO.Core.Persistence.Remote;
 using Xunit;
 
 namespace RALROVO.Tests.Domain2
@@ -99,6 +101,9 @@ namespace RALROVO.Tests.Domain2
             static readonly Dictionary<string, Tuple<string, Guid>> Known = new Dictionary<string, Tuple<string, Guid>> { { "jan", Tuple.Create("pw", JanId) }, { "admin", Tuple.Create("CHANGE_ME", AdminId) } };
             // tokens Domain2 has issued or registered, and their users
             readonly Dictionary<string, Guid> mTokens = new Dictionary<string, Guid>();
+            // the users' metadata (the old API's user store), by user and key
+            readonly Dictionary<Guid, Dictionary<string, string>> mMetadata = new Dictionary<Guid, Dictionary<string, string>>();
+            public Dictionary<string, string> Metadata(Guid user) { lock (mTokens) return new Dictionary<string, string>(mMetadata[user]); }
 
             ResponseMessageBase Answer(string path, JObject body)
             {
@@ -118,6 +123,7 @@ namespace RALROVO.Tests.Domain2
                         case "/admin/json/get/authenticate": return new AuthResponse { GlobalResult = denied };
                         case "/admin/json/get/tokenInfo": return new GetTokenInfoResponse { GlobalResult = denied };
                         case "/admin/json/get/userFull": return new GetUserFullInfoResponse { GlobalResult = denied };
+                        case "/admin/json/set/metadata": return new SetMetadataResponse { GlobalResult = denied };
                         case "/admin/json/get/user": return new GetUserBaseInfoResponse { GlobalResult = denied };
                         default: return new GetGroupInfoResponse { GlobalResult = denied };
                     }
@@ -147,6 +153,13 @@ namespace RALROVO.Tests.Domain2
                             var resp = new GetUserFullInfoResponse { GlobalResult = ok };
                             resp.SetUserInfoFull(users.Select(u => new UserInfoFull { UserInfoBase = u, GroupInfo = u.Guid == JanId ? new List<GroupInfo> { Group() } : new List<GroupInfo>() }).ToArray());
                             return resp;
+                        }
+                    case "/admin/json/set/metadata":
+                        {
+                            var req = body.JsonToObjectConverter<SetMetadataRequest>();
+                            if (!mMetadata.TryGetValue(req.User, out var md)) mMetadata[req.User] = md = new Dictionary<string, string>();
+                            foreach (var item in req.GetMetadata()) md[item.Key] = item.Value;
+                            return new SetMetadataResponse { GlobalResult = ok };
                         }
                     case "/admin/json/get/user":
                         {
@@ -263,6 +276,13 @@ namespace RALROVO.Tests.Domain2
                     Assert.Equal("jan", jan.Name);
                     Assert.Equal("Operators", Assert.Single(groups).Name);
                     Assert.Null(DomainServerClient.AuthenticateUser(bridge.DomainUri, "jan", "wrong", false, out groups, out _));
+
+                    // the user store: values written for jan land in jan's Domain2 metadata (reading them back
+                    // through the bridge needs a Task-based service operation, whose result Mono's WCF drops)
+                    var domain = new DomainClient(new BasicHttpBinding(), new EndpointAddress(bridge.DomainUri));
+                    domain.SetUserStoreData(new ServerCredentials { Name = "jan", Password = "pw" }, new[] { new SimpleKeyValuePair("lang", "cs"), new SimpleKeyValuePair("theme", "dark") });
+                    Assert.Equal("dark", bridge.Peer.Metadata(JanId)["theme"]);
+                    domain.Close();
 
                     // the user editor's lists
                     var client = new DomainEditorClient(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://127.0.0.1:" + bridge.EditorPort + "/domainEditor"));
