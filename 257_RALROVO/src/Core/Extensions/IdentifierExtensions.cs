@@ -7,6 +7,19 @@ namespace RALROVO.Core.Extensions
     public static class IdentifierExtensions
     {
         /// <summary>
+        /// The identifiers among a compound's parts (operators left out), count of them.
+        /// </summary>
+        public static IIdentifier[] GetIdentifiersOnly(this object[] compounds, int count)
+        {
+            var result = new IIdentifier[count];
+            int n = 0;
+            foreach (var item in compounds)
+                if (item is IIdentifier identifier && n < count)
+                    result[n++] = identifier;
+            return result;
+        }
+
+        /// <summary>
         /// Creates identifier.
         /// </summary>
         public static IIdentifier AsIdentifier(this ICompoundIdentifier ci)

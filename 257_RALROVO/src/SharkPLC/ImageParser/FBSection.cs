@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.ImageParser
 
         IEnumerable<FieldRecord> IClassTypeDefinition.Fields
         {
-            get { return from field in Fields select field.FieldRecord; }
+            get { return from @field in Fields select @field.FieldRecord; }
         }
 
         #endregion

@@ -18,6 +18,8 @@ namespace RALROVO.SharkPLC.ImageParser
 
 		Readonly          = 1 << 2,
 		Writeonly         = 1 << 3,
+		/// <summary>A constant block: the compiler's VariableFlags.Const, the same bit as Readonly.</summary>
+		Const             = Readonly,
 
 		/// <summary>
 		/// Bit 31 does not fit in a signed int, so the unsigned literal is needed.

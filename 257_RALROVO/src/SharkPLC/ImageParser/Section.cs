@@ -13,6 +13,18 @@ namespace RALROVO.SharkPLC.ImageParser
   /// </summary>
   public abstract class Section : ICloneable
   {
+    /// <summary>
+    /// The section kinds, read from bits 24 to 30 of a section descriptor. No part holds the
+    /// numbers the linker gives them: they are numbered here in the order Image lists them.
+    /// </summary>
+    internal enum TypeType : uint
+    {
+      Dummy, SubrangeSection, DerivedTypeSection, StringSection, EnumSection, StructSection, FBSection,
+      ArraySection, PointerSection, ReferenceSection, FuntionPrototypeSection, MethodPrototypeSection,
+      ProgramPrototypeSection, InterfaceSection, VMTSection, Namespace, Constant, Variable, Function,
+      Method, Program, SourceFileSection
+    }
+
     private Image m_Image;
     /// <summary>
     /// This lookup gives the number of set bits in each 3-bit value from 0 to 7, so it is used to
@@ -119,7 +131,7 @@ namespace RALROVO.SharkPLC.ImageParser
       {
         // The global header is parsed before its endianness is known, so its magic token is read
         // big-endian. Its own Endianness is read after the token.
-        MagicToken = BEBitConverter.ReadHiloUInt32(header);
+        MagicToken = BEBitConverter.ReadHiloUInt32(header, 0);
         endianness = ((GlobalHeader)this).Endianness;
       }
 
@@ -193,7 +205,7 @@ namespace RALROVO.SharkPLC.ImageParser
       return GenericBitConverter.ReadInt32(Endianness, ImageSection, MemsizeOffset);
     }
 
-    internal int GetSint32OrDefault(bool present, int offset, int def)
+    internal int GetSint32OrDefault(bool present, int offset, int def = 0)
     {
       if (!present) return def;
       return GenericBitConverter.ReadInt32(Endianness, ImageSection, offset);
@@ -273,7 +285,7 @@ namespace RALROVO.SharkPLC.ImageParser
     public IList<FieldDescriptor> Fields { get; private set; }
 
     /// <inherit />
-    IEnumerable<FieldRecord> IStructTypeDefinition.Fields => Fields.Select(field => field.FieldRecord);
+    IEnumerable<FieldRecord> IStructTypeDefinition.Fields => Fields.Select(@field => @field.FieldRecord);
 
     internal override void SecondPass()
     {

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Collections.Generic;
 using RALROVO.Core.Platforms;
 
-namespace RALROVO.ValvaFen.ImageParser
+namespace RALROVO.SharkPLC.ImageParser
 {
     public sealed class GlobalHeader : Section
     {

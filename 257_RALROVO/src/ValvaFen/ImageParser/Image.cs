@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using RALROVO.ValvaFen.Compiler.Utilities;
+using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Platforms;
 using System.Linq;
 
-namespace RALROVO.ValvaFen.ImageParser
+namespace RALROVO.SharkPLC.ImageParser
 {
         public class Image
         {
@@ -468,14 +468,14 @@ namespace RALROVO.ValvaFen.ImageParser
                     }
                     else if(root is StructSection)
                     {   
-                        StructSection mrootType = root as StructSection;
-                        for (int j = 0; j < mrootType.Fields.Count; j++)
+                        StructSection structRoot = root as StructSection;
+                        for (int j = 0; j < structRoot.Fields.Count; j++)
                         {
-                            if(identifier.CanonicalEquals(mrootType.Fields[j].Name.AsSpan()))
+                            if(identifier.CanonicalEquals(structRoot.Fields[j].Name.AsSpan()))
                             {
-                                root        = mrootType.Fields[j].Type;
-                                offset      += (uint)mrootType.Fields[j].Offset;
-                                length      = (uint)mrootType.Fields[j].Type.Size;
+                                root        = structRoot.Fields[j].Type;
+                                offset      += (uint)structRoot.Fields[j].Offset;
+                                length      = (uint)structRoot.Fields[j].Type.Size;
                                 found       = true;
                                 break;
                             }

@@ -5,7 +5,7 @@ using RALROVO.Core.Platforms;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
-namespace RALROVO.ValvaFen.ImageParser
+namespace RALROVO.SharkPLC.ImageParser
 {
     [DebuggerDisplay("INT, name = {Name}, meta = {Metadata}, flag = {Flag}")]
     public class InterfaceSection : DataTypeSection
@@ -114,6 +114,10 @@ namespace RALROVO.ValvaFen.ImageParser
         public override void DecodeData(Endianness kind, ReadOnlySpan<byte> buffer, int valueOffset, out Value value)
         {
             value = Value.Create<long>( null, this, 0, valueOffset );
+        }
+        public override void EncodeData(Endianness kind, Span<byte> buffer, Value value)
+        {
+            throw new NotSupportedException();
         }
         public override string FormatData(Value val)
         {

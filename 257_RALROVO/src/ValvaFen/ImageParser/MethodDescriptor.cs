@@ -1,4 +1,4 @@
-namespace RALROVO.ValvaFen.ImageParser
+namespace RALROVO.SharkPLC.ImageParser
 {
     public class MethodDescriptor
     {

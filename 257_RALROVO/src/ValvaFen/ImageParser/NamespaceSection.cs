@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 
-namespace RALROVO.ValvaFen.ImageParser
+namespace RALROVO.SharkPLC.ImageParser
 {
     [DebuggerDisplay("nmspc, name = {Name}, meta = {Metadata}, flag = {Flag}")]
     public sealed class NamespaceSection : ProgramPartSection

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace RALROVO.ValvaFen.ImageParser
+namespace RALROVO.SharkPLC.ImageParser
 {
     [DebuggerDisplay("field, name = {Name}, offs = {Offset}, type = {Type}, meta = {Metadata}, flag = {Flag}, init = {InitVal}")]
     public struct ParameterDescriptor

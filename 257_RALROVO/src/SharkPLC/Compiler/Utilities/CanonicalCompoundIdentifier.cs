@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
       internal readonly IIdentifier[] m_IdentifiersOnly;
 
       [MethodImpl(MethodImplOptions.AggressiveInlining)]
-      public static ReadOnlySpan<object> ExpandIdentifiers(System.Collections.IEnumerable value, ref LocalBuffer<object> resultBuffer, bool appendPointOperator, out int identifierCount)
+      public static ReadOnlySpan<object> ExpandIdentifiers(System.Collections.IEnumerable value, scoped ref LocalBuffer<object> resultBuffer, bool appendPointOperator, out int identifierCount)
       {
          LocalBuffer<object> outputBuffer = default;
          ReadOnlySpan<object> inputBuffer;
@@ -181,7 +181,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
       }
 
       [MethodImpl(MethodImplOptions.AggressiveInlining)]
-      internal static ReadOnlySpan<object> ExpandIdentifiers(ReadOnlySpan<object> value, ref LocalBuffer<object> outputBuffer, out int identifierCount, bool appendPointOperator)
+      internal static ReadOnlySpan<object> ExpandIdentifiers(ReadOnlySpan<object> value, scoped ref LocalBuffer<object> outputBuffer, out int identifierCount, bool appendPointOperator)
       {
          identifierCount = 0;
 

@@ -108,14 +108,14 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
 		public static CasePreservingCompoundIdentifier Create(IEnumerable<IIdentifier> value, bool cache = false)
 		{
 			LocalBuffer<object> tmpBuffer = default(LocalBuffer<object>);
-			object[] identsAndOperators = CanonicalCompoundIdentifier.ExpandIdentifiers(value, ref tmpBuffer, expand: true, out int identifierCount).ToArray();
+			object[] identsAndOperators = CanonicalCompoundIdentifier.ExpandIdentifiers(value, ref tmpBuffer, appendPointOperator: true, out int identifierCount).ToArray();
 			IdentifierHelpers.ReturnTokenBuffer(ref tmpBuffer);
 			return CreateUnchecked(identsAndOperators, identifierCount, cache);
 		}
 		public static CasePreservingCompoundIdentifier Create(IEnumerable<object> value, bool cache = false)
 		{
 			LocalBuffer<object> tmpBuffer = default(LocalBuffer<object>);
-			object[] identsAndOperators = CanonicalCompoundIdentifier.ExpandIdentifiers(value, ref tmpBuffer, expand: false, out int identifierCount).ToArray();
+			object[] identsAndOperators = CanonicalCompoundIdentifier.ExpandIdentifiers(value, ref tmpBuffer, appendPointOperator: false, out int identifierCount).ToArray();
 			IdentifierHelpers.ReturnTokenBuffer(ref tmpBuffer);
 			return CreateUnchecked(identsAndOperators, identifierCount, cache);
 		}

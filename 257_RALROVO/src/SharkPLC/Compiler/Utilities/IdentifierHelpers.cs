@@ -681,7 +681,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         }
 
         public static string ComposeStringValue(ReadOnlySpan<object> compounds, IdentifierRenderType type,
-            bool useCanonicalForm)
+            bool useCanonicalForm = false)
         {
             return Peek(compounds, type, useCanonicalForm).ToString();
         }

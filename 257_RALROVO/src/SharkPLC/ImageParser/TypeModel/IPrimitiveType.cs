@@ -18,6 +18,13 @@ namespace RALROVO.SharkPLC.ImageParser.TypeModel
 	}
 
 	/// <summary>
+	/// The primitive whose values are held as TClrType.
+	/// </summary>
+	public interface IPrimitiveType<TClrType> : IPrimitiveType where TClrType : unmanaged
+	{
+	}
+
+	/// <summary>
 	/// Для работы с <see cref="IPrimitiveType"/> используйте структуру с
 	/// реализацией этого интерфейса и вызов <see cref="IPrimitiveType.DispatchTo{TDispatcher}"/>
 	/// или <see cref="IPrimitiveType.DispatchTo{TDispatcher,TResult}"/>

@@ -36,4 +36,11 @@ namespace RALROVO.SharkPLC.ImageParser.TypeModel
 		/// </summary>
 		TBaseImplementation Unwrap<TBaseImplementation>() where TBaseImplementation : class, ITypeDefinition<TBaseImplementation>;
 	}
+
+	/// <summary>
+	/// The type model over one implementation: TBaseImplementation is the class that implements it.
+	/// </summary>
+	public interface ITypeDefinition<TBaseImplementation> : ITypeDefinition where TBaseImplementation : ITypeDefinition<TBaseImplementation>
+	{
+	}
 } /* namespace RALROVO.SharkPLC.ImageParser.TypeModel */

@@ -17,17 +17,17 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 		/// Returns the dot-joined names from the top section down, leaving out the root section,
 		/// which has no parent.
 		/// </summary>
-		public static string GetStFullName(ProgramPartSection section)
+		public static string GetStFullName(this ProgramPartSection section)
 		{
 			return GetStFullName(section, false);
 		}
 
-		public static string GetStFullNameEscaped(ProgramPartSection section)
+		public static string GetStFullNameEscaped(this ProgramPartSection section)
 		{
 			return GetStFullName(section, true);
 		}
 
-		public static string GetStFullName(ProgramPartSection section, bool escape)
+		public static string GetStFullName(this ProgramPartSection section, bool escape)
 		{
 			var names = GetStFullNameSegments(section, out var nameTextLength);
 
@@ -105,19 +105,19 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 			}
 		}
 
-		public static string[] GetStFullNameArray(ProgramPartSection section)
+		public static string[] GetStFullNameArray(this ProgramPartSection section)
 		{
 			// Copies the segments out, since the span is reused by later calls.
 			return GetStFullNameSegments(section, out _).ToArray();
 		}
 
-		public static string GetStCanonicalFullName(ProgramPartSection section)
+		public static string GetStCanonicalFullName(this ProgramPartSection section)
 		{
 			return GetStCanonicalFullName(section, false);
 		}
 
 
-		public static string GetStCanonicalFullNameEscaped(ProgramPartSection section)
+		public static string GetStCanonicalFullNameEscaped(this ProgramPartSection section)
 		{
 			return GetStCanonicalFullName(section, true);
 		}
@@ -126,7 +126,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 		/// Builds by inserting at the front while walking up, so the result reads root-first. Names
 		/// are lower-cased invariantly.
 		/// </summary>
-		public static string GetStCanonicalFullName(ProgramPartSection section, bool escape)
+		public static string GetStCanonicalFullName(this ProgramPartSection section, bool escape)
 		{
 			var sb = new StringBuilder();
 			var first = false;
@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 			}
 		}
 
-		public static string[] GetStCanonicalFullNameArray(ProgramPartSection section)
+		public static string[] GetStCanonicalFullNameArray(this ProgramPartSection section)
 		{
 			var result = new List<string>(10);
 			for (; ; section = section.ParentSection)
@@ -163,7 +163,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 		/// <summary>
 		/// Returns the root section's name, or null when that name is empty.
 		/// </summary>
-		public static string GetModuleName(ProgramPartSection section)
+		public static string GetModuleName(this ProgramPartSection section)
 		{
 			for (; ; section = section.ParentSection)
 			{
@@ -176,77 +176,77 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 			}
 		}
 
-		public static string GetStName(ProgramPartSection section)
+		public static string GetStName(this ProgramPartSection section)
 		{
 			return GetStName(section.Name);
 		}
 
-		public static string GetStName(FieldDescriptor desc)
+		public static string GetStName(this FieldDescriptor desc)
 		{
 			return GetStName(desc.Name);
 		}
 
-		public static string GetStName(MethodDescriptor desc)
+		public static string GetStName(this MethodDescriptor desc)
 		{
 			return GetStName(desc.Name);
 		}
 
-		public static string GetStName(ParameterDescriptor desc)
+		public static string GetStName(this ParameterDescriptor desc)
 		{
 			return GetStName(desc.Name);
 		}
 
-		public static string GetStName(EnumSection.ValueName desc)
+		public static string GetStName(this EnumSection.ValueName desc)
 		{
 			return GetStName(desc.Name);
 		}
 
-		public static string GetStCanonicalName(ProgramPartSection section)
+		public static string GetStCanonicalName(this ProgramPartSection section)
 		{
 			return GetStCanonicalName(section.Name);
 		}
 
-		public static string GetStCanonicalName(FieldDescriptor desc)
+		public static string GetStCanonicalName(this FieldDescriptor desc)
 		{
 			return GetStCanonicalName(desc.Name);
 		}
 
-		public static string GetStCanonicalName(MethodDescriptor desc)
+		public static string GetStCanonicalName(this MethodDescriptor desc)
 		{
 			return GetStCanonicalName(desc.Name);
 		}
 
-		public static string GetStCanonicalName(ParameterDescriptor desc)
+		public static string GetStCanonicalName(this ParameterDescriptor desc)
 		{
 			return GetStCanonicalName(desc.Name);
 		}
 
-		public static string GetStCanonicalName(EnumSection.ValueName desc)
+		public static string GetStCanonicalName(this EnumSection.ValueName desc)
 		{
 			return GetStCanonicalName(desc.Name);
 		}
 
-		public static bool IsInternal(ProgramPartSection section)
+		public static bool IsInternal(this ProgramPartSection section)
 		{
 			return (section.Metadata & Metadata.Internal) != 0;
 		}
 
-		public static bool IsInternal(FieldDescriptor field)
+		public static bool IsInternal(this FieldDescriptor field)
 		{
 			return (field.Metadata & Metadata.Internal) != 0;
 		}
 
-		public static bool IsInternal(MethodDescriptor method)
+		public static bool IsInternal(this MethodDescriptor method)
 		{
 			return (method.Metadata & Metadata.Internal) != 0;
 		}
 
-		public static bool IsInternal(ParameterDescriptor field)
+		public static bool IsInternal(this ParameterDescriptor field)
 		{
 			return (field.Metadata & Metadata.Internal) != 0;
 		}
 
-		public static bool IsUnnamed(ProgramPartSection section)
+		public static bool IsUnnamed(this ProgramPartSection section)
 		{
 			return (section.Metadata & Metadata.Unnamed) != 0;
 		}
