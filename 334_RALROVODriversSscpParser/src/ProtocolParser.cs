@@ -2531,7 +2531,7 @@ namespace RALROVO.Drivers.SscpParser
 						        plcStatistics.TorsaRix.LastRequestTime = DateTime.MinValue;
 						    }
 						    offset += 8;
-						    plcStatistics.TorsaRix.ActualStorage = (blockVersion < 2) ? HistoryStorage.Disabled : (HistoryStorage)buffer[offset++];
+						    plcStatistics.TorsaRix.ActualStorage = (blockVersion < 2) ? HistoryStorage.Unknown : (HistoryStorage)buffer[offset++];
 
 						    if(blockVersion >= 3)
 						    {
@@ -2912,8 +2912,8 @@ namespace RALROVO.Drivers.SscpParser
             			timeOffset = TimeSpan.FromSeconds(0.0);
 						break;
 						
-            		case TimeSetupCommand.SetBias:
-            		case TimeSetupCommand.SetDST:
+            		case TimeSetupCommand.GetTZOffset:
+            		case TimeSetupCommand.GetDSTOffset:
             			timeStamp = DateTime.MinValue;
             			timeOffset = TimeSpan.FromTicks(ts);
             			break;

@@ -13,6 +13,7 @@ using Hashtable 	= System.Collections.Hashtable;
 
 using Antlr.Runtime.Tree;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
     /// <summary>
@@ -594,4 +595,5 @@ public partial class STgrammarParser : Parser
     protected virtual void EnterRule_forStatement() { }
     [Conditional("ANTLR_TRACE")]
     protected virtual void LeaveRule_forStatement() { }
+}
 }

@@ -16,6 +16,7 @@ using RALROVO.SharkPLC.Compiler.Code;
 using RALROVO.SharkPLC.Compiler.Frontend;
 
 
+namespace RALROVO.SharkPLC.Compiler {
 [System.CodeDom.Compiler.GeneratedCode("ANTLR", "3.4")]
 [System.CLSCompliantAttribute(false)]
 public partial class STgrammarLexer : Lexer 
@@ -412,4 +413,5 @@ public partial class STgrammarLexer : Lexer
 
     [System.Diagnostics.Conditional("ANTLR_TRACE")]
     protected virtual void LeaveRule_Literal_LDURATION() {}
+}
 }

@@ -4,6 +4,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 
 using ST_LN = RALROVO.SharkPLC.Compiler.FrontendHelpers.LTimeConversions;
 
+namespace RALROVO.SharkPLC.Compiler {
 	public partial class STgrammarLexer : Lexer {
 
 		// $ANTLR start "Literal_LDURATION"
@@ -1070,3 +1071,4 @@ using ST_LN = RALROVO.SharkPLC.Compiler.FrontendHelpers.LTimeConversions;
 		    }
 		}
 	}
+}

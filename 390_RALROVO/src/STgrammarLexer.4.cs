@@ -1,6 +1,7 @@
 using System;
 using Antlr.Runtime;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarLexer : Antlr.Runtime.Lexer {
 
 	// $ANTLR start "Special_NOT_USED"
@@ -1309,4 +1310,5 @@ public partial class STgrammarLexer : Antlr.Runtime.Lexer {
         throw nvae174;
     }
     #endregion
+}
 }

@@ -4,6 +4,7 @@
 
 using Antlr.Runtime;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarLexer : Lexer
 {
     #region DFA
@@ -430,4 +431,5 @@ public partial class STgrammarLexer : Lexer
     }
     #endregion
 
+}
 }

@@ -4,6 +4,7 @@ using Antlr.Runtime;
 #pragma warning disable 162
 
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarLexer : Lexer {
     private class DFA155 : DFA {
         private const string DFA155_eotS = "";
@@ -185,4 +186,5 @@ public partial class STgrammarLexer : Lexer {
         public override void Error(NoViableAltException nvae) {
         }
     }
+}
 }

@@ -12,6 +12,7 @@ using Hashtable 	= System.Collections.Hashtable;
 using Antlr.Runtime.Tree;
 
 
+namespace RALROVO.SharkPLC.Compiler {
 [System.CodeDom.Compiler.GeneratedCode("ANTLR", "3.4")]
 [System.CLSCompliantAttribute(false)]
 public partial class STgrammarLexer : Lexer {
@@ -705,4 +706,5 @@ public partial class STgrammarLexer : Lexer {
 
 	}
 
+}
 }

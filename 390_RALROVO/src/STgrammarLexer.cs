@@ -6,6 +6,7 @@ using IntStream = Antlr.Runtime.IIntStream;
 #pragma warning disable 162
 
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarLexer : Antlr.Runtime.Lexer
 {
 	/// <summary>
@@ -619,4 +620,5 @@ public partial class STgrammarLexer : Antlr.Runtime.Lexer
     protected virtual void EnterRule_Literal_DURATION() {}
     [System.Diagnostics.Conditional("ANTLR_TRACE")]
     protected virtual void LeaveRule_Literal_DURATION() {}
+}
 }

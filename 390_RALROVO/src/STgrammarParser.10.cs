@@ -5,6 +5,7 @@ using Antlr.Runtime.Tree;
 using ITokenStream = Antlr.Runtime.ITokenStream;
 using RALROVO.SharkPLC.Compiler.Ast;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser 
 {
 	// $ANTLR start "usingStatement"
@@ -967,4 +968,5 @@ public partial class STgrammarParser
 	protected virtual void EnterRule_compExpressionType(){}
 	[Conditional("ANTLR_TRACE")]
 	protected virtual void LeaveRule_compExpressionType(){}
+}
 }

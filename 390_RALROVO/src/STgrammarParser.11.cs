@@ -13,6 +13,7 @@ using System.Diagnostics;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser {
     
     // $ANTLR start "andExpression"
@@ -828,4 +829,5 @@ public partial class STgrammarParser : Parser {
     [Conditional("ANTLR_TRACE")]
     protected virtual void LeaveRule_mulExpression() { }
 
+}
 }

@@ -15,6 +15,7 @@ using Antlr.Runtime.Tree;
 using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.SharkPLC.Compiler.Ast.Declaration;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
     // $ANTLR start "postfixOperExpression"
@@ -968,4 +969,5 @@ public partial class STgrammarParser : Parser
     [Conditional("ANTLR_TRACE")]
     protected virtual void LeaveRule_objectAccess() { }
 
+}
 }

@@ -6,6 +6,7 @@ using IToken = Antlr.Runtime.IToken;
 using Antlr.Runtime.Tree;
 using RALROVO.SharkPLC.Compiler.Ast;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
     #region DFAs
@@ -721,4 +722,5 @@ public partial class STgrammarParser : Parser
     }
 
     #endregion Syntactic predicate helpers
+}
 }

@@ -20,6 +20,7 @@ using Antlr.Runtime.Tree;
 
 using IANTLR3_UINT32 = System.UInt32;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
     [GrammarRule("signedInteger")]
@@ -825,4 +826,5 @@ public partial class STgrammarParser : Parser
     protected virtual void EnterRule_bitstringLiteral() {}
     [Conditional("ANTLR_TRACE")]
     protected virtual void  LeaveRule_bitstringLiteral() {}
+}
 }

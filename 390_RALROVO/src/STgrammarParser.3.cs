@@ -3,6 +3,7 @@ using System.Diagnostics;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
 	#region Rules
@@ -787,4 +788,5 @@ public partial class STgrammarParser : Parser
     {
     }
     #endregion Rules
+}
 }

@@ -10,6 +10,7 @@ using Hashtable=System.Collections.Hashtable;
 using Antlr.Runtime.Tree;
 
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser {
 
     #region Rule structureFieldSpec
@@ -813,4 +814,5 @@ public partial class STgrammarParser : Parser {
     [Conditional("ANTLR_TRACE")]
     protected virtual void LeaveRule_methodDefinition() {}
 
+}
 }

@@ -17,6 +17,7 @@ using Antlr.Runtime.Tree;
 
 using IAstRuleReturnScope = Antlr.Runtime.IAstRuleReturnScope<Antlr.Runtime.Tree.ITree>;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
 	// RALROVO.SharkPLC.Compiler/Grammar/ST/STgrammar.g:2431:1: methodDefinition : Keyword_METHOD ( Keyword_VIRTUAL )? simpleIdentifier ( Special_COLON nongenericTypeName )? ( varGroupDeclaration )* ( statement )* Keyword_END_METHOD -> ^( METHOD[isVirtual, $methodName.data, $retType.typename] ( varGroupDeclaration )* ( statement )* ) ;
@@ -631,4 +632,5 @@ public partial class STgrammarParser : Parser
 	protected virtual void EnterRule_variableFlagSpec() { DebugEnterRule(GrammarFileName, "variableFlagSpec"); }
 	[Conditional("ANTLR_TRACE")]
 	protected virtual void LeaveRule_variableFlagSpec() { DebugExitRule(GrammarFileName, "variableFlagSpec"); }
+}
 }

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser {
 
 	[GrammarRule("variableFlagSpec")]
@@ -281,4 +282,5 @@ public partial class STgrammarParser : Parser {
 	protected virtual void EnterRule_varGroupDeclaration() {}
 	[Conditional("ANTLR_TRACE")]
 	protected virtual void LeaveRule_varGroupDeclaration() {}
+}
 }

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using RALROVO.SharkPLC.Compiler.Ast;
 using ITree = Antlr.Runtime.Tree.ITree;
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
 
@@ -820,4 +821,5 @@ public partial class STgrammarParser : Parser
     protected virtual void EnterRule_typeLED0() {}
     [Conditional("ANTLR_TRACE")]
     protected virtual void LeaveRule_typeLED0() {}
+}
 }

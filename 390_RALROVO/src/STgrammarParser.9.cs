@@ -18,6 +18,7 @@ using System.Diagnostics;
 
 
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
     #region Class STgrammarParser
@@ -917,4 +918,5 @@ public partial class STgrammarParser : Parser
     #endregion
 
     #endregion Class STgrammarParser
+}
 }

@@ -2,6 +2,7 @@ using Antlr.Runtime;
 
 #pragma warning disable 169
 
+namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser
 {
 // $ANTLR start "datetimeTypeName"
@@ -1101,4 +1102,5 @@ protected virtual void EnterRule_realTypeName() {}
 /// </summary>
 [System.Diagnostics.Conditional("ANTLR_TRACE")]
 protected virtual void LeaveRule_realTypeName() {}
+}
 }

@@ -11,6 +11,7 @@ using Hashtable = System.Collections.Hashtable;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.Compiler.Ast;
 
+namespace RALROVO.SharkPLC.Compiler {
 /**
  * ST(Structured Text) Grammar v4.0-beta
  *
@@ -449,4 +450,5 @@ public partial class STgrammarParser : Parser {
     }
 
     // $ANTLR end "structureTypeSpecification"
+}
 }

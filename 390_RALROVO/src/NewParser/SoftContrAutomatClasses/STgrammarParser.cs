@@ -16,7 +16,7 @@ using RALROVO.SharkPLC.Compiler.Ast;
 
 using RALROVO.Core.Extensions;
 
-namespace NewParser.SoftContrAutomatClasses
+namespace RALROVO.SharkPLC.Compiler
 {
 	#pragma warning disable 168, 219
 	#pragma warning disable CS0162

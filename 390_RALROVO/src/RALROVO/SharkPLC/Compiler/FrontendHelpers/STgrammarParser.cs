@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using Antlr.Runtime;
 
-namespace  RALROVO.SharkPLC.Compiler.FrontendHelpers 
+namespace  RALROVO.SharkPLC.Compiler 
 {
 public partial class STgrammarParser : Parser
 {

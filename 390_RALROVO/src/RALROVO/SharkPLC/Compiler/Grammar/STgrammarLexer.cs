@@ -1,6 +1,6 @@
 using Antlr.Runtime;
 
-namespace RALROVO.SharkPLC.Compiler.Grammar {
+namespace RALROVO.SharkPLC.Compiler {
     
     
     public partial class STgrammarLexer : Antlr.Runtime.Lexer {

@@ -7,7 +7,7 @@ using Antlr.Runtime.Tree;
 using Antlr.Runtime;
 using System.CodeDom.Compiler;
 
-namespace RALROVO.SharkPLC.Compiler.PLCSharp
+namespace RALROVO.SharkPLC.Compiler
 {
 	public partial class STgrammarParser : Parser
 	{

@@ -22,7 +22,7 @@ using RALROVO.SharkPLC.Compiler.Parser;
 #pragma warning disable 162
 #pragma warning disable 219
 
-namespace RALROVO.SharkPLC.Compiler.Parser
+namespace RALROVO.SharkPLC.Compiler
 {
     /// <summary>
     /// Grammar Lexer class.

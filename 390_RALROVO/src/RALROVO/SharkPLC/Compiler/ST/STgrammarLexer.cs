@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using Antlr.Runtime;
-namespace RALROVO.SharkPLC.Compiler.ST {
+namespace RALROVO.SharkPLC.Compiler {
 #pragma warning disable 162, 219
 public partial class STgrammarLexer : Lexer {
 	[GrammarRule("Keyword_THIS")]

@@ -4,7 +4,7 @@ using Antlr.Runtime.Tree;
 #pragma warning disable 168, 219
 #pragma warning disable 162
 
-namespace  RALROVO.SharkPLC.Compiler.Modules.Parser 
+namespace  RALROVO.SharkPLC.Compiler 
 {
 
 using Antlr.Runtime;using IList 		= System.Collections.IList;
