@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using RALROVO.Drivers.SscpClient;
+using RALROVO.Drivers.SscpParser;
+using Xunit;
+
+namespace RALROVO.Tests.Sscp
+{
+    /// <summary>
+    /// The SSCP protocol (334's ProtocolParser) and the client over TCP (319's SharkClient with its
+    /// TCP transport) against a small SSCP peer on loopback.
+    /// </summary>
+    public class SscpClientTests
+    {
+        const byte Slave = 1;
+
+        /// <summary>
+        /// An SSCP device stand-in: frames are slave byte, function and length words, data (no
+        /// checksum). It logs in admin/secret (MD5 of the password, as the client sends it), keeps
+        /// 4-byte variables by uid, answers reads and writes, and refuses other logins with
+        /// WrongLogin through the parser's own error response.
+        /// </summary>
+        sealed class SscpPeer : IDisposable
+        {
+            readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly Thread m_Thread;
+            public readonly Dictionary<uint, byte[]> Variables = new Dictionary<uint, byte[]>();
+            public int Port => ((IPEndPoint)m_Listener.LocalEndpoint).Port;
+
+            public SscpPeer()
+            {
+                m_Listener.Start();
+                m_Thread = new Thread(Serve) { IsBackground = true };
+                m_Thread.Start();
+            }
+
+            void Serve()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (var client = m_Listener.AcceptTcpClient())
+                        {
+                            var stream = client.GetStream();
+                            var frame = new byte[1024];
+                            while (ReadExactly(stream, frame, 0, 5))
+                            {
+                                int len = (frame[3] << 8) | frame[4];
+                                if (!ReadExactly(stream, frame, 5, len))
+                                    break;
+                                var reply = Answer(frame, (ushort)((frame[1] << 8) | frame[2]), 5, len);
+                                stream.Write(reply, 0, reply.Length);
+                            }
+                        }
+                    }
+                }
+                catch (Exception) { }
+            }
+
+            static bool ReadExactly(NetworkStream s, byte[] buffer, int offset, int count)
+            {
+                while (count > 0)
+                {
+                    int n = s.Read(buffer, offset, count);
+                    if (n == 0) return false;
+                    offset += n; count -= n;
+                }
+                return true;
+            }
+
+            byte[] Reply(ushort function, byte[] data)
+            {
+                var r = new byte[5 + data.Length];
+                r[0] = Slave; r[1] = (byte)(function >> 8); r[2] = (byte)function;
+                r[3] = (byte)(data.Length >> 8); r[4] = (byte)data.Length;
+                data.CopyTo(r, 5);
+                return r;
+            }
+
+            byte[] Answer(byte[] f, ushort function, int at, int len)
+            {
+                switch (function)
+                {
+                    case ProtocolParser.SscpFuncLogin:
+                        var login = ProtocolParser.ParseLoginMessage(1, f, 0);
+                        var hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("secret"));
+                        if (login.UserName != "admin" || !login.PasswordHash.SequenceEqual(hash))
+                            return new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.None).CreateErrorResponse(function, ErrorCodes.WrongLogin);
+                        // version, max data size, rights, image guid
+                        var data = new byte[20];
+                        data[0] = 3; data[1] = 512 >> 8; data[2] = 512 & 255; data[3] = 0xFF;
+                        return Reply(function, data);
+                    case ProtocolParser.SscpFuncReadVariablesDirectly:
+                        var values = new List<byte>();
+                        for (int i = at + 1; i + 4 <= at + len; i += 4)
+                            values.AddRange(Variables[BEConverter.GetUint32FromBuffer(f, i)]);
+                        return Reply(function, values.ToArray());
+                    case ProtocolParser.SscpFuncWriteVariablesDirectly:
+                        int count = f[at + 1];
+                        int dataAt = at + 2 + 4 * count;
+                        for (int i = 0; i < count; i++)
+                        {
+                            uint uid = BEConverter.GetUint32FromBuffer(f, at + 2 + 4 * i);
+                            Array.Copy(f, dataAt, Variables[uid], 0, 4);
+                            dataAt += 4;
+                        }
+                        return Reply(function, new byte[0]);
+                    default:
+                        return Reply(function, new byte[0]);
+                }
+            }
+
+            public void Dispose() { m_Listener.Stop(); }
+        }
+
+        [Fact]
+        public void Client_logs_in_writes_and_reads_variables_on_a_peer()
+        {
+            using (var peer = new SscpPeer())
+            using (var client = new SharkTcpClient(512, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5)))
+            {
+                peer.Variables[7] = new byte[] { 0, 0, 0, 1 };
+                peer.Variables[9] = new byte[] { 0, 0, 0, 2 };
+                Assert.True(client.Connect(new TcpConnectionParameters("127.0.0.1", peer.Port, false, false)));
+                Assert.True(client.LoginExtended(Slave, "admin", "secret", null));
+
+                var v7 = new VariableDefinition(7, 0, 4);
+                var v9 = new VariableDefinition(9, 0, 4);
+                Assert.True(client.WriteVariablesDirectly(Slave, ValueTransferFlags.GetAllValues,
+                    new[] { new RawHiLoValue(v7, new byte[] { 0, 0, 0, 42 }) }));
+                Assert.Equal(new byte[] { 0, 0, 0, 42 }, peer.Variables[7]);
+
+                Assert.True(client.ReadVariablesDirectly(Slave, ValueTransferFlags.GetAllValues, new[] { v7, v9 }, out _, out var values));
+                Assert.Equal(new uint[] { 42, 2 }, values.Select(v => BEConverter.GetUint32FromBuffer(v.Data, 0)).ToArray());
+                client.Logout(Slave);
+            }
+        }
+
+        [Fact]
+        public void Wrong_password_is_refused_by_the_peer()
+        {
+            using (var peer = new SscpPeer())
+            using (var client = new SharkTcpClient(512, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5)))
+            {
+                client.Connect(new TcpConnectionParameters("127.0.0.1", peer.Port, false, false));
+                Assert.False(client.LoginExtended(Slave, "admin", "wrong", null));
+            }
+        }
+
+        [Fact]
+        public void Login_message_carries_user_password_hash_and_proxy_and_an_error_answer_throws_its_code()
+        {
+            var parser = new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.ModbusCrc16);
+            var buffer = new byte[256];
+            int len = parser.CreateLoginMessage(buffer, 0, "admin", "secret", "proxy-1", ProtocolParser.ClientMaxVersionSupported);
+            Assert.True(parser.CheckChecksum(buffer, 0, len - 2, len - 2));
+            buffer[7] ^= 1;
+            Assert.False(parser.CheckChecksum(buffer, 0, len - 2, len - 2));
+            buffer[7] ^= 1;
+
+            var login = ProtocolParser.ParseLoginMessage(1, buffer, 0);
+            Assert.Equal("admin", login.UserName);
+            Assert.Equal(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("secret")), login.PasswordHash);
+            Assert.Equal("proxy-1", login.ProxyId);
+            Assert.Equal(512, login.MaxClientDataSize);
+
+            var error = parser.CreateErrorResponse(ProtocolParser.SscpFuncLogin, ErrorCodes.WrongLogin);
+            var e = Assert.Throws<SscpErrorException>(() => parser.ProcessLoginResponse(error, 0));
+            Assert.Equal(ErrorCodes.WrongLogin, e.ErrorCode);
+        }
+    }
+}
