@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using RALROVO.Drivers.SscpParser;
 
 namespace RALROVO.Drivers.SscpClient
@@ -10,8 +12,15 @@ namespace RALROVO.Drivers.SscpClient
     /// of the derived class, waits for the whole answer frame and lets the parser read it.
     /// Calls are serialized: one request is on the wire at a time.
     /// </summary>
+    public delegate void OperationProgressEventHandler(object sender, double percent, object userData);
+
     public abstract class SharkClient<T> : IDisposable
     {
+        /// <summary>
+        /// Raised after each chunk of a file transfer with the part done in percent.
+        /// </summary>
+        public event OperationProgressEventHandler OperationProgress;
+
         protected byte[] m_DataBuffer;
         protected int m_ReceiveTimeoutMilliseconds;
         protected int m_SendTimeoutMilliseconds;
@@ -124,6 +133,89 @@ namespace RALROVO.Drivers.SscpClient
             {
                 var parser = Exchange(header, p => p.CreateGetPlcStatisticsMessage(m_DataBuffer, 0));
                 return parser.ProcessGetPlcStatistics(m_DataBuffer, 0, out statistics);
+            }
+        }
+
+        /// <summary>
+        /// Sends a file: its CRC is computed first, then the transfer is opened, the chunks sent
+        /// and the transfer closed with the CRC. Cancelling stops between chunks (false).
+        /// </summary>
+        public bool SendData(T sessionID, Stream stream, string name, uint fileLength, DateTime dateTime, CancellationToken token, object userData = null)
+        {
+            lock (m_Lock)
+            {
+                ushort crc = ModbusCrc.CalculateCrcStream(stream);
+                var parser = Exchange(sessionID, p => p.CreateInitiateSendDataMessage(m_DataBuffer, 0, name, new DataTransferProperties(fileLength, dateTime, crc)));
+                parser.ProcessInitiateSendData(m_DataBuffer, 0);
+
+                uint offset = 0;
+                bool last = stream.Length == 0;
+                while (!last)
+                {
+                    if (token.IsCancellationRequested)
+                        return false;
+                    parser = Exchange(sessionID, p => p.CreateSendDataChunkMessage(m_DataBuffer, 0, stream, ref offset, out last));
+                    parser.ProcessSendDataChunk(m_DataBuffer, 0, out _);
+                    OperationProgress?.Invoke(this, offset * 100.0 / stream.Length, userData);
+                }
+
+                parser = Exchange(sessionID, p => p.CreateFinishSendDataMessage(m_DataBuffer, 0, crc));
+                return parser.ProcessFinishSendData(m_DataBuffer, 0);
+            }
+        }
+
+        /// <summary>
+        /// Reads a file into destination chunk by chunk from dataOffset; false when the received
+        /// data's CRC differs from the one the device announced, or on cancelling.
+        /// </summary>
+        public bool ReceiveData(T sessionID, string name, Stream destination, CancellationToken token = default, uint dataOffset = 0)
+        {
+            lock (m_Lock)
+            {
+                var parser = Exchange(sessionID, p => p.CreateInitiateReceiveDataMessage(m_DataBuffer, 0, name));
+                parser.ProcessInitiateReceiveData(m_DataBuffer, 0, out var properties);
+
+                bool terminated = properties.Size == dataOffset;
+                while (!terminated)
+                {
+                    if (token.IsCancellationRequested)
+                        return false;
+                    parser = Exchange(sessionID, p => p.CreateReceiveDataChunkMessage(m_DataBuffer, 0, dataOffset));
+                    parser.ProcessReceiveDataChunk(m_DataBuffer, 0, ref dataOffset, destination, out terminated, ref properties);
+                    if (properties.Size > 0)
+                        OperationProgress?.Invoke(this, dataOffset * 100.0 / properties.Size, null);
+                }
+                return properties.CalculatedCrc == properties.Crc;
+            }
+        }
+
+        /// <summary>
+        /// Hands data to the driver of a channel on the device and returns its answer. While the
+        /// device answers busy or asynchronous the command is asked again; cancelling gives false.
+        /// </summary>
+        public bool DriverCommand(T header, uint channelId, byte[] data, out byte[] response, CancellationToken token)
+        {
+            lock (m_Lock)
+            {
+                while (true)
+                {
+                    var parser = Exchange(header, p => p.CreateDriverCommandMessage(m_DataBuffer, 0, channelId, data));
+                    var result = parser.ProcessDriverCommandMessage(m_DataBuffer, 0, out response, out var progress);
+                    if (result == DriverCommandResult.Ok)
+                        return true;
+                    OperationProgress?.Invoke(this, progress.CompletionStatus, null);
+                    if (token.WaitHandle.WaitOne(100))
+                        return false;
+                }
+            }
+        }
+
+        public bool GetChannelStatistics(T header, uint channelId, out ChannelStatistics statistics)
+        {
+            lock (m_Lock)
+            {
+                var parser = Exchange(header, p => p.CreateGetChannelStatisticsMessage(m_DataBuffer, 0, channelId));
+                return parser.ProcessGetChannelStatistics(m_DataBuffer, 0, channelId, out statistics);
             }
         }
 

@@ -31,6 +31,9 @@ namespace RALROVO.Tests.Sscp
             readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
             readonly Thread m_Thread;
             public readonly Dictionary<uint, byte[]> Variables = new Dictionary<uint, byte[]>();
+            public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+            public bool CorruptChunks;
+            string m_Upload;
             public int Port => ((IPEndPoint)m_Listener.LocalEndpoint).Port;
 
             public SscpPeer()
@@ -78,6 +81,7 @@ namespace RALROVO.Tests.Sscp
             byte[] Reply(ushort function, byte[] data)
             {
                 var r = new byte[5 + data.Length];
+                function |= ProtocolParser.SscpSuccessMask;
                 r[0] = Slave; r[1] = (byte)(function >> 8); r[2] = (byte)function;
                 r[3] = (byte)(data.Length >> 8); r[4] = (byte)data.Length;
                 data.CopyTo(r, 5);
@@ -112,6 +116,37 @@ namespace RALROVO.Tests.Sscp
                             dataAt += 4;
                         }
                         return Reply(function, new byte[0]);
+                    case ProtocolParser.SscpFuncInitiateDataSend:
+                        m_Upload = Encoding.UTF8.GetString(f, at + 1, f[at]);
+                        Files[m_Upload] = new byte[BEConverter.GetUint32FromBuffer(f, at + 1 + f[at])];
+                        return Reply(function, new byte[0]);
+                    case ProtocolParser.SscpFuncSendDataChunk:
+                        uint chunkAt = BEConverter.GetUint32FromBuffer(f, at);
+                        Array.Copy(f, at + 4, Files[m_Upload], chunkAt, len - 4);
+                        var confirmed = new byte[4];
+                        BEConverter.SetUint32ToBuffer(confirmed, 0, chunkAt + (uint)(len - 4));
+                        return Reply(function, confirmed);
+                    case ProtocolParser.SscpFuncFinishDataSend:
+                        var file = Files[m_Upload];
+                        if (ModbusCrc.CalculateCrc(file, 0, file.Length) != BEConverter.GetUint16FromBuffer(f, at))
+                            return new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.None).CreateErrorResponse(function, ErrorCodes.WriteFailed);
+                        return Reply(function, new byte[0]);
+                    case ProtocolParser.SscpFuncInitiateDataReceive:
+                        var download = Files[Encoding.UTF8.GetString(f, at + 1, f[at])];
+                        m_Upload = Encoding.UTF8.GetString(f, at + 1, f[at]);
+                        var properties = new byte[14];
+                        BEConverter.SetUint32ToBuffer(properties, 0, (uint)download.Length);
+                        BEConverter.SetUint16ToBuffer(properties, 12, ModbusCrc.CalculateCrc(download, 0, download.Length));
+                        return Reply(function, properties);
+                    case ProtocolParser.SscpFuncReceiveDataChunk:
+                        var source = Files[m_Upload];
+                        int from = (int)BEConverter.GetUint32FromBuffer(f, at);
+                        int n = Math.Min(400, source.Length - from);
+                        var chunk = new byte[4 + n];
+                        BEConverter.SetUint32ToBuffer(chunk, 0, (uint)from);
+                        Array.Copy(source, from, chunk, 4, n);
+                        if (CorruptChunks && n > 0) chunk[4] ^= 0xFF;
+                        return Reply(function, chunk);
                     default:
                         return Reply(function, new byte[0]);
                 }
@@ -140,6 +175,33 @@ namespace RALROVO.Tests.Sscp
                 Assert.True(client.ReadVariablesDirectly(Slave, ValueTransferFlags.GetAllValues, new[] { v7, v9 }, out _, out var values));
                 Assert.Equal(new uint[] { 42, 2 }, values.Select(v => BEConverter.GetUint32FromBuffer(v.Data, 0)).ToArray());
                 client.Logout(Slave);
+            }
+        }
+
+        [Fact]
+        public void A_file_goes_to_the_peer_in_chunks_and_comes_back()
+        {
+            using (var peer = new SscpPeer())
+            using (var client = new SharkTcpClient(512, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5)))
+            {
+                client.Connect(new TcpConnectionParameters("127.0.0.1", peer.Port, false, false));
+                Assert.True(client.LoginExtended(Slave, "admin", "secret", null));
+                var content = Enumerable.Range(0, 1500).Select(i => (byte)(i * 7)).ToArray();
+                var progress = new List<double>();
+                client.OperationProgress += (sender, percent, userData) => progress.Add(percent);
+
+                Assert.True(client.SendData(Slave, new System.IO.MemoryStream(content), "/sys/app", (uint)content.Length, DateTime.UtcNow, CancellationToken.None));
+                Assert.Equal(content, peer.Files["/sys/app"]);
+                Assert.True(progress.Count > 1);
+                Assert.Equal(100.0, progress.Last());
+
+                var back = new System.IO.MemoryStream();
+                Assert.True(client.ReceiveData(Slave, "/sys/app", back));
+                Assert.Equal(content, back.ToArray());
+
+                // data spoilt on the way no longer fit the CRC the device announced
+                peer.CorruptChunks = true;
+                Assert.False(client.ReceiveData(Slave, "/sys/app", new System.IO.MemoryStream()));
             }
         }
 
