@@ -210,6 +210,20 @@ namespace RALROVO.Drivers.SscpClient
             }
         }
 
+        /// <summary>
+        /// The device's identification (serial number, platform, runtime and firmware versions,
+        /// ports) without its configuration; null when the answer carries none.
+        /// </summary>
+        public PlcBasicInfo GetBasicInfoSimple(T header, long serialNumber, string user, string password)
+        {
+            lock (m_Lock)
+            {
+                var parser = Exchange(header, p => p.CreateGetBasicInfo(m_DataBuffer, 0, serialNumber, user, password, 0, 0));
+                var info = new PlcBasicInfo();
+                return parser.ProcessGetBasicInfoSerialNumber(m_DataBuffer, 0, ref info) ? info : null;
+            }
+        }
+
         public bool GetChannelStatistics(T header, uint channelId, out ChannelStatistics statistics)
         {
             lock (m_Lock)
