@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using RALROVO.Core.Platforms;
 using RALROVO.SharkPLC.ImageParser;
-using RALROVO.SharkPLC.ImageParser.Core;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 
 namespace RALROVO.SharkPLC.ExecutableImage

@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 	public interface IEndpointCreator
 	{
 		IEnumerable<byte> AvailableTypes { get; }
-		T CreateEndpoint<T>(Communications.Channels.ChannelSection channel, byte type, UInt32 channelId) where T : ImagePartBase;
+		T CreateEndpoint<T>(ChannelSection channel, byte type, UInt32 channelId) where T : ImagePartBase;
 	}
 	#endregion
 }

@@ -3,6 +3,7 @@ using RALROVO.Core.Platforms;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Xml;
 
 namespace RALROVO.SharkPLC.ExecutableImage
 {

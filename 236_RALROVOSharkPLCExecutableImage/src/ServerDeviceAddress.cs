@@ -1,5 +1,4 @@
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -41,13 +41,13 @@ namespace RALROVO.SharkPLC.ExecutableImage
             // Record layout is 6 bytes: variable kind (1 byte), built-in type (1 byte), then
             // length (4 bytes). Read must consume the fields in this same order, and derived
             // classes that override both should append their fields after these.
-            GenericBitConverter.WriteUInt8(m_Image.Endianness, (Byte)m_VariableType, bw);
+            GenericBitConverter.WriteUInt8(Image.Endianness, (Byte)m_VariableType, bw);
            
             // The type is narrowed to one byte, so only enum values below 256 survive the round
             // trip.
-            GenericBitConverter.WriteUInt8(m_Image.Endianness, (byte)m_BuiltinType, bw);
+            GenericBitConverter.WriteUInt8(Image.Endianness, (byte)m_BuiltinType, bw);
            
-            GenericBitConverter.WriteUInt32(m_Image.Endianness, m_Length, bw);
+            GenericBitConverter.WriteUInt32(Image.Endianness, m_Length, bw);
         }
 
         //------------------------------------------------------------------------
@@ -55,13 +55,13 @@ namespace RALROVO.SharkPLC.ExecutableImage
         {
             // Casts do not validate, so an unknown byte becomes an undefined enum value rather
             // than an error.
-            m_VariableType = (ServerVariableType)GenericBitConverter.ReadUInt8(m_Image.Endianness, br);
+            m_VariableType = (ServerVariableType)GenericBitConverter.ReadUInt8(Image.Endianness, br);
 
-            m_BuiltinType = (BuiltInTypeVmUids)GenericBitConverter.ReadUInt8(m_Image.Endianness, br);
+            m_BuiltinType = (BuiltInTypeVmUids)GenericBitConverter.ReadUInt8(Image.Endianness, br);
             
             // Uses the image's endianness, so an image must be read with the byte order it was
             // written in.
-            m_Length = GenericBitConverter.ReadUInt32(m_Image.Endianness, br);
+            m_Length = GenericBitConverter.ReadUInt32(Image.Endianness, br);
         }
     }
 }

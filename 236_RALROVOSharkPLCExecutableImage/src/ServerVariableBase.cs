@@ -1,5 +1,4 @@
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text;
 using System;
 using System.IO;
 
@@ -60,7 +59,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
         /// <returns></returns>
         protected abstract ServerVariableType GetServerVariableType();
 
-        public void Write(BinaryWriter bw, UidMapper uidMapper, ImagePartSimpleInfo partInfo)
+        public virtual void Write(BinaryWriter bw, UidMapper uidMapper, ImagePartSimpleInfo partInfo)
         {
             //Variable type
             GenericBitConverter.WriteUInt8(Image.Endianness, (byte)GetServerVariableType(), bw);
@@ -101,7 +100,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
         /// This reads the same fields as Write in the same order, except the address, which Write
         /// emits last but Read does not consume.
         /// </summary>
-        public void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
+        public virtual void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
         {
             //ServerVariable type
             _ = GenericBitConverter.ReadUInt8(Image.Endianness, br);

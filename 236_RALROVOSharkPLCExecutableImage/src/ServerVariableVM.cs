@@ -1,6 +1,5 @@
 using RALROVO.SharkPLC.ExecutableImage.WbXml;
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text;
 using System;
 using System.IO;
 using System.Reflection.Emit;

@@ -1,7 +1,5 @@
 using RALROVO.Core.Platforms;
-using RALROVO.SharkPLC.ExecutableImage.CAPI;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Internal;
 using RALROVO.SharkPLC.ExecutableImage.History;
 using RALROVO.SharkPLC.ImageParser;
 using System;
@@ -530,7 +528,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
             if(img == null)
             {
-                img = Image.Parse(m_VmImageSection.RawImageToParse, strippedImage);
+                img = ImageParser.Image.Parse(m_VmImageSection.RawImageToParse, strippedImage);
             }
 
 

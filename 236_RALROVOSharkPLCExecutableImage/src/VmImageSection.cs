@@ -66,7 +66,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
             // null.
             if (((parseImage) && (m_RawImageToParse != null)))
             {
-                m_ParsedImage = Image.Parse(m_RawImageToParse, false);
+                m_ParsedImage = ImageParser.Image.Parse(m_RawImageToParse, false);
             }
         }
 
@@ -101,7 +101,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
                 {
                     throw new ArgumentException("Bad image.");
                 }
-                m_ParsedImage = Image.Parse(m_RawImageToParse, strippedImage);
+                m_ParsedImage = ImageParser.Image.Parse(m_RawImageToParse, strippedImage);
             }
             else
             {

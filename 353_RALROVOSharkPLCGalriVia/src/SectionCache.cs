@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.GalriVia
                                 // The WBXML is decoded without token definitions, so the
                                 // element token 63 of code page 0 is named 'runtimeId' here.
                                 (xmlDoc, kind, codePage, tokenId, autoGenName) =>
-                                            ((kind == System.Xml.WBXmlDocument.TokenKind.Element &&
+                                            ((kind == System.Xml.WBXmlDocument.TokenKind.Tag &&
                                             codePage == 0 && tokenId == 63) ? "runtimeId" : autoGenName));
             }
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using RALROVO.Core.Platforms;
 using RALROVO.SharkPLC.ExecutableImage.Communication;
-using RALROVO.SharkPLC.ImageParser.Communication;
 using System.Globalization;
 
 namespace RALROVO.SharkPLC.ExecutableImage.History
@@ -318,7 +317,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.History
                 uint itemDataSize;
                 StTargetType variableType = m_Variables[i].VariableType;
                 // Strings are counted as a full data area, so each one fills a record by itself.
-                if (variableType == StTargetType.String || variableType == StTargetType.WString)
+                if (variableType == StTargetType.String || variableType == StTargetType.StringAscii)
                     itemDataSize = historyRecordDataSize;
                 else
                     itemDataSize = Helpers.GetStTargetTypeSize(m_Variables[i].VariableType);
@@ -455,9 +454,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.History
             uint timestampVariableUid = (sectionVersion >= 4) ? GenericBitConverter.ReadUInt32(image.Endianness, br) : unchecked((uint)-1);
             var useUid = image != null && image.CommunicationUidSection != null && !strippedImage;
 
-            FqNameAndOffset enableVariable = useUid ? new FqNameAndOffset(image.CommunicationUidSection.TryGetFqNameByCommunicationUid(enableVariableUid)) : FqNameAndOffset.Empty;
-            FqNameAndOffset triggerVariable = useUid ? new FqNameAndOffset(image.CommunicationUidSection.TryGetFqNameByCommunicationUid(triggerVariableUid)) : FqNameAndOffset.Empty;
-            FqNameAndOffset timestampVariable = useUid ? new FqNameAndOffset(image.CommunicationUidSection.TryGetFqNameByCommunicationUid(timestampVariableUid)) : FqNameAndOffset.Empty;
+            FqNameAndOffset enableVariable = useUid ? new FqNameAndOffset(image.CommunicationUidSection.TryGetFqNameByCommunicationUid(enableVariableUid), 0) : FqNameAndOffset.Empty;
+            FqNameAndOffset triggerVariable = useUid ? new FqNameAndOffset(image.CommunicationUidSection.TryGetFqNameByCommunicationUid(triggerVariableUid), 0) : FqNameAndOffset.Empty;
+            FqNameAndOffset timestampVariable = useUid ? new FqNameAndOffset(image.CommunicationUidSection.TryGetFqNameByCommunicationUid(timestampVariableUid), 0) : FqNameAndOffset.Empty;
             switch (historyType)
             {
                 case HistoryType.Synchronous:
@@ -553,7 +552,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.History
         /// <param name="triggerVariableFqName">FQ name of the variable that triggers a new history record.</param>
         [Obsolete]
         public SynchronousHistory(SharkExecutableImage image, TimeSpan period, string enableVariableFqName, string triggerVariableFqName)
-        : this(image, 3, period, new FqNameAndOffset(enableVariableFqName), new FqNameAndOffset(triggerVariableFqName), new FqNameAndOffset())
+        : this(image, 3, period, new FqNameAndOffset(enableVariableFqName, 0), new FqNameAndOffset(triggerVariableFqName, 0), new FqNameAndOffset())
         {
         }
 
@@ -617,7 +616,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.History
         /// <param name="triggerVariableFqName">FQ name of the variable that triggers a new history record.</param>
         [Obsolete]
         public AsynchronousHistory(SharkExecutableImage image, string enableVariableFqName, string triggerVariableFqName)
-        : this(image, 3, new FqNameAndOffset(enableVariableFqName), new FqNameAndOffset(triggerVariableFqName), new FqNameAndOffset())
+        : this(image, 3, new FqNameAndOffset(enableVariableFqName, 0), new FqNameAndOffset(triggerVariableFqName, 0), new FqNameAndOffset())
         {
         }
 

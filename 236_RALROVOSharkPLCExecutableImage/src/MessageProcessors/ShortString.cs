@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
 
         public string StringValue
         {
-            get { return m_StringValue ?? m_Utf8Value.Span.GetUTF8String(); }
+            get { return m_StringValue ?? UTF8Helpers.GetUTF8String(m_Utf8Value.Span); }
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
             // return the full length with no 255-byte limit.
             if (m_StringValue is string str)
             {
-                return str.AsSpan().GetUTF8Bytes();
+                return UTF8Helpers.GetUTF8Bytes(str.AsSpan());
             }
             else
             { 

@@ -57,12 +57,12 @@ namespace RALROVO.SharkPLC.ExecutableImage.WbXml
                 }
 
                 byte tokenNs = 0;
-                ushort tokenId = 0;
+                int tokenId = 0;
 
                 // Steps whose names are not in the token table are dropped without error, so the
                 // output can be shorter than the path.
                 if (document.TokenManager.ConvertNameToTokenId(
-                    attribute ? System.Xml.WBXmlDocument.TokenKind.Attribute : System.Xml.WBXmlDocument.TokenKind.Element,
+                    attribute ? System.Xml.WBXmlDocument.TokenKind.Attribute : System.Xml.WBXmlDocument.TokenKind.Tag,
                     name, out tokenId, out tokenNs))
                 {
                     UInt32 token = ((UInt32)tokenId) << 8 | tokenNs;
@@ -133,35 +133,35 @@ namespace RALROVO.SharkPLC.ExecutableImage.WbXml
                 throw new ArgumentException("document cannot be null");
             }
             
-            document.ClearTokens(System.Xml.WBXmlDocument.TokenKind.Value, 0);
+            document.ClearTokens(System.Xml.WBXmlDocument.TokenKind.AttributeValue, 0);
             
             // reinit tokens with version 1
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x05, "metadata");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x06, "device");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x07, "project");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x08, "variables");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x09, "v");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x0a, "types");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x0b, "t");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x0c, "enum");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x0d, "states");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x0e, "s");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x0f, "string");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x10, "array");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x11, "structured");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x12, "fields");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x13, "f");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x14, "subrange");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x15, "reference");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x16, "pointer");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x17, "parts");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x18, "p");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x19, "alarms");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x1A, "a");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x1B, "derived");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x1C, "oem");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x1D, "keys");
-            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Element, 0, (byte)0x1E, "key");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x05, "metadata");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x06, "device");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x07, "project");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x08, "variables");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x09, "v");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x0a, "types");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x0b, "t");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x0c, "enum");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x0d, "states");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x0e, "s");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x0f, "string");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x10, "array");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x11, "structured");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x12, "fields");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x13, "f");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x14, "subrange");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x15, "reference");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x16, "pointer");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x17, "parts");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x18, "p");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x19, "alarms");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x1A, "a");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x1B, "derived");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x1C, "oem");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x1D, "keys");
+            document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Tag, 0, (byte)0x1E, "key");
             
             document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Attribute, 0, (byte)0x05, "version");
             document.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Attribute, 0, (byte)0x06, "xmlns");

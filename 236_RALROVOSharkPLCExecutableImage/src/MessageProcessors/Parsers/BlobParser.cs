@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using RALROVO.Core.Platforms;
-using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers.IGenericParser;
+using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.IGenericParser;
 namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
 {
     /// <summary>

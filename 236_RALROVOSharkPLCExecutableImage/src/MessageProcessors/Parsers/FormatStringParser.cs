@@ -567,6 +567,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
             if (!IGenericParser.ReadValueAsSU64(OutType, out bool sign, out ulong ul64, value))
                 return false;
             int fractionLength;
+            int fraction;
             switch (OutType)
             {
                 case MappingType.LDate:
@@ -577,7 +578,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
                     // Takes the nanoseconds within the second for the 9-digit fraction. The value
                     // is then cut to ticks, and for dates shifted from the 1970 epoch to
                     // 0001-01-01 by 621,355,968,000,000,000 ticks.
-                    int fraction = (int)(ul64 % 1_000_000_000);
+                    fraction = (int)(ul64 % 1_000_000_000);
                     ul64 /= NanoSecondsPerTick;
                     if (OutType == MappingType.LDate || OutType == MappingType.LDT)
                     {

@@ -4,7 +4,7 @@ using System.Buffers.Text;
 using System.IO;
 using RALROVO.Core.JPath.Utility;
 using RALROVO.Core.Platforms;
-using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers.IGenericParser;
+using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.IGenericParser;
 
 namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
 {

@@ -2,8 +2,7 @@ using System;
 using System.Buffers;
 using System.Buffers.Binary;
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text.Extensions;
-using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers.IGenericParser;
+using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.IGenericParser;
 
 namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
 {

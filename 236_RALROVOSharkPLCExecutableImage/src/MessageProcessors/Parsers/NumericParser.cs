@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using RALROVO.Core.JPath.Utility;
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text.Extensions;
 
 namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
 {

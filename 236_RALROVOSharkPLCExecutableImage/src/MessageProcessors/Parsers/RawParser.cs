@@ -62,11 +62,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
         {
             // The size covers the data offset plus one byte for a bit, len times count for arrays,
             // or len otherwise.
-            var result = BaseParameters.DataOffset;
+            long result = BaseParameters.DataOffset;
             if (BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Bit)result++;
             else if (BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Array) result += BaseParameters.MultiByteLen * BaseParameters.ArrayLength;
             else result += BaseParameters.MultiByteLen;
-            return result;
+            return (int)result;
         }
 
         public override bool UpdateValue(ReadOnlySpan<byte> data, Span<byte> output, out int bytesWritten)

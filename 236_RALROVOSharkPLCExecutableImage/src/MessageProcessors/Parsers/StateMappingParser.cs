@@ -175,7 +175,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
             if (!UTF8Helpers.ConsumePrefixEscaped(data, prefix, out int count))
                 return false;
             data = data.Slice(count);
-            if (!UTF8Helpers.ConsumeSuffixEscaped(data, _suffixSpan, ref count))
+            if (!UTF8Helpers.ConsumeSuffixEscaped(data, _suffixSpan, out count))
                 return false;
             data = data.Slice(0, data.Length - count);
 

@@ -14,10 +14,10 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
         {
         case ItcPropertyKind.ShortName:
         case ItcPropertyKind.LongName:
-          return StTargetType.VAR_INPUT_SC;
+          return StTargetType.String;
         case ItcPropertyKind.Type:
         case ItcPropertyKind.InnerType:
-          return StTargetType.VAR_INPUT_SINT;
+          return StTargetType.Sint;
         default:
           throw new ArgumentOutOfRangeException($"Unknown {nameof(ItcPropertyKind)}: {propertyKind}");
         }
@@ -30,22 +30,22 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
         // Status, OnOffControl and the mode and amount kinds all map to SINT. They sit in two case
         // groups but give the same result.
         case ItcStatusKind.Status:
-          return StTargetType.VAR_INPUT_SINT;
+          return StTargetType.Sint;
         case ItcStatusKind.MalfunctionCode:
-          return StTargetType.VAR_INPUT_UDINT;
+          return StTargetType.Udint;
         case ItcStatusKind.OnOffControl:
         case ItcStatusKind.OperationMode:
         case ItcStatusKind.VentilationMode:
         case ItcStatusKind.VentilationAmount:
-          return StTargetType.VAR_INPUT_SINT;
+          return StTargetType.Sint;
         case ItcStatusKind.TemperatureSetpoint:
         case ItcStatusKind.RoomTemperature:
-          return StTargetType.VAR_INPUT_REAL;
+          return StTargetType.Real;
         case ItcStatusKind.FanSpeed:
         case ItcStatusKind.FanDirection:
-          return StTargetType.VAR_INPUT_BOOL;
+          return StTargetType.Bool;
         case ItcStatusKind.FilterSign:
-          return StTargetType.VAR_INPUT_UINT;
+          return StTargetType.Uint;
         // EnableDisableTemperature has no case here, so asking for its type throws, even though
         // IsWriteable accepts it.
         default:

@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
     public override VariableAddress CreateVariableAddress(VariableGroup group)
       {
       // Default kind 2 with DWORD type, at address 0.
-      return new ItcVariableAddress(group, FqNameAndOffset.Empty, null, 0, 2, StTargetType.VAR_INPUT_DWORD);
+      return new ItcVariableAddress(group, FqNameAndOffset.Empty, null, 0, 2, StTargetType.Dword);
       }
     }
   }

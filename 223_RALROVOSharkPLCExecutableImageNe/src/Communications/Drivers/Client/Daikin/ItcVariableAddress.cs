@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
 
     public ItcVariableAddress(VariableGroup group, FqNameAndOffset variableAndOffset, IEnumerable<string> userMappedVariables, byte address,
                               byte variableKind, StTargetType targetType) :
-      base(group, variableAndOffset, userMappedVariables, targetType)
+      base(group, variableAndOffset, userMappedVariables, targetType, 0, 0)
       {
       VariableKind = variableKind;
       Address = address;

@@ -1,5 +1,4 @@
 using System.IO;
-using RALROVO.Core.Data;
 using RALROVO.Core.Persistence;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean

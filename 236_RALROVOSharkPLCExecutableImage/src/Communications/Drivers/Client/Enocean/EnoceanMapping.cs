@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean
             // device references written by groups.
             if (this.m_SectionCustomDataLikeVersion >= 4)
             {
-                ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion);
+                ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion, false);
                 WriteDevices(bw, infrastructureInfo);
             }
 
@@ -214,7 +214,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean
         {
             if (m_SectionCustomDataLikeVersion >= 4)
             {
-                ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion);
+                ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion, strippedImage);
                 ReadDevices(br, infrastructureInfo);
             }
 

@@ -226,7 +226,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mbus
                 // content, so groups written afterwards can refer to them by index.
                 if (this.m_SectionCustomDataLikeVersion >= 7)
                 {
-                    ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion);
+                    ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion, false);
                     WriteDevices(bw, infrastructureInfo);
 
 
@@ -259,7 +259,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mbus
                 m_CollisionDetection = (MbusCollisionDetection)GenericBitConverter.ReadUInt8(Image.Endianness, br);
                 if (this.m_SectionCustomDataLikeVersion >= 7)
                 {
-                    ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion);
+                    ImagePartSimpleInfo infrastructureInfo = new ImagePartSimpleInfo(this.m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion, strippedImage);
                     ReadDevices(br, infrastructureInfo);
 
                     if (this.m_SectionCustomDataLikeVersion >= 9)

@@ -1,5 +1,4 @@
 using System;
-using RALROVO.Core.Nt.FileFormat;
 using RALROVO.Core.Platforms;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt

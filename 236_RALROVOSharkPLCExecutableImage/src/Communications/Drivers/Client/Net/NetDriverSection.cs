@@ -7,7 +7,6 @@ using System.Xml;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using System.CodeDom;
-using RALROVO.Core.Utils;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.Core.Platforms;
 

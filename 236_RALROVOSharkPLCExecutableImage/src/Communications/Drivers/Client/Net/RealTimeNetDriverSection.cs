@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.IO;
-using RALROVO.Core.Utils;
 using RALROVO.Core.Platforms;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 

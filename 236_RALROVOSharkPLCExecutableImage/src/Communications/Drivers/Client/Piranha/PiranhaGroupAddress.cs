@@ -1,7 +1,5 @@
 using System.IO;
-using RALROVO.Core.Parsing;
 using RALROVO.Core.Platforms;
-using RALROVO.SharkPLC.ImageParser.Model;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
 {

@@ -1,5 +1,4 @@
 using System;
-using RALROVO.SharkPLC.ImageParser.Model;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
 {

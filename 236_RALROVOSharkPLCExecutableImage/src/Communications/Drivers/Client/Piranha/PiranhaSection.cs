@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
 {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using RALROVO.SharkPLC.ImageParser.Model;
-using RALROVO.SharkPLC.ImageParser.Serializing;
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Parsing;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
 {

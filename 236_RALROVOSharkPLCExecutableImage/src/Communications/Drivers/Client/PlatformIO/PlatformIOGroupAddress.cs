@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using RALROVO.Core.Parsing;
 using RALROVO.Core.Platforms;
-using RALROVO.SharkPLC.ImageParser.Model;
-using RALROVO.Core.Variables;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.PlatformIO
 {

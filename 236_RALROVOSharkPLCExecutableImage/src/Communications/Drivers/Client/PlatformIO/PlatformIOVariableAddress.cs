@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using RALROVO.Core.Variables;
-using RALROVO.Core.Parsing;
 using RALROVO.Core.Platforms;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.PlatformIO

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Profibus
 {

@@ -59,20 +59,20 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Bacnet
             base.Write(bw, uidMapper, partInfo);
             // Fields follow the base record in this order and widths (4, 4, 2 bytes); Read must
             // consume them identically or every later record in the image is misaligned.
-            GenericBitConverter.WriteUInt32(m_Image.Endianness, m_ObjectId, bw);
-            GenericBitConverter.WriteUInt32(m_Image.Endianness, m_PropertyId, bw);
+            GenericBitConverter.WriteUInt32(Image.Endianness, m_ObjectId, bw);
+            GenericBitConverter.WriteUInt32(Image.Endianness, m_PropertyId, bw);
             // The tag is stored in 16 bits, so its underlying value must fit in a ushort.
-            GenericBitConverter.WriteUInt16(m_Image.Endianness, (ushort)m_ValueType, bw);
+            GenericBitConverter.WriteUInt16(Image.Endianness, (ushort)m_ValueType, bw);
         }
         
         public override void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
         {
             base.Read(br, partInfo);
-            m_ObjectId = GenericBitConverter.ReadUInt32(m_Image.Endianness, br);
-            m_PropertyId = GenericBitConverter.ReadUInt32(m_Image.Endianness, br);
+            m_ObjectId = GenericBitConverter.ReadUInt32(Image.Endianness, br);
+            m_PropertyId = GenericBitConverter.ReadUInt32(Image.Endianness, br);
             // No range check is made, so an unknown stored code becomes an undefined BacnetTag
             // value.
-            m_ValueType = (BacnetTag)GenericBitConverter.ReadUInt16(m_Image.Endianness, br); 
+            m_ValueType = (BacnetTag)GenericBitConverter.ReadUInt16(Image.Endianness, br); 
         }
 
         public override bool Equals(object obj)

@@ -1,7 +1,6 @@
 using System.IO;
 using RALROVO.Core.Platforms;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net;
-using RALROVO.SharkPLC.ExecutableImage.Utils;
 using JetBrains.Annotations;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Net.Hauser.Communications.Drivers.Client.Hauser;

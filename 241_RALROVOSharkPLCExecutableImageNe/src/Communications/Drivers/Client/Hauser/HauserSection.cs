@@ -1,5 +1,4 @@
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net;
-using RALROVO.SharkPLC.ExecutableImage.Utils;
 using JetBrains.Annotations;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Net.Hauser.Communications.Drivers.Client.Hauser;
@@ -32,7 +31,7 @@ public class HauserSection : IntegrationDriverSection
     /// Blank instance with empty variable, address 0 and sensor 0, which Read fills from the image.
     /// </summary>
     public override VariableAddress CreateVariableAddress(VariableGroup group)
-        => new HauserVariableAddress(group, FqNameAndOffset.Empty, null, StTargetType.Md, 0, 0);
+        => new HauserVariableAddress(group, FqNameAndOffset.Empty, null, StTargetType.NotAvailable, 0, 0);
 
     #endregion
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using RALROVO.Core.Platforms;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.WattPrice;

@@ -15,13 +15,12 @@ public class WattPriceDriverSection(ImagePartBase parent, ulong sectionCustomDat
     /// <summary>
     /// Group id 0 here is only an initial value.
     /// </summary>
-    public override GroupAddress CreateGroupAddress(CommunicationGroup group) => new WattPriceGroup(group, 0);
+    public override GroupAddress CreateGroupAddress(VariableGroup group) => new WattPriceGroup(group, 0);
 
-    public override VariableAddress CreateVariableAddress(CommunicationGroup group) => new WattPriceVariable(
+    public override VariableAddress CreateVariableAddress(VariableGroup group) => new WattPriceVariable(
         group,
         FqNameAndOffset.Empty,
         null,
-        IOBinaryParsingBaseParameters.VariableType.Generic,
         StTargetType.String
     );
 }

@@ -1,9 +1,10 @@
+using System.IO;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.WattPrice;
 
 /// <summary>
 /// Adds no fields to the base group, but still checks the section version before reading.
 /// </summary>
-public class WattPriceGroup(CommunicationGroup group, uint groupId) : IntegrationGroupAddress(group, groupId)
+public class WattPriceGroup(VariableGroup group, uint groupId) : IntegrationGroupAddress(group, groupId)
 {
     public override void Write(BinaryWriter binaryWriter, ImagePartSimpleInfo partInfo)
     {

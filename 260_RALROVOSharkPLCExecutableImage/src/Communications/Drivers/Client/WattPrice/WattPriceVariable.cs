@@ -1,15 +1,16 @@
+using System.Collections.Generic;
+using System.IO;
 using RALROVO.Core.Platforms;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net;
 
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.WattPrice;
 
 public class WattPriceVariable(
-    CommunicationGroup group,
+    VariableGroup group,
     FqNameAndOffset variableAndOffset,
     IEnumerable<string> userMappedVariables,
-    IOBinaryParsingBaseParameters.VariableType variableType,
     StTargetType targetType)
-    : IntegrationNetVariableAddress(group, variableAndOffset, userMappedVariables, variableType, targetType)
+    : IntegrationNetVariableAddress(group, variableAndOffset, userMappedVariables, targetType, 0, 0)
 {
     /// <summary>
     /// Written after the base variable fields in every section version.

@@ -135,7 +135,7 @@ public class TextParserBaseSection : IntegrationDriverSection
 
     public override VariableAddress CreateVariableAddress(VariableGroup group)
     {
-        var result = new TextParserVariableAddress(group, FqNameAndOffset.Empty, null, StTargetType.ANY_BIT);
+        var result = new TextParserVariableAddress(group, FqNameAndOffset.Empty, null, StTargetType.NotAvailable);
         return result;
     }
 }

@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.ExecutableImage.Communications.Properties.PackagedMappable.Net;
 using RALROVO.Core.Platforms;
 using System.IO;
 

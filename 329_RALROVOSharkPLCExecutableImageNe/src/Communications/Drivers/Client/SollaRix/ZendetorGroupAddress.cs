@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.ExecutableImage.Communications.Properties.PackagedMappable.Net;
 using RALROVO.SharkPLC.ExecutableImage.Net;
 using RALROVO.Core.Platforms;
 using System.IO;
@@ -29,7 +28,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.Communications.Drivers.C
         /// <param name="uriPath">See <see cref="UriPath"/></param>
         /// <param name="groupContent">See <see cref="GroupContent"/></param>
         /// <param name="groupId">The group identifier.</param>
-        public ZendetorGroupAddress(CommunicationGroup group, string uriPath, GroupContent groupContent, uint groupId) :
+        public ZendetorGroupAddress(VariableGroup group, string uriPath, GroupContent groupContent, uint groupId) :
             base (group, groupId)
         {
             this.GroupContent = groupContent;

@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.Communications.Drivers.C
         /// It's virtual which means that could be overriden by the real driver in order to provide a real driver dependent group address implementation.
         /// </summary>
         /// <returns>A new instance of ZendetorGroupAddress.</returns>
-        public override GroupAddress CreateGroupAddress(CommunicationGroup group)
+        public override GroupAddress CreateGroupAddress(VariableGroup group)
         {
             // New groups start with float content and group id 0.
             return new ZendetorGroupAddress(group, string.Empty, GroupContent.FloatValue, 0);
@@ -52,11 +52,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.Communications.Drivers.C
         /// It's virtual which means that could be overriden by the real driver in order to provide a real driver dependent variable address implementation.
         /// </summary>
         /// <returns>A new instance of ZendetorVariableAddress.</returns>
-        public override VariableAddress CreateVariableAddress(CommunicationGroup group)
+        public override VariableAddress CreateVariableAddress(VariableGroup group)
         {
             // New variables start as float values named "value" with Ccd 0 and no user mapped
             // variables.
-            return new ZendetorVariableAddress(group, FqNameAndOffset.Empty, null, StTargetType.DataVariable, ValueType.FloatValue, "value", 0);
+            return new ZendetorVariableAddress(group, FqNameAndOffset.Empty, null, StTargetType.Real, ValueType.FloatValue, "value", 0);
         }
 
         #endregion

@@ -1,5 +1,4 @@
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Properties.PackagedMappable.Net;
 using RALROVO.Core.Platforms;
 using System.Collections.Generic;
 using System.IO;
@@ -29,14 +28,14 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.Communications.Drivers.C
         /// <param name="variableName">See <see cref="VariableName"/></param>
         /// <param name="ccd">See <see cref="Ccd"/></param>
         public ZendetorVariableAddress(
-            CommunicationGroup group, 
+            VariableGroup group, 
             FqNameAndOffset variableAndOffset, 
             IEnumerable<string> userMappedVariables,
             StTargetType targetType,
             ValueType valueType,
             string variableName,
             uint ccd) :
-            base(group, variableAndOffset, userMappedVariables, IOBinaryParsingBaseParameters.VariableType.WritablePLCVariable, targetType, 0, 0)
+            base(group, variableAndOffset, userMappedVariables, targetType, 0, 0)
         {
             ValueType = valueType;
             VariableName = variableName;
