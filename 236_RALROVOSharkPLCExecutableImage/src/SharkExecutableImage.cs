@@ -2,6 +2,7 @@ using RALROVO.Core.Platforms;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus;
 using RALROVO.SharkPLC.ExecutableImage.History;
 using RALROVO.SharkPLC.ImageParser;
+using RALROVO.Drivers.SscpParser;
 using System;
 using System.IO;
 

@@ -30,6 +30,18 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		String = 128,
 		StringAscii,
 		Timeprog = 138,
-		NotAvailable = 0xFF
+		NotAvailable = 0xFF,
+		// the names the net-driver values (242) use for the types above
+		Int8 = Sint,
+		UInt8 = Usint,
+		Int16 = Int,
+		UInt16 = Uint,
+		Int32 = Dint,
+		UInt32 = Udint,
+		Int64 = Lint,
+		Custom = Ulint,
+		Real32 = Real,
+		Real64 = Lreal,
+		TimeOfDay = Tod,
 	}
 }
