@@ -1,3 +1,5 @@
+using System.Linq;
+using Task = System.Threading.Tasks.Task;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -34,7 +34,25 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
         ImageNotLoaded,
         InvalidDeviceId = 10,
         InvalidGroupId,
-        InvalidServerState
+        InvalidServerState,
+        ChannelIdInvalid,
+        InvalidChannelType,
+        NotEnoughDataOrDataCorrupt,
+        UnrecognizedFunctionCode,
+        RequestedAsyncOperationNotComplete,
+        DeviceFailure,
+        UndefinedError,
+        NativeError,
+        FieldDataInvalid,
+        RemoteDataProcessingError,
+        RemoteDeviceNotAcceptingRequest,
+        RemoteDeviceNotAvailable,
+        // the names the engine and the drivers use for the codes above
+        InvalidState = InvalidServerState,
+        ParameterParseError = InvalidParameter,
+        ServerError = InternalError,
+        DEVICE_DOES_NOT_EXIST = InvalidDeviceId,
+        GROUP_DOES_NOT_EXIST = InvalidGroupId,
     }
 
     /// <summary>
@@ -61,7 +79,25 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
         ReadGroup = 0x0100,
         WriteGroup = 0x0101,
         DriverCommand = 0x0150,
-        GetPortMonitorRecords = 0x200
+        GetPortMonitorRecords = 0x200,
+        // the names the engine and the drivers use for the codes above: the signaling steps in
+        // their order (status, image upload, OEM parameters, serial port map, start, stop) and
+        // the data channel's group read/write
+        Error = Undefined,
+        Echo = GetStatus,
+        SendOemKeyValuePairs = UploadImageInit,
+        SendingOemKeyValuePairs = UploadImageSegment,
+        SendSerialPortMap = SendOemKeyValue,
+        SendingSerialPortMap = SendSerialPortMapItem,
+        SendImage = StartImage,
+        SendOemCommissioningMode = StopAndUnloadImage,
+        ReadData = ReadGroup,
+        ReadGroupResponse = ReadGroup,
+        READ_GROUP_RESPONSE = ReadGroup,
+        ReadFrame = ReadGroup,
+        WriteData = WriteGroup,
+        WRITE_GROUP_QUERY = WriteGroup,
+        WriteValue = WriteGroup,
     }
 
     public enum OemParameterType : byte
@@ -91,7 +127,16 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
         WriteFailed,
         SendTruncated,
         ReceiveTruncated,
-        PortMonitorTags_DriverSpecific = 0x8080
+        GroupStart,
+        GroupResponse,
+        PortMonitorTags_DriverSpecific = 0x8080,
+        // the names the engine and the drivers use for the tags above
+        CommunicatedDataSent = Send,
+        CommunicatedDataReceived = Receive,
+        PortSentDataTruncated = SendTruncated,
+        PortReceivedDataTruncated = ReceiveTruncated,
+        ReadData = GroupRead,
+        WriteData = GroupWrite,
     }
 
     /// <summary>
@@ -108,7 +153,15 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
         Commissioning,
         SendingSerialPortMap,
         ErrorOnImageUpload = 0x80,
-        ErrorOnStop
+        ErrorOnStop,
+        // the names the engine uses for the states above
+        ServerRunningWithoutImage = Initialized,
+        Ready = Initialized,
+        Uploading = UploadingImage,
+        Monitoring = Running,
+        CommissioningMode = Commissioning,
+        UploadError = ErrorOnImageUpload,
+        StopError = ErrorOnStop,
     }
 
 }

@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
         /// <summary>
         /// minCount is the least number of bytes the implementation must deliver into buffer.
         /// </summary>
-        protected abstract ValueTask Read(Memory<byte> buffer, int minCount);
-        protected abstract ValueTask Write(Memory<byte> buffer, int count);
+        protected virtual ValueTask Read(Memory<byte> buffer, int minCount) => throw new NotSupportedException();
+        protected virtual ValueTask Write(Memory<byte> buffer, int count) => throw new NotSupportedException();
     }
 }

@@ -2,6 +2,7 @@ using RALROVO.Core.Platforms;
 using RALROVO.SharkPLC.ExecutableImage;
 using System;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 
 namespace RALROVO.SharkPLC.NetDriver.Shared
 {
@@ -20,7 +21,8 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
         /// Every typed property reads or writes this single field, so setting one view changes all
         /// the others.
         /// </summary>
-        private ulong m_Value;
+        private readonly ulong[] m_ValueStorage = new ulong[1];
+        private ref ulong m_Value => ref m_ValueStorage[0];
 
         public readonly StTargetType ValueType;
         public readonly int Offset;
@@ -108,6 +110,11 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
             get => (m_Value & 0x01) == 0x01;
             set => m_Value = (ulong)(value ? 1 : 0);
         }
+
+        /// <summary>
+        /// The value's 8 bytes in machine order, for a parser that writes a value in place.
+        /// </summary>
+        public Span<byte> GetValueSpan() => MemoryMarshal.AsBytes(m_ValueStorage.AsSpan());
 
         public ValueWithSerializationInfo(StTargetType valueType, int offset, byte bitOffset)
         {

@@ -43,7 +43,7 @@ namespace RALROVO.SharkPLC.NetDriver.BasicChannels {
 		/// </summary>
 		public static void SetPortMode(SerialPort port, SerialPortMode mode) {
 			if (port == null || !port.IsOpen) throw new ArgumentException("Argument must be SerialPort that is open", "port");
-			if (mode == SerialPortMode.RS232) return;
+			if (mode == SerialPortMode.Mode232) return;
 
 			if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
 				SetPortModeImpl_Unix(port, mode);
@@ -68,17 +68,17 @@ namespace RALROVO.SharkPLC.NetDriver.BasicChannels {
 		/// </summary>
 		public static void SetFlowControl(SerialPort port, SerialPortFlowControl flowControl) {
 			switch (flowControl) {
-				case SerialPortFlowControl.Cts_Rts:
+				case SerialPortFlowControl.RtsCts:
 					port.RtsEnable = true;
 					port.DtrEnable = true;
 					break;
 
-				case SerialPortFlowControl.Xon_Xoff:
+				case SerialPortFlowControl.XonXoff:
 					port.RtsEnable = true;
 					port.DtrEnable = true;
 					break;
 
-				case SerialPortFlowControl.AutoRts_AutoCts:
+				case SerialPortFlowControl.RtsCtsX:
 					port.Handshake = System.IO.Ports.Handshake.XOnXOff;
 					break;
 
@@ -114,13 +114,13 @@ namespace RALROVO.SharkPLC.NetDriver.BasicChannels {
 
 			RS485Conf config = default;
 			switch (mode) {
-				case SerialPortMode.RS485_FullDuplex:
+				case SerialPortMode.Mode485_4w:
 					// Full duplex writes a block with no flags, switching RS-485 mode off for the
 					// port.
 					config.Flags = RS485FeatureFlag.None;
 					break;
 
-				case SerialPortMode.RS485_HalfDuplex:
+				case SerialPortMode.Mode485:
 					// Half duplex enables RS-485 with RTS set on send and after send, and zero
 					// delays on both sides.
 					config.Flags = RS485FeatureFlag.Enabled | RS485FeatureFlag.RtsOnSend | RS485FeatureFlag.RtsAfterSend;

@@ -3,12 +3,10 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Communications;
-using RALROVO.SharkPLC.ExecutableImage.Communications.DeviceDesigner.Components;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.JPath;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.Regex;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.XPath;
-using RALROVO.SharkPLC.ExecutableImage.Security;
 using RALROVO.SharkPLC.NetDriver.Shared;
 using RALROVO.SharkPLC.NetDriver.TextParser.Evaluators;
 using Microsoft.Extensions.Logging;
@@ -157,6 +155,14 @@ public abstract partial class TextParserBase<TDriverSection, TDeviceAddress, TGr
             readGroup: readGroup,
             protocolVersion: protocolVersion,
             buffer: buffer);
+    }
+
+    /// <summary>
+    /// A driver that takes no writes (a local text file) answers a write with an error.
+    /// </summary>
+    public virtual ValueTask<CommunicationFrame> WriteGroup(uint deviceId, uint groupId, byte protocolVersion, Memory<byte> buffer, int valueOffset)
+    {
+        return new ValueTask<CommunicationFrame>(CommunicationFrame.CreateError(Function.WriteGroup, ErrorCode.UnrecognizedFunctionCode, buffer));
     }
 
     protected abstract ValueTask<CommunicationFrame> ReadRequest(

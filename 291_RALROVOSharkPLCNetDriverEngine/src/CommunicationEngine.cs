@@ -1,5 +1,6 @@
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.NetDriver.Shared;
+using Task = System.Threading.Tasks.Task;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.NetDriver.Engine
       {
         // direct copy anything between end of prev placeholder and start of current one
         if (placeholderEndIndex < match.Index)
-          newFormat.Append(printfFormat.AsSpan(placeholderEndIndex, match.Index - placeholderEndIndex));
+          newFormat.Append(printfFormat.Substring(placeholderEndIndex, match.Index - placeholderEndIndex));
         // Literal text copied through is not escaped, so braces in it are read as format items by
         // string.Format.
         placeholderEndIndex = match.Index + match.Value.Length;
@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.NetDriver.Engine
 
       // copy remainder of input unnoticed
       if (placeholderEndIndex < printfFormat.Length)
-        newFormat.Append(printfFormat.AsSpan(placeholderEndIndex, printfFormat.Length - placeholderEndIndex));
+        newFormat.Append(printfFormat.Substring(placeholderEndIndex, printfFormat.Length - placeholderEndIndex));
 
       return newFormat.ToString();
     }

@@ -11,6 +11,7 @@ using ExecutableImageNamespace = RALROVO.SharkPLC.ExecutableImage;
 
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
+using Task = System.Threading.Tasks.Task;
 
 namespace RALROVO.SharkPLC.NetDriver.Engine
 {

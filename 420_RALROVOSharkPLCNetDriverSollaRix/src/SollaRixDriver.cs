@@ -1,5 +1,8 @@
+using System.Net.Http;
+using System.Threading;
+using System.IO;
+using Task = System.Threading.Tasks.Task;
 using RALROVO.Core.Platforms;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Net.SollaRix;
 using RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.Communications.Drivers.Client.SollaRix;
@@ -118,7 +121,7 @@ namespace RALROVO.SharkPLC.NetDriver.SollaRix
 				ErrorListData? errors = null;
 				// An error-list group is read as a list of ccd codes. Each variable then becomes
 				// true when its Ccd appears in that list.
-				if (rgc.GroupAddress.GroupContent == GroupContent.CcdErrorList)
+				if (rgc.GroupAddress.GroupContent == GroupContent.ErrorList)
 					errors = JsonSerializer.Deserialize<ErrorListData>(span);
 				else
 					valuesDictionary = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(span);
@@ -204,7 +207,7 @@ namespace RALROVO.SharkPLC.NetDriver.SollaRix
 
 						var transform = ctx.Decryptor;
 						transform.SourceStream.SetLength(0);
-						transform.SourceStream.Write(values.AsSpan());
+						transform.SourceStream.Write(values, 0, values.Length);
 						transform.Transform();
 						ParseResponseAndFillBuffer(transform, rgc);
 						// On success the frame carries the values filled in by
@@ -293,7 +296,7 @@ namespace RALROVO.SharkPLC.NetDriver.SollaRix
 			}
 			// A StateError variable is sent as a string built from its UInt32 value, which
 			// replaces the value taken from the switch above.
-			if (address.ValueType == RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.ValueType.StateError)
+			if (address.ValueType == RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.ValueType.StringValue)
 				val = Transformations.GetStringFromValue(serializationInfo.UInt32Value, "", out var mValue);
 			// The dictionary is static and shared, so two encodes running at the same time would
 			// mix their entries. It is cleared so that only this one variable is serialized.
@@ -302,7 +305,7 @@ namespace RALROVO.SharkPLC.NetDriver.SollaRix
 			var var = JsonSerializer.Serialize(m_ValueSetterDictionary);
 
 			transform.SourceStream.SetLength(0);
-			transform.SourceStream.Write(Encoding.ASCII.GetBytes(var));
+			transform.SourceStream.Write(Encoding.ASCII.GetBytes(var), 0, Encoding.ASCII.GetByteCount(var));
 			transform.Transform();
 			// Only the first Length bytes are encoded, so stale bytes from earlier, longer
 			// payloads in the reused stream are left out.
@@ -411,9 +414,9 @@ namespace RALROVO.SharkPLC.NetDriver.SollaRix
 				//IPADRESS
 				if (ipAddresses?.Length > 0)
 				{
-					foreach (var addrRanges in ipAddresses.Split(',', StringSplitOptions.RemoveEmptyEntries))
+					foreach (var addrRanges in ipAddresses.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 					{
-						var split = addrRanges.Split('-', StringSplitOptions.RemoveEmptyEntries);
+						var split = addrRanges.Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
 						if (split != null && split.Length > 0)
 						{
 							split[0] = split[0].Trim();

@@ -1,3 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using System.IO;
 namespace RALROVO.SharkPLC.NetDriver.SollaRix;
 
 internal static class Transformations

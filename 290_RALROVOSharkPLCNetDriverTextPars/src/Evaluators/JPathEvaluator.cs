@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using RALROVO.Core.Nt.Collections;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.Common;
 using System.Text;
 using System.Runtime.CompilerServices;
 using RALROVO.Core.JPath.Tokens;

@@ -33,12 +33,12 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
                 options |= RegexOptions.CultureInvariant;
             }
 
-            if (flags.HasFlag(RegexFlags.SingleLine))
+            if (flags.HasFlag(RegexFlags.Singleline))
             {
                 options |= RegexOptions.Singleline;
             }
 
-            if (flags.HasFlag(RegexFlags.MultiLine))
+            if (flags.HasFlag(RegexFlags.Multiline))
             {
                 options |= RegexOptions.Multiline;
             }
@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
             try
             {
                 // Regex works on strings, so the whole reply is decoded before matching.
-                str = Encoding.UTF8.GetString(buffer.Span);
+                str = Encoding.UTF8.GetString(buffer.ToArray());
             }
             catch 
             {

@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;
