@@ -10,7 +10,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
         // 4B - string 'EOF '
 
         public EofSection(SharkExecutableImage image)
-            : base(image, 0, 0x20464F45u)
+            : base(image, 0, 0x20454F46u)
         {
         }
 

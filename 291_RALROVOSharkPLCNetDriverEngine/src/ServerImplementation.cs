@@ -117,6 +117,8 @@ namespace RALROVO.SharkPLC.NetDriver.Engine
     {
       try
       {
+        // Cleared first: the listener's accept loop runs while the server runs.
+        m_Running = false;
         await Task.WhenAll(m_Listener.Stop());
         await StopAndUnloadImage();
       }

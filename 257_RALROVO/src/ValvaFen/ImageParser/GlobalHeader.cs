@@ -123,7 +123,7 @@ namespace RALROVO.SharkPLC.ImageParser
                 // stops when fewer than 4 bytes remain, so trailing padding is not read as a name.
                 for (int i = 120; ((UInt32)i < (120 + lengthDep)) && ((120 + lengthDep - i) > 3); )
                 {
-                    string ident = GenericBitConverter.ReadZeroTerminatedString(Endianness, ImageSection, true, i);
+                    string ident = GenericBitConverter.ReadZeroTerminatedString(Endianness, ImageSection, false, i);
                     m_Idents.Add(ident);
                     // Keys are byte offsets relative to the table start, which is how other
                     // sections refer to names; a duplicate offset cannot happen because i only
