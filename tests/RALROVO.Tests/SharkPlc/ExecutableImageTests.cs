@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.IO;
+using RALROVO.SharkPLC.ExecutableImage;
+using RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.Communications.Drivers.Client.SollaRix;
+using RALROVO.SharkPLC.ImageParser.Utilities;
+using Xunit;
+
+namespace RALROVO.Tests.SharkPlc
+{
+    public class ExecutableImageTests
+    {
+        // Job 2: an image written by 236's writer is read back (its VM image by 257's parser) and
+        // printed as text and as ST.
+        [Fact]
+        public void ImageWrittenIsReadBackAndPrinted()
+        {
+            var written = SharkImages.Create("dmVuZG9y", 18080);
+            var bytes = SharkImages.ToBytes(written);
+
+            var read = SharkExecutableImage.ReadFromStream(new MemoryStream(bytes), false, null, new OemParametersStorage(new Dictionary<string, object>()));
+
+            Assert.Equal(written.ImageGuid, read.ImageGuid);
+            var endPoint = (TcpUdpIPEndPoint)((TcpChannelSection)Assert.Single(read.IntegrationPartitionCommunications.Channels)).EndPoints[0];
+            Assert.Equal(18080, endPoint.Port);
+            var group = Assert.Single(Assert.Single(((ZendetorSection)endPoint.DriverSection).Devices).VariableGroups);
+            Assert.Equal("values", ((ZendetorGroupAddress)group.GroupAddress).UriPath); // stored without its leading slash
+            Assert.Equal("temp", ((ZendetorVariableAddress)Assert.Single(group.VariableAddresses)).VariableName);
+
+            var st = new ImageToST().Convert(read.VmImageSection.ParsedImage);
+            Assert.Contains("namespace Main", st);
+            Assert.Contains("temp", st);
+            var text = new ImageToText().Convert(read.VmImageSection.ParsedImage, ImageToText.Kind.DOM);
+            Assert.Contains("temp", text);
+        }
+
+        // A damaged image is refused by its checksum.
+        [Fact]
+        public void DamagedImageIsRefused()
+        {
+            var bytes = SharkImages.ToBytes(SharkImages.Create("dmVuZG9y", 18080));
+            bytes[bytes.Length - 20] ^= 0xFF;
+            var ex = Assert.Throws<ExecutableImageException>(() => SharkExecutableImage.ReadFromStream(new MemoryStream(bytes), true));
+            Assert.Contains("CRC", ex.Message);
+        }
+    }
+}
