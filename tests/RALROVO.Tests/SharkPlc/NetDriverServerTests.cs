@@ -93,10 +93,27 @@ namespace RALROVO.Tests.SharkPlc
 
         private static ushort FunctionOf(byte[] frame) => BinaryPrimitives.ReadUInt16BigEndian(frame);
 
-        private static NetworkStream OpenChannel(TcpClient client, int port, ChannelType type)
+        // The server's listener starts on a task of its own, so the first connection may come early.
+        private static void Connect(TcpClient client, int port)
         {
             client.ReceiveTimeout = 20000;
-            client.Connect(IPAddress.Loopback, port);
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    client.Connect(IPAddress.Loopback, port);
+                    return;
+                }
+                catch (SocketException) when (attempt < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        private static NetworkStream OpenChannel(TcpClient client, int port, ChannelType type)
+        {
+            Connect(client, port);
             var stream = client.GetStream();
             var body = new byte[6];
             BinaryPrimitives.WriteUInt32BigEndian(body.AsSpan(1), 4096);
@@ -114,22 +131,28 @@ namespace RALROVO.Tests.SharkPlc
             return Exchange(data, 0x0100, body);
         }
 
-        [Fact]
-        public void ServerRunsUploadedImageAndReadsDeviceValue()
+        private static RALROVO.SharkPLC.NetDriver.Engine.ServerImplementation StartServer(int serverPort, string workDir)
         {
-            int serverPort = FreePort(), devicePort = FreePort(), silentPort = FreePort();
-            var workDir = Path.Combine(Path.GetTempPath(), "netdriver-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(workDir);
-            var image = SharkImages.ToBytes(SharkImages.Create(VendorId, devicePort, silentPort));
             var configuration = new ConfigurationBuilder().AddInMemoryCollection(new[]
             {
                 new System.Collections.Generic.KeyValuePair<string, string>("ServerConfiguration:Port", serverPort.ToString()),
                 new System.Collections.Generic.KeyValuePair<string, string>("ServerConfiguration:WorkingDirectory", workDir),
                 new System.Collections.Generic.KeyValuePair<string, string>("ServerConfiguration:NoIPv6", "true"),
             }).Build();
-            var device = StartDevice(devicePort, "{\"temp\": 21.5}");
             var server = Program.CreateServer(configuration, NullLoggerFactory.Instance);
             server.Start().Wait();
+            return server;
+        }
+
+        [Fact]
+        public void ServerRunsUploadedImageAndReadsDeviceValue()
+        {
+            int serverPort = FreePort(), devicePort = FreePort(), silentPort = FreePort();
+            var workDir = Path.Combine(Path.GetTempPath(), "netdriver-" + Guid.NewGuid().ToString("N"));
+            var image = SharkImages.ToBytes(SharkImages.Create(VendorId, devicePort, silentPort));
+            var device = StartDevice(devicePort, "{\"temp\": 21.5}");
+            var server = StartServer(serverPort, workDir);
             try
             {
                 using (var signalingClient = new TcpClient())
@@ -166,6 +189,43 @@ namespace RALROVO.Tests.SharkPlc
             {
                 server.Stop().Wait();
                 device.Stop();
+                Directory.Delete(workDir, true);
+            }
+        }
+        // Without an image the data channel answers "not complete", the signaling channel refuses a
+        // step out of order (a segment before the upload starts); a channel asked with another
+        // protocol version gets "invalid version" and is closed.
+        [Fact]
+        public void ServerRefusesRequestsItsStateOrVersionDoNotAllow()
+        {
+            int serverPort = FreePort();
+            var workDir = Path.Combine(Path.GetTempPath(), "netdriver-" + Guid.NewGuid().ToString("N"));
+            var server = StartServer(serverPort, workDir);
+            try
+            {
+                using (var dataClient = new TcpClient())
+                using (var signalingClient = new TcpClient())
+                using (var oldClient = new TcpClient())
+                {
+                    var data = OpenChannel(dataClient, serverPort, ChannelType.Data);
+                    var answer = ReadGroup(data, 10);
+                    Assert.Equal(0xC100, FunctionOf(answer));
+                    Assert.Equal((byte)ErrorCode.RequestedAsyncOperationNotComplete, answer[6]);
+
+                    var signaling = OpenChannel(signalingClient, serverPort, ChannelType.Signaling);
+                    var segment = Exchange(signaling, 0x0014, new byte[8]);
+                    Assert.Equal(0xC014, FunctionOf(segment));
+                    Assert.Equal((byte)ErrorCode.InvalidServerState, segment[6]);
+
+                    Connect(oldClient, serverPort);
+                    var stream = oldClient.GetStream();
+                    Assert.Equal((ushort)Function.InvalidVersion, FunctionOf(Exchange(stream, 0x0001, new byte[] { 1, 0, 0, 16, 0, 0 })));
+                    Assert.Throws<EndOfStreamException>(() => ReadExactly(stream, 1));
+                }
+            }
+            finally
+            {
+                server.Stop().Wait();
                 Directory.Delete(workDir, true);
             }
         }
