@@ -1,9 +1,8 @@
 using RALROVO.Core.Platforms;
-using RALROVO.SharkPLC.ExecutableImage.CAPI;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Internal;
 using RALROVO.SharkPLC.ExecutableImage.History;
 using RALROVO.SharkPLC.ImageParser;
+using RALROVO.Drivers.SscpParser;
 using System;
 using System.IO;
 
@@ -530,7 +529,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
             if(img == null)
             {
-                img = Image.Parse(m_VmImageSection.RawImageToParse, strippedImage);
+                img = ImageParser.Image.Parse(m_VmImageSection.RawImageToParse, strippedImage);
             }
 
 

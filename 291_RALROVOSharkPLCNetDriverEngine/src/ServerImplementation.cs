@@ -11,6 +11,7 @@ using ExecutableImageNamespace = RALROVO.SharkPLC.ExecutableImage;
 
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
+using Task = System.Threading.Tasks.Task;
 
 namespace RALROVO.SharkPLC.NetDriver.Engine
 {
@@ -116,6 +117,8 @@ namespace RALROVO.SharkPLC.NetDriver.Engine
     {
       try
       {
+        // Cleared first: the listener's accept loop runs while the server runs.
+        m_Running = false;
         await Task.WhenAll(m_Listener.Stop());
         await StopAndUnloadImage();
       }
