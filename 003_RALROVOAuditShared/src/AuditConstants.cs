@@ -134,6 +134,16 @@ namespace RALROVO.Audit.Shared
     /// </summary>
     NotPossible,
 
+    // the codes the audit client (227) sets or tests: its own outcomes, then its names for the
+    // codes above
+    Disabled,
+    ClientTimeout,
+    RetryBecauseOfDB,
+    OK = Ok,
+    ErrorUnexpected = InternalError,
+    ErrorCommunication = TemporarilyUnavailable,
+    CommunicationError = TemporarilyUnavailable,
+
     /// <summary>
     /// No error code available (not specified).
     /// </summary>

@@ -1,5 +1,4 @@
 using RALROVO.Core.Persistence.Fingerprint;
-using RALROVO.Core.Transfer;
 using Newtonsoft.Json;
 using System;
 

@@ -199,7 +199,7 @@ namespace RALROVO.Audit.Shared
       // A null value becomes an empty PersistentParam with all fields null, which the reverse
       // conversion turns back into null.
       if (value == null)
-        return new PersistentParam();
+        return new PersistentParam(null, null);
 
       var type = value.GetType();
 

@@ -367,7 +367,7 @@ namespace RALROVO.Audit.Client
 				"ping",
 				input,
 				cancellationToken,
-				canRetryIfCommError: true
+				canLogNow: true
 			);
 
 		private bool UpdateAuditServerStatus(bool force, CancellationToken cancellationToken)
@@ -414,7 +414,7 @@ namespace RALROVO.Audit.Client
 						"ping",
 						pingInput,
 						pingTokenSource.Token,
-						canRetryIfCommError: false
+						canLogNow: false
 					)
 					.Result;
 				}
@@ -665,7 +665,7 @@ namespace RALROVO.Audit.Client
 								"add",
 								input,
 								auditServerAccessTokenSource.Token,
-								canRetryIfCommError: true
+								canLogNow: true
 							)
 							.Result;
 
@@ -883,7 +883,7 @@ namespace RALROVO.Audit.Client
 				callName,
 				input,
 				cancellationToken,
-				canRetryIfCommError: true
+				canLogNow: true
 			);
 
 

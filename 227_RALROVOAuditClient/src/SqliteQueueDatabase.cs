@@ -272,14 +272,16 @@ namespace RALROVO.Audit.Client
 							projectId = null;
 
 						records.Add(AuditRecord.Create_FromSerializedPersistentParameters(
+							sourceType: null,
+							sourceId: null,
 							projectId: projectId,
-							timestamp: reader.GetDateTime(1),
+							time: reader.GetDateTime(1),
 							domain: reader.IsDBNull(8) ? (string)null : reader.GetString(8),
 							user: reader.IsDBNull(2) ? (string) null : reader.GetString(2),
 							category: reader.IsDBNull(4) ? (string)null : reader.GetString(4),
 							details: reader.IsDBNull(7) ? (string)null : reader.GetString(7),
-							source: reader.IsDBNull(5) ? (string)null : reader.GetString(5),
-							serializedParameters: reader.IsDBNull(6) ? (string)null : reader.GetString(6)
+							formattingStr: reader.IsDBNull(5) ? (string)null : reader.GetString(5),
+							parameters: reader.IsDBNull(6) ? (string)null : reader.GetString(6)
 							));
 
 						// Ids grow monotonically, so the last id read marks the end of this batch
