@@ -243,8 +243,8 @@ namespace RALROVO.SCADA.ProjectStorage.Client
 				input,
 				m_DefaultCommonRequest,
 				cancellationToken,
-				requestSizeComputeHandler: null,
-				responseSizeAndContentProcessingHandler: async (responseContent) =>
+				doSerializeRequest: null,
+				doDeserializeResponse: async (responseContent) =>
 				{
 					var glrData = await GetGlobalResponseWithFileStream<LoadFileDataMessage>(responseContent);
 					if (glrData != null)
@@ -317,8 +317,8 @@ namespace RALROVO.SCADA.ProjectStorage.Client
 				input,
 				m_DefaultCommonRequest,
 				cancellationToken,
-				requestSizeComputeHandler: null,
-				responseSizeAndContentProcessingHandler: async (responseContent) =>
+				doSerializeRequest: null,
+				doDeserializeResponse: async (responseContent) =>
 				{
 					var glrData = await GetGlobalResponseWithFileStream<LoadFoundFileDataMessage>(responseContent);
 					if (glrData != null)

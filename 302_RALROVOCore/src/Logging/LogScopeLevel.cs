@@ -16,6 +16,11 @@ namespace RALROVO.Core.Logging
         FullInfo,
 
         /// <summary>Also the items only customization needs (e.g. a request timeout).</summary>
-        Customization
+        Customization,
+
+        // the names the SCADA storage contracts (356) test
+        Detail = FullInfo,
+        Debug = FullInfo,
+        FullWithSecretes = Customization
     }
 }

@@ -12,6 +12,11 @@ namespace RALROVO.Core.Access.Authentication
         Group = 2,
         Permission = 3,
         
-        LoggedUser = 4
+        LoggedUser = 4,
+
+        // the names the SCADA project-storage contracts (356) use
+        User = PersistentUser,
+        UserGroup = Group,
+        AuthUser = LoggedUser
     }
 }

@@ -259,13 +259,6 @@ namespace RALROVO.StructuredStorage.Shared
                                         len += 8;
                                         break;
 
-                                    // Binary and extra-long string columns add nothing to the
-                                    // estimate.
-                                    case SSColumnType.FixedLengthBinary:
-                                    case SSColumnType.VariableLengthBinary:
-                                    case SSColumnType.ExtraLongString:
-                                        break;
-
                                     default:
                                         break;
                                 }

@@ -106,7 +106,7 @@ namespace RALROVO.StructuredStorage.Shared
             }, ctxInfo.ProjectId, ctxInfo.CancellationToken);
             // In throwing mode a failed result is raised here and the schema check below is
             // skipped.
-            if (clientFacade.ErrorHandling == StructuredStorageClientErrorHandling.ThrowOnBadResult)
+            if (clientFacade.ErrorHandling == SSErrorHandling.ThrowByFacade)
                 StructuredStorageException.ThrowOnStructuredStorageFailedResult(output);
 
 

@@ -98,7 +98,7 @@ namespace RALROVO.StructuredStorage.Shared
 
             // In throwing mode a failed result throws here, before the schema-version check and
             // the id expansion.
-            if (facade.ErrorHandling == ClientErrorHandling.ThrowStructuredStorageExceptionOnFailure)
+            if (facade.ErrorHandling == SSErrorHandling.ThrowByFacade)
             {
                 StructuredStorageException.ThrowOnStructuredStorageFailedResult(result);
             }

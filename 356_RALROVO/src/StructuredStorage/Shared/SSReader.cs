@@ -47,7 +47,7 @@ namespace RALROVO.StructuredStorage.Shared
             }
             var result = await m_ReadAsync(m_Input);
 
-            if (m_ClientFacade.ErrorHandling == ClientErrorHandling.ThrowStructuredStorageExceptionOnFailure)
+            if (m_ClientFacade.ErrorHandling == SSErrorHandling.ThrowByFacade)
             {
                 StructuredStorageException.ThrowOnStructuredStorageFailedResult(result);
             }

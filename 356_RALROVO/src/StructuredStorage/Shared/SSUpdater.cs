@@ -165,7 +165,7 @@ namespace RALROVO.StructuredStorage.Shared
             var output = await m_Table.m_ClientFacade.CallAPIMethodWithSchemaUploadAsync((client) => client.UpdateAsync(input, contextInfo.CancellationToken), contextInfo.ProjectId, contextInfo.CancellationToken);
             // When errors do not throw, a failed output is returned as is. The schema version is
             // still checked, with null data.
-            if (m_Table.m_ClientFacade.ErrorHandling == StructuredStorageErrorHandling.ExceptionOnFail)
+            if (m_Table.m_ClientFacade.ErrorHandling == SSErrorHandling.ThrowByFacade)
                 StructuredStorageException.ThrowOnStructuredStorageFailedResult(output);
             m_Table.m_ClientFacade.CheckServerSchemaVersion(input, output.IsOK ? output.Data : null);
 

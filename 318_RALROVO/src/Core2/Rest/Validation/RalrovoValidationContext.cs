@@ -267,7 +267,7 @@ namespace RALROVO.Core2.Rest.Validation
             return !isInvalid;
         }
 
-        public void ValidateObject<T>(string name, T obj, bool canBeNull, DCustomValidate<T> customValidate = null, DCustomRegisterValidators customRegisterValidators = null)
+        public void ValidateObject<T>(string name, T obj, bool canBeNull = true, DCustomValidate<T> customValidate = null, DCustomRegisterValidators customRegisterValidators = null)
         {
             // A null that is allowed passes, but is not descended into.
             if (ValidateValue(name, (!canBeNull && (obj == null)), "Cannot be null."))
@@ -275,7 +275,7 @@ namespace RALROVO.Core2.Rest.Validation
                     Validate<T>(obj, name, customValidate, customRegisterValidators);
         }
 
-        public void ValidateList<T>(string name, IEnumerable<T> list, bool canBeNullOrEmpty, bool itemsCanBeNull)
+        public void ValidateList<T>(string name, IEnumerable<T> list, bool canBeNullOrEmpty = true, bool itemsCanBeNull = true)
         {
             if (ValidateValue(name, (!canBeNullOrEmpty && (list == null)), "Cannot be null."))
             {

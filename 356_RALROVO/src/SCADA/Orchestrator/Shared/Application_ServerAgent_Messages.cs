@@ -46,7 +46,7 @@ namespace RALROVO.SCADA.Orchestrator.Shared
             ctx.ValidateObject("config", Config);
             // Only Options is mandatory; Config is checked by its registered validator when
             // present.
-            ctx.ValidateObject("options", Options, mandatory: true);
+            ctx.ValidateObject("options", Options, canBeNull: false);
         }
 
         public void RegisterValidators(RalrovoValidationContext ctx)

@@ -34,7 +34,7 @@ namespace RALROVO.SCADA.Orchestrator.Shared
             base.AddLogScopeItems(level, logItems);
 
             // Only whether file changes are present is logged, not their content.
-            logItems.Add(nameof(FileChanges), FileChanges != null, isInMethod: true, isSystemResource: true);
+            logItems.Add(nameof(FileChanges), FileChanges != null);
         }
 
         #endregion

@@ -39,10 +39,10 @@ namespace RALROVO.SCADA.Orchestrator.Shared
         /// </summary>
         public void AddLogScopeItems(LogScopeLevel level, LogScopeItems logItems)
         {
-            logItems.Add(nameof(From), From, isInMethod: true, isSystemResource: true);
-            logItems.Add(nameof(To), To, isInMethod: true, isSystemResource: true);
-            logItems.Add(nameof(StaticFiles), StaticFiles, isInMethod: true, isSystemResource: true);
-            logItems.Add(nameof(DataFiles), DataFiles, isInMethod: true, isSystemResource: true);
+            logItems.Add(nameof(From), From);
+            logItems.Add(nameof(To), To);
+            logItems.Add(nameof(StaticFiles), StaticFiles);
+            logItems.Add(nameof(DataFiles), DataFiles);
         }
 
         #endregion ILogScopeItems

@@ -41,8 +41,8 @@ namespace RALROVO.SCADA.Orchestrator.Shared
         public void AddLogScopeItems(LogScopeLevel level, LogScopeItems logItems)
         {
             // Changes.Count throws when Changes is null, so the list must be set before logging.
-            logItems.Add(nameof(Changes) + ".Count", Changes.Count, isInMethod: true, isSystemResource: true);
-            logItems.Add(nameof(NextFrom), NextFrom, isInMethod: true, isSystemResource: true);
+            logItems.Add(nameof(Changes) + ".Count", Changes.Count);
+            logItems.Add(nameof(NextFrom), NextFrom);
         }
 
         #endregion ILogScopeItems

@@ -114,7 +114,12 @@ namespace RALROVO.SCADA.Orchestrator.Shared
         QuotaExceeded = 305,
         ErrorByMessage = 333,
 
-        UserNotFound = 400
+        UserNotFound = 400,
+
+        // the names the orchestrator client (321) sets or tests
+        Ok = OK,
+        Failed = InternalError,
+        UnexpectedError = InternalError
     }
     #endregion
 }

@@ -19,7 +19,7 @@ namespace RALROVO.SCADA.Orchestrator.Shared
             var target = new RALROVO.SCADA.ProjectStorage.Shared.ProjectMessage();
             target.ProjectId = source.ProjectId;
             // Three states collapse into Enabled plus a run command: Disabled gives Enabled false;
-            // LocalRun gives LocalStart; Stopped gives Enabled true with Ignore.
+            // LocalRun gives LocalStart; Stopped gives Enabled true with Stop.
             target.Enabled = source.TargetProjectState != TargetProjectState.Disabled;
             target.ScadaServerExecId = targetSCADAId;
             target.Domain = source.Domain;
@@ -30,7 +30,7 @@ namespace RALROVO.SCADA.Orchestrator.Shared
             // Project owner is always cleared here; ownership travels only through the Rights
             // list.
             target.Owner = null;
-            target.StartupRunCommand = source.TargetProjectState == TargetProjectState.LocalRun ? ProjectMessageRunCommand.LocalStart : ProjectMessageRunCommand.Ignore;
+            target.StartupRunCommand = source.TargetProjectState == TargetProjectState.LocalRun ? ProjectMessageRunCommand.LocalStart : ProjectMessageRunCommand.Stop;
             target.Path = source.Path;
             target.Rights = ShallowConvertOrchToPS_RightList(source.Rights);
             target.Metadata = source.Metadata;

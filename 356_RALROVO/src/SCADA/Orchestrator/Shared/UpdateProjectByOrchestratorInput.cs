@@ -1,6 +1,5 @@
 using RALROVO.Core2.Rest.Validation;
 using RALROVO.SCADA.ProjectStorage.Shared;
-using RALROVO.SCADA.ProjectStorage.Shared.Restrictions;
 
 namespace RALROVO.SCADA.Orchestrator.Shared
 {

@@ -92,7 +92,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         /// Builds the same GRFS layout lazily; the file part may be compressed on the client first.
         /// </summary>
         public static async Task<Stream> BuildGlobalRequestWithFileStream<TGlobalRequestData>(
-            GlobalRequest<TGlobalRequestData> globalRequest,
+            this GlobalRequest<TGlobalRequestData> globalRequest,
             Stream fileStream,
             FilePacker filePacker,
             FilePackerAlg filePackerAlg
@@ -153,7 +153,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         /// <summary>
         /// Returns null for None or unknown values, so no content encoding is set.
         /// </summary>
-        public static string PackerAlgAsEncoding(FilePackerAlg alg) {
+        public static string PackerAlgAsEncoding(this FilePackerAlg alg) {
             switch (alg) {
                 case FilePackerAlg.Deflate:
                     return "deflate";
@@ -180,7 +180,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         /// <summary>
         /// Always returns a new MemoryStream positioned at 0, whether or not it was decompressed.
         /// </summary>
-        public static async Task<MemoryStream> ProcessDownloadedFileStreamAsync(Stream source, FilePacker packer, FilePackerAlg alg) {
+        public static async Task<MemoryStream> ProcessDownloadedFileStreamAsync(this Stream source, FilePacker packer, FilePackerAlg alg) {
             if (packer == FilePacker.Client && alg != FilePackerAlg.None) {
                 MemoryStream resultStream = await DecompressStreamAsync(source, alg);
                 return resultStream;
@@ -222,7 +222,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         /// Null for non-seekable streams, so the length comparison in CheckFileInfo fails unless
         /// the expected length is also null.
         /// </summary>
-        public static long? ComputeStreamLength(Stream stream) {
+        public static long? ComputeStreamLength(this Stream stream) {
             if (!stream.CanSeek) {
                 return null;
             } else {
@@ -234,7 +234,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         /// Hashes from the current position to the end and then restores the position; the result
         /// is lowercase hex of 32 characters.
         /// </summary>
-        public static string ComputeStreamMd5(Stream stream) {
+        public static string ComputeStreamMd5(this Stream stream) {
             if (stream.CanSeek) {
                 long originalPosition = stream.Position;
                 try {
@@ -259,7 +259,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         /// Both checks hash or measure the whole stream from its current position, so callers
         /// should pass it positioned at 0.
         /// </summary>
-        public static bool CheckFileInfo(MemoryStream fileStream, LoadFileCheckInfo checkFileInfo, out string error) {
+        public static bool CheckFileInfo(this MemoryStream fileStream, LoadFileCheckInfo checkFileInfo, out string error) {
             error = null;
             long? length = ComputeStreamLength(fileStream);
             if (checkFileInfo.OriginalLength != length) {

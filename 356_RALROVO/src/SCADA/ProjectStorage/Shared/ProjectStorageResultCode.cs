@@ -23,5 +23,10 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
 		/// </summary>
 		Storage_RecordNotModified = 306,
 		Storage_RecordExternallyChanged = 307,
+
+		// the names the project-storage client (401) sets or tests
+		NoError = OK,
+		CommunicationError = TemporarilyUnavailable,
+		Unknown = None,
 	}
 }

@@ -307,7 +307,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
       if (!DateTime.Equals(this.LastChange, other.LastChange))
         return (false);
 
-      if (!EqualsSorted(this.Projects, other.Projects, o => o?.ProjectId))
+      if (!Collections.EqualsSorted(this.Projects, other.Projects, o => o?.ProjectId))
         return (false);
 
       return (true);

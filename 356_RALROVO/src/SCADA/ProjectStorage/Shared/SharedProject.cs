@@ -262,9 +262,9 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
       if (other == null)
         return (false);
 
-      if (!EqualsPair(Enabled, other.Enabled))
+      if (!Collections.EqualsPair(Enabled, other.Enabled))
         return (false);
-      if (!EqualsPair(ProjectId, other.ProjectId))
+      if (!Collections.EqualsPair(ProjectId, other.ProjectId))
         return (false);
       if (!String.Equals(this.Domain, other.Domain))
         return (false);
@@ -282,21 +282,21 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
       if (!TimeSpan.Equals(SuggestedEvalPeriod, other.SuggestedEvalPeriod))
         return (false);
 
-      if (!EqualsPair(Location, other.Location))
+      if (!Collections.EqualsPair(Location, other.Location))
         return (false);
 
-      if (!EqualsPair(Owner, other.Owner))
+      if (!Collections.EqualsPair(Owner, other.Owner))
         return (false);
 
       // Unlike the other reference members, this one is called directly, not through EqualsPair.
       if (!StartupRunCommand.Equals(other.StartupRunCommand))
         return (false);
 
-      if (!EqualsSorted(Path, other?.Path, o => o))
+      if (!Collections.EqualsSorted(Path, other?.Path, o => o))
         return (false);
-      if (!EqualsSorted(Rights, other?.Rights, o => o))
+      if (!Collections.EqualsSorted(Rights, other?.Rights, o => o))
         return (false);
-      if (!EqualsSorted(Metadata, other?.Metadata, o => o))
+      if (!Collections.EqualsSorted(Metadata, other?.Metadata, o => o))
         return (false);
 
       return (true);
@@ -314,9 +314,9 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
       if (other == null)
         return (false);
 
-      if (!EqualsPair(this.Latitude, other.Latitude))
+      if (!Collections.EqualsPair(this.Latitude, other.Latitude))
         return (false);
-      if (!EqualsPair(this.Longitude, other.Longitude))
+      if (!Collections.EqualsPair(this.Longitude, other.Longitude))
         return (false);
 
       return (true);
@@ -391,11 +391,11 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
       if (other == null)
         return (false);
 
-      if (!EqualsPair(Owner, other.Owner))
+      if (!Collections.EqualsPair(Owner, other.Owner))
         return (false);
       // Permissions are ordered by Name before comparison, so the order in the list does not
       // matter. A null permission sorts by a null name.
-      if (!EqualsSorted(Permissions, other?.Permissions, o => o?.Name))
+      if (!Collections.EqualsSorted(Permissions, other?.Permissions, o => o?.Name))
         return (false);
 
       return (true);
