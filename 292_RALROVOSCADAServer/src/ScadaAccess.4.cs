@@ -8,19 +8,11 @@ using RALROVO.Core.Configuration;
 using RALROVO.Core.Ntp;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Rest.RemoteData;
-using RALROVO.Core.Rest.RemoteService.NetCore;
 using RALROVO.DomainWrapper.Client;
-using RALROVO.SCADA.Server.LogServices;
 using RALROVO.SCADA.Server.RemoteAccess;
 using RALROVO.SCADA.Server.Runtime;
-using RALROVO.SCADA.Server.TriggerEngineAction;
-using RALROVO.SCADA.Shared.DataTransfer.TableFilter;
 using RALROVO.SCADA.Shared.Events;
-using RALROVO.SCADA.Shared.Persistence.Dto;
 using RALROVO.SCADA.Shared.RemoteAccess;
-using RALROVO.SCADA.Shared.RemoteService;
-using RALROVO.SCADA.Shared.TriggerEngine.Trigger;
-using RALROVO.StatServer.Shared.Api5;
 using static RALROVO.DomainWrapper.Client.DomainWrapperClient;
 
 namespace RALROVO.SCADA.Server

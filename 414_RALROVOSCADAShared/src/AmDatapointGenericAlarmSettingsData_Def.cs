@@ -3,8 +3,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using RALROVO.Service.Shared.SerializationStj;
 using RALROVO.Service.Shared.Rest.V3;
-using RALROVO.Core.DataModel;
-using RALROVO.Core.Utils;
 
 namespace RALROVO.SCADA.Shared
 {

@@ -5,7 +5,6 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
-using RALROVO.Service.Shared.Serialization;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 
@@ -64,7 +63,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "CreateAlarmSettings",
                 RelativeUri = "api/v3/create/alarm/settings",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(CreateAlarmSettingsRequest),
                 OutputDataType = typeof(CreateAlarmSettingsResponse),
                 OutputKey = new HashSet<string>()
@@ -75,7 +74,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "DeleteAlarmSettings",
                 RelativeUri = "api/v3/delete/alarm/settings",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(DeleteAlarmSettingsRequest),
                 OutputDataType = typeof(DeleteAlarmSettingsResponse),
                 OutputKey = new HashSet<string>()
@@ -89,7 +88,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "GetAlarmSettings",
                 RelativeUri = "api/v3/get/alarm/settings",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Output,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(GetAlarmSettingsRequest),
                 OutputDataType = typeof(AmDatapointAlarmSettings),
                 OutputKey = new HashSet<string>()
@@ -100,7 +99,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "ResetAlarmSettings",
                 RelativeUri = "api/v3/reset/alarm/settings",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(ResetAlarmSettingsRequest),
                 OutputDataType = typeof(ResetAlarmSettingsResponse),
                 OutputKey = new HashSet<string>()
@@ -111,7 +110,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "UpdateAlarmSettings",
                 RelativeUri = "api/v3/update/alarm/settings",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(UpdateAlarmSettingsRequest),
                 OutputDataType = typeof(UpdateAlarmSettingsResponse),
                 OutputKey = new HashSet<string>()
@@ -124,7 +123,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "ReloadProjectData",
                 RelativeUri = "api/v3/reload/project/data",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(ReloadProjectDataRequest),
                 OutputDataType = typeof(ReloadProjectDataResponse),
                 OutputKey = new HashSet<string>()
@@ -135,7 +134,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "ReloadProjectProperties",
                 RelativeUri = "api/v3/reload/project/properties",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(ReloadProjectPropertiesRequest),
                 OutputDataType = typeof(ReloadProjectPropertiesResponse),
                 OutputKey = new HashSet<string>()
@@ -146,7 +145,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "StartProject",
                 RelativeUri = "api/v3/start/project",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(StartProjectRequest),
                 OutputDataType = typeof(StartProjectResponse),
                 OutputKey = new HashSet<string>()
@@ -157,7 +156,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "StopProject",
                 RelativeUri = "api/v3/stop/project",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(StopProjectRequest),
                 OutputDataType = typeof(StopProjectResponse),
                 OutputKey = new HashSet<string>()
@@ -168,7 +167,7 @@ namespace RALROVO.SCADA.Shared
                 Name = "UnloadProject",
                 RelativeUri = "api/v3/unload/project",
                 HttpMethod = HttpMethod.Post.Method,
-                ResponseKind = ApiMethodResponseKind.Empty,
+                ResponseKind = ApiMethodResponseKind.Object,
                 InputDataType = typeof(UnloadProjectRequest),
                 OutputDataType = typeof(UnloadProjectResponse),
                 OutputKey = new HashSet<string>()

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text.Json;
-using RALROVO.Service.Shared.Common;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 

@@ -1,5 +1,4 @@
 using System.Text.Json;
-using RALROVO.Service.Shared.Common;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Text.Json;
-using RALROVO.Service.Shared.Common;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 

@@ -1,4 +1,3 @@
-using RALROVO.Core.Ntp.Protocol;
 
 namespace RALROVO.SCADA.Shared
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using RALROVO.Core.Persistence.Db.Serialization;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Persistence.Serialization.Serializers;
 
 namespace RALROVO.SCADA.Shared.Data
 {

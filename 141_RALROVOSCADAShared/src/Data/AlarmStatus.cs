@@ -51,6 +51,11 @@ namespace RALROVO.SCADA.Shared.Data
         public DateTime AcknowledgedTime;
         public DateTime MemoryAppearedTime;
         public string LogLine;
+        // Set by 414's Alarm on each change (with the data point's value and unit then); read by
+        // the notification module. Not saved with the status.
+        public DateTime LastChangeTime;
+        public string ValueAsString;
+        public string Unit;
 
         public static bool operator ==(AlarmStatus x, AlarmStatus y)
         {

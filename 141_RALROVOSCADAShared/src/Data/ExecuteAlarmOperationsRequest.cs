@@ -1,5 +1,4 @@
 using RALROVO.Core.Access.Client;
-using RALROVO.Core.Persistence.Db.Serialization;
 using RALROVO.Core.Persistence.Serialization;
 using System;
 

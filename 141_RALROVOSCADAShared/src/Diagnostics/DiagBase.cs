@@ -490,6 +490,7 @@ namespace RALROVO.SCADA.Shared.Diagnostics
         /// </summary>
         protected virtual void AddDetailToStringBuilder(StringBuilder sb)
         {
+            sb.Append(GetUnluckyDetail());
         }
 
         internal void AddToStringBuilder(StringBuilder sb, bool recursive, bool problemsOnly, int? maxLevel, int? maxLevelFromDatapoints)

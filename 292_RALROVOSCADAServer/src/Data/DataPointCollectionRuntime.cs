@@ -17,7 +17,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Time;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Collections;
-using RALROVO.SCADA.Shared.Plugins.Connections;
 using RALROVO.SCADA.Shared.Plugins.DataPoints;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
 using RALROVO.SCADA.Shared.Plugins.Modules;
@@ -29,11 +28,9 @@ namespace RALROVO.SCADA.Server.Data
 {
     using RALROVO.Core.Configuration;
     using RALROVO.Core.Multithreading;
-    using RALROVO.SCADA.Shared.Plugins.Connections;
     using RALROVO.SCADA.Shared.Plugins.DataPoints;
     using RALROVO.SCADA.Shared.Plugins.DPProperties;
     using RALROVO.SCADA.Shared.Plugins.Modules;
-    using RALROVO.SCADA.Shared.Runtime.DPStats;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 
 using RALROVO.Core.Multithreading;
 using RALROVO.Core.Rest.RemoteData;
-using RALROVO.SCADA.AccessControl_BLL;
 using RALROVO.SCADA.Server.Kernel;
 using RALROVO.SCADA.Server.Runtime;
 using RALROVO.SCADA.Shared;
@@ -17,10 +16,7 @@ using RALROVO.SCADA.Shared.Kernel;
 using RALROVO.SCADA.Shared.Kernel.Rights;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Runtime;
-using RALROVO.SCADA.Shared.Access.Right;
-using RALROVO.SCADA.Shared.ScadaServer.Data;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.Data.CumulativeStatus;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using RALROVO.Core.Access.Authentication;

@@ -3,7 +3,6 @@ using global::RALROVO.SCADA.Server.Base;
 using RALROVO.SCADA.Server.Data;
 using DiagLogProject = global::RALROVO.SCADA.Shared.Logging.DiagLog.Project;
 using RALROVO.Core.Multithreading;
-using RALROVO.SCADA.Shared.SystemObject;
 
 
 namespace RALROVO.SCADA.Server.Data

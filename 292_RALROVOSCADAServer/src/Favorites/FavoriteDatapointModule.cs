@@ -1,7 +1,6 @@
 using RALROVO.Core.Access.Authentication;
 using RALROVO.SCADA.Shared;
 using RALROVO.SCADA.Shared.Plugins;
-using RALROVO.SCADA.Shared.ProjectManager.Common;
 using System.Collections.Generic;
 
 namespace RALROVO.SCADA.Server.Favorites

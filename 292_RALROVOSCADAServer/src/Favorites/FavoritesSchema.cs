@@ -1,4 +1,3 @@
-using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
 using RALROVO.SCADA.Shared.Data;

@@ -4,10 +4,7 @@ namespace RALROVO.SCADA.Server.Favorites
     using RALROVO.Core.Rest.RemoteData;
     using RALROVO.Core2.Rest.RemoteData;
     using Microsoft.Extensions.Logging;
-    using Services.Shared;
     using StatServer.Shared;
-    using StructuredStorage.Client;
-    using StructuredStorage.Shared;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Persistence;
-using RALROVO.Core.Access.Users;
-using RALROVO.Core.Data;
 using RALROVO.Core.Access.Authentication;
 using RALROVO.StructuredStorage.Shared;
 using RALROVO.Core.Collections;

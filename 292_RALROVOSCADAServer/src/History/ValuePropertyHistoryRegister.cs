@@ -1,7 +1,6 @@
 using RALROVO.SCADA.Shared;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.History;
-using RALROVO.SCADA.Shared.ProjectManager.ValueHistoryConfiguration;
 using System;
 using System.Collections.Generic;
 

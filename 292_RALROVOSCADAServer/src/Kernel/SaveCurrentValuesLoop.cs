@@ -1,7 +1,5 @@
 using RALROVO.Core.Configuration;
-using RALROVO.SCADA.Server.Configuration;
 using RALROVO.SCADA.Server.Data;
-using RALROVO.SCADA.Server.ProjectDataAccess;
 using RALROVO.SCADA.Server.Runtime;
 using RALROVO.SCADA.Shared;
 using RALROVO.SCADA.Shared.Data;

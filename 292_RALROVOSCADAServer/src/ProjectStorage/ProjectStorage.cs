@@ -1,5 +1,4 @@
 using RALROVO.Core.Logging;
-using RALROVO.Core.Exceptions;
 using RALROVO.SCADA.Orchestrator.Shared;
 using RALROVO.SCADA.ProjectStorage.Client;
 using RALROVO.SCADA.ProjectStorage.Shared;
@@ -9,7 +8,6 @@ using RALROVO.SCADA.Shared.ProjectStorage;
 using RALROVO.SCADA.Shared.Runtime;
 using RALROVO.StatServer.Shared;
 using RALROVO.Core.Rest.RemoteData;
-using RALROVO.SCADA.ProjectStorage.Shared.Identity;
 
 using System;
 using System.Collections.Generic;

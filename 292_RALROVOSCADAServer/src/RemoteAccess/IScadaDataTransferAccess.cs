@@ -3,8 +3,6 @@ using System.ServiceModel.Web;
 using System;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using System.IO;
-using RALROVO.SCADA.Shared.Service;
-using RALROVO.Core.Service;
 using System.Threading.Tasks;
 
 namespace RALROVO.SCADA.Server.RemoteAccess

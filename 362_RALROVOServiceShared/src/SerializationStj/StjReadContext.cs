@@ -622,6 +622,12 @@ namespace RALROVO.Service.Shared.SerializationStj
 		}
 
 		[MethodImpl( MethodImplOptions.AggressiveInlining )]
+		public NullableStruct<decimal?> DeserializeScalarDecimalNullable( ref Utf8JsonReader reader )
+		{
+			return StjScalarRW.ReadDecimalNullable( ref reader, this );
+		}
+
+		[MethodImpl( MethodImplOptions.AggressiveInlining )]
 		public NullableStruct<char?> DeserializeScalarCharNullable( ref Utf8JsonReader reader )
 		{
 			return StjScalarRW.ReadCharNullable( ref reader, this );

@@ -240,6 +240,14 @@ namespace RALROVO.Service.Shared.SerializationStj
 			}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
+		public static decimal? ReadDecimalNullable(ref Utf8JsonReader reader, StjReadContext context)
+			{
+			// A decimal has no special values: it is always a JSON number (or null).
+			if (reader.TokenType == JsonTokenType.Null) return null;
+			return reader.GetDecimal();
+			}
+
+		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static char? ReadCharNullable(ref Utf8JsonReader reader, StjReadContext context)
 			{
 			if (reader.TokenType == JsonTokenType.Null) return null;
@@ -449,6 +457,13 @@ namespace RALROVO.Service.Shared.SerializationStj
 			{
 			if (!value.HasValue) writer.WriteNullValue();
 			else Write(writer, context, value.Value);
+			}
+
+		[MethodImpl(MethodImplOptions.AggressiveInlining)]
+		public static void Write(Utf8JsonWriter writer, StjWriteContext context, decimal? value)
+			{
+			if (!value.HasValue) writer.WriteNullValue();
+			else writer.WriteNumberValue(value.Value);
 			}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -47,7 +47,7 @@ namespace RALROVO.SCADA.Shared.Authorization
 			return GetTokenByHttpMethod(messageProperty?.Method, token_Url, token_Header, token_Header_Obsolete, token_Cookie);
 		}
 
-		public static string GetAuthorizationToken(HttpContext context)
+		public static string GetAuthorizationToken(Microsoft.AspNetCore.Http.HttpContext context)
 		{
 			var token_Cookie = context.Request.Cookies[ScadaTokenCookieName];
 			var token_Header = (string)context.Request.Headers[ScadaTokenHeaderName];

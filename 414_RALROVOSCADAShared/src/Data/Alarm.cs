@@ -141,7 +141,7 @@ namespace RALROVO.SCADA.Shared.Data
 			}
 
 			// Only starts while inactive; repeated raises of an active alarm do nothing.
-			if ((m_AlarmStatus.State & AlarmState.Active) == AlarmState.NoState)
+			if ((m_AlarmStatus.State & AlarmState.Active) == AlarmState.Ok)
 			{
 				DateTime now = DateTime.UtcNow;
 
@@ -254,7 +254,7 @@ namespace RALROVO.SCADA.Shared.Data
 
 			// Normal reset needs the alarm inactive with memory latched; forceReset clears it in
 			// any state.
-			if (forceReset || ((m_AlarmStatus.State & AlarmState.Active) == AlarmState.NoState && (m_AlarmStatus.State & AlarmState.Memory) == AlarmState.Memory))
+			if (forceReset || ((m_AlarmStatus.State & AlarmState.Active) == AlarmState.Ok && (m_AlarmStatus.State & AlarmState.Memory) == AlarmState.Memory))
 			{
 				DateTime now = DateTime.UtcNow;
 				m_AlarmStatus.State = AlarmState.Ok; //Memory is the only state on this point. Memory is reset here and not in a different target.

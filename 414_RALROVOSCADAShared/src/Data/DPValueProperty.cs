@@ -340,10 +340,10 @@ namespace RALROVO.SCADA.Shared.Data
         protected override void ReadContent_AlreadyLockedBySyncLockForDPPropertyAccess(IReader reader)
         {
             m_Unit = reader.ReadValueAsAttribute<string>(Ns.SCADAStructureNs, "u", string.Empty).InternSafe();
-            m_MergeOperation = reader.ReadValueAsAttribute<MergeOperation>(Ns.SCADAStructureNs, "mo", MergeOperation.None);
+            m_MergeOperation = reader.ReadValueAsAttribute<MergeOperation>(Ns.SCADAStructureNs, "mo", MergeOperation.Merge);
             m_ValueAttributes_UseSetAndIndicateChangeForSets = new ValuePropertyAttributes(reader.ReadValueAsAttribute<DateTime>(Ns.SCADAStructureNs, "t", DateTime.MinValue), reader.ReadValueAsAttribute<ValuePropertyQuality>(Ns.SCADAStructureNs, "q", ValuePropertyQuality.Unknown));
             //pKSH169
-            reader.SerializationParameters.SetData(ValuePropertyHistory.ValueReaderParamName, GetHistoryValueReader());
+            reader.SerializationParameters.SetData(ValuePropertyHistory.HistoryValueReaderSerializationParameter, GetHistoryValueReader());
             m_HistoryEnvironment = reader.ReadObject<ValuePropertyHistory>(Ns.SCADAHistoryNs, "hist");
         }
 
@@ -357,14 +357,14 @@ namespace RALROVO.SCADA.Shared.Data
             if (serializationParameters == null || !serializationParameters.GetData<bool>(SerializeOnlyValuesSerializationParameters, false))
             {
                 writer.WriteValueAsAttribute<string>(Ns.SCADAStructureNs, "u", m_Unit, string.Empty);
-                writer.WriteValueAsAttribute<MergeOperation>(Ns.SCADAStructureNs, "mo", m_MergeOperation, MergeOperation.None);
+                writer.WriteValueAsAttribute<MergeOperation>(Ns.SCADAStructureNs, "mo", m_MergeOperation, MergeOperation.Merge);
             }
             //pKSH169
             if (m_HistoryEnvironment != null)
             {
                 // SerializationParameters is dereferenced directly here, unlike the null-tolerant
                 // check above.
-                writer.SerializationParameters.SetData(ValuePropertyHistory.ValueWriterParamName, GetHistoryValueWriter());
+                writer.SerializationParameters.SetData(ValuePropertyHistory.HistoryValueWriterSerializationParameter, GetHistoryValueWriter());
 
                 //p9.01 New serialization format - originally serialization used common writer function, because property history has special properties interpretation and versioning it is needed to write to separate xml node
                 if (writer.SerializationParameters.GetData<bool>(ValuePropertyHistory.HistoryStorageFormatV2_ParamName, false))

@@ -2,9 +2,7 @@ using RALROVO.Core.Access.Authentication;
 using RALROVO.Core.Access.Control;
 using RALROVO.Core.Collections.Groups;
 using RALROVO.Core.Extensibility;
-using RALROVO.SCADA.Shared.Command;
 using System;
-using static RALROVO.SCADA.Shared.History.LocaleDependentTextConstants;
 
 namespace RALROVO.SCADA.Shared.Data
 {
@@ -171,7 +169,10 @@ namespace RALROVO.SCADA.Shared.Data
 		Stopping = 0x200,
 		AcceptingNewData = 0x400,
 		Warning = 0x4000,
-		Error = 0x8000
+		Error = 0x8000,
+		// flag bits masked off by ProjectStats (a project that went fatal / whose start failed)
+		Fatal = 0x10000,
+		StartFailed = 0x20000
 	}
 
 	public enum ProjectDataStatus

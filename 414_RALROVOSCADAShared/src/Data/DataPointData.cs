@@ -1,12 +1,9 @@
 using RALROVO.Core.Access.Control;
 using RALROVO.Core.Collections.Groups;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Persistence.Serialization.Binary;
 using RALROVO.Core.Utility;
 using RALROVO.SCADA.Shared.Kernel.Rights;
-using RALROVO.SCADA.Shared.Properties;
 using RALROVO.SCADA.Shared.RemoteAccess;
-using RALROVO.SCADA.Shared.TemperatureControl;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using System;
@@ -313,7 +310,7 @@ namespace RALROVO.SCADA.Shared.Data
 
             // The writing assembly's version is stored for information; ReadFrom does not read it
             // back.
-            writer.WriteValueAsAttribute(DataPointFileXmlNamespace, "assemblyVersion", VersionInfo.GetEntryAssemblyVersion());
+            writer.WriteValueAsAttribute(DataPointFileXmlNamespace, "assemblyVersion", VersionInfo.GetEntryAssemblyVersion("ASP.NET generated"));
 
             if (this.m_PluginData != null)
                 writer.WriteObject(DataPointFileXmlNamespace, "pluginData", m_PluginData);

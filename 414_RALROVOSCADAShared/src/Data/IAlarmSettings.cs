@@ -1,8 +1,5 @@
 using RALROVO.Core.Nt.Access.Authentication;
-using RALROVO.Core.Nt.Alarm.Notification;
-using RALROVO.Core.Nt.DeltaFile;
 using RALROVO.Core.Ntp;
-using RALROVO.SCADA.Shared.Data.Enums;
 
 namespace RALROVO.SCADA.Shared.Data
 {

@@ -74,7 +74,7 @@ namespace RALROVO.SCADA.Shared.Data
         {
             // The list is read without clearing first, so reading into a filled instance throws on
             // an id that is already present.
-            IList<PluginDataItem> pdis = reader.ReadListOfObjects<PluginDataItem>("http://dev.vendor.example/scada/datapoints", "pdis", null);
+            IList<PluginDataItem> pdis = reader.ReadListOfObjects<PluginDataItem>("http://dev.vendor.example/scada/datapoints", "pdis");
             if (pdis != null)
             {
                 foreach (PluginDataItem item in pdis)

@@ -3,6 +3,7 @@
 namespace RALROVO.SCADA.Shared.Data
 {
     using RALROVO.Core.Persistence.Serialization;
+    using RALROVO.Core.Utility;
     using System;
     using System.Collections.Generic;
     using System.Globalization;

@@ -2,16 +2,10 @@ using System;
 using System.Collections.Generic;
 
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.NetCore.Common;
-using RALROVO.NetCore.Common.Data;
 using RALROVO.Core.Time;
-using RALROVO.SCADA.Shared.Data.Serialization;
 using RALROVO.Core.Access.Client;
 using RALROVO.SCADA.Shared.RemoteAccess;
-using RALROVO.SCADA.Shared.Data.SimplifiedTypes;
-using RALROVO.SCADA.Shared.Modensa;
 using RALROVO.SCADA.Backend;
-using RALROVO.SCADA.Backend.Common;
 using RALROVO.SCADA.Shared.Diagnostics;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared;

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Time;
-using RALROVO.NetCore.Common;
-using RALROVO.NetCore.Common.Data;
-using RALROVO.NetCore.DataAccessTypes;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.Core.ServerMonitor.Shared;
 

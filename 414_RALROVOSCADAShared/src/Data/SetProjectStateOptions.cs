@@ -1,6 +1,3 @@
-using RALROVO.Core.Nt.Access.Client;
-using RALROVO.SCADA.Shared.Client;
-using RALROVO.SCADA.Shared.Data.Enums;
 
 namespace RALROVO.SCADA.Shared.Data
 {

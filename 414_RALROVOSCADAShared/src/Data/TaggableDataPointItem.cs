@@ -1,7 +1,4 @@
 using System.Xml.Serialization;
-using RALROVO.SCADA.Shared.Tagging;
-using RALROVO.NetCore.Common.Data;
-using RALROVO.SCADA.Shared.Data.SimplifiedTypes;
 using RALROVO.Core.Persistence.Serialization;
 
 namespace RALROVO.SCADA.Shared.Data

@@ -11,6 +11,10 @@ namespace RALROVO.SCADA.Shared.Diagnostics
     None,
     Starting,
     Stopping,
+    // names the server (292) and the plug-in sets use
+    StartInitializationPhase,
+    StartPhase,
+    Stopped,
   }
 
   /// <summary>

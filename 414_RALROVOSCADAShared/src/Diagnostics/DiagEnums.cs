@@ -25,47 +25,23 @@ namespace RALROVO.SCADA.Shared.Diagnostics
 		StartFailed,
 		Stopping,
 		Stopped,
-		StopFailed
+		StopFailed,
+		// The names the server (292) and its host (423) set, for the same states
+		NotStarted = None,
+		Configure = Starting,
+		InProgress = Starting,
+		Running = Started,
+		CompletedWithWarnings = StartedWithWarnings,
+		Error = StartFailed,
+		ConfigurationError = StartFailed,
+		FailedProject = StartFailed,
+		InternalException = StartFailed,
+		StopError = StopFailed,
+		StoppedWithError = StopFailed
 	}
 
-	public enum DiagProjectLoadStatus
-	{
-		None,
-		Loaded,
-		LoadFailed
-	}
 
-	/// <summary>
-	/// Tells how an exception met during diagnostics is to be treated.
-	/// </summary>
-	public enum DiagExceptionMeaning
-	{
-		Error,
-		Warning,
-		Cancel,
-		Skip
-	}
 
-	public enum DiagPluginPhase
-	{
-		None,
-		Prepared,
-		Inited,
-		Started,
-		Eval
-	}
 
-	public enum DiagDatapointPhase
-	{
-		None,
-		Inited,
-		Started
-	}
 
-	public enum DiagExpectedStatus
-	{
-		None,
-		Started,
-		Stopped
-	}
 }

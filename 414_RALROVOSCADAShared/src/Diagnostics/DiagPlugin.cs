@@ -9,6 +9,11 @@ namespace RALROVO.SCADA.Shared.Diagnostics
     None,
     Starting,
     Stopping,
+    // names the server (292) and the plug-in sets use
+    Prepared,
+    Inited,
+    Started,
+    Eval,
   }
 
   /// <summary>

@@ -14,6 +14,11 @@ namespace RALROVO.SCADA.Shared.Diagnostics
     Loaded,
     Clearing,
     ClearFailed,
+    // names the server (292) and the plug-in sets use
+    Load = Loading,
+    OK = Loaded,
+    Failed = LoadFailed,
+    InternalException = LoadFailed,
   }
 
   public enum DiagExpectedStatus
@@ -22,6 +27,9 @@ namespace RALROVO.SCADA.Shared.Diagnostics
     Loaded,
     Started,
     Stopped,
+    // names the server (292) and the plug-in sets use
+    Running = Started,
+    SuccessfullyStarted = Started,
   }
 
   public class DiagProject : DiagBase, IDiagCancelation

@@ -6,7 +6,9 @@ namespace RALROVO.SCADA.Shared.Diagnostics
   public enum DiagExceptionMeaning
   {
     Warning,
-    Skip
+    Skip,
+    // aborts the whole start or stop (141's DiagBase rethrows it)
+    Cancel
   }
 
   /// <summary>

@@ -84,6 +84,8 @@ namespace RALROVO.SCADA.Shared.History
     {
         public const string HistoryValueWriterSerializationParameter = "histValWriter";
         public const string HistoryValueReaderSerializationParameter = "histValReader";
+        /// <summary>Set (true) where the history is written in its own "hist" node (format 2).</summary>
+        public const string HistoryStorageFormatV2_ParamName = "histStorageFormatV2";
 
         public const string ValuePropertyHistoryFileXmlNamespace = "http://xml.example/scada/history";
 

@@ -1,10 +1,8 @@
 using RALROVO.Core.Access.Client;
 using RALROVO.DomainWrapper.Client;
-using RALROVO.NetCore.SCADA.Backend;
 using RALROVO.Service.Shared;
 using RALROVO.SCADA.Orchestrator.Shared;
 using RALROVO.SCADA.Shared.Alarms;
-using RALROVO.SCADA.Shared.Configuration;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Diagnostics;
 using RALROVO.SCADA.Shared.Events;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Microsoft.Extensions.Logging;
-using RALROVO.SCADA.Shared.Transactions;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Diagnostics;
 using RALROVO.Core.Access.Authentication;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.Transactions;
 using RALROVO.SCADA.Shared.Diagnostics;
 using RALROVO.Core.Access.Authentication;
 using RALROVO.Core.License;

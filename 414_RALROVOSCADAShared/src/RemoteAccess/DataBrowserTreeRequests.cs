@@ -2,7 +2,6 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
 {
     using RALROVO.Core.Persistence.Serialization;
     using RALROVO.Core.Utility;
-    using RALROVO.SCADA.Shared.BackEnd;
     using RALROVO.SCADA.Shared.Data;
     using System;
     using System.Collections.Generic;

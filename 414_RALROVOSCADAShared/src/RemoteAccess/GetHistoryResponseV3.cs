@@ -1,3 +1,4 @@
+using RALROVODynamicJsonHelper = RALROVO.Core2.Rest.RALROVODynamicJsonHelper;
 using RALROVO.Core2.Rest.RemoteData;
 using RALROVO.Core2.Rest.Utils;
 using RALROVO.SCADA.Shared.Data;

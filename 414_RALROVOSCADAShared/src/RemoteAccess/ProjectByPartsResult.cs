@@ -4,7 +4,6 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
     using System.Collections.Generic;
     using System.Linq;
     using RALROVO.Core.Persistence.Serialization;
-    using RALROVO.SCADA.Shared.BackEnd;
 
     /// <summary>
     /// Class to contain data tree descriptions and data point descriptions,

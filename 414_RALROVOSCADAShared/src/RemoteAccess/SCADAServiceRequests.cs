@@ -744,7 +744,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
         /// For example Offset 0 with Count 50 passes, while Count 0 or Offset -1 each add a
         /// message.
         /// </summary>
-        public override void SimpleValidate(String path, Core.Extensions.SimpleValidator validator)
+        public override void SimpleValidate(String path, SimpleValidator validator)
         {
             // Base rules run first, so their messages come before the ones added here.
             base.SimpleValidate(path, validator);
@@ -815,7 +815,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
         /// entries, VariableOffset 0 to 2 passes and 3 fails, despite the message saying "greater
         /// than".
         /// </summary>
-        public override void SimpleValidate(String path, Core.Extensions.SimpleValidator validator)
+        public override void SimpleValidate(String path, SimpleValidator validator)
         {
             base.SimpleValidate(path, validator);
             if (ProvidersDps == null || ProvidersDps.Count == 0)

@@ -4,7 +4,6 @@ using RALROVO.Core;
 using RALROVO.Core.Access.Client;
 using RALROVO.Core.Access.Control;
 using RALROVO.Core.Access.Server;
-using RALROVO.SCADA.Backend.Ports.Persistence;
 
 namespace RALROVO.SCADA.Shared.RemoteAccess
 {

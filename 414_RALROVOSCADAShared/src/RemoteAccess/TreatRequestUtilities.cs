@@ -3,8 +3,8 @@ using RALROVO.Core.RemoteAccess;
 using RALROVO.Core.Access.Client;
 using RALROVO.Core.Access.Server;
 using System.ServiceModel;
+using NewtonsoftHelper = RALROVO.Core2.Rest.NewtonsoftHelper;
 using RALROVO.Core2.Rest.RemoteData;
-using RALROVO.SCADA.Shared.Configuration;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Primitives;
@@ -149,7 +149,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                     string.IsNullOrEmpty(request.CredentialsV3.Token) &&
                     string.IsNullOrEmpty(request.CredentialsV3.Name) &&
                     string.IsNullOrEmpty(request.CredentialsV3.Password))
-                    response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.MissingParams, "Missing credentials."));
+                    response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InputError, "Missing credentials."));
 
                 // Credentials are converted whenever they are required, even if all fields are
                 // empty, and also when optional but present.
@@ -183,7 +183,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                 else if (ex is InvalidCredentialException || ex is UnauthorizedAccessException)
                     response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InvalidCredentials, ex.Message));
                 else
-                    response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.UnknownError));
+                    response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InternalError));
             }
 
             String logResponseStackTraceText2 = null;
@@ -212,7 +212,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
             LogResponseIfNotOk(response, logger, getMethodNameForStatistics(), logResponseStackTraceText2);
                     
             if(response == null)
-                response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.UnknownError, "Building proper response body failed." + logResponseStackTraceText2));
+                response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InternalError, "Building proper response body failed." + logResponseStackTraceText2));
 
             var mimeType2 = "application/json";
             // The body is written before the MIME type is set.
@@ -229,7 +229,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
             string methodName, String exLogText)
         {
             if (response != null && response.Result != null && response.Result.Code != (int) V3BaseResultCode.Ok &&
-                response.Result.Code != (int) V3BaseResultCode.NotAChange &&
+                response.Result.Code != (int) V3BaseResultCode.NoDataChange &&
                 logger != null)
             {
                 logger.LogError("API CALL ({0}) - Code:{1} ({2}), Message:{3}{4}",
@@ -249,7 +249,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
             if (String.IsNullOrEmpty(request.CredentialsV3.Token))
                 return new ServerCredentials(
                     request.CredentialsV3.Name, 
-                    new PasswordEntry(PasswordEncoding.PlainText,
+                    new PasswordEntry(PasswordEncoding.ClearText,
                         request.CredentialsV3.Password),
                     request.CredentialsV3.Domain);
             return new ServerCredentials(request.CredentialsV3.Token);
@@ -280,7 +280,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                     // Unlike the POST variant, a null handler result becomes UnknownError here, so
                     // it is logged.
                     if (response == null)
-                        response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.UnknownError));
+                        response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InternalError));
                 }
                 finally
                 {
@@ -301,7 +301,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                 if (ex is InvalidCredentialException || ex is UnauthorizedAccessException)
                     response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InvalidCredentials, ex.Message));
                 else
-                    response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.UnknownError));
+                    response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InternalError));
             }
             String logResponseStackTraceText2 = null;
             if (exception != null)
@@ -321,7 +321,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
             LogResponseIfNotOk(response, logger, GetMethodNameForStatictics(context), logResponseStackTraceText2);
                    
             if(response == null)
-                response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.UnknownError, "Building proper response body failed." + logResponseStackTraceText2));
+                response = new ResponseV3<Tres>(new ResultV3(V3BaseResultCode.InternalError, "Building proper response body failed." + logResponseStackTraceText2));
 
             var mimeType2 = "application/json";
             NewtonsoftHelper.SerializeToStream(response, responseStream, null);

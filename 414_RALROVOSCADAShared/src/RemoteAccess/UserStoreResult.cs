@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.SCADA.Backend.Ports.Persistence;
 
 namespace RALROVO.SCADA.Shared.RemoteAccess
 {

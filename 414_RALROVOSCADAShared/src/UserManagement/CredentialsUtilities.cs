@@ -23,7 +23,7 @@ namespace RALROVO.SCADA.Shared.UserManagement
             }
 
             // The V3 password is wrapped as a raw, unencoded PasswordEntry.
-            return new ServerCredentials(serverCredentialsV3.Name, new PasswordEntry(PasswordEncoding.Raw, serverCredentialsV3.Password), serverCredentialsV3.Domain);
+            return new ServerCredentials(serverCredentialsV3.Name, new PasswordEntry(PasswordEncoding.ClearText, serverCredentialsV3.Password), serverCredentialsV3.Domain);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace RALROVO.SCADA.Shared.UserManagement
                 return new ServerCredentials(serverCredentialsV3.Token);
             }
 
-            return new ServerCredentials(serverCredentialsV3.Name, new PasswordEntry(PasswordEncoding.Raw, serverCredentialsV3.Password), serverCredentialsV3.Domain);
+            return new ServerCredentials(serverCredentialsV3.Name, new PasswordEntry(PasswordEncoding.ClearText, serverCredentialsV3.Password), serverCredentialsV3.Domain);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using RALROVO.Service.Client.BaseClient;
 using RALROVO.Service.Client.ApiCaller;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.SCADA.Shared;

@@ -1,7 +1,6 @@
 namespace RALROVO.SCADA.Client.V3
 {    
     using RALROVO.Service.Client.ApiCaller;
-    using RALROVO.Service.Client.BaseClient;
     using RALROVO.Service.Client.Rest.V3;
     using RALROVO.Service.Shared;
     using RALROVO.Service.Shared.Rest.V3;

@@ -12,11 +12,6 @@ namespace RALROVO.Core.Access.Authentication
         Group = 2,
         Permission = 3,
         
-        LoggedUser = 4,
-
-        // the names the SCADA project-storage contracts (356) use
-        User = PersistentUser,
-        UserGroup = Group,
-        AuthUser = LoggedUser
+        LoggedUser = 4
     }
 }

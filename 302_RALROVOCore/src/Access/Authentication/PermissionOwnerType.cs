@@ -16,6 +16,8 @@ namespace RALROVO.Core.Access.Authentication
         /// <summary>
         /// Owner of the permission is everyone. That includes identified and authenticated users.
         /// </summary>
-        Everyone
+        Everyone,
+        // an owner named by role (the SCADA project read/write roles, 414)
+        Role
     }
 }

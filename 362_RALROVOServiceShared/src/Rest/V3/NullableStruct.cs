@@ -93,6 +93,28 @@ namespace RALROVO.Service.Shared.Rest.V3
             return m_HasValue ? m_Value : defaultValue;
         }
 
+        /// <summary>
+        /// A present value counts (a present null too); a reducible object counts only when one of
+        /// its slots does.
+        /// </summary>
+        public Boolean HasAnySubValue
+        {
+            get
+            {
+                return m_HasValue && (!(m_Value is IReducible<T> reducible) || reducible.HasAnySubValue);
+            }
+        }
+
+        /// <summary>
+        /// Drops the empty and null subtrees of a reducible value; any other value stays as it is.
+        /// </summary>
+        public NullableStruct<T> Reduce()
+        {
+            if (!m_HasValue)
+                return NoValue;
+            return m_Value is IReducible<T> reducible ? reducible.Reduce() : this;
+        }
+
 
 
         // Vergleiche

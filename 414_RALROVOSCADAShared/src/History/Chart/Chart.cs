@@ -11,6 +11,9 @@ namespace RALROVO.SCADA.Shared.History.Chart
     [SerializationGuid("5BA0F720-C2F7-4E8F-872C-1609FC529189")]
     public class Chart : IRalrovoSerializable, IComparable, Core.Access.Authentication.IExternalPermissionElement
     {
+        /// <summary>The chart file's XML namespace, which the chart settings read and write in.</summary>
+        public const string Namespace = ProjectCharts.ChartFileXmlNamespace;
+
         private Guid m_Id;
         private string m_Name;
         private Guid? m_ProjectId;

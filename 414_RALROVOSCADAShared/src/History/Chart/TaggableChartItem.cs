@@ -4,9 +4,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Access.Control;
-using RALROVO.Core.Util.Event;
 using System.Collections.Concurrent;
-using RALROVO.Core.Util.Event.Signal;
 
 namespace RALROVO.SCADA.Shared.History.Chart
 {

@@ -12,5 +12,9 @@ namespace RALROVO.SCADA.Shared.Kernel.Rights
         ViewInGenericTextView,
         ViewInChartView,
         AlarmSettings,
+        // the project rights the external permissions map to (ScadaAppPermission)
+        Create,
+        Control,
+        AuditEventsView
     }
 }

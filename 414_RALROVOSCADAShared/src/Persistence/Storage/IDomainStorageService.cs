@@ -1,9 +1,5 @@
 using RALROVO.Core.Persistence.Storage;
-using RALROVO.Core.Persistence.Storage.ChangeHistory;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.Persistence.Storage.Json.ChangeHistory;
-using RALROVO.SCADA.Shared.Persistence.Storage.Json.Export;
-using RALROVO.SCADA.Shared.Persistence.Storage.Json.Import;
 using System;
 using System.Threading;
 

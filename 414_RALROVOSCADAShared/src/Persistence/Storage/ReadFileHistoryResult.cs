@@ -8,8 +8,8 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage
     /// </summary>
     public int NextOffset;
 
-    private IList<ProjectStorage.Shared.ReadFileHistoryOutputItem> _items;
-    public IList<ProjectStorage.Shared.ReadFileHistoryOutputItem> Items
+    private IList<SCADA.ProjectStorage.Shared.ReadFileHistoryOutputItem> _items;
+    public IList<SCADA.ProjectStorage.Shared.ReadFileHistoryOutputItem> Items
     {
       readonly get { return this._items; }
       set { this._items = value; }

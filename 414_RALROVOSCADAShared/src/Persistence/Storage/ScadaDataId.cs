@@ -116,12 +116,12 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage
 		{
 			var parents = new List<RALROVO.SCADA.ProjectStorage.Shared.FileParent>();
 			// The project is always added as parent 0, and the other parents shift up by one.
-			parents.Add( new ProjectStorage.Shared.FileParent() { Index = 0, Type = "project", Name = Xm.XmlConvert.ToString( ProjectId )  } );
+			parents.Add( new SCADA.ProjectStorage.Shared.FileParent() { Index = 0, Type = "project", Name = Xm.XmlConvert.ToString( ProjectId )  } );
 			if( Parents != null )
 			{
 				for( int i = 0; i < Parents.Length; i++ )
 				{
-					parents.Add( new ProjectStorage.Shared.FileParent()
+					parents.Add( new SCADA.ProjectStorage.Shared.FileParent()
 					{
 						Index = i + 1,
 						Type = Parents[i].Type,

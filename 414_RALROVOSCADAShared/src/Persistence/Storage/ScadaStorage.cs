@@ -7,13 +7,6 @@ using Microsoft.Extensions.Logging;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.Core.License;
-using RALROVO.Core.ObjectModel;
-using RALROVO.Schema.Scada.Modbus;
-using RALROVO.Schema.Scada.ProtocolTemplates.Modbus;
-using RALROVO.Schema.Scada.ProtocolTemplates.Opc;
-using RALROVO.Schema.Scada.Style;
-using RALROVO.Schema.Shared;
-using RALROVO.SCADA.Shared.Messages;
 using RALROVO.StructuredStorage.Shared;
 
 namespace RALROVO.SCADA.Shared.Persistence.Storage
@@ -275,7 +268,7 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage
                 .ReadRoot<T>(ns, keyName, ctorParams);
         }
 
-        public async Task<LoadFileResult> LoadFoundFileAsync(ProjectStorage.Shared.FileKeyAndVariation id, LoadFoundFileOptions options = default(LoadFoundFileOptions))
+        public async Task<LoadFileResult> LoadFoundFileAsync(SCADA.ProjectStorage.Shared.FileKeyAndVariation id, LoadFoundFileOptions options = default(LoadFoundFileOptions))
         {
             return await ThreadSafeCallAsync(
                 async () =>
@@ -286,7 +279,7 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage
                 (r) => r.ToStringLog());
         }
 
-        public async Task<T> LoadFoundFileDeserializeAsync<T>(ProjectStorage.Shared.FileKeyAndVariation id, string @ns, string keyName, params object[] ctorParams) where T : IRalrovoSerializable
+        public async Task<T> LoadFoundFileDeserializeAsync<T>(SCADA.ProjectStorage.Shared.FileKeyAndVariation id, string @ns, string keyName, params object[] ctorParams) where T : IRalrovoSerializable
         {
             LoadFileResult lFileData = await ThreadSafeCallAsync(
                 async () =>

@@ -7,7 +7,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
     /// </summary>
     public class ProjectMessageOwner : ProjectMessageOwner_Persistent
     {
-        protected override DomainEntityType GetUserEntityType() => DomainEntityType.User;
+        protected override DomainEntityType GetUserEntityType() => DomainEntityType.PersistentUser;
 
         public ProjectMessageOwner() { }
         public ProjectMessageOwner(DomainEntityKey domainEntityKey) : base(domainEntityKey) { }
@@ -15,7 +15,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         /// A null identity gives an owner with null domain and name, which the create validator
         /// then rejects by name.
         /// </summary>
-        public ProjectMessageOwner(IRalrovoIdentity identity) : base(new DomainEntityKey { Domain = identity?.Domain, Name = identity?.Name, Type = DomainEntityType.User }) { } 
+        public ProjectMessageOwner(IRalrovoIdentity identity) : base(new DomainEntityKey { Domain = identity?.Domain, Name = identity?.Name, Type = DomainEntityType.PersistentUser }) { } 
     }
 
 }

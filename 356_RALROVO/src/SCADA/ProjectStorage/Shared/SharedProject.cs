@@ -43,7 +43,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
     /// </summary>
     protected virtual DomainEntityType GetUserEntityType()
     {
-      return (DomainEntityType.User);
+      return (DomainEntityType.PersistentUser);
     }
 
     /// <summary>
@@ -70,13 +70,13 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         // Any entity type not listed here reads as "Unknown".
         switch (m_DomainEntityKey.Type)
         {
-          case DomainEntityType.User:
+          case DomainEntityType.PersistentUser:
             return (OwnerType_User);
 
-          case DomainEntityType.UserGroup:
+          case DomainEntityType.Group:
             return (OwnerType_Group);
 
-          case DomainEntityType.AuthUser:
+          case DomainEntityType.LoggedUser:
             return (OwnerType_User);
         }
         return (OwnerType_Unknown);
@@ -89,7 +89,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
           m_DomainEntityKey.Type = GetUserEntityType();
         else
           if (String.Equals(value, OwnerType_Group, StringComparison.InvariantCultureIgnoreCase))
-            m_DomainEntityKey.Type = DomainEntityType.UserGroup;
+            m_DomainEntityKey.Type = DomainEntityType.Group;
           else
             m_DomainEntityKey.Type = DomainEntityType.Unknown;
       }

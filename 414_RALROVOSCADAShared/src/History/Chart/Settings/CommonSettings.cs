@@ -1,7 +1,6 @@
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.ServerMonitor;
-using RALROVO.SCADA.Shared.Access.Rights;
 using System;
 using System.Linq;
 

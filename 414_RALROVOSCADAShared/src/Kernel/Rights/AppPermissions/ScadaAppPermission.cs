@@ -467,20 +467,20 @@ namespace RALROVO.SCADA.Shared.Kernel.Rights.AppPermissions
                     // "/core/TotalCountChart".
                     if (!string.IsNullOrEmpty(additionalStatisticsKey))
                     {
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/TotalCount{baseStatisticsKey}/{additionalStatisticsKey}", 1, 0, MessageOperation.Count, "req"));
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/RequestPerMinute{baseStatisticsKey}/{additionalStatisticsKey}", 1, 0, MessageOperation.RequestsPerMinute));
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/MaxDuration{baseStatisticsKey}/{additionalStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.MaxValue, "ms"));
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/AverageDuration{baseStatisticsKey}/{additionalStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.AverageValue, "ms"));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/TotalCount{baseStatisticsKey}/{additionalStatisticsKey}", 1, 0, MessageOperation.INCREMENT, "req"));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/RequestPerMinute{baseStatisticsKey}/{additionalStatisticsKey}", 1, 0, MessageOperation.RATE, null));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/MaxDuration{baseStatisticsKey}/{additionalStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.MAX, "ms"));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/AverageDuration{baseStatisticsKey}/{additionalStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.RATE_AVERAGE, "ms"));
                     }
                     else
                     {
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/TotalCount{baseStatisticsKey}", 1, 0, MessageOperation.Count, "req"));
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/RequestPerMinute{baseStatisticsKey}", 1, 0, MessageOperation.RequestsPerMinute));
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/MaxDuration{baseStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.MaxValue, "ms"));
-                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/AverageDuration{baseStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.AverageValue, "ms"));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/TotalCount{baseStatisticsKey}", 1, 0, MessageOperation.INCREMENT, "req"));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/RequestPerMinute{baseStatisticsKey}", 1, 0, MessageOperation.RATE, null));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/MaxDuration{baseStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.MAX, "ms"));
+                        newStatMessage.MessageData.Add(statisticsService.CreateNewMessageData(true, $"/core/AverageDuration{baseStatisticsKey}", duration.TotalMilliseconds, 0, MessageOperation.RATE_AVERAGE, "ms"));
                     }
 
-                    statisticsService.SendMessage(newStatMessage);
+                    statisticsService.SendMessage(newStatMessage, true);
                 }
             };
         }

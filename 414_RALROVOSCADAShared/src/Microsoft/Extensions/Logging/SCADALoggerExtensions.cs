@@ -51,6 +51,20 @@ namespace Microsoft.Extensions.Logging
             }
         }
 
+        /// <summary>
+        /// Logs the message with the properties as the entry's scope; a duration is added to the
+        /// text in milliseconds.
+        /// </summary>
+        public static void LogProperties(this ILogger logger, LogLevel logLevel, string message, Exception exception, TimeSpan? duration, List<KeyValuePair<string, string>> properties)
+        {
+            if (logger == null || !logger.IsEnabled(logLevel))
+                return;
+            using (logger.BeginScope(properties))
+            {
+                logger.Log(logLevel, exception, duration.HasValue ? $"{message} ({duration.Value.TotalMilliseconds} ms)" : message);
+            }
+        }
+
         #endregion
     }
 }

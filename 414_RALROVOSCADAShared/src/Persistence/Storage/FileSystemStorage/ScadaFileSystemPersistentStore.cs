@@ -10,7 +10,6 @@ using System.IO;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Kernel;
-using RALROVO.Core.Extensions.System;
 
 namespace RALROVO.SCADA.Shared.Persistence.Storage.FileSystemStorage
 {
@@ -353,7 +352,7 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage.FileSystemStorage
                             {
                                 Variation = dataId.Variation,
                                 LastChange = lastWriteTime,
-                                Packer = FilePacker.NoPacker,
+                                Packer = FilePacker.None,
                                 StorageFileId = null
                             };
                         }
