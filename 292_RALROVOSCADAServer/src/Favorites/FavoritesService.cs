@@ -4,7 +4,6 @@ namespace RALROVO.SCADA.Server.Favorites
     using RALROVO.Core.Rest.RemoteData;
     using RALROVO.Core2.Rest.RemoteData;
     using Microsoft.Extensions.Logging;
-    using Services.Shared;
     using StatServer.Shared;
     using StructuredStorage.Client;
     using StructuredStorage.Shared;
