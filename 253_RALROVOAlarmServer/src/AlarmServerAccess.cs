@@ -431,8 +431,8 @@ namespace RALROVO.AlarmServer
 			{
 				// Credentials come from HTTP headers rather than from a contract parameter,
 				// because these methods are plain web stream endpoints.
-				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders();
-				var dataId = DataId.DecodeFromBase64(WebServerUtilities.GetHeader("RALROVO.dataId"));
+				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders(OperationContext.Current);
+				var dataId = DataId.DecodeFromBase64(WebServerUtilities.GetHeader(OperationContext.Current, "RALROVO.dataId"));
 
 				// The path is checked before the MIME type is set and any output is written, so a
 				// rejected request produces only the serialized error.
@@ -457,7 +457,7 @@ namespace RALROVO.AlarmServer
 			{
 				// Every exception, including credential and rights failures, is serialized into
 				// the response stream and a header instead of being thrown as a WCF fault.
-				return WebServerUtilities.SerializeExceptionAndSetHeader(ex);
+				return WebServerUtilities.SerializeExceptionAndSetHeader(OperationContext.Current, ex);
 			}
 		}
 
@@ -468,7 +468,7 @@ namespace RALROVO.AlarmServer
 		{
 			try
 			{
-				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders();
+				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders(OperationContext.Current);
 				// Configuration has a fixed data id and no client path check, so access here
 				// depends only on what GetDataForDataTransfer does with the credentials.
 				WebServerUtilities.SetWebResponseMime("text/xml");
@@ -486,7 +486,7 @@ namespace RALROVO.AlarmServer
 			}
 			catch (Exception ex)
 			{
-				return WebServerUtilities.SerializeExceptionAndSetHeader(ex);
+				return WebServerUtilities.SerializeExceptionAndSetHeader(OperationContext.Current, ex);
 			}
 		}
 
@@ -497,12 +497,12 @@ namespace RALROVO.AlarmServer
 		{
 			try
 			{
-				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders();
-				var encodedDataId = WebServerUtilities.GetHeader("RALROVO.dataId");
+				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders(OperationContext.Current);
+				var encodedDataId = WebServerUtilities.GetHeader(OperationContext.Current, "RALROVO.dataId");
 				// The description header arrives Base64-encoded, while the data id is decoded
 				// separately with DataId.DecodeFromBase64.
-				var description = WebServerUtilities.GetHeaderFromBase64("RALROVO.dataDescription");
-				using (var dataStream = WebServerUtilities.DecompressStream(data))
+				var description = WebServerUtilities.GetHeaderFromBase64(OperationContext.Current, "RALROVO.dataDescription");
+				using (var dataStream = WebServerUtilities.DecompressStream(OperationContext.Current, data))
 				{
 					var dataId = DataId.DecodeFromBase64(encodedDataId);
 					// The path check runs inside the using block, so the decompressed stream is
@@ -515,7 +515,7 @@ namespace RALROVO.AlarmServer
 			}
 			catch (Exception ex)
 			{
-				return WebServerUtilities.SerializeExceptionAndSetHeader(ex);
+				return WebServerUtilities.SerializeExceptionAndSetHeader(OperationContext.Current, ex);
 			}
 		}
 
@@ -526,8 +526,8 @@ namespace RALROVO.AlarmServer
 		{
 			try
 			{
-				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders();
-				using (var dataStream = WebServerUtilities.DecompressStream(data))
+				var credentials = DataTransferManager.CreateServerCredentialsFromSafeHeaders(OperationContext.Current);
+				using (var dataStream = WebServerUtilities.DecompressStream(OperationContext.Current, data))
 				{
 					// Configuration uploads store an empty description and use the fixed
 					// configuration data id.
@@ -537,7 +537,7 @@ namespace RALROVO.AlarmServer
 			}
 			catch (Exception ex)
 			{
-				return WebServerUtilities.SerializeExceptionAndSetHeader(ex);
+				return WebServerUtilities.SerializeExceptionAndSetHeader(OperationContext.Current, ex);
 			}
 		}
 

@@ -260,7 +260,7 @@ namespace RALROVO.AlarmServer
                 FileTransferSession session = connection.GetFileTransferSession(downloadSessionId);
                 if (session != null)
                 {
-                    chunk = session.DownloadChunk(ref lastChunk, MaxDownloadUploadChunkSize);
+                    chunk = session.DownloadChunk(out lastChunk, MaxDownloadUploadChunkSize);
                 }
             }
             // The session is removed as soon as the last chunk has been handed out, so a further
@@ -389,7 +389,7 @@ namespace RALROVO.AlarmServer
                     ChangeMethod = "AlarmServer",
                     Id = parentAp.Id,
                     Importance = 100,
-                    Kind = RecordKind.AlarmStateChange,
+                    Kind = RecordKind.StateChange,
                     LogLine = logLine,
                     RecordFlags = RecordFlags.EventIsFullPayload,
                     SubmitterInstanceId = "AlarmServer",
@@ -419,7 +419,7 @@ namespace RALROVO.AlarmServer
                         // A client that is reporting again moves from a warning (or no state yet)
                         // to UsedByServer; a state that is already UsedByServer without Warning is
                         // left alone so no duplicate record is written on every pass.
-                        if ((newState & State.Warning) == State.Warning || newState == State.None)
+                        if ((newState & State.Warning) == State.Warning || newState == State.Unknown)
                         {
                             changeAvailable = true;
                             newState = State.UsedByServer;
@@ -430,7 +430,7 @@ namespace RALROVO.AlarmServer
                         // A silent client goes to Free|Warning from Error, from plain
                         // UsedByServer, or from no state; a state that already carries Warning is
                         // left unchanged, so the alarm is raised only once per outage.
-                        if ((newState & State.Error) == State.Error || ((newState & (State.UsedByServer | State.Warning)) == State.UsedByServer) || newState == State.None)
+                        if ((newState & State.Error) == State.Error || ((newState & (State.UsedByServer | State.Warning)) == State.UsedByServer) || newState == State.Unknown)
                         {
                             changeAvailable = true;
                             newState = State.Free | State.Warning;
@@ -465,7 +465,7 @@ namespace RALROVO.AlarmServer
                             // Acknowledge is added only while the point shows a warning; other
                             // states keep their flags.
                             if ((newState & State.Warning) == State.Warning)
-                                newState |= State.Acknowledge;
+                                newState |= State.Acknowledged;
                             break;
                         case AlarmCommand.DeleteAckInform:
                             // Clearing the acknowledgement of a point that is in use without a

@@ -70,7 +70,7 @@ namespace RALROVO.AlarmServer
             m_PreparedHistory = new List<AlarmRecord>();
 
             // The principal must have an identity, otherwise construction throws.
-            m_Credentials = new ServerCredentials(principal.Identity.Name, new PasswordEntry(PasswordEncoding.PlainText, password));
+            m_Credentials = new ServerCredentials(principal.Identity.Name, new PasswordEntry(PasswordEncoding.ClearText, password));
         }
 
 		/// <summary>

@@ -11,12 +11,13 @@ using System.ServiceModel.Web;
 using System.Security.Principal;
 using RALROVO.AlarmServer.Shared;
 using RALROVO.AlarmServer.Shared.RemoteAccess;
-using RALROVO.AlarmServer.Shared.Collections;
 using RALROVO.AlarmServer.Shared.Configuration;
 using RALROVO.AlarmServer.Shared.Definition;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Data.Rights;
+using RALROVO.JalmeDor.Domain.Shared;
 using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
+using RALROVO.Core.Access.Tree;
 using RALROVO.JalmeDor.Domain.Client;
 using RALROVO.Core.Access.Control;
 using RALROVO.Core.Collections.Tree;
@@ -53,7 +54,7 @@ namespace RALROVO.AlarmServer
 
 		#region Internal classes
 
-		internal class ConfigurationTreeBranchExclusionFilter: Access.Tree.IOperationSuitability<AlarmPointTreeItem>
+		internal class ConfigurationTreeBranchExclusionFilter: Core.Access.Tree.IOperationSuitability<AlarmPointTreeItem>
 		{
 			private EffectiveRightsTable m_RightsTable;
 
@@ -264,7 +265,7 @@ namespace RALROVO.AlarmServer
 
 					SpecificInformationDictionary spec = new SpecificInformationDictionary();
 					EffectiveRightsTable rightsTable = new EffectiveRightsTable(
-						PermissionTreeItem.PrepareRightsTree<AlarmPointTreeItem>(principal, m_Configuration.AlarmTrees.Items, true));
+						PermissionTreeItem.PrepareRightsTree<AlarmPointTreeItem>((IRalrovoPrincipal)principal, m_Configuration.AlarmTrees.Items, true));
 					spec.SetItem("RightsTable", rightsTable);
 					bool isAlarmServerAdmin = userGroups.Find(c => (c.Id == AuthenticationEntityInfo.AlarmServerAdministratorsGroupId)) != null;
 					spec.SetItem("IsAlarmServerAdmin", isAlarmServerAdmin);
@@ -405,7 +406,7 @@ namespace RALROVO.AlarmServer
 						// Should check the status code in Push method.
 						m_ConnectedPrincipalStates.DistributeAlarmChangesToOtherClients_ReqReadConfLock(m_Configuration, alarmChangeRecord);
 
-						if (alarmChangeRecord.Command != AlarmCommand.None)
+						if (alarmChangeRecord.Command != AlarmCommand.NoCommand)
 							ap.LastCommand = alarmChangeRecord;
 					}
 
@@ -427,7 +428,7 @@ namespace RALROVO.AlarmServer
 
 		private bool ReactOnIncomingChange_ReqConfReadLock(AlarmRecord alarmChangeRecord)
 		{
-			if (alarmChangeRecord.Command == AlarmCommand.None)
+			if (alarmChangeRecord.Command == AlarmCommand.NoCommand)
 				return false;
 
 			return m_ControllingClients.ReactOnIncomingCommand_ReqConfReadLock(alarmChangeRecord);
@@ -440,7 +441,7 @@ namespace RALROVO.AlarmServer
 
 			bool hasSetRights = true;
 
-			if (alarmChangeRecord.Command == AlarmCommand.None)
+			if (alarmChangeRecord.Command == AlarmCommand.NoCommand)
 			{
 				hasSetRights &= rightsTable.PermissionGranted(alarmPoint, AlarmPointPermissionItem.ChangeGenericState);
 			}
@@ -449,7 +450,7 @@ namespace RALROVO.AlarmServer
 				if ((alarmChangeRecord.Command & AlarmCommand.Acknowledge) == AlarmCommand.Acknowledge)
 					hasSetRights &= rightsTable.PermissionGranted(alarmPoint, AlarmPointPermissionItem.AcknowledgeAlarmItem);
 
-				if ((alarmChangeRecord.Command & AlarmCommand.ResetMemory) == AlarmCommand.ResetMemory)
+				if ((alarmChangeRecord.Command & AlarmCommand.Reset) == AlarmCommand.Reset)
 					hasSetRights &= rightsTable.PermissionGranted(alarmPoint, AlarmPointPermissionItem.ResetMemoryItem);
 			}
 
@@ -1060,7 +1061,7 @@ namespace RALROVO.AlarmServer
 					{
 						AlarmPoint newAp = newConfig.AlarmPoints[oldAp.Id];
 						if (newAp != null && newAp.CurrentRecord != null && oldAp.CurrentRecord != null
-							&& newAp.CurrentRecord.GenericState == State.Normal && oldAp.CurrentRecord.GenericState != State.Normal)
+							&& newAp.CurrentRecord.GenericState == State.Ok && oldAp.CurrentRecord.GenericState != State.Ok)
 							newAp.CurrentRecord = oldAp.CurrentRecord;
 					}
 
@@ -1093,7 +1094,7 @@ namespace RALROVO.AlarmServer
 			else
 			{
 				m_Configuration = new ServerConfiguration();
-				m_Configuration.DomainServer = new ServerIdentity("http://localhost:8500/JalmeDorDomain", "admin", new PasswordEntry(PasswordEncoding.Hash, "rw"));
+				m_Configuration.DomainServer = new ServerIdentity("http://localhost:8500/JalmeDorDomain", "admin", new PasswordEntry(PasswordEncoding.SHA1, "rw"));
 				SaveServerConfiguration_ReqConfReadLock(false, null);
 			}
 

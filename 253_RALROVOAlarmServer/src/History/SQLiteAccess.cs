@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Data.SQLite;
 using RALROVO.AlarmServer.Shared;
 using RALROVO.AlarmServer.Shared.Data;
+using RALROVO.AlarmServer.Shared.Definition;
 using RALROVO.Core.Logging;
 
 namespace RALROVO.AlarmServer.History

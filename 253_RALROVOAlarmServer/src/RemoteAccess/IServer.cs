@@ -7,7 +7,6 @@ using System.ServiceModel;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
 
-using RALROVO.Core.Security;
 
 
 namespace RALROVO.AlarmServer.RemoteAccess

@@ -186,7 +186,7 @@ namespace RALROVO.AlarmServer.Shared.Configuration
         [Obsolete]
         public static bool IsAlarmServerAdmin(ClientConnection client)
         {
-            SpecificClientInformationCollection specificInformation;
+            SpecificInformationDictionary specificInformation;
             if (client == null)
             {
                 return true;
@@ -211,7 +211,7 @@ namespace RALROVO.AlarmServer.Shared.Configuration
         [Obsolete]
         public static bool IsAlarmServerImpersonator(ClientConnection client)
         {
-            SpecificClientInformationCollection specificInformation;
+            SpecificInformationDictionary specificInformation;
             if (client == null 
                     || (specificInformation = client.SpecificInformation) == null)
             {
@@ -232,7 +232,7 @@ namespace RALROVO.AlarmServer.Shared.Configuration
         [Obsolete]
         public static EffectiveRightsTable GetClientsRightsTable(ClientConnection client)
         {
-            SpecificClientInformationCollection specificInformation;
+            SpecificInformationDictionary specificInformation;
 
             if (client == null 
                     || (specificInformation = client.SpecificInformation) == null)

@@ -21,6 +21,11 @@ namespace RALROVO.AlarmServer.Shared.Data
         /// <summary>
         /// Reset command.
         /// </summary>
-        Reset = 2
+        Reset = 2,
+
+        // Commands on the alarm points the server drives from client activity (253's ControllingClients).
+        SetStateChange = 4,
+        SetAckInform = 8,
+        DeleteAckInform = 16
     }
 }

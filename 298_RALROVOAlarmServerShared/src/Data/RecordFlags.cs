@@ -26,6 +26,10 @@ namespace RALROVO.AlarmServer.Shared.Data
         /// <summary>
         /// The associated client was closed without disposing the AlarmPoint object.
         /// </summary>
-        ClientReconnected = 4
+        ClientReconnected = 4,
+
+        // Set by the server: a record it makes itself, and a state forced at load (253).
+        EventIsFullPayload = 8,
+        PresentChangeForced = 16
     }
 }

@@ -33,6 +33,13 @@ namespace RALROVO.AlarmServer.Shared.Data
         /// to active or
         /// active to ok.
         /// </summary>
-        Memory = 8
+        Memory = 8,
+
+        // States of the alarm points the server drives itself from client activity (253's
+        // ControllingClients: reconfigured, client reporting, client silent).
+        Warning = 16,
+        Error = 32,
+        UsedByServer = 64,
+        Free = 128
     }
 }

@@ -22,7 +22,7 @@ namespace RALROVO.Tests.ScadaGui
     {
         // A domain server on loopback answering the shared contract as 365's bridge does.
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        class Domain : RALROVO.JalmeDor.Domain.Shared.IDomain
+        internal class Domain : RALROVO.JalmeDor.Domain.Shared.IDomain
         {
             public UserInfo AuthenticateUser(string name, string password, bool fillGroups, out List<GroupInfo> groups, out Guid revisionHash)
             {

@@ -42,6 +42,19 @@ namespace RALROVO.Core.RemoteAccess
                 new RALROVO.Core.Access.Server.PasswordEntry((RALROVO.Core.Access.Server.PasswordEncoding)Enum.Parse(typeof(RALROVO.Core.Access.Server.PasswordEncoding), encoding, true), password));
 		}
 
+        // The same read from a WCF REST request (the alarm server's AlarmServerAccess, 253).
+        [Obsolete("Budeme vyuzivat POST a ne headery")]
+        public static RALROVO.Core.Access.Client.ServerCredentials CreateServerCredentialsFromSafeHeaders(System.ServiceModel.OperationContext context)
+		{
+			string uname = WebServerUtilities.GetHeaderFromBase64(context, FileTransferUserNameHeader);
+			string password = WebServerUtilities.GetHeaderFromBase64(context, FileTransferPasswordHeader);
+			string encoding = WebServerUtilities.GetHeaderFromBase64(context, FileTransferPassEncHeader);
+
+            return new RALROVO.Core.Access.Client.ServerCredentials(
+				uname,
+                new RALROVO.Core.Access.Server.PasswordEntry((RALROVO.Core.Access.Server.PasswordEncoding)Enum.Parse(typeof(RALROVO.Core.Access.Server.PasswordEncoding), encoding, true), password));
+		}
+
         public static System.Int64 GetRalrovoContentLength(System.Net.WebResponse response)
 		{
 			try

@@ -982,14 +982,14 @@ namespace RALROVO.AlarmServer.ServerAccess
 
 			return TransferAsync(ConfigurationRelativeUri, new SystemDataUserState(SystemDataType.DownloadConfiguration, null, userState),
 				delegate(Stream stream, object userData) { return ServerConfiguration.Load(stream); }, 
-				null, progressAndCancellationCallback, TransferCompression.CompressedGzip, extraHeaders);
+				null, progressAndCancellationCallback, TransferCompression.GZip, extraHeaders);
 		}
 
 		public ServerConfiguration DownloadConfiguration()
 		{
 			ServerConfiguration serverConfig = null;
 			Dictionary<String, String> extraHeaders = DataTransferManager.CreateCredentialsExtraHeaders(this.Credentials);
-			Exception exc = TransferSync(ConfigurationRelativeUri, delegate(Stream stream) { serverConfig = ServerConfiguration.Load(stream); }, null, TransferCompression.CompressedGzip, extraHeaders);
+			Exception exc = TransferSync(ConfigurationRelativeUri, delegate(Stream stream) { serverConfig = ServerConfiguration.Load(stream); }, null, TransferCompression.GZip, extraHeaders);
 			if (exc != null)
 				throw exc;
 
@@ -1054,7 +1054,7 @@ namespace RALROVO.AlarmServer.ServerAccess
 
 			return TransferAsync(ConfigurationRelativeUri, new SystemDataUserState(SystemDataType.UploadConfiguration, null, userState), null,
 				delegate(Stream stream, object userData) { configuration.Save(stream, null); }, 
-				progressAndCancellationCallback, TransferCompression.CompressedGzip, extraHeaders);
+				progressAndCancellationCallback, TransferCompression.GZip, extraHeaders);
 		}
 
 		public void UploadConfiguration(ServerConfiguration configuration)
@@ -1062,7 +1062,7 @@ namespace RALROVO.AlarmServer.ServerAccess
 			Dictionary<String, String> extraHeaders = DataTransferManager.CreateCredentialsExtraHeaders(this.Credentials);
 
 			Exception exc = TransferSync(ConfigurationRelativeUri, null,
-				delegate(Stream stream) { configuration.Save(stream, null); }, TransferCompression.CompressedGzip, extraHeaders);
+				delegate(Stream stream) { configuration.Save(stream, null); }, TransferCompression.GZip, extraHeaders);
 			if (exc != null)
 				throw exc;
 		}

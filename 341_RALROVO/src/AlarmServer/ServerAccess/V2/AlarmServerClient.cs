@@ -18,7 +18,6 @@ using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
 using RALROVO.Core.Nt;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Storage;
-using RALROVO.Core.Persistence.XmlHandler;
 
 namespace RALROVO.AlarmServer.ServerAccess.V2
 {
