@@ -18,7 +18,7 @@ namespace RALROVO.AlarmServer.RemoteAccess
 	/// </summary>
 	[ServiceContract(
 		SessionMode = SessionMode.NotAllowed,
-		Namespace = "http://alarms.example/server/alarms-events1.0")]
+		Namespace = "http://dev.alarmserver.example/server/alarms-events1.0")]
 	public interface IAlarmServerAccess
 	{
 		#region Základní
