@@ -93,7 +93,9 @@ namespace RALROVO.GSMSMS
         SierraAirLinkFXT0009 = 3,
         SiemensES75 = 4,
         GemaltoCinterionBGS5 = 5,
-        SAGEM_MC75 = General // the alarms repository's (166) default modem
+        SAGEM_MC75 = General, // the alarms repository's (166) default modem
+        FastModem = Wavecom, // the alarm messaging definitions (407) and engine (347): Wavecom's Fastrack modems
+        Ts_27 = General // the same: plain 3GPP TS 27.005 AT commands
     }
 
     ///////////////////////////////////////////////

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using ASCD = RALROVO.AlarmServer.Shared.Data;
 using ASD = RALROVO.AlarmServer.Shared;
-using DMCD = RALROVO.JalmeDor.Domain.Client.Data;
 using ASS = RALROVO.AlarmServer.Shared.Definition;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2

@@ -17,13 +17,10 @@ using RALROVO.AlarmServer.Messaging.Definition;
 using RALROVO.AlarmServer.Messaging.EngineV2.Loaders;
 using RALROVO.AlarmServer.ServerAccess;
 using RALROVO.AlarmServer.Shared.Configuration;
-using RALROVO.AlarmServer.Shared.Threading;
 
 using RALROVO.Core.Access.Client;
 using RALROVO.Core.Configuration;
-using RALROVO.Core.Operations;
 
-using RALROVO.JalmeDor.Domain.Client.Initialization;
 using RALROVO.JalmeDor.Domain.Shared;
 using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
 

@@ -7,14 +7,11 @@ using System.Diagnostics;
 using System.Security;
 using System.Threading;
 
-using RALROVO.Shared.Helpers;
 
 using RALROVO.AlarmServer;
 using RALROVO.AlarmServer.Shared;
 using RALROVO.AlarmServer.ServerAccess;
 
-using RALROVO.AlarmServices.Helpers;
-using RALROVO.AlarmServices.Interfaces;
 using System.Collections.ObjectModel;
 using System.Diagnostics.Contracts;
 

@@ -10,9 +10,6 @@ using RALROVO.AlarmServer.Shared;
 using RALROVO.AlarmServer.ServerAccess;
 
 
-using RALROVO.AlarmServices.Interfaces;
-using RALROVO.AlarmServices.JalmeDorClient;
-using RALROVO.Shared.Helpers;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2
 {

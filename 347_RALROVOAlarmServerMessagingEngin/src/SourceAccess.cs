@@ -1,5 +1,4 @@
 using RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts;
-using RALROVO.AlarmServer.Shared.ConfigDefinition;
 using RALROVO.AlarmServer.Shared.Definition;
 using System.Collections.Generic;
 

@@ -9,7 +9,6 @@ using System.Text;
 
 using RALROVO.AlarmServer.Shared.Configuration;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Tools;
 
 using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using RALROVO.AlarmServer.Shared.Tools;
 using Microsoft.VisualBasic.FileIO;
 
 namespace RALROVO.AlarmServer.Messaging {

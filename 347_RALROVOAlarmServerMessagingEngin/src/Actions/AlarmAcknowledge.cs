@@ -1,5 +1,4 @@
 using System;
-using RALROVO.JalmeDor.Mathematical.Evaluation;
 using RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing;
 using RALROVO.AlarmServer.Messaging.EngineV2.Channels;
 using RALROVO.AlarmServer.Shared.Definition;

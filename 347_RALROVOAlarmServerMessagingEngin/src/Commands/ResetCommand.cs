@@ -6,11 +6,9 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
     using System.Linq;
     using System.Text;
 
-    using RALROVO.Core.Helpers;
     using RALROVO.AlarmServer.Shared.Definition;
     using RALROVO.AlarmServer.Shared.RemoteAccess;
     using RALROVO.AlarmServer.Messaging.Definition;
-    using RALROVO.AlarmServer.Shared.ClientAccess;
     using RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing;
     using RALROVO.AlarmServer.Shared;
     using RALROVO.AlarmServer.Shared.Data;

@@ -2,18 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using RALROVO.AlarmServer.Messaging.Definition.DataTransferObjects.Evaluation;
 using RALROVO.Core.Collections;
-using RALROVO.Core.Expressions;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Tracing;
 using RALROVO.AlarmServer.Messaging.Definition;
 using RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts;
 using RALROVO.AlarmServer.Shared;
-using RALROVO.AlarmServer.Shared.Core;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Datasource;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 {

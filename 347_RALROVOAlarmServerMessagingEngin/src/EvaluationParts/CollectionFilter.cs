@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RALROVO.Core.Collections;
 using RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Definition.Alarms;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 {

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using RALROVO.AlarmServer.Shared.Core;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Definition.Alarms;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts

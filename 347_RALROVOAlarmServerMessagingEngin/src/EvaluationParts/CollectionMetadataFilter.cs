@@ -4,7 +4,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.SerializationHelpers;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Definition.Alarms;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 {

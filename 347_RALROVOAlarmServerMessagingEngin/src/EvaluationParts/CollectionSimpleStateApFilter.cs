@@ -1,7 +1,6 @@
 using RALROVO.Core.Extensions;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Definition.Alarms;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 {

@@ -3,14 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using RALROVO.Core.Collections.Tree;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.RegEx;
 using RALROVO.AlarmServer.Shared;
-using RALROVO.AlarmServer.Shared.Core;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Definition.Alarms;
 using RALROVO.Core.Access.Tree;
-using RALROVO.Core.Expressions;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 {

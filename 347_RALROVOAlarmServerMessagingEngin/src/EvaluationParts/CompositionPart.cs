@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using RALROVO.Core.Expressions;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Tracing;
 using RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts;
-using RALROVO.AlarmServer.Shared.Core;
 using RALROVO.AlarmServer.Shared.Data;
-using RALROVO.AlarmServer.Shared.Datasource;
 using RALROVO.AlarmServer.Shared.Definition;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts

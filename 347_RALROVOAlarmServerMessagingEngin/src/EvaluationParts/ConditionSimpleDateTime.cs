@@ -1,10 +1,7 @@
 using System;
 using RALROVO.Core.Extensions;
-using RALROVO.AlarmServer.Shared.Core;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Definition.Alarms;
-using RALROVO.AlarmServer.Messaging.Definition.DataTransferObjects.Evaluation;
 
 namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 {

@@ -10,7 +10,6 @@ using RALROVO.AlarmServer.ServerAccess;
 using RALROVO.Core.Persistence.Storage;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.Core.RemoteAccess;
-using RALROVO.Core.Version;
 using RALROVO.Core.VisitorPattern;
 
 using RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts;

@@ -3,7 +3,6 @@ using System.Diagnostics.Contracts;
 using System.Linq;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.Core.Misc;
 using RALROVO.Core.VisitorPattern;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.GSMSMS;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.Core.Misc;
 using RALROVO.JalmeDor.Domain.Shared;
 using Contract = System.Diagnostics.Contracts.Contract;
 
@@ -31,7 +30,7 @@ namespace RALROVO.AlarmServer.Messaging.MessageTemplate
             // The path is reversed, cut to Size items and reversed back, which keeps the tail in
             // its original order. When Size is at least the segment count, the whole path is
             // returned.
-            return string.Join("/", path.Reverse().Take(Size).Reverse().ToArray());
+            return string.Join("/", path.AsEnumerable().Reverse().Take(Size).Reverse().ToArray());
         }
         public PathPartRevTemplateParser(TokenDictionary dict, string template) : base(dict, template)
         { }

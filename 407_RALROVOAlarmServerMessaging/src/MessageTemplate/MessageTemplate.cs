@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using RALROVO.AlarmServer.Shared.Definition;
-using RALROVO.AlarmServer.Shared.Tools;
 
 namespace RALROVO.AlarmServer.Messaging.MessageTemplate {
 	/// <summary>Applies subordinate formatting on each alarm point.</summary>
@@ -538,7 +537,7 @@ namespace RALROVO.AlarmServer.Messaging.MessageTemplate {
 		}
 
 		public override string ToString(T context) {
-			return ((context.GetPointPath(context.Actual.First()).Split('/')
+			return ((context.GetPointPath(context.Actual.First()).Split('/').AsEnumerable()
 				.Reverse().ElementAtOrDefault(this.Size)) ?? string.Empty).ToString();
 		}
 	}

@@ -1,5 +1,4 @@
 using System;
-using RALROVO.Core.Misc;
 using RALROVO.Core.VisitorPattern;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.GSMSMS;

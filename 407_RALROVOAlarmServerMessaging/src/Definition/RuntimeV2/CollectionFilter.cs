@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.AlarmServer.Shared.Data;
-using RALROVO.Core.Misc;
 using RALROVO.Core.VisitorPattern;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.SerializationHelpers;
@@ -21,21 +20,21 @@ namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
     }
 
     /// <summary>
-    /// Holds two State bit masks, ActiveBits and NonActiveBits. Both default to State.None when
+    /// Holds two State bit masks, ActiveBits and NonActiveBits. Both default to State.Unknown when
     /// missing from the configuration.
     /// </summary>
     [SerializationGuid("29AE42D7-206B-432f-8E90-AE0829728984")]
     public class SimpleStateApFilter : CollectionFilter
     {
-        public State ActiveBits = State.None;
-        public State NonActiveBits = State.None;
+        public State ActiveBits = State.Unknown;
+        public State NonActiveBits = State.Unknown;
 
         protected override string DefaultName { get { return "apStateFilter"; } }
         protected override void ReadFrom(IReader reader)
         {
             base.ReadFrom(reader);
-            ActiveBits = reader.ReadValueAsAttribute("http://dev.jalmedor.eu/config/alarm-server-client/messaging", "act", State.None);
-            NonActiveBits = reader.ReadValueAsAttribute("http://dev.jalmedor.eu/config/alarm-server-client/messaging", "nact", State.None);
+            ActiveBits = reader.ReadValueAsAttribute("http://dev.jalmedor.eu/config/alarm-server-client/messaging", "act", State.Unknown);
+            NonActiveBits = reader.ReadValueAsAttribute("http://dev.jalmedor.eu/config/alarm-server-client/messaging", "nact", State.Unknown);
         }
         protected override void WriteTo(IWriter writer)
         {

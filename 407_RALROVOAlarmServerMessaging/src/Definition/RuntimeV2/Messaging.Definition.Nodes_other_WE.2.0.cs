@@ -1,16 +1,9 @@
 using System;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;
-using RALROVO.Core.Enhancements.Collections.Generic;
 using RALROVO.Core.Persistence.SerializationHelpers;
-using RALROVO.Core.Enhancements.MethodImplementationHelpers;
-using RALROVO.Core.BasicTypesExtensions.BooleanExtensions;
-using RALROVO.Core.BasicTypesExtensions.StringExtensions;
 using System.Xml;
 using System.IO;
-using RALROVO.Core.Enhancements.RalrovoXml;
-using RALROVO.Core.Enhancements;
-using RALROVO.Core.BasicTypesExtensions.TimeSpanExtensions;
 
 namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
 {
@@ -19,8 +12,12 @@ namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
         Unknown = 0,
         Boolean,
         Collection,
-        Channel
+        Channel,
+        // the names RuntimeDefinition.cs, Validator2 and the loader (347) use
+        Invalid = Unknown,
+        Logical = Boolean
     }
+#if MESSAGING_WE20_NODES // the WE 2.0 node classes: RuntimeDefinition.cs, CollectionFilter.cs hold the versions the loader (347) and the editors read
 
 
     /// <summary>
@@ -194,6 +191,7 @@ namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
             }
         }
     }
+#endif
 }
 
 namespace RALROVO.AlarmServer.Messaging

@@ -2,14 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
-using RALROVO.Core.Enhancements;
-using RALROVO.Core.Enhancements.Collections.Generic;
-using RALROVO.Core.Enhancements.RalrovoXml;
-using RALROVO.Core.Enhancements.MethodImplementationHelpers;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.SerializationHelpers;
 using RALROVO.Core.VisitorPattern;
-using RALROVO.Core.BasicTypesExtensions.TimeSpanExtensions;
 
 namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.Core.Misc;
 using RALROVO.Core.VisitorPattern;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.Core.Persistence.Serialization;

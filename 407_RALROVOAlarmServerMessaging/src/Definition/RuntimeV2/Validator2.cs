@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using RALROVO.Core.Misc;
 using RALROVO.Core.VisitorPattern;
 
 namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
