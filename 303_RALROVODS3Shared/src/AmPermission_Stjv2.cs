@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text.Json;
-using RALROVO.Service.Shared.ForTypeScript;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 
@@ -120,16 +119,16 @@ namespace RALROVO.DS3.Shared
         public virtual void Write(Utf8JsonWriter writer, StjWriteContext context)
         {
             writer.WriteStartObject();
-            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberAppPermissions_Def.MemberType_JsonName, AmMemberAppPermissions_Def.MemberType_Index, MemberType, (v) => { _ = StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberAppPermissions_Def.MemberGuid_JsonName, AmMemberAppPermissions_Def.MemberGuid_Index, MemberGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberAppPermissions_Def.MemberDomainGuid_JsonName, AmMemberAppPermissions_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberAppPermissions_Def.Application_JsonName, AmMemberAppPermissions_Def.Application_Index, Application, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<int>(writer, AmMemberAppPermissions_Def.Order_JsonName, AmMemberAppPermissions_Def.Order_Index, Order, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeDictionaryOfScalarsProperty<String>(writer, AmMemberAppPermissions_Def.Conditions_JsonName, AmMemberAppPermissions_Def.Conditions_Index, Conditions, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeDictionaryOfScalarsProperty<AmEffectivePermissionValue>(writer, AmMemberAppPermissions_Def.OwnPerms_JsonName, AmMemberAppPermissions_Def.OwnPerms_Index, OwnPerms, (v) => { _ = StjScalarRW.WriteEnum<AmEffectivePermissionValue>(writer, context, v); });
-            context.SerializeDictionaryOfScalarsProperty<AmEffectivePermissionValue>(writer, AmMemberAppPermissions_Def.EffectivePerms_JsonName, AmMemberAppPermissions_Def.EffectivePerms_Index, EffectivePerms, (v) => { _ = StjScalarRW.WriteEnum<AmEffectivePermissionValue>(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberAppPermissions_Def.MemberName_JsonName, AmMemberAppPermissions_Def.MemberName_Index, MemberName, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberAppPermissions_Def.MemberDomainName_JsonName, AmMemberAppPermissions_Def.MemberDomainName_Index, MemberDomainName, (v) => { _ = StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberAppPermissions_Def.MemberType_JsonName, AmMemberAppPermissions_Def.MemberType_Index, MemberType, (v) => { StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberAppPermissions_Def.MemberGuid_JsonName, AmMemberAppPermissions_Def.MemberGuid_Index, MemberGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberAppPermissions_Def.MemberDomainGuid_JsonName, AmMemberAppPermissions_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberAppPermissions_Def.Application_JsonName, AmMemberAppPermissions_Def.Application_Index, Application, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<int>(writer, AmMemberAppPermissions_Def.Order_JsonName, AmMemberAppPermissions_Def.Order_Index, Order, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeDictionaryOfScalarsProperty<String>(writer, AmMemberAppPermissions_Def.Conditions_JsonName, AmMemberAppPermissions_Def.Conditions_Index, Conditions, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeDictionaryOfScalarsProperty<AmEffectivePermissionValue>(writer, AmMemberAppPermissions_Def.OwnPerms_JsonName, AmMemberAppPermissions_Def.OwnPerms_Index, OwnPerms, (v) => { StjScalarRW.WriteEnum<AmEffectivePermissionValue>(writer, context, v); });
+            context.SerializeDictionaryOfScalarsProperty<AmEffectivePermissionValue>(writer, AmMemberAppPermissions_Def.EffectivePerms_JsonName, AmMemberAppPermissions_Def.EffectivePerms_Index, EffectivePerms, (v) => { StjScalarRW.WriteEnum<AmEffectivePermissionValue>(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberAppPermissions_Def.MemberName_JsonName, AmMemberAppPermissions_Def.MemberName_Index, MemberName, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberAppPermissions_Def.MemberDomainName_JsonName, AmMemberAppPermissions_Def.MemberDomainName_Index, MemberDomainName, (v) => { StjScalarRW.Write(writer, context, v); });
             writer.WriteEndObject();
         }
         #endregion
@@ -253,12 +252,12 @@ namespace RALROVO.DS3.Shared
         public virtual void Write(Utf8JsonWriter writer, StjWriteContext context)
         {
             writer.WriteStartObject();
-            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberAppPermissionToSet_Def.MemberType_JsonName, AmMemberAppPermissionToSet_Def.MemberType_Index, MemberType, (v) => { _ = StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberAppPermissionToSet_Def.MemberGuid_JsonName, AmMemberAppPermissionToSet_Def.MemberGuid_Index, MemberGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberAppPermissionToSet_Def.MemberDomainGuid_JsonName, AmMemberAppPermissionToSet_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberAppPermissionToSet_Def.Application_JsonName, AmMemberAppPermissionToSet_Def.Application_Index, Application, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeDictionaryOfScalarsProperty<String>(writer, AmMemberAppPermissionToSet_Def.Conditions_JsonName, AmMemberAppPermissionToSet_Def.Conditions_Index, Conditions, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeDictionaryOfScalarsProperty<AmPermissionValue>(writer, AmMemberAppPermissionToSet_Def.OwnPerms_JsonName, AmMemberAppPermissionToSet_Def.OwnPerms_Index, OwnPerms, (v) => { _ = StjScalarRW.WriteEnum<AmPermissionValue>(writer, context, v); });
+            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberAppPermissionToSet_Def.MemberType_JsonName, AmMemberAppPermissionToSet_Def.MemberType_Index, MemberType, (v) => { StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberAppPermissionToSet_Def.MemberGuid_JsonName, AmMemberAppPermissionToSet_Def.MemberGuid_Index, MemberGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberAppPermissionToSet_Def.MemberDomainGuid_JsonName, AmMemberAppPermissionToSet_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberAppPermissionToSet_Def.Application_JsonName, AmMemberAppPermissionToSet_Def.Application_Index, Application, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeDictionaryOfScalarsProperty<String>(writer, AmMemberAppPermissionToSet_Def.Conditions_JsonName, AmMemberAppPermissionToSet_Def.Conditions_Index, Conditions, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeDictionaryOfScalarsProperty<AmPermissionValue>(writer, AmMemberAppPermissionToSet_Def.OwnPerms_JsonName, AmMemberAppPermissionToSet_Def.OwnPerms_Index, OwnPerms, (v) => { StjScalarRW.WriteEnum<AmPermissionValue>(writer, context, v); });
             writer.WriteEndObject();
         }
         #endregion
@@ -426,18 +425,18 @@ namespace RALROVO.DS3.Shared
         public virtual void Write(Utf8JsonWriter writer, StjWriteContext context)
         {
             writer.WriteStartObject();
-            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberPermission_Def.MemberType_JsonName, AmMemberPermission_Def.MemberType_Index, MemberType, (v) => { _ = StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.MemberGuid_JsonName, AmMemberPermission_Def.MemberGuid_Index, MemberGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.MemberDomainGuid_JsonName, AmMemberPermission_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.TargetDomainGuid_JsonName, AmMemberPermission_Def.TargetDomainGuid_Index, TargetDomainGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.PermissionGuid_JsonName, AmMemberPermission_Def.PermissionGuid_Index, PermissionGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberPermission_Def.PermissionName_JsonName, AmMemberPermission_Def.PermissionName_Index, PermissionName, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<AmPermissionSection>(writer, AmMemberPermission_Def.PermissionSection_JsonName, AmMemberPermission_Def.PermissionSection_Index, PermissionSection, (v) => { _ = StjScalarRW.WriteEnum<AmPermissionSection>(writer, context, v); });
-            context.SerializeProperty<AmPermissionValue>(writer, AmMemberPermission_Def.OwnValue_JsonName, AmMemberPermission_Def.OwnValue_Index, OwnValue, (v) => { _ = StjScalarRW.WriteEnum<AmPermissionValue>(writer, context, v); });
-            context.SerializeProperty<AmEffectivePermissionValue>(writer, AmMemberPermission_Def.EffectiveValue_JsonName, AmMemberPermission_Def.EffectiveValue_Index, EffectiveValue, (v) => { _ = StjScalarRW.WriteEnum<AmEffectivePermissionValue>(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberPermission_Def.MemberName_JsonName, AmMemberPermission_Def.MemberName_Index, MemberName, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberPermission_Def.MemberDomainName_JsonName, AmMemberPermission_Def.MemberDomainName_Index, MemberDomainName, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<String>(writer, AmMemberPermission_Def.TargetDomainName_JsonName, AmMemberPermission_Def.TargetDomainName_Index, TargetDomainName, (v) => { _ = StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberPermission_Def.MemberType_JsonName, AmMemberPermission_Def.MemberType_Index, MemberType, (v) => { StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.MemberGuid_JsonName, AmMemberPermission_Def.MemberGuid_Index, MemberGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.MemberDomainGuid_JsonName, AmMemberPermission_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.TargetDomainGuid_JsonName, AmMemberPermission_Def.TargetDomainGuid_Index, TargetDomainGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberPermission_Def.PermissionGuid_JsonName, AmMemberPermission_Def.PermissionGuid_Index, PermissionGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberPermission_Def.PermissionName_JsonName, AmMemberPermission_Def.PermissionName_Index, PermissionName, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<AmPermissionSection>(writer, AmMemberPermission_Def.PermissionSection_JsonName, AmMemberPermission_Def.PermissionSection_Index, PermissionSection, (v) => { StjScalarRW.WriteEnum<AmPermissionSection>(writer, context, v); });
+            context.SerializeProperty<AmPermissionValue>(writer, AmMemberPermission_Def.OwnValue_JsonName, AmMemberPermission_Def.OwnValue_Index, OwnValue, (v) => { StjScalarRW.WriteEnum<AmPermissionValue>(writer, context, v); });
+            context.SerializeProperty<AmEffectivePermissionValue>(writer, AmMemberPermission_Def.EffectiveValue_JsonName, AmMemberPermission_Def.EffectiveValue_Index, EffectiveValue, (v) => { StjScalarRW.WriteEnum<AmEffectivePermissionValue>(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberPermission_Def.MemberName_JsonName, AmMemberPermission_Def.MemberName_Index, MemberName, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberPermission_Def.MemberDomainName_JsonName, AmMemberPermission_Def.MemberDomainName_Index, MemberDomainName, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<String>(writer, AmMemberPermission_Def.TargetDomainName_JsonName, AmMemberPermission_Def.TargetDomainName_Index, TargetDomainName, (v) => { StjScalarRW.Write(writer, context, v); });
             writer.WriteEndObject();
         }
         #endregion
@@ -559,12 +558,12 @@ namespace RALROVO.DS3.Shared
         public virtual void Write(Utf8JsonWriter writer, StjWriteContext context)
         {
             writer.WriteStartObject();
-            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberPermissionToSet_Def.MemberType_JsonName, AmMemberPermissionToSet_Def.MemberType_Index, MemberType, (v) => { _ = StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberPermissionToSet_Def.MemberGuid_JsonName, AmMemberPermissionToSet_Def.MemberGuid_Index, MemberGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberPermissionToSet_Def.MemberDomainGuid_JsonName, AmMemberPermissionToSet_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid?>(writer, AmMemberPermissionToSet_Def.TargetDomainGuid_JsonName, AmMemberPermissionToSet_Def.TargetDomainGuid_Index, TargetDomainGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<Guid>(writer, AmMemberPermissionToSet_Def.PermissionGuid_JsonName, AmMemberPermissionToSet_Def.PermissionGuid_Index, PermissionGuid, (v) => { _ = StjScalarRW.Write(writer, context, v); });
-            context.SerializeProperty<AmPermissionValue>(writer, AmMemberPermissionToSet_Def.OwnValue_JsonName, AmMemberPermissionToSet_Def.OwnValue_Index, OwnValue, (v) => { _ = StjScalarRW.WriteEnum<AmPermissionValue>(writer, context, v); });
+            context.SerializeProperty<AmExtendedMemberType>(writer, AmMemberPermissionToSet_Def.MemberType_JsonName, AmMemberPermissionToSet_Def.MemberType_Index, MemberType, (v) => { StjScalarRW.WriteEnum<AmExtendedMemberType>(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberPermissionToSet_Def.MemberGuid_JsonName, AmMemberPermissionToSet_Def.MemberGuid_Index, MemberGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberPermissionToSet_Def.MemberDomainGuid_JsonName, AmMemberPermissionToSet_Def.MemberDomainGuid_Index, MemberDomainGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid?>(writer, AmMemberPermissionToSet_Def.TargetDomainGuid_JsonName, AmMemberPermissionToSet_Def.TargetDomainGuid_Index, TargetDomainGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<Guid>(writer, AmMemberPermissionToSet_Def.PermissionGuid_JsonName, AmMemberPermissionToSet_Def.PermissionGuid_Index, PermissionGuid, (v) => { StjScalarRW.Write(writer, context, v); });
+            context.SerializeProperty<AmPermissionValue>(writer, AmMemberPermissionToSet_Def.OwnValue_JsonName, AmMemberPermissionToSet_Def.OwnValue_Index, OwnValue, (v) => { StjScalarRW.WriteEnum<AmPermissionValue>(writer, context, v); });
             writer.WriteEndObject();
         }
         #endregion

@@ -1,4 +1,5 @@
-using RALROVO.Service.Shared.Json;
+using System;
+using System.Collections.Generic;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 using System.Collections.ObjectModel;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using RALROVO.Service.Shared;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
-using RALROVO.Service.Shared.Types;
 
 using System.Text.Json;
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 using System.Collections.ObjectModel;

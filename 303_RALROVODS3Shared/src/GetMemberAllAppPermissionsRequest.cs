@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using RALROVO.DS3.Shared;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
@@ -7,11 +9,11 @@ using System.Text.Json;
 namespace RALROVO.DS3.Shared; 
 public partial class GetMemberAllAppPermissionsRequest : IStjSerializable, IReducible<GetMemberAllAppPermissionsRequest> {
     // [GENERATED]
-    public virtual NullableStruct<AmExtendedMemberType> MemberType { get; set; } = null; 
+    public virtual NullableStruct<AmExtendedMemberType> MemberType { get; set; } = default; 
     // [GENERATED]
-    public virtual NullableStruct<System.Guid> MemberGuid { get; set; } = null; 
+    public virtual NullableStruct<System.Guid> MemberGuid { get; set; } = default; 
     // [GENERATED]
-    public virtual NullableStruct<System.Guid> MemberDomainGuid { get; set; } = null; 
+    public virtual NullableStruct<System.Guid> MemberDomainGuid { get; set; } = default; 
     // [GENERATED]
     public virtual NullableStruct<List<string>> ApplicationFilter { get; set; } = null; 
     // [GENERATED]

@@ -1,8 +1,8 @@
+using System.Linq;
+using System;
+using System.Collections.Generic;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
-using RALROVO.DS3.Shared.Models.Req.Am;
-using RALROVO.Service.Shared.Rest.V3.Am;
-using RALROVO.DS3.Shared.Models.Res.Am;
 
 namespace RALROVO.DS3.Shared;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
-using RALROVO.Service.Shared.SerializationUtil;
 using System.Text.Json;
 
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using RALROVO.DS3.Shared;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;

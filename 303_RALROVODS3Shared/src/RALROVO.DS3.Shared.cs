@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Text.Json;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
-using RALROVO.Service.Shared.Shared;
 
 namespace RALROVO.DS3.Shared
 {

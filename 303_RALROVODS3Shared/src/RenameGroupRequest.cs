@@ -1,9 +1,6 @@
 using RALROVO.Service.Shared;
-using RALROVO.Service.Shared.Contract;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
-using RALROVO.Service.Shared.Soap;
-using RALROVO.Service.Shared.Soap.V3;
 
 using System;
 using System.Collections.Generic;

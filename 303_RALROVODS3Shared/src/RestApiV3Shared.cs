@@ -3,16 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RALROVO.Service.Shared;
-using RALROVO.Service.Shared.Ado;
-using RALROVO.Service.Shared.DbArgs;
-using RALROVO.Service.Shared.Mif;
-using RALROVO.Service.Shared.PageUtil;
 using RALROVO.Service.Shared.Rest.V3;
-using RALROVO.Service.Shared.Serialization;
-using RALROVO.Service.Shared.Soap;
-using RALROVO.Service.Shared.Util20;
-using RALROVO.Service.Shared.Util30;
-using RALROVO.Service.Shared.Xml.Msg2;
 using System.Text.Json;
 using RALROVO.Service.Shared.SerializationStj;
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using RALROVO.DS3.Shared;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
@@ -7,7 +9,7 @@ using System.Text.Json;
 namespace RALROVO.DS3.Shared; 
 public partial class SetDefaultDomainRequest : IStjSerializable, IReducible<SetDefaultDomainRequest> {
     // [GENERATED]
-    public virtual NullableStruct<System.Guid> Guid { get; set; } = null; 
+    public virtual NullableStruct<System.Guid> Guid { get; set; } = default; 
     /// <summary>
     /// Set only when the domain Guid has a value.
     /// </summary>

@@ -1,6 +1,5 @@
 using RALROVO.Service.Shared;
 using RALROVO.Service.Shared.Rest.V3;
-using RALROVO.Service.Shared.Serialization;
 using RALROVO.Service.Shared.SerializationStj;
 using System;
 using System.Collections.Concurrent;

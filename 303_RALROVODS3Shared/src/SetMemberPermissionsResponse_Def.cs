@@ -1,5 +1,4 @@
 using RALROVO.Service.Shared;
-using RALROVO.Service.Shared.Serialization;
 using RALROVO.Service.Shared.SerializationStj;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Nt.Access.Authentication;
 using RALROVO.Service.Shared;
-using RALROVO.Service.Shared.Interfaces;
 using RALROVO.Service.Shared.Rest.V3;
 
 namespace RALROVO.DS3.Shared.Extensions;
