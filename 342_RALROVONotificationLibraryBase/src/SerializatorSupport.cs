@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime.Serialization.Json;
 using System.Security.Cryptography;
 
-using RALROVO.NetCore.Domain2.ServerAccess;
 
 namespace RALROVO.NotificationLibrary.Base
 {

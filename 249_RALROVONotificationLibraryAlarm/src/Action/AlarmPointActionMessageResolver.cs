@@ -10,7 +10,6 @@ using RALROVO.NotificationLibrary.Base.Action;
 using RALROVO.NotificationLibrary.Shared.Action;
 using RALROVO.NotificationLibrary.Shared.Condition;
 using RALROVO.NotificationLibrary.Shared.Data;
-using RALROVO.NotificationLibrary.Shared.Data.Action;
 using RALROVO.NotificationLibrary.Shared.Event;
 using static RALROVO.NotificationLibrary.Base.Action.ActionMessageResolverBase;
 

@@ -1,5 +1,4 @@
 using RALROVO.NotificationLibrary.Alarm.Data;
-using RALROVO.NotificationLibrary.Shared.AppSettings;
 using RALROVO.NotificationLibrary.Shared.Condition;
 using RALROVO.NotificationLibrary.Shared.Data;
 using RALROVO.NotificationLibrary.Shared.Persistence;

@@ -1,6 +1,5 @@
 using RALROVO.NotificationLibrary.Alarm.Data;
 using RALROVO.NotificationLibrary.Base.Condition;
-using RALROVO.NotificationLibrary.Shared.AppSettings;
 using RALROVO.NotificationLibrary.Shared.Condition;
 using RALROVO.NotificationLibrary.Shared.Data;
 using Microsoft.Extensions.Logging;

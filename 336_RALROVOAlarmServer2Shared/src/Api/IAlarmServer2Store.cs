@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using RALROVO.AlarmServer2.Shared.Data;
 using RALROVO.NotificationLibrary.Alarm.Data;
 using RALROVO.NotificationLibrary.Shared.Prototype;
-using RALROVO.StatServer.Shared.ContEnums;
 using RALROVO.StatServer.Shared;
 
 namespace RALROVO.AlarmServer2.Shared.Api

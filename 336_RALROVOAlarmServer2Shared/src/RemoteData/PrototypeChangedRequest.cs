@@ -1,5 +1,4 @@
 using System;
-using RALROVO.NotificationLibrary.Shared.Enums;
 
 namespace RALROVO.AlarmServer2.Shared.RemoteData
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.Helpers;
 using RALROVO.Domain2.ServerAccess;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.NotificationLibrary.Base.Action.Data;
@@ -964,14 +963,14 @@ namespace RALROVO.NotificationLibrary.Base.Action
             return null;
         }
 
-        private static List<Tuple<Group, bool, Guid, bool, string>> ParseStringWithGuidOrNameParam(
+        private static List<Tuple<System.Text.RegularExpressions.Group, bool, Guid, bool, string>> ParseStringWithGuidOrNameParam(
             string inputString,
             Regex regex)
         {
             // Each tuple holds the whole match, whether Id was given, the parsed Guid (empty if it
             // could not be parsed), whether Name was given, and the name. Id wins when both are
             // given.
-            List<Tuple<Group, bool, Guid, bool, string>> retGuidOrName = new List<Tuple<Group, bool, Guid, bool, string>>();
+            List<Tuple<System.Text.RegularExpressions.Group, bool, Guid, bool, string>> retGuidOrName = new List<Tuple<System.Text.RegularExpressions.Group, bool, Guid, bool, string>>();
 
             MatchCollection matches = regex.Matches(inputString);
 

@@ -1,5 +1,4 @@
 using RALROVO.NotificationLibrary.Shared.Condition;
-using RALROVO.NotificationLibrary.Shared.Diagnostics;
 
 using Newtonsoft.Json;
 
@@ -241,7 +240,7 @@ namespace RALROVO.NotificationLibrary.Shared.Data
                         result.AddRange(ctxData.GetDataItemsAllInUpgradableLock(slimLock).Where(x => sourceDictValues.Contains(x.GetId())).Select(x => x.Copy()));
                     });
 
-                    if (lockResult.ResultCodeType != ResultCode.NoError)
+                    if (lockResult.ResultCodeType != ResultCodeType.Ok)
                     {
                         throw new Exception(String.Format("GetCtxDataItems_Internal for key={0} ERROR: {1}", ctxDataKey, lockResult));
                     }

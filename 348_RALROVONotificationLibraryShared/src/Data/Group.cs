@@ -28,7 +28,7 @@ namespace RALROVO.NotificationLibrary.Shared.Data {
         /// Stored under the name of the public property so the validation flag survives the JSON
         /// round trip used by a full Copy.
         /// </summary>
-        [JsonProperty(PropertyName = nameof(IsRunnableByValidation))]
+        [JsonProperty(PropertyName = "IsRunnableByValidation")]
         private bool m_IsRunnableByValidation;
 
         #endregion

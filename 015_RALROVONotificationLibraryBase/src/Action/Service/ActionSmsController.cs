@@ -1,7 +1,6 @@
 using RALROVO.Core.Extensions;
 using RALROVO.Domain2.ServerAccess;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.Model;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.NotificationGate.ServerAccess;
 using RALROVO.NotificationGate.ServerAccess.ModuleRemoteData;
@@ -149,12 +148,12 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
         /// <param name="store">Хранилище или пустое значение</param>
         /// <param name="requestToActiveRateControllerData">Вызыватся для добавления данных в статистику активности контроллера</param>
         /// <param name="ackCodeManager">Менеджер ack code</param>
-        public void Initialize(ILoggerFactory loggerFactory, Tuple<IAudit, string> auditWithCategory, double readMessageInterval, double storeSynchroInterval, NotificationGateClient notificationGateClient, Domain2Client domain2Client, AuthRequest domain2Credentials, Func<IEnumerable<IConditionEvalCtxDataItem>, string, Task<bool>> requestToChangeCtxDataStateCallback, IEnumerable<IStore_ActionController> store, Action<string, string, double> requestToActiveRateControllerData, IAckCodeManager ackCodeManager)
+        public void Initialize(ILoggerFactory loggerFactory, IAudit audit, double readMessageInterval, double storeSynchroInterval, NotificationGateClient notificationGateClient, Domain2Client domain2Client, AuthRequest domain2Credentials, Func<IEnumerable<IConditionEvalCtxDataItem>, string, Task<bool>> requestToChangeCtxDataStateCallback, IEnumerable<IStore_ActionController> store, Action<string, string, double> requestToActiveRateControllerData, IAckCodeManager ackCodeManager, ActionControllerInitializer actionControllerInitializer)
         {
             m_Logger = loggerFactory.CreateLogger<ActionSmsController>();
 
-            m_Audit = auditWithCategory.Item1;
-            m_AuditCategory = auditWithCategory.Item2;
+            m_Audit = audit;
+            m_AuditCategory = LibraryCoreAuditCategory.CoreRuntime_Sms.ToString();
             // The interval is in milliseconds, as required by System.Timers.Timer; it takes effect
             // only at the next Start.
             m_SmsReadInterval = readMessageInterval;

@@ -11,6 +11,7 @@ using RALROVO.NotificationLibrary.Shared.Condition;
 using RALROVO.NotificationLibrary.Shared.Data;
 using RALROVO.NotificationLibrary.Shared.Event;
 using RALROVO.NotificationLibrary.Shared.Store;
+using Result = RALROVO.NotificationLibrary.Shared.Data.Result;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;

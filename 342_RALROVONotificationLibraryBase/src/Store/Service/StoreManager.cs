@@ -13,7 +13,6 @@ using RALROVO.StatServer.Shared;
 using Microsoft.Extensions.Logging;
 using RALROVO.Core.Extensions;
 using System.Timers;
-using System.Runtime.Loader;
 
 namespace RALROVO.NotificationLibrary.Base.Store.Service
 {
@@ -317,7 +316,7 @@ namespace RALROVO.NotificationLibrary.Base.Store.Service
             {
                 try
                 {
-                    var asm = AssemblyLoadContext.Default.LoadFromAssemblyPath(dllFile);
+                    var asm = Assembly.LoadFrom(dllFile);
                     var types = asm.GetTypes().Where(x => typeof(IStore).IsAssignableFrom(x) && x.IsClass).ToArray();
                     foreach (var typeIStore in types)
                     {

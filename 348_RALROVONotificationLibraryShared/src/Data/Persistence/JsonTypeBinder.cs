@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Reflection;
 using System.IO;
-using System.Runtime.Loader;
 using Newtonsoft.Json.Serialization;
 
 namespace RALROVO.NotificationLibrary.Shared.Data.Persistence {
@@ -33,7 +32,7 @@ namespace RALROVO.NotificationLibrary.Shared.Data.Persistence {
             // Instance.
             foreach (var ass in Directory.GetFiles(assemblyLocation, "*.dll")) {
                 try {
-                    var assembly = AssemblyLoadContext.Default.LoadFromAssemblyPath(ass);
+                    var assembly = Assembly.LoadFrom(ass);
                     var assemblyJsonTypes = assembly.GetTypes().Where(x => typeof(IJsonType).IsAssignableFrom(x) && x.IsClass);
                     foreach (var assType in assemblyJsonTypes) {
                         // Types are matched by short name only, so two different types with the
