@@ -16,6 +16,7 @@ using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.Client.Daikin;
 using RALROVO.SharkPLC.NetDriver.Shared;
 using Microsoft.Extensions.Logging;
+using RequestCodes = RALROVO.SharkPLC.NetDriver.Shared.Function;
 
 namespace RALROVO.SharkPLC.NetDriver.DaikinITc
 {
@@ -102,7 +103,7 @@ namespace RALROVO.SharkPLC.NetDriver.DaikinITc
 
             switch (groupAddress.GroupType)
             {
-                case ItcGroupType.Value: return await ReadPropertyGroup(deviceAddress, readGroup, protocolVersion, buffer);
+                case ItcGroupType.Property: return await ReadPropertyGroup(deviceAddress, readGroup, protocolVersion, buffer);
                 case ItcGroupType.Status: return await ReadStatusGroup(deviceAddress, readGroup, protocolVersion, buffer);
                 default: throw new NotImplementedException(string.Format("Unknown type of ItcGroup: {0}", groupAddress.GroupType));
             }
@@ -125,7 +126,7 @@ namespace RALROVO.SharkPLC.NetDriver.DaikinITc
             }
             else
             {
-                return CommunicationFrame.CreateError(RequestCodes.WriteGroup, ErrorCode.Function, buffer);
+                return CommunicationFrame.CreateError(RequestCodes.WriteGroup, ErrorCode.UnrecognizedFunctionCode, buffer);
             }
         }
 
@@ -786,7 +787,7 @@ namespace RALROVO.SharkPLC.NetDriver.DaikinITc
                         case ItcStatusKind.MalfunctionCode:
                             context.SerializationInfos[i].UInt16Value = parser.MalfunctionCode;
                             break;
-                        case ItcStatusKind.OnOffState:
+                        case ItcStatusKind.OnOffControl:
                             context.SerializationInfos[i].UInt16Value = parser.OnOffState;
                             break;
                         case ItcStatusKind.OperationMode:
@@ -801,7 +802,7 @@ namespace RALROVO.SharkPLC.NetDriver.DaikinITc
                         case ItcStatusKind.EnableDisableTemperature:
                             context.SerializationInfos[i].UInt32Value = parser.EnableDisableTemperature;
                             break;
-                        case ItcStatusKind.SetTemperature:
+                        case ItcStatusKind.TemperatureSetpoint:
                             context.SerializationInfos[i].RealValue = parser.SetTemperature;
                             break;
                         case ItcStatusKind.RoomTemperature:
@@ -965,7 +966,7 @@ namespace RALROVO.SharkPLC.NetDriver.DaikinITc
             var flags = FastBitConverter.ReadLoHiUint32(statusFrame.Span.Slice(start: 4, length: statusFrame.Span.Length - 4), out status);
             switch (statusKind)
             {
-                case  ItcStatusKind.OnOffState:
+                case  ItcStatusKind.OnOffControl:
                     flags |= 1U << 0;
                     FastBitConverter.WriteLoHiUInt16(statusFrame.Span.Slice(start: 8, length: statusFrame.Span.Length - 8), serializationInfo.UInt16Value);
                     break;
@@ -981,7 +982,7 @@ namespace RALROVO.SharkPLC.NetDriver.DaikinITc
                     flags |= 1U << 3;
                     FastBitConverter.WriteLoHiUInt16(statusFrame.Span.Slice(start: 14, length: statusFrame.Span.Length - 14), serializationInfo.UInt16Value);
                     break;
-                case ItcStatusKind.SetTemperature:
+                case ItcStatusKind.TemperatureSetpoint:
                     flags |= 1U << 4;
                     FastBitConverter.WriteLoHiFloat32(statusFrame.Span.Slice(start: 16, length: statusFrame.Span.Length - 16), serializationInfo.RealValue);
                     break;

@@ -137,6 +137,8 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
         PortReceivedDataTruncated = ReceiveTruncated,
         ReadData = GroupRead,
         WriteData = GroupWrite,
+        ClientRequestRaw = Send,
+        ServerResponseRaw = Receive,
     }
 
     /// <summary>

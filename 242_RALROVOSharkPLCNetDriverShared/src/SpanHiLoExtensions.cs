@@ -31,6 +31,12 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
             return new ValueTask<int>(stream.ReadAsync(segment.Array, segment.Offset, segment.Count));
         }
 
+        public static ValueTask<int> ReadAsync(this Stream stream, Memory<byte> buffer, System.Threading.CancellationToken token)
+        {
+            MemoryMarshal.TryGetArray<byte>(buffer, out var segment);
+            return new ValueTask<int>(stream.ReadAsync(segment.Array, segment.Offset, segment.Count, token));
+        }
+
         public static ValueTask WriteAsync(this Stream stream, ReadOnlyMemory<byte> buffer)
         {
             MemoryMarshal.TryGetArray(buffer, out var segment);

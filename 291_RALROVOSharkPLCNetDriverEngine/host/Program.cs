@@ -26,9 +26,11 @@ namespace RALROVO.SharkPLC.NetDriver.Host
             var httpClientFactory = new ServiceCollection().AddHttpClient().BuildServiceProvider().GetRequiredService<IHttpClientFactory>();
             return new ServerImplementation(configuration, loggerFactory, httpClientFactory,
                 new SerialPortMapImplementation(loggerFactory),
-                new ISectionCreator[] { new RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.SollaRixDriverSectionCreator(loggerFactory) },
+                new ISectionCreator[] {
+                    new RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.SollaRixDriverSectionCreator(loggerFactory),
+                    new RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.DaikinItcDriverSectionCreator(loggerFactory) },
                 new INetChannelFactory[] { new BasicNetChannelFactory(loggerFactory) },
-                new INetDriverFactory[] { new SollaRixDriverFactory() });
+                new INetDriverFactory[] { new SollaRixDriverFactory(), new RALROVO.SharkPLC.NetDriver.DaikinITc.ItcDriverFactory(loggerFactory) });
         }
 
         public static int Main(string[] args)
