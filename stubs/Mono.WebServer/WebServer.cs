@@ -59,7 +59,14 @@ namespace Mono.WebServer
         }
 
         /// <summary>Stops listening and ends the hosted application (its Application_End runs), as XSP unloads its hosts.</summary>
-        public void Stop() { m_listener.Close(); m_host.Unload(); }
+        public void Stop()
+        {
+            m_listener.Close();
+            // The application ends on a pool thread, then its domain unloads: wait for that (bounded), the process may end right after.
+            Signal unloaded = new Signal();
+            m_host.Unload(unloaded);
+            unloaded.Event.WaitOne(20000);
+        }
 
         private void OnRequest(IAsyncResult ar)
         {
@@ -88,6 +95,14 @@ namespace Mono.WebServer
         }
     }
 
+    /// <summary>Set from the application's domain when it unloads.</summary>
+    internal class Signal : MarshalByRefObject
+    {
+        public readonly System.Threading.ManualResetEvent Event = new System.Threading.ManualResetEvent(false);
+        public override object InitializeLifetimeService() { return null; }
+        public void Set() { Event.Set(); }
+    }
+
     [Serializable]
     internal class Response { public int Status = 200; public List<string> Headers = new List<string>(); public byte[] Body; }
 
@@ -96,7 +111,11 @@ namespace Mono.WebServer
     {
         public override object InitializeLifetimeService() { return null; }
 
-        public void Unload() { HttpRuntime.UnloadAppDomain(); }
+        public void Unload(Signal unloaded)
+        {
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => unloaded.Set();
+            HttpRuntime.UnloadAppDomain();
+        }
 
         public Response Process(string verb, string path, string query, string[] headers, byte[] body)
         {
