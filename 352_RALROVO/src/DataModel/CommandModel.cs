@@ -33,9 +33,26 @@ namespace RALROVO.DataModel
         /// <summary>A binding of the routed command that runs this model for the target.</summary>
         public CommandBinding CreateCommandBinding(ICommandable target)
         {
-            return new CommandBinding(Command,
-                (s, e) => OnExecute(s, e, target),
-                (s, e) => OnCanExecute(s, e, target));
+            var call = new TargetCall(this, target);
+            return new CommandBinding(Command, call.Execute, call.CanExecute);
+        }
+
+        /// <summary>The model and its target behind a binding's handlers; it holds no WPF-typed field,
+        /// so the library's types load where WPF is missing (Mono).</summary>
+        private sealed class TargetCall
+        {
+            private readonly CommandModel m_Model;
+            private readonly ICommandable m_Target;
+
+            public TargetCall(CommandModel model, ICommandable target)
+            {
+                m_Model = model;
+                m_Target = target;
+            }
+
+            public void Execute(object sender, ExecutedRoutedEventArgs e) { m_Model.OnExecute(sender, e, m_Target); }
+
+            public void CanExecute(object sender, CanExecuteRoutedEventArgs e) { m_Model.OnCanExecute(sender, e, m_Target); }
         }
 
         /// <summary>Replaces the element's bindings of the target's commands with new ones.</summary>
@@ -44,8 +61,9 @@ namespace RALROVO.DataModel
             if (element == null || target == null || target.Commands == null) return;
             foreach (var model in target.Commands.Where(x => x != null))
             {
-                foreach (var old in element.CommandBindings.OfType<CommandBinding>().Where(b => b.Command == model.Command).ToList())
-                    element.CommandBindings.Remove(old);
+                for (int i = element.CommandBindings.Count - 1; i >= 0; i--)
+                    if (element.CommandBindings[i].Command == model.Command)
+                        element.CommandBindings.RemoveAt(i);
                 element.CommandBindings.Add(model.CreateCommandBinding(target));
             }
         }

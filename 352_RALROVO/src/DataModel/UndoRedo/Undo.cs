@@ -76,21 +76,20 @@ namespace RALROVO.DataModel.UndoRedo
     /// <summary>Undo and redo as command models for a document whose context holds an undo manager.</summary>
     public static class Commands
     {
-        public static readonly CommandModel UndoCommandModel = new UndoRedoCommandModel(ApplicationCommands.Undo, true);
-        public static readonly CommandModel RedoCommandModel = new UndoRedoCommandModel(ApplicationCommands.Redo, false);
+        public static readonly CommandModel UndoCommandModel = new UndoRedoCommandModel(true);
+        public static readonly CommandModel RedoCommandModel = new UndoRedoCommandModel(false);
 
         private class UndoRedoCommandModel : CommandModel
         {
-            private readonly RoutedCommand m_Command;
             private readonly bool m_Undo;
 
-            public UndoRedoCommandModel(RoutedCommand command, bool undo) : base(null)
+            public UndoRedoCommandModel(bool undo) : base(null)
             {
-                m_Command = command;
                 m_Undo = undo;
             }
 
-            public override RoutedCommand Command { get { return m_Command; } }
+            // read when asked, not held in a field: the library's types load where WPF is missing (Mono)
+            public override RoutedCommand Command { get { return m_Undo ? ApplicationCommands.Undo : ApplicationCommands.Redo; } }
 
             public override void OnCanExecute(object sender, CanExecuteRoutedEventArgs e, ICommandable target)
             {
