@@ -22,9 +22,10 @@ namespace WpfSetup.Controller
             _Success = false;
             try
             {
-                // The licence must verify against this embedded DSA public key; LoadSigned reports
-                // the outcome through _Success.
-                _ProductLicense = ProductLicense.LoadSigned(licencePath, @"<DSAKeyValue><P>lJFfuC+3Vst3++fy3IrK/HQdL3m8zbH92xlvNwQ2huWHxJ1ThaclVFAhl48IWhgSEtwZUW2tFEhPLTSQVcyHl2E2VTfZhdayz0qmgGf4xSEHVryCGUns9KXgd8/SEcSJrkGzZum3s5nrnxTSyd2nNeya0fVG6pX5ux/Og04SSEc=</P><Q>71N+HTmEAhNI+sLVnHaEdsO4TWk=</Q><G>Lfe52FHiNt/sW90yaYb2DHFY3CknEXcYtmBYU0oqNVs48N1g2SieRR2BoTJj+t1t4Ix6bqjK972H9DSkQk48uD0lDgwQ6vQCREkMREf+irrvSV0CVl/it+vf8M58/J8zGMde63VtAF3scqTGcadNM9rsHk9IpdQKLQ5PcGyRn0U=</G><Y>hMwdUpix17SM90QTHQNmRsq4L3Cly9vTWYhkKpq00OozACYyzzKdk4nA+h0+ZfFl92iMuuEhpWCKZw54eXogrqfk5pxNBu9Hsjo2el67acmTJ0HnM2fJ3yqf/Tk3rfH/gHqQ5o95cMbHvTxqrVDmzcsTP7CrH7P9Z1qCWe1DFS4=</Y><Seed>cHpVAsRbZhoYRlFD+0ZOL4r2AkY=</Seed><PgenCounter>Rg==</PgenCounter></DSAKeyValue>", out _Success);
+                // The licence must verify against this embedded DSA public key; LoadSigned throws
+                // when it does not, and the catch reports that through _Success.
+                _ProductLicense = ProductLicense.LoadSigned(licencePath, @"<DSAKeyValue><P>lJFfuC+3Vst3++fy3IrK/HQdL3m8zbH92xlvNwQ2huWHxJ1ThaclVFAhl48IWhgSEtwZUW2tFEhPLTSQVcyHl2E2VTfZhdayz0qmgGf4xSEHVryCGUns9KXgd8/SEcSJrkGzZum3s5nrnxTSyd2nNeya0fVG6pX5ux/Og04SSEc=</P><Q>71N+HTmEAhNI+sLVnHaEdsO4TWk=</Q><G>Lfe52FHiNt/sW90yaYb2DHFY3CknEXcYtmBYU0oqNVs48N1g2SieRR2BoTJj+t1t4Ix6bqjK972H9DSkQk48uD0lDgwQ6vQCREkMREf+irrvSV0CVl/it+vf8M58/J8zGMde63VtAF3scqTGcadNM9rsHk9IpdQKLQ5PcGyRn0U=</G><Y>hMwdUpix17SM90QTHQNmRsq4L3Cly9vTWYhkKpq00OozACYyzzKdk4nA+h0+ZfFl92iMuuEhpWCKZw54eXogrqfk5pxNBu9Hsjo2el67acmTJ0HnM2fJ3yqf/Tk3rfH/gHqQ5o95cMbHvTxqrVDmzcsTP7CrH7P9Z1qCWe1DFS4=</Y><Seed>cHpVAsRbZhoYRlFD+0ZOL4r2AkY=</Seed><PgenCounter>Rg==</PgenCounter></DSAKeyValue>");
+                _Success = true;
             }
             catch (Exception)
             {

@@ -219,7 +219,7 @@ namespace WpfSetup.Model
 
             _ServiceModel = new ServiceModel(
                 serviceName: ServiceName,
-                serviceExecutableName: ServiceExecutionName);
+                executibleName: ServiceExecutionName);
             // RootInstallationPath must already be set when the constructor runs, because
             // Path.Combine throws on a null path.
             _SeviceLogModel = new SeviceLogModel(Path.Combine(RootInstallationPath, LoggingFolderName), string.Empty, ".log");

@@ -121,7 +121,7 @@ namespace WpfSetup.Model
                         {
                             case InstallationAction.Upgrade:
                                 {
-                                    if(settings.ElementUsage == ElementUsage.NotSet || settings.ElementUsage == ElementUsage.Upgrade)
+                                    if(settings.ElementUsage == ElementUsage.All || settings.ElementUsage == ElementUsage.Upgrade)
                                     {
                                         _errors.TryAdd(prop.Key, messages);
                                     }

@@ -413,7 +413,7 @@ namespace WpfSetup.Model
                 // contains spaces. An empty returned string means success.
                 resultError = WpfSetup.Controller.ServiceController.RunServiceExecutable(
                             workingDirectory: System.IO.Path.Combine(InstallationPath, "Server"),
-                            fileName: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
+                            executableFile: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
                             new Dictionary<string, string>() { { "installService", string.Empty }, { "instanceName", InstanceName }, { "configFile", PathHelpers.Escape(System.IO.Path.Combine(InstallationPath, "Server", ConfigFileName)) } }, "--", " ");
 
                 if (resultError == string.Empty)
@@ -422,7 +422,7 @@ namespace WpfSetup.Model
                     
                     // Start and recovery are attempted only after a successful registration. Their
                     // own results are not checked here, so ResultOK reflects registration only.
-                    WpfSetup.Controller.ServiceController.StartService(serviceName: ServiceName);
+                    WpfSetup.Controller.ServiceController.StartService(ServiceName: ServiceName);
                     WpfSetup.Controller.ServiceController.SetRecovery(serviceName: ServiceName);
 
                     return OperationResult.ResultOK;
@@ -452,7 +452,7 @@ namespace WpfSetup.Model
         {
             string resultError = WpfSetup.Controller.ServiceController.RunServiceExecutable(
                            workingDirectory: System.IO.Path.Combine(InstallationPath, "Server"),
-                           fileName: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
+                           executableFile: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
                            new Dictionary<string, string>() { { "uninstallService", string.Empty }, { "instanceName", InstanceName } }, "--", " ");
 
             if (resultError == string.Empty)
@@ -476,7 +476,7 @@ namespace WpfSetup.Model
 
             string resultError = WpfSetup.Controller.ServiceController.RunServiceExecutable(
                            workingDirectory: System.IO.Path.Combine(InstallationPath, "Server"),
-                           fileName: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
+                           executableFile: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
                            new Dictionary<string, string>() { { "uninstallService", string.Empty }, { "instanceName", InstanceName } }, "--", " ");
 
             // A failure to unregister is reported as ResultCannotStartService, the same code used
@@ -522,14 +522,14 @@ namespace WpfSetup.Model
             // PreUpgradeInternal step removed it.
             resultError = WpfSetup.Controller.ServiceController.RunServiceExecutable(
                         workingDirectory: System.IO.Path.Combine(InstallationPath, "Server"),
-                        fileName: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
+                        executableFile: System.IO.Path.Combine(InstallationPath, "Server", ServiceExecutionName),
                         new Dictionary<string, string>() { { "installService", string.Empty }, { "instanceName", InstanceName }, { "configFile", PathHelpers.Escape(System.IO.Path.Combine(InstallationPath, "Server", ConfigFileName)) } }, "--", " ");
 
             if (resultError == string.Empty)
             {
                 LogController.Info($"Installing service complete - SUCCESS: {ServiceName}");
 
-                WpfSetup.Controller.ServiceController.StartService(serviceName: ServiceName);
+                WpfSetup.Controller.ServiceController.StartService(ServiceName: ServiceName);
                 WpfSetup.Controller.ServiceController.SetRecovery(serviceName: ServiceName);
 
                 return OperationResult.ResultOK;

@@ -276,7 +276,7 @@ namespace WpfSetup.Model
         {
             // The configuration service is created here and used in PostInstallInternal, so the
             // post step depends on this pre step having run first.
-            ConfigurationService = new ScadaWebClientConfigurationService(ConfigurationFileName, FileHistory ? DatabaseType.File : DatabaseType.Database);
+            ConfigurationService = new ScadaWebClientConfigurationService(ConfigurationFileName, FileHistory ? DatabaseType.FileStorage : DatabaseType.ZalnofenDB);
             // The history choice is stored in the product registry so later runs can see whether
             // file or database history was picked.
             if (FileHistory)
@@ -369,7 +369,7 @@ namespace WpfSetup.Model
         /// </summary>
         protected override OperationResult PreUpgradeInternal()
         {
-            ConfigurationService = new ScadaWebClientConfigurationService(ConfigurationFileName, FileHistory ? DatabaseType.File : DatabaseType.Database);
+            ConfigurationService = new ScadaWebClientConfigurationService(ConfigurationFileName, FileHistory ? DatabaseType.FileStorage : DatabaseType.ZalnofenDB);
             if (FileHistory)
                 RegistryController.WriteToProductRegistry(Name, "HistoryType", "File");
             else

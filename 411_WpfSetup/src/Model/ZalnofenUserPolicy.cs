@@ -478,7 +478,7 @@ namespace WpfSetup.Model
             request.OperType = 0;
             request.SetAuthInfo(new AuthInfo
             {
-                Type = AuthInfo.AuthInfoKeys_Type.ServiceAccount,
+                Type = AuthInfo.AuthInfoKeys_Type.USR_PWD_SERVICE_ACCOUNT,
                 AuthData = new AuthData()
                 {
                     Login = ServiceAccountLogin,
@@ -500,7 +500,7 @@ namespace WpfSetup.Model
                         {
                             DomainInfoRole = new DomainInfoRole
                             {
-                                Role = DomainInfoRole.DomainInfoRoleKeys_Role.DomainAdmin
+                                Role = DomainInfoRole.DomainInfoRoleKeys_Role.DOMAIN_ADMIN
                             },
                             UserInfoBaseData = new UserInfoBaseData
                             {
@@ -512,7 +512,7 @@ namespace WpfSetup.Model
                         {
                             new AuthInfo
                             {
-                                Type = AuthInfo.AuthInfoKeys_Type.UsrPwd,
+                                Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                                 AuthData= new AuthData
                                 {
                                     Password = DomainAdminPassword
@@ -578,7 +578,7 @@ namespace WpfSetup.Model
             request.AppId = 0;
             request.SetAuthInfo(new AuthInfo
             {
-                Type = AuthInfo.AuthInfoKeys_Type.UsrPwd,
+                Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                 AuthData = new AuthData()
                 {
                     Domain = DefaultDomainId,
@@ -629,7 +629,7 @@ namespace WpfSetup.Model
                 {
                     DomainInfoRole = new DomainInfoRole
                     {
-                        Role = DomainInfoRole.DomainInfoRoleKeys_Role.User
+                        Role = DomainInfoRole.DomainInfoRoleKeys_Role.STANDARD
                     },
                     UserInfoBaseData = new UserInfoBaseData
                     {
@@ -641,7 +641,7 @@ namespace WpfSetup.Model
                 {
                     new AuthInfo()
                     {
-                        Type = AuthInfo.AuthInfoKeys_Type.UsrPwd,
+                        Type = AuthInfo.AuthInfoKeys_Type.USR_PWD,
                         AuthData= new AuthData
                         {
                             Password = StaticPaths.DomainServer2ShortUrlPassword
@@ -681,7 +681,7 @@ namespace WpfSetup.Model
             {
                 DomainInfoRole = new DomainInfoRole
                 {
-                    Role = DomainInfoRole.DomainInfoRoleKeys_Role.User
+                    Role = DomainInfoRole.DomainInfoRoleKeys_Role.STANDARD
                 },
                 GroupDetail = new GroupDetail
                 {

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.ServiceProcess;
 using WpfSetup.Controller;
+using ServiceController = WpfSetup.Controller.ServiceController;
 using WpfSetup.Helpers;
 
 namespace WpfSetup.Model.Service

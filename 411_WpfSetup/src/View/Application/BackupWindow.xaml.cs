@@ -1,0 +1,11 @@
+namespace WpfSetup.View.Application
+{
+    public partial class BackupWindow : System.Windows.Window
+    {
+        public BackupWindow()
+        {
+            InitializeComponent();
+            Loaded += (sender, e) => App.CloseSplashScreen();
+        }
+    }
+}

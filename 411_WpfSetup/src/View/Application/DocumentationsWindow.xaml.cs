@@ -1,0 +1,11 @@
+namespace WpfSetup.View.Application
+{
+    public partial class DocumentationsWindow : System.Windows.Window
+    {
+        public DocumentationsWindow()
+        {
+            InitializeComponent();
+            Loaded += (sender, e) => App.CloseSplashScreen();
+        }
+    }
+}

@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Win32;
+using WpfSetup.Controller;
+using WpfSetup.Model;
+using WpfSetup.Model.Backup;
+using WpfSetup.Model.Requirements;
+using Xunit;
+
+namespace RALROVO.Tests.Setup
+{
+    /// <summary>
+    /// The installer 411 (WPF, not run here): its requirement checks, backup, configuration files
+    /// and licence validation, created as its windows' models create them.
+    /// </summary>
+    public class InstallerTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "wpfsetup-" + Guid.NewGuid().ToString("N"));
+
+        public InstallerTests()
+        {
+            Directory.CreateDirectory(_Dir);
+            // Windows always has HKCU\Software; Mono's registry emulation makes it on demand.
+            Registry.CurrentUser.CreateSubKey("Software")?.Dispose();
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void PortRequirement_FreePortPasses_PortHeldByAnotherProgramIsAnError()
+        {
+            var check = new Port9876Check();
+            var listener = new TcpListener(IPAddress.Loopback, 9876);
+            try
+            {
+                listener.Start();
+            }
+            catch (SocketException)
+            {
+                check.Check(); // taken on this machine already: it can't pass
+                Assert.NotEqual(RequirementResult.Success, check.Result);
+                return;
+            }
+            try
+            {
+                check.Check();
+                Assert.Equal(RequirementResult.Error, check.Result);
+                Assert.Equal("Port 9876 is used by another application.", check.Hint);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+            check.Check();
+            Assert.Equal(RequirementResult.Success, check.Result);
+        }
+
+        [Fact]
+        public void Backup_CopiesConfigurationAndProjectIntoTheRunFolder_MissingFileWarns()
+        {
+            string install = Path.Combine(_Dir, "Zalnofen Alarm Server");
+            Directory.CreateDirectory(Path.Combine(install, "Server"));
+            File.WriteAllText(Path.Combine(install, "Server", "server.config"), "<configuration />");
+            string project = Path.Combine(_Dir, "Warehouse");
+            Directory.CreateDirectory(Path.Combine(project, "history"));
+            File.WriteAllText(Path.Combine(project, "history", "data.db"), "rows");
+
+            var controller = new BackupController(_Dir, install, "Alarm Server");
+            OperationResult file = controller.BackupFile(new FileConfiguration("server.config", "Server"));
+            OperationResult missing = controller.BackupFile(new FileConfiguration("browser.config", "Browser"));
+            OperationResult folder = controller.BackupDirectory(project);
+
+            Assert.Equal(ActionStepType.BackupComplete, file.ActionStepType);
+            Assert.True(File.Exists(Path.Combine(controller.BackupPath, "Server", "server.config")));
+            Assert.StartsWith(Path.Combine(_Dir, "_BACKUP"), controller.BackupPath);
+            Assert.Equal(ActionStepType.BackupWarning, missing.ActionStepType);
+            Assert.Equal(ActionStepType.BackupComplete, folder.ActionStepType);
+            Assert.Equal("rows", File.ReadAllText(Path.Combine(controller.BackupPath, "Warehouse", "history", "data.db")));
+        }
+
+        [Fact]
+        public void Backup_FailedCopyIsAnErrorWithResultFalse()
+        {
+            string install = Path.Combine(_Dir, "Db");
+            Directory.CreateDirectory(install);
+            File.WriteAllText(Path.Combine(install, "my.ini"), "[mysqld]");
+            File.WriteAllText(Path.Combine(_Dir, "_BACKUP"), "a file where the backup folder goes");
+
+            OperationResult result = new BackupController(_Dir, install, "Db").BackupFile(new FileConfiguration("my.ini", ""));
+
+            Assert.False(result.Result);
+            Assert.Equal(OperationResultSeverity.Error, result.OperationResultSeverity);
+        }
+
+        [Fact]
+        public void ConfigurationFile_ValuesAreReadChangedAndSaved()
+        {
+            string file = Path.Combine(_Dir, "appsettings.json");
+            File.WriteAllText(file, "{ \"storeModulesConfig\": { \"connectionStringMariaDb\": \"old\" }, \"authConfig\": { \"authDefaultDomain\": \"\" } }");
+
+            var json = new JsonController(file);
+            Assert.True(json.FileExist);
+            json.ChangePropertyValue(new Dictionary<string, string>
+            {
+                { "storeModulesConfig.connectionStringMariaDb", WpfSetup.Helpers.StaticPaths.MariaDatabase_DS2_ConnectionString },
+                { "authConfig.authDefaultDomain", "domain-1" },
+            });
+            Assert.False(json.ChangePropertyValue("authConfig.missing", "x"));
+            Assert.True(json.Save());
+
+            var reread = new JsonController(file);
+            Assert.Equal(WpfSetup.Helpers.StaticPaths.MariaDatabase_DS2_ConnectionString, reread.GetPropertyValue("storeModulesConfig.connectionStringMariaDb"));
+            Assert.Equal("domain-1", reread.GetPropertyValue("authConfig.authDefaultDomain"));
+            Assert.False(new JsonController(Path.Combine(_Dir, "none.json")).FileExist);
+        }
+
+        [Fact]
+        public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider()
+        {
+            new ScadaWebClientConfigurationService("config.js", DatabaseType.FileStorage).CopyConfigurationToDirectory(_Dir);
+
+            string config = File.ReadAllText(Path.Combine(_Dir, "config.js"));
+            Assert.Contains("RALROVOVisionConfig.AppVersion = \"1.0.0.0\";", config);
+            Assert.Contains("\nRALROVOVisionConfig.DefaultHistoryProviderId", config);
+        }
+
+        [Fact]
+        public void Licence_UnsignedFileIsRefused()
+        {
+            string licence = Path.Combine(_Dir, "licence.lic");
+            byte[] body = System.Text.Encoding.UTF8.GetBytes("<license />");
+            using (var writer = new BinaryWriter(File.Create(licence)))
+            {
+                writer.Write(body.Length);
+                writer.Write(body);
+                writer.Write(new byte[40]);
+            }
+            var attribute = new LicenceValid { CheckUpdateLimit = true, CheckProductId = true, LicenceProductId = "ZalnofenScadaServer" };
+
+            Assert.False(new LicenceValidatorController(licence).Success);
+            Assert.False(attribute.IsValid(licence));
+            Assert.Equal(new DateTime(), new LicenceValidatorController(licence).GetUpdateLimit());
+        }
+    }
+}
