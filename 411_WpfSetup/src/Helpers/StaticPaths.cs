@@ -22,12 +22,16 @@ namespace WpfSetup.Helpers
         public const string RegistryIISKey = @"SOFTWARE\Microsoft\InetStp";
         public const string RegistryIISComponentsKey = @"SOFTWARE\Microsoft\InetStp\Components";
 
-        public const string MariaDatabaseConnectionString = "Server=127.0.0.1;Port=3306;Uid=root;";
-        public const string MariaDatabase_DS2_ConnectionString = "Server=127.0.0.1;Port=3306;Database=domainserverdb2;Uid=ds2user;Pwd=ds2user;";
-        public const string MariaDatabase_DS2_ConnectionString_RootAccount = "Server=127.0.0.1;Port=3306;Database=domainserverdb2;Uid=root;";
+        // The root password is the one MariaDB's service installation sets (MariaDB.PostInstallInternal);
+        // ds2user is made by the CreateDS2User script, which is not in the parts, so its password is unknown.
+        public const string MariaDatabaseConnectionString = "Server=127.0.0.1;Port=3306;Uid=root;Pwd=DB_ROOT_PASSWORD_PLACEHOLDER;";
+        public const string MariaDatabase_DS2_ConnectionString = "Server=127.0.0.1;Port=3306;Database=domainserverdb2;Uid=ds2user;";
+        public const string MariaDatabase_DS2_ConnectionString_RootAccount = "Server=127.0.0.1;Port=3306;Database=domainserverdb2;Uid=root;Pwd=DB_ROOT_PASSWORD_PLACEHOLDER;";
 
         public const int DomainServer2ConnectionAttemptCount = 10;
-        public const string DomainServer2ShortUrlLogin = "http://127.0.0.1:18502/auth/login";
-        public const string DomainServer2ShortUrlPassword = "http://127.0.0.1:18502/auth/password";
+        // The account the user policy creates for short URL addresses and the SCADA server signs in with;
+        // its password is a placeholder like the user policy's service-account password.
+        public const string DomainServer2ShortUrlLogin = "shorturl";
+        public const string DomainServer2ShortUrlPassword = "<short-url-password>";
     }
 }

@@ -62,6 +62,25 @@ namespace RALROVO.Tests.Setup
         }
 
         [Fact]
+        public void PortRequirement_PortHeldByTheSuitesOwnInstalledSiteIsClaimed()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 8686);
+            listener.Start();
+            try
+            {
+                Assert.True(RegistryController.WriteToProductRegistry("Zalnofen Database Adapter", "Installed", "True"));
+                var check = new Port8686Check();
+                check.Check();
+                Assert.Equal(RequirementResult.Claimed, check.Result);
+            }
+            finally
+            {
+                listener.Stop();
+                RegistryController.DeleteProductFromRegistry("Zalnofen Database Adapter");
+            }
+        }
+
+        [Fact]
         public void Backup_CopiesConfigurationAndProjectIntoTheRunFolder_MissingFileWarns()
         {
             string install = Path.Combine(_Dir, "Zalnofen Alarm Server");
