@@ -1,13 +1,13 @@
 using System;
 using System.Windows.Input;
+using WpfSetup.View.Application;
 
 namespace WpfSetup.Commands
 {
-    /// <summary>Opens the service tools (the backup window) from a job's window once the job may be left.</summary>
+    /// <summary>Opens the service window of a job's products (their Windows services and logs) once the job may be left.</summary>
     public class ShowServiceWindowCommand : ICommand
     {
         private readonly ActionCollector _Context;
-        private readonly ShowBackupWindowCommand _ShowBackupWindowCommand = new ShowBackupWindowCommand(null);
 
         public event EventHandler CanExecuteChanged
         {
@@ -22,6 +22,9 @@ namespace WpfSetup.Commands
 
         public bool CanExecute(object parameter) => _Context.CanExit;
 
-        public void Execute(object parameter) => _ShowBackupWindowCommand.Execute(parameter);
+        public void Execute(object parameter)
+        {
+            new ServiceWindow { DataContext = _Context }.Show();
+        }
     }
 }

@@ -14,13 +14,54 @@ namespace RALROVO.Tests.Setup
 {
     /// <summary>
     /// The installer 411 (WPF, not run here): its requirement checks, backup, configuration files
-    /// and licence validation, created as its windows' models create them.
+    /// and licence validation, created as its windows' models create them. WpfSetup.exe refers to
+    /// WPF, which Mono lacks: loaded into the tests' domain it would make every later scan of the
+    /// loaded assemblies' types (RalrovoXmlSerializer's) fail, so the jobs run in a domain of their own.
     /// </summary>
     public class InstallerTests : IDisposable
     {
-        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "wpfsetup-" + Guid.NewGuid().ToString("N"));
+        private readonly AppDomain _Domain;
+        private readonly InstallerJobs _Jobs;
 
         public InstallerTests()
+        {
+            _Domain = AppDomain.CreateDomain("WpfSetup tests", null, AppDomain.CurrentDomain.SetupInformation);
+            _Jobs = (InstallerJobs)_Domain.CreateInstanceAndUnwrap(typeof(InstallerJobs).Assembly.FullName, typeof(InstallerJobs).FullName);
+        }
+
+        public void Dispose()
+        {
+            _Jobs.Dispose();
+            AppDomain.Unload(_Domain);
+        }
+
+        [Fact] public void PortRequirement_FreePortPasses_PortHeldByAnotherProgramIsAnError() => _Jobs.Run(nameof(InstallerJobs.PortRequirement_FreePortPasses_PortHeldByAnotherProgramIsAnError));
+        [Fact] public void PortRequirement_PortHeldByTheSuitesOwnInstalledSiteIsClaimed() => _Jobs.Run(nameof(InstallerJobs.PortRequirement_PortHeldByTheSuitesOwnInstalledSiteIsClaimed));
+        [Fact] public void Backup_CopiesConfigurationAndProjectIntoTheRunFolder_MissingFileWarns() => _Jobs.Run(nameof(InstallerJobs.Backup_CopiesConfigurationAndProjectIntoTheRunFolder_MissingFileWarns));
+        [Fact] public void Backup_FailedCopyIsAnErrorWithResultFalse() => _Jobs.Run(nameof(InstallerJobs.Backup_FailedCopyIsAnErrorWithResultFalse));
+        [Fact] public void ConfigurationFile_ValuesAreReadChangedAndSaved() => _Jobs.Run(nameof(InstallerJobs.ConfigurationFile_ValuesAreReadChangedAndSaved));
+        [Fact] public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider() => _Jobs.Run(nameof(InstallerJobs.WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider));
+        [Fact] public void Licence_UnsignedFileIsRefused() => _Jobs.Run(nameof(InstallerJobs.Licence_UnsignedFileIsRefused));
+    }
+
+    public class InstallerJobs : MarshalByRefObject, IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "wpfsetup-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>Runs one job; a failure comes back as a plain exception, which crosses domains.</summary>
+        public void Run(string job)
+        {
+            try
+            {
+                GetType().GetMethod(job).Invoke(this, null);
+            }
+            catch (System.Reflection.TargetInvocationException ex)
+            {
+                throw new Exception(ex.InnerException.ToString());
+            }
+        }
+
+        public InstallerJobs()
         {
             Directory.CreateDirectory(_Dir);
             // Windows always has HKCU\Software; Mono's registry emulation makes it on demand.
@@ -32,7 +73,6 @@ namespace RALROVO.Tests.Setup
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
-        [Fact]
         public void PortRequirement_FreePortPasses_PortHeldByAnotherProgramIsAnError()
         {
             var check = new Port9876Check();
@@ -61,7 +101,6 @@ namespace RALROVO.Tests.Setup
             Assert.Equal(RequirementResult.Success, check.Result);
         }
 
-        [Fact]
         public void PortRequirement_PortHeldByTheSuitesOwnInstalledSiteIsClaimed()
         {
             var listener = new TcpListener(IPAddress.Loopback, 8686);
@@ -80,7 +119,6 @@ namespace RALROVO.Tests.Setup
             }
         }
 
-        [Fact]
         public void Backup_CopiesConfigurationAndProjectIntoTheRunFolder_MissingFileWarns()
         {
             string install = Path.Combine(_Dir, "Zalnofen Alarm Server");
@@ -103,7 +141,6 @@ namespace RALROVO.Tests.Setup
             Assert.Equal("rows", File.ReadAllText(Path.Combine(controller.BackupPath, "Warehouse", "history", "data.db")));
         }
 
-        [Fact]
         public void Backup_FailedCopyIsAnErrorWithResultFalse()
         {
             string install = Path.Combine(_Dir, "Db");
@@ -117,7 +154,6 @@ namespace RALROVO.Tests.Setup
             Assert.Equal(OperationResultSeverity.Error, result.OperationResultSeverity);
         }
 
-        [Fact]
         public void ConfigurationFile_ValuesAreReadChangedAndSaved()
         {
             string file = Path.Combine(_Dir, "appsettings.json");
@@ -139,7 +175,6 @@ namespace RALROVO.Tests.Setup
             Assert.False(new JsonController(Path.Combine(_Dir, "none.json")).FileExist);
         }
 
-        [Fact]
         public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider()
         {
             new ScadaWebClientConfigurationService("config.js", DatabaseType.FileStorage).CopyConfigurationToDirectory(_Dir);
@@ -149,7 +184,6 @@ namespace RALROVO.Tests.Setup
             Assert.Contains("\nRALROVOVisionConfig.DefaultHistoryProviderId", config);
         }
 
-        [Fact]
         public void Licence_UnsignedFileIsRefused()
         {
             string licence = Path.Combine(_Dir, "licence.lic");

@@ -1,0 +1,10 @@
+namespace WpfSetup.View.Application
+{
+    public partial class ServiceWindow : System.Windows.Window
+    {
+        public ServiceWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
