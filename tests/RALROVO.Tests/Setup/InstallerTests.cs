@@ -64,6 +64,7 @@ namespace RALROVO.Tests.Setup
         public InstallerJobs()
         {
             Directory.CreateDirectory(_Dir);
+            WpfSetup.Helpers.LogController.LogFilePath = Path.Combine(_Dir, "WpfSetup.log");
             // Windows always has HKCU\Software; Mono's registry emulation makes it on demand.
             Registry.CurrentUser.CreateSubKey("Software")?.Dispose();
         }
