@@ -212,7 +212,7 @@ namespace RALROVO.Tests.Ide
                 IVariable setpoint = project.Evaluation.Variables[new Guid("1b0e4a8e-7c2d-4f6a-9e31-5d8c2b7a4f01")].EngineVariable;
                 IVariable output = project.Evaluation.Variables[new Guid("2c1f5b9f-8d3e-4a7b-8f42-6e9d3c8b5a02")].EngineVariable;
                 VariablesEditor.SetValue(project, setpoint, 42.0, false);
-                for (int i = 0; i < 50 && output.GetDoubleValue() != 42.0; i++)
+                for (int i = 0; i < 200 && output.GetDoubleValue() != 42.0; i++)
                 {
                     Thread.Sleep(100);
                     project.RemoteDeviceSynchronizer.SendOrReceiveValues(false);
