@@ -281,7 +281,11 @@ namespace RALROVO.Tests.Domain2
                     // through the bridge needs a Task-based service operation, whose result Mono's WCF drops)
                     var domain = new DomainClient(new BasicHttpBinding(), new EndpointAddress(bridge.DomainUri));
                     domain.SetUserStoreData(new ServerCredentials { Name = "jan", Password = "pw" }, new[] { new SimpleKeyValuePair("lang", "cs"), new SimpleKeyValuePair("theme", "dark") });
-                    Assert.Equal("dark", bridge.Peer.Metadata(JanId)["theme"]);
+                    // (the operation is Task-based on the bridge: Mono's WCF answers before the write reaches Domain2)
+                    string theme = null;
+                    for (int i = 0; i < 100 && theme == null; i++)
+                        try { theme = bridge.Peer.Metadata(JanId)["theme"]; } catch (KeyNotFoundException) { Thread.Sleep(100); }
+                    Assert.Equal("dark", theme);
                     domain.Close();
 
                     // the user editor's lists

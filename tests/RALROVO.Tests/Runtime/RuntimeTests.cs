@@ -99,6 +99,9 @@ namespace RALROVO.Tests.Runtime
             try
             {
                 DeviceAccess access = Login(out SocketClient client, port);
+                // the host may listen before its project runs: the run mode is asked again for up to 10 s
+                for (int i = 0; i < 50 && access.AlvoTixDeviceConfiguration.RunMode != DeviceRunMode.Monitor; i++)
+                    Thread.Sleep(200);
                 Assert.Equal(DeviceRunMode.Monitor, access.AlvoTixDeviceConfiguration.RunMode);
                 Assert.Equal(42.0, WriteSetpointAndReadOutput(access, 42.0));
                 client.Close();
