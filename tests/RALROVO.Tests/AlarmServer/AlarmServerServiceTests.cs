@@ -153,10 +153,8 @@ namespace RALROVO.Tests.AlarmServer
 
                 // the history is written by the server's worker queue
                 AlarmRecord[] history = null;
-                // (and read meanwhile: a read that meets the write's lock on the SQLite file faults, "DB retrieval problem", and is asked again)
                 for (int i = 0; i < 50 && (history == null || history.Length == 0); i++, Thread.Sleep(200))
-                    try { history = client.GetHistoryOnPath(out int next, credentials, new TreeHistoryDefinition(new PathDefinition("plant", "/Hall"), DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1)), 0, 100); }
-                    catch (FaultException) when (i < 49) { }
+                    history = client.GetHistoryOnPath(out int next, credentials, new TreeHistoryDefinition(new PathDefinition("plant", "/Hall"), DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1)), 0, 100);
                 Assert.Contains(history, r => r.Id == alarmId && (r.GenericState & State.Active) == State.Active);
 
                 var bad = new ServerCredentials("admin", new PasswordEntry(PasswordEncoding.ClearText, "bad"));

@@ -299,6 +299,9 @@ namespace RALROVO.Tests.Domain2
                     Assert.Equal("jan", Assert.Single(operators.Members).Name);
                     client.Logout();
                     client.Close();
+                    // Mono's net.tcp client leaves an ambient transaction on the thread that made it; cleared, or
+                    // SQLite connections a later test opens on this thread enlist in it and never commit
+                    System.Transactions.Transaction.Current = null;
                 });
         }
 

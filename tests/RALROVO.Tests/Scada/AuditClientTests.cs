@@ -100,13 +100,8 @@ namespace RALROVO.Tests.Scada
             {
                 client.AddRecord(Record("ProjectStarted"));
                 client.AddRecord(Record("ProjectStopped"));
-                // read beside the client's own writing: a busy file ("database is locked") is read again
-                SqliteQueueDatabase queue = null;
-                Assert.True(WaitFor(() =>
-                {
-                    try { return (queue = queue ?? new SqliteQueueDatabase(cs, null)).GetTotalRecordCount().Result == 2; }
-                    catch (Exception e) when (e is SQLiteException || e.InnerException is SQLiteException) { return false; }
-                }, 30), "records not queued");
+                var queue = new SqliteQueueDatabase(cs, null);
+                Assert.True(WaitFor(() => queue.GetTotalRecordCount().Result == 2, 30), "records not queued");
                 var first = queue.GetFirstRecordsAsync(10).Result.Item1;
                 Assert.Equal(new[] { "ProjectStarted", "ProjectStopped" }, first.ConvertAll(r => r.Category).ToArray());
                 Assert.Equal("alice", first[0].User);
