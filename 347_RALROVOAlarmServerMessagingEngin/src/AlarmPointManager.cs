@@ -37,9 +37,9 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
             var rec = ap.CurrentRecord;
             //// complete record with required properties
             rec.ChangeMethod = "Messaging";
-            rec.RecordFlags = RecordFlags.Remote;
-            rec.Command = AlarmCommand.Update;
-            rec.Kind = RecordKind.ChangeRequest;
+            rec.RecordFlags = RecordFlags.Updated;
+            rec.Command = AlarmCommand.NoCommand;
+            rec.Kind = RecordKind.StateChange;
             // The client's full id is used both as the submitter instance id and as its name; the
             // submitter type stays Guid.Empty.
             rec.SubmitterInstanceId = m_ClientDefinition.ClientFullId;

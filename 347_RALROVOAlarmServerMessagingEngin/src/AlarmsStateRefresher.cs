@@ -72,7 +72,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
             // race with message evaluation.
             Evaluation.IssueActionBlock((x, y) =>
             {
-                for (int i = 0; i < recs.Count; i++)
+                for (int i = 0; i < recs.Length; i++)
                 {
                     var chg = recs[i];
                     // Looked up before the null check on chg, so a null record throws here.

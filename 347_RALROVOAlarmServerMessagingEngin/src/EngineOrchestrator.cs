@@ -536,7 +536,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2 {
             } else {
                 try {
                     LoadAS();
-                    RaiseASError(Shared.Data.State.OK);
+                    RaiseASError(Shared.Data.State.Ok);
 
                     // The refresher is added only once; a config reload after a detected AS change
                     // does not stack a second copy.
@@ -544,7 +544,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2 {
                         m_Engine.AddPart( CreateAsStateRefresher() );
                     }
                 } catch( Exception e ) {
-                    RaiseASError(Shared.Data.State.ERROR);
+                    RaiseASError(Shared.Data.State.Active);
                     MessagingEngineTrace.LogError( Id, "an exception occured, falling to sleep for a 10000 ms ..", e );
                 }
 
@@ -590,14 +590,14 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2 {
                         TryRemovePart( ENGINE_PART_ASREFRESH );
                         IssueTransition( ENGINE_STATE_GETTING_AS_CONFIG );
                     } else {
-                        RaiseASError(Shared.Data.State.OK);
+                        RaiseASError(Shared.Data.State.Ok);
                     }
 
                     // A short pause keeps this state from spinning; each handler call makes one
                     // pass through the checks.
                     Thread.Sleep( 100 );
                 } catch {
-                    RaiseASError(Shared.Data.State.ERROR);
+                    RaiseASError(Shared.Data.State.Active);
                     
                     // something is happening that we couldn't foresee.
                     Thread.Sleep( 10000 );

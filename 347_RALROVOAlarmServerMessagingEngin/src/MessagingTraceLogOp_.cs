@@ -115,7 +115,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
         Channel GetChannelType(ChannelBase channel)
         {
             if (channel.OriginalChannel is GsmChannel)
-                return Channel.Gsm;
+                return Channel.SMS;
             if (channel.OriginalChannel is SmtpServer)
                 return Channel.Email;
             if (channel.OriginalChannel is TwitterChannel)

@@ -39,16 +39,16 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
         /// These names are the keys the tracing configuration must use to enable or route each
         /// source; renaming one silently detaches it from existing listener settings.
         /// </summary>
-        private static RalrovoTraceSource m_TraceSource = new RalrovoTraceSource("JalmeDorMessagingClient_V2");
-        private static RalrovoTraceSource m_ETraceSource = new RalrovoTraceSource("JalmeDorMessagingClient_V2_EVAL");
-        private static RalrovoTraceSource m_DTraceSource = new RalrovoTraceSource("messaging_debug_trace_V2");
-        private static RalrovoTraceSource m_ChannelsSource = new RalrovoTraceSource("JalmeDorMessagingClient_V2_CHNL");
-        private static RalrovoTraceSource m_CommandProc = new RalrovoTraceSource("JalmeDorMessagingClient_V2_CMD");
-        private static RalrovoTraceSource m_AsRefresher = new RalrovoTraceSource("JalmeDorMessagingClient_V2_REFR");
+        private static RalrovoTraceSource m_TraceSource = new RalrovoTraceSourceTraceSource("JalmeDorMessagingClient_V2");
+        private static RalrovoTraceSource m_ETraceSource = new RalrovoTraceSourceTraceSource("JalmeDorMessagingClient_V2_EVAL");
+        private static RalrovoTraceSource m_DTraceSource = new RalrovoTraceSourceTraceSource("messaging_debug_trace_V2");
+        private static RalrovoTraceSource m_ChannelsSource = new RalrovoTraceSourceTraceSource("JalmeDorMessagingClient_V2_CHNL");
+        private static RalrovoTraceSource m_CommandProc = new RalrovoTraceSourceTraceSource("JalmeDorMessagingClient_V2_CMD");
+        private static RalrovoTraceSource m_AsRefresher = new RalrovoTraceSourceTraceSource("JalmeDorMessagingClient_V2_REFR");
         /// <summary>
         /// Unlike the others this name has no V2 suffix, so it may be shared with sources of the
         /// same name elsewhere.
         /// </summary>
-        private static RalrovoTraceSource m_TaggedSource = new RalrovoTraceSource("JalmeDorMessagingClient_TAGGED");
+        private static RalrovoTraceSource m_TaggedSource = new RalrovoTraceSourceTraceSource("JalmeDorMessagingClient_TAGGED");
     }
 }

@@ -63,10 +63,10 @@ namespace RALROVO.AlarmServer.Messaging.Host
 # pragma warning restore RECS0090, RECS0017
             // The client credentials and the alarm server identity each get their own
             // PasswordEntry built from the same plain-text password.
-            var asPass = new PasswordEntry(PasswordEncoding.PlainText, password);
+            var asPass = new PasswordEntry(PasswordEncoding.ClearText, password);
             var clCred = new ServerCredentials(asUser, asPass);
-            var asIden = new ServerIdentity(host, asUser, new PasswordEntry(PasswordEncoding.PlainText, password));
-            var dsIden = new ServerIdentity(domainServiceHost, "admin", new PasswordEntry(PasswordEncoding.PlainText, "PASSWORD_PLACEHOLDER"));
+            var asIden = new ServerIdentity(host, asUser, new PasswordEntry(PasswordEncoding.ClearText, password));
+            var dsIden = new ServerIdentity(domainServiceHost, "admin", new PasswordEntry(PasswordEncoding.ClearText, "PASSWORD_PLACEHOLDER"));
 
             bool again = false;
             EngineOrchestrator result = null;

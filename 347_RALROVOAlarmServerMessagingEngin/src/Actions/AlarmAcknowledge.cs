@@ -25,14 +25,14 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Actions {
 			var orchestrator = ParentEvaluation.GetEnginePartByName<EngineOrchestrator>("orchestrator");
 			var engineAlarmRefresher = ParentEvaluation.GetEnginePartByName<AlarmsStateRefresher>("as_update");
 			var channelAccess = ParentEvaluation.GetEnginePartByName<ChannelAccess>("channel_access");
-			if ( ParentEvaluation.CurrentState == ParentEvaluation.CallerStates.WORKING ) {
+			if ( ParentEvaluation.CurrentState == EngineStates.RUNNING ) {
 				foreach ( AlarmPoint ap in orchestrator.AlarmPointManager.PrivatePoints.Values ) {
 					if (
-						ap.CurrentRecord.Command == AlarmCommand.ACTIVATE &&
-						ap.CurrentRecord.GenericState == State.ACTIVE_NOT_CONFIRMED ) {
+						ap.CurrentRecord.Command == AlarmCommand.NoCommand &&
+						ap.CurrentRecord.GenericState == State.Active ) {
 						var record = orchestrator.AlarmPointManager.CreateChangeStateRecord( ap );
 
-						record.GenericState = State.ACTIVE_CONFIRMED;
+						record.GenericState = State.Active | State.Acknowledged;
 
 						engineAlarmRefresher.PushChange(record, null);
 					}

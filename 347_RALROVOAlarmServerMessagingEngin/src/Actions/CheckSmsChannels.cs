@@ -125,9 +125,9 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Actions
                                     cr.LogLine = "channel ok";
                                     aStateRefresher.PushChange(cr, null);
                                 }
-                                else if (!chnlState && (ap.CurrentRecord.GenericState & State.Alarm) == 0)
+                                else if (!chnlState && (ap.CurrentRecord.GenericState & State.Active) == 0)
                                 {
-                                    cr.GenericState = State.Alarm;
+                                    cr.GenericState = State.Active;
                                     cr.LogLine = "channel not initialized";
                                     aStateRefresher.PushChange(cr, null);
                                 }

@@ -55,9 +55,9 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Actions
 
                 aStateRefresher.PushChange(cr, null);
             }
-            else if (ParentEvaluation.EvictedParts.Count() != 0 && ((ap.CurrentRecord.GenericState & State.Alarm) == 0))
+            else if (ParentEvaluation.EvictedParts.Count() != 0 && ((ap.CurrentRecord.GenericState & State.Active) == 0))
             {
-                cr.GenericState = State.Alarm;
+                cr.GenericState = State.Active;
                 // Each evicted part is written on its own line using its "F" format.
                 cr.LogLine = string.Format("evicted parts:{0}{1}", Environment.NewLine, string.Join(Environment.NewLine, ParentEvaluation.EvictedParts.Select((part) => part.ToString("F", null)).ToArray()));
                 aStateRefresher.PushChange(cr, null);

@@ -5,6 +5,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels
     using System.Text;
     using System.Globalization;
     using System.Collections.Generic;
+    using System.Diagnostics;
 
     using RALROVO.Core.Persistence.Serialization;
     using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
@@ -272,7 +273,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels
                             // gives slot 3.
                             for (int i = 0; i < m_SlotsCount; i++)
                             {
-                                if (m.ReadSMS(m_ActiveSlot % m_SlotsCount + 1, ref from, ref msg, ref mustBreak))
+                                if (m.ReadSMS(m_ActiveSlot % m_SlotsCount + 1, out from, out msg, out mustBreak, SmsEncodingType.Default))
                                 {
                                     // The SMS is deleted right after it is read so the same
                                     // message is not picked up again on a later poll.

@@ -79,9 +79,9 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
                     foreach (AlarmPoint ap in res.APs)
                     {
                         AlarmRecord ar = ap.CurrentRecord.Clone();
-                        ar.Command = AlarmCommand.Ack;
+                        ar.Command = AlarmCommand.Acknowledge;
                         ar.ChangeMethod = "SMS/Mail/other";
-                        ar.Kind = RecordKind.ExternalKind;
+                        ar.Kind = RecordKind.Command;
                         ar.LogLine = "an user sent acknowledge";
                         ar.SubmitterInstanceId = CommandProcessor.Orchestrator.ClientDefinition.ClientId;
                         ar.SubmitterInstanceName = CommandProcessor.Orchestrator.ClientDefinition.ClientId;

@@ -53,7 +53,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
             var idx = this.GetNextIndex();
             var s = Helpers.CheckParamValid(this.CommandProcessor, command, command[1]);
             CommandResult cc;
-            if (s == ErrorSpec.Ok)
+            if (s == ErrorSpec.OK)
             {
                 var aps = Helpers.ParamPoints(this.CommandProcessor, command, command[1]);
                 // Points whose current record does not make sense to reset are dropped here, so
@@ -75,7 +75,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
                         var newRecord = ap.CurrentRecord.Clone();
                         newRecord.Command = Shared.Data.AlarmCommand.Reset;
                         newRecord.ChangeMethod = "SMS/Mail/other";
-                        newRecord.Kind = RecordKind.Reset;
+                        newRecord.Kind = RecordKind.Command;
                         newRecord.LogLine = "an user sent a reset";
                         newRecord.SubmitterInstanceId = CommandProcessor.Orchestrator.ClientDefinition.ClientId;
                         newRecord.SubmitterInstanceName = CommandProcessor.Orchestrator.ClientDefinition.ClientId;

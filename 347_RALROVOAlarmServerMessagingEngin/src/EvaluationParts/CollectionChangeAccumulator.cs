@@ -126,7 +126,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 					}
 					else
 					{
-						value.ConvertToString(ref id, null, true);
+						id = Convert.ToString(value);
 					}
 					str.AppendLine(id);
 				}

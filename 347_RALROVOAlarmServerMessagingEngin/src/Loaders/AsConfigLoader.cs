@@ -23,7 +23,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Loaders
         protected readonly ClientDefinition ClientDefinition;
         protected readonly AlarmServerClient AlarmServerClient;
 
-        private Metadata m_PrevMetadata = null;
+        private Metadata m_PrevMetadata;
         protected UserInfo[] Users
         {
             get

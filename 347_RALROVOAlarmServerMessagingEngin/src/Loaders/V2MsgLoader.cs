@@ -71,7 +71,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Loaders
                                                          config = RuntimeDefinition.ReadFrom(serializer);
                                                       };
          var dataId = DataId.FromPath(ClientDefinition.ClientConfigPathV2);
-         AlarmServerClient.DownloadClientData(dataId, TransferCompression.Compressed, new SyncReadFromStreamDelegate(processStream));
+         AlarmServerClient.DownloadClientData(dataId, TransferCompression.GZip, new SyncReadFromStreamDelegate(processStream));
          // Metadata is read after the download, so Changed compares against the state that was
          // actually loaded.
          m_PrevMeta = AlarmServerClient.GetMetadataOfPersistentData(dataId);
@@ -524,7 +524,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Loaders
                case ReactionSendKind.Twitter:
                   r.Kind = EvaluationParts.ReactionSend.SendKind.Twitter;
                   break;
-               case ReactionSendKind.TELRIRELWebservice:
+               case ReactionSendKind.TelrirelWs:
                   r.Kind = EvaluationParts.ReactionSend.SendKind.TelrirelWs;
                   break;
             }

@@ -62,7 +62,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing
       tokenDictionary.Add("ap.ackid", (context, z) => context.SourceCollection.SourceAccess.GetIdFor(z.First()).ToString());
       tokenDictionary.Add("ap.spath", (context, z) => z.First().Path);
       tokenDictionary.Add("ap.path", (context, z) => context.SourceCollection.GetPointPath(z.First()));
-      tokenDictionary.Add("ap.genericstate", (context, z) => z.First().CurrentRecord.GenericState.ToLocalizedString());
+      tokenDictionary.Add("ap.genericstate", (context, z) => z.First().CurrentRecord.GenericState.ToLocalizedString(null, null));
       // The stored ticks are treated as UTC whatever their kind, then shown in the server's local
       // time zone.
       tokenDictionary.Add("ap.timestamp", (context, z) => { AlarmRecord record = z.First().CurrentRecord; return new DateTime(record.ClientChangeTime.Ticks, DateTimeKind.Utc).ToLocalTime().ToString(); });
@@ -136,7 +136,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing
         string subj = AppSettingsGetter.GetString("DefaultMailSubject", DEFAULT_MAIL_SUBJECT);
         result.Subject = subj == DEFAULT_MAIL_SUBJECT ? AppSettingsGetter.GetString("defaultMailSubject", DEFAULT_MAIL_SUBJECT) : subj;
 
-        result.Text = CreateBuilder(context.Reaction).ToString(context.CreateChild<EngineTemplateContext>(aps: aps));
+        result.Text = CreateBuilder(context.Reaction).ToString(context.CreateChild<EngineTemplateContext>(actual: aps));
         result.SetMetadata(metadata: context.Reaction);
         // Stores the points under the AlarmPoint[] type key, next to the reaction stored under its
         // own type.

@@ -119,12 +119,13 @@ namespace RALROVO.Tests.AlarmServer
             return host;
         }
 
-        // The HTTP host as App.config defines it: SOAP IAlarmServerAccess and REST IAlarmServerDataTransferAccess.
-        internal static ServiceHost StartHttpHost(ServerImplementation server, string baseUri)
+        // The HTTP host as App.config defines it: SOAP IAlarmServerAccess under /alarmserver and REST
+        // IAlarmServerDataTransferAccess at the root of the same port.
+        internal static ServiceHost StartHttpHost(ServerImplementation server, string rootUri)
         {
             var host = new ServiceHost(new AlarmServerAccess(server));
-            host.AddServiceEndpoint(typeof(alarmserver::RALROVO.AlarmServer.RemoteAccess.IAlarmServerAccess), new BasicHttpBinding(), baseUri + "/soap");
-            host.AddServiceEndpoint(typeof(IAlarmServerDataTransferAccess), new WebHttpBinding(), baseUri + "/data").Behaviors.Add(new WebHttpBehavior());
+            host.AddServiceEndpoint(typeof(alarmserver::RALROVO.AlarmServer.RemoteAccess.IAlarmServerAccess), new BasicHttpBinding(), rootUri + "/alarmserver");
+            host.AddServiceEndpoint(typeof(IAlarmServerDataTransferAccess), new WebHttpBinding(), rootUri + "/").Behaviors.Add(new WebHttpBehavior());
             host.Open();
             return host;
         }
@@ -140,11 +141,11 @@ namespace RALROVO.Tests.AlarmServer
             {
                 StoreConfiguration(dir, domainUri, alarmId);
                 var server = CreateServer(dir);
-                string baseUri = "http://127.0.0.1:" + FreePort() + "/alarmserver";
-                host = StartHttpHost(server, baseUri);
+                string rootUri = "http://127.0.0.1:" + FreePort();
+                host = StartHttpHost(server, rootUri);
 
                 var credentials = new ServerCredentials("admin", new PasswordEntry(PasswordEncoding.ClearText, "pw"));
-                var client = new AlarmServerAccessClient(new BasicHttpBinding(), new EndpointAddress(baseUri + "/soap"));
+                var client = new AlarmServerAccessClient(new BasicHttpBinding(), new EndpointAddress(rootUri + "/alarmserver"));
                 Assert.NotEqual(Guid.Empty, client.GetServerInfo(credentials).RunningInstanceId);
 
                 var change = new AlarmRecord(alarmId, DateTime.UtcNow, DateTime.MinValue, State.Active, AlarmCommand.NoCommand,
@@ -161,7 +162,7 @@ namespace RALROVO.Tests.AlarmServer
                 Assert.ThrowsAny<FaultException>(() => client.GetServerInfo(bad));
 
                 // REST: GET /sys/cfg gives the stored configuration
-                var request = (HttpWebRequest)WebRequest.Create(baseUri + "/data/sys/cfg");
+                var request = (HttpWebRequest)WebRequest.Create(rootUri + "/sys/cfg");
                 foreach (var h in DataTransferManager.CreateCredentialsExtraHeaders(credentials)) request.Headers[h.Key] = h.Value;
                 using (var response = request.GetResponse())
                 using (var stream = response.GetResponseStream())

@@ -18,7 +18,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing.Filters
 
     protected override IEnumerable<IEnumerable<AlarmPoint>> GetOutput()
     {
-      if (Context.Reaction.Kind == ReactionKind.Sms)
+      if (Context.Reaction.Kind == ReactionSend.SendKind.Sms)
       {
         foreach (var aps in Input)
         {

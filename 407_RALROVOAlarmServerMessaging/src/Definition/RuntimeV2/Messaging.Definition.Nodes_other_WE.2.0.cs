@@ -207,6 +207,7 @@ namespace RALROVO.AlarmServer.Messaging
     public enum DeliveryReceipt
     {
         Sent,
-        Received
+        Received,
+        Delivered // the message log of the engine (347): a message handed to a user
     };
 }
