@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using RALROVO.AlarmServer.Messaging.EngineV2.Channels;
+using RALROVO.AlarmServer.Messaging.EngineV2.Loaders;
+using RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing;
+using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
+using Xunit;
+using Def = RALROVO.AlarmServer.Messaging.Definition.RuntimeV2;
+
+namespace RALROVO.Tests.AlarmServer
+{
+    public class MessagingTests
+    {
+        // 392 started as its README row says, with its config pointed at free loopback ports where no
+        // alarm server listens: the engine starts and reports that the configuration can't be had.
+        [Fact]
+        public void Host_ReportsTheFailedConfigurationDownload()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RALROVO.AlarmServer.Messaging.Host.exe");
+            string config = Path.Combine(Path.GetTempPath(), "messaging_" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(config, File.ReadAllText(exe + ".config")
+                .Replace("127.0.0.1:8731", "127.0.0.1:" + AlarmServerServiceTests.FreePort())
+                .Replace("127.0.0.1:8734", "127.0.0.1:" + AlarmServerServiceTests.FreePort()));
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" --configFile \"" + config + "\"")
+            { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetTempPath() };
+            var output = new StringBuilder();
+            using (var p = Process.Start(psi))
+            {
+                p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
+                try
+                {
+                    for (int i = 0; i < 300 && !output.ToString().Contains("messaging configuration couldn't be retrieved"); i++) Thread.Sleep(100);
+                    Assert.Contains("Server is running", output.ToString());
+                    Assert.Contains("ConnectFailure", output.ToString());
+                    Assert.Contains("messaging configuration couldn't be retrieved", output.ToString());
+                }
+                finally
+                {
+                    if (!p.HasExited) p.Kill();
+                    File.Delete(config);
+                }
+            }
+        }
+
+        static List<ChannelBase> Channels(params Def.Channel[] definitions)
+        {
+            // the loader's channel visitor makes the engine's channels from the downloaded definitions
+            var list = new List<ChannelBase>();
+            var visitorType = typeof(V2MsgLoader).GetNestedType("ChannelVisitor", BindingFlags.NonPublic);
+            var visitor = Activator.CreateInstance(visitorType, list);
+            foreach (var d in definitions)
+                visitorType.GetMethod("OnVisited", new[] { d.GetType() }).Invoke(visitor, new object[] { d });
+            return list;
+        }
+
+        static void Call(ChannelBase channel, string method, params object[] args)
+            => typeof(ChannelBase).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(channel, args);
+
+        static MessageDefinition Message(UserInfo user)
+            => new MessageDefinition { Subject = "Alarm", Text = "Pump tripped", Target = user, Originator = "test" };
+
+        // A mail sink on loopback: enough SMTP for one message, whose DATA it keeps.
+        static string ReceiveOneMail(TcpListener listener)
+        {
+            using (var client = listener.AcceptTcpClient())
+            using (var stream = client.GetStream())
+            {
+                stream.ReadTimeout = 10000;
+                var reader = new StreamReader(stream, Encoding.ASCII);
+                var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
+                writer.WriteLine("220 sink");
+                var data = new StringBuilder();
+                for (string line; (line = reader.ReadLine()) != null;)
+                {
+                    string verb = line.Split(' ')[0].ToUpperInvariant();
+                    if (verb == "DATA")
+                    {
+                        writer.WriteLine("354 go on");
+                        for (string l; (l = reader.ReadLine()) != null && l != ".";) data.AppendLine(l);
+                        writer.WriteLine("250 queued");
+                    }
+                    else if (verb == "QUIT") { writer.WriteLine("221 bye"); break; }
+                    else writer.WriteLine("250 ok");
+                }
+                return data.ToString();
+            }
+        }
+
+        [Fact]
+        public void MailChannel_SendsToTheSmtpSink()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var mail = Channels(new Def.MailChannel { Id = "smtp1", Host = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port, Sender = "alarms@example.org", SecureConnection = "" }).Single();
+                Assert.IsType<SmtpServer>(mail);
+                Call(mail, "Initialize");
+                var received = System.Threading.Tasks.Task.Run(() => ReceiveOneMail(listener));
+                Call(mail, "Send", Message(new UserInfo { Name = "operator", Email1 = "operator@example.org" }));
+                Assert.True(received.Wait(20000));
+                Assert.Contains("Pump tripped", received.Result);
+                Assert.Contains("operator@example.org", received.Result);
+            }
+            finally { listener.Stop(); }
+        }
+
+        // A GSM modem stand-in behind a socat pty: answers the AT commands of 305's GSMModem and keeps
+        // the text of each AT+CMGS. GSMModem opens port n as /dev/ttyS(n-1), where socat links the pty.
+        [Fact]
+        public void GsmChannel_SendsAnSmsThroughTheModem()
+        {
+            int number = 100 + new Random().Next(800);
+            while (File.Exists("/dev/ttyS" + (number - 1))) number++;
+            string device = "/dev/ttyS" + (number - 1);
+            int tcp = AlarmServerServiceTests.FreePort();
+            var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={device} tcp-listen:{tcp},bind=127.0.0.1,reuseaddr") { UseShellExecute = false });
+            var line = new TcpClient();
+            var sent = new List<string>();
+            try
+            {
+                for (int i = 0; i < 50 && !line.Connected; i++)
+                {
+                    try { line.Connect(IPAddress.Loopback, tcp); } catch (SocketException) { Thread.Sleep(100); }
+                }
+                new Thread(() =>
+                {
+                    var stream = line.GetStream();
+                    var text = new StringBuilder();
+                    var buffer = new byte[256];
+                    try
+                    {
+                        for (int n; (n = stream.Read(buffer, 0, n = buffer.Length)) > 0;)
+                        {
+                            text.Append(Encoding.ASCII.GetString(buffer, 0, n));
+                            string s = text.ToString();
+                            string answer = null;
+                            if (s.Contains("\x1A")) { lock (sent) sent.Add(s.Substring(0, s.IndexOf('\x1A'))); answer = "\r\n+CMGS: 1\r\n\r\nOK\r\n"; }
+                            else if (s.StartsWith("AT+CMGS=") && s.EndsWith("\r")) answer = "\r\n> ";
+                            else if (s.EndsWith("\r\n")) answer = s.StartsWith("AT+CPIN?") ? "\r\n+CPIN: READY\r\n\r\nOK\r\n" : "\r\nOK\r\n";
+                            if (answer == null) continue;
+                            text.Clear();
+                            byte[] bytes = Encoding.ASCII.GetBytes(answer);
+                            stream.Write(bytes, 0, bytes.Length);
+                        }
+                    }
+                    catch (IOException) { }
+                    catch (ObjectDisposedException) { }
+                }) { IsBackground = true }.Start();
+
+                var gsm = Channels(new Def.GsmChannel { Id = "gsm1", ModemPorts = number.ToString(), ModemType = RALROVO.GSMSMS.GSMModemKind.General }).Single();
+                Assert.IsType<GsmChannel>(gsm);
+                Call(gsm, "Initialize");
+                Assert.True(gsm.Info.IsOk);
+                Call(gsm, "Send", Message(new UserInfo { Name = "operator", TelephoneNumber1 = "+420123456789" }));
+                lock (sent) Assert.Equal("Pump tripped\r\n", Assert.Single(sent)); // the text as 305 writes it before Ctrl-Z
+                Call(gsm, "Finish");
+            }
+            finally
+            {
+                line.Close();
+                if (!socat.HasExited) socat.Kill();
+                if (File.Exists(device)) File.Delete(device);
+            }
+        }
+    }
+}
