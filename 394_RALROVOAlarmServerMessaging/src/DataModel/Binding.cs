@@ -5,10 +5,9 @@ using RALROVO.DataModel.UndoRedo;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.AlarmServer.Messaging.DataModel.SpecialViews;
 using RALROVO.DataModel.PropertyGridViews;
-using RALROVO.DataModel.Connections;
-using RALROVO.AlarmServer.Messaging.DataModel.AuxiliaryClasses;
 using RALROVO.AlarmServer.Messaging.DataModel.Validation;
 using RALROVO.AlarmServer.Messaging.DataModel.HelperClasses;
+using RALROVO.AlarmServer.Messaging.DataModel.Resources;
 using RALROVO.AlarmServer.Messaging.Definition;
 using Bindable.Linq;
 

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.DataModel;
 using RALROVO.DataModel.PropertyGridViews;
-using RALROVO.DataModel.Undoable;
 using RALROVO.DataModel.UndoRedo;
 
 

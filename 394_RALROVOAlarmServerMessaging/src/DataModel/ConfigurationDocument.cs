@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Xml;
-using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.Messaging.Definition;
 using RALROVO.AlarmServer.Messaging.Definition.RuntimeV2;
 using RALROVO.AlarmServer.Messaging.DataModel.Actions;
@@ -14,7 +13,6 @@ using RALROVO.AlarmServer.Shared.Configuration;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.Core.Access.Tree;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Persistence.Transfer;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.DataModel;
 using RALROVO.DataModel.UndoRedo;
@@ -22,7 +20,6 @@ using RALROVO.DataModel.VisitorPattern;
 using RALROVO.DataModel.WrapperViews;
 using RALROVO.Core.UndoRedo;
 
-using g3=RALROVO.AlarmServer.Messaging.Definition.ClientV3;
 namespace RALROVO.AlarmServer.Messaging.DataModel
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using RALROVO.AlarmServer.Messaging.Definition;
-using RALROVO.AlarmServer.DataModel;
 using System.Windows;
 using RALROVO.Core.Persistence.Serialization;
 using System.Collections;

@@ -3,7 +3,6 @@ using RALROVO.DataModel.UndoRedo;
 using RALROVO.DataModel.PropertyGridViews;
 using RALROVO.DataModel.WrapperViews;
 using RALROVO.DataModel;
-using RALROVO.DataModel.ADDM;
 
 using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.AlarmServer.Messaging.DataModel 

@@ -7,7 +7,6 @@ using RALROVO.Controls.Wpf;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.DataModel.WrapperViews;
 using RALROVO.Core.Collections.Tree;
-using RALROVO.Core.Access.Data;
 using RALROVO.DataModel;
 using System.Collections;
 using RALROVO.AlarmServer.Messaging.DataModel;

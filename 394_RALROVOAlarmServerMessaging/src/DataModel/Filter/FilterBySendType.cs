@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using RALROVO.DataModel;
-using RALROVO.Wpf.TreeListView;
-using RALROVO.AlarmServer.Messaging.Definition.RuntimeV1.DefinitionModel;
-using RALROVO.AlarmServer.Messaging.Definition.RuntimeV1.InterfaceModel;
 
 namespace RALROVO.AlarmServer.Messaging.DataModel.Filter
 {

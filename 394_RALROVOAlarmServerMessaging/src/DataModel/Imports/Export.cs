@@ -1,11 +1,8 @@
-using RALROVO.Core.Utilities;
 using System;
 using System.Collections.Generic;
 using RALROVO.Core.VisitorPattern;
 using RALROVO.DataModel;
 using RALROVO.DataModel.VisitorPattern;
-using RALROVO.AlarmServer.Messaging.Definition.RuntimeV1.DefinitionModel;
-using RALROVO.AlarmServer.Messaging.Definition.RuntimeV1.InterfaceModel;
 using Bindable.Linq;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using RALROVO.Core.Access.Tree;
 using RALROVO.AlarmServer.Shared.Data;
-using RALROVO.Core.Access.Data;
 using System.Globalization;
 using RALROVO.Core.Collections.Tree;
 

@@ -6,10 +6,8 @@ using RALROVO.DataModel.WrapperViews;
 using RALROVO.Core.Collections.Tree;
 using RALROVO.DataModel;
 using System.Windows.Data;
-using RALROVO.Controls.Wpf.BaseControls;
 using RALROVO.Core.Access.Tree;
 using RALROVO.AlarmServer.Shared.Data;
-using RALROVO.Core.Access.Data;
 
 namespace RALROVO.AlarmServer.Messaging.UserControls.Dialogs
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using RALROVO.Controls.Wpf;
-using RALROVO.Core.Access.Servers;
 using RALROVO.DataModel;
-using RALROVO.Controls.Wpf.BaseControls;
 using RALROVO.AlarmServer.Messaging.DataModel;
 using RALROVO.AlarmServer.Messaging.DataModel.VisitorActions;
 
