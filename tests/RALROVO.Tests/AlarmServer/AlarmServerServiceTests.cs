@@ -152,10 +152,13 @@ namespace RALROVO.Tests.AlarmServer
                     RecordFlags.Updated, 1, RecordKind.StateChange, "test", "admin", "test", "test", Guid.Empty, "", "", "pump tripped");
                 client.SetAlarmChanges(credentials, new[] { change });
 
-                // the history is written by the server's worker queue
+                // the history is written by the server's worker queue (a read while it writes may be refused)
                 AlarmRecord[] history = null;
                 for (int i = 0; i < 50 && (history == null || history.Length == 0); i++, Thread.Sleep(200))
-                    history = client.GetHistoryOnPath(out int next, credentials, new TreeHistoryDefinition(new PathDefinition("plant", "/Hall"), DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1)), 0, 100);
+                {
+                    try { history = client.GetHistoryOnPath(out int next, credentials, new TreeHistoryDefinition(new PathDefinition("plant", "/Hall"), DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1)), 0, 100); }
+                    catch (FaultException<ExceptionDetail>) when (i < 49) { }
+                }
                 Assert.Contains(history, r => r.Id == alarmId && (r.GenericState & State.Active) == State.Active);
 
                 var bad = new ServerCredentials("admin", new PasswordEntry(PasswordEncoding.ClearText, "bad"));
