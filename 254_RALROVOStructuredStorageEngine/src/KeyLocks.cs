@@ -126,7 +126,7 @@ namespace RALROVO.StructuredStorage.Engine
             if ((sharedKeys == null || sharedKeys.Any(k => String.IsNullOrWhiteSpace(k))) &&
                 (exclusiveKeys == null || exclusiveKeys.Any(k => String.IsNullOrWhiteSpace(k))))
             {
-                throw new StructuredStorageServerException(StructuredStorage.Shared.StructuredStorageResultCode.ParameterInvalid, "Keys for lock cannot be null or empty.");
+                throw new StructuredStorageServerException(StructuredStorage.Shared.StructuredStorageResultCode.InvalidParameters, "Keys for lock cannot be null or empty.");
             }
             // Each key set is expanded under both lock types: a shared request conflicts only with
             // exclusive holders, while an exclusive request conflicts with both kinds.
@@ -308,7 +308,7 @@ namespace RALROVO.StructuredStorage.Engine
                 }
                 else if (throwIfNotExists)
                 {
-                    throw new StructuredStorageServerException(StructuredStorage.Shared.StructuredStorageResultCode.LockNotFound, $"Lock '{lockId}' not found (or was cancelled and unlocked).");
+                    throw new StructuredStorageServerException(StructuredStorage.Shared.StructuredStorageResultCode.LockIdNotFound, $"Lock '{lockId}' not found (or was cancelled and unlocked).");
                 }
                 return null;
             }
@@ -326,7 +326,7 @@ namespace RALROVO.StructuredStorage.Engine
                 }
                 // A key with any entry counts as held; it is "by me" only if currentLockId is one
                 // of its holders.
-                return (currentLockId != null && locks.Contains(currentLockId.Value)) ? KeyLockStatus.LockedByMe : KeyLockStatus.LockedByOther;
+                return (currentLockId != null && locks.Contains(currentLockId.Value)) ? KeyLockStatus.LockedByCurrentClient : KeyLockStatus.LockedByOtherClient;
             }
         }
 

@@ -76,7 +76,7 @@ namespace RALROVO.StructuredStorage.Engine
                 if (currEx.IsCanceledException())
                 {
                     if (errorCode == StructuredStorageResultCode.Error)
-                        errorCode = StructuredStorageResultCode.OperationAborted;
+                        errorCode = StructuredStorageResultCode.Cancelled;
 
                     // Messages are joined with single spaces; the space is skipped while the text
                     // is still blank.

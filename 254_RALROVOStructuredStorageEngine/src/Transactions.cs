@@ -114,7 +114,7 @@ namespace RALROVO.StructuredStorage.Engine
 				}
 				if (throwIfNotExists)
 				{
-					throw new StructuredStorageServerException(StructuredStorage.Shared.StructuredStorageResultCode.TransactionNotFound, $"Transaction '{transactionId}' not found (or was cancelled and rollbacked).");
+					throw new StructuredStorageServerException(StructuredStorage.Shared.StructuredStorageResultCode.TransactionIdNotFound, $"Transaction '{transactionId}' not found (or was cancelled and rollbacked).");
 				}
 				return null;
 			}

@@ -1,7 +1,5 @@
-using RALROVO.Core.Utilities;
 using RALROVO.StructuredStorage.Shared;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Serialization;
 using RALROVO.Core.Logging;
 
 namespace RALROVO.StructuredStorage.Engine {

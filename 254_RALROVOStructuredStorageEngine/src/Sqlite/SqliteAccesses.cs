@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Extensions.Logging;
-using RALROVO.StructuredStorage.Schemas;
-using RALROVO.StructuredStorage.Schemas.Exceptions;
 using System.IO;
 using System.Data.Common;
 using System.Data.SQLite;
@@ -10,7 +8,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using RALROVO.StructuredStorage.Shared;
 using RALROVO.StatServer.Shared;
-using RALROVO.SCADA.Backend.Statistics;
 using RALROVO.Core.Logging;
 
 namespace RALROVO.StructuredStorage.Engine.Sqlite
@@ -140,7 +137,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     m_Logger?.ScopeLogTrace(logScope, "DB Conn Count-: {0}", conCount_Minus + 1);
                     // The statistic sends the count after removal, while the trace above logs
                     // count + 1.
-                    m_StatisticsService?.SendServiceValue(m_HiKeyForStats + "/concurrentDbConnections", conCount_Minus, null, MessageOperation.Value);
+                    m_StatisticsService?.SendServiceValue(m_HiKeyForStats + "/concurrentDbConnections", conCount_Minus, null, MessageOperation.SET_ACTUAL);
 
                     if (access != null)
                     {

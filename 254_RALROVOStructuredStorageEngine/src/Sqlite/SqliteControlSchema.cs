@@ -214,7 +214,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 			command.Parameters.AddWithValue("@main_version", mainVersion);
 			command.Parameters.AddWithValue("@auto_version", autoVersion);
 			// The timestamp is stored in UTC in the form used for Timestamp columns.
-			command.Parameters.AddWithValue("@now", SqliteSchemaConv.ConvertValueToRealValue(SSColumnType.Timestamp, DateTime.UtcNow));
+			command.Parameters.AddWithValue("@now", SqliteSchemaConv.ConvertValueToRealValue(SSColumnType.DateTime, DateTime.UtcNow));
 			command.Parameters.AddWithValue("@json_diff_def", jsonDiffDef);
 			command.Parameters.AddWithValue("@json_full_def", jsonFullDef);
 			// Execute and get last inserted id

@@ -7,9 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using RALROVO.Core.CheckValid;
 using RALROVO.Core.Logging;
-using RALROVO.Core.ScopedExecution;
 using RALROVO.StatServer.Shared;
 using RALROVO.StructuredStorage.Shared;
 using Microsoft.Extensions.Logging;
@@ -215,7 +213,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                         case SSFilterOperator.EQ:
                             op = "=";
                             break;
-                        case SSFilterOperator.NEQ:
+                        case SSFilterOperator.NQ:
                             op = "!=";
                             break;
                         case SSFilterOperator.GT:
@@ -256,15 +254,15 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     String op;
                     switch (order.Order)
                     {
-                        case SSOrder.ASC:
+                        case SSOrder.Ascending:
                             op = " ASC";
                             break;
-                        case SSOrder.DESC:
+                        case SSOrder.Descending:
                             op = " DESC";
                             break;
                         default:
                             throw new StructuredStorageServerException(string.Format("Unknown order '{0}'.", order.Order));
-                        case SSOrder.NONE:
+                        case SSOrder.None:
                             continue;
                     }                    
                     
@@ -400,8 +398,8 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             InsertOutput output = new InsertOutput();            
             output.CheckSchemaVersion(m_SchemaRecord.GetMaxMainVersion(), input.DatabaseVersionKey.MainVersion);
             output.Rows = new SSRows(new SSColumns(new[] {
-                new SSColumn(name: "count", type: SSColumnType.Int64, defaultValueIfNull: 0),
-                new SSColumn(name: "startingId", type: SSColumnType.UInt64, defaultValueIfNull: 0)
+                new SSColumn(name: "count", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0),
+                new SSColumn(name: "startingId", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0)
             }));
 
             StringBuilder sbSql = new StringBuilder();
@@ -462,7 +460,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                             {
                                 if (ex.ErrorCode == ((int)SQLiteErrorCode.Constraint))
                                 {
-                                    throw new StructuredStorageServerException(ex, StructuredStorageResultCode.ConstraintError);
+                                    throw new StructuredStorageServerException(ex, StructuredStorageResultCode.DuplicateEntry);
 
                                 }
                                 throw;
@@ -516,7 +514,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             UpdateOutput output = new UpdateOutput();
             output.CheckSchemaVersion(m_SchemaRecord.GetMaxMainVersion(), input.DatabaseVersionKey.MainVersion);
             output.Row = new SSRow(new SSColumns(new[] {
-                new SSColumn(name: "modifiedCount", type: SSColumnType.Int64, defaultValueIfNull: 0)
+                new SSColumn(name: "modifiedCount", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0)
             }));
 
             StringBuilder sbSql = new StringBuilder();
@@ -554,7 +552,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                             {
                                 if (ex.ErrorCode == ((int)SQLiteErrorCode.Constraint))
                                 {
-                                    throw new StructuredStorageServerException(ex, StructuredStorageResultCode.ConstraintError);
+                                    throw new StructuredStorageServerException(ex, StructuredStorageResultCode.DuplicateEntry);
 
                                 }
                                 throw;
@@ -604,7 +602,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             DeleteOutput output = new DeleteOutput();
             output.CheckSchemaVersion(m_SchemaRecord.GetMaxMainVersion(), input.DatabaseVersionKey.MainVersion);
             output.Row = new SSRow(new SSColumns(new[] {
-                new SSColumn(name: "deletedCount", type: SSColumnType.Int64, defaultValueIfNull: 0)
+                new SSColumn(name: "deletedCount", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0)
             }));
 
             StringBuilder sbSql = new StringBuilder();

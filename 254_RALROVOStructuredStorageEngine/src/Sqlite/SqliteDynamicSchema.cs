@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Extensions.Logging;
-using RALROVO.StructuredStorage.Schemas;
-using RALROVO.StructuredStorage.Schemas.Exceptions;
 using System.Data.Common;
 using System.Data.SQLite;
 using System.Text;

@@ -249,7 +249,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 					SqliteDynamicSchema dynamicSchema = new SqliteDynamicSchema(m_DbMainAccess, m_LoggerFactory);
 					SSSchemaDef realSchemaDef = await dynamicSchema.ReadRealSchemaDefAsync(schema, cancellationToken);
 
-					SSSchemaDefDiff schemaDiff = input.Schema.GetDiffForUpdateFrom(realSchemaDef);
+					SSSchemaDef schemaDiff = input.Schema.GetDiffForUpdateFrom(realSchemaDef);
 					if (schemaDiff != null)
 					{
 						// ensure schema in database
@@ -362,7 +362,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 			);
 		}
 
-		public async Task<ulong> AddProjectsAsync(SqliteAccess dbAccess, Guid projectId, CancellationToken cancellationToken)
+		internal async Task<ulong> AddProjectsAsync(SqliteAccess dbAccess, Guid projectId, CancellationToken cancellationToken)
 		{
 			// Returns the new row id as the numeric project id in one round trip;
 			// LAST_INSERT_ROWID is per connection, so the insert and select must share this

@@ -24,7 +24,15 @@ namespace RALROVO.StructuredStorage.Shared
         DateTime = 8,
         LongString = 9,
         Binary = 10,
-        TimeSpan = 11
+        TimeSpan = 11,
+
+        // the names the SQLite engine (254) reads these types by
+        NullableInt32 = AutoIncrementedPrimaryKeyInt32,
+        NullableInt64 = AutoIncrementedPrimaryKeyInt64,
+        Bool = Boolean,
+        NullableDateTime = DateTime,
+        NullableTimeSpan = TimeSpan,
+        Blob = Binary
     }
 
     public static class SSColumnTypeExtensions

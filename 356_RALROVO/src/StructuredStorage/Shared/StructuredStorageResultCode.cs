@@ -24,5 +24,14 @@ namespace RALROVO.StructuredStorage.Shared
 		/// Returned when a write would repeat an existing entry, not as a generic failure.
 		/// </summary>
 		DuplicateEntry = 301,
+
+		// the structured-storage engine's (254) own codes
+		Error = 302,
+		UnexpectedException = 303,
+		DBError = 304,
+		UnknownFailure = 305,
+		DefinitionError = 306,
+		ClientError = 307,
+		ClientErrorNoSuchSchemaVersion = 308,
 	}
 }

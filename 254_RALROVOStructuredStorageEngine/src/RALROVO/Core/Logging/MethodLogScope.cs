@@ -98,7 +98,7 @@ namespace RALROVO.Core.Logging
                         // A fresh collection on each call, so items gathered for one call do not
                         // carry into the next.
                         var logScopeItems = new LogScopeItems();
-                        m_LogScopeItems.AddLogScopeItems(LogScopeLevel.Core, logScopeItems);
+                        m_LogScopeItems.AddLogScopeItems(LogScopeLevel.MainInfo, logScopeItems);
                         return ComputeToString(logScopeItems.ToString(m_Prefix, m_Suffix));
                     }
 
