@@ -16,6 +16,7 @@ using RALROVO.StatServer.Shared;
 
 using RALROVO.StructuredStorage.Shared;
 
+using RALROVO.Core2.Rest;
 using RALROVO.Core2.Rest.Utils;
 
 namespace RALROVO.StructuredStorage.Client
@@ -76,14 +77,14 @@ namespace RALROVO.StructuredStorage.Client
 					if (input == null)
 					{
 						m_Logger?.LogError("{0}Request object of type {1} cannot be null for calling StructuredStorage API.", LogPrefix, typeof(TReq).Name);
-						return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.ClientSide, StructuredStorageResultCode.ClientCodeError, $"Request cannot be null.");
+						return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientCodeError, $"Request cannot be null.");
 					}
 
 					String uri = UriTools.Join(ServerBaseUrl, "api", callName);
 					if (String.IsNullOrWhiteSpace(uri))
 					{
 						m_Logger?.LogError("{0}Server address is empty.", LogPrefix);
-						return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.ClientSide, StructuredStorageResultCode.ClientCodeError, "Server address is empty.");
+						return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientCodeError, "Server address is empty.");
 					}
 
 					//create request
@@ -106,13 +107,13 @@ namespace RALROVO.StructuredStorage.Client
 						catch (Exception ex)
 						{
 							m_Logger?.LogError("{0}Request serialization of type {1} failed. {2}", LogPrefix, typeof(TReq).Name, ex.Message);
-							return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.ClientSide, StructuredStorageResultCode.ClientCodeError, "Request serialization failed.");
+							return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientCodeError, "Request serialization failed.");
 						}
 
 						if (requestContent == null)
 						{
 							m_Logger?.LogError("{0}Request serialization of type {1} returned empty content.", LogPrefix, typeof(TReq).Name);
-							return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.ClientSide, StructuredStorageResultCode.ClientCodeError, "Request serialization returned empty content.");
+							return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientCodeError, "Request serialization returned empty content.");
 						}
 
 
@@ -140,7 +141,7 @@ namespace RALROVO.StructuredStorage.Client
 							m_Logger?.LogError("{0}Http POST request to uri '{1}' failed{2}. {3}", LogPrefix, uri, (webExceptionStatus != null) ? string.Format(" (Remote operation {0} be processed)", couldBeRemoteOperationProcessed ? "could" : "couldn't") : string.Empty, message);
 							// A WebExceptionStatus becomes the result code; without one, -92 is
 							// used.
-							return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.RestServer, (webExceptionStatus != null) ? (Int32)webExceptionStatus : -92, $"Http POST error. {message}");
+							return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Comm, (webExceptionStatus != null) ? (Int32)webExceptionStatus : -92, $"Http POST error. {message}");
 						}
 					}
 					finally
@@ -163,7 +164,7 @@ namespace RALROVO.StructuredStorage.Client
 							if (responseMessage.StatusCode != System.Net.HttpStatusCode.OK)
 							{
 								m_Logger?.LogError("{0}Unexpected http code: {1} ({2}).", LogPrefix, (Int32)responseMessage.StatusCode, responseMessage.StatusCode);
-								return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.RestServer, (Int32)responseMessage.StatusCode, "Unexpected http code: " + responseMessage.StatusCode);
+								return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Comm, (Int32)responseMessage.StatusCode, "Unexpected http code: " + responseMessage.StatusCode);
 							}
 
 							String expectedResponseMediaType = "application/json";
@@ -174,7 +175,7 @@ namespace RALROVO.StructuredStorage.Client
 							{
 								String message = $"Unexpected ContentType: '{responseContent.Headers.ContentType.MediaType}' (expected '{expectedResponseMediaType}').";
 								m_Logger?.LogError(LogPrefix + message);
-								return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.RestServer, (Int32)StructuredStorageResultCode.ClientCodeError, message);
+								return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Comm, (Int32)StructuredStorageResultCode.ClientCodeError, message);
 							}
 
 							try
@@ -188,7 +189,7 @@ namespace RALROVO.StructuredStorage.Client
 								{
 									String message = "Result part not found in GlobalResponse.";
 									m_Logger?.LogError(LogPrefix + message);
-									return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.RestServer, (Int32)StructuredStorageResultCode.ClientCodeError, message);
+									return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Comm, (Int32)StructuredStorageResultCode.ClientCodeError, message);
 								}
 
 								// A non-zero server result code still counts as a successful call
@@ -212,7 +213,7 @@ namespace RALROVO.StructuredStorage.Client
 								m_Logger?.LogError("{0}Response deserialization failed. {1}", LogPrefix, ex.Message);
 								// deserializationProblemParameter is never set, so the message
 								// ends with a trailing space only.
-								return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.ClientSide, StructuredStorageResultCode.ClientCodeError, "Response deserialization failed. " + deserializationProblemParameter);
+								return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientCodeError, "Response deserialization failed. " + deserializationProblemParameter);
 							}
 						}
 					}
@@ -230,7 +231,7 @@ namespace RALROVO.StructuredStorage.Client
 					else
 					{
 						m_Logger?.LogError("{0}Unexpected exception in CallAPIMethodAsync of request type {1}. {2}", LogPrefix, typeof(TReq).Name, ex.Message);
-						return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.ClientSide, StructuredStorageResultCode.ClientCodeError, $"Unexpected exception in CallAPIMethodAsync.");
+						return new StructuredStorageMethodClientResult<TResp>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientCodeError, $"Unexpected exception in CallAPIMethodAsync.");
 					}
 				}
 			}

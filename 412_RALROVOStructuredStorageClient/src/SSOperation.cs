@@ -65,7 +65,7 @@ namespace RALROVO.StructuredStorage.Client
         public async Task<StructuredStorageMethodClientResult<ISSTransaction>> BeginTransactionAsync()
         {
             var beginTransactionResult = await m_BeginTransaction(this);
-            if (m_ClientFacade.ErrorHandling == SSErrorHandling.ExceptionOnErrorResult)
+            if (m_ClientFacade.ErrorHandling == SSErrorHandling.ThrowByFacade)
             {
                 StructuredStorageException.ThrowOnStructuredStorageFailedResult(beginTransactionResult);
             }
@@ -88,7 +88,7 @@ namespace RALROVO.StructuredStorage.Client
                     if (m_TablesToSharedLock != null || m_TablesToExclusiveLock != null)
                     {
                         var unlockResult = await m_Unlock(UnlockTimeout);
-                        if (m_ClientFacade.ErrorHandling == SSErrorHandling.ExceptionOnErrorResult)
+                        if (m_ClientFacade.ErrorHandling == SSErrorHandling.ThrowByFacade)
                         {
                             StructuredStorageException.ThrowOnStructuredStorageFailedResult(unlockResult);
                         }
@@ -102,7 +102,7 @@ namespace RALROVO.StructuredStorage.Client
                 m_CancellationTokenSource.Dispose();
                 m_CancellationTokenSource = null;
             }
-            return new StructuredStorageMethodClientResult<UnlockOutput>(StructuredStorageResultSource.LocalLogic, 0, "OK", null, new UnlockOutput());
+            return new StructuredStorageMethodClientResult<UnlockOutput>(StructuredStorageResultSource.Client, 0, "OK", null, new UnlockOutput());
         }
     }
 }

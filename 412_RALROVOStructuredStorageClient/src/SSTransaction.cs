@@ -42,12 +42,12 @@ namespace RALROVO.StructuredStorage.Client
                 var result = await m_Commit();
                 // With StructuredException error handling, a failed server result surfaces as an
                 // exception rather than being returned.
-                if (this.m_ClientFacade.ErrorHandling == SSErrorHandling.StructuredException) StructuredStorageException.ThrowOnStructuredStorageFailedResult(result);
+                if (this.m_ClientFacade.ErrorHandling == SSErrorHandling.ThrowByFacade) StructuredStorageException.ThrowOnStructuredStorageFailedResult(result);
                 return result;
             }
-            else if (string.IsNullOrEmpty(this.m_TransactionId) && this.m_Commit == null) return new StructuredStorageMethodClientResult<CommitTransactionOutput>(StructuredStorageResultSource.SSClient);
-            else if (this.m_Commit == null) return new StructuredStorageMethodClientResult<CommitTransactionOutput>(StructuredStorageResultSource.SSClient, StructuredStorageResultCode.ClientMethodError, "Bad Commit method call (without successful BeginTransaction).");
-            else return new StructuredStorageMethodClientResult<CommitTransactionOutput>(StructuredStorageResultSource.SSClient, StructuredStorageResultCode.ClientMethodError, "Bad Commit method call (nesting problem).");
+            else if (string.IsNullOrEmpty(this.m_TransactionId) && this.m_Commit == null) return new StructuredStorageMethodClientResult<CommitTransactionOutput>(StructuredStorageResultSource.Client, 0, "OK", null, new CommitTransactionOutput());
+            else if (this.m_Commit == null) return new StructuredStorageMethodClientResult<CommitTransactionOutput>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientMethodError, "Bad Commit method call (without successful BeginTransaction).");
+            else return new StructuredStorageMethodClientResult<CommitTransactionOutput>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientMethodError, "Bad Commit method call (nesting problem).");
         }
 
         public async Task<StructuredStorageMethodClientResult<RollbackTransactionOutput>> RollbackAsync()
@@ -56,12 +56,12 @@ namespace RALROVO.StructuredStorage.Client
             if (!string.IsNullOrEmpty(this.m_TransactionId) && this.m_Rollback != null)
             {
                 var result = await m_Rollback();
-                if (this.m_ClientFacade.ErrorHandling == SSErrorHandling.StructuredException) StructuredStorageException.ThrowOnStructuredStorageFailedResult(result);
+                if (this.m_ClientFacade.ErrorHandling == SSErrorHandling.ThrowByFacade) StructuredStorageException.ThrowOnStructuredStorageFailedResult(result);
                 return result;
             }
-            else if (string.IsNullOrEmpty(this.m_TransactionId) && this.m_Rollback == null) return new StructuredStorageMethodClientResult<RollbackTransactionOutput>(StructuredStorageResultSource.SSClient);
-            else if (this.m_Rollback == null) return new StructuredStorageMethodClientResult<RollbackTransactionOutput>(StructuredStorageResultSource.SSClient, StructuredStorageResultCode.ClientMethodError, "Bad Rollback method call (without successful BeginTransaction).");
-            else return new StructuredStorageMethodClientResult<RollbackTransactionOutput>(StructuredStorageResultSource.SSClient, StructuredStorageResultCode.ClientMethodError, "Bad Rollback method call (nesting problem).");
+            else if (string.IsNullOrEmpty(this.m_TransactionId) && this.m_Rollback == null) return new StructuredStorageMethodClientResult<RollbackTransactionOutput>(StructuredStorageResultSource.Client, 0, "OK", null, new RollbackTransactionOutput());
+            else if (this.m_Rollback == null) return new StructuredStorageMethodClientResult<RollbackTransactionOutput>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientMethodError, "Bad Rollback method call (without successful BeginTransaction).");
+            else return new StructuredStorageMethodClientResult<RollbackTransactionOutput>(StructuredStorageResultSource.Client, StructuredStorageResultCode.ClientMethodError, "Bad Rollback method call (nesting problem).");
         }
     }
 }

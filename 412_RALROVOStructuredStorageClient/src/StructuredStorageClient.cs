@@ -58,7 +58,7 @@ public class StructuredStorageClient : IStructuredStorageClient, IDisposable
             // Opens the SQLite file in WAL journal mode. Engine logging is passed through only
             // when requested, otherwise a null factory is given.
             m_LocalStorage = new SqliteStorage($"Data Source={baseUri.LocalPath};Version=3;journal mode=WAL", logLocalStorageDetailsIfUsed ? loggerFactory : null, statisticsService,
-                isClientEngineNotServer: true);
+                clientSideMode: true, maxConcurrentDML: null, tableLockInactivityTimeout: null, transactionInactivityTimeout: null, sendConcurrentDbConnectionsAction: null);
         }
         else
         {
@@ -254,11 +254,11 @@ public class StructuredStorageClient : IStructuredStorageClient, IDisposable
                 m_Logger?.ScopeLogError(logScope, "end. Result: internal error:{0}{1}", Environment.NewLine, ex);
             }
         }
-        else if (response?.Result?.Code == (int)StructuredStorageResultCode.Ok)
+        else if (response?.Result?.Code == (int)StructuredStorageResultCode.OK)
         {
             // On success, output log items are appended as ",Out(...)" to the same scope before
             // the end line is written.
-            if (response?.Data is ILogScopeItems logScopeItems)
+            if (response != null && response.Data is ILogScopeItems logScopeItems)
             {
                 logScope.SetLogScopeItems(logScopeItems, ",Out(", ")");
             }

@@ -118,7 +118,7 @@ namespace RALROVO.StructuredStorage.Client
             // new address can race here.
             if (!m_Clients.TryGetValue(id.Address, out var client))
             {
-                client = new StructuredStorageClient(m_Schema, id.Address, id.Id, m_LoggerFactory, m_StatisticsService, m_LogLocalStorageDetailsIfUsed, requestTimeout_ms: STRUCTURED_STORAGE_HTTP_TIMEOUT_IN_MS);
+                client = new StructuredStorageClient(m_Schema, id.Address, id.Id, m_LoggerFactory, m_StatisticsService, m_LogLocalStorageDetailsIfUsed, timeoutInMiliseconds: STRUCTURED_STORAGE_HTTP_TIMEOUT_IN_MS);
                 m_Clients.Add(id.Address, client);
             }
             return client;
@@ -178,7 +178,7 @@ namespace RALROVO.StructuredStorage.Client
                 var client = GetClient(projectId);
                 // The linked token is not passed to method; the delegate must carry its own token.
                 var methodResult = await method(client);
-                if (methodResult.Result.Code == (int)StructuredStorageKnowCodes.SchemaNeeded)
+                if (methodResult.Result.Code == (int)StructuredStorageResultCode.SchemaNeeded)
                 {
                     // Checked before each extra round trip so a cancelled call does not upload or
                     // retry.
@@ -187,13 +187,13 @@ namespace RALROVO.StructuredStorage.Client
                     if (!uploadSchemaResult.IsOK)
                     {
                         var ctxError = "Error after upload schema. " +
-                            (uploadSchemaResult.Result.Code == (int)StructuredStorageKnowCodes.SchemaNeeded ? "Response code 'SchemaNeeded' is not expected in upload schema response. " : string.Empty);
+                            (uploadSchemaResult.Result.Code == (int)StructuredStorageResultCode.SchemaNeeded ? "Response code 'SchemaNeeded' is not expected in upload schema response. " : string.Empty);
                         ThrowResult<SetSchemaOutput>(ctxError, uploadSchemaResult);
                     }
 
                     cancellationToken.ThrowIfCancellationRequested();
                     methodResult = await method(client);
-                    if (methodResult.Result.Code == (int)StructuredStorageKnowCodes.SchemaNeeded)
+                    if (methodResult.Result.Code == (int)StructuredStorageResultCode.SchemaNeeded)
                     {
                         ThrowResult("Response code 'SchemaNeeded' is not expected after upload schema and second call of API method. ", methodResult);
                     }
@@ -286,7 +286,7 @@ namespace RALROVO.StructuredStorage.Client
                 };
                 // A failed lock still yields an operation, with no lockId and no unlock.
                 lockResult = await CallAPIMethodWithSchemaUploadAsync(async apiClient => await client.LockAsync(input, cancellationTokenValue), projectId, cancellationTokenValue);
-                if (m_ErrorHandling == SSErrorHandling.ExceptionOnErrorResult)
+                if (m_ErrorHandling == SSErrorHandling.ThrowByFacade)
                 {
                     StructuredStorageException.ThrowOnStructuredStorageFailedResult(lockResult);
                 }
@@ -309,7 +309,7 @@ namespace RALROVO.StructuredStorage.Client
                 return lockResult.TransformTo<ISSOperation>(o => operation);
 
             // No tables to lock means no server call; a local OK result wraps the operation.
-            return new StructuredStorageMethodClientResult<ISSOperation>(StructuredStorageResultSource.LocalLogic, 0, "OK", null, operation);
+            return new StructuredStorageMethodClientResult<ISSOperation>(StructuredStorageResultSource.Client, 0, "OK", null, operation);
         }
 
         private async Task<StructuredStorageMethodClientResult<ISSTransaction>> BeginTransactionAsync(ISSOperation operation, CancellationToken cancellationToken)
@@ -327,7 +327,7 @@ namespace RALROVO.StructuredStorage.Client
             // Uses the token captured at BeginOperation, so a transaction is bounded by the
             // operation's lifetime.
             var result = await CallAPIMethodWithSchemaUploadAsync(async apiClient => await client.BeginTransactionAsync(input, cancellationToken), operation.ProjectId, cancellationToken);
-            if (m_ErrorHandling == SSErrorHandling.ExceptionOnErrorResult)
+            if (m_ErrorHandling == SSErrorHandling.ThrowByFacade)
             {
                 StructuredStorageException.ThrowOnStructuredStorageFailedResult(result);
             }

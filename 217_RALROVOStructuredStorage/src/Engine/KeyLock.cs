@@ -1,5 +1,7 @@
+using RALROVO.Core.Utilities;
 using RALROVO.StructuredStorage.Shared;
 using RALROVO.Core.Extensions;
+using RALROVO.Core.Serialization;
 using RALROVO.Core.Logging;
 
 namespace RALROVO.StructuredStorage.Engine {

@@ -398,7 +398,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             InsertOutput output = new InsertOutput();            
             output.CheckSchemaVersion(m_SchemaRecord.GetMaxMainVersion(), input.DatabaseVersionKey.MainVersion);
             output.Rows = new SSRows(new SSColumns(new[] {
-                new SSColumn(name: "count", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0),
+                new SSColumn(name: "count", type: SSColumnType.Int32, defaultValue: 0, maxLengthForShortString: 0),
                 new SSColumn(name: "startingId", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0)
             }));
 
@@ -514,7 +514,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             UpdateOutput output = new UpdateOutput();
             output.CheckSchemaVersion(m_SchemaRecord.GetMaxMainVersion(), input.DatabaseVersionKey.MainVersion);
             output.Row = new SSRow(new SSColumns(new[] {
-                new SSColumn(name: "modifiedCount", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0)
+                new SSColumn(name: "modifiedCount", type: SSColumnType.Int32, defaultValue: 0, maxLengthForShortString: 0)
             }));
 
             StringBuilder sbSql = new StringBuilder();
@@ -602,7 +602,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             DeleteOutput output = new DeleteOutput();
             output.CheckSchemaVersion(m_SchemaRecord.GetMaxMainVersion(), input.DatabaseVersionKey.MainVersion);
             output.Row = new SSRow(new SSColumns(new[] {
-                new SSColumn(name: "deletedCount", type: SSColumnType.Int64, defaultValue: 0, maxLengthForShortString: 0)
+                new SSColumn(name: "deletedCount", type: SSColumnType.Int32, defaultValue: 0, maxLengthForShortString: 0)
             }));
 
             StringBuilder sbSql = new StringBuilder();

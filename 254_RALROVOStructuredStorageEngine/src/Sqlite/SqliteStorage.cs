@@ -305,9 +305,9 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 			SchemaIdentityKey schemaIdentity = new SchemaIdentityKey(input.DatabaseToken, input.DatabaseName);
 			schemaRecord = m_Schemas.Get(schemaIdentity);
 			
-			if (schemaRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.ClientErrorNoSuchSchemaVersion, "No version of wanted database found.");
+			if (schemaRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.SchemaNeeded, "No version of wanted database found.");
 			SchemaVersionRecord? tmpSchemaVersionRecord = m_Schemas.FindVersion(schemaIdentity, input.DatabaseVersionKey);
-			if (tmpSchemaVersionRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.ClientErrorNoSuchSchemaVersion, $"Wanted version '{input.DatabaseVersionKey}' of schema is unknown for database.");
+			if (tmpSchemaVersionRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.SchemaNeeded, $"Wanted version '{input.DatabaseVersionKey}' of schema is unknown for database.");
 
 			schemaVersionRecord = tmpSchemaVersionRecord.Value;
 		}

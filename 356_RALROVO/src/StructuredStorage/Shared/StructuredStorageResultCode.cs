@@ -32,6 +32,10 @@ namespace RALROVO.StructuredStorage.Shared
 		UnknownFailure = 305,
 		DefinitionError = 306,
 		ClientError = 307,
-		ClientErrorNoSuchSchemaVersion = 308,
+
+		// the structured-storage client's (412) own codes
+		ClientCodeError = 309,
+		ClientMethodError = 310,
+		Warning = 311,
 	}
 }

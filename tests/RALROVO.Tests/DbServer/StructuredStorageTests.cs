@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using RALROVO.StructuredStorage.Client;
+using RALROVO.StructuredStorage.Shared;
+using Xunit;
+
+namespace RALROVO.Tests.DbServer
+{
+    /// <summary>
+    /// The structured-storage client 412 as the SCADA server's services call it (a facade over a schema, an
+    /// operation, inserter/selector/deleter), on its all-in-one backend: a "file:" address runs the SQLite
+    /// engine 254 (SqliteStorage) in process on a temp database file.
+    /// </summary>
+    public class StructuredStorageTests : IDisposable
+    {
+        readonly string m_Dir = Path.Combine(Path.GetTempPath(), "ss-" + Guid.NewGuid().ToString("N"));
+
+        public StructuredStorageTests()
+        {
+            Directory.CreateDirectory(m_Dir);
+            var id = new StructuredStorageIdentification("central", new Uri(Path.Combine(m_Dir, "central.db")).AbsoluteUri);
+            StructuredStorageClientFacade.RegisterStructureStorage(() => id, projectId => id);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(m_Dir, true); } catch (IOException) { }
+        }
+
+        static SSSchemaDef Schema(uint version, bool withNote)
+        {
+            var table = new SSTableDef("Favorite")
+                .AddColumnAutoIncrementedPK("id")
+                .AddColumn("user_name", SSColumnType.ShortString, null, 64)
+                .AddColumn("rank", SSColumnType.Int32)
+                .AddColumn("created", SSColumnType.DateTime)
+                .AddIndex(true, "user_name", "rank");
+            if (withNote)
+                table.AddColumn("note", SSColumnType.LongString);
+            return new SSSchemaDef("favorites", new Guid("5a1d7b0e-3f64-4c0a-9b1e-2f0b7c4d9e11"), version, table);
+        }
+
+        static async Task<List<string>> ReadAsync(IStructuredStorageClientFacade facade, SSFilter filter)
+        {
+            var operation = (await facade.BeginOperationForCentralStorageAsync(new[] { "Favorite" })).DataOrThrow("Begin");
+            var found = new List<string>();
+            try
+            {
+                var reader = facade.Tables["Favorite"].SelectCreator().Projection("id", "user_name", "rank", "created")
+                    .SetFilter(filter).SetSort(SSSort.New("rank", SSOrder.Descending)).GetReader(operation);
+                while (await reader.ReadAsync())
+                    foreach (var row in reader.Rows)
+                        found.Add($"{row.GetString("user_name")}:{row.GetInt32("rank")}:{row.GetDateTime("created"):yyyy-MM-dd}");
+                reader.ThrowIfNotOK("Select");
+            }
+            finally
+            {
+                (await operation.EndOperation()).ThrowIfNotOK("End");
+            }
+            return found;
+        }
+
+        [Fact]
+        public async Task Rows_written_through_the_client_are_read_back_filtered_and_sorted_from_sqlite()
+        {
+            using (var facade = StructuredStorageClientFacade.CreateInstance(Schema(1, false), SSErrorHandling.HandledByClient, null, TimeSpan.FromSeconds(30), null, null))
+            {
+                var operation = (await facade.BeginOperationForCentralStorageAsync(null, new[] { "Favorite" })).DataOrThrow("Begin");
+                try
+                {
+                    var inserter = facade.Tables["Favorite"].InsertCreator("user_name", "rank", "created");
+                    inserter.AddRowAllValues("alice", 1, new DateTime(2026, 1, 5, 0, 0, 0, DateTimeKind.Utc));
+                    inserter.AddRowAllValues("alice", 7, new DateTime(2026, 2, 6, 0, 0, 0, DateTimeKind.Utc));
+                    inserter.AddRowAllValues("bob", 3, new DateTime(2026, 3, 7, 0, 0, 0, DateTimeKind.Utc));
+                    var inserted = (await inserter.InsertAsync(operation)).DataOrThrow("Insert");
+                    Assert.Equal(3, inserted.AutoincrementedRowCount);
+
+                    // the unique index refuses the same user and rank again, as a result, not an exception
+                    var again = facade.Tables["Favorite"].InsertCreator("user_name", "rank", "created");
+                    again.AddRowAllValues("bob", 3, DateTime.UtcNow);
+                    var refused = await again.InsertAsync(operation);
+                    Assert.False(refused.IsOK);
+                    Assert.Equal(StructuredStorageResultCode.DuplicateEntry, refused.Result.StructuredStorageCode);
+                }
+                finally
+                {
+                    (await operation.EndOperation()).ThrowIfNotOK("End");
+                }
+                Assert.Equal(new[] { "alice:7:2026-02-06", "alice:1:2026-01-05" }, await ReadAsync(facade, SSFilter.EQ("user_name", "alice")));
+            }
+
+            // a new client on the same file with a newer schema version (one more column) keeps the rows
+            using (var facade = StructuredStorageClientFacade.CreateInstance(Schema(2, true), SSErrorHandling.HandledByClient, null, TimeSpan.FromSeconds(30), null, null))
+            {
+                Assert.Equal(new[] { "alice:7:2026-02-06", "bob:3:2026-03-07", "alice:1:2026-01-05" }, await ReadAsync(facade, null));
+            }
+        }
+    }
+}
