@@ -23,18 +23,18 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
         private static void InitColumnTypeIdentificators()
         {
             m_ColumnTypeToIdentificator = new Dictionary<SSColumnType, char>();
-            m_ColumnTypeToIdentificator.Add(SSColumnType.NullableInt32, 'c');
+            m_ColumnTypeToIdentificator.Add(SSColumnType.AutoIncrementedPrimaryKeyInt32, 'c');
             m_ColumnTypeToIdentificator.Add(SSColumnType.Int32, 'f');
-            m_ColumnTypeToIdentificator.Add(SSColumnType.NullableInt64, 'a');
+            m_ColumnTypeToIdentificator.Add(SSColumnType.AutoIncrementedPrimaryKeyInt64, 'a');
             m_ColumnTypeToIdentificator.Add(SSColumnType.Int64, 'i');
             m_ColumnTypeToIdentificator.Add(SSColumnType.ShortString, 's');
-            m_ColumnTypeToIdentificator.Add(SSColumnType.Bool, 'b');
+            m_ColumnTypeToIdentificator.Add(SSColumnType.Boolean, 'b');
             m_ColumnTypeToIdentificator.Add(SSColumnType.Double, 'n');
             m_ColumnTypeToIdentificator.Add(SSColumnType.Guid, 'g');
-            m_ColumnTypeToIdentificator.Add(SSColumnType.NullableDateTime, 'd');
-            m_ColumnTypeToIdentificator.Add(SSColumnType.NullableTimeSpan, 'm');
+            m_ColumnTypeToIdentificator.Add(SSColumnType.DateTime, 'd');
+            m_ColumnTypeToIdentificator.Add(SSColumnType.TimeSpan, 'm');
             m_ColumnTypeToIdentificator.Add(SSColumnType.LongString, 't');
-            m_ColumnTypeToIdentificator.Add(SSColumnType.Blob, 'y');
+            m_ColumnTypeToIdentificator.Add(SSColumnType.Binary, 'y');
 
             m_IdentificatorToColumnType = m_ColumnTypeToIdentificator.ToDictionary((p) => p.Value, (p) => p.Key);
         }
@@ -130,11 +130,11 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
         {
             switch (column.Type)
             {
-                case SSColumnType.NullableInt32:
-                case SSColumnType.NullableInt64:
-                case SSColumnType.Bool:
-                case SSColumnType.NullableDateTime:
-                case SSColumnType.NullableTimeSpan:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt32:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt64:
+                case SSColumnType.Boolean:
+                case SSColumnType.DateTime:
+                case SSColumnType.TimeSpan:
                 case SSColumnType.Int32:
                 case SSColumnType.Int64:
                     return "INTEGER";
@@ -144,7 +144,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 case SSColumnType.ShortString:
                 case SSColumnType.LongString:
                     return "TEXT";
-                case SSColumnType.Blob:
+                case SSColumnType.Binary:
                     return "BLOB";
                 default:
                     throw new StructuredStorageServerException(string.Format("Unknown SSValueType value: {0}.", column.Type));
@@ -169,12 +169,12 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
         {
             switch (column.Type)
             {
-                case SSColumnType.NullableInt32:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt32:
                     return 4;
                 case SSColumnType.Int32:
                     return 4;
 
-                case SSColumnType.NullableInt64:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt64:
                     return 8;
                 case SSColumnType.Int64:
                     return 8;
@@ -182,7 +182,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 case SSColumnType.ShortString:
                     return column.MaxLengthForShortString * 4;
 
-                case SSColumnType.Bool:
+                case SSColumnType.Boolean:
                     return 1;
 
                 case SSColumnType.Double:
@@ -191,16 +191,16 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 case SSColumnType.Guid:
                     return 36;
 
-                case SSColumnType.NullableDateTime:
+                case SSColumnType.DateTime:
                     return 8;
 
-                case SSColumnType.NullableTimeSpan:
+                case SSColumnType.TimeSpan:
                     return 8;
 
                 case SSColumnType.LongString:
                     return 1000;
 
-                case SSColumnType.Blob:
+                case SSColumnType.Binary:
                     return 1000;
 
                 default:
@@ -214,7 +214,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             {
                 case SSColumnType.ShortString:
                 case SSColumnType.LongString:
-                case SSColumnType.Blob:
+                case SSColumnType.Binary:
                     return true;
 
                 default:
@@ -226,12 +226,12 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
         {
             switch (type)
             {
-                case SSColumnType.NullableInt32:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt32:
                     return null;
                 case SSColumnType.Int32:
                     return int.Parse(realDefaultValue, CultureInfo.InvariantCulture);
 
-                case SSColumnType.NullableInt64:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt64:
                     return null;
                 case SSColumnType.Int64:
                     return long.Parse(realDefaultValue, CultureInfo.InvariantCulture);
@@ -239,7 +239,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 case SSColumnType.ShortString:
                     return realDefaultValue;
 
-                case SSColumnType.Bool:
+                case SSColumnType.Boolean:
                     return realDefaultValue == "1" || realDefaultValue?.ToLower() == "true";
 
                 case SSColumnType.Double:
@@ -248,16 +248,16 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 case SSColumnType.Guid:
                     return Guid.Parse(realDefaultValue);
 
-                case SSColumnType.NullableDateTime:
+                case SSColumnType.DateTime:
                     return new DateTime(long.Parse(realDefaultValue), DateTimeKind.Utc);
 
-                case SSColumnType.NullableTimeSpan:
+                case SSColumnType.TimeSpan:
                     return TimeSpan.FromTicks(long.Parse(realDefaultValue));
 
                 case SSColumnType.LongString:
                     return null;
 
-                case SSColumnType.Blob:
+                case SSColumnType.Binary:
                     return null;
 
                 default:
@@ -301,7 +301,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                         : string.Format("'{0}'", EscapeText(defaultValue));
                     break;
 
-                case SSColumnType.Bool:
+                case SSColumnType.Boolean:
                     realDefaultValue = defaultValue == "1" || defaultValue?.ToLower() == "true" ? "1" : "0";
                     break;
 
@@ -309,18 +309,18 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     realDefaultValue = string.Format("'{0}'", EscapeText(defaultValue));
                     break;
 
-                case SSColumnType.NullableDateTime:
+                case SSColumnType.DateTime:
                     realDefaultValue = DateTime.ParseExact(defaultValue, "o", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).Ticks.ToString(CultureInfo.InvariantCulture);
                     break;
 
-                case SSColumnType.NullableTimeSpan:
+                case SSColumnType.TimeSpan:
                     realDefaultValue = TimeSpan.ParseExact(defaultValue, "c", CultureInfo.InvariantCulture).Ticks.ToString(CultureInfo.InvariantCulture);
                     break;
 
-                case SSColumnType.NullableInt32:
-                case SSColumnType.NullableInt64:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt32:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt64:
                 case SSColumnType.LongString:
-                case SSColumnType.Blob:
+                case SSColumnType.Binary:
                     realDefaultValue = null;
                     break;
 
@@ -349,12 +349,12 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 
             switch (type)
             {
-                case SSColumnType.NullableInt32:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt32:
                 case SSColumnType.Int32:
                     realValue = ((int)value).ToString(CultureInfo.InvariantCulture);
                     break;
 
-                case SSColumnType.NullableInt64:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt64:
                 case SSColumnType.Int64:
                     realValue = ((long)value).ToString(CultureInfo.InvariantCulture);
                     break;
@@ -364,7 +364,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     realValue = string.Format(@"'{0}'", EscapeText((string)value));
                     break;
 
-                case SSColumnType.Bool:
+                case SSColumnType.Boolean:
                     realValue = (bool)value ? "1" : "0";
                     break;
 
@@ -376,15 +376,15 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     realValue = string.Format(@"'{0}'", ConvertGuidToString((Guid)value));
                     break;
 
-                case SSColumnType.NullableDateTime:
+                case SSColumnType.DateTime:
                     realValue = ((DateTime)value).Ticks.ToString(CultureInfo.InvariantCulture);
                     break;
 
-                case SSColumnType.NullableTimeSpan:
+                case SSColumnType.TimeSpan:
                     realValue = ((TimeSpan)value).Ticks.ToString(CultureInfo.InvariantCulture);
                     break;
 
-                case SSColumnType.Blob:
+                case SSColumnType.Binary:
                     realValue = ConvertBytesToDbHexString((byte[])value);
                     break;
 
@@ -401,12 +401,12 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 
             switch (type)
             {
-                case SSColumnType.NullableInt32:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt32:
                 case SSColumnType.Int32:
                     value = (int)((long)realDbValue);
                     break;
 
-                case SSColumnType.NullableInt64:
+                case SSColumnType.AutoIncrementedPrimaryKeyInt64:
                 case SSColumnType.Int64:
                     value = (long)realDbValue;
                     break;
@@ -416,7 +416,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     value = realDbValue == DBNull.Value ? null : (string)realDbValue;
                     break;
 
-                case SSColumnType.Bool:
+                case SSColumnType.Boolean:
                     value = ((long)realDbValue == 1);
                     break;
 
@@ -428,15 +428,15 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     value = realDbValue is Guid ? (Guid)realDbValue : ConvertStringToGuid((string)realDbValue);
                     break;
 
-                case SSColumnType.NullableDateTime:
+                case SSColumnType.DateTime:
                     value = new DateTime((long)realDbValue, DateTimeKind.Utc);
                     break;
 
-                case SSColumnType.NullableTimeSpan:
+                case SSColumnType.TimeSpan:
                     value = TimeSpan.FromTicks((long)realDbValue);
                     break;
 
-                case SSColumnType.Blob:
+                case SSColumnType.Binary:
                     value = realDbValue == DBNull.Value ? null : (byte[])realDbValue;
                     break;
 

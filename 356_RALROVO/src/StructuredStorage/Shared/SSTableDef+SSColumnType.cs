@@ -24,15 +24,7 @@ namespace RALROVO.StructuredStorage.Shared
         DateTime = 8,
         LongString = 9,
         Binary = 10,
-        TimeSpan = 11,
-
-        // the names the SQLite engine (254) reads these types by
-        NullableInt32 = AutoIncrementedPrimaryKeyInt32,
-        NullableInt64 = AutoIncrementedPrimaryKeyInt64,
-        Bool = Boolean,
-        NullableDateTime = DateTime,
-        NullableTimeSpan = TimeSpan,
-        Blob = Binary
+        TimeSpan = 11
     }
 
     public static class SSColumnTypeExtensions
