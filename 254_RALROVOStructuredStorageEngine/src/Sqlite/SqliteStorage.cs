@@ -249,7 +249,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 					SqliteDynamicSchema dynamicSchema = new SqliteDynamicSchema(m_DbMainAccess, m_LoggerFactory);
 					SSSchemaDef realSchemaDef = await dynamicSchema.ReadRealSchemaDefAsync(schema, cancellationToken);
 
-					SSSchemaDefDiff schemaDiff = input.Schema.GetDiffForUpdateFrom(realSchemaDef);
+					SSSchemaDef schemaDiff = input.Schema.GetDiffForUpdateFrom(realSchemaDef);
 					if (schemaDiff != null)
 					{
 						// ensure schema in database
@@ -305,9 +305,9 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 			SchemaIdentityKey schemaIdentity = new SchemaIdentityKey(input.DatabaseToken, input.DatabaseName);
 			schemaRecord = m_Schemas.Get(schemaIdentity);
 			
-			if (schemaRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.ClientErrorNoSuchSchemaVersion, "No version of wanted database found.");
+			if (schemaRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.SchemaNeeded, "No version of wanted database found.");
 			SchemaVersionRecord? tmpSchemaVersionRecord = m_Schemas.FindVersion(schemaIdentity, input.DatabaseVersionKey);
-			if (tmpSchemaVersionRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.ClientErrorNoSuchSchemaVersion, $"Wanted version '{input.DatabaseVersionKey}' of schema is unknown for database.");
+			if (tmpSchemaVersionRecord == null) throw new StructuredStorageServerException(StructuredStorageResultCode.SchemaNeeded, $"Wanted version '{input.DatabaseVersionKey}' of schema is unknown for database.");
 
 			schemaVersionRecord = tmpSchemaVersionRecord.Value;
 		}
@@ -362,7 +362,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 			);
 		}
 
-		public async Task<ulong> AddProjectsAsync(SqliteAccess dbAccess, Guid projectId, CancellationToken cancellationToken)
+		internal async Task<ulong> AddProjectsAsync(SqliteAccess dbAccess, Guid projectId, CancellationToken cancellationToken)
 		{
 			// Returns the new row id as the numeric project id in one round trip;
 			// LAST_INSERT_ROWID is per connection, so the insert and select must share this
