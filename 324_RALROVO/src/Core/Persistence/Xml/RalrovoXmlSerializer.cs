@@ -203,8 +203,8 @@ namespace RALROVO.Core.Persistence.Xml
         /// <summary>
         /// Scans non-abstract types implementing IRalrovoSerializable and maps each non-empty type
         /// GUID to its type. Assemblies whose names start with Microsoft. or System. are skipped.
-        /// On a duplicate GUID the later type wins. Types of an assembly that can't be loaded here
-        /// (e.g. under Mono, types whose members name WPF types) are skipped, the others scanned.
+        /// On a duplicate GUID the later type wins. GetTypes can throw for assemblies that fail to
+        /// load, and that exception propagates, also out of the static constructor.
         /// </summary>
         public static void PopulateAbstractObjectIdentificationTable(params Assembly[] assemblies)
         {
@@ -218,7 +218,7 @@ namespace RALROVO.Core.Persistence.Xml
                 {
                     try
                     {
-                        foreach (Type t in LoadableTypes(assembly))
+                        foreach (Type t in assembly.GetTypes())
                         {
                             try
                             {
@@ -251,12 +251,6 @@ namespace RALROVO.Core.Persistence.Xml
                     }
                 }
             }
-        }
-
-        static IEnumerable<Type> LoadableTypes(Assembly assembly)
-        {
-            try { return assembly.GetTypes(); }
-            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         }
 
         [Obsolete("do not use this method. Use PopulateAbstractObjectIdentificationTable or rely on automatic table filling")]
