@@ -11,13 +11,13 @@ namespace RALROVO.DataModel
     /// </summary>
     public abstract class CommandModel
     {
-        protected CommandModel(IViewModel model)
+        protected CommandModel(ICommandable model)
         {
             Model = model;
         }
 
         /// <summary>The view model the command was made for (none for shared commands).</summary>
-        public IViewModel Model { get; private set; }
+        public ICommandable Model { get; private set; }
 
         public abstract RoutedCommand Command { get; }
 

@@ -49,6 +49,18 @@ namespace RALROVO.DataModel
             return true;
         }
 
+        /// <summary>
+        /// For a property whose setter changed its field itself: records the undo step from the old
+        /// value to the current one, raises PropertyChanged and tells the context, as DoPropertyChange does.
+        /// </summary>
+        protected void RaisePropertyChanged(string propertyName, object oldValue)
+        {
+            PropertyInfo pi = GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            RecordUndo(propertyName, oldValue, pi != null && pi.CanRead ? pi.GetValue(this, null) : null);
+            RaisePropertyChanged(propertyName);
+            NotifyContext();
+        }
+
         /// <summary>Tells the context that this object changed (also for changes of its structure).</summary>
         protected void NotifyContext()
         {

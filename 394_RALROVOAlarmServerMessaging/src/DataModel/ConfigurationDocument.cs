@@ -11,6 +11,7 @@ using RALROVO.AlarmServer.Messaging.DataModel.Imports;
 
 using RALROVO.AlarmServer.Shared.Configuration;
 using RALROVO.AlarmServer.Shared.Data;
+using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.Core.Access.Tree;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 
+using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.Messaging.DataModel.Resources;
 
 namespace RALROVO.AlarmServer.Messaging.DataModel

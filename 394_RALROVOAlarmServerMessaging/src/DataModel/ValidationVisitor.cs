@@ -3,6 +3,8 @@ using System.Linq;
 using System.ComponentModel;
 using RALROVO.Core.VisitorPattern;
 using RALROVO.DataModel.Validation;
+using RALROVO.DataModel.PropertyGridViews;
+using RALROVO.DataModel.WrapperViews;
 using RALROVO.AlarmServer.Messaging.DataModel.HelperClasses;
 
 

@@ -16,6 +16,11 @@ namespace RALROVO.DataModel
     {
         private IEnumerable<CommandModel> m_Commands = Enumerable.Empty<CommandModel>();
         private IList m_SelectedItems;
+        private object m_SelectedItem;
+        private readonly System.Windows.Threading.Dispatcher m_Dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+
+        /// <summary>The dispatcher of the thread that created the view (work from other threads is handed to it).</summary>
+        public System.Windows.Threading.Dispatcher Dispatcher { get { return m_Dispatcher; } }
 
         public IEnumerable<CommandModel> Commands
         {
@@ -27,6 +32,13 @@ namespace RALROVO.DataModel
         {
             get { return m_SelectedItems; }
             set { DoPropertyChange(ref m_SelectedItems, "SelectedItems", value); }
+        }
+
+        /// <summary>The item the view shows as current (the one single-item commands act on).</summary>
+        public object SelectedItem
+        {
+            get { return m_SelectedItem; }
+            set { DoPropertyChange(ref m_SelectedItem, "SelectedItem", value); }
         }
     }
 }
@@ -60,12 +72,21 @@ namespace RALROVO.DataModel.WrapperViews
     /// <summary>A named view of a collection (e.g. the channels of a configuration).</summary>
     public class DataModelCollectionNamedView : ViewModelBase
     {
+        private string m_Name;
+
         public DataModelCollectionNamedView(IEnumerable collection)
         {
-            Collection = collection;
+            Items = collection;
         }
 
-        public IEnumerable Collection { get; private set; }
+        public IEnumerable Items { get; private set; }
+
+        /// <summary>The name the view shows for its collection.</summary>
+        public string Name
+        {
+            get { return m_Name; }
+            set { DoPropertyChange(ref m_Name, "Name", value); }
+        }
     }
 
     /// <summary>
@@ -116,9 +137,9 @@ namespace RALROVO.DataModel.WrapperViews
             }
         }
 
-        public static object GetView(string name, object model)
+        public static IViewModel GetView(string name, object model)
         {
-            return CurrentManager.GetNamedViewFor(name, model);
+            return CurrentManager.GetNamedViewFor(name, model) as IViewModel;
         }
 
         public static T GetView<T>(string name, object model) where T : class

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using RALROVO.AlarmServer.DataModel;
 using RALROVO.DataModel.PropertyGridViews;
 
 namespace RALROVO.AlarmServer.Messaging.DataModel.SpecialViews

@@ -112,7 +112,7 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.SpecialViews
 
         private State GetStateFromLocalValues(Boolean param)
         {
-            State o = State.Undefined;
+            State o = State.Unknown;
             State[] states = new State[]{State.Active, State.Acknowledged, State.Memory, State.Ok};
             // This order must match the states array: Acknowledged pairs with Active and Active
             // with Acknowledged, mirroring SetStateToLocalValues. Reordering one array without the

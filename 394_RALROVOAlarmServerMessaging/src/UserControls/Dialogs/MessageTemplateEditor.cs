@@ -247,7 +247,7 @@ namespace RALROVO.AlarmServer.Messaging.UserControls.Dialogs
 			td.Add("ap.meta", typeof(MetadataTemplateParser<MyTemplateContext>));
 			td.Add("ap.metamatch", typeof(MetadataMatchTemplateParser<MyTemplateContext>));
 
-			td.Add("ap.genericstate", (MyTemplateContext x, IEnumerable<AlarmPoint> z) => { return (z.Count() > 0) ? z.First().CurrentRecord.GenericState.ToLocalizedString() : string.Empty; });
+			td.Add("ap.genericstate", (MyTemplateContext x, IEnumerable<AlarmPoint> z) => { return (z.Count() > 0) ? z.First().CurrentRecord.GenericState.ToLocalizedString(null, null) : string.Empty; });
 			td.Add("ap.timestamp", (MyTemplateContext x, IEnumerable<AlarmPoint> z) =>
 			{
 				if (z.Count() == 0)
