@@ -11,6 +11,7 @@ using System.Globalization;
 using System.Web;
 using System.Text;
 using History = RALROVO.SharkPLC.ExecutableImage.History;
+using Task = System.Threading.Tasks.Task;
 
 namespace RALROVO.SharkPLC.GalriVia
 {
@@ -40,7 +41,9 @@ namespace RALROVO.SharkPLC.GalriVia
 
         public AdapterHttpHandler()
         {
-            m_TorsaRix = new TorsaRixClient("TorsaRixAccess");
+            // The Db server's address comes from the settings (the client takes no address of its own).
+            m_TorsaRix = new TorsaRixClient(true, "TorsaRixAccess", new Uri(Core.Configuration.AppSettingsGetter.GetString(
+                    "TorsaRixAccessUrl", "http://127.0.0.1:8031/HistoryDbAccess")));
         }
 
         #endregion
@@ -116,7 +119,7 @@ namespace RALROVO.SharkPLC.GalriVia
                         lValue = rec.Int64Value;
                         break;
 
-                    case HistoryValueType.Bool:
+                    case HistoryValueType.Boolean:
                         lValue = rec.BooleanValue ? 1 : 0;
                         break;
                 }
@@ -147,7 +150,7 @@ namespace RALROVO.SharkPLC.GalriVia
                                                   ValueRecord rec
             )
         {
-            History.History imageOfHistory = imageHistorySection.GetHistoryByIndex(historyLogId);
+            History.History imageOfHistory = imageHistorySection.HistoryDefinition[historyLogId];
             imageOfHistory.GetMetadataByHistoryId_AvailableOnlyWhenReadWithoutImageContex(
                                                                           historyId,
                                                                           out var conditionalKeyAndValues,
@@ -164,14 +167,14 @@ namespace RALROVO.SharkPLC.GalriVia
                 {
                     switch (keyAndValue.Item2)
                     {
-                        case History.MetadataType.FixedKeyValue:
-                        case History.MetadataType.ConditionalKeyValue:
+                        case History.MetadataType.Key:
+                        case History.MetadataType.NonKey:
                             keys.Add(new KeyValuePair(
-                                    keyAndValue.Item2 == History.MetadataType.FixedKeyValue,
+                                    keyAndValue.Item2 == History.MetadataType.Key,
                                     keyAndValue.Item1,
                                     keyAndValue.Item3));
                             break;
-                        case History.MetadataType.MetadataKeyValue:
+                        case History.MetadataType.System:
 
                             switch (keyAndValue.Item1)
                             {
@@ -206,7 +209,7 @@ namespace RALROVO.SharkPLC.GalriVia
                 catch { }
             }
 
-            if (imageOfHistory.GetHistoryType() == RALROVO.SharkPLC.ExecutableImage.History.HistoryType.Time)
+            if (imageOfHistory.GetHistoryType() == RALROVO.SharkPLC.ExecutableImage.History.HistoryType.Synchronous)
                 return ((RALROVO.SharkPLC.ExecutableImage.History.SynchronousHistory)imageOfHistory).Period.TotalSeconds;
 
             // Histories without a period get a fixed interval
@@ -229,47 +232,43 @@ namespace RALROVO.SharkPLC.GalriVia
                 case StTargetType.Bool:
                     rec = new ValueRecord(timestamp, GenericBitConverter.ReadUInt8(endianness, varValue, 0) > 0);
                     break;
-                case StTargetType.SInt:
+                case StTargetType.Sint:
                     rec = new ValueRecord(timestamp, (long)(sbyte)varValue[0]);
                     break;
                 case StTargetType.Int:
                     rec = new ValueRecord(timestamp, (long)GenericBitConverter.ReadInt16(endianness, varValue, 0));
                     break;
-                case StTargetType.DInt:
+                case StTargetType.Dint:
                     rec = new ValueRecord(timestamp, (long)GenericBitConverter.ReadInt32(endianness, varValue, 0));
                     break;
-                case StTargetType.LInt:
+                case StTargetType.Lint:
                     rec = new ValueRecord(timestamp, GenericBitConverter.ReadInt64(endianness, varValue, 0));
                     break;
-                case StTargetType.USInt:
+                case StTargetType.Usint:
                 case StTargetType.Byte:
                     rec = new ValueRecord(timestamp, (long)varValue[0]);
                     break;
-                case StTargetType.UInt:
+                case StTargetType.Uint:
                 case StTargetType.Word:
                     rec = new ValueRecord(timestamp, (long)GenericBitConverter.ReadUInt16(endianness, varValue, 0));
                     break;
-                case StTargetType.UDInt:
-                case StTargetType.DWord:
+                case StTargetType.Udint:
+                case StTargetType.Dword:
                     rec = new ValueRecord(timestamp, (long)GenericBitConverter.ReadUInt32(endianness, varValue, 0));
                     break;
-                case StTargetType.ULInt:
-                case StTargetType.LWord:
+                case StTargetType.Ulint:
+                case StTargetType.Lword:
                     rec = new ValueRecord(timestamp, (long)GenericBitConverter.ReadUInt64(endianness, varValue, 0));
                     break;
                 case StTargetType.Real:
                     rec = new ValueRecord(timestamp, (double)GenericBitConverter.ReadFloat32(endianness, varValue, 0));
                     break;
-                case StTargetType.LReal:
+                case StTargetType.Lreal:
                     rec = new ValueRecord(timestamp, GenericBitConverter.ReadFloat64(endianness, varValue, 0));
                     break;
                 case StTargetType.String:
                     rec = new ValueRecord(timestamp, GenericBitConverter.ReadZeroTerminatedString(
                                                                 endianness, varValue, true /* ascii only */, 0));
-                    break;
-                case StTargetType.Wstring:
-                    rec = new ValueRecord(timestamp, GenericBitConverter.ReadZeroTerminatedString(
-                                                                endianness, varValue, false /* unicode */, 0));
                     break;
                 default:
                     rec = new ValueRecord(timestamp, varValue);
