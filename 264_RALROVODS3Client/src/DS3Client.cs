@@ -8,6 +8,8 @@ using RALROVO.DS3.Shared;
 using RALROVO.Service.Client.ApiCaller;
 using RALROVO.Service.Client.Rest.V3;
 using RALROVO.Service.Shared.Rest.V3;
+using ApiClient = RALROVO.Service.Client.ApiCaller.Newtonsoft.ApiClient;
+using ApiClientSettings = RALROVO.Service.Client.ApiCaller.Newtonsoft.ApiClientSettings;
 #pragma warning disable CS1591
 
 namespace RALROVO.DS3.Client

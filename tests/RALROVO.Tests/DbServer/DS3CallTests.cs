@@ -1,65 +1,85 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
+using RALROVO.DS3.Client;
 using RALROVO.DS3.Shared;
-using RALROVO.Service.Client.ApiCaller;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 using RALROVO.StatServer.Shared;
 using Xunit;
-using ApiClient = RALROVO.Service.Client.ApiCaller.Newtonsoft.ApiClient;
-using ApiClientSettings = RALROVO.Service.Client.ApiCaller.Newtonsoft.ApiClientSettings;
 
 namespace RALROVO.Tests.DbServer
 {
     /// <summary>
-    /// A DS3 login call as the DS3 client makes it (ApiCallerV3Object with DS3's serialization converters). The
-    /// DS3 service can't be had here: a loopback listener answers the route, reading and writing through the same
-    /// DS3 contracts (303).
+    /// The DS3 client 264 as its caller (350's DomainClientDS3) uses it: a login, then the token's info. The DS3
+    /// service can't be had here: a loopback listener answers the two routes, reading and writing through the
+    /// same DS3 contracts (303).
     /// </summary>
     public class DS3CallTests
     {
         [Fact]
-        public async Task Login_request_and_response_cross_the_wire_through_the_ds3_contracts()
+        public async Task Ds3_client_logs_in_and_reads_the_token_info_back()
         {
             var options = StjSerializer.CreateJsonOptions(DS3ApiInfo.CallerSerializationConverters);
-            var listener = new HttpListener();
             var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
-            string seenName = null;
+            var seen = new List<string>();
             var served = Task.Run(() =>
             {
-                var ctx = listener.GetContext();
-                var request = JsonSerializer.Deserialize<RequestV3<LoginRequest>>(new StreamReader(ctx.Request.InputStream).ReadToEnd(), options);
-                seenName = ctx.Request.Url.AbsolutePath + " " + request.CredentialsV3.Name;
-                var response = new ResponseV3<LoginResponse>
+                for (int i = 0; i < 2; i++)
                 {
-                    Data = new LoginResponse { Token = "t-1", LoggedUser = new AmUser { Login = request.CredentialsV3.Name } }
-                };
-                byte[] body = JsonSerializer.SerializeToUtf8Bytes(response, options);
-                ctx.Response.ContentType = "application/json";
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
-                ctx.Response.Close();
+                    var ctx = listener.GetContext();
+                    string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    byte[] answer;
+                    if (ctx.Request.Url.AbsolutePath == "/api/login")
+                    {
+                        var request = JsonSerializer.Deserialize<RequestV3<LoginRequest>>(body, options);
+                        seen.Add("login " + request.CredentialsV3.Name);
+                        answer = JsonSerializer.SerializeToUtf8Bytes(new ResponseV3<LoginResponse>
+                        {
+                            Data = new LoginResponse { Token = "t-1", LoggedUser = new AmUser { Login = request.CredentialsV3.Name } }
+                        }, options);
+                    }
+                    else
+                    {
+                        var request = JsonSerializer.Deserialize<RequestV3<GetTokensInfoRequest>>(body, options);
+                        seen.Add(ctx.Request.Url.AbsolutePath + " " + request.CredentialsV3.Token + " " + string.Join(",", request.Request.ForeignTokens.Value));
+                        answer = JsonSerializer.SerializeToUtf8Bytes(new ResponseV3<IEnumerable<AmTokenInfo>>
+                        {
+                            Data = new List<AmTokenInfo> { new AmTokenInfo { Token = "t-1", User = new AmUser { Login = "alice" } } }
+                        }, options);
+                    }
+                    ctx.Response.ContentType = "application/json";
+                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+                    ctx.Response.Close();
+                }
             });
 
-            var client = new ApiClient(new ApiClientSettings { ServiceShortName = "DS3", ServiceLongName = "DS3", ServiceBaseUri = "http://127.0.0.1:" + port, StatisticsService = new NullStatisticsService() });
-            var login = new RequestV3<LoginRequest> { CredentialsV3 = new ServerCredentialsV3 { Name = "alice", Password = "pw" }, Request = new LoginRequest() };
-            var result = await new ApiCallerV3Object<LoginRequest, LoginResponse>(client, "api/login", login, options, CancellationToken.None).ExecuteAsync();
+            var client = new DS3Client(new DS3ClientSettings { ServiceBaseUri = "http://127.0.0.1:" + port, StatisticsService = new NullStatisticsService() });
+            var login = await client.Login_Execute(new RequestV3<LoginRequest> { CredentialsV3 = new ServerCredentialsV3 { Name = "alice", Password = "pw" } }, CancellationToken.None);
+            string token = login.Response.Data.Token.Value;
+            var info = await client.GetTokensInfo_Execute(new RequestV3<GetTokensInfoRequest>
+            {
+                CredentialsV3 = new ServerCredentialsV3 { Token = token },
+                Request = new GetTokensInfoRequest { ForeignTokens = new List<string> { token } }
+            }, CancellationToken.None);
             await served;
             listener.Stop();
 
-            Assert.True(result.CallOk, result.CallMessage);
-            Assert.True(result.ResultOk);
-            Assert.Equal("t-1", result.Response.Data.Token.Value);
-            Assert.Equal("alice", result.Response.Data.LoggedUser.Value.Login.Value);
-            Assert.Equal("/api/login alice", seenName);
+            Assert.True(login.ResultOk, login.CallMessage);
+            Assert.True(info.ResultOk, info.CallMessage);
+            Assert.Equal("alice", info.Response.Data.Single().User.Value.Login.Value);
+            Assert.Equal(new[] { "login alice", "/api/get/tokensInfo t-1 t-1" }, seen);
         }
     }
 }

@@ -58,11 +58,11 @@ namespace RALROVO.Service.Client.ApiCaller
     /// </summary>
     public class ApiCallerV3Object<TReq, TResp>
     {
-        readonly ApiClient m_ApiClient;
-        readonly string m_RelativeUri;
-        readonly RequestV3<TReq> m_Request;
-        readonly JsonSerializerOptions m_SerializationOptions;
-        readonly CancellationToken m_CancellationToken;
+        protected readonly ApiClient m_ApiClient;
+        protected readonly string m_RelativeUri;
+        protected readonly RequestV3<TReq> m_Request;
+        protected readonly JsonSerializerOptions m_SerializationOptions;
+        protected readonly CancellationToken m_CancellationToken;
 
         public ApiCallerV3Object(ApiClient apiClient, string relativeUri, RequestV3<TReq> request, JsonSerializerOptions serializationOptions, CancellationToken cancellationToken)
         {
