@@ -119,12 +119,10 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase
     public interface IRubberBandAction : IAction
     {
         /// <summary>
-        /// Overloads take a point or a rect, with or without an explicit coordinate frame.
+        /// Stretches the band to the point (the diagram tree's frame). (The rect and explicit-frame
+        /// overloads were dropped: nothing calls them and the one implementation never had them.)
         /// </summary>
-        void DoRubberBand(DependencyObject o, TransformationsHelper.CoordinatesFrameType frmType, Point p);
-        void DoRubberBand(DependencyObject o, TransformationsHelper.CoordinatesFrameType frmType, Rect p);
         void DoRubberBand(DependencyObject o, Point p);
-        void DoRubberBand(DependencyObject o, Rect p);
         /// <summary>
         /// Cancel drops the rubber band on the object instead of completing it.
         /// </summary>

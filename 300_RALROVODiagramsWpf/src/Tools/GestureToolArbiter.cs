@@ -371,7 +371,7 @@ namespace RALROVO.Diagrams.Wpf.Tools {
 					m_ProcessingEvent = true;
 					// Disposing the returned object is the only way to lift the block; until then
 					// ConsumeEvent returns early.
-					return new ActionOnDispose(()=>{
+					return new ActionDisposable(()=>{
 						Monitor.Enter(m_ProcessingLocker);
 						m_ProcessingEvent = false;
 						Monitor.Exit(m_ProcessingLocker);

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows;
 using RALROVO.Diagrams.Wpf.HandlesBase;
 using RALROVO.Diagrams.Wpf.ManipulatorsBase;
+using IManipulator = RALROVO.Diagrams.Wpf.ManipulatorsBase.IManipulator;
 
 namespace RALROVO.Diagrams.Wpf.Tools
 {

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Collections;
 using RALROVO.Diagrams.Wpf.ManipulatorsBase;
+using IManipulator = RALROVO.Diagrams.Wpf.ManipulatorsBase.IManipulator;
 using RALROVO.Diagrams.Wpf.HandlesBase;
 
 namespace RALROVO.Diagrams.Wpf.Tools

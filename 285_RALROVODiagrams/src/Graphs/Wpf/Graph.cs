@@ -14,6 +14,7 @@ using System.Linq;
 using System.Windows;
 using System.Collections.Generic;
 using RALROVO.Diagrams.Graphs.Wpf.ActionsBase.DefaultActionsImplementation;
+using DeleteAction = RALROVO.Diagrams.Graphs.Wpf.ActionsBase.DefaultActionsImplementation.DeleteAction;
 using RALROVO.Diagrams.Graphs.Wpf.Links;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Extensions;
@@ -109,7 +110,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 				m_DefaultLinkType = typeof(BezierLinkGeometry);
 				m_ViewFactory = factory ?? new GraphViewFactory();
 
-				LinkFactory = linkFactory ?? (() => new LogicalLinkModel<ILogicalPortModel>());
+				LinkFactory = linkFactory ?? (() => new LogicalLinkModel());
 				IDisposable NodeSubscription;
 
 				IDisposable PortsSubscription = UnderlayGraph.Ports.AddCollectionChangedHandler((added) =>
@@ -303,7 +304,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 			GraphicsElement = GetViewFor(LinkModel) ??
 			               GetViewFor(NodeModel) ??
 			               GetViewFor(PortModel) ??
-			               GetViewFor(added);
+			               (DiagramElementBase)GetViewFor(added);
 
 			GraphLayer.AddElement(GraphicsElement);
 			if (!m_SkipOnViewsChanged)
@@ -324,7 +325,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 			GraphicsElement = GetViewFor(LinkModel) ??
 			               GetViewFor(NodeModel) ??
 			               GetViewFor(PortModel) ??
-			               GetViewFor(removed);
+			               (DiagramElementBase)GetViewFor(removed);
 
 			DiagramComponent.LogicalSelection.Remove(GraphicsElement);
 			GraphLayer.RemoveElement(GraphicsElement);
@@ -333,7 +334,9 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 			{
 				// Node cleanup is posted to the UI context and runs later; the element is already
 				// off the layer and out of the selection.
-				GlobalContext.UIContext.PostInContext(state =>
+				// (the application's UI context is RALROVO.AppCore's GlobalContext.UIContext: posted to
+				// this graph's dispatcher, the same UI thread)
+				Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.SendOrPostCallback(state =>
 				{
 					var tuple = (Tuple<DiagramElementBase, object>)state;
 					// Cleanup runs only if the map still holds the model, so an element is never
@@ -342,7 +345,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 					{
 						CleanupGraphicalElement(tuple.Item1);
 					}
-				}, Tuple.Create(GraphicsElement, removed));
+				}), Tuple.Create(GraphicsElement, removed));
 			}
 			else
 			{

@@ -1,5 +1,5 @@
 using RALROVO.Diagrams.Wpf.ActionsBase;
-using RALROVO.Diagrams.Wpf.Selection;
+using static RALROVO.Diagrams.Wpf.Selection;
 using System;
 using System.Windows.Input;
 using System.Windows;

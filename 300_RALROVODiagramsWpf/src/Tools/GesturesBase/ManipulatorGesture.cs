@@ -1,5 +1,6 @@
 using RALROVO.Diagrams.Wpf.HandlesBase;
 using RALROVO.Diagrams.Wpf.ManipulatorsBase;
+using IManipulator = RALROVO.Diagrams.Wpf.ManipulatorsBase.IManipulator;
 using System;
 using System.Windows.Input;
 using System.Windows;

@@ -90,9 +90,9 @@ namespace RALROVO.Diagrams.Graphs.Wpf.Links
             controlpointsList[controlpointsList.Count-2] = new Point(controlpointsList[controlpointsList.Count - 2].X,
                 controlpointsList[controlpointsList.Count-1].Y);
 
-            // Existing entries are overwritten, extra ones appended and the surplus trimmed, all
-            // inside one deferral scope.
-            using (Points.DeferNotifications())
+            // Existing entries are overwritten, extra ones appended and the surplus trimmed (each
+            // change is told: RALROVO.AppCore's ObservableCollectionEx, which deferred them, is not
+            // built; the end result is the same).
             {
                 for (int i = 0; i < controlpointsList.Count; i++)
                 {
@@ -128,7 +128,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf.Links
             IConnectionGeometricalDescription fromConnectionGeometry,
             IConnectionGeometricalDescription toConnectionGeometry)
         {
-            Transform = Transform.Identity;
+            Transform = System.Windows.Media.Transform.Identity;
 
             UpdateGeometryImpl(controlpoints, fromConnectionGeometry, toConnectionGeometry);
 

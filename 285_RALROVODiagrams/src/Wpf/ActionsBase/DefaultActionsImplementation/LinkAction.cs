@@ -6,7 +6,7 @@ using RALROVO.Diagrams.Wpf.ActionsBase;
 using System.Windows;
 using System.Windows.Media;
 using RALROVO.Diagrams.Graphs.Wpf;
-using RALROVO.Diagrams.Wpf.Selection;
+using static RALROVO.Diagrams.Wpf.Selection;
 
 namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
 {

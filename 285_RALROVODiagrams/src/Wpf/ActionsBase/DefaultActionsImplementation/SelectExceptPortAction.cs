@@ -8,7 +8,7 @@ using RALROVO.Diagrams.Wpf;
 using RALROVO.Diagrams.Wpf.ActionsBase;
 using System.Windows;
 using System.Windows.Media;
-using RALROVO.Diagrams.Wpf.Selection;
+using static RALROVO.Diagrams.Wpf.Selection;
 using RALROVO.Diagrams.Graphs.Wpf;
 
 namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
