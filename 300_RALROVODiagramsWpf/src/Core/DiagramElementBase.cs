@@ -115,7 +115,15 @@ namespace RALROVO.Diagrams.Wpf
             TransformationsHelper.GetObjectChainedTransform(this, out chained);
             var tg = new TransformGroup();
             tg.Children.Add(new MatrixTransform(chained));
-            SetValue(BoundsPropertyKey, GetBounds(tg));
+            var bounds = GetBounds(tg);
+            if (bounds != Bounds)
+            {
+                SetValue(BoundsPropertyKey, bounds);
+                // the layer's size is its elements' bounds
+                var layer = VisualParent as LayerBase;
+                if (layer != null)
+                    layer.InvalidateMeasure();
+            }
         }
 
         /// <summary>The element's own rectangle: its set size, else its laid-out size.</summary>
