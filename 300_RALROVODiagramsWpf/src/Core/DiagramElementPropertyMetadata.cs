@@ -24,10 +24,5 @@ namespace RALROVO.Diagrams.Wpf
         }
 
         public DiagramElementPropertyMetadataOptions Options { get; private set; }
-
-        public bool AffectsBounds
-        {
-            get { return (Options & DiagramElementPropertyMetadataOptions.AffectBounds) != 0; }
-        }
     }
 }

@@ -96,12 +96,15 @@ namespace RALROVO.Diagrams.Wpf
                 result.Clear();
             foreach (var layer in LayersTopFirst(layers))
             {
-                layer.CollectHits(new PointHitTestParameters(p), null, result);
+                layer.CollectHits(p, result);
             }
             return result;
         }
 
-        /// <summary>The elements the rectangle (tree coordinates) meets with the given detail.</summary>
+        /// <summary>
+        /// The elements the rectangle (tree coordinates) meets as detail says (FullyInside: the
+        /// elements lying wholly in it, as the select action asks), top layer first.
+        /// </summary>
         public List<FrameworkElement> PickByRectangle(Rect r, IEnumerable<LayerBase> layers, IntersectionDetail detail, List<FrameworkElement> result)
         {
             if (result == null)
@@ -110,7 +113,7 @@ namespace RALROVO.Diagrams.Wpf
                 result.Clear();
             foreach (var layer in LayersTopFirst(layers))
             {
-                layer.CollectHits(new GeometryHitTestParameters(new RectangleGeometry(r)), detail, result);
+                layer.CollectInRectangle(r, detail, result);
             }
             return result;
         }

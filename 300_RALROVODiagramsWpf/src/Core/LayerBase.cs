@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -83,41 +84,50 @@ namespace RALROVO.Diagrams.Wpf
                 result = new List<FrameworkElement>();
             else
                 result.Clear();
-            CollectHits(new PointHitTestParameters(p), null, result);
+            CollectHits(p, result);
             return result;
         }
 
-        /// <summary>The children the rectangle (layer coordinates) meets with the given detail.</summary>
-        public List<FrameworkElement> PickByRectangle(Rect r, IntersectionDetail detail, List<FrameworkElement> result)
-        {
-            if (result == null)
-                result = new List<FrameworkElement>();
-            else
-                result.Clear();
-            CollectHits(new GeometryHitTestParameters(new RectangleGeometry(r)), detail, result);
-            return result;
-        }
-
-        internal void CollectHits(HitTestParameters parameters, IntersectionDetail? detail, List<FrameworkElement> result)
+        internal void CollectHits(Point p, List<FrameworkElement> result)
         {
             VisualTreeHelper.HitTest(this, null, hit =>
             {
-                var geometryHit = hit as GeometryHitTestResult;
-                if (detail != null && geometryHit != null && !Matches(geometryHit.IntersectionDetail, detail.Value))
-                    return HitTestResultBehavior.Continue;
                 var child = ChildOf(hit.VisualHit);
                 if (child != null && !result.Contains(child))
                     result.Add(child);
                 return HitTestResultBehavior.Continue;
-            }, parameters);
+            }, new PointHitTestParameters(p));
         }
 
-        private static bool Matches(IntersectionDetail found, IntersectionDetail wanted)
+        /// <summary>
+        /// The children whose bounds (layer coordinates) the rectangle meets as detail says, in
+        /// the diagram's sense: FullyInside an element lying wholly in the rectangle, FullyContains
+        /// one holding the whole rectangle, Intersects one it touches; top-most first.
+        /// </summary>
+        internal void CollectInRectangle(Rect r, IntersectionDetail detail, List<FrameworkElement> result)
         {
-            // an element fully inside the rectangle is what FullyInside asks; Intersects takes any contact
-            if (wanted == IntersectionDetail.Intersects)
-                return found != IntersectionDetail.Empty && found != IntersectionDetail.NotCalculated;
-            return found == wanted;
+            var children = InternalChildren.OfType<FrameworkElement>()
+                .Select((child, index) => new { child, index })
+                .OrderByDescending(c => GetZIndex(c.child)).ThenByDescending(c => c.index)
+                .Select(c => c.child);
+            foreach (var child in children)
+            {
+                if (child.Visibility != Visibility.Visible)
+                    continue;
+                Rect b = TransformationsHelper.ComputeBounds(child, TransformationsHelper.CoordinatesFrameType.Layer, TransformationsHelper.BoundingBoxAccuracyType.Transformed);
+                if (b.IsEmpty)
+                    continue;
+                bool picked;
+                switch (detail)
+                {
+                    case IntersectionDetail.FullyInside: picked = r.Contains(b); break;
+                    case IntersectionDetail.FullyContains: picked = b.Contains(r); break;
+                    case IntersectionDetail.Intersects: picked = r.IntersectsWith(b); break;
+                    default: picked = false; break;
+                }
+                if (picked && !result.Contains(child))
+                    result.Add(child);
+            }
         }
 
         /// <summary>The layer's child that holds the visual (null when it is none of them).</summary>
