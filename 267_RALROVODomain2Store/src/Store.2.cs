@@ -3,23 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Auth;
-using RALROVO.Domain2.Shared.Common;
 using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DataModel.Extensions;
-using RALROVO.Domain2.Shared.DataModel.PasswordMgmt;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Log;
-using RALROVO.Domain2.Shared.RunningObjects;
 using RALROVO.Domain2.Store.Cache;
-using RALROVO.Domain2.Store.Encryption;
 using RALROVO.Domain2.Store.Rules;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Store.Changes;
-using RALROVO.Domain2.Shared.DBAccess;
-using RALROVO.Domain2.Shared.DataModel.Statistics;
-using RALROVO.StatServer.Shared.Direct;
 using Microsoft.Extensions.Logging;
 
 namespace RALROVO.Domain2.Store

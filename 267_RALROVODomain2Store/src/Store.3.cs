@@ -1,19 +1,17 @@
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.PermissionInfo;
+using static RALROVO.Domain2.Shared.DataModel.PermissionInfo;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.Cache.Lock;
 using RALROVO.Domain2.Store.Changes;
 using RALROVO.Domain2.Store.LazyOperations;
 using RALROVO.Domain2.Store.Rules;
-using RALROVO.NetCore.StatServer.Shared.OnlineStatus.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
-using static RALROVO.Domain2.Shared.DataModel.DomainInfoUser.DomainInfoUserKeys;
 using static RALROVO.Domain2.Shared.DataModel.GroupInfo;
 using static RALROVO.Domain2.Shared.DataModel.GroupDetail;
 

@@ -1,7 +1,5 @@
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Extensions;
-using RALROVO.Domain2.Shared.RequestMessage;
-using RALROVO.Domain2.Shared.ResponseMessage;
 using RALROVO.Domain2.Store.Cache;
 using RALROVO.Domain2.Store.Rules;
 using Microsoft.Extensions.Logging;
@@ -14,13 +12,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Cache;
-using RALROVO.Domain2.Shared.Notification;
 using Timer = System.Timers.Timer;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Extensions.NotificationCRUD;
-using RALROVO.Domain2.Shared.Log;
-using RALROVO.Domain2.Shared.Utilities;
 using RALROVO.Domain2.Store.LazyOperations;
 using System.Diagnostics.CodeAnalysis;
 

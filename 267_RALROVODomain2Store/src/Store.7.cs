@@ -10,13 +10,6 @@ using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Store.Cache;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.DataModel.VirtualProperties;
-using RALROVO.Domain2.Shared.Resources;
-using static RALROVO.Domain2.Shared.DataModel.StatServers.StatServer;
-using RALROVO.Domain2.Shared.DataModel.StatServers;
-using RALROVO.Domain2.Store.InstanceTypeMigration;
-using RALROVO.Domain2.Shared.DataModel.StatServers.Constants;
-using RALROVO.Domain2.Shared.DataModel.StatServers.Internal;
 
 #if NETCOREAPP
 using Microsoft.Extensions.Logging.Abstractions;

@@ -10,17 +10,11 @@ using RALROVO.Domain2.Shared.Exception;
 
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Store.Rules;
-using RALROVO.Domain2.Shared.Logging;
-using RALROVO.Domain2.Shared.Performance;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.StatusManager;
-using static RALROVO.Domain2.Shared.StatusManager.StatusManager;
-using RALROVO.Domain2.Shared.Cache;
 using RALROVO.Domain2.Store.Cache;
-using RALROVO.Domain2.Store.Configuration;
 using RALROVO.Domain2.Store.Changes;
 
 namespace RALROVO.Domain2.Store

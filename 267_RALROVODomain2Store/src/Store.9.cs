@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.DataModel.Stored;
-using RALROVO.Domain2.Shared.DataModel; using RALROVO.Domain2.Shared.CryptRSA;
+using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Permissions;
@@ -304,130 +303,5 @@ namespace RALROVO.Domain2.Store
             return DataModelHelpers.CheckIfStringContainsCharsForFilter(login) == false;
         }
 
-        public async Task<List<DomainInfoRole>> GetUserExternalDomainsAsync(UserInfoBase user, bool returnAllDomainsWhenSysAdminPermission,
-            string transactionName, AuditMessageCtx auditMessageCtx)
-        {
-            using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "GetUserExternalDomains", auditMessageCtx))
-            {
-                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, ("Store.GetUserExternalDomains"), null);
-                try
-                {
-                    bool isTransactionSet = IsTransactionSet(transactionName);
-                    if (!isTransactionSet)
-                    {
-                        transactionName = "GetUserExternalDomain_" + Guid.NewGuid().ToString();
-                        StartTransaction(transactionName);
-                    }
-                    // When the lookup throws, the finally block still commits a transaction this
-                    // method started, before the exception is wrapped.
-                    var result = new List<DomainInfoRole>();
-                    try
-                    {
-
-                        //default
-                        var externalDomains = await StoreProvider.GetProvider().GetStore().GetDomainInfoDetailAsync(
-                            null, null, null,
-                            orderBy: new Dictionary<string, string>() { { DomainInfoDetail.DomainInfoDetailKeys.N.ToString(), DomainInfoDetail.DomainInfoDetailKeys.N.GetIsAscString() } },
-                            pageFrom: null, pageTo: null,
-                            transactionName: transactionName, auditMessageCtx);
-                        // Every domain except the user's own owner domain starts with the User
-                        // role; the later steps can only raise it to Administrator or overwrite it
-                        // from group roles, so a domain with no matching group stays at User.
-                        result = externalDomains.Where(x => x.Guid.Value != user.OwnerContext_Domain).Select(x => { var domainInfoRole = new DomainInfoRole() { Role = DomainInfoRole.DomainInfoRoleKeys_Role.User, Guid = x.Guid }; domainInfoRole.OwnerContext_Domain = x.OwnerContext_Domain; domainInfoRole.DomainInfo = x; return domainInfoRole; }).ToList();
-
-                        // The system user always gets Administrator on every listed domain. Other
-                        // users get it only when the caller asks for it and the permission check
-                        // passes, and that check is made inside the same transaction.
-                        if (user.Guid.Value == Session.SystemUserGuid ||
-                            (returnAllDomainsWhenSysAdminPermission && PermissionManager.IsUserHasRightsForAction(PermissionManager.ActionCodes.SystemAdministrator, user.Guid.Value, null, null, transactionName, auditMessageCtx)))
-                        {
-                            // for system user or user with permission "Administrator" take all domains with max rights
-                            result.ForEach(x => x.Role = DomainInfoRole.DomainInfoRoleKeys_Role.Administrator);
-                        }
-                        else
-                        {
-                            // This check is always true here, because the system user is handled
-                            // by the branch above.
-                            if (user.Guid.Value != Session.SystemUserGuid)
-                            {
-                                //add all external
-                                var groups = await GetUserExternalGroupsAsync(user, transactionName, auditMessageCtx);
-                                Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role> domainsRoles = new Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>();
-
-                                foreach (var group in groups)
-                                {
-                                    // Groups whose domain metadata or role is null are skipped, so
-                                    // they add no role; if a group's DomainInfoRole or DomainInfo
-                                    // is null, this line throws instead.
-                                    if (group.DomainInfoRole.DomainInfo.DomainInfoDetailMetadata != null &&
-                                group.DomainInfoRole.DomainInfo.DomainInfoDetailMetadata.Role != null)
-                                    {
-                                        var roleId = group.DomainInfoRole.DomainInfo.DomainInfoDetailMetadata.Role.Value;
-                                        // The role id is round-tripped through its string form;
-                                        // Enum.Parse throws ArgumentException when the text names
-                                        // no member, and that surfaces to the caller as an
-                                        // UnexpectedException DomainException.
-                                        DomainInfoRole.DomainInfoRoleKeys_Role role = (DomainInfoRole.DomainInfoRoleKeys_Role)Enum.Parse(typeof(DomainInfoRole.DomainInfoRoleKeys_Role), roleId.ToString());
-                                        DomainInfoRole.DomainInfoRoleKeys_Role roleExisting;
-                                        if (domainsRoles.TryGetValue(group.OwnerContext_Domain, out roleExisting))
-                                        {
-                                            // Higher enum values win, so the loop keeps the
-                                            // largest role per domain across the user's groups.
-                                            // This relies on the declaration order of
-                                            // DomainInfoRoleKeys_Role running from weaker to
-                                            // stronger roles; reordering the enum changes which
-                                            // role is kept.
-                                            if (roleExisting < role)
-                                            {
-                                                domainsRoles[group.OwnerContext_Domain] = role;
-                                            }
-                                        }
-                                        else
-                                        {
-                                            domainsRoles.Add(group.OwnerContext_Domain, role);
-                                        }
-                                    }
-                                }
-
-                                result.ForEach(x =>
-                                {
-                                    DomainInfoRole.DomainInfoRoleKeys_Role roleCodes;
-                                    // Groups are keyed by their OwnerContext_Domain and matched
-                                    // against each result entry's OwnerContext_Domain, so only
-                                    // entries whose owner domain has a group role get that role.
-                                    if (domainsRoles.TryGetValue(x.OwnerContext_Domain, out roleCodes))
-                                    {
-                                        x.Role = roleCodes;
-                                    }
-
-                                });
-                            }
-                        }
-                    }
-                    finally
-                    {
-                        if (!isTransactionSet)
-                        {
-                            CommitTransaction(transactionName);
-                        }
-                    }
-
-                    return result;
-
-                }
-                catch (DomainException ex)
-                {
-                    throw ex;
-                }
-                catch (Exception ex)
-                {
-                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
-                }
-                finally
-                {
-                    TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.GetUserExternalDomains", null);
-                }
-            } //using (new StoreStatisticsOperator(transactionName, "GetUserExternalDomains", auditMessageCtx))
-        }
     }
 }

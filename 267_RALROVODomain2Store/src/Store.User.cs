@@ -1,12 +1,8 @@
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Domain2Api;
-using RALROVO.Domain2.Shared.Domain2ApiDataModel;
-using RALROVO.Domain2.Shared.AdminApi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SOLVATRO.StatServer.ProcessStats.Shared;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Store.Cache;
 namespace RALROVO.Domain2.Store

@@ -1,6 +1,5 @@
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Api;
-using RALROVO.Domain2.Shared.Cache;
 using RALROVO.Domain2.Store.Cache;
 using System;
 using System.Collections.Generic;

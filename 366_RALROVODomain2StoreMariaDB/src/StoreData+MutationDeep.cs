@@ -7,13 +7,10 @@ namespace RALROVO.Domain2.Store.MariaDB
     using RALROVO.Domain2.Shared.DataModel;
     using RALROVO.Domain2.Shared.Exception;
     using RALROVO.Domain2.Shared.Audit;
-    using RALROVO.Domain2.Shared.DataModel.Domain;
-    using RALROVO.Domain2.Shared.DataModel.GroupDetail;
-    using RALROVO.Domain2.Shared.DataModel.UserDetail;
+    using static RALROVO.Domain2.Shared.DataModel.GroupDetail;
     using RALROVO.Domain2.Store.MariaDB.DbTableCache;
     using System.Collections.Generic;
     using MySql.Data.MySqlClient;
-    using RALROVO.Domain2.Store.MariaDB.TVP;
     using RALROVO.Domain2.Store.MariaDB.Extensions;
 
     internal partial class StoreData: I_DS_API_InternalStore

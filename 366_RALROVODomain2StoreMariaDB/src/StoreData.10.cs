@@ -1,13 +1,10 @@
 namespace RALROVO.Domain2.Store.MariaDB
 {
-    using RALROVO.Domain2.Internal;
     using RALROVO.Domain2.Shared.Api;
     using RALROVO.Domain2.Shared.Audit;
     using RALROVO.Domain2.Shared.DataModel;
     using RALROVO.Domain2.Shared.Exception;
-    using RALROVO.Domain2.Shared.Helpers;
     using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-    using RALROVO.Domain2.Store.MariaDB.DbTypes;
     using RALROVO.Domain2.Store.MariaDB.Helpers;
     using Microsoft.Extensions.Logging;
     using MySql.Data.MySqlClient;
@@ -17,7 +14,6 @@ namespace RALROVO.Domain2.Store.MariaDB
     using System.Linq;
     using System.Security.Cryptography;
     using System.Threading.Tasks;
-    using static RALROVO.Domain2.Shared.Helpers.FormatHelpers;
     using RALROVO.Domain2.Shared;
     using RALROVO.Domain2.Shared.DebugDiagnostic;
 

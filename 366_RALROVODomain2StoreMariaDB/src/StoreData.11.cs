@@ -6,38 +6,17 @@ using System.Threading.Tasks;
 
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.AuthInfo;
-using RALROVO.Domain2.Shared.DataModel.ContactDetail;
-using RALROVO.Domain2.Shared.DataModel.GroupDetail;
-using RALROVO.Domain2.Shared.DataModel.GroupInfoRole;
-using RALROVO.Domain2.Shared.DataModel.GroupMember;
-using RALROVO.Domain2.Shared.DataModel.UserInfoAuthStoreNotify;
-using RALROVO.Domain2.Shared.DataModel.UserInfoBaseData;
-using RALROVO.Domain2.Shared.DataModel.UserInfoDetail;
-using RALROVO.Domain2.Shared.DataModel.UserInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
+using static RALROVO.Domain2.Shared.DataModel.GroupDetail;
+using static RALROVO.Domain2.Shared.DataModel.UserInfoBaseData;
+using static RALROVO.Domain2.Shared.DataModel.UserInfoDetail;
 using RALROVO.Domain2.Store.MariaDB;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
 
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.DataModel.ApplicationInfoProfile;
-using RALROVO.Domain2.Shared.DataModel.ApplicationInfoRole;
-using RALROVO.Domain2.Shared.DataModel.ApplicationSetting;
-using RALROVO.Domain2.Shared.DataModel.ApplicationState;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoModelLimitation;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoProfile;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoVAppBlockerRule;
-using RALROVO.Domain2.Shared.DataModel.PathInfoRole;
-using RALROVO.Domain2.Shared.DataModel.RoleInfoProfile;
-using RALROVO.Domain2.Shared.DataModel.SPrintSetting;
-using RALROVO.Domain2.Shared.DataModel.ScanSetting;
-using RALROVO.Domain2.Shared.DataModel.UserInfoProfile;
-using RALROVO.Domain2.Store.MariaDB.BySigners.Resources;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
-using RALROVO.Domain2.Store.MariaDB.StatModel;
-using RALROVO.Domain2.Store.MariaDB.StatModel.Helpers;
-using RALROVO.Domain2.Shared.DataModel.PathInfo;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {

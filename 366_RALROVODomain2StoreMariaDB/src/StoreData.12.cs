@@ -2,31 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RALROVO.Core.Logger;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.AuditCentralized;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.AuthInfo;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.DataModel.DomainLimitation;
-using RALROVO.Domain2.Shared.DataModel.Filtering;
+using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using static RALROVO.Domain2.Shared.Exception.DomainException;
-using RALROVO.Domain2.Shared.Notifications;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
 
-using RALROVO.Domain2.DomainLogEntry;
-using RALROVO.Domain2.DomainLogEntry.DomainLogEntryDataModel;
 
-using RALROVO.Domain2.Shared.DomainConfiguration;
 using MySql.Data.MySqlClient;
-using static RALROVO.Domain2.Shared.DataConnector.DataConnectorDataModel.ConnectionItemChartData;
-using static RALROVO.Domain2.Shared.DataConnector.DataConnectorDataModel.ConnectionItemData;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.NetCore.StatServer.Shared;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {
@@ -202,7 +192,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// <summary>
         /// Builds the permission catalogue, optionally limited to the given application names.
         /// </summary>
-        public async Task<Permission[]> GetPermissionList(string transactionName, string[] appNames)
+        public async Task<Permission[]> GetPermissionListAsync(string[] appNames, string transactionName)
         {
             using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetPermissionList");
             try
@@ -247,95 +237,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
 
 
-        /// <summary>
-        /// Reads the default status per authentication type, for all types when authType is null.
-        /// </summary>
-        public async Task<Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>> GetAuthTypePoliciesDefaults(string transactionName, AuthInfoKeys_Type? authType)
-        {
-            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetAuthTypePoliciesDefaults");
-            try
-            {
-                Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status> result = new Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>();
 
-                
-
-                //from default table:
-                foreach (TableData_CAuthTypePolicyDefault rDbPolicy in await m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, null, (x) => authType == null || x.AuthType == authType))
-                {
-                    // Add throws if the default table holds two rows for the same auth type.
-                    result.Add(rDbPolicy.AuthType, rDbPolicy.AuthStatus);
-                }
-
-                return result;
-            }
-            catch (DomainException)
-            {
-                throw;
-            }
-            catch (MySqlException ex)
-            {
-                throw new DomainException(DomainExceptionType.Store, ex);
-            }
-        }
-
-        /// <summary>
-        /// With internalData set, returns only the domain's own policy rows and requires a domain;
-        /// otherwise returns defaults overlaid by the domain's rows when a domain is given.
-        /// </summary>
-        public async Task<Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>> GetDomainAuthTypePolicies(string transactionName, Guid? domainGuid, AuthInfoKeys_Type? authType, bool internalData)
-        {
-            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainAuthTypePolicies");
-            try
-            {
-                Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status> result = new Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>();
-
-                if (internalData)
-                {
-                    // The domain-specific table cannot be read without a domain, so the missing
-                    // value is reported as a bad request.
-                    if (domainGuid == null)
-                    {
-                        throw new DomainException(DomainExceptionType.REST_API_BadRequestParams_Mandatory_Missing, "result.ErrorText: domainGuid == null");
-                    }
-
-                    foreach (TableData_TDomainAuthTypePolicy rDbPolicy in await m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, null, (x) => x.Domain == domainGuid.Value ? (authType == null || x.AuthType == authType) : false))
-                    {
-                        result.Add(rDbPolicy.AuthType, rDbPolicy.AuthStatus);
-                    }
-
-                    return result;
-                }
-                else
-                {
-                    //from default table:
-                    foreach (TableData_CAuthTypePolicyDefault rDbPolicy in await m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, null, (x) => authType == null || x.AuthType == authType))
-                    {
-                        result.Add(rDbPolicy.AuthType, rDbPolicy.AuthStatus);
-                    }
-
-                    //from domain specific table:
-                    if (domainGuid != null)
-                    {
-                        foreach (TableData_TDomainAuthTypePolicy rDbPolicy in await m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, null, (x) => x.Domain == domainGuid.Value ? (authType == null || x.AuthType == authType) : false))
-                        {
-                            // The indexer is used, not Add, so a domain row replaces the default
-                            // status for the same type instead of throwing.
-                            result[rDbPolicy.AuthType] = rDbPolicy.AuthStatus;
-                        }
-                    }
-
-                    return result;
-                }
-            }
-            catch (DomainException)
-            {
-                throw;
-            }
-            catch (MySqlException ex)
-            {
-                throw new DomainException(DomainExceptionType.Store, ex);
-            }
-        }
 
         /// <summary>
         /// Returns, per limitation key, a tuple of limit, current usage and whether the limit is
@@ -909,53 +811,6 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
         }
 
-        /// <summary>
-        /// Reads the users that are direct members of the group, building a user object for each
-        /// membership row found.
-        /// </summary>
-        public async Task<Tuple<List<Domain2.Shared.DataModel.UserInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>>> GetGroupUsers(string transactionName, Guid domainGuid, Guid groupGuid, string filterText, uint? limitItemCount, uint? pageItemCount, bool roleUsersStored)
-        {
-            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetGroupUsers");
-            try
-            {
-                List<Domain2.Shared.DataModel.UserInfo> result = new List<Domain2.Shared.DataModel.UserInfo>();
-
-                //First, group query: get all groups we wish to return
-                List<TableData_TUserGroup> dbUserIds = await m_Table_TUserGroup.GetData_TryGetTransaction(transactionName, null,
-                     (x) => x.Group == groupGuid); 
-
-
-                foreach (var dbUserId in dbUserIds)
-                {
-                    // A membership row whose user row is missing is skipped.
-                    List<TableData_TUser> dbUserList = await m_Table_TUser.GetData_TryGetTransaction(transactionName, null,
-                     (x) => x.Guid == dbUserId.User);
-
-                    foreach (TableData_TUser rDbUser in dbUserList)
-                    {
-                        //result group object
-                        Domain2.Shared.DataModel.UserInfo resultUser = new Domain2.Shared.DataModel.UserInfo(
-                            rDbUser.LoginName, rDbUser.LoginId, rDbUser.Disabled,
-                            rDbUser.UserData.FirstName, rDbUser.UserData.LastName, rDbUser.UserData.Email,
-                            rDbUser.UserData.Department, rDbUser.UserData.Phone, rDbUser.LastLoginGroup,
-                            rDbUser.Guid, rDbUser.Domain, rDbUser.HomeDomain,
-                            (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbUser.HomeDomainType),
-                            rDbUser.Flag
-                            );                     
-                        result.Add(resultUser);
-                    }
-                }
-                return null;
-            }
-            catch (DomainException)
-            {
-                throw;
-            }
-            catch (MySqlException ex)
-            {
-                throw new DomainException(DomainExceptionType.Store, ex);
-            }
-        }
         
     }
 }

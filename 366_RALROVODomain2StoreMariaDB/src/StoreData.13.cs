@@ -1,6 +1,6 @@
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
@@ -15,7 +15,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 {
 internal partial class StoreData : I_DS_API_InternalStore
 {
-    public async Task<Dictionary<Guid, DomainInfoRoleKeys_Role>> GetUserExternalDomains(Guid userGuid, string transactionName, AuditMessageCtx auditMessageCtx)
+    public async Task<Dictionary<Guid, DomainInfoRoleKeys_Role>> GetUserExternalDomainsFromRoleAsync(Guid userGuid, string transactionName, AuditMessageCtx auditMessageCtx)
     {
         using (var statOp = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetUserExternalDomains", auditMessageCtx))
         {

@@ -12,7 +12,6 @@ using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using Microsoft.Extensions.Logging;
 using static RALROVO.Domain2.Shared.DataModel.DeviceInfo;
-using static RALROVO.Domain2.Shared.DataModel.UserInfo;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
 using static RALROVO.Domain2.Shared.DataModel.UserInfoBase;
 using static RALROVO.Domain2.Shared.DataModel.AddressInfo;

@@ -9,8 +9,6 @@ using RALROVO.Domain2.Shared.DataModel.Extensions;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Extensions;
-using RALROVO.Domain2.Shared.Log;
-using RALROVO.Domain2.Shared.Trace;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;

@@ -5,7 +5,6 @@ using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
-using RALROVO.StatServer.Shared.StatQueueModel.StatBufferingModel;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
 using System;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.StatServer.Shared.StatQueueModel;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {

@@ -19,10 +19,6 @@ namespace RALROVO.Domain2.Store.MariaDB
 
     internal partial class StoreData : I_DS_API_InternalStore
     {
-        Table_TRegistrationLink m_Table_TRegistrationLink;
-        Table_TResetLink m_Table_TResetLink;
-        Table_TToken m_Table_TToken;
-        Table_TUser m_Table_TUser;
     }
 
     #endregion
@@ -101,9 +97,9 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// Returns null, if row with such Code was not found.
         /// </summary>
         /// <exception cref="DomainException"></exception>
-        public async Task<DataModel.ResetLink> GetResetLinkAsync(string code, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task<Domain2.Shared.DataModel.ResetLink> GetResetLinkAsync(string code, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            DataModel.ResetLink ret = null;
+            Domain2.Shared.DataModel.ResetLink ret = null;
 
             using (var stats_storeCall = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetResetLink", auditMessageCtx))
             {
@@ -125,7 +121,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     } else if(listResetLink.Count == 1){
                         TableData_TResetLink tmpResetLink = listResetLink[0];
 
-                        ret = new DataModel.ResetLink()
+                        ret = new Domain2.Shared.DataModel.ResetLink()
                         {
                             Code = tmpResetLink.Code,
                             User = tmpResetLink.User,
@@ -155,7 +151,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// Inserts exactly one reset link and then refreshes the cache; any affected-row count
         /// other than 1 is reported as a DomainException.
         /// </summary>
-        public async Task InsertResetLinkAsync(DataModel.ResetLink resetLink, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task InsertResetLinkAsync(Domain2.Shared.DataModel.ResetLink resetLink, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             bool isTransactionSet = false;
             MySqlConnection conn = null;
@@ -226,7 +222,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteResetLink");
                 try
                 {
-                    var (commandStr, mySqlParameter) = MariaDBHelpers.GetDeleteBaseString(DBTables.t_reset_link.ToString(), nameof(DataModel.ResetLink.ResetLinkKeys.Code), code);
+                    var (commandStr, mySqlParameter) = MariaDBHelpers.GetDeleteBaseString(DBTables.t_reset_link.ToString(), nameof(Domain2.Shared.DataModel.ResetLink.ResetLinkKeys.Code), code);
 
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.Api;
-using RALROVO.Domain2.Shared.Serialization;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using MySql.Data;
@@ -12,10 +11,7 @@ using MySql.Data.MySqlClient;
 using Microsoft.Extensions.Logging;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Constants;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.EnumTypeStore;
-using RALROVO.Domain2.Shared.Common;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {

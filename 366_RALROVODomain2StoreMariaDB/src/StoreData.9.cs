@@ -11,8 +11,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Threading.Tasks;
-using StatShared = RALROVO.Domain2.Store.MariaDB.SharedStatisticsOperators;
-using static RALROVO.Domain2.Store.MariaDB.StoreData_Transactions;
 using CCA = RALROVO.Domain2.Shared.DebugDiagnostic.TimePerformanceVer2;
 
 namespace RALROVO.Domain2.Store.MariaDB

@@ -7,7 +7,7 @@ using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
 using MySql.Data.MySqlClient;

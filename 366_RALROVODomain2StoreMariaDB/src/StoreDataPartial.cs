@@ -15,22 +15,6 @@ namespace RALROVO.Domain2.Store.MariaDB
 
 	internal partial class StoreData : I_DS_API_InternalStore
     {
-        private Table_CAuthTypePolicyDefault m_Table_CAuthTypePolicyDefault;
-        private Table_CLimitationDefault m_Table_CLimitationDefault;
-        private Table_TDomain m_Table_TDomain;
-        private Table_TDomainAddress m_Table_TDomainAddress;
-        private Table_TDomainAuthTypePolicy m_Table_TDomainAuthTypePolicy;
-        private Table_TDomainContact m_Table_TDomainContact;
-        private Table_TDomainContactData m_Table_TDomainContactData;
-        private Table_TDomainGroupRole m_Table_TDomainGroupRole;
-        private Table_TDomainLimitation m_Table_TDomainLimitation;
-        private Table_TDomainRolePermissionsDefault m_Table_TDomainRolePermissionsDefault;
-        private Table_TDomainRolePermissionsLimit m_Table_TDomainRolePermissionsLimit;
-        private Table_TDomainUserRole m_Table_TDomainUserRole;
-        private Table_TGroupPermissionsDiff m_Table_TGroupPermissionsDiff;
-        private Table_TRegistrationLink m_Table_TRegistrationLink;
-        private Table_TUserPermissionsDiff m_Table_TUserPermissionsDiff;
-        private Table_VDomainLimitUsed m_Table_VDomainLimitUsed;
 		public async Task DeleteDomainAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             Boolean transaction_isTransactionSet = this.IsTransactionSet(transactionName);

@@ -1,8 +1,8 @@
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.Query;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
@@ -11,7 +10,6 @@ using RALROVO.Domain2.Store.MariaDB.Helpers;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
-using System.Ext;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -22,10 +20,6 @@ namespace RALROVO.Domain2.Store.MariaDB
     {
         #region Fields
 
-        private Table_CAuthTypePolicyDefault m_Table_CAuthTypePolicyDefault;
-        private Table_CLimitationDefault m_Table_CLimitationDefault;
-        private Table_TDomainAuthTypePolicy m_Table_TDomainAuthTypePolicy;
-        private Table_TDomainLimitation m_Table_TDomainLimitation;
         #endregion Fields
 
         #region Public Methode

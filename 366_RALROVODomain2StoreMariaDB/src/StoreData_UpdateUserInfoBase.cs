@@ -9,7 +9,6 @@ using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.Domain2.Shared.StoreStatistics;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {

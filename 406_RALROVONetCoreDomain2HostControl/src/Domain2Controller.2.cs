@@ -1,7 +1,4 @@
 using RALROVO.Domain2.Engine;
-using RALROVO.NetCore.Domain2.Engine;
-using RALROVO.NetCore.Domain2.Service;
-using RALROVO.NetCore.Domain2.Shared;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
-using RALROVO.NetCore.Domain2.Host.ServerImpl;
 
 namespace RALROVO.NetCore.Domain2.Host.Controllers
 {

@@ -1,4 +1,3 @@
-using RALROVO.NetCore.Domain2.Shared;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System;

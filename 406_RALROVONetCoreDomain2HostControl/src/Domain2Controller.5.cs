@@ -1,8 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using RALROVO.NetCore.Core.Encapsulation;
-using RALROVO.NetCore.Domain2.Engine;
-using RALROVO.NetCore.Domain2.Engine.Token;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;

@@ -1,12 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using RALROVO.NetCore.Domain2.Engine;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
 namespace RALROVO.NetCore.Domain2.Host.Controllers
 {
-    using RALROVO.NetCore.Domain2.Shared;
     
     public partial class Domain2Controller : Controller
     {

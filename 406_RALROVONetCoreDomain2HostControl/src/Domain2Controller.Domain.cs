@@ -4,12 +4,8 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Threading.Tasks;
 
-using RALROVO.NetCore.Domain2.Host.ModelViews;
 using RALROVO.Domain2.Engine;
 
-using RALROVO.Errors;
-using RALROVO.Utility;
-using RALROVO.Utility.Security.PassParam;
 
 namespace RALROVO.NetCore.Domain2.Host.Controllers
 {

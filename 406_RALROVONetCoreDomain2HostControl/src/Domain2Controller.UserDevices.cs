@@ -5,11 +5,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Threading.Tasks;
 
-using RALROVO.NetCore.Domain2.Host.ModelViews;
 
-using RALROVO.Errors;
-using RALROVO.Utility;
-using RALROVO.Utility.Security.PassParam;
 
 namespace RALROVO.NetCore.Domain2.Host.Controllers
 {

@@ -7,12 +7,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Http;
 
-using RALROVO.SAAS.DomainController.Ver2010;
-using RALROVO.NetCore.Domain2.Host.ModelViews;
 
-using RALROVO.Errors;
-using RALROVO.Utility;
-using RALROVO.Utility.Security.PassParam;
 using RALROVO.Domain2.Engine;
 
 namespace RALROVO.NetCore.Domain2.Host.Controllers
@@ -127,7 +122,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         /// Both dependencies come from dependency injection. The logger is typed on the engine
         /// class rather than on this controller, so its log category is the engine's name.
         /// </summary>
-        public Domain2Controller(Engine.Domain2ApiImpl serverImp, ILogger<Engine.Domain2ApiImpl> logger)
+        public Domain2Controller(RALROVO.Domain2.Engine.Domain2ApiImpl serverImp, ILogger<RALROVO.Domain2.Engine.Domain2ApiImpl> logger)
         {
             this.m_ServerImpl = serverImp;
             this.m_Logger = logger;

@@ -5,9 +5,6 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Configuration;
 
-using RALROVO.NetCore.Core;
-using RALROVO.NetCore.Domain2.Host.Services;
-using RALROVO.NetCore.Domain2.Engine;
 
 namespace RALROVO.NetCore.Domain2.Host.Controllers
 {

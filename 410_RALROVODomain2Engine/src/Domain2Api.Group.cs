@@ -17,7 +17,7 @@ namespace RALROVO.Domain2.Engine
 {
     public partial class Domain2ApiImpl : IDisposable
     {
-        public async Task<SetGroupResponse> SetGroupAsync(SetGroupRequest setGroupRequest, DebugDiagnostic.DebugDiagnostic debugDiagnostic)
+        public async Task<SetGroupResponse> SetGroupAsync(SetGroupRequest setGroupRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
             Guid? responseGuid = null;
 
@@ -218,7 +218,7 @@ namespace RALROVO.Domain2.Engine
             );
         }
 
-        public async Task<SetGroupUsersAndGroupsResponse> SetGroupUsersAndGroupsAsync(SetGroupUsersAndGroupsRequest setGroupUsersAndGroups, DebugDiagnostic.DebugDiagnostic debugDiagnostic)
+        public async Task<SetGroupUsersAndGroupsResponse> SetGroupUsersAndGroupsAsync(SetGroupUsersAndGroupsRequest setGroupUsersAndGroups, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
             var permissionCtx = PermissionDataKeys.PermissionContext.Groups_SetGroupUsersAndGroups;
 

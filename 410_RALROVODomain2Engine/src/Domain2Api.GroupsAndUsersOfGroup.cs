@@ -6,17 +6,12 @@ using Newtonsoft.Json;
 using RALROVO.Core.Extensions;
 using Microsoft.Extensions.Logging;
 using RALROVO.Core.Logging;
-using RALROVO.Domain2.Auth.JwtAuth;
-using RALROVO.Domain2.Engine.DataBufferSwap;
 using RALROVO.Domain2.Shared.Audit;
 using S = RALROVO.Domain2.Shared;
 using D=RALROVO.Domain2.Shared.DataModel;
-using WW=RALROVO.Domain2.Shared.WebWrappers;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.WebWrappers;
 using RALROVO.Domain2.Store;
-using RALROVO.StatServer.Shared.Web.Wrappers;
 
 namespace RALROVO.Domain2.Engine
 {

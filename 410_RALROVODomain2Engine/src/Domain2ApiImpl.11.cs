@@ -11,7 +11,6 @@ using RALROVO.Domain2.Store;
 using RALROVO.Domain2.Auth;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Store.Rules;
-using RALROVO.Domain2.Shared.Tools;
 
 
 namespace RALROVO.Domain2.Engine

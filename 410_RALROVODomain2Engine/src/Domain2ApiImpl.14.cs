@@ -4,7 +4,6 @@ using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.RemoteData;
-using RALROVO.Domain2.Shared.Serialization;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -16,11 +15,7 @@ namespace RALROVO.Domain2.Engine
 {
     public partial class Domain2ApiImpl : IDisposable
     {
-        public ILogger Logger { get; }
 
-        private bool m_IsTestWithoutLogicAndDB = false;
-        private int m_TestWithoutLogicAndDB_ThreadSleep = 0;
-        private Guid m_TestGuid = Guid.NewGuid();
 
         /// <summary>
         /// Resolves exactly one group by its fully qualified name. No match and more than one match

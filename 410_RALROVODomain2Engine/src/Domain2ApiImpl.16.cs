@@ -1,5 +1,4 @@
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Shared.Rs;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
@@ -8,7 +7,7 @@ using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Shared.Permissions;
 using static RALROVO.Domain2.Shared.Permissions.InternalDs2PermissionDataBase;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using static RALROVO.Domain2.Shared.DataModel.PermissionInfo;
 using RALROVO.Domain2.Engine.Extensions;

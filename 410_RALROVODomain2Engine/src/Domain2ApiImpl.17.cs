@@ -6,12 +6,11 @@ using System.Threading.Tasks;
 using System.IO;
 
 //RALROVO
-using RALROVO.Domain2.Shared.CommonServices;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Store;

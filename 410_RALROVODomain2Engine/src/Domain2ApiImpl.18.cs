@@ -4,14 +4,12 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Store.Password;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
-using RALROVO.Domain2.Shared.BusinessException;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Engine.Extensions;
 namespace RALROVO.Domain2.Engine

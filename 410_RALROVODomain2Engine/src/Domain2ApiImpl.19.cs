@@ -5,39 +5,23 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Logging;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.Cryptography;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.Information;
-using RALROVO.Domain2.Shared.Debugging;
-using RALROVO.Domain2.Shared.Jwt;
-using static RALROVO.Domain2.Shared.RemoteData.ConstantValues.RequestMessagePolicy;
 
 namespace RALROVO.Domain2.Engine
 {
-    using Settings;
     using Store;
-    using Store.MongoDb;
-    using API;
     using Auth;
     using Engine.Extensions;
-    using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+    using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
     using RALROVO.Domain2.Shared.Permissions.Extension;
     using RALROVO.Domain2.Shared.Permissions;
-    using RALROVO.Domain2.Shared.Cryptography.Certificate;
 
     using RALROVO.Domain2.Shared;
-    using static RALROVO.Domain2.Shared.GlobalSettings;
-    using static RALROVO.Domain2.Shared.GlobalSettings.Audit;
-    using static RALROVO.Domain2.Shared.RemoteData.AuditLogRequest;
-    using static RALROVO.Domain2.Shared.RemoteData.ConstantValues.Cryptography;
     using static RALROVO.Domain2.Shared.Permissions.PermissionHelpers;
-    using static RALROVO.Domain2.Shared.Debugging.Constants;
-    using static RALROVO.Domain2.Shared.GlobalSettings.JwtToken;
     
     public partial class Domain2ApiImpl: IDisposable
     {

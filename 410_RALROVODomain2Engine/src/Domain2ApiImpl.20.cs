@@ -5,17 +5,13 @@ using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.Domain2.Shared.DebugDiagnostic.Consts;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Exceptions;
 using RALROVO.Domain2.Shared.Extensions;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Engine.Auth2;
 using RALROVO.Domain2.Engine.Extensions;
-using NetCoreServer.StatServer.Shared.Audit;
 
 namespace RALROVO.Domain2.Engine
 {

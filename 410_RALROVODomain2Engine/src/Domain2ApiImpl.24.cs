@@ -1,4 +1,3 @@
-using RALROVO.NetCore.Core.Core;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
@@ -6,31 +5,17 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Auth.UserInfo;
-using RALROVO.Domain2.Auth.UserInfo.AD;
 using RALROVO.Domain2.Engine.Extensions;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Password;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Store;
 using Microsoft.Extensions.Logging;
 using RALROVO.Domain2.Shared.Permissions.Extension;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.Domain2.Shared.Domain;
-using RALROVO.Domain2.Store.PortalModels;
-using RALROVO.NetCore.StatServer.Shared.Requests;
-using RALROVO.NetCore.StatServer.Shared.Responses;
-using RALROVO.Domain2.Store.Log;
-using RALROVO.Core.Shared.Utility.Mail;
-using RALROVO.Domain2.Engine.Permission;
-using RALROVO.Domain2.Engine.Utility;
 using Newtonsoft.Json;
-using RALROVO.Core.Shared.Utility;
-using RALROVO.NetCore.Core.Domains2;
-using RALROVO.NetCore.Domain2.Auth;
 
 namespace RALROVO.Domain2.Engine
 {

@@ -3,21 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Engine.Authorization;
 using RALROVO.Domain2.Engine.Extensions;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Authentication;
-using RALROVO.Domain2.Shared.Authentication.Model;
-using RALROVO.Domain2.Shared.Audit.Data;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Store.Exception;
-using RALROVO.StatServer.Shared.Messaging;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 
 namespace RALROVO.Domain2.Engine

@@ -3,48 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALROVOAuth = RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Shared.Engine;
-using RALROVO.Domain2.Shared.Communication;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.RemoteData;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DataModel.Extensions;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using static RALROVO.Domain2.Shared.DataModel.DataModelExtensions;
-using instructions = RALROVO.Domain2.Shared.Instructions.InstructionManager<
-    RALROVO.Domain2.Shared.DataModel.UserInfoBase,
-    RALROVO.Domain2.Shared.DataModel.UserInfoBase.UserInfoBaseKeys,
-    RALROVO.Domain2.Shared.DataModel.AssetInfo,
-    RALROVO.Domain2.Shared.DataModel.AssetInfo.AssetInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.AssetTypeInfo,
-    RALROVO.Domain2.Shared.DataModel.AssetTypeInfo.AssetTypeInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.GroupInfo,
-    RALROVO.Domain2.Shared.DataModel.GroupInfo.GroupInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.DomainInfo,
-    RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.RightActionInfo,
-    RALROVO.Domain2.Shared.DataModel.RightActionInfo.RightActionInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.RightOperation,
-    RALROVO.Domain2.Shared.DataModel.RightOperation.RightOperationKeys,
-    RALROVO.Domain2.Shared.DataModel.RightSubOperation,
-    RALROVO.Domain2.Shared.DataModel.RightSubOperation.RightSubOperationKeys,
-    RALROVO.Domain2.Shared.DataModel.SecLevelInfo,
-    RALROVO.Domain2.Shared.DataModel.SecLevelInfo.SecLevelInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.TransactionInfo,
-    RALROVO.Domain2.Shared.DataModel.TransactionInfo.TransactionInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.FeatureContainerInfo,
-    RALROVO.Domain2.Shared.DataModel.FeatureContainerInfo.FeatureContainerInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.FeatureInfo,
-    RALROVO.Domain2.Shared.DataModel.FeatureInfo.FeatureInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.ServiceInfo,
-    RALROVO.Domain2.Shared.DataModel.ServiceInfo.ServiceInfoKeys,
-    RALROVO.Domain2.Shared.DataModel.RoleInfo,
-    RALROVO.Domain2.Shared.DataModel.RoleInfo.RoleInfoKeys,
-    RALROVO.Domain2.Shared.Domain2TransactionManager,
-    RALROVO.Domain2.Shared.Domain2AuditManager
->;
 
 namespace RALROVO.Domain2.Engine
 {

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using DomainInfoDetail = RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
 using PermissionContext = RALROVO.Domain2.Shared.Permissions.PermissionDataKeys.PermissionContext;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.Permissions.Verification;
 
 #pragma warning disable 162
 

@@ -1,30 +1,20 @@
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Notification;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Shared.Extensions;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Shared.StatServer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.Domain2.Shared.IdentityProvider;
 using Microsoft.AspNetCore.Http;
-using RALROVO.Domain2.Shared.Operation;
 using RALROVO.Domain2.Engine.Extensions;
-using RALROVO.Domain2.Shared.Domain2Engine;
-using RALROVO.Domain2.Engine.Identity;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Auth;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
-using static RALROVO.Domain2.Shared.Extensions.ConstsExtension;
-using static RALROVO.Domain2.Shared.RemoteData.SyncAuthProxyRequest;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Engine.Extensions.VirtualGroup;
-using RALROVO.Domain2.Shared.Dtm;
 
 namespace RALROVO.Domain2.Engine
 {

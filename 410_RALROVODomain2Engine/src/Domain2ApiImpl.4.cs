@@ -1,25 +1,14 @@
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Auth.Permissions;
 using RALROVO.Domain2.Engine.Extensions;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.SearchQuery;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.Domain2.Shared.FileStore;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Helpers;
-using RALROVO.Domain2.Shared.MQueue;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.RemoteData;
-using RALROVO.Domain2.Shared.RemoteData.GetRolesForDomain;
-using RALROVO.Domain2.Shared.Signatures;
-using RALROVO.Domain2.Shared.TrustFile;
-using RALROVO.Domain2.Shared.Validators;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Store.Extensions;
 using RALROVO.StatServer.Shared;
-using RALROVO.StatServer.Shared.Statistics.Await;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using System;
@@ -27,8 +16,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using RALROVO.Domain2.Shared.Util;
-using RALROVO.Domain2.Shared.Services;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 
 namespace RALROVO.Domain2.Engine

@@ -7,7 +7,7 @@ using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.RemoteData;
 
 namespace RALROVO.Domain2.Engine

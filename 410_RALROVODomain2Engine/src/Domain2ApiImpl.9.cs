@@ -3,13 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Engine.Extensions;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Cache;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Store;
 

@@ -1,7 +1,6 @@
 using System;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.RemoteData;
-using RALROVO.Domain2.Shared.Logs;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using System.IO;

@@ -1,7 +1,7 @@
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DataModel.Extensions;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.RemoteData;
 using System;
 using System.Linq;

@@ -9,19 +9,9 @@ using RALROVO.Domain2.Engine.Extensions;
 using System.Runtime.InteropServices;
 using RALROVO.Domain2.Store;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Caching;
-using RALROVO.Domain2.Shared.Messaging;
-using RALROVO.Domain2.Rest.Client;
-using RALROVO.Domain2.Rest.Client.Auth;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.Cipher;
-using RALROVO.Domain2.Rest.Client.Multitenancy;
-using RALROVO.Domain2.Shared.Notifier;
-using RALROVO.Domain2.Shared.Permissions.Drivers;
-using RALROVO.Domain2.Shared.Configuration;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Shared.Retry;
 
 namespace RALROVO.Domain2.Engine
 {

@@ -8,9 +8,7 @@ using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Shared.Store.Data;
 using Microsoft.AspNetCore.Http;
-using RALROVO.Domain2.Shared.Exceptions;
 
 namespace RALROVO.Domain2.Engine
 {

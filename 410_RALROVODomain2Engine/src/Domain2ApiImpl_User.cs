@@ -8,20 +8,11 @@ using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Extension;
-using RALROVO.Domain2.Shared.Log;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.Queue;
 using RALROVO.Domain2.Shared.RemoteData;
-using RALROVO.Domain2.Shared.Sorting;
-using RALROVO.Domain2.Shared.StatQueue;
 
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.LoginStrategy;
-using RALROVO.Domain2.LoginStrategy.Type;
-using RALROVO.Domain2.LoginKeyStrategy;
-using RALROVO.Domain2.Storage;
 
 using RALROVO.Domain2.Engine.Extensions;
 

@@ -10,12 +10,10 @@ using RALROVO.Domain2.Engine.Extensions;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
 using System.Data;
-using RALROVO.Domain2.Shared.Auth;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.NetCore.Core;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 
 namespace RALROVO.Domain2.Engine

@@ -6,7 +6,6 @@ using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Store;
 using RALROVO.Domain2.Store.LazyOperations;
 
 namespace RALROVO.Domain2.Store.Cache

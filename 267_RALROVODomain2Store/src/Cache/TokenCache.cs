@@ -2,7 +2,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.AuthInfo;
+using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.LazyOperations;

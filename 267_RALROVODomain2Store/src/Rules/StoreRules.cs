@@ -17,7 +17,7 @@ using static RALROVO.Domain2.Shared.DataModel.LogInfo;
 using static RALROVO.Domain2.Shared.DataModel.UserInfoBaseData;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
 using System.Text;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.DataModel.Extensions;
 using static RALROVO.Domain2.Shared.DataModel.PermissionInfo;
@@ -499,7 +499,7 @@ namespace RALROVO.Domain2.Store.Rules
         public static async Task InsertAuditDataMessageAsync(AuditMessageCtx auditMessageCtx, string message,
                                                                  string transactionName,
                                                                  IKVData orig = null, IKVData change = null, IEnumerable<IKVData> origs = null, IEnumerable<IKVData> changes = null,
-                                                                 DomainExceptionType operResultType = DomainExceptionType.Success,
+                                                                 DomainExceptionType operResultType = DomainExceptionType.OK,
                                                                  bool doItLazily = false, 
                                                                  bool isMarkToLog = false, string markToLog = null)
         {

@@ -5,7 +5,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Constants
     public static class UsrPwdConstants
     {
         
-        public const AuthInfo.AuthInfoKeys_Type AUTH_TYPE = AuthInfo.AuthInfoKeys_Type.UsrPwd;
+        public const AuthInfo.AuthInfoKeys_Type AUTH_TYPE = AuthInfo.AuthInfoKeys_Type.USR_PWD;
 
         public const char DELIMITER_DOMAIN = '\\';
         public const char DELIMITER_PASSWORD = ':';

@@ -1,6 +1,6 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.AuthInfo;
-using RALROVO.Domain2.Shared.DataModel.AuthTypePolicyInfo;
+using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
+using static RALROVO.Domain2.Shared.DataModel.AuthTypePolicyInfo;
 using RALROVO.Domain2.Shared.Exception;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;

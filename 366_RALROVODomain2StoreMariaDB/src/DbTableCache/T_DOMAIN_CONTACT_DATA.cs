@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.ContactInfoData;
+using static RALROVO.Domain2.Shared.DataModel.ContactInfoData;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;

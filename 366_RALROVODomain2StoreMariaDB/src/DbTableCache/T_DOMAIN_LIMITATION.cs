@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainLimitation;
+using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
 using RALROVO.Domain2.Shared.Exception;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;

@@ -1,13 +1,9 @@
-using RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
 using System;
-using RequestApiConst = RALROVO.Domain2.Shared.DataModel.DomainInfoDetail.RequestApiConst;
 
 namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 	/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
-using RALROVO.NetCore.Exceptions;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;

@@ -1,6 +1,6 @@
 using System;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.DataModel.UserInfoBaseData;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.UserInfoBaseData;
 
 namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 {

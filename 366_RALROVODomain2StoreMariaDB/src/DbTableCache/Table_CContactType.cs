@@ -1,9 +1,6 @@
-using RALROVO.Domain2.Shared.DataModel.ContactInfoData;
+using static RALROVO.Domain2.Shared.DataModel.ContactInfoData;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;

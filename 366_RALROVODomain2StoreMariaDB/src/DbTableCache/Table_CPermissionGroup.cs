@@ -1,9 +1,6 @@
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;

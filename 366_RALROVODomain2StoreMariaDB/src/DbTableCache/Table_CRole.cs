@@ -1,10 +1,7 @@
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;

@@ -1,6 +1,4 @@
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;

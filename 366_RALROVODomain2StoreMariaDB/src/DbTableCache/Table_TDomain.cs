@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;

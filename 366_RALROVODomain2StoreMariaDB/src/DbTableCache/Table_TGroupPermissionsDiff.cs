@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
-using RALROVO.NetCore.Exceptions;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;

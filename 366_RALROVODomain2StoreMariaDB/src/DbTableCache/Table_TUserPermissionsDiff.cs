@@ -5,7 +5,7 @@ using MySql.Data.MySqlClient;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Threading.Tasks;
-using RALROVO.Domain2.Shared.DataModel.PermissionInfo;
+using static RALROVO.Domain2.Shared.DataModel.PermissionInfo;
 using RALROVO.Domain2.Shared.Exception;
 
 namespace RALROVO.Domain2.Store.MariaDB.DbTableCache

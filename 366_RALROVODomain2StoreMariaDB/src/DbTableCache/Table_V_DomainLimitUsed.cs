@@ -1,6 +1,6 @@
 using System;
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainLimitation;
+using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;

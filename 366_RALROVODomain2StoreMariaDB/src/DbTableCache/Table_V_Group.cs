@@ -1,7 +1,7 @@
 using System;
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.DataModel.GroupDetail;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.GroupDetail;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Auth.Data;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Api.Data;
 using RALROVO.Domain2.Shared.Audit;
@@ -8,7 +7,7 @@ using RALROVO.Domain2.Shared.DataModel.Extensions;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Extensions;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.RemoteData;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -25,7 +24,6 @@ using System.Text;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Store.Rules;
 using Microsoft.AspNetCore.Http;
-using RALROVO.Domain2.Shared.DataModel.Attributes;
 
 namespace RALROVO.Domain2.Engine.Extensions
 {

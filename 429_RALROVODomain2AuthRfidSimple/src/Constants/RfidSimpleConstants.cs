@@ -8,7 +8,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple.Constants
         /// <summary>
         /// Type key used to select badge credentials from the store.
         /// </summary>
-        public const AuthInfo.AuthInfoKeys_Type AUTH_TYPE = AuthInfo.AuthInfoKeys_Type.RFID_Simple;
+        public const AuthInfo.AuthInfoKeys_Type AUTH_TYPE = AuthInfo.AuthInfoKeys_Type.RFID_SIMPLE;
         /// <summary>
         /// Returned by GetChipCodeValidity regardless of the policy list.
         /// </summary>

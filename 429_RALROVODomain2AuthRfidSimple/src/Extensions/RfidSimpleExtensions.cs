@@ -4,7 +4,6 @@ using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
 using System;
 using System.Text;
-using static RALROVO.Domain2.Shared.Constants;
 
 namespace RALROVO.Domain2.Auth.RfidSimple.Extensions
 {

@@ -1,5 +1,3 @@
-using RALROVO.Domain2.Shared.Constant;
-using RALROVO.Domain2.Shared.Logger;
 using Microsoft.Extensions.Logging;
 
 namespace RALROVO.Domain2.Store.Cache.Lock
