@@ -111,7 +111,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new Shared.Exception.DomainException(DomainExceptionType.UnknownError, ex);
+                    throw new Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {

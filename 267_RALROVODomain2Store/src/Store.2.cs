@@ -98,7 +98,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -137,7 +137,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -333,7 +333,7 @@ namespace RALROVO.Domain2.Store
                                 // as a missing group, so its existence is not revealed.
                                 if (domainGuid.HasValue && domainGuid.Value != cachedItemToCopy.OwnerContext_Domain)
                                 {
-                                    throw new DomainException(DomainExceptionType.CompositeID_NotFoundOrAccessForbiden, "Domain guid mismatch");
+                                    throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "Domain guid mismatch");
                                 }
 
                                 groupCopyFromCache = cachedItemToCopy.Copy(includingParentTree, includingChildTree, includingPermissions);
@@ -356,11 +356,11 @@ namespace RALROVO.Domain2.Store
                             // store error.
                             if (tmp == null || tmp.Count == 0)
                             {
-                                throw new DomainException(DomainExceptionType.CompositeID_NotFoundOrAccessForbiden);
+                                throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT);
                             }
                             else if (tmp.Count > 1)
                             {//something wrong, to many objects has came
-                                throw new DomainException(DomainExceptionType.DataBaseAccessError, "Too many objects found");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Too many objects found");
                             }
                             else
                             {
@@ -406,7 +406,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -435,7 +435,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -463,7 +463,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -490,7 +490,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -518,7 +518,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

@@ -35,7 +35,7 @@ namespace RALROVO.Domain2.Store
                     try
                     {
                         if (!groupInfo.Guid.HasValue)
-                            throw new DomainException(DomainExceptionType.StoreInternalError, "Guid can't be null on UPDATE");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Guid can't be null on UPDATE");
 
                         // With keys given, the update always goes ahead; with no keys it runs only
                         // when there is a permission diff or a domain role with a value, otherwise
@@ -134,7 +134,7 @@ namespace RALROVO.Domain2.Store
                     {
                         // Any non-domain exception is wrapped as StoreInternalError, so callers
                         // only ever see DomainException from this method.
-                        throw new DomainException(DomainExceptionType.StoreInternalError, e);
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                     }
                     finally
                     {
@@ -203,7 +203,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreInternalError, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -232,7 +232,7 @@ namespace RALROVO.Domain2.Store
                         // audit entry.
                         if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !domainInfoRole.Role.HasValue ||
                             groupInfo.Guid == null || !groupInfo.Guid.HasValue || groupInfo.DomainInfoRole == null || !groupInfo.DomainInfoRole.Role.HasValue)
-                            throw new DomainException(DomainExceptionType.StoreInternalError, "domainInfoRole and groupInfo can't be null on UPDATE");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "domainInfoRole and groupInfo can't be null on UPDATE");
 
                         using (await ItemLock.WaitAndCreateLock(m_GroupItemLock, groupInfo.Guid.Value, transactionName))
                         {
@@ -244,7 +244,7 @@ namespace RALROVO.Domain2.Store
                             {
                                 var domainRole = (await GetGroupExternalDomainsAsync(groupInfo.Guid.Value, transactionName, auditMessageCtx)).FirstOrDefault(x => x.OwnerContext_Domain == domainInfoRole.DomainInfo.Guid);
                                 if (domainRole == null)
-                                    throw new DomainException(DomainExceptionType.StoreItemNotFound, "Group hasn't role in this domain yet");
+                                    throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Group hasn't role in this domain yet");
 
                                 oldValue = domainRole.Role.Value;
                             }
@@ -269,7 +269,7 @@ namespace RALROVO.Domain2.Store
                     }
                     catch (Exception e)
                     {
-                        throw new DomainException(DomainExceptionType.StoreInternalError, e);
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                     }
                     finally
                     {
@@ -298,11 +298,11 @@ namespace RALROVO.Domain2.Store
                     // A domain must come from either the role's DomainInfo Guid or
                     // OwnerContext_Domain. The limit check below uses OwnerContext_Domain only.
                     if ((groupInfo.DomainInfoRole.DomainInfo == null || !groupInfo.DomainInfoRole.DomainInfo.Guid.HasValue) && groupInfo.OwnerContext_Domain == Guid.Empty)
-                        throw new DomainException(DomainExceptionType.StoreInternalError, "Store error: Domain not found");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Store error: Domain not found");
                     // This line reads groupInfo.DomainInfoRole without a null check, so a missing
                     // role object fails with a wrapped StoreInternalError, not this message.
                     if (!groupInfo.DomainInfoRole.Role.HasValue)
-                        throw new DomainException(DomainExceptionType.StoreInternalError, "Store error: Role in domain not found");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Store error: Role in domain not found");
 
                     //check limitations
                     await StoreRules.CheckDomainLimits(groupInfo.OwnerContext_Domain, DomainLimitationsKeys_Key.Groups_Count, transactionName, auditMessageCtx);
@@ -343,7 +343,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreInternalError, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -376,7 +376,7 @@ namespace RALROVO.Domain2.Store
 
                             //check circular references
                             if (await StoreRules.CheckCircularReferencesInGroup(group, parentGroup, transactionName, auditMessageCtx))
-                                throw new DomainException(DomainExceptionType.StoreInternalError, $"One or more groups have circular reference. Group={group.ToString()}, parentGroup={parentGroup.ToString()}");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, $"One or more groups have circular reference. Group={group.ToString()}, parentGroup={parentGroup.ToString()}");
 
                             // The transaction opens only after both checks pass, so a rejected
                             // assignment never starts one.
@@ -419,7 +419,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreInternalError, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -438,9 +438,9 @@ namespace RALROVO.Domain2.Store
             try
             {
                 if (!groupInfo.Guid.HasValue || groupInfo.OwnerContext_Domain == Guid.Empty || newDomainGuid == Guid.Empty || groupInfo.GroupDetail == null || string.IsNullOrEmpty(groupInfo.GroupDetail.Name))
-                    throw new DomainException(DomainExceptionType.StoreInternalError, "Group, domain guid and GroupDetail.Name can't be empty on MOVING to another domain");
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Group, domain guid and GroupDetail.Name can't be empty on MOVING to another domain");
                 if (groupInfo.OwnerContext_Domain == newDomainGuid)
-                    throw new DomainException(DomainExceptionType.StoreInternalError, "Old and new domain are the same");
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Old and new domain are the same");
 
                 using (await ItemLock.WaitAndCreateLock(m_GroupItemLock, groupInfo.Guid.Value, transactionName))
                 {
@@ -501,7 +501,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.StoreInternalError, e);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, e);
             }
         }
     }

@@ -85,7 +85,7 @@ namespace RALROVO.Domain2.Store
                         m_Logger.LogTrace(" >> DEBUG Ili 3 ({0}) ({1})", markToLog, auditMessageCtx?.Id);
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -208,7 +208,7 @@ namespace RALROVO.Domain2.Store
                     return 0;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -277,7 +277,7 @@ namespace RALROVO.Domain2.Store
                     }
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -357,7 +357,7 @@ namespace RALROVO.Domain2.Store
                     }
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -381,7 +381,7 @@ namespace RALROVO.Domain2.Store
                     return await StoreProvider.GetProvider().GetStore().GetRoleLimitPermissionsAsync(domainGuid, role, appNames, transactionName, auditMessageCtx);
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -443,7 +443,7 @@ namespace RALROVO.Domain2.Store
                     }
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -499,7 +499,7 @@ namespace RALROVO.Domain2.Store
                     return await StoreProvider.GetProvider().GetStore().GetRegistrationLinkAsync(code, transactionName, auditMessageCtx);
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -523,7 +523,7 @@ namespace RALROVO.Domain2.Store
                     // The duplicate check runs before the transaction starts, so two concurrent
                     // inserts of the same code can both pass it.
                     if (await GetRegistrationLinkAsync(resetLink.Code, transactionName, auditMessageCtx) != null)
-                        throw new DomainException(DomainExceptionType.UnknownError, "This link already exists");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "This link already exists");
 
                     //----
                     bool isTransactionSet = IsTransactionSet(transactionName);
@@ -552,7 +552,7 @@ namespace RALROVO.Domain2.Store
                     }
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+                catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
                 finally
                 {
                     //----
@@ -609,7 +609,7 @@ namespace RALROVO.Domain2.Store
                 }
             }
             catch (DomainException ex) { throw ex; }
-            catch (Exception ex) { throw new DomainException(DomainExceptionType.UnknownError, ex); }
+            catch (Exception ex) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex); }
         }
         #endregion Public methods
     }

@@ -118,7 +118,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -187,7 +187,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -216,7 +216,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -246,7 +246,7 @@ namespace RALROVO.Domain2.Store
                     {
                         // A code may exist only once. A second insert with the same code fails as
                         // Fatal, and nothing is written.
-                        throw new DomainException(DomainExceptionType.Fatal, "This link already exists");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "This link already exists");
                     }
 
                     var isTransactionSet = IsTransactionSet(transactionName);
@@ -299,7 +299,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -375,7 +375,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -443,7 +443,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -488,7 +488,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -535,7 +535,7 @@ namespace RALROVO.Domain2.Store
 
                         if (wrongKeysToUpdate.Count() > 0)
                         {
-                            throw new DomainException(DomainExceptionType.Fatal, "It's possible to update only these token properties: ValidToUtc, CustomData. Called " + wrongKeysToUpdate.First().ToString());
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "It's possible to update only these token properties: ValidToUtc, CustomData. Called " + wrongKeysToUpdate.First().ToString());
                         }
 
                         // ValidToUtc is only updated when a value is supplied. A listed key with a
@@ -562,7 +562,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -591,7 +591,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -620,7 +620,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {

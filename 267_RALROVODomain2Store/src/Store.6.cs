@@ -409,7 +409,7 @@ namespace RALROVO.Domain2.Store
                                 // the cache.
                                 if (domainGuid != null && domainGuid != userCached.OwnerContext_Domain)
                                 {
-                                    throw new DomainException(DomainExceptionType.ObjectNotFoundDb, "Domain guid mismatch");
+                                    throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Domain guid mismatch");
                                 }
 
                                 // A copy is taken under the lock so the parts stripped at the end
@@ -443,11 +443,11 @@ namespace RALROVO.Domain2.Store
                             // than one becomes an error.
                             if (loadedUsers == null || loadedUsers.Count == 0)
                             {
-                                throw new DomainException(DomainExceptionType.ObjectNotFoundDb);
+                                throw new DomainException(DomainExceptionType.NO_DATA_FOUND);
                             }
                             else if (loadedUsers.Count > 1)
                             {
-                                throw new DomainException(DomainExceptionType.GenericException, "Too many objects found");
+                                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Too many objects found");
                             }
 
                             // The cache is updated and a merged copy is returned. Parts cached
@@ -509,7 +509,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.GenericException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {

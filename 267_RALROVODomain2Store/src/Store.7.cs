@@ -26,10 +26,10 @@ namespace RALROVO.Domain2.Store
 			try
 			{
 				if (!userInfoBase.Guid.HasValue || userInfoBase.OwnerContext_Domain == Guid.Empty || newDomainGuid == Guid.Empty || userInfoBase.UserInfoBaseData == null || string.IsNullOrEmpty(userInfoBase.UserInfoBaseData.Login) || userInfoBase.DomainInfoRole == null)
-					throw new DomainException(DomainExceptionType.StoreSQLError, "User, domainGuid, UserInfoBaseData.Login or userInfoBase.DomainInfoRole can't be empty on MOVING to another domain");
+					throw new DomainException(DomainExceptionType.STORE_ERROR, "User, domainGuid, UserInfoBaseData.Login or userInfoBase.DomainInfoRole can't be empty on MOVING to another domain");
 
 				if (userInfoBase.OwnerContext_Domain == newDomainGuid)
-					throw new DomainException(DomainExceptionType.StoreSQLError, "Old and new domain are the same");
+					throw new DomainException(DomainExceptionType.STORE_ERROR, "Old and new domain are the same");
 
 				await StoreRules.CheckDomainLimits(newDomainGuid, default(DomainLimitation.DomainLimitationsKeys_Key), transactionName, auditMessageCtx);
 
@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Store
 			}
 			catch (Exception e)
 			{
-				throw new DomainException(DomainExceptionType.StoreSQLError, e);
+				throw new DomainException(DomainExceptionType.STORE_ERROR, e);
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace RALROVO.Domain2.Store
 				{
 					if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !domainInfoRole.Role.HasValue
 						|| !userInfoBase.Guid.HasValue || userInfoBase.DomainInfoRole == null || !userInfoBase.DomainInfoRole.Role.HasValue)
-						throw new DomainException(DomainExceptionType.StoreSQLError, "domainInfoRole and userInfoBase can't be null on UPDATE");
+						throw new DomainException(DomainExceptionType.STORE_ERROR, "domainInfoRole and userInfoBase can't be null on UPDATE");
 
 					DomainInfoRole.DomainInfoRoleKeys_Role role = userInfoBase.DomainInfoRole.Role.Value;
 					if (userInfoBase.OwnerContext_Domain != domainInfoRole.DomainInfo.Guid) //request is to another domain
@@ -109,7 +109,7 @@ namespace RALROVO.Domain2.Store
 						DomainInfoRole userDomainRole = (await GetUserExternalDomainsAsync(userInfoBase, false, transactionName, auditMessageCtx))
 							.FirstOrDefault(x => x.OwnerContext_Domain == domainInfoRole.DomainInfo.Guid);
 						if (userDomainRole == null)
-							throw new DomainException(DomainExceptionType.StoreDataNotFound, "User hasn't role in this domain yet");
+							throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "User hasn't role in this domain yet");
 						role = userDomainRole.Role.Value;
 					}
 
@@ -128,7 +128,7 @@ namespace RALROVO.Domain2.Store
 				}
 				catch (Exception e)
 				{
-					throw new DomainException(DomainExceptionType.StoreSQLError, e);
+					throw new DomainException(DomainExceptionType.STORE_ERROR, e);
 				}
 				finally
 				{
@@ -152,14 +152,14 @@ namespace RALROVO.Domain2.Store
 					if (userInfoBase.DomainInfoRole.DomainInfo == null || !userInfoBase.DomainInfoRole.DomainInfo.Guid.HasValue)
 					{
 						if (userInfoBase.OwnerContext_Domain == Guid.Empty)
-							throw new DomainException(DomainExceptionType.StoreSQLError, "Store error: Domain not found");
+							throw new DomainException(DomainExceptionType.STORE_ERROR, "Store error: Domain not found");
 					}
 
 					if (!userInfoBase.DomainInfoRole.Role.HasValue)
-						throw new DomainException(DomainExceptionType.StoreSQLError, "Store error: Role in domain not found");
+						throw new DomainException(DomainExceptionType.STORE_ERROR, "Store error: Role in domain not found");
 
 					if (userInfoBase.UserInfoBaseData == null)
-						throw new DomainException(DomainExceptionType.StoreSQLError, "Store error: BaseData not found");
+						throw new DomainException(DomainExceptionType.STORE_ERROR, "Store error: BaseData not found");
 
 					await StoreRules.CheckDomainIsReadyToCreateUser(userInfoBase.OwnerContext_Domain, transactionName, auditMessageCtx);
 					await StoreRules.CheckDomainLimits(userInfoBase.OwnerContext_Domain, default(DomainLimitation.DomainLimitationsKeys_Key), transactionName, auditMessageCtx);
@@ -201,7 +201,7 @@ namespace RALROVO.Domain2.Store
 				}
 				catch (Exception e)
 				{
-					throw new DomainException(DomainExceptionType.StoreSQLError, e);
+					throw new DomainException(DomainExceptionType.STORE_ERROR, e);
 				}
 				finally
 				{
@@ -226,7 +226,7 @@ namespace RALROVO.Domain2.Store
 						foreach (var allowedValue in authLimitItem.Value.Split(','))
 						{
 							if (!uint.TryParse(allowedValue, out var allowedValueNumber))
-								throw new DomainException(DomainExceptionType.DomainLimitError, "AuthLimit parse error");
+								throw new DomainException(DomainExceptionType.DOMAIN_LIMITS_EXCEEDED, "AuthLimit parse error");
 
 							if ((uint)authInfo.Type.Value == allowedValueNumber)
 							{
@@ -236,7 +236,7 @@ namespace RALROVO.Domain2.Store
 						}
 
 						if (!limitIsAllowed)
-							throw new DomainException(DomainExceptionType.AuthInfoNotSupported, $"This AuthType ({authInfo.Type}) not allowed in {authLimitItem.Value}");
+							throw new DomainException(DomainExceptionType.INPUT_ERROR, $"This AuthType ({authInfo.Type}) not allowed in {authLimitItem.Value}");
 					}
 
 					bool isTransactionSet = IsTransactionSet(transactionName);
@@ -277,7 +277,7 @@ namespace RALROVO.Domain2.Store
 				}
 				catch (Exception e)
 				{
-					throw new DomainException(DomainExceptionType.StoreSQLError, e);
+					throw new DomainException(DomainExceptionType.STORE_ERROR, e);
 				}
 				finally
 				{
@@ -295,7 +295,7 @@ namespace RALROVO.Domain2.Store
 				try
 				{
 					if (!authInfo.Guid.HasValue)
-						throw new DomainException(DomainExceptionType.StoreSQLError, $"On copying authInfoHistory Guid must be set");
+						throw new DomainException(DomainExceptionType.STORE_ERROR, $"On copying authInfoHistory Guid must be set");
 
 					await StoreProvider.GetProvider().GetStore().CopyUserAuthInfoToHistoryAsync(userGuid, authInfo, transactionName, auditMessageCtx);
 				}
@@ -305,7 +305,7 @@ namespace RALROVO.Domain2.Store
 				}
 				catch (Exception e)
 				{
-					throw new DomainException(DomainExceptionType.StoreSQLError, e);
+					throw new DomainException(DomainExceptionType.STORE_ERROR, e);
 				}
 				finally
 				{
@@ -366,7 +366,7 @@ namespace RALROVO.Domain2.Store
 				}
 				catch (Exception e)
 				{
-					throw new DomainException(DomainExceptionType.StoreSQLError, e);
+					throw new DomainException(DomainExceptionType.STORE_ERROR, e);
 				}
 				finally
 				{

@@ -37,7 +37,7 @@ namespace RALROVO.Domain2.Store
                 {
                     // ApplicationInfo is cast to object so the null test is a plain reference
                     // check and ignores any overloaded == on that type.
-                    if (userMetadataInfo.Metadata == null || (object)userMetadataInfo.ApplicationInfo == null || !userMetadataInfo.ApplicationInfo.Id.HasValue) throw new DomainException(DomainExceptionType.UnknownException, "On insert metadata must contains Metadata, ApplicationInfo, ApplicationInfo.Id");
+                    if (userMetadataInfo.Metadata == null || (object)userMetadataInfo.ApplicationInfo == null || !userMetadataInfo.ApplicationInfo.Id.HasValue) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "On insert metadata must contains Metadata, ApplicationInfo, ApplicationInfo.Id");
 
 
                     // The general domain rule for this limitation runs first. The per-user count
@@ -62,7 +62,7 @@ namespace RALROVO.Domain2.Store
                             }
                             // The comparison is >=, so a user already at the limit cannot add even
                             // one entry.
-                            if (userMetadataCount >= userLimit.ValueAsInt.Value) throw new DomainException(DomainExceptionType.LimitationExceeded, "MetadataPerUser");
+                            if (userMetadataCount >= userLimit.ValueAsInt.Value) throw new DomainException(DomainExceptionType.DOMAIN_LIMITS_EXCEEDED, "MetadataPerUser");
                         }
                     }
 
@@ -128,7 +128,7 @@ namespace RALROVO.Domain2.Store
                 {
                     // Any other exception is wrapped, so callers only ever see DomainException
                     // from this method.
-                    throw new DomainException(DomainExceptionType.UnknownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -150,7 +150,7 @@ namespace RALROVO.Domain2.Store
                 {
                     // Every Guid and Role used below must have a value, because they are read with
                     // .Value without further checks.
-                    if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !domainInfoRole.Role.HasValue || !userInfoBase.Guid.HasValue || userInfoBase.DomainInfoRole == null || !userInfoBase.DomainInfoRole.Role.HasValue) throw new DomainException(DomainExceptionType.UnknownException, "domainInfoRole and userInfoBase can't be null on UPDATE");
+                    if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !domainInfoRole.Role.HasValue || !userInfoBase.Guid.HasValue || userInfoBase.DomainInfoRole == null || !userInfoBase.DomainInfoRole.Role.HasValue) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "domainInfoRole and userInfoBase can't be null on UPDATE");
 
                     await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.LIMITATION_INFO_MAX_USERS_IN_DOMAIN, transactionName, auditMessageCtx);
 
@@ -166,7 +166,7 @@ namespace RALROVO.Domain2.Store
 
 
                     // Roles are matched on OwnerContext_Domain against the target domain Guid.
-                    if (existingRoles.FirstOrDefault(x => x.OwnerContext_Domain == domainInfoRole.DomainInfo.Guid) != null) throw new DomainException(DomainExceptionType.UnknownException, "this user already have an role in this domain");
+                    if (existingRoles.FirstOrDefault(x => x.OwnerContext_Domain == domainInfoRole.DomainInfo.Guid) != null) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "this user already have an role in this domain");
 
 
                     await StoreProvider.GetProvider().GetStore().AddUserToDomainAsync(userInfoBase, domainInfoRole, transactionName, auditMessageCtx);
@@ -187,7 +187,7 @@ namespace RALROVO.Domain2.Store
                                                                  dataInsertedOnServerSecondary: null,
                                                                  dataInsertedOnServerFirstAfter: null,
                                                                  dataInsertedOnServerSecondaryAfter: null,
-                                                                 exType: DomainExceptionType.Success,
+                                                                 exType: DomainExceptionType.OK,
                                                                  throwException: false,
                                                                  addExceptionMsgToAuditMsg: false,
                                                                  exceptionTextPrefix: null);
@@ -210,7 +210,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (System.Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnknownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -245,7 +245,7 @@ namespace RALROVO.Domain2.Store
 
                     // This check runs inside the try block, so when a local transaction was opened
                     // it is rolled back on this failure.
-                    if (user.UserInfoBaseData == null || !user.UserInfoBaseData.Guid.HasValue) throw new DomainException(DomainExceptionType.UnknownException, "Guid or UserInfoBaseData can't be null on DELETE");
+                    if (user.UserInfoBaseData == null || !user.UserInfoBaseData.Guid.HasValue) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Guid or UserInfoBaseData can't be null on DELETE");
 
                     if (usersDomainIsDeleting == false)
                     {
@@ -275,7 +275,7 @@ namespace RALROVO.Domain2.Store
                                                                      dataInsertedOnServerSecondary: null,
                                                                      dataInsertedOnServerFirstAfter: null,
                                                                      dataInsertedOnServerSecondaryAfter: null,
-                                                                     exType: DomainExceptionType.Success,
+                                                                     exType: DomainExceptionType.OK,
                                                                      throwException: false,
                                                                      addExceptionMsgToAuditMsg: false,
                                                                      exceptionTextPrefix: null);
@@ -337,7 +337,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.UnknownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -356,7 +356,7 @@ namespace RALROVO.Domain2.Store
 
                 // This validation runs before any transaction is opened, so bad input never starts
                 // a local transaction.
-                if (authInfo.Type == null || authInfo.Guid == null) throw new DomainException(DomainExceptionType.UnknownException, "On deleting authInfo Type and Guid must be set");
+                if (authInfo.Type == null || authInfo.Guid == null) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "On deleting authInfo Type and Guid must be set");
 
 
                 bool isTransactionSet = IsTransactionSet(transactionName);
@@ -381,7 +381,7 @@ namespace RALROVO.Domain2.Store
                                                                      dataInsertedOnServerSecondary: null,
                                                                      dataInsertedOnServerFirstAfter: null,
                                                                      dataInsertedOnServerSecondaryAfter: null,
-                                                                     exType: DomainExceptionType.Success,
+                                                                     exType: DomainExceptionType.OK,
                                                                      throwException: false,
                                                                      addExceptionMsgToAuditMsg: false,
                                                                      exceptionTextPrefix: null);
@@ -428,7 +428,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (System.Exception ex)
             {
-                throw new DomainException(DomainExceptionType.UnknownException, ex);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
             }
         }
 
@@ -443,7 +443,7 @@ namespace RALROVO.Domain2.Store
                 TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeleteUserAuthHistoryInfo", null, false);
                 try
                 {
-                    if (authInfo.Guid == null) throw new DomainException(DomainExceptionType.UnknownException, "On deleting authInfoHistory Guid must be set");
+                    if (authInfo.Guid == null) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "On deleting authInfoHistory Guid must be set");
 
                     await StoreProvider.GetProvider().GetStore().DeleteUserAuthHistoryInfoAsync(userGuid, authInfo, transactionName, auditMessageCtx);
 
@@ -454,7 +454,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (System.Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnknownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -495,7 +495,7 @@ namespace RALROVO.Domain2.Store
                                                                      dataInsertedOnServerSecondary: null,
                                                                      dataInsertedOnServerFirstAfter: null,
                                                                      dataInsertedOnServerSecondaryAfter: null,
-                                                                     exType: DomainExceptionType.Success,
+                                                                     exType: DomainExceptionType.OK,
                                                                      throwException: false,
                                                                      addExceptionMsgToAuditMsg: false,
                                                                      exceptionTextPrefix: null);
@@ -530,7 +530,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (System.Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnknownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -553,7 +553,7 @@ namespace RALROVO.Domain2.Store
                     // Existence is checked through the cache across all entries of the user. An
                     // unknown Guid, or a Guid belonging to another user, throws instead of
                     // silently doing nothing.
-                    if ((await MetadataCache.GetInstance().GetMetadata(userGuid, null, auditMessageCtx)).SelectMany(x => x.Metadata).FirstOrDefault(x => x.Guid == metadataGuid) == null) throw new DomainException(DomainExceptionType.UnknownException, "Internal store error: original metadata not found");
+                    if ((await MetadataCache.GetInstance().GetMetadata(userGuid, null, auditMessageCtx)).SelectMany(x => x.Metadata).FirstOrDefault(x => x.Guid == metadataGuid) == null) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal store error: original metadata not found");
 
                     await MetadataCache.GetInstance().DeleteMetadata(userGuid, metadataGuid, auditMessageCtx);
 
@@ -566,7 +566,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (System.Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnknownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {

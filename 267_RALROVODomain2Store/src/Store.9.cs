@@ -81,7 +81,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
             }
         }
 
@@ -99,7 +99,7 @@ namespace RALROVO.Domain2.Store
                     userInfoBase.DomainInfoRole == null ||
                     userInfoBase.DomainInfoRole.Role.HasValue == false)
                     {
-                        throw new DomainException(DomainExceptionType.UnexpectedException, "domainInfoRole can't be null on Remove");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "domainInfoRole can't be null on Remove");
                     }
 
                     DomainInfoRole.DomainInfoRoleKeys_Role domainInfoRoleCode = userInfoBase.DomainInfoRole.Role.Value;
@@ -115,7 +115,7 @@ namespace RALROVO.Domain2.Store
                         DomainInfoRole externalDomainRole = userExternalDomainsRoles.FirstOrDefault(x => x.OwnerContext_Domain == domain);
                         if (externalDomainRole == null)
                         {
-                            throw new DomainException(DomainExceptionType.ParseItemsError_Invalid, "User hasn't role in this domain yet");
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "User hasn't role in this domain yet");
                         }
 
                         // If the matching entry has a null Role, this line throws
@@ -146,7 +146,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -182,7 +182,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -210,7 +210,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -237,7 +237,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnexpectedException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
             }
         }

@@ -106,7 +106,7 @@ namespace RALROVO.Domain2.Store
                     }
                     catch (Exception ex)
                     {
-                        throw new Shared.Exception.DomainException(DomainExceptionType.UnknownError, ex);
+                        throw new Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                     }
             }
         }
@@ -143,7 +143,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new Shared.Exception.DomainException(DomainExceptionType.UnknownError, ex);
+                    throw new Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
 
             }

@@ -31,7 +31,7 @@ namespace RALROVO.Domain2.Store
                     // notice further down, which is only valid because of this check.
                     if (domainInfoDetail.Guid == null)
                     {
-                        throw new DomainException(DomainExceptionType.UnkownException, "Guid can't be null on UPDATE");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Guid can't be null on UPDATE");
                     }
 
                     // A null or empty key list is a no-op. No audit record is written, no cache is
@@ -112,7 +112,7 @@ namespace RALROVO.Domain2.Store
                 {
                     // Any other exception is wrapped as UnkownException, so callers only ever get
                     // a DomainException from this method.
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -137,14 +137,14 @@ namespace RALROVO.Domain2.Store
                     {
                         if (contactInfo.Guid == null)
                         {
-                            throw new DomainException(DomainExceptionType.UnkownException, "ContactInfo: Guid can't be null on UPDATE");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "ContactInfo: Guid can't be null on UPDATE");
                         }
 
                         // AverageNumberOfMonthlyContacts cannot be changed through this path.
                         // Listing it fails the whole call before anything is written.
                         if (keysToUpdate.Contains(ContactInfo.ContactInfoKeys.AverageNumberOfMonthlyContacts))
                         {
-                            throw new DomainException(DomainExceptionType.UnkownException, "ContactInfo: Unsupported key to UPDATE");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "ContactInfo: Unsupported key to UPDATE");
                         }
 
                         // Uniqueness is checked only when the name changes, and this happens
@@ -205,7 +205,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -229,7 +229,7 @@ namespace RALROVO.Domain2.Store
                     {
                         if (contactInfoData.Guid == null)
                         {
-                            throw new DomainException(DomainExceptionType.UnkownException, "contactInfoData: Guid can't be null on UPDATE");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "contactInfoData: Guid can't be null on UPDATE");
                         }
 
                         // transactions handling
@@ -274,7 +274,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -298,7 +298,7 @@ namespace RALROVO.Domain2.Store
                     {
                         if (addressInfo.Guid == null)
                         {
-                            throw new DomainException(DomainExceptionType.UnkownException, "AddressInfo: Guid can't be null on UPDATE");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "AddressInfo: Guid can't be null on UPDATE");
                         }
 
                         // transactions handling
@@ -343,7 +343,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -456,7 +456,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -528,7 +528,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -585,7 +585,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {
@@ -643,7 +643,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.UnkownException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {

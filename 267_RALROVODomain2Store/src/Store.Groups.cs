@@ -32,7 +32,7 @@ namespace RALROVO.Domain2.Store
                     // guid and its own role. Otherwise nothing is locked or written.
                     if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !domainInfoRole.Role.HasValue
                         || !groupInfo.Guid.HasValue || groupInfo.DomainInfoRole == null || !groupInfo.DomainInfoRole.Role.HasValue)
-                        throw new DomainException(DomainExceptionType.Unknown, $"domainInfoRole and groupInfo can't be null on UPDATE");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"domainInfoRole and groupInfo can't be null on UPDATE");
 
                     // The lock is per group guid, so concurrent changes to the same group are
                     // serialized while other groups proceed.
@@ -52,7 +52,7 @@ namespace RALROVO.Domain2.Store
                         var existingDomainInfoRole = existingRoles.FirstOrDefault(x => x.OwnerContext_Domain == domainInfoRole.DomainInfo.Guid);
                         // A group has at most one role per domain, whether owning or external.
                         if (existingDomainInfoRole != null)
-                            throw new DomainException(DomainExceptionType.Unknown, $"this group already have an role in this domain");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"this group already have an role in this domain");
 
                         //add it
                         await StoreProvider.GetProvider().GetStore().AddGroupToDomainAsync(groupInfo, domainInfoRole, transactionName, auditMessageCtx);
@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Unknown, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -129,7 +129,7 @@ namespace RALROVO.Domain2.Store
                         {
                             if (!await StoreRules.CanDeleteGroup(groupGuid, transactionName, auditMessageCtx))
                             {
-                                throw new DomainException(DomainExceptionType.Unknown, $"This group couldn't be deleted: {groupGuid.ToString()}");
+                                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"This group couldn't be deleted: {groupGuid.ToString()}");
                             }
 
                             // Permissions are loaded so the audit snapshot of the deleted group
@@ -224,7 +224,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Unknown, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -298,7 +298,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Unknown, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -369,7 +369,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Unknown, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -387,7 +387,7 @@ namespace RALROVO.Domain2.Store
                     // not checked here.
                     if (!groupInfo.Guid.HasValue
                         || groupInfo.DomainInfoRole == null || !groupInfo.DomainInfoRole.Role.HasValue)
-                        throw new DomainException(DomainExceptionType.Unknown, $"domainInfoRole can't be null on Remove");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"domainInfoRole can't be null on Remove");
 
                     using (await m_GroupItemLock.WaitAndCreateLock(groupInfo.Guid.Value, transactionName))
                     {
@@ -400,7 +400,7 @@ namespace RALROVO.Domain2.Store
                             // The owning domain is accepted without a lookup; any other domain
                             // must appear among the group's external domains.
                             if (domainInfoRole == null)
-                                throw new DomainException(DomainExceptionType.NotFound, $"Group hasn't role in this domain yet");
+                                throw new DomainException(DomainExceptionType.NO_DATA_FOUND, $"Group hasn't role in this domain yet");
                         }
 
 
@@ -428,7 +428,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Unknown, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {

@@ -21,7 +21,7 @@ namespace RALROVO.Domain2.Store
                     // At least one of user Guid, type or domain must be supplied, so an unfiltered
                     // read of every auth record is never issued.
                     if ((user == null || !user.Guid.HasValue) && !type.HasValue && !domainGuid.HasValue)
-                        throw new DomainException(Domain2.Shared.Exception.DomainExceptionType.S_InternalStoreError, "Filter for GetUserAuthInfo must be set, all parameters are null");
+                        throw new DomainException(Domain2.Shared.Exception.DomainExceptionType.STORE_ERROR, "Filter for GetUserAuthInfo must be set, all parameters are null");
 
                     List<Shared.DataModel.AuthInfo> retval = null;
                     if (user != null)
@@ -85,7 +85,7 @@ namespace RALROVO.Domain2.Store
                 {
                     // Errors that are already DomainException pass through as they are. Any other
                     // exception is wrapped as an internal store error.
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -109,7 +109,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -133,7 +133,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -159,7 +159,7 @@ namespace RALROVO.Domain2.Store
                 {
                     // This read reports failures with its own exception type instead of the
                     // generic internal store error.
-                    throw new DomainException(DomainExceptionType.G_Store_GetUserExternalDomains, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -184,7 +184,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -202,7 +202,7 @@ namespace RALROVO.Domain2.Store
                 {
                     Guid? nullGuid = null;
                     if (userInfoBase.Guid == null)
-                        throw new DomainException(DomainExceptionType.S_InternalStoreError, "Guid can't be null on UPDATE");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Guid can't be null on UPDATE");
                     // With no keys, no permission diff and no role to apply there is nothing to
                     // write. The method returns before any transaction, audit message or cache
                     // clearing.
@@ -282,7 +282,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -328,7 +328,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -362,7 +362,7 @@ namespace RALROVO.Domain2.Store
                         var originalAuthInfo = (await GetUserAuthInfoAsync(user[0], null, null, transactionName, auditMessageCtx)).FirstOrDefault(x => x.Type == authInfo.Type);
                         if (originalAuthInfo == null)
                         {
-                            throw new DomainException(RALROVO.Domain2.Shared.Exception.DomainExceptionType.S_InternalStoreError, "Internal store error: original authInfo not found");
+                            throw new DomainException(RALROVO.Domain2.Shared.Exception.DomainExceptionType.STORE_ERROR, "Internal store error: original authInfo not found");
                         }
 
                         // The audit records the original and the new auth info inside the
@@ -396,7 +396,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -423,7 +423,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -440,10 +440,10 @@ namespace RALROVO.Domain2.Store
                 {
                     //check that Metadata, ApplicationInfo and ApplicationInfo.Id are given
                     if (userMetadataInfo.Metadata == null || userMetadataInfo.ApplicationInfo == null || !userMetadataInfo.ApplicationInfo.Id.HasValue)
-                        throw new DomainException(DomainExceptionType.S_InternalStoreError, "On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
                     //check that every metadata item has its Guid
                     if (!userMetadataInfo.Metadata.All(x => x.Guid.HasValue))
-                        throw new DomainException(DomainExceptionType.S_InternalStoreError, "On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
                     //check if original metadata are there
                     var orig = (await GetUserMetadataInfoAsync(userGuid, userMetadataInfo.ApplicationInfo.Id, transactionName, auditMessageCtx)).FirstOrDefault(x => x.ApplicationInfo.Id == userMetadataInfo.ApplicationInfo.Id);
                     // Updates only apply to metadata that already exists for this application. A
@@ -451,7 +451,7 @@ namespace RALROVO.Domain2.Store
                     // insert.
                     if (orig == null)
                     {
-                        throw new DomainException(DomainExceptionType.S_InternalStoreError, "Internal store error: original metadata not found");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Internal store error: original metadata not found");
                     }
 
                     // The metadata write goes through the cache, not through a store transaction.
@@ -468,7 +468,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.S_InternalStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

@@ -140,7 +140,7 @@ namespace RALROVO.Domain2.Store
             m_Logger = loggerFactory?.CreateLogger<Store>();
             if (m_Logger == null)
             {
-                throw new DomainException(DomainExceptionType.DataStoreError, "Store: logger is null");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, "Store: logger is null");
             }
 
             string storeVersion = "UNKNOWN";
@@ -220,7 +220,7 @@ namespace RALROVO.Domain2.Store
                 if (countMatches != permissionsDs2fromDatabase.Length)
                 {
                     string ex = $"Permissions don't match. Permissions integrity is broken. FirstBrokenPermission = {errorPermission?.Key.ToString() ?? "UNKNOWN"}";
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
 
                 // Permissions of other applications are handed over only after the DS2 check has
@@ -292,7 +292,7 @@ namespace RALROVO.Domain2.Store
                         // A missing application is reported as NoDataFound and is never put into
                         // the cache, so the next call queries the database again.
                         if (value == null)
-                            throw new DomainException(DomainExceptionType.NoDataFound);
+                            throw new DomainException(DomainExceptionType.NO_DATA_FOUND);
 
                         m_ApplicationCache.SetItemToCache(id, value);
                     }
@@ -305,7 +305,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -335,7 +335,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -359,7 +359,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -385,7 +385,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -412,7 +412,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -444,7 +444,7 @@ namespace RALROVO.Domain2.Store
                             // With throwNoDataFoundException set to false, a missing domain
                             // returns null rather than an empty list.
                             if (throwNoDataFoundException && (ldi == null || ldi.Count == 0))
-                                throw new DomainException(DomainExceptionType.NoDataFound);
+                                throw new DomainException(DomainExceptionType.NO_DATA_FOUND);
 
                             if (ldi == null || ldi.Count == 0)
                                 return null;
@@ -452,7 +452,7 @@ namespace RALROVO.Domain2.Store
                             // A single-domain lookup must match at most one row, since the result
                             // is cached as one item.
                             if (ldi.Count > 1)
-                                throw new DomainException(DomainExceptionType.DataStoreError, "Too many objects found");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Too many objects found");
 
                             // Only a single found domain reaches the cache. It is returned as a
                             // one-element list, like the uncached path.
@@ -479,7 +479,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -505,7 +505,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -528,7 +528,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -551,7 +551,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -579,7 +579,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataStoreError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

@@ -33,7 +33,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.UnknownError, ex);
+                throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.UNKNOWN_ERROR, ex);
             }
         }
         internal static StoreProvider GetProvider()

@@ -108,7 +108,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -165,7 +165,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -215,7 +215,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -265,7 +265,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -327,7 +327,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -379,7 +379,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -407,7 +407,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -434,7 +434,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -458,7 +458,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -546,7 +546,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
     }

@@ -52,7 +52,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 m_Pepper = authModulesConfig.AuthUsrPwdPepper;
                 if (String.IsNullOrEmpty(m_Pepper))
                 {
-                    throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "Error during Auth.UsrPwd init!");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during Auth.UsrPwd init!");
                 }
 
                 m_IsInitialized = true;
@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                  || tokenValidityItem.ValueAsInt.Value <= 0
                  )
                 {
-                    throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "tokenValidity missing in domain policy or bad value");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "tokenValidity missing in domain policy or bad value");
                 }
 
                 DateTime utcNow = DateTime.UtcNow;
@@ -164,7 +164,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                  || tokenValidityItem.ValueAsInt.Value <= 0
                  )
                 {
-                    throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "tokenValidity missing in domain policy or bad value");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "tokenValidity missing in domain policy or bad value");
                 }
 
                 DateTime utcNow = DateTime.UtcNow;
@@ -200,7 +200,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
             {
                 if (!Int32.TryParse(token.CustomData, out Int32 minutes))
                 {
-                    throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "Token validity shift couldn't be parsed to int: " + token.CustomData);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Token validity shift couldn't be parsed to int: " + token.CustomData);
                 }
                 DateTime utcNowTokenValidityShift = DateTime.UtcNow.Add(new TimeSpan(0, minutes / 2, 0));
                 if (utcNowTokenValidityShift > token.ValidToUtc)
@@ -246,12 +246,12 @@ namespace RALROVO.Domain2.Auth.UsrPwd
         {
             if (authInfo.OldAuthData == null)
             {
-                throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "Auth: OldAuthData needed");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: OldAuthData needed");
             }
 
             if (!authInfo.Guid.HasValue)
             {
-                throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "Auth: Guid needed");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: Guid needed");
             }
             AuthData authData = authInfo.GetAuthData();
 
@@ -299,17 +299,17 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 DefaultDomainBehaviour.NoDomainWillNotFlyAndCheckUsers, auditMessageCtx);
             if (!internalAuthResult.IsSuccess)
             {
-                throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "Auth: OldAuthData is not correct");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: OldAuthData is not correct");
             }
 
             if (!internalAuthResult.User.Guid.HasValue || !user.Guid.HasValue)
             {
-                throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode,
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR,
                     "Auth: Internal error: Guid of user is NULL");
             }
             if (internalAuthResult.User.Guid != user.Guid)
             {
-                throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "Auth: user mismatch");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: user mismatch");
             }
 
             // nyni se muzeme pustit do heshovani
@@ -352,7 +352,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
         {
             if (!authInfo.Guid.HasValue)
             {
-                throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "Auth: Guid needed");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: Guid needed");
             }
             AuthData authData = authInfo.GetAuthData();
 
@@ -474,10 +474,10 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                     break;
 
                 case Algorithm.NONE_INRESET:
-                    throw new DomainException(DomainExceptionType.UsrPwdUserInResetPhase, "User is in RESET phase");
+                    throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User is in RESET phase");
 
                 default:
-                    throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "Unsupported hash algorithm: " + algorithm.ToString());
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Unsupported hash algorithm: " + algorithm.ToString());
             }
 
             using (SHA256Managed sha256Managed = new SHA256Managed())
@@ -511,13 +511,13 @@ namespace RALROVO.Domain2.Auth.UsrPwd
         {
             if (!user.Guid.HasValue)
             {
-                throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "UsrPwd.Auth internal error - user Guid is null on Insert/Update operation");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UsrPwd.Auth internal error - user Guid is null on Insert/Update operation");
             }
 
             AuthData authData = authInfo.GetAuthData();
             if (String.IsNullOrEmpty(authData.Password))
             {
-                throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "UsrPwd.Auth internal error - user AuthData is null or empty, password expected");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UsrPwd.Auth internal error - user AuthData is null or empty, password expected");
             }
 
             UserInfoBase userWithLogin = user;
@@ -530,13 +530,13 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 }
                 else
                 {
-                    throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "UsrPwd.Auth internal error - system couldn't find info about user: " + user.Guid.Value.ToString());
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UsrPwd.Auth internal error - system couldn't find info about user: " + user.Guid.Value.ToString());
                 }
             }
 
             if (String.IsNullOrEmpty(userWithLogin.UserInfoBaseData.Login))
             {
-                throw new DomainException(DomainExceptionType.GeneralChoosedExceptionCode, "UsrPwd.Auth internal error - user hasn't login: " + user.Guid.Value.ToString());
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UsrPwd.Auth internal error - user hasn't login: " + user.Guid.Value.ToString());
             }
 
             List<AuthTypePolicyInfo> policy = await Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(user.OwnerContext_Domain,
@@ -583,7 +583,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                         }
                         else
                         {
-                            throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "authData: domain is present inside login and domain properties, but does not match");
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "authData: domain is present inside login and domain properties, but does not match");
                         }
                     }
                     else
@@ -596,7 +596,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                  || (String.IsNullOrEmpty(authData.Login) || String.IsNullOrEmpty(authData.Password))
                  )
                 {
-                    throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "authData: domain, login or password not found");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "authData: domain, login or password not found");
                 }
                 TimePerformance.GetInstance.Stop("AuthUsrPwd.AuthenticateInternalAsync.AuthData" + tid);
 
@@ -621,7 +621,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 }
                 if (domainInfoDetail == null)
                 {
-                    throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "domain not found for login");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "domain not found for login");
                 }
                 TimePerformance.GetInstance.Stop("AuthUsrPwd.AuthenticateInternalAsync.DomainInfoDetail" + tid);
 
@@ -643,12 +643,12 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 TimePerformance.GetInstance.Stop("AuthUsrPwd.AuthenticateInternalAsync.authInfos" + tid);
                 if (authInfoFromDB == null)
                 {
-                    throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "Type");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Type");
                 }
 
                 if (authInfoFromDB.ValidTo <= DateTime.UtcNow)
                 {
-                    throw new DomainException(DomainExceptionType.UsrPwdUserInResetPhase, "Auth.UsrPwd: Password expire");
+                    throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "Auth.UsrPwd: Password expire");
                 }
 
                 TimePerformance.GetInstance.Start("AuthUsrPwd.AuthenticateInternalAsync.CompareHash" + tid);
@@ -678,7 +678,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
             var userInfos = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, null, userFilter, null, null, null, true, false, false, false, transactionName, auditMessageCtx);
             if (userInfos.Count > 1)
             {
-                throw new DomainException(DomainExceptionType.MethodParameterValidityCheckFailed, "More than one user found for login " + login);
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "More than one user found for login " + login);
             }
 
             if (userInfos.Count > 0)

@@ -44,13 +44,13 @@ namespace RALROVO.Domain2.Store.MariaDB
             {
                 if (storeConfig == null)
                 {
-                    throw new DomainException(DomainExceptionType.W_ExceptionMustBeLogged, "storeConfig is null");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "storeConfig is null");
                 }
 
                 m_Logger = loggerFactory?.CreateLogger<Store>();
                 if (m_Logger == null)
                 {
-                    throw new DomainException(DomainExceptionType.W_ExceptionMustBeLogged, "StoreMariaDB: logger is null");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "StoreMariaDB: logger is null");
                 }
 
                 m_ConnString = storeConfig.ConnectionStringMariaDb;
@@ -80,7 +80,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         waitForMilisecondsSum += 2000;
                         if (waitForMilisecondsSum > 60000)
                         {
-                            throw new DomainException(DomainExceptionType.W_ExceptionMustBeLogged, "Store.MariaDB can't create connection to database. Operation timeout. Last Exception is oncluded.", ex);
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Store.MariaDB can't create connection to database. Operation timeout. Last Exception is oncluded.", ex);
                         }
                     }
                     finally
@@ -105,7 +105,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException e)
             {
-                throw new DomainException(DomainExceptionType.W_ExceptionMustBeLogged, "Error during Store.MariaDB init!", e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during Store.MariaDB init!", e);
             }
         }
         public string GetversionOfStore()
@@ -152,7 +152,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         {
             if (m_storeData == null)
             {
-                throw new DomainException(DomainExceptionType.W_ExceptionMustBeLogged, "Store.MariaDB is not initialized!");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Store.MariaDB is not initialized!");
             }
             return m_storeData as I_DS_API_InternalStore;
         }

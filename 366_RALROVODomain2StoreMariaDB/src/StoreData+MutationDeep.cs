@@ -50,7 +50,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         if (groupInfo.GroupDetail == null)
                         {
-                            throw new DomainException(DomainExceptionType.StoreMariaDB, "GroupDetail can't be null"); ;
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "GroupDetail can't be null"); ;
                         }
 
                         var updateStringWithParams = groupInfo.GroupDetail.GetUpdateBaseString(
@@ -68,7 +68,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // transaction.
                             if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                             {
-                                throw new DomainException(DomainExceptionType.StoreMariaDB, "Update operation didn't affect no one row");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                             }
                         }
 
@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // therefore aborts the update before any override row changes.
                             if (item.Guid == null || item.Domain == null || item.State == null)
                             {
-                                throw new DomainException(DomainExceptionType.StoreMariaDB, "On permission update can't be Guid, Domain or State NULL");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "On permission update can't be Guid, Domain or State NULL");
                             }
 
                             if (!deleteDomains.Contains(item.Domain.Value))
@@ -138,7 +138,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                             if (domainGuid == null)
                             {
-                                throw new DomainException(DomainExceptionType.StoreMariaDB, "Domain not found");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Domain not found");
                             }
 
                             using (var cmd = new MySqlCommand(@"update t_domain_group_role set role = @role where `group` = @group and domain = @domain", conn, tran))
@@ -152,7 +152,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // fails.
                                 if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                                 {
-                                    throw new DomainException(DomainExceptionType.StoreMariaDB, "Update operation didn't affect no one row");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                                 }
                             }
 
@@ -188,7 +188,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
 
                     // Database errors are wrapped so callers only need to handle DomainException.
-                    throw new DomainException(DomainExceptionType.StoreMariaDB, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
                 }
                 finally
                 {
@@ -273,7 +273,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             } 
                             else
                             {
-                                throw new DomainException(DomainExceptionType.StoreMariaDB, "UpdateGroupInfoLastUpdateAsync: Inconsistency ERROR, group not found for Id = " + groupId.ToString());
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "UpdateGroupInfoLastUpdateAsync: Inconsistency ERROR, group not found for Id = " + groupId.ToString());
                             }
                         }
                     }
@@ -285,7 +285,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex) // other base exception
                 {
-                    throw new DomainException(DomainExceptionType.StoreMariaDB, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
                 }
                 finally
                 {
@@ -328,7 +328,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // the update runs.
                     if (domainInfoRole.DomainInfo == null || domainInfoRole.DomainInfo.Guid == null || groupInfo.Guid == null || domainInfoRole.Role == null)
                     {
-                        throw new DomainException(DomainExceptionType.StoreMariaDB, "Input data in domainInfoRole and groupInfo can't be null"); ;
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Input data in domainInfoRole and groupInfo can't be null"); ;
                     }
 
                     using (var cmd = new MySqlCommand(@"update t_domain_group_role set Role = @Role where `Group` = @Group and Domain = @Domain", conn, tran))
@@ -341,7 +341,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // error.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreMariaDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                         }
 
                         // Inside a transaction, the role cache is registered with it; otherwise a
@@ -356,7 +356,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex) // other base exception
                 {
-                    throw new DomainException(DomainExceptionType.StoreMariaDB, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
                 }
                 finally
                 {
@@ -396,7 +396,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     if (groupInfo.GroupDetail == null)
                     {
-                        throw new DomainException(DomainExceptionType.StoreMariaDB, "GroupDetail can't be null");;
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "GroupDetail can't be null");;
                     }
 
                     // Validate Guid
@@ -412,7 +412,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // nothing is inserted.
                     if (domainGuid == null)
                     {
-                        throw new DomainException(DomainExceptionType.StoreMariaDB, "Domain not found");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Domain not found");
                     }
 
                     // Name must be non-null. The resolved domain is added as an extra Domain
@@ -436,7 +436,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreMariaDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                         }
                     }
 
@@ -452,7 +452,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreMariaDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                         }
                     }
 
@@ -496,7 +496,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                     // The same cache unregistration and rollback apply when the failure comes from
                     // the database.
-                    throw new DomainException(DomainExceptionType.StoreMariaDB, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
                 }
                 finally
                 {
@@ -538,7 +538,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one relation row is expected for this child and parent pair.
                         if (await cmdInsert.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreMariaDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                         }
                     }
 
@@ -587,7 +587,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex) // other base exception
                 {
-                    throw new DomainException(DomainExceptionType.StoreMariaDB, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
                 }
                 finally
                 {

@@ -44,7 +44,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                     // checking input data
                     if (domainInfoRole.DomainInfo == null || domainInfoRole.DomainInfo.Guid == null || userInfoBase.Guid == null || domainInfoRole.Role == null)
-                        throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Input data in domainInfoRole and userInfoBase can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Input data in domainInfoRole and userInfoBase can't be null");
 
                     // Insert the User role in the Domain
                     using (var cmd = new MySqlCommand($"insert into t_domain_user_role (Domain, User, Role) values (@Domain, @User, @Role)", conn, tran))
@@ -56,7 +56,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         cmd.Parameters.AddWithValue("@Role", (uint)domainInfoRole.Role);
                         // Anything other than one inserted row is reported as a database error.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -65,7 +65,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     // Only a connection this call opened itself is closed. One taken from a named
@@ -103,7 +103,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 try
                 {
                     if (user.Guid == null)
-                        throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "UserInfoBase.Guid can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "UserInfoBase.Guid can't be null");
 
                     (MySqlConnection conn, MySqlTransaction tran) = this.GetConn(transactionName);
 
@@ -203,7 +203,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     if (isTransactionSet == false)
                         RollbackTransaction(transactionName, auditMessageCtx, true);
 
-                    throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -237,7 +237,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one row has to go. A missing record fails here and is not
                         // ignored.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -246,7 +246,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -282,7 +282,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         cmd.Parameters.Add(cmdInfo.Item2);
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -291,7 +291,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -327,7 +327,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         cmd.Parameters.AddWithValue("@User", userGuid.ToByteArray());
                         cmd.Parameters.AddWithValue("@Group", groupGuid.ToByteArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -336,7 +336,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -372,7 +372,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         cmd.Parameters.AddWithValue("@Guid", metadataGuid.ToByteArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -381,7 +381,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -427,7 +427,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     // The connection is closed only when no caller transaction owns it. A joined
@@ -467,7 +467,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     // checking input data
                     if (userInfoBase.Guid == null)
-                        throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Input data in userInfoBase can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Input data in userInfoBase can't be null");
 
                     // Delete the Diff Permissions of User in given Domain
                     using (var cmd = new MySqlCommand($"delete from t_user_permissions_diff where User = @User and Domain = @Domain", conn, tran))
@@ -490,7 +490,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // the user was not in the domain, and this rolls back the diff delete
                         // above when the transaction is internal.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -523,7 +523,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         RollbackTransaction(transactionName, auditMessageCtx, false);
                     }
 
-                    throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

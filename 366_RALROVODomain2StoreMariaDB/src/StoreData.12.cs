@@ -80,7 +80,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     else
                     {
                         //Should never happen, as no user for the given ID equals an inconsistency in the DB:
-                        throw new DomainException(DomainExceptionType.Store, "GetDomainExternalUsersAsync: Inconsistency ERROR, user not found for Id = " + rDbUserRole.UserId);
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "GetDomainExternalUsersAsync: Inconsistency ERROR, user not found for Id = " + rDbUserRole.UserId);
                     }
                 }
 
@@ -106,7 +106,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
             finally
             {
@@ -173,7 +173,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
             finally
             {
@@ -232,7 +232,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -304,7 +304,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
 
         }
@@ -339,7 +339,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -432,7 +432,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -493,7 +493,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -518,7 +518,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -553,7 +553,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -589,7 +589,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -611,7 +611,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -674,7 +674,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -807,7 +807,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 

@@ -50,7 +50,7 @@ internal partial class StoreData : I_DS_API_InternalStore
                 }
                 else
                 {
-                    throw new DomainException(DomainExceptionType.StoreError_Code, "GetUserExternalDomainsFromRoleAsync: Inconsistency ERROR, user not found for Id = " + userGuid.ToString());
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, "GetUserExternalDomainsFromRoleAsync: Inconsistency ERROR, user not found for Id = " + userGuid.ToString());
                 }
             }
             catch (DomainException e)
@@ -61,7 +61,7 @@ internal partial class StoreData : I_DS_API_InternalStore
             {
                 // Database errors are wrapped as store errors, so callers only need to handle
                 // DomainException.
-                throw new DomainException(DomainExceptionType.StoreError_Code, e);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, e);
             }
             finally
             {

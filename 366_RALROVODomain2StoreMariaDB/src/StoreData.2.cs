@@ -41,14 +41,14 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     if (deviceInfo == null || String.IsNullOrEmpty(deviceInfo.DeviceIdentifier))
                     {
-                        throw new DomainException(DomainExceptionType.InternalError, "deviceInfo can't be null and has to be set DeviceIdentifier");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "deviceInfo can't be null and has to be set DeviceIdentifier");
                     }
 
                     // Both owner fields are checked before any connection is opened, so a rejected
                     // call never touches the database.
                     if (deviceInfo.OwnerContext_Domain == Guid.Empty || deviceInfo.OwnerContext_User == null)
                     {
-                        throw new DomainException(DomainExceptionType.InternalError, "Domain or User not found");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Domain or User not found");
                     }
 
                     // This must be read before GetConn. The finally block closes the connection
@@ -105,7 +105,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                             if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                             {
-                                throw new DomainException(DomainExceptionType.InternalError, "insert operation didn't affect no one row");
+                                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "insert operation didn't affect no one row");
                             }
                         }
 
@@ -129,7 +129,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // internal error, not as a partial success.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.InternalError, "insert operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "insert operation didn't affect no one row");
                         }
                     }
                     m_Table_TUserDevice.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx);
@@ -145,7 +145,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     // MySQL errors are wrapped so callers only ever see DomainException from this
                     // method.
-                    throw new DomainException(DomainExceptionType.InternalError, mex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, mex);
                 }
                 finally
                 {
@@ -221,7 +221,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mex)
                 {
-                    throw new DomainException(DomainExceptionType.InternalError, mex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, mex);
                 }
                 finally
                 {
@@ -350,7 +350,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mex)
                 {
-                    throw new DomainException(DomainExceptionType.InternalError, mex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, mex);
                 }
                 finally
                 {
@@ -381,7 +381,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mex)
                 {
-                    throw new DomainException(DomainExceptionType.InternalError, mex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, mex);
                 }
                 finally
                 {
@@ -447,7 +447,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mex)
                 {
-                    throw new DomainException(DomainExceptionType.InternalError, mex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, mex);
                 }
                 finally
                 {
@@ -487,7 +487,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mex)
                 {
-                    throw new DomainException(DomainExceptionType.InternalError, mex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, mex);
                 }
                 finally
                 {

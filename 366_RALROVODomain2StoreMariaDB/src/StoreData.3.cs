@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         {
           // Only MySqlException is wrapped as a store error. DomainException is rethrown as it is,
           // and any other exception type passes through unchanged.
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -105,7 +105,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             // Exactly one row must change. Zero (no row matched the key) or more than one is
             // treated as a failure, and the cache step below is skipped.
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           // The cache is told about the change only after the write succeeded. Inside a named
@@ -118,7 +118,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -162,7 +162,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             cmd.Parameters.AddRange(updateCommandBaseResult.Item2.ToArray());
             var result = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           m_Table_TDomainContact.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
@@ -173,7 +173,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -212,7 +212,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             cmd.Parameters.AddRange(updateCommandBaseResult.Item2.ToArray());
             var result = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           m_Table_TDomainContactData.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
@@ -223,7 +223,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -262,7 +262,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             cmd.Parameters.AddRange(updateCommandBaseResult.Item2.ToArray());
             var result = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           m_Table_TDomainAddress.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
@@ -273,7 +273,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -316,7 +316,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             cmd.Parameters.AddRange(insertCommandBaseResult.Item2.ToArray());
             var result = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           // This passes false where the other writers in this file pass true.
@@ -331,7 +331,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -383,7 +383,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             cmd.Parameters.AddRange(insertCommandBaseResult.Item2.ToArray());
             var result = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           // The contact cache entry is registered with true, like the update paths.
@@ -397,7 +397,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -446,7 +446,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             cmd.Parameters.AddRange(insertCommandBaseResult.Item2.ToArray());
             var result = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           m_Table_TDomainContactData.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
@@ -459,7 +459,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {
@@ -507,7 +507,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             cmd.Parameters.AddRange(insertCommandBaseResult.Item2.ToArray());
             var result = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
             if (result != 1)
-              throw new DomainException(DomainExceptionType.StoreOperationError, "Update operation didn't affect no one row");
+              throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
           }
 
           m_Table_TDomainAddress.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
@@ -520,7 +520,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
         catch (MySqlException ex)
         {
-          throw new DomainException(DomainExceptionType.StoreOperationError, ex);
+          throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
         }
         finally
         {

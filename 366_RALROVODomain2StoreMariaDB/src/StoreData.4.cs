@@ -135,7 +135,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                     }
                                     else
                                     {
-                                        throw new DomainException(DomainExceptionType.UnexpectedError, $"{nameof(GetGroupInfoAsync)} (includingPermissions): Inconsistency ERROR, domain not found for Id = {resultGroup.OwnerContext_Domain.ToString()}");
+                                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"{nameof(GetGroupInfoAsync)} (includingPermissions): Inconsistency ERROR, domain not found for Id = {resultGroup.OwnerContext_Domain.ToString()}");
                                     }
                                 }
                                 domainName = domainNames[rDbGroupPermDiff.Domain];
@@ -242,7 +242,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return ret;
                 }
                 catch (DomainException domEx) { throw domEx; }
-                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.ErrorShouldHaveBeenHandledBeforeDescribeMore, sqlEx); }
+                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, sqlEx); }
                 finally
                 {
                     // This runs on success and on every exception, so each Start above always gets
@@ -267,7 +267,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException domEx) { throw domEx; }
-                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.ErrorShouldHaveBeenHandledBeforeDescribeMore, sqlEx); }
+                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, sqlEx); }
                 finally
                 {
                     TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetGroupUsers", null);
@@ -291,7 +291,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException domEx) { throw domEx; }
-                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.ErrorShouldHaveBeenHandledBeforeDescribeMore, sqlEx); }
+                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, sqlEx); }
                 finally
                 {
                     TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetGroupGroups", null);
@@ -314,7 +314,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException domEx) { throw domEx; }
-                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.ErrorShouldHaveBeenHandledBeforeDescribeMore, sqlEx); }
+                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, sqlEx); }
                 finally
                 {
                     TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetGroupParentGroups", null);
@@ -360,7 +360,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
                     else
                     {
-                        throw new DomainException(DomainExceptionType.UnexpectedError, $"{nameof(GetGroupExternalDomainsAsync)}: Inconsistency ERROR, group not found for Id = {groupGuid.ToString()}");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"{nameof(GetGroupExternalDomainsAsync)}: Inconsistency ERROR, group not found for Id = {groupGuid.ToString()}");
                     }
 
                     // Add external domains to DataModel
@@ -397,7 +397,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException domEx) { throw domEx; }
-                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.ErrorShouldHaveBeenHandledBeforeDescribeMore, sqlEx); }
+                catch (MySqlException sqlEx) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, sqlEx); }
                 finally
                 {
                     TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetGroupExternalDomains", null);

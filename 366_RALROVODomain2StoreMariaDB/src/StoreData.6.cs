@@ -74,7 +74,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         }
                         else
                         {
-                            throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"GetRoleDefaultPermissionsAsync: Inconsistency ERROR, domain not found for Id = {domainGuid.Value.ToString()}");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, $"GetRoleDefaultPermissionsAsync: Inconsistency ERROR, domain not found for Id = {domainGuid.Value.ToString()}");
                         }
                     }
                     else
@@ -109,7 +109,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 catch (MySqlException mre)
                 {
                     // throw wrapped mysql exception
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -254,7 +254,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
 
                     // if some error occured, roll back and throw wrapped mysql exception
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -292,7 +292,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 catch (MySqlException mre)
                 {
                     // throw wrapped mysql exception
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
 
                 return ret;
@@ -318,7 +318,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // picking one.
                     if (result.Count > 1)
                     {
-                        throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"{nameof(GetRegistrationLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(GetRegistrationLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
                     }
 
                     if (result.Count == 1)
@@ -335,7 +335,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -376,7 +376,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one affected row counts as success. Anything else throws.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"Insert operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, $"Insert operation didn't affect no one row");
                         }
                     }
 
@@ -389,7 +389,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -440,7 +440,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"Delete operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, $"Delete operation didn't affect no one row");
                         }
                     }
 
@@ -453,7 +453,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -515,7 +515,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -573,7 +573,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {

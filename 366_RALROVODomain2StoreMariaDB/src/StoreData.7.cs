@@ -71,7 +71,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -117,7 +117,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // Code is treated as unique: zero rows gives null, one row is mapped, and two
                     // or more raise a DomainException naming the Code.
                     if(listResetLink.Count > 1){
-                        throw new DomainException(DomainExceptionType.StoreGeneralException, $"{nameof(GetResetLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(GetResetLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
                     } else if(listResetLink.Count == 1){
                         TableData_TResetLink tmpResetLink = listResetLink[0];
 
@@ -138,7 +138,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -179,7 +179,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
                             // Attempt to insert new record failed, because there is already a row with such PK value(s)
-                            throw new DomainException(DomainExceptionType.StoreGeneralException, "Insert operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Insert operation didn't affect no one row");
                         }
                     }
 
@@ -193,7 +193,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -239,7 +239,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
                             // Attempt to "delete" one row didn't affect no one row
-                            throw new DomainException(DomainExceptionType.StoreGeneralException, "Delete operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Delete operation didn't affect no one row");
                         }
                     }
 
@@ -251,7 +251,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -302,7 +302,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -351,7 +351,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -440,7 +440,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -513,7 +513,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // SQL is built.
                     if (string.IsNullOrEmpty(tokenInfo.Token) || keysToUpdate == null || keysToUpdate.Count == 0)
                     {
-                        throw new DomainException(DomainExceptionType.StoreGeneralException, "tokenInfo has empty token or keysToUpdate");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "tokenInfo has empty token or keysToUpdate");
                     }
 
                     (string strCommand, List<MySqlParameter> MySqlParameters) = tokenInfo.GetUpdateBaseString(DBTables.t_token.ToString(), keysToUpdate, TokenInfo.TokenInfoKeys.Token, null);
@@ -540,7 +540,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -585,7 +585,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
                             // Attempt to insert new record failed, because there is already a row with such PK value(s)
-                            throw new DomainException(DomainExceptionType.StoreGeneralException, "Insert operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Insert operation didn't affect no one row");
                         }
                     }
 
@@ -599,7 +599,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // stays in the database.
                     if (!userId.HasValue)
                     {
-                        throw new DomainException(DomainExceptionType.StoreGeneralException, $"{nameof(InsertTokenAsync)}: Inconsistency ERROR, user not found for Id = {tokenInfo.User}");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(InsertTokenAsync)}: Inconsistency ERROR, user not found for Id = {tokenInfo.User}");
                     }
                     // The new row is inserted into the cache directly instead of forcing a refresh
                     // of the whole token table.
@@ -620,7 +620,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -680,7 +680,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {

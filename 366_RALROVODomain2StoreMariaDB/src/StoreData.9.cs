@@ -53,7 +53,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // user without this auth type, throw before the cache is touched, so the
                         // cache never shows a login the table lacks.
                         if (count != 1)
-                            throw new DomainException(DomainExceptionType.StorageError, $"Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, $"Update operation didn't affect no one row");
                     }
                     // Update cache
                     await m_Table_TUserAuth.UpdatePublicStateData
@@ -70,7 +70,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.StorageError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -96,9 +96,9 @@ namespace RALROVO.Domain2.Store.MariaDB
             // Validation runs before any transaction starts, so a rejected request has nothing to
             // undo.
             if (userMetadataInfo.Metadata == null || userMetadataInfo.ApplicationInfo == null || userMetadataInfo.ApplicationInfo.Id == null)
-                throw new DomainException(DomainExceptionType.StorageError, $"On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, $"On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
             if (!userMetadataInfo.Metadata.All(x => x.Guid != null))
-                throw new DomainException(DomainExceptionType.StorageError, $"On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, $"On update metadata must contains Metadata (with Guid), ApplicationInfo, ApplicationInfo.Id");
 
             // Check for transaction
             Boolean isTransactionSet = IsTransactionSet(transactionName);
@@ -119,7 +119,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             // not set.
             TableData_TUser user = users.FirstOrDefault();
             if (user == null)
-                throw new DomainException(DomainExceptionType.StorageError, $"{nameof(UpdateUserMetadataInfoAsync)}: Inconsistency ERROR, user not found for Id = {userGuid.ToString()}");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(UpdateUserMetadataInfoAsync)}: Inconsistency ERROR, user not found for Id = {userGuid.ToString()}");
 
             // Retrieve application name
             List<TableData_CApplication> applications = await m_Table_CApplication.GetData_TryGetTransaction(
@@ -130,7 +130,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             // application aborts before any update.
             String appName = applications.Select(x => x.Name).FirstOrDefault();
             if (appName == null)
-                throw new DomainException(DomainExceptionType.StorageError, $"{nameof(UpdateUserMetadataInfoAsync)}: Inconsistency ERROR, app not found for Id = {userMetadataInfo.ApplicationInfo.Id}");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(UpdateUserMetadataInfoAsync)}: Inconsistency ERROR, app not found for Id = {userMetadataInfo.ApplicationInfo.Id}");
 
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, nameof(UpdateUserMetadataInfo), auditMessageCtx))
             {
@@ -161,7 +161,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // Each Guid must hit exactly one row. An unknown Guid aborts the whole
                             // batch, and with a private transaction earlier items roll back too.
                             if (count != 1)
-                                throw new DomainException(DomainExceptionType.StorageError, $"Update operation didn't affect no one row");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, $"Update operation didn't affect no one row");
                         }
                         // Update cache
                         await m_Table_TUserMetadata.UpdatePublicStateData
@@ -256,7 +256,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         RollbackTransaction(transactionName, auditMessageCtx, false);
                     }
 
-                    throw new DomainException(DomainExceptionType.StorageError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -298,7 +298,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // Exactly one user row must change. An unknown Guid aborts the move
                             // before anything else runs.
                             if (count != 1)
-                                throw new DomainException(DomainExceptionType.StorageError, $"Update operation didn't affect no one row");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, $"Update operation didn't affect no one row");
                         }
                         // Update cache
                         m_Table_TUser.RegisterTransaction(transactionName, auditMessageCtx, true, null);
@@ -314,7 +314,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             cmd.Parameters.AddWithValue("@OldDomain", userInfoBase.OwnerContext_Domain.ToByteArray());
                             var count = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
                             if (count != 1)
-                                throw new DomainException(DomainExceptionType.StorageError, $"Update operation didn't affect no one row");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, $"Update operation didn't affect no one row");
                         }
                         // Update cache
                         m_Table_TDomainUserRole.RegisterTransaction(transactionName, auditMessageCtx, true, null);
@@ -442,7 +442,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {       // Store is processed according non-transactional date => must cancel/revert all state changes in DS cache layers
                         RollbackTransaction(transactionName, auditMessageCtx, true);
                     }
-                    throw new DomainException(DomainExceptionType.StorageError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

@@ -53,7 +53,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one row must change. A missing group or a Guid matching nothing
                         // aborts the move before any role or permission rows are touched.
                         if (affected != 1)
-                            throw new DomainException(DomainExceptionType.GeneralStoreError, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // The cached t_group table is tied to this transaction so it refreshes on
@@ -74,7 +74,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         int affected = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
 
                         if (affected != 1)
-                            throw new DomainException(DomainExceptionType.GeneralStoreError, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     m_Table_TDomainGroupRole.RegisterTransaction(transactionName, auditMessageCtx);
@@ -199,7 +199,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                     // Database errors reach callers only as DomainException with
                     // GeneralStoreError.
-                    throw new DomainException(DomainExceptionType.GeneralStoreError, mySqlEx);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mySqlEx);
                 }
                 finally
                 {
@@ -236,7 +236,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // Validation comes after GetConn, so a rejected input still goes through
                     // finally and the connection is closed.
                     if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !groupInfo.Guid.HasValue || !domainInfoRole.Role.HasValue)
-                        throw new DomainException(DomainExceptionType.GeneralStoreError, "Input data in domainInfoRole and groupInfo can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Input data in domainInfoRole and groupInfo can't be null");
 
                     string commandText = $"insert into t_domain_group_role (Domain, `Group`, Role) values (@Domain, @Group, @Role)";
                     using (MySqlCommand cmd = new MySqlCommand(commandText, conn, tran))
@@ -249,7 +249,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // The rule is one inserted row. An insert that affects zero rows is
                         // reported as a store error rather than ignored.
                         if (affected != 1)
-                            throw new DomainException(DomainExceptionType.GeneralStoreError, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Registers the cache with the transaction when there is one, otherwise forces
@@ -262,7 +262,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mySqlEx)
                 {
-                    throw new DomainException(DomainExceptionType.GeneralStoreError, mySqlEx);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mySqlEx);
                 }
                 finally
                 {
@@ -347,7 +347,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     if (!isTransactionSet)
                         RollbackTransaction(transactionName, auditMessageCtx);
 
-                    throw new DomainException(DomainExceptionType.GeneralStoreError, mySqlEx);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mySqlEx);
                 }
                 finally
                 {
@@ -384,7 +384,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         int affected = await cmd.ExecuteNonQueryAsync().ConfigureAwait(false);
 
                         if (affected != 1)
-                            throw new DomainException(DomainExceptionType.GeneralStoreError, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Manualy remove state from cache in case we are using no transaction for this operation
@@ -396,7 +396,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mySqlEx)
                 {
-                    throw new DomainException(DomainExceptionType.GeneralStoreError, mySqlEx);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mySqlEx);
                 }
                 finally
                 {
@@ -451,7 +451,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mySqlEx)
                 {
-                    throw new DomainException(DomainExceptionType.GeneralStoreError, mySqlEx);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mySqlEx);
                 }
                 finally
                 {
@@ -491,7 +491,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // This check comes before any delete so a group without a Guid changes
                     // nothing.
                     if (!grouInfo.Guid.HasValue)
-                        throw new DomainException(DomainExceptionType.GeneralStoreError, "Input data in groupInfo can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Input data in groupInfo can't be null");
 
                     using (MySqlCommand cmd = new MySqlCommand("delete from t_group_permissions_diff where `Group` = @Group and Domain = @Domain", conn, tran))
                     {
@@ -513,7 +513,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // The role row is required. Removing a group that is not in the domain
                         // rolls back the override delete above as well.
                         if (affected != 1)
-                            throw new DomainException(DomainExceptionType.GeneralStoreError, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     m_Table_TDomainGroupRole.RegisterTransaction(transactionName, auditMessageCtx);
@@ -544,7 +544,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         RollbackTransaction(transactionName, auditMessageCtx, false);
                     }
 
-                    throw new DomainException(DomainExceptionType.GeneralStoreError, mySqlEx);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mySqlEx);
                 }
                 finally
                 {

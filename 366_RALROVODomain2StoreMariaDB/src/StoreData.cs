@@ -254,7 +254,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException my)
                 {
-                    throw new DomainException(DomainExceptionType.Store_General, my);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, my);
                 }
                 finally
                 {
@@ -343,7 +343,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException my)
                 {
-                    throw new DomainException(DomainExceptionType.Store_General, my);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, my);
                 }
                 finally
                 {
@@ -446,7 +446,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (deviceInfo == null)
                         {
                             throw new DomainException(
-                                DomainExceptionType.Store_General,
+                                DomainExceptionType.STORE_ERROR,
                                 "deviceInfo can't be null");
                         }
                         // DeviceIdentifier is rejected even when other keys are valid, so callers
@@ -454,7 +454,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (keysToUpdate.Contains(DeviceInfo.DeviceInfoKeys.DeviceIdentifier))
                         {
                             throw new DomainException(
-                                DomainExceptionType.Store_General,
+                                DomainExceptionType.STORE_ERROR,
                                 "DeviceIdentifier is not possible to change");
                         }
 
@@ -490,7 +490,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             if (affectedRows != 1)
                             {
                                 throw new DomainException(
-                                    DomainExceptionType.Store_General,
+                                    DomainExceptionType.STORE_ERROR,
                                     "Update operation didn't affect no one row");
                             }
                         }
@@ -502,7 +502,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException my)
                 {
-                    throw new DomainException(DomainExceptionType.Store_General, my);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, my);
                 }
                 finally
                 {

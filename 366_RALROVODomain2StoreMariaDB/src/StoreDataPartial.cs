@@ -146,7 +146,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // Database errors are wrapped as DB_Exception so callers see a single
                     // exception type. Exceptions of other types are not caught here, so they skip
                     // the rollback and leave a private transaction open.
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -174,7 +174,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     ContactInfo originalContactInfo = (await GetContactInfoAsync(domainGuid, null, auditMessageCtx)).FirstOrDefault(x => x.Guid == contactInfoGuid);
                     if (originalContactInfo == null)
                     {
-                        throw new DomainException(DomainExceptionType.DB_Exception, "original ContactInfo not found: " + contactInfoGuid.ToString());
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "original ContactInfo not found: " + contactInfoGuid.ToString());
                     }
 
                     if (originalContactInfo.ContactDetail != null)
@@ -211,7 +211,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 catch (MySqlException ex)
                 {
                     if (!transaction_isTransactionSet) { RollbackTransaction(transactionName, auditMessageCtx, true); }
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -256,7 +256,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -306,7 +306,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -362,7 +362,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -410,7 +410,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -446,7 +446,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

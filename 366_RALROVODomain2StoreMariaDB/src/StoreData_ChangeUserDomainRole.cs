@@ -36,7 +36,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // user's owner domain.
                     if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue ||
                         !userInfoBase.Guid.HasValue || !domainInfoRole.Role.HasValue)
-                        throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                        throw new DomainException(DomainExceptionType.STORE_ERROR,
                             "Input data in domainInfoRole and userInfoBase can't be null");
                     using (MySql.Data.MySqlClient.MySqlCommand cmd =
                         new MySql.Data.MySqlClient.MySqlCommand("update t_domain_user_role set Role = @Role where User = @User and Domain = @Domain",
@@ -48,7 +48,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one row must change. A missing pair gives 0, and so may an
                         // unchanged role if the server reports only changed rows.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                            throw new DomainException(DomainExceptionType.STORE_ERROR,
                                 "Update operation didn't affect no one row");
                     }
                     // When not inside a caller's transaction, the cache is forced to reload
@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySql.Data.MySqlClient.MySqlException myex)
                 {
-                    throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError, myex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, myex);
                 }
                 finally
                 {

@@ -46,7 +46,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    }
 		    catch (MySqlException ex)
 		    {
-			    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, ex);
+			    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
 		    }
 		    finally
 		    {
@@ -126,7 +126,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    }
 		    catch (MySqlException ex)
 		    {
-			    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, ex);
+			    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
 		    }
 		    finally
 		    {

@@ -43,7 +43,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 try
                 {
                     if (userInfoBase.UserInfoBaseData == null)
-                        throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                        throw new DomainException(DomainExceptionType.STORE_ERROR,
                             "UserInfoBaseData can't be null");
                     // The data object carries its own Guid, so it must match the user Guid before
                     // the insert string is built from it.
@@ -53,7 +53,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     Guid? domainGuid = userInfoBase.DomainInfoRole.DomainInfo == null ? userInfoBase.OwnerContext_Domain :
                         userInfoBase.DomainInfoRole.DomainInfo.Guid;
                     if (!domainGuid.HasValue)
-                        throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                        throw new DomainException(DomainExceptionType.STORE_ERROR,
                             "Domain not found");
                     (String queryString, List<MySql.Data.MySqlClient.MySqlParameter> Parameters) = userInfoBase.UserInfoBaseData.
                         GetInsertBaseString("t_user", null,
@@ -74,7 +74,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one row must be written. Any other count aborts the whole
                         // transaction through the DomainException handler.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                            throw new DomainException(DomainExceptionType.STORE_ERROR,
                                 "Update operation didn't affect no one row");
                     }
                     // The cached t_user table is tied to this transaction, so its data follows the
@@ -90,7 +90,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // InvalidOperationException, which neither catch block handles.
                         cmd.Parameters.AddWithValue("@Role", (UInt32)userInfoBase.DomainInfoRole.Role.Value);
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                            throw new DomainException(DomainExceptionType.STORE_ERROR,
                                 "Update operation didn't affect no one row");
                     }
                     m_Table_TDomainUserRole.RegisterTransaction(transactionName, auditMessageCtx, true);
@@ -125,7 +125,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     if (!isTransactionSet)
                         RollbackTransaction(transactionName, auditMessageCtx, true);
                     // Driver errors are wrapped, so callers only ever see a DomainException.
-                    throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError, myex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, myex);
                 }
                 finally
                 {
@@ -173,7 +173,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         cmd.Parameters.AddRange(Parameters.ToArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                            throw new DomainException(DomainExceptionType.STORE_ERROR,
                                 "Update operation didn't affect no one row");
                     }
                     // A caller's transaction registers the cache. Otherwise the cache is told to
@@ -187,7 +187,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySql.Data.MySqlClient.MySqlException myex)
                 {
-                    throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError, myex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, myex);
                 }
                 finally
                 {
@@ -221,7 +221,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // The source row is looked up by authInfo.Guid, so the call cannot proceed
                     // without it.
                     if (!authInfo.Guid.HasValue)
-                        throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                        throw new DomainException(DomainExceptionType.STORE_ERROR,
                             "AuthInfo.Guid can't be null");
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, tran) = GetConn(transactionName);
@@ -240,7 +240,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // If no t_user_auth row matches, the select yields nothing, zero rows are
                         // affected, and this throws.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                            throw new DomainException(DomainExceptionType.STORE_ERROR,
                                 "Update operation didn't affect no one row");
                     }
                     m_Table_TUserAuthHistory.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
@@ -251,7 +251,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySql.Data.MySqlClient.MySqlException myex)
                 {
-                    throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError, myex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, myex);
                 }
                 finally
                 {
@@ -293,7 +293,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         cmd.Parameters.AddWithValue("@Group", groupGuid.ToByteArray());
                         cmd.Parameters.AddWithValue("@Date", now);
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                            throw new DomainException(DomainExceptionType.STORE_ERROR,
                                 "Update operation didn't affect no one row");
                     }
                     // These lookups go through the transaction's view, so a user or group created
@@ -326,7 +326,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySql.Data.MySqlClient.MySqlException myex)
                 {
-                    throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError, myex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, myex);
                 }
                 finally
                 {
@@ -351,10 +351,10 @@ namespace RALROVO.Domain2.Store.MariaDB
             // Both checks are made before any transaction opens, so bad input leaves no
             // transaction behind.
             if (userMetadataInfo.Metadata == null || userMetadataInfo.ApplicationInfo == null)
-                throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                throw new DomainException(DomainExceptionType.STORE_ERROR,
                     "On insert metadata must contains Metadata, ApplicationInfo, ApplicationInfo.Id");
             else if (!userMetadataInfo.ApplicationInfo.Id.HasValue)
-                throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                throw new DomainException(DomainExceptionType.STORE_ERROR,
                     "On insert metadata must contains Metadata, ApplicationInfo, ApplicationInfo.Id");
 
             Boolean isTransactionSet = IsTransactionSet(transactionName);
@@ -386,7 +386,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             cmd.Parameters.AddWithValue("@Value", item.Value);
                             cmd.Parameters.AddWithValue("@Guid", item.Guid.Value.ToByteArray());
                             if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                                throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError,
+                                throw new DomainException(DomainExceptionType.STORE_ERROR,
                                     "Update operation didn't affect no one row");
                         }
                     }
@@ -412,7 +412,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         m_Table_TUserMetadata.UnregisterTransaction(transactionName, auditMessageCtx);
                         RollbackTransaction(transactionName, auditMessageCtx);
                     }
-                    throw new DomainException(DomainExceptionType.StorageAdapterError_OperationError, myex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, myex);
                 }
                 finally
                 {

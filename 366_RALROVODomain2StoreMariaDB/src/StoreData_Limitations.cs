@@ -59,7 +59,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetSystemLimitations");
@@ -126,7 +126,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     // A connection is closed here only when it was opened for this call; a
@@ -234,7 +234,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // kept.
                                 if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                                 {
-                                    throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Update operation didn't affect no one row");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                                 }
                             }
                         }
@@ -288,7 +288,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 } // End using operator for diagnos timer 
             }
             catch (DomainException ex) { throw ex; }
-            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // match no row; failing early names the offending value instead.
                             if (!item.Key.HasValue)
                             { 
-                                throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Key is not set for value=" + item.Value);
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Key is not set for value=" + item.Value);
                             }
 
                             #region Create SQL statement
@@ -384,7 +384,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // transaction, so a list is applied all or nothing.
                                 if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                                 {
-                                    throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Update operation didn't affect no one row");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                                 }
                             }
                         }
@@ -433,7 +433,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 } // End using operator for diagnos timer 
             }
             catch (DomainException ex) { throw ex; }
-            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         {
                             if (!item.Key.HasValue)
                             {
-                                throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Key is not set for value=" + item.Value);
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Key is not set for value=" + item.Value);
                             }
 
                             #region Create SQL statement
@@ -495,7 +495,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // back a private transaction.
                                 if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                                 {
-                                    throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Update operation didn't affect no one row");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                                 }
                             }
                         }
@@ -526,7 +526,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 } // End using operator for diagnos timer 
             }
             catch (DomainException ex) { throw ex; }
-            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
         }
         #endregion Public Methode
     }

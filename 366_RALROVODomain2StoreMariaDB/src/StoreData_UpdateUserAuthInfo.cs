@@ -84,7 +84,7 @@ namespace RALROVO.Domain2.Store.MariaDB
           // Exactly one t_user_auth row must change, otherwise the call fails.
           if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
           {
-            throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "Update operation didn't affect no one row");
+            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Update operation didn't affect no one row");
           }
 	      }
 	      // Without a caller transaction the cache is refreshed directly, since no commit will
@@ -97,7 +97,7 @@ namespace RALROVO.Domain2.Store.MariaDB
       }
       catch (MySqlException ex)
       {
-        throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, ex);
+        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
       }
       finally
       {

@@ -48,7 +48,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    // Handle detail
 		    if (userInfoBase.UserInfoDetail == null)
 		    {
-			    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "UserInfoDetail can't be null");
+			    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UserInfoDetail can't be null");
 		    }
 		    Tuple<string, List<MySqlParameter>> cmdDescDetail = userInfoBase.UserInfoDetail.GetUpdateBaseString< UserInfoDetail.UserInfoDetailKeys>("t_user", keysToUpdateDetail);
 		    using (MySqlCommand cmd = new MySqlCommand(cmdDescDetail.Item1, conn, tran))
@@ -58,7 +58,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 			    // transaction is undone.
 			    if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
 			    {
-				    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "Update operation didn't affect no one row");
+				    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Update operation didn't affect no one row");
 			    }
 		    }
 		    // Registers the table cache with the transaction so it is refreshed on commit; called
@@ -71,7 +71,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    // Handle baseData
 		    if (userInfoBase.UserInfoBaseData == null)
 		    {
-			    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "UserInfoBaseData can't be null");
+			    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UserInfoBaseData can't be null");
 		    }
 		    Tuple<string, List<MySqlParameter>> cmdDescBaseData = userInfoBase.UserInfoBaseData.GetUpdateBaseString<UserInfoBaseData.UserInfoBaseDataKeys>("t_user", keysToUpdateBaseData);
 		    using (MySqlCommand cmd = new MySqlCommand(cmdDescBaseData.Item1, conn, tran))
@@ -79,7 +79,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 			    cmd.Parameters.AddRange(cmdDescBaseData.Item2.ToArray());
 			    if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
 			    {
-				    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "Update operation didn't affect no one row");
+				    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Update operation didn't affect no one row");
 			    }
 		    }
 		    m_Table_TUser.RegisterTransaction(transactionName, auditMessageCtx, runPostOps: true);
@@ -99,7 +99,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 			    // the table changes.
 			    if (pi.Guid == null || pi.Domain == null || pi.State == null)
 			    {
-				    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "On permission update can't be Guid, Domain or State NULL");
+				    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "On permission update can't be Guid, Domain or State NULL");
 			    }
 			    if (!domains.Contains(pi.Domain.Value))
 			    {
@@ -143,7 +143,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 			    Guid? domain = userInfoBase.DomainInfoRole.DomainInfo == null ? userInfoBase.OwnerContext_Domain : userInfoBase.DomainInfoRole.DomainInfo.Guid;
 			    if (domain == null)
 			    {
-				    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "Domain not found");
+				    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Domain not found");
 			    }
 
 			    using (MySqlCommand cmd = new MySqlCommand("update t_domain_user_role set role = @role where user = @user and domain = @domain", conn, tran))
@@ -156,7 +156,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 				    // matches.
 				    if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
 				    {
-					    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "Update operation didn't affect no one row");
+					    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Update operation didn't affect no one row");
 				    }
 
 			    }
@@ -186,7 +186,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 	    {
 		    RollbackTransaction(transactionName, auditMessageCtx, true);
 	    }
-	    throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, ex);
+	    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
       }
       finally
       {
@@ -264,7 +264,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 			    }
 			    else
 			    {
-	          throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, "UpdateUserInfoBaseLastUpdateAsync: Inconsistency ERROR, user not found for Id = " + userId.ToString());
+	          throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UpdateUserInfoBaseLastUpdateAsync: Inconsistency ERROR, user not found for Id = " + userId.ToString());
 			    }
 	      }
 	    }
@@ -275,7 +275,7 @@ namespace RALROVO.Domain2.Store.MariaDB
       }
       catch (MySqlException ex)
       {
-	      throw new DomainException(DomainExceptionType.UnhandledExceptionOccurred, ex);
+	      throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
       }
       finally
       {

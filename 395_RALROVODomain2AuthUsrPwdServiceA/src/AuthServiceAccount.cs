@@ -73,7 +73,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
 
             if (authData == null)
             {
-                throw new DomainException(DomainExceptionType.Auth_BadConfig, "Auth.UsrPwd.ServiceAccount: AuthData is null or bad IKVData type");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth.UsrPwd.ServiceAccount: AuthData is null or bad IKVData type");
             }
 
             // An empty or missing username or password in configuration rejects every sign-in, so
@@ -181,7 +181,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
             // Yielding first makes the exception surface through the returned task rather than on
             // the call itself.
             await Task.Yield();
-            throw new DomainException(DomainExceptionType.General, "auth with impersonation is not supported in ServiceAccount auth type");
+            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "auth with impersonation is not supported in ServiceAccount auth type");
         }
 
         public async Task<bool> CheckTokenValidityAsync(TokenInfo token, AuditMessageCtx auditMessageCtx)

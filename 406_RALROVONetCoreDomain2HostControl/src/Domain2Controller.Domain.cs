@@ -24,7 +24,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // HttpContext, so nothing outside the body, such as headers, reaches these engine
             // methods.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainInfoAsync(ds2Param));
+                m_ServerImpl.GetDomainInfoAsync(ds2Param, httpContext));
         }
         /// <summary>
         ///  取得網域預設設定
@@ -37,7 +37,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Shares the request and response handling of the link code variant below; the two
             // differ only in which engine method is called.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainDefaultSettingAsync(ds2Param));
+                m_ServerImpl.GetDomainDefaultSettingAsync(ds2Param, httpContext));
         }
         /// <summary>
         ///  取得網域預設設定
@@ -50,7 +50,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // The link code lookup happens in the engine; here it is handled exactly like the
             // plain default setting request.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainDefaultSettingBasedOnLinkCodeAsync(ds2Param));
+                m_ServerImpl.GetDomainDefaultSettingBasedOnLinkCodeAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 取得網域外部用戶
@@ -63,7 +63,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Kept next to the Ver2 route so both engine methods stay reachable, each at its own
             // path.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainExternalUsersAsync(ds2Param));
+                m_ServerImpl.GetDomainExternalUsersAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Separate path and separate engine method from the first external users call; a
             // client chooses between them only by path.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainExternalUsersVer2Async(ds2Param));
+                m_ServerImpl.GetDomainExternalUsersVer2Async(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Body goes straight to the engine's external group lookup.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainExternalGroupsAsync(ds2Param));
+                m_ServerImpl.GetDomainExternalGroupsAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 取得網域權限列表
@@ -102,7 +102,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Returns the permission list the engine reports for the domain named in the body.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainUsedPermissionListAsync(ds2Param));
+                m_ServerImpl.GetDomainUsedPermissionListAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 取得網域權限之使用者及群組
@@ -115,7 +115,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Lists the users and groups attached to a permission; the permission and domain come
             // from the body.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDomainPermissionUsersAndGroupsAsync(ds2Param));
+                m_ServerImpl.GetDomainPermissionUsersAndGroupsAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Body goes straight to the engine's default domain name lookup.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetDefaultDomainNameAsync(ds2Param));
+                m_ServerImpl.GetDefaultDomainNameAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Read side of the system limits; the write side is the set/systemLimits route.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetSystemLimitsAsync(ds2Param));
+                m_ServerImpl.GetSystemLimitsAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Write side of the default setting; the get routes above read it back.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.SetDomainDefaultSettingAsync(ds2Param));
+                m_ServerImpl.SetDomainDefaultSettingAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Body goes straight to the engine's domain update.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.SetDomainAsync(ds2Param));
+                m_ServerImpl.SetDomainAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // nothing between them, so the engine and the request bodies must carry the link
             // between the two.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.RegisterDomain_phase1_Async(ds2Param));
+                m_ServerImpl.RegisterDomain_phase1_Async(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Handled the same way as phase 1; the required order of the phases is checked only by
             // the engine.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.RegisterDomain_phase2_Async(ds2Param));
+                m_ServerImpl.RegisterDomain_phase2_Async(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Contact details are written under set and removed under delete/contact.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.SetContactInfoAsync(ds2Param));
+                m_ServerImpl.SetContactInfoAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Address details are written under set and removed under delete/address.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.SetAddressInfoAsync(ds2Param));
+                m_ServerImpl.SetAddressInfoAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Changes the limits that get/systemLimits reports.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.SetSystemLimitsAsync(ds2Param));
+                m_ServerImpl.SetSystemLimitsAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Per the summary, a domain is usually disabled before it is deleted; that order is
             // not checked in this controller.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.DeleteDomainAsync(ds2Param));
+                m_ServerImpl.DeleteDomainAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 刪除聯絡資訊
@@ -261,7 +261,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Counterpart of set/contact.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.DeleteContactInfoAsync(ds2Param));
+                m_ServerImpl.DeleteContactInfoAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 刪除地址資訊
@@ -273,7 +273,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Counterpart of set/address.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.DeleteAddressInfoAsync(ds2Param));
+                m_ServerImpl.DeleteAddressInfoAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 取得群組資訊
@@ -285,7 +285,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Body goes straight to the engine's group lookup.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetGroupInfoAsync(ds2Param));
+                m_ServerImpl.GetGroupInfoAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // A group's members can be both users and other groups.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetGroupUsersAndGroupsAsync(ds2Param));
+                m_ServerImpl.GetGroupUsersAndGroupsAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 設定群組
@@ -310,7 +310,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Changes the group itself; its membership is set through set/groupUsersAndGroups.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.SetGroupAsync(ds2Param));
+                m_ServerImpl.SetGroupAsync(ds2Param, httpContext));
         }
         /// <summary>
         /// 設定群組使用者及群組
@@ -322,7 +322,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Updates the user and group members of a group in one call.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.SetGroupUsersAndGroupsAsync(ds2Param));
+                m_ServerImpl.SetGroupUsersAndGroupsAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Nests one group inside another; the reverse is removeGroupFromGroup.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.AssignGroupToGroupAsync(ds2Param));
+                m_ServerImpl.AssignGroupToGroupAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -348,7 +348,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Reverse of assignGroupToGroup.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.RemoveGroupFromGroupAsync(ds2Param));
+                m_ServerImpl.RemoveGroupFromGroupAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -361,7 +361,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Reverse of removeGroupPermission.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.AddGroupPermissionAsync(ds2Param));
+                m_ServerImpl.AddGroupPermissionAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Reverse of addGroupPermission.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.RemoveGroupPermissionAsync(ds2Param));
+                m_ServerImpl.RemoveGroupPermissionAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // The path says changeGroupsPermission, with an extra s, while the method is named
             // ChangeGroupPermission; clients must call the path exactly as routed.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.ChangeGroupPermissionAsync(ds2Param));
+                m_ServerImpl.ChangeGroupsPermissionAsync(ds2Param, httpContext));
         }
         #endregion
     }

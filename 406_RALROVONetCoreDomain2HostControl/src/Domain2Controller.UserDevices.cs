@@ -21,7 +21,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Reads the caller's devices; only the request body is passed on.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.GetUserDevicesAsync(ds2Param));
+                m_ServerImpl.GetUserDevicesAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         {
             // Only the body is passed on, so the device to remove must be identified in the body.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.DeleteDeviceAsync(ds2Param));
+                m_ServerImpl.DeleteDeviceAsync(ds2Param, httpContext));
         }
     }
 }

@@ -26,7 +26,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Every action below has this same shape: a POST whose body is handed to one engine
             // method, with that method's reply streamed back.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.AuthenticateAsync(ds2Param));
+                m_ServerImpl.AuthenticateAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Same body handling as plain authentication; the impersonation check is done entirely
             // by the engine method.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.AuthenticateImpersonAsync(ds2Param));
+                m_ServerImpl.AuthenticateImpersonAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         async public Task<FileStreamResult> LogoutAsync()
         {
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.LogoutAsync(ds2Param));
+                m_ServerImpl.LogoutAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // them, so anything linking the two phases has to travel in the request bodies or be
             // kept by the engine.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.ResetPassword_phase1_Async(ds2Param));
+                m_ServerImpl.ResetPassword_phase1_Async(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Reaches the engine through the same path as phase 1; the order of the two phases is
             // enforced only by the engine.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.ResetPassword_phase2_Async(ds2Param));
+                m_ServerImpl.ResetPassword_phase2_Async(ds2Param, httpContext));
         }
 
         // ====================================================================

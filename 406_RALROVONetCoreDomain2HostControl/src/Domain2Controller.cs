@@ -149,7 +149,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
     [Route("/admin/json/get/isChange")]
     public async Task<FileStreamResult> IsChangeAsync()
     {
-      return await DoDs2MethodAsync(m_ServerImpl.IsChangeAsync);
+      return await DoDs2MethodAsync(m_ServerImpl.GetIsChangeAsync);
     }
 
     [HttpPost]
@@ -170,7 +170,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
     [Route("/admin/json/get/userPermissionListForDomain")]
     public async Task<FileStreamResult> GetUserPermissionListForDomain()
     {
-      return await DoDs2MethodAsync(m_ServerImpl.GetUserPermissionListForDomainAsync);
+      return await DoDs2MethodAsync(m_ServerImpl.GetUserPermissionListForDomainAync);
     }
 
     [HttpPost]

@@ -70,7 +70,7 @@ namespace RALROVO.Domain2.Engine {
                     Store.ContextData = this.m_ContextData;
                 }
             } catch (Exception ex) {
-                throw new DomainException(DomainExceptionType.EngineApiImplInitGeneral, "Error during Domain2API_Impl init!", ex);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during Domain2API_Impl init!", ex);
             }
         }
 

@@ -38,7 +38,7 @@ namespace RALROVO.Domain2.Engine
                     // permission lookup or store access.
                     if (req.Domain == Guid.Empty)
                     {
-                        throw new DomainException(DomainExceptionType.Unknown, "Generic groups not implemented yet");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Generic groups not implemented yet");
                     }
 
                     PermissionDataKeys.PermissionTypes permissionType = authUser.DeterminePermissionType(permissionCtx, null, req.Domain, req.OperType);
@@ -78,7 +78,7 @@ namespace RALROVO.Domain2.Engine
                     // domainContext may be a different domain.
                     if (!await CheckPermissionLimitsAsync(authUser, groupInfo, req.Domain, null, auditMessageCtx))
                     {
-                        throw new DomainException(DomainExceptionType.StoreGroupAccessDenied, "User hasn't rights or hasn't role for permission change");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights or hasn't role for permission change");
                     }
 
                     switch (req.OperType)
@@ -189,7 +189,7 @@ namespace RALROVO.Domain2.Engine
 
                                         if (externalRoleOnDomain == null)
                                         {
-                                            throw new DomainException(DomainExceptionType.Unknown, "Group hasn't role in this domain");
+                                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Group hasn't role in this domain");
                                         }
 
                                         // The owner domain passed here equals req.Domain because
@@ -258,7 +258,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Users, permissionType, permissionCtx))
                             {
-                                throw new DomainException(DomainExceptionType.PermissionDenied, "User hasn't right for assign/remove user to/from group: " + groupInfo.Guid);
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for assign/remove user to/from group: " + groupInfo.Guid);
                             }
 
                             List<UserInfoBase> externalUsers = new List<UserInfoBase>();
@@ -293,7 +293,7 @@ namespace RALROVO.Domain2.Engine
                                                                                                      transactionName, auditMessageCtx, false);
                                     if (users.Count != 1)
                                     {
-                                        throw new DomainException(DomainExceptionType.Unknown, "True user not found: " + userGuid);
+                                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "True user not found: " + userGuid);
                                     }
 
                                     internalUsers.Add(users[0]);
@@ -333,7 +333,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Groups, permissionType, permissionCtx))
                             {
-                                throw new DomainException(DomainExceptionType.PermissionDenied, "User hasn't right for assign/remove group to/from group: " + groupInfo.Guid);
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for assign/remove group to/from group: " + groupInfo.Guid);
                             }
 
                             List<GroupInfo> externalGroups = new List<GroupInfo>();
@@ -363,7 +363,7 @@ namespace RALROVO.Domain2.Engine
                                     // one group in req.Domain.
                                     if (groups.Count != 1)
                                     {
-                                        throw new DomainException(DomainExceptionType.Unknown, "True group not found: " + groupGuid);
+                                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "True group not found: " + groupGuid);
                                     }
 
                                     internalGroups.Add(groups[0]);

@@ -67,7 +67,7 @@ namespace RALROVO.Domain2.Engine
                     // A missing Guid would mean creating the user, which this method refuses.
                     // Later code also relies on Guid.Value being present.
                     if (userInfo.UserInfoBase.Guid == null)
-                        throw new DomainException(DomainExceptionType.InputValidationError, "Can't create user here");
+                        throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't create user here");
 
                     // This is first time we are going to using this ->
                     throwChangeAfter1stLoginExc = authUserChangeAfter1stLogin;
@@ -117,7 +117,7 @@ namespace RALROVO.Domain2.Engine
                             if (origDomainRoleInfo == null)
                             {
                                 // User has no role of this domain
-                                throw new DomainException(DomainExceptionType.InputValidationError, "User hasn't role in this domain");
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "User hasn't role in this domain");
                             }
 
                             // Compute DIFF permition
@@ -141,7 +141,7 @@ namespace RALROVO.Domain2.Engine
                     else
                     {
                         //this mean that user wanna to delete user
-                        throw new DomainException(DomainExceptionType.InputValidationError, "Can't delete user here");
+                        throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't delete user here");
                     }
                 }
 
@@ -192,7 +192,7 @@ namespace RALROVO.Domain2.Engine
                                     // Permission is checked before anything is written, so a
                                     // refusal leaves this entry unchanged. Earlier entries are
                                     // undone only by the rollback.
-                                    throw new DomainException(DomainExceptionType.AccessDenied,
+                                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                         "User hasn't rights to create AuthInfo");
                                 }
                             }
@@ -210,13 +210,13 @@ namespace RALROVO.Domain2.Engine
                                 if (origAuthInfo.Count != 1)
                                 {
                                     // This is Domain2 error not, user
-                                    throw new DomainException(DomainExceptionType.InternalStoreError,
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR,
                                         String.Format("Internal error: System could not find original AuthInfo: {0}({1})", userInfoBase.OwnerContext_User, authInfo.Type));
                                 }
 
                                 // Check, whether user is changing his own auth.
                                 if (userInfoBase.OwnerContext_User != userInfo.OwnerContext_User)
-                                    throw new DomainException(DomainExceptionType.InputValidationError, String.Format("User can change only self auth: {0}/{1}",
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, String.Format("User can change only self auth: {0}/{1}",
                                         userInfoBase.OwnerContext_User, userInfo.OwnerContext_User));
 
                                 // Set information about original auth - we need ID of record
@@ -236,7 +236,7 @@ namespace RALROVO.Domain2.Engine
                             {
                                 // OldAuthData without a Guid is accepted only during the
                                 // first-login change, and is rejected in every other case.
-                                throw new DomainException(DomainExceptionType.InputValidationError, "Unsupported operation in AuthInfo");
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Unsupported operation in AuthInfo");
                             }
                         }
                         else if (authInfo.GetKeysToUpdateByNullValueNoGuid().Count > 0)
@@ -262,7 +262,7 @@ namespace RALROVO.Domain2.Engine
                                     }
                                     else
                                     {
-                                        throw new DomainException(DomainExceptionType.AccessDenied,
+                                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                             "User hasn't rights to reset AuthInfo");
                                     }
                                 }
@@ -320,7 +320,7 @@ namespace RALROVO.Domain2.Engine
                                 if (!supportedOperation)
                                 {
                                     // Unknown operation -> throw an exception
-                                    throw new DomainException(DomainExceptionType.InputValidationError, "Unsupported operation in AuthInfo");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Unsupported operation in AuthInfo");
                                 }
                             }
                         }
@@ -337,7 +337,7 @@ namespace RALROVO.Domain2.Engine
                             }
                             else
                             {
-                                throw new DomainException(DomainExceptionType.AccessDenied,
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                     "User hasn't rights to delete AuthInfo");
                             }
                         }
@@ -358,7 +358,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             // All Guids are validated before any membership changes. The loops
                             // below can then use Guid.Value without failing midway.
-                            throw new DomainException(DomainExceptionType.InputValidationError,
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR,
                             "Group in list hasn't Guid");
                         }
                     }
@@ -388,7 +388,7 @@ namespace RALROVO.Domain2.Engine
                             {
                                 // One group without permission aborts the whole call, and the
                                 // rollback undoes memberships already removed.
-                                throw new DomainException(DomainExceptionType.PermissionDenied,
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                     "User hasn't right for assign/remove user from group: " + groupInfo.Guid.ToString());
                             }
 
@@ -414,7 +414,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             // The permission check and assign call run for every listed group.
                             // Each one also stamps the group's last update.
-                            throw new DomainException(DomainExceptionType.PermissionDenied,
+                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                 "User hasn't right for assign/remove user from group: " + group.Guid.ToString());
                         }
 
@@ -463,7 +463,7 @@ namespace RALROVO.Domain2.Engine
                                     }
                                     else
                                     {
-                                        throw new DomainException(DomainExceptionType.AccessDenied,
+                                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                             "User hasn't rights to create metadata");
                                     }
                                     // New items skip the update/delete sorting below.
@@ -492,7 +492,7 @@ namespace RALROVO.Domain2.Engine
                                     }
                                     else
                                     {
-                                        throw new DomainException(DomainExceptionType.AccessDenied,
+                                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                             "User hasn't rights to delete metadata");
                                     }
                                 }
@@ -563,7 +563,7 @@ namespace RALROVO.Domain2.Engine
                             {
                                 // Permission is checked before the insert, so a refusal stops the
                                 // call before this device is written.
-                                throw new DomainException(DomainExceptionType.AccessDenied,
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                     "User hasn't rights to create deviceInfo");
                             }
                         }
@@ -594,7 +594,7 @@ namespace RALROVO.Domain2.Engine
                                 {
                                     // The refusal aborts the whole call, and earlier writes are
                                     // undone only by the rollback.
-                                    throw new DomainException(DomainExceptionType.AccessDenied,
+                                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                         "User hasn't rights to delete deviceInfo");
                                 }
                             }
@@ -663,7 +663,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     // The client gets ChangePasswordError instead of success. This blocks entry
                     // into the system until the credential is changed.
-                    throw new DomainException(DomainExceptionType.ChangePasswordError, "User must change his authentication");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "User must change his authentication");
                 }
 
                 // Commit transaction

@@ -49,7 +49,7 @@ namespace RALROVO.Domain2.Engine
                         }
                         else
                         {
-                            throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to create ContactInfo");
+                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to create ContactInfo");
                         }
                     }
                     else
@@ -75,7 +75,7 @@ namespace RALROVO.Domain2.Engine
                             }
                             else
                             {
-                                throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to update ContactInfo");
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to update ContactInfo");
                             }
                         }
                         else if (keysToUpdateByNullValue.Count == 0)
@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Engine
                             }
                             else
                             {
-                                throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to delete ContactInfo");
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to delete ContactInfo");
                             }
                         }
 
@@ -107,7 +107,7 @@ namespace RALROVO.Domain2.Engine
                                     }
                                     else
                                     {
-                                        throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to delete ContactInfoData");
+                                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to delete ContactInfoData");
                                     }
                                 }
                                 else
@@ -124,7 +124,7 @@ namespace RALROVO.Domain2.Engine
                                         }
                                         else
                                         {
-                                            throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to update ContactInfoData");
+                                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to update ContactInfoData");
                                         }
                                     }
                                     else  if (PermissionManager.IsPermitted<ContactInfoData, ContactInfoData.ContactInfoDataKeys>(authUser, infoData,
@@ -134,7 +134,7 @@ namespace RALROVO.Domain2.Engine
                                     }
                                     else
                                     {
-                                        throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to delete ContactInfoData");
+                                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to delete ContactInfoData");
                                     }
                                 }
                             }
@@ -188,7 +188,7 @@ namespace RALROVO.Domain2.Engine
                         }
                         else
                         {
-                            throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to create AddressInfo");
+                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to create AddressInfo");
                         }
                     }
                     else
@@ -204,7 +204,7 @@ namespace RALROVO.Domain2.Engine
                             }
                             else
                             {
-                                throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to update AddressInfo");
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to update AddressInfo");
                             }
                         }
                         else if (info.Guid != null)
@@ -216,7 +216,7 @@ namespace RALROVO.Domain2.Engine
                             }
                             else
                             {
-                                throw new DomainException(DomainExceptionType.InvalidAuthorizedUserPermission, "User hasn't rights to delete AddressInfo");
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to delete AddressInfo");
                             }
                         }
                     }

@@ -70,7 +70,7 @@ namespace RALROVO.Domain2.Engine
 		    //Check permissions, admin can give any permission to subordinate user.
 		    if (!authUser.IsPermitted(user2update, UserInfoBase.UserInfoBaseKeys.PermissionInfo_Diff, permissionType, permissionCtx))
 		    {
-			    throw new DomainException(DomainExceptionType.InsufficientAccessRights, String.Format("ChangeUserPermission -> PermissionInfo@{0}:Guid",
+			    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, String.Format("ChangeUserPermission -> PermissionInfo@{0}:Guid",
 				    permissionType.ToString()));
 		    }
 
@@ -91,7 +91,7 @@ namespace RALROVO.Domain2.Engine
 			    {
 				    // Both the field-level check above and this role-limit check run before
 				    // anything is written, so a refusal leaves stored data unchanged.
-				    throw new DomainException(DomainExceptionType.InsufficientAccessRights, 
+				    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, 
 					    "User hasn't rights or hasn't role for permission change");
 			    }
 
@@ -187,7 +187,7 @@ namespace RALROVO.Domain2.Engine
 		    }
 		    else
 		    {
-			    throw new DomainException(DomainExceptionType.GroupAlreadyHasSelectedPermission, "User already have one or more of these permissions: " +
+			    throw new DomainException(DomainExceptionType.INPUT_ERROR, "User already have one or more of these permissions: " +
 				    byGroup.Guid.ToString());
 		    }
 	    }
@@ -230,7 +230,7 @@ namespace RALROVO.Domain2.Engine
 			//Check permissions, admin can give any permission to subordinate user.
 			if (!authUser.IsPermitted(group2update, GroupInfo.GroupInfoKeys.PermissionInfo_Diff, permissionType, permissionCtx))
 		    {
-			    throw new DomainException(DomainExceptionType.InsufficientAccessRights, String.Format("ChangeUserPermission -> PermissionInfo@{0}:Guid",
+			    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, String.Format("ChangeUserPermission -> PermissionInfo@{0}:Guid",
 				    permissionType.ToString()));
 		    }
 
@@ -241,7 +241,7 @@ namespace RALROVO.Domain2.Engine
 			//Check if user hasn't rights or no role for this operation
 			if (!await CheckPermissionLimitsAsync(authUser, permissions, domain, userRole, transactionName, auditMessageCtx))
 		    {
-			    throw new DomainException(DomainExceptionType.InsufficientAccessRights, 
+			    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, 
 					"User hasn't rights or hasn't role for permission change");
 			}
 

@@ -29,8 +29,8 @@ namespace RALROVO.Domain2.Engine
             filterNavigationProperties.Add(nameof(GroupInfo.GroupDetail) + "." + nameof(GroupDetail.FullyQualifiedName), DataModelHelpers.MakeEscapedStringForFilter(fullyQualifiedName));
 
             var groupList = await Domain2.Store.Store.GetInstance().GetGroupInfoAsync(null, null, filterNavigationProperties, null, null, null, false, true, false, false, transactionName, auditMessageCtx);
-            if (groupList == null || groupList.Count == 0) throw new DomainException(Shared.Exception.DomainExceptionType.GroupsNotFound, "Group not found: " + fullyQualifiedName);
-            else if (groupList.Count > 1) throw new DomainException(Shared.Exception.DomainExceptionType.GroupsNotFound, "Too many groups found: " + fullyQualifiedName);
+            if (groupList == null || groupList.Count == 0) throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "Group not found: " + fullyQualifiedName);
+            else if (groupList.Count > 1) throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "Too many groups found: " + fullyQualifiedName);
             else return groupList[0];
         }
 
@@ -205,7 +205,7 @@ namespace RALROVO.Domain2.Engine
                     {
                         // This request is accepted only from a client. A server-made request is
                         // rejected as an incorrect message.
-                        if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.IncorrectMsgReceived, nameof(Domain2ApiImpl) + ": GetUserBaseInfoAsync()");
+                        if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.INPUT_ERROR, nameof(Domain2ApiImpl) + ": GetUserBaseInfoAsync()");
 
                         GetUserBaseInfoResponse ret = new GetUserBaseInfoResponse();
                         var retUserInfoBase = await Domain2.Store.Store.GetInstance().GetUserInfoAsync(getUserBaseInfoInt.GuidList, null, getUserBaseInfoInt.FilterNavigationProperties, getUserBaseInfoInt.OrderByProperties, getUserBaseInfoInt.Skip, getUserBaseInfoInt.Take, false, false, false, false, getUserBaseInfoInt.Token.ToString(), auditMessageCtx);
@@ -232,7 +232,7 @@ namespace RALROVO.Domain2.Engine
                 return await this.BaseResponseCreator<GetUserFullInfoRequest, GetUserFullInfoResponse>(getUserFullInfo, Logger, permissionCtxUser, debugDiagnostic,
                      async (getUserFullInfoInt, callingUserExtData, serverMadeRequest, auditMessageCtx) =>
                      {
-                         if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.IncorrectMsgReceived, nameof(Domain2ApiImpl) + ": GetUserFullInfoAsync()");
+                         if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.INPUT_ERROR, nameof(Domain2ApiImpl) + ": GetUserFullInfoAsync()");
 
                          GetUserFullInfoResponse ret = new GetUserFullInfoResponse();
                          var retUserInfoFull = await Domain2.Store.Store.GetInstance().GetUserInfoFullAsync(getUserFullInfoInt.GuidList, getUserFullInfoInt.FilterNavigationProperties, getUserFullInfoInt.OrderByProperties, getUserFullInfoInt.Skip, getUserFullInfoInt.Take, false, false, getUserFullInfo.Token.ToString(), auditMessageCtx);
@@ -248,7 +248,7 @@ namespace RALROVO.Domain2.Engine
 
                 GetUserFullInfoResponse ret = new GetUserFullInfoResponse();
 
-                ret.GlobalResult = new GlobalResult() { Result = (uint)DomainExceptionType.Success };
+                ret.GlobalResult = new GlobalResult() { Result = (uint)DomainExceptionType.OK };
                 ret.SetUserInfoFull(new UserInfoFull[]
                 {
                     new UserInfoFull
@@ -277,7 +277,7 @@ namespace RALROVO.Domain2.Engine
             return await this.BaseResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(getUserPermissionListForDomainRequest, Logger, permissionCtxUser, debugDiagnostic,
                      async (getUserPermissionListForDomainReqInt, callingUserExtData, serverMadeRequest, auditMessageCtx) =>
                      {
-                         if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.IncorrectMsgReceived, nameof(Domain2ApiImpl) + ": GetUserPermissionListAync()");
+                         if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.INPUT_ERROR, nameof(Domain2ApiImpl) + ": GetUserPermissionListAync()");
 
                          GetUserPermissionListForDomainResponse ret = new GetUserPermissionListForDomainResponse();
                          // Single() throws unless exactly one user matches the Guid. The effective

@@ -119,7 +119,7 @@ namespace RALROVO.Domain2.Engine
               bool permLimitOk = await CheckPermissionLimitsAsync(authUser, userInfo.UserInfoBase, req.Domain, null, auditMessageCtx);
               if (!permLimitOk)
               {
-                throw new DomainException(DomainExceptionType.USER_PERMISSION_LIMIT, "User hasn't rights or hasn't role for permission change");
+                throw new DomainException(DomainExceptionType.DOMAIN_LIMITS_EXCEEDED, "User hasn't rights or hasn't role for permission change");
               }
             }
 
@@ -142,7 +142,7 @@ namespace RALROVO.Domain2.Engine
                     {
                       // Raised inside the try, so the rollback still runs even though nothing has
                       // been written yet.
-                      throw new DomainException(DomainExceptionType.USER_MUST_CHANGE_AUTH,
+                      throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN,
                           "User must change his authentication");
                     }
 
@@ -224,7 +224,7 @@ namespace RALROVO.Domain2.Engine
                               PermissionExtension.DeterminePermissionType(authUser, permissionCtx, null, groupInfo.OwnerContext_Domain, req.OperType),
                               permissionCtx))
                           {
-                            throw new DomainException(DomainExceptionType.USER_GROUP_PERMISSION_DENIED,
+                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                 "User hasn't right for assign/remove user from group: " + groupInfo.Guid);
                           }
                           // A denied group throws before this point, so no later group is assigned
@@ -373,7 +373,7 @@ namespace RALROVO.Domain2.Engine
                                     // batch.
                                     if (!PermissionManager.IsPermitted(authUser, umi2Ins.Metadata[0], UserMetadataInfoData.UserMetadataInfoDataKeys.Key, permissionType, permissionCtx))
                                     {
-                                      throw new DomainException(DomainExceptionType.USER_PERMISSION_DENIED, "User hasn't rights to create metadata for this user (II)");
+                                      throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to create metadata for this user (II)");
                                     }
 
                                     // Only inserts receive req.Replace.
@@ -388,11 +388,11 @@ namespace RALROVO.Domain2.Engine
                                     // container and one on the key of the first entry.
                                     if (!PermissionManager.IsPermitted(authUser, umi2Upd, UserMetadataInfo.UserMetadataInfoKeys.Metadata, permissionType, permissionCtx))
                                     {
-                                      throw new DomainException(DomainExceptionType.USER_PERMISSION_DENIED, "User hasn't rights to update metadata for this user (I)");
+                                      throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to update metadata for this user (I)");
                                     }
                                     if (!PermissionManager.IsPermitted(authUser, umi2Upd.Metadata[0], UserMetadataInfoData.UserMetadataInfoDataKeys.Key, permissionType, permissionCtx))
                                     {
-                                      throw new DomainException(DomainExceptionType.USER_PERMISSION_DENIED, "User hasn't rights to update metadata for this user (II)");
+                                      throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't rights to update metadata for this user (II)");
                                     }
 
                                     // When both lists are filled, inserts run first, and a denied

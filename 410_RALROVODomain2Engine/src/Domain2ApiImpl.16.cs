@@ -54,7 +54,7 @@ namespace RALROVO.Domain2.Engine
                             ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: userToMove.OwnerContext_Domain),
                         Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserFromSourceDomain))
                     {
-                        throw new DomainException(Shared.Exception.DomainExceptionType.PermissionDenied, "User hasn't right for delete user from his current domain");
+                        throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for delete user from his current domain");
                     }
 
                     // This second check is evaluated against req.NewDomain, with
@@ -65,7 +65,7 @@ namespace RALROVO.Domain2.Engine
                             ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: req.NewDomain, groupRelationDepth: 0),
                         Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserToDestinationDomain))
                     {
-                        throw new DomainException(Shared.Exception.DomainExceptionType.PermissionDenied, "User hasn't right for create user in new domain");
+                        throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for create user in new domain");
                     }
 
 
@@ -130,7 +130,7 @@ namespace RALROVO.Domain2.Engine
                     // not resolve, the request fails with DataNotFound.
                     if (userToAssign == null)
                     {
-                        throw new DomainException(DomainExceptionType.DataNotFound, "User not found in request");
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "User not found in request");
                     }
                     #endregion end of Inicialization
 
@@ -138,7 +138,7 @@ namespace RALROVO.Domain2.Engine
                     // yields DataNotFound even for a caller who lacks the right.
                     if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permissionType, permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.PermissionDenied, "User hasn't right for assigning user to group");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for assigning user to group");
                     }
 
                     await Store.Store.GetInstance().AssignUserToGroupAsync(userToAssign.Guid.Value,
@@ -194,7 +194,7 @@ namespace RALROVO.Domain2.Engine
                     // user.
                     if (userToRemove == null)
                     {
-                        throw new DomainException(DomainExceptionType.DataNotFound, "User not found in request");
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "User not found in request");
                     }
                     #endregion end of Inicialization
 
@@ -202,7 +202,7 @@ namespace RALROVO.Domain2.Engine
                     // user has been resolved.
                     if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permissionType, permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.PermissionDenied, "User hasn't right for removing user from group");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for removing user from group");
                     }
 
                     await Store.Store.GetInstance().RemoveUserFromGroupAsync(userToRemove.Guid.Value,

@@ -43,7 +43,7 @@ namespace RALROVO.Domain2.Engine
 
             // If this is the case, user must change password
             if (authUserChangeAfter1stLogin && !authenticatedUserPermType.IsPermissionType_SELF())
-                throw new DomainException(DomainExceptionType.P_AuthenticateFailed_PasswordExpired, "User must change his authentication");
+                throw new DomainException(DomainExceptionType.AUTH_EXPIRED, "User must change his authentication");
 
             // This request is built only to look up the owner of ForeignToken. It carries the
             // caller's AppId but not the caller's token.

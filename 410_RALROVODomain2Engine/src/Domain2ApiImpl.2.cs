@@ -156,11 +156,11 @@ namespace RALROVO.Domain2.Engine
                         // user.
                         if (userRelevantData == null || userRelevantData.Count == 0)
                         {
-                            throw new DomainException(DomainExceptionType.BadArguments, "User not found");
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "User not found");
                         }
                         else if (userRelevantData.Count > 1)
                         {
-                            throw new DomainException(DomainExceptionType.BadArguments, "Too many users found: " + userRelevantData.Count.ToString());
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "Too many users found: " + userRelevantData.Count.ToString());
                         }
 
                         userToBeResettedBase = userRelevantData[0];
@@ -186,7 +186,7 @@ namespace RALROVO.Domain2.Engine
                     // users cannot trigger resets for others.
                     if (!PermissionManager.IsPermitted<AuthInfo, AuthInfo.AuthInfoKeys>(authUser, authInfo, AuthInfo.AuthInfoKeys.Guid, permissionType, permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.NoRights, "User hasn't right for reset user password vai mail for user: " + userToBeResettedBase.OwnerContext_User.ToString());
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reset user password vai mail for user: " + userToBeResettedBase.OwnerContext_User.ToString());
                     }
 
                     ResetPassword_phase1_Response resp = null;
@@ -204,7 +204,7 @@ namespace RALROVO.Domain2.Engine
                     }
                     else
                     {
-                        throw new DomainException(DomainExceptionType.ThisShouldNotHappen, "Internal error: ResetPassword_Phase1GenerateMessage_Async return false!");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal error: ResetPassword_Phase1GenerateMessage_Async return false!");
                     }
 
                     // Commit only after the reset message was generated, so a failed send leaves
@@ -250,7 +250,7 @@ namespace RALROVO.Domain2.Engine
 
                 if (resetLink == null)
                 {
-                    throw new DomainException(DomainExceptionType.BadArguments, "Bad code!");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Bad code!");
                 }
 
                 // The owner domain of the user behind the reset link is used for the permission

@@ -54,7 +54,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     // This is thrown before any store access, so a rejected call never reaches the
                     // store.
-                    throw new DomainException(DomainExceptionType.RC_AUTH_YOU_CHANGED, "User must change his authentication");
+                    throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
                 }
 
             // Start and Stop must use the same id and label to be paired, so keep each label
@@ -165,7 +165,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     // This sits inside the loop, so it is thrown only when at least one domain is
                     // returned. An empty result set ends normally even with this flag set.
-                    throw new DomainException(DomainExceptionType.COMMON_API_NOT_IMPLEMENTED, "IncludingTrustServerConfig: Not implemented yet");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "IncludingTrustServerConfig: Not implemented yet");
                 }
 
 

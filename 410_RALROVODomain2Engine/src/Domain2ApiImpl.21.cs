@@ -86,7 +86,7 @@ namespace RALROVO.Domain2.Engine
 					{
 						// The link exists but its auth entry does not, so this is raised as a
 						// general error rather than LinkCodeNotFound.
-						throw new DomainException(DomainExceptionType.GeneralDomainException, $"LinkCode found, but authType not found, database is probably broken, domain={u.OwnerContext_Domain}, user={u.OwnerContext_User}");
+						throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"LinkCode found, but authType not found, database is probably broken, domain={u.OwnerContext_Domain}, user={u.OwnerContext_User}");
 					}
 				}
 			}
@@ -96,7 +96,7 @@ namespace RALROVO.Domain2.Engine
 			// domain. All of these end in LinkCodeNotFound.
 			if (domain == System.Guid.Empty)
 			{
-				throw new DomainException(DomainExceptionType.LinkCodeNotFound, "Domain of LinkCode not found");
+				throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Domain of LinkCode not found");
 			}
 			#endregion
 

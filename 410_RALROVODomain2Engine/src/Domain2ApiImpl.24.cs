@@ -34,7 +34,7 @@ namespace RALROVO.Domain2.Engine
                 !filter.ContainsKey("GroupDetail.Name") && !filter.ContainsKey("GroupDetail.FullyQualifiedName") &&
                 (req.IncludingChildTree == true || req.IncludingParentTree == true || req.IncludingPermission == true))
             {
-                throw new DomainException(DomainExceptionType.Unknown, "Unsupported params combination");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Unsupported params combination");
             }
 
             // permType governs the group checks and the response filtering; domPermType goes only
@@ -56,7 +56,7 @@ namespace RALROVO.Domain2.Engine
                     OwnerContext_Domain = guid,
                 }, GroupInfo.GroupInfoKeys.InQuery, permType, permissionCtxGroup))
                 {
-                    throw new DomainException(DomainExceptionType.PermissionNotSufficient, "User hasn't right for reading groups in domain");
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading groups in domain");
                 }
 
                 // The domain right is checked only when the caller's domain permission type is
@@ -69,7 +69,7 @@ namespace RALROVO.Domain2.Engine
                         Guid = guid,
                     }, DomainInfoDetail.DomainInfoDetailKeys.InQuery, domPermType, permissionCtxDomain))
                     {
-                        throw new DomainException(DomainExceptionType.PermissionNotSufficient, "User hasn't right for reading domains");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading domains");
                     }
                 }
             }
@@ -92,7 +92,7 @@ namespace RALROVO.Domain2.Engine
                 //protect of exhausting resources
                 if (groupInfos.Count > m_EngineConfig.EngineRequestDeniedItemsCountLimit)
                 {
-                    throw new DomainException(DomainExceptionType.Unknown, "Too many results");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Too many results");
                 }
             }
 
@@ -178,7 +178,7 @@ namespace RALROVO.Domain2.Engine
                 // Callers whose type for this context is read-only are refused before any group is
                 // looked at.
                 if (authUser.DeterminePermissionType(permissionCtx) == PermissionDataKeys.PermissionTypes.PermitReadOnly)
-                    throw new DomainException(DomainExceptionType.PermissionNotSufficient, "Insufficient user permission");
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "Insufficient user permission");
 
                 // Holds the base64 Guids of groups and users already added, so an entry repeated
                 // in the input or shared between groups is returned once. Groups and users share
@@ -193,7 +193,7 @@ namespace RALROVO.Domain2.Engine
                         if (!PermissionManager.IsPermitted(authUser, dli,  GroupInfo.GroupInfoKeys.InQuery, PermissionDataKeys.PermissionTypes.PermitReadOnly, permissionCtx))
                         {
                             var refGroup = PermissionManager.GetReferenceGroup(authUser, dli, permissionCtx);
-                            throw new DomainException(DomainExceptionType.PermissionNotSufficient, "User ({authUser.ObjAcl}) has not sufficient rights for group{dli.Guid} for the reference group{refGroup?.Guid}");
+                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User ({authUser.ObjAcl}) has not sufficient rights for group{dli.Guid} for the reference group{refGroup?.Guid}");
                         }
 
                         if (!listAdded.Contains(dli.Guid?.ToBase64()))
@@ -226,7 +226,7 @@ namespace RALROVO.Domain2.Engine
 
                 if (rtCheckRights.GlobalResult != null)
                 {
-                    throw new DomainException(DomainExceptionType.PermissionNotSufficient, "Unsufficient rights for read");
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "Unsufficient rights for read");
                 }
                 rt.GroupInfo.AddRange(rtCheckRights != null ? rtCheckRights.GroupInfo : rtTemp.GroupInfo);
                 rt.UserInfo.AddRange(rtCheckRights != null ? rtCheckRights.UserInfo : rtTemp.UserInfo);

@@ -31,7 +31,7 @@ namespace RALROVO.Domain2.Engine
             if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Access, permType, permissionCtx) ||
                 !PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Read_Content, permType, permissionCtx))
             {
-                throw new DomainException(DomainExceptionType.ObjectNotPermits, "User hasn't right for reading members of group");
+                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading members of group");
             }
 
             // A fresh Guid in the name keeps concurrent calls from sharing a transaction.
@@ -149,7 +149,7 @@ namespace RALROVO.Domain2.Engine
                     // Either lookup may yield no group, so an unknown guid or name aborts the
                     // whole request.
                     if (gInfo == null)
-                        throw new DomainException(DomainExceptionType.GroupNotFound, "Group not found in request: " + (r.Group != null ? (r.Group.ToString()) : r.GroupFullyQualifiedName));
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Group not found in request: " + (r.Group != null ? (r.Group.ToString()) : r.GroupFullyQualifiedName));
 
                     // Both OwnerContext_Domain and Guid take the domain's owner domain.
                     var domainRole = new DomainInfoRole()
@@ -170,7 +170,7 @@ namespace RALROVO.Domain2.Engine
                         DomainInfoRole = domainRole
                     }, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permType, permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.ObjectNotPermits, "User hasn't right for changing role of group in this domain");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of group in this domain");
                     }
 
                     // The role is stored before the group's last-update record is touched. A

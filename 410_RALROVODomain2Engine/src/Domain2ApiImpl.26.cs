@@ -45,7 +45,7 @@ namespace RALROVO.Domain2.Engine
                 // for a domain the user holds no grant in.
                 if (!found)
                 {
-                    throw new DomainException(DomainExceptionType.PermissionDenied, string.Format("User {0} hasn't rights for domain {1}", user.Guid.ToString(), domain.ToString()));
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, string.Format("User {0} hasn't rights for domain {1}", user.Guid.ToString(), domain.ToString()));
                 }
             }
             return role;
@@ -73,7 +73,7 @@ namespace RALROVO.Domain2.Engine
                 }
                 if (!found)
                 {
-                    throw new DomainException(DomainExceptionType.PermissionDenied, string.Format("Group {0} hasn't rights for domain {1}", group.Guid.ToString(), domain.ToString()));
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, string.Format("Group {0} hasn't rights for domain {1}", group.Guid.ToString(), domain.ToString()));
                 }
             }
             return role;

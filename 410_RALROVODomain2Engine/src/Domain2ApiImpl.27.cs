@@ -30,7 +30,7 @@ namespace RALROVO.Domain2.Engine
             // or fully qualified name filter, since that would fetch permissions for every user.
             if (req.Domain == null && req.Guid == null && !(filterDict.ContainsKey("UserInfoBaseData.Login") || filterDict.ContainsKey("UserInfoBaseData.FullyQualifiedName")) && req.IncludingPermissionInfo == true)
             {
-                throw new DomainException(DomainExceptionType.WRONG_REQUEST_MISSING_PARAMETERS, "Unsupported params combination");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Unsupported params combination");
             }
 
             var permType = authUser.DeterminePermissionType(permissionCtxUser, req.Guid, req.Domain);
@@ -43,7 +43,7 @@ namespace RALROVO.Domain2.Engine
             // permission type is refused before any data is read.
             if (authUserChangeAfter1stLogin && !permType.IsPermissionType_SELF())
             {
-                throw new DomainException(DomainExceptionType.NOT_PERMITTED_AUTHENTICATION_CHANGE_MUST_BE_DONE, "User must change his authentication");
+                throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
             }
 
             // is permitted?
@@ -59,7 +59,7 @@ namespace RALROVO.Domain2.Engine
                     permType,
                     permissionCtxUser
                 ))
-                    throw new DomainException(DomainExceptionType.NOT_AUTHTORIZED_ACCESS_GET_USER_INFO, "User hasn't right for reading other users in domain");
+                    throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "User hasn't right for reading other users in domain");
 
                 // If reading within given domain, I have to have read access for such a domain
                 if (permTypeDomain == PermissionDataKeys.PermissionTypes.NotPermitted &&
@@ -69,7 +69,7 @@ namespace RALROVO.Domain2.Engine
                     permTypeDomain,
                     PermissionContext.App_UserAPI
                 ))
-                    throw new DomainException(DomainExceptionType.NOT_AUTHTORIZED_ACCESS_GET_USER_INFO, "User hasn't right for reading domains");
+                    throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "User hasn't right for reading domains");
 
             }
 
@@ -92,7 +92,7 @@ namespace RALROVO.Domain2.Engine
                 req.IncludingPermissionInfo == true &&
                 res.Count > m_EngineConfig.EngineRequestDeniedItemsCountLimit)
             {
-                throw new DomainException(DomainExceptionType.WRONG_REQUEST_MISSING_PARAMETERS, "Too many results");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Too many results");
             }
 
 

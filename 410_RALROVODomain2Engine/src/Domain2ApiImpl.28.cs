@@ -32,7 +32,7 @@ namespace RALROVO.Domain2.Engine
             auditMessageCtx.PermType = permType;
             if (authUserChangeAfter1stLogin)
             {
-                throw new DomainException(DomainExceptionType.ForceUserPasswordChange, "User must change his authentication");
+                throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
             }
             req.Domain.CheckInputValue("Domain", x => x == Guid.Empty);
             req.User.CheckInputValue("User", x => x == Guid.Empty);
@@ -117,7 +117,7 @@ namespace RALROVO.Domain2.Engine
 			auditMessageCtx.PermType = authUser.DeterminePermissionType(this.permissionCtx, req.DomainUser);
 			if (authUserChangeAfter1stLogin)
 			{
-				throw new DomainException(DomainExceptionType.ForceUserPasswordChange, "User must change his authentication");
+				throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
 			}
 			req.DomainUser.CheckInputValue("DomainUser", x => x == Guid.Empty);
 			req.OverwriteSameIdentityProviderUser.CheckInputValue("OverwriteSameIdentityProviderUser", x => x == null);
@@ -133,7 +133,7 @@ namespace RALROVO.Domain2.Engine
 								null, 1, false, false, false, false, transId, auditMessageCtx);
 				if (postUser_Tmp.Count <= 0)
 				{
-					throw new DomainException(DomainExceptionType.UserNotFound, $"User {req.DomainUser} is not found in thl domain");
+					throw new DomainException(DomainExceptionType.NO_DATA_FOUND, $"User {req.DomainUser} is not found in thl domain");
 				}
 				// 获取Domain详情
 				Dictionary<Guid, DomainInfoDetail> postUser_Domain;

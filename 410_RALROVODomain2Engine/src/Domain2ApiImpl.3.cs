@@ -133,7 +133,7 @@ namespace RALROVO.Domain2.Engine
                         // otherwise startup fails; a missing file only logs a warning.
                         if (string.IsNullOrEmpty(m_Domain2StepsRegistration_MessageContent) || (!m_Domain2StepsRegistration_MessageContent.Contains("{0}") && !m_Domain2StepsRegistration_MessageContent.Contains("{RegistrationCode}")))
                         {
-                            throw new DomainException(DomainExceptionType.InitError, $"EngineConfig.Domain2StepsRegistration_MessageContentFile is empty or hasn't '{{0}}' or '{{RegistrationCode}}' placeholder");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"EngineConfig.Domain2StepsRegistration_MessageContentFile is empty or hasn't '{{0}}' or '{{RegistrationCode}}' placeholder");
                         }
                     }
                 }
@@ -150,7 +150,7 @@ namespace RALROVO.Domain2.Engine
 			}
             catch (Exception ex)
 			{
-				throw new DomainException(DomainExceptionType.InitError, "Error during Domain2API_Impl init!", ex);
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during Domain2API_Impl init!", ex);
 			}
 		}
         

@@ -93,7 +93,7 @@ namespace RALROVO.Domain2.Engine
                         !PermissionManager.IsPermitted(authUser, _thisDomain, UserInfoFull.UserInfoFullKeys.UserInfoBase, permissionType, permissionCtx)
                         )
                     {
-                        throw new DomainException(DomainExceptionType.CurrentUserHasNoRightsForReadExternalUsersInDomain, "User hasn't right for reading external users in domain");
+                        throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "User hasn't right for reading external users in domain");
                     }
 
                     // Permission outcome per owning domain of the listed user. Users from the same
@@ -139,7 +139,7 @@ namespace RALROVO.Domain2.Engine
                                 // This exception type counts as "restricted" and is cached as
                                 // false, so the user is still listed in reduced form. Any other
                                 // DomainException aborts the request.
-                                if (de.ExceptionType == DomainExceptionType.CurrentUserHasNoRightsForReadExternalUsersInDomain)
+                                if (de.ExceptionType == DomainExceptionType.USR_NO_DATA_RIGHT)
                                 {
                                     checkPermissionCache[userToCheck.OwnerContext_Domain] = false;
                                 }

@@ -47,7 +47,7 @@ namespace RALROVO.Domain2.Engine
                     // before any transaction is opened.
                     if (registrationLink == null)
                     {
-                        throw new DomainException(DomainExceptionType.BAD_INPUT, "Bad code!");
+                        throw new DomainException(DomainExceptionType.INPUT_ERROR, "Bad code!");
                     }
 
                     // The Guid suffix gives each call its own transaction name, so concurrent
@@ -82,7 +82,7 @@ namespace RALROVO.Domain2.Engine
                         if (!PermissionManager.IsPermitted(authUser, currentDomain,
                             DomainInfoDetail.DomainInfoDetailKeys.Guid, permissionType, permissionCtx))
                         {
-                            throw new DomainException(DomainExceptionType.NOT_PERMITTED, "User hasn't right for registering domain: " +
+                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for registering domain: " +
                                                                                          registrationLink.Domain);
                         }
 
@@ -92,7 +92,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             // Only a domain waiting for step two may be activated. Repeating the
                             // call after success fails here.
-                            throw new DomainException(DomainExceptionType.NOT_PERMITTED,
+                            throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                                 "Domai is in bad state: " + currentDomain.State);
                         }
 
@@ -133,7 +133,7 @@ namespace RALROVO.Domain2.Engine
                             //Check 
                             if (existsAuths != null && existsAuths.Count > 0)
                             {
-                                throw new DomainException(DomainExceptionType.BAD_INPUT,
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR,
                                     "Domain admin authentication is already declared.");
                             }
 
@@ -162,7 +162,7 @@ namespace RALROVO.Domain2.Engine
                             //No => Check exists or fail
                             if (existsAuths == null || existsAuths.Count == 0)
                             {
-                                throw new DomainException(DomainExceptionType.BAD_INPUT,
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR,
                                     "Domain admin authentication is not declared yet.");
                             }
                         }
@@ -335,7 +335,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             // Updating a contact that cannot be found is treated as bad input, not
                             // as an insert.
-                            throw new DomainException(DomainExceptionType.BAD_INPUT,
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR,
                                 "ContactInfo original not found");
                         }
 

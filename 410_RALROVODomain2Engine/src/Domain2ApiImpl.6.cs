@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Engine
                         Guid = req.Guid,
                         OwnerContext_Domain = req.Domain,
                     }, null, auditMessageCtx))?.OwnerContext_Domain
-                    ?? throw new DomainException(Shared.Exception.DomainExceptionType.DATA_NOT_FOUND, "AddressInfo original not found");
+                    ?? throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "AddressInfo original not found");
                 }
                 else
                 {
@@ -163,7 +163,7 @@ namespace RALROVO.Domain2.Engine
                     Guid = req.Guid,
                     OwnerContext_Domain = req.Domain,
                 }, null, auditMessageCtx)
-                    ?? throw new DomainException(Shared.Exception.DomainExceptionType.DATA_NOT_FOUND, "ContactInfo original not found");
+                    ?? throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "ContactInfo original not found");
 
                 if (!PermissionManager.IsPermitted(
                     authUser
@@ -207,7 +207,7 @@ namespace RALROVO.Domain2.Engine
                     Guid = req.Guid,
                     OwnerContext_Domain = req.Domain,
                 }, null, auditMessageCtx)
-                    ?? throw new DomainException(Shared.Exception.DomainExceptionType.DATA_NOT_FOUND, "AddressInfo original not found");
+                    ?? throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "AddressInfo original not found");
 
                 if (!PermissionManager.IsPermitted(
                     authUser

@@ -54,7 +54,7 @@ namespace RALROVO.Domain2.Engine
                             PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.PermDomainDeleteGroup, null, groupData.OwnerContext_Domain),
                             PermissionDataKeys.PermissionContext.PermDomainDeleteGroup))
                         {
-                            throw new DomainException(Shared.Exception.DomainExceptionType.AuthorizationFailed, "User hasn't right for delete group from his current domain");
+                            throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for delete group from his current domain");
                         }
 
                         // The second check evaluates the create-group context against
@@ -67,7 +67,7 @@ namespace RALROVO.Domain2.Engine
                             PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.PermDomainCreateGroup, null, req.NewDomain, 0),
                             PermissionDataKeys.PermissionContext.PermDomainCreateGroup))
                         {
-                            throw new DomainException(Shared.Exception.DomainExceptionType.AuthorizationFailed, "User hasn't right for create group in new domain");
+                            throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for create group in new domain");
                         }
 
                         // The move only runs once both authorisation checks have succeeded.
@@ -140,14 +140,14 @@ namespace RALROVO.Domain2.Engine
 
                         if (groupInfo == null)
                         {
-                            throw new DomainException(Shared.Exception.DomainExceptionType.NotFound, "Child group not found in request");
+                            throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "Child group not found in request");
                         }
 
                         // Authorisation is checked against the parent's Children key, because
                         // nesting changes the parent's membership list.
                         if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.Children, permissionType, permissionCtx))
                         {
-                            throw new DomainException(Shared.Exception.DomainExceptionType.AuthorizationFailed, "User hasn't right for assign/remove members");
+                            throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for assign/remove members");
                         }
 
                         // The child's Guid is taken from the resolved GroupInfo, so a child found
@@ -195,7 +195,7 @@ namespace RALROVO.Domain2.Engine
 
                  if (groupInfo == null)
                  {
-                     throw new DomainException(Shared.Exception.DomainExceptionType.NotFound, "Child group not found in request");
+                     throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "Child group not found in request");
                  }
 
                  // The audit permission type is set only after both groups have been resolved. A
@@ -204,7 +204,7 @@ namespace RALROVO.Domain2.Engine
 
                  if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.Children, permissionType, permissionCtx))
                  {
-                     throw new DomainException(Shared.Exception.DomainExceptionType.AuthorizationFailed, "User hasn't right for assign/remove members");
+                     throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for assign/remove members");
                  }
 
                  await RALROVO.Domain2.Store.Store.GetInstance().RemoveGroupFromGroupAsync(groupInfo.Guid.Value, req.GroupTarget, string.Empty, auditMessageCtx);

@@ -59,7 +59,7 @@ namespace RALROVO.Domain2.Engine
                    type: permissionType,
                    permissionCtx: permissionCtx))
                 {
-                    throw new DomainException(DomainExceptionType.ServiceUserHasNoPermission, "User hasn't right for reading external groups in domain");
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading external groups in domain");
                 }
 
                 // Data
@@ -106,7 +106,7 @@ namespace RALROVO.Domain2.Engine
                             // A missing-permission error is stored as false, so the group comes
                             // back reduced instead of failing the whole request. Any other domain
                             // error still propagates.
-                            if (ex.ExceptionType == DomainExceptionType.ServiceUserHasNoPermission)
+                            if (ex.ExceptionType == DomainExceptionType.USR_UNAUTHORIZED_RIGHTS)
                             {
                                 checkPermissionCache[groupToCheck.OwnerContext_Domain] = false;
                             }

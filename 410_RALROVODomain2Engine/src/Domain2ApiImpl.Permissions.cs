@@ -43,13 +43,13 @@ namespace RALROVO.Domain2.Engine
 					// The role is round-tripped through its string form so that values outside the
 					// domain role enum are rejected before any permission work.
 					if (!Enum.TryParse(req.Role.ToString(), out role)) 
-						throw new DomainException(DomainExceptionType.ParameterInvalid, nameof(req.Role));
+						throw new DomainException(DomainExceptionType.INPUT_ERROR, nameof(req.Role));
 
 					// A SystemAdmin setting is only accepted without a domain; a domain-scoped
 					// request for this role is rejected as invalid.
 					if(role == DomainInfoRole.DomainInfoRoleKeys_Role.SystemAdmin) {
 						if(req.Domain != null)
-							throw new DomainException(DomainExceptionType.ParameterInvalid, "System admin has only global rights");
+							throw new DomainException(DomainExceptionType.INPUT_ERROR, "System admin has only global rights");
 					}
 
 
@@ -124,7 +124,7 @@ namespace RALROVO.Domain2.Engine
 					// CHECK INPUT ENUM
 					DomainInfoRole.DomainInfoRoleKeys_Role role; 
 					if (!Enum.TryParse(req.Role.ToString(), out role)) 
-						throw new DomainException(DomainExceptionType.ParameterInvalid, nameof(req.Role));
+						throw new DomainException(DomainExceptionType.INPUT_ERROR, nameof(req.Role));
 
 
 
@@ -144,7 +144,7 @@ namespace RALROVO.Domain2.Engine
 							req.Role,
 							req.Domain ?? Guid.NewGuid(),
 							(y) => { return y == dom; }))
-							throw new DomainException(DomainExceptionType.Unhandled, "User hasn't right for reading default permissions of other domains");
+							throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "User hasn't right for reading default permissions of other domains");
 					}
 
 
@@ -207,13 +207,13 @@ namespace RALROVO.Domain2.Engine
 					// CHECK INPUT ENUM
 					DomainInfoRole.DomainInfoRoleKeys_Role role; 
 					if (!Enum.TryParse(req.Role.ToString(), out role)) 
-						throw new DomainException(DomainExceptionType.ParameterInvalid, nameof(req.Role));
+						throw new DomainException(DomainExceptionType.INPUT_ERROR, nameof(req.Role));
 
 					// SystemAdmin limits are global only, so any domain given for this role is
 					// rejected.
 					if(role == DomainInfoRole.DomainInfoRoleKeys_Role.SystemAdmin) {
 						if(req.Domain != null)
-							throw new DomainException(DomainExceptionType.ParameterInvalid, "System admin has only global rights");
+							throw new DomainException(DomainExceptionType.INPUT_ERROR, "System admin has only global rights");
 					}
 
 
@@ -281,7 +281,7 @@ namespace RALROVO.Domain2.Engine
 					// CHECK INPUT ENUM
 					DomainInfoRole.DomainInfoRoleKeys_Role role; 
 					if (!Enum.TryParse(req.Role.ToString(), out role)) 
-						throw new DomainException(DomainExceptionType.ParameterInvalid, nameof(req.Role));
+						throw new DomainException(DomainExceptionType.INPUT_ERROR, nameof(req.Role));
 
 
 
@@ -300,7 +300,7 @@ namespace RALROVO.Domain2.Engine
 							req.Role,
 							req.Domain ?? Guid.NewGuid(),
 							(y) => { return y == dom; }))
-							throw new DomainException(DomainExceptionType.Unhandled, "User hasn't right for reading limit permissions of other domains");
+							throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "User hasn't right for reading limit permissions of other domains");
 					}
 
 

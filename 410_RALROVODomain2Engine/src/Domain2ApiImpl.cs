@@ -186,7 +186,7 @@ namespace RALROVO.Domain2.Engine
                                 {
                                     // A failed authentication is thrown rather than returned, so
                                     // the catch below records the attempt in the audit message.
-                                    throw new DomainException(DomainExceptionType.Authentication_AuthenticationFail);
+                                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT);
                                 }
                                 return response;
 
@@ -287,7 +287,7 @@ namespace RALROVO.Domain2.Engine
                                     permissionType, 
                                     permissionCtx));
 
-                                throw new DomainException(DomainExceptionType.RIGHTS_MissingDataRight,
+                                throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT,
                                     "User hasn't right for impersonate user");
                             }
 
@@ -309,7 +309,7 @@ namespace RALROVO.Domain2.Engine
                             }
                             else
                             {
-                                throw new DomainException(DomainExceptionType.Authentication_AuthenticationFail);
+                                throw new DomainException(DomainExceptionType.USR_NO_RIGHT);
                             }
                             return response;
                         }

@@ -84,7 +84,7 @@ namespace RALROVO.Domain2.Engine
                     }
                     if (oneUser == null)
                     {
-                        throw new DomainException(DomainExceptionType.InvalidInputValue, $"User not found in request: {(item.User != null ? item.User.ToString() : (item.UserFullyQualifiedName))}");
+                        throw new DomainException(DomainExceptionType.INPUT_ERROR, $"User not found in request: {(item.User != null ? item.User.ToString() : (item.UserFullyQualifiedName))}");
                     }
 
                     DomainInfoRole role2 = new DomainInfoRole()
@@ -109,7 +109,7 @@ namespace RALROVO.Domain2.Engine
                         UserInfoBase.UserInfoBaseKeys.DomainRole,
                         permType, permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.NoRight, "User hasn't right for changing role of user in this domain");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                     }
                     await store.AddUserToDomainAsync(oneUser: oneUser,
                         domainInfoRole: role2,

@@ -72,7 +72,7 @@ namespace RALROVO.Domain2.Engine
                     }
                     if (oneUser == null)
                     {
-                        throw new DomainException(DomainExceptionType.InvalidInputValue, $"User not found in request: {(item.User != null ? item.User.ToString() : (item.UserFullyQualifiedName))}");
+                        throw new DomainException(DomainExceptionType.INPUT_ERROR, $"User not found in request: {(item.User != null ? item.User.ToString() : (item.UserFullyQualifiedName))}");
                     }
 
                     // role2.Role starts as the raw requested role; the block below may replace or
@@ -144,7 +144,7 @@ namespace RALROVO.Domain2.Engine
                         UserInfoBase.UserInfoBaseKeys.DomainRole,
                         permType, permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.NoRight, "User hasn't right for changing role of user in this domain");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                     }
                     await store.ChangeUserRoleInDomainAsync(oneUser, role2,
                         tranId,

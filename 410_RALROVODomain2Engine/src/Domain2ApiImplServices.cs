@@ -66,7 +66,7 @@ namespace RALROVO.Domain2.Engine
                     }
                     if (user == null)
                     {
-                        throw new DomainException(DomainExceptionType.DB_ROW_NOT_FOUND, "User not found in request: " + (usr.User != null ? usr.User.ToString() : usr.UserFullyQualifiedName));
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "User not found in request: " + (usr.User != null ? usr.User.ToString() : usr.UserFullyQualifiedName));
                     }
                     var request = new DomainInfoRole
                     {
@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Engine
                         permType: permType,
                         unitPermCtx: permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.PERMISSION_DENIED, "User hasn't right for changing role of user in this domain");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                     }
                     await Store.Store.GetInstance().ChangeUserDomainRoleAsync(user, request,operationId,auditMessageCtx);
                     await UpdateUserLastUpdateAsync((Guid)authUser.Guid, (Guid)user.Guid);

@@ -184,7 +184,7 @@ public partial class Domain2ApiImpl : IDisposable
             UserInfoBase deletedUser = (await Store.Store.GetInstance().GetUserInfoBaseAsync(domain: req.Domain, guid: req.Guid, userNameExact: null, returnTheseProps: null, auditMessageCtx: auditMessageCtx))[0];
             if (!PermissionManager.IsPermitted(authUser, deletedUser, UserInfoBase.UserInfoBaseKeys.NoValue, permissionType, permissionCtx))
             {
-                throw new DomainException(DomainExceptionType.InsufficientPermissions,
+                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                     "User hasn't right for deleting user");
             }
 
@@ -233,7 +233,7 @@ public partial class Domain2ApiImpl : IDisposable
             var userMetadataInfoData = new UserMetadataInfoData { Guid = metadataGuid, OwnerContext_Domain = req.Domain, OwnerContext_User = req.User };
             if (!PermissionManager.IsPermitted(authUser, userMetadataInfoData, UserMetadataInfoData.UserMetadataInfoDataKeys.NoValue, permissionType, permissionCtx))
             {
-                throw new DomainException(DomainExceptionType.InsufficientPermissions, "User hasn't right for deleting metadata of this user");
+                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting metadata of this user");
             }
 
             // The metadata is deleted only once the permission check has passed.

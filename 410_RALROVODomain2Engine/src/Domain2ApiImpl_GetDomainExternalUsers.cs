@@ -46,7 +46,7 @@ namespace RALROVO.Domain2.Engine
 
                   if (!PermissionManager.IsPermitted(authUser, g, UserInfoBase.UserInfoBaseKeys.ChildrenPermissions, permissionType, permissionCtx))
                   {
-                      throw new DomainException(DomainExceptionType.InsufficientRights, "User hasn't right for reading external users in domain");
+                      throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading external users in domain");
                   }
 
                   // Read rights per home domain are checked only for the first user met from that
@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Engine
                           {
                               // A missing right counts as a denial for the whole domain, while
                               // other DomainExceptions propagate out of the request.
-                              if (ex.ExceptionType == DomainExceptionType.InsufficientRights)
+                              if (ex.ExceptionType == DomainExceptionType.USR_UNAUTHORIZED_RIGHTS)
                               {
                                   checkPermissionCache[userToCheck.OwnerContext_Domain] = false;
                               }

@@ -54,7 +54,7 @@ namespace RALROVO.Domain2.Engine
                                || req.IncludingDeviceIdentifier_AYYZF1I5 == true
                         )
                     {
-                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.TOO_HEAVY_REQUEST, "Unsupported params combination");
+                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.REQUEST_DENIED, "Unsupported params combination");
                     }
                 }
 
@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Engine
                         || req.IncludingDeviceInfo == true
                         )))
                     {
-                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.USER_MUST_CHANGE_AUTHENTICATION, $"User must change his authentication");
+                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, $"User must change his authentication");
                     }
                 }
 
@@ -103,7 +103,7 @@ namespace RALROVO.Domain2.Engine
                     UserInfoBase checkUserData = new UserInfoBase { Guid = Guid.NewGuid(), OwnerContext_Domain = domain };
                     if (Shared.Permissions.PermissionManager.IsPermitted(authUser, checkUserData, Shared.DataModel.UserInfoBase.UserInfoBaseKeys.Guid, permissionTypeUser, permissionCtxUser) == false)
                     {
-                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.USER_PERMISSION_DENIED_FOR_READING_DOMAIN, $"User hasn't right for reading other users in domain");
+                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.USR_NO_DATA_RIGHT, $"User hasn't right for reading other users in domain");
                     }
 
                     // The domain read right is checked only when the domain permission type is
@@ -116,7 +116,7 @@ namespace RALROVO.Domain2.Engine
                         DomainInfoDetail removeDetailFake = new DomainInfoDetail { Guid = domain, OwnerContext_Domain = domain };
                         if (Shared.Permissions.PermissionManager.IsPermitted(authUserFake, removeDetailFake, Shared.DataModel.DomainInfoDetail.DomainInfoDetailKeys.Guid, permissionTypeDomain, Shared.Permissions.PermissionDataKeys.PermissionContext.GET_DOMAIN) == false)
                         {
-                            throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.USER_PERMISSION_DENIED_FOR_READING_DOMAIN, $"User hasn't right for reading domains");
+                            throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.USR_NO_DATA_RIGHT, $"User hasn't right for reading domains");
                         }
                     }
                 }
@@ -189,7 +189,7 @@ namespace RALROVO.Domain2.Engine
                         // two matches are rejected.
                         if (userInfoBaseResultList.Count > this.m_EngineConfig.EngineRequestDeniedItemsCountLimit)
                         {
-                            throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.TOO_HEAVY_REQUEST, $"Too many results");
+                            throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.REQUEST_DENIED, $"Too many results");
                         }
                     }
 
@@ -317,7 +317,7 @@ namespace RALROVO.Domain2.Engine
                                                     )
                            ))
                     {
-                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.USER_MUST_CHANGE_AUTHENTICATION, $"User must change his authentication");
+                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, $"User must change his authentication");
                     }
                 }
             }

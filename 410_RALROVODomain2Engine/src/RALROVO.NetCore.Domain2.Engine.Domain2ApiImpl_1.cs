@@ -110,7 +110,7 @@ namespace RALROVO.Domain2.Engine
                     }
 
                     if (targetGroup == null)
-                        throw new DomainException(DomainExceptionType.GROUP_NOT_FOUND
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND
                                                   , "Group not found in request: " + (reqGroup.Group != null ? reqGroup.Group.ToString() : reqGroup.GroupFullyQualifiedName));
 
                     DomainInfoRole roleRelation = new DomainInfoRole()
@@ -138,7 +138,7 @@ namespace RALROVO.Domain2.Engine
                                                 , authPermType
                                                 , this.permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.FAIL_PERMISSION_CHECK
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS
                                                     , "User hasn't right for changing role of group in this domain");
                     }
 

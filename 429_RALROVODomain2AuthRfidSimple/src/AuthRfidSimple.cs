@@ -158,7 +158,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			// The pepper is checked only after the cache timings are set. If it is null or empty,
 			// init throws and the cache is not created, so nothing can be hashed or looked up.
 			if (string.IsNullOrEmpty(m_Pepper))
-				throw new DomainException(DomainExceptionType.unknownError, "Error during Auth.RfidSimple init!");
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during Auth.RfidSimple init!");
 
 			ResetCache();
 		}
@@ -189,7 +189,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
             // Token creation needs a positive AuthTime, in minutes, in the user's domain policy.
             // ValueAsInt.Value is read only after Value is known to be non-empty.
             if (domLimit == null || string.IsNullOrEmpty(domLimit.Value) || domLimit.ValueAsInt.Value <= 0)
-				throw new DomainException(DomainExceptionType.unknownError, "tokenValidity missing in domain policy or bad value");
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "tokenValidity missing in domain policy or bad value");
 
 			DateTime nowUtc = DateTime.UtcNow;
 			TokenInfo tokenInfo = new TokenInfo()
@@ -236,7 +236,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 		{
 			// The yield keeps the method asynchronous. Every call ends in the exception.
 			await Task.Yield();
-			throw new DomainException(DomainExceptionType.loginFailedAccountNotFound, "auth with impersonation is not supported in RFID auth type");
+			throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "auth with impersonation is not supported in RFID auth type");
 		}
 
 		/// <summary>
@@ -257,7 +257,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 				// out at ValidToUtc.
 				int tkValiditity;
 				if (!Int32.TryParse(token.CustomData, out tkValiditity)) // Check if string is integer
-					throw new DomainException(DomainExceptionType.unknownError, "Token validity shift couldn't be parsed to int: " + token.CustomData);
+					throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Token validity shift couldn't be parsed to int: " + token.CustomData);
 
                 // Extends only once less than half of the authtime remains, and the new expiry is
                 // now plus half of it. Example: with 60 minutes stored, a token with 20 minutes
@@ -302,10 +302,10 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 		public async Task UpdateAuthAsync(AuthInfo authInfo, UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
 			if (authInfo.OldAuthData == null)
-				throw new DomainException(DomainExceptionType.loginFailedAccountNotFound, "Auth.RfidSimple: OldAuthData needed");
+				throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Auth.RfidSimple: OldAuthData needed");
 
 			if (!authInfo.Guid.HasValue)
-				throw new DomainException(DomainExceptionType.loginFailedAccountNotFound, "Auth.RfidSimple: Guid needed");
+				throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Auth.RfidSimple: Guid needed");
 
 			// check domain name into user data
 			AuthDataRfidSimple authData = authInfo.GetAuthData();
@@ -325,13 +325,13 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			oldAuthInfoCheck.AuthData = new AuthDataRfidSimple() { Domain = authData.Domain, ChipNumber = oldAuthData.ChipNumber };
 			InternalAuthOnceResult oldLoginResult = await AuthenticateOnceAsync(authInfo: oldAuthInfoCheck, defaultDomainByConfig: null, defaultDomainBehaviour: DefaultDomainBehaviour.VerifyHint, auditMessageCtx: auditMessageCtx);
 			if (!oldLoginResult.IsSuccess)
-				throw new DomainException(DomainExceptionType.loginFailedAccountNotFound, "Auth.RfidSimple: OldAuthData is not correct");
+				throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Auth.RfidSimple: OldAuthData is not correct");
 			// The guids are compared only after both are known to be set, so a null on either side
 			// gives a clear internal error instead of a false mismatch.
 			if (!oldLoginResult.User.Guid.HasValue || !user.Guid.HasValue)  // should not happen because of previos check
-				throw new DomainException(DomainExceptionType.unknownError, "Auth.RfidSimple: Internal error: Guid of user is NULL");
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth.RfidSimple: Internal error: Guid of user is NULL");
 			if (oldLoginResult.User.Guid != user.Guid)
-				throw new DomainException(DomainExceptionType.loginFailedAccountNotFound, "Auth.RfidSimple: user mismatch");
+				throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Auth.RfidSimple: user mismatch");
 
 			// insert created datetime ...
 			authInfo = await GetCheckAuthDataOnInsertUpdateAsync(authInfo: authInfo, user: user, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
@@ -384,7 +384,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 		public async Task ResetAuthAsync(AuthInfo authInfo, UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
 			if (!authInfo.Guid.HasValue)
-				throw new DomainException(DomainExceptionType.loginFailedAccountNotFound, "Auth.RfidSimple: Guid needed");
+				throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Auth.RfidSimple: Guid needed");
 
 			// Reset needs no OldAuthData and does no old-chip check, unlike UpdateAuthAsync.
 			AuthDataRfidSimple authData = authInfo.GetAuthData();
@@ -502,7 +502,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			{
 				// Records that were hashed with an algorithm this enum does not handle cannot be
 				// verified at all. Any new value needs its own branch here.
-				throw new DomainException(DomainExceptionType.unknownError, "Unsupported hash algorithm: " + algorithm.ToString());
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Unsupported hash algorithm: " + algorithm.ToString());
 			}
 
 			using (SHA256Managed SHA256 = new SHA256Managed())
@@ -530,12 +530,12 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 		private async Task<AuthInfo> GetCheckAuthDataOnInsertUpdateAsync(AuthInfo authInfo, UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
 			if (user.Guid == null)
-				throw new DomainException(DomainExceptionType.unknownError, "Auth.RfidSimple internal error - user Guid is null on Insert/Update operation");
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth.RfidSimple internal error - user Guid is null on Insert/Update operation");
 
 			// get chipNumber of new authInfo
 			AuthDataRfidSimple authData = authInfo.GetAuthData();
 			if (string.IsNullOrEmpty(authData.ChipNumber))
-				throw new DomainException(DomainExceptionType.unknownError, "Auth.RfidSimple internal error - user AuthData is null or empty, chipNumber expected");
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth.RfidSimple internal error - user AuthData is null or empty, chipNumber expected");
 
 			// if user ob is empty, downloads basic user
 			if (user.UserInfoBaseData == null || string.IsNullOrEmpty(user.UserInfoBaseData.Login))
@@ -549,7 +549,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 					user = users[0];  // strongly typed user info
 				}
 				else
-					throw new DomainException(DomainExceptionType.unknownError, "Auth.RfidSimple internal error - system couldn't find info about user: " + user.Guid.Value.ToString());
+					throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth.RfidSimple internal error - system couldn't find info about user: " + user.Guid.Value.ToString());
 			}
 
 			// check user domain policy
@@ -579,7 +579,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			foreach (AuthInfo authInfoEx in authInfos)
 			{
 				if (CompareHash(authInfoEx.GetChipNumHash(), authInfo.GetChipNumHash()))
-					throw new DomainException(DomainExceptionType.unknownError, "Auth.RfidSimple: Fatal error: hash of chipNumber is not unique");
+					throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth.RfidSimple: Fatal error: hash of chipNumber is not unique");
 			}
 
 			return authInfo;
@@ -592,7 +592,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 
 			AuthDataRfidSimple authData = authInfo.GetAuthData();
 			if (String.IsNullOrEmpty(authData.ChipNumber))
-				throw new DomainException(DomainExceptionType.loginFailedAccountNotFound, "authData: chipNumber not found");
+				throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "authData: chipNumber not found");
 
 			// try cache
 			Guid? loginGuid = GetCachedUserGuid(authData.ChipNumber);
@@ -643,7 +643,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 						// User is VALID and right chipNumber was found. So set user and exit the loop
 						// check expired chipNumber
 						if (auth.ValidTo <= DateTime.UtcNow)
-							throw new DomainException(DomainExceptionType.authenticationFailed, "Auth.RfidSimple: Chip number expire");
+							throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Auth.RfidSimple: Chip number expire");
 
 						user = (await Store.Store.GetInstance().GetUserInfoBaseAsync(loginGuid: null, userGuid: auth.OwnerContext_User, isReturnAddresses: true, isReturnPhones: true, isReturnRoles: true, isReturnSecGroups: true, transactionName: transactionName, auditMessageCtx: auditMessageCtx))[0];
 

@@ -49,7 +49,7 @@ namespace RALROVO.Domain2.Store.Cache
             try
             {
                 if (cacheConfig == null)
-                    throw new DomainException(DomainExceptionType.Cache_TokenCacheNotInit, "cacheConfig is null");
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, "cacheConfig is null");
 
                 // Both config values are milliseconds cast to int.
                 m_CacheElementValidity = new TimeSpan(0, 0, 0, 0, (int)cacheConfig.CacheElementValidity);
@@ -60,7 +60,7 @@ namespace RALROVO.Domain2.Store.Cache
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.EXCEPTION, "Error during cache init!", ex);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during cache init!", ex);
             }
         }
         #endregion

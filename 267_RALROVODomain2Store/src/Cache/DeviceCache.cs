@@ -83,7 +83,7 @@ namespace RALROVO.Domain2.Store.Cache
             }
             catch (Exception exc)
             {
-                throw new DomainException(DomainExceptionType.DeviceCacheIsNotInitialized, "Error during device cache init!", exc);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, "Error during device cache init!", exc);
             }
 
             m_CacheLock = new ReaderWriterLockSlim();
@@ -148,7 +148,7 @@ namespace RALROVO.Domain2.Store.Cache
         private void CheckIfInit()
         {
             if (!m_IsInitialized)
-                throw new DomainException(DomainExceptionType.INVALID_OPERATION, "DeviceCache is not initialized!");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "DeviceCache is not initialized!");
         }
         /// <summary>
         /// Removes devices whose ValidTill has passed, from storage and then from the cache. The
@@ -340,7 +340,7 @@ namespace RALROVO.Domain2.Store.Cache
                         {
                             if (deviceInfo.Guid != null)
                                 if (devicesWithSameIdentifier.First().Guid.Value != deviceInfo.Guid.Value)
-                                    throw new DomainException(DomainExceptionType.DataIntegrity, "DeviceInfo has filled Guid but his Guid does not match");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "DeviceInfo has filled Guid but his Guid does not match");
 
                             if (deviceInfo.Guid == null)
                                 deviceInfo.Guid = devicesWithSameIdentifier.First().Guid;
@@ -501,7 +501,7 @@ namespace RALROVO.Domain2.Store.Cache
                             }
                         }
                         else
-                            throw new DomainException(DomainExceptionType.INVALID_OPERATION, "This device doesn't exist");
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "This device doesn't exist");
                     }
                     finally
                     {
@@ -540,11 +540,11 @@ namespace RALROVO.Domain2.Store.Cache
                     try
                     {
                         if (deviceInfo == null || deviceInfo.Guid == null || string.IsNullOrEmpty(deviceInfo.Application))
-                            throw new DomainException(DomainExceptionType.INVALID_OPERATION, "This device has not guid or application is emty");
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "This device has not guid or application is emty");
 
                         var deviceInDB = GetDeviceInternal_NeedReadLock(userGuid: deviceInfo.OwnerContext_User, deviceGuid: deviceInfo.Guid.Value, application: deviceInfo.Application).FirstOrDefault();
                         if (deviceInDB == null)
-                            throw new DomainException(DomainExceptionType.INVALID_OPERATION, "This device doesn't exist");
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "This device doesn't exist");
                         else
                         {
                             // LastActivity is never moved backwards: a cached value newer than the
@@ -589,7 +589,7 @@ namespace RALROVO.Domain2.Store.Cache
         public async Task UpdateDevice(DeviceInfo deviceInfo, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             if (deviceInfo == null || deviceInfo.Guid == null)
-                throw new DomainException(DomainExceptionType.INVALID_OPERATION, "This device has not guid");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "This device has not guid");
 
             FixDeviceApplicaion(deviceInfo);
 

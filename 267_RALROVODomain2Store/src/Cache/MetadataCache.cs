@@ -86,7 +86,7 @@ namespace RALROVO.Domain2.Store.Cache
                 // loops below would have nothing to do.
                 if (metadata.ApplicationInfo == null || metadata.Metadata == null || metadata.Metadata.Count == 0)
                 {
-                    throw new DomainException(DomainExceptionType.Unable_to_use_cusrrent_token, "metadata.ApplicationInfo and metadata.Metadata can not be null or emty");
+                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "metadata.ApplicationInfo and metadata.Metadata can not be null or emty");
                 }
                 var cachedOrigMetadata = new UserMetadataInfo();
                 cachedOrigMetadata.ApplicationInfo = metadata.ApplicationInfo;
@@ -135,7 +135,7 @@ namespace RALROVO.Domain2.Store.Cache
             {
                 if (metadata.ApplicationInfo == null)
                 {
-                    throw new DomainException(DomainExceptionType.Unable_to_use_cusrrent_token, "metadata.ApplicationInfo can not be null");
+                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "metadata.ApplicationInfo can not be null");
                 }
                 // The store insert happens outside the cache lock and before eviction. If it
                 // throws, the cached list is left untouched.

@@ -79,7 +79,7 @@ namespace RALROVO.Domain2.Store.Cache
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.EXCEPTION, "Error during token cache init!", ex);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during token cache init!", ex);
             }
 
             // These are created only after the config check passes, so a failed Initialize leaves
@@ -149,7 +149,7 @@ namespace RALROVO.Domain2.Store.Cache
         private void CheckIfInit()
         {
             if (!m_IsInitialized)
-                throw new DomainException(DomainExceptionType.Cache_TokenCacheNotInit, "TokenCache is not initialized!");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, "TokenCache is not initialized!");
         }
 
         /// <summary>
@@ -342,7 +342,7 @@ namespace RALROVO.Domain2.Store.Cache
                     {
                         //Check if this token exists
                         if (m_TokenCache.ContainsKey(tokenInfo.Token))
-                            throw new DomainException(DomainExceptionType.Cache_TokenCacheNotInit,
+                            throw new DomainException(DomainExceptionType.STORE_ERROR,
                                                             "This token already exists");
 
                         //Add token
@@ -461,7 +461,7 @@ namespace RALROVO.Domain2.Store.Cache
                             }
                         }
                         else
-                            throw new DomainException(DomainExceptionType.Cache_TokenCacheNotInit, "This token doesn't exist");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "This token doesn't exist");
                     }
                     finally
                     {
@@ -521,7 +521,7 @@ namespace RALROVO.Domain2.Store.Cache
                             }
                         }
                         else
-                            throw new DomainException(DomainExceptionType.Cache_TokenCacheNotInit, "This token doesn't exist");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "This token doesn't exist");
                     }
                     finally
                     {

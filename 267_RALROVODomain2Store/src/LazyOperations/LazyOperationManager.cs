@@ -50,14 +50,14 @@ namespace RALROVO.Domain2.Store.LazyOperations
 
 			if (m_Logger == null)
 			{
-				throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.CoreException, $"LazyOperationManager: logger is null");
+				throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, $"LazyOperationManager: logger is null");
 			}
 		}
 		public static void AddAction(Action<string> action, bool isReadnOnlyTransaction)
 		{
 			if (action == null)
 			{
-				throw new DomainException(DomainExceptionType.CoreException, $"LazyOperationManager: action can't be null!");
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"LazyOperationManager: action can't be null!");
 			}
 
 			// A write lock is needed here because the timer thread reads and removes entries at

@@ -48,7 +48,7 @@ namespace RALROVO.Domain2.Store.Rules
             m_Logger = loggerFactory?.CreateLogger(typeof(StoreRules));
             if (m_Logger == null)
             {
-                throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.DataModelError, "StoreRules: logger is null");
+                throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, "StoreRules: logger is null");
             }
 
             m_IsLoginAndGroupNameUniqueOnSystemLayer = storeConfig?.IsLoginAndGroupNameUniqueOnSystemLayer ?? false;
@@ -142,7 +142,7 @@ namespace RALROVO.Domain2.Store.Rules
         public static async Task CheckContactNameUniqueness(ContactInfo contactInfo, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             bool isUnique = false;
-            if (contactInfo.OwnerContext_Domain == Guid.Empty) { throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Internal error: contact has't set domain owner context"); }
+            if (contactInfo.OwnerContext_Domain == Guid.Empty) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal error: contact has't set domain owner context"); }
 
             if (string.IsNullOrEmpty(contactInfo.Name) == false)
             {
@@ -157,7 +157,7 @@ namespace RALROVO.Domain2.Store.Rules
 
         public static async Task<ContactInfo> GetContactInfoOriginal(ContactInfo contactInfo, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            if (contactInfo.OwnerContext_Domain == Guid.Empty || contactInfo.Guid == null) { throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Internal error: contact hasn't set domain owner context or guid"); }
+            if (contactInfo.OwnerContext_Domain == Guid.Empty || contactInfo.Guid == null) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal error: contact hasn't set domain owner context or guid"); }
             var contacts = await Store.GetInstance().GetContactInfoAsync(contactInfo.OwnerContext_Domain, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 
             var contOrig = contacts?.FirstOrDefault(x => x.Guid == contactInfo.Guid);
@@ -167,7 +167,7 @@ namespace RALROVO.Domain2.Store.Rules
 
         public static async Task<ContactInfoData> GetContactInfoDataOriginal(ContactInfoData contactInfoData, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            if (contactInfoData.OwnerContext_Domain == Guid.Empty || contactInfoData.Guid == null) { throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Internal error: contactData has't set domain owner context or guid"); }
+            if (contactInfoData.OwnerContext_Domain == Guid.Empty || contactInfoData.Guid == null) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal error: contactData has't set domain owner context or guid"); }
             var contacts = await Store.GetInstance().GetContactInfoAsync(contactInfoData.OwnerContext_Domain, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 
             var contDetOrig = contacts?.SelectMany(x => x.ContactDetail).FirstOrDefault(x => x.Guid == contactInfoData.Guid);
@@ -177,7 +177,7 @@ namespace RALROVO.Domain2.Store.Rules
 
         public static async Task<AddressInfo> GetAddressInfoOriginal(AddressInfo addressInfo, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            if (addressInfo.OwnerContext_Domain == Guid.Empty || addressInfo.Guid == null) { throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Internal error: Address hasn't set domain owner context or guid"); }
+            if (addressInfo.OwnerContext_Domain == Guid.Empty || addressInfo.Guid == null) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal error: Address hasn't set domain owner context or guid"); }
             var addresss = await Store.GetInstance().GetAddressInfoAsync(addressInfo.OwnerContext_Domain, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 
             var addrOrig = addresss?.FirstOrDefault(x => x.Guid == addressInfo.Guid);
@@ -203,7 +203,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             if (limit == null)
             {
-                throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Internal error: SystemLimit not found");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal error: SystemLimit not found");
             }
 
             var limitValue = 0;
@@ -213,7 +213,7 @@ namespace RALROVO.Domain2.Store.Rules
             // check below then throws for any used count of 0 or more.
             if (limit.ValueAsInt == 0)
             {
-                throw new DomainException(DomainExceptionType.TooManyEntities, $"{limitKey.ToString()} (limit = 0)");
+                throw new DomainException(DomainExceptionType.DOMAIN_LIMITS_EXCEEDED, $"{limitKey.ToString()} (limit = 0)");
             }
 
             //find used limit in used limit list
@@ -227,7 +227,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             if (limitUsedValue >= limitValue)
             {
-                throw new DomainException(DomainExceptionType.TooManyEntities, $"{limitKey.ToString()}");
+                throw new DomainException(DomainExceptionType.DOMAIN_LIMITS_EXCEEDED, $"{limitKey.ToString()}");
             }
         }
 
@@ -238,7 +238,7 @@ namespace RALROVO.Domain2.Store.Rules
         {
             if (domainGuid == Guid.Empty)
             {
-                throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "DomainGuid is emty");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "DomainGuid is emty");
             }
 
             // limit list
@@ -252,7 +252,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             if (limit == null)
             {
-                throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Internal error: Limit not found");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal error: Limit not found");
             }
 
             var limitValue = 0;
@@ -260,7 +260,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             if (limit.ValueAsInt == 0)
             {
-                throw new DomainException(DomainExceptionType.TooManyEntities, $"{limitKey.ToString()} (limit = 0)");
+                throw new DomainException(DomainExceptionType.DOMAIN_LIMITS_EXCEEDED, $"{limitKey.ToString()} (limit = 0)");
             }
 
             //find used limit in used limit list
@@ -274,7 +274,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             if (limitUsedValue >= limitValue)
             {
-                throw new DomainException(DomainExceptionType.TooManyEntities, $"{limitKey.ToString()}");
+                throw new DomainException(DomainExceptionType.DOMAIN_LIMITS_EXCEEDED, $"{limitKey.ToString()}");
             }
         }
 
@@ -343,7 +343,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             if (dom.State != DomainInfoDetailKeys_State.Created)
             {
-                throw new DomainException(DomainExceptionType.BadState, $"Domain isn't ready to create user, state = {dom.State}");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"Domain isn't ready to create user, state = {dom.State}");
             }
         }
 
@@ -394,7 +394,7 @@ namespace RALROVO.Domain2.Store.Rules
                     }
                     else // domain isn't present in input object => group must exist in storage, get domain guid from storage
                     {
-                        if (groupInfo.Guid == null) { throw new DomainException(DomainExceptionType.DataModelError, "StoreRules: Domain is not present in group object"); }
+                        if (groupInfo.Guid == null) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "StoreRules: Domain is not present in group object"); }
                         var groups = await StoreProvider.GetProvider().GetStore().GetGroupInfoAsync(null, groupInfo.Guid, null, null, null, null, false, true, false, false, transactionName, auditMessageCtx);
                         domainGuid = groups[0].DomainInfoRole.DomainInfo.Guid.Value;
                     }
@@ -541,7 +541,7 @@ namespace RALROVO.Domain2.Store.Rules
             if (auditMessage != null)
             {
                 // An audit message without a context is rejected; a null message is ignored.
-                if (auditMessage.AuditMessageCtx == null) { throw new DomainException(DomainExceptionType.DataModelError, "Audit internal error: auditMessage and auditMessageCtx can't be null"); }
+                if (auditMessage.AuditMessageCtx == null) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Audit internal error: auditMessage and auditMessageCtx can't be null"); }
 
                 var logInfo = new LogInfo()
                 {
@@ -1152,7 +1152,7 @@ namespace RALROVO.Domain2.Store.Rules
         {
             if (user.Guid == null)
             {
-                throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.DataModelError, "StoreRules: user.Guid is null");
+                throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, "StoreRules: user.Guid is null");
             }
 
             UserInfoBase userInfoBase = (await Store.GetInstance().GetUserInfoBaseAsync(null, user.Guid.Value, null, null, null, null, false, true, false, true, transactionName, auditMessageCtx, false))[0];
@@ -1197,7 +1197,7 @@ namespace RALROVO.Domain2.Store.Rules
         }
         public static async Task<bool> PermanentlyDeleteUserOrUpdateStateOnly(UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            if (user.Guid == null) { throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.DataModelError, "StoreRules: user.Guid is null"); }
+            if (user.Guid == null) { throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, "StoreRules: user.Guid is null"); }
 
             UserInfoBase userInfoBase = (await StoreProvider.GetProvider().GetStore().GetUserInfoBaseAsync(null, user.Guid.Value, null, null, null, null, false, true, false, false, transactionName, auditMessageCtx))[0];
 
@@ -1224,7 +1224,7 @@ namespace RALROVO.Domain2.Store.Rules
         {
             if (userDetail != null && string.IsNullOrEmpty(userDetail.Mail) == false && Regex.IsMatch(userDetail.Mail, @"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$") == false)
             {
-                throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.MailIsNotValid, "StoreRules: Email is not valid.");
+                throw new Domain2.Shared.Exception.DomainException(DomainExceptionType.INPUT_ERROR, "StoreRules: Email is not valid.");
             }
         }
         /// <summary>
@@ -1246,7 +1246,7 @@ namespace RALROVO.Domain2.Store.Rules
                     }
                     else // domain isn't present in input object => user must exist in storage, get domain guid from storage
                     {
-                        if (user.Guid == null) { throw new DomainException(DomainExceptionType.DataModelError, "StoreRules: Domain is not present in user object"); }
+                        if (user.Guid == null) { throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "StoreRules: Domain is not present in user object"); }
                         var users = await StoreProvider.GetProvider().GetStore().GetUserInfoBaseAsync(null, user.Guid, null, null, null, null, true, false, false, false, transactionName, auditMessageCtx);
                         domainGuid = users[0].DomainInfoRole.DomainInfo.Guid.Value;
                     }
@@ -1354,7 +1354,7 @@ namespace RALROVO.Domain2.Store.Rules
         {
             if (umi.ApplicationInfo == null || umi.ApplicationInfo.Id.HasValue == false || umi.Metadata == null)
             {
-                throw new DomainException(DomainExceptionType.DataModelError, "Store rules: UserMetadataInfo object is without ApplicationInfo or without Metadata");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Store rules: UserMetadataInfo object is without ApplicationInfo or without Metadata");
             }
 
             List<UserMetadataInfoData> result = new List<UserMetadataInfoData>();

@@ -52,7 +52,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
         {
             var authData = authInfo.AuthData as AuthData;
             if (authData == null)
-                throw new DomainException(DomainExceptionType.DomainExceptionTypeSYSTEM, "Atuh.UsrPwd: AuthData is null or bad IKVData type");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Atuh.UsrPwd: AuthData is null or bad IKVData type");
             return authData;
         }
 
@@ -60,7 +60,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
         {
             var authData = authInfo.OldAuthData as AuthData;
             if (authData == null)
-                throw new DomainException(DomainExceptionType.DomainExceptionTypeSYSTEM, "Atuh.UsrPwd: OldAuthData is null or bad IKVData type");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Atuh.UsrPwd: OldAuthData is null or bad IKVData type");
             return authData;
         }
     }

@@ -37,7 +37,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
 
             // The Guid is needed below for deleting history rows and for loading the user by Guid.
             if (!user.Guid.HasValue)
-                throw new DomainException(DomainExceptionType.DomainExceptionTypeSYSTEM, "Users Guid is emty");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Users Guid is emty");
 
             // Every policy key read here must be present with a value, or GetPpolicyKey throws a
             // system error.
@@ -164,7 +164,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
             if (item != null)
                 if (item.Value != null)
                     return item.Value.Value;
-            throw new DomainException(DomainExceptionType.DomainExceptionTypeSYSTEM, $"Policy is not set for key: {key.ToString()}");
+            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"Policy is not set for key: {key.ToString()}");
         }
 
         [Flags]

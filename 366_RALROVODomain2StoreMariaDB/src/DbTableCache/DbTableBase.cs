@@ -860,7 +860,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
                 // would merge unrelated refreshes.
                 if (String.IsNullOrEmpty(transaction))
                 {
-                    throw new DomainException(RALROVO.Domain2.Shared.Exception.DomainExceptionType.InvalidOperation, "Internal critical error: transaction passed to WaitForDataFillGateAndRunOperation() is emty, contact programmer");
+                    throw new DomainException(RALROVO.Domain2.Shared.Exception.DomainExceptionType.INPUT_ERROR, "Internal critical error: transaction passed to WaitForDataFillGateAndRunOperation() is emty, contact programmer");
                 }
 
                 // A null operation does nothing and touches no gate state.

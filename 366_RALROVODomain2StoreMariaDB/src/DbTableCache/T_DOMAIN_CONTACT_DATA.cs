@@ -80,7 +80,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 				return result;
 			}
 			catch (DomainException ex) { throw ex; }
-			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseError, ex); }
+			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
 			finally
 			{
 				// Only a connection created for this call is closed; a transaction's connection

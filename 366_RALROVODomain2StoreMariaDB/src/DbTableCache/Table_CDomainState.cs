@@ -65,7 +65,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 			catch (MySqlException exMySql) {
 				// Driver errors become CanNotCommunicateWithResource with the MySqlException kept
 				// as the inner cause; a DomainException passes through unchanged.
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// Closing a shared transaction connection here would break the rest of that
 				// transaction, hence the isTransactionSet check.

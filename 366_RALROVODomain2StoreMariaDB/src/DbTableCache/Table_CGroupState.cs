@@ -63,7 +63,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 				throw exDomain;	
 			}
 			catch (MySqlException exMySql) {
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// The connection is released only when this method opened it.
 				if(isTransactionSet == false && conn != null) {

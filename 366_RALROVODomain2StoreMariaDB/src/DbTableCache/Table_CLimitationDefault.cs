@@ -65,7 +65,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 				throw exDomain;	
 			}
 			catch (MySqlException exMySql) {
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// A borrowed transaction connection must stay open for the caller.
 				if(isTransactionSet == false && conn != null) {

@@ -77,7 +77,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 			catch (MySqlException exMySql) {
 				// Only MySqlException is translated; other exceptions, including a failed Guid
 				// read, propagate unchanged.
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				if(isTransactionSet == false && conn != null) {
 					conn.Close();

@@ -65,7 +65,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 			}
 			catch (MySqlException exMySql) {
 				// Wraps only driver errors as CanNotCommunicateWithResource.
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// Cleanup applies only to connections owned by this call.
 				if(isTransactionSet == false && conn != null) {

@@ -62,7 +62,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 				throw exDomain;	
 			}
 			catch (MySqlException exMySql) {
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// Only a connection opened for this call is closed.
 				if(isTransactionSet == false && conn != null) {

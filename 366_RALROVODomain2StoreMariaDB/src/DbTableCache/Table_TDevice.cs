@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 				throw exDomain;	
 			}
 			catch (MySqlException exMySql) {
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// Closes the connection only when it was opened for this call.
 				if(isTransactionSet == false && conn != null) {

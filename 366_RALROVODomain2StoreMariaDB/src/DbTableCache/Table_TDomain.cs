@@ -68,7 +68,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 				return result;
 			}
 			catch (DomainException ex) { throw ex; }
-			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseError, ex); }
+			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
 			finally
 			{
 				// Only a connection this method did not share with a transaction may be closed, or

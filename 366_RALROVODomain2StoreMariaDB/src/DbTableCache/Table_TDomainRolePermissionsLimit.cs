@@ -71,7 +71,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // Driver errors surface only as DomainException, so callers need one catch type
                 // for every table read.
-                throw new DomainException( DomainExceptionType.NosqlQueryFailed, excep );
+                throw new DomainException( DomainExceptionType.STORE_ERROR, excep );
             }
             finally
             {

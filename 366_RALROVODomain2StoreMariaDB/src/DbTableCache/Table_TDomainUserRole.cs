@@ -85,7 +85,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             catch ( MySqlException excep )
             {
                 // The original MySqlException is kept as the inner exception for diagnosis.
-                throw new DomainException( DomainExceptionType.NosqlQueryFailed, excep );
+                throw new DomainException( DomainExceptionType.STORE_ERROR, excep );
             }
             finally
             {

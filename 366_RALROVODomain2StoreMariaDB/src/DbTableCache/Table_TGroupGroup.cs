@@ -79,7 +79,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             }
             catch ( MySqlException excep )
             {
-                throw new DomainException( DomainExceptionType.NosqlQueryFailed, excep );
+                throw new DomainException( DomainExceptionType.STORE_ERROR, excep );
             }
             finally
             {

@@ -85,7 +85,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // Driver failures reach callers only as DomainException with the original as inner
                 // exception.
-                throw new DomainException( DomainExceptionType.NosqlQueryFailed, excep );
+                throw new DomainException( DomainExceptionType.STORE_ERROR, excep );
             }
             finally
             {

@@ -124,7 +124,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 			catch (MySqlException ex)
 			{
 				throw new Domain2.Shared.Exception.DomainException(
-					 Domain2.Shared.Exception.DomainExceptionType.DbError, ex
+					 Domain2.Shared.Exception.DomainExceptionType.STORE_ERROR, ex
 				 );
 			}
 			finally

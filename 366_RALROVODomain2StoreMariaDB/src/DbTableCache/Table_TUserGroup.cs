@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // Driver errors reach callers only as StoreConnectionSqlError, with the original
                 // exception kept as the inner one.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

@@ -90,7 +90,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // The SQL error is wrapped in the domain's exception type, and the driver
                 // exception is kept as the inner one.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

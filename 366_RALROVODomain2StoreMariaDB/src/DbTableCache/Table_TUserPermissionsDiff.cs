@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // Only MySqlException is turned into StoreConnectionSqlError; any other exception
                 // propagates as it is.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

@@ -95,7 +95,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 			{
 				// Database failures reach callers only as DomainException with type DbError,
 				// carrying the MySqlException as inner exception.
-				throw new DomainException(DomainExceptionType.DbError, exc);
+				throw new DomainException(DomainExceptionType.STORE_ERROR, exc);
 			}
 			finally
 			{

@@ -102,7 +102,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // Driver failures become StoreConnectionSqlError, with the original exception as
                 // the inner one.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

@@ -82,7 +82,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             catch (MySqlException exception)
             {
                 // Only database errors are mapped to StoreConnectionSqlError.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

@@ -114,7 +114,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // SQL errors are reported as StoreConnectionSqlError, with the cause kept as the
                 // inner exception.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

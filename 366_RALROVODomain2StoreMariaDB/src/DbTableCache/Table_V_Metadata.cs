@@ -90,7 +90,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             catch (MySqlException exception)
             {
                 // The driver exception is wrapped as StoreConnectionSqlError.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

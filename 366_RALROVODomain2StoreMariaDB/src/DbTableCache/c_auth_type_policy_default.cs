@@ -69,7 +69,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             }
             catch (MySqlException exc)
             {
-                throw new DomainException(DomainExceptionType.MariaDBOperationFailed, exc);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exc);
             }
             finally
             {

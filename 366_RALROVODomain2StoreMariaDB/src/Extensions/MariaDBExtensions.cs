@@ -79,7 +79,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Extensions
                         }
                         else
                         {
-                            throw new DomainException(DomainExceptionType.StoreError, "MariaDB store error: Key is not nullable but value is null " + kv.Key);
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "MariaDB store error: Key is not nullable but value is null " + kv.Key);
                         }
                     }
                     else if (string.IsNullOrEmpty(reader.GetString(kv.Value)) && DataModelHelpers.IsNullable(property.PropertyType))
@@ -143,7 +143,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Extensions
                     // model is never left half filled without notice.
                     if (!parsed)
                     {
-                        throw new DomainException(DomainExceptionType.StoreError, "MariaDB store error: Key could not be parsed: " + kv.Key);
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "MariaDB store error: Key could not be parsed: " + kv.Key);
                     }
                 }
             }
@@ -208,7 +208,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Extensions
             // update without a where clause is never returned.
             if (sb.Length == 0 || string.IsNullOrEmpty(whereClause) || param.Count == 0)
             {
-                throw new DomainException(DomainExceptionType.StoreError, "MariaDB store error: SQL update statement is broken");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, "MariaDB store error: SQL update statement is broken");
             }
             return new Tuple<string, List<MySqlParameter>>(sb.Append(whereClause).ToString(), param);
         }
@@ -290,7 +290,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Extensions
 
             if (sb2.Length == 0 || sb1.Length == 0 || param.Count == 0)
             {
-                throw new DomainException(DomainExceptionType.StoreError, "MariaDB store error: SQL insert statement is broken");
+                throw new DomainException(DomainExceptionType.STORE_ERROR, "MariaDB store error: SQL insert statement is broken");
             }
 
             // Result: "insert into t (a, b) values (@a, @b)".

@@ -80,7 +80,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
                 }
                 else
                 {
-                    throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.W_ExceptionMustBeLogged, "GroupMembersHelper.Create: Inconsistency ERROR, group not found for Id = " + domainGroupRole.GroupId.ToString());
+                    throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.UNKNOWN_ERROR, "GroupMembersHelper.Create: Inconsistency ERROR, group not found for Id = " + domainGroupRole.GroupId.ToString());
                 }
             }
 
@@ -102,7 +102,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
                     }
                     else
                     {
-                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.W_ExceptionMustBeLogged, "GroupMembersHelper.Create (fillUsers): Inconsistency ERROR, user not found for Id = " + userGroup.UserId.ToString());
+                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.UNKNOWN_ERROR, "GroupMembersHelper.Create (fillUsers): Inconsistency ERROR, user not found for Id = " + userGroup.UserId.ToString());
                     }
                 }
             }
@@ -126,7 +126,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
                     }
                     else
                     {
-                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.W_ExceptionMustBeLogged, "GroupMembersHelper.Create (fillGroups): Inconsistency ERROR, group not found for Id = " + groupGroup.GroupChildId.ToString());
+                        throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.UNKNOWN_ERROR, "GroupMembersHelper.Create (fillGroups): Inconsistency ERROR, group not found for Id = " + groupGroup.GroupChildId.ToString());
                     }
                 }
             }

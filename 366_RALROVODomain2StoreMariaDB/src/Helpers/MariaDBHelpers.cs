@@ -49,7 +49,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
             // directly and not passed as a parameter.
             if (op.Any(c => c != '=' && c != '<' && c != '>'))
             {
-                throw new DomainException(DomainExceptionType.StoreError, "Invalid filter operator: " + key);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, "Invalid filter operator: " + key);
             }
             return op;
         }
@@ -136,7 +136,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
             {
                 return retValue;
             }
-            throw new DomainException(DomainExceptionType.StoreError, "Convert data from DB error: " + (string.IsNullOrEmpty(key)? typeof(TEnum).ToString():key));
+            throw new DomainException(DomainExceptionType.STORE_ERROR, "Convert data from DB error: " + (string.IsNullOrEmpty(key)? typeof(TEnum).ToString():key));
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 						baseResp = new TResp();
 					// Non-domain failures are reported only as the generic InternalServerError_100
 					// code, with no detail in the body.
-					baseResp.GlobalResult = new Shared.RemoteData.GlobalResult { Result = (uint)Shared.Exception.DomainExceptionType.InternalServerError_100 };
+					baseResp.GlobalResult = new Shared.RemoteData.GlobalResult { Result = (uint)Shared.Exception.DomainExceptionType.UNKNOWN_ERROR };
 					json = JsonConvert.SerializeObject(baseResp.ResponseToJsonConverter());
 				}
 
@@ -237,8 +237,8 @@ namespace RALROVO.Domain2.Engine.Extensions
 				}
 				else
 				{
-					resp.GlobalResult = new Shared.RemoteData.GlobalResult { Result = (uint)Shared.Exception.DomainExceptionType.InternalServerError_100 };
-					exception = new DomainException(DomainExceptionType.InternalServerError_100, aggrEx);
+					resp.GlobalResult = new Shared.RemoteData.GlobalResult { Result = (uint)Shared.Exception.DomainExceptionType.UNKNOWN_ERROR };
+					exception = new DomainException(DomainExceptionType.UNKNOWN_ERROR, aggrEx);
 				}
 			}
 			catch (DomainException domainEx)
@@ -248,8 +248,8 @@ namespace RALROVO.Domain2.Engine.Extensions
 			}
 			catch (Exception ex)
 			{
-				resp.GlobalResult = new Shared.RemoteData.GlobalResult { Result = (uint)Shared.Exception.DomainExceptionType.InternalServerError_100 };
-				exception = new DomainException(DomainExceptionType.InternalServerError_100, ex);
+				resp.GlobalResult = new Shared.RemoteData.GlobalResult { Result = (uint)Shared.Exception.DomainExceptionType.UNKNOWN_ERROR };
+				exception = new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
 			}
 			finally
 			{
@@ -273,7 +273,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 					logger.LogInformation("OK({0}) ({1})", resp.GlobalResult.Result, auditMessageCtx?.Id);
 					// A successful call is still passed to the finish audit message as a
 					// DomainOk_0 result, so the finish record always carries an OperationResult.
-					flushException = new DomainException(DomainExceptionType.DomainOk_0);
+					flushException = new DomainException(DomainExceptionType.OK);
 				}
 
 				if (auditStartEndOperation)
@@ -304,7 +304,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 		{
 			var r = new GlobalResult();
 			r.Result = ex.ExceptionTypeUint;
-			if (ex.ExceptionType == DomainExceptionType.InputParameters_1)
+			if (ex.ExceptionType == DomainExceptionType.INPUT_ERROR)
 				r.ResultStr = ex.ExceptionFullString;
 			else
 				r.ResultStr = string.Empty;
@@ -336,7 +336,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 				if (pi != null)
 					CheckInputValue(pi.GetValue(model), (key.ToString()), CheckInputsNotNullOrEmtyPredicate);
 				else
-					throw new DomainException(DomainExceptionType.InternalServerError_100, "Internal server error: Key has not image in property: " + key.ToString());
+					throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal server error: Key has not image in property: " + key.ToString());
 			}
 		}
 
@@ -351,7 +351,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 				if (pi != null)
 					CheckInputValue(pi.GetValue(model), (key.ToString()), null);
 				else
-					throw new DomainException(DomainExceptionType.InternalServerError_100, "Internal server error: Key has not image in property: " + key.ToString());
+					throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Internal server error: Key has not image in property: " + key.ToString());
 			}
 		}
 
@@ -369,7 +369,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 				err = errorPredicate(obj);
 
 			if (err)
-				throw new DomainException(DomainExceptionType.InputParameters_1, errMessage);
+				throw new DomainException(DomainExceptionType.INPUT_ERROR, errMessage);
 		}
 
 		/// <summary>
@@ -410,7 +410,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 
 					CheckTokenValidityResult authRes = await AuthProvider.GetInstance().CheckTokenValidityAsync(req.Token, auditMessageCtx); // AUTH -TOKEN
 					if (!authRes.IsSuccess)
-						throw new DomainException(DomainExceptionType.TokenValidityExpired_4);
+						throw new DomainException(DomainExceptionType.TOKEN_EXPIRED);
 
 					// These contexts stay reachable while a password change after first login is
 					// pending, so the flag is passed through instead of rejected.
@@ -427,7 +427,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 						// with UserChangeAuthDataAlert_14.
 						if (authRes.IsChangeAfter1stLogin)
 						{
-							throw new DomainException(DomainExceptionType.UserChangeAuthDataAlert_14, "User must change his authentication");
+							throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
 						}
 						result = Tuple.Create(authRes.User, (AuthInfo)null, false); // Токен авторизован и с этим токеном все всегда хорошо!
 					}
@@ -460,14 +460,14 @@ namespace RALROVO.Domain2.Engine.Extensions
 						}
 						InternalAuthOnceResult authRes = await AuthProvider.GetInstance().AuthenticateOnceAsync(authInfo, auditMessageCtx); // AUTH -AUTHINFO
 						if (!authRes.IsSuccess)
-							throw new DomainException(DomainExceptionType.CredentialsInvalid_5);
+							throw new DomainException(DomainExceptionType.USR_NO_RIGHT);
 
 						// Same first-login rule as the token branch, applied to credential logins.
 						if (authRes.IsChangeAfter1stLogin && (permCtx != PermissionContext.UPDATE_USER_PASSWORD
 							&& permCtx != PermissionContext.UPDATE_USER_INFO && permCtx != PermissionContext.UPDATE_USER_PERM
 							&& permCtx != PermissionContext.ChangePasswordAfter1stLogin && permCtx != PermissionContext.ViewOven))
 						{
-							throw new DomainException(DomainExceptionType.UserChangeAuthDataAlert_14, "User must change his authentication");
+							throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
 						}
 
 						result = Tuple.Create(authRes.User, authInfo, authRes.IsChangeAfter1stLogin);

@@ -68,7 +68,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple.Extensions
         {
             // Pattern match fails both when AuthData is null and when it holds another IKVData
             // type, so callers get one exception for either case.
-            if (!(authInfo.AuthData is AuthDataRfidSimple it)) { throw new DomainException(DomainExceptionType.INVALID_OPERATION, "Atuh.RfidSimple: AuthData is null or bad IKVData type"); }
+            if (!(authInfo.AuthData is AuthDataRfidSimple it)) { throw new DomainException(DomainExceptionType.INPUT_ERROR, "Atuh.RfidSimple: AuthData is null or bad IKVData type"); }
             return it;
         }
 
@@ -81,7 +81,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple.Extensions
         {
             // Same rule for OldAuthData: null or a different type throws instead of returning
             // null.
-            if (!(authInfo.OldAuthData is AuthDataRfidSimple it)) { throw new DomainException(DomainExceptionType.INVALID_OPERATION, "Atuh.RfidSimple: OldAuthData is null or bad IKVData type"); }
+            if (!(authInfo.OldAuthData is AuthDataRfidSimple it)) { throw new DomainException(DomainExceptionType.INPUT_ERROR, "Atuh.RfidSimple: OldAuthData is null or bad IKVData type"); }
             return it;
         }
 

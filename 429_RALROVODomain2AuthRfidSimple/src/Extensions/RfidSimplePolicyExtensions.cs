@@ -45,7 +45,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple.Extensions
                 // record's own salt and algorithm before comparing; a single hash cannot be looked
                 // up directly. Cost grows with the number of registered badges.
                 if (AuthRfidSimple.CompareHash(authInfo.GetChipNumHash(), AuthRfidSimple.GetChipCodeHash(chipNum, authInfo.GetSalt(), pepper, authInfo.GetAlgorithm())))
-                { throw new DomainException(DomainExceptionType.INVALID_OPERATION, "Auth.RfidSimple: ChipNumber is not unique"); }
+                { throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth.RfidSimple: ChipNumber is not unique"); }
             }
         }
 
@@ -62,7 +62,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple.Extensions
             // A missing entry and an entry with a null value both fall through to the same
             // exception.
             if (policyItem != null) { if (policyItem.Value.HasValue) { return policyItem.Value.Value; } }
-            throw new DomainException(DomainExceptionType.INVALID_OPERATION, "Policy is not set for key: " + key.ToString());
+            throw new DomainException(DomainExceptionType.INPUT_ERROR, "Policy is not set for key: " + key.ToString());
         }
 
     }

@@ -151,7 +151,7 @@ namespace RALROVO.Domain2.Store.Cache.Lock
         if (throwExcAfterTimeout)
         {
           // Only thrown when asked; the default logs and returns.
-          throw new DomainException(Domain2.Shared.Exception.DomainExceptionType.DeadlockOccurred, logMessage);
+          throw new DomainException(Domain2.Shared.Exception.DomainExceptionType.STORE_ERROR, logMessage);
         }
         else
         {
