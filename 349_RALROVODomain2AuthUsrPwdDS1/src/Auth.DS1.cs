@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Api.Data;
 using RALROVO.Domain2.Shared.Audit;
+using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
@@ -23,6 +24,9 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
         private AuthInfo.AuthInfoKeys_Type transformType;
 
         private AuthDS1() { }
+
+        // issue 14: the module interface's start (the ASP.NET Core host's AuthProvider.Initialize calls it); this module reads no settings.
+        public void Initialize(AuthModulesConfig authModulesConfig, CacheConfig cacheConfig) { }
         public static I_DS_API_InternalAuthModule GetInstance()
         {
             lock (m_constructorLock)
@@ -37,7 +41,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
         }
         public async Task<InternalAuthResult> AuthenticateAsync(AuthInfo authInfo, DomainInfoDetail defaultDomainByConfig, DefaultDomainBehaviour defaultDomainBehaviour, System.Func<string> globalTokenGenerator, AuditMessageCtx auditMessageCtx)
         {
-            var tid = "__" + CallIdentifier.GetRandomString();
+            var tid = "__" + CallIdentifier.GetInstance.GetRandomString();
             TimePerformance.GetInstance.Start("AuthUsrPwdDS1.AuthenticateAsync" + tid);
             try
             {
@@ -46,11 +50,11 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
                     || string.IsNullOrEmpty(authData.Login) || string.IsNullOrEmpty(authData.Password)
                     || string.IsNullOrEmpty(authData.Token) || authData.Validity == 0 || authData.ValidityShift == 0
                     )
-                    throw new DomainException(DomainExceptionType.ServiceCallFailed, "authData: domain, login, password, token, validity ot validityShift not found");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "authData: domain, login, password, token, validity ot validityShift not found");
 
                 var preAuthTokenInfo = await Store.Store.GetInstance().GetTokenInfoAsync(authData.Token, default(System.Guid?), default(AuthInfo.AuthInfoKeys_Type?), default(string), auditMessageCtx);
                 if (preAuthTokenInfo != null && preAuthTokenInfo.Count > 0)
-                    throw new DomainException(DomainExceptionType.ServiceCallFailed, "Auth.UsrPwd.DS1 Error: token is already registred");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth.UsrPwd.DS1 Error: token is already registred");
 
                 var last_authInfo = authInfo.Copy();
                 last_authInfo.Type = transformType;
@@ -83,10 +87,10 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
             }
             finally { TimePerformance.GetInstance.Stop("AuthUsrPwdDS1.AuthenticateAsync" + tid); }
         }
-        public Task<InternalAuthOnceResult> AuthenticateOnceAsync(AuthInfo authInfo, DomainInfoDetail defaultDomainByConfig, DefaultDomainBehaviour defaultDomainBehaviour, AuditMessageCtx auditMessageCtx) => throw new DomainException(DomainExceptionType.ServiceCallFailed, "Unsupported");
+        public Task<InternalAuthOnceResult> AuthenticateOnceAsync(AuthInfo authInfo, DomainInfoDetail defaultDomainByConfig, DefaultDomainBehaviour defaultDomainBehaviour, AuditMessageCtx auditMessageCtx) => throw new DomainException(DomainExceptionType.INPUT_ERROR, "Unsupported");
         public async Task<InternalAuthResult> AuthenticateImpersonAsync(AuthInfo authInfo, UserInfo userToImpersonate, DomainInfoDetail defaultDomainByConfig, DefaultDomainBehaviour defaultDomainBehaviour, System.Func<string> globalTokenGenerator, AuditMessageCtx auditMessageCtx)
         {
-            var tid = "__" + CallIdentifier.GetRandomString();
+            var tid = "__" + CallIdentifier.GetInstance.GetRandomString();
             TimePerformance.GetInstance.Start("AuthUsrPwdDS1.AuthenticateImpersonAsync" + tid);
             try
             {
@@ -95,11 +99,11 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
                     || string.IsNullOrEmpty(authData.Login) || string.IsNullOrEmpty(authData.Password)
                     || string.IsNullOrEmpty(authData.Token) || authData.Validity == 0 || authData.ValidityShift == 0
                     )
-                    throw new DomainException(DomainExceptionType.ServiceCallFailed, "authData: domain, login, password, token, validity ot validityShift not found");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "authData: domain, login, password, token, validity ot validityShift not found");
 
                 var preAuthTokenInfo = await Store.Store.GetInstance().GetTokenInfoAsync(authData.Token, default(System.Guid?), default(AuthInfo.AuthInfoKeys_Type?), default(string), auditMessageCtx);
                 if (preAuthTokenInfo != null && preAuthTokenInfo.Count > 0)
-                    throw new DomainException(DomainExceptionType.ServiceCallFailed, "Auth.UsrPwd.DS1 Error: token is already registred");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth.UsrPwd.DS1 Error: token is already registred");
 
                 var last_authInfo = authInfo.Copy();
                 last_authInfo.Type = transformType;
@@ -139,7 +143,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
             if (!string.IsNullOrEmpty(token.CustomData))
             {
                 if (!int.TryParse(token.CustomData, out int shift))
-                    throw new DomainException(DomainExceptionType.DebugCodeIssue, "Token validity shift couldn't be parsed to int: " + token.CustomData);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Token validity shift couldn't be parsed to int: " + token.CustomData);
 
                 await Store.Store.GetInstance().UpdateTokenInfoAsync(token.Token, System.DateTime.UtcNow.Add(new System.TimeSpan(0, 0, shift)), default(string), new System.Collections.Generic.List<TokenInfo.TokenInfoKeys>(new[] { TokenInfo.TokenInfoKeys.ValidToUtc }), default(string), auditMessageCtx, true);
             }
@@ -161,7 +165,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
             authInfo.Type = transformType;
             await Auth.GetInstance().ResetAuthAsync(authInfo, user, transactionName, auditMessageCtx);
         }
-        public AuthInfo.AuthInfoKeys_Type GetAuthType() => AuthInfo.AuthInfoKeys_Type.UsrPwd;
+        public AuthInfo.AuthInfoKeys_Type GetAuthType() => AuthInfo.AuthInfoKeys_Type.USR_PWD;
         public AuthInfo.AuthInfoKeys_Type GetAuthTypeForCheckChangeAfter1stLoginFlag() => transformType;
         public void FillAuthDataFromKVData(object kvdata, AuthInfo authInfo)
         {

@@ -7,9 +7,9 @@ using RALROVO.Domain2.Shared.DataModel;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {
-    // issue 14: this and GetDomainExternalGroupsAsync (a repeat of StoreData.12.cs, dropped) came in 267's Store.cs beside Store's own pass-through copies (Store.9.cs); its
-    // body reads the domain's users from the tables, which is the MariaDB store's part of
-    // I_DS_API_InternalStore, so it stands here.
+    // issue 14: this came in 267's Store.cs with GetDomainExternalGroupsAsync beside Store's own pass-through copy (Store.9.cs).
+    // Both repeat StoreData.12.cs's two methods, on helpers no part declares
+    // (GetDomainExternalUserGuidsFromUserTableAsync...): kept here, left out of the build.
     internal partial class StoreData
     {
         public async Task<Tuple<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>>> GetDomainExternalUsersAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
@@ -48,5 +48,50 @@ namespace RALROVO.Domain2.Store.MariaDB
             return ret;
         }
 
-    }
+    
+        public async Task<Tuple<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>>> GetDomainExternalGroupsAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
+        {
+            // External groups = groups from different domains
+
+            Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role> externalGroupsWithDomainRoleUser = new Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>();
+            Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role> externalGroupsWithoutDomainRoleUser = new Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>();
+
+            // Get External groups that group-roles has specified on this domain
+            var externalUserGuidsGroupRoles = await this.GetDomainExternalUserGuidsFromGroupRoleTableAsync(domainGuid, transactionName, auditMessageCtx);
+
+            // Get External groups that group-privilege has specified on this domain
+            var externalUserGuidsGroupPrivileges = await this.GetDomainExternalUserGuidsFromGroupPrivilegeTableAsync(domainGuid, transactionName, auditMessageCtx);
+            // Union merges the role and privilege results and drops guids that appear in both.
+            externalUserGuidsGroupRoles = externalUserGuidsGroupRoles.Union(externalUserGuidsGroupPrivileges);
+
+            foreach (var item in externalUserGuidsGroupRoles)
+            {
+                // The group record is read to find its owner, whose primary domain decides where
+                // the group belongs.
+                var groupDomainInfoRole = await this.GetDomainInfoDetailFromGroupGuidDataAsync(item);
+                // group's primaryDomain is given by groupOwner
+                var groupOwnerDomainInfo = await this.GetDomainInfoDetailsFromUserGuidFilteredAsync(groupDomainInfoRole.GroupOwner);
+
+                // Rejected and marked to delete domains are valid because user can have more rejected domains and only one primaryDomain valid
+                if ((groupOwnerDomainInfo[0].PrimaryDomain == domainGuid))
+                {
+                    // Groups owned by a DomainAdmin go in the first dictionary; all other roles go
+                    // in the second.
+                    if (groupOwnerDomainInfo[0].DomainRole == DomainInfoRole.DomainInfoRoleKeys_Role.DomainAdmin)
+                        externalGroupsWithDomainRoleUser.Add(item, groupOwnerDomainInfo[0].DomainRole);
+                    else
+                        externalGroupsWithoutDomainRoleUser.Add(item, groupOwnerDomainInfo[0].DomainRole);
+                }
+                else if (groupOwnerDomainInfo == null || groupOwnerDomainInfo.Count == 0)
+                {
+                    externalGroupsWithoutDomainRoleUser.Add(item, groupOwnerDomainInfo[0].DomainRole);  // group owner = user is also marked to delete
+                }
+            }
+
+            return new Tuple<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>>(
+                externalGroupsWithDomainRoleUser,
+                externalGroupsWithoutDomainRoleUser
+            );
+        }
+}
 }

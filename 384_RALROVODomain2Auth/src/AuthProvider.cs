@@ -7,7 +7,6 @@ using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Utils;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -25,14 +24,14 @@ using DataModel = RALROVO.Domain2.Shared.DataModel;
 
 namespace RALROVO.Domain2.Auth
 {
-    public class AuthProvider
+    public partial class AuthProvider
     {
         private static object m_constructorLock = new object();
         private static AuthProvider m_Instance;
         private Guid m_DefaultDomain = Guid.Empty;
         private bool m_DefaultDomainExists = true;
 
-        private SortedDictionary<DataModel.AuthInfo.AuthInfoKeys_Type, I_DS_API_InternalAuthModule> m_AuthLibs = null;
+        private SortedDictionary<Shared.DataModel.AuthInfo.AuthInfoKeys_Type, I_DS_API_InternalAuthModule> m_AuthLibs = null;
         private uint m_MaxValidTokensPerUser;
 
         private bool m_FindDefaultDomainByLogin;
@@ -54,6 +53,11 @@ namespace RALROVO.Domain2.Auth
             System.Configuration.Configuration configuration = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
             try
             {
+                // issue 14: the ASP.NET Core host has no app.config settings; it calls Initialize with its options instead.
+                if (configuration.AppSettings.Settings["Auth.MaxValidTokensPerUser"] == null)
+                {
+                    return;
+                }
                 //获取各种配置参数
                 m_MaxValidTokensPerUser = uint.Parse(configuration.AppSettings.Settings["Auth.MaxValidTokensPerUser"].Value);
                 var defaultDomain = configuration.AppSettings.Settings["Auth.DefaultDomain"].Value;
@@ -63,7 +67,7 @@ namespace RALROVO.Domain2.Auth
                 }
                 if (!bool.TryParse(configuration.AppSettings.Settings["Auth.FindDefaultDomainByLogin"].Value, out m_FindDefaultDomainByLogin))
                 {
-                    throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Cfg: Auth.FindDefaultDomainByLogin has bad value");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Cfg: Auth.FindDefaultDomainByLogin has bad value");
                 }
                 m_DefaultDomainBehaviour = m_FindDefaultDomainByLogin ? DefaultDomainBehaviour.FindDefaultDomainByLogin : DefaultDomainBehaviour.KeepUserDomain;
 
@@ -105,20 +109,21 @@ namespace RALROVO.Domain2.Auth
                         // start-up, because no reset code could ever be put into the mail.
                         if (string.IsNullOrEmpty(m_ResetPwd_Content) || (!m_ResetPwd_Content.Contains("{0}") && !m_ResetPwd_Content.Contains("{ResetCode}")))
                         {
-                            throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Cfg: Auth.ResetPwd.ContentFile is empty or hasn't '{0}' or '{ResetCode}' placeholder");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Cfg: Auth.ResetPwd.ContentFile is empty or hasn't '{0}' or '{ResetCode}' placeholder");
                         }
                     }
                 }
                 if (!int.TryParse(configuration.AppSettings.Settings["Auth.ResetPwd.ResetLinkValidity"].Value, out m_ResetPwd_ResetLinkValidity))
                 {
-                    throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Cfg: Auth.ResetPwd.ResetLinkValidity couldn't be parsed to INT");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Cfg: Auth.ResetPwd.ResetLinkValidity couldn't be parsed to INT");
                 }
                 this.m_TokenPrefix = (configuration.AppSettings.Settings["Auth.TokenPrefix"] == null ? string.Empty : configuration.AppSettings.Settings["Auth.TokenPrefix"].Value);
-                m_SmtpConfigSection = SmtpConfigSection.GetConfiguration();
+                var smtpConfigSection = SmtpConfigSection.GetConfiguration();
+                m_SmtpConfig = new SmtpConfig() { Host = smtpConfigSection.Host, Port = smtpConfigSection.Port, Sender = smtpConfigSection.Sender, Username = smtpConfigSection.Username, Password = smtpConfigSection.Password, SecureConnection = smtpConfigSection.SecureConnection };
 
                 //Registrace AuthModulu
-                m_AuthLibs = new SortedDictionary<DataModel.AuthInfo.AuthInfoKeys_Type, I_DS_API_InternalAuthModule>
-                    (new Helpers.ReverseComparer<DataModel.AuthInfo.AuthInfoKeys_Type>(System.Collections.Generic.Comparer<DataModel.AuthInfo.AuthInfoKeys_Type>.Default));
+                m_AuthLibs = new SortedDictionary<Shared.DataModel.AuthInfo.AuthInfoKeys_Type, I_DS_API_InternalAuthModule>
+                    (new Helpers.ReverseComparer<Shared.DataModel.AuthInfo.AuthInfoKeys_Type>(System.Collections.Generic.Comparer<Shared.DataModel.AuthInfo.AuthInfoKeys_Type>.Default));
                 //nezavisi na DefaultDomainu
                 m_AuthLibs.Add(UsrPwd.ServiceAccount.AuthServiceAccount.GetInstance().GetAuthType(), UsrPwd.ServiceAccount.AuthServiceAccount.GetInstance());
                 //defaultDomain=OPTIONAL, defaultDomainBehavior=FindDefaultDomainByLogin nebo FindLoginOptionalDomain
@@ -134,7 +139,7 @@ namespace RALROVO.Domain2.Auth
             }
             catch (System.Exception ex)
             {
-                throw new DomainException(DomainExceptionType.INTERNAL_ERROR, ex);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
             }
         }
 
@@ -156,9 +161,9 @@ namespace RALROVO.Domain2.Auth
             return m_Instance;
         }
 
-        public async Task<InternalAuthResult> AuthenticateAsync(DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
+        public async Task<InternalAuthResult> AuthenticateAsync(Shared.DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
         {
-            var tid = "__" + CallIdentifier.GetRandomString();
+            var tid = "__" + CallIdentifier.GetInstance.GetRandomString();
             TimePerformance.GetInstance.Start("Provider.AuthenticateAsync" + tid);
             try
             {
@@ -226,9 +231,9 @@ namespace RALROVO.Domain2.Auth
         /// <summary>
         /// Same checks as AuthenticateAsync, but no token is issued, so there is no token cap.
         /// </summary>
-        public async Task<InternalAuthOnceResult> AuthenticateOnceAsync(DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
+        public async Task<InternalAuthOnceResult> AuthenticateOnceAsync(Shared.DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
         {
-            var tid = "__" + CallIdentifier.GetRandomString();
+            var tid = "__" + CallIdentifier.GetInstance.GetRandomString();
             TimePerformance.GetInstance.Start("Provider.AuthenticateOnceAsync" + tid);
             try
             {
@@ -262,9 +267,9 @@ namespace RALROVO.Domain2.Auth
             }
         }
 
-        public async Task<InternalAuthImpersonResult> AuthenticateImpersonAsync(DataModel.AuthInfo authInfo, string userToImpersonate, AuditMessageCtx auditMessageCtx)
+        public async Task<InternalAuthImpersonResult> AuthenticateImpersonAsync(Shared.DataModel.AuthInfo authInfo, string userToImpersonate, AuditMessageCtx auditMessageCtx)
         {
-            var tid = "__" + CallIdentifier.GetRandomString();
+            var tid = "__" + CallIdentifier.GetInstance.GetRandomString();
             TimePerformance.GetInstance.Start("Provider.AuthenticateImpersonAsync" + tid);
             try
             {
@@ -339,7 +344,7 @@ namespace RALROVO.Domain2.Auth
             {
                 if (string.IsNullOrEmpty(token))
                 {
-                    throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "token can't be empty in Logout API method");
+                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "token can't be empty in Logout API method");
                 }
 
                 // An unknown token does nothing and raises no error. Only a duplicate token is
@@ -353,7 +358,7 @@ namespace RALROVO.Domain2.Auth
                     }
                     else if (tokenResult.Count > 1)
                     {
-                        throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "AuthProvider: Data integrity is broken, token has more than 1 occurrences: " + token);
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "AuthProvider: Data integrity is broken, token has more than 1 occurrences: " + token);
                     }
                 }
             }
@@ -381,7 +386,7 @@ namespace RALROVO.Domain2.Auth
                         var authInfo = (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, authLib.GetAuthTypeForCheckChangeAfter1stLoginFlag(), user.OwnerContext_Domain, null, auditMessageCtx)).FirstOrDefault();
                         if (authInfo == null)
                         {
-                            throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "AuthProvider: Data integrity is broken, authInfo for token could not be found: " + token);
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "AuthProvider: Data integrity is broken, authInfo for token could not be found: " + token);
                         }
 
                         // Only the last-access cache is updated here. No store write happens on
@@ -397,14 +402,14 @@ namespace RALROVO.Domain2.Auth
                 }
                 else if (getAuthInfoTokenResult.Count > 1)
                 {
-                    throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "AuthProvider: Data integrity is broken, token has more than 1 occurrences: " + token);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "AuthProvider: Data integrity is broken, token has more than 1 occurrences: " + token);
                 }
             }
 
             return RALROVO.Domain2.Auth.Data.CheckTokenValidityResult.CreateUnsuccessResult();
         }
 
-        public async Task CreateNewAuthAsync(DataModel.AuthInfo authInfo, DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task CreateNewAuthAsync(Shared.DataModel.AuthInfo authInfo, Shared.DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             // At most one auth record of each type per user. A duplicate fails with code 1003.
             var isAlreadyExists = (from x in (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, null, null, transactionName, auditMessageCtx)) where x.Type == authInfo.Type select x).Count() > 0;
@@ -420,7 +425,7 @@ namespace RALROVO.Domain2.Auth
             await authLib.CreateNewAuthAsync(authInfo, user, transactionName, auditMessageCtx);
         }
 
-        public async Task UpdateAuthAsync(DataModel.AuthInfo authInfo, DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task UpdateAuthAsync(Shared.DataModel.AuthInfo authInfo, Shared.DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             //Ziskani AuthModuleLibrary a kontrola jeho existence
             var authLib = GetCheckAuthModule(authInfo);
@@ -429,12 +434,12 @@ namespace RALROVO.Domain2.Auth
             var authInfoOriginal = (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, null, null, transactionName, auditMessageCtx)).Where(x => x.Guid == authInfo.Guid).FirstOrDefault();
             if (authInfoOriginal == null)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: AuthInfo original doesn't exist");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: AuthInfo original doesn't exist");
             }
             //Misto authInfoOriginal.Type=authInfo.Type
             if (authInfoOriginal.Type != authInfo.Type)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: Change authentication type is not allowed");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: Change authentication type is not allowed");
             }
             if (authInfoOriginal.ChangeDataDisabled == true)
             {
@@ -449,7 +454,7 @@ namespace RALROVO.Domain2.Auth
             await LogoutAllTokensOfUser(user, authInfo.Type, transactionName, auditMessageCtx);
         }
 
-        public async Task ResetAuthAsync(DataModel.AuthInfo authInfo, DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task ResetAuthAsync(Shared.DataModel.AuthInfo authInfo, Shared.DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             //Ziskani AuthModuleLibrary a kontrola jeho existence
             var authLib = GetCheckAuthModule(authInfo);
@@ -458,12 +463,12 @@ namespace RALROVO.Domain2.Auth
             var authInfoOriginal = (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, null, null, transactionName, auditMessageCtx)).Where(x => x.Guid == authInfo.Guid).FirstOrDefault();
             if (authInfoOriginal == null)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: AuthInfo original doesn't exist");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: AuthInfo original doesn't exist");
             }
             //Misto authInfoOriginal.Type=authInfo.Type
             if (authInfoOriginal.Type != authInfo.Type)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: Change authentication type is not allowed");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: Change authentication type is not allowed");
             }
             if (authInfoOriginal.ChangeDataDisabled == true)
             {
@@ -476,21 +481,21 @@ namespace RALROVO.Domain2.Auth
             await LogoutAllTokensOfUser(user, authInfo.Type, transactionName, auditMessageCtx);
         }
 
-        public async Task UpdateAuthInfoWithoutAuthDataAsync(DataModel.AuthInfo authInfo, List<DataModel.AuthInfo.AuthInfoKeys> keysToUpdate, DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task UpdateAuthInfoWithoutAuthDataAsync(Shared.DataModel.AuthInfo authInfo, List<Shared.DataModel.AuthInfo.AuthInfoKeys> keysToUpdate, Shared.DataModel.UserInfoBase user, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             // The auth data fields must be null on input, so that no credential can reach the
             // store through the generic update.
             if (authInfo.AuthData != null || authInfo.OldAuthData != null)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: Only non-authData can be changed in this method");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: Only non-authData can be changed in this method");
             }
             // AuthData, OldAuthData and Type must never go through this path. Credential data goes
             // through UpdateAuthAsync or ResetAuthAsync, which also log out tokens. An empty key
             // list is rejected too, so a call can never be a silent no-op.
-            if (keysToUpdate == null || keysToUpdate.Count == 0 || keysToUpdate.Contains(DataModel.AuthInfo.AuthInfoKeys.AuthData) ||
-                keysToUpdate.Contains(DataModel.AuthInfo.AuthInfoKeys.OldAuthData) || keysToUpdate.Contains(DataModel.AuthInfo.AuthInfoKeys.Type))
+            if (keysToUpdate == null || keysToUpdate.Count == 0 || keysToUpdate.Contains(Shared.DataModel.AuthInfo.AuthInfoKeys.AuthData) ||
+                keysToUpdate.Contains(Shared.DataModel.AuthInfo.AuthInfoKeys.OldAuthData) || keysToUpdate.Contains(Shared.DataModel.AuthInfo.AuthInfoKeys.Type))
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: keysToUpdate is emty o contains not supported values");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: keysToUpdate is emty o contains not supported values");
             }
 
             //Kontrola jestli dany AuthModule je instalovan
@@ -501,17 +506,17 @@ namespace RALROVO.Domain2.Auth
             var authInfoOriginal = (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, null, null, transactionName, auditMessageCtx)).Where(x => x.Guid == authInfo.Guid).FirstOrDefault();
             if (authInfoOriginal == null)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: AuthInfo original doesn't exist");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: AuthInfo original doesn't exist");
             }
             //Misto authInfoOriginal.Type=authInfo.Type
             if (authInfoOriginal.Type != authInfo.Type)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "AuthProvider: Change authentication type is not allowed");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "AuthProvider: Change authentication type is not allowed");
             }
             // A record with ChangeDataDisabled set can only be updated when the same call also
             // clears the flag. That means keysToUpdate must contain ChangeDataDisabled and the new
             // value must be exactly false. A null value counts as not clearing it.
-            if (authInfoOriginal.ChangeDataDisabled == true && (!keysToUpdate.Contains(DataModel.AuthInfo.AuthInfoKeys.ChangeDataDisabled) || authInfo.ChangeDataDisabled != false))
+            if (authInfoOriginal.ChangeDataDisabled == true && (!keysToUpdate.Contains(Shared.DataModel.AuthInfo.AuthInfoKeys.ChangeDataDisabled) || authInfo.ChangeDataDisabled != false))
             {
                 throw new DomainException(AUTHDATA_CHANGE_DISABLED, "AuthProvider: Change authentication data of this type is not allowed");
             }
@@ -527,7 +532,7 @@ namespace RALROVO.Domain2.Auth
         /// the UTC time at which the link stops being valid.
         /// </summary>
         public async Task<Tuple<Boolean, DateTime>> ResetPassword_Phase1GenerateMessage_Async
-                    (DataModel.UserInfoBase user, Uri urlBase, string messageSubject, string messageBody, string messageType, string transactionName, AuditMessageCtx auditMessageCtx)
+                    (Shared.DataModel.UserInfoBase user, Uri urlBase, string messageSubject, string messageBody, string messageType, string transactionName, AuditMessageCtx auditMessageCtx)
         {
 
             string userMail;
@@ -542,10 +547,10 @@ namespace RALROVO.Domain2.Auth
 
             if (string.IsNullOrEmpty(userMail))
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "Auth: user hasn't mail");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: user hasn't mail");
             }
 
-            var authInfo = (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, null, null, transactionName, auditMessageCtx)).Where(x => x.Type == DataModel.AuthInfo.AuthInfoKeys_Type.UsrPwd_Login_Pwd).FirstOrDefault();
+            var authInfo = (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, null, null, transactionName, auditMessageCtx)).Where(x => x.Type == Shared.DataModel.AuthInfo.AuthInfoKeys_Type.USR_PWD).FirstOrDefault();
             if (authInfo != null)
             {
                 var randomString = string.Empty;
@@ -562,16 +567,16 @@ namespace RALROVO.Domain2.Auth
 
                 using (var smtpClient = new SmtpClient())
                 {
-                    smtpClient.Port = m_SmtpConfigSection.Port;
-                    smtpClient.Host = m_SmtpConfigSection.Host;
+                    smtpClient.Port = m_SmtpConfig.Port;
+                    smtpClient.Host = m_SmtpConfig.Host;
                     smtpClient.UseDefaultCredentials = false;
                     // SSL is switched on only for the value "ssl", in any letter case. Any other
                     // value leaves the client at its default.
-                    if (m_SmtpConfigSection.SecureConnection.Equals("ssl", StringComparison.InvariantCultureIgnoreCase))
+                    if (m_SmtpConfig.SecureConnection.Equals("ssl", StringComparison.InvariantCultureIgnoreCase))
                     {
                         smtpClient.EnableSsl = true;
                     }
-                    smtpClient.Credentials = new NetworkCredential(m_SmtpConfigSection.Username, m_SmtpConfigSection.Password);
+                    smtpClient.Credentials = new NetworkCredential(m_SmtpConfig.Username, m_SmtpConfig.Password);
 
                     string content = null;
                     Boolean isHtmlContentType = false;
@@ -582,7 +587,7 @@ namespace RALROVO.Domain2.Auth
                     {
                         if (string.IsNullOrEmpty(m_ResetPwd_Content))
                         {
-                            throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Cfg: Auth.ResetPwd.ContentFile is emty or not found, see log when service started");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Cfg: Auth.ResetPwd.ContentFile is emty or not found, see log when service started");
                         }
                         // Any query parameters already in urlBase are kept, and resetCode is added
                         // to them.
@@ -622,7 +627,7 @@ namespace RALROVO.Domain2.Auth
                         subject = messageSubject;
                     }
 
-                    var message = new MailMessage(m_SmtpConfigSection.Sender, userMail, subject, content);
+                    var message = new MailMessage(m_SmtpConfig.Sender, userMail, subject, content);
                     message.IsBodyHtml = isHtmlContentType;
                     smtpClient.Send(message);
                 }
@@ -639,11 +644,11 @@ namespace RALROVO.Domain2.Auth
             }
             else
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "Auth: user hasn't Login/Password authentication type");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: user hasn't Login/Password authentication type");
             }
         }
 
-        public async Task<DataModel.ResetLink> ResetPassword_Phase2GetLink_Async(string resetToken)
+        public async Task<Shared.DataModel.ResetLink> ResetPassword_Phase2GetLink_Async(string resetToken)
         {
             var rlink = await Store.Store.GetInstance().GetResetLinkAsync(resetToken, null, null);
             return rlink;
@@ -653,20 +658,20 @@ namespace RALROVO.Domain2.Auth
         /// Phase 2 of a reset: it replaces the login/password credential that the reset code points
         /// to. This method does not check the link's ValidTo.
         /// </summary>
-        public async Task ResetPassword_Phase2UpdateAuth_Async(string resetToken, DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
+        public async Task ResetPassword_Phase2UpdateAuth_Async(string resetToken, Shared.DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
         {
             var link = await Store.Store.GetInstance().GetResetLinkAsync(resetToken, null, auditMessageCtx);
 
             if (link == null)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "Auth: ResetLink not found");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: ResetLink not found");
             }
 
             // Only the login/password type with an AuthData payload is accepted, because of the
             // cast further down.
-            if (authInfo.Type != DataModel.AuthInfo.AuthInfoKeys_Type.UsrPwd_Login_Pwd || !(authInfo.AuthData is AuthData))
+            if (authInfo.Type != Shared.DataModel.AuthInfo.AuthInfoKeys_Type.USR_PWD || !(authInfo.AuthData is AuthData))
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "Auth: This method is supported only for Login/Password authentication type");
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Auth: This method is supported only for Login/Password authentication type");
             }
 
             var transactionLockGuid = "ResetPassword_Phase2Updateauth_" + Guid.NewGuid().ToString();
@@ -681,7 +686,7 @@ namespace RALROVO.Domain2.Auth
                 var authInfoOriginal = (await Store.Store.GetInstance().GetUserAuthInfoAsync(user, null, null, null, auditMessageCtx)).Where(x => x.Guid == link.UserAuth).FirstOrDefault();
                 if (authInfoOriginal == null)
                 {
-                    throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Unexpected error: authInfo original not found");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Unexpected error: authInfo original not found");
                 }
 
                 // Login and Domain are overwritten with the stored user's values, so the new
@@ -696,7 +701,7 @@ namespace RALROVO.Domain2.Auth
                 // including deleting the user's reset links and logging out tokens, share one
                 // transaction. Any exception rolls all of them back and is rethrown, so the user
                 // is never left without a credential.
-                await GetCheckAuthModule(DataModel.AuthInfo.AuthInfoKeys_Type.UsrPwd_Login_Pwd).CreateNewAuthAsync(authInfo, user, transactionLockGuid, auditMessageCtx);
+                await GetCheckAuthModule(Shared.DataModel.AuthInfo.AuthInfoKeys_Type.USR_PWD).CreateNewAuthAsync(authInfo, user, transactionLockGuid, auditMessageCtx);
                 // All of the user's reset links are deleted, not just this one, so a reset can
                 // never be repeated with another code issued earlier.
                 await Store.Store.GetInstance().DeleteUsersResetLinksAsync(user.Guid.Value, transactionLockGuid, auditMessageCtx);
@@ -714,24 +719,24 @@ namespace RALROVO.Domain2.Auth
             }
         }
 
-        public void FillAuthDataFromKVData(object kvdata, DataModel.AuthInfo authInfo)
+        public void FillAuthDataFromKVData(object kvdata, Shared.DataModel.AuthInfo authInfo)
         {
             var authLib = GetCheckAuthModule(authInfo);
             authLib.FillAuthDataFromKVData(kvdata, authInfo);
         }
-        public void FillOldAuthDataFromKVData(object kvdata, DataModel.AuthInfo authInfo)
+        public void FillOldAuthDataFromKVData(object kvdata, Shared.DataModel.AuthInfo authInfo)
         {
             var authLib = GetCheckAuthModule(authInfo);
             authLib.FillOldAuthDataFromKVData(kvdata, authInfo);
         }
-        public async Task<string> GetAuthDataAsStringWithoutPassword(DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
+        public async Task<string> GetAuthDataAsStringWithoutPassword(Shared.DataModel.AuthInfo authInfo, AuditMessageCtx auditMessageCtx)
         {
             var authLib = GetCheckAuthModule(authInfo);
             var defaultdomain = await GetDefaultDomainByConfigAsync(null, auditMessageCtx);
             return authLib.GetAuthDataAsStringWithoutPassword(authInfo, defaultdomain, m_DefaultDomainBehaviour);
         }
 
-        public async Task<DataModel.UserInfoBase> GetUserByFullyQualifiedName(string fullyQualifiedName, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task<Shared.DataModel.UserInfoBase> GetUserByFullyQualifiedName(string fullyQualifiedName, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             Dictionary<string, string> likeFilter = new Dictionary<string, string>();
             likeFilter.Add("UserInfoBaseData.FullyQualifiedName", fullyQualifiedName);
@@ -740,11 +745,11 @@ namespace RALROVO.Domain2.Auth
             // other than exactly one match throws.
             if (users == null || users.Count == 0)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "User not found: " + fullyQualifiedName);
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "User not found: " + fullyQualifiedName);
             }
             if (users.Count > 1)
             {
-                throw new DomainException(DomainExceptionType.PARAMETER_OUT_OF_RANGE, "Too many users found: " + fullyQualifiedName);
+                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Too many users found: " + fullyQualifiedName);
             }
             return users[0];
         }
@@ -763,7 +768,7 @@ namespace RALROVO.Domain2.Auth
         #region Internals methods
 
         private string m_TokenPrefix;
-        private SmtpConfigSection m_SmtpConfigSection;
+        private SmtpConfig m_SmtpConfig;
 
         private string m_ResetPwd_Subject;
         private string m_ResetPwd_ContentType;
@@ -778,7 +783,7 @@ namespace RALROVO.Domain2.Auth
             await Store.Store.GetInstance().DeleteTokenAsync(token.Token, null, auditMessageCtx, false);
         }
 
-        private I_DS_API_InternalAuthModule GetCheckAuthModule(DataModel.AuthInfo authInfo)
+        private I_DS_API_InternalAuthModule GetCheckAuthModule(Shared.DataModel.AuthInfo authInfo)
         {
             if (authInfo != null)
             {
@@ -787,10 +792,10 @@ namespace RALROVO.Domain2.Auth
                     return GetCheckAuthModule(authInfo.Type.Value);
                 }
             }
-            throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Auth internal error: authInfo or authInfo.Type is null");
+            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth internal error: authInfo or authInfo.Type is null");
         }
 
-        private I_DS_API_InternalAuthModule GetCheckAuthModule(DataModel.AuthInfo.AuthInfoKeys_Type authType)
+        private I_DS_API_InternalAuthModule GetCheckAuthModule(Shared.DataModel.AuthInfo.AuthInfoKeys_Type authType)
         {
             // Every auth type used in a call or stored on a token must be registered in the
             // constructor. Otherwise it fails with INTERNAL_ERROR.
@@ -800,7 +805,7 @@ namespace RALROVO.Domain2.Auth
             }
             else
             {
-                throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Auth internal error: authModule for key is not installed: " + authType.ToString());
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Auth internal error: authModule for key is not installed: " + authType.ToString());
             }
         }
 
@@ -826,7 +831,7 @@ namespace RALROVO.Domain2.Auth
             // USER_INVALID instead of returning a result.
             if (user.Guid.HasValue == false)
             {
-                throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "AuthProvider.CheckUserAsync: Internal error: Users Guid is emty");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "AuthProvider.CheckUserAsync: Internal error: Users Guid is emty");
             }
 
             // If any part needed for the checks is missing, the full user is reloaded. The reload
@@ -844,19 +849,19 @@ namespace RALROVO.Domain2.Auth
             {
                 if (user.DomainInfoRole.DomainInfo.ValidFrom.Value > curDateTime)
                 {
-                    throw new DomainException(DomainExceptionType.USER_DOMAIN_INVALID, "Domain isn't valid (ValidFrom)");
+                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Domain isn't valid (ValidFrom)");
                 }
             }
             if (user.DomainInfoRole.DomainInfo.ValidTo.HasValue)
             {
                 if (user.DomainInfoRole.DomainInfo.ValidTo.Value <= curDateTime)
                 {
-                    throw new DomainException(DomainExceptionType.USER_DOMAIN_INVALID, "Domain isn't valid (ValidTo)");
+                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Domain isn't valid (ValidTo)");
                 }
             }
-            if (user.DomainInfoRole.DomainInfo.State != DataModel.DomainInfoDetail.DomainInfoDetailKeys_State.Valid)
+            if (user.DomainInfoRole.DomainInfo.State != Shared.DataModel.DomainInfoDetail.DomainInfoDetailKeys_State.Valid)
             {
-                throw new DomainException(DomainExceptionType.USER_DOMAIN_INVALID, "Domain isn't valid (State) " + user.DomainInfoRole.DomainInfo.State.ToString());
+                throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Domain isn't valid (State) " + user.DomainInfoRole.DomainInfo.State.ToString());
             }
 
             // The user's ValidFrom is read from UserInfoDetail and ValidTo from UserInfoBaseData.
@@ -864,19 +869,19 @@ namespace RALROVO.Domain2.Auth
             {
                 if (user.UserInfoDetail.ValidFrom.Value > curDateTime)
                 {
-                    throw new DomainException(DomainExceptionType.USER_INVALID, "User isn't valid (ValidFrom)");
+                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "User isn't valid (ValidFrom)");
                 }
             }
             if (user.UserInfoBaseData.ValidTo.HasValue)
             {
                 if (user.UserInfoBaseData.ValidTo.Value <= curDateTime)
                 {
-                    throw new DomainException(DomainExceptionType.USER_INVALID, "User isn't valid (ValidTo)");
+                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "User isn't valid (ValidTo)");
                 }
             }
-            if (user.UserInfoBaseData.State != DataModel.UserInfoBaseData.UserInfoBaseDataKeys_State.Valid)
+            if (user.UserInfoBaseData.State != Shared.DataModel.UserInfoBaseData.UserInfoBaseDataKeys_State.Valid)
             {
-                throw new DomainException(DomainExceptionType.USER_INVALID, "User isn't valid (State) " + user.UserInfoBaseData.State.ToString());
+                throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "User isn't valid (State) " + user.UserInfoBaseData.State.ToString());
             }
         }
 
@@ -896,7 +901,7 @@ namespace RALROVO.Domain2.Auth
                     }
                     catch (DomainException ex)
                     {
-                        if (ex.ExceptionType == DomainExceptionType.DB_RECORD_NOT_FOUND)
+                        if (ex.ExceptionType == DomainExceptionType.NO_DATA_FOUND)
                         {
                             m_DefaultDomainExists = false;
                         }
@@ -929,17 +934,17 @@ namespace RALROVO.Domain2.Auth
             return this.m_TokenPrefix + (string.IsNullOrEmpty(this.m_TokenPrefix) ? string.Empty : ":") + Guid.NewGuid().ToString();
         }
 
-        private async Task UpdateLastLoginUpdateAsync(Guid userGuid, DataModel.AuthInfo.AuthInfoKeys_Type authInfoType)
+        private async Task UpdateLastLoginUpdateAsync(Guid userGuid, Shared.DataModel.AuthInfo.AuthInfoKeys_Type authInfoType)
         {
             switch (authInfoType)
             {
                 // DS1 sign-ins record the last login on the UsrPwd_Login_Pwd record, not on a DS1
                 // record. Service-account sign-ins record no last login at all.
-                case DataModel.AuthInfo.AuthInfoKeys_Type.UsrPwd_Login_Pwd:
-                case DataModel.AuthInfo.AuthInfoKeys_Type.UsrPwd_DS1:
-                    await Store.Store.GetInstance().UpdateUserAuthInfoLastLoginAsync(userGuid, DataModel.AuthInfo.AuthInfoKeys_Type.UsrPwd_Login_Pwd, DateTime.UtcNow, null, null, true);
+                case Shared.DataModel.AuthInfo.AuthInfoKeys_Type.USR_PWD:
+                case Shared.DataModel.AuthInfo.AuthInfoKeys_Type.USR_PWD_DS1:
+                    await Store.Store.GetInstance().UpdateUserAuthInfoLastLoginAsync(userGuid, Shared.DataModel.AuthInfo.AuthInfoKeys_Type.USR_PWD, DateTime.UtcNow, null, null, true);
                     break;
-                case DataModel.AuthInfo.AuthInfoKeys_Type.UsrPwd_ServiceAccount:
+                case Shared.DataModel.AuthInfo.AuthInfoKeys_Type.USR_PWD_SERVICE_ACCOUNT:
                     break;
                 default:
                     await Store.Store.GetInstance().UpdateUserAuthInfoLastLoginAsync(userGuid, authInfoType, DateTime.UtcNow, null, null, true);
@@ -947,21 +952,21 @@ namespace RALROVO.Domain2.Auth
             }
         }
 
-        private async Task CheckExpirationDependency(DataModel.AuthInfo authInfo, DataModel.UserInfoBase userInfoBase, string transactionName, AuditMessageCtx auditMessageCtx)
+        private async Task CheckExpirationDependency(Shared.DataModel.AuthInfo authInfo, Shared.DataModel.UserInfoBase userInfoBase, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             //check ExpirationDependency
             var expDep = (from x in (await RALROVO.Domain2.Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(userInfoBase.OwnerContext_Domain, authInfo.Type, transactionName, auditMessageCtx))
-                          where x.Key == DataModel.AuthTypePolicyInfo.AuthTypePolicyInfoKeys_Key.Weak_ExpirationDependency
+                          where x.Key == Shared.DataModel.AuthTypePolicyInfo.AuthTypePolicyInfoKeys_Key.Weak_ExpirationDependency
                           select x).FirstOrDefault();
             // A policy value of -1 or less, or no policy, means the weak auth type depends on
             // nothing. Otherwise the value is parsed as the auth type whose record must exist, be
             // unexpired and not be waiting for a first-login change.
             if (expDep != null && expDep.Value != null && expDep.Value > -1)
             {
-                DataModel.AuthInfo.AuthInfoKeys_Type expirationDependencyType;
-                if (! DataModel.DataModelHelpers.TryParseEnum(expDep.Value.ToString(), out expirationDependencyType))
+                Shared.DataModel.AuthInfo.AuthInfoKeys_Type expirationDependencyType;
+                if (! Shared.DataModel.DataModelHelpers.TryParseEnum(expDep.Value.ToString(), out expirationDependencyType))
                 {
-                    throw new DomainException(DomainExceptionType.INTERNAL_ERROR, "Probably bad configuration in AuthTypePolicyInfo, Key=ExpirationDependency, Value=" + expDep.Value.ToString());
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Probably bad configuration in AuthTypePolicyInfo, Key=ExpirationDependency, Value=" + expDep.Value.ToString());
                 }
                 var authInfoDependency = (await Store.Store.GetInstance().GetUserAuthInfoAsync(userInfoBase, expirationDependencyType, userInfoBase.OwnerContext_Domain, transactionName, auditMessageCtx)).FirstOrDefault();
                 // A dependency with no ValidTo counts as expired, so it blocks sign-in.
@@ -985,7 +990,7 @@ namespace RALROVO.Domain2.Auth
         /// <param name="transactionName"></param>
         /// <param name="auditMessageCtx"></param>
         /// <returns></returns>
-        private async Task LogoutAllTokensOfUser(DataModel.UserInfoBase user, DataModel.AuthInfo.AuthInfoKeys_Type? type, string transactionName, AuditMessageCtx auditMessageCtx)
+        private async Task LogoutAllTokensOfUser(Shared.DataModel.UserInfoBase user, Shared.DataModel.AuthInfo.AuthInfoKeys_Type? type, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             var tmpTokens = await Store.Store.GetInstance().GetTokenInfoAsync(null, user.Guid.Value, type, transactionName, auditMessageCtx);
             foreach (var itemToken in tmpTokens)

@@ -10,7 +10,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1.Extensions
         {
             var authData = authInfo.AuthData as AuthDataDS1;
             if (authData == null)
-                throw new DomainException(DomainExceptionType.DebugCodeIssue, "Atuh.UsrPwd.DS1: AuthData is null or bad IKVData type");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Atuh.UsrPwd.DS1: AuthData is null or bad IKVData type");
 
             return authData;
         }
@@ -18,7 +18,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1.Extensions
         {
             var authData = authInfo.OldAuthData as AuthDataDS1;
             if (authData == null)
-                throw new DomainException(DomainExceptionType.DebugCodeIssue, "Atuh.UsrPwd.DS1: OldAuthData is null or bad IKVData type");
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Atuh.UsrPwd.DS1: OldAuthData is null or bad IKVData type");
 
             return authData;
         }
