@@ -637,7 +637,7 @@ namespace RALROVO.Domain2.Store
         /// The transaction methods delegate to the current provider's store. Transactions are
         /// identified only by their name string.
         /// </summary>
-        public void StartTransaction(string transactionName, bool isReadOnlyTransaction)
+        public void StartTransaction(string transactionName, bool isReadOnlyTransaction = false)
         {
             StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, isReadOnlyTransaction);
         }

@@ -22,7 +22,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// MySqlTransaction, Item2 is its own connection, and Item3 is the read-only flag. Every
         /// other method here reads those positions, so their order must not change.
         /// </summary>
-        public void StartTransaction(string transactionName, bool isReadOnlyTransaction)
+        public void StartTransaction(string transactionName, bool isReadOnlyTransaction = false)
         {
             // Names are unique keys. Starting a transaction under a name that is still registered
             // throws instead of replacing the entry, so the connection already held under that

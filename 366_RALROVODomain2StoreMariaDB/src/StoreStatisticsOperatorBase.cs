@@ -158,7 +158,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         internal const string ServerMonitoringMaxRequestTimeRatePath = "/mariaDbCacheCall/maxRequestTime";
         internal const string ServerMonitoringAverageRequestTimeRatePath = "/mariaDbCacheCall/averageRequestTime";
 
-        internal StoreStatisticsOperator_MariaDbCacheLayerCall(string transaction, string methodName, AuditMessageCtx auditMessageCtx) :
+        internal StoreStatisticsOperator_MariaDbCacheLayerCall(string transaction, string methodName, AuditMessageCtx auditMessageCtx = null) :
             base("MariaDbCacheCall",
                 ServerMonitoringRequestsTotalCountPath,
                 ServerMonitoringRequestsPerMinuteRatePath,

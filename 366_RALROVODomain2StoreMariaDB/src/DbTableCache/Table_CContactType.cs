@@ -1,3 +1,4 @@
+using System;
 using static RALROVO.Domain2.Shared.DataModel.ContactInfoData;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;

@@ -1,3 +1,4 @@
+using System;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Store.MariaDB.Extensions;

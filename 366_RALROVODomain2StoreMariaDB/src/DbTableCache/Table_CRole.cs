@@ -1,3 +1,4 @@
+using System;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.Exception;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;

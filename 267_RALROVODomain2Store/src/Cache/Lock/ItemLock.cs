@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using RALROVO.Domain2.Shared.Exception;
 using System;
 using System.Collections.Generic;
