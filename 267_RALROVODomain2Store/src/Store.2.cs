@@ -3,23 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Auth;
-using RALROVO.Domain2.Shared.Common;
 using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DataModel.Extensions;
-using RALROVO.Domain2.Shared.DataModel.PasswordMgmt;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Log;
-using RALROVO.Domain2.Shared.RunningObjects;
 using RALROVO.Domain2.Store.Cache;
-using RALROVO.Domain2.Store.Encryption;
 using RALROVO.Domain2.Store.Rules;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Store.Changes;
-using RALROVO.Domain2.Shared.DBAccess;
-using RALROVO.Domain2.Shared.DataModel.Statistics;
-using RALROVO.StatServer.Shared.Direct;
 using Microsoft.Extensions.Logging;
 
 namespace RALROVO.Domain2.Store
@@ -107,7 +98,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -146,7 +137,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -342,7 +333,7 @@ namespace RALROVO.Domain2.Store
                                 // as a missing group, so its existence is not revealed.
                                 if (domainGuid.HasValue && domainGuid.Value != cachedItemToCopy.OwnerContext_Domain)
                                 {
-                                    throw new DomainException(DomainExceptionType.CompositeID_NotFoundOrAccessForbiden, "Domain guid mismatch");
+                                    throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "Domain guid mismatch");
                                 }
 
                                 groupCopyFromCache = cachedItemToCopy.Copy(includingParentTree, includingChildTree, includingPermissions);
@@ -365,11 +356,11 @@ namespace RALROVO.Domain2.Store
                             // store error.
                             if (tmp == null || tmp.Count == 0)
                             {
-                                throw new DomainException(DomainExceptionType.CompositeID_NotFoundOrAccessForbiden);
+                                throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT);
                             }
                             else if (tmp.Count > 1)
                             {//something wrong, to many objects has came
-                                throw new DomainException(DomainExceptionType.DataBaseAccessError, "Too many objects found");
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Too many objects found");
                             }
                             else
                             {
@@ -415,7 +406,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -444,7 +435,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -472,7 +463,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -499,7 +490,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -527,7 +518,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.DataBaseAccessError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

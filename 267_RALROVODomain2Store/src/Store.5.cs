@@ -3,22 +3,10 @@ namespace RALROVO.Domain2.Store
     using RALROVO.Domain2.Shared.Audit;
     using RALROVO.Domain2.Shared.Config;
     using RALROVO.Domain2.Shared.DataModel;
-    using RALROVO.Domain2.Shared.DataModel.Alert;
-    using RALROVO.Domain2.Shared.DataModel.Api;
-    using RALROVO.Domain2.Shared.DataModel.AuthInfo;
-    using RALROVO.Domain2.Shared.DataModel.Catalogue;
-    using RALROVO.Domain2.Shared.DataModel.Configuration;
-    using RALROVO.Domain2.Shared.DataModel.Domain;
-    using RALROVO.Domain2.Shared.DataModel.EmailQueue;
-    using RALROVO.Domain2.Shared.DataModel.Package;
-    using RALROVO.Domain2.Shared.DataModel.Resource;
-    using RALROVO.Domain2.Shared.DataModel.Storage;
-    using RALROVO.Domain2.Shared.DataModel.User;
+    using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
     using RALROVO.Domain2.Shared.DebugDiagnostic;
     using RALROVO.Domain2.Shared.Exception;
     using RALROVO.Domain2.Store.Cache;
-    using RALROVO.Domain2.Store.RelationalDatabaseProvider;
-    using RALROVO.NetCore.Core;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -130,7 +118,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -199,7 +187,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -228,7 +216,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -258,7 +246,7 @@ namespace RALROVO.Domain2.Store
                     {
                         // A code may exist only once. A second insert with the same code fails as
                         // Fatal, and nothing is written.
-                        throw new DomainException(DomainExceptionType.Fatal, "This link already exists");
+                        throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "This link already exists");
                     }
 
                     var isTransactionSet = IsTransactionSet(transactionName);
@@ -311,7 +299,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -387,7 +375,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -455,7 +443,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception e)
             {
-                throw new DomainException(DomainExceptionType.Fatal, e);
+                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
             }
         }
 
@@ -500,7 +488,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -547,7 +535,7 @@ namespace RALROVO.Domain2.Store
 
                         if (wrongKeysToUpdate.Count() > 0)
                         {
-                            throw new DomainException(DomainExceptionType.Fatal, "It's possible to update only these token properties: ValidToUtc, CustomData. Called " + wrongKeysToUpdate.First().ToString());
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "It's possible to update only these token properties: ValidToUtc, CustomData. Called " + wrongKeysToUpdate.First().ToString());
                         }
 
                         // ValidToUtc is only updated when a value is supplied. A listed key with a
@@ -574,7 +562,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -603,7 +591,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -632,7 +620,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception e)
                 {
-                    throw new DomainException(DomainExceptionType.Fatal, e);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, e);
                 }
                 finally
                 {
@@ -649,7 +637,7 @@ namespace RALROVO.Domain2.Store
         /// The transaction methods delegate to the current provider's store. Transactions are
         /// identified only by their name string.
         /// </summary>
-        public void StartTransaction(string transactionName, bool isReadOnlyTransaction)
+        public void StartTransaction(string transactionName, bool isReadOnlyTransaction = false)
         {
             StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, isReadOnlyTransaction);
         }

@@ -1,7 +1,5 @@
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Extensions;
-using RALROVO.Domain2.Shared.RequestMessage;
-using RALROVO.Domain2.Shared.ResponseMessage;
 using RALROVO.Domain2.Store.Cache;
 using RALROVO.Domain2.Store.Rules;
 using Microsoft.Extensions.Logging;
@@ -14,13 +12,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Cache;
-using RALROVO.Domain2.Shared.Notification;
 using Timer = System.Timers.Timer;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Extensions.NotificationCRUD;
-using RALROVO.Domain2.Shared.Log;
-using RALROVO.Domain2.Shared.Utilities;
 using RALROVO.Domain2.Store.LazyOperations;
 using System.Diagnostics.CodeAnalysis;
 
@@ -416,7 +409,7 @@ namespace RALROVO.Domain2.Store
                                 // the cache.
                                 if (domainGuid != null && domainGuid != userCached.OwnerContext_Domain)
                                 {
-                                    throw new DomainException(DomainExceptionType.ObjectNotFoundDb, "Domain guid mismatch");
+                                    throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Domain guid mismatch");
                                 }
 
                                 // A copy is taken under the lock so the parts stripped at the end
@@ -450,11 +443,11 @@ namespace RALROVO.Domain2.Store
                             // than one becomes an error.
                             if (loadedUsers == null || loadedUsers.Count == 0)
                             {
-                                throw new DomainException(DomainExceptionType.ObjectNotFoundDb);
+                                throw new DomainException(DomainExceptionType.NO_DATA_FOUND);
                             }
                             else if (loadedUsers.Count > 1)
                             {
-                                throw new DomainException(DomainExceptionType.GenericException, "Too many objects found");
+                                throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Too many objects found");
                             }
 
                             // The cache is updated and a merged copy is returned. Parts cached
@@ -516,7 +509,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.GenericException, ex);
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
                 {

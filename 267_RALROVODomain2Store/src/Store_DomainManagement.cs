@@ -1,6 +1,5 @@
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Api;
-using RALROVO.Domain2.Shared.Cache;
 using RALROVO.Domain2.Store.Cache;
 using System;
 using System.Collections.Generic;
@@ -109,7 +108,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -166,7 +165,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -216,7 +215,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -266,7 +265,7 @@ namespace RALROVO.Domain2.Store
                     {
                         RollbackTransaction(transactionName);
                     }
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -328,7 +327,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -380,7 +379,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -408,7 +407,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -435,7 +434,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -459,7 +458,7 @@ namespace RALROVO.Domain2.Store
                 }
                 catch (Exception ex)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -547,7 +546,7 @@ namespace RALROVO.Domain2.Store
             }
             catch (Exception ex)
             {
-                throw new DomainException(DomainExceptionType.StoreGeneralError, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
     }

@@ -1,13 +1,10 @@
 namespace RALROVO.Domain2.Store.MariaDB
 {
-    using RALROVO.Domain2.Internal;
     using RALROVO.Domain2.Shared.Api;
     using RALROVO.Domain2.Shared.Audit;
     using RALROVO.Domain2.Shared.DataModel;
     using RALROVO.Domain2.Shared.Exception;
-    using RALROVO.Domain2.Shared.Helpers;
     using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-    using RALROVO.Domain2.Store.MariaDB.DbTypes;
     using RALROVO.Domain2.Store.MariaDB.Helpers;
     using Microsoft.Extensions.Logging;
     using MySql.Data.MySqlClient;
@@ -17,7 +14,6 @@ namespace RALROVO.Domain2.Store.MariaDB
     using System.Linq;
     using System.Security.Cryptography;
     using System.Threading.Tasks;
-    using static RALROVO.Domain2.Shared.Helpers.FormatHelpers;
     using RALROVO.Domain2.Shared;
     using RALROVO.Domain2.Shared.DebugDiagnostic;
 
@@ -48,7 +44,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                     // checking input data
                     if (domainInfoRole.DomainInfo == null || domainInfoRole.DomainInfo.Guid == null || userInfoBase.Guid == null || domainInfoRole.Role == null)
-                        throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Input data in domainInfoRole and userInfoBase can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Input data in domainInfoRole and userInfoBase can't be null");
 
                     // Insert the User role in the Domain
                     using (var cmd = new MySqlCommand($"insert into t_domain_user_role (Domain, User, Role) values (@Domain, @User, @Role)", conn, tran))
@@ -60,7 +56,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         cmd.Parameters.AddWithValue("@Role", (uint)domainInfoRole.Role);
                         // Anything other than one inserted row is reported as a database error.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -69,7 +65,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     // Only a connection this call opened itself is closed. One taken from a named
@@ -107,7 +103,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 try
                 {
                     if (user.Guid == null)
-                        throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "UserInfoBase.Guid can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "UserInfoBase.Guid can't be null");
 
                     (MySqlConnection conn, MySqlTransaction tran) = this.GetConn(transactionName);
 
@@ -207,7 +203,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     if (isTransactionSet == false)
                         RollbackTransaction(transactionName, auditMessageCtx, true);
 
-                    throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -241,7 +237,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one row has to go. A missing record fails here and is not
                         // ignored.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -250,7 +246,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -286,7 +282,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         cmd.Parameters.Add(cmdInfo.Item2);
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -295,7 +291,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -331,7 +327,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         cmd.Parameters.AddWithValue("@User", userGuid.ToByteArray());
                         cmd.Parameters.AddWithValue("@Group", groupGuid.ToByteArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -340,7 +336,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -376,7 +372,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         cmd.Parameters.AddWithValue("@Guid", metadataGuid.ToByteArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -385,7 +381,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     if (!isTransactionSet && conn != null)
@@ -431,7 +427,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     // The connection is closed only when no caller transaction owns it. A joined
@@ -471,7 +467,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     // checking input data
                     if (userInfoBase.Guid == null)
-                        throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Input data in userInfoBase can't be null");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "Input data in userInfoBase can't be null");
 
                     // Delete the Diff Permissions of User in given Domain
                     using (var cmd = new MySqlCommand($"delete from t_user_permissions_diff where User = @User and Domain = @Domain", conn, tran))
@@ -494,7 +490,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // the user was not in the domain, and this rolls back the diff delete
                         // above when the transaction is internal.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
-                            throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, "Update operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                     }
 
                     // Invalidate the Cache
@@ -527,7 +523,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         RollbackTransaction(transactionName, auditMessageCtx, false);
                     }
 
-                    throw new DomainException(DomainExceptionType.ErrorCommunicationWithDB, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

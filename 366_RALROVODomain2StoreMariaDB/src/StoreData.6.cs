@@ -5,7 +5,6 @@ using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
-using RALROVO.StatServer.Shared.StatQueueModel.StatBufferingModel;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
 using System;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.StatServer.Shared.StatQueueModel;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {
@@ -76,7 +74,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         }
                         else
                         {
-                            throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"GetRoleDefaultPermissionsAsync: Inconsistency ERROR, domain not found for Id = {domainGuid.Value.ToString()}");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, $"GetRoleDefaultPermissionsAsync: Inconsistency ERROR, domain not found for Id = {domainGuid.Value.ToString()}");
                         }
                     }
                     else
@@ -111,7 +109,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 catch (MySqlException mre)
                 {
                     // throw wrapped mysql exception
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -256,7 +254,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
 
                     // if some error occured, roll back and throw wrapped mysql exception
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -294,7 +292,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 catch (MySqlException mre)
                 {
                     // throw wrapped mysql exception
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
 
                 return ret;
@@ -320,7 +318,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // picking one.
                     if (result.Count > 1)
                     {
-                        throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"{nameof(GetRegistrationLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(GetRegistrationLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
                     }
 
                     if (result.Count == 1)
@@ -337,7 +335,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -378,7 +376,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Exactly one affected row counts as success. Anything else throws.
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"Insert operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, $"Insert operation didn't affect no one row");
                         }
                     }
 
@@ -391,7 +389,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -442,7 +440,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
-                            throw new DomainException(DomainExceptionType.StoreLayer_Exception, $"Delete operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, $"Delete operation didn't affect no one row");
                         }
                     }
 
@@ -455,7 +453,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -517,7 +515,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {
@@ -575,7 +573,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException mre)
                 {
-                    throw new DomainException(DomainExceptionType.StoreLayer_Exception, mre);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
                 finally
                 {

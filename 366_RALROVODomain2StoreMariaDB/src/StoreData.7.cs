@@ -19,10 +19,6 @@ namespace RALROVO.Domain2.Store.MariaDB
 
     internal partial class StoreData : I_DS_API_InternalStore
     {
-        Table_TRegistrationLink m_Table_TRegistrationLink;
-        Table_TResetLink m_Table_TResetLink;
-        Table_TToken m_Table_TToken;
-        Table_TUser m_Table_TUser;
     }
 
     #endregion
@@ -75,7 +71,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -101,9 +97,9 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// Returns null, if row with such Code was not found.
         /// </summary>
         /// <exception cref="DomainException"></exception>
-        public async Task<DataModel.ResetLink> GetResetLinkAsync(string code, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task<Domain2.Shared.DataModel.ResetLink> GetResetLinkAsync(string code, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            DataModel.ResetLink ret = null;
+            Domain2.Shared.DataModel.ResetLink ret = null;
 
             using (var stats_storeCall = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetResetLink", auditMessageCtx))
             {
@@ -121,11 +117,11 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // Code is treated as unique: zero rows gives null, one row is mapped, and two
                     // or more raise a DomainException naming the Code.
                     if(listResetLink.Count > 1){
-                        throw new DomainException(DomainExceptionType.StoreGeneralException, $"{nameof(GetResetLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(GetResetLinkAsync)}: Inconsistency ERROR, too much records found for Code = {code}");
                     } else if(listResetLink.Count == 1){
                         TableData_TResetLink tmpResetLink = listResetLink[0];
 
-                        ret = new DataModel.ResetLink()
+                        ret = new Domain2.Shared.DataModel.ResetLink()
                         {
                             Code = tmpResetLink.Code,
                             User = tmpResetLink.User,
@@ -142,7 +138,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -155,7 +151,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// Inserts exactly one reset link and then refreshes the cache; any affected-row count
         /// other than 1 is reported as a DomainException.
         /// </summary>
-        public async Task InsertResetLinkAsync(DataModel.ResetLink resetLink, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task InsertResetLinkAsync(Domain2.Shared.DataModel.ResetLink resetLink, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             bool isTransactionSet = false;
             MySqlConnection conn = null;
@@ -183,7 +179,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
                             // Attempt to insert new record failed, because there is already a row with such PK value(s)
-                            throw new DomainException(DomainExceptionType.StoreGeneralException, "Insert operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Insert operation didn't affect no one row");
                         }
                     }
 
@@ -197,7 +193,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -226,7 +222,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteResetLink");
                 try
                 {
-                    var (commandStr, mySqlParameter) = MariaDBHelpers.GetDeleteBaseString(DBTables.t_reset_link.ToString(), nameof(DataModel.ResetLink.ResetLinkKeys.Code), code);
+                    var (commandStr, mySqlParameter) = MariaDBHelpers.GetDeleteBaseString(DBTables.t_reset_link.ToString(), nameof(Domain2.Shared.DataModel.ResetLink.ResetLinkKeys.Code), code);
 
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
@@ -243,7 +239,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
                             // Attempt to "delete" one row didn't affect no one row
-                            throw new DomainException(DomainExceptionType.StoreGeneralException, "Delete operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Delete operation didn't affect no one row");
                         }
                     }
 
@@ -255,7 +251,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -306,7 +302,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -355,7 +351,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -444,7 +440,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -517,7 +513,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // SQL is built.
                     if (string.IsNullOrEmpty(tokenInfo.Token) || keysToUpdate == null || keysToUpdate.Count == 0)
                     {
-                        throw new DomainException(DomainExceptionType.StoreGeneralException, "tokenInfo has empty token or keysToUpdate");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "tokenInfo has empty token or keysToUpdate");
                     }
 
                     (string strCommand, List<MySqlParameter> MySqlParameters) = tokenInfo.GetUpdateBaseString(DBTables.t_token.ToString(), keysToUpdate, TokenInfo.TokenInfoKeys.Token, null);
@@ -544,7 +540,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -589,7 +585,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                         {
                             // Attempt to insert new record failed, because there is already a row with such PK value(s)
-                            throw new DomainException(DomainExceptionType.StoreGeneralException, "Insert operation didn't affect no one row");
+                            throw new DomainException(DomainExceptionType.STORE_ERROR, "Insert operation didn't affect no one row");
                         }
                     }
 
@@ -603,7 +599,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // stays in the database.
                     if (!userId.HasValue)
                     {
-                        throw new DomainException(DomainExceptionType.StoreGeneralException, $"{nameof(InsertTokenAsync)}: Inconsistency ERROR, user not found for Id = {tokenInfo.User}");
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(InsertTokenAsync)}: Inconsistency ERROR, user not found for Id = {tokenInfo.User}");
                     }
                     // The new row is inserted into the cache directly instead of forcing a refresh
                     // of the whole token table.
@@ -624,7 +620,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {
@@ -684,7 +680,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException e)
                 {
-                    throw new DomainException(DomainExceptionType.StoreGeneralException, e);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, e);
                 }
                 finally
                 {

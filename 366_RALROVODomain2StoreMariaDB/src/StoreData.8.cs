@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.Api;
-using RALROVO.Domain2.Shared.Serialization;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using MySql.Data;
@@ -12,10 +11,7 @@ using MySql.Data.MySqlClient;
 using Microsoft.Extensions.Logging;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Constants;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.EnumTypeStore;
-using RALROVO.Domain2.Shared.Common;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {
@@ -26,7 +22,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// MySqlTransaction, Item2 is its own connection, and Item3 is the read-only flag. Every
         /// other method here reads those positions, so their order must not change.
         /// </summary>
-        public void StartTransaction(string transactionName, bool isReadOnlyTransaction)
+        public void StartTransaction(string transactionName, bool isReadOnlyTransaction = false)
         {
             // Names are unique keys. Starting a transaction under a name that is still registered
             // throws instead of replacing the entry, so the connection already held under that

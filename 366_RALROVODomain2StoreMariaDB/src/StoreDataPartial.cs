@@ -15,22 +15,6 @@ namespace RALROVO.Domain2.Store.MariaDB
 
 	internal partial class StoreData : I_DS_API_InternalStore
     {
-        private Table_CAuthTypePolicyDefault m_Table_CAuthTypePolicyDefault;
-        private Table_CLimitationDefault m_Table_CLimitationDefault;
-        private Table_TDomain m_Table_TDomain;
-        private Table_TDomainAddress m_Table_TDomainAddress;
-        private Table_TDomainAuthTypePolicy m_Table_TDomainAuthTypePolicy;
-        private Table_TDomainContact m_Table_TDomainContact;
-        private Table_TDomainContactData m_Table_TDomainContactData;
-        private Table_TDomainGroupRole m_Table_TDomainGroupRole;
-        private Table_TDomainLimitation m_Table_TDomainLimitation;
-        private Table_TDomainRolePermissionsDefault m_Table_TDomainRolePermissionsDefault;
-        private Table_TDomainRolePermissionsLimit m_Table_TDomainRolePermissionsLimit;
-        private Table_TDomainUserRole m_Table_TDomainUserRole;
-        private Table_TGroupPermissionsDiff m_Table_TGroupPermissionsDiff;
-        private Table_TRegistrationLink m_Table_TRegistrationLink;
-        private Table_TUserPermissionsDiff m_Table_TUserPermissionsDiff;
-        private Table_VDomainLimitUsed m_Table_VDomainLimitUsed;
 		public async Task DeleteDomainAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             Boolean transaction_isTransactionSet = this.IsTransactionSet(transactionName);
@@ -162,7 +146,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // Database errors are wrapped as DB_Exception so callers see a single
                     // exception type. Exceptions of other types are not caught here, so they skip
                     // the rollback and leave a private transaction open.
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -190,7 +174,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     ContactInfo originalContactInfo = (await GetContactInfoAsync(domainGuid, null, auditMessageCtx)).FirstOrDefault(x => x.Guid == contactInfoGuid);
                     if (originalContactInfo == null)
                     {
-                        throw new DomainException(DomainExceptionType.DB_Exception, "original ContactInfo not found: " + contactInfoGuid.ToString());
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "original ContactInfo not found: " + contactInfoGuid.ToString());
                     }
 
                     if (originalContactInfo.ContactDetail != null)
@@ -227,7 +211,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 catch (MySqlException ex)
                 {
                     if (!transaction_isTransactionSet) { RollbackTransaction(transactionName, auditMessageCtx, true); }
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -272,7 +256,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -322,7 +306,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -378,7 +362,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -426,7 +410,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {
@@ -462,7 +446,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex)
                 {
-                    throw new DomainException(DomainExceptionType.DB_Exception, ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
                 }
                 finally
                 {

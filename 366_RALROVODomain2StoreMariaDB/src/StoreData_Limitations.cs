@@ -2,7 +2,6 @@ using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.Query;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
@@ -11,7 +10,6 @@ using RALROVO.Domain2.Store.MariaDB.Helpers;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
-using System.Ext;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -22,10 +20,6 @@ namespace RALROVO.Domain2.Store.MariaDB
     {
         #region Fields
 
-        private Table_CAuthTypePolicyDefault m_Table_CAuthTypePolicyDefault;
-        private Table_CLimitationDefault m_Table_CLimitationDefault;
-        private Table_TDomainAuthTypePolicy m_Table_TDomainAuthTypePolicy;
-        private Table_TDomainLimitation m_Table_TDomainLimitation;
         #endregion Fields
 
         #region Public Methode
@@ -65,7 +59,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetSystemLimitations");
@@ -132,7 +126,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     return result;
                 }
                 catch (DomainException ex) { throw ex; }
-                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+                catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
                 finally
                 {
                     // A connection is closed here only when it was opened for this call; a
@@ -240,7 +234,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // kept.
                                 if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                                 {
-                                    throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Update operation didn't affect no one row");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                                 }
                             }
                         }
@@ -294,7 +288,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 } // End using operator for diagnos timer 
             }
             catch (DomainException ex) { throw ex; }
-            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
         }
 
         /// <summary>
@@ -353,7 +347,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // match no row; failing early names the offending value instead.
                             if (!item.Key.HasValue)
                             { 
-                                throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Key is not set for value=" + item.Value);
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Key is not set for value=" + item.Value);
                             }
 
                             #region Create SQL statement
@@ -390,7 +384,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // transaction, so a list is applied all or nothing.
                                 if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                                 {
-                                    throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Update operation didn't affect no one row");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                                 }
                             }
                         }
@@ -439,7 +433,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 } // End using operator for diagnos timer 
             }
             catch (DomainException ex) { throw ex; }
-            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
         }
 
         /// <summary>
@@ -476,7 +470,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         {
                             if (!item.Key.HasValue)
                             {
-                                throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Key is not set for value=" + item.Value);
+                                throw new DomainException(DomainExceptionType.STORE_ERROR, "Key is not set for value=" + item.Value);
                             }
 
                             #region Create SQL statement
@@ -501,7 +495,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // back a private transaction.
                                 if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) != 1)
                                 {
-                                    throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, "Update operation didn't affect no one row");
+                                    throw new DomainException(DomainExceptionType.STORE_ERROR, "Update operation didn't affect no one row");
                                 }
                             }
                         }
@@ -532,7 +526,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 } // End using operator for diagnos timer 
             }
             catch (DomainException ex) { throw ex; }
-            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseStoreOperationFailed, ex); }
+            catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
         }
         #endregion Public Methode
     }

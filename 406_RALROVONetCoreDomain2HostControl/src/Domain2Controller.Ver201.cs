@@ -7,12 +7,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Http;
 
-using RALROVO.SAAS.DomainController.Ver2010;
-using RALROVO.NetCore.Domain2.Host.ModelViews;
 
-using RALROVO.Errors;
-using RALROVO.Utility;
-using RALROVO.Utility.Security.PassParam;
 using RALROVO.Domain2.Engine;
 
 namespace RALROVO.NetCore.Domain2.Host.Controllers
@@ -31,7 +26,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Every action below has this same shape: a POST whose body is handed to one engine
             // method, with that method's reply streamed back.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.AuthenticateAsync(ds2Param));
+                m_ServerImpl.AuthenticateAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -46,7 +41,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Same body handling as plain authentication; the impersonation check is done entirely
             // by the engine method.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.AuthenticateImpersonAsync(ds2Param));
+                m_ServerImpl.AuthenticateImpersonAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -59,7 +54,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         async public Task<FileStreamResult> LogoutAsync()
         {
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.LogoutAsync(ds2Param));
+                m_ServerImpl.LogoutAsync(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -101,7 +96,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // them, so anything linking the two phases has to travel in the request bodies or be
             // kept by the engine.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.ResetPassword_phase1_Async(ds2Param));
+                m_ServerImpl.ResetPassword_phase1_Async(ds2Param, httpContext));
         }
 
         /// <summary>
@@ -115,7 +110,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
             // Reaches the engine through the same path as phase 1; the order of the two phases is
             // enforced only by the engine.
             return await DoDs2MethodAsync((ds2Param, httpContext) =>
-                m_ServerImpl.ResetPassword_phase2_Async(ds2Param));
+                m_ServerImpl.ResetPassword_phase2_Async(ds2Param, httpContext));
         }
 
         // ====================================================================
@@ -127,7 +122,7 @@ namespace RALROVO.NetCore.Domain2.Host.Controllers
         /// Both dependencies come from dependency injection. The logger is typed on the engine
         /// class rather than on this controller, so its log category is the engine's name.
         /// </summary>
-        public Domain2Controller(Engine.Domain2ApiImpl serverImp, ILogger<Engine.Domain2ApiImpl> logger)
+        public Domain2Controller(RALROVO.Domain2.Engine.Domain2ApiImpl serverImp, ILogger<RALROVO.Domain2.Engine.Domain2ApiImpl> logger)
         {
             this.m_ServerImpl = serverImp;
             this.m_Logger = logger;

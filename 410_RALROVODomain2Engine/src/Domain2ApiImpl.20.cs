@@ -5,17 +5,13 @@ using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.Domain2.Shared.DebugDiagnostic.Consts;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Exceptions;
 using RALROVO.Domain2.Shared.Extensions;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Engine.Auth2;
 using RALROVO.Domain2.Engine.Extensions;
-using NetCoreServer.StatServer.Shared.Audit;
 
 namespace RALROVO.Domain2.Engine
 {
@@ -58,7 +54,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     // This is thrown before any store access, so a rejected call never reaches the
                     // store.
-                    throw new DomainException(DomainExceptionType.RC_AUTH_YOU_CHANGED, "User must change his authentication");
+                    throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
                 }
 
             // Start and Stop must use the same id and label to be paired, so keep each label
@@ -169,7 +165,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     // This sits inside the loop, so it is thrown only when at least one domain is
                     // returned. An empty result set ends normally even with this flag set.
-                    throw new DomainException(DomainExceptionType.COMMON_API_NOT_IMPLEMENTED, "IncludingTrustServerConfig: Not implemented yet");
+                    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "IncludingTrustServerConfig: Not implemented yet");
                 }
 
 

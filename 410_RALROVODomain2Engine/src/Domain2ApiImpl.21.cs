@@ -1,23 +1,13 @@
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Auth.Models;
-using RALROVO.Domain2.Auth.RemoteData;
 using RALROVO.Domain2.Engine.Extensions;
-using RALROVO.Domain2.Engine.LogTracing;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Logging;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Store;
-using RALROVO.NetCore.Domain2.LogHandler;
-using RALROVO.NetCore.Domain2.RemoteData.GetCodeFile;
-using RALROVO.NetCore.StatServer.Interface;
-using RALROVO.NetCore.StatServer.Model;
-using RALROVO.NetCore.StatServer.RemoteData;
-using RALROVO.NetCore.StatServer.RemoteData.Extensions;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
@@ -96,7 +86,7 @@ namespace RALROVO.Domain2.Engine
 					{
 						// The link exists but its auth entry does not, so this is raised as a
 						// general error rather than LinkCodeNotFound.
-						throw new DomainException(DomainExceptionType.GeneralDomainException, $"LinkCode found, but authType not found, database is probably broken, domain={u.OwnerContext_Domain}, user={u.OwnerContext_User}");
+						throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"LinkCode found, but authType not found, database is probably broken, domain={u.OwnerContext_Domain}, user={u.OwnerContext_User}");
 					}
 				}
 			}
@@ -106,7 +96,7 @@ namespace RALROVO.Domain2.Engine
 			// domain. All of these end in LinkCodeNotFound.
 			if (domain == System.Guid.Empty)
 			{
-				throw new DomainException(DomainExceptionType.LinkCodeNotFound, "Domain of LinkCode not found");
+				throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Domain of LinkCode not found");
 			}
 			#endregion
 

@@ -1,30 +1,20 @@
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Notification;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Shared.Extensions;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Shared.StatServer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.Domain2.Shared.IdentityProvider;
 using Microsoft.AspNetCore.Http;
-using RALROVO.Domain2.Shared.Operation;
 using RALROVO.Domain2.Engine.Extensions;
-using RALROVO.Domain2.Shared.Domain2Engine;
-using RALROVO.Domain2.Engine.Identity;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Auth;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
-using static RALROVO.Domain2.Shared.Extensions.ConstsExtension;
-using static RALROVO.Domain2.Shared.RemoteData.SyncAuthProxyRequest;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Engine.Extensions.VirtualGroup;
-using RALROVO.Domain2.Shared.Dtm;
 
 namespace RALROVO.Domain2.Engine
 {
@@ -42,7 +32,7 @@ namespace RALROVO.Domain2.Engine
             auditMessageCtx.PermType = permType;
             if (authUserChangeAfter1stLogin)
             {
-                throw new DomainException(DomainExceptionType.ForceUserPasswordChange, "User must change his authentication");
+                throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
             }
             req.Domain.CheckInputValue("Domain", x => x == Guid.Empty);
             req.User.CheckInputValue("User", x => x == Guid.Empty);
@@ -127,7 +117,7 @@ namespace RALROVO.Domain2.Engine
 			auditMessageCtx.PermType = authUser.DeterminePermissionType(this.permissionCtx, req.DomainUser);
 			if (authUserChangeAfter1stLogin)
 			{
-				throw new DomainException(DomainExceptionType.ForceUserPasswordChange, "User must change his authentication");
+				throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
 			}
 			req.DomainUser.CheckInputValue("DomainUser", x => x == Guid.Empty);
 			req.OverwriteSameIdentityProviderUser.CheckInputValue("OverwriteSameIdentityProviderUser", x => x == null);
@@ -143,7 +133,7 @@ namespace RALROVO.Domain2.Engine
 								null, 1, false, false, false, false, transId, auditMessageCtx);
 				if (postUser_Tmp.Count <= 0)
 				{
-					throw new DomainException(DomainExceptionType.UserNotFound, $"User {req.DomainUser} is not found in thl domain");
+					throw new DomainException(DomainExceptionType.NO_DATA_FOUND, $"User {req.DomainUser} is not found in thl domain");
 				}
 				// 获取Domain详情
 				Dictionary<Guid, DomainInfoDetail> postUser_Domain;

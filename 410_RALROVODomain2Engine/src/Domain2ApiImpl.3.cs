@@ -7,42 +7,20 @@ using System.Reflection;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Auth;
 using RALROVO.Domain2.Engine.Extensions;
-using RALROVO.Domain2.Engine.Implementation.AuthenticationMethod;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Comparer;
 using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.Domain2.Shared.Event;
-using RALROVO.Domain2.Shared.Event.EventAuthResult;
-using RALROVO.Domain2.Shared.Event.EventDomain2API_Call;
-using RALROVO.Domain2.Shared.Event.EventServerServicesState;
-using RALROVO.Domain2.Shared.Event.EventStoreResult;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Oauth;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.Registration;
 using RALROVO.Domain2.Shared.RemoteData;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Store.StoreModel.StoreData;
-using RALROVO.Domain2.Store.StoreModel.StoreRequest;
-using RALROVO.Domain2.Store.StoreModel.StoreResponse;
-using RALROVO.NetCore.Core.Crypto;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RALROVO.StatServer.Service.Shared;
-using RALROVO.Domain2.Shared.PermissionObjects;
-using RALROVO.Domain2.Shared.Extension;
-using RALROVO.Domain2.Shared.DataModel.Services;
-using RALROVO.Domain2.Shared.Exception.ErrorInfo;
-using RALROVO.Domain2.Shared.EventGeneration;
-using EventTypes = RALROVO.Domain2.Shared.DataModel.Services.EventTypes;
-using RALROVO.Domain2.Engine.Cache.Api_Methods;
-using RALROVO.Domain2.Shared.RemoteData.SharedModels;
 
 namespace RALROVO.Domain2.Engine
 {
@@ -155,7 +133,7 @@ namespace RALROVO.Domain2.Engine
                         // otherwise startup fails; a missing file only logs a warning.
                         if (string.IsNullOrEmpty(m_Domain2StepsRegistration_MessageContent) || (!m_Domain2StepsRegistration_MessageContent.Contains("{0}") && !m_Domain2StepsRegistration_MessageContent.Contains("{RegistrationCode}")))
                         {
-                            throw new DomainException(DomainExceptionType.InitError, $"EngineConfig.Domain2StepsRegistration_MessageContentFile is empty or hasn't '{{0}}' or '{{RegistrationCode}}' placeholder");
+                            throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"EngineConfig.Domain2StepsRegistration_MessageContentFile is empty or hasn't '{{0}}' or '{{RegistrationCode}}' placeholder");
                         }
                     }
                 }
@@ -172,7 +150,7 @@ namespace RALROVO.Domain2.Engine
 			}
             catch (Exception ex)
 			{
-				throw new DomainException(DomainExceptionType.InitError, "Error during Domain2API_Impl init!", ex);
+				throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Error during Domain2API_Impl init!", ex);
 			}
 		}
         

@@ -1,25 +1,14 @@
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Auth.Permissions;
 using RALROVO.Domain2.Engine.Extensions;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.SearchQuery;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
-using RALROVO.Domain2.Shared.FileStore;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Helpers;
-using RALROVO.Domain2.Shared.MQueue;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.RemoteData;
-using RALROVO.Domain2.Shared.RemoteData.GetRolesForDomain;
-using RALROVO.Domain2.Shared.Signatures;
-using RALROVO.Domain2.Shared.TrustFile;
-using RALROVO.Domain2.Shared.Validators;
 using RALROVO.Domain2.Store;
-using RALROVO.Domain2.Store.Extensions;
 using RALROVO.StatServer.Shared;
-using RALROVO.StatServer.Shared.Statistics.Await;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using System;
@@ -27,8 +16,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using RALROVO.Domain2.Shared.Util;
-using RALROVO.Domain2.Shared.Services;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 
 namespace RALROVO.Domain2.Engine
@@ -106,7 +93,7 @@ namespace RALROVO.Domain2.Engine
                         !PermissionManager.IsPermitted(authUser, _thisDomain, UserInfoFull.UserInfoFullKeys.UserInfoBase, permissionType, permissionCtx)
                         )
                     {
-                        throw new DomainException(DomainExceptionType.CurrentUserHasNoRightsForReadExternalUsersInDomain, "User hasn't right for reading external users in domain");
+                        throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "User hasn't right for reading external users in domain");
                     }
 
                     // Permission outcome per owning domain of the listed user. Users from the same
@@ -152,7 +139,7 @@ namespace RALROVO.Domain2.Engine
                                 // This exception type counts as "restricted" and is cached as
                                 // false, so the user is still listed in reduced form. Any other
                                 // DomainException aborts the request.
-                                if (de.ExceptionType == DomainExceptionType.CurrentUserHasNoRightsForReadExternalUsersInDomain)
+                                if (de.ExceptionType == DomainExceptionType.USR_NO_DATA_RIGHT)
                                 {
                                     checkPermissionCache[userToCheck.OwnerContext_Domain] = false;
                                 }

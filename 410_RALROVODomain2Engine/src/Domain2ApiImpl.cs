@@ -1,6 +1,5 @@
 using RALROVO.Domain2.Auth;
 using RALROVO.Domain2.Engine.Extensions;
-using RALROVO.Domain2.Provider;
 using RALROVO.Domain2.Shared;
 using RALROVO.Domain2.Shared.Api.Data;
 using RALROVO.Domain2.Shared.Audit;
@@ -11,11 +10,7 @@ using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Extensions;
 using RALROVO.Domain2.Shared.Permissions;
 using RALROVO.Domain2.Shared.RemoteData;
-using RALROVO.Domain2.Shared.Search;
-using RALROVO.Domain2.Shared.TestData;
-using RALROVO.Domain2.Shared.TransactionData;
-using RALROVO.Domain2.Store.Store;
-using RALROVO.NetCore.Domain2.Store.SqlConnector;
+using static RALROVO.Domain2.Store.Store;
 using RALROVO.StatServer.Shared;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
@@ -191,7 +186,7 @@ namespace RALROVO.Domain2.Engine
                                 {
                                     // A failed authentication is thrown rather than returned, so
                                     // the catch below records the attempt in the audit message.
-                                    throw new DomainException(DomainExceptionType.Authentication_AuthenticationFail);
+                                    throw new DomainException(DomainExceptionType.USR_NO_RIGHT);
                                 }
                                 return response;
 
@@ -292,7 +287,7 @@ namespace RALROVO.Domain2.Engine
                                     permissionType, 
                                     permissionCtx));
 
-                                throw new DomainException(DomainExceptionType.RIGHTS_MissingDataRight,
+                                throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT,
                                     "User hasn't right for impersonate user");
                             }
 
@@ -314,7 +309,7 @@ namespace RALROVO.Domain2.Engine
                             }
                             else
                             {
-                                throw new DomainException(DomainExceptionType.Authentication_AuthenticationFail);
+                                throw new DomainException(DomainExceptionType.USR_NO_RIGHT);
                             }
                             return response;
                         }

@@ -9,19 +9,9 @@ using RALROVO.Domain2.Engine.Extensions;
 using System.Runtime.InteropServices;
 using RALROVO.Domain2.Store;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.Caching;
-using RALROVO.Domain2.Shared.Messaging;
-using RALROVO.Domain2.Rest.Client;
-using RALROVO.Domain2.Rest.Client.Auth;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.Cipher;
-using RALROVO.Domain2.Rest.Client.Multitenancy;
-using RALROVO.Domain2.Shared.Notifier;
-using RALROVO.Domain2.Shared.Permissions.Drivers;
-using RALROVO.Domain2.Shared.Configuration;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Auth;
-using RALROVO.Domain2.Shared.Retry;
 
 namespace RALROVO.Domain2.Engine
 {
@@ -76,7 +66,7 @@ namespace RALROVO.Domain2.Engine
                     }
                     if (user == null)
                     {
-                        throw new DomainException(DomainExceptionType.DB_ROW_NOT_FOUND, "User not found in request: " + (usr.User != null ? usr.User.ToString() : usr.UserFullyQualifiedName));
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "User not found in request: " + (usr.User != null ? usr.User.ToString() : usr.UserFullyQualifiedName));
                     }
                     var request = new DomainInfoRole
                     {
@@ -99,7 +89,7 @@ namespace RALROVO.Domain2.Engine
                         permType: permType,
                         unitPermCtx: permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.PERMISSION_DENIED, "User hasn't right for changing role of user in this domain");
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                     }
                     await Store.Store.GetInstance().ChangeUserDomainRoleAsync(user, request,operationId,auditMessageCtx);
                     await UpdateUserLastUpdateAsync((Guid)authUser.Guid, (Guid)user.Guid);

@@ -10,12 +10,10 @@ using RALROVO.Domain2.Engine.Extensions;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
 using System.Data;
-using RALROVO.Domain2.Shared.Auth;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.NetCore.Core;
 using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.Permissions.Extension;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 
 namespace RALROVO.Domain2.Engine
@@ -112,7 +110,7 @@ namespace RALROVO.Domain2.Engine
                     }
 
                     if (targetGroup == null)
-                        throw new DomainException(DomainExceptionType.GROUP_NOT_FOUND
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND
                                                   , "Group not found in request: " + (reqGroup.Group != null ? reqGroup.Group.ToString() : reqGroup.GroupFullyQualifiedName));
 
                     DomainInfoRole roleRelation = new DomainInfoRole()
@@ -140,7 +138,7 @@ namespace RALROVO.Domain2.Engine
                                                 , authPermType
                                                 , this.permissionCtx))
                     {
-                        throw new DomainException(DomainExceptionType.FAIL_PERMISSION_CHECK
+                        throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS
                                                     , "User hasn't right for changing role of group in this domain");
                     }
 

@@ -1,6 +1,6 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.AuthInfo;
-using RALROVO.Domain2.Shared.DataModel.AuthTypePolicyInfo;
+using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
+using static RALROVO.Domain2.Shared.DataModel.AuthTypePolicyInfo;
 using RALROVO.Domain2.Shared.Exception;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -76,7 +76,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 				return result;
 			}
 			catch (DomainException ex) { throw ex; }
-			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseError, ex); }
+			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
 			finally
 			{
 				// Close only connections opened for this read; transaction-owned ones stay open.

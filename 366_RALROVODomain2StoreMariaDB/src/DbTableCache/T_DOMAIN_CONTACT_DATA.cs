@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.ContactInfoData;
+using static RALROVO.Domain2.Shared.DataModel.ContactInfoData;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
@@ -80,7 +80,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 				return result;
 			}
 			catch (DomainException ex) { throw ex; }
-			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseError, ex); }
+			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
 			finally
 			{
 				// Only a connection created for this call is closed; a transaction's connection

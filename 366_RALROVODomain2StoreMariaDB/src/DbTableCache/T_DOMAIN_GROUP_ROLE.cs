@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.Exception;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -78,7 +78,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 				return result;
 			}
 			catch (DomainException ex) { throw ex; }
-			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseError, ex); }
+			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
 			finally
 			{
 				// Leave transaction-owned connections open; close only this read's own connection.

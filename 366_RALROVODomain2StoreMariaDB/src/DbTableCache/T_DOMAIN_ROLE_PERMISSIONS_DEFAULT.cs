@@ -1,6 +1,6 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.DataModel.PermissionInfo;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.PermissionInfo;
 using RALROVO.Domain2.Shared.Exception;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -81,7 +81,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 				return result;
 			}
 			catch (DomainException ex) { throw ex; }
-			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseError, ex); }
+			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
 			finally
 			{
 				// A transaction's connection stays open for its later statements.

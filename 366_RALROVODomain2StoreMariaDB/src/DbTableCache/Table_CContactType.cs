@@ -1,9 +1,7 @@
-using RALROVO.Domain2.Shared.DataModel.ContactInfoData;
+using System;
+using static RALROVO.Domain2.Shared.DataModel.ContactInfoData;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -61,7 +59,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 				throw exDomain;	
 			}
 			catch (MySqlException exMySql) {
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// Only a connection opened for this call is closed; a transaction's connection
 				// stays open for the later statements of that transaction.

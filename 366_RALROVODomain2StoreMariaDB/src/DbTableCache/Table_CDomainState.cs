@@ -1,9 +1,7 @@
-using RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
+using System;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -68,7 +66,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 			catch (MySqlException exMySql) {
 				// Driver errors become CanNotCommunicateWithResource with the MySqlException kept
 				// as the inner cause; a DomainException passes through unchanged.
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// Closing a shared transaction connection here would break the rest of that
 				// transaction, hence the isTransactionSet check.

@@ -1,8 +1,6 @@
+using System;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -68,7 +66,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 				throw exDomain;	
 			}
 			catch (MySqlException exMySql) {
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// A borrowed transaction connection must stay open for the caller.
 				if(isTransactionSet == false && conn != null) {

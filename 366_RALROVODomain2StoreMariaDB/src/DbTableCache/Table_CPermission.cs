@@ -1,9 +1,6 @@
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -80,7 +77,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 			catch (MySqlException exMySql) {
 				// Only MySqlException is translated; other exceptions, including a failed Guid
 				// read, propagate unchanged.
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				if(isTransactionSet == false && conn != null) {
 					conn.Close();

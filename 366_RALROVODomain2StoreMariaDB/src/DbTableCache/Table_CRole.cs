@@ -1,10 +1,8 @@
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using System;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 using RALROVO.Domain2.Shared.Exception;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
-using RALROVO.Domain2.Shared.Store;
-using RALROVO.Domain2.Shared.Store.StoreEntry.Table;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.Domain2.Store.MariaDB.DbTableCacheEntry;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
@@ -65,7 +63,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 				throw exDomain;	
 			}
 			catch (MySqlException exMySql) {
-				throw new DomainException(Shared.Exception.DomainExceptionType.CanNotCommunicateWithResource, exMySql);
+				throw new DomainException(Shared.Exception.DomainExceptionType.STORE_ERROR, exMySql);
 			} finally {
 				// Only a connection opened for this call is closed.
 				if(isTransactionSet == false && conn != null) {

@@ -1,5 +1,5 @@
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoDetail;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Store.MariaDB.Extensions;
 using Microsoft.Extensions.Logging;
@@ -68,7 +68,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 				return result;
 			}
 			catch (DomainException ex) { throw ex; }
-			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.DatabaseError, ex); }
+			catch (MySqlException ex) { throw new DomainException(DomainExceptionType.STORE_ERROR, ex); }
 			finally
 			{
 				// Only a connection this method did not share with a transaction may be closed, or

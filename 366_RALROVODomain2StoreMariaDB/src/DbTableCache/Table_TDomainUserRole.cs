@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
-using RALROVO.NetCore.Exceptions;
 using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Config;
 using RALROVO.Domain2.Shared.DataModel;
@@ -86,7 +85,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             catch ( MySqlException excep )
             {
                 // The original MySqlException is kept as the inner exception for diagnosis.
-                throw new DomainException( DomainExceptionType.NosqlQueryFailed, excep );
+                throw new DomainException( DomainExceptionType.STORE_ERROR, excep );
             }
             finally
             {

@@ -1,6 +1,6 @@
 using System;
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainLimitation;
+using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
@@ -82,7 +82,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             catch (MySqlException exception)
             {
                 // Only database errors are mapped to StoreConnectionSqlError.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

@@ -1,7 +1,7 @@
 using System;
 using RALROVO.Domain2.Shared.Config;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.DataModel.GroupDetail;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.GroupDetail;
 using Microsoft.Extensions.Logging;
 using MySql.Data.MySqlClient;
 using System.Collections.Generic;
@@ -114,7 +114,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             {
                 // SQL errors are reported as StoreConnectionSqlError, with the cause kept as the
                 // inner exception.
-                throw new DomainException(DomainExceptionType.StoreConnectionSqlError, exception);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, exception);
             }
             finally 
             {

@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Logging;
 using RALROVO.Domain2.Shared.Exception;
 using System;
 using System.Collections.Generic;
@@ -151,7 +152,7 @@ namespace RALROVO.Domain2.Store.Cache.Lock
         if (throwExcAfterTimeout)
         {
           // Only thrown when asked; the default logs and returns.
-          throw new DomainException(Domain2.Shared.Exception.DomainExceptionType.DeadlockOccurred, logMessage);
+          throw new DomainException(Domain2.Shared.Exception.DomainExceptionType.STORE_ERROR, logMessage);
         }
         else
         {
