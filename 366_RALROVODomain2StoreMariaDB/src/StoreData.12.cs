@@ -2,21 +2,31 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using RALROVO.Core.Logger;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Audit;
+using RALROVO.Domain2.Shared.AuditCentralized;
 using RALROVO.Domain2.Shared.DataModel;
-using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
-using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
+using RALROVO.Domain2.Shared.DataModel.AuthInfo;
+using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using RALROVO.Domain2.Shared.DataModel.DomainLimitation;
+using RALROVO.Domain2.Shared.DataModel.Filtering;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using static RALROVO.Domain2.Shared.Exception.DomainException;
-using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using RALROVO.Domain2.Shared.Notifications;
+using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
 
+using RALROVO.Domain2.DomainLogEntry;
+using RALROVO.Domain2.DomainLogEntry.DomainLogEntryDataModel;
 
+using RALROVO.Domain2.Shared.DomainConfiguration;
 using MySql.Data.MySqlClient;
+using static RALROVO.Domain2.Shared.DataConnector.DataConnectorDataModel.ConnectionItemChartData;
+using static RALROVO.Domain2.Shared.DataConnector.DataConnectorDataModel.ConnectionItemData;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
+using RALROVO.NetCore.StatServer.Shared;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {
@@ -31,7 +41,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// domain-user role rows, the second from roles reached through group membership. Users
         /// whose home domain is the requested domain are left out of both.
         /// </summary>
-        public async Task<Tuple<Dictionary<Guid, DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRoleKeys_Role>>> GetDomainExternalUsersAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task<Tuple<Dictionary<Guid, DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRoleKeys_Role>>> GetUserExternalDomainsAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetUserExternalDomains", auditMessageCtx);
             TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetUserExternalDomains"); //performance
@@ -80,7 +90,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     else
                     {
                         //Should never happen, as no user for the given ID equals an inconsistency in the DB:
-                        throw new DomainException(DomainExceptionType.STORE_ERROR, "GetDomainExternalUsersAsync: Inconsistency ERROR, user not found for Id = " + rDbUserRole.UserId);
+                        throw new DomainException(DomainExceptionType.Store, "GetDomainExternalUsersAsync: Inconsistency ERROR, user not found for Id = " + rDbUserRole.UserId);
                     }
                 }
 
@@ -106,7 +116,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
+                throw new DomainException(DomainExceptionType.Store, ex);
             }
             finally
             {
@@ -173,7 +183,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
+                throw new DomainException(DomainExceptionType.Store, ex);
             }
             finally
             {
@@ -192,7 +202,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// <summary>
         /// Builds the permission catalogue, optionally limited to the given application names.
         /// </summary>
-        public async Task<Permission[]> GetPermissionListAsync(string[] appNames, string transactionName)
+        public async Task<Permission[]> GetPermissionList(string transactionName, string[] appNames)
         {
             using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetPermissionList");
             try
@@ -232,12 +242,100 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
+                throw new DomainException(DomainExceptionType.Store, ex);
             }
         }
 
 
+        /// <summary>
+        /// Reads the default status per authentication type, for all types when authType is null.
+        /// </summary>
+        public async Task<Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>> GetAuthTypePoliciesDefaults(string transactionName, AuthInfoKeys_Type? authType)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetAuthTypePoliciesDefaults");
+            try
+            {
+                Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status> result = new Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>();
 
+                
+
+                //from default table:
+                foreach (TableData_CAuthTypePolicyDefault rDbPolicy in await m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, null, (x) => authType == null || x.AuthType == authType))
+                {
+                    // Add throws if the default table holds two rows for the same auth type.
+                    result.Add(rDbPolicy.AuthType, rDbPolicy.AuthStatus);
+                }
+
+                return result;
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
+
+        /// <summary>
+        /// With internalData set, returns only the domain's own policy rows and requires a domain;
+        /// otherwise returns defaults overlaid by the domain's rows when a domain is given.
+        /// </summary>
+        public async Task<Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>> GetDomainAuthTypePolicies(string transactionName, Guid? domainGuid, AuthInfoKeys_Type? authType, bool internalData)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainAuthTypePolicies");
+            try
+            {
+                Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status> result = new Dictionary<AuthInfoKeys_Type, AuthInfoKeys_Status>();
+
+                if (internalData)
+                {
+                    // The domain-specific table cannot be read without a domain, so the missing
+                    // value is reported as a bad request.
+                    if (domainGuid == null)
+                    {
+                        throw new DomainException(DomainExceptionType.REST_API_BadRequestParams_Mandatory_Missing, "result.ErrorText: domainGuid == null");
+                    }
+
+                    foreach (TableData_TDomainAuthTypePolicy rDbPolicy in await m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, null, (x) => x.Domain == domainGuid.Value ? (authType == null || x.AuthType == authType) : false))
+                    {
+                        result.Add(rDbPolicy.AuthType, rDbPolicy.AuthStatus);
+                    }
+
+                    return result;
+                }
+                else
+                {
+                    //from default table:
+                    foreach (TableData_CAuthTypePolicyDefault rDbPolicy in await m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, null, (x) => authType == null || x.AuthType == authType))
+                    {
+                        result.Add(rDbPolicy.AuthType, rDbPolicy.AuthStatus);
+                    }
+
+                    //from domain specific table:
+                    if (domainGuid != null)
+                    {
+                        foreach (TableData_TDomainAuthTypePolicy rDbPolicy in await m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, null, (x) => x.Domain == domainGuid.Value ? (authType == null || x.AuthType == authType) : false))
+                        {
+                            // The indexer is used, not Add, so a domain row replaces the default
+                            // status for the same type instead of throwing.
+                            result[rDbPolicy.AuthType] = rDbPolicy.AuthStatus;
+                        }
+                    }
+
+                    return result;
+                }
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
 
         /// <summary>
         /// Returns, per limitation key, a tuple of limit, current usage and whether the limit is
@@ -304,7 +402,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
+                throw new DomainException(DomainExceptionType.Store, ex);
             }
 
         }
@@ -339,17 +437,281 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
+                throw new DomainException(DomainExceptionType.Store, ex);
             }
         }
 
 
+        /// <summary>
+        /// Returns the domain's groups with permission overrides and, when roleUsersStored is set,
+        /// a map of role to group id to its direct user roles; the map stays null when
+        /// roleUsersStored is false or no group matched.
+        /// </summary>
+        public async Task<Tuple<List<Domain2.Shared.DataModel.GroupInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>>> GetDomainGroupList(string transactionName, Guid domainGuid, Guid? groupGuid, List<Func<TableData_VGroup, bool>> filterPredicate, bool roleUsersStored)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetGroupList");
+            try
+            {
+                List<Domain2.Shared.DataModel.GroupInfo> result = new List<Domain2.Shared.DataModel.GroupInfo>();
+                Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>> roleUsers = null; //inner role -> directMainUser -> directRoleUser
+
+                //First, group query: get all groups we wish to return
+                List<TableData_VGroup> dbGroupList = await m_Table_VGroup.GetData_TryGetTransaction(transactionName, null,
+                    (x) => ((x.Domain == domainGuid) && (filterPredicate == null || filterPredicate.Count == 0 ? true : filterPredicate.TrueForAll(y => y(x)))) //filtering
+                            || (groupGuid != null ? (x.Guid == groupGuid.Value) : false)); //when quering special group (but must belongs domain)
+
+               foreach (TableData_VGroup rDbGroup in dbGroupList)
+                {
+                    //result group object
+                    Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
+                        rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
+                        (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
+                        rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+
+                    //Get permission diffs
+                    List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName, auditMessageCtx: null,
+                    (x) => x.Group == resultGroup.Guid.Value);
+
+                    foreach (TableData_TGroupPermissionsDiff rDbGroupPermDiff in dbGroupPermDiffs)
+                    {
+                        // The domain row may be absent, in which case the override is converted
+                        // with a null home domain.
+                        TableData_TDomain rDbPermDomain = (await this.m_Table_TDomain.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Domain)).FirstOrDefault();
+                        TableData_CPermission rDbPerm = (await m_Table_CPermission.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Permission)).FirstOrDefault();
+                        // This lookup dereferences the permission row, so it assumes every
+                        // override points at an existing permission.
+                        TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
+                        resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                    }
+
+                    //Get group users (direct)
+                    if (roleUsersStored)
+                    {
+                        // The role map is created lazily on the first group and pre-filled with
+                        // the five roles used as keys below; a stored role outside these five
+                        // makes the indexer throw.
+                        if (roleUsers == null)
+                        {
+                            roleUsers = new Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>();
+                            roleUsers.Add(DomainInfoRoleKeys_Role.Owner, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                            roleUsers.Add(DomainInfoRoleKeys_Role.Admin, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                            roleUsers.Add(DomainInfoRoleKeys_Role.Editor, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                            roleUsers.Add(DomainInfoRoleKeys_Role.Viewer, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                            roleUsers.Add(DomainInfoRoleKeys_Role.ShareOnly, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                        }
+
+                        List<TableData_TDomainUserRole> dbUsers = await m_Table_TDomainUserRole.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == rDbGroup.Guid); //this is external role for the user
+
+                        foreach (var rDbGroupUser in dbUsers)
+                        {                           
+                            // Groups the direct user roles by group id inside each role, creating
+                            // the list on first use.
+                            var list = roleUsers[rDbGroupUser.Role].ContainsKey(rDbGroupUser.Group) ? roleUsers[rDbGroupUser.Role][rDbGroupUser.Group] : null;
+                            if (list == null)
+                            {
+                                roleUsers[rDbGroupUser.Role].Add(rDbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
+                            }
+                            roleUsers[rDbGroupUser.Role][rDbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(rDbGroupUser.UserId, rDbGroupUser.Role));
+                        }
+                    }
+
+                    result.Add(resultGroup);
+                }
 
 
+                Tuple<List<Domain2.Shared.DataModel.GroupInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>> tuple =
+                    new Tuple<List<Domain2.Shared.DataModel.GroupInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>>(result, roleUsers);
+
+                return tuple;
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
 
 
+        /// <summary>
+        /// Returns every group the user belongs to directly, each with its permission overrides,
+        /// regardless of domain.
+        /// </summary>
+        public async Task<List<Domain2.Shared.DataModel.GroupInfo>> GetUserGroupsDetailed(string transactionName, Guid userGuid)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetUserGroupsDetailed");
+            try
+            {
+                List<Domain2.Shared.DataModel.GroupInfo> result = new List<Domain2.Shared.DataModel.GroupInfo>();
 
+               
+                //First, group query: get all groups we wish to return
+                List<TableData_TUserGroup> dbGroupIdList = await m_Table_TUserGroup.GetData_TryGetTransaction(transactionName, null,
+                   (x) => (x.User == userGuid));
+                              
 
+                foreach (var dbGroupId in dbGroupIdList)
+                {
+                    // A membership row pointing at a missing group yields no entry rather than an
+                    // error.
+                    List<TableData_VGroup> dbGroupList = await m_Table_VGroup.GetData_TryGetTransaction(transactionName, null,
+                    (x) => x.Guid == dbGroupId.Group);
+
+                    foreach (TableData_VGroup rDbGroup in dbGroupList)
+                    {
+                        //result group object
+                        Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
+                            rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
+                            (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
+                            rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+
+                        //Get permission diffs
+                        List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName, auditMessageCtx: null,
+                        (x) => x.Group == resultGroup.Guid.Value);
+
+                        foreach (TableData_TGroupPermissionsDiff rDbGroupPermDiff in dbGroupPermDiffs)
+                        {
+                            TableData_TDomain rDbPermDomain = (await this.m_Table_TDomain.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Domain)).FirstOrDefault();
+                            TableData_CPermission rDbPerm = (await m_Table_CPermission.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Permission)).FirstOrDefault();
+                            TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
+                            resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                        }
+                     
+                        result.Add(resultGroup);                      
+                    }
+                }
+
+                return result;
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
+
+        /// <summary>
+        /// Reuses the list query with an empty domain guid so the domain clause matches nothing and
+        /// only the guid clause selects the group; returns null when no group matches.
+        /// </summary>
+        public async Task<Domain2.Shared.DataModel.GroupInfo> GetGroupDetails(string transactionName, Guid groupGuid)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetGroupDetails");
+            try
+            {
+                // ExecuteSynchronously avoids scheduling a separate task just to extract the group
+                // list; t.Result rethrows a fault of the list query wrapped in an
+                // AggregateException.
+                List<Domain2.Shared.DataModel.GroupInfo> result = await GetDomainGroupList(transactionName, Guid.Empty, groupGuid, null, roleUsersStored: false).ContinueWith((t) => { return t.Result.Item1; }, TaskContinuationOptions.ExecuteSynchronously);
+                return result.FirstOrDefault();
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
+
+        /// <summary>
+        /// Returns the users holding exactly the given role directly on the group, keyed by the
+        /// group id, so the map has at most one entry.
+        /// </summary>
+        public async Task<Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>> GetDirectGroupRoleMembers(string transactionName, Guid groupGuid, DomainInfoRoleKeys_Role role)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDirectGroupRoleMembers");
+            Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>> result = new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>();
+
+            try
+            {
+                //Get group users (direct)
+                List<TableData_TDomainUserRole> dbUsers = await m_Table_TDomainUserRole.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == groupGuid && x.Role == role); //this is external role for the user
+                foreach (var dbGroupUser in dbUsers)
+                {
+                    var list = result.ContainsKey(dbGroupUser.Group) ? result[dbGroupUser.Group] : null;
+                    if (list == null)
+                    {
+                        result.Add(dbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
+                    }
+                    result[dbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(dbGroupUser.UserId, dbGroupUser.Role));
+                }
+
+                return result;
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
+
+        /// <summary>
+        /// Combines direct role holders with plain group members; members from the user-group table
+        /// are reported with the Indirect role, and a user present in both tables appears twice.
+        /// </summary>
+        public async Task<Tuple<Guid, DomainInfoRoleKeys_Role>[]> GetDirectGroupMembers(string transactionName, Guid groupGuid)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDirectGroupMembers");
+            List<Tuple<Guid, DomainInfoRoleKeys_Role>> resultList = new List<Tuple<Guid, DomainInfoRoleKeys_Role>>();
+
+            try
+            {
+                //Get group users (direct)
+                List<TableData_TDomainUserRole> dbUsers = await m_Table_TDomainUserRole.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == groupGuid); //this is external role for the user
+                foreach (var dbGroupUser in dbUsers)
+                {
+                    resultList.Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(dbGroupUser.UserId, dbGroupUser.Role));
+                }
+
+                List<TableData_TUserGroup> dbGroups = await m_Table_TUserGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == groupGuid); //this is member of groups
+                foreach (var dbGroup in dbGroups)
+                {
+                    resultList.Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(dbGroup.User, DomainInfoRoleKeys_Role.Indirect));
+                }
+
+                return resultList.ToArray();
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
+
+        /// <summary>
+        /// Returns the groups linked as children of the given group, one level deep, wrapping
+        /// database errors as store errors.
+        /// </summary>
+        public async Task<List<Domain2.Shared.DataModel.GroupInfo>> GetDirectChildGroups(string transactionName, Guid groupGuid)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDirectChildGroups");
+
+            try
+            {
+                return await GetDirectChildGroups_Internal(transactionName, groupGuid);
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
 
         /// <summary>
         /// Unwrapped variant for callers that handle database errors themselves; each child comes
@@ -394,6 +756,25 @@ namespace RALROVO.Domain2.Store.MariaDB
             return resultList;
         }
 
+        /// <summary>
+        /// Returns the groups linked as parents of the given group, one level deep.
+        /// </summary>
+        public async Task<List<Domain2.Shared.DataModel.GroupInfo>> GetDirectParentGroups(string transactionName, Guid groupGuid)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDirectChildGroups");
+            try
+            {
+                return await GetDirectParentGroups_Internal(transactionName, groupGuid);
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
 
         /// <summary>
         /// Unwrapped variant of the parent lookup; each parent comes with its permission overrides.
@@ -436,7 +817,145 @@ namespace RALROVO.Domain2.Store.MariaDB
         }
 
 
+        /// <summary>
+        /// Like the domain group list, but limited to groups the user belongs to directly that are
+        /// also in the given domain; groupGuid and filterPredicate are not applied.
+        /// </summary>
+        public async Task<Tuple<List<Domain2.Shared.DataModel.GroupInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>>> GetUserGroupsList(string transactionName, Guid domainGuid, Guid? userGuid, Guid? groupGuid, List<Predicate<TableData_VGroup>> filterPredicate, bool roleUsersStored)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetUserGroupsList");
+            try
+            {
+                List<Domain2.Shared.DataModel.GroupInfo> result = new List<Domain2.Shared.DataModel.GroupInfo>();
+                Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>> roleUsers = null; //inner role -> directMainUser -> directRoleUser
 
+                //First, group query: get all groups we wish to return
+                List<TableData_TUserGroup> dbGroupIdList = await m_Table_TUserGroup.GetData_TryGetTransaction(transactionName, null,
+                   (x) => (x.User == userGuid));
+
+
+                foreach (var dbGroupId in dbGroupIdList)
+                {
+                    // The domain check drops memberships of the user in groups of other domains.
+                    List<TableData_VGroup> dbGroupList = await m_Table_VGroup.GetData_TryGetTransaction(transactionName, null,
+                    (x) => x.Guid == dbGroupId.Group && x.Domain == domainGuid); //when quering special group (but must belongs domain)
+
+                    foreach (TableData_VGroup rDbGroup in dbGroupList)
+                    {
+                        //result group object
+                        Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
+                            rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
+                            (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
+                            rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+
+                        //Get permission diffs
+                        List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName, auditMessageCtx: null,
+                        (x) => x.Group == resultGroup.Guid.Value);
+
+                        foreach (TableData_TGroupPermissionsDiff rDbGroupPermDiff in dbGroupPermDiffs)
+                        {
+                            TableData_TDomain rDbPermDomain = (await this.m_Table_TDomain.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Domain)).FirstOrDefault();
+                            TableData_CPermission rDbPerm = (await m_Table_CPermission.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Permission)).FirstOrDefault();
+                            TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
+                            resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                        }
+
+                        //Get group users (direct)
+                        if (roleUsersStored)
+                        {
+                            // Same lazily built role map as in the domain group list, with the
+                            // same five role keys.
+                            if (roleUsers == null)
+                            {
+                                roleUsers = new Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>();
+                                roleUsers.Add(DomainInfoRoleKeys_Role.Owner, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                                roleUsers.Add(DomainInfoRoleKeys_Role.Admin, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                                roleUsers.Add(DomainInfoRoleKeys_Role.Editor, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                                roleUsers.Add(DomainInfoRoleKeys_Role.Viewer, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                                roleUsers.Add(DomainInfoRoleKeys_Role.ShareOnly, new Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>());
+                            }
+
+                            List<TableData_TDomainUserRole> dbUsers = await m_Table_TDomainUserRole.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == rDbGroup.Guid); //this is external role for the user
+
+                            foreach (var rDbGroupUser in dbUsers)
+                            {
+                                var list = roleUsers[rDbGroupUser.Role].ContainsKey(rDbGroupUser.Group) ? roleUsers[rDbGroupUser.Role][rDbGroupUser.Group] : null;
+                                if (list == null)
+                                {
+                                    roleUsers[rDbGroupUser.Role].Add(rDbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
+                                }
+                                roleUsers[rDbGroupUser.Role][rDbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(rDbGroupUser.UserId, rDbGroupUser.Role));
+                            }
+                        }
+
+                        result.Add(resultGroup);
+
+                    }
+                }
+
+
+                Tuple<List<Domain2.Shared.DataModel.GroupInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>> tuple =
+                    new Tuple<List<Domain2.Shared.DataModel.GroupInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>>(result, roleUsers);
+
+                return tuple;
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
+
+        /// <summary>
+        /// Reads the users that are direct members of the group, building a user object for each
+        /// membership row found.
+        /// </summary>
+        public async Task<Tuple<List<Domain2.Shared.DataModel.UserInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>>> GetGroupUsers(string transactionName, Guid domainGuid, Guid groupGuid, string filterText, uint? limitItemCount, uint? pageItemCount, bool roleUsersStored)
+        {
+            using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetGroupUsers");
+            try
+            {
+                List<Domain2.Shared.DataModel.UserInfo> result = new List<Domain2.Shared.DataModel.UserInfo>();
+
+                //First, group query: get all groups we wish to return
+                List<TableData_TUserGroup> dbUserIds = await m_Table_TUserGroup.GetData_TryGetTransaction(transactionName, null,
+                     (x) => x.Group == groupGuid); 
+
+
+                foreach (var dbUserId in dbUserIds)
+                {
+                    // A membership row whose user row is missing is skipped.
+                    List<TableData_TUser> dbUserList = await m_Table_TUser.GetData_TryGetTransaction(transactionName, null,
+                     (x) => x.Guid == dbUserId.User);
+
+                    foreach (TableData_TUser rDbUser in dbUserList)
+                    {
+                        //result group object
+                        Domain2.Shared.DataModel.UserInfo resultUser = new Domain2.Shared.DataModel.UserInfo(
+                            rDbUser.LoginName, rDbUser.LoginId, rDbUser.Disabled,
+                            rDbUser.UserData.FirstName, rDbUser.UserData.LastName, rDbUser.UserData.Email,
+                            rDbUser.UserData.Department, rDbUser.UserData.Phone, rDbUser.LastLoginGroup,
+                            rDbUser.Guid, rDbUser.Domain, rDbUser.HomeDomain,
+                            (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbUser.HomeDomainType),
+                            rDbUser.Flag
+                            );                     
+                        result.Add(resultUser);
+                    }
+                }
+                return null;
+            }
+            catch (DomainException)
+            {
+                throw;
+            }
+            catch (MySqlException ex)
+            {
+                throw new DomainException(DomainExceptionType.Store, ex);
+            }
+        }
         
     }
 }
