@@ -1,4 +1,3 @@
-using RALROVO.Core.Helpers;
 using RALROVO.Core.Platforms;
 using System;
 using System.Collections.Generic;

@@ -27,9 +27,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Kbus
             base.Write(bw, uidMapper, partInfo);
             m_BaseParameters.Write(Image.Endianness, bw);
             IOBinaryParsingBaseParameters.VariableType varType = m_BaseParameters.Type;
-            // Byte-order bytes follow only for word, double word and bit variables. Other types
+            // Byte-order bytes follow only for built-in (multi-byte) variables. Other types
             // write none, so any reader must check the type before reading them.
-            if (varType == IOBinaryParsingBaseParameters.VariableType.Word || varType == IOBinaryParsingBaseParameters.VariableType.DoubleWord || varType == IOBinaryParsingBaseParameters.VariableType.Bits)
+            if (varType == IOBinaryParsingBaseParameters.VariableType.BuiltIn)
             {
                 // The array is written with no length prefix, so its length must match what the
                 // consumer expects for the variable type.
