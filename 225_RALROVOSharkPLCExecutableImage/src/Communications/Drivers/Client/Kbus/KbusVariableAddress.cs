@@ -11,8 +11,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Kbus
         private byte[] m_MultiByteOrder;
 
         /// <summary>
-        /// multiByteOrder must be non-null whenever the base parameters have word, double word or
-        /// bit type, because Write walks it.
+        /// multiByteOrder must be non-null whenever the base parameters have built-in
+        /// type, because Write walks it.
         /// </summary>
         public KbusVariableAddress(VariableGroup group, FqNameAndOffset variableAndOffset, IEnumerable<string> userMappedVariables,
             IOBinaryParsingBaseParameters baseParameters, byte[] multiByteOrder)
