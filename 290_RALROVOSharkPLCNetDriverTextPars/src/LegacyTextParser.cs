@@ -281,7 +281,7 @@ public abstract class LegacyTextParser : IGenericParser
         {
             // bool.TryParse accepts "True" and "False" in any letter case, with surrounding white
             // space. Anything else, including "1" and "0", fails.
-            return bool.TryParse(value, out result);
+            return bool.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -357,7 +357,7 @@ public abstract class LegacyTextParser : IGenericParser
         {
             // The integer TryParse overloads reject values out of the type's range. For example,
             // "256" fails for a byte instead of wrapping.
-            return byte.TryParse(value, out result);
+            return byte.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -417,7 +417,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out ushort result)
         {
-            return ushort.TryParse(value, out result);
+            return ushort.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -476,7 +476,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out uint result)
         {
-            return uint.TryParse(value, out result);
+            return uint.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -535,7 +535,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out ulong result)
         {
-            return ulong.TryParse(value, out result);
+            return ulong.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -596,7 +596,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out sbyte result)
         {
-            return sbyte.TryParse(value, out result);
+            return sbyte.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -659,7 +659,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out short result)
         {
-            return short.TryParse(value, out result);
+            return short.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -720,7 +720,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out int result)
         {
-            return int.TryParse(value, out result);
+            return int.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -781,7 +781,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out long result)
         {
-            return long.TryParse(value, out result);
+            return long.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -842,7 +842,7 @@ public abstract class LegacyTextParser : IGenericParser
         {
             // The float and double TryParse overloads use the current culture, so the accepted
             // decimal separator depends on the machine's culture settings.
-            return float.TryParse(value, out result);
+            return float.TryParse(value.ToString(), out result);
         }
         
         #endregion
@@ -886,7 +886,7 @@ public abstract class LegacyTextParser : IGenericParser
 
         protected sealed override bool ParseFromChars(ReadOnlySpan<char> charValue, Span<byte> output, out int bytesWritten)
         {
-            if (!double.TryParse(charValue, out var value))
+            if (!double.TryParse(charValue.ToString(), out var value))
             {
                 bytesWritten = 0;
                 return false;
@@ -902,7 +902,7 @@ public abstract class LegacyTextParser : IGenericParser
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
         public static bool TryParse(ReadOnlySpan<char> value, out double result)
         {
-            return double.TryParse(value, out result);
+            return double.TryParse(value.ToString(), out result);
         }
         
         #endregion

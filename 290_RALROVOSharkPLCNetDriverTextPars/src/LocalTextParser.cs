@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                             Tag = PortMonitorTag.GroupStart,
                             Timestamp = timestamp,
                         },
-                        frame: ReadOnlySpan<byte>.Empty);
+                        data: ReadOnlySpan<byte>.Empty);
 
                     // Only one ReadAsync call is made, so a file larger than m_FrameBuffer is
                     // truncated to the buffer size and any bytes beyond it are ignored.
@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                             Tag = PortMonitorTag.GroupResponse,
                             Timestamp = m_ServerSink.UtcNow,
                         },
-                        frame: groupAddress.PortMonitorVisible
+                        data: groupAddress.PortMonitorVisible
                             ? frame.Span
                             : ReadOnlySpan<byte>.Empty);
                 }
@@ -103,8 +103,8 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                     // A false return means the formula itself failed; per-variable failures
                     // instead surface through WriteValueFromEvaluator setting commError.
                     if (parser!.ProcessFormula(
-                        frame: frame,
-                        maxMatchCount: metadata.MaxMatchCount,
+                        input: frame,
+                        matchCount: metadata.MaxMatchCount,
                         checkOverlap: metadata.CheckOverlap,
                         out var allSucceeded))
                     {
@@ -114,10 +114,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                             var serializationInfo = groupContext.SerializationInfos[i];
 
                             // Skip unsupported variable types
-                            if (address.Type is not (VariableType.Bool or VariableType.Byte or VariableType.Int16
-                                or VariableType.UInt16 or VariableType.Int32 or VariableType.UInt32
-                                or VariableType.Int64 or VariableType.UInt64 or VariableType.Float
-                                or VariableType.Double or VariableType.String or VariableType.BoxedString))
+                            if (address.Type is not (>= TextParserVariableType.ParserValue_Uint8 and <= TextParserVariableType.Max_ParserValue))
                             {
                                 continue;
                             }

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
+using RALROVO.Core.JPath.Utility;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser;
 using RALROVO.SharkPLC.ExecutableImage.MessageProcessors;
@@ -137,7 +138,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                 // the attachment.
                 using (payloadBuffer)
                 {
-                    var encoding = Encoding.Latin1;
+                    var encoding = Encoding.GetEncoding(28591); // Latin-1
                     try
                     {
                         // Latin-1 maps every byte to one char, so header and argument values keep
@@ -193,7 +194,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
             IMemoryOwner<byte>? rentedBuffer = buffer = MemoryPool<byte>.Shared.Rent(maxByteCount);
             try
             {
-                if (messageProcessor.Write(buffer.Memory.Span, out payloadLength, doLogicalOrOverlapped: doLogicalOrOverlapped, context: messageProcessorAdapter))
+                if (messageProcessor.Write(buffer.Memory.Span, out payloadLength, doLogicalOr: doLogicalOrOverlapped, adapter: messageProcessorAdapter))
                 {
                     // The buffer is handed over to the caller
                     rentedBuffer = null;
@@ -356,7 +357,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
             if (messageProcessor is not null)
             {
                 MessageProcessorAdapter<WebTextParserGroupAddress, TextParserVariableAddress> messageProcessorAdapter = new MessageProcessorAdapter<WebTextParserGroupAddress, TextParserVariableAddress>(context);
-                communicationError = !messageProcessor.Read(payload.Span, out _, context: messageProcessorAdapter);
+                communicationError = !messageProcessor.Read(payload.Span, out _, adapter: messageProcessorAdapter);
             }
             else
             {
@@ -367,10 +368,10 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                         for (int i = 0; i < context.Addresses.Length; i++)
                         {
                             TextParserVariableAddress variableAddress = context.Addresses[i];
-                            // Only value variable types in the String..Double range are filled
+                            // Only value variable types (ParserValue_Uint8..Max_ParserValue) are filled
                             // from the evaluator; metadata variables such as status code and data
                             // length were set earlier and are skipped.
-                            if (variableAddress.Type >= TextParserVariableType.String && variableAddress.Type <= TextParserVariableType.Double)
+                            if (variableAddress.Type >= TextParserVariableType.ParserValue_Uint8 && variableAddress.Type <= TextParserVariableType.Max_ParserValue)
                             {
                                 WriteValueFromEvaluator(processor, variableAddress, context.SerializationInfos[i], ref communicationError);
                             }
@@ -406,7 +407,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
             if (attachment != null && attachment.TryGetResponseHeader(groupAddress.HeaderName, out string[]? values))
             {
                 responseStamp = attachment.ResponseStamp;
-                Encoding encoding = Encoding.Latin1;
+                Encoding encoding = Encoding.GetEncoding(28591); // Latin-1
                 int headerLength = 0;
                 for (int i = 0; i < values!.Length; i++)
                 {
@@ -432,7 +433,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                 // No response header available
                 communicationError = true;
             }
-            return ValueTask.FromResult(CommunicationFrame.CreateReadGroupResponse(communicationError, responseStamp, protocolVersion, buffer, context.SerializationInfos));
+            return new ValueTask<CommunicationFrame>(CommunicationFrame.CreateReadGroupResponse(communicationError, responseStamp, protocolVersion, buffer, context.SerializationInfos));
         }
 
         private class RequestAttachment

@@ -28,9 +28,11 @@ namespace RALROVO.SharkPLC.NetDriver.Host
                 new SerialPortMapImplementation(loggerFactory),
                 new ISectionCreator[] {
                     new RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.SollaRixDriverSectionCreator(loggerFactory),
-                    new RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.DaikinItcDriverSectionCreator(loggerFactory) },
-                new INetChannelFactory[] { new BasicNetChannelFactory(loggerFactory) },
-                new INetDriverFactory[] { new SollaRixDriverFactory(), new RALROVO.SharkPLC.NetDriver.DaikinITc.ItcDriverFactory(loggerFactory) });
+                    new RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.DaikinItcDriverSectionCreator(loggerFactory),
+                    new RALROVO.SharkPLC.ExecutableImage.Net.TextParser.TextParserDriverSectionCreator(loggerFactory) },
+                new INetChannelFactory[] { new BasicNetChannelFactory(loggerFactory), new FileChannelFactory(loggerFactory) },
+                new INetDriverFactory[] { new SollaRixDriverFactory(), new RALROVO.SharkPLC.NetDriver.DaikinITc.ItcDriverFactory(loggerFactory),
+                    new RALROVO.SharkPLC.NetDriver.TextParser.TextParserFactory(loggerFactory) });
         }
 
         public static int Main(string[] args)

@@ -38,6 +38,19 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
         String = 0x80,
         StringAscii = 0x81,
         Timeprog = 0x8A,
-        NotAvailable = 0xFF
+        NotAvailable = 0xFF,
+
+        // The names the text-parser net driver (290) uses.
+        Int8 = Sint,
+        Int16 = Int,
+        Int32 = Dint,
+        Int64 = Lint,
+        UInt8 = Usint,
+        UInt16 = Uint,
+        UInt32 = Udint,
+        UInt64 = Ulint,
+        Boolean = Bool,
+        Float32 = Real,
+        Float64 = Lreal
     }
 }

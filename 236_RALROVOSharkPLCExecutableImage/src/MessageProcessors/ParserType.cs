@@ -15,5 +15,6 @@ public enum ParserType : byte
     Mapping,
     Length,
     Raw,
-    LocalBlob
+    LocalBlob,
+    Converter // the text-parser net driver's (290) text converters, made at run time, never stored in an image
 }

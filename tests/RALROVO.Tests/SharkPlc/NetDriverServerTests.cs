@@ -25,7 +25,7 @@ namespace RALROVO.Tests.SharkPlc
     {
         private const string VendorId = "dmVuZG9y";
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -65,7 +65,7 @@ namespace RALROVO.Tests.SharkPlc
             return listener;
         }
 
-        private static byte[] Exchange(NetworkStream stream, ushort function, byte[] body)
+        internal static byte[] Exchange(NetworkStream stream, ushort function, byte[] body)
         {
             var frame = new byte[6 + body.Length];
             BinaryPrimitives.WriteUInt16BigEndian(frame, function);
@@ -79,7 +79,7 @@ namespace RALROVO.Tests.SharkPlc
             return response;
         }
 
-        private static byte[] ReadExactly(NetworkStream stream, int count)
+        internal static byte[] ReadExactly(NetworkStream stream, int count)
         {
             var data = new byte[count];
             for (int read = 0; read < count;)
@@ -91,10 +91,10 @@ namespace RALROVO.Tests.SharkPlc
             return data;
         }
 
-        private static ushort FunctionOf(byte[] frame) => BinaryPrimitives.ReadUInt16BigEndian(frame);
+        internal static ushort FunctionOf(byte[] frame) => BinaryPrimitives.ReadUInt16BigEndian(frame);
 
         // The server's listener starts on a task of its own, so the first connection may come early.
-        private static void Connect(TcpClient client, int port)
+        internal static void Connect(TcpClient client, int port)
         {
             client.ReceiveTimeout = 20000;
             for (int attempt = 0; ; attempt++)
@@ -111,7 +111,7 @@ namespace RALROVO.Tests.SharkPlc
             }
         }
 
-        private static NetworkStream OpenChannel(TcpClient client, int port, ChannelType type)
+        internal static NetworkStream OpenChannel(TcpClient client, int port, ChannelType type)
         {
             Connect(client, port);
             var stream = client.GetStream();
@@ -122,7 +122,7 @@ namespace RALROVO.Tests.SharkPlc
             return stream;
         }
 
-        private static byte[] ReadGroup(NetworkStream data, uint channelId)
+        internal static byte[] ReadGroup(NetworkStream data, uint channelId)
         {
             var body = new byte[12];
             BinaryPrimitives.WriteUInt32BigEndian(body, channelId);
@@ -131,7 +131,7 @@ namespace RALROVO.Tests.SharkPlc
             return Exchange(data, 0x0100, body);
         }
 
-        private static RALROVO.SharkPLC.NetDriver.Engine.ServerImplementation StartServer(int serverPort, string workDir)
+        internal static RALROVO.SharkPLC.NetDriver.Engine.ServerImplementation StartServer(int serverPort, string workDir)
         {
             Directory.CreateDirectory(workDir);
             var configuration = new ConfigurationBuilder().AddInMemoryCollection(new[]

@@ -94,6 +94,34 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
             return true;
         }
 
+        /// <summary>
+        /// The form the text-parser net driver (290) calls: prints at bytesWritten, no sign forced,
+        /// no padding, and moves bytesWritten past the text.
+        /// </summary>
+        public static bool TryPrintInteger(Span<byte> buffer, ref int bytesWritten, bool isNegative, ulong value)
+        {
+            if (!TryPrintInteger(buffer.Slice(bytesWritten), out var written, isNegative, value, false, false, 0)) return false;
+            bytesWritten += written;
+            return true;
+        }
+
+        /// <summary>
+        /// The form the text-parser net driver (290) calls, with no field length or precision: the
+        /// value is printed in its shortest round-trip form at bytesWritten, which moves past it.
+        /// </summary>
+        public static bool TryPrintFloat(Span<byte> buffer, ref int bytesWritten, double value, bool forceSign, bool padSpaces)
+        {
+            var start = bytesWritten;
+            if (forceSign && !IsNegative(value))
+            {
+                if (start >= buffer.Length) return false;
+                buffer[start++] = (byte)'+';
+            }
+            if (!Utf8Formatter.TryFormat(value, buffer.Slice(start), out var written)) return false;
+            bytesWritten = start + written;
+            return true;
+        }
+
         private static readonly byte[] s_InfConstant = Encoding.UTF8.GetBytes("inf");
         private static readonly byte[] s_NaNConstant = Encoding.UTF8.GetBytes("nan");
 

@@ -13,5 +13,15 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextPar
         Head = 0x05,
         Delete = 0x06,
         CustomFlag = 0x80,
+
+        // The names the text-parser net driver (290) uses.
+        POST = Post,
+        GET = Get,
+        TRACE = Trace,
+        PUT = Put,
+        OPTIONS = Options,
+        HEAD = Head,
+        DELETE = Delete,
+        CUSTOM = CustomFlag,
     }
 }

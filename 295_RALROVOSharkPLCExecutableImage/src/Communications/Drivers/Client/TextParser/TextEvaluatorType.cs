@@ -9,5 +9,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextPar
         XPath = 0x01,
         JPath = 0x02,
         ProcessorTemplate = 0xFF,
+
+        RegularExpression = Regex, // the text-parser net driver's (290) name
     }
 }

@@ -33,4 +33,21 @@ public enum TextParserVariableType : byte
     GenericParser = 0xFD,
     ContentLength = 0xFE,
     StatusCode = 0xFF,
+
+    // The names the text-parser net driver (290) uses for these values.
+    Uint8 = ParserValue_Uint8,
+    Uint16 = ParserValue_Uint16,
+    Uint32 = ParserValue_Uint32,
+    Uint64 = ParserValue_Uint64,
+    Int8 = ParserValue_Sint8,
+    Int16 = ParserValue_Sint16,
+    Int32 = ParserValue_Sint32,
+    Int64 = ParserValue_Sint64,
+    Float32 = ParserValue_Float32,
+    Float64 = ParserValue_Float64,
+    Mappings = ParserValue_Mappings,
+    Length = ParserValue_Length,
+    Boolean = ParserValue_Boolean,
+    WebResponseDataLength = ContentLength,
+    WebResponseStatusCode = StatusCode,
 }
