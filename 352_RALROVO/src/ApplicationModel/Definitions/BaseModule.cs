@@ -37,7 +37,7 @@ namespace RALROVO.ApplicationModel.Definitions
         private readonly IDisposable m_AppInitialized;
 
         [Import]
-        private CommandManager m_CmdMan = null;
+        private Infrastructure.CommandManager m_CmdMan = null;
         [Import]
         private TaskManager m_TaskMan = null;
         [Import]

@@ -46,7 +46,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
 		/// Returns true when there is no guard. A parameter that is not a T, including null,
 		/// reaches the guard as default(T).
 		/// </summary>
-		public Boolean BeforeExecute(Object parameter)
+		public virtual Boolean BeforeExecute(Object parameter)
 		{
 			if (m_BeforeExecute != null)
 			{
@@ -59,7 +59,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
 		/// <summary>
 		/// A parameter that is not a T reaches the hook as default(T).
 		/// </summary>
-		public void AfterExecute(Object parameter)
+		public virtual void AfterExecute(Object parameter)
 		{
 			if (m_AfterExecute != null)
 			{

@@ -17,7 +17,7 @@ namespace RALROVO.ApplicationModel.View
 		public abstract IObservableEnumerable<SimpleDataGridColumnRules> GenerateRulesFor( object target );
 	}
 
-	public class EnumeratedSimpleDataGridRulesGenerator
+	public partial class EnumeratedSimpleDataGridRulesGenerator
 		: SimpleDataGridRulesGenerator
 	{
 		/// <summary>

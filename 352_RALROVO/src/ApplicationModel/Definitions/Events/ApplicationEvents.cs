@@ -21,7 +21,7 @@ namespace RALROVO.ApplicationModel.Definitions.Events
         public static readonly EventDefinition<ModeIdentity> EditingModeChangedEvent = new EventDefinition<ModeIdentity>();
 
         /// <summary>A property of an object has been set.</summary>
-        public static readonly EventDefinition<(object Source, PropertyDefinitionBase PropertyDef)> PropertyChangedEvent = new EventDefinition<(object Source, PropertyDefinitionBase PropertyDef)>();
+        public static readonly EventDefinition<(object Target, PropertyDefinitionBase Property)> PropertyChangedEvent = new EventDefinition<(object Target, PropertyDefinitionBase Property)>();
 
         /// <summary>The references manager has updated its references.</summary>
         public static readonly EventDefinition<bool> ReferencesManagerUpdatedEvent = new EventDefinition<bool>();

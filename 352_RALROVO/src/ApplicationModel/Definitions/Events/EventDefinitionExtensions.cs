@@ -12,10 +12,10 @@ namespace RALROVO.Core.Extensions
     /// </summary>
     public static class EventDefinitionExtensions
     {
-        public static IDisposable Subscribe<T>(this EventDefinition<T> @event, Action<T> action, ThreadOption threadOption = ThreadOption.PublisherThread, Predicate<T> filter = null)
+        public static IDisposable Subscribe<T>(this EventDefinition<T> @event, Action<T> action, ThreadOption threadOption = ThreadOption.PublisherThread, Predicate<T> matchPredicate = null)
         {
             var target = @event.Event;
-            var token = target.Subscribe(action, threadOption, true, filter);
+            var token = target.Subscribe(action, threadOption, true, matchPredicate);
             return new ActionDisposable(() => target.Unsubscribe(token));
         }
 

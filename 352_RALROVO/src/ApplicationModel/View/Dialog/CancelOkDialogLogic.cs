@@ -8,7 +8,7 @@ using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {
-	public class CancelOkDialogLogic<T> : DialogLogicWrapperBase<T>, ICommandable
+	public partial class CancelOkDialogLogic<T> : DialogLogicWrapperBase<T>, ICommandable
 	{
 		public String OkButtonLabel { get; private set; }
 		public String CancelButtonLabel { get; private set; }
@@ -17,7 +17,7 @@ namespace RALROVO.ApplicationModel.View.Dialog
 		{
 			// Posted to the UI context so command CanExecute states are requeried on the UI
 			// thread.
-			GlobalContext.UIContext.Post(_ => CommandManager.InvalidateRequerySuggested(), null);
+			GlobalContext.UIContext.Post(_ => System.Windows.Input.CommandManager.InvalidateRequerySuggested(), null);
 		}
 
 		protected override void OnDisposing()

@@ -6,7 +6,7 @@ using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {
-	public class CloseDialogLogic<T> : DialogLogicWrapperBase<T>, ICommandable, ICloseDialogLogic
+	public partial class CloseDialogLogic<T> : DialogLogicWrapperBase<T>, ICommandable, ICloseDialogLogic
 	{
 		public String CloseButtonLabel { get; private set; }
 
