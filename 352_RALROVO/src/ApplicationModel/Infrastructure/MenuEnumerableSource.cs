@@ -34,6 +34,18 @@ namespace RALROVO.ApplicationModel.Infrastructure
             get { return GetValue() ?? Enumerable.Empty<object>(); }
         }
 
+        // The sequence operations the predicates evaluate; instance methods, so they are taken
+        // before the predicate-building extensions of the same names.
+        public bool All( Func<object, bool> predicate ) { return Value.All( predicate ); }
+
+        public bool Any( Func<object, bool> predicate ) { return Value.Any( predicate ); }
+
+        public IEnumerable<object> Where( Func<object, bool> predicate ) { return Value.Where( predicate ); }
+
+        public object FirstOrDefault() { return Value.FirstOrDefault(); }
+
+        public int Count() { return Value.Count(); }
+
         internal abstract IEnumerable<object> GetValue();
 
         internal abstract void Update();

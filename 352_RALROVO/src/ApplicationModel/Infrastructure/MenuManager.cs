@@ -5,6 +5,7 @@ using System.Threading;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.Core.Collections;
+using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 
 namespace RALROVO.ApplicationModel.Infrastructure

@@ -54,7 +54,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
             }
             catch (Exception ex)
             {
-                Trace.TraceWarning("resource assembly {0} not loaded: {1}", assemblyName, ex.Message);
+                Trace.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "resource assembly {0} not loaded: {1}", assemblyName, ex.Message);
                 return;
             }
 

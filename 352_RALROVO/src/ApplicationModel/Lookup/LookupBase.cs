@@ -80,7 +80,7 @@ namespace RALROVO.ApplicationModel.Lookup
         {
             var handler = ItemChanged;
             if (handler != null)
-                handler(this, new NotifyDictionaryChangedEventArgs<string, IEnumerable<object>>(key, this[key]));
+                handler(this, new NotifyDictionaryChangedEventArgs<string, IEnumerable<object>>(key, false, null, true, this[key]));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq.Expressions;
 
 namespace RALROVO.Core.Utility
 {
@@ -9,19 +10,37 @@ namespace RALROVO.Core.Utility
     /// stores a new value and raises PropertyChanged only when the value differs.
     /// </summary>
     [Serializable]
-    public abstract class PropertyChangedNotifierBase : INotifyPropertyChanged
+    public abstract class PropertyChangedNotifierBase : INotifyPropertyChanged, INotifyPropertyChanging
     {
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
+
+        [field: NonSerialized]
+        public event PropertyChangingEventHandler PropertyChanging;
 
         /// <summary>Sets the field and raises the change; false when the value was already equal.</summary>
         protected bool DoPropertyChange<T>(ref T field, string propertyName, T value)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
                 return false;
+            RaisePropertyChanging(propertyName);
             field = value;
             RaisePropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>As above, the property named by the expression (() =&gt; Property).</summary>
+        protected bool DoPropertyChange<T>(ref T field, Expression<Func<T>> property, T value)
+        {
+            return DoPropertyChange(ref field, ((MemberExpression)property.Body).Member.Name, value);
+        }
+
+        /// <summary>Tells PropertyChanging listeners (undo recording) that the property is about to change.</summary>
+        protected void RaisePropertyChanging(string propertyName)
+        {
+            var handler = PropertyChanging;
+            if (handler != null)
+                handler(this, new PropertyChangingEventArgs(propertyName));
         }
 
         protected void RaisePropertyChanged(string propertyName)
