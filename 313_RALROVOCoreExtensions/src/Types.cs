@@ -13,7 +13,7 @@ public static class Types
     }
 
 
-    public static string GetNameWithAssemblyName(string assemblyQualifiedName)
+    public static string GetNameWithAssemblyName(this string assemblyQualifiedName)
     {
         if (assemblyQualifiedName == null)
         {

@@ -156,7 +156,10 @@ namespace Bindable.Linq.Dependencies
     {
         event EventHandler Changed;
     }
+}
 
+namespace Bindable.Linq.Dependencies.Definitions
+{
     /// <summary>A property of an object outside the query: its change makes the query re-read.</summary>
     public class ExternalDependencyDefinition : IDependencyDefinition
     {

@@ -145,6 +145,14 @@ namespace Microsoft.Practices.Composite.Presentation.Regions
     using Microsoft.Practices.Composite.Regions;
     using Microsoft.Practices.Composite.Presentation.Regions.Behaviors;
 
+    /// <summary>Access to the region manager's attached properties and its UpdatingRegions event (lets tests swap the static RegionManager).</summary>
+    public interface IRegionManagerAccessor
+    {
+        event EventHandler UpdatingRegions;
+        string GetRegionName(DependencyObject element);
+        IRegionManager GetRegionManager(DependencyObject element);
+    }
+
     public class UpdateRegionsException : Exception
     {
         public UpdateRegionsException(string message, Exception inner) : base(message, inner) { }

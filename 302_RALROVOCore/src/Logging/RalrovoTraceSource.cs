@@ -22,6 +22,11 @@ namespace RALROVO.Core.Logging
             m_TraceSource = new System.Diagnostics.TraceSource(ValidateName(name));
         }
 
+        public RalrovoTraceSource(String name, System.Diagnostics.SourceLevels defaultLevel)
+        {
+            m_TraceSource = new System.Diagnostics.TraceSource(ValidateName(name), defaultLevel);
+        }
+
         /// <summary>
         /// Highest name length passed through ValidateName by any source in the process; it only
         /// grows.

@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.Controls;
 using RALROVO.Core.Utility;
 
 namespace RALROVO.ApplicationModel

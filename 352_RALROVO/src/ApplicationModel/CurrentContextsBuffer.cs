@@ -122,7 +122,7 @@ namespace RALROVO.ApplicationModel
 				m_Flags.Add(freeFlag);
 			}
 
-			IDisposable d = new ActionOnDispose(() =>
+			IDisposable d = new ActionDisposable(() =>
 			{
 				// Walks backwards so RemoveAt does not shift entries not yet visited.
 				for (int i = m_Flags.Count - 1; i >= 0; i--)
@@ -159,7 +159,7 @@ namespace RALROVO.ApplicationModel
 			// does not change which flag is used.
 			m_UsedFlags[freeFlag - 1] = true;
 
-			return new ActionOnDispose(() =>
+			return new ActionDisposable(() =>
 			{
 				for (int i = m_Flags.Count - 1; i >= 0; i--)
 				{

@@ -45,7 +45,7 @@ namespace RALROVO.ApplicationModel
       }
     }
 
-    T IParentInfo<T>.ParentSetter
+    object IParentInfo<T>.ParentSetter
     {
       set
       {

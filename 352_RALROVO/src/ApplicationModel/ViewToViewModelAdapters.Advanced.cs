@@ -321,7 +321,7 @@ namespace RALROVO.ApplicationModel
                         }
 
                         //must be before regular subscription 
-                        IObservableEnumerable<System.Windows.Controls.DataGridColumn> columns =  iap.DataGridColumns;
+                        IObservableEnumerable<System.Windows.Controls.DataGridColumn> columns =  iap.GetColumns(dg);
                         if (columns == null)
                         {
                             traceSource.TraceEvent(

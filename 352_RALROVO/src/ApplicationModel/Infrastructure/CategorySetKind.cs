@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Windows;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Validation;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.ApplicationModel.Infrastructure

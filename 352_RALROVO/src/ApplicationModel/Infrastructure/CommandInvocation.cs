@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using System.Windows;
 using RALROVO.Core.Nt;
-using RALROVO.ApplicationModel.Infrastructure.Diagnostic;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.ApplicationModel.Infrastructure

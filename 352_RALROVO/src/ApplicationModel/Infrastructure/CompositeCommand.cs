@@ -1,6 +1,5 @@
 using RALROVO.Core;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Reflection;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using System.Collections.Generic;
 using System.Diagnostics;

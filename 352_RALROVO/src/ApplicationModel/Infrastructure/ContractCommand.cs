@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
-using RC;
+using static RALROVO.ApplicationModel.Infrastructure.RC;
 
 namespace RALROVO.ApplicationModel.Infrastructure {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Diagnostics;
-using RALROVO.ApplicationModel.Infrastructure.Diagnostic;
 
 namespace RALROVO.ApplicationModel.Infrastructure
 {

@@ -7,7 +7,7 @@ using Microsoft.Practices.Composite.Presentation.Events;
 
 namespace RALROVO.ApplicationModel.Infrastructure {
 
-    public sealed class EventDefinition<T> {
+    public sealed partial class EventDefinition<T> {
         internal Event<T> Event {
             get { return m_Event.Value; }
         }

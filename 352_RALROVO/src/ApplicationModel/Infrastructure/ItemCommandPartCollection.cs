@@ -8,7 +8,6 @@ using System.Collections;
 using System.Windows.Input;
 using System.Windows.Controls;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Diagnostic;
 
 namespace RALROVO.ApplicationModel.Infrastructure
 {

@@ -14,7 +14,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
     /// visibility is kept as two flags, the one computed from predicates and the one actually
     /// shown.
     /// </summary>
-    public class MenuPart : PropertyChangedNotifierBase, IUpdatable<MenuPart>
+    public partial class MenuPart : PropertyChangedNotifierBase, IUpdatable<MenuPart>
     {
         public MenuManager Manager { get; private set; }
         public MenuPath Path { get; private set; }

@@ -1,5 +1,4 @@
 using System;
-using RALROVO.ApplicationModel.Infrastructure.Diagnostic;
 using System.Windows;
 using System.Diagnostics;
 

@@ -1,8 +1,6 @@
 using System;
 using Bindable.Linq;
-using Bindable.Linq.Configuration;
 using Bindable.Linq.Dependencies.Definitions;
-using Bindable.Linq.Providers;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Collections;

@@ -454,7 +454,7 @@ namespace RALROVO.ApplicationModel
         }
     }
 
-    public static class ActivityContext
+    public static partial class ActivityContext
     {
         public static readonly IEnumerable<ActivityContextBase> EmptyContext = new ActivityContextBase[0];
 

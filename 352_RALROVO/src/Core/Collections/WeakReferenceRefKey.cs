@@ -36,10 +36,15 @@ namespace RALROVO.Core.Collections
             }
         }
 
-        internal WeakReferenceRefKey(int hashcode, WeakReference reference)
+        public WeakReferenceRefKey(int hashcode, WeakReference reference)
         {
             m_Hashcode = hashcode;
             m_Reference = reference;
+        }
+
+        public bool IsAlive
+        {
+            get { return m_Reference != null && m_Reference.IsAlive; }
         }
 
         public WeakReferenceKey<T> AsKey()

@@ -2,6 +2,7 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using System.Diagnostics;
 using System.Threading.Tasks;
+using ActivityContext = RALROVO.ApplicationModel.ActivityContext;
 
 namespace RALROVO.Core.Extensions
 {

@@ -5,11 +5,15 @@ namespace RALROVO.Core.Extensions
 {
     public static class FrameworkElementLoadedExtensions
     {
-        /// <summary>Handles the element's Loaded event (weakly) until the returned subscription is disposed.</summary>
-        public static IDisposable AddOnLoadedSubscription(this FrameworkElement element, RoutedEventHandler handler)
+        /// <summary>
+        /// Handles the element's Loaded event (weakly) until the returned subscription is disposed;
+        /// the handler gets the element as its sender.
+        /// </summary>
+        public static IDisposable AddOnLoadedSubscription<T>(this T element, Action<T, RoutedEventArgs> handler) where T : FrameworkElement
         {
-            FrameworkElementLoadedWeakEventManager.AddHandler(element, handler);
-            return new Subscription(() => FrameworkElementLoadedWeakEventManager.RemoveHandler(element, handler));
+            RoutedEventHandler routed = (sender, args) => handler((T)sender, args);
+            FrameworkElementLoadedWeakEventManager.AddHandler(element, routed);
+            return new Subscription(() => FrameworkElementLoadedWeakEventManager.RemoveHandler(element, routed));
         }
 
         private sealed class Subscription : IDisposable

@@ -35,6 +35,12 @@ namespace RALROVO.Core.Utility
 
         public CompoundDisposable(IEnumerable<IDisposable> parts) : base(parts) { }
 
+        /// <summary>A scope over the given parts, disposed last first.</summary>
+        public static CompoundDisposable CreateLocal(params IDisposable[] parts)
+        {
+            return new CompoundDisposable(Enumerable.Reverse(parts));
+        }
+
         public static CompoundDisposable<T> Create<T>(IEnumerable<T> parts) where T : IDisposable
         {
             return new CompoundDisposable<T>(parts);

@@ -5,7 +5,7 @@ namespace RALROVO.Core.Utility
     /// <summary>
     /// Shared no-op disposable; the private constructor keeps Instance the only one.
     /// </summary>
-    sealed class DefaultDisposable : IDisposable
+    public sealed class DefaultDisposable : IDisposable
     {
         DefaultDisposable() { }
         public static readonly DefaultDisposable Instance = new DefaultDisposable();

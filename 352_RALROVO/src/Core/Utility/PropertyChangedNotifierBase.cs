@@ -6,13 +6,24 @@ namespace RALROVO.Core.Utility
 {
     /// <summary>
     /// Base of view models and model objects that announce their property changes: DoPropertyChange
-    /// stores a new value and raises PropertyChanged only when the value differs.
+    /// stores a new value and raises PropertyChanged only when the value differs; a setter that
+    /// stores the field itself may announce the coming change with RaisePropertyChanging.
     /// </summary>
     [Serializable]
-    public abstract class PropertyChangedNotifierBase : INotifyPropertyChanged
+    public abstract class PropertyChangedNotifierBase : INotifyPropertyChanged, INotifyPropertyChanging
     {
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
+
+        [field: NonSerialized]
+        public event PropertyChangingEventHandler PropertyChanging;
+
+        protected void RaisePropertyChanging(string propertyName)
+        {
+            var handler = PropertyChanging;
+            if (handler != null)
+                handler(this, new PropertyChangingEventArgs(propertyName));
+        }
 
         /// <summary>Sets the field and raises the change; false when the value was already equal.</summary>
         protected bool DoPropertyChange<T>(ref T field, string propertyName, T value)

@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.Configuration.Client;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;

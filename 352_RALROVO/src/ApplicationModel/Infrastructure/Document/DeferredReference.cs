@@ -1,6 +1,4 @@
 using RALROVO.ApplicationModel.Definitions;
-using RALROVO.ApplicationModel.Infrastructure.Controls;
-using RALROVO.ApplicationModel.Logic.Factory;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using RALROVO.ApplicationModel.Definitions.Events;
-using RALROVO.ApplicationModel.Infrastructure.View.Definitions;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;

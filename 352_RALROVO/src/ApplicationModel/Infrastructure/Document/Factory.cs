@@ -5,8 +5,6 @@ using System.Linq;
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Definitions;
-using RALROVO.ApplicationModel.Diagnostics;
-using RALROVO.ApplicationModel.Resources;
 using Node = RALROVO.ApplicationModel.Data.TreeModel;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document

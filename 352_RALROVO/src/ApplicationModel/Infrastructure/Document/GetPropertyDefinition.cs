@@ -6,7 +6,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
     /// Defines a readonly property that enables the user to specify the getter function.
     /// </summary>
     /// <typeparam name="T">type of the property value</typeparam>
-    public class GetPropertyDefinition<T>
+    public partial class GetPropertyDefinition<T>
         : PropertyDefinitionBase<T>
     {
         #region Properties 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RALROVO.Core.Collections;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Logging;
 using System.Runtime.CompilerServices;
 

@@ -4,21 +4,18 @@ using System.Linq;
 using System.Windows;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.Events;
-using RALROVO.ApplicationModel.Diagnostics;
-using RALROVO.ApplicationModel.Resources;
-using RALROVO.ApplicationModel.ViewModel;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
 	[System.Diagnostics.DebuggerDisplay("property, Name = {Name}")]
-	public abstract class PropertyDefinitionBase: IDefinitionChunk
+	public abstract partial class PropertyDefinitionBase: IDefinitionChunk
 	{
 		/// <summary>
 		/// Caches per target and property whether the property is internal, settable and holding
 		/// its default value, with each answer computed lazily and then kept in m_ComputedFlags.
 		/// </summary>
-		sealed protected class PropertyFlagsState
+		sealed public class PropertyFlagsState
 		{
 			/// <summary>
 			/// Each fact takes two bits, one for yes and one for no. Both bits clear means not yet

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using RALROVO.Core.Collections;
-using RALROVO.Core.Infrastructure;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {

@@ -10,6 +10,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // atomic attributes
 
         Readonly = 1 << 4,
+        ReadOnly = Readonly,
         SettableOnce = 1 << 5,
         Copyable = 1 << 6,
         Overridable = 1 << 7,

@@ -3,13 +3,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.ApplicationModel.ViewModel;
 using PropertyAssocationMap = System.Collections.Generic.Dictionary<
 	RALROVO.ApplicationModel.Infrastructure.Document.PropertyDefinitionBase,
 	RALROVO.ApplicationModel.Infrastructure.Document.PropertyPath		
 >;
-using RALROVO.ApplicationModel.Infrastructure.PropertyEditing.Editors;
-using RALROVO.ApplicationModel.Resources;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document

@@ -3,7 +3,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
   using Core.Collections;
   using Core.Persistence.Serialization;
   using Definitions;
-  using Definitions.BaseProperties;
+  using static Definitions.BaseProperties;
   using Core.Extensions;
   using System;
   using System.Collections;
@@ -116,7 +116,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
     {
       // The array is cached per definition object, not per instance. Only serializable, writable
       // properties take part, so read-only ones are never written or read.
-      return m_Cache.GetCreate(m_Definition.GetDefinition(source), () => m_Definition.GetDefinition(source).AssignedProperties.Select(x => x.Value.BaseProperty).Where(x => x.IsSerializable() && !x.IsReadonly).ToArray());
+      return m_Cache.GetOrAdd(m_Definition.GetDefinition(source), () => m_Definition.GetDefinition(source).AssignedProperties.Select(x => x.Value.BaseProperty).Where(x => x.IsSerializable() && !x.IsReadonly).ToArray());
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows.Threading;
-using RALROVO.ApplicationModel.Infrastructure.Diagnostic;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 
@@ -84,7 +83,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             }
         }
 
-        Object IWeakReferenceProvider.GetTarget()
+        public Object GetTarget()
         {
             IDeferredReference instance;
             TryGetTarget(out instance);

@@ -176,7 +176,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
             // The activity context is captured for each caller, including callers that joined a
             // run already going. It is disposed when that caller's continuation runs.
-            var context = RALROVO.ApplicationModel.Infrastructure.ActivityContext.CaptureSupporting(RALROVO.ApplicationModel.Infrastructure.ActivityContext.Current, 1);
+            var context = RALROVO.ApplicationModel.ActivityContext.CaptureSupporting(RALROVO.ApplicationModel.ActivityContext.Current, 1);
             // The returned continuation runs even if the run faulted, and it does not pass the
             // fault on. Awaiting it therefore does not surface updater exceptions.
             return task.ContinueWith(_ =>
@@ -260,7 +260,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                 // This is inside the lock, unlike the same step in UpdateAsync. If a run is
                 // already going, this also returns that whole run's task rather than a specific
                 // one.
-                var context = RALROVO.ApplicationModel.Infrastructure.ActivityContext.CaptureSupporting(RALROVO.ApplicationModel.Infrastructure.ActivityContext.Current, 1);
+                var context = RALROVO.ApplicationModel.ActivityContext.CaptureSupporting(RALROVO.ApplicationModel.ActivityContext.Current, 1);
                 return task.ContinueWith(a => context.ToDisposable().Dispose());
             }
         }

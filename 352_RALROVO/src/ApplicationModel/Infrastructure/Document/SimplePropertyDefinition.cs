@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.ApplicationModel.Definitions;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document

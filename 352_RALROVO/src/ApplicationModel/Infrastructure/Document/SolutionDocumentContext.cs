@@ -8,7 +8,7 @@ using System.Collections.Specialized;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Collections;
 using RALROVO.ApplicationModel.Definitions.Meta.Model;
-using RALROVO.ApplicationModel.Definitions.BaseProperties;
+using static RALROVO.ApplicationModel.Definitions.BaseProperties;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.Meta;
@@ -70,6 +70,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         public UndoRedo.UndoManager UndoManager
         {
             get { return m_Manager; }
+        }
+
+        /// <summary>
+        /// This context keeps no changelog.
+        /// </summary>
+        public IChangelog Changelog
+        {
+            get { return null; }
         }
 
         /// <summary>

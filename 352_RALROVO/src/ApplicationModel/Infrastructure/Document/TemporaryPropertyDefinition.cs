@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
-    public class TemporaryPropertyDefinition<T, Ttarget>
+    public partial class TemporaryPropertyDefinition<T, Ttarget>
         : PropertyDefinitionBase<T>
         , IPropertyDefinitionOverride
         , IPropertyDefinitionOverrideSource

@@ -1,7 +1,6 @@
 using System;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Function;
 
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.Core.Persistence.Collections;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;
 using System;

@@ -1,0 +1,15 @@
+using System;
+
+namespace RALROVO.ApplicationModel.Infrastructure.Document
+{
+    public partial class TemporaryPropertyDefinition<T, Ttarget>
+    {
+        /// <summary>A property whose value is read and written on the target through the given delegates.</summary>
+        public TemporaryPropertyDefinition(string name, Func<Ttarget, T> getter, Action<Ttarget, T> setter)
+            : base(name)
+        {
+            Getter = getter;
+            Setter = setter;
+        }
+    }
+}
