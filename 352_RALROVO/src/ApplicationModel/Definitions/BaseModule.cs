@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Activation.Attributes;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
@@ -15,14 +14,9 @@ using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using System;
-using RALROVO.ApplicationModel.Infrastructure.Persistence;
 using System.Collections.Specialized;
 using System.Reflection;
-using RALROVO.ApplicationModel.Factories;
 using RALROVO.ApplicationModel.Lookup;
-using RALROVO.ApplicationModel.Activation;
-using RALROVO.ApplicationModel.Activation.Providers;
-using RALROVO.ApplicationModel.Infrastructure.DataService;
 using System.Runtime.CompilerServices;
 
 namespace RALROVO.ApplicationModel.Definitions

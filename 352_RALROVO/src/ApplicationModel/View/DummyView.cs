@@ -1,6 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Drafting;
-using RALROVO.ApplicationModel.Infrastructure.Undoing;
 
 namespace RALROVO.ApplicationModel.View
 {

@@ -6,8 +6,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core;
-using RALROVO.ApplicationModel.Infrastructure.Drafting;
-using RALROVO.ApplicationModel.Infrastructure.Undoing;
 
 namespace RALROVO.ApplicationModel.View
 {

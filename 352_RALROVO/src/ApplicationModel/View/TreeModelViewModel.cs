@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using RALROVO.Core.Collections;
 using Bindable.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Drafting;
-using RALROVO.ApplicationModel.Infrastructure.Undoing;
 
 namespace RALROVO.ApplicationModel.View
 {

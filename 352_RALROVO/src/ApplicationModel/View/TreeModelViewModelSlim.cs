@@ -3,8 +3,6 @@ using RALROVO.Core.Collections;
 using Bindable.Linq;
 using System.Threading;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Drafting;
-using RALROVO.ApplicationModel.Infrastructure.Undoing;
 
 namespace RALROVO.ApplicationModel.View
 {

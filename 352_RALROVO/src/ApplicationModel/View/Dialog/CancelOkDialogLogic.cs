@@ -4,7 +4,6 @@ using System.Windows.Input;
 using RALROVO.Core.Utility;
 
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using RALROVO.Core.Utility;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {

@@ -1,7 +1,6 @@
 using System;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Lookup;
-using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {

@@ -1,6 +1,5 @@
 using System;
 using RALROVO.Controls.Wpf;
-using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {

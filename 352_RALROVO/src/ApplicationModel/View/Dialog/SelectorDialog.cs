@@ -3,7 +3,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Lookup;
-using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {

@@ -1,7 +1,6 @@
 using System;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Localization;
 using RALROVO.ApplicationModel.Lookup;
 
 namespace RALROVO.ApplicationModel.View.Dialog

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RALROVO.ApplicationModel.Infrastructure.Model;
 using RALROVO.ApplicationModel.View.PropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;

@@ -1,7 +1,6 @@
 using System;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Filtering
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Localization;
 using RALROVO.Controls.Wpf;
 
 namespace RALROVO.ApplicationModel.View.Filtering

@@ -1,7 +1,6 @@
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {
     using RALROVO.ApplicationModel.Infrastructure;
-    using RALROVO.ApplicationModel.Infrastructure.View;
     using RALROVO.Core.Collections;
     using RALROVO.Core.Gettext;
     using RALROVO.Core.Extensions;

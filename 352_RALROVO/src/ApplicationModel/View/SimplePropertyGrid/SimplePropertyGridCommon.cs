@@ -3,7 +3,6 @@ using System.ComponentModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Model;
 using RALROVO.ApplicationModel.View.PropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;

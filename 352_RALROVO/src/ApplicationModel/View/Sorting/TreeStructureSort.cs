@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.Exceptions;
 using System;
 using System.ComponentModel;
 
