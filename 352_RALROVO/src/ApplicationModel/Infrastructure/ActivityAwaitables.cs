@@ -21,14 +21,14 @@ namespace RALROVO.ApplicationModel.Infrastructure
     }
 
     /// <summary>
-    /// The options an awaitable builder collects: wait for the context's disposal or not, the
+    /// The options an awaitable builder collects: wait for the context's end (the default) or not, the
     /// resume mode, and which activity contexts the continuation runs in (the awaiting code's
     /// supporting contexts unless NoContext; the awaited context too with Attach/InContext).
     /// </summary>
     public abstract class ActivityAwaitableBuilderBase
     {
         internal readonly ActivityContextBase m_Context;
-        internal bool m_WhenDisposed;
+        internal bool m_WhenDisposed = true;
         internal bool m_Attach;
         internal bool m_InContext;
         internal bool m_NoContext;
@@ -120,8 +120,11 @@ namespace RALROVO.ApplicationModel.Infrastructure
         /// <summary>Resumes only when the context has ended (its activation count reached zero).</summary>
         public ActivityAwaitableBuilder<T> WhenDisposed() { m_WhenDisposed = true; return this; }
 
-        /// <summary>The continuation holds the awaited context (it ends only after the continuation).</summary>
-        public ActivityAwaitableBuilder<T> Attach() { m_Attach = true; return this; }
+        /// <summary>
+        /// Resumes without waiting for the context to end; the continuation holds it instead (it
+        /// ends only after the continuation).
+        /// </summary>
+        public ActivityAwaitableBuilder<T> Attach() { m_Attach = true; m_WhenDisposed = false; return this; }
 
         /// <summary>The awaited context is current while the continuation runs.</summary>
         public ActivityAwaitableBuilder<T> InContext() { m_InContext = true; return this; }

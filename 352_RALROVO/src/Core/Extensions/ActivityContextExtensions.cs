@@ -23,7 +23,8 @@ namespace RALROVO.Core.Extensions
         public static void ContinueInContextPost<T>(this T context, IEnumerable<ActivityContextBase> contexts, Action<T> action)
             where T : ActivityContextBase
         {
-            var ctxs = contexts.Capture().ToArray();
+            // contexts that have already ended are left out
+            var ctxs = contexts.Where(c => c.TryCapture()).ToArray();
             context.Disposed += _ => GlobalContext.UIContext.Post(__ => Run(context, ctxs, action), null);
         }
 
@@ -31,7 +32,7 @@ namespace RALROVO.Core.Extensions
         public static void ContinueInContext<T>(this T context, Action<T> action)
             where T : ActivityContextBase
         {
-            var ctxs = ActivityContext.Current.Supporting().Where(c => !ReferenceEquals(c, context)).Capture().ToArray();
+            var ctxs = ActivityContext.Current.Supporting().Where(c => !ReferenceEquals(c, context) && c.TryCapture()).ToArray();
             context.Disposed += _ => Run(context, ctxs, action);
         }
 
