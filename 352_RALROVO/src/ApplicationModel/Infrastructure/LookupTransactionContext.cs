@@ -1,15 +1,16 @@
-using System;
+using System.Diagnostics;
 using RALROVO.ApplicationModel.Lookup;
 
 namespace RALROVO.ApplicationModel.Infrastructure
 {
     /// <summary>
-    /// Holds a lookup's change notifications back while it lasts (StartTransaction on creation,
-    /// StopTransaction on dispose), so a batch of changes reaches subscribers merged.
+    /// Holds a lookup in one transaction while current: the lookup's changes made meanwhile are
+    /// told to its subscribers together when the context ends.
     /// </summary>
-    public sealed class LookupTransactionContext : IDisposable
+    [DebuggerDisplay("lookuptransaction, act = {m_ActivationCount}")]
+    public class LookupTransactionContext : ActivityContextBase
     {
-        private LookupBase m_Lookup;
+        private readonly LookupBase m_Lookup;
 
         public LookupTransactionContext(LookupBase lookup)
         {
@@ -17,12 +18,16 @@ namespace RALROVO.ApplicationModel.Infrastructure
             m_Lookup.StartTransaction();
         }
 
-        public void Dispose()
+        public override bool ExtendsLifetime => false;
+
+        protected override void DisposeCore()
         {
-            var lookup = m_Lookup;
-            m_Lookup = null;
-            if (lookup != null)
-                lookup.StopTransaction();
+            m_Lookup.StopTransaction();
+        }
+
+        public override string ToString()
+        {
+            return $"lookuptransaction, act = {m_ActivationCount}";
         }
     }
 }

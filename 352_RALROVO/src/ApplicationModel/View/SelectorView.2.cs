@@ -1,15 +1,11 @@
 using System;
 using Bindable.Linq;
-using Bindable.Linq.Configuration;
 using Bindable.Linq.Dependencies.Definitions;
-using Bindable.Linq.Providers;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core;
-using RALROVO.ApplicationModel.Infrastructure.Drafting;
-using RALROVO.ApplicationModel.Infrastructure.Undoing;
 
 namespace RALROVO.ApplicationModel.View
 {

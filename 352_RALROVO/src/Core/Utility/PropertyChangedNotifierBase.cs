@@ -7,7 +7,8 @@ namespace RALROVO.Core.Utility
 {
     /// <summary>
     /// Base of view models and model objects that announce their property changes: DoPropertyChange
-    /// stores a new value and raises PropertyChanged only when the value differs.
+    /// stores a new value and raises PropertyChanged only when the value differs; a setter that
+    /// stores the field itself may announce the coming change with RaisePropertyChanging.
     /// </summary>
     [Serializable]
     public abstract class PropertyChangedNotifierBase : INotifyPropertyChanged, INotifyPropertyChanging
