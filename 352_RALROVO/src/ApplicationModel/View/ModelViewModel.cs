@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using RALROVO.Core.Collections;
-using RALROVO.ApplicationModel.Exceptions;
 using System.ComponentModel;
 using RALROVO.Core.Utility;
 

@@ -12,7 +12,7 @@ namespace RALROVO.ApplicationModel.View
      * Example: We cannot assume, that the view assigned to an object has been created using the key generator. If the target object is replaced
      * (as described above), the view should be re-used and not changed.
      */
-    public static class ViewsManager
+    public static partial class ViewsManager
     {
         /// <summary>
         /// Per-type functions that produce an object key. When a key generator is registered for a

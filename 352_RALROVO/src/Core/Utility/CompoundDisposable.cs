@@ -11,6 +11,8 @@ namespace RALROVO.Core.Utility
 
         public CompoundDisposable() : this(Enumerable.Empty<T>()) { }
 
+        public CompoundDisposable(params T[] parts) : this((IEnumerable<T>)parts) { }
+
         public CompoundDisposable(IEnumerable<T> parts)
         {
             m_Parts = parts.Where(x => x != null).ToList();

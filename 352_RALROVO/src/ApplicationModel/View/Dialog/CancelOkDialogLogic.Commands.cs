@@ -6,6 +6,9 @@ namespace RALROVO.ApplicationModel.View.Dialog
 {
 	public partial class CancelOkDialogLogic<T>
 	{
+		/// <summary>Raised when OK or Cancel has ended the dialog (its window closes then).</summary>
+		internal event Action Ended;
+
 		/// <summary>
 		/// Frames the dialog with OK (enabled while it has a result; takes the result and ends
 		/// the dialog) and Cancel (ends it without a result).
@@ -19,11 +22,13 @@ namespace RALROVO.ApplicationModel.View.Dialog
 			{
 				SetResultFrom(Current);
 				((IDisposable)this).Dispose();
+				Ended?.Invoke();
 			}, x => Current.HasResult && !IsDisposed));
 			CommandList.Add(new RoutedCommandModel<object>(BaseCommands.Cancel, x =>
 			{
 				HasResult = false;
 				((IDisposable)this).Dispose();
+				Ended?.Invoke();
 			}, x => !IsDisposed));
 		}
 	}

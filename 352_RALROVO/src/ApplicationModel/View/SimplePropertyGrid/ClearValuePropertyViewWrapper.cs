@@ -3,7 +3,7 @@ using System;
 
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {
-    public class ClearValuePropertyViewWrapper<T>
+    public partial class ClearValuePropertyViewWrapper<T>
             : SimplePropertyViewWrapper<T>, ILocallyCommandable, ICommandable
     {
         private T m_EmptyValue;

@@ -16,7 +16,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     /// <typeparam name="T">
     /// Type of the property.
     /// </typeparam>
-    public class EditablePropertyViewWrapper<T> : SimplePropertyViewWrapper<T>, IEditable, ILocallyCommandable
+    public partial class EditablePropertyViewWrapper<T> : SimplePropertyViewWrapper<T>, IEditable, ILocallyCommandable
     {
         #region Private Properties
         /// <summary>

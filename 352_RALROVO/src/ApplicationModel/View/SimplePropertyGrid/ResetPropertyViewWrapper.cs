@@ -3,7 +3,7 @@ using RALROVO.ApplicationModel.Presentation;
 
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {
-    public class ResetPropertyViewWrapper<T> : SimplePropertyViewWrapper<T>, AttachedPropertyProvider.ILocallyCommandable
+    public partial class ResetPropertyViewWrapper<T> : SimplePropertyViewWrapper<T>, AttachedPropertyProvider.ILocallyCommandable
     {
         public override string ViewName
         {

@@ -1,0 +1,48 @@
+using System;
+using System.Windows;
+using RALROVO.ApplicationModel.View.Dialog;
+
+namespace RALROVO.ApplicationModel.Infrastructure
+{
+    /// <summary>
+    /// Shows a dialog logic in a modal window, framed with OK and Cancel.
+    /// </summary>
+    public static class DialogLogicExtension
+    {
+        /// <summary>
+        /// Shows the dialog (its view comes from the window's data templates); OK hands its
+        /// result to onResult, Cancel or closing the window calls onCancel. invokeDirectly is
+        /// taken as the callers pass it (the window is shown either way).
+        /// </summary>
+        public static void Show<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string okButtonLabel, string cancelButtonLabel, bool invokeDirectly = false)
+        {
+            var frame = new CancelOkDialogLogic<Td>(dialog, okButtonLabel, cancelButtonLabel);
+            var window = new Window
+            {
+                Title = title,
+                Content = frame,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ShowInTaskbar = false,
+            };
+            if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow != window)
+                window.Owner = Application.Current.MainWindow;
+
+            frame.Ended += () => window.Close();
+            window.ShowDialog();
+
+            if (!frame.IsDisposed)
+                ((IDisposable)frame).Dispose();
+
+            if (frame.HasResult)
+            {
+                if (onResult != null)
+                    onResult(frame.Result);
+            }
+            else if (onCancel != null)
+            {
+                onCancel();
+            }
+        }
+    }
+}
