@@ -59,15 +59,15 @@ namespace RALROVO.ApplicationModel
                                 }
                             };
 
-                        CommandManager.AddPreviewExecutedHandler(dataGrid, previewExecutedOnDG);
+                        System.Windows.Input.CommandManager.AddPreviewExecutedHandler(dataGrid, previewExecutedOnDG);
                         // Registered with handledEventsToo so that the context is closed even if
                         // another handler marked the command handled.
-                        dataGrid.AddHandler(CommandManager.ExecutedEvent, executedOnDG, /*handledEventsToo=*/true);
+                        dataGrid.AddHandler(System.Windows.Input.CommandManager.ExecutedEvent, executedOnDG, /*handledEventsToo=*/true);
 
                         return () =>
                             {
-                                CommandManager.RemovePreviewExecutedHandler(dataGrid, previewExecutedOnDG);
-                                dataGrid.RemoveHandler(CommandManager.ExecutedEvent, executedOnDG);
+                                System.Windows.Input.CommandManager.RemovePreviewExecutedHandler(dataGrid, previewExecutedOnDG);
+                                dataGrid.RemoveHandler(System.Windows.Input.CommandManager.ExecutedEvent, executedOnDG);
                             };
                     }
                     return null;

@@ -14,7 +14,7 @@ namespace RALROVO.ApplicationModel.View
 	/// Builds a data grid column by copying a column template found as a resource, so every
 	/// generated cell gets a DataContext converted through this rules object.
 	/// </summary>
-	public class ResourceColumnDataGridRules
+	public partial class ResourceColumnDataGridRules
 		: SimpleDataGridColumnRules
 	{
 

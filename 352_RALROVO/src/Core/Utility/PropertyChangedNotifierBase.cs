@@ -44,6 +44,12 @@ namespace RALROVO.Core.Utility
                 handler(this, new PropertyChangingEventArgs(propertyName));
         }
 
+        /// <summary>Raises the change of the property named by the expression (() =&gt; Property).</summary>
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
+        {
+            RaisePropertyChanged(((MemberExpression)property.Body).Member.Name);
+        }
+
         protected void RaisePropertyChanged(string propertyName)
         {
             OnPropertyChanged(propertyName);
