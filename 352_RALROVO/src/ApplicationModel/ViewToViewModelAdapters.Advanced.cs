@@ -15,6 +15,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
+using CommandManager = System.Windows.Input.CommandManager;
 
 namespace RALROVO.ApplicationModel
 {

@@ -16,6 +16,8 @@ namespace RALROVO.Core.Utility
             m_Parts = parts.Where(x => x != null).ToList();
         }
 
+        public CompoundDisposable(params T[] parts) : this((IEnumerable<T>)parts) { }
+
         public void Add(T part)
         {
             if (part != null) m_Parts.Add(part);

@@ -7,7 +7,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
     /// </summary>
     /// <typeparam name="T">type of the property value</typeparam>
     /// <typeparam name="Ttarget">type of property's target</typeparam>
-    public class GetSetPropertyDefinition<T, Ttarget>
+    public partial class GetSetPropertyDefinition<T, Ttarget>
         : PropertyDefinitionBase<T>
     {
         #region Properties 

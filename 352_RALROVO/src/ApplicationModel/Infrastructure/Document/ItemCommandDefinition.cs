@@ -56,7 +56,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         {
             return new ItemCommandDefinition<TTarget, ParamT>(
                 mapping,
-                (_mapping, _target) => CommandFactory.Create(_mapping, param => exec(_target, param), param => finalizer(_target, param), param => canexec(_target, param), param => guard(_target, param)));
+                (_mapping, _target) => CommandFactory.Create<ParamT>(_mapping, param => exec(_target, param), param => finalizer(_target, param), param => canexec(_target, param), param => guard(_target, param)));
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         {
             return new ItemCommandDefinition<TTarget, ParamT>(
                 mapping,
-                (_mapping, _target) => CommandFactory.Create(_mapping, categories, param => exec(_target, param), param => finalizer(_target, param), (cat, param) => canexec(cat, _target, param), (cat, param) => guard(cat, _target, param)));
+                (_mapping, _target) => CommandFactory.Create<ParamT>(_mapping, categories, param => exec(_target, param), param => finalizer(_target, param), (cat, param) => canexec(cat, _target, param), (cat, param) => guard(cat, _target, param)));
         }
 
         #endregion

@@ -516,7 +516,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
 		#region Event Definitions
 		
-		internal static readonly EventDefinition<Tuple<object,PropertyDefinitionBase>> m_PropertyChangedEvent = ApplicationEvents.PropertyChangedEvent;
+		internal static readonly EventDefinition<(object Target, PropertyDefinitionBase Property)> m_PropertyChangedEvent = ApplicationEvents.PropertyChangedEvent;
 
 		/// <summary>
 		/// Notifies the target directly when it exposes that hook, then always publishes the
@@ -527,7 +527,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 			if(target is IExposedChangedNotificationMethod)
 				((IExposedChangedNotificationMethod)target).RaisePropertyChanged(Name);
 
-			m_PropertyChangedEvent.Publish(Tuple.Create(target, this));
+			m_PropertyChangedEvent.Publish((target, this));
 		} 
 
 		#endregion
