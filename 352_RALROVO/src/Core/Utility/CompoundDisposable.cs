@@ -11,12 +11,12 @@ namespace RALROVO.Core.Utility
 
         public CompoundDisposable() : this(Enumerable.Empty<T>()) { }
 
+        public CompoundDisposable(params T[] parts) : this((IEnumerable<T>)parts) { }
+
         public CompoundDisposable(IEnumerable<T> parts)
         {
             m_Parts = parts.Where(x => x != null).ToList();
         }
-
-        public CompoundDisposable(params T[] parts) : this((IEnumerable<T>)parts) { }
 
         public void Add(T part)
         {
