@@ -11,6 +11,8 @@ namespace RALROVO.Core.Utility
 
         public CompoundDisposable() : this(Enumerable.Empty<T>()) { }
 
+        public CompoundDisposable(params T[] parts) : this((IEnumerable<T>)parts) { }
+
         public CompoundDisposable(IEnumerable<T> parts)
         {
             m_Parts = parts.Where(x => x != null).ToList();
@@ -34,6 +36,12 @@ namespace RALROVO.Core.Utility
         public CompoundDisposable() { }
 
         public CompoundDisposable(IEnumerable<IDisposable> parts) : base(parts) { }
+
+        /// <summary>A scope over the given parts, disposed last first.</summary>
+        public static CompoundDisposable CreateLocal(params IDisposable[] parts)
+        {
+            return new CompoundDisposable(Enumerable.Reverse(parts));
+        }
 
         public static CompoundDisposable<T> Create<T>(IEnumerable<T> parts) where T : IDisposable
         {

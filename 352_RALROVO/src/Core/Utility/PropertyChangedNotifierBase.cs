@@ -1,27 +1,53 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq.Expressions;
 
 namespace RALROVO.Core.Utility
 {
     /// <summary>
     /// Base of view models and model objects that announce their property changes: DoPropertyChange
-    /// stores a new value and raises PropertyChanged only when the value differs.
+    /// stores a new value and raises PropertyChanged only when the value differs; a setter that
+    /// stores the field itself may announce the coming change with RaisePropertyChanging.
     /// </summary>
     [Serializable]
-    public abstract class PropertyChangedNotifierBase : INotifyPropertyChanged
+    public abstract class PropertyChangedNotifierBase : INotifyPropertyChanged, INotifyPropertyChanging
     {
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
+
+        [field: NonSerialized]
+        public event PropertyChangingEventHandler PropertyChanging;
 
         /// <summary>Sets the field and raises the change; false when the value was already equal.</summary>
         protected bool DoPropertyChange<T>(ref T field, string propertyName, T value)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
                 return false;
+            RaisePropertyChanging(propertyName);
             field = value;
             RaisePropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>As above, the property named by the expression (() =&gt; Property).</summary>
+        protected bool DoPropertyChange<T>(ref T field, Expression<Func<T>> property, T value)
+        {
+            return DoPropertyChange(ref field, ((MemberExpression)property.Body).Member.Name, value);
+        }
+
+        /// <summary>Tells PropertyChanging listeners (undo recording) that the property is about to change.</summary>
+        protected void RaisePropertyChanging(string propertyName)
+        {
+            var handler = PropertyChanging;
+            if (handler != null)
+                handler(this, new PropertyChangingEventArgs(propertyName));
+        }
+
+        /// <summary>Raises the change of the property named by the expression (() =&gt; Property).</summary>
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
+        {
+            RaisePropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
 
         protected void RaisePropertyChanged(string propertyName)

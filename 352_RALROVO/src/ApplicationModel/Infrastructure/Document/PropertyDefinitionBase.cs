@@ -4,21 +4,18 @@ using System.Linq;
 using System.Windows;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.Events;
-using RALROVO.ApplicationModel.Diagnostics;
-using RALROVO.ApplicationModel.Resources;
-using RALROVO.ApplicationModel.ViewModel;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
 	[System.Diagnostics.DebuggerDisplay("property, Name = {Name}")]
-	public abstract class PropertyDefinitionBase: IDefinitionChunk
+	public abstract partial class PropertyDefinitionBase: IDefinitionChunk
 	{
 		/// <summary>
 		/// Caches per target and property whether the property is internal, settable and holding
 		/// its default value, with each answer computed lazily and then kept in m_ComputedFlags.
 		/// </summary>
-		sealed protected class PropertyFlagsState
+		sealed public class PropertyFlagsState
 		{
 			/// <summary>
 			/// Each fact takes two bits, one for yes and one for no. Both bits clear means not yet
@@ -519,7 +516,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
 		#region Event Definitions
 		
-		internal static readonly EventDefinition<Tuple<object,PropertyDefinitionBase>> m_PropertyChangedEvent = ApplicationEvents.PropertyChangedEvent;
+		internal static readonly EventDefinition<(object Target, PropertyDefinitionBase Property)> m_PropertyChangedEvent = ApplicationEvents.PropertyChangedEvent;
 
 		/// <summary>
 		/// Notifies the target directly when it exposes that hook, then always publishes the
@@ -530,7 +527,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 			if(target is IExposedChangedNotificationMethod)
 				((IExposedChangedNotificationMethod)target).RaisePropertyChanged(Name);
 
-			m_PropertyChangedEvent.Publish(Tuple.Create(target, this));
+			m_PropertyChangedEvent.Publish((target, this));
 		} 
 
 		#endregion
