@@ -163,7 +163,7 @@ namespace RALROVO.NotificationLibrary.Alarm
                     });
                     // A successful pass unblocks the group's graphs even when no point matched, so
                     // the first call counts as the first full refresh.
-                    if ((resQuery != null) && (resQuery.ResultCodeType == ResultCodeType.success))
+                    if ((resQuery != null) && (resQuery.ResultCodeType == ResultCodeType.Ok))
                     {
                         SetGroupApsFirstRefreshDone_NeedToLock(groupId, true);
                         m_Logger.LogInformation($"Group {groupId} -> SetGroupApsFirstRefreshDone set to TRUE, AlarmGraphs are UNBLOCKED");
@@ -180,7 +180,7 @@ namespace RALROVO.NotificationLibrary.Alarm
             catch (Exception ex)
             {
                 m_Logger.LogError(ex, "AlarmLibrary.ChangeAlarmPointsPropertyInLock");
-                return new Result(ResultCodeType.failureInternalError, ex);
+                return new Result(ResultCodeType.Error, ex);
             }
         }
 
@@ -208,7 +208,7 @@ namespace RALROVO.NotificationLibrary.Alarm
             catch (Exception ex)
             {
                 m_Logger.LogError(ex, "AlarmLibrary.ReadAlarmPointsInReadLock");
-                return new Result(ResultCodeType.failureInternalError, ex);
+                return new Result(ResultCodeType.Error, ex);
             }
         }
 
@@ -235,7 +235,7 @@ namespace RALROVO.NotificationLibrary.Alarm
                 var result = MakeChangeToGroupInWriteLock(groupId, false, (group, groupGraphsReadyToRun, condEvalCtx, actualGraphStates) =>
                 {
                     SetGroupApsFirstRefreshDone_NeedToLock(groupId, value);
-                    return new Result(ResultCodeType.success);
+                    return new Result(ResultCodeType.Ok);
                 });
                 m_Logger.LogTrace($"SetGroupApsFirstRefreshDone({GetLibraryType()}): {groupId}/{value}: {result.ToString()}");
             }
@@ -278,7 +278,7 @@ namespace RALROVO.NotificationLibrary.Alarm
         private void LogHelper(string logMessage, Result result)    //NOLOCK!
         {
             // A null result counts as a failure and is logged as an error.
-            if (result?.ResultCodeType == ResultCodeType.success)
+            if (result?.ResultCodeType == ResultCodeType.Ok)
                 m_Logger.LogTrace(logMessage);
             else
                 m_Logger.LogError(logMessage);

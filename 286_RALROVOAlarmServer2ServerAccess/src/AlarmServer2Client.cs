@@ -189,7 +189,7 @@ namespace RALROVO.AlarmServer2.ServerAccess
              
             return await DoItWithStore(async () => { 
                 await m_AlarmServer2Store.InsertOrUpdateGroup(alarmGroup, processGraphs);
-                return await Api_AlarmGroupChanged(new GlobalRequest<AlarmGroupChangedRequest>(request: new AlarmGroupChangedRequest { AlarmGroupId = alarmGroup.Id, DoItImmediately = doItImmediately }));
+                return await Api_AlarmGroupChanged(new GlobalRequest<AlarmGroupChangedRequest>(new CommonRequest(), new AlarmGroupChangedRequest { AlarmGroupId = alarmGroup.Id, DoItImmediately = doItImmediately }));
             });
         }
          
@@ -203,7 +203,7 @@ namespace RALROVO.AlarmServer2.ServerAccess
             return await DoItWithStore(async () =>
             {
                 await m_AlarmServer2Store.DeleteGroup(groupId);
-                return await Api_AlarmGroupRemoved(new GlobalRequest<AlarmGroupRemovedRequest>(request: new AlarmGroupRemovedRequest { AlarmGroupId = groupId }));
+                return await Api_AlarmGroupRemoved(new GlobalRequest<AlarmGroupRemovedRequest>(new CommonRequest(), new AlarmGroupRemovedRequest { AlarmGroupId = groupId }));
             });
         }
 
@@ -228,7 +228,7 @@ namespace RALROVO.AlarmServer2.ServerAccess
             return await DoItWithStore(async () =>
             {
                 await m_AlarmServer2Store.InsertOrUpdatePrototypeGraph(prototype);
-                return await Api_PrototypeChanged(new GlobalRequest<PrototypeChangedRequest>(request: new PrototypeChangedRequest { PrototypeId = prototype.PrototypeId, PrototypeType = NotificationLibrary.Shared.Data.Graph.PrototypeType, DoItImmediately = doItImmediately }));
+                return await Api_PrototypeChanged(new GlobalRequest<PrototypeChangedRequest>(new CommonRequest(), new PrototypeChangedRequest { PrototypeId = prototype.PrototypeId, PrototypeType = NotificationLibrary.Shared.Data.Graph.PrototypeType, DoItImmediately = doItImmediately }));
             });
         }
         /// <summary>
@@ -241,7 +241,7 @@ namespace RALROVO.AlarmServer2.ServerAccess
             return await DoItWithStore(async () =>
             {
                 await m_AlarmServer2Store.InsertOrUpdatePrototypeActions(prototype);
-                return await Api_PrototypeChanged(new GlobalRequest<PrototypeChangedRequest>(request: new PrototypeChangedRequest { PrototypeId = prototype.PrototypeId, PrototypeType = NotificationLibrary.Shared.Data.Graph.PrototypeType, DoItImmediately = doItImmediately }));
+                return await Api_PrototypeChanged(new GlobalRequest<PrototypeChangedRequest>(new CommonRequest(), new PrototypeChangedRequest { PrototypeId = prototype.PrototypeId, PrototypeType = NotificationLibrary.Shared.Data.Graph.PrototypeType, DoItImmediately = doItImmediately }));
             });
         }
 
@@ -255,7 +255,7 @@ namespace RALROVO.AlarmServer2.ServerAccess
             return await DoItWithStore(async () =>
             {
                 await m_AlarmServer2Store.DeletePrototype(prototypeId);
-                return await Api_PrototypeRemoved(new GlobalRequest<PrototypeRemovedRequest>(request: new PrototypeRemovedRequest { PrototypeId = prototypeId, PrototypeType = prototypeType}));
+                return await Api_PrototypeRemoved(new GlobalRequest<PrototypeRemovedRequest>(new CommonRequest(), new PrototypeRemovedRequest { PrototypeId = prototypeId, PrototypeType = prototypeType}));
             });
         }
 

@@ -246,13 +246,13 @@ namespace RALROVO.NotificationLibrary.Base
           ActionControllerManager.StartAllControllers();
 
           LogMessageWithAudit("Register and START instance: {0}: {1}", new object[] { GetLibraryType(), register.ToString() },
-            LibraryCoreAuditCategory.InstanceRunningChanged, register, false);
+            LibraryCoreAuditCategory.Core_Implementation, register, false);
         }
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.Start");
-        register = new Result(ResultCodeType.SystemCriticalError, ex);
+        register = new Result(ResultCodeType.Error, ex);
       }
 
       return await Task.FromResult(register);
@@ -275,13 +275,13 @@ namespace RALROVO.NotificationLibrary.Base
           ActionControllerManager.StopAllControllers();
 
           LogMessageWithAudit("Deregister and STOP instance: {0}: {1}", new object[] { GetLibraryType(), unregister.ToString() },
-            LibraryCoreAuditCategory.InstanceRunningChanged, unregister, false);
+            LibraryCoreAuditCategory.Core_Implementation, unregister, false);
         }
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.Stop");
-        unregister = new Result(ResultCodeType.SystemCriticalError, ex);
+        unregister = new Result(ResultCodeType.Error, ex);
       }
 
       return await Task.FromResult(unregister);
@@ -304,13 +304,13 @@ namespace RALROVO.NotificationLibrary.Base
         // Prototype usage is recorded before the prototypes are applied and the group is
         // validated, so a group that fails later still appears as a prototype user.
         Result resultUpdatePrototypes = UpdateGroupPrototypesList(groupFromOutside);
-        if (resultUpdatePrototypes.ResultCodeType != ResultCodeType.OK)
+        if (resultUpdatePrototypes.ResultCodeType != ResultCodeType.Ok)
         {
           return resultUpdatePrototypes;
         }
 
         Result resultEvaluatePrototypes = EvaluatePrototypeReferences(groupFromOutside);
-        if (resultEvaluatePrototypes.ResultCodeType != ResultCodeType.OK)
+        if (resultEvaluatePrototypes.ResultCodeType != ResultCodeType.Ok)
         {
           return resultEvaluatePrototypes;
         }
@@ -322,23 +322,23 @@ namespace RALROVO.NotificationLibrary.Base
         // and its valid graphs still run.
         if (!cleanResult && !groupFromOutside.IsRunnable)
         {
-          result = new Result(ResultCodeType.ValidationError, errorMessage);
+          result = new Result(ResultCodeType.Validation, errorMessage);
           return result;
         }
         else if (!cleanResult)
         {
           m_Logger.LogError($"Group contains some valid items, but some are invalid. Continue in proccessing. Error message: {errorMessage}");
-          result = new Result(ResultCodeType.ValidationWarnings, errorMessage);
+          result = new Result(ResultCodeType.ValidationButValidObjectsRunning, errorMessage);
         }
         else
         {
-          result = new Result(ResultCodeType.OK);
+          result = new Result(ResultCodeType.Ok);
         }
 
         if (doItImmediately)
         {
           var r = await AddOrReplaceGroupImmediately_Internal(groupFromOutside, utcTimeBorderForSkippingActions);
-          if (r.ResultCodeType == ResultCodeType.OK)
+          if (r.ResultCodeType == ResultCodeType.Ok)
           {
             return result;
           }
@@ -348,7 +348,7 @@ namespace RALROVO.NotificationLibrary.Base
         {
           // The queued copy replaces any earlier queued version of the group and drops queued
           // single-graph changes for it, because the whole group now supersedes them.
-          Group group = groupFromOutside.Copy(Group.CopyType.CleanEverythingHard);
+          Group group = groupFromOutside.Copy(Group.CopyType.FullObjectWithGraphsAndContextData);
 
           await m_GroupsOrGraphsAddOrReplaceAfterFinishLock.WaitAsync();
           try
@@ -369,13 +369,13 @@ namespace RALROVO.NotificationLibrary.Base
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.AddOrReplaceGroup");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
     protected virtual async Task<Result> AddOrReplaceGroupImmediately_Internal(Group groupFromOutside, DateTime utcTimeBorderForSkippingActions)
     {
-      Group group = groupFromOutside.Copy(Group.CopyType.CleanEverythingHard);
+      Group group = groupFromOutside.Copy(Group.CopyType.FullObjectWithGraphsAndContextData);
 
       string groupCurrentVersion = null;
       // The existing group is only inspected here: its version is recorded and its ready flag
@@ -401,7 +401,7 @@ namespace RALROVO.NotificationLibrary.Base
         }
 
         // remove old version of the group
-        return new Result(ResultCodeType.OK);
+        return new Result(ResultCodeType.Ok);
       });
       if (groupCurrentVersion != null)
       {
@@ -410,7 +410,7 @@ namespace RALROVO.NotificationLibrary.Base
         // from the store by GraphStart.
         result = RemoveGroup(group.Id);
       }
-      if (result.ResultCodeType != ResultCodeType.OK)
+      if (result.ResultCodeType != ResultCodeType.Ok)
       {
         m_Logger.LogError($"Replace group ERROR: {result}");
         return result;
@@ -435,7 +435,7 @@ namespace RALROVO.NotificationLibrary.Base
             if (group.ContextData == null || group.ContextData.Count == 0)
             {
               var regCtxDataResult = RegisterCtxData_NeedToLock(group.Id, group.Version, null);
-              if (regCtxDataResult.ResultCodeType != ResultCodeType.OK)
+              if (regCtxDataResult.ResultCodeType != ResultCodeType.Ok)
               {
                 return regCtxDataResult;
               }
@@ -445,7 +445,7 @@ namespace RALROVO.NotificationLibrary.Base
               foreach (var ctxData in group.ContextData)
               {
                 var regCtxDataResult = RegisterCtxData_NeedToLock(group.Id, group.Version, ctxData);
-                if (regCtxDataResult.ResultCodeType != ResultCodeType.OK)
+                if (regCtxDataResult.ResultCodeType != ResultCodeType.Ok)
                 {
                   return regCtxDataResult;
                 }
@@ -455,7 +455,7 @@ namespace RALROVO.NotificationLibrary.Base
             foreach (var transI in group.NotificationGraphs.Where(ng => ng.IsRunnable))
             {
               var graphStartResult = GraphStart_NeedToLock(transI, group, ConditionEvalCtx[group.Id], true, null, utcTimeBorderForSkippingActions);
-              if (graphStartResult.ResultCodeType != ResultCodeType.OK)
+              if (graphStartResult.ResultCodeType != ResultCodeType.Ok)
               {
                 return graphStartResult;
               }
@@ -463,7 +463,7 @@ namespace RALROVO.NotificationLibrary.Base
           }
 
           removeThisResultInCaseOfError = false;
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         }
         finally
         {
@@ -476,13 +476,13 @@ namespace RALROVO.NotificationLibrary.Base
 
       if (group.IsRunnable)
       {
-        if (result.ResultCodeType == ResultCodeType.OK)
+        if (result.ResultCodeType == ResultCodeType.Ok)
         {
           // The refresh runs outside the write lock because it awaits the resolver. The group
           // becomes ready only if it is still not ready afterwards.
           result = await RefreshContextDataFromPaths(group.Id);
         }
-        if (result.ResultCodeType == ResultCodeType.OK)
+        if (result.ResultCodeType == ResultCodeType.Ok)
         {
           result = MakeChangeToGroupInWriteLock(group.Id, true, (g, ggrr, c, a) =>
           {
@@ -490,13 +490,13 @@ namespace RALROVO.NotificationLibrary.Base
             {
               m_GroupCtxDataRefereshedFromPaths[group.Id] = true;
             }
-            return new Result(ResultCodeType.OK);
+            return new Result(ResultCodeType.Ok);
           });
         }
       }
 
       LogMessageWithAudit("Group ADDED{4}: {0}, {1}({2}), {3}", new object[] { GetLibraryType(), group.Id, group.Version, result.ToString(), group.IsRunnable ? string.Empty : " (but not in runnable state)" },
-        LibraryCoreAuditCategory.ConfigurationChanged, result, false);
+        LibraryCoreAuditCategory.Core_Group, result, false);
 
       return result;
     }
@@ -519,18 +519,18 @@ namespace RALROVO.NotificationLibrary.Base
           groupVersion = group.Version;
           ClearGroup_NeedToLock(group);
 
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         });
 
         LogMessageWithAudit("Group REMOVED: {0}, {1}({2}), {3}", new object[] { GetLibraryType(), groupId, groupVersion, result.ToString() },
-          LibraryCoreAuditCategory.ConfigurationChanged, result, false);
+          LibraryCoreAuditCategory.Core_Group, result, false);
 
         return result;
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.RemoveGroup");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -563,7 +563,7 @@ namespace RALROVO.NotificationLibrary.Base
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.ChangeContextData");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -581,7 +581,7 @@ namespace RALROVO.NotificationLibrary.Base
             {
               pathsToProcess.Add(ctxData.GetKey(), ctxData.GetDataItemPathsInReadLock());
             }
-            return new Result(ResultCodeType.OK);
+            return new Result(ResultCodeType.Ok);
           });
         },
         newCtxDataFromPaths =>
@@ -596,7 +596,7 @@ namespace RALROVO.NotificationLibrary.Base
                 condEvalCtx.RefreshContextDataFromPaths(key, newCtxDataFromPaths[key]);
               }
             }
-            return new Result(ResultCodeType.OK);
+            return new Result(ResultCodeType.Ok);
           });
         });
         return result;
@@ -604,7 +604,7 @@ namespace RALROVO.NotificationLibrary.Base
       catch (Exception ex)
       {
         m_Logger.LogError(ex, $"NotificationLibraryBase.RefreshContextDataFromPaths (id={groupId})");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -618,7 +618,7 @@ namespace RALROVO.NotificationLibrary.Base
           {
             pathsToProcess.Add(ctxData.GetKey(), ctxData.GetDataItemPathsInReadLock());
           }
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         },
         newCtxDataFromPaths =>
         {
@@ -630,14 +630,14 @@ namespace RALROVO.NotificationLibrary.Base
               ctxData.RefreshContextDataFromPathsInLock(newCtxDataFromPaths[key]);
             }
           }
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         });
         return result;
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, $"NotificationLibraryBase.RefreshContextDataFromPaths (Group id={group.Id})");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -660,7 +660,7 @@ namespace RALROVO.NotificationLibrary.Base
         try
         {
           resultPrototypeList = CheckAndUpdateGraphPrototypesList_NeedToLock(groupId, graphFromOutside);
-          if (resultPrototypeList.ResultCodeType != ResultCodeType.OK)
+          if (resultPrototypeList.ResultCodeType != ResultCodeType.Ok)
           {
             return resultPrototypeList;
           }
@@ -671,7 +671,7 @@ namespace RALROVO.NotificationLibrary.Base
         }
 
         Result resultPrototypeEvaluate = EvaluatePrototypeReferences(graphFromOutside);
-        if (resultPrototypeEvaluate.ResultCodeType != ResultCodeType.OK)
+        if (resultPrototypeEvaluate.ResultCodeType != ResultCodeType.Ok)
         {
           return resultPrototypeEvaluate;
         }
@@ -681,12 +681,12 @@ namespace RALROVO.NotificationLibrary.Base
           string errorMessage = null;
           if (!GraphValidateAndExtend(graphFromOutside, group, out errorMessage))
           {
-            return new Result(ResultCodeType.ValidationError, errorMessage);
+            return new Result(ResultCodeType.Validation, errorMessage);
           }
 
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         });
-        if (result.ResultCodeType != ResultCodeType.OK)
+        if (result.ResultCodeType != ResultCodeType.Ok)
         {
           return result;
         }
@@ -719,7 +719,7 @@ namespace RALROVO.NotificationLibrary.Base
             {
               m_GraphsAddOrReplaceAfterFinish[new Tuple<Guid, Guid>(groupId, graph.Id)] = new Tuple<Graph, DateTime>(graph, utcTimeBorderForSkippingActions);
             }
-            return new Result(ResultCodeType.OK);
+            return new Result(ResultCodeType.Ok);
           }
           finally
           {
@@ -730,7 +730,7 @@ namespace RALROVO.NotificationLibrary.Base
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.AddOrReplaceGroup");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -755,7 +755,7 @@ namespace RALROVO.NotificationLibrary.Base
             graphCurrentVersion = graphD.Version;
           }
 
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         });
 
         //  Remove and then replace
@@ -764,7 +764,7 @@ namespace RALROVO.NotificationLibrary.Base
           m_Logger.LogInformation($"Graph exists. Will be removed first: {groupId}/{graph.Id}({graphCurrentVersion} -> {graph.Version})");
           result = RemoveGraph(groupId, graph.Id);
         }
-        if (result.ResultCodeType != ResultCodeType.OK)
+        if (result.ResultCodeType != ResultCodeType.Ok)
         {
           m_Logger.LogError($"Replace graph ERROR: {result}");
           return result;
@@ -781,18 +781,18 @@ namespace RALROVO.NotificationLibrary.Base
             // the removal above.
             if (group.NotificationGraphs.FirstOrDefault(g => g.Id == graph.Id) != null)
             {
-              return new Result(ResultCodeType.GroupOrGraphExists, "Graph exists");
+              return new Result(ResultCodeType.AlreadyExists, "Graph exists");
             }
             group.NotificationGraphs.Add(graph);
 
             var graphStartResult = GraphStart_NeedToLock(graph, group, condEvalCtx, true, null, utcTimeBorderForSkippingActions);
-            if (graphStartResult.ResultCodeType != ResultCodeType.OK)
+            if (graphStartResult.ResultCodeType != ResultCodeType.Ok)
             {
               return graphStartResult;
             }
 
             removeThisResultInCaseOfError = false;
-            return new Result(ResultCodeType.OK);
+            return new Result(ResultCodeType.Ok);
           }
           finally
           {
@@ -807,14 +807,14 @@ namespace RALROVO.NotificationLibrary.Base
         });
 
         LogMessageWithAudit("Graph ADDED: {0}, {1}/{2}, {3}", new object[] { GetLibraryType(), groupId, graph.Id, result.ToString() },
-          LibraryCoreAuditCategory.GraphConfigurationChanged, result, false);
+          LibraryCoreAuditCategory.Core_Graph, result, false);
 
         return result;
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.AddOrReplaceGraph");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -836,7 +836,7 @@ namespace RALROVO.NotificationLibrary.Base
           var graph = group.NotificationGraphs.FirstOrDefault(g => g.Id == graphId);
           if (graph == null)
           {
-            return new Result(ResultCodeType.GroupOrGraphNotExists, "Graph does not exist");
+            return new Result(ResultCodeType.NotExists, "Graph does not exist");
           }
           graphVersion = graph.Version;
 
@@ -846,18 +846,18 @@ namespace RALROVO.NotificationLibrary.Base
 
           UnregisterGraphFromStore(group.Id, graph);
 
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         });
 
         LogMessageWithAudit("Graph REMOVED: {0}, {1}/{2}({3}), {4}", new object[] { GetLibraryType(), groupId, graphId, graphVersion, result.ToString() },
-          LibraryCoreAuditCategory.GraphConfigurationChanged, result, false);
+          LibraryCoreAuditCategory.Core_Graph, result, false);
 
         return result;
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.RemoveGraph");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -876,7 +876,7 @@ namespace RALROVO.NotificationLibrary.Base
           // All() on an empty set is true, so an unknown graph id reports active.
           result = actualGraphStates.Where(gs => gs.ParentGraph_ForReadOnly.Id == graphId).All(gs => gs.IsActive);
 
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         });
 
         return result;
@@ -903,21 +903,21 @@ namespace RALROVO.NotificationLibrary.Base
           var graph = group.NotificationGraphs.FirstOrDefault(g => g.Id == graphId);
           if (graph == null)
           {
-            return new Result(ResultCodeType.GroupOrGraphNotExists, "Graph not found");
+            return new Result(ResultCodeType.NotExists, "Graph not found");
           }
           graphVersion = graph.Version;
           return GraphRestart_NeedToLock(graph, group, condEvalCtx);
         });
 
         LogMessageWithAudit("Graph RESTARTED: {0}, {1}/{2}({3}), {4}", new object[] { GetLibraryType(), groupId, graphId, graphVersion, result.ToString() },
-          LibraryCoreAuditCategory.GraphConfigurationChanged, result, false);
+          LibraryCoreAuditCategory.Core_Graph, result, false);
 
         return await Task.FromResult(result);
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.RestartGraph");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -972,7 +972,7 @@ namespace RALROVO.NotificationLibrary.Base
               // replace.
               if (!groupGraphsReadyToRun)
               {
-                Result r = new Result(ResultCodeType.OK, "Groups graphs are not INTERNAL enabled");
+                Result r = new Result(ResultCodeType.Ok, "Groups graphs are not INTERNAL enabled");
                 if (writeTimedLogs)
                 {
                   m_Logger.LogInformation($"ProcessAllGraphs (timed log) ({GetLibraryType()})/{groupId}: {r.ToString()}");
@@ -1118,24 +1118,24 @@ namespace RALROVO.NotificationLibrary.Base
                 string message = "Graph RESTART in process: ";
                 List<KeyValuePair<LibraryCoreAuditDeailItemKey, string>> logKeyProperties
                   = new List<KeyValuePair<LibraryCoreAuditDeailItemKey, string>>();
-                if (grRestart.ResultCodeType != ResultCodeType.OK)
+                if (grRestart.ResultCodeType != ResultCodeType.Ok)
                 {
                   returnResult = false;
                   errorResult += string.Format("Restart graph({0}) -> {1}: {2}; ", gparent.Id, grRestart.ResultCode, grRestart.ResultMessage);
 
                   message += "ERROR.";
-                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GroupId, group.Id.ToString()));
-                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphId, gparent.Id.ToString()));
+                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.groupId, group.Id.ToString()));
+                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.graphId, gparent.Id.ToString()));
 
                   m_Logger.LogError($"{message}ERROR: Group=\"{group.Id}\", Graph=\"{gparent.Id}\"");
                 }
                 else
                 {
                   message += "SUCCESS.";
-                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GroupId, group.Id.ToString()));
-                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphId, gparent.Id.ToString()));
+                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.groupId, group.Id.ToString()));
+                  logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.graphId, gparent.Id.ToString()));
                 }
-                m_Audit.WriteAudit(new AuditRecord(LibraryCoreAuditCategory.TransitionEvaluated, logKeyProperties, message));
+                m_Audit.WriteAudit(new AuditRecord(LibraryCoreAuditCategory.CoreRuntime_Graph, logKeyProperties, message));
               }
 
               foreach (var graphTransValue in graphsToLevelChange)
@@ -1184,8 +1184,8 @@ namespace RALROVO.NotificationLibrary.Base
                         // one, while both parameter values and both key pairs stay in the lists.
                         logMessage = "Graph going to PASSIVE END - Action loop count is bigger than limit ({0}).";
                         logParams.AddRange(new object[] { actionCount });
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GroupId, group.Id.ToString()));
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphId, gparent.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.groupId, group.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.graphId, gparent.Id.ToString()));
                         m_Logger.LogWarning($"Graph going to PASSIVE END - Action loop count is bigger than limit ({actionCount}): Group=\"{group.Id}\", Graph=\"{gparent.Id}\"");
                       }
 
@@ -1194,8 +1194,8 @@ namespace RALROVO.NotificationLibrary.Base
                         isInPassiveEnd = true;
                         logMessage = "Graph going to PASSIVE END - Graph repetition loop count is bigger than limit ({0}).";
                         logParams.AddRange(new object[] { repetitionCount });
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GroupId, group.Id.ToString()));
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphId, gparent.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.groupId, group.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.graphId, gparent.Id.ToString()));
                         m_Logger.LogWarning($"Graph going to PASSIVE END - Graph repetition loop count is bigger than limit ({repetitionCount}): Group=\"{group.Id}\", Graph=\"{gparent.Id}\"");
                       }
 
@@ -1247,19 +1247,19 @@ namespace RALROVO.NotificationLibrary.Base
                         StoreManager.SetState_NeedToLock(condEvalCtx.GroupId, gstate.ParentGraph_ForReadOnly.Id, gstate);
                         logMessage = "Graph has gone to PASSIVE END: GraphActionsLoopLimitCountActual=\"{0}\"/GraphRepetitionCountActual=\"{1}\".";
                         logParams.AddRange(new object[] { actionCount, repetitionCount });
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GroupId, group.Id.ToString()));
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphId, gparent.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.groupId, group.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.graphId, gparent.Id.ToString()));
                       }
                       else
                       {
                         // Posunout sirenu na novy Level
                         ChangeGraphState_NeedToLock(gstate, transition.Item.Transitions, condEvalCtx, true);   // Na zacatku priradim $Condition
                         logMessage = "Graph LEVEL changed.";
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GroupId, group.Id.ToString()));
-                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphId, gparent.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.groupId, group.Id.ToString()));
+                        logKeyProperties.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.graphId, gparent.Id.ToString()));
                       }
 
-                      m_Audit.WriteAudit(new AuditRecord(LibraryCoreAuditCategory.TransitionEvaluated, logKeyProperties, logMessage, logParams.ToArray()));
+                      m_Audit.WriteAudit(new AuditRecord(LibraryCoreAuditCategory.CoreRuntime_Graph, logKeyProperties, logMessage, logParams.ToArray()));
 
                       // Exits the transition loop after the first matching transition, whether it
                       // led to passive end or to a level change.
@@ -1273,11 +1273,11 @@ namespace RALROVO.NotificationLibrary.Base
                 }
               }
 
-              Result r1 = new Result(returnResult ? ResultCodeType.OK : ResultCodeType.SystemCriticalError, errorResult);
+              Result r1 = new Result(returnResult ? ResultCodeType.Ok : ResultCodeType.Error, errorResult);
               m_Logger.LogTrace($"ProcessAllGraphs ({GetLibraryType()})/{groupId}: {r1.ToString()}");
               return r1;
             });
-            if (groupProcessResult.ResultCodeType != ResultCodeType.OK)
+            if (groupProcessResult.ResultCodeType != ResultCodeType.Ok)
             {
               everythingOk = false;
               results += string.Format(" Group ({0}) process graph error -> {1}: {2}; ", groupId, groupProcessResult.ResultCode, groupProcessResult.ResultMessage);
@@ -1291,7 +1291,7 @@ namespace RALROVO.NotificationLibrary.Base
             throw ex;
           }
         }
-        Result result = new Result(everythingOk ? ResultCodeType.OK : ResultCodeType.SystemCriticalError, results);
+        Result result = new Result(everythingOk ? ResultCodeType.Ok : ResultCodeType.Error, results);
         m_Logger.LogTrace($"ProcessAllGraphs ({GetLibraryType()}) END: {result.ToString()}");
 
         // Duration is measured with local DateTime.Now; a clock change during the run skews this
@@ -1302,7 +1302,7 @@ namespace RALROVO.NotificationLibrary.Base
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.ProcessAllGraphs");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -1341,7 +1341,7 @@ namespace RALROVO.NotificationLibrary.Base
 
         var groupD = m_Groups[groupId];
 
-        group = groupD.Copy(Group.CopyType.ForMessagePreview);
+        group = groupD.Copy(Group.CopyType.BasePropertiesOnly);
 
         if (groupD.ContextData != null)
         {
@@ -1406,12 +1406,12 @@ namespace RALROVO.NotificationLibrary.Base
       gs.AddOrReplaceContextFromCondition(dummyCondition, new Dictionary<IConditionEvalCtxData, List<IConditionEvalCtxDataItem>>()
       {
         { ctxData, new List<IConditionEvalCtxDataItem>() { test[0], test[1], test[2], test[3] } }
-      });
+      }, GraphStateCtxItemsOperationType.Merge);
       gs.IncreaseGraphLoopCounter();
       gs.AddOrReplaceContextFromCondition(dummyCondition, new Dictionary<IConditionEvalCtxData, List<IConditionEvalCtxDataItem>>()
       {
         { ctxData, new List<IConditionEvalCtxDataItem>() { test[2], test[3], test[4], test[5] } }
-      });
+      }, GraphStateCtxItemsOperationType.Merge);
 
       return await Action.ActionMessageResolverBase.ResolveBaseString(message, condEvalCtx, gs, AckCodeManager, false, true);
     }
@@ -1461,7 +1461,7 @@ namespace RALROVO.NotificationLibrary.Base
 
         if (validateResultAll.Count > 0)
         {
-          return new Result(ResultCodeType.ValidationError, string.Join("; ", validateResultAll));
+          return new Result(ResultCodeType.Validation, string.Join("; ", validateResultAll));
         }
 
         Dictionary<Guid, List<Guid>> dataToRefresh = new Dictionary<Guid, List<Guid>>();
@@ -1526,7 +1526,7 @@ namespace RALROVO.NotificationLibrary.Base
               // running state.
               if (m_Groups[toRefresh.Key].NotificationGraphs.All(ng => toRefresh.Value.Contains(ng.Id)))
               {
-                groupsToRefresh.Add(m_Groups[toRefresh.Key].Copy(Group.CopyType.CleanEverythingHard));
+                groupsToRefresh.Add(m_Groups[toRefresh.Key].Copy(Group.CopyType.FullObjectWithGraphsAndContextData));
               }
               else
               {
@@ -1552,7 +1552,7 @@ namespace RALROVO.NotificationLibrary.Base
           // Re-adding resolves references again against the updated prototype; per-item failures
           // are collected and returned as ValidationWarnings instead of aborting.
           var result = await AddOrReplaceGroup(group, evaluateImmediately, utcTimeBorderForSkippingActions);
-          if (result.ResultCodeType != ResultCodeType.OK)
+          if (result.ResultCodeType != ResultCodeType.Ok)
           {
             m_Logger.LogError($"Refresh group {group.Id} with new prototype error result: {result}");
             errorResults.Add(string.Format("Refresh group {0} with new prototype ERROR: {1}", group.Id, result));
@@ -1566,7 +1566,7 @@ namespace RALROVO.NotificationLibrary.Base
         foreach (var graph in graphToRefresh)
         {
           var result = await AddOrReplaceGraph(graph.Item1, graph.Item2, evaluateImmediately, utcTimeBorderForSkippingActions);
-          if (result.ResultCodeType != ResultCodeType.OK)
+          if (result.ResultCodeType != ResultCodeType.Ok)
           {
             m_Logger.LogError($"Refresh graph {graph.Item2.Id} in group {graph.Item1} with new prototype error result: {result}");
             errorResults.Add(string.Format("Refresh graph {0} in group {1} with new prototyp ERROR: {2}",  graph.Item2.Id, graph.Item1, result));
@@ -1579,17 +1579,17 @@ namespace RALROVO.NotificationLibrary.Base
 
         if (errorResults.Count == 0)
         {
-          return new Result(ResultCodeType.OK);
+          return new Result(ResultCodeType.Ok);
         }
         else
         {
-          return new Result(ResultCodeType.ValidationWarnings, string.Join("; ", errorResults));
+          return new Result(ResultCodeType.ValidationButValidObjectsRunning, string.Join("; ", errorResults));
         }
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.AddOrReplacePrototypes");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -1616,7 +1616,7 @@ namespace RALROVO.NotificationLibrary.Base
           removeCleanly = usingGroupsGraphs.Count == 0;
           if (!removeCleanly)
           {
-            return new Result(ResultCodeType.ValidationError, $"Prototype is not possible to delete. Prototype is using in groups {string.Join(";", usingGroupsGraphs.Keys.Select(x => x.ToString()))}");
+            return new Result(ResultCodeType.Validation, $"Prototype is not possible to delete. Prototype is using in groups {string.Join(";", usingGroupsGraphs.Keys.Select(x => x.ToString()))}");
           }
         }
         finally
@@ -1646,12 +1646,12 @@ namespace RALROVO.NotificationLibrary.Base
           m_PrototypesLock.ExitWriteLock();
         }
 
-        return new Result(ResultCodeType.OK);
+        return new Result(ResultCodeType.Ok);
       }
       catch (Exception ex)
       {
         m_Logger.LogError(ex, "NotificationLibraryBase.RemovePrototype");
-        return new Result(ResultCodeType.SystemCriticalError, ex);
+        return new Result(ResultCodeType.Error, ex);
       }
     }
 
@@ -1669,7 +1669,7 @@ namespace RALROVO.NotificationLibrary.Base
           foreach (var graphI in group.NotificationGraphs)
           {
             Result checkPrototypesListResult = CheckAndUpdateGraphPrototypesList_NeedToLock(group.Id, graphI);
-            if (checkPrototypesListResult.ResultCodeType != ResultCodeType.OK)
+            if (checkPrototypesListResult.ResultCodeType != ResultCodeType.Ok)
             {
               return checkPrototypesListResult;
             }
@@ -1680,7 +1680,7 @@ namespace RALROVO.NotificationLibrary.Base
           m_GroupPrototypesLock.ExitWriteLock();
         }
       }
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private Result CheckAndUpdateGraphPrototypesList_NeedToLock(Guid groupId, Graph graph)
@@ -1693,7 +1693,7 @@ namespace RALROVO.NotificationLibrary.Base
         {
           if (graph.PrototypeId == Guid.Empty)
           {
-            return new Result(ResultCodeType.ValidationError, string.Format("Prototype id is empty for Graph = {0}", graph.Id));
+            return new Result(ResultCodeType.Validation, string.Format("Prototype id is empty for Graph = {0}", graph.Id));
           }
 
           UpdateGroupPrototypes_InternalHelper_NeedToLock(groupId, graph.Id, Graph.PrototypeType, graph.PrototypeId);
@@ -1706,7 +1706,7 @@ namespace RALROVO.NotificationLibrary.Base
           foreach (Transition transitionI in graph.BootTransitions)
           {
             Result checkPrototypesListResult = CheckAndUpdateGraphPrototypesList_NeedToLock(groupId, graph.Id, transitionI, graphItemPassed);
-            if (checkPrototypesListResult.ResultCodeType != ResultCodeType.OK)
+            if (checkPrototypesListResult.ResultCodeType != ResultCodeType.Ok)
             {
               return checkPrototypesListResult;
             }
@@ -1721,14 +1721,14 @@ namespace RALROVO.NotificationLibrary.Base
           foreach (Transition transitionI in graph.RestartTransitions)
           {
             Result checkPrototypesListResult = CheckAndUpdateGraphPrototypesList_NeedToLock(groupId, graph.Id, transitionI, graphItemPassed);
-            if (checkPrototypesListResult.ResultCodeType != ResultCodeType.OK)
+            if (checkPrototypesListResult.ResultCodeType != ResultCodeType.Ok)
             {
               return checkPrototypesListResult;
             }
           }
         }
       }
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private Result CheckAndUpdateGraphPrototypesList_NeedToLock(Guid groupId, Guid graphId, Transition transition, List<Guid> graphItemPassed)
@@ -1749,7 +1749,7 @@ namespace RALROVO.NotificationLibrary.Base
           {
             if (actions.PrototypeId == Guid.Empty)
             {
-              return new Result(ResultCodeType.ValidationError, string.Format("Prototype id is empty for Actions = {0}", actions.Id));
+              return new Result(ResultCodeType.Validation, string.Format("Prototype id is empty for Actions = {0}", actions.Id));
             }
 
             UpdateGroupPrototypes_InternalHelper_NeedToLock(groupId, graphId, Actions.PrototypeType, actions.PrototypeId);
@@ -1760,7 +1760,7 @@ namespace RALROVO.NotificationLibrary.Base
             foreach (var transitionI in transitions)
             {
               Result checkPrototypesListResult = CheckAndUpdateGraphPrototypesList_NeedToLock(groupId, graphId, transitionI, graphItemPassed);
-              if (checkPrototypesListResult.ResultCodeType != ResultCodeType.OK)
+              if (checkPrototypesListResult.ResultCodeType != ResultCodeType.Ok)
               {
                 return checkPrototypesListResult;
               }
@@ -1768,7 +1768,7 @@ namespace RALROVO.NotificationLibrary.Base
           }
         }
       }
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private Result EvaluatePrototypeReferences(Group group)
@@ -1781,7 +1781,7 @@ namespace RALROVO.NotificationLibrary.Base
           foreach (Graph graphI in group.NotificationGraphs)
           {
             Result graphRefResult = EvaluatePrototypeReferences_NeedToLock(graphI);
-            if (graphRefResult.ResultCodeType != ResultCodeType.OK)
+            if (graphRefResult.ResultCodeType != ResultCodeType.Ok)
             {
               return graphRefResult;
             }
@@ -1793,7 +1793,7 @@ namespace RALROVO.NotificationLibrary.Base
         m_PrototypesLock.ExitReadLock();
       }
 
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private Result EvaluatePrototypeReferences(Graph graph)
@@ -1824,7 +1824,7 @@ namespace RALROVO.NotificationLibrary.Base
           }
           else
           {
-            return new Result(ResultCodeType.GroupOrGraphNotExists, $"Graph {graph.Id} -> prototype {graph.PrototypeId} not found");
+            return new Result(ResultCodeType.NotExists, $"Graph {graph.Id} -> prototype {graph.PrototypeId} not found");
           }
         }
 
@@ -1834,7 +1834,7 @@ namespace RALROVO.NotificationLibrary.Base
           foreach (Transition transitionI in graph.BootTransitions)
           {
             Result graphRefResult = EvaluatePrototypeReferences_NeedToLock(transitionI);
-            if (graphRefResult.ResultCodeType != ResultCodeType.OK)
+            if (graphRefResult.ResultCodeType != ResultCodeType.Ok)
             {
               return graphRefResult;
             }
@@ -1846,7 +1846,7 @@ namespace RALROVO.NotificationLibrary.Base
           foreach (Transition transitionI in graph.RestartTransitions)
           {
             Result graphRefResult = EvaluatePrototypeReferences_NeedToLock(transitionI);
-            if (graphRefResult.ResultCodeType != ResultCodeType.OK)
+            if (graphRefResult.ResultCodeType != ResultCodeType.Ok)
             {
               return graphRefResult;
             }
@@ -1854,7 +1854,7 @@ namespace RALROVO.NotificationLibrary.Base
         }
       }
 
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private Result EvaluatePrototypeReferences_NeedToLock(Transition transition)
@@ -1882,7 +1882,7 @@ namespace RALROVO.NotificationLibrary.Base
             }
             else
             {
-              return new Result(ResultCodeType.GroupOrGraphNotExists,
+              return new Result(ResultCodeType.NotExists,
                 string.Format("Action {0} in GraphItem {1} -> prototype {2} not found",
                 transition.Item.Action.Id, transition.Item.Id, transition.Item.Action.PrototypeId));
             }
@@ -1893,7 +1893,7 @@ namespace RALROVO.NotificationLibrary.Base
             foreach (var transitionI in transition.Item.Transitions)
             {
               Result evaluatePrototypeReferencesResult = EvaluatePrototypeReferences_NeedToLock(transitionI, checkedTransitions);
-              if (evaluatePrototypeReferencesResult.ResultCodeType != ResultCodeType.OK)
+              if (evaluatePrototypeReferencesResult.ResultCodeType != ResultCodeType.Ok)
               {
                 return evaluatePrototypeReferencesResult;
               }
@@ -1902,7 +1902,7 @@ namespace RALROVO.NotificationLibrary.Base
         }
       }
 
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private void UpdateGroupPrototypes_InternalHelper_NeedToLock(Guid groupId, Guid graphId, string prototypeType, Guid prototypeId)
@@ -2001,13 +2001,13 @@ namespace RALROVO.NotificationLibrary.Base
         }
         else
         {
-          return new Result(ResultCodeType.GroupOrGraphNotExists, "graphId not found: " + graphId.ToString());
+          return new Result(ResultCodeType.NotExists, "graphId not found: " + graphId.ToString());
         }
 
-        return new Result(ResultCodeType.OK);
+        return new Result(ResultCodeType.Ok);
       });
 
-      if (resultSet.ResultCodeType != ResultCodeType.OK)
+      if (resultSet.ResultCodeType != ResultCodeType.Ok)
       {
         m_Logger.LogError("GraphStateInLockGetter() " + graphId.ToString() + "; " + resultSet.ToString());
       }
@@ -2052,15 +2052,15 @@ namespace RALROVO.NotificationLibrary.Base
         {
           if (!m_Groups.ContainsKey(groupId))
           {
-            return new Result(ResultCodeType.GroupOrGraphNotExists, "Internal critical error: Group does not exist: " + groupId.ToString());
+            return new Result(ResultCodeType.NotExists, "Internal critical error: Group does not exist: " + groupId.ToString());
           }
           if (!ConditionEvalCtx.ContainsKey(groupId))
           {
-            return new Result(ResultCodeType.GroupOrGraphNotExists, "Internal critical error: ConditionEvalCtx does not exist: " + groupId.ToString());
+            return new Result(ResultCodeType.NotExists, "Internal critical error: ConditionEvalCtx does not exist: " + groupId.ToString());
           }
           if (!m_GraphStates.ContainsKey(groupId))
           {
-            return new Result(ResultCodeType.GroupOrGraphNotExists, "Internal critical error: actualGraphStates does not exist: " + groupId.ToString());
+            return new Result(ResultCodeType.NotExists, "Internal critical error: actualGraphStates does not exist: " + groupId.ToString());
           }
           group = m_Groups[groupId];
           condEvalCtx = ConditionEvalCtx[groupId];
@@ -2119,7 +2119,7 @@ namespace RALROVO.NotificationLibrary.Base
       }
       else if (ConditionEvalCtx[groupId].GroupVersion != groupVersion)
       {
-        return new Result(ResultCodeType.SystemCriticalError,
+        return new Result(ResultCodeType.Error,
           string.Format("Internal error: system can not register ctxData of group with diferent version of group. Registered version:{0}. Version of ctxData group: {1}.",
           ConditionEvalCtx[groupId].GroupVersion, groupVersion));
       }
@@ -2128,7 +2128,7 @@ namespace RALROVO.NotificationLibrary.Base
       {
         return ConditionEvalCtx[groupId].RegisterNewContextData(ctxData);
       }
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     /// <summary>
@@ -2148,7 +2148,7 @@ namespace RALROVO.NotificationLibrary.Base
       // already started.
       if (actualGraphStates.FirstOrDefault(gs => gs.ParentGraph_ForReadOnly == graph) != null)
       {
-        return new Result(ResultCodeType.GroupOrGraphExists, "Internal critical error: graph is already started");
+        return new Result(ResultCodeType.AlreadyExists, "Internal critical error: graph is already started");
       }
 
       GraphState actualGraph = null;
@@ -2162,7 +2162,7 @@ namespace RALROVO.NotificationLibrary.Base
       }
       else
       {
-        return new Result(ResultCodeType.SystemCriticalError, "Internal critical error: previousGraphState and utcTimeBorderForSkippingActions is no tset");
+        return new Result(ResultCodeType.Error, "Internal critical error: previousGraphState and utcTimeBorderForSkippingActions is no tset");
       }
       actualGraphStates.Add(actualGraph);
       // Boot transitions are set without a store write, because a stored state may override them
@@ -2183,7 +2183,7 @@ namespace RALROVO.NotificationLibrary.Base
         graph.GlobalCondition.Initialize(condEvalCtx, m_LoggerFactory);
       }
 
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private Result GraphRestart_NeedToLock(Graph graph, Group group, ConditionEvalCtx condEvalCtx)
@@ -2194,14 +2194,14 @@ namespace RALROVO.NotificationLibrary.Base
       var prevState = actualGraphStates.FirstOrDefault(gs => gs.ParentGraph_ForReadOnly == graph);
       if (prevState == null)
       {
-        return new Result(ResultCodeType.GroupOrGraphNotExists, "Error: graph is not started");
+        return new Result(ResultCodeType.NotExists, "Error: graph is not started");
       }
       // The old state is removed before restarting; otherwise GraphStart would report the graph as
       // already started.
       actualGraphStates.RemoveAll(gs => gs.ParentGraph_ForReadOnly == graph);
 
       var gsRes = GraphStart_NeedToLock(graph, group, condEvalCtx, false, prevState, null);
-      if (gsRes.ResultCodeType != ResultCodeType.OK)
+      if (gsRes.ResultCodeType != ResultCodeType.Ok)
       {
         return gsRes;
       }
@@ -2209,7 +2209,7 @@ namespace RALROVO.NotificationLibrary.Base
       StoreManager.GraphRestarted_NeedToLock(condEvalCtx.GroupId, graph.Id);
       GraphRestarted(graph, condEvalCtx);
 
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
 
     private void ClearGroup_NeedToLock(Group group)
@@ -2320,7 +2320,7 @@ namespace RALROVO.NotificationLibrary.Base
     /// </summary>
     private void LogMessageWithAudit(string message, object[] messageParams, LibraryCoreAuditCategory category, Result result, bool auditIfNotOk)
     {
-      if (result.ResultCodeType == ResultCodeType.OK)
+      if (result.ResultCodeType == ResultCodeType.Ok)
       {
         m_Logger.LogInformation(string.Format(message, messageParams));
       }
@@ -2350,14 +2350,14 @@ namespace RALROVO.NotificationLibrary.Base
             // All() is true for a group with no graph states, so such a group is replaced right
             // away.
             readyToAddOrReplace = actualGraphStates.All(ags => !ags.IsActive);
-            return new Result(ResultCodeType.OK);
+            return new Result(ResultCodeType.Ok);
           });
 
-          if (r.ResultCodeType == ResultCodeType.OK)
+          if (r.ResultCodeType == ResultCodeType.Ok)
           {
             m_Logger.LogTrace($"Group is inactive, going to replace it. {group.Key}");
           }
-          else if (r.ResultCodeType == ResultCodeType.GroupOrGraphNotExists)
+          else if (r.ResultCodeType == ResultCodeType.NotExists)
           {
             m_Logger.LogTrace($"Group NOT FOUND, going to add it. {group.Key}");
             readyToAddOrReplace = true;
@@ -2392,19 +2392,19 @@ namespace RALROVO.NotificationLibrary.Base
             if (gs != null)
             {
               readyToAddOrReplace = !gs.IsActive;
-              return new Result(ResultCodeType.OK);
+              return new Result(ResultCodeType.Ok);
             }
             else
             {
-              return new Result(ResultCodeType.GroupOrGraphNotExists, $"Graph not found: group:{graph.Key.Item1}, graph:{graph.Key.Item2}");
+              return new Result(ResultCodeType.NotExists, $"Graph not found: group:{graph.Key.Item1}, graph:{graph.Key.Item2}");
             }
           });
 
-          if (r.ResultCodeType == ResultCodeType.OK)
+          if (r.ResultCodeType == ResultCodeType.Ok)
           {
             m_Logger.LogTrace($"Graph is inactive, going to replace it. group:{graph.Key.Item1}, graph:{graph.Key.Item2}");
           }
-          else if (r.ResultCodeType == ResultCodeType.GroupOrGraphNotExists)
+          else if (r.ResultCodeType == ResultCodeType.NotExists)
           {
             // A deferred graph whose group or running state is gone is dropped, not added.
             m_Logger.LogError($"Group NOT FOUND, record is giong to remove from memory. {graph.Key.Item1}");
@@ -2430,7 +2430,7 @@ namespace RALROVO.NotificationLibrary.Base
           }
         }
 
-        return new Result(ResultCodeType.OK);
+        return new Result(ResultCodeType.Ok);
       }
       finally
       {
@@ -2461,7 +2461,7 @@ namespace RALROVO.NotificationLibrary.Base
         Dictionary<string, IEnumerable<IConditionEvalCtxDataItemPaths>> pathsToProcess = new Dictionary<string, IEnumerable<IConditionEvalCtxDataItemPaths>>();
 
         Result r = pathToProcessCreator(pathsToProcess);
-        if (r.ResultCodeType != ResultCodeType.OK)
+        if (r.ResultCodeType != ResultCodeType.Ok)
         {
           return r;
         }
@@ -2481,7 +2481,7 @@ namespace RALROVO.NotificationLibrary.Base
         return resultCtxDataFinalizer(newCtxDataFromPaths);
       }
 
-      return new Result(ResultCodeType.OK);
+      return new Result(ResultCodeType.Ok);
     }
     #endregion
 
@@ -2573,14 +2573,14 @@ namespace RALROVO.NotificationLibrary.Base
               return true;
             });
 
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsCount", groupsTotalCount, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsTotalCount", graphsTotalCount, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsNonActiveCount", groupNonActiveCount, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsActiveCount", graphsActiveCount, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsInPassiveEndCount", graphsInPassiveCount, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsActionsLoopMaxCount", graphsActionsMaxLoopCount, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsCtxDataTotalCount", groupsCtxDataTotalCount, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsRepetitionMaxCount", graphsRepetitionMaxLoopCount, MessageOperation.Direct));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsCount", groupsTotalCount, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsTotalCount", graphsTotalCount, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsNonActiveCount", groupNonActiveCount, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsActiveCount", graphsActiveCount, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsInPassiveEndCount", graphsInPassiveCount, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsActionsLoopMaxCount", graphsActionsMaxLoopCount, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsCtxDataTotalCount", groupsCtxDataTotalCount, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsRepetitionMaxCount", graphsRepetitionMaxLoopCount, MessageOperation.SET_ACTUAL));
           }
           finally
           {
@@ -2590,8 +2590,8 @@ namespace RALROVO.NotificationLibrary.Base
           m_GroupsOrGraphsAddOrReplaceAfterFinishLock.Wait();
           try
           {
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsInWaitTimeCount", m_GroupsAddOrReplaceAfterFinish.Count, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsInWaitTimeCount", m_GraphsAddOrReplaceAfterFinish.Count, MessageOperation.Direct));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsInWaitTimeCount", m_GroupsAddOrReplaceAfterFinish.Count, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsInWaitTimeCount", m_GraphsAddOrReplaceAfterFinish.Count, MessageOperation.SET_ACTUAL));
           }
           finally
           {
@@ -2601,8 +2601,8 @@ namespace RALROVO.NotificationLibrary.Base
           m_PrototypesLock.EnterReadLock();
           try
           {
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsPrototypesCount", m_PrototypwelriRen.Count, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "actionsPrototypesCount", m_PrototypesActions.Count, MessageOperation.Direct));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsPrototypesCount", m_PrototypwelriRen.Count, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "actionsPrototypesCount", m_PrototypesActions.Count, MessageOperation.SET_ACTUAL));
           }
           finally
           {
@@ -2612,8 +2612,8 @@ namespace RALROVO.NotificationLibrary.Base
           m_GroupPrototypesLock.EnterReadLock();
           try
           {
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsUsingPrototypesCount", m_GroupPrototypes.Count, MessageOperation.Direct));
-            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsUsingPrototypesCount", m_GroupPrototypes.Sum(x => x.Value.Count), MessageOperation.Direct));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "groupsUsingPrototypesCount", m_GroupPrototypes.Count, MessageOperation.SET_ACTUAL));
+            messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "graphsUsingPrototypesCount", m_GroupPrototypes.Sum(x => x.Value.Count), MessageOperation.SET_ACTUAL));
           }
           finally
           {
@@ -2626,7 +2626,7 @@ namespace RALROVO.NotificationLibrary.Base
           {
             foreach (var dataI in controllerData)
             {
-              messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + dataI.Item1 + "/" + dataI.Item2, dataI.Item3, MessageOperation.Direct));
+              messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + dataI.Item1 + "/" + dataI.Item2, dataI.Item3, MessageOperation.SET_ACTUAL));
             }
           }
 
@@ -2635,7 +2635,7 @@ namespace RALROVO.NotificationLibrary.Base
           {
             foreach (var dataI in ackManData)
             {
-              messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "AckManager" + "/" + dataI.Key, dataI.Value, MessageOperation.Direct));
+              messagePassiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBasePassiveStatsPath + "AckManager" + "/" + dataI.Key, dataI.Value, MessageOperation.SET_ACTUAL));
             }
           }
 
@@ -2656,8 +2656,8 @@ namespace RALROVO.NotificationLibrary.Base
         var messageActiveStats = new Message(m_StatServerId, m_DataSource);
         if (type == RateActiveDataType.TimeToResetGraph || type == RateActiveDataType.TimeToProcessAllGraphs)
         {
-          messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + "RateMax" + "/" + type.ToString(), value, MessageOperation.ReplaceIfGreater));
-          messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + "RateAverage" + "/" + type.ToString(), value, MessageOperation.AverageValue));
+          messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + "RateMax" + "/" + type.ToString(), value, MessageOperation.RATE_MAX));
+          messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + "RateAverage" + "/" + type.ToString(), value, MessageOperation.RATE_AVERAGE));
         }
 
         SendRatingMessage(messageActiveStats);
@@ -2670,9 +2670,9 @@ namespace RALROVO.NotificationLibrary.Base
       {
         var messageActiveStats = new Message(m_StatServerId, m_DataSource);
         // Adds 1 per call as a counter, alongside the max and average of value.
-        messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + controllerKey + "/" + "Rate" + "/" + rateVariableKey, 1, MessageOperation.Add));
-        messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + controllerKey + "/" + "RateMax" + "/" + rateVariableKey, value, MessageOperation.ReplaceIfGreater));
-        messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + controllerKey + "/" + "RateAverage" + "/" + rateVariableKey, value, MessageOperation.AverageValue));
+        messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + controllerKey + "/" + "Rate" + "/" + rateVariableKey, 1, MessageOperation.INCREMENT));
+        messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + controllerKey + "/" + "RateMax" + "/" + rateVariableKey, value, MessageOperation.RATE_MAX));
+        messageActiveStats.MessageData.Add(new MessageData(ServerMonitoringNotifLibBaseActiveStatsPath + controllerKey + "/" + "RateAverage" + "/" + rateVariableKey, value, MessageOperation.RATE_AVERAGE));
 
         SendRatingMessage(messageActiveStats);
       }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Group = System.Text.RegularExpressions.Group;
 using System.Threading.Tasks;
 using RALROVO.NotificationLibrary.Alarm.Data;
 using RALROVO.NotificationLibrary.Base.Action;
@@ -71,7 +72,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Action
             }
           });
 
-        if (result.ResultCodeType != ResultCodeType.OK)
+        if (result.ResultCodeType != ResultCodeType.Ok)
         {
           throw new Exception($"AlarmPointActionMessageResolver.ResolveEvalCtxDataItem - ERROR result EnumerateContextDataInUpgradableLock: {result}");
         }
@@ -108,7 +109,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Action
             }
           });
 
-      if (result.ResultCodeType != ResultCodeType.OK)
+      if (result.ResultCodeType != ResultCodeType.Ok)
       {
         throw new Exception($"AlarmPointActionMessageResolver.ResolveEvalCtxDataItem - ERROR result EnumerateContextDataInUpgradableLock: {result} for point {itemIdToResolve}");
       }
@@ -231,21 +232,21 @@ namespace RALROVO.NotificationLibrary.Alarm.Action
       object[] params_ = new object[] {message.Replace("\"", "''") };
       List<KeyValuePair<LibraryCoreAuditDeailItemKey, string>> detailItems = new();
 
-      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.RecipientId, controllerType.Name));
-      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.MessageType, messageType));
-      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.MessageSentResultCode, sendMessageResult.ResultCode.ToString()));
-      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.MessageSentResultMessage, sendMessageResult.ResultMessage));
-      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.Recipients, recipients));
-      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GroupId, graphStateCtx.GroupId.ToString()));
-      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphId, graphStateCtx.GraphId.ToString()));
+      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.controllerType, controllerType.Name));
+      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.messageType, messageType));
+      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.resultCode, sendMessageResult.ResultCode.ToString()));
+      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.resultMessage, sendMessageResult.ResultMessage));
+      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.recipients, recipients));
+      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.groupId, graphStateCtx.GroupId.ToString()));
+      detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.graphId, graphStateCtx.GraphId.ToString()));
       GraphStateCtxItem? stateCtxItem = graphStateCtx.GetLastGraphStateCtxItem();
       if (stateCtxItem != null)
       {
-        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphStateNew, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Actual(conditionEvalContext, GetConditionEvalCtxDataKey()))));
-        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphStateNewAdd, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Added(conditionEvalContext, GetConditionEvalCtxDataKey()))));
-        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphStateNewOper, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_LastOper(conditionEvalContext, GetConditionEvalCtxDataKey()))));
-        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphStateOld, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Old(conditionEvalContext, GetConditionEvalCtxDataKey()))));
-        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.GraphStateOldRemove, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Removed(conditionEvalContext, GetConditionEvalCtxDataKey()))));
+        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.incidentsSourceActual, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Actual(conditionEvalContext, GetConditionEvalCtxDataKey()))));
+        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.incidentsSourceAdded, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Added(conditionEvalContext, GetConditionEvalCtxDataKey()))));
+        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.incidentsSourceLastoper, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_LastOper(conditionEvalContext, GetConditionEvalCtxDataKey()))));
+        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.incidentsSourceOld, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Old(conditionEvalContext, GetConditionEvalCtxDataKey()))));
+        detailItems.Add(new KeyValuePair<LibraryCoreAuditDeailItemKey, string>(LibraryCoreAuditDeailItemKey.incidentsSourceRemoved, SerializeCtxDataItemsForAudit(stateCtxItem.GetCtxDataItems_Removed(conditionEvalContext, GetConditionEvalCtxDataKey()))));
       }
 
       await auditInstance.WriteAuditAsync(new AuditRecord(auditCategory, detailItems, msg, params_));

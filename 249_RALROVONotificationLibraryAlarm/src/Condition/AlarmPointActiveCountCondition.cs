@@ -82,7 +82,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Condition
                             evalResult = true;
                             // Undefined operation type, unlike the AddOrReplace used by the
                             // change-to-alarm condition.
-                            dataToGraphStateCtxInserter(data, insertableData, GraphStateCtxItemsOperationType.Undefined);
+                            dataToGraphStateCtxInserter(data, insertableData, GraphStateCtxItemsOperationType.Merge);
                         }
                     }
                 });

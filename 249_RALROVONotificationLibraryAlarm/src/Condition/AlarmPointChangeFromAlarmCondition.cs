@@ -96,12 +96,12 @@ namespace RALROVO.NotificationLibrary.Alarm.Condition
                         result = true;
                         // Changed points are passed on only when at least one exists, so an
                         // evaluation with no changes leaves the graph state untouched.
-                        dataToGraphStateCtxInserter(data, diffs, GraphStateCtxItemsOperationType.AddOrMerge);
+                        dataToGraphStateCtxInserter(data, diffs, GraphStateCtxItemsOperationType.AddOnly);
                     }
                 }
             });
 
-            if (r1.ResultCodeType == ResultCodeType.Success)
+            if (r1.ResultCodeType == ResultCodeType.Ok)
             {
                 m_Logger.LogTrace($"{nameof(AlarmPointChangeFromAlarmCondition)}.Evaluate: {r1}; evalResult={result}, Guid={Id}, {nameof(ctxEvalData.GroupId)}={ctxEvalData.GroupId}");
             }

@@ -117,7 +117,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Condition
                         if (insertableData.Count > 0)
                         {
                             evalResult = true;
-                            dataToGraphStateCtxInserter(data, insertableData, GraphStateCtxItemsOperationType.AddOrReplace);
+                            dataToGraphStateCtxInserter(data, insertableData, GraphStateCtxItemsOperationType.Merge);
                         }
                     }
                 });

@@ -41,7 +41,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Condition
             // operation type.
             return new ConditionWithOwnGraphCtxEvalResult(Evaluate(ctxEvalData, ownGraphStateCtx).Result)
             {
-                OperationType = GraphStateCtxItemsOperationType.Undefined
+                OperationType = GraphStateCtxItemsOperationType.Merge
             };            
         }
 

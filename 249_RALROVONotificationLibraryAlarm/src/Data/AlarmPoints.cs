@@ -125,7 +125,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
 
                 switch (changeType)
                 {
-                    case ChangeContextDataType.Add:
+                    case ChangeContextDataType.AddNewData:
                     {
                         // firstPointId is set inside the inner lambda, so after a match it holds
                         // the id that was being compared at that moment.
@@ -135,12 +135,12 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                             return ap2.GetId() == ap1.GetId();
                         }) != null))
                         {
-                            return new Result(ResultCodeType.DuplicitIdFoundInDataSet, "PointId already exists in current set: " + firstPointId);
+                            return new Result(ResultCodeType.AlreadyExists, "PointId already exists in current set: " + firstPointId);
                         }
                         listAddRange.AddRange(data);
                         break;
                     }
-                    case ChangeContextDataType.AddOrEdit:
+                    case ChangeContextDataType.AddOrReaplaceData:
                     {
                         // Ids not yet present are added. Ids already present are queued for
                         // removal and are not re-added.
@@ -148,7 +148,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                         listRemove.AddRange(data.Where(ap1 => AlarmPointCustomLst.FirstOrDefault(ap2 => ap2.GetId() == ap1.GetId()) != null));
                         break;
                     }
-                    case ChangeContextDataType.Remove:
+                    case ChangeContextDataType.RemoveData:
                     {
                         if (data.Any(ap1 =>
                         {
@@ -156,12 +156,12 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                             return AlarmPointCustomLst.FirstOrDefault(ap2 => ap2.GetId() == ap1.GetId()) == null;
                         }))
                         {
-                            return new Result(ResultCodeType.PointIdDoesntExistInDataSet, "PointId does not exist in current set: " + firstPointId);
+                            return new Result(ResultCodeType.NotExists, "PointId does not exist in current set: " + firstPointId);
                         }
                         listRemove.AddRange(data);
                         break;
                     }
-                    case ChangeContextDataType.Edit:
+                    case ChangeContextDataType.ReplaceData:
                     {
                         if (data.Any(ap1 =>
                         {
@@ -169,7 +169,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                             return AlarmPointCustomLst.FirstOrDefault(ap2 => ap2.GetId() == ap1.GetId()) == null;
                         }))
                         {
-                            return new Result(ResultCodeType.PointIdDoesntExistInDataSet, "PointId does not exist in current set: " + firstPointId);
+                            return new Result(ResultCodeType.NotExists, "PointId does not exist in current set: " + firstPointId);
                         }
                         // Edit removes and then re-adds the same objects. List.Remove matches by
                         // Equals, so the outcome depends on how AlarmPoint defines equality.
@@ -192,7 +192,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                 // unchanged.
                 ResetResultAlarmPointsAll();
             }
-            return new Result(ResultCodeType.Success);
+            return new Result(ResultCodeType.Ok);
         }
 
         public Result RefreshContextDataFromPathsInLock(IEnumerable<IConditionEvalCtxDataItem> data)
@@ -207,7 +207,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                 ResetResultAlarmPointsAll();
             }
             
-            return new Result(ResultCodeType.Success);
+            return new Result(ResultCodeType.Ok);
         }
 
         public IConditionEvalCtxData Copy()

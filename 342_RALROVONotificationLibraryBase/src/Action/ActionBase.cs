@@ -130,7 +130,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
 
         protected Result CheckIsInit()
         {
-            return new Result(null == m_Logger ? ResultCodeType.ErrorBadState : ResultCodeType.OK);
+            return new Result(null == m_Logger ? ResultCodeType.NotInitialized : ResultCodeType.Ok);
         }
 
         /// <summary>
@@ -140,17 +140,17 @@ namespace RALROVO.NotificationLibrary.Base.Action
         protected Result Check(IActionMessageResolver actionMessageResolver, IEnumerable<ICustomValue> customValues)
         {
             Result initRes = CheckIsInit();
-            if (ResultCodeType.OK != initRes.ResultCodeType)
+            if (ResultCodeType.Ok != initRes.ResultCodeType)
             {
                 return initRes;
             }
 
             if (!Validate(actionMessageResolver, customValues, out string validateRes))
             {
-                return new Result(ResultCodeType.ErrorCustom, validateRes);
+                return new Result(ResultCodeType.Validation, validateRes);
             }
 
-            return new Result(ResultCodeType.OK);
+            return new Result(ResultCodeType.Ok);
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
 
             Result res = Check(graphStateCtx.ActionMessageResolver, graphStateCtx.GraphStateCtxCustomValues.GetCustomValuesBaseSet());
 
-            if (ResultCodeType.OK == res.ResultCodeType)
+            if (ResultCodeType.Ok == res.ResultCodeType)
             {
                 // Resolution works on a copy so MailData keeps its templates for later runs.
                 m_MailDataResolved = MailData.Copy();

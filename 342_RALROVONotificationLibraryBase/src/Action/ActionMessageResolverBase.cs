@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Group = System.Text.RegularExpressions.Group;
 using System.Threading.Tasks;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.ServerAccess;
@@ -696,7 +697,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 // Only exactly one match counts as found. No match, or several matches for one
                 // name, gives null and the placeholder is removed.
                 if (usersResponse.GlobalResult != null
-                    && usersResponse.GlobalResult.Result == (uint)GlobalResult.Codes.No_Errors
+                    && usersResponse.GlobalResult.Result == (uint)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK
                     && usersFlat != null
                     && usersFlat.Length == 1)
                 {
@@ -885,7 +886,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
             // The group counts only with one match and domain info. Without it, the member query
             // below cannot be built.
             if (groupsResponse.GlobalResult != null
-                && groupsResponse.GlobalResult.Result == (uint)GlobalResult.Codes.No_Errors
+                && groupsResponse.GlobalResult.Result == (uint)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK
                 && groups != null
                 && groups.Length == 1
                 && groups[0].DomainInfoRole?.DomainInfo != null)
@@ -906,7 +907,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                     Domain = group.DomainInfoRole.DomainInfo.Guid.Value,
                     Guid = group.Guid.Value,
 
-                    ResultType = (uint?)ResultType.LIST
+                    ResultType = 1
                 };
                 usersRequest.SetAuthInfoRaw((List<KeyValuePair<string, object>>)domain2Credentials.GetAuthInfoRaw());
 
@@ -916,7 +917,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
 
                 // On success the member list may be null or empty. Callers treat both as "no
                 // users".
-                if (usersResponse.GlobalResult != null && usersResponse.GlobalResult.Result == (uint)GlobalResult.Codes.No_Errors)
+                if (usersResponse.GlobalResult != null && usersResponse.GlobalResult.Result == (uint)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK)
                 {
                     return usersFlat;
                 }
@@ -951,7 +952,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
             UserInfoFull[] usersFull = userResponse?.GetUserInfoFull(null, null, true);
 
             if (userResponse.GlobalResult != null
-                && userResponse.GlobalResult.Result == (uint)GlobalResult.Codes.No_Errors
+                && userResponse.GlobalResult.Result == (uint)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK
                 && usersFull != null
                 && usersFull.Length == 1)
             {

@@ -67,7 +67,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
 		{
 			m_Logger.LogTrace($"ActionPush START: ResolveTemplates:{PushData.ToTemplate}");
 			var result = Check(graphStateCtx.ActionMessageResolver, graphStateCtx.GraphStateCtxCustomValues.GetCustomValuesBaseSet());
-			if (result.ResultCodeType == ResultCodeType.Valid)
+			if (result.ResultCodeType == ResultCodeType.Ok)
 			{
 				// Resolution works on a copy, so PushData keeps its unresolved templates and can
 				// be resolved again for a later run.

@@ -67,7 +67,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
 		{
 			m_Logger.LogTrace($"ActionSms START: ResolveTemplates:{SmsData.PhoneNumberTemplate}");
 			var result = Check(graphStateCtx.ActionMessageResolver, graphStateCtx.GraphStateCtxCustomValues.GetCustomValuesBaseSet());
-			if (result.ResultCodeType == ResultCodeType.Valid)
+			if (result.ResultCodeType == ResultCodeType.Ok)
 			{
 				// Works on a copy so SmsData keeps its unresolved templates for later runs.
 				m_SmsDataResolved = SmsData.Copy();

@@ -155,7 +155,7 @@ namespace RALROVO.NotificationLibrary.Base.Service
                 // Duplicates are refused, so each library runs at most once per cycle.
                 if (m_NotificationLibraryInstances.Contains(instance))
                 {
-                    return new Result(ResultCodeType.AlreadyRegistered, "NotificationLibraryInstance is already registered");
+                    return new Result(ResultCodeType.AlreadyExists, "NotificationLibraryInstance is already registered");
                 }
 
                 m_NotificationLibraryInstances.Add(instance);
@@ -164,7 +164,7 @@ namespace RALROVO.NotificationLibrary.Base.Service
                 // registrations join the running timer.
                 if (m_NotificationLibraryInstances.Count == 1) Start();
 
-                return new Result(ResultCodeType.Success);
+                return new Result(ResultCodeType.Ok);
             }
         }
 
@@ -180,7 +180,7 @@ namespace RALROVO.NotificationLibrary.Base.Service
             {
                 if (!m_NotificationLibraryInstances.Contains(instance))
                 {
-                    return new Result(ResultCodeType.NotRegistered, "NotificationLibraryInstance is not registered");
+                    return new Result(ResultCodeType.NotExists, "NotificationLibraryInstance is not registered");
                 }
 
                 m_NotificationLibraryInstances.Remove(instance);
@@ -189,7 +189,7 @@ namespace RALROVO.NotificationLibrary.Base.Service
                 // creates a new one.
                 if (m_NotificationLibraryInstances.Count == 0) Stop();
 
-                return new Result(ResultCodeType.Success);
+                return new Result(ResultCodeType.Ok);
             }
         }
 

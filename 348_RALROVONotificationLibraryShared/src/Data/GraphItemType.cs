@@ -16,6 +16,10 @@ namespace RALROVO.NotificationLibrary.Shared.Data
         /// <summary>
         /// Action
         /// </summary>
-        End
+        End,
+        /// <summary>
+        /// Starts the graph over (its transitions lead back); with none, it ends the graph like End
+        /// </summary>
+        Repeat
     }
 }

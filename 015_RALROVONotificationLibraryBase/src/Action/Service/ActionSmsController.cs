@@ -67,7 +67,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
         /// <summary>
         /// Категория аудита
         /// </summary>
-        private string m_AuditCategory;
+        private LibraryCoreAuditCategory m_AuditCategory;
 
         /// <summary>
         /// Интервал чтения сообщений
@@ -153,7 +153,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
             m_Logger = loggerFactory.CreateLogger<ActionSmsController>();
 
             m_Audit = audit;
-            m_AuditCategory = LibraryCoreAuditCategory.CoreRuntime_Sms.ToString();
+            m_AuditCategory = LibraryCoreAuditCategory.CoreRuntime_Sms;
             // The interval is in milliseconds, as required by System.Timers.Timer; it takes effect
             // only at the next Start.
             m_SmsReadInterval = readMessageInterval;
@@ -297,9 +297,9 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
                 // A response without a Result is reported as a controller error instead of
                 // throwing; any non-zero gateway code is also a controller error.
                 if (result == null || result.Result == null)
-                    sendingSmsResult = new Result(ResultCodeType.ControllerError, "Send sms response return Result=null");
+                    sendingSmsResult = new Result(ResultCodeType.Error, "Send sms response return Result=null");
                 else
-                    sendingSmsResult = new Result(result.Result.Code == 0 ? ResultCodeType.Success : ResultCodeType.ControllerError, result.Result.ToString());
+                    sendingSmsResult = new Result(result.Result.Code == 0 ? ResultCodeType.Ok : ResultCodeType.Error, result.Result.ToString());
                 m_Logger.LogTrace($"SmsActionController END: SendSms:{messageData.PhoneNumberTemplate}: {sendingSmsResult.ToString()}");
 
                 m_Audit.WriteAudit(new AuditRecord(m_AuditCategory, $"SmsActionController SendSMS done: Result={sendingSmsResult}, Phone={messageData.PhoneNumberTemplate}, GroupId={conditionEvalContext.GroupId}, GraphId={graphId}"));
@@ -412,7 +412,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
                     {
                         RALROVO.Core.Rest.RemoteData.GlobalResponse<GetMessageHistoryResponse> response = await m_NotificationGateClient.GetMessageHistory(
                                 new RALROVO.Core.Rest.RemoteData.GlobalRequest<GetMessageHistoryRequest>(new RALROVO.Core.Rest.RemoteData.CommonRequest(), 
-                                    new GetMessageHistoryRequest() { TypeStringSqlFilter = $"{HistoryDataType.SMS.ToString()}", WhenDatetimeSqlFilter = $">{m_TimeGateToReadSms.Value.ToString("dd.MM.yyyy HH:mm:ss")}" }));
+                                    new GetMessageHistoryRequest() { TypeStringSqlFilter = $"{HistoryDataType.SmsReceived.ToString()}", WhenDatetimeSqlFilter = new[] { $">{m_TimeGateToReadSms.Value.ToString("dd.MM.yyyy HH:mm:ss")}" } }));
                         if (response == null || response.Result == null || response.Data == null)
                         {
                             m_Logger.LogError(new Exception("Receive sms response return Result=null"), m_LogMessageHeader);

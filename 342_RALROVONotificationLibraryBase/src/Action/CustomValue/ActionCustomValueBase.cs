@@ -56,7 +56,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.CustomValue
         /// </summary>
         public Task<Result>     ResolveTemplates(Domain2Client domain2Client, AuthRequest domain2Credentials, ConditionEvalCtx conditionEvalContext, GraphStateCtx graphStateCtx, IAckCodeManager ackCodeManager)
         {
-            return Task.FromResult(new Result(ResultCodeType.Success));
+            return Task.FromResult(new Result(ResultCodeType.Ok));
         }
 
 
@@ -161,7 +161,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.CustomValue
             protected Result CheckIsInit()
             {
                 // Reports NotInitialized until Init has supplied a logger.
-                return new Result(m_Logger == null ? ResultCodeType.NotInitialized : ResultCodeType.Success);
+                return new Result(m_Logger == null ? ResultCodeType.NotInitialized : ResultCodeType.Ok);
             }
     }
 }

@@ -80,11 +80,11 @@ namespace RALROVO.NotificationLibrary.Base.Action.CustomValue
                                                                         valueOperator,
                                                                         true);
 
-                result = new Result(ResultCodeType.Success);
+                result = new Result(ResultCodeType.Ok);
             }
             catch (Exception exc)
             {
-                result = new Result(ResultCodeType.TransformationError, exc);
+                result = new Result(ResultCodeType.Error, exc);
                 m_Logger.LogError(String.Format("ActionCustomValueNumberBase of type={0} with TParam={1} - DoOperationWithValue error: {2}",  this.GetType(), typeof(TParam), exc));
             }
 

@@ -282,7 +282,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
                             }
                         });
 
-                        if (result.ResultCodeType != ResultCodeType.OK)
+                        if (result.ResultCodeType != ResultCodeType.Ok)
                         {
                             this.m_Logger.LogError($"GetAckMessageCodesFoundInString ERROR: groupId={x.GroupId}, key={x.ConditionEvalCtxDataKey}, itemId={x.ConditionEvalCtxDataItemId}, code={x.Code}");
                         }

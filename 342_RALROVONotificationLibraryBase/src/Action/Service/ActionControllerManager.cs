@@ -49,7 +49,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
             {
                 try
                 {
-                    var assembly = System.Runtime.Loader.AssemblyLoadContext.Default.LoadFromAssemblyPath(pluginFile);
+                    var assembly = Assembly.LoadFrom(pluginFile);
 
                     // Interface types are left out by IsClass, but abstract classes still match,
                     // and creating one throws and ends the scan of that file.

@@ -12,6 +12,8 @@ using RALROVO.NotificationLibrary.Shared.Data;
 using RALROVO.NotificationLibrary.Shared.Event;
 using RALROVO.NotificationLibrary.Shared.Store;
 using Result = RALROVO.NotificationLibrary.Shared.Data.Result;
+using PingRequest = RALROVO.NotificationGate.Shared.RemoteData.PingRequest;
+using MailContentType = RALROVO.NotificationGate.ServerAccess.ModuleRemoteData.MailContentType;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -101,7 +103,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
             // the same name becomes plain text.
             if (!Enum.TryParse(messageData.MessageType.ToString(), out MailContentType mct))
             {
-                mct = MailContentType.Text;
+                mct = MailContentType.PlainText;
             }
 
             // Recipients are separated by ';'; empty pieces such as the one from a trailing ';'
@@ -166,7 +168,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
 
             // Auditing and the timing report run for failures as well as successes, so every send
             // leaves a record.
-            await graphStateCtx.ActionMessageResolver.WriteAuditWhenMessageSent(GetType(), Key, result, messageData.AddrToTemplate, messageData.MessageTemplate, conditionEvalContext, graphStateCtx, m_Audit, LibraryCoreAuditCategory.ActionMail);
+            await graphStateCtx.ActionMessageResolver.WriteAuditWhenMessageSent(GetType(), Key, result, messageData.AddrToTemplate, messageData.MessageTemplate, conditionEvalContext, graphStateCtx, m_Audit, LibraryCoreAuditCategory.CoreRuntime_Mail);
             // Elapsed wall time in milliseconds, measured from the start of this call through the
             // audit write, is reported under the operation name "SendMail".
             m_RrequestToActiveRateControllerData.Invoke(GetKey(), "SendMail", (DateTime.Now - startTime).TotalMilliseconds);

@@ -12,6 +12,7 @@ using RALROVO.NotificationLibrary.Shared.Data;
 using RALROVO.NotificationLibrary.Shared.Event;
 using RALROVO.NotificationLibrary.Shared.Store;
 using Result = RALROVO.NotificationLibrary.Shared.Data.Result;
+using PingRequest = RALROVO.NotificationGate.Shared.RemoteData.PingRequest;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -162,7 +163,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
 
             // Auditing and the timing report run whatever the result, so failed sends are recorded
             // and timed too.
-            await graphStateCtx.ActionMessageResolver.WriteAuditWhenMessageSent(GetType(), Key, result, messageData.ToTemplate, messageData.MessageTemplate, conditionEvalContext, graphStateCtx, m_Audit, LibraryCoreAuditCategory.ActionPush);
+            await graphStateCtx.ActionMessageResolver.WriteAuditWhenMessageSent(GetType(), Key, result, messageData.ToTemplate, messageData.MessageTemplate, conditionEvalContext, graphStateCtx, m_Audit, LibraryCoreAuditCategory.CoreRuntime_Push);
             // Elapsed wall time in milliseconds, measured from the start of this call through the
             // audit write, is reported under the operation name "SendPush".
             m_RrequestToActiveRateControllerData.Invoke(GetKey(), "SendPush", (DateTime.Now - startTime).TotalMilliseconds);

@@ -65,7 +65,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
             }
             if (!isValid)
             {
-                return new Result(ResultCodeType.TemplateValidateError, errorMessage);
+                return new Result(ResultCodeType.Validation, errorMessage);
             }
 
             m_TemplatesLock.EnterWriteLock();
@@ -94,7 +94,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
                 m_TemplatesLock.ExitWriteLock();
             }
 
-            return new Result(ResultCodeType.Success);
+            return new Result(ResultCodeType.Ok);
         }
 
         /// <summary>

@@ -95,7 +95,7 @@ namespace RALROVO.NotificationLibrary.Base.Condition.CustomValue
                 }
                 else if (true == EnableChangeGraphCtxData)
                 {
-                    graphStateCtx.AddOrReplaceContextFromCondition(this, null, GraphStateCtxItemsOperationType.Set);
+                    graphStateCtx.AddOrReplaceContextFromCondition(this, null, GraphStateCtxItemsOperationType.DoNothing);
                 }
             }
             catch (Exception ex)
@@ -119,7 +119,7 @@ namespace RALROVO.NotificationLibrary.Base.Condition.CustomValue
             var ret = EvaluateBase<ConditionWithOwnGraphCtxEvalResult>(ownGraphStateCtx);
             // Always reports Set to the caller, even when the comparison failed or the context was
             // erased.
-            ret.OperationType = GraphStateCtxItemsOperationType.Set;
+            ret.OperationType = GraphStateCtxItemsOperationType.DoNothing;
 
             return ret;
         }
