@@ -80,35 +80,11 @@ namespace RALROVO.Tests.AlarmServer
                 }
             });
 
-            string stores = Path.Combine(Path.GetDirectoryName(typeof(AlarmLibrary).Assembly.Location), "Stores");
-            Directory.CreateDirectory(stores);
-            File.Copy(typeof(NoStore).Assembly.Location, Path.Combine(stores, "RALROVO.Tests.dll"), true);
-            var library = new AlarmLibrary();
+            var library = await StartLibrary(port);
             try
             {
-                library.Initialize<AlarmPoint, AlarmPointPaths>(null, null, new NotificationGateClient(new Uri("http://127.0.0.1:" + port + "/")),
-                    NullLoggerFactory.Instance, new Audit(), 100, 60000, 60000,
-                    (points, user) => Task.FromResult(true), paths => Task.FromResult(Enumerable.Empty<AlarmPoint>()),
-                    new[] { new StoreInitializer("test", "") }, false, null, null, null, 60000, false, null,
-                    CancellationToken.None, TimeSpan.FromHours(1), null);
-                Assert.Equal(ResultCodeType.Ok, (await library.Start()).ResultCodeType);
-
                 var point = new AlarmPoint(Guid.NewGuid(), "Boiler1", AlarmState.Ok) { ProjectId = Guid.NewGuid() };
-                var points = new AlarmPoints();
-                points.AlarmPointCustomLst.Add(point);
-                var graph = new AlarmGraph(Guid.NewGuid(), "1") { Enabled = true, ActionLoopLimit = int.MaxValue,
-                    GlobalCondition = new ConditionTrue(Guid.NewGuid(), true) };
-                var toAlarm = new Transition(Guid.NewGuid(), new AlarmPointChangeToAlarmCondition(Guid.NewGuid(), false, new AlarmStateTransitionFilter(), true),
-                    new GraphItem(Guid.NewGuid(), GraphItemType.Start)
-                    {
-                        Action = new Actions(Guid.NewGuid(), new IAction[] { new ActionSms(Guid.NewGuid(),
-                            new ActionSmsData { PhoneNumberTemplate = "+420777000111", MessageTemplate = "Boiler1 in alarm", Validity = TimeSpan.FromHours(1) }) })
-                    });
-                graph.BootTransitions.Add(toAlarm);
-                var group = new AlarmGroup(Guid.NewGuid(), "1", "Boilers", AlarmGroupType.Simple)
-                {
-                    LastUpdate = DateTime.UtcNow, ContextData = { points }, NotificationGraphs = { graph }, ClientId = "Test", Enabled = true
-                };
+                var group = BoilerGroup(point);
                 var added = await library.AddOrReplaceGroup(group, true, DateTime.UtcNow.AddMinutes(-1));
                 Assert.True(added.ResultCodeType == ResultCodeType.Ok, added.ToString());
                 var ids = new[] { point.GetId() };
@@ -126,6 +102,59 @@ namespace RALROVO.Tests.AlarmServer
             {
                 await library.Stop();
                 listener.Stop();
+            }
+        }
+            // The library as its host would start it; its gate client points at the given loopback port.
+        static async Task<AlarmLibrary> StartLibrary(int gatePort)
+        {
+            string stores = Path.Combine(Path.GetDirectoryName(typeof(AlarmLibrary).Assembly.Location), "Stores");
+            Directory.CreateDirectory(stores);
+            File.Copy(typeof(NoStore).Assembly.Location, Path.Combine(stores, "RALROVO.Tests.dll"), true);
+            var library = new AlarmLibrary();
+            library.Initialize<AlarmPoint, AlarmPointPaths>(null, null, new NotificationGateClient(new Uri("http://127.0.0.1:" + gatePort + "/")),
+                NullLoggerFactory.Instance, new Audit(), 100, 60000, 60000,
+                (points, user) => Task.FromResult(true), paths => Task.FromResult(Enumerable.Empty<AlarmPoint>()),
+                new[] { new StoreInitializer("test", "") }, false, null, null, null, 60000, false, null,
+                CancellationToken.None, TimeSpan.FromHours(1), null);
+            Assert.Equal(ResultCodeType.Ok, (await library.Start()).ResultCodeType);
+            return library;
+        }
+
+        // One point; the graph's boot transition "point went to alarm" carries an SMS action.
+        static AlarmGroup BoilerGroup(AlarmPoint point)
+        {
+            var points = new AlarmPoints();
+            points.AlarmPointCustomLst.Add(point);
+            var graph = new AlarmGraph(Guid.NewGuid(), "1") { Enabled = true, ActionLoopLimit = int.MaxValue,
+                GlobalCondition = new ConditionTrue(Guid.NewGuid(), true) };
+            graph.BootTransitions.Add(new Transition(Guid.NewGuid(), new AlarmPointChangeToAlarmCondition(Guid.NewGuid(), false, new AlarmStateTransitionFilter(), true),
+                new GraphItem(Guid.NewGuid(), GraphItemType.Start)
+                {
+                    Action = new Actions(Guid.NewGuid(), new IAction[] { new ActionSms(Guid.NewGuid(),
+                        new ActionSmsData { PhoneNumberTemplate = "+420777000111", MessageTemplate = "Boiler1 in alarm", Validity = TimeSpan.FromHours(1) }) })
+                }));
+            return new AlarmGroup(Guid.NewGuid(), "1", "Boilers", AlarmGroupType.Simple)
+            {
+                LastUpdate = DateTime.UtcNow, ContextData = { points }, NotificationGraphs = { graph }, ClientId = "Test", Enabled = true
+            };
+        }
+
+        // A point without its project makes the group invalid: it is refused and does not run.
+        [Fact]
+        public async Task GroupWithAPointWithoutProject_IsRefused()
+        {
+            var library = await StartLibrary(AlarmServerServiceTests.FreePort());
+            try
+            {
+                var group = BoilerGroup(new AlarmPoint(Guid.NewGuid(), "Boiler1", AlarmState.Ok));
+                var added = await library.AddOrReplaceGroup(group, true, DateTime.UtcNow);
+                Assert.Equal(ResultCodeType.Validation, added.ResultCodeType);
+                Assert.Contains("empty projectId", added.ResultMessage);
+                Assert.False(group.IsRunnable);
+            }
+            finally
+            {
+                await library.Stop();
             }
         }
     }
