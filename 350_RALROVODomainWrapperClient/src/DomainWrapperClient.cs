@@ -470,7 +470,7 @@ namespace RALROVO.DomainWrapper.Client
             {
                 // A new client is created on every enabled call. Any client created earlier is not
                 // disposed here.
-                this.m_StatServerClient = new StatServerClient(hostNameOrIpAddress, port, statisticMaxMessageSize, ProtocolVersion.Async, loggerFactory);
+                this.m_StatServerClient = new StatServerClient(hostNameOrIpAddress, port, statisticMaxMessageSize, ProtocolVersion.VERSION_FIVE, loggerFactory);
                 this.m_StatServerMyServerName = statisticServerName;
                 this.m_StatServerContextData = statisitcContextData;
                 this.m_DataSource = dataSource;
@@ -520,18 +520,18 @@ namespace RALROVO.DomainWrapper.Client
             // Create a rating message for the Core.StatServer...
             Message ratingMessage = new Message(this.m_StatServerMyServerName, this.m_DataSource);
 
-            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath, 1d, MessageOperation.Plus, null));
-            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1d, MessageOperation.Rate, null));
-            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath, dsMethodDuration, MessageOperation.Max, null));
-            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath, dsMethodDuration, MessageOperation.Average, null));
+            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath, 1d, MessageOperation.INCREMENT, null));
+            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1d, MessageOperation.RATE, null));
+            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath, dsMethodDuration, MessageOperation.MAX, null));
+            ratingMessage.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath, dsMethodDuration, MessageOperation.RATE_AVERAGE, null));
 
             // With a null or empty name, only the four global counters are sent.
             if (!String.IsNullOrEmpty(dsMethodName))
             {
-                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "requestsTotalCount_" + dsMethodName, 1d, MessageOperation.Plus, null));
-                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "requestsPerMinute_" + dsMethodName, 1d, MessageOperation.Rate, null));
-                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "maxRequestTime_" + dsMethodName, dsMethodDuration, MessageOperation.Max, null));
-                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "averageRequestTime_" + dsMethodName, dsMethodDuration, MessageOperation.Average, null));
+                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "requestsTotalCount_" + dsMethodName, 1d, MessageOperation.INCREMENT, null));
+                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "requestsPerMinute_" + dsMethodName, 1d, MessageOperation.RATE, null));
+                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "maxRequestTime_" + dsMethodName, dsMethodDuration, MessageOperation.MAX, null));
+                ratingMessage.MessageData.Add(new MessageData(ServerMonitoringServerApiCallPath + "averageRequestTime_" + dsMethodName, dsMethodDuration, MessageOperation.RATE_AVERAGE, null));
             }
 
             // Add the context data and send the message...
@@ -705,7 +705,7 @@ namespace RALROVO.DomainWrapper.Client
             V3BaseResultCode newResultCode;
             // Several DS2 codes share one V3 code, so the mapping cannot be reversed. Codes not
             // listed fall to UnspecifiedError.
-            switch (ds2Result.Result)
+            switch ((RALROVO.Domain2.Shared.RemoteData.GlobalResultCode)ds2Result.Result)
             {
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.Canceled:
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.AbortedByUser:
@@ -860,7 +860,7 @@ namespace RALROVO.DomainWrapper.Client
                 Item = modelItemValidationProblem.Item,
                 LoLimit = modelItemValidationProblem.LoLimit,
                 Message = modelItemValidationProblem.Message,
-                Problem = modelItemValidationProblem.Problem
+                Problem = (Core2.Rest.RemoteData.ValidationProblem)modelItemValidationProblem.Problem
             };
         }
 

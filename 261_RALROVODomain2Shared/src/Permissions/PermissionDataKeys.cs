@@ -103,6 +103,9 @@ namespace RALROVO.Domain2.Shared.Permissions
             SystemAdmin,
             Domain,
             User,
+            // the group names the domain wrapper client 350 compares with
+            PermWithDomain,
+            Global,
         } // PermissionGroupKeys
 
         /// <summary>

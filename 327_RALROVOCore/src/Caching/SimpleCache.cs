@@ -31,7 +31,7 @@ namespace RALROVO.Core.Caching
 		/// <summary>
 		/// With slidingExpiration, every read restarts validitySpan.
 		/// </summary>
-		public void SetItem(K key, V value, TimeSpan validitySpan, bool slidingExpiration)
+		public void SetItem(K key, V value, TimeSpan validitySpan, bool slidingExpiration = false)
 		{
 			var now = DateTime.UtcNow;
 			var entry = new CacheItem<V>() {

@@ -453,7 +453,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                     
                         DomainInfoRole = new DomainInfoRole()
                         {
-                            Role = DomainInfoRole.DomainInfoRoleKeys_Role.NORMAL
+                            Role = DomainInfoRole.DomainInfoRoleKeys_Role.STANDARD
                         },
                         UserInfoBaseData = new UserInfoBaseData()
                         {
@@ -655,10 +655,10 @@ namespace RALROVO.DomainWrapper.Client.Clients
                             amUsers.Add(new DS3.Shared.AmUser()
                             {
                                 Guid = user.UserInfoBase.Guid.Value,
-                                NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(user.UserInfoBase.UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.NATIVE },
+                                NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(user.UserInfoBase.UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.Native },
                                 Description = user.UserInfoBase.UserInfoBaseData.Description,
                                 Firstname = user.UserInfoBase.UserInfoBaseData.Name,
-                                RelationType = DS3.Shared.AmRelationType.NATIVE,
+                                RelationType = DS3.Shared.AmRelationType.Native,
                                 Login = user.UserInfoBase.UserInfoBaseData.Login,
                                 Email = user.UserInfoBase.UserInfoDetail?.Mail,
                                 Phone = user.UserInfoBase.UserInfoDetail?.Phone,
@@ -707,10 +707,10 @@ namespace RALROVO.DomainWrapper.Client.Clients
                             amUsers.Add(new DS3.Shared.AmUser()
                             {
                                 Guid = user.Guid.Value,
-                                NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(user.UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.EXTERNAL},
+                                NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(user.UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.ExternalDirectly},
                                 Description = user.UserInfoBaseData.Description,
                                 Firstname = user.UserInfoBaseData.Name,
-                                RelationType = DS3.Shared.AmRelationType.EXTERNAL,
+                                RelationType = DS3.Shared.AmRelationType.ExternalDirectly,
                                 Login = user.UserInfoBaseData.Login,
                                 Email = user.UserInfoDetail?.Mail,
                                 Phone = user.UserInfoDetail?.Phone,
@@ -755,7 +755,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                     {
                         Guid = users[0].Guid.Value,
                         Login = users[0].UserInfoBaseData.Login,
-                        NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(users[0].UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.NATIVE }
+                        NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(users[0].UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.Native }
                     });
                 }
                 else if(users == null || users.Length == 0)
@@ -934,7 +934,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                 },
                 DomainInfoRole = new DomainInfoRole()
                 {
-                    Role = DomainInfoRole.DomainInfoRoleKeys_Role.NORMAL
+                    Role = DomainInfoRole.DomainInfoRoleKeys_Role.STANDARD
                 }
             });
 
@@ -976,10 +976,10 @@ namespace RALROVO.DomainWrapper.Client.Clients
                     Users = getGroupUsersAndGroupsResp.GetUsers().Select(user => new DS3.Shared.AmUser()
                     {
                         Guid = user.Guid.Value,
-                        NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(user.UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.NATIVE },
+                        NativeDomain = new DS3.Shared.AmDomainBase() { Name = Domain2.Shared.DataModel.DataModelHelpers.GetDomainAndLoginFromFullName(user.UserInfoBaseData.FullyQualifiedName).Item1, RelationType = DS3.Shared.AmRelationType.Native },
                         Description = user.UserInfoBaseData.Description,
                         Firstname = user.UserInfoBaseData.Name,
-                        RelationType = DS3.Shared.AmRelationType.NATIVE,
+                        RelationType = DS3.Shared.AmRelationType.Native,
                         Login = user.UserInfoBaseData.Login,
                         Email = user.UserInfoDetail?.Mail,
                         Phone = user.UserInfoDetail?.Phone,
@@ -1994,7 +1994,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                     Domain = permission.Domain.Value,
                     DomainName = permission.DomainName,
                     Name = permission.Name,
-                    Enabled = permission.State.Value == PermissionInfo.PermissionInfoKeys_State.ACTIVE,
+                    Enabled = permission.State.Value == PermissionInfo.PermissionInfoKeys_State.ENABLE,
                     IsPermissionWithDomain = permission.PermGroup == Domain2.Shared.Permissions.PermissionDataKeys.PermissionGroupKeys.PermWithDomain.ToString() || permission.PermGroup == Domain2.Shared.Permissions.PermissionDataKeys.PermissionGroupKeys.Global.ToString()
                 };
 
