@@ -6,6 +6,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using RALROVO.DS3.Shared;
 using RALROVO.Service.Client.ApiCaller;
+using ApiClient = RALROVO.Service.Client.ApiCaller.Newtonsoft.ApiClient;
+using ApiClientSettings = RALROVO.Service.Client.ApiCaller.Newtonsoft.ApiClientSettings;
 using RALROVO.Service.Client.Rest.V3;
 using RALROVO.Service.Shared.Rest.V3;
 #pragma warning disable CS1591
@@ -63,7 +65,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public DS3SequenceCaller CreateSequenceCaller( ServerCredentialsV3 sharedCredentials, SequenceRequestOptions options, CancellationToken cancellationToken )
+        public DS3SequenceCaller CreateSequenceCaller( ServerCredentialsV3 sharedCredentials, SequenceRequestOptions options, CancellationToken cancellationToken = default)
         {
             // The sequence endpoint receives all calls made through the returned caller. Shared
             // credentials apply to each call unless that request carries its own.
@@ -92,7 +94,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DumpDataResponse>>> DumpData_Execute(RequestV3<DumpDataRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DumpDataResponse>>> DumpData_Execute(RequestV3<DumpDataRequest> request, CancellationToken cancellationToken = default)
         {
             // Admin endpoints sit under "admin/". The relative URI is joined onto the "api" root
             // and then resolved by ApiClient against ServiceBaseUri.
@@ -121,7 +123,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ResetCacheResponse>>> ResetCache_Execute(RequestV3<ResetCacheRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ResetCacheResponse>>> ResetCache_Execute(RequestV3<ResetCacheRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "admin/reset/cache" );
 
@@ -144,7 +146,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ClearCacheResponse>>> ClearCache_Execute(RequestV3<ClearCacheRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ClearCacheResponse>>> ClearCache_Execute(RequestV3<ClearCacheRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "admin/clear/cache" );
 
@@ -167,7 +169,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<GetRuntimeVariablesResponse>>> GetRuntimeVariables_Execute(RequestV3<GetRuntimeVariablesRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<GetRuntimeVariablesResponse>>> GetRuntimeVariables_Execute(RequestV3<GetRuntimeVariablesRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "admin/get/runtimeVariables" );
 
@@ -190,7 +192,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<SetRuntimeVariablesResponse>>> SetRuntimeVariables_Execute(RequestV3<SetRuntimeVariablesRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<SetRuntimeVariablesResponse>>> SetRuntimeVariables_Execute(RequestV3<SetRuntimeVariablesRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "admin/set/runtimeVariables" );
 
@@ -214,7 +216,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<LoginResponse>>> Login_Execute(RequestV3<LoginRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<LoginResponse>>> Login_Execute(RequestV3<LoginRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "login" );
 
@@ -237,7 +239,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<LoginImpersonatedResponse>>> LoginImpersonated_Execute(RequestV3<LoginImpersonatedRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<LoginImpersonatedResponse>>> LoginImpersonated_Execute(RequestV3<LoginImpersonatedRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "login/impersonated" );
 
@@ -260,7 +262,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<LogoutResponse>>> Logout_Execute(RequestV3<LogoutRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<LogoutResponse>>> Logout_Execute(RequestV3<LogoutRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "logout" );
 
@@ -283,7 +285,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ImpersonateResponse>>> Impersonate_Execute(RequestV3<ImpersonateRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ImpersonateResponse>>> Impersonate_Execute(RequestV3<ImpersonateRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "impersonate" );
 
@@ -307,7 +309,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmTokenInfo>>>> GetTokensInfo_Execute(RequestV3<GetTokensInfoRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmTokenInfo>>>> GetTokensInfo_Execute(RequestV3<GetTokensInfoRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/tokensInfo" );
 
@@ -333,7 +335,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmTokenInfo>> GetTokensInfo_ReadAll(RequestV3<GetTokensInfoRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmTokenInfo>> GetTokensInfo_ReadAll(RequestV3<GetTokensInfoRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must match the one in GetTokensInfo_Execute, because both methods read the
             // same collection.
@@ -372,7 +374,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<InvalidateUserTokensResponse>>> InvalidateUserTokens_Execute(RequestV3<InvalidateUserTokensRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<InvalidateUserTokensResponse>>> InvalidateUserTokens_Execute(RequestV3<InvalidateUserTokensRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "invalidate/userTokens" );
 
@@ -397,7 +399,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ResetPasswordPhase1Response>>> ResetPasswordPhase1ByUser_Execute(RequestV3<ResetPasswordPhase1ByUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ResetPasswordPhase1Response>>> ResetPasswordPhase1ByUser_Execute(RequestV3<ResetPasswordPhase1ByUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "reset/passwordPhase1ByUser" );
 
@@ -424,7 +426,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ResetPasswordPhase1Response>>> ResetPasswordPhase1ByApp_Execute(RequestV3<ResetPasswordPhase1ByAppRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ResetPasswordPhase1Response>>> ResetPasswordPhase1ByApp_Execute(RequestV3<ResetPasswordPhase1ByAppRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "reset/passwordPhase1ByApp" );
 
@@ -449,7 +451,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ResetPasswordPhase2Response>>> ResetPasswordPhase2_Execute(RequestV3<ResetPasswordPhase2Request> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ResetPasswordPhase2Response>>> ResetPasswordPhase2_Execute(RequestV3<ResetPasswordPhase2Request> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "reset/passwordPhase2" );
 
@@ -472,7 +474,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUserDevice>>>> GetAllDevices_Execute(RequestV3<GetAllDevicesRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUserDevice>>>> GetAllDevices_Execute(RequestV3<GetAllDevicesRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/allDevices" );
 
@@ -497,7 +499,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmUserDevice>> GetAllDevices_ReadAll(RequestV3<GetAllDevicesRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmUserDevice>> GetAllDevices_ReadAll(RequestV3<GetAllDevicesRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetAllDevices_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/allDevices" );
@@ -529,7 +531,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUserDevice>>>> GetUserDevices_Execute(RequestV3<GetUserDevicesRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUserDevice>>>> GetUserDevices_Execute(RequestV3<GetUserDevicesRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/userDevices" );
 
@@ -553,7 +555,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmUserDevice>> GetUserDevices_ReadAll(RequestV3<GetUserDevicesRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmUserDevice>> GetUserDevices_ReadAll(RequestV3<GetUserDevicesRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetUserDevices_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/userDevices" );
@@ -585,7 +587,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<CreateUserDeviceResponse>>> CreateUserDevice_Execute(RequestV3<CreateUserDeviceRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<CreateUserDeviceResponse>>> CreateUserDevice_Execute(RequestV3<CreateUserDeviceRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "create/userDevice" );
 
@@ -608,7 +610,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UpdateUserDeviceResponse>>> UpdateUserDevice_Execute(RequestV3<UpdateUserDeviceRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UpdateUserDeviceResponse>>> UpdateUserDevice_Execute(RequestV3<UpdateUserDeviceRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "update/userDevice" );
 
@@ -631,7 +633,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DeleteUserDeviceResponse>>> DeleteUserDevice_Execute(RequestV3<DeleteUserDeviceRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DeleteUserDeviceResponse>>> DeleteUserDevice_Execute(RequestV3<DeleteUserDeviceRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "delete/userDevice" );
 
@@ -654,7 +656,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AmDomain>>> GetDomain_Execute(RequestV3<GetDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AmDomain>>> GetDomain_Execute(RequestV3<GetDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/domain" );
 
@@ -679,7 +681,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmDomain>>>> GetDomains_Execute(RequestV3<GetDomainsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmDomain>>>> GetDomains_Execute(RequestV3<GetDomainsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/domains" );
 
@@ -704,7 +706,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmDomain>> GetDomains_ReadAll(RequestV3<GetDomainsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmDomain>> GetDomains_ReadAll(RequestV3<GetDomainsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetDomains_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/domains" );
@@ -756,7 +758,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AmDomainBase>>> GetDefaultDomain_Execute(RequestV3<GetDefaultDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AmDomainBase>>> GetDefaultDomain_Execute(RequestV3<GetDefaultDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/defaultDomain" );
 
@@ -781,7 +783,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<CreateDomainResponse>>> CreateDomain_Execute(RequestV3<CreateDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<CreateDomainResponse>>> CreateDomain_Execute(RequestV3<CreateDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "create/domain" );
 
@@ -804,7 +806,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<RegisterDomainPhase1Response>>> RegisterDomainPhase1_Execute(RequestV3<RegisterDomainPhase1Request> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<RegisterDomainPhase1Response>>> RegisterDomainPhase1_Execute(RequestV3<RegisterDomainPhase1Request> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "register/domainPhase1" );
 
@@ -827,7 +829,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AmAuthPolicy>>> GetDomainPolicyByCode_Execute(RequestV3<GetDomainPolicyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AmAuthPolicy>>> GetDomainPolicyByCode_Execute(RequestV3<GetDomainPolicyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/domainAuthPolicy" );
 
@@ -850,7 +852,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<RegisterDomainPhase2Response>>> RegisterDomainPhase2_Execute(RequestV3<RegisterDomainPhase2Request> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<RegisterDomainPhase2Response>>> RegisterDomainPhase2_Execute(RequestV3<RegisterDomainPhase2Request> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "register/domainPhase2" );
 
@@ -873,7 +875,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UpdateDomainResponse>>> UpdateDomain_Execute(RequestV3<UpdateDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UpdateDomainResponse>>> UpdateDomain_Execute(RequestV3<UpdateDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "update/domain" );
 
@@ -896,7 +898,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UpdateDomainAuthPolicyResponse>>> UpdateDomainAuthPolicy_Execute(RequestV3<UpdateDomainAuthPolicyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UpdateDomainAuthPolicyResponse>>> UpdateDomainAuthPolicy_Execute(RequestV3<UpdateDomainAuthPolicyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "update/domainAuthPolicy" );
 
@@ -919,7 +921,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<RenameDomainResponse>>> RenameDomain_Execute(RequestV3<RenameDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<RenameDomainResponse>>> RenameDomain_Execute(RequestV3<RenameDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "rename/domain" );
 
@@ -943,7 +945,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<BlockDomainResponse>>> BlockDomain_Execute(RequestV3<BlockDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<BlockDomainResponse>>> BlockDomain_Execute(RequestV3<BlockDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "block/domain" );
 
@@ -967,7 +969,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UnblockDomainResponse>>> UnblockDomain_Execute(RequestV3<UnblockDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UnblockDomainResponse>>> UnblockDomain_Execute(RequestV3<UnblockDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "unblock/domain" );
 
@@ -990,7 +992,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DeleteDomainVirtuallyResponse>>> DeleteDomainVirtually_Execute(RequestV3<DeleteDomainVirtuallyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DeleteDomainVirtuallyResponse>>> DeleteDomainVirtually_Execute(RequestV3<DeleteDomainVirtuallyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "delete/domainVirtually" );
 
@@ -1013,7 +1015,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UndeleteDomainResponse>>> UndeleteDomain_Execute(RequestV3<UndeleteDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UndeleteDomainResponse>>> UndeleteDomain_Execute(RequestV3<UndeleteDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "undelete/domain" );
 
@@ -1037,7 +1039,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DeleteDomainPhysicallyResponse>>> DeleteDomainPhysically_Execute(RequestV3<DeleteDomainPhysicallyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DeleteDomainPhysicallyResponse>>> DeleteDomainPhysically_Execute(RequestV3<DeleteDomainPhysicallyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "delete/domainPhysically" );
 
@@ -1060,7 +1062,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<GetDomainPrefixesResponse>>> GetDomainPrefixes_Execute(RequestV3<GetDomainPrefixesRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<GetDomainPrefixesResponse>>> GetDomainPrefixes_Execute(RequestV3<GetDomainPrefixesRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/domainPrefixes" );
 
@@ -1085,7 +1087,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UpdateDomainPrefixesResponse>>> UpdateDomainPrefixes_Execute(RequestV3<UpdateDomainPrefixesRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UpdateDomainPrefixesResponse>>> UpdateDomainPrefixes_Execute(RequestV3<UpdateDomainPrefixesRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "update/domainPrefixes" );
 
@@ -1108,7 +1110,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AmGroup>>> GetGroup_Execute(RequestV3<GetGroupRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AmGroup>>> GetGroup_Execute(RequestV3<GetGroupRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/group" );
 
@@ -1131,7 +1133,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmGroup>>>> GetDomainGroups_Execute(RequestV3<GetDomainGroupsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmGroup>>>> GetDomainGroups_Execute(RequestV3<GetDomainGroupsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/domainGroups" );
 
@@ -1156,7 +1158,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmGroup>> GetDomainGroups_ReadAll(RequestV3<GetDomainGroupsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmGroup>> GetDomainGroups_ReadAll(RequestV3<GetDomainGroupsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetDomainGroups_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/domainGroups" );
@@ -1206,7 +1208,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmGroup>>>> GetAllGroups_Execute(RequestV3<GetAllGroupsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmGroup>>>> GetAllGroups_Execute(RequestV3<GetAllGroupsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/allGroups" );
 
@@ -1230,7 +1232,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmGroup>> GetAllGroups_ReadAll(RequestV3<GetAllGroupsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmGroup>> GetAllGroups_ReadAll(RequestV3<GetAllGroupsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetAllGroups_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/allGroups" );
@@ -1279,7 +1281,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmGroupBase>>>> GetAllImplicitGroups_Execute(RequestV3<GetAllImplicitGroupsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmGroupBase>>>> GetAllImplicitGroups_Execute(RequestV3<GetAllImplicitGroupsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/allImplicitGroups" );
 
@@ -1303,7 +1305,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmGroupBase>> GetAllImplicitGroups_ReadAll(RequestV3<GetAllImplicitGroupsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmGroupBase>> GetAllImplicitGroups_ReadAll(RequestV3<GetAllImplicitGroupsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetAllImplicitGroups_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/allImplicitGroups" );
@@ -1349,7 +1351,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<CreateGroupResponse>>> CreateGroup_Execute(RequestV3<CreateGroupRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<CreateGroupResponse>>> CreateGroup_Execute(RequestV3<CreateGroupRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "create/group" );
 
@@ -1372,7 +1374,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UpdateGroupResponse>>> UpdateGroup_Execute(RequestV3<UpdateGroupRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UpdateGroupResponse>>> UpdateGroup_Execute(RequestV3<UpdateGroupRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "update/group" );
 
@@ -1395,7 +1397,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<RenameGroupResponse>>> RenameGroup_Execute(RequestV3<RenameGroupRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<RenameGroupResponse>>> RenameGroup_Execute(RequestV3<RenameGroupRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "rename/group" );
 
@@ -1418,7 +1420,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DeleteGroupVirtuallyResponse>>> DeleteGroupVirtually_Execute(RequestV3<DeleteGroupVirtuallyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DeleteGroupVirtuallyResponse>>> DeleteGroupVirtually_Execute(RequestV3<DeleteGroupVirtuallyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "delete/groupVirtually" );
 
@@ -1441,7 +1443,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UndeleteGroupResponse>>> UndeleteGroup_Execute(RequestV3<UndeleteGroupRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UndeleteGroupResponse>>> UndeleteGroup_Execute(RequestV3<UndeleteGroupRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "undelete/group" );
 
@@ -1464,7 +1466,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DeleteGroupPhysicallyResponse>>> DeleteGroupPhysically_Execute(RequestV3<DeleteGroupPhysicallyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DeleteGroupPhysicallyResponse>>> DeleteGroupPhysically_Execute(RequestV3<DeleteGroupPhysicallyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "delete/groupPhysically" );
 
@@ -1487,7 +1489,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmPermission>>>> GetPermissionList_Execute(RequestV3<GetPermissionListRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmPermission>>>> GetPermissionList_Execute(RequestV3<GetPermissionListRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/permissionList" );
 
@@ -1512,7 +1514,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmPermission>> GetPermissionList_ReadAll(RequestV3<GetPermissionListRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmPermission>> GetPermissionList_ReadAll(RequestV3<GetPermissionListRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetPermissionList_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/permissionList" );
@@ -1559,7 +1561,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmMemberPermission>>>> GetMemberPermissions_Execute(RequestV3<GetMemberPermissionsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmMemberPermission>>>> GetMemberPermissions_Execute(RequestV3<GetMemberPermissionsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/memberPermissions" );
 
@@ -1583,7 +1585,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmMemberPermission>> GetMemberPermissions_ReadAll(RequestV3<GetMemberPermissionsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmMemberPermission>> GetMemberPermissions_ReadAll(RequestV3<GetMemberPermissionsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetMemberPermissions_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/memberPermissions" );
@@ -1629,7 +1631,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<SetMemberPermissionsResponse>>> SetMemberPermissions_Execute(RequestV3<SetMemberPermissionsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<SetMemberPermissionsResponse>>> SetMemberPermissions_Execute(RequestV3<SetMemberPermissionsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "set/memberPermissions" );
 
@@ -1652,7 +1654,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmEffectivePermissionsForDomain>>>> GetEffectivePermissions_Execute(RequestV3<GetEffectivePermissionsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmEffectivePermissionsForDomain>>>> GetEffectivePermissions_Execute(RequestV3<GetEffectivePermissionsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/effectivePermissions" );
 
@@ -1677,7 +1679,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmEffectivePermissionsForDomain>> GetEffectivePermissions_ReadAll(RequestV3<GetEffectivePermissionsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmEffectivePermissionsForDomain>> GetEffectivePermissions_ReadAll(RequestV3<GetEffectivePermissionsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetEffectivePermissions_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/effectivePermissions" );
@@ -1709,7 +1711,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmAppPermission>>>> GetAppPermissionList_Execute(RequestV3<GetAppPermissionListRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmAppPermission>>>> GetAppPermissionList_Execute(RequestV3<GetAppPermissionListRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/appPermissionList" );
 
@@ -1733,7 +1735,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmAppPermission>> GetAppPermissionList_ReadAll(RequestV3<GetAppPermissionListRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmAppPermission>> GetAppPermissionList_ReadAll(RequestV3<GetAppPermissionListRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetAppPermissionList_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/appPermissionList" );
@@ -1764,7 +1766,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmMemberAppPermissions>>>> GetMemberAppPermissions_Execute(RequestV3<GetMemberAppPermissionsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmMemberAppPermissions>>>> GetMemberAppPermissions_Execute(RequestV3<GetMemberAppPermissionsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/memberAppPermissions" );
 
@@ -1788,7 +1790,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmMemberAppPermissions>> GetMemberAppPermissions_ReadAll(RequestV3<GetMemberAppPermissionsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmMemberAppPermissions>> GetMemberAppPermissions_ReadAll(RequestV3<GetMemberAppPermissionsRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetMemberAppPermissions_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/memberAppPermissions" );
@@ -1834,7 +1836,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<SetMemberAppPermissionsResponse>>> SetMemberAppPermissions_Execute(RequestV3<SetMemberAppPermissionsRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<SetMemberAppPermissionsResponse>>> SetMemberAppPermissions_Execute(RequestV3<SetMemberAppPermissionsRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "set/memberAppPermissions" );
 
@@ -1857,7 +1859,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmMemberRelation>>>> GetMembership_Execute(RequestV3<GetMembershipRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmMemberRelation>>>> GetMembership_Execute(RequestV3<GetMembershipRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/membership" );
 
@@ -1881,7 +1883,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmMemberRelation>> GetMembership_ReadAll(RequestV3<GetMembershipRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmMemberRelation>> GetMembership_ReadAll(RequestV3<GetMembershipRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetMembership_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/membership" );
@@ -1913,7 +1915,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AddMemberToGroupResponse>>> AddMemberToGroup_Execute(RequestV3<AddMemberToGroupRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AddMemberToGroupResponse>>> AddMemberToGroup_Execute(RequestV3<AddMemberToGroupRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "add/memberToGroup" );
 
@@ -1936,7 +1938,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AddMemberToGroupResponse>>> AddMemberToGroupByFullname_Execute(RequestV3<AddMemberToGroupByFullnameRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AddMemberToGroupResponse>>> AddMemberToGroupByFullname_Execute(RequestV3<AddMemberToGroupByFullnameRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "add/memberToGroupByFullname" );
 
@@ -1961,7 +1963,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<RemoveMemberFromGroupResponse>>> RemoveMemberFromGroup_Execute(RequestV3<RemoveMemberFromGroupRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<RemoveMemberFromGroupResponse>>> RemoveMemberFromGroup_Execute(RequestV3<RemoveMemberFromGroupRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "remove/memberFromGroup" );
 
@@ -1984,7 +1986,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AddMemberToDomainResponse>>> AddMemberToDomain_Execute(RequestV3<AddMemberToDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AddMemberToDomainResponse>>> AddMemberToDomain_Execute(RequestV3<AddMemberToDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "add/memberToDomain" );
 
@@ -2007,7 +2009,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<RemoveMemberFromDomainResponse>>> RemoveMemberFromDomain_Execute(RequestV3<RemoveMemberFromDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<RemoveMemberFromDomainResponse>>> RemoveMemberFromDomain_Execute(RequestV3<RemoveMemberFromDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "remove/memberFromDomain" );
 
@@ -2030,7 +2032,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ChangeMemberNativeDomainResponse>>> ChangeMemberNativeDomain_Execute(RequestV3<ChangeMemberNativeDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ChangeMemberNativeDomainResponse>>> ChangeMemberNativeDomain_Execute(RequestV3<ChangeMemberNativeDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "change/memberNativeDomain" );
 
@@ -2053,7 +2055,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<ChangeDomainParentDomainResponse>>> ChangeDomainParentDomain_Execute(RequestV3<ChangeDomainParentDomainRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<ChangeDomainParentDomainResponse>>> ChangeDomainParentDomain_Execute(RequestV3<ChangeDomainParentDomainRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "change/domainParentDomain" );
 
@@ -2076,7 +2078,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AmUser>>> GetUser_Execute(RequestV3<GetUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AmUser>>> GetUser_Execute(RequestV3<GetUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/user" );
 
@@ -2101,7 +2103,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<AmUser>>> GetUserByFullname_Execute(RequestV3<GetUserByFullnameRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<AmUser>>> GetUserByFullname_Execute(RequestV3<GetUserByFullnameRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/userByFullname" );
 
@@ -2124,7 +2126,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUser>>>> GetDomainUsers_Execute(RequestV3<GetDomainUsersRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUser>>>> GetDomainUsers_Execute(RequestV3<GetDomainUsersRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/domainUsers" );
 
@@ -2149,7 +2151,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmUser>> GetDomainUsers_ReadAll(RequestV3<GetDomainUsersRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmUser>> GetDomainUsers_ReadAll(RequestV3<GetDomainUsersRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetDomainUsers_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/domainUsers" );
@@ -2195,7 +2197,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUser>>>> GetAllUsers_Execute(RequestV3<GetAllUsersRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<IEnumerable<AmUser>>>> GetAllUsers_Execute(RequestV3<GetAllUsersRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "get/allUsers" );
 
@@ -2220,7 +2222,7 @@ namespace RALROVO.DS3.Client
         /// <param name="options"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<IEnumerable<AmUser>> GetAllUsers_ReadAll(RequestV3<GetAllUsersRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AmUser>> GetAllUsers_ReadAll(RequestV3<GetAllUsersRequest> request, DS3CollectionReaderOptions options, CancellationToken cancellationToken = default)
         {
             // This path must stay the same as in GetAllUsers_Execute.
             string callerRelativeUri = UriTools.Join( "api", "get/allUsers" );
@@ -2266,7 +2268,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<CreateUserResponse>>> CreateUser_Execute(RequestV3<CreateUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<CreateUserResponse>>> CreateUser_Execute(RequestV3<CreateUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "create/user" );
 
@@ -2289,7 +2291,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UpdateUserResponse>>> UpdateUser_Execute(RequestV3<UpdateUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UpdateUserResponse>>> UpdateUser_Execute(RequestV3<UpdateUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "update/user" );
 
@@ -2312,7 +2314,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UpdateUserPasswordAuthDataResponse>>> UpdateUserPasswordAuthData_Execute(RequestV3<UpdateUserPasswordAuthDataRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UpdateUserPasswordAuthDataResponse>>> UpdateUserPasswordAuthData_Execute(RequestV3<UpdateUserPasswordAuthDataRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "update/userPasswordAuthData" );
 
@@ -2335,7 +2337,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<RenameUserResponse>>> RenameUser_Execute(RequestV3<RenameUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<RenameUserResponse>>> RenameUser_Execute(RequestV3<RenameUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "rename/user" );
 
@@ -2358,7 +2360,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<BlockUserResponse>>> BlockUser_Execute(RequestV3<BlockUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<BlockUserResponse>>> BlockUser_Execute(RequestV3<BlockUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "block/user" );
 
@@ -2381,7 +2383,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UnblockUserResponse>>> UnblockUser_Execute(RequestV3<UnblockUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UnblockUserResponse>>> UnblockUser_Execute(RequestV3<UnblockUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "unblock/user" );
 
@@ -2404,7 +2406,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DeleteUserVirtuallyResponse>>> DeleteUserVirtually_Execute(RequestV3<DeleteUserVirtuallyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DeleteUserVirtuallyResponse>>> DeleteUserVirtually_Execute(RequestV3<DeleteUserVirtuallyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "delete/userVirtually" );
 
@@ -2427,7 +2429,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<UndeleteUserResponse>>> UndeleteUser_Execute(RequestV3<UndeleteUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<UndeleteUserResponse>>> UndeleteUser_Execute(RequestV3<UndeleteUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "undelete/user" );
 
@@ -2450,7 +2452,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<DeleteUserPhysicallyResponse>>> DeleteUserPhysically_Execute(RequestV3<DeleteUserPhysicallyRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<DeleteUserPhysicallyResponse>>> DeleteUserPhysically_Execute(RequestV3<DeleteUserPhysicallyRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "delete/userPhysically" );
 
@@ -2473,7 +2475,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<CloneUserResponse>>> CloneUser_Execute(RequestV3<CloneUserRequest> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<CloneUserResponse>>> CloneUser_Execute(RequestV3<CloneUserRequest> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "clone/user" );
 
@@ -2496,7 +2498,7 @@ namespace RALROVO.DS3.Client
         /// </summary>
         /// <param name="request">.</param>
         /// <param name="cancellationToken"></param>
-        public async Task<ApiCallerResult<ResponseV3<PingOutputV3Stj>>> Ping_Execute(RequestV3<PingInputV3Stj> request, CancellationToken cancellationToken)
+        public async Task<ApiCallerResult<ResponseV3<PingOutputV3Stj>>> Ping_Execute(RequestV3<PingInputV3Stj> request, CancellationToken cancellationToken = default)
         {
             string callerRelativeUri = UriTools.Join( "api", "ping" );
 

@@ -1,4 +1,6 @@
 using RALROVO.DS3.Shared;
+using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 
@@ -50,12 +52,12 @@ public class TokenInfoHelper
             var appPermissionConditionsCount = appPermission.Conditions.ValueOrDefault?.Count() ?? 0;
             if (appPermissionConditionsCount == 0)
             {
-                var matchingPermission = AmEffectivePermissionValue.No;
+                var matchingPermission = AmEffectivePermissionValue.Deny;
                 if (appPermission.EffectivePerms.ValueOrDefault?.TryGetValue(appPermissionName, out matchingPermission) ?? false)
                 {
                     // The first matching rule is final: any value other than Yes refuses, even if
                     // a later rule would grant.
-                    return matchingPermission == AmEffectivePermissionValue.Yes;
+                    return matchingPermission == AmEffectivePermissionValue.Allow;
                 }
                 continue;
             }
@@ -74,10 +76,10 @@ public class TokenInfoHelper
                     {
                         if (Guid.TryParse(filterDomainGuid!, out var defaultDomainGuid) && againstDomainGuid.Value == defaultDomainGuid)
                         {
-                            var matchingPermission = AmEffectivePermissionValue.No;
+                            var matchingPermission = AmEffectivePermissionValue.Deny;
                             if (appPermission.EffectivePerms.ValueOrDefault?.TryGetValue(appPermissionName, out matchingPermission) ?? false)
                             {
-                                return matchingPermission == AmEffectivePermissionValue.Yes;
+                                return matchingPermission == AmEffectivePermissionValue.Allow;
                             }
                         }
 
@@ -88,10 +90,10 @@ public class TokenInfoHelper
                         // Name comparison is ordinal and case-sensitive.
                         if (againstDomainName == filterDomainName)
                         {
-                            var matchingPermission = AmEffectivePermissionValue.No;
+                            var matchingPermission = AmEffectivePermissionValue.Deny;
                             if (appPermission.EffectivePerms.ValueOrDefault?.TryGetValue(appPermissionName, out matchingPermission) ?? false)
                             {
-                                return matchingPermission == AmEffectivePermissionValue.Yes;
+                                return matchingPermission == AmEffectivePermissionValue.Allow;
                             }
                         }
                     }

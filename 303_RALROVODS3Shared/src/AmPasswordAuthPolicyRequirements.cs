@@ -32,5 +32,9 @@ namespace RALROVO.DS3.Shared
         /// Password must fit the rule PartOfItemRegex ("""^((.{1,3})|((.+)(\3))|((.+)(\4)))$""")
         /// </summary>
         MustNotContainPartOfLoginOrFirstnameOrSurname = 1 << 4,
+
+        // the DS2 requirement the domain wrapper client 350 reads (new password differs from the
+        // old one); no DS3 contract part sets it
+        DifferentOldNew = 1 << 5,
     }
 }

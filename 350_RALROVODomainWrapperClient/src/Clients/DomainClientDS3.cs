@@ -277,7 +277,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 				Request = new GetUserRequest(),
 				DataSpecification = new RequestDataSpecification {
 					Select = new RequestSelect {
-						InitialPropertySet = RequestSelectPropertySet.None,
+						InitialPropertySet = RequestSelectPropertySet.NoProperties,
 						IncludeProperties = requiredProps
 					},
 					Filters = new RequestFilters {
@@ -286,8 +286,8 @@ namespace RALROVO.DomainWrapper.Client.Clients
 							// other state produces no data, and the data check below then throws.
 							Condition = new RequestConditionScalarWithScalarV3 {
 								Property = "state",
-								Operator = RequestConditionOperatorScalarWithScalarV3.Equal,
-								Value = AmUserState.InternalOrExternal
+								Operator = RequestConditionOperatorScalarWithScalarV3.Eq,
+								Value = AmUserState.Ok
 							}
 						}
 					}
@@ -373,22 +373,22 @@ namespace RALROVO.DomainWrapper.Client.Clients
 			switch (propertySet)
 			{
 				case 0:
-					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.None;
+					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.NoProperties;
 					tokenInfoSelect.IncludeProperties = new List<string>()
 						{ "user.guid" };
 					break;
 				case 1:
-					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.None;
+					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.NoProperties;
 					tokenInfoSelect.IncludeProperties = new List<string>()
 						{ "user.guid", "user.login", "user.firstname", "user.surname", "user.nativeDomain.guid", "user.nativeDomain.name" };
 					break;
 				case 2:
-					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.None;
+					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.NoProperties;
 					tokenInfoSelect.IncludeProperties = new List<string>()
 						{ "user.nativeDomain.name" };
 					break;
 				default:
-					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.All;
+					tokenInfoSelect.InitialPropertySet = RequestSelectPropertySet.AllProperties;
 					break;
 			}
 			
@@ -675,13 +675,13 @@ namespace RALROVO.DomainWrapper.Client.Clients
 							{
 								Property = "name",
 								Value = domainName,
-								Operator = RequestConditionOperatorScalarWithScalarV3.Equal
+								Operator = RequestConditionOperatorScalarWithScalarV3.Eq
 							}
 						}
 					},
 					Select = new RequestSelect()
 					{
-						InitialPropertySet = RequestSelectPropertySet.None,
+						InitialPropertySet = RequestSelectPropertySet.NoProperties,
 						IncludeProperties = new List<string>() {"guid", "authPolicy"}
 					}
 				}
@@ -754,10 +754,10 @@ namespace RALROVO.DomainWrapper.Client.Clients
 		private int ConvertPolicyFromDS3RequirementsToDS2Complextity(AmPasswordAuthPolicyRequirements requirements)
 		{
 			return
-				(requirements.HasFlag(AmPasswordAuthPolicyRequirements.DigitChars) ? 1 : 0) // 1
-			+ (requirements.HasFlag(AmPasswordAuthPolicyRequirements.UpperCaseChars) ? 2 : 0) // 2
-			+ (requirements.HasFlag(AmPasswordAuthPolicyRequirements.LowerCaseChars) ? 4 : 0) // 4
-			+ (requirements.HasFlag(AmPasswordAuthPolicyRequirements.NonAlphaChars) ? 8 : 0) // 8
+				(requirements.HasFlag(AmPasswordAuthPolicyRequirements.MustContainAtLeastOneNumber) ? 1 : 0) // 1
+			+ (requirements.HasFlag(AmPasswordAuthPolicyRequirements.MustContainAtLeastOneUppercaseLetter) ? 2 : 0) // 2
+			+ (requirements.HasFlag(AmPasswordAuthPolicyRequirements.MustContainAtLeastOneLowercaseLetter) ? 4 : 0) // 4
+			+ (requirements.HasFlag(AmPasswordAuthPolicyRequirements.MustContainAtLeastOneSpecialCharacter) ? 8 : 0) // 8
 			+ (requirements.HasFlag(AmPasswordAuthPolicyRequirements.DifferentOldNew) ? 16 : 0)
 			;
 		}
@@ -963,7 +963,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 				{
 					Select = new RequestSelect()
 					{
-						InitialPropertySet = RequestSelectPropertySet.None,
+						InitialPropertySet = RequestSelectPropertySet.NoProperties,
 						IncludeProperties = new List<string>()
 							{ "targetDomainGuid", "targetDomainName", "permissionName" }
 					},
@@ -979,30 +979,30 @@ namespace RALROVO.DomainWrapper.Client.Clients
 									new RequestConditionScalarWithScalarV3()
 									{
 										Property = "memberType",
-										Operator = RequestConditionOperatorScalarWithScalarV3.Equal,
+										Operator = RequestConditionOperatorScalarWithScalarV3.Eq,
 										Value = "User"
 									},
 									new RequestConditionScalarWithScalarV3()
 									{
 										Property = "effectiveValue",
-										Operator = RequestConditionOperatorScalarWithScalarV3.Equal,
+										Operator = RequestConditionOperatorScalarWithScalarV3.Eq,
 										Value = "Allow"
 									},
 									new RequestConditionScalarWithScalarV3()
 									{
 										Property = "memberGuid",
-										Operator = RequestConditionOperatorScalarWithScalarV3.Equal,
+										Operator = RequestConditionOperatorScalarWithScalarV3.Eq,
 										Value = request.UserId
 									},
 									new RequestConditionScalarWithScalarV3()
 									{
 										Property = "memberDomainGuid",
-										Operator = RequestConditionOperatorScalarWithScalarV3.Equal,
+										Operator = RequestConditionOperatorScalarWithScalarV3.Eq,
 										Value = request.DomainId
 									},
 									new RequestConditionScalarWithScalarsV3()
 									{
-										Operator = RequestConditionOperatorScalarWithScalarsV3.OneOf,
+										Operator = RequestConditionOperatorScalarWithScalarsV3.In,
 										Property = "permissionName",
 										Values = new HashSet<object>(new string[] { "Domain_ManageDomain", "System_ManageAnyDomain" })
 									}
@@ -1032,7 +1032,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 					{
 						Select = new RequestSelect()
 						{
-							InitialPropertySet = RequestSelectPropertySet.None,
+							InitialPropertySet = RequestSelectPropertySet.NoProperties,
 							IncludeProperties = new List<string>()
 								{ "guid", "name" }
 						}
@@ -1117,7 +1117,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 				{
 					Select = new RequestSelect()
 					{
-						InitialPropertySet = RequestSelectPropertySet.None,
+						InitialPropertySet = RequestSelectPropertySet.NoProperties,
 						IncludeProperties = new List<string>()
 						{
 							"guid",
@@ -1138,7 +1138,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 									new RequestConditionScalarWithScalarV3()
 									{
 										Property = "login",
-										Operator = RequestConditionOperatorScalarWithScalarV3.Equal,
+										Operator = RequestConditionOperatorScalarWithScalarV3.Eq,
 										Value = request.Login
 									}
 								}
@@ -1197,7 +1197,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 				{
 					Select = new RequestSelect()
 					{
-						InitialPropertySet = RequestSelectPropertySet.None,
+						InitialPropertySet = RequestSelectPropertySet.NoProperties,
 						IncludeProperties = new List<string>()
 							{ "guid" }
 					},
@@ -1208,7 +1208,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 							Condition = new RequestConditionScalarWithScalarV3()
 							{
 								Property = "name",
-								Operator = RequestConditionOperatorScalarWithScalarV3.Equal,
+								Operator = RequestConditionOperatorScalarWithScalarV3.Eq,
 								Value = request.GroupName
 							}
 						}
@@ -1289,7 +1289,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 				{
 					Select = new RequestSelect()
 					{
-						InitialPropertySet = RequestSelectPropertySet.None,
+						InitialPropertySet = RequestSelectPropertySet.NoProperties,
 						IncludeProperties = new List<string>()
 						{
 							"description",

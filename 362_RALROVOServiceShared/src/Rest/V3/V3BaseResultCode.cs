@@ -198,5 +198,6 @@ namespace RALROVO.Service.Shared.Rest.V3
         AccessTokenProblem = InvalidToken,
         AccessTokenProblem_Expired = TokenExpired,
         COMMUNICATION_WITH_AUTH_SERVER_FAILURE = OtherServiceError,
+        NotOkValue = NotPossible,
     }
 }

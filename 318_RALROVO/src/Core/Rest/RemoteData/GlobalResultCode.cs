@@ -41,5 +41,6 @@ namespace RALROVO.Core.Rest.RemoteData {
         LOGIN_NEW_USER_NO_MATCHING_AUTH_METHOD = 1104,
         DB_CONNECTION_ERROR = 1105,
         DB_DATA_BAD_TYPE = 1106,
+        NotFound = DB_DATA_VALUE_NOT_FOUND,
     }
 }
