@@ -31,7 +31,6 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Xml;
 using System.Xml.Linq;
-using ScadaAuthFactors = RALROVO.SCADA.Shared.RemoteAccess.ScadaAuthFactors;
 using RALROVO.Core.ServerMonitor;
 using RALROVO.Core.Extensions;
 using Microsoft.Extensions.Configuration;

@@ -1,7 +1,5 @@
 using global::System;
-using global::RALROVO.SCADA.Server.Base;
 using RALROVO.SCADA.Server.Data;
-using DiagLogProject = global::RALROVO.SCADA.Shared.Logging.DiagLog.Project;
 using RALROVO.Core.Multithreading;
 
 

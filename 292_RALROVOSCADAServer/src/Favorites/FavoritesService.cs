@@ -5,8 +5,8 @@ namespace RALROVO.SCADA.Server.Favorites
     using RALROVO.Core2.Rest.RemoteData;
     using Microsoft.Extensions.Logging;
     using StatServer.Shared;
-    using StructuredStorage.Client;
-    using StructuredStorage.Shared;
+    using global::RALROVO.StructuredStorage.Client;
+    using global::RALROVO.StructuredStorage.Shared;
     using System;
     using System.Collections.Generic;
     using System.Linq;

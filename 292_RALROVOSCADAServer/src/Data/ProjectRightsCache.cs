@@ -1,0 +1,6 @@
+namespace RALROVO.SCADA.Server.Data
+{
+    internal class ProjectRightsCache
+    {
+    }
+}

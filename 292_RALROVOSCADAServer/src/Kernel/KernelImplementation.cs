@@ -1,0 +1,6 @@
+namespace RALROVO.SCADA.Server.Kernel
+{
+    public partial class KernelImplementation
+    {
+    }
+}
