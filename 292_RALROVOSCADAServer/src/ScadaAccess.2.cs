@@ -41,62 +41,6 @@ namespace RALROVO.SCADA.Server
 {
     public partial class ScadaAccess : RALROVO.SCADA.Server.RemoteAccess.IScadaAccess, RALROVO.SCADA.Server.RemoteAccess.IScadaDataTransferAccess
     {
-        private sealed partial class br
-        {
-            public ScadaAccess aas;
-            public ScadaConnectedPrincipalState principalState;
-
-            public ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> aat(System.IO.Stream stream)
-            {
-                DataContractJsonSerializer dataContractJsonSerializer = new DataContractJsonSerializer(typeof(RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest));
-                ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> result = aas.CreateDeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest>((RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest)dataContractJsonSerializer.ReadObject(stream));
-                // This blocks until the principal lookup for the request credentials finishes.
-                this.principalState = aas.m_Kernel.GetConnectedPrincipalStateAsync(result.Credentials).Result;
-                // This call checks edit-data rights on the project named by the request. The
-                // delegate itself does nothing.
-                aas.m_Kernel.SetUpProjectCall(new ProjectCallParams(this.principalState
-                    , new CheckProjectRightsCallback(ProjectPermissionItem.EditProjectDataRightsCheck)
-                    , ((RequestWithProjectId)result.Request).ProjectId
-                    , false
-                    , DelegateCallOrigin.UserAction, delegate(DataOperationContext dataContext)
-                        {
-                        }));
-                return result;
-            }
-
-            [AsyncStateMachine(typeof(ScadaAccess.br.nk))]
-            internal Task<string> aau(RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest request, IWriter responseWriter, Stream resultStream)
-            {
-                AsyncTaskMethodBuilder<string> stAsync = AsyncTaskMethodBuilder<string>.Create();
-                ScadaAccess.br.nk stateMachine = default(ScadaAccess.br.nk);
-                stateMachine.bxj = this;
-                stateMachine.request = request;
-                stateMachine.bxi = stAsync;
-                // The state starts at -1, which is taken as the first entry.
-                stateMachine.bxh = -1;
-                stateMachine.bxi.Start<ScadaAccess.br.nk>(ref stateMachine);
-                return stateMachine.bxi.Task;
-            }
-
-            [StructLayout(LayoutKind.Auto)]
-            internal partial struct nk : IAsyncStateMachine
-            {
-                public int bxh;
-                public AsyncTaskMethodBuilder<string> bxi;
-                public ScadaAccess.br bxj;
-                public RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest request;
-                private ScadaAccess.bs bxk;
-                private ScadaAccess.bt bxl;
-                private ProjectCharts bxm;
-                private string bxn;
-                private TaskAwaiter<ProjectCharts> bxo;
-                private Chart[] bxp;
-                private int bxq;
-                private TaskAwaiter<DeleteFilesResult> bxr;
-                private TaskAwaiter bxs;
-            }
-        }
-
         private sealed class SetChartCallContext
         {
             public ScadaAccess owner;

@@ -1,4 +1,4 @@
-namespace RALROVO.SCADA.Server.Data
+namespace RALROVO.SCADA.Server
 {
     internal class ActiveProjectInfo
     {
