@@ -17,6 +17,7 @@ using RALROVO.Core.RemoteAccess;
 using RALROVO.Core.Rest.RemoteData;
 using RALROVO.Core.Access;
 using RALROVO.Core.Access.Client;
+using NewtonsoftHelper = RALROVO.Core2.Rest.NewtonsoftHelper;
 using RALROVO.Core2.Rest.Messages;
 using RALROVO.Core2.Rest.RemoteData;
 using RALROVO.Core2.Rest.Utils;
@@ -175,9 +176,10 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
       {
         try
         {
-          // Assemblies go into the default context, so their types are visible to the rest of the
-          // process and can't be unloaded.
-          AssemblyLoadContext.Default.LoadFromAssemblyPath(assemblyPath);
+          // Assemblies are loaded into the process (.NET Framework has no AssemblyLoadContext: the
+          // load-from context), so their types are visible to the rest of the process and can't be
+          // unloaded.
+          Assembly.LoadFrom(assemblyPath);
         }
         catch (Exception ex)
         {
@@ -1054,7 +1056,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
         // Success requires both a token and a login. The synthetic result uses code 0 with "OK",
         // or code 1000 with "ERROR" and no data.
         var response = result.Token != null && result.Login != null;
-        return new GlobalResponse<RALROVO.DomainWrapper.Client.DomainWrapperClient.Ds2AuthenticateResult>() { Result = new Result() { Code = response? 0: 1000, Message = response? "OK": "ERROR" },
+        return new GlobalResponse<RALROVO.DomainWrapper.Client.DomainWrapperClient.Ds2AuthenticateResult>() { Result = new Result() { Code = response? 0: 1000, CodeTxt = response? "OK": "ERROR" },
           Data = response ? new RALROVO.DomainWrapper.Client.DomainWrapperClient.Ds2AuthenticateResult() { Login = result.Login, Token = result.Token, Username = result.Login }: null };
       }
     }
