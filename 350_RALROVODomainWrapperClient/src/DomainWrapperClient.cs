@@ -697,7 +697,7 @@ namespace RALROVO.DomainWrapper.Client
             // A missing result maps to UnspecifiedError rather than throwing, so callers always
             // get a ResultV3.
             if (ds2Result == null || ds2Result.Result == null)
-                return new ResultV3(V3BaseResultCode.UnspecifiedError, "DS2 return empty result");
+                return new ResultV3(V3BaseResultCode.InternalError, "DS2 return empty result");
 
 
 
@@ -709,46 +709,46 @@ namespace RALROVO.DomainWrapper.Client
             {
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.Canceled:
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.AbortedByUser:
-                    newResultCode = V3BaseResultCode.UserCanceled;
+                    newResultCode = V3BaseResultCode.Cancelled;
                     break;
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.ObjectNotFound:
-                    newResultCode = V3BaseResultCode.ObjectNotFound;
+                    newResultCode = V3BaseResultCode.NotExists;
                     break;
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.InvalidInputData: // modelitem nevalidni
-                    newResultCode = V3BaseResultCode.ModelItemValidationProblem;
+                    newResultCode = V3BaseResultCode.InputError;
                     break;
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.Ignored:
-                    newResultCode = V3BaseResultCode.OperationIgnored;
+                    newResultCode = V3BaseResultCode.Skipped;
                     break;
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.Success:
-                    newResultCode = V3BaseResultCode.Success;
+                    newResultCode = V3BaseResultCode.Ok;
                     break;
 
 
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.Exception:
-                    newResultCode = V3BaseResultCode.InternalServiceError;
+                    newResultCode = V3BaseResultCode.InternalError;
                     break;
                 
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.NotAuthorized:
-                    newResultCode = V3BaseResultCode.NotAuthorized;
+                    newResultCode = V3BaseResultCode.Unauthorized;
                     break;
                 
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.UserPasswordExpirationPeriod:
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.UserPasswordExpirationDependency:
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.UserPasswordExpirationRepetition:
-                    newResultCode = V3BaseResultCode.UserPasswordExpirationProblem;
+                    newResultCode = V3BaseResultCode.ChangePwdFirst;
                     break;
 				
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.AuthAccessTokenProblem:
-                    newResultCode = V3BaseResultCode.AccessTokenProblem;
+                    newResultCode = V3BaseResultCode.InvalidToken;
                     break;
                 case RALROVO.Domain2.Shared.RemoteData.GlobalResultCode.AuthAccessTokenProblem_Expired:
-                    newResultCode = V3BaseResultCode.AccessTokenProblem_Expired;
+                    newResultCode = V3BaseResultCode.TokenExpired;
                     break;
                     
             
 				default:
-                    newResultCode = V3BaseResultCode.UnspecifiedError;
+                    newResultCode = V3BaseResultCode.InternalError;
                     break;
             }
             

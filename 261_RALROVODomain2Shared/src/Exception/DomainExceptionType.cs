@@ -75,15 +75,8 @@ namespace RALROVO.Domain2.Shared.Exception
         /// </summary>
         UNKNOWN_ERROR = 100,
 
-        // The names the domain wrapper client 350 uses for the same codes; 14 is the code its
-        // "error14supported" calls accept as a success with a warning.
-        GENERAL_OK = OK,
-        GENERAL_ERROR = UNKNOWN_ERROR,
-        REMOTE_DATA_ERROR = INPUT_ERROR,
-        DB_ERROR = STORE_ERROR,
-        DB_DATA_VALUE_NOT_FOUND = NO_DATA_FOUND,
-        TOKEN_IS_ABOUT_TO_EXPIRE = CHANGE_AFTER_1ST_LOGIN,
-        // 350's codes this server has none of (their numbers are given by no part)
+        // the domain wrapper client 350's codes this server has none of (their numbers are given
+        // by no part)
         LOGIN_BAD_PASSWORD = 101,
         LOGIN_BAD_USERNAME = 102,
         LOGIN_NOT_REGISTERED = 103,

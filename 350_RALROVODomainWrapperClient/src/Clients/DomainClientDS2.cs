@@ -215,7 +215,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 
                     if (userResult == null)
                     {
-                        throw new RALROVO.Service.Shared.Rest.V3.ResponseExceptionV3((int)RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.COMMUNICATION_WITH_AUTH_SERVER_FAILURE, RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.COMMUNICATION_WITH_AUTH_SERVER_FAILURE.ToString(), "DS2[GetUserInfo] failed or user not found.");
+                        throw new RALROVO.Service.Shared.Rest.V3.ResponseExceptionV3((int)RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.OtherServiceError, RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.OtherServiceError.ToString(), "DS2[GetUserInfo] failed or user not found.");
                     }
 
                     return userResult;
@@ -318,7 +318,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
             {
                 getTokenInfoReq.ForeignToken = token;
                 var getTokenResp = await m_Domain2Client.GetTokenInfoAsync(getTokenInfoReq);
-                if ((getTokenResp.GlobalResult != null && getTokenResp.GlobalResult.Result == 0) || (error14supported && getTokenResp.GlobalResult.Result == (uint)DomainExceptionType.TOKEN_IS_ABOUT_TO_EXPIRE))
+                if ((getTokenResp.GlobalResult != null && getTokenResp.GlobalResult.Result == 0) || (error14supported && getTokenResp.GlobalResult.Result == (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN))
                 {
                     var userInfoBase = getTokenResp.GetUserBaseInfo();
                     result.Token = token;
@@ -596,13 +596,13 @@ namespace RALROVO.DomainWrapper.Client.Clients
 
             if(userFullResponse.GlobalResult.Result != 0)
             {
-                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserManagedDomainsResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.COMMUNICATION_WITH_AUTH_SERVER_FAILURE, "DS2.GetUser - " + userFullResponse.GlobalResult?.ToString()));
+                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserManagedDomainsResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.OtherServiceError, "DS2.GetUser - " + userFullResponse.GlobalResult?.ToString()));
             }
 
             var user = userFullResponse.GetUserInfoFull()?.FirstOrDefault();
             if(user == null)
             {
-                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserManagedDomainsResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.RESOURCE_NOT_FOUND, $"DS2.GetUser - UserInfoFull is null"));
+                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserManagedDomainsResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.NotExists, $"DS2.GetUser - UserInfoFull is null"));
             }
             
             var user2 = userFullResponse.GetUserInfoFull()[0];
@@ -760,11 +760,11 @@ namespace RALROVO.DomainWrapper.Client.Clients
                 }
                 else if(users == null || users.Length == 0)
                 {
-                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.RESOURCE_NOT_FOUND));
+                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.NotExists));
                 }
                 else
                 {
-                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.DUPLICITY));
+                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.AlreadyExists));
                 }
             }
             else
@@ -796,7 +796,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                     var userAuthInfo = user.AuthInfo?.Where(x => x.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD).FirstOrDefault();
                     if(userAuthInfo == null)
                     {
-                        return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.UpdateUserPasswordResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.RESOURCE_NOT_FOUND, "User has not set this auth type"));
+                        return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.UpdateUserPasswordResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.NotExists, "User has not set this auth type"));
                     }
 
                     var setUserReq = new SetUserRequest()
@@ -829,11 +829,11 @@ namespace RALROVO.DomainWrapper.Client.Clients
                 }
                 else if(users == null || users.Length == 0)
                 {
-                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.UpdateUserPasswordResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.RESOURCE_NOT_FOUND, "User not found"));
+                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.UpdateUserPasswordResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.NotExists, "User not found"));
                 }
                 else
                 {
-                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.UpdateUserPasswordResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.DUPLICITY));
+                    return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.UpdateUserPasswordResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.AlreadyExists));
                 }
             }
             else
@@ -866,7 +866,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 
             if (groups.Count() > 1)
             {
-                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetGroupIdResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.COMMUNICATION_WITH_AUTH_SERVER_FAILURE, "DS2.GetGroupId - more groups found for this name"));
+                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetGroupIdResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.OtherServiceError, "DS2.GetGroupId - more groups found for this name"));
             }
 
             return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.GetGroupIdResponse>(result, new DomainWrapperClient.GetGroupIdResponse()
@@ -947,7 +947,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 
             if (!setGroupResp.Guid.HasValue)
             {
-                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.CreateGroupResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.COMMUNICATION_WITH_AUTH_SERVER_FAILURE, "DS2 return empty guid when try to create group"));
+                return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.CreateGroupResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode.OtherServiceError, "DS2 return empty guid when try to create group"));
             }
 
             return new RALROVO.Service.Shared.Rest.V3.ResponseV3<DomainWrapperClient.CreateGroupResponse>(new RALROVO.Service.Shared.Rest.V3.ResultV3(default(RALROVO.Service.Shared.Rest.V3.V3BaseResultCode)), new DomainWrapperClient.CreateGroupResponse()
@@ -1416,18 +1416,18 @@ namespace RALROVO.DomainWrapper.Client.Clients
         {
             switch (ds2ResultCode)
             {
-                case DomainExceptionType.GENERAL_OK: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.GENERAL_OK;
-                case DomainExceptionType.GENERAL_ERROR: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.GENERAL_ERROR;
+                case DomainExceptionType.OK: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.Ok;
+                case DomainExceptionType.UNKNOWN_ERROR: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.GENERAL_ERROR;
                 case DomainExceptionType.LOGIN_BAD_PASSWORD: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.LOGIN_BAD_PASSWORD;
                 case DomainExceptionType.LOGIN_BAD_USERNAME: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.LOGIN_BAD_USERNAME;
                 case DomainExceptionType.LOGIN_NOT_REGISTERED: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.LOGIN_NOT_REGISTERED;
                 case DomainExceptionType.LOGIN_NEW_USER_NO_MATCHING_AUTH_METHOD: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.LOGIN_NEW_USER_NO_MATCHING_AUTH_METHOD;
-                case DomainExceptionType.DB_ERROR: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.DB_ERROR;
+                case DomainExceptionType.STORE_ERROR: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.DB_ERROR;
                 case DomainExceptionType.DB_CONNECTION_ERROR: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.DB_CONNECTION_ERROR;
                 case DomainExceptionType.DB_DATA_BAD_TYPE: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.DB_DATA_BAD_TYPE;
-                case DomainExceptionType.DB_DATA_VALUE_NOT_FOUND: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.DB_DATA_VALUE_NOT_FOUND;
-                case DomainExceptionType.TOKEN_IS_ABOUT_TO_EXPIRE: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.TOKEN_IS_ABOUT_TO_EXPIRE;
-                case DomainExceptionType.REMOTE_DATA_ERROR: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.INCORRECT_INPUT_DATA_VALUE;
+                case DomainExceptionType.NO_DATA_FOUND: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.DB_DATA_VALUE_NOT_FOUND;
+                case DomainExceptionType.CHANGE_AFTER_1ST_LOGIN: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.TOKEN_IS_ABOUT_TO_EXPIRE;
+                case DomainExceptionType.INPUT_ERROR: return RALROVO.Core.Rest.RemoteData.GlobalResultCode.INCORRECT_INPUT_DATA_VALUE;
             }
 
             var ds2ResultCodeTmp = (uint)ds2ResultCode;
@@ -1459,7 +1459,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                     var getTokenInfoReq = this.ConvertCredentialsToRequestMessageBase<GetTokenInfoRequest>(credentials);
                     getTokenInfoReq.ForeignToken = credentialsTyped.Token;
                     var getTokenInfoResult = await m_Domain2Client.GetTokenInfoAsync(getTokenInfoReq);
-                    if (getTokenInfoResult.GlobalResult != null && (getTokenInfoResult.GlobalResult.Result == 0 || getTokenInfoResult.GlobalResult.Result == (uint)DomainExceptionType.TOKEN_IS_ABOUT_TO_EXPIRE))
+                    if (getTokenInfoResult.GlobalResult != null && (getTokenInfoResult.GlobalResult.Result == 0 || getTokenInfoResult.GlobalResult.Result == (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN))
                     {
                         var userInfoBase = getTokenInfoResult.GetUserBaseInfo();
                         //Set user and domain to cache
@@ -1479,7 +1479,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                 }
                 else
                 {
-                    result = new Tuple<RALROVO.Core.Rest.RemoteData.Result, Guid, Guid>(new RALROVO.Core.Rest.RemoteData.Result( RALROVO.Core.Rest.RemoteData.GlobalResultCode.GENERAL_OK), subResult.Item1, subResult.Item2);
+                    result = new Tuple<RALROVO.Core.Rest.RemoteData.Result, Guid, Guid>(new RALROVO.Core.Rest.RemoteData.Result( RALROVO.Core.Rest.RemoteData.GlobalResultCode.Ok), subResult.Item1, subResult.Item2);
                 }
             }
             else if (credentials is DomainWrapperClient.CredentialsLoginPassword)
@@ -1504,7 +1504,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                 }
                 else
                 {
-                    result = new Tuple<RALROVO.Core.Rest.RemoteData.Result, Guid, Guid>(new RALROVO.Core.Rest.RemoteData.Result(RALROVO.Core.Rest.RemoteData.GlobalResultCode.GENERAL_OK), subResult.Item1, subResult.Item2);
+                    result = new Tuple<RALROVO.Core.Rest.RemoteData.Result, Guid, Guid>(new RALROVO.Core.Rest.RemoteData.Result(RALROVO.Core.Rest.RemoteData.GlobalResultCode.Ok), subResult.Item1, subResult.Item2);
                 }
             }
             else
@@ -1713,7 +1713,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
                                 },
                                 detailedStatisticsNeeded);
 
-                            if (getTokenInfoResult.GlobalResult != null && (getTokenInfoResult.GlobalResult.Result == 0 || (error14supported && getTokenInfoResult.GlobalResult.Result == (uint)DomainExceptionType.TOKEN_IS_ABOUT_TO_EXPIRE)))
+                            if (getTokenInfoResult.GlobalResult != null && (getTokenInfoResult.GlobalResult.Result == 0 || (error14supported && getTokenInfoResult.GlobalResult.Result == (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN)))
                             {
                                 var userInfoBase = getTokenInfoResult.GetUserBaseInfo();
                                 //Set user and domain to cache
@@ -1804,8 +1804,8 @@ namespace RALROVO.DomainWrapper.Client.Clients
                             detailedStatisticsNeeded);
 
                             if ((userBaseResp.GlobalResult != null &&
-                                    (userBaseResp.GlobalResult.Result == 0 || userBaseResp.GlobalResult.Result == (uint)DomainExceptionType.DB_DATA_VALUE_NOT_FOUND)) ||
-                                    (error14supported && userBaseResp.GlobalResult.Result == (uint)DomainExceptionType.TOKEN_IS_ABOUT_TO_EXPIRE))
+                                    (userBaseResp.GlobalResult.Result == 0 || userBaseResp.GlobalResult.Result == (uint)DomainExceptionType.NO_DATA_FOUND)) ||
+                                    (error14supported && userBaseResp.GlobalResult.Result == (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN))
                                 result = new Tuple<UserInfoBase, List<GroupInfo>, List<UserMetadataInfo>, List<AuthInfo>>(userBaseResp.GetUserInfo()[0], null, null, null);
 
                         }
@@ -1836,8 +1836,8 @@ namespace RALROVO.DomainWrapper.Client.Clients
                                 detailedStatisticsNeeded);
 
                             if ((userFullResp.GlobalResult != null &&
-                                    (userFullResp.GlobalResult.Result == 0 || userFullResp.GlobalResult.Result == (uint)DomainExceptionType.DB_DATA_VALUE_NOT_FOUND)) ||
-                                    (error14supported && userFullResp.GlobalResult.Result == (uint)DomainExceptionType.TOKEN_IS_ABOUT_TO_EXPIRE))
+                                    (userFullResp.GlobalResult.Result == 0 || userFullResp.GlobalResult.Result == (uint)DomainExceptionType.NO_DATA_FOUND)) ||
+                                    (error14supported && userFullResp.GlobalResult.Result == (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN))
                             {
                                 var userFull = userFullResp.GetUserInfoFull()[0];
                                 UserInfoBase user = userFull.UserInfoBase;

@@ -698,13 +698,13 @@ namespace RALROVO.DomainWrapper.Client.Clients
 			AmDomain amDomain = callResult.Response.Data.FirstOrDefault();
 			if (amDomain == null)
 			{
-				return new GlobalResponse<DomainWrapperClient.Ds2DomainAuthPolicyResult>(new Result(GlobalResultCode.NotFound, "DomainNotFound"));
+				return new GlobalResponse<DomainWrapperClient.Ds2DomainAuthPolicyResult>(new Result(GlobalResultCode.DB_DATA_VALUE_NOT_FOUND, "DomainNotFound"));
 			}
 
 			AmPasswordAuthPolicy passwordPolicy = amDomain.AuthPolicy.ValueOrDefault?.PasswordPolicy.ValueOrDefault;
 			if (passwordPolicy == null)
 			{
-				return new GlobalResponse<DomainWrapperClient.Ds2DomainAuthPolicyResult>(new Result(GlobalResultCode.NotFound, "No password policy set."));
+				return new GlobalResponse<DomainWrapperClient.Ds2DomainAuthPolicyResult>(new Result(GlobalResultCode.DB_DATA_VALUE_NOT_FOUND, "No password policy set."));
 			}
 			
 			// DS2 expects one item per policy aspect, so a single DS3 password policy is expanded
@@ -1153,11 +1153,11 @@ namespace RALROVO.DomainWrapper.Client.Clients
 			// one match is returned as a NotOk result.
 			if (response.Data.Count() == 0)
 			{
-				return new ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new ResultV3(V3BaseResultCode.NotOkValue, "DS3.GetUserBase - missing user"));
+				return new ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new ResultV3(V3BaseResultCode.NotPossible, "DS3.GetUserBase - missing user"));
 			}
 			if (response.Data.Count() > 1)
 			{
-				return new ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new ResultV3(V3BaseResultCode.NotOkValue, "DS3.GetUserBase - more users found for this login"));
+				return new ResponseV3<DomainWrapperClient.GetUserBaseResponse>(new ResultV3(V3BaseResultCode.NotPossible, "DS3.GetUserBase - more users found for this login"));
 			}
 
 			AmUser amUser = response.Data.First();
@@ -1226,7 +1226,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 			}
 			if (response.Data.Count() > 1)
 			{
-				return new ResponseV3<DomainWrapperClient.GetGroupIdResponse>(new ResultV3(V3BaseResultCode.NotOkValue, "DS3.GetGroupId - more groups found for this name"));
+				return new ResponseV3<DomainWrapperClient.GetGroupIdResponse>(new ResultV3(V3BaseResultCode.NotPossible, "DS3.GetGroupId - more groups found for this name"));
 			}
 			else
 			{
@@ -1354,7 +1354,7 @@ namespace RALROVO.DomainWrapper.Client.Clients
 			{
 				string msg = $"DS3[{contextMessage}] - Missing wanted data object.";
 				this.m_Logger?.LogError(msg);
-				throw new ResponseExceptionV3((int)V3BaseResultCode.NotOkValue, V3BaseResultCode.NotOkValue.ToString(), msg);
+				throw new ResponseExceptionV3((int)V3BaseResultCode.NotPossible, V3BaseResultCode.NotPossible.ToString(), msg);
 			}
 		}
 		

@@ -181,23 +181,6 @@ namespace RALROVO.Service.Shared.Rest.V3
         ByClient_TransmitProblem = 503,
 
         /// <summary/>
-        ByClient_ResponseProblem = 504,
-
-        // The names the domain wrapper client 350 gives these codes
-        Success = Ok,
-        UnspecifiedError = InternalError,
-        InternalServiceError = InternalError,
-        UserCanceled = Cancelled,
-        NotAuthorized = Unauthorized,
-        ObjectNotFound = NotExists,
-        RESOURCE_NOT_FOUND = NotExists,
-        DUPLICITY = AlreadyExists,
-        ModelItemValidationProblem = InputError,
-        OperationIgnored = Skipped,
-        UserPasswordExpirationProblem = ChangePwdFirst,
-        AccessTokenProblem = InvalidToken,
-        AccessTokenProblem_Expired = TokenExpired,
-        COMMUNICATION_WITH_AUTH_SERVER_FAILURE = OtherServiceError,
-        NotOkValue = NotPossible,
+        ByClient_ResponseProblem = 504
     }
 }

@@ -28,8 +28,8 @@ namespace RALROVO.Core.Rest.RemoteData {
 
         // The domain (DS2) codes as the domain wrapper client 350 passes them on: its
         // ConvertToGlobalResultCode gives any other DS2 code below 1000 as 1000 + the code, so
-        // these are 1000 + the DS2 code too (DomainExceptionType).
-        GENERAL_OK = Ok,
+        // these are 1000 + the DS2 code too (DomainExceptionType). No aliases: the
+        // names are written out (Result.CodeTxt).
         INCORRECT_INPUT_DATA_VALUE = 1001,
         DB_DATA_VALUE_NOT_FOUND = 1011,
         DB_ERROR = 1012,
@@ -41,6 +41,5 @@ namespace RALROVO.Core.Rest.RemoteData {
         LOGIN_NEW_USER_NO_MATCHING_AUTH_METHOD = 1104,
         DB_CONNECTION_ERROR = 1105,
         DB_DATA_BAD_TYPE = 1106,
-        NotFound = DB_DATA_VALUE_NOT_FOUND,
     }
 }
