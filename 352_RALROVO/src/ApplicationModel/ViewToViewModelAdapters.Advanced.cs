@@ -15,6 +15,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
+using CommandManager = System.Windows.Input.CommandManager;
 
 namespace RALROVO.ApplicationModel
 {
@@ -59,15 +60,15 @@ namespace RALROVO.ApplicationModel
                                 }
                             };
 
-                        CommandManager.AddPreviewExecutedHandler(dataGrid, previewExecutedOnDG);
+                        System.Windows.Input.CommandManager.AddPreviewExecutedHandler(dataGrid, previewExecutedOnDG);
                         // Registered with handledEventsToo so that the context is closed even if
                         // another handler marked the command handled.
-                        dataGrid.AddHandler(CommandManager.ExecutedEvent, executedOnDG, /*handledEventsToo=*/true);
+                        dataGrid.AddHandler(System.Windows.Input.CommandManager.ExecutedEvent, executedOnDG, /*handledEventsToo=*/true);
 
                         return () =>
                             {
-                                CommandManager.RemovePreviewExecutedHandler(dataGrid, previewExecutedOnDG);
-                                dataGrid.RemoveHandler(CommandManager.ExecutedEvent, executedOnDG);
+                                System.Windows.Input.CommandManager.RemovePreviewExecutedHandler(dataGrid, previewExecutedOnDG);
+                                dataGrid.RemoveHandler(System.Windows.Input.CommandManager.ExecutedEvent, executedOnDG);
                             };
                     }
                     return null;
@@ -321,7 +322,7 @@ namespace RALROVO.ApplicationModel
                         }
 
                         //must be before regular subscription 
-                        IObservableEnumerable<System.Windows.Controls.DataGridColumn> columns =  iap.DataGridColumns;
+                        IObservableEnumerable<System.Windows.Controls.DataGridColumn> columns =  iap.GetColumns(dg);
                         if (columns == null)
                         {
                             traceSource.TraceEvent(

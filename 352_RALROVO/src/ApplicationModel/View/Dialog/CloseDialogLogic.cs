@@ -2,11 +2,10 @@ using System;
 using System.Linq;
 using RALROVO.Core.Utility;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Localization;
 
 namespace RALROVO.ApplicationModel.View.Dialog
 {
-	public class CloseDialogLogic<T> : DialogLogicWrapperBase<T>, ICommandable, ICloseDialogLogic
+	public partial class CloseDialogLogic<T> : DialogLogicWrapperBase<T>, ICommandable, ICloseDialogLogic
 	{
 		public String CloseButtonLabel { get; private set; }
 
