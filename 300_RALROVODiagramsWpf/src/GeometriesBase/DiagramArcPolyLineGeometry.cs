@@ -15,7 +15,7 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
     {
 
         private PathFigure m_Figure;
-        private ObservableCollectionImpl<Point> m_Points;
+        private ObservableCollectionEx<Point> m_Points;
         private double m_ArcMaxSize;
         private GeneralTransform m_Transform;
 
@@ -25,7 +25,7 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
         }
 
 
-        public ObservableCollectionImpl<Point> Points
+        public ObservableCollectionEx<Point> Points
         {
             get { return m_Points; }
             private set { m_Points = value; }
@@ -57,7 +57,7 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
             m_Figure.IsClosed = false;
             m_Figure.IsFilled = false;
             this.Geometry.Figures.Add(m_Figure);
-            this.Points = new ObservableCollectionImpl<Point>();
+            this.Points = new ObservableCollectionEx<Point>();
 
 
             // Rebuilds segments from Points after each change. Existing segment slots are reused,

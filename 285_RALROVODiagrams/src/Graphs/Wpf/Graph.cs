@@ -334,9 +334,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 			{
 				// Node cleanup is posted to the UI context and runs later; the element is already
 				// off the layer and out of the selection.
-				// (the application's UI context is RALROVO.AppCore's GlobalContext.UIContext: posted to
-				// this graph's dispatcher, the same UI thread)
-				Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.SendOrPostCallback(state =>
+				GlobalContext.UIContext.PostInContext(state =>
 				{
 					var tuple = (Tuple<DiagramElementBase, object>)state;
 					// Cleanup runs only if the map still holds the model, so an element is never
@@ -345,7 +343,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 					{
 						CleanupGraphicalElement(tuple.Item1);
 					}
-				}), Tuple.Create(GraphicsElement, removed));
+				}, Tuple.Create(GraphicsElement, removed));
 			}
 			else
 			{

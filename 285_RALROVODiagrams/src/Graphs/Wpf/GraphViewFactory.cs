@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.ComponentModel;
 
-using ResourceViewManager = RALROVO.DataModel.WrapperViews.ViewsManager; // RALROVO.AppCore's RALROVO.ApplicationModel.View.ViewsManager once the diagrams reference RALROVO.AppCore
+using ResourceViewManager = RALROVO.ApplicationModel.View.ViewsManager;
 using RALROVO.ApplicationModel;
 
 namespace RALROVO.Diagrams.Graphs.Wpf {
@@ -19,7 +19,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf {
     /// </summary>
     public class GraphViewFactory {
         public virtual IViewModel GetAbstractGraphViewFor(object model) {
-            return ResourceViewManager.GetView<IViewModel>("property_provider", model);
+            return ResourceViewManager.GetView("property_provider", model);
         }
 
         public virtual GraphicalNode GetViewFor(Graph graph, ILogicalNodeModel model) {

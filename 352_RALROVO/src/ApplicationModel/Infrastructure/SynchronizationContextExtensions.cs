@@ -1,0 +1,42 @@
+namespace RALROVO.Core.Extensions
+{
+    using System.Linq;
+    using System.Threading;
+
+    using RALROVO.ApplicationModel;
+
+    /// <summary>
+    /// Sends or posts a callback to a synchronization context "in context" (issue 17: written from
+    /// its callers, the diagrams' graph and the IDE modules): the activity contexts that extend the
+    /// caller's lifetime are captured and made current while the callback runs, then released, as
+    /// the activity awaitables resume their continuations.
+    /// </summary>
+    public static class SynchronizationContextExtensions
+    {
+        public static void PostInContext(this SynchronizationContext syncContext, SendOrPostCallback callback, object state = null)
+        {
+            var contexts = ActivityContext.Current.Supporting().Where(c => c.TryCapture()).ToList();
+            syncContext.Post(s =>
+            {
+                using (contexts.MakeCurrent())
+                using (contexts.ToDisposable())
+                {
+                    callback(s);
+                }
+            }, state);
+        }
+
+        public static void SendInContext(this SynchronizationContext syncContext, SendOrPostCallback callback, object state = null)
+        {
+            var contexts = ActivityContext.Current.Supporting().Where(c => c.TryCapture()).ToList();
+            syncContext.Send(s =>
+            {
+                using (contexts.MakeCurrent())
+                using (contexts.ToDisposable())
+                {
+                    callback(s);
+                }
+            }, state);
+        }
+    }
+}
