@@ -12,7 +12,8 @@ namespace RALROVO.ApplicationModel.Infrastructure
     /// implementations, running commands and tasks, open dialogs) and the lookups of the focused
     /// UI (UIContextLookup). GetLookup gives an object's own lookup, made once per object and
     /// lookup type: by the factory given, by a generator registered for the object's type, or by
-    /// default one that offers the object under the name of each interface it implements.
+    /// default one that offers the object under the name of each interface it implements (and a view
+    /// model's contexts as "IContext").
     /// </summary>
     [Export]
     public class LookupManager
@@ -128,7 +129,12 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
             var lookup = new SingleElementLookup();
             foreach (var contract in target.GetType().GetInterfaces().Select(x => x.Name).Distinct())
-                lookup.SetValue(contract, target);
+                lookup.SetValue(contract, new[] { target });
+            // A view model offers what it put among its contexts (its items, documents) as "IContext",
+            // followed as its list changes.
+            var viewModel = target as ViewModelBase;
+            if (viewModel != null)
+                lookup.SetValue("IContext", viewModel.ContextsList);
             return lookup;
         }
     }
