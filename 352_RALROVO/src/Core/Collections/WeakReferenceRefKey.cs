@@ -6,7 +6,7 @@ namespace RALROVO.Core.Collections
     /// Equality follows the target while it is alive; the hash is captured at construction so it
     /// stays stable after the target is collected.
     /// </summary>
-    public sealed class WeakReferenceRefKey<T> : IEquatable<WeakReferenceRefKey<T>>, IEquatable<WeakReferenceKey<T>> 
+    public sealed class WeakReferenceRefKey<T> : IEquatable<WeakReferenceRefKey<T>>, IEquatable<WeakReferenceKey<T>>, IWeakReferenceProvider
         where T: class
     {
         readonly int m_Hashcode;
