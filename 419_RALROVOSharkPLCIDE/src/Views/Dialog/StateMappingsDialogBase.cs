@@ -248,9 +248,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				{
 					var result = m_ExtraValidationMethod(stateMappings);
 					// Levels below Warning leave both messages cleared and the result kept.
-					if (result != null && result.Level >= ValidationResult.ResultLevel.Warning)
+					if (result != null && result.Level >= ValidationResult.Levels.Warning)
 					{
-						if (result.Level >= ValidationResult.ResultLevel.Error)
+						if (result.Level >= ValidationResult.Levels.Error)
 						{
 							ErrorMessage = result.Message;
 							Result = default(TMappings);
