@@ -1,0 +1,35 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+
+namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
+{
+    /// <summary>
+    /// A grid part that makes the rules of a property for a target (and the object the target was
+    /// reached from) in code; null when it has none for it.
+    /// </summary>
+    public abstract class SimplePropertyGridRulesGenerator : SimplePropertyGridPart
+    {
+        private static readonly MethodInfo m_Generate = typeof(SimplePropertyGridRulesGenerator)
+            .GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
+            .First(x => x.Name == "GenerateRulesFor" && x.IsGenericMethodDefinition);
+
+        protected abstract SimplePropertyGridRules GenerateRulesFor<T>(PropertyDefinitionBase<T> prop, object targetSource, object target);
+
+        /// <summary>The rules for a property of any type (dispatched on its value type).</summary>
+        public SimplePropertyGridRules GenerateRulesFor(PropertyDefinitionBase prop, object targetSource, object target)
+        {
+            if (prop == null)
+                throw new ArgumentNullException("prop");
+            try
+            {
+                return (SimplePropertyGridRules)m_Generate.MakeGenericMethod(prop.PropertyValueType).Invoke(this, new[] { prop, targetSource, target });
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+    }
+}
