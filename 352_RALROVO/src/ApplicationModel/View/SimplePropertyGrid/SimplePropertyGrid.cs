@@ -1,3 +1,5 @@
+using RALROVO.ApplicationModel.Infrastructure.Document;
+
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {
     /// <summary>
@@ -5,6 +7,22 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     /// </summary>
     public partial class SimplePropertyGrid
     {
+        /// <summary>
+        /// The view of one property of a target, outside a grid: the rules' view (a simple view when
+        /// they name none) given the rules, wrapped by the wrapping rules when given, then pointed at
+        /// the target.
+        /// </summary>
+        public static IViewModel GenerateSingle<T>(object target, PropertyDefinitionBase<T> property, SimplePropertyGridRules<T> rules, SimplePropertyGridRules wrappingRules = null)
+        {
+            if (rules.Property == null)
+                rules.Property = property;
+            SimplePropertyView<T> view = rules.View ?? new SimplePropertyView<T>(target, property);
+            var effective = wrappingRules != null ? wrappingRules.Wrap(rules) : rules;
+            effective.ApplyToView(view);
+            view.SetTarget(target, property);
+            return view;
+        }
+
         /// <summary>The targets a (possibly compound) target stands for.</summary>
         public static object[] UnwrapTarget(object target)
         {

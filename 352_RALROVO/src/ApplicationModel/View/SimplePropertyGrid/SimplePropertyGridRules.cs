@@ -80,7 +80,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 
     }
 
-    public abstract class SimplePropertyGridRules
+    public abstract partial class SimplePropertyGridRules
     {
         PropertyDefinitionBase m_Property;
         /// <summary>
