@@ -12,6 +12,18 @@ namespace RALROVO.ApplicationModel.Infrastructure
         /// </summary>
         Context,
 
-        Ribbon
+        Ribbon,
+
+        // Names the modules use: aliases of the three menus, and menus the base module does not
+        // place (it ignores types other than Main, Context and Ribbon).
+        MainMenu = Main,
+        ContextMenu = Context,
+        CONTEXT = Context,
+        ContextContextMenu = Context,
+        RibbonMenu = Ribbon,
+        Bar,
+        File,
+        Application,
+        Subelement
     }
 }
