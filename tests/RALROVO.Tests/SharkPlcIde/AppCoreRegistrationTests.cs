@@ -33,8 +33,19 @@ namespace RALROVO.Tests.SharkPlcIde
             public static readonly IDefinitionChunk Global = new Chunk { Name = "global" };
         }
 
+        public static class ModuleTasks
+        {
+            public static string Ran;
+
+            [Task("deploy.setup", "deploy.compile")]
+            public static void Setup(string parameters) { Ran = parameters; }
+        }
+
         public sealed class BaseModuleImports
         {
+            [ImportMany]
+            public Lazy<Delegate, ITaskMetadata>[] Tasks = null;
+
             [ImportMany]
             public Lazy<IDefinitionChunk, RALROVO.ApplicationModel.Definitions.CompositionAttributes.IIMetadataDefinitionMetadata>[] AutoItems = null;
 
@@ -43,9 +54,9 @@ namespace RALROVO.Tests.SharkPlcIde
         }
 
         [Fact]
-        public void DefinitionChunksAreImportedWithTheirItemTypes()
+        public void DefinitionChunksAndTasksAreImportedWithTheirMetadata()
         {
-            var container = new CompositionContainer(new TypeCatalog(typeof(ModuleDefinitions)));
+            var container = new CompositionContainer(new TypeCatalog(typeof(ModuleDefinitions), typeof(ModuleTasks)));
             var imports = new BaseModuleImports();
             container.ComposeParts(imports);
 
@@ -54,6 +65,13 @@ namespace RALROVO.Tests.SharkPlcIde
             Assert.Equal(new[] { "controller", typeof(SomeItem).FullName }.OrderBy(x => x, StringComparer.Ordinal), typed.Metadata.ItemType.SelectMany(x => x).OrderBy(x => x, StringComparer.Ordinal));
 
             Assert.Equal(new[] { "global", "items" }, imports.PAutoItems.Select(x => x.Value.ToString()).OrderBy(x => x).ToArray());
+
+            // a task body is imported as a delegate with its id and the tasks it runs after
+            var task = Assert.Single(imports.Tasks);
+            Assert.Equal("deploy.setup", task.Metadata.Id);
+            Assert.Equal(new[] { "deploy.compile" }, task.Metadata.DependsOn);
+            task.Value.DynamicInvoke("params");
+            Assert.Equal("params", ModuleTasks.Ran);
         }
 
         [Fact]
