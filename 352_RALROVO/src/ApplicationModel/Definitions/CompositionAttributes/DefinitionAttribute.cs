@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Linq;
 
 namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
 {
@@ -18,6 +19,11 @@ namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
 
         public DefinitionAttribute(Type itemType)
             : this(itemType.FullName)
+        {
+        }
+
+        public DefinitionAttribute(Type[] itemTypes)
+            : this(itemTypes.Select(x => x.FullName).ToArray())
         {
         }
 
