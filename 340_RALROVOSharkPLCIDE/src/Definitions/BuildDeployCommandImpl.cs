@@ -17,6 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using System.Linq;
     using System.Runtime;
     using System.Threading.Tasks;
+    using System.Windows.Input;
     using Tasks;
     using Views.Dialog;
 

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Views;
 
