@@ -1,4 +1,3 @@
-using JetBrains.Annotations;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Views;
 

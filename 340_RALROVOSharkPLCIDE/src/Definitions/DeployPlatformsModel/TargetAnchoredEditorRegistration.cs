@@ -1,4 +1,3 @@
-using JetBrains.Annotations;
 using System;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;

@@ -149,18 +149,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         #region Vlist file
 
-        [Task(DeployPreGenerateRcExportFile, true, RecompileCode, PostSetupImage)]
+        [Task(DeployPreGenerateRcExportFile, true, DeployRecompileCode, DeployPostSetupImage)]
         private static VlistExtension GeneratePreRCExportFile(BuildAndDeploy.DeployTaskParameters param)
             => (new VlistExtension(0));
 
 
-        [Task(DeployPreGenerateRcExportFile, true, RecompileCode, PostSetupImage)]
+        [Task(DeployPreGenerateRcExportFile, true, DeployRecompileCode, DeployPostSetupImage)]
         private static VlistExtension[] GenerateMetadataExtensions(BuildAndDeploy.DeployTaskParameters param)
         {
             return param.MetadataExtensions.Values.ToArray();
         }
 
-        [Task(DeployExports, true, SerializeProjectCollection, DeployPreGenerateRcExportFile)]
+        [Task(DeployExports, true, DeploySerializeProjectCollection, DeployPreGenerateRcExportFile)]
         private static void GenerateRCExportFile
         (
             BuildAndDeploy.DeployTaskParameters param,
@@ -447,7 +447,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// Rebuilds the "deploy" endpoint of every controller from its TCP connection settings.
         /// Controllers with another connection type are left untouched, including any old endpoint.
         /// </summary>
-        [Task(PrepareHwGeneration, RecompileCode)]
+        [Task(DeployPrepareHwGeneration, DeployRecompileCode)]
         public static void AddControllerEndpoints(BuildAndDeploy.DeployTaskParameters param)
         {
             if (param.ContainsError)
@@ -543,13 +543,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TaskInstance.Current.OperationResult = TaskOperationResult.Success;
         }
 	        
-        [Task(HwGeneration, PrepareHwGeneration)]
+        [Task(DeployHwGeneration, DeployPrepareHwGeneration)]
         public static void HwGenerationTaskImpl(BuildAndDeploy.DeployTaskParameters param)
         {
             TaskInstance.Current.OperationResult = TaskOperationResult.Success;
         }
 
-        [Task(HwGenerationFinished, HwGeneration)]
+        [Task(DeployHwGenerationFinished, DeployHwGeneration)]
         public static void PostHwGenerationTaskImpl(BuildAndDeploy.DeployTaskParameters param)
         {
             TaskInstance.Current.OperationResult = TaskOperationResult.Success;

@@ -22,16 +22,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     public static partial class DeployTask
     {
-        public const string DeployTerminalsTask = "RALROVO.SharkPLC.IDE.Definitions.DeployTerminalsTask";
-        public const string DeployTerminalInitializeTask = "RALROVO.SharkPLC.IDE.Definitions.DeployTerminalInitializeTask";
-        public const string DeployTerminalCheckTask = "RALROVO.SharkPLC.IDE.Definitions.DeployTerminalCheckTask";
-        public const string DeployTerminalTask = "RALROVO.SharkPLC.IDE.Definitions.DeployTerminalTask";
-
-        [TaskBundle]
-        private static readonly TaskBundleDefinition<TerminalDeployAndUploadTaskParameters>
-            DeployTerminalSingleCoreBundle;
-
-        public const string UploadTerminalImage = "RALROVO.SharkPLC.IDE.Definitions.UploadTerminalImage";
+        // issue 18: the terminal task names and DeployTerminalSingleCoreBundle stood here as well;
+        // built once, from DeployTask.Check.cs and DeployTask.6.cs (same values, the bundle initialised there).
 
         [Task("RALROVO.SharkPLC.IDE.Definitions.DeployTask.PostSetupImage", true,
             "RALROVO.SharkPLC.IDE.Definitions.DeployTask.ConfigureImageForPlatform")]

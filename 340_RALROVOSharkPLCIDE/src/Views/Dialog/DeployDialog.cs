@@ -136,7 +136,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			ErrorMessage = j > 0 ? stringBuilder.ToString() : "";
 		}
 
-		private ThreeStateCheckView GetDeployPlatformsColumnHeader(DeployPlatformsModel.DeployPlatform dp)
+		private ThreeStateCheckView GetDeployPlatformsColumnHeader(Definitions.DeployPlatformsModel.DeployPlatform dp)
 		{
 			ThreeStateCheckView header = null;
 			// Declared before assignment so the getter lambda can disable this same header
@@ -175,7 +175,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			return header;
 		}
 
-		private CheckView GetDeployPlatformsCellView(DeployPlatformsModel.DeployPlatform dp, DeployDialogItem item)
+		private CheckView GetDeployPlatformsCellView(Definitions.DeployPlatformsModel.DeployPlatform dp, DeployDialogItem item)
 		{
 			if (!item.WrappedItem.IsPlatformSupported(dp.Key))
 			{

@@ -9,7 +9,7 @@ namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
     /// </summary>
     [MetadataAttribute]
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
-    public class TaskAttribute : ExportAttribute
+    public partial class TaskAttribute : ExportAttribute
     {
         public TaskAttribute(string id, params string[] after)
             : this(id, false, after)

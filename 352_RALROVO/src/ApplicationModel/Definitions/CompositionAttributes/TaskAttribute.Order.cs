@@ -1,0 +1,37 @@
+namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
+{
+    // issue 18: the forms the build/deploy module's tasks (340) are declared with: the source line and
+    // file the task stands at, with no, one or two tasks it runs after; and a task's order among the
+    // others with the tasks it runs after (named arguments order:, after:).
+    public partial class TaskAttribute
+    {
+        public TaskAttribute(string id, int line, string file)
+            : this(id, false)
+        {
+            Line = line;
+            File = file;
+        }
+
+        public TaskAttribute(string id, string pTaskDependsOn, int line, string file)
+            : this(id, false, pTaskDependsOn)
+        {
+            Line = line;
+            File = file;
+        }
+
+        public TaskAttribute(string id, string pTaskDependsOn1, string pTaskDependsOn2, int line, string file)
+            : this(id, false, pTaskDependsOn1, pTaskDependsOn2)
+        {
+            Line = line;
+            File = file;
+        }
+
+        public TaskAttribute(string id, int order, params string[] after)
+            : this(id, false, after)
+        {
+            Order = order;
+        }
+
+        public int Order { get; private set; }
+    }
+}
