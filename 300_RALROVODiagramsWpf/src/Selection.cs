@@ -21,14 +21,21 @@ namespace RALROVO.Diagrams.Wpf
         {
             AddElementsOnly,
             AddTopMostGroup,
-            AddLeastTopGroup
+            AddLeastTopGroup,
+            // issue 18: the names the FBD editor (369) gives the element itself (selType is not consulted)
+            Element = AddElementsOnly,
+            Single = AddElementsOnly
         }
 
         public enum SelectedSetOperationKind
         {
             Toggle,
             Add,
-            Remove
+            Remove,
+            // issue 18: the names the FBD editor (369) uses right after clearing the selection, where
+            // they add the element as Add does
+            OnlyAdd = Add,
+            Set = Add
         }
         #endregion
 

@@ -19,7 +19,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 	public class FbdLink : PropertyChangedNotifierBase,
 		IRalrovoSerializable,
 		ICloneable,
-		ILogicalLinkModel<FbdPort>
+		ILogicalLinkModel<FbdPort>,
+		ILogicalLinkModel
 	{
 		public FbdLink()
 		{

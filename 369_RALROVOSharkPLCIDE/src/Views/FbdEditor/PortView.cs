@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
       }
     }
 
-    public NodesBase.PortOrientation Orientation { get; set; }
+    public Diagrams.Graphs.Wpf.NodesBase.PortOrientation Orientation { get; set; }
 
     public int LayoutOrder
     {

@@ -7,6 +7,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Diagrams.Graphs.Wpf;
 using RALROVO.Diagrams.Graphs.Wpf.NodesBase;
+using RALROVO.Diagrams.Graphs.Wpf.Nodes;
 using RALROVO.Diagrams.Wpf;
 using RALROVO.Diagrams.Wpf.ActionsBase;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;

@@ -286,7 +286,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior
 			return GetLadderLayer(node.DiagramTree).Children.OfType<Ladder>().Where(l => l.Type == type).FirstOrDefault();
 		}
 
-		public static DiagramTreeLayer GetLadderLayer(DiagramTree tree)
+		public static DiagramTreeLayer GetLadderLayer(this DiagramTree tree)
 		{
 			for(int i = 0; i < tree.Layers.Count; i++)
 			{

@@ -5,7 +5,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
     using RALROVO.Diagrams.Wpf;
     using RALROVO.Diagrams.Wpf.ActionsBase;
     using RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation;
-    using RALROVO.Diagrams.Wpf.Selection;
+    using static RALROVO.Diagrams.Wpf.Selection;
     using RALROVO.Diagrams.Graphs.Wpf;
     using RALROVO.Diagrams.Wpf.Commands;
     using RALROVO.Diagrams.Wpf.Event;

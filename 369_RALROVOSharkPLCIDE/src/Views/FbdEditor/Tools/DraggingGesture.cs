@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
     using RALROVO.Diagrams.Wpf.ActionsBase;
     using RALROVO.Diagrams.Graphs.Wpf;
     using RALROVO.Diagrams.Graphs.Wpf.ActionsBase;
-    using RALROVO.Diagrams.Wpf.Selection;
+    using static RALROVO.Diagrams.Wpf.Selection;
     using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 
     /// <summary>

@@ -22,7 +22,7 @@ using RALROVO.Diagrams.Graphs;
 using RALROVO.Diagrams.Graphs.Wpf;
 using RALROVO.Diagrams.Wpf;
 using RALROVO.Diagrams.Wpf.ActionsBase;
-using RALROVO.Diagrams.Wpf.Selection;
+using static RALROVO.Diagrams.Wpf.Selection;
 using RALROVO.Diagrams.Wpf.Tools;
 using RALROVO.Diagrams.Wpf.Tools.GesturesBase;
 using RALROVO.SharkPLC.Compiler.STLib;

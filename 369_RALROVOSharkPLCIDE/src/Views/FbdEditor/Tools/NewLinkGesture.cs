@@ -10,7 +10,7 @@ using RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior;
 using RALROVO.Diagrams.Wpf;
 using RALROVO.Diagrams.Wpf.ActionsBase;
 using RALROVO.Diagrams.Wpf.Commands;
-using RALROVO.Diagrams.Wpf.Selection;
+using static RALROVO.Diagrams.Wpf.Selection;
 using RALROVO.Diagrams.Wpf.Tools;
 using System.Collections;
 using RALROVO.Diagrams.Wpf.Tools.GesturesBase;
