@@ -7,5 +7,11 @@ namespace RALROVO.Diagrams.Graphs.Wpf.NodesBase
         /// </summary>
         In = 0,
         Out = 1,
+        // issue 18: the names the FBD editor (369) gives them: an input port sits on the node's
+        // left side, an output port on its right ("en" Left, "eno" Right)
+        Input = In,
+        Output = Out,
+        Left = In,
+        Right = Out,
     }
 }
