@@ -1,3 +1,4 @@
+extern alias ST4;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.Compiler;
@@ -9,7 +10,7 @@ using System;
 using System.IO;
 using System.Linq;
 using RALROVO.Core.Extensions;
-using Antlr4.StringTemplate;
+using ST4::Antlr4.StringTemplate;
 using RALROVO.SharkPLC.Compiler.Utilities;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
@@ -79,7 +80,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
                 // read, because the lazy TextDocument copies it only once, on creation.
                 documentInstance.m_InitialText = template.Render();
             }
-            catch (Antlr4.StringTemplate.Compiler.TemplateException)
+            catch (ST4::Antlr4.StringTemplate.Compiler.TemplateException)
             {
     #region Template exception
 

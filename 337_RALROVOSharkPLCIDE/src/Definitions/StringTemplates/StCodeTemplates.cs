@@ -1,4 +1,5 @@
-using Antlr4.StringTemplate;
+extern alias ST4;
+using ST4::Antlr4.StringTemplate;
 using RALROVO.SharkPLC.IDE.Resources.StringTemplate;
 using System;
 
