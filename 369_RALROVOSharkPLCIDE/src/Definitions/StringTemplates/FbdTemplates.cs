@@ -1,4 +1,5 @@
-using Antlr4.StringTemplate;
+extern alias ST4;
+using ST4::Antlr4.StringTemplate;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using System;

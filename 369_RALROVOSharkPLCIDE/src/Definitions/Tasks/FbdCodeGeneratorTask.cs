@@ -1,4 +1,5 @@
-using Antlr4.StringTemplate;
+extern alias ST4;
+using ST4::Antlr4.StringTemplate;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
