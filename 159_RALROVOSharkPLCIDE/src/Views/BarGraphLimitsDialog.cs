@@ -5,7 +5,6 @@ using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Views.Editors;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -9,7 +9,6 @@ namespace RALROVO.SharkPLC.IDE.Views
   using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
   using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
   using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions;
-  using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
   using RALROVO.SharkPLC.IDE.Views.Dialog;
 
   using JetBrains.Annotations;

@@ -8,8 +8,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.ApplicationModel.View.PropertyGrid.ValueEditors;
-using RALROVO.Core.DataStructures;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;

@@ -2,7 +2,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions;
-using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using System.Collections.Generic;
 

@@ -7,7 +7,6 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModels;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 
 namespace RALROVO.SharkPLC.IDE.Views

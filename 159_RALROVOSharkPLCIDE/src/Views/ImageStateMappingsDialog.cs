@@ -4,27 +4,18 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 
-using RALROVO.Drivers.Tag;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Dialog;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.ApplicationModel.Validation;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.ApplicationModel.View.Controls;
 using RALROVO.ApplicationModel.View;
-using RALROVO.SharkPLC.Compiler.Metadata;
-using RALROVO.Core.Structure;
-using RALROVO.ApplicationModel.View.Xml;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.HmiResourcesModel;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModels;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 

@@ -2,7 +2,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 {
     using RALROVO.ApplicationModel.Definitions.Commands;
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-    using RALROVO.ApplicationModel.Definitions.Messaging;
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.Core.Extensions;
@@ -17,9 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
     using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
     using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-    using RALROVO.SharkPLC.IDE.Definitions.ValueEditors.ValueWrappers;
     using RALROVO.SharkPLC.ImageParser;
-    using RALROVO.Validation.Common.Properties;
     using Microsoft.Practices.Composite.Presentation.Events;
     using System;
     using System.Collections.Generic;

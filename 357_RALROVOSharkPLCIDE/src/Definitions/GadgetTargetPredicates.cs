@@ -10,7 +10,6 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System.Linq;
-using RALROVO.SharkPLC.IDE.Proxy;
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions

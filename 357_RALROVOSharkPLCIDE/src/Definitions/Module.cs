@@ -1,8 +1,6 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Messages;
 using RALROVO.ApplicationModel.Lookup;
-using RALROVO.ApplicationModel.Services;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;

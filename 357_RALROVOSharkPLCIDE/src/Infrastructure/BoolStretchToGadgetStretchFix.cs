@@ -5,7 +5,6 @@ using System.Linq;
 using System.IO;
 using System.Xml.Linq;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.HmiData;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Persistence.Xml;

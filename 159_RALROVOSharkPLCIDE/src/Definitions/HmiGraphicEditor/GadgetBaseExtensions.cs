@@ -1,17 +1,11 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Conversions;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Actions;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Gadgets.Properties;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.GroupGadgets;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Resources.Images;
-using RALROVO.SharkPLC.IDE.Undo;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {

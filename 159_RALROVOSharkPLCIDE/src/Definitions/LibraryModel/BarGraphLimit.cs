@@ -1,7 +1,6 @@
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.ValueEditor.SHMI;
 using System;
 using System.Windows.Media;
 

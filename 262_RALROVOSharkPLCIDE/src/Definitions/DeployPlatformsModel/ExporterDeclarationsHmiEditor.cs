@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.BuildEngine.Refactoring;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.HmiEditor.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;

@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
-using RALROVO.Core.Collections.Utility;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;

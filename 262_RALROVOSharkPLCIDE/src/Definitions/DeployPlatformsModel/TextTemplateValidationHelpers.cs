@@ -5,21 +5,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Controls.Core.Interfaces;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Diagnostics.Logging;
-using RALROVO.Diagnostics.Util;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
-using RALROVO.SharkPLC.IDE.Definitions.Remote;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SplitReloadModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
-using RALROVO.SharkPLC.IDE.UI;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 {

@@ -4,10 +4,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SplitReloadModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
-using RALROVO.SharkPLC.IDE.Definitions.Values;
-using RALROVO.SharkPLC.IDE.UI;
 using MemReg = RALROVO.SharkPLC.IDE.Definitions.HmiEditor.HT101EntryMemoryRegistration;
 using MemReg2 = RALROVO.SharkPLC.IDE.Definitions.HmiEditor.EntryMemoryRegistrationBase;
 

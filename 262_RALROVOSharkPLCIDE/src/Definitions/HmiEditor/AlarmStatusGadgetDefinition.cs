@@ -3,7 +3,6 @@ using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.Core;
-using RALROVO.SharkPLC.Compiler.STLib.Compiler;
 using RALROVO.SharkPLC.IDE.Hmi.Base;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules;

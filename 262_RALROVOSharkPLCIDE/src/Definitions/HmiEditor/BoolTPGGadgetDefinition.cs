@@ -5,9 +5,7 @@ using RALROVO.Core;
 using RALROVO.SharkPLC.IDE.Hmi.Base;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.STTemplates;
 using RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules;
-using RALROVO.SharkPLC.Compiler.STLib.Compiler;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
     /// <summary>

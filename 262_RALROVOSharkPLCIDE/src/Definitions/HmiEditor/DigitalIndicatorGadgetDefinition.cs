@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.Core;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.Compiler.STLib.Compiler;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
-using RALROVO.ApplicationModel.Common;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Presentation.HmiEditor;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {

@@ -2,7 +2,6 @@ using System;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.STLib.InstructionParameters;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors;
 using RALROVO.SharkPLC.ImageParser;

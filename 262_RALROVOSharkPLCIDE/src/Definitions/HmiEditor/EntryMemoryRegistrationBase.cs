@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Core;
-using RALROVO.SharkPLC.IDE.Solution.CompilationModel;
-using RALROVO.SharkPLC.IDE.Solution.Core;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.ApplicationModel.Definitions.Hmi;
 using System.Linq.Expressions;
 using System.Collections.Specialized;
 

@@ -1,13 +1,10 @@
 using System;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
-using RALROVO.SharkPLC.IDE.Solution.CompilationModel;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Solution.Core;
 using Bindable.Linq;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.ApplicationModel.Definitions.Hmi;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.ApplicationModel.Definitions;
 

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.UI.Commands;
-using RALROVO.ApplicationModel.UI.Common;
-using RALROVO.ApplicationModel.UI.Common.Interfaces;
-using RALROVO.ApplicationModel.UI.PropertyEditors.AdvancedTypes;
 using RALROVO.Core;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;

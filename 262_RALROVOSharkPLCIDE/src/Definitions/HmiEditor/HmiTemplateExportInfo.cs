@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.IDE.Definitions.PropertyBrowser;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System;
 

@@ -1,7 +1,5 @@
 using System.Xml.Linq;
-using RALROVO.ApplicationModel.Common;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.DataStructures.Bindable;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor.TerminalTextTemplateExport;

@@ -2,31 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RALROVO.ApplicationModel.Definitions;
-using RALROVO.ApplicationModel.Definitions.Hmi;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Core;
-using RALROVO.SharkPLC.IDE.Definitions.DebugControlClient;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.LibraryBrowser;
-using RALROVO.SharkPLC.IDE.Definitions.RuntimeSettingsModel;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
-using RALROVO.SharkPLC.IDE.HmiEditor.GridView;
-using RALROVO.SharkPLC.IDE.Solution.CompilationModel;
-using RALROVO.SharkPLC.IDE.Solution.Core;
 using RALROVO.SharkPLC.ImageParser;
-using RALROVO.SharkPLC.ImageParser.Data;
-using RALROVO.SharkPLC.ImageParser.InternalImage;
-using RALROVO.SharkPLC.ImageParser.Snapshot;
 using RALROVO.SharkPLC.Compiler.STLib;
 using Bindable.Linq;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi;
 using RALROVO.Core.Persistence;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Definitions.PropertyEditors;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {

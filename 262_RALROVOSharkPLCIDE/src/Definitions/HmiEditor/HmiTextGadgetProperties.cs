@@ -4,9 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Compiler.Extensions;
-using RALROVO.Compiler.Utilities;
-using RALROVO.Compiler.Utilities.Mapping;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 

@@ -1,11 +1,8 @@
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions;
-using RALROVO.ApplicationModel.Definitions.Attributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Extensions.ImmutableCollections;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor

@@ -6,10 +6,7 @@ using System.Xml;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Persistence.Versioning;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Hmi.Common.File;
-using RALROVO.SharkPLC.IDE.HmiEditor.File;
 using RALROVO.SharkPLC.IDE.Infrastructure;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor

@@ -2,11 +2,7 @@ using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions;
-using RALROVO.ApplicationModel.Definitions.Attributes;
-using RALROVO.ApplicationModel.Services.AssemblyManagement;
-using RALROVO.Core.Extensions.ImmutableCollections;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor

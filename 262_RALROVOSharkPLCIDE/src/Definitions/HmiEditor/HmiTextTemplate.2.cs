@@ -10,7 +10,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Xml;
-using RALROVO.Core.Threading;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;

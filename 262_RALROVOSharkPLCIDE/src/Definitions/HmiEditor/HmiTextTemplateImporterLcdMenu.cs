@@ -1,6 +1,4 @@
-using RALROVO.AppCore.Extensions;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Log;
 using RALROVO.SharkPLC.IDE.BuildEngine;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
@@ -17,7 +15,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using RALROVO.NetCore.JalmeDor.SCADA.Runtime.Drivers.SscpParser;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Refactor;
 

@@ -8,8 +8,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler;
 using System.Windows;
-using RALROVO.AppCore.ViewModel.Interfaces;
-using RALROVO.AppCore.Commands;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {

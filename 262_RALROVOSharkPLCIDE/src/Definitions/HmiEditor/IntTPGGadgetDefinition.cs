@@ -7,7 +7,6 @@ using System.ComponentModel.Composition;
 using RALROVO.SharkPLC.Compiler.STLib;
 using System.ComponentModel;
 using System.CodeDom.Compiler;
-using RALROVO.SharkPLC.Compiler.STCompiler.Semantics;
 using RALROVO.SharkPLC.Compiler;
   
   namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor

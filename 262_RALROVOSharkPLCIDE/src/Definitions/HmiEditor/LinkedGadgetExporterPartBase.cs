@@ -5,7 +5,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.Core.Text;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
-using RALROVO.SharkPLC.IDE.Definitions.FbdModel.Properties;
 using System;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using RALROVO.ApplicationModel.Elements.Document;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Core;

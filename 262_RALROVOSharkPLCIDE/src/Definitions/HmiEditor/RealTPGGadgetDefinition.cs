@@ -7,7 +7,6 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules;
 using RALROVO.Core.Collections;
 using RALROVO.Core;
-using RALROVO.SharkPLC.Compiler.STCompiler.Semantics;
 using System.CodeDom.Compiler;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor

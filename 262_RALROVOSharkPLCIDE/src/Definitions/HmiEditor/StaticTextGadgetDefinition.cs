@@ -2,7 +2,6 @@ using System;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Resources;
-using RALROVO.Shell.CommandArguments;
 using System.ComponentModel;
 using RALROVO.SharkPLC.Compiler.STLib;
 using System.CodeDom.Compiler;

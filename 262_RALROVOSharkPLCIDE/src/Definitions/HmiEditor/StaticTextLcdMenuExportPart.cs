@@ -1,7 +1,6 @@
 using System.Xml.Linq;
 
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor

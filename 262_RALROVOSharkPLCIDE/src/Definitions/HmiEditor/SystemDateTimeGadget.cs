@@ -6,7 +6,6 @@ using System.ComponentModel;
 using RALROVO.SharkPLC.Compiler.STLib;
 using System.CodeDom.Compiler;
 using RALROVO.SharkPLC.Compiler;
-using RALROVO.Shell.CommandArguments;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {

@@ -1,18 +1,12 @@
-using RALROVO.SharkPLC.IDE.Loaders.Hmi;
 using System.Xml.Serialization;
-using RALROVO.SharkPLC.IDE.Definitions.ValueEditors.Weaver;
-using RALROVO.SharkPLC.IDE.Definitions.Variables;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.BuildEngine;
-using RALROVO.SharkPLC.IDE.DebugMonitoring;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
-using RALROVO.Framework.Base;
 using System.Windows.Threading;
-using RALROVO.AppCore.ViewModel.Interfaces;
 using RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor

@@ -1,19 +1,16 @@
 using RALROVO.Core.Gettext;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.SharkPLC.IDE.BuildEngine.Refactoring;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiEditor.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
-using RALROVO.SharkPLC.ImageParser.Producer;
 using System;
 using System.IO;
 using System.Xml;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Path;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

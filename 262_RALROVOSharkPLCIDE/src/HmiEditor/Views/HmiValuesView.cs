@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.View;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Model.DeviceTreeItems;
 using System;
 
 namespace RALROVO.SharkPLC.IDE.HmiEditor.Views

@@ -13,7 +13,6 @@ using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
-using RALROVO.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Core;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;

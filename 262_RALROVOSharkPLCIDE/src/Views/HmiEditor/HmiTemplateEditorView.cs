@@ -13,7 +13,6 @@ using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.Core.Collections;
 using RALROVO.SharkPLC.IDE.Core;

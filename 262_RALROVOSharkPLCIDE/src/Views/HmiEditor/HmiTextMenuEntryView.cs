@@ -12,27 +12,17 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 
     using RALROVO.ApplicationModel;
     using RALROVO.ApplicationModel.Infrastructure;
-    using RALROVO.ApplicationModel.Infrastructure.Ui;
     using RALROVO.ApplicationModel.Lookup;
     using RALROVO.ApplicationModel.View;
     using RALROVO.Controls.Wpf;
-    using RALROVO.Controls.Wpf.Gpf.Services;
     using RALROVO.Controls.Wpf.HmiDragAndDrop;
     using RALROVO.Core.Collections;
-    using RALROVO.Core.Definitions.Commands;
     using RALROVO.Core.Extensions;
     using RALROVO.Core.Persistence.Serialization;
     using RALROVO.Core.Utility;
-    using RALROVO.ExecutableImage;
     using RALROVO.SharkPLC.IDE.Definitions;
-    using RALROVO.SharkPLC.IDE.Definitions.DBManagerEx;
-    using RALROVO.SharkPLC.IDE.Definitions.Devices;
-    using RALROVO.SharkPLC.IDE.Definitions.DeviceProfile.DOBDefinition;
     using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
     using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
-    using RALROVO.SharkPLC.IDE.Definitions.Input;
-    using RALROVO.SharkPLC.IDE.Utility;
-    using RALROVO.SharkPLC.IDE.Views.HmiEditor.FavoriteMenu;
 
     using HmiTextEntryProperties = RALROVO.SharkPLC.IDE.Definitions.HmiEditor.HmiTextProperties;
 

@@ -6,7 +6,6 @@ namespace RALROVO.Core.Extensions
     using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
     using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
     using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
-    using RALROVO.SharkPLC.IDE.Definitions.Structure;
     using System;
     using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 

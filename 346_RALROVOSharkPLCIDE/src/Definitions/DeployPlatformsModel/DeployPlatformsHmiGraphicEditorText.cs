@@ -1,9 +1,5 @@
-using RALROVO.App.Definitions;
-using RALROVO.App.Definitions.UI.InstanceEditor;
-using RALROVO.App.Definitions.UI.Platforms;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.UI;
 using RALROVO.Core.Persistence;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;

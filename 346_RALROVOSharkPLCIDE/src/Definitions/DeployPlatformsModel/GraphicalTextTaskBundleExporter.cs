@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.HwTools.HwSettings;
 using System;
 using System.IO;
 

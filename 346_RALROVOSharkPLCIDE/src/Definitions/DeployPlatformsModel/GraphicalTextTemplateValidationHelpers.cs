@@ -1,14 +1,11 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Text;
-using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel.HmiModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Text.TextGadgetExport;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
-using RALROVO.SharkPLC.IDE.HmiData.Model.Types;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.Text;
 using System;

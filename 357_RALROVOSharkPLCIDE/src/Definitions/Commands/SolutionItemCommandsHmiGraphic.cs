@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using System.Windows.Input;
-using RALROVO.SharkPLC.IDE.Infrastructure.Solution;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 {

@@ -5,32 +5,21 @@ using System.IO;
 
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Validation;
 
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Nt;
-using RALROVO.Core.Reflection;
-using RALROVO.Core.Text;
 
-using RALROVO.ApplicationModel.Infrastructure.Document.Resources.TreeDragAndDrop;
 
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.Bundling;
-using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.Tasks;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 
 using RALROVO.SharkPLC.IDE.Solution;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
-using RALROVO.SharkPLC.IDE.Definitions.GraphicalBuild.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Behavior.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.Synchronization;
-using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Tasks;
 
-using RALROVO.SharkPLC.IDE.Definitions.Build.Definitions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 {

@@ -1,5 +1,4 @@
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.Serializer;
 using RALROVO.SharkPLC.IDE.Definitions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor

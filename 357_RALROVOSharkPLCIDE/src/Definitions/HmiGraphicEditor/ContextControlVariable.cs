@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Services;
 using RALROVO.Core.Nt;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.Compiler.STLib;

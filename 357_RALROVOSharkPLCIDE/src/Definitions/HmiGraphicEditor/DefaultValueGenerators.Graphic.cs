@@ -7,9 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using RALROVO.Core;
-using RALROVO.Core.Diagnostics;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.FullFramework.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Nt;
 using RALROVO.SharkPLC.Compiler.STLib;
@@ -20,7 +18,6 @@ using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.Resources.Properties;
 using RALROVO.SharkPLC.ImageParser;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 

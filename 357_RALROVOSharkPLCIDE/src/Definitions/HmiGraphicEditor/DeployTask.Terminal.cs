@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.Exporters;
 using System.ComponentModel.Composition;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor

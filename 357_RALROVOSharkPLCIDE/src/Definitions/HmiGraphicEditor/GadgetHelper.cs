@@ -9,12 +9,9 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;
-using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
-using RALROVO.Core.Nt.Compression;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.HmiEditorPane;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Resources;
 

@@ -9,8 +9,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HistoryEngine;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.HmiDataInitializer;
-using RALROVO.SharkPLC.IDE.Views.Converters;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using Color = System.Windows.Media.Color;
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.Solution;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 using RALROVO.SharkPLC.IDE.Definitions.Events;

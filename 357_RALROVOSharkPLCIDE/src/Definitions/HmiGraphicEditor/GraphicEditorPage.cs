@@ -7,7 +7,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;

@@ -1,5 +1,4 @@
 using System;
-using RALROVO.SharkPLC.IDE.Definitions.SettingModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System;
 using RALROVO.Core.Persistence.Serialization;

@@ -4,13 +4,9 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Controls.Wpf.Converters;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.NetCore.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.Compiler.AstNodes.DataTypes;
-using RALROVO.SharkPLC.Compiler.AstNodes.DataTypes.Declarations;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Core;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.IDE.Definitions.GenericProperty;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor

@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Utilities;
 using RALROVO.SharkPLC.IDE.Core;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using System;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using RALROVO.ApplicationModel.Definitions;
-using RALROVO.ApplicationModel.Services;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Nt;
 

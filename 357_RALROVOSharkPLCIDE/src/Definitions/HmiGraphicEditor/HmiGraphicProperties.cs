@@ -4,18 +4,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Infrastructure.Commands;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.UI.Infrastructure.Document;
-using RALROVO.Core.Comparison;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.SharkPLC.Compiler.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.Resources.Images;
 using RALROVO.Core.Nt;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor

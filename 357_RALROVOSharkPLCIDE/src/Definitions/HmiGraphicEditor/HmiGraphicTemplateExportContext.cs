@@ -1,9 +1,7 @@
 using System.Linq;
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Infrastructure.ActionSupport;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.UndoModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Controller.PropertyGrid;
 using System.Collections.Generic;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor {

@@ -1,11 +1,9 @@
 using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.UI.ModelData;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.IDE.Controller.PropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor {

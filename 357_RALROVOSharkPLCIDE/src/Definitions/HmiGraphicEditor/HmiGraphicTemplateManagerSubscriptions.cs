@@ -2,10 +2,8 @@ using System;
 using System.Collections.Concurrent;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Nt;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 

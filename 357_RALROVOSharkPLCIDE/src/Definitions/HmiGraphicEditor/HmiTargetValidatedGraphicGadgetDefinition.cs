@@ -1,6 +1,5 @@
 using System;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.UndoModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {//base class for HMI controls that are only allowed to be used in specific UI targets. This is necessary to disable

@@ -1,8 +1,5 @@
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.ExecutableImage.IO;
-using RALROVO.SharkPLC.ExecutableImage.Representation.Variables.ValueEditors;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Trending;
 using RALROVO.SharkPLC.IDE.ValueEditors;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor

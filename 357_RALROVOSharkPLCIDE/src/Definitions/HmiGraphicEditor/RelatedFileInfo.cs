@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.IO;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor

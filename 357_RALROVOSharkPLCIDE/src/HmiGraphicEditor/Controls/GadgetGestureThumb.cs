@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel;
-using RALROVO.Controls.Extensions;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;

@@ -14,7 +14,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.DataModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.ResourceDictionaries;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Properties;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using System;
 using System.Collections.Generic;

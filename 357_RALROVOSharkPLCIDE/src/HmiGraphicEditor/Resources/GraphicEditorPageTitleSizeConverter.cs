@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Data;
 using Microsoft.Practices.Composite;
 using System.Windows;
-using RALROVO.Core.Enums;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Resources
 {

@@ -1,7 +1,6 @@
 using System.Windows.Media;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.View.Structure;
 using RALROVO.Controls.Wpf;
 using RALROVO.Controls.Wpf.HmiDragAndDrop;
 using RALROVO.Core.Extensions;
@@ -9,9 +8,6 @@ using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Views;
-using RALROVO.SharkPLC.IDE.Hmi.Definitions;
-using RALROVO.SharkPLC.IDE.Hmi.Resources;
-using RALROVO.SharkPLC.IDE.Hmi.Views;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Resources;
 using Strings = RALROVO.SharkPLC.IDE.HmiGraphicEditor.Resources.Strings;
 using RALROVO.SharkPLC.IDE.Views;

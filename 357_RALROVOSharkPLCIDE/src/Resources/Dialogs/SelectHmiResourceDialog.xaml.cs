@@ -4,19 +4,14 @@ using System.Windows.Input;
 
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Definitions.Contract.Base;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
-using RALROVO.SharkPLC.IDE.Controls.Wpf.File;
 
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Model;
 
 using RALROVO.Controls.Wpf;
-using RALROVO.Core.Helpers;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Proxy;
 
 namespace RALROVO.SharkPLC.IDE.Resources.Dialogs
 {

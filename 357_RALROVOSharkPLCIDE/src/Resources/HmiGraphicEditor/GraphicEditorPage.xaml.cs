@@ -1,6 +1,5 @@
 using RALROVO.Controls.Wpf;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Templates;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Controls;
 using System;
 using System.Windows;

@@ -1,18 +1,13 @@
 #region
 
-using Bindable.Linq.Helpers;
 using RALROVO.Controls.Wpf;
-using RALROVO.Core.Definitions;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.ResourcesManager;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.Views.Controls.Hmi;
-using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.Converters;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

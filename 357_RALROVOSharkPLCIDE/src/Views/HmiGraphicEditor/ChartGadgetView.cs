@@ -3,11 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using RALROVO.ApplicationModel.Infrastructure.Notification;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.Specifications.HmiGraphicEditor;
 using Math = System.Math;
 
 #endregion

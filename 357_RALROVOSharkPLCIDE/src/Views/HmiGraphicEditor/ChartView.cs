@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Localization;
 using RALROVO.SharkPLC.IDE.HmiData;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using RALROVO.Controls.Wpf.Primitives;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.Views.Primitives;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {

@@ -1,22 +1,14 @@
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Customization;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Controls.Wpf.Binding;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.SharkPLC.IDE.Customization;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.HardwareModel;
-using RALROVO.SharkPLC.IDE.Definitions.ImageResources;
 using RALROVO.SharkPLC.IDE.Definitions.Resources;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DocumentIO;
-using RALROVO.SharkPLC.IDE.Documentation;
 using RALROVO.SharkPLC.IDE.Resources;
-using RALROVO.SharkPLC.IDE.Resources.Commands;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,11 +1,8 @@
-using RALROVO.ApplicationModel.Infrastructure.Commands;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Observables;
-using RALROVO.SharkPLC.IDE.Resources.HMI.GraphicEditor;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Input;
-using RALROVO.ApplicationModel.Infrastructure.WebView;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
@@ -10,21 +8,15 @@ using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.ViewModel;
-using RALROVO.SharkPLC.IDE.ExecutionEngine;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
-using RALROVO.SharkPLC.IDE.PluginAssets;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Views.Hmi;
-using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.Input;
-using RALROVO.SharkPLC.IDE.Views.Settings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Xml.Linq;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Infrastructure.Command;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {

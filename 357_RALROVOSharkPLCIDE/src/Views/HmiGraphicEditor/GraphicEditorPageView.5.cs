@@ -24,7 +24,6 @@ using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.Model;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
 using RALROVO.ApplicationModel;
-using RALROVO.SharkPLC.IDE.Hmi.Base.Views.HmiSymbolParameters;
 using RALROVO.Core.Collections;
 using System.Windows.Controls;
 using RALROVO.ApplicationModel.Lookup;

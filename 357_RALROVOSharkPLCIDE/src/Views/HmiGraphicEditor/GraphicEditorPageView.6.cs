@@ -1,9 +1,7 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
-using RALROVO.Controls.Wpf.GraphicEditor;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.NotificationModel.Persistence.Document;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor;
@@ -20,7 +18,6 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     using RALROVO.Core.Persistence.Serialization;
     using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
     using System.Windows.Input;
-    using RALROVO.ApplicationModel.Services;
 
     public partial class GraphicEditorPageView : ModelViewModel<GraphicEditorPage>, IGraphicEditorPageView
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Infrastructure.Document.Editor;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;

@@ -1,7 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Views;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Infrastructure.Document;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions;

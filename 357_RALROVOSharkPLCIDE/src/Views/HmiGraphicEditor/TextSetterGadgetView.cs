@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.DataStructures;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.Compiler;

@@ -4,7 +4,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 
 using RALROVO.Controls.Wpf;
 
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Descriptors;
 using RALROVO.SharkPLC.IDE.HmiData;
 
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;

@@ -7,7 +7,6 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions;
-using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using Rectangle = RALROVO.SharkPLC.IDE.HmiData.Rectangle;
 using Image = RALROVO.SharkPLC.IDE.HmiData.Image;

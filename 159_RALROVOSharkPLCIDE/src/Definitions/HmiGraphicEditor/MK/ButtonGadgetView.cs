@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Descriptors;
 using RALROVO.SharkPLC.IDE.HmiData;
 
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Views.Properties;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;

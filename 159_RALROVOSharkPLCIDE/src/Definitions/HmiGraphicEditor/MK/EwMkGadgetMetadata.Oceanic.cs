@@ -5,16 +5,9 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.Visual;
-using RALROVO.SharkPLC.IDE.Definitions.ETS;
-using RALROVO.SharkPLC.IDE.Definitions.HmiBase;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.HmiLinks;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.Solution;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Hmi.Editors.HmiGraphicsEditor;
-using RALROVO.SharkPLC.IDE.Hmi.Editors.HmiGraphicsEditor.AddIns;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {

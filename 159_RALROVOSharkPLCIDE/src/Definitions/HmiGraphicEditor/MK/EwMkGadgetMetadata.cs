@@ -2,20 +2,11 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.DocumentItemProperties;
-using RALROVO.ApplicationModel.Infrastructure.Document.DocumentItemProperties.ValueConversions;
-using RALROVO.ApplicationModel.Infrastructure.Services;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Controls;
-using RALROVO.SharkPLC.IDE.Definitions.Graphic.Controls;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Services;
-using RALROVO.SharkPLC.IDE.Definitions.ValidationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
-using RALROVO.SharkPLC.IDE.Definitions.Projects;
-using RALROVO.Core.Text;
 using GT = RALROVO.Core.Gettext.GT;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK

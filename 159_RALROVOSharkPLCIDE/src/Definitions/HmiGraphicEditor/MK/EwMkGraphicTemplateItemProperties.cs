@@ -2,17 +2,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
     using System;
     using RALROVO.ApplicationModel.Infrastructure.Document;
-    using RALROVO.ApplicationModel.Infrastructure.Document.DocumentItemProperties;
-    using RALROVO.ApplicationModel.Infrastructure.Document.DocumentItemProperties.ValueConversions;
-    using RALROVO.ApplicationModel.Infrastructure.Services;
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-    using RALROVO.Core.DataStructures;
-    using RALROVO.SharkPLC.IDE.Definitions.ValueConversions;
-    using RALROVO.SharkPLC.IDE.Definitions.FileDescriptors;
     using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-    using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Services;
-    using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.IO;
-    using RALROVO.SharkPLC.IDE.Definitions.Projects;
     using RALROVO.SharkPLC.IDE.Definitions;
     using GT = RALROVO.Core.Gettext.GT;
 

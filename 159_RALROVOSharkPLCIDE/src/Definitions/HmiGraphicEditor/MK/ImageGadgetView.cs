@@ -1,10 +1,5 @@
-using RALROVO.CoreLibrary.DataTypes;
-using RALROVO.CoreLibrary.Utils;
-using RALROVO.CoreLibrary.WPF;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Properties;
-using RALROVO.SharkPLC.IDE.Utils;
 using RALROVO.SharkPLC.IDE.Hmi.Base;
 using System;
 using System.Windows;
@@ -12,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;
 using System.Windows.Markup;
-using RALROVO.SharkPLC.IDE.Definitions.MetaData;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using static RALROVO.Drivers.Sscp.Client.HmiAllocationStructs;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

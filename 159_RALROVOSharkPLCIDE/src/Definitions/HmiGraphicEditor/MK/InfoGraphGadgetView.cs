@@ -1,11 +1,6 @@
-using RALROVO.CoreLibrary.DataTypes;
-using RALROVO.CoreLibrary.Utils;
-using RALROVO.CoreLibrary.WPF;
 using RALROVO.Core.Extensions;
 using RALROVO.Controls.Wpf;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Properties;
-using RALROVO.SharkPLC.IDE.Utils;
 using RALROVO.SharkPLC.IDE.Hmi.Base;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK;
 using System;
@@ -14,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;
 using System.Windows.Markup;
-using RALROVO.SharkPLC.IDE.Definitions.MetaData;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using static RALROVO.Drivers.Sscp.Client.HmiAllocationStructs;
 

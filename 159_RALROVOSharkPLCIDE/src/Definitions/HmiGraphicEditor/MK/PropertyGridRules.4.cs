@@ -1,31 +1,16 @@
-using RALROVO.ApplicationModel.Infrastructure.Processes;
-using RALROVO.ApplicationModel.Infrastructure.Processes.BuiltIn;
-using RALROVO.ApplicationModel.Model.Collection;
-using RALROVO.ApplicationModel.View.AvalonDock;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.Visitors;
-using RALROVO.SharkPLC.IDE.Definitions.SerialConnection;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Infrastructure.Downloading;
-using RALROVO.SharkPLC.IDE.Infrastructure.TargetCommunication;
-using RALROVO.SharkPLC.IDE.Views.HmiGraphicViews;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions;
-using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
 using RALROVO.SharkPLC.IDE.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Hmi.Base.Helper;
-using RALROVO.SharkPLC.IDE.Hmi.Base.Utilities;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.CustomObject;
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.Palettes;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.MK;
 using MG = RALROVO.Controls.Wpf;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK {

@@ -10,9 +10,7 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMk;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog;
-using RALROVO.SharkPLC.IDE.Hmi.Base.PropertyFlags;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Views;
 

@@ -2,12 +2,8 @@ using System;
 
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Persistence;
-using RALROVO.ApplicationModel.Infrastructure.Presentation;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Presentation.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Presentation.HmiGraphicEditor.Commands;
 using RALROVO.SharkPLC.IDE.Views.HmiEditor;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 

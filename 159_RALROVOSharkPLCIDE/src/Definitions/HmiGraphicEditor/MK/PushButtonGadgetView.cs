@@ -1,16 +1,10 @@
-using RALROVO.CoreLibrary.DataTypes;
-using RALROVO.CoreLibrary.Utils;
-using RALROVO.CoreLibrary.WPF;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Properties;
-using RALROVO.SharkPLC.IDE.Utils;
 using RALROVO.SharkPLC.IDE.Hmi.Base;
 using System.Windows;
 using System.Windows.Controls;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;
 using System.Windows.Markup;
-using RALROVO.SharkPLC.IDE.Definitions.MetaData;
 using static RALROVO.Drivers.Sscp.Client.HmiAllocationStructs;
 
 

@@ -1,9 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
-	using RALROVO.SharkPLC.IDE.Definitions.IconManager;
 	using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-	using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 	using System.Linq;
 	using System.Windows.Media;
 

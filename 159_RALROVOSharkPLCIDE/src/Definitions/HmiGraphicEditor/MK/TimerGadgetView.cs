@@ -1,7 +1,6 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
 	using RALROVO.Core.Extensions;
-	using RALROVO.SharkPLC.IDE.Definitions.Constants;
 	using RALROVO.SharkPLC.IDE.HmiData;
 	using RALROVO.SharkPLC.IDE.HmiEditor.MK;
 	using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;

@@ -1,12 +1,8 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
 	using RALROVO.Core.Extensions;
-	using RALROVO.SharkPLC.IDE.Definitions.Constants;
-	using RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Hmi.DesignTime;
 	using RALROVO.SharkPLC.IDE.HmiData;
 	using RALROVO.SharkPLC.IDE.HmiEditor.MK;
-	using RALROVO.SharkPLC.IDE.Interfaces.HmiGraphicEditor;
-	using RALROVO.SharkPLC.IDE.ValueEditors.HmiGraphicEditor;
 	using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 	using System;
 	using RALROVO.Controls.Wpf;

@@ -4,10 +4,7 @@ using S = RALROVO.SharkPLC.IDE.Resources.Localization.Strings;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using System.ComponentModel.Composition;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.PropertyEditors;
 using System.Windows.Controls;
-using RALROVO.SharkPLC.IDE.Definitions.ItemTypes;
-using RALROVO.SharkPLC.IDE.Definitions.ItemTypes.HmiGraphicEditor;
 using System.Windows;
 using RALROVO.Controls.Wpf;
 

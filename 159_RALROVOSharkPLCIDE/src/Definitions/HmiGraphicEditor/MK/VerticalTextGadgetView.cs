@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.HmiData.Settings;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 

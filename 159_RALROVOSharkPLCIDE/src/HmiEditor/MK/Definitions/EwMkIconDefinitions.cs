@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor;
 
 namespace RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions {    

@@ -1,10 +1,6 @@
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.HmiEditor.StandardTemporaryPropertiesHelpers;
 using System.Text;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.HmiTextTemplate;
-using RALROVO.SharkPLC.IDE.Definitions.Base.ModeCommon;
-using RALROVO.SharkPLC.IDE.Definitions.View.ModelFocus;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.TerminalTextTemplateExport
 {

@@ -1,8 +1,6 @@
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.HmiEditor.StandardTemporaryPropertiesHelpers;
 using System.Text;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.HmiTextTemplate;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 

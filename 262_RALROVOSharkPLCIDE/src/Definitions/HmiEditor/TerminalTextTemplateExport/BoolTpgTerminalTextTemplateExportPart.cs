@@ -1,8 +1,6 @@
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.HmiEditor.StandardTemporaryPropertiesHelpers;
 using System.Text;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.HmiTextTemplate;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.TerminalTextTemplateExport
 {

@@ -8,15 +8,12 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Definitions.View {
     using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.ApplicationModel.View.SimplePropertyGrid;
     using RALROVO.Core;
-    using RALROVO.Core.Exceptions;
     using RALROVO.Core.Extensions;
     using RALROVO.Core.Gettext;
     using RALROVO.SharkPLC.Compiler.STLib;
     using RALROVO.SharkPLC.IDE.Definitions;
     using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
-    using RALROVO.SharkPLC.IDE.Definitions.HmiEditor.View;
     using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-    using RALROVO.SharkPLC.IDE.Definitions.View.STDeclarationEditor;
     using RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules;
     using RALROVO.SharkPLC.IDE.HmiEditor.Definitions.SolutionModel;
     using Microsoft.Win32;

@@ -5,7 +5,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence;
-using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ExecutableImage;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Text.Linq;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ExecutableImage;

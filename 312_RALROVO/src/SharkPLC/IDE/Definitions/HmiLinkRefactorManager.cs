@@ -9,19 +9,14 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using System.Text.RegularExpressions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
-using RALROVO.ApplicationModel.Infrastructure.Events;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.ApplicationModel.Definitions.DocumentProperties;
-using RALROVO.ApplicationModel.Infrastructure.Data;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
-using RALROVO.SharkPLC.IDE.Definitions.DescriptiveModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts;
-using RALROVO.SharkPLC.IDE.Core.DataStorages.Bootstrap;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

@@ -1,9 +1,6 @@
-using RALROVO.ApplicationModel.Coders.Text;
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Utility.ViewController;
-using RALROVO.ApplicationModel.Utility.ViewController.DockViews;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -13,7 +13,6 @@ using RALROVO.Core.Extensions;
 
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Text;
@@ -29,7 +28,6 @@ using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiData.MenuModel;
-using RALROVO.SharkPLC.IDE.Views.Solution;
 using System.ComponentModel;
 
 using RALROVO.Core.Persistence.Serialization;

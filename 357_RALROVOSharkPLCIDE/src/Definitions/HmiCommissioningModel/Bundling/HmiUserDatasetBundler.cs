@@ -5,23 +5,17 @@ using System.Threading.Tasks;
 
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Validation;
 
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Io;
 using RALROVO.Core.Nt;
-using RALROVO.Core.Reflection;
-using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.Bundling;
-using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.Tasks.Fingerprinter;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;

@@ -13,21 +13,12 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.FbdEditor;
-using RALROVO.SharkPLC.IDE.Definitions.Search;
-using RALROVO.SharkPLC.IDE.Definitions.SearchBar;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.TemplateModel.ObjectPath;
-using RALROVO.SharkPLC.IDE.Definitions.Unit.Simulation;
-using RALROVO.SharkPLC.IDE.Definitions.Variable;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Resources;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using RALROVO.SharkPLC.IDE.Views.SelectVariableDialog;
-using RALROVO.SharkPLC.IDE.Views.Solutions;
-using RALROVO.SharkPLC.IDE.Views.Variable;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Hardware;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog
 {

@@ -2,18 +2,13 @@ using System;
 using System.Runtime.Serialization;
 
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.ViewModels.Document;
 using RALROVO.Controls.Wpf;
-using RALROVO.SharkPLC.IDE.Definitions.Images;
-using RALROVO.SharkPLC.IDE.Definitions.Standard;
 
 using RALROVO.SharkPLC.IDE.HmiData;
 
-using RALROVO.SharkPLC.IDE.Settings;
 
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 
-using RALROVO.SharkPLC.IDE.Views.Project.Hmi;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic
 {

@@ -2,15 +2,9 @@ using System;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Controls.Wpf;
-using RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
-using RALROVO.SharkPLC.IDE.Gadgets.Common;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.Views;
-using RALROVO.SharkPLC.IDE.Views.Graphic;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
-using RALROVO.SharkPLC.Compiler.Workspace;
-using RALROVO.SharkPLC.Compiler.Common;
-using RALROVO.SharkPLC.Compiler.Project;
 using RALROVO.SharkPLC.IDE.Definitions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic

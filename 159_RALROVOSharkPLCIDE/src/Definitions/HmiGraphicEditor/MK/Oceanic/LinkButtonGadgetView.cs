@@ -1,7 +1,6 @@
 using System.Windows;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions;
-using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 
 using BrushesMK_Oceanic = RALROVO.SharkPLC.IDE.HmiEditor.MK.BrushesMK_Oceanic;
 

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK;
-using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System.Windows;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Controls.Wpf;
-using RALROVO.SharkPLC.IDE.Definitions.HmiData;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
 using RALROVO.SharkPLC.IDE.HmiData;

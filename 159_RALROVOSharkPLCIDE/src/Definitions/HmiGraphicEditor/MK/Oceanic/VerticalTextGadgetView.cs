@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.HmiData.EmbeddedWizard.MK;
-using RALROVO.SharkPLC.IDE.Definitions.HmiData;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
 using RALROVO.SharkPLC.IDE.HmiData;

@@ -11,22 +11,12 @@ using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Query;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.IdeEngine;
-using RALROVO.SharkPLC.IDE.Definitions.InterfaceControl;
-using RALROVO.SharkPLC.IDE.Definitions.NavigationExplorer;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.IdeEngine.Command;
-using RALROVO.SharkPLC.IDE.Definitions.Commands.PrototypeManagement;
-using RALROVO.SharkPLC.IDE.Definitions.Oem;
-using RALROVO.SharkPLC.IDE.Definitions.Properties;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ProjectDefinition;
-using RALROVO.SharkPLC.IDE.Definitions.Workspace;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.Bundling;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Behavior

@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Commands;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;

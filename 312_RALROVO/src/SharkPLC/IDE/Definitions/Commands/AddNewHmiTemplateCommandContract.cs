@@ -3,7 +3,6 @@ using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Views.Dialog.NewHmiTemplateDialog;
 using static RALROVO.ApplicationModel.Infrastructure.RC;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands

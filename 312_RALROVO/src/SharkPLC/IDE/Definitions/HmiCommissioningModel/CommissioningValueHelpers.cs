@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.Core;
 using RALROVO.Core.Extensions;

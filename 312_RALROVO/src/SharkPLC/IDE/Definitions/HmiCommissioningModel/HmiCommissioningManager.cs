@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Exceptions;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Nt;
 using RALROVO.Core.Utility;

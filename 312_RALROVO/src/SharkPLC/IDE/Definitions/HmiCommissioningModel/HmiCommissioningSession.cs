@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Platforms.Base;
 using RALROVO.Core.Utility;
 using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
@@ -17,7 +16,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.Controls.Wpf;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.SharkPLC.IDE.Definitions.ModeModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
 

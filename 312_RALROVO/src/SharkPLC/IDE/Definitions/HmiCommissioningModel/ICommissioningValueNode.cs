@@ -6,7 +6,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 
-using Bindable.Linq.Collections;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel
 {

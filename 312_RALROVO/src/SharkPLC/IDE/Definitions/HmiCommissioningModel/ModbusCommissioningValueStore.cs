@@ -4,7 +4,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;

@@ -1,7 +1,6 @@
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationModel.Modbus;
 

@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.IDE.Definitions.BinaryStructModel;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.ImageParser.TypeModel;

@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.Definitions.Session;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core;
@@ -8,9 +7,6 @@ using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.Devices;
-using RALROVO.SharkPLC.IDE.Definitions.Internal;
-using RALROVO.SharkPLC.IDE.Definitions.PackageModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.ImageParser.TypeModel;

@@ -11,10 +11,8 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.CommunicationModel;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
-using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel.Contracts;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 {

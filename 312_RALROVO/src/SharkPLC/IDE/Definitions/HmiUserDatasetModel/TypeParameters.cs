@@ -2,7 +2,6 @@ using System;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
-using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel.CallableModel;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 using static RALROVO.Core.Gettext.GT;
 using static RALROVO.Core.Gettext.SH;

@@ -19,18 +19,8 @@ using System.Windows.Controls;
 using RALROVO.SharkPLC.Compiler.STLib;
 using DialogVariableView = RALROVO.SharkPLC.IDE.Views.SelectVariableDialog.DialogVariableView;
 using RALROVO.ApplicationModel.View.Sorting;
-using RALROVO.ApplicationModel.View.Filtering.Strings;
-using RALROVO.ApplicationModel.View.Filtering.ItemPredefined;
-using RALROVO.ApplicationModel.View.Filtering.ItemTypeDependent;
-using RALROVO.ApplicationModel.View.Filtering.Numeric;
-using RALROVO.ApplicationModel.View.Filtering.QuodLibet;
-using RALROVO.Core.Collections.Constants;
-using RALROVO.ApplicationModel.View.Filtering.MarkupExtensions;
 using System.Windows;
 using System.ComponentModel;
-using RALROVO.ApplicationModel.View.Selectors;
-using RALROVO.ApplicationModel.View.Converters.Base;
-using RALROVO.Core.Modeling.Linq;
 using System.Threading;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Extensions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.View.LookupWindow;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.Core.Text;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor

@@ -4,19 +4,10 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Extensions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.View.LookupWindow;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.ApplicationModel.IEC61131.IECPoint;
-using RALROVO.ApplicationModel.IEC61131.Instruction;
-using RALROVO.Core.Text;
-using RALROVO.ApplicationModel.Environment.Extensions;
-using RALROVO.SharkPLC.PlcDevice;
 using RALROVO.SharkPLC.IDE.HwTools;
-using RALROVO.SharkPLC.IDE.HwTools.HwDi;
-using RALROVO.SharkPLC.IDE.HwTools.HwAi;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 {

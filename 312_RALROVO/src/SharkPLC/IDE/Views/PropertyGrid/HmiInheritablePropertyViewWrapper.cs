@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.ValueEditor;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Resources;
 
 namespace RALROVO.SharkPLC.IDE.Views.PropertyGrid

@@ -1,5 +1,4 @@
 using System;
-using RALROVO.Core.Interfaces;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;

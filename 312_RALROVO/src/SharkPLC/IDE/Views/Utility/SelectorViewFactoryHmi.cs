@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.Terminal.Base;
-using RALROVO.SharkPLC.IDE.Definitions.ValueEditor;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor;
 using RALROVO.SharkPLC.IDE.Views.SolutionModel;

@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.Plugin;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData.MenuModel;

@@ -1,5 +1,4 @@
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.HmiData.MenuModel;

@@ -23,7 +23,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
-using RALROVO.ApplicationModel.Infrastructure.GlobalContext;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.HmiCommissioningModel.Bundling
 {

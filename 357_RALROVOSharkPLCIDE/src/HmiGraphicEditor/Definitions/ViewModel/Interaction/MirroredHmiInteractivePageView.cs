@@ -7,16 +7,13 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
-using RALROVO.ApplicationModel.ViewModels;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Views.GraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Executable;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using Color = System.Windows.Media.Color;
 

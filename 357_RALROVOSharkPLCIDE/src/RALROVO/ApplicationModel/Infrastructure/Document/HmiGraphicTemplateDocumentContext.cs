@@ -8,7 +8,6 @@ using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.Serializer;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
 using RALROVO.SharkPLC.IDE.Infrastructure;

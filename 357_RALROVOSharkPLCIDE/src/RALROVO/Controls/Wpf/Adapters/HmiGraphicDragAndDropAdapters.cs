@@ -5,7 +5,6 @@ using RALROVO.Controls.Wpf.HmiDragAndDrop;
 using RALROVO.Core.Extensions;
 using RALROVO.DataModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.HmiResourcesModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using System;

@@ -5,8 +5,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.ConfigurationStructure;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.Exports;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 {

@@ -7,20 +7,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Shapes;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Dialog;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Extensions.Linq;
 using RALROVO.SharkPLC.IDE.Core;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
-using RALROVO.SharkPLC.IDE.Definitions.PlcProject.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.Terminal.Base;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.Validation.Base;
-using RALROVO.SharkPLC.IDE.Definitions.StyleManagement.Wrappers;
-using RALROVO.SharkPLC.IDE.Definitions.StyleManagement;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base

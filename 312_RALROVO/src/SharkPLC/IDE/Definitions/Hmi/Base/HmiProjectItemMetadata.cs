@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.IDE.Definitions.FbdEditor;
 using RALROVO.SharkPLC.IDE.SimpleMode;
 
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;

@@ -8,7 +8,6 @@ using RALROVO.Core;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.Compiler.STLib;
 using XmlChar = System.UInt16;
 using Program = RALROVO.SharkPLC.Compiler.STLib.Program;
@@ -23,8 +22,6 @@ using static RALROVO.SharkPLC.IDE.Definitions.VariablePredicates;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.ConfigurationStructure;
-using RALROVO.SharkPLC.IDE.Definitions.StLibraryDefinitions.Hmi;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 {

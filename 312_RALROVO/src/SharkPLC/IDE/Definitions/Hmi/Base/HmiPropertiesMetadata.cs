@@ -6,7 +6,6 @@ using RALROVO.Core;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.IDE.Definitions.StLibraryDefinitions.Hmi;
 using XmlChar = System.UInt16;
 using Program = RALROVO.SharkPLC.Compiler.STLib.Program;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
@@ -19,7 +18,6 @@ using static RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;
 using RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.ConfigurationStructure;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 {

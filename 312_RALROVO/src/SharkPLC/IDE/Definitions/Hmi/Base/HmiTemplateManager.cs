@@ -35,9 +35,7 @@ using RALROVO.Core.Logging;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Persistence.Serialization;
 
-using RALROVO.Core.Math.Expressions.Properties;
 
-using Bindable.Linq.Collections;
 using System.Threading;
 
 using Type = System.Type;

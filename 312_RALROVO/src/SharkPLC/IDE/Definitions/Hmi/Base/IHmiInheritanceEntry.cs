@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using RALROVO.Core.Persistence.Serialization;
 
-using Bindable.Linq.Collections;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 {

@@ -8,16 +8,13 @@ using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.ExecutableImage.Elements;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiLink;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.LoadedExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.Utility;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;
 using RALROVO.SharkPLC.ImageParser;
 

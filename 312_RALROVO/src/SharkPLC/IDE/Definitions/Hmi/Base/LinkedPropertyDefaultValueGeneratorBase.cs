@@ -1,7 +1,5 @@
 using System;
 
-using RALROVO.ExceptionHandling;
-using RALROVO.SharkPLC.IDE.Definitions.Base;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base

@@ -1,5 +1,4 @@
 using RALROVO.Controls.Wpf;
-using RALROVO.SharkPLC.IDE.ValueEditors.Views;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel;
-using RALROVO.Controls.Wpf.Dialogs;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 
 

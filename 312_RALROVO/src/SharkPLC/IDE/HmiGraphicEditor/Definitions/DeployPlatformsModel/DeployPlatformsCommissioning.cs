@@ -8,7 +8,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.DeployPlatformsModel
 {

@@ -7,7 +7,6 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
-using RALROVO.SharkPLC.IDE.Views.CommonDialogs;
 using RALROVO.SharkPLC.IDE.Views.PropertyGrid;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors

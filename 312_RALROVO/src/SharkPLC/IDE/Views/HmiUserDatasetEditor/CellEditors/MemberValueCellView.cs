@@ -9,7 +9,6 @@ using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors

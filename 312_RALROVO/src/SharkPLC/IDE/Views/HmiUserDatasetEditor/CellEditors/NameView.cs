@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using System;
 using System.Linq;
 

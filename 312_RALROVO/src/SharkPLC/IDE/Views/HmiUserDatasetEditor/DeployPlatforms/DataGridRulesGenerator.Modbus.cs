@@ -6,9 +6,7 @@ using RALROVO.ApplicationModel;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.View.CommonRules;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.Controls.Wpf.Utilities;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Platforms;
@@ -19,7 +17,6 @@ using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.View;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.DeployPlatforms

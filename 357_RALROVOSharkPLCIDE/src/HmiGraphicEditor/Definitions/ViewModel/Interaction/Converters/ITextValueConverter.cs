@@ -8,7 +8,6 @@ using RALROVO.Core.Utility;
 
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
-using RALROVO.SharkPLC.IDE.Definitions.ValueAccessor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Diagnostics;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Converters

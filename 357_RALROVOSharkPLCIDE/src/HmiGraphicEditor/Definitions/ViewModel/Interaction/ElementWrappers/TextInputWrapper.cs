@@ -5,13 +5,11 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Converters;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
-using RALROVO.SharkPLC.IDE.Definitions.LibraryModel.BuiltInModel;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Wrappers;
 

@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.SymbolEditor;
 using RALROVO.SharkPLC.IDE.Refactor;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 

@@ -5,7 +5,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 using System.Globalization;
-using RALROVO.SharkPLC.IDE.Definitions.LibraryModel.BuiltInModel;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Evaluators_Refactor
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.Controls.Wpf.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;

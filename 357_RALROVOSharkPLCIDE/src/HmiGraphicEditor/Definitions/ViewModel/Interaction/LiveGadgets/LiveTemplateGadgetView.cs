@@ -5,8 +5,6 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Elements;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Layout;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Vector;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.LiveGadgets

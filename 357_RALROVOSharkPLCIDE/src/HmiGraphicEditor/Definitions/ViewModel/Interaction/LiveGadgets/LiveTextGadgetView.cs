@@ -1,8 +1,6 @@
 using System.Windows;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Layout;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Vector;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using RALROVO.Core.Gettext;
 

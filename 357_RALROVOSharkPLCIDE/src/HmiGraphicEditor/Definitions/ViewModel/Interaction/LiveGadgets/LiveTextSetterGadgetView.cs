@@ -7,10 +7,7 @@ using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.El
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Elements;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Evaluators_Refactor;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Layout;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Vector;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
-using RALROVO.SharkPLC.Compiler.PclModel;
 using RALROVO.SharkPLC.ImageParser;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.LiveGadgets

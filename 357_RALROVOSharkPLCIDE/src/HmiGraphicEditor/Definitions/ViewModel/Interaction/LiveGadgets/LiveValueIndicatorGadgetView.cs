@@ -4,8 +4,6 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Evaluators_Refactor;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Layout;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Vector;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.LiveGadgets

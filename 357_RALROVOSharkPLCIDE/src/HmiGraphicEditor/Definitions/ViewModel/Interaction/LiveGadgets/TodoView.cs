@@ -1,7 +1,5 @@
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Layout;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.HmiGraphicEditor.Vector;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using MsColor = System.Windows.Media.Colors;
 using MsDataGrid = System.Windows.Controls.DataGrid;

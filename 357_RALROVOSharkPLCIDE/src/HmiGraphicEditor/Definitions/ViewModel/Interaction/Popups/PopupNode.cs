@@ -1,5 +1,4 @@
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.IDE.Views.GraphicEditor;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using System.Collections.Generic;
 

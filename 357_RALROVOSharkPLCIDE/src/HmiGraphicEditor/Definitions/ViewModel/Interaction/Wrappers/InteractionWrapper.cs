@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.Core.Extensions.Collections;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using System.Windows;
 using System.Windows.Input;

@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Gettext;
-using RALROVO.ValvaFen.IDE.Definitions.Commands;
 
 namespace RALROVO.ValvaFen.IDE.Definitions.Menu
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.ValvaFen.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.ValvaFen.IDE.HmiData;
 
 namespace RALROVO.ValvaFen.IDE.Views.HmiGraphicEditor
 {

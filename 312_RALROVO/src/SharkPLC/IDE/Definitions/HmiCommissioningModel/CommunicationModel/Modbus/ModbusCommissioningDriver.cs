@@ -2,8 +2,6 @@ using RALROVO.Core.Utility;
 using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
-using RALROVO.SharkPLC.IDE.Definitions.Compilation.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.IoConfigurationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.ImageParser;
