@@ -16,6 +16,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 
 namespace RALROVO.SharkPLC.IDE.Views
 {

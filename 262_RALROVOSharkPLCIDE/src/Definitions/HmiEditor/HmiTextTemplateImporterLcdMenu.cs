@@ -17,6 +17,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Refactor;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {

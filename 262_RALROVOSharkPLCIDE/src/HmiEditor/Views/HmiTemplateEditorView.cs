@@ -31,6 +31,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.TextFormatting;
+using RALROVO.SharkPLC.IDE.Views.HmiEditor;
 using Vma = RALROVO.SharkPLC.IDE.Definitions.HmiEditor.HmiTextTemplateMemoryValidatorBase;
 
 namespace RALROVO.SharkPLC.IDE.HmiEditor.Views

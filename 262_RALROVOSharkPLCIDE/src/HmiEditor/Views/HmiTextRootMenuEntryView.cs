@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.IDE.Views.HmiEditor;
 namespace RALROVO.SharkPLC.IDE.HmiEditor.Views
 {
     using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;

@@ -17,6 +17,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Views;
+using RALROVO.ApplicationModel;
 using static RALROVO.Controls.Wpf.BitmapCache;
 using static RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.HmiGadgetExplorerCommands;
 #pragma warning disable 1591

@@ -24,6 +24,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
     using RALROVO.ApplicationModel;

@@ -8,6 +8,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
+using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {

@@ -12,6 +12,7 @@ using RALROVO.SharkPLC.ImageParser;
 using System;
 using System.ComponentModel.Composition;
 using System.Linq;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 
 // ReSharper disable once CheckNamespace

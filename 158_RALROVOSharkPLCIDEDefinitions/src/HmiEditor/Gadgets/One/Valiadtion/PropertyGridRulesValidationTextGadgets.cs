@@ -6,6 +6,7 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.Gadgets.One.Valiadtion

@@ -3,6 +3,7 @@
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
+using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 
 #endregion
 

@@ -19,6 +19,7 @@ using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.Utility;
 using Microsoft.Practices.Composite.Presentation.Events;
+using RALROVO.ApplicationModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

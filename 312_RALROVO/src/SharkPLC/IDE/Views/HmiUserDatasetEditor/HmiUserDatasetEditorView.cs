@@ -19,6 +19,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Lookup;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.Console;
 using RALROVO.SharkPLC.IDE.Views.Utility;
+using RALROVO.ApplicationModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 {

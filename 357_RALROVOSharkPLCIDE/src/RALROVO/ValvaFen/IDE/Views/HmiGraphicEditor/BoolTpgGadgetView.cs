@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
+using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
+using RALROVO.SharkPLC.IDE.HmiData;
 
 namespace RALROVO.ValvaFen.IDE.Views.HmiGraphicEditor
 {
