@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.Composition;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel

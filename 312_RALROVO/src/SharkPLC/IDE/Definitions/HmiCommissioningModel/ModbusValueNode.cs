@@ -1,3 +1,4 @@
+using System;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Platforms;
 using RALROVO.Core.Utility;

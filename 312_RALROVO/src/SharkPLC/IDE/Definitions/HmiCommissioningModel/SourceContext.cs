@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
