@@ -4,6 +4,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using static RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.SharkPLC.IDE.Views.Dialog.NewHmiTemplateDialog;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 {
