@@ -74,5 +74,14 @@ namespace RALROVO.Domain2.Shared.Exception
         /// Unknown error
         /// </summary>
         UNKNOWN_ERROR = 100,
+
+        // the domain wrapper client 350's codes this server has none of (their numbers are given
+        // by no part)
+        LOGIN_BAD_PASSWORD = 101,
+        LOGIN_BAD_USERNAME = 102,
+        LOGIN_NOT_REGISTERED = 103,
+        LOGIN_NEW_USER_NO_MATCHING_AUTH_METHOD = 104,
+        DB_CONNECTION_ERROR = 105,
+        DB_DATA_BAD_TYPE = 106,
     }
 }
