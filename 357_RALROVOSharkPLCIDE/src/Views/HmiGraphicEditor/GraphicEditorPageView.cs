@@ -34,7 +34,6 @@ using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;
 using RALROVO.SharkPLC.IDE.Shell;
 using RALROVO.SharkPLC.IDE.Solution;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
 using BaseCommands = RALROVO.ApplicationModel.Definitions.Commands.BaseCommands;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor

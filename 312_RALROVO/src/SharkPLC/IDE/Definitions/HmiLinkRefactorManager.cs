@@ -18,7 +18,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.WebExport;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

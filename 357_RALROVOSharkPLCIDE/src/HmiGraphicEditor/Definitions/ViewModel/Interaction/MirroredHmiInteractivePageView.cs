@@ -15,7 +15,6 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
 using Color = System.Windows.Media.Color;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction

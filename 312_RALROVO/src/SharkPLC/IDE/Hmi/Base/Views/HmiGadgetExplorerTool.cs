@@ -22,7 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using BaseCommands = RALROVO.ApplicationModel.Definitions.Commands.BaseCommands;
 namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 {
