@@ -3,8 +3,8 @@ using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Views.Dialog.NewHmiTemplateDialog;
 using static RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.SharkPLC.IDE.Views.Dialog.NewHmiTemplateDialog;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 {

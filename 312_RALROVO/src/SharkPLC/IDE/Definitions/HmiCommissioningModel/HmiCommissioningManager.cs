@@ -1,9 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Runtime.InteropServices;
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Exceptions;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Nt;
 using RALROVO.Core.Utility;

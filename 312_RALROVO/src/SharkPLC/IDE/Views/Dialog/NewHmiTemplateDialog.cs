@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Code.Library;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Dialog;
@@ -16,11 +15,11 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Resources;
-using RALROVO.SharkPLC.IDE.Solution.Infrastructure.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.Utility;
 using Microsoft.Practices.Composite.Presentation.Events;
+using RALROVO.ApplicationModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

@@ -6,7 +6,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Controls.Wpf;
-using RALROVO.Controls.Wpf.Extensions;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
@@ -17,10 +16,10 @@ using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.Lookup;
-using RALROVO.SharkPLC.IDE.Definitions.Solution;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.Console;
 using RALROVO.SharkPLC.IDE.Views.Utility;
+using RALROVO.ApplicationModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 {
