@@ -18,7 +18,6 @@ using RALROVO.AlarmServer.ApplicationModel;
 using RALROVO.AlarmServer.DataModel.Data;
 using RALROVO.AlarmServer.Messaging.DataModel;
 using RALROVO.AlarmServer.Messaging.DataModel.ApplicationModel;
-using RALROVO.AlarmServer.Messaging.DataModel.Utils;
 using RALROVO.AlarmServer.Messaging.Definition;
 using RALROVO.AlarmServer.Messaging.UserControls.Dialogs;
 using RALROVO.AlarmServer.ServerAccess;
@@ -31,7 +30,6 @@ using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Storage;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.DataModel;
-using RALROVO.DataModel.ModelItems;
 using RALROVO.DataModel.PropertyGridViews;
 using MessageBox = RALROVO.Controls.Wpf.MessageBox;
 
@@ -187,9 +185,9 @@ namespace RALROVO.AlarmServer.Messaging.Editor
 
         RebindSelectedItem(fe);
 
-        if (Commands.Refresh.CanExecute(null, fe))
+        if (DataModel.Commands.Refresh.CanExecute(null, fe))
         {
-          Commands.Refresh.Execute(null, fe);
+          DataModel.Commands.Refresh.Execute(null, fe);
         }
       }
     }
@@ -425,7 +423,7 @@ namespace RALROVO.AlarmServer.Messaging.Editor
           {
             Name = asd.UserName,
             Password = asd.Password,
-            PasswordEncoding = PasswordEncoding.Plain
+            PasswordEncoding = PasswordEncoding.ClearText
           }
         };
 
@@ -444,12 +442,12 @@ namespace RALROVO.AlarmServer.Messaging.Editor
         // untouched.
         if (new ProgressDialogV2(new GroupWorkItem(gwi =>
           "stahuji " + gwi.SubItems.Where(i => i.WorkStatus == WorkItemStatus.Started).Select(i => i.WorkItemStateDescription)
-          .FirstOrDefault(), false, sconfid, prid, doms)
+          .FirstOrDefault(), false, sconfid, prid, doms))
         {
           Owner = System.Windows.Application.Current.Windows[0],
           CloseWhenFinished = true,
           Width = 300
-        }).ShowDialog() != true)
+        }.ShowDialog() != true)
         {
           return;
         }
@@ -585,7 +583,7 @@ namespace RALROVO.AlarmServer.Messaging.Editor
         {
           Name = remprop.AlarmServerUser,
           Password = remprop.AlarmServerPassword,
-          PasswordEncoding = PasswordEncoding.Plain
+          PasswordEncoding = PasswordEncoding.ClearText
         }
       };
 
@@ -628,8 +626,8 @@ namespace RALROVO.AlarmServer.Messaging.Editor
       if (new ProgressDialogV2(new GroupWorkItem(gwi => "nahravam " +
         gwi.SubItems.Where(i => i.WorkStatus == WorkItemStatus.Started).Select(i => i.WorkItemName).FirstOrDefault(),
         false,
-        engid, prid, srcid)
-      { CloseWhenFinished = false, Owner = System.Windows.Application.Current.Windows[0], Width = 300 }).ShowDialog() != true)
+        engid, prid, srcid))
+      { CloseWhenFinished = false, Owner = System.Windows.Application.Current.Windows[0], Width = 300 }.ShowDialog() != true)
       {
         return;
       }
