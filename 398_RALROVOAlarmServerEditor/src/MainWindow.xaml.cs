@@ -4,7 +4,8 @@ using System.Windows.Input;
 using RALROVO.AlarmServer.DataModel;
 using RALROVO.AlarmServer.DataModel.View;
 using RALROVO.Controls.Wpf;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
+using RALROVO.Dialogs.Wpf;
 
 namespace RALROVO.AlarmServer.Editor
 {
@@ -128,7 +129,9 @@ namespace RALROVO.AlarmServer.Editor
         {
             // Owner is set so the modal dialog stays above the main window and is centred and
             // minimised with it.
-            var dlg = new ConnectionProfilesEditorDialog { Owner = this };
+            // issue 13: the profiles editor is 386's ConnectionProfilesEditor (the services and the profile store
+            // as the connection dialog gives them)
+            var dlg = new ConnectionProfilesEditor(new[] { ServerIdentity.SERVICE_AlarmServer }) { ConnectionProfilesService = new FileConnectionProfilesService(), Owner = this };
             dlg.ShowDialog();
         }
 
@@ -178,7 +181,8 @@ namespace RALROVO.AlarmServer.Editor
             InitializeComponent();
             // The skin dictionary is merged after InitializeComponent, so it joins any resources
             // the XAML already declared.
-            Resources.MergedDictionaries.Add(PopularApplicationSkins.Office2007Black);
+            // issue 13: the framework's Ribbon has no skins (PopularApplicationSkins was the CTP ribbon's); it takes the system theme
+            // Resources.MergedDictionaries.Add(PopularApplicationSkins.Office2007Black);
         }
 
         /// <summary>
