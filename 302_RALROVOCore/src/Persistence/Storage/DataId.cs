@@ -16,7 +16,9 @@ namespace RALROVO.Core.Persistence.Storage
 
         public static DataId FromPath(string path)
         {
-            return DataId.FromPath(path, System.IO.Path.DirectorySeparatorChar);
+            // issue 13: the callers write Windows paths (clients\messaging\..., cfg\...), split at the platform's
+            // separator, which on Windows is '\'; under Mono on Linux it is '/' and the path stayed one segment
+            return DataId.FromPath(path, '\\');
         }
 
         public static DataId FromPath(string path, char separator)

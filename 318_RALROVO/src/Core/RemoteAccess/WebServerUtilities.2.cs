@@ -12,7 +12,9 @@ namespace RALROVO.Core.RemoteAccess
 
         public static Stream CreateWebRequestResultStream() => CreateWebRequestResultStream(OperationContext.Current);
 
-        public static Stream FinishWebRequestResultStream(Stream resultStream) => FinishWebRequestResultStream(OperationContext.Current, resultStream);
+        // issue 13: through the operation's web context, whose outgoing headers Mono's web host sends (the alarm server's
+        // gzip downloads arrived without their Content-Encoding when set on the plain context's message property)
+        public static Stream FinishWebRequestResultStream(Stream resultStream) => FinishWebRequestResultStream(System.ServiceModel.Web.WebOperationContext.Current, resultStream);
 
         public static Stream GetFileStream(string documentRootPath, string fileMappingRootPath) => GetFileStream(OperationContext.Current, documentRootPath, fileMappingRootPath);
 
