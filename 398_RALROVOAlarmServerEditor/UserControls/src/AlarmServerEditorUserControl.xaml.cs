@@ -6,6 +6,7 @@ using RALROVO.AlarmServer.ApplicationModel;
 using RALROVO.AlarmServer.DataModel;
 using RALROVO.AlarmServer.DataModel.View;
 using RALROVO.AlarmServer.ServerAccess;
+using RALROVO.ApplicationModel;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Access.Client;
 using RALROVO.Core.Access.Server;
@@ -84,7 +85,7 @@ namespace RALROVO.AlarmServer.UserControls
             if (client == null)
                 return;
             var worker = new AlarmServerConfigurationDownloadWorker(client);
-            if (new ProgressDialogV2(worker) { Owner = Window.GetWindow(this), CloseWhenFinished = true, Width = 300 }.ShowDialog() != true
+            if (new ProgressDialogV2(new GroupWorkItem(g => worker.WorkItemName, false, worker)) { Owner = Window.GetWindow(this), CloseWhenFinished = true, Width = 300 }.ShowDialog() != true
                 || worker.Error != null)
             {
                 MessageBox.Show(worker.Error != null ? worker.Error.Message : "Download cancelled", "Loading error");
@@ -100,7 +101,7 @@ namespace RALROVO.AlarmServer.UserControls
             if (client == null)
                 return;
             var worker = new AlarmServerConfigurationUploadWorker(client, Editor.AlarmServerConfiguration.Configuration);
-            if (new ProgressDialogV2(worker) { Owner = Window.GetWindow(this), CloseWhenFinished = true, Width = 300 }.ShowDialog() != true
+            if (new ProgressDialogV2(new GroupWorkItem(g => worker.WorkItemName, false, worker)) { Owner = Window.GetWindow(this), CloseWhenFinished = true, Width = 300 }.ShowDialog() != true
                 || worker.Error != null)
             {
                 MessageBox.Show(worker.Error != null ? worker.Error.Message : "Upload cancelled", "Uploading error");
