@@ -26,9 +26,9 @@ namespace RALROVO.Tests.AlarmServer
     // Job 4 (the editors): their remote paths as far as they run without WPF. The real alarm server (behind its
     // licence check, as AlarmServerServiceTests stands it) listens on loopback and the editors' alarm-server
     // workers talk to it, in an AppDomain of their own with the messaging editor's own config (its
-    // "AlarmServerAccess" endpoint). Its own domain also because the serializer's first use scans every loaded
-    // assembly's types, which fails under Mono on an assembly with WPF types (398's control assembly here;
-    // RALROVO.AppCore, which this test assembly's discovery loads into the main domain).
+    // "AlarmServerAccess" endpoint). The serializer's first use scans every loaded assembly's types, which fails under
+    // Mono on an assembly with WPF types, so it runs before 398's control assembly is loaded (README: RALROVO.AppCore,
+    // which this test assembly's AppCore tests load into every domain, makes it fail all the same).
     [Collection("DomainClient")]
     public class EditorTests
     {
@@ -121,6 +121,7 @@ namespace RALROVO.Tests.AlarmServer
             return point.Path + " | " + project.Data + " | " + ((point.CurrentRecord.GenericState & State.Active) == State.Active ? "Active" : point.CurrentRecord.GenericState.ToString())
                 + " | " + refused.WorkStatus + (refused.Error == null ? " without error" : "");
         }
+
         // 398's refresh: a state set at the server reaches the downloaded configuration's point (a method of its own: the
         // JIT loads 398's control assembly only here)
         static AlarmPoint Refresh(AlarmServerClient client, ServerConfiguration configuration, string uri, string alarmId)
