@@ -514,6 +514,59 @@ namespace ICSharpCode.AvalonEdit.Document
 		public override string ToString() => Text;
 	}
 
+	/// <summary>Weak event managers of TextDocument's events (WPF's WeakEventManager pattern).</summary>
+	public static class TextDocumentWeakEventManager
+	{
+		public abstract class DocumentEventManager<TManager> : System.Windows.WeakEventManager where TManager : DocumentEventManager<TManager>, new()
+		{
+			static TManager CurrentManager
+			{
+				get
+				{
+					var manager = (TManager)GetCurrentManager(typeof(TManager));
+					if (manager == null)
+					{
+						manager = new TManager();
+						SetCurrentManager(typeof(TManager), manager);
+					}
+					return manager;
+				}
+			}
+			public static void AddListener(TextDocument source, System.Windows.IWeakEventListener listener) => CurrentManager.ProtectedAddListener(source, listener);
+			public static void RemoveListener(TextDocument source, System.Windows.IWeakEventListener listener) => CurrentManager.ProtectedRemoveListener(source, listener);
+			protected sealed override void StartListening(object source) => StartListening((TextDocument)source);
+			protected sealed override void StopListening(object source) => StopListening((TextDocument)source);
+			protected abstract void StartListening(TextDocument source);
+			protected abstract void StopListening(TextDocument source);
+		}
+
+		public sealed class Changed : DocumentEventManager<Changed>
+		{
+			protected override void StartListening(TextDocument source) { source.Changed += DeliverEvent; }
+			protected override void StopListening(TextDocument source) { source.Changed -= DeliverEvent; }
+		}
+		public sealed class Changing : DocumentEventManager<Changing>
+		{
+			protected override void StartListening(TextDocument source) { source.Changing += DeliverEvent; }
+			protected override void StopListening(TextDocument source) { source.Changing -= DeliverEvent; }
+		}
+		public sealed class TextChanged : DocumentEventManager<TextChanged>
+		{
+			protected override void StartListening(TextDocument source) { source.TextChanged += DeliverEvent; }
+			protected override void StopListening(TextDocument source) { source.TextChanged -= DeliverEvent; }
+		}
+		public sealed class UpdateStarted : DocumentEventManager<UpdateStarted>
+		{
+			protected override void StartListening(TextDocument source) { source.UpdateStarted += DeliverEvent; }
+			protected override void StopListening(TextDocument source) { source.UpdateStarted -= DeliverEvent; }
+		}
+		public sealed class UpdateFinished : DocumentEventManager<UpdateFinished>
+		{
+			protected override void StartListening(TextDocument source) { source.UpdateFinished += DeliverEvent; }
+			protected override void StopListening(TextDocument source) { source.UpdateFinished -= DeliverEvent; }
+		}
+	}
+
 	/// <summary>Ways the caret moves over text.</summary>
 	public enum CaretPositioningMode { Normal, WordBorder, WordStart, WordStartOrSymbol, WordBorderOrSymbol, EveryCodepoint }
 
@@ -527,54 +580,63 @@ namespace ICSharpCode.AvalonEdit.Document
 			if (c == '_') return CharacterClass.IdentifierPart;
 			if (char.IsWhiteSpace(c)) return CharacterClass.Whitespace;
 			if (char.IsLetterOrDigit(c)) return CharacterClass.IdentifierPart;
+			var cat = char.GetUnicodeCategory(c);
+			if (cat == System.Globalization.UnicodeCategory.NonSpacingMark || cat == System.Globalization.UnicodeCategory.SpacingCombiningMark || cat == System.Globalization.UnicodeCategory.EnclosingMark)
+				return CharacterClass.CombiningMark;
 			return CharacterClass.Other;
+		}
+
+		static bool IsNormal(CaretPositioningMode mode) => mode == CaretPositioningMode.Normal || mode == CaretPositioningMode.EveryCodepoint;
+
+		static bool StopBetweenCharacters(CaretPositioningMode mode, CharacterClass before, CharacterClass after)
+		{
+			if (mode == CaretPositioningMode.EveryCodepoint) return true;
+			if (after == CharacterClass.CombiningMark) return false;
+			if (mode == CaretPositioningMode.Normal) return true;
+			if (before == after)
+				return before == CharacterClass.Other && (mode == CaretPositioningMode.WordBorderOrSymbol || mode == CaretPositioningMode.WordStartOrSymbol);
+			// a class change is a word border; a word start only where a word (not blank) follows
+			return !((mode == CaretPositioningMode.WordStart || mode == CaretPositioningMode.WordStartOrSymbol)
+				&& (after == CharacterClass.Whitespace || after == CharacterClass.LineTerminator));
 		}
 
 		/// <summary>
 		/// The next caret position from <paramref name="offset"/> in the direction given, or -1 when there is
-		/// none; -1 and the text length count as positions in front of/after the text.
+		/// none. The text's start is a word border unless it begins with whitespace, its end unless it ends so.
 		/// </summary>
 		public static int GetNextCaretPosition(ITextSource textSource, int offset, LogicalDirection direction, CaretPositioningMode mode)
 		{
+			if (textSource == null) throw new ArgumentNullException(nameof(textSource));
 			int textLength = textSource.TextLength;
 			if (textLength <= 0)
-				return (offset < 0 && direction == LogicalDirection.Forward) || (offset > 0 && direction == LogicalDirection.Backward) ? 0 : -1;
-			int step = direction == LogicalDirection.Backward ? -1 : 1;
+			{
+				if (IsNormal(mode))
+				{
+					if (offset > 0 && direction == LogicalDirection.Backward) return 0;
+					if (offset < 0 && direction == LogicalDirection.Forward) return 0;
+				}
+				return -1;
+			}
 			while (true)
 			{
-				offset += step;
-				if (offset < 0 || offset > textLength) return -1;
-				if (offset == 0 || offset == textLength)
+				int next = direction == LogicalDirection.Backward ? offset - 1 : offset + 1;
+				if (next < 0 || next > textLength) return -1;
+				if (next == 0)
 				{
-					if (mode == CaretPositioningMode.Normal || mode == CaretPositioningMode.EveryCodepoint) return offset;
-					// the ends of the text are word borders when the text next to them is a word
-					var edge = offset == 0 ? GetCharacterClass(textSource.GetCharAt(0)) : GetCharacterClass(textSource.GetCharAt(textLength - 1));
-					if (edge != CharacterClass.Whitespace && edge != CharacterClass.LineTerminator || mode == CaretPositioningMode.WordBorder || mode == CaretPositioningMode.WordBorderOrSymbol)
-						return offset;
-					continue;
+					if (IsNormal(mode) || !char.IsWhiteSpace(textSource.GetCharAt(0))) return next;
 				}
-				var before = GetCharacterClass(textSource.GetCharAt(offset - 1));
-				var after = GetCharacterClass(textSource.GetCharAt(offset));
-				switch (mode)
+				else if (next == textLength)
 				{
-					case CaretPositioningMode.Normal:
-					case CaretPositioningMode.EveryCodepoint:
-						if (!(before == CharacterClass.LineTerminator && after == CharacterClass.LineTerminator && textSource.GetCharAt(offset - 1) == '\r'))
-							return offset;
-						break;
-					case CaretPositioningMode.WordBorder:
-						if (before != after && (before == CharacterClass.IdentifierPart || after == CharacterClass.IdentifierPart)) return offset;
-						break;
-					case CaretPositioningMode.WordBorderOrSymbol:
-						if (before != after || before == CharacterClass.Other) return offset;
-						break;
-					case CaretPositioningMode.WordStart:
-						if (after == CharacterClass.IdentifierPart && before != CharacterClass.IdentifierPart) return offset;
-						break;
-					case CaretPositioningMode.WordStartOrSymbol:
-						if ((after == CharacterClass.IdentifierPart && before != CharacterClass.IdentifierPart) || after == CharacterClass.Other) return offset;
-						break;
+					if (mode != CaretPositioningMode.WordStart && mode != CaretPositioningMode.WordStartOrSymbol)
+						if (IsNormal(mode) || !char.IsWhiteSpace(textSource.GetCharAt(textLength - 1))) return next;
 				}
+				else
+				{
+					char before = textSource.GetCharAt(next - 1), after = textSource.GetCharAt(next);
+					if (!char.IsSurrogatePair(before, after) && StopBetweenCharacters(mode, GetCharacterClass(before), GetCharacterClass(after)))
+						return next;
+				}
+				offset = next;
 			}
 		}
 

@@ -26,6 +26,7 @@ namespace ICSharpCode.AvalonEdit
 		public bool ShowTabs { get; set; }
 		public bool ShowSpaces { get; set; }
 		public bool ShowEndOfLine { get; set; }
+		public bool ShowBoxForControlCharacters { get; set; } = true;
 		public bool EnableHyperlinks { get; set; } = true;
 		public bool EnableEmailHyperlinks { get; set; } = true;
 		public bool RequireControlModifierForHyperlinkClick { get; set; } = true;
@@ -64,6 +65,8 @@ namespace ICSharpCode.AvalonEdit
 		static void OnDocumentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			var editor = (TextEditor)d;
+			if (e.OldValue is TextDocument oldDoc) oldDoc.TextChanged -= editor.OnDocumentTextChanged;
+			if (e.NewValue is TextDocument newDoc) newDoc.TextChanged += editor.OnDocumentTextChanged;
 			editor.TextArea.Document = (TextDocument)e.NewValue;
 			editor.DocumentChanged?.Invoke(editor, EventArgs.Empty);
 		}
@@ -131,8 +134,13 @@ namespace ICSharpCode.AvalonEdit
 		public void Clear() => Text = string.Empty;
 		public void SelectAll() => TextArea.Selection = Selection.Create(TextArea, 0, Document.TextLength);
 
+		/// <summary>Raised when the document's text changed (after an update finished).</summary>
 		public event EventHandler TextChanged;
 		protected virtual void OnTextChanged(EventArgs e) => TextChanged?.Invoke(this, e);
+		void OnDocumentTextChanged(object sender, EventArgs e) => OnTextChanged(e);
+
+		public void ScrollToEnd() => TextArea.TextView.ScrolledToLine = Document?.LineCount ?? 1;
+		public void ScrollToHome() => TextArea.TextView.ScrolledToLine = 1;
 
 		public object GetService(Type serviceType) => TextArea.GetService(serviceType);
 	}

@@ -6,6 +6,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
@@ -169,6 +171,38 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 		public IList<HighlightedSection> Sections { get; }
 	}
 
+	public class HighlightingRule
+	{
+		public Regex Regex { get; set; }
+		public HighlightingColor Color { get; set; }
+	}
+
+	public class HighlightingSpan
+	{
+		public Regex StartExpression { get; set; }
+		public Regex EndExpression { get; set; }
+		public HighlightingRuleSet RuleSet { get; set; }
+		public HighlightingColor StartColor { get; set; }
+		public HighlightingColor SpanColor { get; set; }
+		public HighlightingColor EndColor { get; set; }
+		public bool SpanColorIncludesStart { get; set; }
+		public bool SpanColorIncludesEnd { get; set; }
+	}
+
+	/// <summary>A named set of highlighting rules and spans.</summary>
+	public class HighlightingRuleSet
+	{
+		public HighlightingRuleSet()
+		{
+			Spans = new List<HighlightingSpan>();
+			Rules = new List<HighlightingRule>();
+		}
+		public string Name { get; set; }
+		public IList<HighlightingSpan> Spans { get; private set; }
+		public IList<HighlightingRule> Rules { get; private set; }
+		public override string ToString() => "[" + GetType().Name + " " + Name + "]";
+	}
+
 	public interface IHighlighter
 	{
 		TextDocument Document { get; }
@@ -329,6 +363,91 @@ namespace ICSharpCode.AvalonEdit.Search
 	{
 		IEnumerable<ISearchResult> FindAll(ITextSource document, int offset, int length);
 		ISearchResult FindNext(ITextSource document, int offset, int length);
+	}
+
+	public enum SearchMode { Normal, RegEx, Wildcard }
+
+	/// <summary>Makes a search strategy: a regular expression from the pattern (escaped, as written, or from wildcards).</summary>
+	public static class SearchStrategyFactory
+	{
+		public static ISearchStrategy Create(string searchPattern, bool ignoreCase, bool matchWholeWords, SearchMode mode)
+		{
+			if (searchPattern == null) throw new ArgumentNullException(nameof(searchPattern));
+			var options = RegexOptions.Compiled | RegexOptions.Multiline;
+			if (ignoreCase) options |= RegexOptions.IgnoreCase;
+			switch (mode)
+			{
+				case SearchMode.Normal:
+					searchPattern = Regex.Escape(searchPattern);
+					break;
+				case SearchMode.Wildcard:
+					searchPattern = ConvertWildcardsToRegex(searchPattern);
+					break;
+			}
+			try
+			{
+				return new RegexSearchStrategy(new Regex(searchPattern, options), matchWholeWords);
+			}
+			catch (ArgumentException ex)
+			{
+				throw new SearchPatternException(ex.Message, ex);
+			}
+		}
+
+		static string ConvertWildcardsToRegex(string searchPattern)
+		{
+			if (string.IsNullOrEmpty(searchPattern)) return "";
+			var builder = new StringBuilder();
+			foreach (char ch in searchPattern)
+			{
+				switch (ch)
+				{
+					case '?': builder.Append("."); break;
+					case '*': builder.Append(".*"); break;
+					default: builder.Append(Regex.Escape(ch.ToString())); break;
+				}
+			}
+			return builder.ToString();
+		}
+	}
+
+	[Serializable]
+	public class SearchPatternException : Exception
+	{
+		public SearchPatternException(string message, Exception innerException) : base(message, innerException) { }
+	}
+
+	sealed class RegexSearchStrategy : ISearchStrategy
+	{
+		readonly Regex searchPattern;
+		readonly bool matchWholeWords;
+		public RegexSearchStrategy(Regex searchPattern, bool matchWholeWords) { this.searchPattern = searchPattern; this.matchWholeWords = matchWholeWords; }
+
+		public IEnumerable<ISearchResult> FindAll(ITextSource document, int offset, int length)
+		{
+			int endOffset = offset + length;
+			foreach (Match result in searchPattern.Matches(document.Text))
+			{
+				int resultEndOffset = result.Length + result.Index;
+				if (offset > result.Index || endOffset < resultEndOffset) continue;
+				if (matchWholeWords && (!IsWordBorder(document, result.Index) || !IsWordBorder(document, resultEndOffset))) continue;
+				yield return new SearchResult { StartOffset = result.Index, Length = result.Length, Data = result };
+			}
+		}
+
+		static bool IsWordBorder(ITextSource document, int offset) =>
+			TextUtilities.GetNextCaretPosition(document, offset - 1, LogicalDirection.Forward, CaretPositioningMode.WordBorder) == offset;
+
+		public ISearchResult FindNext(ITextSource document, int offset, int length) => FindAll(document, offset, length).FirstOrDefault();
+
+		public bool Equals(ISearchStrategy other) =>
+			other is RegexSearchStrategy r && r.searchPattern.ToString() == searchPattern.ToString() && r.searchPattern.Options == searchPattern.Options && r.searchPattern.RightToLeft == searchPattern.RightToLeft;
+	}
+
+	sealed class SearchResult : TextSegment, ISearchResult
+	{
+		public Match Data { get; set; }
+		public string ReplaceWith(string replacement) => Data.Result(replacement);
 	}
 
 	/// <summary>Marks the current search results behind the text.</summary>

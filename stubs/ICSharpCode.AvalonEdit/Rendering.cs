@@ -299,6 +299,17 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		}
 	}
 
+	/// <summary>Rectangles covering a segment in a text view; none, as the stand-in's view lays out no lines.</summary>
+	public sealed class BackgroundGeometryBuilder
+	{
+		public static IEnumerable<Rect> GetRectsForSegment(TextView textView, ISegment segment, bool extendToFullWidthAtLineEnd = false)
+		{
+			if (textView == null) throw new ArgumentNullException(nameof(textView));
+			if (segment == null) throw new ArgumentNullException(nameof(segment));
+			yield break;
+		}
+	}
+
 	/// <summary>
 	/// The text view: document, generators, transformers, background renderers. Items implementing
 	/// ITextViewConnect are connected when added and disconnected when removed.
@@ -362,6 +373,18 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		}
 
 		internal ICSharpCode.AvalonEdit.Editing.TextViewPosition? GetPosition(Point visualPosition) => null;
+
+		/// <summary>Lines are not laid out: a position's top is its line index times DefaultLineHeight, columns DefaultCharWidth wide.</summary>
+		public Point GetVisualPosition(ICSharpCode.AvalonEdit.Editing.TextViewPosition position, VisualYPosition yPositionMode)
+		{
+			double top = (Math.Max(1, position.Line) - 1) * DefaultLineHeight;
+			double y = yPositionMode == VisualYPosition.LineBottom || yPositionMode == VisualYPosition.TextBottom ? top + DefaultLineHeight
+				: yPositionMode == VisualYPosition.LineMiddle || yPositionMode == VisualYPosition.TextMiddle ? top + DefaultLineHeight / 2 : top;
+			int column = position.VisualColumn >= 0 ? position.VisualColumn : Math.Max(0, position.Column - 1);
+			return new Point(column * DefaultCharWidth, y);
+		}
+		public double DefaultLineHeight { get; set; } = 16;
+		public double DefaultCharWidth { get; set; } = 7;
 
 		public object GetService(Type serviceType) => serviceType == typeof(TextView) ? this : serviceType == typeof(TextDocument) ? (object)document : null;
 	}
