@@ -63,6 +63,36 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
 			}
 		}
 
+		/// <summary>
+		/// A key pressed in the text area while the list is open: arrows and page keys move the selection,
+		/// Tab and Enter ask for the insertion of the selected item.
+		/// </summary>
+		public void HandleKey(System.Windows.Input.KeyEventArgs e)
+		{
+			if (ListBox.ItemsSource == null) ListBox.ItemsSource = completionData;
+			int count = ListBox.Items.Count;
+			switch (e.Key)
+			{
+				case System.Windows.Input.Key.Down: e.Handled = true; Select(ListBox.SelectedIndex + 1, count); break;
+				case System.Windows.Input.Key.Up: e.Handled = true; Select(ListBox.SelectedIndex - 1, count); break;
+				case System.Windows.Input.Key.PageDown: e.Handled = true; Select(ListBox.SelectedIndex + 8, count); break;
+				case System.Windows.Input.Key.PageUp: e.Handled = true; Select(ListBox.SelectedIndex - 8, count); break;
+				case System.Windows.Input.Key.Home: e.Handled = true; Select(0, count); break;
+				case System.Windows.Input.Key.End: e.Handled = true; Select(count - 1, count); break;
+				case System.Windows.Input.Key.Tab:
+				case System.Windows.Input.Key.Enter:
+					e.Handled = true;
+					RequestInsertion(e);
+					break;
+			}
+		}
+
+		void Select(int index, int count)
+		{
+			if (count == 0) return;
+			ListBox.SelectedIndex = Math.Max(0, Math.Min(index, count - 1));
+		}
+
 		/// <summary>Asks the window to insert the selected item.</summary>
 		public void RequestInsertion(EventArgs e) => InsertionRequested?.Invoke(this, e);
 
@@ -156,6 +186,49 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
 			ShowInTaskbar = false;
 		}
 		public TextArea TextArea { get; }
+
+		bool closed;
+		/// <summary>While open the window takes the text area's keys (Escape closes it) and follows its caret.</summary>
+		protected void AttachToTextArea()
+		{
+			TextArea.PreviewKeyDown += TextArea_PreviewKeyDown;
+			TextArea.Caret.PositionChanged += TextArea_CaretPositionChanged;
+			if (TextArea.Document != null) TextArea.Document.Changing += TextArea_DocumentChanging;
+		}
+		void DetachFromTextArea()
+		{
+			TextArea.PreviewKeyDown -= TextArea_PreviewKeyDown;
+			TextArea.Caret.PositionChanged -= TextArea_CaretPositionChanged;
+			if (TextArea.Document != null) TextArea.Document.Changing -= TextArea_DocumentChanging;
+		}
+		void TextArea_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+		{
+			if (e.Key == System.Windows.Input.Key.Escape) { e.Handled = true; Close(); return; }
+			OnTextAreaKeyDown(e);
+		}
+		protected virtual void OnTextAreaKeyDown(System.Windows.Input.KeyEventArgs e) { }
+		void TextArea_CaretPositionChanged(object sender, EventArgs e) => OnCaretPositionChanged();
+		protected virtual void OnCaretPositionChanged() { }
+		// the span follows the edits: text typed at its end extends it; a removal just before it closes the window
+		void TextArea_DocumentChanging(object sender, DocumentChangeEventArgs e)
+		{
+			if (e.Offset + e.RemovalLength == StartOffset && e.RemovalLength > 0) CloseSafely();
+			if (e.Offset == StartOffset && e.RemovalLength == 0 && ExpectInsertionBeforeStart)
+			{
+				StartOffset = e.GetNewOffset(StartOffset, AnchorMovementType.AfterInsertion);
+				ExpectInsertionBeforeStart = false;
+			}
+			else StartOffset = e.GetNewOffset(StartOffset, AnchorMovementType.BeforeInsertion);
+			EndOffset = e.GetNewOffset(EndOffset, AnchorMovementType.AfterInsertion);
+		}
+		protected void CloseSafely() { if (!closed) Close(); }
+		protected override void OnClosed(EventArgs e)
+		{
+			closed = true;
+			DetachFromTextArea();
+			base.OnClosed(e);
+		}
+
 		public int StartOffset { get; set; }
 		public int EndOffset { get; set; }
 		public bool ExpectInsertionBeforeStart { get; set; }
@@ -177,6 +250,31 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
 			Width = 175;
 			Content = CompletionList;
 			CompletionList.InsertionRequested += CompletionList_InsertionRequested;
+			AttachToTextArea();
+		}
+
+		protected override void OnTextAreaKeyDown(System.Windows.Input.KeyEventArgs e) => CompletionList.HandleKey(e);
+
+		/// <summary>
+		/// The caret leaving [StartOffset, EndOffset] closes the window (at StartOffset too, with
+		/// CloseWhenCaretAtBeginning); inside, the typed text filters the list.
+		/// </summary>
+		protected override void OnCaretPositionChanged()
+		{
+			int offset = TextArea.Caret.Offset;
+			if (offset == StartOffset)
+			{
+				if (CloseAutomatically && CloseWhenCaretAtBeginning) CloseSafely();
+				else CompletionList.SelectItem(string.Empty);
+				return;
+			}
+			if (offset < StartOffset || offset > EndOffset)
+			{
+				if (CloseAutomatically) CloseSafely();
+				return;
+			}
+			var document = TextArea.Document;
+			if (document != null) CompletionList.SelectItem(document.GetText(StartOffset, offset - StartOffset));
 		}
 
 		public CompletionList CompletionList { get; }
@@ -184,7 +282,7 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
 
 		void CompletionList_InsertionRequested(object sender, EventArgs e)
 		{
-			Close();
+			CloseSafely();
 			var item = CompletionList.SelectedItem;
 			if (item != null)
 				item.Complete(TextArea, new AnchorSegment(TextArea.Document, StartOffset, Math.Max(EndOffset, TextArea.Caret.Offset) - StartOffset), e);

@@ -155,18 +155,14 @@ namespace ICSharpCode.AvalonEdit.Document
 		internal void OnChange(DocumentChangeEventArgs e)
 		{
 			if (IsDeleted) return;
-			int removalEnd = e.Offset + e.RemovalLength;
-			if (e.RemovalLength > 0 && offset > e.Offset && offset < removalEnd && !SurviveDeletion)
+			// an anchor inside removed text goes with it, unless it survives deletion
+			if (e.RemovalLength > 0 && offset > e.Offset && offset < e.Offset + e.RemovalLength && !SurviveDeletion)
 			{
 				IsDeleted = true;
 				Deleted?.Invoke(this, EventArgs.Empty);
 				return;
 			}
-			if (offset > e.Offset || (offset == e.Offset && e.InsertionLength > 0 && MovementType == AnchorMovementType.AfterInsertion))
-			{
-				if (offset >= removalEnd) offset += e.InsertionLength - e.RemovalLength;
-				else offset = MovementType == AnchorMovementType.AfterInsertion ? e.Offset + e.InsertionLength : e.Offset;
-			}
+			offset = e.GetNewOffset(offset, MovementType);
 		}
 		public override string ToString() => "[TextAnchor Offset=" + offset + "]";
 	}
@@ -192,6 +188,13 @@ namespace ICSharpCode.AvalonEdit.Document
 		public string InsertedText { get; }
 		public int RemovalLength => RemovedText.Length;
 		public int InsertionLength => InsertedText.Length;
+		/// <summary>Where an offset moves: one at the change's start stays before an insertion unless AfterInsertion.</summary>
+		public int GetNewOffset(int offset, AnchorMovementType movementType)
+		{
+			if (offset == Offset && movementType == AnchorMovementType.AfterInsertion && RemovalLength == 0) return offset + InsertionLength;
+			if (offset > Offset && offset < Offset + RemovalLength) return movementType == AnchorMovementType.AfterInsertion ? Offset + InsertionLength : Offset;
+			return GetNewOffset(offset);
+		}
 		public int GetNewOffset(int offset)
 		{
 			if (offset <= Offset) return offset;
