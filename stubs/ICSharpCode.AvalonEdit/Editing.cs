@@ -322,7 +322,29 @@ namespace ICSharpCode.AvalonEdit.Editing
 		readonly ObservableCollection<ITextAreaInputHandler> nestedInputHandlers = new ObservableCollection<ITextAreaInputHandler>();
 		bool attached;
 
-		public TextAreaInputHandler(TextArea textArea) { TextArea = textArea ?? throw new ArgumentNullException(nameof(textArea)); }
+		public TextAreaInputHandler(TextArea textArea)
+		{
+			TextArea = textArea ?? throw new ArgumentNullException(nameof(textArea));
+			// while attached, bindings and nested handlers added or removed take effect at once
+			commandBindings.CollectionChanged += (s, e) =>
+			{
+				if (!attached) return;
+				if (e.OldItems != null) foreach (CommandBinding b in e.OldItems) TextArea.CommandBindings.Remove(b);
+				if (e.NewItems != null) foreach (CommandBinding b in e.NewItems) TextArea.CommandBindings.Add(b);
+			};
+			inputBindings.CollectionChanged += (s, e) =>
+			{
+				if (!attached) return;
+				if (e.OldItems != null) foreach (InputBinding b in e.OldItems) TextArea.InputBindings.Remove(b);
+				if (e.NewItems != null) foreach (InputBinding b in e.NewItems) TextArea.InputBindings.Add(b);
+			};
+			nestedInputHandlers.CollectionChanged += (s, e) =>
+			{
+				if (!attached) return;
+				if (e.OldItems != null) foreach (ITextAreaInputHandler h in e.OldItems) h.Detach();
+				if (e.NewItems != null) foreach (ITextAreaInputHandler h in e.NewItems) h.Attach();
+			};
+		}
 		public TextArea TextArea { get; }
 		public ICollection<CommandBinding> CommandBindings => commandBindings;
 		public ICollection<InputBinding> InputBindings => inputBindings;
