@@ -362,6 +362,7 @@ namespace ICSharpCode.AvalonEdit.Document
 		public int IndexOf(string searchText, int startIndex, int count, StringComparison comparisonType) => Text.IndexOf(searchText, startIndex, count, comparisonType);
 		public int IndexOf(char c, int startIndex, int count) => Text.IndexOf(c, startIndex, count);
 		public ITextSource CreateSnapshot() => new StringTextSource(Text);
+		public System.IO.TextReader CreateReader() => new System.IO.StringReader(Text);
 		public ITextSource CreateSnapshot(int offset, int length) => new StringTextSource(GetText(offset, length));
 
 		public DocumentLine GetLineByNumber(int number)

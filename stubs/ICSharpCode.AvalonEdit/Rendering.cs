@@ -314,7 +314,7 @@ namespace ICSharpCode.AvalonEdit.Rendering
 	/// The text view: document, generators, transformers, background renderers. Items implementing
 	/// ITextViewConnect are connected when added and disconnected when removed.
 	/// </summary>
-	public class TextView : FrameworkElement, IServiceProvider
+	public class TextView : FrameworkElement, IServiceProvider, System.Windows.Controls.Primitives.IScrollInfo
 	{
 		TextDocument document;
 
@@ -360,6 +360,37 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		public ReadOnlyCollection<VisualLine> VisualLines => new ReadOnlyCollection<VisualLine>(new VisualLine[0]);
 		public event EventHandler VisualLinesChanged;
 		public VisualLine GetVisualLine(int documentLineNumber) => null;
+
+		/// <summary>A visual line for a document line, one DefaultLineHeight high at its line's place.</summary>
+		public VisualLine GetOrConstructVisualLine(DocumentLine documentLine)
+		{
+			if (documentLine == null) throw new ArgumentNullException(nameof(documentLine));
+			return new VisualLine(documentLine) { VisualTop = (documentLine.LineNumber - 1) * DefaultLineHeight, Height = DefaultLineHeight };
+		}
+
+		// scrolling: the extent is the document's lines at DefaultLineHeight
+		public bool CanVerticallyScroll { get; set; }
+		public bool CanHorizontallyScroll { get; set; }
+		public double ExtentWidth => 0;
+		public double ExtentHeight => (document?.LineCount ?? 0) * DefaultLineHeight;
+		public double ViewportWidth => ActualWidth;
+		public double ViewportHeight => ActualHeight;
+		public System.Windows.Controls.ScrollViewer ScrollOwner { get; set; }
+		public void SetHorizontalOffset(double offset) { HorizontalOffset = Math.Max(0, offset); }
+		public void SetVerticalOffset(double offset) { VerticalOffset = Math.Max(0, Math.Min(offset, Math.Max(0, ExtentHeight - ViewportHeight))); }
+		public void LineUp() => SetVerticalOffset(VerticalOffset - DefaultLineHeight);
+		public void LineDown() => SetVerticalOffset(VerticalOffset + DefaultLineHeight);
+		public void LineLeft() => SetHorizontalOffset(HorizontalOffset - DefaultCharWidth);
+		public void LineRight() => SetHorizontalOffset(HorizontalOffset + DefaultCharWidth);
+		public void PageUp() => SetVerticalOffset(VerticalOffset - ViewportHeight);
+		public void PageDown() => SetVerticalOffset(VerticalOffset + ViewportHeight);
+		public void PageLeft() => SetHorizontalOffset(HorizontalOffset - ViewportWidth);
+		public void PageRight() => SetHorizontalOffset(HorizontalOffset + ViewportWidth);
+		public void MouseWheelUp() => LineUp();
+		public void MouseWheelDown() => LineDown();
+		public void MouseWheelLeft() => LineLeft();
+		public void MouseWheelRight() => LineRight();
+		public Rect MakeVisible(Visual visual, Rect rectangle) => rectangle;
 
 		public double VerticalOffset { get; private set; }
 		public double HorizontalOffset { get; private set; }
