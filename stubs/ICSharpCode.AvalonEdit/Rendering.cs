@@ -299,11 +299,22 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		}
 	}
 
+	/// <summary>Rectangles covering a segment in a text view; none, as the stand-in's view lays out no lines.</summary>
+	public sealed class BackgroundGeometryBuilder
+	{
+		public static IEnumerable<Rect> GetRectsForSegment(TextView textView, ISegment segment, bool extendToFullWidthAtLineEnd = false)
+		{
+			if (textView == null) throw new ArgumentNullException(nameof(textView));
+			if (segment == null) throw new ArgumentNullException(nameof(segment));
+			yield break;
+		}
+	}
+
 	/// <summary>
 	/// The text view: document, generators, transformers, background renderers. Items implementing
 	/// ITextViewConnect are connected when added and disconnected when removed.
 	/// </summary>
-	public class TextView : FrameworkElement, IServiceProvider
+	public class TextView : FrameworkElement, IServiceProvider, System.Windows.Controls.Primitives.IScrollInfo
 	{
 		TextDocument document;
 
@@ -350,6 +361,37 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		public event EventHandler VisualLinesChanged;
 		public VisualLine GetVisualLine(int documentLineNumber) => null;
 
+		/// <summary>A visual line for a document line, one DefaultLineHeight high at its line's place.</summary>
+		public VisualLine GetOrConstructVisualLine(DocumentLine documentLine)
+		{
+			if (documentLine == null) throw new ArgumentNullException(nameof(documentLine));
+			return new VisualLine(documentLine) { VisualTop = (documentLine.LineNumber - 1) * DefaultLineHeight, Height = DefaultLineHeight };
+		}
+
+		// scrolling: the extent is the document's lines at DefaultLineHeight
+		public bool CanVerticallyScroll { get; set; }
+		public bool CanHorizontallyScroll { get; set; }
+		public double ExtentWidth => 0;
+		public double ExtentHeight => (document?.LineCount ?? 0) * DefaultLineHeight;
+		public double ViewportWidth => ActualWidth;
+		public double ViewportHeight => ActualHeight;
+		public System.Windows.Controls.ScrollViewer ScrollOwner { get; set; }
+		public void SetHorizontalOffset(double offset) { HorizontalOffset = Math.Max(0, offset); }
+		public void SetVerticalOffset(double offset) { VerticalOffset = Math.Max(0, Math.Min(offset, Math.Max(0, ExtentHeight - ViewportHeight))); }
+		public void LineUp() => SetVerticalOffset(VerticalOffset - DefaultLineHeight);
+		public void LineDown() => SetVerticalOffset(VerticalOffset + DefaultLineHeight);
+		public void LineLeft() => SetHorizontalOffset(HorizontalOffset - DefaultCharWidth);
+		public void LineRight() => SetHorizontalOffset(HorizontalOffset + DefaultCharWidth);
+		public void PageUp() => SetVerticalOffset(VerticalOffset - ViewportHeight);
+		public void PageDown() => SetVerticalOffset(VerticalOffset + ViewportHeight);
+		public void PageLeft() => SetHorizontalOffset(HorizontalOffset - ViewportWidth);
+		public void PageRight() => SetHorizontalOffset(HorizontalOffset + ViewportWidth);
+		public void MouseWheelUp() => LineUp();
+		public void MouseWheelDown() => LineDown();
+		public void MouseWheelLeft() => LineLeft();
+		public void MouseWheelRight() => LineRight();
+		public Rect MakeVisible(Visual visual, Rect rectangle) => rectangle;
+
 		public double VerticalOffset { get; private set; }
 		public double HorizontalOffset { get; private set; }
 		internal int ScrolledToLine { get; set; }
@@ -362,6 +404,18 @@ namespace ICSharpCode.AvalonEdit.Rendering
 		}
 
 		internal ICSharpCode.AvalonEdit.Editing.TextViewPosition? GetPosition(Point visualPosition) => null;
+
+		/// <summary>Lines are not laid out: a position's top is its line index times DefaultLineHeight, columns DefaultCharWidth wide.</summary>
+		public Point GetVisualPosition(ICSharpCode.AvalonEdit.Editing.TextViewPosition position, VisualYPosition yPositionMode)
+		{
+			double top = (Math.Max(1, position.Line) - 1) * DefaultLineHeight;
+			double y = yPositionMode == VisualYPosition.LineBottom || yPositionMode == VisualYPosition.TextBottom ? top + DefaultLineHeight
+				: yPositionMode == VisualYPosition.LineMiddle || yPositionMode == VisualYPosition.TextMiddle ? top + DefaultLineHeight / 2 : top;
+			int column = position.VisualColumn >= 0 ? position.VisualColumn : Math.Max(0, position.Column - 1);
+			return new Point(column * DefaultCharWidth, y);
+		}
+		public double DefaultLineHeight { get; set; } = 16;
+		public double DefaultCharWidth { get; set; } = 7;
 
 		public object GetService(Type serviceType) => serviceType == typeof(TextView) ? this : serviceType == typeof(TextDocument) ? (object)document : null;
 	}
