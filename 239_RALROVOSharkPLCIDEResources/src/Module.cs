@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Resources
         [System.ComponentModel.Composition.ExportMetadata("Width", Double.NaN)]
         [System.ComponentModel.Composition.ExportMetadata("Height", 100d)]
         [System.ComponentModel.Composition.ExportMetadata("Orientation", Orientation.Vertical)]
-        public static IEnumerable<ColorDescription> m_IdeColorPalette = ColorPalette.Ide;
+        public static IEnumerable<ColorDescription> m_IdeColorPalette = ColorPalette.Zalnofen;
 
         /// <summary>
         /// Kept non-inlined so the IModule entry point stays a real call even though its body is

@@ -62,6 +62,11 @@ namespace RALROVO.Controls.Wpf
 		public string PaletteId { get; private set; }
 		public Color Color { get; private set; }
 
+		/// <summary>The tags a palette gives this colour (none of the palettes that came tag any).</summary>
+		public ISet<string> Tags { get; } = new HashSet<string>();
+
+		public bool HasTag(string tag) => Tags.Contains(tag);
+
 		public ColorDescription(Color color, string name, string paletteId)
 		{
 			Color = color;

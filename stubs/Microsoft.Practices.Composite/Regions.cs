@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using CommonServiceLocator;
 using Microsoft.Practices.Composite.Presentation.Regions;
+using Microsoft.Practices.Composite.Presentation.Regions.Behaviors;
 
 namespace Microsoft.Practices.Composite.Regions
 {
@@ -59,23 +60,11 @@ namespace Microsoft.Practices.Composite.Regions
         void Attach();
     }
 
-    public interface IHostAwareRegionBehavior : IRegionBehavior
-    {
-        DependencyObject HostControl { get; set; }
-    }
-
     public interface IRegionBehaviorCollection : IEnumerable<KeyValuePair<string, IRegionBehavior>>
     {
         void Add(string key, IRegionBehavior regionBehavior);
         bool ContainsKey(string key);
         IRegionBehavior this[string key] { get; }
-    }
-
-    public interface IRegionBehaviorFactory : IEnumerable<string>
-    {
-        void AddIfMissing(string behaviorKey, Type behaviorType);
-        bool ContainsKey(string behaviorKey);
-        IRegionBehavior CreateFromKey(string key);
     }
 
     public interface IRegionAdapter
@@ -144,6 +133,14 @@ namespace Microsoft.Practices.Composite.Presentation.Regions
 {
     using Microsoft.Practices.Composite.Regions;
     using Microsoft.Practices.Composite.Presentation.Regions.Behaviors;
+
+    // Prism v2 declares the behavior factory here and the host-aware behavior in .Behaviors (the shell imports only these).
+    public interface IRegionBehaviorFactory : IEnumerable<string>
+    {
+        void AddIfMissing(string behaviorKey, Type behaviorType);
+        bool ContainsKey(string behaviorKey);
+        IRegionBehavior CreateFromKey(string key);
+    }
 
     /// <summary>Access to the region manager's attached properties and its UpdatingRegions event (lets tests swap the static RegionManager).</summary>
     public interface IRegionManagerAccessor
@@ -595,6 +592,11 @@ namespace Microsoft.Practices.Composite.Presentation.Regions
 namespace Microsoft.Practices.Composite.Presentation.Regions.Behaviors
 {
     using Microsoft.Practices.Composite.Regions;
+
+    public interface IHostAwareRegionBehavior : IRegionBehavior
+    {
+        DependencyObject HostControl { get; set; }
+    }
 
     public abstract class RegionBehavior : IRegionBehavior
     {
