@@ -40,7 +40,7 @@ namespace RALROVO.Controls.Wpf
         }
 
         /// <summary>The element and its descendants of the type that pass the filter, breadth first.</summary>
-        public static IEnumerable<T> EnumerateVisualTree<T>(DependencyObject root, Func<T, bool> filter) where T : DependencyObject
+        public static IEnumerable<T> EnumerateVisualTree<T>(this DependencyObject root, Func<T, bool> filter) where T : DependencyObject
         {
             if (root == null) yield break;
             var queue = new Queue<DependencyObject>();

@@ -12,7 +12,7 @@ namespace RALROVO.Core.Extensions
         /// Returns one entry per data store held by the slot's manager, in enumeration order. A
         /// store whose read throws contributes null.
         /// </summary>
-        public static List<object> GetAllThreadData(LocalDataStoreSlot slot)
+        public static List<object> GetAllThreadData(this LocalDataStoreSlot slot)
         {
             return PrecompiledFunctions.GetAllThreadData(slot);
         }

@@ -10,6 +10,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         Top,
         Right,
         Bottom,
-        Center
+        Center,
+        Document
     }
 }

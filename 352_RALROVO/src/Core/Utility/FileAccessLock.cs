@@ -8,7 +8,7 @@ namespace RALROVO.Core.Utility
     /// File access that waits out a file held by another process: the file is opened again after
     /// a short pause while it is locked (IOException), a few times.
     /// </summary>
-    public static class FileAccessLock
+    public static partial class FileAccessLock
     {
         public static int RetryCount = 10;
         public static TimeSpan RetryDelay = TimeSpan.FromMilliseconds(100);

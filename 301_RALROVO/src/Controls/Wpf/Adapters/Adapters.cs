@@ -23,6 +23,7 @@ using JetBrains.Annotations;
 using Xceed.Wpf.AvalonDock.Controls;
 using Xceed.Wpf.AvalonDock.Layout;
 using DockingManager = Xceed.Wpf.AvalonDock.DockingManager;
+using CommandManager = System.Windows.Input.CommandManager;
 
 namespace RALROVO.Controls.Wpf.Adapters
 {

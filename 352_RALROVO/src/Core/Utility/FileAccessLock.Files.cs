@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Threading;
+
+namespace RALROVO.Core.Utility
+{
+    // Written from their callers (the IDE shell, the solution module and the modules): creating a
+    // folder and deleting a file with the same retries as PerformActionSafe.
+    public static partial class FileAccessLock
+    {
+        /// <summary>
+        /// Creates the folder (and its parents), retrying while it is held; the last error, with
+        /// the given message when there is one, goes to onFinalFailureAction (thrown without one).
+        /// </summary>
+        public static FileAccessResult CreateDirectory(DirectoryInfo directory, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        {
+            return Retry(() => directory.Create(), errorMessage, onFinalFailureAction);
+        }
+
+        /// <summary>Deletes the file (nothing to do when it is not there), retrying while it is held.</summary>
+        public static FileAccessResult DeleteFile(FileInfo file, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        {
+            return Retry(() => file.Delete(), errorMessage, onFinalFailureAction);
+        }
+
+        private static FileAccessResult Retry(Action action, string errorMessage, Action<ExceptionHandlingOption, Exception> onFinalFailureAction)
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    action();
+                    return FileAccessResult.Sucess;
+                }
+                catch (IOException) when (attempt + 1 < RetryCount)
+                {
+                    Thread.Sleep(RetryDelay);
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    return Fail(errorMessage != null ? new IOException(errorMessage, ex) : ex, onFinalFailureAction);
+                }
+            }
+        }
+    }
+}
