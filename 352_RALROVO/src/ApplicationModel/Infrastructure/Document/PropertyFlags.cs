@@ -19,13 +19,18 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // group attributes
         CategoryInternal = 1 << 1,
         /// <summary>
-        /// Categories use bits 0 and 1, and atomic attributes use bits 4 to 8. Bits 2 and 3 are
-        /// unused.
+        /// Categories use bits 0 to 2, and atomic attributes use bits 4 to 8. Bit 3 is unused.
         /// </summary>
         CategoryNormal = 1 << 0,
+        /// <summary>
+        /// A property kept on the object at run time only (neither copied nor serialized); written
+        /// from its callers (the shell's layout bindings, 147, 315).
+        /// </summary>
+        CategoryLocal = 1 << 2,
 
         // compound attributes
         Internal = CategoryInternal,
+        Local = CategoryLocal,
         InternalCopyable = Internal | Copyable,
         /// <summary>
         /// Normal is 1 | 64 | 256, which is 321.
