@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
@@ -21,6 +24,27 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             effective.ApplyToView(view);
             view.SetTarget(target, property);
             return view;
+        }
+
+        /// <summary>
+        /// As above, with the rules (and the wrapping rules) the generators make for the property
+        /// of the target.
+        /// </summary>
+        public static IViewModel GenerateSingle(object target, PropertyDefinitionBase property, SimplePropertyGridRulesGenerator generator, SimplePropertyGridRulesGenerator wrappingGenerator = null)
+        {
+            var rules = generator.GenerateRulesFor(property, target, target);
+            var wrapping = wrappingGenerator == null ? null : wrappingGenerator.GenerateRulesFor(property, target, target);
+            var typed = typeof(SimplePropertyGrid).GetMethods()
+                .First(x => x.Name == "GenerateSingle" && x.IsGenericMethodDefinition && x.GetParameters().Length == 4)
+                .MakeGenericMethod(property.PropertyValueType);
+            try
+            {
+                return (IViewModel)typed.Invoke(null, new object[] { target, property, rules ?? Activator.CreateInstance(typeof(SimplePropertyGridRules<>).MakeGenericType(property.PropertyValueType)), wrapping });
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
         }
 
         /// <summary>The targets a (possibly compound) target stands for.</summary>
