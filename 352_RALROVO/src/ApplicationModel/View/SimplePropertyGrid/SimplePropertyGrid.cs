@@ -47,6 +47,34 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             }
         }
 
+        /// <summary>
+        /// Where a compound target was reached from: the property and the (parent) target whose
+        /// value it is; null for a target that is not reached through a property.
+        /// </summary>
+        public static Tuple<PropertyDefinitionBase, object> TryGetParentTarget(object target)
+        {
+            var compound = target as CompoundTarget;
+            if (compound == null || compound.ParentTarget == null)
+                return null;
+            return Tuple.Create(compound.ParentProperty, compound.ParentTarget);
+        }
+
+        /// <summary>
+        /// The targets the compound target was reached from through the given property, looked for
+        /// up its chain of parents; none when the chain has no such step.
+        /// </summary>
+        public static object[] GetParentTargets(object target, PropertyDefinitionBase parentProperty)
+        {
+            var compound = target as CompoundTarget;
+            while (compound != null && compound.ParentTarget != null)
+            {
+                if (compound.ParentProperty != null && parentProperty != null && compound.ParentProperty.BaseProperty == parentProperty.BaseProperty)
+                    return UnwrapTarget(compound.ParentTarget);
+                compound = compound.ParentTarget as CompoundTarget;
+            }
+            return new object[0];
+        }
+
         /// <summary>The targets a (possibly compound) target stands for.</summary>
         public static object[] UnwrapTarget(object target)
         {
