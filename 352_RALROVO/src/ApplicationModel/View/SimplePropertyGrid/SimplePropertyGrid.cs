@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
@@ -21,6 +24,55 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             effective.ApplyToView(view);
             view.SetTarget(target, property);
             return view;
+        }
+
+        /// <summary>
+        /// As above, with the rules (and the wrapping rules) the generators make for the property
+        /// of the target.
+        /// </summary>
+        public static IViewModel GenerateSingle(object target, PropertyDefinitionBase property, SimplePropertyGridRulesGenerator generator, SimplePropertyGridRulesGenerator wrappingGenerator = null)
+        {
+            var rules = generator.GenerateRulesFor(property, target, target);
+            var wrapping = wrappingGenerator == null ? null : wrappingGenerator.GenerateRulesFor(property, target, target);
+            var typed = typeof(SimplePropertyGrid).GetMethods()
+                .First(x => x.Name == "GenerateSingle" && x.IsGenericMethodDefinition && x.GetParameters().Length == 4)
+                .MakeGenericMethod(property.PropertyValueType);
+            try
+            {
+                return (IViewModel)typed.Invoke(null, new object[] { target, property, rules ?? Activator.CreateInstance(typeof(SimplePropertyGridRules<>).MakeGenericType(property.PropertyValueType)), wrapping });
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        /// <summary>
+        /// Where a compound target was reached from: the property and the (parent) target whose
+        /// value it is; null for a target that is not reached through a property.
+        /// </summary>
+        public static Tuple<PropertyDefinitionBase, object> TryGetParentTarget(object target)
+        {
+            var compound = target as CompoundTarget;
+            if (compound == null || compound.ParentTarget == null)
+                return null;
+            return Tuple.Create(compound.ParentProperty, compound.ParentTarget);
+        }
+
+        /// <summary>
+        /// The targets the compound target was reached from through the given property, looked for
+        /// up its chain of parents; none when the chain has no such step.
+        /// </summary>
+        public static object[] GetParentTargets(object target, PropertyDefinitionBase parentProperty)
+        {
+            var compound = target as CompoundTarget;
+            while (compound != null && compound.ParentTarget != null)
+            {
+                if (compound.ParentProperty != null && parentProperty != null && compound.ParentProperty.BaseProperty == parentProperty.BaseProperty)
+                    return UnwrapTarget(compound.ParentTarget);
+                compound = compound.ParentTarget as CompoundTarget;
+            }
+            return new object[0];
         }
 
         /// <summary>The targets a (possibly compound) target stands for.</summary>
