@@ -17,24 +17,8 @@ using RALROVO.SharkPLC.Compiler.Frontend;
 
 
 namespace RALROVO.SharkPLC.Compiler {
-[System.CodeDom.Compiler.GeneratedCode("ANTLR", "3.4")]
-[System.CLSCompliantAttribute(false)]
 public partial class STgrammarLexer : Lexer 
 {
-    public const int EXPPREFIX = 35;
-    public const int FUNCINVOCATION = 45;
-    public const int Keyword_END_IF = 92;
-    public const int Keyword_END_INIT = 93;
-    public const int Keyword_END_NAMESPACE = 96;
-    public const int Keyword_END_PROGRAM = 97;
-    public const int Keyword_END_RESOURCE = 100;
-    public const int Keyword_END_WHILE = 105;
-    public const int Keyword_FUNCTION = 111;
-    public const int Keyword_IMPLEMENTS = 116;
-
-    public const int Literal_DATE = 188;
-    public const int Literal_DATE_AND_TIME = 189;
-    public const int Literal_TIME_OF_DAY = 200;
 
     [System.Diagnostics.Conditional("ANTLR_TRACE")]
     protected virtual void EnterRule_Literal_TIME_OF_DAY() {}

@@ -13,8 +13,6 @@ using Antlr.Runtime.Tree;
 
 
 namespace RALROVO.SharkPLC.Compiler {
-[System.CodeDom.Compiler.GeneratedCode("ANTLR", "3.4")]
-[System.CLSCompliantAttribute(false)]
 public partial class STgrammarLexer : Lexer {
 	private partial class DFA184 : DFA {
 		public DFA184(BaseRecognizer recognizer, SpecialStateTransitionHandler specialStateTransition) : base(specialStateTransition) {

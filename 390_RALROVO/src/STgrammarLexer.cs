@@ -1,5 +1,4 @@
 using Antlr.Runtime;
-using ANTLRException = Antlr.Runtime.ANTLRException;
 using IntStream = Antlr.Runtime.IIntStream;
 
 #pragma warning disable 168, 219

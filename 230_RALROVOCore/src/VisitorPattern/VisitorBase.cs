@@ -38,7 +38,7 @@ namespace RALROVO.Core.VisitorPattern
 			m_Lastvisitable = null;
 		}
 
-		public bool OnVisiting(Object o)
+		public virtual bool OnVisiting(Object o)
 		{
 			const bool RetVal = true; // traversal will go down
 
@@ -125,7 +125,7 @@ namespace RALROVO.Core.VisitorPattern
 			return item;
 		}
 
-		public void OnVisited(Object o)
+		public virtual void OnVisited(Object o)
 		{
 			try
 			{

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using literal = RALROVO.SharkPLC.Compiler.STLib.Literal;
 using variable = RALROVO.SharkPLC.Compiler.STLib.Variable;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.TypeModel;

@@ -15,7 +15,6 @@ using System.Collections;
 
     using System.Diagnostics;
     using RALROVO.SharkPLC.Compiler.Ast;
-    using CILBodyBuilderInfo = System.Tuple<RALROVO.SharkPLC.Compiler.Ast.CompilationUnitNode, RALROVO.SharkPLC.Compiler.CodeGen.CILBodyBuilder>;
 
 
 using Antlr.Runtime.Tree;

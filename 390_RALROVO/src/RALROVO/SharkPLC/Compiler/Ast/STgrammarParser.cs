@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 
-namespace  RALROVO.SharkPLC.Compiler.Ast 
+namespace RALROVO.SharkPLC.Compiler
 {
 using Antlr.Runtime;
+using RALROVO.SharkPLC.Compiler.Ast;
 using IList 		= System.Collections.IList;
 using ArrayList 	= System.Collections.ArrayList;
 

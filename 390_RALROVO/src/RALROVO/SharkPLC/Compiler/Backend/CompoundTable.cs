@@ -1,5 +1,6 @@
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
+using RALROVO.Core.Collections;
 using System;
 using System.Collections.Generic;
 

@@ -5,6 +5,7 @@ using RALROVO.Core.VisitorPattern;
 using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.SharkPLC.Compiler.Frontend;
 using RALROVO.SharkPLC.Compiler.STLib;
+using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
 using System;
 using System.Collections.Generic;
 

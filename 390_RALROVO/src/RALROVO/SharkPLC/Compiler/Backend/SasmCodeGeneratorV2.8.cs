@@ -5,8 +5,6 @@ using RALROVO.SharkPLC.Compiler.Frontend;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ImageParser;
-using Rvalue = RALROVO.SharkPLC.Compiler.Frontend.PrimaryMetadata;
-using Lvalue = RALROVO.SharkPLC.Compiler.Frontend.PrimaryMetadata;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 using System;
 using System.Buffers;

@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 using RALROVO.SharkPLC.Compiler.Backend.Itf;
 using RALROVO.SharkPLC.Compiler.Frontend;
 
-using VarScope = RALROVO.SharkPLC.Compiler.Common.VarInfo.VarScope;
 
 namespace RALROVO.SharkPLC.Compiler.Backend
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using Node = RALROVO.SharkPLC.Compiler.Ast.Node;
 using ParserRuleReturnScope = Antlr.Runtime.ParserRuleReturnScope<Antlr.Runtime.IToken>;
 using ralrovo.PLCompiler;
 using Antlr.Runtime.Tree;

@@ -6,7 +6,6 @@ using IList = System.Collections.IList;
 using ArrayList = System.Collections.ArrayList;
 using System.Collections.Generic;
 using RALROVO.Core.Text;
-using RALROVO.SharkPLC.Compiler.Parser;
 
 /// <summary>
 /// ST code parsing tool.

@@ -2,7 +2,7 @@ using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.Common;
 using RALROVO.SharkPLC.Compiler.Common.Errors;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.Compiler.Utilities.Formatters;
+using static RALROVO.SharkPLC.Compiler.Utilities.Formatters;
 using RALROVO.SharkPLC.ImageParser;
 using System;
 using System.Collections.Generic;

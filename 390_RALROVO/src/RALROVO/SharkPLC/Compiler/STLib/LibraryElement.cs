@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.Compiler.Utilities.Formatters;
+using static RALROVO.SharkPLC.Compiler.Utilities.Formatters;
 using JetBrains.Annotations;
 
 namespace RALROVO.SharkPLC.Compiler.STLib

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RALROVO.SharkPLC.Compiler.Utilities.Formatters;
+using static RALROVO.SharkPLC.Compiler.Utilities.Formatters;
 using JetBrains.Annotations;
 
 namespace RALROVO.SharkPLC.Compiler.STLib

@@ -1,6 +1,7 @@
+extern alias ST4;
 using System;
 using RALROVO.SharkPLC.Compiler.Resources;
-using Antlr4.StringTemplate;
+using ST4::Antlr4.StringTemplate;
 using System.Globalization;
 using System.Threading;
 using RALROVO.SharkPLC.Compiler.STLib;
@@ -25,7 +26,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         /// </summary>
         private static readonly ThreadLocal<WeakReference> m_PlainTemplate;
 
-        public object GetFormat(Type formatType)
+        public object GetFormat(System.Type formatType)
         {
             if (formatType == typeof(ICustomFormatter))
                 return this;

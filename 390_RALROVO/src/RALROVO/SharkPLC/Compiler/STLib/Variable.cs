@@ -1,0 +1,32 @@
+namespace RALROVO.SharkPLC.Compiler.STLib
+{
+    /// <summary>
+    /// A declared variable (or parameter, or structure field) of a POU, a structure or the global
+    /// scope: its type, its kind (VAR, VAR_INPUT…), its modifiers, access and persistency.
+    /// Written from its callers in 390 and 250 (issue 16): the class never came.
+    /// </summary>
+    public class Variable : LibraryElement
+    {
+        public enum Kind { Local, Temp, Global, External, In, Out, Inout, InOut, Input, Output, FunctionBlockInstance }
+
+        public enum Modifiers { None, FEdge, REdge, Static, Reference }
+
+        public enum AccessModifiers { None, Constant, Public }
+
+        public enum Persistency { Auto, NonRetain, Retain, Constant }
+
+        public Type Type { get; set; }
+
+        public Kind VarKind { get; set; }
+
+        public Modifiers VarModifiers { get; set; }
+
+        public AccessModifiers VarAccessModifiers { get; set; }
+
+        public Persistency VarPersistency { get; set; }
+
+        public bool IsEnEno { get; set; }
+
+        protected override bool CanHoldChildren => false;
+    }
+}
