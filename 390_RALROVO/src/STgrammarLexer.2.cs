@@ -41,7 +41,7 @@ public partial class STgrammarLexer : Lexer
             string mval="0";
             string sval="0";
 
-            ActiveTokenErrorDesc = ErrorResources.Lexer_TodLit;
+            ActiveTokenErrorDesc = ErrorMessages.Lexer_TodLit;
 
             bool error = false;
 
@@ -109,7 +109,7 @@ public partial class STgrammarLexer : Lexer
             if ( state.backtracking == 0 )
             {
 
-                              if (error) ReportError(ErrorResources.Lexer_TodLit_InvalidFormat);
+                              if (error) ReportError(ErrorMessages.Lexer_TodLit_InvalidFormat);
                               Text = TimeConversions.ToTicks(this, hval, mval, sval);
                               
             }
@@ -149,7 +149,7 @@ public partial class STgrammarLexer : Lexer
 
 
 
-            ActiveTokenErrorDesc = ErrorResources.Lexer_DtLit;
+            ActiveTokenErrorDesc = ErrorMessages.Lexer_DtLit;
             bool error = false;
 
 
@@ -274,7 +274,7 @@ public partial class STgrammarLexer : Lexer
             if ( state.backtracking == 0 )
             {
 
-                             if (error) ReportError(ErrorResources.Lexer_DtLit_InvalidFormat);
+                             if (error) ReportError(ErrorMessages.Lexer_DtLit_InvalidFormat);
                              Text = TimeConversions.ToTicks(this, yval, mval, dval, hval, mnval, sval);
                              
             }
@@ -311,7 +311,7 @@ public partial class STgrammarLexer : Lexer
 
 
 
-            ActiveTokenErrorDesc = ErrorResources.Lexer_DateLit;
+            ActiveTokenErrorDesc = ErrorMessages.Lexer_DateLit;
             bool error = false;
 
 
@@ -377,7 +377,7 @@ public partial class STgrammarLexer : Lexer
             if ( state.backtracking == 0 )
             {
 
-                             if (error) ReportError(ErrorResources.Lexer_DateLit_InvalidFormat);
+                             if (error) ReportError(ErrorMessages.Lexer_DateLit_InvalidFormat);
                              Text = TimeConversions.ToTicksDate(this, yval, mval, dval);
                              
             }

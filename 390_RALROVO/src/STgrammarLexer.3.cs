@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.Compiler {
 		    
 		    // This is set before any sub-rule runs, so a failure inside the prefix, the sign or
 		    // any unit is reported as a time literal error.
-		    ActiveTokenErrorDesc = ErrorResources.Lexer_TimeLit;
+		    ActiveTokenErrorDesc = ErrorMessages.Lexer_TimeLit;
 		    // A badly formed literal does not stop the lexer. It is still turned into a token, and
 		    // the error is reported once at the end.
 		    bool is_invalid = false;
@@ -1052,7 +1052,7 @@ namespace RALROVO.SharkPLC.Compiler {
 		    	// The invalid-format error is reported in addition to continuing. Text is still
 		    	// computed from whatever unit strings were filled.
 		    	if (is_invalid)
-		    	    ReportError(ErrorResources.Lexer_TimeLit_InvalidFormat);
+		    	    ReportError(ErrorMessages.Lexer_TimeLit_InvalidFormat);
 		    	
 		        // The token text is replaced by the tick value computed from the sign and all
 		        // seven unit strings. Later stages therefore see the ticks, not the source

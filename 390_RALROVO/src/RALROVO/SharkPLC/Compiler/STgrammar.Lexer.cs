@@ -44,7 +44,7 @@ public partial class STgrammarLexer : Lexer {
 
     		// Assigned before anything is matched, so every failure inside this rule already has
     		// the time-literal description in place.
-    		ActiveTokenErrorDesc = RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_TimeLit;
+    		ActiveTokenErrorDesc = RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_TimeLit;
     		bool invalidFormat = false;
 
     		// Prefix choice: LA(1) must be Keyword_IMPLEMENTS. LA(2) then decides between the
@@ -1230,7 +1230,7 @@ public partial class STgrammarLexer : Lexer {
     		    	// Reporting does not abort. The literal is still converted below from whatever
     		    	// parts were collected.
     		    	if (invalidFormat == true)
-    		    	ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_TimeLit_InvalidFormat);
+    		    	ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_TimeLit_InvalidFormat);
     		    	// The token text is replaced by the tick value from ToTicks, so later stages
     		    	// never see the source spelling.
     		    	Text = RALROVO.SharkPLC.Compiler.FrontendHelpers.TimeConversions.ToTicks(this, isFuncInvoc, d, e, h, i, m, n, o);

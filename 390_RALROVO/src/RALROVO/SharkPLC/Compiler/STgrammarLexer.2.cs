@@ -34,7 +34,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 
 				// Set before any characters are matched so that errors raised while reading this
 				// literal are described as time-of-day errors.
-				ActiveTokenErrorDesc = ErrorResources.Lexer_TodLit;
+				ActiveTokenErrorDesc = ErrorMessages.Lexer_TodLit;
 
 				bool containsErrors = false;
 				int alt11 = 2;
@@ -120,7 +120,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 					{
 						// The error is reported but the token is still emitted, so parsing goes on
 						// with whatever fields were read.
-						ReportError(ErrorResources.Lexer_TodLit_InvalidFormat);
+						ReportError(ErrorMessages.Lexer_TodLit_InvalidFormat);
 					}
 
 					// The token's text is replaced by the tick count, so later stages see a number
@@ -160,7 +160,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				string dt_min = "0";
 				string dt_sec = "0";
 
-				ActiveTokenErrorDesc = ErrorResources.Lexer_DtLit;
+				ActiveTokenErrorDesc = ErrorMessages.Lexer_DtLit;
 				bool containsErrors = false;
 
 				int alt13 = 2;
@@ -306,7 +306,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				{
 					if (containsErrors)
 					{
-						ReportError(ErrorResources.Lexer_DtLit_InvalidFormat);
+						ReportError(ErrorMessages.Lexer_DtLit_InvalidFormat);
 					}
 
 					// Date and time fields go to ToTicks together, with the time fields still "0"
@@ -344,7 +344,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				string date_month = "1";
 				string date_day = "1";
 
-				ActiveTokenErrorDesc = ErrorResources.Lexer_DateLit;
+				ActiveTokenErrorDesc = ErrorMessages.Lexer_DateLit;
 				bool containsErrors = false;
 
 				int alt18 = 2;
@@ -422,7 +422,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				{
 					if (containsErrors)
 					{
-						ReportError(ErrorResources.Lexer_DateLit_InvalidFormat);
+						ReportError(ErrorMessages.Lexer_DateLit_InvalidFormat);
 					}
 
 					// Dates use ToTicksDate, with no time fields, unlike the two ToTicks overloads
@@ -454,7 +454,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				int _type = Literal_HEXINTEGER;
 				int _channel = TokenChannels.Default;
 
-				ActiveTokenErrorDesc = ErrorResources.Lexer_HexLit;
+				ActiveTokenErrorDesc = ErrorMessages.Lexer_HexLit;
 				string hex_num = "0";
 
 				// The base prefix is matched as one string, so "16#" must come whole before any
@@ -489,7 +489,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 					{
 					if (state.backtracking == 0)
 					{
-						ReportError(ErrorResources.Lexer_HexLit_InvalidFormat);
+						ReportError(ErrorMessages.Lexer_HexLit_InvalidFormat);
 									  // An empty or malformed hex literal becomes "0", so the
 									  // token still carries a usable value after the error.
 									  Text = "0";
@@ -524,7 +524,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				int _type = Literal_OCTINTEGER;
 				int _channel = TokenChannels.Default;
 
-				ActiveTokenErrorDesc = ErrorResources.Lexer_OctLit;
+				ActiveTokenErrorDesc = ErrorMessages.Lexer_OctLit;
 				string oct_num = "0";
 
 				Match("8#"); if (state.failed) return ;
@@ -557,7 +557,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 					{
 					if (state.backtracking == 0)
 					{
-						ReportError(ErrorResources.Lexer_OctLit_InvalidFormat);
+						ReportError(ErrorMessages.Lexer_OctLit_InvalidFormat);
 									  Text = "0";
 					}
 
@@ -590,7 +590,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				int _type = Literal_BININTEGER;
 				int _channel = TokenChannels.Default;
 
-				ActiveTokenErrorDesc = ErrorResources.Lexer_BinLit;
+				ActiveTokenErrorDesc = ErrorMessages.Lexer_BinLit;
 				string bin_num = "0";
 
 				Match("2#"); if (state.failed) return ;
@@ -623,7 +623,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 					{
 					if (state.backtracking == 0)
 					{
-						ReportError(ErrorResources.Lexer_BinLit_InvalidFormat);
+						ReportError(ErrorMessages.Lexer_BinLit_InvalidFormat);
 									  Text = "0";
 					}
 
@@ -660,7 +660,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 				string integerPart = "0";
 				string exponentDigits = "0";
 
-				ActiveTokenErrorDesc = ErrorResources.Lexer_RealLit;
+				ActiveTokenErrorDesc = ErrorMessages.Lexer_RealLit;
 
 				int alt32 = 3;
 				// The DFA picks among exponent form, fixed-point form and plain integer, since all
@@ -735,7 +735,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 						{
 						if (state.backtracking == 0)
 						{
-							ReportError(ErrorResources.Lexer_RealLit_InvalidFormat);
+							ReportError(ErrorMessages.Lexer_RealLit_InvalidFormat);
 												  // A missing exponent drops the whole value to "0"
 												  // rather than keeping the mantissa, so "12e" yields
 												  // a REAL token whose text is "0".
@@ -829,7 +829,7 @@ using RALROVO.SharkPLC.Compiler.Resources;
 							{
 							if (state.backtracking == 0)
 							{
-								ReportError(ErrorResources.Lexer_RealLit_InvalidFormat);
+								ReportError(ErrorMessages.Lexer_RealLit_InvalidFormat);
 															  integerPart = "0";
 							}
 

@@ -52,15 +52,15 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
             // Validate.
             if ((dateTimeYear <= 0) || (dateTimeYear >= 3000))
             {
-                lexer.ReportError(ErrorResources.Lexer_DateLit_InvalidRange_Year);
+                lexer.ReportError(ErrorMessages.Lexer_DateLit_InvalidRange_Year);
             }
             if ((dateTimeMonth < 1) || (dateTimeMonth > 12))
             {
-                lexer.ReportError(ErrorResources.Lexer_DateLit_InvalidRange_Month);
+                lexer.ReportError(ErrorMessages.Lexer_DateLit_InvalidRange_Month);
             }
             if ((dateTimeDay < 1) || (dateTimeDay > 31))
             {
-                lexer.ReportError(ErrorResources.Lexer_DateLit_InvalidRange_Day);
+                lexer.ReportError(ErrorMessages.Lexer_DateLit_InvalidRange_Day);
             }
 
             try
@@ -75,7 +75,7 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
             {
                 // Range checks only report and do not stop execution, so an impossible date such
                 // as 31 February, or a year past 9999, reaches this constructor and ends here.
-                lexer.ReportError(ErrorResources.Lexer_DateLit_InvalidDate);
+                lexer.ReportError(ErrorMessages.Lexer_DateLit_InvalidDate);
             }
 
             // Callers receive zero whenever the date could not be built, after an error has
@@ -100,28 +100,28 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
             // Validate.
             if ((dateTimeYear <= 0) || (dateTimeYear >= 3000))
             {
-                lexer.ReportError(ErrorResources.Lexer_DateLit_InvalidRange_Year);
+                lexer.ReportError(ErrorMessages.Lexer_DateLit_InvalidRange_Year);
             }
             if ((dateTimeMonth < 1) || (dateTimeMonth > 12))
             {
-                lexer.ReportError(ErrorResources.Lexer_DateLit_InvalidRange_Month);
+                lexer.ReportError(ErrorMessages.Lexer_DateLit_InvalidRange_Month);
             }
             if ((dateTimeDay < 1) || (dateTimeDay > 31))
             {
-                lexer.ReportError(ErrorResources.Lexer_DateLit_InvalidRange_Day);
+                lexer.ReportError(ErrorMessages.Lexer_DateLit_InvalidRange_Day);
             }
 
             if ((dateTimeHour < 0) || (dateTimeHour > 23))
             {
-                lexer.ReportError(ErrorResources.Lexer_TodLit_InvalidRange_Hour);
+                lexer.ReportError(ErrorMessages.Lexer_TodLit_InvalidRange_Hour);
             }
             if ((dateTimeMinutes < 0) || (dateTimeMinutes > 59))
             {
-                lexer.ReportError(ErrorResources.Lexer_TodLit_InvalidRange_Minute);
+                lexer.ReportError(ErrorMessages.Lexer_TodLit_InvalidRange_Minute);
             }
             if ((dateTimeSeconds < 0.0) || (dateTimeSeconds >= 60.0))
             {
-                lexer.ReportError(ErrorResources.Lexer_TodLit_InvalidRange_Second);
+                lexer.ReportError(ErrorMessages.Lexer_TodLit_InvalidRange_Second);
             }
 
             try
@@ -133,7 +133,7 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
             }
             catch (Exception)
             {
-                lexer.ReportError(ErrorResources.Lexer_DtLit_InvalidDt);
+                lexer.ReportError(ErrorMessages.Lexer_DtLit_InvalidDt);
             }
 
             return "0";
@@ -156,27 +156,27 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
             // Verify valid formats (no overlap).
             if ((timeHours >= 24.0) && (timeDays > 0.0))
             {
-                lexer.ReportError(ErrorResources.Lexer_TimeLit_Overlap_Hour);
+                lexer.ReportError(ErrorMessages.Lexer_TimeLit_Overlap_Hour);
             }
             if ((timeMinutes >= 60) && (timeHours > 0.0))
             {
-                lexer.ReportError(ErrorResources.Lexer_TimeLit_Overlap_Minute);
+                lexer.ReportError(ErrorMessages.Lexer_TimeLit_Overlap_Minute);
             }
             if ((timeSeconds >= 60) && (timeMinutes > 0.0))
             {
-                lexer.ReportError(ErrorResources.Lexer_TimeLit_Overlap_Second);
+                lexer.ReportError(ErrorMessages.Lexer_TimeLit_Overlap_Second);
             }
             if ((timeMilliseconds >= 1000) && (timeSeconds > 0.0))
             {
-                lexer.ReportError(ErrorResources.Lexer_TimeLit_Overlap_Millisecond);
+                lexer.ReportError(ErrorMessages.Lexer_TimeLit_Overlap_Millisecond);
             }
             if ((timeMicroseconds >= 1000.0) && (timeMilliseconds > 0.0))
             {
-                lexer.ReportError(ErrorResources.Lexer_TimeLit_Overlap_Microsecond);
+                lexer.ReportError(ErrorMessages.Lexer_TimeLit_Overlap_Microsecond);
             }
             if ((timeNanoseconds >= 1000.0) && (timeMicroseconds > 0.0))
             {
-                lexer.ReportError(ErrorResources.Lexer_TimeLit_Overlap_Nanosecond);
+                lexer.ReportError(ErrorMessages.Lexer_TimeLit_Overlap_Nanosecond);
             }
 
             // Convert to Ticks.
@@ -208,15 +208,15 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
             // tested.
             if ((todHour < 0) || (todHour > 23))
             {
-                lexer.ReportError(ErrorResources.Lexer_TodLit_InvalidRange_Hour);
+                lexer.ReportError(ErrorMessages.Lexer_TodLit_InvalidRange_Hour);
             }
             if ((todMinute < 0) || (todMinute > 59))
             {
-                lexer.ReportError(ErrorResources.Lexer_TodLit_InvalidRange_Minute);
+                lexer.ReportError(ErrorMessages.Lexer_TodLit_InvalidRange_Minute);
             }
             if ((todSecond < 0) || (todSecond >= 60))
             {
-                lexer.ReportError(ErrorResources.Lexer_TodLit_InvalidRange_Second);
+                lexer.ReportError(ErrorMessages.Lexer_TodLit_InvalidRange_Second);
             }
 
             long truncatedTicks = (long)(

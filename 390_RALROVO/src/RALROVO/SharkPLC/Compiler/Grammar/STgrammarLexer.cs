@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.Compiler {
                 
                 // Set before the first Match, so it is already in place if any match in this rule
                 // fails.
-                this.ActiveTokenErrorDesc = RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_StringLit;
+                this.ActiveTokenErrorDesc = RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_StringLit;
                 
                 int alt19 = 2;
                 try {
@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.Compiler {
                                     // appended. The digit stays consumed, and the character after
                                     // it is read by the next loop pass. No failure is signalled,
                                     // so speculation still succeeds here.
-                                    this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_StringLit_HexCode);
+                                    this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_StringLit_HexCode);
                                 }
                                 
                                 }
@@ -270,7 +270,7 @@ namespace RALROVO.SharkPLC.Compiler {
                             input.Consume();
                             state.failed = false;
                             if ((state.backtracking == 0)) {
-                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_StringLit_InvalidEscape);
+                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_StringLit_InvalidEscape);
                             }
                             
                             }
@@ -282,7 +282,7 @@ namespace RALROVO.SharkPLC.Compiler {
                             this.Match(BINDIGIT);
                             if (state.failed) return ;
                             if ((state.backtracking == 0)) {
-                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_StringLit_InvalidCharacter);
+                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_StringLit_InvalidCharacter);
                             }
                             
                             }
@@ -491,7 +491,7 @@ namespace RALROVO.SharkPLC.Compiler {
                                     // appended. Only the first digit has been consumed. Any digits
                                     // after it stay in the input and are handled by the next loop
                                     // passes.
-                                    this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_StringLit_HexCode);
+                                    this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_StringLit_HexCode);
                                 }
                                 
                                 }
@@ -531,7 +531,7 @@ namespace RALROVO.SharkPLC.Compiler {
                             input.Consume();
                             state.failed = false;
                             if ((state.backtracking == 0)) {
-                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_StringLit_InvalidEscape);
+                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_StringLit_InvalidEscape);
                             }
                             
                             }
@@ -541,7 +541,7 @@ namespace RALROVO.SharkPLC.Compiler {
                             this.Match(BINDIGIT);
                             if (state.failed) return ;
                             if ((state.backtracking == 0)) {
-                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_StringLit_InvalidCharacter);
+                                this.ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_StringLit_InvalidCharacter);
                             }
                             
                             }

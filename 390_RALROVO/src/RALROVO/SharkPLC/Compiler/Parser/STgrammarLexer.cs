@@ -181,7 +181,7 @@ namespace RALROVO.SharkPLC.Compiler
     			    case 2 :
     			        // With no digit after the period, the error is reported and data keeps its
     			        // "0" set on entry. The digits before the period are not carried over.
-    			        if ( state.backtracking == 0 ) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_RealLit_InvalidFormat); }
+    			        if ( state.backtracking == 0 ) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_RealLit_InvalidFormat); }
     			        break;
     			
     			}
@@ -326,7 +326,7 @@ namespace RALROVO.SharkPLC.Compiler
     			    	        	// only. For "1__0", one error is reported and the value is
     			    	        	// still "10", because the second underscore is read as a
     			    	        	// separator.
-    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_IntegerLit_InvalidFormat); } invalid = true; }
+    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_IntegerLit_InvalidFormat); } invalid = true; }
     			    	        }
     			    	        break;
     			    	
@@ -463,7 +463,7 @@ namespace RALROVO.SharkPLC.Compiler
     			    	        	Match(Keyword_END_METHOD); if (state.failed) return ;
     			    	        	// A trailing or doubled underscore reports the hexadecimal
     			    	        	// format error once and is left out of the value.
-    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_HexLit_InvalidFormat); } invalid = true; }
+    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_HexLit_InvalidFormat); } invalid = true; }
     			    	        }
     			    	        break;
     			    	
@@ -595,7 +595,7 @@ namespace RALROVO.SharkPLC.Compiler
     			    	        	Match(Keyword_END_METHOD); if (state.failed) return ;
     			    	        	// A misplaced underscore reports the octal format error once
     			    	        	// per literal, and the underscore is left out.
-    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_OctLit_InvalidFormat); } invalid = true; }
+    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_OctLit_InvalidFormat); } invalid = true; }
     			    	        }
     			    	        break;
     			    	
@@ -727,7 +727,7 @@ namespace RALROVO.SharkPLC.Compiler
     			    	        	Match(Keyword_END_METHOD); if (state.failed) return ;
     			    	        	// A misplaced underscore reports the binary format error once
     			    	        	// per literal, and the underscore is left out.
-    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorResources.Lexer_BinLit_InvalidFormat); } invalid = true;  }
+    			    	        	if ( state.backtracking == 0 ) { if (!invalid) { ReportError(RALROVO.SharkPLC.Compiler.Resources.ErrorMessages.Lexer_BinLit_InvalidFormat); } invalid = true;  }
     			    	        }
     			    	        break;
     			    	

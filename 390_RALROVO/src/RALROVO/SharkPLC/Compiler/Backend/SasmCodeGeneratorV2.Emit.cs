@@ -1,0 +1,81 @@
+using System.Text;
+
+namespace RALROVO.SharkPLC.Compiler.Backend
+{
+    /// <summary>
+    /// The line writers of the sasm generator, which never came (issue 16); written from their
+    /// callers. Every line goes to the current builder <c>m_Code</c>; PushCodeBuilder starts a fresh
+    /// one and PopCodeBuilder returns what was written to it and goes back to the outer one (the
+    /// comparison helpers build a code fragment that their caller then writes with AppendInstr).
+    /// </summary>
+    public partial class SasmCodeGeneratorV2
+    {
+        private void AppendInstr(string instr)
+        {
+            m_Code.Append('\t').AppendLine(instr);
+        }
+
+        private void AppendInstr(string instr, string args)
+        {
+            m_Code.Append('\t').Append(instr).Append(' ').AppendLine(args);
+        }
+
+        private void AppendInstrC(string instr, string comment)
+        {
+            m_Code.Append('\t').Append(instr).Append(" // ").AppendLine(comment);
+        }
+
+        private void AppendInstrC(string instr, string args, string comment)
+        {
+            m_Code.Append('\t').Append(instr).Append(' ').Append(args).Append(" // ").AppendLine(comment);
+        }
+
+        private void AppendInstrF(string instr, string argsFormat, params object[] args)
+        {
+            AppendInstr(instr, string.Format(argsFormat, args));
+        }
+
+        private void AppendCode(string code)
+        {
+            AppendInstr(code);
+        }
+
+        private void AppendComment(string comment)
+        {
+            m_Code.Append("\t// ").AppendLine(comment);
+        }
+
+        private void AppendLabel(string label)
+        {
+            m_Code.Append(label).AppendLine(":");
+        }
+
+        private void AppendLabel(string label, string comment)
+        {
+            m_Code.Append(label).Append(": // ").AppendLine(comment);
+        }
+
+        public void AppendJump(string instr, string label)
+        {
+            AppendInstr(instr, label);
+        }
+
+        public void AppendJump(string instr, string label, string comment)
+        {
+            AppendInstrC(instr, label, comment);
+        }
+
+        private void PushCodeBuilder()
+        {
+            m_BuilderStack.Push(m_Code);
+            m_Code = new StringBuilder();
+        }
+
+        private string PopCodeBuilder()
+        {
+            string code = m_Code.ToString();
+            m_Code = m_BuilderStack.Pop();
+            return code;
+        }
+    }
+}
