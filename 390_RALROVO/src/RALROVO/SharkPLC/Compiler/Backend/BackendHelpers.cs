@@ -45,7 +45,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// in a different order differ. Return and dynamic-argument types must both be null or both be
     /// equal, and the dynamic counts and return-value flag must match.
     /// </summary>
-    public static bool IsEqual(FunctionPrototype ft1, FunctionPrototype ft2)
+    public static bool IsEqual(this FunctionPrototype ft1, FunctionPrototype ft2)
     {
       bool l_equal = true;
       if(ft1.Variables.Count == ft2.Variables.Count)
@@ -76,7 +76,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Name, type, access modifiers, kind and modifiers must all match. A difference in any one
     /// makes the variables differ.
     /// </summary>
-    public static bool IsEqual(Variable v1, Variable v2)
+    public static bool IsEqual(this Variable v1, Variable v2)
     {
       bool l_equal = true;
       l_equal &= v1.NameIdentifier.Equals((IIdentifier)v2.NameIdentifier);
@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Lazily yields the super blocks, nearest first, without the block itself. A block with no
     /// super block yields nothing.
     /// </summary>
-    public static IEnumerable<FunctionBlockType> GetSuperChain(FunctionBlockType type)
+    public static IEnumerable<FunctionBlockType> GetSuperChain(this FunctionBlockType type)
     {
       while(type.SuperBlock != null)
       {
@@ -113,7 +113,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
       }
     }
 
-    public static IEnumerable<FunctionBlockType> GetSelfAndSuperChain(FunctionBlockType type)
+    public static IEnumerable<FunctionBlockType> GetSelfAndSuperChain(this FunctionBlockType type)
     {
       yield return type;
       while(type.SuperBlock != null)
@@ -137,7 +137,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Yields the variables of the block first, then those of each super block up to the root.
     /// Duplicate names across levels are all yielded.
     /// </summary>
-    public static IEnumerable<Variable> GetSelfAndSuperVariables(FunctionBlockType type)
+    public static IEnumerable<Variable> GetSelfAndSuperVariables(this FunctionBlockType type)
     {
       foreach(var l_type in GetSelfAndSuperChain(type))
       {
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// The set in GetSuperSet yields each ancestor once, but the interface itself can appear again
     /// if it occurs in its own Extends chain.
     /// </summary>
-    public static IEnumerable<InterfaceType> GetSelfAndSuperSet(InterfaceType type)
+    public static IEnumerable<InterfaceType> GetSelfAndSuperSet(this InterfaceType type)
     {
       yield return type;
 
@@ -168,7 +168,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Collects the whole chain before yielding anything, so an interface reached through several
     /// paths, as in a diamond, appears only once. Order follows the HashSet and is not guaranteed.
     /// </summary>
-    public static IEnumerable<InterfaceType> GetSuperSet(InterfaceType type)
+    public static IEnumerable<InterfaceType> GetSuperSet(this InterfaceType type)
     {
       HashSet<InterfaceType> l_ifs = new HashSet<InterfaceType>();
       foreach(var map in GetSuperSet_internal(type))
@@ -271,7 +271,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// inferred. No library is passed, so a user-defined prefix counts as an error and yields
     /// false. An explicit prefix must also hold the value, so SINT#300 is not integral.
     /// </summary>
-    public static bool ConstantIsIntegral(ConstantNode node)
+    public static bool ConstantIsIntegral(this ConstantNode node)
     {
       bool l_error = false;
       Type l_type = ConstantGetExplicitType(node, null, null, out l_error);
@@ -306,7 +306,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// <summary>
     /// Only integer constants are accepted here. A floating or other constant throws.
     /// </summary>
-    public static decimal ConstantGetDecimal(ConstantNode node, CompilationResults results)
+    public static decimal ConstantGetDecimal(this ConstantNode node, CompilationResults results)
     {
       decimal l_val = 0;
       if(node.IntegerValue.HasValue)
@@ -462,7 +462,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// or floating value. Enum constants must name a member, and strings need a string value. Every
     /// other type kind fails.
     /// </summary>
-    public static bool ConstantValueFit(ConstantNode node, Type t)
+    public static bool ConstantValueFit(this ConstantNode node, Type t)
     {
       int l_sintMin = sbyte.MinValue;
       int l_sintMax = sbyte.MaxValue;
@@ -773,7 +773,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// untyped 100 is accepted.
     /// </summary>
     public static SimpleInitialvalue ConstantGetInitval_(
-      ConstantNode node, Type targetType, CompilationResults results, CompoundTable lib, IEnumerable<LibraryElement> nmcpcStack)
+      this ConstantNode node, Type targetType, CompilationResults results, CompoundTable lib, IEnumerable<LibraryElement> nmcpcStack)
     {
 
       SimpleInitialvalue l_iv = null;
@@ -1058,7 +1058,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Returns the width in bits, with BOOL as 1 and every time and date kind as 64. A kind not
     /// listed gives -1.
     /// </summary>
-    public static int GetTypeSize(ElementaryType type)
+    public static int GetTypeSize(this ElementaryType type)
     {
       int l_size = -1;
       switch(type.Type)
@@ -1122,22 +1122,22 @@ namespace RALROVO.SharkPLC.Compiler.Backend
       return l_size;
     }
 
-    public static bool IsReal(ElementaryType type)
+    public static bool IsReal(this ElementaryType type)
     {
       return type.Type == ElementaryType.Kind.LREAL || type.Type == ElementaryType.Kind.REAL;
     }
 
-    public static bool IsLongDurationOrTime(ElementaryType type)
+    public static bool IsLongDurationOrTime(this ElementaryType type)
     {
       return type.Type == ElementaryType.Kind.LTIME || type.Type == ElementaryType.Kind.LDATE || type.Type == ElementaryType.Kind.LDT || type.Type == ElementaryType.Kind.LTOD;
     }
 
-    public static bool IsDurationOrTime(ElementaryType type)
+    public static bool IsDurationOrTime(this ElementaryType type)
     {
       return type.Type == ElementaryType.Kind.TIME || type.Type == ElementaryType.Kind.DATE || type.Type == ElementaryType.Kind.DT || type.Type == ElementaryType.Kind.TOD;
     }
 
-    public static bool IsReal(Type type)
+    public static bool IsReal(this Type type)
     {
       type = BackendHelpers.GetTypeBaseType(type);
       return type is ElementaryType && IsReal((ElementaryType)type);
@@ -1147,7 +1147,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Real, time and date kinds count as signed along with the signed integers. Unsigned integers
     /// and bit types do not.
     /// </summary>
-    public static bool IsTypeSigned(ElementaryType type)
+    public static bool IsTypeSigned(this ElementaryType type)
     {
       bool l_signed = false;
       switch(type.Type)
@@ -1176,7 +1176,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Subranges take the sign of their integral type. Any other non-elementary type counts as
     /// unsigned.
     /// </summary>
-    public static bool IsTypeSigned(Type type)
+    public static bool IsTypeSigned(this Type type)
     {
       type = BackendHelpers.GetTypeBaseType(type);
       bool l_signed = false;
@@ -1196,7 +1196,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Strips any chain of derived-type aliases down to the first non-derived type. A type that is
     /// not derived comes back unchanged.
     /// </summary>
-    public static Type GetTypeBaseType(Type t)
+    public static Type GetTypeBaseType(this Type t)
     {
       Type l_baseType = t;
       while(l_baseType is DerivedType)
@@ -1209,7 +1209,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// and blocks all fall into AnyDerived, because only elementary, string, pointer and reference
     /// types get a narrower class.
     /// </summary>
-    public static GenericType GetTypeGenericType(Type t)
+    public static GenericType GetTypeGenericType(this Type t)
     {
       GenericType l_res = GenericType.Any;
       t = GetTypeBaseType(t);
@@ -1227,7 +1227,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
       return l_res;
     }
 
-    public static GenericType GetTypeGenericType(ElementaryType et)
+    public static GenericType GetTypeGenericType(this ElementaryType et)
     {
       switch(et.Type)
       {
@@ -1696,7 +1696,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// overall element count compare equal. Any two string types compare equal too, whatever their
     /// length.
     /// </summary>
-    public static bool IsEqual(Type typeA, Type typeB)
+    public static bool IsEqual(this Type typeA, Type typeB)
     {
       typeA = BackendHelpers.GetTypeBaseType(typeA);
       typeB = BackendHelpers.GetTypeBaseType(typeB);

@@ -9,6 +9,7 @@ using Antlr.Runtime;
 using RALROVO.Core.Text;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.VisitorPattern;
+using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
 using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.Common;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.Core.VisitorPattern;
 
+using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
 namespace RALROVO.SharkPLC.Compiler.Frontend
 {
 	/// <summary>Collects the AST nodes that are not mapped onto the token stream.</summary>

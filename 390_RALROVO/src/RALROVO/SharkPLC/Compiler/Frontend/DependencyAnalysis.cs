@@ -5,6 +5,7 @@ using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.Core.VisitorPattern;
 
+using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
 namespace RALROVO.SharkPLC.Compiler.Frontend
 {
 	/// <summary>

@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.VisitorPattern;
+using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
 using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.SharkPLC.Compiler.STLib;
 using Antlr.Runtime.Tree;

@@ -4,6 +4,7 @@ using RALROVO.Core.Aop;
 using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.VisitorPattern;
+using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
 using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.SharkPLC.Compiler.STLib;
 

@@ -1,6 +1,7 @@
 namespace RALROVO.SharkPLC.Compiler.Frontend
 {
     using RALROVO.Core.VisitorPattern;
+    using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
     using RALROVO.SharkPLC.Compiler.Ast;
     using System.Collections.Generic;
     using static RALROVO.SharkPLC.Compiler.Ast.STNode;

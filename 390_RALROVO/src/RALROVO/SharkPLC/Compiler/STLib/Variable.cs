@@ -27,6 +27,8 @@ namespace RALROVO.SharkPLC.Compiler.STLib
 
         public bool IsEnEno { get; set; }
 
+        public InitialValue InitialValue { get; set; }
+
         protected override bool CanHoldChildren => false;
     }
 }

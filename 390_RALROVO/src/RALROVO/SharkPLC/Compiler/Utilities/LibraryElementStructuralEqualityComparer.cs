@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
+using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 
 namespace RALROVO.SharkPLC.Compiler.Utilities
 {
