@@ -1,4 +1,7 @@
+using System;
 using System.Text;
+using RALROVO.SharkPLC.Compiler.Frontend;
+using RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.SharkPLC.Compiler.Backend
 {
@@ -76,6 +79,22 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             string code = m_Code.ToString();
             m_Code = m_BuilderStack.Pop();
             return code;
+        }
+        // The built-in function table (m_BifGensMap) holds (call, desc) generators; these wrap a
+        // body generator into the EN/ENO frame of GenConditionalEval. A body that returns no
+        // EpilogDesc gets the plain (Empty) epilogue.
+        private Action<Function, FunctionInvocationDesc> Compose(BifComposableBodyGenerator body)
+        {
+            return (call, desc) => GenConditionalEval(call, desc, (c, d, enOrEno, errlabel) =>
+            {
+                body(c, d, enOrEno, errlabel);
+                return new EpilogDesc();
+            });
+        }
+
+        private Action<Function, FunctionInvocationDesc> ComposeDesc(BifComposableBodyGeneratorDesc body)
+        {
+            return (call, desc) => GenConditionalEval(call, desc, body);
         }
     }
 }
