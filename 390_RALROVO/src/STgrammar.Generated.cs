@@ -267,6 +267,8 @@ public partial class STgrammarParser : Parser
         "WHITESPACE",
     };
 
+    private static readonly bool[] decisionCanBacktrack = new bool[0];
+
     public class assignmentStatementOper_return : AstParserRuleReturnScope<object, IToken> { public AssignmentStatementNode.Kind kind; }
 }
 

@@ -6,5 +6,9 @@ namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarLexer : Lexer
 {
     private const int DEFAULT_TOKEN_CHANNEL = TokenChannels.Default;
+
+    // The generated per-decision flags read only by DebugEnterDecision, which the runtime compiles
+    // in under ANTLR_DEBUG alone; the grammar that fills them never shipped.
+    private static readonly bool[] decisionCanBacktrack = new bool[0];
 }
 }
