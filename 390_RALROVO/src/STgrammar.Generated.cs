@@ -293,6 +293,49 @@ public partial class STgrammarLexer : Lexer
         private static readonly short[][] DFA79_transition;
     }
 
+    private partial class DFA100 : DFA
+    {
+        static DFA100()
+        {
+            DFA100_transitionS = new string[] { };
+
+            DFA100_eot = DFA.UnpackEncodedString(DFA100_eotS);
+            DFA100_eof = DFA.UnpackEncodedString(DFA100_eofS);
+            DFA100_min = DFA.UnpackEncodedStringToUnsignedChars(DFA100_minS);
+            DFA100_max = DFA.UnpackEncodedStringToUnsignedChars(DFA100_maxS);
+            DFA100_accept = DFA.UnpackEncodedString(DFA100_acceptS);
+            DFA100_special = DFA.UnpackEncodedString(DFA100_specialS);
+            int numStates = DFA100_transitionS.Length;
+            DFA100_transition = new short[numStates][];
+            for (int i = 0; i < numStates; i++)
+            {
+                DFA100_transition[i] = DFA.UnpackEncodedString(DFA100_transitionS[i]);
+            }
+        }
+
+        public DFA100(BaseRecognizer recognizer)
+        {
+            this.recognizer = recognizer;
+            this.decisionNumber = 100;
+            this.eot = DFA100_eot;
+            this.eof = DFA100_eof;
+            this.min = DFA100_min;
+            this.max = DFA100_max;
+            this.accept = DFA100_accept;
+            this.special = DFA100_special;
+            this.transition = DFA100_transition;
+        }
+
+        public override string Description
+        {
+            get { return ""; }
+        }
+
+        public override void Error(NoViableAltException nvae)
+        {
+        }
+    }
+
     private partial class DFA184 : DFA
     {
         private const string DFA184_eotS = "";

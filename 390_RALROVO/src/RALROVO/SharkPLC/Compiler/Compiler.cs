@@ -29,8 +29,7 @@ namespace RALROVO.SharkPLC.Compiler
 			new ThrowawayObjectPool<CompilationResults>(
 				Math.Max(Environment.ProcessorCount, 2),
 				() => new CompilationResults("default", Array.Empty<SymbolTable>()),
-				results => results.CleanAllMessages(),
-				null
+				results => results.CleanAllMessages()
 			);
 
 		/// <summary>

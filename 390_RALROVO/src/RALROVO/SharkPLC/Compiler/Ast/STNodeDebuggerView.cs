@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Diagnostics;
 using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.Compiler.Utilities;
 
 namespace RALROVO.SharkPLC.Compiler.Ast
 {

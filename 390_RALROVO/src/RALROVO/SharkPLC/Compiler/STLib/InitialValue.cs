@@ -397,7 +397,7 @@ namespace RALROVO.SharkPLC.Compiler.STLib
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            return StringTemplateFormatter.Format(format, this, null);
+            return Formatters.StringTemplateFormatter.Format(format, this, null);
         }
     }
 }

@@ -274,7 +274,7 @@ namespace RALROVO.SharkPLC.Compiler.STLib
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            return StringTemplateFormatter.Format(format, this);
+            return Formatters.StringTemplateFormatter.Format(format, this);
         }
 
         #endregion

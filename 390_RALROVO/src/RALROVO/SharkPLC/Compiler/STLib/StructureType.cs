@@ -14,8 +14,8 @@ namespace RALROVO.SharkPLC.Compiler.STLib
             get
             {
                 foreach (var child in Children)
-                    if (child is StructureField field)
-                        yield return field;
+                    if (child is StructureField @field)
+                        yield return @field;
             }
         }
 
