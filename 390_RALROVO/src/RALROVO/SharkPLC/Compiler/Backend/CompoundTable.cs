@@ -99,7 +99,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             // The children work on a private copy of the scope, so their buffer swaps cannot
             // disturb the caller's scope buffer.
             state.Scope.Init(m_ElementsPool.Get(), 0);
-            state.Scope.AddRange(q);
+            state.Scope.AddRange(q.Span());
 
             for (int hm = mi; hm < mx; ++hm)
             {

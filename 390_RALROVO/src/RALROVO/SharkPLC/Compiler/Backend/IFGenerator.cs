@@ -674,13 +674,13 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             block = block ?? m_CurrentIFList.Peek();
             if (!BackendHelpers.IsEqual(md.DereferencedExpressionType, md.ExpressionType))
             {
-                if (md.L_Value)
+                if (md.L_Value != 0)
                     block.InnerList.Add(new DerefIF(md.DereferencedExpressionType));
                 block.InnerList.Add(new CastIF(md.DereferencedExpressionType, md.ExpressionType));
             }
             else
             {
-                if (md.L_Value)
+                if (md.L_Value != 0)
                     block.InnerList.Add(new DerefIF(md.DereferencedExpressionType));
             }
         }

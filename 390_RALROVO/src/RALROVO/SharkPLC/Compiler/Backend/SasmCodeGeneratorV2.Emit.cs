@@ -96,5 +96,16 @@ namespace RALROVO.SharkPLC.Compiler.Backend
         {
             return (call, desc) => GenConditionalEval(call, desc, body);
         }
+        // A block starts with no end label; GenerateRetval makes one on the first RETURN in the
+        // block, and the block's visitor places it after the block's code.
+        private void PushBlockEndLabelTracker()
+        {
+            m_BlockEndLabelTrackerStack.Push(null);
+        }
+
+        private string PopBlockEndLabelTracker()
+        {
+            return m_BlockEndLabelTrackerStack.Pop();
+        }
     }
 }

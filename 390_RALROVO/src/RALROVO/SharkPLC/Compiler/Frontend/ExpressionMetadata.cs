@@ -93,11 +93,11 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 
 		public bool StronglyTypedConstant
 		{
-			get { return (Flags & ExpressionFlags.StronglyType) > 0; }
+			get { return (Flags & ExpressionFlags.StronglyTypedConstant) > 0; }
 			internal set
 			{
-				Flags = value == true ? Flags | ExpressionFlags.StronglyType :
-				Flags & (~ExpressionFlags.StronglyType);
+				Flags = value == true ? Flags | ExpressionFlags.StronglyTypedConstant :
+				Flags & (~ExpressionFlags.StronglyTypedConstant);
 			}
 		}
 

@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.Compiler.STLib
         /// The shared unsized string type has a length of 255. Its name is fixed at init, so it
         /// cannot be renamed later.
         /// </summary>
-        internal static readonly Type DefaultStringType = new StringType
+        internal static readonly StringType DefaultStringType = new StringType
         {
             Length = 255,
             NameIdentifier = StringIdent,
