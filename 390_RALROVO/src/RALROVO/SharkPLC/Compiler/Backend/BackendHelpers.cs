@@ -792,7 +792,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
         {
           if(!IsImplicitlyConvertible(t, targetType))
           {
-            SemanticMessage.EmitError(node, CompilerMessageCode.InitializerTypeMismatch, GT._("can't implicitly cast from the strongly typed constant's type '{0:p}' to '{1:p}'"), t, targetType);
+            SemanticMessage.EmitError(node, CompilerMessageCode.InitializerTypecastNotFound, GT._("can't implicitly cast from the strongly typed constant's type '{0:p}' to '{1:p}'"), t, targetType);
             l_error = true;
           }
         }
@@ -806,7 +806,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
       {
         if(l_strongly && !IsImplicitlyConvertible(t, targetType))
         {
-          SemanticMessage.EmitError(node, CompilerMessageCode.InitializerTypeMismatch, GT._("can't implicitly cast from the strongly typed constant's type '{0:p}' to '{1:p}'"), t, targetType);
+          SemanticMessage.EmitError(node, CompilerMessageCode.InitializerTypecastNotFound, GT._("can't implicitly cast from the strongly typed constant's type '{0:p}' to '{1:p}'"), t, targetType);
           l_error = true;
         }
         // Bounds are checked even for untyped constants, and after the type check, so only one
@@ -819,7 +819,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
       }
       else if(!IsImplicitlyConvertible(t, targetType))
       {
-        SemanticMessage.EmitError(node, CompilerMessageCode.InitializerTypeMismatch, GT._("can't implicitly cast from the strongly typed constant's type '{0:p}' to '{1:p}'"), t, targetType);
+        SemanticMessage.EmitError(node, CompilerMessageCode.InitializerTypecastNotFound, GT._("can't implicitly cast from the strongly typed constant's type '{0:p}' to '{1:p}'"), t, targetType);
         l_error = true;
       }
 

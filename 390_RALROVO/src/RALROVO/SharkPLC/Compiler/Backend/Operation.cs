@@ -89,6 +89,15 @@ namespace RALROVO.SharkPLC.Compiler.Backend
         /// <summary>
         /// Debug information handler.
         /// </summary>
-        DebugInfo
+        DebugInfo,
+        /// <summary>
+        /// Operations the sasm translator names (and emits nothing for) but which came with no IF
+        /// class; written from that switch (issue 16).
+        /// </summary>
+        ControlFlow,
+        ArrayInit,
+        SlicedLoad,
+        SlicedStore,
+        ReferenceTo
     }
 }

@@ -294,20 +294,20 @@ namespace RALROVO.SharkPLC.Compiler.Backend {
 			}
 
 			switch (variableKindOverride ?? @var.VarKind) {
-				case Variable.Kind.In:     varMeta |= Metadata.VarIn;    break;
-				case Variable.Kind.Out:    varMeta |= Metadata.VarOut;   break;
+				case Variable.Kind.In:     varMeta |= Metadata.In;    break;
+				case Variable.Kind.Out:    varMeta |= Metadata.Out;   break;
 				// INOUT sets both the input and output metadata bits.
-				case Variable.Kind.Inout:  varMeta |= Metadata.VarIn |
-				                                      Metadata.VarOut;   break;
-				case Variable.Kind.Temp:   varMeta |= Metadata.VarTemp;  break;
+				case Variable.Kind.Inout:  varMeta |= Metadata.In |
+				                                      Metadata.Out;   break;
+				case Variable.Kind.Temp:   varMeta |= Metadata.Temp;  break;
 				case Variable.Kind.Local:  break;
 				case Variable.Kind.Global: break;
 				case Variable.Kind.External: break;
 			}
 
 			switch (@var.VarModifiers) {
-				case Variable.Modifiers.FEdge: varMeta |= Metadata.FEdgeTrigger; break;
-				case Variable.Modifiers.REdge: varMeta |= Metadata.REdgeTrigger; break;
+				case Variable.Modifiers.FEdge: varMeta |= Metadata.FallingEdge; break;
+				case Variable.Modifiers.REdge: varMeta |= Metadata.RaisingEdge; break;
 				case Variable.Modifiers.None: break;
 			}
 
@@ -344,12 +344,12 @@ namespace RALROVO.SharkPLC.Compiler.Backend {
 			uint elmeta = 0u;
 			if (declelem is Method m) {
 				if (m.Virtual)
-					elmeta |= (uint)Metadata.VMTMapping;
+					elmeta |= (uint)Metadata.Virtual;
 
 				switch (m.MethodType) {
-					case MethodType.Main:       elmeta |= (uint)Metadata.Main;     break;
-					case MethodType.Init:       elmeta |= (uint)Metadata.Init;     break;
-					case MethodType.Finish:     elmeta |= (uint)Metadata.Finish;   break;
+					case MethodType.Main:       elmeta |= (uint)MethodKind.Main;     break;
+					case MethodType.Init:       elmeta |= (uint)MethodKind.Init;     break;
+					case MethodType.Finish:     elmeta |= (uint)MethodKind.Finish;   break;
 				}
 			}
 
@@ -357,7 +357,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend {
 				elmeta |= (uint)Metadata.Internal;
 
 			if (declelem is STLib.Type st && st.Unnamed)
-				elmeta |= (uint)Metadata.AnonEnum;
+				elmeta |= (uint)Metadata.Unnamed;
 
 			if (elmeta != 0)
 				return string.Format("META ({0})", elmeta);

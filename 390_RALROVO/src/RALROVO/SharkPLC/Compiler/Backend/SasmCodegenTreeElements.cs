@@ -491,7 +491,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
         /// and conditional + negated -&gt; branch when false
         /// </summary>
         public JumpIF(LabelIF to, bool conditional = false, bool negated = false)
-            : base(conditional ? (negated ? Operation.BranchFalse : Operation.BranchTrue) : Operation.Branch)
+            : base(conditional ? (negated ? Operation.JumpIfNot : Operation.JumpIf) : Operation.Jump)
         {
             To = to;
         }

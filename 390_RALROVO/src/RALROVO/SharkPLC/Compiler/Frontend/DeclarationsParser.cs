@@ -1615,7 +1615,7 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
                     }
 
                     if ((node.Flags & ignoredmodifiers) != 0)
-                        SemanticMessage.EmitWarning(node, CompilerMessageCode.VariableModifiersUnnecessary, "given modifiers '{0}' are not necessary in the context.", (node.Flags & ignoredmodifiers).ToString());
+                        SemanticMessage.EmitWarning(node, CompilerMessageCode.VariableModifiersSuperfluous, "given modifiers '{0}' are not necessary in the context.", (node.Flags & ignoredmodifiers).ToString());
 
 
                     VariableFlags validKindsLocation = VariableFlags.None;
