@@ -205,7 +205,7 @@ public partial class STgrammarParser : Parser
 				// The method node carries the virtual flag, the name and the return type name.
 				// Without a ": type" part, retType stays at its default, so the type name passed
 				// in is null.
-				root_1 = adaptor.BecomeRoot(new RALROVO.SharkPLC.Compiler.Ast.MethodNode(METHOD, isVirtual, (methodName!=null?methodName.data:default(string)), (retType!=null?retType.typename:default(string))), root_1);
+				root_1 = adaptor.BecomeRoot(new RALROVO.SharkPLC.Compiler.Ast.MethodNode(METHOD, isVirtual, (methodName!=null?methodName.data:default(string)), (retType!=null?retType.typename:default(string[]))), root_1);
 
 				// RALROVO.SharkPLC.Compiler/Grammar/ST/STgrammar.g:2440:101: ( varGroupDeclaration )*
 				while ( stream_varGroupDeclaration.HasNext )

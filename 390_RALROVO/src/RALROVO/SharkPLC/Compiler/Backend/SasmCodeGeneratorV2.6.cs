@@ -168,7 +168,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             
             // Init and finish methods, and other special kinds, get the member and superblock
             // calls wrapped around their body. Normal and main methods emit their body as is.
-            if(declelem is Method && (declelem as Method).MethodType != MethodType.Normal
+            if(declelem is Method && (declelem as Method).MethodType != MethodType.None
                 && (declelem as Method).MethodType!=MethodType.Main)
             {
                 CGGenerateSpecialExecBlock(declelem.ParentElement,
