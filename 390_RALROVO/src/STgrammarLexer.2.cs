@@ -17,24 +17,8 @@ using RALROVO.SharkPLC.Compiler.Frontend;
 
 
 namespace RALROVO.SharkPLC.Compiler {
-[System.CodeDom.Compiler.GeneratedCode("ANTLR", "3.4")]
-[System.CLSCompliantAttribute(false)]
 public partial class STgrammarLexer : Lexer 
 {
-    public const int EXPPREFIX = 35;
-    public const int FUNCINVOCATION = 45;
-    public const int Keyword_END_IF = 92;
-    public const int Keyword_END_INIT = 93;
-    public const int Keyword_END_NAMESPACE = 96;
-    public const int Keyword_END_PROGRAM = 97;
-    public const int Keyword_END_RESOURCE = 100;
-    public const int Keyword_END_WHILE = 105;
-    public const int Keyword_FUNCTION = 111;
-    public const int Keyword_IMPLEMENTS = 116;
-
-    public const int Literal_DATE = 188;
-    public const int Literal_DATE_AND_TIME = 189;
-    public const int Literal_TIME_OF_DAY = 200;
 
     [System.Diagnostics.Conditional("ANTLR_TRACE")]
     protected virtual void EnterRule_Literal_TIME_OF_DAY() {}
@@ -57,7 +41,7 @@ public partial class STgrammarLexer : Lexer
             string mval="0";
             string sval="0";
 
-            ActiveTokenErrorDesc = ErrorResources.Lexer_TodLit;
+            ActiveTokenErrorDesc = ErrorMessages.Lexer_TodLit;
 
             bool error = false;
 
@@ -125,7 +109,7 @@ public partial class STgrammarLexer : Lexer
             if ( state.backtracking == 0 )
             {
 
-                              if (error) ReportError(ErrorResources.Lexer_TodLit_InvalidFormat);
+                              if (error) ReportError(ErrorMessages.Lexer_TodLit_InvalidFormat);
                               Text = TimeConversions.ToTicks(this, hval, mval, sval);
                               
             }
@@ -165,7 +149,7 @@ public partial class STgrammarLexer : Lexer
 
 
 
-            ActiveTokenErrorDesc = ErrorResources.Lexer_DtLit;
+            ActiveTokenErrorDesc = ErrorMessages.Lexer_DtLit;
             bool error = false;
 
 
@@ -290,7 +274,7 @@ public partial class STgrammarLexer : Lexer
             if ( state.backtracking == 0 )
             {
 
-                             if (error) ReportError(ErrorResources.Lexer_DtLit_InvalidFormat);
+                             if (error) ReportError(ErrorMessages.Lexer_DtLit_InvalidFormat);
                              Text = TimeConversions.ToTicks(this, yval, mval, dval, hval, mnval, sval);
                              
             }
@@ -327,7 +311,7 @@ public partial class STgrammarLexer : Lexer
 
 
 
-            ActiveTokenErrorDesc = ErrorResources.Lexer_DateLit;
+            ActiveTokenErrorDesc = ErrorMessages.Lexer_DateLit;
             bool error = false;
 
 
@@ -393,7 +377,7 @@ public partial class STgrammarLexer : Lexer
             if ( state.backtracking == 0 )
             {
 
-                             if (error) ReportError(ErrorResources.Lexer_DateLit_InvalidFormat);
+                             if (error) ReportError(ErrorMessages.Lexer_DateLit_InvalidFormat);
                              Text = TimeConversions.ToTicksDate(this, yval, mval, dval);
                              
             }

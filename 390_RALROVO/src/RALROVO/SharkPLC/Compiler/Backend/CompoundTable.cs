@@ -1,5 +1,6 @@
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
+using RALROVO.Core.Collections;
 using System;
 using System.Collections.Generic;
 
@@ -98,7 +99,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             // The children work on a private copy of the scope, so their buffer swaps cannot
             // disturb the caller's scope buffer.
             state.Scope.Init(m_ElementsPool.Get(), 0);
-            state.Scope.AddRange(q);
+            state.Scope.AddRange(q.Span());
 
             for (int hm = mi; hm < mx; ++hm)
             {

@@ -5,6 +5,7 @@ using RALROVO.Core.VisitorPattern;
 using RALROVO.SharkPLC.Compiler.Ast;
 using RALROVO.SharkPLC.Compiler.Frontend;
 using RALROVO.SharkPLC.Compiler.STLib;
+using SimpleTraverser = RALROVO.SharkPLC.Compiler.Ast.SimpleTraverser;
 using System;
 using System.Collections.Generic;
 
@@ -673,13 +674,13 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             block = block ?? m_CurrentIFList.Peek();
             if (!BackendHelpers.IsEqual(md.DereferencedExpressionType, md.ExpressionType))
             {
-                if (md.L_Value)
+                if (md.L_Value != 0)
                     block.InnerList.Add(new DerefIF(md.DereferencedExpressionType));
                 block.InnerList.Add(new CastIF(md.DereferencedExpressionType, md.ExpressionType));
             }
             else
             {
-                if (md.L_Value)
+                if (md.L_Value != 0)
                     block.InnerList.Add(new DerefIF(md.DereferencedExpressionType));
             }
         }

@@ -2,7 +2,7 @@ using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.Common;
 using RALROVO.SharkPLC.Compiler.Common.Errors;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.Compiler.Utilities.Formatters;
+using static RALROVO.SharkPLC.Compiler.Utilities.Formatters;
 using RALROVO.SharkPLC.ImageParser;
 using System;
 using System.Collections.Generic;
@@ -397,7 +397,7 @@ namespace RALROVO.SharkPLC.Compiler.STLib
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            return StringTemplateFormatter.Format(format, this, null);
+            return Formatters.StringTemplateFormatter.Format(format, this, null);
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.Compiler.Utilities.Formatters;
+using static RALROVO.SharkPLC.Compiler.Utilities.Formatters;
 using JetBrains.Annotations;
 
 namespace RALROVO.SharkPLC.Compiler.STLib
@@ -274,7 +274,7 @@ namespace RALROVO.SharkPLC.Compiler.STLib
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            return StringTemplateFormatter.Format(format, this);
+            return Formatters.StringTemplateFormatter.Format(format, this);
         }
 
         #endregion
