@@ -7,6 +7,7 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure.Input;
 using RALROVO.ApplicationModel.Infrastructure.Utilities;
 using RALROVO.ApplicationModel.View;

@@ -236,6 +236,12 @@ namespace RALROVO.ApplicationModel.Infrastructure
                 m_Key = "RendezvousContext_" + id;
             }
 
+            /// <summary>RC.Get under the name 419's command contracts call it by.</summary>
+            public static Rendezvous Get(string name)
+            {
+                return RC.Get(name);
+            }
+
             internal virtual ActivityContextBase GetContext()
             {
                 object ctxO;

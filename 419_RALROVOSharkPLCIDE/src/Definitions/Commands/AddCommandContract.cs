@@ -1,5 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.ApplicationModel.Infrastructure.RC;
 using RALROVO.Core.Extensions;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.ApplicationModel.Infrastructure.RC;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands

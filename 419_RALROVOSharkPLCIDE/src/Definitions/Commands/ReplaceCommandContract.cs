@@ -4,7 +4,7 @@ using System.Linq;
 
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.ApplicationModel.Infrastructure.RC;
 using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;

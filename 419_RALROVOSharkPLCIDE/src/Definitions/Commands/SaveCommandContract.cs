@@ -4,7 +4,7 @@ using System.IO;
 
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.ApplicationModel.Infrastructure.RC;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 

@@ -1,4 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core;
 using RALROVO.Core.Persistence.Serialization;
 using System;

@@ -4,6 +4,7 @@ using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Gettext;
+using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.ItemModels;
 

@@ -18,6 +18,7 @@ using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
