@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     /// </summary>
     internal static bool m_SolutionCreated;
 
-    private const string DefinitionNamespace = "http://schemas.vendor.example/shark-ide-2";
+    private const string DefinitionNamespace = "http://dev.jalmedor.eu/shark-ide-2";
 
     private static IRegionManager m_RegManager = GlobalContext.RegionManager;
     private static RALROVO.ApplicationModel.Infrastructure.Document.Factory m_Factory = RALROVO.ApplicationModel.Infrastructure.Document.Factory.Current;

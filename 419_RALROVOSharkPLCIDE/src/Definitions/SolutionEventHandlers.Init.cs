@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             Tasks.LoadTask.InvokeLoadMany(default(CancellationToken),
                                     typeof(Item),
                                     (fi) => SolutionImports.Current.ProjectTypeDescriptions.Where(d => ("."+d.FileExtension).Equals(fi.Extension, StringComparison.InvariantCultureIgnoreCase)).Select( d => d.TypeId).FirstOrDefault(),
-                                    "http://dev.example/shark-ide-2",
+                                    "http://dev.jalmedor.eu/shark-ide-2",
                                     subpaths.Select(sp => di == null ? sp : di.GetFileInfo(sp).FullName).ToArray()).
                                     AsActivity()
                                 .ContinueInContextPost(

@@ -135,7 +135,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// <summary>A deep copy: same type id, the copyable property values, the children copied.</summary>
         public virtual object Clone()
         {
-            return Factory.Current.DeepCopy(this, t => (Item)Activator.CreateInstance(t.GetType(), t.TypeId), false);
+            return Factory.Current.DeepCopy(this, t => new Item(t.TypeId), false);
         }
 
         #region serialization
