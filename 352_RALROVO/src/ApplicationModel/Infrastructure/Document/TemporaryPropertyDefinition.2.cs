@@ -11,5 +11,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             Getter = getter;
             Setter = setter;
         }
+
+        /// <summary>The same, with the property's metadata (e.g. the ST type a grid row edits).</summary>
+        public TemporaryPropertyDefinition(string name, Func<Ttarget, T> getter, Action<Ttarget, T> setter, object metadata)
+            : base(name, metadata: metadata)
+        {
+            Getter = getter;
+            Setter = setter;
+        }
     }
 }
