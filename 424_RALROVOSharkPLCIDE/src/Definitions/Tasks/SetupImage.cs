@@ -1,4 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;

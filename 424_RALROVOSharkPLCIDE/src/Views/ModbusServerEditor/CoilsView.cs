@@ -2,6 +2,7 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Infrastructure;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
