@@ -575,7 +575,7 @@ namespace RALROVO.Core.Extensions
 
         public static bool GetDeclaresIo(this FbdNode node)
         {
-            return node.FieldDef != null && node.FieldDef.Kind != FieldDefinition.KindOfDef.Local;
+            return node.FieldDef != null && node.FieldDef.Kind != LocalDefinitionKind.Local;
         }
 
         public static bool GetIsGet(this FbdNode node)
