@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
@@ -32,6 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		ICodeUnitDocument,
 		IPersistentDocument,
 		IVersionable,
+		IDocumentContextAware,
 		IExposedChangedNotificationMethod
 	{
 		public const string Namespace = "http://dev.jalmedor.eu/shark-ide-2";
@@ -57,6 +59,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			Nodes.CollectionChanged += OnNodesChanged;
 			Links.CollectionChanged += OnLinksChanged;
 			Notes.CollectionChanged += OnNotesChanged;
+			Context = new SolutionDocumentContext();
+			Context.AdaptDocumentPart(this);
 		}
 
 		#region graph
@@ -208,6 +212,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		public bool HasChangeSinceLastBuild
 		{
 			get { return BuildVersion != Version; }
+		}
+
+		/// <summary>The diagram's own undo history (the editor's undo and redo).</summary>
+		public IDocumentContext Context { get; private set; }
+
+		/// <summary>Drops the diagram's undo history.</summary>
+		public void ResetUndo()
+		{
+			Context.UndoManager.ClearUndoItems();
 		}
 
 		/// <summary>Marks the diagram changed (a link's end, a node, a note...).</summary>

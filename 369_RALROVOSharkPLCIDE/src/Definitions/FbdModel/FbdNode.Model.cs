@@ -101,6 +101,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			get { return Call != null && FieldDef != null; }
 		}
 
+		public bool IsMethod
+		{
+			get { return Call != null && Call.Element is Method; }
+		}
+
+		public bool IsProgram
+		{
+			get { return Call != null && Call.Element is Program; }
+		}
+
 		#endregion
 
 		#region graph
@@ -130,6 +140,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		public string AutomationDescription
 		{
 			get { return NameIdentifier != null ? NameIdentifier.Value : string.Empty; }
+		}
+
+		/// <summary>Takes the ports off the node (the graph drops them with it).</summary>
+		public void RemovePorts(FbdPort[] ports)
+		{
+			foreach (var port in ports)
+				Ports.Remove(port);
 		}
 
 		#endregion
