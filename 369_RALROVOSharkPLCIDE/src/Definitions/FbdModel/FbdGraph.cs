@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
@@ -88,9 +89,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 				foreach (FbdNode node in e.NewItems)
 				{
 					node.Graph = this;
+					Adapt(node);
 					foreach (var port in node.Ports)
+					{
+						Adapt(port);
 						if (!Ports.Contains(port))
 							Ports.Add(port);
+					}
 					node.Ports.CollectionChanged += OnNodePortsChanged;
 				}
 			IncrementVersion();
@@ -103,8 +108,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 					Ports.Remove(port);
 			if (e.NewItems != null)
 				foreach (FbdPort port in e.NewItems)
+				{
+					Adapt(port);
 					if (!Ports.Contains(port))
 						Ports.Add(port);
+				}
 			IncrementVersion();
 		}
 
@@ -116,7 +124,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 						link.Graph = null;
 			if (e.NewItems != null)
 				foreach (FbdLink link in e.NewItems)
+				{
 					link.Graph = this;
+					Adapt(link);
+				}
 			IncrementVersion();
 		}
 
@@ -130,9 +141,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 				foreach (FbdNote note in e.NewItems)
 				{
 					note.Graph = this;
+					Adapt(note);
 					note.UpdateImage();
 				}
 			IncrementVersion();
+		}
+
+		/// <summary>
+		/// Puts a part taken by the graph (and a port of its nodes) under the graph's context, so
+		/// its changes go to the diagram's undo history; a part under a context already stays there.
+		/// </summary>
+		private void Adapt(object part)
+		{
+			if (BaseProperties.DocumentContext.Get(part) == null)
+				Context.AdaptDocumentPart(part);
 		}
 
 		IObservableList<ILogicalNodeModel> ILogicalGraphModel<ILogicalNodeModel, ILogicalPortModel, ILogicalLinkModel>.Nodes
