@@ -31,6 +31,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -211,6 +212,24 @@ namespace RALROVO.SCADA.Server.Kernel
         }
 
         #endregion
+
+        /// <summary>
+        /// The system modules answer the request items of their own item types, up to count.
+        /// </summary>
+        internal Task<IEnumerable<GetNewVersionInfoResponseV3Item>> CreateModulesResultForGetNewVersionItemsAsync(IEnumerable<GetNewVersionInfoRequestV3Item> requestItems,
+            int count, ScadaConnectedPrincipalState principalState)
+        {
+            return m_SystemModules.CreateResultForGetNewVersionItemsAsync(requestItems, count, this, principalState);
+        }
+
+        /// <summary>
+        /// The user store: the caller's user metadata in the domain, filtered by keys (and values).
+        /// </summary>
+        internal async Task<IEnumerable<UserStoreKvp>> GetUserDataToGenericStore(ServerCredentials credentials, string[] keys, string[] values = null)
+        {
+            var metadata = await DomainWrapperClient.GetUserMetadata(ConvertCredentials(credentials), keys, values);
+            return metadata.Select(m => new UserStoreKvp(m.Key, m.Value));
+        }
 
         #region IServerEnvironment
 
