@@ -32,7 +32,9 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.ServiceModel;
 using System.Threading;
+using RALROVO.SCADA.Shared.Persistence.Storage.FileSystemStorage;
 using System.Threading.Tasks;
 
 namespace RALROVO.SCADA.Server.Kernel
@@ -65,6 +67,7 @@ namespace RALROVO.SCADA.Server.Kernel
         private RestApiRegister m_RestApiRegister;
         private NotificationAccessor m_NotificationAccessor;
         private ProjectsDataCache m_ProjectsDataCache;
+        private ServiceHost m_ScadaAccessHost;
         private readonly ConnectedPrincipals m_ConnectedPrincipals = new ConnectedPrincipals();
         private readonly ScadaConnectedPrincipalStates m_PrincipalStates;
 
@@ -98,6 +101,13 @@ namespace RALROVO.SCADA.Server.Kernel
             m_SystemModules = new SystemModules(LoggerFactory, this, m_InitParams.ModulesPath);
 
             m_Data = new KernelData(this);
+
+            FileSystemBaseDirOrNull = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "scada");
+            Storage = new ScadaStorage(LoggerFactory, new ScadaFileSystemPersistentStore(LoggerFactory, StatisticsService, FileSystemBaseDirOrNull), false,
+                                       new RALROVO.SCADA.Server.StructuredStorage.StructuredStorageCreator(this, false, false, ApplicationFinishCancellationToken, null));
+
+            m_ScadaAccessHost = new ServiceHost(new ScadaAccess(this));
+            m_ScadaAccessHost.Open();
         }
 
         /// <summary>
@@ -106,6 +116,8 @@ namespace RALROVO.SCADA.Server.Kernel
         public void Shutdown()
         {
             m_ApplicationFinish.Cancel();
+            if (m_ScadaAccessHost != null && m_ScadaAccessHost.State == CommunicationState.Opened)
+                m_ScadaAccessHost.Close();
             m_SystemModules?.UnloadPlugins();
             m_PropertyPlugins?.UnloadPlugins();
             m_DataPointCorePlugins?.UnloadPlugins();
@@ -229,6 +241,33 @@ namespace RALROVO.SCADA.Server.Kernel
         {
             var metadata = await DomainWrapperClient.GetUserMetadata(ConvertCredentials(credentials), keys, values);
             return metadata.Select(m => new UserStoreKvp(m.Key, m.Value));
+        }
+
+        internal RestApiRegister RestApiRegister_Typed { get { return m_RestApiRegister; } }
+
+        /// <summary>
+        /// Rates one served call to the statistics service (when one is set): requests, kB in and out,
+        /// duration, in total and per method; sessions as unique client keys when a key is present.
+        /// </summary>
+        internal void RateIt(string apiMethodName, double requestKb, double responseKb, string clientKey, double durationMs, bool clientKeyPresent)
+        {
+            IStatisticsService statistics = StatisticsService;
+            if (statistics == null)
+                return;
+            foreach (string prefix in string.IsNullOrEmpty(apiMethodName) ? new[] { "requests" } : new[] { "requests", "requests/" + apiMethodName })
+            {
+                statistics.SendServiceValue(prefix + "/count", 1, null, MessageOperation.RATE);
+                statistics.SendServiceValue(prefix + "/received", requestKb, "kB", MessageOperation.RATE);
+                statistics.SendServiceValue(prefix + "/transmitted", responseKb, "kB", MessageOperation.RATE);
+                statistics.SendServiceValue(prefix + "/maxTime", durationMs, "ms", MessageOperation.RATE_MAX);
+                statistics.SendServiceValue(prefix + "/averageTime", durationMs, "ms", MessageOperation.RATE_AVERAGE);
+            }
+            if (clientKeyPresent)
+            {
+                Message message = statistics.CreateNewMessage(false);
+                message.MessageData.Add(new MessageData("requests/sessions", clientKey, MessageOperation.RATE_UNIQUE));
+                statistics.SendMessage(message, false);
+            }
         }
 
         #region IServerEnvironment

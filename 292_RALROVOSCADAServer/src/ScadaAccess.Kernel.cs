@@ -1,0 +1,20 @@
+using System.ServiceModel;
+using RALROVO.SCADA.Server.Kernel;
+
+namespace RALROVO.SCADA.Server
+{
+    /// <summary>
+    /// ScadaAccess is hosted by the kernel as one instance (SOAP and REST endpoints from the
+    /// app config, service "RALROVO.SCADA.Server.ScadaAccess") and serves its operations through it.
+    /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public partial class ScadaAccess
+    {
+        private readonly KernelImplementation m_Kernel;
+
+        public ScadaAccess(KernelImplementation kernel)
+        {
+            m_Kernel = kernel;
+        }
+    }
+}
