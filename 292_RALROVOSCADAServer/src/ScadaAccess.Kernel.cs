@@ -16,5 +16,10 @@ namespace RALROVO.SCADA.Server
         {
             m_Kernel = kernel;
         }
+
+        private RALROVO.DomainWrapper.Client.DomainWrapperClient.Credentials ConvertCredentials(RALROVO.Core.Access.Client.ServerCredentials credentials)
+        {
+            return m_Kernel.ConvertCredentials(credentials);
+        }
     }
 }
