@@ -82,7 +82,8 @@ namespace RALROVO.SCADA.Server.Kernel
         }
 
         /// <summary>
-        /// Creates the registers, the runtime data and loads the plug-in sets from their folders.
+        /// Creates the registers, the runtime data and the storage, loads the plug-in sets from their
+        /// folders and the stored projects, then opens the ScadaAccess host.
         /// </summary>
         public void Start()
         {
@@ -96,15 +97,18 @@ namespace RALROVO.SCADA.Server.Kernel
             m_NotificationAccessor = new NotificationAccessor(this);
             VolatileStorage = new VolatileStorage();
 
-            m_DataPointCorePlugins = new DataPointCorePlugins(LoggerFactory, this, m_InitParams.DpDataPointCorePluginsPath);
-            m_PropertyPlugins = new PropertyPlugins(LoggerFactory, this, m_InitParams.DpPropertyPluginsPath);
-            m_SystemModules = new SystemModules(LoggerFactory, this, m_InitParams.ModulesPath);
-
             m_Data = new KernelData(this);
 
             FileSystemBaseDirOrNull = System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "scada");
             Storage = new ScadaStorage(LoggerFactory, new ScadaFileSystemPersistentStore(LoggerFactory, StatisticsService, FileSystemBaseDirOrNull), false,
                                        new RALROVO.SCADA.Server.StructuredStorage.StructuredStorageCreator(this, false, false, ApplicationFinishCancellationToken, null));
+
+            // The modules are told ModuleLoaded(this) as they are created, so data and storage come first.
+            m_DataPointCorePlugins = new DataPointCorePlugins(LoggerFactory, this, m_InitParams.DpDataPointCorePluginsPath);
+            m_PropertyPlugins = new PropertyPlugins(LoggerFactory, this, m_InitParams.DpPropertyPluginsPath);
+            m_SystemModules = new SystemModules(LoggerFactory, this, m_InitParams.ModulesPath);
+
+            m_Data.LoadProjects_CalledDuringInitializationOnly();
 
             m_ScadaAccessHost = new ServiceHost(new ScadaAccess(this));
             m_ScadaAccessHost.Open();
