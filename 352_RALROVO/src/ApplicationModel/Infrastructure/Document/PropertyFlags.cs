@@ -39,5 +39,16 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NormalNotCopyable = CategoryNormal | Serializable,
         NormalOverridable = CategoryNormal | Copyable | Overridable | Serializable,
 
+        // other names the modules (375, 419, 424) use for the same bits: "persistent" is what
+        // Item.IsPersistentFlag calls the Serializable bit
+        IsReadOnly = Readonly,
+        IsInternal = Internal,
+        IsSerializable = Serializable,
+        Serialize = Serializable,
+        IsPersistent = Serializable,
+        Persistent = Serializable,
+        Persistable = Serializable,
+        PersistentProperty = Serializable,
+
     }
 }
