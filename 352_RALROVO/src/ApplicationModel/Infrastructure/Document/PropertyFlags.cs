@@ -49,6 +49,8 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Persistent = Serializable,
         Persistable = Serializable,
         PersistentProperty = Serializable,
+        // the flags every Define* takes when none are given
+        Default = Normal,
 
     }
 }
