@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Extensions.Logging.Abstractions;
+using RALROVO.NotificationGate.ServerAccess;
+using RALROVO.NotificationLibrary.Alarm;
+using RALROVO.NotificationLibrary.Alarm.Condition;
+using RALROVO.NotificationLibrary.Alarm.Data;
+using RALROVO.NotificationLibrary.Base.Action;
+using RALROVO.NotificationLibrary.Base.Action.Data;
+using RALROVO.NotificationLibrary.Base.Condition;
+using RALROVO.NotificationLibrary.Shared.Action;
+using RALROVO.NotificationLibrary.Shared.Data;
+using RALROVO.NotificationLibrary.Shared.Event;
+using RALROVO.NotificationLibrary.Shared.Store;
+using Xunit;
+
+namespace RALROVO.Tests.AlarmServer
+{
+    public class AlarmLibraryTests
+    {
+        // The store manager requires at least one store from its Stores folder, and no store came:
+        // this one keeps nothing (the test dll is copied to Stores/ so the manager finds it there).
+        public class NoStore : IStore
+        {
+            public string GetKey() => "test";
+            public bool IsInitialized() => true;
+            public void Initialize(string serverId, string connectionString, Microsoft.Extensions.Logging.ILoggerFactory loggerFactory, CancellationToken applicationStoppingToken, bool writeStatesHistory) { }
+            public Task<bool> Ping() => Task.FromResult(true);
+            public void SetStatServer(RALROVO.StatServer.Shared.StatServerClient c, string id, RALROVO.StatServer.Shared.ContextData[] d, string s) { }
+            public Task GraphRestarted(Guid groupId, string groupVersion, Guid graphId, string graphVersion) => Task.CompletedTask;
+            public Task SetState(StoreGraphState storeGraphState) => Task.CompletedTask;
+            public Task<StoreGraphState> LoadState(Guid groupId, Guid graphId) => Task.FromResult<StoreGraphState>(null);
+            public Task SetActionControllerData(StoreActionControllerData d) => Task.CompletedTask;
+            public Task DeleteActionControllerData(StoreActionControllerData d) => Task.CompletedTask;
+            public Task LoadActionControllerData(StoreActionControllerData d) => Task.CompletedTask;
+            public Task SetAckMessageCode(RALROVO.NotificationLibrary.Shared.Action.Acknowledge.AckMessageCode c) => Task.CompletedTask;
+            public Task DeleteAckMessageCode(RALROVO.NotificationLibrary.Shared.Action.Acknowledge.AckMessageCode c) => Task.CompletedTask;
+            public Task<List<RALROVO.NotificationLibrary.Shared.Action.Acknowledge.AckMessageCode>> GetAckMessageCodes() => Task.FromResult(new List<RALROVO.NotificationLibrary.Shared.Action.Acknowledge.AckMessageCode>());
+            public Task UpdateAckMessageCodeValidTo(RALROVO.NotificationLibrary.Shared.Action.Acknowledge.AckMessageCode c) => Task.CompletedTask;
+            public void Dispose() { }
+        }
+
+        class Audit : IAudit
+        {
+            public void WriteAudit(AuditRecord auditRecord) { }
+            public Task WriteAuditAsync(AuditRecord auditRecord) => Task.CompletedTask;
+            public void Dispose() { }
+        }
+
+        // The alarm library (249 over 342) with an alarm group as the SCADA notification module 387
+        // builds it (a point, a graph whose transition "point went to alarm" leads to an SMS action):
+        // when the point goes to alarm, 015's SMS controller sends the SMS through the notification
+        // gate client (354) to a gate peer on loopback.
+        [Fact]
+        public async Task AlarmPointGoingToAlarm_SendsTheSmsThroughTheNotificationGate()
+        {
+            int port = AlarmServerServiceTests.FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            var smsBatch = new TaskCompletionSource<string>();
+            var serving = Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx;
+                    try { ctx = await listener.GetContextAsync(); } catch { return; }
+                    string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    if (ctx.Request.Url.AbsolutePath.EndsWith("api/sms/sendBatch")) smsBatch.TrySetResult(body);
+                    byte[] reply = Encoding.UTF8.GetBytes("{\"Result\":{\"Code\":0},\"Data\":{}}");
+                    ctx.Response.ContentType = "application/json";
+                    ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                    ctx.Response.Close();
+                }
+            });
+
+            var library = await StartLibrary(port);
+            try
+            {
+                var point = new AlarmPoint(Guid.NewGuid(), "Boiler1", AlarmState.Ok) { ProjectId = Guid.NewGuid() };
+                var group = BoilerGroup(point);
+                var added = await library.AddOrReplaceGroup(group, true, DateTime.UtcNow.AddMinutes(-1));
+                Assert.True(added.ResultCodeType == ResultCodeType.Ok, added.ToString());
+                var ids = new[] { point.GetId() };
+                Assert.Equal(ResultCodeType.Ok, library.ChangeAlarmPointsPropertyInLock(group.Id, ids, ap => ap.ChangeAlarmStateProperties(AlarmState.Ok)).ResultCodeType);
+                await library.ProcessAllGraphs();
+                Assert.False(smsBatch.Task.IsCompleted);
+                Assert.Equal(ResultCodeType.Ok, library.ChangeAlarmPointsPropertyInLock(group.Id, ids, ap => ap.ChangeAlarmStateProperties(AlarmState.Active)).ResultCodeType);
+                await library.ProcessAllGraphs();
+
+                Assert.True(await Task.WhenAny(smsBatch.Task, Task.Delay(20000)) == smsBatch.Task, "no SMS reached the gate");
+                Assert.Contains("+420777000111", smsBatch.Task.Result);
+                Assert.Contains("Boiler1 in alarm", smsBatch.Task.Result);
+            }
+            finally
+            {
+                await library.Stop();
+                listener.Stop();
+            }
+        }
+            // The library as its host would start it; its gate client points at the given loopback port.
+        static async Task<AlarmLibrary> StartLibrary(int gatePort)
+        {
+            string stores = Path.Combine(Path.GetDirectoryName(typeof(AlarmLibrary).Assembly.Location), "Stores");
+            Directory.CreateDirectory(stores);
+            File.Copy(typeof(NoStore).Assembly.Location, Path.Combine(stores, "RALROVO.Tests.dll"), true);
+            var library = new AlarmLibrary();
+            library.Initialize<AlarmPoint, AlarmPointPaths>(null, null, new NotificationGateClient(new Uri("http://127.0.0.1:" + gatePort + "/")),
+                NullLoggerFactory.Instance, new Audit(), 100, 60000, 60000,
+                (points, user) => Task.FromResult(true), paths => Task.FromResult(Enumerable.Empty<AlarmPoint>()),
+                new[] { new StoreInitializer("test", "") }, false, null, null, null, 60000, false, null,
+                CancellationToken.None, TimeSpan.FromHours(1), null);
+            Assert.Equal(ResultCodeType.Ok, (await library.Start()).ResultCodeType);
+            return library;
+        }
+
+        // One point; the graph's boot transition "point went to alarm" carries an SMS action.
+        static AlarmGroup BoilerGroup(AlarmPoint point)
+        {
+            var points = new AlarmPoints();
+            points.AlarmPointCustomLst.Add(point);
+            var graph = new AlarmGraph(Guid.NewGuid(), "1") { Enabled = true, ActionLoopLimit = int.MaxValue,
+                GlobalCondition = new ConditionTrue(Guid.NewGuid(), true) };
+            graph.BootTransitions.Add(new Transition(Guid.NewGuid(), new AlarmPointChangeToAlarmCondition(Guid.NewGuid(), false, new AlarmStateTransitionFilter(), true),
+                new GraphItem(Guid.NewGuid(), GraphItemType.Start)
+                {
+                    Action = new Actions(Guid.NewGuid(), new IAction[] { new ActionSms(Guid.NewGuid(),
+                        new ActionSmsData { PhoneNumberTemplate = "+420777000111", MessageTemplate = "Boiler1 in alarm", Validity = TimeSpan.FromHours(1) }) })
+                }));
+            return new AlarmGroup(Guid.NewGuid(), "1", "Boilers", AlarmGroupType.Simple)
+            {
+                LastUpdate = DateTime.UtcNow, ContextData = { points }, NotificationGraphs = { graph }, ClientId = "Test", Enabled = true
+            };
+        }
+
+        // A point without its project makes the group invalid: it is refused and does not run.
+        [Fact]
+        public async Task GroupWithAPointWithoutProject_IsRefused()
+        {
+            var library = await StartLibrary(AlarmServerServiceTests.FreePort());
+            try
+            {
+                var group = BoilerGroup(new AlarmPoint(Guid.NewGuid(), "Boiler1", AlarmState.Ok));
+                var added = await library.AddOrReplaceGroup(group, true, DateTime.UtcNow);
+                Assert.Equal(ResultCodeType.Validation, added.ResultCodeType);
+                Assert.Contains("empty projectId", added.ResultMessage);
+                Assert.False(group.IsRunnable);
+            }
+            finally
+            {
+                await library.Stop();
+            }
+        }
+    }
+}
