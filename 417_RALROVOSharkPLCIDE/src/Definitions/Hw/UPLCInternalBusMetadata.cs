@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions;
+using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE;
 using RALROVO.SharkPLC.IDE.Definitions;
