@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;

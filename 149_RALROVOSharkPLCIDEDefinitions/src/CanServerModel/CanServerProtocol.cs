@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 

@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.IDE.HwTools.Model;
 using System.ComponentModel.Composition;
 using System.Reflection;
 

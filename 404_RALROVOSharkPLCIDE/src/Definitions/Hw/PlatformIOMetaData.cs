@@ -1,3 +1,4 @@
+using System;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
