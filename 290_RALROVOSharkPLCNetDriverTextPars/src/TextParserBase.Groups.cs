@@ -61,36 +61,10 @@ public abstract partial class TextParserBase<TDriverSection, TDeviceAddress, TGr
         InitParsers(m_FileDriverSection);
     }
 
-    /// <summary>
-    /// Finds the device of the section by its id and, in it, the group of the asked kind (read or
-    /// write) by its id; an unknown device or group is reported by its error code.
-    /// </summary>
+    /// <summary>The section's group of the asked kind (read or write), as every net driver finds it.</summary>
     protected bool TryResolveGroup<TGroup>(uint deviceId, uint groupId, out TGroup group, out TDeviceAddress deviceAddress, out TGroupAddress groupAddress, out ErrorCode errorCode)
         where TGroup : VariableGroup
     {
-        group = null;
-        deviceAddress = null;
-        groupAddress = null;
-        errorCode = ErrorCode.InvalidDeviceId;
-        foreach (IntegrationDevice device in m_FileDriverSection.Devices)
-        {
-            if (device.DeviceAddress is TDeviceAddress typedDevice && typedDevice.DeviceId == deviceId)
-            {
-                deviceAddress = typedDevice;
-                errorCode = ErrorCode.InvalidGroupId;
-                foreach (VariableGroup variableGroup in device.VariableGroups)
-                {
-                    if (variableGroup is TGroup typedGroup && variableGroup.GroupAddress is TGroupAddress typedGroupAddress && typedGroupAddress.GroupId == groupId)
-                    {
-                        group = typedGroup;
-                        groupAddress = typedGroupAddress;
-                        errorCode = ErrorCode.Ok;
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
-        return false;
+        return m_FileDriverSection.TryFindGroup(deviceId, groupId, out group, out deviceAddress, out groupAddress, out errorCode);
     }
 }

@@ -4,53 +4,60 @@ using System.Collections.Generic;
 namespace RALROVO.Domain2.Store.Changes
 {
 	/// <summary>
-	/// issue 14: written from ChangeController, its only caller (no part declares it). One domain's register of
-	/// changes: when the domain itself, and each of its users and groups, last changed (UTC).
+	/// issue 14: 267's ChangeController calls it and 267 does not declare it; 381's ChangeController.cs holds the
+	/// older generation's ChangeDomain beside a ChangeController of its own, so it can't be built with 267. This one
+	/// keeps 381's rules: when the domain, and each of its users and groups, last changed (UTC); a user or group
+	/// change (or removal) also marks the domain; with onlyIfExists an untracked user or group stays untracked.
 	/// </summary>
 	public class ChangeDomain
 	{
 		private readonly Dictionary<Guid, DateTime> m_Users = new Dictionary<Guid, DateTime>();
 		private readonly Dictionary<Guid, DateTime> m_Groups = new Dictionary<Guid, DateTime>();
-		private DateTime m_DomainChange;
+		private DateTime m_Changed = DateTime.UtcNow;
 
 		public ChangeDomain(Guid domainId)
 		{
 			DomainId = domainId;
-			m_DomainChange = DateTime.UtcNow;
 		}
 
 		public Guid DomainId { get; }
-		public string LastChangeDescription { get; private set; }
+		public string ChangeDescription { get; private set; }
 
 		public void DomainChanged(string changeDescription)
 		{
-			m_DomainChange = DateTime.UtcNow;
-			LastChangeDescription = changeDescription;
+			m_Changed = DateTime.UtcNow;
+			ChangeDescription = changeDescription;
 		}
 
-		public void UserChanged(Guid userId, string changeDescription, bool userOnly)
+		public void UserChanged(Guid userId, string changeDescription, bool onlyIfExists)
 		{
-			m_Users[userId] = DateTime.UtcNow;
-			if (!userOnly) DomainChanged(changeDescription);
+			if (Mark(m_Users, userId, onlyIfExists)) DomainChanged("UserChanged: " + userId);
 		}
 
-		public void GroupChanged(Guid groupId, string changeDescription, bool groupOnly)
+		public void GroupChanged(Guid groupId, string changeDescription, bool onlyIfExists)
 		{
-			m_Groups[groupId] = DateTime.UtcNow;
-			if (!groupOnly) DomainChanged(changeDescription);
+			if (Mark(m_Groups, groupId, onlyIfExists)) DomainChanged("GroupChanged: " + groupId);
 		}
 
-		public void UserAndGroupChanged(Guid userId, Guid groupId, string changeDescription, bool only)
+		public void UserAndGroupChanged(Guid userId, Guid groupId, string changeDescription, bool onlyIfExists)
 		{
-			UserChanged(userId, changeDescription, true);
-			GroupChanged(groupId, changeDescription, only);
+			UserChanged(userId, changeDescription, onlyIfExists);
+			GroupChanged(groupId, changeDescription, onlyIfExists);
 		}
 
-		public void UserRemoved(Guid userId) { m_Users.Remove(userId); DomainChanged(null); }
-		public void GroupRemoved(Guid groupId) { m_Groups.Remove(groupId); DomainChanged(null); }
+		public void UserRemoved(Guid userId) { m_Users.Remove(userId); DomainChanged("UserRemoved"); }
+		public void GroupRemoved(Guid groupId) { m_Groups.Remove(groupId); DomainChanged("GroupRemoved"); }
 
-		public bool IsDomainChange(DateTime from) { return m_DomainChange >= from.ToUniversalTime(); }
-		public bool IsUserChange(DateTime from, Guid userId) { return m_Users.TryGetValue(userId, out var t) && t >= from.ToUniversalTime(); }
-		public bool IsGroupChange(DateTime from, Guid groupId) { return m_Groups.TryGetValue(groupId, out var t) && t >= from.ToUniversalTime(); }
+		public bool IsDomainChange(DateTime from) { return m_Changed > from; }
+		public bool IsUserChange(DateTime from, Guid userId) { return m_Users.TryGetValue(userId, out var t) && t > from; }
+		public bool IsGroupChange(DateTime from, Guid groupId) { return m_Groups.TryGetValue(groupId, out var t) && t > from; }
+
+		private static bool Mark(Dictionary<Guid, DateTime> changes, Guid id, bool onlyIfExists)
+		{
+			if (onlyIfExists && !changes.ContainsKey(id))
+				return false;
+			changes[id] = DateTime.UtcNow;
+			return true;
+		}
 	}
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using RALROVO.ApplicationModel;
+using RALROVO.Core.Extensions;
 using RALROVO.Diagrams.Wpf;
 
 namespace RALROVO.Diagrams.Graphs.Wpf

@@ -15,28 +15,25 @@ namespace RALROVO.Core.Extensions
     {
         public static void PostInContext(this SynchronizationContext syncContext, SendOrPostCallback callback, object state = null)
         {
-            var contexts = ActivityContext.Current.Supporting().Where(c => c.TryCapture()).ToList();
-            syncContext.Post(s =>
-            {
-                using (contexts.MakeCurrent())
-                using (contexts.ToDisposable())
-                {
-                    callback(s);
-                }
-            }, state);
+            syncContext.Post(InCallersContexts(callback), state);
         }
 
         public static void SendInContext(this SynchronizationContext syncContext, SendOrPostCallback callback, object state = null)
         {
+            syncContext.Send(InCallersContexts(callback), state);
+        }
+
+        private static SendOrPostCallback InCallersContexts(SendOrPostCallback callback)
+        {
             var contexts = ActivityContext.Current.Supporting().Where(c => c.TryCapture()).ToList();
-            syncContext.Send(s =>
+            return s =>
             {
                 using (contexts.MakeCurrent())
                 using (contexts.ToDisposable())
                 {
                     callback(s);
                 }
-            }, state);
+            };
         }
     }
 }
