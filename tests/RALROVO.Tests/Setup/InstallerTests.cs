@@ -17,6 +17,8 @@ namespace RALROVO.Tests.Setup
     /// and licence validation, created as its windows' models create them. WpfSetup.exe refers to
     /// WPF, which Mono lacks: loaded into the tests' domain it would make every later scan of the
     /// loaded assemblies' types (RalrovoXmlSerializer's) fail, so the jobs run in a domain of their own.
+    /// Mono still adds WpfSetup.exe to this domain when it resolves the test assembly's references for
+    /// the new one, so the serializer makes its scan first.
     /// </summary>
     public class InstallerTests : IDisposable
     {
@@ -25,6 +27,7 @@ namespace RALROVO.Tests.Setup
 
         public InstallerTests()
         {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RALROVO.Core.Persistence.Xml.RalrovoXmlSerializer).TypeHandle);
             _Domain = AppDomain.CreateDomain("WpfSetup tests", null, AppDomain.CurrentDomain.SetupInformation);
             _Jobs = (InstallerJobs)_Domain.CreateInstanceAndUnwrap(typeof(InstallerJobs).Assembly.FullName, typeof(InstallerJobs).FullName);
         }
