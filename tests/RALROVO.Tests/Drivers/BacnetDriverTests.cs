@@ -92,8 +92,9 @@ namespace RALROVO.Tests.Drivers
             {
                 device.PresentValues[analogValue1] = 21.5f;
                 var channel = new ChannelsManager(DriverPluginTests.PluginFolder("Channels")).CreateChannelInstance(UdpChannel, "bacnet", Guid.NewGuid());
-                // The channel listens on its port base plus its instance index: that sum is a free port.
-                var free = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+                // The channel listens on its port base plus its instance index, on every address: that sum is a
+                // port free on every address.
+                var free = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
                 int local = ((IPEndPoint)free.Client.LocalEndPoint).Port;
                 free.Close();
                 local -= (int)channel.GetType().GetField("m_InstanceIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel);
