@@ -267,7 +267,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend {
 		/// <summary>
 		/// Generates variable flags in stack assembly format.
 		/// </summary>
-		public string GetVariableSasmFlags(Variable @var, bool omitFlagRetain, bool omitFlagInOut, bool omitMetadata, Variable.Kind? variableKindOverride = default, string addFlags = null, Metadata addMetadata = 0)
+		public string GetVariableSasmFlags(Variable @var, bool omitFlagRetain = false, bool omitFlagInOut = false, bool omitMetadata = false, Variable.Kind? variableKindOverride = default, string addFlags = null, Metadata addMetadata = 0)
 		{
 			string flags = string.Empty;
 			var varMeta = addMetadata;
@@ -603,22 +603,27 @@ namespace RALROVO.SharkPLC.Compiler.Backend {
 
 		/// <summary>
 		/// Generates either variable declaration, or the source code for the initialisation expression, if any.
+		/// skipInitialValue declares a parameter's "._value" buffer (internal, written by the prologue,
+		/// so it has no initial value); global leaves out the IN/OUT keywords (a program's variables).
+		/// (Its callers name these parameters; the declaration had declareInternal/omitFlagInOut/
+		/// vkOverride/addFlags for the same four, issue 16.)
 		/// </summary>
 		public void CGGenerateCode(Variable st,
-			bool declareInternal = false, bool omitFlagInOut = false, Variable.Kind? vkOverride = default,
-			string addFlags = null
+			bool skipInitialValue = false, bool global = false, Variable.Kind? overrideVarKind = default,
+			string otherAttrs = null
 			)
 		{
 			// For internal declarations int.MinValue sets the top metadata bit, and "._value" is
 			// appended to the variable name below.
-			var tmpFlags = GetVariableSasmFlags(st, false, omitFlagInOut, default, vkOverride, addFlags,
-				declareInternal ? unchecked((Metadata)int.MinValue) : default);
+			var tmpFlags = GetVariableSasmFlags(st, false, global, default, overrideVarKind, otherAttrs,
+				skipInitialValue ? unchecked((Metadata)int.MinValue) : default);
 
 			if (!string.IsNullOrEmpty(tmpFlags))
 				tmpFlags = ", " + tmpFlags;
 
-			m_Code.AppendFormat("var {0}{2}: {1} ", GetFullSasmName(st), GetFullSasmName(st.Type), declareInternal ? "._value" : "");
-			CGGenerateInitVal(m_Code, st.Type, st.InitialValue);
+			m_Code.AppendFormat("var {0}{2}: {1} ", GetFullSasmName(st), GetFullSasmName(st.Type), skipInitialValue ? "._value" : "");
+			if (!skipInitialValue)
+				CGGenerateInitVal(m_Code, st.Type, st.InitialValue);
 			m_Code.Append(' ');
 			m_Code.AppendLine(tmpFlags);
 		}
