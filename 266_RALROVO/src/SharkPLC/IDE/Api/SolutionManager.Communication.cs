@@ -17,6 +17,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 using TransformParameters = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.TransformParameters;
+using Task = System.Threading.Tasks.Task;
 
 namespace RALROVO.SharkPLC.IDE.Api
 {
