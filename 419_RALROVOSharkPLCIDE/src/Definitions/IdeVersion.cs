@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     {
         private const string Namespace = "http://dev.jalmedor.eu/shark-ide-2";
         private const string SolutionElementName = "IdeVersionProperty";
-        private const string IdeExeFileName = "RALROVO.SharkPLC.IDE.Shell.exe";
+        private const string IdeExeFileName = "CaldelioIDE.exe"; // the shell 301's assembly (352's resource analyzer names it CaldelioIDE)
         private static readonly string[] IdeProductNames = { "Zalnofen IDE", "Caldelio IDE" };
 
         public string ProductName { get; private set; }

@@ -20,8 +20,10 @@ namespace RALROVO.Tests.SharkIde
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));
 
-        // The modules Bootstrapper.Run adds to its catalog by type (DeployTask's and CommunicationState's), not through the list.
-        static readonly string[] CatalogedByTheShell = { };
+        // The modules Bootstrapper.Run adds to its catalog by type (DeployTask's 340 and CommunicationState's 371), not
+        // through the list, and the IDE's API (266: the headless loader and region manager of its own, no shell module;
+        // the modules' projects reference it, so its file lands here too).
+        static readonly string[] CatalogedByTheShell = { "RALROVO.SharkPLC.IDE.BuildEngine.dll", "RALROVO.SharkPLC.IDE.DebugEngine.dll", "RALROVO.SharkPLC.IDE.Api.dll" };
 
         [Fact]
         public void ShellStart_LoadsEveryModuleBuilt_TokenCheckPasses()

@@ -5,17 +5,18 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
+using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
 
 namespace RALROVO.ApplicationModel.Infrastructure
 {
     /// <summary>
     /// Loads the modules composed in the container (Modules) and the resource dictionaries of the
-    /// IDE's resource assemblies; the IDE's API assembly gives the loader that initializes the
-    /// modules (Initialize).
+    /// IDE's resource assemblies. The shell's container holds this loader; the IDE's API assembly
+    /// (266, not in the shell's catalog: it exports a region manager of its own) gives its own.
     /// </summary>
     [InheritedExport]
-    public abstract class ModuleLoader
+    public class ModuleLoader
     {
         protected static readonly RalrovoTraceSource Trace = TraceManager.Get(typeof(ModuleLoader), "module", "loader", "debug");
 
@@ -24,8 +25,26 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
         public bool IsLoading { get; protected set; }
 
-        /// <summary>Initializes every module.</summary>
-        public abstract Task Initialize();
+        /// <summary>
+        /// Initializes every module, one at a time, between the modules-changed events, then tells
+        /// that the application is initialized (as the API's loader does).
+        /// </summary>
+        public virtual async Task Initialize()
+        {
+            if (Modules.Count() > 0)
+            {
+                IsLoading = true;
+                await Definitions.Events.ApplicationEvents.ModulesChangedEvent.PublishAsync(true);
+                foreach (var module in Modules)
+                {
+                    module.Initialize();
+                    Trace.TraceInformation("{0} module has initialized", module.GetType());
+                }
+                IsLoading = false;
+                await Definitions.Events.ApplicationEvents.ModulesChangedEvent.PublishAsync(false);
+                await Definitions.Events.ApplicationEvents.ApplicationInitializedEvent.PublishAsync(false);
+            }
+        }
 
         /// <summary>Merges the resource dictionaries of the named assemblies into the application's resources.</summary>
         public void LoadResources(string[] assemblyNames)

@@ -381,7 +381,7 @@ namespace RALROVO.SharkPLC.IDE.Api
       // finish.
       ActivityContextBase ctx = new SolutionManager.ApiContext();
       using (ctx)
-      using (GlobalContext.CommandManager.CreateExecuteContext_Legacy(BaseCommands.Ok, false).Item1)
+      using (GlobalContext.CommandManager.CreateExecuteContext(BaseCommands.Ok, false).Item1)
       {
         // Only direct children of the device that are data points are changed. Data points nested
         // deeper are left as they are.

@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Shell
                      System.Reflection.Assembly.GetAssembly(typeof(RALROVO.SharkPLC.IDE.Definitions.Tasks.DeployTask)),
                      System.Reflection.Assembly.GetAssembly(typeof(RALROVO.SharkPLC.IDE.Definitions.CommunicationModel.CommunicationState)),
                      System.Reflection.Assembly.GetAssembly(typeof(RALROVO.ApplicationModel.Infrastructure.IModule))
-                 }
+                 }.Distinct() // Item and IModule are both in RALROVO.AppCore here: catalogued twice, every export would stand twice
                  select new System.ComponentModel.Composition.Hosting.AssemblyCatalog(x)).Concat<System.ComponentModel.Composition.Primitives.ComposablePartCatalog>(new System.ComponentModel.Composition.Primitives.ComposablePartCatalog[]
                  {
                      modulesCatalog
