@@ -1,4 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.Events;
+using RALROVO.Core.Extensions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

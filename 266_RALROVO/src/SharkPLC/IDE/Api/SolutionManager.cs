@@ -1,6 +1,7 @@
 using System;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Api
 {
