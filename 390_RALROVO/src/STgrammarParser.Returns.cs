@@ -12,7 +12,7 @@ public partial class STgrammarParser : Parser
     public class binaryInteger_return : AstParserRuleReturnScope<object, IToken> { public decimal data; }
     public class octalInteger_return : AstParserRuleReturnScope<object, IToken> { public decimal data; }
     public class hexInteger_return : AstParserRuleReturnScope<object, IToken> { public decimal data; }
-    public class real_return : AstParserRuleReturnScope<object, IToken> { public double data; }
+    public class real_return : AstParserRuleReturnScope<object, IToken> { public double? data; }
     public class dateTime_return : AstParserRuleReturnScope<object, IToken> { public decimal data; public string[] typename; }
     public class duration_return : AstParserRuleReturnScope<object, IToken> { public decimal data; public string[] typename; }
     public class characterString_return : AstParserRuleReturnScope<object, IToken> { public string data; public string[] typename; }

@@ -358,7 +358,7 @@ namespace RALROVO.SharkPLC.Compiler
 						Parse(results, cunit); // let this exception go up as it is considered a bug...
 
 						// AST check
-						AstCheck.Check(results, cunit.AstRoot);
+						AstStreamMapCheck.Check(results, cunit.AstRoot);
 					}
 					else
 					{
@@ -806,7 +806,7 @@ namespace RALROVO.SharkPLC.Compiler
 			}
 
 			// All these should return no message, and the value
-			if (tok.Type == STgrammarLexer.INT_TIME && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_LDURATION && astlexer.CharIndex == value.Length)
 			{
 				// longFormat selects which token kind is accepted. INT_TIME is valid only in long
 				// format and TIME only in short format; the other kind gives "Invalid value".
@@ -822,7 +822,7 @@ namespace RALROVO.SharkPLC.Compiler
 					return new Tuple<string, long?>(GT._("Invalid value"), null);
 				}
 			}
-			if (tok.Type == STgrammarLexer.TIME && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_DURATION && astlexer.CharIndex == value.Length)
 			{
 				if (longFormat)
 				{
@@ -865,7 +865,7 @@ namespace RALROVO.SharkPLC.Compiler
 			}
 
 			// All these should return no message, and the value
-			if (tok.Type == STgrammarLexer.INT_TOD && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_LTIME_OF_DAY && astlexer.CharIndex == value.Length)
 			{
 				if (longFormat)
 				{
@@ -876,7 +876,7 @@ namespace RALROVO.SharkPLC.Compiler
 					return new Tuple<string, long?>(GT._("Invalid value"), null);
 				}
 			}
-			if (tok.Type == STgrammarLexer.TIME_OF_DAY && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_TIME_OF_DAY && astlexer.CharIndex == value.Length)
 			{
 				if (longFormat)
 				{
@@ -918,7 +918,7 @@ namespace RALROVO.SharkPLC.Compiler
 			}
 
 			// All these should return no message, and the value
-			if (tok.Type == STgrammarLexer.INT_DT && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_LDATE_AND_TIME && astlexer.CharIndex == value.Length)
 			{
 				if (longFormat)
 				{
@@ -929,7 +929,7 @@ namespace RALROVO.SharkPLC.Compiler
 					return new Tuple<string, long?>(GT._("Invalid value"), null);
 				}
 			}
-			if (tok.Type == STgrammarLexer.DATE_AND_TIME && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_DATE_AND_TIME && astlexer.CharIndex == value.Length)
 			{
 				if (longFormat)
 				{
@@ -971,7 +971,7 @@ namespace RALROVO.SharkPLC.Compiler
 			}
 
 			// All these should return no message, and the value
-			if (tok.Type == STgrammarLexer.INT_DATE && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_LDATE && astlexer.CharIndex == value.Length)
 			{
 				if (longFormat)
 				{
@@ -982,7 +982,7 @@ namespace RALROVO.SharkPLC.Compiler
 					return new Tuple<string, long?>(GT._("Invalid value"), null);
 				}
 			}
-			if (tok.Type == STgrammarLexer.SHORT_DATE && astlexer.CharIndex == value.Length)
+			if (tok.Type == STgrammarLexer.Literal_DATE && astlexer.CharIndex == value.Length)
 			{
 				if (longFormat)
 				{

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using Antlr.Runtime;
+using RALROVO.SharkPLC.Compiler.FrontendHelpers;
 
 namespace  RALROVO.SharkPLC.Compiler 
 {
