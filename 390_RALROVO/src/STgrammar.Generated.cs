@@ -1,6 +1,7 @@
 // Generated-code pieces of the lexer and parser that never came (issue 16), in the plain shape the
-// ANTLR 3 C# target emits. The grammar never shipped: the decision tables stay empty like every
-// shipped table, so the lexer and parser recognise nothing. tokenNames is the token-type table,
+// ANTLR 3 C# target emits. The grammar never shipped: the decision tables hold only the start state,
+// with no transition (DFA79/DFA184: the halves that never came), so the lexer and parser recognise
+// nothing and Predict raises the runtime's NoViableAltException. tokenNames is the token-type table,
 // listed from the token constants the parser declares (index = token type).
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;
@@ -276,12 +277,12 @@ public partial class STgrammarLexer : Lexer
 {
     private partial class DFA79 : DFA
     {
-        private const string DFA79_eotS = "";
-        private const string DFA79_eofS = "";
-        private const string DFA79_minS = "";
-        private const string DFA79_maxS = "";
-        private const string DFA79_acceptS = "";
-        private const string DFA79_specialS = "";
+        private const string DFA79_eotS = "\u0001\uffff";
+        private const string DFA79_eofS = "\u0001\uffff";
+        private const string DFA79_minS = "\u0001\u0001";
+        private const string DFA79_maxS = "\u0001\u0000";
+        private const string DFA79_acceptS = "\u0001\uffff";
+        private const string DFA79_specialS = "\u0001\uffff";
         private static readonly string[] DFA79_transitionS;
 
         private static readonly short[] DFA79_eot;
@@ -338,12 +339,12 @@ public partial class STgrammarLexer : Lexer
 
     private partial class DFA184 : DFA
     {
-        private const string DFA184_eotS = "";
-        private const string DFA184_eofS = "";
-        private const string DFA184_minS = "";
-        private const string DFA184_maxS = "";
-        private const string DFA184_acceptS = "";
-        private const string DFA184_specialS = "";
+        private const string DFA184_eotS = "\u0001\uffff";
+        private const string DFA184_eofS = "\u0001\uffff";
+        private const string DFA184_minS = "\u0001\u0001";
+        private const string DFA184_maxS = "\u0001\u0000";
+        private const string DFA184_acceptS = "\u0001\uffff";
+        private const string DFA184_specialS = "\u0001\uffff";
     }
 
     private int SpecialStateTransition184(DFA dfa, int s, IIntStream _input)

@@ -1,6 +1,8 @@
 // The decision DFAs the generated code constructs but whose classes never came (issue 16).
 // Written in the plain shape the ANTLR 3 C# target emits; the grammar they come from never shipped, so
-// their tables are empty like every shipped table: they predict nothing.
+// their tables hold only the start state, with no transition out of it: they predict nothing, and
+// Predict raises the runtime's own NoViableAltException (a table with no state at all would index out
+// of its arrays instead).
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;
 
@@ -9,13 +11,13 @@ public partial class STgrammarLexer : Lexer
 {
     private class DFA10 : DFA
     {
-        private const string DFA10_eotS = "";
-        private const string DFA10_eofS = "";
-        private const string DFA10_minS = "";
-        private const string DFA10_maxS = "";
-        private const string DFA10_acceptS = "";
-        private const string DFA10_specialS = "";
-        private static readonly string[] DFA10_transitionS = { };
+        private const string DFA10_eotS = "\u0001\uffff";
+        private const string DFA10_eofS = "\u0001\uffff";
+        private const string DFA10_minS = "\u0001\u0001";
+        private const string DFA10_maxS = "\u0001\u0000";
+        private const string DFA10_acceptS = "\u0001\uffff";
+        private const string DFA10_specialS = "\u0001\uffff";
+        private static readonly string[] DFA10_transitionS = { "" };
 
         private static readonly short[] DFA10_eot = DFA.UnpackEncodedString(DFA10_eotS);
         private static readonly short[] DFA10_eof = DFA.UnpackEncodedString(DFA10_eofS);
@@ -60,13 +62,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA11 : DFA
     {
-        private const string DFA11_eotS = "";
-        private const string DFA11_eofS = "";
-        private const string DFA11_minS = "";
-        private const string DFA11_maxS = "";
-        private const string DFA11_acceptS = "";
-        private const string DFA11_specialS = "";
-        private static readonly string[] DFA11_transitionS = { };
+        private const string DFA11_eotS = "\u0001\uffff";
+        private const string DFA11_eofS = "\u0001\uffff";
+        private const string DFA11_minS = "\u0001\u0001";
+        private const string DFA11_maxS = "\u0001\u0000";
+        private const string DFA11_acceptS = "\u0001\uffff";
+        private const string DFA11_specialS = "\u0001\uffff";
+        private static readonly string[] DFA11_transitionS = { "" };
 
         private static readonly short[] DFA11_eot = DFA.UnpackEncodedString(DFA11_eotS);
         private static readonly short[] DFA11_eof = DFA.UnpackEncodedString(DFA11_eofS);
@@ -111,13 +113,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA12 : DFA
     {
-        private const string DFA12_eotS = "";
-        private const string DFA12_eofS = "";
-        private const string DFA12_minS = "";
-        private const string DFA12_maxS = "";
-        private const string DFA12_acceptS = "";
-        private const string DFA12_specialS = "";
-        private static readonly string[] DFA12_transitionS = { };
+        private const string DFA12_eotS = "\u0001\uffff";
+        private const string DFA12_eofS = "\u0001\uffff";
+        private const string DFA12_minS = "\u0001\u0001";
+        private const string DFA12_maxS = "\u0001\u0000";
+        private const string DFA12_acceptS = "\u0001\uffff";
+        private const string DFA12_specialS = "\u0001\uffff";
+        private static readonly string[] DFA12_transitionS = { "" };
 
         private static readonly short[] DFA12_eot = DFA.UnpackEncodedString(DFA12_eotS);
         private static readonly short[] DFA12_eof = DFA.UnpackEncodedString(DFA12_eofS);
@@ -162,13 +164,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA13 : DFA
     {
-        private const string DFA13_eotS = "";
-        private const string DFA13_eofS = "";
-        private const string DFA13_minS = "";
-        private const string DFA13_maxS = "";
-        private const string DFA13_acceptS = "";
-        private const string DFA13_specialS = "";
-        private static readonly string[] DFA13_transitionS = { };
+        private const string DFA13_eotS = "\u0001\uffff";
+        private const string DFA13_eofS = "\u0001\uffff";
+        private const string DFA13_minS = "\u0001\u0001";
+        private const string DFA13_maxS = "\u0001\u0000";
+        private const string DFA13_acceptS = "\u0001\uffff";
+        private const string DFA13_specialS = "\u0001\uffff";
+        private static readonly string[] DFA13_transitionS = { "" };
 
         private static readonly short[] DFA13_eot = DFA.UnpackEncodedString(DFA13_eotS);
         private static readonly short[] DFA13_eof = DFA.UnpackEncodedString(DFA13_eofS);
@@ -213,13 +215,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA14 : DFA
     {
-        private const string DFA14_eotS = "";
-        private const string DFA14_eofS = "";
-        private const string DFA14_minS = "";
-        private const string DFA14_maxS = "";
-        private const string DFA14_acceptS = "";
-        private const string DFA14_specialS = "";
-        private static readonly string[] DFA14_transitionS = { };
+        private const string DFA14_eotS = "\u0001\uffff";
+        private const string DFA14_eofS = "\u0001\uffff";
+        private const string DFA14_minS = "\u0001\u0001";
+        private const string DFA14_maxS = "\u0001\u0000";
+        private const string DFA14_acceptS = "\u0001\uffff";
+        private const string DFA14_specialS = "\u0001\uffff";
+        private static readonly string[] DFA14_transitionS = { "" };
 
         private static readonly short[] DFA14_eot = DFA.UnpackEncodedString(DFA14_eotS);
         private static readonly short[] DFA14_eof = DFA.UnpackEncodedString(DFA14_eofS);
@@ -264,13 +266,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA15 : DFA
     {
-        private const string DFA15_eotS = "";
-        private const string DFA15_eofS = "";
-        private const string DFA15_minS = "";
-        private const string DFA15_maxS = "";
-        private const string DFA15_acceptS = "";
-        private const string DFA15_specialS = "";
-        private static readonly string[] DFA15_transitionS = { };
+        private const string DFA15_eotS = "\u0001\uffff";
+        private const string DFA15_eofS = "\u0001\uffff";
+        private const string DFA15_minS = "\u0001\u0001";
+        private const string DFA15_maxS = "\u0001\u0000";
+        private const string DFA15_acceptS = "\u0001\uffff";
+        private const string DFA15_specialS = "\u0001\uffff";
+        private static readonly string[] DFA15_transitionS = { "" };
 
         private static readonly short[] DFA15_eot = DFA.UnpackEncodedString(DFA15_eotS);
         private static readonly short[] DFA15_eof = DFA.UnpackEncodedString(DFA15_eofS);
@@ -315,13 +317,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA16 : DFA
     {
-        private const string DFA16_eotS = "";
-        private const string DFA16_eofS = "";
-        private const string DFA16_minS = "";
-        private const string DFA16_maxS = "";
-        private const string DFA16_acceptS = "";
-        private const string DFA16_specialS = "";
-        private static readonly string[] DFA16_transitionS = { };
+        private const string DFA16_eotS = "\u0001\uffff";
+        private const string DFA16_eofS = "\u0001\uffff";
+        private const string DFA16_minS = "\u0001\u0001";
+        private const string DFA16_maxS = "\u0001\u0000";
+        private const string DFA16_acceptS = "\u0001\uffff";
+        private const string DFA16_specialS = "\u0001\uffff";
+        private static readonly string[] DFA16_transitionS = { "" };
 
         private static readonly short[] DFA16_eot = DFA.UnpackEncodedString(DFA16_eotS);
         private static readonly short[] DFA16_eof = DFA.UnpackEncodedString(DFA16_eofS);
@@ -366,13 +368,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA23 : DFA
     {
-        private const string DFA23_eotS = "";
-        private const string DFA23_eofS = "";
-        private const string DFA23_minS = "";
-        private const string DFA23_maxS = "";
-        private const string DFA23_acceptS = "";
-        private const string DFA23_specialS = "";
-        private static readonly string[] DFA23_transitionS = { };
+        private const string DFA23_eotS = "\u0001\uffff";
+        private const string DFA23_eofS = "\u0001\uffff";
+        private const string DFA23_minS = "\u0001\u0001";
+        private const string DFA23_maxS = "\u0001\u0000";
+        private const string DFA23_acceptS = "\u0001\uffff";
+        private const string DFA23_specialS = "\u0001\uffff";
+        private static readonly string[] DFA23_transitionS = { "" };
 
         private static readonly short[] DFA23_eot = DFA.UnpackEncodedString(DFA23_eotS);
         private static readonly short[] DFA23_eof = DFA.UnpackEncodedString(DFA23_eofS);
@@ -417,13 +419,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA31 : DFA
     {
-        private const string DFA31_eotS = "";
-        private const string DFA31_eofS = "";
-        private const string DFA31_minS = "";
-        private const string DFA31_maxS = "";
-        private const string DFA31_acceptS = "";
-        private const string DFA31_specialS = "";
-        private static readonly string[] DFA31_transitionS = { };
+        private const string DFA31_eotS = "\u0001\uffff";
+        private const string DFA31_eofS = "\u0001\uffff";
+        private const string DFA31_minS = "\u0001\u0001";
+        private const string DFA31_maxS = "\u0001\u0000";
+        private const string DFA31_acceptS = "\u0001\uffff";
+        private const string DFA31_specialS = "\u0001\uffff";
+        private static readonly string[] DFA31_transitionS = { "" };
 
         private static readonly short[] DFA31_eot = DFA.UnpackEncodedString(DFA31_eotS);
         private static readonly short[] DFA31_eof = DFA.UnpackEncodedString(DFA31_eofS);
@@ -468,13 +470,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA33 : DFA
     {
-        private const string DFA33_eotS = "";
-        private const string DFA33_eofS = "";
-        private const string DFA33_minS = "";
-        private const string DFA33_maxS = "";
-        private const string DFA33_acceptS = "";
-        private const string DFA33_specialS = "";
-        private static readonly string[] DFA33_transitionS = { };
+        private const string DFA33_eotS = "\u0001\uffff";
+        private const string DFA33_eofS = "\u0001\uffff";
+        private const string DFA33_minS = "\u0001\u0001";
+        private const string DFA33_maxS = "\u0001\u0000";
+        private const string DFA33_acceptS = "\u0001\uffff";
+        private const string DFA33_specialS = "\u0001\uffff";
+        private static readonly string[] DFA33_transitionS = { "" };
 
         private static readonly short[] DFA33_eot = DFA.UnpackEncodedString(DFA33_eotS);
         private static readonly short[] DFA33_eof = DFA.UnpackEncodedString(DFA33_eofS);
@@ -519,13 +521,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA35 : DFA
     {
-        private const string DFA35_eotS = "";
-        private const string DFA35_eofS = "";
-        private const string DFA35_minS = "";
-        private const string DFA35_maxS = "";
-        private const string DFA35_acceptS = "";
-        private const string DFA35_specialS = "";
-        private static readonly string[] DFA35_transitionS = { };
+        private const string DFA35_eotS = "\u0001\uffff";
+        private const string DFA35_eofS = "\u0001\uffff";
+        private const string DFA35_minS = "\u0001\u0001";
+        private const string DFA35_maxS = "\u0001\u0000";
+        private const string DFA35_acceptS = "\u0001\uffff";
+        private const string DFA35_specialS = "\u0001\uffff";
+        private static readonly string[] DFA35_transitionS = { "" };
 
         private static readonly short[] DFA35_eot = DFA.UnpackEncodedString(DFA35_eotS);
         private static readonly short[] DFA35_eof = DFA.UnpackEncodedString(DFA35_eofS);
@@ -570,13 +572,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA37 : DFA
     {
-        private const string DFA37_eotS = "";
-        private const string DFA37_eofS = "";
-        private const string DFA37_minS = "";
-        private const string DFA37_maxS = "";
-        private const string DFA37_acceptS = "";
-        private const string DFA37_specialS = "";
-        private static readonly string[] DFA37_transitionS = { };
+        private const string DFA37_eotS = "\u0001\uffff";
+        private const string DFA37_eofS = "\u0001\uffff";
+        private const string DFA37_minS = "\u0001\u0001";
+        private const string DFA37_maxS = "\u0001\u0000";
+        private const string DFA37_acceptS = "\u0001\uffff";
+        private const string DFA37_specialS = "\u0001\uffff";
+        private static readonly string[] DFA37_transitionS = { "" };
 
         private static readonly short[] DFA37_eot = DFA.UnpackEncodedString(DFA37_eotS);
         private static readonly short[] DFA37_eof = DFA.UnpackEncodedString(DFA37_eofS);
@@ -621,13 +623,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA39 : DFA
     {
-        private const string DFA39_eotS = "";
-        private const string DFA39_eofS = "";
-        private const string DFA39_minS = "";
-        private const string DFA39_maxS = "";
-        private const string DFA39_acceptS = "";
-        private const string DFA39_specialS = "";
-        private static readonly string[] DFA39_transitionS = { };
+        private const string DFA39_eotS = "\u0001\uffff";
+        private const string DFA39_eofS = "\u0001\uffff";
+        private const string DFA39_minS = "\u0001\u0001";
+        private const string DFA39_maxS = "\u0001\u0000";
+        private const string DFA39_acceptS = "\u0001\uffff";
+        private const string DFA39_specialS = "\u0001\uffff";
+        private static readonly string[] DFA39_transitionS = { "" };
 
         private static readonly short[] DFA39_eot = DFA.UnpackEncodedString(DFA39_eotS);
         private static readonly short[] DFA39_eof = DFA.UnpackEncodedString(DFA39_eofS);
@@ -672,13 +674,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA41 : DFA
     {
-        private const string DFA41_eotS = "";
-        private const string DFA41_eofS = "";
-        private const string DFA41_minS = "";
-        private const string DFA41_maxS = "";
-        private const string DFA41_acceptS = "";
-        private const string DFA41_specialS = "";
-        private static readonly string[] DFA41_transitionS = { };
+        private const string DFA41_eotS = "\u0001\uffff";
+        private const string DFA41_eofS = "\u0001\uffff";
+        private const string DFA41_minS = "\u0001\u0001";
+        private const string DFA41_maxS = "\u0001\u0000";
+        private const string DFA41_acceptS = "\u0001\uffff";
+        private const string DFA41_specialS = "\u0001\uffff";
+        private static readonly string[] DFA41_transitionS = { "" };
 
         private static readonly short[] DFA41_eot = DFA.UnpackEncodedString(DFA41_eotS);
         private static readonly short[] DFA41_eof = DFA.UnpackEncodedString(DFA41_eofS);
@@ -723,13 +725,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA43 : DFA
     {
-        private const string DFA43_eotS = "";
-        private const string DFA43_eofS = "";
-        private const string DFA43_minS = "";
-        private const string DFA43_maxS = "";
-        private const string DFA43_acceptS = "";
-        private const string DFA43_specialS = "";
-        private static readonly string[] DFA43_transitionS = { };
+        private const string DFA43_eotS = "\u0001\uffff";
+        private const string DFA43_eofS = "\u0001\uffff";
+        private const string DFA43_minS = "\u0001\u0001";
+        private const string DFA43_maxS = "\u0001\u0000";
+        private const string DFA43_acceptS = "\u0001\uffff";
+        private const string DFA43_specialS = "\u0001\uffff";
+        private static readonly string[] DFA43_transitionS = { "" };
 
         private static readonly short[] DFA43_eot = DFA.UnpackEncodedString(DFA43_eotS);
         private static readonly short[] DFA43_eof = DFA.UnpackEncodedString(DFA43_eofS);
@@ -774,13 +776,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA46 : DFA
     {
-        private const string DFA46_eotS = "";
-        private const string DFA46_eofS = "";
-        private const string DFA46_minS = "";
-        private const string DFA46_maxS = "";
-        private const string DFA46_acceptS = "";
-        private const string DFA46_specialS = "";
-        private static readonly string[] DFA46_transitionS = { };
+        private const string DFA46_eotS = "\u0001\uffff";
+        private const string DFA46_eofS = "\u0001\uffff";
+        private const string DFA46_minS = "\u0001\u0001";
+        private const string DFA46_maxS = "\u0001\u0000";
+        private const string DFA46_acceptS = "\u0001\uffff";
+        private const string DFA46_specialS = "\u0001\uffff";
+        private static readonly string[] DFA46_transitionS = { "" };
 
         private static readonly short[] DFA46_eot = DFA.UnpackEncodedString(DFA46_eotS);
         private static readonly short[] DFA46_eof = DFA.UnpackEncodedString(DFA46_eofS);
@@ -825,13 +827,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA48 : DFA
     {
-        private const string DFA48_eotS = "";
-        private const string DFA48_eofS = "";
-        private const string DFA48_minS = "";
-        private const string DFA48_maxS = "";
-        private const string DFA48_acceptS = "";
-        private const string DFA48_specialS = "";
-        private static readonly string[] DFA48_transitionS = { };
+        private const string DFA48_eotS = "\u0001\uffff";
+        private const string DFA48_eofS = "\u0001\uffff";
+        private const string DFA48_minS = "\u0001\u0001";
+        private const string DFA48_maxS = "\u0001\u0000";
+        private const string DFA48_acceptS = "\u0001\uffff";
+        private const string DFA48_specialS = "\u0001\uffff";
+        private static readonly string[] DFA48_transitionS = { "" };
 
         private static readonly short[] DFA48_eot = DFA.UnpackEncodedString(DFA48_eotS);
         private static readonly short[] DFA48_eof = DFA.UnpackEncodedString(DFA48_eofS);
@@ -876,13 +878,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA50 : DFA
     {
-        private const string DFA50_eotS = "";
-        private const string DFA50_eofS = "";
-        private const string DFA50_minS = "";
-        private const string DFA50_maxS = "";
-        private const string DFA50_acceptS = "";
-        private const string DFA50_specialS = "";
-        private static readonly string[] DFA50_transitionS = { };
+        private const string DFA50_eotS = "\u0001\uffff";
+        private const string DFA50_eofS = "\u0001\uffff";
+        private const string DFA50_minS = "\u0001\u0001";
+        private const string DFA50_maxS = "\u0001\u0000";
+        private const string DFA50_acceptS = "\u0001\uffff";
+        private const string DFA50_specialS = "\u0001\uffff";
+        private static readonly string[] DFA50_transitionS = { "" };
 
         private static readonly short[] DFA50_eot = DFA.UnpackEncodedString(DFA50_eotS);
         private static readonly short[] DFA50_eof = DFA.UnpackEncodedString(DFA50_eofS);
@@ -927,13 +929,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA52 : DFA
     {
-        private const string DFA52_eotS = "";
-        private const string DFA52_eofS = "";
-        private const string DFA52_minS = "";
-        private const string DFA52_maxS = "";
-        private const string DFA52_acceptS = "";
-        private const string DFA52_specialS = "";
-        private static readonly string[] DFA52_transitionS = { };
+        private const string DFA52_eotS = "\u0001\uffff";
+        private const string DFA52_eofS = "\u0001\uffff";
+        private const string DFA52_minS = "\u0001\u0001";
+        private const string DFA52_maxS = "\u0001\u0000";
+        private const string DFA52_acceptS = "\u0001\uffff";
+        private const string DFA52_specialS = "\u0001\uffff";
+        private static readonly string[] DFA52_transitionS = { "" };
 
         private static readonly short[] DFA52_eot = DFA.UnpackEncodedString(DFA52_eotS);
         private static readonly short[] DFA52_eof = DFA.UnpackEncodedString(DFA52_eofS);
@@ -978,13 +980,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA54 : DFA
     {
-        private const string DFA54_eotS = "";
-        private const string DFA54_eofS = "";
-        private const string DFA54_minS = "";
-        private const string DFA54_maxS = "";
-        private const string DFA54_acceptS = "";
-        private const string DFA54_specialS = "";
-        private static readonly string[] DFA54_transitionS = { };
+        private const string DFA54_eotS = "\u0001\uffff";
+        private const string DFA54_eofS = "\u0001\uffff";
+        private const string DFA54_minS = "\u0001\u0001";
+        private const string DFA54_maxS = "\u0001\u0000";
+        private const string DFA54_acceptS = "\u0001\uffff";
+        private const string DFA54_specialS = "\u0001\uffff";
+        private static readonly string[] DFA54_transitionS = { "" };
 
         private static readonly short[] DFA54_eot = DFA.UnpackEncodedString(DFA54_eotS);
         private static readonly short[] DFA54_eof = DFA.UnpackEncodedString(DFA54_eofS);
@@ -1029,13 +1031,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA56 : DFA
     {
-        private const string DFA56_eotS = "";
-        private const string DFA56_eofS = "";
-        private const string DFA56_minS = "";
-        private const string DFA56_maxS = "";
-        private const string DFA56_acceptS = "";
-        private const string DFA56_specialS = "";
-        private static readonly string[] DFA56_transitionS = { };
+        private const string DFA56_eotS = "\u0001\uffff";
+        private const string DFA56_eofS = "\u0001\uffff";
+        private const string DFA56_minS = "\u0001\u0001";
+        private const string DFA56_maxS = "\u0001\u0000";
+        private const string DFA56_acceptS = "\u0001\uffff";
+        private const string DFA56_specialS = "\u0001\uffff";
+        private static readonly string[] DFA56_transitionS = { "" };
 
         private static readonly short[] DFA56_eot = DFA.UnpackEncodedString(DFA56_eotS);
         private static readonly short[] DFA56_eof = DFA.UnpackEncodedString(DFA56_eofS);
@@ -1080,13 +1082,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA59 : DFA
     {
-        private const string DFA59_eotS = "";
-        private const string DFA59_eofS = "";
-        private const string DFA59_minS = "";
-        private const string DFA59_maxS = "";
-        private const string DFA59_acceptS = "";
-        private const string DFA59_specialS = "";
-        private static readonly string[] DFA59_transitionS = { };
+        private const string DFA59_eotS = "\u0001\uffff";
+        private const string DFA59_eofS = "\u0001\uffff";
+        private const string DFA59_minS = "\u0001\u0001";
+        private const string DFA59_maxS = "\u0001\u0000";
+        private const string DFA59_acceptS = "\u0001\uffff";
+        private const string DFA59_specialS = "\u0001\uffff";
+        private static readonly string[] DFA59_transitionS = { "" };
 
         private static readonly short[] DFA59_eot = DFA.UnpackEncodedString(DFA59_eotS);
         private static readonly short[] DFA59_eof = DFA.UnpackEncodedString(DFA59_eofS);
@@ -1131,13 +1133,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA61 : DFA
     {
-        private const string DFA61_eotS = "";
-        private const string DFA61_eofS = "";
-        private const string DFA61_minS = "";
-        private const string DFA61_maxS = "";
-        private const string DFA61_acceptS = "";
-        private const string DFA61_specialS = "";
-        private static readonly string[] DFA61_transitionS = { };
+        private const string DFA61_eotS = "\u0001\uffff";
+        private const string DFA61_eofS = "\u0001\uffff";
+        private const string DFA61_minS = "\u0001\u0001";
+        private const string DFA61_maxS = "\u0001\u0000";
+        private const string DFA61_acceptS = "\u0001\uffff";
+        private const string DFA61_specialS = "\u0001\uffff";
+        private static readonly string[] DFA61_transitionS = { "" };
 
         private static readonly short[] DFA61_eot = DFA.UnpackEncodedString(DFA61_eotS);
         private static readonly short[] DFA61_eof = DFA.UnpackEncodedString(DFA61_eofS);
@@ -1182,13 +1184,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA63 : DFA
     {
-        private const string DFA63_eotS = "";
-        private const string DFA63_eofS = "";
-        private const string DFA63_minS = "";
-        private const string DFA63_maxS = "";
-        private const string DFA63_acceptS = "";
-        private const string DFA63_specialS = "";
-        private static readonly string[] DFA63_transitionS = { };
+        private const string DFA63_eotS = "\u0001\uffff";
+        private const string DFA63_eofS = "\u0001\uffff";
+        private const string DFA63_minS = "\u0001\u0001";
+        private const string DFA63_maxS = "\u0001\u0000";
+        private const string DFA63_acceptS = "\u0001\uffff";
+        private const string DFA63_specialS = "\u0001\uffff";
+        private static readonly string[] DFA63_transitionS = { "" };
 
         private static readonly short[] DFA63_eot = DFA.UnpackEncodedString(DFA63_eotS);
         private static readonly short[] DFA63_eof = DFA.UnpackEncodedString(DFA63_eofS);
@@ -1233,13 +1235,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA65 : DFA
     {
-        private const string DFA65_eotS = "";
-        private const string DFA65_eofS = "";
-        private const string DFA65_minS = "";
-        private const string DFA65_maxS = "";
-        private const string DFA65_acceptS = "";
-        private const string DFA65_specialS = "";
-        private static readonly string[] DFA65_transitionS = { };
+        private const string DFA65_eotS = "\u0001\uffff";
+        private const string DFA65_eofS = "\u0001\uffff";
+        private const string DFA65_minS = "\u0001\u0001";
+        private const string DFA65_maxS = "\u0001\u0000";
+        private const string DFA65_acceptS = "\u0001\uffff";
+        private const string DFA65_specialS = "\u0001\uffff";
+        private static readonly string[] DFA65_transitionS = { "" };
 
         private static readonly short[] DFA65_eot = DFA.UnpackEncodedString(DFA65_eotS);
         private static readonly short[] DFA65_eof = DFA.UnpackEncodedString(DFA65_eofS);
@@ -1284,13 +1286,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA67 : DFA
     {
-        private const string DFA67_eotS = "";
-        private const string DFA67_eofS = "";
-        private const string DFA67_minS = "";
-        private const string DFA67_maxS = "";
-        private const string DFA67_acceptS = "";
-        private const string DFA67_specialS = "";
-        private static readonly string[] DFA67_transitionS = { };
+        private const string DFA67_eotS = "\u0001\uffff";
+        private const string DFA67_eofS = "\u0001\uffff";
+        private const string DFA67_minS = "\u0001\u0001";
+        private const string DFA67_maxS = "\u0001\u0000";
+        private const string DFA67_acceptS = "\u0001\uffff";
+        private const string DFA67_specialS = "\u0001\uffff";
+        private static readonly string[] DFA67_transitionS = { "" };
 
         private static readonly short[] DFA67_eot = DFA.UnpackEncodedString(DFA67_eotS);
         private static readonly short[] DFA67_eof = DFA.UnpackEncodedString(DFA67_eofS);
@@ -1335,13 +1337,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA70 : DFA
     {
-        private const string DFA70_eotS = "";
-        private const string DFA70_eofS = "";
-        private const string DFA70_minS = "";
-        private const string DFA70_maxS = "";
-        private const string DFA70_acceptS = "";
-        private const string DFA70_specialS = "";
-        private static readonly string[] DFA70_transitionS = { };
+        private const string DFA70_eotS = "\u0001\uffff";
+        private const string DFA70_eofS = "\u0001\uffff";
+        private const string DFA70_minS = "\u0001\u0001";
+        private const string DFA70_maxS = "\u0001\u0000";
+        private const string DFA70_acceptS = "\u0001\uffff";
+        private const string DFA70_specialS = "\u0001\uffff";
+        private static readonly string[] DFA70_transitionS = { "" };
 
         private static readonly short[] DFA70_eot = DFA.UnpackEncodedString(DFA70_eotS);
         private static readonly short[] DFA70_eof = DFA.UnpackEncodedString(DFA70_eofS);
@@ -1386,13 +1388,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA72 : DFA
     {
-        private const string DFA72_eotS = "";
-        private const string DFA72_eofS = "";
-        private const string DFA72_minS = "";
-        private const string DFA72_maxS = "";
-        private const string DFA72_acceptS = "";
-        private const string DFA72_specialS = "";
-        private static readonly string[] DFA72_transitionS = { };
+        private const string DFA72_eotS = "\u0001\uffff";
+        private const string DFA72_eofS = "\u0001\uffff";
+        private const string DFA72_minS = "\u0001\u0001";
+        private const string DFA72_maxS = "\u0001\u0000";
+        private const string DFA72_acceptS = "\u0001\uffff";
+        private const string DFA72_specialS = "\u0001\uffff";
+        private static readonly string[] DFA72_transitionS = { "" };
 
         private static readonly short[] DFA72_eot = DFA.UnpackEncodedString(DFA72_eotS);
         private static readonly short[] DFA72_eof = DFA.UnpackEncodedString(DFA72_eofS);
@@ -1437,13 +1439,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA74 : DFA
     {
-        private const string DFA74_eotS = "";
-        private const string DFA74_eofS = "";
-        private const string DFA74_minS = "";
-        private const string DFA74_maxS = "";
-        private const string DFA74_acceptS = "";
-        private const string DFA74_specialS = "";
-        private static readonly string[] DFA74_transitionS = { };
+        private const string DFA74_eotS = "\u0001\uffff";
+        private const string DFA74_eofS = "\u0001\uffff";
+        private const string DFA74_minS = "\u0001\u0001";
+        private const string DFA74_maxS = "\u0001\u0000";
+        private const string DFA74_acceptS = "\u0001\uffff";
+        private const string DFA74_specialS = "\u0001\uffff";
+        private static readonly string[] DFA74_transitionS = { "" };
 
         private static readonly short[] DFA74_eot = DFA.UnpackEncodedString(DFA74_eotS);
         private static readonly short[] DFA74_eof = DFA.UnpackEncodedString(DFA74_eofS);
@@ -1488,13 +1490,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA76 : DFA
     {
-        private const string DFA76_eotS = "";
-        private const string DFA76_eofS = "";
-        private const string DFA76_minS = "";
-        private const string DFA76_maxS = "";
-        private const string DFA76_acceptS = "";
-        private const string DFA76_specialS = "";
-        private static readonly string[] DFA76_transitionS = { };
+        private const string DFA76_eotS = "\u0001\uffff";
+        private const string DFA76_eofS = "\u0001\uffff";
+        private const string DFA76_minS = "\u0001\u0001";
+        private const string DFA76_maxS = "\u0001\u0000";
+        private const string DFA76_acceptS = "\u0001\uffff";
+        private const string DFA76_specialS = "\u0001\uffff";
+        private static readonly string[] DFA76_transitionS = { "" };
 
         private static readonly short[] DFA76_eot = DFA.UnpackEncodedString(DFA76_eotS);
         private static readonly short[] DFA76_eof = DFA.UnpackEncodedString(DFA76_eofS);
@@ -1539,13 +1541,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA91 : DFA
     {
-        private const string DFA91_eotS = "";
-        private const string DFA91_eofS = "";
-        private const string DFA91_minS = "";
-        private const string DFA91_maxS = "";
-        private const string DFA91_acceptS = "";
-        private const string DFA91_specialS = "";
-        private static readonly string[] DFA91_transitionS = { };
+        private const string DFA91_eotS = "\u0001\uffff";
+        private const string DFA91_eofS = "\u0001\uffff";
+        private const string DFA91_minS = "\u0001\u0001";
+        private const string DFA91_maxS = "\u0001\u0000";
+        private const string DFA91_acceptS = "\u0001\uffff";
+        private const string DFA91_specialS = "\u0001\uffff";
+        private static readonly string[] DFA91_transitionS = { "" };
 
         private static readonly short[] DFA91_eot = DFA.UnpackEncodedString(DFA91_eotS);
         private static readonly short[] DFA91_eof = DFA.UnpackEncodedString(DFA91_eofS);
@@ -1590,13 +1592,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA102 : DFA
     {
-        private const string DFA102_eotS = "";
-        private const string DFA102_eofS = "";
-        private const string DFA102_minS = "";
-        private const string DFA102_maxS = "";
-        private const string DFA102_acceptS = "";
-        private const string DFA102_specialS = "";
-        private static readonly string[] DFA102_transitionS = { };
+        private const string DFA102_eotS = "\u0001\uffff";
+        private const string DFA102_eofS = "\u0001\uffff";
+        private const string DFA102_minS = "\u0001\u0001";
+        private const string DFA102_maxS = "\u0001\u0000";
+        private const string DFA102_acceptS = "\u0001\uffff";
+        private const string DFA102_specialS = "\u0001\uffff";
+        private static readonly string[] DFA102_transitionS = { "" };
 
         private static readonly short[] DFA102_eot = DFA.UnpackEncodedString(DFA102_eotS);
         private static readonly short[] DFA102_eof = DFA.UnpackEncodedString(DFA102_eofS);
@@ -1641,13 +1643,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA104 : DFA
     {
-        private const string DFA104_eotS = "";
-        private const string DFA104_eofS = "";
-        private const string DFA104_minS = "";
-        private const string DFA104_maxS = "";
-        private const string DFA104_acceptS = "";
-        private const string DFA104_specialS = "";
-        private static readonly string[] DFA104_transitionS = { };
+        private const string DFA104_eotS = "\u0001\uffff";
+        private const string DFA104_eofS = "\u0001\uffff";
+        private const string DFA104_minS = "\u0001\u0001";
+        private const string DFA104_maxS = "\u0001\u0000";
+        private const string DFA104_acceptS = "\u0001\uffff";
+        private const string DFA104_specialS = "\u0001\uffff";
+        private static readonly string[] DFA104_transitionS = { "" };
 
         private static readonly short[] DFA104_eot = DFA.UnpackEncodedString(DFA104_eotS);
         private static readonly short[] DFA104_eof = DFA.UnpackEncodedString(DFA104_eofS);
@@ -1692,13 +1694,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA106 : DFA
     {
-        private const string DFA106_eotS = "";
-        private const string DFA106_eofS = "";
-        private const string DFA106_minS = "";
-        private const string DFA106_maxS = "";
-        private const string DFA106_acceptS = "";
-        private const string DFA106_specialS = "";
-        private static readonly string[] DFA106_transitionS = { };
+        private const string DFA106_eotS = "\u0001\uffff";
+        private const string DFA106_eofS = "\u0001\uffff";
+        private const string DFA106_minS = "\u0001\u0001";
+        private const string DFA106_maxS = "\u0001\u0000";
+        private const string DFA106_acceptS = "\u0001\uffff";
+        private const string DFA106_specialS = "\u0001\uffff";
+        private static readonly string[] DFA106_transitionS = { "" };
 
         private static readonly short[] DFA106_eot = DFA.UnpackEncodedString(DFA106_eotS);
         private static readonly short[] DFA106_eof = DFA.UnpackEncodedString(DFA106_eofS);
@@ -1743,13 +1745,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA108 : DFA
     {
-        private const string DFA108_eotS = "";
-        private const string DFA108_eofS = "";
-        private const string DFA108_minS = "";
-        private const string DFA108_maxS = "";
-        private const string DFA108_acceptS = "";
-        private const string DFA108_specialS = "";
-        private static readonly string[] DFA108_transitionS = { };
+        private const string DFA108_eotS = "\u0001\uffff";
+        private const string DFA108_eofS = "\u0001\uffff";
+        private const string DFA108_minS = "\u0001\u0001";
+        private const string DFA108_maxS = "\u0001\u0000";
+        private const string DFA108_acceptS = "\u0001\uffff";
+        private const string DFA108_specialS = "\u0001\uffff";
+        private static readonly string[] DFA108_transitionS = { "" };
 
         private static readonly short[] DFA108_eot = DFA.UnpackEncodedString(DFA108_eotS);
         private static readonly short[] DFA108_eof = DFA.UnpackEncodedString(DFA108_eofS);
@@ -1794,13 +1796,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA110 : DFA
     {
-        private const string DFA110_eotS = "";
-        private const string DFA110_eofS = "";
-        private const string DFA110_minS = "";
-        private const string DFA110_maxS = "";
-        private const string DFA110_acceptS = "";
-        private const string DFA110_specialS = "";
-        private static readonly string[] DFA110_transitionS = { };
+        private const string DFA110_eotS = "\u0001\uffff";
+        private const string DFA110_eofS = "\u0001\uffff";
+        private const string DFA110_minS = "\u0001\u0001";
+        private const string DFA110_maxS = "\u0001\u0000";
+        private const string DFA110_acceptS = "\u0001\uffff";
+        private const string DFA110_specialS = "\u0001\uffff";
+        private static readonly string[] DFA110_transitionS = { "" };
 
         private static readonly short[] DFA110_eot = DFA.UnpackEncodedString(DFA110_eotS);
         private static readonly short[] DFA110_eof = DFA.UnpackEncodedString(DFA110_eofS);
@@ -1845,13 +1847,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA112 : DFA
     {
-        private const string DFA112_eotS = "";
-        private const string DFA112_eofS = "";
-        private const string DFA112_minS = "";
-        private const string DFA112_maxS = "";
-        private const string DFA112_acceptS = "";
-        private const string DFA112_specialS = "";
-        private static readonly string[] DFA112_transitionS = { };
+        private const string DFA112_eotS = "\u0001\uffff";
+        private const string DFA112_eofS = "\u0001\uffff";
+        private const string DFA112_minS = "\u0001\u0001";
+        private const string DFA112_maxS = "\u0001\u0000";
+        private const string DFA112_acceptS = "\u0001\uffff";
+        private const string DFA112_specialS = "\u0001\uffff";
+        private static readonly string[] DFA112_transitionS = { "" };
 
         private static readonly short[] DFA112_eot = DFA.UnpackEncodedString(DFA112_eotS);
         private static readonly short[] DFA112_eof = DFA.UnpackEncodedString(DFA112_eofS);
@@ -1896,13 +1898,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA115 : DFA
     {
-        private const string DFA115_eotS = "";
-        private const string DFA115_eofS = "";
-        private const string DFA115_minS = "";
-        private const string DFA115_maxS = "";
-        private const string DFA115_acceptS = "";
-        private const string DFA115_specialS = "";
-        private static readonly string[] DFA115_transitionS = { };
+        private const string DFA115_eotS = "\u0001\uffff";
+        private const string DFA115_eofS = "\u0001\uffff";
+        private const string DFA115_minS = "\u0001\u0001";
+        private const string DFA115_maxS = "\u0001\u0000";
+        private const string DFA115_acceptS = "\u0001\uffff";
+        private const string DFA115_specialS = "\u0001\uffff";
+        private static readonly string[] DFA115_transitionS = { "" };
 
         private static readonly short[] DFA115_eot = DFA.UnpackEncodedString(DFA115_eotS);
         private static readonly short[] DFA115_eof = DFA.UnpackEncodedString(DFA115_eofS);
@@ -1947,13 +1949,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA117 : DFA
     {
-        private const string DFA117_eotS = "";
-        private const string DFA117_eofS = "";
-        private const string DFA117_minS = "";
-        private const string DFA117_maxS = "";
-        private const string DFA117_acceptS = "";
-        private const string DFA117_specialS = "";
-        private static readonly string[] DFA117_transitionS = { };
+        private const string DFA117_eotS = "\u0001\uffff";
+        private const string DFA117_eofS = "\u0001\uffff";
+        private const string DFA117_minS = "\u0001\u0001";
+        private const string DFA117_maxS = "\u0001\u0000";
+        private const string DFA117_acceptS = "\u0001\uffff";
+        private const string DFA117_specialS = "\u0001\uffff";
+        private static readonly string[] DFA117_transitionS = { "" };
 
         private static readonly short[] DFA117_eot = DFA.UnpackEncodedString(DFA117_eotS);
         private static readonly short[] DFA117_eof = DFA.UnpackEncodedString(DFA117_eofS);
@@ -1998,13 +2000,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA119 : DFA
     {
-        private const string DFA119_eotS = "";
-        private const string DFA119_eofS = "";
-        private const string DFA119_minS = "";
-        private const string DFA119_maxS = "";
-        private const string DFA119_acceptS = "";
-        private const string DFA119_specialS = "";
-        private static readonly string[] DFA119_transitionS = { };
+        private const string DFA119_eotS = "\u0001\uffff";
+        private const string DFA119_eofS = "\u0001\uffff";
+        private const string DFA119_minS = "\u0001\u0001";
+        private const string DFA119_maxS = "\u0001\u0000";
+        private const string DFA119_acceptS = "\u0001\uffff";
+        private const string DFA119_specialS = "\u0001\uffff";
+        private static readonly string[] DFA119_transitionS = { "" };
 
         private static readonly short[] DFA119_eot = DFA.UnpackEncodedString(DFA119_eotS);
         private static readonly short[] DFA119_eof = DFA.UnpackEncodedString(DFA119_eofS);
@@ -2049,13 +2051,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA121 : DFA
     {
-        private const string DFA121_eotS = "";
-        private const string DFA121_eofS = "";
-        private const string DFA121_minS = "";
-        private const string DFA121_maxS = "";
-        private const string DFA121_acceptS = "";
-        private const string DFA121_specialS = "";
-        private static readonly string[] DFA121_transitionS = { };
+        private const string DFA121_eotS = "\u0001\uffff";
+        private const string DFA121_eofS = "\u0001\uffff";
+        private const string DFA121_minS = "\u0001\u0001";
+        private const string DFA121_maxS = "\u0001\u0000";
+        private const string DFA121_acceptS = "\u0001\uffff";
+        private const string DFA121_specialS = "\u0001\uffff";
+        private static readonly string[] DFA121_transitionS = { "" };
 
         private static readonly short[] DFA121_eot = DFA.UnpackEncodedString(DFA121_eotS);
         private static readonly short[] DFA121_eof = DFA.UnpackEncodedString(DFA121_eofS);
@@ -2100,13 +2102,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA123 : DFA
     {
-        private const string DFA123_eotS = "";
-        private const string DFA123_eofS = "";
-        private const string DFA123_minS = "";
-        private const string DFA123_maxS = "";
-        private const string DFA123_acceptS = "";
-        private const string DFA123_specialS = "";
-        private static readonly string[] DFA123_transitionS = { };
+        private const string DFA123_eotS = "\u0001\uffff";
+        private const string DFA123_eofS = "\u0001\uffff";
+        private const string DFA123_minS = "\u0001\u0001";
+        private const string DFA123_maxS = "\u0001\u0000";
+        private const string DFA123_acceptS = "\u0001\uffff";
+        private const string DFA123_specialS = "\u0001\uffff";
+        private static readonly string[] DFA123_transitionS = { "" };
 
         private static readonly short[] DFA123_eot = DFA.UnpackEncodedString(DFA123_eotS);
         private static readonly short[] DFA123_eof = DFA.UnpackEncodedString(DFA123_eofS);
@@ -2151,13 +2153,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA125 : DFA
     {
-        private const string DFA125_eotS = "";
-        private const string DFA125_eofS = "";
-        private const string DFA125_minS = "";
-        private const string DFA125_maxS = "";
-        private const string DFA125_acceptS = "";
-        private const string DFA125_specialS = "";
-        private static readonly string[] DFA125_transitionS = { };
+        private const string DFA125_eotS = "\u0001\uffff";
+        private const string DFA125_eofS = "\u0001\uffff";
+        private const string DFA125_minS = "\u0001\u0001";
+        private const string DFA125_maxS = "\u0001\u0000";
+        private const string DFA125_acceptS = "\u0001\uffff";
+        private const string DFA125_specialS = "\u0001\uffff";
+        private static readonly string[] DFA125_transitionS = { "" };
 
         private static readonly short[] DFA125_eot = DFA.UnpackEncodedString(DFA125_eotS);
         private static readonly short[] DFA125_eof = DFA.UnpackEncodedString(DFA125_eofS);
@@ -2202,13 +2204,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA128 : DFA
     {
-        private const string DFA128_eotS = "";
-        private const string DFA128_eofS = "";
-        private const string DFA128_minS = "";
-        private const string DFA128_maxS = "";
-        private const string DFA128_acceptS = "";
-        private const string DFA128_specialS = "";
-        private static readonly string[] DFA128_transitionS = { };
+        private const string DFA128_eotS = "\u0001\uffff";
+        private const string DFA128_eofS = "\u0001\uffff";
+        private const string DFA128_minS = "\u0001\u0001";
+        private const string DFA128_maxS = "\u0001\u0000";
+        private const string DFA128_acceptS = "\u0001\uffff";
+        private const string DFA128_specialS = "\u0001\uffff";
+        private static readonly string[] DFA128_transitionS = { "" };
 
         private static readonly short[] DFA128_eot = DFA.UnpackEncodedString(DFA128_eotS);
         private static readonly short[] DFA128_eof = DFA.UnpackEncodedString(DFA128_eofS);
@@ -2253,13 +2255,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA130 : DFA
     {
-        private const string DFA130_eotS = "";
-        private const string DFA130_eofS = "";
-        private const string DFA130_minS = "";
-        private const string DFA130_maxS = "";
-        private const string DFA130_acceptS = "";
-        private const string DFA130_specialS = "";
-        private static readonly string[] DFA130_transitionS = { };
+        private const string DFA130_eotS = "\u0001\uffff";
+        private const string DFA130_eofS = "\u0001\uffff";
+        private const string DFA130_minS = "\u0001\u0001";
+        private const string DFA130_maxS = "\u0001\u0000";
+        private const string DFA130_acceptS = "\u0001\uffff";
+        private const string DFA130_specialS = "\u0001\uffff";
+        private static readonly string[] DFA130_transitionS = { "" };
 
         private static readonly short[] DFA130_eot = DFA.UnpackEncodedString(DFA130_eotS);
         private static readonly short[] DFA130_eof = DFA.UnpackEncodedString(DFA130_eofS);
@@ -2304,13 +2306,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA132 : DFA
     {
-        private const string DFA132_eotS = "";
-        private const string DFA132_eofS = "";
-        private const string DFA132_minS = "";
-        private const string DFA132_maxS = "";
-        private const string DFA132_acceptS = "";
-        private const string DFA132_specialS = "";
-        private static readonly string[] DFA132_transitionS = { };
+        private const string DFA132_eotS = "\u0001\uffff";
+        private const string DFA132_eofS = "\u0001\uffff";
+        private const string DFA132_minS = "\u0001\u0001";
+        private const string DFA132_maxS = "\u0001\u0000";
+        private const string DFA132_acceptS = "\u0001\uffff";
+        private const string DFA132_specialS = "\u0001\uffff";
+        private static readonly string[] DFA132_transitionS = { "" };
 
         private static readonly short[] DFA132_eot = DFA.UnpackEncodedString(DFA132_eotS);
         private static readonly short[] DFA132_eof = DFA.UnpackEncodedString(DFA132_eofS);
@@ -2355,13 +2357,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA134 : DFA
     {
-        private const string DFA134_eotS = "";
-        private const string DFA134_eofS = "";
-        private const string DFA134_minS = "";
-        private const string DFA134_maxS = "";
-        private const string DFA134_acceptS = "";
-        private const string DFA134_specialS = "";
-        private static readonly string[] DFA134_transitionS = { };
+        private const string DFA134_eotS = "\u0001\uffff";
+        private const string DFA134_eofS = "\u0001\uffff";
+        private const string DFA134_minS = "\u0001\u0001";
+        private const string DFA134_maxS = "\u0001\u0000";
+        private const string DFA134_acceptS = "\u0001\uffff";
+        private const string DFA134_specialS = "\u0001\uffff";
+        private static readonly string[] DFA134_transitionS = { "" };
 
         private static readonly short[] DFA134_eot = DFA.UnpackEncodedString(DFA134_eotS);
         private static readonly short[] DFA134_eof = DFA.UnpackEncodedString(DFA134_eofS);
@@ -2406,13 +2408,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA136 : DFA
     {
-        private const string DFA136_eotS = "";
-        private const string DFA136_eofS = "";
-        private const string DFA136_minS = "";
-        private const string DFA136_maxS = "";
-        private const string DFA136_acceptS = "";
-        private const string DFA136_specialS = "";
-        private static readonly string[] DFA136_transitionS = { };
+        private const string DFA136_eotS = "\u0001\uffff";
+        private const string DFA136_eofS = "\u0001\uffff";
+        private const string DFA136_minS = "\u0001\u0001";
+        private const string DFA136_maxS = "\u0001\u0000";
+        private const string DFA136_acceptS = "\u0001\uffff";
+        private const string DFA136_specialS = "\u0001\uffff";
+        private static readonly string[] DFA136_transitionS = { "" };
 
         private static readonly short[] DFA136_eot = DFA.UnpackEncodedString(DFA136_eotS);
         private static readonly short[] DFA136_eof = DFA.UnpackEncodedString(DFA136_eofS);
@@ -2457,13 +2459,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA139 : DFA
     {
-        private const string DFA139_eotS = "";
-        private const string DFA139_eofS = "";
-        private const string DFA139_minS = "";
-        private const string DFA139_maxS = "";
-        private const string DFA139_acceptS = "";
-        private const string DFA139_specialS = "";
-        private static readonly string[] DFA139_transitionS = { };
+        private const string DFA139_eotS = "\u0001\uffff";
+        private const string DFA139_eofS = "\u0001\uffff";
+        private const string DFA139_minS = "\u0001\u0001";
+        private const string DFA139_maxS = "\u0001\u0000";
+        private const string DFA139_acceptS = "\u0001\uffff";
+        private const string DFA139_specialS = "\u0001\uffff";
+        private static readonly string[] DFA139_transitionS = { "" };
 
         private static readonly short[] DFA139_eot = DFA.UnpackEncodedString(DFA139_eotS);
         private static readonly short[] DFA139_eof = DFA.UnpackEncodedString(DFA139_eofS);
@@ -2508,13 +2510,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA141 : DFA
     {
-        private const string DFA141_eotS = "";
-        private const string DFA141_eofS = "";
-        private const string DFA141_minS = "";
-        private const string DFA141_maxS = "";
-        private const string DFA141_acceptS = "";
-        private const string DFA141_specialS = "";
-        private static readonly string[] DFA141_transitionS = { };
+        private const string DFA141_eotS = "\u0001\uffff";
+        private const string DFA141_eofS = "\u0001\uffff";
+        private const string DFA141_minS = "\u0001\u0001";
+        private const string DFA141_maxS = "\u0001\u0000";
+        private const string DFA141_acceptS = "\u0001\uffff";
+        private const string DFA141_specialS = "\u0001\uffff";
+        private static readonly string[] DFA141_transitionS = { "" };
 
         private static readonly short[] DFA141_eot = DFA.UnpackEncodedString(DFA141_eotS);
         private static readonly short[] DFA141_eof = DFA.UnpackEncodedString(DFA141_eofS);
@@ -2559,13 +2561,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA143 : DFA
     {
-        private const string DFA143_eotS = "";
-        private const string DFA143_eofS = "";
-        private const string DFA143_minS = "";
-        private const string DFA143_maxS = "";
-        private const string DFA143_acceptS = "";
-        private const string DFA143_specialS = "";
-        private static readonly string[] DFA143_transitionS = { };
+        private const string DFA143_eotS = "\u0001\uffff";
+        private const string DFA143_eofS = "\u0001\uffff";
+        private const string DFA143_minS = "\u0001\u0001";
+        private const string DFA143_maxS = "\u0001\u0000";
+        private const string DFA143_acceptS = "\u0001\uffff";
+        private const string DFA143_specialS = "\u0001\uffff";
+        private static readonly string[] DFA143_transitionS = { "" };
 
         private static readonly short[] DFA143_eot = DFA.UnpackEncodedString(DFA143_eotS);
         private static readonly short[] DFA143_eof = DFA.UnpackEncodedString(DFA143_eofS);
@@ -2610,13 +2612,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA145 : DFA
     {
-        private const string DFA145_eotS = "";
-        private const string DFA145_eofS = "";
-        private const string DFA145_minS = "";
-        private const string DFA145_maxS = "";
-        private const string DFA145_acceptS = "";
-        private const string DFA145_specialS = "";
-        private static readonly string[] DFA145_transitionS = { };
+        private const string DFA145_eotS = "\u0001\uffff";
+        private const string DFA145_eofS = "\u0001\uffff";
+        private const string DFA145_minS = "\u0001\u0001";
+        private const string DFA145_maxS = "\u0001\u0000";
+        private const string DFA145_acceptS = "\u0001\uffff";
+        private const string DFA145_specialS = "\u0001\uffff";
+        private static readonly string[] DFA145_transitionS = { "" };
 
         private static readonly short[] DFA145_eot = DFA.UnpackEncodedString(DFA145_eotS);
         private static readonly short[] DFA145_eof = DFA.UnpackEncodedString(DFA145_eofS);
@@ -2661,13 +2663,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA148 : DFA
     {
-        private const string DFA148_eotS = "";
-        private const string DFA148_eofS = "";
-        private const string DFA148_minS = "";
-        private const string DFA148_maxS = "";
-        private const string DFA148_acceptS = "";
-        private const string DFA148_specialS = "";
-        private static readonly string[] DFA148_transitionS = { };
+        private const string DFA148_eotS = "\u0001\uffff";
+        private const string DFA148_eofS = "\u0001\uffff";
+        private const string DFA148_minS = "\u0001\u0001";
+        private const string DFA148_maxS = "\u0001\u0000";
+        private const string DFA148_acceptS = "\u0001\uffff";
+        private const string DFA148_specialS = "\u0001\uffff";
+        private static readonly string[] DFA148_transitionS = { "" };
 
         private static readonly short[] DFA148_eot = DFA.UnpackEncodedString(DFA148_eotS);
         private static readonly short[] DFA148_eof = DFA.UnpackEncodedString(DFA148_eofS);
@@ -2712,13 +2714,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA150 : DFA
     {
-        private const string DFA150_eotS = "";
-        private const string DFA150_eofS = "";
-        private const string DFA150_minS = "";
-        private const string DFA150_maxS = "";
-        private const string DFA150_acceptS = "";
-        private const string DFA150_specialS = "";
-        private static readonly string[] DFA150_transitionS = { };
+        private const string DFA150_eotS = "\u0001\uffff";
+        private const string DFA150_eofS = "\u0001\uffff";
+        private const string DFA150_minS = "\u0001\u0001";
+        private const string DFA150_maxS = "\u0001\u0000";
+        private const string DFA150_acceptS = "\u0001\uffff";
+        private const string DFA150_specialS = "\u0001\uffff";
+        private static readonly string[] DFA150_transitionS = { "" };
 
         private static readonly short[] DFA150_eot = DFA.UnpackEncodedString(DFA150_eotS);
         private static readonly short[] DFA150_eof = DFA.UnpackEncodedString(DFA150_eofS);
@@ -2763,13 +2765,13 @@ public partial class STgrammarLexer : Lexer
 
     private class DFA152 : DFA
     {
-        private const string DFA152_eotS = "";
-        private const string DFA152_eofS = "";
-        private const string DFA152_minS = "";
-        private const string DFA152_maxS = "";
-        private const string DFA152_acceptS = "";
-        private const string DFA152_specialS = "";
-        private static readonly string[] DFA152_transitionS = { };
+        private const string DFA152_eotS = "\u0001\uffff";
+        private const string DFA152_eofS = "\u0001\uffff";
+        private const string DFA152_minS = "\u0001\u0001";
+        private const string DFA152_maxS = "\u0001\u0000";
+        private const string DFA152_acceptS = "\u0001\uffff";
+        private const string DFA152_specialS = "\u0001\uffff";
+        private static readonly string[] DFA152_transitionS = { "" };
 
         private static readonly short[] DFA152_eot = DFA.UnpackEncodedString(DFA152_eotS);
         private static readonly short[] DFA152_eof = DFA.UnpackEncodedString(DFA152_eofS);

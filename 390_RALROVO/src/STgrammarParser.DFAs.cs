@@ -1,6 +1,8 @@
 // The decision DFAs the generated code constructs but whose classes never came (issue 16).
 // Written in the plain shape the ANTLR 3 C# target emits; the grammar they come from never shipped, so
-// their tables are empty like every shipped table: they predict nothing.
+// their tables hold only the start state, with no transition out of it: they predict nothing, and
+// Predict raises the runtime's own NoViableAltException (a table with no state at all would index out
+// of its arrays instead).
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;
 
@@ -9,13 +11,13 @@ public partial class STgrammarParser : Parser
 {
     private class DFA89 : DFA
     {
-        private const string DFA89_eotS = "";
-        private const string DFA89_eofS = "";
-        private const string DFA89_minS = "";
-        private const string DFA89_maxS = "";
-        private const string DFA89_acceptS = "";
-        private const string DFA89_specialS = "";
-        private static readonly string[] DFA89_transitionS = { };
+        private const string DFA89_eotS = "\u0001\uffff";
+        private const string DFA89_eofS = "\u0001\uffff";
+        private const string DFA89_minS = "\u0001\u0001";
+        private const string DFA89_maxS = "\u0001\u0000";
+        private const string DFA89_acceptS = "\u0001\uffff";
+        private const string DFA89_specialS = "\u0001\uffff";
+        private static readonly string[] DFA89_transitionS = { "" };
 
         private static readonly short[] DFA89_eot = DFA.UnpackEncodedString(DFA89_eotS);
         private static readonly short[] DFA89_eof = DFA.UnpackEncodedString(DFA89_eofS);
@@ -60,13 +62,13 @@ public partial class STgrammarParser : Parser
 
     private class DFA90 : DFA
     {
-        private const string DFA90_eotS = "";
-        private const string DFA90_eofS = "";
-        private const string DFA90_minS = "";
-        private const string DFA90_maxS = "";
-        private const string DFA90_acceptS = "";
-        private const string DFA90_specialS = "";
-        private static readonly string[] DFA90_transitionS = { };
+        private const string DFA90_eotS = "\u0001\uffff";
+        private const string DFA90_eofS = "\u0001\uffff";
+        private const string DFA90_minS = "\u0001\u0001";
+        private const string DFA90_maxS = "\u0001\u0000";
+        private const string DFA90_acceptS = "\u0001\uffff";
+        private const string DFA90_specialS = "\u0001\uffff";
+        private static readonly string[] DFA90_transitionS = { "" };
 
         private static readonly short[] DFA90_eot = DFA.UnpackEncodedString(DFA90_eotS);
         private static readonly short[] DFA90_eof = DFA.UnpackEncodedString(DFA90_eofS);
@@ -111,13 +113,13 @@ public partial class STgrammarParser : Parser
 
     private class DFA92 : DFA
     {
-        private const string DFA92_eotS = "";
-        private const string DFA92_eofS = "";
-        private const string DFA92_minS = "";
-        private const string DFA92_maxS = "";
-        private const string DFA92_acceptS = "";
-        private const string DFA92_specialS = "";
-        private static readonly string[] DFA92_transitionS = { };
+        private const string DFA92_eotS = "\u0001\uffff";
+        private const string DFA92_eofS = "\u0001\uffff";
+        private const string DFA92_minS = "\u0001\u0001";
+        private const string DFA92_maxS = "\u0001\u0000";
+        private const string DFA92_acceptS = "\u0001\uffff";
+        private const string DFA92_specialS = "\u0001\uffff";
+        private static readonly string[] DFA92_transitionS = { "" };
 
         private static readonly short[] DFA92_eot = DFA.UnpackEncodedString(DFA92_eotS);
         private static readonly short[] DFA92_eof = DFA.UnpackEncodedString(DFA92_eofS);
@@ -162,13 +164,13 @@ public partial class STgrammarParser : Parser
 
     private class DFA96 : DFA
     {
-        private const string DFA96_eotS = "";
-        private const string DFA96_eofS = "";
-        private const string DFA96_minS = "";
-        private const string DFA96_maxS = "";
-        private const string DFA96_acceptS = "";
-        private const string DFA96_specialS = "";
-        private static readonly string[] DFA96_transitionS = { };
+        private const string DFA96_eotS = "\u0001\uffff";
+        private const string DFA96_eofS = "\u0001\uffff";
+        private const string DFA96_minS = "\u0001\u0001";
+        private const string DFA96_maxS = "\u0001\u0000";
+        private const string DFA96_acceptS = "\u0001\uffff";
+        private const string DFA96_specialS = "\u0001\uffff";
+        private static readonly string[] DFA96_transitionS = { "" };
 
         private static readonly short[] DFA96_eot = DFA.UnpackEncodedString(DFA96_eotS);
         private static readonly short[] DFA96_eof = DFA.UnpackEncodedString(DFA96_eofS);
@@ -213,13 +215,13 @@ public partial class STgrammarParser : Parser
 
     private class DFA101 : DFA
     {
-        private const string DFA101_eotS = "";
-        private const string DFA101_eofS = "";
-        private const string DFA101_minS = "";
-        private const string DFA101_maxS = "";
-        private const string DFA101_acceptS = "";
-        private const string DFA101_specialS = "";
-        private static readonly string[] DFA101_transitionS = { };
+        private const string DFA101_eotS = "\u0001\uffff";
+        private const string DFA101_eofS = "\u0001\uffff";
+        private const string DFA101_minS = "\u0001\u0001";
+        private const string DFA101_maxS = "\u0001\u0000";
+        private const string DFA101_acceptS = "\u0001\uffff";
+        private const string DFA101_specialS = "\u0001\uffff";
+        private static readonly string[] DFA101_transitionS = { "" };
 
         private static readonly short[] DFA101_eot = DFA.UnpackEncodedString(DFA101_eotS);
         private static readonly short[] DFA101_eof = DFA.UnpackEncodedString(DFA101_eofS);
@@ -264,13 +266,13 @@ public partial class STgrammarParser : Parser
 
     private class DFA109 : DFA
     {
-        private const string DFA109_eotS = "";
-        private const string DFA109_eofS = "";
-        private const string DFA109_minS = "";
-        private const string DFA109_maxS = "";
-        private const string DFA109_acceptS = "";
-        private const string DFA109_specialS = "";
-        private static readonly string[] DFA109_transitionS = { };
+        private const string DFA109_eotS = "\u0001\uffff";
+        private const string DFA109_eofS = "\u0001\uffff";
+        private const string DFA109_minS = "\u0001\u0001";
+        private const string DFA109_maxS = "\u0001\u0000";
+        private const string DFA109_acceptS = "\u0001\uffff";
+        private const string DFA109_specialS = "\u0001\uffff";
+        private static readonly string[] DFA109_transitionS = { "" };
 
         private static readonly short[] DFA109_eot = DFA.UnpackEncodedString(DFA109_eotS);
         private static readonly short[] DFA109_eof = DFA.UnpackEncodedString(DFA109_eofS);
