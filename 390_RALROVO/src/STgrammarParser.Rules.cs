@@ -811,22 +811,22 @@ public partial class STgrammarParser : Parser
                     }
                     break;
                 case Keyword_MOD:
-                    name = ((IToken)Match(input, Keyword_MOD, Follow._Keyword_MOD_in_objectAccess5289)).Text; if (state.failed) return retval;
+                    { IToken Keyword_MOD1 = (IToken)Match(input, Keyword_MOD, Follow._Keyword_MOD_in_objectAccess5289); if (state.failed) return retval; name = Keyword_MOD1.Text; }
                     break;
                 case Keyword_AND:
-                    name = ((IToken)Match(input, Keyword_AND, Follow._Keyword_AND_in_objectAccess5295)).Text; if (state.failed) return retval;
+                    { IToken Keyword_AND1 = (IToken)Match(input, Keyword_AND, Follow._Keyword_AND_in_objectAccess5295); if (state.failed) return retval; name = Keyword_AND1.Text; }
                     break;
                 case Keyword_XOR:
-                    name = ((IToken)Match(input, Keyword_XOR, Follow._Keyword_XOR_in_objectAccess5301)).Text; if (state.failed) return retval;
+                    { IToken Keyword_XOR1 = (IToken)Match(input, Keyword_XOR, Follow._Keyword_XOR_in_objectAccess5301); if (state.failed) return retval; name = Keyword_XOR1.Text; }
                     break;
                 case Keyword_OR:
-                    name = ((IToken)Match(input, Keyword_OR, Follow._Keyword_OR_in_objectAccess5307)).Text; if (state.failed) return retval;
+                    { IToken Keyword_OR1 = (IToken)Match(input, Keyword_OR, Follow._Keyword_OR_in_objectAccess5307); if (state.failed) return retval; name = Keyword_OR1.Text; }
                     break;
                 case Keyword_THIS:
-                    name = ((IToken)Match(input, Keyword_THIS, Follow._Keyword_THIS_in_objectAccess5313)).Text; if (state.failed) return retval;
+                    { IToken Keyword_THIS1 = (IToken)Match(input, Keyword_THIS, Follow._Keyword_THIS_in_objectAccess5313); if (state.failed) return retval; name = Keyword_THIS1.Text; }
                     break;
                 case Keyword_SUPER:
-                    name = ((IToken)Match(input, Keyword_SUPER, Follow._Keyword_SUPER_in_objectAccess5319)).Text; if (state.failed) return retval;
+                    { IToken Keyword_SUPER1 = (IToken)Match(input, Keyword_SUPER, Follow._Keyword_SUPER_in_objectAccess5319); if (state.failed) return retval; name = Keyword_SUPER1.Text; }
                     break;
                 default:
                     if (state.backtracking > 0) { state.failed = true; return retval; }
