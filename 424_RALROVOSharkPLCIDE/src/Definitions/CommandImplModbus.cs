@@ -10,7 +10,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Interop;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;

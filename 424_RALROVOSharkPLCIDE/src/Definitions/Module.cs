@@ -17,7 +17,6 @@ using System.Reflection;
 using RALROVO.SharkPLC.IDE.Views.SolutionTree;
 using RALROVO.Core.Extensions;
 using Console = System.Console;
-using RALROVO.SharkPLC.IDE.Definitions.HwDefinitions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 
 namespace RALROVO.SharkPLC.IDE.Views
 {

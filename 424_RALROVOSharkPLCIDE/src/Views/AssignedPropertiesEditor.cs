@@ -1,8 +1,6 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.Binding;
-using RALROVO.ApplicationModel.Infrastructure.Document.Validation;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using RALROVO.ApplicationModel.Infrastructure.Commanding;
 using System.ComponentModel.Composition;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands

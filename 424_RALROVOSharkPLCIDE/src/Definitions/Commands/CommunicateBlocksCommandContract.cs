@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel.AddressViewSession;
+using static RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel.AddressViewSession;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 {

@@ -7,8 +7,6 @@ using RALROVO.Core.Text;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.SolutionModel;
-using RALROVO.SharkPLC.IDE.SolutionModel.Extensions;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Net;

@@ -1,7 +1,6 @@
 using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Definitions.PropertyGridExtensions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw

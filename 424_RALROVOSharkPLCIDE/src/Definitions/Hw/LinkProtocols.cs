@@ -2,17 +2,13 @@ using System;
 using System.Linq;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.Modules;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Definitions.DataView;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Connections;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Nodes;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Composite.Presentation.Events;
 
@@ -20,13 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {
     #region Serial port
 
-    public enum SerialPortBaudRates : uint
-    {
-        CBR_110 = 110, CBR_300 = 300, CBR_600 = 600,
-        CBR_1200 = 1200, CBR_2400 = 2400, CBR_4800 = 4800,
-        CBR_9600 = 9600, CBR_19200 = 19200, CBR_38400 = 38400,
-        CBR_57600 = 57600, CBR_115200 = 115200
-    }
+    // SerialPortBaudRates: 419's (Definitions.SolutionModel, with every rate's label) is the one built
 
     public class SerialPortDeviceExtension : IDeviceExtension
     {

@@ -1,6 +1,5 @@
 using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.PersistModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw

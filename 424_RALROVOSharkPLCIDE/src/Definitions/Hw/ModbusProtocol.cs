@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
+using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

@@ -5,7 +5,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Data;
-using RALROVO.ApplicationModel.Presentation.Documents;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

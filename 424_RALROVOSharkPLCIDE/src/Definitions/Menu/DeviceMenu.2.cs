@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.View.Browser;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using static RALROVO.Core.Gettext.GT;
 

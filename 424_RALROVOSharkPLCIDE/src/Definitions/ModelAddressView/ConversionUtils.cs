@@ -4,7 +4,7 @@ using RALROVO.Core.Platforms;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
 using System;
 using System.Buffers.Binary;
 using System.Linq;

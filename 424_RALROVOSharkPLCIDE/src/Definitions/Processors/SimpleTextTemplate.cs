@@ -7,7 +7,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.JPath.Utility;
-using RALROVO.Core.Nt.Compression;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.SerializationHelpers;

@@ -6,7 +6,6 @@ using System.IO.Compression;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.JPath.Utility;
-using RALROVO.Core.Nt.Compression;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Utils;

@@ -1,10 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.PropertyModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Extensions;
-using RALROVO.ApplicationModel.Infrastructure.Synchronized;
-using RALROVO.ApplicationModel.Infrastructure.Tasks;
-using RALROVO.ApplicationModel.Infrastructure.Threading;
 using System;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel

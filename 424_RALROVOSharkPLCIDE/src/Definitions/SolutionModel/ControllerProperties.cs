@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
 using RALROVO.Drivers.SscpClient;
-using RALROVO.SharkPLC.IDE.Definitions.Driver;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.SolutionViewModel.DocumentView.Properties;
-using RALROVO.ApplicationModel.Infrastructure.Application;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.IDE.Definitions.Domatty;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.Templates;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 

@@ -1,10 +1,8 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.ItemActions;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.ImageParser;
-using RALROVO.ApplicationModel.Tools;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

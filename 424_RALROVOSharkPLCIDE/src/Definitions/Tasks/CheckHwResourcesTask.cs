@@ -2,38 +2,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     using RALROVO.AppCore;
     using RALROVO.ApplicationModel;
-    using RALROVO.ApplicationModel.Execution;
     using RALROVO.ApplicationModel.Infrastructure.Document;
-    using RALROVO.ApplicationModel.Infrastructure.Model;
-    using RALROVO.ApplicationModel.Messages.Services.Builder;
-    using RALROVO.ApplicationModel.Messages.Services.Locator;
     using RALROVO.Core.Gettext;
     using RALROVO.Core.Nt;
     using RALROVO.Drivers.SscpClient;
     using RALROVO.SharkPLC.Compiler;
     using RALROVO.SharkPLC.ExecutableImage;
     using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
-    using RALROVO.SharkPLC.ExecutableImage.Controller;
-    using RALROVO.SharkPLC.ExecutableImage.HardwareResources;
-    using RALROVO.SharkPLC.IDE.Definitions.Actions;
-    using RALROVO.SharkPLC.IDE.Definitions.JsonArHeartbeat;
-    using RALROVO.SharkPLC.IDE.Definitions.JsonCommandCenter;
-    using RALROVO.SharkPLC.IDE.Definitions.JsonCommandCenterAppSettings;
-    using RALROVO.SharkPLC.IDE.Definitions.JsonPanelInfo;
     using RALROVO.SharkPLC.IDE.Definitions.Modbus;
-    using RALROVO.SharkPLC.IDE.Definitions.SerialDeviceModel;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemInterfacesModel;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemInterfacesModel.CommonMediums;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemManifestsModel;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemManifestsModel.Behaviors;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemManifestsModel.Drivers_TargetSet;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemManifestsModel.Launcher;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemManifestsModel.Memories;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemManifestsModel.ServerDrivers;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemPermissionsModel;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemScapiTagsModel;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemTagsModel;
-    using RALROVO.SharkPLC.IDE.Definitions.SubsystemTagsModel.Groups;
     using System;
     using System.Collections.Generic;
 

@@ -13,10 +13,9 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 
-using static RALROVO.SharkPLC.IDE.Definitions.Tasks.ExportItemTask;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

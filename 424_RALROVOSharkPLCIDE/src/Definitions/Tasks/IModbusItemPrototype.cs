@@ -1,5 +1,4 @@
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
-using RALROVO.SharkPLC.IDE.Definitions.Compiler;
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

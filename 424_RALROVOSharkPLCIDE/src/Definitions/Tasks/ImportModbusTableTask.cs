@@ -17,7 +17,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.ApplicationModel.View.Trace;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;

@@ -1,5 +1,3 @@
-using RALROVO.Extensions;
-using RALROVO.Logging;
 using RALROVO.SharkPLC.ImageParser;
 using System;
 

@@ -4,7 +4,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
     using System.Collections.Generic;
 
-    using RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources;
 
     using QuavodexMessages = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.ImportModbusTable;
     using QuavodexMessagesInfo = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.ImportModbusTableInfo;

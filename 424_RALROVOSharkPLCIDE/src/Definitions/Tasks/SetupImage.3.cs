@@ -2,16 +2,13 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Sscp;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
-using RALROVO.SharkPLC.IDE.Definitions.Communications;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.Drivers.SscpClient;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Sscp;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.Core.Gettext;
 

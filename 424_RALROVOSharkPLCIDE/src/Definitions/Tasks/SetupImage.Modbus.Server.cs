@@ -1,29 +1,20 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Controls.Editors.SensorParameterEditorServices;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Drivers.ModbusClient;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.IDE.Definitions.DeployUtils;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Animation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 using CompositionAttributes = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using TargetGenerator = RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.TargetGenerator;
-using RALROVO.SharkPLC.IDE.Definitions.StTargets;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Compiler;
-using RALROVO.SharkPLC.ImageParser.Variables.Scopes;
 using RALROVO.Core.Text;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.ModbusServer;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.Parser.Definitions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

@@ -1,19 +1,15 @@
-using RALROVO.Controls.Editors.SensorParameterEditorServices;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.IDE.Definitions.DeployUtils;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusClientModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Animation;
 using System;
 
 using CompositionAttributes = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using TargetGenerator = RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.TargetGenerator;
-using RALROVO.SharkPLC.IDE.Definitions.StTargets;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

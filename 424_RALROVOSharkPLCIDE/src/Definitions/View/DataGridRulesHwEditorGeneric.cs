@@ -11,7 +11,6 @@ using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Types;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Infrastructure;

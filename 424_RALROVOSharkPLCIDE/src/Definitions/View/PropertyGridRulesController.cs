@@ -1,8 +1,6 @@
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.PropertyGrid;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Definitions.PropertyGrid;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Dialog;

@@ -5,11 +5,8 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.ExecutableImage.Device.Driver;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.SolutionModel;
-using RALROVO.SharkPLC.IDE.SolutionModel.Extensions;
 using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.SerialPortHelpers;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View

@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using RALROVO.SharkPLC.IDE.Definitions.Connection;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
@@ -7,7 +6,6 @@ using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Resources;
 using System;
-using RALROVO.Core.Persistence.XST;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {

@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.Definitions.Commands.Api;
 using RALROVO.ApplicationModel;
 using RALROVO.Core.Text;
 using System;

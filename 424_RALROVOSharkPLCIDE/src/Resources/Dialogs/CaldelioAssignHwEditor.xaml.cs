@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using RALROVO.Core.Utility;
-using RALROVO.Core.Utility.Xml;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 

@@ -22,7 +22,6 @@ using RALROVO.SharkPLC.IDE.Views.AddressViewEditor.BlockSections;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
-using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.ParsingModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Menu;

@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Misc;
-using RALROVO.ApplicationModel.Serialization;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
@@ -14,8 +12,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.ItemProperties.Enums;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.BuildConfigurationPropertyGrid;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks;
 using RALROVO.SharkPLC.IDE.Views.SolutionModel;
 

@@ -4,11 +4,7 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Views.SelectVariableDialog;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.Properties.Document;
-using RALROVO.SharkPLC.IDE.Definitions.ModelLocation.ModelImage;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Views.DictionaryTree;
-using RALROVO.ApplicationModel.Definitions.Value;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

@@ -1,22 +1,17 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Commands;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Text;
 using RALROVO.SharkPLC.Compiler.Code;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.Baseplate.Configuration;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Processor;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.ValueEditors;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Rendering;
 using Microsoft.Win32;
 using System;
-using RALROVO.SharkPLC.IDE.Definitions.Baseplate;
-using RALROVO.SharkPLC.IDE.Definitions.Processor.Commands;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Windows;
@@ -27,20 +22,10 @@ using System.Runtime.InteropServices;
 using System.Management;
 using RALROVO.SharkPLC.IDE.Views.Status;
 using RALROVO.SharkPLC.Compiler;
-using RALROVO.SharkPLC.ImageParser.Composite;
-using RALROVO.SharkPLC.Compiler.Passes.Text.Code;
 using RALROVO.Core.Collections;
-using RALROVO.SharkPLC.ImageParser.Structures;
-using RALROVO.SharkPLC.IDE.Definitions.Document;
-using RALROVO.SharkPLC.Compiler.Passes.Text.Text;
-using RALROVO.SharkPLC.Compiler.Passes.Text.Code.Parser;
-using RALROVO.Core.Text.Diff;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.ImageParser.Utilities;
-using RALROVO.SharkPLC.Compiler.Passes.Text.Code.Range;
-using RALROVO.SharkPLC.IDE.Definitions.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Editor;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

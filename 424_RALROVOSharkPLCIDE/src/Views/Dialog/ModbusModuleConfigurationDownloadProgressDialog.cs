@@ -6,7 +6,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.Baseplate.Configuration;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.Status;
 using System.Linq;

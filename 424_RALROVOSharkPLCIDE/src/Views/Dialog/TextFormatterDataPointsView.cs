@@ -13,7 +13,6 @@ using RALROVO.Core.JPath;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Processors.Protocols.Simple;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.ImageParser;

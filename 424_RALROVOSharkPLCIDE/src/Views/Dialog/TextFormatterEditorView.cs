@@ -9,10 +9,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Definitions.Builders;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Controls.Wpf.Behaviors;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
@@ -23,7 +21,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.Processors;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Document;
 using RALROVO.SharkPLC.IDE.Infrastructure;
 
 using ICSharpCode.AvalonEdit.Document;

@@ -3,7 +3,7 @@ using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
 

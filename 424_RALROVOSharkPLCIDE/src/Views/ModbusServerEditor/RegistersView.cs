@@ -14,7 +14,7 @@ using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;

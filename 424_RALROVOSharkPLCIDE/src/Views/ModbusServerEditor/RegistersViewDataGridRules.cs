@@ -6,13 +6,10 @@ using RALROVO.SharkPLC.IDE.Controls.Converters;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Documents.Common;
 using System;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.View;
-using RALROVO.SharkPLC.ExecutableImage.Elements.Variables.DataVariables;
-using RALROVO.SharkPLC.IDE.Engines.BuildEngine;
 using Item = RALROVO.ApplicationModel.Infrastructure.Document.Item;
 
 namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor

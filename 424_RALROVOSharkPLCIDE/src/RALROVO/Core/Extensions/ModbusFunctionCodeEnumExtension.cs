@@ -1,6 +1,5 @@
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.Core.Resources;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.ExecutableImage.Communications;
 

@@ -4,7 +4,7 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
 

@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
 	using RALROVO.SharkPLC.IDE.Definitions.Hw;
 	using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView;
 	using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
-	using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+	using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 	using RALROVO.SharkPLC.IDE.Views;
 	using RALROVO.Core.Gettext;
 

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Infrastructure.Commanding;
 using RALROVO.Core.Collections;
 using System.ComponentModel;
 

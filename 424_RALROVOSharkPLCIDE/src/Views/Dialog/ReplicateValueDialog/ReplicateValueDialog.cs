@@ -9,15 +9,11 @@ using System.Windows.Input;
 using System.Threading;
 using RALROVO.Core.Collections;
 using System.Threading.Tasks;
-using RALROVO.Core.Unicore2.Scada;
 
 using RALROVO.Core.Gettext;
 
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
-using RALROVO.Core.Dispatcher;
-using RALROVO.Core.Dispatcher.Collection;
-using RALROVO.Core.Logical;
+using static RALROVO.Core.Extensions.Collections;
 
 using IDispatcherUIContext = RALROVO.Core.Dispatcher.IDispatcherUIContext;
 using DispatcherTimerContext = RALROVO.Core.Dispatcher.DispatcherTimerContext;
@@ -26,30 +22,18 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Theme;
-using RALROVO.ApplicationModel.L10N;
-using RALROVO.ApplicationModel.View.Wpf.Components.Icons;
-using RALROVO.ApplicationModel.View.Wpf.GraphicsTools;
 
 using System.Xml.Serialization;
 using DispatcherTimer = RALROVO.Core.Logical.DispatcherTimer;
 using JetBrains.Annotations;
 using RALROVO.Core.Text;
-using RALROVO.Core.Annotations;
-using RALROVO.Core.Collections.Observable;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
-using RALROVO.SharkPLC.IDE.Definitions.AddressView;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.SolutionManager;
-using RALROVO.SharkPLC.IDE.Definitions.ExtensionLocator;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.SharkPLC.ExecutableImage.Model;
-using RALROVO.SharkPLC.IDE.SolutionManager.ExtensionLocator;
-using RALROVO.SharkPLC.ImageParser.ValueWrapper;
 using Microsoft.Practices.Composite.Presentation.Commands;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using RALROVO.SharkPLC.IDE.Views.AddressView;
 using RALROVO.ApplicationModel;
 
 namespace RALROVO.Controls.Wpf.Adapters

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
-using RALROVO.ApplicationModel.View.Columns;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner

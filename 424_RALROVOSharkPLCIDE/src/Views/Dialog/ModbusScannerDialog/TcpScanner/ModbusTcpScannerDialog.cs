@@ -10,7 +10,7 @@ using RALROVO.SharkPLC.IDE.Controls.Validation;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusClientModel.Serial;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusClientModel.TCP;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using System;
 using System.Buffers.Binary;
 using System.Collections;

@@ -21,7 +21,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 using static RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
-using static RALROVO.SharkPLC.IDE.Definitions.CodeModel.CodeResources;
 using static RALROVO.Core.Gettext.GT;
 
 

@@ -10,10 +10,8 @@ using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
 using RALROVO.Core.Persistence;
-using RALROVO.SharkPLC.IDE.Definitions.ApplicationServices;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;
-using static RALROVO.SharkPLC.IDE.Definitions.CodeModel.CodeResources;
 
 using static RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 
