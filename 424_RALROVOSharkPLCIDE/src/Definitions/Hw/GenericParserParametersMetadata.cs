@@ -9,7 +9,6 @@ using RALROVO.Core;
 using RALROVO.Core.Extensions;
 using System.Windows;
 using System.Windows.Controls;
-using ByteOrder = RALROVO.SharkPLC.ImageParser.Models.ByteOrder;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 using System.Windows.Media.Animation;
 using RALROVO.Controls.Wpf;

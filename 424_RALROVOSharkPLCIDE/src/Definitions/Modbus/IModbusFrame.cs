@@ -1,4 +1,3 @@
-using ByteUtil = RALROVO.SharkPLC.IDE.Definitions.Utilities.ByteUtilities;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
 {

@@ -1,6 +1,5 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
-    using RALROVO.AppCore;
     using RALROVO.ApplicationModel;
     using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.Core.Gettext;
@@ -14,8 +13,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     using System.Collections.Generic;
 
 
-    using QuavodexMessages = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.CheckHwResources;
-    using QuavodexMessagesINFO = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.CheckHwResourcesInfo;
     using SolutionDef = RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
     /// <summary>

@@ -5,8 +5,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     using System.Collections.Generic;
 
 
-    using QuavodexMessages = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.ImportModbusTable;
-    using QuavodexMessagesInfo = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.ImportModbusTableInfo;
 
     /// <summary>
     /// Represents one parsed coil row of the imported table, before it is applied to the device.

@@ -5,8 +5,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     using System.Collections.Generic;
 
 
-    using QuavodexMessages = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.ImportModbusTable;
-    using QuavodexMessagesInfo = RALROVO.SharkPLC.IDE.Definitions.Tasks.Resources.ImportModbusTableInfo;
 
     /// <summary>
     /// Represents one parsed register row. It differs from a coil row only by the optional simple

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using CompositionAttributes = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using TargetGenerator = RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.TargetGenerator;
 using RALROVO.Core.Text;
 using RALROVO.SharkPLC.Compiler.STLib;
 

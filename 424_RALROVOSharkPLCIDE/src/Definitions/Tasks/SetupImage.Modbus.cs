@@ -9,7 +9,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System;
 
 using CompositionAttributes = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using TargetGenerator = RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.TargetGenerator;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

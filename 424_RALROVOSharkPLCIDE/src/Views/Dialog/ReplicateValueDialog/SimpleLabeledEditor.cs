@@ -11,8 +11,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
 using static RALROVO.Core.Extensions.Collections;
 
-using IDispatcherUIContext = RALROVO.Core.Dispatcher.IDispatcherUIContext;
-using DispatcherTimerContext = RALROVO.Core.Dispatcher.DispatcherTimerContext;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
@@ -20,7 +18,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 using System.Xml.Serialization;
-using DispatcherTimer = RALROVO.Core.Logical.DispatcherTimer;
 using JetBrains.Annotations;
 using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel;

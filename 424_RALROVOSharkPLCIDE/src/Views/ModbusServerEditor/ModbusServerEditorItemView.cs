@@ -1,0 +1,17 @@
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel.View;
+
+namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
+{
+    /// <summary>
+    /// A row of the Modbus server editor's coils and registers lists: one data point item
+    /// (written from its users, CoilsView/RegistersView and their grid rules, which read
+    /// WrappedItem and IsSelected).
+    /// </summary>
+    public class ModbusServerEditorItemView : ModelViewModel<Item>
+    {
+        public ModbusServerEditorItemView(Item dataPoint) : base("MODBUSSERVER_EDITOR", dataPoint)
+        {
+        }
+    }
+}
