@@ -39,6 +39,12 @@ namespace RALROVO.Core.Utility
         /// <summary>Tells PropertyChanging listeners (undo recording) that the property is about to change.</summary>
         protected void RaisePropertyChanging(string propertyName)
         {
+            OnPropertyChanging(propertyName);
+        }
+
+        /// <summary>Raises PropertyChanging; derived classes act before a change (the processor/parser editor dialogs of 424/315 override it).</summary>
+        protected virtual void OnPropertyChanging(string propertyName)
+        {
             var handler = PropertyChanging;
             if (handler != null)
                 handler(this, new PropertyChangingEventArgs(propertyName));

@@ -9,7 +9,6 @@ using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
-using JalmeDor.SCADA.Runtime.Drivers.SscpParser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

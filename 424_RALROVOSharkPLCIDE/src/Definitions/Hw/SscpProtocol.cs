@@ -6,7 +6,6 @@ using RALROVO.Core.Nt;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using JalmeDor.SCADA.Runtime.Drivers.SscpParser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

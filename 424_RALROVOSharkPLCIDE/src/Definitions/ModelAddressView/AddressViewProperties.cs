@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 {

@@ -9,7 +9,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.ItemProperties.Enums;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;

@@ -4,6 +4,7 @@ using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Infrastructure;
 using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure.Document;
+using Lookup = RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;

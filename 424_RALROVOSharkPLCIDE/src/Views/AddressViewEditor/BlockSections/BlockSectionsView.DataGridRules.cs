@@ -16,7 +16,6 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.BlockSections
     using Compiler.STLib;
 
     using Core;
-    using Core.Configurability;
     using Core.Extensions;
     using Core.Gettext;
 

@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DownloadValueListDialog
 
         public TaskProgressViewHelper TaskView { get; }
 
-        public ApplicationModel.Infrastructure.TaskBundle<ApplicationModel.Infrastructure.TaskBundleParameters, Drivers.SscpParser.ErrorCodes, DownloadValueListTask.Parameters> DownloadTask { get; }
+        public ApplicationModel.Infrastructure.TaskBundle<ApplicationModel.Infrastructure.TaskBundleParameters, Drivers.SscpParser.ErrorCodes> DownloadTask { get; }
 
         /// <summary>
         /// The dialog cannot be closed while this stage is shown.

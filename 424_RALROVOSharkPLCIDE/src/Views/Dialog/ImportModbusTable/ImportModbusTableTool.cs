@@ -10,7 +10,6 @@ using System.Windows.Input;
 using Bindable.Linq;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Utility;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
