@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
-using RALROVO.ApplicationModel.Diagnostics;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;

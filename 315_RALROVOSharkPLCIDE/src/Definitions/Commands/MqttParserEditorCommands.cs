@@ -5,23 +5,13 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Export;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.ApplicationModel.Handler;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using System.ComponentModel.Composition;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.ValueEditors;
-using RALROVO.ApplicationModel.Definitions.Editor;
-using RALROVO.ApplicationModel.Definitions.Commands.CommandPredefinitions;
-using RALROVO.SharkPLC.IDE.Definitions.AppModel.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.CommandModel;
-using RALROVO.ApplicationModel.Definitions.Document;
-using RALROVO.ApplicationModel.Documents;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt;
 using RALROVO.SharkPLC.ImageParser;
-using RALROVO.Controls.Wpf.Controls.Common;
 using System.Windows;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands

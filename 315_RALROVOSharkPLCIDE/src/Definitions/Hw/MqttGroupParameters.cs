@@ -2,8 +2,6 @@ using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Properties;
-using RALROVO.ApplicationModel.Resources;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt;
 using RALROVO.SharkPLC.IDE.Definitions.Processors;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Resources;
-using RALROVO.ApplicationModel.Resources.SvgIcons;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;

@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using RALROVO.ApplicationModel.Resources;
 using RALROVO.Core.Gettext;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.LicenceModel

@@ -1,12 +1,7 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Defs.Commands;
-using RALROVO.ApplicationModel.Defs.Menus;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Compatibilities;
-using RALROVO.SharkPLC.IDE.Definitions.Tools;
-using RALROVO.SharkPLC.IDE.Presenters.Dialog;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using System.ComponentModel.Composition;
 using System.Linq;

@@ -9,13 +9,11 @@ using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Translation;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Processors;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
