@@ -2,25 +2,12 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Settings;
 using RALROVO.SharkPLC.IDE.BuildEngine;
-using RALROVO.SharkPLC.IDE.BuildEngine.Core;
-using RALROVO.SharkPLC.IDE.BuildEngine.IoMemory;
-using RALROVO.SharkPLC.IDE.BuildEngine.Ladder;
-using RALROVO.SharkPLC.IDE.BuildEngine.Outcome;
-using RALROVO.SharkPLC.IDE.BuildEngine.Stl;
 using RALROVO.SharkPLC.IDE.DebugEngine;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator;
-using RALROVO.SharkPLC.IDE.Definitions.View.FBDEditor;
-using RALROVO.SharkPLC.IDE.Definitions.View.LDEditor;
-using RALROVO.SharkPLC.IDE.Definitions.View.Variables;
-using RALROVO.SharkPLC.IDE.Definitions.View.MemoryManager;
-using RALROVO.SharkPLC.IDE.Definitions.View.VariablesGridDefinitions;
 using RALROVO.SharkPLC.IDE.Solution;
-using RALROVO.SharkPLC.IDE.Solution.CommandImpl;
-using RALROVO.SharkPLC.IDE.Solution.Tasks;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;
 using RALROVO.SharkPLC.ImageParser;
 using System.ComponentModel.Composition;
@@ -28,9 +15,7 @@ using Microsoft.Win32;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using System.Windows.Input;
-using RALROVO.SharkPLC.IDE.Definitions.View.HWDefaultDeviceConfiguration;
 using RALROVO.SharkPLC.IDE.SimpleMode;
-using DataGridView = RALROVO.SharkPLC.IDE.Definitions.View.HWDefaultDeviceConfiguration.DataGridView;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

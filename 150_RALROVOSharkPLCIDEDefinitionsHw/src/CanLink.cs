@@ -3,7 +3,6 @@ using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Can;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;

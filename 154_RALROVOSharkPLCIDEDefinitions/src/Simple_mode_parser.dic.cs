@@ -7,7 +7,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	using ApplicationModel.Definitions.CompositionAttributes;
 	using ApplicationModel.Infrastructure;
 	using ApplicationModel.View;
-	using ApplicationModel.View.PropertyGrid;
 	using ApplicationModel.View.SimplePropertyGrid;
 	using Core.Extensions;
 	using Core.Gettext;

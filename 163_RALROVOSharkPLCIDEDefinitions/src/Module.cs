@@ -1,8 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Runtime.CompilerServices;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Resources;
-using RALROVO.Core.Common;
 using RALROVO.Core.Persistence.Xml;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

@@ -3,14 +3,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
-using RALROVO.SharkPLC.IDE.Definitions.OrganizeTasks;
-using RALROVO.SharkPLC.IDE.Definitions.PlcHw.Attributes;
-using RALROVO.SharkPLC.IDE.Definitions.PlcHw.BuildEngine;
-using RALROVO.SharkPLC.IDE.Definitions.Reference;
-using RALROVO.SharkPLC.IDE.Definitions.Resource;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Support.Base;
-using RALROVO.SharkPLC.IDE.Support.BuildEngine;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

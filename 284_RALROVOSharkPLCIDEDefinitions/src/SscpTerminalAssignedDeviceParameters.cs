@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
-using RALROVO.Core.Definitions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;

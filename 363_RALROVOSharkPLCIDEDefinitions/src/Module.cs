@@ -7,7 +7,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions
   using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
   using RALROVO.ApplicationModel.Infrastructure;
   using RALROVO.ApplicationModel.Infrastructure.Document;
-  using RALROVO.Core.Infrastructure;
   using RALROVO.Core.Persistence.Xml;
 
   class Module : IModule

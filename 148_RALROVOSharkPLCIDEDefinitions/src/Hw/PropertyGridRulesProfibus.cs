@@ -1,16 +1,13 @@
 using System;
 using System.Timers;
-using RALROVO.SharkPLC.DarunCompiler;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.BuildEngine;
 using RALROVO.SharkPLC.IDE.Definitions;
 using System.IO;
-using RALROVO.Core.Diagnostics;
 using RALROVO.Core.Collections;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.ApplicationModel.Infrastructure.Log;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet;
 
 

@@ -8,9 +8,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 	using RALROVO.Core.Gettext;
 	using RALROVO.Core.Extensions;
 	using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-	using RALROVO.ApplicationModel.Definitions.GlobalObjectModel;
 	using RALROVO.ApplicationModel.Infrastructure;
 	using RALROVO.ApplicationModel.Infrastructure.Document;
+	using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 	using RALROVO.SharkPLC.Compiler.STLib;
 	using RALROVO.SharkPLC.Compiler.Backend;
@@ -18,7 +18,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 	using RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Client.Arion;
 	using RALROVO.SharkPLC.IDE.Definitions.Hw;
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Hw;
 	using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 	using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 

@@ -10,11 +10,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 	using RALROVO.Core.Gettext;
 	using RALROVO.Core.Extensions;
 	using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-	using RALROVO.ApplicationModel.Definitions.GlobalObjectModel;
 	using RALROVO.ApplicationModel.Infrastructure;
 	using RALROVO.ApplicationModel.Infrastructure.Document;
+	using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Hw;
 	using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 	using RALROVO.SharkPLC.IDE.Definitions.Hw;
 	using RALROVO.SharkPLC.IDE.Definitions.CodeModel;

@@ -1,10 +1,8 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Metadata;
 using RALROVO.SharkPLC.ExecutableImage.Can.Communications.Drivers.Server;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.IDE.Definitions.ItemCategories;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using static RALROVO.SharkPLC.ExecutableImage.Can.Communications.Drivers.Server.FenteVoCanVariableAddress;
 

@@ -1,6 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.GlobalContext;
+using static RALROVO.ApplicationModel.Infrastructure.GlobalContext;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Can;
@@ -10,7 +10,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CanServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.Plc;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using System;
@@ -19,6 +18,7 @@ using System.Linq;
 using RALROVO.Core.Gettext;
 
 using Image = RALROVO.SharkPLC.ImageParser.Image;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
 using RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

@@ -15,7 +15,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CanServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.EditingModes;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View;
 

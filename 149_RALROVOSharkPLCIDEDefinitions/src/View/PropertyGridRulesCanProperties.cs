@@ -7,30 +7,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
   using RALROVO.ApplicationModel;
   using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
   using RALROVO.ApplicationModel.Infrastructure.Document;
-  using RALROVO.ApplicationModel.Infrastructure.Document.Builder;
-  using RALROVO.ApplicationModel.Infrastructure.Document.Execution;
   using RALROVO.Core.Extensions;
   using RALROVO.Core.Gettext;
   using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
   using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-  using RALROVO.SharkPLC.IDE.Definitions.Build;
-  using RALROVO.SharkPLC.IDE.Definitions.Debug;
   using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-  using RALROVO.SharkPLC.IDE.Definitions.DebugTree;
-  using RALROVO.SharkPLC.IDE.Definitions.Service;
-  using RALROVO.SharkPLC.IDE.Definitions.Visualization;
   using RALROVO.SharkPLC.ImageParser;
-  using RALROVO.SharkPLC.ImageParser.Base;
   using RALROVO.SharkPLC.ExecutableImage.Can.Communications.Drivers.Server;
-  using RALROVO.SharkPLC.IDE.Definitions.View.DebugTree.DisplayFormats;
   using RALROVO.SharkPLC.ExecutableImage.Can;
-  using RALROVO.SharkPLC.IDE.Definitions.LibraryModelHwConfig;
-  using RALROVO.SharkPLC.IDE.Target.ComIOServer;
   using RALROVO.SharkPLC.IDE.Definitions.Modbus;
-  using RALROVO.SharkPLC.IDE.Definitions.Resource;
-  using RALROVO.SharkPLC.IDE.Hw.Definitions;
-  using RALROVO.SharkPLC.IDE.Hw.Definitions.Services;
-  using RALROVO.SharkPLC.IDE.Services;
 
   public static class PropertyGridRulesCanProperties
   {

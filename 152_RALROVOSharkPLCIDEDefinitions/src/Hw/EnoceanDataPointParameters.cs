@@ -1,11 +1,8 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.TypeEditor;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup.DataPoint;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.RuleProcessors;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

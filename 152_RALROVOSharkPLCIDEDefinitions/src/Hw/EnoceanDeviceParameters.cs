@@ -1,9 +1,7 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.TypeEditor;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device;
 using RALROVO.Core.Gettext;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw

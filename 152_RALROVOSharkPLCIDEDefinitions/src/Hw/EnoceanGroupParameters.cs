@@ -1,13 +1,8 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.TypeEditor;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup.DataPoint;
 using RALROVO.Core.Gettext;
-using RALROVO.ApplicationModel.Definitions.Rules;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.RuleProcessors;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

@@ -1,18 +1,10 @@
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.DataStructuredEditor;
-using RALROVO.ApplicationModel.Definitions.TypeEditor;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup.DataPoint;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.PropertyValueChange;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.RuleProcessors;
-using RALROVO.ApplicationModel.Definitions.Rules;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

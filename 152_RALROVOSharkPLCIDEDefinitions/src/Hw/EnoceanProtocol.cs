@@ -2,24 +2,10 @@ using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.DataPointBehavios;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup.DataPoint;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.DataPointGroup.DataPoint.Behavior;
-using RALROVO.ApplicationModel.Definitions.TypeEditor;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.ExecutableImage.Catalogs;
-using RALROVO.SharkPLC.ExecutableImage.Catalogs.Resources;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Attributes;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Enocean;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Images;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Types;
-using RALROVO.SharkPLC.ExecutableImage.Types;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Device.Communication;
-using RALROVO.SharkPLC.IDE.Definitions.SystemBase;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

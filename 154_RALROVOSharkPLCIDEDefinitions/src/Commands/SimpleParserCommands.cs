@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Requisition;
 using System.ComponentModel.Composition;
 using System.Windows.Input;
 

@@ -1,16 +1,14 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.Core.Exceptions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Extensions.ItemPropertyExtensions;
+using static RALROVO.Core.Extensions.ItemPropertyExtensions;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views;
 using System;
 using System.Linq;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.SimpleParser;
-using RALROVO.ApplicationModel.View.DataGrid;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw {
 

@@ -1,4 +1,3 @@
-using RALROVO.AppCore;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 {

@@ -13,7 +13,6 @@ using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.AppCore.PublicInterfaces;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
 {

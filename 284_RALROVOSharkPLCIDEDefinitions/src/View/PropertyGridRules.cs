@@ -17,7 +17,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Terminal;
 using RALROVO.SharkPLC.IDE.Definitions.Terminal.Base.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
-using RALROVO.SharkPLC.IDE.Solution.SolutionModel.Services;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {

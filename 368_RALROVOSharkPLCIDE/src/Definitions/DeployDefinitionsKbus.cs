@@ -1,8 +1,6 @@
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.Rnif;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.Snmp;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

@@ -5,8 +5,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Logging;
-using RALROVO.ApplicationModel.Services;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core;
@@ -14,10 +12,8 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Services;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
-using ItemExtensions = RALROVO.ApplicationModel.Infrastructure.Document.ItemExtensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

@@ -1,5 +1,3 @@
-using RALROVO.ApplicationModel.IDE.Infrastructure.DataGridView;
-using RALROVO.SharkPLC.IDE.Definitions.Base.PropertyPages.AssignedProperties;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;
 
 namespace RALROVO.SharkPLC.IDE.Views

@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using System.Runtime.CompilerServices;
-using RALROVO.Core.Cms;
 
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.SharkPLC.IDE.Infrastructure;

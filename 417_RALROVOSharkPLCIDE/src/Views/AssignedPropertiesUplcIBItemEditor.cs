@@ -1,6 +1,6 @@
 using System;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.Core.Gettext;
 namespace RALROVO.SharkPLC.IDE.Views

@@ -13,7 +13,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;

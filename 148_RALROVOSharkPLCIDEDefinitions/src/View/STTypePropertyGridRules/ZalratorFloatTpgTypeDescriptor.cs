@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RALROVO.SharkPLC.IDE.SimpleMode.View.STTypePropertyGridRules;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 

@@ -1,4 +1,3 @@
-using RALROVO.SharkPLC.IDE.SimpleMode.View.STTypePropertyGridRules;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using System.Collections.Generic;

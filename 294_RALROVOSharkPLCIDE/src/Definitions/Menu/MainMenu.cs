@@ -4,13 +4,11 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.ExtensionsMethods;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.HwEditor;
-using static RALROVO.ApplicationModel.Infrastructure.IsItem;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 {

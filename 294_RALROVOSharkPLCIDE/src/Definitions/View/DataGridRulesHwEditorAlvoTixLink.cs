@@ -4,7 +4,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.HwEditor;
 using System;

@@ -2,31 +2,15 @@ using System.ComponentModel.Composition;
 using System.Windows.Input;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.DocumentDataCallbacks;
-using RALROVO.ApplicationModel.Definitions.MetaData.Text;
-using RALROVO.ApplicationModel.Definitions.Resources;
-using RALROVO.ApplicationModel.Definitions.RibbonRibbonSource;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.View.EditorHeader;
-using RALROVO.ApplicationModel.View.EditorToolbar;
-using RALROVO.ApplicationModel.View.Ribbon;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.Core.Aux;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.ExecutableImage.Kbus;
-using RALROVO.SharkPLC.IDE.BuildEngine.CsCode;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.DestinationModel;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.HwBaseDefinitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Kbus.Resources;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.Rnif;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.ToolboxRibbonSource;
-using RALROVO.SharkPLC.IDE.Definitions.Views;
-using RALROVO.NetCore.JalmeDor.SCADA.Runtime.Drivers.SscpParser.Messages.RealTimeChannel;
-using RALROVO.Solution.Base.Environment;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Collections.Generic;
 
-using RALROVO.Core.ADii;
-using RALROVO.Core.ADii.CompositionAttributes;
 using RALROVO.Core.Gettext;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;

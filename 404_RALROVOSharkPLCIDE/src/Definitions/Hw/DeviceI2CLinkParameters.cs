@@ -1,10 +1,8 @@
 using System;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Text;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.SharkPLC.IDE.Definitions.Namespaces;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.PlatformIO;

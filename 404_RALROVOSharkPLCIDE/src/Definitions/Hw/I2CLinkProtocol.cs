@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Text;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.SharkPLC.IDE.Definitions.Namespaces;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.ElementFactories;
-using RALROVO.ApplicationModel.Services.Localization;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.PlatformIO;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.Base.Metadata;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

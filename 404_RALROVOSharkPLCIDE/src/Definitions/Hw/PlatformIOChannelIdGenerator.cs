@@ -4,7 +4,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.SharkPLC.IDE.Definitions.Namespaces;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Extensions;

@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Platform;
 using RALROVO.SharkPLC.IDE.Definitions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel

@@ -9,8 +9,6 @@ using System.Windows;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Threading;
-using RALROVO.ApplicationModel.Services;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;

@@ -13,12 +13,8 @@ using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.PlatformIO;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Backend;
 using System.Collections.Generic;
-using RALROVO.ApplicationModel.Infrastructure.Serialization;
-using RALROVO.MonitoringDescriptor;
-using RALROVO.MonitoringDescriptor.Protocol;
 using System.Linq;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.ExecutableImage.Protection;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.SharkPLC.IDE.Definitions.CommandStatuses;
 using RALROVO.SharkPLC.IDE.Views.Status;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

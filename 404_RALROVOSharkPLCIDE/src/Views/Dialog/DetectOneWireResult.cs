@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.SharkPLC.IDE.Definitions.CommandStatuses;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

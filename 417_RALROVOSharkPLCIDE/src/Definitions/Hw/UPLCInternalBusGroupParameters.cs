@@ -1,7 +1,6 @@
 using System;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Parameters;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw

@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.UpdateSpecifications;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 using RALROVO.Core.Gettext;
-using static RALROVO.Core.Gettext.StringHelpers;
 using static RALROVO.Core.Gettext.GT;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.ApplicationModel.Utilities;
 using RALROVO.ApplicationModel.Data;
 using System.Collections.Concurrent;
 

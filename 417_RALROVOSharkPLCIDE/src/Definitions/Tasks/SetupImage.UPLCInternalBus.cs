@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
-using static RALROVO.Core.Gettext.StringHelpers;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using static RALROVO.Core.Gettext.GT;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Messengers;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Services;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.UPLCInternalBus;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Channels;
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.Modbus;
 

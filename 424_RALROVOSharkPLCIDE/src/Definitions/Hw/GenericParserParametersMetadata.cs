@@ -3,7 +3,6 @@ using System.ComponentModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.Core;
 using RALROVO.Core.Extensions;

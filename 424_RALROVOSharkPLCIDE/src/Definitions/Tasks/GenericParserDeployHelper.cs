@@ -5,7 +5,6 @@ using RALROVO.Core.JPath;
 using RALROVO.Core.JPath.Tokens;
 using RALROVO.Core.JPath.Utility;
 using RALROVO.Core.Nt.Collections;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.ExecutableImage.MessageProcessors;

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using CompositionAttributes = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

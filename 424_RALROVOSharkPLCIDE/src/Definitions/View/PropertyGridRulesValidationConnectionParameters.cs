@@ -7,7 +7,6 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel;
-using RALROVO.Core.Text;
 using System;
 using System.Windows;
 using System.Windows.Controls;

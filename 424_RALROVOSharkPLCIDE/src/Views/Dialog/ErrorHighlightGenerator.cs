@@ -2,8 +2,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Text;
-using RALROVO.SharkPLC.Compiler.Code;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;

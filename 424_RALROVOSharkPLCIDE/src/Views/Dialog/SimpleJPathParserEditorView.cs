@@ -15,7 +15,6 @@ using System.Collections.Specialized;
 using Bindable.Linq;
 using Microsoft.Practices.Composite.Presentation.Events;
 using RALROVO.Core;
-using RALROVO.Core.Text;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Utility;
 using RALROVO.Core.Gettext;

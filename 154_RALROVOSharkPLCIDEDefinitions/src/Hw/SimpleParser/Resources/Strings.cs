@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.Requisition;
 using RALROVO.Core.Gettext;
 using System;
 

@@ -23,7 +23,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 
 using System.Xml.Serialization;
 using JetBrains.Annotations;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView;

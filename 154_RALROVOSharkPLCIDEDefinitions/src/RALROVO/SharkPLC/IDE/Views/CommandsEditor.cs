@@ -13,7 +13,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.SimpleMode;
-using RALROVO.SharkPLC.IDE.Solution.Solution;
 
 namespace RALROVO.SharkPLC.IDE.Views
 {

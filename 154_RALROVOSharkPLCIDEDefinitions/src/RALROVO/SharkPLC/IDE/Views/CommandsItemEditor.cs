@@ -5,7 +5,7 @@ namespace RALROVO.SharkPLC.IDE.Views
     using System.Linq;
     using RALROVO.ApplicationModel.View.SimplePropertyGrid;
     using RALROVO.SharkPLC.IDE.Views.Dialog;
-    using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+    using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
     using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
     using RALROVO.ApplicationModel;
     using RALROVO.ApplicationModel.View;

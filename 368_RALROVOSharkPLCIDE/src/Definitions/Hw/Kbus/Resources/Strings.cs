@@ -1,7 +1,5 @@
 using System;
-using RALROVO.ApplicationModel.Definitions.Resources;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw.Kbus.Resources
 {

@@ -2,10 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Globalization;
-using RALROVO.ApplicationModel.Commands;
-using RALROVO.ApplicationModel.Infrastructure.Manager;
-using RALROVO.ApplicationModel.Infrastructure.Visual;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core;
 
