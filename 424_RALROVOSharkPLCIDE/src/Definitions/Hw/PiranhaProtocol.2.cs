@@ -1,32 +1,14 @@
 using System;
 using System.Text.RegularExpressions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Infrastructure.Alerts;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Controls.Units;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Nt;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Framework.LinkerConnections;
-using RALROVO.NetCore.ResponseCodes;
-using RALROVO.NetCore.ResponseCodes.Validators;
-using RALROVO.NetCore.RunTimeSecurity;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.ExecutableImage.PiranhaImages;
-using RALROVO.SharkPLC.IDE.ApplicationPlatform.Controllers;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Documents.Parameters;
-using RALROVO.SharkPLC.IDE.Refactor.Model;
-using RALROVO.SharkPLC.IDE.Settings;
-using RALROVO.SharkPLC.IDE.Solution.Model;
-using RALROVO.SharkPLC.IDE.Threading;
-using RALROVO.SharkPLC.IDE.Tools;
-using RALROVO.SharkPLC.IDE.Tools.BuildEngine.Protocol;
 using RALROVO.SharkPLC.ImageParser;
-using RALROVO.SharkPLC.ImageParser.Execution;
-using RALROVO.SharkPLC.Representation;
-using JalmeDor.SCADA.Runtime.Drivers.SscpParser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {

@@ -1,6 +1,4 @@
-using RALROVO.ApplicationModel.Definitions.Commands.Api;
 using RALROVO.ApplicationModel;
-using RALROVO.Core.Text;
 using System;
 using System.Windows;
 using System.Windows.Controls;
