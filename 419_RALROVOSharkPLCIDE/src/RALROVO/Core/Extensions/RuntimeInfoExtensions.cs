@@ -16,7 +16,7 @@ namespace RALROVO.Core.Extensions
         /// </summary>
         public static VariableRuntimeInfo GetRuntimeInfo(this VariableModel var, Item controller)
         {
-            return RuntimeInfoManager.Current.Get(var, controller);
+            return RuntimeInfoManager.Current.Get(controller, var);
         }
 
         /// <summary>
