@@ -9,6 +9,7 @@ using RALROVO.ApplicationModel.Infrastructure.Presentation;
 using RALROVO.Core;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.Utilities;
+using STLib = RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.Core.Extensions
 {
