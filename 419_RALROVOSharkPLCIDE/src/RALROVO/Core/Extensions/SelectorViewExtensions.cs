@@ -4,6 +4,7 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.SolutionModel;
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 using System;
 
 namespace RALROVO.Core.Extensions
