@@ -9,7 +9,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.Core.Extensions;
-    using RALROVO.SharkPLC.IDE.Definitions.Document.Properties;
 
     #endregion Framework Namespaces.
 

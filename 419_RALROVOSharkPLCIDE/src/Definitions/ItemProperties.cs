@@ -8,11 +8,9 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Message = RALROVO.Messaging.Message;
 using ApiLib;
-using RALROVO.SharkPLC.CGEN;
 using RALROVO.ApplicationModel.Definitions;
 using System.Windows.Media.Imaging;
 using System.Linq;
-using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

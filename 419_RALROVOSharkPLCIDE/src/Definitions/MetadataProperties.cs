@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.Document;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 using RALROVO.ApplicationModel.View.Filtering;
@@ -11,7 +10,6 @@ using RALROVO.ApplicationModel.View.Sorting;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.NodeTypes;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 
 namespace RALROVO.SharkPLC.IDE.Definitions {

@@ -1,8 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.TargetModel;
-using RALROVO.SharkPLC.IDE.Definitions.TargetModel.Debugging;
 
 namespace RALROVO.SharkPLC.IDE.Definitions {
 	/// <summary>

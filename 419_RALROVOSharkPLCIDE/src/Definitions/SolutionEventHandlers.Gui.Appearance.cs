@@ -13,10 +13,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	using RALROVO.ApplicationModel.View.Dialog;
 	using RALROVO.Controls.Wpf;
 	using RALROVO.Core.Extensions;
-	using RALROVO.SharkPLC.Image;
 	using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 	using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-	using RALROVO.SharkPLC.IDE.HardwareTree;
 	using RALROVO.SharkPLC.ImageParser;
     using Microsoft.Practices.Composite.Regions;
 

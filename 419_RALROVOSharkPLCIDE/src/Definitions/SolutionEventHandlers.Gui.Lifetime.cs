@@ -9,13 +9,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	using RALROVO.ApplicationModel.Infrastructure.Document;
 	using RALROVO.ApplicationModel.View;
 	using RALROVO.Core.Collections;
-	using RALROVO.Core.CommonTypes;
 	using RALROVO.Core.Extensions;
 	using RALROVO.SharkPLC.IDE.Definitions.Commands;
 	using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
-	using RALROVO.SharkPLC.IDE.HardwareTree;
 	using RALROVO.SharkPLC.IDE.Infrastructure.Service;
-	using RALROVO.SharkPLC.IDE.Presentation;
 
     internal static partial class SolutionEventHandlers
 	{

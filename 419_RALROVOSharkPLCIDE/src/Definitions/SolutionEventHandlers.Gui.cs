@@ -13,26 +13,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 	using RALROVO.ApplicationModel.Infrastructure;
 	using RALROVO.ApplicationModel.Infrastructure.Document;
-	using RALROVO.ApplicationModel.Interactions;
 	using RALROVO.ApplicationModel.Lookup;
 	using RALROVO.ApplicationModel.View;
 	using RALROVO.ApplicationModel.View.Dialog;
-	using RALROVO.Core.CommonTypes;
 	using RALROVO.Core.Extensions;
 	using RALROVO.SharkPLC.Compiler;
-	using RALROVO.SharkPLC.IDE.Presentation;
-	using RALROVO.SharkPLC.IDE.Presentation.DateAndTime;
-	using RALROVO.SharkPLC.IDE.Presentation.Dialogs;
-	using RALROVO.SharkPLC.Image;
 	using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 	using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-	using RALROVO.SharkPLC.IDE.HardwareTree;
-	using RALROVO.SharkPLC.IDE.Infrastructure.Tasks;
 	using RALROVO.SharkPLC.ImageParser;
-	using RALROVO.SharkPLC.ImageParser.Genius;
-	using RALROVO.SharkPLC.ImageParser.Integra;
-	using RALROVO.SharkPLC.ImageParser.Microguard;
-	using RALROVO.SharkPLC.ImageParser.Shark;
 	using RALROVO.SharkPLC.ImageParser.Utilities;
 
 	internal static partial class SolutionEventHandlers

@@ -12,27 +12,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.ApplicationModel.Infrastructure.Document;
-    using RALROVO.ApplicationModel.Infrastructure.Tasks;
     using RALROVO.ApplicationModel.Lookup;
-    using RALROVO.ApplicationModel.Tasks;
     using RALROVO.ApplicationModel.View;
     using RALROVO.Core;
     using RALROVO.Core.Collections;
     using RALROVO.Core.Extensions;
     using RALROVO.SharkPLC.ExecutableImage;
     using RALROVO.SharkPLC.Compiler;
-    using RALROVO.SharkPLC.Image;
     using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
     using RALROVO.SharkPLC.IDE.Definitions.Tasks;
     using RALROVO.SharkPLC.IDE.Infrastructure.Service;
-    using RALROVO.SharkPLC.IDE.Presentation;
     using Microsoft.Practices.Composite.Presentation.Events;
-    using RALROVO.SharkPLC.IDE.HardwareTree;
     using RALROVO.SharkPLC.ImageParser;
-    using RALROVO.SharkPLC.ImageParser.Integra;
-    using RALROVO.SharkPLC.ImageParser.Shark;
-    using RALROVO.SharkPLC.ImageParser.Genius;
-    using RALROVO.SharkPLC.ImageParser.Microguard;
 
     internal static partial class SolutionEventHandlers
     {

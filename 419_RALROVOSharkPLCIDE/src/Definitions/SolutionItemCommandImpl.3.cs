@@ -8,8 +8,6 @@ using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using Document = RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Input;
-using RALROVO.ApplicationModel.Infrastructure.Utilities;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
@@ -21,7 +19,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views;
-using RALROVO.SharkPLC.IDE.Views.Solution;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

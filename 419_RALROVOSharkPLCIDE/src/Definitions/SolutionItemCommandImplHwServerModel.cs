@@ -5,13 +5,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using RALROVO.ApplicationModel.Data;
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
     using RALROVO.ApplicationModel.Infrastructure.Document;
-    using RALROVO.ApplicationModel.Infrastructure.Document.Commands;
-    using RALROVO.SharkPLC.IDE.Interfaces;
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.Core.Extensions;
     using RALROVO.SharkPLC.IDE.Definitions.Commands;
     using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-    using RALROVO.Core.Guids;
     using RALROVO.SharkPLC.IDE.Definitions.HwServerModel;
 
     /// <summary>

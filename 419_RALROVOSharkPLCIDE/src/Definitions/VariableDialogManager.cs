@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using RALROVO.NetCore.JalmeDor.SCADA.Runtime.Drivers.SscpSouce.Parser;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
@@ -11,16 +10,12 @@ using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Infrastructure;
-using RALROVO.AppCore;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Images;
-using RALROVO.ApplicationModel.Infrastructure.PersistenceModel;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
-using RALROVO.SharkPLC.IDE.Definitions.Templates.FunctionBlock;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
@@ -28,14 +23,6 @@ using System;
 using System.ComponentModel.Composition;
 using RALROVO.Core.Gettext;
 using static RALROVO.Core.Gettext.GT;
-using RALROVO.Core.Object;
-using RALROVO.SharkPLC.Ide.DataBinding;
-using RALROVO.ApplicationModel.Extensions;
-using RALROVO.Core.Functional;
-using RALROVO.SharkPLC.IDE.Definitions.Templates.Shared;
-using RALROVO.SharkPLC.IDE.Definitions.TaskView;
-using RALROVO.SharkPLC.IDE.Definitions.DataTypeDalog.Wrappers;
-using RALROVO.SharkPLC.IDE.Definitions.DataTypeDalog;
 using System.ComponentModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Threading;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;

@@ -7,12 +7,6 @@ using System.Xml.Schema;
 using System.Xml.XPath;
 
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Definitions.Log;
-using RALROVO.ApplicationModel.Solution;
-using RALROVO.ApplicationModel.Solution.Library.Fb;
-using RALROVO.ApplicationModel.Solution.Library.Fb.CodeGenerationOptions;
-using RALROVO.ApplicationModel.TargetHardware;
-using RALROVO.Core.ComponentModel;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Nt;
 

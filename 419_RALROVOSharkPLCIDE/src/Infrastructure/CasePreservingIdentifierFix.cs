@@ -7,10 +7,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Definitions.Log;
-using RALROVO.ApplicationModel.Solution;
-using RALROVO.ApplicationModel.Solution.Library.Fb;
-using RALROVO.ApplicationModel.Solution.Library.Fb.CodeGenerationOptions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 

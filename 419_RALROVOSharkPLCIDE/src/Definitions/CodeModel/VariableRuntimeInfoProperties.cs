@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.Core.Text;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 {

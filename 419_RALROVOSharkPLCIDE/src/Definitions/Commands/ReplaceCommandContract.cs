@@ -5,7 +5,6 @@ using System.Linq;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using static RALROVO.ApplicationModel.Infrastructure.RC;
-using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 

@@ -7,7 +7,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
     using System.Runtime.CompilerServices;
     using Core.Platforms;
     using Compiler.Utilities;
-    using ImageParser.Extension.ExtensionDependencies;
     using ImageParser.TypeModel;
 
     /// <summary>

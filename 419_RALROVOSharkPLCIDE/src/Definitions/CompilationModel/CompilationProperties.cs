@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ControlSkeleton.Threading.LiveUpdates;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Nt;
 using RALROVO.SharkPLC.Compiler;

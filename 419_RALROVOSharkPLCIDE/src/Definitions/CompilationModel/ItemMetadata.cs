@@ -1,6 +1,5 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 {
-	using RALROVO.ApplicationModel.Definitions.ApiRegistration;
 	using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 	using RALROVO.ApplicationModel.Infrastructure.Document;
 	using RALROVO.ApplicationModel.Infrastructure.HelperStructures;

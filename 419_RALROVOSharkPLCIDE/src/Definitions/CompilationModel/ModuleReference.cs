@@ -5,7 +5,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 	using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 	using RALROVO.Core.Gettext;
 	using RALROVO.Core.Persistence.Serialization;
-	using RALROVO.Core.Text;
 
 	[SerializationGuid("67FA502D-AC20-4b77-A77C-8BCFEC0B6847")]
 	public sealed class ModuleReference : Parameters, IEquatable<ModuleReference>

@@ -2,9 +2,7 @@
 
 using System;
 using System.ComponentModel.Composition;
-using RALROVO.ApplicationModel.Definitions.ViewAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Definitions.HWModel;
 
 #endregion
 

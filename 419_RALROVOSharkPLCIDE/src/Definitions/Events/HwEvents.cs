@@ -1,7 +1,6 @@
 #region Using directives
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Definitions.HWModel;
 #endregion
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Events

@@ -1,12 +1,8 @@
 #region Using directives
 
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Definitions.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.MenuAttributes;
 using MenuFactory = RALROVO.ApplicationModel.Infrastructure.Themes.Menu.MenuFactory;
-using RALROVO.ApplicationModel.Infrastructure.Menu;
-using RALROVO.ApplicationModel.Infrastructure.Menu.Commands;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.Core.Gettext;
 

@@ -1,7 +1,4 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Infrastructure.ModuleManagement;
-using RALROVO.ApplicationModel.Services;
-using RALROVO.Core.Containers;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;

@@ -3,12 +3,10 @@ using System.Linq;
 
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Extensions.Attributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Infrastructure.Commands;
 using RALROVO.SharkPLC.IDE.Views.Console;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.SharkPLC.IDE.Definitions.Infrastructure;
 using RALROVO.SharkPLC.IDE.Infrastructure;
 using System.Linq;
 

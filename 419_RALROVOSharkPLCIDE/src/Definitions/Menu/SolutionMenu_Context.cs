@@ -2,15 +2,12 @@ using System.Linq;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Infrastructure.Document.Tree;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
-using RALROVO.ApplicationModel.Services;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Definitions.DeviceModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 {

@@ -7,7 +7,6 @@ using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.Core.Gettext;
-using RALROVO.ApplicationModel.Services;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Extensions;

@@ -2,14 +2,12 @@ using System;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Document.Tree;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.DeviceModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 {

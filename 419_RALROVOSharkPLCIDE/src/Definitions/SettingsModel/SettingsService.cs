@@ -6,15 +6,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SettingsModel
     using System.Linq;
 
     using RALROVO.ApplicationModel.Infrastructure.Document;
-    using RALROVO.ApplicationModel.Infrastructure.Document.Solution;
     using RALROVO.Core.Logging;
-    using RALROVO.Core.NT.WinApi.SimpleTypes.Constants;
     using RALROVO.Core.Persistence.Serialization;
     using RALROVO.Core.Persistence.Xml;
     using RALROVO.Core.Utility;
     using System.Resources;
-    using RALROVO.SharkPLC.Resources;
-    using RALROVO.Core.GettextNets;
     using RALROVO.SharkPLC.IDE.Definitions.Tasks;
     using RALROVO.Core.Gettext;
 

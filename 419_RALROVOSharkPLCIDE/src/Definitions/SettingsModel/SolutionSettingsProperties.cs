@@ -5,8 +5,6 @@ using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 
 using ImageValueCategory = RALROVO.SharkPLC.ImageParser.ValueCategory;
-using RALROVO.SharkPLC.Resources;
-using RALROVO.Core.NT.WinApi.SimpleTypes.Categories;
 using RALROVO.Core.Gettext;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SettingsModel

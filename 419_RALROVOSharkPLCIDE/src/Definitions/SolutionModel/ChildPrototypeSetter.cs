@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Text;
 using System;
 using System.Linq;
 

@@ -1,11 +1,7 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Resources;
-using RALROVO.Core.Exceptions;
-using RALROVO.Core.Log;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
-using RALROVO.SharkPLC.IDE.Definitions.Resources;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Definitions;

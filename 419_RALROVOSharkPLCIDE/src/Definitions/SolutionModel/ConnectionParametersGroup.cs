@@ -5,7 +5,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
 using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.SharkPLC.IDE.Definitions.StateModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using System;

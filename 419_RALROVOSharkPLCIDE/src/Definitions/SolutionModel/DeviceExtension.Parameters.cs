@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Profile;
 using RALROVO.SharkPLC.ExecutableImage;
 using System.ComponentModel.Composition;
 using System.Linq;

@@ -1,9 +1,6 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Extensibility;
 using RALROVO.Core;
-using RALROVO.Core.ComponentModel;
-using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
@@ -12,7 +9,6 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
-using RALROVO.SharkPLC.IDE.Definitions.TaskModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Solution;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {

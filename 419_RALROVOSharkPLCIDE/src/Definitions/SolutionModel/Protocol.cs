@@ -5,7 +5,6 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using System.Linq;
-using RALROVO.SharkPLC.IDE.Extensions;
 using RALROVO.Core.Gettext;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel

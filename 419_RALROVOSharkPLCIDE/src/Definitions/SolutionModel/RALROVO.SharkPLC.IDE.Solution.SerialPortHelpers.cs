@@ -6,7 +6,6 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Definitions.ItemModels;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {

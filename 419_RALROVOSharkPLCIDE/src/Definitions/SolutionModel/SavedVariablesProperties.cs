@@ -1,11 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Reflection;
-using RALROVO.SharkPLC.IDE.Document.Empty;
-using RALROVO.SharkPLC.IDE.Document.Variables;
-using RALROVO.SharkPLC.IDE.Document.Variables.Generic;
-using RALROVO.SharkPLC.IDE.UI.Documents.SavedVariablesDiagram;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.SharkPLC.Compiler.Generator;
 using RALROVO.SharkPLC.Compiler.STLib;
 using System;
 using System.ComponentModel.Composition;

@@ -5,8 +5,6 @@ using Bindable.Linq;
 using TargetCollection = System.Collections.Generic.List<System.WeakReference>;
 using RALROVO.ApplicationModel.Infrastructure;
 using System.ComponentModel.Composition;
-using RALROVO.ApplicationModel.Implementation.Composition;
-using RALROVO.ApplicationModel.Implementation.Log;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 {

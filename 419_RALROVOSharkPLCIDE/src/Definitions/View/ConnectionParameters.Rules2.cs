@@ -1,19 +1,11 @@
-using RALROVO.ApplicationModel.Infrastructure.Annotations;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Services;
-using RALROVO.ApplicationModel.Services.ValueValidation;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.ApplicationModel.Views;
-using RALROVO.Core.Diagnostics;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
-using RALROVO.SharkPLC.Compiler.Diagnostics;
-using RALROVO.SharkPLC.Compiler.Diagnostics.Data;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System;
 using System.ComponentModel;
-using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Properties;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.ProjectTree;
 using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;

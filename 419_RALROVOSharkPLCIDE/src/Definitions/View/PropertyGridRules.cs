@@ -8,7 +8,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.Core.Definitions;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;

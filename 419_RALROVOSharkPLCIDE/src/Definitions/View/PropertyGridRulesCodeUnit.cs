@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Service;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;

@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.View.Definitions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
@@ -11,9 +10,7 @@ using RALROVO.Core.Utility;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.Core.Collections;
 using System.Collections.Generic;
-using RALROVO.ApplicationModel.View.Utility;
 using System.Linq;
-using RALROVO.ApplicationModel.Infrastructure.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using System.CodeDom.Compiler;
 using RALROVO.SharkPLC.IDE.Definitions.HwServerModel;

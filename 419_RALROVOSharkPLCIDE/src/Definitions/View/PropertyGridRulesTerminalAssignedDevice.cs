@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Implementation.Gettext;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Controls;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-using RALROVO.SharkPLC.IDE.Definitions.CcProgramModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using static RALROVO.Core.Gettext.GT;
 

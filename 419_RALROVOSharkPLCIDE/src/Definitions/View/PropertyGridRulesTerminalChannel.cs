@@ -6,10 +6,8 @@ using System.Linq;
 using System.ComponentModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.Core.Extensions;
-using RALROVO.ApplicationModel.Implementation.Gettext;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Controls;
-using RALROVO.ApplicationModel.Views.Dialogs;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View

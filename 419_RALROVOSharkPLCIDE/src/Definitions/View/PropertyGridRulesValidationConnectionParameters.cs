@@ -1,14 +1,11 @@
 using System;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.Configuration;
 using RALROVO.Core.Extensions;
 using System.ComponentModel.Composition;
 using RALROVO.SharkPLC.IDE.Definitions.DataSource;
-using RALROVO.Core.Localization;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.Drivers.SscpClient;
-using RALROVO.ApplicationModel.Implementation.Gettext;
 using static RALROVO.Core.Gettext.GT;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View

@@ -1,4 +1,3 @@
-using RALROVO.Core.Collections.Generic;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;

@@ -17,9 +17,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.Core.Logging;
-using RALROVO.SharkPLC.IDE.Views.Validation;
-using RALROVO.SharkPLC.IDE.Views.OutlineDiagram;
-using RALROVO.SharkPLC.IDE.Utilities;
 using RALROVO.Core.Collections;
 
 #endregion

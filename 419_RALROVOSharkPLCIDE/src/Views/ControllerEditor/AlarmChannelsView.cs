@@ -28,7 +28,6 @@ using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
-using RALROVO.Core.Extensions.Logging;
 
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -9,7 +9,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.CompositionAttributes;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Controls.Wpf;

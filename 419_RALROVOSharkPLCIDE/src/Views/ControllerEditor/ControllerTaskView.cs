@@ -15,7 +15,6 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
     using RALROVO.SharkPLC.IDE.Definitions;
     using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
     using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-    using RALROVO.SharkPLC.IDE.Controllers.AccessManager.Definitions;
     using RALROVO.ApplicationModel.Definitions.Events;
     using Microsoft.Practices.Composite.Events;
     using RALROVO.Core.Gettext;

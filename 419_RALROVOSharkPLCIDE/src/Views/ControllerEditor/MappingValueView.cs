@@ -9,8 +9,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.CodeModel;
-using RALROVO.SharkPLC.IDE.Definitions.Annotations;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 

@@ -11,7 +11,6 @@ using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -19,7 +19,6 @@ using RALROVO.ApplicationModel.View.Sorting;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.CompositionAttributes;
 
 using CoreCommands = RALROVO.ApplicationModel.Definitions.Commands.BaseCommands;
 using DeviceCommands = RALROVO.SharkPLC.IDE.Definitions.Commands.DeviceSelectorCommands;
@@ -32,8 +31,6 @@ using System.ComponentModel;
 using System.Threading;
 
 using RALROVO.Core.Gettext;
-using RALROVO.Core.FullFramework;
-using RALROVO.ApplicationModel.Infrastructure.Tools;
 
 namespace RALROVO.SharkPLC.IDE.Views.DeviceSelectorDialog
 {

@@ -6,20 +6,13 @@ using System.Windows.Controls;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Service.Commands;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.ApplicationModel.View.Document;
-using RALROVO.ApplicationModel.View.Document.Region;
-using RALROVO.Controls.Wpf.Infrastructure;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Infrastructure.ReferenceView;
-using RALROVO.SharkPLC.IDE.Properties;
 using RALROVO.SharkPLC.IDE.Infrastructure.HelperStructures;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

@@ -1,4 +1,3 @@
-using RALROVO.Core.ObservableProperties;
 using System;
 using System.Linq;
 using RALROVO.Core;

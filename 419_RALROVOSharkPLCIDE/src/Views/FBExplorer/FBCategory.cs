@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using RALROVO.AppCore;
-using RALROVO.AppCore.Persistence;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Reflection;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Extensions.Exceptions;
-using RALROVO.SharkPLC.IDE.Extensions.TypeLibrary;
 
 namespace RALROVO.SharkPLC.IDE.Views.FBExplorer
 {

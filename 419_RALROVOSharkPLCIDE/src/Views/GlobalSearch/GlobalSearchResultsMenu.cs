@@ -8,7 +8,6 @@ namespace RALROVO.SharkPLC.IDE.Views.GlobalSearch
 
     using RALROVO.SharkPLC.IDE;
     using RALROVO.SharkPLC.IDE.Definitions.Menu;
-    using RALROVO.SharkPLC.IDE.Infrastructure.Menu;
 
     /// <summary>
     /// Menu changes used while the search results view has focus.

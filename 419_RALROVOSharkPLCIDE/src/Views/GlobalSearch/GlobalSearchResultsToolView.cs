@@ -12,7 +12,6 @@ using RALROVO.Core.Collections;
 using RALROVO.SharkPLC.IDE.Infrastructure.HelperStructures;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Infrastructure.Helpers;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 
 

@@ -15,7 +15,6 @@ namespace RALROVO.SharkPLC.IDE.Views.GlobalSearch
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.ApplicationModel.Infrastructure.Document;
-    using RALROVO.ApplicationModel.Mode;
     using RALROVO.ApplicationModel.View;
 
     using RALROVO.Controls.Wpf;

@@ -9,9 +9,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 	using RALROVO.SharkPLC.IDE.Definitions;
     using RALROVO.SharkPLC.IDE.Definitions.Commands;
     using RALROVO.SharkPLC.IDE.Definitions.Events;
-    using RALROVO.SharkPLC.IDE.Definitions.Properties;
 
-	using RALROVO.SharkPLC.ImageParser.Objects;
 
 	// View for plc solution project
 	public class SolutionProjectView : SolutionItemView

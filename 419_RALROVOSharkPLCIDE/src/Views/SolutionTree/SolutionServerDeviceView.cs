@@ -4,7 +4,6 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
     using RALROVO.ApplicationModel.View;
     using RALROVO.Controls.Wpf;
     using RALROVO.SharkPLC.IDE.Definitions;
-    using RALROVO.SharkPLC.IDE.Definitions.Properties;
 
 	// View for solution server device
 	public class SolutionServerDeviceView : SolutionItemView

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.UICommands;
 using RALROVO.Core.UndoRedo;
 
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser

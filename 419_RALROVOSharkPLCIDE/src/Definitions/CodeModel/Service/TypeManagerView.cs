@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.STTypes;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -4,7 +4,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.Resources;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ImageParser;

@@ -10,14 +10,11 @@ using RALROVO.Core;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.Backend;
-using RALROVO.SharkPLC.Compiler.ParseModel;
-using RALROVO.SharkPLC.Compiler.ParseModel.Visitor;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.DialogFactories;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules

@@ -1,8 +1,5 @@
 using System.Resources;
-using RALROVO.ApplicationModel.Infrastructure.Configuration;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Presentation;
-using RALROVO.ApplicationModel.Infrastructure.Validation;
 using RALROVO.Core;
 
 namespace RALROVO.Core.Extensions

@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Nt.Base64;
-using RALROVO.Core.Nt.Compression;
 using System;
 using System.Buffers;
 using System.IO;
