@@ -6,7 +6,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using Message = RALROVO.Messaging.Message;
 using ApiLib;
 using RALROVO.ApplicationModel.Definitions;
 using System.Windows.Media.Imaging;

@@ -1,6 +1,5 @@
 using RALROVO.Core.Gettext;
 
-using MetadataProperties = RALROVO.ApplicationModel.Definitions.DialogModel.MetadataProperties;
 using PropertyDefinitionBase = RALROVO.ApplicationModel.Infrastructure.Document.PropertyDefinitionBase;
 using ItemDefinitionAttribute = RALROVO.ApplicationModel.Definitions.CompositionAttributes.ItemDefinitionAttribute;
 using DefinitionAttribute = RALROVO.ApplicationModel.Definitions.CompositionAttributes.DefinitionAttribute;

@@ -33,7 +33,6 @@ using Microsoft.Win32;
 using SH = RALROVO.Core.Gettext.SH;
 using static RALROVO.ApplicationModel.Infrastructure.ViewModelCommand;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-using memid = RALROVO.SharkPLC.IDE.Definitions.CodeModel.MemoryAllocationDomainId;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

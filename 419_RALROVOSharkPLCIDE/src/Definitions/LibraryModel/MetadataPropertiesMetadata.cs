@@ -2,7 +2,6 @@
 
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using MenuFactory = RALROVO.ApplicationModel.Infrastructure.Themes.Menu.MenuFactory;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.Core.Gettext;
 

@@ -4,7 +4,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 
-using ImageValueCategory = RALROVO.SharkPLC.ImageParser.ValueCategory;
 using RALROVO.Core.Gettext;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SettingsModel

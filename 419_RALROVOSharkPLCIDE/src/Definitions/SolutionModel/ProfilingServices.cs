@@ -6,7 +6,7 @@ using System.Linq;
 using System.Xml;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Utility;
-using PathNames = RALROVO.SharkPLC.Shared.PathNames;
+using PathNames = RALROVO.SharkPLC.IDE.Definitions.PathNames;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {

@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Solution.Resources;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.ControllerEditor;
-using UPS = RALROVO.ApplicationModel.Infrastructure.Document.ItemProperty;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
-using UPS = RALROVO.ApplicationModel.Infrastructure.Document.ItemProperty;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
