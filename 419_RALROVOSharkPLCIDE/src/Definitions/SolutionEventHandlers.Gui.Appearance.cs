@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				{
 					var window = sender as Window;
 					if ( window != null )
-						Controls.Wpf.VisualTreeHelpers.GetFirstFocusableChild( window )?.Focus();
+						RALROVO.Controls.Wpf.VisualTreeHelpers.GetFirstFocusableChild( window )?.Focus();
 				};
 
 			// A window whose view model does not implement ICanClose can never be closed by the

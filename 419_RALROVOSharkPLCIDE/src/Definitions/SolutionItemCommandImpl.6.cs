@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xaml;
-using Bindable.Linq.Helpers;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Infrastructure;
@@ -31,7 +30,6 @@ using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 using Microsoft.Win32;
 using SH = RALROVO.Core.Gettext.SH;
-using static RALROVO.ApplicationModel.Infrastructure.ViewModelCommand;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

@@ -16,9 +16,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-using Bindable.Linq.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior;
-using Bindable.Linq.Collections;
 using System.Windows.Input;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

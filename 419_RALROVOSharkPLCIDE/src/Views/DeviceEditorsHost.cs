@@ -45,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Views
             {
                 if (m_Icon == null)
                 {
-                    m_Icon = Controls.Wpf.BitmapCache.GetCreate(k_IconPath, Controls.Wpf.BitmapCachingOptions.None, true);
+                    m_Icon = RALROVO.Controls.Wpf.BitmapCache.GetCreate(k_IconPath, RALROVO.Controls.Wpf.BitmapCachingOptions.None, true);
                 }
 
                 return m_Icon;

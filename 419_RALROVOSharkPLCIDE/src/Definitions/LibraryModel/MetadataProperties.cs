@@ -291,7 +291,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel {
                         }
                         // Drops the reference to the disposed stream.
                         bi.StreamSource = null;
-                        return Controls.Wpf.BitmapHelpers.Bgra32BitmapSourceToOpacityAlpha(bi);
+                        return RALROVO.Controls.Wpf.BitmapHelpers.Bgra32BitmapSourceToOpacityAlpha(bi);
                     } catch (Exception) {
                         return null;
                     }

@@ -10,7 +10,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence;
-using Microsoft.Practices.Composite.Presentation.Conditions;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Microsoft.Practices.Composite.Presentation.Regions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

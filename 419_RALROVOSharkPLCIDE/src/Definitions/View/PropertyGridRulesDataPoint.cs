@@ -11,7 +11,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using Microsoft.Practices.Composite.Presentation.Wpf;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

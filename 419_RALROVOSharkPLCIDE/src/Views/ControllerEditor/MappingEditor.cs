@@ -25,7 +25,6 @@ using System.Threading;
 using System.Windows.Data;
 using System.Windows.Input;
 using Bindable.Linq;
-using Bindable.Linq.Operators;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;

@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 
-using static RALROVO.Core.Extensions.ViewHelpers;
 using Ext = RALROVO.Core.Extensions;
 
 
@@ -104,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 					ApplicationModel.Definitions.Commands.BaseCommands.Open,
 					x =>
                     {
-                        Ext.DialogLogicExtension.Show(
+                        DialogLogicExtension.Show(
                             new StringListViewDialog(VariableList),
                             GT._("Edit"),
                             result =>
