@@ -193,6 +193,22 @@ namespace RALROVO.ApplicationModel
         protected virtual void OnHidden()
         {
         }
+
+        /// <summary>
+        /// The nearest view up the parent chain (each view's IChild ParentInfo) that is a T, or null
+        /// (issue 17: written from its callers, the IDE modules' row and editor views).
+        /// </summary>
+        public T GetPredecessor<T>() where T : class
+        {
+            object current = this;
+            while (current is IChild<object> child && child.ParentInfo != null)
+            {
+                current = child.ParentInfo.Parent;
+                if (current is T found)
+                    return found;
+            }
+            return null;
+        }
     }
 
     /// <summary>

@@ -136,6 +136,8 @@ namespace RALROVO.ApplicationModel.Infrastructure {
         public RoutedCommand Command { get; private set; }
         public CancellationTokenSource CancelationSource { get; private set; }
         public bool HasCancel => CancelationSource != null;
+        /// <summary>Whether the command was cancelled (its handlers skip their work then).</summary>
+        public bool IsCanceled() => CancelationSource != null && CancelationSource.IsCancellationRequested;
 
         public static CommandContext Current {
             get { return ActivityContext.Current.OfType<CommandContext>().FirstOrDefault(); }

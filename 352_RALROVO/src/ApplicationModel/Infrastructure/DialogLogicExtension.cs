@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using RALROVO.ApplicationModel.View.Dialog;
+using RALROVO.Core.Gettext;
 
 namespace RALROVO.ApplicationModel.Infrastructure
 {
@@ -14,9 +15,9 @@ namespace RALROVO.ApplicationModel.Infrastructure
         /// result to onResult, Cancel or closing the window calls onCancel. invokeDirectly is
         /// taken as the callers pass it (the window is shown either way).
         /// </summary>
-        public static void Show<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string okButtonLabel, string cancelButtonLabel, bool invokeDirectly = false)
+        public static void Show<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
         {
-            var frame = new CancelOkDialogLogic<Td>(dialog, okButtonLabel, cancelButtonLabel);
+            var frame = new CancelOkDialogLogic<Td>(dialog, okButtonLabel ?? GT._("OK"), cancelButtonLabel ?? GT._("Cancel"));
             var window = new Window
             {
                 Title = title,

@@ -8,5 +8,26 @@ namespace RALROVO.ApplicationModel.Infrastructure
         Succeeded,
         Failed,
         Cancelled,
+
+        // other names the modules (419 and others) use for the same results
+        Success = Succeeded,
+        Successful = Succeeded,
+        Succeded = Succeeded,
+        Sucess = Succeeded,
+        SUCCESS = Succeeded,
+        SuccessCompletion = Succeeded,
+        Completed = Succeeded,
+        OK = Succeeded,
+        Ok = Succeeded,
+        Failure = Failed,
+        Error = Failed,
+        Fail = Failed,
+        FAIL = Failed,
+        Faulted = Failed,
+        FailureCompletion = Failed,
+        Cancel = Cancelled,
+        Canceled = Cancelled,
+        CANCELED = Cancelled,
+        Aborted = Cancelled,
     }
 }

@@ -52,5 +52,31 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // the flags every Define* takes when none are given
         Default = Normal,
 
+        // more names 419 uses for 352's bits: saved (written to the file, the settings or on save),
+        // copied (cloned, pasted), the item's own category, overridable in the category, hidden
+        // (the internal category), kept at run time only (the local category); an ordinary
+        // property shown in the grid is a normal one (the settings service selects its saved user
+        // settings with HasFlag(SavedProperty | UserSettings) among properties defined as Default)
+        SavedProperty = Serializable,
+        UserSettings = Serializable,
+        PersistentValue = Serializable,
+        SaveSerialization = Serializable,
+        SaveProject = Serializable,
+        SaveGraphLibrary = Serializable,
+        SerializeUnconditional = Serializable,
+        DuringSave = Serializable,
+        ClonedProperty = Copyable,
+        DuringPaste = Copyable,
+        ItemProperty = CategoryNormal,
+        CatProtectedOverride = Overridable,
+        Browsable = Normal,
+        Hidden = CategoryInternal,
+        NonBrowsable = CategoryInternal,
+        Transient = CategoryLocal,
+        IsTransient = CategoryLocal,
+        TemporaryObject = CategoryLocal,
+        NoSerialization = CategoryLocal,
+        DoNotSerialize = CategoryLocal,
+
     }
 }

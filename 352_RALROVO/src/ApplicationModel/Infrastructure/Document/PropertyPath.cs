@@ -37,6 +37,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 			m_PathParts.Add(member.Name);
 		}
 
+		/// <summary>Runs the action on this path (e.g. adding its parts) and gives the path: a path built in one expression.</summary>
+		public PropertyPath Let(Action<PropertyPath> action)
+		{
+			action(this);
+			return this;
+		}
+
 		public void Add(PropertyPath member)
 		{
 			m_PathParts.AddRange(member.m_PathParts);

@@ -15,6 +15,13 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             .GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
             .First(x => x.Name == "GenerateRulesFor" && x.IsGenericMethodDefinition);
 
+        /// <summary>Rules that add nothing: the property keeps its default display (issue 17: from the
+        /// modules' generators, which return them for the properties they don't handle).</summary>
+        public static SimplePropertyGridRules<T> EmptyRules<T>()
+        {
+            return new SimplePropertyGridRules<T>();
+        }
+
         protected abstract SimplePropertyGridRules GenerateRulesFor<T>(PropertyDefinitionBase<T> prop, object targetSource, object target);
 
         /// <summary>The rules for a property of any type (dispatched on its value type).</summary>
