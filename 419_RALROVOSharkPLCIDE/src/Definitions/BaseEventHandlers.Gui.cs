@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                                    // because command availability may depend on the
                                                                    // active root and WPF would otherwise requery only
                                                                    // on its own input triggers.
-                                                                   CommandManager.InvalidateRequerySuggested();
+                                                                   System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                                                                };
 
         /// <summary>

@@ -11,6 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using RALROVO.Core.Extensions;
     using RALROVO.Core.Gettext;
     using RALROVO.SharkPLC.IDE.Controls;
+    using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
     using RALROVO.SharkPLC.IDE.Views.Dialog;
 
     using Microsoft.Deployment.WindowsInstaller;

@@ -123,7 +123,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             NewSolutionCommandContract.SetResult("transaction",
               lookupTransactionContext);
 
-            ActivityContext.Capture(lookupTransactionContext);
+            RALROVO.ApplicationModel.ActivityContext.Capture(lookupTransactionContext);
 
             var solution = SolutionDocument.Create(solutionCreationInfo.Name, solutionCreationInfo.Path);
 

@@ -8,6 +8,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Controls;
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -16,6 +16,7 @@ using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Controls;
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;

@@ -184,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
                 // ClearFilterValues can become enabled.
                 if (collView.Count == 0)
                 {
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }
             }
             catch (OperationCanceledException) { }

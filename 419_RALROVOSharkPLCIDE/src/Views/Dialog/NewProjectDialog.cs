@@ -173,7 +173,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 DoPropertyChange(ref m_ErrorMessage, nameof(ErrorMessage), value);
                 // Commands whose availability depends on the error state are re-queried whenever
                 // it changes.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
 

@@ -272,7 +272,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
             {
                 get
                 {
-                    return ActivityContext.GetCurrent<VariableBrowserDocumentContextOverrideContext>();
+                    return RALROVO.ApplicationModel.ActivityContext.GetCurrent<VariableBrowserDocumentContextOverrideContext>();
                 }
             }
         }

@@ -367,7 +367,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
                 // An empty result changes whether ClearFilterValues can execute, so WPF is asked
                 // to query command states again.
                 if (cview.Count == 0)
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
 
             }
             catch (Exception) { }
