@@ -118,7 +118,7 @@ namespace RALROVO.ApplicationModel.Definitions
         /// </summary>
         [ItemDefinition]
         public readonly static AggregablePropertyDefinition<bool> EnabledProperty =
-            PropertyDefinitions.DefineAggregable("Enabled", defaultvalue: true);
+            PropertyDefinitions.DefineAggregable("Enabled", defaultValue: true);
 
         /// <summary>
         /// Returns the relative path of definition stream. The path denotes a physical file in a physical directory.

@@ -19,7 +19,7 @@ namespace RALROVO.Core.Utility
         /// last opening error, goes to onFinalFailureAction with ExceptionHandlingOption.Throw
         /// (without one it is thrown).
         /// </summary>
-        public static FileAccessResult PerformActionSafe(FileInfo file, Action<FileStream> action, FileMode mode = FileMode.Open, FileAccess access = FileAccess.ReadWrite, FileShare share = FileShare.None, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        public static FileAccessResult PerformActionSafe(this FileInfo file, Action<FileStream> action, FileMode mode = FileMode.Open, FileAccess access = FileAccess.ReadWrite, FileShare share = FileShare.None, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
         {
             FileStream stream = null;
             Exception openError = null;

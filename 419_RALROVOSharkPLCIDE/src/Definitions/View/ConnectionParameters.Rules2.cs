@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             // A target without change notification cannot report a new capabilities object, so
             // only the initial object's event is watched.
             if(!(target is INotifyPropertyChanged notifyTarget)){
-                return new ActionOnDispose(
+                return new ActionDisposable(
                                         () => {
                                         propertyChangedSubscription?.Dispose();
                                         propertyChangedSubscription = null;
@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                             },
                                      capabiltiesProperty.Name );
                         
-            return new ActionOnDispose(
+            return new ActionDisposable(
                                         () => {
                                         propertyChangedSubscription?.Dispose();
                                         propertyChangedSubscription = null;

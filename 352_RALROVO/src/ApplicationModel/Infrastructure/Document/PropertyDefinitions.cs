@@ -44,18 +44,18 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// <typeparam name="Ttarget">type of target</typeparam>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static SimplePropertyDefinition<T>
             OverrideSimple<Ttarget, T>(
             this PropertyDefinitionBase<T> def,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<Ttarget, T> initializer = null)
         {
             // A null initializer stays null rather than being wrapped. The new definition then
             // keeps its default with no lazy initialization, and the Simple set path can drop
             // entries equal to the default.
-            return new SimplePropertyDefinition<T>(def, defaultvalue, initializer != null ? x => initializer.Invoke((Ttarget)x) : (Func<object, T>)null);
+            return new SimplePropertyDefinition<T>(def, defaultValue, initializer != null ? x => initializer.Invoke((Ttarget)x) : (Func<object, T>)null);
         }
 
         /// <summary>
@@ -63,16 +63,16 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static SimplePropertyDefinition<T>
             OverrideSimple<T>(
             this PropertyDefinitionBase<T> def,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<object, T> initializer = null)
         {
             return new SimplePropertyDefinition<T>(
-                def, defaultvalue, initializer);
+                def, defaultValue, initializer);
         }
 
         /// <summary>
@@ -82,17 +82,17 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// <typeparam name="Ttarget">type of target</typeparam>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static AggregablePropertyDefinition<T>
             OverrideAggregable<Ttarget, T>(
             this PropertyDefinitionBase<T> def,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<Ttarget, T> initializer = null)
         {
             // The aggregator (aggr, val) => val keeps one value rather than combining layers.
             return new AggregablePropertyDefinition<T>(
-                def, defaultvalue, initializer != null ? init => initializer((Ttarget)init) : (Func<object, T>)null,
+                def, defaultValue, initializer != null ? init => initializer((Ttarget)init) : (Func<object, T>)null,
                 (aggr, val) => val);
         }
 
@@ -101,60 +101,60 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static AggregablePropertyDefinition<T>
             OverrideAggregable<T>(
             this PropertyDefinitionBase<T> def,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<object, T> initializer = null)
         {
             // The aggregator (aggr, val) => val keeps one value rather than combining layers.
             return new AggregablePropertyDefinition<T>(
-                def, defaultvalue, initializer != null ? init => initializer((object)init) : (Func<object, T>)null,
+                def, defaultValue, initializer != null ? init => initializer((object)init) : (Func<object, T>)null,
                 (aggr, val) => val);
         }
         
         /// <summary>
         /// Precalculated factory to create SimplePropertyDefinitions basing on existing ones.
-        /// It can be used to change initializer,defaultvalue and other parameters such as
+        /// It can be used to change initializer,defaultValue and other parameters such as
         /// metadata, flags, etc.
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static SimplePropertyDefinition<T>
             Override<T>(
             this SimplePropertyDefinition<T> def,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<object, T> initializer = null)
         {
             return new SimplePropertyDefinition<T>(
                 def,
-                defaultvalue,
+                defaultValue,
                 initializer);
         }
 
         /// <summary>
         /// Precalculated factory to create SimplePropertyDefinitions basing on existing ones with specific initializer
         /// and ability to use target in the initializer function.
-        /// It can be used to change initializer,defaultvalue and other parameters such as
+        /// It can be used to change initializer,defaultValue and other parameters such as
         /// metadata, flags, etc.
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static SimplePropertyDefinition<T>
             Override<Ttarget, T>(
             this SimplePropertyDefinition<T> def,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<Ttarget, T> initializer = null)
         {
             return new SimplePropertyDefinition<T>(
                 def,
-                defaultvalue,
+                defaultValue,
                 initializer != null ? init => initializer((Ttarget)init) : (Func<object, T>)null);
         }
 
@@ -201,48 +201,48 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
         /// <summary>
         /// Precalculated factory to create AggregablePropertyDefinition`1 basing on existing ones.
-        /// It can be used to change initializer,defaultvalue and other parameters such as
+        /// It can be used to change initializer,defaultValue and other parameters such as
         /// metadata, flags, etc.
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static AggregablePropertyDefinition<T>
             Override<T>(
             this AggregablePropertyDefinition<T> def,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<object, T> initializer = null)
         {
             // Any aggregator on def is not carried over. The new definition always keeps one
             // value.
             return new AggregablePropertyDefinition<T>(
                 def,
-                defaultvalue,
+                defaultValue,
                 initializer,
                 aggr: (aggr, val) => val);
         }
 
         /// <summary>
         /// Precalculated factory to create AggregablePropertyDefinition`1 basing on existing ones.
-        /// It can be used to change initializer,defaultvalue and other parameters such as
+        /// It can be used to change initializer,defaultValue and other parameters such as
         /// metadata, flags, etc.
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="def">baseprop of new instance</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static AggregablePropertyDefinition<IEnumerable<T>>
             Override<T>(
             this AggregablePropertyDefinition<IEnumerable<T>> def,
-            IEnumerable<T> defaultvalue = null,
+            IEnumerable<T> defaultValue = null,
             Func<object, IEnumerable<T>> initializer = null)
         {
             // Unlike DefineAggregableSeq, this overload does not concatenate and does not replace
             // a null default with an empty sequence.
             return new AggregablePropertyDefinition<IEnumerable<T>>(
                 def,
-                defaultvalue,
+                defaultValue,
                 initializer,
                 aggr: (aggr, val) => val);
         }
@@ -252,17 +252,17 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="name">name of a new property</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static SimplePropertyDefinition<T>
             DefineSimple<T>(
             string name,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<object, T> initializer = null,
             PropertyFlags flags = PropertyFlags.Normal)
         {
             return new SimplePropertyDefinition<T>(
-                name, defaultvalue, initializer, flags: flags);
+                name, defaultValue, initializer, flags: flags);
         }
 
         /// <summary>
@@ -286,18 +286,18 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// </summary>
         /// <typeparam name="T">type of property</typeparam>
         /// <param name="name">name of a new property</param>
-        /// <param name="defaultvalue">default value of new instance</param>
+        /// <param name="defaultValue">default value of new instance</param>
         /// <param name="initializer">initializer of new instance</param>
         public static AggregablePropertyDefinition<T>
             DefineAggregable<T>(
             string name,
-            T defaultvalue = default(T),
+            T defaultValue = default(T),
             Func<object, T> initializer = null,
             PropertyFlags flags = PropertyFlags.Normal)
         {
             // The aggregator (aggr, val) => val keeps one value rather than combining layers.
             return new AggregablePropertyDefinition<T>(
-                name, defaultvalue, initializer, aggr: (aggr, val) => val, flags: flags);
+                name, defaultValue, initializer, aggr: (aggr, val) => val, flags: flags);
         }
 
         /// <summary>
@@ -308,13 +308,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         public static AggregablePropertyDefinition<IEnumerable<T>>
             DefineAggregableSeq<T>(
             string name,
-            IEnumerable<T> defaultvalue = null,
+            IEnumerable<T> defaultValue = null,
             Func<object, IEnumerable<T>> initializer = null,
             PropertyFlags flags = PropertyFlags.Normal)
         {
             return new AggregablePropertyDefinition<IEnumerable<T>>(
                 name,
-                defaultvalue ?? Enumerable.Empty<T>(),
+                defaultValue ?? Enumerable.Empty<T>(),
                 initializer,
                 aggr: (aggr, val) => val.Concat(aggr),
                 flags: flags);

@@ -77,6 +77,18 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         }
 
         /// <summary>
+        /// As GetExistingOrRegisterNew; isNew tells whether the reference was registered now (no
+        /// equal one was), so the result is the argument itself (issue 17: from the callers in 419).
+        /// </summary>
+        public static T GetExistingOrRegisterNew<T, U>(T reference, out bool isNew) where T : DeferredReference<U>
+        {
+            bool created = false;
+            var item = m_Map.GetOrAdd(reference, (x) => { created = true; return Registration.CreateNew(x); });
+            isNew = created && ReferenceEquals(item.Key, reference);
+            return (T)item.Key;
+        }
+
+        /// <summary>
         /// Registers updater for a group of DeferredReference objects with same definition;
         /// </summary>
         /// <param name="tid">Definition id</param>

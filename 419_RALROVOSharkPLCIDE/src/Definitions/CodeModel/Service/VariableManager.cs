@@ -568,7 +568,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 		internal IDisposable CreateReadTransaction()
 		{
 			m_VmUpdateLock.EnterReadLock();
-			return new ActionOnDispose(() => m_VmUpdateLock.ExitReadLock());
+			return new ActionDisposable(() => m_VmUpdateLock.ExitReadLock());
 		}
 
 
