@@ -6,13 +6,10 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using Message = RALROVO.Messaging.Message;
 using ApiLib;
-using RALROVO.SharkPLC.CGEN;
 using RALROVO.ApplicationModel.Definitions;
 using System.Windows.Media.Imaging;
 using System.Linq;
-using RALROVO.Core.DataStructures;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

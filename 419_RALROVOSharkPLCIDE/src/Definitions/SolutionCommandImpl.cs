@@ -3,10 +3,8 @@ using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Service;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
-using RALROVO.Bindable.Linq;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Archives;
 using RALROVO.Core.Extensions;
@@ -18,7 +16,6 @@ using RALROVO.SharkPLC.IDE.Definitions.ArchiveSettingsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
-using RALROVO.SharkPLC.IDE.Definitions.Compiling;
 using RALROVO.SharkPLC.IDE.Definitions.Menu;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
@@ -126,7 +123,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             NewSolutionCommandContract.SetResult("transaction",
               lookupTransactionContext);
 
-            ActivityContext.Capture(lookupTransactionContext);
+            RALROVO.ApplicationModel.ActivityContext.Capture(lookupTransactionContext);
 
             var solution = SolutionDocument.Create(solutionCreationInfo.Name, solutionCreationInfo.Path);
 

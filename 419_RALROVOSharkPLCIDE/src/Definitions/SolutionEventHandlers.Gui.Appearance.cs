@@ -13,10 +13,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	using RALROVO.ApplicationModel.View.Dialog;
 	using RALROVO.Controls.Wpf;
 	using RALROVO.Core.Extensions;
-	using RALROVO.SharkPLC.Image;
 	using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 	using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-	using RALROVO.SharkPLC.IDE.HardwareTree;
 	using RALROVO.SharkPLC.ImageParser;
     using Microsoft.Practices.Composite.Regions;
 
@@ -34,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				{
 					var window = sender as Window;
 					if ( window != null )
-						Controls.Wpf.VisualTreeHelpers.GetFirstFocusableChild( window )?.Focus();
+						RALROVO.Controls.Wpf.VisualTreeHelpers.GetFirstFocusableChild( window )?.Focus();
 				};
 
 			// A window whose view model does not implement ICanClose can never be closed by the

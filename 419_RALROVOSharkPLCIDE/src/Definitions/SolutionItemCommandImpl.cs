@@ -10,23 +10,13 @@ using System.Windows;
 using System.Windows.Input;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.AppCore;
 using RALROVO.Core;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
-using RALROVO.Controls.Common.TextManipulation;
-using RALROVO.Core.Executable.BasicTypes;
-using RALROVO.SharkPLC.IDE.Definitions.Behavior.CanonicalText;
-using RALROVO.SharkPLC.IDE.Dialogs;
-using RALROVO.SharkPLC.Compiler.Extensions;
-using Bindable.Linq.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.Behavior.SemanticModel.MotionControl;
-using RALROVO.SharkPLC.IDE.Utilities.HeaderUpdates.Model;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior;
-using Bindable.Linq.Collections;
 using System.Windows.Input;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

@@ -20,14 +20,11 @@ using RALROVO.SharkPLC.IDE.Controls;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.ProgramModel;
 using System.ComponentModel;
 using System.Threading;
-using RALROVO.ApplicationModel.Modeling;
 using System.Windows.Data;
 using System.Windows.Input;
 using Bindable.Linq;
-using Bindable.Linq.Operators;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -187,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
                 // ClearFilterValues can become enabled.
                 if (collView.Count == 0)
                 {
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }
             }
             catch (OperationCanceledException) { }

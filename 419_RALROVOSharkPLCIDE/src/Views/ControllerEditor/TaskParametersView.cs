@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 using RALROVO.ApplicationModel.View;
@@ -12,7 +13,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 
-using static RALROVO.Core.Extensions.ViewHelpers;
 using Ext = RALROVO.Core.Extensions;
 
 
@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 					ApplicationModel.Definitions.Commands.BaseCommands.Open,
 					x =>
                     {
-                        Ext.DialogLogicExtension.Show(
+                        DialogLogicExtension.Show(
                             new StringListViewDialog(VariableList),
                             GT._("Edit"),
                             result =>

@@ -2,9 +2,7 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.CommandDefinitionModel;
 using RALROVO.ApplicationModel.Lookup;
-using RALROVO.ApplicationModel.Persistence;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.Filtering;
 using RALROVO.ApplicationModel.View.Sorting;
@@ -369,7 +367,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
                 // An empty result changes whether ClearFilterValues can execute, so WPF is asked
                 // to query command states again.
                 if (cview.Count == 0)
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
 
             }
             catch (Exception) { }
