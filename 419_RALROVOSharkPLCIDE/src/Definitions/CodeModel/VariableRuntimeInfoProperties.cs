@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
             VariableValueModel = PropertyDefinitions.DefineSimple<ValueModel>
             (
                 name: "VariableModel.VariableValueModel",
-                source: x =>
+                initializer: x =>
                 {
                     // Created lazily on first access, one per runtime info, from the info's
                     // controller and variable.
@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
             VariableFlagsModel = PropertyDefinitions.DefineSimple<VariableFlagsModel>
             (
                 name: "VariableModel.VariableFlagsModel",
-                source: x =>
+                initializer: x =>
                 {
                     // A new flags model with default state, created lazily per runtime info like
                     // the value model.

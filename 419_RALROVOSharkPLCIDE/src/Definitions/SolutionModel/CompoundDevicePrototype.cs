@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<string> PrototypeIdProperty = new SimplePropertyDefinition<string>(
             "CompoundDevicePrototype.PrototypeId",
             default(string),
-            PropertyFlags.Default);
+            flags: PropertyFlags.Default);
 
         [ItemDefinition()]
         [Definition(typeof(CompoundDevicePrototype))]
@@ -98,7 +98,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<string> ProtocolIdProperty = new SimplePropertyDefinition<string>(
             "CompoundDevicePrototype.ProtocolId",
             default(string),
-            PropertyFlags.Default);
+            flags: PropertyFlags.Default);
 
         /// <summary>
         /// Default is one shared empty array, never null; treat it as read-only rather than filling
@@ -109,7 +109,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<ChildPrototypeSetter[]> ChildPrototypesProperty = new SimplePropertyDefinition<ChildPrototypeSetter[]>(
             "CompoundDevicePrototype.ChildPrototypes",
             new ChildPrototypeSetter[0],
-            PropertyFlags.Default);
+            flags: PropertyFlags.Default);
         #endregion
     }
 

@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<DataPointParameters> DataPointParameters = PropertyDefinitions.DefineSimple<DataPointParameters>(
             name: "DataPoint.DataPointParameters",
             defaultValue: null,
-            autodefaultCallback: (x =>
+            initializer: (x =>
             {
                 if (x.IsItem("datapoint") || x.IsItem("hw.server.datapoint"))
                 {
@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                         // throws if a parented data point has no channel or hw.server.channel
                         // above it.
                         return DevicePrototypeFactory.Current.GetNewDataPointParams(
-                            protocol: ChannelProperties.CommunicationProtocol.Get(
+                            ChannelProperties.CommunicationProtocol.Get(
                                 datapoint.Parents().First(parent => parent.IsItem("channel") || parent.IsItem("hw.server.channel"))));
                     }
                 }
@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<GroupParameters> GroupParameters = PropertyDefinitions.DefineSimple<GroupParameters>(
             name: "DataPoint.GroupParameters",
             defaultValue: null,
-            autodefaultCallback: (x =>
+            initializer: (x =>
             {
                 if (x.IsItem("group"))
                 {
@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                         // The protocol comes from the immediate parent's device parameters, so a
                         // group is expected to sit directly under its device.
                         return DevicePrototypeFactory.Current.GetNewGroupParams(
-                            protocol: DeviceProperties.DeviceParameters.Get(group.Parent).DefiningProtocol);
+                            DeviceProperties.DeviceParameters.Get(group.Parent).DefiningProtocol);
                     }
                 }
                 return null;
@@ -68,8 +68,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 
         [ItemDefinition, Definition("group"), Definition("datapoint")]
         private static readonly PropertyDefinitionBase<bool> m_IsGeneric = PropertyDefinitions.OverrideGet(
-            property: DeviceProperties.IsGeneric,
-            accessor: x =>
+            def: DeviceProperties.IsGeneric,
+            getter: x =>
             {
                 if (x.IsItem("datapoint") || x.IsItem("group"))  // The Settings folder, for example, is neither a group nor datapoint.
                 {

@@ -279,20 +279,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             {
                 prototype = new DummyDeviceParameters();
             }
-            return prototype.Clone();
+            return (DeviceParameters)prototype.Clone();
         }
 
         public DataPointParameters GetNewDataPointParams(Protocol proto)
         {
             // Throws if no data point parameters are registered for the protocol, unlike
             // GetNewDeviceParams.
-            return m_DataPointParametersPrototypes.First(x => x.DefiningProtocol == proto).Clone();
+            return (DataPointParameters)m_DataPointParametersPrototypes.First(x => x.DefiningProtocol == proto).Clone();
         }
 
         public GroupParameters GetNewGroupParams(Protocol proto)
         {
             // Throws if no group parameters are registered for the protocol.
-            return m_GroupParametersPrototypes.First(x => x.DefiningProtocol == proto).Clone();
+            return (GroupParameters)m_GroupParametersPrototypes.First(x => x.DefiningProtocol == proto).Clone();
         }
 
         private IEnumerable<Item> MakePrototype(IEnumerable<FactoryPrototype> prototypes)

@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [ItemDefinition]
     [Definition(typeof(FactoryPrototype))]
     public static readonly PropertyDefinitionBase<string> ProtocolIdForFactoryPrototypeProperty =
-      new SimplePropertyDefinition<string> { Path = "DevicePrototype.ProtocolIdForFactory", Flags = PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange };
+      new SimplePropertyDefinition<string>("DevicePrototype.ProtocolIdForFactory", flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines the full source path of the prototype for loading all properties and metadata.
@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(FactoryPrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<string> PrototypeSourcePathForFullLoad =
-      new SimplePropertyDefinition<string> { Path = "DevicePrototype.PrototypeSourcePathForFullLoad" };
+      new SimplePropertyDefinition<string>("DevicePrototype.PrototypeSourcePathForFullLoad");
 
     /// <summary>
     /// Defines a property which contains the model id of the prototype.
@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(FactoryPrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<string> ModelIdProperty =
-      new SimplePropertyDefinition<string> { Path = "DevicePrototype.ModelId", Flags = PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange };
+      new SimplePropertyDefinition<string>("DevicePrototype.ModelId", flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which contains the version id of the prototype.
@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(FactoryPrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<string> VersionIdProperty =
-      new SimplePropertyDefinition<string> { Path = "DevicePrototype.VersionId", InitialValue = "0", Flags = PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange };
+      new SimplePropertyDefinition<string>("DevicePrototype.VersionId", "0", flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which denotes the firmware/hardware code version/variant id of a prototype.
@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(FactoryPrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<CodeVersion> PrototypeVersionIdProperty =
-      new SimplePropertyDefinition<CodeVersion> { Path = "DevicePrototype.PrototypeVersionId", InitialValue = CodeVersion.None, Flags = PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange };
+      new SimplePropertyDefinition<CodeVersion>("DevicePrototype.PrototypeVersionId", CodeVersion.None, flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which contains the manufacturer id of the prototype.
@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(FactoryPrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<string> ManufacturerIdProperty =
-      new SimplePropertyDefinition<string> { Path = "DevicePrototype.ManufacturerId", InitialValue = "generic", Flags = PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange };
+      new SimplePropertyDefinition<string>("DevicePrototype.ManufacturerId", "generic", flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which contains the LifeCycleStatus of the prototype.
@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(FactoryPrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<LibraryElementStatus> StatusProperty =
-      new SimplePropertyDefinition<LibraryElementStatus> { Path = "DevicePrototype.Status", InitialValue = LibraryElementStatus.Development, Flags = PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange };
+      new SimplePropertyDefinition<LibraryElementStatus>("DevicePrototype.Status", LibraryElementStatus.Development, flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which contains a flag that indicates that the prototype must be kept locked to the chosen communication protocol.
@@ -101,7 +101,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(FactoryPrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<bool >LockForLinkProtocolProperty =
-      new SimplePropertyDefinition<bool>() { Path = "DevicePrototype.LockForLinkProtocol", Flags = PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange };
+      new SimplePropertyDefinition<bool>("DevicePrototype.LockForLinkProtocol", flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which defines the display name of the manufacturer.

@@ -8,6 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     public enum DeviceRole
     {
         Data,
-        Attribute
+        Attribute,
+        ServerChannel
     }
 }

@@ -385,6 +385,54 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             return (new uint[] { 5, 6, 7, 8, 9 });
         }
 
+        public static Parity[] GetSupportedParity(Item targetChannelOrPlc, ushort comPortNumber)
+        {
+            var c = targetChannelOrPlc.IsItem("controller") ? targetChannelOrPlc : targetChannelOrPlc.ParentsFirstOrDefault("controller");
+            if (c != null)
+            {
+                var caps = ControllerProperties.HwCapabilities.Get(c);
+                if (caps != null && caps.ConvertPortIdToName(comPortNumber) != "")
+                {
+                    var portCaps = caps.GetSerialPortCapabilities(comPortNumber);
+                    if (portCaps?.Parity != null)
+                        return portCaps.Parity;
+                }
+            }
+            return (Parity[])Enum.GetValues(typeof(Parity));
+        }
+
+        public static StopBits[] GetSupportedStopBits(Item targetChannelOrPlc, ushort comPortNumber)
+        {
+            var c = targetChannelOrPlc.IsItem("controller") ? targetChannelOrPlc : targetChannelOrPlc.ParentsFirstOrDefault("controller");
+            if (c != null)
+            {
+                var caps = ControllerProperties.HwCapabilities.Get(c);
+                if (caps != null && caps.ConvertPortIdToName(comPortNumber) != "")
+                {
+                    var portCaps = caps.GetSerialPortCapabilities(comPortNumber);
+                    if (portCaps?.StopBits != null)
+                        return portCaps.StopBits;
+                }
+            }
+            return (StopBits[])Enum.GetValues(typeof(StopBits));
+        }
+
+        public static SerialPortFlowControl[] GetSupportedFlowControl(Item targetChannelOrPlc, ushort comPortNumber)
+        {
+            var c = targetChannelOrPlc.IsItem("controller") ? targetChannelOrPlc : targetChannelOrPlc.ParentsFirstOrDefault("controller");
+            if (c != null)
+            {
+                var caps = ControllerProperties.HwCapabilities.Get(c);
+                if (caps != null && caps.ConvertPortIdToName(comPortNumber) != "")
+                {
+                    var portCaps = caps.GetSerialPortCapabilities(comPortNumber);
+                    if (portCaps?.FlowControl != null)
+                        return portCaps.FlowControl;
+                }
+            }
+            return (SerialPortFlowControl[])Enum.GetValues(typeof(SerialPortFlowControl));
+        }
+
         /// <summary>
         /// Builds the property grid rules for the port number. The options are recomputed each time
         /// they are generated, so newly added devices appear.

@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 
             if (deviceExt is SerialPortDeviceExtension)
                 NumberOfPortsProperty.Refresh(deviceExt);
-        }, x => x.IsAnyItemOf("device"));
+        }, filter: x => x.IsAnyItemOf("device"));
 
         [ItemDefinition, Definition(typeof(SerialPortDeviceExtension))]
         public static readonly PropertyDefinitionBase<ushort> NumberOfPortsProperty = PropertyDefinitions.DefineSimple(

@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineSimple<string>(
                                                                               "TerminalAssignedController.ConnectionName" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: null,
+                                                                              initializer: null,
                                                                               flags: PropertyFlags.ItemProperty | PropertyFlags.PersistentProperty | PropertyFlags.ClonedProperty | PropertyFlags.CatProtectedOverride
                                                                                   );
 
@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineSimple<ItemReference>(
                                                                               "TerminalAssignedController.DeviceReference" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: null,
+                                                                              initializer: null,
                                                                               flags: PropertyFlags.ItemProperty | PropertyFlags.PersistentProperty | PropertyFlags.ClonedProperty | PropertyFlags.CatProtectedOverride
                                                                                   );
 
@@ -88,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineSimple<DeviceParameters>(
                                                                               "TerminalAssignedController.LinkProtocolParameters" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: x =>
+                                                                              initializer: x =>
                                                                               {
                                                                                   // The getter only produces a value for
                                                                                   // "terminalAssignedDevice" items that have a parent;
@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                   PropertyDefinitions.DefineSimple<DeviceParameters>(
                                                                       "TerminalAssignedController.CommunicationProtocolParameters" /* owner type plus property name */,
                                                                       defaultValue: null,
-                                                                      getter: x =>
+                                                                      initializer: x =>
                                                                       {
                                                                           // Same rule as the link parameters: only an attached
                                                                           // "terminalAssignedDevice" item gets a computed
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineSimple<TerminalAssignedDeviceParameters>(
                                                                               "TerminalAssignedDevice.TerminalAssignedDeviceParameters" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: null,
+                                                                              initializer: null,
                                                                               flags: PropertyFlags.ItemProperty | PropertyFlags.PersistentProperty | PropertyFlags.ClonedProperty | PropertyFlags.CatProtectedOverride
                                                                                   );
 

@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineSimple<Protocol>(
                                                                               "TerminalChannel.CommunicationProtocol" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: x => DevicePrototypeFactory.Current.Protocols.Where(proto => proto.Kind == CommunicationProtocolKind.Get(x)).First().CloneTyped<Protocol>(),
+                                                                              initializer: x => DevicePrototypeFactory.Current.Protocols.Where(proto => proto.Kind == CommunicationProtocolKind.Get(x)).First().CloneTyped<Protocol>(),
                                                                               flags: PropertyFlags.ItemProperty | PropertyFlags.PersistentProperty | PropertyFlags.ClonedProperty | PropertyFlags.CatProtectedOverride
                                                                                   );
 
@@ -51,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineAggregable<Protocol>(
                                                                               "TerminalChannel.LinkProtocol" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: x => CommunicationProtocol.Get(x).SupportedCoProtocols.Where(y => y.Kind == "link").First().CloneTyped<Protocol>(), 
+                                                                              initializer: x => CommunicationProtocol.Get(x).SupportedCoProtocols.Where(y => y.Kind == "link").First().CloneTyped<Protocol>(), 
                                                                               flags: PropertyFlags.ItemProperty | PropertyFlags.PersistentProperty | PropertyFlags.ClonedProperty | PropertyFlags.CatProtectedOverride
                                                                                   );
     }

@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineAggregable<Protocol>(
                                                                               "Terminal.Connection.ConnectionType" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: null,
+                                                                              initializer: null,
                                                                               flags: PropertyFlags.ItemProperty | PropertyFlags.PersistentProperty | PropertyFlags.ClonedProperty | PropertyFlags.CatProtectedOverride
                                                                                   );
 
@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                                                                           PropertyDefinitions.DefineAggregable<DeviceParameters>(
                                                                               "Terminal.Connection.ConnectionParametersDefinition" /* owner type plus property name */,
                                                                               defaultValue: null,
-                                                                              getter: null,
+                                                                              initializer: null,
                                                                               flags: PropertyFlags.ItemProperty | PropertyFlags.PersistentProperty | PropertyFlags.ClonedProperty | PropertyFlags.CatProtectedOverride
                                                                                   );
 

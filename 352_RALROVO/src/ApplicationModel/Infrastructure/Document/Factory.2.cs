@@ -18,7 +18,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document {
     /// blueprints; Factory.Current turns it into an instance.
     /// </summary>
     public class FactoryPrototype : IRalrovoSerializable {
-        internal string ItemId;
+        public string ItemId;
         internal Type PersistentTypeId;
         internal Type ItemTypeId;
         public IList<FactoryPrototypeSetter> Values { get; private set; }

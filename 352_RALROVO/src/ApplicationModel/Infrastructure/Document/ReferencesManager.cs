@@ -13,7 +13,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
     /// Helper class that simplifies DeferredReference updating across the whole application,
     /// treats cancelation respectfully
     /// </summary>
-    public static class ReferencesManager
+    public static partial class ReferencesManager
     {
         /// <summary>
         /// Pairs the first instance registered under a key with weak handles to every instance
