@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         public static readonly PropertyDefinitionBase<HmiPropertyInheritanceInfo> PropertyInheritanceInfo = PropertyDefinitions.DefineSimple(
             "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.GadgetBaseProperties.PropertyInheritanceInfo",
             null,
-            _ => new HmiPropertyInheritanceInfo(HmiPropertyInheritanceType.Default),
+            _ => HmiPropertyInheritanceInfo.Create(),
             PropertyFlags.ShouldPersist | PropertyFlags.ShouldSerialize | PropertyFlags.ShouldClone);
 
         #endregion

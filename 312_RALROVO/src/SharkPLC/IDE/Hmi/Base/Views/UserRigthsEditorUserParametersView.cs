@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
     /// Edits one account for the user-rights editor. Name and password edits are validated against
     /// the sibling accounts of the parent editor, which then decides whether a commit is allowed.
     /// </summary>
-    public class UserRigthsEditorUserParametersView : ModelViewModel<UserRightsParameters>, INotifyDataErrorInfo, ISelectable, ICopyPaste, IChild<UserRightsEditor>,IEditable                                                                        
+    public class UserRightsEditorUserParametersView : ModelViewModel<UserRightsParameters>, INotifyDataErrorInfo, ISelectable, ICopyPaste, IChild<UserRightsEditor>,IEditable                                                                        
     {
         public IParentInfo<UserRightsEditor> ParentInfo { get; set; }
 
@@ -308,7 +308,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 
         private IDisposable m_GroupsSubscription;
 
-        public UserRigthsEditorUserParametersView(UserRightsParameters parameters)
+        public UserRightsEditorUserParametersView(UserRightsParameters parameters)
             : base("default", parameters)
         {
 
@@ -318,7 +318,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
             // DataValidation does nothing during construction.
             ParentInfo = new ParentInfo<UserRightsEditor>();
             
-            m_Lookup = GlobalContext.LookupManager.GetLookup<UserRigthsEditorUserParametersView, CompositeLookup>(this,
+            m_Lookup = GlobalContext.LookupManager.GetLookup<UserRightsEditorUserParametersView, CompositeLookup>(this,
                 x => new CompositeLookup(), true);
             m_Lookup.SetValue("ISelectable", new object[] { this, WrappedItem });
 
