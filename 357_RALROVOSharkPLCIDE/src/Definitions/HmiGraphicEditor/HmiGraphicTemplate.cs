@@ -1,0 +1,132 @@
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.Core.Extensions;
+using RALROVO.Core.Persistence.Xml;
+using RALROVO.Core.Utility;
+using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
+using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+
+namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
+{
+    /// <summary>
+    /// The document of a graphic HMI template item ("hmi_graphic_template", stream "&lt;id&gt;.ghmi"):
+    /// its pages (<see cref="EditorPages"/>, each holding its gadgets), saved and loaded through
+    /// <see cref="HmiGraphicTemplateSerializer"/> (root "hmiGraphicTemplate"), as the text
+    /// template <c>HmiTextTemplate</c> is for text menus. Written from its callers (the class
+    /// never came): the serializer, <see cref="HmiGraphicTemplateManager"/>, the page's
+    /// <c>ParentTemplate</c>/<c>ClaimPage</c>, the document context's adaptation of the pages and
+    /// the exporters' paths.
+    /// </summary>
+    public class HmiGraphicTemplate : PropertyChangedNotifierBase, IPersistentDocument, IDocumentContextAware, IHmiTemplate, IExposedChangedNotificationMethod
+    {
+        private const string ProjectNamespace = "http://dev.example/shark-ide-2";
+
+        /// <summary>A weak reference, so the template does not keep its item alive.</summary>
+        private readonly System.WeakReference<Item> m_ParentItem;
+        private readonly IDocumentContext m_Context;
+        private readonly ObservableCollection<GraphicEditorPageBase> m_EditorPages = new ObservableCollection<GraphicEditorPageBase>();
+        private bool m_IsDeleted;
+
+        public HmiGraphicTemplate(Item parentItem)
+        {
+            m_ParentItem = new System.WeakReference<Item>(parentItem);
+            m_Context = new HmiGraphicTemplateDocumentContext();
+            // Every page added to the template (loaded, pasted, restored) is claimed by it, so the
+            // page finds its template and item.
+            m_EditorPages.CollectionChanged += EditorPages_CollectionChanged;
+        }
+
+        public bool IsDeleted
+        {
+            get => m_IsDeleted;
+            set => DoPropertyChange(ref m_IsDeleted, nameof(IsDeleted), value);
+        }
+
+        public Item ParentItem => m_ParentItem.TryGetTarget(out var item) ? item : null;
+
+        public HmiTemplateType TemplateType => ParentItem.Get(HmiGraphicTemplateItemProperties.TypeProperty);
+
+        public string TemplateName => ParentItem.Get(ItemProperties.NameProperty);
+
+        /// <summary>The template's pages in their order.</summary>
+        public ObservableCollection<GraphicEditorPageBase> EditorPages => m_EditorPages;
+
+        public IDocumentContext Context => m_Context;
+
+        private void EditorPages_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.NewItems == null || ParentItem == null)
+                return;
+            foreach (var page in e.NewItems.OfType<GraphicEditorPage>())
+                page.ClaimPage(this);
+        }
+
+        /// <summary>"&lt;target id&gt;_&lt;name&gt;.bin", the file the display's export writes for the target.</summary>
+        public string CreateRelativeExportPath(Item target)
+        {
+            return CreateRelativeWorkingDirectoryPath(target) + ".bin";
+        }
+
+        /// <summary>"&lt;target id&gt;_&lt;name&gt;", the folder the export works in for the target.</summary>
+        public string CreateRelativeWorkingDirectoryPath(Item target)
+        {
+            return string.Format("{0}_{1}", target.Get(ItemProperties.IdProperty).ToString(), TemplateName);
+        }
+
+        public void ClearErrorsAndWarnings()
+        {
+            foreach (var page in m_EditorPages)
+                page.ClearErrorsAndWarning();
+        }
+
+        #region IPersistentDocument
+
+        public void LoadFrom(Stream documentData)
+        {
+            DisableUndo();
+            var serializer = new RalrovoXmlSerializer(documentData);
+            // The serializer adds the pages it reads to EditorPages and reads the template's own
+            // properties.
+            serializer.ReadRoot<HmiGraphicTemplateSerializer>(ProjectNamespace, "hmiGraphicTemplate", this);
+            EnableUndo();
+        }
+
+        public void StoreTo(Stream documentData)
+        {
+            var serializer = new RalrovoXmlSerializer(documentData);
+            serializer.WriteRoot(ProjectNamespace, "hmiGraphicTemplate", HmiGraphicTemplateManager.SerializeTemplate(this));
+        }
+
+        #endregion
+
+        #region Undo
+
+        internal void DisableUndo()
+        {
+            if (m_Context is SolutionDocumentContext context)
+                context.AllowUndo = false;
+        }
+
+        /// <summary>The template, the page list and every page are adapted to the context (undo).</summary>
+        internal void EnableUndo()
+        {
+            if (!(m_Context is SolutionDocumentContext context))
+                return;
+
+            context.AllowUndo = true;
+            context.AdaptDocumentPart(this);
+        }
+
+        #endregion
+
+        void IExposedChangedNotificationMethod.RaisePropertyChanged(string propertyName)
+        {
+            RaisePropertyChanged(propertyName);
+        }
+    }
+}
