@@ -16,10 +16,10 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
         /// <summary>
         /// Evaluates to null when the wrapped document is not an HmiGraphicTemplate.
         /// </summary>
-        private HmiGraphicEditor.HmiGraphicTemplate Template => WrappedItem.GetDocument() as HmiGraphicEditor.HmiGraphicTemplate;
+        private Definitions.HmiGraphicEditor.HmiGraphicTemplate Template => WrappedItem.GetDocument() as Definitions.HmiGraphicEditor.HmiGraphicTemplate;
         /// <summary>
         /// A template document supplies its own postfix. Any other document keeps the base postfix.
         /// </summary>
-        public override string NamePostfix => Template is HmiGraphicEditor.HmiGraphicTemplate template ? template.Postfix : base.NamePostfix;
+        public override string NamePostfix => Template is Definitions.HmiGraphicEditor.HmiGraphicTemplate template ? template.Postfix : base.NamePostfix;
     }
 }
