@@ -1,10 +1,10 @@
-using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.Core.Utility;
@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// <summary>A weak reference, so the template does not keep its item alive.</summary>
         private readonly System.WeakReference<Item> m_ParentItem;
         private readonly IDocumentContext m_Context;
-        private readonly ObservableCollection<GraphicEditorPageBase> m_EditorPages = new ObservableCollection<GraphicEditorPageBase>();
+        private readonly ObservableCollectionImpl<GraphicEditorPageBase> m_EditorPages = new ObservableCollectionImpl<GraphicEditorPageBase>();
         private bool m_IsDeleted;
 
         public HmiGraphicTemplate(Item parentItem)
@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public string TemplateName => ParentItem.Get(ItemProperties.NameProperty);
 
         /// <summary>The template's pages in their order.</summary>
-        public ObservableCollection<GraphicEditorPageBase> EditorPages => m_EditorPages;
+        public IObservableList<GraphicEditorPageBase> EditorPages => m_EditorPages;
 
         public IDocumentContext Context => m_Context;
 
