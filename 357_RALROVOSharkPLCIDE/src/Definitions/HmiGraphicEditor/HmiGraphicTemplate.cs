@@ -78,6 +78,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             return string.Format("{0}_{1}", target.Get(ItemProperties.IdProperty).ToString(), TemplateName);
         }
 
+        /// <summary>
+        /// The lowest gadget edge (top + height) over the template's pages: a page height below it
+        /// would move or resize gadgets (the page-height validation warns).
+        /// </summary>
+        public double GetMinimalHeightBeforeMove()
+        {
+            var bottoms = m_EditorPages.OfType<GraphicEditorPageImpl>()
+                .SelectMany(page => page.Gadgets)
+                .Select(gadget => GadgetProperties.TopProperty.Get(gadget) + GadgetProperties.HeightProperty.Get(gadget));
+            return bottoms.DefaultIfEmpty(0).Max();
+        }
+
         public void ClearErrorsAndWarnings()
         {
             foreach (var page in m_EditorPages)
