@@ -318,6 +318,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 			PropertyDefinitions.DefineSimple<bool>("HmiEditor.AutomatedSpaces",
 			defaultValue: true,
 			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+
+		/// <summary>
+		/// Keys under which the TPG exporters register the links they derive from a scheduler's
+		/// variable link (its value, output, exceptions and default value parts); nothing is stored
+		/// under them, as with the data-point table's keys of the same names (156).
+		/// </summary>
+		public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiEditor.TpgValueLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
+
+		public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgOutputLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiEditor.TpgOutputLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
+
+		public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgExceptionsLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiEditor.TpgExceptionsLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
+
+		public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgDefaultValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiEditor.TpgDefaultValueLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
 	}
 
 
