@@ -141,11 +141,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             set { WrappedItem.Source = value; RaisePropertyChanged(nameof(Source)); }
         }
 
-        /// <summary>True stretches the image to the frame (Fill); false keeps its aspect (UniformToFill).</summary>
+        /// <summary>True stretches the image to the frame (Fill); false keeps its own size (None: the view sizes it to keep its aspect).</summary>
         public bool ImageStretch
         {
             get => WrappedItem.Stretch == Stretch.Fill;
-            set { WrappedItem.Stretch = value ? Stretch.Fill : Stretch.UniformToFill; RaisePropertyChanged(nameof(ImageStretch)); }
+            set { WrappedItem.Stretch = value ? Stretch.Fill : Stretch.None; RaisePropertyChanged(nameof(ImageStretch)); }
         }
 
         /// <summary>Rotation in degrees, as the HMI data keeps it.</summary>
