@@ -1844,5 +1844,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 PropertyFlags.ReadOnly);
 
         #endregion
+
+        /// <summary>
+        /// Keys under which the TPG gadgets register the links they derive from the scheduler's
+        /// variable link (its value, output, exceptions and default value parts); nothing is stored
+        /// under them, as with the data-point table's keys of the same names (156).
+        /// </summary>
+        public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiGraphicEditor.TpgValueLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
+
+        public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgOutputLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiGraphicEditor.TpgOutputLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
+
+        public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgExceptionsLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiGraphicEditor.TpgExceptionsLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
+
+        public static readonly TemporaryPropertyDefinition<HmiLinkBase, object> TpgDefaultValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.HmiGraphicEditor.TpgDefaultValueLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
     }
 }

@@ -1,6 +1,8 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Gettext;
+using RALROVO.SharkPLC.IDE.Definitions.Commands;
+using RALROVO.SharkPLC.IDE.Definitions.Menu;
 
 namespace RALROVO.ValvaFen.IDE.Definitions.Menu
 {

@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
 
-namespace RALROVO.ValvaFen.IDE.Views.HmiGraphicEditor
+namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
     public class BoolTpgGadgetView : StateMappedGadgetViewBase<StateEvaluatorBase>, ILinkedVariables
     {
