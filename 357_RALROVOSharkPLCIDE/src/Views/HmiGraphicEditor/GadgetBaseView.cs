@@ -557,6 +557,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         // The drawing helpers the parts share with the live view.
         public static SolidColorBrush GetBrush(Color color) => LiveGadgetBaseView.GetBrush(color);
 
+        public static void UpdateImageSize(ImageView imageView, int desiredWidth, int desiredHeight, HmiImageResource image, GadgetImageStretch stretch, ImageRotation rotation)
+            => LiveGadgetBaseView.UpdateImageSize(imageView, desiredWidth, desiredHeight, image, stretch, rotation);
+
         public static int GetAbsoluteTop(GadgetBase gadget) => LiveGadgetBaseView.GetAbsoluteTop(gadget);
 
         public static int GetAbsoluteLeft(GadgetBase gadget) => LiveGadgetBaseView.GetAbsoluteLeft(gadget);
