@@ -1,5 +1,6 @@
 namespace RALROVO.SharkPLC.IDE.Views
 {
+    using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
   using System.Collections.Generic;
 
   using RALROVO.Core.Extensions;

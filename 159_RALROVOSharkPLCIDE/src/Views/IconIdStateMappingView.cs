@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;

@@ -1,5 +1,6 @@
 #region Usings
 
+using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;

@@ -1,5 +1,6 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
+    using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 	using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 	using System.Linq;

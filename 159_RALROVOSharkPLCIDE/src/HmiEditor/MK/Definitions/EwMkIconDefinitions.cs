@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using System.ComponentModel.Composition;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor;

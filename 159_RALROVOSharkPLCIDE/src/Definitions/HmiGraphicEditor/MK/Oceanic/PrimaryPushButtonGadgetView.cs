@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using System.Windows;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions;

@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.IconManager;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
