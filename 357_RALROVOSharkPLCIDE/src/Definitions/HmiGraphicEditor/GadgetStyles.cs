@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private const string XML_NAMESPACE = "http://dev.example/shark-ide-2";
 
         private readonly WeakReference<Item> m_ParentItem;
-        private readonly IDocumentContext m_Context = new DummyDocumentContext();
+        private readonly IDocumentContext m_Context = new SolutionDocumentContext();
         private readonly ObservableCollectionImpl<GadgetStyle> m_Styles = new ObservableCollectionImpl<GadgetStyle>();
 
         public GadgetStyles(Item parentItem)
