@@ -59,6 +59,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             return m_CurrentErrorId.Value;
         }
 
+        /// <summary>A deep copy: a gadget of the same type with the copyable property values (as an item's copy).</summary>
+        public new GadgetBase Clone()
+        {
+            return (GadgetBase)Factory.Current.DeepCopy(this, t => new GadgetBase(t.TypeId), false);
+        }
+
         /// <summary>Sets the field and announces the change (for the mirrored gadgets' own values).</summary>
         protected bool ChangeProperty<T>(ref T field, T value, string propertyName)
         {
