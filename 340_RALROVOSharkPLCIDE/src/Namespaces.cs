@@ -118,3 +118,4 @@ namespace RALROVO.SharkPLC.IDE.Views.DockedWindow.Communication { }
 namespace RALROVO.SharkPLC.ImageParser.Instructions { }
 namespace RALROVO.SharkPLC.Simulator { }
 namespace RALROVO.SharkPLC.Simulator.Schedules { }
+namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Transform { }

@@ -7,7 +7,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.Transform;
+
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;

@@ -614,22 +614,4 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
         {
         }
     }
-
-    /// <summary>
-    /// Shared column set for every alarm tree row. Null means the row has no value for that column.
-    /// </summary>
-    public interface IAlarmsViewItemView
-    {
-        int? Priority { get; }
-
-        AlarmStateWrapper State { get; }
-
-        DateTime? RaiseTime { get; }
-
-        DateTime? CancelTime { get; }
-
-        DateTime? AckedTime { get; }
-
-        DateTime? ResetTime { get; }
-    }
 }

@@ -14,7 +14,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using SectionMapKey = RALROVO.SharkPLC.IDE.Definitions.CompilationModel.SectionMapKey;
 
-namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Transform
+namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     public class AlarmHelpers
     {

@@ -9,7 +9,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.Core.Extensions;
 
-namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Transform
+namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
     /// One alarm point found in a program: a variable, an optional field path inside it and, once

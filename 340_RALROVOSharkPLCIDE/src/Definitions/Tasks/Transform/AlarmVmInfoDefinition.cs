@@ -1,6 +1,6 @@
 using RALROVO.SharkPLC.ImageParser;
 
-namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Transform
+namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
     /// Where an alarm point lives in the parsed image: its variable section, a byte offset into it

@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Interface;
 
-namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Transform
+namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
     /// Per-unit build state; originalCompunit and compunit are kept apart so both forms of the unit
