@@ -3,7 +3,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
     using RALROVO.ApplicationModel.View.SimplePropertyGrid;
     using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
-	using RALROVO.SharkPLC.IDE.Definitions.PropertyGridRulesCommonMetadata;
+	using static RALROVO.SharkPLC.IDE.Definitions.PropertyGridRulesCommonMetadata;
 
 	public static class PropertyGridRulesCommonMetadataFbdEditor
     {

@@ -10,7 +10,7 @@ using RALROVO.Controls.Wpf;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Collections.Generic;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Extensions.ReadWriteLockExtensions;
 using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
