@@ -24,6 +24,7 @@ using RALROVO.SharkPLC.IDE.Resources.Other;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Highlighting.Xshd;
+using Type = System.Type;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
 {

@@ -32,6 +32,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.Compiler.Frontend.Types;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
+using Type = System.Type;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

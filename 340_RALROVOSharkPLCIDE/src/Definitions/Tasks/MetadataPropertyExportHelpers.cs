@@ -14,6 +14,7 @@ using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using System.Xml;
+using Type = System.Type;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

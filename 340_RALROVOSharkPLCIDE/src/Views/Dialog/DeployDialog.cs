@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
+using CommandManager = System.Windows.Input.CommandManager;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

@@ -16,6 +16,7 @@ using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.Diagrams.Graphs;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor;
+using BitmapCache = System.Windows.Media.BitmapCache;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel {
     [SerializationGuidAttribute("69ae1f77-ac92-4da6-8aa9-a911d60e00d2")]

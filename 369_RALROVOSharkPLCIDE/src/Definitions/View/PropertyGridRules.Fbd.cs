@@ -61,6 +61,7 @@ using Microsoft.Practices.Composite.Presentation.Events;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 using Gettext = RALROVO.Core.Gettext.GT;
 using RALROVO.Core.Gettext;
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View

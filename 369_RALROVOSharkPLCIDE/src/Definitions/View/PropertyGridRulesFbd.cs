@@ -34,6 +34,7 @@ using RALROVO.SharkPLC.ImageParser.FbdModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {

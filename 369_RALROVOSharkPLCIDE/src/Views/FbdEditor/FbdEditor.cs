@@ -43,6 +43,7 @@ using RALROVO.SharkPLC.IDE.Solution.Events;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor.Actions;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools;
 using Microsoft.Practices.Composite.Presentation.Events;
+using BitmapCache = System.Windows.Media.BitmapCache;
 
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 {

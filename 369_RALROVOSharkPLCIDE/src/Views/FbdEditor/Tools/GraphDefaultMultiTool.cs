@@ -34,6 +34,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior;
 using Dictionary = RALROVO.Core.Extensions.Dictionary;
+using ActivityContext = RALROVO.ApplicationModel.ActivityContext;
 
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
 {
