@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
          m_Controller = controller.GetRefSafe();
       }
 
-      public InterruptedStateModel(params StackEntryModel[] stack): this(null)
+      public InterruptedStateModel(params StackEntryModel[] stack): this((Item)null)
       {
          Stack.AddRange(stack);
       }

@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
         /// <summary>
         /// Builds a task with no controller, as used for update snapshots.
         /// </summary>
-        public TaskStateModel(params InterruptedStateModel[] exceptions) : this(null)
+        public TaskStateModel(params InterruptedStateModel[] exceptions) : this((Item)null)
         {
             InterruptedStates.AddRange(exceptions);
         }
