@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.IDE.Views.ControllerState;
 using System;
 using System.Linq;
 using CodeModel = RALROVO.SharkPLC.IDE.Definitions.CodeModel;
+using AlarmModelState = RALROVO.JalmeDor.RT2Com.Shared.SscpAlarmStateType;
 
 namespace RALROVO.SharkPLC.IDE.Views.Alarms
 {
