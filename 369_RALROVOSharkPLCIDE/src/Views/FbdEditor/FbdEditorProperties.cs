@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Windows;
 using FbdSp = RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using Md = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
+using Gettext = RALROVO.Core.Gettext;
 
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 {
