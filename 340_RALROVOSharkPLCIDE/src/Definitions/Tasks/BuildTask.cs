@@ -33,10 +33,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         public const string BuildCompileTask = "RALROVO.SharkPLC.IDE.Definitions.BuildTask.Compile";
 
         /// <summary>Builds one project (the argument).</summary>
+        [TaskBundle]
         public static readonly TaskBundleDefinition<BuildTaskParameters, Tuple<Item>> SingleBundle =
             new TaskBundleDefinition<BuildTaskParameters, Tuple<Item>>(BuildSingleTask);
 
         /// <summary>Builds the projects (the argument) one after another.</summary>
+        [TaskBundle]
         public static readonly TaskBundleDefinition<BuildTaskParameters, Tuple<Item[]>> ManyBundle =
             new TaskBundleDefinition<BuildTaskParameters, Tuple<Item[]>>(BuildManyTask);
 
