@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.IDE.Views.ControllerState;
 using System;
 using System.Linq;
 using CodeModel = RALROVO.SharkPLC.IDE.Definitions.CodeModel;
+using AlarmModelState = RALROVO.JalmeDor.RT2Com.Shared.SscpAlarmStateType;
 
 namespace RALROVO.SharkPLC.IDE.Views.Alarms
 {
@@ -613,23 +614,5 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
         void IDisposable.Dispose()
         {
         }
-    }
-
-    /// <summary>
-    /// Shared column set for every alarm tree row. Null means the row has no value for that column.
-    /// </summary>
-    public interface IAlarmsViewItemView
-    {
-        int? Priority { get; }
-
-        AlarmStateWrapper State { get; }
-
-        DateTime? RaiseTime { get; }
-
-        DateTime? CancelTime { get; }
-
-        DateTime? AckedTime { get; }
-
-        DateTime? ResetTime { get; }
     }
 }
