@@ -112,7 +112,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                         {
                             img = ImageParser.Image.Parse(fs, false);
                         }
-                    }, mode: FileMode.Open, access: FileAccess.Read, share: FileShare.Read, exceptionHandler: null);
+                    }, mode: FileMode.Open, access: FileAccess.Read, share: FileShare.Read, onFinalFailureAction: null);
 
                     if(img == null)
                         continue;

@@ -15,7 +15,7 @@ namespace RALROVO.Core.Extensions
     /// Tuple&lt;T1&gt; takes a T1, one with Void takes none. The bundle is made by the task manager
     /// (TaskManager.BuildInvocation over the bundle's start task, the definition registered with [TaskBundle]).
     /// </summary>
-    public static class TaskExtensions
+    public static partial class TaskExtensions
     {
         static TaskBundle<Tparameter, Tresult> Create<Tparameter, Tresult>(TaskBundleDefinition definition, Tparameter parameters, params object[] arguments)
             where Tparameter : TaskBundleParameters

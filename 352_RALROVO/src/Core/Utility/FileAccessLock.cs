@@ -17,9 +17,10 @@ namespace RALROVO.Core.Utility
         /// Opens the file and hands the stream to the action (the stream is closed after it).
         /// When the file cannot be opened the action gets null; an exception of the action, or the
         /// last opening error, goes to onFinalFailureAction with ExceptionHandlingOption.Throw
-        /// (without one it is thrown).
+        /// (without one it is thrown). errorMessage is the text the caller gives for the failure
+        /// (issue 17: the callers pass it before the failure action; nothing here shows it).
         /// </summary>
-        public static FileAccessResult PerformActionSafe(this FileInfo file, Action<FileStream> action, FileMode mode = FileMode.Open, FileAccess access = FileAccess.ReadWrite, FileShare share = FileShare.None, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        public static FileAccessResult PerformActionSafe(this FileInfo file, Action<FileStream> action, FileMode mode = FileMode.Open, FileAccess access = FileAccess.ReadWrite, FileShare share = FileShare.None, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
         {
             FileStream stream = null;
             Exception openError = null;

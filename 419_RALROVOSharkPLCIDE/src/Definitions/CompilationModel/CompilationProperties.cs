@@ -210,7 +210,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		[Definition(FragmentDefinitions.CONTROLLER)]
 		public static readonly SimplePropertyDefinition<RALROVO.ApplicationModel.Infrastructure.HelperStructures.BinaryDocument>
 		CompiledVmImageProperty = new SimplePropertyDefinition<RALROVO.ApplicationModel.Infrastructure.HelperStructures.BinaryDocument>
-		   (nameof(CompilationProperties) + ".CompiledVmImage", defaultValueProducer: (x) =>
+		   (nameof(CompilationProperties) + ".CompiledVmImage", initializer: (x) =>
 			 RALROVO.ApplicationModel.Infrastructure.HelperStructures.BinaryDocument.CreateEmpty(),
 			 flags: PropertyFlags.TransactedAccessMask);
 		#endregion
@@ -224,7 +224,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		public static readonly SimplePropertyDefinition<SharkExecutableImageDocument>
 		SharkExecutableImageProperty =
 		new SimplePropertyDefinition<SharkExecutableImageDocument>(nameof(CompilationProperties) + ".SharkExecutableImage",
-											defaultValueProducer: x => SharkExecutableImageDocument.Create(null)
+											initializer: x => SharkExecutableImageDocument.Create(null)
 									   ,
 									   flags: PropertyFlags.TransactedAccessMask);
 		#endregion
@@ -238,7 +238,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		[Definition(FragmentDefinitions.CONTROLLER)]
 		public static readonly PropertyDefinitionBase<IdMap> PersistentVariableIdMapProperty =
 		new SimplePropertyDefinition<IdMap>(nameof(CompilationProperties) + ".PersistentVariableIdMap",
-								 defaultValueProducer: x => new IdMap(),
+								 initializer: x => new IdMap(),
 								 flags: PropertyFlags.TransactedAccessMask | PropertyFlags.ChangeMarkerMask);
 		#endregion
 
@@ -251,7 +251,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		[Definition(FragmentDefinitions.CONTROLLER)]
 		public static readonly PropertyDefinitionBase<IdFixture> VolatileCommUidFixtureProperty =
 		new SimplePropertyDefinition<IdFixture>(nameof(CompilationProperties) + "." + nameof(VolatileCommUidFixtureProperty),
-									defaultValueProducer: x => null,
+									initializer: x => null,
 									flags: PropertyFlags.TransactedAccessMask);
 		#endregion
 
@@ -264,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		[Definition(FragmentDefinitions.CONTROLLER)]
 		public static readonly PropertyDefinitionBase<MemoryLayout> PersistentMemoryLayoutProperty =
 		new SimplePropertyDefinition<MemoryLayout>(nameof(CompilationProperties) + "." + nameof(MemoryLayout),
-										defaultValueProducer: x => new MemoryLayout(),
+										initializer: x => new MemoryLayout(),
 										flags: PropertyFlags.TransactedAccessMask | PropertyFlags.ChangeMarkerMask);
 		#endregion
 
@@ -277,7 +277,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		[Definition(FragmentDefinitions.DEPLOY)]
 		public static readonly PropertyDefinitionBase<RetainPersistenceFlags> RetainPersistenceFlags =
 		   new SimplePropertyDefinition<RetainPersistenceFlags>(nameof(CompilationProperties) + ".RetainPersistanceFlags",
-																	  defaultValueProducer: x => new RetainPersistenceFlags(),
+																	  initializer: x => new RetainPersistenceFlags(),
 																	  flags: PropertyFlags.TransactedAccessMask | PropertyFlags.ChangeMarkerMask);
 		#endregion
 
@@ -302,7 +302,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		[Definition(FragmentDefinitions.CONTROLLER)]
 		public static readonly PropertyDefinitionBase<Dictionary<SectionMapKey, ProgramPartSection>> SectionMapProperty =
 																						  new SimplePropertyDefinition<Dictionary<SectionMapKey, ProgramPartSection>>(nameof(CompilationProperties) + ".SectionMap",
-																						  defaultValueProducer: x => new Dictionary<SectionMapKey, ProgramPartSection>(),
+																						  initializer: x => new Dictionary<SectionMapKey, ProgramPartSection>(),
 																						  flags: PropertyFlags.TransactedAccessMask);
 		#endregion
 
@@ -315,7 +315,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		[Definition(FragmentDefinitions.PROJECT)]
 		[Definition(FragmentDefinitions.CONTROLLER)]
 		public static readonly PropertyDefinitionBase<Image> ParsedVmImageProperty =
-		   new SimplePropertyDefinition<Image>(nameof(CompilationProperties) + ".ParsedVmImage", defaultValueProducer: x => null,
+		   new SimplePropertyDefinition<Image>(nameof(CompilationProperties) + ".ParsedVmImage", initializer: x => null,
 		   flags: PropertyFlags.TransactedAccessMask);
 		#endregion
 	}

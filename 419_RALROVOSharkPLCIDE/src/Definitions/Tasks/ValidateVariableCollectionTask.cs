@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
     #region Task Bundle Metadata
     [ItemDefinition]
-    [Definition(typeof(Type))]
+    [Definition(typeof(System.Type))]
     private static readonly MetadataDefinition m_TaskBundleMetadata =
       MetadataDefinition.Create((typeof(TaskBundle)),
         MetadataProperties.ResultStringGenerator, new TaskResultTranslations
@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         var document = ItemProperties.DocumentProperty.Get(variableCollection) as SavedVariablesDocument;
         if (document != null)
         {
-          foreach (var kvp in document)
+          foreach (System.Collections.Generic.KeyValuePair<IIdentifier, InitialValue> kvp in document)
           {
             bool foundVariableInIECCode = false;
             VariableModel iecVariableModel = VariableManager.Current.Get(kvp.Key);

@@ -1,0 +1,20 @@
+using System;
+using RALROVO.ApplicationModel.Infrastructure;
+
+namespace RALROVO.Core.Extensions
+{
+    /// <summary>
+    /// issue 17: a bundle declared with Tuple&lt;T1, T2, T3, T4&gt; takes its four arguments in turn
+    /// (419's LoadTask.InvokeLoadMany), as the Tuple&lt;T1&gt; form takes its one.
+    /// </summary>
+    public static partial class TaskExtensions
+    {
+        public static TaskBundle<Tparameter, Tresult> Invoke<Tparameter, Tresult, T1, T2, T3, T4>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2, T3, T4>> definition, Tparameter parameters, T1 argument1, T2 argument2, T3 argument3, T4 argument4)
+            where Tparameter : TaskBundleParameters
+        {
+            var bundle = Create<Tparameter, Tresult>(definition, parameters, argument1, argument2, argument3, argument4);
+            bundle.Start();
+            return bundle;
+        }
+    }
+}
