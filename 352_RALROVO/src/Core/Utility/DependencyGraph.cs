@@ -65,6 +65,20 @@ namespace RALROVO.Core.Utility
             return postOrder;
         }
 
+        /// <summary>
+        /// Every node reachable from the given ones (the starts included), each after all of its
+        /// predecessors among them (issue 17: 419's library loading and 369's FBD ordering pass their roots).
+        /// </summary>
+        public IEnumerable<T> GetOrdering(T[] starts)
+        {
+            var visited = new HashSet<T>();
+            var postOrder = new List<T>();
+            foreach (var start in starts)
+                Visit(start, visited, postOrder);
+            postOrder.Reverse();
+            return postOrder;
+        }
+
         private void Visit(T node, HashSet<T> visited, List<T> postOrder)
         {
             if (!visited.Add(node))

@@ -12,7 +12,7 @@ namespace RALROVO.Core.Utility
         /// Creates the folder (and its parents), retrying while it is held; the last error, with
         /// the given message when there is one, goes to onFinalFailureAction (thrown without one).
         /// </summary>
-        public static FileAccessResult CreateDirectory(DirectoryInfo directory, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        public static FileAccessResult CreateDirectory(this DirectoryInfo directory, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
         {
             return Retry(() => directory.Create(), errorMessage, onFinalFailureAction);
         }
