@@ -79,7 +79,7 @@ public sealed class DeviceEditorsSession : IDisposable
         if (Interlocked.CompareExchange(ref slot.RefreshQueued, 1, 0) != 0)
             return;
 
-        GlobalContext.UIContext.Send(_ => Refresh(slot));
+        GlobalContext.UIContext.Send(_ => Refresh(slot), null);
     }
 
     private void Refresh(Slot slot)

@@ -487,7 +487,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 							// unset rather than as zero.
 							return str == null ? null : new TimeValue(str, false);
 						},
-						(x, value) => setter(x, value == null ? null : value.Ticks.Value.TimeToStString()),
+						(x, value) => setter(x, value == null ? null : TimeFormatHelpers.TimeToStString(value.Ticks.Value)),
 						LibraryElementReference.Create((LibraryElement)type));
 				case ElementaryType.Kind.LTIME:
 					return new TemporaryPropertyDefinition<TimeValue, Ttarget>(
@@ -497,7 +497,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 							var str = getter(x);
 							return str == null ? null : new TimeValue(str, true);
 						},
-						(x, value) => setter(x, value == null ? null : value.Ticks.Value.LTimeToStString()),
+						(x, value) => setter(x, value == null ? null : TimeFormatHelpers.LTimeToStString(value.Ticks.Value)),
 						LibraryElementReference.Create((LibraryElement)type));
 				case ElementaryType.Kind.TIMEOFDAY:
 					return new TemporaryPropertyDefinition<TimeOfDayValue, Ttarget>(

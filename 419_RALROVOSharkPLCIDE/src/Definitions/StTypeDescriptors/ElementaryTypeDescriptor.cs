@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 	/// ElementaryTypeDescriptors.
 	/// </summary>
 	[PartNotDiscoverable]
-	public class ElementaryTypeDescriptor : IElementaryTypeDescriptor
+	public class ElementaryTypeDescriptor : IElementaryTypeDescriptor, IIdentifiableTypeDescriptor
 	{
 		#region Constructors
 

@@ -10,6 +10,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.ImageParser;
+using SolutionModel = RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Infrastructure.Service
     {
