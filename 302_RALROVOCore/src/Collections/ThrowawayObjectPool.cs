@@ -14,13 +14,19 @@ namespace RALROVO.Core.Collections
 		private readonly int m_MaxCount;
 		private readonly Func<T> m_Create;
 		private readonly Action<T> m_Reset;
+		private readonly Action<T> m_ThrowAway;
 		private int m_Count;
 
-		public ThrowawayObjectPool(int maxCount, Func<T> create, Action<T> reset = null)
+		/// <summary>
+		/// throwAway (issue 17: 419's per-model lock pool disposes its locks) gets each returned
+		/// object the full pool does not keep.
+		/// </summary>
+		public ThrowawayObjectPool(int maxCount, Func<T> create, Action<T> reset = null, Action<T> throwAway = null)
 		{
 			m_MaxCount = maxCount;
 			m_Create = create ?? throw new ArgumentNullException(nameof(create));
 			m_Reset = reset;
+			m_ThrowAway = throwAway;
 		}
 
 		public T Get()
@@ -41,7 +47,10 @@ namespace RALROVO.Core.Collections
 			if (Interlocked.Increment(ref m_Count) <= m_MaxCount)
 				m_Items.Add(item);
 			else
+			{
 				Interlocked.Decrement(ref m_Count);
+				m_ThrowAway?.Invoke(item);
+			}
 		}
 	}
 }

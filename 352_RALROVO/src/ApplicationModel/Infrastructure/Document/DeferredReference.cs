@@ -12,7 +12,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document {
     /// both Element and IsResolved.
     /// </summary>
     public abstract class DeferredReference<T> : INotifyPropertyChanged, IRalrovoSerializable, ICloneable, IIdentification, IDeferredReference {
-        private T m_Element;
+        protected T m_Element;
         private PropertyChangedEventHandler m_Handler;
         public abstract object Clone();
         public abstract String Id { get; }

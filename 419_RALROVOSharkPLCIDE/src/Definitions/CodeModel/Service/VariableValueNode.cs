@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
+using TypeModel = RALROVO.SharkPLC.ImageParser.TypeModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 using ItemReference = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ItemReference;
