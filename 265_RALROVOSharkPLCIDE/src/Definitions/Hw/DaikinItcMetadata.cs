@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                 { ItcStatusKind.OperationMode, GT._("Operation mode") },
                 { ItcStatusKind.VentilationMode, GT._("Ventilation mode") },
                 { ItcStatusKind.VentilationAmount, GT._("Ventilation amount") },
-                { ItcStatusKind.EnableTemperatureDisable, GT._("Enable/Disable temperature") },
+                { ItcStatusKind.EnableDisableTemperature, GT._("Enable/Disable temperature") },
                 { ItcStatusKind.TemperatureSetpoint, GT._("Temperature setpoint") },
                 { ItcStatusKind.RoomTemperature, GT._("Room temperature") },
                 { ItcStatusKind.FanSpeed, GT._("Fan speed") },

@@ -84,7 +84,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             // 1:0-00 or 2:4-15.
                             if (!ItcVariableAddress.TryGetAddress(value, out address))
                             {
-                                return new Exception(Gettext.GT._("[1-2]:[0-4]-[00-15] is expected"));
+                                return new Exception(RALROVO.Core.Gettext.GT._("[1-2]:[0-4]-[00-15] is expected"));
                             }
                             else return null;
                         },

@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             if (TryGetGroupFromParameters(x, out Item group) &&
                                 GetGroupDataPoints(group).Any())
                             {
-                                return new WarningException(Gettext.GT._("Type change will also affect datapoints"));
+                                return new WarningException(RALROVO.Core.Gettext.GT._("Type change will also affect datapoints"));
                             }
 
                             return exceptionOfMaxLevel;

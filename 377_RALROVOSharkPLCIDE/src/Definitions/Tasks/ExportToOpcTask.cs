@@ -94,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						// Get connection parameters
 						ConnectionParametersGroup connectionParameters = ControllerProperties.ConnectionParamsGroup.Get(plc);
 						bool abortCommParameters = false;
-						ExportPlcCommunicationItemAbstract exportPlcCommunicationItem = null;
+						ExportToOpcTaskSerializer.ExportPlcCommunicationItemAbstract exportPlcCommunicationItem = null;
 						ConnectionParameters connParam = ConnectionParametersGroup.ConnectionParametersDefinition.Get(connectionParameters);
 						// Validation reports its own errors and warnings through these callbacks,
 						// tagged with the current PLC.

@@ -112,7 +112,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 DoPropertyChange(ref m_ErrorMessage, "ErrorMessage", value);
                 // Re-queries command state so buttons bound to the dialog result enable or disable
                 // as the error changes.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
 
