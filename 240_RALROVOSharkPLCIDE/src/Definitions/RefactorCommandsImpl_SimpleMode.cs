@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Controls;
-using RALROVO.SharkPLC.IDE.Definitions.ApplicationModel.Units;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using System.Linq;

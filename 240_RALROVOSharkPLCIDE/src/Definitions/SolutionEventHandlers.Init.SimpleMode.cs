@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Serialization;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Infrastructure;
@@ -11,17 +10,14 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using System.ComponentModel.Design;
-using Microsoft.Practices.ServiceLocation;
 using System;
 using System.Linq;
 using System.Windows;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Definitions.Views.Panels;
-using RALROVO.SharkPLC.IDE.Views.Panels;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using static RALROVO.SharkPLC.IDE.Definitions.ITextEditorRC;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

@@ -5,25 +5,18 @@ using System.Runtime.CompilerServices;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.Lookups;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Lookup;
-using RALROVO.ApplicationModel.Drawings.Definitions;
 using RALROVO.ApplicationModel.View;
 
-using RALROVO.SharkPLC.IDE.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
-using RALROVO.SharkPLC.IDE.Definitions.ObjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.ControllerEditor;
-using RALROVO.SharkPLC.IDE.Views.ObjectModel;
 using RALROVO.SharkPLC.IDE.Views.GlobalSearch;
 using RALROVO.SharkPLC.IDE.Infrastructure;
 using RALROVO.SharkPLC.IDE.Infrastructure.HelperStructures;
-using RALROVO.SharkPLC.IDE.Infrastructure.Util;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Xml;
 

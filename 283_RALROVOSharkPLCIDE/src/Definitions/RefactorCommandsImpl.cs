@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Data.Serialization;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
@@ -38,7 +37,6 @@ using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 using static RALROVO.ApplicationModel.Definitions.Commands.BaseCommands;
 using static RALROVO.Core.Gettext.GT;
-using static RALROVO.SharkPLC.IDE.Definitions.Commands.SolutionCommands;
 using CompilationParameters = RALROVO.SharkPLC.Compiler.CompilationParameters;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 

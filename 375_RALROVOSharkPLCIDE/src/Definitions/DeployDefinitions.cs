@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.UploadImageModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

@@ -1,4 +1,3 @@
-using RALROVO.ApplicationModel.Definitions.SectionAttributes;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Commands;
-using RALROVO.Controls.Wpf.LEDVisualControl;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
@@ -11,22 +10,16 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Windows.Input;
-using RALROVO.ApplicationModel.Definitions.Commands.Behavior;
 using RALROVO.ApplicationModel.Definitions.Events;
-using RALROVO.ApplicationModel.Infrastructure.Actions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure.Extensions;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.SharkPLC.IDE.Definitions.DebugKernelSymbolsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
-using RALROVO.SharkPLC.IDE.Definitions.ExportLanguageModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SscpClient;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base.DataModel;
 using RALROVO.SharkPLC.IDE.Views;
-using RALROVO.SharkPLC.IDE.Views.Debug;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

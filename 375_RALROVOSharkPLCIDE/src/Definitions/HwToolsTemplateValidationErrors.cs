@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Infrastructure.Document.PropertyDefinition;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 

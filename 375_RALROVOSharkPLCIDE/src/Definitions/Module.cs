@@ -4,8 +4,6 @@ using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Infrastructure;
-using RALROVO.SharkPLC.IDE.Definitions.Import;
-using RALROVO.SharkPLC.IDE.Views.Shell;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.View;
 

@@ -4,13 +4,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using System.Linq;
     using System.ComponentModel;
     using ApplicationModel.View.SimplePropertyGrid;
-    using Core.Comparers;
     using Core.Platforms;
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.ApplicationModel.View;
-    using RALROVO.Controls.Wpf.Editors;
     using Architecture;
     using Core.Extensions;
     using Core.Gettext;

@@ -1,15 +1,12 @@
 using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.AttributedTaskBundle;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.DynamicMetadata;
-using RALROVO.SharkPLC.IDE.Infrastructure.SolutionEvents;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

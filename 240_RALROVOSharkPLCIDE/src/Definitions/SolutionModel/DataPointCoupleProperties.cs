@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.ApplicationModel.Definitions.ModelAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System.Linq;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;

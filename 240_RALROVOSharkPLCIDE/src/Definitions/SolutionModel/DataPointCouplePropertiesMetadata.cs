@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.ModelAttributes;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions;

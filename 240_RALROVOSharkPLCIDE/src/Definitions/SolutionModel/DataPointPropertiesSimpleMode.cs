@@ -1,21 +1,12 @@
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.GeneratedUIBinding;
-using RALROVO.ApplicationModel.Definitions.Instances;
-using RALROVO.ApplicationModel.Definitions.ModelAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.DocumentTracking;
-using RALROVO.ApplicationModel.Infrastructure.Model.Composition;
-using RALROVO.ApplicationModel.Localization;
-using RALROVO.ApplicationModel.UI.Composition;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Scripting;
-using RALROVO.SharkPLC.IDE.Plugin;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using RALROVO.Core.Components;
 using controls = System.Windows.Controls;
 
 

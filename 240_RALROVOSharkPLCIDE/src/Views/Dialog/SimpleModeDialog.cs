@@ -1,10 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.ApplicationModel.Units;
-using RALROVO.SharkPLC.IDE.Definitions.Content.Dialog;
-using RALROVO.SharkPLC.IDE.Definitions.Files;
-using RALROVO.SharkPLC.IDE.Definitions.Project;
 using RALROVO.SharkPLC.IDE.Views.SolutionModel;
 
 

@@ -1,5 +1,4 @@
 using RALROVO.Core;
-using RALROVO.Core.Errors;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence.Serialization;
@@ -7,7 +6,6 @@ using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.ImageParser;
-using RALROVO.SharkPLC.ImageParser.ExecutableImageAccess;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 using System;
 using System.Globalization;

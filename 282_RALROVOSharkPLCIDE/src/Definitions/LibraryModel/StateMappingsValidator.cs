@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.IDE.Resources.Localization;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 

@@ -7,7 +7,6 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.MetadataPropertiesDebug;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;

@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.STLib.Attributes;
 using RALROVO.SharkPLC.Compiler.STLib.Symbols;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.IDE.Definitions.Code;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Views.TpgEditor;

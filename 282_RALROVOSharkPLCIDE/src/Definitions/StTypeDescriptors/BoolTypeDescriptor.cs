@@ -4,7 +4,6 @@ using System.Linq;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.STLib.Symbols;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.IDE.Definitions.Code;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;

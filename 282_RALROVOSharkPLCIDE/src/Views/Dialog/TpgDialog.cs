@@ -10,7 +10,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.ApplicationModel.View.Dialog.Models;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Gettext;

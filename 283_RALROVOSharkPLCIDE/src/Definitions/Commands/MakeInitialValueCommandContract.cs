@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.CommandExecution;
 using RALROVO.ApplicationModel.Infrastructure.RC;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.CodeGen;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands

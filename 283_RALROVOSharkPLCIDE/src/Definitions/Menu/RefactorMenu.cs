@@ -3,22 +3,15 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using static RALROVO.Core.Extensions.Annotations;
 using static RALROVO.Core.Gettext.GT;
 
-using RALROVO.ApplicationModel.Definitions.LINQUtilities;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
-using RALROVO.SharkPLC.IDE.Definitions.CodeGen;
-using RALROVO.SharkPLC.IDE.Views.Workers;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Views.PathConfigView;
-using RALROVO.SharkPLC.IDE.Views.Features.SearchAndReplace;
-using RALROVO.SharkPLC.IDE.Views.UploadConfigurationModelView;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 {

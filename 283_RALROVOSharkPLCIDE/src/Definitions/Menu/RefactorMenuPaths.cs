@@ -1,5 +1,4 @@
 using static RALROVO.Core.Gettext.GT;
-using static RALROVO.Core.Extensions.Annotations;
 using RALROVO.ApplicationModel.Infrastructure;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu

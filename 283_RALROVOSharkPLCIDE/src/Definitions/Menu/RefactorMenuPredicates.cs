@@ -1,19 +1,13 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
-using RALROVO.SharkPLC.IDE.Views.Features.SearchAndReplace;
-using RALROVO.SharkPLC.IDE.Views.UploadConfigurationModelView;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.CodeGen;
 using System.Linq;
 using Extends = RALROVO.ApplicationModel.Infrastructure.Extends;
 using Requires = RALROVO.ApplicationModel.Infrastructure.Requires;
 using Implements = RALROVO.ApplicationModel.Infrastructure.Implements;
-using RALROVO.SharkPLC.IDE.Views.PathConfigView;
-using RALROVO.SharkPLC.IDE.Views.Workers;
 using RALROVO.SharkPLC.Compiler.STLib.Statements;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.Compiler.STLib;
-using static RALROVO.Core.Extensions.Annotations;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 {

@@ -8,7 +8,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.RefactorModel;
-using RALROVO.SharkPLC.IDE.Definitions.ToolModel.Debug;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

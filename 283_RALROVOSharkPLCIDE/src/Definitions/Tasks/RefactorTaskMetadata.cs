@@ -5,7 +5,6 @@ using RALROVO.SharkPLC.IDE.Definitions.RefactorModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using static RALROVO.Core.Extensions.Annotations;
 using static RALROVO.Core.Gettext.GT;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

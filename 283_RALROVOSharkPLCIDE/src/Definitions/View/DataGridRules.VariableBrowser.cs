@@ -5,13 +5,9 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.Events;
 using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 
-using RALROVO.SharkPLC.IDE.Definitions.Search;
-using RALROVO.SharkPLC.IDE.Infrastructure.Converters;
 using RALROVO.SharkPLC.IDE.Infrastructure.HelperStructures;
-using RALROVO.SharkPLC.IDE.Infrastructure.Macros;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
@@ -26,7 +22,6 @@ using RALROVO.SharkPLC.IDE.Definitions.View;
 using RALROVO.ApplicationModel.View;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Views.ControllerEditor;
-using RALROVO.ApplicationModel.Dialogs.Platform.ViewModels;
 using RALROVO.SharkPLC.Compiler;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View

@@ -11,16 +11,11 @@ using Microsoft.Practices.Composite.Presentation.Events;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions.Events;
-using RALROVO.ApplicationModel.Drawings.Definitions.HostItems;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.Events;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 
-using RALROVO.SharkPLC.IDE.Infrastructure.Util.PropertyDefinitions;
-using RALROVO.SharkPLC.IDE.Infrastructure.Util;
-using RALROVO.SharkPLC.IDE.Infrastructure.Macros;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
@@ -32,7 +27,6 @@ using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 
 using RALROVO.Core.Extensions;
-using RALROVO.ApplicationModel.Drawings.Definitions.Commands;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using RALROVO.ApplicationModel.Definitions.Extensions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;

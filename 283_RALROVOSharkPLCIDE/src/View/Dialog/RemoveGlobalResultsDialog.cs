@@ -11,7 +11,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.IDE.Views.SearchResults;
 using RALROVO.SharkPLC.IDE.Views.GlobalSearch;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Infrastructure.HelperStructures;

@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors;
-using RALROVO.SharkPLC.IDE.Views.PropertyGridHelpers;
 
 
 namespace RALROVO.SharkPLC.IDE.Views.CodeModel

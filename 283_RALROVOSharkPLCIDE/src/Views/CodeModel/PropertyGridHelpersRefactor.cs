@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.UndoRedo;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;

@@ -1,8 +1,6 @@
-using RALROVO.ApplicationModel.Definitions.Menu;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Menu;
-using RALROVO.Core.Definitions;
 using RALROVO.Core.Gettext;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 

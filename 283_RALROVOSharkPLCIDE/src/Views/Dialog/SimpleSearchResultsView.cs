@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Practices.Composite;
 using RALROVO.Core.Collections;
-using RALROVO.ApplicationModel.Command;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View;

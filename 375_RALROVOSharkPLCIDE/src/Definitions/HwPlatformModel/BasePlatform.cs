@@ -7,7 +7,6 @@ using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Infrastructure;
 using System.Xml;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Streams;
 using RALROVO.Core.Gettext;
 using System.Xml.Linq;
 

@@ -4,8 +4,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Document;
-using RALROVO.SharkPLC.IDE.Definitions.HwTools;
-using RALROVO.SharkPLC.IDE.Definitions.Model;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 {

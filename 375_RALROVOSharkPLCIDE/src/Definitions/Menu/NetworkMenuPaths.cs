@@ -1,10 +1,7 @@
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.UiElements;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.AuiElements;
-using RALROVO.SharkPLC.IDE.Definitions.Panels;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Menu;
 

@@ -1,9 +1,7 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.RALROVORuntime;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel

@@ -2,10 +2,7 @@ using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.HardwareIO.Definitions;
-using RALROVO.SharkPLC.HardwareIO.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.Core.RALROVORuntime;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {

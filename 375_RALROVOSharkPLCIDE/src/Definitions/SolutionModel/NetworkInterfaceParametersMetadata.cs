@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Solution;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Localization;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.SectionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 

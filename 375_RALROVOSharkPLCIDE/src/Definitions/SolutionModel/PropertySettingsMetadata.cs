@@ -1,11 +1,7 @@
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.InitialValueSources;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.PlatformStandard.Infrastructure.Document.Initializing;
 using RALROVO.Core.Gettext;
-using RALROVO.JalmeDor.SCADA.Runtime.TorsaRix;
-using RALROVO.JalmeDor.SCADA.Runtime.SecurityConnector;
 using RALROVO.SharkPLC.IDE.Definitions;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,7 @@
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Localization;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Localization;
 using System;
 using System.Collections.Generic;
 

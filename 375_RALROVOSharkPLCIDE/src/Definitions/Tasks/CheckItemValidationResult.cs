@@ -5,13 +5,9 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.AuiElements;
 using RALROVO.SharkPLC.IDE.Definitions.Menu;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.View;
-using RALROVO.SharkPLC.IDE.Common.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Panels;
-using RALROVO.SharkPLC.HardwareIO.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

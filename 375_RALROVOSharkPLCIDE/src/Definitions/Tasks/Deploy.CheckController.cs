@@ -6,7 +6,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Numeric;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HwTools.Resources;

@@ -6,7 +6,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Communications;
-using RALROVO.SharkPLC.ExecutableImage.Filesystem;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;

@@ -4,14 +4,7 @@ using System.Net.NetworkInformation;
 using System.IO.Ports;
 using System.Threading;
 
-using RALROVO.SharkPLC.ImageParser.Map;
-using RALROVO.SharkPLC.ImageParser.Types.Primitive;
 using RALROVO.Drivers.SscpClient;
-using RALROVO.Drivers.SscpClient.Modbus.Operation;
-using RALROVO.Drivers.SscpClient.Rcw;
-using RALROVO.Drivers.SscpClient.Rcw.Operation;
-using RALROVO.Drivers.SscpClient.Sscp.Operation.Request;
-using RALROVO.Drivers.SscpParser.Constants;
 using RALROVO.Drivers.SscpParser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

@@ -6,22 +6,13 @@ using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Http;
-using RALROVO.ApplicationModel.Infrastructure.Intercommunication;
-using RALROVO.ApplicationModel.Infrastructure.Services;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.ViewModel;
 using RALROVO.ApplicationModel.ViewModel.Binding;
 using RALROVO.ApplicationModel.ViewModel.Commands;
 using RALROVO.ApplicationModel.Infrastructure.Extensions;
-using RALROVO.Core.Node;
-using RALROVO.Core.ObjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Validation;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.DriverModbus;
-using RALROVO.SharkPLC.IDE.Areas.Solution;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ProjectViewSelection;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.TimeZoneModel
 {

@@ -1,15 +1,9 @@
 using System.Linq;
 using System.Windows;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.ServiceClientManagement;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.Core.Services.Log;
-using RALROVO.SharkPLC.IDE.BuildServiceProxy;
-using RALROVO.SharkPLC.IDE.Constants;
 using RALROVO.SharkPLC.IDE.Definitions.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Delegates;
-using RALROVO.SharkPLC.SteamloaderLib;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

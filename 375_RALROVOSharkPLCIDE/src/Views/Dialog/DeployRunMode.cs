@@ -16,7 +16,6 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.ApplicationModel.View.Dialog;
     using RALROVO.Core.Extensions;
-    using RALROVO.Core.Serialization;
     using RALROVO.Core.Utility;
     using RALROVO.SharkPLC.Compiler.Utilities;
 

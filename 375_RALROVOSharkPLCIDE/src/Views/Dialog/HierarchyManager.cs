@@ -23,7 +23,6 @@ using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
-using RALROVO.Core.Presentation.Infrastructure;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

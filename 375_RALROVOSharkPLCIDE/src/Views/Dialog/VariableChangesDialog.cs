@@ -3,7 +3,6 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
     using System.Collections.Generic;
     using System.Windows;
     using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-    using RALROVO.SharkPLC.IDE.Definitions.Tasks.DeployUpload;
     using RALROVO.ApplicationModel.View.Dialog;
 
     /// <summary>

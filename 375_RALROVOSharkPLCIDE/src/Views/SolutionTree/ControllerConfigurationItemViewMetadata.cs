@@ -1,8 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.CompoundDocument;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.View.Document.SolutionDocument;
-using RALROVO.ApplicationModel.View.ToolWindow.Completition;
 using RALROVO.Controls.Wpf;
 using RALROVO.SharkPLC.IDE.Definitions;
 using System;
@@ -10,16 +7,13 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ControllerUnit;
 using RALROVO.SharkPLC.IDE.View.SolutionTree;
 using Microsoft.Practices.Composite.Events;
 using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Infrastructure.Document.DocumentChanges;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.Core.Persistence.Serialization;
 using Bindable.Linq.Helpers;
-using RALROVO.SharkPLC.IDE.Commands;
 
 namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 {

@@ -16,7 +16,6 @@ using RALROVO.Controls.Wpf;
 using RALROVO.Core;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.DependencyInjection;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Nt;
 using RALROVO.Core.Persistence.Serialization;

@@ -5,7 +5,6 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Parameter;
 
 namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 {

@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Solution;
 using RALROVO.Core.Extensions;
 
 using System.ComponentModel.Composition;

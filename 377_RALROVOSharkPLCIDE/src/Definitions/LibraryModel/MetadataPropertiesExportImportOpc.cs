@@ -1,13 +1,11 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Solution;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
-using RALROVO.Core.Logging.Creators;
 using RALROVO.Core.Gettext;
 
 using RALROVO.SharkPLC.Compiler.STLib;

@@ -4,11 +4,9 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.UpdateActions;
 using RALROVO.SharkPLC.IDE.Definitions.Task;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
-using RALROVO.Core.Collections.ObjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 
 using RALROVO.Core.Gettext;

@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Services.HistoryEngine;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.Compiler.Abstraction;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -9,11 +9,9 @@ using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Controls.VariableControls;
-using RALROVO.SharkPLC.IDE.Definitions.Diagnostics;
 using System;
 using RALROVO.Core.Utility;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.SelectItemResolvers;
 using RALROVO.SharkPLC.Compiler.Backend.LibraryManagement;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View

@@ -1,13 +1,11 @@
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.ApplicationModel.Infrastructure.Document.History;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.Compiler;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.Target;

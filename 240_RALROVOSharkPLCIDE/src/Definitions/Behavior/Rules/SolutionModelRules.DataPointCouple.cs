@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.Database;
 using Microsoft.Practices.Composite.Presentation.Events;
 using System;
 using System.Collections;

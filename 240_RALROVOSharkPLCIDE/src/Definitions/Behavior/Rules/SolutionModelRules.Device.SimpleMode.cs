@@ -1,7 +1,6 @@
 using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Comparing;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

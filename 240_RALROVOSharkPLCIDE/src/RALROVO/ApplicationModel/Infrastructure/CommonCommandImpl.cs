@@ -5,10 +5,8 @@ namespace RALROVO.ApplicationModel.Infrastructure
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using RALROVO.ApplicationModel.Data.Validation;
     using RALROVO.ApplicationModel.Definitions.Commands;
     using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-    using RALROVO.ApplicationModel.Definitions.References;
     using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.Core.Extensions;
     using RALROVO.Core.Gettext;

@@ -2,16 +2,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
 {
     using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-    using RALROVO.ApplicationModel.Windows.Model.PropertyGrid;
     using RALROVO.SharkPLC.Compiler;
     using RALROVO.SharkPLC.Compiler.Backend;
     using RALROVO.SharkPLC.Compiler.STLib;
     using RALROVO.SharkPLC.Compiler.Utilities;
     using RALROVO.SharkPLC.ExecutableImage;
     using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-    using RALROVO.SharkPLC.IDE.Infrastructure.View;
-    using RALROVO.SharkPLC.IDE.Resources.Localization;
-    using RALROVO.SharkPLC.IDE.ValueEditors.BaseViewModels;
     using RALROVO.SharkPLC.ImageParser;
     using System;
 

@@ -4,7 +4,6 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.TypeDescriptorServices;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.ApplicationModel;
