@@ -245,11 +245,11 @@ namespace RALROVO.SharkPLC.IDE.View
                                                                        x => this.m_Rules != null  &&  this.m_WrappedItem.Controller != null ),
 
                                                new RoutedCommandModel<object>( BaseCommands.Sort,
-                                                                       x => Helper.SetSort(this.UserSort, x as SortBase),
+                                                                       x => RALROVO.ApplicationModel.View.Sorting.Helper.SetSort(this.UserSort, x as SortBase),
                                                                        x => true ),
 
                                                new RoutedCommandModel<object>( BaseCommands.SortMultiselect,
-                                                                       x => Helper.SetSortMultiselect(this.UserSort, x as SortBase),
+                                                                       x => RALROVO.ApplicationModel.View.Sorting.Helper.SetSortMultiselect(this.UserSort, x as SortBase),
                                                                        x => true )
                                            } );
 

@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
                 // Command availability depends on the error state, so WPF is asked to query
                 // CanExecute again.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
         #endregion

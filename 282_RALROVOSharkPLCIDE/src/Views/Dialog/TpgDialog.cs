@@ -264,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 DoPropertyChange(ref m_ErrorMessage, nameof(ErrorMessage), value);
                 // Makes WPF re-query CanExecute at once, so commands that depend on the error
                 // state update without waiting for user input.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
 

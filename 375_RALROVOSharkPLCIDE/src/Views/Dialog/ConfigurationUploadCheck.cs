@@ -195,14 +195,14 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         // Runs off the UI thread via Task.Run; each tick hops back to the UI context before
         // touching bound properties, and the loop ends early if the user ticks SkipSafetyDelay
         // meanwhile.
-        async Task HasResultAfterWait() {
+        async System.Threading.Tasks.Task HasResultAfterWait() {
           // Ten one-second ticks, so confirmation becomes possible after roughly 10 seconds, e.g.
           // the hint reads "…continue in 10s" down to "…continue in 1s".
           int counter = 10;
           while (!SkipSafetyDelay && counter > 0) {
             HintMessage = SH.Format("{0}\nYou can continue in {1}s", hintMessage, counter);
             counter--;
-            await Task.Delay(1000);
+            await System.Threading.Tasks.Task.Delay(1000);
             await GlobalContext.UIContext.MoveInto();
           }
           // If the loop never ran (counter starts at 0 or skip was set before the first tick),
@@ -215,7 +215,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         }
         // Fire-and-forget: UpdateResult returns at once and HasResult is set later by the
         // countdown.
-        _ = Task.Run(HasResultAfterWait);
+        _ = System.Threading.Tasks.Task.Run(HasResultAfterWait);
         return;
       }
       else {
