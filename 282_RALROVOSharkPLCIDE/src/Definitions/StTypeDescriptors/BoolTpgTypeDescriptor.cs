@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
                 new CustomEditorPropertyViewWrapper<TimeProgramDefinition<bool>>(new EditablePropertyViewWrapper<TimeProgramDefinition<bool>>(
                 new SimplePropertyView<TimeProgramDefinition<bool>>(null, prop), null, null),
                 (pv, x, rules) => TpgEditor<bool>.Create(pv, SimplePropertyGrid.UnwrapTarget(x), rules.Getter,
-                    normalValue: true, defaultSchedule: m_DefaultScheduleDescriptions.Value),
+                    selectedValue: true, defaultDescriptions: m_DefaultScheduleDescriptions.Value),
                 false);
             return dlgRules;
         }
@@ -191,7 +191,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
             var dlgRules = new SimplePropertyGridRules<TimeProgramDefinition<bool>>();
             // Code view uses the same normal value and default states as the property grid, so
             // both editors start from identical schedules.
-            dlgRules.View = CreatePropertyViewForStRules(prop, normalValue: true, defaultSchedule: m_DefaultScheduleDescriptions.Value);
+            dlgRules.View = CreatePropertyViewForStRules(prop, selectedValue: true, defaultValues: m_DefaultScheduleDescriptions.Value);
             return dlgRules;
         }
 

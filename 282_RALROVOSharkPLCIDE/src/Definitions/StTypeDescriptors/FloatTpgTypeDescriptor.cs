@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
                 new CustomEditorPropertyViewWrapper<TimeProgramDefinition<float>>(new EditablePropertyViewWrapper<TimeProgramDefinition<float>>(
              new SimplePropertyView<TimeProgramDefinition<float>>(null, prop), null, null),
              (pv, x, rules) => TpgEditor<float>.Create(pv, SimplePropertyGrid.UnwrapTarget(x), rules.Getter,
-                 normalValue: 1f, defaultSchedule: m_DefaultScheduleDescriptions.Value),
+                 selectedValue: 1f, defaultDescriptions: m_DefaultScheduleDescriptions.Value),
              false);
             return dlgRules;
         }
@@ -152,7 +152,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
             var dlgRules = new SimplePropertyGridRules<TimeProgramDefinition<float>>();
             // Code view uses the same normal value, 1, and the same empty default schedule as the
             // property grid.
-            dlgRules.View = CreatePropertyViewForStRules(prop, normalValue:1f,defaultSchedule: m_DefaultScheduleDescriptions.Value);
+            dlgRules.View = CreatePropertyViewForStRules(prop, selectedValue:1f,defaultValues: m_DefaultScheduleDescriptions.Value);
             return dlgRules;
         }
 

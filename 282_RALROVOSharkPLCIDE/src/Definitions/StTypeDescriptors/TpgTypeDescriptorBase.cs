@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
                     if (v == null) {
                         // Without a stored value an empty program is created from default(T);
                         // rules are inverted when the type has no exceptions.
-                        result = TimeProgramDefinition<T>.Create(default(T), invertedRules: !exceptions, maxSchedules: GetMaxSchedulesCount(type), GetMaxExceptionsCount(type), stateDescriptions);
+                        result = TimeProgramDefinition<T>.Create(default(T), isBase: !exceptions, maxSchedulesCount: GetMaxSchedulesCount(type), GetMaxExceptionsCount(type), stateDescriptions);
                     } else {
                         result = TimeProgramDefinitionHelpers.Convert<T>(v, stateDescriptions);
                     }
@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
                 // string read again still hits the cache.
                 if (cached == null || cached.Item2 != v || cached.Item3 != stateDescriptions) {
                     if (v == null) {
-                        result = TimeProgramDefinition<T>.Create(default(T), invertedRules: !exceptions, maxSchedules: GetMaxSchedulesCount(type), maxExceptions: GetMaxExceptionsCount(type), stateDescriptions);
+                        result = TimeProgramDefinition<T>.Create(default(T), isBase: !exceptions, maxSchedulesCount: GetMaxSchedulesCount(type), maxExceptionsCount: GetMaxExceptionsCount(type), stateDescriptions);
                     } else {
                         result = TimeProgramDefinitionHelpers.Convert<T>(!exceptions, v, maxSchedules: GetMaxSchedulesCount(type), maxExceptions: GetMaxExceptionsCount(type), states: stateDescriptions);
                     }
