@@ -20,6 +20,17 @@ namespace RALROVO.Controls.Wpf.DataGridExtensions
         /// Default leaves out ColumnSort and ColumnFilter; All includes every feature bit.
         /// </summary>
         Default             = ColumnVisibility | ColumnOrder | ColumnWidth,
-        All                 = ColumnSort | ColumnFilter | ColumnVisibility | ColumnOrder | ColumnWidth
+        All                 = ColumnSort | ColumnFilter | ColumnVisibility | ColumnOrder | ColumnWidth,
+
+        // other names the IDE modules (419, 312…) use for the same features
+        NoFeatures          = None,
+        ColumnsSort         = ColumnSort,
+        ColumnsFilter       = ColumnFilter,
+        ColumnsVisibility   = ColumnVisibility,
+        ColumnsPosition     = ColumnOrder,
+        ColumnsWidth        = ColumnWidth,
+        ModifyColumnVisibility = ColumnVisibility,
+        ModifyColumnOrder   = ColumnOrder,
+        ModifyColumnWidth   = ColumnWidth
     }
 }

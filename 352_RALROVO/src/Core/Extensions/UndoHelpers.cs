@@ -18,6 +18,13 @@ namespace RALROVO.Core.Extensions
             return context != null && context.UndoManager != null;
         }
 
+        /// <summary>Whether the context's undo manager is undoing or redoing now (the solution rules
+        /// skip their reactions to the changes an undo or redo replays).</summary>
+        public static bool IsPerformingUndoRedo(this IDocumentContext context)
+        {
+            return context != null && context.UndoManager != null && context.UndoManager.PerformingUndoRedo;
+        }
+
         public static bool IsUndoable(this PropertyInfo property)
         {
             return property.IsDefined(typeof(UndoAttribute), true);

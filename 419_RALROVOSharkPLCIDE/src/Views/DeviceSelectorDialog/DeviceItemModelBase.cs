@@ -9,7 +9,7 @@ using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;

@@ -14,7 +14,7 @@ using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 

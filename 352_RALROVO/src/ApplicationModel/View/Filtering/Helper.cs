@@ -35,7 +35,7 @@ namespace RALROVO.ApplicationModel.View.Filtering
         /// Drops the value of a value filter; the result is the activity to wait for before the next
         /// filter is cleared (none: the value is dropped at once).
         /// </summary>
-        public static ActivityContextBase ClearFilterValue(FilterBase filter)
+        public static ActivityContextBase ClearFilterValue(this FilterBase filter)
         {
             var property = filter == null ? null : filter.GetType().GetProperty("FilterValue");
             var value = property == null ? null : property.GetValue(filter) as IFilterValue;

@@ -61,7 +61,7 @@ namespace RALROVO.ApplicationModel.View.Sorting
         /// <summary>
         /// Method used to retrieve and select sorts.
         /// </summary>
-        public static void SetSort(SortUnion sortUnion, SortBase sort)
+        public static void SetSort(this SortUnion sortUnion, SortBase sort)
         {
             if (sort == null)
                 return;
@@ -96,7 +96,7 @@ namespace RALROVO.ApplicationModel.View.Sorting
             }
         }
 
-        public static void SetSortMultiselect(SortUnion sortUnion, SortBase sort)
+        public static void SetSortMultiselect(this SortUnion sortUnion, SortBase sort)
         {
             if (sort == null)
                 return;

@@ -19,7 +19,7 @@ using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.Compiler.Utilities.IdentifierHelpers;
+using static RALROVO.SharkPLC.Compiler.Utilities.IdentifierHelpers;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.Factory;
+using static RALROVO.ApplicationModel.Infrastructure.Document.Factory;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
