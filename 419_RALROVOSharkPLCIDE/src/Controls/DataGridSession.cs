@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Controls
         {
             m_ParentSettings = parentSettings;
             m_Columns = new System.Collections.Generic.Dictionary<System.Windows.Controls.DataGridColumn, DataGridSession.ColumnInfo>();
-            m_TargetView = targetView.AsWeakRef();
+            m_TargetView = DefferedExtensions.AsWeakRef(targetView);
 
             m_Features = targetView.GetDataGridSessionFeatures();
 

@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
             // keeping it alive.
             lock (ATPCleanupHelper.m_CleanupLocker)
             {
-                ATPCleanupHelper.AdvancedTemporaryProperties.Value.Add(this.AsWeakRef());
+                ATPCleanupHelper.AdvancedTemporaryProperties.Value.Add(DefferedExtensions.AsWeakRef(this));
             }
 
         }
@@ -173,7 +173,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
             //    knowing that foreverreference cannot be collected,
             //    setting the cast will install a hook onto the non - deferred target.
 
-            var originalTargetKey = originalTarget.AsWeakKey();
+            var originalTargetKey = DefferedExtensions.AsWeakKey(originalTarget);
 
             lock (m_Locker)
             {
@@ -253,8 +253,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
         {
 
             //installing a hook that the key and value are both alived
-            var originalTargetKey = originalTarget.AsWeakKey();
-            var getTargetKey = getTarget.AsWeakKey();
+            var originalTargetKey = DefferedExtensions.AsWeakKey(originalTarget);
+            var getTargetKey = DefferedExtensions.AsWeakKey(getTarget);
 
             lock (m_Locker)
             {

@@ -135,7 +135,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                                                       // Stored before the null check so a closed solution
                                                                                       // is remembered as null too, and the next null
                                                                                       // lookup is skipped.
-                                                                                      m_lastDocument = document.AsWeakKey();
+                                                                                      m_lastDocument = DefferedExtensions.AsWeakKey(document);
                                                                                       if (document != null)
                                                                                       {
                                                                                           var path = ItemProperties.DefinitionStreamPathProperty.Get(document);

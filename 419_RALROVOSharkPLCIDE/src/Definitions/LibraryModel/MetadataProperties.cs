@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel {
                     // The resolver holds only a weak key to the item, so a cached delegate never
                     // keeps a removed project alive; once the item is collected, every call
                     // returns null.
-                    var wx = ((Item)x).AsWeakKey();
+                    var wx = DefferedExtensions.AsWeakKey((Item)x);
                     return (subpath => {
                         var dx = wx.Target;
                         if (dx == null)

@@ -89,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
         {
             // Registers this row type as the "mapping_editor" view for Item once, when the class
             // is first used.
-            ViewsManager.RegisterView<Item, MappingEditorItemView>("mapping_editor", null);
+            ViewsManager.RegisterView<Item, MappingEditorItemView>("mapping_editor");
         }
 
         #endregion

@@ -531,7 +531,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 				};
 			}
 
-			DataPointProperties.GroupReferenceProperty.Set(overriden, overriding.AsWeakKey());
+			DataPointProperties.GroupReferenceProperty.Set(overriden, DefferedExtensions.AsWeakKey(overriding));
 
 			foreach (var i in overrides)
 			{

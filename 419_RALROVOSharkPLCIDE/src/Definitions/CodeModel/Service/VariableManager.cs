@@ -127,7 +127,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 					// The undo item holds the document weakly, so the undo history does not keep a
 					// closed library document alive; once it is collected, undo and redo do
 					// nothing.
-					var weakDocument = libraryDocument.AsWeakRef();
+					var weakDocument = DefferedExtensions.AsWeakRef(libraryDocument);
 					undoRedoContext.UndoManager.AddUndoItem(new DelegatedUndoItem(() =>
 						                                                              {
 							                                                              if (weakDocument.TryGetTarget(out MetadataDocument doc))
