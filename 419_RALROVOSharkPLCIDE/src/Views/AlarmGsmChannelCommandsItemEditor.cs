@@ -7,6 +7,7 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ExecutableImage;
+using AlarmChannelGsmCommand = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.AlarmChannelGsmCommand;
 
 namespace RALROVO.SharkPLC.IDE.Views
 {

@@ -26,6 +26,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.Controls.Wpf;
 using System.Windows.Controls;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
+using MetadataProperties = RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 using RALROVO.ApplicationModel.Lookup;
 using System.ComponentModel;
 using System.Threading;

@@ -28,6 +28,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 {

@@ -19,6 +19,7 @@ using ImageVariable = RALROVO.SharkPLC.ImageParser.VariableSection;
 using ImageType = RALROVO.SharkPLC.ImageParser.DataTypeSection;
 using ImagePP = RALROVO.SharkPLC.ImageParser.ProgramPartSection;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
 
 namespace RALROVO.Core.Extensions
 {
