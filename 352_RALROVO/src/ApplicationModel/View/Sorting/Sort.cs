@@ -14,6 +14,11 @@ namespace RALROVO.ApplicationModel.View.Sorting
         {
         }
 
+        /// <summary>The value as a value tuple (the form the modules' sorts are written in).</summary>
+        public Sort(Func<object, (T, bool)> targetValue) : base(x => { var v = targetValue(x); return Tuple.Create(v.Item1, v.Item2); })
+        {
+        }
+
         /// <summary>
         /// Ordering: undefined values, then null values, then CompareTo. The null checks only
         /// matter for reference types.
