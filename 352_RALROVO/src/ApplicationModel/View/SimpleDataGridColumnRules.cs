@@ -40,6 +40,8 @@ namespace RALROVO.ApplicationModel.View
         public Func<bool> WriteabilityPredicate;
         public Func<bool> VisibilityPredicate;
         public Func<string> NameGenerator;
+        /// <summary>The header as any content (the modules' hardware and mapping grids); used when NameGenerator is not set.</summary>
+        public Func<object> HeaderGenerator;
         public Func<object, IViewModel, IViewModel> CellViewGenerator;
         protected abstract DataGridColumn CreateColumnInternal(FrameworkElement targetView, Func<object, Tuple<object, IViewModel>> rowdataitem2RowModels);
         public Tuple<DataGridColumn, IDisposable> CreateColumn(FrameworkElement targetView, Func<object, Tuple<object, IViewModel>> rowdataitem2RowModels)
@@ -58,6 +60,8 @@ namespace RALROVO.ApplicationModel.View
                     col.IsReadOnly = !(WriteabilityPredicate());
                 if (NameGenerator != null)
                     col.Header = NameGenerator();
+                else if (HeaderGenerator != null)
+                    col.Header = HeaderGenerator();
             };
 
             // Applied once now so the column starts with the right visibility, editability and
@@ -86,6 +90,8 @@ namespace RALROVO.ApplicationModel.View
                     col.IsReadOnly = !(WriteabilityPredicate());
                 if (NameGenerator != null)
                     col.Header = NameGenerator();
+                else if (HeaderGenerator != null)
+                    col.Header = HeaderGenerator();
 
                 if (afterSensitivity != null)
                     afterSensitivity(col);
