@@ -8,7 +8,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Validation;
 using RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.Client.Daikin;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
@@ -121,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             if (TryGetGroupFromParameters(x, out Item group) &&
                                 GetGroupDataPoints(group).Any())
                             {
-                                return new WarningException(Gettext.GT._("Type change will also affect datapoints"));
+                                return new WarningException(RALROVO.Core.Gettext.GT._("Type change will also affect datapoints"));
                             }
 
                             return exceptionOfMaxLevel;

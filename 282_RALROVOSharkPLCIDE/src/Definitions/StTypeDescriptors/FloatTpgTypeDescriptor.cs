@@ -9,7 +9,6 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.STLib.Attributes;
 using RALROVO.SharkPLC.Compiler.STLib.Symbols;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.IDE.Definitions.Code;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Views.TpgEditor;
@@ -126,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
                 new CustomEditorPropertyViewWrapper<TimeProgramDefinition<float>>(new EditablePropertyViewWrapper<TimeProgramDefinition<float>>(
              new SimplePropertyView<TimeProgramDefinition<float>>(null, prop), null, null),
              (pv, x, rules) => TpgEditor<float>.Create(pv, SimplePropertyGrid.UnwrapTarget(x), rules.Getter,
-                 normalValue: 1f, defaultSchedule: m_DefaultScheduleDescriptions.Value),
+                 selectedValue: 1f, defaultDescriptions: m_DefaultScheduleDescriptions.Value),
              false);
             return dlgRules;
         }
@@ -153,7 +152,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
             var dlgRules = new SimplePropertyGridRules<TimeProgramDefinition<float>>();
             // Code view uses the same normal value, 1, and the same empty default schedule as the
             // property grid.
-            dlgRules.View = CreatePropertyViewForStRules(prop, normalValue:1f,defaultSchedule: m_DefaultScheduleDescriptions.Value);
+            dlgRules.View = CreatePropertyViewForStRules(prop, selectedValue:1f,defaultValues: m_DefaultScheduleDescriptions.Value);
             return dlgRules;
         }
 
