@@ -51,6 +51,21 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         }
 
         /// <summary>
+        /// The value the property's initializer gives for the target; false (and default) when it
+        /// has none (issue 17: written from 419's VariableRuntimeInfoEx).
+        /// </summary>
+        public static bool TryGetInitializer(PropertyDefinitionBase<T> property, object target, out T value)
+        {
+            if (property.Initializer != null)
+            {
+                value = property.Initializer(target);
+                return true;
+            }
+            value = default(T);
+            return false;
+        }
+
+        /// <summary>
         /// This casts the untyped result. A null result for a value type T throws here.
         /// </summary>
         public new T Get(object target)
