@@ -2,11 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
-using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction;
 using Color = System.Windows.Media.Color;
@@ -56,86 +53,32 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
         public string Name
         {
-            get
-            {
-                return GadgetProperties.NameProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.NameProperty.Set(WrappedItem, value);
-            }
+            get => GadgetProperties.NameProperty.Get(WrappedItem);
+            set => GadgetProperties.NameProperty.Set(WrappedItem, value);
         }
 
-        public string Tooltip
-        {
-            get
-            {
-                return GadgetProperties.TooltipProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.TooltipProperty.Set(WrappedItem, value);
-            }
-        }
+        public string Tooltip => GadgetProperties.TooltipProperty.Get(WrappedItem);
 
         public int Width
         {
-            get
-            {
-                return GadgetProperties.WidthProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.WidthProperty.Set(WrappedItem, value);
-            }
+            get => GadgetProperties.WidthProperty.Get(WrappedItem);
+            set => GadgetProperties.WidthProperty.Set(WrappedItem, value);
         }
 
         public int Height
         {
-            get
-            {
-                return GadgetProperties.HeightProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.HeightProperty.Set(WrappedItem, value);
-            }
+            get => GadgetProperties.HeightProperty.Get(WrappedItem);
+            set => GadgetProperties.HeightProperty.Set(WrappedItem, value);
         }
 
-        public int MinWidth
-        {
-            get
-            {
-                return GadgetProperties.MinWidthProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.MinWidthProperty.Set(WrappedItem, value);
-            }
-        }
+        public int MinWidth => GadgetProperties.MinWidthProperty.Get(WrappedItem);
 
-        public int MinHeight
-        {
-            get
-            {
-                return GadgetProperties.MinHeightProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.MinHeightProperty.Set(WrappedItem, value);
-            }
-        }
+        public int MinHeight => GadgetProperties.MinHeightProperty.Get(WrappedItem);
 
         public int Top
         {
-            get
-            {
-                return GadgetProperties.TopProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.TopProperty.Set(WrappedItem, value);
-            }
+            get => GadgetProperties.TopProperty.Get(WrappedItem);
+            set => GadgetProperties.TopProperty.Set(WrappedItem, value);
         }
 
         /// <summary>
@@ -144,50 +87,26 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         /// </summary>
         public int Bottom
         {
-            get
-            {
-                return Top + Height;
-            }
-            set
-            {
-                Top = value - Height;
-            }
+            get => Top + Height;
+            set => Top = value - Height;
         }
 
         public int Left
         {
-            get
-            {
-                return GadgetProperties.LeftProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.LeftProperty.Set(WrappedItem, value);
-            }
+            get => GadgetProperties.LeftProperty.Get(WrappedItem);
+            set => GadgetProperties.LeftProperty.Set(WrappedItem, value);
         }
 
         public int Right
         {
-            get
-            {
-                return Left + Width;
-            }
-            set
-            {
-                Left = value - Width;
-            }
+            get => Left + Width;
+            set => Left = value - Width;
         }
 
         public int ZIndex
         {
-            get
-            {
-                return GadgetProperties.ZIndexProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.ZIndexProperty.Set(WrappedItem, value);
-            }
+            get => GadgetProperties.ZIndexProperty.Get(WrappedItem);
+            set => GadgetProperties.ZIndexProperty.Set(WrappedItem, value);
         }
 
         /// <summary>
@@ -200,258 +119,45 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
         public Color Background
         {
-            get
-            {
-                return GadgetProperties.BackgroundProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.BackgroundProperty.Set(WrappedItem, value);
-            }
+            get => GadgetProperties.BackgroundProperty.Get(WrappedItem);
+            set => GadgetProperties.BackgroundProperty.Set(WrappedItem, value);
         }
 
-        public Color BorderColor
-        {
-            get
-            {
-                return GadgetProperties.BorderColorProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.BorderColorProperty.Set(WrappedItem, value);
-            }
-        }
+        public Color BorderColor => GadgetProperties.BorderColorProperty.Get(WrappedItem);
 
-        public int BorderThickness
-        {
-            get
-            {
-                return GadgetProperties.BorderThicknessProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.BorderThicknessProperty.Set(WrappedItem, value);
-            }
-        }
+        public int BorderThickness => GadgetProperties.BorderThicknessProperty.Get(WrappedItem);
 
-        public virtual int CappedBorderThickness
-        {
-            get
-            {
-                // The border never exceeds half the smaller side, so ContentWidth and ContentHeight
-                // cannot go negative. Example: 40x10 with border 8 caps at 5, leaving content 30x0.
-                return Math.Min(BorderThickness, Math.Min(Width, Height) / 2);
-            }
-        }
+        /// <summary>The border never exceeds half the smaller side, so the content size cannot go negative.</summary>
+        public virtual int CappedBorderThickness => Math.Min(BorderThickness, Math.Min(Width, Height) / 2);
 
-        public int CornerRadius
-        {
-            get
-            {
-                return GadgetProperties.CornerRadiusProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.CornerRadiusProperty.Set(WrappedItem, value);
-            }
-        }
+        public int CornerRadius => GadgetProperties.CornerRadiusProperty.Get(WrappedItem);
 
-        public virtual int CappedCornerRadius
-        {
-            get
-            {
-                // A radius above half the smaller side is cut down to it. Example: 60x20 with radius
-                // 15 yields 10. Integer division rounds odd sizes down, so 21 also yields 10.
-                int num = Math.Min(Width, Height);
-                int cornerRadius = CornerRadius;
-                if (cornerRadius > num / 2)
-                {
-                    cornerRadius = num / 2;
-                }
-                return cornerRadius;
-            }
-        }
+        /// <summary>A radius above half the smaller side (rounded down) is cut down to it.</summary>
+        public virtual int CappedCornerRadius => Math.Min(CornerRadius, Math.Min(Width, Height) / 2);
 
-        public string FontFamily
-        {
-            get
-            {
-                return GadgetProperties.FontFamilyProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.FontFamilyProperty.Set(WrappedItem, value);
-            }
-        }
+        public string FontFamily => GadgetProperties.FontFamilyProperty.Get(WrappedItem);
 
-        public int FontSize
-        {
-            get
-            {
-                return GadgetProperties.FontSizeProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.FontSizeProperty.Set(WrappedItem, value);
-            }
-        }
+        public int FontSize => GadgetProperties.FontSizeProperty.Get(WrappedItem);
 
-        public bool BoldText
-        {
-            get
-            {
-                return GadgetProperties.BoldTextProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.BoldTextProperty.Set(WrappedItem, value);
-            }
-        }
+        public bool BoldText => GadgetProperties.BoldTextProperty.Get(WrappedItem);
 
-        public bool ItalicText
-        {
-            get
-            {
-                return GadgetProperties.ItalicTextProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.ItalicTextProperty.Set(WrappedItem, value);
-            }
-        }
+        public bool ItalicText => GadgetProperties.ItalicTextProperty.Get(WrappedItem);
 
-        public Color Foreground
-        {
-            get
-            {
-                return GadgetProperties.ForegroundProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.ForegroundProperty.Set(WrappedItem, value);
-            }
-        }
+        public Color Foreground => GadgetProperties.ForegroundProperty.Get(WrappedItem);
 
-        public VerticalAlignment VerticalAlignment
-        {
-            get
-            {
-                return GadgetProperties.VerticalAlignmentProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.VerticalAlignmentProperty.Set(WrappedItem, value);
-            }
-        }
+        public VerticalAlignment VerticalAlignment => GadgetProperties.VerticalAlignmentProperty.Get(WrappedItem);
 
-        public HorizontalAlignment HorizontalAlignment
-        {
-            get
-            {
-                return GadgetProperties.HorizontalAlignmentProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.HorizontalAlignmentProperty.Set(WrappedItem, value);
-            }
-        }
+        public HorizontalAlignment HorizontalAlignment => GadgetProperties.HorizontalAlignmentProperty.Get(WrappedItem);
 
-        public VerticalAlignment ImageVerticalAlignment
-        {
-            get
-            {
-                return GadgetProperties.ImageVerticalAlignmentProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.ImageVerticalAlignmentProperty.Set(WrappedItem, value);
-            }
-        }
+        public VerticalAlignment ImageVerticalAlignment => GadgetProperties.ImageVerticalAlignmentProperty.Get(WrappedItem);
 
-        public HorizontalAlignment ImageHorizontalAlignment
-        {
-            get
-            {
-                return GadgetProperties.ImageHorizontalAlignmentProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.ImageHorizontalAlignmentProperty.Set(WrappedItem, value);
-            }
-        }
+        public HorizontalAlignment ImageHorizontalAlignment => GadgetProperties.ImageHorizontalAlignmentProperty.Get(WrappedItem);
 
-        public GadgetImageStretch Stretch
-        {
-            get
-            {
-                return GadgetProperties.StretchProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.StretchProperty.Set(WrappedItem, value);
-            }
-        }
+        public GadgetImageStretch Stretch => GadgetProperties.StretchProperty.Get(WrappedItem);
 
-        public string Format
-        {
-            get
-            {
-                return GadgetProperties.FormatProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.FormatProperty.Set(WrappedItem, value);
-            }
-        }
+        public string Format => GadgetProperties.FormatProperty.Get(WrappedItem);
 
-        public string Unit
-        {
-            get
-            {
-                return GadgetProperties.UnitProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.UnitProperty.Set(WrappedItem, value);
-            }
-        }
-
-        public string Text
-        {
-            get
-            {
-                return GadgetProperties.TextProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.TextProperty.Set(WrappedItem, value);
-            }
-        }
-
-        public ItemReference Source
-        {
-            get
-            {
-                return GadgetProperties.SourceProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.SourceProperty.Set(WrappedItem, value);
-            }
-        }
-
-        public bool AutomatedSpaces
-        {
-            get
-            {
-                return GadgetProperties.AutomatedSpacesProperty.Get(WrappedItem);
-            }
-            set
-            {
-                GadgetProperties.AutomatedSpacesProperty.Set(WrappedItem, value);
-            }
-        }
-
+        public string Unit => GadgetProperties.UnitProperty.Get(WrappedItem);
 
         public bool Moving
         {

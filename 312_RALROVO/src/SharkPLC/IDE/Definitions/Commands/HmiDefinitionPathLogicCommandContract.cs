@@ -11,8 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Commands
     /// Steps of the HMI definition commands (export the definition files, show the preview): the
     /// targets (terminals), then each module registers the definition files it generated for a
     /// target (kind, e.g. "TextMenu" → file path), then save/build/deploy, then the files are
-    /// exported or shown. The data pass through one dictionary in the current command context's
-    /// workspace, as in <see cref="AddNewHmiTemplateCommandContract"/>.
+    /// exported or shown. The data pass through the current command context's workspace.
     /// </summary>
     public static class HmiDefinitionPathLogicCommandContract
     {
@@ -35,104 +34,53 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 
         #endregion
 
-        #region workspace keys
-
         private const string WorkspaceKey = "RALROVO.SharkPLC.IDE.Definitions.Commands.HmiDefinitionPathLogicCommandContract";
 
-        private const string TargetsKey = "Targets";
-        private const string MenuPathsKey = "MenuPaths";
-        private const string IsAllowedKey = "IsAllowedKey";
+        /// <summary>What the steps of one command pass on.</summary>
+        private sealed class State
+        {
+            public IEnumerable<Item> Targets = Enumerable.Empty<Item>();
+            public readonly Dictionary<Item, Dictionary<string, string>> MenuPaths = new Dictionary<Item, Dictionary<string, string>>();
+            public bool IsAllowed = true;
+        }
 
-        #endregion
-
-        #region setters
+        private static State Current => (State)((IDictionary<string, object>)CommandContext.Current.Workspace).GetCreate<string, object>(WorkspaceKey, () => new State());
 
         public static void SetTargets(IEnumerable<Item> targets)
         {
-            SetResult(CommandContext.Current, TargetsKey, targets);
+            Current.Targets = targets;
         }
 
         /// <summary>Registers a definition file of the target under its kind (a later one of the same kind replaces it).</summary>
         public static void SetMenuPathForTarget(Item target, string path, string kind)
         {
-            var paths = GetMenuPathsDictionary(CommandContext.Current);
+            var paths = Current.MenuPaths;
             if (!paths.TryGetValue(target, out var forTarget))
                 paths[target] = forTarget = new Dictionary<string, string>();
             forTarget[kind] = path;
         }
 
-        /// <summary>Only writes when still allowed, so repeated denials do not hit the write-once rule.</summary>
         public static void DenyOperation()
         {
-            if (IsOperationAllowed())
-                SetResult(CommandContext.Current, IsAllowedKey, false);
+            Current.IsAllowed = false;
         }
-
-        #endregion
-
-        #region getters
 
         public static IEnumerable<Item> GetTargets()
         {
-            return TryGetResult(CommandContext.Current, TargetsKey, Enumerable.Empty<Item>());
+            return Current.Targets;
         }
 
         /// <summary>The target's definition files: kind → file path; empty when none was registered.</summary>
         public static IEnumerable<KeyValuePair<string, string>> GetMenuPathsForTarget(Item target)
         {
-            return GetMenuPathsDictionary(CommandContext.Current).TryGetValue(target, out var forTarget)
+            return Current.MenuPaths.TryGetValue(target, out var forTarget)
                 ? forTarget.ToArray()
                 : new KeyValuePair<string, string>[0];
         }
 
         public static bool IsOperationAllowed()
         {
-            return TryGetResult(CommandContext.Current, IsAllowedKey, defaultResult: true);
+            return Current.IsAllowed;
         }
-
-        #endregion
-
-        #region generic setters and getters
-
-        private static void SetResult<T>(CommandContext cc, object key, T result)
-        {
-            if (result == null || cc == null || key == null)
-                throw new System.ArgumentNullException();
-
-            var results = GetDictionary(cc);
-            if (results.ContainsKey(key))
-                throw new System.NotSupportedException();
-            results[key] = result;
-        }
-
-        private static T TryGetResult<T>(CommandContext cc, object key, T defaultResult = default(T))
-        {
-            if (cc == null)
-                throw new System.ArgumentNullException();
-
-            var results = GetDictionary(cc);
-            if (results.TryGetValue(key, out var result))
-                return (T)result;
-
-            return defaultResult;
-        }
-
-        private static Dictionary<Item, Dictionary<string, string>> GetMenuPathsDictionary(CommandContext cc)
-        {
-            if (cc == null)
-                throw new System.ArgumentNullException();
-
-            var results = GetDictionary(cc);
-            if (!results.TryGetValue(MenuPathsKey, out var paths))
-                results[MenuPathsKey] = paths = new Dictionary<Item, Dictionary<string, string>>();
-            return (Dictionary<Item, Dictionary<string, string>>)paths;
-        }
-
-        private static Dictionary<object, object> GetDictionary(CommandContext cc)
-        {
-            return (Dictionary<object, object>)((IDictionary<string, object>)cc.Workspace).GetCreate<string, object>(WorkspaceKey, () => new Dictionary<object, object>());
-        }
-
-        #endregion
     }
 }
