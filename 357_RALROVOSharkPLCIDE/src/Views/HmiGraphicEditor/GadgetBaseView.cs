@@ -14,7 +14,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
     /// <summary>
     /// Editor view model of one gadget on a graphic page: the gadget's geometry and style read from
-    /// and written to its properties (as the SCADA export's SchemaGadgetScadaView (156) has them),
+    /// its properties (as the SCADA export's SchemaGadgetScadaView (156) reads them; set where
+    /// callers set them),
     /// the visual parts each gadget kind builds in <see cref="InitializeView"/> and publishes as
     /// <see cref="View"/>, and the HMI data (399) the export takes from them (<see cref="GetHmiData"/>).
     /// Written from its subclasses (the class never came).
