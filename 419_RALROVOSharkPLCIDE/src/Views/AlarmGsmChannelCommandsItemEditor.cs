@@ -8,6 +8,8 @@ using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ExecutableImage;
 
+using AlarmChannelGsmCommand = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.AlarmChannelGsmCommand;
+
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>

@@ -34,7 +34,7 @@ namespace RALROVO.ApplicationModel.View
                 {
                     // Disposing the old weak binding stops events from the previous item before
                     // the new item is wired.
-                    m_Adapter.Dispose();
+                    m_Adapter?.Dispose();
                     m_Adapter = null;
                 }
 
@@ -47,16 +47,25 @@ namespace RALROVO.ApplicationModel.View
                 // If element is observable, subscribe
                 if (value is INotifyPropertyChanged)
                 {
-                    // Uses a weak binding, so the wrapped item does not keep this view model
-                    // alive.
-                    m_Adapter = EventWeakBinding.Create(
-                        (INotifyPropertyChanged)value,
-                        (x, args) =>
-                        {
-                            OnWrappedItemPropertyChanged(args.PropertyName);
-                        });
+                    m_Adapter = SubscribeToWrappedItem(value);
                 }
             }
+        }
+
+        /// <summary>
+        /// Subscribes to the property changes of an observable wrapped item; the returned object
+        /// (if any) is disposed to unsubscribe when the item is replaced.
+        /// </summary>
+        protected virtual IDisposable SubscribeToWrappedItem(T value)
+        {
+            // Uses a weak binding, so the wrapped item does not keep this view model
+            // alive.
+            return EventWeakBinding.Create(
+                (INotifyPropertyChanged)value,
+                (x, args) =>
+                {
+                    OnWrappedItemPropertyChanged(args.PropertyName);
+                });
         }
         private IDisposable m_Adapter;
         private T m_WrappedItem;

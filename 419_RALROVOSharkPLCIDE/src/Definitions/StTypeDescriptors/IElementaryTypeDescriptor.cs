@@ -1,6 +1,6 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 {
-	public interface IElementaryTypeDescriptor
+	public interface IElementaryTypeDescriptor : IStTypeDescriptor, IIdentifiableTypeDescriptor
 	{
 		/// <summary>
 		/// Elementary ST kind that the descriptor stands for.

@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
     #region Task Bundle Metadata
     [ItemDefinition]
-    [Definition(typeof(Type))]
+    [Definition(typeof(System.Type))]
     private static readonly MetadataDefinition m_TaskBundleMetadata =
       MetadataDefinition.Create((typeof(TaskBundle)),
         MetadataProperties.ResultStringGenerator, new TaskResultTranslations

@@ -25,6 +25,14 @@ namespace RALROVO.SharkPLC.ImageParser.TypeModel
 	}
 
 	/// <summary>
+	/// The primitive whose values are held as TClrType, named with its own implementing type
+	/// (the IDE's transform type declares itself so).
+	/// </summary>
+	public interface IPrimitiveType<TClrType, TSelf> : IPrimitiveType<TClrType> where TClrType : unmanaged
+	{
+	}
+
+	/// <summary>
 	/// Для работы с <see cref="IPrimitiveType"/> используйте структуру с
 	/// реализацией этого интерфейса и вызов <see cref="IPrimitiveType.DispatchTo{TDispatcher}"/>
 	/// или <see cref="IPrimitiveType.DispatchTo{TDispatcher,TResult}"/>

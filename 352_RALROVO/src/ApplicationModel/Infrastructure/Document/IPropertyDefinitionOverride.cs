@@ -11,6 +11,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         bool HasDefaultValue(PropertyDefinitionBase prop);
 
         object Get(PropertyDefinitionBase prop);
+
+        /// <summary>
+        /// True and the value when the property does not hold its default; else false (value: the default).
+        /// </summary>
+        bool TryGetNonDefaultValue(PropertyDefinitionBase prop, out object value);
         
         void Set(PropertyDefinitionBase prop, object value);
 

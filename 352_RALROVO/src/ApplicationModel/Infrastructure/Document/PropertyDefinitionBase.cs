@@ -463,6 +463,35 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 			return state.HasDefaultValue;
 		}
 
+		/// <summary>
+		///     <para>The property's value for the target when it is not its default value</para>
+		/// </summary>
+		/// <returns>Returns <value>false</value> (and the default value) if the property holds its default value for the target</returns>
+		public bool TryGetNonDefaultValue(object target, out object value)
+		{
+			if (target == null)
+				throw new System.ArgumentNullException("target", string.Format("the target must not be null when querying a value of the property '{0}'", Name));
+
+			if (target is IPropertyDefinitionOverride && !(target is PropertyDefinitionBase))
+				return ((IPropertyDefinitionOverride)target).TryGetNonDefaultValue(this, out value);
+
+			if(this is IPropertyDefinitionOverrideSource)
+			{
+				IPropertyDefinitionOverride ov = ((IPropertyDefinitionOverrideSource)this).GetOverrideFor(target);
+				if(ov != null)
+					return ov.TryGetNonDefaultValue(this, out value);
+			}
+
+			if (HasDefaultValue(target))
+			{
+				value = DefaultValue;
+				return false;
+			}
+
+			value = Get(target);
+			return true;
+		}
+
 		public bool HasInternalFlag(object target)
 		{
 			if( target == null)

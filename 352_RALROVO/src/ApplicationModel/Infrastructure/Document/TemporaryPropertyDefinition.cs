@@ -119,6 +119,33 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             }
         }
 
+        bool IPropertyDefinitionOverride.TryGetNonDefaultValue(PropertyDefinitionBase prop, out object value)
+        {
+            if (m_Target == null)
+                m_Target = new WeakReference<Ttarget>(null);
+
+            Ttarget target = null;
+
+            // With no live target the property holds its default.
+            if (!m_Target.TryGetTarget(out target))
+            {
+                value = prop.DefaultValue;
+                return false;
+            }
+
+            return TryGetNonDefaultValueImpl(prop, target, out value);
+        }
+
+        /// <summary>
+        /// The target's value when it differs from the default value.
+        /// </summary>
+        protected virtual bool TryGetNonDefaultValueImpl(PropertyDefinitionBase prop, Ttarget target, out object value)
+        {
+            var current = Getter(target);
+            value = current;
+            return !EqualityComparer<T>.Default.Equals(current, DefaultValue);
+        }
+
         void IPropertyDefinitionOverride.Set(PropertyDefinitionBase prop, object value)
         {
             if (m_Target == null)
@@ -131,10 +158,18 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                 // Unset is turned into writing DefaultValue through the setter, because the value
                 // lives in the target rather than in a dictionary.
                 if (value == UnsetValue)
-                    Setter(target, DefaultValue);
+                    ResetValueInternal(target);
                 else
                     Setter(target, (T)value);
             }
+        }
+
+        /// <summary>
+        /// What resetting writes to the target; the base writes DefaultValue through the setter.
+        /// </summary>
+        protected virtual void ResetValueInternal(Ttarget target)
+        {
+            Setter(target, DefaultValue);
         }
 
         void IPropertyDefinitionOverride.Refresh()

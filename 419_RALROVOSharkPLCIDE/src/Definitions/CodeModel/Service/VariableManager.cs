@@ -944,7 +944,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 				m_FieldRoleCache = new Dictionary<Variable, VariableModel.FieldRole>();
 			}
 
-			public static void BuildRoots(VariableManager root, ItemReference originRef, Library library, int buildId)
+			public static void BuildRoots(VariableManager root, ItemReference originRef, RALROVO.SharkPLC.Compiler.STLib.Library library, int buildId)
 			{
 				new SimpleTraverser(new VariableModelBuilder(root, originRef, buildId),
 				                    o => ((LibraryElement)o).Children)

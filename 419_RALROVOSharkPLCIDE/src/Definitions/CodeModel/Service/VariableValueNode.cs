@@ -11,6 +11,7 @@ using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 using ItemReference = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ItemReference;
+using TypeModel = RALROVO.SharkPLC.ImageParser.TypeModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 {

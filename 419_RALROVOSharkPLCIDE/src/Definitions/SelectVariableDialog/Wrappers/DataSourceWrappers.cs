@@ -127,7 +127,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers
             : this(field.Name, field.Type, field.Metadata)
         { }
 
-        public DataSourceFieldWrapper(string fieldName, DataTypeSection type, Metadata meta = Metadata.NONE)
+        public DataSourceFieldWrapper(string fieldName, DataTypeSection type, Metadata meta = Metadata.None)
         {
             m_FieldName = fieldName;
             m_Type = type;
