@@ -9,7 +9,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     /// A grid part that makes the rules of a property for a target (and the object the target was
     /// reached from) in code; null when it has none for it.
     /// </summary>
-    public abstract class SimplePropertyGridRulesGenerator : SimplePropertyGridPart
+    public abstract partial class SimplePropertyGridRulesGenerator : SimplePropertyGridPart
     {
         private static readonly MethodInfo m_Generate = typeof(SimplePropertyGridRulesGenerator)
             .GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
@@ -22,7 +22,11 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             return new SimplePropertyGridRules<T>();
         }
 
-        protected abstract SimplePropertyGridRules GenerateRulesFor<T>(PropertyDefinitionBase<T> prop, object targetSource, object target);
+        /// <summary>The rules of the options added for the target's type (Add), else rules that add nothing.</summary>
+        protected virtual SimplePropertyGridRules GenerateRulesFor<T>(PropertyDefinitionBase<T> prop, object targetSource, object target)
+        {
+            return GenerateRulesFromOptions(prop, targetSource, target) ?? EmptyRules<T>();
+        }
 
         /// <summary>The rules for a property of any type (dispatched on its value type).</summary>
         public SimplePropertyGridRules GenerateRulesFor(PropertyDefinitionBase prop, object targetSource, object target)
