@@ -3,6 +3,7 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.Core.Gettext;
+using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

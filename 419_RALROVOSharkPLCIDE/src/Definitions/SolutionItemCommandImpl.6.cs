@@ -114,7 +114,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                         // The saved value is merged into the image's initial
                                         // value, so the shape and defaults come from the compiled
                                         // image.
-                                        node.UpdateReadValue(vs.MergeValues(kvp.Value), timestamp);
+                                        node.UpdateReadValue(RALROVO.SharkPLC.ImageParser.Utilities.InitValHelpers.MergeValues(vs, kvp.Value), timestamp);
                                         success = true;
                                     }
                                 }

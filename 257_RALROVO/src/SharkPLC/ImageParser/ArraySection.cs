@@ -73,6 +73,19 @@ namespace RALROVO.SharkPLC.ImageParser
 			}
 		}
 
+		/// <summary>
+		/// The element at the index (counted from the first element, 0-based): its type, its offset
+		/// in the array's data, its level below the array's value (one) and its index among the
+		/// array value's sub-values. An index past the end gives an offset at or past Size.
+		/// </summary>
+		public void GetArrayElementIndicies(int index, out DataTypeSection elementType, out int elementOffset, out int depth, out int valueIndex)
+		{
+			elementType = Type;
+			elementOffset = index * Type.Size;
+			depth = 1;
+			valueIndex = index;
+		}
+
 		public override string FormatData(Value val)
 		{
 			var builder = new StringBuilder();

@@ -38,7 +38,12 @@ namespace RALROVO.SharkPLC.ImageParser
 		/// <summary>
 		/// Bit 31 needs the unsigned literal.
 		/// </summary>
-		Internal = 1u << 31
+		Internal = 1u << 31,
+
+		/// <summary>
+		/// The IDE's (419) names of In, Out and Temp.
+		/// </summary>
+		Input = In, Output = Out, Temporary = Temp
 	}
 
 	public enum MethodKind

@@ -4,7 +4,7 @@ using System.Linq;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.STLib.Library;
+using static RALROVO.SharkPLC.Compiler.STLib.Library;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 

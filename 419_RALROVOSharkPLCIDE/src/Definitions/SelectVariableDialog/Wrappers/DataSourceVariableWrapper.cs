@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+using VariableMetadata = RALROVO.SharkPLC.ImageParser.Metadata;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers
 {

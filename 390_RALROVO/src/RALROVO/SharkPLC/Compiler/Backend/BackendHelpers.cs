@@ -1487,7 +1487,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// Arrays, structures, blocks and interfaces count as structured after aliases are unwrapped.
     /// Strings and enumerations do not.
     /// </summary>
-    public static bool IsStructured(Type type)
+    public static bool IsStructured(this Type type)
     {
       type = BackendHelpers.GetTypeBaseType(type);
       return type is FunctionBlockType || type is StructureType || type is InterfaceType || type is ArrayType;

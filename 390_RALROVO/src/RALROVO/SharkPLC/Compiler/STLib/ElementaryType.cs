@@ -48,7 +48,21 @@ namespace RALROVO.SharkPLC.Compiler.STLib
             REAL, LREAL,
             TIME, DATE, TOD, DT,
 
-            LTIME, LDATE, LTOD, LDT
+            LTIME, LDATE, LTOD, LDT,
+
+            // kinds the IDE (419) names that this compiler has no type of: strings and pointers
+            String, Pbyte, Pword, Plong, Pptr, Pbool, Pstring, Ppstring,
+
+            // the IDE's (419) names of the kinds above
+            Sint = SINT, Int = INT, Dint = DINT, Lint = LINT,
+            Usint = USINT, Uint = UINT, Udint = UDINT, Ulint = ULINT,
+            Bool = BOOL,
+            Byte = BYTE, Word = WORD, Dword = DWORD, Lword = LWORD,
+            Real = REAL, Lreal = LREAL,
+            Time = TIME, Date = DATE, Tod = TOD, Dt = DT,
+            TIME_OF_DAY = TOD, TIMEOFDAY = TOD, DATE_AND_TIME = DT,
+            Ltime = LTIME, Ldate = LDATE, Ltod = LTOD, Ldt = LDT,
+            LTIME_OF_DAY = LTOD, LTIMEOFDAY = LTOD, LDATE_AND_TIME = LDT
         }
 
         public const string SINT = "sint",

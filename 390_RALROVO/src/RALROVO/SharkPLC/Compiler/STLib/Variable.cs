@@ -7,7 +7,13 @@ namespace RALROVO.SharkPLC.Compiler.STLib
     /// </summary>
     public class Variable : LibraryElement
     {
-        public enum Kind { Local, Temp, Global, External, In, Out, Inout, InOut, Input, Output, FunctionBlockInstance }
+        public enum Kind
+        {
+            Local, Temp, Global, External, In, Out, Inout, InOut, Input, Output, FunctionBlockInstance,
+            // the IDE's (419) names: kinds of their own, and the names it gives the kinds above
+            Invalid, Default, Variable, ExternalKind, ExtWithDirect,
+            Temporary = Temp, VarTemp = Temp, VarInput = In, VarOutput = Out, VarInOut = InOut
+        }
 
         public enum Modifiers { None, FEdge, REdge, Static, Reference }
 

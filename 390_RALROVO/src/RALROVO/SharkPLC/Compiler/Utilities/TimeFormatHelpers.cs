@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         /// <summary>
         /// convert a time value with 100ns precision into a IEC 61131-3 conform time literal
         /// </summary>
-        public static string TimeToStString(long ticks)
+        public static string TimeToStString(this long ticks)
         {
             // Zero would otherwise produce a bare "t#", because every unit below is written only
             // when it is non-zero.
@@ -105,7 +105,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         /// <summary>
         /// convert an lt time value into a IEC 61131-3 conform lt time literal
         /// </summary>
-        public static string LTimeToStString(long ticks)
+        public static string LTimeToStString(this long ticks)
         {
             if (ticks == 0)
                 return "lt#0s";
