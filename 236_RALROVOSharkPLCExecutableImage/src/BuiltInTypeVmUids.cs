@@ -59,5 +59,10 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		FLOAT64,
 
 		Last = FLOAT64,
+
+		// the IDE's (419) names: the codes of the ST elementary types
+		UsintTypeUid = UINT8, SintTypeUid = SINT8, UintTypeUid = UINT16, IntTypeUid = SINT16,
+		UdintTypeUid = UINT32, DintTypeUid = SINT32, UlintTypeUid = UINT64, LintTypeUid = SINT64,
+		RealTypeUid = FLOAT32, LrealTypeUid = FLOAT64
 	};
 }

@@ -9,6 +9,8 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		Odd,
 		Even,
 		Mark,
-		Space
+		Space,
+		// the IDE's (419) name
+		NOPARITY = None
 	}
 }

@@ -8,6 +8,8 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		None = 0,
 		RtsCts,
 		RtsCtsX,
-		XonXoff
+		XonXoff,
+		// the IDE's (419) names
+		RtsCtsWithSW = RtsCtsX, XOnXOff = XonXoff, XON_XOFF = XonXoff
 	}
 }

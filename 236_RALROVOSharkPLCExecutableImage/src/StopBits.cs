@@ -8,6 +8,8 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		None = 0,
 		One,
 		Two,
-		OnePointFive
+		OnePointFive,
+		// the IDE's (419) name
+		ONESTOPBIT = One
 	}
 }

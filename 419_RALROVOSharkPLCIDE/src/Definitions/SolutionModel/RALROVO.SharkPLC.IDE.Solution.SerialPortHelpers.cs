@@ -385,6 +385,40 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             return (new uint[] { 5, 6, 7, 8, 9 });
         }
 
+        // issue 17: the parity, stop-bits and flow-control lists never came; written as the two above
+        // (the port's capabilities, else every value of the enum).
+        public static Parity[] GetSupportedParity(Item targetChannelOrPlc, ushort comPortNumber)
+        {
+            return GetSupportedValues(targetChannelOrPlc, comPortNumber, portCaps => portCaps.Parity);
+        }
+
+        public static StopBits[] GetSupportedStopBits(Item targetChannelOrPlc, ushort comPortNumber)
+        {
+            return GetSupportedValues(targetChannelOrPlc, comPortNumber, portCaps => portCaps.StopBits);
+        }
+
+        public static SerialPortFlowControl[] GetSupportedFlowControl(Item targetChannelOrPlc, ushort comPortNumber)
+        {
+            return GetSupportedValues(targetChannelOrPlc, comPortNumber, portCaps => portCaps.FlowControl);
+        }
+
+        private static T[] GetSupportedValues<T>(Item targetChannelOrPlc, ushort comPortNumber, Func<SerialPortCapabilities, T[]> values)
+        {
+            var c = targetChannelOrPlc.IsItem("controller") ? targetChannelOrPlc : targetChannelOrPlc.ParentsFirstOrDefault("controller");
+            if (c != null)
+            {
+                var caps = ControllerProperties.HwCapabilities.Get(c);
+                if (caps != null && caps.ConvertPortIdToName(comPortNumber) != string.Empty)
+                {
+                    var portCaps = caps.GetSerialPortCapabilities(comPortNumber);
+                    if (portCaps != null && values(portCaps) != null)
+                        return values(portCaps);
+                }
+            }
+            // The enums also carry the IDE's other names of some values: each value once.
+            return Enum.GetValues(typeof(T)).Cast<T>().Distinct().ToArray();
+        }
+
         /// <summary>
         /// Builds the property grid rules for the port number. The options are recomputed each time
         /// they are generated, so newly added devices appear.
