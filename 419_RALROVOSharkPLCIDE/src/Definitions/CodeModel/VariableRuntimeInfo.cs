@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
             sb.Append(rootName.Value);
 
 
-            var t = Owner.Source.Type;
+            RALROVO.SharkPLC.ImageParser.TypeModel.ITypeDefinition t = Owner.Source.Type;
             var ofs = Offset;
             var length = Length;
             var depth = Depth;
@@ -150,7 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         public VariableModel ResolveVariableModel()
         {
             var rootImg = Owner.Source;
-            var t = rootImg.Type;
+            RALROVO.SharkPLC.ImageParser.TypeModel.ITypeDefinition t = rootImg.Type;
 
             var result = VariableManager.Current.Get(NameHelper.GetModuleName(rootImg), rootImg.GetFullNameIdentifier());
             var root = Owner.RootSegment;
