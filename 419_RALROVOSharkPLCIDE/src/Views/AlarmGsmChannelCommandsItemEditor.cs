@@ -4,9 +4,10 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ExecutableImage;
+using AlarmChannelGsmCommand = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.AlarmChannelGsmCommand;
 
 using AlarmChannelGsmCommand = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.AlarmChannelGsmCommand;
 

@@ -7,9 +7,7 @@ using System.Windows.Input;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.ApplicationModel.ViewService.Services;
 using RALROVO.Core.Collections;
-using RALROVO.Core.DependencyInjection.Attributes;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Gettext;
@@ -17,7 +15,6 @@ using RALROVO.Core.Logging;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Definitions.Services;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using JetBrains.Annotations;
@@ -151,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
                 // Command availability depends on the error state, so WPF is asked to query
                 // CanExecute again.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
         #endregion

@@ -10,7 +10,6 @@ using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
-using RALROVO.ApplicationModel.View.Dialog.Models;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Gettext;
@@ -265,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 DoPropertyChange(ref m_ErrorMessage, nameof(ErrorMessage), value);
                 // Makes WPF re-query CanExecute at once, so commands that depend on the error
                 // state update without waiting for user input.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
 

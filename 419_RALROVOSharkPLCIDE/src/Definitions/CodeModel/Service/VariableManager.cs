@@ -19,7 +19,7 @@ using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
-using RALROVO.SharkPLC.Compiler.Utilities.IdentifierHelpers;
+using static RALROVO.SharkPLC.Compiler.Utilities.IdentifierHelpers;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
@@ -28,6 +28,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 {
@@ -127,7 +128,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 					// The undo item holds the document weakly, so the undo history does not keep a
 					// closed library document alive; once it is collected, undo and redo do
 					// nothing.
-					var weakDocument = libraryDocument.AsWeakRef();
+					var weakDocument = DefferedExtensions.AsWeakRef(libraryDocument);
 					undoRedoContext.UndoManager.AddUndoItem(new DelegatedUndoItem(() =>
 						                                                              {
 							                                                              if (weakDocument.TryGetTarget(out MetadataDocument doc))
