@@ -313,11 +313,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         #endregion SetActiveConfigurationCommand
 
         #region AddDataPointCommand
-        /// <summary>
-        /// This is the default argument pair used when AddDataPoint runs without parameters: the
-        /// item type first, then the initial name.
-        /// </summary>
-        private static readonly string[] m_DefaultAddDataPointParameter = { SharkDeviceTypes.DataPoint, SharkConstants.DefaultDataPointName };
+        // (issue 17: m_DefaultAddDataPointParameter, the names AddDataPoint takes without parameters, is the one
+        // in SolutionItemCommandImpl.3.cs that its callback reads; a second declaration here, read by nothing, was dropped)
 
         [ItemDefinition]
         [Definition("device")]
