@@ -9,7 +9,7 @@ namespace RALROVO.Core.Utility
         /// rounded to a whole number, floating and decimal types the value itself, bool whether it is
         /// not 0.
         /// </summary>
-        public static T SaturatingCast<T>(this double value) where T : unmanaged
+        public static T SaturatingCast<T>(this double value) where T : struct
         {
             if (double.IsNaN(value)) value = 0;
             if (typeof(T) == typeof(double)) return (T)(object)value;
@@ -23,7 +23,7 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>The same from a decimal (a decimal target gets it as it is).</summary>
-        public static T SaturatingCast<T>(this decimal value) where T : unmanaged
+        public static T SaturatingCast<T>(this decimal value) where T : struct
         {
             if (typeof(T) == typeof(decimal)) return (T)(object)value;
             return SaturatingCast<T>((double)value);
