@@ -43,8 +43,5 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		Real32 = Real,
 		Real64 = Lreal,
 		TimeOfDay = Tod,
-		// the IDE's (419) names: DT, and no ST type
-		Dt = DT,
-		Unspecified = NotAvailable,
 	}
 }

@@ -38,12 +38,7 @@ namespace RALROVO.SharkPLC.ImageParser
 		/// <summary>
 		/// Bit 31 needs the unsigned literal.
 		/// </summary>
-		Internal = 1u << 31,
-
-		/// <summary>
-		/// The IDE's (419) names of In, Out and Temp.
-		/// </summary>
-		Input = In, Output = Out, Temporary = Temp
+		Internal = 1u << 31
 	}
 
 	public enum MethodKind

@@ -49,13 +49,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers
                     return Compiler.STLib.Variable.Kind.Global;
                 // Input and Output both set must be tested before either alone; otherwise an
                 // in/out variable would fall into the Input branch and show as Input.
-                if ((m_VariableSection.Metadata & VariableMetadata.Input) ==
-                    VariableMetadata.Input && ((m_VariableSection.Metadata & VariableMetadata.Output) ==
-                    VariableMetadata.Output))
+                if ((m_VariableSection.Metadata & VariableMetadata.In) ==
+                    VariableMetadata.In && ((m_VariableSection.Metadata & VariableMetadata.Out) ==
+                    VariableMetadata.Out))
                     return Compiler.STLib.Variable.Kind.InOut;
-                if ((m_VariableSection.Metadata & VariableMetadata.Input) == VariableMetadata.Input)
+                if ((m_VariableSection.Metadata & VariableMetadata.In) == VariableMetadata.In)
                     return Compiler.STLib.Variable.Kind.In;
-                if ((m_VariableSection.Metadata & VariableMetadata.Output) == VariableMetadata.Output)
+                if ((m_VariableSection.Metadata & VariableMetadata.Out) == VariableMetadata.Out)
                     return Compiler.STLib.Variable.Kind.Out;
                 // Temp is checked only after Input and Output, so a section flagged both Output
                 // and Temp shows as Output.

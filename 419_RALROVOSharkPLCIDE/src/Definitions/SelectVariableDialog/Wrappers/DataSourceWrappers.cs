@@ -161,13 +161,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers
             // be reported as Input only.
             get
             {
-                if (Metadata.HasFlag(Metadata.Input) && Metadata.HasFlag(Metadata.Output))
+                if (Metadata.HasFlag(Metadata.In) && Metadata.HasFlag(Metadata.Out))
                     return Variable.Kind.InOut;
-                else if (Metadata.HasFlag(Metadata.Input))
+                else if (Metadata.HasFlag(Metadata.In))
                     return Variable.Kind.Input;
-                else if (Metadata.HasFlag(Metadata.Output))
+                else if (Metadata.HasFlag(Metadata.Out))
                     return Variable.Kind.Output;
-                else if (Metadata.HasFlag(Metadata.Temporary))
+                else if (Metadata.HasFlag(Metadata.Temp))
                     return Variable.Kind.Temporary;
                 else
                     return Variable.Kind.Local;

@@ -599,7 +599,7 @@ namespace RALROVO.Core.Extensions
           case ElementaryType.Kind.Dint:
             return StTargetType.Dint;
           case ElementaryType.Kind.Dt:
-            return StTargetType.Dt;
+            return StTargetType.DT;
           case ElementaryType.Kind.Dword:
             return StTargetType.Dword;
           case ElementaryType.Kind.Int:
@@ -629,7 +629,7 @@ namespace RALROVO.Core.Extensions
           case ElementaryType.Kind.Word:
             return StTargetType.Word;
           default:
-            return StTargetType.Unspecified;
+            return StTargetType.NotAvailable;
         }
       }
 
@@ -643,7 +643,7 @@ namespace RALROVO.Core.Extensions
           break;
       }
 
-      return StTargetType.Unspecified;
+      return StTargetType.NotAvailable;
     }
 
     /// <summary>
