@@ -1,7 +1,7 @@
 using System.Linq;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
-using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel.DpTableItemProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel.DpTableItemProperties;
 
 namespace RALROVO.SharkPLC.IDE.Views
 {

@@ -3,7 +3,7 @@ using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.SharkPLC.IDE.Definitions;
 using System;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel.DpTableItemProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel.DpTableItemProperties;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Views

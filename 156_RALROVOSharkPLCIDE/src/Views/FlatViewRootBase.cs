@@ -20,7 +20,7 @@ using RALROVO.Core.Base;
 using RALROVO.Core.Collections;
 using RALROVO.Core.DependencyInjection;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Extensions.Functional;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Controls;

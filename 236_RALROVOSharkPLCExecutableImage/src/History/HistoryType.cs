@@ -6,6 +6,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.History
     public enum HistoryType : byte
     {
         Synchronous = 0x00,
-        Asynchronous = 0x01
+        Asynchronous = 0x01,
+        // issue 18: the IDE's third kind (330's history log grid shows the save period for it); the
+        // image has no history class for it, so 330's deploy builds none
+        StreamToFile = 0x02
     }
 }

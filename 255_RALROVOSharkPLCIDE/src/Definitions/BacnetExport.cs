@@ -38,7 +38,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.SetupImage;
+using static RALROVO.SharkPLC.IDE.Definitions.Tasks.SetupImage;
 using RALROVO.SharkPLC.IDE.Definitions.Undo;
 using RALROVO.SharkPLC.IDE.Definitions.View.DataPoints;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;

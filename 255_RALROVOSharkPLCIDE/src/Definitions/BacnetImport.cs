@@ -14,6 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using RALROVO.SharkPLC.ExecutableImage;
 
 namespace RALROVO.SharkPLC.IDE.Definitions

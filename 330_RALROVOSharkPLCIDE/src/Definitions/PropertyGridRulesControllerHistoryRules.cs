@@ -1,5 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HistoryModel;
 using System;

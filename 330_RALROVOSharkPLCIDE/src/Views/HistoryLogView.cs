@@ -11,7 +11,7 @@ using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HistoryModel;
-using RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
 using RALROVO.SharkPLC.IDE.Definitions.Wpf.Rules;
 using RALROVO.SharkPLC.IDE.Services;
 using RALROVO.SharkPLC.IDE.Views;

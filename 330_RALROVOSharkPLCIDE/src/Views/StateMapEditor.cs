@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.HistoryModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using System;
 using System.Collections.Generic;

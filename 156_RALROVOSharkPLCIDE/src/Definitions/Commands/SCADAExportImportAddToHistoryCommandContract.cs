@@ -1,6 +1,6 @@
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.ApplicationModel.Infrastructure.RC;
 using RALROVO.Core.Extensions;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.HwEditor;
 using Microsoft.Practices.Composite.Logging;

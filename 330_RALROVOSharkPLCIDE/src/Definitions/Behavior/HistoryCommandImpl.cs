@@ -11,7 +11,7 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions.Data;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.KeyedSingletonActivityContext;
+using KeyedSingletonActivityContext = RALROVO.ApplicationModel.KeyedSingletonActivityContext;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior {
         static IDefinitionChunk m_AddHistoryCommandImplementation = ItemCommandDefinition.Create<Item, string>(HistoryCommands.AddHistory,
             (x, par) => {
                 var name = GT._("History log");
-                var newItem = (Item) m_Factory.Create(ItemKey.Types.HistoryLog, ItemProperties.NameProperty, name);
+                var newItem = (Item) m_Factory.Create(HistoryItemKeys.HistoryLog, ItemProperties.NameProperty, name);
                 // Gives the new log a name that does not clash with its siblings under the same
                 // parent.
                 var nonColl = Rules.SolutionRules.DetermineNonCollidingNewName(newItem, x, name);
@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior {
         #endregion
         #region RemoveDuplicates
         [ItemDefinition]
-        [Definition(ItemKey.Types.HistoryLog)]
+        [Definition(HistoryItemKeys.HistoryLog)]
         static IDefinitionChunk m_RemoveDuplicatesCommandImplementation = ItemCommandDefinition.Create<Item, string>(HistoryCommands.RemoveDuplicates,
             async (historyLog, par) => {
                 var listSettings = new RemoveHistoryDuplicities();
@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior {
         #endregion
         #region DownloadHistory
         [ItemDefinition]
-        [Definition(ItemKey.Types.HistoryLog)]
+        [Definition(HistoryItemKeys.HistoryLog)]
         static IDefinitionChunk m_DownloadHistoryCommandImplementation = ItemCommandDefinition.Create<Item, string>(HistoryCommands.DownloadHistory,
             async (historyLog, par) => {
                 // One entry per distinct target controller of the log's probes, each one selected
@@ -143,7 +143,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior {
             },
             (items, par) => {
                 // Enabled only when every selected item is a history log.
-                return items != null && items.All(item => item.IsItem(ItemKey.Types.HistoryLog));
+                return items != null && items.All(item => item.IsItem(HistoryItemKeys.HistoryLog));
             });
 
 
@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior {
         #endregion
         #region Clear
         [ItemDefinition]
-        [Definition(ItemKey.Types.HistoryLog)]
+        [Definition(HistoryItemKeys.HistoryLog)]
         static IDefinitionChunk m_ClearCommandImplementation = ItemCommandDefinition.Create<Item, string>(BaseCommands.Clear,
             (x, par) => {
                 // The cast assumes the document of a history log item is a HistoryLogDocument.

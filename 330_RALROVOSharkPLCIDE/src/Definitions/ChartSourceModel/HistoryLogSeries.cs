@@ -112,8 +112,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
         {
             if (args.Action == NotifyCollectionChangedAction.Add && args.NewItems != null)
             {
-                foreach (DateTime item in args.NewItems)
+                foreach (HistoryLogTimestamp stamp in args.NewItems)
                 {
+                    var item = stamp.Timestamp;
                     // A timestamp with no logged value for this probe still drives the
                     // visible-range logic below.
                     var value = HistoryLogDocument.GetValueOrNull(item, Probe);
@@ -381,9 +382,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
         }
 
         /// <summary>
-        /// IsSupportedType calls Any on this array, which throws if the array is still null.
+        /// The kinds Initialize gives a data series.
         /// </summary>
-        private static ElementaryType.Kind[] m_SupportedElemetaryTypeKinds;
+        private static ElementaryType.Kind[] m_SupportedElemetaryTypeKinds = new[]
+        {
+            ElementaryType.Kind.BOOL, ElementaryType.Kind.UDINT, ElementaryType.Kind.DWORD, ElementaryType.Kind.ULINT, ElementaryType.Kind.LWORD,
+            ElementaryType.Kind.UINT, ElementaryType.Kind.WORD, ElementaryType.Kind.USINT, ElementaryType.Kind.BYTE, ElementaryType.Kind.SINT,
+            ElementaryType.Kind.INT, ElementaryType.Kind.DINT, ElementaryType.Kind.LINT, ElementaryType.Kind.REAL, ElementaryType.Kind.LREAL
+        };
 
         public static bool IsSupportedType(Compiler.STLib.Type type)
         {

@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.HistoryModel;
-using RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     class DownloadHistoryResult : TaskBundleParameters
     {
         public DownloadHistoryControllerItem[] Controllers;
-        public Document.Item HistoryLog;
+        public Item HistoryLog;
         public string FileName = "";
         public char Separator = ';';
         public Encoding FileEncoding = Encoding.UTF8;
@@ -233,7 +233,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 TaskInstance.Current.OperationResult = TaskOperationResult.Failure;
                 TaskInstance.Current.CompletionStatus = 100;
 
-                DeployTask.EmitError(param.HistoryLog, new Document.Item[0], exc.Message);
+                DeployTask.EmitError(param.HistoryLog, new Item[0], exc.Message);
             }
         }
 
@@ -352,7 +352,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
         }
 
-        private static string GetColumnName(Document.Item plc, string rtId, VariableModel varModel)
+        private static string GetColumnName(Item plc, string rtId, VariableModel varModel)
         {
             string fullName = varModel.VariableFullNameEscaped;
             // A field path, when present, is appended to the escaped name, e.g. a member of a

@@ -1,5 +1,5 @@
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using RALROVO.SharkPLC.IDE.Views.Dialog.NewHmiTemplateDialog;
+using static RALROVO.SharkPLC.IDE.Views.Dialog.NewHmiTemplateDialog;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 {

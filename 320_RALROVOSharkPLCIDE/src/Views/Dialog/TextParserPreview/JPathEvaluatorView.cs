@@ -11,7 +11,7 @@ using RALROVO.Core.JPath.Tokens;
 using RALROVO.Core.JPath.Utility;
 using RALROVO.Core.Nt.Collections;
 using RALROVO.Core.Utility;
-using RALROVO.Core.Utility.JsonLexer;
+using static RALROVO.Core.Utility.JsonLexer;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
