@@ -1,0 +1,13 @@
+namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
+{
+    /// <summary>
+    /// What change of a value a history profile with hysteresis records (issue 18: never came; written
+    /// from its callers: the history profile's Hysteresis property, AnyChange by default, and its display names).
+    /// </summary>
+    public enum HysteresisTrigger
+    {
+        AnyChange,
+        AbsoluteChange,
+        PercentualChange
+    }
+}
