@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.ExecutableImage.History;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
