@@ -8,7 +8,7 @@ using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using Ioc = Microsoft.Practices.ServiceLocation.ServiceLocator;
+using Ioc = CommonServiceLocator.ServiceLocator;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
