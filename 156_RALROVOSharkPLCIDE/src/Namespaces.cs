@@ -18,7 +18,6 @@ namespace RALROVO.ApplicationModel.Definitions.ViewModel.PropertyEditor.Editors.
 namespace RALROVO.ApplicationModel.Definitions.ViewModel.PropertyEditor.Editors.DropDown { }
 namespace RALROVO.ApplicationModel.Infrastructure.Compatibility { }
 namespace RALROVO.ApplicationModel.Infrastructure.Document.AsyncMessaging { }
-namespace RALROVO.ApplicationModel.Infrastructure.Metadata { }
 namespace RALROVO.ApplicationModel.Infrastructure.Services { }
 namespace RALROVO.ApplicationModel.Infrastructure.Task { }
 namespace RALROVO.ApplicationModel.Infrastructure.Undo { }
@@ -71,16 +70,12 @@ namespace RALROVO.SCADA.Shared.Module { }
 namespace RALROVO.SharkPLC.Compiler.Data { }
 namespace RALROVO.SharkPLC.Compiler.Definitions { }
 namespace RALROVO.SharkPLC.ExecutableImage.Serialization { }
-namespace RALROVO.SharkPLC.IDE.Application.ValueEditors { }
 namespace RALROVO.SharkPLC.IDE.Builds { }
-namespace RALROVO.SharkPLC.IDE.Compiler { }
-namespace RALROVO.SharkPLC.IDE.Compiler.Data { }
 namespace RALROVO.SharkPLC.IDE.Configuration { }
 namespace RALROVO.SharkPLC.IDE.Configuration.Providers { }
 namespace RALROVO.SharkPLC.IDE.Definitions.AddOnModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.CompileModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.CompilerModel { }
-namespace RALROVO.SharkPLC.IDE.Definitions.ComponentModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.CustomEquipment { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Documents { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Folders { }
@@ -88,7 +83,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Helpers { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.Model { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.Properties { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Project { }
-namespace RALROVO.SharkPLC.IDE.Definitions.HmiData { }
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.IDE613 { }
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Data { }
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiScripts { }
@@ -101,7 +95,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SCADAModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Services { }
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Commands { }
 namespace RALROVO.SharkPLC.IDE.Definitions.TableTemplateModel { }
-namespace RALROVO.SharkPLC.IDE.Definitions.Workspace { }
 namespace RALROVO.SharkPLC.IDE.Definitions.ZipArchives { }
 namespace RALROVO.SharkPLC.IDE.Domains { }
 namespace RALROVO.SharkPLC.IDE.Domains.Configuration.Termination { }
@@ -119,7 +112,6 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.PropertyController { }
 namespace RALROVO.SharkPLC.IDE.ImageParser.Exceptions { }
 namespace RALROVO.SharkPLC.IDE.ImageParser.Utilities.Export { }
 namespace RALROVO.SharkPLC.IDE.Infrastructure.Services { }
-namespace RALROVO.SharkPLC.IDE.LibraryModel.ChoiceGroup { }
 namespace RALROVO.SharkPLC.IDE.Managers.LibraryBrowser.LibraryModel { }
 namespace RALROVO.SharkPLC.IDE.Notifications { }
 namespace RALROVO.SharkPLC.IDE.Notifications.Data { }
@@ -147,4 +139,3 @@ namespace RALROVO.SharkPLC.IDE.Variables { }
 namespace RALROVO.SharkPLC.IDE.Views.LibraryEditor.Task.Scada { }
 namespace RALROVO.SharkPLC.IDE.WpfControls.TextPreview.Data { }
 namespace RALROVO.SharkPLC.SoftMemory { }
-namespace SCADA.Data.BasicDPProperties.ValueProperties { }

@@ -69,9 +69,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Utils { }
 namespace RALROVO.SharkPLC.IDE.Definitions.ValueEditor { }
 namespace RALROVO.SharkPLC.IDE.Definitions.View.DataPoints { }
 namespace RALROVO.SharkPLC.IDE.Languages { }
-namespace RALROVO.SharkPLC.IDE.SolutionDocument { }
-namespace RALROVO.SharkPLC.IDE.SolutionModel.Compiler { }
-namespace RALROVO.SharkPLC.IDE.SolutionModel.Language.BaseTypes.Collections { }
 namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor.Commands { }
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser.Commands { }
 namespace RALROVO.SharkPLC.ImageParser.Library { }

@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Persistence;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.SharkPLC.IDE.LibraryModel.ChoiceGroup;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
 {

@@ -17,6 +17,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
     /// </summary>
     public interface IStTypeScadaStateMappingsDescriptor : IStTypeDescriptor, IScadaStateMappingsDescriptor
     {
-        StateMappings<ScadaStateMapping> GetDefaultScadaStateMappings(Compiler.STLib.Type type);
+        StateMappings<ScadaStateMapping> GetDefaultScadaStateMappings(global::RALROVO.SharkPLC.Compiler.STLib.Type type);
     }
 }

@@ -36,7 +36,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView;
 using RALROVO.SharkPLC.IDE.Definitions.Terminal;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
-using RALROVO.SharkPLC.IDE.Definitions.Workspace;
 using RALROVO.SharkPLC.IDE.Definitions.ZipArchives;
 using RALROVO.SharkPLC.IDE.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Properties;

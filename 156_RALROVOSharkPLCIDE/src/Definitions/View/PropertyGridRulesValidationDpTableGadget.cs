@@ -13,6 +13,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
 using RALROVO.SharkPLC.IDE.Definitions.Task;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.ImageParser;
+using System;
 using System.ComponentModel.Composition;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Extensions;
 

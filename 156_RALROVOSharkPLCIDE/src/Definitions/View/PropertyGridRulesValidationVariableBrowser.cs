@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.IDE.Definitions.ComponentModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;

@@ -14,9 +14,6 @@ using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Languages;
-using RALROVO.SharkPLC.IDE.SolutionDocument;
-using RALROVO.SharkPLC.IDE.SolutionModel.Compiler;
-using RALROVO.SharkPLC.IDE.SolutionModel.Language.BaseTypes.Collections;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 {
