@@ -15,6 +15,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.ImageParser;
 using System;
 using System.ComponentModel.Composition;
+using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
