@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Views
         {
             get
             {
-                return ToolViewDock.DockBottom;
+                return ToolViewDock.Bottom;
             }
         }
         public BitmapSource Icon

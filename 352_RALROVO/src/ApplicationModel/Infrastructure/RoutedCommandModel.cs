@@ -28,7 +28,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
 		/// This constructor sets no before or after hooks, so BeforeExecute returns true and
 		/// AfterExecute does nothing.
 		/// </summary>
-		public RoutedCommandModel(RoutedCommand command, Action<T> executeHandler, Func<T, Boolean> canExecuteHandler)
+		public RoutedCommandModel(RoutedCommand command, Action<T> executeHandler, Func<T, Boolean> canExecuteHandler = null)
 			: base(executeHandler, canExecuteHandler)
 		{
 			this.Command = command;

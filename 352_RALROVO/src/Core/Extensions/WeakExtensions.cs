@@ -70,7 +70,7 @@ namespace RALROVO.Core.Extensions
         /// Calls the handler with the source when the named property changes (any property when
         /// the name is empty or null).
         /// </summary>
-        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T> handler, string propertyName)
+        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T> handler, string propertyName = null)
             where T : INotifyPropertyChanged
         {
             var subscription = new Subscription(handler);

@@ -30,6 +30,15 @@ namespace RALROVO.Core.Utility
             return true;
         }
 
+        /// <summary>
+        /// As DoPropertyChange, the value first and the property by default the calling one (the
+        /// name the IDE modules' setters use: ChangeProperty(ref m_Field, value)).
+        /// </summary>
+        protected bool ChangeProperty<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            return DoPropertyChange(ref field, propertyName, value);
+        }
+
         /// <summary>As above, the property named by the expression (() =&gt; Property).</summary>
         protected bool DoPropertyChange<T>(ref T field, Expression<Func<T>> property, T value)
         {

@@ -96,7 +96,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         /// runtime type can be assigned to T. Asking for int on a key that holds List&lt;int&gt;,
         /// or the other way round, returns defaultValue.
         /// </summary>
-        public T TryGetValue<T>(string key, T defaultValue)
+        public T TryGetValue<T>(string key, T defaultValue = default(T))
         {
             key = key.ToLowerInvariant();
             var tmp = m_Caps.Where(x => x.Name == key).FirstOrDefault();

@@ -441,7 +441,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
             ComparisonKey = Tuple.Create("Name"),
 
             Sort = Sort.Create<String>(x =>
-                        ValueTuple.Create((x as AlarmChannelView).Name, true)),
+                        Tuple.Create((x as AlarmChannelView).Name, true)),
             Filter = ContainFilter.Create<String>(x =>
                         ValueTuple.Create((x as AlarmChannelView).Name, true)),
 
@@ -454,7 +454,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
             ComparisonKey = Tuple.Create("Type"),
 
             Sort = Sort.Create<String>(x =>
-                        ValueTuple.Create((x as AlarmChannelView).ChannelKind.ToString(), true)),
+                        Tuple.Create((x as AlarmChannelView).ChannelKind.ToString(), true)),
             Filter = ContainFilter.Create<String>(i =>
                         ValueTuple.Create((i as AlarmChannelView).ChannelKind.ToString(), true)),
 

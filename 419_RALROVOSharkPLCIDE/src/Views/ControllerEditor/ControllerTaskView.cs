@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 			}
 			set
 			{
-				DoPropertyChange(ref m_Name, _ => Name, value);
+				DoPropertyChange(ref m_Name, () => Name, value);
 				// HasChange is set even when the value is unchanged.
 				HasChange = true;
 			}
@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 			private set
 			{
 				//Unsubscribe from the current event.
-				DoPropertyChange(ref m_ParametersView, x => x.ParametersView, value);
+				DoPropertyChange(ref m_ParametersView, () => ParametersView, value);
 				// Drops the handler on the previous parameters so that edits to a replaced object
 				// no longer mark this task as changed.
 				if (m_ParamsSubscription != null) m_ParamsSubscription.Dispose();
@@ -87,7 +87,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 			}
 			private set
 			{
-				DoPropertyChange(ref m_HasChange, m => m.HasChange, value);
+				DoPropertyChange(ref m_HasChange, () => HasChange, value);
 			}
 		}
 		public RALROVO.SharkPLC.ExecutableImage.TaskType TaskType
@@ -135,7 +135,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 			}
 			set
 			{
-				DoPropertyChange(ref m_TaskCategory, x => x.TaskCategory, value);
+				DoPropertyChange(ref m_TaskCategory, () => TaskCategory, value);
 				HasChange = true;
 			}
 		}
@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 			}
 			set
 			{
-				DoPropertyChange(ref m_Priority, x => x.Priority, value);
+				DoPropertyChange(ref m_Priority, () => Priority, value);
 				HasChange = true;
 			}
 		}
@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 				// whose id did not change.
 				if (m_Id != value)
 				{
-					DoPropertyChange(ref m_Id, x => x.Id, value);
+					DoPropertyChange(ref m_Id, () => Id, value);
 					HasChange = true;
 				}
 			}

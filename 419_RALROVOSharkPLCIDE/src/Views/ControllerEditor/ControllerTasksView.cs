@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
         public bool HasChange
         {
             get { return m_HasChange; }
-            private set { DoPropertyChange(ref m_HasChange, x => x.HasChange, value); }
+            private set { DoPropertyChange(ref m_HasChange, () => HasChange, value); }
         }
         #endregion
 

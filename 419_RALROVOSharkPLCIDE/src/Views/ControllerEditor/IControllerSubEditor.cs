@@ -3,7 +3,7 @@ using RALROVO.ApplicationModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 {
-	public interface IControllerSubEditor : IViewModel
+	public interface IControllerSubEditor : IViewModel, IChild<object>
 	{
 		/// <summary>
 		/// Controller editor page with a name and an icon.

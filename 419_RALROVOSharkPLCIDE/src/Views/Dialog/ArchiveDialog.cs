@@ -14,6 +14,7 @@ using RALROVO.Controls.Wpf;
 
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
+using ArchiveSettingsModel = RALROVO.SharkPLC.IDE.Definitions.ArchiveSettingsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Solution.Resources;
 

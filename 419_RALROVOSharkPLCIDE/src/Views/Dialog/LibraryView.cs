@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		}
 
 		public LibraryView(Library item)
-			: base(item: item, name: string.Empty)
+			: base(string.Empty, item)
 		{
 			ParentInfo = new ParentInfo();
 			m_Lookup = GlobalContext.LookupManager.GetLookup(this, true);

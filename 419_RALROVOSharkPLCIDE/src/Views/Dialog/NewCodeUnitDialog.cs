@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             get { return m_SelectedCodeUnitKind; }
             set
             {
-                DoPropertyChange(ref m_SelectedCodeUnitKind, value);
+                ChangeProperty(ref m_SelectedCodeUnitKind, value);
                 UpdateResult();
             }
         }
@@ -57,7 +57,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             get { return m_SelectedLanguage; }
             set
             {
-                DoPropertyChange(ref m_SelectedLanguage, value);
+                ChangeProperty(ref m_SelectedLanguage, value);
                 UpdateResult();
             }
         }
@@ -93,7 +93,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             // child immediately clears HasResult.
             private set
             {
-                DoPropertyChange(ref m_CheckUniqueErrorMessage, value);
+                ChangeProperty(ref m_CheckUniqueErrorMessage, value);
                 UpdateResult();
             }
         }

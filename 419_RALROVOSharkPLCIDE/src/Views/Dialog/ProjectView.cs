@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		}
 
 		public ProjectView(Item item)
-			: base(item: item, name: string.Empty)
+			: base(string.Empty, item)
 		{
 			ParentInfo = new ParentInfo();
 			m_Lookup = GlobalContext.LookupManager.GetLookup(this, true);

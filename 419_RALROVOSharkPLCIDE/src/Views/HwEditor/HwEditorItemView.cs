@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HwEditor
         // raising a change notification.
         get => m_IsExpandable = Children.FirstOrDefault() != null;
 
-        private set => DoPropertyChange(ref m_IsExpandable, value);
+        private set => ChangeProperty(ref m_IsExpandable, value);
       }      
 
       private bool m_IsExpanded;
@@ -246,12 +246,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HwEditor
 
             if (null == root)
             {
-              DoPropertyChange(ref m_IsExpanded, value);
+              ChangeProperty(ref m_IsExpanded, value);
             }else if (value)
             {
               // The flag is set before adding, because AddVisibleChildren only walks the children
               // while IsExpanded is true.
-              DoPropertyChange(ref m_IsExpanded, value);
+              ChangeProperty(ref m_IsExpanded, value);
               AddVisibleChildren(root);
             }
             else
@@ -259,7 +259,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HwEditor
               // Children are removed before the flag is cleared, because RemoveVisibleChildren
               // only acts while IsExpanded is still true.
               RemoveVisibleChildren(root);
-              DoPropertyChange(ref m_IsExpanded, value);
+              ChangeProperty(ref m_IsExpanded, value);
             }
           }
         }

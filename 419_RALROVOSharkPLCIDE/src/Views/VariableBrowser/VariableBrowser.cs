@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
         {
             get
             {
-                return ToolViewDock.DockLeft;
+                return ToolViewDock.Left;
             }
         }
 

@@ -119,14 +119,14 @@ namespace RALROVO.ApplicationModel.View.Dialog
 		/// <returns>
 		/// <see cref="IDialogLogic{T}"/> containing valid value.
 		/// </returns>
-		public static IDialogLogic<T> Create(String label, String hint, params Func<T, Tuple<Boolean, String>>[] isValueValid)
+		public static ValueDialog<T> Create(String label, String hint, params Func<T, Tuple<Boolean, String>>[] isValueValid)
 		{
 			// The static hint is stored in m_Hint through the Hint setter, which makes it the
 			// fallback for an empty dynamic hint.
 			return ValueDialog<T>.Create(label, hint, null, isValueValid) as ValueDialog<T>;
 		}
 
-		public static IDialogLogic<T> Create(String label, String staticHint, Func<T,String> valueHinter, params Func<T, Tuple<Boolean, String>>[] isValueValid)
+		public static ValueDialog<T> Create(String label, String staticHint, Func<T,String> valueHinter, params Func<T, Tuple<Boolean, String>>[] isValueValid)
 		{
 			// A value hinter set after Create's first UpdateResult takes effect only from the next
 			// Value or Label change.
@@ -136,7 +136,7 @@ namespace RALROVO.ApplicationModel.View.Dialog
 			return dialog;
 		}
 
-		public static IDialogLogic<T> Create( String label, params Func<T, Tuple<Boolean, String>>[] isValueValid)
+		public static ValueDialog<T> Create( String label, params Func<T, Tuple<Boolean, String>>[] isValueValid)
 		{
 			ValueDialog<T> handle = null;
 			// Checks run in order and stop at the first failure, whose message becomes
