@@ -35,12 +35,13 @@ namespace RALROVO.ApplicationModel.Infrastructure
         }
 
         // The sequence operations the predicates evaluate; instance methods, so they are taken
-        // before the predicate-building extensions of the same names.
-        public bool All( Func<object, bool> predicate ) { return Value.All( predicate ); }
+        // before the predicate-building extensions of the same names; internal, so the modules'
+        // menu definitions (PredicateSources.Contexts.Any(x => ...)) get the extensions' predicates.
+        internal bool All( Func<object, bool> predicate ) { return Value.All( predicate ); }
 
-        public bool Any( Func<object, bool> predicate ) { return Value.Any( predicate ); }
+        internal bool Any( Func<object, bool> predicate ) { return Value.Any( predicate ); }
 
-        public IEnumerable<object> Where( Func<object, bool> predicate ) { return Value.Where( predicate ); }
+        internal IEnumerable<object> Where( Func<object, bool> predicate ) { return Value.Where( predicate ); }
 
         public object FirstOrDefault() { return Value.FirstOrDefault(); }
 

@@ -14,6 +14,11 @@ namespace RALROVO.ApplicationModel.View.Sorting
         {
         }
 
+        /// <summary>The value and whether it is defined as a value tuple, as the modules' sorts give it.</summary>
+        public Sort(Func<object, (T, bool)> targetValue) : base(x => { var value = targetValue(x); return Tuple.Create(value.Item1, value.Item2); })
+        {
+        }
+
         /// <summary>
         /// Ordering: undefined values, then null values, then CompareTo. The null checks only
         /// matter for reference types.
