@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -115,11 +116,13 @@ namespace RALROVO.Core.Extensions
 
         /// <summary>
         /// Calls <paramref name="added"/> for each item added, <paramref name="removed"/> for each
-        /// item removed (both for a replaced one) and <paramref name="reset"/> on a reset.
+        /// item removed (both for a replaced one) and <paramref name="reset"/> on a reset. The
+        /// source is any sequence that announces its changes (an observable collection, a lookup's
+        /// items): its callers hand it over as a plain sequence.
         /// </summary>
-        public static IDisposable AddCollectionChangedHandler<T>(this IObservableEnumerable<T> source, Action<T> added, Action<T> removed, Action reset)
+        public static IDisposable AddCollectionChangedHandler<T>(this IEnumerable<T> source, Action<T> added, Action<T> removed, Action reset)
         {
-            return source.AddCollectionChangedHandler((sender, args) => Dispatch(args, added, removed, null, reset));
+            return ((INotifyCollectionChanged)source).AddCollectionChangedHandler((sender, args) => Dispatch(args, added, removed, null, reset));
         }
 
         /// <summary>

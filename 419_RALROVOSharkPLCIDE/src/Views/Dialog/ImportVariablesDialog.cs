@@ -207,7 +207,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
             if (m_ControllerSelectionDialog != null)
             {
-                m_ControllerSelectionDialog.Dispose();
+                ((IDisposable)m_ControllerSelectionDialog).Dispose();
                 m_ControllerSelectionDialog = null;
             }
 

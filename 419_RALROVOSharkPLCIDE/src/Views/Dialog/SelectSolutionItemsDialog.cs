@@ -1,6 +1,7 @@
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.Dialog;
+using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using System;
 using System.Collections.Generic;

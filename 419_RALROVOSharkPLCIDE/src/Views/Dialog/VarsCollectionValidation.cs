@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             m_Results = results;
 
             var textCompound = "";
-            foreach (var result in m_Results)
+            foreach (System.Collections.Generic.KeyValuePair<RALROVO.SharkPLC.Compiler.Utilities.IIdentifier, ValidationError> result in m_Results)
             {
                 var text = "";
                 // Each entry maps a key to one error kind; only Key.Value is used as the displayed

@@ -102,7 +102,7 @@ namespace RALROVO.Core.Extensions
         /// <summary>
         /// The key comes from KeyManager, which is asked to get or create it for this object.
         /// </summary>
-        public static Collections.WeakReferenceKey<T> AsWeakKey<T>(this T o) 
+        public static Core.Collections.WeakReferenceKey<T> AsWeakKey<T>(this T o) 
             where T : class
         {
             return KeyManager.GetCreateWeakRefKey(o);
@@ -119,8 +119,8 @@ namespace RALROVO.Core.Extensions
             // Accepts a typed weak key, a plain WeakReference or the object itself; a collected
             // target comes back as null, and a plain object of another type makes the final cast
             // throw.
-            return o is Collections.WeakReferenceKey<T> ? 
-                ((Collections.WeakReferenceKey<T>)o).Target : 
+            return o is Core.Collections.WeakReferenceKey<T> ? 
+                ((Core.Collections.WeakReferenceKey<T>)o).Target : 
                 (o is WeakReference ?
                     (T)((WeakReference)o).Target :
                     (T)o);
