@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.Events;
@@ -33,15 +34,15 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
         public void SetCurrent(string kind, ModeIdentity mode)
         {
+            ModeIdentity current;
             lock (m_Current)
             {
-                ModeIdentity current;
                 if (m_Current.TryGetValue(kind, out current) && Equals(current, mode))
                     return;
                 m_Current[kind] = mode;
             }
             if (kind == "editing")
-                ApplicationEvents.EditingModeChangedEvent.Publish(mode);
+                ApplicationEvents.EditingModeChangedEvent.Publish(Tuple.Create(current, mode));
         }
     }
 }

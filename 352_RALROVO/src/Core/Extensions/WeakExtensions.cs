@@ -68,10 +68,17 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// Calls the handler with the source when the named property changes (any property when
-        /// the name is empty or null).
+        /// Calls the handler with the source when a named property changes (any property when
+        /// no name, or an empty or null one, is given).
         /// </summary>
-        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T> handler, string propertyName = null)
+        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T> handler, params string[] propertyNames)
+            where T : INotifyPropertyChanged
+        {
+            return source.AddPropertyChangedHandler((Action<T, string>)((x, name) => handler(x)), propertyNames);
+        }
+
+        /// <summary>As above, the handler given the source and the changed property's name.</summary>
+        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T, string> handler, params string[] propertyNames)
             where T : INotifyPropertyChanged
         {
             var subscription = new Subscription(handler);
@@ -85,8 +92,8 @@ namespace RALROVO.Core.Extensions
                     source.PropertyChanged -= listener;
                     return;
                 }
-                if (string.IsNullOrEmpty(propertyName) || string.IsNullOrEmpty(args.PropertyName) || args.PropertyName == propertyName)
-                    ((Action<T>)s.Handler)(source);
+                if (propertyNames == null || propertyNames.Length == 0 || propertyNames.Any(string.IsNullOrEmpty) || string.IsNullOrEmpty(args.PropertyName) || propertyNames.Contains(args.PropertyName))
+                    ((Action<T, string>)s.Handler)(source, args.PropertyName);
             };
             source.PropertyChanged += listener;
             subscription.Unsubscribe = () => source.PropertyChanged -= listener;

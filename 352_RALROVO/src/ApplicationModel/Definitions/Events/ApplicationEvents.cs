@@ -17,8 +17,8 @@ namespace RALROVO.ApplicationModel.Definitions.Events
         /// <summary>The application has started (published with false once the modules are initialized).</summary>
         public static readonly EventDefinition<bool> ApplicationInitializedEvent = new EventDefinition<bool>();
 
-        /// <summary>The editing mode has changed (the new mode).</summary>
-        public static readonly EventDefinition<ModeIdentity> EditingModeChangedEvent = new EventDefinition<ModeIdentity>();
+        /// <summary>The editing mode has changed: (the old mode, null when none was set; the new mode), as 240 and 419 read it.</summary>
+        public static readonly EventDefinition<Tuple<ModeIdentity, ModeIdentity>> EditingModeChangedEvent = new EventDefinition<Tuple<ModeIdentity, ModeIdentity>>();
 
         /// <summary>A property of an object has been set.</summary>
         public static readonly EventDefinition<(object Target, PropertyDefinitionBase Property)> PropertyChangedEvent = new EventDefinition<(object Target, PropertyDefinitionBase Property)>();
