@@ -14,8 +14,8 @@ namespace RALROVO.ApplicationModel.View.Sorting
         {
         }
 
-        /// <summary>The value and whether it is defined as a value tuple, as the modules' sorts give it.</summary>
-        public Sort(Func<object, (T, bool)> targetValue) : base(x => { var value = targetValue(x); return Tuple.Create(value.Item1, value.Item2); })
+        /// <summary>The value as a value tuple (the form the modules' sorts are written in).</summary>
+        public Sort(Func<object, (T, bool)> targetValue) : base(x => { var v = targetValue(x); return Tuple.Create(v.Item1, v.Item2); })
         {
         }
 
