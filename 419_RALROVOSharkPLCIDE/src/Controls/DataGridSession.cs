@@ -747,9 +747,9 @@ namespace RALROVO.SharkPLC.IDE.Controls
                 m_Columns.Add(column, info);
                 info.AddSubscription(
                     new DependencyPropertySubscription(
-                        obj: column,
+                        valueSource: column,
                         property: DataGridSessionExtension.DataGridSessionColumnIdentifierProperty,
-                        onPropertyChanged: (sender, args) => { this.OnUncertainColumnIdentifierChanged(sender as System.Windows.Controls.DataGridColumn); },
+                        valueChangedCallback: (sender, args) => { this.OnUncertainColumnIdentifierChanged(sender as System.Windows.Controls.DataGridColumn); },
                         raiseOnInitialValue: true
                         )
                     );
@@ -1048,9 +1048,9 @@ namespace RALROVO.SharkPLC.IDE.Controls
                 if( m_Columns.TryGetValue(column, out info))
                 {
                     info.AddSubscription( new DependencyPropertySubscription(
-                            obj: column,
+                            valueSource: column,
                             property: property,
-                            onPropertyChanged: (x, y) => { this.WatchedPropertyChangedCallback(x, y, property); },
+                            valueChangedCallback: (x, y) => { this.WatchedPropertyChangedCallback(x, y, property); },
                             raiseOnInitialValue: raiseOnInitialValue) );                    
                 }
             }

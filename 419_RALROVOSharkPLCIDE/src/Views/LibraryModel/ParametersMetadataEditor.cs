@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Views.LibraryModel
             InnerParameters = new ObservableCollectionEx<ParameterMetadataEditor>();
             ViewSource = new CollectionViewSource();
 
-            ViewSource.BeginInit();
+            ((ISupportInitialize)ViewSource).BeginInit();
             ViewSource.Source = InnerParameters;
 
             ViewSource.GroupDescriptions.Add(new PropertyGroupDescription
@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Views.LibraryModel
             ViewSource.SortDescriptions.Add(new SortDescription(nameof(ParameterMetadataEditor.Name),
                 ListSortDirection.Ascending));
 
-            ViewSource.EndInit();
+            ((ISupportInitialize)ViewSource).EndInit();
 
             Parameters = ViewSource.View;
         }
