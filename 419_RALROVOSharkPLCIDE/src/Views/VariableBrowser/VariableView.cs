@@ -134,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 
       if (HasChildrenCreated)
       {
-        var children = Children;
+        var children = Children.ToList();
         for (int i = 0; i < children.Count; i++)
           ((VariableView)children[i]).UpdateVariableRuntimeViews(controller, node);
       }
@@ -156,7 +156,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 
       if (HasChildrenCreated)
       {
-        var children = Children;
+        var children = Children.ToList();
         for (int i = 0; i < children.Count; i++)
         {
           var child = (VariableView)children[i];
@@ -547,7 +547,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 
     private void SetManualModeToChildren(bool value)
     {
-      var children = Children;
+      var children = Children.ToList();
       for (int i = 0; i < children.Count; i++)
         ((VariableView)children[i]).ManualModesFromParent = value;
     }
@@ -829,7 +829,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     {
       if (IsExpanded)
       {
-        var children = Children;
+        var children = Children.ToList();
 
         counter += children.Count;
         if (counter > threshold)
