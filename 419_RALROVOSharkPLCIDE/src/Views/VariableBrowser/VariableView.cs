@@ -806,7 +806,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     {
       int visibleChildrenCount = 0;
       if (CheckVisibleThreshold(ref visibleChildrenCount, AddThreshold))
-        return Parent.FlatView.DeferNotifications();
+        return ((ObservableCollectionEx<VariableView>)Parent.FlatView).DeferNotifications();
 
       return DefaultDisposable.Instance;
     }
@@ -815,7 +815,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     {
       int visibleChildrenCount = 0;
       if (CheckVisibleThreshold(ref visibleChildrenCount, RemoveThreshold))
-        return Parent.FlatView.DeferNotifications();
+        return ((ObservableCollectionEx<VariableView>)Parent.FlatView).DeferNotifications();
 
       return DefaultDisposable.Instance;
     }
