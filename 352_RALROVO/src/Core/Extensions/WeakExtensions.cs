@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -67,10 +68,17 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// Calls the handler with the source when the named property changes (any property when
-        /// the name is empty or null).
+        /// Calls the handler with the source when a named property changes (any property when
+        /// no name, or an empty or null one, is given).
         /// </summary>
-        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T> handler, string propertyName)
+        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T> handler, params string[] propertyNames)
+            where T : INotifyPropertyChanged
+        {
+            return source.AddPropertyChangedHandler((Action<T, string>)((x, name) => handler(x)), propertyNames);
+        }
+
+        /// <summary>As above, the handler given the source and the changed property's name.</summary>
+        public static IDisposable AddPropertyChangedHandler<T>(this T source, Action<T, string> handler, params string[] propertyNames)
             where T : INotifyPropertyChanged
         {
             var subscription = new Subscription(handler);
@@ -84,8 +92,8 @@ namespace RALROVO.Core.Extensions
                     source.PropertyChanged -= listener;
                     return;
                 }
-                if (string.IsNullOrEmpty(propertyName) || string.IsNullOrEmpty(args.PropertyName) || args.PropertyName == propertyName)
-                    ((Action<T>)s.Handler)(source);
+                if (propertyNames == null || propertyNames.Length == 0 || propertyNames.Any(string.IsNullOrEmpty) || string.IsNullOrEmpty(args.PropertyName) || propertyNames.Contains(args.PropertyName))
+                    ((Action<T, string>)s.Handler)(source, args.PropertyName);
             };
             source.PropertyChanged += listener;
             subscription.Unsubscribe = () => source.PropertyChanged -= listener;
@@ -115,11 +123,13 @@ namespace RALROVO.Core.Extensions
 
         /// <summary>
         /// Calls <paramref name="added"/> for each item added, <paramref name="removed"/> for each
-        /// item removed (both for a replaced one) and <paramref name="reset"/> on a reset.
+        /// item removed (both for a replaced one) and <paramref name="reset"/> on a reset. The
+        /// source is any sequence that announces its changes (an observable collection, a lookup's
+        /// items): its callers hand it over as a plain sequence.
         /// </summary>
-        public static IDisposable AddCollectionChangedHandler<T>(this IObservableEnumerable<T> source, Action<T> added, Action<T> removed, Action reset)
+        public static IDisposable AddCollectionChangedHandler<T>(this IEnumerable<T> source, Action<T> added, Action<T> removed, Action reset)
         {
-            return source.AddCollectionChangedHandler((sender, args) => Dispatch(args, added, removed, null, reset));
+            return ((INotifyCollectionChanged)source).AddCollectionChangedHandler((sender, args) => Dispatch(args, added, removed, null, reset));
         }
 
         /// <summary>
