@@ -78,5 +78,49 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NoSerialization = CategoryLocal,
         DoNotSerialize = CategoryLocal,
 
+        // 419's metadata properties (MetadataProperties: the item's metadata, neither edited nor
+        // notified) are defined as 352's MetadataBaseProperties define theirs: internal; the shell's
+        // layout bindings, held at run time only, are "Shared" in 221 and Local in 301
+        NoEditorNoEvents = CategoryInternal,
+        Shared = CategoryLocal,
+
+        // property flags 419 gives its properties that no 352 bit means (none of its parts reads one yet)
+        TransactedAccessMask = 1UL << 9,           // the compilation model's properties (modules, libraries, results) accessed in the compile's transaction
+        ChangeMarkerMask = 1UL << 10,              // the compilation properties (persistent variable id maps) whose change marks the compilation changed
+        AffectsDocumentState = 1UL << 11,          // the GSM/SMTP alarm-channel settings whose change changes the document's state
+        NotifyOnSourcePath = 1UL << 12,            // the same alarm-channel settings: their change is notified along the source path
+        Undoable = 1UL << 13,                      // the data points' settings (transform parameters…) whose edits are undone
+        Locked = 1UL << 14,                        // the data points' transform parameters, locked
+        Aggregable = 1UL << 15,                    // the device and terminal-definition properties whose values are aggregated
+        NotificationChange = 1UL << 16,            // the device prototype's ids (saved and pasted) whose change is notified
+        Searchable = 1UL << 17,                    // the connection properties searched
+        Mandatory = 1UL << 18,                     // the connection properties that must have a value
+        MetadataBased = 1UL << 19,                 // the terminal-definition properties taken from the metadata
+        ExportWithInstance = 1UL << 20,            // the data source's properties exported with the instance
+        Value = 1UL << 21,                         // the data source's properties that are values
+        Style = 1UL << 22,                         // the data source's properties that are style
+        CategoryConfiguration = 1UL << 23,         // the variable saving settings: the configuration category
+        SweepModified = 1UL << 24,                 // the variable saving settings swept when modified
+        SweepLoaded = 1UL << 25,                   // the variable saving settings swept when loaded
+        SweepSaved = 1UL << 26,                    // the variable saving settings swept when saved
+        ValueType = 1UL << 27,                     // the GSM commands editor's grid properties: a value-type value
+        DirectEditor = 1UL << 28,                  // the GSM commands editor's grid properties: edited in place
+        DisplayShortValue = 1UL << 29,             // the GSM commands editor's grid properties: shown as the short value
+        ComandHandlersAreTransparent = 1UL << 30,  // the copy/paste tags and contents: the command handlers pass over them
+        AffectsMetadata = 1UL << 31,               // the copy/paste tags and contents: their change affects the metadata
+        AffectsDocumentSerialization = 1UL << 32,  // the copy/paste tags and contents: their change affects the document's serialization
+        SemiTransient = 1UL << 33,                 // the clipboard content and the tree's expansion state: kept in memory only (with NoSerialization)
+        Obsolete = 1UL << 34,                      // the controller settings no longer used (retain configuration, NVRAM backup)
+        HiddenByDefault = 1UL << 35,               // the group settings hidden by default
+        Get = 1UL << 36,                           // the library's metadata and resolver: got from their initializer
+        Notify = 1UL << 37,                        // the library's metadata, resolver and image: their change is notified
+        ExportAttribute = 1UL << 38,               // the OEM deploy properties exported as an attribute
+        ExportUnconditional = 1UL << 39,           // the OEM deploy properties exported unconditionally
+        UseDefaultValueWhenResetting = 1UL << 40,  // the controller's alarm channels: reset to the default value
+        PersistentAssignedAggregation = 1UL << 41, // the controller's alarm channels: the assigned aggregation is persistent
+        AutoCreateOnContainerDefinition = 1UL << 42, // the controller's alarm channels: created with the container's definition
+        NoClone = 1UL << 43,                       // the alarm channel's owner: left out of clones
+        InaccessibleFromScript = 1UL << 44,        // the alarm channel's owner: out of script access
+
     }
 }
