@@ -521,7 +521,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         [ItemDefinition, Definition(typeof(Item))]
         public static readonly SimplePropertyDefinition<Guid> CopyPasteMetadataTagProperty =
             new SimplePropertyDefinition<Guid>(nameof(CopyPasteMetadataTagProperty),
-                PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
+                flags: PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
                 PropertyFlags.ComandHandlersAreTransparent);
 
         /// <summary>
@@ -531,14 +531,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         [ItemDefinition, Definition(typeof(LibraryElement))]
         public static readonly SimplePropertyDefinition<Tuple<Guid, Guid>> CopyPasteChildMetadataTagProperty =
             new SimplePropertyDefinition<Tuple<Guid, Guid>>(nameof(CopyPasteChildMetadataTagProperty),
-                PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
+                flags: PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
                 PropertyFlags.ComandHandlersAreTransparent);
 
         //copy paste cu document support
         [ItemDefinition, Definition(typeof(Item))]
         public static readonly SimplePropertyDefinition<string> CopyPasteCodeUnitFileContentProperty =
             new SimplePropertyDefinition<string>(nameof(CopyPasteCodeUnitFileContentProperty),
-                PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
+                flags: PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
                 PropertyFlags.ComandHandlersAreTransparent);
 
         /// <summary>
@@ -550,7 +550,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             CopyPasteCodeUnitDeclaredItemsProperty =
                 new SimplePropertyDefinition<PersistentList<LibraryElementReference>>("temp.declareditems",
                     null,
-                    PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
+                    flags: PropertyFlags.AffectsMetadata | PropertyFlags.AffectsDocumentSerialization |
                     PropertyFlags.ComandHandlersAreTransparent);
 
         [CommandImplementation] static ICommand m_PasteCommandFinalizer_DataPointGroupRefactor =
