@@ -338,6 +338,19 @@ namespace RALROVO.ApplicationModel.Infrastructure
         public MenuEnumerablePredicate[] ShowPredicates;
         public MenuEnumerablePredicate[] HidePredicates;
 
+        /// <summary>
+        /// Adds the entries to the definition's metadata (the MenuPart copies them) and returns the
+        /// definition, so it can follow a Define call.
+        /// </summary>
+        public MenuPartDefinition WithMetadata( Dictionary<string, object> metadata )
+        {
+            if (Metadata == null)
+                Metadata = new Dictionary<string, object>();
+            foreach (var kvp in metadata)
+                Metadata[kvp.Key] = kvp.Value;
+            return this;
+        }
+
         public override string ToString()
         {
             if (DefiningPath != null)

@@ -21,9 +21,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_CutCopy_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_CutCopy,
-            label: GT._("Cut Copy"),
-            image: string.Empty,
-            isSubMenu: true
+            name: GT._("Cut Copy"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false
         );
 
 
@@ -43,17 +45,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_Search_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_Search,
-            label: GT._("Search"),
-            image: string.Empty,
-            isSubMenu: true
+            name: GT._("Search"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false
         );
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_Selection_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_Selection,
-            label: GT._("Selection"),
-            image: string.Empty,
-            isSubMenu: true
+            name: GT._("Selection"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false
         );
 
         /// <summary>
@@ -63,10 +69,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_TreeManipulation_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_TreeManipulation,
-            label: GT._("Tree Manipulation"),
-            image: string.Empty,
-            isSubMenu: true,
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Tree Manipulation"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false,
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 PredicateSources.Contexts.Any(Extends<SolutionDocument>.All),
             }
@@ -75,25 +83,31 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_Specific_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_Specific,
-            label: GT._("Specific"),
-            image: string.Empty,
-            isSubMenu: true
+            name: GT._("Specific"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false
         );
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_Help_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_Help,
-            label: GT._("Help"),
-            image: string.Empty,
-            isSubMenu: true
+            name: GT._("Help"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false
         );
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_Properties_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_Properties,
-            label: GT._("Properties"),
-            image: string.Empty,
-            isSubMenu: true
+            name: GT._("Properties"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false
         );
 
         #endregion
@@ -158,7 +172,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         private static readonly MenuPartDefinition m_Context_ReplaceMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_CutCopy_Replace,
             command: Replace,
-            commandLabel: GT._("Replace")
+            name: GT._("Replace")
         );
 
         #endregion
@@ -171,10 +185,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ImportMenuItem = MenuPart.Define(
-            path: BaseMenuPaths.CM_ExportImport.Create("0 Import"),
+            path: MenuPath.Create(BaseMenuPaths.CM_ExportImport, "0 Import"),
             command: RALROVO.ApplicationModel.Definitions.Commands.BaseCommands.Import,
-            commandLabel: GT._("Import"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Import"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 False,
             }
@@ -186,10 +200,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ExportMenuItem = MenuPart.Define(
-            path: BaseMenuPaths.CM_ExportImport.Create("1 Export"),
+            path: MenuPath.Create(BaseMenuPaths.CM_ExportImport, "1 Export"),
             command: RALROVO.ApplicationModel.Definitions.Commands.BaseCommands.Export,
-            commandLabel: GT._("Export"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Export"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 False,
             }
@@ -220,7 +234,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         private static readonly MenuPartDefinition m_Context_PropertiesMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_Properties_Properties,
                 command: Properties,
-                commandLabel: GT._("Properties")
+                name: GT._("Properties")
         );
 
         #endregion
@@ -231,7 +245,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         private static readonly MenuPartDefinition m_Context_SelectAllMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_Selection_SelectAll,
                 command: SelectAll,
-                commandLabel: GT._("Select All")
+                name: GT._("Select All")
         );
 
         #endregion
@@ -242,14 +256,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         private static readonly MenuPartDefinition m_Context_CollapseAll = MenuPart.Define(
             path: BaseMenuPaths.CM_TreeManipulation_CollapseAll,
                 command: CollapseAll,
-                commandLabel: GT._("Collapse All")
+                name: GT._("Collapse All")
         );
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ExpandAll = MenuPart.Define(
             path: BaseMenuPaths.CM_TreeManipulation_ExpandAll,
                 command: ExpandAll,
-                commandLabel: GT._("Expand All")
+                name: GT._("Expand All")
         );
 
         #endregion
@@ -321,10 +335,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ExportSelectedMenuItem = MenuPart.Define(
-            path: VariableBrowserMenuPaths.CM_Export.Create("ExportSelected"),
+            path: MenuPath.Create(VariableBrowserMenuPaths.CM_Export, "ExportSelected"),
             command: RALROVO.ApplicationModel.Definitions.Commands.BaseCommands.ExportSelected,
-            commandLabel: GT._("Export Selected"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Export Selected"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser,
             }
@@ -336,10 +350,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ExportAllMenuItem = MenuPart.Define(
-            path: VariableBrowserMenuPaths.CM_Export.Create("ExportAll"),
+            path: MenuPath.Create(VariableBrowserMenuPaths.CM_Export, "ExportAll"),
             command: RALROVO.ApplicationModel.Definitions.Commands.BaseCommands.ExportAll,
-            commandLabel: GT._("Export All"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Export All"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser,
             }
@@ -351,10 +365,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ShowGeneratedMenuItem = MenuPart.Define(
-            path: VariableBrowserMenuPaths.CM_FilterPresets.Create("ShowGenerated"),
+            path: MenuPath.Create(VariableBrowserMenuPaths.CM_FilterPresets, "ShowGenerated"),
             command: VariableBrowserCommands.ShowGenerated,
-            commandLabel: GT._("Show Generated"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Show Generated"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser,
             }
@@ -362,10 +376,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_HideGeneratedMenuItem = MenuPart.Define(
-            path: VariableBrowserMenuPaths.CM_FilterPresets.Create("HideGenerated"),
+            path: MenuPath.Create(VariableBrowserMenuPaths.CM_FilterPresets, "HideGenerated"),
             command: VariableBrowserCommands.HideGenerated,
-            commandLabel: GT._("Hide Generated"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Hide Generated"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser,
             }
@@ -378,10 +392,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_FindDefinitionMenuItem = MenuPart.Define(
-            path: BaseMenuPaths.CM_Search.Create("FindDefinition"),
+            path: MenuPath.Create(BaseMenuPaths.CM_Search, "FindDefinition"),
             command: VariableBrowserCommands.FindDefinition,
-            commandLabel: GT._("Find Definition"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Find Definition"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser &
                 SingleVariableModel,
@@ -394,10 +408,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_FindReferenceMenuItem = MenuPart.Define(
-            path: BaseMenuPaths.CM_Search.Create("FindReferences"),
+            path: MenuPath.Create(BaseMenuPaths.CM_Search, "FindReferences"),
             command: VariableBrowserCommands.FindReference,
-            commandLabel: GT._("Find References"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Find References"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser &
                 SingleVariableModel,
@@ -406,10 +420,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_TrackValueMenuItem = MenuPart.Define(
-            path: VariableBrowserMenuPaths.CM_History.Create("TrackValue"),
+            path: MenuPath.Create(VariableBrowserMenuPaths.CM_History, "TrackValue"),
             command: VariableBrowserCommands.TrackValue,
-            commandLabel: GT._("Track Value"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Track Value"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser,
             }
@@ -417,10 +431,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ShowTrackedValuesMenuItem = MenuPart.Define(
-            path: VariableBrowserMenuPaths.CM_History.Create("ShowTrackedValues"),
+            path: MenuPath.Create(VariableBrowserMenuPaths.CM_History, "ShowTrackedValues"),
             command: VariableBrowserCommands.ShowTrackedValues,
-            commandLabel: GT._("Show Tracked Values"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Show Tracked Values"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableModelAndVariableBrowser,
             }
@@ -433,10 +447,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_CopyName = MenuPart.Define(
-            path: BaseMenuPaths.CM_CutCopy.Create("CopyName"),
+            path: MenuPath.Create(BaseMenuPaths.CM_CutCopy, "CopyName"),
             command: VariableBrowserCommands.CopyName,
-            commandLabel: GT._("Copy Name"),
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Copy Name"),
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableBrowser,
             }
@@ -456,7 +470,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_CutCopy_Properties_Help_Specific_HideMenuItem = MenuPart.ModifyHide(
-            pathsOrPredicates: new object[]
+            new object[]
             {
                 BaseMenuPaths.CM_CutCopy_Delete,
                 BaseMenuPaths.CM_CutCopy_Paste,
