@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using IoC.MefAttributes;
 using static RALROVO.ApplicationModel.Definitions.Commands.BaseCommands;
 using static RALROVO.ApplicationModel.Infrastructure.MenuPredicateExtensions;
 using static RALROVO.SharkPLC.IDE.Definitions.Menu.MenuPredicates;

@@ -270,7 +270,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 {
                                 }
                             }),
-                            wrappedItem =>
+                            (wrappedItem, rules) =>
                             {
                                 // Resetting only clears the two properties; the file in "imgs" is
                                 // left on disk.

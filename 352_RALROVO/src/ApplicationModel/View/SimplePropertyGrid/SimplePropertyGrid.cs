@@ -75,6 +75,22 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             return new object[0];
         }
 
+        /// <summary>
+        /// The targets reached by going up through parentProperty1, then from there up through
+        /// parentProperty2; none when the chain has no such steps.
+        /// </summary>
+        public static object[] GetParentTargets(object target, PropertyDefinitionBase parentProperty1, PropertyDefinitionBase parentProperty2)
+        {
+            var compound = target as CompoundTarget;
+            while (compound != null && compound.ParentTarget != null)
+            {
+                if (compound.ParentProperty != null && parentProperty1 != null && compound.ParentProperty.BaseProperty == parentProperty1.BaseProperty)
+                    return GetParentTargets(compound.ParentTarget, parentProperty2);
+                compound = compound.ParentTarget as CompoundTarget;
+            }
+            return new object[0];
+        }
+
         /// <summary>The targets a (possibly compound) target stands for.</summary>
         public static object[] UnwrapTarget(object target)
         {

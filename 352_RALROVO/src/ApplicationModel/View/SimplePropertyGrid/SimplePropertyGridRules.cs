@@ -38,6 +38,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     public class SimplePropertyGridFilter : SimplePropertyGridPart
     {
         readonly Func<object, PropertyDefinitionBase, bool> m_FilterOut;
+        readonly Func<object, object, PropertyDefinitionBase, bool> m_FilterOutInCompound;
         public readonly SimplePropertyGridFilterKind Kind;
 
         internal SimplePropertyGridFilter(SimplePropertyGridFilterKind kind,Func<object, PropertyDefinitionBase, bool> filteroutpredicate)
@@ -46,11 +47,27 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             this.Kind = kind;
         }
 
+        /// <summary>
+        /// A predicate that also gets the compound target the target was reached through.
+        /// </summary>
+        internal SimplePropertyGridFilter(SimplePropertyGridFilterKind kind, Func<object, object, PropertyDefinitionBase, bool> filteroutpredicate)
+        {
+            m_FilterOutInCompound = filteroutpredicate;
+            this.Kind = kind;
+        }
+
 
         public bool FilterOut(object target, PropertyDefinitionBase prop)
         {
-            return m_FilterOut(target, prop);
+            return FilterOut(target, null, prop);
 
+        }
+
+        public bool FilterOut(object target, object compoundTarget, PropertyDefinitionBase prop)
+        {
+            if (m_FilterOutInCompound != null)
+                return m_FilterOutInCompound(target, compoundTarget, prop);
+            return m_FilterOut(target, prop);
         }
     }
 
@@ -73,6 +90,15 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         /// Creates a filter of kind HideFromView.
         /// </summary>
         public static SimplePropertyGridPart CreateHide(Func<object, PropertyDefinitionBase, bool> filteroutpred)
+        {
+            return new SimplePropertyGridFilter(SimplePropertyGridFilterKind.HideFromView, filteroutpred);
+        }
+
+        /// <summary>
+        /// Creates a filter of kind HideFromView whose predicate gets the target, the compound
+        /// target it was reached through and the property.
+        /// </summary>
+        public static SimplePropertyGridPart CreateHide(Func<object, object, PropertyDefinitionBase, bool> filteroutpred)
         {
             return new SimplePropertyGridFilter(SimplePropertyGridFilterKind.HideFromView, filteroutpred);
         }
