@@ -120,10 +120,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_FindMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_Search_Find,
+            parameter: null,
             command: Find,
-            commandLabel: GT._("Quick Find"),
-            label: GT._("Quick Find"),
-            iconKey: "search"
+            name: GT._("Quick Find"),
+            hint: string.Empty,
+            iconName: "search"
         );
 
         #region Cut Copy
@@ -131,37 +132,41 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_CutMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_CutCopy_Cut,
+            parameter: null,
             command: Cut,
-            commandLabel: GT._("Cut"),
-            label: GT._("Cut"),
-            iconKey: "cut"
+            name: GT._("Cut"),
+            hint: string.Empty,
+            iconName: "cut"
         );
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_CopyMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_CutCopy_Copy,
+            parameter: null,
             command: Copy,
-            commandLabel: GT._("Copy"),
-            label: GT._("Copy"),
-            iconKey: "copy"
+            name: GT._("Copy"),
+            hint: string.Empty,
+            iconName: "copy"
         );
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_PasteMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_CutCopy_Paste,
+            parameter: null,
             command: Paste,
-            commandLabel: GT._("Paste"),
-            label: GT._("Paste"),
-            iconKey: "paste"
+            name: GT._("Paste"),
+            hint: string.Empty,
+            iconName: "paste"
         );
 
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_DeleteMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_CutCopy_Delete,
+            parameter: null,
             command: Delete,
-            commandLabel: GT._("Delete"),
-            label: GT._("Delete"),
-            iconKey: "delete"
+            name: GT._("Delete"),
+            hint: string.Empty,
+            iconName: "delete"
         );
 
         /// <summary>
@@ -215,10 +220,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_HelpMenuItem = MenuPart.Define(
             path: BaseMenuPaths.CM_Help_Help,
+            parameter: null,
             command: RALROVO.ApplicationModel.Definitions.Commands.BaseCommands.Help,
-            commandLabel: GT._("Help"),
-            label: GT._("Help"),
-            iconKey: "help"
+            name: GT._("Help"),
+            hint: string.Empty,
+            iconName: "help"
         );
 
         #endregion
