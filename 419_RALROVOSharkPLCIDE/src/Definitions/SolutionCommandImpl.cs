@@ -80,8 +80,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           var solutionInfo
             = await new NewSolutionDialog().ShowAsync(GT._("New Solution")).OnResult();
 
-          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionName, solutionInfo.Name);
-          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionPath, solutionInfo.Path);
+          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionName, solutionInfo.Name);
+          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionPath, solutionInfo.Path);
 
           await SolutionCommands.CloseSolution.InvokeIfCan().ConfigureAwait().Post();
         },
@@ -104,8 +104,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           // and a project build configuration second. Children[0] below relies on that order.
           SolutionCreationInfo solutionCreationInfo
             = new SolutionCreationInfo {
-              Name = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.SolutionName),
-              Path = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.SolutionPath),
+              Name = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.KEY_SolutionName),
+              Path = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.KEY_SolutionPath),
               Deploy = m_Factory.Create(
                 "deploy",
                 ItemProperties.NameProperty,
@@ -135,9 +135,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
             ((Item)solutionCreationInfo.Deploy.Children[0]).Invoke(SolutionItemCommands.SetActiveConfiguration);
 
-            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionCreationInfo,
+            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionCreationInfo,
               solutionCreationInfo);
-            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionDocument, solution);
+            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionDocument, solution);
           }
         },
         RC.When(NewSolutionCommandContract.CreateSolution),
