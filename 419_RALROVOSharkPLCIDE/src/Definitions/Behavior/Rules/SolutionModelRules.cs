@@ -64,8 +64,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable ChannelAdded = SolutionEvents.ItemAddedEvent.Subscribe(
-			x => (x.IsItem("channel") || x.IsItem("hw.server.channel")) && !x.GetContext().IsPerformingUndoRedo(),
-			x =>
+			filter: x => (x.IsItem("channel") || x.IsItem("hw.server.channel")) && !x.GetContext().IsPerformingUndoRedo(),
+			action: x =>
 			{
 				// The handler is stored on the item so that adding the same channel again never
 				// subscribes twice.
@@ -123,8 +123,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable TerminalChannelAdded = SolutionEvents.ItemAddedEvent.Subscribe(
-			x => x.IsItem("terminalChannel") && !x.GetContext().IsPerformingUndoRedo(),
-			x =>
+			filter: x => x.IsItem("terminalChannel") && !x.GetContext().IsPerformingUndoRedo(),
+			action: x =>
 			{
 				if (TerminalChannelPropertyChangedSubscriptionProperty.Get(x) == null)
 				{
@@ -158,8 +158,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		[EventSubscription]
 		static readonly IDisposable PlcAdded =
 			SolutionEvents.ItemAddedEvent.Subscribe(
-				x => x.IsItem("controller"),
-				x =>
+				filter: x => x.IsItem("controller"),
+				action: x =>
 				{
 					ConnectionParametersGroup cpg = ControllerProperties.ConnectionParamsGroup.Get(x);
 					// This runs before the handler is attached, so a controller loaded with a
@@ -174,14 +174,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		[EventSubscription]
 		static readonly IDisposable PlcRemoved =
 		SolutionEvents.ItemRemovedEvent.Subscribe(
-			x => x.IsItem("controller"),
-			x => { ReferencesManager.Update(); });
+			filter: x => x.IsItem("controller"),
+			action: x => { ReferencesManager.Update(); });
 
 		[EventSubscription]
 		static readonly IDisposable LoadedWatchesAdded =
 			SolutionEvents.ItemAddedEvent.Subscribe(
-				x => x.IsItem("controller"),
-				async x =>
+				filter: x => x.IsItem("controller"),
+				action: async x =>
 				{
 					var controller = x.ParentsAndSelfFirstOrDefault("controller");
 
@@ -230,8 +230,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable DeviceAdded = SolutionEvents.ItemAddedEvent.Subscribe(
-			x => (x.IsItem("device") || x.IsItem("hw.server.device")) && !x.GetContext().IsPerformingUndoRedo(),
-			x =>
+			filter: x => (x.IsItem("device") || x.IsItem("hw.server.device")) && !x.GetContext().IsPerformingUndoRedo(),
+			action: x =>
 			{
 				// The handlers below hold a weak key rather than the device. The subscription,
 				// which the device stores, then does not keep the device alive.
@@ -292,8 +292,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		[EventSubscription]
 		static readonly IDisposable GroupAdded =
 			SolutionEvents.ItemAddedEvent.Subscribe(
-			   x => (x.IsItem("group") || x.IsItem("datapoint")) && !x.GetContext().IsPerformingUndoRedo(),
-			   x =>
+			   filter: x => (x.IsItem("group") || x.IsItem("datapoint")) && !x.GetContext().IsPerformingUndoRedo(),
+			   action: x =>
 			   {
 				   if (GroupNameChangedHandlerSubscriptionProperty.Get(x) == null)
 				   {
