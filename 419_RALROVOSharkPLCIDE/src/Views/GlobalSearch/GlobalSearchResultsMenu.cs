@@ -46,6 +46,6 @@ namespace RALROVO.SharkPLC.IDE.Views.GlobalSearch
         /// when exactly one result is selected.
         /// </summary>
         [Menu(MenuType = MenuType.Context)]
-        static readonly MenuPartDefinition m_Context_GoToMenuItem = MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, "GlobalSearchResultsView_GoTo"), command: GlobalSearchResultsViewCommands.ShowGlobalSearchResult, header: GT._("Go to .."), description: GT._("Go to .."), predicates: new[] { globalSearchPred });
+        static readonly MenuPartDefinition m_Context_GoToMenuItem = MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, "GlobalSearchResultsView_GoTo"), null, GlobalSearchResultsViewCommands.ShowGlobalSearchResult, GT._("Go to .."), GT._("Go to .."), "", globalSearchPred);
     }
 }

@@ -55,6 +55,6 @@ static class GlobalSearchResultsToolViewMenu
     /// </summary>
     [MenuAttribute(MenuType = MenuType.Context)]
     private static readonly MenuPartDefinition m_Context_GoToMenuItem =
-            MenuPath.Create(BaseMenuPaths.CM_Specific, "GlobalSearchResultsView_GoTo")
-            .Define(null, GlobalSearchResultsToolViewCommands.ShowGlobalSearchResultsToolView, GT._("Go to .."), GT._("Go to .."), "", globalSearchPred);
+            MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, "GlobalSearchResultsView_GoTo"),
+            null, GlobalSearchResultsToolViewCommands.ShowGlobalSearchResultsToolView, GT._("Go to .."), GT._("Go to .."), "", globalSearchPred);
 }
