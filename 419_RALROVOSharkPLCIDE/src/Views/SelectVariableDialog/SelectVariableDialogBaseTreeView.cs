@@ -122,11 +122,11 @@ namespace RALROVO.SharkPLC.IDE.Views.SelectVariableDialog
             CommandList.AddRange(new ICommand[]
                 {
                     new RoutedCommandModel<object>(BaseCommands.Expand,
-                                                   x => (x as IEnumerable).ExpandImpl(true),
-                                                   x => (x as IEnumerable).CanExpandImpl(true)),
+                                                   x => ExpandImpl(x, true),
+                                                   x => CanExpandImpl(x, true)),
                     new RoutedCommandModel<object>(BaseCommands.Collapse,
-                                                   x => (x as IEnumerable).ExpandImpl(false),
-                                                   x => (x as IEnumerable).CanExpandImpl(false))
+                                                   x => ExpandImpl(x, false),
+                                                   x => CanExpandImpl(x, false))
                 });
         }
  
