@@ -14,6 +14,7 @@ using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Views;
+using RALROVO.SharkPLC.IDE.Definitions.Events;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 {
@@ -62,9 +63,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		static readonly PropertyDefinitionBase<IDisposable> ChannelPropertyChangedSubscriptionProperty;
 
 		[EventSubscription]
-		static readonly IDisposable ChannelAdded = ItemEvents.ItemAddedEvent.Subscribe(
-			x => (x.IsItem("channel") || x.IsItem("hw.server.channel")) && !x.GetContext().IsPerformingUndoRedo(),
-			x =>
+		static readonly IDisposable ChannelAdded = SolutionEvents.ItemAddedEvent.Subscribe(
+			filter: x => (x.IsItem("channel") || x.IsItem("hw.server.channel")) && !x.GetContext().IsPerformingUndoRedo(),
+			action: x =>
 			{
 				// The handler is stored on the item so that adding the same channel again never
 				// subscribes twice.
@@ -121,9 +122,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		static readonly PropertyDefinitionBase<IDisposable> TerminalChannelPropertyChangedSubscriptionProperty;
 
 		[EventSubscription]
-		static readonly IDisposable TerminalChannelAdded = ItemEvents.ItemAddedEvent.Subscribe(
-			x => x.IsItem("terminalChannel") && !x.GetContext().IsPerformingUndoRedo(),
-			x =>
+		static readonly IDisposable TerminalChannelAdded = SolutionEvents.ItemAddedEvent.Subscribe(
+			filter: x => x.IsItem("terminalChannel") && !x.GetContext().IsPerformingUndoRedo(),
+			action: x =>
 			{
 				if (TerminalChannelPropertyChangedSubscriptionProperty.Get(x) == null)
 				{
@@ -156,9 +157,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable PlcAdded =
-			ItemEvents.ItemAddedEvent.Subscribe(
-				x => x.IsItem("controller"),
-				x =>
+			SolutionEvents.ItemAddedEvent.Subscribe(
+				filter: x => x.IsItem("controller"),
+				action: x =>
 				{
 					ConnectionParametersGroup cpg = ControllerProperties.ConnectionParamsGroup.Get(x);
 					// This runs before the handler is attached, so a controller loaded with a
@@ -172,15 +173,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable PlcRemoved =
-		ItemEvents.ItemRemovedEvent.Subscribe(
-			x => x.IsItem("controller"),
-			x => { ReferencesManager.Update(); });
+		SolutionEvents.ItemRemovedEvent.Subscribe(
+			filter: x => x.IsItem("controller"),
+			action: x => { ReferencesManager.Update(); });
 
 		[EventSubscription]
 		static readonly IDisposable LoadedWatchesAdded =
-			ItemEvents.ItemAddedEvent.Subscribe(
-				x => x.IsItem("controller"),
-				async x =>
+			SolutionEvents.ItemAddedEvent.Subscribe(
+				filter: x => x.IsItem("controller"),
+				action: async x =>
 				{
 					var controller = x.ParentsAndSelfFirstOrDefault("controller");
 
@@ -228,9 +229,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		static readonly PropertyDefinitionBase<IDisposable> DeviceChildrenAddedRemovedSubscriptionProperty;
 
 		[EventSubscription]
-		static readonly IDisposable DeviceAdded = ItemEvents.ItemAddedEvent.Subscribe(
-			x => (x.IsItem("device") || x.IsItem("hw.server.device")) && !x.GetContext().IsPerformingUndoRedo(),
-			x =>
+		static readonly IDisposable DeviceAdded = SolutionEvents.ItemAddedEvent.Subscribe(
+			filter: x => (x.IsItem("device") || x.IsItem("hw.server.device")) && !x.GetContext().IsPerformingUndoRedo(),
+			action: x =>
 			{
 				// The handlers below hold a weak key rather than the device. The subscription,
 				// which the device stores, then does not keep the device alive.
@@ -290,9 +291,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable GroupAdded =
-			ItemEvents.ItemAddedEvent.Subscribe(
-			   x => (x.IsItem("group") || x.IsItem("datapoint")) && !x.GetContext().IsPerformingUndoRedo(),
-			   x =>
+			SolutionEvents.ItemAddedEvent.Subscribe(
+			   filter: x => (x.IsItem("group") || x.IsItem("datapoint")) && !x.GetContext().IsPerformingUndoRedo(),
+			   action: x =>
 			   {
 				   if (GroupNameChangedHandlerSubscriptionProperty.Get(x) == null)
 				   {
