@@ -85,6 +85,11 @@ namespace RALROVO.Core.Extensions
       //optimized case: do NOT resume the context in which the promise was resolved
       return new ActivityAwaitableBuilder<PromiseContext<T>>( ctx ).WhenDisposed().Post();
     }
+    /// <summary>A task awaited as an activity (issue 17: 419 awaits an event's WaitOneAsync this way), as its promise is.</summary>
+    public static ActivityAwaitableBuilder<PromiseContext<T>> ConfigureAwait<T>( this System.Threading.Tasks.Task<T> task )
+    {
+      return task.AsActivity().ConfigureAwait();
+    }
     public static ActivityAwaitableBuilder<TaskBundleContext> ConfigureAwait( this TaskBundleContext ctx )
     {
       // Task bundles resume on a background thread rather than posting back to the captured

@@ -31,6 +31,13 @@ namespace RALROVO.Core.Extensions
             return target != null;
         }
 
+        /// <summary>The typed form (issue 17: 419's undo items read their document back this way).</summary>
+        public static bool TryGetTarget<T>(this WeakReference reference, out T target) where T : class
+        {
+            target = reference.Target as T;
+            return target != null;
+        }
+
         public static T TryWeakDeref<T>(this WeakReference reference) where T : class
         {
             return reference == null ? null : reference.Target as T;

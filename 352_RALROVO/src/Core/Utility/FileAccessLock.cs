@@ -52,6 +52,10 @@ namespace RALROVO.Core.Utility
             return stream != null ? FileAccessResult.Sucess : Fail(openError, onFinalFailureAction);
         }
 
+        /// <summary>The form without a share mode (issue 17: 419's callers): shares as the form above does by default.</summary>
+        public static FileAccessResult PerformActionSafe(this FileInfo file, Action<FileStream> action, FileMode mode, FileAccess access, string errorMessage, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+            => file.PerformActionSafe(action, mode, access, FileShare.None, errorMessage, onFinalFailureAction);
+
         private static FileAccessResult Fail(Exception ex, Action<ExceptionHandlingOption, Exception> onFinalFailureAction)
         {
             if (ex == null) return FileAccessResult.Abort;

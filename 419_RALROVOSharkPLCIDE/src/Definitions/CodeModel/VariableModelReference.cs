@@ -313,7 +313,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         public override string ToString()
         {
             if (m_EnclosingGlobalOrSelfIdentifier == null) return null;
-            var result = m_EnclosingGlobalOrSelfIdentifier.Value;
+            var result = ((IIdentifier)m_EnclosingGlobalOrSelfIdentifier).Value;
             if (!string.IsNullOrWhiteSpace(FieldPath)) return result + FieldPath;
             return result;
         }

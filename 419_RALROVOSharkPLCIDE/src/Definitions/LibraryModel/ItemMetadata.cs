@@ -13,8 +13,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [ItemDefinition]
         [Definition(typeof(Item))]
         private static readonly MetadataDefinition m_ProjectStandalonePartsMetadata = MetadataDefinition.Create(
-            key: "project",
-            MetadataProperties.StandaloneParts, new StandalonePartMetadata[]
+            target: "project",
+            RALROVO.SharkPLC.IDE.Definitions.MetadataProperties.StandaloneParts, new StandalonePartMetadata[]
             {
                 StandalonePartMetadata.Create<MetadataDocument>("smt", MetadataProperties.Metadata, true)
             });

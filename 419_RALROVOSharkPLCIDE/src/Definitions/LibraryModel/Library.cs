@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
                     fs.CopyTo(libraryStream);
                     libraryStream.Position = 0;
                     library.m_LibStream = libraryStream;
-                }, FileMode.Open, FileAccess.Read, FileShare.Read, onFinalFailureAction: (op, e) => { if (op == ExceptionHandlingOption.Rethrow) e.ThrowPreserved(); });
+                }, FileMode.Open, FileAccess.Read, FileShare.Read, onFinalFailureAction: (op, e) => { if (op == ExceptionHandlingOption.Throw) e.ThrowPreserved(); });
                 // The archive keeps the memory stream open for the life of this object.
                 var zip = library.m_Zip = new ZipArchive(library.m_LibStream, ZipArchiveMode.Read);
 
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
                     }
                 }, FileMode.Create, FileAccess.Write, FileShare.None, onFinalFailureAction: (op, e) =>
                 {
-                    if (op == ExceptionHandlingOption.Rethrow)
+                    if (op == ExceptionHandlingOption.Throw)
                         CommonTaskHelpers.EmitTrace(SharkIdeInfTraceTags.RuntimeEngine, GT._("Load"), GT._("Cannot load and parse the library {0}: {1}"), Path.ToString(), e.Message);
                 });
                 return this;

@@ -19,19 +19,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [ItemDefinition]
         [Definition(typeof(System.Type))]
         private static readonly MetadataDefinition propertymetadata = MetadataDefinition.Create(
-            key: typeof(FunctionBlockType),
+            target: typeof(FunctionBlockType),
             EditableInPropertyGrid, true);
 
 		[ItemDefinition]
 		[Definition(typeof(System.Type))]
 		private static readonly MetadataDefinition propertymetadata2 = MetadataDefinition.Create(
-			key: typeof(Function),
+			target: typeof(Function),
 			EditableInPropertyGrid, true);
 
 		[ItemDefinition]
 		[Definition(typeof(System.Type))]
 		private static readonly MetadataDefinition propertymetadata3 = MetadataDefinition.Create(
-			key: typeof(Program),
+			target: typeof(Program),
 			EditableInPropertyGrid, true);
 	}
 }

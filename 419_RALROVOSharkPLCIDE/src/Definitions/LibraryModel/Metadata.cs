@@ -9,6 +9,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;
+using SerializationHelpers = RALROVO.Core.Persistence.SerializationHelpers;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;

@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [ItemDefinition]
         [Definition(typeof(System.Type))]
         private static readonly MetadataDefinition m_LibraryElementStatusMetadata = MetadataDefinition.Create(
-            key: typeof(LibraryElementStatus),
+            target: typeof(LibraryElementStatus),
             LocalizationDictionary, new Dictionary<object, string>
             {
                 [Development] = GT._("Development"),
@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [ItemDefinition]
         [Definition(typeof(System.Type))]
         private static readonly MetadataDefinition m_VariableKindMetadata = MetadataDefinition.Create(
-            key: typeof(Kind),
+            target: typeof(Kind),
             LocalizationDictionary, new Dictionary<object, string>
             {
                 [Kind.Default]          = string.Empty,

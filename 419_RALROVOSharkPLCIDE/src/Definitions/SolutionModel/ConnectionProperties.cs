@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 { EventTaskTriggerCondition.FallingEdge, GT._("Falling Edge") },
                 { EventTaskTriggerCondition.HighLevel, GT._("High Level") },
                 { EventTaskTriggerCondition.LowLevel, GT._("Low Level") },
-                { EventTaskTriggerCondition.ChangeByComm, GT._("Change by comm") }
+                { EventTaskTriggerCondition.ChangedByCommunication, GT._("Change by comm") }
             }
         });
     }

@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         #region SerialPortMode
 
         /// <summary>
-        /// NotRS232C_RS4XX is shown to the user as "RS422", so the label and the member name differ
+        /// Mode422 is shown to the user as "RS422", so the label and the member name differ
         /// on purpose; keep the label if the member is renamed.
         /// </summary>
         [ItemDefinition, Definition(typeof(System.Type))]
@@ -68,11 +68,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 typeof(SerialPortMode),
                 MetadataBaseProperties.LocalizationDictionary,
                 new Dictionary<object, string> {
-                    { SerialPortMode.NotSpecified,   GT._("Not specified") },
-                    { SerialPortMode.RS232C,         GT._("RS232C") },
-                    { SerialPortMode.RS485,          GT._("RS485") },
-                    { SerialPortMode.RS485_4W,       GT._("RS485 (4 wire)") },
-                    { SerialPortMode.NotRS232C_RS4XX,GT._("RS422") }
+                    { SerialPortMode.DontChange,     GT._("Not specified") },
+                    { SerialPortMode.Mode232,         GT._("RS232C") },
+                    { SerialPortMode.Mode485,          GT._("RS485") },
+                    { SerialPortMode.Mode485_4w,       GT._("RS485 (4 wire)") },
+                    { SerialPortMode.Mode422,GT._("RS422") }
                 });
 
         #endregion

@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                            // Only the Rethrow option records the exception. It is kept for the
                            // trace message rather than thrown, so one bad file does not abort the
                            // whole batch.
-                           if (op == ExceptionHandlingOption.Rethrow)
+                           if (op == ExceptionHandlingOption.Throw)
                            {
                                ex = ea;
                            }
@@ -423,7 +423,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                        null,
                        (op, ex) =>
                        {
-                           if (op == ExceptionHandlingOption.Rethrow)
+                           if (op == ExceptionHandlingOption.Throw)
                            {
                                // The exception is rethrown with its stack preserved so the catch
                                // below traces it. Exceptions never escape this method, because it

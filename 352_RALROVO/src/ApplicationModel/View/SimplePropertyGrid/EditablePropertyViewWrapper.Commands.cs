@@ -11,6 +11,12 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         {
         }
 
+        /// <summary>The form with a clone logic and no subscription logic (issue 17: 419's callers).</summary>
+        public EditablePropertyViewWrapper(SimplePropertyView<T> view, Func<T, T> cloneLogic)
+            : this(view, cloneLogic, null)
+        {
+        }
+
         /// <summary>
         /// The edits are made on working copies (made by the clone logic, else ICloneable) and
         /// written to the targets on Ok (commit), thrown away on Cancel (discard).

@@ -8,6 +8,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Definitions.Events;
 using RALROVO.SharkPLC.ExecutableImage;
@@ -62,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		static readonly PropertyDefinitionBase<IDisposable> ChannelPropertyChangedSubscriptionProperty;
 
 		[EventSubscription]
-		static readonly IDisposable ChannelAdded = ItemEvents.ItemAddedEvent.Subscribe(
+		static readonly IDisposable ChannelAdded = SolutionEvents.ItemAddedEvent.Subscribe(
 			x => (x.IsItem("channel") || x.IsItem("hw.server.channel")) && !x.GetContext().IsPerformingUndoRedo(),
 			x =>
 			{
@@ -121,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		static readonly PropertyDefinitionBase<IDisposable> TerminalChannelPropertyChangedSubscriptionProperty;
 
 		[EventSubscription]
-		static readonly IDisposable TerminalChannelAdded = ItemEvents.ItemAddedEvent.Subscribe(
+		static readonly IDisposable TerminalChannelAdded = SolutionEvents.ItemAddedEvent.Subscribe(
 			x => x.IsItem("terminalChannel") && !x.GetContext().IsPerformingUndoRedo(),
 			x =>
 			{
@@ -156,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable PlcAdded =
-			ItemEvents.ItemAddedEvent.Subscribe(
+			SolutionEvents.ItemAddedEvent.Subscribe(
 				x => x.IsItem("controller"),
 				x =>
 				{
@@ -172,13 +173,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable PlcRemoved =
-		ItemEvents.ItemRemovedEvent.Subscribe(
+		SolutionEvents.ItemRemovedEvent.Subscribe(
 			x => x.IsItem("controller"),
 			x => { ReferencesManager.Update(); });
 
 		[EventSubscription]
 		static readonly IDisposable LoadedWatchesAdded =
-			ItemEvents.ItemAddedEvent.Subscribe(
+			SolutionEvents.ItemAddedEvent.Subscribe(
 				x => x.IsItem("controller"),
 				async x =>
 				{
@@ -228,7 +229,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 		static readonly PropertyDefinitionBase<IDisposable> DeviceChildrenAddedRemovedSubscriptionProperty;
 
 		[EventSubscription]
-		static readonly IDisposable DeviceAdded = ItemEvents.ItemAddedEvent.Subscribe(
+		static readonly IDisposable DeviceAdded = SolutionEvents.ItemAddedEvent.Subscribe(
 			x => (x.IsItem("device") || x.IsItem("hw.server.device")) && !x.GetContext().IsPerformingUndoRedo(),
 			x =>
 			{
@@ -290,7 +291,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
 		[EventSubscription]
 		static readonly IDisposable GroupAdded =
-			ItemEvents.ItemAddedEvent.Subscribe(
+			SolutionEvents.ItemAddedEvent.Subscribe(
 			   x => (x.IsItem("group") || x.IsItem("datapoint")) && !x.GetContext().IsPerformingUndoRedo(),
 			   x =>
 			   {
