@@ -134,7 +134,7 @@ namespace RALROVO.Core.Extensions
         /// source is any sequence that announces its changes (an observable collection, a lookup's
         /// items): its callers hand it over as a plain sequence.
         /// </summary>
-        public static IDisposable AddCollectionChangedHandler<T>(this IEnumerable<T> source, Action<T> added, Action<T> removed, Action reset)
+        public static IDisposable AddCollectionChangedHandler<T>(this IEnumerable<T> source, Action<T> added, Action<T> removed, Action reset = null)
         {
             return ((INotifyCollectionChanged)source).AddCollectionChangedHandler((sender, args) => Dispatch(args, added, removed, null, reset));
         }
@@ -155,7 +155,8 @@ namespace RALROVO.Core.Extensions
             switch (args.Action)
             {
                 case NotifyCollectionChangedAction.Reset:
-                    reset();
+                    // issue 17: 419's callers give no reset handler
+                    if (reset != null) reset();
                     return;
                 case NotifyCollectionChangedAction.Move:
                     if (moved != null) moved(args);

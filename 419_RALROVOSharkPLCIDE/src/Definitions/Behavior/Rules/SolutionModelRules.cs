@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 			{
 				// The handlers below hold a weak key rather than the device. The subscription,
 				// which the device stores, then does not keep the device alive.
-				var wx = x.AsWeakKey();
+				var wx = DefferedExtensions.AsWeakKey(x);
 				if (DeviceChildrenAddedRemovedSubscriptionProperty.Get(x) == null)
 				{
 					DeviceChildrenAddedRemovedSubscriptionProperty.Set(x, x.Children.AddCollectionChangedHandler(
