@@ -255,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers
                         if(parent.Type is ArraySection)
                             return CasePreservingCompoundIdentifier.Create(new object[] { parentPath, myNameId }, false);
                         
-                        return CasePreservingCompoundIdentifier.Create(new IIdentifier[] { parentPath, myNameId }, caseSensitive: false);
+                        return CasePreservingCompoundIdentifier.Create(new IIdentifier[] { parentPath, myNameId }, false);
                     }
                 }
 
