@@ -102,6 +102,12 @@ namespace RALROVO.Core.Extensions
             return (TaskBundleContext<Tparameter, Tresult>)bundle.BundleActivityContext;
         }
 
+        /// <summary>The context of a started bundle of any kind (issue 17: 419 awaits its save bundles so).</summary>
+        public static TaskBundleContext AsActivity(this TaskBundle bundle)
+        {
+            return bundle.BundleActivityContext;
+        }
+
         /// <summary>Whether a task of the running task's bundle has failed.</summary>
         public static bool SomeFailed(this TaskInstance task)
         {
