@@ -1,0 +1,24 @@
+using System.Threading.Tasks;
+using RALROVO.ApplicationModel.Infrastructure;
+
+namespace RALROVO.Core.Extensions
+{
+    /// <summary>
+    /// Shows a system file dialog (open, save) as a promise of itself, as dialog logics are shown
+    /// (DialogLogicAsyncExtensions): awaiting it gives the dialog as an Option (none when the user
+    /// cancelled); OnResult() resumes only when a file was chosen. Written from its callers
+    /// (issue 17: 419's open commands, 369, 375).
+    /// </summary>
+    public static class CommonDialogAsyncExtensions
+    {
+        public static PromiseContext<T> ShowAsync<T>(this T dialog) where T : Microsoft.Win32.CommonDialog
+        {
+            var completion = new TaskCompletionSource<T>();
+            if (dialog.ShowDialog() == true)
+                completion.SetResult(dialog);
+            else
+                completion.SetCanceled();
+            return completion.Task.AsActivity();
+        }
+    }
+}
