@@ -80,8 +80,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           var solutionInfo
             = await new NewSolutionDialog().ShowAsync(GT._("New Solution")).OnResult();
 
-          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionName, solutionInfo.Name);
-          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionPath, solutionInfo.Path);
+          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionName, solutionInfo.Name);
+          NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionPath, solutionInfo.Path);
 
           await SolutionCommands.CloseSolution.InvokeIfCan().ConfigureAwait().Post();
         },
@@ -104,9 +104,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           // and a project build configuration second. Children[0] below relies on that order.
           SolutionCreationInfo solutionCreationInfo
             = new SolutionCreationInfo {
-              Name = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.SolutionName),
-              Path = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.SolutionPath),
-              Deploy = m_Factory.Create(
+              Name = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.KEY_SolutionName),
+              Path = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.KEY_SolutionPath),
+              Deploy = (Item)m_Factory.Create(
                 "deploy",
                 ItemProperties.NameProperty,
                 "Deploy",
@@ -135,9 +135,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
             ((Item)solutionCreationInfo.Deploy.Children[0]).Invoke(SolutionItemCommands.SetActiveConfiguration);
 
-            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionCreationInfo,
+            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionCreationInfo,
               solutionCreationInfo);
-            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.SolutionDocument, solution);
+            NewSolutionCommandContract.SetResult(NewSolutionCommandContract.KEY_SolutionDocument, solution);
           }
         },
         RC.When(NewSolutionCommandContract.CreateSolution),
@@ -207,9 +207,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
               .ShowAsync(isLibrary ? GT._("New Library Project") : GT._("New Project")).OnResult();
 
           // Every new project starts with a single module reference to "base".
-          var project = m_Factory.Create(
+          var project = (Item)m_Factory.Create(
             "project",
-            ProjectProperties.ProjectKind, isLibrary ? ProjectKind.Library : ProjectKind.Program,
+            ProjectProperties.ProjectKind, isLibrary ? ProjectKind.Library : ProjectKind.Executable,
             ItemProperties.NameProperty, projectCreationInfo.Name,
             CompilationProperties.ModuleReferencesProperty, new[] {
               new ModuleReference {
@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         SolutionCommands.AddProject,
         async x => {
           // Without a ProjectKind argument, the loaded file must be a program project.
-          var expectedProjectKind = x is ProjectKind kind ? kind : ProjectKind.Program;
+          var expectedProjectKind = x is ProjectKind kind ? kind : ProjectKind.Executable;
 
           var solutionDocument = GlobalContext.LookupManager.GlobalLookup["IDocument"]
             .OfType<SolutionDocument>().First();
