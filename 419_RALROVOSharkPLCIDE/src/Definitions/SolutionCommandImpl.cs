@@ -106,7 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             = new SolutionCreationInfo {
               Name = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.KEY_SolutionName),
               Path = NewSolutionCommandContract.GetResult<string>(NewSolutionCommandContract.KEY_SolutionPath),
-              Deploy = m_Factory.Create(
+              Deploy = (Item)m_Factory.Create(
                 "deploy",
                 ItemProperties.NameProperty,
                 "Deploy",
@@ -207,9 +207,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
               .ShowAsync(isLibrary ? GT._("New Library Project") : GT._("New Project")).OnResult();
 
           // Every new project starts with a single module reference to "base".
-          var project = m_Factory.Create(
+          var project = (Item)m_Factory.Create(
             "project",
-            ProjectProperties.ProjectKind, isLibrary ? ProjectKind.Library : ProjectKind.Program,
+            ProjectProperties.ProjectKind, isLibrary ? ProjectKind.Library : ProjectKind.Executable,
             ItemProperties.NameProperty, projectCreationInfo.Name,
             CompilationProperties.ModuleReferencesProperty, new[] {
               new ModuleReference {
@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         SolutionCommands.AddProject,
         async x => {
           // Without a ProjectKind argument, the loaded file must be a program project.
-          var expectedProjectKind = x is ProjectKind kind ? kind : ProjectKind.Program;
+          var expectedProjectKind = x is ProjectKind kind ? kind : ProjectKind.Executable;
 
           var solutionDocument = GlobalContext.LookupManager.GlobalLookup["IDocument"]
             .OfType<SolutionDocument>().First();

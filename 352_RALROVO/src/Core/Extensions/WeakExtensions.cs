@@ -31,6 +31,13 @@ namespace RALROVO.Core.Extensions
             return target != null;
         }
 
+        /// <summary>The typed form (issue 17: 419's undo items read their document back this way).</summary>
+        public static bool TryGetTarget<T>(this WeakReference reference, out T target) where T : class
+        {
+            target = reference.Target as T;
+            return target != null;
+        }
+
         public static T TryWeakDeref<T>(this WeakReference reference) where T : class
         {
             return reference == null ? null : reference.Target as T;
@@ -127,7 +134,7 @@ namespace RALROVO.Core.Extensions
         /// source is any sequence that announces its changes (an observable collection, a lookup's
         /// items): its callers hand it over as a plain sequence.
         /// </summary>
-        public static IDisposable AddCollectionChangedHandler<T>(this IEnumerable<T> source, Action<T> added, Action<T> removed, Action reset)
+        public static IDisposable AddCollectionChangedHandler<T>(this IEnumerable<T> source, Action<T> added, Action<T> removed, Action reset = null)
         {
             return ((INotifyCollectionChanged)source).AddCollectionChangedHandler((sender, args) => Dispatch(args, added, removed, null, reset));
         }
@@ -148,7 +155,8 @@ namespace RALROVO.Core.Extensions
             switch (args.Action)
             {
                 case NotifyCollectionChangedAction.Reset:
-                    reset();
+                    // issue 17: 419's callers give no reset handler
+                    if (reset != null) reset();
                     return;
                 case NotifyCollectionChangedAction.Move:
                     if (moved != null) moved(args);
