@@ -2,6 +2,10 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 {
 	using System.Linq;
 
+	using Bindable.Linq;
+
+	using RALROVO.ApplicationModel;
+
 	using RALROVO.ApplicationModel.Infrastructure.Document;
     using RALROVO.ApplicationModel.View;
     using RALROVO.Controls.Wpf;
