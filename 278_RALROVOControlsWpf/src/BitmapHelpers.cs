@@ -9,7 +9,7 @@ using RALROVO.Core.Utility;
 
 namespace RALROVO.Controls.Wpf
 {
-	public class BitmapHelpers
+	public partial class BitmapHelpers
 	{
 		/// <summary>
 		/// The scale keeps the aspect ratio, so width 200 on an 800x600 bitmap gives a 200x150

@@ -1,5 +1,6 @@
 using RALROVO.ApplicationModel.View;
 using System;
+using System.Collections.Generic;
 
 namespace RALROVO.ApplicationModel
 {
@@ -15,6 +16,15 @@ namespace RALROVO.ApplicationModel
             where Twrapped : class
         {
             return new SelectorView<T, Twrapped>(false, inner, toInner, toOuter);
+        }
+
+        /// <summary>
+        /// The views up the parent chain (issue 17: 419's replace-device command calls it here;
+        /// it is ChildExtensions.Parents).
+        /// </summary>
+        public static IEnumerable<object> Parents(IChild<object> view)
+        {
+            return ChildExtensions.Parents(view);
         }
     }
 }
