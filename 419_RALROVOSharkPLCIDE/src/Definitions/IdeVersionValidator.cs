@@ -215,7 +215,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 MessageBox.Show(
                     SH.Format(GT._("Caldelio IDE execution file wasn't found on path {0}"), ideToRun?.FullName ?? ideInstallation.InstallLocation),
                     GT._("Open Caldelio IDE failed"),
-                    MessageBoxButton.Ok);
+                    MessageBoxButton.OK);
 
                 return;
             }

@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 						if(res != null)
 						{
 							m_LastVmRes.SetTarget(res);
-							m_LastVm = model.AsWeakKey();
+							m_LastVm = RALROVO.Core.Extensions.WeakExtensions.AsWeakKey(model);
 							return res;
 						}
 					}

@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
         [ItemDefinition]
         [Definition("codeunit")]
-        static SimplePropertyGridPart m_CodeUnit_UnitHiding = SimplePropertyGridPart.CreateHide((target, prop) => prop.Equals(MetadataProperties.Unit) &&
+        static SimplePropertyGridPart m_CodeUnit_UnitHiding = SimplePropertyGridPart.CreateHide((target, prop) => prop.Equals(LibraryModel.MetadataProperties.Unit) &&
                  (target is Metadata && ((Metadata)target).TypeId == "library.metadata.call"));
 
         [ItemDefinition]
@@ -213,7 +213,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         {
             protected override SimplePropertyGridRules GenerateRulesFor<T>(PropertyDefinitionBase<T> prop, object targetSource, object target)
             {
-                if (prop.Equals(MetadataProperties.ImagePath))
+                if (prop.Equals(LibraryModel.MetadataProperties.ImagePath))
                 {
                     return new SimplePropertyGridRules<ApplicationModel.Infrastructure.HelperStructures.ImageValue>
                     {
@@ -237,7 +237,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 {
                                     FileAccessLock.CreateDirectory(new DirectoryInfo(imagePath));
                                 }
-                                string currentImagePath = (MetadataProperties.ImagePath.Get(wrappedItem));
+                                string currentImagePath = (LibraryModel.MetadataProperties.ImagePath.Get(wrappedItem));
                                 // A null image path is turned into an empty string, so the
                                 // combined path names the folder itself and FileInfo.Exists is
                                 // false for it.
@@ -263,8 +263,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // The path is set only after the save, so a failed save never
                                     // leaves the property pointing at a missing file.
                                     BitmapHelpers.SaveBitmapSource(bitmapSource, imagePath2, new PngBitmapEncoder());
-                                    MetadataProperties.ImagePath.Set(wrappedItem, fileName2);
-                                    MetadataProperties.Image.Set(wrappedItem, bitmapSource.Bgra32BitmapSourceToOpacityAlpha());
+                                    LibraryModel.MetadataProperties.ImagePath.Set(wrappedItem, fileName2);
+                                    LibraryModel.MetadataProperties.Image.Set(wrappedItem, bitmapSource.Bgra32BitmapSourceToOpacityAlpha());
                                 }
                                 catch (Exception)
                                 {
@@ -274,12 +274,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             {
                                 // Resetting only clears the two properties; the file in "imgs" is
                                 // left on disk.
-                                MetadataProperties.ImagePath.Set(wrappedItem, PropertyDefinitionBase.UnsetValue);
-                                MetadataProperties.Image.Set(wrappedItem, PropertyDefinitionBase.UnsetValue);
+                                LibraryModel.MetadataProperties.ImagePath.Set(wrappedItem, PropertyDefinitionBase.UnsetValue);
+                                LibraryModel.MetadataProperties.Image.Set(wrappedItem, PropertyDefinitionBase.UnsetValue);
                             }),
                         Getter = wrappedItem => new ApplicationModel.Infrastructure.HelperStructures.ImageValue(
-                            MetadataProperties.ImagePath.Get(wrappedItem),
-                            MetadataProperties.Image.Get(wrappedItem), 96, 24, true)
+                            LibraryModel.MetadataProperties.ImagePath.Get(wrappedItem),
+                            LibraryModel.MetadataProperties.Image.Get(wrappedItem), 96, 24, true)
                     };
                 }
 

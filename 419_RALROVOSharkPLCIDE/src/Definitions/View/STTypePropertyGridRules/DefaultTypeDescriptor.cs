@@ -16,6 +16,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
+using Gettext = RALROVO.Core.Gettext;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
 {
