@@ -118,8 +118,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
             bool? result = MessageBox.Show(
                 message: message,
-                caption: GT._("Open solution"),
-                messageBoxButton: MessageBoxButton.YesNoCancel);
+                title: GT._("Open solution"),
+                button: MessageBoxButton.YesNoCancel);
 
             if (result == false)
             {
@@ -149,8 +149,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
             bool? result = MessageBox.Show(
                 message: message,
-                caption: GT._("Open solution"),
-                messageBoxButton: MessageBoxButton.YesNo);
+                title: GT._("Open solution"),
+                button: MessageBoxButton.YesNo);
 
             if (result == null)
             {

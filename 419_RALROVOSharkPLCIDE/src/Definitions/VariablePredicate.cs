@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
 		protected VariableGenericPredicate(string key) : base(key) { }
 
-		public VariableGenericPredicate(string key, Func<VariableModel, bool> vmPredicate, Func<LibraryElement, bool> libElPredicate, Func<VariableModel, Action, Tuple<bool, IDisposable>> vmIPredicate, Func<LibraryElement, Action, Tuple<bool, IDisposable>> libElIPredicate) : base(key)
+		public VariableGenericPredicate(string key, Func<VariableModel, bool> vmPredicate, Func<LibraryElement, bool> libElPredicate, Func<VariableModel, Action, Tuple<bool, IDisposable>> vmIPredicate = null, Func<LibraryElement, Action, Tuple<bool, IDisposable>> libElIPredicate = null) : base(key)
 		{
 			m_VmPredicate = vmPredicate;
 			m_LibElPredicate = libElPredicate;

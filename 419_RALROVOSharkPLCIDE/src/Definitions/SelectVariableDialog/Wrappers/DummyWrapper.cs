@@ -8,6 +8,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers
     [System.Diagnostics.DebuggerDisplay("Dummy: {Name}")]
     public class DummyWrapper : BaseChildWrapper
     {
+        // Name and type only (folders, error rows): the other columns empty, as ControllerTreeBuilder passes them.
+        public DummyWrapper(string name, string typename)
+            : this(name, typename, string.Empty, string.Empty, string.Empty)
+        {
+        }
+
         /// <summary>
         /// All display columns are fixed at construction and never change afterwards.
         /// </summary>
