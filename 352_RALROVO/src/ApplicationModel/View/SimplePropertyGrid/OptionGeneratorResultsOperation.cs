@@ -2,6 +2,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {
     public enum OptionGeneratorResultsOperation
     {
-        ConcatDistinct, Intersect
+        ConcatDistinct, Intersect,
+        // 419's terminal rules: the generator runs on the compound itself (PropertyGridImplementation's fallback)
+        Replace
     }
 }
