@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             // The dialog result is a prototype that is instantiated here. The item joins the
             // project before its editor is opened, so the editor works on an item that is already
             // in the project.
-            Item item = (await newCuDialog.ShowAsync(GT._("Add Program"))).Instantiate<Item>();
+            Item item = (await newCuDialog.ShowAsync(GT._("Add Program")).OnResult()).Instantiate<Item>();
             project.Children.Add(item);
             AddCommandContract.SetResult(project, item);
             // Opening the editor is the last step. The item is already added and reported before
@@ -135,7 +135,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             NewCodeUnitDialog newCuDialog = NewCodeUnitDialog.Create(project, false);
             newCuDialog.SelectedCodeUnitKind = CodeUnitKind.FunctionBlock;
             newCuDialog.SelectedLanguage = "st";
-            Item item = (await newCuDialog.ShowAsync(GT._("Add Function Block"))).Instantiate<Item>();
+            Item item = (await newCuDialog.ShowAsync(GT._("Add Function Block")).OnResult()).Instantiate<Item>();
             project.Children.Add(item);
             AddCommandContract.SetResult(project, item);
             await item.Invoke(SolutionItemCommands.OpenEditor);
@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             NewCodeUnitDialog newCuDialog = NewCodeUnitDialog.Create(project, false);
             newCuDialog.SelectedCodeUnitKind = CodeUnitKind.Function;
             newCuDialog.SelectedLanguage = "st";
-            Item item = (await newCuDialog.ShowAsync(GT._("Add Function"))).Instantiate<Item>();
+            Item item = (await newCuDialog.ShowAsync(GT._("Add Function")).OnResult()).Instantiate<Item>();
             project.Children.Add(item);
             AddCommandContract.SetResult(project, item);
             await item.Invoke(SolutionItemCommands.OpenEditor);
