@@ -704,7 +704,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 var binding = AttributePropertyDefinition.SourceOverrideAttribute.Get(prop, target);
                 // This applies only to properties flagged Overridable. The binding read above is
                 // not used here; the predicate reads it again each time it is evaluated.
-                if ((prop.Flags & PropertyDefinitionFlags.Overridable) == PropertyDefinitionFlags.Overridable)
+                if ((prop.Flags & PropertyFlags.Overridable) == PropertyFlags.Overridable)
                 {
                     return new SimplePropertyGridRules<T>()
                     {
