@@ -114,6 +114,12 @@ namespace RALROVO.Core.Extensions
             return task.ParentBundle.Subtasks.Any(x => x.OperationResult == TaskOperationResult.Failed);
         }
 
+        /// <summary>Whether a task of the bundle has failed (issue 17: 419 checks its save bundles so).</summary>
+        public static bool SomeFailed(this TaskBundle bundle)
+        {
+            return bundle.Subtasks.Any(x => x.OperationResult == TaskOperationResult.Failed);
+        }
+
         /// <summary>Marks the running task failed when the condition holds.</summary>
         public static void SetFailedIf(this TaskInstance task, bool condition)
         {
