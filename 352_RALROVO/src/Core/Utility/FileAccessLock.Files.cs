@@ -18,7 +18,7 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>Deletes the file (nothing to do when it is not there), retrying while it is held.</summary>
-        public static FileAccessResult DeleteFile(FileInfo file, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        public static FileAccessResult DeleteFile(this FileInfo file, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
         {
             return Retry(() => file.Delete(), errorMessage, onFinalFailureAction);
         }
