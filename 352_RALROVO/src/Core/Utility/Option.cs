@@ -36,6 +36,9 @@ namespace RALROVO.Core.Utility
 
         public override int GetHashCode() { return HasValue ? EqualityComparer<T>.Default.GetHashCode(m_Value) : 0; }
 
+        // 419's archive command casts the awaited dialog result to its value: no value casts to the default (null), as its check expects.
+        public static explicit operator T(Option<T> option) { return option.GetValueOrDefault(); }
+
         public override string ToString() { return HasValue ? Convert.ToString(m_Value) : "<none>"; }
     }
 
