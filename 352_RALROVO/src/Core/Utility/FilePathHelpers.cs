@@ -24,6 +24,18 @@ namespace RALROVO.Core.Utility
             return path;
         }
 
+        /// <summary>The file's path as a user is shown it (issue 17: from the callers in 332/375/419/424).</summary>
+        public static string GetUserFriendlyPath(this FileSystemInfo file)
+        {
+            return file == null ? null : file.FullName.WithoutExtendedPrefix();
+        }
+
+        /// <summary>The path as a user is shown it.</summary>
+        public static string GetUserFriendlyPath(this string path)
+        {
+            return path.WithoutExtendedPrefix();
+        }
+
         /// <summary>Makes a rooted path full and normalized (relative and invalid paths stay as they are).</summary>
         public static void FixPath(ref string path)
         {
