@@ -605,7 +605,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
             m_Lookup = new Lazy<LookupBase>(() =>
             {
                 var result = GlobalContext.LookupManager.GetLookup(this);
-                result.SetValue("ISelectable", this, WrappedItem);
+                result.SetValue("ISelectable", new object[] { this, WrappedItem });
                 return result;
             }
             );
