@@ -176,6 +176,18 @@ namespace RALROVO.ApplicationModel.View.Filtering
 			ExpandByFilter = false;
 		}
 
+		/// <summary>
+		/// The flags given at once (issue 17: from 419's VariableView, which passes the defaults above:
+		/// three false flags and -1, the bools in the order the parameterless constructor sets them).
+		/// </summary>
+		public TreeStructureFilterItemFlags(bool filterResult, bool expandByUser, bool expandByFilter, int changeCounter)
+		{
+			FilterResult = filterResult;
+			ExpandByUser = expandByUser;
+			ExpandByFilter = expandByFilter;
+			ChangeCounter = changeCounter;
+		}
+
 		public int ChangeCounter;
 		public bool FilterResult;
 		public bool ExpandByUser;
