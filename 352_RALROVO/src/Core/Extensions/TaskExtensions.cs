@@ -111,7 +111,7 @@ namespace RALROVO.Core.Extensions
         /// <summary>Whether a task of the running task's bundle has failed.</summary>
         public static bool SomeFailed(this TaskInstance task)
         {
-            return task.ParentBundle.Subtasks.Any(x => x.OperationResult == TaskOperationResult.Failed);
+            return task.ParentBundle.SomeFailed();
         }
 
         /// <summary>Whether a task of the bundle has failed (issue 17: 419 checks its save bundles so).</summary>
