@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [Definition(typeof(CompoundDevicePrototype))]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<string> ManufacturerDisplayNameProperty =
-      PropertyDefinitions.DefineSimple("DevicePrototype.Display.ManufacturerDisplayName", string.Empty, PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
+      PropertyDefinitions.DefineSimple("DevicePrototype.Display.ManufacturerDisplayName", string.Empty, flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which defines the display name of the model.
@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [ItemDefinition]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<string> ModelDisplayNameProperty =
-      PropertyDefinitions.DefineSimple("DevicePrototype.Display.ModelDisplayName", string.Empty, PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
+      PropertyDefinitions.DefineSimple("DevicePrototype.Display.ModelDisplayName", string.Empty, flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// Defines a property which passively returns the current version id as the string used to display the version.
@@ -140,7 +140,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     [ItemDefinition]
     [Definition(DocumentTypes.Device)]
     public static readonly PropertyDefinitionBase<string> CategoryPathProperty =
-      PropertyDefinitions.DefineSimple("DevicePrototype.Display.CategoryPath", string.Empty, PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
+      PropertyDefinitions.DefineSimple("DevicePrototype.Display.CategoryPath", string.Empty, flags: PropertyFlags.DuringSave | PropertyFlags.DuringPaste | PropertyFlags.NotificationChange);
 
     /// <summary>
     /// A flag to indicate if this prototype is from the user library.

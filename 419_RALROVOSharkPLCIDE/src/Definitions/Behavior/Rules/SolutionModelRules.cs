@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 			{
 				// The handlers below hold a weak key rather than the device. The subscription,
 				// which the device stores, then does not keep the device alive.
-				var wx = x.AsWeakKey();
+				var wx = DefferedExtensions.AsWeakKey(x);
 				if (DeviceChildrenAddedRemovedSubscriptionProperty.Get(x) == null)
 				{
 					DeviceChildrenAddedRemovedSubscriptionProperty.Set(x, x.Children.AddCollectionChangedHandler(
@@ -459,9 +459,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 				{
 					// The query is materialized before the removal is posted. The deferred removal
 					// then works on a fixed list rather than re-reading the changing child
-					// collection. Data points whose role is None are user points and stay in
+					// collection. Data points whose role is Data are user points and stay in
 					// place.
-					IEnumerable<Item> toremove = targetdps.ToArray().Where(x => DataPointProperties.RoleProperty.Get(x) != DataPointRole.None);
+					IEnumerable<Item> toremove = targetdps.ToArray().Where(x => DataPointProperties.RoleProperty.Get(x) != DataPointRole.Data);
 
 					GlobalContext.UIContext.PostInContext((object state) =>
 					{

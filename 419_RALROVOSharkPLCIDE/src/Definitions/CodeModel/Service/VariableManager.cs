@@ -498,7 +498,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 
 					switch (tokens.TokenType)
 					{
-						case TokenType.Identifier:
+						case TokenType.String:
 							TryUpdate(parent);
 
 							using (var _ = LockRead(parent))
@@ -525,7 +525,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 							}
 
 							break;
-						case TokenType.Index:
+						case TokenType.Array:
 							if (parent.Type is ArrayType parentType)
 							{
 								// Multi-dimensional indexes are turned into one linear element
@@ -540,10 +540,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 							}
 
 							break;
-						case TokenType.Select:
+						case TokenType.Operator:
 						// Field selection and dereference markers keep the current model and only
 						// move the tokenizer on.
-						case TokenType.Dereference:
 							newParent = parent;
 							break;
 					}

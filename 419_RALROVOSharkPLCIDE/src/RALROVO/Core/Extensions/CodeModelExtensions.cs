@@ -38,11 +38,9 @@ namespace RALROVO.Core.Extensions
     /// </summary>
     static readonly PropertyDefinitionBase<string> m_NamePlain = new SimplePropertyDefinition<string>
     (
-      id: "7A7CEA37-FA99-4FF7-9AA6-868FF1F9B879",
-      external: null,
-      calculate: x => (x as LibraryElement).ToString("p", null),
-      isReadOnly: true,
-      isTransient: false,
+      name: "7A7CEA37-FA99-4FF7-9AA6-868FF1F9B879",
+      initializer: x => (x as LibraryElement).ToString("p", null),
+      isReadonly: true,
       flags: PropertyFlags.IsReadOnly | PropertyFlags.DoNotSerialize | PropertyFlags.IsTransient
     );
     public static string GetNamePlain(this LibraryElement element) => element.Get(m_NamePlain);
@@ -57,11 +55,9 @@ namespace RALROVO.Core.Extensions
     /// </summary>
     static readonly PropertyDefinitionBase<string> m_FullNamePlain = new SimplePropertyDefinition<string>
     (
-      id: "B5D4097A-8140-4571-985D-B685A614E2D8",
-      external: null,
-      calculate: x => (x as LibraryElement).ToString("fp", null),
-      isReadOnly: true,
-      isTransient: false,
+      name: "B5D4097A-8140-4571-985D-B685A614E2D8",
+      initializer: x => (x as LibraryElement).ToString("fp", null),
+      isReadonly: true,
       flags: PropertyFlags.IsReadOnly | PropertyFlags.DoNotSerialize | PropertyFlags.IsTransient
     );
     public static string GetFullNamePlain(this LibraryElement element) => element.Get(m_FullNamePlain);
@@ -100,6 +96,24 @@ namespace RALROVO.Core.Extensions
       }
     }
     
+    /// <summary>
+    /// issue 17 (written from its caller, the manager's rebuild): the variable models under the manager, each
+    /// root followed by the models below it, depth first, given one by one as the walk reaches them.
+    /// </summary>
+    public static System.Collections.Generic.IEnumerable<VariableModel> DescendantsLazy(this RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service.VariableManager manager)
+    {
+      foreach (var root in manager.Children.OfType<VariableModel>())
+        foreach (var model in SelfAndDescendantsLazy(root))
+          yield return model;
+    }
+    private static System.Collections.Generic.IEnumerable<VariableModel> SelfAndDescendantsLazy(VariableModel model)
+    {
+      yield return model;
+      foreach (var child in model.Children)
+        foreach (var descendant in SelfAndDescendantsLazy(child))
+          yield return descendant;
+    }
+
     public static IIdentifier GetFullNameIdent(this VariableModel element)
     {
       return element.VariableParentOrSelf.FullNameIdentifier;
@@ -123,11 +137,11 @@ namespace RALROVO.Core.Extensions
       {
         case ExternalElementReference erf:
             return erf.Element == null
-              ? CasePreservingCompoundIdentifier.Create(new[] { CasePreservingIdentifier.Create(erf.ModuleName), erf.FullNameIdentifier })
+              ? CasePreservingCompoundIdentifier.Create(new IIdentifier[] { CasePreservingIdentifier.Create(erf.ModuleName), erf.FullNameIdentifier })
               : erf.Element.GetFullNameWithModuleIdent();
         case LibraryElementReference lerf:
             return lerf.Element == null
-               ? CasePreservingCompoundIdentifier.Create(new[] { CasePreservingIdentifier.Create(lerf.ModuleName), lerf.FullNameIdentifier })
+               ? CasePreservingCompoundIdentifier.Create(new IIdentifier[] { CasePreservingIdentifier.Create(lerf.ModuleName), lerf.FullNameIdentifier })
                : lerf.Element.GetFullNameWithModuleIdent();
         case ScopedVariableReference serf:
             return serf.NameIdentifier;
@@ -139,7 +153,7 @@ namespace RALROVO.Core.Extensions
     }
     public static IIdentifier GetFullNameWithModuleIdent(this VariableModel element)
     {
-      return CasePreservingCompoundIdentifier.Create(new[] { CasePreservingIdentifier.Create(element.ModuleName), element.VariableParentOrSelf.FullNameIdentifier });
+      return CasePreservingCompoundIdentifier.Create(new IIdentifier[] { CasePreservingIdentifier.Create(element.ModuleName), element.VariableParentOrSelf.FullNameIdentifier });
     }
     public static IIdentifier GetFullNameWithModuleIdent(this VariableModelReference reference)
     {
@@ -147,7 +161,7 @@ namespace RALROVO.Core.Extensions
       // otherwise the module name and stored global identifier are combined.
       return reference.Element?.VariableParentOrSelf != null
         ? reference.Element.GetFullNameWithModuleIdent()
-        : CasePreservingCompoundIdentifier.Create(new[] { CasePreservingIdentifier.Create(reference.ModuleName), reference.EnclosingGlobalOrSelfIdentifier });
+        : CasePreservingCompoundIdentifier.Create(new IIdentifier[] { CasePreservingIdentifier.Create(reference.ModuleName), reference.EnclosingGlobalOrSelfIdentifier });
     }
 
 

@@ -34,8 +34,8 @@ namespace RALROVO.Core.Extensions
         public static Lazy<ISelectorView<VariableView>> ToViewSelector(this ISelectorView<VariableModel> inner)
         {
             return new Lazy<ISelectorView<VariableView>>(() => ViewHelpers.Wrap<VariableView, VariableModel>(inner,
-            (x) => x.WrappedItem.Element,
-            (x) => new VariableView(x.GetRef())
+            (x) => x.WrappedItem,
+            (x) => new VariableView(x)
             ), true);
         }
 
@@ -62,8 +62,8 @@ namespace RALROVO.Core.Extensions
         public static Lazy<ISelectorView<VariableView>> ToViewSelector(this Lazy<ISelectorView<VariableModel>> inner)
         {
             return new Lazy<ISelectorView<VariableView>>(() => ViewHelpers.Wrap<VariableView, VariableModel>(inner.Value,
-            (x) => x.WrappedItem.Element,
-            (x) => new VariableView(x.GetRef())
+            (x) => x.WrappedItem,
+            (x) => new VariableView(x)
             ), true);
         }
     }

@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Linq;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.Core.Extensions;
+
+namespace RALROVO.SharkPLC.IDE.Definitions.Validation
+{
+    /// <summary>
+    /// issue 17: written from its callers (419's ValidationExtensions and property-grid rules). The property
+    /// validators the modules export (<c>[Export(typeof(PropertyValueValidatorBase))]</c> with one or more
+    /// <see cref="PropertyValueValidatorMetadataAttribute"/>s: a target type, optionally a target type id, a
+    /// validator group) are gathered from the application's container once, when first asked for.
+    /// </summary>
+    public sealed class ValidationManager
+    {
+        private static readonly Lazy<ValidationManager> m_Current = new Lazy<ValidationManager>(() => new ValidationManager(), true);
+
+        public static ValidationManager Current => m_Current.Value;
+
+        [ImportMany]
+        private Lazy<PropertyValueValidatorBase, IValidatorMetadata>[] m_Validators = null;
+
+        private ValidationManager()
+        {
+            AttributedModelServices.ComposeParts(GlobalContext.Container, this);
+        }
+
+        /// <summary>
+        /// The validators registered for the target in one of the groups given (in any group when none is
+        /// given): one of the export's attributes names a type the target is of and, if it names a type id,
+        /// the target's type id.
+        /// </summary>
+        public IEnumerable<PropertyValueValidatorBase> GetPropertyValidatorsForTarget(object target, params string[] validatorKeys)
+        {
+            if (target == null)
+                return Enumerable.Empty<PropertyValueValidatorBase>();
+
+            return m_Validators.Where(x => IsFor(x.Metadata, target, validatorKeys)).Select(x => x.Value);
+        }
+
+        /// <summary>The validators registered for the target (as above) that validate the property given.</summary>
+        public IEnumerable<PropertyValueValidatorBase> GetPropertyValidatorsForTarget(PropertyDefinitionBase property, object target, params string[] validatorKeys)
+        {
+            return GetPropertyValidatorsForTarget(target, validatorKeys).Where(x => x.PropertyBase == property);
+        }
+
+        /// <summary>Whether any validator of the groups given (of any group when none is given) validates the property.</summary>
+        public bool HasPropertyValidatorsForProperty(PropertyDefinitionBase property, params string[] validatorKeys)
+        {
+            return m_Validators.Any(x => InGroups(x.Metadata, validatorKeys) && x.Value.PropertyBase == property);
+        }
+
+        private static bool InGroups(IValidatorMetadata metadata, string[] validatorKeys)
+        {
+            return validatorKeys == null || validatorKeys.Length == 0 || metadata.ValidatorKey.Any(validatorKeys.Contains);
+        }
+
+        /// <summary>Each attribute of an export gives one entry in each of the metadata's arrays, at the same index.</summary>
+        private static bool IsFor(IValidatorMetadata metadata, object target, string[] validatorKeys)
+        {
+            for (int i = 0; i < metadata.TargetType.Length; i++)
+            {
+                if ((validatorKeys == null || validatorKeys.Length == 0 || validatorKeys.Contains(metadata.ValidatorKey[i]))
+                    && metadata.TargetType[i] != null && metadata.TargetType[i].IsInstanceOfType(target)
+                    && (metadata.TargetTypeId[i] == null || target.IsItem(metadata.TargetTypeId[i])))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
