@@ -4,10 +4,11 @@ using RALROVO.SharkPLC.ExecutableImage.Communications.Channels;
 namespace RALROVO.SharkPLC.ExecutableImage
 {
 	/// <summary>
-	/// Values start at 1, not 0.
+	/// Initialization is 1; Normal (0, a channel command that is no initialization) is named by the IDE (issue 17).
 	/// </summary>
 	public enum AlarmGsmChannelCommandType
 	{
+		Normal = 0,
 		Initialization = 1
 	}
 

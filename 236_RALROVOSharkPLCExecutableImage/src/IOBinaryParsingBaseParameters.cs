@@ -16,7 +16,11 @@ namespace RALROVO.SharkPLC.ExecutableImage
             Bit = 0x00,
             BuiltIn = 0x01,
             Array = 0x02,
-            BuiltInWIthMasks = 0x81
+            BuiltInWIthMasks = 0x81,
+            // the IDE's data points name these two (a timestamp point, the unset default); no part gives
+            // their codes, and the image's I/O tables hold neither (decoding treats them as unknown)
+            DateAndTime = 0x03,
+            VarUnknown = 0xFF
         }
 
         public VariableType Type;

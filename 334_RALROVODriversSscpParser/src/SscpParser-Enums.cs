@@ -19,6 +19,9 @@ namespace RALROVO.Drivers.SscpParser
         WrongDateTimeKind           = 0x00005,
         Disconnected                = 0x00006,
         Cancelled                   = 0x00007,
+        // issue 17: the IDE's own failures before a request is sent (invalid connection settings, connect failed);
+        // a client-side code like the ones above (no device sends it), its value the next free one
+        InternalError               = 0x00008,
 
         /// <summary>
         /// Codes counting down from 0xFFFF make up a separate range.

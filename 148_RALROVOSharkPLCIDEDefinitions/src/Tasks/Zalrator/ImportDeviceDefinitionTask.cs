@@ -579,7 +579,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                         (itm, parms) =>
                         {
                             itm.Set(DataPointProperties.TypeProperty, dp.StType);
-                            itm.Set(DataPointProperties.CommValueTypeProperty, dp.ArraySize > 0 ? VariableType.Array : VariableType.SimpleValue);
+                            itm.Set(DataPointProperties.CommValueTypeProperty, dp.ArraySize > 0 ? VariableType.Array : VariableType.BuiltIn);
                             itm.Set(DataPointProperties.ArrayTypeLength, dp.ArraySize);
                             ZalratorDbNetDataPointParameters.DataOffsetProperty.Set(parms, (ushort)dp.DataOffset);
                             ZalratorDbNetDataPointParameters.BitOffsetProperty.Set(parms, (byte)dp.BitOffset);

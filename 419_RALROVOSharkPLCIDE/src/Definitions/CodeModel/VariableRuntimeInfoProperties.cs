@@ -15,10 +15,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
                 name: "VariableModel.VariableValueModel",
                 initializer: x =>
                 {
-                    // Created lazily on first access, one per runtime info, from the info's
-                    // controller and variable.
+                    // Created lazily on first access, one per runtime info, from the controller of
+                    // the info's value node and the variable model the info resolves to.
                     VariableRuntimeInfo item = x as VariableRuntimeInfo;
-                    return new ValueModel(item.Controller, item.Variable);
+                    return new ValueModel(item.Owner.ControllerRef.Element, item.ResolveVariableModel());
                 },
                 flags: PropertyFlags.TemporaryObject
             );

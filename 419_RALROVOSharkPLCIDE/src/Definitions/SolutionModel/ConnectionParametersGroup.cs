@@ -93,7 +93,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                     }
                     if (cp is SerialConnectionParameters)
                     {
-                        return new SharkSerialClient(128, TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(2), ProtocolParser.ChecksumType.Sscp16);
+                        return new SharkSerialClient(128, TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(2), ProtocolParser.ChecksumType.ModbusCrc16);
                     }
 
                     throw new NotImplementedException();

@@ -172,7 +172,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure.Service
                             {
                                 try
                                 {
-                                    img = SharkExecutableImage.ReadFromStream(fs);
+                                    img = SharkExecutableImage.ReadFromStream(fs, true);
                                 }
                                 catch (Exception ex)
                                 {

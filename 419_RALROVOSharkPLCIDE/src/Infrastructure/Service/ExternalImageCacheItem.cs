@@ -173,7 +173,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure.Service
                     try
                         {
                         imageFile.PerformActionSafe(fs =>
-                                { m_Image = SharkExecutableImage.ReadFromStream(fs); });
+                                { m_Image = SharkExecutableImage.ReadFromStream(fs, true); });
                         }
                     catch(Exception e)
                         {

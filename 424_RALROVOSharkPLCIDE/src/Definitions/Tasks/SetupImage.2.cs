@@ -337,7 +337,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // only used after a successful read.
                 ei.PerformActionSafe(fs =>
                 {
-                    exsImg = SharkExecutableImage.ReadFromStream(fs);
+                    exsImg = SharkExecutableImage.ReadFromStream(fs, true);
                 });
             }
             catch

@@ -97,7 +97,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 							DataPointProperties.RoleProperty, DataPointRole.Attribute,
 							DataPointProperties.AttributeRoleProperty, DataPointAttributeRole.Error,
 							DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool),
-							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.SimpleValue),
+							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn),
 						m_Factory.Create("datapoint",
 							ItemProperties.NameProperty, "timestamp",
 							DataPointProperties.RoleProperty, DataPointRole.Attribute,
@@ -109,7 +109,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 							DataPointProperties.RoleProperty, DataPointRole.Attribute,
 							DataPointProperties.AttributeRoleProperty, DataPointAttributeRole.PriorityRefresh,
 							DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool),
-							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.SimpleValue)
+							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn)
 					);
 
 					x.Children.Add(attributeDevice);
@@ -409,7 +409,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 							DataPointProperties.AttributeRoleProperty, DataPointAttributeRole.Error,
 							DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool),
 							DataPointProperties.GroupProperty, groupid,
-							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.SimpleValue),
+							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn),
 							(Item)m_Factory.Create("datapoint",
 							ItemProperties.NameProperty, groupid + "_timestamp",
 							DataPointProperties.RoleProperty, DataPointRole.Attribute,
@@ -423,14 +423,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 							DataPointProperties.AttributeRoleProperty, DataPointAttributeRole.CommunicationBlock,
 							DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool),
 							DataPointProperties.GroupProperty, groupid,
-							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.SimpleValue),
+							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn),
 							(Item)m_Factory.Create("datapoint",
 							ItemProperties.NameProperty, groupid + "_forcecomm",
 							DataPointProperties.RoleProperty, DataPointRole.Attribute,
 							DataPointProperties.AttributeRoleProperty, DataPointAttributeRole.ForceComm,
 							DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool),
 							DataPointProperties.GroupProperty, groupid,
-							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.SimpleValue)
+							DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn)
 						);
 
 						Item channel = device.ParentsFirstOrDefault("channel");
