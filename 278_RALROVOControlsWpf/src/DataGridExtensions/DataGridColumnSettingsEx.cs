@@ -231,37 +231,49 @@ namespace RALROVO.Controls.Wpf.DataGridExtensions
 		/// </summary>
 		public bool Update(DataGridColumn dataGridColumn)
 		{
-			bool usedForSort = false;
+			return Update(dataGridColumn, DataGridSettingsFeatures.All).HasFlag(DataGridSettingsFeatures.ColumnSort);
+		}
+
+		/// <summary>
+		/// Applies the stored layout to the column, limited to the given features. Reports
+		/// ColumnSort when a visible column was given a positive sort order and a direction, and
+		/// ColumnFilter when a filter was updated from the stored value.
+		/// </summary>
+		public DataGridSettingsFeatures Update(DataGridColumn dataGridColumn, DataGridSettingsFeatures features)
+		{
+			var applied = DataGridSettingsFeatures.None;
 			ISortDataGridColumn dataGridSortColumn = dataGridColumn as ISortDataGridColumn;
 			IFilterDataGridColumn dataGridFilterColumn = dataGridColumn as IFilterDataGridColumn;
 
 			// Hidden columns get no sort or filter applied, which mirrors ReadFrom.
 			if (Visibility == Visibility.Visible) {
-				if (dataGridSortColumn != null) {
+				if (dataGridSortColumn != null && features.HasFlag(DataGridSettingsFeatures.ColumnSort)) {
 					var sort = dataGridSortColumn.Sort;
 					if (sort != null) {
 						sort.SortDirection = SortDirection;
 						sort.SortOrder = SortOrder;
 						if (sort.SortOrder > 0 &&
 							sort.SortDirection != null) {
-							usedForSort = true;
+							applied |= DataGridSettingsFeatures.ColumnSort;
 						}
 					}
 				}
 
-				if (dataGridFilterColumn != null) {
+				if (dataGridFilterColumn != null && features.HasFlag(DataGridSettingsFeatures.ColumnFilter)) {
 					UpdateFilterData(dataGridFilterColumn.Filter);
+					applied |= DataGridSettingsFeatures.ColumnFilter;
 				}
 			}
 
-			if (Width != null) {
+			if (Width != null && features.HasFlag(DataGridSettingsFeatures.ColumnWidth)) {
 				dataGridColumn.Width = Width.Value;
 			}
 
 			// Visibility is set last, after sort and filter have been applied from the stored
 			// state.
-			dataGridColumn.Visibility = Visibility;
-			return usedForSort;
+			if (features.HasFlag(DataGridSettingsFeatures.ColumnVisibility))
+				dataGridColumn.Visibility = Visibility;
+			return applied;
 		}
 		#endregion // Public Methods
 

@@ -67,6 +67,50 @@ namespace RALROVO.Controls.Wpf.DataGridExtensions
 			}
 			return settingsEx;
 		}
+
+		/// <summary>
+		/// The columns' settings that have a stored position, in that order.
+		/// </summary>
+		public DataGridColumnSettingsEx[] GetColumnSettings()
+		{
+			return (from s in m_ColumnSettings.Values where s.Position != null orderby s.Position.Value select s).ToArray();
+		}
+
+		/// <summary>
+		/// Stores the given order: the given settings take positions 0, 1, …; settings with a
+		/// stored position that are not given follow in their old order.
+		/// </summary>
+		public void UpdateColumnPositions(IEnumerable<DataGridColumnSettingsEx> positions)
+		{
+			var order = positions.ToList();
+			order.AddRange(GetColumnSettings().Except(order));
+			for (int i = 0; i < order.Count; i++)
+				order[i].Position = i;
+		}
+
+		/// <summary>
+		/// Creates the settings of a column from its current values, keeps them under the key and
+		/// inserts them into the stored order at the index (at the end when the index is outside it).
+		/// </summary>
+		public DataGridColumnSettingsEx CreateColumnSettings(string key, DataGridColumn column, int index)
+		{
+			var settingsEx = m_ColumnSettings[key] = new DataGridColumnSettingsEx(column, key);
+			var order = GetColumnSettings().ToList();
+			order.Insert(index >= 0 && index <= order.Count ? index : order.Count, settingsEx);
+			UpdateColumnPositions(order);
+			return settingsEx;
+		}
+
+		/// <summary>
+		/// Orders the settings by the stored order: those in it come first, in that order, and
+		/// the others keep their given order at the end.
+		/// </summary>
+		public static DataGridColumnSettingsEx[] ApplySort(IEnumerable<DataGridColumnSettingsEx> settings, DataGridColumnSettingsEx[] order)
+		{
+			var list = settings.ToList();
+			return list.Where(s => Array.IndexOf(order, s) >= 0).OrderBy(s => Array.IndexOf(order, s))
+				.Concat(list.Where(s => Array.IndexOf(order, s) < 0)).ToArray();
+		}
 		#endregion
 
 		#region IRalrovoSerializable Members

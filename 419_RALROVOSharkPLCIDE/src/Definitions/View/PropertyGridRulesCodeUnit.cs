@@ -264,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // leaves the property pointing at a missing file.
                                     BitmapHelpers.SaveBitmapSource(bitmapSource, imagePath2, new PngBitmapEncoder());
                                     LibraryModel.MetadataProperties.ImagePath.Set(wrappedItem, fileName2);
-                                    LibraryModel.MetadataProperties.Image.Set(wrappedItem, bitmapSource.Bgra32BitmapSourceToOpacityAlpha());
+                                    LibraryModel.MetadataProperties.Image.Set(wrappedItem, BitmapHelpers.Bgra32BitmapSourceToOpacityAlpha(bitmapSource));
                                 }
                                 catch (Exception)
                                 {

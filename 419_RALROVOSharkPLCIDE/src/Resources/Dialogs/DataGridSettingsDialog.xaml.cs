@@ -166,7 +166,7 @@ namespace Resources.Dialogs
             {
                 // The selected index is read on the UI thread, before the background task runs.
                 int dgIndex = -1;
-                DataGrid dg = m_Model.FindVisualParent<DataGrid>();
+                DataGrid dg = VisualTreeHelpers.FindVisualParent<DataGrid>(m_Model);
                 if (dg != null)
                 {
                     dgIndex = dg.SelectedIndex;
