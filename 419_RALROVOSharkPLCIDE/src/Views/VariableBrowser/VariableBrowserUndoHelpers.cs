@@ -13,7 +13,7 @@ using System.Linq;
 
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 {
-    public static class VariableBrowserUndoHelpers
+    public static partial class VariableBrowserUndoHelpers
     {
         static VariableBrowserUndoHelpers()
         {

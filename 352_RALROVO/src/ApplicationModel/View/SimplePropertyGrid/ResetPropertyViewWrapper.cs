@@ -34,7 +34,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         private bool CanResetValue(object parameter)
         {
             // Reset needs both a non-default value and a writable property.
-            return DiffersFromDefaultValue && IsWritable;
+            return m_IsPropertyResetEnabled && DiffersFromDefaultValue && IsWritable;
         }
     }
 }

@@ -1,0 +1,17 @@
+using System;
+
+namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
+{
+    // issue 17: the form the IDE modules' property-grid rules create (419, 159, 156…): a reset
+    // action on the target alone (most of them an undoable unset) and whether the reset is offered.
+    public partial class ResetPropertyViewWrapper<T>
+    {
+        private readonly bool m_IsPropertyResetEnabled = true;
+
+        public ResetPropertyViewWrapper(SimplePropertyView<T> viewModel, Action<object> resetAction, bool isPropertyResetEnabled = true)
+            : this(viewModel, resetAction == null ? null : new Action<object, SimplePropertyGridRules<T>>((target, rules) => resetAction(target)))
+        {
+            m_IsPropertyResetEnabled = isPropertyResetEnabled;
+        }
+    }
+}
