@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
                         // The first unwrapped target is expected to be the ValueModel whose
                         // structure the dialog edits.
                         var model = (SimplePropertyGrid.UnwrapTarget(x)[0] as ValueModel);
-                        return new ViewWrapperDialogLogic<string>(new StructuredValueEditor(model));
+                        return new ViewWrapperDialogLogic<string>(new StructuredValueEditor(Definitions.CodeModel.Service.RuntimeInfoManager.Current.Get(model.Controller, model.VariableModel), model.VariableModel));
                     }, x =>
                     {
                         var model = (SimplePropertyGrid.UnwrapTarget(x)[0] as ValueModel);
@@ -202,7 +202,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
                     {
                         var ctx = GlobalContext.LookupManager.GlobalLookup["ActiveDocument"].OfType<ICodeUnitDocument>().FirstOrDefault();
                         var model = (SimplePropertyGrid.UnwrapTarget(x)[0] as ValueModel);
-                        return new ViewWrapperDialogLogic<string>(new StructuredValueEditor(model));
+                        return new ViewWrapperDialogLogic<string>(new StructuredValueEditor(Definitions.CodeModel.Service.RuntimeInfoManager.Current.Get(model.Controller, model.VariableModel), model.VariableModel));
                     }, x =>
                     {
                         var model = (SimplePropertyGrid.UnwrapTarget(x)[0] as ValueModel);
