@@ -5,8 +5,8 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
     public partial class GetSetPropertyDefinition<T, Ttarget>
     {
         /// <summary>A new property read and written through the getter and setter.</summary>
-        public GetSetPropertyDefinition(string name, Func<Ttarget, T> getter, Action<Ttarget, T> setter, PropertyFlags flags = PropertyFlags.Normal)
-            : base(name, default(T), null, flags)
+        public GetSetPropertyDefinition(string name, Func<Ttarget, T> getter, Action<Ttarget, T> setter, PropertyFlags flags = PropertyFlags.Normal, T defaultValue = default(T))
+            : base(name, defaultValue, null, flags)
         {
             if (getter == null
                 || setter == null)
