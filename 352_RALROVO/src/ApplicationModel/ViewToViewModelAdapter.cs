@@ -26,7 +26,7 @@ namespace RALROVO.ApplicationModel
             }
             else
             {
-                var allocations = m_AdaptersAllocations.Get(viewmodel);
+                var allocations = AdapterAllocations.Get(viewmodel);
                 if (!allocations.Get(AllocationSlot))
                 {
                     var input = AttachInternal(view, viewmodel, allocations);
@@ -43,7 +43,7 @@ namespace RALROVO.ApplicationModel
             }
         }
 
-        private IDisposable AttachInternal(DependencyObject view, object viewmodel, BitArray allocations)
+        private IDisposable AttachInternal(DependencyObject view, object viewmodel, IAdapterAllocations allocations)
         {
             var dispose = AttachDelegate(view, viewmodel);
             if (dispose != null)
@@ -57,10 +57,10 @@ namespace RALROVO.ApplicationModel
         private class AdapterDispose : IDisposable
         {
             private readonly Action m_Dispose;
-            private readonly BitArray m_Allocations;
+            private readonly IAdapterAllocations m_Allocations;
             private readonly ViewToViewModelAdapter m_Originator;
 
-            public AdapterDispose(ViewToViewModelAdapter originator, Action dispose, BitArray allocations)
+            public AdapterDispose(ViewToViewModelAdapter originator, Action dispose, IAdapterAllocations allocations)
             {
                 m_Dispose = dispose;
                 m_Allocations = allocations;
@@ -86,11 +86,11 @@ namespace RALROVO.ApplicationModel
         }
 
         /// <summary>
-        /// Each view model gets a 32-bit array on first use; a slot of 32 or higher would fall
-        /// outside it.
+        /// Each view model gets 32 slots (AdapterAllocations) on first use; a slot of 32 or higher would fall
+        /// outside them. A view model that answers this property itself gives its own (IAdapterAllocations).
         /// </summary>
-        private static readonly PropertyDefinitionBase<BitArray> m_AdaptersAllocations = 
-            PropertyDefinitions.DefineSimple("adapter_allocations4110E847-C163-4AC6-9F67-FC612EB67DEA", default(BitArray), _ => new BitArray(32), PropertyFlags.CategoryInternal);
+        public static readonly PropertyDefinitionBase<IAdapterAllocations> AdapterAllocations = 
+            PropertyDefinitions.DefineSimple("adapter_allocations4110E847-C163-4AC6-9F67-FC612EB67DEA", default(IAdapterAllocations), _ => new AdapterAllocations(), PropertyFlags.CategoryInternal);
 
         private static int m_AllocationSlotCounter;
         private static readonly Dictionary<string, int> m_Name2SlotMap = new Dictionary<string, int>(100);

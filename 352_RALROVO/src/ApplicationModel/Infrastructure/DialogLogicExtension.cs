@@ -8,7 +8,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
     /// <summary>
     /// Shows a dialog logic in a modal window, framed with OK and Cancel.
     /// </summary>
-    public static class DialogLogicExtension
+    public static partial class DialogLogicExtension
     {
         /// <summary>
         /// Shows the dialog (its view comes from the window's data templates); OK hands its

@@ -13,10 +13,10 @@ namespace RALROVO.SharkPLC.IDE.Controls.Converters
         /// <summary>
         /// Images are loaded and frozen once per process and shared by every converter instance.
         /// </summary>
-        private static BitmapSource m_NoMarginsImage     = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/noMargins_32_enabled.png", BitmapCachingOptions.None, isFrozen: true);
-        private static BitmapSource m_NarrowMarginsImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/narrowMargins_32_enabled.png", BitmapCachingOptions.None, isFrozen: true);
-        private static BitmapSource m_NormalMarginsImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/normalMargins_32_enabled.png", BitmapCachingOptions.None, isFrozen: true);
-        private static BitmapSource m_WideMarginsImage   = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/wideMargins_32_enabled.png", BitmapCachingOptions.None, isFrozen: true);
+        private static BitmapSource m_NoMarginsImage     = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/noMargins_32_enabled.png", BitmapCachingOptions.None);
+        private static BitmapSource m_NarrowMarginsImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/narrowMargins_32_enabled.png", BitmapCachingOptions.None);
+        private static BitmapSource m_NormalMarginsImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/normalMargins_32_enabled.png", BitmapCachingOptions.None);
+        private static BitmapSource m_WideMarginsImage   = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/wideMargins_32_enabled.png", BitmapCachingOptions.None);
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -10,8 +10,8 @@ namespace RALROVO.SharkPLC.IDE.Controls.Converters
 {
     public class PageOrientationBitmapSourceConverter : IValueConverter
     {
-        private static BitmapSource m_LandscapeOrientationImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/landscapeOrientation_32_enabled.png", BitmapCachingOptions.None, isFrozen: true);
-        private static BitmapSource m_PortraitOrientationImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/portraitOrientation_32_enabled.png", BitmapCachingOptions.None, isFrozen: true);
+        private static BitmapSource m_LandscapeOrientationImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/landscapeOrientation_32_enabled.png", BitmapCachingOptions.None);
+        private static BitmapSource m_PortraitOrientationImage = GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/portraitOrientation_32_enabled.png", BitmapCachingOptions.None);
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
                     // New tasks start in the Task category with id 0 and priority 0, run no
                     // programs, and are freewheeling with SleepRatio 50. CommitChanges assigns the
                     // real id.
-                    var newTask = new ControllerTaskView(RALROVO.SharkPLC.ExecutableImage.TaskCategory.Task, newName, 0, 0, Enumerable.Empty<RALROVO.SharkPLC.IDE.Definitions.CodeModel.LibraryElementReference>(), new SharkPLC.IDE.Definitions.SolutionModel.TaskFreewheelingParameters { SleepRatio = 50 }, false);
+                    var newTask = new ControllerTaskView(RALROVO.SharkPLC.ExecutableImage.TaskCategory.NormalOperationTask, newName, 0, 0, Enumerable.Empty<RALROVO.SharkPLC.IDE.Definitions.CodeModel.LibraryElementReference>(), new SharkPLC.IDE.Definitions.SolutionModel.TaskFreewheelingParameters { SleepRatio = 50 }, false);
                     Children.Add(newTask);
 
                 }, SharkPLC.IDE.Definitions.Behavior.Rules.SolutionRules.GlobalCommandCanExecutePredicate),
@@ -176,10 +176,10 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
                 // Ids are bytes, so numbering past 255 wraps around.
                 byte prevId = 0;
                 foreach (var task in Children.OfType<ControllerTaskView>())
-                    if (task.TaskCategory == RALROVO.SharkPLC.ExecutableImage.TaskCategory.Task)
+                    if (task.TaskCategory == RALROVO.SharkPLC.ExecutableImage.TaskCategory.NormalOperationTask)
                         task.Id = prevId++;
                 foreach (var task in Children.OfType<ControllerTaskView>())
-                    if (task.TaskCategory != RALROVO.SharkPLC.ExecutableImage.TaskCategory.Task)
+                    if (task.TaskCategory != RALROVO.SharkPLC.ExecutableImage.TaskCategory.NormalOperationTask)
                         task.Id = prevId++;
             }
 
