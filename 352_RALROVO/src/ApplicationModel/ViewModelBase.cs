@@ -28,7 +28,7 @@ namespace RALROVO.ApplicationModel
         /// </summary>
         State m_State = 0;
         private ObservableCollection<ICommand> m_Commands;
-        private ObservableCollection<object> m_Contexts; 
+        private IList<object> m_Contexts; 
 
         public bool IsActive 
         {
@@ -157,6 +157,15 @@ namespace RALROVO.ApplicationModel
                 }
                 return contexts;
             }
+        }
+
+        /// <summary>
+        /// issue 17 (419's VariableView, one per variable row): the contexts given once, as a fixed list
+        /// in place of the changeable one ContextsList makes.
+        /// </summary>
+        protected void InitReadOnlyContexts(object[] contexts)
+        {
+            m_Contexts = new ReadOnlyCollection<object>(contexts);
         }
 
         private static RalrovoTraceSource m_Trace = TraceManager.Get(typeof(ViewModelBase), new[] { "viewmodel", "appmodel", "debug" });
