@@ -51,6 +51,12 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
         public TaskBundle TaskBundle { get; private set; }
 
+        /// <summary>The outermost current task bundle context, <c>null</c> when there is none (as EventContext.Current).</summary>
+        public static TaskBundleContext Current
+        {
+            get { return ActivityContext.Current.OfType<TaskBundleContext>().FirstOrDefault(); }
+        }
+
         public override bool ExtendsLifetime => true;
 
         protected override void DisposeCore()

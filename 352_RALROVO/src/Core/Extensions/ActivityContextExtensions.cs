@@ -28,6 +28,18 @@ namespace RALROVO.Core.Extensions
             context.Disposed += _ => GlobalContext.UIContext.Post(__ => Run(context, ctxs, action), null);
         }
 
+        /// <summary>
+        /// issue 17 (written from its callers in 240 and 419): posts the action to the UI context when the
+        /// context has ended, without the current contexts (ContinueInContextPost takes them along); gives
+        /// the context back, so a caller can await its end.
+        /// </summary>
+        public static T ContinuePost<T>(this T context, Action<T> action)
+            where T : ActivityContextBase
+        {
+            context.Disposed += _ => GlobalContext.UIContext.Post(__ => action(context), null);
+            return context;
+        }
+
         /// <summary>Runs the action on the thread that ends the context (or at once when it has ended).</summary>
         public static void ContinueInContext<T>(this T context, Action<T> action)
             where T : ActivityContextBase

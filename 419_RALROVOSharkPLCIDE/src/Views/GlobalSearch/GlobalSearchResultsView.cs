@@ -168,6 +168,6 @@ namespace RALROVO.SharkPLC.IDE.Views.GlobalSearch
         public IObservableEnumerable<GlobalSearchResultView> SelectedItems { get { return m_SelectedItems; } }
 
         // Gets list of selected items.
-        public IObservableList<object> SelectedItemsList { get { return m_SelectedItems.AsObservableList(includeDuplicates: false); } }
+        public IObservableList<object> SelectedItemsList { get { return m_SelectedItems.AsObservableList<object>(false); } }
     }
 }
