@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
             InitializeLookupSelectionOptimization();
 
             this.Children.AddRangeDeferNotifications(childDeclarations ?? DefinitionCacheService.Current.RootVariables);
-            m_ChildrenUpdaterSubscription = this.Children.Subscribe(
+            m_ChildrenUpdaterSubscription = this.Children.AddCollectionChangedHandler(
                 x =>
                 {
                     using (x.CreateAddContext())
