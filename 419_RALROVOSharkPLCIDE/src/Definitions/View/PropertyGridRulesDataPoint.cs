@@ -37,22 +37,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             {
                 if (prop.Equals(DataPointProperties.CommValueTypeProperty))
                 {
-                    // The value kind list offers ANALOG only, even though other kinds are tested
+                    // The value kind list offers BuiltIn (an analog value) only, even though other kinds are tested
                     // below.
                     return new SimplePropertyGridRules<VariableType>
                     {
-                        OptionGenerator = (WrappedItem) => Enumerable.Empty< VariableType>().Concat(VariableType.ANALOG.Yield()),
+                        OptionGenerator = (WrappedItem) => Enumerable.Empty< VariableType>().Concat(VariableType.BuiltIn.Yield()),
                         View = new EnumeratedPropertyView<VariableType>(target, prop)
                     };
                 }
                 if (prop.Equals(DataPointProperties.ArrayTypeLength))
                 {
-                    // The array length row is visible only for ARRAY values and re-evaluates when
+                    // The array length row is visible only for Array values and re-evaluates when
                     // the value kind changes.
                     return new SimplePropertyGridRules<uint>
                     {
                         VisibilityPredicate = (x) 
-                            => DataPointProperties.CommValueTypeProperty.Get(x) == VariableType.ARRAY,
+                            => DataPointProperties.CommValueTypeProperty.Get(x) == VariableType.Array,
                         Sensitivity = (WrappedItem, action) => EventWeakBinding.Create(
                             (INotifyPropertyChanged)WrappedItem, (x) => action(), new[] { DataPointProperties.CommValueTypeProperty.Name })
                     };
@@ -62,15 +62,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return new SimplePropertyGridRules<LibraryElementViewBase>
                     {
                         WriteabilityPredicate = (x)
-                            => DataPointProperties.CommValueTypeProperty.Get(x) != VariableType.STATUS,
+                            => DataPointProperties.CommValueTypeProperty.Get(x) != VariableType.Bit,
                         Sensitivity = (WrappedItem, action) => EventWeakBinding.Create(
                             (INotifyPropertyChanged)WrappedItem,
                             (x) =>
                             {
-                                // When the value kind turns to STATUS the type is forced to Bool
+                                // When the value kind turns to Bit (a status) the type is forced to Bool
                                 // before the grid refreshes, so the refreshed row already shows
                                 // the fixed type; the predicate above then keeps it read-only.
-                                if (DataPointProperties.CommValueTypeProperty.Get(x) == VariableType.STATUS)
+                                if (DataPointProperties.CommValueTypeProperty.Get(x) == VariableType.Bit)
                                 {
                                     x.Set(DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool));
                                 }
