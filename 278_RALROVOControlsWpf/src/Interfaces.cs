@@ -95,11 +95,21 @@ namespace RALROVO.Controls.Wpf
         private const int GWL_EXSTYLE = -20;
         private const int WS_EX_DLGMODALFRAME = 0x0001;
         private const int WM_SETICON = 0x0080;
+        private const int GWL_STYLE = -16;
+        private const int WS_SYSMENU = 0x80000;
+
+        /// <summary>
+        /// issue 17 (419's dialog windows set it from ICloseDialogLogic.HideWindowTitleButtons): the
+        /// title bar shows no icon and no buttons either (the system menu is dropped with its handle).
+        /// </summary>
+        public bool HideWindowTitleIconAndButtons { get; set; }
 
         protected override void OnSourceInitialized(System.EventArgs e)
         {
             base.OnSourceInitialized(e);
             var hwnd = new System.Windows.Interop.WindowInteropHelper(this).Handle;
+            if (HideWindowTitleIconAndButtons)
+                SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) & ~WS_SYSMENU);
             SetWindowLong(hwnd, GWL_EXSTYLE, GetWindowLong(hwnd, GWL_EXSTYLE) | WS_EX_DLGMODALFRAME);
             SendMessage(hwnd, WM_SETICON, System.IntPtr.Zero, System.IntPtr.Zero);
             SendMessage(hwnd, WM_SETICON, new System.IntPtr(1), System.IntPtr.Zero);

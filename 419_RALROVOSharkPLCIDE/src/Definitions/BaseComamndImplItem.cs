@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
                                     if (codeunitReference.Element != null)
                                     {
-                                        IReadOnlyList<STLib.LibraryElement> children = codeunitReference.Element.Children;
+                                        IReadOnlyList<STLib.LibraryElement> children = ((STLib.LibraryElement)codeunitReference.Element).Children;
                                         if (children != null)
                                         {
                                             foreach (var child in children)
@@ -251,7 +251,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             cp.Get(CodeUnitProperties.DeclarationReference).GetModuleScopedRef();
                         if (codeunitReference.Element != null)
                         {
-                            foreach (STLib.LibraryElement child in codeunitReference.Element.Children)
+                            foreach (STLib.LibraryElement child in ((STLib.LibraryElement)codeunitReference.Element).Children)
                             {
                                 // TryGetExistingRef avoids creating references just to clear tags.
                                 // Only children that were tagged in the copy pass, meaning those
@@ -363,7 +363,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                     .Get(CodeUnitProperties.DeclarationReference).GetModuleScopedRef();
                                 if (codeunitReference.Element != null)
                                 {
-                                    IReadOnlyList<STLib.LibraryElement> children = codeunitReference.Element.Children;
+                                    IReadOnlyList<STLib.LibraryElement> children = ((STLib.LibraryElement)codeunitReference.Element).Children;
                                     if (children != null)
                                     {
                                         foreach (var child in children)

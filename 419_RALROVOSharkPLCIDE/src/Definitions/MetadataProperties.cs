@@ -299,7 +299,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
 		[Definition(typeof(Type))]
 		public static readonly SimplePropertyDefinition<IEnumerable<FilterBase>> Filter = new SimplePropertyDefinition<IEnumerable<FilterBase>>(
 			"Metadata.Filter", null, x => x.GetAllValues(Filter).SelectMany(arr => arr).ToArray(),
-			fragmentable: false, optional: false, flags: PropertyFlags.NoEditorNoEvents);
+			flags: PropertyFlags.NoEditorNoEvents);
 
 		/// <summary>
 		/// This complex property definition combines multiple sort contents assigned to a type.
@@ -310,7 +310,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
 		[Definition(typeof(Type))]
 		public static readonly SimplePropertyDefinition<IEnumerable<SortBase>> Sort = new SimplePropertyDefinition<IEnumerable<SortBase>>(
 			"Metadata.Sort", null, x => x.GetAllValues(Sort).SelectMany(arr => arr).ToArray(),
-			fragmentable: false, optional: false, flags: PropertyFlags.NoEditorNoEvents);
+			flags: PropertyFlags.NoEditorNoEvents);
 
 		/// <summary>
 		/// This property definition is used to combine result string generators.

@@ -467,7 +467,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
           // Launcher calls skip the IDE version check, which may decide that another instance has
           // to open the file. A false result stops the open here.
-          if (!isLauncherCall && !await IdeVersionValidator.OpenInCurrentOrAnotherInstance(solutionPath).AsActivity()) {
+          if (!isLauncherCall && !(bool)await IdeVersionValidator.OpenInCurrentOrAnotherInstance(solutionPath).AsActivity()) {
             if (CommandContext.Current.HasCancel)
               CommandContext.Current.CancelationSource.Cancel();
 

@@ -54,10 +54,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             Definitions.Events.SolutionEvents.SolutionLoadedEvent
                 .Subscribe(async solution =>
                 {
-                    // Undo dirty tracking is off while the active configuration is restored, so
+                    // Undo is off while the active configuration is restored, so
                     // restoring does not mark the solution modified.
                     var ctx = (SolutionDocumentContext)solution.Context;
-                    ctx.AllowUndoDirty = false;
+                    ctx.AllowUndo = false;
 
                     var activeConfigRoot = solution.DescendantsAndSelf().OfType<Item>().WhereIsItem("configuration").Where(i => i.GetIsActiveConfigurationRoot()).FirstOrDefault();
                     // With no configuration flagged as active, every configuration directly under

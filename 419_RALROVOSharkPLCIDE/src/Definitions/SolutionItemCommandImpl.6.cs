@@ -174,7 +174,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             // that is not a HW definition file.
             if (importTask.TaskBundle.Subtasks.Any(subtask => subtask.Task.IsFaulted) || importTask.TaskBundle.Result.Length == 0 || !(importTask.TaskBundle.Result[0] is FactoryPrototype))
             {
-                MessageBox.Show(GT._("The file does not seem like a HW definition file, the import operation has failed"), GT._("Channel import failed"), MessageBoxButton.Close);
+                MessageBox.Show(GT._("The file does not seem like a HW definition file, the import operation has failed"), GT._("Channel import failed"), MessageBoxButton.OK);
             }
             else
             {
@@ -205,7 +205,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             SH.Format(GT._("The imported item is being added at a wrong place. The item represents a {0} and it must be added into a {1}"), newItem.TypeId, expectedContainerTypeId) : 
                             SH.Format(GT._("The imported item represents a {0} and that is not supported for now"), newItem.TypeId),
                         GT._("Channel import failed"),
-                        MessageBoxButton.Close);
+                        MessageBoxButton.OK);
                 }
             }
 		}
@@ -292,7 +292,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 						// restored right after it.
 						var backup       = ConfigurationHelpers.SetConfigurationForProperty(ChannelProperties.LinkProtocol, i_channel);
 						var addedDevice1 = (Item)m_Factory.Create("device", ItemProperties.NameProperty, "Device");
-						backup.RestoreBackedUpConfiguration();
+						ConfigurationHelpers.RestoreBackedUpConfiguration(backup);
 					}
 				}
 			}

@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // Stepping past the name just assigned keeps the next device from testing it
                     // again.
                     i++;
-                    x.SetOrMergeResult(item);
+                    AddCommandContract.SetOrMergeResult(x, item);
                 }
             }
         }

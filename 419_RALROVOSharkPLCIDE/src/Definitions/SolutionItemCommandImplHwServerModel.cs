@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         [ItemDefinition, Definition("controller")]
         private static IDefinitionChunk m_AddChannelCommandImplementation =
-            ItemCommandDefinition.Create(
+            ItemCommandDefinition.Create<Item, object>(
                 SolutionItemCommandsHwServerModel.AddChannel,
                 (x, par) =>
                 {
@@ -43,7 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         [ItemDefinition, Definition("hw.server.channel")]
         private static IDefinitionChunk m_AddDeviceCommandImplementation =
-            ItemCommandDefinition.Create(
+            ItemCommandDefinition.Create<Item, object>(
                 SolutionItemCommandsHwServerModel.AddDevice,
                 (x, par) =>
                 {                    
@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         [ItemDefinition, Definition("hw.server.device")]
         private static IDefinitionChunk m_AddDataPointCommandImplementation =
-            ItemCommandDefinition.Create(
+            ItemCommandDefinition.Create<Item, object>(
                 SolutionItemCommandsHwServerModel.AddDataPoint,
                 (x, par) =>
                 {

@@ -862,7 +862,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 		{
 			// Both mapping and reverse mapping expressions count. A variable mapped by several
 			// data points appears once.
-			return dataPoints.WhereIsItem("datapoint").SelectMany(dp => GetDpMappings(dp)).Select(ident => LibraryElementReference.Create(ident.AsCompound())).Distinct().ToArray();
+			return dataPoints.WhereIsItem("datapoint").SelectMany(dp => GetDpMappings(dp)).Select(ident => LibraryElementReference.Create(ident.AsCompound(), string.Empty)).Distinct().ToArray();
 		}
 
 		private static IEnumerable<IIdentifier> GetDpMappings(Item dp)

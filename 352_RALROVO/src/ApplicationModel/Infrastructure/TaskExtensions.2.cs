@@ -16,5 +16,17 @@ namespace RALROVO.Core.Extensions
             bundle.Start();
             return bundle;
         }
+
+        /// <summary>
+        /// issue 17: a bundle declared with Tuple&lt;T1, T2&gt; started with its two arguments, its
+        /// context to await (419's, 371's and 375's ValidateVariableCollectionTask calls).
+        /// </summary>
+        public static TaskBundleContext<Tparameter, Tresult> InvokeAsync<Tparameter, Tresult, T1, T2>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2>> definition, Tparameter parameters, T1 argument1, T2 argument2)
+            where Tparameter : TaskBundleParameters
+        {
+            var bundle = Create<Tparameter, Tresult>(definition, parameters, argument1, argument2);
+            bundle.Start();
+            return bundle.AsActivity();
+        }
     }
 }

@@ -72,6 +72,17 @@ namespace RALROVO.Core.Extensions
     {
       return new ActivityAwaitableBuilder<T>( ctx );
     }
+    /// <summary>
+    /// issue 17 (419 awaits a keyed command's context so): with false the continuation does not
+    /// come back through the captured context, it resumes on a pool thread; with true it is posted
+    /// there.
+    /// </summary>
+    public static ActivityAwaitableBuilder<T> ConfigureAwait<T>( this T ctx, bool continueOnCapturedContext )
+      where T : ActivityContextBase
+    {
+      var builder = new ActivityAwaitableBuilder<T>( ctx );
+      return continueOnCapturedContext ? builder.Post() : builder.Background();
+    }
     public static ActivityAwaitableBuilder<SynchronizationActivityContext> ConfigureAwait( this SynchronizationActivityContext ctx )
     {
       return new ActivityAwaitableBuilder<SynchronizationActivityContext>( ctx ).WhenDisposed().Post();

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Input;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.Core.Extensions
 {
@@ -50,6 +51,44 @@ namespace RALROVO.Core.Extensions
             var execution = GlobalContext.CommandManager.CreateExecuteContext(command, false);
             execution.Item1.Dispose();
             return execution.Item2;
+        }
+
+        /// <summary>
+        /// The target's own implementation of the command can run with the parameter (issue 17: 419 asks
+        /// it of an item so): an item's as its definition assigns it (Item.CanInvoke); for another
+        /// commandable target, its command attached to the routed command.
+        /// </summary>
+        public static bool CanInvoke(this object target, RoutedCommand command, object parameter)
+        {
+            if (target is Item item)
+                return item.CanInvoke(command, parameter);
+            var cmd = GetTargetCommand(target, command);
+            return cmd != null && cmd.CanExecute(parameter);
+        }
+
+        /// <summary>
+        /// Runs the target's own implementation of the command in a command context of its own and
+        /// returns that context (an item's: Item.Invoke).
+        /// </summary>
+        public static CommandContext Invoke(this object target, RoutedCommand command, object parameter)
+        {
+            if (target is Item item)
+                return item.Invoke(command, parameter);
+            var manager = GlobalContext.CommandManager;
+            var execution = manager.CreateExecuteContext(command, false);
+            using (execution.Item1)
+            {
+                var cmd = GetTargetCommand(target, command);
+                if (cmd != null && cmd.CanExecute(parameter))
+                    cmd.Execute(parameter);
+            }
+            return execution.Item2;
+        }
+
+        private static ICommand GetTargetCommand(object target, RoutedCommand command)
+        {
+            return (target as RALROVO.ApplicationModel.ICommandable)?.Commands
+                .FirstOrDefault(c => c is IRoutedCommandAttacheable a && a.Command == command);
         }
     }
 }

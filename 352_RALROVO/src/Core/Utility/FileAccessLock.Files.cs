@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using RALROVO.Core.Archives;
 
 namespace RALROVO.Core.Utility
 {
@@ -21,6 +23,26 @@ namespace RALROVO.Core.Utility
         public static FileAccessResult DeleteFile(this FileInfo file, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
         {
             return Retry(() => file.Delete(), errorMessage, onFinalFailureAction);
+        }
+
+        /// <summary>Copies the file to the target (replacing it when overwrite is set), retrying while either is held.</summary>
+        public static FileAccessResult CopyFile(this FileInfo source, FileInfo target, bool overwrite, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        {
+            return Retry(() => source.CopyTo(target.FullName, overwrite), errorMessage, onFinalFailureAction);
+        }
+
+        /// <summary>
+        /// Writes the listed files into a new zip archive at zipFile (issue 17: 419's solution
+        /// archive), each under its PathInZip; the archive is opened with PerformActionSafe's retries.
+        /// </summary>
+        public static FileAccessResult ZipFiles(this FileInfo zipFile, IEnumerable<ZipDefinitionItem> files, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        {
+            return zipFile.PerformActionSafe(stream =>
+            {
+                using (Zip.CreateArchive(stream, files))
+                {
+                }
+            }, FileMode.Create, FileAccess.ReadWrite, FileShare.None, errorMessage, onFinalFailureAction);
         }
 
         private static FileAccessResult Retry(Action action, string errorMessage, Action<ExceptionHandlingOption, Exception> onFinalFailureAction)

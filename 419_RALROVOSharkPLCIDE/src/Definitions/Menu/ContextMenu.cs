@@ -29,16 +29,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 
 
         /// <summary>
-        /// With defaultAvailable false the folder starts out unavailable, and the Import and Export
-        /// entries under it are both blocked by False.
+        /// The folder starts out unavailable (a menu folder none of whose entries shows is hidden),
+        /// and the Import and Export entries under it are both blocked by False.
         /// </summary>
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_ImportExport_MenuFolder = MenuPart.Define(
             path: BaseMenuPaths.CM_ExportImport,
-            label: GT._("Export/Import"),
-            image: string.Empty,
-            isSubMenu: true,
-            defaultAvailable: false
+            name: GT._("Export/Import"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false
         );
 
         [Menu(MenuType = MenuType.Bar)]
@@ -286,11 +287,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_Export_MenuFolder = MenuPart.Define(
             path: VariableBrowserMenuPaths.CM_Export,
-            label: GT._("Export / Import"),
-            image: string.Empty,
-            isSubMenu: true,
-            defaultAvailable: false,
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Export / Import"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false,
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableBrowser,
             }
@@ -303,11 +305,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_FilterPresets_MenuFolder = MenuPart.Define(
             path: VariableBrowserMenuPaths.CM_FilterPresets,
-            label: GT._("Filter Presets"),
-            image: string.Empty,
-            isSubMenu: true,
-            defaultAvailable: false,
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("Filter Presets"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false,
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableBrowser,
             }
@@ -320,11 +323,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Bar)]
         private static readonly MenuPartDefinition m_Context_History_MenuFolder = MenuPart.Define(
             path: VariableBrowserMenuPaths.CM_History,
-            label: GT._("History"),
-            image: string.Empty,
-            isSubMenu: true,
-            defaultAvailable: false,
-            predicates: new MenuEnumerablePredicate[]
+            name: GT._("History"),
+            hint: string.Empty,
+            icon: string.Empty,
+            compound: true,
+            expanded: false,
+            visibilityPredicates: new MenuEnumerablePredicate[]
             {
                 AnyVariableBrowser,
             }

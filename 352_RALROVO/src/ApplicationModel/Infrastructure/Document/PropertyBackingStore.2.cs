@@ -13,7 +13,9 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         private void _ReplaceChain(int offset, IEnumerable<PropertyDictionary> tail)
         {
             var newTail = tail.ToArray();
-            m_PrevDictionaries.Clear();
+            // inside a transaction the dropped dictionaries are gathered until it ends (CreateTransaction)
+            if (!IsInTransaction)
+                m_PrevDictionaries.Clear();
             while (m_Dictionaries.Count > offset)
             {
                 var last = m_Dictionaries.Count - 1;
@@ -23,6 +25,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             foreach (var dict in newTail)
                 m_Dictionaries.Add(dict);
 
+            if (IsInTransaction)
+            {
+                m_DictionariesChangedHeld |= m_PrevDictionaries.Count > 0 || newTail.Length > 0;
+                return;
+            }
             if (m_PrevDictionaries.Count > 0 || newTail.Length > 0)
                 DictionariesChanged?.Invoke();
             m_PrevDictionaries.Clear();

@@ -132,6 +132,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// </summary>
         private void OnItemChanged(object sender, NotifyDictionaryChangedEventArgs<PropertyKey, object> args)
         {
+            // issue 17: held back while a transaction is open (see CreateTransaction)
+            if (IsInTransaction)
+            {
+                m_HeldChanges.Add(args);
+                return;
+            }
+
             if (this.ItemChanged != null)
                 this.ItemChanged(this, args);
 
