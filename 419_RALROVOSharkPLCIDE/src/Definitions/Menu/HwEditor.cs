@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = ApplicationModel.Infrastructure.MenuType.RibbonMenu)]
         private static readonly ApplicationModel.Infrastructure.MenuPartDefinition m_Ribbon_HwEditor_MenuGroup = ApplicationModel.Infrastructure.MenuPart.Define(RM_HwEditor, GT._("HW Editor"), string.Empty, null, false,
-            expandsOnly: false, HwEditorMenuPredicates.HwEditorPresent);
+            expanded: false, HwEditorMenuPredicates.HwEditorPresent);
 
         /// <summary>
         /// The "1" and "2" prefixes keep Add group before Add I/O. The last argument is the icon
