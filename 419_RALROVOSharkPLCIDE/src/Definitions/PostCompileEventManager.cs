@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     /// issue 17, written from its callers (419's clone/paste/rename of code units, the close-solution
     /// command, 283's rename, 369's FBD refactoring): actions that wait for a project's next
     /// compilation. When BuildEvents.CompilationFinishedEvent names the project, its actions run on a
-    /// background thread, each after its delay (ms), in the order they were added, and are dropped;
+    /// background thread, each after its delay (ms; none when not given), in the order they were added, and are dropped;
     /// an action added while they run waits for the next compilation. What the action's bool result
     /// and the code unit (the last unit of the caller's batch) mean to the manager shows in no caller:
     /// the code unit is kept with the action, the result is not read.
@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             Events.BuildEvents.CompilationFinishedEvent.Subscribe(OnCompilationFinished, ThreadOption.BackgroundThread);
 
         /// <summary>Runs the action on a background thread after the project's next compilation.</summary>
-        public static void AddActionBackgroundThread(Item project, Item codeUnit, Func<bool> action, int delay)
+        public static void AddActionBackgroundThread(Item project, Item codeUnit, Func<bool> action, int delay = 0)
         {
             lock (m_Actions)
                 m_Actions.Add(new PostCompileAction { Project = project, CodeUnit = codeUnit, Action = action, Delay = delay });
