@@ -28,6 +28,14 @@ namespace RALROVO.Core.Extensions
             context.Disposed += _ => GlobalContext.UIContext.Post(__ => Run(context, ctxs, action), null);
         }
 
+        /// <summary>Runs the action on the thread that ends the context (or at once when it has ended).</summary>
+        public static void ContinueInContext<T>(this T context, Action<T> action)
+            where T : ActivityContextBase
+        {
+            var ctxs = ActivityContext.Current.Supporting().Where(c => !ReferenceEquals(c, context) && c.TryCapture()).ToArray();
+            context.Disposed += _ => Run(context, ctxs, action);
+        }
+
         /// <summary>
         /// Posts the action to the UI context at once, attached to the context (issue 17: 419's and the
         /// modules' callers): the context is held, and current, until the action has run, so it ends
@@ -37,14 +45,6 @@ namespace RALROVO.Core.Extensions
             where T : ActivityContextBase
         {
             new ActivityAwaitableBuilder<T>(context).Attach().InContext().Post().OnCompleted(() => action(context));
-        }
-
-        /// <summary>Runs the action on the thread that ends the context (or at once when it has ended).</summary>
-        public static void ContinueInContext<T>(this T context, Action<T> action)
-            where T : ActivityContextBase
-        {
-            var ctxs = ActivityContext.Current.Supporting().Where(c => !ReferenceEquals(c, context) && c.TryCapture()).ToArray();
-            context.Disposed += _ => Run(context, ctxs, action);
         }
 
         /// <summary>Releases each context of the array (one Dispose each).</summary>
