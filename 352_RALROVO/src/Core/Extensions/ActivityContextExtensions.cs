@@ -48,6 +48,17 @@ namespace RALROVO.Core.Extensions
             context.Disposed += _ => Run(context, ctxs, action);
         }
 
+        /// <summary>
+        /// Posts the action to the UI context at once, attached to the context (issue 17: 419's and the
+        /// modules' callers): the context is held, and current, until the action has run, so it ends
+        /// only after it (see ActivityAwaitableBuilder.Attach).
+        /// </summary>
+        public static void AttachInContextPost<T>(this T context, Action<T> action)
+            where T : ActivityContextBase
+        {
+            new ActivityAwaitableBuilder<T>(context).Attach().InContext().Post().OnCompleted(() => action(context));
+        }
+
         /// <summary>Releases each context of the array (one Dispose each).</summary>
         public static void DisposeContent(this IEnumerable<ActivityContextBase> contexts)
         {
