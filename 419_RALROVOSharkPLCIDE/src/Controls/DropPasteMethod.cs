@@ -1,4 +1,5 @@
 using System.Windows;
+using RALROVO.Controls.Wpf;
 using RALROVO.ApplicationModel;
 using RALROVO.Core.Persistence.Serialization;
 

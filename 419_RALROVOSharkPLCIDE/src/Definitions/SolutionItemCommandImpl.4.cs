@@ -327,18 +327,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         #region Export
 
-        /// <summary>
-        /// This is async void, so exceptions are not seen by the caller. Items are exported one
-        /// after another, each waiting for the previous one.
-        /// </summary>
-        public static async void ExportItemAction(IEnumerable<RALROVO.ApplicationModel.Infrastructure.Document.Item> items, object par)
-        {     
-            foreach (var item in items)
-            {
-                await ExportItemImplementation(item);
-            }
-        }
-       
         public static  bool ExportItemCanExecutepreviewAction(IEnumerable<RALROVO.ApplicationModel.Infrastructure.Document.Item> items, object par)
         {
            // All selected items must pass the predicate. An empty selection also passes.
