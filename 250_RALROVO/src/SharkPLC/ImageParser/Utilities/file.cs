@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             using (ILibraryElementEditChildrenTransaction editChildren = ((LibraryElement)newNamespace).EditChildren())
             {
                 // The indexer throws KeyNotFoundException for a non-internal child that produced
-                // no entry. An example is a program whose MethodKind is not VOID, since
+                // no entry. An example is a program whose MethodKind is not None, since
                 // AfterVisitProgram returns without adding it.
                 editChildren.AddRange(
                     section.ChildSections.Where(s => !s.IsInternal() && !m_VisitedSectionMap[s].SkipLib)
@@ -267,7 +267,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
         {
             Method newMethod = new Method();
             newMethod.NameIdentifier = section.GetNameIdentifier();
-            newMethod.Virtual = (section.Metadata & MethodMetadata.VIRTUAL) != 0;
+            newMethod.Virtual = (section.Metadata & Metadata.Virtual) != 0;
             var returnType = Get<Compiler.STLib.Type>(section.Prototype.ReturnType);
             List<LibraryElement> children = new();
             children.AddRange(section.Prototype.Parameters.Select(f => {
@@ -298,10 +298,10 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             if (section.Exec != null)
                 switch (section.Exec.MethodKind)
                 {
-                    case MethodKind.VOID: newMethod.MethodType = MethodType.Action; break;
-                    case MethodKind.RETURN: newMethod.MethodType = MethodType.Function; break;
-                    case MethodKind.INTERNAL_FB: newMethod.MethodType = MethodType.Constructor; break;
-                    case MethodKind.INTERNAL_PROGRAM: newMethod.MethodType = MethodType.Initializer; break;
+                    case MethodKind.None: newMethod.MethodType = MethodType.None; break;
+                    case MethodKind.Init: newMethod.MethodType = MethodType.Init; break;
+                    case MethodKind.Finish: newMethod.MethodType = MethodType.Finish; break;
+                    case MethodKind.Main: newMethod.MethodType = MethodType.Main; break;
                 };
             return newMethod;
         }
@@ -335,12 +335,12 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
         }
 
         /// <summary>
-        /// Only VOID programs are modelled. Others get no map entry, so a namespace listing one as
+        /// Only programs of MethodKind None are modelled. Others get no map entry, so a namespace listing one as
         /// a child will throw.
         /// </summary>
         protected void AfterVisitProgram(ExecSection section)
         {
-            if (section.MethodKind != MethodKind.VOID)
+            if (section.MethodKind != MethodKind.None)
                 return; // No representation for returning programs.
 
             var newProgram = new Compiler.STLib.Program();
@@ -768,7 +768,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
         /// </summary>
         private IEnumerable<Value> FlattenArrayValue(Value value)
         {
-            var type = Get<ArrayType>(value.Type.Unwrap());
+            var type = Get<ArrayType>(value.Type.Unwrap<DataTypeSection>());
             var levels = type.Dimensions.Length;
             int[] stack = new int[levels];
             Value[][] datastack = new Value[levels][];
@@ -802,7 +802,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
         /// 6.
         /// </summary>
         public List<ArrayInitialvalue.Initializator> GetFlattenedInitVal(Value value, DataTypeSection elementType) {
-            var type = Get<ArrayType>(value.Type.Unwrap());
+            var type = Get<ArrayType>(value.Type.Unwrap<DataTypeSection>());
             var levels = type.Dimensions.Length;
             int[] stack = new int[levels];
             Value[][] datastack = new Value[levels][];
@@ -926,7 +926,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
         private IEnumerable<(string Name, DataTypeSection Type, Value Value, Flags Flag)> FlattenFBValue(Value value)
         {
             // Forces the block type to be visited before its fields are read.
-            Get<Compiler.STLib.FunctionBlockType>(value.Type.Unwrap()); // Ensure set.
+            Get<Compiler.STLib.FunctionBlockType>(value.Type.Unwrap<DataTypeSection>()); // Ensure set.
 
             FBSection section = (FBSection)value.Type;
             while (true)
@@ -953,7 +953,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
                 return null;
             if (value.Type is ArraySection arraySect)
             {
-                Get<Compiler.STLib.ArrayType>(value.Type.Unwrap()); // Ensure set.
+                Get<Compiler.STLib.ArrayType>(value.Type.Unwrap<DataTypeSection>()); // Ensure set.
                 DataTypeSection elementType = arraySect.Type;
                 while (elementType is ArraySection subarraySect)
                     elementType = subarraySect.Type;
@@ -965,7 +965,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is StructSection)
             {
-                var type = Get<StructureType>(value.Type.Unwrap());
+                var type = Get<StructureType>(value.Type.Unwrap<DataTypeSection>());
                 var structValue = new StructInitialvalue 
                 {
                     Type = type.GetTypeBaseType()
@@ -980,7 +980,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is FBSection)
             {
-                var type = Get<FunctionBlockType>(value.Type.Unwrap());
+                var type = Get<FunctionBlockType>(value.Type.Unwrap<DataTypeSection>());
 
                 List<StructInitialvalue.Initializator> subvals = new List<StructInitialvalue.Initializator>(MeasureFbValueFields(value));
                 var walker = new FbFieldLister();
@@ -1010,7 +1010,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is EnumSection)
             {
-                var type = Get<EnumeratedType>(value.Type.Unwrap());
+                var type = Get<EnumeratedType>(value.Type.Unwrap<DataTypeSection>());
                 // An out-of-range ordinal throws instead of producing an initial value with no
                 // enum member.
                 var i = (int)value.Data;
@@ -1025,7 +1025,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is StringSection)
             {
-                var type = Get<StringType>(value.Type.Unwrap());
+                var type = Get<StringType>(value.Type.Unwrap<DataTypeSection>());
                 return new SimpleInitialvalue
                 {
                     Type = type.GetTypeBaseType(),
@@ -1083,7 +1083,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
                 return null;
             if (value.Type is ArraySection arraySect)
             {
-                Get<Compiler.STLib.ArrayType>(value.Type.Unwrap()); // Ensure set.
+                Get<Compiler.STLib.ArrayType>(value.Type.Unwrap<DataTypeSection>()); // Ensure set.
                 DataTypeSection elementType = arraySect.Type;
                 while (elementType is ArraySection subarraySect)
                     elementType = subarraySect.Type;
@@ -1096,7 +1096,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is StructSection)
             {
-                var type = Get<StructureType>(value.Type.Unwrap());
+                var type = Get<StructureType>(value.Type.Unwrap<DataTypeSection>());
                 var structValue = new StructInitialvalue 
                 {
                     Type = type.GetTypeBaseType()
@@ -1112,15 +1112,15 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is FBSection)
             {
-                var type = Get<FunctionBlockType>(value.Type.Unwrap());
+                var type = Get<FunctionBlockType>(value.Type.Unwrap<DataTypeSection>());
 
                 List<StructInitialvalue.Initializator> subvals = new List<StructInitialvalue.Initializator>(MeasureFbValueFields(value));
                 var walker = new FbFieldLister();
                 for (walker.Reset(value); walker.MoveNext();)
                 {
                     bool includeSubValue = !filterOutLocalAndOutput
-                        || walker.Flag.HasFlag(Flags.Local)
-                        || walker.Flag.HasFlag(Flags.Output)
+                        || walker.Flag.HasFlag(Flags.Tls)
+                        || walker.Flag.HasFlag(Flags.Out)
                         || walker.Type is FBSection;
                     if (includeSubValue)
                         subvals.Add(new StructInitialvalue.Initializator{
@@ -1150,7 +1150,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is EnumSection)
             {
-                var type = Get<EnumeratedType>(value.Type.Unwrap());
+                var type = Get<EnumeratedType>(value.Type.Unwrap<DataTypeSection>());
                 var i = (int)value.Data;
                 if (i >= 0 && i < type.Values.Length)
                     return new SimpleInitialvalue
@@ -1163,7 +1163,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             }
             else if (value.Type is StringSection)
             {
-                var type = Get<StringType>(value.Type.Unwrap());
+                var type = Get<StringType>(value.Type.Unwrap<DataTypeSection>());
                 return new SimpleInitialvalue
                 {
                     Type = type.GetTypeBaseType(),
@@ -1174,7 +1174,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             {
                 // The derived type is still registered before the throw, so the map holds it even
                 // though the value is rejected.
-                Get<DerivedType>(value.Type.Unwrap());
+                Get<DerivedType>(value.Type.Unwrap<DataTypeSection>());
                 throw new NotSupportedException();
             }
             return null;
