@@ -226,12 +226,12 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 			return GetStCanonicalName(desc.Name);
 		}
 
-		public static bool IsInternal(this ProgramPartSection section)
+		public static bool IsInternal(ProgramPartSection section)
 		{
 			return (section.Metadata & Metadata.Internal) != 0;
 		}
 
-		public static bool IsInternal(this FieldDescriptor field)
+		public static bool IsInternal(FieldDescriptor field)
 		{
 			return (field.Metadata & Metadata.Internal) != 0;
 		}
