@@ -438,7 +438,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             }
 
             /// <summary>
-            /// Runs only validators whose value type accepts T. The first result at Invalid level
+            /// Runs only validators whose value type accepts T. The first result at Error level
             /// or above ends the loop and is returned. Otherwise the most severe lower result is
             /// returned, and ValidationResult.OK when there are no validators.
             /// </summary>
@@ -454,7 +454,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     if(item.ValueType.IsAssignableFrom(typeof(T)))
                     {
                         var result = item.Validate(target, value);
-                        if (result.Level >= ValidationResultLevel.Invalid) { return result.ToException(); }
+                        if (result.Level >= ValidationResult.Levels.Error) { return result.ToException(); }
                         // With equal levels the first result seen is kept.
                         if (result.Level > worstResult.Level) { worstResult = result; }
                     }
