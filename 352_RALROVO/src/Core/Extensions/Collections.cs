@@ -9,6 +9,12 @@ namespace RALROVO.Core.Extensions
 {
     public static partial class Collections
     {
+        /// <summary>issue 17 (419's data-point rules): the one item as a sequence.</summary>
+        public static IEnumerable<T> Yield<T>(this T item)
+        {
+            yield return item;
+        }
+
         public static IObservableEnumerable<T> AsObservable<T>(this IEnumerable<T> coll, bool weak = false)
         {
             return new ObservableCollectionWrapper<T> {Wrapped = coll};

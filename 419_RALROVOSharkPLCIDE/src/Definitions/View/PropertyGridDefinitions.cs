@@ -70,8 +70,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             "Metadata",
             BaseProperties.UnitProperty,
             GetDefaultValue,
-            inherited: true,
-            withoutDefaultValueGenerator: false
+            delegatePropertyChanges: true,
+            nullAsTakeSourcePropertyDefault: false
         );
     }
 

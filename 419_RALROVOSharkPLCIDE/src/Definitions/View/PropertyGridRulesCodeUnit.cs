@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // documentation survives the namespace change as long as child
                                     // names stay the same.
                                     return ProjectModelRules.CodeUnitCloneMetadata(metadataAll.Item1, (Item)x, targetChild => metadataAll.Item2.FirstOrDefault(m => m.Target != null && m.Target is LibraryElementReference &&
-                                        ((LibraryElementReference)m.Target).FullNameIdentifier.Value.Last().AsIdentifier().Equals(targetChild.NameIdentifier)));
+                                        ((LibraryElementReference)m.Target).FullNameIdentifier.Value.Last().AsIdentifier().Equals(targetChild.NameIdentifier)), true);
                                 });
 
                             }
@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // documentation survives the version change as long as child
                                     // names stay the same.
                                     return ProjectModelRules.CodeUnitCloneMetadata(metadataAll.Item1, (Item)x, targetChild => metadataAll.Item2.FirstOrDefault(m => m.Target != null && m.Target is LibraryElementReference &&
-                                        ((LibraryElementReference)m.Target).FullNameIdentifier.Value.Last().AsIdentifier().Equals(targetChild.NameIdentifier)));
+                                        ((LibraryElementReference)m.Target).FullNameIdentifier.Value.Last().AsIdentifier().Equals(targetChild.NameIdentifier)), true);
                                 });
 
                             }

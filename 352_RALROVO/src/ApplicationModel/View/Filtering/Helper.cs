@@ -1,11 +1,21 @@
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.ApplicationModel.View.Filtering
 {
     /// <summary>Walks and clears a tree of filters (a view's current filter and the filters below it).</summary>
     public static class Helper
     {
+        /// <summary>
+        /// issue 17 (419's and 424's grid columns, beside Sorting.Helper.GetSortForType): the column filter of a
+        /// property: its value, as text, containing the entered text; a row without the property does not pass.
+        /// </summary>
+        public static FilterBase GetFilterForType(PropertyDefinitionBase targetProperty)
+        {
+            return ContainFilter.Create<object>(x => (targetProperty.IsDefinedFor(x) ? targetProperty.Get(x) : null, targetProperty.IsDefinedFor(x)));
+        }
+
         /// <summary>The filter and every filter below it, depth first.</summary>
         public static IEnumerable<FilterBase> DescendantsAndSelf(this FilterBase filter)
         {

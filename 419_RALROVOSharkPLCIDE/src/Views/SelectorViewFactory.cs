@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel.View;
+using RALROVO.Core.Extensions;
+using RALROVO.SharkPLC.Compiler.Backend;
+using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
+using RALROVO.SharkPLC.IDE.Views.CodeModel;
+
+namespace RALROVO.SharkPLC.IDE.Views
+{
+    /// <summary>
+    /// issue 17 (written from its callers in 419: the task, mapping and data-point editors, the add-watch dialog): the
+    /// selectors the editors offer, each a new selector over what the type manager knows (its variables and callables)
+    /// or over the solution's controllers, matched by name.
+    /// </summary>
+    public static class SelectorViewFactory
+    {
+        /// <summary>Every variable the type manager knows (a data-triggered task's variables).</summary>
+        public static ISelectorView<LibraryElementView> VariableViewSelector => CreateLibraryElement(() => TypeManager.Current.Variables);
+
+        /// <summary>The global variables.</summary>
+        public static ISelectorView<LibraryElementView> GlobalVariableViewSelector
+            => CreateLibraryElement(() => TypeManager.Current.Variables.OfType<Variable>().Where(v => v.VarKind == Variable.Kind.Global));
+
+        /// <summary>The BOOL variables (the other task triggers).</summary>
+        public static ISelectorView<LibraryElementView> BoolVariableViewSelector
+            => CreateLibraryElement(() => TypeManager.Current.Variables.OfType<Variable>().Where(v => v.Type?.GetTypeBaseType() == ElementaryType.Bool));
+
+        /// <summary>The programs (a task's programs to run).</summary>
+        public static ISelectorView<LibraryElementView> ProgramViewSelector => CreateLibraryElement(() => TypeManager.Current.Calls.OfType<Program>());
+
+        /// <summary>The solution's controllers.</summary>
+        public static ISelectorView<Item> ControllerSelector => new SelectorView<Item>(x => x.GetName())
+        {
+            ItemsSource = GlobalContext.LookupManager.GlobalLookup["solution_items"].OfType<Item>().Where(x => x.IsItem("controller")).ToArray()
+        };
+
+        private static ISelectorView<LibraryElementView> CreateLibraryElement(Func<IEnumerable<LibraryElement>> elements)
+        {
+            return new SelectorView<LibraryElement>(x => x.NameIdentifier.Value) { ItemsSource = elements().ToArray() }.ToViewSelector().Value;
+        }
+    }
+}
