@@ -487,7 +487,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 // communication value type.
                 newItems[i] = (Document.Item) SolutionItemCommandImpl.m_Factory.Create("datapoint", ItemProperties.NameProperty, names[i],
                     DataPointProperties.TypeProperty, LibraryElementReference.Create(STLib.ElementaryType.Bool),
-                    DataPointProperties.CommValueTypeProperty, RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.Bool);
+                    DataPointProperties.CommValueTypeProperty, RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.Bit);
             }
 
             // All names are resolved together, so duplicates within one batch get distinct names.

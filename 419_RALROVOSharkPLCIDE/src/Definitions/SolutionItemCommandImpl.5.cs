@@ -163,15 +163,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             string name = await ValueDialog<string>.Create(GT._("Name:"),
                 userName =>
                 {
-                    // Only Part children are checked, with an ordinal comparison, so names that
+                    // Only Item children are checked, with an ordinal comparison, so names that
                     // differ only in case are allowed.
-                    if (x.Children.OfType<Part>().Any(i => String.Equals( // Check duplicate names
-                        i.NameProperty.Get(), userName)))
+                    if (x.Children.OfType<Item>().Any(i => String.Equals( // Check duplicate names
+                        i.GetName(), userName)))
                         return Tuple.Create(false, GT._("{0} already exists in parent directory"));
 
                     return Tuple.Create(true, String.Empty);
                 },
-                userName => Tuple.Create(!String.IsNullOrEmpty(userName), GT._("Directory name should not be empty."))).ShowAsync(GT._("Add Directory"));
+                userName => Tuple.Create(!String.IsNullOrEmpty(userName), GT._("Directory name should not be empty."))).ShowAsync(GT._("Add Directory")).OnResult();
 
             // The directory item comes from m_Factory with only a name set. It is added to the
             // parent and then reported as the command's result.

@@ -626,7 +626,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             foreach (var variableSection in execSection.ChildSections.OfType<VariableSection>())
             {
               // Private variables of a program are never listed.
-              if (variableSection.Metadata.HasFlag(Metadata.Private)) continue;
+              if (variableSection.Metadata.HasFlag(Metadata.Internal)) continue;
               var variableWrapper = new DataSourceVariableWrapper(variableSection, false);
               DelveFromType(variableSection.Type, variableWrapper, filter);
               if (ShouldIncludeSelfOrAnyDescendant(variableWrapper, filter))
@@ -682,7 +682,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     {
       foreach (var field in structSection.Fields)
       {
-        if (field.Metadata.HasFlag(Metadata.Private)) continue;
+        if (field.Metadata.HasFlag(Metadata.Internal)) continue;
         var childWrapper = new DataSourceFieldWrapper(field);
         DelveFromType(field.Type, childWrapper, filter);
         if (ShouldIncludeSelfOrAnyDescendant(childWrapper, filter))
@@ -787,7 +787,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
       }
       foreach (var field in type.Fields)
       {
-        if (field.Metadata.HasFlag(Metadata.Private)) continue;
+        if (field.Metadata.HasFlag(Metadata.Internal)) continue;
         var childWrapper = new DataSourceFieldWrapper(field);
         DelveFromType(field.Type, childWrapper, filter);
         if (ShouldIncludeSelfOrAnyDescendant(childWrapper, filter))

@@ -202,7 +202,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_VariableInstancePredicate = new VariableGenericPredicate(VariableInstanceKey,
             vm => true,
-            libEl => libEl is Variable var && (var.VarKind == Variable.Kind.Instance || var.ParentElement is Program));
+            libEl => libEl is Variable var && (var.VarKind == Variable.Kind.Global || var.ParentElement is Program));
 
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_HasMetadataPredicate = new VariableGenericPredicate(HasMetadataKey,

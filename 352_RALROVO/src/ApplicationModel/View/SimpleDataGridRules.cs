@@ -11,7 +11,7 @@ namespace RALROVO.ApplicationModel.View
 	/// Produces the column rules for a target as an observable sequence, so columns can follow
 	/// changes.
 	/// </summary>
-	public abstract class SimpleDataGridRulesGenerator
+	public abstract partial class SimpleDataGridRulesGenerator
 		: IDefinitionChunk
 	{
 		public abstract IObservableEnumerable<SimpleDataGridColumnRules> GenerateRulesFor( object target );
