@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Data;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure.Document;
@@ -50,7 +51,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HwEditor
         /// <summary>The item views are disposed as they leave the children; the rows go with them.</summary>
         public void Dispose()
         {
-            Children.Clear();
+            foreach (var child in Children.ToArray())
+                Children.Remove(child);
             FlatView.Clear();
         }
     }
