@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     /// <summary>
     /// issue 17 (no part declares it; written from its callers: the channel/device table export, which
     /// builds it on the dialog's result and a hardware editor, and 332's IEC104 export, which writes its
-    /// rows through FormatCsvToBuffer/GetCharBytes; the task name is the one ExportItemTaskMetadata
+    /// rows through FormatCsvToBuffer/GetCharBytes, and 375's alarm log export, which takes its CreateHeader; the task name is the one ExportItemTaskMetadata
     /// translates): the editor's rows written to the chosen file, one line per row, the chosen columns'
     /// cell texts (CellStringFormat) joined by the chosen separator, the column headers before and after
     /// the rows when asked, as 375's alarm log export writes its table.
@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {
             var result = args.Item1;
             var rows = args.Item2.FlatView.ToArray();
-            var header = result.Columns.Select(column => column.HeaderGenerator == null ? string.Empty : Convert.ToString(column.HeaderGenerator())).ToArray();
+            var header = result.Columns.Select(GetHeader).ToArray();
 
             ExportItemDialog.TryGetFileInfo(result.OutputPath, out var outputFile);
             char[] charBuffer = null;
@@ -75,6 +75,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 
             TaskInstance.Current.OperationResult = failed ? TaskOperationResult.Failed : TaskOperationResult.Completed;
+        }
+
+        /// <summary>The chosen columns' headers joined by the separator (375's alarm log export writes it so).</summary>
+        public static string CreateHeader(Option<ExportItemDialogResult> dialogResult, string separator)
+        {
+            return string.Join(separator, dialogResult.Value.Columns.Select(GetHeader));
+        }
+
+        /// <summary>A column's header text, as the export dialog shows it (an absent one as empty).</summary>
+        private static string GetHeader(ResourceColumnDataGridRules column)
+        {
+            return column.HeaderGenerator == null ? string.Empty : Convert.ToString(column.HeaderGenerator());
         }
 
         /// <summary>
