@@ -9,7 +9,12 @@ namespace RALROVO.SharkPLC.ExecutableImage
 	public enum AlarmGsmChannelCommandType
 	{
 		Normal = 0,
-		Initialization = 1
+		Initialization = 1,
+		/// <summary>
+		/// issue 17: the IDE's default type of a GSM command row (419's command editor); no reader
+		/// names the image's values, 2 is the first free one.
+		/// </summary>
+		Post_Reset = 2
 	}
 
 

@@ -11,6 +11,11 @@ namespace RALROVO.ApplicationModel.Infrastructure
         Right,
         Bottom,
         Center,
-        Document
+        Document,
+        /// <summary>
+        /// issue 17 (419's object list): a tool pane the layout leaves to the docking manager, in
+        /// no side pane; appended, so the members above keep their values.
+        /// </summary>
+        Anchorable
     }
 }

@@ -1,4 +1,6 @@
 using System.Linq;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 
@@ -10,6 +12,13 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
     /// </summary>
     public static class ValueHelpers
     {
+        /// <summary>
+        /// A runtime value read as a bool (419's variable view: EN false = manual mode); a missing or
+        /// non-bool value reads false, as the commissioning value helpers (312) read it. Read only.
+        /// </summary>
+        public static readonly PropertyDefinitionBase<bool> BoolProperty = new TemporaryPropertyDefinition<bool, ICommunicationValueSegment>(
+            "Temporary.Runtime.BoolValue", x => x.Value?.Data is true, (x, value) => { });
+
         /// <summary>
         /// Builds every child of the variable, all the way down: an array's elements that still
         /// stand as a segment are built (the variable manager builds a segment a chunk at a time,

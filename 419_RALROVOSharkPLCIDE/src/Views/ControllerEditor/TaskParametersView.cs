@@ -72,12 +72,12 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
                 if (parameters.TriggerCondition != value)
                 {
                     parameters.TriggerCondition = value;
-                    // A new condition replaces the list: Data allows any variable, every other
+                    // A new condition replaces the list: ChangedByCommunication allows any variable, every other
                     // condition only boolean ones. The old list view and its uncommitted edits are
                     // thrown away.
                     VariableList =
                         StringListViewFactory.CreateLibraryStringListView(
-                            value == SharkPLC.ExecutableImage.EventTaskTriggerCondition.Data ? 
+                            value == SharkPLC.ExecutableImage.EventTaskTriggerCondition.ChangedByCommunication ? 
                                     SelectorViewFactory.VariableViewSelector : SelectorViewFactory.BoolVariableViewSelector,
                             () => 
                                 parameters.Variables = 
@@ -123,7 +123,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
             TriggerCondition = parameters.TriggerCondition;
             VariableList =
                 StringListViewFactory.CreateLibraryStringListView(
-                    TriggerCondition == SharkPLC.ExecutableImage.EventTaskTriggerCondition.Data ?
+                    TriggerCondition == SharkPLC.ExecutableImage.EventTaskTriggerCondition.ChangedByCommunication ?
                         SelectorViewFactory.VariableViewSelector : SelectorViewFactory.BoolVariableViewSelector,
                     () =>
                         parameters.Variables =
