@@ -31,7 +31,7 @@ using System.Windows.Media.Imaging;
 
 namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 {
-    public class MappingEditor : ListViewModelBase<MappingEditorItemView>,
+    public partial class MappingEditor : ListViewModelBase<MappingEditorItemView>,
         IFlatListView<MappingEditorItemView>,
         IDisposable,
         IControllerSubEditor
