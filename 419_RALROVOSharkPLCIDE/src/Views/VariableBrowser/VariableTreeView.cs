@@ -29,7 +29,7 @@ using System.Windows.Input;
 
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 {
-    public class VariableTreeView : ListViewModelBase<VariableView>, IFlatListView<VariableView>, IActivableItems<IPriorityDebugItem>, IChild<object>, IDisposable
+    public partial class VariableTreeView : ListViewModelBase<VariableView>, IFlatListView<VariableView>, IActivableItems<IPriorityDebugItem>, IChild<object>, IDisposable
     {
         public const string DefaultViewKey = "VARIABLE_TREE_VIEW";
 
@@ -64,7 +64,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
             InitializeCommands();
             InitializeLookupSelectionOptimization();
 
-            this.Children.AddRangeDeferNotifications(childDeclarations ?? DefinitionCacheService.Current.RootVariables);
+            this.Children.AddRangeDeferNotifications(childDeclarations ?? VariableManager.Current.Children.OfType<VariableModel>().ToArray());
             m_ChildrenUpdaterSubscription = this.Children.AddCollectionChangedHandler(
                 x =>
                 {
@@ -100,15 +100,16 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
             // events must stay paired or the list stays silent.
             m_VariableModelUpdateStartedEventSubscription = VariableModel.VariableModelUpdateStarted.Subscribe((x) => (this.FlatView as ObservableCollectionEx<VariableView>).DisableNotifications());
             m_VariableModelUpdatedEventSubscription = VariableModel.VariableModelUpdated.Subscribe((x) => (this.FlatView as ObservableCollectionEx<VariableView>).EnableNotifications());
-            m_SubscriptionDebugChange = DefinitionManager.Current.SubscribeDebugModeStateChanged(OnDebugModeChanged);
-            m_ControllersChangedSubscription = DefinitionManager.Current.UILookup.Subscribe(OnControllersLookupChanged);
-            m_RuntimeValuesAddedSubscription = DefinitionCacheService.Current.RuntimeValuesAddedEventMul.Subscribe(OnRuntimeValuesAdded);
+            m_SubscriptionDebugChange = DebugEvents.DebugModeEvent.Subscribe(OnDebugModeChanged);
+            m_ControllersChangedSubscription = GlobalContext.LookupManager.GlobalLookup.Subscribe(SolutionLookup.Controllers, OnControllersLookupChanged);
+            m_RuntimeValuesAddedSubscription = CodeModelEvents.RuntimeInfoManagerValuesAddedEvent.Subscribe(OnRuntimeValuesAdded);
             // Children in the "namespace HW_hidden" namespace are kept only when their name ends
             // in ".transformation"; a child that is not a VariableView is never kept.
             this.ChildrenPreprocessorList.Add(0, x => x is VariableView y && (y.Namespace != "namespace HW_hidden" || y.Name.EndsWith(".transformation")));
-            m_Lookup = GlobalContext.LookupManager.UIContextLookup.Add(this, x => new CompositeLookup());
+            m_Lookup = GlobalContext.LookupManager.GetLookup(this, x => new CompositeLookup());
+            GlobalContext.LookupManager.UIContextLookup.AddChild(m_Lookup);
 
-            m_ColumnsSubscription = ColumnsList.PostEventHandlers(
+            m_ColumnsSubscription = ColumnsList.AddCollectionChangedHandler(
                 (collection, args) =>
                 {
                     // Each column entry owns a disposable in Item2, which is disposed when the
