@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
             m_VariableModelUpdatedEventSubscription = VariableModel.VariableModelUpdated.Subscribe((x) => (this.FlatView as ObservableCollectionEx<VariableView>).EnableNotifications());
             m_SubscriptionDebugChange = DebugEvents.DebugModeEvent.Subscribe(OnDebugModeChanged);
             m_ControllersChangedSubscription = GlobalContext.LookupManager.GlobalLookup.Subscribe(SolutionLookup.Controllers, OnControllersLookupChanged);
-            m_RuntimeValuesAddedSubscription = CodeModelEvents.RuntimeInfoManagerValuesAddedEvent.Subscribe(OnRuntimeValuesAdded);
+            m_RuntimeValuesAddedSubscription = CodeModelEvents.RuntimeInfoManagerValuesAddedEvent.Subscribe(OnRuntimeValuesAdded, Microsoft.Practices.Composite.Presentation.Events.ThreadOption.UIThread);
             // Children in the "namespace HW_hidden" namespace are kept only when their name ends
             // in ".transformation"; a child that is not a VariableView is never kept.
             this.ChildrenPreprocessorList.Add(0, x => x is VariableView y && (y.Namespace != "namespace HW_hidden" || y.Name.EndsWith(".transformation")));
