@@ -16,7 +16,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 using RALROVO.SharkPLC.IDE.Views;
-using Gettext;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Application = System.Windows.Application;
 

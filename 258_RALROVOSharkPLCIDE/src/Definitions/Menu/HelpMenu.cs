@@ -22,9 +22,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
             path: MenuPath.Create(BaseMenuPaths.Help_Documentation, "0 Help"),
             parameter: "showRoot",
             command: BaseCommands.Help,
-            text: GT._("_View Help"),
-            tip: GT._("Show context dependent help."),
-            imageId: "documentation");
+            name: GT._("_View Help"),
+            hint: GT._("Show context dependent help."),
+            iconName: "documentation");
 
         /// <summary>
         /// The leading digit in the last path segment appears to set the order within the support
@@ -33,10 +33,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Main)]
         static readonly MenuPartDefinition m_Main_ReportBugMenuItem = MenuPart.Define(
             path: MenuPath.Create(BaseMenuPaths.Help_Support, "0 ReportBug"),
+            parameter: null,
             command: HelpCommands.ReportBug,
-            text: GT._("_Report a Bug"),
-            tip: GT._("Report bug to the developers team."),
-            imageId: "bug");
+            name: GT._("_Report a Bug"),
+            hint: GT._("Report bug to the developers team."),
+            iconName: "bug");
 
         /// <summary>
         /// Shares HelpCommands.DownloadNewVersion with the ribbon entry, so both menus are handled
@@ -45,10 +46,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Main)]
         static readonly MenuPartDefinition m_Main_OpenLinkNewVersionMenuItem = MenuPart.Define(
             path: MenuPath.Create(BaseMenuPaths.Help_Support, "1 DownloadNewVersion"),
+            parameter: null,
             command: HelpCommands.DownloadNewVersion,
-            text: GT._("_Download New Version"),
-            tip: GT._("Download new version of Caldelio IDE from the web."),
-            imageId: "downloadNewVersion");
+            name: GT._("_Download New Version"),
+            hint: GT._("Download new version of Caldelio IDE from the web."),
+            iconName: "downloadNewVersion");
 
         /// <summary>
         /// Has no number prefix because it is the only entry in the Help_About group.
@@ -56,10 +58,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Main)]
         static readonly MenuPartDefinition m_Main_AboutBoxMenuItem = MenuPart.Define(
             path: MenuPath.Create(BaseMenuPaths.Help_About, "About"),
+            parameter: null,
             command: HelpCommands.AboutBox,
-            text: GT._("_About"),
-            tip: GT._("Show the About application dialog."),
-            imageId: "help");
+            name: GT._("_About"),
+            hint: GT._("Show the About application dialog."),
+            iconName: "help");
 
         //===================================================
         // Ribbon menu
@@ -70,11 +73,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
             path: MenuPath.Create(BaseMenuPaths.RM_Help, "0 Help"),
             parameter: "showRoot",
             command: BaseCommands.Help,
-            text: GT._("Help"),
-            tip: GT._("Show context dependent help."),
-            isLargeIcon: false,
-            isSeparator: false,
-            imageId: "documentation");
+            name: GT._("Help"),
+            hint: GT._("Show context dependent help."),
+            forceFullSize: false,
+            iconName: "documentation");
 
         /// <summary>
         /// The ribbon numbers jump from 0 to 4 but keep their relative order. A new entry placed
@@ -83,12 +85,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Ribbon)]
         static readonly MenuPartDefinition m_Ribbon_Help_ReportBug_MenuItem = MenuPart.Define(
             path: MenuPath.Create(BaseMenuPaths.RM_Help, "4 ReportBug"),
+            parameter: null,
             command: HelpCommands.ReportBug,
-            text: GT._("Report a bug"),
-            tip: GT._("Report bug to the developers team."),
-            isLargeIcon: false,
-            isSeparator: false,
-            imageId: "bug");
+            name: GT._("Report a bug"),
+            hint: GT._("Report bug to the developers team."),
+            forceFullSize: false,
+            iconName: "bug");
 
         /// <summary>
         /// The newline in the text breaks the caption onto two lines on the ribbon button.
@@ -97,25 +99,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Ribbon)]
         static readonly MenuPartDefinition m_Ribbon_Help_OpenLinkNewVersion_MenuItem = MenuPart.Define(
             path: MenuPath.Create(BaseMenuPaths.RM_Help, "5 Download new version"),
+            parameter: null,
             command: HelpCommands.DownloadNewVersion,
-            text: GT._("Download\nnew version"),
-            tip: GT._("Download new version of Caldelio IDE from the web."),
-            isLargeIcon: false,
-            isSeparator: true,
-            imageId: "downloadNewVersion");
+            name: GT._("Download\nnew version"),
+            hint: GT._("Download new version of Caldelio IDE from the web."),
+            forceFullSize: false,
+            iconName: "downloadNewVersion");
 
         /// <summary>
-        /// Both this entry and the download entry set isSeparator to true, unlike the first two
-        /// ribbon entries.
+        /// Both this entry and the download entry were marked as separators, unlike the first two
+        /// ribbon entries (issue 18: the framework's menu parts have no separator flag, so the mark is dropped).
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         static readonly MenuPartDefinition m_Ribbon_Help_AboutBox_MenuItem = MenuPart.Define(
             path: MenuPath.Create(BaseMenuPaths.RM_Help, "6 About"),
+            parameter: null,
             command: HelpCommands.AboutBox,
-            text: GT._("About"),
-            tip: GT._("Show the About application dialog."),
-            isLargeIcon: false,
-            isSeparator: true,
-            imageId: "help");
+            name: GT._("About"),
+            hint: GT._("Show the About application dialog."),
+            forceFullSize: false,
+            iconName: "help");
     }
 }
