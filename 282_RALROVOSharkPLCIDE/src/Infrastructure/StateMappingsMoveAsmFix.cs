@@ -1,6 +1,5 @@
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using System;

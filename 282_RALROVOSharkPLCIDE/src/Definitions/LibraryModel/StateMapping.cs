@@ -11,7 +11,6 @@ using System;
 using System.Globalization;
 using CompilerUtils = RALROVO.SharkPLC.Compiler.Utilities;
 using CompilerBackend = RALROVO.SharkPLC.Compiler.Backend;
-using COT = RALROVO.SharkPLC.Compiler.ProcessImage;
 using STLib = RALROVO.SharkPLC.Compiler.STLib;
 using Message = System.String;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
+using STLib = RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
@@ -163,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 
             var result = new SimplePropertyGridRules<string>
             {
-                View = HidePropertyViewResetWrapper.Get(p)
+                View = MetadataPropertiesDebug.HidePropertyViewResetWrapper.Get(p)
                         ? (SimplePropertyView<string>)view
                         : new ResetPropertyViewWrapper<string>(view)
             };

@@ -5,8 +5,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.STLib.Attributes;
-using RALROVO.SharkPLC.Compiler.STLib.Symbols;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Resources;

@@ -233,12 +233,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
         /// </summary>
         private static SimplePropertyDefinition <Tuple<TimeProgramDefinition<T>, Value, PersistentStateDescription[]>> TpgCacheProperty
             = new SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, Value, PersistentStateDescription[]>>(
-                "PropertyGridRulesTpgEditor.TimeProgramDefinition", null, null, false, false, PropertyFlags.NoSerialize
+                "PropertyGridRulesTpgEditor.TimeProgramDefinition", null, null, false, false, PropertyFlags.NoSerialization
                 );
 
         private static SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, string, PersistentStateDescription[]>> StTpgCacheProperty
             = new SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, string, PersistentStateDescription[]>>(
-                "PropertyGridRulesTpgEditor.St.TimeProgramDefinition", null, null, false, false, PropertyFlags.NoSerialize
+                "PropertyGridRulesTpgEditor.St.TimeProgramDefinition", null, null, false, false, PropertyFlags.NoSerialization
                 );
         #endregion
 

@@ -9,7 +9,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Utility;
@@ -349,9 +348,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     // withdraw the result, as item errors do.
                     if (HasResult && m_ExtraValidationMethod is not null &&
                         m_ExtraValidationMethod(mappings) is { } validationResult &&
-                        validationResult.Level >= ValidationResultLevel.Warning)
+                        validationResult.Level >= ValidationResult.Levels.Warning)
                     {
-                        if (validationResult.Level >= ValidationResultLevel.Error)
+                        if (validationResult.Level >= ValidationResult.Levels.Error)
                         {
                             ErrorMessage = validationResult.Message;
                             Result = null;

@@ -2,7 +2,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using System;
 using System.Linq;
 using static RALROVO.Core.Gettext.GT;

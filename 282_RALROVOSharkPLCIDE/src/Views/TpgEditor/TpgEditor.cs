@@ -10,7 +10,7 @@ using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 
 namespace RALROVO.SharkPLC.IDE.Views.TpgEditor

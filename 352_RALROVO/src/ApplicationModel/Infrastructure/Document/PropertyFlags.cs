@@ -122,5 +122,12 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NoClone = 1UL << 43,                       // the alarm channel's owner: left out of clones
         InaccessibleFromScript = 1UL << 44,        // the alarm channel's owner: out of script access
 
+        // issue 18 (282): the flags the TPG editor gives the single values it edits in its grid
+        // (SimplePropertyGrid.GenerateSingle's property flags; nothing reads them yet)
+        Editable = 1UL << 45,                      // the schedule's state and minute cells: edited in place
+        Visible = 1UL << 46,                       // the same cells: shown
+        Inline = 1UL << 47,                        // the same cells: shown inline in the editor
+        DefaultView = 1UL << 48,                   // the TPG editor's state descriptions and default value: the default view
+
     }
 }

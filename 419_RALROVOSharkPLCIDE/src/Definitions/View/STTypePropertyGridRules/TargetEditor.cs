@@ -21,8 +21,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
 		/// </summary>
 		FBDEditor = 2,
 		/// <summary>
+		/// issue 18: the editors 282's TPG/alarm descriptors name (None is no editor)
+		/// </summary>
+		None = NotDefined,
+		Runtime = 4,
+		Dialog = 8,
+		ST = 16,
+		TPG = 32,
+		/// <summary>
 		/// All editors
 		/// </summary>
-		All = 3,
+		All = 63,
 	}
 }
