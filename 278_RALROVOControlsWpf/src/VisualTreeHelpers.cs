@@ -32,7 +32,7 @@ namespace RALROVO.Controls.Wpf
         }
 
         /// <summary>The first descendant of the type whose Name is the given name, or null.</summary>
-        public static T GetFirstChildByName<T>(DependencyObject parent, string name) where T : FrameworkElement
+        public static T GetFirstChildByName<T>(this DependencyObject parent, string name) where T : FrameworkElement
         {
             foreach (var d in EnumerateVisualTree<T>(parent, x => true))
                 if (d != parent && d.Name == name) return d;

@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 					// ToDisposable enumerates the query now, so one handler is attached to each
 					// element that is in the array at set time.
 					m_SchedulesChangedSubscription = (from s in value
-						select s.AddPropertyChangedHandler(delegate
+						select s.AddPropertyChangedHandler(_ =>
 					{
 						// An empty name tells listeners that anything may have changed, without
 						// naming which switching point.
@@ -64,7 +64,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 					// Same wiring as Schedules: any exception property change is forwarded as a
 					// change of the whole program.
 					m_ExceptionsChangedSubscription = (from s in value
-						select s.AddPropertyChangedHandler(delegate
+						select s.AddPropertyChangedHandler(_ =>
 					{
 						RaisePropertyChanged(string.Empty);
 					}, string.Empty)).ToDisposable();

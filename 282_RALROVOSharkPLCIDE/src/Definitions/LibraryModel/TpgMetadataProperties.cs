@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         public static readonly PropertyDefinitionBase<PersistentStateDescription[]> TpgStateDescriptions = PropertyDefinitions.DefineSimple<PersistentStateDescription[]>(
             "Library.Metadata.TpgStateDescriptions",
             null, null,
-            RALROVO.SharkPLC.IDE.Definitions.AttributeFlags.TemporaryProperty | PropertyFlags.Serializable);
+            PropertyFlags.TemporaryObject | PropertyFlags.Serializable);
     }
 
     internal static class MetadataPropertiesTpgMetadata

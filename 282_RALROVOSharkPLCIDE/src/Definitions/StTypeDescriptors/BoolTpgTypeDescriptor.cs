@@ -223,7 +223,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
         /// </summary>
         public void GetNumberRange(out Tuple<double, double> range, out bool isInteger)
         {
-            ElementaryType.Bool.TryGetVariableNumberRange(out range, out isInteger);
+            RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(ElementaryType.Bool, out range, out isInteger);
         }
     }
 }

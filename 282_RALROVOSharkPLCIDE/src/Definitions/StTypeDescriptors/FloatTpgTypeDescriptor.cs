@@ -192,7 +192,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
         /// </summary>
         public void GetNumberRange(out Tuple<double, double> range, out bool isInteger)
         {
-            ElementaryType.Real.TryGetVariableNumberRange( out range, out isInteger );
+            RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(ElementaryType.Real, out range, out isInteger);
         }
     }
 }

@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
         public void GetNumberRange(out Tuple<double, double> range, out bool isInteger)
         {
             // Range and integer flag come from the Uint elementary type.
-            ElementaryType.Uint.TryGetVariableNumberRange(out range, out isInteger);
+            RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(ElementaryType.Uint, out range, out isInteger);
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
         /// is not written back.
         /// </summary>
         private PersistentStateDescription[] GetTpgDesc(object target, bool fillDefault = false) {
-            var persist = MetadataProperties.MetadataRelated.Get(target)
+            var persist = LibraryModel.MetadataProperties.MetadataRelated.Get(target)
                 .Where(rm => rm != null)
                 .Select(rm => rm.Get(MetadataPropertiesTpg.TpgStateDescriptions))
                 .Where(rm => rm != null)
@@ -131,7 +131,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
         /// targets without writable metadata are skipped silently.
         /// </summary>
         protected static void SetTpgDesc(object target, PersistentStateDescription[] newValue) {
-            target.Get(MetadataProperties.MetadataWritable)?.Set(MetadataPropertiesTpg.TpgStateDescriptions, newValue);
+            target.Get(LibraryModel.MetadataProperties.MetadataWritable)?.Set(MetadataPropertiesTpg.TpgStateDescriptions, newValue);
         }
 
         /// <summary>

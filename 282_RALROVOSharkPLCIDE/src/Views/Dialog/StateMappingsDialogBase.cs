@@ -158,6 +158,37 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         {
         }
 
+        /// <summary>
+        /// issue 18 (written from its caller, StateMappingsDialog, and the members below): the dialog
+        /// edits a view per mapping of <paramref name="stateMappings"/> under its mapping type; each
+        /// view's changes revalidate the set, as do added and removed views and a new mapping type.
+        /// </summary>
+        protected StateMappingsDialogBase(TMappings stateMappings, IEnumerable<TypeNumberRangeInfo> typeRanges,
+            IEnumerable<StateMappingType> mappingTypes, Func<TMappings, ValidationResult> extraValidationMethod,
+            bool isDefaultStateVisible, bool isUnknownValueVisible)
+        {
+            m_TypeRanges = typeRanges;
+            m_MappingTypes = mappingTypes;
+            m_ExtraValidationMethod = extraValidationMethod;
+            m_IsDefaultStateVisible = isDefaultStateVisible;
+            m_IsUnknownValueVisible = isUnknownValueVisible;
+            m_MappingType = stateMappings?.MappingType ?? mappingTypes.FirstOrDefault();
+            m_StateMappingViewPropertyChangedHandler = StateMappingView_PropertyChanged;
+
+            StateMappings = new ObservableCollectionImpl<TMappingView>();
+            foreach (var stateMappingView in GetStateMappingViews(stateMappings) ?? Enumerable.Empty<TMappingView>())
+            {
+                stateMappingView.PropertyChanged += m_StateMappingViewPropertyChangedHandler;
+                StateMappings.Add(stateMappingView);
+            }
+
+            m_Subscription.Add(StateMappings.AddCollectionChangedHandler<TMappingView>(StateMappings_Added, StateMappings_Removed));
+            m_Subscription.Add(this.AddPropertyChangedHandler(StateMappingsDialogLogic_MappingTypeChanged, nameof(MappingType)));
+
+            InitializeCommands();
+            UpdateResult();
+        }
+
         #endregion
 
         #region

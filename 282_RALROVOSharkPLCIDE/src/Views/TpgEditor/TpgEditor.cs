@@ -80,14 +80,14 @@ namespace RALROVO.SharkPLC.IDE.Views.TpgEditor
 
             // Targets with no descriptions of their own show the supplied default descriptions
             // instead.
-            DescriptionsEditor = SimplePropertyGrid.GenerateSingle(this, targets.Select(t => getter(t)).ToArray(), "descriptions", x => x.StateDescriptions ?? defaultDescriptions, (x, value) => x.StateDescriptions = value, defaultDescriptions, PropertyFlags.DefaultView | PropertyFlags.Undoable, new CommonWrappingRules<object>());
+            DescriptionsEditor = (SimplePropertyView<StateDescription<T>[]>)SimplePropertyGrid.GenerateSingle(this, targets.Select(t => getter(t)).ToArray(), "descriptions", x => x.StateDescriptions ?? defaultDescriptions, (x, value) => x.StateDescriptions = value, defaultDescriptions, PropertyFlags.DefaultView | PropertyFlags.Undoable, new CommonWrappingRules<object>());
 		    // A null value from the grid view marks differing descriptions across targets.
 		    if (DescriptionsEditor.Value == null) IsMultipleValues = true;
 
             var dvs = targets.Select(t => getter(t)).ToArray();
 		    // The setter is empty, so this view only displays the default value and never writes
 		    // it back.
-		    DefaultValue = SimplePropertyGrid.GenerateSingle(this, dvs, "defaultvalue", x => x.DefaultValue, (x, value) => { }, default(T), PropertyFlags.DefaultView | PropertyFlags.Undoable, new CommonWrappingRules<object>());
+		    DefaultValue = (SimplePropertyView<T>)SimplePropertyGrid.GenerateSingle(this, dvs, "defaultvalue", x => x.DefaultValue, (x, value) => { }, default(T), PropertyFlags.DefaultView | PropertyFlags.Undoable, new CommonWrappingRules<object>());
 		    if (DefaultValue.Value == null) IsMultipleValues = true;
 
             UpdateTPGControl();

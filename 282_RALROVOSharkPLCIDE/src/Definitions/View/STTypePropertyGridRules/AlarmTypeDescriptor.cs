@@ -114,7 +114,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
     {
       return (SimplePropertyGridRules) new SimplePropertyGridRules<string>()
       {
-        View = (ISimplePropertyView<string>) new EditablePropertyViewWrapper<string>((SimplePropertyView<string>) new SimplePropertyView<string>((object) null, (PropertyDefinitionBase) null), (Func<string, string>) null, (Func<string, Action, IDisposable>) null)
+        View = (SimplePropertyView<string>) new EditablePropertyViewWrapper<string>((SimplePropertyView<string>) new SimplePropertyView<string>((object) null, (PropertyDefinitionBase) null), (Func<string, string>) null, (Func<string, Action, IDisposable>) null)
       };
     }
 
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
     {
       return (SimplePropertyGridRules) new SimplePropertyGridRules<string>()
       {
-        View = (ISimplePropertyView<string>) new ResetPropertyViewWrapper<string>((SimplePropertyView<string>) new EditablePropertyViewWrapper<string>((SimplePropertyView<string>) new SimplePropertyView<string>((object) null, (PropertyDefinitionBase) null), (Func<string, string>) null, (Func<string, Action, IDisposable>) null))
+        View = (SimplePropertyView<string>) new ResetPropertyViewWrapper<string>((SimplePropertyView<string>) new EditablePropertyViewWrapper<string>((SimplePropertyView<string>) new SimplePropertyView<string>((object) null, (PropertyDefinitionBase) null), (Func<string, string>) null, (Func<string, Action, IDisposable>) null))
       };
     }
 

@@ -165,7 +165,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
         {
             // The first related metadata entry that carries descriptions wins; later entries are
             // ignored.
-            var temp = MetadataProperties.MetadataRelated.Get(target)
+            var temp = LibraryModel.MetadataProperties.MetadataRelated.Get(target)
                 .Where(rm => (rm != null))
                 .Select(rm => rm.Get(MetadataPropertiesTpg.TpgStateDescriptions))
                 .Where(rm => (rm != null))
@@ -193,7 +193,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
         {
             // When the target exposes no writable metadata, the descriptions are silently not
             // saved.
-            var md = target.Get(MetadataProperties.MetadataWritable);
+            var md = target.Get(LibraryModel.MetadataProperties.MetadataWritable);
 
             if (md != null)
                 md.Set(MetadataPropertiesTpg.TpgStateDescriptions, newValue);
