@@ -39,6 +39,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
             };
         }
 
+        /// <summary>
+        /// The older schedule state descriptions (the View.STTypePropertyGridRules descriptors' defaults)
+        /// are saved as the same text.
+        /// </summary>
+        public static PersistentStateDescription ConvertGeneric(this IScheduleStateDescription description)
+        {
+            return new PersistentStateDescription
+            {
+                Value = System.Convert.ToString(description.Value),
+                Description = description.Description,
+                Color = description.Color,
+            };
+        }
+
         /// <summary>The program held in a TPG block's value: its layout is given by no part.</summary>
         public static TimeProgramDefinition<T> Convert<T>(this Value value, PersistentStateDescription[] states)
         {
@@ -55,6 +69,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         public static TimeProgramDefinition<T> Convert<T>(bool isBase, string definition, int maxSchedules, int maxExceptions, PersistentStateDescription[] states)
         {
             throw new NotSupportedException(NoLayout);
+        }
+
+        /// <summary>The program's ST initial value (the older descriptors' name for it).</summary>
+        public static string Convert<T>(this TimeProgramDefinition<T> program, string prefix)
+        {
+            return GetDefinitionString(program, prefix);
         }
 
         /// <summary>The program's ST initial value: the text form is given by no part.</summary>

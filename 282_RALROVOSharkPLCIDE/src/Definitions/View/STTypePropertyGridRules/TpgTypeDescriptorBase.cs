@@ -104,8 +104,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
                     TpgCacheProperty.Set(x, PropertyDefinitionBase.UnsetValue);
 
                     setter(x, value);
-                    SetTpgDesc(x, value.ScheduleDescriptions == null ? null :
-                        value.ScheduleDescriptions.Select(d => d.Convert<T>()).ToArray());
+                    SetTpgDesc(x, value.StateDescriptions == null ? null :
+                        value.StateDescriptions.Select(d => d.Convert<T>()).ToArray());
                 }, type.GetRef());
         }
 
@@ -153,15 +153,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
                     // The string form is written first, then the descriptions go to metadata, each
                     // converted separately from the program.
                     setter(x, value.Convert<T>(String.Empty));
-                    SetTpgDesc(x, value.ScheduleDescriptions == null ? null :
-                        value.ScheduleDescriptions.Select(d => d.Convert<T>()).ToArray());
+                    SetTpgDesc(x, value.StateDescriptions == null ? null :
+                        value.StateDescriptions.Select(d => d.Convert<T>()).ToArray());
                 }, type.GetRef());
         }
 
         /// <summary>
         /// Получает описания состояний ТПГ из метаданных.
         /// </summary>
-        private SchedulePersistentStateDescription[] GetTpgDesc(Object target, bool fillDefault = false)
+        private PersistentStateDescription[] GetTpgDesc(Object target, bool fillDefault = false)
         {
             // The first related metadata entry that carries descriptions wins; later entries are
             // ignored.
@@ -176,7 +176,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
             // NotSupportedException.
             if ((temp == null) && fillDefault)
             {
-                var states = new List<SchedulePersistentStateDescription>();
+                var states = new List<PersistentStateDescription>();
                 IEnumerable<IScheduleStateDescription> t_states = this.GetDefaultStates();
                 foreach (var st in t_states)
                     states.Add(st.ConvertGeneric());
@@ -189,7 +189,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
         /// <summary>
         /// Устанавливает описания состояний ТПГ в метаданные.
         /// </summary>
-        protected static void SetTpgDesc(Object target, SchedulePersistentStateDescription[] newValue)
+        protected static void SetTpgDesc(Object target, PersistentStateDescription[] newValue)
         {
             // When the target exposes no writable metadata, the descriptions are silently not
             // saved.
@@ -306,12 +306,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
         /// The cache properties are static per T, so each T uses its own pair of cache slots, and
         /// the value-based and string-based editors never share cached programs.
         /// </summary>
-        private static SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, Value, SchedulePersistentStateDescription[]>> TpgCacheProperty
-            = new SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, Value, SchedulePersistentStateDescription[]>>(
+        private static SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, Value, PersistentStateDescription[]>> TpgCacheProperty
+            = new SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, Value, PersistentStateDescription[]>>(
                 "PropertyGridRulesTpgEditor.TimeProgramDefinition", null, null, false, false, PropertyFlags.ReadOnly);
 
-        private static SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, String, SchedulePersistentStateDescription[]>> StTpgCacheProperty
-            = new SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, String, SchedulePersistentStateDescription[]>>(
+        private static SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, String, PersistentStateDescription[]>> StTpgCacheProperty
+            = new SimplePropertyDefinition<Tuple<TimeProgramDefinition<T>, String, PersistentStateDescription[]>>(
                 "PropertyGridRulesTpgEditor.St.TimeProgramDefinition", null, null, false, false, PropertyFlags.ReadOnly);
     }
 }
