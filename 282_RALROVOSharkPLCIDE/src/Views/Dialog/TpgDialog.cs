@@ -9,6 +9,7 @@ using System.Windows.Input;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Collections;
