@@ -6,8 +6,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.STLib.Attributes;
-using RALROVO.SharkPLC.Compiler.STLib.Symbols;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Resources;
@@ -194,7 +192,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
         /// </summary>
         public void GetNumberRange(out Tuple<double, double> range, out bool isInteger)
         {
-            ElementaryType.Real.TryGetVariableNumberRange( out range, out isInteger );
+            RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(ElementaryType.Real, out range, out isInteger);
         }
     }
 }

@@ -9,7 +9,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
-using RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Utility;
@@ -157,6 +156,37 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
         private StateMappingsDialogBase()
         {
+        }
+
+        /// <summary>
+        /// issue 18 (written from its caller, StateMappingsDialog, and the members below): the dialog
+        /// edits a view per mapping of <paramref name="stateMappings"/> under its mapping type; each
+        /// view's changes revalidate the set, as do added and removed views and a new mapping type.
+        /// </summary>
+        protected StateMappingsDialogBase(TMappings stateMappings, IEnumerable<TypeNumberRangeInfo> typeRanges,
+            IEnumerable<StateMappingType> mappingTypes, Func<TMappings, ValidationResult> extraValidationMethod,
+            bool isDefaultStateVisible, bool isUnknownValueVisible)
+        {
+            m_TypeRanges = typeRanges;
+            m_MappingTypes = mappingTypes;
+            m_ExtraValidationMethod = extraValidationMethod;
+            m_IsDefaultStateVisible = isDefaultStateVisible;
+            m_IsUnknownValueVisible = isUnknownValueVisible;
+            m_MappingType = stateMappings?.MappingType ?? mappingTypes.FirstOrDefault();
+            m_StateMappingViewPropertyChangedHandler = StateMappingView_PropertyChanged;
+
+            StateMappings = new ObservableCollectionImpl<TMappingView>();
+            foreach (var stateMappingView in GetStateMappingViews(stateMappings) ?? Enumerable.Empty<TMappingView>())
+            {
+                stateMappingView.PropertyChanged += m_StateMappingViewPropertyChangedHandler;
+                StateMappings.Add(stateMappingView);
+            }
+
+            m_Subscription.Add(StateMappings.AddCollectionChangedHandler<TMappingView>(StateMappings_Added, StateMappings_Removed));
+            m_Subscription.Add(this.AddPropertyChangedHandler(StateMappingsDialogLogic_MappingTypeChanged, nameof(MappingType)));
+
+            InitializeCommands();
+            UpdateResult();
         }
 
         #endregion
@@ -349,9 +379,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     // withdraw the result, as item errors do.
                     if (HasResult && m_ExtraValidationMethod is not null &&
                         m_ExtraValidationMethod(mappings) is { } validationResult &&
-                        validationResult.Level >= ValidationResultLevel.Warning)
+                        validationResult.Level >= ValidationResult.Levels.Warning)
                     {
-                        if (validationResult.Level >= ValidationResultLevel.Error)
+                        if (validationResult.Level >= ValidationResult.Levels.Error)
                         {
                             ErrorMessage = validationResult.Message;
                             Result = null;
