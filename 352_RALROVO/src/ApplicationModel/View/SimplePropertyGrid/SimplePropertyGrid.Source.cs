@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
@@ -28,17 +27,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                 rules = rules == null ? generated : rules.Combine(generated);
             }
 
-            var typed = typeof(SimplePropertyGrid).GetMethods()
-                .First(x => x.Name == "GenerateSingle" && x.IsGenericMethodDefinition && x.GetParameters().Length == 4)
-                .MakeGenericMethod(property.PropertyValueType);
-            try
-            {
-                return (IViewModel)typed.Invoke(null, new object[] { target, property, rules ?? Activator.CreateInstance(typeof(SimplePropertyGridRules<>).MakeGenericType(property.PropertyValueType)), null });
-            }
-            catch (TargetInvocationException ex)
-            {
-                throw ex.InnerException;
-            }
+            return GenerateSingleTyped(target, property, rules, null);
         }
     }
 }

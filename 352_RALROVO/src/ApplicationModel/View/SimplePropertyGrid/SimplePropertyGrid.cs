@@ -34,6 +34,12 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         {
             var rules = generator.GenerateRulesFor(property, target, target);
             var wrapping = wrappingGenerator == null ? null : wrappingGenerator.GenerateRulesFor(property, target, target);
+            return GenerateSingleTyped(target, property, rules, wrapping);
+        }
+
+        /// <summary>GenerateSingle&lt;T&gt; for a property whose value type is known at run time only (no rules: empty ones).</summary>
+        private static IViewModel GenerateSingleTyped(object target, PropertyDefinitionBase property, SimplePropertyGridRules rules, SimplePropertyGridRules wrapping)
+        {
             var typed = typeof(SimplePropertyGrid).GetMethods()
                 .First(x => x.Name == "GenerateSingle" && x.IsGenericMethodDefinition && x.GetParameters().Length == 4)
                 .MakeGenericMethod(property.PropertyValueType);
