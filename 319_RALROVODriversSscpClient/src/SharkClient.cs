@@ -14,7 +14,7 @@ namespace RALROVO.Drivers.SscpClient
     /// </summary>
     public delegate void OperationProgressEventHandler(object sender, double percent, object userData);
 
-    public abstract class SharkClient<T> : IDisposable
+    public abstract partial class SharkClient<T> : IDisposable
     {
         /// <summary>
         /// Raised after each chunk of a file transfer with the part done in percent.

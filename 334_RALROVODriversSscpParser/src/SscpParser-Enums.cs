@@ -22,6 +22,9 @@ namespace RALROVO.Drivers.SscpParser
         // issue 17: the IDE's own failures before a request is sent (invalid connection settings, connect failed);
         // a client-side code like the ones above (no device sends it), its value the next free one
         InternalError               = 0x00008,
+        // issue 18: the licence task's (273) starting result, kept when no SSCP error replaces it; a client-side
+        // code like InternalError (no device sends it), its value the next free one
+        SynchroLost                 = 0x00009,
 
         /// <summary>
         /// Codes counting down from 0xFFFF make up a separate range.

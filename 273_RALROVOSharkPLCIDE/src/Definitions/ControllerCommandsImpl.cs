@@ -8,10 +8,9 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.View.Dialog;
-using RALROVO.SharkPLC.Licenses.Hw;
 using RALROVO.Core.RegularExpressions;
 
-using GTSharp = RALROVO.Core.Gettext.GT._S;
+using GTSharp = RALROVO.Core.Gettext.SH;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -30,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // The dialog is created fresh for each invocation and waited on until it
                     // closes.
                     await new LicensingDialog(x)
-                        .ShowCloseAsync(GT._("Licensing"));
+                        .ShowAsync(GT._("Licensing"));
                 },
                 (x, par) =>
                 {

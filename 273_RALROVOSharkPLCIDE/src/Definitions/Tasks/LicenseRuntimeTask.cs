@@ -5,17 +5,15 @@ using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Progress;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.Base;
 using RALROVO.SharkPLC.IDE.HwTools;
-using RALROVO.SharkPLC.Licenses.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.Drivers.SscpClient;
-using RALROVO.NetCore.JalmeDor.SCADA.Runtime.Drivers.SscpParser.SscpUdpClient;
 using RALROVO.Drivers.SscpParser;
 
-using GTSharp = RALROVO.Core.Gettext.GT._S;
+using Void = RALROVO.ApplicationModel.Infrastructure.Void;
+
+using GTSharp = RALROVO.Core.Gettext.SH;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

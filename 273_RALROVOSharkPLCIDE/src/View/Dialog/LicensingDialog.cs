@@ -13,8 +13,7 @@ using RALROVO.Core.RegularExpressions;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
-using GTSharp = RALROVO.Core.Gettext.GT._S;
-using RALROVO.SharkPLC.Licenses.Hw;
+using GTSharp = RALROVO.Core.Gettext.SH;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.Core.Utility;
 using Microsoft.Practices.Composite.Presentation.Commands;
@@ -387,7 +386,7 @@ namespace RALROVO.SharkPLC.IDE.View.Dialog
                         byte httpPort = 0;
                         bool fastCommunicationRequired = false;
                         var result = ConnectionParametersGroup.CreateClientAndLogin(this.m_Controller,
-                             ref httpPort, ref fastCommunicationRequired);
+                             out httpPort, out fastCommunicationRequired);
                         // Fast-communication connections get longer timeouts, 30 s and 15 s
                         // instead of 15 s and 5 s.
                         result.ChangeTimeouts(
