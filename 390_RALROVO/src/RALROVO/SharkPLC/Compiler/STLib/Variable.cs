@@ -9,10 +9,12 @@ namespace RALROVO.SharkPLC.Compiler.STLib
     {
         public enum Kind
         {
-            Local, Temp, Global, External, In, Out, Inout, InOut, Input, Output, FunctionBlockInstance,
-            // the IDE's (419) names: kinds of their own, and the names it gives the kinds above
+            Local, Temp, Global, External, In, Out, Inout, FunctionBlockInstance,
+            // the IDE's (419) names: kinds of their own, and the names it gives the kinds above (its
+            // Input/Output/InOut are the parser's In/Out/Inout: as kinds of their own, no variable had them)
             Invalid, Default, Variable, ExternalKind, ExtWithDirect,
-            Temporary = Temp, VarTemp = Temp, VarInput = In, VarOutput = Out, VarInOut = InOut
+            Temporary = Temp, VarTemp = Temp, VarInput = In, VarOutput = Out, VarInOut = Inout,
+            Input = In, Output = Out, InOut = Inout
         }
 
         public enum Modifiers { None, FEdge, REdge, Static, Reference }
