@@ -158,7 +158,7 @@ namespace RALROVO.SharkPLC.IDE.Api
 
     /// <summary>
     /// commErrorDp is the communication error index data point that the new channel may already
-    /// contain. It is null when no device with role CommErrorIndex holds a matching data point.
+    /// contain. It is null when no device with role Attribute holds a matching data point.
     /// </summary>
     public Item AddChannel(Item plc, String channelName, Protocol communicationProtocol, Protocol linkProtocol, out Item commErrorDp, Action<Item> customAction)
     {
@@ -193,13 +193,13 @@ namespace RALROVO.SharkPLC.IDE.Api
       {
         GlobalContext.UIContext.Send(state =>
         {
-          // When several devices have the CommErrorIndex role, the last one visited decides the
+          // When several devices have the Attribute role, the last one visited decides the
           // result, and a later device with no match resets it to null.
-          foreach (var device in channelItem.Children.OfType<Item>().Where(i => i.IsItem("device") && DeviceProperties.DeviceRoleProperty.Get(i) == DeviceRole.CommErrorIndex))
+          foreach (var device in channelItem.Children.OfType<Item>().Where(i => i.IsItem("device") && DeviceProperties.DeviceRoleProperty.Get(i) == DeviceRole.Attribute))
           {
-            // Only data points whose attribute role is None are taken, so attribute data points
-            // are skipped.
-            commErrorDpResult = device.Children.OfType<Item>().Where(dp => DataPointProperties.RoleProperty.Get(dp) == DataPointRole.CommunicationErrorIndex && DataPointProperties.AttributeRoleProperty.Get(dp) == DataPointAttributeRole.None).FirstOrDefault();
+            // Only the attribute data point with the Error role (the channel rules' "commerror")
+            // is taken.
+            commErrorDpResult = device.Children.OfType<Item>().Where(dp => DataPointProperties.RoleProperty.Get(dp) == DataPointRole.Attribute && DataPointProperties.AttributeRoleProperty.Get(dp) == DataPointAttributeRole.Error).FirstOrDefault();
           }
         }, null);
       }
@@ -339,7 +339,7 @@ namespace RALROVO.SharkPLC.IDE.Api
         // The group type is copied from the group as it is now, so a later change to the group's
         // type does not reach this data point.
         result.Set(DataPointProperties.GroupTypeProperty, DataPointProperties.GroupTypeProperty.Get(group));
-        DataPointProperties.GroupReferenceProperty.Set(result, group.AsWeakKey());
+        DataPointProperties.GroupReferenceProperty.Set(result, DefferedExtensions.AsWeakKey<object>(group));
 
 
         result.Set(ItemProperties.NoteProperty, comment);
