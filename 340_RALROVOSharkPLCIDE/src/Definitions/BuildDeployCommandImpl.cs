@@ -1,6 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
     using Commands;
+    using ApplicationModel;
     using ApplicationModel.Definitions.Commands;
     using ApplicationModel.Definitions.CompositionAttributes;
     using ApplicationModel.Infrastructure;

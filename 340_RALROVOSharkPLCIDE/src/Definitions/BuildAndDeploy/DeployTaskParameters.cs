@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Model;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using TagBindings = RALROVO.Core.Persistence.SerializationHelpers.PersistentHashtable<string, bool>;
 using DataPointBinding = RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.DeployTaskParameters.DataPointBinding;
@@ -239,7 +238,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy
         {
             // Controller parameters use the bare name; others get a "source>" prefix, so "P" on
             // item "M" becomes "M>P".
-            var varname = source.TypeId == ControllerProperties.TypeId
+            var varname = source.TypeId == CmxNames.Item.Controller
                 ? parameterName
                 : source.GetName() + ">" + parameterName;
 

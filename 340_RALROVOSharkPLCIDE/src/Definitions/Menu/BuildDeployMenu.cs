@@ -1,3 +1,4 @@
+using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
@@ -6,6 +7,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Base;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
+using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Views;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,10 +27,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         {
             MenuPart.Define(
                 path: MenuPath.Create(BaseMenuPaths.CM_Specific, "CompileProject"),
-                item: ((IEnumerable<object>)((LookupBase)GlobalContext.LookupManager.UIContextLookup)["IContext"]).WhereIsItem("project").ElementAtOrDefault(0),
+                parameter: ((IEnumerable<object>)((LookupBase)GlobalContext.LookupManager.UIContextLookup)["IContext"]).WhereIsItem("project").ElementAtOrDefault(0),
                 command: BuildCommands.CompileProject,
-                text: GT._("Compile Project"),
-                predicates: MenuPredicateExtensions.True)
+                name: GT._("Compile Project"),
+                visibilityPredicates: MenuPredicateExtensions.True)
         }, MenuPredicates.AnyProject);
         #endregion
 
@@ -38,8 +40,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
             = MenuPart.Define(
                 path: MenuPath.Create(SolutionMenuPaths.CM_BuildDeploy, "DeploySolution"),
                 command: BuildCommands.DeploySolution,
-                text: GT._("Deploy Solution"),
-                predicates: MenuPredicates.AnySolution);
+                name: GT._("Deploy Solution"),
+                visibilityPredicates: MenuPredicates.AnySolution);
 
         /// <summary>
         /// This folder entry has no command. It only groups the controller deploy items under its
@@ -49,17 +51,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Context_Specific_PlcOperation_HwTools_MenuFolder
             = MenuPart.Define(
                 path: BuildMenuPaths.CM_Specific_PlcOperation_Deploy,
-                text: GT._("Deploy"));
+                GT._("Deploy"),
+                "",
+                null,
+                false,
+                false);
 
         [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_DeploySolutionPlcOperMenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(BuildMenuPaths.CM_Specific_PlcOperation_Deploy, "0100 DeployToPLC"),
+                parameter: null,
                 command: BuildCommands.DeployController,
-                text: GT._("Deploy to Controller"),
-                description: GT._("Deploy to selected controller."),
-                icon: "deploy",
-                predicates: MenuPredicates.AnyController);
+                name: GT._("Deploy to Controller"),
+                hint: GT._("Deploy to selected controller."),
+                iconName: "deploy",
+                visibilityPredicates: MenuPredicates.AnyController);
 
         /// <summary>
         /// This folder groups the terminal build and deploy items. Its path must match the prefix
@@ -69,7 +76,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Context_Specific_TerminalOperation_Deploy_MenuFolder
             = MenuPart.Define(
                 path: BuildMenuPaths.CM_Specific_TerminalOperation_Deploy,
-                text: GT._("Deploy"));
+                GT._("Deploy"),
+                "",
+                null,
+                false,
+                false);
 
         /// <summary>
         /// The "0100" prefixes appear to set sort order. Build and Deploy share the same prefix, so
@@ -79,21 +90,23 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Context_BuildTerminalOperMenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(BuildMenuPaths.CM_Specific_TerminalOperation_Deploy, "0100 Build"),
+                parameter: null,
                 command: BuildCommands.BuildTerminal,
-                text: GT._("Build terminal"),
-                description: GT._("Build selected terminal."),
-                icon: "build",
-                predicates: MenuPredicates.AnyTerminal);
+                name: GT._("Build terminal"),
+                hint: GT._("Build selected terminal."),
+                iconName: "build",
+                visibilityPredicates: MenuPredicates.AnyTerminal);
 
         [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_DeployTerminalOperMenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(BuildMenuPaths.CM_Specific_TerminalOperation_Deploy, "0100 Deploy"),
+                parameter: null,
                 command: BuildCommands.DeployTerminal,
-                text: GT._("Deploy to terminal"),
-                description: GT._("Deploy to selected terminal."),
-                icon: "deploy",
-                predicates: MenuPredicates.AnyTerminal);
+                name: GT._("Deploy to terminal"),
+                hint: GT._("Deploy to selected terminal."),
+                iconName: "deploy",
+                visibilityPredicates: MenuPredicates.AnyTerminal);
         #endregion
 
         #region Compile Solution, Deploy Controller notifications context menu items
@@ -105,10 +118,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Context_ContextMenu_CompileSolutionMenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(SolutionMenuPaths.CM_BuildDeploy, "CompileSolution"),
+                parameter: null,
                 command: BuildCommands.CompileSolution,
-                text: GT._("Build Solution"),
-                description: GT._("Save and Build the entire Solution."),
-                icon: "build");
+                name: GT._("Build Solution"),
+                hint: GT._("Save and Build the entire Solution."),
+                iconName: "build");
 
         /// <summary>
         /// This entry shares its command with the PLC-operation deploy item but sits under the
@@ -119,8 +133,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
             = MenuPart.Define(
                 path: MenuPath.Create(SolutionMenuPaths.CM_BuildDeploy, "0100 Deploy"),
                 command: BuildCommands.DeployController,
-                text: GT._("Deploy to ControllerZZZ"),
-                predicates: MenuPredicates.AnyController);
+                name: GT._("Deploy to ControllerZZZ"),
+                visibilityPredicates: MenuPredicates.AnyController);
         #endregion
 
         #region Deploy Main menu items
@@ -145,7 +159,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Main_ProjectCompile_MenuFolder
             = MenuPart.Define(
                 BuildMenuPaths.ProjectCompile,
-                text: GT._("Compile Project"));
+                GT._("Compile Project"),
+                "",
+                null,
+                false,
+                false);
 
         /// <summary>
         /// The item is resolved when the menu is built. It is the first selected project or,
@@ -157,16 +175,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                 // First(...) throws if a selected code unit has no "project" ancestor. If nothing
                 // matches, project stays null and is passed as is to the name lookup below.
                 var project = ((IEnumerable<object>)((LookupBase)GlobalContext.LookupManager.UIContextLookup)["IContext"]).WhereIsItem("project").ElementAtOrDefault(0) ??
-                              ((IEnumerable<object>)((LookupBase)GlobalContext.LookupManager.UIContextLookup)["IContext"]).WhereIsItem("codeunit").Select(x => ((TreeModel)(Item)x).Parents().First(y => y.IsItem("project"))).ElementAtOrDefault(0);
+                              ((IEnumerable<object>)((LookupBase)GlobalContext.LookupManager.UIContextLookup)["IContext"]).WhereIsItem("codeunit").Select(x => ((Item)x).Parents().First(y => y.IsItem("project"))).ElementAtOrDefault(0);
                 var name = ItemProperties.NameProperty.Get(project);
                 return new[]
                 {
                     MenuPart.Define(
                         path: MenuPath.Create(BuildMenuPaths.ProjectCompile, SH.Format(GT._("Compile Project {0}"), name)),
-                        item: project,
+                        parameter: project,
                         command: BuildCommands.CompileProject,
-                        text: GT._("Compile Project"),
-                        predicates: MenuPredicateExtensions.True)
+                        name: GT._("Compile Project"),
+                        visibilityPredicates: MenuPredicateExtensions.True)
                 };
             }, MenuPredicates.AnyProject | MenuPredicates.AnyCodeUnit);
 
@@ -178,16 +196,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Main_SolutionCompile_MenuFolder
             = MenuPart.Define(
                 BuildMenuPaths.SolutionCompile,
-                text: GT._("Compile Solution"));
+                GT._("Compile Solution"),
+                "",
+                null,
+                false,
+                false);
 
         [Menu(MenuType = MenuType.MainMenu)]
         static readonly MenuPartDefinition m_Main_CompileSolutionMenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(BuildMenuPaths.SolutionCompile, "CompileSolution"),
+                parameter: null,
                 command: BuildCommands.CompileSolution,
-                text: GT._("_Build Solution"),
-                description: GT._("Save and Build the entire Solution."),
-                icon: "build");
+                name: GT._("_Build Solution"),
+                hint: GT._("Save and Build the entire Solution."),
+                iconName: "build");
         #endregion
 
         #region Deploy menu items
@@ -196,16 +219,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Main_Deploy_MenuFolder
             = MenuPart.Define(
                 BuildMenuPaths.Deploy,
-                text: GT._("Deploy"));
+                GT._("Deploy"),
+                "",
+                null,
+                false,
+                false);
 
         [Menu(MenuType = MenuType.MainMenu)]
         static readonly MenuPartDefinition m_Main_DeploySolutionMenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(BuildMenuPaths.Deploy, "DeploySolution"),
+                parameter: null,
                 command: BuildCommands.DeploySolution,
-                text: GT._("_Deploy Solution"),
-                description: GT._("Save, Build and Deploy Solution."),
-                icon: "deploy");
+                name: GT._("_Deploy Solution"),
+                hint: GT._("Save, Build and Deploy Solution."),
+                iconName: "deploy");
         #endregion
 
         #endregion
@@ -232,19 +260,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Ribbon_Build_BuildSolution_MenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(BaseMenuPaths.RM_Build, "10 Build Solution"),
+                parameter: null,
                 command: BuildCommands.CompileSolution,
-                text: GT._("Build Solution"),
-                description: GT._("Save and Build the entire Solution."),
-                icon: "build");
+                name: GT._("Build Solution"),
+                hint: GT._("Save and Build the entire Solution."),
+                iconName: "build");
 
         [Menu(MenuType = MenuType.Ribbon)]
         static readonly MenuPartDefinition m_Ribbon_Build_DeploySolution_MenuItem
             = MenuPart.Define(
                 path: MenuPath.Create(BaseMenuPaths.RM_Build, "20 Deploy Solution"),
+                parameter: null,
                 command: BuildCommands.DeploySolution,
-                text: GT._("Deploy Solution"),
-                description: GT._("Save, Build and Deploy Solution."),
-                icon: "deploy");
+                name: GT._("Deploy Solution"),
+                hint: GT._("Save, Build and Deploy Solution."),
+                iconName: "deploy");
         #endregion
 
         #region Deploy Platforms menu items
@@ -281,21 +311,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Ribbon_ActivePlatformScope_MenuItem
             =  MenuPart.Define(
                 path: MenuPathsDeployPlatforms.RM_ActivePlatformMenu,
-                text: GT._("Active Platform"),
-                description: GT._("Active Platform for validation and prototyping"),
-                viewModel: new ActivePlatformMenuView(),
-                dropDownButton: true,
-                predicates: PredicateSources.Contexts.NotEmpty());
+                name: GT._("Active Platform"),
+                hint: GT._("Active Platform for validation and prototyping"),
+                view: new ActivePlatformMenuView(),
+                visibilityPredicates: PredicateSources.Contexts.NotEmpty());
 
         [Menu(MenuType = MenuType.Ribbon)]
         static readonly MenuPartDefinition m_Ribbon_ValidateDataModel_MenuItem =
             MenuPart.Define(
                 path: MenuPathsDeployPlatforms.RM_ValidateDataModel,
+                parameter: null,
                 command: ActivePlatformMenuCommands.ValidateDataModel,
-                text: GT._("Validate DataModel"),
-                description: GT._("Validates DataModel"),
-                icon: "validateDataModel",
-                predicates: PredicateSources.Contexts.NotEmpty());
+                name: GT._("Validate DataModel"),
+                hint: GT._("Validates DataModel"),
+                iconName: "validateDataModel",
+                visibilityPredicates: PredicateSources.Contexts.NotEmpty());
         #endregion
 
         #endregion

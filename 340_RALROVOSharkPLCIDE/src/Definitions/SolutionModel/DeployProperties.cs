@@ -17,8 +17,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         #region Exported Code
 
         [ItemDefinition]
-        [Definition(ControllerProperties.TypeId)]
-        [Definition(TerminalProperties.TypeId)]
+        [Definition(CmxNames.Item.Controller)]
+        [Definition(CmxNames.Item.Terminal)]
         public static readonly PropertyDefinitionBase<TagBindings> Deploy = PropertyDefinitions.DefineAggregable<TagBindings>
         (
             "Deploy.DeployProperty",

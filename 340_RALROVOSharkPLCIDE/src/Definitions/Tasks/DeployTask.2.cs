@@ -327,8 +327,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 switch (array[i])
                 {
-                    case IIdentifier id: EnsureBuffer(ref nameBuff, off, id.Measure(IdentifierRenderType.NameOnly));
-                        off += id.WriteTo(IdentifierRenderType.NameOnly, true, nameBuff.AsSpan(off));
+                    case IIdentifier id: EnsureBuffer(ref nameBuff, off, id.Measure(IdentifierRenderType.Value));
+                        off += id.WriteTo(IdentifierRenderType.Value, true, nameBuff.AsSpan(off));
                         break;
                     case ICompoundOperator op:
                         switch (op)
@@ -336,16 +336,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             case ArrayOperator ai:
                                 // Reserves three extra chars for the '.', '$' and '$' written
                                 // around the array operator text.
-                                EnsureBuffer(ref nameBuff, off, op.Measure(IdentifierRenderType.NameOnly) + 3);
+                                EnsureBuffer(ref nameBuff, off, op.Measure(IdentifierRenderType.Value) + 3);
                                 nameBuff[off++] = '.';
                                 nameBuff[off++] = '$';
-                                off += op.WriteTo(IdentifierRenderType.NameOnly, nameBuff.AsSpan(off));
+                                off += op.WriteTo(IdentifierRenderType.Value, nameBuff.AsSpan(off));
                                 nameBuff[off++] = '$';
                                 break;
                             default: 
                                 // This branch writes no extra chars, so the +3 only over-reserves.
-                                EnsureBuffer(ref nameBuff, off, op.Measure(IdentifierRenderType.NameOnly) + 3);
-                                off += op.WriteTo(IdentifierRenderType.NameOnly, nameBuff.AsSpan(off));
+                                EnsureBuffer(ref nameBuff, off, op.Measure(IdentifierRenderType.Value) + 3);
+                                off += op.WriteTo(IdentifierRenderType.Value, nameBuff.AsSpan(off));
                                 break;                        
                         }
                         break;

@@ -174,7 +174,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         static void ReportRamStats( StringBuilder sb, Item controller, ControllerHwResources hwRes, ControllerHwCapabilities hwCaps )
         {
             EmitStatsPercent( sb, controller, _( @"Variables occupy {0}% of the reserved area ({1} of {2} bytes)" ),
-                hwRes.GetResourcesUnderLock<double>( HwResourceType.Memory, HwResource_VariableRamUsage, res => res.Count ),
+                hwRes.GetResourcesUnderLock<double>( HwResourceType.Ram, HwResource_VariableRamUsage, res => res.Count ),
                 hwCaps.TryGetValue( "capabilities.memory.ram.size", 0 ) );
             sb.AppendLine( SH.Format( _( @"Total variable count: {0}" ), hwRes.GetResourcesUnderLock<double>( HwResourceType.Variables, HwResource_VariableCount, res => res.Count ) ) );
         }
@@ -314,9 +314,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // The forward transform runs before the task's programs and the reverse and
                     // init transforms run after them; the format yields names like
                     // "<module>.$HW_hidden$.$f_transform$" for the "f" variant.
-                    task2.Execs.Insert( 0, new ExecInfo( String.Format( transfNameFormat, "f" ), ExecFlags.Transform ) );
-                    task2.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "r" ), ExecFlags.Transformrt ) );
-                    task2.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "init" ), ExecFlags.Transforminit ) );
+                    task2.Execs.Insert( 0, new ExecInfo( String.Format( transfNameFormat, "f" ), ExecFlags.InputTransformation ) );
+                    task2.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "r" ), ExecFlags.OutputTransformation ) );
+                    task2.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "init" ), ExecFlags.InitTransformation ) );
                     param.Image.TasksSection.AddTask(task2);
                 }
             }

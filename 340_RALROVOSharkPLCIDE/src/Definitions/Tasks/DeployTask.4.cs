@@ -226,7 +226,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 flags.SetFlag(param.RealHwControllerUniqueId, nvramLayoutString);
 
                 if (flags.GetFlag(param.RealHwControllerUniqueId) ==
-                    RetainPersistanceAction.PersistentStructureChanged)
+                    RetainPersistanceAction.DoClear)
                 {
                     EmitWarning(param.Controller, null,
                         GT._("Retain structure has changed, next deploy will erase its content, use online changes to preserve it"));

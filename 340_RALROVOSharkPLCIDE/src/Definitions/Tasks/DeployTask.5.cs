@@ -52,7 +52,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					}
 
 					// Only an OK code counts as success; any other code marks the task as failed.
-					TaskInstance.Current.OperationResult = result == ErrorCodes.OK ? TaskOperationResult.Success : TaskOperationResult.Failure;
+					TaskInstance.Current.OperationResult = result == ErrorCodes.NoError ? TaskOperationResult.Success : TaskOperationResult.Failure;
 				}
 			}
 		}
@@ -273,7 +273,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 									EmitPhase(param.Device, GT._("Online changes enabled..."));
 								}
 								var persistenceFlags = CompilationProperties.RetainPersistenceFlags.Get(deployment);
-								var doClear = persistenceFlags.GetFlag(controller.RealHwControllerUniqueId) == RetainPersistanceAction.Clear;
+								var doClear = persistenceFlags.GetFlag(controller.RealHwControllerUniqueId) == RetainPersistanceAction.DoClear;
 								// Accepting a new image can take longer than an ordinary command,
 								// so the timeout is raised to 40 seconds before the call.
 								sharkClient.TimeoutForSystemCommandExecution = TimeSpan.FromSeconds(40.0);

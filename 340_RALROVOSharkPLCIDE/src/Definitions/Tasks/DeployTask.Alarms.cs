@@ -213,10 +213,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 											// commands, so an error is raised. The channel is
 											// still built and added.
 											var initCmdsForOrder = cmds
-												.Where(x => x.Type == AlarmGsmChannelCommandType.init)
+												.Where(x => x.Type == AlarmGsmChannelCommandType.Initialization)
 												.GroupBy(x => x.Order);
 											var initCmdsForOrderCount = cmds
-												.Where(x => x.Type == AlarmGsmChannelCommandType.init)
+												.Where(x => x.Type == AlarmGsmChannelCommandType.Initialization)
 												.Count();
 											if (initCmdsForOrder.Count() != initCmdsForOrderCount)
 											{

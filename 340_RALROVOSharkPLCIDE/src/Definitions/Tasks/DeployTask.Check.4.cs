@@ -132,9 +132,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
          groupName = DataPointProperties.GroupProperty.Get(dataPoint);
 
-         // Only Input data points must have a valid group. "-" and null both mean no group is
+         // Only Data data points must have a valid group. "-" and null both mean no group is
          // assigned, and the referenced group's name must also match the stored group name.
-         if (roleProperty == DataPointRole.Input)
+         if (roleProperty == DataPointRole.Data)
          {
             if (group == null || groupName == "-" || groupName == 
                null || group.GetName() != groupName)
@@ -161,11 +161,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             switch (groupType)
             {
                case GroupTypeEnum.ReadOnly:
-                  // ReadOnly groups forbid reverse (write) mappings for Input points and for
+                  // ReadOnly groups forbid reverse (write) mappings for Data points and for
                   // Readable or Passive attribute roles. Other attribute roles are not checked
                   // here.
                   IEnumerable<string> mappingRev = DataPointProperties.RevMappingDefinition.Get(dataPoint);
-                  if (roleProperty == DataPointRole.Input)
+                  if (roleProperty == DataPointRole.Data)
                   {
                      if (mappingRev != null && mappingRev.Any())
                      {
@@ -184,10 +184,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                   }
                   break;
                case GroupTypeEnum.WriteOnly:
-                  // WriteOnly groups forbid forward (read) mappings for Input points and for
+                  // WriteOnly groups forbid forward (read) mappings for Data points and for
                   // Writable or WritablePassive attribute roles.
                   IEnumerable<string> mapping = DataPointProperties.MappingDefinition.Get(dataPoint);
-                     if (roleProperty == DataPointRole.Input)
+                     if (roleProperty == DataPointRole.Data)
                      {
                         if (mapping != null && mapping.Any())
                         {

@@ -4,7 +4,6 @@ using System.Linq;
 
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
-using RALROVO.ApplicationModel.Definitions.SolutionModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Logging;
@@ -181,7 +180,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // Only NormalOperation tasks count toward this limit, so Shutdown tasks do not use
                 // up device slots.
-                if (taskDefinitions.Count(t => t.Category == TaskCategory.NormalOperation) > maxTasks)
+                if (taskDefinitions.Count(t => t.Category == TaskCategory.NormalOperationTask) > maxTasks)
                 {
                     EmitError(param.Controller, null, GT._("Task count ({0}) on platform '{1}' exceeded the device limit ({2})").Format(taskDefinitions.Length, platform, maxTasks));
                     param.ContainsError = true;
@@ -217,7 +216,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // Only NormalOperation tasks are counted by kind. Parameters of any other type are
                 // not counted in any bucket, so they escape the per-kind limits.
-                if (each.Category == TaskCategory.NormalOperation)
+                if (each.Category == TaskCategory.NormalOperationTask)
                 {
                     if (each.Parameters is TaskFreewheelingParameters)
                     {
@@ -284,7 +283,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // This is checked separately from the variable checks, so a
                     // non-NormalOperation event task can get both errors at once.
-                    if (each.Category != TaskCategory.NormalOperation)
+                    if (each.Category != TaskCategory.NormalOperationTask)
                     {
                         // 11) bad category for event task
                         EmitError(param.Controller, null, GT._("Event task ({0}) has invalid category. Only NormalOperation is valid.").Format(each.Name));
@@ -298,7 +297,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             CheckTaskCombinationsCount(param, hwCaps, taskCountByType);
 
             // 12) only event task with mapped variables
-            if (taskDefinitions.All(x => x.Category == TaskCategory.NormalOperation && x.Parameters is TaskEventParameters))
+            if (taskDefinitions.All(x => x.Category == TaskCategory.NormalOperationTask && x.Parameters is TaskEventParameters))
             {
                 // Collects the trigger variables of every task by their escaped full name,
                 // lower-cased, so the match against datapoint mappings below ignores case.
@@ -357,18 +356,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             var controller = deployParams.Controller;
             List<Item> deprecatedDevices = null;
             List<Item> deletedDevices = null;
-            // Only devices in the NormalOperation role are inspected. Devices in other roles are
+            // Only devices in the Data role are inspected. Devices in other roles are
             // never reported as obsolete or unsupported.
-            foreach (var device in controller.Descendants().WhereIsItem("device").Where(x => DeviceProperties.DeviceRoleProperty.Get(x) == DeviceRole.NormalOperation).OfType<Item>())
+            foreach (var device in controller.Descendants().WhereIsItem("device").Where(x => DeviceProperties.DeviceRoleProperty.Get(x) == DeviceRole.Data).OfType<Item>())
             {
                 var status = DevicePrototypeProperties.StatusProperty.Get(device);
                 switch (status)
                 {
-                    case LibraryElementStatus.Deprecated:
+                    case LibraryElementStatus.Obsolete:
                         AddDeviceToList(ref deprecatedDevices, device);
                         break;
 
-                    case LibraryElementStatus.Deleted:
+                    case LibraryElementStatus.Unsupported:
                         AddDeviceToList(ref deletedDevices, device);
                         break;
                     default:

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.Exceptions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Platform;
 using RALROVO.Core.Platform.Nt;

@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // Renumbering drops every stored ID and starts at MinAutomaticId. Fixed CommUid values
             // must all stay below that boundary so they cannot collide with automatic ones.
-            if (fixt.Influence == IdFixture.Behavior.RenumberBoundary)
+            if (fixt.Influence == IdFixture.Behavior.ClearCurrentIdsAndRecreateEverything)
             {
                 if (fixt.ExtractIds("CommUid").Max() >= fixt.MinAutomaticId) throw new ArgumentOutOfRangeException("fixtures");
                 currentMap.Clear();

@@ -57,7 +57,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // This check is separate from the switch, so a code with no message still marks the
             // task as failed. ContainsError is only ever set to true here, never cleared.
-            if (errorCode != ErrorCodes.CommandSuccessful)
+            if (errorCode != ErrorCodes.NoError)
             {
                 param.ContainsError = true;
             }

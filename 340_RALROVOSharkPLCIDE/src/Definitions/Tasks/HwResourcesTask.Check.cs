@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         [Task(CheckHwResourcesTaskId, "RALROVO.SharkPLC.IDE.Definitions.DeployTask.SetupImage")]
         private static void CheckHwResources(DeployTaskParameters param)
         {
-            IController controller = param.Controller;
+            Item controller = param.Controller;
             // hwCapabilities is dereferenced below without a null check; only a null hwResources
             // skips the tally.
             ControllerHwCapabilities hwCapabilities = ControllerProperties.HwCapabilities.Get(controller);

@@ -1,6 +1,7 @@
 using System;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using static RALROVO.Core.Gettext.GT;
@@ -13,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         [Task(ProcessHwResourcesTaskId, CheckHwResourcesTask.CheckHwResourcesTaskId)]
         private static void ProcessHwResources(DeployTaskParameters param)
         {
-            IController controller = param.Controller;
+            Item controller = param.Controller;
             ControllerHwCapabilities hwCapabilities = ControllerProperties.HwCapabilities.Get(controller);
             ControllerHwResources hwResources = ControllerProperties.HwResources.Get(controller);
             // A missing or non-positive total disables the check and avoids dividing by zero in

@@ -3,7 +3,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.VariableAttributes;
-using RALROVO.SharkPLC.IDE.Model;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 

@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		private void InitializeColumns()
 		{
 			// Commissioning platforms are not offered for deployment
-			DeployPlatformsModel.DeployPlatform[] deployablePlatforms = DeployPlatformsModel.DeployPlatformsManager.Current.DeployPlatforms.Where(p => p.IsCommissioningPlatform == false).ToArray();
+			Definitions.DeployPlatformsModel.DeployPlatform[] deployablePlatforms = Definitions.DeployPlatformsModel.DeployPlatformsManager.Current.DeployPlatforms.Where(p => p.IsCommissioningPlatform == false).ToArray();
 
 			m_Subscriptions = new List<IDisposable>();
 
