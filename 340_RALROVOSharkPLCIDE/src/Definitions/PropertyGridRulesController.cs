@@ -19,7 +19,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	using Util = PropertyGridUtil;
 	using ApplicationModel.View.SimplePropertyGrid;
 	using RALROVO.SharkPLC.Compiler.C3DBG;
-	using Images = SharkPLC.Infrastructure.Definitions.Images;
     using PropertyGrid = SharkPLC.IDE.View.PropertyGrid;
     using Controls = SharkPLC.IDE.Controls;
 

@@ -23,7 +23,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.IDE.Documents.Devices.Dialogs;
 
-using IOError = RALROVO.SharkPLC.ImageParser.Definitions.Errors.IOError;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands {
   /// <summary>

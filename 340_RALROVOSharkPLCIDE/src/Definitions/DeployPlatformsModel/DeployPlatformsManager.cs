@@ -14,7 +14,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Core;
 using RALROVO.SharkPLC.IDE.Definitions.DeployEngine;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel.EditorDeployment;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel.Exporter;

@@ -62,10 +62,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 		}
 		public EditorRegistration(IDeployPlatformSensitiveEditor editor, DeployPlatform[] platforms, Item defaultDevice)
 		{
-			m_ValidationDictionary = ObservableDictionary<string, ValidationResult>.CreateNew();
+			m_ValidationDictionary = new ObservableDictionary<string, ValidationResult>() { Wrapped = new System.Collections.Generic.Dictionary<string, ValidationResult>() };
 			m_Editor = editor;
 			m_Platforms = platforms;
-			m_DevicePlatforms = DeployPlatformRegistration.m_Empty;
+			m_DevicePlatforms = DeployPlatformRegistration.Empty;
 			UpdateActiveDevice(defaultDevice);
 		}
 		/// <summary>
@@ -138,7 +138,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 			m_DeviceChangedFlag = true;
 			ActiveDevice = device;
 			m_Flag = false;
-			DeployPlatformRegistration[] array = DeployPlatformRegistration.m_Empty;
+			DeployPlatformRegistration[] array = DeployPlatformRegistration.Empty;
 			if (device != null)
 			{
 				// Controller capabilities are checked first and terminal ones only as a fallback;
@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 				if (DeployPlatformsManager.Current.IsDeployPlatformsDevice(controllerHwCapabilities))
 				{
 					m_Flag = true;
-					array = DeployPlatformsManager.Current.ExtractPlatforms(controllerHwCapabilities).ToArray();
+					array = DeployPlatformsManager.Current.ResolvePlatforms(controllerHwCapabilities).ToArray();
 				}
 				else
 				{
@@ -156,7 +156,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 					if (DeployPlatformsManager.Current.IsDeployPlatformsDevice(controllerHwCapabilities))
 					{
 						m_Flag = false;
-						array = DeployPlatformsManager.Current.ExtractPlatforms(controllerHwCapabilities).ToArray();
+						array = DeployPlatformsManager.Current.ResolvePlatforms(controllerHwCapabilities).ToArray();
 					}
 				}
 			}
@@ -180,7 +180,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 			}
 			else
 			{
-				DevicePlatforms = DeployPlatformRegistration.m_Empty;
+				DevicePlatforms = DeployPlatformRegistration.Empty;
 				ActivePlatform = null;
 			}
 			if (device != null)

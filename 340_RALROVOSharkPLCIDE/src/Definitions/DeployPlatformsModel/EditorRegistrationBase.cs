@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
       {
          // Created first, so the dictionary exists before any subclass logic or binding can reach
          // it.
-         this.ValidationDictionary = ObservableDictionary< string, ValidationResult >.CreateNew();
+         this.ValidationDictionary = new ObservableDictionary< string, ValidationResult >() { Wrapped = new System.Collections.Generic.Dictionary< string, ValidationResult >() };
 
          this.Editor = editor;
          this.m_DeclaredPlatforms = declaredPlatforms;
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
       public virtual void Dispose()
       {
          // when the registration is cleaned up. this must be cleaned up as well
-         m_ValidatorAttachment.Cleanup( out m_ValidatorAttachment );
+         DisposeHelpers.Cleanup( ref m_ValidatorAttachment );
       }
    }
 }

@@ -50,23 +50,14 @@ using RALROVO.SharkPLC.IDE.Views.Dialog;
 
 using Microsoft.Practices.Composite.Modularity;
 
-using DceConnection = RALROVO.SharkPLC.IDE.Solution.JSE_SubSystem.Device;
-using CompilerDevice = RALROVO.SharkPLC.Compiler.ConfigLib.Device;
-using ComTask = RALROVO.SharkPLC.Compiler.ConfigLib.Task;
-using CompilerTerminal = RALROVO.SharkPLC.Compiler.ConfigLib.Terminal;
-using DceFirmwareRevVersionRecord = RALROVO.SharkPLC.ExecutableImage.Utilities.DeviceConocentrator.DceFirmwareRevisionsRecord.DceFirmwareRevVersionRecord;
-using Devices = RALROVO.SharkPLC.IDE.Solution.Solution;
 using DriverClient = RALROVO.Drivers.SscpClient;
 using DriverServer = RALROVO.NetCore.JalmeDor.SCADA.Runtime.Drivers.SscpParser;
-using DriverServerProcess = RALROVO.NetCore.JalmeDor.SCADA.Runtime.Drivers.SscpParser.Process;
 using RALROVO.SharkPLC.Simulator.Schedules;
 using RALROVO.SharkPLC.Simulator;
 using RALROVO.SharkPLC.IDE.Solution.BND;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel.ImageSecurity;
-using DeviceTerminal = RALROVO.SharkPLC.IDE.Definitions.PLC.Body.Device.Terminal;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 using RALROVO.SharkPLC.ImageParser;
-using Image = RALROVO.SharkPLC.IDE.Definitions.CompilationModel.Image;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 using Variable = RALROVO.SharkPLC.Compiler.STLib.Variable;
 using System.Collections;
@@ -75,7 +66,6 @@ using System.IO.Ports;
 using Microsoft.Practices.Prism.Mvvm;
 using RALROVO.Core;
 using RALROVO.SharkPLC.ExecutableImage.Utilities.Diagnostics;
-using IDEVarListFilter = RALROVO.SharkPLC.IDE.Solution.PLC.VarListFilterV2;
 
 
 
@@ -113,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			public TypeCheckDefinitionItem Unspecified = new TypeCheckDefinitionItem(null, "", 3);
 
 			public bool Check(DeployTaskParameters param, SymbolTable searchTable, Item[] itemArr, bool forward, bool identityTransform,
-				Type vtype, string vident) {
+				Type vtype = null, string vident = null) {
 
 				Unspecified.Type = vtype; Unspecified.VarName = vident;
 

@@ -175,12 +175,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 										AlarmChannelGsmParameters.StopBitsProperty,
 										AlarmChannelGsmParameters.FlowControlProperty,
 										AlarmChannelGsmParameters.ModeProperty,
-										ref msg))
+										out msg))
 									{
 										// Two GSM channels on one serial port conflict here: the
 										// second allocation fails and reports the port as already
 										// used.
-										if (hwres.TryToAlloc(HwResourceType.SharkPort, $"serial:{gsmPrms.PortNumber}"))
+										if (hwres.TryToAlloc(HwResourceType.Communication, $"serial:{gsmPrms.PortNumber}"))
 										{
 											var gsmCh = new AlarmGsmChannelV4p(alarmSection, 4);
 											gsmCh.Name = channels[i].Name;

@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.IDE.Definitions.BuildModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Descriptors;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Environments;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Exchange;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.Result;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Services;
 using SharkMemory;

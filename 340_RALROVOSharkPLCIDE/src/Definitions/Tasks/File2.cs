@@ -59,11 +59,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             string errors;
             // The configuration is validated before the port is claimed, so a bad configuration
             // never holds a serial port resource.
-            if (SerialPortHelpers.CheckPortConfiguration(taskParameters.Controller, gsmParameters, gsmParameters.PortNumber, add426: true, "messaging", AlarmChannelGsmParameters.BaudRateProperty, AlarmChannelGsmParameters.DataBitsProperty, AlarmChannelGsmParameters.ParityProperty, AlarmChannelGsmParameters.StopBitsProperty, AlarmChannelGsmParameters.FlowControlProperty, AlarmChannelGsmParameters.ModeProperty, out errors))
+            if (SerialPortHelpers.CheckPortConfiguration(taskParameters.Controller, gsmParameters, gsmParameters.PortNumber, includeDynamicPorts: true, "messaging", AlarmChannelGsmParameters.BaudRateProperty, AlarmChannelGsmParameters.DataBitsProperty, AlarmChannelGsmParameters.ParityProperty, AlarmChannelGsmParameters.StopBitsProperty, AlarmChannelGsmParameters.FlowControlProperty, AlarmChannelGsmParameters.ModeProperty, out errors))
             {
                 // The port is claimed under the key "serial:" plus the port number. A second
                 // channel on the same port fails here and is reported as already used.
-                if (hwResources.TryToAlloc(HwResourceType.RS232, "serial:" + gsmParameters.PortNumber))
+                if (hwResources.TryToAlloc(HwResourceType.Communication, "serial:" + gsmParameters.PortNumber))
                 {
                     alarmGsmChannelV4p = new AlarmGsmChannelV4p(parent, 4u);
                     alarmGsmChannelV4p.Name = definition.Name;

@@ -10,7 +10,7 @@ namespace RALROVO.Core.Extensions
     public static class CommandableExtensions
     {
         /// <summary>Runs the action once the context has ended (see ActivityContextExtensions.ContinueInContext).</summary>
-        public static void Continue<T>(T context, Action<T> action)
+        public static void Continue<T>(this T context, Action<T> action)
             where T : ActivityContextBase
         {
             context.ContinueInContext(action);

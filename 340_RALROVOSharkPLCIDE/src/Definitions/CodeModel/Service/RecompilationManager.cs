@@ -70,7 +70,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
                 return dummyContext;
             }
 
-            return m_CurrentRecompileActivity.ContinueInContext(_ => action());
+            m_CurrentRecompileActivity.ContinueInContext(_ => action());
+            return m_CurrentRecompileActivity;
         }
 
         public ActivityContextBase EnqueueOrRunActionPost(Action action)
@@ -82,7 +83,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
                 return dummyContext;
             }
 
-            return m_CurrentRecompileActivity.ContinueInContextPost(_ => action());
+            m_CurrentRecompileActivity.ContinueInContextPost(_ => action());
+            return m_CurrentRecompileActivity;
         }
 
         /// <summary>

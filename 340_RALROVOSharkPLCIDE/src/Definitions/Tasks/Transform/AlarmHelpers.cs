@@ -9,7 +9,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Interface;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel.Interface;
-using RALROVO.SharkPLC.IDE.Definitions.CompilationModel.Result;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using SectionMapKey = RALROVO.SharkPLC.IDE.Definitions.CompilationModel.SectionMapKey;

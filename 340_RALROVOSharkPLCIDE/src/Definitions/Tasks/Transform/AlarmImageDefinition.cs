@@ -4,7 +4,6 @@ using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Interface;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
-using RALROVO.SharkPLC.IDE.Definitions.CompilationModel.Result;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.Core.Extensions;
