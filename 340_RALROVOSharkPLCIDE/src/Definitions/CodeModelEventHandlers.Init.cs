@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 							BuildAndRestoreModules(items.ToArray());
 						}
 					});
-			}, predicate: x => x.IsAnyItemOf(ItemDefinitions.Controller, ItemDefinitions.Project));
+			}, matchPredicate: x => x.IsAnyItemOf(ItemDefinitions.Controller, ItemDefinitions.Project));
 
 		/// <summary>
 		/// Async void: exceptions, including the duplicate-name one below, are not observed by the

@@ -15,11 +15,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     static class SolutionCommandImpl
     {
         [CommandImplementation]
-        private static ICommand m_CloseSolutionCommandImplementation = SolutionCommands.CloseSolution.CreateCompound(
+        private static ICommand m_CloseSolutionCommandImplementation = CommandFactory.CreateCompound(SolutionCommands.CloseSolution,
             new CommandPartColl<object>
             {
-                RC.When(CloseSolutionCommandContract.Prepare),
-                CloseSolutionCommandContract.Rebuild,
+                RC.When(CloseSolutionCommandContract.Prepare_0),
+                CloseSolutionCommandContract.Rebuild_1,
                 async (e) =>
                 {
                     // Rebuild only when a cancellation source exists, closing is not already

@@ -184,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 			foreach (IIdentifier dataType in dataTypes)
 			{
-				var dataTypeRef = LibraryElementReference.Create(dataType as ICompoundIdentifier);
+				var dataTypeRef = LibraryElementReference.Create(dataType as ICompoundIdentifier, string.Empty);
 				if (dataTypeRef.IsResolved)
 					result.Add(dataTypeRef.Element);
 			}

@@ -133,7 +133,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         /// Returns true only for the first allocation of a type and key; a second request for the
         /// same pair returns false. An invalid key throws instead.
         /// </summary>
-        public bool TryToAlloc(HwResourceType type, string definitionKey, Document.Item[]  definedAt)
+        public bool TryToAlloc(HwResourceType type, string definitionKey, params Document.Item[]  definedAt)
         {
             lock (m_Resources_ReqLock)
             {
