@@ -17,6 +17,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.Rules;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.ImageParser.Utilities;
+using STLib = RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -41,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				// The workspace is shared by all items loaded in the same command, so list
 				// creation and appends are serialized.
 				lock (CommandContext.Current.Workspace)
-					CommandContext.Current.Workspace.GetCreate(WORKSPACEKEY, () => new List<Item>()).Add(item);
+					((List<Item>)CommandContext.Current.Workspace.GetCreate(WORKSPACEKEY, () => new List<Item>())).Add(item);
 
 				// A continuation is queued per item, but only the first one to run finds the list;
 				// it clears the key, so later ones see null and skip.
@@ -60,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 							BuildAndRestoreModules(items.ToArray());
 						}
 					});
-			}, matchPredicate: x => x.IsAnyItemOf(ItemDefinitions.Controller, ItemDefinitions.Project));
+			}, matchPredicate: x => x.IsAnyItemOf(CmxNames.Item.Controller, CmxNames.Item.Project));
 
 		/// <summary>
 		/// Async void: exceptions, including the duplicate-name one below, are not observed by the
@@ -142,7 +143,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 		    await ApplicationEvents.ReferencesManagerUpdatedEvent.WaitOneAsync();
 
 			// Projects are rebuilt in the same dependency order the modules were restored in.
-			var rebuildProjects = orderedModules.WhereIsItem(ItemDefinitions.Project).ToArray();
+			var rebuildProjects = orderedModules.WhereIsItem(CmxNames.Item.Project).ToArray();
 			if (rebuildProjects.Length > 0)
 			{
                 using (var ctx = new ChangeContext("update after load"))

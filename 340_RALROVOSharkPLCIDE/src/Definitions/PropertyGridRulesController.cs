@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	{
         //Hide the persistent variable id map of a controller
         [ItemDefinition]
-        [Definition(ItemDefinitions.Controller)]
+        [Definition(CmxNames.Item.Controller)]
         static SimplePropertyGridPart m_ConnectionTypeRules = SimplePropertyGridPart.CreateHide((controller, property) =>
             property == CompilationProperties.PersistentVariableIdMapProperty);
     }
