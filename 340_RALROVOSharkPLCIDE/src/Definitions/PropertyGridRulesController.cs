@@ -15,8 +15,6 @@ using RALROVO.SharkPLC.IDE.View.PropertyGrid.EditorControl;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
-	using PGUtil = PropertyGridController.Util;
-	using Util = PropertyGridUtil;
 	using ApplicationModel.View.SimplePropertyGrid;
 	using RALROVO.SharkPLC.Compiler.C3DBG;
     using PropertyGrid = SharkPLC.IDE.View.PropertyGrid;
