@@ -119,7 +119,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				{
 					// Only the library named after the module itself is kept from the conversion
 					// result.
-					var moduleLibs = image.ConvertToLibrary(libs).Where(lib => lib.Name == CompilationProperties.ModuleNameProperty.Get(module));
+					var moduleLibs = ImageToLib.ConvertToLibrary(image, libs).Where(lib => lib.Name == CompilationProperties.ModuleNameProperty.Get(module));
 					moduleLibs = moduleLibs.ToArray();
 
 					// A module whose image yields no matching library keeps its old module

@@ -13,6 +13,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using RALROVO.SharkPLC.ImageParser;
+using DataTypeFlag = RALROVO.SharkPLC.ImageParser.Flags;
 using System;
 using System.Collections.Generic;
 using System.Linq;
