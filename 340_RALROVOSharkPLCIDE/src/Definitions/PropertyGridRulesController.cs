@@ -15,11 +15,8 @@ using RALROVO.SharkPLC.IDE.View.PropertyGrid.EditorControl;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
-	using PGUtil = PropertyGridController.Util;
-	using Util = PropertyGridUtil;
 	using ApplicationModel.View.SimplePropertyGrid;
 	using RALROVO.SharkPLC.Compiler.C3DBG;
-	using Images = SharkPLC.Infrastructure.Definitions.Images;
     using PropertyGrid = SharkPLC.IDE.View.PropertyGrid;
     using Controls = SharkPLC.IDE.Controls;
 
@@ -27,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 	{
         //Hide the persistent variable id map of a controller
         [ItemDefinition]
-        [Definition(ItemDefinitions.Controller)]
+        [Definition(CmxNames.Item.Controller)]
         static SimplePropertyGridPart m_ConnectionTypeRules = SimplePropertyGridPart.CreateHide((controller, property) =>
             property == CompilationProperties.PersistentVariableIdMapProperty);
     }

@@ -13,6 +13,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using RALROVO.SharkPLC.ImageParser;
+using DataTypeFlag = RALROVO.SharkPLC.ImageParser.Flags;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -226,7 +227,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 flags.SetFlag(param.RealHwControllerUniqueId, nvramLayoutString);
 
                 if (flags.GetFlag(param.RealHwControllerUniqueId) ==
-                    RetainPersistanceAction.PersistentStructureChanged)
+                    RetainPersistanceAction.DoClear)
                 {
                     EmitWarning(param.Controller, null,
                         GT._("Retain structure has changed, next deploy will erase its content, use online changes to preserve it"));

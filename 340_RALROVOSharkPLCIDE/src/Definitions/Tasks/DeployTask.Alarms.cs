@@ -175,12 +175,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 										AlarmChannelGsmParameters.StopBitsProperty,
 										AlarmChannelGsmParameters.FlowControlProperty,
 										AlarmChannelGsmParameters.ModeProperty,
-										ref msg))
+										out msg))
 									{
 										// Two GSM channels on one serial port conflict here: the
 										// second allocation fails and reports the port as already
 										// used.
-										if (hwres.TryToAlloc(HwResourceType.SharkPort, $"serial:{gsmPrms.PortNumber}"))
+										if (hwres.TryToAlloc(HwResourceType.Communication, $"serial:{gsmPrms.PortNumber}"))
 										{
 											var gsmCh = new AlarmGsmChannelV4p(alarmSection, 4);
 											gsmCh.Name = channels[i].Name;
@@ -213,10 +213,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 											// commands, so an error is raised. The channel is
 											// still built and added.
 											var initCmdsForOrder = cmds
-												.Where(x => x.Type == AlarmGsmChannelCommandType.init)
+												.Where(x => x.Type == AlarmGsmChannelCommandType.Initialization)
 												.GroupBy(x => x.Order);
 											var initCmdsForOrderCount = cmds
-												.Where(x => x.Type == AlarmGsmChannelCommandType.init)
+												.Where(x => x.Type == AlarmGsmChannelCommandType.Initialization)
 												.Count();
 											if (initCmdsForOrder.Count() != initCmdsForOrderCount)
 											{

@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.IDE.Definitions.BuildModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Descriptors;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Environments;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Exchange;
-using RALROVO.SharkPLC.IDE.Definitions.Tasks.Result;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Services;
 using SharkMemory;
@@ -57,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // This check is separate from the switch, so a code with no message still marks the
             // task as failed. ContainsError is only ever set to true here, never cleared.
-            if (errorCode != ErrorCodes.CommandSuccessful)
+            if (errorCode != ErrorCodes.NoError)
             {
                 param.ContainsError = true;
             }
