@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE
                 if (throwException)
                     throw new ArgumentException("Not a elementary type");
                 else
-                    return BuiltInTypeVmUids.None;
+                    return BuiltInTypeVmUids.Invalid;
             }
 
             ElementaryType pType = type as ElementaryType;
@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE
                 if (throwException)
                     throw new ArgumentException("Not a elementary type");
                 else
-                    return BuiltInTypeVmUids.None;
+                    return BuiltInTypeVmUids.Invalid;
             }
 
             // Signedness decides the id: Byte and Word share the unsigned ids with their "Uns"
@@ -40,40 +40,40 @@ namespace RALROVO.SharkPLC.IDE
             switch (pType.Type)
             {
                 case ElementaryType.Kind.Bool:
-                case ElementaryType.Kind.ByteUns:
+                case ElementaryType.Kind.USINT:
                 case ElementaryType.Kind.Byte:
-                    return BuiltInTypeVmUids.UnsInt8;
-                case ElementaryType.Kind.ShortInt:
-                    return BuiltInTypeVmUids.Int8;
-                case ElementaryType.Kind.WordUns:
+                    return BuiltInTypeVmUids.UINT8;
+                case ElementaryType.Kind.SINT:
+                    return BuiltInTypeVmUids.SINT8;
+                case ElementaryType.Kind.UINT:
                 case ElementaryType.Kind.Word:
-                    return BuiltInTypeVmUids.UnsInt16;
+                    return BuiltInTypeVmUids.UINT16;
                 case ElementaryType.Kind.Int:
-                    return BuiltInTypeVmUids.Int16;
-                case ElementaryType.Kind.DWordUns:
-                case ElementaryType.Kind.DWord:
-                    return BuiltInTypeVmUids.UnsInt32;
+                    return BuiltInTypeVmUids.SINT16;
+                case ElementaryType.Kind.UDINT:
+                case ElementaryType.Kind.DWORD:
+                    return BuiltInTypeVmUids.UINT32;
                 case ElementaryType.Kind.Dint:
-                    return BuiltInTypeVmUids.Int32;
-                case ElementaryType.Kind.LWord:
-                case ElementaryType.Kind.LWordUns:
-                    return BuiltInTypeVmUids.UnsInt64;
+                    return BuiltInTypeVmUids.SINT32;
+                case ElementaryType.Kind.LWORD:
+                case ElementaryType.Kind.ULINT:
+                    return BuiltInTypeVmUids.UINT64;
                 // Time and date kinds share the signed 64-bit id with LInt.
-                case ElementaryType.Kind.LInt:
+                case ElementaryType.Kind.LINT:
                 case ElementaryType.Kind.Time:
                 case ElementaryType.Kind.Date:
                 case ElementaryType.Kind.Tod:
-                case ElementaryType.Kind.DateAndTime:
-                    return BuiltInTypeVmUids.Int64;
+                case ElementaryType.Kind.DT:
+                    return BuiltInTypeVmUids.SINT64;
                 case ElementaryType.Kind.Real:
-                    return BuiltInTypeVmUids.Real;
-                case ElementaryType.Kind.LReal:
-                    return BuiltInTypeVmUids.LReal;
+                    return BuiltInTypeVmUids.FLOAT32;
+                case ElementaryType.Kind.LREAL:
+                    return BuiltInTypeVmUids.FLOAT64;
                 default:
                     if (throwException)
                         throw new ArgumentException("Not a direct built in type.");
                     else
-                        return BuiltInTypeVmUids.None;
+                        return BuiltInTypeVmUids.Invalid;
             }
         }
 
@@ -112,32 +112,32 @@ namespace RALROVO.SharkPLC.IDE
                     param.TypeSize = 1;
                     break;
 
-                case ElementaryType.Kind.ByteUns:
-                case ElementaryType.Kind.WordUns:
-                case ElementaryType.Kind.DWordUns:
-                case ElementaryType.Kind.LWordUns:
+                case ElementaryType.Kind.USINT:
+                case ElementaryType.Kind.UINT:
+                case ElementaryType.Kind.UDINT:
+                case ElementaryType.Kind.ULINT:
                 case ElementaryType.Kind.Byte:
                 case ElementaryType.Kind.Word:
-                case ElementaryType.Kind.DWord:
-                case ElementaryType.Kind.LWord:
+                case ElementaryType.Kind.DWORD:
+                case ElementaryType.Kind.LWORD:
                     // Unsigned and bit-string kinds both take the Bit category; only the signed
                     // integer, time and date kinds take Int.
                     param.Type = IOTypeParameters.VariableType.Bit;
                     break;
 
-                case ElementaryType.Kind.ShortInt:
+                case ElementaryType.Kind.SINT:
                 case ElementaryType.Kind.Int:
                 case ElementaryType.Kind.Dint:
-                case ElementaryType.Kind.LInt:
+                case ElementaryType.Kind.LINT:
                 case ElementaryType.Kind.Time:
                 case ElementaryType.Kind.Date:
                 case ElementaryType.Kind.Tod:
-                case ElementaryType.Kind.DateAndTime:
+                case ElementaryType.Kind.DT:
                     param.Type = IOTypeParameters.VariableType.Int;
                     break;
 
                 case ElementaryType.Kind.Real:
-                case ElementaryType.Kind.LReal:
+                case ElementaryType.Kind.LREAL:
                     param.Type = IOTypeParameters.VariableType.Real;
                     break;
 

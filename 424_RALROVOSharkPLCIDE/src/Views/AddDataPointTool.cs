@@ -349,7 +349,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                 // state updates.
                 if (isUserFiltering && view.Count == 0)
                 {
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }
             }
             catch (OperationCanceledException)

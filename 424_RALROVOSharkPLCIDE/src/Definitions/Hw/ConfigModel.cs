@@ -170,7 +170,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// <summary>Definition of reference for an Enumeration property.</summary>
         [ItemDefinition]
         [Definition(typeof(SerialLineLinkProtocol))]
-        public static readonly PropertyDefinitionBase<SerialPortBaudRates> BaudRateProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.BaudRate", SerialPortBaudRates.BAUD_9600);
+        public static readonly PropertyDefinitionBase<SerialPortBaudRates> BaudRateProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.BaudRate", SerialPortBaudRates.CBR_9600);
 
         ///<summary>Gets or sets the value of a property that holds a enumeration value.</summary>
         public SerialPortBaudRates BaudRate

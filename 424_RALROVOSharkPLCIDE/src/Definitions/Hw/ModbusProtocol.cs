@@ -87,7 +87,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                                     // data bits, no parity and one stop bit.
                                     if (prop.Equals(ChannelProperties.LinkProtocol))
                                     {
-                                        SerialLineLinkProtocol.BaudRateProperty.Set(dp, SerialPortBaudRates._9600b);
+                                        SerialLineLinkProtocol.BaudRateProperty.Set(dp, SerialPortBaudRates.CBR_9600);
                                         // The u suffix makes the literal a uint, matching the type
                                         // the data bits property is set with.
                                         SerialLineLinkProtocol.DataBitsProperty.Set(dp, 8u);

@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
         [Conditional("DEBUG")]
         private void AssertCodeInRange(ModbusFunctionCodeEnum functionCode)
         {
-            Debug.Assert(functionCode >= ModbusFunctionCodeEnum.ReadCoilStatus && functionCode <= ModbusFunctionCodeEnum.WriteSingleHoldingRegister);
+            Debug.Assert(functionCode >= ModbusFunctionCodeEnum.ReadCoils && functionCode <= ModbusFunctionCodeEnum.WriteSingleRegister);
         }
 
         public ModbusFrameParser()
@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
         {
             m_RequestParsers = new Dictionary<ModbusFunctionCodeEnum, RequestParser>
             {
-                {ModbusFunctionCodeEnum.ReadCoilStatus, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.ReadCoils, (byte[] data, ref int dataOffset) =>
                     {
                         var startingElement = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
                         var elementCount = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.ReadInputStatus, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.ReadDiscreteInputs, (byte[] data, ref int dataOffset) =>
                     {
                         var startingElement = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
                         var elementCount = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
@@ -68,7 +68,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.ReadInputRegisters, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.ReadInputRegister, (byte[] data, ref int dataOffset) =>
                     {
                         var startingElement = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
                         var elementCount = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
@@ -88,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.WriteSingleHoldingRegister, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.WriteSingleRegister, (byte[] data, ref int dataOffset) =>
                     {
                         var startingElement = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
                         var value = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
@@ -116,7 +116,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.WriteMultipleHoldingRegisters, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.WriteMultipleRegisters, (byte[] data, ref int dataOffset) =>
                     {
                         var startingElement = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
                         var elementCount = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
@@ -142,7 +142,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
         {
             m_ResponseParsers = new Dictionary<ModbusFunctionCodeEnum, ResponseParser>
             {
-                {ModbusFunctionCodeEnum.ReadCoilStatus, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.ReadCoils, (byte[] data, ref int dataOffset) =>
                     {
                         var dataBytes = data[dataOffset++];
                         var values = new byte[dataBytes];
@@ -156,7 +156,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.ReadInputStatus, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.ReadDiscreteInputs, (byte[] data, ref int dataOffset) =>
                     {
                         var dataBytes = data[dataOffset++];
                         var values = new byte[dataBytes];
@@ -185,7 +185,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.ReadInputRegisters, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.ReadInputRegister, (byte[] data, ref int dataOffset) =>
                     {
                         var dataBytes = data[dataOffset++];
                         var currentIndex = dataBytes / 2;
@@ -210,7 +210,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.WriteSingleHoldingRegister, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.WriteSingleRegister, (byte[] data, ref int dataOffset) =>
                     {
                         var startingElement = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
                         var value = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
@@ -230,7 +230,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         };
                     }
                 },
-                {ModbusFunctionCodeEnum.WriteMultipleHoldingRegisters, (byte[] data, ref int dataOffset) =>
+                {ModbusFunctionCodeEnum.WriteMultipleRegisters, (byte[] data, ref int dataOffset) =>
                     {
                         var startingElement = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;
                         var elementCount = BEConverter.GetUint16FromBuffer(data, dataOffset); dataOffset+=2;

@@ -144,17 +144,17 @@ public static class CaldelioSetModuleAddressTask
     {
         return baudRate switch
         {
-            SerialPortBaudRates.BaudRate1200_b => 0x0a,
-            SerialPortBaudRates.BaudRate2400_b => 0x0b,
-            SerialPortBaudRates.BaudRate4800_b => 0x0c,
-            SerialPortBaudRates.BaudRate9600_b => 0x0d,
-            SerialPortBaudRates.BaudRate19200_b => 0x0e,
-            SerialPortBaudRates.BaudRate38400_b => 0x0f,
-            SerialPortBaudRates.BaudRate57600_b => 0x10,
-            SerialPortBaudRates.BaudRate115200_b => 0x11,
-            SerialPortBaudRates.BaudRate230400_b => 0x12,
-            SerialPortBaudRates.BaudRate460800_b => 0x13,
-            SerialPortBaudRates.BaudRate500000_b => 0x14,
+            SerialPortBaudRates.CBR_1200 => 0x0a,
+            SerialPortBaudRates.CBR_2400 => 0x0b,
+            SerialPortBaudRates.CBR_4800 => 0x0c,
+            SerialPortBaudRates.CBR_9600 => 0x0d,
+            SerialPortBaudRates.CBR_19200 => 0x0e,
+            SerialPortBaudRates.CBR_38400 => 0x0f,
+            SerialPortBaudRates.CBR_57600 => 0x10,
+            SerialPortBaudRates.CBR_115200 => 0x11,
+            SerialPortBaudRates.CBR_230400 => 0x12,
+            SerialPortBaudRates.CBR_460800 => 0x13,
+            SerialPortBaudRates.CBR_500000 => 0x14,
             _ => (byte)0,
         };
     }

@@ -468,12 +468,12 @@ public sealed class UploadValueListTask
         // Only the low byte of the code is used. The file names a read function, and this maps it
         // to the table that is written.
         var fc = (ModbusFunctionCodeEnum)(byte)code;
-        if (fc is ModbusFunctionCodeEnum.ReadCoilStatus or ModbusFunctionCodeEnum.ReadInputStatus) {
+        if (fc is ModbusFunctionCodeEnum.ReadCoils or ModbusFunctionCodeEnum.ReadDiscreteInputs) {
             table = ModbusTable.Coils;
             return true;
         }
 
-        if (fc is ModbusFunctionCodeEnum.ReadHoldingRegisters or ModbusFunctionCodeEnum.ReadInputRegisters) {
+        if (fc is ModbusFunctionCodeEnum.ReadHoldingRegisters or ModbusFunctionCodeEnum.ReadInputRegister) {
             table = ModbusTable.Registers;
             return true;
         }

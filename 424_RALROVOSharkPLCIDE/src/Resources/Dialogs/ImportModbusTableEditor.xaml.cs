@@ -239,7 +239,7 @@ namespace RALROVO.SharkPLC.IDE.Resources.Dialogs
       {
         // handledEventsToo is false, so a Cancel already handled further down the tree never
         // reaches FilterCancel.
-        dataGrid.AddHandler(CommandManager.ExecutedEvent, new ExecutedRoutedEventHandler(FilterCancel), false);
+        dataGrid.AddHandler(System.Windows.Input.CommandManager.ExecutedEvent, new ExecutedRoutedEventHandler(FilterCancel), false);
       }
     }
 

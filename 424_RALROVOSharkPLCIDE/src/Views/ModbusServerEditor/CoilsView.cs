@@ -305,12 +305,12 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 
 		private void OnSort(object x)
 		{
-			Helper.SetSort(UserSort, x as SortBase);
+			RALROVO.ApplicationModel.View.Sorting.Helper.SetSort(UserSort, x as SortBase);
 		}
 
 		private void OnSortMultiselect(object x)
 		{
-			Helper.SetSortMultiselect(UserSort, x as SortBase);
+			RALROVO.ApplicationModel.View.Sorting.Helper.SetSortMultiselect(UserSort, x as SortBase);
 		}
 
 		public void Dispose()

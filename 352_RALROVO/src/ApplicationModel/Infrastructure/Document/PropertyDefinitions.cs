@@ -301,6 +301,19 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         }
 
         /// <summary>
+        /// The same with the flags in third place, no initializer (the form 424's link and protocol
+        /// parameters call; issue 17).
+        /// </summary>
+        public static AggregablePropertyDefinition<T>
+            DefineAggregable<T>(
+            string name,
+            T defaultValue,
+            PropertyFlags flags)
+        {
+            return DefineAggregable(name, defaultValue, null, flags);
+        }
+
+        /// <summary>
         /// A null default becomes an empty sequence, so the aggregator never concatenates onto
         /// null. Each layer's sequence is placed before the value aggregated so far: combining [1]
         /// with [2,3] gives [2,3,1].

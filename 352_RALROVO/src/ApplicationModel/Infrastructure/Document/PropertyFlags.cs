@@ -129,5 +129,49 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Inline = 1UL << 47,                        // the same cells: shown inline in the editor
         DefaultView = 1UL << 48,                   // the TPG editor's state descriptions and default value: the default view
 
+        // issue 17 (424): the names the hardware definitions give their properties. Those naming a 352 bit
+        // join it: saved but not shown in the grid (the internal category, saved), "persisent" (sic),
+        // project-persistent, permanent and JSON-saved properties are saved ones, attribute-ignored and
+        // non-serializable ones local, browsable/editable/read-write/simple ones ordinary, a change that
+        // modifies the document changes its state, one that needs a rebuild marks the compilation changed,
+        // auto-event ones are notified, exportable ones exported with the instance, properties with an
+        // editor of their own and no designer are of the internal category, the deploy pair of item and
+        // address the compiler takes is local (it can't be saved); the others name bits no code reads
+        SerializeNotBrowsable = CategoryInternal | Serializable,
+        AttrPersisent = Serializable,
+        ProjectPersistent = Serializable,
+        Permanent = Serializable,
+        CanSaveToJson = Serializable,
+        EditorSaveIfNotDefault = Serializable,
+        AttrIgnored = CategoryLocal,
+        NonSerializable = CategoryLocal,
+        AllForCompilerFlags = CategoryLocal,
+        IsBrowsable = Normal,
+        EditableFlags = Normal,
+        ReadWrite = Normal,
+        Simple = Normal,
+        IsEditable = Editable,
+        ModifyDocument = AffectsDocumentState,
+        NeedsRebuild = ChangeMarkerMask,
+        AutoEvent = Notify,
+        Exportable = ExportWithInstance,
+        InternalEditor = CategoryInternal,
+        NoDesigner = CategoryInternal,
+        CustomSortIndex = 1UL << 49,               // the generic parser's settings: sorted by an index of their own
+        CustomCategory = 1UL << 50,                // the same settings: in a category of their own
+        PublicAccess = 1UL << 51,                  // the controller's and device's settings open to public access
+        ControllerIndependent = 1UL << 52,         // the same settings: independent of the controller
+        StoreDefault = 1UL << 53,                  // the address view's settings: saved also when default
+        DesignerState = 1UL << 54,                 // the same settings: the designer's state
+        Prototyped = 1UL << 55,                    // the TCP link's settings: taken from the device prototype
+        RefreshOnItemPropertyChange = 1UL << 56,   // read-only views refreshed when the item's properties change
+        ProjectLocalMutable = 1UL << 57,           // the project-local settings changed in the project
+        NoUndo = 1UL << 58,                        // read-only values whose change is not undone
+        SortedListItem = 1UL << 59,                // the communication target's list: sorted
+        Meaningful = 1UL << 60,                    // the assigned properties' required values
+        HasStandardValuesExclusive = 1UL << 61,    // the communication target's list: only its standard values
+        UpstreamFromView = 1UL << 62,              // the processor template group's parameters: taken from the view
+        IsReferenced = 1UL << 63,                  // the Modbus server's element address: referenced
+
     }
 }

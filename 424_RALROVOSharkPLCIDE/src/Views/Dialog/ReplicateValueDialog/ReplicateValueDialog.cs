@@ -61,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
         void OnReplicationFinished(object state)
         {
             InProgress = false;
-            CommandManager.InvalidateRequerySuggested();
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         #endregion UI callbacks
@@ -395,7 +395,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
                 GlobalContext.UIContext.Post(_ =>
                 {
                     InProgress = false;
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }, null);
                 // The source is nulled after disposal so the Cancel command's CanExecute reads
                 // false instead of touching a disposed source.

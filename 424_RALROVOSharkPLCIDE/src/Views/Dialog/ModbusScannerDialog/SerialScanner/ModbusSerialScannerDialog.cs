@@ -32,19 +32,19 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner
         private const int AddressMin = 1;
 
         private readonly SerialPortBaudRates[] AvailableBaudRates = {
-            SerialPortBaudRates.bps300,
-            SerialPortBaudRates.bps600,
-            SerialPortBaudRates.bps1200,
-            SerialPortBaudRates.bps2400,
-            SerialPortBaudRates.bps4800,
-            SerialPortBaudRates.bps9600,
-            SerialPortBaudRates.bps14400,
-            SerialPortBaudRates.bps19200,
-            SerialPortBaudRates.bps38400,
-            SerialPortBaudRates.bps57600,
-            SerialPortBaudRates.bps115200,
-            SerialPortBaudRates.bps128000,
-            SerialPortBaudRates.bps256000
+            SerialPortBaudRates.CBR_300,
+            SerialPortBaudRates.CBR_600,
+            SerialPortBaudRates.CBR_1200,
+            SerialPortBaudRates.CBR_2400,
+            SerialPortBaudRates.CBR_4800,
+            SerialPortBaudRates.CBR_9600,
+            (SerialPortBaudRates)14400, // issue 17: 14400 bps, a rate 419's list (the port settings) does not offer
+            SerialPortBaudRates.CBR_19200,
+            SerialPortBaudRates.CBR_38400,
+            SerialPortBaudRates.CBR_57600,
+            SerialPortBaudRates.CBR_115200,
+            SerialPortBaudRates.CBR_128000,
+            SerialPortBaudRates.CBR_256000
         };
 
         private readonly int[] AvailableDataBits = { 5, 6, 7, 8 };
@@ -58,7 +58,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner
         {
             { ModbusFunctionCodeEnum.ReadDiscreteInputs, new ModbusSerialReadDiscreteInputs() },
             { ModbusFunctionCodeEnum.ReadCoils, new ModbusSerialReadCoilsFunctionHandler() },
-            { ModbusFunctionCodeEnum.ReadInputRegisters, new ModbusSerialReadInputRegistersFunctionHandler() },
+            { ModbusFunctionCodeEnum.ReadInputRegister, new ModbusSerialReadInputRegistersFunctionHandler() },
             { ModbusFunctionCodeEnum.ReadHoldingRegisters, new ModbusSerialReadHoldingRegistersFunctionHandler() }
         };
 
@@ -66,7 +66,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner
         {
             ModbusFunctionCodeEnum.ReadDiscreteInputs,
             ModbusFunctionCodeEnum.ReadCoils,
-            ModbusFunctionCodeEnum.ReadInputRegisters,
+            ModbusFunctionCodeEnum.ReadInputRegister,
             ModbusFunctionCodeEnum.ReadHoldingRegisters,
             ModbusFunctionCodeEnum.ReadExceptionStatus,
             ModbusFunctionCodeEnum.Diagnostics,
@@ -365,7 +365,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner
             GlobalContext.UIContext.Post(_ =>
             {
                 ActionInProgress = false;
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }, null);
         }
 
@@ -418,7 +418,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner
                 GlobalContext.UIContext.Post(a =>
                 {
                     AlertMessage = $"{CurrentPort?.PortName ?? GT._("Error")}: {ex.Message}{Environment.NewLine}";
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }, null);
             }
         }

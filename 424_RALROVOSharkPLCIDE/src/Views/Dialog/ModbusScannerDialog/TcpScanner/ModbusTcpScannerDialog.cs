@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
             [ModbusFunctionCodeEnum.ReadCoils] = new ReadCoilsTcpHandler(),
             [ModbusFunctionCodeEnum.ReadDiscreteInputs] = new ReadDiscreteInputsTcpHandler(),
             [ModbusFunctionCodeEnum.ReadHoldingRegisters] = new ReadHoldingRegistersTcpHandler(),
-            [ModbusFunctionCodeEnum.ReadInputRegisters] = new ReadInputRegisterTcpHandler(),
+            [ModbusFunctionCodeEnum.ReadInputRegister] = new ReadInputRegisterTcpHandler(),
         };
         private readonly ModbusFunctionCodeEnum[] m_AvailableFunctions;
 
@@ -258,7 +258,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
             GlobalContext.UIContext.Post(_ =>
             {
                 ActionInProgress = false;
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }, null);
         }
 
@@ -278,7 +278,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
                 GlobalContext.UIContext.Post(_ =>
                 {
                     AlertMessage = "Error: " + exc.Message;
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }, null);
             }
         }

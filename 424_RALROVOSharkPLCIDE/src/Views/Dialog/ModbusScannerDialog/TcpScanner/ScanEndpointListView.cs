@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
                 // WPF is asked to query command states again.
                 if (issuedByFilter && lcw.Count <= 0)
                 {
-                    CommandManager.InvalidateRequerySuggested();
+                    System.Windows.Input.CommandManager.InvalidateRequerySuggested();
                 }
             }
             catch (OperationCanceledException) { }
