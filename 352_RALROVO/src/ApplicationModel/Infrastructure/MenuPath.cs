@@ -44,6 +44,15 @@ namespace RALROVO.ApplicationModel.Infrastructure
             return new MenuPath( parent.m_Parts.Concat( path ).ToArray() );
         }
 
+        /// <summary>
+        /// A sub-path of the given name: <c>BaseMenuPaths.CM_Specific &gt;&gt; "name"</c> (the form 424's
+        /// menus use; issue 17), as Create(parent, name).
+        /// </summary>
+        public static MenuPath operator >>(MenuPath parent, string name)
+        {
+            return Create(parent, name);
+        }
+
         public MenuPath ParentPath
         {
             get

@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel
                 new Dictionary<object, string>
                 {
                     {  ModbusVariableType.Coil, GT._("Coil")},
-                    {  ModbusVariableType.Input, GT._("Input")},
+                    {  ModbusVariableType.DiscreteInput, GT._("Input")},
                     {  ModbusVariableType.HoldingRegister, GT._("Holding Register")},
                     {  ModbusVariableType.InputRegister, GT._("Input Register")},
                 },

@@ -597,11 +597,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // "register" are listed for that reason.
             s_ReverseVariableTypeMappings = new Dictionary<string, ModbusVariableType>
             {
-                {"Vstup", ModbusVariableType.Input},
+                {"Vstup", ModbusVariableType.DiscreteInput},
                 {"Holding register", ModbusVariableType.HoldingRegister},
                 {"Input register", ModbusVariableType.InputRegister},
                 {"Coil", ModbusVariableType.Coil},
-                {"Input", ModbusVariableType.Input},
+                {"Input", ModbusVariableType.DiscreteInput},
                 {"Holding Register", ModbusVariableType.HoldingRegister},
                 {"Input Register", ModbusVariableType.InputRegister},
             };

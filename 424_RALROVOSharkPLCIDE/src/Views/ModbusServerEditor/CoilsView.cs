@@ -248,7 +248,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 						return false;
 					}
 					ModbusVariableType function = ModbusDataPointParameters.ModbusFunctionProperty.Get(DataPointProperties.DataPointParameters.Get(xx));
-					return function == ModbusVariableType.ReadCoilStatus || function == ModbusVariableType.ReadInputStatus;
+					return function == ModbusVariableType.Coil || function == ModbusVariableType.DiscreteInput;
 				}).LastOrDefault() as Document.Item;
 				if (item2 != null)
 				{
@@ -259,7 +259,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 				// The function is set after numbering so the new item, even though already in the
 				// children, stays out of its own register lookup; that lookup excludes it by
 				// identity anyway.
-				ModbusDataPointParameters.ModbusFunctionProperty.Set(modbusDataPointParameters, ModbusVariableType.ReadCoilStatus);
+				ModbusDataPointParameters.ModbusFunctionProperty.Set(modbusDataPointParameters, ModbusVariableType.Coil);
 			}
 		}
 
@@ -299,7 +299,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 					}
 					return ((object)SharkPLC.Compiler.STLib.ElementaryType.Bool).Equals(type);
 				};
-				await ModbusServerEditor.AddVariableImplementation(rootNode, controllerNode, true, wrappedItemCheck, ModbusVariableType.ReadCoilStatus, null);
+				await ModbusServerEditor.AddVariableImplementation(rootNode, controllerNode, true, wrappedItemCheck, ModbusVariableType.Coil, null);
 			}
 		}
 

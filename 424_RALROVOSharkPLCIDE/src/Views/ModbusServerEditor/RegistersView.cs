@@ -179,7 +179,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
                         if(!xx.Equals(newitem))
                         {
                             var functionCode = ModbusDataPointParameters.ModbusFunctionProperty.Get(DataPointProperties.DataPointParameters.Get(xx));
-                            return functionCode == ModbusVariableType.HoldingRegisters || functionCode == ModbusVariableType.InputRegisters;
+                            return functionCode == ModbusVariableType.HoldingRegister || functionCode == ModbusVariableType.InputRegister;
                         }
                         return false;
                     }).LastOrDefault() as Item;
@@ -199,7 +199,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 
                 // Set after the address search; the filter there skips the new item, so its
                 // function code does not affect the result.
-                ModbusDataPointParameters.ModbusFunctionProperty.Set(parameters, ModbusVariableType.HoldingRegisters);
+                ModbusDataPointParameters.ModbusFunctionProperty.Set(parameters, ModbusVariableType.HoldingRegister);
             }
         }
 
@@ -217,7 +217,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
                 };
                 var model = editor.RootNode;
                 var controller = model.ParentsFirstOrDefault("controller");
-                await ModbusServerEditor.AddVariableImplementation(model, controller, false, validate, ModbusVariableType.HoldingRegisters, null);
+                await ModbusServerEditor.AddVariableImplementation(model, controller, false, validate, ModbusVariableType.HoldingRegister, null);
             }
         }
 

@@ -71,7 +71,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
                     CellViewGenerator = (rowmodel, rowview) => RegisterSubView(
                         rowview, ModbusDataPointParameters.ModbusFunctionProperty, model => NestedValueView.Create((Item)model, ModbusDataPointParameters.ModbusFunctionProperty)),
                     Filter = new EnumEqualFilter<ModbusVariableType>(x => DpParametersProxy(x, modbusDataPointParameters =>
-                        ModbusDataPointParameters.ModbusFunctionProperty.Get(modbusDataPointParameters)), new EnumeratedFilterValue<ModbusVariableType>(){Options = new []{ModbusVariableType.Register, ModbusVariableType.Input}}),
+                        ModbusDataPointParameters.ModbusFunctionProperty.Get(modbusDataPointParameters)), new EnumeratedFilterValue<ModbusVariableType>(){Options = new []{ModbusVariableType.HoldingRegister, ModbusVariableType.InputRegister}}),
                     Sort = Sort.Create(x => DpParametersProxy(x, modbusDataPointParameters =>
                         (int)ModbusDataPointParameters.ModbusFunctionProperty.Get(modbusDataPointParameters))),
                 },

@@ -34,9 +34,10 @@ namespace RALROVO.ApplicationModel.View.Filtering
     /// <summary>Contain filters made in one expression, with an empty entered value (48 callers).</summary>
     public static class ContainFilter
     {
-        public static ContainFilter<T> Create<T>(Func<object, (T, bool)> targetValue)
+        public static ContainFilter<T> Create<T>(Func<object, (T, bool)> targetValue, FilterValue<T> filterValue = null)
         {
-            return new ContainFilter<T>(targetValue, new FilterValue<T>());
+            // issue 17: 424's grids give the filter value, or null for an empty one
+            return new ContainFilter<T>(targetValue, filterValue ?? new FilterValue<T>());
         }
     }
 

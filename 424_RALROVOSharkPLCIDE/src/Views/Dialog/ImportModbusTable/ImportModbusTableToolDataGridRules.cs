@@ -195,7 +195,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 						new EnumeratedFilterValue<ModbusVariableType>
 						{
 							
-							Options = new[]{ ModbusVariableType.Input, ModbusVariableType.Coil }
+							Options = new[]{ ModbusVariableType.DiscreteInput, ModbusVariableType.Coil }
 						}
 					),
 					Sort = Sort.Create<ModbusPrototypeItemView, int>((item) =>(

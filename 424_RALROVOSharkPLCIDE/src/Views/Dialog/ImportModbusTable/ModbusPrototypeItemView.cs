@@ -146,7 +146,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
             InitializeCommands();
         }
 
-        protected static readonly ModbusVariableType[] s_AvailableForCoils = new[] { ModbusVariableType.CoilStatus, ModbusVariableType.InputStatus };
+        protected static readonly ModbusVariableType[] s_AvailableForCoils = new[] { ModbusVariableType.Coil, ModbusVariableType.DiscreteInput };
         protected static readonly ModbusVariableType[] s_AvailableForRegisters = new[] { ModbusVariableType.HoldingRegister, ModbusVariableType.InputRegister };
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
                     // column.
                     Priority = 1000,
                     ComparisonKey = "ScanEndpointListView_ScanStatus",
-                    Sort = Sort.Create<string>(x => (((ScanEndpointView)x).Status.ToString(), true)),
+                    Sort = RALROVO.ApplicationModel.View.Sorting.Sort.Create<string>(x => (((ScanEndpointView)x).Status.ToString(), true)),
                     Filter = new EnumEqualFilter<ScanStatus>(view => view is ScanEndpointView item ? (item.Status, true) : (default, false),
                     new EnumeratedFilterValue<ScanStatus>()),
                 },
@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
                 {
                     Priority = 900,
                     ComparisonKey = "ScanEndpointListView_IpAddress",
-                    Sort = Sort.Create<string>(x => (((ScanEndpointView)x).Address, true)),
+                    Sort = RALROVO.ApplicationModel.View.Sorting.Sort.Create<string>(x => (((ScanEndpointView)x).Address, true)),
                     Filter = ContainFilter.Create<string>(x => (((ScanEndpointView)x).Address, true))
                 },
             };
@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
         [ItemDefinition]
         [Definition(typeof(Type))]
         static readonly MetadataDefinition m_ScanEndpointListViewMetadata = MetadataDefinition.Create(typeof(ScanEndpointListView),
-            Sort, new SortBase[]
+            MetadataProperties.Sort, new SortBase[]
             {
                 new Sort<string>(x => (((ScanEndpointView)x).Address, true))
                 {
