@@ -177,6 +177,12 @@ namespace RALROVO.ApplicationModel.Infrastructure
             return Define( path, parameter, command, name, hint, iconName, System.Reflection.Assembly.GetCallingAssembly().FullName, false, false, visibilityPredicates );
         }
 
+        // issue 17: a command entry with a hint and no icon (424's Modbus scanner menu)
+        public static MenuPartDefinition Define( MenuPath path, object parameter, RoutedCommand command, string name, string hint )
+        {
+            return Define( path, parameter, command, name, hint, null, System.Reflection.Assembly.GetCallingAssembly().FullName, false, false );
+        }
+
         public static MenuPartDefinition Define( MenuPath path, object parameter, RoutedCommand command, string name, string hint, string iconName, bool forceFullSize = false, bool forceHalfSize = false, params MenuEnumerablePredicate[] visibilityPredicates )
         {
             return Define( path, parameter, command, name, hint, iconName, System.Reflection.Assembly.GetCallingAssembly().FullName, forceFullSize, forceHalfSize, visibilityPredicates );
