@@ -148,6 +148,18 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 		public FontStyle? FontStyle { get; set; }
 		public HighlightingBrush Foreground { get; set; }
 		public HighlightingBrush Background { get; set; }
+		// issue 17: 424's template editors copy a named colour, change the copy and freeze it
+		public bool IsFrozen { get; private set; }
+		public HighlightingColor Clone()
+		{
+			var copy = (HighlightingColor)MemberwiseClone();
+			copy.IsFrozen = false;
+			return copy;
+		}
+		public void Freeze()
+		{
+			IsFrozen = true;
+		}
 	}
 
 	public class HighlightedSection : ISegment

@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 		/// Renders each byte as eight binary digits separated by single spaces, e.g. {5, 255} gives
 		/// "00000101 11111111"; returns null for no bytes.
 		/// </summary>
-		public static string ToBinaryString(ReadOnlyMemory<byte> bytes)
+		public static string ToBinaryString(this ReadOnlyMemory<byte> bytes)
 		{
 			if (bytes.IsEmpty)
 				return null;
@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 			return result.ToString();
 		}
 
-		public static Memory<byte> FromBinaryString(string value)
+		public static Memory<byte> FromBinaryString(this string value)
 		{
 			if(value == null)
 				return null;
@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 		/// Renders bytes as two hex digits each separated by spaces, e.g. {10, 255} gives "0A FF";
 		/// returns null for no bytes.
 		/// </summary>
-		public static string ToHexadecimalString(ReadOnlyMemory<byte> bytes)
+		public static string ToHexadecimalString(this ReadOnlyMemory<byte> bytes)
 		{
 			if (bytes.IsEmpty)
 				return null;
@@ -109,7 +109,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 			return result.ToString();
 		}
 
-		public static Memory<byte> FromHexadecimalString(string value)
+		public static Memory<byte> FromHexadecimalString(this string value)
 		{
 			if (value == null)
 				return null;

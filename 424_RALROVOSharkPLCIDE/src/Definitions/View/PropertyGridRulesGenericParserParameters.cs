@@ -540,14 +540,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     if (targets[i] is Item item
                         && DataPointProperties.TypeProperty.Get(item).Element is STLib.Type type
                         && types.Add(type)
-                        && type.TryGetNumberRangeInfo(ref rangeInfoHelper))
+                        && type.TryGetNumberRangeInfo(out rangeInfoHelper))
                         ranges.Add(rangeInfoHelper);
                 }
 
                 // When no type supplies a range, the Uint range is used so the dialog always gets
                 // at least one.
                 if (ranges.Count == 0
-                    && ElementaryType.Uint.TryGetNumberRangeInfo(ref rangeInfoHelper))
+                    && ElementaryType.Uint.TryGetNumberRangeInfo(out rangeInfoHelper))
                     ranges.Add(rangeInfoHelper);
 
                 return ranges.ToArray();
