@@ -17,5 +17,17 @@ namespace RALROVO.ApplicationModel
                 current = parent as IChild<object>;
             }
         }
+
+        /// <summary>
+        /// The nearest parent that is a T, or null (issue 17: 424's views that are no ViewModelBase,
+        /// as ViewModelBase.GetPredecessor).
+        /// </summary>
+        public static T GetPredecessor<T>(this IChild<object> child) where T : class
+        {
+            foreach (var parent in child.Parents())
+                if (parent is T found)
+                    return found;
+            return null;
+        }
     }
 }

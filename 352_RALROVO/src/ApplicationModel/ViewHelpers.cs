@@ -26,5 +26,11 @@ namespace RALROVO.ApplicationModel
         {
             return ChildExtensions.Parents(view);
         }
+
+        /// <summary>The nearest view up the parent chain that is a T, or null (424 calls it here).</summary>
+        public static T GetPredecessor<T>(object view) where T : class
+        {
+            return view is IChild<object> child ? child.GetPredecessor<T>() : null;
+        }
     }
 }

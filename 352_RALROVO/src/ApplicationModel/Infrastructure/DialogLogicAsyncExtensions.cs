@@ -23,5 +23,22 @@ namespace RALROVO.Core.Extensions
                 invokeDirectly);
             return completion.Task.AsActivity();
         }
+
+        /// <summary>
+        /// The same in a frame with one Close button (issue 17: 424's scanner and replicate dialogs,
+        /// 273, 283, 375): Close gives the dialog's current result; closing the window, none.
+        /// </summary>
+        public static PromiseContext<T> ShowCloseAsync<T>(this IDialogLogic<T> dialog, string title = null, string closeButtonLabel = null, bool hideWindowTitleButtons = false, bool invokeDirectly = false)
+        {
+            var completion = new TaskCompletionSource<T>();
+            DialogLogicExtension.ShowClose<T>(
+                dialog,
+                title ?? string.Empty,
+                result => completion.TrySetResult(result),
+                () => completion.TrySetCanceled(),
+                closeButtonLabel ?? GT._("Close"),
+                hideWindowTitleButtons);
+            return completion.Task.AsActivity();
+        }
     }
 }

@@ -45,5 +45,40 @@ namespace RALROVO.ApplicationModel.Infrastructure
                 onCancel();
             }
         }
+
+        /// <summary>
+        /// Shows the dialog in a modal window framed with a Close button (issue 17, for ShowCloseAsync):
+        /// Close hands the dialog's current result to onResult, closing the window calls onCancel.
+        /// </summary>
+        public static void ShowClose<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string closeButtonLabel = null, bool hideWindowTitleButtons = false)
+        {
+            var frame = new CloseDialogLogic<Td>(dialog, closeButtonLabel ?? GT._("Close"), hideWindowTitleButtons);
+            var window = new Window
+            {
+                Title = title,
+                Content = frame,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                ShowInTaskbar = false,
+            };
+            if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow != window)
+                window.Owner = Application.Current.MainWindow;
+
+            frame.Ended += () => window.Close();
+            window.ShowDialog();
+
+            if (!frame.IsDisposed)
+                ((IDisposable)frame).Dispose();
+
+            if (frame.HasResult)
+            {
+                if (onResult != null)
+                    onResult(frame.Result);
+            }
+            else if (onCancel != null)
+            {
+                onCancel();
+            }
+        }
     }
 }

@@ -10,6 +10,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		Communication,
 		StatCounters,
 		SystemResources,
-		LicencedFeature
+		LicencedFeature,
+		// issue 17: a serial port claimed by a deploy (424's SSCP/server deploys, 152's EnOcean setup)
+		SerialPort
 	}
 }

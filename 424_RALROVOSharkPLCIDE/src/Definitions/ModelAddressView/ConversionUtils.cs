@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 		/// Resolves the Modbus slave address from a serial target's address or a device's Modbus
 		/// parameters; throws when neither yields one.
 		/// </summary>
-		public static byte GetSlave(ICommTarget target)
+		public static byte GetSlave(this ICommTarget target)
 		{
 			switch (target)
 			{

@@ -6,6 +6,9 @@ namespace RALROVO.ApplicationModel.View.Dialog
 {
 	public partial class CloseDialogLogic<T>
 	{
+		/// <summary>Raised when Close has ended the dialog (its window closes then; issue 17, as CancelOkDialogLogic).</summary>
+		internal event Action Ended;
+
 		/// <summary>Frames the dialog with a Close command that ends it with its current result.</summary>
 		public CloseDialogLogic(IDialogLogic<T> current, String closeButtonLabel, bool hideWindowTitleButtons = false)
 			: base(current)
@@ -16,6 +19,7 @@ namespace RALROVO.ApplicationModel.View.Dialog
 			{
 				SetResultFrom(Current);
 				((IDisposable)this).Dispose();
+				Ended?.Invoke();
 			}, x => !IsDisposed));
 		}
 	}
