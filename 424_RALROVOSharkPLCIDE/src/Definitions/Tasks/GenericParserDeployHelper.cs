@@ -437,7 +437,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             foreach (var kPattern in pattern.Keys)
             {
-                if (!JPathFactory.TryParse(kPattern.AsSpan(), ref keyPath, ref recursiveFlags))
+                if (!JPathFactory.TryParse(kPattern.AsSpan(), out keyPath, out recursiveFlags))
                 {
                     adapter.EmitGroupError(group, SH.Format(GT._("Cannot parse key pattern '{0}'"), kPattern));
                     continue;
@@ -561,7 +561,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // high byte of the mappings.
                 foreach (var kvp in patterns.OrderBy(kvp => kvp.Value.mItem1))
                 {
-                    if (!JPathFactory.TryParse(kvp.Key.AsSpan(), ref keyPath, ref recursiveFlags))
+                    if (!JPathFactory.TryParse(kvp.Key.AsSpan(), out keyPath, out recursiveFlags))
                     {
                         adapter.EmitGroupError(group, SH.Format(GT._("Cannot parse pattern '{0}'"), kvp.Key));
                     }
@@ -617,7 +617,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             foreach (var sPattern in jsonStrings)
             {
-                if (!JPathFactory.TryParse(sPattern.AsSpan(), ref keyPath, ref recursiveFlags))
+                if (!JPathFactory.TryParse(sPattern.AsSpan(), out keyPath, out recursiveFlags))
                 {
                     adapter.EmitGroupError(group, SH.Format(GT._("Cannot parse string pattern '{0}'"), sPattern));
                     continue;

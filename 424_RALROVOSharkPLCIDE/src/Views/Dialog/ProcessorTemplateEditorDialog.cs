@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.Compiler.Utilities; // issue 17: CanonicalEquals
 using System;
 using System.Buffers;
 using System.Collections.Generic;
