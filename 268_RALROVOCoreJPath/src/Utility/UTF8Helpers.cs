@@ -9,7 +9,7 @@ namespace RALROVO.Core.JPath.Utility
     /// Static helpers over UTF-8 byte spans that compare JSON text in which either side may still
     /// contain backslash escapes, and that size numbers printed in decimal or hex.
     /// </summary>
-    public class UTF8Helpers
+    public static class UTF8Helpers // issue 17: static, so its span conversions are the extensions 424 calls
     {
 		private const ushort HighSurrogateStart = 0xd800;
 		private const ushort HighSurrogateEnd = 0xdbff;
@@ -33,11 +33,11 @@ namespace RALROVO.Core.JPath.Utility
 		public const byte LowercaseU = (byte)'u';
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		public static byte[] GetUTF8Bytes(ReadOnlySpan<char> data)
+		public static byte[] GetUTF8Bytes(this ReadOnlySpan<char> data)
 			=> Encoding.UTF8.GetBytes(data);
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		public static int GetUTF8Bytes(ReadOnlySpan<char> data, Span<byte> buffer)
+		public static int GetUTF8Bytes(this ReadOnlySpan<char> data, Span<byte> buffer)
 			=> Encoding.UTF8.GetBytes(data, buffer);
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -48,7 +48,7 @@ namespace RALROVO.Core.JPath.Utility
 		public static int GetUTF8Chars(ReadOnlySpan<byte> data, Span<char> charBuffer)
 			=> Encoding.UTF8.GetChars(data, charBuffer);
 		
-		public static int GetUTF8ByteCount(ReadOnlySpan<char> data)
+		public static int GetUTF8ByteCount(this ReadOnlySpan<char> data)
 		{
 			int count = Encoding.UTF8.GetByteCount(data);
 

@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
     internal class ModbusSerialParserContext : ModbusParserContext
     {
         /// <summary>Gets last encountered full request</summary>
-        public (DateTime timestamp, ModbusSerialRequest request) LastEncounteredRequest { get; set; }
+        public (DateTime Timestamp, ModbusSerialRequest Request) LastEncounteredRequest { get; set; }
 
         /// <summary>Gets the dictionary of pending request frames</summary>
         /// <remarks>This helps us to identify special data structures on the fly</remarks>

@@ -1037,7 +1037,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return false;
             }
 
-            model = VariableManager.Current.Get(null, fullPathIdentifier);
+            model = VariableManager.Current.Get((ItemReference)null, fullPathIdentifier);
             
             if (model != null)
             {
@@ -1087,7 +1087,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             if (namespacePrefix != null && element != null)
             {
                 // retrieve the variable based on the last recognized namespace
-                model = VariableManager.Current.Get(null, namespacePrefix);
+                model = VariableManager.Current.Get((ItemReference)null, namespacePrefix);
                 if (model != null)
                 {
                     // at this moment have MappedVariable identifier with subfield - try to resolve the field
@@ -1108,7 +1108,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // try to use identifier as pure identifier (mapped variable)
             // fallback to the first component of the compound
-            model = VariableManager.Current.Get(null, (IIdentifier) compoundIdentifier.Compounds[0]);
+            model = VariableManager.Current.Get((ItemReference)null, (IIdentifier) compoundIdentifier.Compounds[0]);
             if (model != null)
             {
                 var componentIdentifier = IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(1));
@@ -1134,7 +1134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     preserveCase: false);
 
                 // perform resolution again but for updated MappedVariable name
-                model = VariableManager.Current.Get(null, fullNamespaceSequence);
+                model = VariableManager.Current.Get((ItemReference)null, fullNamespaceSequence);
                 if (model != null)
                 {
                     // OK -> same as above

@@ -26,6 +26,7 @@ using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Controls;
 using RALROVO.SharkPLC.IDE.Definitions;

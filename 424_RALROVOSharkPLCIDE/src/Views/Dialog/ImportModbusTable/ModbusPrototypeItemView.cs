@@ -14,6 +14,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 {
@@ -64,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
         /// Coil prototypes get the base view and register prototypes get the register view; any
         /// other prototype kind throws.
         /// </summary>
-        public static ModbusPrototypeItemView CreateView(IModbusItemPrototype prototype, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.CodeModel.LibraryElementView> typeSelector, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.CodeModel.VariableView> variableSelector)
+        public static ModbusPrototypeItemView CreateView(IModbusItemPrototype prototype, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.CodeModel.LibraryElementView> typeSelector, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.VariableBrowser.VariableView> variableSelector)
         {
             switch (prototype)
             {
@@ -79,7 +80,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 
         private string             m_Variable;
         private bool               m_IsNew;
-        public RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.CodeModel.VariableView> VariableSelector { get; set; }
+        public RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.VariableBrowser.VariableView> VariableSelector { get; set; }
 
         private VariableModelReference         m_VariableReference = null;
         public  RALROVO.SharkPLC.IDE.Definitions.CodeModel.VariableModelReference VariableReference
@@ -133,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
         /// Line and Address are copied from the prototype once here and are never written again by
         /// this class.
         /// </summary>
-        protected ModbusPrototypeItemView(IModbusItemPrototype prototype, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.CodeModel.LibraryElementView> typeSelector, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.CodeModel.VariableView> variableSelector)
+        protected ModbusPrototypeItemView(IModbusItemPrototype prototype, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.CodeModel.LibraryElementView> typeSelector, RALROVO.ApplicationModel.ISelectorView<RALROVO.SharkPLC.IDE.Views.VariableBrowser.VariableView> variableSelector)
         {
             WrappedPrototype = prototype;
             Line = prototype.Line;
