@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Views
           null,
           Targets,
           "value",
-          bulkEditGetter: x =>
+          getValue: x =>
           {
             var userPropertyName = PrototypeAssignableProperty.UserPropertyName.Get(x);
             // An empty user name falls back to the display name, then to the property name, so the
@@ -54,14 +54,14 @@ namespace RALROVO.SharkPLC.IDE.Views
               return userPropertyName;
             }
           },
-          bulkEditSetter: (x, value) =>
+          setValue: (x, value) =>
           {
             // Writes what the user typed, even an empty string; the getter then shows the fallback
             // name again.
             PrototypeAssignableProperty.UserPropertyName.Set(x, value);
           },
           defaultValue: "",
-          flags: ApplicationModel.Infrastructure.Document.PropertyFlags.Mandatory | ApplicationModel.Infrastructure.Document.PropertyFlags.Meaningful,
+          syncFlags: ApplicationModel.Infrastructure.Document.PropertyFlags.Mandatory | ApplicationModel.Infrastructure.Document.PropertyFlags.Meaningful,
           rules: new RALROVO.ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules[] 
           { 
             new CommonWrappingRules<object>(),
@@ -74,10 +74,10 @@ namespace RALROVO.SharkPLC.IDE.Views
           null,
           Targets,
           "value",
-          bulkEditGetter: x => PrototypeAssignableProperty.ReadOnly.Get(x),
-          bulkEditSetter: (x, value) => PrototypeAssignableProperty.ReadOnly.Set(x, value),
+          getValue: x => PrototypeAssignableProperty.ReadOnly.Get(x),
+          setValue: (x, value) => PrototypeAssignableProperty.ReadOnly.Set(x, value),
           defaultValue: false,
-          flags: ApplicationModel.Infrastructure.Document.PropertyFlags.Mandatory | ApplicationModel.Infrastructure.Document.PropertyFlags.Meaningful,
+          syncFlags: ApplicationModel.Infrastructure.Document.PropertyFlags.Mandatory | ApplicationModel.Infrastructure.Document.PropertyFlags.Meaningful,
           rules: new RALROVO.ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules[] 
           { 
             new CommonWrappingRules<object>(),

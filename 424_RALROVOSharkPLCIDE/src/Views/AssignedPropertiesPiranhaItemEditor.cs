@@ -57,10 +57,10 @@ namespace RALROVO.SharkPLC.IDE.Views
       m_PropertyName = new Lazy<IViewModel>(() =>
       {
         return SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, string>(
-                      TargetSource: null,
-                      Target: Targets,
-                      Value: "value",
-                      PropGetter: x =>
+                      context: null,
+                      targets: Targets,
+                      valueName: "value",
+                      getValue: x =>
                       {
                         // Falls back to the property's own name when no display name is set in the
                         // metadata.
@@ -70,10 +70,10 @@ namespace RALROVO.SharkPLC.IDE.Views
                         else
                           return disp;
                       },
-                      PropSetter: (x, value) => { },
-                      DefaultValue: "",
-                      Flags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
-                      Rules: new SimplePropertyGridRules[] { 
+                      setValue: (x, value) => { },
+                      defaultValue: "",
+                      syncFlags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
+                      rules: new SimplePropertyGridRules[] { 
 									new CommonWrappingRules<object>() { },
 									new SimplePropertyGridRules<string>() {
                             View = new SimplePropertyView<string>()
@@ -85,10 +85,10 @@ namespace RALROVO.SharkPLC.IDE.Views
       m_Offset = new Lazy<IViewModel>(() =>
       {
         return SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, int>(
-                        TargetSource: null,
-                        Target: Targets,
-                        Value: "value",
-                        PropGetter: x =>
+                        context: null,
+                        targets: Targets,
+                        valueName: "value",
+                        getValue: x =>
                         {
                           // The assigned parameters are cast to the Piranha type. For any other
                           // parameter type the cast gives null, and that null is handed to the
@@ -96,14 +96,14 @@ namespace RALROVO.SharkPLC.IDE.Views
                           PiranhaAssignablePropertyParameters param = PrototypeAssignableProperty.AssignedParameters.Get(x) as PiranhaAssignablePropertyParameters;
                           return PiranhaAssignablePropertyParameters.Offset.Get(param);
                         },
-                        PropSetter: (x, value) =>
+                        setValue: (x, value) =>
                         {
                           PiranhaAssignablePropertyParameters param = PrototypeAssignableProperty.AssignedParameters.Get(x) as PiranhaAssignablePropertyParameters;
                           PiranhaAssignablePropertyParameters.Offset.Set(param, value);
                         },
-                        DefaultValue: 0,
-                        Flags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
-                        Rules: new SimplePropertyGridRules[] { 
+                        defaultValue: 0,
+                        syncFlags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
+                        rules: new SimplePropertyGridRules[] { 
                           new CommonWrappingRules<object>() { },
                           new SimplePropertyGridRules<int>() {
                             View = new EditablePropertyViewWrapper<int>(new SimplePropertyView<int>()),
@@ -159,22 +159,22 @@ namespace RALROVO.SharkPLC.IDE.Views
       m_ByteCount = new Lazy<IViewModel>(() =>
       {
         return SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, int>(
-                        TargetSource: null,
-                        Target: Targets,
-                        Value: "value",
-                        PropGetter: x =>
+                        context: null,
+                        targets: Targets,
+                        valueName: "value",
+                        getValue: x =>
                         {
                           PiranhaAssignablePropertyParameters param = PrototypeAssignableProperty.AssignedParameters.Get(x) as PiranhaAssignablePropertyParameters;
                           return PiranhaAssignablePropertyParameters.ByteCount.Get(param);
                         },
-                        PropSetter: (x, value) =>
+                        setValue: (x, value) =>
                         {
                           PiranhaAssignablePropertyParameters param = PrototypeAssignableProperty.AssignedParameters.Get(x) as PiranhaAssignablePropertyParameters;
                           PiranhaAssignablePropertyParameters.ByteCount.Set(param, value);
                         },
-                        DefaultValue: 0,
-                        Flags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
-                        Rules: new SimplePropertyGridRules[] { 
+                        defaultValue: 0,
+                        syncFlags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
+                        rules: new SimplePropertyGridRules[] { 
                           new CommonWrappingRules<object>() { },
                           new SimplePropertyGridRules<int>() {
                             View = new EditablePropertyViewWrapper<int>(new SimplePropertyView<int>()),
@@ -215,22 +215,22 @@ namespace RALROVO.SharkPLC.IDE.Views
       m_ShiftValue = new Lazy<IViewModel>(() =>
       {
         return SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, byte>(
-                        TargetSource: null,
-                        Target: Targets,
-                        Value: "value",
-                        PropGetter: x =>
+                        context: null,
+                        targets: Targets,
+                        valueName: "value",
+                        getValue: x =>
                         {
                           PiranhaAssignablePropertyParameters param = PrototypeAssignableProperty.AssignedParameters.Get(x) as PiranhaAssignablePropertyParameters;
                           return PiranhaAssignablePropertyParameters.ShiftValue.Get(param);
                         },
-                        PropSetter: (x, value) =>
+                        setValue: (x, value) =>
                         {
                           PiranhaAssignablePropertyParameters param = PrototypeAssignableProperty.AssignedParameters.Get(x) as PiranhaAssignablePropertyParameters;
                           PiranhaAssignablePropertyParameters.ShiftValue.Set(param, value);
                         },
-                        DefaultValue: (byte)0,
-                        Flags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
-                        Rules: new SimplePropertyGridRules[] { 
+                        defaultValue: (byte)0,
+                        syncFlags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
+                        rules: new SimplePropertyGridRules[] { 
                           new CommonWrappingRules<object>() { },
                           new SimplePropertyGridRules<byte>() {
                             View = new EditablePropertyViewWrapper<byte>(new SimplePropertyView<byte>()),
@@ -258,20 +258,20 @@ namespace RALROVO.SharkPLC.IDE.Views
       m_ReadOnly = new Lazy<IViewModel>(() =>
       {
         return SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, bool>(
-                        TargetSource: null,
-                        Target: Targets,
-                        Value: "value",
-                        PropGetter: x =>
+                        context: null,
+                        targets: Targets,
+                        valueName: "value",
+                        getValue: x =>
                         {
                           return PrototypeAssignableProperty.ReadOnly.Get(x);
                         },
-                        PropSetter: (x, value) =>
+                        setValue: (x, value) =>
                         {
                           PrototypeAssignableProperty.ReadOnly.Set(x, value);
                         },
-                        DefaultValue: false,
-                        Flags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
-                        Rules: new SimplePropertyGridRules[] { 
+                        defaultValue: false,
+                        syncFlags: (PropertyFlags.ReadOnly | PropertyFlags.NoUndo | PropertyFlags.ModifyDocument),
+                        rules: new SimplePropertyGridRules[] { 
 									new CommonWrappingRules<object>() { },
 									new SimplePropertyGridRules<bool>() {
                             View = new EditablePropertyViewWrapper<bool>(new SimplePropertyView<bool>())
