@@ -316,7 +316,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 			return result;
 		}
 
-		public static byte[] ReorderBytesInverse(ReadOnlyMemory<byte> bytes, int byteOrder)
+		public static byte[] ReorderBytesInverse(this ReadOnlyMemory<byte> bytes, int byteOrder)
 		{
 
 			if (bytes.IsEmpty)
@@ -336,7 +336,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 			return result;
 		}
 
-		public static byte[] ReorderBytesInverse(Memory<byte> bytes, int byteOrder)
+		public static byte[] ReorderBytesInverse(this Memory<byte> bytes, int byteOrder)
 		{
 
 			if (bytes.IsEmpty)
