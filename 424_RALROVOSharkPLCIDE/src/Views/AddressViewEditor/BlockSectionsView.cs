@@ -22,7 +22,7 @@ using RALROVO.SharkPLC.IDE.Views.AddressViewEditor.BlockSections;
 
 namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
 {
-    public class BlockSectionsView : ListViewModelBase<BlockSectionView>, IFocusable, ISelectable, IGuiContextProvider, IColumnProvider, IActivable,
+    public partial class BlockSectionsView : ListViewModelBase<BlockSectionView>, IFocusable, ISelectable, IGuiContextProvider, IColumnProvider, IActivable,
                                      ICommandable, IDisposable, IChild<object>
     {
         public const string DataGridSessionKey = "AddressViewEditor_BlockSectionsView";

@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
     /// <summary>
     /// Список блоков данных канала в редакторе адресного пространства.
     /// </summary>
-    public class DataBlocksView : ListViewModelBase<DataBlockView>, IEditable, IChild<object>, IColumnProvider, IActivable, IDisposable, IGuiContextProvider, IFocusable, ISelectable, ILocallyCommandable, ICommandable, ICopyPaste
+    public partial class DataBlocksView : ListViewModelBase<DataBlockView>, IEditable, IChild<object>, IColumnProvider, IActivable, IDisposable, IGuiContextProvider, IFocusable, ISelectable, ILocallyCommandable, ICommandable, ICopyPaste
     {
         public const string DataGridSessionKey = "AddressViewEditor_DataBlocksView";
         private const string DelayedActionFilterKey = "AddressViewEditor_DataBlocksView_Refresh_Filter";

@@ -34,7 +34,7 @@ using System.Windows.Media.Imaging;
 
 namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 {
-	public class CoilsView : ListViewModelBase<ModbusServerEditorItemView>, IChild<object>, IGuiContextProvider, IFocusable, ICommandable, IColumnProvider, IDisposable
+	public partial class CoilsView : ListViewModelBase<ModbusServerEditorItemView>, IChild<object>, IGuiContextProvider, IFocusable, ICommandable, IColumnProvider, IDisposable
 	{
 		public const string DataGridSessionKey = "ModbusServerEditor_CoilsView";
 

@@ -33,7 +33,7 @@ using System.Windows.Media.Imaging;
 
 namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 {
-	public class RegistersView : ListViewModelBase<ModbusServerEditorItemView>, IChild<Object>, IGuiContextProvider, IFocusable, ICommandable, IColumnProvider, IDisposable
+	public partial class RegistersView : ListViewModelBase<ModbusServerEditorItemView>, IChild<Object>, IGuiContextProvider, IFocusable, ICommandable, IColumnProvider, IDisposable
 	{
 		private static readonly DefinitionManager m_Definition = DefinitionManager.Current;
 

@@ -46,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
     /// recomputation of the result pushes the success flag, the new variables, the mappings and the
     /// error and hint texts to the owning editor.
     /// </summary>
-    internal sealed class ImportModbusTableTool : ListViewModelBase<ModbusPrototypeItemView>, IColumnProvider, IDisposable, ILocallyCommandable
+    internal sealed partial class ImportModbusTableTool : ListViewModelBase<ModbusPrototypeItemView>, IColumnProvider, IDisposable, ILocallyCommandable
     {
         public static readonly string DataGridSessionKey = "ImportModbusTableTool_Settings";
 

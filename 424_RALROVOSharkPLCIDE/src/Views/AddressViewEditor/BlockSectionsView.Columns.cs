@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Bindable.Linq;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel.View;
+using RALROVO.Core.Collections;
+using RALROVO.Core.Extensions;
+
+namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
+{
+    public partial class BlockSectionsView
+    {
+        /// <summary>
+        /// issue 17 (the class's column half never came; written as its sibling column providers, 330's
+        /// HistoryLogView and 419's AlarmChannelsView, do it): the grid's columns, made from the column
+        /// rules registered for this view (BlockSectionsView.DataGridRules); a column that leaves the list releases what it holds.
+        /// </summary>
+        public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view)
+        {
+            var columns = DefinitionManager.Current.GetDefinition(this)
+                .Metadata[typeof(EnumeratedSimpleDataGridRulesGenerator).ToString()]
+                .OfType<EnumeratedSimpleDataGridRulesGenerator>()
+                .SelectMany(generator => generator.GenerateRulesFor(this))
+                .AsBindable()
+                .Select(rule => rule.CreateColumn(view, TranslateDataItem));
+
+            columns.CollectionChanged += (sender, args) =>
+            {
+                if (args.OldItems != null)
+                    foreach (Tuple<DataGridColumn, IDisposable> column in args.OldItems)
+                        if (column.Item2 != null)
+                            column.Item2.Dispose();
+            };
+
+            return columns.Select(column => column.Item1).AsObservable(false);
+        }
+    }
+}
