@@ -106,7 +106,7 @@ namespace RALROVO.SharkPLC.IDE
             switch (elementaryType.Type)
             {
                 case ElementaryType.Kind.Bool:
-                    param.Type = IOTypeParameters.VariableType.BitMask;
+                    param.Type = IOTypeParameters.VariableType.Bool;
                     // Bool is sent as a bit mask and its size is forced to 1, overriding the size
                     // derived above (e.g. a 1-bit size divided by 8 would give 0).
                     param.TypeSize = 1;
@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE
                 case ElementaryType.Kind.LWORD:
                     // Unsigned and bit-string kinds both take the Bit category; only the signed
                     // integer, time and date kinds take Int.
-                    param.Type = IOTypeParameters.VariableType.Bit;
+                    param.Type = IOTypeParameters.VariableType.UnsignedInt;
                     break;
 
                 case ElementaryType.Kind.SINT:
@@ -133,7 +133,7 @@ namespace RALROVO.SharkPLC.IDE
                 case ElementaryType.Kind.Date:
                 case ElementaryType.Kind.Tod:
                 case ElementaryType.Kind.DT:
-                    param.Type = IOTypeParameters.VariableType.Int;
+                    param.Type = IOTypeParameters.VariableType.SignedInt;
                     break;
 
                 case ElementaryType.Kind.Real:

@@ -157,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 			throw new ArgumentException("Could not retrieve slave from CommTarget.");
 		}
 
-		public static Type GetClrType(ElementaryType type)
+		public static System.Type GetClrType(ElementaryType type)
 		{
 			if (type == null)
 				throw new ArgumentNullException();

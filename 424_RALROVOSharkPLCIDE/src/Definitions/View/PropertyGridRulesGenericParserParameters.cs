@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     case RealTimeChannelDeployHelper.ByteOrderParserResult.IndexTooHigh:
                         // The shown upper bound is capped at 8, matching the largest byte count
                         // the byte count rule accepts.
-                        return ValidationResult.CreateError(SH.Format(GT._("Indexes in byte order must be in range 0..{0}"), Math.Min(8, byteCount)));
+                        return ValidationResult.CreateError(SH.Format(GT._("Indexes in byte order must be in range 0..{0}"), Math.Min(8, (int)byteCount)));
                 }
             }
 

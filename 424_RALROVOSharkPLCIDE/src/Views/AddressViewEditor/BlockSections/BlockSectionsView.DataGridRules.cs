@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.BlockSections
         /// sections in their original sequence until the user sorts.
         /// </summary>
         [ItemDefinition]
-        [Definition(typeof(Type))]
+        [Definition(typeof(System.Type))]
         private static readonly MetadataDefinition m_BlockSectionsViewMetadata = MetadataDefinition.Create(
             typeof(BlockSectionsView),
             new object[] {

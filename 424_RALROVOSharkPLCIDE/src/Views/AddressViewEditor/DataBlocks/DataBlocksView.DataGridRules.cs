@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks
         /// sort, with order 1.
         /// </summary>
         [ItemDefinition]
-        [Definition(typeof(Type))]
+        [Definition(typeof(System.Type))]
         static readonly MetadataDefinition m_DataBlocksViewMetadata =
             MetadataDefinition.Create(typeof(DataBlocksView), MetadataProperties.Sort, new SortBase[] { new Sort<int>(x => ((x as DataBlockView).IndexInParent, true)) { SortDirection = ListSortDirection.Ascending, SortOrder = 1 } });
 

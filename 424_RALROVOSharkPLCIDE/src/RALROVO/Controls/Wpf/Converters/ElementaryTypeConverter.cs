@@ -12,7 +12,7 @@ namespace RALROVO.Controls.Wpf.Converters
         /// <summary>
         /// A non-ElementaryType value shows "n/a"; ConvertBack is unsupported.
         /// </summary>
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             if (value is ElementaryType eValue)
             {
@@ -22,7 +22,7 @@ namespace RALROVO.Controls.Wpf.Converters
             return GT._("n/a");
         }
 
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        public object ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
         }
