@@ -14,6 +14,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 	{
 		public abstract bool Match (Item channel);
 		public abstract uint ChannelId (Item channelOrDevice);
+		/// <summary>
+		/// issue 17: of the generators matching a channel, the one of highest priority wins (424's
+		/// SSCP-over-TCP generator, 10, before the plain TCP one); equal priorities keep export order.
+		/// </summary>
+		public virtual int Priority => 0;
 	}
 
 	[Export]
@@ -29,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		{
 			// The first generator whose Match accepts the channel wins, so export order decides
 			// between overlapping matches.
-			var generator = m_Generators.Where (x => x.Match (channel)).FirstOrDefault ();
+			var generator = m_Generators.OrderByDescending (x => x.Priority).Where (x => x.Match (channel)).FirstOrDefault ();
 			if (generator == null)
 				generator = m_Unknown;
 			return generator;
