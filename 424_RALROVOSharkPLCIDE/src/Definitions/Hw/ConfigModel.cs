@@ -196,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// <summary>Definition of reference for an Enumeration property.</summary>
         [ItemDefinition]
         [Definition(typeof(SerialLineLinkProtocol))]
-        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.StopBits> StopBitsProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.StopBits", RALROVO.SharkPLC.ExecutableImage.StopBits.OneStopBit);
+        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.StopBits> StopBitsProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.StopBits", RALROVO.SharkPLC.ExecutableImage.StopBits.One);
 
         ///<summary> Gets or sets the value of a property that holds a enumeration value.</summary>
         public RALROVO.SharkPLC.ExecutableImage.StopBits StopBits
@@ -209,7 +209,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// <summary>Definition of reference for an Enumeration property.</summary>
         [ItemDefinition]
         [Definition(typeof(SerialLineLinkProtocol))]
-        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.Parity> ParityProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.Parity", RALROVO.SharkPLC.ExecutableImage.Parity.NoParity);
+        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.Parity> ParityProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.Parity", RALROVO.SharkPLC.ExecutableImage.Parity.None);
 
         ///<summary> Gets or sets the value of a property that holds a enumeration value.</summary>
         public RALROVO.SharkPLC.ExecutableImage.Parity Parity
@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// </summary>
         [ItemDefinition]
         [Definition(typeof(SerialLineLinkProtocol))]
-        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl> FlowControlProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.FlowControl", RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl.none);
+        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl> FlowControlProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.FlowControl", RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl.None);
 
         /// <summary>
         /// Gets supported link protocol kind.
