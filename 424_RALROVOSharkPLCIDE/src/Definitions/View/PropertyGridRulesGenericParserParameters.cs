@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     case RealTimeChannelDeployHelper.ByteOrderParserResult.IndexTooHigh:
                         // The shown upper bound is capped at 8, matching the largest byte count
                         // the byte count rule accepts.
-                        return ValidationResult.CreateError(SH.Format(GT._("Indexes in byte order must be in range 0..{0}"), Math.Min(8, byteCount)));
+                        return ValidationResult.CreateError(SH.Format(GT._("Indexes in byte order must be in range 0..{0}"), Math.Min(8, (int)byteCount)));
                 }
             }
 
@@ -540,14 +540,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     if (targets[i] is Item item
                         && DataPointProperties.TypeProperty.Get(item).Element is STLib.Type type
                         && types.Add(type)
-                        && type.TryGetNumberRangeInfo(ref rangeInfoHelper))
+                        && type.TryGetNumberRangeInfo(out rangeInfoHelper))
                         ranges.Add(rangeInfoHelper);
                 }
 
                 // When no type supplies a range, the Uint range is used so the dialog always gets
                 // at least one.
                 if (ranges.Count == 0
-                    && ElementaryType.Uint.TryGetNumberRangeInfo(ref rangeInfoHelper))
+                    && ElementaryType.Uint.TryGetNumberRangeInfo(out rangeInfoHelper))
                     ranges.Add(rangeInfoHelper);
 
                 return ranges.ToArray();

@@ -26,6 +26,7 @@ using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Controls;
 using RALROVO.SharkPLC.IDE.Definitions;
@@ -45,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
     /// recomputation of the result pushes the success flag, the new variables, the mappings and the
     /// error and hint texts to the owning editor.
     /// </summary>
-    internal sealed class ImportModbusTableTool : ListViewModelBase<ModbusPrototypeItemView>, IColumnProvider, IDisposable, ILocallyCommandable
+    internal sealed partial class ImportModbusTableTool : ListViewModelBase<ModbusPrototypeItemView>, IColumnProvider, IDisposable, ILocallyCommandable
     {
         public static readonly string DataGridSessionKey = "ImportModbusTableTool_Settings";
 
