@@ -38,6 +38,12 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		/// Event get fired when values is changed by a communication task except
 		/// the written value is the same as the already set value.
 		/// </summary>
-		ChangedByCommunication
+		ChangedByCommunication,
+
+		/// <summary>
+		/// issue 18: fired on both edges, the one condition 340's deploy check allows with more than one
+		/// variable; a new value, the next free one (no reader names it).
+		/// </summary>
+		EdgeBoth
 	}
 }

@@ -25,6 +25,12 @@ namespace RALROVO.Drivers.SscpParser
         // issue 18: the licence task's (273) starting result, kept when no SSCP error replaces it; a client-side
         // code like InternalError (no device sends it), its value the next free one
         SynchroLost                 = 0x00009,
+        // issue 18: the HMI upload's export over the terminal's limits (340's DeployTaskUploadHmi reports them: too many
+        // files, a file too big, the export too big); client-side codes like InternalError (no device sends them), new
+        // values, the next free ones
+        TooManyFiles                = 0x0000a,
+        FileTooBig                  = 0x0000b,
+        ExportTooBig                = 0x0000c,
 
         /// <summary>
         /// Codes counting down from 0xFFFF make up a separate range.

@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 			{
                 using (var ctx = new ChangeContext("update after load"))
 				{
-                    CompilationParameters compParameters = new CompilationParameters { DesiredPhases = CompilationPhases.Program | CompilationPhases.Check | CompilationPhases.VM };
+                    CompilationParameters compParameters = new CompilationParameters { DesiredPhases = CompilationPhases.UptoGenerate };
                     BuildTask.ManyBundle.Invoke(new BuildTaskParameters(CancellationToken.None, compParameters, BuildTaskFlags.Rebuild), rebuildProjects);
 				}
 			}

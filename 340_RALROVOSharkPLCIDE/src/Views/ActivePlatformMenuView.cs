@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Views
             // Wrap maps in both directions: view to registration via WrappedItem, and registration
             // to a new DeployPlatformView, so selection stays in sync with the manager's platform
             // selector.
-            AllowedPlatformsViewSelector = DeployPlatformsManager.Current.PlatformSelector.Wrap(view => view.WrappedItem, reg => new DeployPlatformView(reg) );
+            AllowedPlatformsViewSelector = ViewHelpers.Wrap(DeployPlatformsManager.Current.PlatformSelector, view => view.WrappedItem, reg => new DeployPlatformView(reg) );
 
             // Unlike the platform selector, the target selector is converted through
             // ToViewSelector, and its Value is taken once at construction.

@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Views
     /// selectors the editors offer, each a new selector over what the type manager knows (its variables and callables)
     /// or over the solution's controllers, matched by name.
     /// </summary>
-    public static class SelectorViewFactory
+    public static partial class SelectorViewFactory
     {
         /// <summary>Every variable the type manager knows (a data-triggered task's variables).</summary>
         public static ISelectorView<LibraryElementView> VariableViewSelector => CreateLibraryElement(() => TypeManager.Current.Variables);

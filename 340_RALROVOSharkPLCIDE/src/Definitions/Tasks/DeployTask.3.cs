@@ -176,7 +176,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             EmitStatsPercent( sb, controller, _( @"Variables occupy {0}% of the reserved area ({1} of {2} bytes)" ),
                 hwRes.GetResourcesUnderLock<double>( HwResourceType.Ram, HwResource_VariableRamUsage, res => res.Count ),
                 hwCaps.TryGetValue( "capabilities.memory.ram.size", 0 ) );
-            sb.AppendLine( SH.Format( _( @"Total variable count: {0}" ), hwRes.GetResourcesUnderLock<double>( HwResourceType.Variables, HwResource_VariableCount, res => res.Count ) ) );
+            sb.AppendLine( SH.Format( _( @"Total variable count: {0}" ), hwRes.GetResourcesUnderLock<double>( HwResourceType.SystemResources, HwResource_VariableCount, res => res.Count ) ) );
         }
         
         [Task("RALROVO.SharkPLC.IDE.Definitions.DeployTask.ImageStatistics", "RALROVO.SharkPLC.IDE.Definitions.DeployTask.PostSetupImage")]

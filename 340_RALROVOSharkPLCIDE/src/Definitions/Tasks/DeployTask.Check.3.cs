@@ -191,12 +191,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
                         // fail the deploy.
                         var versionStatus = sourceTransformation.GetStatus();
                         switch (versionStatus) {
-                            case LibraryElementStatus.Upgradeable: {
+                            case LibraryElementStatus.Obsolete: {
                                     EmitWarning(param.Controller, refChain, GT._("{0} transformation is used and should be manually replaced with a newer version."), versionStatus.GetLocalized());
                                     break;
                                 }
-                            case LibraryElementStatus.Incompatible:
-                            case LibraryElementStatus.Unresolved: {
+                            case LibraryElementStatus.Unsupported:
+                            case LibraryElementStatus.Broken: {
                                     param.ContainsError = true;
                                     EmitError(param.Controller, refChain, GT._("{0} transformation is used and must be manually replaced with a newer version."), versionStatus.GetLocalized());
                                     break;

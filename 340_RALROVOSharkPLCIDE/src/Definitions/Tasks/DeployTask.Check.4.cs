@@ -34,10 +34,9 @@ using RALROVO.SharkPLC.Compiler.CompilerStructure;
 using System.IO;
 using RALROVO.Core.Persistence;
 
-using SharkPLC = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Generated.SharkPLC;
-using TransformationsModel = RALROVO.SharkPLC.IDE.Definitions.TransformationsModel.Generated.TransformationsModel;
 using RALROVO.SharkPLC.IDE.Definitions.TransformationsModel;
 using RALROVO.Core.Collections;
+using VariableType = RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType;
 
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 
@@ -90,10 +89,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
          else
          {
             // Are the Comm and ST type incompatible?
-            bool isCompatible = (commType != VariableType.Bool) || (stType.Element.Equals(ElementaryType.Bool));
+            bool isCompatible = (commType != VariableType.Bit) || (stType.Element.Equals(ElementaryType.Bool));
 
             // Comm INT cannot convert to BOOL or to derived BOOL types
-            if (commType == VariableType.Int)
+            if (commType == VariableType.BuiltIn)
             {
                // For a derived type, only its BaseType is checked, so an Int comm value is
                // rejected for any type built on Bool.

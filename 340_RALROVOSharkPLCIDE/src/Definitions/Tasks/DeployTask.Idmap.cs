@@ -5,7 +5,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.VisitorPattern;
 using static RALROVO.SharkPLC.Compiler.Compiler;
-using RALROVO.SharkPLC.Compiler.Compiler.Nodes.Memory;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.STLib.Parameters;
 using RALROVO.SharkPLC.Compiler.STLib.Statements;

@@ -12,9 +12,6 @@ using RALROVO.Core.Text.ElementPath;
 using RALROVO.Core.VisitorPattern;
 using RALROVO.SharkPLC.Compiler.Backend;
 using static RALROVO.SharkPLC.Compiler.Compiler;
-using RALROVO.SharkPLC.Compiler.Compiler.Nodes.Expressions;
-using RALROVO.SharkPLC.Compiler.Compiler.Nodes.Memory;
-using RALROVO.SharkPLC.Compiler.Compiler.Nodes.Statement;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.STLib.Expressions;
 using RALROVO.SharkPLC.Compiler.STLib.Parameters;
@@ -37,7 +34,6 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Windows.Threading;
-using RALROVO.SharkPLC.Compiler.Compiler.Nodes.Base;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

@@ -264,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // The same total is recorded as general RAM and as variable RAM.
             hwRes.AddResourceUsage(HwResourceType.Ram, HwResource_GeneralRamUsage, variableRam);
             hwRes.AddResourceUsage(HwResourceType.Ram, HwResource_VariableRamUsage, variableRam);
-            hwRes.AddResourceUsage(HwResourceType.Special, HwResource_VariableCount, variableCount);
+            hwRes.AddResourceUsage(HwResourceType.SystemResources, HwResource_VariableCount, variableCount);
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks.Environments;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks.Exchange;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.IDE.Services;
-using SharkMemory;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
@@ -28,13 +27,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // they are CommandSuccessful.
             switch (errorCode)
             {
-                case ErrorCodes.CommunicationFailed:
+                case ErrorCodes.FailedToConnect:
                     DeployTask.EmitError(param.Device, new Item[0], GT._("Failed to connect to terminal"));
                     break;
-                case ErrorCodes.FeatureNotSupported:
+                case ErrorCodes.NotImplemented:
                     DeployTask.EmitError(param.Device, new Item[0], GT._("Target terminal doesn't support requested feature"));
                     break;
-                case ErrorCodes.FileWriteError:
+                case ErrorCodes.WriteFailed:
                     DeployTask.EmitError(param.Device, new Item[0], GT._("Failed to upload files to terminal"));
                     break;
                 case ErrorCodes.TooManyFiles:
@@ -46,10 +45,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 case ErrorCodes.ExportTooBig:
                     DeployTask.EmitError(param.Device, new Item[0], GT._("Total size of export files is greater than terminal limit"));
                     break;
-                case ErrorCodes.FilesystemOutOfSpace:
+                case ErrorCodes.InsufficientSpace:
                     DeployTask.EmitError(param.Device, new Item[0], GT._("Target terminal doesn't have enough free space for uploaded files"));
                     break;
-                case ErrorCodes.UnknownError:
+                case ErrorCodes.Unknown:
                     DeployTask.EmitError(param.Device, new Item[0], GT._("Unknown error occured while uploading files to terminal"));
                     break;
             }

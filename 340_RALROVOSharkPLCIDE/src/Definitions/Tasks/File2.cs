@@ -94,9 +94,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // commands, at least two share an Order. For example, orders 1, 2, 2 give 2
                     // groups against 3 commands.
                     IEnumerable<IGrouping<int, AlarmChannelGsmCommand>> source = from x in array
-                        where x.Type == AlarmGsmChannelCommandType.ReceiveCall
+                        where x.Type == AlarmGsmChannelCommandType.Initialization
                         group x by x.Order;
-                    IEnumerable<AlarmChannelGsmCommand> source2 = array.Where((AlarmChannelGsmCommand x) => x.Type == AlarmGsmChannelCommandType.ReceiveCall);
+                    IEnumerable<AlarmChannelGsmCommand> source2 = array.Where((AlarmChannelGsmCommand x) => x.Type == AlarmGsmChannelCommandType.Initialization);
                     // The error is reported but the section is still built, so all commands below
                     // are copied even when the order is invalid.
                     if (source.Count() != source2.Count())

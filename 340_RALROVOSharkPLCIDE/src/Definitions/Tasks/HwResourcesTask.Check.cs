@@ -27,9 +27,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // A missing capability key counts as zero points, so reserves absent on a platform
                 // add nothing.
                 int reservePoints = hwCapabilities.TryGetValue("capabilities.platform.reservepoints", 0);
-                hwResources.AddResourceUsage(HwResourceType.DynamicHw, "hwAllocationPointsCount", reservePoints);
+                hwResources.AddResourceUsage(HwResourceType.SystemResources, "hwAllocationPointsCount", reservePoints);
                 int reserveConnectionPoints = hwCapabilities.TryGetValue("capabilities.platform.reserveconnectionpoints", 0);
-                hwResources.AddResourceUsage(HwResourceType.DynamicHw, "hwAllocationPointsCount", reserveConnectionPoints);
+                hwResources.AddResourceUsage(HwResourceType.SystemResources, "hwAllocationPointsCount", reserveConnectionPoints);
                 // A missing alarm channel list becomes empty, so only the reserves are added.
                 AlarmChannelDefinition[] alarmChannels = (((PropertyDefinitionBase<IEnumerable<AlarmChannelDefinition>>)AlarmChannels.AlarmChannelsProperty).Get(controller) ?? Enumerable.Empty<AlarmChannelDefinition>()).ToArray();
                 foreach (AlarmChannelDefinition alarmChannel in alarmChannels)
@@ -39,12 +39,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     if (alarmChannel.Parameters is AlarmChannelSmtpParameters)
                     {
                         int smtpAlarmChannelCapacity = hwCapabilities.TryGetValue("capabilities.execute.messaging.smtp.point", 0);
-                        hwResources.AddResourceUsage(HwResourceType.DynamicHw, "hwAllocationPointsCount", smtpAlarmChannelCapacity);
+                        hwResources.AddResourceUsage(HwResourceType.SystemResources, "hwAllocationPointsCount", smtpAlarmChannelCapacity);
                     }
                     if (alarmChannel.Parameters is AlarmChannelGsmParameters)
                     {
                         int gsmAlarmChannelCapacity = hwCapabilities.TryGetValue("capabilities.execute.messaging.gsm.point", 0);
-                        hwResources.AddResourceUsage(HwResourceType.DynamicHw, "hwAllocationPointsCount", gsmAlarmChannelCapacity);
+                        hwResources.AddResourceUsage(HwResourceType.SystemResources, "hwAllocationPointsCount", gsmAlarmChannelCapacity);
                     }
                 }
             }

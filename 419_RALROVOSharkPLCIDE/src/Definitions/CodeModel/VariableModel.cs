@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
     /// segments, each told apart by its <see cref="Role"/>. The children are built lazily
     /// (<see cref="IsFullyRebuilt"/>) under the manager's per-model <see cref="Lock"/>.
     /// </summary>
-    public sealed class VariableModel : PropertyChangedNotifierBase, IExposedChangedNotificationMethod
+    public sealed partial class VariableModel : PropertyChangedNotifierBase, IExposedChangedNotificationMethod
     {
         #region Roles
 

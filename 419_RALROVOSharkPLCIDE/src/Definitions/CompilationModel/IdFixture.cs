@@ -18,7 +18,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		public enum Behavior
 		{
 			DoNothing,
-			ClearCurrentIdsAndRecreateEverything
+			ClearCurrentIdsAndRecreateEverything,
+			// issue 18 (340's variable id map): the fixture is not looked into (the extractors' default when none is
+			// given), and ids are kept with new ones above the current maximum (the id map's default); new values
+			DoNotInspect,
+			MinIdBoundary
 		}
 
 		/// <summary>

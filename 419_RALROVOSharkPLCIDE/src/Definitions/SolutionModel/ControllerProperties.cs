@@ -173,7 +173,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     /// Definitions of the persisted per-controller properties, each with its storage key and
     /// default.
     /// </summary>
-    public static class ControllerProperties
+    public static partial class ControllerProperties
     {
         [ItemDefinition]
         [Definition("controller")]

@@ -23,6 +23,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		DriverSpecific07,
 		DriverSpecific08,
 		DriverSpecific09,
-		DriverSpecific10
+		DriverSpecific10,
+		// issue 18: the read-only and write-only attribute roles 340's deploy check tests a group's mappings against
+		// (read: Readable, Passive; write: Writable, WritablePassive); new values, after the driver slots
+		Readable,
+		Passive,
+		Writable,
+		WritablePassive
 	}
 }

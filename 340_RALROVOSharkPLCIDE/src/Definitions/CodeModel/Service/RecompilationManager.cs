@@ -197,7 +197,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
                 var tokenSource = new CancellationTokenSource();
                 var compilationParameters = new CompilationParameters
                 {
-                    DesiredPhases = CompilationPhases.CodeModel | CompilationPhases.Parse | CompilationPhases.Generate,
+                    DesiredPhases = CompilationPhases.Declarations | CompilationPhases.Parse | CompilationPhases.Generate,
                 };
                 m_CurrentRecompileActivity = BuildTask.ManyBundle.Invoke(
                         new BuildTaskParameters(tokenSource.Token, compilationParameters,

@@ -129,5 +129,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Inline = 1UL << 47,                        // the same cells: shown inline in the editor
         DefaultView = 1UL << 48,                   // the TPG editor's state descriptions and default value: the default view
 
+        // issue 18 (340): the build engine's settings (build warnings: an ordinary setting, saved
+        // with the user settings) and its deploy property (shown in a wide column, as editable text)
+        Available = CategoryNormal,
+        Changeable = Serializable,
+        NoUidChange = 1UL << 49,                   // the build warnings settings: their change keeps the uid (nothing reads it yet)
+        WideColumn = 1UL << 50,                    // the deploy property: shown in a wide column (nothing reads it yet)
+        WideColumnValueIsText = 1UL << 51,         // the same: its value shown as text
+        WideColumnValueIsEditable = 1UL << 52,     // the same: its value edited in place
+
     }
 }

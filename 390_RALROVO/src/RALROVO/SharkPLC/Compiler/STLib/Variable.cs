@@ -14,7 +14,9 @@ namespace RALROVO.SharkPLC.Compiler.STLib
             // Input/Output/InOut are the parser's In/Out/Inout: as kinds of their own, no variable had them)
             Invalid, Default, Variable, ExternalKind, ExtWithDirect,
             Temporary = Temp, VarTemp = Temp, VarInput = In, VarOutput = Out, VarInOut = Inout,
-            Input = In, Output = Out, InOut = Inout
+            Input = In, Output = Out, InOut = Inout,
+            // issue 18: a literal constant's kind (340's metadata export leaves its value to the property); a new value
+            ConstantLiteral = ExtWithDirect + 1
         }
 
         public enum Modifiers { None, FEdge, REdge, Static, Reference }

@@ -1,0 +1,23 @@
+using System;
+using System.Text;
+using RALROVO.SharkPLC.ImageParser;
+
+namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
+{
+    public sealed partial class VariableModel
+    {
+        /// <summary>
+        /// issue 18 (written from its callers, the deploy metadata exports of 340 and 282): the offset and
+        /// type, within the type <paramref name="root"/>, of the value the models lead to, each model one
+        /// step of the path (its own part of FieldPath: ".field", ".base", "[i]"), as GetOffsetAndLength looks
+        /// a model up in its root's section; false when the path does not lead through the type.
+        /// </summary>
+        public static bool TryCalculateOffset(ReadOnlySpan<VariableModel> path, DataTypeSection root, out uint offset, out DataTypeSection type)
+        {
+            var sb = new StringBuilder();
+            foreach (var model in path)
+                sb.Append(model.FieldPath.Substring(model.Parent?.FieldPath.Length ?? 0));
+            return Image.TryCalculateOffsetByPath(sb.ToString().AsSpan(), root, out offset, out _, out type);
+        }
+    }
+}
