@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
     /// file names items are saved under, copy/paste/delete of solution items, and the versioned
     /// namespaces of library declarations ("lib.v1_0.name").
     /// </summary>
-    public static class SolutionRules
+    public static partial class SolutionRules
     {
         /// <summary>The suffix a repeated name gets ("name_1", "name_2"…).</summary>
         public const string DuplicitFormat = "_{0}";
