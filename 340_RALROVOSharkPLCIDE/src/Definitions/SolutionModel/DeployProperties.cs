@@ -24,10 +24,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             "Deploy.DeployProperty",
             null,
             null,
-            PropertyFlags.WideColumn
-            | PropertyFlags.WideColumnValueIsText
-            | PropertyFlags.WideColumnValueIsEditable
-            | PropertyFlags.ReadOnly
+            // issue 18: the wide-column display flags (WideColumn, …ValueIsText, …ValueIsEditable) have no bit
+            // left in PropertyFlags and nothing reads them: dropped
+            PropertyFlags.ReadOnly
         );
         #endregion
     }

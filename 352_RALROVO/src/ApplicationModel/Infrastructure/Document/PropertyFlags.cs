@@ -172,6 +172,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         HasStandardValuesExclusive = 1UL << 61,    // the communication target's list: only its standard values
         UpstreamFromView = 1UL << 62,              // the processor template group's parameters: taken from the view
         IsReferenced = 1UL << 63,                  // the Modbus server's element address: referenced
+        // issue 18 (340): the build engine's settings (build warnings: an ordinary setting, saved
+        // with the user settings); its other names (NoUidChange, WideColumn…) have no bit left and nothing reads them
+        Available = CategoryNormal,
+        Changeable = Serializable,
 
     }
 }
