@@ -18,32 +18,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         public static void Show<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
         {
             var frame = new CancelOkDialogLogic<Td>(dialog, okButtonLabel ?? GT._("OK"), cancelButtonLabel ?? GT._("Cancel"));
-            var window = new Window
-            {
-                Title = title,
-                Content = frame,
-                SizeToContent = SizeToContent.WidthAndHeight,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                ShowInTaskbar = false,
-            };
-            if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow != window)
-                window.Owner = Application.Current.MainWindow;
-
-            frame.Ended += () => window.Close();
-            window.ShowDialog();
-
-            if (!frame.IsDisposed)
-                ((IDisposable)frame).Dispose();
-
-            if (frame.HasResult)
-            {
-                if (onResult != null)
-                    onResult(frame.Result);
-            }
-            else if (onCancel != null)
-            {
-                onCancel();
-            }
+            ShowInWindow(frame, end => frame.Ended += end, title, onResult, onCancel);
         }
 
         /// <summary>
@@ -53,6 +28,12 @@ namespace RALROVO.ApplicationModel.Infrastructure
         public static void ShowClose<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string closeButtonLabel = null, bool hideWindowTitleButtons = false)
         {
             var frame = new CloseDialogLogic<Td>(dialog, closeButtonLabel ?? GT._("Close"), hideWindowTitleButtons);
+            ShowInWindow(frame, end => frame.Ended += end, title, onResult, onCancel);
+        }
+
+        /// <summary>The framed dialog in a modal window (ended by the frame); then its result or the cancel.</summary>
+        private static void ShowInWindow<Td>(DialogLogicWrapperBase<Td> frame, Action<Action> onEnded, string title, Action<Td> onResult, Action onCancel)
+        {
             var window = new Window
             {
                 Title = title,
@@ -64,7 +45,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
             if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow != window)
                 window.Owner = Application.Current.MainWindow;
 
-            frame.Ended += () => window.Close();
+            onEnded(() => window.Close());
             window.ShowDialog();
 
             if (!frame.IsDisposed)
