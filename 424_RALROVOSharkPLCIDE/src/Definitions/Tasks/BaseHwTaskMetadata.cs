@@ -13,51 +13,51 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// translatable message.
         /// </summary>
         [ApplicationModel.Definitions.CompositionAttributes.ItemDefinition]
-        [ApplicationModel.Definitions.CompositionAttributes.Definition(typeof (Task.ControllerParameters.ConfigureModbusModule))]
+        [ApplicationModel.Definitions.CompositionAttributes.Definition(ConfigureModbusModuleTask.ConfigureModbusModuleBundleKey)]
         private static readonly MetadataDefinition ControlController = MetadataDefinition.Create(typeof (TaskBundle),
             MetadataProperties.ResultStringGenerator, new TaskResultTranslations()
-                .Add(Task.ControllerParameters.ConfigureModbusModule.Key, TaskOperationResult.Cancelled,
+                .Add(ConfigureModbusModuleTask.ConfigureModbusModuleBundleKey, TaskOperationResult.Cancelled,
                     GT._("Module configuration upload cancelled (cancelled by an user)"))
-                .Add(Task.ControllerParameters.ConfigureModbusModule.Key, TaskOperationResult.Failed,
+                .Add(ConfigureModbusModuleTask.ConfigureModbusModuleBundleKey, TaskOperationResult.Failed,
                     GT._("Module configuration upload failed"))
-                .Add(Task.ControllerParameters.ConfigureModbusModule.Key, TaskOperationResult.Successful,
+                .Add(ConfigureModbusModuleTask.ConfigureModbusModuleBundleKey, TaskOperationResult.Successful,
                     GT._("Module configuration uploaded successfully"))
 
-                .Add(Task.ControllerParameters.ModbusModuleConfigurationDownload.CheckModuleId.Key,
+                .Add(ModbusModuleConfigurationDownloadTask.CheckModuleIdTaskKey,
                     TaskOperationResult.Cancelled, GT._("Module ID check cancelled (cancelled by user)"))
-                .Add(Task.ControllerParameters.ModbusModuleConfigurationDownload.CheckModuleId.Key,
+                .Add(ModbusModuleConfigurationDownloadTask.CheckModuleIdTaskKey,
                     TaskOperationResult.Failed, GT._("Module ID check failed"))
-                .Add(Task.ControllerParameters.ModbusModuleConfigurationDownload.CheckModuleId.Key,
+                .Add(ModbusModuleConfigurationDownloadTask.CheckModuleIdTaskKey,
                     TaskOperationResult.Successful, GT._("Module ID check completed successfully"))
 
-                .Add(Task.ControllerParameters.ModbusModuleConfigurationDownload.DownloadConfiguration.Key,
+                .Add(ModbusModuleConfigurationDownloadTask.DownloadConfigurationTaskKey,
                     TaskOperationResult.Cancelled, GT._("Module configuration download cancelled (cancelled by user)"))
-                .Add(Task.ControllerParameters.ModbusModuleConfigurationDownload.DownloadConfiguration.Key,
+                .Add(ModbusModuleConfigurationDownloadTask.DownloadConfigurationTaskKey,
                     TaskOperationResult.Failed, GT._("Module configuration download failed"))
-                .Add(Task.ControllerParameters.ModbusModuleConfigurationDownload.DownloadConfiguration.Key,
+                .Add(ModbusModuleConfigurationDownloadTask.DownloadConfigurationTaskKey,
                     TaskOperationResult.Successful, GT._("Module configuration downloaded successfully"))
 
                 .Add(
-                    Task.ControllerParameters.ModbusModuleConfigurationDownload.Detect.DownloadConfiguration.Key, TaskOperationResult.Cancelled,
+                    ModbusModuleConfigurationDownloadTask.DownloadConfigurationAfterDetectionTaskKey, TaskOperationResult.Cancelled,
                     GT._("Module configuration download cancelled (cancelled by user)"))
-                .Add(Task.ControllerParameters.ModbusModuleConfigurationDownload.Detect.DownloadConfiguration.Key,
+                .Add(ModbusModuleConfigurationDownloadTask.DownloadConfigurationAfterDetectionTaskKey,
                     TaskOperationResult.Failed, GT._("Module configuration download failed"))
                 .Add(
-                    Task.ControllerParameters.ModbusModuleConfigurationDownload.Detect.DownloadConfiguration.Key, TaskOperationResult.Successful,
+                    ModbusModuleConfigurationDownloadTask.DownloadConfigurationAfterDetectionTaskKey, TaskOperationResult.Successful,
                     GT._("Module configuration downloaded successfully"))
 
-                .Add(Task.ControllerParameters.DetectModbusModulesBundleKey, TaskOperationResult.Cancelled,
+                .Add(DetectModbusModulesTask.DetectModbusModulesBundleKey, TaskOperationResult.Cancelled,
                     GT._("Module detection cancelled (cancelled by user)"))
-                .Add(Task.ControllerParameters.DetectModbusModulesBundleKey, TaskOperationResult.Failed,
+                .Add(DetectModbusModulesTask.DetectModbusModulesBundleKey, TaskOperationResult.Failed,
                     GT._("Module detection failed"))
-                .Add(Task.ControllerParameters.DetectModbusModulesBundleKey, TaskOperationResult.Successful,
+                .Add(DetectModbusModulesTask.DetectModbusModulesBundleKey, TaskOperationResult.Successful,
                     GT._("Module detection succeeded"))
 
-                .Add(Task.ControllerParameters.CaldelioSetAddress.Key, TaskOperationResult.Cancelled,
+                .Add(CaldelioSetModuleAddressTask.CaldelioSetAddrressBundleKey, TaskOperationResult.Cancelled,
                     GT._("Setup module address cancelled (cancelled by user)"))
-                .Add(Task.ControllerParameters.CaldelioSetAddress.Key, TaskOperationResult.Failed,
+                .Add(CaldelioSetModuleAddressTask.CaldelioSetAddrressBundleKey, TaskOperationResult.Failed,
                     GT._("Setup module address failed"))
-                .Add(Task.ControllerParameters.CaldelioSetAddress.Key, TaskOperationResult.Successful,
+                .Add(CaldelioSetModuleAddressTask.CaldelioSetAddrressBundleKey, TaskOperationResult.Successful,
                     GT._("Setup module address succeeded"))
         );
     }

@@ -9,6 +9,7 @@ using RALROVO.Core.Gettext;
 using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 {
@@ -68,7 +69,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
             // count. Reading coils 10..17 sends offset 9 and count 8 as 00 09 00 08.
             byte[] request = new[]
             {
-                (byte) FunnelFunctionCode.ReadCoils,
+                (byte) ModbusDriverCommand.ReadCoil,
                 slaveAddress, 
                 (byte)(offset >> 8), (byte)offset,
                 (byte)(count >> 8), (byte)count
@@ -87,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             byte[] request = new[]
             {
-                (byte) FunnelFunctionCode.ReadInputDiscrete,
+                (byte) ModbusDriverCommand.ReadDiscInput,
                 slaveAddress, 
                 (byte)(offset >> 8), (byte)offset,
                 (byte)(count >> 8), (byte)count
@@ -106,7 +107,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             byte[] request = new[]
             {
-                (byte) FunnelFunctionCode.ReadOutputRegisters,
+                (byte) ModbusDriverCommand.ReadHoldRegister,
                 slaveAddress, 
                 (byte)(offset >> 8), (byte)offset,
                 (byte)(count >> 8), (byte)count
@@ -125,7 +126,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             byte[] request = new[]
             {
-                (byte) FunnelFunctionCode.ReadInputRegisters,
+                (byte) ModbusDriverCommand.ReadInputRegister,
                 slaveAddress, 
                 (byte)(offset >> 8), (byte)offset,
                 (byte)(count >> 8), (byte)count
@@ -145,7 +146,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
             // values need 6 + 1 + 1 = 8 bytes.
             byte[] request = new byte[6 + (values.Length / 8) + ((values.Length & 7) != 0 ? 1 : 0)];
 
-            request[0] = (byte)FunnelFunctionCode.WriteCoils;
+            request[0] = (byte)ModbusDriverCommand.WriteMultipleCoils;
             request[1] = slaveAddress;
             request[2] = (byte)(offset >> 8);
             request[3] = (byte)offset;
@@ -187,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
             
             byte[] request = new byte[6 + values.Length];
 
-            request[0] = (byte)FunnelFunctionCode.WriteMultipleRegisters;
+            request[0] = (byte)ModbusDriverCommand.WriteMultipleRegisters;
             request[1] = slaveAddress;
             request[2] = (byte)(offset >> 8);
             request[3] = (byte)offset;
@@ -210,7 +211,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             byte[] request = new byte[]
             {
-                (byte) FunnelFunctionCode.WriteCoil,
+                (byte) ModbusDriverCommand.WriteSingleCoil,
                 slaveAddress, 
                 (byte)(offset >> 8), (byte)offset,
                 (value ? (byte)0xFF : (byte)0), 0,
@@ -229,7 +230,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             byte[] request = new byte[]
             {
-                (byte) FunnelFunctionCode.WriteRegisters,
+                (byte) ModbusDriverCommand.WriteSingleRegister,
                 slaveAddress, 
                 (byte)(offset >> 8), (byte)offset,
                 (byte)(value >> 8), (byte)value

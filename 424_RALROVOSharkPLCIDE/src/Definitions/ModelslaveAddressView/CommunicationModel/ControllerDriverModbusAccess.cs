@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
             // be packed the way the driver expects for count items; its length is not checked
             // against count.
             byte[] cmd = new byte[6 + values.Length];
-            cmd[0] = (byte)ModbusDriverCommand.WriteCoil;
+            cmd[0] = (byte)ModbusDriverCommand.WriteMultipleCoils;
             cmd[1] = slaveAddress;
             cmd[2] = (byte)(starting >> 8);
             cmd[3] = (byte)(starting & 0xFF);
@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
         {
             ushort starting = (ushort)Math.Max(startingRegister - 1, 0);
             byte[] cmd = new byte[6 + values.Length];
-            cmd[0] = (byte)ModbusDriverCommand.WriteRegister;
+            cmd[0] = (byte)ModbusDriverCommand.WriteMultipleRegisters;
             cmd[1] = slaveAddress;
             cmd[2] = (byte)(starting >> 8);
             cmd[3] = (byte)(starting & 0xFF);
@@ -161,7 +161,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
 
             // A single coil goes through the same WriteCoil command as multiple coils, with the
             // count fixed at 1 and the state in the two trailing bytes.
-            byte[] cmd = { (byte)ModbusDriverCommand.WriteCoil,
+            byte[] cmd = { (byte)ModbusDriverCommand.WriteMultipleCoils,
                 slaveAddress,
                 (byte)(starting >> 8),  (byte)(starting & 0xFF),
                 0x00,                   0x01,
@@ -179,7 +179,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
 
             // A single register goes through the same WriteRegister command as multiple registers,
             // with the count fixed at 1 and the value sent big-endian.
-            byte[] cmd = { (byte)ModbusDriverCommand.WriteRegister,
+            byte[] cmd = { (byte)ModbusDriverCommand.WriteMultipleRegisters,
                 slaveAddress,
                 (byte)(starting >> 8),  (byte)(starting & 0xFF),
                 0x00,                   0x01,
@@ -272,14 +272,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
                     return ModbusDriverCommand.ReadDiscInput;
                 case ModbusFunctionCodeEnum.WriteSingleCoil:
                 case ModbusFunctionCodeEnum.WriteMultipleCoils:
-                    return ModbusDriverCommand.WriteCoil;
+                    return ModbusDriverCommand.WriteMultipleCoils;
                 case ModbusFunctionCodeEnum.ReadInputRegister:
                     return ModbusDriverCommand.ReadInputRegister;
                 case ModbusFunctionCodeEnum.ReadHoldingRegisters:
                     return ModbusDriverCommand.ReadHoldRegister;
                 case ModbusFunctionCodeEnum.WriteSingleRegister:
                 case ModbusFunctionCodeEnum.WriteMultipleRegisters:
-                    return ModbusDriverCommand.WriteRegister;
+                    return ModbusDriverCommand.WriteMultipleRegisters;
                 default:
                     throw new ArgumentException();
             }

@@ -126,8 +126,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
 									{
 										OptionGenerator = _ => new Boolean[] { true, false },
 										View = new EditablePropertyViewWrapper<Boolean>(
-											wrappee: new EnumeratedPropertyViewWrapper<Boolean>(
-												wrappee: new SimplePropertyView<Boolean>()
+											view: new EnumeratedPropertyViewWrapper<Boolean>(
+												view: new SimplePropertyView<Boolean>()
 											)
 										),
 										WriteabilityPredicate = _ => this.IsEditable,
@@ -205,8 +205,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
 					new SimplePropertyGridRules<Int32>()
 					{
 						View = new ValidatedPropertyViewWrapper<Int32>(
-							wrappee: new EditablePropertyViewWrapper<Int32>(
-								wrappee: new SimplePropertyView<Int32>()
+							view: new EditablePropertyViewWrapper<Int32>(
+								view: new SimplePropertyView<Int32>()
 							)
 						),
 						// Note: Checks that the order is complete and continuous (no doubles and such).

@@ -55,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
 						new SimplePropertyGridRules<T>()
 						{
 							View = new EditablePropertyViewWrapper<T>(
-								wrappee: new SimplePropertyView<T>()
+								view: new SimplePropertyView<T>()
 							),
 							WriteabilityPredicate = _ => m_Parent.IsEditable,
 							Sensitivity = (obj, action) => m_Parent.AddPropertyChangedHandler(_ => action(), nameof(m_Parent.Data), nameof(m_Parent.IsEditable), nameof(m_Parent.ByteOrder)),
@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
 						new SimplePropertyGridRules<ByteDisplayWrapper>()
 						{
 							View = new EditablePropertyViewWrapper<ByteDisplayWrapper>(
-								wrappee: new SimplePropertyView<ByteDisplayWrapper>()
+								view: new SimplePropertyView<ByteDisplayWrapper>()
 							),
 							WriteabilityPredicate = _ => m_Parent.IsEditable,
 							Sensitivity = (obj, action) => m_Parent.AddPropertyChangedHandler((target, propName) =>
