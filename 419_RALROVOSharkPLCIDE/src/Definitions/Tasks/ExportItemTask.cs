@@ -93,7 +93,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// One CSV line (the values joined by the separator, a null value as empty, then a line break) into
         /// the buffer, grown when too small; gives the number of characters written.
         /// </summary>
-        public static int FormatCsvToBuffer(ref char[] charBuffer, char columnSeparator, string[] values)
+        public static int FormatCsvToBuffer(ref char[] charBuffer, char columnSeparator, params string[] values)
         {
             var line = string.Join(columnSeparator.ToString(), values.Select(value => value ?? string.Empty)) + Environment.NewLine;
             if (charBuffer == null || charBuffer.Length < line.Length)

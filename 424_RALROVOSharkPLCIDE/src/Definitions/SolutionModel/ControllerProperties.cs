@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 (
                     "Controller.NetServerHostname",
                     null,
-                    @default: x => "localhost",
+                    initializer: x => "localhost",
                     flags: PropertyFlags.AttrPersisent | PropertyFlags.ControllerIndependent | PropertyFlags.PublicAccess
                 );
 
@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             (
                 "Controller.NetServerPort",
                 0,
-                @default: x => 12350,
+                initializer: x => 12350,
                 flags: PropertyFlags.AttrPersisent | PropertyFlags.ControllerIndependent | PropertyFlags.PublicAccess
             );
 

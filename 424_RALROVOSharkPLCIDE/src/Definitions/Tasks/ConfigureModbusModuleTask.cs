@@ -24,8 +24,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         [TaskBundle]
         public static readonly TaskBundleDefinition<TaskBundleParameters, ErrorCodes, Tuple<ConfigureModbusModuleResult>> Bundle =
             new TaskBundleDefinition<TaskBundleParameters, ErrorCodes, Tuple<ConfigureModbusModuleResult>>(
-                taskId: ConfigureModbusModuleBundleKey,
-                bundleId: ConfigureModbusModuleBundleKey);
+                starttask: ConfigureModbusModuleBundleKey,
+                resultTask: ConfigureModbusModuleBundleKey);
 
         /// <summary>
         /// Writes query based on prototype assigned parameters into the MODBUS device

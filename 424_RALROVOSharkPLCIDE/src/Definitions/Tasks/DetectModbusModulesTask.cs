@@ -25,8 +25,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         [TaskBundle]
         public static readonly TaskBundleDefinition<TaskBundleParameters, ErrorCodes, Tuple<DetectModbusModulesResult>> Bundle =
             new TaskBundleDefinition<TaskBundleParameters, ErrorCodes, Tuple<DetectModbusModulesResult>>(
-                taskId: DetectModbusModulesBundleKey,
-                bundleId: DetectModbusModulesBundleKey);
+                starttask: DetectModbusModulesBundleKey,
+                resultTask: DetectModbusModulesBundleKey);
 
         [Task(DetectModbusModulesBundleKey)]
 		static ErrorCodes DetectModbusModulesImpl(DetectModbusModulesResult param)

@@ -88,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 }, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None, GT._("Error during register export"),
                     (option, e) =>
                     {
-                        if ( option == ExceptionHandlingOption.Fail )
+                        if ( option == ExceptionHandlingOption.Throw )
                         {
                             // This rethrows with the original stack, so the failure reaches the
                             // catch below and is reported to the user. Other options let
@@ -101,8 +101,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // The notification is posted to the UI context, because the dialog has to be shown
                 // there and not on the task's thread.
-                GlobalContext.UIContext.Post(state => DialogLogicExtension.Show(new NotificationDialog(e.Message),
-                    GT._("Export of Registers to file failed")), null);
+                GlobalContext.UIContext.Post(state => DialogLogicExtension.Show(new NotificationDialog(e.Message, null, null),
+                    GT._("Export of Registers to file failed"), null, null), null);
                 completionStatus = TaskOperationResult.Fail;
             }
             // The status is set to exactly 50 whether the register export succeeded, failed or had
@@ -138,7 +138,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 }, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None, GT._("Error during register export"),
                     (option, e) =>
                     {
-                        if ( option == ExceptionHandlingOption.Fail )
+                        if ( option == ExceptionHandlingOption.Throw )
                         {
                             ExceptionDispatchInfo.Capture(e).Throw();
                         }
@@ -146,8 +146,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             catch ( Exception e )
             {
-                GlobalContext.UIContext.Post(state => DialogLogicExtension.Show(new NotificationDialog(e.Message),
-                    GT._("Export of Coils to file failed")), null);
+                GlobalContext.UIContext.Post(state => DialogLogicExtension.Show(new NotificationDialog(e.Message, null, null),
+                    GT._("Export of Coils to file failed"), null, null), null);
                 completionStatus = TaskOperationResult.Fail;
             }
 
@@ -261,7 +261,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return string.Empty;
             }
 
-            return (variable.VarPersistency == Variable.Persistency.RETAIN).ToString();
+            return (variable.VarPersistency == Variable.Persistency.Retain).ToString();
         }
         /// <summary>
         /// This holds the separator and encoding chosen for the export. The same value is used for

@@ -216,7 +216,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // The captured contexts are owned by the refactor callback once it runs. If
                     // the callback never runs, clearContext stays true and they are released below
                     // instead.
-                    var contexts = ActivityContext.CaptureSupporting(ActivityContext.Current);
+                    var contexts = RALROVO.ApplicationModel.ActivityContext.CaptureSupporting(RALROVO.ApplicationModel.ActivityContext.Current);
                     bool clearContext = true;
                     using var mre = new ManualResetEventSlim();
                     // This is an async lambda, so SendInContext may return at the first await. mre
@@ -684,7 +684,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 GlobalContext.UIContext.Post(a =>
                     {
-                        new NotificationDialog(e.Message).Show(GT._("Import of modbus server device from file failed"));
+                        DialogLogicExtension.Show(new NotificationDialog(e.Message, null, null), GT._("Import of modbus server device from file failed"), null, null);
                     });
                 return false;
             }

@@ -356,7 +356,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             }
                             return null;
                         },
-                        SensitivityRefreshAction = SensitivityRefreshAction.ValueChanged,
+                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshValue,
                         Sensitivity = (obj, action) =>
                         {
                             if (obj is GenericParserParameters p)

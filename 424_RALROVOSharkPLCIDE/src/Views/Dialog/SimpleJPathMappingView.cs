@@ -207,7 +207,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			Type = typeReference;
             // Written to the field directly, so no change notification is raised. A null reference
             // gives an empty type string.
-            m_TypeString = (typeReference != null ? typeReference.FullNameIdentifier.Value : string.Empty);
+            m_TypeString = (typeReference != null ? ((RALROVO.SharkPLC.Compiler.Utilities.IIdentifier)typeReference.FullNameIdentifier).Value : string.Empty);
             
             m_CommValueType = commValueType;
 
@@ -313,11 +313,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                         // The row's own entry is excluded, so an unchanged name is not reported as
                         // a duplicate. Without an editor ancestor, the sibling check is skipped.
                         if (result.Item1 && parentEditor != null && parentEditor.TryGetDataPointFromName(actualName, out SimpleJPathMappingView mapping) && mapping != this)
-                            result = Tuple.Create(false, Gettext.GT._("Name is already in use"));
+                            result = Tuple.Create(false, RALROVO.Core.Gettext.GT._("Name is already in use"));
 
                         ProcessorTemplateEditorDialog parentProcessor = this.GetPredecessor<ProcessorTemplateEditorDialog>();
                         if (result.Item1 && parentProcessor != null && parentProcessor.IsNameInParentScope(actualName))
-                            result = Tuple.Create(false, Gettext.GT._("Name is already used in parent device"));
+                            result = Tuple.Create(false, RALROVO.Core.Gettext.GT._("Name is already used in parent device"));
 
 
                         if (result.Item1)
@@ -366,7 +366,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
                 case nameof(Type):
                     if (TypeError)
-                        yield return Gettext.GT._("Invalid type");
+                        yield return RALROVO.Core.Gettext.GT._("Invalid type");
                     break;
 
 

@@ -184,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             Name             = name;
             Type             = typeReference;
             // A null type reference shows as an empty type string, not as null.
-            m_TypeString     = typeReference != null ? typeReference.FullNameIdentifier.Value : string.Empty;
+            m_TypeString     = typeReference != null ? ((RALROVO.SharkPLC.Compiler.Utilities.IIdentifier)typeReference.FullNameIdentifier).Value : string.Empty;
             m_CommValueType  = commValueType;
             m_TypeSelectors  = typeSelectors;
 

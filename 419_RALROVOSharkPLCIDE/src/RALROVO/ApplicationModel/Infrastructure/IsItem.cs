@@ -7,7 +7,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
     /// Menu predicates matching a model item by its type id (beside IsMenuClass/IsClass), written
     /// from the menu definitions that name them.
     /// </summary>
-    public static class IsItem
+    public static partial class IsItem
     {
         public static MenuPredicate OfType( string typeid )
         {

@@ -195,7 +195,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                 IsNew = false;
                 Variable = variablePrototype.Reference.GetFullPath();
                 TypeReference = variablePrototype.Reference.Element?.Type?.GetRef();
-                TypeString = TypeReference?.FullNameIdentifier.Value;
+                TypeString = (TypeReference?.FullNameIdentifier as IIdentifier)?.Value;
                 // Retain is true only when the referenced element, or its variable parent, is a
                 // Variable with retain persistency.
                 Retain = (variablePrototype.Reference.Element?.VariableParentOrSelf as Variable)?.VarPersistency == Compiler.STLib.Variable.Persistency.Retain;
@@ -223,7 +223,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                     VariableReference = declaredVariable;
                     Variable = declaredVariable.GetFullPath();
                     TypeReference = declaredVariable.Element?.Type?.GetRef();
-                    TypeString = TypeReference?.FullNameIdentifier?.Value;
+                    TypeString = (TypeReference?.FullNameIdentifier as IIdentifier)?.Value;
                 }
                 else
                 {

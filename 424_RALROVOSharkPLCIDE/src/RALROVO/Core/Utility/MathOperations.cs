@@ -1,0 +1,20 @@
+using System;
+
+namespace RALROVO.Core.Utility
+{
+    /// <summary>
+    /// issue 17 (written from its callers, the value-list upload and download tasks' progress): a value held
+    /// within [min, max].
+    /// </summary>
+    public static class MathOperations
+    {
+        public static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
+        {
+            if (value.CompareTo(min) < 0)
+                return min;
+            if (value.CompareTo(max) > 0)
+                return max;
+            return value;
+        }
+    }
+}
