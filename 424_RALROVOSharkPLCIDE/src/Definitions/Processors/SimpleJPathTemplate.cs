@@ -564,7 +564,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       // Return false if there is not a single array node in the stack
       int i = 0;
       // Keys are only suggested for values that sit somewhere below an array element.
-      for (; i < stack.Length && stack[i].Type != NameType.ArrayElement;)
+      for (; i < stack.Length && stack[i].Type != NameType.ArrayItem;)
       {
         i++;
       }
@@ -579,7 +579,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       i = 0;
       for (; i < stack.Length;)
       {
-        if (stack[i].Type == NameType.ArrayElement)
+        if (stack[i].Type == NameType.ArrayItem)
         {
           pathBuffer.Append("[*]");
         }
@@ -647,7 +647,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       {
         switch (stack[i].Type)
         {
-          case NameType.ArrayElement:
+          case NameType.ArrayItem:
             BuildArrayItemPattern(stack, i, document, keys, builder);
             break;
           case NameType.Property:

@@ -674,7 +674,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         // Rethrowing keeps the original stack trace. The outer catch then shows
                         // the message to the user on the UI context.
-                        if (option == ExceptionHandlingOption.Rethrow)
+                        if (option == ExceptionHandlingOption.Throw)
                         {
                             ExceptionDispatchInfo.Capture(exception).Throw();
                         }

@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Only direct children of the controller with item type "hw.server.channel" are
             // scanned; a channel must match both protocols and be enabled, otherwise it and
             // everything under it is left out of the deploy.
-            var channels = ((TreeModel)deployParams.Controller).Children.WhereIsItem<object>(itemType: "hw.server.channel")
+            var channels = ((TreeModel)deployParams.Controller).Children.WhereIsItem<object>(typeid: "hw.server.channel")
               .OfType<RALROVO.ApplicationModel.Infrastructure.Document.Item>().Where(x =>
               {
                   var isCorrectProtocolClient = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ChannelProperties.LinkProtocol.Get(x) == linkProtocolKey &&
@@ -75,7 +75,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // value is an empty array.
             for (int i = 0; i < channels.Length; i++)
             {
-                RALROVO.ApplicationModel.Infrastructure.Document.Item[] modbusSlaveDevices = ((TreeModel)channels[i]).Children.WhereIsItem<object>(itemType: "hw.server.device")
+                RALROVO.ApplicationModel.Infrastructure.Document.Item[] modbusSlaveDevices = ((TreeModel)channels[i]).Children.WhereIsItem<object>(typeid: "hw.server.device")
               .OfType<RALROVO.ApplicationModel.Infrastructure.Document.Item>().Where(x =>
               {
                   bool enabled = ItemProperties.EnabledProperty.Get(x);
@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     bool enabled = ItemProperties.EnabledProperty.Get(device);
                     if (enabled)
                     {
-                        var deviceDataPoint = ((TreeModel)device).Children.WhereIsItem<object>(itemType: "hw.server.datapoint")
+                        var deviceDataPoint = ((TreeModel)device).Children.WhereIsItem<object>(typeid: "hw.server.datapoint")
              .OfType<RALROVO.ApplicationModel.Infrastructure.Document.Item>().ToArray();
 
                         // Throws if one device Item sits under two channels, since the dictionary

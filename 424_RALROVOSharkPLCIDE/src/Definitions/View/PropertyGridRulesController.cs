@@ -190,7 +190,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 .WhereIsItem<object>("hw.server.datapoint")
                                 .OfType<Item>()
                                 .Where(dp => ((IEnumerable<DataPointParameters>)targets).Contains(DataPointProperties.DataPointParameters.Get(dp)))
-                                .Select(dp => dp.Parents().WhereIsItem<TreeModel>("controller").FirstOrDefault())
+                                .Select(dp => dp.Parents().WhereIsItem<object>("controller").FirstOrDefault())
                                 .Distinct()
                                 .OfType<Item>()
                                 .ToList();

@@ -339,7 +339,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 		{
 			// Repeated filter changes within 100 ms share the key, so they coalesce into one
 			// refresh.
-			global::RALROVO.Core.Utility.DelayedAction.Add("ModbusServerEditor_CoilsView_Filter", 100, delegate
+			global::RALROVO.Core.Extensions.DelayedAction.Add("ModbusServerEditor_CoilsView_Filter", 100, delegate
 			{
 				IssueViewCollRefresh();
 			});
@@ -349,7 +349,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 		{
 			// Uses a separate key from the filter, so sort and filter refreshes do not cancel each
 			// other.
-			global::RALROVO.Core.Utility.DelayedAction.Add("ModbusServerEditor_CoilsView_Sort", 100, delegate
+			global::RALROVO.Core.Extensions.DelayedAction.Add("ModbusServerEditor_CoilsView_Sort", 100, delegate
 			{
 				IssueViewCollRefresh();
 			});
