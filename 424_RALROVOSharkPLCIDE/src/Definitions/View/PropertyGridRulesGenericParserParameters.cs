@@ -76,7 +76,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         #region Parser parameters - Validators
 
         [Export(typeof(PropertyValueValidatorBase))]
-        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), ValidatorGroupList = new[] { "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup" })]
+        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), validatorKey: "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup")]
         static readonly PropertyValueValidatorBase m_ByteCountValidator = GenericParserParameters.ByteCountProperty.CreateValidator((target, value) =>
         {
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
@@ -90,7 +90,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         });
 
         [Export(typeof(PropertyValueValidatorBase))]
-        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), ValidatorGroupList = new[] { "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup" })]
+        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), validatorKey: "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup")]
         static readonly PropertyValueValidatorBase m_ByteOrderValidator = GenericParserParameters.ByteOrderProperty.CreateValidator((target, value) =>
         {
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
@@ -129,7 +129,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
 
         [Export(typeof(PropertyValueValidatorBase))]
-        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), ValidatorGroupList = new[] { "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup" })]
+        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), validatorKey: "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup")]
         static readonly PropertyValueValidatorBase m_StateMappingsValidator = GenericParserParameters.StateMappingsProperty.CreateValidator((target, value) =>
         {
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
@@ -162,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         });
 
         [Export(typeof(PropertyValueValidatorBase))]
-        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), ValidatorGroupList = new[] { "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup" })]
+        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), validatorKey: "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup")]
         static readonly PropertyValueValidatorBase m_PrefixValidator = GenericParserParameters.PrefixProperty.CreateValidator((target, value) =>
         {
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
@@ -177,7 +177,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         });
 
         [Export(typeof(PropertyValueValidatorBase))]
-        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), ValidatorGroupList = new[] { "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup" })]
+        [PropertyValueValidatorMetadata(typeof(GenericParserParameters), validatorKey: "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup")]
         static readonly PropertyValueValidatorBase m_SuffixValidator = GenericParserParameters.SuffixProperty.CreateValidator((target, value) =>
         {
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);

@@ -234,10 +234,10 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
             this.CommandList.AddRange(
                 new RoutedCommandModel<object>(AddressViewCommands.OpenPortMonitor, OpenPortMonitor, x => true),
                 new RoutedCommandModel<object>(SolutionItemCommands.AddDataPoint, this.AddDataBlock,
-                    x => this.IsModeCurrent(EditingModes.Default)
+                    x => EditingModes.Default.IsCurrent()
                          &&  (GlobalContext.CommandManager.IsInternalContext()
                          || !GlobalContext.CommandManager.IsActiveAnyCommand())),
-                new RoutedCommandModel<object>(BaseCommands.Collapse, this.Collapse, _ => this.IsModeCurrent(EditingModes.Default) && (GlobalContext.CommandManager.IsInternalContext() || !GlobalContext.CommandManager.IsActiveAnyCommand())),
+                new RoutedCommandModel<object>(BaseCommands.Collapse, this.Collapse, _ => EditingModes.Default.IsCurrent() && (GlobalContext.CommandManager.IsInternalContext() || !GlobalContext.CommandManager.IsActiveAnyCommand())),
                 new RoutedCommandModel<object>(AddressViewCommands.ToggleEditorLayout, this.ToggleEditorLayout, _ =>  true)
             );
         }

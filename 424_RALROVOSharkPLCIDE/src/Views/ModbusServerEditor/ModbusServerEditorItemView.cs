@@ -8,10 +8,15 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
     /// (written from its users, CoilsView/RegistersView and their grid rules, which read
     /// WrappedItem and IsSelected).
     /// </summary>
-    public class ModbusServerEditorItemView : ModelViewModel<Item>
+    public class ModbusServerEditorItemView : ModelViewModel<Item>, RALROVO.Controls.Wpf.IFocusSelectOnLoad
     {
         public ModbusServerEditorItemView(Item dataPoint) : base("MODBUSSERVER_EDITOR", dataPoint)
         {
         }
+
+        // Set by the lists when the row to select is not yet shown (as 255's server variable rows).
+        public bool FocusOnLoad { get; set; }
+
+        public bool SelectOnLoad { get; set; }
     }
 }
