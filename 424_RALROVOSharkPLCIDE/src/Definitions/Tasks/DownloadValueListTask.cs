@@ -152,7 +152,7 @@ public sealed class DownloadValueListTask
                     .Get(channelItem).Milliseconds;
 
                 var serialProtocol = SerialLineLinkProtocol.BaudRateProperty.Get(protocol);
-                var parity = SerialLineLinkProtocol.ParityProperty.Get(protocol) == ModbusSerialParity.None ? 0 : 1;
+                var parity = SerialLineLinkProtocol.ParityProperty.Get(protocol) == RALROVO.SharkPLC.ExecutableImage.Parity.None ? 0 : 1;
                 var stopBits = GetStopBitCount(protocol);
                 // Bits per character: one start bit, the data bits, an optional parity bit and the
                 // stop bits.

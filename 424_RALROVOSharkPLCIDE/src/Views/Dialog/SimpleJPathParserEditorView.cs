@@ -518,7 +518,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog {
             var match = type switch {
                 JsonLexer.HighlightType.Comment => "Comment",
                 JsonLexer.HighlightType.Number => "Number",
-                JsonLexer.HighlightType.FieldName => "FieldName",
+                JsonLexer.HighlightType.PropertyName => "FieldName",
                 JsonLexer.HighlightType.Punctuation => "Punctuation",
                 JsonLexer.HighlightType.String => "String",
                 JsonLexer.HighlightType.Null => "Null",
@@ -527,7 +527,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog {
             };
             color = match == null ? null : m_InnerDefinition?.GetNamedColor(match);
             if(color != null) {
-                if(keyType != SimpleJPathTemplate.KeyType.None && type == JsonLexer.HighlightType.FieldName) {
+                if(keyType != SimpleJPathTemplate.KeyType.None && type == JsonLexer.HighlightType.PropertyName) {
                     var cacheKey = keyType switch {
                         SimpleJPathTemplate.KeyType.SuggestedKey => "SuggestedKey",
                         SimpleJPathTemplate.KeyType.UsedKey => "UsedKey",

@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
         [ItemDefinition]
         [Definition(typeof(Type))]
         static readonly MetadataDefinition m_ScanEndpointListViewMetadata = MetadataDefinition.Create(typeof(ScanEndpointListView),
-            MetadataProperties.Sort, new SortBase[]
+            RALROVO.SharkPLC.IDE.Definitions.MetadataProperties.Sort, new SortBase[]
             {
                 new Sort<string>(x => (((ScanEndpointView)x).Address, true))
                 {
