@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Controls.Adapters
             {
                 // Posted to the UI context so the position is read after the caret change has
                 // settled.
-                GlobalContext.UIContext.Post(_ => UpdatePosition(editorView, editor));
+                GlobalContext.UIContext.Post(_ => UpdatePosition(editorView, editor), null);
             }
 
             EventHandler caret_PositionChangedHandler = (s, e) => updateLocation();

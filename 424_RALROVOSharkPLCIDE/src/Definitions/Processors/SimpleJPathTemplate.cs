@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
 
     public void ReadFrom(IReader reader)
     {
-      string serialized = reader.ReadValueAsElement<string>(SerializationNamespace, "template");
+      string serialized = reader.ReadValueAsElement<string>(SerializationNamespace, "template", null);
       if (!string.IsNullOrEmpty(serialized))
       {
         // A template that cannot be deserialized loads as Empty.

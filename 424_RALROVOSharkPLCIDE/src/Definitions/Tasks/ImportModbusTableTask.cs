@@ -685,7 +685,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 GlobalContext.UIContext.Post(a =>
                     {
                         DialogLogicExtension.Show(new NotificationDialog(e.Message, null, null), GT._("Import of modbus server device from file failed"), null, null);
-                    });
+                    }, null);
                 return false;
             }
             
