@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
 					}, null);
 
 					//open portmonitor view (is a bit ugly but fasters opening)
-					await view.InvokeIfCan(AddressViewCommands.OpenPortMonitor);
+					await view.InvokeIfCan(AddressViewCommands.OpenPortMonitor, null);
 				}
 			},
 			(channel, par) => true);
