@@ -129,7 +129,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                          }
                          else if (typeId == "dataSource")
                          {
-                             rootNodeChildren = ((BaseChildWrapper)VariableDialogManager.Current.BuildCategoricalVariableTreeForDataSource(controller)).Children;
+                             rootNodeChildren = ((BaseChildWrapper)VariableDialogManager.Current.BuildCategoricalVariableTreeForDataSource(controller, null)).Children;
                          }
 
                          Option<IEnumerable<Tuple<VariableModelReference, LibraryElementReference>>> result = await AddDataPointDialog.Create

@@ -474,7 +474,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         {
                             // The dialog works on the parent target of the grid entry, not on the
                             // data point parameters themselves.
-                            var items = SimplePropertyGrid.UnwrapTarget(SimplePropertyGrid.TryGetParentTarget(t, out var parent) ? parent.Item2 : null);
+                            var items = SimplePropertyGrid.UnwrapTarget(SimplePropertyGrid.TryGetParentTarget(t) is { } parent ? parent.Item2 : null);
 
                             if (items != null)
                             {
@@ -492,7 +492,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     IDialogItemWrapperWithChildren itemModel =
                                         owner?.TypeId switch
                                         {
-                                            "dataSource" => VariableDialogManager.Current.BuildCategoricalVariableTreeForDataSource(owner),
+                                            "dataSource" => VariableDialogManager.Current.BuildCategoricalVariableTreeForDataSource(owner, null),
                                             "controller" => VariableDialogManager.Current.BuildCategoricalVariableTreeForController(owner),
 
                                             _ => null
