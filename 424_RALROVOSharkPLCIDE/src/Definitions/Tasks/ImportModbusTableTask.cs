@@ -1387,7 +1387,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// </summary>
         private static void EmitWarning(string text, Item? device, Item? datapoint = null)
         {
-            CommonTaskHelpers.EmitWarning(new()
+            CommonTaskHelpers.EmitWarning(new CommonTraceEntryContent()
             {
                 Category = TraceCategory,
                 Item = device,

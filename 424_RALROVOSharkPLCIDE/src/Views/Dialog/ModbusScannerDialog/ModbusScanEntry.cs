@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog
             Address = readFunctionParameters.SlaveAddress;
             // The request offset is zero-based, while the log shows element numbers from one: an
             // offset of 0 is logged as element 1.
-            StartingElement = readFunctionParameters.StartingElementOffset + 1;
+            StartingElement = (uint)(readFunctionParameters.StartingElementOffset + 1);
             ElementCount = readFunctionParameters.ElementCount;
             // Placeholder shown until a response is set; the log keeps the text at the time the
             // entry was added.
