@@ -58,26 +58,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         {
             switch (type)
             {
-                case ExecutableImage.MessageProcessors.ParserType.FloatingPointParser:
+                case ExecutableImage.MessageProcessors.ParserType.FloatingPoint:
                     return CreatePreview(prefix, CreateFloatValue(minLength, decimalPlaces, forceSign), suffix, automatedSpaces);
-                case ExecutableImage.MessageProcessors.ParserType.IntegerParser:
+                case ExecutableImage.MessageProcessors.ParserType.Integer:
                     return CreatePreview(prefix, CreateIntvalue(minLength,forceSign), suffix, automatedSpaces);
-                case ExecutableImage.MessageProcessors.ParserType.HexadecimalParser:
+                case ExecutableImage.MessageProcessors.ParserType.Hexadecimal:
                     return CreatePreview(prefix, CreateHexValue(minLength,upperCase,hexPrefix), suffix, automatedSpaces);
                 case ExecutableImage.MessageProcessors.ParserType.DummyParser:
                     // The dummy formatter always previews as the fixed placeholder, whatever the
                     // length settings are.
                     return CreatePreview(prefix, "###", suffix, automatedSpaces);
-                case ExecutableImage.MessageProcessors.ParserType.DateParser:
-                case ExecutableImage.MessageProcessors.ParserType.DateTimeParser:
-                case ExecutableImage.MessageProcessors.ParserType.TimeParser:
+                case ExecutableImage.MessageProcessors.ParserType.Date:
+                case ExecutableImage.MessageProcessors.ParserType.DateTime:
+                case ExecutableImage.MessageProcessors.ParserType.Time:
                     // Date and time formatters preview as their raw format string. With no prefix
                     // or suffix, a null format string is returned unchanged.
                     return CreatePreview(prefix, formatString, suffix, automatedSpaces);
                 case ExecutableImage.MessageProcessors.ParserType.None:
-                case ExecutableImage.MessageProcessors.ParserType.BlobParser:
+                case ExecutableImage.MessageProcessors.ParserType.LocalBlob:
                 case ExecutableImage.MessageProcessors.ParserType.BoolParser:
-                case ExecutableImage.MessageProcessors.ParserType.StateMappingParser:
+                case ExecutableImage.MessageProcessors.ParserType.Mapping:
                 default:
                     return String.Empty;
             }
@@ -255,11 +255,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
             switch (value)
             {
                 case ExecutableImage.MessageProcessors.ParserType.None:
-                case ExecutableImage.MessageProcessors.ParserType.BlobParser:
+                case ExecutableImage.MessageProcessors.ParserType.LocalBlob:
                     return true;
-                case ExecutableImage.MessageProcessors.ParserType.DateParser:
-                case ExecutableImage.MessageProcessors.ParserType.DateTimeParser:
-                case ExecutableImage.MessageProcessors.ParserType.TimeParser:
+                case ExecutableImage.MessageProcessors.ParserType.Date:
+                case ExecutableImage.MessageProcessors.ParserType.DateTime:
+                case ExecutableImage.MessageProcessors.ParserType.Time:
                     {
                         // The date and time formatters require an ElementaryType. Any other
                         // element kind is rejected even if it describes a time type.
@@ -272,11 +272,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                         }
                         return false;
                     }
-                case ExecutableImage.MessageProcessors.ParserType.IntegerParser:
-                case ExecutableImage.MessageProcessors.ParserType.FloatingPointParser:
-                case ExecutableImage.MessageProcessors.ParserType.HexadecimalParser:
+                case ExecutableImage.MessageProcessors.ParserType.Integer:
+                case ExecutableImage.MessageProcessors.ParserType.FloatingPoint:
+                case ExecutableImage.MessageProcessors.ParserType.Hexadecimal:
                 case ExecutableImage.MessageProcessors.ParserType.DummyParser:
-                case ExecutableImage.MessageProcessors.ParserType.StateMappingParser:
+                case ExecutableImage.MessageProcessors.ParserType.Mapping:
                 case ExecutableImage.MessageProcessors.ParserType.BoolParser:
                     // The numeric, bool, dummy and state-mapping formatters accept only integer,
                     // real or bool types.
@@ -298,7 +298,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         {
             switch (value)
             {
-                case ExecutableImage.MessageProcessors.ParserType.StateMappingParser:
+                case ExecutableImage.MessageProcessors.ParserType.Mapping:
                     return true;
                 default:
                     return false;

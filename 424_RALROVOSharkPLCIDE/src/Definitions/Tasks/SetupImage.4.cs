@@ -28,10 +28,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 				var groupType = DataPointProperties.GroupTypeProperty.Get(dataPoint);
 				// Stays null when the group type is neither Write nor Read.
 				string[] revVariables = null;
-				if (groupType == GroupTypeEnum.Write) {
+				if (groupType == GroupTypeEnum.WriteOnly) {
 					revVariables = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
 				}
-				if (groupType == GroupTypeEnum.Read) {
+				if (groupType == GroupTypeEnum.ReadOnly) {
 					revVariables = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
 				}
 				//variable address
@@ -82,7 +82,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 				var bytesCount = GetBytesCount(ModbusGroupParameters.ElementQuantityProperty.Get(modbusGroup), functionCode);
 				// A function code that contradicts the group direction aborts this data point by
 				// exception instead of only emitting an error.
-				if (groupType == GroupTypeEnum.Read)
+				if (groupType == GroupTypeEnum.ReadOnly)
 				{
 					if (functionCode == ModbusFunctionCodeEnum.WriteSingleCoil ||
 						functionCode == ModbusFunctionCodeEnum.WriteMultipleCoils ||

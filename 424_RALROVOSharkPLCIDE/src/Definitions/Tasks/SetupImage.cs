@@ -294,7 +294,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                         switch (groupTypeEnum)
                         {
-                            case GroupTypeEnum.ForwardOnly:
+                            case GroupTypeEnum.ReadOnly:
                                 var roG = new ReadOnlyVariableGroup(
                                     channelSection.ClientDriverSection,
                                     samplingInterval,
@@ -312,7 +312,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 group = roG;
 
                                 break;
-                            case GroupTypeEnum.FeedbackOnly:
+                            case GroupTypeEnum.WriteOnly:
                                 bool changesOnly = GroupParameters.ChangesOnlyProperty.Get(groupParameters);
                                 bool doLogicalOr = GroupParameters.DoLogicalOrOverlapped.Get(groupParameters);
 
@@ -370,11 +370,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Feedback groups take the reverse user mappings and forward groups take the forward
             // ones. For other types the mapping stays null. The indexer requires a binding entry
             // for the datapoint.
-            if (groupType == GroupTypeEnum.FeedbackOnly)
+            if (groupType == GroupTypeEnum.WriteOnly)
             {
                 user_mapped_variables = deployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
             }
-            if (groupType == GroupTypeEnum.ForwardOnly)
+            if (groupType == GroupTypeEnum.ReadOnly)
             {
                 user_mapped_variables = deployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
             }
