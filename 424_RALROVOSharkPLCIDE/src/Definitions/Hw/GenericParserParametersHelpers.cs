@@ -172,11 +172,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 
             switch (prefix)
             {
-                case ExecutableImage.MessageProcessors.Parsers.HexadecimalParser.HexPrefix.CSharpStyle:
+                case ExecutableImage.MessageProcessors.Parsers.HexadecimalParser.HexPrefix.LowerCase:
                     value[offset++] = '0';
                     value[offset++] = 'x';
                     break;
-                case ExecutableImage.MessageProcessors.Parsers.HexadecimalParser.HexPrefix.CppStyle:
+                case ExecutableImage.MessageProcessors.Parsers.HexadecimalParser.HexPrefix.UpperCase:
                     value[offset++] = '0';
                     value[offset++] = 'X';
                     break;

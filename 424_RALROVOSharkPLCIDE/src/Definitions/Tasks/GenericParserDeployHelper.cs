@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {
             switch (type)
             {
-                case ParserType.FormatStringDate:
+                case ParserType.Date:
                     switch (ch)
                     {
                         case 'y':
@@ -90,7 +90,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             return 2;
                     }
                     break;
-                case ParserType.FormatStringTimeSpan:
+                case ParserType.Time:
                     switch (ch)
                     {
                         case 'd':
@@ -106,7 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             return 100;
                     }
                     break;
-                case ParserType.FormatStringDateTime:
+                case ParserType.DateTime:
                     switch (ch)
                     {
                         case 'y':
