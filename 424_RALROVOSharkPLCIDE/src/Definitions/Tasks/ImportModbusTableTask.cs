@@ -216,7 +216,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // The captured contexts are owned by the refactor callback once it runs. If
                     // the callback never runs, clearContext stays true and they are released below
                     // instead.
-                    var contexts = ActivityContext.CaptureSupporting(ActivityContext.Current);
+                    var contexts = RALROVO.ApplicationModel.ActivityContext.CaptureSupporting(RALROVO.ApplicationModel.ActivityContext.Current);
                     bool clearContext = true;
                     using var mre = new ManualResetEventSlim();
                     // This is an async lambda, so SendInContext may return at the first await. mre
@@ -674,7 +674,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         // Rethrowing keeps the original stack trace. The outer catch then shows
                         // the message to the user on the UI context.
-                        if (option == ExceptionHandlingOption.Rethrow)
+                        if (option == ExceptionHandlingOption.Throw)
                         {
                             ExceptionDispatchInfo.Capture(exception).Throw();
                         }
@@ -684,8 +684,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 GlobalContext.UIContext.Post(a =>
                     {
-                        new NotificationDialog(e.Message).Show(GT._("Import of modbus server device from file failed"));
-                    });
+                        DialogLogicExtension.Show(new NotificationDialog(e.Message, null, null), GT._("Import of modbus server device from file failed"), null, null);
+                    }, null);
                 return false;
             }
             
@@ -1387,7 +1387,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// </summary>
         private static void EmitWarning(string text, Item? device, Item? datapoint = null)
         {
-            CommonTaskHelpers.EmitWarning(new()
+            CommonTaskHelpers.EmitWarning(new CommonTraceEntryContent()
             {
                 Category = TraceCategory,
                 Item = device,
