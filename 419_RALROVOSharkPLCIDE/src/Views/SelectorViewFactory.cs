@@ -21,26 +21,23 @@ namespace RALROVO.SharkPLC.IDE.Views
     public static partial class SelectorViewFactory
     {
         /// <summary>Every variable the type manager knows (a data-triggered task's variables).</summary>
-        public static ISelectorView<LibraryElementView> VariableViewSelector => CreateLibraryElement(() => TypeManager.Current.Variables);
+        public static ISelectorView<LibraryElementView> VariableViewSelector => LibraryElementViewSelector(() => TypeManager.Current.Variables);
 
         /// <summary>The global variables.</summary>
         public static ISelectorView<LibraryElementView> GlobalVariableViewSelector
-            => CreateLibraryElement(() => TypeManager.Current.Variables.OfType<Variable>().Where(v => v.VarKind == Variable.Kind.Global));
+            => LibraryElementViewSelector(() => TypeManager.Current.Variables.OfType<Variable>().Where(v => v.VarKind == Variable.Kind.Global));
 
         /// <summary>The BOOL variables (the other task triggers).</summary>
         public static ISelectorView<LibraryElementView> BoolVariableViewSelector
-            => CreateLibraryElement(() => TypeManager.Current.Variables.OfType<Variable>().Where(v => v.Type?.GetTypeBaseType() == ElementaryType.Bool));
+            => LibraryElementViewSelector(() => TypeManager.Current.Variables.OfType<Variable>().Where(v => v.Type?.GetTypeBaseType() == ElementaryType.Bool));
 
         /// <summary>The programs (a task's programs to run).</summary>
-        public static ISelectorView<LibraryElementView> ProgramViewSelector => CreateLibraryElement(() => TypeManager.Current.Calls.OfType<Program>());
+        public static ISelectorView<LibraryElementView> ProgramViewSelector => LibraryElementViewSelector(() => TypeManager.Current.Calls.OfType<Program>());
 
         /// <summary>The solution's controllers.</summary>
-        public static ISelectorView<Item> ControllerSelector => new SelectorView<Item>(x => x.GetName())
-        {
-            ItemsSource = GlobalContext.LookupManager.GlobalLookup["solution_items"].OfType<Item>().Where(x => x.IsItem("controller")).ToArray()
-        };
+        public static ISelectorView<Item> ControllerSelector => new ItemSelectorView(x => x.IsItem("controller"));
 
-        private static ISelectorView<LibraryElementView> CreateLibraryElement(Func<IEnumerable<LibraryElement>> elements)
+        private static ISelectorView<LibraryElementView> LibraryElementViewSelector(Func<IEnumerable<LibraryElement>> elements)
         {
             return new SelectorView<LibraryElement>(x => x.NameIdentifier.Value) { ItemsSource = elements().ToArray() }.ToViewSelector().Value;
         }
