@@ -261,9 +261,9 @@ namespace RALROVO.SharkPLC.NetDriver.Engine
       try
       {
         m_StateMachine.SetState(ServerState.Stopping);
-        // Throws when no engine exists; the catch then reports StopError, though the cache is
-        // still cleared.
-        await m_CommunicationEngine.Stop();
+        // With no image loaded there is no engine to stop.
+        if (m_CommunicationEngine != null)
+          await m_CommunicationEngine.Stop();
         m_StateMachine.SetState(ServerState.Ready);
         return true;
       }

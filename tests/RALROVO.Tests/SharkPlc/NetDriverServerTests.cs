@@ -194,7 +194,7 @@ namespace RALROVO.Tests.SharkPlc
         }
         // Without an image the data channel answers "not complete", the signaling channel refuses a
         // step out of order (a segment before the upload starts); a channel asked with another
-        // protocol version gets "invalid version" and is closed.
+        // protocol version gets "invalid version" and is closed; stopping then ends cleanly.
         [Fact]
         public void ServerRefusesRequestsItsStateOrVersionDoNotAllow()
         {
@@ -228,6 +228,9 @@ namespace RALROVO.Tests.SharkPlc
                 server.Stop().Wait();
                 Directory.Delete(workDir, true);
             }
+            // A stop without an image ends cleanly: Ready, not StopError.
+            server.ValidStateForFunction(Function.Echo, out var state);
+            Assert.Equal(ServerState.Ready, state);
         }
     }
 }
