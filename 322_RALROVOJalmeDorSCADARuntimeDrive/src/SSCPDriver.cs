@@ -13,6 +13,7 @@ using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using System.Threading.Tasks;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using System.Threading;
+using static RALROVO.Core.Multithreading.AsyncSleep;
 
 using RALROVO.Drivers.SscpParser;
 

@@ -3186,7 +3186,9 @@ namespace RALROVO.Drivers.SscpParser
         {
             None = 0,
             FNV1Hash = 1,
-            ModbusCrc16 = 2
+            ModbusCrc16 = 2,
+            // issue 33: the SSCP driver's (322) name
+            ModbusCrc = ModbusCrc16
         }
 
         private UInt16 m_MaxClientDataSize;

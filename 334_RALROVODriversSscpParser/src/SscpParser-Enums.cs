@@ -31,6 +31,10 @@ namespace RALROVO.Drivers.SscpParser
         TooManyFiles                = 0x0000a,
         FileTooBig                  = 0x0000b,
         ExportTooBig                = 0x0000c,
+        // issue 33: the SSCP driver's (322) own failures: a file-transfer chunk unanswered after its retries, a reply it
+        // can't take (longer than its buffer, a file whose CRC doesn't match); client-side codes, the next free values
+        Timeout                     = 0x0000d,
+        InvalidDataFormat           = 0x0000e,
 
         /// <summary>
         /// Codes counting down from 0xFFFF make up a separate range.
@@ -101,6 +105,15 @@ namespace RALROVO.Drivers.SscpParser
         Async                       = 0x0011d,
 
         BusError                    = 0x00120,
+
+        // issue 33: the SSCP driver's (322) names. UserNotLogged is NotLogged (322 logs in again); MessageTooBig is
+        // DataTooLong, what this parser throws when a write doesn't fit one message (322 then sends the value as a file).
+        // A device's "no direct RAM access" (322 then reads the values as the file /var/direct) and "message lost or
+        // corrupt" (322 then logs in with a lower protocol version) are in no part: new values after the last device code
+        UserNotLogged               = NotLogged,
+        MessageTooBig               = DataTooLong,
+        NoDirectRamAccess           = 0x00122,
+        NetMsgLostOrCorrupt         = 0x00123,
     };
 
     /// <summary>
@@ -510,7 +523,17 @@ namespace RALROVO.Drivers.SscpParser
         TaskIdPresent                       = 0x10,
         WriteLargeData                      = 0x20,
         UseVmUid                            = 0x40,
-        UseOffsetAndLength                  = 0x80
+        UseOffsetAndLength                  = 0x80,
+
+        // issue 33: the SSCP driver's (322) names. None is the plain read (no mode, no option). TryToReadViaDirect is
+        // UseOffsetAndLength: 322 sets it for variables at a nonzero offset and counts 12 request bytes a variable (uid,
+        // offset, length). TryToWriteViaDirect is WriteLargeData: 322 first sends the value as the file /var/direct, and
+        // the write then carries no data. AuthorizeChange (on each write of 322) is in no part: the one free bit between
+        // the modes and the option bits; this parser writes it and reads nothing from it
+        None                                = GetAllValues,
+        TryToReadViaDirect                  = UseOffsetAndLength,
+        TryToWriteViaDirect                 = WriteLargeData,
+        AuthorizeChange                     = 0x08
     };
 
     public enum LicenseStatus

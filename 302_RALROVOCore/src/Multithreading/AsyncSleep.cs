@@ -195,6 +195,11 @@ namespace RALROVO.Core.Multithreading
                 }
             }
 
+            /// <summary>
+            /// Sleeps this sleeper on the shared 50 ms time base (the SSCP driver 322 pauses so between requests).
+            /// </summary>
+            public Task Sleep(int timeout) => RALROVO.SCADA.Shared.Runtime.AsyncSleepHelper.TimeBase50ms.Sleep(this, timeout);
+
             public Sleeper GetAwaiter() { return this; }
             public bool IsCompleted { get { return false; } }
 

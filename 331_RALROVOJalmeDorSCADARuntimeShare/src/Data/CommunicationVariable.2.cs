@@ -83,6 +83,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		NotConnected = Bad | CommError,
 		// The SNMP driver's (107) names: a failed link, a value not known to be good.
 		Comm_FAILURE = CommError,
+		// The SSCP driver's (322) name.
+		ErrorComm = CommError,
 		// The OPC DA driver's (091) names.
 		CommunicationError = Bad | CommError, LogicOverriden = Manual, OutOfServiceLowLimitViolation = Bad, SensorFailure = Bad
 	}

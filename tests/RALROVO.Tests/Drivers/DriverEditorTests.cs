@@ -136,7 +136,7 @@ namespace RALROVO.Tests.Drivers
                 "FroniusEditor", "JESYEditor", "KACOEditor", "KostalEditor", "LG_PI485Editor", "MastervoltEditor", "MelsecEditor", "ModbusEditor",
                 "PecontSSKEditor", "SinvertEditor", "SolarlogMeteoEditor", "SolarMaxEditor", "SolutronicEditor", "TelecontrolEditor",
                 "VantageEditor", "XtenderEditor", "BACNetEditor", "DALIEditor", "ElcorEditor", "HMP64MEditor", "LuxmateEditor",
-                "MBusEditor", "RcWeatherEditor", "StrikeEditor", "TecoEditor", "BKPrecisionEditor" }.ToHashSet());
+                "MBusEditor", "RcWeatherEditor", "StrikeEditor", "TecoEditor", "BKPrecisionEditor", "SSCPEditor" }.ToHashSet());
             // The AlvoTix native driver (108) lands beside the runtime host, not in plugins/Drivers.
             Assert.Equal("AlvoTixEditor", editors.GetEditor(new Guid("4C0D0305-0AFB-4fd1-BA99-52C4B885723A")).GetType().Name);
         }

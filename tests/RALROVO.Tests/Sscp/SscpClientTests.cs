@@ -21,14 +21,16 @@ namespace RALROVO.Tests.Sscp
         const byte Slave = 1;
 
         /// <summary>
-        /// An SSCP device stand-in: frames are slave byte, function and length words, data (no
-        /// checksum). It logs in admin/secret (MD5 of the password, as the client sends it), keeps
-        /// 4-byte variables by uid, answers reads and writes, and refuses other logins with
-        /// WrongLogin through the parser's own error response.
+        /// An SSCP device stand-in: frames are slave byte, function and length words, data and the
+        /// checksum the parser of the given type checks (replies carry none). It logs in admin/secret
+        /// (MD5 of the password, as the client sends it), keeps 4-byte variables by uid, answers reads and
+        /// writes, and refuses other logins with WrongLogin and a spoilt checksum with InvalidCrc through
+        /// the parser's own error response.
         /// </summary>
-        sealed class SscpPeer : IDisposable
+        internal sealed class SscpPeer : IDisposable
         {
             readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
+            readonly ProtocolParser m_Requests, m_Replies = new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.None);
             readonly Thread m_Thread;
             public readonly Dictionary<uint, byte[]> Variables = new Dictionary<uint, byte[]>();
             public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
@@ -36,8 +38,9 @@ namespace RALROVO.Tests.Sscp
             string m_Upload;
             public int Port => ((IPEndPoint)m_Listener.LocalEndpoint).Port;
 
-            public SscpPeer()
+            public SscpPeer(ProtocolParser.ChecksumType requests = ProtocolParser.ChecksumType.None)
             {
+                m_Requests = new ProtocolParser(512, new byte[] { Slave }, requests);
                 m_Listener.Start();
                 m_Thread = new Thread(Serve) { IsBackground = true };
                 m_Thread.Start();
@@ -56,9 +59,11 @@ namespace RALROVO.Tests.Sscp
                             while (ReadExactly(stream, frame, 0, 5))
                             {
                                 int len = (frame[3] << 8) | frame[4];
-                                if (!ReadExactly(stream, frame, 5, len))
+                                if (!ReadExactly(stream, frame, 5, len + m_Requests.GetFooterLength()))
                                     break;
-                                var reply = Answer(frame, (ushort)((frame[1] << 8) | frame[2]), 5, len);
+                                ushort function = (ushort)((frame[1] << 8) | frame[2]);
+                                var reply = m_Requests.CheckChecksum(frame, 0, 5 + len, 5 + len) ? Answer(frame, function, 5, len)
+                                    : m_Replies.CreateErrorResponse(function, ErrorCodes.InvalidCrc);
                                 stream.Write(reply, 0, reply.Length);
                             }
                         }
@@ -96,7 +101,7 @@ namespace RALROVO.Tests.Sscp
                         var login = ProtocolParser.ParseLoginMessage(1, f, 0);
                         var hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("secret"));
                         if (login.UserName != "admin" || !login.PasswordHash.SequenceEqual(hash))
-                            return new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.None).CreateErrorResponse(function, ErrorCodes.WrongLogin);
+                            return m_Replies.CreateErrorResponse(function, ErrorCodes.WrongLogin);
                         // version, max data size, rights, image guid
                         var data = new byte[20];
                         data[0] = 3; data[1] = 512 >> 8; data[2] = 512 & 255; data[3] = 0xFF;
@@ -129,7 +134,7 @@ namespace RALROVO.Tests.Sscp
                     case ProtocolParser.SscpFuncFinishDataSend:
                         var file = Files[m_Upload];
                         if (ModbusCrc.CalculateCrc(file, 0, file.Length) != BEConverter.GetUint16FromBuffer(f, at))
-                            return new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.None).CreateErrorResponse(function, ErrorCodes.WriteFailed);
+                            return m_Replies.CreateErrorResponse(function, ErrorCodes.WriteFailed);
                         return Reply(function, new byte[0]);
                     case ProtocolParser.SscpFuncInitiateDataReceive:
                         var download = Files[Encoding.UTF8.GetString(f, at + 1, f[at])];
