@@ -5,6 +5,7 @@ namespace RALROVO.Drivers.SscpClient
     // issue 18: the reboot the IDE's licensing dialog (273) sends after uploading a licence, written from that caller
     // through 334's system command (0x601, SystemCommand.WarmRestart, no parameter). 284/375 call a two-argument form
     // (header, bool) whose flag no part explains: not written.
+    // issue 27: the new image's acceptance the deploy task (340) asks for after uploading /sys/sexm, the same way.
     public abstract partial class SharkClient<T>
     {
         /// <summary>
@@ -14,8 +15,25 @@ namespace RALROVO.Drivers.SscpClient
         {
             lock (m_Lock)
             {
-                var parser = Exchange(header, p => p.CreateExecuteSystemCommandMessage(m_DataBuffer, 0, SystemCommand.WarmRestart, null, null));
+                var parser = ExchangeSystemCommand(header, SystemCommand.WarmRestart, null);
                 return parser.ProcessExecuteSystemCommandMessage(m_DataBuffer, 0);
+            }
+        }
+
+        /// <summary>
+        /// Asks the device to take the uploaded image (SystemCommand.AcceptNewImage). The flags go in
+        /// the command's parameter byte in their order, bit 0 upwards: online change, clear the retain
+        /// memory, keep the program running. No part shows the layout: it is chosen here. The device
+        /// answers OK (started) or an error, which surfaces as SscpErrorException.
+        /// </summary>
+        public bool AcceptNewImageV3(T header, bool onlineChange, bool clearRetain, bool keepRunning, out bool started)
+        {
+            byte parameter = (byte)((onlineChange ? 1 : 0) | (clearRetain ? 2 : 0) | (keepRunning ? 4 : 0));
+            lock (m_Lock)
+            {
+                var parser = ExchangeSystemCommand(header, SystemCommand.AcceptNewImage, parameter);
+                started = parser.ProcessExecuteSystemCommandMessage(m_DataBuffer, 0);
+                return started;
             }
         }
     }

@@ -38,7 +38,15 @@ namespace RALROVO.Drivers.SscpClient
             // Room for the data, a header, the function and length words and the footer.
             m_DataBuffer = new byte[maxDataSize + 64];
             ChangeTimeouts(sendTimeout, receiveTimeout);
+            TimeoutForSystemCommandExecution = receiveTimeout;
         }
+
+        /// <summary>
+        /// The receive timeout of a system command (the device may take long to carry one out, e.g.
+        /// accepting a new image); other requests keep the receive timeout. It starts as the receive
+        /// timeout given to the constructor; ChangeTimeouts leaves it.
+        /// </summary>
+        public TimeSpan TimeoutForSystemCommandExecution { get; set; }
 
         public IPlcEndpoint PlcEndpoint => m_PlcEndpoint;
 
@@ -80,6 +88,23 @@ namespace RALROVO.Drivers.SscpClient
             if (!ReceiveWholeFrameSynchronously(ref parser))
                 throw new SscpErrorException(ErrorCodes.NotAllDataReceived);
             return parser;
+        }
+
+        /// <summary>
+        /// Sends a system command and waits for its answer TimeoutForSystemCommandExecution long.
+        /// </summary>
+        private ProtocolParser ExchangeSystemCommand(T header, SystemCommand command, byte? parameter)
+        {
+            int receiveTimeout = m_ReceiveTimeoutMilliseconds;
+            m_ReceiveTimeoutMilliseconds = (int)TimeoutForSystemCommandExecution.TotalMilliseconds;
+            try
+            {
+                return Exchange(header, p => p.CreateExecuteSystemCommandMessage(m_DataBuffer, 0, command, parameter, null));
+            }
+            finally
+            {
+                m_ReceiveTimeoutMilliseconds = receiveTimeout;
+            }
         }
 
         /// <summary>

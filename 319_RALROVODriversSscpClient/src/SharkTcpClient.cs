@@ -93,6 +93,7 @@ namespace RALROVO.Drivers.SscpClient
                 try
                 {
                     m_Socket.ReceiveTimeout = m_ReceiveTimeoutMilliseconds;
+                    m_Stream.ReadTimeout = m_ReceiveTimeoutMilliseconds;
                     received = m_Stream.Read(m_DataBuffer, total, m_DataBuffer.Length - total);
                 }
                 catch (Exception e) when (e is ObjectDisposedException || e is IOException || e is SocketException || e is NullReferenceException)

@@ -31,6 +31,16 @@ namespace RALROVO.SharkPLC.ImageParser
 		Synchronized      = 1 << 26,
 		ProxyAddr         = 1 << 25,
 
-		SystemVmt         = 1 << 30
+		SystemVmt         = 1 << 30,
+
+		/// <summary>
+		/// issue 27: the bits the IDE's metadata export (340's SetupImage) tests to skip a variable: an
+		/// unnamed one, a resource's major part, a function-block instance (whose fields are skipped).
+		/// No part gives them: chosen on bits left free here and by the compiler's variable flags (6, 8,
+		/// 9, 12, 13); the parser passes the raw value through.
+		/// </summary>
+		Anonymous         = 1 << 16,
+		ResourceMajor     = 1 << 17,
+		fbinstance        = 1 << 18
 	}
 }

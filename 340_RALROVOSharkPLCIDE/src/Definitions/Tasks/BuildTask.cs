@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
+using RALROVO.Core.Platforms;
+using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
@@ -130,6 +133,64 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         Code = (int)message.Code
                     });
                 }
+                TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
+                return;
+            }
+
+            // issue 27: the module the deploy links (ModulePath) is the compiler's sasm.
+            FileInfo module = ModulePath(project);
+            FileAccessLock.CreateDirectory(module.Directory);
+            FileAccessLock.WriteTextSafe(module, string.Concat(results.Gold));
+        }
+
+        /// <summary>
+        /// issue 27: a project's module, bin\&lt;name&gt;.sasm beside its project file (as 419's rename
+        /// of a project deletes it).
+        /// </summary>
+        public static FileInfo ModulePath(object project)
+        {
+            var item = (Item)project;
+            return new FileInfo(Path.Combine(ItemProperties.DefinitionStreamDirectoryProperty.Get(item), "bin", ItemProperties.NameProperty.Get(item) + ".sasm"));
+        }
+
+        /// <summary>
+        /// issue 27: links the sasm modules into output (and output + "_stripped") with the linker
+        /// PathNames.LinkerPath (Tools\SharkLN.exe), an outside program that doesn't ship. Its command
+        /// line is chosen here: [-u] -le|-be -e entryPoints -o output modules..., run in directory.
+        /// A missing linker or one that exits other than 0 is reported (with what it wrote) and ends
+        /// the running task Failed.
+        /// </summary>
+        public static void LinkSASMTask(BuildTaskParameters param, bool allowUndefined, Endianness byteOrder, DirectoryInfo directory, FileInfo[] modules, FileInfo output, FileInfo entryPoints)
+        {
+            var linker = PathNames.LinkerPath;
+            if (!File.Exists(linker.FullName))
+            {
+                CommonTaskHelpers.EmitError(linker.Name, GT._("Linker {0} not found: the program can't be linked."), linker.FullName);
+                TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
+                return;
+            }
+            var arguments = (allowUndefined ? "-u " : "") + (byteOrder == Endianness.LittleEndian ? "-le" : "-be")
+                + $" -e \"{entryPoints.FullName}\" -o \"{output.FullName}\" " + string.Join(" ", modules.Select(m => $"\"{m.FullName}\""));
+            var start = new ProcessStartInfo(linker.FullName, arguments)
+            {
+                WorkingDirectory = directory.FullName,
+                UseShellExecute = false,
+                CreateNoWindow = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            using (var process = Process.Start(start))
+            {
+                var errors = process.StandardError.ReadToEndAsync();
+                string messages = process.StandardOutput.ReadToEnd() + errors.Result;
+                process.WaitForExit();
+                if (process.ExitCode == 0)
+                {
+                    TaskInstance.Current.OperationResult = TaskOperationResult.Succeeded;
+                    return;
+                }
+                foreach (var line in messages.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                    CommonTaskHelpers.EmitError(linker.Name, line);
                 TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
             }
         }

@@ -21,6 +21,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
 using static RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
+using SectionFlags = RALROVO.SharkPLC.ImageParser.Flags;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
