@@ -33,6 +33,9 @@ namespace RALROVO.Tests.Sscp
             public readonly Dictionary<uint, byte[]> Variables = new Dictionary<uint, byte[]>();
             public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
             public bool CorruptChunks;
+            /// <summary>System commands received (command, parameter byte); accepting takes AcceptTime.</summary>
+            public readonly List<Tuple<SystemCommand, byte>> SystemCommands = new List<Tuple<SystemCommand, byte>>();
+            public TimeSpan AcceptTime;
             string m_Upload;
             public int Port => ((IPEndPoint)m_Listener.LocalEndpoint).Port;
 
@@ -147,6 +150,17 @@ namespace RALROVO.Tests.Sscp
                         Array.Copy(source, from, chunk, 4, n);
                         if (CorruptChunks && n > 0) chunk[4] ^= 0xFF;
                         return Reply(function, chunk);
+                    case ProtocolParser.SscpFuncExecuteSystemCommand:
+                        var command = (SystemCommand)f[at];
+                        SystemCommands.Add(Tuple.Create(command, len > 1 ? f[at + 1] : (byte)0));
+                        // a new image is accepted only once one has been uploaded
+                        if (command == SystemCommand.AcceptNewImage)
+                        {
+                            if (!Files.ContainsKey("/sys/sexm"))
+                                return new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.None).CreateErrorResponse(function, ErrorCodes.NoSuchFile);
+                            Thread.Sleep(AcceptTime);
+                        }
+                        return Reply(function, new byte[0]);
                     default:
                         return Reply(function, new byte[0]);
                 }
@@ -202,6 +216,33 @@ namespace RALROVO.Tests.Sscp
                 // data spoilt on the way no longer fit the CRC the device announced
                 peer.CorruptChunks = true;
                 Assert.False(client.ReceiveData(Slave, "/sys/app", new System.IO.MemoryStream()));
+            }
+        }
+
+        // issue 27, job 4: the deploy's last step (340 DeployTask.UploadImageImpl) after uploading /sys/sexm: the
+        // system command's longer timeout, then AcceptNewImageV3 with its flags in the parameter byte
+        [Fact]
+        public void Uploaded_image_is_accepted_with_the_flags_within_the_system_command_timeout()
+        {
+            using (var peer = new SscpPeer())
+            using (var client = new SharkTcpClient(512, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(5)))
+            {
+                client.Connect(new TcpConnectionParameters("127.0.0.1", peer.Port, false, false));
+                Assert.True(client.LoginExtended(Slave, "admin", "secret", null));
+                // no image on the device yet: refused, as the deploy's catch reports it
+                var refused = Assert.Throws<SscpErrorException>(() => client.AcceptNewImageV3(Slave, false, true, false, out _));
+                Assert.Equal(ErrorCodes.NoSuchFile, refused.ErrorCode);
+
+                var image = new byte[700];
+                Assert.True(client.SendData(Slave, new System.IO.MemoryStream(image), "/sys/sexm", (uint)image.Length, DateTime.UtcNow, CancellationToken.None));
+                // the device takes longer than the receive timeout to accept
+                peer.AcceptTime = TimeSpan.FromSeconds(2);
+                client.TimeoutForSystemCommandExecution = TimeSpan.FromSeconds(40);
+                Assert.True(client.AcceptNewImageV3(Slave, true, false, true, out bool started));
+                Assert.True(started);
+                Assert.Equal(Tuple.Create(SystemCommand.AcceptNewImage, (byte)0x05), peer.SystemCommands.Last());
+                Assert.Equal(Tuple.Create(SystemCommand.AcceptNewImage, (byte)0x02), peer.SystemCommands.First());
+                client.Logout(Slave);
             }
         }
 

@@ -158,7 +158,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// PathNames.LinkerPath (Tools\SharkLN.exe), an outside program that doesn't ship. Its command
         /// line is chosen here: [-u] -le|-be -e entryPoints -o output modules..., run in directory.
         /// A missing linker or one that exits other than 0 is reported (with what it wrote) and ends
-        /// the running task Failed.
+        /// the running task Failed; a link that succeeds sets no result (the caller reads none as
+        /// success, and the task's result is written once).
         /// </summary>
         public static void LinkSASMTask(BuildTaskParameters param, bool allowUndefined, Endianness byteOrder, DirectoryInfo directory, FileInfo[] modules, FileInfo output, FileInfo entryPoints)
         {
@@ -185,10 +186,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 string messages = process.StandardOutput.ReadToEnd() + errors.Result;
                 process.WaitForExit();
                 if (process.ExitCode == 0)
-                {
-                    TaskInstance.Current.OperationResult = TaskOperationResult.Succeeded;
                     return;
-                }
                 foreach (var line in messages.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
                     CommonTaskHelpers.EmitError(linker.Name, line);
                 TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
