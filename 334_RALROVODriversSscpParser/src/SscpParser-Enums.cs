@@ -31,10 +31,10 @@ namespace RALROVO.Drivers.SscpParser
         TooManyFiles                = 0x0000a,
         FileTooBig                  = 0x0000b,
         ExportTooBig                = 0x0000c,
-        // issue 33: the SSCP driver's (322) own failures: a file-transfer chunk unanswered after its retries, a reply it
-        // can't take (longer than its buffer, a file whose CRC doesn't match); client-side codes, the next free values
-        Timeout                     = 0x0000d,
-        InvalidDataFormat           = 0x0000e,
+        // issue 33: the SSCP driver's (322) own failures: a file-transfer chunk unanswered after its tries is no response;
+        // a reply it can't take (longer than its buffer, a file whose CRC doesn't match) a client-side code, a new value
+        Timeout                     = NoResponse,
+        InvalidDataFormat           = 0x00014,
 
         /// <summary>
         /// Codes counting down from 0xFFFF make up a separate range.
@@ -109,11 +109,11 @@ namespace RALROVO.Drivers.SscpParser
         // issue 33: the SSCP driver's (322) names. UserNotLogged is NotLogged (322 logs in again); MessageTooBig is
         // DataTooLong, what this parser throws when a write doesn't fit one message (322 then sends the value as a file).
         // A device's "no direct RAM access" (322 then reads the values as the file /var/direct) and "message lost or
-        // corrupt" (322 then logs in with a lower protocol version) are in no part: new values after the last device code
+        // corrupt" (322 then logs in with a lower protocol version) are in no part: new device codes
         UserNotLogged               = NotLogged,
         MessageTooBig               = DataTooLong,
-        NoDirectRamAccess           = 0x00122,
-        NetMsgLostOrCorrupt         = 0x00123,
+        NoDirectRamAccess           = 0x0012e,
+        NetMsgLostOrCorrupt         = 0x0012f,
     };
 
     /// <summary>
@@ -528,12 +528,12 @@ namespace RALROVO.Drivers.SscpParser
         // issue 33: the SSCP driver's (322) names. None is the plain read (no mode, no option). TryToReadViaDirect is
         // UseOffsetAndLength: 322 sets it for variables at a nonzero offset and counts 12 request bytes a variable (uid,
         // offset, length). TryToWriteViaDirect is WriteLargeData: 322 first sends the value as the file /var/direct, and
-        // the write then carries no data. AuthorizeChange (on each write of 322) is in no part: the one free bit between
-        // the modes and the option bits; this parser writes it and reads nothing from it
+        // the write then carries no data. AuthorizeChange (on each write of 322) is in no part, and the modes (the low
+        // nibble, as RetrieveData reads it) and the options leave no bit for it: it adds nothing to the plain write
         None                                = GetAllValues,
         TryToReadViaDirect                  = UseOffsetAndLength,
         TryToWriteViaDirect                 = WriteLargeData,
-        AuthorizeChange                     = 0x08
+        AuthorizeChange                     = GetAllValues
     };
 
     public enum LicenseStatus

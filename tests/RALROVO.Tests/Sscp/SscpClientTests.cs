@@ -162,7 +162,7 @@ namespace RALROVO.Tests.Sscp
                         if (command == SystemCommand.AcceptNewImage)
                         {
                             if (!Files.ContainsKey("/sys/sexm"))
-                                return new ProtocolParser(512, new byte[] { Slave }, ProtocolParser.ChecksumType.None).CreateErrorResponse(function, ErrorCodes.NoSuchFile);
+                                return m_Replies.CreateErrorResponse(function, ErrorCodes.NoSuchFile);
                             Thread.Sleep(AcceptTime);
                         }
                         return Reply(function, new byte[0]);
