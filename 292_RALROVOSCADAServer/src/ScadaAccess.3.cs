@@ -107,7 +107,7 @@ namespace RALROVO.SCADA.Server
 			DateTime start = DateTime.UtcNow;
 			OperationContext operationContext = OperationContext.Current;
 			GlobalResponse<TResp> response = null;
-			DataTransmissionFormat dataFormat = DataTransmissionFormat.JSON;
+			DataTransmissionFormat dataFormat = DataTransmissionFormat.Json;
 			ServerCredentials credentials = default( ServerCredentials );
 			// Created before the try block so an error response can still be written to it.
 			Stream resultStream = WebServerUtilities.CreateWebRequestResultStream( operationContext );
@@ -119,11 +119,11 @@ namespace RALROVO.SCADA.Server
 				RestUtils.CheckReqParams( requestStream, format, ref dataFormat );
 				// When JSON is disabled, the reply switches to XML and the request body is never
 				// deserialized.
-				if ( dataFormat != DataTransmissionFormat.XML && !isJsonEnabled )
+				if ( dataFormat != DataTransmissionFormat.Xml && !isJsonEnabled )
 				{
-					dataFormat = DataTransmissionFormat.XML;
+					dataFormat = DataTransmissionFormat.Xml;
 					ScadaServerTraceSource.Engine.TraceEvent( TraceEventType.Error, 0, "API CALL (" + GetMethodNameForStatictics( operationContext ) + ") - Response format '" + format + "' given by request is not supported!" );
-					response = new GlobalResponse<TResp>( new Result( GlobalResultCode.ParsingFailure, "Response format '" + format + "' given by request is not supported!" ) );
+					response = new GlobalResponse<TResp>( new Result( GlobalResultCode.InputError, "Response format '" + format + "' given by request is not supported!" ) );
 					failed = true;
 				}
 				else
@@ -158,9 +158,9 @@ namespace RALROVO.SCADA.Server
 				// Each error is turned into a response body, so the client receives a structured
 				// result rather than a fault.
 				if ( exc is SerializationException )
-					response = new GlobalResponse<TResp>( new Result( GlobalResultCode.ParsingFailure, "Deserialization of request body failed." ) );
+					response = new GlobalResponse<TResp>( new Result( GlobalResultCode.InputError, "Deserialization of request body failed." ) );
 				else if ( exc is InvalidCredentialException || exc is UnauthorizedAccessException )
-					response = new GlobalResponse<TResp>( new Result( GlobalResultCode.UserAccessRightsOrMembershipRequestDeniedDs, exc.Message ) );
+					response = new GlobalResponse<TResp>( new Result( GlobalResultCode.UsrNoRight, exc.Message ) );
 				else
 					response = ResponseException.ToGlobalResponse<TResp>( exc );
 				failed = true;
@@ -176,7 +176,7 @@ namespace RALROVO.SCADA.Server
 				response = GlobalResultPredefined.Error<TResp>( "Building proper response body failed." );
 
 			string contentType;
-			if ( dataFormat == DataTransmissionFormat.JSON )
+			if ( dataFormat == DataTransmissionFormat.Json )
 			{
 				contentType = "application/json; charset=utf-8";
 				m_SerializationCache.Serialize<GlobalResponse<TResp>>( resultStream, response, (DataContractJsonSerializerSettings)null );

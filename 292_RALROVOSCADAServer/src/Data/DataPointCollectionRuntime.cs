@@ -975,7 +975,7 @@ namespace RALROVO.SCADA.Server.Data
             {
                 foreach (var alarmOperation in alarmOperations.Operations)
                 {
-                    if (alarmOperation.Operation != AlarmOperation.DoNothing)
+                    if (alarmOperation.Operation != AlarmOperation.Nothing)
                     {
                         DataPoint dp = m_OriginalDataPoints[alarmOperation.DataPointId];
 
@@ -999,7 +999,7 @@ namespace RALROVO.SCADA.Server.Data
                                             case AlarmOperation.Acknowledge:
                                                 dp.Alarm.AcknowledgeAlarm_ReqSyncLockForAlarmAndBlockLock("ACK (S)", identity, eventSystems);
                                                 break;
-                                            case AlarmOperation.ResetMemory:
+                                            case AlarmOperation.Reset:
                                                 dp.Alarm.ResetAlarmMemory_ReqSyncLockForAlarmAndBlockLock("RST (S)", identity, eventSystems);
                                                 break;
                                             default:

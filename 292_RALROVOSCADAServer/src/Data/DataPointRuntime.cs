@@ -74,7 +74,7 @@ namespace RALROVO.SCADA.Server.Data
                     // Any block state other than None cancels an existing alarm, so a blocked
                     // point cannot keep an alarm raised while blocked. The helper is used because
                     // this lock is already held.
-                    if ((dpBlock.BlockStatus_ReqSyncLockForAlarmAndBlockLock.State != BlockState.None) && (m_DataPoint.Alarm != null))
+                    if ((dpBlock.BlockStatus_ReqSyncLockForAlarmAndBlockLock.State != BlockState.NoBlock) && (m_DataPoint.Alarm != null))
                     {
                         this.CancelAlarm_AlreadyLockedBySyncLockForAlarmAndBlockAccess("Cancel because of DP block.");
                     }
@@ -130,7 +130,7 @@ namespace RALROVO.SCADA.Server.Data
                 if ((as2 & AlarmState.Acknowledged) != 0)
                     ds.AlarmAckCount++;
 
-                if ((as2 & AlarmState.Remanent) != 0)
+                if ((as2 & AlarmState.Memory) != 0)
                     ds.AlarmMemCount++;
             }
 
@@ -335,7 +335,7 @@ namespace RALROVO.SCADA.Server.Data
                     // Raising is allowed only when there is no block or the block state is None.
                     // Under any block the raise becomes a cancel, and a remanent memory is also
                     // reset, so a blocked point never shows an active or remembered alarm.
-                    if ((m_DataPoint.Block == null) || (m_DataPoint.Block.BlockStatus_ReqSyncLockForAlarmAndBlockLock.State == BlockState.None))
+                    if ((m_DataPoint.Block == null) || (m_DataPoint.Block.BlockStatus_ReqSyncLockForAlarmAndBlockLock.State == BlockState.NoBlock))
                     {
                         m_DataPoint.Alarm.RaiseAlarm_ReqSyncLockForAlarmAndBlockLock(logLine, m_Kernel.EventSystemRegister);
                     }
@@ -343,7 +343,7 @@ namespace RALROVO.SCADA.Server.Data
                     {
                         m_DataPoint.Alarm.CancelAlarm_ReqSyncLockForAlarmAndBlockLock("Cancelled because of DP block.", m_Kernel.EventSystemRegister);
 
-                        if ((m_DataPoint.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock.State & AlarmState.Remanent) == AlarmState.Remanent)
+                        if ((m_DataPoint.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock.State & AlarmState.Memory) == AlarmState.Memory)
                         {
                             m_DataPoint.Alarm.ResetAlarmMemory_ReqSyncLockForAlarmAndBlockLock("Reset because of DP block.", SystemIdentity.System, m_Kernel.EventSystemRegister);
                         }
@@ -376,9 +376,9 @@ namespace RALROVO.SCADA.Server.Data
 
             if (m_DataPoint.Block != null)
             {
-                if (m_DataPoint.Block.BlockStatus_ReqSyncLockForAlarmAndBlockLock.State != BlockState.None)
+                if (m_DataPoint.Block.BlockStatus_ReqSyncLockForAlarmAndBlockLock.State != BlockState.NoBlock)
                 {
-                    if ((m_DataPoint.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock.State & AlarmState.Remanent) == AlarmState.Remanent)
+                    if ((m_DataPoint.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock.State & AlarmState.Memory) == AlarmState.Memory)
                     {
                         m_DataPoint.Alarm.ResetAlarmMemory_ReqSyncLockForAlarmAndBlockLock("Reset because of DP block.", SystemIdentity.System, m_Kernel.EventSystemRegister);
                     }

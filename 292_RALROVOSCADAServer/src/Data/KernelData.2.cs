@@ -47,10 +47,10 @@ namespace RALROVO.SCADA.Server.Data
         {
             var identity = principalState?.Principal?.Identity;
 
-            // The write lock with IntoLock keeps the status check and the stop signal under one
+            // The write lock with FromWithinOfLock keeps the status check and the stop signal under one
             // exclusive kernel lock, so two concurrent stop calls cannot both find the project
             // started.
-            SetUpProjectCall(new ProjectCallParams(principalState, ProjectPermissionItem.EditProjectDataRightsCheck, projectId, true, DelegateCallOrigin.IntoLock,
+            SetUpProjectCall(new ProjectCallParams(principalState, ProjectPermissionItem.EditProjectDataRightsCheck, projectId, true, DelegateCallOrigin.FromWithinOfLock,
                 dataContext =>
                 {
                     var activeProjInfo = m_ActiveProjects_ReqKernelProjectDataLock.Get(dataContext.ProjectId, true);
@@ -62,7 +62,7 @@ namespace RALROVO.SCADA.Server.Data
                         return;
 
                     // ...so assume project is started
-                    activeProjInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.Started);
+                    activeProjInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.LocalRun);
 
                     var projectCallContext = dataContext as ProjectCallContext;
                     var projectRuntime = projectCallContext.ProjectRuntime;
@@ -185,9 +185,9 @@ namespace RALROVO.SCADA.Server.Data
                 throw new ArgumentOutOfRangeException("count");
 
 
-            // LockExit makes the delegate run after the kernel lock is released, so filtering and
+            // OutsideOfLock makes the delegate run after the kernel lock is released, so filtering and
             // serialization do not hold the kernel project data lock.
-            SetUpProjectCall(new ProjectCallParams(principalState, ProjectPermissionItem.ViewProjectRightsCheck, projId, false, DelegateCallOrigin.LockExit,
+            SetUpProjectCall(new ProjectCallParams(principalState, ProjectPermissionItem.ViewProjectRightsCheck, projId, false, DelegateCallOrigin.OutsideOfLock,
                 dataContext =>
                 {
                     // The 1000 cap is applied inside the delegate after the argument checks, so a
@@ -266,7 +266,7 @@ namespace RALROVO.SCADA.Server.Data
             // ID aborts the whole request with an exception.
             for (int projIdi = 0; projIdi < projsAndDataPoints.Length; projIdi++)
             {
-                SetUpProjectCall(new ProjectCallParams(principalState, ProjectPermissionItem.ViewProjectRightsCheck, projsAndDataPoints[projIdi].ProjId, false, DelegateCallOrigin.LockExit,
+                SetUpProjectCall(new ProjectCallParams(principalState, ProjectPermissionItem.ViewProjectRightsCheck, projsAndDataPoints[projIdi].ProjId, false, DelegateCallOrigin.OutsideOfLock,
                     dataContext =>
                     {
                         var dpIds = projsAndDataPoints[projIdi].DpIds;
@@ -639,9 +639,9 @@ namespace RALROVO.SCADA.Server.Data
                     projCallContext = CreateProjectCallContext_NO_CHECK_CREDENTIALS_ALL_DPS_ReqKernelProjectDataLock(project, activeProjInfo);
                 }
 
-                // IntoLock operations run while the kernel lock is still held, so they must not
-                // take the same lock in a way that conflicts with it.
-                if (callParams.CallOrigin == DelegateCallOrigin.IntoLock)
+                // Every origin but OutsideOfLock runs while the kernel lock is still held, so the
+                // operation must not take the same lock in a way that conflicts with it.
+                if (callParams.CallOrigin != DelegateCallOrigin.OutsideOfLock)
                     callParams.Operation(projCallContext); // call the operation (long synchronous method)
             }
             finally
@@ -651,9 +651,9 @@ namespace RALROVO.SCADA.Server.Data
                 else
                     m_KernelProjectDataLock.ExitReadLock();
             }
-            // LockExit operations run only if setup succeeded, after the lock is released. The
+            // OutsideOfLock operations run only if setup succeeded, after the lock is released. The
             // context they receive was built under the lock but is used outside it.
-            if (callParams.CallOrigin == DelegateCallOrigin.LockExit)
+            if (callParams.CallOrigin == DelegateCallOrigin.OutsideOfLock)
             {
                 callParams.Operation(projCallContext);
             }
@@ -714,7 +714,7 @@ namespace RALROVO.SCADA.Server.Data
                         // A fresh ProjectCallParams with no operation is built only to carry the
                         // principal and rights callback into context creation.
                         context = CreateProjectCallContext_ReqKernelProjectDataLock(new ProjectCallParams(principalState,
-                            projectAccessGrantedCalledFromKernelDataLock, project.Id, false, DelegateCallOrigin.LockExit, null),
+                            projectAccessGrantedCalledFromKernelDataLock, project.Id, false, DelegateCallOrigin.OutsideOfLock, null),
                             projectRightsTable, project, activeProjInfo);
                         } 
                     else {

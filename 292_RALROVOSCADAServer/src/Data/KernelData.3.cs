@@ -478,7 +478,7 @@ namespace RALROVO.SCADA.Server.Data
                     result.Data.NextDpOffset = -1;
                 }
                 
-                result.Result = new Core.Rest.RemoteData.Result(Core.Rest.RemoteData.GlobalResultCode.Success);
+                result.Result = new Core.Rest.RemoteData.Result(Core.Rest.RemoteData.GlobalResultCode.Ok);
                 return result;
             }
             catch (ApplicationException ex)
@@ -486,21 +486,21 @@ namespace RALROVO.SCADA.Server.Data
                 RALROVO.SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Error,0,
                     "Message:" + ex.Message + " \n StackTrace:" + ex.StackTrace);
                 return new Core.Rest.RemoteData.GlobalResponse<GetHistoryResponseV2>(new Core.Rest.RemoteData.Result(
-                                                                    Core.Rest.RemoteData.GlobalResultCode.ApplicationException, ex.Message), new GetHistoryResponseV2());
+                                                                    Core.Rest.RemoteData.GlobalResultCode.InternalError, ex.Message), new GetHistoryResponseV2());
             }
             catch (UnauthorizedAccessException ex)
             {
                 RALROVO.SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Error,0,
                    "Message:" + ex.Message + " \n StackTrace:" + ex.StackTrace);
                 return new Core.Rest.RemoteData.GlobalResponse<GetHistoryResponseV2>(new Core.Rest.RemoteData.Result(
-                                                                    Core.Rest.RemoteData.GlobalResultCode.UnauthorizedAccessException, ex.Message), new GetHistoryResponseV2());
+                                                                    Core.Rest.RemoteData.GlobalResultCode.UsrNoRight, ex.Message), new GetHistoryResponseV2());
             }
             catch (Exception ex)
             {
                 RALROVO.SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Error,0,
                     "Message:"+ex.Message+ " \n StackTrace:"+ex.StackTrace);
                 return new Core.Rest.RemoteData.GlobalResponse<GetHistoryResponseV2>(new Core.Rest.RemoteData.Result(
-                                                                    Core.Rest.RemoteData.GlobalResultCode.Exception, ex.Message), new GetHistoryResponseV2());
+                                                                    Core.Rest.RemoteData.GlobalResultCode.InternalError, ex.Message), new GetHistoryResponseV2());
             }
         }
     }

@@ -283,7 +283,7 @@ namespace RALROVO.SCADA.Server.Data
                         // This blocks on the asynchronous load with .Result, since initialization
                         // is synchronous.
                         var r = this.LoadDataPointsFromPersistentStoreAsync(p.Id, p.Name, p.Domain, options).Result;
-                        if (r.Status == ProjectDataStatus.OK)
+                        if (r.Status == ProjectDataStatus.LoadedOk)
                         {
                             // Licence counts are added before the collection is installed; if
                             // installing throws, the same count is removed again so the licence
@@ -291,7 +291,7 @@ namespace RALROVO.SCADA.Server.Data
                             m_Kernel.LicensingAddNewDps_CalledFromAllPossibleLocks_DoNotLockAnythingElse_ExceptTheLicenseStatsLock(r.DataPointsCollection.DpCount);
                             try
                             {
-                                p.SetDataPointCollection(r.DataPointsCollection, ProjectDataStatus.OK, pd);
+                                p.SetDataPointCollection(r.DataPointsCollection, ProjectDataStatus.LoadedOk, pd);
                             }
                             catch (Exception ex)
                             {
@@ -301,7 +301,7 @@ namespace RALROVO.SCADA.Server.Data
                             pd.LoadDataStatus = DiagProjectLoadStatus.OK;
                             // DateTime.MaxValue is passed as the time limit, so startup
                             // notifications carry no deadline.
-                            var pc = new ProjectChangeParams(ProjectChangeType.ProjectLoaded, p, m_Kernel, DateTime.MaxValue, pd);
+                            var pc = new ProjectChangeParams(ProjectChangeType.NewProjectLoaded, p, m_Kernel, DateTime.MaxValue, pd);
                             m_Kernel.ProjectChange(pc);
                         }
                         else
@@ -345,7 +345,7 @@ namespace RALROVO.SCADA.Server.Data
                 foreach (var p in l.Projects.Projects)
                 {
                     var executionConfiguration = l.ProjectBehaviors[p.Id];
-                    p.SetRunCommand(executionConfiguration != null ? executionConfiguration.StartupRunSettings.RunCommand : RunCommand.None);
+                    p.SetRunCommand(executionConfiguration != null ? executionConfiguration.StartupRunSettings.RunCommand : RunCommand.Stop);
                 }
 
                 // Once any project has a domain, each group must be flat and hold at most one
@@ -436,14 +436,14 @@ namespace RALROVO.SCADA.Server.Data
 
                         if (project == null)
                         {
-                            throw new RALROVO.Core.Rest.RemoteData.ResponseException((int)GlobalResultCode.NotFound, GlobalResultCode.NotFound.ToString(), "Given project is not loaded.");
+                            throw new RALROVO.Core.Rest.RemoteData.ResponseException((int)GlobalResultCode.NoDataAccessible, GlobalResultCode.NoDataAccessible.ToString(), "Given project is not loaded.");
                         }
 
                         // The running project must be stopped unless acceptingNewDataMode allows
                         // otherwise; the check is done before any data is touched.
                         if (!CheckOldProjectIsStopped(projectInfo, acceptingNewDataMode))
                         {
-                            throw new RALROVO.Core.Rest.RemoteData.ResponseException((int)GlobalResultCode.NotFound, GlobalResultCode.NotFound.ToString(), "Old project must be stopped first.");
+                            throw new RALROVO.Core.Rest.RemoteData.ResponseException((int)GlobalResultCode.NoDataAccessible, GlobalResultCode.NoDataAccessible.ToString(), "Old project must be stopped first.");
                         }
 
                         // dpr is preset to Error so that the catch block can pass a defined status
@@ -462,7 +462,7 @@ namespace RALROVO.SCADA.Server.Data
                             // are to be deleted, so the stale values are not restored.
                             var options = new LoadDataxOptions { loadProps = !deleteDataxOptions.deleteDataX, loadAlarms = !deleteDataxOptions.deleteDataXAlarms };
                             dpr = this.LoadDataPointsFromPersistentStoreAsync(project.Id, project.Name, project.Domain, options).Result;
-                            if (dpr.Status != ProjectDataStatus.OK)
+                            if (dpr.Status != ProjectDataStatus.LoadedOk)
                             {
                                 throw new RALROVO.Core.Rest.RemoteData.ResponseException($"Failed to read data file. {dpr.Status}.");
                             }
@@ -522,7 +522,7 @@ namespace RALROVO.SCADA.Server.Data
 
                         // Notify active plugins for this project about change
                         ctx = "Notifying modules";
-                        var pc = new ProjectChangeParams(ProjectChangeType.ProjectDataReloaded, project, m_Kernel, timeLimitUtc, projectDiagnostics);
+                        var pc = new ProjectChangeParams(ProjectChangeType.ReloadedProjectData, project, m_Kernel, timeLimitUtc, projectDiagnostics);
                         m_Kernel.ProjectChange(pc);
 
                         m_Kernel.EventSystemRegister.AddNewEvent(projectId, () => { return EventRecord.New(identity, "PROJECT_CONTROL", "Reloaded project data."); });

@@ -97,7 +97,7 @@ namespace RALROVO.SCADA.Server.Data
 				// ProjectId.Value throws if a Project item has no ProjectId. When no Project item
 				// is requested, the project list stays empty and no project, chart or module items
 				// are answered.
-				global::System.Guid[] projectsIds = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Project.ToString()).Select((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId.Value).Distinct().ToArray();
+				global::System.Guid[] projectsIds = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projectData.ToString()).Select((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId.Value).Distinct().ToArray();
 				bool projectsRequest_WithoutList_Added_FromRequest = projectsIds.Length == 0;
 				long? projectsDataVersion = null;
 				// The rights table and project list are read under the same read lock, so the
@@ -125,7 +125,7 @@ namespace RALROVO.SCADA.Server.Data
 				}
 				// Kernel items are answered first and removed from requestItems, so they always
 				// take the first paging positions.
-				GetNewVersionInfoRequestV3Item[] itemsForKernelRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Kernel.ToString()).ToArray();
+				GetNewVersionInfoRequestV3Item[] itemsForKernelRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projects.ToString()).ToArray();
 				if (itemsForKernelRequest.Length != 0)
 				{
 					requestItems.RemoveRange(itemsForKernelRequest);
@@ -135,7 +135,7 @@ namespace RALROVO.SCADA.Server.Data
 					processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 					{
 						Changed = changedResultByKernelValues,
-						ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Kernel.ToString()
+						ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projects.ToString()
 					});
 				}
 				if (!projectsRequest_WithoutList_Added_FromRequest)
@@ -145,7 +145,7 @@ namespace RALROVO.SCADA.Server.Data
 					{
 						// Matched items are removed from requestItems so the module query at the
 						// end of this loop receives only items no other branch has handled.
-						GetNewVersionInfoRequestV3Item[] itemsForProjectRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Project.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
+						GetNewVersionInfoRequestV3Item[] itemsForProjectRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projectData.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
 							.ToArray();
 						if (itemsForProjectRequest.Length != 0)
 						{
@@ -156,14 +156,14 @@ namespace RALROVO.SCADA.Server.Data
 							if (!processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 							{
 								Changed = changedResult,
-								ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Project.ToString(),
+								ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projectData.ToString(),
 								ProjectId = proj.Id
 							}))
 							{
 								break;
 							}
 						}
-						GetNewVersionInfoRequestV3Item[] itemsForProjectChartItemsRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.ProjectChartData.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
+						GetNewVersionInfoRequestV3Item[] itemsForProjectChartItemsRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.charts.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
 							.ToArray();
 						if (itemsForProjectChartItemsRequest.Length != 0)
 						{
@@ -185,7 +185,7 @@ namespace RALROVO.SCADA.Server.Data
 								if (!processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 								{
 									Changed = changedResult2,
-									ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.ProjectChartData.ToString(),
+									ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.charts.ToString(),
 									ProjectId = proj.Id
 								}))
 								{
@@ -220,7 +220,7 @@ namespace RALROVO.SCADA.Server.Data
 									if (!processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 									{
 										Changed = changedResultChart,
-										ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.ProjectChartTemplateData.ToString(),
+										ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.chartData.ToString(),
 										ProjectId = proj.Id,
 										ItemId = reqForChartDataItem.ItemId
 									}))

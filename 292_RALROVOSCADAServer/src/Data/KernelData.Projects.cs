@@ -58,7 +58,7 @@ namespace RALROVO.SCADA.Server.Data
                     var newProj = LoadNewProject(principalState, projectId, out taggableGroups);
 
                     if (newProj == null)
-                        throw new ResponseException((int)GlobalResultCode.Error, GlobalResultCode.Error.ToString(), "Given project not found in storage (or project is disabled)");
+                        throw new ResponseException((int)GlobalResultCode.InternalError, GlobalResultCode.InternalError.ToString(), "Given project not found in storage (or project is disabled)");
 
                     // Every change to the project tables, the active set, the rights cache and the
                     // dictionary happens under the kernel project data write lock, as the
@@ -86,7 +86,7 @@ namespace RALROVO.SCADA.Server.Data
                         m_ProjectRights_ReqKernelProjectDataLock = new ProjectRightsCache();
 
                         ctx = "Notifying modules";
-                        var pcp = new ProjectChangeParams(ProjectChangeType.ProjectActivated, newProj, m_Kernel, timeLimitUtc, diagProj);
+                        var pcp = new ProjectChangeParams(ProjectChangeType.NewProjectLoaded, newProj, m_Kernel, timeLimitUtc, diagProj);
                         m_Kernel.ProjectChange(pcp);
 
                         ctx = "Updating project dictionary";
@@ -119,7 +119,7 @@ namespace RALROVO.SCADA.Server.Data
                         ProjectPermissionItem.EditProjectDataRightsCheck,
                         projectId,
                         true,
-                        delegateCallOrigin: DelegateCallOrigin.KernelLocal,
+                        callOrigin: DelegateCallOrigin.KernelLocal,
                         delegate (DataOperationContext dataContext)
                         {
                             ctx = "Checking status of old project";
@@ -141,7 +141,7 @@ namespace RALROVO.SCADA.Server.Data
                                 var newProj = LoadNewProject(principalState, oldProj.Id, out taggableGroups);
 
                                 if (newProj == null)
-                                    throw new ResponseException((int)GlobalResultCode.Error, GlobalResultCode.Error.ToString(), "Given project not found in storage (or project is disabled). Use UnloadProject instead.");
+                                    throw new ResponseException((int)GlobalResultCode.InternalError, GlobalResultCode.InternalError.ToString(), "Given project not found in storage (or project is disabled). Use UnloadProject instead.");
 
                                 if (oldProj.DataPointsCollection != null)
                                 {
@@ -176,7 +176,7 @@ namespace RALROVO.SCADA.Server.Data
                                 ctx = "Notifying modules";
                                 // Modules are told about the reload with oldProj, not newProj. At
                                 // this point the table already holds the new project.
-                                var pcp = new ProjectChangeParams(ProjectChangeType.ProjectReloaded, oldProj, m_Kernel, timeLimitUtc, diagProj);
+                                var pcp = new ProjectChangeParams(ProjectChangeType.ReloadedProjectProperties, oldProj, m_Kernel, timeLimitUtc, diagProj);
                                 m_Kernel.ProjectChange(pcp);
 
                                 m_Kernel.EventSystemRegister.AddNewEvent(projectId, () =>
@@ -233,7 +233,7 @@ namespace RALROVO.SCADA.Server.Data
                         ProjectPermissionItem.EditProjectDataRightsCheck,
                         projectId,
                         true,
-                        delegateCallOrigin: DelegateCallOrigin.KernelLocal,
+                        callOrigin: DelegateCallOrigin.KernelLocal,
                         dataContext =>
                         {
                             ctx = "Checking status of old project";
@@ -249,7 +249,7 @@ namespace RALROVO.SCADA.Server.Data
                             // through the outer handler unchanged.
                             if (!CheckOldProjectIsStopped(activeProjectInfo, acceptingNewDataMode: false))
                             {
-                                var rc = GlobalResultCode.ProjectActivate;
+                                var rc = GlobalResultCode.AssumptionsAreNotMet;
                                 throw new ResponseException((int)rc, rc.ToString(), "Old project must be stopped first.");
                             }
 
@@ -278,7 +278,7 @@ namespace RALROVO.SCADA.Server.Data
                                 UserRightsChangesCache.GetInstance.EnforceChangeProjectDPRightsChangesHash(dataContext.ProjectId);
 
                                 ctx = "Notifying modules";
-                                var pcp = new ProjectChangeParams(ProjectChangeType.ProjectDeactivated, oldProj, m_Kernel, timeLimitUtc, diagProj);
+                                var pcp = new ProjectChangeParams(ProjectChangeType.ProjectUnloaded, oldProj, m_Kernel, timeLimitUtc, diagProj);
                                 m_Kernel.ProjectChange(pcp);
 
                                 diagProj.Reset(ScadaServerTraceSource.LoggerFactory);
@@ -355,11 +355,11 @@ namespace RALROVO.SCADA.Server.Data
             // Strips the message-CPU accept flag and the history-lists flag before comparing, so
             // neither one affects whether the project counts as stopped. Any other set bit makes
             // the comparison fail.
-            var ctrlStatus = currProjectStatus & ~(ProjectStatusValue.AcceptNewDataMode_MessageCpuBase | ProjectStatusValue.HistoryListsConfigured);
+            var ctrlStatus = currProjectStatus & ~(ProjectStatus.AcceptNewDataMode_MessageCpuBase | ProjectStatus.HistoryListsConfigured);
             // The stopped state is NotApplicable combined with exactly one mode: AcceptNewDataMode
             // when acceptingNewDataMode is true, Idle otherwise. UnloadProject passes false, so
             // only an idle project can be unloaded.
-            var checkStatus = ProjectStatusValue.NotApplicable | (acceptingNewDataMode ? ProjectStatusValue.AcceptNewDataMode : ProjectStatusValue.Idle);
+            var checkStatus = ProjectStatus.Stopped | (acceptingNewDataMode ? ProjectStatus.AcceptingNewData : ProjectStatus.Stopped);
 
             return ctrlStatus == checkStatus;
         }
@@ -393,7 +393,7 @@ namespace RALROVO.SCADA.Server.Data
             }
 
             // Unknown short url.
-            return new ResponseV3<ResolveShortUrlResponseV3>(new ResultV3(V3BaseResultCode.UnknownUrl, "Unknown short url."));
+            return new ResponseV3<ResolveShortUrlResponseV3>(new ResultV3(V3BaseResultCode.NotExists, "Unknown short url."));
         }
 
         #endregion

@@ -189,7 +189,7 @@ namespace RALROVO.SCADA.Server.Data
 
                     // Nalezeni projektu i runtimu v seznamech
                     var timeLimit = DateTime.UtcNow.AddSeconds(120);
-                    var projectWasRunning = (projectContext.ProjectStatus & ProjectStatus.Running) != 0;
+                    var projectWasRunning = (projectContext.ProjectStatus & ProjectStatus.LocalRun) != 0;
                     var proj = m_Projects_ReqKernelProjectDataLock[projectId];
                     var projInfo = m_ActiveProjects_ReqKernelProjectDataLock.Get(projectId, true);
 
@@ -353,22 +353,22 @@ namespace RALROVO.SCADA.Server.Data
                         return;
 
                     // Check status
-                    projInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.NotRunning);
+                    projInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.Stopped);
                     
                     var projectContext = dataContext as ProjectCallContext;
 
                     // A project can be started only when its data finished loading. Otherwise an
                     // event is recorded for the user and the call fails with InvalidOperation.
-                    if (projectContext.Project_ButCanBeUsedOnlyAsReadOnlyStructure.DataStatus != ProjectDataStatus.Loaded)
+                    if (projectContext.Project_ButCanBeUsedOnlyAsReadOnlyStructure.DataStatus != ProjectDataStatus.LoadedOk)
                     {
                         m_Kernel.EventSystemRegister.AddNewEvent(projInfo.ProjectId, () => EventRecord.New(userData, "PROJECT_CONTROL_ERROR", "Start project failed. No valid data loaded."));
-                        throw new ResponseException((int)GlobalResultCode.InvalidOperation, GlobalResultCode.InvalidOperation.ToString(), "Unable to start project ({0}) without valid data loaded. {1}.", dataContext.ProjectId, projectContext.Project_ButCanBeUsedOnlyAsReadOnlyStructure.DataStatus);
+                        throw new ResponseException((int)GlobalResultCode.NotPossible, GlobalResultCode.NotPossible.ToString(), "Unable to start project ({0}) without valid data loaded. {1}.", dataContext.ProjectId, projectContext.Project_ButCanBeUsedOnlyAsReadOnlyStructure.DataStatus);
                     }
                    
                     //***********************************************************************
                     // Inicializace runtimu projektu
                     //***********************************************************************
-                    if (projectContext.ProjectRuntime == null || projectContext.ProjectStatus == ProjectStatus.LoadedDataButCannotStart)
+                    if (projectContext.ProjectRuntime == null || projectContext.ProjectStatus == ProjectStatus.StartFailed)
                     {
                         var projRuntime = new ProjectRuntime(projInfo, projectContext.Project_ButCanBeUsedOnlyAsReadOnlyStructure, m_Kernel);
                         projInfo.ProjectRuntime_ReqProjectDataReaderWriterLock = projRuntime;
@@ -467,11 +467,11 @@ namespace RALROVO.SCADA.Server.Data
                     switch (diagProject.Status)
                     {
                         case DiagStatus.Running:
-                            newStatus |= ProjectStatus.Started;
+                            newStatus |= ProjectStatus.LocalRun;
                             break;
                         case DiagStatus.Stopped:
                         case DiagStatus.InternalException:
-                            newStatus = ProjectStatus.LoadedDataButCannotStart;
+                            newStatus = ProjectStatus.StartFailed;
                             break;
                         // NotStarted keeps the previous flags, apart from Starting.
                         case DiagStatus.NotStarted:
@@ -479,7 +479,7 @@ namespace RALROVO.SCADA.Server.Data
                         default:
                             ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, "Unexpected diag state '{0}' of project '{1}' after stopping from StartProjectBackgroundTask.",
                                 diagProject.Status, activeProjInfo.ProjectId);
-                            newStatus = ProjectStatus.LoadedDataButCannotStart;
+                            newStatus = ProjectStatus.StartFailed;
                             break;
                     }
 
@@ -530,7 +530,7 @@ namespace RALROVO.SCADA.Server.Data
                     // After a stop the status is rebuilt from NotRunning, so earlier flags such as
                     // Running or Started are dropped. Only AcceptingNewData may be carried over,
                     // and only when requested.
-                    var newStatus = ProjectStatus.NotRunning;
+                    var newStatus = ProjectStatus.Stopped;
 
                     if (setAcceptingNewData)
                         newStatus |= ProjectStatus.AcceptingNewData;
@@ -540,12 +540,12 @@ namespace RALROVO.SCADA.Server.Data
                         case DiagStatus.Stopped:
                             break;
                         case DiagStatus.InternalException:
-                            newStatus |= ProjectStatus.LoadedDataButCannotStart;
+                            newStatus |= ProjectStatus.StartFailed;
                             break;
                         default:
                             ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, "Unexpected diag state '{0}' of project '{1}' after stopping from StopProjectBackgroundTask.",
                               diagProject.Status, activeProjInfo.ProjectId);
-                            newStatus |= ProjectStatus.LoadedDataButCannotStart;
+                            newStatus |= ProjectStatus.StartFailed;
                             break;
                     }
 

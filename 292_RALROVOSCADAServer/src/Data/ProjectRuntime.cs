@@ -126,16 +126,16 @@ namespace RALROVO.SCADA.Server.Data
 		/// <param name="timeLimitUtc"></param>
 		internal void SetStartSignal_ReqProjectDataWriteLock(RunCommand runCommand, DateTime timeLimitUtc, bool acceptingDataMode = false)
 		{
-			// When acceptingDataMode is false the OR repeats DescriptorsLoaded, so only
-			// DescriptorsLoaded is checked; when true, CanReceiveData must also be set.
-			m_ProjectInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.DescriptorsLoaded | (acceptingDataMode ? ProjectStatus.CanReceiveData : ProjectStatus.DescriptorsLoaded));
+			// A loaded project that does not run is Stopped (no bit), so only acceptingDataMode adds
+			// a flag to check: AcceptingNewData.
+			m_ProjectInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.Stopped | (acceptingDataMode ? ProjectStatus.AcceptingNewData : ProjectStatus.Stopped));
 			// Run is the only accepted command; any other value throws after the status check but
 			// before the status is changed.
 			if (runCommand == RunCommand.Run)
 			{
-				// StartPending is added to the same flags that were just checked, so the loaded
+				// Starting is added to the same flags that were just checked, so the loaded
 				// and data-receiving state is kept.
-				m_ProjectInfo.SetProjectStatus_UseSetPropertyForAssignment_ReqProjectDataWriteLock(ProjectStatus.StartPending | ProjectStatus.DescriptorsLoaded | (acceptingDataMode ? ProjectStatus.CanReceiveData : ProjectStatus.DescriptorsLoaded), this.m_Project);
+				m_ProjectInfo.SetProjectStatus_UseSetPropertyForAssignment_ReqProjectDataWriteLock(ProjectStatus.Starting | ProjectStatus.Stopped | (acceptingDataMode ? ProjectStatus.AcceptingNewData : ProjectStatus.Stopped), this.m_Project);
 			}
 			else
 			{
@@ -152,11 +152,11 @@ namespace RALROVO.SCADA.Server.Data
 		internal void SetStopSignal_ReqProjectDataWriteLock(DateTime timeLimitUtc)
 		{
 			// A stop is only accepted from the Running state.
-			m_ProjectInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.Running);
+			m_ProjectInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.LocalRun);
 			var loadStatus = m_ProjectInfo.ProjectStatus_UseSetPropertyForAssignment_ReqProjectDataReadLock;
 			// StopPending is ORed into the current flags instead of replacing them, so Running
 			// stays set until the kernel finishes stopping.
-			ProjectStatus setLoadStatus = loadStatus | ProjectStatus.StopPending;
+			ProjectStatus setLoadStatus = loadStatus | ProjectStatus.Stopping;
 			m_ProjectInfo.SetProjectStatus_UseSetPropertyForAssignment_ReqProjectDataWriteLock(setLoadStatus, Project);
 			// This uses the project id from the info record, while the start path uses Project.Id.
 			m_Kernel.ProjectStopping(new ProjectStoppingParams(ProjectStoppingPhase.StopRequested, this.Project, this.Kernel, timeLimitUtc, this.Kernel.DiagScada.Projects[this.m_ProjectInfo.ProjectId]));

@@ -174,7 +174,7 @@ namespace RALROVO.SCADA.Server.Favorites
 
                 if (m_Modules_ReqLock.TryGetValue(entityType, out module) == false)
                 {
-                    throw new ResponseExceptionV3(V3BaseResultCode.InvalidInput, V3BaseResultCode.InvalidInput.ToString(), "Unknown entity type '{0}'.", entityType);
+                    throw new ResponseExceptionV3(V3BaseResultCode.InputError, V3BaseResultCode.InputError.ToString(), "Unknown entity type '{0}'.", entityType);
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace RALROVO.SCADA.Server.Kernel
             AddrToBcc = mailMessage.ToBcc,
             AddrToCc = mailMessage.ToCc,
             AddrFromDisplayName = mailMessage.From,
-            MessageType = mailMessage.PlainText ? MailContentType.Plain : MailContentType.Html,
+            MessageType = mailMessage.PlainText ? MailContentType.PlainText : MailContentType.Html,
             Message = mailMessage.BodyText,
             Subject = mailMessage.Subject,
             Validity = DateTime.UtcNow.AddHours(1)

@@ -88,7 +88,7 @@ namespace RALROVO.SCADA.Server.Kernel
         detectChange = true;
         m_DataxRepeatIntervalSeconds = dataxRepeatInterval;
         ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Information, m_LogId, "Loop for saving current values changed interval to {0} s.", m_DataxRepeatIntervalSeconds);
-        m_ServerEnvironment.StatisticsService.SendServiceValue("system/dataxRepeatInterval", dataxRepeatInterval, "s", RALROVO.StatServer.Shared.MessageOperation.Average);
+        m_ServerEnvironment.StatisticsService.SendServiceValue("system/dataxRepeatInterval", dataxRepeatInterval, "s", RALROVO.StatServer.Shared.MessageOperation.RATE_AVERAGE);
       }
       return detectChange;
     }
@@ -187,7 +187,7 @@ namespace RALROVO.SCADA.Server.Kernel
             double timeLoad = 100.0 * elapsedInProjectSaves.Ticks / repeatInterval.Ticks;
             ScadaServerTraceSource.Engine.TraceEvent(timeLoad < 50 ? TraceEventType.Verbose : TraceEventType.Information, m_LogId,
               "Total time of saving current values takes {0} % of configured RepeatInterval.", (int)timeLoad);
-            m_ServerEnvironment.StatisticsService.SendServiceValue("system/dataxTimeLoad", timeLoad, "%", RALROVO.StatServer.Shared.MessageOperation.Last);
+            m_ServerEnvironment.StatisticsService.SendServiceValue("system/dataxTimeLoad", timeLoad, "%", RALROVO.StatServer.Shared.MessageOperation.SET_ACTUAL);
           }
         }
       }

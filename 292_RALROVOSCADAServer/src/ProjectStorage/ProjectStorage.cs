@@ -97,7 +97,7 @@ namespace RALROVO.SCADA.Server.ProjectStorage
       if (m_UncompresableFileExts != null && m_UncompresableFileExts.Contains(fileExt))
         return FilePacker.None;
       
-      return FilePacker.Gzip;
+      return FilePacker.Client;
     }
 
     /// <summary>
@@ -173,7 +173,7 @@ namespace RALROVO.SCADA.Server.ProjectStorage
         FilePacker packer = (options.Packer.HasValue) ? options.Packer.Value : GetPackerByFileExt(id.Type);
         // The algorithm only matters for gzip, defaulting to Fast; for other packers it is left at
         // the enum default.
-        FilePackerAlg packerAlg = (packer == FilePacker.Gzip) ? ((options.PackerAlg.HasValue) ? options.PackerAlg.Value : FilePackerAlg.Fast)
+        FilePackerAlg packerAlg = (packer == FilePacker.Client) ? ((options.PackerAlg.HasValue) ? options.PackerAlg.Value : FilePackerAlg.GZip)
                                                                : default(FilePackerAlg);
 
         FileKey fileKey = id.GetFileKey();
@@ -233,7 +233,7 @@ namespace RALROVO.SCADA.Server.ProjectStorage
 
         // A missing file is not an error; the result reports Exists = false and echoes the
         // requested key with no variation.
-        if (res.ProjectStorageResultCode == ProjectStorageResultCode.NotFound)
+        if (res.ProjectStorageResultCode == ProjectStorageResultCode.Storage_RecordNotFound)
         {
           retVal.Exists = false;
           retVal.File.FileInfo = new FileKeyAndVariation { Key = req.KeyFilter, Variation = null };
@@ -281,7 +281,7 @@ namespace RALROVO.SCADA.Server.ProjectStorage
         LoadFileResult retVal = new LoadFileResult();
         retVal.File = new LoadFileOutput();
 
-        if (res.ProjectStorageResultCode == ProjectStorageResultCode.NotFound)
+        if (res.ProjectStorageResultCode == ProjectStorageResultCode.Storage_RecordNotFound)
         {
           retVal.Exists = false;
           retVal.File.FileInfo = new FileKeyAndVariation { Key = foundFile.Key, Variation = foundFile.Variation };

@@ -67,5 +67,22 @@ namespace RALROVO.SCADA.Shared.Authorization
 		/// Licence viewing exists only at System level.
 		/// </summary>
 		System_Licence_View,
+
+		// the server's (292) keys: each plain key and its Restricted key name one project, data
+		// point or chart right; a key grants only what the domain lists under its name
+		ProjectView, ProjectViewRestricted,
+		ProjectManage, ProjectManageRestricted,
+		ProjectSetCommandParameters, ProjectSetCommandParametersRestricted,
+		ProjectWriteData, ProjectWriteDataRestricted,
+		ProjectWriteEvent, ProjectWriteEventRestricted,
+		ProjectAffectCommands, ProjectAffectCommandsRestricted,
+		DataPointView, DataPointViewRestricted,
+		DataPointChange, DataPointChangeRestricted,
+		DataPointWriteValue, DataPointWriteValueRestricted,
+		DataPointWriteParams, DataPointWriteParamsRestricted,
+		DataPointWriteData, DataPointWriteDataRestricted,
+		ChartView, ChartViewRestricted,
+		ChartEdit, ChartEditRestricted,
+		ChartCustomSettings, ChartCustomSettingsRestricted,
 	}
 }

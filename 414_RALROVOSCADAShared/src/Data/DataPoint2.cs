@@ -19,6 +19,10 @@ namespace RALROVO.SCADA.Shared.Data
 		PermanentAlarmBlock = 0x2,
 		ConditionalFunctionBlock = 0x4,
 		ConditionalAlarmBlock = 0x8,
+		// the server's (292) full and memory blocks, which stop the core's run: no block
+		// configuration sets them
+		FullBlock = 0x10,
+		MemoryBlock = 0x20,
 	}
 
 	[Flags]
@@ -172,7 +176,10 @@ namespace RALROVO.SCADA.Shared.Data
 		Error = 0x8000,
 		// flag bits masked off by ProjectStats (a project that went fatal / whose start failed)
 		Fatal = 0x10000,
-		StartFailed = 0x20000
+		StartFailed = 0x20000,
+		// the server's (292) message-CPU accept mode and history lists: flags nothing sets yet
+		AcceptNewDataMode_MessageCpuBase = 0x40000,
+		HistoryListsConfigured = 0x80000
 	}
 
 	public enum ProjectDataStatus
@@ -185,7 +192,9 @@ namespace RALROVO.SCADA.Shared.Data
 		LoadedOk = 1,
 		FileNotFound = 2,
 		BadFileFormat = 3,
-		ConflictedMerge = 4
+		ConflictedMerge = 4,
+		// the data of a project could not be loaded (server 292)
+		Error = 5
 	}
 
 	public enum PropertiesStatus
@@ -208,20 +217,36 @@ namespace RALROVO.SCADA.Shared.Data
 		BeforeDataPointsInitialization = 0,
 		DataPointsInitialized = 1,
 		DataPointsStarted = 2,
-		EvaluationStarted = 3
+		EvaluationStarted = 3,
+		// the server's (292) start phases, in the order its project start runs them
+		StartRequested = 4,
+		Start_DataPoints_DataxFiles_Setup_And_Alarms = 5,
+		Start_Prepare_DataPoint_Evaluation_Timer_Setup_Behavior_Facility = 6,
+		Start_CorePlugins_PropertyPlugins_SystemModules_Setup_And_Starting_Tasks = 7,
+		Start_CorePlugins_PropertyPlugins_SystemModules_Enabling_Timer_Of_Evaluation = 8
 	}
 
 	public enum ProjectStoppingPhase
 	{
 		BeforeStoppingEvaluation = 0,
 		EvaluationStopped = 1,
-		DataPointsFinished = 2
+		DataPointsFinished = 2,
+		// the server's (292) stop phases, in the order its project stop runs them
+		StopRequested = 3,
+		Stop_Evaluation_Timer_And_Alarms = 4,
+		Stop_CorePlugins_Stopping_Tasks = 5,
+		Stop_Behavior_Facility_DP_Evaluation_Variables = 6
 	}
 
 	public enum RunCommand
 	{
 		Stop = 0,
-		LocalStart = 1
+		LocalStart = 1,
+		// the server's (292) commands: the run its project runtime accepts, the start of each data
+		// point, and the restart after an upload
+		Run = 2,
+		StartProject = 3,
+		ScheduledUTC = 4
 	}
 
 

@@ -378,6 +378,25 @@ namespace RALROVO.SCADA.Shared.Events
             m_AuditRecord = auditRecord;
         }
 
+        /// <summary>
+        /// The application an event comes from, written as the record's source type.
+        /// </summary>
+        public enum DevApplication
+        {
+            ExternalSystem
+        }
+
+        /// <summary>
+        /// An event of an application rather than a user: the user is SYSTEM, the text stands as it
+        /// is (no parameters), and Guid.Empty means no project.
+        /// </summary>
+        public EventRecord(Guid projectId, DevApplication application, string text, AuditDetails details)
+            : this(AuditRecord.Create_FromTypedParameters(application.ToString(), null, projectId == Guid.Empty ? (Guid?)null : projectId, DateTime.UtcNow,
+                                                          null, User_SYSTEM, Category_SYSTEM, text, null))
+        {
+            Details = details;
+        }
+
         public AuditRecord GetInternalRecord()
         {
             return m_AuditRecord;

@@ -7,6 +7,13 @@ namespace RALROVO.SCADA.Shared.Plugins
     public enum DelegateCallOrigin
     {
         FromWithinOfLock = 0,
-        OutsideOfLock
+        OutsideOfLock,
+        // who calls (server 292): these run within the lock, as FromWithinOfLock
+        Backend,
+        RemoteClient,
+        UserAction,
+        KernelLocal,
+        Application,
+        ProjectCall
     }
 }

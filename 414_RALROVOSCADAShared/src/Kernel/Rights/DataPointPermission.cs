@@ -10,6 +10,11 @@ namespace RALROVO.SCADA.Shared.Kernel.Rights
         UseActionProperties,
         ExecuteAlarmActions,
         SetDataPointHistory,
-        DeleteHistory
+        DeleteHistory,
+        // the server's (292) data point rights, granted only through their external permissions
+        Change,
+        WriteValue,
+        WriteParams,
+        WriteData
     }
 }

@@ -15,6 +15,12 @@ namespace RALROVO.SCADA.Shared.Kernel.Rights
         // the project rights the external permissions map to (ScadaAppPermission)
         Create,
         Control,
-        AuditEventsView
+        AuditEventsView,
+        // the server's (292) project rights, granted only through their external permissions
+        Manage,
+        SetCommandParameters,
+        WriteData,
+        WriteEvent,
+        AffectCommands
     }
 }

@@ -9,6 +9,8 @@ namespace RALROVO.SCADA.Shared.History.Chart.Rights
         Nothing = 0,
         View,
         Edit,
-        Delete
+        Delete,
+        // the server's (292) chart right, granted only through its external permission
+        UseCustomSettings
     }
 }
