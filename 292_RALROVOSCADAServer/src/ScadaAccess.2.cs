@@ -41,6 +41,42 @@ namespace RALROVO.SCADA.Server
 {
     public partial class ScadaAccess : RALROVO.SCADA.Server.RemoteAccess.IScadaAccess, RALROVO.SCADA.Server.RemoteAccess.IScadaDataTransferAccess
     {
+        /// <summary>
+        /// The closure of RemoveAllCharts_Transfer: its request reader (which looks up the caller's
+        /// principal and checks the edit-data rights on the project) and the removal itself.
+        /// </summary>
+        private sealed partial class br
+        {
+            public ScadaAccess aas;
+            public ScadaConnectedPrincipalState principalState;
+
+            public ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> aat(System.IO.Stream stream)
+            {
+                DataContractJsonSerializer dataContractJsonSerializer = new DataContractJsonSerializer(typeof(RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest));
+                ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> result = aas.CreateDeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest>((RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest)dataContractJsonSerializer.ReadObject(stream));
+                // This blocks until the principal lookup for the request credentials finishes.
+                this.principalState = aas.m_Kernel.GetConnectedPrincipalStateAsync(result.Credentials).Result;
+                // This call checks edit-data rights on the project named by the request. The
+                // delegate itself does nothing.
+                aas.m_Kernel.SetUpProjectCall(new ProjectCallParams(this.principalState
+                    , new CheckProjectRightsCallback(ProjectPermissionItem.EditProjectDataRightsCheck)
+                    , ((RequestWithProjectId)result.Request).ProjectId
+                    , false
+                    , DelegateCallOrigin.UserAction, delegate(DataOperationContext dataContext)
+                        {
+                        }));
+                return result;
+            }
+
+            /// <summary>
+            /// Removes the charts for the principal the reader found; no error text means success.
+            /// </summary>
+            internal async Task<string> aau(RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest request, IWriter responseWriter, Stream resultStream)
+            {
+                return await aas.RemoveAllCharts(request, this.principalState);
+            }
+        }
+
         private sealed class SetChartCallContext
         {
             public ScadaAccess owner;
@@ -61,7 +97,7 @@ namespace RALROVO.SCADA.Server
                 // when the header gives none, and it is decoded with the encoding the parser
                 // reported.
                 if (string.IsNullOrEmpty(str))
-                    str = ((IEnumerable<HttpMultipartFormData>)result.Request).Where<HttpMultipartFormData>((Func<HttpMultipartFormData, bool>)(pd => pd.FormKey == "AuthorizationCookie")).Select<HttpMultipartFormData, string>((Func<HttpMultipartFormData, string>)(x => this.encoding.GetString(x.Content))).FirstOrDefault<string>();
+                    str = ((IEnumerable<HttpMultipartFormData>)result.Request).Where<HttpMultipartFormData>((Func<HttpMultipartFormData, bool>)(pd => pd.Name == "AuthorizationCookie")).Select<HttpMultipartFormData, string>((Func<HttpMultipartFormData, string>)(x => this.encoding.GetString(x.Content))).FirstOrDefault<string>();
                 HttpMultipartFormData[] data = result.Request;
                 // Both the token and the project id are required before anything touches the
                 // kernel. A missing one ends the request with an ArgumentException.
@@ -70,9 +106,9 @@ namespace RALROVO.SCADA.Server
                 if (!HttpMultipartFormParser.TryParseToGuid(data, ScadaAccess.SetChartFormProjectId, this.encoding, out this.projectId))
                     throw new ArgumentException("projectId not found");
                 ServerCredentials clientCredentials = new ServerCredentials(str);
-                result.Credentials = (Credentials)clientCredentials;
+                result.Credentials = clientCredentials;
                 // This blocks on the async lookup, because deserialization runs synchronously.
-                this.principalState = this.owner.m_Kernel.GetConnectedPrincipalStateAsync((Credentials)clientCredentials).Result;
+                this.principalState = this.owner.m_Kernel.GetConnectedPrincipalStateAsync(clientCredentials).Result;
                 // The call is made only for its EditProjectDataRightsCheck on this project. The
                 // delegate body is empty, and no chart data is read here.
                 this.owner.m_Kernel.SetUpProjectCall(new ProjectCallParams(this.principalState, new CheckProjectRightsCallback(ProjectPermissionItem.EditProjectDataRightsCheck), this.projectId, false, DelegateCallOrigin.UserAction, (ProjectCallDelegate)(requestContext => {
@@ -193,7 +229,7 @@ namespace RALROVO.SCADA.Server
                 }
 
                 // A result is written even when no chart was sent. It is then empty.
-                responseWriter.WriteRoot("http://dev.vendor.example/scada/charts", "existFiles", (RALROVO.Core.Persistence.Serialization.IRalrovoSerializable)setChartResult);
+                responseWriter.WriteRoot("http://dev.vendor.example/scada/charts", "setChartResult", (RALROVO.Core.Persistence.Serialization.IRalrovoSerializable)setChartResult);
                 // A null return keeps the content type that was picked from the request format.
                 return await Task.FromResult<string>((string)null);
             }
@@ -227,139 +263,85 @@ namespace RALROVO.SCADA.Server
             }
         }
 
-        private partial struct af<T> : IAsyncStateMachine
+        /// <summary>
+        /// Serves one REST operation: reads the request with deserializeEngine, writes the response
+        /// with serializeEngine in the requested format (JSON or XML), rates the call and logs its
+        /// duration. A failure inside answers with an error response instead of a fault.
+        /// </summary>
+        private async Task<Stream> TreatRequest<T>(string text, Stream requestStream, string format,
+            Func<Stream, ScadaAccess.DeserializerResult<T>> deserializeEngine, Func<T, IWriter, Stream, Task<string>> serializeEngine)
         {
-            void IAsyncStateMachine.MoveNext()
+            DataTransmissionFormat dataTransmissionFormat;
+            // The flag, the start time and the operation context are captured once, before the
+            // request is read.
+            bool xmlErrors = false;
+            string contentType = null;
+            DateTime start = DateTime.UtcNow;
+            OperationContext context = OperationContext.Current;
+            Stream stream;
+            try
             {
-                DataTransmissionFormat dataTransmissionFormat = new DataTransmissionFormat();
-                int num = this.up;
-                ScadaAccess scadaAccess = this.ur;
-                Stream stream;
-                try
+                // This also sets the response format. It is JSON or XML, and XML is used whenever
+                // the format is not JSON.
+                RestUtils.CheckReqParams(requestStream, format, out dataTransmissionFormat);
+                ScadaAccess.DeserializerResult<T> deserialized = deserializeEngine(requestStream);
+                Stream resultStream = WebServerUtilities.CreateWebRequestResultStream(context);
+                IWriter responseWriter;
+                if (dataTransmissionFormat == DataTransmissionFormat.Json)
                 {
-                    // State 0 means the method is resuming after an await. Every other state is a
-                    // first entry, so the flag, the start time and the operation context are
-                    // captured only once.
-                    if (num != 0)
+                    contentType = "application/json; charset=utf-8";
+                    responseWriter = (IWriter)new global::RALROVO.Core.Persistence.Json.RalrovoJsonSerializer(resultStream, (SerializationParameters)null)
                     {
-                        this.us = false;
-                        this.uu = DateTime.UtcNow;
-                        this.uv = OperationContext.Current;
-                    }
-                    try
-                    {
-                        IWriter responseWriter;
-                        TimeSpan timeSpan;
-                        TaskAwaiter<string> awaiter;
-                        if (num != 0)
-                        {
-                            // This also sets the response format. It is JSON or XML, and XML is
-                            // used whenever the format is not JSON.
-                            RestUtils.CheckReqParams(this.requestStream, this.format, out dataTransmissionFormat);
-                            this.uw = this.deserializeEngine(this.requestStream);
-                            this.ux = WebServerUtilities.CreateWebRequestResultStream(this.uv);
-                            if (dataTransmissionFormat == DataTransmissionFormat.Json)
-                            {
-                                this.ut = "application/json; charset=utf-8";
-                                responseWriter = (IWriter)new global::RALROVO.Core.Persistence.Json.RalrovoJsonSerializer(this.ux, (SerializationParameters)null)
-                                {
-                                    OmitBOM = true
-                                };
-                            }
-                            else
-                            {
-                                this.ut = "text/xml; charset=utf-8";
-                                // This flag makes error replies use XML. It is set only on the XML
-                                // path, so a failure before this point answers in the other
-                                // format.
-                                this.us = true;
-                                responseWriter = (IWriter)new RalrovoXmlSerializer(this.ux, (SerializationParameters)null)
-                                {
-                                    Indent = false,
-                                    OmitBOM = true
-                                };
-                            }
-                            awaiter = this.serializeEngine(this.uw.Request, responseWriter, this.ux).GetAwaiter();
-                            if (!awaiter.IsCompleted)
-                            {
-                                // The state is stored before the suspension so the resumed call
-                                // takes the else branch and does not deserialize again.
-                                int num1 = 0;
-                                num = num1;
-                                this.up = num1;
-                                this.uy = awaiter;
-                                this.uq.AwaitUnsafeOnCompleted<TaskAwaiter<string>, ScadaAccess.af<T>>(ref awaiter, ref this);
-                                return;
-                            }
-                        }
-                        else
-                        {
-                            awaiter = this.uy;
-                            this.uy = new TaskAwaiter<string>();
-                            int num1 = -1;
-                            num = num1;
-                            this.up = num1;
-                        }
-                        string result = awaiter.GetResult();
-                        // A serializer may return its own MIME type. Null keeps the default for
-                        // the chosen format.
-                        if (result != null)
-                            this.ut = result;
-                        WebServerUtilities.SetWebResponseMime(this.uv, this.ut);
-                        Stream stream1 = WebServerUtilities.FinishWebRequestResultStream(this.uv, this.ux);
-                        timeSpan = DateTime.UtcNow - this.uu;
-                        // Request size is rounded down to whole KB by integer division, while
-                        // response size keeps its fraction. For example, a 1500-byte request rates
-                        // as 1 KB and a 1536-byte reply as 1.5 KB.
-                        scadaAccess.m_Kernel.RateIt(this.text, (float)(WebServerUtilities.GetRequestContentLength(this.uv) / 1024L), (double)stream1.Length / 1024.0, ScadaAccess.GetClientKey(this.uw.Credentials, this.uv), timeSpan.TotalMilliseconds, true);
-                        stream = stream1;
-                    }
-                    catch (Exception ex)
-                    {
-                        ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, "API {0} failed. {1}", new object[2]
-                        {
-                            (object) this.text,
-                            (object) ex.GetMessages(false)
-                        });
-                        // Failures inside the request are turned into an error response stream, so
-                        // the task still completes normally. Only exceptions outside this block
-                        // fault the task.
-                        stream = ScadaAccess.RespondWithError(this.uv, ex, this.us);
-                    }
-                    finally
-                    {
-                        // The duration is logged only when the method is not suspended at an
-                        // await. A suspended pass has state 0 and skips the log.
-                        if (num < 0)
-                            ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Verbose, 0, "Duration of {0}: {1}s", new object[2]
-                            {
-                                (object) this.text,
-                                (object) (DateTime.UtcNow - this.uu).TotalSeconds
-                            });
-                    }
+                        OmitBOM = true
+                    };
                 }
-                catch (Exception ex)
+                else
                 {
-                    // The final state is set and the context references are cleared, so a finished
-                    // machine does not hold the operation context.
-                    this.up = -2;
-                    this.ut = (string)null;
-                    this.uv = (OperationContext)null;
-                    this.uq.SetException(ex);
-                    return;
+                    contentType = "text/xml; charset=utf-8";
+                    // This flag makes error replies use XML. It is set only on the XML path, so a
+                    // failure before this point answers in the other format.
+                    xmlErrors = true;
+                    responseWriter = (IWriter)new RalrovoXmlSerializer(resultStream, (SerializationParameters)null)
+                    {
+                        Indent = false,
+                        OmitBOM = true
+                    };
                 }
-                this.up = -2;
-                this.ut = (string)null;
-                this.uv = (OperationContext)null;
-                this.uq.SetResult(stream);
+                string result = await serializeEngine(deserialized.Request, responseWriter, resultStream);
+                // A serializer may return its own MIME type. Null keeps the default for the chosen
+                // format.
+                if (result != null)
+                    contentType = result;
+                WebServerUtilities.SetWebResponseMime(context, contentType);
+                Stream finishedStream = WebServerUtilities.FinishWebRequestResultStream(context, resultStream);
+                TimeSpan timeSpan = DateTime.UtcNow - start;
+                // Request size is rounded down to whole KB by integer division, while response size
+                // keeps its fraction. For example, a 1500-byte request rates as 1 KB and a 1536-byte
+                // reply as 1.5 KB.
+                m_Kernel.RateIt(text, (float)(WebServerUtilities.GetRequestContentLength(context) / 1024L), (double)finishedStream.Length / 1024.0, ScadaAccess.GetClientKey(deserialized.Credentials, context), timeSpan.TotalMilliseconds, true);
+                stream = finishedStream;
             }
-
-            [DebuggerHidden]
-            void IAsyncStateMachine.SetStateMachine(
-              IAsyncStateMachine stateMachine)
+            catch (Exception ex)
             {
-                this.uq.SetStateMachine(stateMachine);
+                ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, "API {0} failed. {1}", new object[2]
+                {
+                    (object) text,
+                    (object) ex.GetMessages(false)
+                });
+                // Failures inside the request are turned into an error response stream, so the
+                // task still completes normally.
+                stream = ScadaAccess.RespondWithError(context, ex, xmlErrors);
             }
+            finally
+            {
+                // The duration is logged once, when the request has been answered.
+                ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Verbose, 0, "Duration of {0}: {1}s", new object[2]
+                {
+                    (object) text,
+                    (object) (DateTime.UtcNow - start).TotalSeconds
+                });
+            }
+            return stream;
         }
     }
 }

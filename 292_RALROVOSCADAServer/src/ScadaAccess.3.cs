@@ -30,71 +30,75 @@ namespace RALROVO.SCADA.Server
 	{
 		#region Data Transfer Implementation
 
-		public async Task<Stream> RemoveAllCharts_Transfer( Stream requestStream, string format )
+		/// <summary>
+		/// Removes every chart of the project for the principal the request reader (br.aat) found
+		/// and checked.
+		/// </summary>
+		private async Task<string> RemoveAllCharts( RemoveAllChartsRequest request, ScadaConnectedPrincipalState principalState )
 		{
-			ConnectedPrincipalState principalState = null;
+			// A null result is tolerated: the loop is skipped, but SaveProjectCharts still
+			// receives the null.
+			ProjectCharts projectCharts = await GetProjectCharts( m_Kernel, request.ProjectId );
+			m_Kernel.EventSystemRegister.AddNewEvent( request.ProjectId, () => EventRecord.New( principalState.Principal.Identity, Category_CleanChart, "Removing all charts", request.ProjectId ) );
 
-			async Task<string> RemoveAllCharts( RemoveAllChartsRequest request )
+			string author = principalState.Principal.Identity?.Fullname;
+			Chart[] chartArr = projectCharts?.Charts?.ToArray();
+			if ( chartArr != null )
 			{
-				// A null result is tolerated: the loop is skipped, but SaveProjectCharts still
-				// receives the null.
-				ProjectCharts projectCharts = await GetProjectCharts( m_Kernel, request.ProjectId );
-				m_Kernel.EventSystemRegister.AddNewEvent( request.ProjectId, () => EventRecord.New( principalState.Principal.Identity, Category_CleanChart, "Removing all charts", request.ProjectId ) );
-
-				string author = principalState.Principal.Identity?.Fullname;
-				Chart[] chartArr = projectCharts?.Charts?.ToArray();
-				if ( chartArr != null )
+				// Iterates over a snapshot array because RemoveChart modifies the project's
+				// chart collection while looping.
+				foreach ( Chart chart in chartArr )
 				{
-					// Iterates over a snapshot array because RemoveChart modifies the project's
-					// chart collection while looping.
-					foreach ( Chart chart in chartArr )
+					// A failure on one chart is recorded as an event and the loop continues,
+					// so the remaining charts are still removed.
+					try
 					{
-						// A failure on one chart is recorded as an event and the loop continues,
-						// so the remaining charts are still removed.
-						try
-						{
-							m_Kernel.EventSystemRegister.AddNewEvent( request.ProjectId, () => EventRecord.New( principalState.Principal.Identity, Category_CleanChart, "Removing chart \"{0}\"", chart.Id ) );
-							// The chart leaves the project list before its storage files are
-							// deleted; if the delete throws, the chart stays removed from the
-							// list.
-							projectCharts.RemoveChart( chart.Id );
+						m_Kernel.EventSystemRegister.AddNewEvent( request.ProjectId, () => EventRecord.New( principalState.Principal.Identity, Category_CleanChart, "Removing chart \"{0}\"", chart.Id ) );
+						// The chart leaves the project list before its storage files are
+						// deleted; if the delete throws, the chart stays removed from the
+						// list.
+						projectCharts.RemoveChart( chart.Id );
 
-							await m_Kernel.Storage.DeleteFilesAsync( KernelData.CreateChartDataId( request.ProjectId, XmlConvert.ToString( chart.Id ), "chart" ), new DeleteFilesOptions { Author = author } );
-						}
-						catch ( Exception exc )
-						{
-							m_Kernel.EventSystemRegister.AddNewEvent( request.ProjectId, () => EventRecord.New( principalState.Principal.Identity, Category_CleanChart, "Problem when removing chart \"{0}\": {1}", chart.Id, exc.Message ) );
-						}
+						await m_Kernel.Storage.DeleteFilesAsync( KernelData.CreateChartDataId( request.ProjectId, XmlConvert.ToString( chart.Id ), "chart" ), new DeleteFilesOptions { Author = author } );
+					}
+					catch ( Exception exc )
+					{
+						m_Kernel.EventSystemRegister.AddNewEvent( request.ProjectId, () => EventRecord.New( principalState.Principal.Identity, Category_CleanChart, "Problem when removing chart \"{0}\": {1}", chart.Id, exc.Message ) );
 					}
 				}
-
-				// Saved once after the loop, so charts removed before a failure are persisted as
-				// well.
-				await SaveProjectCharts( principalState.Principal.Identity, m_Kernel, projectCharts, request.ProjectId );
-
-				// Drops the cached charts so later reads load the list saved above.
-				m_Kernel.GetProjectsDataCache.RemoveProjectChartsFromCache( request.ProjectId, true );
-				RecountUserRightsChangesHash( principalState, m_Kernel );
-				// Never returns an error text, so the caller always builds the OK response.
-				return null;
 			}
 
+			// Saved once after the loop, so charts removed before a failure are persisted as
+			// well.
+			await SaveProjectCharts( principalState.Principal.Identity, m_Kernel, projectCharts, request.ProjectId );
+
+			// Drops the cached charts so later reads load the list saved above.
+			m_Kernel.GetProjectsDataCache.RemoveProjectChartsFromCache( request.ProjectId, true );
+			RecountUserRightsChangesHash( principalState, m_Kernel );
+			// Never returns an error text, so the caller always builds the OK response.
+			return null;
+		}
+
+		public async Task<Stream> RemoveAllCharts_Transfer( Stream requestStream, string format )
+		{
+			// The reader looks up the principal and checks its rights; the removal runs for it.
+			var closure = new br { aas = this };
 			return await TreatRequest<RemoveAllChartsRequest>( "api/remove/allCharts", requestStream, format,
-				( rs ) => RestUtils.ParseDataTransferRequest<RemoveAllChartsRequest>( rs, null ),
+				closure.aat,
 				async ( req, writer, result ) =>
 				{
-					string errorStr = await RemoveAllCharts( req );
+					string errorStr = await closure.aau( req, writer, result );
 					if ( errorStr == null )
 					{
 						GlobalResponse<RemoveAllChartsRequest> response = RemoveAllChartsRequest.CreateOkResponse( req );
 						// The root element name comes from RemoveChartsFromListRequest even though
-						// the body is a RemoveAllChartsRequest response.
-						writer.WriteRoot( RemoveChartsFromListRequest.Name, RemoveAllChartsRequest.XmlNamespace_ScadaNs, response );
+						// the body is a RemoveAllChartsRequest response; the namespace comes first.
+						writer.WriteRoot( RemoveAllChartsRequest.XmlNamespace_ScadaNs, RemoveChartsFromListRequest.Name, response );
 					}
 					else
 					{
 						GlobalResponse<RemoveAllChartsRequest> response = RemoveAllChartsRequest.CreateErrorResponse( req, errorStr );
-						writer.WriteRoot( RemoveChartsFromListRequest.Name, RemoveAllChartsRequest.XmlNamespace_ScadaNs, response );
+						writer.WriteRoot( RemoveAllChartsRequest.XmlNamespace_ScadaNs, RemoveChartsFromListRequest.Name, response );
 					}
 					return errorStr;
 				} );
@@ -114,9 +118,8 @@ namespace RALROVO.SCADA.Server
 
 			try
 			{
-				// Fills dataFormat from the request format; JSON is the default when the request
-				// does not change it.
-				RestUtils.CheckReqParams( requestStream, format, ref dataFormat );
+				// Fills dataFormat from the request format; JSON when the request names none.
+				RestUtils.CheckReqParams( requestStream, format, out dataFormat );
 				// When JSON is disabled, the reply switches to XML and the request body is never
 				// deserialized.
 				if ( dataFormat != DataTransmissionFormat.Xml && !isJsonEnabled )
