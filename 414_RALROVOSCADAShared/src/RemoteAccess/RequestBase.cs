@@ -14,6 +14,27 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
     {
         public const string RequestXmlNamespace = "http://dev.vendor.example/scada/request";
 
+        /// <summary>
+        /// The namespace the server (292) writes a request's global response under.
+        /// </summary>
+        public const string XmlNamespace_ScadaNs = "http://dev.vendor.example/scada";
+
+        /// <summary>
+        /// The OK answer to a request, without data.
+        /// </summary>
+        public static RALROVO.Core.Rest.RemoteData.GlobalResponse<T> CreateOkResponse<T>(T request) where T : RequestBase
+        {
+            return RALROVO.Core.Rest.RemoteData.GlobalResultPredefined.EmptyOk<T>();
+        }
+
+        /// <summary>
+        /// The failed answer to a request, with the error text.
+        /// </summary>
+        public static RALROVO.Core.Rest.RemoteData.GlobalResponse<T> CreateErrorResponse<T>(T request, string error) where T : RequestBase
+        {
+            return new RALROVO.Core.Rest.RemoteData.GlobalResponse<T>(new RALROVO.Core.Rest.RemoteData.Result(RALROVO.Core.Rest.RemoteData.GlobalResultCode.InternalError, error));
+        }
+
         [DataMember(Name = "culture")]
         public string Culture;
 

@@ -638,6 +638,14 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
     {
     }
 
+    /// <summary>
+    /// Removing charts of a project; the server (292) answers its chart removals under its name.
+    /// </summary>
+    public class RemoveChartsFromListRequest : RequestWithProjectId
+    {
+        public const string Name = "removeChartsFromListResult";
+    }
+
     [DataContract(Name = "setStatisticRecordsRequest")]
     public class SetStatisticRecordsRequest : RequestBase
     {

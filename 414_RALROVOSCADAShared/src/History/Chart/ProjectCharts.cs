@@ -8,6 +8,7 @@ using RALROVO.SCADA.Shared.History.Chart.Rights;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RALROVO.SCADA.Shared.History.Chart
 {
@@ -88,6 +89,11 @@ namespace RALROVO.SCADA.Shared.History.Chart
         }
 
         public IEnumerable<Chart> Charts { get { return m_Charts.Values; } }
+
+        /// <summary>
+        /// Each chart with the version of the charts it belongs to, which changes with any chart.
+        /// </summary>
+        public IEnumerable<ChartInfo> ProjectChartInfoItems { get { return m_Charts.Values.Select(c => new ChartInfo { Id = c.Id, LastChange = DataVersion }); } }
 
         public List<TaggableGroup<TaggableChartItem>> ChartGroups { get { return m_ChartGroups; } }
 
@@ -217,5 +223,15 @@ namespace RALROVO.SCADA.Shared.History.Chart
                 writer.WriteListOfObjects(ChartFileXmlNamespace, "chartGroups", "group", resultChartGroups);
         }
         #endregion
+    }
+
+    /// <summary>
+    /// A chart's id and the version it was last changed in (the clients' integrity code).
+    /// </summary>
+    public struct ChartInfo
+    {
+        public Guid Id;
+
+        public string LastChange;
     }
 }

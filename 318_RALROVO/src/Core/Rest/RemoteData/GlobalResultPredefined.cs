@@ -106,5 +106,33 @@ namespace RALROVO.Core.Rest.RemoteData
 
             return checkIsFired;
         }
+
+        /// <summary>
+        /// The same check with the predicates given one by one, as the server (292) calls it: true
+        /// (and an InputError result) when the input is rejected, result unchanged otherwise.
+        /// </summary>
+        public static bool CheckInputs<TReq, TResp>(Predicate<TReq> check1, Predicate<TReq> check2, TReq objToCheck, string errorStr, ref GlobalResponse<TResp> result)
+        {
+            return CheckInputsKeepingResult(new[] { check1, check2 }, objToCheck, errorStr, ref result);
+        }
+
+        public static bool CheckInputs<TReq, TResp>(Predicate<TReq> check1, Predicate<TReq> check2, Predicate<TReq> check3, TReq objToCheck, string errorStr, ref GlobalResponse<TResp> result)
+        {
+            return CheckInputsKeepingResult(new[] { check1, check2, check3 }, objToCheck, errorStr, ref result);
+        }
+
+        public static bool CheckInputs<TReq, TResp>(Predicate<TReq> check1, Predicate<TReq> check2, Predicate<TReq> check3, Predicate<TReq> check4, TReq objToCheck, string errorStr, ref GlobalResponse<TResp> result)
+        {
+            return CheckInputsKeepingResult(new[] { check1, check2, check3, check4 }, objToCheck, errorStr, ref result);
+        }
+
+        private static bool CheckInputsKeepingResult<TReq, TResp>(Predicate<TReq>[] checkPredicates, TReq objToCheck, string errorStr, ref GlobalResponse<TResp> result)
+        {
+            GlobalResponse<TResp> rejected;
+            bool fired = CheckInputs(checkPredicates, objToCheck, errorStr, out rejected);
+            if (fired)
+                result = rejected;
+            return fired;
+        }
     }
 }
