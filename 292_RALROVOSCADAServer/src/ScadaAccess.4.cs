@@ -69,7 +69,7 @@ namespace RALROVO.SCADA.Server
                 request, "Input data can not be empty", ref result))
             {
                 // Rejected input yields no credentials, so the caller gets no token to reuse.
-                return new Tuple<GlobalResponse<Ds2AuthenticateResult>, ServerCredentials>(result, null);
+                return new Tuple<GlobalResponse<Ds2AuthenticateResult>, ServerCredentials>(result, default(ServerCredentials));
             }
 
             Credentials ds2Cred = ConvertCredentials(request.Data);
@@ -88,7 +88,7 @@ namespace RALROVO.SCADA.Server
                 {
                     // The record is built lazily through the delegate, so the text is formatted
                     // only if the event system actually creates it.
-                    m_Kernel.EventSystemRegister.AddNewEvent(Guid.Empty, () => new EventRecord(Guid.Empty, EventRecord.DevApplication.ExternalSystem, $"Externí uživatel: {ds2Cred.Name} - přihlášen", null));
+                    m_Kernel.EventSystemRegister.AddNewEvent(Guid.Empty, () => new EventRecord(Guid.Empty, EventRecord.DevApplication.ExternalSystem, $"Externí uživatel: {request.Data.Credentials.Name} - přihlášen", null));
                 }
             }
             
@@ -115,7 +115,7 @@ namespace RALROVO.SCADA.Server
                 r => string.IsNullOrEmpty(r.Data.NewPassword),
                 request, "Input data can not be emty", ref result))
             {
-                return new Tuple<GlobalResponse<EmptyData>, ServerCredentials>(result, null);
+                return new Tuple<GlobalResponse<EmptyData>, ServerCredentials>(result, default(ServerCredentials));
             }
 
             result = await m_Kernel.DomainWrapperClient.Ds2ChangePassword(ConvertCredentials(request.Data.Credentials), request.Data.Credentials.Password, request.Data.NewPassword);
@@ -149,7 +149,7 @@ namespace RALROVO.SCADA.Server
                 r => r.Data == null,
                 request, "Input data can not be emty", ref result))
             {
-                return new Tuple<GlobalResponse<Ds2AuthInfoResult>, ServerCredentials>(result, null);
+                return new Tuple<GlobalResponse<Ds2AuthInfoResult>, ServerCredentials>(result, default(ServerCredentials));
             }
 
             return new Tuple<GlobalResponse<Ds2AuthInfoResult>, ServerCredentials>(await m_Kernel.DomainWrapperClient.Ds2GetAuthInfo(ConvertCredentials(request.Data.Credentials), request.Data.AuthInfoType), request.Data.Credentials);
@@ -170,7 +170,7 @@ namespace RALROVO.SCADA.Server
                 r => r.Data == null,
                 request, "Input data can not be emty", ref result))
             {
-                return new Tuple<GlobalResponse<Ds2DomainAuthPolicyResult>, ServerCredentials>(result, null);
+                return new Tuple<GlobalResponse<Ds2DomainAuthPolicyResult>, ServerCredentials>(result, default(ServerCredentials));
             }
 
             return new Tuple<GlobalResponse<Ds2DomainAuthPolicyResult>, ServerCredentials>(await m_Kernel.DomainWrapperClient.Ds2GetDomainAuthPolicy(ConvertCredentials(request.Data.Credentials), request.Data.AuthInfoType, request.Data.DomainName), request.Data.Credentials);

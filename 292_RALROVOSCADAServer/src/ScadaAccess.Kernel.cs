@@ -21,5 +21,16 @@ namespace RALROVO.SCADA.Server
         {
             return m_Kernel.ConvertCredentials(credentials);
         }
+
+        /// <summary>
+        /// A login request's credentials: the RFID chip of a special authentication, else its
+        /// server credentials.
+        /// </summary>
+        private RALROVO.DomainWrapper.Client.DomainWrapperClient.Credentials ConvertCredentials(RALROVO.SCADA.Shared.RemoteAccess.CheckCredentialsRequest request)
+        {
+            if (request.IsSpecialAuthentication)
+                return new RALROVO.DomainWrapper.Client.DomainWrapperClient.CredentialsRfid { RfidChipNumber = request.RfidSimple };
+            return ConvertCredentials(request.Credentials);
+        }
     }
 }

@@ -57,7 +57,7 @@ namespace RALROVO.SCADA.Server.Alarms
 				// When pendingOnly is set, only alarms whose state is not NoAlarm pass the filter.
 				if (!m_PendingOnly || (m_PendingOnly && alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock.State != AlarmState.Ok))
 				{
-					return new AlarmsDataFilterSuitabilityResult[] { new AlarmsDataFilterSuitabilityResult(alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock) };
+					return new ISuitabilityResult[] { new AlarmsDataFilterSuitabilityResult(alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock) };
 				}
 			}
 

@@ -106,10 +106,12 @@ namespace RALROVO.SCADA.Server.Data
 				this.m_KernelProjectDataLock.EnterReadLock();
 				try
 				{
-					projectsDataVersion = this.m_Projects_ReqKernelProjectDataLock.DataVersion;
+					long parsedVersion;
+					// The project list's data version is its time stamp in ticks, as the items carry it.
+					projectsDataVersion = long.TryParse(this.m_Projects_ReqKernelProjectDataLock.DataVersion, out parsedVersion) ? parsedVersion : (long?)null;
 					if (!projectsRequest_WithoutList_Added_FromRequest)
 					{
-						GenericEffectiveRightsTable rights = this.m_ProjectRights_ReqKernelProjectDataLock.GetRightsTable_ReqKernelProjectDataLock(principalState, this.m_Projects_ReqKernelProjectDataLock, (Guid id) => this.GetActiveProject(id), (Guid id) => this.m_Kernel.GetProjectsDataCache.GetProjectCharts(this.m_Kernel, id), this.m_Kernel.SystemModules, this.m_Kernel);
+						GenericEffectiveRightsTable rights = this.m_ProjectRights_ReqKernelProjectDataLock.GetRightsTable_ReqKernelProjectDataLock(principalState, this.m_Projects_ReqKernelProjectDataLock, (Guid id) => this.GetActiveProject(id), (Guid id) => this.m_Kernel.GetProjectsDataCache.GetProjectChartsAsync(this.m_Kernel, id).Result, this.m_Kernel.SystemModules, this.m_Kernel);
 						foreach (Project project in this.m_Projects_ReqKernelProjectDataLock.Projects)
 						{
 							if (rights.PermissionGranted(project, ProjectPermissionItem.ViewProjectItem) && (projectsIds == null || projectsIds.Contains(project.Id)))
@@ -152,7 +154,7 @@ namespace RALROVO.SCADA.Server.Data
 							requestItems.RemoveRange(itemsForProjectRequest);
 							// An item without a version is never reported changed; others compare
 							// against the project's last save.
-							bool changedResult = itemsForProjectRequest.Any((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.DateVersionAsTicks.HasValue && item.CheckDateToVersionAsTicks(proj.LastSave));
+							bool changedResult = itemsForProjectRequest.Any((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.DateVersionAsTicks.HasValue && item.CheckDateToVersionAsTicks(proj.LastChange));
 							if (!processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 							{
 								Changed = changedResult,
@@ -206,9 +208,9 @@ namespace RALROVO.SCADA.Server.Data
 									{
 										DateTime? lastChange = await this.m_Kernel.GetProjectsDataCache.GetChartTemplateLastChangeAsync(this.m_Kernel, proj.Id, chart.Id);
 										// A missing last change compares as DateTime.MinValue; the
-										// check is asked to throw when the client's version is
-										// newer than the server's.
-										changedResultChart = reqForChartDataItem.CheckDateToVersionAsTicks(lastChange ?? DateTime.MinValue, throwExIfVersionIsLess: true);
+										// check is asked to throw when the client's version is not
+										// a number of ticks.
+										changedResultChart = reqForChartDataItem.CheckDateToVersionAsTicks(lastChange ?? DateTime.MinValue, throwExceptionIfVersionIsNotTicks: true);
 										// A changed template that cannot be loaded is reported
 										// unchanged, so the client is not sent to fetch something
 										// absent.

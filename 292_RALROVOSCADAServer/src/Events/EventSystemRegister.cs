@@ -4,6 +4,7 @@ using RALROVO.SCADA.Shared.Events;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 
 namespace RALROVO.SCADA.Server.Events
@@ -56,6 +57,17 @@ namespace RALROVO.SCADA.Server.Events
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The registered providers, in no particular order.
+        /// </summary>
+        internal IEventSystemProvider[] GetProviders()
+        {
+            lock (m_Providers)
+            {
+                return m_Providers.Values.Select(item => item.Provider).ToArray();
+            }
         }
 
         #region IEventSystemProvider members

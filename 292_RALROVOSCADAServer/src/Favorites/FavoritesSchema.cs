@@ -33,9 +33,9 @@ namespace RALROVO.SCADA.Server.Favorites
             {
                 var table = new SSTableDef(module.EntityType);
                 // technical columns
-                table.AddColumn(Column_Id, SSColumnType.Id, null, null);
-                table.AddColumn(Column_Domain, SSColumnType.String, string.Empty, 99);
-                table.AddColumn(Column_Username, SSColumnType.String, string.Empty, 99);
+                table.AddColumn(Column_Id, SSColumnType.AutoIncrementedPrimaryKeyInt64, null, null);
+                table.AddColumn(Column_Domain, SSColumnType.ShortString, string.Empty, 99);
+                table.AddColumn(Column_Username, SSColumnType.ShortString, string.Empty, 99);
 
                 // pick columns
                 foreach (var favColumn in module.Columns)
@@ -86,22 +86,22 @@ namespace RALROVO.SCADA.Server.Favorites
             switch (favoriteValueType)
             {
                 case FavoriteColumnType.StringGuid:
-                    databaseValueType = SSColumnType.String;
+                    databaseValueType = SSColumnType.ShortString;
                     defaultValue = string.Empty;
                     databaseMaxValueLength = 36;
                     return;
                 case FavoriteColumnType.String50:
-                    databaseValueType = SSColumnType.String;
+                    databaseValueType = SSColumnType.ShortString;
                     defaultValue = string.Empty;
                     databaseMaxValueLength = 50;
                     return;
                 case FavoriteColumnType.String100:
-                    databaseValueType = SSColumnType.String;
+                    databaseValueType = SSColumnType.ShortString;
                     defaultValue = string.Empty;
                     databaseMaxValueLength = 100;
                     return;
                 case FavoriteColumnType.String200:
-                    databaseValueType = SSColumnType.String;
+                    databaseValueType = SSColumnType.ShortString;
                     defaultValue = string.Empty;
                     databaseMaxValueLength = 200;
                     return;

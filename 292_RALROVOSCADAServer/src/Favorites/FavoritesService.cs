@@ -168,13 +168,13 @@ namespace RALROVO.SCADA.Server.Favorites
                 if (m_Client_RegLock == null)
                 {
                     var schema = FavoritesSchema.BuildSchema(m_Modules_ReqLock.Values.ToArray());
-                    m_Client_RegLock = StructuredStorageClientFacade.CreateInstance(schema, SSErrorHandling.Internal, m_ApplicationStoppingToken, null, m_LoggerFactory, m_StatisticsService, false);
+                    m_Client_RegLock = StructuredStorageClientFacade.CreateInstance(schema, SSErrorHandling.HandledByClient, m_ApplicationStoppingToken, null, m_LoggerFactory, m_StatisticsService, false);
                 }
                 client = m_Client_RegLock;
 
                 if (m_Modules_ReqLock.TryGetValue(entityType, out module) == false)
                 {
-                    throw new ResponseExceptionV3(V3BaseResultCode.InputError, V3BaseResultCode.InputError.ToString(), "Unknown entity type '{0}'.", entityType);
+                    throw new ResponseExceptionV3((int)V3BaseResultCode.InputError, V3BaseResultCode.InputError.ToString(), "Unknown entity type '{0}'.", entityType);
                 }
             }
         }
@@ -544,7 +544,7 @@ namespace RALROVO.SCADA.Server.Favorites
             }
             // Only a unique key violation maps to "already a favorite"; every other failure is
             // thrown.
-            if (result.Result.StructuredStorageCode != SSResult.UniqueKeyViolation)
+            if (result.Result.StructuredStorageCode != StructuredStorageResultCode.DuplicateEntry)
             {
                 result.ThrowIfNotOK("Failed to insert favorite item.");
             }

@@ -110,8 +110,13 @@ namespace RALROVO.SCADA.Server.Kernel
 
             m_Data.LoadProjects_CalledDuringInitializationOnly();
 
+            FavoritesService = new Favorites.FavoritesService(StatisticsService, LoggerFactory, ApplicationFinishCancellationToken);
+            FavoritesService.RegisterModule(new Favorites.FavoriteProjectModule(this));
+            FavoritesService.RegisterModule(new Favorites.FavoriteDatapointModule(this));
+
             m_ScadaAccessHost = new ServiceHost(new ScadaAccess(this));
             m_ScadaAccessHost.Open();
+            ServerStartUtc = DateTime.UtcNow;
         }
 
         /// <summary>
@@ -128,6 +133,8 @@ namespace RALROVO.SCADA.Server.Kernel
         }
 
         public Guid KernelId { get; private set; }
+        public DateTime ServerStartUtc { get; private set; }
+        internal Favorites.FavoritesService FavoritesService { get; private set; }
         public ILoggerFactory LoggerFactory { get; private set; }
         public KernelData Data { get { return m_Data; } }
         public DiagScada DiagScada { get { return m_DiagScada; } }

@@ -1,3 +1,4 @@
+using RALROVO.Core.Extensions;
 using RALROVO.Core.Configuration;
 using RALROVO.SCADA.Server.Data;
 using RALROVO.SCADA.Server.Runtime;

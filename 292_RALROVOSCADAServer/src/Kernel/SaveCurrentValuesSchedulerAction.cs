@@ -30,7 +30,7 @@ namespace RALROVO.SCADA.Server.Kernel
             // when off, the schedule is left unchanged.
             if (AppSettingsGetter.GetBool("MakeDataxFiles", true) && DateTime.UtcNow >= m_NextRun)
             {
-                var saveItems = m_Data.GetSaveItems();
+                var saveItems = m_Data.GetCurrentValuesSaveItems();
 
                 if (saveItems != null)
                     foreach (var saveItem in saveItems)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Diagnostics;
+using RALROVO.SCADA.Shared;
 
 namespace RALROVO.SCADA.Server.Kernel
 {

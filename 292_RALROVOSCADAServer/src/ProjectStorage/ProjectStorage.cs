@@ -53,8 +53,8 @@ namespace RALROVO.SCADA.Server.ProjectStorage
       m_KernelImplementation = kernel;
 
       CommonRequest commonRequest = new CommonRequest(
-        requestOriginApp: "SCADA",
-        requestOriginId: m_ScadaServerInstanceId
+        sourceType: "SCADA",
+        sourceId: m_ScadaServerInstanceId
       );
 
       m_Client = new ProjectStorageClient(projectStorageInfo.AccessUrl, projectStorageInfo.Id, kernel?.LoggerFactory, kernel?.StatisticsService, commonRequest);
