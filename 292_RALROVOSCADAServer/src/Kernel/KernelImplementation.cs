@@ -71,11 +71,11 @@ namespace RALROVO.SCADA.Server.Kernel
         private readonly ConnectedPrincipals m_ConnectedPrincipals = new ConnectedPrincipals();
         private readonly ScadaConnectedPrincipalStates m_PrincipalStates;
 
-        public KernelImplementation(KernelInitializationParameters initParams, DiagScada diagScada, IConfiguration configurationRootSection)
+        public KernelImplementation(KernelInitializationParameters initParams, DiagScada diagScada, IConfiguration appSettingsNetCoreConfigSection)
         {
             m_InitParams = initParams;
             m_DiagScada = diagScada;
-            m_ConfigurationRootSection = configurationRootSection;
+            m_ConfigurationRootSection = appSettingsNetCoreConfigSection;
             KernelId = Guid.NewGuid();
             LoggerFactory = ScadaServerTraceSource.LoggerFactory;
             m_PrincipalStates = new ScadaConnectedPrincipalStates(m_ConnectedPrincipals);
