@@ -1,6 +1,7 @@
 using System;
 using RALROVO.Core.Extensions;
 using RALROVO.SCADA.Shared.Data;
+using RALROVO.SCADA.Shared.Runtime;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared.Plugins.DataPoints;
@@ -140,12 +141,23 @@ namespace RALROVO.SCADA.Data.BasicDPCores
     /// measured 4..20 and real 0..100, an input of 12 gives 50. This fails if called before
     /// Initialize or after Stop.
     /// </summary>
-    protected override object ExecuteTransformation(object value)
+    private object ExecuteTransformation(object value)
     {
       return DoubleValueProperty.ComputeLinearTransformation(
         Convert.ToDouble(value), m_LoMeas.GetTypedValue<double>(),
         m_HiMeas.GetTypedValue<double>(), m_LoReal.GetTypedValue<double>(),
         m_HiReal.GetTypedValue<double>());
+    }
+
+    /// <summary>
+    /// Writes the scaled source to Output with the source's attributes and raises the alarm while
+    /// an active limit is crossed, as the time-span input (279) does with its limits.
+    /// </summary>
+    public override LocalRunResult LocalRun(ILocalRunServices localRunServices)
+    {
+      double value = (double)ExecuteTransformation(m_Source.GetTypedValue<double>(out ValuePropertyAttributes attributes));
+      m_Output.SetValue(value, attributes, false);
+      return AnalogAlarms.Evaluate(localRunServices, this, value, attributes, m_Output, m_LoAlr, m_HiAlr, m_LAlrAct, m_HAlrAct);
     }
 
     public override void Stop()

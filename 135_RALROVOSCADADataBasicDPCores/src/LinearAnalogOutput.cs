@@ -3,7 +3,6 @@ using RALROVO.SCADA.Data.BasicDPProperties;
 using RALROVO.SCADA.Data.BasicDPProperties.ActionProperties;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared;
-using RALROVO.SCADA.Shared.Access.AccessRights;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.Plugins;
@@ -116,7 +115,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
         {
             // Only doubles and the visuals property are created here, so Min, Max, CheckMin,
             // CheckMax, Dec and Inc must come from elsewhere.
-            if ( ( propertySelection & PropertyTypeSelector.ValueProperties ) == PropertyTypeSelector.ValueProperties ) {
+            if ( ( propertySelection & PropertyTypeSelector.Value ) == PropertyTypeSelector.Value ) {
                 for ( int index = 0; index < ValuePropertyNames.Length; ++index ) {
                     double newValue = DefaultValues [ index ];
 
@@ -133,7 +132,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
                 m_ParentDataPoint.AddValueProperty ( newPropVisStd );
             }
 
-            if ( ( propertySelection & PropertyTypeSelector.ActionProperties ) == PropertyTypeSelector.ActionProperties ) {
+            if ( ( propertySelection & PropertyTypeSelector.Action ) == PropertyTypeSelector.Action ) {
                 {
                     // The decrement action adds the value of "Dec", so that value has to be
                     // negative for the output to go down.
@@ -212,7 +211,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
                                                                                 hiReal );
             // A communication error on Source is reported as one on Output, so the failure reaches
             // the caller instead of being hidden behind a stale value.
-            retVal.CommErrorOnOutputProperty = ( ( sourceAttributes.Quality & Quality.CommError ) == Quality.CommError );
+            retVal.CommErrorOnOutputProperty = ( ( sourceAttributes.Quality & ValuePropertyQuality.CommError ) == ValuePropertyQuality.CommError );
             m_Output.SetValue ( newValue, sourceAttributes, false );
             return retVal;
         }
@@ -221,7 +220,8 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
         public override ExecuteActionResult ExecuteAction ( DPActionProperty action,
                                                             ActionParameterSerializationWrapper parameter,
                                                             Core.Access.Authentication.PrincipalBase principal,
-                                                            IServerEnvironment serverEnvironment )
+                                                            IServerEnvironment serverEnvironment,
+                                                            ILocalRunServices localRunServices )
         {
             ExecuteActionResult result = new ExecuteActionResult ();
             double currValue = m_Output.GetTypedValue<double> ();

@@ -107,7 +107,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
         {
             // Unlike the outputs, this core creates its bool flags itself and defines no action
             // properties.
-            if ( ( propertySelection & PropertyTypeSelector.ValueProperties ) == PropertyTypeSelector.ValueProperties ) {
+            if ( ( propertySelection & PropertyTypeSelector.Value ) == PropertyTypeSelector.Value ) {
                 for ( int index = 0; index < DoublePropertyNames.Length; ++index ) {
                     double newValue = DoubleDefaultValues [ index ];
 
@@ -163,6 +163,17 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
             return false;
         }
 
+
+        /// <summary>
+        /// Copies the source to Output with its attributes and raises the alarm while an active limit
+        /// is crossed.
+        /// </summary>
+        public override LocalRunResult LocalRun ( ILocalRunServices localRunServices )
+        {
+            double value = m_Source.GetTypedValue<double> ( out ValuePropertyAttributes attributes );
+            m_Output.SetValue ( value, attributes, false );
+            return AnalogAlarms.Evaluate ( localRunServices, this, value, attributes, m_Output, m_LoAlr, m_HiAlr, m_LAlrAct, m_HAlrAct );
+        }
 
         public override void Stop ()
         {

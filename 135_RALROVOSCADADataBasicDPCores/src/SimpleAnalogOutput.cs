@@ -90,7 +90,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
 
         public override void CreateDefaultProperties ( PropertyTypeSelector propertySelection )
         {
-            if ( ( propertySelection & PropertyTypeSelector.ValueProperties ) == PropertyTypeSelector.ValueProperties ) {
+            if ( ( propertySelection & PropertyTypeSelector.Value ) == PropertyTypeSelector.Value ) {
                 for ( int index = 0; index < ValuePropertyNames.Length; ++index ) {
                     double newValue = DefaultValues [ index ];
 
@@ -107,7 +107,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
                 m_ParentDataPoint.AddValueProperty ( newPropVisStd );
             }
 
-            if ( ( propertySelection & PropertyTypeSelector.ActionProperties ) == PropertyTypeSelector.ActionProperties ) {
+            if ( ( propertySelection & PropertyTypeSelector.Action ) == PropertyTypeSelector.Action ) {
                 {
                     // The decrement action adds the value of "Dec", so that value must be negative
                     // to lower the output.
@@ -165,7 +165,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
             LocalRunResult retVal = new LocalRunResult ();
             ValuePropertyAttributes sourceAttributes;
             double source = m_Source.GetTypedValue<double> ( out sourceAttributes );
-            retVal.CommErrorOnOutputProperty = ( ( sourceAttributes.Quality & Quality.CommError ) == Quality.CommError );
+            retVal.CommErrorOnOutputProperty = ( ( sourceAttributes.Quality & ValuePropertyQuality.CommError ) == ValuePropertyQuality.CommError );
             m_Output.SetValue ( source, sourceAttributes, false );
             return retVal;
         }
@@ -174,7 +174,8 @@ namespace RALROVO.SCADA.Data.BasicDPCores {
         public override ExecuteActionResult ExecuteAction ( DPActionProperty action,
                                                             ActionParameterSerializationWrapper parameter,
                                                             Core.Access.Authentication.PrincipalBase principal,
-                                                            IServerEnvironment serverEnvironment )
+                                                            IServerEnvironment serverEnvironment,
+                                                            ILocalRunServices localRunServices )
         {
             ExecuteActionResult result = new ExecuteActionResult ();
             // The value before the action, used only as the "from" value in the log entry.

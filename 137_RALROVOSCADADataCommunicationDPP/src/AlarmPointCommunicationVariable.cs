@@ -133,8 +133,8 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
                     // When the fallback is on and the quality carries the NotACommFault flag, the
                     // incoming value is dropped and the fallback is stored, while value_data is
                     // still kept.
-                    if (m_UseDefaultValueIfBadComm && (value_data.Quality & RuntimeValueQuality.NotACommFault) ==
-                        RuntimeValueQuality.NotACommFault)
+                    if (m_UseDefaultValueIfBadComm && (value_data.Quality & ValueQuality.CommError) ==
+                        ValueQuality.CommError)
                     {
                         m_input_value = m_DefaultBadComm;
                     }

@@ -122,8 +122,8 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
                 {
                     // When the fallback is on and the NotACommFault flag is set, the incoming
                     // value is replaced by the fallback, while value_data is still stored.
-                    if (m_UseDefaultValueIfBadComm && (value_data.Quality & RuntimeValueQuality.NotACommFault) ==
-                        RuntimeValueQuality.NotACommFault)
+                    if (m_UseDefaultValueIfBadComm && (value_data.Quality & ValueQuality.CommError) ==
+                        ValueQuality.CommError)
                     {
                         m_input_value = m_DefaultBadComm;
                     }

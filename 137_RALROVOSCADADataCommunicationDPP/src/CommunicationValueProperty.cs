@@ -1,12 +1,9 @@
 using System;
 
-using RALROVO.SCADA.Server.Plugins.Data;
 
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Runtime;
-using RALROVO.JalmeDor.SCADA.Backend.Utils;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.AlarmsAndEvents;
 using RALROVO.SCADA.Shared.Plugins;
 
 using RALROVO.JalmeDor.RT2Com.Shared;
@@ -96,7 +93,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
         /// </summary>
         internal static ValuePropertyAttributes GetAtrributesFromDriverAttributes(RuntimeValueAttributes attrs)
         {
-            ValuePropertyQuality vpq = ValuePropertyQuality.None;
+            ValuePropertyQuality vpq = ValuePropertyQuality.Unknown;
             RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality vq = attrs.Quality;
 
             if ((vq & RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality.Good) == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality.Good)
@@ -106,7 +103,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
                 vpq = vpq | ValuePropertyQuality.Bad;
 
             if ((vq & RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality.NotInitialized) == RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.ValueQuality.NotInitialized)
-                vpq = vpq | ValuePropertyQuality.NotInitialized;
+                vpq = vpq | ValuePropertyQuality.Bad;
 
             return new ValuePropertyAttributes(attrs.Time, vpq);
         }
@@ -142,7 +139,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
                 
                 // The conversion above runs outside the data point lock; only the state update is
                 // done under it.
-                lock (this.m_ParentDataPoint.SyncLockForDPPropertyAccess_ForInternalUseOfProperties())
+                lock (this.m_ParentDataPoint.SyncLockForDPPropertyAccess_ForInternalUseOfProperties)
                 {
                     SetValueFromDriver_AlreadyLockedBySyncLockForDPPropertyAccess(val, CommunicationValueProperty.GetAtrributesFromDriverAttributes(runtimeValueAttributes));
                 }
@@ -302,7 +299,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
 
                 if (m_ParentDataPoint != null)
                 {
-                    lock (m_ParentDataPoint.SyncLockForDPPropertyAccess_ForInternalUseOfProperties())
+                    lock (m_ParentDataPoint.SyncLockForDPPropertyAccess_ForInternalUseOfProperties)
                         return m_LastReadAfterWrite_ReqPropertyLock;
                 }
                 else

@@ -1,5 +1,4 @@
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
-using RALROVO.JalmeDor.SCADA.Runtime.Shared.ClientManagement;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating;
 using RALROVO.SCADA.Shared.Data;

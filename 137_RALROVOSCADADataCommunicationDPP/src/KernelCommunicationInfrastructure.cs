@@ -147,7 +147,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
         internal void ProjectStarted(ProjectStartingParams startingParams, RunCommand runCommand)
         {
             // Channels are started only when the command includes RunRuntime.
-            if ((runCommand & RunCommand.RunRuntime) != RunCommand.RunRuntime)
+            if ((runCommand & RunCommand.LocalStart) != RunCommand.LocalStart)
             {
                 return;
             }

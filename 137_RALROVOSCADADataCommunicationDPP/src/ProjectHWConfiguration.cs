@@ -49,7 +49,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
         public static async Task<ProjectHWConfiguration> LoadConfiguration(RALROVO.SCADA.Shared.Data.Project project, IServerEnvironment serverEnvironment)
         {
             var loadResult = await serverEnvironment.Storage.LoadFileAsync(ScadaDataId.ForProjectFile(project.Id, "hwconfig"));
-            if (loadResult.ExistsAndNotEmpty)
+            if (loadResult.HasData)
             {
                 var serializer = new RalrovoXmlSerializer(loadResult.File.FileStream);
                 // The root element name must match DefaultName, and the project and environment

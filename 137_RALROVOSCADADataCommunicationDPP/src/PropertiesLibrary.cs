@@ -69,13 +69,13 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
             switch (startingParams.Phase)
             {
                 // Only the StartAllServices phase does anything, and other phases are ignored.
-                case ProjectStartingPhase.StartAllServices: ProjectStarted(startingParams, RunCommand.Run); break;
+                case ProjectStartingPhase.StartAllServices: ProjectStarted(startingParams, RunCommand.LocalStart); break;
             }
         }
 
         private void ProjectStarted(ProjectStartingParams startingParams, RunCommand runCommand)
         {
-            var diag = startingParams.ParentDiag.SubPlugins[PlugName_Comm];
+            var diag = ((DiagPlugin)startingParams.ParentDiag).SubPlugins[PlugName_Comm];
             diag.SetStatus(DiagStatus.Starting);
             try
             {
@@ -107,7 +107,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
 
         private void BeforeProjectStopped(ProjectStoppingParams stoppingParams)
         {
-            var diag = stoppingParams.ParentDiag.SubPlugins[PlugName_Comm];
+            var diag = ((DiagPlugin)stoppingParams.ParentDiag).SubPlugins[PlugName_Comm];
             try
             {
                 stoppingParams.ParentDiag = diag;
@@ -121,7 +121,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
 
         private void ProjectStopped(ProjectStoppingParams stoppingParams)
         {
-            var diag = stoppingParams.ParentDiag.SubPlugins[PlugName_Comm];
+            var diag = ((DiagPlugin)stoppingParams.ParentDiag).SubPlugins[PlugName_Comm];
             try
             {
                 stoppingParams.ParentDiag = diag;

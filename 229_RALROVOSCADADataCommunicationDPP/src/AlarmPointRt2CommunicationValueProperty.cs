@@ -144,20 +144,20 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
                 }
                 // Both acknowledged states map to an acknowledge command. The later Transient
                 // check would override it if the two ever matched the same number.
-                if (intValue == (uint)AlarmStateValue.OnOcknowledged || intValue == (uint)AlarmStateValue.OffOcknowledged)
+                if (intValue == (uint)SscpAlarmStateType.ActiveAcked || intValue == (uint)SscpAlarmStateType.AckedMemory)
                 {
                     apv.CommandParams = new AlarmCommandParams
                     {
-                        Action = AlarmCommandAction.Acknowlede
+                        Action = AlarmCommandAction.Ack
                     };
                 }
                 // Any number that is neither acknowledged state nor Transient sends the clone with
                 // no new CommandParams.
-                if (intValue == (uint)AlarmStateValue.Transient)
+                if (intValue == (uint)SscpAlarmStateType.Normal)
                 {
                     apv.CommandParams = new AlarmCommandParams
                     {
-                        Action = AlarmCommandAction.RemoveAlarm
+                        Action = AlarmCommandAction.Rst
                     };
                 }
 

@@ -59,7 +59,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
         /// <summary>
         /// Any nonzero number converts to true and zero to false, so a set of 5 stores true.
         /// </summary>
-        protected override bool SetValuesAndIndicateChange_AlreadyLockedBySyncLockForDPPropertyAccess(ref object newValue, bool setBackingField)
+        protected override bool SetValuesAndIndicateChange_AlreadyLockedBySyncLockForDPPropertyAccess(object newValue, bool setBackingField)
         {
             bool value = Convert.ToBoolean(newValue);
             // The caller receives the value normalized to bool, whatever type it passed in.

@@ -4,7 +4,6 @@ using RALROVO.JalmeDor.RT2Com.Shared;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.History;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Nt.ExtensionMethods;
 
 namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
 {
@@ -143,7 +142,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
 
                 ValuePropertyQuality quality;
                 if (commError)
-                    quality = ValuePropertyQuality.ConnectionError;
+                    quality = ValuePropertyQuality.CommError;
                 else
                 {
                     if (valueItem.ValidValue)
@@ -225,8 +224,8 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
                     {
                         switch (blockState.Value)
                         {
-                            case BlockState.HardBlocked:
-                            case BlockState.ResearchHardBlocked:
+                            case BlockState.PermanentFunctionBlock:
+                            case BlockState.ConditionalFunctionBlock:
                                 return false;
                         }
                     }
@@ -350,7 +349,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
         {
             if (serverEnvironment != null)
             {
-                if ((runCommand & RunCommand.Run) == RunCommand.Run)
+                if ((runCommand & RunCommand.LocalStart) == RunCommand.LocalStart)
                 {
                     if (m_ReadElement != null)
                     {

@@ -1,12 +1,8 @@
-using RALROVO.Core.Diagnostics;
-using RALROVO.Core.Diagnostics.Services;
 using RALROVO.Core.Persistence;
 using RALROVO.SCADA.Data.LegacyDPCores.Scripting;
 using RALROVO.SCADA.Shared;
-using RALROVO.SCADA.Shared.Communication;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Diagnostics;
-using RALROVO.SCADA.Shared.Extensions;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Plugins.DataPoints;
 using System;

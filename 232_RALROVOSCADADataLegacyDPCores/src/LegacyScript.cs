@@ -99,7 +99,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores
             {
                 // The comm error flag is set only when every BadNoComm bit is present in the
                 // Output quality.
-                localRunResult.CommErrorOnOutputProperty = ((outputProperty.GetAttributes().Quality & ValuePropertyQuality.BadNoComm) == ValuePropertyQuality.BadNoComm);
+                localRunResult.CommErrorOnOutputProperty = ((outputProperty.GetAttributes().Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError);
             }
             else
             {

@@ -5,19 +5,13 @@ using RALROVO.SCADA.Shared.Diagnostics;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
-using RALROVO.SCADA.Shared.Plugins.DPPropertiesContainers;
-using RALROVO.SCADA.Shared.Plugins.DPValues;
 using RALROVO.SCADA.Data.BasicDPProperties.ActionProperties;
-using RALROVO.SCADA.Shared.Plugins.Runtime;
-using RALROVO.SCADA.Shared.Plugins.DPValuesTypes;
 using RALROVO.SCADA.Data.BasicDPProperties.TorsaRix;
 using RALROVO.SCADA.Shared.History;
-using RALROVO.SCADA.Shared.DP;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Shared.Alarms;
 using RALROVO.SCADA.Data.BasicDPProperties.AlarmServer;
 using RALROVO.SCADA.Data.BasicDPProperties.FileHistory;
-using RALROVO.SCADA.Shared.Diagnostics.Extensions;
 using RALROVO.Core.Nt;
 
 namespace RALROVO.SCADA.Data.BasicDPProperties

@@ -154,7 +154,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
             // The output quality and timestamp come from the source read, so a CommError on the
             // source carries through to "Output".
             ValuePropertyAttributes outputAttributes = default(ValuePropertyAttributes); LocalRunResult result;
-            BasicTpgValue tpg = m_Source.GetTypedValue<BasicTpgValue>(ref outputAttributes); BasicTpgValueItem currentTpgValue = default(BasicTpgValueItem);
+            BasicTpgValue tpg = m_Source.GetTypedValue<BasicTpgValue>(out outputAttributes); BasicTpgValueItem currentTpgValue = default(BasicTpgValueItem);
 
             string stringOutputValue = String.Empty;
 
@@ -166,7 +166,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
 
                 switch (setup.Type)
                 {
-                    case TPGType.Boolean:
+                    case TPGType.Bool:
                         gotIt = GetActualTpgState<bool>(BasicTpgBoolOutputPropertyName, out stringOutputValue, ref currentTpgValue);
                         break;
 
@@ -174,7 +174,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
                         gotIt = GetActualTpgState<double>(BasicTpgDoubleOutputPropertyName, out stringOutputValue, ref currentTpgValue);
                         break;
 
-                    case TPGType.Integer:
+                    case TPGType.Int:
                         gotIt = GetActualTpgState<Int64>(BasicTpgIntOutputPropertyName, out stringOutputValue, ref currentTpgValue);
                         break;
 
@@ -203,7 +203,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
                         {
                             switch (setup.Type)
                             {
-                                case TPGType.Boolean:
+                                case TPGType.Bool:
                                     stringOutputValue = Convert.ToString(currentTpgValue.BoolValue);
                                     break;
 
@@ -211,7 +211,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
                                     stringOutputValue = Convert.ToString(currentTpgValue.Float32Value);
                                     break;
 
-                                case TPGType.Integer:
+                                case TPGType.Int:
                                     stringOutputValue = Convert.ToString(currentTpgValue.Int16Value);
                                     break;
 
@@ -299,7 +299,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
             {
                 switch (tpgSetup.Type)
                 {
-                    case TPGType.Boolean:
+                    case TPGType.Bool:
                         if (currentState.BoolValue == item.BoolValue) result = item.Label;
                         break;
 
@@ -309,7 +309,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
                         if (Convert.ToDouble(currentState.Float32Value) == item.DoubleValue) result = item.Label;
                         break;
 
-                    case TPGType.Integer:
+                    case TPGType.Int:
                         if (currentState.Int16Value == item.IntValue) result = item.Label;
                         break;
 

@@ -150,7 +150,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
 
             // Read source
             ValuePropertyAttributes sourceAttributes = default(ValuePropertyAttributes);
-            DateTime source = m_Source.GetTypedValue<DateTime>(ref sourceAttributes);
+            DateTime source = m_Source.GetTypedValue<DateTime>(out sourceAttributes);
             // The output copies the source attributes, so source quality and CommError pass
             // straight through.
             result.CommErrorOnOutputProperty = (sourceAttributes.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;

@@ -35,7 +35,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
         {
             // Properties are created only for a complete selection; any partial selection adds
             // nothing.
-            if ((propertySelection & PropertyTypeSelector.Complete) == PropertyTypeSelector.Complete)
+            if ((propertySelection & PropertyTypeSelector.Both) == PropertyTypeSelector.Both)
             {
                 m_ParentDataPoint.AddValueProperty(new Int64ValueProperty("Source", string.Empty, m_ParentDataPoint));
                 StateMappingValueProperty mappings = new StateMappingValueProperty(MappingsPropertyName, string.Empty, m_ParentDataPoint);
@@ -50,14 +50,14 @@ namespace RALROVO.SCADA.Data.BasicDPCores
                 v.Mappings[0].Text = "OFF";
                 v.Mappings[0].Id = "OFF";
                 v.Mappings[0].Value = null;
-                v.Mappings[0].Type = StateMappingType.Analog;
+                v.Mappings[0].Type = StateMappingType.Mask;
                 v.Mappings[1].AlarmState = false;
                 v.Mappings[1].AndMask = 1;
                 v.Mappings[1].NopMask = 0;
                 v.Mappings[1].Text = "ON";
                 v.Mappings[1].Id = "ON";
                 v.Mappings[1].Value = null;
-                v.Mappings[1].Type = StateMappingType.Analog;
+                v.Mappings[1].Type = StateMappingType.Mask;
                 v.DefaultState = null;
                 v.UnknownState = null;
                 mappings.SetValue(v, ValuePropertyAttributes.NowAndGood, false);
@@ -111,7 +111,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
             RaiseOrCancelAlarm(localRunServices, alarmPresent, true, sourceMapped, attr);
             // Output, alarm and non-zero flag all carry the source attributes, so a communication
             // error on the source marks the output as a comm error too.
-            result.CommErrorOnOutputProperty = (attr.Quality & ValuePropertyQuality.BadCommunication) == ValuePropertyQuality.BadCommunication;
+            result.CommErrorOnOutputProperty = (attr.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
             return result;
         }
 
@@ -161,7 +161,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
                                 case UnknownMappingStateType.Text:
                                     result = mappings.UnknownState.Text;
                                     break;
-                                case UnknownMappingStateType.ReadValue:
+                                case UnknownMappingStateType.ValToString:
                                     // Invariant culture keeps the shown number free of local digit
                                     // grouping.
                                     result = Convert.ToString(sourceValue, CultureInfo.InvariantCulture);

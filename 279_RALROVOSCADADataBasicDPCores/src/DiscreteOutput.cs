@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RALROVO.Core.Access.Authentication;
-using RALROVO.Core.Multithreading.AsyncSleep;
+using static RALROVO.Core.Multithreading.AsyncSleep;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Data.BasicDPProperties.ActionProperties;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
@@ -68,7 +68,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
     /// <param name="propertySelection">The property types, which will be created.</param>
     public override void CreateDefaultProperties(PropertyTypeSelector propertySelection)
     {
-      if ((propertySelection & PropertyTypeSelector.ValueProperty) == PropertyTypeSelector.ValueProperty)
+      if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
       {
         m_ParentDataPoint.AddValueProperty(new Int64ValueProperty("Source", String.Empty, m_ParentDataPoint));
         m_ParentDataPoint.AddValueProperty(new StringValueProperty("Output", String.Empty, m_ParentDataPoint));
@@ -121,7 +121,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
       // Negative source values are folded to their magnitude before mapping, so -5 and 5 resolve
       // to the same state. Int64.MinValue has no positive counterpart and makes Math.Abs throw an
       // OverflowException.
-      var sourceValue = Convert.ToUInt64(Math.Abs(Convert.ToInt64(m_Source.GetValue(ref valueAttributes))));
+      var sourceValue = Convert.ToUInt64(Math.Abs(Convert.ToInt64(m_Source.GetValue(out valueAttributes))));
       // Besides building the text, this call refreshes the active-states property as a side
       // effect.
       var newOutput = GetMappedStateString(sourceValue, out alarmPresent, m_ActiveStates);
@@ -132,7 +132,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
 
       // Only the communication quality bit of the source decides the comm-error flag; other
       // quality bits are ignored here.
-      localRunResult.CommErrorOnOutputProperty = (valueAttributes.Quality & ValuePropertyQuality.Comm) == ValuePropertyQuality.Comm;
+      localRunResult.CommErrorOnOutputProperty = (valueAttributes.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
       return localRunResult;
     }
 
@@ -263,7 +263,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
       Int64 result;
       switch (maskAction.MaskValue.Type)
       {
-        case StateMappingType.MappedNumeric:
+        case StateMappingType.Value:
           if (maskAction.MaskValue.Value.HasValue)
           {
             toBeMasked.SetValue(Convert.ToInt64(maskAction.MaskValue.Value.Value), valueAttributes);
@@ -304,7 +304,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
       Boolean logWritten = false;
       // A numeric mapping has no inverse to return to, so it is rejected as misconfigured for
       // timed use.
-      if (maskAction.MaskValue.Type == StateMappingType.MappedNumeric)
+      if (maskAction.MaskValue.Type == StateMappingType.Value)
       {
         logWritten = maskAction.LogMisconfiguredInDefaultManner(eventSystems, identity, maskAction.ToBeModifiedPropertyName, "decimal-time-function");
         return logWritten;
@@ -317,7 +317,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
       toBeMasked.SetValue(result, valueAttributes);
 
       toBeMasked.SetPropertyRereadPendingActionWhenSupported(maskAction.Name, valueAttributes.TimeStamp);
-      maskAction.LogResultOfActionInDefaultManner("Running time function of \"{0}\" on \"{1}\" [set-inv-init]", currentState, result, identity, eventSystems, ref logWritten);
+      maskAction.LogResultOfActionInDefaultManner("Running time function of \"{0}\" on \"{1}\" [set-inv-init]", currentState, result, identity, eventSystems, out logWritten);
       // The pulse runs without being awaited. The method returns right away, so the log result
       // reported to the caller reflects only the initial write.
       Task.Factory.StartNew(async () =>
@@ -332,7 +332,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
         valueAttributes = ValuePropertyAttributes.NowAndGood;
         toBeMasked.SetValue(result, valueAttributes);
         toBeMasked.SetPropertyRereadPendingActionWhenSupported(maskAction.Name, valueAttributes.TimeStamp);
-        maskAction.LogResultOfActionInDefaultManner("Running time function of \"{0}\" on \"{1}\" [set-val]", currentState, result, identity, eventSystems, ref logWritten);
+        maskAction.LogResultOfActionInDefaultManner("Running time function of \"{0}\" on \"{1}\" [set-val]", currentState, result, identity, eventSystems, out logWritten);
 
         // Wait for specified time.
         await AsyncSleepHelper.TimeBase500ms.Sleep(sleeper, (Int32)maskAction.TimeButtonFunctionDuration.TotalMilliseconds);
@@ -343,7 +343,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
         valueAttributes = ValuePropertyAttributes.NowAndGood;
         toBeMasked.SetValue(result, valueAttributes);
         toBeMasked.SetPropertyRereadPendingActionWhenSupported(maskAction.Name, valueAttributes.TimeStamp);
-        maskAction.LogResultOfActionInDefaultManner("Running time function of \"{0}\" on \"{1}\" [set-inv]", currentState, result, identity, eventSystems, ref logWritten);
+        maskAction.LogResultOfActionInDefaultManner("Running time function of \"{0}\" on \"{1}\" [set-inv]", currentState, result, identity, eventSystems, out logWritten);
       });
 
       return logWritten;

@@ -217,7 +217,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
             // A missing timestamp becomes the current UTC time, so an action without its own time
             // is stamped when it is applied.
             DateTime ts = timestamp ?? DateTime.UtcNow;
-            setAttr = new ValuePropertyAttributes(ts, ValuePropertyQuality.NowAndGood);
+            setAttr = new ValuePropertyAttributes(ts, ValuePropertyQuality.Good);
             m_Source.SetValue(newValue, setAttr, false);
             // Marks the property for reread under this action's name at the same timestamp as the
             // write.

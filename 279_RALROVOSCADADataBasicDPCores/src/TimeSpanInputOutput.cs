@@ -147,7 +147,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
 		{
             // Value and action properties can be requested separately or together through the flag
             // selector.
-            if ((propertySelection & PropertyTypeSelector.ValueProperties) == PropertyTypeSelector.ValueProperties)
+            if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
             {
                 // Create each required value properties
                 //
@@ -186,7 +186,7 @@ namespace RALROVO.SCADA.Data.BasicDPCores
 
 			// Create the action properties
 			//
-			if( ( propertySelection & PropertyTypeSelector.ActionProperties ) == PropertyTypeSelector.ActionProperties )
+			if( ( propertySelection & PropertyTypeSelector.Action ) == PropertyTypeSelector.Action )
 			{
                 // Create the 'init' action.
                 TimeSpanValueInitActionProperty initActionProperty = new TimeSpanValueInitActionProperty("INIT", "Output", true, TimeSpan.Zero, m_ParentDataPoint);

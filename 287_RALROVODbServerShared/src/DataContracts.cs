@@ -31,10 +31,14 @@ namespace RALROVO.Db.Server.Shared
         }
     }
 
-    /// <summary>One key of a variable; IsId marks the keys that identify it (primary keys), the rest are extra data.</summary>
+    /// <summary>One key of a variable; IsId marks the keys that identify it (primary keys), the rest are extra data.
+    /// The SCADA history settings and profiles also save their key lists (IRalrovoSerializable).</summary>
     [DataContract]
-    public class KeyValuePair
+    [RALROVO.Core.Persistence.Serialization.SerializationGuid("6F0E2A51-3C1B-4B8E-9D27-5A4C8E1F0B63")]
+    public class KeyValuePair : RALROVO.Core.Persistence.Serialization.IRalrovoSerializable
     {
+        /// <summary>The namespace of a saved key's attributes.</summary>
+        public const string KeyValuePairXmlNamespace = "http://dev.jalmedor.eu/db/keys";
         /// <summary>The key naming the user who owns a variable's data (SaveData takes it as "_user").</summary>
         public const string DataOwnerKeyName = "_user";
         /// <summary>The server's own variable id, added to every variable it hands out.</summary>
@@ -67,6 +71,24 @@ namespace RALROVO.Db.Server.Shared
             keys == null ? Enumerable.Empty<KeyValuePair>() : keys.Where(k => k != null && k.IsId);
 
         public static bool IsInnerId(KeyValuePair kvp) => kvp != null && kvp.Key == InnerIdKeyName;
+
+        public string DefaultName => "kvp";
+
+        public Guid TypeId => RALROVO.Core.Persistence.Serialization.SerializationGuidAttribute.GetTypeGuid(GetType());
+
+        public void ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader)
+        {
+            IsId = reader.ReadValueAsAttribute(KeyValuePairXmlNamespace, "isKey", false);
+            Key = reader.ReadValueAsAttribute<string>(KeyValuePairXmlNamespace, "key", null);
+            Value = reader.ReadValueAsAttribute<string>(KeyValuePairXmlNamespace, "value", null);
+        }
+
+        public void WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer)
+        {
+            writer.WriteValueAsAttribute(KeyValuePairXmlNamespace, "isKey", IsId);
+            writer.WriteValueAsAttribute(KeyValuePairXmlNamespace, "key", Key);
+            writer.WriteValueAsAttribute(KeyValuePairXmlNamespace, "value", Value);
+        }
 
         static bool IsReserved(string key) => key == InnerIdKeyName;
 

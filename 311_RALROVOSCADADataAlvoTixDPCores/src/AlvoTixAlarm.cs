@@ -3,7 +3,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Data.BasicDPProperties.ActionProperties;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
-using RALROVO.SCADA.Data.CommunicationDPProperties.RT2;
+using RALROVO.SCADA.Data.CommunicationDPPropertiesRT2;
 using RALROVO.SCADA.Shared.Authorization;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.History;
@@ -204,7 +204,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             this.m_ActiveStates = null;
             // Stop calls this too, so a restart after a rescan forgets previous alarm, acknowledge
             // and memory states and cannot cancel or reset from stale flags.
-            this.m_LastAlarmState = AlarmState.Idle;
+            this.m_LastAlarmState = AlarmState.Ok;
             this.m_LastAlarmPresent = false;
             this.m_LastAlarmAckPresent = false;
             this.m_LastAlarmMemPresent = false;
@@ -232,7 +232,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 		{
 			// Both flags must be fully set in the selector; a selector with only some bits of
 			// ValueProperties set adds nothing.
-			if ((propertySelection & PropertyTypeSelector.ValueProperties) == PropertyTypeSelector.ValueProperties)
+			if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
 			{
                 this.m_ParentDataPoint.AddValueProperty(new Int64ValueProperty("Source", string.Empty, this.m_ParentDataPoint));
 				// The mappings property gets the default mappings at once, so a new point maps OK,
@@ -252,7 +252,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 this.m_ParentDataPoint.AddValueProperty(new ActiveStatesValueProperty(ActiveStatesPropertyName, string.Empty, this.m_ParentDataPoint));
 			}
 
-			if ((propertySelection & PropertyTypeSelector.ActionProperties) == PropertyTypeSelector.ActionProperties)
+			if ((propertySelection & PropertyTypeSelector.Action) == PropertyTypeSelector.Action)
 			{
                 // The action names double as the state texts and ids of their mask mappings.
                 this.CreateDefaultActionProperties(ACTION_ACK_STRING, ACTION_RESET_STRING);
@@ -276,7 +276,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 Text = ackString,
                 Id = ackString,
                 Value = null,
-                Type = StateMappingType.StateMapping
+                Type = StateMappingType.Mask
             };
             MaskValueActionProperty action = new MaskValueActionProperty(sm.Text, "Source", sm, this.m_ParentDataPoint);
             this.m_ParentDataPoint.AddActionProperty(action);
@@ -290,7 +290,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 Text = rstString,
                 Id = rstString,
                 Value = null,
-                Type = StateMappingType.StateMapping
+                Type = StateMappingType.Mask
             };
             action = new MaskValueActionProperty(sm2.Text, "Source", sm2, this.m_ParentDataPoint);
             this.m_ParentDataPoint.AddActionProperty(action);
@@ -382,7 +382,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             this.m_ParentDataPoint.GetValueProperty("Output").SetValue(newMaskValue, vpa);
 
             // Set comm error indication flag
-            locRunRes.CommErrorOnOutputProperty = (vpa.Quality & ValuePropertyQuality.CommunicationError) == ValuePropertyQuality.CommunicationError;
+            locRunRes.CommErrorOnOutputProperty = (vpa.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
 
             // Get generic alarm activity
             string genericAlarmsMsg = string.Empty;
@@ -494,7 +494,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 				if (mapping != null)
 				{
 					// Construct mask string
-					StateMappings mappings = mapping.GetValue() as StateMappings;
+					StateMappings mappings = (StateMappings)mapping.GetValue();
 
 					if (mappings.Mappings != null)
 					{
@@ -587,7 +587,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                             case UnknownMappingStateType.Text:
                                 ret = mappings.UnknownState.Text;
                                 break;
-                            case UnknownMappingStateType.Value:
+                            case UnknownMappingStateType.ValToString:
                                 // For example, a raw value of 1280 is shown as "1280".
                                 ret = Convert.ToString(sourceValue, CultureInfo.InvariantCulture);
                                 break;

@@ -2,16 +2,11 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Linq;
 
-using RALROVO.Core.Backend;
-using RALROVO.Core.Extensions.Logging;
-using RALROVO.Core.Persistence.Data;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Time;
 
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.DataAccess;
-using RALROVO.SCADA.Shared.Hierarchy;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Plugins.DataPoints;
 using RALROVO.SCADA.Shared.Runtime;
@@ -52,7 +47,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         {
             // The calendar property is created only when value properties are part of the
             // selection.
-            if ((propertySelection & PropertyTypeSelector.ValuePropertyOnly) == PropertyTypeSelector.ValuePropertyOnly)
+            if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
             {
                 m_Calendar = new PlanningCalendarValueProperty("PlanningCalendar", string.Empty, m_ParentDataPoint);
                 m_ParentDataPoint.AddValueProperty(m_Calendar);

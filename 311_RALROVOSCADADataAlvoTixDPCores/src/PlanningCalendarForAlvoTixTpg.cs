@@ -59,16 +59,16 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
         public override void CreateDefaultProperties(PropertyTypeSelector propertySelection)
         {
-            if ((propertySelection & PropertyTypeSelector.ValueProperty) == PropertyTypeSelector.ValueProperty)
+            if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
             {
                 m_Calendar = new PlanningCalendarValueProperty("PlanningCalendar", string.Empty, m_ParentDataPoint);
                 m_ParentDataPoint.AddValueProperty(m_Calendar);
 
-                m_TpgDefinition = new TPGCommunicationValueProperty(TpgDefinitionPropertyName, string.Empty, m_ParentDataPoint, CommunicationValueProperty.DateTimeKindTreatment.UtcKind);
+                m_TpgDefinition = new TPGCommunicationValueProperty(TpgDefinitionPropertyName, string.Empty, m_ParentDataPoint, CommunicationValueProperty.DateTimeKindTreatment.UTC);
                 m_ParentDataPoint.AddValueProperty(m_TpgDefinition);
             }
 
-            if ((propertySelection & PropertyTypeSelector.ActionProperty) == PropertyTypeSelector.ActionProperty)
+            if ((propertySelection & PropertyTypeSelector.Action) == PropertyTypeSelector.Action)
             {
                 var setAction = new BasicDPProperties.ActionProperties.PlanningCalendarSetActionProperty("SET", "PlanningCalendar", m_ParentDataPoint);
                 m_ParentDataPoint.AddActionProperty(setAction);
@@ -132,7 +132,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     var getDomainFunc = serverEnvironment.CreateProjectGetter(m_ParentDataPoint.ParentProject.Id, p => p.Domain);
                     // Result blocks the initialising thread until the storage read finishes; an
                     // exception arrives wrapped and is caught below.
-                    var calEvs = serverEnvironment.Storage.LoadFileDeserializeAsync<PlanningCalendarEvents>(getDomainFunc, id, ScadaDataId.NamespacePrefix, "planCalStoredValue").Result;
+                    var calEvs = serverEnvironment.Storage.LoadFileDeserializeAsync<PlanningCalendarEvents>(getDomainFunc, id, "http://dev.vendor.example/scada/datapoints", "planCalStoredValue").Result;
                     m_Calendar.SetValue(calEvs, ValuePropertyAttributes.NowAndGood, false);
                 }
                 catch
@@ -165,12 +165,12 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             // Local time is used here because the month selects which monthly program applies and
             // the calendar is laid out from the local Monday.
             var dtNow = DateTime.Now;
-            calEvents = m_Calendar.GetTypedValue<PlanningCalendarEvents>(ref attr);
-            var tpgValue = m_TpgDefinitionMonths[dtNow.Month].GetTypedValue<TPGValue>(ref attr);
+            calEvents = m_Calendar.GetTypedValue<PlanningCalendarEvents>(out attr);
+            var tpgValue = m_TpgDefinitionMonths[dtNow.Month].GetTypedValue<TPGValue>(out attr);
 
             // December rolls over to January so the second week can cross the year boundary.
             var monthNext = dtNow.Month < 12 ? dtNow.Month + 1 : 1;
-            var tpgValueNext = m_TpgDefinitionMonths[monthNext].GetTypedValue<TPGValue>(ref attr);
+            var tpgValueNext = m_TpgDefinitionMonths[monthNext].GetTypedValue<TPGValue>(out attr);
 
             //Create calendar value from TPG value
             calendarMaker = CreateCalendarValueFromTpg(calendarMaker, tpgValue, tpgValueNext, dtNow.Month);
@@ -179,7 +179,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             calEvents.Events_MustBeSortedByStart = calendarMaker.Values.OrderBy(i => i.Definition.Start).ToArray();
             // The default value is carried over from the stored calendar so the rebuild replaces
             // only the event list.
-            calEvents.DefaultValue = m_Calendar.GetTypedValue<PlanningCalendarEvents>(ref attr).DefaultValue;
+            calEvents.DefaultValue = m_Calendar.GetTypedValue<PlanningCalendarEvents>(out attr).DefaultValue;
             m_Calendar.SetValue(calEvents, ValuePropertyAttributes.NowAndGood, false);
 
             result.CommErrorOnOutputProperty = false;

@@ -199,7 +199,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             Shared.Data.LocalRunResult result = new Shared.Data.LocalRunResult();
             result.CommErrorOnOutputProperty = false;
             Shared.Data.ValuePropertyAttributes attr = default;
-            m_Output.GetTypedValue<string>(ref attr);
+            m_Output.GetTypedValue<string>(out attr);
             setOutputPropertyValue(attr);
             return result;
         }
@@ -361,7 +361,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         actValue.GetStartEndChanges(planChangeRequest, out start, out end, out monthTpgChanges, out eventChanges, principal);
 
                         PlanningCalendarApplyChangesResult resultOfApply = default;
-                        PlanningCalendarEvents newValue = actValue.CreateNewValueByApplyingChangesAndGetResult(planChangeRequest, ref resultOfApply, principal, true);
+                        PlanningCalendarEvents newValue = actValue.CreateNewValueByApplyingChangesAndGetResult(planChangeRequest, out resultOfApply, principal, true);
 
                         //
                         // mail notifications
@@ -454,7 +454,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             //
             while (index < items.Length)
             {
-                if (items[index].Definition.State == PlanningEventState.Deleted || items[index].Definition.End < start)
+                if (items[index].Definition.State == PlanningEventState.Disabled || items[index].Definition.End < start)
                 {
                     index++;
                     continue;
@@ -608,7 +608,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             try
             {
                 oldTpgValue = tpgDefinition.GetTypedValue<BasicTpgValue>();
-                tpgDefinition.GetTypedValue<BasicTpgValue>(ref attr);
+                tpgDefinition.GetTypedValue<BasicTpgValue>(out attr);
             }
             catch
             {

@@ -2,7 +2,6 @@ using System;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Time;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
-using RALROVO.SCADA.Shared.Calendars;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Runtime;
@@ -54,7 +53,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
     public override void CreateDefaultProperties(PropertyTypeSelector propertySelection)
     {
-      if ((propertySelection & PropertyTypeSelector.ValueProperties) != PropertyTypeSelector.ValueProperties)
+      if ((propertySelection & PropertyTypeSelector.Value) != PropertyTypeSelector.Value)
         return;
       // Only the calendar is created here. Initialize also needs StatSettings, IntervalSettings
       // and Output, so those must come from configuration.
@@ -114,7 +113,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
           // non-numeric Value, which is logged as phase 2.
           stat = calendar.GetStatistics(statSettings.LayerName, statSettings.Type, int.Parse(statSettings.Value), intFrom, intTo) / TimeSpan.FromHours(1).Ticks; // hodiny ve statistikach
           phase = "3";
-          this.m_Output.SetValue(stat);
+          this.m_Output.SetValue(stat, ValuePropertyAttributes.NowAndGood);
 
           phase = "4";
           // This is updated only after the output is written, so a failed calculation for the same

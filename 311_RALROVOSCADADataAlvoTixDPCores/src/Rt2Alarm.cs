@@ -142,7 +142,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
     /// </summary>
     public void CreateDefaultProperties(PropertyTypeSelector propertySelection, bool memoryIsAlarmState)
     {
-      if ((propertySelection & PropertyTypeSelector.ValueProperties) == PropertyTypeSelector.ValueProperties)
+      if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
       {
         m_ParentDataPoint.AddValueProperty(new Int64ValueProperty("Source", string.Empty, m_ParentDataPoint));
         m_ParentDataPoint.AddValueProperty(new Int64ValueProperty(AlarmAcknowledgePropertyName, string.Empty, m_ParentDataPoint));
@@ -151,18 +151,18 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         StateMappingValueProperty stateMappings = new StateMappingValueProperty(AlarmStateMappingsPropertyName, string.Empty, m_ParentDataPoint);
         m_ParentDataPoint.AddValueProperty(stateMappings);
         // The property is added to the data point before its default mappings are assigned.
-        stateMappings.SetValue(DefaultAlarmStateMappings);
+        stateMappings.SetValue(DefaultAlarmStateMappings, ValuePropertyAttributes.NowAndGood);
 
         m_ParentDataPoint.AddValueProperty(new StringValueProperty("Output", string.Empty, m_ParentDataPoint));
 
         StringValueProperty validMasks = new StringValueProperty(ValidMasksPropertyName, string.Empty, m_ParentDataPoint);
-        validMasks.SetValue("");
+        validMasks.SetValue("", ValuePropertyAttributes.NowAndGood);
         m_ParentDataPoint.AddValueProperty(validMasks);
 
         ActiveStatesValueProperty activeStatesProp = new ActiveStatesValueProperty(ActiveStatesPropertyName, string.Empty, m_ParentDataPoint);
         m_ParentDataPoint.AddValueProperty(activeStatesProp);
       }
-      if ((propertySelection & PropertyTypeSelector.ActionProperties) == PropertyTypeSelector.ActionProperties)
+      if ((propertySelection & PropertyTypeSelector.Action) == PropertyTypeSelector.Action)
       {
         StateMapping stateMapping = new StateMapping()
         {
@@ -172,7 +172,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
           Text = ACTION_ACK_STRING,
           Id = ACTION_ACK_STRING,
           Value = null,
-          Type = StateMappingType.CheckBits
+          Type = StateMappingType.Mask
         };
         MaskValueActionProperty ackActionProp = new MaskValueActionProperty(stateMapping.Text, AlarmAcknowledgePropertyName, stateMapping, m_ParentDataPoint);
         m_ParentDataPoint.AddActionProperty(ackActionProp);
@@ -185,7 +185,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
           Text = ACTION_RESET_STRING,
           Id = ACTION_RESET_STRING,
           Value = null,
-          Type = StateMappingType.CheckBits
+          Type = StateMappingType.Mask
         };
         ackActionProp = new MaskValueActionProperty(resetMapping.Text, AlarmResetPropertyName, resetMapping, m_ParentDataPoint);
         m_ParentDataPoint.AddActionProperty(ackActionProp);
@@ -243,7 +243,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
       m_ParentDataPoint.GetValueProperty("Output").SetValue(outputString, att);
 
       // A communication fault on the source is reported as a fault on the output.
-      lr.CommErrorOnOutputProperty = (att.Quality & ValuePropertyQuality.Communication) == ValuePropertyQuality.Communication;
+      lr.CommErrorOnOutputProperty = (att.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
 
       // Aktivace genericke DP-alarmu
       var genericAlarmName = string.Empty;
@@ -253,7 +253,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
       // Raising, cancelling, resetting and acknowledging happen only when the source quality
       // carries the Nowhere flag.
-      if (att.Quality.HasFlag(ValuePropertyQuality.Nowhere))
+      if (att.Quality.HasFlag(ValuePropertyQuality.Good))
       {
         if (alarmPresent)
         {
@@ -392,12 +392,11 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             switch (mappings.UnknownState.Show)
             {
               default:
-              case UnknownMappingStateType.None:
                 break;
-              case UnknownMappingStateType.UnknownState:
+              case UnknownMappingStateType.Text:
                 result = mappings.UnknownState.Text;
                 break;
-              case UnknownMappingStateType.OriginalValue:
+              case UnknownMappingStateType.ValToString:
                 result = sourceValue.ToString(CultureInfo.InvariantCulture);
                 break;
             }
@@ -432,7 +431,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         activeStatesProp.SetValue(new ActiveStateMappings()
         {
           ActiveMappings = activeMappings.ToArray()
-        });
+        }, ValuePropertyAttributes.NowAndGood);
       }
       return result;
     }
@@ -446,7 +445,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
     {
       // SCADA potvrdila alarm -> nastavi flag pro FEP
       if (m_AlarmAcknowledge != null)
-        m_AlarmAcknowledge.SetValue((Int64)1L);
+        m_AlarmAcknowledge.SetValue((Int64)1L, ValuePropertyAttributes.NowAndGood);
     }
 
     public override void OnAlarmReset()
@@ -457,7 +456,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         // SCADA zrusila alarm -> nastavi flag pro FEP
         if (m_AlarmReset != null)
         {
-          m_AlarmReset.SetValue((Int64)1L);
+          m_AlarmReset.SetValue((Int64)1L, ValuePropertyAttributes.NowAndGood);
           // Clearing memory here stops LocalRun from treating the next activation as a new alarm
           // while memory is still set.
           m_LastAlarmMemPresent = false;

@@ -8,10 +8,8 @@ using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.JalmeDor.RT2Com.Shared;
 using RALROVO.SCADA.Data.BasicDPProperties.ActionProperties;
 using RALROVO.SCADA.Shared.Runtime;
-using RALROVO.SCADA.Shared.EventLoggerService.DetailsData;
 using RALROVO.Core.Persistence.Serialization;
 using System.Globalization;
-using RALROVO.SCADA.Shared.EventLoggerService;
 using RALROVO.SCADA.Shared.Authorization;
 using RALROVO.SCADA.Shared.History;
 using RALROVO.Core.Access.Authentication;
@@ -106,7 +104,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         /// <param name="memoryIsAlarmState">the MEMORY is actually a state - no action is then needed to generate</param>
         public void CreateDefaultProperties(PropertyTypeSelector propertySelection, bool memoryIsAlarmState)
         {
-            if ((propertySelection & PropertyTypeSelector.ValueProperties) == PropertyTypeSelector.ValueProperties)
+            if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
             {
                 m_ParentDataPoint.AddValueProperty(new RALROVO.SCADA.Data.CommunicationDPPropertiesRT2.AlarmPointRt2CommunicationValueProperty("Source", string.Empty, m_ParentDataPoint));
 
@@ -121,7 +119,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 m_ParentDataPoint.AddValueProperty(new ActiveStatesValueProperty(ActiveStatesPropertyName, string.Empty, m_ParentDataPoint));
             }
 
-            if ((propertySelection & PropertyTypeSelector.ActionProperties) == PropertyTypeSelector.ActionProperties)
+            if ((propertySelection & PropertyTypeSelector.Action) == PropertyTypeSelector.Action)
             {
                 CreateDefaultActionProperties(ACTION_ACK_STRING, ACTION_RESET_STRING);
             }
@@ -208,13 +206,13 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
             LocalRunResult lrr;
 
-            lrr.CommErrorOnOutputProperty = (attrs.Quality & ValuePropertyQuality.CommunicationError) == ValuePropertyQuality.CommunicationError;
+            lrr.CommErrorOnOutputProperty = (attrs.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
 
             string alarmExh = string.Empty;
             // Generic alarms on the data point also count as present. Their explanation is
             // appended to the alarm text after "; ", but only when both parts are non-empty. For
             // example, "ACTIVE" and "X" give "ACTIVE; X".
-            alarmPresent |= m_ParentDataPoint.Alarm != null ? m_ParentDataPoint.Alarm.IsAnyGenericAlarmActive(m_ParentDataPoint, ref alarmExh) : false;
+            alarmPresent |= m_ParentDataPoint.Alarm != null ? m_ParentDataPoint.Alarm.IsAnyGenericAlarmActive(m_ParentDataPoint, out alarmExh) : false;
 
             // Transitions are evaluated only on good quality. m_LastAlarmState and m_FirstRun stay
             // unchanged otherwise, so the next good value is compared with the last good one.
@@ -228,7 +226,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     {
                     case (uint)(SscpAlarmStateType.AckedMemory):
                     case (uint)(SscpAlarmStateType.Memory):
-                    case (uint)(SscpAlarmStateType.Ok):
+                    case (uint)(SscpAlarmStateType.Normal):
                         {
                             localRunServices.CancelAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                 string.Format("{0}{1}{2}",
@@ -236,7 +234,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         }
                         break;
                     case (uint)(SscpAlarmStateType.Active):
-                    case (uint)(SscpAlarmStateType.Acknowledged):
+                    case (uint)(SscpAlarmStateType.ActiveAcked):
                         {
                             localRunServices.RaiseAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                 string.Format("{0}{1}{2}",
@@ -251,14 +249,14 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     {
                     // Ok after Memory or AckedMemory needs a reset rather than a cancel, because
                     // the alarm is already cancelled while memory is held.
-                    case (uint)(SscpAlarmStateType.Ok):
+                    case (uint)(SscpAlarmStateType.Normal):
                         {
                             switch ((uint)m_LastAlarmState)
                             {
-                            case (uint)(SscpAlarmStateType.Ok):
+                            case (uint)(SscpAlarmStateType.Normal):
                                 break;
                             case (uint)(SscpAlarmStateType.Active):
-                            case (uint)(SscpAlarmStateType.Acknowledged):
+                            case (uint)(SscpAlarmStateType.ActiveAcked):
                                 localRunServices.CancelAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                     string.Format("{0}{1}{2}",
                                     mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
@@ -291,7 +289,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                                 break;
                             // Ok or Memory to Active raises a new alarm. Active to Active does
                             // nothing.
-                            case (uint)(SscpAlarmStateType.Ok): // missed
+                            case (uint)(SscpAlarmStateType.Normal): // missed
                             case (uint)(SscpAlarmStateType.Memory): // missed
                                 localRunServices.RaiseAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                     string.Format("{0}{1}{2}",
@@ -300,13 +298,13 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                             }
                         }
                         break;
-                    case (uint)(SscpAlarmStateType.Acknowledged):
+                    case (uint)(SscpAlarmStateType.ActiveAcked):
                         {
                             switch ((uint)m_LastAlarmState)
                             {
-                            case (uint)(SscpAlarmStateType.Ok):
+                            case (uint)(SscpAlarmStateType.Normal):
                                 break;
-                            case (uint)(SscpAlarmStateType.Acknowledged):
+                            case (uint)(SscpAlarmStateType.ActiveAcked):
                                 break;
                             case (uint)(SscpAlarmStateType.AckedMemory):
                                 break;
@@ -331,9 +329,9 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         {
                             switch ((uint)m_LastAlarmState)
                             {
-                            case (uint)(SscpAlarmStateType.Ok):
+                            case (uint)(SscpAlarmStateType.Normal):
                                 break;
-                            case (uint)(SscpAlarmStateType.Acknowledged):
+                            case (uint)(SscpAlarmStateType.ActiveAcked):
                                 break;
                             case (uint)(SscpAlarmStateType.AckedMemory):
                                 break;
@@ -355,10 +353,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         {
                             switch ((uint)m_LastAlarmState)
                             {
-                            case (uint)(SscpAlarmStateType.Ok):
+                            case (uint)(SscpAlarmStateType.Normal):
                                 break;
                             case (uint)(SscpAlarmStateType.Active):
-                            case (uint)(SscpAlarmStateType.Acknowledged):
+                            case (uint)(SscpAlarmStateType.ActiveAcked):
                                 {
                                     localRunServices.CancelAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                         string.Format("{0}{1}{2}",
@@ -396,7 +394,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     switch (sourceValue.State)
                     {
                     case (uint)SscpAlarmStateType.Active:
-                        ap.NonInteractiveValue = (long)SscpAlarmStateType.Acknowledged;
+                        ap.NonInteractiveValue = (long)SscpAlarmStateType.ActiveAcked;
                         break;
                     case (uint)SscpAlarmStateType.Memory:
                         ap.NonInteractiveValue = (long)SscpAlarmStateType.AckedMemory;
@@ -513,10 +511,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     {
                         switch (mappings.UnknownState.Show)
                         {
-                        case UnknownMappingStateType.CustomText:
+                        case UnknownMappingStateType.Text:
                             retStr = mappings.UnknownState.Text;
                             break;
-                        case UnknownMappingStateType.RawContent:
+                        case UnknownMappingStateType.ValToString:
                             // The raw numeric state as invariant text, for example 7 gives "7".
                             retStr = Convert.ToString(sourceValue, CultureInfo.InvariantCulture);
                             break;
@@ -561,7 +559,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             // echo at most.
             if (m_Source != null && !m_AcknowledgingFromLocalRun)
             {
-                m_Source.SetValue(GetSourceValueWithCommand(AlarmCommandAction.AckAcknowledge), ValuePropertyAttributes.NowAndGood, false);
+                m_Source.SetValue(GetSourceValueWithCommand(AlarmCommandAction.Ack), ValuePropertyAttributes.NowAndGood, false);
             }
             m_AcknowledgingFromLocalRun = false;
         }
@@ -570,7 +568,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         {
             ValuePropertyAttributes attrs;
             AlarmPointValue sourceValue = (AlarmPointValue)m_Source.GetValue(out attrs);
-            return sourceValue.State == (uint)(SscpAlarmStateType.Active) || sourceValue.State == (uint)(SscpAlarmStateType.Acknowledged);
+            return sourceValue.State == (uint)(SscpAlarmStateType.Active) || sourceValue.State == (uint)(SscpAlarmStateType.ActiveAcked);
         }
 
         /// <summary> Raises when alarm was reset from any source </summary>
@@ -579,7 +577,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             // Any reset not started by LocalRun is forwarded to the controller as a reset command.
             if (m_Source != null && !m_ResetingFromLocalRun)
             {
-                m_Source.SetValue(GetSourceValueWithCommand(AlarmCommandAction.ResetAcknowledge), ValuePropertyAttributes.NowAndGood, false);
+                m_Source.SetValue(GetSourceValueWithCommand(AlarmCommandAction.Rst), ValuePropertyAttributes.NowAndGood, false);
             }
             m_ResetingFromLocalRun = false;
         }
@@ -601,7 +599,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             ValuePropertyAttributes attrs;
             AlarmPointValue sourceValue = (AlarmPointValue)m_Source.GetValue(out attrs);
             sourceValue.CommandParams = new AlarmCommandParams { Action = command };
-            lock (m_ParentDataPoint.SyncLockForAlarmAndBlockAccess_ForInternalUseOfDataPoints())
+            lock (m_ParentDataPoint.SyncLockForAlarmAndBlockAccess_ForInternalUseOfDataPoints)
             {
                 sourceValue.AlarmCommandUser = m_ParentDataPoint.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock.User;
             }
@@ -627,7 +625,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     // Cleared so that the acknowledge triggered by this operator action is sent to
                     // the controller.
                     m_AcknowledgingFromLocalRun = false;
-                    ret = ap.ExecuteActionInDefaultManner(parameter, principal, serverEnvironment.EventSystemRegister);
+                    ret = ap.ExecuteActionInDefaultManner(parameter, principal, serverEnvironment.EventSystemRegister, null);
                     return ret;
                 }
                 Int64ValueInitActionProperty int64ap = action as Int64ValueInitActionProperty;
@@ -679,7 +677,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 }
                 else
                 {
-                    ret = action.ExecuteActionInDefaultManner(parameter, principal, serverEnvironment.EventSystemRegister);
+                    ret = action.ExecuteActionInDefaultManner(parameter, principal, serverEnvironment.EventSystemRegister, null);
                 }
             }
             return ret;

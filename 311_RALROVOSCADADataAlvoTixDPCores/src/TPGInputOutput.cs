@@ -5,7 +5,7 @@ using RALROVO.SCADA.Data.BasicDPProperties.ActionProperties;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Data.CommunicationDPProperties;
 using RALROVO.SCADA.Data.CommunicationDPProperties.ActionProperties;
-using RALROVO.SCADA.Data.CommunicationDPProperties.RT2;
+using RALROVO.SCADA.Data.CommunicationDPPropertiesRT2;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.Plugins;
@@ -102,7 +102,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         {
             // Property names and default values are parallel arrays; each index pairs a name with
             // its default, so their lengths must match.
-            if ((propertySelection & PropertyTypeSelector.ValueProperties) == PropertyTypeSelector.ValueProperties)
+            if ((propertySelection & PropertyTypeSelector.Value) == PropertyTypeSelector.Value)
             {
                 // TPG value properties
                 for (int i = 0; i < TPGPropertyNames.Length; i++)
@@ -129,7 +129,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 }
             }
 
-            if ((propertySelection & PropertyTypeSelector.ActionProperties) == PropertyTypeSelector.ActionProperties)
+            if ((propertySelection & PropertyTypeSelector.Action) == PropertyTypeSelector.Action)
             {
                 // The SET action targets the Source property and defaults to a minimal
                 // well-defined time program value.
@@ -203,7 +203,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             this.m_ParentDataPoint.GetValueProperty(StringPropertyNames[0]).SetValue(actVal, vpa);
 
             // Set comm error indication flag
-            localRunRes.CommErrorOnOutputProperty = (vpa.Quality & ValuePropertyQuality.CommunicationError) == ValuePropertyQuality.CommunicationError;
+            localRunRes.CommErrorOnOutputProperty = (vpa.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
 
             // Get generic alarms
             this.ProcessGenericAlarms(localRunServices);

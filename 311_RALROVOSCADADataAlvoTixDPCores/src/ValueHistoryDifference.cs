@@ -67,6 +67,21 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             return result;
         }
 
+        /// <summary>
+        /// Takes the properties LocalRun reads: the far reference to the counted data point, the
+        /// interval settings and the output the difference is written to.
+        /// </summary>
+        public override bool Initialize(RunCommand runCommand, IServerEnvironment serverEnvironment)
+        {
+            bool ok = true;
+            m_ServerEnvironment = serverEnvironment;
+            m_SourceDataProperty = m_ParentDataPoint.GetAndCheckValueProperty(ref ok, "Source", true, typeof(FarReferenceValue), null, serverEnvironment);
+            m_IntervalSettings = m_ParentDataPoint.GetAndCheckValueProperty(ref ok, IntervalSettingsValueProperty.PropertyName, true, typeof(IntervalSettingsValue), null, serverEnvironment);
+            m_Output = m_ParentDataPoint.GetAndCheckValueProperty(ref ok, "Output", true, typeof(double), typeof(double), serverEnvironment);
+            m_NextCalculation = DateTimeHelper.UtcMin;
+            return ok;
+        }
+
         public override void Stop()
         {
             m_DbCallCancelation?.Cancel();

@@ -71,7 +71,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack
             switch (item.HistoryValueType)
             {
                 case HistoryValueType.Int64: item.DoubleValue = (double)item.Int64Value.GetValueOrDefault(); break;
-                case HistoryValueType.Bool: item.DoubleValue = item.BooleanValue.GetValueOrDefault() ? 1 : 0; break;                
+                case HistoryValueType.Boolean: item.DoubleValue = item.BooleanValue.GetValueOrDefault() ? 1 : 0; break;                
                 default: wasConvertedToDouble = false; break;
             }
             if (wasConvertedToDouble) item.HistoryValueType = HistoryValueType.Double;

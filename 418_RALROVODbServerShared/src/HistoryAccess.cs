@@ -434,7 +434,12 @@ namespace RALROVO.Db.Server.Shared
         EqualToTheReferenceTime = FirstLessThanOrEqualThanReferenceTime, NextAfterTimestampInclusive = FirstLessThanOrEqualThanReferenceTime, ValueOrNext = FirstLessThanOrEqualThanReferenceTime,
         ClosestButGreaterOrEqualToReferenceTime = FirstGreaterThanReferenceDateTime, LastBeforeTimestampExclusive = FirstGreaterThanReferenceDateTime, ValueIfAvailableLessThan = FirstGreaterThanReferenceDateTime,
         DefinedAsTheReferenceTime = FirstGreaterThanOrEqualThanReferenceTime, LastBeforeTimestampInclusive = FirstGreaterThanOrEqualThanReferenceTime, ValueOrPreceding = FirstGreaterThanOrEqualThanReferenceTime,
-        MaximalGoodThroughFictive = MaxGoodThroughTime, Latest = MaxGoodThroughTime, LastBeforeQueryForGoodThroughValue = MaxGoodThroughTime
+        MaximalGoodThroughFictive = MaxGoodThroughTime, Latest = MaxGoodThroughTime, LastBeforeQueryForGoodThroughValue = MaxGoodThroughTime,
+        // The SCADA history properties' (343) names, as they pick a value of the history read: the
+        // earliest, the latest, the latest valid through, and the closest before or after the reference.
+        LastBeforeRefTime = MinTimestamp, FirstAfterRefTime = MaxTimestamp, LastBeforeRefTimeEx = MaxGoodThroughTime,
+        ClosestBeforeToRefTime = FirstLessThanReferenceDateTime, ClosestBeforeToRefTimeUnsigned = FirstLessThanOrEqualThanReferenceTime,
+        ClosestToRefTime = FirstGreaterThanReferenceDateTime, ClosestToRefTimeUnsigned = FirstGreaterThanOrEqualThanReferenceTime
     }
 
 

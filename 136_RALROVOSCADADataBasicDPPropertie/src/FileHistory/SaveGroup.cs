@@ -73,7 +73,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
 				{
 					// Only values of Good quality are recorded; other values are skipped without
 					// leaving a gap marker.
-					if ((settingsHistoryProperty.GetAttributes().Quality & DPValueQuality.Good) == DPValueQuality.Good)
+					if ((settingsHistoryProperty.GetAttributes().Quality & ValuePropertyQuality.Good) == ValuePropertyQuality.Good)
 					{
 						// Double is tried before string, so a property that can give both is
 						// stored as a number.

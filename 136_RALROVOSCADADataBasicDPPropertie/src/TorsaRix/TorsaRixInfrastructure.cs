@@ -73,6 +73,16 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
         /// <param name="startingParams">Starting parameters for a project.</param>
         /// <param name="runCommand">Running mode for the <see cref="Project"/>.</param>
         /// <exception cref="ArgumentException">If configuration is invalid.</exception>
+        /// <summary>
+        /// Called by the plugin when a project is loaded, reloaded or unloaded. This infrastructure
+        /// reads the project's TorsaRix configuration at each start and history operation
+        /// (<see cref="ProjectTorsaRixConfiguration.LoadConfigurationAsync"/>), so it keeps nothing to
+        /// refresh here.
+        /// </summary>
+        internal void ProjectChange(ProjectChangeParams changeParams)
+        {
+        }
+
         internal void BeforeProjectStarted(ProjectStartingParams startingParams, RunCommand runCommand)
         {
             // Engines are prepared only for runs carrying the Continue flag.
@@ -381,17 +391,17 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                     }
                     switch (value.HistoryValueType)
                     {
-                        case HistoryValueType.Float:
+                        case HistoryValueType.Double:
                             dp.Core.AddHistoryValue<double>(propertyWithHistory, new ValuePropertyHistoryItem(value.DoubleValue, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
                         case HistoryValueType.String:
                             dp.Core.AddHistoryValue<string>(propertyWithHistory, new ValuePropertyHistoryItem(value.StringValue, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
-                        case HistoryValueType.Bool:
+                        case HistoryValueType.Boolean:
                             // A missing boolean is stored as false.
                             dp.Core.AddHistoryValue<bool>(propertyWithHistory, new ValuePropertyHistoryItem(value.BooleanValue ?? false, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
-                        case HistoryValueType.Long:
+                        case HistoryValueType.Int64:
                             dp.Core.AddHistoryValue<long>(propertyWithHistory, new ValuePropertyHistoryItem(value.Int64Value, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
                         default:
@@ -418,16 +428,16 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                     }
                     switch (value.HistoryValueType)
                     {
-                        case HistoryValueType.Float:
+                        case HistoryValueType.Double:
                             propertyWithHistory.AddHistoryValueIfTypeIsSupported<double>(new ValuePropertyHistoryItem(value.DoubleValue, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
                         case HistoryValueType.String:
                             propertyWithHistory.AddHistoryValueIfTypeIsSupported<string>(new ValuePropertyHistoryItem(value.StringValue, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
-                        case HistoryValueType.Bool:
+                        case HistoryValueType.Boolean:
                             propertyWithHistory.AddHistoryValueIfTypeIsSupported<bool>(new ValuePropertyHistoryItem(value.BooleanValue ?? false, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
-                        case HistoryValueType.Long:
+                        case HistoryValueType.Int64:
                             propertyWithHistory.AddHistoryValueIfTypeIsSupported<long>(new ValuePropertyHistoryItem(value.Int64Value, value.UtcTimeStamp, value.GoodThrough, TimeSpan.FromSeconds(value.Interval)));
                             break;
                         default:
@@ -1286,7 +1296,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                             {
                                 From = DateTime.SpecifyKind(aggregationRequest.From, DateTimeKind.Utc),
                                 To = DateTime.SpecifyKind(aggregationRequest.To, DateTimeKind.Utc),
-                                Interpolation = aggregationRequest.Interpolation,
+                                Interpolation = (InterpolationType)aggregationRequest.Interpolation,
                                 IsoPattern = aggregationRequest.IsoPattern,
                                 MaxNeighborDistance = aggregationRequest.MaxNeighborDistance,
                                 TimeZone = aggregationRequest.TimeZone,
@@ -1429,7 +1439,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                 case AggregationType_CopiedFromDb.Min:
                     return interval.Min;
 
-                case AggregationType_CopiedFromDb.TimeWeightedAverage:
+                case AggregationType_CopiedFromDb.WeightedAvg:
                     return interval.WeightedAvg;
 
 
@@ -1503,7 +1513,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                      SetHistoryRequest result;
                      ParseRequestDataFromStream(dataPoint, requestStream, dbProp, out destProperty, out result);
 
-                     ValueRecord[] dataRecords = PrepareDbValueRecords(rcwdbSettings, getDataKeys, destProperty, result).ToArray();
+                     ValueRecord[] dataRecords = PrepareDbValueRecords(rcwdbSettings, getDataKeys, destProperty, result.History).ToArray();
 
                      // Save data
                      if (await rcwdb.SaveDataAsync(dataRecords) == 0)
@@ -1543,6 +1553,27 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                 });
         }
 
+        /// <summary>
+        /// Replaces the history values between the request's From and To by the request's values.
+        /// </summary>
+        /// <param name="dataPoint">The data point to replace the data of.</param>
+        /// <param name="requestStream">Replace history request data.</param>
+        public async Task ReplaceHistoryAsync(DataPoint dataPoint, Stream requestStream)
+        {
+            await DoOperationWithTorsaRixSettings(dataPoint, async (rcwdb, dbProp, rcwdbSettings) =>
+                {
+                    KeyValuePair[] getDataKeys = rcwdbSettings.ExtractKeysToGetData(out string propertyName, false, true);
+                    ReplaceHistoryRequest result = ReadRequestFromStream<ReplaceHistoryRequest>(dataPoint, requestStream, dbProp, "replaceHistoryRequest", out DPValueProperty destProperty);
+                    ValueRecord[] dataRecords = PrepareDbValueRecords(rcwdbSettings, getDataKeys, destProperty, result.History).ToArray();
+
+                    ReplaceDataResponse response = await rcwdb.ReplaceDataAsync(new List<KeyValuePair[]> { getDataKeys }, result.From, result.To, dataRecords);
+                    if (response.ReplaceDataResult == 0)
+                    {
+                        throw new ArgumentException("Cannot replace the data");
+                    }
+                });
+        }
+
         private static TorsaRixClient GetTorsaRixClient(string forceUrl, TorsaRixClient rcwdb)
         {
             Uri address = new Uri(forceUrl);
@@ -1562,6 +1593,13 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
         private static void ParseRequestDataFromStream(DataPoint dataPoint, Stream requestStream,
           TorsaRixSettingsValueProperty dbProp, out DPValueProperty destProperty, out SetHistoryRequest result)
         {
+            result = ReadRequestFromStream<SetHistoryRequest>(dataPoint, requestStream, dbProp, "setHistoryRequest", out destProperty);
+        }
+
+        /// <summary>Reads a set or replace history request, its values read by the stored property's history value reader.</summary>
+        private static T ReadRequestFromStream<T>(DataPoint dataPoint, Stream requestStream, TorsaRixSettingsValueProperty dbProp,
+          string rootName, out DPValueProperty destProperty) where T : class, RALROVO.Core.Persistence.Serialization.IRalrovoSerializable, new()
+        {
             // The stream is rewound, so a caller may have read it beforehand.
             requestStream.Position = 0;
             // The history is written to the property named in the settings, whose value reader
@@ -1569,14 +1607,14 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
             destProperty = dataPoint.ValueProperties[dbProp.Value.NameOfPropertyToStore];
             RalrovoXmlSerializer xs = new RalrovoXmlSerializer(requestStream);
             xs.SerializationParameters.SetData("histValReader", destProperty.GetHistoryValueReaderPublic());
-            result = xs.ReadRoot<SetHistoryRequest>("http://dev.jalmedor.eu/scada/history", "setHistoryRequest");
+            return xs.ReadRoot<T>("http://dev.jalmedor.eu/scada/history", rootName);
         }
 
         private List<ValueRecord> PrepareDbValueRecords(TorsaRixSettingsValue? rcwdbSettings, KeyValuePair[] getDataKeys,
-          DPValueProperty destProperty, SetHistoryRequest result)
+          DPValueProperty destProperty, List<ValuePropertyHistoryItem> history)
         {
             List<ValueRecord> dataRecords = new List<ValueRecord>(1);
-            foreach (var hi in result.History)
+            foreach (var hi in history)
             {
                 ValueRecord dbVal = CreateDbValueRecord(hi, destProperty);
 

@@ -38,9 +38,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties {
         public void ReadFrom(IReader reader) {
 	        // Missing attributes default to empty strings and PlanningStatValueType.Value, never
 	        // null.
-	        LayerName = reader.ReadValueAsAttribute<string>(BasicDPPropertiesPlugin.Namespaces.Props, "layerName", "");
-	        Type = reader.ReadValueAsAttribute<PlanningStatValueType>(BasicDPPropertiesPlugin.Namespaces.Props, "type", PlanningStatValueType.Value);
-	        Value = reader.ReadValueAsAttribute<string>(BasicDPPropertiesPlugin.Namespaces.Props, "value", "");
+	        LayerName = reader.ReadValueAsAttribute<string>(SerializationNamespaces.SCADA_BASIC_PROPS, "layerName", "");
+	        Type = reader.ReadValueAsAttribute<PlanningStatValueType>(SerializationNamespaces.SCADA_BASIC_PROPS, "type", PlanningStatValueType.Value);
+	        Value = reader.ReadValueAsAttribute<string>(SerializationNamespaces.SCADA_BASIC_PROPS, "value", "");
         }
 
         public System.Guid TypeId {
@@ -48,9 +48,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties {
         }
 
         public void WriteTo(IWriter writer) {
-	        writer.WriteValueAsAttribute<string>(BasicDPPropertiesPlugin.Namespaces.Props, "layerName", LayerName);
-	        writer.WriteValueAsAttribute<PlanningStatValueType>(BasicDPPropertiesPlugin.Namespaces.Props, "type", Type);
-	        writer.WriteValueAsAttribute<string>(BasicDPPropertiesPlugin.Namespaces.Props, "value", Value);
+	        writer.WriteValueAsAttribute<string>(SerializationNamespaces.SCADA_BASIC_PROPS, "layerName", LayerName);
+	        writer.WriteValueAsAttribute<PlanningStatValueType>(SerializationNamespaces.SCADA_BASIC_PROPS, "type", Type);
+	        writer.WriteValueAsAttribute<string>(SerializationNamespaces.SCADA_BASIC_PROPS, "value", Value);
         }
         #endregion
     }

@@ -34,6 +34,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties {
         }
 
         // DPProperty implementation
+        /// <summary>Not a definition property, as 263's interval settings are not.</summary>
+        public override bool IsDefinitionProperty
+        {
+            get { return false; }
+        }
+
         public override bool IsServerProperty {
             get { return false; }
         }
@@ -89,13 +95,13 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties {
         protected override void ReadContent_AlreadyLockedBySyncLockForDPPropertyAccess(IReader reader) {
             base.ReadContent_AlreadyLockedBySyncLockForDPPropertyAccess(reader);
 
-            m_Value = reader.ReadObject<PlanningCalendarStatSettingsValue>(BasicDPPropertiesPlugin.Namespaces.Props, "v");
+            m_Value = reader.ReadObject<PlanningCalendarStatSettingsValue>(SerializationNamespaces.SCADA_BASIC_PROPS, "v");
         }
 
         protected override void WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(IWriter writer) {
             base.WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(writer);
 
-            writer.WriteObject(BasicDPPropertiesPlugin.Namespaces.Props, "v", m_Value);
+            writer.WriteObject(SerializationNamespaces.SCADA_BASIC_PROPS, "v", m_Value);
         }
 
         public override string ToString() {

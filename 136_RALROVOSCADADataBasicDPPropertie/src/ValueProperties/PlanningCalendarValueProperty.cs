@@ -33,6 +33,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         /// Not a server property, unlike the history settings property, which registers with the
         /// server on Start.
         /// </summary>
+        /// <summary>The calendar is runtime data its set action changes.</summary>
+        public override bool IsDefinitionProperty
+        {
+            get { return false; }
+        }
+
         public override bool IsServerProperty
         {
             get { return false; }
@@ -73,6 +79,15 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             {
                 LaunchDPPropertyChanged_MustBeCalledUnderSyncLockForDPPropertyAccess(initOnly);
             }
+        }
+
+        /// <summary>
+        /// The title of the calendar's value at the given time (the planning cores write it to their
+        /// output).
+        /// </summary>
+        public string GetActualValueTitle(DateTime dateTime)
+        {
+            return GetTypedValue<PlanningCalendarEvents>().GetActualValueTitle(dateTime);
         }
 
         protected override object GetValue_AlreadyLockedBySyncLockForDPPropertyAccess()

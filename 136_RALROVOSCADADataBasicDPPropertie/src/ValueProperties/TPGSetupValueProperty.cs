@@ -47,6 +47,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
         }
 
+        /// <summary>A runtime value, as 263's BasicTpg value.</summary>
+        public override bool IsDefinitionProperty
+        {
+            get { return false; }
+        }
+
         public override bool IsServerProperty
         {
             get { return false; }

@@ -3,7 +3,6 @@ using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Db.Server.Shared;
 using RALROVO.SCADA.Data.BasicDPProperties.TorsaRix;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.DataConnection;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Runtime;
 
@@ -349,6 +348,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         /// True: this is a server property, and Start throws when it is started without a server
         /// environment.
         /// </summary>
+        /// <summary>History settings, as 263's file history settings.</summary>
+        public override bool IsDefinitionProperty
+        {
+            get { return true; }
+        }
+
         public override bool IsServerProperty
         {
             get { return true; }

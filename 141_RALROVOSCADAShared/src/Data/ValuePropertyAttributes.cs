@@ -70,6 +70,18 @@ namespace RALROVO.SCADA.Shared.Data
             return hasChanged;
         }
 
+        /// <summary>
+        /// The newer properties' form (issue 30): both fields are taken as above; with
+        /// <paramref name="timeStampIsChange"/> false a new time stamp alone does not count as a change
+        /// (the property's value or quality must differ).
+        /// </summary>
+        public bool SetAndIndicateChange(ValuePropertyAttributes newValue, bool timeStampIsChange)
+        {
+            bool qualityChanged = m_Quality != newValue.m_Quality;
+            bool changed = SetAndIndicateChange(newValue);
+            return timeStampIsChange ? changed : qualityChanged;
+        }
+
         public static bool operator ==(ValuePropertyAttributes x, ValuePropertyAttributes y)
         {
             // DateTime equality compares only ticks, so two timestamps with different Kind but the

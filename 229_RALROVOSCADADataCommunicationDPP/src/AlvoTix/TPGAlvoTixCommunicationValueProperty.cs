@@ -87,7 +87,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2.AlvoTix
 
             // A missing element falls back to the XML of a minimal well-defined value, so loading
             // always gives a parsed value.
-            m_Value = reader.ReadValueAsElement("http://dev.vendor.example/scada/comm-props", "v", TPGValue.CreateMinimalWellDefined().GetXMLString()).CreateFromXMLString();
+            m_Value = TPGValueExtensions.CreateFromXMLString(reader.ReadValueAsElement("http://dev.vendor.example/scada/comm-props", "v", TPGValue.CreateMinimalWellDefined().GetXMLString()));
         }
 
         protected override void WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(IWriter writer)

@@ -393,7 +393,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
 					if (mapper.CurrentDataPoint.Block != null)
 					{
 						if (mapper.CurrentDataPoint.Block.BlockStatus_ReqSyncLockForAlarmAndBlockLock.State !=
-						    BlockState.NotBlocked)
+						    BlockState.NoBlock)
 							return true;
 					}
 				}
@@ -426,7 +426,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
 				{
 					if (mapper.CurrentDataPoint.Alarm != null)
 					{
-						AlarmStatus alarmStatus = mapper.CurrentDataPoint.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock;
+						var alarmStatus = mapper.CurrentDataPoint.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock;
 						return GetLegacyAlarmState((uint) alarmStatus.State);
 					}
 				}
@@ -471,7 +471,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
 				{
 					if (mapper.CurrentDataPoint.Block != null)
 					{
-						BlockStatus blockStatus = mapper.CurrentDataPoint.Block.BlockStatus_ReqSyncLockForAlarmAndBlockLock;
+						var blockStatus = mapper.CurrentDataPoint.Block.BlockStatus_ReqSyncLockForAlarmAndBlockLock;
 						return (uint) blockStatus.State;
 					}
 				}
@@ -815,7 +815,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
 			if (p_remote_connection)
 				return false;
 			else
-				return m_Project.Stats.Status == ProjectStatus.Active; 
+				return m_Project.Stats.Status == ProjectStatus.LocalRun; 
 		}
 
 		/// <summary>

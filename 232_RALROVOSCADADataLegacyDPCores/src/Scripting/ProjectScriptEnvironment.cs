@@ -1,5 +1,4 @@
 using RALROVO.Core.Configuration;
-using RALROVO.Core.Diagnostics;
 using RALROVO.SCADA.Data.LegacyDPProperties.ActionProperties;
 using RALROVO.SCADA.Data.LegacyDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared.Data;

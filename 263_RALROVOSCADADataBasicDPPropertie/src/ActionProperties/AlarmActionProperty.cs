@@ -106,7 +106,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 					// The log entry is written for every kind, including Nothing.
 					LogResultOfActionInDefaultManner(
 						"Executing alarm action \"{0}\" on \"{1}\"", m_ActionKind.ToString(), m_ParentDataPoint.Id,
-						principal?.Identity, eventSystems, ref retval.LogWritten);
+						principal?.Identity, eventSystems, out retval.LogWritten);
 				}
 			}
 

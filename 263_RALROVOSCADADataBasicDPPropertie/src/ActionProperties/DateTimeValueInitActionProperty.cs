@@ -1,13 +1,10 @@
 using System;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Policy.ExpressionParsing;
-using RALROVO.Core.RightsAccess;
 using RALROVO.Core.Time;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
-using RALROVO.SCADA.Backend.Overall;
 using RALROVO.Core.Access.Authentication;
 
 namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties

@@ -4,10 +4,6 @@ using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
-using RALROVO.Core.RightsAccess;
-using RALROVO.SCADA.Backend.Overall;
-using RALROVO.Core.Policy;
-using RALROVO.Core.Policy.ExpressionParsing;
 using RALROVO.Core.Utility;
 
 namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties

@@ -3,10 +3,7 @@ using RALROVO.Core.Access.Authentication;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
-using RALROVO.Core.RightsAccess;
-using RALROVO.SCADA.Backend.Overall;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Policy.ExpressionParsing;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
 
 namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties

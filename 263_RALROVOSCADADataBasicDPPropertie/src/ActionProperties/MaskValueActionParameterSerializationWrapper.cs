@@ -1,11 +1,7 @@
 using System;
 using RALROVO.Core.Access.Authentication;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.Core.RightsAccess;
 using RALROVO.SCADA.Shared.Events;
-using RALROVO.Core.Policy;
-using RALROVO.Core.Policy.ExpressionParsing;
-using RALROVO.SCADA.Backend.Overall;
 using RALROVO.SCADA.Data.BasicDPProperties;
 using RALROVO.Core.Utility;
 using RALROVO.Core.Persistence.Serialization;

@@ -1,8 +1,5 @@
 using RALROVO.Core.Access.Authentication;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Policy.ExpressionParsing;
-using RALROVO.Core.RightsAccess;
-using RALROVO.SCADA.Backend.Overall;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;

@@ -1,10 +1,6 @@
 using RALROVO.Core.Access.Authentication;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Policy;
-using RALROVO.Core.Policy.ExpressionParsing;
-using RALROVO.Core.RightsAccess;
 using RALROVO.Core.Utility;
-using RALROVO.SCADA.Backend.Overall;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;

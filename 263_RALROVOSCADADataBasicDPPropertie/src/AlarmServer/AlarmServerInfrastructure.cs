@@ -138,7 +138,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
         internal void BeforeProjectStarted(ProjectStartingParams startingParams, RunCommand runCommand)
         {
             //spousteni projektu se netyka
-            if((runCommand & RunCommand.Run) != RunCommand.Run)
+            if((runCommand & RunCommand.LocalStart) != RunCommand.LocalStart)
             {
                 // Only a start that includes the Run flag registers with the alarm server; other
                 // commands leave registration untouched.
@@ -158,8 +158,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
             m_AlarmRegisters.AddAlarmRegister_ThreadSafe(
                 project: startingParams.Project, 
                 prjConfig, 
-                serverId: XmlConvert.ToString(startingParams.ServerEnvironment.KernelId),
-                @group: XmlConvert.ToString(startingParams.ServerEnvironment.KernelId));
+                alarmSubmitterInstanceId: XmlConvert.ToString(startingParams.ServerEnvironment.KernelId),
+                alarmSubmitterInstanceName: XmlConvert.ToString(startingParams.ServerEnvironment.KernelId));
         }
 
         /// <summary>

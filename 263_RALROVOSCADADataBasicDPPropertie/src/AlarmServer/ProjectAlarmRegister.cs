@@ -175,7 +175,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
                     var record = changedStates.GetCommandsSinceResult[i];
 
                     // dalsi upravy jen pro operator status
-                    if (record.Kind != RecordKind.OperatorStatus)
+                    if (record.Kind != RecordKind.Command)
                     {
                         continue;
                     }
@@ -334,7 +334,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
                     var dpId = valueProperty.ParentDataPoint.Id;
 
                     //pozor na lock order -> vzdy nejdrive WithAlarmAndValueLocked a pak m_AlarmQueueLock (aby se nedostala vlakna do deadlocku)
-                    var lastRecord = CreateAlarmStateChange_ReqSyncLockForAlarmAndBlockLock(valueProperty, RecordFlags.Refresh);
+                    var lastRecord = CreateAlarmStateChange_ReqSyncLockForAlarmAndBlockLock(valueProperty, RecordFlags.ClientReconnected);
                     AlarmServerPropertyAndValueItem item = new AlarmServerPropertyAndValueItem(valueProperty, lastRecord);
 
                     lock (m_AlarmQueueLock)
@@ -418,7 +418,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
 
         private void QueueAlarmStateChange_ReqSyncLockForAlarmAndBlockLock_ReqAlarmQueueLock(AlarmServerPropertyAndValueItem alrPropertyAndValueItem)
         {
-            var alrRecord = CreateAlarmStateChange_ReqSyncLockForAlarmAndBlockLock(alrPropertyAndValueItem.ValueProperty_ReadOnlyAfterStart, RecordFlags.StateChange);
+            var alrRecord = CreateAlarmStateChange_ReqSyncLockForAlarmAndBlockLock(alrPropertyAndValueItem.ValueProperty_ReadOnlyAfterStart, RecordFlags.Updated);
             // Only records that were actually created become the alarm's last record, which is
             // what reconnect refresh records are cloned from.
             if (alrRecord != null)
@@ -437,12 +437,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
                 {
                     ApplicationState = string.Empty,
                     ApplicationTag = string.Empty,
-                    Command = AlarmCommand.None,
+                    Command = AlarmCommand.NoCommand,
                     ChangeMethod = "JalmeDor SCADA 2.0",
                     ClientChangeTime = DateTime.UtcNow,
                     ServerReceptionTime = new DateTime(DateTime.MinValue.Ticks, DateTimeKind.Utc),
                     Id = alrProperty.GetTypedValue<AlarmServerSettingsValue>().Id, // globally unique id
-                    Kind = RecordKind.AlarmState,
+                    Kind = RecordKind.StateChange,
                     LogLine = alrStat.LogLine,
                     RecordFlags = flags,
                     SubmitterInstanceId = m_AlarmSubmitterInstanceId,
@@ -464,11 +464,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
 
         /// <summary>
         /// Maps local flags to server flags one by one. For example, Active|Acknowledged becomes
-        /// State.Active|State.Acknowledged, and no flag at all becomes State.Normal.
+        /// State.Active|State.Acknowledged, and no flag at all becomes State.Ok.
         /// </summary>
         internal static State ConvertToAlarmServerGenericState(AlarmState alarmState)
         {
-            var genericState = State.None;
+            var genericState = State.Unknown;
             if ((alarmState & AlarmState.Active) == AlarmState.Active)
             {
                 genericState |= State.Active;
@@ -477,25 +477,25 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
             {
                 genericState |= State.Acknowledged;
             }
-            if ((alarmState & AlarmState.Reset) == AlarmState.Reset)
+            if ((alarmState & AlarmState.Memory) == AlarmState.Memory)
             {
-                genericState |= State.Reset;
+                genericState |= State.Memory;
             }
 
-            if (genericState == State.None)
+            if (genericState == State.Unknown)
             {
-                genericState = State.Normal;
+                genericState = State.Ok;
             }
 
             return genericState;
         }
 
         /// <summary>
-        /// Inverse mapping of the three flags. State.Normal alone maps to AlarmState.None.
+        /// Inverse mapping of the three flags. State.Ok alone maps to AlarmState.Ok.
         /// </summary>
         internal static AlarmState ConvertFromAlarmServerGenericState(State genericState)
         {
-            var alarmState = AlarmState.None;
+            var alarmState = AlarmState.Ok;
             if ((genericState & State.Active) == State.Active)
             {
                 alarmState |= AlarmState.Active;
@@ -504,9 +504,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
             {
                 alarmState |= AlarmState.Acknowledged;
             }
-            if ((genericState & State.Reset) == State.Reset)
+            if ((genericState & State.Memory) == State.Memory)
             {
-                alarmState |= AlarmState.Reset;
+                alarmState |= AlarmState.Memory;
             }
 
             return alarmState;
@@ -593,7 +593,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
                         }
                         var endpoindNotFoundEx = ex is System.ServiceModel.EndpointNotFoundException;
                         m_Logger?.LogProperties(LogLevel.Error, $"Error comm with AS '{m_AlarmConfiguration.Url}'." + (endpoindNotFoundEx ? ". Endpoint not found." : string.Empty),
-                            endpoindNotFoundEx ? null : ex, projectName: m_Project.Name, projectId: m_Project.Id);
+                            endpoindNotFoundEx ? null : ex, project_name: m_Project.Name, project_id: m_Project.Id);
                     }
 
                     if (firstCycle)
@@ -712,7 +712,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
                 newState.ClientChangeTime = DateTime.UtcNow;
                 // A refresh clone carries the current time and the Refresh flag, and otherwise
                 // keeps the last record's state.
-                newState.RecordFlags = RecordFlags.Refresh;
+                newState.RecordFlags = RecordFlags.ClientReconnected;
                 return newState;
             }
             return null;

@@ -121,7 +121,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
 			m_ProjectId = projectId;
 
 			m_Url = DefaultAlarmServerUrl;
-			m_Credentials = new ServerCredentials("admin", new PasswordEntry(PasswordEncoding.ROT47, "<password>"));
+			m_Credentials = new ServerCredentials("admin", new PasswordEntry(PasswordEncoding.ClearText, "<password>"));
 			m_ServerEnvironment = serverEnvironment;
 			m_MaxAlarmQueueLength = 2000;
 			m_FileOverflowBuffersEnabled = false;

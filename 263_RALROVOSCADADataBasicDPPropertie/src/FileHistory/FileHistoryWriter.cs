@@ -64,17 +64,13 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
                 {
                     switch (record.HistoryValueType)
                     {
-                        // Byte values are written via BooleanValue, so the column holds the bool
-                        // text rather than a number.
-                        case HistoryValueType.Byte: row.Append(string.Format("\t{0}", record.BooleanValue)); break;
+                        case HistoryValueType.Boolean: row.Append(string.Format("\t{0}", record.BooleanValue)); break;
                         // Invariant culture keeps the decimal point a dot, so the tab layout and
                         // double.Parse on reading stay consistent regardless of server locale.
                         case HistoryValueType.Double: row.Append(string.Format("\t{0}", Convert.ToString(record.DoubleValue, CultureInfo.InvariantCulture))); break;
                         case HistoryValueType.Int64: row.Append(string.Format("\t{0}", record.Int64Value)); break;
                         case HistoryValueType.DateTime: row.Append(string.Format("\t{0}", Convert.ToString(record.DateTimeValue, CultureInfo.InvariantCulture))); break;
-                        case HistoryValueType.Symbol:
-                        case HistoryValueType.Unsigned64:
-                        case HistoryValueType.UnsignedString: row.Append(string.Format("\t{0}", record.StringValue)); break;
+                        case HistoryValueType.String: row.Append(string.Format("\t{0}", record.StringValue)); break;
                     }
                 }
                 else

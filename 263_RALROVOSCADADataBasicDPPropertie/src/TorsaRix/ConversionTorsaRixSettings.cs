@@ -149,7 +149,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
 					RALROVO.SCADA.Shared.Data.ValuePropertyAttributes vpa = sip.PropertyToSave.GetAttributes();
 					// Only values whose quality includes every good-quality bit are saved; any
 					// other quality yields no record.
-					if ((vpa.Quality & RALROVO.SCADA.Shared.Data.ValuePropertyAttributes.GoodQuality) == RALROVO.SCADA.Shared.Data.ValuePropertyAttributes.GoodQuality)
+					if ((vpa.Quality & ValuePropertyQuality.Good) == ValuePropertyQuality.Good)
 					{
 						DateTime timeStampToUse = useSourcePropertyTimestamp ? vpa.TimeStamp : utcNow;
 

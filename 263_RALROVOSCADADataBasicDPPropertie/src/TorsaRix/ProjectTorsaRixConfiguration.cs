@@ -38,7 +38,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
             m_Project = project;
             m_Url = DefaultTorsaRixServerUrl;
             m_UserName = @"root";
-            m_Password = new PasswordEntry( PasswordEncoding.Plaintext, @"root" );
+            m_Password = new PasswordEntry( PasswordEncoding.ClearText, @"root" );
             m_CommunicationTimeout = m_DefaultCommTimeout;
         }
 

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using RALROVO.Core.Multithreading.AsyncSleep;
+using static RALROVO.Core.Multithreading.AsyncSleep;
 using RALROVO.Db.Server.Shared;
 using RALROVO.Db.ServerAccess;
 using RALROVO.SCADA.Data.BasicDPProperties.DataBuffer;
@@ -274,7 +274,7 @@ internal class ProjectTorsaRixEngine : IDisposable
         }
         var rcwdbSettings = valueProperty.GetTypedValue<TorsaRixSettingsValue>();
 
-        if (rcwdbSettings.Mode != TorsaRixSettingsValue.TorsaRixModeEnum.Pass)
+        if (rcwdbSettings.Mode != HistoryMode.None)
         {
             if (!m_SaveGroups.TryGetValue(rcwdbSettings.Interval, out var sgItem))
             {
@@ -292,14 +292,14 @@ internal class ProjectTorsaRixEngine : IDisposable
         // A hysteresis context is registered only when PropertyHysteresis is set, or when
         // ReferenceHysteresis is set and a reference exists. Adding the same PropertyToSave twice
         // throws.
-        if ((rcwdbSettings.Mode & TorsaRixSettingsValue.TorsaRixModeEnum.AllHysteresis) > 0)
+        if ((rcwdbSettings.Mode & HistoryMode.HysteresisActive) > 0)
         {
             var hysteresisContext = new HysteresisContext(valueProperty);
 
             if (hysteresisContext.SaveItemParameters.PropertyToSave != null)
             {
                 // vyhazov pripadu, kdy je zapinaci INT prazdnej - tzn neni dotazovana compare property
-                if (((rcwdbSettings.Mode & TorsaRixSettingsValue.TorsaRixModeEnum.PropertyHysteresis) > 0) || ((rcwdbSettings.Mode & TorsaRixSettingsValue.TorsaRixModeEnum.ReferenceHysteresis) > 0 && hysteresisContext.HystReference != null))
+                if (((rcwdbSettings.Mode & HistoryMode.AnyChange) > 0) || ((rcwdbSettings.Mode & HistoryMode.HysteresisWithReference) > 0 && hysteresisContext.HystReference != null))
                 {
                     m_HysteresisContexts.Add(hysteresisContext.SaveItemParameters.PropertyToSave, hysteresisContext);
                     valueProperty.HysteresisContext = hysteresisContext;
@@ -436,7 +436,7 @@ internal class ProjectTorsaRixEngine : IDisposable
             // naplneni queue pro hysterezni pripad
             // buzim to, abych se vyhnuli locku
             // rizi se to za pomoci podminek
-            foreach (var saveItemParameters in saveGroup)
+            foreach (SaveItemParameters saveItemParameters in saveGroup)
             {
                 // Pending hysteresis records are collected here, on the filling thread, for
                 // properties that also belong to a save group.

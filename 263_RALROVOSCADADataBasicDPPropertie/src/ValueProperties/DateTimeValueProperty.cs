@@ -81,7 +81,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         private static readonly System.Type[] m_SupportedGetTypes = new System.Type[] { typeof(DateTime), typeof(double) };
         private static readonly System.Type[] m_SupportedSetTypes = new System.Type[] { typeof(DateTime) };
 
-        private TimeZoneHelper m_TimeZoneHelper = null!;
+        private TimeZoneHelper m_TimeZoneHelper = default;
     }
 
     public class DateTimeValuePropertyDescription : DPPropertyDescription

@@ -3,7 +3,6 @@ using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.History;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
-using RALROVO.SCADA.Shared.Project;
 
 #pragma warning disable CA1303 // Do not pass literals as localized parameters
 namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties

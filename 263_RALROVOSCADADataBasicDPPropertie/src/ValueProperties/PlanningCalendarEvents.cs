@@ -9,7 +9,6 @@ using System.Net;
 using RALROVO.Core.Time;
 using RALROVO.SCADA.Data.BasicDPProperties.ActionProperties;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.CfgXmlSchema;
 
 namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 {

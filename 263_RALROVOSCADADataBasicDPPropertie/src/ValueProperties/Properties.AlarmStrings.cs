@@ -3,7 +3,6 @@ using System;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Shared;
 using SerializableAttribute = System.SerializableAttribute;
 using ISerializable = System.Runtime.Serialization.ISerializable;
 using SerializationInfo = System.Runtime.Serialization.SerializationInfo;

@@ -3,7 +3,6 @@ using System;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Shared;
 using SerializableAttribute = System.SerializableAttribute;
 using ISerializable = System.Runtime.Serialization.ISerializable;
 using SerializationInfo = System.Runtime.Serialization.SerializationInfo;
@@ -206,7 +205,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 			m_LocalRunServices = localRunServices;
 			if (serverEnvironment != null)
 			{
-				if ((runCommand & RunCommand.Run) == RunCommand.Run)
+				if ((runCommand & RunCommand.LocalStart) == RunCommand.LocalStart)
 				{
 					var alrSvrInfrastructure = AlarmServer.AlarmServerInfrastructure.GetAlarmServerInfrastructureFromKernelVolatileStorage(serverEnvironment);
 					if (alrSvrInfrastructure != null)

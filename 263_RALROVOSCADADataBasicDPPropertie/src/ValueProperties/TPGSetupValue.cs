@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 
-using RALROVO.Core.Attributes;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Persistence.Serialization;
@@ -395,8 +394,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
       /// <param name="reader">Reader to use</param>
       public void ReadFrom(IReader reader)
       {
-        Key = reader.ReadValueAsElement<string>("http://dev.jalmedor.eu/scada/basic-props", "key");
-        Value = reader.ReadValueAsElement<string>("http://dev.jalmedor.eu/scada/basic-props", "val");
+        Key = reader.ReadValueAsElement<string>("http://dev.jalmedor.eu/scada/basic-props", "key", null);
+        Value = reader.ReadValueAsElement<string>("http://dev.jalmedor.eu/scada/basic-props", "val", null);
       }
 
       /// <summary>

@@ -2,7 +2,6 @@ using System;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Plugins;
-using RALROVO.SCADA.Shared.Plugins.CommandObjects;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
 
 namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;

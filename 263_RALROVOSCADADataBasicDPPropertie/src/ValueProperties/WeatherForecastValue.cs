@@ -1,6 +1,5 @@
 using System;
 
-using RALROVO.Core.Attributes;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Persistence.Serialization;
 

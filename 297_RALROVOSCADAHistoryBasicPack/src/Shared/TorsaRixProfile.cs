@@ -358,7 +358,7 @@ namespace RALROVO.SCADA.History.BasicPack.Shared
                 m_Name = name,
                 m_Url = DefaultTorsaRixServerUrl,
                 m_UserName = "root",
-                m_Password = new PasswordEntry(PasswordEncoding.PlainText, "root"),
+                m_Password = new PasswordEntry(PasswordEncoding.ClearText, "root"),
                 m_CommunicationTimeout = m_DefaultCommTimeout,
                 m_SaveParams = new TorsaRixSaveParams()
             };

@@ -20,6 +20,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The Caldelio device tools' (190) names: the runtime reads, or reads and writes, the point.
 		ReadAccess = Read, WriteAccess = Write, ServerRead = Read, ServerReadWrite = ReadWrite, Full = ReadWrite, WriteMaster = ReadWrite,
 		rwReadOnly = Read, // the Mastervolt device tools' (196) name
+		Input = Read, // the SCADA communication properties' (137) name for a read-only variable
 	};
 	#endregion
 
@@ -84,7 +85,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// The SNMP driver's (107) names: a failed link, a value not known to be good.
 		Comm_FAILURE = CommError,
 		// The OPC DA driver's (091) names.
-		CommunicationError = Bad | CommError, LogicOverriden = Manual, OutOfServiceLowLimitViolation = Bad, SensorFailure = Bad
+		CommunicationError = Bad | CommError, LogicOverriden = Manual,
+		// The SCADA communication properties' (137) name for a value not read yet.
+		NotInitialized = DataNA, OutOfServiceLowLimitViolation = Bad, SensorFailure = Bad
 	}
 	#endregion
 
@@ -140,7 +143,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		// Names the driver parts use for the same values.
 		AsIs = None, CommunicationRawToSCADARaw = None, Inherited = None, Native = None, NoCalc = None, NoChange = None, NoTransform = None, NoTransformation = None, NoTransformationNoScaling = None, No_Transformation = None, RAW = None, RawValue = None, SCADARawToCommunicationRaw = None, SemiRaw = None, StrictRaw = None, StructureValue = None, WithoutTransformation = None, _NOT_TRANSFORMED = None, _UNSPECIFIED = None, vtRaw = None,
 		ClientDirect = Direct, AddScaling1 = Direct, ApplyFactor = Direct, ApplyMultiplierAndOffset = Direct, ApplyTransformation = Direct, Convert = Direct, ConvertAndApplyValueAttributes = Direct, Converted = Direct, DriverToClient = Direct, FixBitValue = Direct, Forward = Direct, FromDevice = Direct, Full = Direct, GOT_As_Source = Direct, Input = Direct, Normal = Direct, OPCCommunicationVariableSettings = Direct, PerformTransformation = Direct, Pre = Direct, RangeLimited = Direct, RawToDisplay = Direct, RawToEngineering = Direct, Read = Direct, Scale = Direct, Signal = Direct, Standard = Direct, Standardize = Direct, ToRealUnits = Direct, TransformationAndScaling = Direct, USE_ALWAYS = Direct, UseTransformation = Direct, User = Direct, UserToRuntime = Direct, ValueTransformation_ClientAccess = Direct, ValueTransformed = Direct, vtScaled = Direct, ConfiguredByUserScaling = Direct,
-		ClientToDriver = Reverse, Destandardize = Reverse, DisplayToRaw = Reverse, DriverToRaw = Reverse, EngineeringToRaw = Reverse, FromRealUnits = Reverse, FullTransformation = Reverse, Inverse = Reverse, InverseTransformation = Reverse, InvertSignAndApplyFactor = Reverse, OPCCommunicationVariableSettingsReverse = Reverse, Output = Reverse, PhysicalToInternal = Reverse, Post = Reverse, RawToDriver = Reverse, RemoveMultiplierAndOffset = Reverse, ScaleByDecimal = Reverse, ScaledValue = Reverse, TRANSFORMED = Reverse, ToDevice = Reverse, ToDriverData = Reverse, Transformation = Reverse, Transformed = Reverse, UnTransform = Reverse, Unscale = Reverse, WriteValue = Reverse, Transform = Reverse
+		ClientToDriver = Reverse, Destandardize = Reverse, DisplayToRaw = Reverse, DriverToRaw = Reverse, EngineeringToRaw = Reverse, FromRealUnits = Reverse, FullTransformation = Reverse, Inverse = Reverse, InverseTransformation = Reverse, InvertSignAndApplyFactor = Reverse, OPCCommunicationVariableSettingsReverse = Reverse, Output = Reverse, PhysicalToInternal = Reverse, Post = Reverse, RawToDriver = Reverse, RemoveMultiplierAndOffset = Reverse, ScaleByDecimal = Reverse, ScaledValue = Reverse, TRANSFORMED = Reverse, ToDevice = Reverse, ToDriverData = Reverse, Transformation = Reverse, Transformed = Reverse, UnTransform = Reverse, Unscale = Reverse, WriteValue = Reverse, Transform = Reverse,
+		// The SCADA communication properties' (137) names: a value read as it is, a set value converted for the device.
+		NondestructiveConversion = None, TransformationToDestinationType = Reverse
 	}
 	#endregion
 
@@ -169,7 +174,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		Actual = Input, ActualValue = Input, AlarmingValue = Input, Cached = Input, CommunicationValue = Input, Default = Input, Device = Input, DriverValue = Input, EngineeringValue = Input, First = Input, FromDevice = Input, FromDriver = Input, InputValue = Input, InternalValue = Output, MainValue = Input, ManualIfExists = Input, Max = Input, Measured = Input, Min = Input, Most = Input, Normal = Input, OriginalValue = Input, PresentInputValue = Input, PresentValue = Input, PrimaryValue = Input, Processed = Input, QualityOnly = Input, RAW = Input, Raw = Input, RawOrCurrentValue = Input, RawValue = Input, ReadValue = Input, Real = Input, RealTimeValue = Input, RealtimeData = Input, RegisteredValue = Input, Runtime = Input, ValueData = Input, ValueOnly = Input, ValueSelection_Value = Input, VsCurrent = Input, Working = Input, _VALUE_RAW = Input,
 		Control = Output, DownloadedValue = Output, ExecutionValue = Output, Ideal = Output, Login = Output, Manipulated = Output, ModifiedValue = Output, NewValue = Output, OutputValue = Output, PresentOutputValue = Output, Requested = Output, SetValue = Output, Setpoint = Output, Target = Output, UpdateValue = Output, WorkValue = Output, WriteValue = Output, Written = Output, ValueRaw = Input, VsRefresh = Output,
 		// The Caldelio detection's (190) names: the value read, the value requested to be written.
-		Variable = Input, WriteRequest = Output
+		Variable = Input, WriteRequest = Output,
+		// The SCADA communication properties' (137) names: the value read from the device, the value requested to be written.
+		Comm = Input, Request = Output
 	}
 	#endregion
 

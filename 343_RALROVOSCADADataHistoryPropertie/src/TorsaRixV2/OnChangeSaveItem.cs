@@ -48,7 +48,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 			if (lastValue == null && currentValue != null || lastValue != null && currentValue == null)
 				return true;
 
-			if ((hysteresisMode & OnChangeTriggerCondition.ChangeTriggerHysteresis.HysteresisMode) == OnChangeTriggerCondition.ChangeTriggerHysteresis.HysteresisMode)
+			if ((hysteresisMode & OnChangeTriggerCondition.ChangeTriggerHysteresis.AnyChange) == OnChangeTriggerCondition.ChangeTriggerHysteresis.AnyChange)
 			{
 				return (lastValue.CompareTo(currentValue) != 0);
 			}
@@ -56,7 +56,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 			{
 				T hVal = hysteresisProperty.GetTypedValue<T>();
 
-				if ((hysteresisMode & OnChangeTriggerCondition.ChangeTriggerHysteresis.Absolute) == OnChangeTriggerCondition.ChangeTriggerHysteresis.Absolute)
+				if ((hysteresisMode & OnChangeTriggerCondition.ChangeTriggerHysteresis.AbsoluteChange) == OnChangeTriggerCondition.ChangeTriggerHysteresis.AbsoluteChange)
 				{
 					if (typeof(T) == typeof(double))
 					{
@@ -68,7 +68,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 						return ((lastValue.CompareTo(currentValue) != 0) && (currentValue.CompareTo(hVal) != 0));
 					}
 				}
-				else if ((hysteresisMode & OnChangeTriggerCondition.ChangeTriggerHysteresis.Percent) == OnChangeTriggerCondition.ChangeTriggerHysteresis.Percent)
+				else if ((hysteresisMode & OnChangeTriggerCondition.ChangeTriggerHysteresis.PercentualChange) == OnChangeTriggerCondition.ChangeTriggerHysteresis.PercentualChange)
 				{
 					if (typeof(T) == typeof(double) || typeof(T) == typeof(int))
 					{

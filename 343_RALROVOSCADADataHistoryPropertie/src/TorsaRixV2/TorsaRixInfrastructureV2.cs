@@ -426,7 +426,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 						{
 							From = DateTime.SpecifyKind(aggregationRequest.From, String.IsNullOrEmpty(aggregationRequest.TimeZone) ? DateTimeKind.Utc : DateTimeKind.Unspecified),
 							To = DateTime.SpecifyKind(aggregationRequest.To, String.IsNullOrEmpty(aggregationRequest.TimeZone) ? DateTimeKind.Utc : DateTimeKind.Unspecified),
-							Interpolation = aggregationRequest.Interpolation,
+							Interpolation = (InterpolationType)aggregationRequest.Interpolation,
 							IsoPattern = aggregationRequest.IsoPattern,
 							MaxNeighborDistance = aggregationRequest.MaxNeighborDistance,
 							TimeZone = aggregationRequest.TimeZone,
@@ -1132,20 +1132,20 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 							explicitTypeCast.ModifyRecord(vi);
 						}
 						switch (vi.HistoryValueType) {
-							case HistoryValueType.DoubleValue:
+							case HistoryValueType.Double:
 								dp.Core.AddHistoryValue<double>(propertyWithHistory, new ValuePropertyHistoryItem(vi.DoubleValue, vi.UtcTimeStamp, vi.GoodThrough, TimeSpan.FromSeconds(vi.Interval)));
 								break;
 
-							case HistoryValueType.StringValue:
+							case HistoryValueType.String:
 								dp.Core.AddHistoryValue<string>(propertyWithHistory, new ValuePropertyHistoryItem(vi.StringValue, vi.UtcTimeStamp, vi.GoodThrough, TimeSpan.FromSeconds(vi.Interval)));
 								break;
 
-							case HistoryValueType.BooleanValue:
+							case HistoryValueType.Boolean:
 								// A missing boolean value is stored as false.
 								dp.Core.AddHistoryValue<bool>(propertyWithHistory, new ValuePropertyHistoryItem(vi.BooleanValue ?? false, vi.UtcTimeStamp, vi.GoodThrough, TimeSpan.FromSeconds(vi.Interval)));
 								break;
 
-							case HistoryValueType.Int64Value:
+							case HistoryValueType.Int64:
 								dp.Core.AddHistoryValue<long>(propertyWithHistory, new ValuePropertyHistoryItem(vi.Int64Value, vi.UtcTimeStamp, vi.GoodThrough, TimeSpan.FromSeconds(vi.Interval)));
 								break;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.ServiceModel;
-using RALROVO.Core.Multithreading.AsyncSleep;
+using static RALROVO.Core.Multithreading.AsyncSleep;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Runtime;
 using RALROVO.Db.ServerAccess;
@@ -31,7 +31,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 		/// parts of 250, and each part is split again if it is still partly refused.
 		/// </summary>
 		readonly int RECORDS_PARTS_TO_SPLIT_COUNT_ON_SOME_DATA_REFUSED = 2;
-		private static ILogger m_Logger = LoggerFactory?.CreateLogger<TorsaRixProfileEngine>();
+		private static ILogger m_Logger = ScadaServerTraceSource.LoggerFactory?.CreateLogger<TorsaRixProfileEngine>();
 		private object m_StateLock = new object();
 		private TorsaRixCommunicationState m_CommunicationState_ReqStateLock;
 		private Dictionary<string, ITriggeredSaveGroup> m_SaveGroups;
@@ -231,7 +231,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 						isError = true;
 						bool isEndpointNotFound = (exc is EndpointNotFoundException);
 						m_Logger?.LogProperties(LogLevel.Error, $"Error comm with RCWDBv2 '{m_DbProfile.Url}'.{(isEndpointNotFound ? ". Endpoint not found." : string.Empty)}", isEndpointNotFound ? null : exc,
-							projectName: m_Project.Name, projectId: m_Project.Id);
+							project_name: m_Project.Name, project_id: m_Project.Id);
 						// After a failure, m_PendingDataToSave keeps its batch, so the same
 						// records are sent again with the new client.
 						ResetDbClient();

@@ -1,6 +1,5 @@
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.ObjectTrees;
 using RALROVO.SCADA.Shared.Plugins.DPProperties;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Runtime;

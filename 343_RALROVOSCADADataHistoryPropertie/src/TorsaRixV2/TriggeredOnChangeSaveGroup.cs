@@ -178,7 +178,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                     ValuePropertyAttributes valueAttributes = sip.PropertyToSave.GetAttributes();
                     // Only values whose quality includes the Good flag are stored; other flags may
                     // be set as well.
-                    if ((valueAttributes.Quality & DPPropertyQuality.Good) == DPPropertyQuality.Good)
+                    if ((valueAttributes.Quality & ValuePropertyQuality.Good) == ValuePropertyQuality.Good)
                     {
                         // With UseSourcePropertyTimestamp the property's own timestamp is stored
                         // instead of the call time.

@@ -106,7 +106,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
             {
                 switch (sip.ForcedWriteValueType)
                 {
-                    case HistoryValueType.Bool:
+                    case HistoryValueType.Boolean:
                         if (sip.PropertyToSave.CanGetType(typeof(bool)))
                         {
                             return new ValueRecord(timestampToSave, sip.PropertyToSave.GetTypedValue<bool>());
@@ -120,19 +120,19 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                             return new ValueRecord(timestampToSave, sip.PropertyToSave.GetTypedValue<double>());
                         }
                         break;
-                    case HistoryValueType.Long:
+                    case HistoryValueType.Int64:
                         if (sip.PropertyToSave.CanGetType(typeof(long)))
                         {
                             return new ValueRecord(timestampToSave, sip.PropertyToSave.GetTypedValue<long>());
                         }
                         break;
-                    case HistoryValueType.Timestamp:
+                    case HistoryValueType.ISODateTime:
                         if (sip.PropertyToSave.CanGetType(typeof(DateTime)))
                         {
                             return new ValueRecord(timestampToSave, sip.PropertyToSave.GetTypedValue<DateTime>());
                         }
                         break;
-                    case HistoryValueType.XmlString:
+                    case HistoryValueType.String:
                         if (sip.PropertyToSave.CanGetType(typeof(string)))
                         {
                             return new ValueRecord(timestampToSave, sip.PropertyToSave.GetTypedValue<string>());
@@ -156,7 +156,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                 if (sip.PropertyToSave != null)
                 {
                     ValuePropertyAttributes valueAttributes = sip.PropertyToSave.GetAttributes();
-                    if ((valueAttributes.Quality & DPPropertyQuality.Good) == DPPropertyQuality.Good)
+                    if ((valueAttributes.Quality & ValuePropertyQuality.Good) == ValuePropertyQuality.Good)
                     {
                         DateTime timestampToSave = dbProfile.UseSourcePropertyTimestamp ? valueAttributes.TimeStamp : utcNow;
                         if (sip.ForcedWriteValueType != null)

@@ -109,7 +109,7 @@ namespace RALROVO.SCADA.Data.LegacyDPProperties.ActionProperties
       // later still run.
       Action act = () =>
         {
-          this.LogResultOfActionInDefaultManner("Executing script action \"{0}\" on \"{1}\"", null, null, principal?.Identity, eventSystem, ref retVal.LogWritten);
+          this.LogResultOfActionInDefaultManner("Executing script action \"{0}\" on \"{1}\"", null, null, principal?.Identity, eventSystem, out retVal.LogWritten);
 
           if (this.OnScriptExecuteWorker != null)
             this.OnScriptExecuteWorker(this.m_Id);

@@ -200,7 +200,13 @@ namespace RALROVO.SCADA.Shared.Data
 		NewProjectLoaded = 0,
 		ProjectUnloaded = 1,
 		ReloadedProjectProperties = 2,
-		ReloadedProjectData = 3
+		ReloadedProjectData = 3,
+		// the plug-ins' names (263 alarm server, 234 schemas) for the same changes
+		Create = NewProjectLoaded,
+		Delete = ProjectUnloaded,
+		Reload = ReloadedProjectData,
+		ChangeProjectData = ReloadedProjectProperties,
+		ChangeModuleData = ReloadedProjectData
 	}
 
 	public enum ProjectStartingPhase
@@ -208,20 +214,52 @@ namespace RALROVO.SCADA.Shared.Data
 		BeforeDataPointsInitialization = 0,
 		DataPointsInitialized = 1,
 		DataPointsStarted = 2,
-		EvaluationStarted = 3
+		EvaluationStarted = 3,
+		// the plug-ins' names for the phases they act in: engines are prepared before the points
+		// initialize, drivers run once the points hold their values, the rest starts with them
+		BeforeProjectStarted = BeforeDataPointsInitialization,
+		StartAllServices = DataPointsInitialized,
+		PostDataPointValues = DataPointsInitialized,
+		ProjectStarted = DataPointsStarted,
+		AfterProjectStarted = EvaluationStarted,
+		StartAfterEnvironment = EvaluationStarted
 	}
 
 	public enum ProjectStoppingPhase
 	{
 		BeforeStoppingEvaluation = 0,
 		EvaluationStopped = 1,
-		DataPointsFinished = 2
+		DataPointsFinished = 2,
+		// the plug-ins' names: they prepare to stop before the evaluation stops and stop their
+		// engines and drivers once the points are finished
+		BeforeProjectStopped = BeforeStoppingEvaluation,
+		BeforeStopAllServices = BeforeStoppingEvaluation,
+		BeforeModuleStopping = BeforeStoppingEvaluation,
+		ProjectStopped = DataPointsFinished,
+		AfterProjectStopped = DataPointsFinished,
+		StopAllServices = DataPointsFinished,
+		StopAndFinishProject = DataPointsFinished
 	}
 
+	[Flags]
 	public enum RunCommand
 	{
 		Stop = 0,
-		LocalStart = 1
+		LocalStart = 1,
+		// The steps of a start the plug-ins test (issue 30); a project start (StartProject) carries
+		// them all. Stop and LocalStart are written by name (project behaviours), so the plug-ins'
+		// Run/RunRuntime are LocalStart at their callers (136's alarm server tests bit 1 where its
+		// newer copy 263 tests Run).
+		Init = 0x2,
+		Load = 0x4,
+		Start = 0x8,
+		ProcessData = 0x10,
+		ProcessVariables = 0x20,
+		Continue = 0x40,
+		DataPointType_ScadaServer = 0x80,
+		RunStart = LocalStart | Start,
+		StartProject = LocalStart | Init | Load | Start | ProcessData | ProcessVariables | Continue | DataPointType_ScadaServer,
+		StartFullInit = StartProject
 	}
 
 

@@ -37,7 +37,22 @@ namespace RALROVO.SCADA.Shared.Diagnostics
 		FailedProject = StartFailed,
 		InternalException = StartFailed,
 		StopError = StopFailed,
-		StoppedWithError = StopFailed
+		StoppedWithError = StopFailed,
+		// the plug-ins' names (issue 30): a sub-plugin marked Precreated, StartProcess or Ok (232) is
+		// started next only while it still counts as starting
+		Precreated = Starting,
+		StartProcess = Starting,
+		Ok = Starting,
+		Runs = Started,
+		Inited = Started,
+		Alert = StartFailed,
+		StartingError = StartFailed,
+		Finished = Stopped,
+		Terminated = Stopped,
+		StoppingError = StopFailed,
+		ErrorFinish = StopFailed,
+		LogonlyError = StopFailed,
+		Failure = StopFailed
 	}
 
 

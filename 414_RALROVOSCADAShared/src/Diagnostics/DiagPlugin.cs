@@ -14,6 +14,15 @@ namespace RALROVO.SCADA.Shared.Diagnostics
     Inited,
     Started,
     Eval,
+    // the plug-ins' names for their sub-plugins' phases (issue 30)
+    Precreated = None,
+    NotRunning = None,
+    Stopped = None,
+    Running = Started,
+    WorkAfterStart = Started,
+    Active = Started,
+    Ending = Stopping,
+    DownCommands = Stopping,
   }
 
   /// <summary>

@@ -23,7 +23,7 @@ namespace RALROVO.SCADA.Shared.History
         /// </summary>
         public TimeSpan? Interval;
 
-        public ValuePropertyHistoryItem(object value, DateTime timeStamp, DateTime goodThrough, TimeSpan? interval)
+        public ValuePropertyHistoryItem(object value, DateTime timeStamp, DateTime goodThrough, TimeSpan? interval = null)
         {
             Value = value;
             TimeStamp = timeStamp;
