@@ -239,7 +239,7 @@ namespace RALROVO.SCADA.Server
                         break;
                     case ProjectStateCommand.ReloadDataAndStart:
                         m_Kernel.Data.ReloadProjectData(principalState, req.ProjectId, false, req.GetDeleteDataxOptions(), timeLimit);
-                        m_Kernel.Data.StartProject(principalState, req.ProjectId, RunCommand.Run, timeLimit);
+                        m_Kernel.Data.StartProject(principalState, req.ProjectId, RunCommand.LocalStart, timeLimit);
                         break;
                     case ProjectStateCommand.ReloadProperties:
                         m_Kernel.Data.ReloadProjectProperties(principalState, req.ProjectId, timeLimit);
@@ -248,7 +248,7 @@ namespace RALROVO.SCADA.Server
                         m_Kernel.Data.ReloadProjectData(principalState, req.ProjectId, false, req.GetDeleteDataxOptions(), timeLimit);
                         break;
                     case ProjectStateCommand.Start:
-                        m_Kernel.Data.StartProject(principalState, req.ProjectId, RunCommand.Run, timeLimit);
+                        m_Kernel.Data.StartProject(principalState, req.ProjectId, RunCommand.LocalStart, timeLimit);
                         break;
                     case ProjectStateCommand.Unload:
                         m_Kernel.Data.UnloadProject(principalState, req.ProjectId, timeLimit);
@@ -550,7 +550,7 @@ namespace RALROVO.SCADA.Server
         public Task<Stream> V2StartProjectAsync(Stream request, string format)
         {
             return V2ProjectCommandAsync<StartProjectRequestV2>(@"api/v2/admin/startproject", request, format,
-                (principalState, data, timeLimit) => m_Kernel.Data.StartProject(principalState, data.ProjectId, RunCommand.Run, timeLimit));
+                (principalState, data, timeLimit) => m_Kernel.Data.StartProject(principalState, data.ProjectId, RunCommand.LocalStart, timeLimit));
         }
 
         public Task<Stream> V2UnloadProjectAsync(Stream request, string format)

@@ -129,9 +129,9 @@ namespace RALROVO.SCADA.Server.Data
 			// A loaded project that does not run is Stopped (no bit), so only acceptingDataMode adds
 			// a flag to check: AcceptingNewData.
 			m_ProjectInfo.CheckProjectStatus_ReqProjectDataWriteLock(ProjectStatus.Stopped | (acceptingDataMode ? ProjectStatus.AcceptingNewData : ProjectStatus.Stopped));
-			// Run is the only accepted command; any other value throws after the status check but
-			// before the status is changed.
-			if (runCommand == RunCommand.Run)
+			// LocalStart (run) is the only accepted command; any other value throws after the status
+			// check but before the status is changed.
+			if (runCommand == RunCommand.LocalStart)
 			{
 				// Starting is added to the same flags that were just checked, so the loaded
 				// and data-receiving state is kept.

@@ -209,7 +209,13 @@ namespace RALROVO.SCADA.Shared.Data
 		NewProjectLoaded = 0,
 		ProjectUnloaded = 1,
 		ReloadedProjectProperties = 2,
-		ReloadedProjectData = 3
+		ReloadedProjectData = 3,
+		// the plug-ins' names (263 alarm server, 234 schemas) for the same changes
+		Create = NewProjectLoaded,
+		Delete = ProjectUnloaded,
+		Reload = ReloadedProjectData,
+		ChangeProjectData = ReloadedProjectProperties,
+		ChangeModuleData = ReloadedProjectData
 	}
 
 	public enum ProjectStartingPhase
@@ -218,12 +224,21 @@ namespace RALROVO.SCADA.Shared.Data
 		DataPointsInitialized = 1,
 		DataPointsStarted = 2,
 		EvaluationStarted = 3,
-		// the server's (292) start phases, in the order its project start runs them
+		// the server's (292) phases, in the order its project start runs them: the start request
+		// (a phase of its own, no plug-in acts on it), then 414's phases under its names
 		StartRequested = 4,
-		Start_DataPoints_DataxFiles_Setup_And_Alarms = 5,
-		Start_Prepare_DataPoint_Evaluation_Timer_Setup_Behavior_Facility = 6,
-		Start_CorePlugins_PropertyPlugins_SystemModules_Setup_And_Starting_Tasks = 7,
-		Start_CorePlugins_PropertyPlugins_SystemModules_Enabling_Timer_Of_Evaluation = 8
+		Start_DataPoints_DataxFiles_Setup_And_Alarms = BeforeDataPointsInitialization,
+		Start_Prepare_DataPoint_Evaluation_Timer_Setup_Behavior_Facility = DataPointsInitialized,
+		Start_CorePlugins_PropertyPlugins_SystemModules_Setup_And_Starting_Tasks = DataPointsStarted,
+		Start_CorePlugins_PropertyPlugins_SystemModules_Enabling_Timer_Of_Evaluation = EvaluationStarted,
+		// the plug-ins' names for the phases they act in: engines are prepared before the points
+		// initialize, drivers run once the points hold their values, the rest starts with them
+		BeforeProjectStarted = BeforeDataPointsInitialization,
+		StartAllServices = DataPointsInitialized,
+		PostDataPointValues = DataPointsInitialized,
+		ProjectStarted = DataPointsStarted,
+		AfterProjectStarted = EvaluationStarted,
+		StartAfterEnvironment = EvaluationStarted
 	}
 
 	public enum ProjectStoppingPhase
@@ -231,22 +246,45 @@ namespace RALROVO.SCADA.Shared.Data
 		BeforeStoppingEvaluation = 0,
 		EvaluationStopped = 1,
 		DataPointsFinished = 2,
-		// the server's (292) stop phases, in the order its project stop runs them
+		// the server's (292) phases, in the order its project stop runs them: the stop request (a
+		// phase of its own), then 414's phases under its names
 		StopRequested = 3,
-		Stop_Evaluation_Timer_And_Alarms = 4,
-		Stop_CorePlugins_Stopping_Tasks = 5,
-		Stop_Behavior_Facility_DP_Evaluation_Variables = 6
+		Stop_Evaluation_Timer_And_Alarms = BeforeStoppingEvaluation,
+		Stop_CorePlugins_Stopping_Tasks = EvaluationStopped,
+		Stop_Behavior_Facility_DP_Evaluation_Variables = DataPointsFinished,
+		// the plug-ins' names: they prepare to stop before the evaluation stops and stop their
+		// engines and drivers once the points are finished
+		BeforeProjectStopped = BeforeStoppingEvaluation,
+		BeforeStopAllServices = BeforeStoppingEvaluation,
+		BeforeModuleStopping = BeforeStoppingEvaluation,
+		ProjectStopped = DataPointsFinished,
+		AfterProjectStopped = DataPointsFinished,
+		StopAllServices = DataPointsFinished,
+		StopAndFinishProject = DataPointsFinished
 	}
 
+	[Flags]
 	public enum RunCommand
 	{
 		Stop = 0,
 		LocalStart = 1,
-		// the server's (292) commands: the run its project runtime accepts, the start of each data
-		// point, and the restart after an upload
-		Run = 2,
-		StartProject = 3,
-		ScheduledUTC = 4
+		// The steps of a start the plug-ins test (issue 30); a project start (StartProject) carries
+		// them all. Stop and LocalStart are written by name (project behaviours), so the plug-ins'
+		// Run/RunRuntime are LocalStart at their callers (136's alarm server tests bit 1 where its
+		// newer copy 263 tests Run).
+		Init = 0x2,
+		Load = 0x4,
+		Start = 0x8,
+		ProcessData = 0x10,
+		ProcessVariables = 0x20,
+		Continue = 0x40,
+		DataPointType_ScadaServer = 0x80,
+		RunStart = LocalStart | Start,
+		StartProject = LocalStart | Init | Load | Start | ProcessData | ProcessVariables | Continue | DataPointType_ScadaServer,
+		StartFullInit = StartProject,
+		// the server's (292) restart after a data upload: a bit of its own (the project runtime
+		// starts on LocalStart only)
+		ScheduledUTC = 0x100
 	}
 
 
