@@ -12,6 +12,7 @@ using RALROVO.SCADA.Shared.Alarms;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.History;
+using RALROVO.SCADA.Shared.History.Chart;
 using RALROVO.SCADA.Shared.History.Chart.Rights;
 using RALROVO.SCADA.Shared.Kernel.Rights;
 using RALROVO.SCADA.Shared.Plugins;
@@ -90,19 +91,16 @@ namespace RALROVO.SCADA.Server.Kernel
             var chart = charts?[chartId];
             if (chart == null)
                 throw new ArgumentException("Chart not found: " + chartId);
-            UserRightsChangesCacheRecountCharts(principalState, projectId);
-            if (charts.ChartRightsTable != null && !charts.ChartRightsTable.PermissionGranted(chart, ChartPermissionItem.ViewChartItem))
+            // The caller's own chart rights (the cached charts may hold another principal's table).
+            var principal = principalState.Principal;
+            var chartRights = new RALROVO.Core.Access.Control.GenericEffectiveRightsTable(RALROVO.Core.Access.Control.TaggableGroupPermissionCalculation<TaggableChartItem>.CalculateRightsWithExternalDomainRights(
+                principal, charts.Charts, charts.ChartGroups, true, false, principal.TransformExternalPermissions(Runtime.ScadaExternalPermissions.ChartMapping), CreateProjectGetter<string>(p => p.Domain)));
+            if (!chartRights.PermissionGranted(chart, ChartPermissionItem.ViewChartItem))
                 throw new UnauthorizedAccessException("Chart not accessible.");
             var template = await m_ProjectsDataCache.GetChartTemplateAsync(this, projectId, chartId);
             if (template == null)
                 throw new ArgumentException("Chart template not found: " + chartId);
             new RalrovoXmlSerializer(resultStream, null) { OmitBOM = true }.WriteRoot("http://dev.vendor.example/scada/charts", "chartTemplate", template);
-        }
-
-        private void UserRightsChangesCacheRecountCharts(ScadaConnectedPrincipalState principalState, Guid projectId)
-        {
-            Runtime.UserRightsChangesCache.GetInstance.RecountUserRightsChangesHash_ChartsOnly(principalState, new[] { projectId },
-                id => m_ProjectsDataCache.GetProjectChartsAsync(this, id).Result);
         }
 
         /// <summary>
