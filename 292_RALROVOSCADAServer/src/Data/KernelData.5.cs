@@ -97,7 +97,7 @@ namespace RALROVO.SCADA.Server.Data
 				// ProjectId.Value throws if a Project item has no ProjectId. When no Project item
 				// is requested, the project list stays empty and no project, chart or module items
 				// are answered.
-				global::System.Guid[] projectsIds = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Project.ToString()).Select((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId.Value).Distinct().ToArray();
+				global::System.Guid[] projectsIds = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projectData.ToString()).Select((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId.Value).Distinct().ToArray();
 				bool projectsRequest_WithoutList_Added_FromRequest = projectsIds.Length == 0;
 				long? projectsDataVersion = null;
 				// The rights table and project list are read under the same read lock, so the
@@ -106,10 +106,12 @@ namespace RALROVO.SCADA.Server.Data
 				this.m_KernelProjectDataLock.EnterReadLock();
 				try
 				{
-					projectsDataVersion = this.m_Projects_ReqKernelProjectDataLock.DataVersion;
+					long parsedVersion;
+					// The project list's data version is its time stamp in ticks, as the items carry it.
+					projectsDataVersion = long.TryParse(this.m_Projects_ReqKernelProjectDataLock.DataVersion, out parsedVersion) ? parsedVersion : (long?)null;
 					if (!projectsRequest_WithoutList_Added_FromRequest)
 					{
-						GenericEffectiveRightsTable rights = this.m_ProjectRights_ReqKernelProjectDataLock.GetRightsTable_ReqKernelProjectDataLock(principalState, this.m_Projects_ReqKernelProjectDataLock, (Guid id) => this.GetActiveProject(id), (Guid id) => this.m_Kernel.GetProjectsDataCache.GetProjectCharts(this.m_Kernel, id), this.m_Kernel.SystemModules, this.m_Kernel);
+						GenericEffectiveRightsTable rights = this.m_ProjectRights_ReqKernelProjectDataLock.GetRightsTable_ReqKernelProjectDataLock(principalState, this.m_Projects_ReqKernelProjectDataLock, (Guid id) => this.GetActiveProject(id), (Guid id) => this.m_Kernel.GetProjectsDataCache.GetProjectChartsAsync(this.m_Kernel, id).Result, this.m_Kernel.SystemModules, this.m_Kernel);
 						foreach (Project project in this.m_Projects_ReqKernelProjectDataLock.Projects)
 						{
 							if (rights.PermissionGranted(project, ProjectPermissionItem.ViewProjectItem) && (projectsIds == null || projectsIds.Contains(project.Id)))
@@ -125,7 +127,7 @@ namespace RALROVO.SCADA.Server.Data
 				}
 				// Kernel items are answered first and removed from requestItems, so they always
 				// take the first paging positions.
-				GetNewVersionInfoRequestV3Item[] itemsForKernelRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Kernel.ToString()).ToArray();
+				GetNewVersionInfoRequestV3Item[] itemsForKernelRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projects.ToString()).ToArray();
 				if (itemsForKernelRequest.Length != 0)
 				{
 					requestItems.RemoveRange(itemsForKernelRequest);
@@ -135,7 +137,7 @@ namespace RALROVO.SCADA.Server.Data
 					processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 					{
 						Changed = changedResultByKernelValues,
-						ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Kernel.ToString()
+						ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projects.ToString()
 					});
 				}
 				if (!projectsRequest_WithoutList_Added_FromRequest)
@@ -145,25 +147,25 @@ namespace RALROVO.SCADA.Server.Data
 					{
 						// Matched items are removed from requestItems so the module query at the
 						// end of this loop receives only items no other branch has handled.
-						GetNewVersionInfoRequestV3Item[] itemsForProjectRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Project.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
+						GetNewVersionInfoRequestV3Item[] itemsForProjectRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projectData.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
 							.ToArray();
 						if (itemsForProjectRequest.Length != 0)
 						{
 							requestItems.RemoveRange(itemsForProjectRequest);
 							// An item without a version is never reported changed; others compare
 							// against the project's last save.
-							bool changedResult = itemsForProjectRequest.Any((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.DateVersionAsTicks.HasValue && item.CheckDateToVersionAsTicks(proj.LastSave));
+							bool changedResult = itemsForProjectRequest.Any((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.DateVersionAsTicks.HasValue && item.CheckDateToVersionAsTicks(proj.LastChange));
 							if (!processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 							{
 								Changed = changedResult,
-								ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.Project.ToString(),
+								ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.projectData.ToString(),
 								ProjectId = proj.Id
 							}))
 							{
 								break;
 							}
 						}
-						GetNewVersionInfoRequestV3Item[] itemsForProjectChartItemsRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.ProjectChartData.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
+						GetNewVersionInfoRequestV3Item[] itemsForProjectChartItemsRequest = requestItems.Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ItemType == global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.charts.ToString()).Where((RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoRequestV3Item item) => item.ProjectId == proj.Id)
 							.ToArray();
 						if (itemsForProjectChartItemsRequest.Length != 0)
 						{
@@ -185,7 +187,7 @@ namespace RALROVO.SCADA.Server.Data
 								if (!processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 								{
 									Changed = changedResult2,
-									ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.ProjectChartData.ToString(),
+									ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.charts.ToString(),
 									ProjectId = proj.Id
 								}))
 								{
@@ -206,9 +208,9 @@ namespace RALROVO.SCADA.Server.Data
 									{
 										DateTime? lastChange = await this.m_Kernel.GetProjectsDataCache.GetChartTemplateLastChangeAsync(this.m_Kernel, proj.Id, chart.Id);
 										// A missing last change compares as DateTime.MinValue; the
-										// check is asked to throw when the client's version is
-										// newer than the server's.
-										changedResultChart = reqForChartDataItem.CheckDateToVersionAsTicks(lastChange ?? DateTime.MinValue, throwExIfVersionIsLess: true);
+										// check is asked to throw when the client's version is not
+										// a number of ticks.
+										changedResultChart = reqForChartDataItem.CheckDateToVersionAsTicks(lastChange ?? DateTime.MinValue, throwExceptionIfVersionIsNotTicks: true);
 										// A changed template that cannot be loaded is reported
 										// unchanged, so the client is not sent to fetch something
 										// absent.
@@ -220,7 +222,7 @@ namespace RALROVO.SCADA.Server.Data
 									if (!processChangeToResult(new RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoResponseV3Item
 									{
 										Changed = changedResultChart,
-										ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.ProjectChartTemplateData.ToString(),
+										ItemType = global::RALROVO.SCADA.Shared.RemoteAccess.GetNewVersionInfoServerItemTypes.chartData.ToString(),
 										ProjectId = proj.Id,
 										ItemId = reqForChartDataItem.ItemId
 									}))
