@@ -1,8 +1,8 @@
 // Generated-code pieces of the lexer and parser that never came (issue 16), in the plain shape the
-// ANTLR 3 C# target emits. The grammar never shipped: the decision tables hold only the start state,
-// with no transition (DFA79/DFA184: the halves that never came), so the lexer and parser recognise
-// nothing and Predict raises the runtime's NoViableAltException. tokenNames is the token-type table,
-// listed from the token constants the parser declares (index = token type).
+// ANTLR 3 C# target emits. The grammar never shipped: the decision tables hold only the start state
+// (DFA79/DFA184: the halves that never came); their Predict tries the alternatives instead
+// (PredictByTrial, issue 28). tokenNames is the token-type table, listed from the token constants the
+// parser declares (index = token type).
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;
 using RALROVO.SharkPLC.Compiler.Ast;
@@ -332,6 +332,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -345,6 +347,9 @@ public partial class STgrammarLexer : Lexer
         private const string DFA184_maxS = "\u0001\u0000";
         private const string DFA184_acceptS = "\u0001\uffff";
         private const string DFA184_specialS = "\u0001\uffff";
+
+        // The token rule: each of the 149 rules tried from the token's start (PredictByTrial).
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 149, input);
     }
 
     private int SpecialStateTransition184(DFA dfa, int s, IIntStream _input)

@@ -46,6 +46,8 @@ public partial class STgrammarLexer : Lexer
             get { return "1504:4: ( ( '_' )? MICROSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )?"; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -105,6 +107,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return "1505:4: ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )?"; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -166,6 +170,8 @@ public partial class STgrammarLexer : Lexer
             get { return "1506:10: ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] )"; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -225,6 +231,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return "1509:4: ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )?"; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -286,6 +294,8 @@ public partial class STgrammarLexer : Lexer
             get { return "1510:10: ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] )"; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -346,6 +356,8 @@ public partial class STgrammarLexer : Lexer
             get { return "1514:4: ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] )"; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -405,6 +417,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return "1588:3: ( DAYS[ref d, ref h, ref m, ref s, ref ms] ( ( '_' )? HOURS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MINUTES[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? SECONDS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MILLISECONDS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MICROSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] ) )? | HOURS[ref d, ref h, ref m, ref s, ref ms] ( ( '_' )? MINUTES[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? SECONDS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MILLISECONDS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MICROSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] ) )? | MINUTES[ref d, ref h, ref m, ref s, ref ms] ( ( '_' )? SECONDS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MILLISECONDS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MICROSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] ) )? | SECONDS[ref d, ref h, ref m, ref s, ref ms] ( ( '_' )? MILLISECONDS[ref d, ref h, ref m, ref s, ref ms] )? ( ( '_' )? MICROSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] ) )? | MILLISECONDS[ref d, ref h, ref m, ref s, ref ms] ( ( '_' )? MICROSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] ) )? | MICROSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] ( ( '_' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )? ( ( '_' )? ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] ) )? | NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] | ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] ) |)"; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 9, input);
 
         public override void Error(NoViableAltException nvae)
         {

@@ -47,6 +47,8 @@ public partial class STgrammarLexer : Lexer {
             this.transition = DFA155_transition;
         }
         public override string Description { get { return "1625:4: ( ( \'_\' )? NANOSECONDS[ref d, ref h, ref m, ref s, ref ms, ref us, ref ns] )?"; } }
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae) {
         }
     }
@@ -92,6 +94,8 @@ public partial class STgrammarLexer : Lexer {
             this.transition = DFA157_transition;
         }
         public override string Description { get { return "1626:10: ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] )"; } }
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae) {
         }
     }
@@ -137,17 +141,23 @@ public partial class STgrammarLexer : Lexer {
             this.transition = DFA159_transition;
         }
         public override string Description { get { return "1630:4: ( FIXEDPOINTNUMBER[ref d] | INTEGERNUMBER[ref d] )"; } }
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae) {
         }
     }
 
     private class DFA174 : DFA {
-        private const string DFA174_eotS = "";
+        // issue 28: the states SpecialStateTransition174 names: 0 takes the first digit ('0'..'9') to 1;
+        // 1, 3, 4 and 7 are its special states 0..3 (after a digit, a run of digits, a '_', a longer
+        // run); 5 accepts the exponent form (alternative 1, synpred5), 6 the fixed point (2, synpred6),
+        // 2 the plain integer (3).
+        private const string DFA174_eotS = "\u0008\uFFFF";
         private const string DFA174_eofS = "\u0008\uFFFF";
-        private const string DFA174_minS = "";
-        private const string DFA174_maxS = "";
-        private const string DFA174_acceptS = "";
-        private const string DFA174_specialS = "";
+        private const string DFA174_minS = "\u0001\u0030\u0007\u0000";
+        private const string DFA174_maxS = "\u0001\u0039\u0007\u0000";
+        private const string DFA174_acceptS = "\u0002\uFFFF\u0001\u0003\u0002\uFFFF\u0001\u0001\u0001\u0002\u0001\uFFFF";
+        private const string DFA174_specialS = "\u0001\uFFFF\u0001\u0000\u0001\uFFFF\u0001\u0001\u0001\u0002\u0002\uFFFF\u0001\u0003";
         private static readonly string[] DFA174_transitionS;
         private static readonly short[] DFA174_eot;
         private static readonly short[] DFA174_eof;

@@ -1,8 +1,6 @@
-// The decision DFAs the generated code constructs but whose classes never came (issue 16).
-// Written in the plain shape the ANTLR 3 C# target emits; the grammar they come from never shipped, so
-// their tables hold only the start state, with no transition out of it: they predict nothing, and
-// Predict raises the runtime's own NoViableAltException (a table with no state at all would index out
-// of its arrays instead).
+// The decision DFAs the generated code constructs but whose classes never came (issue 16), in the plain
+// shape the ANTLR 3 C# target emits. The grammar and its tables never shipped: each Predict tries the
+// decision's alternatives (PredictByTrial, STgrammarLexer.Predict.cs, issue 28).
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;
 
@@ -55,6 +53,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -105,6 +105,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -157,6 +159,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -207,6 +211,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -259,6 +265,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -309,6 +317,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -361,6 +371,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -411,6 +423,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 3, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -463,6 +477,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -513,6 +529,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -565,6 +583,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -615,6 +635,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -667,6 +689,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -717,6 +741,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -769,6 +795,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -819,6 +847,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -871,6 +901,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -921,6 +953,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -973,6 +1007,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1023,6 +1059,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1075,6 +1113,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1125,6 +1165,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1177,6 +1219,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1227,6 +1271,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1279,6 +1325,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1329,6 +1377,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1381,6 +1431,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1431,6 +1483,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1483,6 +1537,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1533,6 +1589,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1585,6 +1643,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 9, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1635,6 +1695,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1687,6 +1749,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1737,6 +1801,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1789,6 +1855,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1839,6 +1907,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1891,6 +1961,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -1941,6 +2013,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -1993,6 +2067,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2043,6 +2119,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -2095,6 +2173,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2145,6 +2225,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -2197,6 +2279,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2247,6 +2331,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -2299,6 +2385,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2349,6 +2437,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -2401,6 +2491,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2451,6 +2543,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -2503,6 +2597,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2553,6 +2649,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -2605,6 +2703,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2655,6 +2755,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {
@@ -2707,6 +2809,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2758,6 +2862,8 @@ public partial class STgrammarLexer : Lexer
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -2808,6 +2914,8 @@ public partial class STgrammarLexer : Lexer
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => ((STgrammarLexer)recognizer).PredictByTrial(this, decisionNumber, 2, input);
 
         public override void Error(NoViableAltException nvae)
         {

@@ -1,14 +1,28 @@
-// The decision DFAs the generated code constructs but whose classes never came (issue 16).
-// Written in the plain shape the ANTLR 3 C# target emits; the grammar they come from never shipped, so
-// their tables hold only the start state, with no transition out of it: they predict nothing, and
-// Predict raises the runtime's own NoViableAltException (a table with no state at all would index out
-// of its arrays instead).
+// The decision DFAs the generated code constructs but whose classes never came (issue 16): the loop
+// continuations of orExpression (89), xorExpression (90), andExpression (92), mulExpression (96),
+// postfixOperExpression (101) and the statement list of assignmentStatement (109). Written in the plain
+// shape the ANTLR 3 C# target emits; the grammar and its tables never shipped, so each Predict decides
+// from the next token, as the rules' follow sets show (issue 28): the loop goes on while that token
+// starts another round (its operator, a postfix operator, another statement), and ends otherwise.
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;
 
 namespace RALROVO.SharkPLC.Compiler {
 public partial class STgrammarParser : Parser
 {
+    /// <summary>The postfix operator a token starts (1 deref, 2 call, 3 index, 4 field), else 5 (none).</summary>
+    private static int PredictPostfixOperator(int la)
+    {
+        switch (la)
+        {
+            case Special_DEREF: return 1;
+            case Special_L_PAREN: return 2;
+            case Special_L_BRACKET: return 3;
+            case Special_PERIOD: return 4;
+            default: return 5;
+        }
+    }
+
     private class DFA89 : DFA
     {
         private const string DFA89_eotS = "\u0001\uffff";
@@ -54,6 +68,8 @@ public partial class STgrammarParser : Parser
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => input.LA(1) == Keyword_OR ? 1 : 2;
 
         public override void Error(NoViableAltException nvae)
         {
@@ -106,6 +122,8 @@ public partial class STgrammarParser : Parser
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => input.LA(1) == Keyword_XOR ? 1 : 2;
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -156,6 +174,8 @@ public partial class STgrammarParser : Parser
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => input.LA(1) == Special_AND || input.LA(1) == Keyword_AND ? 1 : 2;
 
         public override void Error(NoViableAltException nvae)
         {
@@ -208,6 +228,8 @@ public partial class STgrammarParser : Parser
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => input.LA(1) == Special_MULTIPLY || input.LA(1) == Special_DIVIDE || input.LA(1) == Keyword_MOD ? 1 : 2;
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -259,6 +281,8 @@ public partial class STgrammarParser : Parser
             get { return ""; }
         }
 
+        public override int Predict(IIntStream input) => PredictPostfixOperator(input.LA(1));
+
         public override void Error(NoViableAltException nvae)
         {
         }
@@ -309,6 +333,8 @@ public partial class STgrammarParser : Parser
         {
             get { return ""; }
         }
+
+        public override int Predict(IIntStream input) => IsPostfixOperExpressionStart(input.LA(1)) ? 1 : 2;
 
         public override void Error(NoViableAltException nvae)
         {

@@ -158,7 +158,7 @@ namespace RALROVO.SharkPLC.Compiler
             m_OldCunits.Clear();
         }
 
-        private IEnumerable<SymbolTable> m_ProvidedTable;
+        private IEnumerable<SymbolTable> m_ProvidedTable = new SymbolTable[0];
 
         private CompoundTable m_SearchTable;
         private CompoundTable m_LocalTable;
