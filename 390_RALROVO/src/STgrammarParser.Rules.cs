@@ -789,7 +789,8 @@ public partial class STgrammarParser : Parser
 
     // $ANTLR start "objectAccess"
     // objectAccess : simpleIdentifier -> OBJECTACC[$simpleIdentifier.data] | Keyword_MOD -> OBJECTACC[$Keyword_MOD.text]
-    //   | Keyword_AND | Keyword_XOR | Keyword_OR | Keyword_THIS | Keyword_SUPER (each likewise) ;
+    //   | Keyword_AND | Keyword_XOR | Keyword_OR (each likewise) | Keyword_THIS -> OBJECTACC["this"]
+    //   | Keyword_SUPER -> OBJECTACC["super"] (the names the IF generator tests) ;
     [GrammarRule("objectAccess")]
     private AstParserRuleReturnScope<object, IToken> objectAccess()
     {
@@ -823,10 +824,10 @@ public partial class STgrammarParser : Parser
                     { IToken Keyword_OR1 = (IToken)Match(input, Keyword_OR, Follow._Keyword_OR_in_objectAccess5307); if (state.failed) return retval; name = Keyword_OR1.Text; }
                     break;
                 case Keyword_THIS:
-                    { IToken Keyword_THIS1 = (IToken)Match(input, Keyword_THIS, Follow._Keyword_THIS_in_objectAccess5313); if (state.failed) return retval; name = Keyword_THIS1.Text; }
+                    { IToken Keyword_THIS1 = (IToken)Match(input, Keyword_THIS, Follow._Keyword_THIS_in_objectAccess5313); if (state.failed) return retval; name = "this"; }
                     break;
                 case Keyword_SUPER:
-                    { IToken Keyword_SUPER1 = (IToken)Match(input, Keyword_SUPER, Follow._Keyword_SUPER_in_objectAccess5319); if (state.failed) return retval; name = Keyword_SUPER1.Text; }
+                    { IToken Keyword_SUPER1 = (IToken)Match(input, Keyword_SUPER, Follow._Keyword_SUPER_in_objectAccess5319); if (state.failed) return retval; name = "super"; }
                     break;
                 default:
                     if (state.backtracking > 0) { state.failed = true; return retval; }

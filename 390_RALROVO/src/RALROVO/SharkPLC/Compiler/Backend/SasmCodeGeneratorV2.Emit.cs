@@ -7,30 +7,33 @@ namespace RALROVO.SharkPLC.Compiler.Backend
 {
     /// <summary>
     /// The line writers of the sasm generator, which never came (issue 16); written from their
-    /// callers. Every line goes to the current builder <c>m_Code</c>; PushCodeBuilder starts a fresh
-    /// one and PopCodeBuilder returns what was written to it and goes back to the outer one (the
-    /// comparison helpers build a code fragment that their caller then writes with AppendInstr).
+    /// callers. <c>m_Code</c> is the unit's output, where the declarations are written; the lines of a
+    /// body go to the code fragment PushCodeBuilder opens, and PopCodeBuilder closes it and returns its
+    /// text (which the caller writes on, e.g. <c>m_Code.Append(PopCodeBuilder())</c>, or keeps, as a
+    /// block's "code" or a comparison helper's instruction). With no fragment open they go to the output.
     /// </summary>
     public partial class SasmCodeGeneratorV2
     {
+        private StringBuilder Current => m_BuilderStack.Count > 0 ? m_BuilderStack.Peek() : m_Code;
+
         private void AppendInstr(string instr)
         {
-            m_Code.Append('\t').AppendLine(instr);
+            Current.Append('\t').AppendLine(instr);
         }
 
         private void AppendInstr(string instr, string args)
         {
-            m_Code.Append('\t').Append(instr).Append(' ').AppendLine(args);
+            Current.Append('\t').Append(instr).Append(' ').AppendLine(args);
         }
 
         private void AppendInstrC(string instr, string comment)
         {
-            m_Code.Append('\t').Append(instr).Append(" // ").AppendLine(comment);
+            Current.Append('\t').Append(instr).Append(" // ").AppendLine(comment);
         }
 
         private void AppendInstrC(string instr, string args, string comment)
         {
-            m_Code.Append('\t').Append(instr).Append(' ').Append(args).Append(" // ").AppendLine(comment);
+            Current.Append('\t').Append(instr).Append(' ').Append(args).Append(" // ").AppendLine(comment);
         }
 
         private void AppendInstrF(string instr, string argsFormat, params object[] args)
@@ -38,24 +41,31 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             AppendInstr(instr, string.Format(argsFormat, args));
         }
 
+        /// <summary>
+        /// Code as it is: a block of lines (a translated body, a "##" line marker) keeps its own line
+        /// ends; a single instruction is written as an instruction line.
+        /// </summary>
         private void AppendCode(string code)
         {
-            AppendInstr(code);
+            if (code.EndsWith("\n"))
+                Current.Append(code);
+            else
+                AppendInstr(code);
         }
 
         private void AppendComment(string comment)
         {
-            m_Code.Append("\t// ").AppendLine(comment);
+            Current.Append("\t// ").AppendLine(comment);
         }
 
         private void AppendLabel(string label)
         {
-            m_Code.Append(label).AppendLine(":");
+            Current.Append(label).AppendLine(":");
         }
 
         private void AppendLabel(string label, string comment)
         {
-            m_Code.Append(label).Append(": // ").AppendLine(comment);
+            Current.Append(label).Append(": // ").AppendLine(comment);
         }
 
         public void AppendJump(string instr, string label)
@@ -70,15 +80,12 @@ namespace RALROVO.SharkPLC.Compiler.Backend
 
         private void PushCodeBuilder()
         {
-            m_BuilderStack.Push(m_Code);
-            m_Code = new StringBuilder();
+            m_BuilderStack.Push(new StringBuilder());
         }
 
         private string PopCodeBuilder()
         {
-            string code = m_Code.ToString();
-            m_Code = m_BuilderStack.Pop();
-            return code;
+            return m_BuilderStack.Pop().ToString();
         }
         // The built-in function table (m_BifGensMap) holds (call, desc) generators; these wrap a
         // body generator into the EN/ENO frame of GenConditionalEval. A body that returns no

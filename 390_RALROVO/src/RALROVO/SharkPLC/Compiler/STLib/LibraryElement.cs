@@ -161,6 +161,11 @@ namespace RALROVO.SharkPLC.Compiler.STLib
 
         public string ClrName => GetType().Name;
 
+        /// <summary>The name and the full name's parts as the format templates read them (Resource1).</summary>
+        public string Name => NameIdentifier.Value;
+
+        public string[] FullNameSeq => FullNameIdentifier.Value;
+
         /// <summary>
         /// Exposes the current array directly; edits replace the array instead of mutating it, so a
         /// reader keeps a consistent snapshot.
