@@ -567,21 +567,20 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 
 		/// <summary>
 		/// Gives the expression the type it is used as: an untyped literal (or a constant folded from
-		/// them) takes it where its value fits, any other expression where its type converts
-		/// implicitly; else the mismatch is reported.
+		/// them) takes it where its value fits, any expression where its type converts implicitly;
+		/// else the mismatch is reported.
 		/// </summary>
 		private bool Convert(ExpressionNode node, Type to, CompilerMessageCode code = CompilerMessageCode.ExpressionTypecastNotFound)
 		{
 			ExpressionMetadata md = Md(node);
 			Type from = md.ExpressionType;
 			to = BackendHelpers.GetTypeBaseType(to);
-			if (md.ConstantValue != null && !md.StronglyTypedConstant && (BackendHelpers.ConstantValueFit(md.ConstantValue, to) || BackendHelpers.IsImplicitlyConvertible(from, to)))
+			if (md.ConstantValue != null && (!md.StronglyTypedConstant && BackendHelpers.ConstantValueFit(md.ConstantValue, to) || BackendHelpers.IsImplicitlyConvertible(from, to)))
 			{
+				// the value itself is converted (an enumerated value to its position), as it is loaded as one of that type
+				ConstantNode value = _ConstantEvalHelpers.Cast(from, to, md.ConstantValue) ?? md.ConstantValue;
 				for (ExpressionNode n = node; n != null; n = (n as PrimaryExpressionNode)?.SubExpression)
-				{
-					ConstantNode value = _ConstantEvalHelpers.Cast(from, to, md.ConstantValue) ?? md.ConstantValue;
-					Set(n, new ExpressionMetadata { CallScope = md.CallScope, ExpressionType = to, ConstantValue = value, R_Value = true });
-				}
+					Set(n, new ExpressionMetadata { CallScope = md.CallScope, ExpressionType = to, ConstantValue = value, StronglyTypedConstant = md.StronglyTypedConstant, R_Value = true });
 				return true;
 			}
 			if (BackendHelpers.IsImplicitlyConvertible(from, to))
