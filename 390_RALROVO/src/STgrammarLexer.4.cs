@@ -229,8 +229,8 @@ public partial class STgrammarLexer : Antlr.Runtime.Lexer {
     /// </summary>
     public override void mTokens()
     {
-        // Predict may call SpecialStateTransition184 and run predicates, but it restores the input
-        // position before the chosen rule consumes anything.
+        // Predict tries the rules (PredictByTrial), but it restores the input position before the
+        // chosen rule consumes anything.
         int alt184 = dfa184.Predict((IIntStream)input);switch (alt184) 
         {
             case 1 :
@@ -1137,7 +1137,8 @@ public partial class STgrammarLexer : Antlr.Runtime.Lexer {
 
     /// <summary>
     /// Builds every decision DFA once per lexer. Only DFA174 and DFA184 get special-state handlers,
-    /// because only they need predicates during prediction. The rest decide from tables alone.
+    /// as the generated code builds them; DFA174 decides from its tables and predicates, the others
+    /// (DFA184 too) by trying their alternatives (PredictByTrial).
     /// </summary>
     protected override void InitDFAs()
     {
