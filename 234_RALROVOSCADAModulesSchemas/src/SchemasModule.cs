@@ -13,7 +13,7 @@ using RALROVO.Core.Access.Client;
 using RALROVO.Core.Access.Control;
 using RALROVO.Core.Access.Server;
 using RALROVO.Core.Collections.Groups;
-using RALROVO.Core.Extensions.Collections;
+using static RALROVO.Core.Extensions.Collections;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;

@@ -7,11 +7,9 @@ using RALROVO.Core.Access.Client;
 using RALROVO.Core.RemoteAccess;
 using RALROVO.Core2.Rest.RemoteData;
 using RALROVO.SCADA.Shared;
-using RALROVO.SCADA.Shared.Configuration;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Plugins.Modules;
 using RALROVO.SCADA.Shared.RemoteAccess;
-using RALROVO.SCADA.StructuredStorage;
 using RALROVO.SCADA.Modules.UserData.Shared;
 using RALROVO.StructuredStorage.Shared;
 using Microsoft.Extensions.Logging;
@@ -77,7 +75,7 @@ namespace RALROVO.SCADA.Modules.UserData {
             m_Logger = ScadaServerTraceSource.LoggerFactory?.CreateLogger<UserDataModule>();
 
             // Initialize structured storage
-            m_Storage = m_ServerEnvironment.Storage.InitStructuredStorage(UserDataSchema.BuildSchema(), SSErrorHandling.ReturnException);
+            m_Storage = m_ServerEnvironment.Storage.InitStructuredStorage(UserDataSchema.BuildSchema(), SSErrorHandling.HandledByClient);
 
             // Init data engine
             m_Engine = new UserDataEngine(m_Storage, ScadaServerTraceSource.LoggerFactory);
@@ -138,7 +136,7 @@ namespace RALROVO.SCADA.Modules.UserData {
             return await TreatRequestUtilities.TreatRequestV3<ListUserDataResponseV3, ListUserDataRequestV3>(context, string.Empty, requestStream, responseStream, WebServerUtilities.GetQueryParameter(context, "format"), async (RequestV3<ListUserDataRequestV3> request) => {
                 // A null request gets a BadRequest answer and never reaches the credential lookup
                 // or the engine.
-                if (request == null) return new ResponseV3<ListUserDataResponseV3>(new ResultV3(V3BaseResultCode.BadRequest, $"Reqest deserialization error - request cannot be empty"));
+                if (request == null) return new ResponseV3<ListUserDataResponseV3>(new ResultV3(V3BaseResultCode.InputError, $"Reqest deserialization error - request cannot be empty"));
 
                 await CheckAndFillCredentialsAsync(request.CredentialsV3);
                 // Each request has its own 120 second limit, separate from the periodic write.
@@ -150,7 +148,7 @@ namespace RALROVO.SCADA.Modules.UserData {
         // Request handler for SetUserData
         private async Task<ServerCredentials> SetUserData(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment) {
             return await TreatRequestUtilities.TreatRequestV3<SetUserDataResponseV3, SetUserDataRequestV3>(context, string.Empty, requestStream, responseStream, WebServerUtilities.GetQueryParameter(context, "format"), async (RequestV3<SetUserDataRequestV3> request) => {
-                if (request == null) return new ResponseV3<SetUserDataResponseV3>(new ResultV3(V3BaseResultCode.BadRequest, $"Reqest deserialization error - request cannot be empty"));
+                if (request == null) return new ResponseV3<SetUserDataResponseV3>(new ResultV3(V3BaseResultCode.InputError, $"Reqest deserialization error - request cannot be empty"));
 
                 await CheckAndFillCredentialsAsync(request.CredentialsV3);
                 CancellationToken token = new CancellationTokenSource(TimeSpan.FromSeconds(APITimeoutInSec)).Token;
@@ -161,7 +159,7 @@ namespace RALROVO.SCADA.Modules.UserData {
         // Request handler for UnsetUserData
         private async Task<ServerCredentials> UnsetUserData(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment) {
             return await TreatRequestUtilities.TreatRequestV3<UnsetUserDataResponseV3, UnsetUserDataRequestV3>(context, string.Empty, requestStream, responseStream, WebServerUtilities.GetQueryParameter(context, "format"), async (RequestV3<UnsetUserDataRequestV3> request) => {
-                if (request == null) return new ResponseV3<UnsetUserDataResponseV3>(new ResultV3(V3BaseResultCode.BadRequest, $"Reqest deserialization error - request cannot be empty"));
+                if (request == null) return new ResponseV3<UnsetUserDataResponseV3>(new ResultV3(V3BaseResultCode.InputError, $"Reqest deserialization error - request cannot be empty"));
 
                 await CheckAndFillCredentialsAsync(request.CredentialsV3);
                 CancellationToken token = new CancellationTokenSource(TimeSpan.FromSeconds(APITimeoutInSec)).Token;

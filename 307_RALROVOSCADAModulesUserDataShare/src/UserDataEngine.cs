@@ -75,8 +75,8 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
 
             // A read lock on the data table alone is enough for this lookup.
             var operation = (await this.m_Facade.BeginOperationForCentralStorageAsync(
-                lockTablesForReading: new[] { UserDataSchema.Table_Data },
-                lockTablesForWriting: null,
+                tablesToSharedLock: new[] { UserDataSchema.Table_Data },
+                tablesToExclusiveLock: null,
                 cancellationToken: cancellationToken)).DataOrThrow("Begin operation to read data");
             try
             {
@@ -151,8 +151,8 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
                 SSFilter filter = SSFilter.Or(usersFilterList.ToArray());
 
                 var operation = (await this.m_Facade.BeginOperationForCentralStorageAsync(
-                    lockTablesForReading: null,
-                    lockTablesForWriting: new[] { UserDataSchema.Table_Data },
+                    tablesToSharedLock: null,
+                    tablesToExclusiveLock: new[] { UserDataSchema.Table_Data },
                     cancellationToken: cancellationToken)).DataOrThrow("Update userdata - begin");
                 try
                 {
@@ -164,8 +164,8 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
                             UserDataSchema.Column_DataKey,
                             UserDataSchema.Column_DataValue)
                         .SetFilter(filter)
-                        .SetSort(SSSort.New(UserDataSchema.Column_DataDomain, SSOrder.ASC)
-                            .Add(UserDataSchema.Column_DataUser, SSOrder.ASC))
+                        .SetSort(SSSort.New(UserDataSchema.Column_DataDomain, SSOrder.Ascending)
+                            .Add(UserDataSchema.Column_DataUser, SSOrder.Ascending))
                         .GetReader(operation, 0);
 
                     UserData_User currentUserKey = null;
@@ -337,7 +337,7 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
             };
 
             return new ResponseV3<ListUserDataResponseV3>(
-                new ResultV3(V3BaseResultCode.SUCCESS),
+                new ResultV3(V3BaseResultCode.Ok),
                 response);
         }
 
@@ -349,7 +349,7 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
             if ((request?.Request?.UserData?.Count ?? 0) == 0)
             {
                 return new ResponseV3<SetUserDataResponseV3>(
-                    new ResultV3(V3BaseResultCode.ERROR, "Missing data."));
+                    new ResultV3(V3BaseResultCode.InternalError, "Missing data."));
             }
             else
             {
@@ -358,13 +358,13 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
                 var maxValueLength = request.Request.UserData.Max(o => o.Value.Length);
                 if (maxKeyLength > UserDataSchema.MaxDataKeyLength)
                 {
-                    var customResult = new ResultV3(V3BaseResultCode.ERROR, $"Max key length cannot be greater than {UserDataSchema.MaxDataKeyLength}.");
+                    var customResult = new ResultV3(V3BaseResultCode.InternalError, $"Max key length cannot be greater than {UserDataSchema.MaxDataKeyLength}.");
                     customResult.InnerResults = new List<ResultV3>() { new ResultV3(701, UserDataSchema.MaxDataKeyLength.ToString()) { ResultSource = "MaxDataKeyLength" } };
                     return new ResponseV3<SetUserDataResponseV3>(customResult);
                 }
                 else if (maxValueLength > UserDataSchema.MaxDataValueLength)
                 {
-                    var customResult = new ResultV3(V3BaseResultCode.ERROR, $"Max value length cannot be greater than {UserDataSchema.MaxDataValueLength}.");
+                    var customResult = new ResultV3(V3BaseResultCode.InternalError, $"Max value length cannot be greater than {UserDataSchema.MaxDataValueLength}.");
                     customResult.InnerResults = new List<ResultV3>() { new ResultV3(702, UserDataSchema.MaxDataValueLength.ToString()) { ResultSource = "MaxDataValueLength" } };
                     return new ResponseV3<SetUserDataResponseV3>(customResult);
                 }
@@ -380,7 +380,7 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
                 if (this.m_UsersWithExceededCount_ReqLock?.Contains(userKey) == true)
                 {
                     return new ResponseV3<SetUserDataResponseV3>(
-                        new ResultV3(V3BaseResultCode.GENERAL_ERROR, "The number of stored items has exceeded the quota. Please unset old items first and wait a while."));
+                        new ResultV3(V3BaseResultCode.InternalError, "The number of stored items has exceeded the quota. Please unset old items first and wait a while."));
                 }
 
                 this.m_Cache_ReqLock.Set(userKey, request.Request.UserData);

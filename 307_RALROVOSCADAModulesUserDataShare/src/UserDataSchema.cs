@@ -39,15 +39,15 @@ namespace RALROVO.SCADA.Modules.UserData.Shared
             var tables = new List<SSTableDef>();
 
             var tableDefProps = new SSTableDef(Table_Data);
-            tableDefProps.AddColumn(Column_DataId, SSColumnType.ID);
+            tableDefProps.AddColumn(Column_DataId, SSColumnType.AutoIncrementedPrimaryKeyInt64);
             // Domain and user names longer than 99 characters do not fit these columns.
-            tableDefProps.AddColumn(Column_DataDomain, SSColumnType.STR, defaultValue: string.Empty, maxStringLength: 99);
-            tableDefProps.AddColumn(Column_DataUser, SSColumnType.STR, defaultValue: string.Empty, maxStringLength: 99);
-            tableDefProps.AddColumn(Column_DataKey, SSColumnType.STR, defaultValue: string.Empty, maxStringLength: MaxDataKeyLength);
-            tableDefProps.AddColumn(Column_DataValue, SSColumnType.STRLARGE);
+            tableDefProps.AddColumn(Column_DataDomain, SSColumnType.ShortString, defaultValue: string.Empty, maxLengthForShortString: 99);
+            tableDefProps.AddColumn(Column_DataUser, SSColumnType.ShortString, defaultValue: string.Empty, maxLengthForShortString: 99);
+            tableDefProps.AddColumn(Column_DataKey, SSColumnType.ShortString, defaultValue: string.Empty, maxLengthForShortString: MaxDataKeyLength);
+            tableDefProps.AddColumn(Column_DataValue, SSColumnType.LongString);
             // Allows one row per domain, user and key; the write logic and the load's Add both
             // rely on this.
-            tableDefProps.AddIndex(isUnique: true, Column_DataDomain, Column_DataUser, Column_DataKey);
+            tableDefProps.AddIndex(unique: true, Column_DataDomain, Column_DataUser, Column_DataKey);
             tables.Add(tableDefProps);
 
             return new SSSchemaDef(Schema_Name, Guid.Parse(Schema_Guid), Schema_Version, tables.ToArray());

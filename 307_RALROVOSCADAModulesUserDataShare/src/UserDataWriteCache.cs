@@ -1,4 +1,3 @@
-using RALROVO.Core2.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

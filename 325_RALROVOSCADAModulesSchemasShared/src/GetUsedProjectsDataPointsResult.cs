@@ -25,7 +25,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
         private int m_TotalCount;
         private int m_NextOffset;
         private IServerEnvironment m_ServerEnvironment = null;
-        private ServerCredentials m_Credentials = null;
+        private ServerCredentials m_Credentials = default;
 
 
         public IEnumerable<ProjectUsedDataPoints> ProjectUsedDp { get { return m_ProjectUsedDp; } }

@@ -14,8 +14,8 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
         private const string ProjectSchemaInfoGuidString = "AA8818CE-D47D-41FF-9BE5-3DE9F34D7EBF";
 
         private string m_DataVersion;
-        public readonly int TotalSchemasCount;
-        public readonly int TotalAllowedSchemasCount;
+        public int TotalSchemasCount;
+        public int TotalAllowedSchemasCount;
 
         /// <summary>
         /// The data version is built from the two counts, so it changes whenever either count

@@ -4,7 +4,6 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
 {
     using RALROVO.Core.Extensions;
     using RALROVO.SCADA.Shared.Data;
-    using RALROVO.SCADA.Shared.Data.HistoricalValues;
     using RALROVO.SCADA.Shared.RemoteAccess;
     using System;
     using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.XmlSchema;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared
 {

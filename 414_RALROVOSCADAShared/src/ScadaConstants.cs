@@ -6,5 +6,7 @@ namespace RALROVO.SCADA.Shared {
 	{
 		public const string SourceType = "SCADA";
 		public const string ScadaExternalPermissonsKey = "Scada";
+		/// <summary>The namespace the schema controls' evaluators and references are written in (the schemas file's).</summary>
+		public const string CurrentNamespaceUri = "http://dev.jalmedor.eu/scada/schemas";
 	}
 }

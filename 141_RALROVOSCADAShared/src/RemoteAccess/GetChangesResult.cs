@@ -1,4 +1,3 @@
-using RALROVO.Core.Persistence.InversionOfControl;
 using RALROVO.Core.Persistence.Serialization;
 using System;
 using System.Collections.Generic;

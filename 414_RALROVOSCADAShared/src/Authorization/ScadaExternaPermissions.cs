@@ -67,5 +67,14 @@ namespace RALROVO.SCADA.Shared.Authorization
 		/// Licence viewing exists only at System level.
 		/// </summary>
 		System_Licence_View,
+
+		// the schema module's keys (325): the domain's permission keys of these names give the
+		// schema rights over one's own schemas and over others'
+		VIEW_SCHEMA_MY,
+		VIEW_SCHEMA_OTHERS,
+		EDIT_SCHEMA_MY,
+		EDIT_SCHEMA_OTHERS,
+		DELETE_SCHEMA_MY,
+		DELETE_SCHEMA_OTHERS,
 	}
 }

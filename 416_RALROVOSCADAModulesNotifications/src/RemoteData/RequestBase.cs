@@ -46,7 +46,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
         if (!String.IsNullOrEmpty(Token))
           return new ServerCredentials(Token);
 
-        return new ServerCredentials(Login, new PasswordEntry(PasswordEncoding.Clear, Password), Domain);
+        return new ServerCredentials(Login, new PasswordEntry(PasswordEncoding.ClearText, Password), Domain);
       }
     }
 

@@ -3,6 +3,7 @@ using RALROVO.SCADA.Modules.Schemas.Shared.Base;
 using RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema;
 using RALROVO.SCADA.Modules.Schemas.Shared.Occurrences;
 using RALROVO.SharkPLC.IDE.HmiData;
+using Page = RALROVO.SharkPLC.IDE.HmiData.Page;
 
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.NetCore.SCADA.Shared;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema
 {

@@ -38,7 +38,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
         public override void ReadFrom(IReader reader)
         {
             base.ReadFrom(reader);
-            m_StateMappings = reader.ReadListOfObjects<DoubleToStateMapping>("http://schemas.example/scada/schemas", "map");
+            m_StateMappings = (List<DoubleToStateMapping>)reader.ReadListOfObjects<DoubleToStateMapping>("http://schemas.example/scada/schemas", "map");
         }
 
         public override void WriteTo(IWriter writer)

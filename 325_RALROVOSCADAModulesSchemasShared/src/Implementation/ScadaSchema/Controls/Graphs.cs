@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Reflection.Instances;
-using RALROVO.SCADA.Modules.Server.Abstraction.IDE.HmiData;
 using RALROVO.SCADA.Modules.Schemas.Shared.Occurrences;
 using RALROVO.SCADA.Shared.History.Chart;
-using RALROVO.SharkPLC.PQTool.Project.HmiData;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Modules.Schemas.Shared.Occurrences;
-using RALROVO.SCADA.Shared.Converter;
 
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls

@@ -108,7 +108,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
             PointColor = reader.ReadValueAsElement("http://schemas.vendor.example/scada/schemas", "pc", ColorHelper.BlackColor);
             // The read list is copied into a new List; the List constructor throws if the reader
             // returns null for a missing "points" element.
-            Points = new List<HeatingCurvePoint>(reader.ReadListOfObjects<HeatingCurvePoint>("http://schemas.vendor.example/scada/schemas", "points", null));
+            Points = new List<HeatingCurvePoint>(reader.ReadListOfObjects<HeatingCurvePoint>("http://schemas.vendor.example/scada/schemas", "points"));
         }
 
         /// <summary>

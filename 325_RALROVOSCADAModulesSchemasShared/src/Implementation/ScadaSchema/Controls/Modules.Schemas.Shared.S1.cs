@@ -1,6 +1,5 @@
 using System;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.NetCore.SCADA.Shared;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls
 {

@@ -1,5 +1,4 @@
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.NetCore.SCADA.Shared;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Utility;
-using RALROVO.NetCore.SCADA.Shared;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls
 {

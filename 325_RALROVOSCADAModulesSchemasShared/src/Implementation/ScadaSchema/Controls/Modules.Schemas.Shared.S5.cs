@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.NetCore.SCADA.Shared;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls
 {

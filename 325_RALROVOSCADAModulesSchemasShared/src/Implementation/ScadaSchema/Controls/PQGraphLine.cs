@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Nt.Controls;
 
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls

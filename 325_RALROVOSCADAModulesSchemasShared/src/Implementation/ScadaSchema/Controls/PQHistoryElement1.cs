@@ -1,3 +1,4 @@
+using RALROVO.SCADA.Shared;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA;
 using RALROVO.SCADA.Shared.Data;

@@ -1,7 +1,7 @@
+using RALROVO.SCADA.Shared;
 using RALROVO.Core.Persistence.Serialization;
 using System;
 using System.Globalization;
-using RALROVO.Core.Persistence.Serialization.Implementation;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls
 {

@@ -1,3 +1,4 @@
+using RALROVO.SCADA.Shared;
 using RALROVO.Core.Persistence.Serialization;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using RALROVO.SCADA.Shared;
 using System.Collections.Generic;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SCADA.Modules.Schemas.Shared.Occurrences;

@@ -1,5 +1,5 @@
+using RALROVO.SCADA.Shared;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Drawing;
 using System.Xml.Serialization;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls

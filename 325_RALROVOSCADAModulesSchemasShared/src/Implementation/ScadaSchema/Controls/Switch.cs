@@ -152,7 +152,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
             // Whatever the reader returns for a missing "states" list takes the place of the list
             // made in the constructor; WriteTo guards against null, but States and AddState do
             // not.
-            m_States = reader.ReadListOfObjects<SwitchState>("http://dev.jalmedor.eu/scada/schemas", "states");
+            m_States = (List<SwitchState>)reader.ReadListOfObjects<SwitchState>("http://dev.jalmedor.eu/scada/schemas", "states");
             m_Style = reader.ReadValueAsElement("http://dev.jalmedor.eu/scada/schemas", "style", ButtonStyle.JalmeDorVision);
         }
 

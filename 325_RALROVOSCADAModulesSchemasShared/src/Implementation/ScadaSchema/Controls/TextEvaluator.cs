@@ -58,7 +58,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
             base.ReadFrom(reader);
             // The list is read with the item name "m" given explicitly, which matches the
             // DefaultName of the mapping.
-            m_StateMappings = reader.ReadListOfObjects<TextToStateMapping>("http://dev.jalmedor.eu/scada/schemas", "map", "m");
+            m_StateMappings = (List<TextToStateMapping>)reader.ReadListOfObjects<TextToStateMapping>("http://dev.jalmedor.eu/scada/schemas", "map", "m");
         }
 
         public override void WriteTo(IWriter writer)

@@ -57,7 +57,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
             base.ReadFrom(reader);
             // Unlike TextEvaluator, no item name is passed here, so items use the default name of
             // the mapping.
-            m_StateMappings = reader.ReadListOfObjects<TimeSpanToStateMapping>("http://dev.jalmedor.eu/scada/schemas", "map");
+            m_StateMappings = (List<TimeSpanToStateMapping>)reader.ReadListOfObjects<TimeSpanToStateMapping>("http://dev.jalmedor.eu/scada/schemas", "map");
         }
 
         public override void WriteTo(IWriter writer)

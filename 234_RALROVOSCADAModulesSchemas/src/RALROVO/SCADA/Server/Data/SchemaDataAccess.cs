@@ -1,9 +1,6 @@
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Persistence.Serialization.IO;
-using RALROVO.Core.Storage;
 using RALROVO.SCADA.Modules.Schemas;
 using RALROVO.SCADA.Server.Data;
-using RALROVO.SCADA.Shared.Data.Filters;
 using RALROVO.SCADA.Shared.Kernel;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using System;
