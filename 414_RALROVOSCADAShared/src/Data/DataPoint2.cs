@@ -19,6 +19,10 @@ namespace RALROVO.SCADA.Shared.Data
 		PermanentAlarmBlock = 0x2,
 		ConditionalFunctionBlock = 0x4,
 		ConditionalAlarmBlock = 0x8,
+		// the server's (292) full and memory blocks, which stop the core's run: no block
+		// configuration sets them
+		FullBlock = 0x10,
+		MemoryBlock = 0x20,
 	}
 
 	[Flags]
@@ -172,7 +176,10 @@ namespace RALROVO.SCADA.Shared.Data
 		Error = 0x8000,
 		// flag bits masked off by ProjectStats (a project that went fatal / whose start failed)
 		Fatal = 0x10000,
-		StartFailed = 0x20000
+		StartFailed = 0x20000,
+		// the server's (292) message-CPU accept mode and history lists: flags nothing sets yet
+		AcceptNewDataMode_MessageCpuBase = 0x40000,
+		HistoryListsConfigured = 0x80000
 	}
 
 	public enum ProjectDataStatus
@@ -185,7 +192,9 @@ namespace RALROVO.SCADA.Shared.Data
 		LoadedOk = 1,
 		FileNotFound = 2,
 		BadFileFormat = 3,
-		ConflictedMerge = 4
+		ConflictedMerge = 4,
+		// the data of a project could not be loaded (server 292)
+		Error = 5
 	}
 
 	public enum PropertiesStatus
@@ -215,6 +224,13 @@ namespace RALROVO.SCADA.Shared.Data
 		DataPointsInitialized = 1,
 		DataPointsStarted = 2,
 		EvaluationStarted = 3,
+		// the server's (292) phases, in the order its project start runs them: the start request
+		// (a phase of its own, no plug-in acts on it), then 414's phases under its names
+		StartRequested = 4,
+		Start_DataPoints_DataxFiles_Setup_And_Alarms = BeforeDataPointsInitialization,
+		Start_Prepare_DataPoint_Evaluation_Timer_Setup_Behavior_Facility = DataPointsInitialized,
+		Start_CorePlugins_PropertyPlugins_SystemModules_Setup_And_Starting_Tasks = DataPointsStarted,
+		Start_CorePlugins_PropertyPlugins_SystemModules_Enabling_Timer_Of_Evaluation = EvaluationStarted,
 		// the plug-ins' names for the phases they act in: engines are prepared before the points
 		// initialize, drivers run once the points hold their values, the rest starts with them
 		BeforeProjectStarted = BeforeDataPointsInitialization,
@@ -230,6 +246,12 @@ namespace RALROVO.SCADA.Shared.Data
 		BeforeStoppingEvaluation = 0,
 		EvaluationStopped = 1,
 		DataPointsFinished = 2,
+		// the server's (292) phases, in the order its project stop runs them: the stop request (a
+		// phase of its own), then 414's phases under its names
+		StopRequested = 3,
+		Stop_Evaluation_Timer_And_Alarms = BeforeStoppingEvaluation,
+		Stop_CorePlugins_Stopping_Tasks = EvaluationStopped,
+		Stop_Behavior_Facility_DP_Evaluation_Variables = DataPointsFinished,
 		// the plug-ins' names: they prepare to stop before the evaluation stops and stop their
 		// engines and drivers once the points are finished
 		BeforeProjectStopped = BeforeStoppingEvaluation,
@@ -259,7 +281,10 @@ namespace RALROVO.SCADA.Shared.Data
 		DataPointType_ScadaServer = 0x80,
 		RunStart = LocalStart | Start,
 		StartProject = LocalStart | Init | Load | Start | ProcessData | ProcessVariables | Continue | DataPointType_ScadaServer,
-		StartFullInit = StartProject
+		StartFullInit = StartProject,
+		// the server's (292) restart after a data upload: a bit of its own (the project runtime
+		// starts on LocalStart only)
+		ScheduledUTC = 0x100
 	}
 
 
