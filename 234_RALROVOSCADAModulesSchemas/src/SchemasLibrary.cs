@@ -10,6 +10,10 @@ namespace RALROVO.SCADA.Modules.Schemas
 	{
 		internal static readonly Guid m_LibraryGuid = new Guid("345CA056-31B2-43E3-915C-74269AA1CA83");
 
+		/// <summary>The version-check item types of a schema page (its serialization id) and of a schema image.</summary>
+		internal const string m_SchemaGuid = "590AFEEE-5ACD-403A-AB93-C8BD63699EB0";
+		internal const string m_SchemaImageGuid = "5B7C1E93-2F64-4D0A-8E51-0C6A9D3F2B47";
+
 		public SchemasLibrary() : base("Schemas library")
 		{
 			m_ModuleDescriptions.Add(new SchemasModuleDescription());

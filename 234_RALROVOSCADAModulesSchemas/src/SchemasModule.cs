@@ -208,7 +208,7 @@ namespace RALROVO.SCADA.Modules.Schemas
                 Guid? projectId = request.Key;
                 // A null or empty hash for this principal produces no schemaData entry at all.
                 string newDataVersion = UserRightsChangesCache.GetInstance.GetSchemaRightsChangesHashForPrincipal(serverEnvironment, principalState, projectId)?.HexData;
-                if (!newDataVersion.IsNoE())
+                if (!string.IsNullOrEmpty(newDataVersion))
                 {
                     // This result is ignored, so a full list simply drops the rights entry.
                     AddChange(new GetNewVersionInfoResponseV3Item(projectId, UserRightsChangesCache.SCHEMA_DATA_TYPE, ".", newDataVersion));
@@ -572,7 +572,7 @@ namespace RALROVO.SCADA.Modules.Schemas
                 {
                     if (req == null || req.Request == null)
                     {
-                        return new ResponseV3<GetSchemaValuesResponseV3>(new ResultV3(V3BaseResultCode.TaskResultIsNotValidOnServer, "Request or data is empty"));
+                        return new ResponseV3<GetSchemaValuesResponseV3>(new ResultV3(V3BaseResultCode.InputError, "Request or data is empty"));
                     }
 
                     ScadaConnectedPrincipalState principalState = await serverEnvironment.GetConnectedPrincipalStateAsync(CredentialsUtilities.ConvertV3Credentils(req.CredentialsV3));
@@ -597,7 +597,7 @@ namespace RALROVO.SCADA.Modules.Schemas
                     }
 
                     GetSchemaValuesResponseV3 response = await allProperties.RetrieveValuesFromProjectsAsyncV3(serverEnvironment, CredentialsUtilities.ConvertV3Credentils(req.CredentialsV3), allProperties.DataVersion, DateTime.UtcNow, req.Request.ChangeTimeLimit, req.Request.Offset, req.DataSpecification.Limits.Count);
-                    ResponseV3<GetSchemaValuesResponseV3> result = new ResponseV3<GetSchemaValuesResponseV3>(new ResultV3(V3BaseResultCode.TaskSucessfullyFinished), response);
+                    ResponseV3<GetSchemaValuesResponseV3> result = new ResponseV3<GetSchemaValuesResponseV3>(new ResultV3(V3BaseResultCode.Ok), response);
                     if (result.Segmentation == null)
                         result.Segmentation = new RequestResponseSegmentation();
  
@@ -1157,7 +1157,7 @@ namespace RALROVO.SCADA.Modules.Schemas
                     m_Cache.RemoveSchemaPropertiesFromCache(projectId, schema.Item4);
 
                 m_Cache.RemoveDataIdLastModifiedTimeFromCache(schemaDataId);
-                    schemaDataId = null;
+                    schemaDataId = default;
                 }
                 else if(!String.IsNullOrEmpty(schemaName))
                 {
@@ -1350,9 +1350,9 @@ namespace RALROVO.SCADA.Modules.Schemas
         {
             Permissions write = new Permissions();
 
-            write.Add(new SchemaPermissionItem(SchemaPermission.ViewSchema, true));
-            write.Add(new SchemaPermissionItem(SchemaPermission.EditSchema, true));
-            write.Add(new SchemaPermissionItem(SchemaPermission.RemoveSchema, true));
+            write.Add(new SchemaPermissionItem(SchemaPermission.View, true));
+            write.Add(new SchemaPermissionItem(SchemaPermission.Edit, true));
+            write.Add(new SchemaPermissionItem(SchemaPermission.Delete, true));
 
             return write;
         }
@@ -1361,7 +1361,7 @@ namespace RALROVO.SCADA.Modules.Schemas
         {
             Permissions read = new Permissions();
 
-            read.Add(new SchemaPermissionItem(SchemaPermission.ViewSchema, true));
+            read.Add(new SchemaPermissionItem(SchemaPermission.View, true));
 
             return read;
         }

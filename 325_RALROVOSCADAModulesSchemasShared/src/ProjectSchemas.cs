@@ -5,6 +5,7 @@ using RALROVO.SCADA.Modules.Schemas.Shared.Rights;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RALROVO.SCADA.Modules.Schemas.Shared
 {
@@ -181,6 +182,21 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
         /// it. Only then is it removed from the list and the dictionary. Returns false for an
         /// unknown Id.
         /// </summary>
+        /// <summary>The ids of the schemas the project lists.</summary>
+        public IEnumerable<Guid> GetReferencedSchemas()
+        {
+            return Schemas.Select(s => s.Id).ToList();
+        }
+
+        /// <summary>
+        /// The images the project's configuration names itself: none (its schemas and slide show name
+        /// schemas; the images are named by the schema pages).
+        /// </summary>
+        public IEnumerable<string> GetReferencedImages()
+        {
+            return Enumerable.Empty<string>();
+        }
+
         public bool RemoveSchema(Guid schemaId)
         {
             Schema schema;

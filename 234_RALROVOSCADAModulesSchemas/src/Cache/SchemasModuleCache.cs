@@ -312,6 +312,17 @@ namespace RALROVO.SCADA.Modules.Schemas.Cache
             return result;
         }
 
+        /// <summary>
+        /// An image's last change in storage and its data version (the change time as ticks, which the
+        /// version check compares).
+        /// </summary>
+        public async Task<Tuple<DateTime?, string>> GetImageLastChangeAndDataversionAsync(
+            ScadaConnectedPrincipalState principalState, IServerEnvironment serverEnvironment, Guid projectId, string imageName)
+        {
+            DateTime? lastChange = await GetDataIdLastModifiedTimeAsync(serverEnvironment, SchemasModule.CreateImageDataId(projectId, imageName));
+            return new Tuple<DateTime?, string>(lastChange, lastChange?.Ticks.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? String.Empty);
+        }
+
         public async Task<Tuple<DateTime?, string>> GetSchemaPageLastChangeAndDataversion(
             ScadaConnectedPrincipalState principalState, IServerEnvironment serverEnvironment, Guid projectId, Guid schemaId)
         {

@@ -18,7 +18,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Cache
 {
     internal class UserRightsChangesCache
     {
-        private static Microsoft.Extensions.Logging.ILogger m_Logger = Microsoft.Extensions.Logging.LoggerFactoryExtensions.CreateLogger<UserRightsChangesCache>(RALROVO.SCADA.Shared.ScadaServerTraceSource.LoggerFactory);
+        private static Microsoft.Extensions.Logging.ILogger m_Logger = RALROVO.SCADA.Shared.ScadaServerTraceSource.LoggerFactory?.CreateLogger<UserRightsChangesCache>();
         private IServerEnvironment m_ServerEnvironment;
         private static UserRightsChangesCache m_Instance;
         private static ReaderWriterLockSlim m_Lock = new ReaderWriterLockSlim();
@@ -222,6 +222,27 @@ namespace RALROVO.SCADA.Modules.Schemas.Cache
             {
                 m_Lock.ExitWriteLock();
             }
+        }
+
+        /// <summary>The version-check item type of a principal's schema rights (the change type of schema data).</summary>
+        public const string SCHEMA_DATA_TYPE = "schemaData";
+
+        /// <summary>A rights hash as the version check answers it.</summary>
+        public sealed class RightsChangesHash
+        {
+            public string HexData;
+        }
+
+        /// <summary>
+        /// The principal's schema rights hash of the project as last counted (null before it is counted
+        /// or without a project).
+        /// </summary>
+        public RightsChangesHash GetSchemaRightsChangesHashForPrincipal(IServerEnvironment serverEnvironment, ScadaConnectedPrincipalState principalState, Guid? projectId)
+        {
+            if (principalState?.Principal == null || !projectId.HasValue)
+                return null;
+            string hash = GetUserSchemasRightsChangesHash(principalState.Principal.Id, projectId.Value).Item1;
+            return string.IsNullOrEmpty(hash) ? null : new RightsChangesHash { HexData = hash };
         }
 
         public Tuple<string, DateTime> GetUserSchemasRightsChangesHash(Guid userId, Guid projId)

@@ -7,6 +7,9 @@ using System.IO;
 
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using RALROVO.Core.Access.Client;
+using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Modules.Schemas.Shared.Occurrences;
 using RALROVO.SCADA.Modules.Schemas.Shared.Base;
 
@@ -36,6 +39,12 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Base
         public abstract void GetDpPropertyReferences(AllPropertiesInSchema result);
         public abstract void FillDataOccurrences(DataOccurrencesRoot dor, string schemaName);
         public abstract IEnumerable<string> GetImages();
+
+        /// <summary>The names of the images the page shows (the module's image clean-up keeps them).</summary>
+        public Task<IEnumerable<string>> RetrieveSchemaImageNamesAsync(IServerEnvironment serverEnvironment, ServerCredentials credentials)
+        {
+            return Task.FromResult(GetImages());
+        }
         public abstract void LoadFrom(XDocument xmlDocument);
         public abstract void WriteTo(Stream stream);
         #endregion

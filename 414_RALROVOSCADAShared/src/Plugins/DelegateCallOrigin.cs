@@ -14,6 +14,8 @@ namespace RALROVO.SCADA.Shared.Plugins
         UserAction,
         KernelLocal,
         Application,
-        ProjectCall
+        ProjectCall,
+        // the modules' (234) REST endpoints
+        ApiEndpoint
     }
 }

@@ -15,6 +15,9 @@ namespace RALROVO.Core.Persistence.Xml
 {
     public class RalrovoXmlSerializer : IReader, IWriter
     {
+        /// <summary>The type the SCADA schema pages are stored under (the schemas module (234) saves them as "sch" and removes them by this).</summary>
+        public const string c_FileNameExtension = "sch";
+
         #region private fields
 
         internal const string ReferencesNamespace = "http://dev.example/serialization/references";
