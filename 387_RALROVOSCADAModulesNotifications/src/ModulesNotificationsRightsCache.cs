@@ -87,7 +87,7 @@ namespace RALROVO.SCADA.Modules.Notifications
             // Forbidden, set below.
             if (principalState == null || principalState.Principal == null || !principalState.Principal.Identity.IsAuthenticated)
             {
-                globalResult = new Result(GlobalResultCode.Failed, "ModulesNotifications: token is not recognized");
+                globalResult = new Result(GlobalResultCode.InternalError, "ModulesNotifications: token is not recognized");
                 SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "ModulesNotifications: token is not recognized");
             }
             else if (!principalState.Principal.IsInGroup(m_PermitedGroupName))
@@ -102,7 +102,7 @@ namespace RALROVO.SCADA.Modules.Notifications
             // Still null here only on the group branches, so the code is NoError exactly when
             // access is granted.
             if (globalResult == null)
-                globalResult = new Result(cekPO ? GlobalResultCode.NoError : GlobalResultCode.Forbidden);
+                globalResult = new Result(cekPO ? GlobalResultCode.Ok : GlobalResultCode.UsrNoRight);
 
 
             return new GlobalResponse<bool>(globalResult, cekPO);
@@ -132,7 +132,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                 // A token is cached only when the result code is NoError and the token is
                 // non-empty. Any other outcome returns without touching the cache.
                 if (ds2AuthResult.Result != null &&
-                    ds2AuthResult.Result.Code == (int)GlobalResultCode.NoError &&
+                    ds2AuthResult.Result.Code == (int)GlobalResultCode.Ok &&
                     ds2AuthResult.Data != null &&
                     !string.IsNullOrEmpty(ds2AuthResult.Data.Token))
                 {
@@ -144,7 +144,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                     Result resultObj = null;
                     if (ds2AuthResult.Result == null)
                     {
-                        resultObj = new Result(GlobalResultCode.Failed, "ModulesNotifications: ds2AuthResult result is NULL");
+                        resultObj = new Result(GlobalResultCode.InternalError, "ModulesNotifications: ds2AuthResult result is NULL");
                         SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Critical, 0, "ModulesNotifications: ds2AuthResult result is NULL");
 
                     }
@@ -196,21 +196,21 @@ namespace RALROVO.SCADA.Modules.Notifications
             // domain. Only a successful non-empty token is stored, keyed by the fully qualified
             // name.
             if (res.Result != null &&
-                res.Result.Code == (int)GlobalResultCode.NoError &&
+                res.Result.Code == (int)GlobalResultCode.Ok &&
                 res.Data != null &&
                 !string.IsNullOrEmpty(res.Data.Token))
             {
                 string credentialsToken = res.Data.Token;
 
                 m_ImpersonUsersToken[fullyQualifiedName] = credentialsToken;
-                return new GlobalResponse<string>(new Result(GlobalResultCode.NoError), credentialsToken);
+                return new GlobalResponse<string>(new Result(GlobalResultCode.Ok), credentialsToken);
             }
             else
             {
                 Result resultObj = null;
                 if (res.Result == null)
                 {
-                    resultObj = new Result(GlobalResultCode.Failed, "ModulesNotifications: ds2AuthImpersonResult result is NULL");
+                    resultObj = new Result(GlobalResultCode.InternalError, "ModulesNotifications: ds2AuthImpersonResult result is NULL");
                     SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Critical, 0, "ModulesNotifications: ds2AuthImpersonResult result is NULL");
 
                 }
@@ -263,7 +263,7 @@ namespace RALROVO.SCADA.Modules.Notifications
         {
             // Rejected before taking the lock. An empty name would otherwise become a cache key.
             if (string.IsNullOrEmpty(fullyQualifiedName))
-                return new GlobalResponse<string>(new Result(GlobalResultCode.Error, "FullyQualifiedName is emty"));
+                return new GlobalResponse<string>(new Result(GlobalResultCode.InternalError, "FullyQualifiedName is emty"));
 
             await m_CacheLock.WaitAsync();
             try
@@ -287,7 +287,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                 if (!m_ImpersonUsersToken.ContainsKey(fullyQualifiedName))
                 {
                     var globalResult = await CreateImpersonToken_NeedToLock(serverEnvironment.DomainWrapperClient, fullyQualifiedName);
-                    if (globalResult != null && globalResult.Result != null && globalResult.Result.Code == (int)GlobalResultCode.NoError)
+                    if (globalResult != null && globalResult.Result != null && globalResult.Result.Code == (int)GlobalResultCode.Ok)
                     {
                         impersoToken = globalResult.Data;
                     }
@@ -298,7 +298,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                     }
                 }
 
-                return new GlobalResponse<string>(new Result(GlobalResultCode.NoError), impersoToken);
+                return new GlobalResponse<string>(new Result(GlobalResultCode.Ok), impersoToken);
             }
             finally
             {

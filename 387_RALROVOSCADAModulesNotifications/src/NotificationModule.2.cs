@@ -1,23 +1,16 @@
 using RALROVO.Core.Access.Client;
-using RALROVO.Core.Rest.Data;
 using RALROVO.Core.Rest.RemoteData;
-using RALROVO.Core.Persistence.Cache;
-using RALROVO.Core.Persistence.DataContracts.Audit;
 using RALROVO.NotificationLibrary.Alarm.Condition;
 using RALROVO.NotificationLibrary.Alarm.Data;
 using RALROVO.NotificationLibrary.Base.Action;
 using RALROVO.NotificationLibrary.Base.Action.Data;
 using RALROVO.NotificationLibrary.Base.Condition;
-using RALROVO.NotificationLibrary.Base.Data.DataSource;
-using RALROVO.NotificationLibrary.Base.Schedulers;
 using RALROVO.NotificationLibrary.Shared;
 using RALROVO.NotificationLibrary.Shared.Action;
 using RALROVO.NotificationLibrary.Shared.Condition;
 using RALROVO.NotificationLibrary.Shared.Data;
-using RALROVO.NotificationLibrary.Shared.ExecutionContext;
 using RALROVO.SCADA.Modules.Notifications.Data;
 using RALROVO.SCADA.Modules.Notifications.Shared;
-using RALROVO.SCADA.Modules.Notifications.Shared.ActionsData;
 using RALROVO.SCADA.Modules.Notifications.Shared.Data;
 using RALROVO.SCADA.Modules.Notifications.Shared.RemoteData;
 using RALROVO.SCADA.Shared.Alarms;
@@ -34,12 +27,9 @@ using System.ServiceModel;
 using RALROVOAlmCond = RALROVO.NotificationLibrary.Alarm.Condition;
 using System.Threading.Tasks;
 using RALROVO.SCADA.Shared;
-using RALROVO.Core.Nt.Security;
 using System.Security.Principal;
-using RALROVO.SCADA.Shared.Nt;
-using GaldeTia.Data.Domain.Definition;
 
-using Ist = RALROVO.SCADA.Shared.Nt;
+
 
 namespace RALROVO.SCADA.Modules.Notifications
 {
@@ -93,25 +83,25 @@ namespace RALROVO.SCADA.Modules.Notifications
                     GlobalCondition = new ConditionTrue(new Guid(@"20E27512-D968-42F6-B042-50397487BF77"), true)
                 };
 
-                NotificationLibrary.Shared.Data.Transition pointToAlarm = null;
-                NotificationLibrary.Shared.Data.Transition pointFromAlarm = null;
+                RALROVO.NotificationLibrary.Shared.Data.Transition pointToAlarm = null;
+                RALROVO.NotificationLibrary.Shared.Data.Transition pointFromAlarm = null;
 
-                NotificationLibrary.Shared.Action.Actions pointToAlarmActionList = new NotificationLibrary.Shared.Action.Actions(new Guid(@"0F9AAC66-D030-49D6-90E6-CD712801B31B"));
+                RALROVO.NotificationLibrary.Shared.Action.Actions pointToAlarmActionList = new RALROVO.NotificationLibrary.Shared.Action.Actions(new Guid(@"0F9AAC66-D030-49D6-90E6-CD712801B31B"));
                 // Each channel adds one action, and a subscription with no channels still gets a
                 // transition that has an empty action list.
-                if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.MAIL))
+                if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.Mail))
                 {
                     pointToAlarmActionList.ActionList.Add(new ActionMail(new Guid(@"522AD2FE-F97A-415C-A7A0-F7B09C6039C1"),
                                       new ActionMailData
                                       {
                                           AddrToTemplate = string.Format(@"{{DS.User@Id=#{0}#}}", subscription.UserId),
                                           MessageTemplate = this.m_Config.SubscriptionMessageTemplate,
-                                          MessageType = (this.m_Config.SubscriptionIsMessageTemplateHtml ? MailContentType.Html : MailContentType.Text),
+                                          MessageType = (this.m_Config.SubscriptionIsMessageTemplateHtml ? MailContentType.Html : MailContentType.PlainText),
                                           SubjectTemplate = this.m_Config.SubscriptionMessageSubject,
                                           Validity = this.m_Config.SubscriptionMessageValidity
                                       }));
                 }
-                if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.PUSH))
+                if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.Push))
                 {
                     pointToAlarmActionList.ActionList.Add(new ActionPush(new Guid(@"2AA323FF-71C8-4FDD-ABC0-D2840CC6CF21"),
                                       new ActionPushData
@@ -122,7 +112,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                                           Validity = this.m_Config.SubscriptionMessageValidity
                                     }));
                 }
-                if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.SMS))
+                if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.Sms))
                 {
                     pointToAlarmActionList.ActionList.Add(new ActionSms(new Guid(@"80D66FEA-78CC-4CEF-95B7-19FF6C8A856F"),
                                       new ActionSmsData
@@ -136,11 +126,11 @@ namespace RALROVO.SCADA.Modules.Notifications
                 // Fires when a point changes into either active state, acknowledged or not. The
                 // fixed Guids give every generated graph the same ids for its transitions,
                 // conditions and items, so they stay the same each time a subscription is rebuilt.
-                pointToAlarm = new NotificationLibrary.Shared.Data.Transition(new Guid(@"BE89CA52-3D67-4543-B415-066FF3C866BC"),
+                pointToAlarm = new RALROVO.NotificationLibrary.Shared.Data.Transition(new Guid(@"BE89CA52-3D67-4543-B415-066FF3C866BC"),
                     new RALROVOAlmCond.AlarmPointChangeToAlarmCondition(new Guid(@"0EF4A3A2-C010-4D02-80EC-0449DBD0FAB8"), false,
                         new RALROVO.NotificationLibrary.Alarm.Data.AlarmStateTransitionFilter(null,
-                            new RALROVO.NotificationLibrary.Alarm.Data.AlarmStateFilterMask(AlarmState.ActiveAndNotAcknowledged, AlarmState.ActiveAndAcknowledged)), true),
-                    new NotificationLibrary.Shared.Data.GraphItem(new Guid(@"90F66ADE-0870-4CA4-AB80-BD4DB04457A6"), NotificationLibrary.Shared.Data.GraphItemType.Action)
+                            new RALROVO.NotificationLibrary.Alarm.Data.AlarmStateFilterMask(RALROVO.NotificationLibrary.Alarm.Data.AlarmState.Active, RALROVO.NotificationLibrary.Alarm.Data.AlarmState.Acknowledged)), true),
+                    new RALROVO.NotificationLibrary.Shared.Data.GraphItem(new Guid(@"90F66ADE-0870-4CA4-AB80-BD4DB04457A6"), RALROVO.NotificationLibrary.Shared.Data.GraphItemType.Middle)
                     {
                         Action = pointToAlarmActionList 
                     });
@@ -155,20 +145,20 @@ namespace RALROVO.SCADA.Modules.Notifications
                     // The end-of-alarm channel actions use the same templates and validity as the
                     // start-of-alarm ones, so one message template has to make sense for both
                     // events.
-                    NotificationLibrary.Shared.Action.Actions pointFromAlarmActionList = new NotificationLibrary.Shared.Action.Actions(new Guid(@"E05B6381-028E-40B5-820C-13FB4FFE770E"));
-                    if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.MAIL))
+                    RALROVO.NotificationLibrary.Shared.Action.Actions pointFromAlarmActionList = new RALROVO.NotificationLibrary.Shared.Action.Actions(new Guid(@"E05B6381-028E-40B5-820C-13FB4FFE770E"));
+                    if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.Mail))
                     {
                         pointFromAlarmActionList.ActionList.Add(new ActionMail(new Guid(@"13F08A5E-0A1E-4923-9D72-8ED3C41FF143"),
                                           new ActionMailData
                                           {
                                               AddrToTemplate = string.Format(@"{{DS.User@Id=#{0}#}}", subscription.UserId),
                                               MessageTemplate = this.m_Config.SubscriptionMessageTemplate,
-                                              MessageType = (this.m_Config.SubscriptionIsMessageTemplateHtml ? MailContentType.Html : MailContentType.Text),
+                                              MessageType = (this.m_Config.SubscriptionIsMessageTemplateHtml ? MailContentType.Html : MailContentType.PlainText),
                                               SubjectTemplate = this.m_Config.SubscriptionMessageSubject,
                                               Validity = this.m_Config.SubscriptionMessageValidity
                                           }));
                     }
-                    if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.PUSH))
+                    if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.Push))
                     {
                         pointFromAlarmActionList.ActionList.Add(new ActionPush(new Guid(@"6F86FEB0-82F4-4CB5-9029-B0697000C378"),
                                           new ActionPushData
@@ -179,7 +169,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                                               Validity = this.m_Config.SubscriptionMessageValidity
                                           }));
                     }
-                    if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.SMS))
+                    if (subscription.Channels.Contains(SCADA.Modules.Notifications.Shared.Data.Subscription.Channel.Sms))
                     {
                         pointFromAlarmActionList.ActionList.Add(new ActionSms(new Guid(@"0CD26BF2-D6D3-42B1-9D66-F850EF588447"),
                                           new ActionSmsData
@@ -193,11 +183,11 @@ namespace RALROVO.SCADA.Modules.Notifications
                     // This uses the same active-state mask as the start transition, but the
                     // condition is the "from alarm" kind, so it fires when a point leaves those
                     // active states.
-                    pointFromAlarm = new NotificationLibrary.Shared.Data.Transition(new Guid(@"8842CAFC-7673-49FD-AD89-12C8965BD733"),
+                    pointFromAlarm = new RALROVO.NotificationLibrary.Shared.Data.Transition(new Guid(@"8842CAFC-7673-49FD-AD89-12C8965BD733"),
                         new RALROVOAlmCond.AlarmPointChangeFromAlarmCondition(new Guid(@"993A7DA2-601E-4C8E-AFFD-F4355E4B5C49"),
                             new RALROVO.NotificationLibrary.Alarm.Data.AlarmStateTransitionFilter(null,
-                                new RALROVO.NotificationLibrary.Alarm.Data.AlarmStateFilterMask(AlarmState.ActiveAndNotAcknowledged, AlarmState.ActiveAndAcknowledged)), true),
-                        new NotificationLibrary.Shared.Data.GraphItem(new Guid(@"4BE7238A-B343-4403-84CB-041B7163A7E9"), NotificationLibrary.Shared.Data.GraphItemType.Action)
+                                new RALROVO.NotificationLibrary.Alarm.Data.AlarmStateFilterMask(RALROVO.NotificationLibrary.Alarm.Data.AlarmState.Active, RALROVO.NotificationLibrary.Alarm.Data.AlarmState.Acknowledged)), true),
+                        new RALROVO.NotificationLibrary.Shared.Data.GraphItem(new Guid(@"4BE7238A-B343-4403-84CB-041B7163A7E9"), RALROVO.NotificationLibrary.Shared.Data.GraphItemType.Middle)
                         {
                             Action = pointFromAlarmActionList,
                         });
@@ -220,7 +210,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                 // The group name is built as "SubscriptionAlarmGroup:p=<projectId>;u=<user full
                 // name>", and the group id and version come from the subscription.
                 alarmGroup = new RALROVO.NotificationLibrary.Alarm.Data.AlarmGroup(subscription.AlarmGroupId, subscription.AlarmGroupVersion.ToString(), 
-                    string.Format("SubscriptionAlarmGroup:p={0};u={1}", subscription.ProjectId, subscription.UserFullName), AlarmGroupType.Scada)
+                    string.Format("SubscriptionAlarmGroup:p={0};u={1}", subscription.ProjectId, subscription.UserFullName), AlarmGroupType.Simple)
                 {
                     LastUpdate = subscription.LastUpdate,
                     ContextData = 
@@ -408,7 +398,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                 {
                     // The shared static helper does the work, so the remote endpoint and any other
                     // caller of the helper behave the same way.
-                    return (await NotificationModule.GetSubscription_InternalShared(req, oc, serverEnvironment));
+                    return (await GetSubscription(req, serverEnvironment));
                 });
         }
 

@@ -25,6 +25,8 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
 
+using GetAlarmHistoryResponse = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.GetAlarmHistoryResponse;
+using GetAlarmHistoryRequest = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.GetAlarmHistoryRequest;
 namespace RALROVO.SCADA.Modules.Notifications
 {
     public partial class NotificationModule : SystemModule, IDisposable, IAlarmHistoryProvider
@@ -158,16 +160,16 @@ namespace RALROVO.SCADA.Modules.Notifications
 
             // The user's contact data is fetched only when Email or SMS is chosen, because only
             // those channels need an address or a phone number.
-            if (channels.Contains(Subscription.Channel.Email) || channels.Contains(Subscription.Channel.SMS))
+            if (channels.Contains(Subscription.Channel.Mail) || channels.Contains(Subscription.Channel.Sms))
             {
                 DomainWrapperClient.User dwUser = await serverEnvironment.DomainWrapperClient.GetUserInfo(DomainWrapperClient.CredentialsConverter(req.Credentials), false, false, false);
-                if (channels.Contains(Subscription.Channel.Email) && string.IsNullOrEmpty(dwUser.Email))
+                if (channels.Contains(Subscription.Channel.Mail) && string.IsNullOrEmpty(dwUser.Email))
                 {
                     chEx = string.Format("SetSubscription: current user ({0}) has not email", principalState.Principal.Identity.Name);
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, chEx);
                     throw new Exception(chEx);
                 }
-                if (channels.Contains(Subscription.Channel.SMS) && string.IsNullOrEmpty(dwUser.Phone))
+                if (channels.Contains(Subscription.Channel.Sms) && string.IsNullOrEmpty(dwUser.Phone))
                 {
                     chEx = string.Format("SetSubscription: current user ({0}) has not phone", principalState.Principal.Identity.Name);
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, chEx);
@@ -226,7 +228,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                     DateTime currentUtcTime = DateTime.UtcNow;
                     // forUpdate is true because the row read here is then changed within the same
                     // transaction.
-                    Subscription sbs = await this.GetSubscription(courierStructuredStorageOperationContext, req.ProjectId, principalState.Principal.Id, forUpdate: true);
+                    Subscription sbs = await this.GetSubscription(courierStructuredStorageOperationContext, req.ProjectId, principalState.Principal.Id, fillDps: true);
                     if (sbs == null)
                     {
                         // A new subscription starts at version 1 and gets fresh alarm group and

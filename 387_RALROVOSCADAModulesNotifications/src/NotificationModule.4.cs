@@ -7,9 +7,6 @@ using System.Threading.Tasks;
 using RALROVO.Core.Access.Client;
 using RALROVO.Core2.Rest.RemoteData;
 using RALROVO.Core.RemoteAccess;
-using RALROVO.NetCore.SCADA.Modules.Notifications.Shared;
-using RALROVO.NetCore.SCADA.Modules.Notifications.Shared.Db;
-using RALROVO.NetCore.SCADA.Modules.Notifications.Shared.RemoteData;
 using RALROVO.SCADA.Modules.Notifications.Shared.Data;
 using RALROVO.SCADA.Modules.Notifications.Shared.RemoteData;
 using RALROVO.SCADA.Shared;
@@ -18,7 +15,6 @@ using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Events;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Plugins.Modules;
-using RALROVO.SCADA.Shared.Providers;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using RALROVO.SCADA.Shared.UserManagement;
 using Microsoft.Extensions.Logging;
@@ -40,7 +36,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                 // A missing envelope or a missing inner request is answered with InvalidData
                 // instead of an exception.
                 if (req == null || req.Request == null)
-                    return new ResponseV3<GetSubscriptionResponseV3>(new ResultV3(V3BaseResultCode.InvalidData, "Request or data is emty"));
+                    return new ResponseV3<GetSubscriptionResponseV3>(new ResultV3(V3BaseResultCode.InputError, "Request or data is emty"));
 
                 // The client echoes back the previous response's RequestState as the paging
                 // offset. A missing state starts at 0.
@@ -65,8 +61,8 @@ namespace RALROVO.SCADA.Modules.Notifications
 
                 // Subscriptions is used without a null check, so the shared handler must always
                 // return a list.
-                var notificationsResponseRaw = await GetSubscription_InternalShared(requestDataV2, context, serverEnvironment);
-                var notificationsResponseRes = new ResultV3(V3BaseResultCode.OK);
+                var notificationsResponseRaw = await GetSubscription(requestDataV2, serverEnvironment);
+                var notificationsResponseRes = new ResultV3(V3BaseResultCode.Ok);
                 var notificationsResponse = new GetSubscriptionResponseV3()
                 {
                     Count = notificationsResponseRaw.Subscriptions.Count,
@@ -101,7 +97,7 @@ namespace RALROVO.SCADA.Modules.Notifications
             async req =>
             {
                 if (req == null || req.Request == null)
-                    return new ResponseV3<SetSubscriptionResponseV3>(new ResultV3(V3BaseResultCode.InvalidData, "Request or data is emty"));
+                    return new ResponseV3<SetSubscriptionResponseV3>(new ResultV3(V3BaseResultCode.InputError, "Request or data is emty"));
 
                 var requestDataV2 = new SetSubscriptionRequest()
                 {
@@ -114,7 +110,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                 };
 
                 await SetSubscription_InternalShared(requestDataV2, context, serverEnvironment);
-                var result = new ResponseV3<SetSubscriptionResponseV3>(new ResultV3(V3BaseResultCode.OK), new SetSubscriptionResponseV3());
+                var result = new ResponseV3<SetSubscriptionResponseV3>(new ResultV3(V3BaseResultCode.Ok), new SetSubscriptionResponseV3());
                 return result;
 
             }
@@ -131,7 +127,7 @@ namespace RALROVO.SCADA.Modules.Notifications
             async req =>
             {
                 if (req == null || req.Request == null)
-                    return new ResponseV3<GetAlarmHistoryResponseV3>(new ResultV3(V3BaseResultCode.InvalidData, "Request or data is emty"));
+                    return new ResponseV3<GetAlarmHistoryResponseV3>(new ResultV3(V3BaseResultCode.InputError, "Request or data is emty"));
 
                 int offset = 0;
                 if (!string.IsNullOrEmpty(req.Segmentation?.RequestState))
@@ -152,7 +148,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                 };
 
                 var notificationsResponseRaw = await GetAlarmHistory_InternalShared(requestDataV2, context, serverEnvironment);
-                var notificationsResponseRes = new ResultV3(V3BaseResultCode.OK);
+                var notificationsResponseRes = new ResultV3(V3BaseResultCode.Ok);
                 var notificationsResponse = new GetAlarmHistoryResponseV3()
                 {
                     Count = notificationsResponseRaw.Incidents?.Sum(x => x.IncidentData?.Count() ?? 0),

@@ -30,6 +30,13 @@ namespace RALROVO.SCADA.Modules.Notifications {
         /// credentials even when the reply is an error, and ServerCredentials.Empty if the request
         /// type is rejected.
         /// </summary>
+        /// <summary>The request handler under the name and argument order the module's operations call it.</summary>
+        private Task<ServerCredentials> TreatRequest<TReq, TResp>(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment,
+            Func<TReq, OperationContext, Task<TResp>> methodToProccess) where TReq : class where TResp : class, new()
+        {
+            return SetOperationCtx(context, requestStream, methodToProccess, responseStream, serverEnvironment);
+        }
+
         private async Task<ServerCredentials> SetOperationCtx<TReq, TResp>(OperationContext context, Stream streamRequest, Func<TReq, OperationContext, Task<TResp>> methodToProccess, Stream streamResponse, IServerEnvironment serverEnvironment) where TReq : class where TResp : class, new() {
             string format = WebServerUtilities.GetQueryParameter(context, "format");
             // The check is case-sensitive, so only the exact value "xml" selects XML. Any other
@@ -154,7 +161,7 @@ namespace RALROVO.SCADA.Modules.Notifications {
             AlarmOperations alarmOperations = new AlarmOperations(req.ProjectId);
 
             foreach (var item in req.Requests) {
-                alarmOperations.Operations.Add(new AlarmOperationItem(item.DataPointId, item.AlarmOperation));
+                alarmOperations.Operations.Add(new AlarmOperationItem(item.DataPointId, (AlarmOperation)item.AlarmOperation));
             }
 
             var resultOfAlarmsOperations = await serverEnvironment.NotificationAccessor.UploadAlarmOperations(new RALROVO.Core.Access.Client.ServerCredentials(authToken_Impersonated), alarmOperations);
@@ -182,7 +189,7 @@ namespace RALROVO.SCADA.Modules.Notifications {
             // Pages are fetched until NextOffset turns negative. If the first page already returns
             // a negative offset, only that one page is read.
             while (offset >= 0) {
-                ProjectByPartsResult resultItem = serverEnvironment.NotificationAccessor.GetProjectDataByParts(req.ProjectId, null, GetProjectByPartsRequest.PartType.Trees, offset, int.MaxValue, req.TreeId, null);
+                ProjectByPartsResult resultItem = serverEnvironment.NotificationAccessor.GetProjectDataByParts(req.ProjectId, null, GetProjectByPartsRequest.PartType.DataTrees, offset, int.MaxValue, req.TreeId, null);
 
                 allTreeAndDpsContainer.AddRange(resultItem.TreeAndDpDescriptors);
 
@@ -244,7 +251,7 @@ namespace RALROVO.SCADA.Modules.Notifications {
                 List<string> dpName_Negative = new List<string>();
 
                 foreach (ResolveProjectPathsToAlarmDpsRequestItem i in dpPathsItem.Items.Where(delegate (ResolveProjectPathsToAlarmDpsRequestItem i) {
-                    return i.PathType == NotificationsPathType.DpPath;
+                    return i.PathType == NotificationsPathType.GroupPath;
                 })) {
                     // The split happens after prepare, so only unescaped slashes separate
                     // segments. Example: "a\/b/c" gives the two segments "a\/b" and "c". Each
@@ -267,7 +274,7 @@ namespace RALROVO.SCADA.Modules.Notifications {
                 }
 
                 foreach (ResolveProjectPathsToAlarmDpsRequestItem i in dpPathsItem.Items.Where(delegate (ResolveProjectPathsToAlarmDpsRequestItem i) {
-                    return i.PathType == NotificationsPathType.DpGroupName;
+                    return i.PathType == NotificationsPathType.GroupSimpleName;
                 })) {
 
                     if (i.IsNegation) {
@@ -279,7 +286,7 @@ namespace RALROVO.SCADA.Modules.Notifications {
                 }
 
                 foreach (ResolveProjectPathsToAlarmDpsRequestItem i in dpPathsItem.Items.Where(delegate (ResolveProjectPathsToAlarmDpsRequestItem i) {
-                    return i.PathType == NotificationsPathType.DpName;
+                    return i.PathType == NotificationsPathType.DataPointName;
                 })) {
                     if (i.IsNegation) {
                         dpName_Negative.Add(normalizeRequestedStringToRegexp(i.Path));

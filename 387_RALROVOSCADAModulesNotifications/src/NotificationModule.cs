@@ -1,31 +1,18 @@
 using RALROVO.AlarmServer2.ServerAccess;
 using RALROVO.AlarmServer2.Shared.Api;
-using RALROVO.AlarmServer2.Shared.Structure;
-using RALROVO.AlarmServer2.Shared.StructureNt;
 using RALROVO.Core.Access.Client;
 using RALROVO.Core.Access.Control;
 using RALROVO.Core.Access.Server;
-using RALROVO.Core.Access.Shared.Data;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Persistence.Serialization;
-using RALROVO.Core.Persistence.Soap;
-using RALROVO.ScadaService.Shared.Api;
 using RALROVO.Service.Shared;
 using RALROVO.SCADA.Modules.Notifications.Data;
-using RALROVO.SCADA.Modules.Notifications.Resources.Texts;
 using RALROVO.SCADA.Modules.Notifications.Service;
 using RALROVO.SCADA.Modules.Notifications.Shared.Data;
 using RALROVO.SCADA.Modules.Notifications.Shared.RemoteData;
-using RALROVO.SCADA.NotificationLibrary;
-using RALROVO.SCADA.NotificationLibrary.Data;
-using RALROVO.SCADA.NotificationLibrary.Data.Configuration;
-using RALROVO.SCADA.NotificationLibrary.Erm_Emails;
-using RALROVO.SCADA.NotificationLibrary.Exceptions;
 using RALROVO.SCADA.Shared;
 using RALROVO.SCADA.Shared.Alarms;
 using RALROVO.SCADA.Shared.Data;
-using RALROVO.SCADA.Shared.Modules.DeviceTracing;
-using RALROVO.SCADA.Shared.Modules.Notifications;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Plugins.Modules;
 using RALROVO.SCADA.Shared.RemoteAccess;
@@ -39,6 +26,7 @@ using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
 
+using NotificationsAlarmState = RALROVO.SCADA.Modules.Notifications.Shared.Data.NotificationsAlarmState;
 namespace RALROVO.SCADA.Modules.Notifications
 {
     public partial class NotificationModule : SystemModule, IAlarmHistoryProvider
@@ -185,9 +173,9 @@ namespace RALROVO.SCADA.Modules.Notifications
         private static AlarmState ConvertAlarmState(NotificationsAlarmState alarmState)
         {
             AlarmState result = default;
-            if (alarmState.HasFlag(NotificationsAlarmState.Recognized))
+            if (alarmState.HasFlag(NotificationsAlarmState.Memory))
             {
-                result |= AlarmState.Recognized;
+                result |= AlarmState.Memory;
             }
 
             if (alarmState.HasFlag(NotificationsAlarmState.Active))
@@ -197,7 +185,7 @@ namespace RALROVO.SCADA.Modules.Notifications
 
             if (alarmState.HasFlag(NotificationsAlarmState.Acknowledged))
             {
-                result |= AlarmState.Saved;
+                result |= AlarmState.Acknowledged;
             }
 
             return result;
@@ -280,10 +268,10 @@ namespace RALROVO.SCADA.Modules.Notifications
                     var groupByProjects = newVersionRequestItems.Where(where => where.ProjectId != Guid.Empty).GroupBy(group_p => group_p.ProjectId);
                     foreach (var reqForProject in groupByProjects)
                     {
-                        var reqForSubscriptions = reqForProject.Where(a => String.Equals(a.NewVersionInfoItemType, "subscriptions", StringComparison.OrdinalIgnoreCase));
+                        var reqForSubscriptions = reqForProject.Where(a => String.Equals(a.ItemType, "subscriptions", StringComparison.OrdinalIgnoreCase));
                         if (reqForSubscriptions.Count() > 0)
                         {
-                            Subscription subscription = await GetSubscription(operationContext, reqForProject.Key, principalState.Principal.Id, true);
+                            RALROVO.SCADA.Modules.Notifications.Shared.Data.Subscription subscription = await GetSubscription(operationContext, reqForProject.Key.GetValueOrDefault(), principalState.Principal.Id, true);
 
                             Boolean changed = false;
                             // A missing subscription is reported as unchanged.
@@ -328,7 +316,7 @@ namespace RALROVO.SCADA.Modules.Notifications
 
             // Storage errors are returned in results instead of thrown, so callers must check
             // returned data.
-            m_StructuredStorageClientFacade = serverEnvironment.Storage.InitStructuredStorage(CreateSchema(), SSErrorHandling.ReturnInsteadOfThrow);
+            m_StructuredStorageClientFacade = serverEnvironment.Storage.InitStructuredStorage(CreateSchema(), SSErrorHandling.HandledByClient);
             // No cancellation token is used, so storage operations and the history manager run
             // without cancellation.
             m_CancellationToken = null;

@@ -146,7 +146,7 @@ namespace RALROVO.SCADA.Modules.Notifications
 
                 // Data point rows are written after the parent row because they need its generated
                 // Id as SubscriptionId.
-                await InsertSubscriptionDps(operationContext, subscription.Dps, subscription.Id);
+                await StoreStatisticsIds(operationContext, subscription.Id, subscription.Dps);
             }
         }
 
@@ -193,7 +193,7 @@ namespace RALROVO.SCADA.Modules.Notifications
 
                 if (dpsToInsert.Count() > 0)
                 {
-                    await InsertSubscriptionDps(operationContext, dpsToInsert, subscription.Id);
+                    await StoreStatisticsIds(operationContext, subscription.Id, dpsToInsert);
                 }
 
                 // After the store is updated, the in-memory list is brought in line with it:
@@ -252,15 +252,15 @@ namespace RALROVO.SCADA.Modules.Notifications
             const uint schemaVersion = 3;
 
             SSTableDef tableSubscription = new SSTableDef("Subscription")
-                .AddColumn("Id", SSColumnType.AutoinkIncrement)
+                .AddColumn("Id", SSColumnType.AutoIncrementedPrimaryKeyInt64)
                 .AddColumn("ProjectId", SSColumnType.Guid)
                 .AddColumn("UserId", SSColumnType.Guid)
-                .AddColumn("UserFullName", SSColumnType.String)
-                .AddColumn("SendOnTermination", SSColumnType.Bool)
+                .AddColumn("UserFullName", SSColumnType.ShortString)
+                .AddColumn("SendOnTermination", SSColumnType.Boolean)
                 .AddColumn("Created", SSColumnType.DateTime)
                 .AddColumn("LastUpdate", SSColumnType.DateTime)
                 .AddColumn("Version", SSColumnType.Int32)
-                .AddColumn("Channels", SSColumnType.String)
+                .AddColumn("Channels", SSColumnType.ShortString)
                 .AddColumn("AlarmGroupId", SSColumnType.Guid)
                 .AddColumn("AlarmGroupVersion", SSColumnType.Int32)
                 .AddColumn("AlarmGroupGraphId", SSColumnType.Guid)
@@ -269,14 +269,14 @@ namespace RALROVO.SCADA.Modules.Notifications
                 .AddIndex(true, "ProjectId", "UserId");
 
             SSTableDef tableSubscriptionDp = new SSTableDef("SubscriptionDp")
-                .AddColumn("Id", SSColumnType.AutoinkIncrement)
+                .AddColumn("Id", SSColumnType.AutoIncrementedPrimaryKeyInt64)
                 .AddColumn("SubscriptionId", SSColumnType.Int32)
                 .AddColumn("DpId", SSColumnType.Guid)
 
                 .AddIndex(false, "SubscriptionId");
 
             SSTableDef tAlarmHistoryIncident = new SSTableDef("AlarmHistoryIncident")
-                .AddColumn("Id", SSColumnType.AutoinkIncrement)
+                .AddColumn("Id", SSColumnType.AutoIncrementedPrimaryKeyInt64)
                 .AddColumn("State", SSColumnType.Int32)
                 .AddColumn("IncidentId", SSColumnType.Guid)
                 .AddColumn("ProjectId", SSColumnType.Guid)
@@ -291,17 +291,17 @@ namespace RALROVO.SCADA.Modules.Notifications
             // Each data row points to its incident through the Incident column, which holds the
             // AlarmHistoryIncident auto-increment Id.
             SSTableDef tAlarmHistoryIncidentData = new SSTableDef("AlarmHistoryIncidentData")
-                .AddColumn("Id", SSColumnType.AutoinkIncrement)
+                .AddColumn("Id", SSColumnType.AutoIncrementedPrimaryKeyInt64)
                 .AddColumn("Incident", SSColumnType.Int32)
-                .AddColumn("PointState", SSColumnType.String)
+                .AddColumn("PointState", SSColumnType.ShortString)
                 .AddColumn("StoredTime", SSColumnType.DateTime)
                 .AddColumn("PointStateSys", SSColumnType.Int32)
-                .AddColumn("User", SSColumnType.String)
-                .AddColumn("Importance", SSColumnType.Int16)
+                .AddColumn("User", SSColumnType.ShortString)
+                .AddColumn("Importance", SSColumnType.Int32)
                 .AddColumn("OccurredTime", SSColumnType.DateTime)
                 .AddColumn("AcknowledgedTime", SSColumnType.DateTime)
                 .AddColumn("MemoryAppearedTime", SSColumnType.DateTime)
-                .AddColumn("LogLine", SSColumnType.Text)
+                .AddColumn("LogLine", SSColumnType.LongString)
 
                 .AddIndex(false, "Incident");
 
@@ -334,7 +334,7 @@ namespace RALROVO.SCADA.Modules.Notifications
 
                 if (req == null || req.Request == null)
                 {
-                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.InvalidRequest, "Request or data is emty"));
+                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.InputError, "Request or data is emty"));
                 }
 
                 GlobalResponse<RALROVO.DomainWrapper.Client.DomainWrapperClient.Ds2SetDeviceResponse> ds2Response;
@@ -350,28 +350,28 @@ namespace RALROVO.SCADA.Modules.Notifications
                 {
                     string msg = $"SetDevice: DomainWrapperClient.Ds2SetDevice return emty response, user={principalState.Principal.Identity.Name}";
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, msg);
-                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.CommonError, msg));
+                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.InternalError, msg));
                 }
 
                 // A password-change result is reported to the client as its own code and logged as
                 // a warning, not as a common error.
-                if (ds2Response.Result.Code == (int)DomainWrapperResultCode.PasswordChange)
+                if (ds2Response.Result.Code == (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.CHANGE_AFTER_1ST_LOGIN)
                 {
                     string msg = $"SetDevice: Use has to change his password: {principalState.Principal.Identity.Name}";
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Warning, 0, msg);
-                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.PasswordChangeRequired));
+                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.ChangePwdFirst));
                 }
 
                 // Any other non-OK code is passed back as CommonError with the domain wrapper
                 // result in the message.
-                if (ds2Response.Result.Code != (int)DomainWrapperResultCode.OK)
+                if (ds2Response.Result.Code != (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK)
                 {
                     string msg = $"SetDevice: Domain wrapper client return error code: {ds2Response.Result}";
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, msg);
-                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.CommonError, msg));
+                    return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.InternalError, msg));
                 }
 
-                return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.Success));
+                return new ResponseV3<SetDeviceResponseV3>(new ResultV3(V3BaseResultCode.Ok));
 
             }, serverEnvironment.TreatRequestLoggingConfig, m_Logger, true);
         }
@@ -388,7 +388,7 @@ namespace RALROVO.SCADA.Modules.Notifications
 
                 if (req == null || req.Request == null)
                 {
-                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.InvalidRequest, "Request or data is emty"));
+                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.InputError, "Request or data is emty"));
                 }
 
                 GlobalResponse<RALROVO.DomainWrapper.Client.DomainWrapperClient.Ds2RemoveDeviceResponse> ds2Response;
@@ -402,26 +402,26 @@ namespace RALROVO.SCADA.Modules.Notifications
                 {
                     string msg = $"RemoveDevice: DomainWrapperClient.Ds2RemoveDevice return emty response, user={principalState.Principal.Identity.Name}";
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, msg);
-                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.CommonError, msg));
+                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.InternalError, msg));
                 }
 
                 // A password-change result is mapped to PasswordChangeRequired, so the client can
                 // prompt the user instead of showing a failure.
-                if (ds2Response.Result.Code == (int)DomainWrapperResultCode.PasswordChange)
+                if (ds2Response.Result.Code == (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.CHANGE_AFTER_1ST_LOGIN)
                 {
                     string msg = $"RemoveDevice: Use has to change his password: {principalState.Principal.Identity.Name}";
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Warning, 0, msg);
-                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.PasswordChangeRequired));
+                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.ChangePwdFirst));
                 }
 
-                if (ds2Response.Result.Code != (int)DomainWrapperResultCode.OK)
+                if (ds2Response.Result.Code != (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK)
                 {
                     string msg = $"RemoveDevice: Domain wrapper client return error code: {ds2Response.Result}";
                     ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, msg);
-                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.CommonError, msg));
+                    return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.InternalError, msg));
                 }
 
-                return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.Success));
+                return new ResponseV3<RemoveDeviceResponseV3>(new ResultV3(V3BaseResultCode.Ok));
 
             }, serverEnvironment.TreatRequestLoggingConfig, m_Logger, true);
         }

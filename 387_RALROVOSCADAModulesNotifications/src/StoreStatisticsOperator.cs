@@ -44,26 +44,26 @@ namespace RALROVO.SCADA.Modules.Notifications
                 // Overall metrics come first; each call adds 1 to the count and per-minute rate
                 // and its duration to the max and average.
                 statMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath,
-                    1, MessageOperation.SumData));
+                    1, MessageOperation.INCREMENT));
                 statMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath,
-                    1, MessageOperation.AverageDataPerMinute));
+                    1, MessageOperation.RATE));
                 statMessage.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath,
-                    elapsedMilliseconds, MessageOperation.MaximumData));
+                    elapsedMilliseconds, MessageOperation.MAX));
                 statMessage.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath,
-                    elapsedMilliseconds, MessageOperation.AverageData));
+                    elapsedMilliseconds, MessageOperation.RATE_AVERAGE));
                 // The same four metrics are repeated per method under "<path>_<method>", e.g.
                 // ".../strStorageCallmaxRequestTime_Save"; an empty name reports only overall
                 // figures.
                 if (!string.IsNullOrEmpty(m_MethodName))
                 {
                     statMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath + "_" + m_MethodName,
-                            1, MessageOperation.SumData));
+                            1, MessageOperation.INCREMENT));
                     statMessage.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath + "_" + m_MethodName,
-                        1, MessageOperation.AverageDataPerMinute));
+                        1, MessageOperation.RATE));
                     statMessage.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath + "_" + m_MethodName,
-                        elapsedMilliseconds, MessageOperation.MaximumData));
+                        elapsedMilliseconds, MessageOperation.MAX));
                     statMessage.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath + "_" + m_MethodName,
-                        elapsedMilliseconds, MessageOperation.AverageData));
+                        elapsedMilliseconds, MessageOperation.RATE_AVERAGE));
                 }
                 // Context data is optional and copied into each message as it stands at Dispose
                 // time.

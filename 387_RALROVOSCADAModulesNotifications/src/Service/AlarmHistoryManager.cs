@@ -10,7 +10,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
     using System.Threading.Tasks;
     using RALROVO.StructuredStorage.Shared;
     using RALROVO.SCADA.Modules.Notifications.Shared.RemoteData;
-    using RALROVO.SCADA.Backend.Interface;
+    using NotificationsAlarmState = RALROVO.SCADA.Modules.Notifications.Shared.Data.NotificationsAlarmState;
     using RALROVO.SCADA.Shared;
     using RALROVO.SCADA.Shared.Data;
     #endregion
@@ -168,7 +168,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                     projectFilter.Add(project.Id, null);
                     // No time window, offset or count, so every Created incident of the project is
                     // read.
-                    IEnumerable<NotificationsAlarmHistoryIncident> list = this.GetIncidents(null, NotificationsAlarmHistoryIncidentState.Created, projectFilter, null, null, null, null, true).Result;
+                    IEnumerable<NotificationsAlarmHistoryIncident> list = this.GetIncidents(null, NotificationsAlarmHistoryIncidentState.Opened, projectFilter, null, null, null, null, true).Result;
                     foreach (NotificationsAlarmHistoryIncident inc in list)
                     {
                         if (!m_NotificationsAlarmHistoryIncidents.ContainsKey(inc.ProjectId))
@@ -357,7 +357,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                                         IncidentId = incData.IncidentId,
                                         PointId = dpIdWithValues.Key,
                                         ProjectId = projectIdWithValues.Key,
-                                        State = NotificationsAlarmHistoryIncidentState.Created,
+                                        State = NotificationsAlarmHistoryIncidentState.Opened,
                                         Start = incData.StoredTime
                                     };
 
@@ -577,23 +577,23 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
         {
             NotificationsAlarmState result = default(NotificationsAlarmState);
             Boolean isNormal = false;
-            if (alarmState.HasFlag(AlarmState.Disabled))
+            if (alarmState.HasFlag(AlarmState.Memory))
             {
-                result |= NotificationsAlarmState.Disabled;
+                result |= NotificationsAlarmState.Memory;
                 isNormal = true;
             }
-            if (alarmState.HasFlag(AlarmState.Alarmed))
+            if (alarmState.HasFlag(AlarmState.Active))
             {
-                result |= NotificationsAlarmState.Alarmed;
+                result |= NotificationsAlarmState.Active;
                 isNormal = true;
             }
-            if (alarmState.HasFlag(AlarmState.Blocked))
+            if (alarmState.HasFlag(AlarmState.Acknowledged))
             {
-                result |= NotificationsAlarmState.Blocked;
+                result |= NotificationsAlarmState.Acknowledged;
             }
-            if (!isNormal && alarmState.HasFlag(AlarmState.Normal))
+            if (!isNormal && alarmState.HasFlag(AlarmState.Ok))
             {
-                result |= NotificationsAlarmState.Normal;
+                result |= NotificationsAlarmState.Ok;
             }
             return result;
         }
@@ -683,7 +683,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                         if (changedFrom != null && changedTo == null)
                         {
                             filterList.Add(SSFilter.Or(SSFilter.GTE("End", changedFrom.Value),
-                                                       SSFilter.EQ("State", (Int32)NotificationsAlarmHistoryIncidentState.Created)));
+                                                       SSFilter.EQ("State", (Int32)NotificationsAlarmHistoryIncidentState.Opened)));
                         }
                         else if (changedFrom == null && changedTo != null)
                         {

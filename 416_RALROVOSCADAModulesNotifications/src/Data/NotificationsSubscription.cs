@@ -72,7 +72,9 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.Data
         {
             Mail = 0,
             Push = 1,
-            Sms = 2
+            Sms = 2,
+            // no channel: what an empty channel list is stored as (387 reads it back)
+            None = -1
         }
 	}
 
