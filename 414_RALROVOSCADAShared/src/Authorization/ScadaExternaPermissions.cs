@@ -84,5 +84,14 @@ namespace RALROVO.SCADA.Shared.Authorization
 		ChartView, ChartViewRestricted,
 		ChartEdit, ChartEditRestricted,
 		ChartCustomSettings, ChartCustomSettingsRestricted,
+
+		// the schema module's keys (325): the domain's permission keys of these names give the
+		// schema rights over one's own schemas and over others'
+		VIEW_SCHEMA_MY,
+		VIEW_SCHEMA_OTHERS,
+		EDIT_SCHEMA_MY,
+		EDIT_SCHEMA_OTHERS,
+		DELETE_SCHEMA_MY,
+		DELETE_SCHEMA_OTHERS,
 	}
 }
