@@ -21,7 +21,6 @@ using RALROVO.SharkPLC.Configuration.Device;
 using RALROVO.SharkPLC.Configuration.EthernetIp;
 using RALROVO.SharkPLC.Configuration.Profibus;
 using RALROVO.SharkPLC.Configuration.Profinet;
-using RALROVO.SharkPLC.Drivers;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Eni;
 using RALROVO.SharkPLC.ExecutableImage.Interface.Bmp;

@@ -19,7 +19,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Menu;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Views;
 using RALROVO.SharkPLC.IDE.View.Dialog;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.Dialog;

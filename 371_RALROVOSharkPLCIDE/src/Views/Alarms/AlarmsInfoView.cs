@@ -7,11 +7,12 @@ using RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel;
 using RALROVO.SharkPLC.IDE.Views.ControllerState;
 using System;
 using System.Linq;
-using CodeModel = RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using AlarmModelState = RALROVO.JalmeDor.RT2Com.Shared.SscpAlarmStateType;
 
 namespace RALROVO.SharkPLC.IDE.Views.Alarms
 {
+    // inside the namespace: the namespace RALROVO.SharkPLC.IDE.Views.CodeModel would hide a file-level alias
+    using CodeModel = RALROVO.SharkPLC.IDE.Definitions.CodeModel;
     /// <summary>
     /// Pairs a raw alarm state number with its translated label. The five known states are shared
     /// instances, and equality and hashing go by Value only. Because of that, an "Unknown" wrapper

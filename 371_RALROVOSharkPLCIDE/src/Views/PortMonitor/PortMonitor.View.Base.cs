@@ -17,7 +17,6 @@ using RALROVO.Core.Logging;
 using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.Core.Nt;
-using RALROVO.SharkPLC.IDE.Core.Constructs.BrowsingModel.PLCBrowserModel;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;

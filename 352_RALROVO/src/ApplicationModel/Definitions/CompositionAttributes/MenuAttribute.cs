@@ -17,6 +17,12 @@ namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
         {
         }
 
+        public MenuAttribute(MenuType menuType)
+            : this()
+        {
+            MenuType = menuType;
+        }
+
         public MenuType MenuType { get; set; }
     }
 }
