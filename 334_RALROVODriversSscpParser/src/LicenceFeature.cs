@@ -10,6 +10,9 @@ namespace RALROVO.Drivers.SscpParser
         /// </summary>
         None = 0,
         Mqtt = 1,
-        Iec_60870_5_104 = 2
+        Iec_60870_5_104 = 2,
+        // issue 27: the names 371's licence-feature state reads
+        MQTT = Mqtt,
+        IEC104 = Iec_60870_5_104
     }
 }

@@ -101,6 +101,23 @@ namespace RALROVO.Drivers.SscpParser
         Async                       = 0x0011d,
 
         BusError                    = 0x00120,
+
+        // issue 27: the debug engine's (371) names. Those a caller pairs with a code above join it: no error, the
+        // device's wrong state and not-logged-in answers, no response in time. The codes its tasks set themselves are
+        // client-side ones like InternalError (no device sends them), the next free values; the device answers no part
+        // shows (a batched read's invalid range, a server yielding mastership it already holds) get new values that no
+        // answer above gives
+        NoErrors                    = NoError,
+        RALROVO_SSCP_RSP_SUCCESS    = NoError,
+        SSCP_STATUS_WRONG_STATE     = InvalidState,
+        SSCP_STATUS_NOT_LOGGED_IN   = NotLogged,
+        SSCP_COMM_ERROR_RESPONSE_TIMEOUT = NoResponse,
+        ImageIncompatible           = 0x0000d,
+        TaskParameterMissing        = 0x0000e,
+        CpuNotStopped               = 0x0000f,
+        CommandNotSupported         = 0x00010,
+        InvalidRangeInParameterAccessMessage = 0x00122,
+        SSCP_COMM_ERROR_SERVER_CSB_YIELD_MASTERSHIP_ALREADY_SERVER_STATE = 0x00123,
     };
 
     /// <summary>
@@ -143,7 +160,17 @@ namespace RALROVO.Drivers.SscpParser
         Break               = 6,
         GetStack            = 7,
         Halt                = 8,
-        ResumeNormalTasks   = 9
+        ResumeNormalTasks   = 9,
+        // issue 27: the names the debug engine (371) sends, joined to the commands above by the IDE command that sends
+        // each: Step Into a step, Step Over a single step over calls, Step Out a resume until the return, Continue a run,
+        // Resume Normal Tasks a pause resume; Break pauses all (halt) and then the execution (break)
+        DEBUG_EXEC_STEP     = StepInto,
+        DEBUG_EXEC_SSTEP    = StepOver,
+        DEBUG_EXEC_RESUME   = RunUntilReturn,
+        DEBUG_EXEC_CONTINUE = Run,
+        PAUSE_RESUME        = ResumeNormalTasks,
+        PAUSE_ALL           = Halt,
+        PAUSE_EXEC_PERM     = Break,
     };
 
     public enum GetStacksError
@@ -215,6 +242,21 @@ namespace RALROVO.Drivers.SscpParser
         WaitingForDebugger              = 0x09,
         PreparedForStart                = 0x0a,
         LoadingImage                    = 0x0b,
+        // issue 27: the debug engine's (371) names: those its waits pair with a state above join it (a start waits for
+        // RUN, a commissioning start for COMM, a prepare-only start for POST_LOAD; a stop for STOP; loading; a task
+        // paused at a breakpoint waits for the debugger); the others (a dropped start, a step, no state read) get
+        // new values that no device state above gives
+        RUN                             = RunningNormalTasks,
+        Running                         = RunningNormalTasks,
+        STOP                            = Stopped,
+        COMM                            = Commissioning,
+        POST_LOAD                       = PreparedForStart,
+        LOAD                            = LoadingImage,
+        PAUSE                           = WaitingForDebugger,
+        ES_Paused                       = WaitingForDebugger,
+        DROP                            = 0x0c,
+        ES_Step                         = 0x0d,
+        Unknown                         = 0xff,
     };
 
     public enum StackType : byte
@@ -268,7 +310,15 @@ namespace RALROVO.Drivers.SscpParser
     {
         Opening,
         Closing,
-        Value
+        Value,
+        // issue 27: the names of 371's port monitor: a structure's open and close tags, a value tag (a fixed numeric
+        // one), and the read and write request tags (new values)
+        Open = Opening,
+        Close = Closing,
+        Fixed = Value,
+        IntegralNumeric = Value,
+        ReadRequest = 3,
+        WriteRequest = 4,
     };
 
     public enum TimeSetupCommand
@@ -384,6 +434,9 @@ namespace RALROVO.Drivers.SscpParser
         SD = 2,
         InternalSDUnavail = 3,
         NotAvailable = 4,
+        // issue 27: the names 371's TorsaRix service model reads
+        SDCard = SD,
+        InternalNoSD = InternalSDUnavail,
     };
 
     public enum StatisticsBlockType
@@ -445,6 +498,18 @@ namespace RALROVO.Drivers.SscpParser
         StartDisabledBySwitch       = 32,
         InvalidImageVersion         = 33,
         NoMemoryForImage            = 34,
+        // issue 27: the debug engine's (371) names: a plain run is the full run, commissioning and prepare-only the
+        // modes above; the failed starts are reasons a run did not start (from 32 up); the stop's idle, the
+        // upload's init and the local (no state read) mode get new values
+        Run                         = FullRun,
+        M_COMMISIONING              = Commissioning,
+        M_PREPARE_ONLY              = PrepareOnly,
+        Idle                        = 6,
+        Init                        = 7,
+        Local                       = 8,
+        M_ERROR                     = 35,
+        M_ERROR_COMMISIONING        = 36,
+        M_ERROR_PREPARE_ONLY        = 37,
     };
 
     public enum DeviceClass
@@ -510,7 +575,12 @@ namespace RALROVO.Drivers.SscpParser
         TaskIdPresent                       = 0x10,
         WriteLargeData                      = 0x20,
         UseVmUid                            = 0x40,
-        UseOffsetAndLength                  = 0x80
+        UseOffsetAndLength                  = 0x80,
+
+        // issue 27: the two steps of the debug engine's variable upload (371), sent together in one write: no bit is
+        // left for them and nothing reads them, so they add nothing to the plain write
+        Step0                               = GetAllValues,
+        Step1                               = GetAllValues
     };
 
     public enum LicenseStatus
@@ -521,6 +591,13 @@ namespace RALROVO.Drivers.SscpParser
         Expired         = 3,
         Invalid         = 4,
         WrongProduct    = 5,
-        WrongHw         = 6
+        WrongHw         = 6,
+        // issue 27: the names 371's controller state shows (its labels pair them)
+        OK              = Ok,
+        EXPIRED         = Expired,
+        NOT_ENTERED     = NotLicensed,
+        INVALID_KEY     = Invalid,
+        NOT_FOR_PRODUCT = WrongProduct,
+        NOT_FOR_HOST    = WrongHw,
     };
 }

@@ -41,6 +41,13 @@ namespace RALROVO.SharkPLC.ImageParser
 		/// </summary>
 		Anonymous         = 1 << 16,
 		ResourceMajor     = 1 << 17,
-		fbinstance        = 1 << 18
+		fbinstance        = 1 << 18,
+
+		/// <summary>
+		/// issue 27: the variables the debug engine's retrieval (371) skips besides internal ones: a local
+		/// one (the compiler's temporary variable bit, 6) and one marked as not written (a bit chosen free here).
+		/// </summary>
+		Local             = 1 << 6,
+		NotWritten        = 1 << 19
 	}
 }

@@ -39,6 +39,15 @@ namespace RALROVO.Core.Utility
             return DoPropertyChange(ref field, propertyName, value);
         }
 
+        /// <summary>
+        /// As ChangeProperty, under this name (371's state models: DoPropertyChange(ref m_Field, value)). The
+        /// unused last parameter keeps a call with three arguments of a string property on the form above.
+        /// </summary>
+        protected bool DoPropertyChange<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null, bool callerNamed = true)
+        {
+            return DoPropertyChange(ref field, propertyName, value);
+        }
+
         /// <summary>As above, the property named by the expression (() =&gt; Property).</summary>
         protected bool DoPropertyChange<T>(ref T field, Expression<Func<T>> property, T value)
         {

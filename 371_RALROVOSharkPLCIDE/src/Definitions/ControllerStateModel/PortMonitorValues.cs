@@ -83,6 +83,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
 
             }
         }
+
+        /// <summary>
+        /// issue 27 (the interface's member never came): takes over the alarm tree of another model.
+        /// </summary>
+        public bool Update(AlarmsModel source)
+        {
+            return source != null && RALROVO.Core.Utility.Updater.UpdateList(m_Alarms, source.Alarms, null);
+        }
     }
 
     public class AlarmPointModel : RALROVO.Core.Utility.PropertyChangedNotifierBase, IAlarmInfoItem

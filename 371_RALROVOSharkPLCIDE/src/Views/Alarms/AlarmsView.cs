@@ -51,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
             ViewsManager.RegisterView<AlarmPathModel, AlarmPathInfoView>("info", null);
             ViewsManager.RegisterView<AlarmPointModel, AlarmPointInfoView>("info", null);
         }
-        private volatile Lookup.LookupBase m_Lookup;
+        private volatile RALROVO.ApplicationModel.Lookup.LookupBase m_Lookup;
 
         public bool IsLocked => false;
         public bool HasChange => false;

@@ -176,6 +176,15 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // with the user settings); its other names (NoUidChange, WideColumn…) have no bit left and nothing reads them
         Available = CategoryNormal,
         Changeable = Serializable,
+        // issue 27 (371): the debug engine's runtime values (channel, state, alarms, stamps, port-monitor settings)
+        // are not saved: the local category; its NonRuntime, RuntimeReadOnly and Parcel name no bit that any code
+        // reads (no bit is left): declared empty, granting nothing
+        NotSerialized = CategoryLocal,
+        NonSerialized = CategoryLocal,
+        DoNotSave = CategoryLocal,
+        NonRuntime = Empty,
+        RuntimeReadOnly = Empty,
+        Parcel = Empty,
 
     }
 }

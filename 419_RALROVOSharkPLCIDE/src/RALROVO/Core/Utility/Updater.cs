@@ -16,6 +16,15 @@ namespace RALROVO.Core.Utility
         /// list's end), else the new item itself; slots past the new items are removed.
         /// True when the list changed.
         /// </summary>
+        /// <summary>
+        /// issue 27 (371's controller-state models): brings the target to the source through the target's own
+        /// IUpdatable&lt;T&gt;; true when it took the source.
+        /// </summary>
+        public static bool Update<T>(T target, T source) where T : class
+        {
+            return ((IUpdatable<T>)target).Update(source);
+        }
+
         public static bool UpdateList<T>(this IList<T> list, IEnumerable<T> newItems, Func<T, T, T> update)
         {
             var items = (newItems ?? Enumerable.Empty<T>()).ToArray();
