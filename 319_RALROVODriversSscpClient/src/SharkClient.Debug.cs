@@ -31,7 +31,7 @@ namespace RALROVO.Drivers.SscpClient
     }
 
     // issue 27: the requests of the IDE's debug engine (371), written from its callers over 334's messages: the start
-    // and stop of the PLC application (system commands), the debugger's commands, reads and writes of variables split
+    // and stop of the PLC application (system commands), the debugger's and alarms' commands, reads and writes of variables split
     // to the device's data size with their progress, and the project status from what the login answered.
     public abstract partial class SharkClient<T>
     {
@@ -77,6 +77,18 @@ namespace RALROVO.Drivers.SscpClient
             {
                 var parser = Exchange(header, p => p.CreateDebugCommandMessage(m_DataBuffer, 0, command, taskMask, nextUid, nextOffset));
                 return parser.ProcessDebugCommandMessage(m_DataBuffer, 0);
+            }
+        }
+
+        /// <summary>
+        /// Acknowledges or resets alarms (the variable and offset of each), in the name of the client.
+        /// </summary>
+        public bool AlarmCommand(T header, IEnumerable<AlarmCommandDefinition> alarms, string clientIdentification, string note)
+        {
+            lock (m_Lock)
+            {
+                var parser = Exchange(header, p => p.CreateAlarmCommandMessage(m_DataBuffer, 0, ValueTransferFlags.GetAllValues, alarms, clientIdentification, note));
+                return parser.ProcessAlarmCommand(m_DataBuffer, 0);
             }
         }
 

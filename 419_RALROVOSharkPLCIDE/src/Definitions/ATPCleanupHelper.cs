@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         /// class has been touched. The field holds the subscription for the lifetime of the
         /// process.
         /// </summary>
-        private static readonly IDisposable m_OnSolutionClosed = EventDefinitionExtensions.Subscribe<SolutionDocument>(SolutionEvents.SolutionClosedEvent, sol =>
+        private static readonly IDisposable m_OnSolutionClosed = EventExtensions.Subscribe<SolutionDocument>(SolutionEvents.SolutionClosedEvent, sol =>
         {
             CleanupSubscriptions();
         }, ThreadOption.BackgroundThread);

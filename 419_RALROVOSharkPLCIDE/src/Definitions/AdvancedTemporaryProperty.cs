@@ -132,7 +132,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
             // The filter only passes events for m_ValueProperty, and only once
             // m_RaisePropertyChangeDictionary has been created; events for other properties never
             // reach the lookup.
-            return Core.Extensions.EventDefinitionExtensions.Subscribe(RALROVO.ApplicationModel.Definitions.Events.ApplicationEvents.PropertyChangedEvent,
+            return Core.Extensions.EventExtensions.Subscribe(RALROVO.ApplicationModel.Definitions.Events.ApplicationEvents.PropertyChangedEvent,
                                                              args =>
                                                              {
 

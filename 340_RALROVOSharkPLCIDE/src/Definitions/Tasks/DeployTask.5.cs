@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			}
 
 			// Both tuple elements are null, so subscribers receive only the notification itself.
-			EventDefinitionExtensions.Publish(Events.BuildEvents.UploadFinishedEvent, new Tuple<Item[], bool[]>(null, null));
+			EventExtensions.Publish(Events.BuildEvents.UploadFinishedEvent, new Tuple<Item[], bool[]>(null, null));
 			var bundle = UploadImageFinishedForAllControllersTaskBundle.Build(new TaskBundleParameters(tbp.CancellationToken), tbparray.ToArray());
 			TaskInstance.Current.OperationStatus = GT._("Finishing deploy");
 			TaskInstance.Current.ParentBundle.TrackOtherBundle(bundle);

@@ -43,6 +43,11 @@ namespace RALROVO.ApplicationModel.View
         /// <summary>The header as any content (the modules' hardware and mapping grids); used when NameGenerator is not set.</summary>
         public Func<object> HeaderGenerator;
         public Func<object, IViewModel, IViewModel> CellViewGenerator;
+        /// <summary>
+        /// issue 27 (371's watch and variable-browser columns, 312's editors): the cell view is made once per row
+        /// and column and kept by a row view that caches its cells (ICellViewCache), under the column's key.
+        /// </summary>
+        public bool UseCellViewCache;
         protected abstract DataGridColumn CreateColumnInternal(FrameworkElement targetView, Func<object, Tuple<object, IViewModel>> rowdataitem2RowModels);
         public Tuple<DataGridColumn, IDisposable> CreateColumn(FrameworkElement targetView, Func<object, Tuple<object, IViewModel>> rowdataitem2RowModels)
         {
@@ -124,6 +129,8 @@ namespace RALROVO.ApplicationModel.View
             // Without CellViewGenerator the row view model is returned unchanged.
             var mutator = CellViewGenerator ?? ((x, y) => y);
             var tuple = converter(value);
+            if (UseCellViewCache && CellViewGenerator != null && tuple.Item2 is ICellViewCache cache)
+                return cache.GetCellView(ComparisonKey, () => mutator(tuple.Item1, tuple.Item2));
             return mutator(tuple.Item1, tuple.Item2);
         }
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

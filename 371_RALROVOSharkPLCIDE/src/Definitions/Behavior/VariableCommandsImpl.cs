@@ -427,7 +427,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                         {
                             // The value is converted to its ST text form. A null result is
                             // reported as a failure for that variable.
-                            var value = imageToLib.GetStVal("", rti.Value.Type, rti.Value, true);
+                            var value = imageToLib.GetStVal("", (DataTypeSection)rti.Value.Type, rti.Value, true);
                             if (value != null)
                             {
                                 collectionDoc.AddVariableValue(vm.VariableParentOrSelf.FullNameIdentifier, value);

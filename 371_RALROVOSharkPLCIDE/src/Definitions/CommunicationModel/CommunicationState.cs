@@ -21,5 +21,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
         /// Indicates that some channel has faulted communcation handle
         /// </summary>
         Faulted = 3,
+        /// <summary>
+        /// issue 27: a started channel, as 375's state checks spell a running one
+        /// </summary>
+        Started = Running,
     }
 }

@@ -81,7 +81,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         public static StartStopPlcParams CreateStop(Item controller, SharkClient<byte> clientInstance) =>
             new StartStopPlcParams(controller, clientInstance, false, RunMode.Idle, false, false);
 
-        public static StartStopPlcParams CreateStart(Item controller, SharkClient<byte> clientInstance, RunMode requestedRunMode, bool clearFlashVariables, bool runAsColdStart) =>
+        public static StartStopPlcParams CreateStart(Item controller, SharkClient<byte> clientInstance, RunMode requestedRunMode, bool clearFlashVariables = false, bool runAsColdStart = false) =>
             new StartStopPlcParams(controller, clientInstance, true, requestedRunMode, clearFlashVariables, runAsColdStart);
     }
 

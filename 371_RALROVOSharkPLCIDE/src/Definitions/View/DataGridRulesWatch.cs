@@ -1,4 +1,5 @@
 using System.Linq;
+using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
@@ -26,6 +27,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
             }
 
             return watchVariableView;
+        }
+
+        /// <summary>
+        /// issue 27 (the watch's debug columns): the controller of the row's watch entry, null without one.
+        /// </summary>
+        internal static object GetTargetPlc(object rowView) {
+            return TryGetWatchVariableView(rowView)?.TargetPlc.GetElementSafe();
         }
 
         [ItemDefinition, Definition(typeof(Watch))]

@@ -31,6 +31,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         /// <summary>What a model stands for within its parent.</summary>
         public abstract class ModelRole
         {
+            /// <summary>issue 27 (371's manual-mode errors): a field's or array element's own name, else null.</summary>
+            public virtual string FieldName => null;
         }
 
         /// <summary>A root: a global or program variable.</summary>
@@ -44,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         {
             public Variable Variable { get; set; }
 
-            public string FieldName => Variable?.NameIdentifier.Value;
+            public override string FieldName => Variable?.NameIdentifier.Value;
         }
 
         /// <summary>The part a function block inherits from its super block.</summary>
@@ -58,6 +60,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         {
             public int Index { get; set; }
             public ArrayType ArrayType { get; set; }
+
+            public override string FieldName => GetIndexText(ArrayType, Index);
         }
 
         /// <summary>The not yet built elements StartIndex..StartIndex+Length-1 of an array.</summary>
@@ -243,7 +247,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         }
 
         /// <summary>The type of the value the model stands for.</summary>
-        public LibraryElement Type
+        public Type Type
         {
             get
             {

@@ -6,6 +6,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Events
 	public enum DebugMode
 	{
 		Start,
-		Stop
+		Stop,
+		// issue 27: the debug engine (371) announces the remote debug's start and the return to local work
+		RemoteDebug = Start,
+		Local = Stop
 	}
 }

@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     /// lookups go through m_Lock, but LoadFrom, StoreTo and enumeration work on the dictionary
     /// without taking it.
     /// </summary>
-    public class SavedVariablesDocument : IPersistentDocument, IEnumerable
+    public class SavedVariablesDocument : IPersistentDocument, IEnumerable<KeyValuePair<IIdentifier, InitialValue>>
     {
         private object m_Lock = new object();
         private Dictionary<IIdentifier, InitialValue> m_Variables = new Dictionary<IIdentifier, InitialValue>();
@@ -125,11 +125,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 "http://dev.jalmedor.eu/shark-ide-2", "Variables", tlast);
         }
 
-        public IEnumerator GetEnumerator()
+        public IEnumerator<KeyValuePair<IIdentifier, InitialValue>> GetEnumerator()
         {
             // Yields KeyValuePair<IIdentifier, InitialValue> items from the live dictionary;
             // modifying the document while enumerating throws.
             return m_Variables.GetEnumerator();
+        }
+
+        // issue 27: the pairs typed (371's variable upload reads their Key and Value)
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         /// <summary>

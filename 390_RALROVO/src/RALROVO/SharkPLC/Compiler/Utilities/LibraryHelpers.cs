@@ -9,7 +9,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         /// Flattens the tree lazily: namespaces are walked into and never returned themselves,
         /// every other child is returned without looking at its own children.
         /// </summary>
-        public static IEnumerable<LibraryElement> GetDeclarations(LibraryElement elem)
+        public static IEnumerable<LibraryElement> GetDeclarations(this LibraryElement elem)
         {
             foreach (LibraryElement e in elem.Children)
             {

@@ -10,7 +10,7 @@ namespace RALROVO.Core.Extensions
     /// Publishing to and subscribing on the application's events; a subscription lasts until the
     /// returned object is disposed.
     /// </summary>
-    public static class EventDefinitionExtensions
+    public static class EventExtensions
     {
         public static IDisposable Subscribe<T>(this EventDefinition<T> @event, Action<T> action, ThreadOption threadOption = ThreadOption.PublisherThread, Predicate<T> matchPredicate = null)
         {
