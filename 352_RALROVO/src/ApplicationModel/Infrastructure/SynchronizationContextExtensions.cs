@@ -23,6 +23,14 @@ namespace RALROVO.Core.Extensions
             syncContext.Send(InCallersContexts(callback), state);
         }
 
+        /// <summary>
+        /// issue 27 (371's licence-feature state, 369, 312): a post without a state.
+        /// </summary>
+        public static void Post(this SynchronizationContext syncContext, SendOrPostCallback callback)
+        {
+            syncContext.Post(callback, null);
+        }
+
         private static SendOrPostCallback InCallersContexts(SendOrPostCallback callback)
         {
             var contexts = ActivityContext.Current.Supporting().Where(c => c.TryCapture()).ToList();

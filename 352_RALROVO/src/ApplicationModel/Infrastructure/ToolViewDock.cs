@@ -16,6 +16,10 @@ namespace RALROVO.ApplicationModel.Infrastructure
         /// issue 17 (419's object list): a tool pane the layout leaves to the docking manager, in
         /// no side pane; appended, so the members above keep their values.
         /// </summary>
-        Anchorable
+        Anchorable,
+        /// <summary>
+        /// issue 27 (371's alarm view): the top of the right side; the shell has one right pane.
+        /// </summary>
+        RightTop = Right
     }
 }

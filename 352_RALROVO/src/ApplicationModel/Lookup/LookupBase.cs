@@ -37,6 +37,14 @@ namespace RALROVO.ApplicationModel.Lookup
 
         public abstract void SetValue(string key, object value);
 
+        /// <summary>
+        /// issue 27 (371's alarm rows, 340's deploy rows): several values under the key at once (a sequence value).
+        /// </summary>
+        public void SetValue(string key, object first, object second, params object[] more)
+        {
+            SetValue(key, (object)new[] { first, second }.Concat(more).ToArray());
+        }
+
         public abstract void AddChild(LookupBase child);
 
         public abstract void RemoveChild(LookupBase child);

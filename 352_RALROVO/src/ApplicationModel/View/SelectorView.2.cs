@@ -12,6 +12,7 @@ namespace RALROVO.ApplicationModel.View
 	public class SelectorView<T>
 		: ViewModelBase
 		, ISelectorView<T>
+		, IDisposable
 		where T : class
 	{
 		private readonly Func<T, string> m_ItemToComparableString;
@@ -66,6 +67,16 @@ namespace RALROVO.ApplicationModel.View
 			if( ( m_ItemToComparableString( item ) ?? string.Empty ).ToLowerInvariant( ).Contains( comparsionString ) )
 				return true; 
 			return false;
+		}
+
+		/// <summary>
+		/// issue 27 (283's and 371's dialogs hold a selector for their lifetime): drops the filtered and suggested
+		/// queries, which follow the items and the texts.
+		/// </summary>
+		public void Dispose( )
+		{
+			( m_FilteredItems as IDisposable )?.Dispose( );
+			( m_SuggestedItems as IDisposable )?.Dispose( );
 		}
 
 		#region ISelector<T> Members

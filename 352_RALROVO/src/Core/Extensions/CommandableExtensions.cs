@@ -70,7 +70,7 @@ namespace RALROVO.Core.Extensions
         /// Runs the target's own implementation of the command in a command context of its own and
         /// returns that context (an item's: Item.Invoke).
         /// </summary>
-        public static CommandContext Invoke(this object target, RoutedCommand command, object parameter)
+        public static CommandContext Invoke(this object target, RoutedCommand command, object parameter = null)
         {
             if (target is Item item)
                 return item.Invoke(command, parameter);
@@ -87,8 +87,15 @@ namespace RALROVO.Core.Extensions
 
         private static ICommand GetTargetCommand(object target, RoutedCommand command)
         {
-            return (target as RALROVO.ApplicationModel.ICommandable)?.Commands
+            var own = (target as RALROVO.ApplicationModel.ICommandable)?.Commands
                 .FirstOrDefault(c => c is IRoutedCommandAttacheable a && a.Command == command);
+            if (own != null || target == null)
+                return own;
+            // issue 27: else the implementation its definition assigns it, as an item's (371's debug scope:
+            // Definition(typeof(DebugScope)))
+            return DefinitionManager.Current.GetDefinition(target)?.AssignedCommands.OfType<IRoutedCommandAttacheable>()
+                .Where(x => x.Command == command).OfType<ICommandPrototype>()
+                .Select(x => x.GetCommandInstance(target)).FirstOrDefault();
         }
     }
 }

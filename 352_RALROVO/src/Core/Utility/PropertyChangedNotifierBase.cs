@@ -48,6 +48,12 @@ namespace RALROVO.Core.Utility
             return DoPropertyChange(ref field, propertyName, value);
         }
 
+        /// <summary>ChangeProperty with the property named by an expression (371's licence features: () =&gt; Property).</summary>
+        protected bool ChangeProperty<T>(ref T field, T value, Expression<Func<T>> property)
+        {
+            return DoPropertyChange(ref field, property, value);
+        }
+
         /// <summary>As above, the property named by the expression (() =&gt; Property).</summary>
         protected bool DoPropertyChange<T>(ref T field, Expression<Func<T>> property, T value)
         {

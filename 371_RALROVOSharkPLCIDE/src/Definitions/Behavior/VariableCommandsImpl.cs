@@ -258,7 +258,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     if (validationResult.IsError)
                         await new VarsCollectionValidation(validationResult).ShowAsync(GT._("Variables collection validation")).OnResult();
 
-                    bool? dlgRes = Controls.Wpf.MessageBox.Show(GT._("Put controller to FullRun after upload (Choose 'yes' if don't know)?"), GT._("Confirmation"), Controls.Wpf.MessageBoxButton.YesNo);
+                    bool? dlgRes = RALROVO.Controls.Wpf.MessageBox.Show(GT._("Put controller to FullRun after upload (Choose 'yes' if don't know)?"), GT._("Confirmation"), RALROVO.Controls.Wpf.MessageBoxButton.YesNo);
 
                     // The third argument is true only when the user explicitly answers No. A
                     // dismissed box (null) is treated like Yes.

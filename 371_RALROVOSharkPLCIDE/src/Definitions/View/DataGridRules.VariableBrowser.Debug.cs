@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 // controller alive; every use of the target below must allow it to be null.
                 return GlobalContext.LookupManager.GlobalLookup["controllers"]
                     .OfType<Item>()
-                    .Select(x => x.AsWeakKey())
+                    .Select(x => DefferedExtensions.AsWeakKey(x))
                     .SelectMany(x =>
                     {
                         // Key built from the controller id, so two controllers never share a

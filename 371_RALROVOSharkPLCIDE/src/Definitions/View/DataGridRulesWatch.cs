@@ -1,5 +1,6 @@
 using System.Linq;
 using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
@@ -32,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
         /// <summary>
         /// issue 27 (the watch's debug columns): the controller of the row's watch entry, null without one.
         /// </summary>
-        internal static object GetTargetPlc(object rowView) {
+        internal static Item GetTargetPlc(object rowView) {
             return TryGetWatchVariableView(rowView)?.TargetPlc.GetElementSafe();
         }
 

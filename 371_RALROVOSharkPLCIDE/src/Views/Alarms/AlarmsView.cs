@@ -44,12 +44,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
         {      
             // Registers the flat-list row and info views for each alarm model type once per type,
             // before any instance exists.
-            ViewsManager.RegisterView<AlarmsModel, AlarmItemView>("flatview", null);
-            ViewsManager.RegisterView<AlarmPathModel, AlarmItemView>("flatview", null);
-            ViewsManager.RegisterView<AlarmPointModel, AlarmItemView>("flatview", null);
-            ViewsManager.RegisterView<AlarmsModel, AlarmsInfoView>("info", null);
-            ViewsManager.RegisterView<AlarmPathModel, AlarmPathInfoView>("info", null);
-            ViewsManager.RegisterView<AlarmPointModel, AlarmPointInfoView>("info", null);
+            ViewsManager.RegisterView<AlarmsModel, AlarmItemView>("flatview", (string)null);
+            ViewsManager.RegisterView<AlarmPathModel, AlarmItemView>("flatview", (string)null);
+            ViewsManager.RegisterView<AlarmPointModel, AlarmItemView>("flatview", (string)null);
+            ViewsManager.RegisterView<AlarmsModel, AlarmsInfoView>("info", (string)null);
+            ViewsManager.RegisterView<AlarmPathModel, AlarmPathInfoView>("info", (string)null);
+            ViewsManager.RegisterView<AlarmPointModel, AlarmPointInfoView>("info", (string)null);
         }
         private volatile RALROVO.ApplicationModel.Lookup.LookupBase m_Lookup;
 

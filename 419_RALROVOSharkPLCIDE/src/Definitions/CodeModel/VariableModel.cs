@@ -153,6 +153,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         /// <summary>The variable of the root above this model (the enclosing global or program variable).</summary>
         public Variable VariableParentOrSelf => VariableModelParentOrSelf.Variable;
 
+        /// <summary>issue 27 (371's alarm tree): the chain above the model, outermost first, without the model.</summary>
+        public static ReadOnlySpan<VariableModel> GetParents(VariableModel model)
+        {
+            var chain = GetParentsAndSelf(model);
+            return chain.IsEmpty ? chain : chain.Slice(0, chain.Length - 1);
+        }
+
         /// <summary>The chain from the root down to the model, root first.</summary>
         public static ReadOnlySpan<VariableModel> GetParentsAndSelf(VariableModel model)
         {

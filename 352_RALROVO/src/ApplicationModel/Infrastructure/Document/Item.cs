@@ -44,6 +44,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             RaisePropertyChanged(propertyName);
         }
 
+        /// <summary>
+        /// issue 27 (371's controller views follow it: nameof(Item.Name)): the item's name, its Name property.
+        /// </summary>
+        public string Name => RALROVO.ApplicationModel.Definitions.BaseProperties.NameProperty.Get(this);
+
         #region tree
 
         /// <summary>The parent, its parent and so on, nearest first.</summary>
