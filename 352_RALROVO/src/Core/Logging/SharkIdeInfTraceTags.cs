@@ -28,6 +28,8 @@ namespace RALROVO.Core.Logging
 		public static readonly TraceTags SearchEngine = TraceTags.Create("search");
 		public static readonly TraceTags RuntimeEngine = TraceTags.Create("runtime");
 		public static readonly TraceTags DeployEngine = TraceTags.Create("deploy");
+		// issue 27: the debug engine's (371's port monitor), under the tag its traces carry
+		public static readonly TraceTags DebugEngine = TraceTags.Create("debug");
 
 		public static readonly TraceTags Errors = TraceTags.Create("errors");
 		public static readonly TraceTags Information = TraceTags.Create("information");

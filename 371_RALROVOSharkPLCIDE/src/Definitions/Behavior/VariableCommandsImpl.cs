@@ -37,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 {
     static public class VariableCommandsImpl
     {
-        private static readonly PropertyDefinitionBase<bool> m_EnProperty = PropertyGridHelpers.GetCreateValueProperty(ElementaryType.Bool);
+        private static readonly PropertyDefinitionBase<bool> m_EnProperty = (PropertyDefinitionBase<bool>)PropertyGridHelpers.GetCreateValueProperty(ElementaryType.Bool);
 
         [ItemDefinitionAttribute()]
         [DefinitionAttribute(typeof(VariableModel))]

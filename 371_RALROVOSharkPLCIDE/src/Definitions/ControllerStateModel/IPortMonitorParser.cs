@@ -203,6 +203,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
     public enum PortMonitorTagTime : int
     {
         WithoutTime,
-        Present
+        Present,
+        // issue 27: the other names of the views and parsers (371, 424): no time is without time, a known time is
+        // present; a tag carrying its own timestamp gets nothing added (a new value)
+        NoTime = WithoutTime,
+        TimeKnown = Present,
+        Timestamp = 2
     }
 }
