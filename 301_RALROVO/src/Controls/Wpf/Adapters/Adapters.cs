@@ -65,7 +65,7 @@ namespace RALROVO.Controls.Wpf.Adapters
 
             // Handlers capture only a weak key to the pane, so they do not keep a closed pane
             // alive; each handler bails out once it has been collected.
-            WeakReferenceKey<LayoutContent> weakLayoutContent = _layoutContent.AsWeakKey();
+            WeakReferenceKey<LayoutContent> weakLayoutContent = DefferedExtensions.AsWeakKey(_layoutContent);
             if (_layoutContent.Content is IActivable)
             {
                 _layoutContent.IsSelectedChanged += (sender, args) =>
@@ -213,7 +213,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                 return false;
             }
 
-            WeakReferenceKey<LayoutContent> weakLayoutContent = _layoutContent.AsWeakKey();
+            WeakReferenceKey<LayoutContent> weakLayoutContent = DefferedExtensions.AsWeakKey(_layoutContent);
 
             // Closing an editor disposes it and tears down its view; a plain anchorable is only
             // hidden, so it can be reopened.
