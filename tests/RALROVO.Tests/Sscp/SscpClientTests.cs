@@ -26,7 +26,7 @@ namespace RALROVO.Tests.Sscp
         /// 4-byte variables by uid, answers reads and writes, and refuses other logins with
         /// WrongLogin through the parser's own error response.
         /// </summary>
-        sealed class SscpPeer : IDisposable
+        internal sealed class SscpPeer : IDisposable
         {
             readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
             readonly Thread m_Thread;
