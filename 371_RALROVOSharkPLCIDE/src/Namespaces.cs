@@ -82,7 +82,6 @@ namespace RALROVO.SharkPLC.IDE.Driver { }
 namespace RALROVO.SharkPLC.IDE.Extensions { }
 namespace RALROVO.SharkPLC.IDE.Scada { }
 namespace RALROVO.SharkPLC.IDE.View.Dialog { }
-namespace RALROVO.SharkPLC.IDE.Views.Watching { }
 
 // issue 27: a class 371's controller tasks import with `using static` and use nothing of; no part declares it
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks { static class DefinitionsUtils { } }
