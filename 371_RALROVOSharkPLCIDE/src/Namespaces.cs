@@ -7,6 +7,7 @@ namespace RALROVO.ApplicationModel.Definitions.CommandingAttributes { }
 namespace RALROVO.ApplicationModel.Definitions.Dialogs.ResultWrappers { }
 namespace RALROVO.ApplicationModel.Definitions.Resources.Images { }
 namespace RALROVO.ApplicationModel.Definitions.Tasks { }
+namespace RALROVO.ApplicationModel.Document { }
 namespace RALROVO.ApplicationModel.Environment { }
 namespace RALROVO.ApplicationModel.Feedback { }
 namespace RALROVO.ApplicationModel.Infrastructure.Authentication { }
@@ -17,6 +18,7 @@ namespace RALROVO.ApplicationModel.ServiceModel { }
 namespace RALROVO.ApplicationModel.Views { }
 namespace RALROVO.Controls.DataGrid { }
 namespace RALROVO.Core.Collections.Generic { }
+namespace RALROVO.Core.DataStructures { }
 namespace RALROVO.Core.Diagnostics { }
 namespace RALROVO.Core.Drawing { }
 namespace RALROVO.Core.Extensions.ReadWriteLockExtensions { }
@@ -24,10 +26,12 @@ namespace RALROVO.Core.Extensions.StructExtensions { }
 namespace RALROVO.Core.Functions { }
 namespace RALROVO.Core.Graphics { }
 namespace RALROVO.Core.Infrastructure.Events { }
+namespace RALROVO.Core.Text { }
 namespace RALROVO.Core.NetExtensions { }
 namespace RALROVO.Core.NetReflection { }
 namespace RALROVO.SharkPLC.CodeGenerator { }
 namespace RALROVO.SharkPLC.CodeGenerator.Reporting { }
+namespace RALROVO.SharkPLC.Compiler.CodeDom { }
 namespace RALROVO.SharkPLC.Compiler.COEs { }
 namespace RALROVO.SharkPLC.Compiler.COEs.Eni { }
 namespace RALROVO.SharkPLC.Compiler.COEs.Rw { }
@@ -38,8 +42,6 @@ namespace RALROVO.SharkPLC.Configuration.Device { }
 namespace RALROVO.SharkPLC.Configuration.EthernetIp { }
 namespace RALROVO.SharkPLC.Configuration.Profibus { }
 namespace RALROVO.SharkPLC.Configuration.Profinet { }
-namespace RALROVO.SharkPLC.Drivers { }
-namespace RALROVO.SharkPLC.Drivers.Interface { }
 namespace RALROVO.SharkPLC.ExecutableImage.Eni { }
 namespace RALROVO.SharkPLC.ExecutableImage.Interface.Bmp { }
 namespace RALROVO.SharkPLC.ExecutableImage.Interface.LocalIo { }
@@ -59,23 +61,27 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Dialogs { }
 namespace RALROVO.SharkPLC.IDE.Definitions.DocumentModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Documents { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Helpers { }
+namespace RALROVO.SharkPLC.IDE.Definitions.Hw { }
 namespace RALROVO.SharkPLC.IDE.Definitions.IssueModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.ItemProperty { }
 namespace RALROVO.SharkPLC.IDE.Definitions.MainUiModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Misc { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Monitoring { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Notification { }
+namespace RALROVO.SharkPLC.IDE.Definitions.Persistence { }
+namespace RALROVO.SharkPLC.IDE.Definitions.Properties { }
 namespace RALROVO.SharkPLC.IDE.Definitions.RuntimeImage { }
 namespace RALROVO.SharkPLC.IDE.Definitions.SharkSolution { }
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel.Attributes { }
 namespace RALROVO.SharkPLC.IDE.Definitions.SourceModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Target { }
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Behavior { }
-namespace RALROVO.SharkPLC.IDE.Definitions.Views { }
 namespace RALROVO.SharkPLC.IDE.Definitions.WatcherModel.Service { }
 namespace RALROVO.SharkPLC.IDE.Dialogs.Expressions { }
 namespace RALROVO.SharkPLC.IDE.Driver { }
 namespace RALROVO.SharkPLC.IDE.Extensions { }
 namespace RALROVO.SharkPLC.IDE.Scada { }
 namespace RALROVO.SharkPLC.IDE.View.Dialog { }
-namespace RALROVO.SharkPLC.IDE.Views.Watching { }
+
+// issue 27: a class 371's controller tasks import with `using static` and use nothing of; no part declares it
+namespace RALROVO.SharkPLC.IDE.Definitions.Tasks { static class DefinitionsUtils { } }

@@ -1,4 +1,6 @@
 using System.Linq;
+using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
@@ -26,6 +28,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
             }
 
             return watchVariableView;
+        }
+
+        /// <summary>
+        /// issue 27 (the watch's debug columns): the controller of the row's watch entry, null without one.
+        /// </summary>
+        internal static Item GetTargetPlc(object rowView) {
+            return TryGetWatchVariableView(rowView)?.TargetPlc.GetElementSafe();
         }
 
         [ItemDefinition, Definition(typeof(Watch))]
