@@ -15,10 +15,11 @@ using System.Net;
 using RALROVO.Core.Nt;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using Communications = RALROVO.SharkPLC.ExecutableImage.Communications;
-using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
+    // inside the namespace: Document.Item must not resolve to the namespace RALROVO.SharkPLC.IDE.Definitions.Document
+    using Document = RALROVO.ApplicationModel.Infrastructure.Document;
     static partial class SetupImage
     {
         /// <summary>

@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure;
-using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
@@ -18,6 +17,8 @@ using System.Linq;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
+    // inside the namespace: Document.Item must not resolve to the namespace RALROVO.SharkPLC.IDE.Definitions.Document
+    using Document = RALROVO.ApplicationModel.Infrastructure.Document;
     static partial class SetupImage
     {
         private static void FillModulesTopology(PiranhaSection driver,
