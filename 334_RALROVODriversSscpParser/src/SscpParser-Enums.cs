@@ -101,6 +101,23 @@ namespace RALROVO.Drivers.SscpParser
         Async                       = 0x0011d,
 
         BusError                    = 0x00120,
+
+        // issue 27: codes the hardware module 424 (Modbus/Caldelio module commissioning, the address view) tests and
+        // no part gives a value: new values. Device answers follow DriverCommandProtocolError (0x121); the IDE's own
+        // states (a read not yet made, a driver command without data) follow the client-side codes (0x00d..).
+        FrameInvalid                = 0x0000d,
+        StatusInit                  = 0x0000e,
+        NoDataDefinedByError        = 0x0000f,
+        NotCommissioningMode        = 0x00122,
+        ModuleCommissioningNoCommunicationBlock = 0x00123,
+        SERR_ADDRESS_NOT_FOUND      = 0x00124,
+        SERR_MDB_ILLEGAL_DATA_ADDRESS = 0x00125,
+        SERR_INVALID_DRIVER_NAME    = 0x00126,
+        SERR_DRIVER_NOT_SET         = 0x00127,
+        EROFS                       = 0x00128,
+        EROFS_address               = 0x00129,
+        EMODPAIR_VALUES             = 0x0012a,
+        EMODRANGE_VALUE             = 0x0012b,
     };
 
     /// <summary>

@@ -120,44 +120,44 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
 			switch (errorCode)
 			{
-				case ErrorCodes.ConnectFailed:
+				case ErrorCodes.FailedToConnect:
 					message = GT._("Failed to connect to PLC or configured device not available. Probably incorrect IP settings.");
 					break;
-				case ErrorCodes.UnregisteredDevice:
+				case ErrorCodes.NotRegistered:
 					message = GT._("PLC is not registered on Proxy server.");
 					break;
 				case ErrorCodes.NotCommissioningMode:
 					message = GT._("PLC must be in Commissioning mode");
 					break;
-				case ErrorCodes.ChannelConfigNoChannel:
+				case ErrorCodes.UnknownChannel:
 					message = GT._("Selected channel does not exist in the PLC");
 					break;
-				case ErrorCodes.UnsupportedCommand:
+				case ErrorCodes.UnknownDriverCommand:
 					message = GT._("Selected command not available for selected PLC");
 					break;
-				case ErrorCodes.Timeout:
+				case ErrorCodes.DriverCommandTimeout:
 					message = GT._("Timeout while communication with module");
 					break;
 				case ErrorCodes.ModuleCommissioningNoCommunicationBlock:
 					message = GT._("Nothing configurable for selected module");
 					break;
-				case ErrorCodes.BaseNoEntityFile:
+				case ErrorCodes.NoSuchFile:
 					// This message is not localized, unlike the others.
 					message = "!!! FIXME NoSuchFile !!!";
 					break;
 				case ErrorCodes.BusError:
 					message = GT._("Bus error occured");
 					break;
-				case ErrorCodes.OutOfValues:
+				case ErrorCodes.OutOfBounds:
 					message = GT._("Value is out of bounds");
 					break;
-				case ErrorCodes.ParamError:
+				case ErrorCodes.WrongParameter:
 					message = GT._("Wrong parameter");
 					break;
-				case ErrorCodes.ProtocolError:
+				case ErrorCodes.DriverCommandProtocolError:
 					message = GT._("Protocol error occured");
 					break;
-				case ErrorCodes.Unspecified:
+				case ErrorCodes.Unknown:
 					message = GT._("Unspecified error.");
 					break;
 				default:

@@ -41,7 +41,7 @@ public static class CaldelioSetModuleAddressTask
                 msg => ControllerCommonTasks.EmitWarning(plc, null, msg)))
         {
             TaskInstance.Current.OperationResult = TaskOperationResult.Error;
-            return ErrorCodes.InvalidParameters;
+            return ErrorCodes.WrongParameter;
         }
 
         var user = ConnectionParametersGroup.User.Get(paramsGroup);

@@ -135,7 +135,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			TaskInstance.Current.OperationStatus = GT._("Configuring module...");
 			TaskInstance.Current.CompletionStatus = 0;
 
-			ErrorCodes result = ErrorCodes.SERR_INTERNAL_ERROR;
+			ErrorCodes result = ErrorCodes.InternalError;
 
 			var grouped_props = param.Endpoint.DescendantsAndSelf()
                 .Select(x => new
@@ -229,14 +229,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						// be written, and the code from the last write becomes the task result.
 						switch (result)
 						{
-							case ErrorCodes.SERR_BAD_PARAMETERS:
-							case ErrorCodes.SERR_INVALID_DRIVER_COMMAND:
-							case ErrorCodes.SERR_INVALID_CHANNEL_NUMBER:
+							case ErrorCodes.WrongParameter:
+							case ErrorCodes.UnknownDriverCommand:
+							case ErrorCodes.UnknownChannel:
 							case ErrorCodes.SERR_INVALID_DRIVER_NAME:
 							case ErrorCodes.SERR_DRIVER_NOT_SET:
-							case ErrorCodes.SERR_DRIVER_EXECUTE_COMMAND_NOT_IMPLEMENTED:
-							case ErrorCodes.SERR_NOTHING_TO_DO:
-							case ErrorCodes.SERR_INTERNAL_ERROR:
+							case ErrorCodes.NotImplemented:
+							case ErrorCodes.ModuleCommissioningNoCommunicationBlock:
+							case ErrorCodes.InternalError:
 								stop = true;
 								break;
 						}
@@ -272,7 +272,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				}
 				catch(Exception)
                 {
-					result = ErrorCodes.SERR_INTERNAL_ERROR;
+					result = ErrorCodes.InternalError;
 					TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
 					TaskInstance.Current.CompletionStatus = 100;
 				}
@@ -288,11 +288,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			{
 				// An endpoint with no assigned properties is reported as nothing to do and counts
 				// as failed.
-				result = ErrorCodes.SERR_NOTHING_TO_DO;
+				result = ErrorCodes.ModuleCommissioningNoCommunicationBlock;
 			}
 
 			TaskInstance.Current.OperationStatus = GT._("Operation finished.");
-			TaskInstance.Current.OperationResult = result == ErrorCodes.SERR_NO_ERROR ? TaskOperationResult.Succeeded
+			TaskInstance.Current.OperationResult = result == ErrorCodes.NoError ? TaskOperationResult.Succeeded
 				: TaskOperationResult.Failed;
 			TaskInstance.Current.CompletionStatus = 100;
 

@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 			TaskInstance.Current.CompletionStatus = 0;
 
-			var ret_val = ErrorCodes.SERR_NO_ERROR;
+			var ret_val = ErrorCodes.NoError;
 
 			var plc = (Item)param.ItemChannel.Parent;
 			var cancellation = CancellationToken.None;
@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							msg => ControllerCommonTasks.EmitWarning(plc, null, msg)))
 			{
 				TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
-				return ErrorCodes.SERR_BAD_PARAMETERS;
+				return ErrorCodes.WrongParameter;
 			}
 
 			var user = ConnectionParametersGroup.User.Get(conn_group);
@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					var channel_id = HwChannelIdGenerators.Current.Get(param.ItemChannel).ChannelId(param.Endpoint);
                     // Both ends of the address range are scanned. Any error outside the accepted
                     // list below stops the scan early.
-                    for (int i = param.StartAddress; i <= param.EndAddress && ret_val == ErrorCodes.SERR_NO_ERROR; ++i)
+                    for (int i = param.StartAddress; i <= param.EndAddress && ret_val == ErrorCodes.NoError; ++i)
                     {
 						byte[] output_data;
 						// Same request layout as the write path, but with command 2.
@@ -96,7 +96,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 								TaskInstance.Current.OperationStatus =
 									SH.Format(GT._("Detecting module with address {0} - found"), i);
-								ret_val = ErrorCodes.SERR_NO_ERROR;
+								ret_val = ErrorCodes.NoError;
 							}
 						}
 						catch (SscpErrorException ex)
@@ -105,11 +105,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							{
 								// These codes mean no module answered at this address, so the scan
 								// goes on to the next one.
-								case ErrorCodes.SERR_UNDEFINED_SYMBOL: // no reply
+								case ErrorCodes.NoSuchVariable: // no reply
 								case ErrorCodes.SERR_ADDRESS_NOT_FOUND: // module not found
-								case ErrorCodes.SERR_MDB_MODULE_NOT_RESPONDING: // module not responding
+								case ErrorCodes.DriverCommandTimeout: // module not responding
 								case ErrorCodes.SERR_MDB_ILLEGAL_DATA_ADDRESS:
-									ret_val = ErrorCodes.SERR_NO_ERROR;
+									ret_val = ErrorCodes.NoError;
 									break;
 								default:
 									TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
@@ -144,12 +144,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			}
 			catch (Exception)
 			{
-				ret_val = ErrorCodes.SERR_INTERNAL_ERROR;
+				ret_val = ErrorCodes.InternalError;
 				TaskInstance.Current.OperationResult = TaskOperationResult.Failed;
 				TaskInstance.Current.CompletionStatus = 100;
 			}
 
-			if (ret_val == ErrorCodes.SERR_NO_ERROR)
+			if (ret_val == ErrorCodes.NoError)
 			{
 				TaskInstance.Current.OperationResult = TaskOperationResult.Succeeded;
 				TaskInstance.Current.CompletionStatus = 100;

@@ -239,7 +239,7 @@ public sealed class DownloadValueListTask
                     {
                         // A false result or a null response is turned into a protocol error, so it
                         // takes the same retry path as a device error.
-                        throw new Drivers.SscpParser.SscpErrorException(Drivers.SscpParser.ErrorCodes.ErrorUnknown);
+                        throw new Drivers.SscpParser.SscpErrorException(Drivers.SscpParser.ErrorCodes.Unknown);
                     }
 
                     for (int i = 0; i < batch; i++)
@@ -293,7 +293,7 @@ public sealed class DownloadValueListTask
                 }
                 catch (OperationCanceledException)
                 {
-                    return TaskUtils.Canceled(ErrorCodes.OperationTerminatedByUser);
+                    return TaskUtils.Canceled(ErrorCodes.Cancelled);
                 }
             }
         }

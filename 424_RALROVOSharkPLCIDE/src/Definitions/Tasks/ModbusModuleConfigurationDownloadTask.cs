@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				TaskInstance.Current.OperationResult = TaskOperationResult.Failure;
 				TaskInstance.Current.CompletionStatus = 100;
 
-				return ErrorCodes.ENOENT;
+				return ErrorCodes.NoSuchFile;
 			}
 
 			byte slaveAddress;
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				TaskInstance.Current.OperationResult = TaskOperationResult.Failure;
 				TaskInstance.Current.CompletionStatus = 100;
 
-				return ErrorCodes.ENOENT;
+				return ErrorCodes.NoSuchFile;
 			}
 
 			return ProcessAggregatedProperties(aggregatedProperties, parameter);
@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			// connecting.
 			if (result.DetectedModules == null)
 			{
-				return ErrorCodes.SUCCESS;
+				return ErrorCodes.NoError;
 			}
 
 			byte slaveAddress;
@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				}
 			}
 
-			return ErrorCodes.SUCCESS;
+			return ErrorCodes.NoError;
 		}
 
 		private static ErrorCodes ProcessAggregatedProperties(
@@ -216,7 +216,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		{
 			// Stays SYSTEM_ERROR_CODE only when no group runs; otherwise it holds the last group's
 			// result.
-			var result = ErrorCodes.SYSTEM_ERROR_CODE;
+			var result = ErrorCodes.InternalError;
 			byte slaveAddress;
 			var client = parameter.ClientInstance;
 			if (client == null)
@@ -282,7 +282,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			TaskInstance.Current.OperationStatus = GT._("Operation finished.");
 			// Success only when the last processed group returned SUCCESS.
 			TaskInstance.Current.OperationResult =
-				result == ErrorCodes.SUCCESS ? TaskOperationResult.Success : TaskOperationResult.Failure;
+				result == ErrorCodes.NoError ? TaskOperationResult.Success : TaskOperationResult.Failure;
 			TaskInstance.Current.CompletionStatus = 100;
 
 			return result;
@@ -296,15 +296,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		{
 			switch (result)
 			{
-				case ErrorCodes.SYSTEM_ERROR_CODE:
-				case ErrorCodes.ENOENT:
-				case ErrorCodes.PERMISSION_DENIED_ERROR_CODE:
+				case ErrorCodes.InternalError:
+				case ErrorCodes.NoSuchFile:
+				case ErrorCodes.InsufficientRights:
 				case ErrorCodes.EROFS:
 				case ErrorCodes.EROFS_address:
-				case ErrorCodes.EMODID:
+				case ErrorCodes.InvalidState:
 				case ErrorCodes.EMODPAIR_VALUES:
 				case ErrorCodes.EMODRANGE_VALUE:
-				case ErrorCodes.UNKNOWN:
+				case ErrorCodes.Unknown:
 					return true;
 
 				default:
@@ -423,7 +423,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				}
 				else if (registerCount != 0)
 				{
-					return ErrorCodes.SYSTEM_ERROR_CODE;
+					return ErrorCodes.InternalError;
 				}
 			}
 			catch (SscpErrorException error)
@@ -432,10 +432,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			}
 			catch (Exception)
 			{
-				return ErrorCodes.SYSTEM_ERROR_CODE;
+				return ErrorCodes.InternalError;
 			}
 
-			return ErrorCodes.SUCCESS;
+			return ErrorCodes.NoError;
 		}
 
 		/// <summary>

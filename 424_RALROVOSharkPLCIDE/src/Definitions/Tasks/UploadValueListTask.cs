@@ -142,7 +142,7 @@ public sealed class UploadValueListTask
                     // triggers the retry path. A null echo is accepted.
                     if (!client.DriverCommand(sessionId, ctx.ChannelId, chunk, out var echo, parameters.CancellationToken) ||
                         echo is not null && (echo.Length < 6 || !chunk.AsSpan(0, 6).SequenceEqual(echo.AsSpan(0, 6)))) {
-                        throw new SscpErrorException(ErrorCodes.DriverCommandNotSupported);
+                        throw new SscpErrorException(ErrorCodes.UnknownDriverCommand);
                     }
 
                     // Position and progress advance only after a confirmed write; on failure the
@@ -155,7 +155,7 @@ public sealed class UploadValueListTask
                     TaskInstance.Current.CompletionStatus = 10 + 90 * fraction;
                 }
                 catch (OperationCanceledException) when (parameters.CancellationToken.IsCancellationRequested) {
-                    return TaskUtils.Canceled(ErrorCodes.Canceled);
+                    return TaskUtils.Canceled(ErrorCodes.Cancelled);
                 }
                 catch (SscpErrorException cee) {
                     // The retry budget is shared across batches and refilled only when a batch
@@ -170,7 +170,7 @@ public sealed class UploadValueListTask
             }
         }
 
-        return TaskUtils.Success(ErrorCodes.Success);
+        return TaskUtils.Success(ErrorCodes.NoError);
     }
 
     /// <summary>

@@ -131,19 +131,19 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                                 Hint = null; // simple reset messages
                                 switch (executed.TaskBundle.Result)
                                 {
-                                    case SscpParser.ErrorCodes.RALROVO_ECODE_NO_RESPONSE:
+                                    case SscpParser.ErrorCodes.NoResponse:
                                         ErrorMessage = Gettext._("Failed to connect to PLC. Probably incorrect IP settings.");
                                         break;
-                                    case SscpParser.ErrorCodes.RALROVO_ECODE_PROXY_UNREGISTERED:
+                                    case SscpParser.ErrorCodes.NotRegistered:
                                         ErrorMessage = Gettext._("PLC is not registered on Proxy server.");
                                         break;
-                                    case SscpParser.ErrorCodes.RALROVO_ECODE_NOT_IN_COMMISSIONING_MODE:
+                                    case SscpParser.ErrorCodes.NotCommissioningMode:
                                         ErrorMessage = Gettext._("PLC must be in Commissioning mode");
                                         break;
-                                    case SscpParser.ErrorCodes.RALROVO_ECODE_CHANNEL_NOT_EXIST:
+                                    case SscpParser.ErrorCodes.UnknownChannel:
                                         ErrorMessage = Gettext._("Selected channel does not exist in the PLC");
                                         break;
-                                    case SscpParser.ErrorCodes.RALROVO_ECODE_PCMD_NOT_ALLOWED:
+                                    case SscpParser.ErrorCodes.UnknownDriverCommand:
                                         ErrorMessage = Gettext._("Selected command not available for selected PLC");
                                         break;
                                     // Any other error code is shown with its name so that it can

@@ -526,7 +526,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 // The stamp uses the controller's clock, not the local clock, so that it matches
                 // the write timestamps set below.
                 blockUpdate.LastComm = m_Access.GetPlcUtcTime();
-                blockUpdate.Status = ErrorCodes.Ok;
+                blockUpdate.Status = ErrorCodes.NoError;
             }
             catch (SscpErrorException sexcp)
             {

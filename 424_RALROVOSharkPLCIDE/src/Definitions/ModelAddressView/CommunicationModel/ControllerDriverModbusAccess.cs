@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
         /// Every request goes through here, so calls made before Connect or after Disconnect fail
         /// with NotConnected rather than a null reference.
         /// </summary>
-        SharkClient<byte> ClientOrThrow() => m_SharkClient ?? throw new SscpErrorException(ErrorCodes.NotConnected);
+        SharkClient<byte> ClientOrThrow() => m_SharkClient ?? throw new SscpErrorException(ErrorCodes.Disconnected);
 
         public Memory<byte> ReadCoils(uint channelId, byte slaveAddress, ushort startingCoil, ushort count)
         {
@@ -262,7 +262,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
             }
             else
             {
-                throw new SscpErrorException(ErrorCodes.SessionLost);
+                throw new SscpErrorException(ErrorCodes.NotLogged);
             }
         }
 
@@ -276,7 +276,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
             }
             else
             {
-                throw new SscpErrorException(ErrorCodes.SessionLost);
+                throw new SscpErrorException(ErrorCodes.NotLogged);
             }
         }
 
@@ -293,7 +293,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 {
                     enabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Pause);
                 }
-                catch (SscpErrorException sscpEx) when (sscpEx.ErrorCode == ErrorCodes.InvalidResPMIsRunning)
+                catch (SscpErrorException sscpEx) when (sscpEx.ErrorCode == ErrorCodes.AlreadyRunning)
                 {
                     enabled = true;
                 }
@@ -325,7 +325,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
             }
             else
             {
-                throw new SscpErrorException(ErrorCodes.SessionLost);
+                throw new SscpErrorException(ErrorCodes.NotLogged);
             }
         }
     }

@@ -117,10 +117,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel
         // values are stale but not wrong, anything else means they are invalid.
         switch (value)
         {
-        case ErrorCodes.Ok:
+        case ErrorCodes.NoError:
             m_Children?.ForEach(ch => ch.Status = ValueStatus.Valid);
             break;
-        case ErrorCodes.Timeout:
+        case ErrorCodes.DriverCommandTimeout:
             m_Children?.ForEach(ch => ch.Status = ValueStatus.Unknown);
             break;
         default:
@@ -453,9 +453,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel
     private void UpdateInternal(BlockUpdate update)
     {
       // A timeout counts as neither success nor error, though it still sets the status below.
-      if (update.Status == ErrorCodes.Ok)
+      if (update.Status == ErrorCodes.NoError)
         OkCount++;
-      else if (update.Status != ErrorCodes.Timeout)
+      else if (update.Status != ErrorCodes.DriverCommandTimeout)
         ErrorCount++;
       // Setting the status also marks every child Valid, Unknown or Invalid, before the children
       // are told their data changed.

@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
         }
 
         private SharkClient<byte> ClientOrThrow()
-            => m_SharkClient ?? throw new SscpErrorException(ErrorCodes.NotConnected);
+            => m_SharkClient ?? throw new SscpErrorException(ErrorCodes.Disconnected);
 
         #region IModbusClient
         public Memory<byte> ReadCoils(uint channelId, byte slaveAddress, ushort startingCoil, ushort count)
@@ -227,7 +227,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
                 {
                     enabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Start);
                 }
-                catch (SscpErrorException e) when (e.ErrorCode == ErrorCodes.PortMonitorRunning)
+                catch (SscpErrorException e) when (e.ErrorCode == ErrorCodes.AlreadyRunning)
                 {
                     enabled = true;
                 }
