@@ -422,7 +422,10 @@ namespace RALROVO.Drivers.SscpParser
         Enable          = 0,
         Disable         = 1,
         Clear           = 2,
-        GetStatus       = 3
+        GetStatus       = 3,
+        // issue 27: the command 424's address view sends to turn a channel's monitor on while keeping what it
+        // recorded ("enabling sends Pause rather than an explicit enable command"); a new value
+        Pause           = 4
     };
 
     public enum VariableMetadataFlags

@@ -16,5 +16,13 @@ public enum ParserType : byte
     Length,
     Raw,
     LocalBlob,
-    Converter // the text-parser net driver's (290) text converters, made at run time, never stored in an image
+    Converter, // the text-parser net driver's (290) text converters, made at run time, never stored in an image
+    // issue 27: formatter kinds 424's generic-parser parameters offer that no image parser reads (the reader takes
+    // them as NoneParser); new values, at the end as the order asks
+    IntegerDec,
+    IntegerFormat,
+    DummyParser,
+    BoolParser,
+    SimpleJSON,
+    SimpleText,
 }

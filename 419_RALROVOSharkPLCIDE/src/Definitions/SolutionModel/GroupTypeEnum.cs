@@ -7,5 +7,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		/// </summary>
 		ReadOnly = 0,
 		WriteOnly = 1,
+		// issue 27: the processor-template groups of 424's generic parser editors (a text formatter's group, a
+		// library of names, JSON string and key mappings), which no other part names; new values
+		Text = 2,
+		Library = 3,
+		StringMapping = 4,
+		KeyMapping = 5,
 	}
 }

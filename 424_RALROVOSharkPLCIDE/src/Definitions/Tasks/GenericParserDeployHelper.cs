@@ -336,7 +336,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // In a DataPoints group, all names in one escaped block share a single
                         // mapping and one segment. In a Strings group, each name gets its own
                         // segment below.
-                        if (dataReferences.Length > 0 && groupType == GroupTypeEnum.DataPoints)
+                        if (dataReferences.Length > 0 && groupType == GroupTypeEnum.ReadOnly)
                         {
                             mapping = mapCounter++;
                             segmentList.Add(new TemplatedBlobProcessor.Segment(bufferedBlob, mapping));
@@ -354,7 +354,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 switch (groupType)
                                 {
-                                    case GroupTypeEnum.DataPoints:
+                                    case GroupTypeEnum.ReadOnly:
                                         if (!adapter.TryMapDataPoint(dataPointItem, mapping))
                                         {
                                             adapter.EmitDataPointError(dataPointItem,
@@ -362,7 +362,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         }
 
                                         break;
-                                    case GroupTypeEnum.Strings:
+                                    case GroupTypeEnum.WriteOnly:
                                         // A Strings data point reuses its existing mapping when it
                                         // has one. mapCounter only advances when a new mapping is
                                         // created.
@@ -416,13 +416,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             var type = DataPointProperties.GroupTypeProperty.Get(group);
             // Strings groups are written through a templated blob, and DataPoints groups are
             // parsed with JPath. Any other group type throws.
-            if (type == GroupTypeEnum.Strings)
+            if (type == GroupTypeEnum.WriteOnly)
             {
                 var r = DeploySimpleJpath_WriteGroup(group, pattern, out var templatedBlobProcessor, adapter);
                 processor = templatedBlobProcessor;
                 return r;
             }
-            if (type != GroupTypeEnum.DataPoints)
+            if (type != GroupTypeEnum.ReadOnly)
             {
                 throw new NotImplementedException(type.ToString());
             }

@@ -8,6 +8,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.SharkPLC.ExecutableImage;
+using RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
@@ -367,10 +368,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         }
 
         /// <summary>
-        /// A byte order as the data points store it: one decimal digit per byte, each the 1-based position the
-        /// byte goes to (4321 reverses four bytes; 0 keeps the order). Gives the 0-based target index of each of
-        /// byteCount bytes in an 8-byte table (the rest 0); throws ArgumentException for an order that does not
-        /// fit byteCount.
+        /// A byte order as the data points store it: one decimal digit per source byte, each the 1-based position the
+        /// byte goes to (as ConversionUtils.ReorderBytes reads it: 4321 reverses four bytes; 0 keeps the order).
+        /// Gives, for each of the 8 output bytes, the 0-based source byte it takes (RawParser.EmptyOrderIndex past
+        /// byteCount); throws ArgumentException for an order that does not fit byteCount.
         /// </summary>
         public static byte[] TransformByteOrder(int byteOrder, int byteCount)
         {
@@ -378,14 +379,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 throw new ArgumentException(SH.Format(GT._("Invalid byte order {0} for {1} bytes"), byteOrder, byteCount));
 
             var result = new byte[8];
-            for (var i = 0; i < byteCount; i++)
-                result[i] = (byte)((packed >> (4 * i)) & 0xF);
+            RawParser.GetPartOrder(result.AsSpan(0, byteCount), packed);
+            for (var i = byteCount; i < result.Length; i++)
+                result[i] = RawParser.EmptyOrderIndex;
             return result;
         }
 
         /// <summary>
-        /// Checks a byte order (see TransformByteOrder) against byteCount (1..8) and packs the 0-based target
-        /// index of byte i into bits 4i..4i+3; 0 is the order that keeps the bytes.
+        /// Checks a byte order (see TransformByteOrder) against byteCount (1..8) and packs it as the image's parsers
+        /// read it (PackedOrder): nibble j is the source byte of output byte j, the unused nibbles 8.
         /// </summary>
         public static ByteOrderParserResult TryTransformU32ByteOrder(int byteOrder, int byteCount, out uint result)
         {
@@ -403,8 +405,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             if (digits.Any(d => d < 1 || d > byteCount) || digits.Distinct().Count() != digits.Length)
                 return ByteOrderParserResult.IndexTooHigh;
 
-            for (var i = 0; i < digits.Length; i++)
-                result |= (uint)(digits[i] - 1) << (4 * i);
+            result = 0x88888888u;
+            for (var source = 0; source < digits.Length; source++)
+            {
+                var output = digits[source] - 1;
+                result = (result & ~(0xFu << (4 * output))) | ((uint)source << (4 * output));
+            }
             return ByteOrderParserResult.Success;
         }
 

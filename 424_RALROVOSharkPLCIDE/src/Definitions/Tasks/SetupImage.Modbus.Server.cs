@@ -253,8 +253,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             inputs = new List<byte>();
             outputs = new List<byte>();
             var param = DeviceProperties.DeviceParameters.Get(device);
-            var dataOffsets = map.Where(x => DataPointProperties.GroupTypeProperty.Get(x) == GroupTypeEnum.Input).Select(x => new DataItem(PiranhaDataPointParameters.DataOffsetProperty.Get(DataPointProperties.DataPointParameters.Get(x)), PiranhaDataPointParameters.ByteCountProperty.Get(DataPointProperties.DataPointParameters.Get(x)))).OrderBy(x => x.DataOffset).ToArray();
-            var outputOffsets = map.Where(x => DataPointProperties.GroupTypeProperty.Get(x) == GroupTypeEnum.Output).Select(x => new DataItem(PiranhaDataPointParameters.DataOffsetProperty.Get(DataPointProperties.DataPointParameters.Get(x)), PiranhaDataPointParameters.ByteCountProperty.Get(DataPointProperties.DataPointParameters.Get(x)))).OrderBy(x => x.DataOffset).ToArray();
+            var dataOffsets = map.Where(x => DataPointProperties.GroupTypeProperty.Get(x) == GroupTypeEnum.ReadOnly).Select(x => new DataItem(PiranhaDataPointParameters.DataOffsetProperty.Get(DataPointProperties.DataPointParameters.Get(x)), PiranhaDataPointParameters.ByteCountProperty.Get(DataPointProperties.DataPointParameters.Get(x)))).OrderBy(x => x.DataOffset).ToArray();
+            var outputOffsets = map.Where(x => DataPointProperties.GroupTypeProperty.Get(x) == GroupTypeEnum.WriteOnly).Select(x => new DataItem(PiranhaDataPointParameters.DataOffsetProperty.Get(DataPointProperties.DataPointParameters.Get(x)), PiranhaDataPointParameters.ByteCountProperty.Get(DataPointProperties.DataPointParameters.Get(x)))).OrderBy(x => x.DataOffset).ToArray();
 
 
             // Pass 0 builds the input area and pass 1 the output area, each from its own offsets

@@ -334,14 +334,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // The lists are crossed over: a forward group takes the reverse user mappings
                     // and a reverse group the forward ones.
-                    if (groupType == GroupTypeEnum.FwdVariableGroup)
+                    if (groupType == GroupTypeEnum.WriteOnly)
                     {
                         // The indexer expects a binding entry for every data point of these group
                         // types.
                         userMappedFqName = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames; 
                     }
 
-                    if (groupType == GroupTypeEnum.RevVariableGroup)
+                    if (groupType == GroupTypeEnum.ReadOnly)
                     {
                         userMappedFqName = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                     }

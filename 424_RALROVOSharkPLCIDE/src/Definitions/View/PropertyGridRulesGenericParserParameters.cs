@@ -64,11 +64,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         {
             return type == ParserType.Integer
                 || type == ParserType.IntegerDec
-                || type == ParserType.BlobBinaryCopy
+                || type == ParserType.Hexadecimal
                 || type == ParserType.IntegerFormat
-                || type == ParserType.Float
+                || type == ParserType.FloatingPoint
                 || type == ParserType.DateTime
-                || type == ParserType.Enum;
+                || type == ParserType.Mapping;
         }
 
         #endregion
@@ -82,7 +82,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
 
             // Byte count matters only for PackedBitField, where it must be 1 to 8 bytes.
-            return formatterType != ParserType.PackedBitField
+            return formatterType != ParserType.Raw
                 ? ValidationResult.Ignored // Byte count not used for selected parser.
                 : (value >= 1 && value <= 8)
                     ? ValidationResult.OK
@@ -96,13 +96,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
 
             // Validate byte order is valid only for these types...
-            if (formatterType == ParserType.BlobBinaryCopy
-                || formatterType == ParserType.PackedBitField)
+            if (formatterType == ParserType.Hexadecimal
+                || formatterType == ParserType.Raw)
             {
                 // BlobBinaryCopy is checked against a fixed length of 8 bytes; PackedBitField uses
                 // its own configured byte count.
                 byte byteCount = 8;
-                if (formatterType == ParserType.PackedBitField)
+                if (formatterType == ParserType.Raw)
                     byteCount = GenericParserParameters.ByteCountProperty.Get(target);
 
                 var parserResult = RealTimeChannelDeployHelper.TryTransformU32ByteOrder(value, byteCount, out _);
@@ -134,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         {
             var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
             // Mappings are checked only for the Enum parser, where the grid also shows them.
-            if (formatterType != ParserType.Enum)
+            if (formatterType != ParserType.Mapping)
                 return ValidationResult.Ignored;
 
             if (value != null)
@@ -209,7 +209,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 if (property.Equals(GenericParserParameters.MeasureTypeProperty))
                 {
                     // Measure type is shown only for the Timestamp parser.
-                    if (GenericParserParameters.FormatterTypeProperty.Get(target) == ParserType.Timestamp)
+                    if (GenericParserParameters.FormatterTypeProperty.Get(target) == ParserType.Length)
                         return false;
 
                     return true;
@@ -220,13 +220,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     || property.Equals(GenericParserParameters.ByteCountProperty))
                 {
                     // Data offset, bit offset and byte count are shown only for PackedBitField.
-                    return GenericParserParameters.FormatterTypeProperty.Get(target) != ParserType.PackedBitField;
+                    return GenericParserParameters.FormatterTypeProperty.Get(target) != ParserType.Raw;
                 }
 
                 if (property.Equals(GenericParserParameters.ByteOrderProperty))
                 {
                     var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
-                    if (formatterType == ParserType.BlobBinaryCopy || formatterType == ParserType.PackedBitField)
+                    if (formatterType == ParserType.Hexadecimal || formatterType == ParserType.Raw)
                         return false;
 
                     return true;
@@ -236,7 +236,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 {
                     var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
                     if (formatterType == ParserType.IntegerFormat
-                     || formatterType == ParserType.Float
+                     || formatterType == ParserType.FloatingPoint
                      || formatterType == ParserType.DateTime)
                         return false;
 
@@ -261,14 +261,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget,
                         DataPointParametersGenericParser.GenericParserProperty,
                         DataPointProperties.DataPointParameters,
-                        GroupTypeEnum.Parameter); // Can be edited in parameter data point.
+                        GroupTypeEnum.WriteOnly); // Can be edited in parameter data point.
 
                     // Doesn't do status point, because that would override previously set the RO fit from above.
                 }
 
                 if (property.Equals(GenericParserParameters.StateMappingsProperty))
                 {
-                    return !(GenericParserParameters.FormatterTypeProperty.Get(target) == ParserType.Enum);
+                    return !(GenericParserParameters.FormatterTypeProperty.Get(target) == ParserType.Mapping);
                 }
 
                 if (property.Equals(GenericParserParameters.MinLengthProperty)
@@ -276,7 +276,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 {
                     var formatterType = GenericParserParameters.FormatterTypeProperty.Get(target);
                     if (formatterType != ParserType.Integer && formatterType != ParserType.IntegerDec &&
-                        formatterType != ParserType.BlobBinaryCopy)
+                        formatterType != ParserType.Hexadecimal)
                         return true;
 
                     // Same Parameter group hiding as decimal places, applied to minimum length and
@@ -284,7 +284,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget,
                         DataPointParametersGenericParser.GenericParserProperty,
                         DataPointProperties.DataPointParameters,
-                        GroupTypeEnum.Parameter); // Can be edited in parameter data point.
+                        GroupTypeEnum.WriteOnly); // Can be edited in parameter data point.
 
                     // Doesn't do status point, because that would override previously set the RO fit from above.
                 }
@@ -298,7 +298,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget,
                         DataPointParametersGenericParser.GenericParserProperty,
                         DataPointProperties.DataPointParameters,
-                        GroupTypeEnum.Parameter); // Can be edited in parameter data point.
+                        GroupTypeEnum.WriteOnly); // Can be edited in parameter data point.
 
                     // Doesn't do status point, because that would override previously set the RO fit from above.
                 }
@@ -306,13 +306,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 if (property.Equals(GenericParserParameters.UpperCaseProperty)
                     || property.Equals(GenericParserParameters.HexPrefixProperty))
                 {
-                    if (GenericParserParameters.FormatterTypeProperty.Get(target) != ParserType.BlobBinaryCopy)
+                    if (GenericParserParameters.FormatterTypeProperty.Get(target) != ParserType.Hexadecimal)
                         return true;
 
                     return !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget,
                         DataPointParametersGenericParser.GenericParserProperty,
                         DataPointProperties.DataPointParameters,
-                        GroupTypeEnum.Parameter); // Can be edited in parameter data point.
+                        GroupTypeEnum.WriteOnly); // Can be edited in parameter data point.
 
                     // Doesn't do status point, because that would override previously set the RO fit from above.
                 }
@@ -322,7 +322,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 {
                     // Maximum length and blob identifier are shown only for the Blob parser; other
                     // parsers fall through to the final false only when the type is Blob.
-                    if (GenericParserParameters.FormatterTypeProperty.Get(target) != ParserType.Blob)
+                    if (GenericParserParameters.FormatterTypeProperty.Get(target) != ParserType.LocalBlob)
                         return true;
                 }
             }
@@ -398,7 +398,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
                                 // Read-only formatters are meant for Status groups only; any other
                                 // group gets a warning.
-                                if (GenericParserParametersHelpers.IsReadOnlyFormatter(value) && groupType != GroupTypeEnum.Status)
+                                if (GenericParserParametersHelpers.IsReadOnlyFormatter(value) && groupType != GroupTypeEnum.ReadOnly)
                                 {
                                     return new WarningException(GT._("Not supported combination of group type and formatter"));
                                 }
@@ -432,7 +432,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // A Status group maps to text, every other known group type to
                                     // numbers.
                                     var allowedTypes = groupType.HasValue
-                                        ? new[] { groupType != GroupTypeEnum.Status ? StateMappingType.Numeric : StateMappingType.Text }
+                                        ? new[] { groupType != GroupTypeEnum.ReadOnly ? StateMappingType.Numeric : StateMappingType.Text }
                                         : new[] { StateMappingType.Text, StateMappingType.Numeric };
 
                                     var genericValidation = ValidationManager.Current.BuildMultiValidation(

@@ -697,7 +697,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                         stateModel.PortMonitorEntries.Enqueue(pme);
                         // The same state model is published once per entry, while its entry queue
                         // keeps growing. Subscribers see the model as it is when the post runs.
-                        GlobalContext.UIContext.Post((_)=> { EventExtensions.Publish<object>(PortMonitorEvents.PortMonitorNewData, stateModel); }, null);
+                        GlobalContext.UIContext.Post((_)=> { EventDefinitionExtensions.Publish<object>(PortMonitorEvents.PortMonitorNewData, stateModel); }, null);
                     }
                 }
             }

@@ -225,7 +225,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
 
                 try
                 {
-                    enabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Start);
+                    enabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Enable);
                 }
                 catch (SscpErrorException e) when (e.ErrorCode == ErrorCodes.AlreadyRunning)
                 {
@@ -238,7 +238,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
             {
                 // The stop call's result is stored inverted: a true result leaves the flag false,
                 // and a false result leaves it true.
-                bool wasEnabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Stop);
+                bool wasEnabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Disable);
 
                 ChannelProperties_Communication.PortMonitorEnabledProperty.Set(channel, !wasEnabled);
             }
