@@ -305,7 +305,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
 				foreach (var endpoint in devices) {
 					// Only server devices with no data-point role are exported. Every other
 					// selected item is skipped silently.
-					if (endpoint.TypeId == "hw.server.device" && DataPointProperties.RoleProperty.Get(endpoint) == DataPointRole.None) {
+					if (endpoint.TypeId == "hw.server.device" && DataPointProperties.RoleProperty.Get(endpoint) == DataPointRole.Data) {
 						await DoExport(endpoint);
 					}
 				}

@@ -29,6 +29,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		Readable,
 		Passive,
 		Writable,
-		WritablePassive
+		WritablePassive,
+		// issue 27: the attribute points 424's deploy reads by role (the SSCP channel's error LED, the Modbus
+		// channels' active/passive telegram timeouts, the Piranha groups' forward/feedback/status points and the
+		// root device's output attribute); new values, after the others
+		ErrLed,
+		PrimaryDataTimeout,
+		PassiveDataTimeout,
+		ForwardValue,
+		FeedbackValue,
+		CommunicationStatus,
+		OutputAttribute
 	}
 }

@@ -150,12 +150,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // Devices with role Device are left out of the deploy list. All other roles,
                     // not only Physical, are added to it.
-                    if (deviceRole != DeviceRole.Device)
+                    if (deviceRole != DeviceRole.Attribute)
                     {
                         devicesInDeploy.Add(device);
                     }
                     
-                    if (deviceRole == DeviceRole.Device)
+                    if (deviceRole == DeviceRole.Attribute)
                     {
 
                         var dataPointsInDevice = from x in ((TreeModel)device).Children.WhereIsItem("datapoint").OfType<Item>()
@@ -166,7 +166,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // attribute points share an attribute role.
                         ChannelAttributes.Add(channels[i], dataPointsInDevice.ToDictionary(x => DataPointProperties.AttributeRoleProperty.Get(x), x => x));
                     }
-                    else if (deviceRole == DeviceRole.Physical)
+                    else if (deviceRole == DeviceRole.Data)
                     {
 
 
@@ -203,7 +203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                             var dataPointRole = DataPointProperties.RoleProperty.Get(child);
 
-                            if (dataPointRole == DataPointRole.Normal)
+                            if (dataPointRole == DataPointRole.Data)
                             {
                                 // Only Normal data points are collected here. Attribute points go
                                 // below, and points with any other role are ignored.

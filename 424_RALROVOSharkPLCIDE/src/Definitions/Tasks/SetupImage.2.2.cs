@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 						{
 							// Only slave devices that have variables get a driver; others on the
 							// channel are ignored.
-							if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Slave &&
+							if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data &&
 								deviceVariableGroups.ContainsKey(device))
 							{
 								// Devices that share an endpoint within this channel reuse one

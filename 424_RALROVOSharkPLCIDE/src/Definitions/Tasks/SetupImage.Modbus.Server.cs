@@ -160,9 +160,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Only enabled items tagged "device" are grouped by role; without any master device
             // the tree stays empty and no addresses are set.
             var devices = channel.Children.WhereIsItem("device").OfType<Item>().Where(x => ItemProperties.EnabledProperty.Get(x)).GroupBy(x => DeviceProperties.DeviceRoleProperty.Get(x)).ToDictionary(x => x.Key, x => x.ToArray());
-            if (devices.ContainsKey(DeviceRole.Master))
+            if (devices.ContainsKey(DeviceRole.Data))
             {
-                var allDevices = devices[DeviceRole.Master];
+                var allDevices = devices[DeviceRole.Data];
                 var addedItems = new Dictionary<Item, DeviceTreeItem>(allDevices.Length + 1);
                 for (int i = 0; i < allDevices.Length; i++)
                     addedItems.Add(allDevices[i], new DeviceTreeItem(allDevices[i]));
@@ -249,7 +249,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {
 			// Only input-role data points are read; their group type then splits them into the
 			// input and output areas.
-			var map = device.Children.WhereIsItem("datapoint").OfType<Item>().Where(x => DataPointProperties.RoleProperty.Get(x) == DataPointRole.Input).Select(x => x).ToArray();
+			var map = device.Children.WhereIsItem("datapoint").OfType<Item>().Where(x => DataPointProperties.RoleProperty.Get(x) == DataPointRole.Data).Select(x => x).ToArray();
             inputs = new List<byte>();
             outputs = new List<byte>();
             var param = DeviceProperties.DeviceParameters.Get(device);

@@ -58,7 +58,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 // Only outgoing devices carry a target reference. Other roles are
                                 // ignored.
-                                if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.OutDevice)
+                                if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                                 {
                                     var sscpParameters = (SscpDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
                                     var targetRef = SscpDeviceParameters.ControllerProperty.Get(sscpParameters);
@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         {
                             // Only OutDevice devices get a TCP driver section. The RTU path below
                             // takes every device on the channel.
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.OutDevice)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 var modbusTcpDeviceSection = DeployCallbackDevice(protocol,
                                                                                   Definitions.Hw.ModbusProtocol.MaxTelegramDurationProperty, Definitions.Hw.ModbusProtocol.PauseBetweenTelegramsProperty,

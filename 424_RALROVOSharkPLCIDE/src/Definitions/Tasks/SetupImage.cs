@@ -280,7 +280,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // throws KeyNotFoundException.
                         FqNameAndOffset feedback = RealTimeChannelDeployHelper.CreateVariableFqNameAndOffset(dataPointVariablnorvaTiaedByRole[DataPointAttributeRole.FeedbackValue], 0);
                         FqNameAndOffset status = RealTimeChannelDeployHelper.CreateVariableFqNameAndOffset(dataPointVariablnorvaTiaedByRole[DataPointAttributeRole.CommunicationStatus], 0);
-                        FqNameAndOffset time = RealTimeChannelDeployHelper.CreateVariableFqNameAndOffset(dataPointVariablnorvaTiaedByRole[DataPointAttributeRole.Time], 0);
+                        FqNameAndOffset time = RealTimeChannelDeployHelper.CreateVariableFqNameAndOffset(dataPointVariablnorvaTiaedByRole[DataPointAttributeRole.Timestamp], 0);
 
                         TimeSpan samplingInterval = DataPointProperties.IntervalProperty.Get(groups[i]);
 

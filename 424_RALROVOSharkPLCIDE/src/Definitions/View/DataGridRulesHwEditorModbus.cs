@@ -60,22 +60,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					int priorityCounter = 500;
 					var dataPointProperties = m_DataPointProperties.Select(property => new ResourceColumnDataGridRules("HwEditor_Value")
 					{
-						Filter = ParametersHelpers.CreateFilter(property, DataPointRole.Purpose),
-						Sort = ParametersHelpers.CreateSort(property, DataPointRole.Purpose),
+						Filter = ParametersHelpers.CreateFilter(property, DataPointRole.Data),
+						Sort = ParametersHelpers.CreateSort(property, DataPointRole.Data),
 						ComparisonKey = Tuple.Create(property.Name),
 						HeaderGenerator = () => MetadataProperties.DisplayName.Get(property)
 								?? property.ShortName,
-						CellViewGenerator = (rowmodel, rowview) => ParametersHelpers.CreateValueView(rowmodel, property, DataPointRole.Purpose),
+						CellViewGenerator = (rowmodel, rowview) => ParametersHelpers.CreateValueView(rowmodel, property, DataPointRole.Data),
 						Priority = priorityCounter -= 10,
-						CellStringFormat = ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.Purpose)
+						CellStringFormat = ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.Data)
 					});
 
 					// Group columns read their values from the row's group parameters instead of
 					// the data point itself.
 					var commonGroupProperties = m_CommonGroupProperties.Select(property => new ResourceColumnDataGridRules("HwEditor_Value")
 					{
-						Filter = ParametersHelpers.CreateFilter(property, DataPointRole.Purpose),
-						Sort = ParametersHelpers.CreateSort(property, DataPointRole.Purpose),
+						Filter = ParametersHelpers.CreateFilter(property, DataPointRole.Data),
+						Sort = ParametersHelpers.CreateSort(property, DataPointRole.Data),
 						ComparisonKey = Tuple.Create(property.Name),
 						HeaderGenerator = () => MetadataProperties.DisplayName.Get(property)
 								?? property.ShortName,
@@ -88,8 +88,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					// these columns empty on rows whose group is not write-only.
 					var writeOnlyGroupProperties = m_WriteOnlyGroupProperties.Select(property => new ResourceColumnDataGridRules("HwEditor_Value")
 					{
-						Filter = ParametersHelpers.CreateFilter(property, DataPointRole.Purpose),
-						Sort = ParametersHelpers.CreateSort(property, DataPointRole.Purpose),
+						Filter = ParametersHelpers.CreateFilter(property, DataPointRole.Data),
+						Sort = ParametersHelpers.CreateSort(property, DataPointRole.Data),
 						ComparisonKey = Tuple.Create(property.Name),
 						HeaderGenerator = () => MetadataProperties.DisplayName.Get(property)
 									?? property.ShortName,

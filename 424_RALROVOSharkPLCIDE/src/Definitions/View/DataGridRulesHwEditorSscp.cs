@@ -40,9 +40,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 Priority = 940,
                 CellViewGenerator = (rowmodel, rowview) =>
                   DataGridRulesHwEditorGeneric.ParametersHelpers.CreateValueView(rowmodel, SscpDataPointParameters.VariableProperty,
-                    DataPointRole.Input),
+                    DataPointRole.Data),
                 CellStringFormat = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(SscpDataPointParameters.VariableProperty,
-                  DataPointRole.Input),
+                  DataPointRole.Data),
               }
             };
         }

@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return new SimplePropertyGridRules<ItemView>
                     {
                         OptionGenerator = (x) => from itm in (IEnumerable<object>)((Item)targetSource).Parent.Children
-                                                 where (DeviceProperties.DeviceRoleProperty.Get(itm)) == DeviceRole.Device &&
+                                                 where (DeviceProperties.DeviceRoleProperty.Get(itm)) == DeviceRole.Attribute &&
                                                  (PiranhaDeviceParameters.FunctionProperty.Get((DeviceProperties.DeviceParameters.Get(itm))) == (PiranhaDeviceFunction.Gateway))
                                                  select new ItemView(((Item)itm).GetRef()),
                         Getter = x =>

@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
                 // Only direct children of the channel that are master devices are offered.
                 return dataBlocksView.Channel.Children.OfType<Item>().Where(
                     e => e.IsItem("device") &&
-                         DeviceProperties.DeviceRoleProperty.Get(e) == DeviceRole.Master).Select(e => e.GetRef());
+                         DeviceProperties.DeviceRoleProperty.Get(e) == DeviceRole.Data).Select(e => e.GetRef());
             }
         }
 

@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     m_Endpoints = Result.ItemChannel.Children
                         .Cast<object>()
                         .WhereIsItem("device")
-                        .Where(x => DeviceProperties.DeviceRoleProperty.Get(x) == DeviceRole.Connected)
+                        .Where(x => DeviceProperties.DeviceRoleProperty.Get(x) == DeviceRole.Data)
                         .OrderBy(x => SharkPLC.IDE.Definitions.ItemProperties.NameProperty.Get(x))
                         .Select(x => new ItemView(Definitions.SolutionModel.ItemReference.Create(x as RALROVO.ApplicationModel.Infrastructure.Document.Item)))
                         .ToArray();

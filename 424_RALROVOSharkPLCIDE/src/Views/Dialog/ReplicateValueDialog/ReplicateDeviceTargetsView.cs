@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
             // list.
             foreach (var device in channel.Children.OfType<Item>()
                     .Where(e => e.IsItem("device") &&
-                    SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties.DeviceRoleProperty.Get(e) == SharkPLC.IDE.Definitions.SolutionModel.DeviceRole.Controller))
+                    SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties.DeviceRoleProperty.Get(e) == SharkPLC.IDE.Definitions.SolutionModel.DeviceRole.Data))
                 {
                     // This runs from the base constructor, before the CommEnabled subscription is
                     // made over Children, so every device added here gets tracked.
