@@ -60,6 +60,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
 		Last = FLOAT64,
 
+		// issue 27: an enumerated variable of 424's Modbus server export; no part gives its code: the next free one
+		ENUM = 12,
+
 		// the IDE's (419) names: the codes of the ST elementary types
 		UsintTypeUid = UINT8, SintTypeUid = SINT8, UintTypeUid = UINT16, IntTypeUid = SINT16,
 		UdintTypeUid = UINT32, DintTypeUid = SINT32, UlintTypeUid = UINT64, LintTypeUid = SINT64,

@@ -35,6 +35,11 @@ namespace RALROVO.SharkPLC.ExecutableImage
         public bool Signed;
         public byte[] OrMask;
         public byte[] AndMask;
+        /// <summary>
+        /// issue 27: the real-time net channel's (424) swap of a multi-byte value's bytes; the image layout has no
+        /// field for it, so it is not written.
+        /// </summary>
+        public bool SwapVariables;
 
         public IOBinaryParsingBaseParameters(VariableType type, UInt16 dataOffset, byte bitOffset, UInt16 multiByteLen, UInt32 arrayLength, bool signed)
         {

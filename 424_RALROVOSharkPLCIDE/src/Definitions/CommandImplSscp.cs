@@ -198,11 +198,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                      // For arrays the overall element count is stored, so a 4x3
                                      // array gives a length of 12.
                                      ArrayTypeLength.Set(newItems[i], (uint)(arrayType.OverallElementCount));
-                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.ArrayValue);
+                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.Array);
                                  }
                                  else
                                  {
-                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.DigitalValue);
+                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.Bit);
                                  }
                                  SolutionModel.DataPointParameters dataPointParameters = DataPointProperties.DataPointParameters.Get(newItems[i]);
                                  // The variable reference is written only when the parameters are

@@ -325,13 +325,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         /// </summary>
         public bool GetOffsetAndLength(IDictionary<SectionMapKey, ProgramPartSection> sectionMap, out bool readOnly, out uint offset, out uint length)
         {
+            return GetOffsetAndLength(sectionMap, out readOnly, out offset, out length, out _);
+        }
+
+        /// <summary>The same, with the type of the value (issue 27: 424's and 332's server exports take it).</summary>
+        public bool GetOffsetAndLength(IDictionary<SectionMapKey, ProgramPartSection> sectionMap, out bool readOnly, out uint offset, out uint length, out DataTypeSection type)
+        {
             readOnly = false;
             offset = 0;
             length = 0;
+            type = null;
             if (sectionMap == null || !sectionMap.TryGetValue(VariableModelParentOrSelf.GetSectionMapKey(), out var section) || !(section is VariableSection variableSection) || variableSection.Type == null)
                 return false;
             readOnly = (variableSection.Flags & Flags.Readonly) != 0;
-            return Image.TryCalculateOffsetByPath(FieldPath.AsSpan(), variableSection.Type, out offset, out length, out _);
+            return Image.TryCalculateOffsetByPath(FieldPath.AsSpan(), variableSection.Type, out offset, out length, out type);
         }
 
         public new void RaisePropertyChanged(string propertyName)

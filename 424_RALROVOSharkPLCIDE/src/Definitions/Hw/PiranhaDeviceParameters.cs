@@ -176,7 +176,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<Security>
             DeviceSecurityProperty = PropertyDefinitions.DefineSimple(
                 "Device.Piranha.Security",
-                Security.Encrypted,
+                Security.Full,
                 flags: PropertyFlags.SerializeNotBrowsable );
 
         [ItemDefinition]

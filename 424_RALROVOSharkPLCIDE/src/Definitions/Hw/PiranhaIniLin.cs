@@ -8,6 +8,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         DoNothing = 0,
         Shift = 1,
         SendMessage = 2,
-        SendMessageAndShift = 3
+        SendMessageAndShift = 3,
+        // issue 27: the contents 424's Modbus server deploy gives the devices of a Piranha tree (the built-in modules
+        // after a top-level gateway, the master thread's gateway, system data deeper down); new values
+        BuildInModules = 4,
+        MasterThreadGateway = 5,
+        SystemData = 6
     }
 }

@@ -69,9 +69,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // A transformed value always occupies a single register regardless of the
                     // computed register count.
                     address.ElementCount = 1; //Length of the transform is always defined by length of the variable
-                    // BuiltinType stays UNKNOWN when the type lookup above threw, so composite
+                    // BuiltinType stays Invalid when the type lookup above threw, so composite
                     // types reach this error instead of failing the deploy.
-                    if (variable.BuiltinType == BuiltInTypeVmUids.UNKNOWN)
+                    if (variable.BuiltinType == BuiltInTypeVmUids.Invalid)
                     {
                         DeployTask.EmitError(modbusParameters.DeployParams.Controller, new[] { configuration, device }, GT._("Transformation can only be used for elementary types (not FB/Struct/Array/...)"));
                         modbusParameters.DeployParams.ContainsError = true;
@@ -92,11 +92,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         if (BackendHelpers.IsTypeSigned(type))
                         {
-                            variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.INT, 1.0, 0.0);
+                            variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.SINT16, 1.0, 0.0);
                         }
                         else
                         {
-                            variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.UINT, 1.0, 0.0);
+                            variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.UINT16, 1.0, 0.0);
                         }
                     }
                 }
@@ -107,19 +107,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 switch (transform)
                 {
                     case ModbusDataPointSimpleTransform.Identity:
-                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.INT, 1.0, 0.0);
+                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.SINT16, 1.0, 0.0);
                         break;
                     case ModbusDataPointSimpleTransform.Multiple10:
-                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.INT, 10.0, 0.0);
+                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.SINT16, 10.0, 0.0);
                         break;
                     case ModbusDataPointSimpleTransform.Multiple100:
-                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.INT, 100.0, 0.0);
+                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.SINT16, 100.0, 0.0);
                         break;
                     case ModbusDataPointSimpleTransform.Divide10:
-                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.INT, 0.1, 0.0);
+                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.SINT16, 0.1, 0.0);
                         break;
                     case ModbusDataPointSimpleTransform.Divide100:
-                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.INT, 0.01, 0.0);
+                        variable.Transform = new LinearTransform(modbusParameters.DeployParams.Image, BuiltInTypeVmUids.SINT16, 0.01, 0.0);
                         break;
                     default:
                         break;
@@ -179,7 +179,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             var variable = new ServerVariableVM(modbusParameters.DeployParams.Image, new FqNameAndOffset(varModel.VariableFullNameEscaped, modbusParameters.Offset), modbusParameters.Length, varModel.Type.FullNameIdentifier.EscapedValue);
             var address = new ModbusVariableAddress(modbusParameters.DeployParams.Image, modbusParameters.VarType, (ushort)modbusParameters.StartingRegister, length);
             variable.Address = address;
-            variable.BuiltinType = BuiltInTypeVmUids.UNKNOWN;
+            variable.BuiltinType = BuiltInTypeVmUids.Invalid;
 
             // Type validation runs before the register checks, so a single deploy can report both
             // alignment and register errors for the same data point.

@@ -258,6 +258,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             return CreateVariableFqNameAndOffset(dataPoint).VariableFqName;
         }
 
+        /// <summary>
+        /// The hardware variable of the attribute point of a role among the given points (a device's children); empty
+        /// when there are none or none has the role.
+        /// </summary>
+        public static string GetChannelAttributeFullName(IEnumerable<Item> dataPoints, DataPointAttributeRole role)
+        {
+            var dataPoint = dataPoints?.FirstOrDefault(x => x.IsItem("datapoint")
+                && DataPointProperties.RoleProperty.Get(x) == DataPointRole.Attribute
+                && DataPointProperties.AttributeRoleProperty.Get(x) == role);
+            return dataPoint == null ? "" : CreateVariableFqNameAndOffset(dataPoint).VariableFqName;
+        }
+
         public static FqNameAndOffset GetAttributeFqName(Dictionary<DataPointAttributeRole, Item> attributes, DataPointAttributeRole role)
         {
             return new FqNameAndOffset(GetChannelAttributeFullName(attributes, role), 0);

@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 					{
 						if (secChan != null)
 						{   //map channel enabled
-							var id = m_DeployParams.GetParameterFileId(channel, "Enable");
+							var id = m_DeployParams.GetParameterFileId(channel, "Enable", OemKeyDataType.Boolean);
 							// Key 96 maps the "Enable" parameter of the channel.
 							secChan.ParametersMapping.Add((ushort)96, id);
 						}
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 										// Same keys as for the channel: 8192 for the device
 										// address and 96 for the device enable flag.
 										ds[i].ParametersMapping.Add((ushort)8192, id);
-										var id2 = m_DeployParams.GetParameterFileId(device, "Enable");
+										var id2 = m_DeployParams.GetParameterFileId(device, "Enable", OemKeyDataType.Boolean);
 										ds[i].ParametersMapping.Add((ushort)96, id2);
 									}
 									tcpServerDriver.Devices.AddRange(ds);

@@ -54,12 +54,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     // The casts assume every device in the tree carries PiranhaDeviceParameters.
                     // Any other parameter type throws InvalidCastException here.
-                    PiranhaDeviceParameters deviceParameters1 = (PiranhaDeviceParameters) DeviceProperties.DeviceParameters.Get(root.Children[i].Device);
-                    PiranhaDeviceParameters deviceParameters2 = (PiranhaDeviceParameters) DeviceProperties.DeviceParameters.Get(root.Children[j].Device);
+                    PiranhaDeviceParameters deviceParameters1 = (PiranhaDeviceParameters) DeviceProperties.DeviceParameters.Get(((DeviceTreeItem)root.Children[i]).Device);
+                    PiranhaDeviceParameters deviceParameters2 = (PiranhaDeviceParameters) DeviceProperties.DeviceParameters.Get(((DeviceTreeItem)root.Children[j]).Device);
                     if (PiranhaDeviceParameters.PositionOnBusProperty.Get(deviceParameters1) == PiranhaDeviceParameters.PositionOnBusProperty.Get(deviceParameters2))
                     {
-                        device1 = root.Children[i].Device;
-                        device2 = root.Children[j].Device;
+                        device1 = ((DeviceTreeItem)root.Children[i]).Device;
+                        device2 = ((DeviceTreeItem)root.Children[j]).Device;
                         ok = false;
                     }
                 }
@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // this level is not overwritten by the out values of a child's call.
                 if (root.Children.Count > 0 && ok)
                 {
-                    ok = ok && CheckDuplicitPositionsOnBus(root.Children[i], out device1, out device2);
+                    ok = ok && CheckDuplicitPositionsOnBus((DeviceTreeItem)root.Children[i], out device1, out device2);
                 }
             }
 
@@ -86,10 +86,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // The channels are materialised with ToArray before the loop starts. Disabled channels
             // and disabled devices are skipped.
-            foreach (Item channelItem in deployParams.Controller.Children.WhereIsItem("channel").OfType<Item>().Where(e => !e.Disabled).ToArray())
+            foreach (Item channelItem in deployParams.Controller.Children.WhereIsItem("channel").OfType<Item>().Where(e => EnabledProperty.Get(e)).ToArray())
             {
                 // pro channel najde vsechna zarizeni pripojena na primo k masteru. Jsou kladeny do dictionary na vetve se stejnou rolou. Porty mimo piranhu nebudou prvkem dictionary
-                Dictionary<DeviceRole, Item[]> devicesDictionary = channelItem.Children.WhereIsItem("device").OfType<Item>().Where(e => !e.Disabled).GroupBy(GetDeviceRole).ToDictionary(e => e.Key, e => e.ToArray());
+                Dictionary<DeviceRole, Item[]> devicesDictionary = channelItem.Children.WhereIsItem("device").OfType<Item>().Where(e => EnabledProperty.Get(e)).GroupBy(DeviceProperties.DeviceRoleProperty.Get).ToDictionary(e => e.Key, e => e.ToArray());
                 DeviceTreeItem channelDeviceTree = GetChannelDeviceTree(channelItem, PiranhaDeviceParameters.ConnectedToDeviceProperty,
                     PiranhaDeviceParameters.ConnectedToDevicePortProperty, PiranhaDeviceParameters.PositionOnBusProperty);
                 // The root devices are the children of the first master-role device. This is null
@@ -108,18 +108,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 string uniqueFqName = RealTimeChannelDeployHelper.GetChannelAttributeFullName(rootDevices, DataPointAttributeRole.OutputAttribute);
                 PiranhaServiceMem slaveMemServices = new PiranhaServiceMem();
-                // Every channel draws a fresh channel uid and a fresh data-attribute uid from the
-                // image, so the order in which channels are iterated decides which uids they get.
+                // The channel and its driver section are written in the Piranha section versions.
                 PiranhaChannelSection piranhaChannelSection = new PiranhaChannelSection(deployParams.Image,
-                    CommunicationUidAssigner.Current.GetNextChannelUid(deployParams.Image), slaveMemServices, RealTimeChannelDeployHelper.GetStringFNV1Hash32(channelItem.GetName()))
+                    Hw.Base.DeployDefinitions.ExecutableImageRealTimePiranhaChannelSectionVersion, slaveMemServices, RealTimeChannelDeployHelper.GetStringFNV1Hash32(channelItem.GetName()))
                 {
-                    ClientDriverSection = new PiranhaSection(deployParams.Image, uniqueFqName, CommunicationUidAssigner.Current.GetNextDataAttributeUid(deployParams.Image))
+                    ClientDriverSection = new PiranhaSection(deployParams.Image, uniqueFqName, Hw.Base.DeployDefinitions.ExecutableImagePiranhaSectionVersion)
                 };
                 // When bus setup fails, the method returns before AddChannels, so this channel is
                 // left out of the image and no later channel is processed.
                 if (!SetupPiranhaBus(deployParams.Controller, channelItem, piranhaChannelSection, rootPortDevices, channelDeviceTree, slaveMemServices, deployParams))
                     return;
-                deployParams.Image.RealTimePartitionCommunications.AddChannels(piranhaChannelSection);
+                deployParams.Image.RealTimePartitionCommunications.AddChannels(new ChannelSection[] { piranhaChannelSection });
             }
         }
 
@@ -231,7 +230,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                                 // the byte length of the field it ends on through
                                                 // length. The result is therefore relative to the
                                                 // start of the variable section.
-                                                va.Offset = RALROVO.SharkPLC.ImageParser.Image.CalculateOffsetByPath(var.FieldPath.AsSpan(), variableSection.Type, 0u, ref length);
+                                                va.Offset = RALROVO.SharkPLC.ImageParser.Image.CalculateOffsetByPath(var.FieldPath.AsSpan(), variableSection.Type, 0u, out length);
                                                 va.Length = length;
                                             }
                                             else
@@ -380,7 +379,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     // The uid comes from the image's communication uid section
                                     // keyed by the same escaped name that is used for the path
                                     // lookup.
-                                    uint commUid = exsImg.CommunicationUidSection.GetCommunicationUidByFqName(var.EnclosingGlobalOrSelfIdentifier.EscapedValue);
+                                    uint commUid = exsImg.CommunicationUidSection.GetCommunicationUidByFqName(var.EnclosingGlobalOrSelfIdentifier.EscapedValue, true);
                                     va.CommUid = commUid;
                                     if (var.FieldPath != null)
                                     {
@@ -391,7 +390,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         // changing either branch, because the two paths will give
                                         // different offsets for the same field path whenever
                                         // va.Offset starts non-zero.
-                                        va.Offset = va.Offset + RALROVO.SharkPLC.ImageParser.Image.CalculateOffsetByPath(var.FieldPath.AsSpan(), variableSection.Type, 0u, ref length);
+                                        va.Offset = va.Offset + RALROVO.SharkPLC.ImageParser.Image.CalculateOffsetByPath(var.FieldPath.AsSpan(), variableSection.Type, 0u, out length);
                                         va.Length = length;
                                     }
                                     else

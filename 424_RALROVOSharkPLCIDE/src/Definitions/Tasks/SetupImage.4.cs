@@ -70,10 +70,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 				}
 				// Unsigned is the fallback when the data point has no communication value type
 				// set.
-				var commDataType = IOBinaryParsingBaseParameters.VariableType.Unsigned;
-				if (DataPointProperties.CommValueTypeProperty.TryGet(dataPoint, out var dataType))
+				var commDataType = IOBinaryParsingBaseParameters.VariableType.BuiltIn;
+				if (DataPointProperties.CommValueTypeProperty.TryGetNonDefaultValue(dataPoint, out var dataType))
 				{
-					commDataType = dataType;
+					commDataType = (IOBinaryParsingBaseParameters.VariableType)dataType;
 				}
 				var modbusDataParams = new IOBinaryParsingBaseParameters(commDataType, dataOffset, bitOffset, byteCount, arrayTypeLength, isSigned);
 				var functionCode = ModbusGroupParameters.ModbusFunctionProperty.Get(modbusGroup);
@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 
 				var warnMsg = "";
 				// A false result is an error; a true result with a message is only a warning.
-				if (!modbusDataParams.ValidateAgainstDataArea((uint)bytesCount, (uint)dataTypeSize, fun, writeOffsetGap, ref warnMsg))
+				if (!modbusDataParams.ValidateAgainstDataArea((uint)bytesCount, (uint)dataTypeSize, fun, writeOffsetGap, out warnMsg))
 				{
 					DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device, dataPoint }, warnMsg);
 					m_DeployParams.ContainsError = true;

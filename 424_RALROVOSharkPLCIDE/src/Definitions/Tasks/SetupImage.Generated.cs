@@ -195,7 +195,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // security is on.
                 longestProtocol = PiranhaDeviceParameters.DataInAreaSizeProperty.Get(devParam) + 3u;
                 var security = PiranhaDeviceParameters.DeviceSecurityProperty.Get(device);
-                if (security == Security.ReadSingleData || security == Security.ReadWriteSingleData)
+                if (security == Security.SlaveMaster || security == Security.Full)
                 {
                     longestProtocol += 2;
                 }
@@ -215,7 +215,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     longestProtocol = 3;
                     var security = PiranhaDeviceParameters.DeviceSecurityProperty.Get(device);
-                    if (security == Security.ReadSingleData || security == Security.ReadWriteSingleData)
+                    if (security == Security.SlaveMaster || security == Security.Full)
                     {
                         longestProtocol += 2;
                     }
@@ -488,14 +488,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // cases, bit 0 of Etx.
             switch (PiranhaDeviceParameters.DeviceSecurityProperty.Get(devParam))
             {
-                case Security.ReadSingleData:
+                case Security.SlaveMaster:
                     memory.Slaves[pos].Cma |= 2;
                     memory.Slaves[pos].Etx |= 1;
                     break;
-                case Security.WriteSingleData:
+                case Security.MasterSlave:
                     memory.Slaves[pos].Cma |= 1;
                     break;
-                case Security.ReadWriteSingleData:
+                case Security.Full:
                     memory.Slaves[pos].Cma |= 3;
                     memory.Slaves[pos].Etx |= 1;
                     break;

@@ -38,10 +38,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var netPortMonitorEndpoint = RealTimeChannelDeployHelper.CreateTcpUdpEndpoint(centralChannelSection, netDriverEndpoint, 0, TimeSpan.FromSeconds(30), TimeSpan.Zero, 0,
                                                                                    rtNetDriverPortMonitorSection);
 
-                centralChannelSection.AddEndpoints(netSignalingEndpoint, netPortMonitorEndpoint);
+                centralChannelSection.AddEndpoints(new[] { netSignalingEndpoint, netPortMonitorEndpoint });
             }
 
-            deployParams.Image.RealTimePartitionCommunications.AddChannels(centralChannelSection);
+            deployParams.Image.RealTimePartitionCommunications.AddChannels(new ChannelSection[] { centralChannelSection });
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					newGroup.GroupAddress = rtNetGroupAddress;
 					newGroup.CustomAttributes.AddRange(rtGroup.CustomAttributes);
 
-					rtNetDriverSection.AddVariableGroups(newGroup);
+					rtNetDriverSection.AddVariableGroups(new[] { newGroup });
 					var varAddrCounter = (ushort) 0;
 					// Variables are packed back to back within a group. For example, a Byte, then
 					// a Word, then a DInt get offsets 0, 1 and 3, and the next offset is 7.
@@ -107,8 +107,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				        var swapVariables = false;
 					    var ioBinaryParams = new IOBinaryParsingBaseParameters
 				        {
-				            BlockOffset = varAddrCounter,
-				            BlockOffsetBit = 0,
+				            DataOffset = varAddrCounter,
+				            BitOffset = 0,
 				            SwapVariables = swapVariables,
 				        };
 
@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					    {
 					        case StTargetType.Byte:
                                 blockSize = 1;
-					            ioBinaryParams.VariableTypeIdent = IOBinaryParsingBaseParameters.VariableType.Bit;
+					            ioBinaryParams.Type = IOBinaryParsingBaseParameters.VariableType.Bit;
 					            break;
 					        case StTargetType.Int:
 					        case StTargetType.RPDOOffset:
@@ -136,18 +136,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					            blockSize = 2;
 					            swapVariables = true;
 					            break;
-					        case StTargetType.ShortInt:
+					        case StTargetType.Sint:
 					        case StTargetType.TPDOOffset:
 					            blockSize = 2;
 					            break;
-					        case StTargetType.DWord:
+					        case StTargetType.Dword:
 					            blockSize = 4;
 					            swapVariables = true;
 					            break;
-					        case StTargetType.DInt:
+					        case StTargetType.Dint:
 					            blockSize = 4;
 					            break;
-					        case StTargetType.Float:
+					        case StTargetType.Lreal:
 					            blockSize = 8;
 					            swapVariables = true;
 					            break;
@@ -166,12 +166,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					            throw new ArgumentException($"Invalid {nameof(StTargetType)} {rtVariableAddress.TargetType}");
 					    }
 
-                        ioBinaryParams.BlockSize = blockSize;
+                        ioBinaryParams.MultiByteLen = blockSize;
                         ioBinaryParams.SwapVariables = swapVariables;
 
 					    var rtVarAddr = new RtNetVariableAddress(newGroup, rtVariableAddress.NameAndOffset,
 					                                             rtVariableAddress.UserMappedVariables, ioBinaryParams, netRtSrvType);
-                        newGroup.AddVariables(rtVarAddr);
+                        newGroup.AddVariables(new VariableAddress[] { rtVarAddr });
 
                         // Writes the packed offset back into the integration variable so both
                         // sides agree on the layout.
@@ -187,7 +187,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			}
 			// The keep-alive endpoint is added only after every group is built, so an exception
 			// above leaves the channel without it.
-			realTimeCallbackChannelSection.AddEndpoints(driverKeepAliveEndpoint);
+			realTimeCallbackChannelSection.AddEndpoints(new[] { driverKeepAliveEndpoint });
 		}
 
 

@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         generalChannel.ParametersMapping.Add(0x60, m_DeployParams.GetParameterFileId(channel, "Enable", OemKeyDataType.Boolean));
 
-                        var attrHelloErrorAddress = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel],
+                        FqNameAndOffset attrHelloErrorAddress = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel],
                             DataPointAttributeRole.PrimaryDataTimeout),
                             attrNttErrorAddress = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel],
                             DataPointAttributeRole.PassiveDataTimeout);

@@ -116,7 +116,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // Configurations are keyed by calculated bus position. Two devices with the same
                 // position make Dictionary.Add throw before CreateNewDevice can report an address
                 // conflict.
-                modulesConfig.Add(PiranhaDeviceParameters.CalculatedPositionOnBusProperty.Get(deviceParameters), moduleConfiguration);
+                modulesConfig.Add((int)PiranhaDeviceParameters.CalculatedPositionOnBusProperty.Get(deviceParameters), moduleConfiguration);
                 NewSlaveError createSlaveResult = CreateNewDevice(channel, device, memory, inputOffsets, outputOffsets);
 
                 switch (createSlaveResult)
@@ -214,14 +214,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Setups the input/output groups and initializes them with the Variables...
             foreach (Document.Item device in deviceFlat ?? Enumerable.Empty<Document.Item>())
             {
-                // A datapoint belongs to a group when its Index property equals the group item's
+                // A datapoint belongs to a group when its group name equals the group item's
                 // name.
                 var groups = device.Children.WhereIsItem("group").OfType<Document.Item>().ToArray();
 
                 var allPiranhaTags = device.Children.WhereIsItem("datapoint");
                 string[] groupedItems = allPiranhaTags.OfType<Document.Item>().Where(delegate (Document.Item item)
                 {
-                    var groupIndex = DataPointProperties.IndexProperty.Get(item);
+                    var groupIndex = DataPointProperties.GroupProperty.Get(item);
                     return groups.Any(groupItem => groupItem.GetName() == groupIndex);
                 }).Select(item => item.GetName()).ToArray();
 
@@ -248,7 +248,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     var dataPointVariables = device.Children.WhereIsItem("datapoint")
                         .OfType<Document.Item>()
-                        .Where(d => DataPointProperties.IndexProperty.Get(d) == groupName);
+                        .Where(d => DataPointProperties.GroupProperty.Get(d) == groupName);
 
 
                     //fetch all PiranhaVariableAddress objects belonging to this group
@@ -267,7 +267,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
 
                         //group the Variables by their role... there could be forward, feedback and status variables...
-                        IEnumerable<Document.Item> vars = device.Children.WhereIsItem("datapoint").OfType<Document.Item>().Where(dp => DataPointProperties.IndexProperty.Get(dp) == groupName);
+                        IEnumerable<Document.Item> vars = device.Children.WhereIsItem("datapoint").OfType<Document.Item>().Where(dp => DataPointProperties.GroupProperty.Get(dp) == groupName);
                         // If several datapoints share a role, only the first one is kept for that
                         // role.
                         var dataPointVariablnorvaTiaedByRole = vars.
@@ -289,7 +289,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         PiranhaDeviceParameters deviceCommonParams = (PiranhaDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
                         // This position value is read but not used when the group address is
                         // built.
-                        int deviceBaseOfsInIoMem = PiranhaDeviceParameters.CalculatedPositionOnBusProperty.Get(deviceCommonParams);
+                        int deviceBaseOfsInIoMem = (int)PiranhaDeviceParameters.CalculatedPositionOnBusProperty.Get(deviceCommonParams);
                         GroupParameters groupParameters = DataPointProperties.GroupParameters.Get(groups[i]);
                         GroupTypeEnum groupTypeEnum = DataPointProperties.GroupTypeProperty.Get(groups[i]);
 

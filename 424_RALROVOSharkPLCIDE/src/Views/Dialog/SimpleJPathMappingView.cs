@@ -265,7 +265,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         public SimpleJPathMappingView(string name, IDictionary<IOBinaryParsingBaseParameters.VariableType, ISelectorView<LibraryElementView>> typeSelectors)
             : this(name,
             ElementaryType.Bool.GetRef(),
-            IOBinaryParsingBaseParameters.VariableType.Bool,
+            IOBinaryParsingBaseParameters.VariableType.Bit,
             typeSelectors)
         {
             // A new point defaults to a Bool value kind with the Bool elementary type, so its
@@ -546,10 +546,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			return new Dictionary<IOBinaryParsingBaseParameters.VariableType, ISelectorView<LibraryElementView>>()
 				{
 					{
-						IOBinaryParsingBaseParameters.VariableType.Bool, SelectorViewFactory.CreateLibraryElement(el => el is STLibType && ((STLibType)el).IsBoolVariableType(), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value
+						IOBinaryParsingBaseParameters.VariableType.Bit, SelectorViewFactory.CreateLibraryElement(el => el is STLibType && ((STLibType)el).IsBoolVariableType(), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value
 					},
 					{
-						IOBinaryParsingBaseParameters.VariableType.Value, SelectorViewFactory.CreateLibraryElement(el => el is STLibType && parentProtocol.IsSupportedDataType((STLibType)el), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value
+						IOBinaryParsingBaseParameters.VariableType.BuiltIn, SelectorViewFactory.CreateLibraryElement(el => el is STLibType && parentProtocol.IsSupportedDataType((STLibType)el), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value
 					}
 				};
 		}

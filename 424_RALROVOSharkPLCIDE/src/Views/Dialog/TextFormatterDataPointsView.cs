@@ -109,11 +109,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog {
 		}
 
 		private Dictionary<VariableType, ISelectorView<LibraryElementView>> CreateSelectors(Protocol protocol) {
-			// Boolean offers all bool types; Number offers only types the protocol reports as
+			// Bit offers all bool types; BuiltIn offers only types the protocol reports as
 			// supported.
 			return new () {
-				{ VariableType.Boolean, SelectorViewFactory.CreateLibraryElement(el => el is ST.Type t && t.IsBoolVariableType(), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value },
-				{ VariableType.Number, SelectorViewFactory.CreateLibraryElement(el => el is ST.Type t && protocol.IsSupportedDataType(t), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value },
+				{ VariableType.Bit, SelectorViewFactory.CreateLibraryElement(el => el is ST.Type t && t.IsBoolVariableType(), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value },
+				{ VariableType.BuiltIn, SelectorViewFactory.CreateLibraryElement(el => el is ST.Type t && protocol.IsSupportedDataType(t), LibraryElementTypePriorityNameComparer.Instance).ToViewSelector().Value },
 			};
 		}
 

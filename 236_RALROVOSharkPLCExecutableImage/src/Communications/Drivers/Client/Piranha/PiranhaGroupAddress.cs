@@ -32,5 +32,13 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
             // The group address is only this 32-bit offset, written with the image endianness.
             GenericBitConverter.WriteInt32(this.Image.Endianness, m_GroupOffset, bw);
         }
+
+
+        // issue 27: the reading the group address base asks for; only the writing is implemented, as in the other
+        // client addresses here
+        public override void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

@@ -138,5 +138,23 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
                 }
             }
         }
+
+
+        // issue 27: the address factories the client driver base asks for; as in the other client sections here
+        // only the writing is implemented
+        public override DeviceAddress CreateDeviceAddress()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override GroupAddress CreateGroupAddress(VariableGroup group)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public override VariableAddress CreateVariableAddress(VariableGroup group)
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }
