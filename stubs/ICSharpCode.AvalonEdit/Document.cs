@@ -303,7 +303,7 @@ namespace ICSharpCode.AvalonEdit.Document
 	/// The editable text: offsets are 0-based, lines and columns 1-based, "\r\n", "\r" and "\n" each end a line.
 	/// Changes raise Changing/Changed; BeginUpdate/EndUpdate group changes (UpdateStarted/UpdateFinished, one undo step).
 	/// </summary>
-	public sealed class TextDocument : ITextSource, System.ComponentModel.INotifyPropertyChanged
+	public sealed partial class TextDocument : ITextSource, System.ComponentModel.INotifyPropertyChanged
 	{
 		readonly StringBuilder text = new StringBuilder();
 		List<DocumentLine> lines = new List<DocumentLine>();

@@ -158,7 +158,7 @@ namespace ICSharpCode.AvalonEdit
 	}
 }
 
-namespace ICSharpCode.AvalonEdit.Editing
+namespace ICSharpCode.AvalonEdit
 {
 	/// <summary>A place in the document: line and column (1-based) and, past the line end, a visual column.</summary>
 	public struct TextViewPosition
@@ -177,7 +177,10 @@ namespace ICSharpCode.AvalonEdit.Editing
 			set { Line = value.Line; Column = value.Column; }
 		}
 	}
+}
 
+namespace ICSharpCode.AvalonEdit.Editing
+{
 	/// <summary>The caret: an offset in the TextArea's document that follows the document's changes.</summary>
 	public sealed class Caret
 	{

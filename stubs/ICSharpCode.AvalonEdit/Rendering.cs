@@ -403,10 +403,10 @@ namespace ICSharpCode.AvalonEdit.Rendering
 			InvalidateVisual();
 		}
 
-		internal ICSharpCode.AvalonEdit.Editing.TextViewPosition? GetPosition(Point visualPosition) => null;
+		internal ICSharpCode.AvalonEdit.TextViewPosition? GetPosition(Point visualPosition) => null;
 
 		/// <summary>Lines are not laid out: a position's top is its line index times DefaultLineHeight, columns DefaultCharWidth wide.</summary>
-		public Point GetVisualPosition(ICSharpCode.AvalonEdit.Editing.TextViewPosition position, VisualYPosition yPositionMode)
+		public Point GetVisualPosition(ICSharpCode.AvalonEdit.TextViewPosition position, VisualYPosition yPositionMode)
 		{
 			double top = (Math.Max(1, position.Line) - 1) * DefaultLineHeight;
 			double y = yPositionMode == VisualYPosition.LineBottom || yPositionMode == VisualYPosition.TextBottom ? top + DefaultLineHeight

@@ -227,7 +227,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                      // Enabled only when every selected SSCP device has a source controller and
                      // passes the generic device rule; one device without a controller disables
                      // the command.
-                     return devices.All(device => GetSourceController(device) != null && SolutionRules.GenericDeviceCommandCanExecutePredicate(device, arg));
+                     return devices.All(device => GetSourceController(device) != null && SolutionRules.ItemCommandCanExecutePredicate(device, arg));
                  }
              );
     }

@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
 
         private string AddTimestampIfPresent(PortMonitorEntry entry, PortMonitorTagHandler tagHandler, string result)
         {
-            if (tagHandler.TimeStatus == PortMonitorTagTime.TimeKnown)
+            if (tagHandler.TimeStatus == PortMonitorTagTime.Present)
             {
                 // The time is converted to local time, with four fractional digits, for example
                 // "05.03.2024 14:07:09.1234". Times before MinimumValidTimestamp print a

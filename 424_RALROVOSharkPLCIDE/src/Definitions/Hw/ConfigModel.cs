@@ -222,7 +222,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// <summary>Definition of reference for an Enumeration property.</summary>
         [ItemDefinition]
         [Definition(typeof(SerialLineLinkProtocol))]
-        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.SerialPortMode> ModeProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.Mode", RALROVO.SharkPLC.ExecutableImage.SerialPortMode.Simplex);
+        public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.SerialPortMode> ModeProperty = PropertyDefinitions.DefineAggregable("SerialLinkProtocol.Mode", RALROVO.SharkPLC.ExecutableImage.SerialPortMode.DontChange);
 
       
         /// <summary>

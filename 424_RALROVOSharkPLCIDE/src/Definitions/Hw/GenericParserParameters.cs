@@ -123,7 +123,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [ItemDefinition]
         [Definition(typeof(GenericParserParameters))]
         public static readonly PropertyDefinitionBase<MeasureType> MeasureTypeProperty = PropertyDefinitions.DefineSimple("GenericParser.MeasureType",
-            MeasureType.None,
+            MeasureType.BufferLength,
             flags: PropertyFlags.Serializable |
                    PropertyFlags.CustomCategory |
                    PropertyFlags.CustomSortIndex);

@@ -17,16 +17,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                     PredicateSources.Contexts.Any(IsItem.ServerDevice | IsItem.ServerChannel));
 
         /// <summary>
-        /// Enabled only when the selection includes a Modbus server device, checked by the
+        /// Shown only when the selection includes a Modbus server device, checked by the
         /// predicate.
         /// </summary>
         [Menu(MenuType = MenuType.Context)]
         private static readonly MenuPartDefinition m_Context_ExportModbusTableMenuItem =
                 MenuPart.Define(
                     MenuPath.Create(BaseMenuPaths.CM_ExportImport, "HwServerModelExportModbusTable"),
-                    command: ModbusServerCommands.ExportModbusTable,
-                    text: _("Export Modbus Table"),
-                    enabledPredicates: HwBaseMenuPredicates.AnyModbusServerDevice);
+                    ModbusServerCommands.ExportModbusTable,
+                    _("Export Modbus Table"),
+                    HwBaseMenuPredicates.AnyModbusServerDevice);
 
         /// <summary>
         /// Import uses the same enabling rule as export so that the two entries appear together.
@@ -35,9 +35,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         private static readonly MenuPartDefinition m_Context_ImportModbusTableMenuItem =
                 MenuPart.Define(
                     MenuPath.Create(BaseMenuPaths.CM_ExportImport, "HwServerModelImportModbusTable"),
-                    command: ModbusServerCommands.ImportModbusTable,
-                    text: _("Import Modbus Table"),
-                    enabledPredicates: HwBaseMenuPredicates.AnyModbusServerDevice);
+                    ModbusServerCommands.ImportModbusTable,
+                    _("Import Modbus Table"),
+                    HwBaseMenuPredicates.AnyModbusServerDevice);
 
 
     }

@@ -12,6 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu {
 		private static readonly MenuPartDefinition m_Main_Tools_Layout_MenuFolder
 			= MenuPart.Define(
 				BaseMenuPaths.Tools_Scanner,
+				GT._("Modbus Scanner"),
 				GT._("Modbus Scanner")
 			);
 	

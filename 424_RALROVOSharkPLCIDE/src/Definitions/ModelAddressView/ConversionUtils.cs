@@ -209,7 +209,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
 			bool reverseByteOrder = BitConverter.IsLittleEndian ^ (endianness == Endianness.LittleEndian);
 			byte[] bytes = BitConverter.GetBytes(value);
 			if (reverseByteOrder == true )
-				return bytes.Reverse().ToArray();
+				return Enumerable.Reverse(bytes).ToArray();
 			else
 				return bytes;
 		}

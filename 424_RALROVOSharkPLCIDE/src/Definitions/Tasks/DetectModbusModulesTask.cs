@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			var plc = (Item)param.ItemChannel.Parent;
 			var cancellation = CancellationToken.None;
 			var conn_group = ControllerProperties.ConnectionParamsGroup.Get(plc);
-			if (!conn_group.ValidateConnectionParameters(msg => ControllerCommonTasks.EmitError(plc, null, msg),
+			if (!ConnectionParametersGroup.ValidateConnectionParameters(conn_group, msg => ControllerCommonTasks.EmitError(plc, null, msg),
 							msg => ControllerCommonTasks.EmitWarning(plc, null, msg)))
 			{
 				TaskInstance.Current.OperationResult = TaskOperationResult.Failed;

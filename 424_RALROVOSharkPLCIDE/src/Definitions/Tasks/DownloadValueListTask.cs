@@ -177,7 +177,7 @@ public sealed class DownloadValueListTask
             return SerialLineLinkProtocol.StopBitsProperty.Get(serialProtocol) switch
             {
                 StopBits.One => 1.0,
-                StopBits.One5 => 1.5,
+                StopBits.OnePointFive => 1.5,
                 StopBits.Two => 2.0,
                 _ => 1.0
             };

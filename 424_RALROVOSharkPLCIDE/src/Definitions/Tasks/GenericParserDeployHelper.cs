@@ -61,14 +61,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // Elementary kinds and mapping types share their numbering.
                 var kind = (int)eType.Type;
                 // Kinds outside 0..LastElementaryKind have no matching mapping type and fall back
-                // to Other.
+                // to NotAvailable.
                 if (kind >= 0 && kind <= LastElementaryKind)
                 {
                     return (MappingType)kind;
                 }
             }
 
-            return MappingType.Other;
+            return MappingType.NotAvailable;
         }
 
         #endregion
@@ -217,7 +217,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     AppendTextNode(nodeBuffer, blobBuffer);
                     hadStringState = true;
                     // A run longer than 255 chars is capped so the minimum length fits in a byte.
-                    nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.ParamString, MinLength = (byte)Math.Min(0xff, stateLength) });
+                    nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.DigitChars, MinLength = (byte)Math.Min(0xff, stateLength) });
                     return;
                 }
             }
@@ -225,7 +225,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 paramIndexes[stateId] = paramCounter++;
                 AppendTextNode(nodeBuffer, blobBuffer);
-                nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.Param, MinLength = (byte)Math.Min(0xff, stateLength) });
+                nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.Integer, MinLength = (byte)Math.Min(0xff, stateLength) });
                 return;
             }
 
@@ -255,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     nodeBuffer.Add(new FormatStringParser.FormatStringNode
                     {
                         Blob = new ShortString(blobBuffer.ToString()),
-                        Type = FormatStringParser.FormatStringNode.NodeType.Text
+                        Type = FormatStringParser.FormatStringNode.NodeType.Blob
                     });
                 }
                 else

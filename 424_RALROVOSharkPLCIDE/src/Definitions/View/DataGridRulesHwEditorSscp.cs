@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
       if (dataPoint == null) return null;
       if (!(DataPointProperties.DataPointParameters.Get(dataPoint) is SscpDataPointParameters sscpDp)) return null;
       var variable = SscpDataPointParameters.VariableProperty.Get(sscpDp);
-      return (variable?.FullPath);
+      return variable?.GetFullPathIdent();
     }
 
     private static bool HasValueSscpVariable(this object? dataPoint)

@@ -21,7 +21,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                     FrameworkElement sel = x as FrameworkElement;
                     IFocusable q = y as IFocusable;
                     Action method = null;
-                    if (sel != null && q != null && sel is DataGrid)
+                    if (sel != null && q != null && sel is System.Windows.Controls.DataGrid)
                     {
                         MouseButtonEventHandler clickHnd = (sender, args) =>
                         {

@@ -16,7 +16,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                     Action method = null;
                     // Auto-scrolls only when the selection start is at the end of the document, so
                     // a user reading earlier text is not moved.
-                    if (x is TextEditor textEditor && y is ModbusScannerDialog.ModbusScannerLog)
+                    if (x is TextEditor textEditor && y is RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.ModbusScannerLog)
                     {
                         EventHandler handler = (sender, args) =>
                         {
