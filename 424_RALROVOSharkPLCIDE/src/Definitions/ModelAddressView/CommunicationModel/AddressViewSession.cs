@@ -697,7 +697,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                         stateModel.PortMonitorEntries.Enqueue(pme);
                         // The same state model is published once per entry, while its entry queue
                         // keeps growing. Subscribers see the model as it is when the post runs.
-                        GlobalContext.UIContext.Post((_)=> { EventDefinitionExtensions.Publish<object>(PortMonitorEvents.PortMonitorNewData, stateModel); }, null);
+                        GlobalContext.UIContext.Post((_)=> { EventExtensions.Publish<object>(PortMonitorEvents.PortMonitorNewData, stateModel); }, null);
                     }
                 }
             }
@@ -726,7 +726,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
                 switch (type)
                 {
-                    case TagType.ExtendedNumber:
+                    case TagType.IntegralNumeric:
                         switch (id)
                         {
                             // At the top level SC_ID is read as a single byte with no size check.
@@ -744,7 +744,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                 break;
                         }
                         break;
-                    case TagType.Begin:
+                    case TagType.Opening:
                         bool valid = true;
                         // Nesting is tracked from inside the Begin tag. An End with id 0 that
                         // closes level 1 marks the end of this record.
@@ -754,7 +754,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                             offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
                             switch (type)
                             {
-                                case TagType.ExtendedNumber:
+                                case TagType.IntegralNumeric:
                                     bool isProcessed = false;
                                     switch (id)
                                     {
@@ -800,7 +800,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                         offset += size;
                                     }
                                     break;
-                                case TagType.Begin:
+                                case TagType.Opening:
                                     // step deeper into nested tag 
                                     nestedLevel++;
                                     if (nestedLevel == 2)
@@ -813,7 +813,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                         }
                                     }
                                     break;
-                                case TagType.End:
+                                case TagType.Closing:
                                     // step outside given the current nesting level
                                     nestedLevel--;
                                     if (id == 0 && nestedLevel == 0)
@@ -826,7 +826,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                             }
                         }
                         break;
-                    case TagType.End:
+                    case TagType.Closing:
                         // step outside given the current nesting level
                         retCode = (id == 0);
                         break;
@@ -855,7 +855,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
                 switch (type)
                 {
-                    case TagType.ExtendedNumber:
+                    case TagType.IntegralNumeric:
                         switch (id)
                         {
                             case 0x0002:
@@ -869,7 +869,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                 break;
                         }
                         break;
-                    case TagType.Begin:
+                    case TagType.Opening:
                         nestedLevel++;
                         if (nestedLevel == 2)
                         {
@@ -884,7 +884,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                             }
                         }
                         break;
-                    case TagType.End:
+                    case TagType.Closing:
                         nestedLevel--;
                         if (nestedLevel == 0 && id == 0x0004)
                         {
