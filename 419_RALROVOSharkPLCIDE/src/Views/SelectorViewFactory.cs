@@ -37,6 +37,10 @@ namespace RALROVO.SharkPLC.IDE.Views
         /// <summary>The solution's controllers.</summary>
         public static ISelectorView<Item> ControllerSelector => new ItemSelectorView(x => x.IsItem("controller"));
 
+        /// <summary>issue 27: the controllers and data sources, as views (an SSCP device's source, 424).</summary>
+        public static ISelectorView<SolutionModel.ItemView> ControllerAndDataSourceViewSelector
+            => new ItemSelectorView(x => x.IsAnyItemOf("controller", "dataSource")).ToViewSelector().Value;
+
         private static ISelectorView<LibraryElementView> LibraryElementViewSelector(Func<IEnumerable<LibraryElement>> elements)
         {
             return new SelectorView<LibraryElement>(x => x.NameIdentifier.Value) { ItemsSource = elements().ToArray() }.ToViewSelector().Value;

@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Views
     /// Dialog for choosing variables to add as data points; remembers the last chosen branch per
     /// save key and filters and sorts its tree.
     /// </summary>
-    public class AddDataPointTool : SelectVariableDialog.SelectVariableDialogBaseTreeView, IActivable, IFocusable
+    public partial class AddDataPointTool : SelectVariableDialog.SelectVariableDialogBaseTreeView, IActivable, IFocusable
     {
         public const string DataGridSessionKey = "AddDataPointTool";
         private const string FilterDelayedActionKey = nameof(AddDataPointTool) + "_FlatView_Refresh_Filter";
@@ -275,7 +275,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                     if (current == null) return true;
                     limited = true;
                 }
-                if (it.WrappedItem is IDialogItemWrapperWithDataSourceVariable datavar && datavar.Kind == Variable.Kind.DataSourceVariable)
+                if (it.WrappedItem is IDialogItemWrapperWithDataSourceVariable datavar && datavar.Kind == Variable.Kind.Global)
                 {
                     var current = it.WrappedItem;
                     while (current != null)

@@ -518,23 +518,23 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
                             // After storing the variable, every parent item's communication type
                             // is adjusted to match the chosen variable's type.
-                            var items = SimplePropertyGrid.UnwrapTarget(SimplePropertyGrid.TryGetParentTarget(t, out var parent) ? parent.Item2 : null);
+                            var items = SimplePropertyGrid.UnwrapTarget(SimplePropertyGrid.TryGetParentTarget(t) is { } parent ? parent.Item2 : null);
 
                             var lib = result.First().Item2;
 
                             foreach (var item in items)
                             {
-                                // For an array, the value type becomes Collection and the length
+                                // For an array, the value type becomes Array and the length
                                 // is its overall element count, for example 12 for a 3 by 4 array.
-                                // Any other type becomes RawValue.
+                                // Any other type becomes BuiltIn.
                                 if (lib.Element is RALROVO.SharkPLC.Compiler.STLib.ArrayType)
                                 {
-                                    DataPointProperties.CommValueTypeProperty.Set(item, RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.Collection);
+                                    DataPointProperties.CommValueTypeProperty.Set(item, RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.Array);
                                     DataPointProperties.ArrayTypeLength.Set(item, (UInt32)(lib.Element as RALROVO.SharkPLC.Compiler.STLib.ArrayType).OverallElementCount);
                                 }
                                 else
                                 {
-                                    DataPointProperties.CommValueTypeProperty.Set(item, RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.RawValue);
+                                    DataPointProperties.CommValueTypeProperty.Set(item, RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.BuiltIn);
                                 }
 
                                 // The library type is always recorded, whatever branch was taken.

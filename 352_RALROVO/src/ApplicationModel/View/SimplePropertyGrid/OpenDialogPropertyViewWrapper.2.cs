@@ -35,6 +35,23 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     	/// Same as above, except the factory receives the wrapped target and rules so the dialog
     	/// can start from the current value.
     	/// </summary>
+    	/// <summary>
+    	/// issue 27: the form of OpenDialogPropertyViewWrapper&lt;T&gt; (a wrapped view, editable or not) for a dialog
+    	/// yielding a Td (424's Modbus server variable mapping calls it).
+    	/// </summary>
+    	public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, bool isWrappedItemEditable, Func<object, SimplePropertyGridRules<T>, IDialogLogic<Td>> dialogFactory, Action<object, SimplePropertyGridRules<T>, Td> onResult, Action<object, SimplePropertyGridRules<T>> onCancel, string title, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
+    	    : base(view)
+    	{
+    	    IsWrappedViewEditable = isWrappedItemEditable;
+    	    OpenCommand = new DelegateCommand<object>(
+    	        x => DialogLogicExtension.Show<Td>(
+    	            dialogFactory(WrappedItem, Rules),
+    	            string.IsNullOrEmpty(title) ? GT._("Edit") + " " + DisplayName : title,
+    	            result => { onResult?.Invoke(WrappedItem, Rules, result); RefreshValue(); },
+    	            () => { onCancel?.Invoke(WrappedItem, Rules); RefreshValue(); },
+    	            okButtonLabel, cancelButtonLabel, invokeDirectly),
+    	        x => IsWritable);
+    	}
     	public OpenDialogPropertyViewWrapper(object target, SimplePropertyGridRules<T> rules, Func<object, SimplePropertyGridRules<T>, IDialogLogic<Td>> dialogFactory, string invokeLabel = "", string title = "", string displayName = " ???", Action<object, SimplePropertyGridRules<T>, Td> onResult = null, Action<object, SimplePropertyGridRules<T>> onCancel = null, string okButtonLabel = " ???", string cancelButtonLabel = " ???", bool invokeDirectly = false)
     	    : base(target, rules, invokeLabel, displayName)
     	{
