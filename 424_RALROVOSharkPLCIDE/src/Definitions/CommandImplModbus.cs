@@ -25,6 +25,8 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks.Caldelio;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.AddressViewEditor;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
+using DownloadValueListDialog = RALROVO.SharkPLC.IDE.Views.Dialog.DownloadValueListDialog;
+using UploadValueListDialog = RALROVO.SharkPLC.IDE.Views.Dialog.UploadValueListDialog;
 
 namespace RALROVO.SharkPLC.IDE.Definitions {
 	static class CommandImplModbus {

@@ -20,5 +20,16 @@ namespace RALROVO.Core.Extensions
                 completion.SetCanceled();
             return completion.Task.AsActivity();
         }
+
+        /// <summary>issue 27: the same for a Windows Forms file dialog (424's value-list download).</summary>
+        public static PromiseContext<T> ShowFormsAsync<T>(this T dialog) where T : System.Windows.Forms.CommonDialog
+        {
+            var completion = new TaskCompletionSource<T>();
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                completion.SetResult(dialog);
+            else
+                completion.SetCanceled();
+            return completion.Task.AsActivity();
+        }
     }
 }

@@ -155,7 +155,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             FirstOrDefault();
         }
 
-        public Item GetDeviceWithVersion(Protocol protocol, Func<Item, bool> predicate, uint version, bool preferReleaseStatus)
+        public Item GetDeviceWithVersion(Protocol protocol, Func<Item, bool> predicate, uint version, bool preferReleaseStatus = false)
         {
             var devices = m_Prototypes.
             Where(y => (protocol == null || string.Compare(DevicePrototypeProperties.ProtocolIdProperty.Get(y), protocol.Name, StringComparison.InvariantCultureIgnoreCase) == 0)
