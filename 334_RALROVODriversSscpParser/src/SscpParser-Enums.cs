@@ -274,6 +274,14 @@ namespace RALROVO.Drivers.SscpParser
         DROP                            = 0x0c,
         ES_Step                         = 0x0d,
         Unknown                         = 0xff,
+        // issue 27: the states 424's commissioning dialog tells apart besides those above (a controller after an
+        // online change, not written since power-up, with a valid application and configuration, in an internal
+        // error, in its boot loader); no part gives them: new values after the others
+        OnlineChange                    = 0x0e,
+        NoWriteSincePowerUp             = 0x0f,
+        ApplicationAndConfigurationValid = 0x10,
+        InternalError                   = 0x11,
+        BootLoaderActive                = 0x12,
     };
 
     public enum StackType : byte
@@ -530,6 +538,9 @@ namespace RALROVO.Drivers.SscpParser
         M_ERROR                     = 35,
         M_ERROR_COMMISIONING        = 36,
         M_ERROR_PREPARE_ONLY        = 37,
+        // issue 27: the commissioning start 424's commissioning dialog asks for, without running program cycles
+        // while its command runs; a new value after the others
+        CommissioningSkipRunCycle   = 9,
     };
 
     public enum DeviceClass

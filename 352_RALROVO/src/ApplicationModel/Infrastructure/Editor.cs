@@ -33,6 +33,9 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
         public string ViewKey { get; private set; }
 
+        /// <summary>issue 27: closed (424's address view skips closed editors).</summary>
+        public bool IsDisposed => m_Disposed;
+
         /// <summary>
         /// Adds the view to the region, activates it and registers the editor.
         /// </summary>

@@ -432,8 +432,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // A Status group maps to text, every other known group type to
                                     // numbers.
                                     var allowedTypes = groupType.HasValue
-                                        ? new[] { groupType != GroupTypeEnum.ReadOnly ? StateMappingType.Numeric : StateMappingType.Text }
-                                        : new[] { StateMappingType.Text, StateMappingType.Numeric };
+                                        ? new[] { groupType != GroupTypeEnum.ReadOnly ? StateMappingType.Value : StateMappingType.TextMapping }
+                                        : new[] { StateMappingType.TextMapping, StateMappingType.Value };
 
                                     var genericValidation = ValidationManager.Current.BuildMultiValidation(
                                         targets, GenericParserParameters.StateMappingsProperty,
@@ -509,10 +509,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 if (unknown > 1)
                     return ValidationResult.CreateError(SH.Format(GT._("Only one mapping can be unknown value")));
 
-                if (arg.MappingType == StateMappingType.Text && arg.Count != textSet.Count)
+                if (arg.MappingType == StateMappingType.TextMapping && arg.Count != textSet.Count)
                     return ValidationResult.CreateError(SH.Format(GT._("Duplicit mapping of text '{0}'"), duplicitText));
 
-                if (arg.MappingType == StateMappingType.Numeric && arg.Count != numSet.Count)
+                if (arg.MappingType == StateMappingType.Value && arg.Count != numSet.Count)
                     return ValidationResult.CreateError(SH.Format(GT._("Duplicit mapping of value '{0}'"), duplicitValue));
 
                 // Mapping-level checks run first; the property validators then decide only when

@@ -169,8 +169,8 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
                 {
                     return;
                 }
-                // Every run mode except Stop shows the commissioning alert.
-                if (_session.PlcStatistics.RunMode != RALROVO.Drivers.SscpParser.RunMode.Stop)
+                // Every run mode except Idle (a stopped controller) shows the commissioning alert.
+                if (_session.PlcStatistics.RunMode != RALROVO.Drivers.SscpParser.RunMode.Idle)
                 {
                     this.AlertMessage = Definitions.Hw.Base.Resources.Strings.ControllerMustBeInCommissioning;
                 }

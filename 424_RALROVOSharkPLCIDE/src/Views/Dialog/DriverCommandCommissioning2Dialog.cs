@@ -152,7 +152,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             if (Result.RestoreSavedState && Result.CanBeSwitchedToCommissioningMode)
             {
                 StartStopPlcParams startParams=null;
-                if(Result.SavedEvalState == Drivers.SscpParser.EvaluatorState.Stop)
+                if(Result.SavedEvalState == Drivers.SscpParser.EvaluatorState.Stopped)
                 {
                     // Stop
                     startParams = StartStopPlcParams.CreateStop(Result.ItemController, Result.ClientInstance);

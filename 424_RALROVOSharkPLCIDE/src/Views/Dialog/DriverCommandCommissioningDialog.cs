@@ -212,7 +212,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                         {
                             // The controller is already in commissioning mode, so there is nothing
                             // to switch and no return option is offered.
-                            case EvaluatorState.CommissioningMode:
+                            case EvaluatorState.Commissioning:
                                 Result.IsInCommissioningMode = true;
                                 Result.CanBeSwitchedToCommissioningMode = false;
                                 ControllerStatus = GT._("Commissioning mode.");

@@ -9,9 +9,10 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         /// <summary>
         /// Offers OpenDialog (while the property is writable): it shows the dialog the factory
         /// makes for the target in an OK/Cancel frame; the result or the cancel is handed to the
-        /// callbacks, then the value is read again.
+        /// callbacks, then the value is read again (issue 27: public, its button labels optional, as 424's generic
+        /// parser rules call it).
         /// </summary>
-        protected OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Action<object, SimplePropertyGridRules<T>, T> onResult, Action<object, SimplePropertyGridRules<T>> onCancel, string title, string okButtonLabel, string cancelButtonLabel, bool invokeDirectly = false)
+        public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Action<object, SimplePropertyGridRules<T>, T> onResult, Action<object, SimplePropertyGridRules<T>> onCancel, string title, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
             : base(view)
         {
             this.DisplayName = title;

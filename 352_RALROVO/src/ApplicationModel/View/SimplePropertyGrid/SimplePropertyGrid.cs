@@ -97,6 +97,32 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             return new object[0];
         }
 
+        /// <summary>
+        /// issue 27 (424's generic parser rules look for the data points a parser belongs to): the first targets up the
+        /// compound target's chain of parents that the predicate takes, with the property they were left through;
+        /// null when none does.
+        /// </summary>
+        public static object[] FindTargetsUpwards(object target, Func<object[], PropertyDefinitionBase, bool> predicate)
+        {
+            var compound = target as CompoundTarget;
+            while (compound != null && compound.ParentTarget != null)
+            {
+                var targets = UnwrapTarget(compound.ParentTarget);
+                if (predicate(targets, compound.ParentProperty))
+                    return targets;
+                compound = compound.ParentTarget as CompoundTarget;
+            }
+            return null;
+        }
+
+        /// <summary>As above; index is where item stands among the compound target's targets (the found targets are
+        /// in the same order), -1 when it is not one of them.</summary>
+        public static object[] FindTargetsUpwards(object target, object item, Func<object[], PropertyDefinitionBase, bool> predicate, out int index)
+        {
+            index = Array.IndexOf(UnwrapTarget(target), item);
+            return FindTargetsUpwards(target, predicate);
+        }
+
         /// <summary>The targets a (possibly compound) target stands for.</summary>
         public static object[] UnwrapTarget(object target)
         {

@@ -328,12 +328,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 case RunMode.Run:
                     ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_Running_16_Enabled.png"));
                     break;
-                case RunMode.Evaluation:
+                case RunMode.EvaluationOnly:
                     ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_Evaluation_16_Enabled.png"));
                     break;
                 // Program and Parameterization share the communication-only icon.
-                case RunMode.Program:
-                case RunMode.Parameterization:
+                case RunMode.CommunicationOnly:
+                case RunMode.CommunicationWithTransform:
                     ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_CommunicationOnly_16_Enabled.png"));
                     break;
                 case RunMode.Commissioning:
@@ -723,7 +723,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             while (offset < data.Length && retCode)
             {
-                offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
+                offset += PortMonitorEntry.ProcessTag(data, offset, out id, out size, out type);
                 switch (type)
                 {
                     case TagType.IntegralNumeric:
@@ -751,7 +751,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                         int nestedLevel = 1;
                         while (offset < data.Length && valid)
                         {
-                            offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
+                            offset += PortMonitorEntry.ProcessTag(data, offset, out id, out size, out type);
                             switch (type)
                             {
                                 case TagType.IntegralNumeric:
@@ -852,7 +852,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             while (offset < data.Length && valid)
             {
-                offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
+                offset += PortMonitorEntry.ProcessTag(data, offset, out id, out size, out type);
                 switch (type)
                 {
                     case TagType.IntegralNumeric:
