@@ -53,6 +53,27 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
             return m_Validators.Any(x => InGroups(x.Metadata, validatorKeys) && x.Value.PropertyBase == property);
         }
 
+        /// <summary>
+        /// issue 27 (written from its callers: 424's state-mapping and 312's link dialogs, 159): a validation of a value
+        /// of the property against every target, by the validators of the groups given registered for each; null when
+        /// no target has any.
+        /// </summary>
+        public Func<T, IEnumerable<ValidationResult>> BuildMultiValidation<T>(IEnumerable<object> targets, PropertyDefinitionBase property, params string[] validatorKeys)
+        {
+            var validators = (targets ?? Enumerable.Empty<object>())
+                .SelectMany(target => GetPropertyValidatorsForTarget(property, target, validatorKeys).Select(validator => (target, validator)))
+                .ToArray();
+            if (validators.Length == 0)
+                return null;
+            return value => validators.Select(x => x.validator.Validate(x.target, value));
+        }
+
+        /// <summary>As above, the value's type given by the property's.</summary>
+        public Func<T, IEnumerable<ValidationResult>> BuildMultiValidation<T>(IEnumerable<object> targets, PropertyDefinitionBase<T> property, params string[] validatorKeys)
+        {
+            return BuildMultiValidation<T>(targets, (PropertyDefinitionBase)property, validatorKeys);
+        }
+
         private static bool InGroups(IValidatorMetadata metadata, string[] validatorKeys)
         {
             return validatorKeys == null || validatorKeys.Length == 0 || metadata.ValidatorKey.Any(validatorKeys.Contains);
