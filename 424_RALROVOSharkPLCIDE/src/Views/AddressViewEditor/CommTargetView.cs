@@ -115,8 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
                     {
                         return m_RowView.GenerateSingle(
                             m_RowView,
-                            nameof(m_RowView.Temporary) + "." + nameof(m_RowView.Temporary.CommTarget) + "." +
-                            nameof(m_RowView.Temporary.CommTarget.Device),
+                            "Temporary.CommTarget.Device",
                             target => new ItemView(DeviceRefOrNull),
                             (target, val) =>
                             {
@@ -143,8 +142,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
                     {
                         return m_RowView.GenerateSingle(
                             m_RowView,
-                            nameof(m_RowView.Temporary) + "." + nameof(m_RowView.Temporary.CommTarget) + "." +
-                            nameof(m_RowView.Temporary.CommTarget.Serial),
+                            "Temporary.CommTarget.Serial",
                             target => ((SerialCommTarget)target.CommTarget).Address,
                             (target, value) =>
                             {
@@ -191,7 +189,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
                 default:
                     // With no target, the kind counts as different unless the row was already
                     // tracked as having no target.
-                    return m_InternalTargetType != TargetType.NoTarget;
+                    return m_InternalTargetType != TargetType.Unknown;
             }
         }
 

@@ -26,7 +26,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                 if (m_ResetDelegate != null)
                 {
                     m_ResetDelegate(WrappedItem, Rules);
-                    RefreshValue();
+                    if (!m_NoRefreshAfterReset)
+                        RefreshValue();
                 }
                 else
                 {

@@ -7,11 +7,22 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     public partial class ResetPropertyViewWrapper<T>
     {
         private readonly bool m_IsPropertyResetEnabled = true;
+        private readonly bool m_NoRefreshAfterReset;
 
         public ResetPropertyViewWrapper(SimplePropertyView<T> viewModel, Action<object> resetAction, bool isPropertyResetEnabled = true)
             : this(viewModel, resetAction == null ? null : new Action<object, SimplePropertyGridRules<T>>((target, rules) => resetAction(target)))
         {
             m_IsPropertyResetEnabled = isPropertyResetEnabled;
+        }
+
+        /// <summary>
+        /// issue 27 (424's address-view section values): a reset action after which the value is read again
+        /// (autoChangeEvent) or, for an action that raises the change itself, not.
+        /// </summary>
+        public ResetPropertyViewWrapper(SimplePropertyView<T> viewModel, Action<object> resetAction, bool autoChangeEvent, bool isPropertyResetEnabled = true)
+            : this(viewModel, resetAction, isPropertyResetEnabled)
+        {
+            m_NoRefreshAfterReset = !autoChangeEvent;
         }
     }
 }

@@ -52,5 +52,28 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             view.SetTarget(target, property);
             return view;
         }
+
+        /// <summary>issue 27: as above, of one target (424's address-view section values).</summary>
+        public static IViewModel GenerateSingle<TContext, TTarget, TValue>(TContext context, TTarget target, string valueName,
+            Func<TTarget, TValue> getValue, Action<TTarget, TValue> setValue, TValue defaultValue, PropertyFlags syncFlags,
+            params SimplePropertyGridRules[] rules)
+        {
+            return GenerateSingle(context, new[] { target }, valueName, getValue, setValue, defaultValue, syncFlags, rules);
+        }
+    }
+
+    /// <summary>
+    /// issue 27 (written from its callers, 424's address-view rows and value-replication editors): the editor of one
+    /// value of one object a view holds (a value of no document, named by the caller, e.g. "Temporary.X.Value"), the
+    /// view being where it comes from.
+    /// </summary>
+    public static class ViewValueEditorExtensions
+    {
+        public static IViewModel GenerateSingle<TContext, TTarget, TValue>(this TContext context, TTarget parent, string propertyName,
+            Func<TTarget, TValue> getter, Action<TTarget, TValue> setter, TValue defaultValue, PropertyFlags flags,
+            params SimplePropertyGridRules[] rules)
+        {
+            return SimplePropertyGrid.GenerateSingle(context, parent, propertyName, getter, setter, defaultValue, flags, rules);
+        }
     }
 }

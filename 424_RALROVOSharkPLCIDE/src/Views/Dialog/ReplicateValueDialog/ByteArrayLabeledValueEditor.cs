@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
 							),
 							WriteabilityPredicate = _ => m_Parent.IsEditable,
 							Sensitivity = (obj, action) => m_Parent.AddPropertyChangedHandler(_ => action(), nameof(m_Parent.Data), nameof(m_Parent.IsEditable), nameof(m_Parent.ByteOrder)),
-							SensitivityRefreshAction = SensitivityRefreshAction.Setter,
+							SensitivityRefreshAction = SensitivityRefreshAction.RefreshValue,
 						},
 						new CommonWrappingRules<T>());
 					break;
@@ -91,7 +91,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
 									m_DisplayValueWrapper = null;
 								action();
 							}, nameof(m_Parent.Data), nameof(m_Parent.IsEditable), nameof(m_Parent.ByteOrder)),
-							SensitivityRefreshAction = SensitivityRefreshAction.Setter,
+							SensitivityRefreshAction = SensitivityRefreshAction.RefreshValue,
 						},
 						new CommonWrappingRules<ByteDisplayWrapper>());
 					break;
