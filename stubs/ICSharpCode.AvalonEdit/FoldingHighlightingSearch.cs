@@ -227,6 +227,8 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 		HighlightingColor GetNamedColor(string name);
 		IEnumerable<HighlightingColor> NamedHighlightingColors { get; }
 		IDictionary<string, string> Properties { get; }
+		/// <summary>The rule set the highlighter starts with (settable, as in the modified AvalonEdit the template editors replace it in).</summary>
+		HighlightingRuleSet MainRuleSet { get; set; }
 	}
 
 	public interface IHighlightingDefinitionReferenceResolver
@@ -314,6 +316,7 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 			public HighlightingColor GetNamedColor(string name) { HighlightingColor c; return Colors.TryGetValue(name, out c) ? c : null; }
 			public IEnumerable<HighlightingColor> NamedHighlightingColors => Colors.Values;
 			public IDictionary<string, string> Properties { get; } = new Dictionary<string, string>();
+			public HighlightingRuleSet MainRuleSet { get; set; } = new HighlightingRuleSet();
 			public override string ToString() => Name;
 		}
 	}

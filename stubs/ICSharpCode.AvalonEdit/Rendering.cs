@@ -402,6 +402,8 @@ namespace ICSharpCode.AvalonEdit.Rendering
 			VisualLinesChanged?.Invoke(this, EventArgs.Empty);
 			InvalidateVisual();
 		}
+		/// <summary>Redraws the view of one line (the whole view here: nothing is laid out per line).</summary>
+		public void Redraw(VisualLine visualLine, DispatcherPriority redrawPriority) => Redraw(redrawPriority);
 
 		internal ICSharpCode.AvalonEdit.TextViewPosition? GetPosition(Point visualPosition) => null;
 

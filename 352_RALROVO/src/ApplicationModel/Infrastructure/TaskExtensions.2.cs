@@ -28,5 +28,21 @@ namespace RALROVO.Core.Extensions
             bundle.Start();
             return bundle.AsActivity();
         }
+
+        /// <summary>issue 27: the Tuple&lt;T1, T2&gt; bundle started (424's configuration download after detection).</summary>
+        public static TaskBundle<Tparameter, Tresult> Invoke<Tparameter, Tresult, T1, T2>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2>> definition, Tparameter parameters, T1 argument1, T2 argument2)
+            where Tparameter : TaskBundleParameters
+        {
+            var bundle = Create<Tparameter, Tresult>(definition, parameters, argument1, argument2);
+            bundle.Start();
+            return bundle;
+        }
+
+        /// <summary>issue 27: the Tuple&lt;T1, T2, T3, T4&gt; bundle started, its context to await (424's module address task).</summary>
+        public static TaskBundleContext<Tparameter, Tresult> InvokeAsync<Tparameter, Tresult, T1, T2, T3, T4>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2, T3, T4>> definition, Tparameter parameters, T1 argument1, T2 argument2, T3 argument3, T4 argument4)
+            where Tparameter : TaskBundleParameters
+        {
+            return definition.Invoke(parameters, argument1, argument2, argument3, argument4).AsActivity();
+        }
     }
 }

@@ -19,10 +19,16 @@ namespace RALROVO.Core.Utility
         [field: NonSerialized]
         public event PropertyChangingEventHandler PropertyChanging;
 
+        /// <summary>issue 27: whether a new value differs from the old one (the test DoPropertyChange makes; 424's template editors' setters ask it).</summary>
+        public static bool IsChange<T>(T oldValue, T newValue)
+        {
+            return !EqualityComparer<T>.Default.Equals(oldValue, newValue);
+        }
+
         /// <summary>Sets the field and raises the change; false when the value was already equal.</summary>
         protected bool DoPropertyChange<T>(ref T field, string propertyName, T value)
         {
-            if (EqualityComparer<T>.Default.Equals(field, value))
+            if (!IsChange(field, value))
                 return false;
             RaisePropertyChanging(propertyName);
             field = value;

@@ -640,7 +640,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog {
             m_HighlightTokens = Array.Empty<JsonLexer.HighlightToken>();
             m_FoldTokens = Array.Empty<JsonLexer.FoldToken>();
             try {
-                JsonLexer.ParseLexerTokens(documentChars, ref m_FoldTokens, ref m_HighlightTokens);
+                JsonLexer.ParseLexerTokens(documentChars, out m_FoldTokens, out m_HighlightTokens);
             } catch (Exception) { }
         }
 

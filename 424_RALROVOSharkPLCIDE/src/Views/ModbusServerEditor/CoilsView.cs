@@ -61,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 		{
 			get
 			{
-				return (global::RALROVO.Controls.Wpf.BitmapCache.GetCreate(string.Format("pack://application:,,,/RALROVO.SharkPLC.IDE.Definitions.Hw.Base;component/Resources/Images/" + "modbusDigitalInOut_16_enabled.png"), BitmapCachingOptions.LoadResult, true));
+				return (global::RALROVO.Controls.Wpf.BitmapCache.GetCreate(string.Format("pack://application:,,,/RALROVO.SharkPLC.IDE.Definitions.Hw.Base;component/Resources/Images/" + "modbusDigitalInOut_16_enabled.png"), BitmapCachingOptions.OnLoad, true));
 			}
 		}
 

@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 
         public BitmapSource Icon
         {
-            get { return BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Definitions.Hw.Base;component/Resources/Images/modbusAnalogInOut_16_enabled.png", BitmapCachingOptions.Normal, true); }
+            get { return BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.Definitions.Hw.Base;component/Resources/Images/modbusAnalogInOut_16_enabled.png", BitmapCachingOptions.None, true); }
         }
 
         public ModbusServerEditorItemView ScrollIntoView

@@ -262,7 +262,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks
                     case nameof(CommTarget):
                         switch (CommTarget)
                         {
-                            case SerialCommTarget { Address.HasValue: false }:
+                            case SerialCommTarget { Address: null }:
                                 list.Add(GT._("Must enter an address."));
                                 break;
                             case DeviceCommTarget { DeviceRef: null }:
