@@ -56,10 +56,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner
 
         private readonly Dictionary<ModbusFunctionCodeEnum, ModbusSerialReadFunctionHandler> m_FunctionHandlers = new Dictionary<ModbusFunctionCodeEnum, ModbusSerialReadFunctionHandler>
         {
-            { ModbusFunctionCodeEnum.ReadDiscreteInputs, new ModbusSerialReadDiscreteInputs() },
-            { ModbusFunctionCodeEnum.ReadCoils, new ModbusSerialReadCoilsFunctionHandler() },
-            { ModbusFunctionCodeEnum.ReadInputRegister, new ModbusSerialReadInputRegistersFunctionHandler() },
-            { ModbusFunctionCodeEnum.ReadHoldingRegisters, new ModbusSerialReadHoldingRegistersFunctionHandler() }
+            { ModbusFunctionCodeEnum.ReadDiscreteInputs, new ReadDiscreteInputsSerialHandler() },
+            { ModbusFunctionCodeEnum.ReadCoils, new ReadCoilsSerialHandler() },
+            { ModbusFunctionCodeEnum.ReadInputRegister, new ReadInputRegistersSerialHandler() },
+            { ModbusFunctionCodeEnum.ReadHoldingRegisters, new ReadHoldingRegistersSerialHandler() }
         };
 
         private readonly ModbusFunctionCodeEnum[] m_AvailableFunctions =
