@@ -44,15 +44,18 @@ namespace RALROVO.Core.Extensions
         }
     }
 
-    /// <summary>The delayed refresh of a collection view (one refresh for a burst of changes).</summary>
+    /// <summary>
+    /// The delayed refresh of a collection view (one refresh for a burst of changes); issue 27: of any
+    /// collection view (424's table import refreshes the default view it gets as an ICollectionView).
+    /// </summary>
     public static class CollectionViewDelayedRefreshExtensions
     {
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListCollectionView, string> m_Keys =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<ListCollectionView, string>();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<System.ComponentModel.ICollectionView, string> m_Keys =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<System.ComponentModel.ICollectionView, string>();
 
-        public static void DelayedRefresh(this ListCollectionView view, int delayMilliseconds)
+        public static void DelayedRefresh(this System.ComponentModel.ICollectionView view, int delayMilliseconds)
         {
-            var key = m_Keys.GetValue(view, v => "ListCollectionView.Refresh." + Guid.NewGuid());
+            var key = m_Keys.GetValue(view, v => "CollectionView.Refresh." + Guid.NewGuid());
             DelayedAction.Add(key, delayMilliseconds, view.Refresh);
         }
     }

@@ -12,6 +12,7 @@ namespace RALROVO.ApplicationModel.View
 	public class SelectorView<T>
 		: ViewModelBase
 		, ISelectorView<T>
+		, ISelectorNameComparer
 		, IDisposable
 		where T : class
 	{
@@ -62,11 +63,23 @@ namespace RALROVO.ApplicationModel.View
 		/// </summary>
 		private bool CompareName( T item, string comparsionString )
 		{
-			comparsionString = ( comparsionString ?? string.Empty ).ToLowerInvariant( );
+			return CompareName( item, comparsionString, false );
+		}
 
-			if( ( m_ItemToComparableString( item ) ?? string.Empty ).ToLowerInvariant( ).Contains( comparsionString ) )
-				return true; 
-			return false;
+		/// <summary>
+		/// issue 27 (the dialogs of 424, 312, 315 and 332 find the typed item among the filtered ones): as the
+		/// filter's match, or with <paramref name="exact"/> the whole name equal to the text, case ignored.
+		/// </summary>
+		public bool CompareName( T item, string comparsionString, bool exact )
+		{
+			comparsionString = ( comparsionString ?? string.Empty ).ToLowerInvariant( );
+			var name = ( m_ItemToComparableString( item ) ?? string.Empty ).ToLowerInvariant( );
+			return exact ? name == comparsionString : name.Contains( comparsionString );
+		}
+
+		bool ISelectorNameComparer.CompareName( object item, string text, bool exact )
+		{
+			return item is T typed && CompareName( typed, text, exact );
 		}
 
 		/// <summary>

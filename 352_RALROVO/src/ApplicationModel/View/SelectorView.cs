@@ -14,7 +14,7 @@ namespace RALROVO.ApplicationModel.View
     /// Exposes a selector over Twrapped items as one over T, converting each item with toOuter and
     /// toInner.
     /// </summary>
-    public class SelectorView<T, Twrapped> : ViewModelBase, ISelectorView<T>, ISelector<T>, INotifyPropertyChanged
+    public class SelectorView<T, Twrapped> : ViewModelBase, ISelectorView<T>, ISelector<T>, INotifyPropertyChanged, ISelectorNameComparer
 		where T : class
 		where Twrapped : class
 	{
@@ -41,6 +41,11 @@ namespace RALROVO.ApplicationModel.View
 				this.m_Inner.Text = value;
 			}
 		}
+        /// <summary>issue 27: an item's name is compared by the wrapped selector, on the wrapped item.</summary>
+        bool ISelectorNameComparer.CompareName(object item, string text, bool exact)
+        {
+            return item is T typed && this.m_Inner.CompareName(m_ToInner(typed), text, exact);
+        }
         public string FilterText
 		{
 			get

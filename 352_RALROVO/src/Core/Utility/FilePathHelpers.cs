@@ -36,6 +36,22 @@ namespace RALROVO.Core.Utility
             return path.WithoutExtendedPrefix();
         }
 
+        /// <summary>
+        /// issue 27 (written from 424's table import): the file at the path, when the path is one (not empty, no
+        /// invalid characters) and the file exists; its folder names are kept as written (<see cref="GetEscapedSafePath"/>).
+        /// </summary>
+        public static bool TryFileToFileInfo(string path, out FileInfo file)
+        {
+            file = null;
+            if (string.IsNullOrWhiteSpace(path) || InvalidPathCharactersPresent(path))
+                return false;
+            var info = new FileInfo(GetEscapedSafePath(path));
+            if (!info.Exists)
+                return false;
+            file = info;
+            return true;
+        }
+
         /// <summary>Makes a rooted path full and normalized (relative and invalid paths stay as they are).</summary>
         public static void FixPath(ref string path)
         {

@@ -33,7 +33,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.Modbus.TableImportExport;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
-using RALROVO.SharkPLC.IDE.Definitions.RefactorModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Infrastructure;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
@@ -46,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     /// <summary>
     ///     Imports the datapoints from external CSV file
     /// </summary>
-    public static class ImportModbusTableTask
+    public static partial class ImportModbusTableTask
     {
         /// <summary>
         ///     The task key
@@ -145,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         string title = SH.Format(GT._("Import datapoints - {0}"), args.ImportMode.GetLocalized());
                         var dialog = new ImportModbusTableEditor(args.Target, prototypes, args.DefaultModule);
-                        dialog.Show(title, r =>
+                        DialogLogicExtension.Show(dialog, title, r =>
                         {
                             dialogResult = r;
                             mre.Set();
@@ -168,111 +167,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return;
             }
 
-            var module = defaultModuleReference.Element;
-            List<RefactorChunk>? chunks = new();
-
+            // issue 27: the new variables are declared by the refactor engine (283), in ImportModbusTableTask.Refactor.cs;
+            // without that file (283 doesn't build yet, README.d/h424.md) the import reports them undeclared.
             if (dialogResult is {NewVariables.Count: > 0})
             {
-                foreach (var newVariable in dialogResult.NewVariables)
+                bool declared = false;
+                DeclareNewVariables(args, dialogResult, defaultModuleReference, ref declared);
+                if (!declared)
                 {
-                    chunks.Add(new VariableRefactorChunk
-                    {
-                        FullName = newVariable.Key,
-                        Type = (DeferredReference) newVariable.Value.TypeReference,
-                        Persistency = newVariable.Value.Retain
-                            ? Variable.Persistency.Retain
-                            : Variable.Persistency.NonRetain
-                    });
-                }
-
-                // The undo item asks for a full recompile on both undo and redo, so code that
-                // depends on the new globals matches the restored state.
-                var context = args.Device.GetContext();
-
-                var undoManager = context.UndoManager;
-                if (undoManager != null)
-                {
-                    if (context is IUndoTransactionDocumentContext undoTransactionDocumentContext)
-                    {
-                        undoTransactionDocumentContext.TransactionTreatment();
-                    }
-
-                    UndoItem item = new DelegatedUndoItem(DoUndoRedo, DoUndoRedo);
-                    undoManager.AddUndoItem(item);
-
-                    // recompile the project to resolve undo redo issues
-                    void DoUndoRedo()
-                    {
-                        RecompilationManager.Current.IssueRecompile(
-                            GlobalContext.LookupManager.GlobalLookup["codeproj"].OfType<Item>(), TimeSpan.Zero);
-                    }
-                }
-
-                // The undo link stays active only while the refactor runs. If the "imported" code
-                // unit is created during this time, it is hooked when the item-added event
-                // arrives.
-                using (LinkToCodeUnitUndoRedo(module))
-                {
-                    // The captured contexts are owned by the refactor callback once it runs. If
-                    // the callback never runs, clearContext stays true and they are released below
-                    // instead.
-                    var contexts = RALROVO.ApplicationModel.ActivityContext.CaptureSupporting(RALROVO.ApplicationModel.ActivityContext.Current);
-                    bool clearContext = true;
-                    using var mre = new ManualResetEventSlim();
-                    // This is an async lambda, so SendInContext may return at the first await. mre
-                    // waits until the refactor task has been queued or has failed.
-                    GlobalContext.UIContext.SendInContext(async _ =>
-                    {
-                        try
-                        {
-                            await RefactorManager.AddRefactorTaskAsync(new RefactorManagerData(() =>
-                            {
-                                using (ActivityContext.MakeCurrent(contexts))
-                                using (contexts.ToDisposable())
-                                {
-                                    clearContext = false;
-                                    return new[]
-                                    {
-                                        new ProjectRefactorChunk
-                                        {
-                                            Original = defaultModuleReference,
-                                            Children =
-                                            {
-                                                new CodeUnitRefactorChunk
-                                                {
-                                                    // The new variables go into a code unit named
-                                                    // "Globals/imported" in the default module.
-                                                    // LinkToCodeUnitUndoRedo looks for the name
-                                                    // "imported", so these names must stay in step.
-                                                    Id = "create.global",
-                                                    FullName = "Globals/imported",
-                                                    Kind = CodeUnitKind.Scl,
-                                                    ImplementationLanguage = "st",
-                                                    Children = chunks
-                                                }
-                                            }
-                                        }
-                                    };
-                                }
-                            }, null));
-
-                            mre.Set();
-                        }
-                        // must handle exception as they will be otherwise lost
-                        catch (Exception)
-                        {
-                            mre.Set();
-                        }
-                        // clear context only if it is needed indicated by @clearContext
-                    });
-
-                    mre.Wait();
-
-                    if (clearContext)
-                    {
-                        // make sure to release any captured contexts.
-                        contexts.ToDisposable().Dispose();
-                    }
+                    EmitError(args.Device, SH.Format(GT._("{0} new variables were not declared: this build has no refactor engine"), dialogResult.NewVariables.Count));
                 }
             }
 
@@ -300,67 +203,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 updatedPrototypes);
         }
 
-        /// <summary>
-        ///     Registers the necessary undoredo events for generation, compilation and refactoring.
-        /// </summary>
-        /// <param name="defaultModule">The default module which is searched for dedicated code unit</param>
-        /// <returns>Undoredo resource which keeps the linked events alive</returns>
-        private static IDisposable LinkToCodeUnitUndoRedo(Item defaultModule)
-        {
-            // If the code unit already exists, it is linked now and nothing needs disposing.
-            // Otherwise a subscription waits for it to be added, and disposing it ends the wait.
-            var codeUnit = defaultModule.Descendants()
-                .FirstOrDefault(i => i is Item item && item.TypeId == "codeunit" &&
-                                     item.GetName() == "imported") as Item;
-
-            if (codeUnit != null)
-            {
-                LinkUndoRedo(codeUnit);
-                return DefaultDisposable.Instance;
-            }
-
-            return SolutionEvents.ItemAddedEvent.Subscribe(item =>
-            {
-                if (item.TypeId == "codeunit" && item.GetName() == "imported")
-                {
-                    LinkUndoRedo(item);
-                }
-            }, Microsoft.Practices.Composite.Presentation.Events.ThreadOption.PublisherThread, null);
-        }
 
         /// <summary>
-        /// Each undo manager gets an empty undo step, so the refactor changes land in their own
-        /// transaction in every affected document.
+        ///     issue 27: declares the dialog's new variables (in ImportModbusTableTask.Refactor.cs, through the refactor
+        ///     engine 283) and sets <paramref name="declared"/>; without that file the call is left out.
         /// </summary>
-        private static void LinkUndoRedo(Item codeUnit)
-        {
-            var document = codeUnit.GetDocument();
-            if (document is IDocumentContextAware documentContextAware)
-            {
-                IDocumentContext? context = documentContextAware.Context;
-                if (context != null)
-                {
-                    var undoManager = context.UndoManager;
-                    if (context is IUndoTransactionDocumentContext undoTransactionDocumentContext)
-                    {
-                        undoTransactionDocumentContext.TransactionTreatment();
-                    }
-
-                    undoManager.AddUndoItem(new EmptyUndoItem());
-                }
-            }
-
-            var dataPointContext = codeUnit.GetContext();
-            if (dataPointContext != null)
-            {
-                // The getter is read only for its effect. The value is not used.
-                _ = dataPointContext.UndoManager;
-                if (dataPointContext is IUndoTransactionDocumentContext undoTransactionDocumentContext)
-                {
-                    undoTransactionDocumentContext.TransactionTreatment();
-                }
-            }
-        }
+        static partial void DeclareNewVariables(ImportModbusTableArgs args, ImportModbusTableEditorResult dialogResult,
+            ItemReference defaultModuleReference, ref bool declared);
 
         private static void ApplyChanges(Item device,
             Item[] newDataPoints, IModbusItemPrototype[] newPrototypes, string[] newDataPointNames,
@@ -1071,9 +920,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     && compoundIdentifier.Compounds[componentEndIndex + 2] is IIdentifier)
                 {
                     componentEndIndex += 3;
+                    // issue 27: created as 332's twin creates it (no case flag; Create has none)
                     namespacePrefix = CasePreservingCompoundIdentifier.Create(
-                        compoundIdentifier.Compounds.Take(componentEndIndex)
-                        , preserveCase: false);
+                        compoundIdentifier.Compounds.Take(componentEndIndex));
                     continue;
                 }
 
@@ -1091,10 +940,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (model != null)
                 {
                     // at this moment have MappedVariable identifier with subfield - try to resolve the field
-                    IdentifierHelpers.Tokenizer tokenizer = new
-                    (
-                        IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(componentEndIndex))
-                    );
+                    // issue 27: the rest's tokens as 332's twin reads them (a partial path; its Original render, the value)
+                    IdentifierHelpers.Tokenizer tokenizer = default;
+                    tokenizer.Reset(IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(componentEndIndex), IdentifierRenderType.Value, false), true);
 
                     // try to resolve the subfield
                     model = VariableManager.Current.SearchForField(ref tokenizer, model);
@@ -1111,8 +959,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             model = VariableManager.Current.Get((ItemReference)null, (IIdentifier) compoundIdentifier.Compounds[0]);
             if (model != null)
             {
-                var componentIdentifier = IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(1));
-                IdentifierHelpers.Tokenizer tokenizer = new(componentIdentifier);
+                IdentifierHelpers.Tokenizer tokenizer = default;
+                tokenizer.Reset(IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(1), IdentifierRenderType.Value, false), true);
                 model = VariableManager.Current.SearchForField(ref tokenizer, model);
                 if (model != null)
                 {
@@ -1130,18 +978,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 && compoundIdentifier.Compounds[2] is IIdentifier)
             {
                 CasePreservingCompoundIdentifier fullNamespaceSequence = CasePreservingCompoundIdentifier.Create(
-                    compoundIdentifier.Compounds.Take(3),
-                    preserveCase: false);
+                    compoundIdentifier.Compounds.Take(3));
 
                 // perform resolution again but for updated MappedVariable name
                 model = VariableManager.Current.Get((ItemReference)null, fullNamespaceSequence);
                 if (model != null)
                 {
                     // OK -> same as above
-                    IdentifierHelpers.Tokenizer tokenizer = new
-                    (
-                        IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(3))
-                    );
+                    // issue 27: the rest's tokens as 332's twin reads them (a partial path; its Original render, the value)
+                    IdentifierHelpers.Tokenizer tokenizer = default;
+                    tokenizer.Reset(IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(3), IdentifierRenderType.Value, false), true);
 
                     // try to resolve the subfield
                     model = VariableManager.Current.SearchForField(ref tokenizer, model);
@@ -1341,7 +1187,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 formatInfo.Separator = separator;
                 // Index 0 of each translation array is English and index 1 is Czech.
                 // SetupLocalizations must keep that order.
-                formatInfo.Locale = combinationIndex == 0 ? Locale.English : Locale.CzechRepublic;
+                formatInfo.Locale = combinationIndex == 0 ? Locale.English : Locale.Czech; // issue 27: CzechRepublic, the enum's Czech
                 return true;
             }
 

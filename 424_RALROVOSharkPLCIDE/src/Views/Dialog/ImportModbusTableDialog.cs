@@ -176,7 +176,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             UpdateResult();
 
             // Commands
-            CommandList.AddRange(new[]
+            CommandList.AddRange(new System.Windows.Input.ICommand[]
             {
                 new RoutedCommandModel<DeviceImportMode?>(BaseCommands.Ok, (modeObj) =>
                 {

@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
             : base("editor", wrappedItem)
         {
             m_Lookup = GlobalContext.LookupManager.GetNewLookup(this, x => new CompositeLookup());
-            m_Lookup.SetValue(RALROVO.ApplicationModel.LookupKeys.ActiveDocument, wrappedItem.ParentsFirstOrDefault("solution"));
+            m_Lookup.SetValue("ActiveDocument", wrappedItem.ParentsFirstOrDefault("solution"));
             ContextsList.Add(this);
 
             Coils = new CoilsView(wrappedItem);

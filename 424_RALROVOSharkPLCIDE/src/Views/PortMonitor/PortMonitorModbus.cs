@@ -26,8 +26,9 @@ namespace RALROVO.SharkPLC.IDE.Views.PortMonitor
 				var entry = channelStateModel.PortMonitorEntries.Dequeue();
 
 				// Diagnostic and higher formats decode protocol messages; lower ones print plain
-				// text lines.
-				if( m_WrappedItem.OutputFormat >= PortMonitorDisplayFormat.Diagnostic )
+				// text lines (issue 27: the channel's format; the diagnostic one is 371's Modbus, the format
+				// that decodes Modbus/RTU telegrams, the highest).
+				if( ChannelProperties_Communication.PortMonitorFormatProperty.Get( m_WrappedItem.Channel ) >= PortMonitorOutputFormat.Modbus )
 				{
 					var parser = PortMonitorParsers.Current.GetParser( ChannelProperties.CommunicationProtocol.Get( m_WrappedItem.Channel ) );
 					// The context is created once and reused across entries so a message split

@@ -101,6 +101,43 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             return result;
         }
 
+        /// <summary>
+        /// issue 27 (written from 424's and 332's table imports): names for new items under the parent, the
+        /// base name followed by a sequence number in <see cref="DuplicitFormat"/> ("Element_0", "Element_1"…),
+        /// the numbers counted up from 0 and skipping names an item below the parent has (case ignored).
+        /// </summary>
+        public static string[] DetermineNonCollidingSequencedNewNames(Item[] newItems, Item parent, string baseName)
+        {
+            var taken = new HashSet<string>(
+                parent == null ? Enumerable.Empty<string>() : SelfAndDescendants(parent).Select(x => x.GetName()).Where(x => x != null),
+                StringComparer.InvariantCultureIgnoreCase);
+            var result = new string[newItems.Length];
+            int counter = 0;
+            for (int i = 0; i < newItems.Length; i++)
+            {
+                string name;
+                do
+                    name = baseName + SH.Format(DuplicitFormat, counter++);
+                while (taken.Contains(name));
+                result[i] = name;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// issue 27 (written from 424's processor template editor and 315's MQTT parser editor): the names of
+        /// the items of the type below the scope (the scope included), the items being edited left out.
+        /// </summary>
+        public static HashSet<string> GetNamesInScope(Item scope, IEnumerable<Item> except, string typeId, IEqualityComparer<string> comparer)
+        {
+            var left = new HashSet<Item>(except ?? Enumerable.Empty<Item>());
+            return new HashSet<string>(
+                scope == null
+                    ? Enumerable.Empty<string>()
+                    : SelfAndDescendants(scope).Where(x => x.IsItem(typeId) && !left.Contains(x)).Select(x => x.GetName()).Where(x => x != null),
+                comparer);
+        }
+
         private static IEnumerable<string> ChildNames(Item parent, Item except)
         {
             if (parent == null)

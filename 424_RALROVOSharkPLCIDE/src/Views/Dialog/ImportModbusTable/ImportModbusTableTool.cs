@@ -593,7 +593,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 
                 // Rows with an error or an incomplete reference are still returned for mapping,
                 // but they are never added as definitions.
-                if (item.VariableErrorState == VariableErrorState.None && !string.IsNullOrEmpty(name) &&
+                if (item.VariableErrorState == VariableErrorState.NoError && !string.IsNullOrEmpty(name) && // issue 27: None, the no-error state (332's Ok here)
                     reference != null && typeReference != null)
                 {
                     // Names are compared with the dictionary's default comparer, which is

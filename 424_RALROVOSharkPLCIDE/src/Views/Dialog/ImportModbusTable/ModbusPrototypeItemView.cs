@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.ApplicationModel;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.STLib.Library;
+using static RALROVO.SharkPLC.Compiler.STLib.Library; // issue 27: BaseLibrary, a member of the class
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
@@ -209,7 +210,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                 // Cleared first so that an earlier parse result cannot outlive a new commit that
                 // resolves nothing.
                 m_ParsedVariable = null;
-                var declaredVariable = FindSelectedView(VariableSelector)?.WrappedItem;
+                var declaredVariable = FindSelectedView(VariableSelector)?.WrappedItem?.GetRef(); // issue 27: the view wraps the model, the row holds its reference
                 // A name not found in the selector is handed to the import tool, which may resolve
                 // it into a new variable model.
                 if (declaredVariable == null &&
@@ -320,7 +321,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
             }
             else
             {
-                VariableErrorState = isValid ? VariableErrorState.NoError : VariableErrorState.None;
+                VariableErrorState = isValid ? VariableErrorState.NoError : VariableErrorState.InvalidType; // issue 27: the type error (332's TypeMismatch here)
                 TypeError = false;
             }
             // The tool may be absent when the view is not yet attached to a parent, hence the null
