@@ -39,9 +39,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
             m_SyncMode = syncMode;
         }
 
-        protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
+        protected override void WriteDriverFields(BinaryWriter bw, UidMapper uidMapper)
         {
-            var partInfo = new ImagePartSimpleInfo(m_SectionCustomDataLikeVersion, 0, m_InfrastructureSubPartsVersion, false);
             GenericBitConverter.WriteUInt32(Image.Endianness, uidMapper.GetUidByFqName(m_PrimaryDataTimeoutVariable.VariableFqName, uint.MaxValue), bw);
             GenericBitConverter.WriteUInt32(Image.Endianness, uidMapper.GetUidByFqName(m_PassiveDataTimeoutVariable.VariableFqName, uint.MaxValue), bw);
             GenericBitConverter.WriteUInt32(Image.Endianness, (uint)m_MaxTelegramDuration.TotalMilliseconds, bw);
@@ -49,23 +48,6 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
             GenericBitConverter.WriteUInt32(Image.Endianness, (uint)m_PauseBetweenTelegrams.TotalMilliseconds, bw);
             GenericBitConverter.WriteUInt8(Image.Endianness,
                 (byte)((m_MultidropMode ? 1 : 0) | (m_SyncMode ? 2 : 0) | (ZeroAddressIsBroadcast ? 4 : 0)), bw);
-            WriteDevices(bw, partInfo);
-            base.WriteContent(bw, uidMapper);
-        }
-
-        public override DeviceAddress CreateDeviceAddress()
-        {
-            throw new NotImplementedException();
-        }
-
-        public override GroupAddress CreateGroupAddress(VariableGroup group)
-        {
-            throw new NotImplementedException();
-        }
-
-        public override VariableAddress CreateVariableAddress(VariableGroup group)
-        {
-            throw new NotImplementedException();
         }
     }
 }

@@ -21,27 +21,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
             m_IntegrationMode = integrationMode;
         }
 
-        protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
+        protected override void WriteDriverFields(BinaryWriter bw, UidMapper uidMapper)
         {
-            var partInfo = new ImagePartSimpleInfo(m_SectionCustomDataLikeVersion, 0, m_InfrastructureSubPartsVersion, false);
             GenericBitConverter.WriteUInt8(Image.Endianness, m_IntegrationMode ? (byte)1 : (byte)0, bw);
-            WriteDevices(bw, partInfo);
-            base.WriteContent(bw, uidMapper);
-        }
-
-        public override DeviceAddress CreateDeviceAddress()
-        {
-            throw new NotImplementedException();
-        }
-
-        public override GroupAddress CreateGroupAddress(VariableGroup group)
-        {
-            throw new NotImplementedException();
-        }
-
-        public override VariableAddress CreateVariableAddress(VariableGroup group)
-        {
-            throw new NotImplementedException();
         }
     }
 }
