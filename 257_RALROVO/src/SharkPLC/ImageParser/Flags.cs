@@ -44,10 +44,8 @@ namespace RALROVO.SharkPLC.ImageParser
 		fbinstance        = 1 << 18,
 
 		/// <summary>
-		/// issue 27: the variables the debug engine's retrieval (371) skips besides internal ones: a local
-		/// one (the compiler's temporary variable bit, 6) and one marked as not written (a bit chosen free here).
+		/// issue 27: a variable the debug engine's retrieval (371) skips, marked as not written (a bit chosen free here).
 		/// </summary>
-		Local             = 1 << 6,
 		NotWritten        = 1 << 19
 	}
 }

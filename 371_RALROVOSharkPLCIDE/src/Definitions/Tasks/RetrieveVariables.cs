@@ -57,8 +57,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // default calc task
                 Image outlist = CompilationProperties.ParsedVmImageProperty.Get(controller);
                 // Only public variables are read: they need a module name and must not be
-                // internal, local or marked as not written.
-                VariableSection[] vars = outlist.Variables.Where(x => !string.IsNullOrEmpty(NameHelper.GetModuleName(x)) && !x.IsInternal() && !x.Flags.HasFlag(Flags.Local) &&
+                // internal, local (the compiler places locals in TLS) or marked as not written.
+                VariableSection[] vars = outlist.Variables.Where(x => !string.IsNullOrEmpty(NameHelper.GetModuleName(x)) && !x.IsInternal() && !x.Flags.HasFlag(Flags.Tls) &&
                         !x.Flags.HasFlag(Flags.NotWritten)).ToArray();
 
                 VariableModel[] localvars = new VariableModel[vars.Length];
