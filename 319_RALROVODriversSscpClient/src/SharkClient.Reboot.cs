@@ -3,19 +3,38 @@ using RALROVO.Drivers.SscpParser;
 namespace RALROVO.Drivers.SscpClient
 {
     // issue 18: the reboot the IDE's licensing dialog (273) sends after uploading a licence, written from that caller
-    // through 334's system command (0x601, SystemCommand.WarmRestart, no parameter). 284/375 call a two-argument form
-    // (header, bool) whose flag no part explains: not written.
+    // through 334's system command (0x601, SystemCommand.WarmRestart, no parameter).
+    // issue 31: the two-argument form 284/375 call: its flag is 375's reboot dialog's result (a cold restart, without
+    // the retain data), SystemCommand.ColdRestart; and the terminals' directory clear (284), SystemCommand.ClearDirectory
+    // with the directory id as its parameter byte.
     // issue 27: the new image's acceptance the deploy task (340) asks for after uploading /sys/sexm, the same way.
     public abstract partial class SharkClient<T>
     {
         /// <summary>
         /// Asks the device to restart; an error answer surfaces as SscpErrorException.
         /// </summary>
-        public bool RebootPlc(T header)
+        public bool RebootPlc(T header) => RebootPlc(header, false);
+
+        /// <summary>
+        /// Asks the device to restart, cold (without the retain data) or warm.
+        /// </summary>
+        public bool RebootPlc(T header, bool coldRestart)
         {
             lock (m_Lock)
             {
-                var parser = ExchangeSystemCommand(header, SystemCommand.WarmRestart, null);
+                var parser = ExchangeSystemCommand(header, coldRestart ? SystemCommand.ColdRestart : SystemCommand.WarmRestart, null);
+                return parser.ProcessExecuteSystemCommandMessage(m_DataBuffer, 0);
+            }
+        }
+
+        /// <summary>
+        /// Asks the device to delete every file of one of its known directories.
+        /// </summary>
+        public bool ClearDirectory(T header, KnownDirectoryId directory)
+        {
+            lock (m_Lock)
+            {
+                var parser = ExchangeSystemCommand(header, SystemCommand.ClearDirectory, (byte)directory);
                 return parser.ProcessExecuteSystemCommandMessage(m_DataBuffer, 0);
             }
         }

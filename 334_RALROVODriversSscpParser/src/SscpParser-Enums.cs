@@ -595,6 +595,10 @@ namespace RALROVO.Drivers.SscpParser
         CertStore   = 3,
         Storage     = 4,
         DynPar      = 5,
+        // issue 31: the FTP terminal's program folders (284's FTP uploader clears ProgramA by deleting its J.txt);
+        // no part gives their ids: the next free ones
+        ProgramA    = 6,
+        ProgramB    = 7,
     }
 
     public enum KnownFilesystemId

@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
         {
             // Stays Unspecified when there are no files, when cancellation is requested before the
             // first file, when no local file exists, or when an exception is swallowed below.
-            ErrorCodes errorCode = ErrorCodes.Unspecified;
+            ErrorCodes errorCode = ErrorCodes.Unknown;
 
             // Open connection to terminal via FTP.
             var connParam = TerminalProperties.ConnectionParameters.Get(param.Device);
@@ -71,15 +71,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                                 errorCode = ErrorCodes.NoError;
                                 break;
                             case FtpErrorCode.FailedToConnect:
-                                errorCode = ErrorCodes.CommunicationFailed;
+                                errorCode = ErrorCodes.FailedToConnect;
                                 break;
                             case FtpErrorCode.OperationFailed:
                                 // A failed operation is reported as two flags combined, aborted
                                 // and communication failed.
-                                errorCode = ErrorCodes.OperationAborted | ErrorCodes.CommunicationFailed;
+                                errorCode = ErrorCodes.Cancelled | ErrorCodes.FailedToConnect;
                                 break;
                             default:
-                                errorCode = ErrorCodes.Unspecified;
+                                errorCode = ErrorCodes.Unknown;
                                 break;
                         }
                         // The first failure stops the loop, so later files are not sent and the
@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
         public override ErrorCodes ClearDirectory(ClearDirectoryParameters param)
         {
             // Stays Unspecified for an empty id list or when an exception is swallowed below.
-            ErrorCodes errorCode = ErrorCodes.Unspecified;
+            ErrorCodes errorCode = ErrorCodes.Unknown;
             var connParam = TerminalProperties.ConnectionParameters.Get(param.Device);
             var ftpParam = TerminalConnectionParameters.ConnectionParametersDefinition.Get(connParam) as FtpTerminalParameters;
             var host = FtpTerminalParameters.Host.Get(ftpParam);
@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 for (var i = 0; i < param.DirectoryIds.Length; i++)
                 {
                     // Ids that no case handles keep Unspecified and so map to
-                    // ErrorCodes.Unspecified.
+                    // ErrorCodes.Unknown.
                     var fecode = FtpErrorCode.Unspecified;
                     switch (param.DirectoryIds[i])
                     {
@@ -142,13 +142,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                             errorCode = ErrorCodes.NoError;
                             break;
                         case FtpErrorCode.FailedToConnect:
-                            errorCode = ErrorCodes.CommunicationFailed;
+                            errorCode = ErrorCodes.FailedToConnect;
                             break;
                         case FtpErrorCode.OperationFailed:
-                            errorCode = ErrorCodes.OperationAborted | ErrorCodes.CommunicationFailed;
+                            errorCode = ErrorCodes.Cancelled | ErrorCodes.FailedToConnect;
                             break;
                         default:
-                            errorCode = ErrorCodes.Unspecified;
+                            errorCode = ErrorCodes.Unknown;
                             break;
                     }
                 }

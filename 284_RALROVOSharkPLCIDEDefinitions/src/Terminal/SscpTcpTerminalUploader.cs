@@ -243,7 +243,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
 
                 // Set only after login, so any later exception other than SscpErrorException still
                 // returns Ok.
-                lastError = ErrorCodes.Ok;
+                lastError = ErrorCodes.NoError;
 
                 // Removed again before logout; if an exception skips that step, the client is
                 // disconnected with the handler still attached.
@@ -356,7 +356,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 {
                     if (sscpClient.ClearDirectory(information.SlaveAddress, param.DirectoryIds[i]))
                     {
-                        lastError = ErrorCodes.Ok;
+                        lastError = ErrorCodes.NoError;
                     }
                 }
 

@@ -6,6 +6,9 @@ namespace RALROVO.Core.Gettext
     /// </summary>
     public static class GTExtensions
     {
-        public static string _(this string msgid) => GT._(msgid);
+        public static string _(this string msgid) => RALROVO.Core.Gettext.GT._(msgid);
+
+        /// <summary>Issue 31: the same under the name 284's solution fixes and metadata call it.</summary>
+        public static string GT(this string msgid) => RALROVO.Core.Gettext.GT._(msgid);
     }
 }

@@ -7,6 +7,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// </summary>
         HwConfiguration,
         Deploy,
-        Custom
+        Custom,
+        // issue 31: the terminal's assigned device (284): not chosen yet (its solution events make it HwConfiguration
+        // once the device refers to a data source), through the link protocol, straight to a data source, through a proxy
+        Default,
+        Link,
+        Direct,
+        Proxy
     }
 }

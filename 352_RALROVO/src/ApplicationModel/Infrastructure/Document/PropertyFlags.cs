@@ -185,6 +185,15 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonRuntime = Empty,
         RuntimeReadOnly = Empty,
         Parcel = Empty,
+        // issue 31 (284): the terminal's settings, saved and copied with their item; its SSCP terminal's connection
+        // settings (Hidden | Publish | Bound | Display) are saved (published to the file), copied with the item (bound
+        // to it) and shown (282's Visible)
+        IsPersistable = Serializable,
+        CanBeSerialized = Serializable,
+        CanBeCopied = Copyable,
+        Publish = Serializable,
+        Bound = Copyable,
+        Display = Visible,
 
     }
 }

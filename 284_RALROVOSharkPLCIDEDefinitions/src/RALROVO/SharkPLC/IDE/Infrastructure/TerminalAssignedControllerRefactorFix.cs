@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using RALROVO.Core.Extensions;
+using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Infrastructure
