@@ -63,5 +63,10 @@ namespace RALROVO.SCADA.Shared.Data
         /// Func which converts the local time for the project time zone into the UTC.
         /// </summary>
         public Func<DateTime, DateTime> GetUtcTimeFromProjectLocalTime;
+
+        /// <summary>
+        /// The project's data points as the call's rights table lets them be accessed.
+        /// </summary>
+        public DatapointAccessService DatapointAccessService => new DatapointAccessService(ProjectData, DpRightsTable);
     }
 }

@@ -138,7 +138,7 @@ namespace RALROVO.SCADA.Shared.Alarms
 	/// The current alarm state of one data point in one project.
 	/// </summary>
 	[SerializationGuid("56CA9320-A6A1-43FC-8E47-F56C717169D2")]
-	public struct CurrentAlarmItem : IRalrovoSerializable
+	public partial struct CurrentAlarmItem : IRalrovoSerializable
 	{
 		#region fields & properties
 

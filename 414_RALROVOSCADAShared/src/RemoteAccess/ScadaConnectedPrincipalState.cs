@@ -57,5 +57,15 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
         {
             return m_ForcedProjectWhiteList == null || m_ForcedProjectWhiteList.ContainsKey(projectGuid);
         }
+
+        /// <summary>
+        /// The credentials a request forwarded on this principal's behalf carries: its token when
+        /// the principal connected by token. A login-and-password connection keeps no password
+        /// (only its hash), so it gives the empty credentials, which the kernel does not accept.
+        /// </summary>
+        public ServerCredentials ConvertToClientCredentialsForRequest()
+        {
+            return PrincipalKey.CredentialsBased || string.IsNullOrEmpty(PrincipalKey.Id) ? ServerCredentials.Empty : new ServerCredentials(PrincipalKey.Id);
+        }
     }
 }
