@@ -56,12 +56,18 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.Data
         public int AlarmGroupVersion;
         public Guid AlarmGroupGraphId;
         public int AlarmGroupGraphVersion;
+		//
+		// Summary:
+		//     Keyed settings of the subscription (its filters, SubscribeContant). The module's
+		//     store has no column for them, so a stored subscription reads back with none.
+		public List<SubscriptionAttribute> Attributes;
 
 
         public Subscription()
         {
             // Starts with an empty Dps list so callers can add points without a null check.
             Dps = new List<SubscriptionDp>();
+            Attributes = new List<SubscriptionAttribute>();
         }
 
 
@@ -79,6 +85,23 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.Data
 	}
 
 
+
+    public class SubscriptionAttribute
+    {
+        public string AttributeKey;
+        public string AttributeValue;
+    }
+
+    /// <summary>
+    /// Keys of the subscription attributes: the filters asking for the last info, the last alarm
+    /// and the last alarm memory.
+    /// </summary>
+    public static class SubscribeContant
+    {
+        public const string FILTER_LAST_INFO = "filterLastInfo";
+        public const string FILTER_LAST_ALARM = "filterLastAlarm";
+        public const string FILTER_LAST_AM = "filterLastAm";
+    }
 
     public class SubscriptionDp
     {

@@ -12,7 +12,8 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
 {
   /// <summary>
   /// Base for backEndAccess requests. It carries either a token or a domain, login and password
-  /// set, all serialized in the request body under lowercase JSON names.
+  /// set, all serialized in the request body under lowercase JSON names, and exposes them as
+  /// server credentials.
   /// </summary>
   public abstract class NotificationsRequestBase_BackEnd
   {
@@ -27,15 +28,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
 
     [JsonProperty(PropertyName = "password")]
     public string Password;
-  }
 
-
-  /// <summary>
-  /// Adds paging (offset and count), a server-state echo and a project filter, and exposes the body
-  /// fields as server credentials.
-  /// </summary>
-  public abstract class NotificationsRequestBase_BackEnd_OffsetCount : NotificationsRequestBase_BackEnd, IOffsetAndCountRequest, IServerCredentialsEnvelope
-  {
     public ServerCredentials Credentials
     {
       // A non-empty token always wins, and the login fields are then ignored. With no token, the
@@ -49,8 +42,14 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
         return new ServerCredentials(Login, new PasswordEntry(PasswordEncoding.ClearText, Password), Domain);
       }
     }
+  }
 
 
+  /// <summary>
+  /// Adds paging (offset and count), a server-state echo and a project filter.
+  /// </summary>
+  public abstract class NotificationsRequestBase_BackEnd_OffsetCount : NotificationsRequestBase_BackEnd, IOffsetAndCountRequest, IServerCredentialsEnvelope
+  {
     [JsonProperty(PropertyName = "offset")]
     public int Offset { get; set; }
 
@@ -151,6 +150,92 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
 
     [JsonProperty(PropertyName = "alarmStatus")]
     public NotificationsAlarmStatus AlarmStatus;
+
+    // The alarm's life, as the kernel's current alarms give it (GetAlarms) and as a client
+    // uploads it to the history (the same item).
+    [JsonProperty(PropertyName = "dpName")]
+    public string DpName;
+
+    [JsonProperty(PropertyName = "alarmLogId")]
+    public RALROVO.SCADA.Shared.Alarms.LogId AlarmLogId;
+
+    [JsonProperty(PropertyName = "isInhibitionActive")]
+    public bool IsInhibitionActive;
+
+    [JsonProperty(PropertyName = "timeZone")]
+    public string TimeZone;
+
+    [JsonProperty(PropertyName = "message")]
+    public string Message;
+
+    [JsonProperty(PropertyName = "priority")]
+    public double Priority;
+
+    [JsonProperty(PropertyName = "dpChangeTimeStamp")]
+    public DateTime DpChangeTimeStamp;
+
+    [JsonProperty(PropertyName = "dpChangeValue")]
+    public string DpChangeValue;
+
+    [JsonProperty(PropertyName = "alarmState")]
+    public RALROVO.SCADA.Shared.Data.AlarmState AlarmState;
+
+    [JsonProperty(PropertyName = "causeTimeStamp")]
+    public DateTime CauseTimeStamp;
+
+    [JsonProperty(PropertyName = "causeValue")]
+    public string CauseValue;
+
+    [JsonProperty(PropertyName = "alarmTimeStamp")]
+    public DateTime AlarmTimeStamp;
+
+    [JsonProperty(PropertyName = "ackTimeStamp")]
+    public DateTime AckTimeStamp;
+
+    [JsonProperty(PropertyName = "ackUser")]
+    public ItemIdentifier AckUser;
+
+    [JsonProperty(PropertyName = "maskTimeStamp")]
+    public DateTime MaskTimeStamp;
+
+    [JsonProperty(PropertyName = "maskUser")]
+    public ItemIdentifier MaskUser;
+
+    [JsonProperty(PropertyName = "unmaskTimeStamp")]
+    public DateTime UnmaskTimeStamp;
+
+    [JsonProperty(PropertyName = "unmaskUser")]
+    public ItemIdentifier UnmaskUser;
+
+    [JsonProperty(PropertyName = "blockTimeStamp")]
+    public DateTime BlockTimeStamp;
+
+    [JsonProperty(PropertyName = "blockUser")]
+    public ItemIdentifier BlockUser;
+
+    [JsonProperty(PropertyName = "unblockTimeStamp")]
+    public DateTime UnblockTimeStamp;
+
+    [JsonProperty(PropertyName = "unblockUser")]
+    public ItemIdentifier UnblockUser;
+
+    [JsonProperty(PropertyName = "shelveTimeStamp")]
+    public DateTime ShelveTimeStamp;
+
+    [JsonProperty(PropertyName = "shelveUser")]
+    public ItemIdentifier ShelveUser;
+
+    [JsonProperty(PropertyName = "unshelveTimeStamp")]
+    public DateTime UnshelveTimeStamp;
+
+    [JsonProperty(PropertyName = "unshelveUser")]
+    public ItemIdentifier UnshelveUser;
+
+    [JsonProperty(PropertyName = "returnToNormalTimeStamp")]
+    public DateTime ReturnToNormalTimeStamp;
+
+    [JsonProperty(PropertyName = "alarmInstructions")]
+    public string AlarmInstructions;
   }
 
   public class NotificationsAlarmStatus

@@ -6,7 +6,8 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
 {
   /// <summary>
   /// Each item in Requests pairs one operation with one data point. The response answers with one
-  /// result item per data point.
+  /// result item per data point. A request for one data point names it in DpId, with the operation
+  /// to queue on its alarm and the caller's text; its response answers in Result.
   /// </summary>
   public class SetRequestToChangeAlarmStateRequest : NotificationsRequestBase_BackEnd
   {
@@ -18,6 +19,15 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
 
     [JsonProperty(PropertyName = "requests")]
     public List<SetRequestToChangeAlarmStateRequestItem> Requests;
+
+    [JsonProperty(PropertyName = "dpId")]
+    public Guid DpId;
+
+    [JsonProperty(PropertyName = "queueState")]
+    public RALROVO.SCADA.Shared.Data.AlarmOperation QueueState;
+
+    [JsonProperty(PropertyName = "text")]
+    public string Text;
 
     public SetRequestToChangeAlarmStateRequest()
     {

@@ -9,6 +9,9 @@ namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
     [JsonProperty(PropertyName = "results")]
     public List<SetRequestToChangeAlarmStateResponseItem> Results;
 
+    [JsonProperty(PropertyName = "result")]
+    public bool Result;
+
     public SetRequestToChangeAlarmStateResponse()
     {
       this.Results = new List<SetRequestToChangeAlarmStateResponseItem>();

@@ -6,9 +6,11 @@ using Newtonsoft.Json;
 namespace RALROVO.SCADA.Modules.Notifications.Shared.RemoteData
 {
   /// <summary>
-  /// Empty body. Only the data inherited from RequestBase is sent.
+  /// The alarms to write into the history, with the data inherited from RequestBase.
   /// </summary>
   public class UploadAlarmsToHistoryRequest : RequestBase
   {
+    [JsonProperty(PropertyName = "alarms")]
+    public System.Collections.Generic.List<CurrentNotificationsAlarmDpItem> Alarms;
   }
 }
