@@ -43,7 +43,7 @@ namespace RALROVO.SCADA.Modules.Notifications
         /// Rebuilds a hierarchy from a flat, depth-ordered list of groups and points under a
         /// synthetic root of depth 0.
         /// </summary>
-        private class DpsTree
+        private partial class DpsTree
         {
             private DpsTreePath Root { get; }
 

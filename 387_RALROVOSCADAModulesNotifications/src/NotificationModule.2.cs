@@ -28,6 +28,13 @@ using RALROVOAlmCond = RALROVO.NotificationLibrary.Alarm.Condition;
 using System.Threading.Tasks;
 using RALROVO.SCADA.Shared;
 using System.Security.Principal;
+using RALROVO.SCADA.Shared.Notifications;
+
+using Ist = RALROVO.SCADA.Shared.RemoteAccess;
+using GetAlarmHistoryRequest = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.GetAlarmHistoryRequest;
+using GetAlarmHistoryResponse = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.GetAlarmHistoryResponse;
+using SetRequestToChangeAlarmStateRequest = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.SetRequestToChangeAlarmStateRequest;
+using UploadAlarmsToHistoryRequest = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.UploadAlarmsToHistoryRequest;
 
 
 
@@ -332,6 +339,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                     RALROVO.SCADA.Shared.RemoteAccess.SetRequestToChangeAlarmStateRequest request = new RALROVO.SCADA.Shared.RemoteAccess.SetRequestToChangeAlarmStateRequest
                     {
                         Credentials = (scadaConnectionPrincipal as RALROVO.SCADA.Shared.RemoteAccess.ScadaConnectedPrincipalState).ConvertToClientCredentialsForRequest(),
+                        ProjectId = req.ProjectId,
                         DpId = req.DpId,
                         QueueState = req.QueueState,
                         Text = req.Text,
@@ -409,7 +417,7 @@ namespace RALROVO.SCADA.Modules.Notifications
             return
                 await TreatRequest<SetSubscriptionRequest, SetSubscriptionResponse>(requestStream, responseStream, context, serverEnv, async (req, oc) =>
                 {
-                    return (await NotificationModule.SetSubscription_InternalShared(req, oc, serverEnvironment));
+                    return (await SetSubscription_InternalShared(req, oc, serverEnvironment));
                 });
         }
 
@@ -420,7 +428,7 @@ namespace RALROVO.SCADA.Modules.Notifications
             return 
                 await TreatRequest<GetAlarmHistoryRequest, GetAlarmHistoryResponse>(requestStream, responseStream, context, serverEnv, async (req, oc) =>
                 {
-                    return (await NotificationModule.GetAlarmHistory_InternalShared(req, oc, serverEnvironment));
+                    return (await GetAlarmHistory_InternalShared(req, oc, serverEnvironment));
                 });
         }
 
@@ -501,11 +509,11 @@ namespace RALROVO.SCADA.Modules.Notifications
                         // A password-change-required code is logged as a warning but still counts
                         // as success, so the device registration stands. Any code other than
                         // NO_ERR throws.
-                        if (response2.Result.Code == (int)RALROVO.SCADA.Modules.Notifications.Shared.Nt.Code.MUST_CHANGE_PASS)
+                        if (response2.Result.Code == (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.CHANGE_AFTER_1ST_LOGIN)
                         {
                             RALROVO.SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, string.Format(@"SetDevice: Use has to change his password: {0}", principalState.Principal.Identity.Name));
                         }
-                        else if (response2.Result.Code != (int)RALROVO.SCADA.Modules.Notifications.Shared.Nt.Code.NO_ERR)
+                        else if (response2.Result.Code != (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK)
                         {
                             Exception ex = new Exception(string.Format(@"SetDevice: Domain wrapper client return error code: {0}", response2.Result));
                             throw ex;

@@ -162,7 +162,7 @@ namespace RALROVO.SCADA.Modules.Notifications
             // those channels need an address or a phone number.
             if (channels.Contains(Subscription.Channel.Mail) || channels.Contains(Subscription.Channel.Sms))
             {
-                DomainWrapperClient.User dwUser = await serverEnvironment.DomainWrapperClient.GetUserInfo(DomainWrapperClient.CredentialsConverter(req.Credentials), false, false, false);
+                DomainWrapperClient.User dwUser = await serverEnvironment.DomainWrapperClient.GetUserInfo(DomainWrapperClient.CredentialsConverter(req.Credentials), false, false, false, null);
                 if (channels.Contains(Subscription.Channel.Mail) && string.IsNullOrEmpty(dwUser.Email))
                 {
                     chEx = string.Format("SetSubscription: current user ({0}) has not email", principalState.Principal.Identity.Name);

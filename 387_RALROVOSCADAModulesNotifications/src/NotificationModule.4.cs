@@ -20,6 +20,8 @@ using RALROVO.SCADA.Shared.UserManagement;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 
+using GetAlarmHistoryRequest = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.GetAlarmHistoryRequest;
+
 namespace RALROVO.SCADA.Modules.Notifications
 {
     public partial class NotificationModule

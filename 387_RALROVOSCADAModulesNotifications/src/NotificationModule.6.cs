@@ -17,6 +17,9 @@ using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.Shared.Plugins;
 using RALROVO.SCADA.Shared.Plugins.Modules;
 using RALROVO.SCADA.Shared.RemoteAccess;
+using RALROVO.SCADA.Shared.Notifications;
+
+using SetRequestToChangeAlarmStateRequest = RALROVO.SCADA.Modules.Notifications.Shared.RemoteData.SetRequestToChangeAlarmStateRequest;
 
 namespace RALROVO.SCADA.Modules.Notifications {
 
@@ -322,29 +325,7 @@ namespace RALROVO.SCADA.Modules.Notifications {
 
             foreach (DataPoint dp in dpsThatMeetCheck.Values) {
                 // Data points without an alarm are still returned, with a null CurrentAlarmStatus.
-                NotificationsAlarmStatus alarmStatus = null;
-
-                if (dp.Alarm != null) {
-                    AlarmStatus status;
-
-                    // The status is read under the data point's lock, so its fields come from one
-                    // consistent snapshot. The copy below is made outside the lock.
-                    lock (dp.SyncLockForAlarmAndBlockAccess_ForInternalUseOfDataPoints) {
-                        status = dp.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock;
-                    }
-
-                    alarmStatus = new NotificationsAlarmStatus() {
-                        AcknowledgedTime = status.AcknowledgedTime,
-                        Importance = status.Importance,
-                        LogLine = status.LogLine,
-                        MemoryAppearedTime = status.MemoryAppearedTime,
-                        OccurredTime = status.OccurredTime,
-                        State = status.State,
-                        User = status.User,
-                        IncidentId = status.IncidentId,
-                        LastChangeTime = status.LastChangeTime,
-                    };
-                }
+                NotificationsAlarmStatus alarmStatus = CreateNotificationsAlarmStatus(dp);
 
                 responseItems.Add(new ResolveProjectPathsToAlarmDpsResponseItem() {
                     DpId = dp.Id,
@@ -361,6 +342,38 @@ namespace RALROVO.SCADA.Modules.Notifications {
             };
 
             return response;
+        }
+
+        /// <summary>
+        /// The data point's current alarm status as the notification contracts carry it; null for a
+        /// data point without an alarm.
+        /// </summary>
+        private static NotificationsAlarmStatus CreateNotificationsAlarmStatus(DataPoint dp) {
+            NotificationsAlarmStatus alarmStatus = null;
+
+            if (dp.Alarm != null) {
+                AlarmStatus status;
+
+                // The status is read under the data point's lock, so its fields come from one
+                // consistent snapshot. The copy below is made outside the lock.
+                lock (dp.SyncLockForAlarmAndBlockAccess_ForInternalUseOfDataPoints) {
+                    status = dp.Alarm.AlarmStatus_ReqSyncLockForAlarmAndBlockLock;
+                }
+
+                alarmStatus = new NotificationsAlarmStatus() {
+                    AcknowledgedTime = status.AcknowledgedTime,
+                    Importance = status.Importance,
+                    LogLine = status.LogLine,
+                    MemoryAppearedTime = status.MemoryAppearedTime,
+                    OccurredTime = status.OccurredTime,
+                    State = (NotificationsAlarmState)status.State,
+                    User = status.User,
+                    IncidentId = status.IncidentId,
+                    LastChangeTime = status.LastChangeTime,
+                };
+            }
+
+            return alarmStatus;
         }
 
 
