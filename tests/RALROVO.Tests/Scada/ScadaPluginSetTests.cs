@@ -65,7 +65,8 @@ namespace RALROVO.Tests.Scada
                 Assert.Equal(new[] { "RALROVO.SCADA.Data.BasicDPProperties.PropertiesLibrary", "RALROVO.SCADA.Data.CommunicationDPProperties.PropertiesLibrary",
                     "RALROVO.SCADA.Data.CommunicationDPPropertiesRT2.PropertiesLibrary", "RALROVO.SCADA.Data.HistoryProperties.BasicPack.PropertiesLibrary",
                     "RALROVO.SCADA.Data.LegacyDPProperties.LegacyPropertiesLibrary" }, probe.Libraries("Properties"));
-                Assert.Equal(new[] { "RALROVO.SCADA.Modules.Schemas.SchemasLibrary", "RALROVO.SCADA.Modules.UserData.UserDataLibrary" }, probe.Libraries("Modules"));
+                Assert.Equal(new[] { "RALROVO.SCADA.Modules.Notifications.NotificationLibrary", "RALROVO.SCADA.Modules.Schemas.SchemasLibrary",
+                    "RALROVO.SCADA.Modules.UserData.UserDataLibrary" }, probe.Libraries("Modules"));
 
                 foreach (string folder in new[] { "Cores", "Properties", "Modules" })
                     Assert.Equal("UnauthorizedAccessException: The product is not correctly licensed.", probe.Refusal(folder));
