@@ -76,7 +76,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // renamed or redefined variables show up in every generated artifact.
                     CompilationParameters compilationParameters = new CompilationParameters()
                     {
-                        DesiredPhases = CompilationPhases.FbdRefresh | CompilationPhases.InitialValue | CompilationPhases.Image | CompilationPhases.Communication | CompilationPhases.Data | CompilationPhases.Si
+                        DesiredPhases = CompilationPhases.All
                     };
                     BuildTaskParameters buildTaskParameters = new BuildTaskParameters(CommandContext.CurrentToken, compilationParameters, BuildTaskFlags.None);
                     // A pending background recompile is cancelled first, so it does not run on the
@@ -114,7 +114,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
                     // A global reference must be unique in both the base library default namespace
                     // and its own parent. Other variables are checked only against their parent.
-                    if ((reference.Element as Variable).VarKind == Variable.Kind.GlobalReference)
+                    if ((reference.Element as Variable).VarKind == Variable.Kind.Global)
                     {
                         return VariableHelpers.IsVariableNameUnique(_name, new LibraryElement[]
                         {
@@ -145,10 +145,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             // The new full declaration name is built from the code unit and the
                             // entered name, parsed, and checked against the other code units under
                             // the same parent.
-                            return SolutionRules.IsUnique(CanonicalCompoundIdentifier.Create(Compiler.Compiler.ParseName(ProjectModelRules.DetermineCodeUnitDeclarationFullName(_codeUnit.Element, _name, fileName: null, codeVersion: null, projectKind: null))),
+                            return SolutionRules.IsUnique(CanonicalCompoundIdentifier.Create(Compiler.Compiler.ParseName(ProjectModelRules.DetermineCodeUnitDeclarationFullName(_codeUnit.Element, _name, null, null, null))),
                                                             CodeUnitProperties.DeclarationFullNameProperty,
                                                             _codeUnit.Element,
-                                                            _codeUnit.Element.Parent);
+                                                            _codeUnit.Element.Parent as Item);
                         }
                         else
                             return false;
@@ -423,7 +423,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         [CommandImplementation]
         static ICommand m_MakeInitialValuesWorkaroundCommandImplementation =
-            new RoutedCommandModel<object>(MakeInitialValuesWorkaround, async arg =>
+            new RoutedCommandModel<object>(SolutionCommands.MakeInitialValuesWorkaround, async arg =>
             {            
                 // The argument must be a PLC item paired with an array of variable and value
                 // tuples. Any other shape does nothing.
@@ -434,8 +434,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                         bool makeInitDefaultValue = false;
                         // The selector shows only the given PLC item, so the dialog offers no
                         // other target.
-                        using (var makeInitValDialog = new SelectorView<Item>())
                         {
+                            var makeInitValDialog = new SelectorView<Item>();
                             makeInitValDialog.ItemsSource = new Item[] { param.Item1 };
 
                             var dialogResult = await new MakeInitialValueDialog().ShowAsync(_("Make initial value dialog"));
@@ -502,8 +502,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // abort the whole run.
                     if (expandLayerFound)
                     {
-                        new NotificationDialog(_("Some of the selected variables are not fully expanded. Please use the 'Show Variable Collection' command before or expand variables manually."), _("The Make initial value command can not continue."), null)
-                                    .Show(_("Make initial value"));
+                        DialogLogicExtension.Show(new NotificationDialog(_("Some of the selected variables are not fully expanded. Please use the 'Show Variable Collection' command before or expand variables manually."), _("The Make initial value command can not continue."), null),
+                                    _("Make initial value"), null, null);
 
                         isCanceled = true;
                     }
@@ -554,7 +554,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 // never become initial values.
                 if (value != VariableRuntimeInfo.NoValue && value != VariableRuntimeInfo.InvalidValue && stType != null)
                 {
-                    return SolutionRules.GetDisplayValue(stType, value);
+                    return SolutionRules.GetDisplayValue(stType, value).ToValueTuple();
                 }
             }
             return retVal;
@@ -569,8 +569,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             if (variable != null)
             {
                 return !(variable.Type is PointerType || variable.Type is ReferenceType) && (variable.VarKind == Variable.Kind.Input ||
-                                                variable.VarKind == Variable.Kind.GlobalReference ||
-                                                variable.VarPersistency == Variable.Persistency.retain);
+                                                variable.VarKind == Variable.Kind.Global ||
+                                                variable.VarPersistency == Variable.Persistency.Retain);
             }
             return false;
         };

@@ -81,7 +81,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
               = Compiler.Compiler.Compile(new CompilationParameters()
                                           {
                                             SearchTables = System.Array.Empty<Compiler.Backend.SymbolTable>(),
-                                            DesiredPhases = CompilationPhases.Semantics,
+                                            DesiredPhases = CompilationPhases.UptoAnalysis,
                                             ModuleName = projectFile.Name
                                           },
                                           new[] { unit });
@@ -178,7 +178,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                                                                             .Select(declaration
                                                                                       => LibraryElementReference.Create(
                                                                                            declaration
-                                                                                             .FullNameIdentifier))
+                                                                                             .FullNameIdentifier, string.Empty))
                                                                             .ToArray();
 
                                                                       // Popping from the stack offers the declarations in

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.RC;
+using static RALROVO.ApplicationModel.Infrastructure.RC;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 

@@ -30,17 +30,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// <summary>
 		/// Context menu lables for - Refactor
 		/// </summary>
-		[Menu(MenuType = MenuTypes.ContextMenu)]
+		[Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_Refactor_MenuFolder =
             MenuPart.Define
             (
                 RefactorMenuPaths.CM_Refactor,
                 _("Refactor"),
                 string.Empty,
-                iconSource: null,
-                isSeparator: true,
-                isHeading: true,
-                items: new MenuEnumerablePredicate[]
+                icon: null,
+                compound: true,
+                expanded: true,
+                visibilityPredicates: new MenuEnumerablePredicate[]
                 {
                     RefactorMenuPredicates.PredicateDeferredReference | RefactorMenuPredicates.PredicateCodeUnitDocument,
                 }
@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// <summary>
         /// Context menu labels for - Subitems of Refactor
         /// </summary>
-        [Menu(MenuType = MenuTypes.ContextMenu)]
+        [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_Refactor_Rename_MenuDynamicItem =
             MenuPart.Define(
                 () =>
@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// <summary>
         /// Context menu labels for - Subitems of Refactor
         /// </summary>
-        [Menu(MenuType = MenuTypes.ContextMenu)]
+        [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_Refactor_ChangeDefinition_MenuDynamicItem =
             MenuPart.Define(
                 () =>
@@ -106,7 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// This path uses the same "4" ordering prefix as Change Definition, so the order of these
         /// two items is left to the menu code.
         /// </summary>
-        [Menu(MenuType = MenuTypes.ContextMenu)]
+        [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_Refactor_RemoveDefinition_MenuDynamicItem =
             MenuPart.Define(
                 () =>
@@ -134,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// <summary>
         /// Shows the Refactor folder for variables in the variable browser
         /// </summary>
-        [Menu(MenuType = MenuTypes.ContextMenu)]
+        [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_Refactor_ModifyShowMenuFolder =
             MenuPart.ModifyShow
             (
@@ -146,14 +146,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// Shown only in the variable browser for a VariableModel with an empty FieldPath, which
         /// means a whole variable rather than one of its fields.
         /// </summary>
-        [Menu(MenuType = MenuTypes.ContextMenu)]
+        [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_MakeInitialValueMenuItem =
             MenuPart.Define(
             MenuPath.Create(BaseMenuPaths.CM_Specific, new[] { "04 MakeInitialValue" }),
             null,
             RefactorCommands.MakeInitialValue,
             _("Make Initial Value"),
-            PredicateSources.Contexts.Any(x => x is VariableModel && string.IsNullOrEmpty((x as VariableModel).FieldPath) && (x as VariableModel).ParentsAndSelf().Any(p => p != null))
+            PredicateSources.Contexts.Any(x => x is VariableModel && string.IsNullOrEmpty((x as VariableModel).FieldPath) && VariableModel.GetParentsAndSelf(x as VariableModel).ToArray().Any(p => p != null))
             & PredicateSources.Contexts.Any(x => x is Views.VariableBrowser.VariableBrowser));
     }
 }

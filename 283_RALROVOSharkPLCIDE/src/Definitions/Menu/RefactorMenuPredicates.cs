@@ -2,10 +2,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System.Linq;
-using Extends = RALROVO.ApplicationModel.Infrastructure.Extends;
-using Requires = RALROVO.ApplicationModel.Infrastructure.Requires;
-using Implements = RALROVO.ApplicationModel.Infrastructure.Implements;
-using RALROVO.SharkPLC.Compiler.STLib.Statements;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.Compiler.STLib;
 
@@ -26,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// check.
         /// </summary>
         public static readonly MenuEnumerablePredicate PredicateGlobalVariable =
-            PredicateDeferredReference & PredicateSources.Contexts.Where(x => x is DeferredReference).All(x => (x as DeferredReference).Element is Variable && ((((x as DeferredReference).Element as Variable).VarKind == Variable.Kind.GlobalVariable)));
+            PredicateDeferredReference & PredicateSources.Contexts.Where(x => x is DeferredReference).All(x => (x as DeferredReference).Element is Variable && ((((x as DeferredReference).Element as Variable).VarKind == Variable.Kind.Global)));
 
         public static readonly MenuEnumerablePredicate PredicateCodeUnitDocument =
             PredicateSources.Contexts.Any(Implements<ICodeUnitDocument>.All);

@@ -1,5 +1,6 @@
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler;
+using STLib = RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using System;
@@ -255,7 +256,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.RefactorModel
         {
             Original= null,
             FullName = "Generated/Globals",
-            Kind = CodeUnitKind.VariableDeclarations,
+            Kind = CodeUnitKind.Mixed,
             ImplementationLanguage = "st",
             DefaultNamespace = "ahoj"
         };

@@ -37,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (unit == null)
                     continue;
 
-                var metasrc = MetadataProperties.Metadata.Get(unit);
+                var metasrc = LibraryModel.MetadataProperties.Metadata.Get(unit);
                 if (metasrc == null)
                     continue;
 

@@ -19,8 +19,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// The key string must match the task type's full name exactly, or the bundle shows no
         /// translated result for it.
         /// </summary>
-        [Definition]
-        [ItemDefinition(typeof(TaskBundle))]
+        [ItemDefinition]
+        [Definition(typeof(System.Type))]
         static readonly MetadataDefinition m_TaskBundleMetadata =
             MetadataDefinition.Create
             (
@@ -28,10 +28,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 MetadataProperties.ResultStringGenerator,
                 new
-                    TaskResultTranslations()
-                    .Add("RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrePrepareTask", TaskOperationResult.Failed, _("Refactoring failed (cancelled by user)"))
-                    .Add("RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrePrepareTask", TaskOperationResult.Error, _("Refactoring failed"))
-                    .Add("RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrePrepareTask", TaskOperationResult.Succeeded, _("Refactoring succeeded"))
+                    TaskResultTranslations {
+                    { "RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrePrepareTask", TaskOperationResult.Cancelled, _("Refactoring failed (cancelled by user)") },
+                    { "RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrePrepareTask", TaskOperationResult.Failed, _("Refactoring failed") },
+                    { "RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrePrepareTask", TaskOperationResult.Succeeded, _("Refactoring succeeded") } }
             );
        
     }

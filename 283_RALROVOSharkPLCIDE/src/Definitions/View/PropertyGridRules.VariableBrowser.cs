@@ -134,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         if (PropertyGridHelpers.IsValueProperty(prop))
         {
           rules = rules ?? new SimplePropertyGridRules<T>();
-          rules.Sensitivity = (x, action) => EventExtensions.Subscribe<bool>(
+          rules.Sensitivity = (x, action) => EventDefinitionExtensions.Subscribe<bool>(
             CodeModelEvents.VariableModelUpdatedEvent,
             _ => ((PropertyDefinitionBase)prop).Refresh(x),
             ThreadOption.UIThread);
@@ -218,7 +218,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             }
 
             // Only the success flag is used; the offset, length and bit outputs are discarded.
-            success = variable.GetOffsetAndLength(image, out isBit, out length, out bitoffset);
+            success = variable.GetOffsetAndLength(CompilationProperties.SectionMapProperty.Get(item), out isBit, out length, out bitoffset);
             if (!success)
             {
               break;

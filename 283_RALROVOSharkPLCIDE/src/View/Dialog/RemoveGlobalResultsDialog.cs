@@ -9,7 +9,6 @@ using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence;
-using RALROVO.Core.Text;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.GlobalSearch;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;

@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Document;
 using RALROVO.SharkPLC.IDE.Definitions.RefactorModel;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
@@ -37,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
         {
             var variableType = variableModel.Type;
 
-            var baseType = BackendHelpers.GetTypeBaseType(variableType);
+            var baseType = BackendHelpers.GetTypeBaseType(variableType as Type);
 
             if (baseType == null)
             {
@@ -88,7 +87,7 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
 
                     // Array parents of the selected variables must be expanded before initial
                     // values can be built from their children.
-                    var arrayParents = m_VariableToProcess.SelectMany(x => x.Key.Parents()).OfType<VariableModel>().Where(x => x.Type is ArrayType).Distinct();
+                    var arrayParents = m_VariableToProcess.SelectMany(x => VariableModel.GetParentsAndSelf(x.Key.Parent).ToArray()).OfType<VariableModel>().Where(x => x.Type is ArrayType).Distinct();
 
                     var initialValueResolver = new InitialValueResolver();
 
@@ -153,7 +152,7 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
                                             // child already has one.
                                             if (!commonRoot.Value.Contains(varModel))
                                             {
-                                                var isChildren = commonRoot.Value.Any(x => x.Parents().Contains(varModel));
+                                                var isChildren = commonRoot.Value.Any(x => VariableModel.GetParentsAndSelf(x.Parent).ToArray().Contains(varModel));
                                                 if (isChildren && typeOfValue is ArrayType)
                                                 {
                                                     if (!String.IsNullOrEmpty(_value))
@@ -189,8 +188,8 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
                         // command stops and tells the user.
                         if (isNotFullyExpanded)
                         {
-                            new NotificationDialog(GT._("Some of the selected variables are not fully expanded. Please use the 'Show Variable Collection' command before or expand variables manually."),
-                                    GT._("The Make initial value command can not continue.")).Show(GT._("Make initial value"), () => { }, null);
+                            DialogLogicExtension.Show(new NotificationDialog(GT._("Some of the selected variables are not fully expanded. Please use the 'Show Variable Collection' command before or expand variables manually."),
+                                    GT._("The Make initial value command can not continue."), null), GT._("Make initial value"), _ => { }, null);
 
                             return;
                         }

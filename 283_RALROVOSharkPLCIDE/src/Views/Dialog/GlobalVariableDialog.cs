@@ -15,7 +15,6 @@ using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.STLib;
@@ -334,7 +333,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 					// changes even if the dialog is cancelled afterwards.
 					m_VariableRefactorChunk.FullName = NameDialog.Result;
 					m_VariableRefactorChunk.Type = SelectedType.WrappedItem;
-					m_VariableRefactorChunk.Persistency = Retain ? Variable.Persistency.Retain : Variable.Persistency.None;
+					m_VariableRefactorChunk.Persistency = Retain ? Variable.Persistency.Retain : Variable.Persistency.Auto;
 					m_VariableRefactorChunk.InitVal = InitialValue;
 					Result = m_VariableRefactorChunk; HasResult = true;
 				}
@@ -354,13 +353,13 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 							{
 								Id = "create.global",
 								FullName = "Globals/generated",
-								Kind = CodeUnitKind.GlobalVariable,
+								Kind = CodeUnitKind.Mixed,
 								ImplementationLanguage = "st",
 								Children =
 								{
 									new VariableRefactorChunk
 									{
-										Persistency = Retain ? RALROVO.SharkPLC.Compiler.STLib.Variable.Persistency.Retain : RALROVO.SharkPLC.Compiler.STLib.Variable.Persistency.None,
+										Persistency = Retain ? RALROVO.SharkPLC.Compiler.STLib.Variable.Persistency.Retain : RALROVO.SharkPLC.Compiler.STLib.Variable.Persistency.Auto,
 										FullName = NameDialog.Result,
 										Type = SelectedType.WrappedItem,
 										InitVal = InitialValue

@@ -134,22 +134,19 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				Text = m_Reference.Element.NameIdentifier.Value,
 				MatchCase = true,
 				WholeWord = true,
-				Scope = GlobalSearchInfo.ScopeType.WholeSolution,
+				Scope = GlobalSearchInfo.ScopeType.Solution,
 				RegularExpression = string.Empty,
 				IsBackgroundSearch = true
 			};
 
-			// The using block disposes whatever AttachInContext returns as soon as the attachment
-			// is made; the results callback reads the shared GlobalSearchCommandContract.Results,
-			// not a value passed to it.
-			using (BaseCommands.GlobalSearch.Invoke(info)
-				.AttachInContext(_ =>
+			// The results are shown once the search command has ended; the callback reads the shared
+			// GlobalSearchCommandContract.Results, not a value passed to it.
+			BaseCommands.GlobalSearch.Invoke(info)
+				.ContinueInContextPost(_ =>
 				{
 					List<GlobalSearchResult> results = GlobalSearchCommandContract.Results;
 					SearchResultsView.SetResults(results);
-				}))
-			{
-			}
+				});
 		}
 
 		private void SetTitle()
@@ -259,7 +256,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 					// A variable of unknown kind is also checked against the base library's
 					// default namespace, in addition to its parent element.
 					LibraryElement[] scopes = 
-						v.VarKind == Variable.Kind.Unknown ? 
+						v.VarKind == Variable.Kind.Invalid ? 
 						new[] { Library.BaseLibrary.DefaultNamespace, v.ParentElement } : 
 						new[] { v.ParentElement };
 

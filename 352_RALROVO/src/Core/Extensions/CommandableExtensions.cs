@@ -19,7 +19,7 @@ namespace RALROVO.Core.Extensions
         /// <summary>Whether the command's registered implementation can run with the parameter.</summary>
         public static bool CanInvoke(this RoutedCommand command, object parameter = null)
         {
-            var implementation = GlobalContext.CommandManager.GetCommand(command);
+            var implementation = GetImplementation(command);
             return implementation != null && implementation.CanExecute(parameter);
         }
 
@@ -35,7 +35,7 @@ namespace RALROVO.Core.Extensions
             var execution = manager.CreateExecuteContext(command, registration != null && registration.SupportsCancellation);
             using (execution.Item1)
             {
-                var implementation = manager.GetCommand(command);
+                var implementation = GetImplementation(command);
                 if (implementation != null)
                     implementation.Execute(parameter);
             }
@@ -83,6 +83,33 @@ namespace RALROVO.Core.Extensions
                     cmd.Execute(parameter);
             }
             return execution.Item2;
+        }
+
+        /// <summary>
+        /// issue 31 (283's Create Global runs AddItem after its dialog): the command's implementations as they
+        /// stand now serve its invocations for the rest of the current command context (a dialog shown meanwhile
+        /// changes the lookup they are gathered from). Outside a command context it does nothing.
+        /// </summary>
+        public static void FreezeImplementation(this RoutedCommand command)
+        {
+            var context = CommandContext.Current;
+            var current = GlobalContext.CommandManager.GetCommand(command) as Microsoft.Practices.Composite.Presentation.Commands.CompositeCommand;
+            if (context == null || current == null)
+                return;
+            var frozen = new ApplicationModel.Infrastructure.CompositeCommand();
+            foreach (var implementation in current.RegisteredCommands)
+                frozen.RegisterCommand(implementation);
+            context.Workspace[FrozenImplementationKey + command.Name] = frozen;
+        }
+
+        private const string FrozenImplementationKey = "FrozenImplementation.";
+
+        /// <summary>The command's implementation frozen in the current command context, else the registered one.</summary>
+        private static ICommand GetImplementation(RoutedCommand command)
+        {
+            return CommandContext.CurrentWorkspace.TryGetValue(FrozenImplementationKey + command.Name, out var frozen)
+                ? (ICommand)frozen
+                : GlobalContext.CommandManager.GetCommand(command);
         }
 
         private static ICommand GetTargetCommand(object target, RoutedCommand command)

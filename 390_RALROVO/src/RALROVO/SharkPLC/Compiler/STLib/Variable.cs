@@ -16,7 +16,10 @@ namespace RALROVO.SharkPLC.Compiler.STLib
             Temporary = Temp, VarTemp = Temp, VarInput = In, VarOutput = Out, VarInOut = Inout,
             Input = In, Output = Out, InOut = Inout,
             // issue 18: a literal constant's kind (340's metadata export leaves its value to the property); a new value
-            ConstantLiteral = ExtWithDirect + 1
+            ConstantLiteral = ExtWithDirect + 1,
+            // issue 31: the kinds the refactoring module (283) names for a variable bound to hardware and one
+            // mapped through another; the compiler gives no variable these kinds (new values)
+            HardVariable, MappingVia
         }
 
         public enum Modifiers { None, FEdge, REdge, Static, Reference }

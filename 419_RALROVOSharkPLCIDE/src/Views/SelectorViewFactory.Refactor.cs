@@ -1,0 +1,21 @@
+using System.Linq;
+using RALROVO.ApplicationModel;
+using RALROVO.ApplicationModel.View;
+using RALROVO.Core.Extensions;
+using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
+using RALROVO.SharkPLC.IDE.Views.CodeModel;
+
+namespace RALROVO.SharkPLC.IDE.Views
+{
+    /// <summary>
+    /// issue 31 (written from its caller, 283's global variable dialog): the selectors of a new global
+    /// variable's type (every type the type manager knows) and of the project it goes into.
+    /// </summary>
+    public static partial class SelectorViewFactory
+    {
+        public static ISelectorView<LibraryElementView> TypeViewSelector => LibraryElementViewSelector(() => TypeManager.Current.Types.Cast<LibraryElement>());
+
+        public static ISelectorView<ApplicationModel.Infrastructure.Document.Item> ProjectSelector => new ItemSelectorView(x => x.IsItem("project"));
+    }
+}
