@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             
             // VIEWS
                        
-            ViewsManager.RegisterView<Infrastructure.Document.Item, ControllerEditor>("editor", (model) => GuiModesSimpleMode.SimpleMode.IsCurrent()? new ControllerEditorSimpleMode((Infrastructure.Document.Item)model) : new ControllerEditor((Infrastructure.Document.Item)model),
+            ViewsManager.RegisterView<ApplicationModel.Infrastructure.Document.Item, ControllerEditor>("editor", (model) => GuiModesSimpleMode.SimpleMode.IsCurrent()? new ControllerEditorSimpleMode((ApplicationModel.Infrastructure.Document.Item)model) : new ControllerEditor((ApplicationModel.Infrastructure.Document.Item)model),
                 "controller", false);               
         }
     }

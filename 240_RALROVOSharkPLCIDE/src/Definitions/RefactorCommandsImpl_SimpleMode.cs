@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     {
         [CommandImplementation]
         static System.Windows.Input.ICommand m_RemoveGlobalCommandImplementation =
-            Commands.RefactorCommands.RemoveGlobal.CreateCompound<IEnumerable<DeferredReference>>(
+            CommandFactory.CreateCompound(Commands.RefactorCommands.RemoveGlobal,
                 new CommandPartColl<IEnumerable<DeferredReference>>
                 {
                     RC.When(RemoveGlobalCommandContract.TargetsDetermined),

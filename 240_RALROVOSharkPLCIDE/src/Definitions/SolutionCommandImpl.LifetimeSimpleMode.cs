@@ -5,8 +5,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
-using RALROVO.SharkPLC.IDE.Definitions.Views;
-using RALROVO.Core.Text;
 using RALROVO.Core.Persistence;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
@@ -165,7 +163,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // Default program: a function-block-diagram body named "main" that becomes the
                     // project's first code unit.
                     var defCode = FactoryPrototype.Create("codeunit", 
-                        CodeUnitProperties.CodeUnitKindProperty, CodeUnitKind.Body,
+                        CodeUnitProperties.CodeUnitKindProperty, CodeUnitKind.Program,
                         ItemProperties.NameProperty, "main",
                         CodeUnitProperties.CodeUnitLanguageTypeProperty, "fbd"
                         );                                              
@@ -178,7 +176,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 							{
 								// SleepRatio 50.0 applies to the free-running task; its meaning
 								// lies with the task parameters.
-								Category = TaskCategory.Freewheeling,
+								Category = TaskCategory.NormalOperationTask,
 								Name = "mainTask",
 								ProgramsToRun = new List<LibraryElementReference>(),
 								Parameters = new TaskFreewheelingParameters
@@ -196,7 +194,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     solution.Children.Add(defaultProject);
                     // The init callback runs on the new unit so that its document can be stored
                     // under the default project's directory.
-                    defaultProject.Children.Add(defCode.Instantiate<Item>(init: neu => InitDefaultProgram(neu, defaultProject)));
+                    defaultProject.Children.Add(defCode.Instantiate<Item>(initialize: neu => InitDefaultProgram((Item)neu, defaultProject)));
                     
 				},
                 RC.When(SimpleModeSolutionAdditions),

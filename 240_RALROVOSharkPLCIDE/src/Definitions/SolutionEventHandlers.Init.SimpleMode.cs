@@ -14,7 +14,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using RALROVO.SharkPLC.IDE.Views;
-using RALROVO.SharkPLC.IDE.Definitions.Views.Panels;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

@@ -131,7 +131,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 Item dpcouple = (Item)m_Factory.Create("dpcouple",
                     ItemProperties.NameProperty, name,
                     DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool),
-                    DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.INPUT);
+                    DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn);
 
                 var theName = SolutionRules.DetermineNonCollidingNewName(dpcouple, x, name);
                 dpcouple.SetName(theName);
@@ -152,7 +152,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         );
 
         [ItemDefinition, Definition("project")]
-        [ItemDefinition, Definition("directory")]
+        [Definition("directory")]
         static IDefinitionChunk m_AddCodeUnitCommandImplementation = ItemCommandDefinition.Create<Item, Tuple<string, CodeUnitKind>>(
             SimpleModeCommands.AddCodeUnit, async (project, par) =>
             {

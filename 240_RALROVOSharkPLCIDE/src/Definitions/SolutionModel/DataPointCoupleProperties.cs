@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [ItemDefinition, Definition("dpcouple")]
         static readonly PropertyDefinitionBase m_IsGeneric = PropertyDefinitions.OverrideGet(
             DeviceProperties.IsGeneric,
-            x => ((TreeModel)(Item)x).Parents().WhereIsItem("device").FirstOrDefault() is TreeModel device ? DeviceProperties.IsGeneric.Get(device) : true);
+            x => ((Item)x).Parents("device").FirstOrDefault() is TreeModel device ? DeviceProperties.IsGeneric.Get(device) : true);
 
         /// <summary>
         /// Removal follows the inherited generic flag, so a couple can be removed only when it is
@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [ItemDefinition, Definition("dpcouple")]
         static readonly PropertyDefinitionBase m_CommValueTypeProperty = PropertyDefinitions.OverrideSimple(
             DataPointProperties.CommValueTypeProperty,
-            RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.VariableType_Simple);
+            RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType.BuiltIn);
 
         /// <summary>
         /// Zero array length goes with the simple value type above.
@@ -111,11 +111,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [ItemDefinition, Definition("dpcouple")]
         public static readonly PropertyDefinitionBase<string> ReadDataPointName = PropertyDefinitions.DefineSimple<string>(
             "DataPointCouple.SimpleModel.ReadDataPointName",
-            flags: PropertyFlags.Static | PropertyFlags.ReadOnly | PropertyFlags.IdeInternal);
+            flags: PropertyFlags.Serializable | PropertyFlags.ReadOnly | PropertyFlags.CategoryInternal);
 
         [ItemDefinition, Definition("dpcouple")]
         public static readonly PropertyDefinitionBase<string> WriteDataPointName = PropertyDefinitions.DefineSimple<string>(
             "DataPointCouple.SimpleModel.WriteDataPointName",
-            flags: PropertyFlags.Static | PropertyFlags.ReadOnly | PropertyFlags.IdeInternal);
+            flags: PropertyFlags.Serializable | PropertyFlags.ReadOnly | PropertyFlags.CategoryInternal);
     }
 }

@@ -16,17 +16,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     public static class DataPointPropertiesSimpleMode
     {
         [ItemDefinition, Definition("datapoint"), Definition("dpcouple")]
-        public static readonly PropertyDefinitionBase<bool> GenerateVariables = PropertyDefinitions.DefineSimple<bool>("Channel.SimpleModel.GenerateVariables", flags: PropertyFlags.Static | PropertyFlags.Writable | PropertyFlags.IdeInternal);
+        public static readonly PropertyDefinitionBase<bool> GenerateVariables = PropertyDefinitions.DefineSimple<bool>("Channel.SimpleModel.GenerateVariables", flags: PropertyFlags.Serializable | PropertyFlags.Copyable | PropertyFlags.CategoryInternal);
 
         /// <summary>
         /// Exported under "DataPointAutogenPropertyTriggerKey", like the other exported properties
         /// here, so importers of that key can react to changes in these properties.
         /// </summary>
         [ItemDefinition, Definition("datapoint"), Definition("dpcouple"), Export("DataPointAutogenPropertyTriggerKey")]
-        public static readonly PropertyDefinitionBase<bool> GenerateVariablesRetain = PropertyDefinitions.DefineSimple<bool>("Channel.SimpleModel.GenerateVariablesRetain", flags: PropertyFlags.Static | PropertyFlags.Writable | PropertyFlags.IdeInternal);
+        public static readonly PropertyDefinitionBase<bool> GenerateVariablesRetain = PropertyDefinitions.DefineSimple<bool>("Channel.SimpleModel.GenerateVariablesRetain", flags: PropertyFlags.Serializable | PropertyFlags.Copyable | PropertyFlags.CategoryInternal);
 
         [ItemDefinition, Definition("datapoint"), Definition("dpcouple"), Export("DataPointAutogenPropertyTriggerKey")]
-        public static readonly PropertyDefinitionBase<ItemReference> GeneratedVariablesTargetProject = PropertyDefinitions.DefineSimple<ItemReference>("Channel.SimpleModel.GeneratedVariablesTargetProject", flags: PropertyFlags.Static | PropertyFlags.Writable | PropertyFlags.IdeInternal);
+        public static readonly PropertyDefinitionBase<ItemReference> GeneratedVariablesTargetProject = PropertyDefinitions.DefineSimple<ItemReference>("Channel.SimpleModel.GeneratedVariablesTargetProject", flags: PropertyFlags.Serializable | PropertyFlags.Copyable | PropertyFlags.CategoryInternal);
 
         /// <summary>
         /// The effective name is the explicitly set name, and falls back to the item's own name
@@ -35,10 +35,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         /// </summary>
         [ItemDefinition, Definition("datapoint"), Definition("dpcouple")]
         public static readonly PropertyDefinitionBase<string> GeneratedVariablesName = PropertyDefinitions.DefineGet<string>("Channel.SimpleModel.GenerateVariablesName.Read",
-            x => x.Get(GeneratedVariablesNameSet) ?? x.Get((PropertyDefinitionBase<string>)ItemProperties.NameProperty), flags: PropertyFlags.Static | PropertyFlags.Writable | PropertyFlags.IdeInternal);
+            x => x.Get(GeneratedVariablesNameSet) ?? x.Get((PropertyDefinitionBase<string>)ItemProperties.NameProperty), flags: PropertyFlags.Serializable | PropertyFlags.Copyable | PropertyFlags.CategoryInternal);
 
         [ItemDefinition, Definition("datapoint"), Definition("dpcouple"), Export("DataPointAutogenPropertyTriggerKey")]
-        public static readonly PropertyDefinitionBase<string> GeneratedVariablesNameSet = PropertyDefinitions.DefineSimple<string>("Channel.SimpleModel.GenerateVariablesName", flags: PropertyFlags.Static | PropertyFlags.Writable | PropertyFlags.IdeInternal);
+        public static readonly PropertyDefinitionBase<string> GeneratedVariablesNameSet = PropertyDefinitions.DefineSimple<string>("Channel.SimpleModel.GenerateVariablesName", flags: PropertyFlags.Serializable | PropertyFlags.Copyable | PropertyFlags.CategoryInternal);
 
         /// <summary>
         /// Read view of the stored GeneratedVariableSet value. Only the stored property is Static |
@@ -46,10 +46,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         /// </summary>
         [ItemDefinition, Definition("datapoint"), Definition("dpcouple")]
         public static readonly PropertyDefinitionBase<LibraryElementReference> GeneratedVariable = PropertyDefinitions.DefineGet<LibraryElementReference>("Channel.SimpleModel.GeneratedVariableReference.Read",
-            x => x.Get(GeneratedVariableSet), PropertyFlags.Static | PropertyFlags.Writable | PropertyFlags.IdeInternal);
+            x => x.Get(GeneratedVariableSet), PropertyFlags.Serializable | PropertyFlags.Copyable | PropertyFlags.CategoryInternal);
 
         [ItemDefinition, Definition("datapoint"), Definition("dpcouple")]
-        public static readonly PropertyDefinitionBase<LibraryElementReference> GeneratedVariableSet = PropertyDefinitions.DefineSimple<LibraryElementReference>("Channel.SimpleModel.GeneratedVariableReference", flags: PropertyFlags.Static | PropertyFlags.IdeInternal);
+        public static readonly PropertyDefinitionBase<LibraryElementReference> GeneratedVariableSet = PropertyDefinitions.DefineSimple<LibraryElementReference>("Channel.SimpleModel.GeneratedVariableReference", flags: PropertyFlags.Serializable | PropertyFlags.CategoryInternal);
 
         /// <summary>
         /// Only plain data points carry this, a weak key to the couple they belong to. It is also

@@ -18,6 +18,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [ItemDefinition]
         [Definition("solution")]
         public static readonly PropertyDefinitionBase<bool> IsInSimpleMode = DefineSimple<bool>("Solution.SimpleModel.IsInSimpleMode", false, flags:
-          PropertyFlags.PersistentProperty | PropertyFlags.HideInPropertyGrid | PropertyFlags.DontExportProperty);
+          PropertyFlags.PersistentProperty | PropertyFlags.CategoryInternal | PropertyFlags.Empty);
     }
 }

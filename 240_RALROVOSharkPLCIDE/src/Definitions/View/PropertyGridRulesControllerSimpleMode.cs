@@ -2,6 +2,7 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ControllerProperties;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {

@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 {
                     // The chosen group type limits the options to data points of the same
                     // direction.
-                    var groupType = prop.Equals(DataPointCoupleProperties.ReadDataPointName) ? GroupTypeEnum.Read : GroupTypeEnum.Write;
+                    var groupType = prop.Equals(DataPointCoupleProperties.ReadDataPointName) ? GroupTypeEnum.ReadOnly : GroupTypeEnum.WriteOnly;
                     // Display and selection use the typed reference, while the setter stores the
                     // name through the name property.
                     var typedProp = (prop.Equals(DataPointCoupleProperties.ReadDataPointName) ? DataPointCoupleProperties.ReadDataPoint : DataPointCoupleProperties.WriteDataPoint);

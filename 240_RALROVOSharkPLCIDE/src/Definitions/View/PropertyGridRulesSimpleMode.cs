@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 	using RALROVO.SharkPLC.IDE.Views.SolutionModel;
 	using RALROVO.SharkPLC.IDE.Definitions.View;
 	using RALROVO.Core.Gettext;
-	using RALROVO.SharkPLC.Compiler.STLib.Library;
+	using static RALROVO.SharkPLC.Compiler.STLib.Library;
 
 	/// <summary>
 	/// Two rule generators for the data point property grid in simple mode: one for rules shared by
@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 							}
 						},
 						Setter = (x, value) => DataPointPropertiesSimpleMode.GeneratedVariablesTargetProject.Set(x, value.WrappedItem),
-						OptionGenerator = x => SelectorViewFactory.ExecutableProjectSelector.Wrap(xx => ((DeferredReferenceWeak<Item>)xx.WrappedItem).Element, xx => new ItemView(xx.GetRef())).FilteredItems,
+						OptionGenerator = x => RALROVO.ApplicationModel.ViewHelpers.Wrap<ItemView, Item>(SelectorViewFactory.ExecutableProjectSelector, xx => ((DeferredReferenceWeak<Item>)xx.WrappedItem).Element, xx => new ItemView(xx.GetRef())).FilteredItems,
 						View = new EnumeratedPropertyViewWrapper<ItemView>(new SimplePropertyView<ItemView>(null, null))
 					};
 				}
@@ -93,7 +93,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 						string autoGenNameFormat = SolutionModelRulesDataPointSimpleMode.AutoGenNameFormat(((Item)t).Parent.GetName(),value);
 						// Two siblings under one parent must not claim the same name set, compared
 						// by canonical identifier rather than raw text.
-						foreach (Item item in ((Item)t).Parent.Descendants().OfType<Item>())
+						foreach (Item item in ((Item)((Item)t).Parent).Descendants().OfType<Item>())
 						{
 							var propValue = item.Get(DataPointPropertiesSimpleMode.GeneratedVariablesNameSet);
 							if (!string.IsNullOrEmpty(propValue) && ((CanonicalIdentifier)CanonicalIdentifier.Create(propValue)).Equals(CanonicalIdentifier.Create(value)))
@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 						}
 						// The name passes only if no sibling uses it and the generated name is
 						// also unique in the base library's default namespace.
-						if (ret && VariableHelpers.IsVariableNameUnique(autoGenNameFormat, BaseLibrary.DefaultNamespace))
+						if (ret && VariableHelpers.IsVariableNameUnique(autoGenNameFormat, new RALROVO.SharkPLC.Compiler.STLib.LibraryElement[] { BaseLibrary.DefaultNamespace }))
 						{
 							return null;
 						}

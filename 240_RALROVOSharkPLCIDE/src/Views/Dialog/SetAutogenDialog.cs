@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 Tuple.Create(false, Strings.ResetAutogenOperation)
             };
 
-            ProjectSelectorDialog = SelectorViewFactory.ExecutableProjectSelector.Wrap(x => x.WrappedItem.Element, x => new ItemView(x.GetRef())).ToDialog();
+            ProjectSelectorDialog = SelectorDialogFactory.Create(ViewHelpers.Wrap<ItemView, ApplicationModel.Infrastructure.Document.Item>(SelectorViewFactory.ExecutableProjectSelector, x => x.WrappedItem.Element, x => new ItemView(x.GetRef())));
             ItemView lastproject = null;
             if(m_LastSelectedProject != null)
             {

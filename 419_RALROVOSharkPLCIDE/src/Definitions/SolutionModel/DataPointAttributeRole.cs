@@ -29,6 +29,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		Readable,
 		Passive,
 		Writable,
-		WritablePassive
+		WritablePassive,
+		// issue 31: simple mode's (240) plain (no attribute) and regular attribute roles of an output point; new
+		// values, after the others
+		None,
+		Regular
 	}
 }

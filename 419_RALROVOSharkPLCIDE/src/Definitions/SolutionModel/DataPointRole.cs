@@ -8,6 +8,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     public enum DataPointRole
     {
         Data,
-        Attribute
+        Attribute,
+        // issue 31: simple mode's (240) output data point; a new value no data point is given
+        Output
     }
 }

@@ -9,6 +9,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     {
         Data,
         Attribute,
-        ServerChannel
+        ServerChannel,
+        // issue 31: the device roles simple mode (240) tests for (a channel's controller, an input device, a
+        // library device); new values that no device is given, so its checks of them never hold
+        Controller,
+        Input,
+        Library
     }
 }

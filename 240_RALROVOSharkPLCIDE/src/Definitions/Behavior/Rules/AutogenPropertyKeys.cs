@@ -8,8 +8,7 @@ using RALROVO.ApplicationModel.Data;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.IDE.Definitions.Target;
-using RALROVO.SharkPLC.Compiler.STLib.Library;
+using static RALROVO.SharkPLC.Compiler.STLib.Library;
 
 
 

@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules {
         [EventSubscription]
         private static readonly IDisposable ChannelAdded =
             SolutionEvents.ItemAddedEvent.Subscribe(x => {
-                x.AsWeakKey();
+                DefferedExtensions.AsWeakKey(x);
                 // The null check ensures only one name handler is attached, even if the same
                 // channel raises ItemAdded more than once.
                 if (ChannelNameChangedSubscriptionProperty.Get(x) == null) {

@@ -70,11 +70,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             return string.Join(",", ApplicationModel.Infrastructure.GlobalContext.Container.GetExportedValues<object>("DataPointAutogenPropertyTriggerKey").OfType<PropertyDefinitionBase>().Select(p => p.Name).Distinct());
         });
         [ItemDefinition]
-        private static readonly PropertyDefinitionBase<IDisposable> DataPointPropertyChangedSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("DataPointPropertyChangedSubscription", null, null, PropertyFlags.NotCloned);
+        private static readonly PropertyDefinitionBase<IDisposable> DataPointPropertyChangedSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("DataPointPropertyChangedSubscription", null, null, PropertyFlags.NoClone);
         [ItemDefinition]
-        private static readonly PropertyDefinitionBase<IDisposable> DataPointParamsPropertyChangedSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("DataPointParamsPropertyChangedSubscription", null, null, PropertyFlags.NotCloned);
+        private static readonly PropertyDefinitionBase<IDisposable> DataPointParamsPropertyChangedSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("DataPointParamsPropertyChangedSubscription", null, null, PropertyFlags.NoClone);
         [ItemDefinition]
-        private static readonly PropertyDefinitionBase<bool> DataPointAutogenFlagProperty = PropertyDefinitions.DefineSimple<bool>("DataPointAutogenFlag", false, null, PropertyFlags.NotCloned);
+        private static readonly PropertyDefinitionBase<bool> DataPointAutogenFlagProperty = PropertyDefinitions.DefineSimple<bool>("DataPointAutogenFlag", false, null, PropertyFlags.NoClone);
 
         /// <summary>
         /// Runs when solution items are added or removed; creates variables for new generating data
@@ -137,7 +137,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                         }
                         return chunks;
                     }
-            }, ctx => ctx.ContinuePost(_ => CommandManager.InvalidateRequerySuggested())));
+            }, ctx => ctx.ContinuePost(_ => System.Windows.Input.CommandManager.InvalidateRequerySuggested())));
         });
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                     FullName = GetAutoGenName(added[i]),
                     Original = variableRef?.IsResolved == true ? variableRef : null,
                     Type = GetOutType(added[i]),
-                    Persistency = DataPointPropertiesSimpleMode.GenerateVariablesRetain.Get(added[i]) ? Compiler.STLib.Variable.Persistency.Retain : Compiler.STLib.Variable.Persistency.None,
+                    Persistency = DataPointPropertiesSimpleMode.GenerateVariablesRetain.Get(added[i]) ? Compiler.STLib.Variable.Persistency.Retain : Compiler.STLib.Variable.Persistency.Auto,
                 });
             }
 
@@ -442,7 +442,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 if (item.Equals(def))
                 {
                     // New variables are created in the generated globals file of the project.
-                    ch = new CodeUnitRefactorChunk() { Id = "create.global", FullName = "Globals/generated", Kind = CodeUnitKind.File, ImplementationLanguage = "st" };
+                    ch = new CodeUnitRefactorChunk() { Id = "create.global", FullName = "Globals/generated", Kind = CodeUnitKind.Mixed, ImplementationLanguage = "st" };
                 }
                 else
                 {
@@ -461,7 +461,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         /// </summary>
         private static LibraryElementReference GetOutType(Item dp)
         {
-            var targetRef = ((LibraryElement)dp.GetDataPointEffectiveType()).GetRefSafe();
+            var targetRef = ((LibraryElement)SolutionRules.GetDataPointEffectiveType(dp)).GetRefSafe();
             var trasnform = dp.Get(DataPointProperties.TransformParametersProperty);
             if (!trasnform.IsIdentity && trasnform.Transformation.Element != null && trasnform.Transformation.Element != null)
             {
@@ -514,7 +514,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 // Regular outputs and inputs of normal groups use the forward mapping; others use
                 // the reverse one, and the unused direction is cleared.
                 var normalDp = (isOut && (attrRole == DataPointAttributeRole.None || attrRole == DataPointAttributeRole.Regular)) ||
-                    (!isOut && dp.Get(DataPointProperties.GroupTypeProperty) == GroupTypeEnum.Normal);
+                    (!isOut && dp.Get(DataPointProperties.GroupTypeProperty) == GroupTypeEnum.ReadOnly);
                 if (normalDp)
                 {
                     SetOverwrite(DataPointProperties.MappingDefinition, dp, varname);

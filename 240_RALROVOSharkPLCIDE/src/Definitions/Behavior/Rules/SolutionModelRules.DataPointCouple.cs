@@ -23,8 +23,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         static void OnDataPointAssigned(Item device, Item couple, GroupTypeEnum gtype)
         {
             MatchItemState state = null;
-            var newtarget = gtype == GroupTypeEnum.Read ? DataPointCoupleProperties.ReadDataPointName.Get(couple) : DataPointCoupleProperties.WriteDataPointName.Get(couple);
-            var overriden = gtype == GroupTypeEnum.Read ? DataPointCoupleProperties.ReadDataPoint.Get(couple).Target : DataPointCoupleProperties.WriteDataPoint.Get(couple).Target;
+            var newtarget = gtype == GroupTypeEnum.ReadOnly ? DataPointCoupleProperties.ReadDataPointName.Get(couple) : DataPointCoupleProperties.WriteDataPointName.Get(couple);
+            var overriden = gtype == GroupTypeEnum.ReadOnly ? DataPointCoupleProperties.ReadDataPoint.Get(couple).Target : DataPointCoupleProperties.WriteDataPoint.Get(couple).Target;
 
             // Only the first data point child with a matching name is used; if none matches, the
             // link is cleared.
@@ -40,12 +40,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 if (nnewtarget != null)
                 {
                     MatchItems(nnewtarget, couple, state, MatchType.Set);
-                    if (gtype == GroupTypeEnum.Read) DataPointCoupleProperties.ReadDataPoint.Set(couple, nnewtarget.AsWeakKey());
-                    else DataPointCoupleProperties.WriteDataPoint.Set(couple, nnewtarget.AsWeakKey());
+                    if (gtype == GroupTypeEnum.ReadOnly) DataPointCoupleProperties.ReadDataPoint.Set(couple, DefferedExtensions.AsWeakKey(nnewtarget));
+                    else DataPointCoupleProperties.WriteDataPoint.Set(couple, DefferedExtensions.AsWeakKey(nnewtarget));
                 }
                 else
                 {
-                    if (gtype == GroupTypeEnum.Read) DataPointCoupleProperties.ReadDataPoint.Set(couple, PropertyDefinitionBase.UnsetValue);
+                    if (gtype == GroupTypeEnum.ReadOnly) DataPointCoupleProperties.ReadDataPoint.Set(couple, PropertyDefinitionBase.UnsetValue);
                     else DataPointCoupleProperties.WriteDataPoint.Set(couple, PropertyDefinitionBase.UnsetValue);
                 }
 
@@ -56,8 +56,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         {
             if (added)
             {
-                OnDataPointAssigned(device, couple, GroupTypeEnum.Read);
-                OnDataPointAssigned(device, couple, GroupTypeEnum.Write);
+                OnDataPointAssigned(device, couple, GroupTypeEnum.ReadOnly);
+                OnDataPointAssigned(device, couple, GroupTypeEnum.WriteOnly);
             }
             else
             {
@@ -127,11 +127,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             var pgprops = m_PropgridOverridableProperties.Value.Where(x => x.IsDefinedFor(overriden)).ToArray();
 
             var overriddenValue = matchtype == MatchType.Reset ? PropertyDefinitionBase.UnsetValue : overriding;
-            var unsetCouple = matchtype == MatchType.Reset ? (object)PropertyDefinitionBase.UnsetValue : overriding.AsWeakKey();
+            var unsetCouple = matchtype == MatchType.Reset ? (object)PropertyDefinitionBase.UnsetValue : DefferedExtensions.AsWeakKey(overriding);
             
             // The group parameters are read from the first overriding item only and reused for
             // every later call that passes the state along.
-            if (state == null) state = new MatchItemState() { Parameters = m_PropgridProperties.Value.Where(i => i.IsDerivedFrom(typeof(GroupParameters)) && i.IsDefinedFor(overriding)).Select(i => (GroupParameters)i.Get(overriding)).ToArray() };
+            if (state == null) state = new MatchItemState() { Parameters = m_PropgridProperties.Value.Where(i => typeof(GroupParameters).IsAssignableFrom(i.PropertyValueType) && i.IsDefinedFor(overriding)).Select(i => (GroupParameters)i.Get(overriding)).ToArray() };
             // The back reference from the data point to its couple is written before the property
             // overrides, and a reset clears it.
             DataPointPropertiesSimpleMode.CoupleReferenceProperty.Set(overriden, unsetCouple);
@@ -152,7 +152,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             // Nested parameter blocks of the overridden item are paired with the couple's group
             // parameters by runtime type, and each pair is matched recursively with the same
             // state, so the group list is built only once.
-            var accessors = (from c in m_PropgridProperties.Value.Where(i => i.IsDerivedFrom(typeof(Parameters)) && i.IsDefinedFor(overriden)).Select(i => new { p = i, v = i.Get(overriden) }) where c.v != null select c).Join(state.Parameters, c => c.v.GetType(), groupParam => groupParam.MatchParameterType, (c, groupParam) => new { grp = groupParam, param = (Parameters)c.v });
+            var accessors = (from c in m_PropgridProperties.Value.Where(i => typeof(Parameters).IsAssignableFrom(i.PropertyValueType) && i.IsDefinedFor(overriden)).Select(i => new { p = i, v = i.Get(overriden) }) where c.v != null select c).Join(state.Parameters, c => c.v.GetType(), groupParam => groupParam.MatchParameterType, (c, groupParam) => new { grp = groupParam, param = (Parameters)c.v });
 
             foreach (var a in accessors)
             {
@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         /// Only the properties marked as parameters, out of the editable ones, can be overridden.
         /// </summary>
         static readonly Lazy<IEnumerable<PropertyDefinitionBase>> m_PropgridOverridableProperties = new Lazy<IEnumerable<PropertyDefinitionBase>>(() =>
-        DefinitionManager.Current.Properties.Where(x => !x.IsInternalCategory && !x.IsReadonly && x.Flags.HasFlag(PropertyFlags.Parameter)).ToArray());
+        DefinitionManager.Current.Properties.Where(x => !x.IsInternalCategory && !x.IsReadonly && x.Flags.HasFlag(PropertyFlags.Overridable)).ToArray());
 
         [EventSubscription]
         static readonly IDisposable CoupleAdded = SolutionEvents.ItemAddedEvent.Subscribe(x =>
@@ -200,7 +200,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 // Both name handlers are kept as one disposable on the couple, so they can be
                 // released together.
                 CoupleReadWriteChangedSubscription.Set(x, new IDisposable[]
-                    { x.AddPropertyChangedHandler(group => OnDataPointAssigned((Item)group.Parent, group, GroupTypeEnum.Read), DataPointCoupleProperties.ReadDataPointName.Name), x.AddPropertyChangedHandler(group => OnDataPointAssigned((Item)group.Parent, group, GroupTypeEnum.Write), DataPointCoupleProperties.WriteDataPointName.Name)}.ToDisposable());
+                    { x.AddPropertyChangedHandler(group => OnDataPointAssigned((Item)group.Parent, group, GroupTypeEnum.ReadOnly), DataPointCoupleProperties.ReadDataPointName.Name), x.AddPropertyChangedHandler(group => OnDataPointAssigned((Item)group.Parent, group, GroupTypeEnum.WriteOnly), DataPointCoupleProperties.WriteDataPointName.Name)}.ToDisposable());
             }
         }, ThreadOption.UIThread, x => x.IsItem("dpcouple") && !x.GetContext().IsPerformingUndoRedo());
             
@@ -210,7 +210,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         {
             // The handlers keep only a weak key to the device, so the subscription on its own
             // children does not keep it alive.
-            var wx = x.AsWeakKey();
+            var wx = DefferedExtensions.AsWeakKey(x);
             // The children handler is attached only once per device. Couples that already exist
             // are still matched on every add, so links are built up again.
             if (DeviceChildrenAddedRemovedSubscriptionProperty.Get(x) == null)

@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         [EventSubscription]
         private readonly static IDisposable DeviceAdded = SolutionEvents.ItemAddedEvent.Subscribe(x =>
         {
-            x.AsWeakKey();
+            DefferedExtensions.AsWeakKey(x);
             // The stored subscription marks the device as already handled, so a device added again
             // gets only one name handler.
             if (DeviceNameChangedSubscriptionProperty.Get(x) == null)
@@ -35,6 +35,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                         }
                     }, ItemProperties.NameProperty.Name)
                 );
-        }, thread: Microsoft.Practices.Composite.Presentation.Events.ThreadOption.UIThread, predicate: x => x.IsItem("device") && !x.GetContext().IsPerformingUndoRedo());
+        }, threadOption: Microsoft.Practices.Composite.Presentation.Events.ThreadOption.UIThread, matchPredicate: x => x.IsItem("device") && !x.GetContext().IsPerformingUndoRedo());
     }
 }

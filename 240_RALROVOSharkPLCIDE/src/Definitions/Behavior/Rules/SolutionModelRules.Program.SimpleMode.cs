@@ -6,7 +6,6 @@ using RALROVO.ApplicationModel.Definitions.Commands;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Lookup;
-using RALROVO.ApplicationModel.Services.Logging;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Events;
@@ -27,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         {
             //get new list of programs
             var programs = solution.Descendants().OfType<Item>()
-                                    .Where(p => p.IsItem("codeunit") && p.Get(CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.program)
+                                    .Where(p => p.IsItem("codeunit") && p.Get(CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.Program)
                                     .Select(p => CodeUnitProperties.DeclarationReference.Get(p));
 
 
@@ -78,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             {
                 foreach (Item item in args.NewItems)
                 {
-                    if (item.IsItem("codeunit") && item.Get(CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.program)
+                    if (item.IsItem("codeunit") && item.Get(CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.Program)
                     {
                         b = true;
                     }
@@ -89,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             {
                 foreach (Item item in args.OldItems)
                 {
-                    if (item.IsItem("codeunit") && CodeUnitProperties.CodeUnitKindProperty.Get(item) == CodeUnitKind.program)
+                    if (item.IsItem("codeunit") && CodeUnitProperties.CodeUnitKindProperty.Get(item) == CodeUnitKind.Program)
                     {
                         b = true;
                     }
@@ -120,7 +119,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 if(solution.Get(SolutionPropertiesSimpleMode.IsInSimpleMode))
                     SyncTasksAndPrograms(solution);                
             });
-        }, thread: Microsoft.Practices.Composite.Presentation.Events.ThreadOption.PublisherThread);
+        }, threadOption: Microsoft.Practices.Composite.Presentation.Events.ThreadOption.PublisherThread);
 
         [EventSubscription()]
         private static readonly IDisposable m_ProgramAdded = SolutionEvents.ItemAddedEvent.Subscribe(p =>
@@ -154,6 +153,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 
                 p.Set(ProgramChangedSubscriptionProperty, p.AddPropertyChangedHandler(onChangedItem, ItemProperties.NameProperty.Name));
             }
-        }, thread: Microsoft.Practices.Composite.Presentation.Events.ThreadOption.UIThread, predicate: x => x.IsItem("codeunit") && CodeUnitProperties.CodeUnitKindProperty.Get(x) == CodeUnitKind.program && !x.GetContext().IsPerformingUndoRedo());
+        }, threadOption: Microsoft.Practices.Composite.Presentation.Events.ThreadOption.UIThread, matchPredicate: x => x.IsItem("codeunit") && CodeUnitProperties.CodeUnitKindProperty.Get(x) == CodeUnitKind.Program && !x.GetContext().IsPerformingUndoRedo());
     }
 }

@@ -46,7 +46,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         {
             return item.IsItem("codeunit") &&
                    CodeUnitProperties.CodeUnitLanguageTypeProperty.Get(item) == "st" &&
-                   CodeUnitProperties.CodeUnitKindProperty.Get(item) == CodeUnitKind.Internal;
+                   CodeUnitProperties.CodeUnitKindProperty.Get(item) == CodeUnitKind.Mixed;
         }
 
         [CommandImplementation]
