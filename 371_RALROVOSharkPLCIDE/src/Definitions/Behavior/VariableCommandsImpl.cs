@@ -19,7 +19,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Menu;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Views;
 using RALROVO.SharkPLC.IDE.View.Dialog;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
@@ -38,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 {
     static public class VariableCommandsImpl
     {
-        private static readonly PropertyDefinitionBase<bool> m_EnProperty = PropertyGridHelpers.GetCreateValueProperty(ElementaryType.Bool);
+        private static readonly PropertyDefinitionBase<bool> m_EnProperty = (PropertyDefinitionBase<bool>)PropertyGridHelpers.GetCreateValueProperty(ElementaryType.Bool);
 
         [ItemDefinitionAttribute()]
         [DefinitionAttribute(typeof(VariableModel))]
@@ -259,7 +258,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     if (validationResult.IsError)
                         await new VarsCollectionValidation(validationResult).ShowAsync(GT._("Variables collection validation")).OnResult();
 
-                    bool? dlgRes = Controls.Wpf.MessageBox.Show(GT._("Put controller to FullRun after upload (Choose 'yes' if don't know)?"), GT._("Confirmation"), Controls.Wpf.MessageBoxButton.YesNo);
+                    bool? dlgRes = RALROVO.Controls.Wpf.MessageBox.Show(GT._("Put controller to FullRun after upload (Choose 'yes' if don't know)?"), GT._("Confirmation"), RALROVO.Controls.Wpf.MessageBoxButton.YesNo);
 
                     // The third argument is true only when the user explicitly answers No. A
                     // dismissed box (null) is treated like Yes.
@@ -428,7 +427,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                         {
                             // The value is converted to its ST text form. A null result is
                             // reported as a failure for that variable.
-                            var value = imageToLib.GetStVal("", rti.Value.Type, rti.Value, true);
+                            var value = imageToLib.GetStVal("", (DataTypeSection)rti.Value.Type, rti.Value, true);
                             if (value != null)
                             {
                                 collectionDoc.AddVariableValue(vm.VariableParentOrSelf.FullNameIdentifier, value);
