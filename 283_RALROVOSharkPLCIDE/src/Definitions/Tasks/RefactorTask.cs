@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
@@ -11,6 +12,7 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
@@ -87,26 +89,33 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         continue;
                     }
 
-                    var name = unit.FullName.Split('/').Last();
-                    var item = project.Descendants().WhereIsItem("codeunit").OfType<Item>().FirstOrDefault(cu => cu.GetName() == name);
-                    if (item == null)
-                    {
-                        var definition = new List<object>
-                        {
-                            ItemProperties.NameProperty, name,
-                            CodeUnitProperties.CodeUnitKindProperty, unit.Kind ?? CodeUnitKind.Mixed,
-                            CodeUnitProperties.CodeUnitLanguageTypeProperty, unit.ImplementationLanguage ?? "st"
-                        };
-                        if (!string.IsNullOrEmpty(unit.DefaultNamespace))
-                            definition.AddRange(new object[] { CodeUnitProperties.CodeUnitNamespaceProperty, unit.DefaultNamespace });
-                        item = FactoryPrototype.Create("codeunit", definition.ToArray()).Instantiate<Item>();
-                        project.Children.Add(item);
-                        created.Add(item);
-                    }
-                    unit.Refactored = item.GetRef();
+                    GetCreateUnit(project, unit, created);
                 }
             });
             return created;
+        }
+
+        /// <summary>The project's code unit of the chunk's name (the last part of its full name), made when there is none.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void GetCreateUnit(Item project, CodeUnitRefactorChunk unit, List<Item> created)
+        {
+            var name = unit.FullName.Split('/').Last();
+            var item = project.Descendants().WhereIsItem("codeunit").OfType<Item>().FirstOrDefault(cu => cu.GetName() == name);
+            if (item == null)
+            {
+                var definition = new List<object>
+                {
+                    ItemProperties.NameProperty, name,
+                    CodeUnitProperties.CodeUnitKindProperty, unit.Kind ?? CodeUnitKind.Mixed,
+                    CodeUnitProperties.CodeUnitLanguageTypeProperty, unit.ImplementationLanguage ?? "st"
+                };
+                if (!string.IsNullOrEmpty(unit.DefaultNamespace))
+                    definition.AddRange(new object[] { CodeUnitProperties.CodeUnitNamespaceProperty, unit.DefaultNamespace });
+                item = FactoryPrototype.Create("codeunit", definition.ToArray()).Instantiate<Item>();
+                project.Children.Add(item);
+                created.Add(item);
+            }
+            unit.Refactored = item.GetRef();
         }
 
         /// <summary>Renames the projects and code units the request renames, after the editors have rewritten their documents.</summary>
@@ -204,12 +213,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             var oldName = (v.Original as LibraryElementReference)?.FullNameIdentifier ?? v.Original?.Element?.FullNameIdentifier;
             var newName = !string.IsNullOrEmpty(v.FullName) ? v.FullName : oldName?.OptEscapedValue;
             v.Refactored = newName == null ? null : LibraryElementReference.Create(newName, module);
-            v.InstanceChunks = new List<VariableInstanceRefactorChunk>();
-            var metadata = projectItem == null ? null : LibraryModel.MetadataProperties.Metadata.Get(projectItem);
-            if (metadata == null || oldName == null || v.Refactored == null)
-                return;
-            foreach (var key in metadata.Keys.OfType<VariableModelReference>().Where(k => !string.IsNullOrEmpty(k.FieldPath) && Equals(k.EnclosingGlobalOrSelfIdentifier, oldName)).ToArray())
-                v.InstanceChunks.Add(new VariableInstanceRefactorChunk { Original = key, Refactored = VariableModelReference.Create(v.Refactored.FullNameIdentifier, key.FieldPath, module) });
+            v.InstanceChunks = projectItem == null || oldName == null || v.Refactored == null
+                ? new List<VariableInstanceRefactorChunk>()
+                : GetInstanceChunks(projectItem, oldName, v.Refactored, module);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static List<VariableInstanceRefactorChunk> GetInstanceChunks(Item project, ICompoundIdentifier oldName, LibraryElementReference refactored, string module)
+        {
+            var metadata = LibraryModel.MetadataProperties.Metadata.Get(project);
+            return metadata == null ? new List<VariableInstanceRefactorChunk>() : metadata.Keys.OfType<VariableModelReference>()
+                .Where(k => !string.IsNullOrEmpty(k.FieldPath) && Equals(k.EnclosingGlobalOrSelfIdentifier, oldName))
+                .Select(k => new VariableInstanceRefactorChunk { Original = k, Refactored = VariableModelReference.Create(refactored.FullNameIdentifier, k.FieldPath, module) })
+                .ToList();
         }
 
         /// <summary>The project whose module the element is of (419's guess: the one compiled project of that module).</summary>
