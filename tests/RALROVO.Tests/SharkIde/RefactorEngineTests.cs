@@ -47,6 +47,31 @@ namespace RALROVO.Tests.SharkIde
         }
 
         [Fact]
+        public void Solution_validator_finds_reserved_global_names()
+        {
+            // the validator the module exports for solution loading compiles the executable projects' code units
+            // and reports the declarations named as the image's primitive types (the rename dialogs then offer them)
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "reserved-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                const string ns = "http://dev.jalmedor.eu/shark-ide-2";
+                File.WriteAllText(Path.Combine(dir, "s.ssn"), $"<solution xmlns='{ns}'><SubItemsPathsProperty><item value='p.spr'/></SubItemsPathsProperty></solution>");
+                File.WriteAllText(Path.Combine(dir, "p.spr"), $"<project xmlns='{ns}'><Name>Main</Name><items><codeunit type='codeunit'><Name>Globals</Name>" +
+                    "<DocumentStreamPath>g.st</DocumentStreamPath><LanguageType>st</LanguageType></codeunit></items></project>");
+                File.WriteAllText(Path.Combine(dir, "g.st"), "VAR_GLOBAL\n  uint16 : INT;\n  speed : INT;\nEND_VAR\n");
+                var report = InShellDomain(job => job.DetectReservedNames(Path.Combine(dir, "s.ssn")));
+                Assert.StartsWith("True", report);
+                Assert.Contains("Globals", report);
+                Assert.Contains("uint16", report);
+                Assert.DoesNotContain("speed", report);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void Initial_values_become_literals_of_their_type()
         {
             var values = InShellDomain(job => job.RefactorInitialValues());
@@ -86,6 +111,13 @@ namespace RALROVO.Tests.SharkIde
                 Get(usingChunk, "CodeUnitChunk") == unit && Get(usingChunk, "ProjectChunk") == project && Get(unit, "ProjectChunk") == project ? "linked" : "not linked",
                 result.Cast<object>().Any() ? "items" : "no items"
             };
+        }
+
+        public string DetectReservedNames(string solutionFile)
+        {
+            var validator = m_Refactor.GetType("RALROVO.SharkPLC.IDE.Infrastructure.ReservedGlobalNameFix").GetMethod("Create").Invoke(null, null);
+            validator.GetType().GetMethod("DetectIssue").Invoke(validator, new object[] { System.Xml.Linq.XDocument.Load(solutionFile), solutionFile });
+            return Get(validator, "IssueDetected") + " " + Get(validator, "Message");
         }
 
         public string[] RefactorInitialValues()
