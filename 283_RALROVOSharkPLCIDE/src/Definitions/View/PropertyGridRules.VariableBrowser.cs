@@ -218,7 +218,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             }
 
             // Only the success flag is used; the offset, length and bit outputs are discarded.
-            success = variable.GetOffsetAndLength(image, out isBit, out length, out bitoffset);
+            success = variable.GetOffsetAndLength(CompilationProperties.SectionMapProperty.Get(item), out isBit, out length, out bitoffset);
             if (!success)
             {
               break;
