@@ -3,6 +3,7 @@ using System;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
+using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Can;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
@@ -84,7 +85,7 @@ public class CanLinkProtocol : Protocol
     [ItemDefinition]
     [Definition(typeof(CanLinkProtocol))]
     public static readonly PropertyDefinitionBase<CanPortBitRates> BitRateProperty =
-        PropertyDefinitions.DefineAggregable<CanPortBitRates>($"{nameof(CanLinkProtocol)}.BitRate", CanPortBitRates.BitRate125000,
+        PropertyDefinitions.DefineAggregable<CanPortBitRates>($"{nameof(CanLinkProtocol)}.BitRate", CanPortBitRates.CBR_125000,
             flags: PropertyFlags.Export | PropertyFlags.Configuration | PropertyFlags.ReadWrite);
 
     public override string Kind { get; } = "link";
@@ -123,7 +124,7 @@ public class CanLinkRedundancyProtocol : Protocol
     [ItemDefinition]
     [Definition(typeof(CanLinkRedundancyProtocol))]
     public static readonly PropertyDefinitionBase<CanPortBitRates> BitRateProperty =
-        PropertyDefinitions.DefineAggregable<CanPortBitRates>($"{nameof(CanLinkRedundancyProtocol)}.BitRate", CanPortBitRates.BitRate125000,
+        PropertyDefinitions.DefineAggregable<CanPortBitRates>($"{nameof(CanLinkRedundancyProtocol)}.BitRate", CanPortBitRates.CBR_125000,
             flags: PropertyFlags.Export | PropertyFlags.Configuration | PropertyFlags.ReadWrite);
 
     public override string Kind { get; } = "link";
@@ -145,20 +146,20 @@ internal static class LinkProtocolsMetadata
     [Definition(typeof(Type))]
     static readonly MetadataDefinition canLineParameters =
         MetadataDefinition.Create(typeof(CanLinkProtocol),
-            MetadataProperties.PropertyGridGroupName, "CAN Line Parameters".__());
+            MetadataProperties.PropertyGridGroupName, "CAN Line Parameters"._());
 
     [ItemDefinition]
     [Definition(typeof(PropertyDefinitionBase))]
     static readonly MetadataDefinition CanPortPropertyMetadata =
         MetadataDefinition.Create(CanLinkProtocol.CanPortProperty,
-            MetadataProperties.DisplayName, "CAN Port".__(),
+            MetadataProperties.DisplayName, "CAN Port"._(),
             MetadataProperties.PropertyGridOrder, 10);
 
     [ItemDefinition]
     [Definition(typeof(PropertyDefinitionBase))]
     static readonly MetadataDefinition BitRatePropertyMetadata =
         MetadataDefinition.Create(CanLinkProtocol.BitRateProperty,
-            MetadataProperties.DisplayName, "Bit Rate".__(),
+            MetadataProperties.DisplayName, "Bit Rate"._(),
             MetadataProperties.PropertyGridOrder, 15);
 
     // CAN(r)
@@ -166,13 +167,13 @@ internal static class LinkProtocolsMetadata
     [Definition(typeof(Type))]
     static readonly MetadataDefinition canRLineParameters =
         MetadataDefinition.Create(typeof(CanLinkRedundancyProtocol),
-            MetadataProperties.PropertyGridGroupName, "CAN(r) Line Parameters".__());
+            MetadataProperties.PropertyGridGroupName, "CAN(r) Line Parameters"._());
 
     [ItemDefinition]
     [Definition(typeof(PropertyDefinitionBase))]
     static readonly MetadataDefinition CanPortProperty2Metadata =
         MetadataDefinition.Create(CanLinkRedundancyProtocol.CanPortProperty,
-            MetadataProperties.DisplayName, "CAN Port".__(),
+            MetadataProperties.DisplayName, "CAN Port"._(),
             MetadataProperties.PropertyGridOrder, 10);
 
     /// <summary>
@@ -183,13 +184,13 @@ internal static class LinkProtocolsMetadata
     [Definition(typeof(PropertyDefinitionBase))]
     static readonly MetadataDefinition CanPortProperty3Metadata =
         MetadataDefinition.Create(CanLinkRedundancyProtocol.CanPortRedundancyProperty,
-            MetadataProperties.DisplayName, "CAN Port - redundancy".__(),
+            MetadataProperties.DisplayName, "CAN Port - redundancy"._(),
             MetadataProperties.PropertyGridOrder, 20);
 
     [ItemDefinition]
     [Definition(typeof(PropertyDefinitionBase))]
     static readonly MetadataDefinition BitRateProperty2Metadata =
         MetadataDefinition.Create(CanLinkRedundancyProtocol.BitRateProperty,
-            MetadataProperties.DisplayName, "Bit Rate".__(),
+            MetadataProperties.DisplayName, "Bit Rate"._(),
             MetadataProperties.PropertyGridOrder, 30);
 }

@@ -66,6 +66,12 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		// the IDE's (419) names: the codes of the ST elementary types
 		UsintTypeUid = UINT8, SintTypeUid = SINT8, UintTypeUid = UINT16, IntTypeUid = SINT16,
 		UdintTypeUid = UINT32, DintTypeUid = SINT32, UlintTypeUid = UINT64, LintTypeUid = SINT64,
-		RealTypeUid = FLOAT32, LrealTypeUid = FLOAT64
+		RealTypeUid = FLOAT32, LrealTypeUid = FLOAT64,
+
+		// issue 31: the CAN server deploy's (149) names of the types a communication object takes: none (Invalid), one
+		// byte, two bytes signed, REAL, LREAL, and the bit-string kind (BOOL, BYTE, WORD), which no part gives a code:
+		// the one free below ENUM (the deploy only tells it from Invalid; no image holds it)
+		Undefined = Invalid, U1 = UINT8, S2 = SINT16, R4 = FLOAT32, R8 = FLOAT64,
+		Bit = 11
 	};
 }

@@ -26,7 +26,7 @@ public class CanDeviceParameters : DeviceParameters
     public static readonly PropertyDefinitionBase<CanDeviceType> DeviceType = 
         PropertyDefinitions.DefineAggregable(
             "ServerDevice.Can.DeviceType",
-            defaultValue: CanDeviceType.FenteVo,
+            defaultValue: CanDeviceType.FenteVoCan,
             flags: PropertyFlags.Scoped | PropertyFlags.Dependency | PropertyFlags.Visible);
 
     [ItemDefinition]
@@ -34,7 +34,7 @@ public class CanDeviceParameters : DeviceParameters
     public static readonly PropertyDefinitionBase<CanDeviceMode> DeviceMode =
         PropertyDefinitions.DefineAggregable(
             "ServerDevice.Can.DeviceMode",
-            defaultValue: CanDeviceMode.Slave,
+            defaultValue: CanDeviceMode.Receiving,
             flags: PropertyFlags.Scoped | PropertyFlags.Dependency | PropertyFlags.Visible);
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [Definition("library.metadata.vmodel")]
         public static readonly PropertyDefinitionBase<ItemReference[]> IncludePlcInCanServer = PropertyDefinitions.DefineSimple<ItemReference[]>
             (
-                key: "Library.Metadata.CanServer.IncludeInCanServerExport",
+                name: "Library.Metadata.CanServer.IncludeInCanServerExport",
                 defaultValue: new ItemReference[0],
                 null,
                 PropertyFlags.NonEditing | PropertyFlags.Serialize | PropertyFlags.Virtual
@@ -37,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [Definition("library.metadata.vmodel")]
         public static readonly PropertyDefinitionBase<ItemReference[]> CanAssignedDevice = PropertyDefinitions.DefineSimple<ItemReference[]>
             (
-                key: "Library.Metadata.CanServer.CanServerAssignedDevice",
+                name: "Library.Metadata.CanServer.CanServerAssignedDevice",
                 defaultValue: new ItemReference[0],
                 null,
                 PropertyFlags.NonEditing | PropertyFlags.Serialize | PropertyFlags.Virtual
@@ -49,21 +49,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [Definition("library.metadata.vmodel")]
         public static readonly PropertyDefinitionBase<byte> CanVariableOrder = PropertyDefinitions.DefineSimple<byte>
             (
-                key: "Library.Metadata.CanServer.VariableOrder",
+                name: "Library.Metadata.CanServer.VariableOrder",
                 defaultValue: 0,
                 null,
                 PropertyFlags.NonEditing | PropertyFlags.Serialize | PropertyFlags.Virtual
             );
 
         /// <summary>
-        /// Variable kind passed to the FenteVo CAN variable address; the default is Undefined.
+        /// Variable kind passed to the FenteVo CAN variable address; the default is a data variable.
         /// </summary>
         [ItemDefinition]
         [Definition("library.metadata.vmodel")]
         public static readonly PropertyDefinitionBase<FenteVoCanVariableAddress.VariableKind> CanVariableKind = PropertyDefinitions.DefineSimple<FenteVoCanVariableAddress.VariableKind>
             (
-                key: "Library.Metadata.CanServer.VariableKind",
-                defaultValue: FenteVoCanVariableAddress.VariableKind.Undefined,
+                name: "Library.Metadata.CanServer.VariableKind",
+                defaultValue: FenteVoCanVariableAddress.VariableKind.Data,
                 null,
                 PropertyFlags.NonEditing | PropertyFlags.Serialize | PropertyFlags.Virtual
             );

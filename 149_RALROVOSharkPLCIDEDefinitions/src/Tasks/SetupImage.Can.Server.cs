@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // patch device
                     if (m_StructuresContainer.Devices.ContainsKey(channel))
                         foreach (Item device in m_StructuresContainer.Devices[channel])
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Server)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                                 devices.Add(device, canDrVar);
 
                     channelSections.Add(channelSection);
@@ -161,7 +161,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // ends up in the unhandled-exception trace of SetupCanServer.
                 switch (addr.CanDeviceType)
                 {
-                    case CanDeviceType.FenteVo:
+                    case CanDeviceType.FenteVoCan:
                         addr.AddressParameters = new FenteVoCanAddressParameters(image)
                         {
                             DestinationAddress = CanDeviceParameters.FenteVo_DestinationAddr.Get(deviceParameters),
@@ -183,9 +183,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             private IEnumerable<VariableModel> GetVarModelsFromMetadata()
             {
-                var projs = GlobalContext.LookupManager.GlobalLookup["codeproj"].WhereIsItem("project").OfType<RALROVO.ApplicationModel.Infrastructure.Document.Item>();
+                var projs = LookupManager.GlobalLookup["codeproj"].WhereIsItem("project").OfType<RALROVO.ApplicationModel.Infrastructure.Document.Item>();
 
-                return projs.Select(p => p.Get(MetadataProperties.Metadata)).
+                return projs.Select(p => p.Get(LibraryModel.MetadataProperties.Metadata)).
                     SelectMany(m => m).
                     Where(v => {
                         ItemReference[] ifnr = v.Value.GetSafe(MetadataPropertiesCan.IncludePlcInCanServer);
@@ -203,7 +203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// parsed VM image, and its CAN address comes from the order and kind stored in
             /// metadata.
             /// </summary>
-            private ServerVariableVM GetVariableAddress(VariableModel varModel, Image img, Metadata dpMetadata, CanDeviceType canDeviceType, RALROVO.ApplicationModel.Infrastructure.Document.Item device, RALROVO.ApplicationModel.Infrastructure.Document.Item channel)
+            private ServerVariableVM GetVariableAddress(VariableModel varModel, IDictionary<CompilationModel.SectionMapKey, ProgramPartSection> sectionMap, Metadata dpMetadata, CanDeviceType canDeviceType, RALROVO.ApplicationModel.Infrastructure.Document.Item device, RALROVO.ApplicationModel.Infrastructure.Document.Item channel)
             {
                 var varOrder = dpMetadata.GetSafe(MetadataPropertiesCan.CanVariableOrder);
                 var varKind = dpMetadata.GetSafe(MetadataPropertiesCan.CanVariableKind);
@@ -223,14 +223,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 uint offset;
                 uint length;
                 bool enabled;
-                varModel.GetOffsetAndLength(img, out enabled, out offset, out length);
+                varModel.GetOffsetAndLength(sectionMap, out enabled, out offset, out length);
                  
                 ServerVariableVM vm = new ServerVariableVM(m_DeployParams.Image, new FqNameAndOffset(varModel.VariableFullNameEscaped, offset), length, varModel.Type.FullNameIdentifier.EscapedValue);
                 vm.Transform = new NoneTransform(m_DeployParams.Image);
 
                 switch (canDeviceType)
                 {
-                    case CanDeviceType.FenteVo:
+                    case CanDeviceType.FenteVoCan:
                         vm.Address = new FenteVoCanVariableAddress(m_DeployParams.Image, varOrder, varKind);
                         break;
                     default:
@@ -308,7 +308,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     {
                                         // add variable address
 
-                                        ServerVariableVM derivedVarModel = GetVariableAddress(varModel, m_DeployParams.Image.VmImageSection.ParsedImage, dpMetadata, da.CanDeviceType, device, channel);
+                                        ServerVariableVM derivedVarModel = GetVariableAddress(varModel, CompilationModel.CompilationProperties.SectionMapProperty.Get(m_DeployParams.Controller), dpMetadata, da.CanDeviceType, device, channel);
                                         da.Variables.Add(derivedVarModel);
                                     }
                                 }

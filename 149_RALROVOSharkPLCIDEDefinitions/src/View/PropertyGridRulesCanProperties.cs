@@ -16,6 +16,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
   using RALROVO.SharkPLC.ExecutableImage.Can.Communications.Drivers.Server;
   using RALROVO.SharkPLC.ExecutableImage.Can;
   using RALROVO.SharkPLC.IDE.Definitions.Modbus;
+  using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
+  using MetadataProperties = RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 
   public static class PropertyGridRulesCanProperties
   {
@@ -172,8 +174,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
           {
             // returns the value of the local property
             Metadata md = x.GetRef().GetMetadata();
-            // Read is shown as the kind when the variable has no metadata.
-            if (md == null) return FenteVoCanVariableAddress.VariableKind.Read;
+            // A data variable is shown as the kind when the variable has no metadata.
+            if (md == null) return FenteVoCanVariableAddress.VariableKind.Data;
             return md.Get<FenteVoCanVariableAddress.VariableKind>(MetadataPropertiesCan.CanVariableKind);
           },
           delegate(VariableModel x, FenteVoCanVariableAddress.VariableKind value)

@@ -25,15 +25,15 @@ namespace RALROVO.SharkPLC.ExecutableImage.Can.Communications.Channels
         /// Writes the base content first, then a 16-bit endpoint count, then each endpoint. The
         /// list must therefore stay at or below 65535 entries.
         /// </summary>
-        protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper, bool strippedImage)
+        protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
         {
-            base.WriteContent(bw, uidMapper, strippedImage);
+            base.WriteContent(bw, uidMapper);
             RALROVO.Core.Platforms.GenericBitConverter.WriteUInt16(Image.Endianness, (ushort)m_EndPoints.Count, bw);
             foreach (var eP in m_EndPoints)
             {
                 // Each endpoint gets this section's version, which gates the port redundancy
                 // fields.
-                eP.Write(bw, uidMapper, strippedImage, m_SectionCustomDataLikeVersion);
+                eP.Write(bw, uidMapper, m_SectionCustomDataLikeVersion);
             }
         }
 

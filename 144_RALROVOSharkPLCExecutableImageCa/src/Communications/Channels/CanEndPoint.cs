@@ -44,11 +44,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Can.Communications.Channels
         /// CanPortParameters and DriverSection must both be set before writing. The channel section
         /// version decides whether the redundancy fields are emitted.
         /// </summary>
-        public void Write(BinaryWriter bw, UidMapper uidMapper, bool strippedImage, ulong channelSectionVersion)
+        public void Write(BinaryWriter bw, UidMapper uidMapper, ulong channelSectionVersion)
         {
             GenericBitConverter.WriteUInt32(Image.Endianness, m_ChannelId, bw);
             CanPortParameters.Write(Image.Endianness, bw, channelSectionVersion);
-            DriverSection.Write(bw, uidMapper, strippedImage);
+            DriverSection.Write(bw, uidMapper);
         }
         public virtual void Read(BinaryReader br, ulong driverSectionVersion)
         {

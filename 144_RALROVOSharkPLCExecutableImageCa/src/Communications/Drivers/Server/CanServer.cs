@@ -16,12 +16,12 @@ namespace RALROVO.SharkPLC.ExecutableImage.Can.Communications.Drivers.Server
         }
 
         /// <summary>
-        /// Default device given to the base class: a FenteVoCan master with data length 0, module
+        /// Default device given to the base class: a FenteVoCan master (sending) with data length 0, module
         /// AIN, and both addresses 0.
         /// </summary>
         protected override ServerDeviceAddress CreateServerDeviceAddress()
         {
-            return new CanDeviceAddress(Image, CanDeviceType.FenteVoCan, CanDeviceMode.Master,0, new FenteVoCanAddressParameters(Image){Module = FenteVoCanAddressParameters.ModuleType.AIN,DestinationAddress = 0,SourceAddress = 0});
+            return new CanDeviceAddress(Image, CanDeviceType.FenteVoCan, CanDeviceMode.Sending,0, new FenteVoCanAddressParameters(Image){Module = FenteVoCanAddressParameters.ModuleType.AIN,DestinationAddress = 0,SourceAddress = 0});
         }
     }
 }

@@ -21,7 +21,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.Can.Communications.Drivers.Server
             AOUT,
             BIN,
             BOUT,
-            AIN32
+            AIN32,
+            // issue 31: the IDE's default module of a FenteVo CAN device (149); no part gives its code: the next one
+            Controller
         };
 
         public byte DestinationAddress { get; set; }

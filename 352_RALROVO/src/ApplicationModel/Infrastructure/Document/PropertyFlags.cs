@@ -194,6 +194,16 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Publish = Serializable,
         Bound = Copyable,
         Display = Visible,
+        // 149/150 (CAN): the CAN device's settings (Scoped | Dependency | Visible) are its own ordinary ones, saved and
+        // copied; the link's exported configuration (Export | Configuration | ReadWrite) is exported with the instance in
+        // the configuration category; the variables' CAN metadata (NonEditing | Serialize | Virtual) is not edited in
+        // the grid (the internal category, as the metadata properties); Dependency and Virtual name no bit any code reads
+        Scoped = Normal,
+        Export = ExportWithInstance,
+        Configuration = CategoryConfiguration,
+        NonEditing = CategoryInternal,
+        Dependency = Empty,
+        Virtual = Empty,
 
     }
 }
