@@ -21,5 +21,3 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ValidationModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.VariableImporter { }
 namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel { }
 namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel.Service { }
-namespace RALROVO.SharkPLC.IDE.Resources.Other { }
-namespace RALROVO.SharkPLC.IDE.Resources.StringTemplate { }

@@ -265,6 +265,10 @@ namespace ICSharpCode.AvalonEdit.Editing
 		public abstract bool IsEmpty { get; }
 		public abstract ISegment SurroundingSegment { get; }
 		public abstract IEnumerable<ISegment> Segments { get; }
+		// where the selection starts (its anchor) and ends (the caret's side); not ordered
+		public abstract TextViewPosition StartPosition { get; }
+		public abstract TextViewPosition EndPosition { get; }
+		protected TextViewPosition PositionOf(int offset) => new TextViewPosition(textArea.Document.GetLocation(offset));
 		public virtual int Length => IsEmpty ? 0 : SurroundingSegment.Length;
 		public bool IsMultiline => !IsEmpty && textArea.Document.GetLineByOffset(SurroundingSegment.Offset) != textArea.Document.GetLineByOffset(SurroundingSegment.EndOffset);
 		public virtual string GetText() => IsEmpty ? string.Empty : textArea.Document.GetText(SurroundingSegment);
@@ -290,6 +294,8 @@ namespace ICSharpCode.AvalonEdit.Editing
 		public override bool IsEmpty => true;
 		public override ISegment SurroundingSegment => null;
 		public override IEnumerable<ISegment> Segments => Enumerable.Empty<ISegment>();
+		public override TextViewPosition StartPosition => textArea.Caret.Position;
+		public override TextViewPosition EndPosition => textArea.Caret.Position;
 	}
 
 	public sealed class SimpleSelection : Selection
@@ -299,6 +305,8 @@ namespace ICSharpCode.AvalonEdit.Editing
 		public override bool IsEmpty => start == end;
 		public override ISegment SurroundingSegment => new TextSegment { StartOffset = Math.Min(start, end), EndOffset = Math.Max(start, end) };
 		public override IEnumerable<ISegment> Segments { get { yield return SurroundingSegment; } }
+		public override TextViewPosition StartPosition => PositionOf(start);
+		public override TextViewPosition EndPosition => PositionOf(end);
 	}
 
 	public class TextEventArgs : EventArgs

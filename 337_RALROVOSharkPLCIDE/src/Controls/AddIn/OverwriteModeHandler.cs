@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Controls.AddIn
      /// <summary>
      /// Подписка на соыбтия
      /// </summary>
-     private ActionOnDispose m_EventsSubscription;
+     private ActionDisposable m_EventsSubscription;
 
      /// <summary>
      /// Флаг режима перезаписи текста.
@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Controls.AddIn
        // Drops any earlier subscription first, so a second Attach does not leave two sets of
        // handlers hooked up.
        m_EventsSubscription?.Dispose();
-       m_EventsSubscription = new ActionOnDispose(()=>
+       m_EventsSubscription = new ActionDisposable(()=>
        {
          // The same delegate instance is removed, since RemoveHandler matches by delegate.
          m_TextArea.RemoveHandler(Keyboard.KeyDownEvent, keyEventHandler);

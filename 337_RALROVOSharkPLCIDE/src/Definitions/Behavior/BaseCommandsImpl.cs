@@ -144,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 					await result.SourceItem.Invoke(SolutionItemCommands.OpenEditor, null);
 					if (result.SourceObject != null && result.SourceObject is ISearchResult)
 					{
-						var editor = result.SourceItem.TryGetEditor() as CodeEditorView;
+						var editor = OpenEditorCommandContract.TryGetEditor(result.SourceItem) as CodeEditorView;
 						// The hit is applied at Input priority so the editor opened just above has
 						// been set up before it receives the highlight.
 						if (editor != null)

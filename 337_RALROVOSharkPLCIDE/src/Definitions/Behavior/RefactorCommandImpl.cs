@@ -27,7 +27,6 @@ using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.ApplicationModel.Infrastructure.Design;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions.ExceptionModel;
-using RT = RALROVO.SharkPLC.IDE.Resources.RefactorTemplates;
 using RALROVO.SharkPLC.IDE.Infrastructure;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Gettext;
@@ -71,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 									// Regex search with ignore-case set and whole-word off, so
 									// names that contain the variable name also match within the
 									// window.
-									var wholeSearch = SearchStrategyFactory.Create(varName, true, false, ICSharpCode.AvalonEdit.Search.SearchMode.RegEx);
+									var wholeSearch = ICSharpCode.AvalonEdit.Search.SearchStrategyFactory.Create(varName, true, false, ICSharpCode.AvalonEdit.Search.SearchMode.RegEx);
 									foreach (var changes in changesColl)
 									{
 										var doc = changes.Document;

@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
         /// <param name="parent">The code-unit item owning this document.</param>
         public StDocument(Item parent)
         {
-            m_Parent = parent.AsWeakKey();
+            m_Parent = DefferedExtensions.AsWeakKey(parent);
             Errors = new ObservableCollectionImpl<TextAnchor>();
             // The text document is only built on first access, so m_InitialText can still be set
             // after construction, as the language's CreateDocument does.

@@ -62,13 +62,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
                 // the default chosen above.
                 switch (kind)
                 {
-                    case CodeUnitKind.FB:
+                    case CodeUnitKind.FunctionBlock:
                         template = StCodeTemplates.CodeFBTemplate;
                         break;
-                    case CodeUnitKind.F:
+                    case CodeUnitKind.Function:
                         template = StCodeTemplates.CodeFTemplate;
                         break;
-                    case CodeUnitKind.P:
+                    case CodeUnitKind.Program:
                         template = StCodeTemplates.CodePTemplate;
                         break;
                 }
@@ -131,7 +131,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
         /// A textual representation of this document as a stream.
         /// </param>
         /// <returns>
-        /// A valid code-unit kind if the text holds exactly one code-unit. Otherwise <see cref="CodeUnitKind.Unknown"/>.
+        /// A valid code-unit kind if the text holds exactly one code-unit. Otherwise <see cref="CodeUnitKind.Mixed"/>.
         /// </returns>
         public CodeUnitKind GetKind(StreamReader text)
         {
@@ -160,15 +160,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
                             ///we currently support static determination of type-object.
                             if(context[0] is FunctionBlockType)
                             {
-                                return CodeUnitKind.FB;
+                                return CodeUnitKind.FunctionBlock;
                             }
                             else if (context[0] is RALROVO.SharkPLC.Compiler.STLib.Function)
                             {
-                                return CodeUnitKind.F;
+                                return CodeUnitKind.Function;
                             }
                             else if (context[0] is Program)
                             {
-                                return CodeUnitKind.P;
+                                return CodeUnitKind.Program;
                             }
                         }
                     }
@@ -180,7 +180,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
             }
             // Reached on any exception, on a declaration count other than one, and on a single
             // declaration that is none of the three checked types.
-            return CodeUnitKind.Unknown;
+            return CodeUnitKind.Mixed;
         }
         #endregion
     }

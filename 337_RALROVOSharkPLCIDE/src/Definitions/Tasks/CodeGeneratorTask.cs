@@ -25,10 +25,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // its previous unit, or builds one from the last snapshot when none exists.
                 if (doc.HasChangeSinceLastBuild)
                     c.compunit = new CompilationUnit(c.codeunitname, ((StDocument)c.document).CreateSnapshot().Text,
-                            c.codeunit.AsWeakKey());
+                            DefferedExtensions.AsWeakKey(c.codeunit));
                 else
                     c.compunit = c.originalCompunit ?? new CompilationUnit(c.codeunitname, ((StDocument)c.document).LastSnapshot.Text,
-                            c.codeunit.AsWeakKey());
+                            DefferedExtensions.AsWeakKey(c.codeunit));
                 // Records the version that was built. From here the document counts as unchanged
                 // until its version moves on.
                 doc.BuildVersion = doc.Version;

@@ -249,7 +249,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			var newInitVal = chunk.InitVal.HasValue ? chunk.InitVal.Value : initVal;
 
 			//// detect the best suitable scope for the refactored variable
-			var pers = var != null ? var.VarPersistency : TST::Variable.Persistency.Normal;
+			var pers = var != null ? var.VarPersistency : TST::Variable.Persistency.Auto;
 			var newPers = chunk.Persistency ?? pers;
 			var refactoredName = cs.RefactoredName;
 			var refactoredNamespaceString = cs.RefactoredNamespaceString;
@@ -366,9 +366,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			cs.ExistingGlobalVisitor.Match =
 					(_n, _vv) =>
 						_n is TS::VarDeclGroupNode &&
-						((((((TSC::Ast.VarDeclGroupNode)_n)).Flags & TSC::Ast.VariableFlags.Persistent) > 0) ? newPers == TST::Variable.Persistency.Persistent :
-						 (((((TSC::Ast.VarDeclGroupNode)_n)).Flags & TSC::Ast.VariableFlags.Retain) > 0) ? newPers == TST::Variable.Persistency.Retain :
-						 newPers == TST::Variable.Persistency.Normal);
+						((((((TSC::Ast.VarDeclGroupNode)_n)).Flags & TSC::Ast.VarDeclNode.VariableFlags.Persistent) > 0) ? newPers == TST::Variable.Persistency.Persistent :
+						 (((((TSC::Ast.VarDeclGroupNode)_n)).Flags & TSC::Ast.VarDeclNode.VariableFlags.Retain) > 0) ? newPers == TST::Variable.Persistency.Retain :
+						 newPers == TST::Variable.Persistency.Auto);
 
 			var lastUsingNode = Apply<TS.UsingNode>(document, cs.LastUsingVisitor, null);
 
@@ -502,7 +502,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			var newInitVal = chunk.InitVal.HasValue ? chunk.InitVal.Value : initVal;
 
 
-			var pers = var != null ? var.VarPersistency : TST::Variable.Persistency.Normal;
+			var pers = var != null ? var.VarPersistency : TST::Variable.Persistency.Auto;
 			var newPers = chunk.Persistency ?? pers;
 
 			var startDepth = deepestExistingScopeNode != null ? ((TST::LibraryElement)(deepestExistingScopeNode.Metadata)).Depth : 0;
@@ -527,7 +527,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						Environment.NewLine,
 						TSC::Compiler.SimplifyNamePart(cs.RefactoredName),
 						newType.GetFullNamePlain(),
-						newPers != TST::Variable.Persistency.Normal ? " " + newPers.ToString().ToUpperInvariant() : ""
+						newPers != TST::Variable.Persistency.Auto ? " " + newPers.ToString().ToUpperInvariant() : ""
 						);
 			else
 				refactoredNamespaceSegment.AppendFormat(suggestedVarSection == null
@@ -536,7 +536,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						Environment.NewLine,
 						TSC::Compiler.SimplifyNamePart(cs.RefactoredName),
 						newType.GetFullNamePlain(),
-						newPers != TST::Variable.Persistency.Normal ? " " + newPers.ToString().ToUpperInvariant() : "",
+						newPers != TST::Variable.Persistency.Auto ? " " + newPers.ToString().ToUpperInvariant() : "",
 						 newInitVal
 						);
 
@@ -1012,13 +1012,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 
 						//// we have to check the other ST code units of the project and of all projects referencing it
-						var affectedItems = ((DA.TreeModel)cuChunk.ProjectChunk.Original.Element).Descendants().OfType<IX.Item>().WhereIsItem("codeunit")
+						var affectedItems = ((IX.Item)cuChunk.ProjectChunk.Original.Element).Descendants().OfType<IX.Item>().WhereIsItem("codeunit")
 														.Where(x => !x.GetRef().Equals(cuChunk.Refactored) && x.Get(TM.CodeUnitProperties.CodeUnitLanguageTypeProperty) == "st")
 														.Concat(((IEnumerable<object>)IA.GlobalContext.LookupManager.GlobalLookup["codeproj"])
 														.Where(x => !((IEquatable<TSU::IIdentifier>)x.GetName().AsIdentifier(false)).Equals(sourceModuleName.AsIdentifier(false)))
 														.Where(x => ((IEnumerable<TCM.ModuleReference>)TP.ModuleReferencesProperty.Get(x)).Contains(new TCM.ModuleReference { ModuleRef = sourceModuleName }))
 														.OfType<IX.Item>()
-														.SelectMany(x => ((DA.TreeModel)x).Descendants().OfType<IX.Item>().WhereIsItem("codeunit")
+														.SelectMany(x => ((IX.Item)x).Descendants().OfType<IX.Item>().WhereIsItem("codeunit")
 														.Where(y => y.Get(TM.CodeUnitProperties.CodeUnitLanguageTypeProperty) == "st")))
 														.ToArray();
 

@@ -182,7 +182,7 @@ namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
 						// through the base library's default namespace. Their children then come
 						// from the resolved namespaces.
 						Namespace[] defaults = defaultNs.Except(defuses).SelectMany(cns => localTM.AllModulesTable
-							.Find(new Namespace[] { Library.BaseLibrary.DefaultNamespace }, cns.FullNameIdentifier, true)).OfType<Namespace>().ToArray();
+							.Find(new Namespace[] { Library.BaseLibrary.DefaultNamespace }, cns.FullNameIdentifier, true).ToArray()).OfType<Namespace>().ToArray();
 						// Members of explicit scopes get priority 2 and default-namespace members
 						// get priority 1. Keywords are added only where the default namespace
 						// applies, so they do not appear after "x.".
@@ -251,7 +251,7 @@ namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
 								icu = new CompilationUnit(icu.Name, snapshotText, icu.Id);
 								Compiler.Compiler.Recompile(new CompilationParameters
 								{
-									DesiredPhases = CompilationPhases.Parsing | CompilationPhases.Semantic | CompilationPhases.Compilation,
+									DesiredPhases = CompilationPhases.All,
 									ModuleName = CompilationProperties.ModuleNameProperty.Get(stdoc.ParentProject),
 									Flags = CompilationFlags.DoNotAddCheckedGM
 								}, currentResults, icu);
@@ -334,7 +334,7 @@ namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
 				scopes = resScopes.Scopes;
 				// The word before the delimiter is resolved inside the scopes found for the
 				// preceding part. Its result becomes the scope whose members are listed.
-				scopes = ((SymbolTable)TypeManager.Current.AllModulesTable).Find(scopes, stdoc.GetWordAtOffset(sequenceStart).AsIdentifier());
+				scopes = ((SymbolTable)TypeManager.Current.AllModulesTable).Find(scopes, stdoc.GetWordAtOffset(sequenceStart).AsIdentifier()).ToArray();
 				return ScopesResult.FromScopes(scopes, ScopeFilterFromNode(node, wordOffset));
 			}
 			// if we are declarating something, don't return anything

@@ -30,6 +30,9 @@ using Variable=RALROVO.SharkPLC.Compiler.STLib.Variable;
 
 namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
 {
+    // issue 31: the debug engine's value cell (371), not the solution module's ValueView factory this namespace's parent holds
+    using ValueView = RALROVO.SharkPLC.IDE.Views.VariableBrowser.ValueView;
+
     /// <summary>
     /// Element generator that displays the debug values of the variables
     /// used on a line below that line.

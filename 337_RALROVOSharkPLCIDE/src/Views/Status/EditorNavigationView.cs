@@ -3,6 +3,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Lookup;
 using RALROVO.ApplicationModel.View;
+using CompositionAttributes = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using ICSharpCode.AvalonEdit.Document;
 using Microsoft.Practices.Composite.Regions;
 using System.Collections.Generic;

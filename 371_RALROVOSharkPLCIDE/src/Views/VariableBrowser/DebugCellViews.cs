@@ -65,6 +65,14 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
             Controller = controller;
         }
 
-        public Value Value => RuntimeInfoManager.Current.Get(Controller, VariableModel)?.Value;
+        /// <summary>The value as text (empty while none is read); the ST editor's watches print it.</summary>
+        public string Value
+        {
+            get
+            {
+                var value = RuntimeInfoManager.Current.Get(Controller, VariableModel)?.Value;
+                return value?.Type == null ? string.Empty : value.Format();
+            }
+        }
     }
 }

@@ -30,6 +30,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 
         public string DebugPath { get { return ResolvePath(); } }
 
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<int, ValueModel> m_StackValues = new System.Collections.Concurrent.ConcurrentDictionary<int, ValueModel>();
+
+        /// <summary>
+        /// issue 31 (337's watches): the variable's value on the stack of a task (a function's or method's
+        /// variable lives there), one value model per task, made on first use.
+        /// </summary>
+        public ValueModel GetStackValue(int taskNumber)
+        {
+            return m_StackValues.GetOrAdd(taskNumber, _ => new ValueModel(Owner.ControllerRef.Element, ResolveVariableModel()));
+        }
+
         private bool m_IsWriteProcess;
 
         public bool IsWriteProcess

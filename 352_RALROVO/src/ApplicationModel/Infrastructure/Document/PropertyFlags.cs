@@ -185,6 +185,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonRuntime = Empty,
         RuntimeReadOnly = Empty,
         Parcel = Empty,
+        // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
+        // bit any code reads: declared empty, granting nothing
+        Optional = Empty,
+        Result = Empty,
 
     }
 }

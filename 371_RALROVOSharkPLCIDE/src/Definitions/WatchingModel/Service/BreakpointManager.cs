@@ -88,6 +88,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel.Service
             return false;
         }
 
+        /// <summary>Removes the breakpoints given (those still set), reported as one change.</summary>
+        public void RemoveRange(IEnumerable<Breakpoint> breakpoints)
+        {
+            var removed = breakpoints.Where(br => m_BreakpointSet.TryRemove(br, out _)).ToArray();
+            if (removed.Length > 0)
+                OnAddRemove(null, removed);
+        }
+
         public void Clear()
         {
             // Loops until the set stays empty, so breakpoints added while clearing are also

@@ -16,7 +16,11 @@ namespace RALROVO.SharkPLC.Compiler
         /// Indicates the compilation should only processed changes.
         /// Unchanged sources are reused.
         /// </summary>
-        ProcessOnlyChanged = 0x00000004
+        ProcessOnlyChanged = 0x00000004,
+        /// <summary>
+        /// issue 31: the flag the ST editor's completion (337) recompiles with; no phase reads it, it grants nothing.
+        /// </summary>
+        DoNotAddCheckedGM = 0x00000008
     }
 
     /// <summary>

@@ -19,14 +19,19 @@ namespace RALROVO.SharkPLC.Compiler.STLib
             ConstantLiteral = ExtWithDirect + 1,
             // issue 31: the kinds the refactoring module (283) names for a variable bound to hardware and one
             // mapped through another; the compiler gives no variable these kinds (new values)
-            HardVariable, MappingVia
+            HardVariable, MappingVia,
+            // issue 31: the kind the ST editor's refactoring (337) names for an enumeration's value; enumeration
+            // values are no variables here, so no variable has it (a new value)
+            EnumerationValue
         }
 
         public enum Modifiers { None, FEdge, REdge, Static, Reference }
 
         public enum AccessModifiers { None, Constant, Public }
 
-        public enum Persistency { Auto, NonRetain, Retain, Constant }
+        // issue 31: Persistent, the persistency the ST and FBD editors (337, 369) name beside Retain; the parser
+        // knows no PERSISTENT section and gives no variable this value (a new value)
+        public enum Persistency { Auto, NonRetain, Retain, Constant, Persistent }
 
         public Type Type { get; set; }
 
