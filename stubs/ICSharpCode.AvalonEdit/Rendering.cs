@@ -402,11 +402,13 @@ namespace ICSharpCode.AvalonEdit.Rendering
 			VisualLinesChanged?.Invoke(this, EventArgs.Empty);
 			InvalidateVisual();
 		}
+		/// <summary>Redraws the view of one line (the whole view here: nothing is laid out per line).</summary>
+		public void Redraw(VisualLine visualLine, DispatcherPriority redrawPriority) => Redraw(redrawPriority);
 
-		internal ICSharpCode.AvalonEdit.Editing.TextViewPosition? GetPosition(Point visualPosition) => null;
+		internal ICSharpCode.AvalonEdit.TextViewPosition? GetPosition(Point visualPosition) => null;
 
 		/// <summary>Lines are not laid out: a position's top is its line index times DefaultLineHeight, columns DefaultCharWidth wide.</summary>
-		public Point GetVisualPosition(ICSharpCode.AvalonEdit.Editing.TextViewPosition position, VisualYPosition yPositionMode)
+		public Point GetVisualPosition(ICSharpCode.AvalonEdit.TextViewPosition position, VisualYPosition yPositionMode)
 		{
 			double top = (Math.Max(1, position.Line) - 1) * DefaultLineHeight;
 			double y = yPositionMode == VisualYPosition.LineBottom || yPositionMode == VisualYPosition.TextBottom ? top + DefaultLineHeight

@@ -25,6 +25,8 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks.Caldelio;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.AddressViewEditor;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
+using DownloadValueListDialog = RALROVO.SharkPLC.IDE.Views.Dialog.DownloadValueListDialog;
+using UploadValueListDialog = RALROVO.SharkPLC.IDE.Views.Dialog.UploadValueListDialog;
 
 namespace RALROVO.SharkPLC.IDE.Definitions {
 	static class CommandImplModbus {
@@ -305,7 +307,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
 				foreach (var endpoint in devices) {
 					// Only server devices with no data-point role are exported. Every other
 					// selected item is skipped silently.
-					if (endpoint.TypeId == "hw.server.device" && DataPointProperties.RoleProperty.Get(endpoint) == DataPointRole.None) {
+					if (endpoint.TypeId == "hw.server.device" && DataPointProperties.RoleProperty.Get(endpoint) == DataPointRole.Data) {
 						await DoExport(endpoint);
 					}
 				}

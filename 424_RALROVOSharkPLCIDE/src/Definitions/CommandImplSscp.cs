@@ -198,11 +198,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                      // For arrays the overall element count is stored, so a 4x3
                                      // array gives a length of 12.
                                      ArrayTypeLength.Set(newItems[i], (uint)(arrayType.OverallElementCount));
-                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.ArrayValue);
+                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.Array);
                                  }
                                  else
                                  {
-                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.DigitalValue);
+                                     CommValueTypeProperty.Set(newItems[i], IOBinaryParsingBaseParameters.VariableType.Bit);
                                  }
                                  SolutionModel.DataPointParameters dataPointParameters = DataPointProperties.DataPointParameters.Get(newItems[i]);
                                  // The variable reference is written only when the parameters are
@@ -227,7 +227,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                      // Enabled only when every selected SSCP device has a source controller and
                      // passes the generic device rule; one device without a controller disables
                      // the command.
-                     return devices.All(device => GetSourceController(device) != null && SolutionRules.GenericDeviceCommandCanExecutePredicate(device, arg));
+                     return devices.All(device => GetSourceController(device) != null && SolutionRules.ItemCommandCanExecutePredicate(device, arg));
                  }
              );
     }

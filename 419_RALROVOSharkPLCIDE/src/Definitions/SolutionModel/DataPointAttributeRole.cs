@@ -30,6 +30,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		Passive,
 		Writable,
 		WritablePassive,
+		// issue 27: the attribute points 424's deploy reads by role (the SSCP channel's error LED, the Modbus
+		// channels' active/passive telegram timeouts, the Piranha groups' forward/feedback/status points and the
+		// root device's output attribute); new values, after the others
+		ErrLed,
+		PrimaryDataTimeout,
+		PassiveDataTimeout,
+		ForwardValue,
+		FeedbackValue,
+		CommunicationStatus,
+		OutputAttribute,
 		// issue 31: simple mode's (240) plain (no attribute) and regular attribute roles of an output point; new
 		// values, after the others
 		None,

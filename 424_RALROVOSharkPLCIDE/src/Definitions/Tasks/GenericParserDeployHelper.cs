@@ -61,14 +61,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // Elementary kinds and mapping types share their numbering.
                 var kind = (int)eType.Type;
                 // Kinds outside 0..LastElementaryKind have no matching mapping type and fall back
-                // to Other.
+                // to NotAvailable.
                 if (kind >= 0 && kind <= LastElementaryKind)
                 {
                     return (MappingType)kind;
                 }
             }
 
-            return MappingType.Other;
+            return MappingType.NotAvailable;
         }
 
         #endregion
@@ -217,7 +217,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     AppendTextNode(nodeBuffer, blobBuffer);
                     hadStringState = true;
                     // A run longer than 255 chars is capped so the minimum length fits in a byte.
-                    nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.ParamString, MinLength = (byte)Math.Min(0xff, stateLength) });
+                    nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.DigitChars, MinLength = (byte)Math.Min(0xff, stateLength) });
                     return;
                 }
             }
@@ -225,7 +225,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 paramIndexes[stateId] = paramCounter++;
                 AppendTextNode(nodeBuffer, blobBuffer);
-                nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.Param, MinLength = (byte)Math.Min(0xff, stateLength) });
+                nodeBuffer.Add(new FormatStringParser.FormatStringNode { Type = FormatStringParser.FormatStringNode.NodeType.Integer, MinLength = (byte)Math.Min(0xff, stateLength) });
                 return;
             }
 
@@ -255,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     nodeBuffer.Add(new FormatStringParser.FormatStringNode
                     {
                         Blob = new ShortString(blobBuffer.ToString()),
-                        Type = FormatStringParser.FormatStringNode.NodeType.Text
+                        Type = FormatStringParser.FormatStringNode.NodeType.Blob
                     });
                 }
                 else
@@ -336,7 +336,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // In a DataPoints group, all names in one escaped block share a single
                         // mapping and one segment. In a Strings group, each name gets its own
                         // segment below.
-                        if (dataReferences.Length > 0 && groupType == GroupTypeEnum.DataPoints)
+                        if (dataReferences.Length > 0 && groupType == GroupTypeEnum.ReadOnly)
                         {
                             mapping = mapCounter++;
                             segmentList.Add(new TemplatedBlobProcessor.Segment(bufferedBlob, mapping));
@@ -354,7 +354,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 switch (groupType)
                                 {
-                                    case GroupTypeEnum.DataPoints:
+                                    case GroupTypeEnum.ReadOnly:
                                         if (!adapter.TryMapDataPoint(dataPointItem, mapping))
                                         {
                                             adapter.EmitDataPointError(dataPointItem,
@@ -362,7 +362,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         }
 
                                         break;
-                                    case GroupTypeEnum.Strings:
+                                    case GroupTypeEnum.WriteOnly:
                                         // A Strings data point reuses its existing mapping when it
                                         // has one. mapCounter only advances when a new mapping is
                                         // created.
@@ -416,13 +416,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             var type = DataPointProperties.GroupTypeProperty.Get(group);
             // Strings groups are written through a templated blob, and DataPoints groups are
             // parsed with JPath. Any other group type throws.
-            if (type == GroupTypeEnum.Strings)
+            if (type == GroupTypeEnum.WriteOnly)
             {
                 var r = DeploySimpleJpath_WriteGroup(group, pattern, out var templatedBlobProcessor, adapter);
                 processor = templatedBlobProcessor;
                 return r;
             }
-            if (type != GroupTypeEnum.DataPoints)
+            if (type != GroupTypeEnum.ReadOnly)
             {
                 throw new NotImplementedException(type.ToString());
             }

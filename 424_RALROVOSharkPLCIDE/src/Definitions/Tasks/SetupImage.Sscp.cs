@@ -15,10 +15,11 @@ using System.Net;
 using RALROVO.Core.Nt;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using Communications = RALROVO.SharkPLC.ExecutableImage.Communications;
-using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
+    // inside the namespace: Document.Item must not resolve to the namespace RALROVO.SharkPLC.IDE.Definitions.Document
+    using Document = RALROVO.ApplicationModel.Infrastructure.Document;
     static partial class SetupImage
     {
         /// <summary>
@@ -57,7 +58,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 // Only outgoing devices carry a target reference. Other roles are
                                 // ignored.
-                                if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.OutDevice)
+                                if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                                 {
                                     var sscpParameters = (SscpDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
                                     var targetRef = SscpDeviceParameters.ControllerProperty.Get(sscpParameters);
@@ -148,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         {
                             // Only OutDevice devices get a TCP driver section. The RTU path below
                             // takes every device on the channel.
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.OutDevice)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 var modbusTcpDeviceSection = DeployCallbackDevice(protocol,
                                                                                   Definitions.Hw.ModbusProtocol.MaxTelegramDurationProperty, Definitions.Hw.ModbusProtocol.PauseBetweenTelegramsProperty,
@@ -234,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         generalChannel.ParametersMapping.Add(0x60, m_DeployParams.GetParameterFileId(channel, "Enable", OemKeyDataType.Boolean));
 
-                        var attrHelloErrorAddress = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel],
+                        FqNameAndOffset attrHelloErrorAddress = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel],
                             DataPointAttributeRole.PrimaryDataTimeout),
                             attrNttErrorAddress = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel],
                             DataPointAttributeRole.PassiveDataTimeout);

@@ -328,12 +328,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 case RunMode.Run:
                     ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_Running_16_Enabled.png"));
                     break;
-                case RunMode.Evaluation:
+                case RunMode.EvaluationOnly:
                     ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_Evaluation_16_Enabled.png"));
                     break;
                 // Program and Parameterization share the communication-only icon.
-                case RunMode.Program:
-                case RunMode.Parameterization:
+                case RunMode.CommunicationOnly:
+                case RunMode.CommunicationWithTransform:
                     ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_CommunicationOnly_16_Enabled.png"));
                     break;
                 case RunMode.Commissioning:
@@ -526,7 +526,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 // The stamp uses the controller's clock, not the local clock, so that it matches
                 // the write timestamps set below.
                 blockUpdate.LastComm = m_Access.GetPlcUtcTime();
-                blockUpdate.Status = ErrorCodes.Ok;
+                blockUpdate.Status = ErrorCodes.NoError;
             }
             catch (SscpErrorException sexcp)
             {
@@ -723,10 +723,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             while (offset < data.Length && retCode)
             {
-                offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
+                offset += PortMonitorEntry.ProcessTag(data, offset, out id, out size, out type);
                 switch (type)
                 {
-                    case TagType.ExtendedNumber:
+                    case TagType.IntegralNumeric:
                         switch (id)
                         {
                             // At the top level SC_ID is read as a single byte with no size check.
@@ -744,17 +744,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                 break;
                         }
                         break;
-                    case TagType.Begin:
+                    case TagType.Opening:
                         bool valid = true;
                         // Nesting is tracked from inside the Begin tag. An End with id 0 that
                         // closes level 1 marks the end of this record.
                         int nestedLevel = 1;
                         while (offset < data.Length && valid)
                         {
-                            offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
+                            offset += PortMonitorEntry.ProcessTag(data, offset, out id, out size, out type);
                             switch (type)
                             {
-                                case TagType.ExtendedNumber:
+                                case TagType.IntegralNumeric:
                                     bool isProcessed = false;
                                     switch (id)
                                     {
@@ -800,7 +800,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                         offset += size;
                                     }
                                     break;
-                                case TagType.Begin:
+                                case TagType.Opening:
                                     // step deeper into nested tag 
                                     nestedLevel++;
                                     if (nestedLevel == 2)
@@ -813,7 +813,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                         }
                                     }
                                     break;
-                                case TagType.End:
+                                case TagType.Closing:
                                     // step outside given the current nesting level
                                     nestedLevel--;
                                     if (id == 0 && nestedLevel == 0)
@@ -826,7 +826,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                             }
                         }
                         break;
-                    case TagType.End:
+                    case TagType.Closing:
                         // step outside given the current nesting level
                         retCode = (id == 0);
                         break;
@@ -852,10 +852,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 
             while (offset < data.Length && valid)
             {
-                offset += PortMonitorEntry.ProcessTag(data, offset, ref id, ref size, ref type);
+                offset += PortMonitorEntry.ProcessTag(data, offset, out id, out size, out type);
                 switch (type)
                 {
-                    case TagType.ExtendedNumber:
+                    case TagType.IntegralNumeric:
                         switch (id)
                         {
                             case 0x0002:
@@ -869,7 +869,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                                 break;
                         }
                         break;
-                    case TagType.Begin:
+                    case TagType.Opening:
                         nestedLevel++;
                         if (nestedLevel == 2)
                         {
@@ -884,7 +884,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                             }
                         }
                         break;
-                    case TagType.End:
+                    case TagType.Closing:
                         nestedLevel--;
                         if (nestedLevel == 0 && id == 0x0004)
                         {
