@@ -2,31 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RALROVO.Core.Logger;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Audit;
-using RALROVO.Domain2.Shared.AuditCentralized;
 using RALROVO.Domain2.Shared.DataModel;
-using RALROVO.Domain2.Shared.DataModel.AuthInfo;
-using RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
-using RALROVO.Domain2.Shared.DataModel.DomainLimitation;
-using RALROVO.Domain2.Shared.DataModel.Filtering;
+using static RALROVO.Domain2.Shared.DataModel.AuthInfo;
+using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
+using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Exception;
 using static RALROVO.Domain2.Shared.Exception.DomainException;
-using RALROVO.Domain2.Shared.Notifications;
-using RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
+using static RALROVO.Domain2.Shared.Permissions.PermissionDataModel;
 using RALROVO.Domain2.Store.MariaDB.Helpers;
 
-using RALROVO.Domain2.DomainLogEntry;
-using RALROVO.Domain2.DomainLogEntry.DomainLogEntryDataModel;
 
-using RALROVO.Domain2.Shared.DomainConfiguration;
 using MySql.Data.MySqlClient;
-using static RALROVO.Domain2.Shared.DataConnector.DataConnectorDataModel.ConnectionItemChartData;
-using static RALROVO.Domain2.Shared.DataConnector.DataConnectorDataModel.ConnectionItemData;
 using RALROVO.Domain2.Store.MariaDB.DbTableCache;
-using RALROVO.NetCore.StatServer.Shared;
 
 namespace RALROVO.Domain2.Store.MariaDB
 {
@@ -41,7 +31,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// domain-user role rows, the second from roles reached through group membership. Users
         /// whose home domain is the requested domain are left out of both.
         /// </summary>
-        public async Task<Tuple<Dictionary<Guid, DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRoleKeys_Role>>> GetUserExternalDomainsAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
+        public async Task<Tuple<Dictionary<Guid, DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRoleKeys_Role>>> GetDomainExternalUsersAsync(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetUserExternalDomains", auditMessageCtx);
             TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetUserExternalDomains"); //performance
@@ -90,7 +80,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     else
                     {
                         //Should never happen, as no user for the given ID equals an inconsistency in the DB:
-                        throw new DomainException(DomainExceptionType.Store, "GetDomainExternalUsersAsync: Inconsistency ERROR, user not found for Id = " + rDbUserRole.UserId);
+                        throw new DomainException(DomainExceptionType.STORE_ERROR, "GetDomainExternalUsersAsync: Inconsistency ERROR, user not found for Id = " + rDbUserRole.UserId);
                     }
                 }
 
@@ -116,7 +106,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
             finally
             {
@@ -183,7 +173,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
             finally
             {
@@ -202,7 +192,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// <summary>
         /// Builds the permission catalogue, optionally limited to the given application names.
         /// </summary>
-        public async Task<Permission[]> GetPermissionList(string transactionName, string[] appNames)
+        public async Task<Permission[]> GetPermissionListAsync(string[] appNames, string transactionName)
         {
             using var storestatistics = new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetPermissionList");
             try
@@ -242,7 +232,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -274,7 +264,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -295,7 +285,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // value is reported as a bad request.
                     if (domainGuid == null)
                     {
-                        throw new DomainException(DomainExceptionType.REST_API_BadRequestParams_Mandatory_Missing, "result.ErrorText: domainGuid == null");
+                        throw new DomainException(DomainExceptionType.INPUT_ERROR, "result.ErrorText: domainGuid == null");
                     }
 
                     foreach (TableData_TDomainAuthTypePolicy rDbPolicy in await m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, null, (x) => x.Domain == domainGuid.Value ? (authType == null || x.AuthType == authType) : false))
@@ -333,7 +323,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -402,7 +392,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
 
         }
@@ -437,7 +427,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -530,7 +520,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -591,7 +581,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -616,7 +606,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -651,7 +641,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -687,7 +677,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -709,7 +699,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -772,7 +762,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -905,7 +895,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
 
@@ -953,7 +943,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
             catch (MySqlException ex)
             {
-                throw new DomainException(DomainExceptionType.Store, ex);
+                throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
             }
         }
         
