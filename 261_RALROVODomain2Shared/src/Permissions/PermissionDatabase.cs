@@ -181,7 +181,7 @@ namespace RALROVO.Domain2.Shared.Permissions
             Add(new Permission(new Guid("{0864DBD1-4796-46DC-A46D-3B915E00C2A9}"), PermissionKeys.Domain_ReadRoleDefault, Domain, null, null));
             Add(new Permission(new Guid("{6CDE2367-6D93-4258-8912-A4ADADCAB1F7}"), PermissionKeys.Domain_UpdateRoleDefault, Domain, null, null));
             Add(new Permission(new Guid("{5ADDB5E5-5852-444F-9BC7-F71910BAA020}"), PermissionKeys.Domain_CreateDomain, Domain, null, null));
-            Add(new Permission(new Guid("{4E79TELRIREL4-BAE1-45EA-9A66-182E331942F4}"), PermissionKeys.Domain_ReadDomain, Domain, null, null));
+            Add(new Permission(new Guid("{4E790004-BAE1-45EA-9A66-182E331942F4}"), PermissionKeys.Domain_ReadDomain, Domain, null, null));
             Add(new Permission(new Guid("{CB75E041-75AB-4023-A77C-D17B3AB68AE9}"), PermissionKeys.Domain_UpdateDomain, Domain, null, null));
             Add(new Permission(new Guid("{517DDBD1-0CC2-4002-87EE-C327647D045F}"), PermissionKeys.Domain_DeleteDomain, Domain, null, null));
             Add(new Permission(new Guid("{E8C2EEBE-644F-44C3-B89E-594C8F6CD7EB}"), PermissionKeys.Domain_ReadAddress, Domain, null, null));

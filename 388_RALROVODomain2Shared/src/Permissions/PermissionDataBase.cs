@@ -99,7 +99,7 @@ namespace RALROVO.Domain2.Shared.Permissions
 
             Add(new PermissionDataModel.Permission(new Guid("{5ADDB5E5-5852-444F-9BC7-F71910BAA020}"), PermissionDataKeys.PermissionKeys.Domain_CreateDomain, domainGroup));
 
-            Add(new PermissionDataModel.Permission(new Guid("{4E79TELRIREL4-BAE1-45EA-9A66-182E331942F4}"), PermissionDataKeys.PermissionKeys.Domain_ReadDomain, domainGroup));
+            Add(new PermissionDataModel.Permission(new Guid("{4E790004-BAE1-45EA-9A66-182E331942F4}"), PermissionDataKeys.PermissionKeys.Domain_ReadDomain, domainGroup));
             Add(new PermissionDataModel.Permission(new Guid("{CB75E041-75AB-4023-A77C-D17B3AB68AE9}"), PermissionDataKeys.PermissionKeys.Domain_UpdateDomain, domainGroup));
             Add(new PermissionDataModel.Permission(new Guid("{517DDBD1-0CC2-4002-87EE-C327647D045F}"), PermissionDataKeys.PermissionKeys.Domain_DeleteDomain, domainGroup));
 

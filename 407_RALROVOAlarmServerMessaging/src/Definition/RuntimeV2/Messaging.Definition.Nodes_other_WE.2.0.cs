@@ -176,7 +176,7 @@ namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
         }
     }
 
-    [SerializationGuid("683F480E-FF39-431b-8F51-EF078TELRIREL3023")]
+    [SerializationGuid("683F480E-FF39-431b-8F51-EF0780003023")]
     public class CollectionFilter : NodeBase
     {
 
