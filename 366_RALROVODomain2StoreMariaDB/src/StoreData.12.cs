@@ -66,7 +66,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                 foreach (var rDbUserRole in dbDUR)
                 {                    
-                    List<TableData_TUser> users = await m_Table_TUser.GetData_TryGetTransaction(transactionName, auditMessageCtx, (x) => x.Guid == rDbUserRole.UserId);
+                    List<TableData_TUser> users = await m_Table_TUser.GetData_TryGetTransaction(transactionName, auditMessageCtx, (x) => x.Id == rDbUserRole.UserId);
                     // The lookup is by primary guid, so exactly one row is expected; zero or
                     // several rows are treated as a data inconsistency and abort the whole call.
                     if (users.Count == 1)
@@ -85,7 +85,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
 
                 //INDIRECT roles:
-                GroupMembersHelper helper = await GroupMembersHelper.Create(m_Table_TDomainGroupRole, m_Table_TGroup, m_Table_TGroupGroup, m_Table_TUser, m_Table_TUserGroup, transactionName, auditMessageCtx, storeIndirectRoles:true);
+                GroupMembersHelper helper = await GroupMembersHelper.Create(m_Table_TDomainGroupRole, m_Table_TGroup, m_Table_TGroupGroup, m_Table_TUser, m_Table_TUserGroup, transactionName, auditMessageCtx, fillUsers: true, fillGroups: true);
                
 
                 // The tuple items are member id, that member's domain and role; the same domain
@@ -158,7 +158,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 };
 
                 //INDIRECT roles
-                GroupMembersHelper helper = await GroupMembersHelper.Create(m_Table_TDomainGroupRole, m_Table_TGroup, m_Table_TGroupGroup, m_Table_TUser, m_Table_TUserGroup, transactionName, auditMessageCtx, storeIndirectRoles: false); //we don't need links in indirect cache, direct link will be enough
+                GroupMembersHelper helper = await GroupMembersHelper.Create(m_Table_TDomainGroupRole, m_Table_TGroup, m_Table_TGroupGroup, m_Table_TUser, m_Table_TUserGroup, transactionName, auditMessageCtx, fillUsers: false, fillGroups: true); //we don't need links in indirect cache, direct link will be enough
                 
                 foreach (var group in helper.GetDomainAllGroupAsRawList(domainGuid))
                 {
@@ -207,8 +207,8 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     // An empty or null application name means a system permission and is reported
                     // under the reserved Diva application name.
-                    string appName = string.IsNullOrEmpty(rDbPerm.AppName) ? AppNameReserved.Diva.ToString() : rDbPerm.AppName;
-                    bool isSystemPerm = appName == AppNameReserved.Diva.ToString();
+                    string appName = string.IsNullOrEmpty(rDbPerm.AppName) ? AppNameReserved.DS2.ToString() : rDbPerm.AppName;
+                    bool isSystemPerm = appName == AppNameReserved.DS2.ToString();
 
                     // First throws when a permission refers to a group id missing from the group
                     // table, so one dangling row fails the whole list.
@@ -216,7 +216,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                     // System permissions are mapped to the permission key enum and carry no custom
                     // name; application permissions get the None key and keep their stored name.
-                    perms.Add(new Permission(rDbPerm.Guid, isSystemPerm ? MariaDBHelpers.TryParseEnum<Domain2.Shared.Permissions.PermissionDataKeys.PermissionKeys>(null, rDbPerm.Name) : Domain2.Shared.Permissions.PermissionDataKeys.PermissionKeys.None, new Domain2.Shared.Permissions.PermissionDataModel.Group(rDbPermGroup.Guid, rDbPermGroup.Name), isSystemPerm ? null : rDbPerm.Name, appName)
+                    perms.Add(new Permission(rDbPerm.Guid, isSystemPerm ? MariaDBHelpers.TryParseEnum<Domain2.Shared.Permissions.PermissionDataKeys.PermissionKeys>(null, rDbPerm.Name) : Domain2.Shared.Permissions.PermissionDataKeys.PermissionKeys.EXTERNAL_AppPermission, new Domain2.Shared.Permissions.PermissionDataModel.Group(rDbPermGroup.Guid, rDbPermGroup.Name), isSystemPerm ? null : rDbPerm.Name, appName)
                     {
                         Description = rDbPerm.Description
                     });
@@ -456,7 +456,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
                         rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
                         (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
-                        rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+                        rDbGroup.ChildUsersCount, rDbGroup.ChildGroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.Created, rDbGroup.DeleteAfter);
 
                     //Get permission diffs
                     List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName, auditMessageCtx: null,
@@ -471,7 +471,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // This lookup dereferences the permission row, so it assumes every
                         // override points at an existing permission.
                         TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
-                        resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                        resultGroup.PermissionInfo_Diff.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.Guid : (Guid?)null)));
                     }
 
                     //Get group users (direct)
@@ -501,7 +501,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             {
                                 roleUsers[rDbGroupUser.Role].Add(rDbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
                             }
-                            roleUsers[rDbGroupUser.Role][rDbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(rDbGroupUser.UserId, rDbGroupUser.Role));
+                            roleUsers[rDbGroupUser.Role][rDbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(rDbGroupUser.User, rDbGroupUser.Role));
                         }
                     }
 
@@ -555,7 +555,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
                             rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
                             (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
-                            rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+                            rDbGroup.ChildUsersCount, rDbGroup.ChildGroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.Created, rDbGroup.DeleteAfter);
 
                         //Get permission diffs
                         List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName, auditMessageCtx: null,
@@ -566,7 +566,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             TableData_TDomain rDbPermDomain = (await this.m_Table_TDomain.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Domain)).FirstOrDefault();
                             TableData_CPermission rDbPerm = (await m_Table_CPermission.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Permission)).FirstOrDefault();
                             TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
-                            resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                            resultGroup.PermissionInfo_Diff.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.Guid : (Guid?)null)));
                         }
                      
                         result.Add(resultGroup);                      
@@ -630,7 +630,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         result.Add(dbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
                     }
-                    result[dbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(dbGroupUser.UserId, dbGroupUser.Role));
+                    result[dbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(dbGroupUser.User, dbGroupUser.Role));
                 }
 
                 return result;
@@ -660,7 +660,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 List<TableData_TDomainUserRole> dbUsers = await m_Table_TDomainUserRole.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == groupGuid); //this is external role for the user
                 foreach (var dbGroupUser in dbUsers)
                 {
-                    resultList.Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(dbGroupUser.UserId, dbGroupUser.Role));
+                    resultList.Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(dbGroupUser.User, dbGroupUser.Role));
                 }
 
                 List<TableData_TUserGroup> dbGroups = await m_Table_TUserGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == groupGuid); //this is member of groups
@@ -724,7 +724,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
                        rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
                        (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
-                       rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+                       rDbGroup.ChildUsersCount, rDbGroup.ChildGroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.Created, rDbGroup.DeleteAfter);
 
                     //Get permission diffs
                     List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName,null,
@@ -735,7 +735,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         TableData_TDomain rDbPermDomain = (await this.m_Table_TDomain.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Domain)).FirstOrDefault();
                         TableData_CPermission rDbPerm = (await m_Table_CPermission.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Permission)).FirstOrDefault();
                         TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
-                        resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                        resultGroup.PermissionInfo_Diff.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.Guid : (Guid?)null)));
                     }
 
                     resultList.Add(resultGroup);
@@ -785,7 +785,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
                         rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
                         (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
-                        rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+                        rDbGroup.ChildUsersCount, rDbGroup.ChildGroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.Created, rDbGroup.DeleteAfter);
 
                     //Get permission diffs
                     List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == resultGroup.Guid.Value);
@@ -795,7 +795,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         TableData_TDomain rDbPermDomain = (await this.m_Table_TDomain.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Domain)).FirstOrDefault();
                         TableData_CPermission rDbPerm = (await m_Table_CPermission.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Permission)).FirstOrDefault();
                         TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
-                        resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                        resultGroup.PermissionInfo_Diff.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.Guid : (Guid?)null)));
                     }
 
                     resultList.Add(resultGroup);
@@ -836,7 +836,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         Domain2.Shared.DataModel.GroupInfo resultGroup = new Domain2.Shared.DataModel.GroupInfo(rDbGroup.Name, rDbGroup.Guid, rDbGroup.Description,
                             rDbGroup.ParentGuid, rDbGroup.ParentName, rDbGroup.Domain, rDbGroup.HomeDomain,
                             (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbGroup.HomeDomainType),
-                            rDbGroup.UsersCount, rDbGroup.GroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.DateCreated, rDbGroup.DateDeleted);
+                            rDbGroup.ChildUsersCount, rDbGroup.ChildGroupsCount, rDbGroup.SecurityType, rDbGroup.IsIncluded, rDbGroup.Created, rDbGroup.DeleteAfter);
 
                         //Get permission diffs
                         List<TableData_TGroupPermissionsDiff> dbGroupPermDiffs = await m_Table_TGroupPermissionsDiff.GetData_TryGetTransaction(transactionName, auditMessageCtx: null,
@@ -847,7 +847,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             TableData_TDomain rDbPermDomain = (await this.m_Table_TDomain.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Domain)).FirstOrDefault();
                             TableData_CPermission rDbPerm = (await m_Table_CPermission.GetData_TryGetTransaction(transactionName, null, (x) => x.Guid == rDbGroupPermDiff.Permission)).FirstOrDefault();
                             TableData_CPermissionGroup rDbPermGroup = (await m_Table_CPermissionGroup.GetData_TryGetTransaction(transactionName, null, (x) => x.Id == rDbPerm.GroupId)).FirstOrDefault();
-                            resultGroup.PermissionDiffList.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.HomeDomain : (Guid?)null)));
+                            resultGroup.PermissionInfo_Diff.Add(DataConverter.ConvertDbPermDiffToRestPermDiff(rDbGroupPermDiff, rDbPerm, rDbPermGroup, (rDbPermDomain != null ? rDbPermDomain.Guid : (Guid?)null)));
                         }
 
                         //Get group users (direct)
@@ -874,7 +874,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 {
                                     roleUsers[rDbGroupUser.Role].Add(rDbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
                                 }
-                                roleUsers[rDbGroupUser.Role][rDbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(rDbGroupUser.UserId, rDbGroupUser.Role));
+                                roleUsers[rDbGroupUser.Role][rDbGroupUser.Group].Add(new Tuple<Guid, DomainInfoRoleKeys_Role>(rDbGroupUser.User, rDbGroupUser.Role));
                             }
                         }
 
@@ -925,9 +925,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         //result group object
                         Domain2.Shared.DataModel.UserInfo resultUser = new Domain2.Shared.DataModel.UserInfo(
-                            rDbUser.LoginName, rDbUser.LoginId, rDbUser.Disabled,
-                            rDbUser.UserData.FirstName, rDbUser.UserData.LastName, rDbUser.UserData.Email,
-                            rDbUser.UserData.Department, rDbUser.UserData.Phone, rDbUser.LastLoginGroup,
+                            rDbUser.Login, rDbUser.Id, rDbUser.Disabled,
+                            rDbUser.Name, rDbUser.Surname, rDbUser.Mail,
+                            rDbUser.Description, rDbUser.Phone, rDbUser.LastLoginGroup,
                             rDbUser.Guid, rDbUser.Domain, rDbUser.HomeDomain,
                             (RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType)Enum.Parse(typeof(RALROVO.Domain2.Shared.DataModel.DomainInfo.DomainType), rDbUser.HomeDomainType),
                             rDbUser.Flag

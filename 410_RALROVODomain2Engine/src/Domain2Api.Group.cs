@@ -21,7 +21,7 @@ namespace RALROVO.Domain2.Engine
         {
             Guid? responseGuid = null;
 
-            var permissionCtx = PermissionDataKeys.PermissionContext.Groups_Set;
+            var permissionCtx = PermissionDataKeys.PermissionContext.SetGroup;
             return await setGroupRequest.BaseResponseCreator(this.Logger, permissionCtx, debugDiagnostic,
                 async (SetGroupRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx) =>
                 {
@@ -220,7 +220,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<SetGroupUsersAndGroupsResponse> SetGroupUsersAndGroupsAsync(SetGroupUsersAndGroupsRequest setGroupUsersAndGroups, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionDataKeys.PermissionContext.Groups_SetGroupUsersAndGroups;
+            var permissionCtx = PermissionDataKeys.PermissionContext.SetGroupUsersAndGroups;
 
             return await setGroupUsersAndGroups.BaseResponseCreator(this.Logger, permissionCtx, debugDiagnostic,
                 async (SetGroupUsersAndGroupsRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx) =>

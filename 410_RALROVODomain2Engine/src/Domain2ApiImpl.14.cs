@@ -199,7 +199,7 @@ namespace RALROVO.Domain2.Engine
         {
             // This endpoint uses the user-access context. The full-info and permission endpoints
             // use stricter contexts.
-            var permissionCtxUser = PermissionDataKeys.PermissionContext.Domain_AUTH_UserAccess;
+            var permissionCtxUser = PermissionDataKeys.PermissionContext.GetUserBaseInfo;
             return await this.BaseResponseCreator<GetUserBaseInfoRequest, GetUserBaseInfoResponse>(getUserBaseInfo, Logger, permissionCtxUser, debugDiagnostic,
                     async (getUserBaseInfoInt, callingUserExtData, serverMadeRequest, auditMessageCtx) =>
                     {
@@ -223,7 +223,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<GetUserFullInfoResponse> GetUserFullInfoAsync(GetUserFullInfoRequest getUserFullInfo, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtxUser = PermissionDataKeys.PermissionContext.Domain_AUTH_UserFullInfoAccess;
+            var permissionCtxUser = PermissionDataKeys.PermissionContext.GetUserFullInfo;
 
 
             // In test mode, the permission check and the store are bypassed entirely, and fixed
@@ -272,7 +272,7 @@ namespace RALROVO.Domain2.Engine
         #region GetUserPermissionListForDomainAync
         public async Task<GetUserPermissionListForDomainResponse> GetUserPermissionListForDomainAync(GetUserPermissionListForDomainRequest getUserPermissionListForDomainRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtxUser = PermissionDataKeys.PermissionContext.Domain_AUTH_UsersPermissionsAccess;
+            var permissionCtxUser = PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain;
 
             return await this.BaseResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(getUserPermissionListForDomainRequest, Logger, permissionCtxUser, debugDiagnostic,
                      async (getUserPermissionListForDomainReqInt, callingUserExtData, serverMadeRequest, auditMessageCtx) =>
@@ -288,7 +288,7 @@ namespace RALROVO.Domain2.Engine
 
                          // permissionCtxUser is set above to Domain_AUTH_UsersPermissionsAccess,
                          // so this branch runs only if the two context values are equal.
-                         if (permissionCtxUser == PermissionDataKeys.PermissionContext.Domain_PERM_UsersOfApplicationsPermissionsAccess)
+                         if (permissionCtxUser == PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain)
                          {
                              //Для всех ролей приложений домена кроме самого приложения завернуть в почти все спец. разрешения приложения. Если роль приложения один из ресурсов не забыть указать globalResource
                              var retPermissionListModifyToFrontEnd = new List<PermissionInfo>();
@@ -328,7 +328,7 @@ namespace RALROVO.Domain2.Engine
                                  // gets these permissions added once per matching permission.
                                  if (PermissionLinkListWithRoleApplGlobalResource.Count > 0)
                                  {
-                                     foreach (var dflPermissionInfo in Domain2.Store.Store.GetInstance().PermissionDefaultInfoList.Where(x => x.DomainType == DomainInfoBase.DomainTypes.DomainOfDomains && x.PermissionCtx == PermissionDataKeys.PermissionContext.Application))
+                                     foreach (var dflPermissionInfo in Domain2.Store.Store.GetInstance().PermissionDefaultInfoList.Where(x => x.DomainType == DomainInfoBase.DomainTypes.DomainOfDomains && x.PermissionCtx == PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain))
                                      {
                                          retPermissionListModifyToFrontEnd.Add(new PermissionInfo()
                                          {

@@ -54,7 +54,7 @@ namespace RALROVO.Domain2.Engine
     {
       // One permission context governs every check in this call, including the per-group checks
       // made while creating a user.
-      var permissionCtx = PermissionDataKeys.PermissionContext.User;
+      var permissionCtx = PermissionDataKeys.PermissionContext.SetUser;
       return await EngineExtensions.BaseResponseCreator<SetUserRequest, SetUserResponse>(
           setUserRequest,
           Logger,
@@ -302,7 +302,7 @@ namespace RALROVO.Domain2.Engine
         SetMetadataRequest setMetadataRequest,
         DebugDiagnostic debugDiagnostic)
     {
-      var permissionCtx = PermissionDataKeys.PermissionContext.METADATA;
+      var permissionCtx = PermissionDataKeys.PermissionContext.SetMetadata;
       return await EngineExtensions.BaseResponseCreator<SetMetadataRequest, SetMetadataResponse>(
               setMetadataRequest,
               Logger,

@@ -28,7 +28,7 @@ namespace RALROVO.Domain2.Engine
         public async System.Threading.Tasks.Task<MoveUserToAnotherDomainResponse> MoveUserToAnotherDomainAsync(
             MoveUserToAnotherDomainRequest moveUserToAnotherDomainRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            const Shared.Permissions.PermissionDataKeys.PermissionContext permissionCtx = Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserToAnotherDomain;
+            const Shared.Permissions.PermissionDataKeys.PermissionContext permissionCtx = Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain;
 
             return await EngineExtensions.BaseResponseCreator<MoveUserToAnotherDomainRequest, MoveUserToAnotherDomainResponse>(
                 moveUserToAnotherDomainRequest, Logger, permissionCtx, debugDiagnostic,
@@ -50,9 +50,9 @@ namespace RALROVO.Domain2.Engine
                     // source domain. This first check is evaluated against the user's current
                     // owner domain.
                     if (!PermissionManager.IsPermitted(authUser, userToMove, default(UserInfoBase.UserInfoBaseKeys), authUser.DeterminePermissionType(
-                            Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserFromSourceDomain,
+                            Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain,
                             ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: userToMove.OwnerContext_Domain),
-                        Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserFromSourceDomain))
+                        Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain))
                     {
                         throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for delete user from his current domain");
                     }
@@ -61,9 +61,9 @@ namespace RALROVO.Domain2.Engine
                     // groupRelationDepth 0, rather than the user's current domain. Passing the
                     // first check does not imply passing this one.
                     if (!PermissionManager.IsPermitted(authUser, userToMove, default(UserInfoBase.UserInfoBaseKeys), authUser.DeterminePermissionType(
-                            Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserToDestinationDomain,
+                            Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain,
                             ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: req.NewDomain, groupRelationDepth: 0),
-                        Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserToDestinationDomain))
+                        Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain))
                     {
                         throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for create user in new domain");
                     }
@@ -83,7 +83,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<AssignUserToGroupResponse> AssignUserToGroupAsync(AssignUserToGroupRequest assignUserToGroupRequest, DebugDiagnostic debugDiagnostic)
         {
             #region Inicialization
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_AssignUserToGroup;
+            const PermissionContext permissionCtx = PermissionContext.AssignUserToGroup;
 
             return await EngineExtensions.BaseResponseCreator<AssignUserToGroupRequest, AssignUserToGroupResponse>(
                 assignUserToGroupRequest, Logger, permissionCtx, debugDiagnostic,
@@ -150,7 +150,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<RemoveUserFromGroupResponse> RemoveUserFromGroupAsync(RemoveUserFromGroupRequest removeUserFromGroupRequest, DebugDiagnostic debugDiagnostic)
         {
             #region Inicialization            
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_RemoveUserFromGroup;
+            const PermissionContext permissionCtx = PermissionContext.RemoveUserFromGroup;
 
             return await EngineExtensions.BaseResponseCreator<RemoveUserFromGroupRequest, RemoveUserFromGroupResponse>(
                 removeUserFromGroupRequest, Logger, permissionCtx, debugDiagnostic,
@@ -213,7 +213,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<AddUserPermissionResponse> AddUserPermissionAsync(AddUserPermissionRequest addUserPermissionRequest, DebugDiagnostic debugDiagnostic)
         {
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_AddUserPermission;
+            const PermissionContext permissionCtx = PermissionContext.AddUserPermission;
 
             return await EngineExtensions.BaseResponseCreator<AddUserPermissionRequest, AddUserPermissionResponse>(
                 addUserPermissionRequest, Logger, permissionCtx, debugDiagnostic,
@@ -247,7 +247,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<RemoveUserPermissionResponse> RemoveUserPermissionAsync(RemoveUserPermissionRequest removeUserPermissionRequest, DebugDiagnostic debugDiagnostic)
         {
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_RemoveUserPermission;
+            const PermissionContext permissionCtx = PermissionContext.RemoveUserPermission;
 
             return await EngineExtensions.BaseResponseCreator<RemoveUserPermissionRequest, RemoveUserPermissionResponse>(
                 removeUserPermissionRequest, Logger, permissionCtx, debugDiagnostic,

@@ -19,7 +19,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<AddGroupToDomainResponse> AddGroupToDomainAsync(AddGroupToDomainRequest addGroupToDomainRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GROUP_ADD_REMOTE;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AddGroupToDomain;
             return await BaseResponseCreator(
                 addGroupToDomainRequest,
                 Logger,

@@ -73,7 +73,7 @@ namespace RALROVO.Domain2.Engine
     {
         public async Task<ResetPassword_phase1_Response> ResetPassword_phase1_Async(ResetPassword_phase1_Request phase1Request, DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionDataKeys.PermissionContext.Adm_UserManager;
+            var permissionCtx = PermissionDataKeys.PermissionContext.ResetPassword_phase1;
 
             return await this.BaseResponseCreator<ResetPassword_phase1_Request, ResetPassword_phase1_Response>
             (phase1Request, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
@@ -229,7 +229,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<ResetPassword_phase2_Response> ResetPassword_phase2_Async(ResetPassword_phase2_Request phase2Request, DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionDataKeys.PermissionContext.BasicRights;
+            var permissionCtx = PermissionDataKeys.PermissionContext.ResetPassword_phase2;
 
             return await this.BaseResponseCreator<ResetPassword_phase2_Request, ResetPassword_phase2_Response>
                 (phase2Request, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>

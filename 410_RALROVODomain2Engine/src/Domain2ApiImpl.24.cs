@@ -26,7 +26,7 @@ namespace RALROVO.Domain2.Engine
         {
             var rt = new GetGroupInfoResponse();
 
-            PermissionDataKeys.PermissionContext permissionCtxDomain = PermissionDataKeys.PermissionContext.ManageDomainGroup;
+            PermissionDataKeys.PermissionContext permissionCtxDomain = PermissionDataKeys.PermissionContext.GetGroupInfo;
             Dictionary<string, string> filter = req.Filter.ConvertToDictionary();
             // Tree or permission expansion over every group in every domain would be unbounded, so
             // it is refused unless a domain, a group Guid or a name filter narrows the query.
@@ -173,7 +173,7 @@ namespace RALROVO.Domain2.Engine
             void fillGroupUsersAndGroups(GetGroupUsersAndGroupsResponse rtAdd)
             {
 
-                PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.ManageDomainGroup;
+                PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetGroupUsersAndGroups;
                 GetGroupUsersAndGroupsResponse rtTemp = new GetGroupUsersAndGroupsResponse();
                 // Callers whose type for this context is read-only are refused before any group is
                 // looked at.

@@ -21,8 +21,8 @@ namespace RALROVO.Domain2.Engine
         #region Group
         public async Task<GetGroupUsersAndGroupsResponse> GetGroupUsersAndGroupsAsync(GetGroupUsersAndGroupsRequest req, UserInfoBase authUser, AuditMessageCtx auditMessageCtx)
         {
-            PermissionContext permissionContext = PermissionContext.Read_Content;
-            PermissionContext relationPermissionContext = PermissionContext.Write_PropertyAndRelationAndContent;
+            PermissionContext permissionContext = PermissionContext.GetGroupUsersAndGroups;
+            PermissionContext relationPermissionContext = PermissionContext.GetGroupUsersAndGroups;
 
             var permType = authUser.DeterminePermissionType(permissionCtx, ownerDomain: req.Domain);
             var groupInfo = new GroupInfo() { OwnerContext_Domain = req.Domain };

@@ -23,7 +23,7 @@ namespace RALROVO.Domain2.Engine
         {
             // Checks on users use this merged user context, while the separate domain check below
             // uses App_UserAPI alone.
-            var permissionCtxUser = (PermissionContext)(Extension.ToUserPermissionContext((uint)PermissionContext.App_UserAPI | (uint)PermissionContext.UserManager));
+            var permissionCtxUser = (PermissionContext)(Extension.ToUserPermissionContext((uint)PermissionContext.GetUserBaseInfo | (uint)PermissionContext.GetUserBaseInfo));
             var filterDict = req.Filter.ConvertToDictionary();
 
             // Rejects a request that asks for permission info with no domain, no guid and no login
@@ -34,7 +34,7 @@ namespace RALROVO.Domain2.Engine
             }
 
             var permType = authUser.DeterminePermissionType(permissionCtxUser, req.Guid, req.Domain);
-            var permTypeDomain = authUser.DeterminePermissionType(PermissionContext.App_UserAPI, req.Guid, req.Domain);
+            var permTypeDomain = authUser.DeterminePermissionType(PermissionContext.GetUserBaseInfo, req.Guid, req.Domain);
 
             auditMessageCtx.PermType = permType;
             auditMessageCtx.Message = $"DomainPermType:{permTypeDomain.ToString()}";
@@ -67,7 +67,7 @@ namespace RALROVO.Domain2.Engine
                     new DomainInfoDetail() { Guid = domain, OwnerContext_Domain = domain },
                     DomainInfoDetail.DomainInfoDetailKeys.DomainInfoBaseData_UiBase_NativeGuid,
                     permTypeDomain,
-                    PermissionContext.App_UserAPI
+                    PermissionContext.GetUserBaseInfo
                 ))
                     throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "User hasn't right for reading domains");
 

@@ -18,7 +18,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<ChangeGroupDomainRoleResponse> ChangeGroupDomainRoleAsync(ChangeGroupDomainRoleRequest ChangeGroupDomainRoleRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GROUP_CHANGE_DOMAIN_ROLE;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupDomainRole;
             return await BaseResponseCreator(
                 ChangeGroupDomainRoleRequest,
                 Logger,

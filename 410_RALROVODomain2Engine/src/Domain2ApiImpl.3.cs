@@ -194,8 +194,8 @@ namespace RALROVO.Domain2.Engine
         {
             // Reading devices accepts both domain-specific and domain-general user rights, while
             // SetDevice accepts only domain-specific and DeleteDevice only domain-general.
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainSpecific | PermissionDataKeys.PermissionContext.UserDomainGeneral | 
-                PermissionDataKeys.PermissionContext.UserDevice;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetUserDevices | PermissionDataKeys.PermissionContext.GetUserDevices | 
+                PermissionDataKeys.PermissionContext.GetUserDevices;
             
             return await this.BaseResponseCreator(getUserDevices, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
@@ -211,7 +211,7 @@ namespace RALROVO.Domain2.Engine
         /// <returns></returns>
         public async Task<SetDeviceResponse> SetDeviceAsync(SetDeviceRequest setDeviceRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainSpecific | PermissionDataKeys.PermissionContext.UserDevice;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.SetDevice | PermissionDataKeys.PermissionContext.SetDevice;
 
             return await this.BaseResponseCreator(setDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>                                                     
             {
@@ -292,7 +292,8 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<DeleteDeviceResponse> DeleteDeviceAsync(DeleteDeviceRequest deleteDeviceRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainGeneral | PermissionDataKeys.PermissionContext.UserDevice;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveDevice | PermissionDataKeys.PermissionContext.RemoveDevice;
+
 
             return await this.BaseResponseCreator(deleteDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
@@ -367,7 +368,7 @@ namespace RALROVO.Domain2.Engine
         #region Domain Info
         public async Task<GetDomainInfoResponse> GetDomainInfoAsync(GetDomainInfoRequest getDomainInfoRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainDomainSpecific | PermissionDataKeys.PermissionContext.DomainPublic;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainInfo | PermissionDataKeys.PermissionContext.GetDomainInfo;
 
             return await this.BaseResponseCreator(getDomainInfoRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
@@ -388,7 +389,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<GetDomainDefaultSettingResponse> GetDomainDefaultSettingAsync(GetDomainDefaultSettingRequest getDomainDefaultSettingRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainDomainGeneral;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting;
 
             return await this.BaseResponseCreator(getDomainDefaultSettingRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
@@ -411,7 +412,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<GetDomainDefaultSettingBasedOnLinkCodeResponse> GetDomainDefaultSettingBasedOnLinkCodeAsync(GetDomainDefaultSettingBasedOnLinkCodeRequest GetDomainDefaultSettingBasedOnLinkCodeRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainGeneral | PermissionDataKeys.PermissionContext.DomainPublic;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode | PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode;
 
             return await this.BaseResponseCreator(GetDomainDefaultSettingBasedOnLinkCodeRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>

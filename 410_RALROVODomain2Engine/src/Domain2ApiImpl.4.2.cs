@@ -19,7 +19,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<DeleteGroupResponse> DeleteGroupAsync(DeleteGroupRequest deleteGroupRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GROUP_DELETE;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DeleteGroup;
             return await BaseResponseCreator(
                 deleteGroupRequest,
                 Logger,

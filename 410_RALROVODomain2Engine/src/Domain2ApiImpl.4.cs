@@ -30,7 +30,7 @@ namespace RALROVO.Domain2.Engine
             Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic = null
             )
         {
-            var permissionCtx = PermissionContext.Domain2WebPortal;
+            var permissionCtx = PermissionContext.GetDomainExternalUsersVer2;
             return await EngineExtensions.BaseResponseCreator(
                 getDomainExternalUsersRequest,
                 this.Logger,

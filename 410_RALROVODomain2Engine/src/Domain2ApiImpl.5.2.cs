@@ -20,7 +20,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<RemoveGroupFromDomainResponse> RemoveGroupFromDomainAsync(RemoveGroupFromDomainRequest RemoveGroupFromDomainRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GROUP_REMOVE_DOMAIN;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveGroupFromDomain;
             return await BaseResponseCreator(
                 RemoveGroupFromDomainRequest,
                 Logger,

@@ -28,7 +28,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<RegisterDomain_phase2_Response> RegisterDomain_phase2_Async(RegisterDomain_phase2_Request phase2Request,
             DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.SelfTemporary;
+            var permissionCtx = PermissionContext.RegisterDomain_phase2;
 
             var ret = await EngineExtensions.BaseResponseCreator(phase2Request, Logger, permissionCtx,
                 debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
@@ -197,7 +197,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<SetDomainDefaultSettingResponse> SetDomainDefaultSettingAsync(
             SetDomainDefaultSettingRequest setDomainDefaultSettingRequest, DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.Management;
+            var permissionCtx = PermissionContext.SetDomainDefaultSetting;
             var ret = await EngineExtensions.BaseResponseCreator(setDomainDefaultSettingRequest, Logger,
                 permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
@@ -259,7 +259,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<SetSystemLimitsResponse> SetSystemLimitsAsync(SetSystemLimitsRequest setSystemLimitsRequest,
             DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.SecurityFull | PermissionContext.ManagementFull;
+            var permissionCtx = PermissionContext.SetSystemLimits | PermissionContext.SetSystemLimits;
             var ret = await EngineExtensions.BaseResponseCreator(setSystemLimitsRequest, Logger,
                 permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
@@ -294,7 +294,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<SetContactInfoResponse> SetContactInfoAsync(SetContactInfoRequest setContactInfoRequest,
             DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.SelfTemporary | PermissionContext.ManagementSelfKey;
+            var permissionCtx = PermissionContext.SetContactInfo | PermissionContext.SetContactInfo;
             var ret = await EngineExtensions.BaseResponseCreator(setContactInfoRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {

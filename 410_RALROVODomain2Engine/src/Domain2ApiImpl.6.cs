@@ -29,7 +29,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<SetAddressInfoResponse> SetAddressInfoAsync(SetAddressInfoRequest setAddressInfoRequest, DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.AddAddressInfo;
+            var permissionCtx = PermissionContext.SetAddressInfo;
             return await EngineExtensions.BaseResponseCreator(setAddressInfoRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
                 // Only operType 0 (add) and 1 (update) are accepted; any other value is rejected

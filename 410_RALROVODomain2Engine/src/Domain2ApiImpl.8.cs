@@ -26,7 +26,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<MoveGroupToAnotherDomainResponse> MoveGroupToAnotherDomainAsync(MoveGroupToAnotherDomainRequest moveGroupToAnotherDomainRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainMoveGroup;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<MoveGroupToAnotherDomainRequest, MoveGroupToAnotherDomainResponse>(
                     moveGroupToAnotherDomainRequest,
                     Logger,
@@ -51,8 +51,8 @@ namespace RALROVO.Domain2.Engine
                             authUser,
                             groupData,
                             GroupInfo.GroupInfoKeys.OwnerContext_Domain,
-                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.PermDomainDeleteGroup, null, groupData.OwnerContext_Domain),
-                            PermissionDataKeys.PermissionContext.PermDomainDeleteGroup))
+                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain, null, groupData.OwnerContext_Domain),
+                            PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain))
                         {
                             throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for delete group from his current domain");
                         }
@@ -64,8 +64,8 @@ namespace RALROVO.Domain2.Engine
                             authUser,
                             groupData,
                             GroupInfo.GroupInfoKeys.OwnerContext_Domain,
-                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.PermDomainCreateGroup, null, req.NewDomain, 0),
-                            PermissionDataKeys.PermissionContext.PermDomainCreateGroup))
+                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain, null, req.NewDomain, 0),
+                            PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain))
                         {
                             throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for create group in new domain");
                         }
@@ -104,7 +104,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<AssignGroupToGroupResponse> AssignGroupToGroupAsync(AssignGroupToGroupRequest assignGroupToGroupRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainAssignGroupToGroup;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AssignGroupToGroup;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<AssignGroupToGroupRequest, Shared.RemoteData.AssignGroupToGroupResponse>(
                     assignGroupToGroupRequest,
                     Logger,
@@ -167,7 +167,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<RemoveGroupFromGroupResponse> RemoveGroupFromGroupAsync(RemoveGroupFromGroupRequest removeGroupFromGroupRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainRemoveGroupFromGroup;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveGroupFromGroup;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<RemoveGroupFromGroupRequest, Shared.RemoteData.RemoveGroupFromGroupResponse>(
              removeGroupFromGroupRequest,
              Logger,
@@ -222,7 +222,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<AddGroupPermissionResponse> AddGroupPermissionAsync(AddGroupPermissionRequest addGroupPermissionRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainAddGroupPermissions; 
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AddGroupPermission; 
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<AddGroupPermissionRequest, Shared.RemoteData.AddGroupPermissionResponse>(
                     addGroupPermissionRequest,
                     Logger,
@@ -271,7 +271,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<RemoveGroupPermissionResponse> RemoveGroupPermissionAsync(RemoveGroupPermissionRequest removeGroupPermissionRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainRemoveGroupPermissions;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveGroupPermission;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<RemoveGroupPermissionRequest, Shared.RemoteData.RemoveGroupPermissionResponse>(
                     removeGroupPermissionRequest,
                     Logger,

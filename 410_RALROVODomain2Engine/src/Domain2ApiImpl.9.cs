@@ -22,7 +22,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<ChangeGroupsPermissionResponse> ChangeGroupsPermissionAsync(ChangeGroupsPermissionRequest ChangeGroupsPermissionRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GROUP_CHNAGE_PERMISSION;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupsPermission;
             return await BaseResponseCreator(
                 ChangeGroupsPermissionRequest,
                 Logger,

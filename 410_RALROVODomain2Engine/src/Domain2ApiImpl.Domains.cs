@@ -227,7 +227,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<GetDomainUsedPermissionListResponse> GetDomainUsedPermissionListAsync(GetDomainUsedPermissionListRequest getDomainUsedPermissionListRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionContext permissionCtx = PermissionContext.Domain_GetDomainUsedPermissionList;
+            PermissionContext permissionCtx = PermissionContext.GetDomainUsedPermissionList;
 
             return await EngineExtensions.BaseResponseCreator(getDomainUsedPermissionListRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
@@ -241,7 +241,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<GetDomainPermissionUsersAndGroupsResponse> GetDomainPermissionUsersAndGroupsAsync(GetDomainPermissionUsersAndGroupsRequest getDomainPermissionUsersAndGroupsRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionContext permissionCtx = PermissionContext.Domain_GetDomainPermissionUsersAndGroups;
+            PermissionContext permissionCtx = PermissionContext.GetDomainPermissionUsersAndGroups;
 
             return await EngineExtensions.BaseResponseCreator(getDomainPermissionUsersAndGroupsRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {

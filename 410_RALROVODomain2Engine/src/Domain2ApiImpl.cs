@@ -109,7 +109,7 @@ namespace RALROVO.Domain2.Engine
 
             try
             {
-                PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_Authentication;
+                PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.Authenticate;
 
                 // When the flag is set no storage or permission logic runs; every caller gets
                 // fixed values built from m_TestGuid, optionally after a blocking sleep.
@@ -249,7 +249,7 @@ namespace RALROVO.Domain2.Engine
         /// <returns></returns>
         public async Task<AuthImpersonResponse> AuthenticateImpersonAsync(AuthImpersonRequest authRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_AuthenticationImpersonate;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AuthenticateImperson;
 
             //if StatServer testing, then provide simple response
             if (!m_IsTestWithoutLogicAndDB)
@@ -349,7 +349,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<LogoutResponse> LogoutAsync(LogoutRequest logoutRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_Logout;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.Logout;
 
             if (!m_IsTestWithoutLogicAndDB)
             {
@@ -400,7 +400,8 @@ namespace RALROVO.Domain2.Engine
 
         private async Task<GetTokenInfoResponse> GetTokenInfoAsync_Internal(GetTokenInfoRequest getTokenInfoRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_GetTokenInfo;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetTokenInfo;
+
             // Shared by the single and batch entry points. It has no test-mode branch, so callers
             // must check m_IsTestWithoutLogicAndDB first.
             return await EngineExtensions.BaseResponseCreator(getTokenInfoRequest, Logger, permissionCtx, debugDiagnostic,

@@ -24,7 +24,7 @@ namespace RALROVO.Domain2.Engine
         /// <param name="setDomainRequest"></param>
         /// <returns></returns>
         public async Task<SetDomainResponse> SetDomainAsync(SetDomainRequest setDomainRequest, DebugDiagnostic debugDiagnostic)        {
-            var permissionCtx = PermissionContext.Domain;
+            var permissionCtx = PermissionContext.SetDomain;
             return await BaseResponseCreator(setDomainRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) => { 
                 // The predicate returns true for an invalid value, so only CreateUpdate and Update
                 // are accepted.

@@ -20,7 +20,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<GetDomainExternalUsersResponse> GetDomainExternalUsersAsync(GetDomainExternalUsersRequest getDomainExternalUsersRequest,
     DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.DomainApi;
+            var permissionCtx = PermissionContext.GetDomainExternalUsers;
 
             return await EngineExtensions.BaseResponseCreator<GetDomainExternalUsersRequest, GetDomainExternalUsersResponse>(getDomainExternalUsersRequest,
               this.Logger, permissionCtx, debugDiagnostic,

@@ -26,7 +26,8 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<GetIsChangeResponse> GetIsChangeAsync(GetIsChangeRequest request, DebugDiagnostic debugDiagnostic)
         {
-            return await EngineExtensions.BaseResponseCreator(request, this.Logger, Shared.Permissions.PermissionDataKeys.PermissionContext.Login, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator(request, this.Logger, Shared.Permissions.PermissionDataKeys.PermissionContext.IsChange,
+ debugDiagnostic,
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
                  {
                     var response = new GetIsChangeResponse();

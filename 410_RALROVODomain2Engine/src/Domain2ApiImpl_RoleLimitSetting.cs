@@ -20,7 +20,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<GetRoleLimitSettingResponse> GetRoleLimitSettingAsync(GetRoleLimitSettingRequest getRoleLimitSettingRequest, DebugDiagnostic debugDiagnostic)
         {
-             var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleSecurityLimit;
+             var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleLimitSetting;
              // Flags match GetRoleDefaultSettingAsync, with the second flag true for reads.
              return await EngineExtensions.BaseResponseCreator(getRoleLimitSettingRequest, this.Logger, permissionCtx, debugDiagnostic,
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
@@ -34,7 +34,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<SetRoleLimitSettingResponse> SetRoleLimitSettingAsync(SetRoleLimitSettingRequest setRoleLimitSettingRequest, DebugDiagnostic debugDiagnostic)
         {
-             var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleSecurityLimit;
+             var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleLimitSetting;
              return await EngineExtensions.BaseResponseCreator(setRoleLimitSettingRequest, this.Logger, permissionCtx, debugDiagnostic,
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
                  {

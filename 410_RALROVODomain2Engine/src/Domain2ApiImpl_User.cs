@@ -25,7 +25,7 @@ namespace RALROVO.Domain2.Engine
     {
         public async System.Threading.Tasks.Task<GetUserFullInfoResponse> GetUserFullInfo(GetUserFullInfoRequest req, Shared.DataModel.UserInfoBase authUser, System.Boolean authUserChangeAfter1stLogin, Shared.Audit.AuditMessageCtx auditMessageCtx)
         {
-            Shared.Permissions.PermissionDataKeys.PermissionContext permissionCtxUser = Shared.Permissions.PermissionDataKeys.PermissionContext.INVALID; // permission check type for target user
+            Shared.Permissions.PermissionDataKeys.PermissionContext permissionCtxUser = Shared.Permissions.PermissionDataKeys.PermissionContext.GetUserFullInfo; // permission check type for target user
             Shared.Permissions.PermissionDataKeys.PermissionTypes permissionTypeUser;
 
 
@@ -58,12 +58,12 @@ namespace RALROVO.Domain2.Engine
                     }
                 }
 
-                permissionCtxUser = Shared.Permissions.PermissionDataKeys.PermissionContext.GET_USER;
+                permissionCtxUser = Shared.Permissions.PermissionDataKeys.PermissionContext.GetUserFullInfo;
                 // The user permission type and the domain permission type are both derived from
                 // the same guid and domain. The user type drives the checks below, and the domain
                 // type is only used for the domain read check.
                 permissionTypeUser = Shared.Permissions.Extension.PermissionExtension.DeterminePermissionType(authUser, permissionCtxUser, req.Guid, req.Domain /*domain*/);
-                Shared.Permissions.PermissionDataKeys.PermissionTypes permissionTypeDomain = Shared.Permissions.Extension.PermissionExtension.DeterminePermissionType(authUser, Shared.Permissions.PermissionDataKeys.PermissionContext.GET_DOMAIN, req.Guid, req.Domain);
+                Shared.Permissions.PermissionDataKeys.PermissionTypes permissionTypeDomain = Shared.Permissions.Extension.PermissionExtension.DeterminePermissionType(authUser, Shared.Permissions.PermissionDataKeys.PermissionContext.GetUserFullInfo, req.Guid, req.Domain);
 
                 // The audit context records the user permission type, and its message records the
                 // domain type.
@@ -114,7 +114,7 @@ namespace RALROVO.Domain2.Engine
                         // A synthetic domain record whose guid and owner domain are both the
                         // requested domain, so the check concerns that domain alone.
                         DomainInfoDetail removeDetailFake = new DomainInfoDetail { Guid = domain, OwnerContext_Domain = domain };
-                        if (Shared.Permissions.PermissionManager.IsPermitted(authUserFake, removeDetailFake, Shared.DataModel.DomainInfoDetail.DomainInfoDetailKeys.Guid, permissionTypeDomain, Shared.Permissions.PermissionDataKeys.PermissionContext.GET_DOMAIN) == false)
+                        if (Shared.Permissions.PermissionManager.IsPermitted(authUserFake, removeDetailFake, Shared.DataModel.DomainInfoDetail.DomainInfoDetailKeys.Guid, permissionTypeDomain, Shared.Permissions.PermissionDataKeys.PermissionContext.GetUserFullInfo) == false)
                         {
                             throw new Shared.Exception.DomainException(Shared.Exception.DomainExceptionType.USR_NO_DATA_RIGHT, $"User hasn't right for reading domains");
                         }
@@ -301,7 +301,7 @@ namespace RALROVO.Domain2.Engine
             {
                 permissionTypeUser = Shared.Permissions.Extension.PermissionExtension.DeterminePermissionType(
                     authUser,
-                    Shared.Permissions.PermissionDataKeys.PermissionContext.GET_USER,
+                    Shared.Permissions.PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain,
                     req.Guid,
                     req.Domain
                 );
@@ -333,7 +333,7 @@ namespace RALROVO.Domain2.Engine
 
             // keep only the users the caller may read
             userInfoBaseResultList = userInfoBaseResultList
-                .Where(user => Shared.Permissions.PermissionManager.IsPermitted(authUser, user, Shared.DataModel.UserInfoBase.UserInfoBaseKeys.Guid, permissionTypeUser, Shared.Permissions.PermissionDataKeys.PermissionContext.GET_USER) == true)
+                .Where(user => Shared.Permissions.PermissionManager.IsPermitted(authUser, user, Shared.DataModel.UserInfoBase.UserInfoBaseKeys.Guid, permissionTypeUser, Shared.Permissions.PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain) == true)
                 .ToList();
             
             // Include user's granted user_roles

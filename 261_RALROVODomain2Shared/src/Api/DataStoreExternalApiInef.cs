@@ -65,13 +65,13 @@ namespace RALROVO.Domain2.Shared.Api
         /// does not restrict the result to one domain.
         /// </summary>
         Task<List<DomainInfoDetail>> GetDomainInfoDetailAsync(
-            Guid? domainGuid,
-            Dictionary<string, string> filter,
-            Dictionary<string, string> orderBy,
-            uint? pageFrom,
-            uint? pageTo,            
-            string transactionName,
-            AuditMessageCtx auditMessageCtx);
+            Guid? domainGuid = null,
+            Dictionary<string, string> filter = null,
+            Dictionary<string, string> orderBy = null,
+            uint? pageFrom = null,
+            uint? pageTo = null,            
+            string transactionName = null,
+            AuditMessageCtx auditMessageCtx = null);
 
         Task<List<UserInfoBase>> GetDomainAdminInfoAsync(
             Guid domainGuid,            
@@ -251,18 +251,19 @@ namespace RALROVO.Domain2.Shared.Api
         /// once by its Guid.
         /// </summary>
         Task<List<GroupInfo>> GetGroupInfoAsync(
-            Guid? domainGuid,
-            Guid? groupGuid,
-            Dictionary<string, string> filter,
-            Dictionary<string, string> orderBy,
-            uint? pageFrom,
-            uint? pageTo,
-            bool includingPermissions,
-            bool includingDomainInfoDetail,
-            bool includingParentTree,
-            bool includingChildTree,
-            string transactionName,
-            AuditMessageCtx auditMessageCtx,
+            Guid? domainGuid = null,
+            Guid? groupGuid = null,
+            Dictionary<string, string> filter = null,
+            Dictionary<string, string> orderBy = null,
+            uint? pageFrom = null,
+            uint? pageTo = null,
+            bool includingPermissions = false,
+            bool includingDomainInfoDetail = false,
+            bool includingParentTree = false,
+            bool includingChildTree = false,
+            string transactionName = null,
+            AuditMessageCtx auditMessageCtx = null,
+
             Dictionary<Guid, GroupInfo> computedParentsFlatListForRecursion = null,
             Dictionary<Guid, GroupInfo> computedChildrenFlatListForRecursion = null);
 

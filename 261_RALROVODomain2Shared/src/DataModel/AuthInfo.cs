@@ -33,8 +33,19 @@ namespace RALROVO.Domain2.Shared.DataModel
 			RFID_SIMPLE,
 		}
 
+		/// <summary>
+		/// issue 29: the status per auth type that 366's StoreData.12 policy readers (nothing calls them) return;
+		/// no caller names a member, so the two are chosen.
+		/// </summary>
+		public enum AuthInfoKeys_Status : uint
+		{
+			ENABLE,
+			DISABLE
+		}
+
 		public Guid? Guid { get; set; }
 		public AuthInfoKeys_Type? Type { get; set; }
+
 		public DateTime? ValidTo { get; set; }
 		public DateTime? ValidFrom { get; set; }
 

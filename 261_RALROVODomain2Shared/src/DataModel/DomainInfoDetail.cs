@@ -20,7 +20,9 @@ namespace RALROVO.Domain2.Shared.DataModel
 			OPENED,
 			BLOCKED,
 			DELETED,
-			REGISTRATION
+			REGISTRATION,
+			// issue 29: state names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
+			PreparedToDelete,
 		}
 
 		public Guid?          Guid          { get; set; }

@@ -15,7 +15,14 @@ namespace RALROVO.Domain2.Shared.DataModel
 		{
 			STANDARD,
 			DOMAIN_ADMIN,
-			SYSTEM_ADMIN
+			SYSTEM_ADMIN,
+			// issue 29: role names the ASP.NET Core generation uses with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no permission is bound to them
+			Owner,
+			Admin,
+			Editor,
+			Viewer,
+			ShareOnly,
+			Indirect,
 		};
 
 		public Guid? Guid { get; set; }

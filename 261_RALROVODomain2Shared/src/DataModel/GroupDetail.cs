@@ -29,8 +29,9 @@ namespace RALROVO.Domain2.Shared.DataModel
         {
             OK,
             BLOCKED,
-            DELETED
-
+            DELETED,
+            // issue 29: state names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
+            PreparedToDelete,
         }
 
         public Guid?                 Guid                { get; set; }

@@ -72,6 +72,26 @@ namespace RALROVO.Domain2.Shared.DataModel
     }
 
     /// <summary>
+    /// issue 29: a group as 366's StoreData.12 group readers (nothing calls them) build it from a v_group row:
+    /// detail, owner domain and role-free counts; the parent only by Guid and name; the home domain, its type,
+    /// the security type and the include flag have no member here and are not kept.
+    /// </summary>
+    public GroupInfo(string name, Guid guid, string description, Guid? parentGuid, string parentName, Guid domain, Guid homeDomain,
+      DomainInfo.DomainType homeDomainType, int usersCount, int groupsCount, uint securityType, bool isIncluded, DateTime? created, DateTime? deleteAfter)
+      : this()
+    {
+      GroupDetail = new GroupDetail { Name = name, Description = description, Created = created, DeleteAfter = deleteAfter };
+      Guid = guid;
+      OwnerContext_Domain = domain;
+      ChildUsersCount = usersCount;
+      ChildGroupsCount = groupsCount;
+      PermissionInfo_Diff = new List<PermissionInfo>();
+      if (parentGuid != null)
+        ParentGroups = new List<GroupInfo> { new GroupInfo { Guid = parentGuid, GroupDetail = new GroupDetail { Name = parentName } } };
+    }
+
+
+    /// <summary>
     /// A full deep copy: parent tree, child tree and effective permissions.
     /// </summary>
     public override GroupInfo Copy()

@@ -35,8 +35,11 @@ namespace RALROVO.Domain2.Shared.DataModel
             Domain = 1,
             User = 2,
             Group = 3,
-            Permission = 4
+            Permission = 4,
+            // issue 29: the application scope 267's StoreRules names (no context reaches it)
+            PMC_APPLICATION = 5
         }
+
 
         public enum LogInfoKeys
         {

@@ -78,7 +78,7 @@ namespace RALROVO.Domain2.Store.Rules
             m_Logger?.LogInformation("Operation DeleteOldUsersAndDomainsEventRaised START: {0}", startTimeUtc.ToString("u"));
             try
             {
-                AuditMessageCtx auditMessageCtx = new AuditMessageCtx(1000, PermissionContext.PMC_NONE, "_EVENT_");
+                AuditMessageCtx auditMessageCtx = new AuditMessageCtx(1000, PermissionContext.PMC_NONE, "_EVENT_", null);
 
                 // Domains are purged first, then users, then groups; each step runs in its own
                 // transaction, so a failure in one stops the later steps for this tick, but
@@ -101,7 +101,7 @@ namespace RALROVO.Domain2.Store.Rules
             var dom = (await StoreProvider.GetProvider().GetStore().GetDomainInfoDetailAsync(domainGuid, transactionName: transactionName, auditMessageCtx: auditMessageCtx))[0];
 
             // If Domain log records are present update only change state, otherwise call Domain and log delete
-            if (dom.State == DomainInfoDetailKeys_State.Deleted || dom.State == DomainInfoDetailKeys_State.PreparedToDelete) { return true; }
+            if (dom.State == DomainInfoDetailKeys_State.DELETED || dom.State == DomainInfoDetailKeys_State.PreparedToDelete) { return true; }
 
             return false;
         }
@@ -289,16 +289,16 @@ namespace RALROVO.Domain2.Store.Rules
             if (isTransactionSet == false)
             {
                 transactionName = $"{nameof(CheckAndPermanentlyDeleteOldDomains)}_{Guid.NewGuid().ToString()}";
-                StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, doNotCacheGets: false);
+                StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, isReadOnlyTransaction: false);
             }
             try
             {
                 var filterKeyState = $"{nameof(DomainInfoDetail)}.{DomainInfoDetailKeys.State}";
                 var filter = new Dictionary<string, string>();
-                filter.Add(filterKeyState, DomainInfoDetailKeys_State.Deleted.ToString());
+                filter.Add(filterKeyState, DomainInfoDetailKeys_State.DELETED.ToString());
                 // The cutoff includes the time of day, so any domain deleted before this moment
                 // qualifies.
-                filter.Add($"{nameof(DomainInfoDetail)}.{DomainInfoDetailKeys.DeletedUtc}", $"< {DataModelHelpers.DateTimeFormat(DateTime.UtcNow, isWithTime: true)}");
+                filter.Add($"{nameof(DomainInfoDetail)}.{DomainInfoDetailKeys.DeleteAfter}", $"< {DataModelHelpers.DateTimeFormat(DateTime.UtcNow, timeToo: true)}");
                 await CheckAndPermanentlyDeleteOldDomains_InternalHelper_NeedTransaction(filter, transactionName, auditMessageCtx);
                 // The same filter is reused with only the state changed, so both passes share the
                 // same cutoff.
@@ -341,7 +341,7 @@ namespace RALROVO.Domain2.Store.Rules
             // other caller needs the domain in state Created.
             if (dom.State == DomainInfoDetailKeys_State.PreparedToDelete && auditMessageCtx.PermCtx == PermissionContext.PMC_DOMAIN_LOW_PERMANENTLY_DELETE_OLD_ONES) { return; }
 
-            if (dom.State != DomainInfoDetailKeys_State.Created)
+            if (dom.State != DomainInfoDetailKeys_State.OPENED)
             {
                 throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"Domain isn't ready to create user, state = {dom.State}");
             }
@@ -465,13 +465,13 @@ namespace RALROVO.Domain2.Store.Rules
             if (isTransactionSet == false)
             {
                 transactionName = $"{nameof(CheckAndPermanentlyDeleteOldGroups)}_{Guid.NewGuid().ToString()}";
-                StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, doNotCacheGets: false);
+                StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, isReadOnlyTransaction: false);
             }
             try
             {
                 var filter = new Dictionary<string, string>();
                 filter.Add($"{nameof(GroupDetail)}.{GroupDetail.GroupDetailKeys.State}", GroupDetail.GroupDetailKeys_State.PreparedToDelete.ToString());
-                filter.Add($"{nameof(GroupDetail)}.{GroupDetail.GroupDetailKeys.DeletedUtc}", $"< {DataModelHelpers.DateTimeFormat(DateTime.UtcNow, isWithTime: false)}");
+                filter.Add($"{nameof(GroupDetail)}.{GroupDetail.GroupDetailKeys.DeleteAfter}", $"< {DataModelHelpers.DateTimeFormat(DateTime.UtcNow, timeToo: false)}");
 
                 var groups2delete = await StoreProvider.GetProvider().GetStore().GetGroupInfoAsync(filter: filter, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 
@@ -557,7 +557,7 @@ namespace RALROVO.Domain2.Store.Rules
                 };
 
                 if (isMarkToLog) { m_Logger?.LogInformation(" >> DEBUG Iadm 11 ({0}) ({1})", markToLog, auditMessage?.AuditMessageCtx?.Id); }
-                await Store.GetInstance().InsertLogInfoAsync(logInfo, transactionName: transactionName, auditContext: auditMessage.AuditMessageCtx, doItLazily: doItLazily, isMarkToLog: isMarkToLog, markToLog: markToLog);
+                await Store.GetInstance().InsertLogInfoAsync(logInfo, transactionName: transactionName, auditMessageCtx: auditMessage.AuditMessageCtx, doItLazily: doItLazily, isMarkToLog: isMarkToLog, markToLog: markToLog);
                 if (isMarkToLog) { m_Logger?.LogInformation(" >> DEBUG Iadm 12 ({0}) ({1})", markToLog, auditMessage?.AuditMessageCtx?.Id); }
             }
         }
@@ -631,21 +631,21 @@ namespace RALROVO.Domain2.Store.Rules
         {
             if (auditMessage.Is_START_RECEIVE_REQUEST == true)
             {
-                return LogInfoKeys_OperationType.START_RECEIVE;
+                return LogInfoKeys_OperationType.START_RECEIVE_REQUEST;
             }
             else if (auditMessage.Is_FINISH_SEND_RESPONSE == true)
             {
-                return LogInfoKeys_OperationType.FINISH_SEND;
+                return LogInfoKeys_OperationType.FINISH_SEND_RESPONSE;
             }
             LogInfoKeys_OperationType operationTypes = default(LogInfoKeys_OperationType);
             if (auditMessage.AuditMessageCtx.PermType != null)
             {
-                if (Domain2.Shared.DataModel.DataModelHelpers.TryParseEnum(PermissionHelpers.GetPermissionWithoutSELF(auditMessage.AuditMessageCtx.PermType.Value).ToString(), ref operationTypes))
+                if (Domain2.Shared.DataModel.DataModelHelpers.TryParseEnum(PermissionHelpers.GetPermissionWithoutSELF(auditMessage.AuditMessageCtx.PermType.Value).ToString(), out operationTypes))
                 {
                     return operationTypes;
                 }
             }
-            return LogInfoKeys_OperationType.NONE;
+            return LogInfoKeys_OperationType.Default_Unset;
         }
         private static string GetKVModelAsString(List<IKVData> models)
         {
@@ -664,7 +664,7 @@ namespace RALROVO.Domain2.Store.Rules
                         sbld.Append(model.GetType().Name).Append('<');
                         // One token index and a new map per model give each model's JSON its own
                         // reference table.
-                        sbld.Append(Newtonsoft.Json.JsonConvert.SerializeObject(((List<KeyValuePair<string, object>>)model.GetKVData(includeDataMembers: false)).ConvertObjectToJToken(tokensDone: new Dictionary<List<KeyValuePair<string, object>>, Tuple<JObject, Int32>>(), newTokenIndex: ref jtokenIndex)));
+                        sbld.Append(Newtonsoft.Json.JsonConvert.SerializeObject(((List<KeyValuePair<string, object>>)model.GetKVData(forceAllKeys: false)).ConvertObjectToJToken(passedDataForCheckRcursion: new Dictionary<List<KeyValuePair<string, object>>, Tuple<JObject, Int32>>(), counter: ref jtokenIndex)));
                         sbld.Append('>');
                     }
                     return sbld.ToString();
@@ -677,7 +677,7 @@ namespace RALROVO.Domain2.Store.Rules
         /// </summary>
         private static LogInfo.LogInfoKeys_OperationScope GetScope(PermissionContext? ctx)
         {
-            LogInfo.LogInfoKeys_OperationScope lkop_scope = LogInfo.LogInfoKeys_OperationScope.PMC_NONE;
+            LogInfo.LogInfoKeys_OperationScope lkop_scope = LogInfo.LogInfoKeys_OperationScope.Default_Unset;
             if (ctx != null)
             {
                 switch (ctx)
@@ -695,7 +695,7 @@ namespace RALROVO.Domain2.Store.Rules
                     case PermissionContext.PMC_USER_HIGH_UPDATE_EVERYTHING:
                     case PermissionContext.PMC_USER_SUPER_ADMIN_CREATE:
                     case PermissionContext.PMC_USER_LOW_METADATA:
-                        lkop_scope = LogInfo.LogInfoKeys_OperationScope.PMC_USER;
+                        lkop_scope = LogInfo.LogInfoKeys_OperationScope.User;
                         break;
                     case PermissionContext.PMC_GROUP_LOW:
                     case PermissionContext.PMC_GROUP_LOW_UPDATE:
@@ -706,7 +706,7 @@ namespace RALROVO.Domain2.Store.Rules
                     case PermissionContext.PMC_GROUP_ADD_ANY_GROUP_TO_GROUP:
                     case PermissionContext.PMC_GROUP_DELETE_ANY_GROUP_FROM_GROUP:
                     case PermissionContext.PMC_GROUP_HIGH:
-                        lkop_scope = LogInfo.LogInfoKeys_OperationScope.PMC_GROUP;
+                        lkop_scope = LogInfo.LogInfoKeys_OperationScope.Group;
                         break;
                     case PermissionContext.DMC_DOMAIN_ADMIN:
                     case PermissionContext.DMC_DOMAIN_ADMIN_SUDO:
@@ -714,7 +714,7 @@ namespace RALROVO.Domain2.Store.Rules
                     case PermissionContext.DMC_SYSTEM_ADMIN_SUDO:
                     case PermissionContext.DMC_DOMAIN_LOW_PERMANENTLY_DELETE_OLD_ONES:
                     case PermissionContext.DMC_SYSTEM_ADMIN_LOW:
-                        lkop_scope = LogInfo.LogInfoKeys_OperationScope.PMC_DOMAIN;
+                        lkop_scope = LogInfo.LogInfoKeys_OperationScope.Domain;
                         break;
                     case PermissionContext.PMC_APPLICATION_LOW:
                     case PermissionContext.PMC_APPLICATION_MEDIUM:
@@ -741,14 +741,14 @@ namespace RALROVO.Domain2.Store.Rules
             {
                 m_ClearOldLogRecordsIfNeeded_counter = 0;
                 var operationTypes = new List<LogInfoKeys_OperationType>();
-                operationTypes.Add(LogInfoKeys_OperationType.START_RECEIVE);
-                operationTypes.Add(LogInfoKeys_OperationType.FINISH_SEND);
-                operationTypes.Add(LogInfoKeys_OperationType.SELECT);
-                operationTypes.Add(LogInfoKeys_OperationType.SELECTALL);
-                operationTypes.Add(LogInfoKeys_OperationType.SELECTALLDETAIL);
+                operationTypes.Add(LogInfoKeys_OperationType.START_RECEIVE_REQUEST);
+                operationTypes.Add(LogInfoKeys_OperationType.FINISH_SEND_RESPONSE);
+                operationTypes.Add(LogInfoKeys_OperationType.READ);
+                operationTypes.Add(LogInfoKeys_OperationType.READ);
+                operationTypes.Add(LogInfoKeys_OperationType.READ);
                 DateTime endDeltaUtc = DateTime.UtcNow.AddDays(-10);
-                await Store.GetInstance().ClearOldLogRecordsAsync(endDeltaUtc: endDeltaUtc, operationTypes: operationTypes, scopeDetail: null,
-                                                                  transactionName: transactionName, auditContext: auditMessageCtx, doItLazily: doItLazily,
+                await Store.GetInstance().ClearOldLogRecordsAsync(dateHorizonUtc: endDeltaUtc, filterType: operationTypes, filterScope: null,
+                                                                  transactionName: transactionName, auditMessageCtx: auditMessageCtx, doItLazily: doItLazily,
                                                                   isMarkToLog: isMarkToLog, markToLog: markToLog);
             }
         }
@@ -769,7 +769,7 @@ namespace RALROVO.Domain2.Store.Rules
             if (isTransactionSet == false)
             {
                 transactionName = $"{nameof(ComputeUserPermission)}_{Guid.NewGuid().ToString()}";
-                Store.GetInstance().StartTransaction(transactionName, doNotCacheGets: true);
+                Store.GetInstance().StartTransaction(transactionName, isReadOnlyTransaction: true);
             }
 
             try
@@ -802,7 +802,7 @@ namespace RALROVO.Domain2.Store.Rules
                     var groupInfoList = await Store.GetInstance().GetGroupInfoAsync(null, group.Item1, null, null, null, null, true, false, true, false, transactionName, auditMessageCtx); // only group on first level (parents users and this group), eff permissions are reducated to this groups in nex step
                     var groupInfo = groupInfoList[0];
 
-                    if (groupInfo.GroupDetail.State == GroupDetail.GroupDetailKeys_State.Created)
+                    if (groupInfo.GroupDetail.State == GroupDetail.GroupDetailKeys_State.OK)
                     {
                         if (test) { m_Logger?.LogInformation($"{(groupInfo != null && groupInfo.GroupDetail != null ? groupInfo.GroupDetail.Name : "NULL")} ({auditMessageCtx?.Id})"); }
                         if (test) { TimePerformance.GetInstance.Start("StoreRules.ComputeUserPermission.3.1" + tid); }
@@ -813,7 +813,7 @@ namespace RALROVO.Domain2.Store.Rules
                         // Parent groups on the same level are merged with each other, so a Deny
                         // from any one group wins over an Allow from another; permissions first
                         // brought in from the weak side are marked PERMISSION_ALLOW_reduciotn.
-                        LevelPermissionEff = MergePermissionsInternal(LevelPermissionEff, groupInfo.PermissionInfo_Effective, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.PERMISSION_ALLOW_reduciotn);
+                        LevelPermissionEff = MergePermissionsInternal(LevelPermissionEff, groupInfo.PermissionInfo_Effective, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.GROUP);
                         if (test) { TimePerformance.GetInstance.Stop("StoreRules.ComputeUserPermission.3.2" + tid); }
                     }
                 }
@@ -854,7 +854,7 @@ namespace RALROVO.Domain2.Store.Rules
         {
             if (userInfo.PermissionInfo_Diff != null && userInfo.PermissionInfo_Diff.Count > 0)
             {
-                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainGuid, domainRole, permissionName: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainGuid, domainRole, appNames: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
                 userInfo.PermissionInfo_Diff = ComputeDIFFPermision(userInfo.PermissionInfo_Diff, defaultPermList, domainGuid);
             }
         }
@@ -862,7 +862,7 @@ namespace RALROVO.Domain2.Store.Rules
         {
             if (groupInfo.PermissionInfo_Diff != null && groupInfo.PermissionInfo_Diff.Count > 0)
             {
-                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainGuid, domainRole, permissionName: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainGuid, domainRole, appNames: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
                 groupInfo.PermissionInfo_Diff = ComputeDIFFPermision(groupInfo.PermissionInfo_Diff, defaultPermList, domainGuid);
             }
         }
@@ -920,7 +920,8 @@ namespace RALROVO.Domain2.Store.Rules
             // DomainInfoRole and its Role must be set on the user, otherwise this throws.
             userDomains.Add(new Tuple<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>(userInfo.OwnerContext_Domain, userInfo.DomainInfoRole.Role.Value));
 
-            var userExternalDomains = await Store.GetInstance().GetUserExternalDomainsAsync(userInfo, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+            var userExternalDomains = await Store.GetInstance().GetUserExternalDomainsAsync(userInfo, returnAllDomainsWhenSysAdminPermission: false, transactionName: transactionName
+, auditMessageCtx: auditMessageCtx);
 
             foreach (var extDomain in userExternalDomains)
             {
@@ -935,8 +936,8 @@ namespace RALROVO.Domain2.Store.Rules
             foreach (var domainRole in userDomains)
             {
                 var diffPermissionDomain = diffPersmission.Where(x => x.Domain == domainRole.Item1).ToList();
-                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainRole.Item1, domainRole.Item2, permissionName: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-                var effPermission = MergePermissionsInternal(diffPermissionDomain, defaultPermList, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.PERMISSION_IS_DEFAULT);
+                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainRole.Item1, domainRole.Item2, appNames: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                var effPermission = MergePermissionsInternal(diffPermissionDomain, defaultPermList, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.ROLE);
                 domainsPermissionEff = MergePermissionsInternal(domainsPermissionEff, effPermission, true);
             }
             // overall user EFF permission is composition DiffUserDomainPermission + either RoleDomainPermission or DiffUserDomainPermission
@@ -989,11 +990,11 @@ namespace RALROVO.Domain2.Store.Rules
 
                 foreach (var parentGroupInfo in group.ParentGroups)
                 {
-                    if (parentGroupInfo.GroupDetail.State == GroupDetail.GroupDetailKeys_State.Created)
+                    if (parentGroupInfo.GroupDetail.State == GroupDetail.GroupDetailKeys_State.OK)
                     {
                         await ComputeGroupPermission(group: parentGroupInfo, transactionName: transactionName,
                                                      auditMessageCtx: auditMessageCtx, groupsComputed: groupsComputed, putGroupIdToSourceId: true);
-                        LevelPermissionEff = MergePermissionsInternal(LevelPermissionEff, parentGroupInfo.PermissionInfo_Effective, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.PERMISSION_ALLOW_reduciotn);
+                        LevelPermissionEff = MergePermissionsInternal(LevelPermissionEff, parentGroupInfo.PermissionInfo_Effective, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.GROUP);
                     }
                 }
                 // Parent permissions are merged across levels, so entries already set on this
@@ -1029,8 +1030,8 @@ namespace RALROVO.Domain2.Store.Rules
             foreach (var domainRole in groupDomains)
             {
                 var diffPermissionDomain = diffPersmission.Where(x => x.Domain == domainRole.Item1).ToList();
-                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainRole.Item1, domainRole.Item2, permissionName: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-                var effPermission = MergePermissionsInternal(diffPermissionDomain, defaultPermList, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.PERMISSION_IS_DEFAULT); ;
+                var defaultPermList = await Store.GetInstance().GetRoleDefaultPermissionsAsync(domainRole.Item1, domainRole.Item2, appNames: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                var effPermission = MergePermissionsInternal(diffPermissionDomain, defaultPermList, true, newWeakPermissionFlag: PermissionInfoKeys_Flag.ROLE); ;
                 domainsPermissionEff = MergePermissionsInternal(domainsPermissionEff, effPermission, true);
             }
             // overall user EFF permission is composition DiffUserDomainPermission + either RoleDomainPermission or DiffUserDomainPermission
@@ -1078,7 +1079,7 @@ namespace RALROVO.Domain2.Store.Rules
                             PermissionInfo retItem = strongProp;
                             if (isTheSameLevel == true)
                             {
-                                if (weakProp.State == PermissionInfo.PermissionInfoKeys_State.Deny)
+                                if (weakProp.State == PermissionInfo.PermissionInfoKeys_State.DISABLE)
                                 {
                                     // This is used for DELETE
                                     retItem = weakProp;
@@ -1129,7 +1130,7 @@ namespace RALROVO.Domain2.Store.Rules
             List<PermissionInfo> sysPermissionsToDelete = new List<PermissionInfo>();
             foreach (var perm in permissions)
             {
-                if (perm.Permission.PermGroup.Key == PermissionGroupKeys.SYSTEM)
+                if (perm.Permission.PermGroup.Key == PermissionGroupKeys.SystemAdmin)
                 {
                     if (sysPermIdcomputted.Contains(perm.Guid.Value))
                     {
@@ -1156,8 +1157,8 @@ namespace RALROVO.Domain2.Store.Rules
             }
 
             UserInfoBase userInfoBase = (await Store.GetInstance().GetUserInfoBaseAsync(null, user.Guid.Value, null, null, null, null, false, true, false, true, transactionName, auditMessageCtx, false))[0];
-            if(userInfoBase.DomainInfoRole.Role == DomainInfoRole.DomainInfoRoleKeys_Role.User ||
-               userInfoBase.UserInfoBaseData.State == UserInfoBaseDataKeys_State.Deleted)
+            if(userInfoBase.DomainInfoRole.Role == DomainInfoRole.DomainInfoRoleKeys_Role.STANDARD ||
+               userInfoBase.UserInfoBaseData.State == UserInfoBaseDataKeys_State.DELETED)
             {
                 return true;
             }
@@ -1179,8 +1180,8 @@ namespace RALROVO.Domain2.Store.Rules
         public static async Task<bool> CheckIfLastDomainAdminInDomain(Guid domainGuid, bool throwLastDomainAdminExc, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             var filter = new Dictionary<string, string>();
-            filter.Add($"{nameof(DomainInfoRole)}.{DomainInfoRole.DomainInfoRoleKeys.Role}", ((uint)DomainInfoRole.DomainInfoRoleKeys_Role.DomainAdmin).ToString());
-            filter.Add($"{nameof(UserInfoBaseData)}.{UserInfoBaseDataKeys.State}", ((uint)UserInfoBaseDataKeys_State.Created).ToString());
+            filter.Add($"{nameof(DomainInfoRole)}.{DomainInfoRole.DomainInfoRoleKeys.Role}", ((uint)DomainInfoRole.DomainInfoRoleKeys_Role.DOMAIN_ADMIN).ToString());
+            filter.Add($"{nameof(UserInfoBaseData)}.{UserInfoBaseDataKeys.State}", ((uint)UserInfoBaseDataKeys_State.OK).ToString());
 
             // This filter is built from the numeric enum values, while the purge filters use enum
             // names.
@@ -1202,7 +1203,7 @@ namespace RALROVO.Domain2.Store.Rules
             UserInfoBase userInfoBase = (await StoreProvider.GetProvider().GetStore().GetUserInfoBaseAsync(null, user.Guid.Value, null, null, null, null, false, true, false, false, transactionName, auditMessageCtx))[0];
 
             // If user log records are present, update only change state, otherwise call user and log delete
-            if (userInfoBase.UserInfoBaseData.State == UserInfoBaseDataKeys_State.Deleted || userInfoBase.UserInfoBaseData.State == UserInfoBaseDataKeys_State.PreparedToDelete) { return true; }
+            if (userInfoBase.UserInfoBaseData.State == UserInfoBaseDataKeys_State.DELETED || userInfoBase.UserInfoBaseData.State == UserInfoBaseDataKeys_State.PreparedToDelete) { return true; }
 
             return false;
         }
@@ -1298,14 +1299,14 @@ namespace RALROVO.Domain2.Store.Rules
             if (isTransactionSet == false)
             {
                 transactionName = $"{nameof(CheckAndPermanentlyDeleteOldUsers)}_{Guid.NewGuid().ToString()}";
-                StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, doNotCacheGets: false);
+                StoreProvider.GetProvider().GetStore().StartTransaction(transactionName, isReadOnlyTransaction: false);
             }
             try
             {
                 var filterKeyState = $"{nameof(UserInfoBaseData)}.{UserInfoBaseDataKeys.State}";
                 var filter = new Dictionary<string, string>();
-                filter.Add(filterKeyState, UserInfoBaseDataKeys_State.Deleted.ToString());
-                filter.Add($"{nameof(UserInfoBaseData)}.{UserInfoBaseDataKeys.DeletedUtc}", $"< {DataModelHelpers.DateTimeFormat(DateTime.UtcNow, isWithTime: true)}");
+                filter.Add(filterKeyState, UserInfoBaseDataKeys_State.DELETED.ToString());
+                filter.Add($"{nameof(UserInfoBaseData)}.{UserInfoBaseDataKeys.DeleteAfter}", $"< {DataModelHelpers.DateTimeFormat(DateTime.UtcNow, timeToo: true)}");
                 await CheckAndPermanentlyDeleteOldUsers_InternalHelper_NeedTransaction(filter, transactionName, auditMessageCtx);
                 filter[filterKeyState] = UserInfoBaseDataKeys_State.PreparedToDelete.ToString();
                 await CheckAndPermanentlyDeleteOldUsers_InternalHelper_NeedTransaction(filter, transactionName, auditMessageCtx);

@@ -127,7 +127,8 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
         /// Writable transactions that were never registered here, read-only transactions and no
         /// transaction all read shared data.
         /// </summary>
-        public async Task<List<T>> GetData_TryGetTransaction(String transaction, AuditMessageCtx auditMessageCtx, Predicate<T> filter,
+        public async Task<List<T>> GetData_TryGetTransaction(String transaction, AuditMessageCtx auditMessageCtx = null, Predicate<T> filter = null,
+
                                       Func<IEnumerable<T>, IEnumerable<T>> orderBy = null, uint? pageFrom = null, uint? pageTo = null)
         {
             String diagKey = "DbTable." + m_TableName + ".GetData_TryGetTransaction";

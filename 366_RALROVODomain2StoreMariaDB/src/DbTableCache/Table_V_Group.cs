@@ -36,6 +36,13 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
         public int ChildGroupsCount;
         public DateTime? DeleteAfter;
         public bool IsNameUnique;
+        // issue 29: read only by StoreData.12's readers that nothing calls; no column fills it
+        public Guid? ParentGuid;
+        public string ParentName;
+        public Guid HomeDomain;
+        public string HomeDomainType;
+        public uint SecurityType;
+        public bool IsIncluded;
     }
 
     // ReSharper disable once InconsistentNaming

@@ -1,4 +1,5 @@
 using RALROVO.Domain2.Auth;
+using RALROVO.Domain2.Auth.Data;
 using RALROVO.Domain2.Shared.Api;
 using RALROVO.Domain2.Shared.Api.Data;
 using RALROVO.Domain2.Shared.Audit;
@@ -215,7 +216,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 				}
 				if (auditStartEndOperation)
 					await StoreRules.InsertAuditDataMessageAsync(new AuditMessage(auditMessageCtx) { Is_START_RECEIVE_REQUEST = true },
-						doStartEndOperationAuditMessageLazily: doStartEndOperationAuditMessageLazily, isMarkToLog: isMarkToLog, markToLog: markToLog);
+						transactionName: null, doItLazily: doStartEndOperationAuditMessageLazily, isMarkToLog: isMarkToLog, markToLog: markToLog);
 				if (isMarkToLog)
 				{
 					logger.LogTrace(" >> DEBUG Brc 2 ({0}) ({1})", markToLog, auditMessageCtx?.Id);
@@ -284,7 +285,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 						// response being returned.
 						StoreRules.InsertAuditDataMessageAsync(
 							new AuditMessage(auditMessageCtx) { Is_FINISH_SEND_RESPONSE = true, OperationResult = flushException },
-							doStartEndOperationAuditMessageLazily: doStartEndOperationAuditMessageLazily, isMarkToLog: isMarkToLog, markToLog: markToLog).Wait();
+							transactionName: null, doItLazily: doStartEndOperationAuditMessageLazily, isMarkToLog: isMarkToLog, markToLog: markToLog).Wait();
 					}
 					catch (Exception ex)
 					{
@@ -441,7 +442,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 					}
 
 					// 3. Создаем и проверяем полученный ранее authInfo
-					var authInfo = req.GetAuthInfo_CheckPermission(permissionTypes: PermissionTypes.None); // Только AuthInfo, get empty
+					var authInfo = req.GetAuthInfo_CheckPermission(null, PermissionTypes.SCHEMA); // Только AuthInfo, get empty
 					if (isMarkToLog)
 					{
 						logger.LogTrace(" >> DEBUG Cbigaua 3 ({0}) ({1})", markToLog, auditMessageCtx?.Id);
@@ -449,8 +450,8 @@ namespace RALROVO.Domain2.Engine.Extensions
 
 					// 5. Заполняться должны ВСЕ два варианта !!
 					authInfo.FillAuthDataFromKVData(req.GetAuthInfoRaw());
-					authInfo.CheckInputsToNull(AuthInfo.AuthInfoKeys.OuterFator_3);
-					authInfo.CheckInputsToNullAnToStringEmpty(AuthInfo.AuthInfoKeys.Login_0);
+					authInfo.CheckInputsToNull(AuthInfo.AuthInfoKeys.AuthData);
+					authInfo.CheckInputsToNullAnToStringEmpty(AuthInfo.AuthInfoKeys.Type);
 
 					if (authWhenAuthInfoPresent)
 					{
@@ -511,13 +512,13 @@ namespace RALROVO.Domain2.Engine.Extensions
 
 		public static void FillAuthDataFromKVData(this AuthInfo authInfo, List<KeyValuePair<string, object>> kvData)
 		{
-			var pass = kvData.GetFirstKeyValue(AuthInfo.AuthInfoKeys.OuterFator_3.ToString());
+			var pass = kvData.GetFirstKeyValue(AuthInfo.AuthInfoKeys.AuthData.ToString());
 			if (pass != null)
 			{
 				AuthProvider.GetInstance().FillAuthDataFromKVData(pass, authInfo);
 			}
 
-			var oldInfo = kvData.GetFirstKeyValue(AuthInfo.AuthInfoKeys.OldSecret_4.ToString());
+			var oldInfo = kvData.GetFirstKeyValue(AuthInfo.AuthInfoKeys.OldAuthData.ToString());
 			// An old secret is applied when it is any non-null non-string, or a non-empty string.
 			if ((!(oldInfo is string) && oldInfo != null) || ((oldInfo is string) && (!string.IsNullOrEmpty(oldInfo.ToString()))))
 			{
@@ -554,10 +555,10 @@ namespace RALROVO.Domain2.Engine.Extensions
 				}
 			};
 
-			var passGuid = kvData.GetKeyValues(AuthInfo.AuthInfoKeys.OuterFator_3.ToString());
+			var passGuid = kvData.GetKeyValues(AuthInfo.AuthInfoKeys.AuthData.ToString());
 			fillAction(passGuid, false);
 
-			var oldPassGuid = kvData.GetKeyValues(AuthInfo.AuthInfoKeys.OldSecret_4.ToString());
+			var oldPassGuid = kvData.GetKeyValues(AuthInfo.AuthInfoKeys.OldAuthData.ToString());
 			fillAction(oldPassGuid, true);
 		}
 
