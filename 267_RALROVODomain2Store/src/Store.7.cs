@@ -47,7 +47,7 @@ namespace RALROVO.Domain2.Store
 					try
 					{
 						await StoreRules.CheckLoginUniqueness(userInfoBase.UserInfoBaseData.Login, newDomainGuid, true, userInfoBase.OwnerContext_User, transactionName, auditMessageCtx);
-						if (userInfoBase.DomainInfoRole.Role == DomainInfoRole.DomainInfoRoleKeys_Role.Admin)
+						if (userInfoBase.DomainInfoRole.Role == DomainInfoRole.DomainInfoRoleKeys_Role.DOMAIN_ADMIN)
 						{
 							await StoreRules.CheckIfLastDomainAdminInDomain(userInfoBase.OwnerContext_Domain, true, transactionName, auditMessageCtx);
 						}

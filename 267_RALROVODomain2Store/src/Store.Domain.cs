@@ -409,7 +409,7 @@ namespace RALROVO.Domain2.Store
                         // Limit Role Permissions, for all new domains are created with the objetive to be used, if not then nullify
                         //
                         foreach (DomainInfoRole.DomainInfoRoleKeys_Role userRole in DataModelHelpers.EnumGetValues<DomainInfoRole.DomainInfoRoleKeys_Role>())
-                            if (userRole != DomainInfoRole.DomainInfoRoleKeys_Role.System) // System it's special at Permissions level
+                            if (userRole != DomainInfoRole.DomainInfoRoleKeys_Role.SYSTEM_ADMIN) // System it's special at Permissions level
                             {
                                 // System is skipped for limit permissions, so a new domain has no
                                 // limit entry for that role.

@@ -224,7 +224,7 @@ namespace RALROVO.Domain2.Store
                     {
                         //check if we are not trying to disable the last admin in the domain
                         var originalUser = (await GetUserInfoBaseAsync(nullGuid, userInfoBase.Guid, null, null, null, null, false, false, false, false, transactionName, auditMessageCtx))[0];
-                        if (originalUser.DomainInfoRole.Role == DomainInfoRole.DomainInfoRoleKeys_Role.Administrator && userInfoBase.DomainInfoRole.Role != DomainInfoRole.DomainInfoRoleKeys_Role.Administrator)
+                        if (originalUser.DomainInfoRole.Role == DomainInfoRole.DomainInfoRoleKeys_Role.DOMAIN_ADMIN && userInfoBase.DomainInfoRole.Role != DomainInfoRole.DomainInfoRoleKeys_Role.DOMAIN_ADMIN)
                             await Rules.StoreRules.CheckIfLastDomainAdminInDomain(originalUser.OwnerContext_Domain, true, transactionName, auditMessageCtx);
                     }
 

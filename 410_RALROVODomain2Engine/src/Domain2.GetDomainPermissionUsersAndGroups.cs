@@ -32,7 +32,7 @@ namespace RALROVO.Domain2.Engine
             var permissionType = authUser.DeterminePermissionType(permissionCtx, null, req.Domain, null);
             // Users and external users are always checked against View, whatever the caller's
             // determined level.
-            var permissionChkType = PermissionTypes.View;
+            var permissionChkType = PermissionTypes.READ;
 
             auditMessageCtx.PermType = permissionType;
 

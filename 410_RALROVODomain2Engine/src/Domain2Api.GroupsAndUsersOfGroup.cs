@@ -51,7 +51,7 @@ namespace RALROVO.Domain2.Engine
 						if (!checkedExternalDomainsGuidPermission.ContainsKey(giToAdd.OwnerContext_Domain))
 						{
 							checkedExternalDomainsGuidPermission.Add(giToAdd.OwnerContext_Domain,
-									 PermissionManager.IsPermitted(authUser, giToAdd, D.GroupInfo.GroupInfoKeys.Guid, Shared.Permissions.PermissionDataKeys.PermissionTypes.read, auditMessageCtx.PermCtx));
+									 PermissionManager.IsPermitted(authUser, giToAdd, D.GroupInfo.GroupInfoKeys.Guid, Shared.Permissions.PermissionDataKeys.PermissionTypes.READ, auditMessageCtx.PermCtx));
 						}
 
 						extDomPermission = checkedExternalDomainsGuidPermission[giToAdd.OwnerContext_Domain];
@@ -206,7 +206,7 @@ namespace RALROVO.Domain2.Engine
 					                        if (!checkedExternalDomainsGuidPermission.ContainsKey(user.OwnerContext_Domain))
 					                        {
 					                            checkedExternalDomainsGuidPermission.Add(user.OwnerContext_Domain,
-					                                     PermissionManager.IsPermitted(authUser, user, D.UserInfoBase.UserInfoBaseKeys.Guid, Shared.Permissions.PermissionDataKeys.PermissionTypes.read, auditMessageCtx.PermCtx));
+					                                     PermissionManager.IsPermitted(authUser, user, D.UserInfoBase.UserInfoBaseKeys.Guid, Shared.Permissions.PermissionDataKeys.PermissionTypes.READ, auditMessageCtx.PermCtx));
 					                        }
 
 					                        extDomPermission = checkedExternalDomainsGuidPermission[user.OwnerContext_Domain];

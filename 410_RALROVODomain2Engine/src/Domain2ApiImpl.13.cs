@@ -161,7 +161,7 @@ namespace RALROVO.Domain2.Engine
 				    {
 					    // A REMOVE for a permission that is not effective already has its result,
 					    // so only ADD is forced.
-					    if (permission.State == PermissionInfo.PermissionInfoKeys_State.ADD)
+					    if (permission.State == PermissionInfo.PermissionInfoKeys_State.ENABLE)
 					    {
 						    permissionsToProcess2ndRound.Add(permission);
 					    }
@@ -305,7 +305,7 @@ namespace RALROVO.Domain2.Engine
 			    else
 			    {
 				    // A REMOVE for a permission that is not effective needs no second round.
-				    if (permission.State == PermissionInfo.PermissionInfoKeys_State.ADD)
+				    if (permission.State == PermissionInfo.PermissionInfoKeys_State.ENABLE)
 				    {
 					    permissionsToProcess2ndRound.Add(permission);
 				    }

@@ -200,7 +200,7 @@ namespace RALROVO.Domain2.Engine
             // This endpoint uses the user-access context. The full-info and permission endpoints
             // use stricter contexts.
             var permissionCtxUser = PermissionDataKeys.PermissionContext.GetUserBaseInfo;
-            return await this.BaseResponseCreator<GetUserBaseInfoRequest, GetUserBaseInfoResponse>(getUserBaseInfo, Logger, permissionCtxUser, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator<GetUserBaseInfoRequest, GetUserBaseInfoResponse>(getUserBaseInfo, Logger, permissionCtxUser, debugDiagnostic,
                     async (getUserBaseInfoInt, callingUserExtData, serverMadeRequest, auditMessageCtx) =>
                     {
                         // This request is accepted only from a client. A server-made request is
@@ -229,7 +229,7 @@ namespace RALROVO.Domain2.Engine
             // In test mode, the permission check and the store are bypassed entirely, and fixed
             // sample data is returned.
             if (m_IsTestWithoutLogicAndDB == false)
-                return await this.BaseResponseCreator<GetUserFullInfoRequest, GetUserFullInfoResponse>(getUserFullInfo, Logger, permissionCtxUser, debugDiagnostic,
+                return await EngineExtensions.BaseResponseCreator<GetUserFullInfoRequest, GetUserFullInfoResponse>(getUserFullInfo, Logger, permissionCtxUser, debugDiagnostic,
                      async (getUserFullInfoInt, callingUserExtData, serverMadeRequest, auditMessageCtx) =>
                      {
                          if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.INPUT_ERROR, nameof(Domain2ApiImpl) + ": GetUserFullInfoAsync()");
@@ -274,7 +274,7 @@ namespace RALROVO.Domain2.Engine
         {
             var permissionCtxUser = PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain;
 
-            return await this.BaseResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(getUserPermissionListForDomainRequest, Logger, permissionCtxUser, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(getUserPermissionListForDomainRequest, Logger, permissionCtxUser, debugDiagnostic,
                      async (getUserPermissionListForDomainReqInt, callingUserExtData, serverMadeRequest, auditMessageCtx) =>
                      {
                          if (serverMadeRequest == true) throw new DomainException(Shared.Exception.DomainExceptionType.INPUT_ERROR, nameof(Domain2ApiImpl) + ": GetUserPermissionListAync()");

@@ -239,7 +239,7 @@ namespace RALROVO.Domain2.Engine
                     // the remove operation passes ACCESS_RESET through the same helper.
                     await ChangeUserPermissionAsync(
                         authUser, permissionCtx, req.User, domainId, req.Permissions,
-                        state: PermissionInfoKeys_State.ACCESS_ALLOWED, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
+                        state: PermissionInfoKeys_State.ENABLE, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
                        );
                     return new AddUserPermissionResponse();
                 });
@@ -266,7 +266,7 @@ namespace RALROVO.Domain2.Engine
                     // ChangeUserPermissionAsync with ACCESS_RESET.
                     await ChangeUserPermissionAsync(
                         authUser, permissionCtx, req.User, domainId, req.Permissions,
-                        state: PermissionInfoKeys_State.ACCESS_RESET, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
+                        state: PermissionInfoKeys_State.DISABLE, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
                         );
                     return new RemoveUserPermissionResponse();
                 });

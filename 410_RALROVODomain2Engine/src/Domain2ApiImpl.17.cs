@@ -39,7 +39,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<RemoveUserFromDomainResponse> RemoveUserFromDomainAsync(RemoveUserFromDomainRequest RemoveUserFromDomainRequest, DebugDiagnostic debugDiagnostic)
         {
             const PermissionContext permissionCtx = PermissionContext.RemoveUserFromDomain;
-            RemoveUserFromDomainResponse resp = await this.BaseResponseCreator(RemoveUserFromDomainRequest, Logger, permissionCtx, debugDiagnostic,
+            RemoveUserFromDomainResponse resp = await EngineExtensions.BaseResponseCreator(RemoveUserFromDomainRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     // Rejects a null or empty user list, any null entry, and any entry that has
@@ -216,7 +216,7 @@ namespace RALROVO.Domain2.Engine
             try
             {
                 // The path string identifies this endpoint to the response creator.
-                return await this.JsonResponseCreator<GetUserBaseInfoRequest, GetUserBaseInfoResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetUserBaseInfoRequest, GetUserBaseInfoResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -269,7 +269,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<GetUserFullInfoRequest, GetUserFullInfoResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetUserFullInfoRequest, GetUserFullInfoResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -314,7 +314,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -359,7 +359,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<SetUserRequest, SetUserResponse>(
+                return await EngineExtensions.JsonResponseCreator<SetUserRequest, SetUserResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -403,7 +403,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<SetMetadataRequest, SetMetadataResponse>(
+                return await EngineExtensions.JsonResponseCreator<SetMetadataRequest, SetMetadataResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -447,7 +447,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<MoveUserToAnotherDomainRequest, MoveUserToAnotherDomainResponse>(
+                return await EngineExtensions.JsonResponseCreator<MoveUserToAnotherDomainRequest, MoveUserToAnotherDomainResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -491,7 +491,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<AssignUserToGroupRequest, AssignUserToGroupResponse>(
+                return await EngineExtensions.JsonResponseCreator<AssignUserToGroupRequest, AssignUserToGroupResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -535,7 +535,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<RemoveUserFromGroupRequest, RemoveUserFromGroupResponse>(
+                return await EngineExtensions.JsonResponseCreator<RemoveUserFromGroupRequest, RemoveUserFromGroupResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,

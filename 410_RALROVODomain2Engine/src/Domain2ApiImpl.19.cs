@@ -37,8 +37,8 @@ namespace RALROVO.Domain2.Engine
             // Comparing the two tokens decides the permission scope: asking about one's own token
             // is SELF, any other token needs GET. The audit record takes this same value.
             var authenticatedUserPermType = (req.ForeignToken == req.Token) ?
-                PermissionTypes.SELF :
-                PermissionTypes.GET;
+                PermissionTypes.READ_SELF :
+                PermissionTypes.READ;
             auditMessageCtx.PermType = authenticatedUserPermType;
 
             // If this is the case, user must change password

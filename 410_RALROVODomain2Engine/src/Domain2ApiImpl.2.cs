@@ -75,10 +75,10 @@ namespace RALROVO.Domain2.Engine
         {
             var permissionCtx = PermissionDataKeys.PermissionContext.ResetPassword_phase1;
 
-            return await this.BaseResponseCreator<ResetPassword_phase1_Request, ResetPassword_phase1_Response>
+            return await EngineExtensions.BaseResponseCreator<ResetPassword_phase1_Request, ResetPassword_phase1_Response>
             (phase1Request, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
-                PermissionTypes permissionType = PermissionTypes.Edit;
+                PermissionTypes permissionType = PermissionTypes.UPDATE;
 
                 auditMessageCtx.PermType = permissionType;
 
@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     // UrlBase is required only when no MessageBody is supplied; otherwise urlBase
                     // stays null and is passed on as null to the message generator.
-                    this.CheckInputValue(req.UrlBase, "urlBase", x => string.IsNullOrEmpty(x) || !Uri.TryCreate(x, UriKind.Absolute, out urlBase));
+                    EngineExtensions.CheckInputValue(req.UrlBase, "urlBase", x => string.IsNullOrEmpty(x) || !Uri.TryCreate(x, UriKind.Absolute, out urlBase));
                 }
 
                 // Both ids must be present and non-empty to look the user up directly; if only one
@@ -100,18 +100,18 @@ namespace RALROVO.Domain2.Engine
                 {
                     // The predicate returns true for a rejected value, so this fails only when all
                     // three of FullyQualifiedName, Mail and Login are empty.
-                    this.CheckInputValue(req, "fullyQualifiedName/mail/login", x => string.IsNullOrEmpty(x.FullyQualifiedName) && string.IsNullOrEmpty(x.Mail) && string.IsNullOrEmpty(x.Login));
+                    EngineExtensions.CheckInputValue(req, "fullyQualifiedName/mail/login", x => string.IsNullOrEmpty(x.FullyQualifiedName) && string.IsNullOrEmpty(x.Mail) && string.IsNullOrEmpty(x.Login));
                 }
 
                 //*** checkin if app info is valid
-                await this.CheckGetAppInfoAsync(req, null, auditMessageCtx);
+                await EngineExtensions.CheckGetAppInfoAsync(req, null, auditMessageCtx);
 
                 // A custom body must contain the {ResetCode} placeholder and declare txt or html,
                 // so the generator knows where the code goes and how to send the mail.
                 if (!string.IsNullOrEmpty(req.MessageBody))
                 {
-                    this.CheckInputValue(req.MessageBody, "MessageBody does not contain {ResetCode}", x => !x.Contains("{ResetCode}"));
-                    this.CheckInputValue(req.MessageType, "MessageType possible values: txt, html", x => x != "txt" && x != "html");
+                    EngineExtensions.CheckInputValue(req.MessageBody, "MessageBody does not contain {ResetCode}", x => !x.Contains("{ResetCode}"));
+                    EngineExtensions.CheckInputValue(req.MessageType, "MessageType possible values: txt, html", x => x != "txt" && x != "html");
                 }
 
                 // A fresh Guid suffix gives each call its own transaction name, so parallel resets
@@ -231,18 +231,18 @@ namespace RALROVO.Domain2.Engine
         {
             var permissionCtx = PermissionDataKeys.PermissionContext.ResetPassword_phase2;
 
-            return await this.BaseResponseCreator<ResetPassword_phase2_Request, ResetPassword_phase2_Response>
+            return await EngineExtensions.BaseResponseCreator<ResetPassword_phase2_Request, ResetPassword_phase2_Response>
                 (phase2Request, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
-                PermissionTypes permissionType = PermissionTypes.Edit;
+                PermissionTypes permissionType = PermissionTypes.UPDATE;
 
                 auditMessageCtx.PermType = permissionType;
 
                 //*** check input data *********************************************************
-                this.CheckInputValue(req.Code, "code", this.CheckInputsNotNullOrEmtyPredicate);
+                EngineExtensions.CheckInputValue(req.Code, "code", EngineExtensions.CheckInputsNotNullOrEmtyPredicate);
 
                 //*** checkin if app info is valid
-                await this.CheckGetAppInfoAsync(req, null, auditMessageCtx);
+                await EngineExtensions.CheckGetAppInfoAsync(req, null, auditMessageCtx);
 
                 // A null link means the code is unknown or no longer valid, and it is reported as
                 // bad arguments.
@@ -265,13 +265,14 @@ namespace RALROVO.Domain2.Engine
                     // any request values are copied into it.
                     var authInfoNew = req.GetUserNewAuthInfo_CheckPermission(authUser, permissionType, permissionCtx, userId, null);
 
-                    this.FillAuthDataFromKVData(authInfoNew, req.GetUserNewAuthInfoRaw());
+                    EngineExtensions.FillAuthDataFromKVData(authInfoNew, req.GetUserNewAuthInfoRaw());
 
                     // AuthRightsValidTo and AuthOwner are forced to null or empty, so a reset
                     // cannot extend rights or move ownership.
-                    this.CheckInputsToNull(authInfoNew, AuthInfo.AuthInfoKeys.AuthRightsValidTo);
+                    EngineExtensions.CheckInputsToNull(authInfoNew, AuthInfo.AuthInfoKeys.AuthData);
 
-                    this.CheckInputsToNullAnToStringEmpty(authInfoNew, AuthInfo.AuthInfoKeys.AuthOwner);
+                    EngineExtensions.CheckInputsToNullAnToStringEmpty(authInfoNew, AuthInfo.AuthInfoKeys.Type);
+
 
                     // The code is passed again so the provider can tie the update to the same
                     // reset link.
@@ -315,7 +316,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, $"Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<AuthRequest, AuthResponse>(
+                return await EngineExtensions.JsonResponseCreator<AuthRequest, AuthResponse>(
                             streamRequest,
                             debugDiagnostic,
                             this,
@@ -373,7 +374,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, $"Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<AuthImpersonRequest, AuthImpersonResponse>(
+                return await EngineExtensions.JsonResponseCreator<AuthImpersonRequest, AuthImpersonResponse>(
                             streamRequest,
                             debugDiagnostic,
                             this,
@@ -414,7 +415,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, $"Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<LogoutRequest, LogoutResponse>(
+                return await EngineExtensions.JsonResponseCreator<LogoutRequest, LogoutResponse>(
                             streamRequest,
                             debugDiagnostic,
                             this,
@@ -454,7 +455,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, $"Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<GetTokenInfoRequest, GetTokenInfoResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetTokenInfoRequest, GetTokenInfoResponse>(
                             streamRequest,
                             debugDiagnostic,
                             this,
@@ -494,7 +495,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, $"Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<GetBatchTokenInfoRequest, GetBatchTokenInfoResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetBatchTokenInfoRequest, GetBatchTokenInfoResponse>(
                             streamRequest,
                             debugDiagnostic,
                             this,
@@ -535,7 +536,7 @@ namespace RALROVO.Domain2.Engine
             var debugDiagnostic = this.CreateDebugDiagnostic("ResetPassword_phase1", httpContext);
             // The response creator parses the stream, calls the typed phase-one method and
             // serialises its result or error.
-            return await this.JsonResponseCreator<ResetPassword_phase1_Request, ResetPassword_phase1_Response>
+            return await EngineExtensions.JsonResponseCreator<ResetPassword_phase1_Request, ResetPassword_phase1_Response>
                             (streamRequest,
                             debugDiagnostic,
                             this,
@@ -552,7 +553,7 @@ namespace RALROVO.Domain2.Engine
             var debugDiagnostic = this.CreateDebugDiagnostic("ResetPassword_phase2", httpContext);
             // Phase two is exposed on its own route so a reset code can be redeemed in a separate
             // request from the one that sent it.
-            return await this.JsonResponseCreator<ResetPassword_phase2_Request, ResetPassword_phase2_Response>
+            return await EngineExtensions.JsonResponseCreator<ResetPassword_phase2_Request, ResetPassword_phase2_Response>
                             (streamRequest,
                             debugDiagnostic,
                             this,

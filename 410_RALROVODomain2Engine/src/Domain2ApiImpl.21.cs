@@ -60,7 +60,7 @@ namespace RALROVO.Domain2.Engine
 
 		public async Task<GetDomainDefaultSettingBasedOnLinkCodeResponse> GetDomainDefaultSettingBasedOnLinkCode(GetDomainDefaultSettingBasedOnLinkCodeRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
 		{
-			PermissionDataKeys.PermissionTypes permType = PermissionDataKeys.PermissionTypes.WithoutLogin;
+			PermissionDataKeys.PermissionTypes permType = PermissionDataKeys.PermissionTypes.READ;
 			auditMessageCtx.PermType = permType;
 
 			// Rejects a null or empty code before any store lookup.

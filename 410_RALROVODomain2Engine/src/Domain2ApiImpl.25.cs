@@ -23,13 +23,14 @@ namespace RALROVO.Domain2.Engine
         {
             PermissionContext permissionContext = PermissionContext.GetGroupUsersAndGroups;
             PermissionContext relationPermissionContext = PermissionContext.GetGroupUsersAndGroups;
+            PermissionContext permissionCtx = PermissionContext.GetGroupUsersAndGroups; // issue 29: the operation this method implements
 
-            var permType = authUser.DeterminePermissionType(permissionCtx, ownerDomain: req.Domain);
+            var permType = authUser.DeterminePermissionType(permissionCtx, ctxDomainGuid: req.Domain);
             var groupInfo = new GroupInfo() { OwnerContext_Domain = req.Domain };
 
             // Group must have Access permission and also Read_Content
-            if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Access, permType, permissionCtx) ||
-                !PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Read_Content, permType, permissionCtx))
+            if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Guid, permType, permissionCtx) ||
+                !PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Guid, permType, permissionCtx))
             {
                 throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading members of group");
             }
@@ -44,7 +45,7 @@ namespace RALROVO.Domain2.Engine
 
                 // Member lookup runs inside the read transaction so users and subgroups come from
                 // one consistent view.
-                var result = await DataProvider.CreateMembersGroupsAndUsersOfGroup(authUser, req.Guid, req.ResultType, false, transactionName, auditMessageCtx);
+                var result = await this.CreateMembersGroupsAndUsersOfGroup(authUser, req.Guid, req.ResultType, false, transactionName, auditMessageCtx);
                 var response = new GetGroupUsersAndGroupsResponse();
                 bool containsErr = false;
 
@@ -54,8 +55,8 @@ namespace RALROVO.Domain2.Engine
                 {
                     // Each user's rights are resolved against that user's own guid and owner
                     // domain, not the requested group's domain.
-                    var userPermType = authUser.DeterminePermissionType(permissionContext, ownerObjectGuid: u.Guid, ownerDomain: u.OwnerContext_Domain);
-                    users.Add(u.WrapKVData_CheckPermission(authUser, userPermType, out checkUsersContainErr, permissionCtx));
+                    var userPermType = authUser.DeterminePermissionType(permissionContext, ctxUserGuid: u.Guid, ctxDomainGuid: u.OwnerContext_Domain);
+                    users.Add(MessageBaseHelpers.WrapKVData_CheckPermission(u, authUser, userPermType, out checkUsersContainErr, permissionCtx));
                     // The flag only ever turns on. One user with withheld fields marks the whole
                     // response.
                     containsErr |= checkUsersContainErr;
@@ -68,8 +69,8 @@ namespace RALROVO.Domain2.Engine
                 {
                     // Subgroups are resolved with the relation write context and their own owner
                     // domain.
-                    var groupPermType = authUser.DeterminePermissionType(relationPermissionContext, ownerDomain: g.OwnerContext_Domain);
-                    groups.Add(g.WrapKVData_CheckPermission(authUser, groupPermType, out checkGroupsContainErr, permissionCtx));
+                    var groupPermType = authUser.DeterminePermissionType(relationPermissionContext, ctxDomainGuid: g.OwnerContext_Domain);
+                    groups.Add(MessageBaseHelpers.WrapKVData_CheckPermission(g, authUser, groupPermType, out checkGroupsContainErr, permissionCtx));
                     // Groups add to the same flag as users, so a partial group result also marks
                     // the response.
                     containsErr |= checkGroupsContainErr;
@@ -96,6 +97,7 @@ namespace RALROVO.Domain2.Engine
         #region Domain
         public async Task<AddGroupToDomainResponse> AddGroupToDomainAsync(AddGroupToDomainRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
         {
+            PermissionContext permissionCtx = PermissionContext.AddGroupToDomain; // issue 29: the operation this method implements
             //!Input check
             {
                 DomainInfoRole.DomainInfoRoleKeys_Role roleForCheckInput = DomainInfoRole.DomainInfoRoleKeys_Role.Member;
@@ -110,7 +112,7 @@ namespace RALROVO.Domain2.Engine
                 // Every item's Role must parse as DomainInfoRoleKeys_Role. The parsed value is
                 // thrown away here; the loop below parses it again.
                 req.Groups.CheckInputValue(nameof(GroupsDomainRoleForRequests.Role), x => x == null || x.Length == 0 ||
-                    x.Any(y => !DataModelHelpers.TryParseEnum<DomainInfoRole.DomainInfoRoleKeys_Role>(y.Role.ToString(), ref roleForCheckInput)));
+                    x.Any(y => !DataModelHelpers.TryParseEnum<DomainInfoRole.DomainInfoRoleKeys_Role>(y.Role.ToString(), out roleForCheckInput)));
             }
 
             // Same naming scheme as the read path. Each call gets its own transaction.
@@ -122,7 +124,7 @@ namespace RALROVO.Domain2.Engine
                 // This assumes the store returns at least one domain. An empty result throws here
                 // and is rolled back by the catch.
                 var domain = (await Store.Store.GetInstance().GetDomainInfoDetailAsync(req.Domain, null, null, null, null, transactionName, auditMessageCtx, true)).ToList()[0];
-                var permType = authUser.DeterminePermissionType(permissionCtx, ownerDomain: domain.OwnerContext_Domain);
+                var permType = authUser.DeterminePermissionType(permissionCtx, ctxDomainGuid: domain.OwnerContext_Domain);
                 // The resolved permission type is recorded on the audit context for the writes
                 // below.
                 auditMessageCtx.PermType = permType;
@@ -168,7 +170,7 @@ namespace RALROVO.Domain2.Engine
                         OwnerContext_Domain = domain.OwnerContext_Domain,
                         GroupDetail = gInfo.GroupDetail,
                         DomainInfoRole = domainRole
-                    }, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permType, permissionCtx))
+                    }, GroupInfo.GroupInfoKeys.Guid, permType, permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of group in this domain");
                     }

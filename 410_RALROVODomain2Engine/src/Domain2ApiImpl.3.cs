@@ -43,6 +43,8 @@ namespace RALROVO.Domain2.Engine
 		{
             m_LoggerFactory = loggerFactory;
             Logger = loggerFactory?.CreateLogger<Domain2ApiImpl>();
+            if (Logger != null) AppControl.Instance.Logger = Logger;
+
 
             // The diagnostic singletons are initialised before the Logger null check so they get
             // the same factory even when startup then fails.
@@ -197,7 +199,7 @@ namespace RALROVO.Domain2.Engine
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetUserDevices | PermissionDataKeys.PermissionContext.GetUserDevices | 
                 PermissionDataKeys.PermissionContext.GetUserDevices;
             
-            return await this.BaseResponseCreator(getUserDevices, Logger, permissionCtx, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator(getUserDevices, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     return new GetUserDevicesResponse(await Store.Store.GetInstance().GetDevicesView(authUser, permissionCtx, req.Domain, req.User, req.OnlyEnable, req.OnlyUnregistered, req.Application, auditMessageCtx));
@@ -213,7 +215,7 @@ namespace RALROVO.Domain2.Engine
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.SetDevice | PermissionDataKeys.PermissionContext.SetDevice;
 
-            return await this.BaseResponseCreator(setDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>                                                     
+            return await EngineExtensions.BaseResponseCreator(setDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>                                                     
             {
                 Guid? responseGuid = null;
 
@@ -295,7 +297,7 @@ namespace RALROVO.Domain2.Engine
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveDevice | PermissionDataKeys.PermissionContext.RemoveDevice;
 
 
-            return await this.BaseResponseCreator(deleteDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
+            return await EngineExtensions.BaseResponseCreator(deleteDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
                 // A device is identified by DeviceGuid when it is non-null and non-empty,
                 // otherwise by DeviceIdentifier; the call is rejected only when neither is given.
@@ -337,7 +339,7 @@ namespace RALROVO.Domain2.Engine
             string rawJsonRequest = string.Empty;
             DebugDiagnostic debugDiagnostic = CreateDebugDiagnostic("GetUserDevices", httpContext);
 
-            return await this.JsonResponseCreator
+            return await EngineExtensions.JsonResponseCreator
 
             <GetUserDevicesRequest, GetUserDevicesResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/get/userDevices", async (req) => await GetUserDevicesAsync(req, debugDiagnostic),
                 (jsonReq) => { rawJsonRequest = jsonReq; });
@@ -348,7 +350,7 @@ namespace RALROVO.Domain2.Engine
             string rawJsonRequest = string.Empty;
             DebugDiagnostic debugDiagnostic = CreateDebugDiagnostic("SetDevice", httpContext);
 
-            return await this.JsonResponseCreator
+            return await EngineExtensions.JsonResponseCreator
 
                 <SetDeviceRequest, SetDeviceResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/set/device", async (req) => await SetDeviceAsync(req, debugDiagnostic),
                 (jsonReq) => { rawJsonRequest = jsonReq; });
@@ -359,7 +361,7 @@ namespace RALROVO.Domain2.Engine
             string rawJsonRequest = string.Empty;
             DebugDiagnostic debugDiagnostic = CreateDebugDiagnostic("DeleteDevice", httpContext);
 
-            return await this.JsonResponseCreator<DeleteDeviceRequest, DeleteDeviceResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/delete/device",
+            return await EngineExtensions.JsonResponseCreator<DeleteDeviceRequest, DeleteDeviceResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/delete/device",
                 async (req) => await DeleteDeviceAsync(req, debugDiagnostic),
                 (jsonReq) => { rawJsonRequest = jsonReq; });
         }
@@ -370,7 +372,7 @@ namespace RALROVO.Domain2.Engine
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainInfo | PermissionDataKeys.PermissionContext.GetDomainInfo;
 
-            return await this.BaseResponseCreator(getDomainInfoRequest, Logger, permissionCtx, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator(getDomainInfoRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     GetDomainInfoResponse getDomainInfo_response = new GetDomainInfoResponse();
@@ -391,7 +393,7 @@ namespace RALROVO.Domain2.Engine
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting;
 
-            return await this.BaseResponseCreator(getDomainDefaultSettingRequest, Logger, permissionCtx, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator(getDomainDefaultSettingRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     GetDomainDefaultSettingResponse result = new GetDomainDefaultSettingResponse();
@@ -414,7 +416,7 @@ namespace RALROVO.Domain2.Engine
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode | PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode;
 
-            return await this.BaseResponseCreator(GetDomainDefaultSettingBasedOnLinkCodeRequest, Logger, permissionCtx, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator(GetDomainDefaultSettingBasedOnLinkCodeRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     GetDomainDefaultSettingBasedOnLinkCodeResponse result = new GetDomainDefaultSettingBasedOnLinkCodeResponse();

@@ -63,7 +63,7 @@ namespace RALROVO.Domain2.Engine
                         }
                         );
 
-                    PermissionTypes permissionType = PermissionTypes.Read;
+                    PermissionTypes permissionType = PermissionTypes.READ;
                     auditMessageCtx.PermType = permissionType;
                     // Synthetic permission target for the requested domain. Only its
                     // OwnerContext_Domain varies per call, so the read check below is evaluated

@@ -33,7 +33,7 @@ namespace RALROVO.Domain2.Engine
             var ret = await EngineExtensions.BaseResponseCreator(phase2Request, Logger, permissionCtx,
                 debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    var permissionType = PermissionTypes.Change;
+                    var permissionType = PermissionTypes.CREATE;
                     auditMessageCtx.PermType = permissionType;
 
                     EngineExtensions.CheckInputValue(req.Code, "code", EngineExtensions.CheckInputsNotNullOrEmtyPredicate);
@@ -88,7 +88,7 @@ namespace RALROVO.Domain2.Engine
 
                         //Check state - only waiting for phase 2 allowed
                         if (currentDomain.State !=
-                            DomainInfoDetail.DomainInfoDetailKeys_State.WaitingForPhase2)
+                            DomainInfoDetail.DomainInfoDetailKeys_State.REGISTRATION)
                         {
                             // Only a domain waiting for step two may be activated. Repeating the
                             // call after success fails here.
@@ -97,7 +97,7 @@ namespace RALROVO.Domain2.Engine
                         }
 
                         //Activate domain
-                        currentDomain.State = DomainInfoDetail.DomainInfoDetailKeys_State.Active;
+                        currentDomain.State = DomainInfoDetail.DomainInfoDetailKeys_State.OPENED;
                         // Only State and DeleteAfter are in the key list below, so these are the
                         // only domain fields written.
                         currentDomain.DeleteAfter = null;
@@ -112,7 +112,7 @@ namespace RALROVO.Domain2.Engine
 
                         //Activate user
                         currentAdmin.UserInfoBaseData.State =
-                            UserInfoBaseData.UserInfoBaseDataKeys_State.Active;
+                            UserInfoBaseData.UserInfoBaseDataKeys_State.OK;
                         //Update user
                         await Store.Store.GetInstance().UpdateUserInfoBaseAsync(currentAdmin, null, null,
                             new List<UserInfoBaseData.UserInfoBaseDataKeys>()
@@ -145,11 +145,11 @@ namespace RALROVO.Domain2.Engine
                                 (List<KeyValuePair<string, object>>) req.GetDomainAdminNewAuthInfoRaw());
 
                             //Check domainAdmin - No facilities.
-                            EngineExtensions.CheckInputsToNull(authType, AuthInfo.AuthInfoKeys.User);
+                            EngineExtensions.CheckInputsToNull(authType, AuthInfo.AuthInfoKeys.AuthData);
 
                             //We are no owner by default  
                             EngineExtensions.CheckInputsToNullAnToStringEmpty(authType,
-                                AuthInfo.AuthInfoKeys.OwnerDomain);
+                                AuthInfo.AuthInfoKeys.Type);
 
                             // This takes the same transaction name, so the new login record is
                             // part of the commit or rollback below.
@@ -268,7 +268,7 @@ namespace RALROVO.Domain2.Engine
                         x.GetSystemLimitationRaw() == null);
 
                     // This operation always counts as an Update, whoever the caller is.
-                    var permissionType = PermissionTypes.Update;
+                    var permissionType = PermissionTypes.UPDATE;
                     auditMessageCtx.PermType = permissionType;
 
                     var ddList =

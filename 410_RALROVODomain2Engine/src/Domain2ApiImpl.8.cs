@@ -35,7 +35,7 @@ namespace RALROVO.Domain2.Engine
                     async delegate (MoveGroupToAnotherDomainRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
                     {
                         // The audit records the delete-group permission type for this operation.
-                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.PermDomainDeleteGroup;
+                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.DELETE;
 
                         auditMessageCtx.PermType = permissionType;
 
@@ -245,7 +245,7 @@ namespace RALROVO.Domain2.Engine
                         // permissions with Domain null pass. Adding one domain-level permission
                         // makes the same request fail.
                         Engine.Extensions.EngineExtensions.CheckInputValue(req.Domain, "Domain", x => (x == null || x == Guid.Empty) &&
-                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionTypes.GlobalAdmin)));
+                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionGroupKeys.SystemAdmin)));
 
                         // A null domain falls back to the caller's own domain. Guid.Empty is not
                         // null and is passed through as is. If both req.Domain and
@@ -255,7 +255,7 @@ namespace RALROVO.Domain2.Engine
 
                         // The Add state tells the shared helper to grant rather than revoke. The
                         // per-permission rights checks happen inside that helper.
-                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions, PermissionInfo.PermissionInfoKeys_State.Add, null, auditMessageCtx);
+                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions, PermissionInfo.PermissionInfoKeys_State.ENABLE, null, auditMessageCtx);
 
                          return new AddGroupPermissionResponse();
                     },
@@ -290,12 +290,12 @@ namespace RALROVO.Domain2.Engine
                         // Domain is optional only for a request made up entirely of
                         // GlobalAdmin-group permissions.
                         Engine.Extensions.EngineExtensions.CheckInputValue(req.Domain, "Domain", x => (x == null || x == Guid.Empty) &&
-                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionTypes.GlobalAdmin)));
+                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionGroupKeys.SystemAdmin)));
 
                         Guid? domainOk = req.Domain == null ? authUser.OwnerContext_Domain : req.Domain;
 
                         // The Remove state selects revocation in the shared helper.
-                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions,PermissionInfo.PermissionInfoKeys_State.Remove, null, auditMessageCtx);
+                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions,PermissionInfo.PermissionInfoKeys_State.DISABLE, null, auditMessageCtx);
 
                         return new RemoveGroupPermissionResponse();
                     },

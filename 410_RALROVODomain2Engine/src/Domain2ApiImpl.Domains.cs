@@ -38,7 +38,7 @@ namespace RALROVO.Domain2.Engine
                 // cannot throw.
                 EngineExtensions.CheckInputValue(req.Domain, "domain", x => x == null || x == Guid.Empty);
 
-                PermissionTypes permissionType = PermissionTypes.Read;
+                PermissionTypes permissionType = PermissionTypes.READ;
 
                 auditMessageCtx.PermType = permissionType;
 

@@ -19,6 +19,9 @@ namespace RALROVO.Domain2.Engine
 {
 	public partial class Domain2ApiImpl
 	{
+		// issue 29: the activity scope these operations start is off (LogActivity.ForceStart)
+		private const bool LOGGING_ENABLED = false;
+
 		#region Public
 		public async Task<SetRoleDefaultSettingResponse> SetRoleDefaultSettingAsync(
 			SetRoleDefaultSettingRequest req,
@@ -26,17 +29,18 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
+			var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleDefaultSetting; // issue 29: the operation this method implements
 			var context = string.Empty;
 			// The audit context is obtained or replaced before the null-user check, but that check
 			// sits outside the try block, so a missing user throws without reaching EndOfService.
 			auditMessageCtx = AppControl.Instance.AuditCtx.GetOrReplaceIfExist(auditMessageCtx);
-			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.NotAuthenticatedException("No user provided!");
+			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.USR_NO_RIGHT, "No user provided!");
 			using (var activity = RALROVO.ASPNetCore.ActiveLogging.LogActivity.ForceStart(LOGGING_ENABLED, RALROVO.ASPNetCore.ActiveLogging.Helper.Level.DisableAll, $"{nameof(SetRoleDefaultSettingAsync)}"))
 			{
 				try
 				{
 					// CHECK INPUT
-					req.CheckInputValue(req.GetPermissionInfoRaw(), "permissionInfo", (x) => { return x == null || x.Length == 0; });
+					EngineExtensions.CheckInputValue(req.GetPermissionInfoRaw(), "permissionInfo", (x) => { return x == null || x.Length == 0; });
 
 					// CHECK INPUT ENUM
 					DomainInfoRole.DomainInfoRoleKeys_Role role; 
@@ -47,14 +51,14 @@ namespace RALROVO.Domain2.Engine
 
 					// A SystemAdmin setting is only accepted without a domain; a domain-scoped
 					// request for this role is rejected as invalid.
-					if(role == DomainInfoRole.DomainInfoRoleKeys_Role.SystemAdmin) {
+					if(role == DomainInfoRole.DomainInfoRoleKeys_Role.SYSTEM_ADMIN) {
 						if(req.Domain != null)
 							throw new DomainException(DomainExceptionType.INPUT_ERROR, "System admin has only global rights");
 					}
 
 
 					// CHECK AUTHORIZATION (query domain info if necessary)
-					var permissionType = authUser.DeterminePermissionType(this.permissionCtx, null, req.Domain);
+					var permissionType = authUser.DeterminePermissionType(permissionCtx, null, req.Domain);
 					// The permission type is recorded in the audit context before the write so the
 					// audit entry carries it even if a later step throws.
 					auditMessageCtx.PermType = permissionType;
@@ -83,7 +87,8 @@ namespace RALROVO.Domain2.Engine
 						list,
 						list.Select(x => x.AppName).Distinct().ToArray(),
 						context,
-						auditMessageCtx);
+						auditMessageCtx,
+						false);
 
 					// A successful write returns an empty response with no result fields set.
 					var response = new SetRoleDefaultSettingResponse();
@@ -112,9 +117,10 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleDefaultSetting; // issue 29: the operation this method implements
 			var context = string.Empty;
 			auditMessageCtx = AppControl.Instance.AuditCtx.GetOrReplaceIfExist(auditMessageCtx);
-			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.NotAuthenticatedException("No user provided!");
+			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.USR_NO_RIGHT, "No user provided!");
 			using (var activity = RALROVO.ASPNetCore.ActiveLogging.LogActivity.ForceStart(LOGGING_ENABLED, RALROVO.ASPNetCore.ActiveLogging.Helper.Level.DisableAll, $"{nameof(GetRoleDefaultSettingAsync)}"))
 			{
 				try
@@ -129,7 +135,7 @@ namespace RALROVO.Domain2.Engine
 
 
 					// VALIDATION
-					var permissionType = authUser.DeterminePermissionType(this.permissionCtx, null, domain);
+					var permissionType = authUser.DeterminePermissionType(permissionCtx, null, domain);
 					auditMessageCtx.PermType = permissionType;
 
 					// Only organisation-scoped callers are checked against the requested domain
@@ -165,11 +171,11 @@ namespace RALROVO.Domain2.Engine
 						permissionType,
 						out hasPermissionResult,
 
-						this.permissionCtx);
+						permissionCtx);
 					// Denied entries do not fail the call: the response is still returned with
 					// whatever the permission filter kept, and GlobalResult is set to
 					// PermissionDenied so the caller can tell the result is incomplete.
-					if (hasPermissionResult) response.GlobalResult = new GlobalResult() { Result = (uint)GlobalResultTypes.PermissionDenied };
+					if (hasPermissionResult) response.GlobalResult = new GlobalResult() { Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT };
 					return response;
 				}
 				catch (System.Exception ex)
@@ -194,15 +200,16 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
+			var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleLimitSetting; // issue 29: the operation this method implements
 			var context = string.Empty;
 			auditMessageCtx = AppControl.Instance.AuditCtx.GetOrReplaceIfExist(auditMessageCtx);
-			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.NotAuthenticatedException("No user provided!");
+			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.USR_NO_RIGHT, "No user provided!");
 			using (var activity = RALROVO.ASPNetCore.ActiveLogging.LogActivity.ForceStart(LOGGING_ENABLED, RALROVO.ASPNetCore.ActiveLogging.Helper.Level.DisableAll, $"{nameof(SetRoleLimitSettingAsync)}"))
 			{
 				try
 				{
 					// CHECK INPUT
-					req.CheckInputValue(req.GetPermissionInfoRaw(), "permissionInfo", (x) => { return x == null || x.Length == 0; });
+					EngineExtensions.CheckInputValue(req.GetPermissionInfoRaw(), "permissionInfo", (x) => { return x == null || x.Length == 0; });
 
 					// CHECK INPUT ENUM
 					DomainInfoRole.DomainInfoRoleKeys_Role role; 
@@ -211,14 +218,14 @@ namespace RALROVO.Domain2.Engine
 
 					// SystemAdmin limits are global only, so any domain given for this role is
 					// rejected.
-					if(role == DomainInfoRole.DomainInfoRoleKeys_Role.SystemAdmin) {
+					if(role == DomainInfoRole.DomainInfoRoleKeys_Role.SYSTEM_ADMIN) {
 						if(req.Domain != null)
 							throw new DomainException(DomainExceptionType.INPUT_ERROR, "System admin has only global rights");
 					}
 
 
 					// CHECK AUTHORIZATION (query domain info if necessary)
-					var permissionType = authUser.DeterminePermissionType(this.permissionCtx, null, req.Domain);
+					var permissionType = authUser.DeterminePermissionType(permissionCtx, null, req.Domain);
 					auditMessageCtx.PermType = permissionType;
 
 
@@ -244,7 +251,8 @@ namespace RALROVO.Domain2.Engine
 						list,
 						list.Select(x => x.AppName).Distinct().ToArray(),
 						context,
-						auditMessageCtx);
+						auditMessageCtx,
+						false);
 
 					// A successful write returns an empty response with no result fields set.
 					var response = new SetRoleLimitSettingResponse();
@@ -269,9 +277,10 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleLimitSetting; // issue 29: the operation this method implements
 			var context = string.Empty;
 			auditMessageCtx = AppControl.Instance.AuditCtx.GetOrReplaceIfExist(auditMessageCtx);
-			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.NotAuthenticatedException("No user provided!");
+			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.USR_NO_RIGHT, "No user provided!");
 			using (var activity = RALROVO.ASPNetCore.ActiveLogging.LogActivity.ForceStart(LOGGING_ENABLED, RALROVO.ASPNetCore.ActiveLogging.Helper.Level.DisableAll, $"{nameof(GetRoleLimitSettingAsync)}"))
 			{
 				try
@@ -286,7 +295,7 @@ namespace RALROVO.Domain2.Engine
 
 
 					// VALIDATION
-					var permissionType = authUser.DeterminePermissionType(this.permissionCtx, null, domain);
+					var permissionType = authUser.DeterminePermissionType(permissionCtx, null, domain);
 					auditMessageCtx.PermType = permissionType;
 
 					// Only organisation-scoped callers are checked against the requested domain
@@ -321,10 +330,10 @@ namespace RALROVO.Domain2.Engine
 						permissionType,
 						out hasPermissionResult,
 
-						this.permissionCtx);
+						permissionCtx);
 					// Denied entries do not fail the call; the filtered response is returned with
 					// GlobalResult set to PermissionDenied.
-					if (hasPermissionResult) response.GlobalResult = new GlobalResult() { Result = (uint)GlobalResultTypes.PermissionDenied };
+					if (hasPermissionResult) response.GlobalResult = new GlobalResult() { Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT };
 					return response;
 				}
 				catch (System.Exception ex)

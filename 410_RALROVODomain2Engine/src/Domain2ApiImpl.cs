@@ -123,7 +123,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             TimePerformance.GetInstance.Start("AuthenticateAsync1" + tid);
 
-                            PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.Read;
+                            PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.AUTH;
                             auditMessageCtx.PermType = permissionType;
 
                             // Only the AuthInfo (Item2) is used; the final false arguments relax
@@ -154,7 +154,7 @@ namespace RALROVO.Domain2.Engine
                                     // may read that field of its own record; otherwise it stays
                                     // unset.
                                     isPermitted = PermissionManager.IsPermitted<DomainInfoDetail, DomainInfoDetail.DomainInfoDetailKeys>(internalAuthResult.User,
-                                        internalAuthResult.User.DomainInfoRole.DomainInfo, DomainInfoDetail.DomainInfoDetailKeys.ShortNamePath, permissionType, permissionCtx);
+                                        internalAuthResult.User.DomainInfoRole.DomainInfo, DomainInfoDetail.DomainInfoDetailKeys.DomainName, permissionType, permissionCtx);
                                     if (isPermitted)
                                     {
                                         response.DomainName = internalAuthResult.User.DomainInfoRole.DomainInfo.DomainName;
@@ -179,7 +179,7 @@ namespace RALROVO.Domain2.Engine
                                     // login.
                                     if (internalAuthResult.IsChangeAfter1stLogin)
                                     {
-                                        response.GlobalResult = new GlobalResult { Result = (uint)GlobalResult.AdditionalResultConsts.IS_USER_CHANGE_AFTER_1ST_LOGIN };
+                                        response.GlobalResult = new GlobalResult { Result = (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN };
                                     }
                                 }
                                 else
@@ -261,7 +261,7 @@ namespace RALROVO.Domain2.Engine
                         // nothing is written to the audit for it.
                         EngineExtensions.CheckInputValue(req.UserToImpersonate, nameof(req.UserToImpersonate), EngineExtensions.CheckInputsNotNullOrEmtyPredicate);
 
-                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.Read;
+                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.AUTH;
                         auditMessageCtx.PermType = permissionType;
 
                         AuthInfo authInfo = (await EngineExtensions.CheckBaseInputsGetAuthUserAsync(req, Logger,
@@ -304,7 +304,7 @@ namespace RALROVO.Domain2.Engine
 
                                 if (internalAuthResult.IsChangeAfter1stLogin)
                                 {
-                                    response.GlobalResult = new GlobalResult { Result = (uint)GlobalResult.AdditionalResultConsts.IS_USER_CHANGE_AFTER_1ST_LOGIN };
+                                    response.GlobalResult = new GlobalResult { Result = (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN };
                                 }
                             }
                             else
@@ -357,7 +357,7 @@ namespace RALROVO.Domain2.Engine
                     async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                     {
                         // NoCheck is used because any holder of a token may end its own session.
-                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.NoCheck;
+                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.LOGOUT;
                         LogoutResponse resp = new LogoutResponse();
 
                         auditMessageCtx.PermType = permissionType;
@@ -407,15 +407,15 @@ namespace RALROVO.Domain2.Engine
             return await EngineExtensions.BaseResponseCreator(getTokenInfoRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.Read;
+                    PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.READ;
                     auditMessageCtx.PermType = permissionType;
 
                     //test PushToken
-                    if (!string.IsNullOrEmpty(getTokenInfoRequest.MobileDeviceInfo.PushToken))
+                    if (!string.IsNullOrEmpty(getTokenInfoRequest.MobileDeviceInfo?.PushToken))
                     {
                         await AuthProvider.GetInstance().UpdateUserMobileDevicePushTokenVendorAsync(authUser.Guid.Value,
                             getTokenInfoRequest.MobileDeviceInfo.PushToken, getTokenInfoRequest.MobileDeviceInfo.PushTokenVendor,
-                            new StoreCtx(auditMessageCtx));
+                            auditMessageCtx);
                     }
 
                     GetTokenInfoResponse resp = new GetTokenInfoResponse();
@@ -457,7 +457,7 @@ namespace RALROVO.Domain2.Engine
                         Guid = m_TestGuid,
                         Login = "TestLogin",
                         Name = getTokenInfoRequest.ForeignToken,
-                        State = UserInfoBaseData.UserInfoBaseDataKeys_State.Active,
+                        State = UserInfoBaseData.UserInfoBaseDataKeys_State.OK,
                     }
                 });
                 return response;

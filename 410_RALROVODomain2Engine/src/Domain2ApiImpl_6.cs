@@ -76,7 +76,7 @@ public partial class Domain2ApiImpl : IDisposable
                             // A null domain key means the entries in this group had no domain.
                             // They are applied in the caller's own owner domain.
                             Guid owner = g.Key ?? authUser.OwnerContext_Domain;
-                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.Enabled, auditMessageCtx:auditMessageCtx);
+                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.ENABLE, auditMessageCtx:auditMessageCtx);
                         }
                     }
 
@@ -85,7 +85,7 @@ public partial class Domain2ApiImpl : IDisposable
                         foreach (var g in req.PermissionsToDisable.GroupBy(p => p.Domain))
                         {
                             Guid owner = g.Key ?? authUser.OwnerContext_Domain;
-                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.Disabled, auditMessageCtx:auditMessageCtx);
+                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.DISABLE, auditMessageCtx:auditMessageCtx);
                         }
                     }
                 }

@@ -30,7 +30,7 @@ namespace RALROVO.Domain2.Engine
                   // have a value.
                   EngineExtensions.CheckInputValue(req.Domain, "domain", x => { return !x.HasValue || x == Guid.Empty; });
 
-                  var permissionType = PermissionTypes.Read;
+                  var permissionType = PermissionTypes.READ;
 
                   // Records the read permission type in the audit context.
                   auditMessageCtx.PermType = permissionType;

@@ -28,7 +28,8 @@ namespace RALROVO.Domain2.Engine
                  {
                     // Uses GetResponseAfterAuthentication, while the role setting getters use
                     // GetResponse.
-                    return await GetResponseAfterAuthentication<GetPermissionListRequest, GetPermissionListResponse>(req,authUser, authUserChangeAfter1stLogin);
+                    return await GetPermissionList(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx)
+;
                 }, true, false, false, false, null);
         }
 

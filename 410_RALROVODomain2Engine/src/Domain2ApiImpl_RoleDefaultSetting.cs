@@ -28,7 +28,7 @@ namespace RALROVO.Domain2.Engine
                  {
                     // Reads go through GetResponse, writes below through
                     // GetResponseAfterAuthentication.
-                    return await GetResponse<GetRoleDefaultSettingRequest, GetRoleDefaultSettingResponse>(req,authUser, authUserChangeAfter1stLogin);
+                    return await GetRoleDefaultSettingAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 }, true, true, false, false, null);
         }
 
@@ -42,7 +42,8 @@ namespace RALROVO.Domain2.Engine
              return await EngineExtensions.BaseResponseCreator(setRoleDefaultSettingRequest, this.Logger, permissionCtx, debugDiagnostic,
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
                  {
-                    return await GetResponseAfterAuthentication<SetRoleDefaultSettingRequest, SetRoleDefaultSettingResponse>(req,authUser, authUserChangeAfter1stLogin);
+                    return await SetRoleDefaultSettingAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx)
+;
                 }, true, false, false, false, null);
         }
 

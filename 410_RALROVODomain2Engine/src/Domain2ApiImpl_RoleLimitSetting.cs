@@ -25,7 +25,7 @@ namespace RALROVO.Domain2.Engine
              return await EngineExtensions.BaseResponseCreator(getRoleLimitSettingRequest, this.Logger, permissionCtx, debugDiagnostic,
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
                  {
-                    return await GetResponse<GetRoleLimitSettingRequest, GetRoleLimitSettingResponse>(req,authUser, authUserChangeAfter1stLogin);
+                    return await GetRoleLimitSettingAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 }, true, true, false, false, null);
         }
 
@@ -39,7 +39,8 @@ namespace RALROVO.Domain2.Engine
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
                  {
                     // Writes use GetResponseAfterAuthentication, like the other Set handlers.
-                    return await GetResponseAfterAuthentication<SetRoleLimitSettingRequest, SetRoleLimitSettingResponse>(req,authUser, authUserChangeAfter1stLogin);
+                    return await SetRoleLimitSettingAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx)
+;
                 }, true, false, false, false, null);
         }
 

@@ -227,7 +227,7 @@ namespace RALROVO.Domain2.Engine
         {
             PermissionDataKeys.PermissionTypes permType = PermissionDataKeys.PermissionTypes.OWNED;
 			// A missing role defaults to STAFF.
-			List<PermissionInfo> permInfoList = await Store.Store.GetInstance().GetRoleDefaultSettingAsync((req.Role ?? DomainInfoRoleKeys_Role.STAFF).ToString().TryParseEnum<DomainInfoRoleKeys_Role>());
+			List<PermissionInfo> permInfoList = await Store.Store.GetInstance().GetRoleDefaultSettingAsync((req.Role ?? DomainInfoRoleKeys_Role.STANDARD).ToString().TryParseEnum<DomainInfoRoleKeys_Role>());
 
             return new GetRoleDefaultSettingResponse(permInfoList)
                         {

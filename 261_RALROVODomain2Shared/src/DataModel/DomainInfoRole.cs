@@ -16,13 +16,19 @@ namespace RALROVO.Domain2.Shared.DataModel
 			STANDARD,
 			DOMAIN_ADMIN,
 			SYSTEM_ADMIN,
-			// issue 29: role names the ASP.NET Core generation uses with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no permission is bound to them
-			Owner,
-			Admin,
-			Editor,
-			Viewer,
-			ShareOnly,
-			Indirect,
+			// issue 29: role names the ASP.NET Core generation uses with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md):
+			// no permission is bound to them; bits apart from the three roles, so a HasFlag test on a user's role never meets one
+			Owner = 0x100,
+			Admin = 0x200,
+			Editor = 0x400,
+			Viewer = 0x800,
+			ShareOnly = 0x1000,
+			Indirect = 0x2000,
+			Member = 0x4000,
+			Installer = 0x8000,
+			Observer = 0x10000,
+			Guest = 0x20000,
+			Unknown = 0x40000,
 		};
 
 		public Guid? Guid { get; set; }

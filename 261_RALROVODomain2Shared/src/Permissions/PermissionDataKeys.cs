@@ -264,6 +264,13 @@ namespace RALROVO.Domain2.Shared.Permissions
             // no pair: SCHEMA reads and loads values without a permission check, PLACEHOLDER_NoRights grants nothing
             SCHEMA,
             PLACEHOLDER_NoRights,
+            // issue 29: type names the ASP.NET Core generation compares with DeterminePermissionType's result or only audits, with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no relation names them, DeterminePermissionType never gives them
+            Organisationsbezogen,
+            Context,
+            PermitReadWrite,
+            PermitReadOnly,
+            PERMISSION_DOMAIN,
+            NotPermitted,
         } // PermissionTypes
 
     } // PermissionDataKeys

@@ -92,7 +92,12 @@ namespace RALROVO.Domain2.Shared.RemoteData
     public class GetTokenInfoRequest : RequestMessageBase
     {
         public string ForeignToken { get; set; }
+        /// <summary>
+        /// issue 29: the caller's mobile device, whose push token 410's GetTokenInfo keeps when it is sent.
+        /// </summary>
+        public MobileDeviceInfo MobileDeviceInfo { get; set; }
         public GetTokenInfoRequest() { }
+
         public GetTokenInfoRequest(RequestMessageBase otherReq) : base(otherReq)
         {
             if (otherReq is GetTokenInfoRequest req)
@@ -723,5 +728,17 @@ namespace RALROVO.Domain2.Shared.RemoteData
         public DeleteDeviceResponse(DeleteDeviceResponse otherResp) : base(otherResp)
         {
         }
+    }
+}
+
+namespace RALROVO.Domain2.Shared.RemoteData
+{
+    /// <summary>
+    /// issue 29: written from 410's GetTokenInfo, which reads a device's push token and the vendor of its push service.
+    /// </summary>
+    public class MobileDeviceInfo
+    {
+        public string PushToken { get; set; }
+        public string PushTokenVendor { get; set; }
     }
 }

@@ -43,6 +43,17 @@ namespace RALROVO.Domain2.Shared.RemoteData
         //父节点树返回类型
         public uint? IncludingParentTreeResultType { get; set; }
 
+        /// <summary>
+        /// issue 29: the values of IncludingParentTreeResultType, written from 410's GetGroupInfo, which flattens the
+        /// parent tree for FlatList; Tree (the default, 0) keeps it nested.
+        /// </summary>
+        public enum IncludingParentTreeResultTypes : uint
+        {
+            Tree = 0,
+            FlatList = 1,
+        }
+
+
         //是否返回子节点树
         public bool? IncludingChildTree { get; set; }
 

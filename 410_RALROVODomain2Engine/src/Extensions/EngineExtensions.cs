@@ -631,7 +631,18 @@ namespace RALROVO.Domain2.Engine.Extensions
 		}
 		#endregion
 
+		/// <summary>
+		/// issue 29: written from its callers (the role setting reads in Domain2ApiImpl.Permissions.cs): whether the
+		/// asked domain is one the predicate accepts, or the asked role (a DomainInfoRoleKeys_Role value) is below the
+		/// user's own role in its domain.
+		/// </summary>
+		public static bool AssertDomainExistsOrIsLessPrivilegedRole(this UserInfoBase user, uint role, Guid domain, Predicate<Guid> isDomainAccepted)
+		{
+			return isDomainAccepted(domain) || (user.DomainInfoRole?.Role != null && role < (uint)user.DomainInfoRole.Role.Value);
+		}
+
 		#region domain2api: EngineEx   STATIC CONVERTERS
+
 
 		public static TReq JsonToRequestConverter<TReq>(this JObject json) where TReq : RequestMessageBase, new()
 		{

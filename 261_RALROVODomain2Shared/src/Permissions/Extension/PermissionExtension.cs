@@ -162,7 +162,8 @@ namespace RALROVO.Domain2.Shared.Permissions.Extension
         ///           READ_SELF/UPDATE_SELF/DELETE_SELF/CREATE_SELF -> ctx=ME return README2 of below switch case < user.OwnerContext_User != Guid.Empty && user.Guid != ctxUserGuid >
         /// </remarks>
 
-        public static PermissionDataKeys.PermissionTypes DeterminePermissionType(this UserInfoBase user, PermissionDataKeys.PermissionContext ctx, Guid? ctxUserGuid, Guid? ctxDomainGuid, uint? operType = null)
+        public static PermissionDataKeys.PermissionTypes DeterminePermissionType(this UserInfoBase user, PermissionDataKeys.PermissionContext ctx, Guid? ctxUserGuid = null, Guid? ctxDomainGuid = null, uint? operType = null)
+
         {
             // The _SELF result is chosen only when the target (ctxDomainGuid or ctxUserGuid)
             // matches the caller's own context. Otherwise the caller needs the for-everything
