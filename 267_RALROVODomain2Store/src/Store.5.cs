@@ -517,7 +517,8 @@ namespace RALROVO.Domain2.Store
             string token, DateTime? validToUtc, string customData,
             List<TokenInfo.TokenInfoKeys> keysToUpdate,
             string transactionName, AuditMessageCtx auditMessageCtx, 
-            bool doItLazily)
+            bool doItLazily = false)
+
         {
             using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "UpdateTokenInfo", auditMessageCtx))
             {

@@ -65,26 +65,26 @@ namespace RALROVO.Domain2.Store
                     }
 
                     StatServer.Shared.Message message = new StatServer.Shared.Message(Store.StatServerId, Store.StatServerDataSource);
-                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsTotalCountPath, 1, StatServer.Shared.MessageOperation.IncrementTotalValue_Int64));
-                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1, StatServer.Shared.MessageOperation.IncrementCurrentRate_MinValue));
+                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsTotalCountPath, 1, StatServer.Shared.MessageOperation.INCREMENT));
+                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1, StatServer.Shared.MessageOperation.RATE));
                     // The transaction id goes into a distinct count, giving transactions per
                     // minute.
-                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringSessionsPerMinuteRatePath, this.m_Transaction, StatServer.Shared.MessageOperation.AddUniqueStringDesordered_DistinctCountMaxResult_Int32));
-                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringMaxRequestTimeRatePath, timeMs, StatServer.Shared.MessageOperation.SaveValue_MaxValue));
-                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringAverageRequestTimeRatePath, timeMs, StatServer.Shared.MessageOperation.SaveValue_AverageValue));
+                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringSessionsPerMinuteRatePath, this.m_Transaction, StatServer.Shared.MessageOperation.RATE_UNIQUE));
+                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringMaxRequestTimeRatePath, timeMs, StatServer.Shared.MessageOperation.RATE_MAX));
+                    message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringAverageRequestTimeRatePath, timeMs, StatServer.Shared.MessageOperation.RATE_AVERAGE));
                     if (storeSendSecondStats == true)
                     {
-                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringlazyActionListCountPath, storeCurrentActionList, StatServer.Shared.MessageOperation.SaveValue_LastValue));
+                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringlazyActionListCountPath, storeCurrentActionList, StatServer.Shared.MessageOperation.SET_ACTUAL));
                     }
 
                     // The same measures are repeated under method-suffixed paths, for example
                     // "/storeApiCall/requestsTotalCount_GetUserExternalDomains".
                     if (string.IsNullOrEmpty(m_MethodName) == false)
                     {
-                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsTotalCountPath + "_" + m_MethodName, 1, StatServer.Shared.MessageOperation.IncrementTotalValue_Int64));
-                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsPerMinuteRatePath + "_" + m_MethodName, 1, StatServer.Shared.MessageOperation.IncrementCurrentRate_MinValue));
-                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringMaxRequestTimeRatePath + "_" + m_MethodName, timeMs, StatServer.Shared.MessageOperation.SaveValue_MaxValue));
-                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringAverageRequestTimeRatePath + "_" + m_MethodName, timeMs, StatServer.Shared.MessageOperation.SaveValue_AverageValue));
+                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsTotalCountPath + "_" + m_MethodName, 1, StatServer.Shared.MessageOperation.INCREMENT));
+                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringRequestsPerMinuteRatePath + "_" + m_MethodName, 1, StatServer.Shared.MessageOperation.RATE));
+                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringMaxRequestTimeRatePath + "_" + m_MethodName, timeMs, StatServer.Shared.MessageOperation.RATE_MAX));
+                        message.MessageData.Add(new StatServer.Shared.MessageData(ServerMonitoringAverageRequestTimeRatePath + "_" + m_MethodName, timeMs, StatServer.Shared.MessageOperation.RATE_AVERAGE));
                     }
 
                     if (Store.ContextData != null)

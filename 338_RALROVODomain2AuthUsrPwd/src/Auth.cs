@@ -81,7 +81,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 UserInfoBase user = authInternalResult.Item1;
 
                 var validityList = await Store.Store.GetInstance().GetDomainLimitationsAsync(user.OwnerContext_Domain, null, auditMessageCtx);
-                var tokenValidityItem = validityList.FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.TokenValidity);
+                var tokenValidityItem = validityList.FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.TokenMaxLifetime);
                 if (tokenValidityItem is null
                  || String.IsNullOrEmpty(tokenValidityItem.Value)
                  || tokenValidityItem.ValueAsInt.Value <= 0
@@ -158,7 +158,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 UserInfoBase user = userToImpersonate;
 
                 var validityList = await Store.Store.GetInstance().GetDomainLimitationsAsync(user.OwnerContext_Domain, null, auditMessageCtx);
-                var tokenValidityItem = validityList.FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.TokenValidity);
+                var tokenValidityItem = validityList.FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.TokenMaxLifetime);
                 if (tokenValidityItem is null
                  || String.IsNullOrEmpty(tokenValidityItem.Value)
                  || tokenValidityItem.ValueAsInt.Value <= 0
@@ -415,7 +415,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
 
         public AuthInfo.AuthInfoKeys_Type GetAuthType()
         {
-            return AuthInfo.AuthInfoKeys_Type.USRorPWD;
+            return AuthInfo.AuthInfoKeys_Type.USR_PWD;
         }
 
         public AuthInfo.AuthInfoKeys_Type GetAuthTypeForCheckChangeAfter1stLoginFlag()

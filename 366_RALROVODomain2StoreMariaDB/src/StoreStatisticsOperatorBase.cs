@@ -89,28 +89,28 @@ namespace RALROVO.Domain2.Store.MariaDB
             var message = new RALROVO.StatServer.Shared.Message(Store.StatServerId, Store.StatServerDataSource);
 
             // Requests
-            message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsTotalCountPath, 1, MessageOperation.SUM));
+            message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsTotalCountPath, 1, MessageOperation.INCREMENT));
             // No operation is passed here, so the per-minute entry uses whatever MessageData takes
             // by default.
-            message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsPerMinuteRatePath, 1));
+            message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsPerMinuteRatePath, 1, MessageOperation.RATE));
 
             // Sessions
-            message.MessageData.Add(new MessageData(m_ServerMonitoringSessionsPerMinuteRatePath, m_Transaction, MessageOperation.COUNTDISTINCT));
+            message.MessageData.Add(new MessageData(m_ServerMonitoringSessionsPerMinuteRatePath, m_Transaction, MessageOperation.RATE_UNIQUE));
 
             // The same duration is sent twice, once aggregated as a maximum and once as an
             // average.
             message.MessageData.Add(new MessageData(m_ServerMonitoringMaxRequestTimeRatePath, requestTime, MessageOperation.MAX));
-            message.MessageData.Add(new MessageData(m_ServerMonitoringAverageRequestTimeRatePath, requestTime, MessageOperation.AVERAGE));
+            message.MessageData.Add(new MessageData(m_ServerMonitoringAverageRequestTimeRatePath, requestTime, MessageOperation.RATE_AVERAGE));
 
             // Per-method series reuse the base paths with "_" plus the method name, for example
             // "/mariaDbCall/requestsTotalCount_OpenConnection". No per-method session series is
             // sent.
             if (!string.IsNullOrEmpty(m_MethodName))
             {
-                message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsTotalCountPath + "_" + m_MethodName, 1, MessageOperation.SUM));
-                message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsPerMinuteRatePath + "_" + m_MethodName, 1));
+                message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsTotalCountPath + "_" + m_MethodName, 1, MessageOperation.INCREMENT));
+                message.MessageData.Add(new MessageData(m_ServerMonitoringRequestsPerMinuteRatePath + "_" + m_MethodName, 1, MessageOperation.RATE));
                 message.MessageData.Add(new MessageData(m_ServerMonitoringMaxRequestTimeRatePath + "_" + m_MethodName, requestTime, MessageOperation.MAX));
-                message.MessageData.Add(new MessageData(m_ServerMonitoringAverageRequestTimeRatePath + "_" + m_MethodName, requestTime, MessageOperation.AVERAGE));
+                message.MessageData.Add(new MessageData(m_ServerMonitoringAverageRequestTimeRatePath + "_" + m_MethodName, requestTime, MessageOperation.RATE_AVERAGE));
             }
 
             //extra config -> params (static shared)

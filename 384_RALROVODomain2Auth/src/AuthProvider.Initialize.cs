@@ -24,7 +24,7 @@ namespace RALROVO.Domain2.Auth
                 m_DefaultDomain = new Guid(authConfig.AuthDefaultDomain);
             }
             m_FindDefaultDomainByLogin = authConfig.AuthFindDefaultDomainByLogin;
-            m_DefaultDomainBehaviour = m_FindDefaultDomainByLogin ? DefaultDomainBehaviour.FindDefaultDomainByLogin : DefaultDomainBehaviour.KeepUserDomain;
+            m_DefaultDomainBehaviour = m_FindDefaultDomainByLogin ? DefaultDomainBehaviour.FindDomainByAuthInfo : DefaultDomainBehaviour.UseDefaultDomainByConfig;
 
             m_ResetPwd_Subject = authConfig.AuthResetPwdSubject;
             m_ResetPwd_ContentType = authConfig.AuthResetPwdContentType == "html" ? "html" : "txt";

@@ -69,7 +69,7 @@ namespace RALROVO.Domain2.Auth
                 {
                     throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Cfg: Auth.FindDefaultDomainByLogin has bad value");
                 }
-                m_DefaultDomainBehaviour = m_FindDefaultDomainByLogin ? DefaultDomainBehaviour.FindDefaultDomainByLogin : DefaultDomainBehaviour.KeepUserDomain;
+                m_DefaultDomainBehaviour = m_FindDefaultDomainByLogin ? DefaultDomainBehaviour.FindDomainByAuthInfo : DefaultDomainBehaviour.UseDefaultDomainByConfig;
 
                 m_ResetPwd_Subject = configuration.AppSettings.Settings["Auth.ResetPwd.Subject"].Value;
                 if (string.IsNullOrEmpty(m_ResetPwd_Subject))
@@ -859,7 +859,7 @@ namespace RALROVO.Domain2.Auth
                     throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Domain isn't valid (ValidTo)");
                 }
             }
-            if (user.DomainInfoRole.DomainInfo.State != Shared.DataModel.DomainInfoDetail.DomainInfoDetailKeys_State.Valid)
+            if (user.DomainInfoRole.DomainInfo.State != Shared.DataModel.DomainInfoDetail.DomainInfoDetailKeys_State.OPENED)
             {
                 throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Domain isn't valid (State) " + user.DomainInfoRole.DomainInfo.State.ToString());
             }
@@ -879,7 +879,7 @@ namespace RALROVO.Domain2.Auth
                     throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "User isn't valid (ValidTo)");
                 }
             }
-            if (user.UserInfoBaseData.State != Shared.DataModel.UserInfoBaseData.UserInfoBaseDataKeys_State.Valid)
+            if (user.UserInfoBaseData.State != Shared.DataModel.UserInfoBaseData.UserInfoBaseDataKeys_State.OK)
             {
                 throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "User isn't valid (State) " + user.UserInfoBaseData.State.ToString());
             }
@@ -956,7 +956,7 @@ namespace RALROVO.Domain2.Auth
         {
             //check ExpirationDependency
             var expDep = (from x in (await RALROVO.Domain2.Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(userInfoBase.OwnerContext_Domain, authInfo.Type, transactionName, auditMessageCtx))
-                          where x.Key == Shared.DataModel.AuthTypePolicyInfo.AuthTypePolicyInfoKeys_Key.Weak_ExpirationDependency
+                          where x.Key == Shared.DataModel.AuthTypePolicyInfo.AuthTypePolicyInfoKeys_Key.ExpirationDependency
                           select x).FirstOrDefault();
             // A policy value of -1 or less, or no policy, means the weak auth type depends on
             // nothing. Otherwise the value is parsed as the auth type whose record must exist, be

@@ -81,7 +81,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
             if (string.IsNullOrEmpty(m_ServiceAccountUsername) ||
                 string.IsNullOrEmpty(m_ServiceAccountPassword))
             {
-                throw new DomainException((uint)EnvironmentError.ErrorCode.GeneralError, "Auth.UsrPwd.ServiceAccount: Bad config");
+                throw new DomainException(1000u, "Auth.UsrPwd.ServiceAccount: Bad config");
             }
 
             // Both values are compared with ordinal string equality, so case and surrounding
@@ -102,7 +102,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
                     {
                         Guid = userInfoGuid,
                         ValidTo = DateTime.MaxValue,
-                        State = UserInfoBaseData.UserInfoBaseDataKeys_State.Active,
+                        State = UserInfoBaseData.UserInfoBaseDataKeys_State.OK,
                         Login = ServiceAccount_Login,
                         FullyQualifiedName = ServiceAccount_FullyQualifiedName,
                     },
@@ -121,7 +121,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
                         {
                             ValidFrom = DateTime.MinValue,
                             ValidTo = DateTime.MaxValue,
-                            State = DomainInfoDetail.DomainInfoDetailKeys_State.Active
+                            State = DomainInfoDetail.DomainInfoDetailKeys_State.OPENED
                         }
                     }
                 };
@@ -139,25 +139,25 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
                     new PermissionInfo()
                     {
                         Permission = InternalDs2PermissionDataBase.GetPermission(PermissionDataKeys.PermissionKeys.DS_USERS_RANDOM_IMPERSON),
-                        State = PermissionInfo.PermissionInfoKeys_State.Active,
+                        State = PermissionInfo.PermissionInfoKeys_State.ENABLE,
                         Domain = serviceAccountGuid
                     },
                     new PermissionInfo()
                     {
                         Permission = InternalDs2PermissionDataBase.GetPermission(PermissionDataKeys.PermissionKeys.DS_DATA_USERS_Read),
-                        State = PermissionInfo.PermissionInfoKeys_State.Active,
+                        State = PermissionInfo.PermissionInfoKeys_State.ENABLE,
                         Domain = serviceAccountGuid
                     },
                     new PermissionInfo()
                     {
                         Permission = InternalDs2PermissionDataBase.GetPermission(PermissionDataKeys.PermissionKeys.DS_DATA_USERS_Write),
-                        State = PermissionInfo.PermissionInfoKeys_State.Active,
+                        State = PermissionInfo.PermissionInfoKeys_State.ENABLE,
                         Domain = serviceAccountGuid
                     },
                     new PermissionInfo()
                     {
                         Permission = InternalDs2PermissionDataBase.GetPermission(PermissionDataKeys.PermissionKeys.DS_DATA_ITEMS_Read),
-                        State = PermissionInfo.PermissionInfoKeys_State.Active,
+                        State = PermissionInfo.PermissionInfoKeys_State.ENABLE,
                         Domain = serviceAccountGuid
                     }
                 };
@@ -172,7 +172,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
             {
                 // A wrong login and a wrong password both throw this one message, so the caller
                 // cannot tell which part failed.
-                throw new DomainException((uint)EnvironmentError.ErrorCode.GeneralError, "Auth.UsrPwd.ServiceAccount: Bad password");
+                throw new DomainException(1000u, "Auth.UsrPwd.ServiceAccount: Bad password");
             }
         }
 
@@ -234,7 +234,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.ServiceAccount
         public AuthInfo.AuthInfoKeys_Type GetAuthType()
         {
             // The shared auth type id is cast to the enum that the interface expects.
-            return (AuthInfo.AuthInfoKeys_Type)AuthType_IDs.UsrPwd_ServiceAccount;
+            return AuthInfo.AuthInfoKeys_Type.USR_PWD_SERVICE_ACCOUNT;
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace RALROVO.Domain2.Engine {
                 // stays null, and SendRatingMessage checks the same flag before using it.
                 if (this.m_StatServerEnabled) {
                     IPEndPoint serverEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
-                    this.m_StatServerClient = new StatServerClient(serverEndPoint, maximumMessageSize, ProtocolVersion.ProtocolVersion4, this.m_LoggerFactory, this.m_EngineConfig.ServerMonitoringSocketSendTimeoutMs);
+                    this.m_StatServerClient = new StatServerClient(serverEndPoint, maximumMessageSize, ProtocolVersion.VERSION_FOUR, this.m_LoggerFactory, this.m_EngineConfig.ServerMonitoringSocketSendTimeoutMs);
                 }
 
                 // Context data is left null, so the null checks in RateIt and RatePassiveData skip
@@ -98,38 +98,38 @@ namespace RALROVO.Domain2.Engine {
                     // Each metric is sent in two forms: Accumulate for a running total and Count
                     // for a per-minute rate. Both must be kept, because the stats server handles
                     // the two paths differently.
-                    message.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath, 1, MessageOperation.Accumulate));
-                    message.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1, MessageOperation.Count));
-                    message.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath, requestMessageLength, MessageOperation.Accumulate));
-                    message.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath, requestMessageLength, MessageOperation.Count));
-                    message.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath, responseMessageLength, MessageOperation.Accumulate));
-                    message.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath, responseMessageLength, MessageOperation.Count));
-                    message.MessageData.Add(new MessageData(ServerMonitoringConcurrentRequestsMaxPerMinutePath, concurrentRequests, MessageOperation.Max));
-                    message.MessageData.Add(new MessageData(ServerMonitoringConcurrentRequestsAvgPerMinutePath, concurrentRequests, MessageOperation.Average));
+                    message.MessageData.Add(new MessageData(ServerMonitoringRequestsTotalCountPath, 1, MessageOperation.INCREMENT));
+                    message.MessageData.Add(new MessageData(ServerMonitoringRequestsPerMinuteRatePath, 1, MessageOperation.RATE));
+                    message.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath, requestMessageLength, MessageOperation.INCREMENT));
+                    message.MessageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath, requestMessageLength, MessageOperation.RATE));
+                    message.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath, responseMessageLength, MessageOperation.INCREMENT));
+                    message.MessageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath, responseMessageLength, MessageOperation.RATE));
+                    message.MessageData.Add(new MessageData(ServerMonitoringConcurrentRequestsMaxPerMinutePath, concurrentRequests, MessageOperation.RATE_MAX));
+                    message.MessageData.Add(new MessageData(ServerMonitoringConcurrentRequestsAvgPerMinutePath, concurrentRequests, MessageOperation.RATE_AVERAGE));
                     if (clientKeyPresent) {
                         // The unique-session rate counts distinct client keys, so it is left out
                         // when the caller has no key. Otherwise a placeholder key would be counted
                         // as one more session.
-                        message.MessageData.Add(new MessageData(ServerMonitoringSessionsPerMinuteRatePath, clientKey, MessageOperation.AccumulateUnique));
+                        message.MessageData.Add(new MessageData(ServerMonitoringSessionsPerMinuteRatePath, clientKey, MessageOperation.RATE_UNIQUE));
                     }
 
-                    message.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath, messageDuration, MessageOperation.Max));
-                    message.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath, messageDuration, MessageOperation.Average));
+                    message.MessageData.Add(new MessageData(ServerMonitoringMaxRequestTimeRatePath, messageDuration, MessageOperation.RATE_MAX));
+                    message.MessageData.Add(new MessageData(ServerMonitoringAverageRequestTimeRatePath, messageDuration, MessageOperation.RATE_AVERAGE));
 
                     // Per-method copies use the base path plus "_" plus the method name, for
                     // example "/apiCall/requestsTotalCount_GetIsChange". An empty name adds only
                     // the global metrics. The concurrency and session metrics have no per-method
                     // copy.
                     if (!string.IsNullOrEmpty(apiMethodName)) {
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringRequestsTotalCountPath}_{apiMethodName}", 1, MessageOperation.Accumulate));
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringRequestsPerMinuteRatePath}_{apiMethodName}", 1, MessageOperation.Count));
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesReceivedTotalCountPath}_{apiMethodName}", requestMessageLength, MessageOperation.Accumulate));
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesReceivedPerMinuteRatePath}_{apiMethodName}", requestMessageLength, MessageOperation.Count));
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesTransmittedTotalCountPath}_{apiMethodName}", responseMessageLength, MessageOperation.Accumulate));
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesTransmittedPerMinuteRatePath}_{apiMethodName}", responseMessageLength, MessageOperation.Count));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringRequestsTotalCountPath}_{apiMethodName}", 1, MessageOperation.INCREMENT));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringRequestsPerMinuteRatePath}_{apiMethodName}", 1, MessageOperation.RATE));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesReceivedTotalCountPath}_{apiMethodName}", requestMessageLength, MessageOperation.INCREMENT));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesReceivedPerMinuteRatePath}_{apiMethodName}", requestMessageLength, MessageOperation.RATE));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesTransmittedTotalCountPath}_{apiMethodName}", responseMessageLength, MessageOperation.INCREMENT));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringBytesTransmittedPerMinuteRatePath}_{apiMethodName}", responseMessageLength, MessageOperation.RATE));
 
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringMaxRequestTimeRatePath}_{apiMethodName}", messageDuration, MessageOperation.Max));
-                        message.MessageData.Add(new MessageData($"{ServerMonitoringAverageRequestTimeRatePath}_{apiMethodName}", messageDuration, MessageOperation.Average));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringMaxRequestTimeRatePath}_{apiMethodName}", messageDuration, MessageOperation.RATE_MAX));
+                        message.MessageData.Add(new MessageData($"{ServerMonitoringAverageRequestTimeRatePath}_{apiMethodName}", messageDuration, MessageOperation.RATE_AVERAGE));
                     }
 
                     if (this.m_ContextData != null) {
@@ -164,16 +164,16 @@ namespace RALROVO.Domain2.Engine {
                     Message message = new Message(this.m_StatServerId, DataSourceName);
                     // Gauges use Replace, so each tick overwrites the stored value and does not
                     // add to it.
-                    message.MessageData.Add(new MessageData(ServerMonitoringTokenPrincipalCountPath, Store.GetInstance().GetAllTokensCount(), MessageOperation.Replace));
-                    message.MessageData.Add(new MessageData(ServerMonitoringUniquePrincipalCountPath, Store.GetInstance().GetAllUsersWithTokensCount(), MessageOperation.Replace));
-                    message.MessageData.Add(new MessageData(ServerMonitoringProcessPhysicalMemoryUsedPath, Environment.WorkingSet, MessageOperation.Replace));
+                    message.MessageData.Add(new MessageData(ServerMonitoringTokenPrincipalCountPath, Store.GetInstance().GetAllTokensCount(), MessageOperation.SET_ACTUAL));
+                    message.MessageData.Add(new MessageData(ServerMonitoringUniquePrincipalCountPath, Store.GetInstance().GetAllUsersWithTokensCount(), MessageOperation.SET_ACTUAL));
+                    message.MessageData.Add(new MessageData(ServerMonitoringProcessPhysicalMemoryUsedPath, Environment.WorkingSet, MessageOperation.SET_ACTUAL));
 
                     // The tuple is read in order as domains, users and groups; Item1 to Item3 must
                     // keep that order to match the paths below.
-                    var stats = await Store.GetInstance().GetStatisticsInfoAsync();
-                    message.MessageData.Add(new MessageData(ServerMonitoringDomainsCountPath, stats.Item1, MessageOperation.Replace));
-                    message.MessageData.Add(new MessageData(ServerMonitoringUsersCountPath, stats.Item2, MessageOperation.Replace));
-                    message.MessageData.Add(new MessageData(ServerMonitoringGroupsCountPath, stats.Item3, MessageOperation.Replace));
+                    var stats = await Store.GetInstance().GetStatisticsInfoAsync(null, null, null);
+                    message.MessageData.Add(new MessageData(ServerMonitoringDomainsCountPath, stats.Item1, MessageOperation.SET_ACTUAL));
+                    message.MessageData.Add(new MessageData(ServerMonitoringUsersCountPath, stats.Item2, MessageOperation.SET_ACTUAL));
+                    message.MessageData.Add(new MessageData(ServerMonitoringGroupsCountPath, stats.Item3, MessageOperation.SET_ACTUAL));
 
                     if (this.m_ContextData != null) {
                         message.ContextData.AddRange(this.m_ContextData);

@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			string chipNumHash = GetChipCodeHashForCache(chipNumber);
 			// Entries live for m_CacheElementValidity. checkValidityInTryGet makes an expired
 			// entry a miss when it is read.
-			m_ChipNumHashCache.SetItem(chipNumHash, userGuid, m_CacheElementValidity, checkValidityInTryGet: true);
+			m_ChipNumHashCache.SetItem(chipNumHash, userGuid, m_CacheElementValidity, true);
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
             UserInfoBase user = authInternalResult.Item1;
 
 			// Token into token table with authtime token duration
-			DomainLimitation domLimit = (await Store.Store.GetInstance().GetDomainLimitationsAsync(user.OwnerContext_Domain, null, auditMessageCtx)).FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.AuthTime);
+			DomainLimitation domLimit = (await Store.Store.GetInstance().GetDomainLimitationsAsync(user.OwnerContext_Domain, null, auditMessageCtx)).FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.TokenMaxLifetime);
 
             // Token creation needs a positive AuthTime, in minutes, in the user's domain policy.
             // ValueAsInt.Value is read only after Value is known to be non-empty.
@@ -265,7 +265,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
                 // not touched. The store is therefore written at most about once per half period,
                 // not on every request.
                 if (token.ValidToUtc < DateTime.UtcNow.Add(new TimeSpan(0, tkValiditity / 2, 0))) // if less than half of tk life val. remains -> extends
-                    await Store.Store.GetInstance().UpdateTokenInfoAsync(tokenCode: token.Token, validToUtc: DateTime.UtcNow.Add(new TimeSpan(0, tkValiditity / 2, 0)), filterTransactionName: null, updateFields: new List<TokenInfo.TokenInfoKeys>() { TokenInfo.TokenInfoKeys.ValidTo }, transactionName: null, auditMessageCtx: auditMessageCtx, doLocking: true);
+                    await Store.Store.GetInstance().UpdateTokenInfoAsync(token: token.Token, validToUtc: DateTime.UtcNow.Add(new TimeSpan(0, tkValiditity / 2, 0)), customData: null, keysToUpdate: new List<TokenInfo.TokenInfoKeys>() { TokenInfo.TokenInfoKeys.ValidToUtc }, transactionName: null, auditMessageCtx: auditMessageCtx);
             }
             return true;
 		}
@@ -314,7 +314,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 				if (user.DomainInfoRole != null && user.DomainInfoRole.DomainInfo != null && !string.IsNullOrEmpty(user.DomainInfoRole.DomainInfo.DomainName))
 					authData.Domain = user.DomainInfoRole.DomainInfo.DomainName;
 				else
-					authData.Domain = (await Store.Store.GetInstance().GetDomainInfoDetailAsync(user.OwnerContext_Domain, transactionName: transactionName, auditMessageCtx: auditMessageCtx))[0].DomainName;
+					authData.Domain = (await Store.Store.GetInstance().GetDomainInfoDetailAsync(user.OwnerContext_Domain, null, null, null, null, transactionName, auditMessageCtx))[0].DomainName;
 			}
 
 			// authenticate with old auth data to check if the data are right
@@ -352,7 +352,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 				// The current record is copied to history before it is overwritten. Both steps
 				// share one transaction, so they succeed or fail together.
 				await Store.Store.GetInstance().CopyUserAuthInfoToHistoryAsync(userGuid: user.Guid.Value, authInfo: authInfo, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-				await Store.Store.GetInstance().UpdateUserAuthInfoAsync(userGuid: user.Guid.Value, authInfo: authInfo, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+				await Store.Store.GetInstance().UpdateUserAuthInfoAsync(userGuid: user.Guid.Value, authInfo: authInfo, keysToUpdate: null, updateAuthData: true, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 
 				if (!isTransactionSet)
 				{
@@ -402,7 +402,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			try
 			{
 				await Store.Store.GetInstance().CopyUserAuthInfoToHistoryAsync(userGuid: user.Guid.Value, authInfo: authInfo, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-				await Store.Store.GetInstance().UpdateUserAuthInfoAsync(userGuid: user.Guid.Value, authInfo: authInfo, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+				await Store.Store.GetInstance().UpdateUserAuthInfoAsync(userGuid: user.Guid.Value, authInfo: authInfo, keysToUpdate: null, updateAuthData: true, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 
 				if (!isTransactionSet)
 				{
@@ -428,7 +428,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 		/// <returns>AuthType</returns>
 		public AuthInfo.AuthInfoKeys_Type GetAuthType()
 		{
-			return AuthInfo.AuthInfoKeys_Type.RfidSimple;
+			return AuthInfo.AuthInfoKeys_Type.RFID_SIMPLE;
 		}
 		
 		/// <summary>
@@ -542,7 +542,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			{
   				// Policy checks and the domain lookup need a full user. Exactly one match is
   				// required.
-  				List<UserInfoBase> users = await Store.Store.GetInstance().GetUserInfoBaseAsync(loginGuid: null, userGuid: user.Guid.Value, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+  				List<UserInfoBase> users = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, user.Guid.Value, null, null, null, null, true, true, true, true, transactionName, auditMessageCtx);
 
 				if (users.Count == 1)
 				{
@@ -555,7 +555,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			// check user domain policy
 			List<AuthTypePolicyInfo> policy = await Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(user.OwnerContext_Domain, GetAuthType(), transactionName, auditMessageCtx);
             // The policy check receives the pepper together with the plaintext chip.
-            await policy.CheckChipCodePolicy(chipCode: authData.ChipNumber, pepper: m_Pepper, user: user, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+            await policy.CheckChipCodePolicy(chipNum: authData.ChipNumber, pepper: m_Pepper, user: user, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 
             // A fresh random salt per credential gives the same chip number different stored
             // hashes across credentials.
@@ -575,7 +575,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			authInfo.ChangeAfter1stLogin = false;
 
 			// check that there is no same hash of chipNumber
-			List<AuthInfo> authInfos = await Store.Store.GetInstance().GetUserAuthInfoAsync(user: null, authType: GetAuthType(), authInfoGuid: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+			List<AuthInfo> authInfos = await Store.Store.GetInstance().GetUserAuthInfoAsync(user: null, type: GetAuthType(), domainGuid: null, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 			foreach (AuthInfo authInfoEx in authInfos)
 			{
 				if (CompareHash(authInfoEx.GetChipNumHash(), authInfo.GetChipNumHash()))
@@ -602,14 +602,15 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 			if (loginGuid != null)
             {
 				user = (await Store.Store.GetInstance().GetUserInfoBaseAsync(
-					loginGuid: null,
-					userGuid: loginGuid,
-					isReturnAddresses: true,
-					isReturnPhones: true,
-					isReturnRoles: true,
-					isReturnSecGroups: true,
-					transactionName: transactionName,
-					auditMessageCtx: auditMessageCtx))[0];
+					null,
+					loginGuid,
+					null, null, null, null,
+					true,
+					true,
+					true,
+					true,
+					transactionName,
+					auditMessageCtx))[0];
 			}
 			else
 			{
@@ -625,7 +626,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 				{
 					Dictionary<string, string> filter = new Dictionary<string, string>();
 					filter.Add("DomainInfoDetail." + DomainInfoDetail.DomainInfoDetailKeys.DomainName.ToString(), DataModelHelpers.MakeEscapedStringForFilter(authData.Domain));
-					List<DomainInfoDetail> dids = await Store.Store.GetInstance().GetDomainInfoDetailAsync(loginGuid: null, filter: filter, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+					List<DomainInfoDetail> dids = await Store.Store.GetInstance().GetDomainInfoDetailAsync(null, filter, null, null, null, transactionName, auditMessageCtx);
 					// There should be a specific (valid) domain name/id stored in object authData["domain"]
 					if (dids == null || dids.Count != 1)
 						throw new DomainException(1000u, "Auth.RfidSimple: True domain not found");
@@ -633,7 +634,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 				}
 
 				// NORMAL auth - one authInfo is found
-				List<AuthInfo> authInfosOfCorrectDomain = await Store.Store.GetInstance().GetUserAuthInfoAsync(user: null, authType: GetAuthType(), authInfoGuid: domainInfo.Guid, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+				List<AuthInfo> authInfosOfCorrectDomain = await Store.Store.GetInstance().GetUserAuthInfoAsync(user: null, type: GetAuthType(), domainGuid: domainInfo.Guid, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
 				foreach (AuthInfo auth in authInfosOfCorrectDomain)
 				{
 					// Each candidate is hashed with its own salt and its stored algorithm, so the
@@ -645,7 +646,7 @@ namespace RALROVO.Domain2.Auth.RfidSimple
 						if (auth.ValidTo <= DateTime.UtcNow)
 							throw new DomainException(DomainExceptionType.USR_NO_RIGHT, "Auth.RfidSimple: Chip number expire");
 
-						user = (await Store.Store.GetInstance().GetUserInfoBaseAsync(loginGuid: null, userGuid: auth.OwnerContext_User, isReturnAddresses: true, isReturnPhones: true, isReturnRoles: true, isReturnSecGroups: true, transactionName: transactionName, auditMessageCtx: auditMessageCtx))[0];
+						user = (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, auth.OwnerContext_User, null, null, null, null, true, true, true, true, transactionName, auditMessageCtx))[0];
 
 						isChangeAfter1stLogin = auth.ChangeAfter1stLogin == true;
 

@@ -11,8 +11,15 @@ namespace RALROVO.Domain2.Shared.Api {
     /// </summary>
     public enum DefaultDomainBehaviour {
         UseDefaultDomainByConfig = 0,
-        FindDomainByAuthInfo = 1
+        FindDomainByAuthInfo = 1,
+        // issue 29: behaviours the auth modules (338, 349, 429) test for, which the setting Auth.FindDefaultDomainByLogin
+        // never selects (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
+        FailIfDomainNotIdentified = 2,
+        NoDomainWillNotFlyAndCheckUsers = 3,
+        YesDomainWillBeFoundSearchUsersForLogin = 4,
+        VerifyHint = 5,
     }
+
 
     /// <summary>
     /// Contract for a pluggable login module. Initialize takes the auth and cache settings and is

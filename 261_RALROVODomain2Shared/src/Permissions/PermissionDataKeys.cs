@@ -235,6 +235,20 @@ namespace RALROVO.Domain2.Shared.Permissions
             // Devices
             User_CanManageDevicesSelf,
             User_CanManageDevicesNotSelf,
+            // issue 29: keys the ASP.NET Core generation names with no permission here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no table row and no GUID, so GetPermission finds none and they grant nothing
+            DS_USERS_RANDOM_IMPERSON,
+            DS_DATA_USERS_Read,
+            DS_DATA_USERS_Write,
+            DS_DATA_ITEMS_Read,
+            SpecialRes_HasAdministrativeAccess,
+            Domain_AUTH_UserAccess,
+            Domain_AUTH_GroupAccess,
+            Domain_AUTH_EmployeesAccess,
+            Domain_AUTH_ExclRes,
+            Domain_DOMA_ExclRes,
+            Domain_PERM_ApplicationAccess,
+            Domain_PERM_ExclRes,
+            Domain_STATSSRV_ExclRes,
         }; // PermissionKeys
 
         /// <summary>

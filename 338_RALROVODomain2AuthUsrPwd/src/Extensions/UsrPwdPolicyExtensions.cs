@@ -15,7 +15,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
         public static int GetPwdValidity(this List<AuthTypePolicyInfo> policy)
         {
             // A stored 0 means no limit is set and falls back to MAX_PWD_VALIDITY.
-            var dflt = GetPpolicyKey(policy, AuthTypePolicyInfoKeys_Key.PwdValidityOfMinues);
+            var dflt = GetPpolicyKey(policy, AuthTypePolicyInfoKeys_Key.Period);
             if (dflt == 0)
                 return Constants.UsrPwdConstants.MAX_PWD_VALIDITY;
             else
@@ -41,7 +41,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
 
             // Every policy key read here must be present with a value, or GetPpolicyKey throws a
             // system error.
-            min = GetPpolicyKey(policy, AuthTypePolicyInfoKeys_Key.MinLength);
+            min = GetPpolicyKey(policy, AuthTypePolicyInfoKeys_Key.Length);
 
             if (pwd.Length < min)
                 throw new DomainException((uint)Constants.UsrPwdConstants.PWD_NOT_MEET_POLICY_Length, "Password length is too small");
@@ -49,7 +49,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
             var repetition = GetPpolicyKey(policy, AuthTypePolicyInfoKeys_Key.Repetition);
 
             var dx = await Store.Store.GetInstance().GetUserAuthHistoryInfoAsync(user, transactionName, auditMessageCtx);
-            var oldAuths = dx.Where(x => x.Type == AuthInfo.AuthInfoKeys_Type.UsrPwd).OrderBy(x => x.ValidFrom).ToList();
+            var oldAuths = dx.Where(x => x.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD).OrderBy(x => x.ValidFrom).ToList();
 
             // Keeps at most `repetition` history entries, or 20 when it is 0. Example: 23 entries
             // with repetition 5 deletes the 18 oldest.
@@ -96,7 +96,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.Extensions
             {
                 // Compares against the current password records as well as the trimmed history,
                 // hashing the candidate with each record's own salt and algorithm.
-                var authInfos = await Store.Store.GetInstance().GetUserAuthInfoAsync(user, AuthInfo.AuthInfoKeys_Type.UsrPwd, null, transactionName, auditMessageCtx);
+                var authInfos = await Store.Store.GetInstance().GetUserAuthInfoAsync(user, AuthInfo.AuthInfoKeys_Type.USR_PWD, null, transactionName, auditMessageCtx);
                 if (authInfos != null)
                 {
                     foreach (var authInfo in authInfos)
