@@ -31,11 +31,11 @@ namespace RALROVO.Domain2.Store.MariaDB
                 // calls never end up sharing one.
                 transactionName = "UpdateGroupInfoAsync_" + Guid.NewGuid().ToString();
                 StartTransaction(
-                    callerName: transactionName,
-                    ignoreOwnerLessTimeout: false);
+                    transactionName,
+                    isReadOnlyTransaction: false);
             }
 
-            using (new StoreStatisticsOperator_BothCallTogether(transactionName: transactionName, callerName: "UpdateGroupInfo", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator_BothCallTogether(transaction: transactionName, methodName: "UpdateGroupInfo", auditMessageCtx: auditMessageCtx))
             {
                 Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.UpdateGroupInfo");
 
@@ -56,7 +56,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         var updateStringWithParams = groupInfo.GroupDetail.GetUpdateBaseString(
                             tableName: "t_group",
                             keysToUpdate: keysToUpdate,
-                            keysToCheckForNull: GroupDetailKeys.Guid
+                            primaryKey: GroupDetailKeys.Guid
                         );
 
                         using (var cmd = new MySqlCommand(updateStringWithParams.Item1, conn, tran))
@@ -74,7 +74,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                         // The t_group cache is registered with this transaction only after its row
                         // write has succeeded.
-                        m_Table_TGroup.RegisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                        m_Table_TGroup.RegisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
                     }
 
                     // Update Table_TGroupPermissionDiff - delete all for group signle permission domain, and insert new
@@ -125,7 +125,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             }
                         }
 
-                        m_Table_TGroupPermissionsDiff.RegisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                        m_Table_TGroupPermissionsDiff.RegisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
                     }
 
                     // Update Table_TDomainGroupRole
@@ -156,7 +156,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 }
                             }
 
-                            m_Table_TDomainGroupRole.RegisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                            m_Table_TDomainGroupRole.RegisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
                         }
                     }
 
@@ -174,7 +174,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         // Rollback runs only for an owned transaction, with data events emitted.
                         // In a caller's transaction, the caller decides.
-                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, emitDataEvents: true);
+                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, unregisterTransactionFromTableModels: true);
                     }
 
                     throw ex;
@@ -184,11 +184,11 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // rollback transaction
                     if (!isTransactionSet)
                     {
-                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, emitDataEvents: true);
+                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, unregisterTransactionFromTableModels: true);
                     }
 
                     // Database errors are wrapped so callers only need to handle DomainException.
-                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerExc: ex);
                 }
                 finally
                 {
@@ -214,7 +214,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlConnection conn = null;
             MySqlTransaction tran = null;
 
-            using (new StoreStatisticsOperator_BothCallTogether(transactionName: transactionName, callerName: "UpdateGroupInfoLastUpdateAsync", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator_BothCallTogether(transaction: transactionName, methodName: "UpdateGroupInfoLastUpdateAsync", auditMessageCtx: auditMessageCtx))
             {
                 Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.UpdateGroupInfoLastUpdateAsync");
 
@@ -237,9 +237,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                         {
                             // lastUpdater Id for internal TPersonInfos refereced to TUser Id field property
                             var lastUpdaterDb = await m_Table_TUser.GetData_TryGetTransaction(
-                                transactionName: transactionName,
+                                transaction: transactionName,
                                 auditMessageCtx: auditMessageCtx,
-                                predicate: x => x.Guid == lastUpdater
+                                filter: x => x.Guid == lastUpdater
                             ).ConfigureAwait(false);
 
                             // The updater must appear exactly once in the user cache, because its
@@ -249,26 +249,26 @@ namespace RALROVO.Domain2.Store.MariaDB
                             {
                                 // Update cached version state
                                 await m_Table_TGroup.UpdatePublicStateData(
-                                    predicate: x => x.Guid == groupId,
-                                    action: (x) =>
+                                    filter: x => x.Guid == groupId,
+                                    updaterInLock: (x) =>
                                     {
                                         x.LastUpdate = lastUpdate;
                                         x.LastUpdater = lastUpdater;
                                         x.LastUpdaterId = lastUpdaterDb[0].Id;
                                     },
-                                    transactionName: transactionName,
+                                    transaction: transactionName,
                                     auditMessageCtx: auditMessageCtx);
 
                                 // The view cache carries only the Guid-based updater fields, so no
                                 // Id is copied here.
                                 await m_Table_VGroup.UpdatePublicStateData(
-                                    predicate: x => x.Guid == groupId,
-                                    action: (x) =>
+                                    filter: x => x.Guid == groupId,
+                                    updaterInLock: (x) =>
                                     {
                                         x.LastUpdate = lastUpdate;
                                         x.LastUpdater = lastUpdater;
                                     },
-                                    transactionName: transactionName,
+                                    transaction: transactionName,
                                     auditMessageCtx: auditMessageCtx);
                             } 
                             else
@@ -285,7 +285,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex) // other base exception
                 {
-                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerExc: ex);
                 }
                 finally
                 {
@@ -313,7 +313,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlConnection conn = null;
             MySqlTransaction tran = null;
 
-            using (new StoreStatisticsOperator_BothCallTogether(transactionName: transactionName, callerName: "ChangeGroupDomainRole", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator_BothCallTogether(transaction: transactionName, methodName: "ChangeGroupDomainRole", auditMessageCtx: auditMessageCtx))
             {
                 Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.ChangeGroupDomainRole");
 
@@ -346,7 +346,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                         // Inside a transaction, the role cache is registered with it; otherwise a
                         // data refresh is enforced.
-                        m_Table_TDomainGroupRole.RegisterTransactionOrEnforceDataRefresh(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                        m_Table_TDomainGroupRole.RegisterTransactionOrEnforceDataRefresh(transaction: transactionName, auditMessageCtx: auditMessageCtx);
                     }
                 }
                 catch (DomainException ex)
@@ -356,7 +356,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex) // other base exception
                 {
-                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerExc: ex);
                 }
                 finally
                 {
@@ -384,11 +384,11 @@ namespace RALROVO.Domain2.Store.MariaDB
             {
                 transactionName = "InsertGroupAsync" + Guid.NewGuid().ToString();
                 StartTransaction(
-                    callerName: transactionName,
-                    ignoreOwnerLessTimeout: false);
+                    transactionName,
+                    isReadOnlyTransaction: false);
             }
 
-            using (new StoreStatisticsOperator_BothCallTogether(transactionName: transactionName, callerName: "InsertGroup", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator_BothCallTogether(transaction: transactionName, methodName: "InsertGroup", auditMessageCtx: auditMessageCtx))
             {
                 Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.InsertGroup");
 
@@ -420,8 +420,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     var insertStringWithParams = groupInfo.GroupDetail.GetInsertBaseString(
                         tableName: "t_group",
                         keysToInsert: null,
-                        keysToCheckForNull: new List<GroupDetailKeys>() { GroupDetailKeys.Name },
-                        customKeysAndValues: new List<KeyValuePair<string, object>>() { new KeyValuePair<string, object>("Domain", domainGuid.Value.ToByteArray()) }
+                        customValues: new List<KeyValuePair<string, object>>() { new KeyValuePair<string, object>("Domain", domainGuid.Value.ToByteArray()) }
                     );
 
                     // create connection and transaction object
@@ -441,7 +440,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
 
                     // The group row must exist before the role row, which references its Guid.
-                    m_Table_TGroup.RegisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                    m_Table_TGroup.RegisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
 
                     // insert into t_domain_group_role
                     using (var cmd = new MySqlCommand(@"insert into t_domain_group_role (Domain, `Group`, Role) values (@Domain, @Group, @Role)", conn, tran))
@@ -458,7 +457,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                     // Both caches are now registered, so both are unregistered below if an owned
                     // insert fails.
-                    m_Table_TDomainGroupRole.RegisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                    m_Table_TDomainGroupRole.RegisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
 
                     // commit transaction
                     if (!isTransactionSet)
@@ -477,9 +476,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         // Before rollback, the two caches are taken off the transaction, and the
                         // rollback emits no data events.
-                        m_Table_TGroup.UnregisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-                        m_Table_TDomainGroupRole.UnregisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, emitDataEvents: false);
+                        m_Table_TGroup.UnregisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
+                        m_Table_TDomainGroupRole.UnregisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
+                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, unregisterTransactionFromTableModels: false);
                     }
 
                     throw ex;
@@ -489,14 +488,14 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // rollback transaction
                     if (!isTransactionSet)
                     {
-                        m_Table_TGroup.UnregisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-                        m_Table_TDomainGroupRole.UnregisterTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
-                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, emitDataEvents: false);
+                        m_Table_TGroup.UnregisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
+                        m_Table_TDomainGroupRole.UnregisterTransaction(transaction: transactionName, auditMessageCtx: auditMessageCtx);
+                        RollbackTransaction(transactionName: transactionName, auditMessageCtx: auditMessageCtx, unregisterTransactionFromTableModels: false);
                     }
 
                     // The same cache unregistration and rollback apply when the failure comes from
                     // the database.
-                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerExc: ex);
                 }
                 finally
                 {
@@ -515,7 +514,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlConnection conn = null;
             MySqlTransaction tran = null;
 
-            using (new StoreStatisticsOperator_BothCallTogether(transactionName: transactionName, callerName: "AssignGroupToGroup", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator_BothCallTogether(transaction: transactionName, methodName: "AssignGroupToGroup", auditMessageCtx: auditMessageCtx))
             {
                 Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.AssignGroupToGroup");
 
@@ -545,28 +544,28 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // Group Ids are looked up through the transaction-aware cache, so groups
                     // inserted earlier in the same transaction can be found.
                     var childGroupDbObj = (await m_Table_TGroup.GetData_TryGetTransaction(
-                                transactionName: transactionName,
+                                transaction: transactionName,
                                 auditMessageCtx: auditMessageCtx,
-                                predicate: x => x.Guid == group)).FirstOrDefault();
+                                filter: x => x.Guid == group)).FirstOrDefault();
 
                     var parentGroupDbObj = (await m_Table_TGroup.GetData_TryGetTransaction(
-                                transactionName: transactionName,
+                                transaction: transactionName,
                                 auditMessageCtx: auditMessageCtx,
-                                predicate: x => x.Guid == parentGroup)).FirstOrDefault();
+                                filter: x => x.Guid == parentGroup)).FirstOrDefault();
 
                     // If either group is missing from the cache, the relation is not inserted
                     // there with partial Ids. Instead, the relation cache is registered with the
                     // transaction or forced to refresh.
                     if (childGroupDbObj == null || parentGroupDbObj == null)
                     {
-                        m_Table_TGroupGroup.RegisterTransactionOrEnforceDataRefresh(transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+                        m_Table_TGroupGroup.RegisterTransactionOrEnforceDataRefresh(transaction: transactionName, auditMessageCtx: auditMessageCtx);
                     }
                     else
                     {
                         // The cached relation carries both Guids and numeric Ids, which is why
                         // both group lookups must succeed first.
                         await m_Table_TGroupGroup.InsertPublicStateData(
-                            atomicData: new TableData_TGroupGroup()
+                            recordToInsert: new TableData_TGroupGroup()
                             {
                                 GroupChild = childGroupDbObj.Guid,
                                 GroupChildId = childGroupDbObj.Id,
@@ -576,7 +575,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                                 RelationCreated = utcNow,
                             },
-                            transactionName: transactionName,
+                            transaction: transactionName,
                             auditMessageCtx: auditMessageCtx);
                     }
                 }
@@ -587,7 +586,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 catch (MySqlException ex) // other base exception
                 {
-                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerException: ex);
+                    throw new DomainException(DomainExceptionType.STORE_ERROR, innerExc: ex);
                 }
                 finally
                 {

@@ -32,7 +32,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "AddUserToDomain", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.AddUserToDomain");
                 try
                 {
@@ -98,7 +98,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteUser", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.DeleteUser");
                 try
                 {
@@ -222,7 +222,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteUserAuthInfo", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.DeleteUserAuthInfo");
                 try
                 {
@@ -269,7 +269,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteUserAuthHistoryInfo", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.DeleteUserAuthHistoryInfo");
                 try
                 {
@@ -314,7 +314,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "RemoveUserFromGroup", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.RemoveUserFromGroup");
                 try
                 {
@@ -360,7 +360,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteUserMetadata", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.DeleteUserMetadata");
                 try
                 {
@@ -408,7 +408,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "ClearUserDiffPermissions", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.ClearUserDiffPermissions");
                 try
                 {
@@ -461,7 +461,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "RemoveUserFromDomain", auditMessageCtx))
             {
-                ulong? diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
+                string diagnosticId = auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId;
                 TimePerformanceVer2.GetInstance.Start(diagnosticId, "StoreMariaDB.RemoveUserFromDomain");
                 try
                 {

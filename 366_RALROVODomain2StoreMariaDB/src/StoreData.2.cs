@@ -118,7 +118,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // encoding used for t_device.Guid above. The two OwnerContext keys passed here
                     // refer to these explicit values.
                     var cmdData = deviceInfo.GetInsertBaseString("t_user_device", null,
-                        new List<DeviceInfoKeys>(new DeviceInfoKeys[] { DeviceInfoKeys.OwnerContext_User, DeviceInfoKeys.OwnerContext_Device }),
+                        new List<DeviceInfoKeys>(),
                         null,
                         new List<KeyValuePair<string, object>>() { new KeyValuePair<string, object>("User", deviceInfo.OwnerContext_User.ToByteArray()), new KeyValuePair<string, object>("Device", deviceInfo.Guid.Value.ToByteArray()) });
                     using (MySqlCommand cmd = new MySqlCommand(cmdData.Item1, conn, tran))

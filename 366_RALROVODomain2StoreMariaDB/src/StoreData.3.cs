@@ -85,7 +85,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         {
           // The statement is built before a connection is taken. If building it throws, no
           // connection has been opened yet.
-          var updateCommandBaseResult = domainInfoDetail.GetUpdateBaseString("t_domain", keysToUpdate);
+          var updateCommandBaseResult = domainInfoDetail.GetUpdateBaseString("t_domain", keysToUpdate, DomainInfoDetail.DomainInfoDetailKeys.Guid);
           // This is read before GetConn so the finally block knows whether the connection belongs
           // to this call. If anything throws earlier, conn is still null and nothing is closed.
           isTransactionSet = IsTransactionSet(transactionName);
@@ -148,7 +148,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         {
           // Only the columns listed in keysToUpdate are set. How the row is matched is decided by
           // GetUpdateBaseString.
-          var updateCommandBaseResult = contactInfo.GetUpdateBaseString("t_domain_contact", keysToUpdate);
+          var updateCommandBaseResult = contactInfo.GetUpdateBaseString("t_domain_contact", keysToUpdate, ContactInfo.ContactInfoKeys.Guid);
           isTransactionSet = IsTransactionSet(transactionName);
 
           {
@@ -198,7 +198,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.UpdateContactInfoData", null, false);
         try
         {
-          var updateCommandBaseResult = contactInfoData.GetUpdateBaseString("t_domain_contact_data", keysToUpdateData);
+          var updateCommandBaseResult = contactInfoData.GetUpdateBaseString("t_domain_contact_data", keysToUpdateData, ContactInfoData.ContactInfoDataKeys.Guid);
           isTransactionSet = IsTransactionSet(transactionName);
 
           {
@@ -248,7 +248,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.UpdateAddressInfo", null, false);
         try
         {
-          var updateCommandBaseResult = addressInfo.GetUpdateBaseString("t_domain_address", keysToUpdate);
+          var updateCommandBaseResult = addressInfo.GetUpdateBaseString("t_domain_address", keysToUpdate, AddressInfo.AddressInfoKeys.Guid);
           isTransactionSet = IsTransactionSet(transactionName);
 
           {
@@ -362,11 +362,11 @@ namespace RALROVO.Domain2.Store.MariaDB
           // OwnerContext_Domain, stored as the 16-byte array from Guid.ToByteArray. In that array
           // the first eight bytes are in a different order than in the Guid's text form.
           var insertCommandBaseResult = contactInfo.GetInsertBaseString("t_domain_contact",
-            ignoreKeys: new List<ContactInfo.ContactInfoKeys>()
+            keysToSkip: new List<ContactInfo.ContactInfoKeys>()
             {
-              ContactInfo.ContactInfoKeys.Created,
+              ContactInfo.ContactInfoKeys.ContactDetail,
             },
-            kvAllDefault: new List<KeyValuePair<string, object>>()
+            customValues: new List<KeyValuePair<string, object>>()
             {
               new KeyValuePair<string, object>("Domain", contactInfo.OwnerContext_Domain.ToByteArray()),
             });
@@ -430,9 +430,9 @@ namespace RALROVO.Domain2.Store.MariaDB
           kvAllDefaultPlus.Add(new KeyValuePair<string, object>("Contact", contactInfoGuid.ToByteArray()));
 
           var insertCommandBaseResult = contactInfoData.GetInsertBaseString("t_domain_contact_data",
-            ignoreKeys: null,
-            allDefaults: null,
-            kvAllDefault: kvAllDefaultPlus);
+            keysToSkip: null,
+            additionalKeys: null,
+            customValues: kvAllDefaultPlus);
           isTransactionSet = IsTransactionSet(transactionName);
 
           {
@@ -488,9 +488,9 @@ namespace RALROVO.Domain2.Store.MariaDB
         {
           // Domain is added from OwnerContext_Domain in the same 16-byte form used for contacts.
           var insertCommandBaseResult = addressInfo.GetInsertBaseString("t_domain_address",
-            ignoreKeys: null,
-            allDefaults: null,
-            kvAllDefault: new List<KeyValuePair<string, object>>()
+            keysToSkip: null,
+            additionalKeys: null,
+            customValues: new List<KeyValuePair<string, object>>()
             {
               new KeyValuePair<string, object>("Domain", addressInfo.OwnerContext_Domain.ToByteArray()),
             });

@@ -144,7 +144,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                     Guid = rDbGroupPermDiff.Permission,
                                     Domain = rDbGroupPermDiff.Domain,
                                     DomainName = domainName,
-                                    Flag = PermissionInfo.PermissionInfoKeys_Flag.Allow,
+                                    Flag = PermissionInfo.PermissionInfoKeys_Flag.DIFF,
                                     State = rDbGroupPermDiff.State,
                                     SourceId = resultGroup.Guid
                                 };

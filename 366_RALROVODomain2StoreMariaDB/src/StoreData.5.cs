@@ -214,9 +214,9 @@ namespace RALROVO.Domain2.Store.MariaDB {
           // defaults.
           if (domainGuid.HasValue) {
             // Domain default permissions.
-            List<TableData_TDomainRolePermissionsDefault> resultDbPerm = await m_Table_TDomainRolePermissionsDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, filterRolePermissions => (filterRolePermissions.DomainId == domainGuid.Value && filterRolePermissions.Role == (uint)role)).ConfigureAwait(false);
+            List<TableData_TDomainRolePermissionsDefault> resultDbPerm = await m_Table_TDomainRolePermissionsDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, filterRolePermissions => (filterRolePermissions.Domain == domainGuid.Value && filterRolePermissions.Role == role)).ConfigureAwait(false);
 
-            List<TableData_TDomain> resultDbDomain = await m_Table_TDomain.GetData_TryGetTransaction(transactionName, auditMessageCtx, filterDomain => (filterDomain.Id == domainGuid.Value)).ConfigureAwait(false);
+            List<TableData_TDomain> resultDbDomain = await m_Table_TDomain.GetData_TryGetTransaction(transactionName, auditMessageCtx, filterDomain => (filterDomain.Guid == domainGuid.Value)).ConfigureAwait(false);
 
             // It should be exacty just one.
             if (resultDbDomain.Count == 1) {
@@ -225,7 +225,7 @@ namespace RALROVO.Domain2.Store.MariaDB {
 
                 // Permission (role specific default)
                 entityPermission.Guid                         = permItem.Permission;
-                entityPermission.Flag                         = PermissionInfo.PermissionInfoKeys_Flag.None;
+                entityPermission.Flag                         = PermissionInfo.PermissionInfoKeys_Flag.ROLE;
                 entityPermission.State                        = permItem.State;
                 // SourceId records the role the default came from, as its numeric enum value.
                 entityPermission.SourceId                     = (uint)role;
@@ -246,14 +246,14 @@ namespace RALROVO.Domain2.Store.MariaDB {
           }
           else {
             // System default permissions.
-            List<TableData_TRolePermissionsDefault> resultDbPerms = await m_Table_TRolePermissionsDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, filterRolePermissions => (filterRolePermissions.Role == (uint)role)).ConfigureAwait(false);
+            List<TableData_TRolePermissionsDefault> resultDbPerms = await m_Table_TRolePermissionsDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, filterRolePermissions => (filterRolePermissions.Role == role)).ConfigureAwait(false);
 
             foreach (TableData_TRolePermissionsDefault dbPerm in resultDbPerms) {
                 PermissionInfo entityPermission = new PermissionInfo();
 
                 // Permission (role specific default)
                 entityPermission.Guid                         = dbPerm.Permission;
-                entityPermission.Flag                         = PermissionInfo.PermissionInfoKeys_Flag.None;
+                entityPermission.Flag                         = PermissionInfo.PermissionInfoKeys_Flag.ROLE;
                 entityPermission.State                        = dbPerm.State;
                 entityPermission.SourceId                     = (uint)role;
 

@@ -43,7 +43,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     // Column and parameter names come from nameof, so renaming the key enum member
                     // also renames the SQL column this statement expects.
-                    string str = "delete from t_registration_link where " + nameof(DataModel.RegistrationLink.RegistrationLinkKeys.Domain) + " = " + "@" + nameof(DataModel.RegistrationLink.RegistrationLinkKeys.Domain);
+                    string str = "delete from t_registration_link where " + nameof(Domain2.Shared.DataModel.RegistrationLink.RegistrationLinkKeys.Domain) + " = " + "@" + nameof(Domain2.Shared.DataModel.RegistrationLink.RegistrationLinkKeys.Domain);
 
                     isTransactionSet = this.IsTransactionSet(transactionName);
                     (conn, transaction) = this.GetConn(transactionName);
@@ -53,13 +53,13 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // The Guid is bound as its 16-byte ToByteArray form, so the column must
                         // hold the same byte layout; a string or other Guid byte order would match
                         // nothing.
-                        cmd.Parameters.AddWithValue("@" + nameof(DataModel.RegistrationLink.RegistrationLinkKeys.Domain), domainGuid.ToByteArray());
+                        cmd.Parameters.AddWithValue("@" + nameof(Domain2.Shared.DataModel.RegistrationLink.RegistrationLinkKeys.Domain), domainGuid.ToByteArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) > 0)
                         {
                             // Runs only after a delete that removed rows; with a transaction the
                             // refresh is presumably tied to it, otherwise the cache is refreshed
                             // at once.
-                            m_Table_TRegistrationLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, critical: true);
+                            m_Table_TRegistrationLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, passToViewsOfTable: true);
                         }
                     }
                 }
@@ -168,7 +168,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(commandText: strCommand, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: strCommand, connection: conn, transaction: transaction))
                     {
                         //Setup parametrized query  (query  will  be  prepared  (compiled)  and  values  will be  joined  later)
                         //- good  for  query  performance  and  
@@ -185,7 +185,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
                     // Runs only after the insert succeeded, so a failed insert never refreshes the
                     // cache.
-                    m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, critical: true);
+                    m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, passToViewsOfTable: true);
                 }
                 catch (DomainException e)
                 {
@@ -227,7 +227,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(commandText: commandStr, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: commandStr, connection: conn, transaction: transaction))
                     {
                         //Setup parametrized query  (query  will  be  prepared  (compiled)  and  values  will be  joined  later)
                         //- good  for  query  performance  and  
@@ -243,7 +243,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         }
                     }
 
-                    m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, critical: true);
+                    m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, passToViewsOfTable: true);
                 }
                 catch (DomainException e)
                 {
@@ -285,14 +285,14 @@ namespace RALROVO.Domain2.Store.MariaDB
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(commandText: str, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: str, connection: conn, transaction: transaction))
                     {
                         // DateTime.UtcNow is bound, so ValidTo is compared as a UTC value; storing
                         // local times in ValidTo would shift the cut-off by the zone offset.
                         cmd.Parameters.AddWithValue("@utcDate", DateTime.UtcNow);
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) > 0)
                         {
-                            m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, critical: true);
+                            m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, passToViewsOfTable: true);
                         }
                     }
                 }
@@ -336,12 +336,12 @@ namespace RALROVO.Domain2.Store.MariaDB
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(commandText: str, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: str, connection: conn, transaction: transaction))
                     {
                         cmd.Parameters.AddWithValue("@" + nameof(ResetLink.ResetLinkKeys.User), userGuid.ToByteArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) > 0)
                         {
-                            m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, critical: true);
+                            m_Table_TResetLink.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, passToViewsOfTable: true);
                         }
                     }
                 }
@@ -458,7 +458,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             bool isOk = await UpdateTokenInfoAsync_Internal(tokenInfo, keysToUpdate, transactionName, auditMessageCtx);
             if (isOk)
             {
-                m_Table_TToken.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, critical: true);
+                m_Table_TToken.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, passToViewsOfTable: true);
             }
         }
 
@@ -485,7 +485,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     return x.Token == tokenInfo.Token;
                 },
-                action: (x) =>
+                updaterInLock: (x) =>
                 {
                     x.ValidToUtc = tokenInfo.ValidToUtc;
                     // Mirrors the database rule above: a null CustomData keeps the cached value
@@ -521,7 +521,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(commandText: strCommand, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: strCommand, connection: conn, transaction: transaction))
                     {
                         //Setup parametrized query  (query  will  be  prepared  (compiled)  and  values  will be  joined  later)
                         //- good  for  query  performance  and  
@@ -574,7 +574,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(commandText: strCommand, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: strCommand, connection: conn, transaction: transaction))
                     {
                         //Setup parametrized query  (query  will  be  prepared  (compiled)  and  values  will be  joined  later)
                         //- good  for  query  performance  and  
@@ -654,7 +654,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(commandText: commandStr, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: commandStr, connection: conn, transaction: transaction))
                     {
                         //Setup parametrized query  (query  will  be  prepared  (compiled)  and  values  will be  joined  later)
                         //- good  for  query  performance  and  

@@ -110,7 +110,7 @@ namespace RALROVO.Domain2.Store.MariaDB
         /// The public overload passes a null audit context and always unregisters the table models.
         /// Internal callers can skip that step when they clean up the tables themselves.
         /// </summary>
-        internal void RollbackTransaction(string transactionName, AuditMessageCtx auditMessageCtx, bool unregisterTransactionFromTableModels)
+        internal void RollbackTransaction(string transactionName, AuditMessageCtx auditMessageCtx, bool unregisterTransactionFromTableModels = true)
         {
             if (!ContainsTransaction(transactionName))
             {
@@ -331,7 +331,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // is passed through unchanged.
                                 filterPredicate.Add(DbTableBaseHelper.CreatePredicateFromFilter<TableData_VUser>(
                                     filter,
-                                    (col) => { return new Tuple<DbTableBaseHelper.PredicateSupportedType, string>(DbTableBaseHelper.PredicateSupportedType.String, col); },
+                                    (col) => { return new Tuple<DbTableBaseHelper.PredicateSupportedType, string>(DbTableBaseHelper.PredicateSupportedType._string, col); },
                                     m_Logger
                                     ));
                             }
@@ -484,7 +484,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                         Guid = rDbGroupPermDiff.Permission,
                                         Domain = rDbGroupPermDiff.Domain,
                                         DomainName = _domainName,
-                                        Flag = PermissionInfo.PermissionInfoKeys_Flag.ContainerPermission,
+                                        Flag = PermissionInfo.PermissionInfoKeys_Flag.DIFF,
                                         State = rDbGroupPermDiff.State,
                                         SourceId = resultUser.Guid,
                                         OwnerContext_Domain = resultUser.OwnerContext_Domain,

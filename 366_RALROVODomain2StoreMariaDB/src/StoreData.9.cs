@@ -58,9 +58,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // Update cache
                     await m_Table_TUserAuth.UpdatePublicStateData
                     (
-                        predicate: x => x.Type == authInfoType && x.User == userGuid,
-                        update: x => x.LastLogin = lastLogin,
-                        transactionName: transactionName,
+                        filter: x => x.Type == authInfoType && x.User == userGuid,
+                        updaterInLock: x => x.LastLogin = lastLogin,
+                        transaction: transactionName,
                         auditMessageCtx: auditMessageCtx
                     ).ConfigureAwait(false);
                 }
@@ -112,9 +112,9 @@ namespace RALROVO.Domain2.Store.MariaDB
 
             // Retrieve user Id as uint
             List<TableData_TUser> users = await m_Table_TUser.GetData_TryGetTransaction(
-                transactionName: transactionName,
+                transaction: transactionName,
                 auditMessageCtx: auditMessageCtx,
-                predicate: x => x.Guid == userGuid).ConfigureAwait(false);
+                filter: x => x.Guid == userGuid).ConfigureAwait(false);
             // The user row supplies UserId and Domain, which the cached rows need but the SQL does
             // not set.
             TableData_TUser user = users.FirstOrDefault();
@@ -123,18 +123,18 @@ namespace RALROVO.Domain2.Store.MariaDB
 
             // Retrieve application name
             List<TableData_CApplication> applications = await m_Table_CApplication.GetData_TryGetTransaction(
-                transactionName: transactionName,
+                transaction: transactionName,
                 auditMessageCtx: auditMessageCtx,
-                predicate: x => x.Id == userMetadataInfo.ApplicationInfo.Id).ConfigureAwait(false);
+                filter: x => x.Id == userMetadataInfo.ApplicationInfo.Id).ConfigureAwait(false);
             // The application name is only needed for the VMetadata cache row. A missing
             // application aborts before any update.
             String appName = applications.Select(x => x.Name).FirstOrDefault();
             if (appName == null)
                 throw new DomainException(DomainExceptionType.STORE_ERROR, $"{nameof(UpdateUserMetadataInfoAsync)}: Inconsistency ERROR, app not found for Id = {userMetadataInfo.ApplicationInfo.Id}");
 
-            using (new StoreStatisticsOperator_BothCallTogether(transactionName, nameof(UpdateUserMetadataInfo), auditMessageCtx))
+            using (new StoreStatisticsOperator_BothCallTogether(transactionName, nameof(UpdateUserMetadataInfoAsync), auditMessageCtx))
             {
-                CCA.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(UpdateUserMetadataInfo)}");
+                CCA.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(UpdateUserMetadataInfoAsync)}");
                 // sql and parms live outside the try so the MySqlException handler can log what
                 // was being sent.
                 String sql = "";
@@ -166,8 +166,8 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // Update cache
                         await m_Table_TUserMetadata.UpdatePublicStateData
                         (
-                            predicate: x => x.Guid == usrmd.Guid.Value,
-                            update: x =>
+                            filter: x => x.Guid == usrmd.Guid.Value,
+                            updaterInLock: x =>
                             {
                                 // The cached row is rewritten with every column the SQL sets, plus
                                 // UserId from the looked-up user.
@@ -177,14 +177,14 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 x.Key = usrmd.Key;
                                 x.Value = usrmd.Value;
                             },
-                            transactionName: transactionName,
+                            transaction: transactionName,
                             auditMessageCtx: auditMessageCtx
                         ).ConfigureAwait(false);
                         // Update cache
                         await m_Table_VMetadata.UpdatePublicStateData
                         (
-                            predicate: x => x.Guid == usrmd.Guid.Value,
-                            update: x =>
+                            filter: x => x.Guid == usrmd.Guid.Value,
+                            updaterInLock: x =>
                             {
                                 // The view cache needs the user's Domain and the application name,
                                 // so it is kept in step here as well.
@@ -195,7 +195,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 x.Key = usrmd.Key;
                                 x.Value = usrmd.Value;
                             },
-                            transactionName: transactionName,
+                            transaction: transactionName,
                             auditMessageCtx: auditMessageCtx
                         ).ConfigureAwait(false);
                     }
@@ -260,7 +260,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 finally
                 {
-                    CCA.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(UpdateUserMetadataInfo)}");
+                    CCA.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(UpdateUserMetadataInfoAsync)}");
                 }
             }
         }
@@ -282,7 +282,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "MoveUserToAnotherDomain", auditMessageCtx))
             {
-                CCA.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(MoveUserToAnotherDomain)}");
+                CCA.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(MoveUserToAnotherDomainAsync)}");
                 try
                 {
                     (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);
@@ -446,7 +446,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 }
                 finally
                 {
-                    CCA.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(MoveUserToAnotherDomain)}");
+                    CCA.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"StoreMariaDB.{nameof(MoveUserToAnotherDomainAsync)}");
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             if (!transaction_isTransactionSet) { transactionName = nameof(DeleteDomainAsync) + "_" + Guid.NewGuid().ToString(); this.StartTransaction(transactionName, false); }
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteDomain", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteDomain");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteDomain");
                 try
                 {
                     var transaction_x = GetConn(transactionName);
@@ -161,7 +161,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             if (!transaction_isTransactionSet) { transactionName = nameof(DeleteContactInfoAsync) + "_" + Guid.NewGuid().ToString(); this.StartTransaction(transactionName, false); }
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteContactInfo", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfo");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfo");
                 try
                 {
                     var transaction_x = GetConn(transactionName);
@@ -231,7 +231,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction transaction_tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteContactInfoData", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfoData");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfoData");
                 try
                 {
                     Tuple<String, MySqlParameter> cmdData = MariaDBHelpers.GetDeleteBaseString("t_domain_contact_data", "Guid", contactInfoDataGuid);
@@ -283,7 +283,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction transaction_tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteAddressInfo", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteAddressInfo");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteAddressInfo");
                 try
                 {
                     transaction_isTransactionSet = IsTransactionSet(transactionName);
@@ -333,7 +333,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             List<AuthTypePolicyInfo> result = new List<AuthTypePolicyInfo>();
             using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainAuthTypePolicy", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainAuthTypePolicy");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainAuthTypePolicy");
                 try
                 {
                     if (!domainGuid.HasValue)
@@ -380,7 +380,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             List<DomainLimitation> result = new List<DomainLimitation>();
             using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainLimitations", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitations");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitations");
                 try
                 {
                     if (!domainGuid.HasValue)
@@ -428,7 +428,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             List<DomainLimitation> result = new List<DomainLimitation>();
             using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainLimitation_Used", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitation_Used");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitation_Used");
                 try
                 {
                     foreach (TableData_VDomainLimitUsed d in (await this.m_Table_VDomainLimitUsed.GetData_TryGetTransaction(transactionName, auditMessageCtx, (a => (a.Domain == domainGuid) && (!key.HasValue || (a.Key == key))))))

@@ -24,8 +24,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 	    using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetUserParentGroups", auditMessageCtx))
 	    {
 		    TimePerformanceVer2.GetInstance.Start(
-			    debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-			    prefix: "StoreMariaDB.GetUserParentGroups");	    
+			    parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+			    key: "StoreMariaDB.GetUserParentGroups");	    
 		    // Domain errors pass through as they are; MySQL errors are wrapped so callers only see
 		    // DomainException. The finally block stops the timer started above on every path.
 		    try
@@ -51,8 +51,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    finally
 		    {
 			    TimePerformanceVer2.GetInstance.Stop(
-				    debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-				    prefix: "StoreMariaDB.GetUserParentGroups");
+				    parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+				    key: "StoreMariaDB.GetUserParentGroups");
 		    }
 	    }
     }
@@ -66,8 +66,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 	    using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetUserMetadataInfo", auditMessageCtx))
 	    {
 		    TimePerformanceVer2.GetInstance.Start(
-			    debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-			    prefix: "StoreMariaDB.GetUserMetadataInfo");	    
+			    parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+			    key: "StoreMariaDB.GetUserMetadataInfo");	    
 		    try
 		    {
 			    Dictionary<uint, Tuple<ApplicationInfo, List<UserMetadataInfoData>>> metadata = new Dictionary<uint, Tuple<ApplicationInfo, List<UserMetadataInfoData>>>();
@@ -131,8 +131,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    finally
 		    {
 			    TimePerformanceVer2.GetInstance.Stop(
-				    debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-				    prefix: "StoreMariaDB.GetUserMetadataInfo");
+				    parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+				    key: "StoreMariaDB.GetUserMetadataInfo");
 		    }
 	    }
     }

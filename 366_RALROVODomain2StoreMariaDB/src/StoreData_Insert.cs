@@ -298,10 +298,10 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
                     // These lookups go through the transaction's view, so a user or group created
                     // earlier in the same transaction is still found.
-                    Store.MariaDB.DbTableCache.TableData_TUser childUserDbObj =
+                    DbTableCache.TableData_TUser childUserDbObj =
                         (await m_Table_TUser.GetData_TryGetTransaction(transactionName, auditMessageCtx,
                         x => x.Guid == userGuid)).FirstOrDefault();
-                    Store.MariaDB.DbTableCache.TableData_TGroup groupDbObj =
+                    DbTableCache.TableData_TGroup groupDbObj =
                         (await m_Table_TGroup.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => x.Guid == groupGuid)).
                         FirstOrDefault();
                     // If either side is missing from the cache, a targeted insert cannot be built.
@@ -311,7 +311,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         m_Table_TUserGroup.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
                         return;
                     }
-                    await m_Table_TUserGroup.InsertPublicStateData(new Store.MariaDB.DbTableCache.TableData_TUserGroup()
+                    await m_Table_TUserGroup.InsertPublicStateData(new DbTableCache.TableData_TUserGroup()
                     {
                         User = childUserDbObj.Guid,
                         UserId = childUserDbObj.Id,

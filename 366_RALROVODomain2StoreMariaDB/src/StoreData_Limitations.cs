@@ -88,7 +88,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // stays unset; the base string is expected to end in a where clause that the
                     // Key filter can extend with "and".
                     StringBuilder sb = MariaDBHelpers.GetSelectBaseString<SystemLimitation.SystemLimitationKeys>("v_system_limit_used", out Dictionary<SystemLimitation.SystemLimitationKeys, int> columnMapping,
-                        new List<SystemLimitation.SystemLimitationKeys>() { SystemLimitation.SystemLimitationKeys.Type });
+                        new List<SystemLimitation.SystemLimitationKeys>());
 
 
                     List<MySqlParameter> parameterList = new List<MySqlParameter>();

@@ -23,8 +23,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 	    using (new StoreStatisticsOperator_BothCallTogether(transactionName, "UpdateUserAuthInfo", auditMessageCtx))
 	    {
 	      TimePerformanceVer2.GetInstance.Start(
-		      debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-		      prefix: "StoreMariaDB.UpdateUserAuthInfo");
+		      parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+		      key: "StoreMariaDB.UpdateUserAuthInfo");
 	      bool isTransactionSet = false;
       	MySqlConnection conn = null;
 		MySqlTransaction tran = null;
@@ -43,19 +43,19 @@ namespace RALROVO.Domain2.Store.MariaDB
         	// Build list
         	if (authInfo.ValidTo != null)
         	{
-        		keysToUpdate.Add(AuthInfo.AuthInfoKeys.AuthInfo_ValidTo);
+        		keysToUpdate.Add(AuthInfo.AuthInfoKeys.ValidTo);
         	}
         	if (authInfo.Type != null)
         	{
-        		keysToUpdate.Add(AuthInfo.AuthInfoKeys.AuthInfo_Type);
+        		keysToUpdate.Add(AuthInfo.AuthInfoKeys.Type);
         	}
         	if (authInfo.ChangeAfter1stLogin != null)
         	{
-        		keysToUpdate.Add(AuthInfo.AuthInfoKeys.AuthInfo_ChangeAfter1stLogin);
+        		keysToUpdate.Add(AuthInfo.AuthInfoKeys.ChangeAfter1stLogin);
         	}
         	if (authInfo.ChangeDataDisabled != null)
 	        {
-		        keysToUpdate.Add(AuthInfo.AuthInfoKeys.AuthInfo_ChangeDataDisabled);
+		        keysToUpdate.Add(AuthInfo.AuthInfoKeys.ChangeDataDisabled);
 	        }
         }
 		
@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 	      }
 	      // Without a caller transaction the cache is refreshed directly, since no commit will
 	      // trigger it.
-	      m_Table_TUserAuth.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, runPostOps: true);
+	      m_Table_TUserAuth.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, passToViewsOfTable: true);
       }
       catch (DomainException ex)
       {
@@ -110,8 +110,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 			}
 		}
 	    TimePerformanceVer2.GetInstance.Stop(
-		    debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-		    prefix: "StoreMariaDB.UpdateUserAuthInfo");
+		    parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+		    key: "StoreMariaDB.UpdateUserAuthInfo");
       }
 	    }
     }

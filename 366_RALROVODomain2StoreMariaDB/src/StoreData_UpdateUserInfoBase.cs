@@ -27,15 +27,15 @@ namespace RALROVO.Domain2.Store.MariaDB
       {
 	    // Create transaction
 	    transactionName = "UpdateUserInfoBaseAsync_" + Guid.NewGuid().ToString();
-	    StartTransaction(transactionName, isReadonly: false);
+	    StartTransaction(transactionName, isReadOnlyTransaction: false);
       }
       // The transaction is started before this scope so the statistics operator sees the final
       // transaction name.
       using (new StoreStatisticsOperator_BothCallTogether(transactionName, "UpdateUserInfoBase", auditMessageCtx))
       {
       TimePerformanceVer2.GetInstance.Start(
-		    debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-		    prefix: "StoreMariaDB.UpdateUserInfoBase");
+		    parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+		    key: "StoreMariaDB.UpdateUserInfoBase");
       try
       {
 	    // Get conn
@@ -50,7 +50,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    {
 			    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UserInfoDetail can't be null");
 		    }
-		    Tuple<string, List<MySqlParameter>> cmdDescDetail = userInfoBase.UserInfoDetail.GetUpdateBaseString< UserInfoDetail.UserInfoDetailKeys>("t_user", keysToUpdateDetail);
+		    Tuple<string, List<MySqlParameter>> cmdDescDetail = userInfoBase.UserInfoDetail.GetUpdateBaseString< UserInfoDetail.UserInfoDetailKeys>("t_user", keysToUpdateDetail, UserInfoDetail.UserInfoDetailKeys.Guid);
 		    using (MySqlCommand cmd = new MySqlCommand(cmdDescDetail.Item1, conn, tran))
 		    {
 			    cmd.Parameters. AddRange(cmdDescDetail.Item2.ToArray());
@@ -63,7 +63,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    }
 		    // Registers the table cache with the transaction so it is refreshed on commit; called
 		    // once per section that touched the table.
-		    m_Table_TUser.RegisterTransaction(transactionName, auditMessageCtx, runPostOps: true);
+		    m_Table_TUser.RegisterTransaction(transactionName, auditMessageCtx, passToViewsOfTable: true);
 	    }
 		
 	    if (keysToUpdateBaseData != null && keysToUpdateBaseData.Count > 0)
@@ -73,7 +73,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 		    {
 			    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "UserInfoBaseData can't be null");
 		    }
-		    Tuple<string, List<MySqlParameter>> cmdDescBaseData = userInfoBase.UserInfoBaseData.GetUpdateBaseString<UserInfoBaseData.UserInfoBaseDataKeys>("t_user", keysToUpdateBaseData);
+		    Tuple<string, List<MySqlParameter>> cmdDescBaseData = userInfoBase.UserInfoBaseData.GetUpdateBaseString<UserInfoBaseData.UserInfoBaseDataKeys>("t_user", keysToUpdateBaseData, UserInfoBaseData.UserInfoBaseDataKeys.Guid);
 		    using (MySqlCommand cmd = new MySqlCommand(cmdDescBaseData.Item1, conn, tran))
 		    {
 			    cmd.Parameters.AddRange(cmdDescBaseData.Item2.ToArray());
@@ -82,7 +82,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 				    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Update operation didn't affect no one row");
 			    }
 		    }
-		    m_Table_TUser.RegisterTransaction(transactionName, auditMessageCtx, runPostOps: true);
+		    m_Table_TUser.RegisterTransaction(transactionName, auditMessageCtx, passToViewsOfTable: true);
 	    }
 		
 	    // Permission overrides are replaced per domain: every existing override of the user in
@@ -131,7 +131,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 				    cmd.ExecuteNonQuery();
 			    }
 		    }
-		    m_Table_TUserPermissionsDiff.RegisterTransaction(transactionName, auditMessageCtx, runPostOps: true);
+		    m_Table_TUserPermissionsDiff.RegisterTransaction(transactionName, auditMessageCtx, passToViewsOfTable: true);
 	    }
 
 	    if (userInfoBase.DomainInfoRole != null)
@@ -161,7 +161,7 @@ namespace RALROVO.Domain2.Store.MariaDB
 
 			    }
 
-			    m_Table_TDomainUserRole.RegisterTransaction(transactionName, auditMessageCtx, runPostOps: true);
+			    m_Table_TDomainUserRole.RegisterTransaction(transactionName, auditMessageCtx, passToViewsOfTable: true);
 		    }
 	    }
 
@@ -191,8 +191,8 @@ namespace RALROVO.Domain2.Store.MariaDB
       finally
       {
 	    TimePerformanceVer2.GetInstance.Stop(
-	      debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-	      prefix: "StoreMariaDB.UpdateUserInfoBase");
+	      parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+	      key: "StoreMariaDB.UpdateUserInfoBase");
       }
       }
     }
@@ -206,8 +206,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 	    using (new StoreStatisticsOperator_BothCallTogether(transactionName, "UpdateUserInfoBaseLastUpdateAsync", auditMessageCtx))
 	    {
       TimePerformanceVer2.GetInstance.Start(
-	    debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-	    prefix: "StoreMariaDB.UpdateUserInfoBaseLastUpdateAsync");			    
+	    parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+	    key: "StoreMariaDB.UpdateUserInfoBaseLastUpdateAsync");			    
       bool isTransactionSet = false;
       MySqlConnection conn = null;
       MySqlTransaction tran = null;
@@ -239,26 +239,26 @@ namespace RALROVO.Domain2.Store.MariaDB
 			    {
 				    await m_Table_TUser.UpdatePublicStateData
 				    (
-					    predicate: (x) => { return x.Guid == userId; },
-					    action: (x) =>
+					    filter: (x) => { return x.Guid == userId; },
+					    updaterInLock: (x) =>
 					    {
 						    x.LastUpdate = lastUpdate;
 						    x.LastUpdater = lastUpdater;
 						    x.LastUpdaterId = lastUpdaterDb[0].Id;
 					    },
-					    transactionName: transactionName,
+					    transaction: transactionName,
 					    auditMessageCtx: auditMessageCtx
 				    );
 					// Cache -> View -> VUser
 					await m_Table_VUser.UpdatePublicStateData
 					  (
-						predicate: (x) => { return x.Guid == userId; },
-						action: (x) =>
+						filter: (x) => { return x.Guid == userId; },
+						updaterInLock: (x) =>
 						{
 						  x.LastUpdate = lastUpdate;
 						  x.LastUpdater = lastUpdater;
 						},
-						transactionName: transactionName,
+						transaction: transactionName,
 						auditMessageCtx: auditMessageCtx
 					  );
 			    }
@@ -290,8 +290,8 @@ namespace RALROVO.Domain2.Store.MariaDB
 		      }
 	      }
 	      TimePerformanceVer2.GetInstance.Stop(
-		      debugDiagnosticId: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
-		      prefix: "StoreMariaDB.UpdateUserInfoBaseLastUpdateAsync");
+		      parent: auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId,
+		      key: "StoreMariaDB.UpdateUserInfoBaseLastUpdateAsync");
       }
 	    }
     }

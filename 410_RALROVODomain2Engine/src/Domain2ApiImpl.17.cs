@@ -115,14 +115,14 @@ namespace RALROVO.Domain2.Engine
                             // names whichever identifier the caller sent.
                             if (user == null)
                             {
-                                throw new DomainException(DomainExceptionType.DomainEntityBadValue, "User not found in request: " + (userDomainRole.User != null ? userDomainRole.User.ToString() : userDomainRole.UserFullyQualifiedName));
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "User not found in request: " + (userDomainRole.User != null ? userDomainRole.User.ToString() : userDomainRole.UserFullyQualifiedName));
                             }
                             
                             // A user cannot be removed from their own native domain; only a domain
                             // joined from outside can be left.
                             if (user.OwnerContext_Domain == req.Domain)
                             {
-                                throw new DomainException(DomainExceptionType.DomainEntityBadValue, "Can not remove role from users native domain");
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can not remove role from users native domain");
                             }
                             // The user's primary role is used when it already belongs to the
                             // target domain. Otherwise the matching role is searched for among the
@@ -137,7 +137,7 @@ namespace RALROVO.Domain2.Engine
                                 // domain and there is nothing to remove.
                                 if (d == null)
                                 {
-                                    throw new DomainException(DomainExceptionType.DomainEntityBadValue, "User hasn't role in this domain");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "User hasn't role in this domain");
                                 }
                             }
                             
@@ -153,7 +153,7 @@ namespace RALROVO.Domain2.Engine
                                 permissionCtx);
                             if (ok == false)
                             {
-                                throw new DomainException(DomainExceptionType.PermissionNotPermittedOperation, "User hasn't right for changing role of user in this domain");
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                             }
                             // This runs only after both the role lookup and the permission check
                             // have passed for this user, and it runs under the shared transaction.

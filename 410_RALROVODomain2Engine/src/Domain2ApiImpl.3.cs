@@ -244,7 +244,7 @@ namespace RALROVO.Domain2.Engine
                     DeviceInfo deviceInfoExist = (await Store.Store.GetInstance().GetDeviceInfoAsync(req.User, req.Domain, null, null, auditMessageCtx)).FirstOrDefault(d => d.Guid == req.Guid);
                     if (deviceInfoExist == null)
                     {
-                        throw new DomainException(DomainExceptionType.NotFoundError, $"Device with Guid not found: {req.Guid.ToString()}");
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND, $"Device with Guid not found: {req.Guid.ToString()}");
                     }
 
                     ownerDomain = deviceInfoExist.OwnerContext_Domain;
@@ -314,14 +314,14 @@ namespace RALROVO.Domain2.Engine
                     FirstOrDefault(d => req.DeviceGuid != null && req.DeviceGuid != Guid.Empty ? d.Guid == req.DeviceGuid.Value : d.DeviceIdentifier == req.DeviceIdentifier);
                 if (deviceInfo == null)
                 {
-                    throw new DomainException(DomainExceptionType.NotFoundError, "Device not found");
+                    throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Device not found");
                 }
 
                 // The permission check runs against the stored device, after the lookup, so the
                 // caller's rights are judged on the real record.
                 if (!PermissionManager.IsPermitted<DeviceInfo, DeviceInfo.DeviceInfoKeys>(authUser, deviceInfo, DeviceInfo.DeviceInfoKeys.MinValue, permissionType, permissionCtx))
                 {
-                    throw new DomainException(DomainExceptionType.UserPermissionError, "User hasn't right for deleting device");
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting device");
                 }
 
                 await Store.Store.GetInstance().DeleteDeviceAsync(req.User, deviceInfo.Guid.Value, req.Application, string.Empty, auditMessageCtx, false);

@@ -63,7 +63,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache {
 								Group = reader.GetGuid(3),
 								Name = reader.GetString(4),
 								Description = await reader.GetStringIsNullDetect(5),
-								AppName = string.IsNullOrEmpty(appName) ? AppNameReserved.OTH_ADM.ToString() : appName
+								AppName = string.IsNullOrEmpty(appName) ? AppNameReserved.DS2.ToString() : appName
 							});
 						}
 					}

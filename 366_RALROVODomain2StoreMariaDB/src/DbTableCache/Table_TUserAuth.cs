@@ -40,10 +40,10 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 			//shallow copy
 			TableData_TUserAuth result = (TableData_TUserAuth)base.Copy();
 			// Copies the array so that changing bytes in the copy leaves the cached row unchanged.
-			result.AuthData1 = this.AuthData1.ShallowCopy();
-			result.AuthData2 = this.AuthData2.ShallowCopy();
-			result.AuthData3 = this.AuthData3.ShallowCopy();
-			result.AuthData4 = this.AuthData4.ShallowCopy();
+			result.AuthData1 = RALROVO.Core.Extensions.ArrayHelpers.ShallowCopy(this.AuthData1);
+			result.AuthData2 = RALROVO.Core.Extensions.ArrayHelpers.ShallowCopy(this.AuthData2);
+			result.AuthData3 = RALROVO.Core.Extensions.ArrayHelpers.ShallowCopy(this.AuthData3);
+			result.AuthData4 = RALROVO.Core.Extensions.ArrayHelpers.ShallowCopy(this.AuthData4);
 
 			return result;
 		}

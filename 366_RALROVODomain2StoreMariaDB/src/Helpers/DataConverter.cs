@@ -17,7 +17,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
             {
                 Guid = diff.Permission,
                 Name = permission?.Name,
-                PermGroup = permissionGroup?.Name?.ToString(),
+                PermGroup = permissionGroup?.Name.ToString(),
                 AppName = permission?.AppName,
                 Domain = domain,
                 State = diff.State,
