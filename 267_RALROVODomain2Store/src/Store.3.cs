@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Store
                                 // write, so the audit entry pairs the requested change with the
                                 // values as they were. When permissions change, this read also
                                 // asks for refreshed caches.
-                                var currentUser = (await GetGroupInfoAsync(null, groupInfo.Guid.Value, refreshCaches: permissionChanged, transactionName: transactionName, auditMessageCtx: auditMessageCtx))[0];
+                                var currentUser = (await GetGroupInfoAsync(null, groupInfo.Guid.Value, null, null, null, null, false, false, false, false, transactionName, auditMessageCtx))[0];
                                 await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "Group updated", transactionName, null, change, new GroupInfo[] { currentUser }, null);
 
                                 // The copy taken above is made before this write, so the audit
@@ -305,7 +305,7 @@ namespace RALROVO.Domain2.Store
                         throw new DomainException(DomainExceptionType.STORE_ERROR, "Store error: Role in domain not found");
 
                     //check limitations
-                    await StoreRules.CheckDomainLimits(groupInfo.OwnerContext_Domain, DomainLimitationsKeys_Key.Groups_Count, transactionName, auditMessageCtx);
+                    await StoreRules.CheckDomainLimits(groupInfo.OwnerContext_Domain, DomainLimitationsKeys_Key.Groups, transactionName, auditMessageCtx);
 
                     var isTransactionSet = IsTransactionSet(transactionName);
                     if (!isTransactionSet)
@@ -446,7 +446,7 @@ namespace RALROVO.Domain2.Store
                 {
                     // The limit is checked on the target domain, which gains a group. The source
                     // domain is not checked because it loses one.
-                    await StoreRules.CheckDomainLimits(newDomainGuid, DomainLimitationsKeys_Key.Groups_Count, transactionName, auditMessageCtx);
+                    await StoreRules.CheckDomainLimits(newDomainGuid, DomainLimitationsKeys_Key.Groups, transactionName, auditMessageCtx);
 
                     var isTransactionSet = IsTransactionSet(transactionName);
                     if (!isTransactionSet)

@@ -74,12 +74,11 @@ namespace RALROVO.Domain2.Store
                              auditMessageCtx: auditMessageCtx,
                              message: $"Reset links of user {userGuid.ToString()} deleted",
                              transactionName: transactionName,
-                             dataBeforeOperation: null,
-                             dataAfterOperation: null,
-                             dataBeforeOperationMoreRecords: null,
-                             dataAfterOperationMoreRecords: null,
-                             domainExceptionType: DomainExceptionType.OK,
-                             isPerformance: false,
+                             orig: null,
+                             change: null,
+                             origs: null,
+                             changes: null,
+                             operResultType: DomainExceptionType.OK,
                              doItLazily: false);
 
                         await StoreProvider.GetProvider().GetStore().DeleteUsersRegistrationLinksAsync(userGuid, transactionName, auditMessageCtx);
@@ -149,12 +148,11 @@ namespace RALROVO.Domain2.Store
                              auditMessageCtx: auditMessageCtx,
                              message: $"Reset links of domain {domainGuid.ToString()} deleted",
                              transactionName: transactionName,
-                             dataBeforeOperation: null,
-                             dataAfterOperation: null,
-                             dataBeforeOperationMoreRecords: null,
-                             dataAfterOperationMoreRecords: null,
-                             domainExceptionType: DomainExceptionType.OK,
-                             isPerformance: false,
+                             orig: null,
+                             change: null,
+                             origs: null,
+                             changes: null,
+                             operResultType: DomainExceptionType.OK,
                              doItLazily: false);
 
                         await StoreProvider.GetProvider().GetStore().DeleteDomainsRegistrationLinksAsync(domainGuid, transactionName, auditMessageCtx);
@@ -266,12 +264,11 @@ namespace RALROVO.Domain2.Store
                              auditMessageCtx: auditMessageCtx,
                              message: $"Reset link for user {resetLink.User.ToString()} inserted",
                              transactionName: transactionName,
-                             dataBeforeOperation: null,
-                             dataAfterOperation: resetLink,
-                             dataBeforeOperationMoreRecords: null,
-                             dataAfterOperationMoreRecords: null,
-                             domainExceptionType: DomainExceptionType.OK,
-                             isPerformance: false,
+                             orig: null,
+                             change: resetLink,
+                             origs: null,
+                             changes: null,
+                             operResultType: DomainExceptionType.OK,
                              doItLazily: false);
 
                         await StoreProvider.GetProvider().GetStore().InsertResetLinkAsync(resetLink, transactionName, auditMessageCtx);
@@ -337,12 +334,11 @@ namespace RALROVO.Domain2.Store
                              auditMessageCtx: auditMessageCtx,
                              message: "Reset link deleted",
                              transactionName: transactionName,
-                             dataBeforeOperation: await GetResetLinkAsync(code, transactionName, auditMessageCtx),
-                             dataAfterOperation: null,
-                             dataBeforeOperationMoreRecords: null,
-                             dataAfterOperationMoreRecords: null,
-                             domainExceptionType: DomainExceptionType.OK,
-                             isPerformance: false,
+                             orig: await GetResetLinkAsync(code, transactionName, auditMessageCtx),
+                             change: null,
+                             origs: null,
+                             changes: null,
+                             operResultType: DomainExceptionType.OK,
                              doItLazily: false);
 
                         await StoreProvider.GetProvider().GetStore().DeleteResetLinkAsync(code, transactionName, auditMessageCtx);
@@ -405,12 +401,11 @@ namespace RALROVO.Domain2.Store
                              auditMessageCtx: auditMessageCtx,
                              message: $"Reset links of user {userGuid.ToString()} deleted",
                              transactionName: transactionName,
-                             dataBeforeOperation: null,
-                             dataAfterOperation: null,
-                             dataBeforeOperationMoreRecords: null,
-                             dataAfterOperationMoreRecords: null,
-                             domainExceptionType: DomainExceptionType.OK,
-                             isPerformance: false,
+                             orig: null,
+                             change: null,
+                             origs: null,
+                             changes: null,
+                             operResultType: DomainExceptionType.OK,
                              doItLazily: false);
 
                         await StoreProvider.GetProvider().GetStore().DeleteUsersResetLinksAsync(userGuid, transactionName, auditMessageCtx);

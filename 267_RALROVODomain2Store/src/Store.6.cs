@@ -279,8 +279,8 @@ namespace RALROVO.Domain2.Store
                             {
                                 AuthInfo.AuthInfoKeys_Type usedAuthInfoType = (AuthInfo.AuthInfoKeys_Type)Enum.Parse(typeof(AuthInfo.AuthInfoKeys_Type), Enum.GetName(typeof(AuthInfo.AuthInfoKeys_Type), itemToUpdate.AuthInfoType));
 
-                                using BDefinitions bdefs = SetConnectionAndSchema(ctx);
-                                bdefs.dbu().Query(ProviderMySql.DBHelper.SProc.UpdateAuthInfo.ToString()).Parameter("IN_AuthInfoType", (int)usedAuthInfoType).Parameter("IN_ExternalUserId", itemToUpdate.UserGuid.ToString()).Parameter("IN_LastLogin", itemToUpdate.Times.Item1).Execute(out int _);
+                                // issue 29: the store interface's last-login write, with the same values
+                                StoreProvider.GetProvider().GetStore().UpdateUserAuthInfoLastLoginAsync(itemToUpdate.UserGuid, usedAuthInfoType, itemToUpdate.Times.Item1, ctx, null).Wait();
                             }, true);
 
                             // Set the due time to DateTime.MinValue so no more updates are needed

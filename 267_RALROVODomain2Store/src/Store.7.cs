@@ -40,7 +40,7 @@ namespace RALROVO.Domain2.Store
 					StartTransaction(transactionName);
 				}
 
-				using (new StoreStatisticsOperator(transactionName, nameof(MoveUserToAnotherDomain), auditMessageCtx))
+				using (new StoreStatisticsOperator(transactionName, nameof(MoveUserToAnotherDomainAsync), auditMessageCtx))
 				{
 					TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"Store.MoveUserToAnotherDomain");
 
@@ -93,7 +93,7 @@ namespace RALROVO.Domain2.Store
 
 		public async Task ChangeUserDomainRoleAsync(UserInfoBase userInfoBase, DomainInfoRole domainInfoRole, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
-			using (new StoreStatisticsOperator(transactionName, nameof(ChangeUserDomainRole), auditMessageCtx))
+			using (new StoreStatisticsOperator(transactionName, nameof(ChangeUserDomainRoleAsync), auditMessageCtx))
 			{
 				TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"Store.ChangeUserDomainRole");
 
@@ -139,7 +139,7 @@ namespace RALROVO.Domain2.Store
 
 		public async Task<Guid> InsertUserAsync(UserInfoBase userInfoBase, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
-			using (new StoreStatisticsOperator(transactionName, nameof(InsertUser), auditMessageCtx))
+			using (new StoreStatisticsOperator(transactionName, nameof(InsertUserAsync), auditMessageCtx))
 			{
 				TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"Store.InsertUser");
 
@@ -212,14 +212,14 @@ namespace RALROVO.Domain2.Store
 
 		public async Task<Guid> InsertUserAuthInfoAsync(Guid userGuid, AuthInfo authInfo, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
-			using (new StoreStatisticsOperator(transactionName, nameof(InsertUserAuthInfo), auditMessageCtx))
+			using (new StoreStatisticsOperator(transactionName, nameof(InsertUserAuthInfoAsync), auditMessageCtx))
 			{
 				TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"Store.InsertUserAuthInfo");
 
 				try
 				{
 					var domainLimitations = await GetDomainLimitationsAsync(authInfo.OwnerContext_Domain, transactionName, auditMessageCtx);
-					var authLimitItem = domainLimitations.FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.AuthLimit);
+					var authLimitItem = domainLimitations.FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.AuthTypesEnable);
 					if (authLimitItem != null && !string.IsNullOrEmpty(authLimitItem.Value))
 					{
 						bool limitIsAllowed = false;
@@ -288,7 +288,7 @@ namespace RALROVO.Domain2.Store
 
 		public async Task CopyUserAuthInfoToHistoryAsync(Guid userGuid, AuthInfo authInfo, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
-			using (new StoreStatisticsOperator(transactionName, nameof(CopyUserAuthInfoToHistory), auditMessageCtx))
+			using (new StoreStatisticsOperator(transactionName, nameof(CopyUserAuthInfoToHistoryAsync), auditMessageCtx))
 			{
 				TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"Store.CopyUserAuthInfoToHistory");
 
@@ -320,7 +320,7 @@ namespace RALROVO.Domain2.Store
 
 		public async Task AssignUserToGroupAsync(Guid userGuid, Guid groupGuid, string transactionName, AuditMessageCtx auditMessageCtx)
 		{
-			using (new StoreStatisticsOperator(transactionName, nameof(AssignUserToGroup), auditMessageCtx))
+			using (new StoreStatisticsOperator(transactionName, nameof(AssignUserToGroupAsync), auditMessageCtx))
 			{
 				TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, $"Store.AssignUserToGroup");
 

@@ -42,10 +42,10 @@ namespace RALROVO.Domain2.Store
 
                     // The general domain rule for this limitation runs first. The per-user count
                     // below is a separate check against the same limitation key.
-                    await StoreRules.CheckDomainLimits(userMetadataInfo.OwnerContext_Domain, DomainLimitation.DomainLimitationsKeys_Key.LIMITATION_INFO_MAX_METADATA_COUNT_PER_USER, transactionName, auditMessageCtx);
+                    await StoreRules.CheckDomainLimits(userMetadataInfo.OwnerContext_Domain, DomainLimitation.DomainLimitationsKeys_Key.MetadataPerUser, transactionName, auditMessageCtx);
 
                     var limits = await GetDomainLimitationsAsync(userMetadataInfo.OwnerContext_Domain, transactionName, auditMessageCtx);
-                    var userLimit = limits.FirstOrDefault(x => x.DomainLimitationsKeys == DomainLimitation.DomainLimitationsKeys_Key.LIMITATION_INFO_MAX_METADATA_COUNT_PER_USER);
+                    var userLimit = limits.FirstOrDefault(x => x.Key == DomainLimitation.DomainLimitationsKeys_Key.MetadataPerUser);
                     // If the domain defines no such limitation, or defines it without an integer
                     // value, the count is skipped and there is no per-user cap.
                     if (userLimit != null)
@@ -152,7 +152,7 @@ namespace RALROVO.Domain2.Store
                     // .Value without further checks.
                     if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !domainInfoRole.Role.HasValue || !userInfoBase.Guid.HasValue || userInfoBase.DomainInfoRole == null || !userInfoBase.DomainInfoRole.Role.HasValue) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "domainInfoRole and userInfoBase can't be null on UPDATE");
 
-                    await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.LIMITATION_INFO_MAX_USERS_IN_DOMAIN, transactionName, auditMessageCtx);
+                    await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.Users, transactionName, auditMessageCtx);
 
 
                     // The home-domain role is listed together with the external ones, so adding a
@@ -174,7 +174,7 @@ namespace RALROVO.Domain2.Store
                     // The limits are checked again after the provider insert, so the count now
                     // includes the new member. The admin limit can only be checked at this point,
                     // because the new role is only counted once it is stored.
-                    await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.LIMITATION_INFO_MAX_USERS_IN_DOMAIN, transactionName, auditMessageCtx);
+                    await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.Users, transactionName, auditMessageCtx);
                     await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.LIMITATION_INFO_MAX_ADMINS_IN_DOMAIN, transactionName, auditMessageCtx);
 
 
@@ -183,14 +183,11 @@ namespace RALROVO.Domain2.Store
                                                                     domainInfoRole.Role,
                                                                     userInfoBase.Guid.ToString()),
                                                                  transactionName: transactionName,
-                                                                 dataInsertedOnServerFirst: null,
-                                                                 dataInsertedOnServerSecondary: null,
-                                                                 dataInsertedOnServerFirstAfter: null,
-                                                                 dataInsertedOnServerSecondaryAfter: null,
-                                                                 exType: DomainExceptionType.OK,
-                                                                 throwException: false,
-                                                                 addExceptionMsgToAuditMsg: false,
-                                                                 exceptionTextPrefix: null);
+                                                                 orig: null,
+                                                                 origs: null,
+                                                                 change: null,
+                                                                 changes: null,
+                                                                 operResultType: DomainExceptionType.OK);
 
 
                     // The cache entry is cleared after the write, so the next read loads the new
@@ -271,14 +268,11 @@ namespace RALROVO.Domain2.Store
                         // so the removed data stays visible in the audit.
                         await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "User deleted",
                                                                      transactionName: transactionName,
-                                                                     dataInsertedOnServerFirst: user2deleteOrig,
-                                                                     dataInsertedOnServerSecondary: null,
-                                                                     dataInsertedOnServerFirstAfter: null,
-                                                                     dataInsertedOnServerSecondaryAfter: null,
-                                                                     exType: DomainExceptionType.OK,
-                                                                     throwException: false,
-                                                                     addExceptionMsgToAuditMsg: false,
-                                                                     exceptionTextPrefix: null);
+                                                                     orig: user2deleteOrig,
+                                                                     origs: null,
+                                                                     change: null,
+                                                                     changes: null,
+                                                                     operResultType: DomainExceptionType.OK);
 
                         //Permanently delete
                         await StoreProvider.GetProvider().GetStore().DeleteUserAsync(user, transactionName, auditMessageCtx);
@@ -290,7 +284,7 @@ namespace RALROVO.Domain2.Store
                     else
                     {
                         //Set only state
-                        user.UserInfoBaseData.State = UserInfoBaseData.UserInfoBaseDataKeys_State.STATE_DELETED;
+                        user.UserInfoBaseData.State = UserInfoBaseData.UserInfoBaseDataKeys_State.DELETED;
                         // DeleteAfter is counted from UTC now. Example: with
                         // m_MaxDaysToPermanentDeleteUserOrDomain set to 30, a user marked at noon
                         // UTC gets a DeleteAfter of noon UTC thirty days later.
@@ -377,14 +371,11 @@ namespace RALROVO.Domain2.Store
                     {
                         await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, String.Format("Users authInfo ({0}) deleted", authInfo.Type),
                                                                      transactionName: transactionName,
-                                                                     dataInsertedOnServerFirst: null,
-                                                                     dataInsertedOnServerSecondary: null,
-                                                                     dataInsertedOnServerFirstAfter: null,
-                                                                     dataInsertedOnServerSecondaryAfter: null,
-                                                                     exType: DomainExceptionType.OK,
-                                                                     throwException: false,
-                                                                     addExceptionMsgToAuditMsg: false,
-                                                                     exceptionTextPrefix: null);
+                                                                     orig: null,
+                                                                     origs: null,
+                                                                     change: null,
+                                                                     changes: null,
+                                                                     operResultType: DomainExceptionType.OK);
 
 
                         await StoreProvider.GetProvider().GetStore().DeleteUserAuthInfoAsync(userGuid, authInfo, transactionName, auditMessageCtx);
@@ -395,7 +386,7 @@ namespace RALROVO.Domain2.Store
                         foreach (var item in tokens)
                         {
                             // Tokens are deleted with permanentDelete set to false.
-                            await TokenCache.GetInstance().DeleteToken(item.Token, transactionName, auditMessageCtx, permanentDelete: false);
+                            await TokenCache.GetInstance().DeleteToken(item.Token, transactionName, auditMessageCtx, doItLazily: false);
                         }
 
 
@@ -491,14 +482,11 @@ namespace RALROVO.Domain2.Store
                         {
                             await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, String.Format("User {0} removed from {1}", userGuid, groupGuid),
                                                                      transactionName: transactionName,
-                                                                     dataInsertedOnServerFirst: null,
-                                                                     dataInsertedOnServerSecondary: null,
-                                                                     dataInsertedOnServerFirstAfter: null,
-                                                                     dataInsertedOnServerSecondaryAfter: null,
-                                                                     exType: DomainExceptionType.OK,
-                                                                     throwException: false,
-                                                                     addExceptionMsgToAuditMsg: false,
-                                                                     exceptionTextPrefix: null);
+                                                                     orig: null,
+                                                                     origs: null,
+                                                                     change: null,
+                                                                     changes: null,
+                                                                     operResultType: DomainExceptionType.OK);
 
                             await StoreProvider.GetProvider().GetStore().RemoveUserFromGroupAsync(userGuid, groupGuid, transactionName, auditMessageCtx);
 

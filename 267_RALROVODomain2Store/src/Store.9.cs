@@ -43,7 +43,7 @@ namespace RALROVO.Domain2.Store
                     {
                         // The audit row is written before the delete in the same transaction, so a
                         // failure later in the method rolls it back together with the change.
-                        await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "User DIFF permissions cleared", transactionName, auditDataBefore: null, auditDataAfter: null, auditDatasBeforeAdditional: null, auditDatasAfterAdditional: null);
+                        await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "User DIFF permissions cleared", transactionName, orig: null, change: null, origs: null, changes: null);
 
                         await StoreProvider.GetProvider().GetStore().ClearUserDiffPermissionsAsync(userGuid, domainGuid, transactionName, auditMessageCtx);
 
@@ -123,7 +123,7 @@ namespace RALROVO.Domain2.Store
                         var externalDomainCode = externalDomainRole.Role.Value;
                     }
 
-                    await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, $"User {userInfoBase.Guid.ToString()} role in domain {domain.ToString()} cleared", transactionName, auditDataBefore: null, auditDataAfter: null, auditDatasBeforeAdditional: null, auditDatasAfterAdditional: null);
+                    await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, $"User {userInfoBase.Guid.ToString()} role in domain {domain.ToString()} cleared", transactionName, orig: null, change: null, origs: null, changes: null);
 
                     await StoreProvider.GetProvider().GetStore().RemoveUserFromDomainAsync(userInfoBase, domain,
                         transactionName, auditMessageCtx);
@@ -268,7 +268,7 @@ namespace RALROVO.Domain2.Store
                     transactionName = "GetGroupInfoInternalAsync_" + Guid.NewGuid().ToString();
                     // A transaction opened here uses the query flag and is always committed in
                     // finally, even after a failure, because this path only reads.
-                    StartTransaction(transactionName, useTransactionQuery: true);
+                    StartTransaction(transactionName);
                 }
 
                 try

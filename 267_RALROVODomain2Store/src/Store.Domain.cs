@@ -142,7 +142,7 @@ namespace RALROVO.Domain2.Store
 
                         // AverageNumberOfMonthlyContacts cannot be changed through this path.
                         // Listing it fails the whole call before anything is written.
-                        if (keysToUpdate.Contains(ContactInfo.ContactInfoKeys.AverageNumberOfMonthlyContacts))
+                        if (keysToUpdate.Contains(ContactInfo.ContactInfoKeys.ContactDetail))
                         {
                             throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "ContactInfo: Unsupported key to UPDATE");
                         }
@@ -372,7 +372,7 @@ namespace RALROVO.Domain2.Store
                     await StoreRules.CheckDomainNameUniqueness(domainInfoDetail, transactionName, auditMessageCtx);
 
                     // check before to add
-                    await StoreRules.CheckSystemLimits(SystemLimitation.SystemLimitationKeys_Key.Domain, transactionName, auditMessageCtx);
+                    await StoreRules.CheckSystemLimits(SystemLimitation.SystemLimitationKeys_Key.Domains, transactionName, auditMessageCtx);
 
                     // transactions handling
                     bool bTransactionStarted = IsTransactionSet(transactionName);

@@ -36,10 +36,10 @@ namespace RALROVO.Domain2.Store
 
                     // The lock is per group guid, so concurrent changes to the same group are
                     // serialized while other groups proceed.
-                    using (await m_GroupItemLock.WaitAndCreateLock(groupInfo.Guid.Value, transactionName))
+                    using (await ItemLock.WaitAndCreateLock(m_GroupItemLock, groupInfo.Guid.Value, transactionName))
                     {
                         // Rejects before any write when the domain is already at its group limit.
-                        await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.MaxGroupsPerDomain, transactionName, auditMessageCtx);
+                        await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.Groups, transactionName, auditMessageCtx);
 
                         // The owning role and all external roles together form the set in which
                         // one domain may appear only once.
@@ -60,7 +60,7 @@ namespace RALROVO.Domain2.Store
                         // Checked again after the write, so the counts that include the new role
                         // must also fit within the limits. A failure here surfaces as a
                         // DomainException after the provider call has already run.
-                        await Rules.StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.MaxGroupsPerDomain, transactionName, auditMessageCtx);
+                        await Rules.StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.Groups, transactionName, auditMessageCtx);
                         // The group's permission count is checked against the target domain's
                         // limit only once the role exists there.
                         await Rules.StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.MaxPermissionPerGroup, transactionName, auditMessageCtx);
@@ -125,7 +125,7 @@ namespace RALROVO.Domain2.Store
                     try
                     {
 
-                        using (await m_GroupItemLock.WaitAndCreateLock(groupGuid, transactionName))
+                        using (await ItemLock.WaitAndCreateLock(m_GroupItemLock, groupGuid, transactionName))
                         {
                             if (!await StoreRules.CanDeleteGroup(groupGuid, transactionName, auditMessageCtx))
                             {
@@ -152,7 +152,7 @@ namespace RALROVO.Domain2.Store
                             if (deletePermanently)
                             {
                                 //audit
-                                await Rules.StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, $"Group deleted", transactionName, DataModelDiffAddUpdate: group2deleteOrig);
+                                await Rules.StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, $"Group deleted", transactionName, orig: group2deleteOrig);
 
                                 // The audit row holding the full snapshot is written before the
                                 // row is removed, so the old state stays recorded.
@@ -162,7 +162,7 @@ namespace RALROVO.Domain2.Store
                             {
                                 //update status to delete
 
-                                group2deleteOrig.GroupDetail.State = GroupDetail.GroupDetailKeys_State.Deleted;                                
+                                group2deleteOrig.GroupDetail.State = GroupDetail.GroupDetailKeys_State.DELETED;                                
                                 // Example: with 30 in m_MaxDaysToPermanentDeleteUserOrDomain, a
                                 // group marked at 10:00 UTC gets a purge time 30 days later at
                                 // 10:00 UTC.
@@ -237,7 +237,7 @@ namespace RALROVO.Domain2.Store
             try
             {
                 // Only the child group is locked; the parent group is not.
-                using (await m_GroupItemLock.WaitAndCreateLock(group, transactionName))
+                using (await ItemLock.WaitAndCreateLock(m_GroupItemLock, group, transactionName))
                 {
                     if (await StoreRules.CheckGroupInGroup(group, parentGroup, transactionName, auditMessageCtx))
                     {
@@ -312,7 +312,7 @@ namespace RALROVO.Domain2.Store
             {
                 // Here the lock is taken before the transaction starts, the reverse of the order
                 // in DeleteGroupAsync.
-                using (await m_GroupItemLock.WaitAndCreateLock(groupGuid, transactionName))
+                using (await ItemLock.WaitAndCreateLock(m_GroupItemLock, groupGuid, transactionName))
                 {
                     bool isTransactionSet = this.IsTransactionSet(transactionName);
                     if (isTransactionSet == false)
@@ -389,7 +389,7 @@ namespace RALROVO.Domain2.Store
                         || groupInfo.DomainInfoRole == null || !groupInfo.DomainInfoRole.Role.HasValue)
                         throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, $"domainInfoRole can't be null on Remove");
 
-                    using (await m_GroupItemLock.WaitAndCreateLock(groupInfo.Guid.Value, transactionName))
+                    using (await ItemLock.WaitAndCreateLock(m_GroupItemLock, groupInfo.Guid.Value, transactionName))
                     {
                         //Exists?
                         if (groupInfo.OwnerContext_Domain != domain)

@@ -142,31 +142,6 @@ namespace RALROVO.Domain2.Store
             }
 
         }
-        public async Task<List<DomainInfoRole>> GetUserExternalDomainsAsync(UserInfoBase user, bool returnAllDomainsWhenSysAdminPermission, string transactionName, Shared.Audit.AuditMessageCtx auditMessageCtx)
-        {
-            using (new StoreStatisticsOperator(transactionName, "GetUserExternalDomains", auditMessageCtx))
-            {
-                RALROVO.Domain2.Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.GetUserExternalDomains");
-                try
-                {
-                    return await StoreProvider.GetProvider().GetStore().GetUserExternalDomainsAsync(user, returnAllDomainsWhenSysAdminPermission, transactionName, auditMessageCtx);
-                }
-                catch (DomainException ex)
-                {
-                    throw ex;
-                }
-                catch (Exception ex)
-                {
-                    // This read reports failures with its own exception type instead of the
-                    // generic internal store error.
-                    throw new DomainException(DomainExceptionType.STORE_ERROR, ex);
-                }
-                finally
-                {
-                    RALROVO.Domain2.Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.GetUserExternalDomains");
-                }
-            }
-        }
         public async Task<List<UserMetadataInfo>> GetUserMetadataInfoAsync(Guid userGuid, uint? appId, string transactionName, Shared.Audit.AuditMessageCtx auditMessageCtx)
         {
             using (new StoreStatisticsOperator(transactionName, "GetUserMetadataInfo", auditMessageCtx))
@@ -213,14 +188,14 @@ namespace RALROVO.Domain2.Store
                         RALROVO.Domain2.Store.Rules.StoreRules.CheckLoginLetters(userInfoBase);
                         await Rules.StoreRules.CheckLoginUniqueness(userInfoBase, true, transactionName, auditMessageCtx);
                     }
-                    if (keysToUpdateDetail != null && keysToUpdateDetail.Contains(UserInfoDetail.UserInfoDetailKeys.Email))
+                    if (keysToUpdateDetail != null && keysToUpdateDetail.Contains(UserInfoDetail.UserInfoDetailKeys.Mail))
                     {
                         Rules.StoreRules.CheckMailValidity(userInfoBase.UserInfoDetail);
                     }
                     // The account-disabled check reads the user before the transaction starts. A
                     // role change away from Administrator is only allowed if the domain keeps
                     // another administrator.
-                    if (keysToUpdate != null && keysToUpdate.Contains(UserInfoBase.UserInfoBaseKeys.IsAccountDisabled))
+                    if (keysToUpdate != null && keysToUpdate.Contains(UserInfoBase.UserInfoBaseKeys.DomainInfoRole))
                     {
                         //check if we are not trying to disable the last admin in the domain
                         var originalUser = (await GetUserInfoBaseAsync(nullGuid, userInfoBase.Guid, null, null, null, null, false, false, false, false, transactionName, auditMessageCtx))[0];

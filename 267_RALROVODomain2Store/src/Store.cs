@@ -177,8 +177,8 @@ namespace RALROVO.Domain2.Store
                 StoreRules.StartTimerForDeleteOldUsersAndDomains();
 
                 //After DataBase init permissions we can refresh our internal cache values
-                List<Permission> allPermissionListFromDb = (await StoreProvider.GetProvider().GetStore().GetPermissionListAsync()).ToList();
-                List<Permission> permissionsDs2List = allPermissionListFromDb.Where(x => x.AppName == AppNameReserved.RALROVO_DS2.ToString()).ToList();
+                List<Permission> allPermissionListFromDb = (await StoreProvider.GetProvider().GetStore().GetPermissionListAsync(null, null)).ToList();
+                List<Permission> permissionsDs2List = allPermissionListFromDb.Where(x => x.AppName == AppNameReserved.DS2.ToString()).ToList();
                 Permission[] permissionsDs2fromDatabase = InternalDs2PermissionDataBase.GetPermissionDatabase();
                 uint countMatches = 0;
                 Permission errorPermission = null;
@@ -225,7 +225,7 @@ namespace RALROVO.Domain2.Store
 
                 // Permissions of other applications are handed over only after the DS2 check has
                 // passed, so a failed check leaves them unrefreshed.
-                AllPermissionDataBase.RefreshExternalAppsPermissions(allPermissionListFromDb.Where(x => x.AppName != AppNameReserved.RALROVO_DS2.ToString()));
+                AllPermissionDataBase.RefreshExternalAppsPermissions(allPermissionListFromDb.Where(x => x.AppName != AppNameReserved.DS2.ToString()));
                 // End of permissions check
 
                 // Initialize Token cache
@@ -422,7 +422,7 @@ namespace RALROVO.Domain2.Store
         }
         #endregion
 
-        public async Task<List<DomainInfoDetail>> GetDomainInfoDetailAsync(Guid? domainGuid, Dictionary<string, string> filter, Dictionary<string, string> orderBy, uint? pageFrom, uint? pageTo, string transactionName, AuditMessageCtx auditMessageCtx, bool throwNoDataFoundException = true)
+        public async Task<List<DomainInfoDetail>> GetDomainInfoDetailAsync(Guid? domainGuid = null, Dictionary<string, string> filter = null, Dictionary<string, string> orderBy = null, uint? pageFrom = null, uint? pageTo = null, string transactionName = null, AuditMessageCtx auditMessageCtx = null, bool throwNoDataFoundException = true)
         {
             using (new StoreStatisticsOperator(transactionName, "GetDomainInfoDetail", auditMessageCtx))
             {

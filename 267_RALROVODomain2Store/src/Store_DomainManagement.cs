@@ -64,7 +64,7 @@ namespace RALROVO.Domain2.Store
                         // This is a soft delete. The record stays, with its state and a deadline
                         // set. With a limit of 30 days, a tenant marked now gets DeleteAfter 30
                         // days from the current UTC time.
-                        domain2deleteOrig.State = DomainInfoDetail.DomainInfoDetailKeys_State.PENDINGDELETION;
+                        domain2deleteOrig.State = DomainInfoDetail.DomainInfoDetailKeys_State.PreparedToDelete;
                         domain2deleteOrig.DeleteAfter = DateTime.UtcNow.AddDays(m_MaxDaysToPermanentDeleteUserOrDomain);
                         // Only these two keys are passed, so the update touches State and
                         // DeleteAfter and leaves the other fields of the tenant as read.

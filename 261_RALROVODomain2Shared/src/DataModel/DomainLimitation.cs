@@ -32,7 +32,14 @@ namespace RALROVO.Domain2.Shared.DataModel
 			TokenMaxLifetime,
 			TmpUserMaxLifetime,
 			AuthTypesEnable,
-			ExtGroups
+			ExtGroups,
+			// issue 29: limits 267 and 410 check with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no limit row has them, so CheckDomainLimits refuses ('Limit not found')
+			MaxPermissionPerGroup,
+			LIMITATION_INFO_MAX_ADMINS_IN_DOMAIN,
+			MaximumOfContactInformationPerContact,
+			MaximumOfAddressesPerContact,
+			MaximumExternalUsersInGroup,
+			MaximumMembersInGroup,
 		}
 
 		public Guid? Guid { get; set; }

@@ -92,7 +92,7 @@ namespace RALROVO.Domain2.Store.Cache
 
 
             // All null filters load every device of every user and application.
-            var devices = await StoreProvider.GetProvider().GetStore().GetUserDevicesAsync(userGuid: null, deviceGuid: null, deviceIdentifier: null, transactionName: null, auditMessageCtx: null);
+            var devices = await StoreProvider.GetProvider().GetStore().GetUserDevicesAsync(null, null, null, null, null);
 
             foreach (var device in devices)
                 m_DeviceCache[new Tuple<Guid, Guid, string>(device.OwnerContext_User, device.Guid.Value, device.Application)] = new Tuple<DeviceInfo, DateTime>(device, DateTime.MinValue);
@@ -127,7 +127,7 @@ namespace RALROVO.Domain2.Store.Cache
                             (lazyTransactionName) =>
                             {
                                 StoreProvider.GetProvider().GetStore().UpdateDeviceLastActivityAsync(deviceInfoCopy, lazyTransactionName, auditMessageCtx: null).Wait();
-                            }, isOneThread: false);
+                            }, isReadnOnlyTransaction: false);
 
                             // Clearing the due time to MinValue stops the next timer tick from
                             // queuing the same write again.
@@ -192,7 +192,7 @@ namespace RALROVO.Domain2.Store.Cache
                                 await StoreProvider.GetProvider().GetStore().DeleteDeviceAsync(deviceToDelete.Key.Item1, deviceToDelete.Key.Item2, deviceToDelete.Key.Item3, transactionName: null, auditMessageCtx: null);
                                 m_DeviceCache.Remove(deviceToDelete.Key);
 
-                                await StoreRules.InsertAuditDataMessageAsync(new AuditMessageCtx(audit_code: 1000), "Device deleted (ValidTill)", transactionName: null, logObject: deviceInfoCopy);
+                                await StoreRules.InsertAuditDataMessageAsync(new AuditMessageCtx(1000, null, null, null), "Device deleted (ValidTill)", transactionName: null, orig: deviceInfoCopy);
                             }
                         }
                         finally
@@ -248,7 +248,7 @@ namespace RALROVO.Domain2.Store.Cache
         /// </summary>
         public async Task<DeviceInfo[]> GetDevice(Guid userGuid, Guid deviceGuid, string application, AuditMessageCtx auditMessageCtx)
         {
-            using (new StoreStatisticsOperator(transactionName: "", industryOperation: "DEviceCache.GetDevice", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator(transaction: "", methodName: "DEviceCache.GetDevice", auditMessageCtx: auditMessageCtx))
             {
                 CheckIfInit();
                 await CleanIfNeeded(doItLazily: true);
@@ -273,7 +273,7 @@ namespace RALROVO.Domain2.Store.Cache
         /// </summary>
         public async Task<List<DeviceInfo>> GetDevices(Guid? userGuid, Guid? domainGuid, string application, AuditMessageCtx auditMessageCtx)
         {
-            using (new StoreStatisticsOperator(transactionName: "", industryOperation: "DeviceCache.GetDevices", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator(transaction: "", methodName: "DeviceCache.GetDevices", auditMessageCtx: auditMessageCtx))
             {
                 CheckIfInit();
                 await CleanIfNeeded(doItLazily: true);
@@ -312,9 +312,9 @@ namespace RALROVO.Domain2.Store.Cache
         /// </summary>
         public async Task<Guid> AddDevice(DeviceInfo deviceInfo, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            using (new StoreStatisticsOperator(transactionName: transactionName, industryOperation: "DeviceCache.AddDevice", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator(transaction: transactionName, methodName: "DeviceCache.AddDevice", auditMessageCtx: auditMessageCtx))
             {
-                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.AddDevice", order: null);
+                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.AddDevice", additionalInfo: null);
                 try
                 {
                     CheckIfInit();
@@ -387,7 +387,7 @@ namespace RALROVO.Domain2.Store.Cache
                 }
                 finally
                 {
-                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.AddDevice", order: null);
+                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.AddDevice", additionalInfo: null);
                 }
             }
         }
@@ -397,9 +397,9 @@ namespace RALROVO.Domain2.Store.Cache
         /// </summary>
         public async Task DeleteDevice(Guid userGuid, Guid deviceGuid, string application, string transactionName, AuditMessageCtx auditMessageCtx, bool doItLazily)
         {
-            using (new StoreStatisticsOperator(transactionName: transactionName, industryOperation: "DeviceCache.DeleteDevice", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator(transaction: transactionName, methodName: "DeviceCache.DeleteDevice", auditMessageCtx: auditMessageCtx))
             {
-                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.DeleteDevice", order: null);
+                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.DeleteDevice", additionalInfo: null);
                 try
                 {
                     CheckIfInit();
@@ -428,7 +428,7 @@ namespace RALROVO.Domain2.Store.Cache
                         await StoreProvider.GetProvider().GetStore().DeleteDeviceAsync(userGuid, deviceGuid, application, transactionName, auditMessageCtx);
 
                         foreach (var device in deviceToDelete)
-                            await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "Device deleted", transactionName, logObject: device);
+                            await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "Device deleted", transactionName, orig: device);
 
                     }
                     else
@@ -444,18 +444,18 @@ namespace RALROVO.Domain2.Store.Cache
                                     StoreProvider.GetProvider().GetStore().DeleteDeviceAsync(userGuid, deviceGuid, application, lazyTransactionName, auditMessageCtxLazy).Wait();
 
                                     foreach (var device in deviceToDelete)
-                                        StoreRules.InsertAuditDataMessageAsync(auditMessageCtxLazy, "Device deleted", transactionName, logObject: device).Wait();
+                                        StoreRules.InsertAuditDataMessageAsync(auditMessageCtxLazy, "Device deleted", transactionName, orig: device).Wait();
                                 }
                                 finally
                                 {
-                                    DebugDiagnostic.TimePerformanceVer2.GetInstance.StopWholeParent(auditMessageCtxLazy?.DebugDiagnostic?.DebugDiagnosticId, tryGetOrder: () => string.Empty);
+                                    DebugDiagnostic.TimePerformanceVer2.GetInstance.StopWholeParent(auditMessageCtxLazy?.DebugDiagnostic?.DebugDiagnosticId, getOtherInfoWhenWriteToLog: () => string.Empty);
                                 }
                             });
                     }
                 }
                 finally
                 {
-                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.DeleteDevice", order: null);
+                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.DeleteDevice", additionalInfo: null);
                 }
             }
         }
@@ -465,9 +465,9 @@ namespace RALROVO.Domain2.Store.Cache
         /// </summary>
         private async Task UpdateDeviceLastActivity(Guid userGuid, Guid deviceGuid, string application, DateTime newDeviceLastActivityUtc, string transactionName, AuditMessageCtx auditMessageCtx, bool doItLazily)
         {
-            using (new StoreStatisticsOperator(transactionName: transactionName, industryOperation: "DeviceCache.UpdateDeviceLastActivity", auditMessageCtx: auditMessageCtx))
+            using (new StoreStatisticsOperator(transaction: transactionName, methodName: "DeviceCache.UpdateDeviceLastActivity", auditMessageCtx: auditMessageCtx))
             {
-                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceLastActivity", order: null);
+                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceLastActivity", additionalInfo: null);
                 try
                 {
                     CheckIfInit();
@@ -515,7 +515,7 @@ namespace RALROVO.Domain2.Store.Cache
                 }
                 finally
                 {
-                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceLastActivity", order: null);
+                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceLastActivity", additionalInfo: null);
                 }
             }
         }
@@ -525,9 +525,9 @@ namespace RALROVO.Domain2.Store.Cache
         /// </summary>
         private async Task UpdateDeviceWholeObject(DeviceInfo deviceInfo, List<DeviceInfo.DeviceInfoKeys> keysToUpdate, string transactionName, AuditMessageCtx auditMessageCtx, bool doItLazily)
         {
-            using (keysToUpdate == null ? null : new StoreStatisticsOperator(transactionName: transactionName, industryOperation: "DeviceCache.UpdateDeviceWholeObject", auditMessageCtx: auditMessageCtx))
+            using (keysToUpdate == null ? null : new StoreStatisticsOperator(transaction: transactionName, methodName: "DeviceCache.UpdateDeviceWholeObject", auditMessageCtx: auditMessageCtx))
             {
-                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceWholeObject", order: null);
+                DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceWholeObject", additionalInfo: null);
                 try
                 {
                     CheckIfInit();
@@ -577,7 +577,7 @@ namespace RALROVO.Domain2.Store.Cache
                 }
                 finally
                 {
-                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceWholeObject", order: null);
+                    DebugDiagnostic.TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.DeviceCache.UpdateDeviceWholeObject", additionalInfo: null);
                 }
             }
         }

@@ -68,7 +68,7 @@ namespace RALROVO.Domain2.Store.Changes
 		/// Indicates that there were Domain change(new, modified, delete).
 		/// </summary>
 		/// <param name="domainId">indicates if there were change for a specific domain Id</param>
-		public void DomainChanged(Guid domainId, ChangeRegisterType type)
+		public void DomainChanged(Guid domainId, ChangeRegisterType type = ChangeRegisterType.All)
 		{
 			DomainChanged(domainId, null, type);
 		}
@@ -312,14 +312,14 @@ namespace RALROVO.Domain2.Store.Changes
 		public async Task GroupChanged(Guid groupId, string transactionName, AuditMessageCtx auditMessageCtx, ChangeRegisterType type)
 		{
 			// Assumes the lookup returns at least one group; indexing an empty result throws.
-			var group = await Store.GetInstance().GetGroupInfoAsync(domainId: null, groupId: groupId, externalGroupId: null, groupName: null, limit: null, offset: null, isPathIncluded: false, areChildsIncluded: false, isParentIncluded: false, ParentChildRecurse: false, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
+			var group = await Store.GetInstance().GetGroupInfoAsync(null, groupId, null, null, null, null, false, false, false, false, transactionName, auditMessageCtx);
 			this.GroupChanged(group[0], type);
 		}
 
 		/// <summary>
 		/// Note: use this metod only for alerting by one group -> also taking all recursive dependencies
 		/// </summary>
-		public async Task GroupChanged_ProcessWholeTree(Guid groupId, string transactionName, AuditMessageCtx auditMessageCtx, ChangeRegisterType type)
+		public async Task GroupChanged_ProcessWholeTree(Guid groupId, string transactionName, AuditMessageCtx auditMessageCtx, ChangeRegisterType type = ChangeRegisterType.All)
 		{
 			// Get group with whole tree structure
 			GroupInfo group = (await Store.GetInstance().GetGroupInfoAsync(null, groupId, null, null, null, null, false, false, true, true, transactionName, auditMessageCtx)).FirstOrDefault();
@@ -364,7 +364,7 @@ namespace RALROVO.Domain2.Store.Changes
 			{
 				// Any failure, including an empty result from First or a store error, counts as
 				// the domain not existing.
-				var domainInfo = (await Store.GetInstance().GetDomainInfoDetailAsync(domainId, null, null, null, null)).First();
+				var domainInfo = (await Store.GetInstance().GetDomainInfoDetailAsync(domainId, null, null, null, null, null, null)).First();
 				return true;
 			}
 			catch

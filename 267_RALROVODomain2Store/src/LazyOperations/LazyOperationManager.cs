@@ -53,7 +53,7 @@ namespace RALROVO.Domain2.Store.LazyOperations
 				throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.UNKNOWN_ERROR, $"LazyOperationManager: logger is null");
 			}
 		}
-		public static void AddAction(Action<string> action, bool isReadnOnlyTransaction)
+		public static void AddAction(Action<string> action, bool isReadnOnlyTransaction = false)
 		{
 			if (action == null)
 			{
