@@ -68,7 +68,7 @@ namespace RALROVO.Domain2.Engine
 		    }
 
 		    //Check permissions, admin can give any permission to subordinate user.
-		    if (!authUser.IsPermitted(user2update, UserInfoBase.UserInfoBaseKeys.PermissionInfo_Diff, permissionType, permissionCtx))
+		    if (!PermissionManager.IsPermitted(authUser, user2update, UserInfoBase.UserInfoBaseKeys.PermissionInfo_Diff, permissionType, permissionCtx))
 		    {
 			    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, String.Format("ChangeUserPermission -> PermissionInfo@{0}:Guid",
 				    permissionType.ToString()));
@@ -228,7 +228,7 @@ namespace RALROVO.Domain2.Engine
 		    }
 
 			//Check permissions, admin can give any permission to subordinate user.
-			if (!authUser.IsPermitted(group2update, GroupInfo.GroupInfoKeys.PermissionInfo_Diff, permissionType, permissionCtx))
+			if (!PermissionManager.IsPermitted(authUser, group2update, GroupInfo.GroupInfoKeys.PermissionInfo_Diff, permissionType, permissionCtx))
 		    {
 			    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, String.Format("ChangeUserPermission -> PermissionInfo@{0}:Guid",
 				    permissionType.ToString()));

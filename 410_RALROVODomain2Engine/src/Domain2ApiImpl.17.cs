@@ -142,13 +142,13 @@ namespace RALROVO.Domain2.Engine
                             }
                             
                             //overime zda muze zmenit na danou UserDomainRole
-                            bool ok = authUser.IsPermitted(
+                            bool ok = PermissionManager.IsPermitted(authUser, 
                                 new UserInfoBase()
                                 {
                                     OwnerContext_Domain = parentDomain.OwnerContext_Domain,
                                     DomainInfoRole = d
                                 },
-                                UserInfoBase.UserInfoBaseKeys.Unknown,
+                                UserInfoBase.UserInfoBaseKeys.Guid,
                                 permissionType,
                                 permissionCtx);
                             if (ok == false)

@@ -1,5 +1,6 @@
 #nullable enable
 
+using RALROVO.Domain2.Engine.Extensions;
 using System;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;

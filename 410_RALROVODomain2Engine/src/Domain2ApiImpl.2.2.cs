@@ -14,20 +14,20 @@ namespace RALROVO.Domain2.Engine
     public partial class Domain2ApiImpl
     {
         /// <summary>
-        /// Runs only the shared request handling and permission context of BaseResponseCreator; the
-        /// body performs no store change and returns an empty response.
+        /// Runs the shared request handling and permission context of BaseResponseCreator and hands the request to the
+        /// handler in Domain2ApiImpl.25.cs.
         /// </summary>
         public async Task<AddGroupToDomainResponse> AddGroupToDomainAsync(AddGroupToDomainRequest addGroupToDomainRequest, DebugDiagnostic debugDiagnostic)
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AddGroupToDomain;
-            return await BaseResponseCreator(
+            return await EngineExtensions.BaseResponseCreator(
                 addGroupToDomainRequest,
                 Logger,
                 permissionCtx,
                 debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    return new AddGroupToDomainResponse() { };
+                    return await AddGroupToDomainAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 });
         }
     }

@@ -13,20 +13,20 @@ namespace RALROVO.Domain2.Engine
     public partial class Domain2ApiImpl
     {
         /// <summary>
-        /// Runs only the shared request handling and permission context of BaseResponseCreator; the
-        /// body performs no store change and returns an empty response.
+        /// Runs the shared request handling and permission context of BaseResponseCreator and hands the request to the
+        /// handler in RALROVO.NetCore.Domain2.Engine.Domain2ApiImpl_1.cs.
         /// </summary>
         public async Task<ChangeGroupDomainRoleResponse> ChangeGroupDomainRoleAsync(ChangeGroupDomainRoleRequest ChangeGroupDomainRoleRequest, DebugDiagnostic debugDiagnostic)
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupDomainRole;
-            return await BaseResponseCreator(
+            return await EngineExtensions.BaseResponseCreator(
                 ChangeGroupDomainRoleRequest,
                 Logger,
                 permissionCtx,
                 debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    return new ChangeGroupDomainRoleResponse() { };
+                    return await ChangeGroupDomainRole(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 });
         }
     }

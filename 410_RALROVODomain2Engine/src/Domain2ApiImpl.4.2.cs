@@ -20,7 +20,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<DeleteGroupResponse> DeleteGroupAsync(DeleteGroupRequest deleteGroupRequest, DebugDiagnostic debugDiagnostic)
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DeleteGroup;
-            return await BaseResponseCreator(
+            return await EngineExtensions.BaseResponseCreator(
                 deleteGroupRequest,
                 Logger,
                 permissionCtx,
@@ -34,8 +34,8 @@ namespace RALROVO.Domain2.Engine
                     // The first returned element is taken without a count check, so the lookup is
                     // expected to yield at least one group for this domain and GUID.
                     GroupInfo groupInfo = (await Store.Store.GetInstance().GetGroupInfoAsync(req.Domain, req.Guid, null, null, null, null, false, true, false, false, null, auditMessageCtx))[0];
-                    if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, groupInfo, GroupInfo.GroupInfoKeys.Null, permissionType, permissionCtx))
-                        throw new DomainException(Shared.Exception.DomainExceptionType.NO_USER_GROUP_ACCESS, "User hasn't right for deleting group");
+                    if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, groupInfo, GroupInfo.GroupInfoKeys.Guid, permissionType, permissionCtx))
+                        throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting group");
 
                     //No transaction is used
                     //Business Logic begins here

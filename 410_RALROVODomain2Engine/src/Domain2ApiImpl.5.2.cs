@@ -21,7 +21,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<RemoveGroupFromDomainResponse> RemoveGroupFromDomainAsync(RemoveGroupFromDomainRequest RemoveGroupFromDomainRequest, DebugDiagnostic debugDiagnostic)
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveGroupFromDomain;
-            return await BaseResponseCreator(
+            return await EngineExtensions.BaseResponseCreator(
                 RemoveGroupFromDomainRequest,
                 Logger,
                 permissionCtx,
@@ -29,11 +29,11 @@ namespace RALROVO.Domain2.Engine
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     //Validating and checking of input values :
-                    CheckInputValue(req.Groups, "Group/GroupFullyQualifiedName", x => null == x || x.Length == 0 || x.Any(y => null == y ||
+                    EngineExtensions.CheckInputValue(req.Groups, "Group/GroupFullyQualifiedName", x => null == x || x.Length == 0 || x.Any(y => null == y ||
                     (!y.Group.HasValue && string.IsNullOrEmpty(y.GroupFullyQualifiedName))));
                     // The domain must be a real GUID because it is both the domain being left and
                     // the key for the parent lookup below.
-                    CheckInputValue(req.Domain, "Domain", x => x == Guid.Empty);
+                    EngineExtensions.CheckInputValue(req.Domain, "Domain", x => x == Guid.Empty);
 
                     //From here - this method - theoritically is used in transacitonal mode.--> All Data for this method is getting from Data Store, Not Cache.--> So Transaction should be used for this method--> which start here
                     string transactionName = "RemoveGroupFromDomain_" + Guid.NewGuid().ToString();
@@ -64,12 +64,12 @@ namespace RALROVO.Domain2.Engine
                             }
 
                             if (group == null)
-                                throw new DomainException(Shared.Exception.DomainExceptionType.USER_SPECIFIED_ENTITY_NOT_FOUND, "Group not found in request: " + (groupDomainRole.Group != null ? groupDomainRole.Group.ToString() : groupDomainRole.GroupFullyQualifiedName));
+                                throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "Group not found in request: " + (groupDomainRole.Group != null ? groupDomainRole.Group.ToString() : groupDomainRole.GroupFullyQualifiedName));
 
                             // A group cannot leave its own native domain here; only roles held in
                             // other domains are removable.
                             if (group.OwnerContext_Domain == req.Domain)//Hasn't domain role and remove is only for external Domain roles
-                                throw new DomainException(Shared.Exception.DomainExceptionType.USER_SPECIFIED_ENTITY_NOT_FOUND, "Can not remove role from groups native domain");
+                                throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "Can not remove role from groups native domain");
 
 
                             DomainInfoRole domainRole = group.DomainInfoRole;
@@ -83,14 +83,14 @@ namespace RALROVO.Domain2.Engine
 
                                 // The group has external roles, but none in the requested domain.
                                 if (domainRole == null)//group subscribed but not for this domain
-                                    throw new DomainException(Shared.Exception.DomainExceptionType.USER_SPECIFIED_ENTITY_NOT_FOUND, "Group hasn't role in this domain");
+                                    throw new DomainException(Shared.Exception.DomainExceptionType.NO_DATA_FOUND, "Group hasn't role in this domain");
                             }
 
                             //Check if authUser has permission for removing group from domain in this
 
                             //Setting new GroupInfo with same domain to check its permission from where wants to remove group, and in this domain has domain role and can delete group.
-                            if (!PermissionManager.IsPermitted(authUser, new GroupInfo() { OwnerContext_Domain = parentDomain.OwnerContext_Domain, DomainInfoRole = domainRole }, permissionCtx: permissionCtx, permissionType: permissionType))
-                                throw new DomainException(Shared.Exception.DomainExceptionType.NO_USER_GROUP_ACCESS, "User hasn't right for changing role of group in this domain");
+                            if (!PermissionManager.IsPermitted(authUser, new GroupInfo() { OwnerContext_Domain = parentDomain.OwnerContext_Domain, DomainInfoRole = domainRole }, GroupInfo.GroupInfoKeys.Guid, permissionType, permissionCtx))
+                                throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of group in this domain");
 
                             // Removal and the timestamp update run per group, so later groups see
                             // earlier changes within the same transaction.

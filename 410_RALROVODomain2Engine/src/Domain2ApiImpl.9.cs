@@ -23,7 +23,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<ChangeGroupsPermissionResponse> ChangeGroupsPermissionAsync(ChangeGroupsPermissionRequest ChangeGroupsPermissionRequest, DebugDiagnostic debugDiagnostic)
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupsPermission;
-            return await BaseResponseCreator(
+            return await EngineExtensions.BaseResponseCreator(
                 ChangeGroupsPermissionRequest,
                 Logger,
                 permissionCtx,
@@ -31,15 +31,15 @@ namespace RALROVO.Domain2.Engine
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     //Validating and checking of input values :
-                    CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable", x => (null == req.PermissionsToEnable || req.PermissionsToEnable.Length == 0 || req.PermissionsToEnable.Any(y => null == y) || req.PermissionsToEnable.Any(y => (AllPermissionDataBase.GetPermission(y.Permission) == null))) && (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0 || req.PermissionsToDisable.Any(y => null == y) || req.PermissionsToDisable.Any(y => (AllPermissionDataBase.GetPermission(y.Permission) == null))));
+                    EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable", x => (null == req.PermissionsToEnable || req.PermissionsToEnable.Length == 0 || req.PermissionsToEnable.Any(y => null == y) || req.PermissionsToEnable.Any(y => (AllPermissionDataBase.GetPermission(y.Permission) == null))) && (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0 || req.PermissionsToDisable.Any(y => null == y) || req.PermissionsToDisable.Any(y => (AllPermissionDataBase.GetPermission(y.Permission) == null))));
                     // A permission entry may omit its domain only if its permission group key is
                     // the default one; any other permission group must name a domain.
-                    CheckInputValue(req.PermissionsToEnable, "PermissionsEnable domain or permission missing", x => x != null && x.Any(y => ((y.Domain == null || y.Domain == Guid.Empty) && (AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != default(PermissionDataBase.PermissionGroupKeys)))));
-                    CheckInputValue(req.PermissionsToDisable, "PermissionsDisable domain or permission missing", x => x != null && x.Any(y => ((y.Domain == null || y.Domain == Guid.Empty) && (AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != default(PermissionDataBase.PermissionGroupKeys)))));
+                    EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable domain or permission missing", x => x != null && x.Any(y => ((y.Domain == null || y.Domain == Guid.Empty) && (AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != default(PermissionDataKeys.PermissionGroupKeys)))));
+                    EngineExtensions.CheckInputValue(req.PermissionsToDisable, "PermissionsDisable domain or permission missing", x => x != null && x.Any(y => ((y.Domain == null || y.Domain == Guid.Empty) && (AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != default(PermissionDataKeys.PermissionGroupKeys)))));
 
                     // Empty GUIDs in Groups are ignored here and in the loop below, so a list
                     // holding only empty GUIDs is rejected as if it were missing.
-                    CheckInputValue(req.Groups, "Groups", x => null == x || x.Where(y => y != Guid.Empty).Count() == 0);
+                    EngineExtensions.CheckInputValue(req.Groups, "Groups", x => null == x || x.Where(y => y != Guid.Empty).Count() == 0);
 
                     //From here - this method - theoritically is used in transacitonal mode.--> All Data for this method is getting from Data Store, Not Cache.--> So Transaction should be used for this method--> which start here
                     string transactionName = "ChangeGroupsPermissionAsync_" + Guid.NewGuid().ToString();

@@ -25,14 +25,14 @@ namespace RALROVO.Domain2.Engine
         /// <returns></returns>
         public async Task<SetDomainResponse> SetDomainAsync(SetDomainRequest setDomainRequest, DebugDiagnostic debugDiagnostic)        {
             var permissionCtx = PermissionContext.SetDomain;
-            return await BaseResponseCreator(setDomainRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) => { 
+            return await EngineExtensions.BaseResponseCreator(setDomainRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) => { 
                 // The predicate returns true for an invalid value, so only CreateUpdate and Update
                 // are accepted.
-                req.CheckInputValue(req.OperType, "operType", (x) => (x != (int)DB.OperType.CreateUpdate && x != (int)DB.OperType.Update));
+                EngineExtensions.CheckInputValue(req.OperType, "operType", (x) => (x != (int)DB.OperType.CreateUpdate && x != (int)DB.OperType.Update));
                 // Update needs an existing domain Guid. Later Guid.Value calls in the Update
                 // branch rely on this check.
-                req.CheckInputValue(req.OperType, "guid", (x) => (x == (int)DB.OperType.Update && req.Guid == null));
-                req.CheckInputValue(req.GetDomainInfoRaw(), "domainInfo");
+                EngineExtensions.CheckInputValue(req.OperType, "guid", (x) => (x == (int)DB.OperType.Update && req.Guid == null));
+                EngineExtensions.CheckInputValue(req.GetDomainInfoRaw(), "domainInfo");
 
                 await req.CheckGetAppInfoAsync(null, auditMessageCtx);
 
@@ -80,7 +80,7 @@ namespace RALROVO.Domain2.Engine
                                         }
                                         else
                                         {
-                                            throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "System couldn't parse adminsInfo");
+                                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "System couldn't parse adminsInfo");
                                         }
                                     }
                                 }
@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Engine
 
                                 if(domainInfo.DomainInfoDetail == null)
                                 {
-                                    throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "DomainInfoDetail");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "DomainInfoDetail");
                                 }
                                 domainInfo.DomainInfoDetail.CheckInputsToNullAnToStringEmpty(DomainInfoDetail.DomainInfoDetailKeys.Name);
 
@@ -97,7 +97,7 @@ namespace RALROVO.Domain2.Engine
                                 // same ValidFrom.
                                 var utcNow = DateTime.UtcNow;
                                 domainInfo.DomainInfoDetail.ValidFrom = utcNow;
-                                domainInfo.DomainInfoDetail.State = DomainInfoDetail.DomainInfoDetailKeys_State.enabled;
+                                domainInfo.DomainInfoDetail.State = DomainInfoDetail.DomainInfoDetailKeys_State.OPENED;
                                 // The domain is inserted first because its new Guid is needed by
                                 // the admin role, the contacts and the addresses below.
                                 var newDomainGuid = await store.InsertDomainAsync(domainInfo.DomainInfoDetail, transactionName, auditMessageCtx);
@@ -111,19 +111,19 @@ namespace RALROVO.Domain2.Engine
                                     // more than one admin each get their own error.
                                     if (domainInfo.AdminInfo.Count == 1)
                                     {
-                                        domainInfo.AdminInfo[0].CheckInputsToNull(UserInfoFull.UserInfoFullKeys.UserInfoBase, UserInfoFull.UserInfoFullKeys.DomainInfo);
+                                        domainInfo.AdminInfo[0].CheckInputsToNull(UserInfoFull.UserInfoFullKeys.UserInfoBase, UserInfoFull.UserInfoFullKeys.AuthInfo);
                                         // An admin that carries permission differences is
                                         // rejected. Permissions cannot be set through this call.
                                         if (domainInfo.AdminInfo[0].UserInfoBase.PermissionInfo_Diff == null || domainInfo.AdminInfo[0].UserInfoBase.PermissionInfo_Diff.Count == 0)
                                         {
                                             domainInfo.AdminInfo[0].UserInfoBase.CheckInputsToNull(
-                                                UserInfoBase.UserInfoBaseKeys.ContactInfo_Diff,
+                                                UserInfoBase.UserInfoBaseKeys.DomainInfoRole,
                                                 UserInfoBase.UserInfoBaseKeys.UserInfoBaseData);
 
                                             domainInfo.AdminInfo[0].UserInfoBase.UserInfoBaseData.CheckInputsToNullAnToStringEmpty(
-                                                UserInfoBaseData.UserInfoBaseDataKeys.LoginName);
+                                                UserInfoBaseData.UserInfoBaseDataKeys.Login);
                                             domainInfo.AdminInfo[0].UserInfoBase.DomainInfoRole.CheckInputsToNullAnToStringEmpty(
-                                                DomainInfoRole.DomainInfoRoleKeys.AppInstance);
+                                                DomainInfoRole.DomainInfoRoleKeys.Role);
 
                                             // This links the admin's role to the domain row. The
                                             // row already has the Guid set from the insert above.
@@ -133,7 +133,7 @@ namespace RALROVO.Domain2.Engine
 
                                             if (domainInfo.AdminInfo[0].UserInfoBase.DomainInfoRole.Role != DomainInfoRole.DomainInfoRoleKeys_Role.DOMAIN_ADMIN)
                                             {
-                                                throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "UserRole has to be DOMAIN_ADMIN");
+                                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "UserRole has to be DOMAIN_ADMIN");
                                             }
 
 
@@ -141,7 +141,7 @@ namespace RALROVO.Domain2.Engine
 
                                             if (domainInfo.AdminInfo[0].UserInfoBase.UserInfoBaseData.IsTemporary == true)
                                             {
-                                                throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "User cann't be temporary");
+                                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "User cann't be temporary");
                                             }
                                             if (domainInfo.AdminInfo[0].UserInfoBase.UserInfoBaseData.IsTemporary == null)
                                             {
@@ -150,7 +150,7 @@ namespace RALROVO.Domain2.Engine
                                             // If no state is given, the admin starts enabled.
                                             if (domainInfo.AdminInfo[0].UserInfoBase.UserInfoBaseData.State == null)
                                             {
-                                                domainInfo.AdminInfo[0].UserInfoBase.UserInfoBaseData.State = UserInfoBaseData.UserInfoBaseDataKeys_State.enabled; //default is yes
+                                                domainInfo.AdminInfo[0].UserInfoBase.UserInfoBaseData.State = UserInfoBaseData.UserInfoBaseDataKeys_State.OK; //default is yes
                                             }
 
                                             if (domainInfo.AdminInfo[0].UserInfoBase.UserInfoDetail == null)
@@ -177,7 +177,7 @@ namespace RALROVO.Domain2.Engine
                                                 // The domain and user rows were already inserted at
                                                 // this point. The rollback in the catch removes
                                                 // them.
-                                                throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "Can't create domain admin without authentication");
+                                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't create domain admin without authentication");
                                             }
 
                                             //domain contacts
@@ -192,17 +192,17 @@ namespace RALROVO.Domain2.Engine
                                         }
                                         else
                                         {
-                                            throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "Can't set admins permissions here");
+                                            throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't set admins permissions here");
                                         }
                                     }
                                     else
                                     {
-                                        throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "Can't create more than one domain admin");
+                                        throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't create more than one domain admin");
                                     }
                                 }
                                 else
                                 {
-                                    throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "Can't create domain without domain admin");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't create domain without domain admin");
                                 }
 
 
@@ -211,11 +211,11 @@ namespace RALROVO.Domain2.Engine
                                 // the inserts. The rollback discards those rows.
                                 if (domainInfo.AuthTypePolicyInfo != null && domainInfo.AuthTypePolicyInfo.Count > 0)
                                 {
-                                    throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "Can't update password policy here");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't update password policy here");
                                 }
                                 if (domainInfo.DomainLimitation_Limit != null)
                                 {
-                                    throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "Can't update domain limitation here");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can't update domain limitation here");
                                 }
 
 
@@ -228,14 +228,14 @@ namespace RALROVO.Domain2.Engine
                                     // The Guid from the request always wins over any Guid sent
                                     // inside the detail.
                                     domainInfo.DomainInfoDetail.Guid = req.Guid;
-                                    await store.UpdateDomainInfoDetailAsync(domainInfo.DomainInfoDetail, domainInfo.DomainInfoDetail.GetKeysToUpdateByNullValueNoGuid(), transactionName, auditMessageCtx);
+                                    await store.UpdateDomainInfoDetailAsync(domainInfo.DomainInfoDetail, domainInfo.DomainInfoDetail.GetKeysToUpdateByNullValueNoGuid<DomainInfoDetail, DomainInfoDetail.DomainInfoDetailKeys>(), transactionName, auditMessageCtx);
                                 }
                                 // On update, admins are rejected even though the domain detail may
                                 // already have been written. The rollback undoes that write.
                                 if (domainInfo.AdminInfo != null && domainInfo.AdminInfo.Count > 0)
                                 {
                                     //to update admin user, we have to show username in uri 
-                                    throw new DomainException(DomainExceptionType.Engine_InvalidRequest, "Please use SetUser method for manipulating with users");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "Please use SetUser method for manipulating with users");
                                 }
                                 if (domainInfo.ContactInfo != null)
                                 {
@@ -251,11 +251,11 @@ namespace RALROVO.Domain2.Engine
                                 // nothing.
                                 if (domainInfo.AuthTypePolicyInfo != null && domainInfo.AuthTypePolicyInfo.Count > 0)
                                 {
-                                    await store.UpdateDomainAuthTypePolicyAsync(domainInfo.AuthTypePolicyInfo, req.Guid.Value, transactionName, auditMessageCtx, nestedStoreProcCall: false);
+                                    await store.UpdateDomainAuthTypePolicyAsync(domainInfo.AuthTypePolicyInfo, req.Guid.Value, transactionName, auditMessageCtx, false);
                                 }
                                 if (domainInfo.DomainLimitation_Limit != null)
                                 {
-                                    await store.UpdateDomainLimitationsAsync(domainInfo.DomainLimitation_Limit, req.Guid.Value, transactionName, auditMessageCtx, nestedStoreProcCall: false);
+                                    await store.UpdateDomainLimitationsAsync(domainInfo.DomainLimitation_Limit, req.Guid.Value, transactionName, auditMessageCtx, false);
                                 }
                             }
                             break;

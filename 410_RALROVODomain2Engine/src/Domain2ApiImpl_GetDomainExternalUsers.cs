@@ -177,7 +177,7 @@ namespace RALROVO.Domain2.Engine
                       Store.Store.GetInstance().CommitTransaction(transactionName);
                   }
 
-              }, isReadOpeartion: true);
+              }, doStartEndOperationAuditMessageLazily: true);
         }
 
     }

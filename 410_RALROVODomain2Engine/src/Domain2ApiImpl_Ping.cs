@@ -38,9 +38,9 @@ namespace RALROVO.Domain2.Engine
                             , (x) => {return !x.DomainId.HasValue && (x.UserId.HasValue || x.GroupId.HasValue);}
                             );
 
-                    // Only FullChange == true selects InAllFuture; null and false both mean
-                    // NotChange.
-                    var changeRegisterType = req.FullChange == true ? Store.Changes.ChangeController.ChangeRegisterType.InAllFuture : Store.Changes.ChangeController.ChangeRegisterType.NotChange;
+                    // Only FullChange == true selects the Full register; null and false both mean
+                    // Light.
+                    var changeRegisterType = req.FullChange == true ? Store.Changes.ChangeController.ChangeRegisterType.Full : Store.Changes.ChangeController.ChangeRegisterType.Light;
 
                     Shared.DebugDiagnostic.TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Response");
                     // With no domain, any domain change counts, and the user and group ids are
