@@ -41,6 +41,7 @@ namespace RALROVO.Domain2.Engine
 
             #endregion
 
+            var permissionCtx = PermissionDataKeys.PermissionContext.AddUserToDomain; // issue 29: the operation this method implements
             var tranId = "AddUserToDomain_" + Guid.NewGuid().ToString();
             var store = Store.Store.GetInstance();
             // All store calls below carry tranId, so one rejected or missing user rolls back every
@@ -51,12 +52,12 @@ namespace RALROVO.Domain2.Engine
                 // Only the first returned domain is used; its owner context scopes the permission
                 // check and every new role.
                 var domainInfo = (await store.GetDomainInfoDetailAsync(req.Domain,
-                    auditMessageCtx: auditMessageCtx,
-                    transId: tranId))[0];
+                    transactionName: tranId,
+                    auditMessageCtx: auditMessageCtx))[0];
                 // The permission type is decided once per request against the domain's owner and
                 // then reused for every user.
                 var permType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx,
-                    ownerContext: domainInfo.OwnerContext_Domain);
+                    ctxDomainGuid: domainInfo.OwnerContext_Domain);
 
                 auditMessageCtx.PermType = permType;
 
@@ -72,8 +73,9 @@ namespace RALROVO.Domain2.Engine
                         oneUser = (await store.GetUserInfoBaseAsync(
                             null,
                             item.User,
-                            auditMessageCtx: auditMessageCtx,
-                            transId: tranId
+                            null, null, null, null, true, true, true, true,
+                            tranId,
+                            auditMessageCtx
                             ))[0];
                     }
                     else if (item.User == null && !string.IsNullOrEmpty(item.UserFullyQualifiedName))
@@ -106,14 +108,14 @@ namespace RALROVO.Domain2.Engine
                             UserInfoBaseData = oneUser.UserInfoBaseData,
                             DomainInfoRole = role2
                         },
-                        UserInfoBase.UserInfoBaseKeys.DomainRole,
+                        UserInfoBase.UserInfoBaseKeys.DomainInfoRole,
                         permType, permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                     }
-                    await store.AddUserToDomainAsync(oneUser: oneUser,
+                    await store.AddUserToDomainAsync(userInfoBase: oneUser,
                         domainInfoRole: role2,
-                        transId: tranId,
+                        transactionName: tranId,
                         auditMessageCtx: auditMessageCtx);
                     await this.UpdateUserLastUpdateAsync(authUser.Guid.Value, oneUser.Guid.Value);
                 }

@@ -36,16 +36,17 @@ namespace RALROVO.Domain2.Engine
 
             #endregion
 
+            var permissionCtx = PermissionDataKeys.PermissionContext.ChangeUserDomainRole; // issue 29: the operation this method implements
             var tranId = "ChangeUserDomainRole_" + Guid.NewGuid().ToString();
             var store = Store.Store.GetInstance();
             store.StartTransaction(tranId, false);
             try
             {
                 var domainInfo = (await store.GetDomainInfoDetailAsync(req.Domain,
-                    auditMessageCtx: auditMessageCtx,
-                    transId: tranId))[0];
+                    transactionName: tranId,
+                    auditMessageCtx: auditMessageCtx))[0];
                 var permType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx,
-                    ownerContext: domainInfo.OwnerContext_Domain);
+                    ctxDomainGuid: domainInfo.OwnerContext_Domain);
 
                 auditMessageCtx.PermType = permType;
 
@@ -58,10 +59,12 @@ namespace RALROVO.Domain2.Engine
                     // given.
                     if (item.User != null)
                     {
-                        oneUser = (await store.GetUserTempInfoBaseAsync(
+                        oneUser = (await store.GetUserInfoBaseAsync(
+                            null,
                             item.User,
-                            auditMessageCtx: auditMessageCtx,
-                            transId: tranId
+                            null, null, null, null, true, true, true, true,
+                            tranId,
+                            auditMessageCtx
                             ))[0];
                     }
                     else if (item.User == null && !string.IsNullOrEmpty(item.UserFullyQualifiedName))
@@ -141,12 +144,12 @@ namespace RALROVO.Domain2.Engine
                             UserInfoBaseData = oneUser.UserInfoBaseData,
                             DomainInfoRole = role2
                         },
-                        UserInfoBase.UserInfoBaseKeys.DomainRole,
+                        UserInfoBase.UserInfoBaseKeys.DomainInfoRole,
                         permType, permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                     }
-                    await store.ChangeUserRoleInDomainAsync(oneUser, role2,
+                    await store.ChangeUserDomainRoleAsync(oneUser, role2,
                         tranId,
                         auditMessageCtx);
 

@@ -50,9 +50,9 @@ public partial class Domain2ApiImpl : IDisposable
             // An entry may leave its domain out only for a permission in the NoGroup group. Such
             // entries fall back to the caller's OwnerContext_Domain further down.
             EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable domain or permission missing",
-                x => x != null && x.Any(y => (y.Domain == null || y.Domain == Guid.Empty) && AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != PermissionDataKeys.PermissionGroup.NoGroup));
+                x => x != null && x.Any(y => (y.Domain == null || y.Domain == Guid.Empty) && AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != default(PermissionDataKeys.PermissionGroupKeys)));
             EngineExtensions.CheckInputValue(req.PermissionsToDisable, "PermissionsDisable domain or permission missing",
-                x => x != null && x.Any(y => (y.Domain == null || y.Domain == Guid.Empty) && AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != PermissionDataKeys.PermissionGroup.NoGroup));
+                x => x != null && x.Any(y => (y.Domain == null || y.Domain == Guid.Empty) && AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != default(PermissionDataKeys.PermissionGroupKeys)));
             EngineExtensions.CheckInputValue(req.Users, "Users", x => x == null || x.Where(y => y != Guid.Empty).Count() == 0);
             // A fresh Guid in the name gives each call its own transaction, so concurrent requests
             // never commit or roll back each other's work.
@@ -76,7 +76,7 @@ public partial class Domain2ApiImpl : IDisposable
                             // A null domain key means the entries in this group had no domain.
                             // They are applied in the caller's own owner domain.
                             Guid owner = g.Key ?? authUser.OwnerContext_Domain;
-                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.ENABLE, auditMessageCtx:auditMessageCtx);
+                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.ENABLE, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
                         }
                     }
 
@@ -85,7 +85,7 @@ public partial class Domain2ApiImpl : IDisposable
                         foreach (var g in req.PermissionsToDisable.GroupBy(p => p.Domain))
                         {
                             Guid owner = g.Key ?? authUser.OwnerContext_Domain;
-                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.DISABLE, auditMessageCtx:auditMessageCtx);
+                            await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.DISABLE, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
                         }
                     }
                 }
@@ -106,58 +106,29 @@ public partial class Domain2ApiImpl : IDisposable
 
 
     /// <summary>
-    ///     Add user to domain.
+    /// issue 29: hands the request, as the sibling operations do, to the handler written on 261's request model
+    /// (Domain2ApiImplAccount_user_domain_mgmt.cs: the users of req.Users, each with its role).
     /// </summary>
-    /// <param name="addUserToDomainRequest">The add user to domain request.</param>
-    /// <returns></returns>
-    /// <exception cref="DomainException">when called by User. Only for Admins</exception>
     public async Task<AddUserToDomainResponse> AddUserToDomainAsync(AddUserToDomainRequest addUserToDomainRequest,
         DebugDiagnostic debugDiagnostic)
     {
         PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AddUserToDomain;
 
         return await EngineExtensions.BaseResponseCreator(addUserToDomainRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-        {
-            // A user newly added to a domain always starts with the Viewer role. Other roles are
-            // granted through ChangeUserDomainRoleAsync.
-            await Store.Store.GetInstance().AddOrRemoveUserDomainRoleAsync(user: req.User, domain: req.Domain,
-                domainRole: PermissionDataKeys.DomainRoleKeys.Viewer, add: true, auditMessageCtx: auditMessageCtx);
-            // The last-update stamp is written only after the role change has gone through, so a
-            // failed role change leaves it untouched.
-            Changes changes = await Store.Store.GetInstance().UpdateUserDomainLastUpdateAsync(req.User, req.Domain);
-
-            return new AddUserToDomainResponse();
-        });
+            await AddUserToDomainAsync(req, authUser, auditMessageCtx));
     }
 
     /// <summary>
-    ///     Changes the user's domain role.
+    /// issue 29: hands the request, as the sibling operations do, to the handler written on 261's request model
+    /// (Domain2ApiImplAccount_user_mgmt.cs: the users of req.Users, each with its role).
     /// </summary>
-    /// <param name="ChangeUserDomainRoleRequest">The change user Domain Role Request Request.</param>
-    /// <returns></returns>
-    /// <exception cref="DomainException">The new Domain Role value is not valid. It should be from the  DomainRole key type.</exception>
     public async Task<ChangeUserDomainRoleResponse> ChangeUserDomainRoleAsync(ChangeUserDomainRoleRequest ChangeUserDomainRoleRequest,
         DebugDiagnostic debugDiagnostic)
     {
         PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.ChangeUserDomainRole;
 
         return await EngineExtensions.BaseResponseCreator(ChangeUserDomainRoleRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-        {
-            // All four roles are touched on every call. Only the requested role is added and the
-            // other three are removed, so the user ends with at most one of them. A role outside
-            // these four leaves the user with none of them.
-            await Store.Store.GetInstance().AddOrRemoveUserDomainRoleAsync(user: req.User, domain: req.Domain,
-                domainRole: PermissionDataKeys.DomainRoleKeys.AutorizedViewer, add: req.Role == PermissionDataKeys.DomainRoleKeys.AutorizedViewer, auditMessageCtx: auditMessageCtx, prepareOnly: false);
-            await Store.Store.GetInstance().AddOrRemoveUserDomainRoleAsync(user: req.User, domain: req.Domain,
-                domainRole: PermissionDataKeys.DomainRoleKeys.Viewer, add: req.Role == PermissionDataKeys.DomainRoleKeys.Viewer, auditMessageCtx: auditMessageCtx, prepareOnly: false);
-            await Store.Store.GetInstance().AddOrRemoveUserDomainRoleAsync(user: req.User, domain: req.Domain,
-                domainRole: PermissionDataKeys.DomainRoleKeys.Editor, add: req.Role == PermissionDataKeys.DomainRoleKeys.Editor, auditMessageCtx: auditMessageCtx, prepareOnly: false);
-            await Store.Store.GetInstance().AddOrRemoveUserDomainRoleAsync(user: req.User, domain: req.Domain,
-                domainRole: PermissionDataKeys.DomainRoleKeys.Admin, add: req.Role == PermissionDataKeys.DomainRoleKeys.Admin, auditMessageCtx: auditMessageCtx);
-            // The last-update stamp is set only after all four role calls have completed.
-            Changes changes = await Store.Store.GetInstance().UpdateUserDomainLastUpdateAsync(req.User, req.Domain);
-            return new ChangeUserDomainRoleResponse();
-        });
+            await ChangeUserDomainRoleAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx));
     }
 
 
@@ -181,15 +152,15 @@ public partial class Domain2ApiImpl : IDisposable
 
             // The permission check runs against the stored user record rather than against request
             // data. The first result is the one that gets checked and deleted.
-            UserInfoBase deletedUser = (await Store.Store.GetInstance().GetUserInfoBaseAsync(domain: req.Domain, guid: req.Guid, userNameExact: null, returnTheseProps: null, auditMessageCtx: auditMessageCtx))[0];
-            if (!PermissionManager.IsPermitted(authUser, deletedUser, UserInfoBase.UserInfoBaseKeys.NoValue, permissionType, permissionCtx))
+            UserInfoBase deletedUser = (await Store.Store.GetInstance().GetUserInfoBaseAsync(req.Domain, req.Guid, null, null, null, null, true, true, true, true, null, auditMessageCtx))[0];
+            if (!PermissionManager.IsPermitted(authUser, deletedUser, UserInfoBase.UserInfoBaseKeys.Guid, permissionType, permissionCtx))
             {
                 throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS,
                     "User hasn't right for deleting user");
             }
 
             // Deletion happens only after the permission check has passed.
-            await Store.Store.GetInstance().DeleteUserAsync(deletedUser, auditMessageCtx: auditMessageCtx);
+            await Store.Store.GetInstance().DeleteUserAsync(deletedUser, transactionName: null, auditMessageCtx: auditMessageCtx);
 
             return new DeleteUserResponse();
         });
@@ -227,17 +198,17 @@ public partial class Domain2ApiImpl : IDisposable
 
             // When no guid is given, the key is resolved for this user and app into a metadata
             // guid.
-            var metadataGuid = req.Guid ?? await StoreRules.GetCheckMetadataByKey(req.User, app, req.Key, auditMessageCtx: auditMessageCtx);
+            var metadataGuid = req.Guid ?? await StoreRules.GetCheckMetadataByKey(req.User, app, req.Key, transactionName: null, auditMessageCtx: auditMessageCtx);
             // This object exists only for the permission check. Its owner domain and owner user
             // come from the request.
             var userMetadataInfoData = new UserMetadataInfoData { Guid = metadataGuid, OwnerContext_Domain = req.Domain, OwnerContext_User = req.User };
-            if (!PermissionManager.IsPermitted(authUser, userMetadataInfoData, UserMetadataInfoData.UserMetadataInfoDataKeys.NoValue, permissionType, permissionCtx))
+            if (!PermissionManager.IsPermitted(authUser, userMetadataInfoData, UserMetadataInfoData.UserMetadataInfoDataKeys.Guid, permissionType, permissionCtx))
             {
                 throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting metadata of this user");
             }
 
             // The metadata is deleted only once the permission check has passed.
-            await Store.Store.GetInstance().DeleteUserMetadataAsync(metadataGuid, req.User, auditMessageCtx: auditMessageCtx);
+            await Store.Store.GetInstance().DeleteUserMetadataAsync(metadataGuid, req.User, transactionName: null, auditMessageCtx: auditMessageCtx);
 
             // Changing user's LastUpdate
             await this.UpdateUserLastUpdateAsync(authUser.Guid.Value, req.User);
