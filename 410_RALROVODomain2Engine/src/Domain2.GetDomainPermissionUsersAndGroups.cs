@@ -24,8 +24,8 @@ namespace RALROVO.Domain2.Engine
         {
             // The predicate marks the value invalid when it is missing or Guid.Empty. Later lines
             // read req.Domain.Value, which relies on this check.
-            req.CheckInputValue(req.Domain, "domain", d => !d.HasValue || d == Guid.Empty);
-            req.CheckInputValue(req.Permission, "permission", p => !p.HasValue || p == Guid.Empty);
+            EngineExtensions.CheckInputValue(req.Domain, "domain", d => !d.HasValue || d == Guid.Empty);
+            EngineExtensions.CheckInputValue(req.Permission, "permission", p => !p.HasValue || p == Guid.Empty);
 
             // This level is recorded in the audit context and is also the level passed for the
             // group and external-group checks.
@@ -59,7 +59,7 @@ namespace RALROVO.Domain2.Engine
                 // deniedTmp is reused by all four checks, and each result is OR-ed into isDenied.
                 var deniedTmp = false;
 
-                response.SetUserInfo_CheckPermission(users.ToArray(), authUser, permissionChkType, ref deniedTmp, permissionCtx);
+                response.SetUserInfo_CheckPermission(users.ToArray(), authUser, permissionChkType, out deniedTmp, permissionCtx);
 
                 // A denial in any one category flags the whole reply.
                 isDenied |= deniedTmp;
@@ -81,7 +81,7 @@ namespace RALROVO.Domain2.Engine
                     return u;
                 });
 
-                response.SetExternalUserInfo_CheckPermission(externalUsers_filtered.ToArray(), authUser, permissionChkType, ref deniedTmp, permissionCtx);
+                response.SetExternalUserInfo_CheckPermission(externalUsers_filtered.ToArray(), authUser, permissionChkType, out deniedTmp, permissionCtx);
 
                 isDenied |= deniedTmp;
 
@@ -94,7 +94,7 @@ namespace RALROVO.Domain2.Engine
                     return u;
                 });
 
-                response.SetGroupInfo_CheckPermission(groups.ToArray(), authUser, permissionType, ref deniedTmp, permissionCtx);
+                response.SetGroupInfo_CheckPermission(groups.ToArray(), authUser, permissionType, out deniedTmp, permissionCtx);
 
                 isDenied |= deniedTmp;
 
@@ -112,7 +112,7 @@ namespace RALROVO.Domain2.Engine
                     return u;
                 });
 
-                response.SetExternalGroupInfo_CheckPermission(externalGroups_filtered.ToArray(), authUser, permissionType, ref deniedTmp, permissionCtx);
+                response.SetExternalGroupInfo_CheckPermission(externalGroups_filtered.ToArray(), authUser, permissionType, out deniedTmp, permissionCtx);
 
                 isDenied |= deniedTmp;
 
@@ -120,7 +120,7 @@ namespace RALROVO.Domain2.Engine
                 // the denial.
                 if (isDenied)
                 {
-                    response.GlobalResult = new GlobalResult { Result = (uint)Domain2APIResult.Permission_Denied_Error };
+                    response.GlobalResult = new GlobalResult { Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT };
                 }
                 return response;
             }

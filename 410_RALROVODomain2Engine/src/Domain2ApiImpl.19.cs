@@ -80,8 +80,7 @@ namespace RALROVO.Domain2.Engine
             // set when at least one piece was refused, and the partial data still goes back along
             // with the Forbidden result.
             res.SetUserBaseInfo_CheckPermission(
-                foreignAuthUser, authUser, authenticatedUserPermType, 
-                ref isReqHasPermissionDenied, permissionCtx);
+                foreignAuthUser, authUser, authenticatedUserPermType, out isReqHasPermissionDenied, permissionCtx);
 
             // An expired password wins over a permission denial. The password-expired code is set
             // even when isReqHasPermissionDenied is also true. At this point the permission type
@@ -136,7 +135,7 @@ namespace RALROVO.Domain2.Engine
             var isReqHasPermissionDenied = false;
             // The null-conditional ForEach above lets a null list pass, but ToArray here still
             // needs a non-null list from the store.
-            res.SetDeviceInfo_CheckPermission(deviceInfoList.ToArray(), authUser, authenticatedUserPermType, ref isReqHasPermissionDenied, permissionCtx);
+            res.SetDeviceInfo_CheckPermission(deviceInfoList.ToArray(), authUser, authenticatedUserPermType, out isReqHasPermissionDenied, permissionCtx);
             // A denial does not clear the device data already set on the response. It only adds
             // the Forbidden result code.
             if (isReqHasPermissionDenied)

@@ -36,6 +36,9 @@ namespace RALROVO.Domain2.Engine
             AuditMessageCtx auditMessageCtx,
             bool authUserChangeAfter1stLogin = false)
         {
+            // issue 29: the operation this method implements, and the diagnostic BaseResponseCreator put in the audit context
+            var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainInfo;
+            var debugDiagnostic = auditMessageCtx.DebugDiagnostic;
             /* Audit */
             PermissionDataKeys.PermissionTypes permissionTypeDeterminedByEngine = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, null, req.Guid);
             // Set before the credential check so the permission type is in the audit context even
@@ -100,11 +103,11 @@ namespace RALROVO.Domain2.Engine
                     // Each admin is expanded to full user info in the caller's context (authUser).
                     // The list keeps the order in which the store returned the admins.
                     item.AdminInfo = (await Store.Store.GetInstance().GetDomainAdminInfoAsync(itemDetail.Guid.Value, null,auditMessageCtx).ConfigureAwait(false))
-                        .Select(async x => await engine.GetUserInfoFull(authUser, x,
+                        .Select(async x => await this.GetUserInfoFull(authUser, x,
                             null, null, null, null, null, null,
                             null, null, null, false, null,
                             auditMessageCtx,
-                            getDomainInfoRequest.MarkToLog,
+                            req.MarkToLog,
                             debugDiagnostic.DebugDiagnosticId))
                         .Select(x => x.Result).ToList();
 
@@ -179,13 +182,13 @@ namespace RALROVO.Domain2.Engine
 
             // permissionDeny starts false and can only be set here, through the ref argument. The
             // result checks below must therefore run after this call.
-            rs.SetDomainInfo_CheckPermission(domainInfoFull.ToArray(), authUser, permissionTypeDeterminedByEngine, ref permissionDeny, permissionCtx);
+            rs.SetDomainInfo_CheckPermission(domainInfoFull.ToArray(), authUser, permissionTypeDeterminedByEngine, out permissionDeny, permissionCtx);
             // The credential-change result takes precedence over a permission denial. When neither
             // applies, GlobalResult keeps whatever SetDomainInfo_CheckPermission left in it.
             if (authUserChangeAfter1stLogin)
-                rs.GlobalResult = new GlobalResult() { Result = (uint)RALROVO.Domain2.Shared.RemoteData.GetDomainInfoResponse.CommonResult.RC_AUTH_YOU_CHANGED };
+                rs.GlobalResult = new GlobalResult() { Result = (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN };
             else if (permissionDeny)
-                rs.GlobalResult = new GlobalResult() { Result = (uint)RALROVO.Domain2.Shared.RemoteData.GetDomainInfoResponse.CommonResult.RC_PERMISSION_DENIED };
+                rs.GlobalResult = new GlobalResult() { Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT };
 
             TimePerformanceVer2.GetInstance.Stop(debugDiagnostic.DebugDiagnosticId, "Engine.Response");
 
@@ -199,10 +202,11 @@ namespace RALROVO.Domain2.Engine
             bool authUserChangeAfter1stLogin,
             AuditMessageCtx auditMessageCtx)
         {
+            var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting; // issue 29: the operation this method implements
             GetDomainDefaultSettingResponse rs = new GetDomainDefaultSettingResponse();
             // No domain Guid is passed, so the permission type is determined without a target
             // domain.
-            var permissionTypeDeterminedByEngine = PermissionExtension.DeterminePermissionType(authUser, this.permissionCtx, null, null);
+            var permissionTypeDeterminedByEngine = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, null, null);
             auditMessageCtx.PermType = (PermissionDataKeys.PermissionTypes)permissionTypeDeterminedByEngine;
 
             var resultMaxUsers = await Store.Store.GetInstance().GetDomainLimitationsAsync();

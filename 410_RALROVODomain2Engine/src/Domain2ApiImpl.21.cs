@@ -25,6 +25,7 @@ namespace RALROVO.Domain2.Engine
 	{
 		public async Task<GetDomainDefaultSettingResponse> GetDomainDefaultSetting(GetDomainDefaultSettingRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
 		{
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting; // issue 29: the operation this method implements
 			// The permission type is stored on the audit context before any store call, so the
 			// lookups below are audited with it.
 			auditMessageCtx.PermType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, (System.Guid?)null, req.Domain, null);
@@ -40,17 +41,17 @@ namespace RALROVO.Domain2.Engine
 
 			// Each check overwrites denied, so each result is OR-ed into domainDenied right after
 			// the call. A denial from either check marks the response DomainDenied.
-			res.SetDomainLimitation_CheckPermission(dl.ToArray(), authUser, auditMessageCtx.PermType.GetValueOrDefault(), out denied, permCtx: permissionCtx);
+			res.SetDomainLimitation_CheckPermission(dl.ToArray(), authUser, auditMessageCtx.PermType.GetValueOrDefault(), out denied, context: permissionCtx);
 			domainDenied |= denied;
 
-			res.SetAuthTypePolicyInfo_CheckPermission(authTypePolicy.ToArray(), authUser, auditMessageCtx.PermType.GetValueOrDefault(), out denied, permCtx: permissionCtx);
+			res.SetAuthTypePolicyInfo_CheckPermission(authTypePolicy.ToArray(), authUser, auditMessageCtx.PermType.GetValueOrDefault(), out denied, context: permissionCtx);
 			domainDenied |= denied;
 
 			if (domainDenied)
 			{
 				res.GlobalResult = new GlobalResult()
 				{
-					Result = DomainExceptionID.DomainDenied
+					Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT
 				};
 			}
 
@@ -60,6 +61,7 @@ namespace RALROVO.Domain2.Engine
 
 		public async Task<GetDomainDefaultSettingBasedOnLinkCodeResponse> GetDomainDefaultSettingBasedOnLinkCode(GetDomainDefaultSettingBasedOnLinkCodeRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
 		{
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode; // issue 29: the operation this method implements
 			PermissionDataKeys.PermissionTypes permType = PermissionDataKeys.PermissionTypes.READ;
 			auditMessageCtx.PermType = permType;
 
@@ -109,43 +111,19 @@ namespace RALROVO.Domain2.Engine
 			bool domainDenied = false;
 			bool denied = false;
 
-			res.SetAuthTypePolicyInfo_CheckPermission(authTypePolicy.ToArray(), authUser, auditMessageCtx.PermType.GetValueOrDefault(), out denied, permCtx: permissionCtx);
+			res.SetAuthTypePolicyInfo_CheckPermission(authTypePolicy.ToArray(), authUser, auditMessageCtx.PermType.GetValueOrDefault(), out denied, context: permissionCtx);
 			domainDenied |= denied;
 
 			if (domainDenied)
 			{
 				res.GlobalResult = new GlobalResult()
 				{
-					Result = DomainExceptionID.DomainDenied
+					Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT
 				};
 			}
 
 			return res;
 			#endregion
-		}
-		public async Task<GetDomainUsedPermissionListResponse> GetDomainUsedPermissionList(GetDomainUsedPermissionListRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
-		{
-			auditMessageCtx.PermType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, (System.Guid?)null, req.Domain, null);
-
-			GetDomainUsedPermissionListResponse res = new GetDomainUsedPermissionListResponse();
-			Dictionary<System.Guid, DomainInfoRole.DomainInfoRoleKeys_Role> rolesForPermissions = await Store.Store.GetInstance().GetDomainPermissionRolesAsync(req.Domain, auditMessageCtx);
-			List<UserInfoBase> roleUsers = await Store.Store.GetInstance().GetUserInfoBaseAsync(req.Domain, rolesForPermissions.Keys, userInfoDKeys: HelperFunctions.ConstructDKeys<UserInfoBase.UserInfoBaseDKeys>(UserInfoBase.UserInfoBaseDKeys.PublicData), auditMessageCtx: auditMessageCtx);
-			foreach (System.Guid perm in rolesForPermissions.Keys)
-			{
-				DomainInfoRole.DomainInfoRoleKeys_Role permGroup = rolesForPermissions[perm];
-				List<UserInfoBase> u = roleUsers.FindAll(x => x.Guid == perm) ?? new List<UserInfoBase>();
-				res.Set_Participant(permGroup, u.ToArray());
-			}
-
-			List<GroupInfo> roleGroups = await Store.Store.GetInstance().GetGroupInfoAsync(req.Domain, rolesForPermissions.Keys, groupInfoDKeys: HelperFunctions.ConstructDKeys<GroupInfo.GroupInfoDKeys>(GroupInfo.GroupInfoDKeys.PublicData), auditMessageCtx: auditMessageCtx);
-			foreach (System.Guid perm in rolesForPermissions.Keys)
-			{
-				DomainInfoRole.DomainInfoRoleKeys_Role permGroup = rolesForPermissions[perm];
-				List<GroupInfo> g = roleGroups.FindAll(x => x.Guid == perm) ?? new List<GroupInfo>();
-				res.Set_ParticipantGroup(permGroup, g.ToArray());
-			}
-
-			return res;
 		}
 	}
 }

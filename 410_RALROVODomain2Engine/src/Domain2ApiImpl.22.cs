@@ -92,7 +92,7 @@ namespace RALROVO.Domain2.Engine
 				var hasNonDisplayableAttributes = false;
 				// Sets hasNonDisplayableAttributes when some attributes are withheld from
 				// authUser.
-				response.SetPermissionInfo_CheckPermission(finalListOfPermissions.Values.ToArray(), authUser, permType, ref hasNonDisplayableAttributes, this.permissionCtx);
+				response.SetPermissionInfo_CheckPermission(finalListOfPermissions.Values.ToArray(), authUser, permType, out hasNonDisplayableAttributes, this.permissionCtx);
 
 				// The permissions are still returned; the result code only marks that some
 				// attributes were hidden.

@@ -93,12 +93,12 @@ namespace RALROVO.Domain2.Engine
             bool permissionOut = false;
 
             var systemLimitation = await RALROVO.Domain2.Store.Store.GetInstance().GetSystemLimitationsAsync(systemFilter, auditMessageCtx);
-            res.SetSystemLimitation_Limit_CheckPermission(systemLimitation.ToArray(), authUser, auditMessageCtx.PermType.Value, ref permissionOut, permissionCtx);
+            res.SetSystemLimitation_Limit_CheckPermission(systemLimitation.ToArray(), authUser, auditMessageCtx.PermType.Value, out permissionOut, permissionCtx);
 
             // Usage is read after limits; the response's limit part is already filled when usage
             // is checked.
             var systemLimitation_Used = await RALROVO.Domain2.Store.Store.GetInstance().GetSystemLimitations_UsedAsync(null, systemFilter, auditMessageCtx);
-            res.SetSystemLimitation_Used_CheckPermission(systemLimitation_Used.ToArray(), authUser, auditMessageCtx.PermType.Value, ref permissionOut, permissionCtx);
+            res.SetSystemLimitation_Used_CheckPermission(systemLimitation_Used.ToArray(), authUser, auditMessageCtx.PermType.Value, out permissionOut, permissionCtx);
 
             return res;
 

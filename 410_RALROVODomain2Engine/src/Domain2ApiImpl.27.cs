@@ -123,8 +123,7 @@ namespace RALROVO.Domain2.Engine
             // were dropped.
             var getUserBaseInfoRes = new GetUserBaseInfoResponse();
             bool removed = false;
-            getUserBaseInfoRes.SetUserInfo_CheckPermission(res.ToArray(), authUser, permType,
-                ref removed,
+            getUserBaseInfoRes.SetUserInfo_CheckPermission(res.ToArray(), authUser, permType, out removed,
                 permissionCtxUser);
 
             // important: If the user changed his auth values after he logged, then he may gets only his record (overwrite priority above all previous)

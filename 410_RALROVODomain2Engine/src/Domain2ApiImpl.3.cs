@@ -368,70 +368,13 @@ namespace RALROVO.Domain2.Engine
         #endregion Device JSON
 
         #region Domain Info
-        public async Task<GetDomainInfoResponse> GetDomainInfoAsync(GetDomainInfoRequest getDomainInfoRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainInfo | PermissionDataKeys.PermissionContext.GetDomainInfo;
-
-            return await EngineExtensions.BaseResponseCreator(getDomainInfoRequest, Logger, permissionCtx, debugDiagnostic,
-                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-                {
-                    GetDomainInfoResponse getDomainInfo_response = new GetDomainInfoResponse();
-
-                    // Terms of usage are requested whenever TermsOfUsageGuid is present, whatever
-                    // its value.
-                    getDomainInfo_response.DomainInfos.AddRange(await Store.Store.GetInstance().GetDomainInfoAsync(authUser, permissionCtx, req.Domain,
-                        req.OnlyEnable, req.TermsOfUsageGuid != null, false, auditMessageCtx));
-
-                    return getDomainInfo_response;
-                }, true, true);
-        }
         #endregion Domain Info
 
         #region Default Domain Setting
 
-        public async Task<GetDomainDefaultSettingResponse> GetDomainDefaultSettingAsync(GetDomainDefaultSettingRequest getDomainDefaultSettingRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting;
-
-            return await EngineExtensions.BaseResponseCreator(getDomainDefaultSettingRequest, Logger, permissionCtx, debugDiagnostic,
-                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-                {
-                    GetDomainDefaultSettingResponse result = new GetDomainDefaultSettingResponse();
-
-                    // A null settings list yields an empty response instead of an error.
-                    var domainDefaultSetting = (await Store.Store.GetInstance().GetDomainDefaultSettingAsync(req.Domain, false)).DomainDefaultSettings;
-                    if (domainDefaultSetting != null)
-                    {
-                        result.DomainDefaultSettings.AddRange(domainDefaultSetting);
-                    }
-
-                    return result;
-                }, true, true);
-        }
         #endregion Default Domain Setting
 
         #region Default Domain Setting based on link code
-
-        public async Task<GetDomainDefaultSettingBasedOnLinkCodeResponse> GetDomainDefaultSettingBasedOnLinkCodeAsync(GetDomainDefaultSettingBasedOnLinkCodeRequest GetDomainDefaultSettingBasedOnLinkCodeRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode | PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode;
-
-            return await EngineExtensions.BaseResponseCreator(GetDomainDefaultSettingBasedOnLinkCodeRequest, Logger, permissionCtx, debugDiagnostic,
-                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-                {
-                    GetDomainDefaultSettingBasedOnLinkCodeResponse result = new GetDomainDefaultSettingBasedOnLinkCodeResponse();
-
-                    // Guid.Empty is passed instead of a domain from the request, so this call
-                    // always reads the settings stored under the empty domain key.
-                    var domainDefaultSetting = (await Store.Store.GetInstance().GetDomainDefaultSettingAsync(Guid.Empty, false)).DomainDefaultSettings;
-                    if (domainDefaultSetting != null)
-                    {
-                        result.DomainDefaultSettings.AddRange(domainDefaultSetting);
-                    }
-
-                    return result;
-                }, true, true);
-        }
 
         #endregion Default Domain Setting based on link code
          

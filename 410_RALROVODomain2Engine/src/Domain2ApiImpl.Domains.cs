@@ -53,11 +53,11 @@ namespace RALROVO.Domain2.Engine
                 // therefore tests the caller's domain-admin read right over that domain, not over
                 // any real user.
                 if (!PermissionManager.IsPermitted(
-                   authUser: authUser,
-                   wannaCheckUserPermissions: wannaCheckUserPermissions,
-                   componentForWannaCheckUserPermissions: UserInfoFull.UserInfoFullKeys.IsUserDomainAdmin_Effective,
-                   type: permissionType,
-                   permissionCtx: permissionCtx))
+                   authUser,
+                   wannaCheckUserPermissions,
+                   UserInfoFull.UserInfoFullKeys.UserInfoBase,
+                   permissionType,
+                   permissionCtx))
                 {
                     throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading external groups in domain");
                 }
@@ -140,8 +140,8 @@ namespace RALROVO.Domain2.Engine
                     Tuple<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>, Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>> externalGroups = await Store.Store
                                                                                                                                                                     .GetInstance()
                                                                                                                                                                     .GetDomainExternalGroupsAsync(
-                                                                                                                                                                                                  nativeDomainId: req.Domain.Value,
-                                                                                                                                                                                                  transName: transactionName,
+                                                                                                                                                                                                  domainGuid: req.Domain.Value,
+                                                                                                                                                                                                  transactionName: transactionName,
                                                                                                                                                                                                   auditMessageCtx: auditMessageCtx);
 
                     // The two dictionaries are adjusted before any of their keys are read below.
@@ -156,17 +156,17 @@ namespace RALROVO.Domain2.Engine
                         externalGroupsData_FromDomainRole.Add(extGroup,
                                                               (await Store.Store
                                                                            .GetInstance()
-                                                                           .GetGroupInfoAsync(req_UserIDs: null,
-                                                                                              req_DomainIDs: extGroup,
-                                                                                              reqSingleFilterAttributes: null,
-                                                                                              reqFilterAttributes: null,
-                                                                                              req_OffsetItem: null,
-                                                                                              req_MaximumItems: null,
-                                                                                              req_RequestChildInfos: req.IncludingPermissionInfoForDomain == true ? true : false,
-                                                                                              reqGetForAuthenticatedUserToo: true,
-                                                                                              getAuditTableData: false,
-                                                                                              ignoreAccessToDcAndSoOn: false,
-                                                                                              transName: transactionName,
+                                                                           .GetGroupInfoAsync(domainGuid: null,
+                                                                                              groupGuid: extGroup,
+                                                                                              filter: null,
+                                                                                              orderBy: null,
+                                                                                              pageFrom: null,
+                                                                                              pageTo: null,
+                                                                                              includingPermissions: req.IncludingPermissionInfoForDomain == true ? true : false,
+                                                                                              includingDomainInfoDetail: true,
+                                                                                              includingParentTree: false,
+                                                                                              includingChildTree: false,
+                                                                                              transactionName: transactionName,
                                                                                               auditMessageCtx: auditMessageCtx))
                                                                            [0]
                                                              );
@@ -194,17 +194,17 @@ namespace RALROVO.Domain2.Engine
                             externalGroupsData_FromDomainGroup.Add(extGroup,
                                                               (await Store.Store
                                                                            .GetInstance()
-                                                                           .GetGroupInfoAsync(req_UserIDs: null,
-                                                                                              req_DomainIDs: extGroup,
-                                                                                              reqSingleFilterAttributes: null,
-                                                                                              reqFilterAttributes: null,
-                                                                                              req_OffsetItem: null,
-                                                                                              req_MaximumItems: null,
-                                                                                              req_RequestChildInfos: req.IncludingPermissionInfoForDomain == true ? true : false,
-                                                                                              reqGetForAuthenticatedUserToo: true,
-                                                                                              getAuditTableData: false,
-                                                                                              ignoreAccessToDcAndSoOn: false,
-                                                                                              transName: transactionName,
+                                                                           .GetGroupInfoAsync(domainGuid: null,
+                                                                                              groupGuid: extGroup,
+                                                                                              filter: null,
+                                                                                              orderBy: null,
+                                                                                              pageFrom: null,
+                                                                                              pageTo: null,
+                                                                                              includingPermissions: req.IncludingPermissionInfoForDomain == true ? true : false,
+                                                                                              includingDomainInfoDetail: true,
+                                                                                              includingParentTree: false,
+                                                                                              includingChildTree: false,
+                                                                                              transactionName: transactionName,
                                                                                               auditMessageCtx: auditMessageCtx))
                                                                            [0]
                                                              );
@@ -225,33 +225,6 @@ namespace RALROVO.Domain2.Engine
         }
         #endregion
 
-        public async Task<GetDomainUsedPermissionListResponse> GetDomainUsedPermissionListAsync(GetDomainUsedPermissionListRequest getDomainUsedPermissionListRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionContext permissionCtx = PermissionContext.GetDomainUsedPermissionList;
-
-            return await EngineExtensions.BaseResponseCreator(getDomainUsedPermissionListRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-            {
-                // The caller's own user and domain are used, not any domain given in the request.
-                return new GetDomainUsedPermissionListResponse
-                {
-                    Permissions = await Store.Store.GetInstance().GetDomainPermissionsAsync(authUser.UserID, authUser.OwnerContext_Domain, auditMessageCtx),
-                };
-            });
-        }
-
-        public async Task<GetDomainPermissionUsersAndGroupsResponse> GetDomainPermissionUsersAndGroupsAsync(GetDomainPermissionUsersAndGroupsRequest getDomainPermissionUsersAndGroupsRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionContext permissionCtx = PermissionContext.GetDomainPermissionUsersAndGroups;
-
-            return await EngineExtensions.BaseResponseCreator(getDomainPermissionUsersAndGroupsRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-            {
-                return new GetDomainPermissionUsersAndGroupsResponse
-                {
-                    Data = await Store.Store.GetInstance().GetDomainPermissionUsersAndGroupsAsync(req.Domain, req.ID, req.Name, auditMessageCtx),
-                };
-            });
-        }
-
         public async Task<GetDefaultDomainNameResponse> GetDefaultDomainNameAsync(GetDefaultDomainNameRequest getDefaultDomainNameRequest, DebugDiagnostic debugDiagnostic)
         {
             PermissionContext permissionCtx = PermissionContext.GetDefaultDomainName;
@@ -262,7 +235,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     DefaultDomainName = await AuthProvider.GetInstance().GetDefaultDomainNameAsync(null, auditMessageCtx),
                 };
-            }, throwDomainNotFound: false);
+            });
         }
 
         public async Task<GetSystemLimitsResponse> GetSystemLimitsAsync(GetSystemLimitsRequest getSystemLimitsRequest, DebugDiagnostic debugDiagnostic)

@@ -9,7 +9,7 @@ namespace RALROVO.Domain2.Engine
     /// <summary>
     /// issue 29: the typed user reads the routes call (Domain2ApiImpl.6.cs / 406's controllers), handing each request, as
     /// the sibling operations do, to its handler on 261's model: DoGetUserBaseInfo (Domain2ApiImpl.27.cs), GetUserFullInfo
-    /// and GetUserPermissionListForDomain (Domain2ApiImpl_User.cs).
+    /// (Domain2ApiImpl_User.cs) and GetUserPermissionListForDomainAync (Domain2ApiImpl.28.cs).
     /// </summary>
     public partial class Domain2ApiImpl
     {
@@ -28,7 +28,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<GetUserPermissionListForDomainResponse> GetUserPermissionListForDomainAync(GetUserPermissionListForDomainRequest getUserPermissionListForDomain, DebugDiagnostic debugDiagnostic)
         {
             return await EngineExtensions.BaseResponseCreator(getUserPermissionListForDomain, Logger, PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain, debugDiagnostic,
-                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) => await GetUserPermissionListForDomain(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx));
+                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) => await GetUserPermissionListForDomainAync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx));
         }
     }
 }
