@@ -397,7 +397,7 @@ namespace RALROVO.Domain2.Store
         /// <summary>
         /// doItLazily is passed to DeviceCache, which decides whether the delete is deferred.
         /// </summary>
-        public async Task DeleteDeviceAsync(Guid userGuid, Guid deviceGuid, string application, string transactionName, AuditMessageCtx auditMessageCtx, bool doItLazily)
+        public async Task DeleteDeviceAsync(Guid userGuid, Guid deviceGuid, string application, string transactionName, AuditMessageCtx auditMessageCtx, bool doItLazily = false)
         {
             using (new StoreStatisticsOperator(transactionName, "DeleteDevice", auditMessageCtx))
             {

@@ -8,6 +8,7 @@ using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Store;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.Permissions;
+using RALROVO.Domain2.Shared.Exception;
 using Microsoft.Extensions.Logging;
 
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
@@ -22,6 +23,7 @@ namespace RALROVO.Domain2.Engine
     {
         public async Task<GetDomainPermissionUsersAndGroupsResponse> GetDomainPermissionUsersAndGroups(GetDomainPermissionUsersAndGroupsRequest req, UserInfoBase authUser, AuditMessageCtx auditMessageCtx)
         {
+            var permissionCtx = PermissionContext.GetDomainPermissionUsersAndGroups; // issue 29: the operation this method implements (Domain2Names-joins.md)
             // The predicate marks the value invalid when it is missing or Guid.Empty. Later lines
             // read req.Domain.Value, which relies on this check.
             EngineExtensions.CheckInputValue(req.Domain, "domain", d => !d.HasValue || d == Guid.Empty);

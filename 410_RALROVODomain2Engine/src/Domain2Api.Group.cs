@@ -87,7 +87,7 @@ namespace RALROVO.Domain2.Engine
                             groupInfo.CheckInputsToNull(new GroupInfo.GroupInfoKeys[]
                             {
                                 GroupInfo.GroupInfoKeys.Guid,
-                                GroupInfo.GroupInfoKeys.Domain_DoNotUseDirectly
+                                GroupInfo.GroupInfoKeys.DomainInfoRole
                             });
 
                             groupInfo.GroupDetail.CheckInputsToNullAnToStringEmpty(new GroupDetail.GroupDetailKeys[]
@@ -97,7 +97,7 @@ namespace RALROVO.Domain2.Engine
 
                             groupInfo.CheckInputsToNull(new GroupInfo.GroupInfoKeys[]
                             {
-                                GroupInfo.GroupInfoKeys.Guid_DoNotUseDirectly
+                                GroupInfo.GroupInfoKeys.GroupDetail
                             });
 
                             groupInfo.DomainInfoRole.CheckInputsToNullAnToStringEmpty(new DomainInfoRole.DomainInfoRoleKeys[]
@@ -119,7 +119,7 @@ namespace RALROVO.Domain2.Engine
                             if (!groupInfo.GroupDetail.State.HasValue)
                             {
                                 // State defaults to Exists when the caller leaves it unset.
-                                groupInfo.GroupDetail.State = GroupDetail.GroupDetailKeys_State.Exists;
+                                groupInfo.GroupDetail.State = GroupDetail.GroupDetailKeys_State.OK;
                             }
 
                             // Creator and creation time are stamped from the caller and the UTC
@@ -159,7 +159,7 @@ namespace RALROVO.Domain2.Engine
                                 {
                                     // Only the detail keys picked from the sent detail are
                                     // updated; with no detail sent, keysToUpdate stays null.
-                                    keysToUpdate = groupInfo.GroupDetail.GetKeysToUpdateByNullValueNoGuid();
+                                    keysToUpdate = groupInfo.GroupDetail.GetKeysToUpdateByNullValueNoGuid<GroupDetail, GroupDetail.GroupDetailKeys>();
                                     if (!groupInfo.GroupDetail.IsGeneric.HasValue)
                                         groupInfo.GroupDetail.IsGeneric = false;
                                 }
@@ -256,7 +256,7 @@ namespace RALROVO.Domain2.Engine
                         // user member.
                         if (req.Users != null || req.Users_External != null)
                         {
-                            if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Users, permissionType, permissionCtx))
+                            if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.ChildUsers, permissionType, permissionCtx))
                             {
                                 throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for assign/remove user to/from group: " + groupInfo.Guid);
                             }
@@ -331,7 +331,7 @@ namespace RALROVO.Domain2.Engine
 
                         if (req.Groups != null || req.Groups_External != null)
                         {
-                            if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.Groups, permissionType, permissionCtx))
+                            if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.ChildGroups, permissionType, permissionCtx))
                             {
                                 throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for assign/remove group to/from group: " + groupInfo.Guid);
                             }

@@ -73,13 +73,13 @@ namespace RALROVO.Domain2.Engine
                     throwChangeAfter1stLoginExc = authUserChangeAfter1stLogin;
 
                     // Get values, which has to be updated
-                    var keysToUpdate = userInfo.UserInfoBase.GetKeysToUpdateByNullValueNoGuid();
+                    var keysToUpdate = userInfo.UserInfoBase.GetKeysToUpdateByNullValueNoGuid<UserInfoBase, UserInfoBase.UserInfoBaseKeys>();
                     // The detail and base-data sub-objects are optional. When one is null its key
                     // list stays null and it adds nothing to the update decision below.
                     var keysToUpdate_Detail = (userInfo.UserInfoBase.UserInfoDetail == null) ? null :
-                                        userInfo.UserInfoBase.UserInfoDetail.GetKeysToUpdateByNullValueNoGuid();
+                                        userInfo.UserInfoBase.UserInfoDetail.GetKeysToUpdateByNullValueNoGuid<UserInfoDetail, UserInfoDetail.UserInfoDetailKeys>();
                     var keysToUpdate_BaseData = (userInfo.UserInfoBase.UserInfoBaseData == null) ? null :
-                                        userInfo.UserInfoBase.UserInfoBaseData.GetKeysToUpdateByNullValueNoGuid();
+                                        userInfo.UserInfoBase.UserInfoBaseData.GetKeysToUpdateByNullValueNoGuid<UserInfoBaseData, UserInfoBaseData.UserInfoBaseDataKeys>();
 
                     // Compute DIFF permission - only if diff is set
                     if (userInfo.UserInfoBase.PermissionInfo_Diff != null && userInfo.UserInfoBase.PermissionInfo_Diff.Count > 0)
@@ -239,7 +239,7 @@ namespace RALROVO.Domain2.Engine
                                 throw new DomainException(DomainExceptionType.INPUT_ERROR, "Unsupported operation in AuthInfo");
                             }
                         }
-                        else if (authInfo.GetKeysToUpdateByNullValueNoGuid().Count > 0)
+                        else if (authInfo.GetKeysToUpdateByNullValueNoGuid<AuthInfo, AuthInfo.AuthInfoKeys>().Count > 0)
                         {
                             //Identificate type of act
                             if (authInfo.AuthData != null)
@@ -252,7 +252,7 @@ namespace RALROVO.Domain2.Engine
                                 {
                                     // Check, whether authentication can/should be reset
                                     if (PermissionManager.IsPermitted(authUser, authInfo, default(AuthInfo.AuthInfoKeys),
-                                        permissionType.GetPermissionWithoutSELF()))
+                                        PermissionHelpers.GetPermissionWithoutSELF(permissionType)))
                                     {
                                         // A reset is checked against the permission type without
                                         // SELF and without permissionCtx. AuthData with no
@@ -289,7 +289,7 @@ namespace RALROVO.Domain2.Engine
                                 {
                                     // This adds only the key to the list; its value is taken from
                                     // authInfo when the update is stored.
-                                    keysToUpdate.Add(AuthInfo.AuthInfoKeys.ChangedataDisabled);
+                                    keysToUpdate.Add(AuthInfo.AuthInfoKeys.ChangeDataDisabled);
                                     supportedOperation = true;
                                 }
 
@@ -382,7 +382,7 @@ namespace RALROVO.Domain2.Engine
                                         null, null, false, false, false, false, transactionName, auditMessageCtx))[0];
 
                             // Check permissions
-                            if (PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.GuidLocalMembers,
+                            if (PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.ChildUsers,
                                 authUser.DeterminePermissionType(permissionCtx, null, groupInfo.OwnerContext_Domain, operType),
                                 permissionCtx) == false)
                             {
@@ -408,7 +408,7 @@ namespace RALROVO.Domain2.Engine
                             null, null, false, false, false, false, transactionName, auditMessageCtx))[0];
 
                         // Check permissions
-                        if (PermissionManager.IsPermitted(authUser, group, GroupInfo.GroupInfoKeys.GuidLocalMembers,
+                        if (PermissionManager.IsPermitted(authUser, group, GroupInfo.GroupInfoKeys.ChildUsers,
                             authUser.DeterminePermissionType(permissionCtx, null, group.OwnerContext_Domain, operType),
                             permissionCtx) == false)
                         {
@@ -471,7 +471,7 @@ namespace RALROVO.Domain2.Engine
                                 }
 
                                 // Check: delete/update
-                                var keysToUpdate = metadata.GetKeysToUpdateByNullValueNoGuid();
+                                var keysToUpdate = metadata.GetKeysToUpdateByNullValueNoGuid<UserMetadataInfoData, UserMetadataInfoData.UserMetadataInfoDataKeys>();
                                 // An existing item with no keys to update is read as a delete
                                 // request.
                                 if (keysToUpdate.Count > 0)
@@ -570,7 +570,7 @@ namespace RALROVO.Domain2.Engine
                         else
                         {
                             // Check: delete/update
-                            var keysToUpdate = deviceInfo.GetKeysToUpdateByNullValueNoGuid();
+                            var keysToUpdate = deviceInfo.GetKeysToUpdateByNullValueNoGuid<DeviceInfo, DeviceInfo.DeviceInfoKeys>();
                             // A known device with no keys to update is read as a delete request.
                             if (keysToUpdate.Count > 0)
                             {

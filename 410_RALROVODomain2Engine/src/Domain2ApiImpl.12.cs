@@ -41,8 +41,8 @@ namespace RALROVO.Domain2.Engine
                         // On an Insert operation a new contact is inserted without asking
                         // PermissionManager; otherwise the create form of the permission is
                         // required.
-                        if ((operType == (uint)UpdateByOperType.Insert) || 
-                            PermissionManager.IsPermitted<ContactInfo, ContactInfo.ContactInfoKeys>(authUser, info, ContactInfo.ContactInfoKeys.Invalid, 
+                        if ((operType == (uint)DB.OperType.CreateUpdate) || 
+                            PermissionManager.IsPermitted<ContactInfo, ContactInfo.ContactInfoKeys>(authUser, info, ContactInfo.ContactInfoKeys.Guid, 
                         permissionType.TransmutatePermissionToCreate(), permissionCtx))
                         {
                             await Store.Store.GetInstance().InsertContactInfoAsync(info, transactionName, auditMessageCtx);
@@ -58,19 +58,15 @@ namespace RALROVO.Domain2.Engine
                         // any keys and deleted when it reports none, so sending only the Guid asks
                         // for a delete.
                         var keysToUpdateByNullValue = info.GetKeysToUpdateByNullValueNoGuid<ContactInfo, ContactInfo.ContactInfoKeys>();
-                        // DateCreatedUTC alone does not count as a change, so a contact carrying
-                        // only its Guid and creation date is still deleted.
-                        if (keysToUpdateByNullValue.Contains(ContactInfo.ContactInfoKeys.DateCreatedUTC))
-                        {
-                            keysToUpdateByNullValue.Remove(ContactInfo.ContactInfoKeys.DateCreatedUTC);
-                        }
+                        // issue 29: 261's ContactInfo carries no creation date (DateCreatedUTC has no
+                        // counterpart, Domain2Names-joins.md), so there is nothing to strip here.
                         if (keysToUpdateByNullValue.Count > 0)
                         {
-                            if (PermissionManager.IsPermitted<ContactInfo, ContactInfo.ContactInfoKeys>(authUser, info, ContactInfo.ContactInfoKeys.Invalid,
+                            if (PermissionManager.IsPermitted<ContactInfo, ContactInfo.ContactInfoKeys>(authUser, info, ContactInfo.ContactInfoKeys.Guid,
                             permissionType, permissionCtx))
                             {
                                 await Store.Store.GetInstance().UpdateContactInfoAsync(info, 
-                                    new List<ContactInfo.ContactInfoKeys>() { ContactInfo.ContactInfoKeys.DateModifiedUTC }
+                                    keysToUpdateByNullValue /* issue 29: DateModifiedUTC has no counterpart; the sent keys are written */
                                 , transactionName, auditMessageCtx);
                             }
                             else
@@ -80,7 +76,7 @@ namespace RALROVO.Domain2.Engine
                         }
                         else if (keysToUpdateByNullValue.Count == 0)
                         {
-                            if (PermissionManager.IsPermitted<ContactInfo, ContactInfo.ContactInfoKeys>(authUser, info, ContactInfo.ContactInfoKeys.Invalid,
+                            if (PermissionManager.IsPermitted<ContactInfo, ContactInfo.ContactInfoKeys>(authUser, info, ContactInfo.ContactInfoKeys.Guid,
                             permissionType.TransmutatePermissionToDelete(), permissionCtx))
                             {
                                 await Store.Store.GetInstance().DeleteContactInfoAsync((Guid)info.Guid,  domain, transactionName, auditMessageCtx);
@@ -101,7 +97,7 @@ namespace RALROVO.Domain2.Engine
                                 if (infoData.Guid == null)
                                 {
                                     if (PermissionManager.IsPermitted<ContactInfoData, ContactInfoData.ContactInfoDataKeys>(authUser, infoData,
-                                    ContactInfoData.ContactInfoDataKeys.Invalid, permissionType.TransmutatePermissionToCreate(), permissionCtx))
+                                    ContactInfoData.ContactInfoDataKeys.Guid, permissionType.TransmutatePermissionToCreate(), permissionCtx))
                                     {
                                         await Store.Store.GetInstance().InsertContactInfoDataAsync((Guid)info.Guid, infoData, transactionName, auditMessageCtx);
                                     }
@@ -118,7 +114,7 @@ namespace RALROVO.Domain2.Engine
                                     if (keysToUpdateByNullValue2.Count > 0)
                                     {
                                         if (PermissionManager.IsPermitted<ContactInfoData, ContactInfoData.ContactInfoDataKeys>(authUser, infoData,
-                                            ContactInfoData.ContactInfoDataKeys.Invalid, permissionType, permissionCtx))
+                                            ContactInfoData.ContactInfoDataKeys.Guid, permissionType, permissionCtx))
                                         {
                                             await Store.Store.GetInstance().UpdateContactInfoDataAsync(infoData, keysToUpdateByNullValue2, transactionName, auditMessageCtx);
                                         }
@@ -128,7 +124,7 @@ namespace RALROVO.Domain2.Engine
                                         }
                                     }
                                     else  if (PermissionManager.IsPermitted<ContactInfoData, ContactInfoData.ContactInfoDataKeys>(authUser, infoData,
-                                        ContactInfoData.ContactInfoDataKeys.Invalid, permissionType.TransmutatePermissionToDelete(), permissionCtx))
+                                        ContactInfoData.ContactInfoDataKeys.Guid, permissionType.TransmutatePermissionToDelete(), permissionCtx))
                                     {
                                         await Store.Store.GetInstance().DeleteContactInfoDataAsync((Guid)infoData.Guid,  domain, transactionName, auditMessageCtx);
                                     }
@@ -180,8 +176,8 @@ namespace RALROVO.Domain2.Engine
                     {
                         // On an Insert operation a new address is inserted without asking
                         // PermissionManager.
-                        if ((operType == (uint)UpdateByOperType.Insert) || 
-                            PermissionManager.IsPermitted<AddressInfo, AddressInfo.AddressInfoKeys>(authUser, info, AddressInfo.AddressInfoKeys.Invalid, 
+                        if ((operType == (uint)DB.OperType.CreateUpdate) || 
+                            PermissionManager.IsPermitted<AddressInfo, AddressInfo.AddressInfoKeys>(authUser, info, AddressInfo.AddressInfoKeys.Guid, 
                         permissionType.TransmutatePermissionToCreate(), permissionCtx))
                         {
                             await Store.Store.GetInstance().InsertAddressInfoAsync(info, transactionName, auditMessageCtx);
@@ -197,7 +193,7 @@ namespace RALROVO.Domain2.Engine
                         var keysToUpdateByNullValue = info.GetKeysToUpdateByNullValueNoGuid<AddressInfo, AddressInfo.AddressInfoKeys>();
                         if (keysToUpdateByNullValue.Count > 0)
                         {
-                            if (PermissionManager.IsPermitted<AddressInfo, AddressInfo.AddressInfoKeys>(authUser, info, AddressInfo.AddressInfoKeys.Invalid,
+                            if (PermissionManager.IsPermitted<AddressInfo, AddressInfo.AddressInfoKeys>(authUser, info, AddressInfo.AddressInfoKeys.Guid,
                             permissionType, permissionCtx))
                             {
                                 await Store.Store.GetInstance().UpdateAddressInfoAsync(info, keysToUpdateByNullValue, transactionName, auditMessageCtx);
@@ -209,7 +205,7 @@ namespace RALROVO.Domain2.Engine
                         }
                         else if (info.Guid != null)
                         {
-                            if (PermissionManager.IsPermitted<AddressInfo, AddressInfo.AddressInfoKeys>(authUser, info, AddressInfo.AddressInfoKeys.Invalid,
+                            if (PermissionManager.IsPermitted<AddressInfo, AddressInfo.AddressInfoKeys>(authUser, info, AddressInfo.AddressInfoKeys.Guid,
                             permissionType.TransmutatePermissionToDelete(), permissionCtx))
                             {
                                 await Store.Store.GetInstance().DeleteAddressInfoAsync((Guid)info.Guid,  domain, transactionName, auditMessageCtx);
@@ -322,42 +318,49 @@ namespace RALROVO.Domain2.Engine
 
         /// <summary>
         /// Returns the user's effective role in the domain, or Unknown when none matches.
+        /// issue 29: 261's model holds one DomainInfoRole (the owning domain); the roles in other
+        /// domains are the store's external-domain rows (GetUserExternalDomainsAsync), so the
+        /// effective roles are those two together.
         /// </summary>
         async Task<DomainInfoRole.DomainInfoRoleKeys_Role> GetUserRoleInDomainAsync(UserInfoBase user,  Guid domain, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            // Reloads the user when effective roles are not loaded; if the store returns nothing,
+            // Reloads the user when its own role is not loaded; if the store returns nothing,
             // the passed user is kept.
-            if ((user.DomainRoles_Effective == null) || (user.DomainRoles_Effective.Count == 0))
+            if (user.DomainInfoRole == null || user.DomainInfoRole.DomainInfo == null)
             {
                 var userList = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, user.Guid, null, null,
                         null, null, false, false, true, false, transactionName, auditMessageCtx);
                 if ((userList != null) && (userList.Count > 0)) user = userList[0];
             }
+            if (user.DomainInfoRole?.DomainInfo?.Guid == domain && user.DomainInfoRole.Role.HasValue)
+                return user.DomainInfoRole.Role.Value;
             // The first entry for the domain wins if several exist.
-            foreach (var x in user.DomainRoles_Effective)
+            foreach (var x in await Store.Store.GetInstance().GetUserExternalDomainsAsync(user, false, transactionName, auditMessageCtx) ?? new List<DomainInfoRole>())
             {
-                if (x.Domain == domain)
-                    return x.Role;
+                if (x.DomainInfo?.Guid == domain && x.Role.HasValue)
+                    return x.Role.Value;
             }
             return DomainInfoRole.DomainInfoRoleKeys_Role.Unknown;
         }
 
         /// <summary>
-        /// Returns the group's effective role in the domain, or Unknown when none matches.
+        /// Returns the group's effective role in the domain, or Unknown when none matches
+        /// (own role, then the store's external-domain rows, as for users).
         /// </summary>
         async Task<DomainInfoRole.DomainInfoRoleKeys_Role> GetGroupRoleInDomainAsync(GroupInfo group, Guid domain, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            // Reloads the group when effective roles are not loaded; if the store returns nothing,
-            // the passed group is kept.
-            if ((group.DomainRoles_Effective == null) || (group.DomainRoles_Effective.Count == 0))
+            if (group.DomainInfoRole == null || group.DomainInfoRole.DomainInfo == null)
             {
-                var groupList = await Store.Store.GetInstance().GetGroupInfoAsync(group.Guid, transactionName, auditMessageCtx);
+                var groupList = await Store.Store.GetInstance().GetGroupInfoAsync(null, group.Guid, null, null,
+                        null, null, false, false, false, false, transactionName, auditMessageCtx);
                 if ((groupList != null) && (groupList.Count > 0)) group = groupList[0];
             }
-            foreach (var x in group.DomainRoles_Effective)
+            if (group.DomainInfoRole?.DomainInfo?.Guid == domain && group.DomainInfoRole.Role.HasValue)
+                return group.DomainInfoRole.Role.Value;
+            foreach (var x in await Store.Store.GetInstance().GetGroupExternalDomainsAsync(group.Guid.Value, transactionName, auditMessageCtx) ?? new List<DomainInfoRole>())
             {
-                if (x.Domain == domain)
-                    return x.Role;
+                if (x.DomainInfo?.Guid == domain && x.Role.HasValue)
+                    return x.Role.Value;
             }
             return DomainInfoRole.DomainInfoRoleKeys_Role.Unknown;
         }

@@ -68,10 +68,10 @@ namespace RALROVO.Domain2.Engine
 
             // operType
             EngineExtensions.CheckInputValue(req.OperType, "operType",
-                (x) => { return !(x == (uint)UserInfoDataCreationType.CREATE || x == (uint)UserInfoDataCreationType.UPDATE); });
+                (x) => { return !(x == (uint)DB.OperType.CreateUpdate || x == (uint)DB.OperType.Update); });
             // for update - need guid
             EngineExtensions.CheckInputValue(req.OperType, "guid",
-                (x) => { return ((x == (uint)UserInfoDataCreationType.UPDATE) && req.Guid == null); });
+                (x) => { return ((x == (uint)DB.OperType.Update) && req.Guid == null); });
             // userInfo
             EngineExtensions.CheckInputValue(req.GetUserInfoRaw(), "userInfo", null);
             // check domain guid
@@ -88,10 +88,10 @@ namespace RALROVO.Domain2.Engine
             Guid updateGuidForPermCheck = Guid.Empty;
             // For an update the domain comes from the stored user, not from the request, so the
             // check is made against the domain the user actually lives in.
-            if (req.OperType == (uint)UserInfoDataCreationType.UPDATE)
+            if (req.OperType == (uint)DB.OperType.Update)
             {
               //we need the domain of the user to be updated
-              containingDomain = (await Store.Store.GetInstance().GetUserInfoBaseAsync(req.Domain, req.Guid.Value, auditMessageCtx: auditMessageCtx))[0].OwnerContext_Domain;
+              containingDomain = (await Store.Store.GetInstance().GetUserInfoBaseAsync(req.Domain, req.Guid.Value, null, null, null, null, false, false, false, false, null, auditMessageCtx))[0].OwnerContext_Domain;
               updateGuidForPermCheck = req.Guid.Value;
             }
             else
@@ -134,7 +134,7 @@ namespace RALROVO.Domain2.Engine
             {
               switch (req.OperType)
               {
-                case (uint)UserInfoDataCreationType.CREATE:
+                case (uint)DB.OperType.CreateUpdate:
                   {
                     //1. create user
                     //check if is authUserChangeAfter1stLogin and need to change password
@@ -153,8 +153,8 @@ namespace RALROVO.Domain2.Engine
                     userInfo.UserInfoBase.CheckInputsToNull(UserInfoBase.UserInfoBaseKeys.DomainInfoRole);
                     // name must not be empty
                     userInfo.UserInfoBase.UserInfoBaseData.CheckInputsToNullAnToStringEmpty(UserInfoBaseData.UserInfoBaseDataKeys.Name);
-                    // email cannot be null and will be filled with empty string later on
-                    userInfo.UserInfoBase.CheckInputsToNull(UserInfoBase.UserInfoBaseKeys.Email);
+                    // email (issue 29: 261 keeps it in UserInfoDetail.Mail) is filled with an empty
+                    // string below when not sent
                     // over domain mandatory
                     userInfo.UserInfoBase.DomainInfoRole.CheckInputsToNullAnToStringEmpty(DomainInfoRole.DomainInfoRoleKeys.Role);
 
@@ -166,11 +166,13 @@ namespace RALROVO.Domain2.Engine
                     // A state given by the caller is kept; confirmed is only the default.
                     if (userInfo.UserInfoBase.UserInfoBaseData.State == null)
                     {
-                      userInfo.UserInfoBase.UserInfoBaseData.State = UserInfoBaseData.UserInfoBaseDataKeys_State.confirmed;
+                      userInfo.UserInfoBase.UserInfoBaseData.State = UserInfoBaseData.UserInfoBaseDataKeys_State.OK;
                     }
                     // prepare UserInfoDetail for transaction
                     if (userInfo.UserInfoBase.UserInfoDetail == null)
                       userInfo.UserInfoBase.UserInfoDetail = new UserInfoDetail();
+                    if (userInfo.UserInfoBase.UserInfoDetail.Mail == null)
+                      userInfo.UserInfoBase.UserInfoDetail.Mail = string.Empty;
                     // A single UtcNow read is taken so that ValidFrom and Created hold exactly the
                     // same instant.
                     userInfo.UserInfoBase.UserInfoDetail.ValidFrom = DateTime.UtcNow;
@@ -218,9 +220,10 @@ namespace RALROVO.Domain2.Engine
                           // The group is read inside the transaction. Permission is decided by the
                           // group's own domain, not by req.Domain, so a group from another domain
                           // needs rights there.
-                          GroupInfo groupInfo = (await Store.Store.GetInstance().GetGroupInfoAsync(null, gi.Guid.Value, transactionName: transactionName, auditMessageCtx: auditMessageCtx))[0];
+                          GroupInfo groupInfo = (await Store.Store.GetInstance().GetGroupInfoAsync(null, gi.Guid.Value, null, null, null, null, false, false, false, false, transactionName, auditMessageCtx))[0];
                           // check if user can assign group to them & if user can be saved to the domain
-                          if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.users,
+                          if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.ChildUsers,
+
                               PermissionExtension.DeterminePermissionType(authUser, permissionCtx, null, groupInfo.OwnerContext_Domain, req.OperType),
                               permissionCtx))
                           {
@@ -261,7 +264,7 @@ namespace RALROVO.Domain2.Engine
                     }
                   }
                   break;
-                case (uint)UserInfoDataCreationType.UPDATE:
+                case (uint)DB.OperType.Update:
                   {
                     // assign guid - for other methods
                     if (userInfo.UserInfoBase != null)

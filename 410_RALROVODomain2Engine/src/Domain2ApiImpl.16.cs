@@ -39,9 +39,7 @@ namespace RALROVO.Domain2.Engine
                     auditMessageCtx.PermType = PermissionTypes.Context;
 
                     var store = Store.Store.GetInstance();
-                    List<UserInfoBase> usersToMove = await store.GetUserInfoBaseAsync(
-                            null, req.Guid, null, null, null, null, false, true,
-                            auditMessageCtx: auditMessageCtx);
+                    List<UserInfoBase> usersToMove = await store.GetUserInfoBaseAsync(null, req.Guid, null, null, null, null, false, true, false, false, null, auditMessageCtx);
                     // Only the first entry of the lookup is used. On an empty list, indexing
                     // throws ArgumentOutOfRangeException instead of a DomainException.
                     UserInfoBase userToMove = usersToMove[0];
@@ -51,7 +49,7 @@ namespace RALROVO.Domain2.Engine
                     // owner domain.
                     if (!PermissionManager.IsPermitted(authUser, userToMove, default(UserInfoBase.UserInfoBaseKeys), authUser.DeterminePermissionType(
                             Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain,
-                            ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: userToMove.OwnerContext_Domain),
+                            ctxUserGuid: userToMove.OwnerContext_User, ctxDomainGuid: userToMove.OwnerContext_Domain),
                         Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain))
                     {
                         throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for delete user from his current domain");
@@ -62,7 +60,7 @@ namespace RALROVO.Domain2.Engine
                     // first check does not imply passing this one.
                     if (!PermissionManager.IsPermitted(authUser, userToMove, default(UserInfoBase.UserInfoBaseKeys), authUser.DeterminePermissionType(
                             Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain,
-                            ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: req.NewDomain, groupRelationDepth: 0),
+                            ctxUserGuid: userToMove.OwnerContext_User, ctxDomainGuid: req.NewDomain),
                         Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain))
                     {
                         throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for create user in new domain");
@@ -91,19 +89,16 @@ namespace RALROVO.Domain2.Engine
                 {
                     var store = Store.Store.GetInstance();
 
-                    var parentGroups = (await store.GetGroupInfoAsync(
-                        groupGuid: req.Group,
-                        auditMessageCtx: auditMessageCtx));
+                    var parentGroups = (await store.GetGroupInfoAsync(null, req.Group, null, null, null, null, false, false, false, false, null, auditMessageCtx));
                     // Only the first group returned is used. An empty result throws on indexing.
                     var parentGroup = parentGroups[0];                   
 
                     // The permission type is derived from the group's owner domain, not the
                     // user's. No owner user or relation depth is passed.
                     var permissionType = authUser.DeterminePermissionType(
-                        permCtx: permissionCtx,
-                        ownerContext_User: null,
-                        ownerContext_Domain: parentGroup.OwnerContext_Domain,
-                        groupRelationDepth: null);
+                        ctx: permissionCtx,
+                        ctxUserGuid: null,
+                        ctxDomainGuid: parentGroup.OwnerContext_Domain);
 
                     // The type is recorded in the audit context before the user lookup, so
                     // failures below are audited with it.
@@ -115,9 +110,7 @@ namespace RALROVO.Domain2.Engine
                     // when no GUID is given and the name is non-empty.
                     if (req.User != null)
                     {
-                        var usersToAssign = await store.GetUserInfoBaseAsync(
-                            userGuid: req.User,
-                            auditMessageCtx: auditMessageCtx);
+                        var usersToAssign = await store.GetUserInfoBaseAsync(null, req.User, null, null, null, null, false, false, false, false, null, auditMessageCtx);
 
                         userToAssign = usersToAssign[0];
                     }
@@ -136,7 +129,7 @@ namespace RALROVO.Domain2.Engine
 
                     // The permission check runs after the user is resolved, so an unknown user
                     // yields DataNotFound even for a caller who lacks the right.
-                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permissionType, permissionCtx))
+                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildUsers, permissionType, permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for assigning user to group");
                     }
@@ -158,19 +151,16 @@ namespace RALROVO.Domain2.Engine
                 {                    
                     var store = Store.Store.GetInstance();
 
-                    var parentGroups = await store.GetGroupInfoAsync(
-                        groupGuid: req.Group,
-                        auditMessageCtx: auditMessageCtx);
+                    var parentGroups = await store.GetGroupInfoAsync(null, req.Group, null, null, null, null, false, false, false, false, null, auditMessageCtx);
                     // Only the first group returned is used. An empty result throws on indexing.
                     var parentGroup = parentGroups[0];
 
                     // The permission type is derived from the group's owner domain, as in
                     // assignment.
                     var permissionType = authUser.DeterminePermissionType(
-                        permCtx: permissionCtx,
-                        ownerContext_User: null,
-                        ownerContext_Domain: parentGroup.OwnerContext_Domain,
-                        groupRelationDepth: null);
+                        ctx: permissionCtx,
+                        ctxUserGuid: null,
+                        ctxDomainGuid: parentGroup.OwnerContext_Domain);
 
                     auditMessageCtx.PermType = permissionType;
 
@@ -179,9 +169,7 @@ namespace RALROVO.Domain2.Engine
                     // A user GUID takes precedence over the fully qualified name.
                     if (req.User != null)
                     {
-                        var usersToRemove = await store.GetUserInfoBaseAsync(
-                            userGuid: req.User,
-                            auditMessageCtx: auditMessageCtx);
+                        var usersToRemove = await store.GetUserInfoBaseAsync(null, req.User, null, null, null, null, false, false, false, false, null, auditMessageCtx);
 
                         userToRemove = usersToRemove[0];
                     }
@@ -200,7 +188,7 @@ namespace RALROVO.Domain2.Engine
 
                     // The permission check is made against the group's owner domain, after the
                     // user has been resolved.
-                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permissionType, permissionCtx))
+                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildUsers, permissionType, permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for removing user from group");
                     }
@@ -239,7 +227,7 @@ namespace RALROVO.Domain2.Engine
                     // the remove operation passes ACCESS_RESET through the same helper.
                     await ChangeUserPermissionAsync(
                         authUser, permissionCtx, req.User, domainId, req.Permissions,
-                        state: PermissionInfoKeys_State.ENABLE, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
+                        state: PermissionInfoKeys_State.ENABLE, transactionName: null, auditMessageCtx: auditMessageCtx
                        );
                     return new AddUserPermissionResponse();
                 });
@@ -266,7 +254,7 @@ namespace RALROVO.Domain2.Engine
                     // ChangeUserPermissionAsync with ACCESS_RESET.
                     await ChangeUserPermissionAsync(
                         authUser, permissionCtx, req.User, domainId, req.Permissions,
-                        state: PermissionInfoKeys_State.DISABLE, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
+                        state: PermissionInfoKeys_State.DISABLE, transactionName: null, auditMessageCtx: auditMessageCtx
                         );
                     return new RemoveUserPermissionResponse();
                 });

@@ -26,7 +26,7 @@ namespace RALROVO.Domain2.Engine
             // The diagnostic is created before the timer starts because its DebugDiagnosticId keys
             // every Start and Stop below. Each endpoint makes its own, so timings from concurrent
             // requests stay apart.
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(AddUserPermission), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("AddUserPermission", httpContext);
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
@@ -75,7 +75,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<Stream> RemoveUserPermissionAsync(Stream streamRequest, HttpContext httpContext)
         {
             var rawJsonRequest = string.Empty;
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(RemoveUserPermission), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("RemoveUserPermission", httpContext);
             // This uses the same nested timing as AddUserPermissionAsync: "Engine.Stream" around
             // the whole call and "Engine.Api" around the domain call.
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
@@ -113,7 +113,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<Stream> ChangeUsersPermissionAsync(Stream streamRequest, HttpContext httpContext)
         {
             var rawJsonRequest = string.Empty;
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(ChangeUsersPermission), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("ChangeUsersPermission", httpContext);
             // This uses the same timing and request-capture pattern as the single-permission
             // endpoints, with the change-permissions request and response types.
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
@@ -152,7 +152,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<Stream> AddUserToDomainAsync(Stream streamRequest, HttpContext httpContext)
         {
             var rawJsonRequest = string.Empty;
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(AddUserToDomain), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("AddUserToDomain", httpContext);
             // This uses the same timing and request-capture pattern as the other endpoints.
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
@@ -190,7 +190,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<Stream> ChangeUserDomainRoleAsync(Stream streamRequest, HttpContext httpContext)
         {
             var rawJsonRequest = string.Empty;
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(ChangeUserDomainRole), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("ChangeUserDomainRole", httpContext);
             // This uses the same timing and request-capture pattern as the other endpoints.
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
@@ -230,7 +230,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<Stream> DeleteUserAsync(Stream streamRequest, HttpContext httpContext)
         {
             var rawJsonRequest = string.Empty;
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(DeleteUser), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("DeleteUser", httpContext);
             // This uses the same timing and request-capture pattern as the set endpoints, under a
             // delete path.
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
@@ -267,7 +267,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<Stream> DeleteMetadataAsync(Stream streamRequest, HttpContext httpContext)
         {
             var rawJsonRequest = string.Empty;
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(DeleteMetadata), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("DeleteMetadata", httpContext);
             // This uses the same timing and request-capture pattern as DeleteUserAsync.
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
@@ -304,7 +304,7 @@ namespace RALROVO.Domain2.Engine
         {
             var rawJsonRequest = string.Empty;
             // This uses the same timing and request-capture pattern as the other endpoints.
-            var debugDiagnostic = CreateDebugDiagnostic(nameof(RemoveUserFromDomain), httpContext);
+            var debugDiagnostic = CreateDebugDiagnostic("RemoveUserFromDomain", httpContext);
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {

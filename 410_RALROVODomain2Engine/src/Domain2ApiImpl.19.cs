@@ -27,100 +27,22 @@ namespace RALROVO.Domain2.Engine
     public partial class Domain2ApiImpl: IDisposable
     {
         #region === GetTokenInfo ===
-        public async Task<GetTokenInfoResponse> GetTokenInfo(GetTokenInfoRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
-        {
-            #region == Debugging area ==
-            req.ForeignToken.CheckInputValue(
-                nameof(req.ForeignToken),
-                EngineExtensions.CheckInputsNotNullOrEmtyPredicate);
-            #endregion
-
-            // Comparing the two tokens decides the permission scope: asking about one's own token
-            // is SELF, any other token needs GET. The audit record takes this same value.
-            var authenticatedUserPermType = (req.ForeignToken == req.Token) ?
-                PermissionTypes.READ_SELF :
-                PermissionTypes.READ;
-            auditMessageCtx.PermType = authenticatedUserPermType;
-
-            // If this is the case, user must change password
-            if (authUserChangeAfter1stLogin && !authenticatedUserPermType.IsPermissionType_SELF())
-                throw new DomainException(DomainExceptionType.AUTH_EXPIRED, "User must change his authentication");
-
-            // This request is built only to look up the owner of ForeignToken. It carries the
-            // caller's AppId but not the caller's token.
-            var foreignAuthRequest = new AuthRequest()
-            {
-                AppId = req.AppId,
-                Token = req.ForeignToken
-            };
-            // The foreign token is authenticated on its own, so its owner is resolved from that
-            // token and not from the caller. A failure on that path ends the request before any
-            // response is built.
-            var (foreignAuthUser, _, _) = await foreignAuthRequest.CheckBaseInputsGetAuthUserAsync(
-                Logger, this.permissionCtx,
-                auditMessageCtx: auditMessageCtx);
-
-            // Do not return the computed information:
-            // - PermissionInfo_Diff
-            // - PermissionInfo_Effective
-            foreignAuthUser.PermissionInfo_Diff = null;
-            foreignAuthUser.PermissionInfo_Effective = null;
-
-            #region == Debugging area ==
-            // The Stop call below uses this same id and label. The two calls must stay paired, or
-            // the timing entry for this request stays open.
-            TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Response");
-            #endregion
-
-            var res = new GetTokenInfoResponse();
-
-            // Prepare response message and return
-            var isReqHasPermissionDenied = false;
-            // The response is filled field by field against the caller's permission. The flag is
-            // set when at least one piece was refused, and the partial data still goes back along
-            // with the Forbidden result.
-            res.SetUserBaseInfo_CheckPermission(
-                foreignAuthUser, authUser, authenticatedUserPermType, out isReqHasPermissionDenied, permissionCtx);
-
-            // An expired password wins over a permission denial. The password-expired code is set
-            // even when isReqHasPermissionDenied is also true. At this point the permission type
-            // can only be SELF, because the other case threw above.
-            if (authUserChangeAfter1stLogin)
-            {
-                res.GlobalResult = new GlobalResult()
-                {
-                    Result = (uint)ResultCodes_And_ErrMess.BadRequest_PasswordExpired.result
-                };
-            }
-            else if (isReqHasPermissionDenied)
-            {
-                res.GlobalResult = new GlobalResult()
-                {
-                    Result = (uint)RALROVO.Domain2.Shared.RemoteData.ConstantValues.RequestMessagePolicy.ResultCodes_And_ErrMess.Forbidden_PermissionDenied.result
-                };
-            }
-
-
-            #region == Debugging area ==
-            TimePerformanceVer2.GetInstance.Stop(debugDiagnostic.DebugDiagnosticId, "Engine.Response");
-            #endregion
-
-            return res;
-        }
         #endregion
 
         #region === GetUserDevices ===
         public async Task<GetUserDevicesResponse> GetUserDevices(GetUserDevicesRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
         {
+            // issue 29: the operation this handler implements (Domain2Names-joins.md)
+            var permissionCtx = PermissionContext.GetUserDevices;
             // Determine proper permission type for the authenticated user
             PermissionTypes authenticatedUserPermType =
                 authUser.DeterminePermissionType(
-                    this.permissionCtx, req.Guid, req.Domain);
+                    permissionCtx, req.Guid, req.Domain);
             // The audit record takes the permission type that was worked out for this user, Guid
             // and Domain, before the store is read.
             auditMessageCtx.PermType = authenticatedUserPermType;
 
-            var deviceInfoList = await RALROVO.Domain2.Store.Store.GetInstance().GetDeviceInfoAsync(req.Guid, req.Domain, req.Application, auditMessageCtx: auditMessageCtx);
+            var deviceInfoList = await RALROVO.Domain2.Store.Store.GetInstance().GetDeviceInfoAsync(req.Guid, req.Domain, req.Application, null, auditMessageCtx);
             
             // Identifiers are cleared unless the request flag is exactly true. A null flag hides
             // them as well.
@@ -142,7 +64,8 @@ namespace RALROVO.Domain2.Engine
             {
                 res.GlobalResult = new GlobalResult()
                 {
-                    Result = (uint)RALROVO.Domain2.Shared.RemoteData.ConstantValues.RequestMessagePolicy.ResultCodes_And_ErrMess.Forbidden_PermissionDenied.result
+                    Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT // issue 29: the partial-data result 261 gives a filtered read
+
                 };
             }
             return res;

@@ -80,7 +80,7 @@ namespace RALROVO.Domain2.Engine
 				ResetLink link = await Store.Store.GetInstance().GetResetLinkAsync(req.Code, string.Empty, auditMessageCtx);
 				if (link != null)
 				{
-					List<UserInfoBase> users = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, link.User, auditMessageCtx: auditMessageCtx);
+					List<UserInfoBase> users = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, link.User, null, null, null, null, false, false, false, false, null, auditMessageCtx);
 					UserInfoBase u = users[0];
 					domain = u.OwnerContext_Domain;
 					linkCodeType = (await Store.Store.GetInstance().GetUserAuthInfoAsync(u, null, null, null, auditMessageCtx)).FirstOrDefault(x => x.Guid != null && ((x.Guid == null) || (x.Guid == link.UserAuth)))?.Type;

@@ -41,7 +41,7 @@ namespace RALROVO.Domain2.Engine
 
             // A caller who must change credentials may only act on their own record; any non-self
             // permission type is refused before any data is read.
-            if (authUserChangeAfter1stLogin && !permType.IsPermissionType_SELF())
+            if (authUserChangeAfter1stLogin && !PermissionHelpers.IsPermissionType_SELF(permType))
             {
                 throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
             }

@@ -202,7 +202,9 @@ namespace RALROVO.Domain2.Engine
             return await EngineExtensions.BaseResponseCreator(getUserDevices, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    return new GetUserDevicesResponse(await Store.Store.GetInstance().GetDevicesView(authUser, permissionCtx, req.Domain, req.User, req.OnlyEnable, req.OnlyUnregistered, req.Application, auditMessageCtx));
+                    // issue 29: the handler on 261's request (Guid, Domain, Application) is GetUserDevices (19.cs)
+                    return await GetUserDevices(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
+
                 }, true, true);
         }
 
@@ -319,7 +321,7 @@ namespace RALROVO.Domain2.Engine
 
                 // The permission check runs against the stored device, after the lookup, so the
                 // caller's rights are judged on the real record.
-                if (!PermissionManager.IsPermitted<DeviceInfo, DeviceInfo.DeviceInfoKeys>(authUser, deviceInfo, DeviceInfo.DeviceInfoKeys.MinValue, permissionType, permissionCtx))
+                if (!PermissionManager.IsPermitted<DeviceInfo, DeviceInfo.DeviceInfoKeys>(authUser, deviceInfo, DeviceInfo.DeviceInfoKeys.Guid, permissionType, permissionCtx))
                 {
                     throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting device");
                 }

@@ -50,7 +50,7 @@ namespace RALROVO.Domain2.Engine
                         if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(
                             authUser,
                             groupData,
-                            GroupInfo.GroupInfoKeys.OwnerContext_Domain,
+                            GroupInfo.GroupInfoKeys.DomainInfoRole,
                             PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain, null, groupData.OwnerContext_Domain),
                             PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain))
                         {
@@ -63,7 +63,7 @@ namespace RALROVO.Domain2.Engine
                         if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(
                             authUser,
                             groupData,
-                            GroupInfo.GroupInfoKeys.OwnerContext_Domain,
+                            GroupInfo.GroupInfoKeys.DomainInfoRole,
                             PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain, null, req.NewDomain, 0),
                             PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain))
                         {
@@ -145,7 +145,7 @@ namespace RALROVO.Domain2.Engine
 
                         // Authorisation is checked against the parent's Children key, because
                         // nesting changes the parent's membership list.
-                        if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.Children, permissionType, permissionCtx))
+                        if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildGroups, permissionType, permissionCtx))
                         {
                             throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for assign/remove members");
                         }
@@ -202,7 +202,7 @@ namespace RALROVO.Domain2.Engine
                  // NotFound failure above is therefore audited without it.
                  auditMessageCtx.PermType = permissionType;
 
-                 if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.Children, permissionType, permissionCtx))
+                 if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildGroups, permissionType, permissionCtx))
                  {
                      throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for assign/remove members");
                  }

@@ -134,7 +134,7 @@ namespace RALROVO.Domain2.Engine
                     // back the role changes already made for earlier groups in the same request.
                     if (!PermissionManager.IsPermitted(authUser
                                                 , targetGroupRelation
-                                                , GroupInfo.GroupInfoKeys.OwnerContext_Domain
+                                                , GroupInfo.GroupInfoKeys.DomainInfoRole
                                                 , authPermType
                                                 , this.permissionCtx))
                     {
