@@ -209,10 +209,18 @@ namespace RALROVO.Domain2.Engine
             var permissionTypeDeterminedByEngine = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, null, null);
             auditMessageCtx.PermType = (PermissionDataKeys.PermissionTypes)permissionTypeDeterminedByEngine;
 
-            var resultMaxUsers = await Store.Store.GetInstance().GetDomainLimitationsAsync();
-            var tmpMaxUsersOfAuthType = await Store.Store.GetInstance().GetDomainAuthTypePolicyAsync();
+            // issue 29: no domain asked → the store's defaults (null domain); the two reads fill the
+            // response, each filtered by the caller's permission as 261's setters do.
+            var resultMaxUsers = await Store.Store.GetInstance().GetDomainLimitationsAsync(null, null, auditMessageCtx);
+            var tmpMaxUsersOfAuthType = await Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(null, null, null, auditMessageCtx);
+            bool deniedPart1, deniedPart2;
+            rs.SetDomainLimitation_CheckPermission((resultMaxUsers ?? new List<DomainLimitation>()).ToArray(), authUser, permissionTypeDeterminedByEngine, out deniedPart1, permissionCtx);
+            rs.SetAuthTypePolicyInfo_CheckPermission((tmpMaxUsersOfAuthType ?? new List<AuthTypePolicyInfo>()).ToArray(), authUser, permissionTypeDeterminedByEngine, out deniedPart2, permissionCtx);
+            if (deniedPart1 || deniedPart2)
+                rs.GlobalResult = new GlobalResult { Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT };
 
             return rs;
+
         }
         #endregion
     }

@@ -71,11 +71,11 @@ namespace RALROVO.Domain2.Engine
 			#region Determine Domain GUID from LinkCode
 			System.Guid domain = System.Guid.Empty;
 			AuthInfo.AuthInfoKeys_Type? linkCodeType = null;
-			if (req.Type == GetDomainDefaultSettingBasedOnLinkCodeRequest.CodeType.RegistrationCode)
+			if (req.Type == GetDomainDefaultSettingBasedOnLinkCodeRequest.CodeType.RegisterDomain)
 			{
 				domain = (await Store.Store.GetInstance().GetRegistrationLinkAsync(req.Code, string.Empty, auditMessageCtx))?.Domain ?? System.Guid.Empty;
 			}
-			else if (req.Type == GetDomainDefaultSettingBasedOnLinkCodeRequest.CodeType.PasswordResetLink)
+			else if (req.Type == GetDomainDefaultSettingBasedOnLinkCodeRequest.CodeType.ResetPassword)
 			{
 				ResetLink link = await Store.Store.GetInstance().GetResetLinkAsync(req.Code, string.Empty, auditMessageCtx);
 				if (link != null)

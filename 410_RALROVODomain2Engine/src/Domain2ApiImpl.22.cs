@@ -20,7 +20,8 @@ namespace RALROVO.Domain2.Engine
 			// req.Domain.Value is read below, so this check must stay first.
 			req.Domain.CheckInputValue("domain", x => x.HasValue ? x == Guid.Empty : true);
 
-			PermissionDataKeys.PermissionTypes permType = authUser.DeterminePermissionType(this.permissionCtx, null, req.Domain);
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainUsedPermissionList; // issue 29: the operation this method implements
+			PermissionDataKeys.PermissionTypes permType = authUser.DeterminePermissionType(permissionCtx, null, req.Domain);
 			auditMessageCtx.PermType = permType;
 
 			//strategy: get all relevant permission info that pertains to Domain, App, and user/groups
@@ -47,11 +48,9 @@ namespace RALROVO.Domain2.Engine
 			try
 			{
 				//1. Internal Users who do have **explicit/"DEFINED"** permissions -> permissions
-				var users = await Store.Store.GetInstance().GetUserInfoBaseAsync(domain: req.Domain,
-						includes_PermissionInfos: true, includes_Domain2Cache: false, getAttributes: false,
-						transactionId: tranId,
-						auditMessageCtx: auditMessageCtx, // if any assoc items are to be AMLs
-						doNotCache_IndividualUsers_And_Groups: false /*caching fine*/);
+				// issue 29: the store's read, with permissions (includes_PermissionInfos); the cache/attribute switches have no counterpart
+				var users = await Store.Store.GetInstance().GetUserInfoBaseAsync(req.Domain, null, null, null, null, null,
+						false, false, false, true, tranId, auditMessageCtx);
 				addPermissionsActionToDict(users.SelectMany(u => u.PermissionInfo_Effective));
 
 
@@ -62,18 +61,14 @@ namespace RALROVO.Domain2.Engine
 				var lstUsers = new List<UserInfoBase>();
 				//3rd param is false, to mitigate mem explosions (which is the status quo for GetUserInfoWithAttributes)
 				foreach(var eru in extRU.Keys)
-					lstUsers.Add((await Store.Store.GetInstance().GetUserInfoBaseAsync(domain: null, key: eru,
-						includes_PermissionInfos: true, includes_Domain2Cache: false, getAttributes: false,
-						transactionId: tranId,
-						auditMessageCtx: auditMessageCtx, /*if any assoc items are to be AMLs*/
-						doNotCache_IndividualUsers_And_Groups: false /*caching fine*/))[0]);
+					lstUsers.Add((await Store.Store.GetInstance().GetUserInfoBaseAsync(null, eru, null, null, null, null,
+						false, false, false, true, tranId, auditMessageCtx))[0]);
 
 				addPermissionsActionToDict(lstUsers.SelectMany(u => u.PermissionInfo_Effective));
 
 				//4. Internal groups --> permissions
-				var lstGroups = await Store.Store.GetInstance().GetGroupInfoAsync(domain: req.Domain,
-					includes_PermissionInfos: true, includes_GroupMembership_Users: false, includes_GroupMembership_Child_Guids: false, includes_Domain2Cache: false,
-					transactionId: tranId, auditMessageCtx: auditMessageCtx); // if any assoc items are to be AMLs
+				var lstGroups = await Store.Store.GetInstance().GetGroupInfoAsync(req.Domain, null, null, null, null, null,
+					true, false, false, false, tranId, auditMessageCtx);
 				addPermissionsActionToDict(lstGroups.SelectMany(u => u.PermissionInfo_Effective));
 
 				//5 group relationship
@@ -81,9 +76,8 @@ namespace RALROVO.Domain2.Engine
 
 				var lstGroups2 = new List<GroupInfo>();
 				foreach(var eru in extRG.Keys)
-					lstGroups2.Add((await Store.Store.GetInstance().GetGroupInfoAsync(domain: null, key: eru,
-						includes_PermissionInfos: true, includes_GroupMembership_Users: true, includes_GroupMembership_Child_Guids: false,
-						includes_Domain2Cache: false, transactionId: tranId, auditMessageCtx: auditMessageCtx))[0]); // if any assoc items are to be AMLs
+					lstGroups2.Add((await Store.Store.GetInstance().GetGroupInfoAsync(null, eru, null, null, null, null,
+						true, false, false, false, tranId, auditMessageCtx))[0]);
 
 				addPermissionsActionToDict(lstGroups2.SelectMany(u => u.PermissionInfo_Effective));
 
@@ -92,7 +86,8 @@ namespace RALROVO.Domain2.Engine
 				var hasNonDisplayableAttributes = false;
 				// Sets hasNonDisplayableAttributes when some attributes are withheld from
 				// authUser.
-				response.SetPermissionInfo_CheckPermission(finalListOfPermissions.Values.ToArray(), authUser, permType, out hasNonDisplayableAttributes, this.permissionCtx);
+				response.SetPermissionInfo_CheckPermission(finalListOfPermissions.Values.ToArray(), authUser, permType, out hasNonDisplayableAttributes, permissionCtx);
+
 
 				// The permissions are still returned; the result code only marks that some
 				// attributes were hidden.

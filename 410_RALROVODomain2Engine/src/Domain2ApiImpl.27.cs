@@ -23,7 +23,9 @@ namespace RALROVO.Domain2.Engine
         {
             // Checks on users use this merged user context, while the separate domain check below
             // uses App_UserAPI alone.
-            var permissionCtxUser = (PermissionContext)(Extension.ToUserPermissionContext((uint)PermissionContext.GetUserBaseInfo | (uint)PermissionContext.GetUserBaseInfo));
+            // issue 29: the operation this method implements; ToUserPermissionContext has no counterpart
+            // in 261, whose contexts are plain operations (Domain2Names-joins.md)
+            var permissionCtxUser = PermissionContext.GetUserBaseInfo;
             var filterDict = req.Filter.ConvertToDictionary();
 
             // Rejects a request that asks for permission info with no domain, no guid and no login
@@ -55,7 +57,7 @@ namespace RALROVO.Domain2.Engine
                 // can I read other users ?
                 if (!PermissionManager.IsPermitted(authUser,
                     new UserInfoBase() { Guid = Guid.NewGuid(), OwnerContext_Domain = domain },
-                    UserInfoBase.UserInfoBaseKeys.UserInfoBaseData_UiBase_NativeGuid,
+                    UserInfoBase.UserInfoBaseKeys.Guid,
                     permType,
                     permissionCtxUser
                 ))
@@ -65,7 +67,7 @@ namespace RALROVO.Domain2.Engine
                 if (permTypeDomain == PermissionDataKeys.PermissionTypes.NotPermitted &&
                 !PermissionManager.IsPermitted(authUser,
                     new DomainInfoDetail() { Guid = domain, OwnerContext_Domain = domain },
-                    DomainInfoDetail.DomainInfoDetailKeys.DomainInfoBaseData_UiBase_NativeGuid,
+                    DomainInfoDetail.DomainInfoDetailKeys.Guid,
                     permTypeDomain,
                     PermissionContext.GetUserBaseInfo
                 ))
@@ -80,11 +82,13 @@ namespace RALROVO.Domain2.Engine
                 filterDict,
                 req.OrderBy.ConvertToDictionary(),
                 req.PageFrom, req.PageTo,
-                includingDomains: req.IncludingDomainInfo == true ? true : false,
-                isConsolidated: true, asynch: true,
-                includeUserPermissions: req.IncludingPermissionInfo == true ? true : false,
+                includingDomainInfoDetail: req.IncludingDomainInfo == true ? true : false,
+                includingUserInfoBaseData: true, includingUserInfoDetail: true, // issue 29: the base info is these two parts
+                includingPermissions: req.IncludingPermissionInfo == true ? true : false,
+                transactionName: null,
                 auditMessageCtx: auditMessageCtx
                 );
+
 
             // Wee need to stop request processing , when user would NOT filter its search criteria byt these params and TOO MANY data would be responsed
             if (req.Domain == null && req.Guid == null &&

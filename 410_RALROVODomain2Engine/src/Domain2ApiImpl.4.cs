@@ -88,7 +88,7 @@ namespace RALROVO.Domain2.Engine
                     // The caller needs read rights on both the Domain key and the UserInfoBase
                     // key. Failing either one rejects the whole request before any store access.
                     if (
-                        !PermissionManager.IsPermitted(authUser, _thisDomain, UserInfoFull.UserInfoFullKeys.Domain, permissionType, permissionCtx)
+                        !PermissionManager.IsPermitted(authUser, _thisDomain, UserInfoFull.UserInfoFullKeys.ExternalsDomain, permissionType, permissionCtx)
                         ||
                         !PermissionManager.IsPermitted(authUser, _thisDomain, UserInfoFull.UserInfoFullKeys.UserInfoBase, permissionType, permissionCtx)
                         )
@@ -197,20 +197,7 @@ namespace RALROVO.Domain2.Engine
                             // taken from the external-user maps. The read lock is requested per
                             // user inside the transaction.
                             UserInfoBase userBaseInfo = checkPermissionHelperFunc(
-                                (await Store.Store.GetInstance().GetUserInfoBaseAsync(
-                                    domain: null,
-                                    guid: userId,
-                                    append: null,
-                                    modify: null,
-                                    groupInfoIncludingGroupsResultType: null,
-                                    changeFlags: null,
-                                    acquireReadLock: true,
-                                    includingGroupInfo: true,
-                                    includingUserInfoDetail: req.IncludingUserInfoDetail ?? false,
-                                    includingPermissionInfoForDomain: req.IncludingPermissionInfoForDomain ?? false,
-                                    transactionName,
-                                    auditMessageCtx
-                                    ))[0],
+                                (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userId, null, null, null, null, false, true, req.IncludingUserInfoDetail ?? false, req.IncludingPermissionInfoForDomain ?? false, transactionName, auditMessageCtx) /* issue 29: the store read in full (Domain2Names-joins.md) */)[0],
                                 externalUsers.Item1[userId]
                                 );
                             UserInfoFull userFull = null;
@@ -256,20 +243,7 @@ namespace RALROVO.Domain2.Engine
                                 // Same load and permission path as the role loop, but with the
                                 // role taken from the group map.
                                 UserInfoBase userBaseInfo = checkPermissionHelperFunc(
-                                    (await Store.Store.GetInstance().GetUserInfoBaseAsync(
-                                         domain: null,
-                                         guid: userId,
-                                         append: null,
-                                         modify: null,
-                                         groupInfoIncludingGroupsResultType: null,
-                                         changeFlags: null,
-                                         acquireReadLock: true,
-                                         includingGroupInfo: true,
-                                         includingUserInfoDetail: req.IncludingUserInfoDetail ?? false,
-                                         includingPermissionInfoForDomain: req.IncludingPermissionInfoForDomain ?? false,
-                                         transactionName,
-                                         auditMessageCtx
-                                        ))[0],
+                                    (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userId, null, null, null, null, false, true, req.IncludingUserInfoDetail ?? false, req.IncludingPermissionInfoForDomain ?? false, transactionName, auditMessageCtx) /* issue 29: the store read in full (Domain2Names-joins.md) */)[0],
                                     externalUsers.Item2[userId]
                                     );
                                 UserInfoFull userFull = null;

@@ -229,13 +229,13 @@ namespace RALROVO.Domain2.Engine
                         // limits untouched, and the reverse.
                         if (ddList != null && ddList.Count > 0)
                         {
-                            await Store.Store.GetInstance().UpdateDomainLimitationsAsync(ddList, req.Domain, transactionName, auditMessageCtx);
+                            await Store.Store.GetInstance().UpdateDomainLimitationsAsync(ddList, req.Domain, transactionName, auditMessageCtx, false /* an existing domain: the audit reads the rows before */);
                         }
 
                         if (policies != null && policies.Count > 0)
                         {
                             await Store.Store.GetInstance()
-                                .UpdateDomainAuthTypePolicyAsync(policies, req.Domain, transactionName, auditMessageCtx);
+                                .UpdateDomainAuthTypePolicyAsync(policies, req.Domain, transactionName, auditMessageCtx, false);
                         }
 
                         Store.Store.GetInstance().CommitTransaction(transactionName);
@@ -300,11 +300,11 @@ namespace RALROVO.Domain2.Engine
                 {
                     //O\ check input  
                     EngineExtensions.CheckInputValue(req.OperType, "operType",
-                        (x) => x!= (uint)StoreExtensions.OperationTypes.Insert && x!= (uint)StoreExtensions.OperationTypes.Update);
+                        (x) => x!= (uint)DB.OperType.CreateUpdate && x!= (uint)DB.OperType.Update);
 
                     // An Update must name the contact by Guid. The later req.Guid.Value read
                     // relies on this check.
-                    EngineExtensions.CheckInputValue(req.OperType, "guid", (x) => x == (uint)StoreExtensions.OperationTypes.Update && !req.Guid.HasValue);
+                    EngineExtensions.CheckInputValue(req.OperType, "guid", (x) => x == (uint)DB.OperType.Update && !req.Guid.HasValue);
 
                     EngineExtensions.CheckInputValue((List<KeyValuePair<string, object>>) req.GetContactInfoRaw(), "contactInfo",
                         null);
@@ -320,7 +320,7 @@ namespace RALROVO.Domain2.Engine
                     //Check exist
                     //Determine domain
                     var permissionDomain = Guid.Empty;
-                    if (req.OperType == (uint)StoreExtensions.OperationTypes.Update)
+                    if (req.OperType == (uint)DB.OperType.Update)
                     {
                         //For update automaticaly detect domain not use value in req.Domain in calculation
                         var existingContact = new ContactInfo()
@@ -344,7 +344,7 @@ namespace RALROVO.Domain2.Engine
                         // apply.
                         permissionDomain = existcontactInfo.OwnerContext_Domain;
                     }
-                    else // (uint) StoreExtensions.OperationTypes.Insert
+                    else // (uint) DB.OperType.CreateUpdate
                     {
                         permissionDomain = req.Domain;
                     }
@@ -353,7 +353,7 @@ namespace RALROVO.Domain2.Engine
                         permissionDomain);
 
                     //Update ocur
-                    if (req.OperType == (uint)StoreExtensions.OperationTypes.Insert)
+                    if (req.OperType == (uint)DB.OperType.CreateUpdate)
                     {
                         //Check
                         EngineExtensions.CheckInputsToNull(contactInfo, ContactInfo.ContactInfoKeys.Name);
@@ -367,7 +367,8 @@ namespace RALROVO.Domain2.Engine
                             // On insert, every contact detail entry is checked as well, not just
                             // the contact itself.
                             EngineExtensions.CheckInputsToNullAnToStringEmpty(contactData 
-                                , ContactInfoData.ContactInfoDataKeys.Address
+                                , ContactInfoData.ContactInfoDataKeys.Value
+
                                 , ContactInfoData.ContactInfoDataKeys.Guid);
                         }
 
@@ -375,7 +376,7 @@ namespace RALROVO.Domain2.Engine
                             authUser, permissionType, permissionCtx, req.OperType,
                             String.Empty, auditMessageCtx);
                     }
-                    else if (req.OperType == (uint)StoreExtensions.OperationTypes.Update)
+                    else if (req.OperType == (uint)DB.OperType.Update)
                     {
                         //Update concrete overriden values with updateGuid value
                         contactInfo.Guid = req.Guid.Value;

@@ -44,7 +44,7 @@ namespace RALROVO.Domain2.Engine
                 // The permission type depends on the operation type, so an add and an update by
                 // the same user can resolve to different permission types.
                 var permissionType = PermissionExtension
-                    .DeterminePermissionType(authUser, permissionCtx, domainGuid: req.Domain, operType: req.OperType);
+                    .DeterminePermissionType(authUser, permissionCtx, ctxDomainGuid: req.Domain, operType: req.OperType);
                 // The resolved permission type is recorded on the audit context before any lookup
                 // or write, so it is present in the audit even when a later step throws.
                 auditMessageCtx.PermType = permissionType;
@@ -93,7 +93,7 @@ namespace RALROVO.Domain2.Engine
                 }
 
                 return new SetAddressInfoResponse() { };
-            }, useTransaction: true);
+            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion
@@ -110,7 +110,7 @@ namespace RALROVO.Domain2.Engine
             return await EngineExtensions.BaseResponseCreator(deleteDomainRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
                 var permissionType = PermissionExtension
-                    .DeterminePermissionType(authUser, permissionCtx, domainGuid: req.Guid);
+                    .DeterminePermissionType(authUser, permissionCtx, ctxDomainGuid: req.Guid);
                 auditMessageCtx.PermType = permissionType;
 
                 // Only the first detail entry is used; an unknown guid makes the indexer throw
@@ -129,14 +129,14 @@ namespace RALROVO.Domain2.Engine
                     , permissionCtx
                 ))
                 {
-                    throw new DomainException(Shared.Exception.DomainExceptionType.AUTH_INVALID_OPERATION, "User hasn't right for deleting domain");
+                    throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting domain");
                 }
 
                 await Store.Store.GetInstance().DeleteDomainAsync(req.Guid, string.Empty, auditMessageCtx);
 
                 return new DeleteDomainResponse() { };
 
-            }, useTransaction: true);
+            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion
@@ -153,7 +153,7 @@ namespace RALROVO.Domain2.Engine
             return await EngineExtensions.BaseResponseCreator(deleteContactInfoRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
                 var permissionType = PermissionExtension
-                    .DeterminePermissionType(authUser, permissionCtx, domainGuid: req.Domain);
+                    .DeterminePermissionType(authUser, permissionCtx, ctxDomainGuid: req.Domain);
                 auditMessageCtx.PermType = permissionType;
 
                 // The record is looked up by both guid and domain, so a guid that exists only
@@ -173,14 +173,14 @@ namespace RALROVO.Domain2.Engine
                     , permissionCtx
                 ))
                 {
-                    throw new DomainException(Shared.Exception.DomainExceptionType.AUTH_INVALID_OPERATION, "User hasn't right for deleting contact");
+                    throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting contact");
                 }
 
                 await Store.Store.GetInstance().DeleteContactInfoAsync(req.Guid, req.Domain, string.Empty, auditMessageCtx);
 
                 return new DeleteContactInfoResponse() { };
 
-            }, useTransaction: true);
+            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion
@@ -197,7 +197,7 @@ namespace RALROVO.Domain2.Engine
             return await EngineExtensions.BaseResponseCreator(deleteAddressInfoRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
                 var permissionType = PermissionExtension
-                    .DeterminePermissionType(authUser, permissionCtx, domainGuid: req.Domain);
+                    .DeterminePermissionType(authUser, permissionCtx, ctxDomainGuid: req.Domain);
                 auditMessageCtx.PermType = permissionType;
 
                 // Same guid-plus-domain lookup as for contacts; the delete below only runs once
@@ -217,7 +217,7 @@ namespace RALROVO.Domain2.Engine
                     , permissionCtx
                 ))
                 {
-                    throw new DomainException(Shared.Exception.DomainExceptionType.AUTH_INVALID_OPERATION
+                    throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS
                         , "User hasn't right for deleting Address");
                 }
 
@@ -225,7 +225,7 @@ namespace RALROVO.Domain2.Engine
 
                 return new DeleteAddressInfoResponse() { };
 
-            }, useTransaction: true);
+            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion

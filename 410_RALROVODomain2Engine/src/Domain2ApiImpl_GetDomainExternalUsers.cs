@@ -44,7 +44,7 @@ namespace RALROVO.Domain2.Engine
                       OwnerContext_Domain = req.Domain.Value
                   };
 
-                  if (!PermissionManager.IsPermitted(authUser, g, UserInfoBase.UserInfoBaseKeys.ChildrenPermissions, permissionType, permissionCtx))
+                  if (!PermissionManager.IsPermitted(authUser, g, UserInfoBase.UserInfoBaseKeys.Guid, permissionType, permissionCtx))
                   {
                       throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading external users in domain");
                   }

@@ -36,6 +36,7 @@ namespace RALROVO.Domain2.Engine
                             , bool authUserChangeAfter1stLogin
                             , AuditMessageCtx auditMessageCtx)
         {
+            var permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupDomainRole; // issue 29: the operation this method implements
             string transactionId = null;
             // Serves only as the out target for the parse done during input validation.
             DomainInfoRoleKeys_Role roleForCheckInput = default(DomainInfoRoleKeys_Role);
@@ -51,7 +52,7 @@ namespace RALROVO.Domain2.Engine
             // Every role must parse to DomainInfoRoleKeys_Role before any store work starts.
             req.Groups.CheckInputValue("Role"
                 , x => x == null || x.Length == 0
-                    || x.Any(y => !y.Role.ToString().TryParseEnum(out roleForCheckInput)));
+                    || x.Any(y => !Enum.TryParse(y.Role.ToString(), out roleForCheckInput)));
 
             // A fresh id per call keeps concurrent requests from sharing a transaction.
             transactionId = "ChangeGroupDomainRole_" + Guid.NewGuid().ToString();
@@ -71,7 +72,7 @@ namespace RALROVO.Domain2.Engine
                                            , true))[0];
                     // Determined once against the target domain's owner context and reused for
                     // every group. It is also recorded on the audit context.
-                    PermissionDataKeys.PermissionTypes authPermType = authUser.DeterminePermissionType(this.permissionCtx
+                    PermissionDataKeys.PermissionTypes authPermType = authUser.DeterminePermissionType(permissionCtx
                                     , null
                                     , targetDomain.OwnerContext_Domain
                                     , null);
@@ -136,7 +137,7 @@ namespace RALROVO.Domain2.Engine
                                                 , targetGroupRelation
                                                 , GroupInfo.GroupInfoKeys.DomainInfoRole
                                                 , authPermType
-                                                , this.permissionCtx))
+                                                , permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS
                                                     , "User hasn't right for changing role of group in this domain");
@@ -179,7 +180,9 @@ namespace RALROVO.Domain2.Engine
                           , bool authUserChangeAfter1stLogin
                           , AuditMessageCtx auditMessageCtx)
         {
+            var permissionCtx = PermissionDataKeys.PermissionContext.GetPermissionList; // issue 29: the operation this method implements
             var permList = AllPermissionDataBase.GetPermissionDatabase();
+
 
             IEnumerable<Permission> permListForFilter 
                 = permList.Where(x => true);
@@ -196,7 +199,8 @@ namespace RALROVO.Domain2.Engine
                                 Guid = x.Guid
                             }));
 
-            var permType = PermissionDataKeys.PermissionTypes.OWNED;
+            // issue 29: OWNED has no counterpart; READ is what 261's GetPermissionList relation requires
+            var permType = PermissionDataKeys.PermissionTypes.READ;
 
             auditMessageCtx.PermType = permType;
 
@@ -208,7 +212,7 @@ namespace RALROVO.Domain2.Engine
                                                     , authUser
                                                     , permType
                                                     , out anyPermissionNotFulfilled
-                                                    , this.permissionCtx);
+                                                    , permissionCtx);
             if (anyPermissionNotFulfilled)
                 resp.GlobalResult = new GlobalResult() { Result = 9 };
 
@@ -219,20 +223,6 @@ namespace RALROVO.Domain2.Engine
 		#endregion Domain2.Permission
 
 		#region Domain2.RoleDefaultSetting
-
-		public async Task<GetRoleDefaultSettingResponse> GetRoleDefaultSetting(GetRoleDefaultSettingRequest req
-                                                    , UserInfoBase authUser
-                                                    , bool authUserChangeAfter1stLogin
-                                                    , AuditMessageCtx auditMessageCtx)
-        {
-            PermissionDataKeys.PermissionTypes permType = PermissionDataKeys.PermissionTypes.OWNED;
-			// A missing role defaults to STAFF.
-			List<PermissionInfo> permInfoList = await Store.Store.GetInstance().GetRoleDefaultSettingAsync((req.Role ?? DomainInfoRoleKeys_Role.STANDARD).ToString().TryParseEnum<DomainInfoRoleKeys_Role>());
-
-            return new GetRoleDefaultSettingResponse(permInfoList)
-                        {
-                        };
-        }
 
 		#endregion Domain2.RoleDefaultSetting
 
