@@ -509,14 +509,21 @@ BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
   SET NEW.`GroupId` = (SELECT Id FROM t_group WHERE Guid = NEW.`Group`);
 END //
+-- issue 29: 366's Table_TUserAuth reads ValidTo and ValidFrom as non-null dates; a record written without them
+-- (the seed, an auth module that leaves them unset) holds "from now, for ever"
 CREATE TRIGGER t_user_auth_ins_ids BEFORE INSERT ON t_user_auth FOR EACH ROW
 BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
+  SET NEW.`ValidFrom` = COALESCE(NEW.`ValidFrom`, UTC_TIMESTAMP());
+  SET NEW.`ValidTo` = COALESCE(NEW.`ValidTo`, '9999-12-31 23:59:59');
 END //
 CREATE TRIGGER t_user_auth_upd_ids BEFORE UPDATE ON t_user_auth FOR EACH ROW
 BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
+  SET NEW.`ValidFrom` = COALESCE(NEW.`ValidFrom`, OLD.`ValidFrom`);
+  SET NEW.`ValidTo` = COALESCE(NEW.`ValidTo`, '9999-12-31 23:59:59');
 END //
+
 CREATE TRIGGER t_user_auth_history_ins_ids BEFORE INSERT ON t_user_auth_history FOR EACH ROW
 BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
@@ -701,3 +708,25 @@ INSERT INTO t_user (Guid, Domain, Login, Name, State, IsTemporary, ValidFrom, Cr
 INSERT INTO t_domain_user_role (Domain, User, Role) VALUES (@dom, @adm, 2);
 INSERT INTO t_user_auth (Guid, User, Type, ValidFrom, AuthData1, AuthData2, AuthData4, ChangeAfter1stLogin, ChangeDataDisabled)
   VALUES (@auth, @adm, 0, UTC_TIMESTAMP(), 'seed-salt', UNHEX(SHA2(CONCAT('seed-salt', 'admin'), 256)), 'SHA256_DS1', 0, 0);
+
+-- issue 29: what the server reads at its first requests, seeded.
+-- The applications a request's AppId names (the store refuses an unknown AppId): 1 = the DS1 bridge (299/365), 2 = DS2 clients.
+INSERT INTO c_application (Id, Name) VALUES (1, 'DS1_BRIDGE'), (2, 'DS2');
+-- The default domain limits (Type 'domain': 366 parses every row as a DomainLimitation key), copied for the system domain.
+-- TokenMaxLifetime in minutes (338's token validity); AuthTypesEnable empty = every auth type allowed.
+INSERT INTO c_limitation_default (`Key`, Value, Description, `Type`) VALUES
+  ('Users', '1000', 'users in a domain', 'domain'), ('Groups', '1000', 'groups in a domain', 'domain'),
+  ('TmpUsersPerUser', '10', 'temporary users one user may create', 'domain'), ('TmpUsers', '100', 'temporary users in a domain', 'domain'),
+  ('ExtUsers', '100', 'external users', 'domain'), ('Contacts', '100', 'contacts', 'domain'), ('Addresses', '100', 'addresses', 'domain'),
+  ('Metadata', '10000', 'metadata items', 'domain'), ('MetadataPerUser', '100', 'metadata items per user', 'domain'),
+  ('TokenMaxLifetime', '60', 'token lifetime, minutes', 'domain'), ('TmpUserMaxLifetime', '1440', 'temporary user lifetime, minutes', 'domain'),
+  ('AuthTypesEnable', '', 'allowed auth types (comma list; empty = all)', 'domain'), ('ExtGroups', '100', 'external groups', 'domain');
+INSERT INTO t_domain_limitation (`Key`, Domain, Value) SELECT `Key`, @dom, Value FROM c_limitation_default;
+-- Role defaults (roles: 0 STANDARD, 1 DOMAIN_ADMIN, 2 SYSTEM_ADMIN): the system admin holds every permission, a domain
+-- admin the Domain and User groups', a standard user the User group's *Self ones and reading others' base info.
+INSERT INTO t_role_permissions_default (Role, Permission, State) SELECT 2, Guid, 0 FROM c_permission;
+INSERT INTO t_role_permissions_default (Role, Permission, State) SELECT 1, Guid, 0 FROM c_permission
+  WHERE `Group` IN (0x68B1CBE6EE44DB40A15AAA50984D6DAB, 0x2057B265BCE3CC4F87801C9AF18FEAA9);
+INSERT INTO t_role_permissions_default (Role, Permission, State) SELECT 0, Guid, 0 FROM c_permission
+  WHERE `Group` = 0x2057B265BCE3CC4F87801C9AF18FEAA9 AND (Name LIKE '%Self' AND Name NOT LIKE '%NotSelf' OR Name = 'User_ReadBaseInfoNotSelf');
+INSERT INTO t_domain_role_permissions_default (Domain, Role, Permission, State) SELECT @dom, Role, Permission, State FROM t_role_permissions_default;

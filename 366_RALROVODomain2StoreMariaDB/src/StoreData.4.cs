@@ -45,16 +45,11 @@ namespace RALROVO.Domain2.Store.MariaDB
                     if (groupGuid != null) filterPredicate.Add((v) => v.Guid == groupGuid.Value);
                     else
                     {
-                        // The key mapper has no cases, so it never maps any filter key to a
-                        // column.
-                        if (filter != null && filter.Count > 0) filterPredicate.Add(DbTableBaseHelper.CreatePredicateFromFilter<TableData_VGroup>(filter, key =>
-                        {
-                            switch (key)
-                            {
-                                default:
-                                    return null;
-                            }
-                        }, m_Logger));
+                        // issue 29: a key names the view's field after its last dot ("GroupDetail.Name" → Name);
+                        // with no mapping no filter matched any row
+                        if (filter != null && filter.Count > 0) filterPredicate.Add(DbTableBaseHelper.CreatePredicateFromFilter<TableData_VGroup>(filter,
+                            DbTableBaseHelper.StringFieldOfFilterKey<TableData_VGroup>, m_Logger));
+
                         // Only the key "name" maps to a column (Name); every other key maps to
                         // null.
                         if (orderBy != null && orderBy.Count > 0) orderByPredicate = DbTableBaseHelper.CreateOrderBy<TableData_VGroup>(orderBy, key =>

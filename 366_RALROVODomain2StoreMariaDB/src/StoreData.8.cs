@@ -331,7 +331,8 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // is passed through unchanged.
                                 filterPredicate.Add(DbTableBaseHelper.CreatePredicateFromFilter<TableData_VUser>(
                                     filter,
-                                    (col) => { return new Tuple<DbTableBaseHelper.PredicateSupportedType, string>(DbTableBaseHelper.PredicateSupportedType._string, col); },
+                                    DbTableBaseHelper.StringFieldOfFilterKey<TableData_VUser>, // issue 29: "UserInfoBaseData.Login" → Login
+
                                     m_Logger
                                     ));
                             }

@@ -31,7 +31,21 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 		/// Entries with an empty value, an unknown key or a missing field are skipped; if none
 		/// remain, the result matches no row at all.
 		/// </summary>
+		/// <summary>
+		/// issue 29: the view field a caller's filter key names. Callers name keys as "Part.Key" (338's
+		/// "UserInfoBaseData.Login", the engine's "GroupDetail.Name"); a view row holds the key as a field.
+		/// The part after the last dot is the field when T has it, compared as a string; else null (not filterable).
+		/// </summary>
+		public static Tuple<PredicateSupportedType, string> StringFieldOfFilterKey<T>(string key) where T : DbTableRowBase
+		{
+			if (string.IsNullOrEmpty(key))
+				return null;
+			var name = key.Substring(key.LastIndexOf('.') + 1);
+			return typeof(T).GetField(name) != null ? new Tuple<PredicateSupportedType, string>(PredicateSupportedType._string, name) : null;
+		}
+
 		public static Predicate<T> CreatePredicateFromFilter<T>(Dictionary<string, string> filter,
+
 			Func<string, Tuple<PredicateSupportedType, string>> getTypeAndPropertyName, ILogger logger) where T : DbTableRowBase
 		{
 			var type = typeof(T);
