@@ -122,8 +122,13 @@ CREATE TABLE t_group (
   `LastUpdater` BINARY(16),
   `LastUpdaterId` INT UNSIGNED,
   `LastUpdate` DATETIME,
-  `DeleteAfter` DATETIME
+  `DeleteAfter` DATETIME,
+  -- issue 29: the other GroupDetail keys 366's group insert writes (GetInsertBaseString names every set key)
+  `FullyQualifiedName` VARCHAR(255),
+  `IsGeneric` TINYINT(1),
+  `IsNameUnique` TINYINT(1)
 ) ENGINE=InnoDB;
+
 CREATE TABLE t_domain_address (
   `Id` INT UNSIGNED NOT NULL AUTO_INCREMENT PRIMARY KEY,
   `Guid` BINARY(16) NOT NULL UNIQUE,
@@ -330,7 +335,8 @@ CREATE TABLE t_log (
   `OperationType` INT,
   `OperationScope` INT,
   `OperationScopeDetail` TEXT,
-  `OperationResult` INT,
+  `OperationResult` TEXT, -- issue 29: 261's LogInfo.OperationResult is the exception's text ("OK(0)")
+
   `Application` VARCHAR(255),
   `LogData` TEXT,
   `LogTime` DATETIME
@@ -611,7 +617,11 @@ CREATE VIEW v_metadata AS
 SELECT m.Guid, m.User, m.`Key`, m.Value, a.Id, a.Name, u.Domain
 FROM t_user_metadata m JOIN c_application a ON a.Id = m.Application JOIN t_user u ON u.Guid = m.User;
 
+-- issue 29: the system limits' use (366's GetSystemLimitation_UsedAsync selects Guid, Key, Value)
+CREATE VIEW v_system_limit_used AS
+SELECT CAST(NULL AS BINARY(16)) AS Guid, 'Domains' AS `Key`, CAST((SELECT COUNT(*) FROM t_domain) AS CHAR) AS Value;
 CREATE VIEW v_domain_limit_used AS
+
 SELECT 'Users' AS `Key`, d.Guid AS Domain, CAST((SELECT COUNT(*) FROM t_user u WHERE u.Domain = d.Guid) AS CHAR) AS Value FROM t_domain d
 UNION ALL
 SELECT 'Groups', d.Guid, CAST((SELECT COUNT(*) FROM t_group g WHERE g.Domain = d.Guid) AS CHAR) FROM t_domain d;
@@ -722,6 +732,16 @@ INSERT INTO c_limitation_default (`Key`, Value, Description, `Type`) VALUES
   ('TokenMaxLifetime', '60', 'token lifetime, minutes', 'domain'), ('TmpUserMaxLifetime', '1440', 'temporary user lifetime, minutes', 'domain'),
   ('AuthTypesEnable', '', 'allowed auth types (comma list; empty = all)', 'domain'), ('ExtGroups', '100', 'external groups', 'domain');
 INSERT INTO t_domain_limitation (`Key`, Domain, Value) SELECT `Key`, @dom, Value FROM c_limitation_default;
+-- The password policy of the login/password modules (338's CheckPwdPolicy reads each key; 0 = off, Length in characters,
+-- Repetition = earlier passwords refused), for USR_PWD and USR_PWD_DS1, copied for the system domain.
+INSERT INTO c_auth_type_policy_default (AuthType, `Key`, Value, Description) VALUES
+  (0, 'Period', 0, 'password validity, days (0 = the module''s maximum)'), (0, 'Complexity', 0, 'ComplexityFlags (0 = none)'),
+  (0, 'Length', 6, 'minimum length'), (0, 'Repetition', 3, 'earlier passwords refused'), (0, 'ExpirationDependency', 0, ''),
+  (1, 'Period', 0, ''), (1, 'Complexity', 0, ''), (1, 'Length', 1, ''), (1, 'Repetition', 0, ''), (1, 'ExpirationDependency', 0, '');
+INSERT INTO t_domain_auth_type_policy (Domain, AuthType, `Key`, Value) SELECT @dom, AuthType, `Key`, Value FROM c_auth_type_policy_default;
+-- The system limit (Type 'system', 366's GetSystemLimitationsAsync): how many domains the server holds.
+
+INSERT INTO c_limitation_default (`Key`, Value, Description, `Type`) VALUES ('Domains', '1000', 'domains on the server', 'system');
 -- Role defaults (roles: 0 STANDARD, 1 DOMAIN_ADMIN, 2 SYSTEM_ADMIN): the system admin holds every permission, a domain
 -- admin the Domain and User groups', a standard user the User group's *Self ones and reading others' base info.
 INSERT INTO t_role_permissions_default (Role, Permission, State) SELECT 2, Guid, 0 FROM c_permission;

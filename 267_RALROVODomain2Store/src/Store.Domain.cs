@@ -40,9 +40,12 @@ namespace RALROVO.Domain2.Store
                     {
                         // Name rules are checked only when the name is among the keys. An update
                         // that leaves the name alone skips the uniqueness query.
-                        if (keysToUpdate.Contains(DomainInfoDetail.DomainInfoDetailKeys.Name))
+                        // issue 29: the rules check DomainName (the name a login names), so they run when it changes;
+                        // gated on Name (the display name) an update of the display name alone was refused
+                        if (keysToUpdate.Contains(DomainInfoDetail.DomainInfoDetailKeys.DomainName))
                         {
                             // a domain name must be valid and used by only one domain
+
                             StoreRules.CheckDomainNameLetters(domainInfoDetail);
                             // This runs before any local transaction exists, using the caller's
                             // transactionName as given. The check itself is not part of the

@@ -70,13 +70,14 @@ namespace RALROVO.Domain2.Engine
                     if (string.IsNullOrEmpty(req.MessageBody) && string.IsNullOrEmpty(m_Domain2StepsRegistration_MessageContent))
                         throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "Cfg: Engine.Domain2StepsRegistration_MessageContentFile is empty or not found, see log when service started");
 
-                    // The admin's login data, when sent, is parsed from the raw request as SetDomain does.
+                    // The admin's login data, when sent, is parsed from the raw request (the admin's whole entry).
                     if (admin.AuthInfo != null && admin.AuthInfo.Count > 0)
                     {
                         var adminAuthInfo = req.GetDomainInfoRaw().GetFirstValueAsArrayOfKVP(DomainInfoFull.DomainInfoFullKeys.AdminInfo.ToString());
                         if (!(adminAuthInfo?.Length > 0))
                             throw new DomainException(DomainExceptionType.INPUT_ERROR, "System couldn't parse adminsInfo");
-                        EngineExtensions.FillAuthDataFromKVData(admin.AuthInfo, adminAuthInfo[0].GetFirstValueAsKVP(UserInfoFull.UserInfoFullKeys.UserInfoBase.ToString()));
+                        EngineExtensions.FillAuthDataFromKVData(admin.AuthInfo, adminAuthInfo[0]);
+
                     }
 
                     var utcNow = DateTime.UtcNow;

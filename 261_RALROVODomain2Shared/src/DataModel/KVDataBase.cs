@@ -636,12 +636,21 @@ namespace RALROVO.Domain2.Shared.DataModel
                         // On create, every writable key that is sent is checked on its own. The
                         // first key the user may not write aborts with USR_NO_DATA_RIGHT, naming
                         // the type, action and key.
+                        // issue 29: PermissionManager decides CREATE per record (it refuses CREATE on any key
+                        // but Guid, and 261's relations grant CREATE on Guid only), so each sent key is
+                        // checked as the record's Guid key; checked by its own name no create could pass.
+                        // A type with no Guid key (a wrapper: UserInfoFull) is left to its parts, as update
+                        // and delete below leave it.
+                        TEnumKey keyEnumGuidCreate;
+                        bool hasGuidKey = "Guid".TryParseToEnumIfDefined(out keyEnumGuidCreate);
                         foreach (var kv in kvdata)
                         {
                             TEnumKey keyEnum;
-                            if (kv.Key.TryParseToEnumIfDefined(out keyEnum) &&
+                            if (hasGuidKey && kv.Key.TryParseToEnumIfDefined(out keyEnum) &&
                                 (!m_ReadOnlyKeys.Contains(keyEnum)) &&
-                                (!CheckPermission(keyEnum, user, type, context)))
+                                (!CheckPermission(keyEnumGuidCreate, user, type, context)))
+
+
                             {
                                 throw new Exception.DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, (this.GetType().ToString()) + "@" + type.ToString() + ":" + keyEnum.ToString());
                             }
