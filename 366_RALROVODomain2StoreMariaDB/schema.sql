@@ -128,7 +128,6 @@ CREATE TABLE t_group (
   `IsGeneric` TINYINT(1),
   `IsNameUnique` TINYINT(1)
 ) ENGINE=InnoDB;
-
 CREATE TABLE t_domain_address (
   `Id` INT UNSIGNED NOT NULL AUTO_INCREMENT PRIMARY KEY,
   `Guid` BINARY(16) NOT NULL UNIQUE,
@@ -336,7 +335,6 @@ CREATE TABLE t_log (
   `OperationScope` INT,
   `OperationScopeDetail` TEXT,
   `OperationResult` TEXT, -- issue 29: 261's LogInfo.OperationResult is the exception's text ("OK(0)")
-
   `Application` VARCHAR(255),
   `LogData` TEXT,
   `LogTime` DATETIME
@@ -529,7 +527,6 @@ BEGIN
   SET NEW.`ValidFrom` = COALESCE(NEW.`ValidFrom`, OLD.`ValidFrom`);
   SET NEW.`ValidTo` = COALESCE(NEW.`ValidTo`, '9999-12-31 23:59:59');
 END //
-
 CREATE TRIGGER t_user_auth_history_ins_ids BEFORE INSERT ON t_user_auth_history FOR EACH ROW
 BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
@@ -621,7 +618,6 @@ FROM t_user_metadata m JOIN c_application a ON a.Id = m.Application JOIN t_user 
 CREATE VIEW v_system_limit_used AS
 SELECT CAST(NULL AS BINARY(16)) AS Guid, 'Domains' AS `Key`, CAST((SELECT COUNT(*) FROM t_domain) AS CHAR) AS Value;
 CREATE VIEW v_domain_limit_used AS
-
 SELECT 'Users' AS `Key`, d.Guid AS Domain, CAST((SELECT COUNT(*) FROM t_user u WHERE u.Domain = d.Guid) AS CHAR) AS Value FROM t_domain d
 UNION ALL
 SELECT 'Groups', d.Guid, CAST((SELECT COUNT(*) FROM t_group g WHERE g.Domain = d.Guid) AS CHAR) FROM t_domain d;
@@ -740,7 +736,6 @@ INSERT INTO c_auth_type_policy_default (AuthType, `Key`, Value, Description) VAL
   (1, 'Period', 0, ''), (1, 'Complexity', 0, ''), (1, 'Length', 1, ''), (1, 'Repetition', 0, ''), (1, 'ExpirationDependency', 0, '');
 INSERT INTO t_domain_auth_type_policy (Domain, AuthType, `Key`, Value) SELECT @dom, AuthType, `Key`, Value FROM c_auth_type_policy_default;
 -- The system limit (Type 'system', 366's GetSystemLimitationsAsync): how many domains the server holds.
-
 INSERT INTO c_limitation_default (`Key`, Value, Description, `Type`) VALUES ('Domains', '1000', 'domains on the server', 'system');
 -- Role defaults (roles: 0 STANDARD, 1 DOMAIN_ADMIN, 2 SYSTEM_ADMIN): the system admin holds every permission, a domain
 -- admin the Domain and User groups', a standard user the User group's *Self ones and reading others' base info.

@@ -513,7 +513,6 @@ namespace RALROVO.Domain2.Store
             List<TokenInfo.TokenInfoKeys> keysToUpdate,
             string transactionName, AuditMessageCtx auditMessageCtx, 
             bool doItLazily = false)
-
         {
             using (var storeStatisticsOperator = new StoreStatisticsOperator(transactionName, "UpdateTokenInfo", auditMessageCtx))
             {

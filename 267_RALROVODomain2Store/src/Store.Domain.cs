@@ -45,7 +45,6 @@ namespace RALROVO.Domain2.Store
                         if (keysToUpdate.Contains(DomainInfoDetail.DomainInfoDetailKeys.DomainName))
                         {
                             // a domain name must be valid and used by only one domain
-
                             StoreRules.CheckDomainNameLetters(domainInfoDetail);
                             // This runs before any local transaction exists, using the caller's
                             // transactionName as given. The check itself is not part of the

@@ -48,8 +48,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // issue 29: a key names the view's field after its last dot ("GroupDetail.Name" → Name);
                         // with no mapping no filter matched any row
                         if (filter != null && filter.Count > 0) filterPredicate.Add(DbTableBaseHelper.CreatePredicateFromFilter<TableData_VGroup>(filter,
-                            DbTableBaseHelper.StringFieldOfFilterKey<TableData_VGroup>, m_Logger));
-
+                            DbTableBaseHelper.FieldOfFilterKey<TableData_VGroup>, m_Logger));
                         // Only the key "name" maps to a column (Name); every other key maps to
                         // null.
                         if (orderBy != null && orderBy.Count > 0) orderByPredicate = DbTableBaseHelper.CreateOrderBy<TableData_VGroup>(orderBy, key =>

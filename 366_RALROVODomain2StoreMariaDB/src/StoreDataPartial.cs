@@ -349,7 +349,6 @@ namespace RALROVO.Domain2.Store.MariaDB
                     else
                     {
                         foreach (TableData_TDomainAuthTypePolicy d in (await this.m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, auditMessageCtx, ((a => ((a.Domain == domainGuid.Value) && (!authType.HasValue || a.AuthType == authType)))))))
-
                         {
                             AuthTypePolicyInfo n = new AuthTypePolicyInfo() { AuthType = d.AuthType, Key = d.Key, Value = d.Value, OwnerContext_Domain = domainGuid.Value };
                             result.Add(n);
@@ -389,7 +388,6 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // issue 29: the table holds the system limits too (Type 'system', read by GetSystemLimitationsAsync);
                         // only the other rows are domain limits
                         foreach (TableData_CLimitationDefault d in (await this.m_Table_CLimitationDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => x.Type != "system")))
-
                         {
                             // Default keys are stored as strings and parsed into the enum by name.
                             // A stored name that is not a member of the enum makes Enum.Parse

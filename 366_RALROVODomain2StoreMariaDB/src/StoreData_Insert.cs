@@ -61,7 +61,6 @@ namespace RALROVO.Domain2.Store.MariaDB
                         GetInsertBaseString("t_user", null,
                         null,
                         null,
-
                         new List<KeyValuePair<String, Object>>
                         {
                             new KeyValuePair<String, Object>("Domain", domainGuid.Value.ToByteArray())

@@ -223,7 +223,6 @@ namespace RALROVO.Domain2.Engine
                           GroupInfo groupInfo = (await Store.Store.GetInstance().GetGroupInfoAsync(null, gi.Guid.Value, null, null, null, null, false, false, false, false, transactionName, auditMessageCtx))[0];
                           // check if user can assign group to them & if user can be saved to the domain
                           if (!PermissionManager.IsPermitted(authUser, groupInfo, GroupInfo.GroupInfoKeys.ChildUsers,
-
                               PermissionExtension.DeterminePermissionType(authUser, permissionCtx, null, groupInfo.OwnerContext_Domain, req.OperType),
                               permissionCtx))
                           {

@@ -65,7 +65,6 @@ namespace RALROVO.Domain2.Engine
                 res.GlobalResult = new GlobalResult()
                 {
                     Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT // issue 29: the partial-data result 261 gives a filtered read
-
                 };
             }
             return res;

@@ -259,7 +259,9 @@ namespace RALROVO.Domain2.Engine
                 var userId = authUser.UserInfoBaseData.FullyQualifiedName == "Ds2Config{EA7D0604-04DC-4F6D-B329-B3EFB7FE5F14}\\ServiceAccount" ? authUser.OwnerContext_Domain : (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, resetLink.User, null, null, null, null, true, true, true, false, String.Empty, auditMessageCtx))[0].OwnerContext_Domain;
 
                 //*** check possible auth info if is correct and changes are allowed ***********
-                if (req.GetAuthInfoRaw() != null)
+                // issue 29: the new login data (UserNewAuthInfo) decides; the request's own AuthInfo (the
+                // caller's sign-in, absent with a token) made a reset by token a silent no-op
+                if (req.GetUserNewAuthInfoRaw() != null)
                 {
                     // The new auth info is permission-checked against the resolved domain before
                     // any request values are copied into it.
@@ -272,7 +274,6 @@ namespace RALROVO.Domain2.Engine
                     EngineExtensions.CheckInputsToNull(authInfoNew, AuthInfo.AuthInfoKeys.AuthData);
 
                     EngineExtensions.CheckInputsToNullAnToStringEmpty(authInfoNew, AuthInfo.AuthInfoKeys.Type);
-
 
                     // The code is passed again so the provider can tie the update to the same
                     // reset link.

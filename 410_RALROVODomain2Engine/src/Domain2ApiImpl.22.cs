@@ -88,7 +88,6 @@ namespace RALROVO.Domain2.Engine
 				// authUser.
 				response.SetPermissionInfo_CheckPermission(finalListOfPermissions.Values.ToArray(), authUser, permType, out hasNonDisplayableAttributes, permissionCtx);
 
-
 				// The permissions are still returned; the result code only marks that some
 				// attributes were hidden.
 				if(hasNonDisplayableAttributes)

@@ -45,7 +45,6 @@ namespace RALROVO.Domain2.Engine
             Logger = loggerFactory?.CreateLogger<Domain2ApiImpl>();
             if (Logger != null) AppControl.Instance.Logger = Logger;
 
-
             // The diagnostic singletons are initialised before the Logger null check so they get
             // the same factory even when startup then fails.
             RALROVO.Domain2.Shared.DebugDiagnostic.TimePerformance.GetInstance.Init(loggerFactory);
@@ -204,7 +203,6 @@ namespace RALROVO.Domain2.Engine
                 {
                     // issue 29: the handler on 261's request (Guid, Domain, Application) is GetUserDevices (19.cs)
                     return await GetUserDevices(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
-
                 }, true, true);
         }
 

@@ -368,7 +368,6 @@ namespace RALROVO.Domain2.Engine
                             // the contact itself.
                             EngineExtensions.CheckInputsToNullAnToStringEmpty(contactData 
                                 , ContactInfoData.ContactInfoDataKeys.Value
-
                                 , ContactInfoData.ContactInfoDataKeys.Guid);
                         }
 

@@ -21,7 +21,6 @@ namespace RALROVO.Domain2.Engine
 	{
 		// issue 29: the activity scope these operations start is off (LogActivity.ForceStart)
 		private const bool LOGGING_ENABLED = false;
-
 		#region Public
 		public async Task<SetRoleDefaultSettingResponse> SetRoleDefaultSettingAsync(
 			SetRoleDefaultSettingRequest req,

@@ -401,7 +401,6 @@ namespace RALROVO.Domain2.Engine
         private async Task<GetTokenInfoResponse> GetTokenInfoAsync_Internal(GetTokenInfoRequest getTokenInfoRequest, DebugDiagnostic debugDiagnostic)
         {
             PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetTokenInfo;
-
             // Shared by the single and batch entry points. It has no test-mode branch, so callers
             // must check m_IsTestWithoutLogicAndDB first.
             return await EngineExtensions.BaseResponseCreator(getTokenInfoRequest, Logger, permissionCtx, debugDiagnostic,

@@ -79,7 +79,6 @@ namespace RALROVO.Domain2.Engine
                                             // issue 29: the admin's whole raw entry: its AuthInfo list holds the AuthData values
                                             // (its UserInfoBase part, handed before, holds none)
                                             EngineExtensions.FillAuthDataFromKVData(domainInfo.AdminInfo[0].AuthInfo, adminAuthInfo[0]); //that's only one admin in AdminInfo
-
                                         }
                                         else
                                         {

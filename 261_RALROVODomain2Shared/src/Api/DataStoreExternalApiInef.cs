@@ -263,7 +263,6 @@ namespace RALROVO.Domain2.Shared.Api
             bool includingChildTree = false,
             string transactionName = null,
             AuditMessageCtx auditMessageCtx = null,
-
             Dictionary<Guid, GroupInfo> computedParentsFlatListForRecursion = null,
             Dictionary<Guid, GroupInfo> computedChildrenFlatListForRecursion = null);
 

@@ -42,7 +42,6 @@ namespace RALROVO.Domain2.Shared.DataModel
 			ENABLE,
 			DISABLE
 		}
-
 		public Guid? Guid { get; set; }
 		public AuthInfoKeys_Type? Type { get; set; }
 

@@ -90,7 +90,6 @@ namespace RALROVO.Domain2.Shared.DataModel
         ParentGroups = new List<GroupInfo> { new GroupInfo { Guid = parentGuid, GroupDetail = new GroupDetail { Name = parentName } } };
     }
 
-
     /// <summary>
     /// A full deep copy: parent tree, child tree and effective permissions.
     /// </summary>

@@ -23,7 +23,6 @@ namespace RALROVO.Domain2.Shared.Permissions
             // engine's sign-in check (AUTH, in the user's own domain) asked Enum.Parse for "AUTH_SELF" and failed
             return type == PermissionTypes.PLACEHOLDER_NoRights || type == PermissionTypes.LOGOUT
                 || type == PermissionTypes.AUTH || type == PermissionTypes.SCHEMA;
-
         }
         /// <summary>
         /// Only the text before the first underscore is kept, so a key whose base name itself holds

@@ -128,7 +128,6 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
         /// transaction all read shared data.
         /// </summary>
         public async Task<List<T>> GetData_TryGetTransaction(String transaction, AuditMessageCtx auditMessageCtx = null, Predicate<T> filter = null,
-
                                       Func<IEnumerable<T>, IEnumerable<T>> orderBy = null, uint? pageFrom = null, uint? pageTo = null)
         {
             String diagKey = "DbTable." + m_TableName + ".GetData_TryGetTransaction";

@@ -33,17 +33,26 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 		/// </summary>
 		/// <summary>
 		/// issue 29: the view field a caller's filter key names. Callers name keys as "Part.Key" (338's
-		/// "UserInfoBaseData.Login", the engine's "GroupDetail.Name"); a view row holds the key as a field.
-		/// The part after the last dot is the field when T has it, compared as a string; else null (not filterable).
+		/// "UserInfoBaseData.Login", 366's own "DomainInfoRole.Role", the engine's "GroupDetail.Name"); a view
+		/// row holds the key as a field. The part after the last dot is the field when T has it, compared by
+		/// the field's kind (an enum by name or number, a number, a date, a flag, else as text); else null.
 		/// </summary>
-		public static Tuple<PredicateSupportedType, string> StringFieldOfFilterKey<T>(string key) where T : DbTableRowBase
+		public static Tuple<PredicateSupportedType, string> FieldOfFilterKey<T>(string key) where T : DbTableRowBase
 		{
 			if (string.IsNullOrEmpty(key))
 				return null;
 			var name = key.Substring(key.LastIndexOf('.') + 1);
-			return typeof(T).GetField(name) != null ? new Tuple<PredicateSupportedType, string>(PredicateSupportedType._string, name) : null;
+			var field = typeof(T).GetField(name);
+			if (field == null)
+				return null;
+			var type = Nullable.GetUnderlyingType(field.FieldType) ?? field.FieldType;
+			var kind = type.IsEnum ? PredicateSupportedType._enum
+				: type == typeof(DateTime) ? PredicateSupportedType._dateTime
+				: type == typeof(bool) ? PredicateSupportedType._bool
+				: (type == typeof(int) || type == typeof(uint) || type == typeof(long) || type == typeof(ulong)) ? PredicateSupportedType._number
+				: PredicateSupportedType._string;
+			return new Tuple<PredicateSupportedType, string>(kind, name);
 		}
-
 		public static Predicate<T> CreatePredicateFromFilter<T>(Dictionary<string, string> filter,
 
 			Func<string, Tuple<PredicateSupportedType, string>> getTypeAndPropertyName, ILogger logger) where T : DbTableRowBase

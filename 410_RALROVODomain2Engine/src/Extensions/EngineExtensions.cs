@@ -640,7 +640,6 @@ namespace RALROVO.Domain2.Engine.Extensions
 		{
 			return isDomainAccepted(domain) || (user.DomainInfoRole?.Role != null && role < (uint)user.DomainInfoRole.Role.Value);
 		}
-
 		#region domain2api: EngineEx   STATIC CONVERTERS
 
 

@@ -163,7 +163,6 @@ namespace RALROVO.Domain2.Shared.Permissions.Extension
         /// </remarks>
 
         public static PermissionDataKeys.PermissionTypes DeterminePermissionType(this UserInfoBase user, PermissionDataKeys.PermissionContext ctx, Guid? ctxUserGuid = null, Guid? ctxDomainGuid = null, uint? operType = null)
-
         {
             // The _SELF result is chosen only when the target (ctxDomainGuid or ctxUserGuid)
             // matches the caller's own context. Otherwise the caller needs the for-everything
