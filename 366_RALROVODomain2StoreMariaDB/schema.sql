@@ -624,9 +624,9 @@ SELECT 'Groups', d.Guid, CAST((SELECT COUNT(*) FROM t_group g WHERE g.Domain = d
 
 -- Lookup tables: the enum members of 261's data model, Id = the member's value
 INSERT INTO c_role (Id, Role) VALUES (0,'STANDARD'),(1,'DOMAIN_ADMIN'),(2,'SYSTEM_ADMIN');
-INSERT INTO c_user_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED'),(3,'INVALID'),(4,'PWD_CHANGE'),(5,'REGISTRATION');
-INSERT INTO c_domain_state (Id, State) VALUES (0,'OPENED'),(1,'BLOCKED'),(2,'DELETED'),(3,'REGISTRATION');
-INSERT INTO c_group_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED');
+INSERT INTO c_user_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED'),(3,'INVALID'),(4,'PWD_CHANGE'),(5,'REGISTRATION'),(6,'PreparedToDelete');
+INSERT INTO c_domain_state (Id, State) VALUES (0,'OPENED'),(1,'BLOCKED'),(2,'DELETED'),(3,'REGISTRATION'),(4,'PreparedToDelete');
+INSERT INTO c_group_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED'),(3,'PreparedToDelete');
 INSERT INTO c_permission_state (Id, Name) VALUES (0,'ENABLE'),(1,'DISABLE');
 INSERT INTO c_contact_type (Id, Name) VALUES (0,'PHONE'),(1,'MAIL'),(2,'WEB');
 INSERT INTO c_address_type (Id, Name) VALUES (0,'POSTAL'),(1,'INVOICE');
