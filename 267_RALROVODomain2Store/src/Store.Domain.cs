@@ -38,8 +38,8 @@ namespace RALROVO.Domain2.Store
                     // cleared and no change is reported.
                     if ((keysToUpdate != null) && (keysToUpdate.Count > 0))
                     {
-                        // Name rules are checked only when the name is among the keys. An update
-                        // that leaves the name alone skips the uniqueness query.
+                        // Name rules are checked only when the domain name is among the keys. An
+                        // update that leaves it alone skips the uniqueness query.
                         // issue 29: the rules check DomainName (the name a login names), so they run when it changes;
                         // gated on Name (the display name) an update of the display name alone was refused
                         if (keysToUpdate.Contains(DomainInfoDetail.DomainInfoDetailKeys.DomainName))

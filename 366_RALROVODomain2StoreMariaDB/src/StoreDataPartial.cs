@@ -421,7 +421,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
         }
         /// <summary>
-        /// Here a null key means every key, unlike authType in GetDomainAuthTypePolicyAsync. For
+        /// Here a null key means every key, as authType does in GetDomainAuthTypePolicyAsync. For
         /// example, key = null returns every used-limit row for the domain, while a set key returns
         /// at most the rows for that key.
         /// </summary>

@@ -70,9 +70,8 @@ namespace RALROVO.Domain2.Engine
                                     if (domainInfo.AdminInfo?.FirstOrDefault()?.AuthInfo.Count > 0)
                                     {
                                         // Authentication data is taken again from the raw
-                                        // key-value request, from the first admin's UserInfoBase
-                                        // only. A typed AuthInfo with no matching raw admin entry
-                                        // is rejected.
+                                        // key-value request, from the first admin's entry. A typed
+                                        // AuthInfo with no matching raw admin entry is rejected.
                                         var adminAuthInfo = req.GetDomainInfoRaw().GetFirstValueAsArrayOfKVP(DomainInfoFull.DomainInfoFullKeys.AdminInfo.ToString());
                                         if (adminAuthInfo?.Length > 0)
                                         {                                            

@@ -633,12 +633,11 @@ namespace RALROVO.Domain2.Shared.DataModel
                     if (type == Domain2.Shared.Permissions.PermissionDataKeys.PermissionTypes.CREATE ||
                         type == Domain2.Shared.Permissions.PermissionDataKeys.PermissionTypes.CREATE_SELF)
                     {
-                        // On create, every writable key that is sent is checked on its own. The
-                        // first key the user may not write aborts with USR_NO_DATA_RIGHT, naming
-                        // the type, action and key.
-                        // issue 29: PermissionManager decides CREATE per record (it refuses CREATE on any key
-                        // but Guid, and 261's relations grant CREATE on Guid only), so each sent key is
-                        // checked as the record's Guid key; checked by its own name no create could pass.
+                        // On create, each writable key that is sent is checked as the record's Guid key
+                        // (issue 29: PermissionManager decides CREATE per record: it refuses CREATE on any
+                        // key but Guid, and 261's relations grant CREATE on Guid only; checked by its own
+                        // name no create could pass). A refusal aborts with USR_NO_DATA_RIGHT, naming the
+                        // type, action and key.
                         // A type with no Guid key (a wrapper: UserInfoFull) is left to its parts, as update
                         // and delete below leave it.
                         TEnumKey keyEnumGuidCreate;

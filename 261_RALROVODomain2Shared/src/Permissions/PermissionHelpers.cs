@@ -40,7 +40,7 @@ namespace RALROVO.Domain2.Shared.Permissions
         }
         /// <summary>
         /// Appends "_SELF" to a non-self type; throws if no such member exists.
-        /// PLACEHOLDER_NoRights and LOGOUT come back unchanged.
+        /// PLACEHOLDER_NoRights, LOGOUT, AUTH and SCHEMA (no _SELF form) come back unchanged.
         /// </summary>
         public static PermissionTypes GetPermissionWithSELF(PermissionTypes type)
         {

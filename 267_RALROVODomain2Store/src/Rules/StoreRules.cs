@@ -337,8 +337,9 @@ namespace RALROVO.Domain2.Store.Rules
         public static async Task CheckDomainIsReadyToCreateUser(Guid domainGuid, string transactionName, AuditMessageCtx auditMessageCtx)
         {
             var dom = (await Store.GetInstance().GetDomainInfoDetailAsync(domainGuid, null, null, null, null, transactionName, auditMessageCtx, true))[0];
-            // The purge context may still create users in a domain that is PreparedToDelete; every
-            // other caller needs the domain in state Created.
+            // The purge context may still create users in a domain that is PreparedToDelete, the
+            // registration's first step in one that is REGISTRATION; every other caller needs the
+            // domain OPENED.
             if (dom.State == DomainInfoDetailKeys_State.PreparedToDelete && auditMessageCtx.PermCtx == PermissionContext.PMC_DOMAIN_LOW_PERMANENTLY_DELETE_OLD_ONES) { return; }
             // issue 29: the first step of a registration makes the domain in state REGISTRATION with its
             // administrator, whom the second step activates together with the domain

@@ -113,13 +113,13 @@ namespace RALROVO.Tests.Domain2
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.SetDomainAsync(sd).Result));
                 var found = c.GetDomainInfoAsync(new GetDomainInfoRequest { AppId = AppId, Token = t, Filter = new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("DomainInfoDetail.DomainName", "acme") } }).Result.GetDomainInfo();
                 var dom = Assert.Single(found).DomainInfoDetail.Guid.Value;
-                Assert.Equal(new[] { "Acme" }, Query("select Name from t_domain where DomainName = 'acme'"));
+                Assert.Equal(new[] { "Acme" }, Query("select Name from t_domain where DomainName = @n", Arg("@n", "acme")));
                 mHost.Token("boss", "boss-pw1", "acme");
 
                 var su = new SetDomainRequest { AppId = AppId, Token = t, OperType = 1, Guid = dom };
                 su.SetDomainInfo(new DomainInfoFull { DomainInfoDetail = new DomainInfoDetail { Guid = dom, Name = "Acme Ltd" } });
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.SetDomainAsync(su).Result));
-                Assert.Equal(new[] { "Acme Ltd" }, Query("select Name from t_domain where DomainName = 'acme'"));
+                Assert.Equal(new[] { "Acme Ltd" }, Query("select Name from t_domain where DomainName = @n", Arg("@n", "acme")));
 
                 // a user
                 Assert.Equal((uint)DomainExceptionType.OK, Result(NewUser(t, dom, "jan", "jan-pw1")));
@@ -145,12 +145,12 @@ namespace RALROVO.Tests.Domain2
 
                 // and away again
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.DeleteGroupAsync(new DeleteGroupRequest { AppId = AppId, Token = t, Domain = dom, Guid = grp.Guid.Value }).Result));
-                Assert.Empty(Query("select Name from t_group where Guid = @g and State <> 2", Arg("@g", grp.Guid.Value.ToByteArray())));
+                Assert.Empty(Query("select Name from t_group where Guid = @g and State <> @deleted", Arg("@g", grp.Guid.Value.ToByteArray()), Arg("@deleted", 2)));
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.DeleteUserAsync(new DeleteUserRequest { AppId = AppId, Token = t, Domain = dom, Guid = jan.Guid.Value }).Result));
-                Assert.Empty(Query("select Login from t_user where Guid = @g and State <> 2", Arg("@g", jan.Guid.Value.ToByteArray())));
+                Assert.Empty(Query("select Login from t_user where Guid = @g and State <> @deleted", Arg("@g", jan.Guid.Value.ToByteArray()), Arg("@deleted", 2)));
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.DeleteDomainAsync(new DeleteDomainRequest { AppId = AppId, Token = t, Guid = dom }).Result));
                 // the domain waits for the store's clean-up (PreparedToDelete, DeleteAfter set)
-                Assert.Equal(new[] { ((int)DomainInfoDetail.DomainInfoDetailKeys_State.PreparedToDelete).ToString() }, Query("select State from t_domain where DomainName = 'acme'"));
+                Assert.Equal(new[] { ((int)DomainInfoDetail.DomainInfoDetailKeys_State.PreparedToDelete).ToString() }, Query("select State from t_domain where DomainName = @n", Arg("@n", "acme")));
             });
         }
 
@@ -201,7 +201,7 @@ namespace RALROVO.Tests.Domain2
                 var p1 = c.RegisterDomain_phase1_Async(r1).Result;
                 Assert.Equal((uint)DomainExceptionType.OK, Result(p1));
                 Assert.True(p1.LinkValidTo > DateTime.UtcNow);
-                Assert.Equal(new[] { "3" }, Query("select State from t_domain where DomainName = 'beta'")); // REGISTRATION
+                Assert.Equal(new[] { "3" }, Query("select State from t_domain where DomainName = @n", Arg("@n", "beta"))); // REGISTRATION
                 var mail = mHost.Smtp.WaitFor("chief@beta.invalid");
                 var code = Regex.Match(mail, @"registration code: (\S+)").Groups[1].Value;
                 Assert.NotEmpty(code);
@@ -209,7 +209,7 @@ namespace RALROVO.Tests.Domain2
                 var r2 = new RegisterDomain_phase2_Request { AppId = AppId, Token = t, Code = code };
                 r2.SetDomainAdminNewAuthInfo(new AuthInfo { Type = AuthInfo.AuthInfoKeys_Type.USR_PWD, AuthData = new AuthData { Login = "chief", Password = "chief-pw1" } });
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.RegisterDomain_phase2_Async(r2).Result));
-                Assert.Equal(new[] { "0" }, Query("select State from t_domain where DomainName = 'beta'")); // OPENED
+                Assert.Equal(new[] { "0" }, Query("select State from t_domain where DomainName = @n", Arg("@n", "beta"))); // OPENED
                 mHost.Token("chief", "chief-pw1", "beta");
                 // the code is spent
                 Assert.NotEqual((uint)DomainExceptionType.OK, Result(c.RegisterDomain_phase2_Async(r2).Result));
