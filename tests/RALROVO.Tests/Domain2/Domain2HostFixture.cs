@@ -74,7 +74,9 @@ namespace RALROVO.Tests.Domain2
                 return;
             }
             // a fresh database from the shipped schema (and mariadbd started when it is not running)
-            var db = Process.Start(new ProcessStartInfo("bash", Path.Combine(Root, ".ci", "mariadb")) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            var dbStart = new ProcessStartInfo("bash", Path.Combine(Root, ".ci", "mariadb")) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            dbStart.EnvironmentVariables.Remove("LD_PRELOAD"); // the serial tests' pty shim is no server's business
+            var db = Process.Start(dbStart);
             string dbOut = db.StandardOutput.ReadToEnd() + db.StandardError.ReadToEnd();
             db.WaitForExit();
             if (db.ExitCode != 0)
