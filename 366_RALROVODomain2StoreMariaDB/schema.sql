@@ -122,7 +122,11 @@ CREATE TABLE t_group (
   `LastUpdater` BINARY(16),
   `LastUpdaterId` INT UNSIGNED,
   `LastUpdate` DATETIME,
-  `DeleteAfter` DATETIME
+  `DeleteAfter` DATETIME,
+  -- issue 29: the other GroupDetail keys 366's group insert writes (GetInsertBaseString names every set key)
+  `FullyQualifiedName` VARCHAR(255),
+  `IsGeneric` TINYINT(1),
+  `IsNameUnique` TINYINT(1)
 ) ENGINE=InnoDB;
 CREATE TABLE t_domain_address (
   `Id` INT UNSIGNED NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -330,7 +334,7 @@ CREATE TABLE t_log (
   `OperationType` INT,
   `OperationScope` INT,
   `OperationScopeDetail` TEXT,
-  `OperationResult` INT,
+  `OperationResult` TEXT, -- issue 29: 261's LogInfo.OperationResult is the exception's text ("OK(0)")
   `Application` VARCHAR(255),
   `LogData` TEXT,
   `LogTime` DATETIME
@@ -509,13 +513,19 @@ BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
   SET NEW.`GroupId` = (SELECT Id FROM t_group WHERE Guid = NEW.`Group`);
 END //
+-- issue 29: 366's Table_TUserAuth reads ValidTo and ValidFrom as non-null dates; a record written without them
+-- (the seed, an auth module that leaves them unset) holds "from now, for ever"
 CREATE TRIGGER t_user_auth_ins_ids BEFORE INSERT ON t_user_auth FOR EACH ROW
 BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
+  SET NEW.`ValidFrom` = COALESCE(NEW.`ValidFrom`, UTC_TIMESTAMP());
+  SET NEW.`ValidTo` = COALESCE(NEW.`ValidTo`, '9999-12-31 23:59:59');
 END //
 CREATE TRIGGER t_user_auth_upd_ids BEFORE UPDATE ON t_user_auth FOR EACH ROW
 BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
+  SET NEW.`ValidFrom` = COALESCE(NEW.`ValidFrom`, OLD.`ValidFrom`);
+  SET NEW.`ValidTo` = COALESCE(NEW.`ValidTo`, '9999-12-31 23:59:59');
 END //
 CREATE TRIGGER t_user_auth_history_ins_ids BEFORE INSERT ON t_user_auth_history FOR EACH ROW
 BEGIN
@@ -604,6 +614,9 @@ CREATE VIEW v_metadata AS
 SELECT m.Guid, m.User, m.`Key`, m.Value, a.Id, a.Name, u.Domain
 FROM t_user_metadata m JOIN c_application a ON a.Id = m.Application JOIN t_user u ON u.Guid = m.User;
 
+-- issue 29: the system limits' use (366's GetSystemLimitation_UsedAsync selects Guid, Key, Value)
+CREATE VIEW v_system_limit_used AS
+SELECT CAST(NULL AS BINARY(16)) AS Guid, 'Domains' AS `Key`, CAST((SELECT COUNT(*) FROM t_domain) AS CHAR) AS Value;
 CREATE VIEW v_domain_limit_used AS
 SELECT 'Users' AS `Key`, d.Guid AS Domain, CAST((SELECT COUNT(*) FROM t_user u WHERE u.Domain = d.Guid) AS CHAR) AS Value FROM t_domain d
 UNION ALL
@@ -611,9 +624,9 @@ SELECT 'Groups', d.Guid, CAST((SELECT COUNT(*) FROM t_group g WHERE g.Domain = d
 
 -- Lookup tables: the enum members of 261's data model, Id = the member's value
 INSERT INTO c_role (Id, Role) VALUES (0,'STANDARD'),(1,'DOMAIN_ADMIN'),(2,'SYSTEM_ADMIN');
-INSERT INTO c_user_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED'),(3,'INVALID'),(4,'PWD_CHANGE'),(5,'REGISTRATION');
-INSERT INTO c_domain_state (Id, State) VALUES (0,'OPENED'),(1,'BLOCKED'),(2,'DELETED'),(3,'REGISTRATION');
-INSERT INTO c_group_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED');
+INSERT INTO c_user_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED'),(3,'INVALID'),(4,'PWD_CHANGE'),(5,'REGISTRATION'),(6,'PreparedToDelete');
+INSERT INTO c_domain_state (Id, State) VALUES (0,'OPENED'),(1,'BLOCKED'),(2,'DELETED'),(3,'REGISTRATION'),(4,'PreparedToDelete');
+INSERT INTO c_group_state (Id, Name) VALUES (0,'OK'),(1,'BLOCKED'),(2,'DELETED'),(3,'PreparedToDelete');
 INSERT INTO c_permission_state (Id, Name) VALUES (0,'ENABLE'),(1,'DISABLE');
 INSERT INTO c_contact_type (Id, Name) VALUES (0,'PHONE'),(1,'MAIL'),(2,'WEB');
 INSERT INTO c_address_type (Id, Name) VALUES (0,'POSTAL'),(1,'INVOICE');
@@ -635,7 +648,7 @@ INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0x1ED15E3A0A2C09
 INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0xD1DB64089647DC46A46D3B915E00C2A9, 0x68B1CBE6EE44DB40A15AAA50984D6DAB, 'Domain_ReadRoleDefault', 'DS2');
 INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0x6723DE6C936D58428912A4ADADCAB1F7, 0x68B1CBE6EE44DB40A15AAA50984D6DAB, 'Domain_UpdateRoleDefault', 'DS2');
 INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0xE5B5DD5A52584F449BC7F71910BAA020, 0x68B1CBE6EE44DB40A15AAA50984D6DAB, 'Domain_CreateDomain', 'DS2');
--- Domain_ReadDomain: its GUID literal in PermissionDatabase.cs ("{4E79TELRIREL4-BAE1-45EA-9A66-182E331942F4}") is no GUID (the type initializer throws FormatException), so it has no row
+INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0x0400794EE1BAEA459A66182E331942F4, 0x68B1CBE6EE44DB40A15AAA50984D6DAB, 'Domain_ReadDomain', 'DS2');
 INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0x41E075CBAB752340A77CD17B3AB68AE9, 0x68B1CBE6EE44DB40A15AAA50984D6DAB, 'Domain_UpdateDomain', 'DS2');
 INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0xD1DB7D51C20C024087EEC327647D045F, 0x68B1CBE6EE44DB40A15AAA50984D6DAB, 'Domain_DeleteDomain', 'DS2');
 INSERT INTO c_permission (Guid, `Group`, Name, AppName) VALUES (0xBEEEC2E84F64C344B89E594C8F6CD7EB, 0x68B1CBE6EE44DB40A15AAA50984D6DAB, 'Domain_ReadAddress', 'DS2');
@@ -701,3 +714,34 @@ INSERT INTO t_user (Guid, Domain, Login, Name, State, IsTemporary, ValidFrom, Cr
 INSERT INTO t_domain_user_role (Domain, User, Role) VALUES (@dom, @adm, 2);
 INSERT INTO t_user_auth (Guid, User, Type, ValidFrom, AuthData1, AuthData2, AuthData4, ChangeAfter1stLogin, ChangeDataDisabled)
   VALUES (@auth, @adm, 0, UTC_TIMESTAMP(), 'seed-salt', UNHEX(SHA2(CONCAT('seed-salt', 'admin'), 256)), 'SHA256_DS1', 0, 0);
+
+-- issue 29: what the server reads at its first requests, seeded.
+-- The applications a request's AppId names (the store refuses an unknown AppId): 1 = the DS1 bridge (299/365), 2 = DS2 clients.
+INSERT INTO c_application (Id, Name) VALUES (1, 'DS1_BRIDGE'), (2, 'DS2');
+-- The default domain limits (Type 'domain': 366 parses every row as a DomainLimitation key), copied for the system domain.
+-- TokenMaxLifetime in minutes (338's token validity); AuthTypesEnable empty = every auth type allowed.
+INSERT INTO c_limitation_default (`Key`, Value, Description, `Type`) VALUES
+  ('Users', '1000', 'users in a domain', 'domain'), ('Groups', '1000', 'groups in a domain', 'domain'),
+  ('TmpUsersPerUser', '10', 'temporary users one user may create', 'domain'), ('TmpUsers', '100', 'temporary users in a domain', 'domain'),
+  ('ExtUsers', '100', 'external users', 'domain'), ('Contacts', '100', 'contacts', 'domain'), ('Addresses', '100', 'addresses', 'domain'),
+  ('Metadata', '10000', 'metadata items', 'domain'), ('MetadataPerUser', '100', 'metadata items per user', 'domain'),
+  ('TokenMaxLifetime', '60', 'token lifetime, minutes', 'domain'), ('TmpUserMaxLifetime', '1440', 'temporary user lifetime, minutes', 'domain'),
+  ('AuthTypesEnable', '', 'allowed auth types (comma list; empty = all)', 'domain'), ('ExtGroups', '100', 'external groups', 'domain');
+INSERT INTO t_domain_limitation (`Key`, Domain, Value) SELECT `Key`, @dom, Value FROM c_limitation_default;
+-- The password policy of the login/password modules (338's CheckPwdPolicy reads each key; 0 = off, Length in characters,
+-- Repetition = earlier passwords refused), for USR_PWD and USR_PWD_DS1, copied for the system domain.
+INSERT INTO c_auth_type_policy_default (AuthType, `Key`, Value, Description) VALUES
+  (0, 'Period', 0, 'password validity, days (0 = the module''s maximum)'), (0, 'Complexity', 0, 'ComplexityFlags (0 = none)'),
+  (0, 'Length', 6, 'minimum length'), (0, 'Repetition', 3, 'earlier passwords refused'), (0, 'ExpirationDependency', 0, ''),
+  (1, 'Period', 0, ''), (1, 'Complexity', 0, ''), (1, 'Length', 1, ''), (1, 'Repetition', 0, ''), (1, 'ExpirationDependency', 0, '');
+INSERT INTO t_domain_auth_type_policy (Domain, AuthType, `Key`, Value) SELECT @dom, AuthType, `Key`, Value FROM c_auth_type_policy_default;
+-- The system limit (Type 'system', 366's GetSystemLimitationsAsync): how many domains the server holds.
+INSERT INTO c_limitation_default (`Key`, Value, Description, `Type`) VALUES ('Domains', '1000', 'domains on the server', 'system');
+-- Role defaults (roles: 0 STANDARD, 1 DOMAIN_ADMIN, 2 SYSTEM_ADMIN): the system admin holds every permission, a domain
+-- admin the Domain and User groups', a standard user the User group's *Self ones and reading others' base info.
+INSERT INTO t_role_permissions_default (Role, Permission, State) SELECT 2, Guid, 0 FROM c_permission;
+INSERT INTO t_role_permissions_default (Role, Permission, State) SELECT 1, Guid, 0 FROM c_permission
+  WHERE `Group` IN (0x68B1CBE6EE44DB40A15AAA50984D6DAB, 0x2057B265BCE3CC4F87801C9AF18FEAA9);
+INSERT INTO t_role_permissions_default (Role, Permission, State) SELECT 0, Guid, 0 FROM c_permission
+  WHERE `Group` = 0x2057B265BCE3CC4F87801C9AF18FEAA9 AND (Name LIKE '%Self' AND Name NOT LIKE '%NotSelf' OR Name = 'User_ReadBaseInfoNotSelf');
+INSERT INTO t_domain_role_permissions_default (Domain, Role, Permission, State) SELECT @dom, Role, Permission, State FROM t_role_permissions_default;
