@@ -38,9 +38,11 @@ namespace RALROVO.Domain2.Store
                     // cleared and no change is reported.
                     if ((keysToUpdate != null) && (keysToUpdate.Count > 0))
                     {
-                        // Name rules are checked only when the name is among the keys. An update
-                        // that leaves the name alone skips the uniqueness query.
-                        if (keysToUpdate.Contains(DomainInfoDetail.DomainInfoDetailKeys.Name))
+                        // Name rules are checked only when the domain name is among the keys. An
+                        // update that leaves it alone skips the uniqueness query.
+                        // issue 29: the rules check DomainName (the name a login names), so they run when it changes;
+                        // gated on Name (the display name) an update of the display name alone was refused
+                        if (keysToUpdate.Contains(DomainInfoDetail.DomainInfoDetailKeys.DomainName))
                         {
                             // a domain name must be valid and used by only one domain
                             StoreRules.CheckDomainNameLetters(domainInfoDetail);
@@ -142,7 +144,7 @@ namespace RALROVO.Domain2.Store
 
                         // AverageNumberOfMonthlyContacts cannot be changed through this path.
                         // Listing it fails the whole call before anything is written.
-                        if (keysToUpdate.Contains(ContactInfo.ContactInfoKeys.AverageNumberOfMonthlyContacts))
+                        if (keysToUpdate.Contains(ContactInfo.ContactInfoKeys.ContactDetail))
                         {
                             throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "ContactInfo: Unsupported key to UPDATE");
                         }
@@ -372,7 +374,7 @@ namespace RALROVO.Domain2.Store
                     await StoreRules.CheckDomainNameUniqueness(domainInfoDetail, transactionName, auditMessageCtx);
 
                     // check before to add
-                    await StoreRules.CheckSystemLimits(SystemLimitation.SystemLimitationKeys_Key.Domain, transactionName, auditMessageCtx);
+                    await StoreRules.CheckSystemLimits(SystemLimitation.SystemLimitationKeys_Key.Domains, transactionName, auditMessageCtx);
 
                     // transactions handling
                     bool bTransactionStarted = IsTransactionSet(transactionName);
@@ -409,7 +411,7 @@ namespace RALROVO.Domain2.Store
                         // Limit Role Permissions, for all new domains are created with the objetive to be used, if not then nullify
                         //
                         foreach (DomainInfoRole.DomainInfoRoleKeys_Role userRole in DataModelHelpers.EnumGetValues<DomainInfoRole.DomainInfoRoleKeys_Role>())
-                            if (userRole != DomainInfoRole.DomainInfoRoleKeys_Role.System) // System it's special at Permissions level
+                            if (userRole != DomainInfoRole.DomainInfoRoleKeys_Role.SYSTEM_ADMIN) // System it's special at Permissions level
                             {
                                 // System is skipped for limit permissions, so a new domain has no
                                 // limit entry for that role.
