@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 // Opens the sensor-ID dialog with the caption "test"; the result and cancel
                 // callbacks do nothing, so no sensor ID is stored on the device.
-                new AttachSensorIdDialog().Show("test",
+                DialogLogicExtension.Show(new AttachSensorIdDialog(), "test",
                     (result) =>
                     {
                         

@@ -25,8 +25,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition ProtocolTypeEnumMetadata = MetadataDefinition.Create(typeof(EnoceanProtocolType),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {
-                { EnoceanProtocolType.EspV2,        GT._("ESP Version 2") },
-                { EnoceanProtocolType.EspV3,        GT._("ESP Version 3") },
+                { EnoceanProtocolType.ESP2,        GT._("ESP Version 2") },
+                { EnoceanProtocolType.ESP3,        GT._("ESP Version 3") },
             });
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {
                 { EnoceanAction.Event,   GT._("Event") },
-                { EnoceanAction.Rpc,     GT._("Remote Procedure Call") },
+                { EnoceanAction.RemoteProcedureCall,     GT._("Remote Procedure Call") },
             });
 
         /// <summary>
@@ -84,10 +84,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition TelegramTypeEnumMetadata = MetadataDefinition.Create(typeof(EnoceanTelegramType),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {
-                { EnoceanTelegramType.Rps,       GT._("RPS - Repeated Switch Communication") },
+                { EnoceanTelegramType.RPS,       GT._("RPS - Repeated Switch Communication") },
                 { EnoceanTelegramType.OneBS,     GT._("1BS - One Byte Status") },
                 { EnoceanTelegramType.FourBS,    GT._("4BS - Four Bytes Status") },
-                { EnoceanTelegramType.Vld,       GT._("VLD - Variable Length Data") },
+                { EnoceanTelegramType.VLD,       GT._("VLD - Variable Length Data") },
             });
 
         /// <summary>
@@ -108,13 +108,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition EnoceanRpsTypeEnumMetadata = MetadataDefinition.Create(typeof(EnoceanRpsType),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {
-                { EnoceanRpsType.EspButtons,        GT._("Buttons") },
-                { EnoceanRpsType.EspButtonsErp2,    GT._("Buttons ERP2") },
-                { EnoceanRpsType.EspKeyCard,        GT._("KeyCard") },
-                { EnoceanRpsType.EspKeyCardErp2,    GT._("KeyCard ERP2") },
-                { EnoceanRpsType.EspDetector,       GT._("Detectors") },
-                { EnoceanRpsType.EspWindowHandle,   GT._("Window Handle") },
-                { EnoceanRpsType.EspWindowHandleErp2,GT._("Window Handle ERP2") },
+                { EnoceanRpsType.ButtonERP1,        GT._("Buttons") },
+                { EnoceanRpsType.ButtonERP2,    GT._("Buttons ERP2") },
+                { EnoceanRpsType.KeyCardERP1,        GT._("KeyCard") },
+                { EnoceanRpsType.KeyCardERP2,    GT._("KeyCard ERP2") },
+                { EnoceanRpsType.Detectors,       GT._("Detectors") },
+                { EnoceanRpsType.WindowHandleERP1,   GT._("Window Handle") },
+                { EnoceanRpsType.WindowHandleERP2,GT._("Window Handle ERP2") },
             });
 
         /// <summary>

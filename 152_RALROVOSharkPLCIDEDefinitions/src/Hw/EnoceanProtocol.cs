@@ -22,12 +22,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly Protocol Key = new EnoceanProtocol();
 
         /// <summary>
-        /// Default is EspV2. Flagged as used at runtime and mandatory, so the chosen protocol
+        /// Default is ESP2. Flagged as used at runtime and mandatory, so the chosen protocol
         /// version goes with the runtime settings.
         /// </summary>
         [ItemDefinition, Definition(typeof(EnoceanProtocol))]
         public static readonly PropertyDefinitionBase<EnoceanProtocolType> ProtocolTypeProperty = PropertyDefinitions.DefineSimple<EnoceanProtocolType>("Protocol.Enocean.ProtocolType", 
-            EnoceanProtocolType.EspV2, null, PropertyFlags.NeverDefault | PropertyFlags.UsedAtRuntime | PropertyFlags.Mandatory);
+            EnoceanProtocolType.ESP2, null, PropertyFlags.NeverDefault | PropertyFlags.UsedAtRuntime | PropertyFlags.Mandatory);
 
         /// <summary>
         /// Puts this protocol in the communication kind, alongside the link protocols it runs over.

@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // KeyNotFoundException, unlike the TCP path, which checks ContainsKey first.
                 foreach (var device in m_StructuresContainer.Devices[channel])
                     if (DeviceProperties.DeviceRoleProperty.Get(device) ==
-                        DeviceRole.Slave)
+                        DeviceRole.Data)
                     {
                         EnoceanDeviceParameters param = (EnoceanDeviceParameters) DeviceProperties.DeviceParameters.Get(device);
                         EnoceanDevice dev = new EnoceanDevice(m_DeployParams.Image);
@@ -126,67 +126,32 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 
             /// <summary>
-            /// One TCP channel section per channel; slave devices that share an IP address are
-            /// meant to share one driver section and endpoint.
+            /// One TCP channel section per channel; devices at the same endpoint share one driver
+            /// section and endpoint (the base's DeployCallbackDevice, through DriverFactory).
             /// </summary>
             private ChannelSection[] DeployTcp()
             {
                 List<ChannelSection> rez = new List<ChannelSection>();
-                Dictionary<Item, VariableGroup[]> deviceVariableGroups = GetDeviceVariableGroups();
-                // Keyed by device IP address and cleared after each channel, so sharing of driver
-                // sections never crosses channels.
-                Dictionary<IPAddress, DriverSection> dictionary = new Dictionary<IPAddress, DriverSection>();
+                // Cleared after each channel, so sharing of driver sections never crosses channels.
+                Dictionary<EndPoint, DriverSection> dictionary = new Dictionary<EndPoint, DriverSection>();
                 foreach (var channel in m_StructuresContainer.Channels)
                 {
                     TcpChannelSection channelSection = new TcpChannelSection(m_DeployParams.Image,
                         3, HwChannelIdGenerators.Current.Get(channel).ChannelId(channel));
+                    EnoceanProtocol protocol = (EnoceanProtocol) (ChannelProperties.CommunicationProtocol.Get(channel));
+                    EnoceanProtocolType protocolType = EnoceanProtocol.ProtocolTypeProperty.Get(protocol);
 
                     if (m_StructuresContainer.Devices.ContainsKey(channel))
                         foreach (var device in m_StructuresContainer.Devices[channel])
                             if (DeviceProperties.DeviceRoleProperty.Get(device) ==
-                                DeviceRole.Slave)
+                                DeviceRole.Data)
                             {
-                                string digitalAttributeName =
-                                    RealTimeChannelDeployHelper.GetChannelAttributeFullName(
-                                        m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.DataI);
-                                string analogAttributeName =
-                                    RealTimeChannelDeployHelper.GetChannelAttributeFullName(
-                                        m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.AnalogI);
-                                uint deviceId = HwChannelIdGenerators.Current.Get(channel).ChannelId(device);
-                                IPAddress deviceIPAddress;
-                                uint deviceTcpPort;
-                                GetDeviceLinkTcpParameteres(device, out deviceIPAddress, out deviceTcpPort);
-
-                                DriverSection driverSection = null;
-                                // If the address already has a driver section, the device's
-                                // variable groups are appended to it and no second endpoint is
-                                // created.
-                                if (dictionary.TryGetValue(deviceIPAddress, out driverSection))
-                                {
-                                    // Indexing deviceVariableGroups throws if a slave device has
-                                    // no entry from GetDeviceVariableGroups.
-                                    driverSection.VariableGroups.AddRange(deviceVariableGroups[device]);
-                                }
-                                else
-                                {
-                                    EnoceanProtocol protocol = (EnoceanProtocol) (ChannelProperties.CommunicationProtocol.Get(channel));
-                                    EnoceanProtocolType protocolType = EnoceanProtocol.ProtocolTypeProperty.Get(protocol);
-
-                                    driverSection = new EnoceanSection(m_DeployParams.Image, digitalAttributeName, analogAttributeName,
-                                        2 /*in milliseconds*/, protocolType);
-                                    driverSection.VariableGroups.AddRange(deviceVariableGroups[device]);
-                                    // Local and remote port are both the device's TCP port; the
-                                    // endpoint has a 4 second timeout and carries the device ID
-                                    // from the channel ID generator.
-                                    TcpUdpEndPoint endPoint = RealTimeChannelDeployHelper.CreateTcpUdpEndpoint(m_DeployParams.Image,
-                                        deviceIPAddress, deviceTcpPort, deviceTcpPort, TimeSpan.FromSeconds(4),
-                                        deviceId, driverSection);
-                                    channelSection.EndPoints.Add(endPoint);
-                                }
+                                // The endpoint has the default 4 second timeout and carries the
+                                // device ID from the channel ID generator.
+                                if (DeployCallbackDevice(protocol, null, null, channelSection, dictionary, device) is EnoceanSection driverSection)
+                                    driverSection.ProtocolType = protocolType;
                             }
 
-                    // Cleared so the next channel's devices do not join this channel's driver
-                    // sections.
                     dictionary.Clear();
                     rez.Add(channelSection);
                 }
@@ -194,10 +159,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return rez.ToArray();
             }
 
+            /// <summary>
+            /// The Enocean driver section of a new TCP endpoint, with the channel's error and
+            /// priority-refresh attribute points.
+            /// </summary>
+            protected override DriverSection DriverFactory(SharkExecutableImage image, FqNameAndOffset fqChannelErrorName, FqNameAndOffset fqChannelPrioRefreshName, bool integrationMode)
+            {
+                return new EnoceanSection(image, fqChannelErrorName, fqChannelPrioRefreshName, 2);
+            }
+
             private ChannelSection[] DeployUdp()
             {
                 List<ChannelSection> rez = new List<ChannelSection>();
-                Dictionary<Item, VariableGroup[]> deviceVariableGroups = GetDeviceVariableGroups();
                 Dictionary<IPAddress, DriverSection> dictionary = new Dictionary<IPAddress, DriverSection>();
                 foreach (var channel in m_StructuresContainer.Channels)
                 {
@@ -207,14 +180,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     if (m_StructuresContainer.Devices.ContainsKey(channel))
                         foreach (var device in m_StructuresContainer.Devices[channel])
                             if (DeviceProperties.DeviceRoleProperty.Get(device) ==
-                                DeviceRole.Slave)
+                                DeviceRole.Data)
                             {
                                 string digitalAttributeName =
                                     RealTimeChannelDeployHelper.GetChannelAttributeFullName(
-                                        m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.DataI);
+                                        m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
                                 string analogAttributeName =
                                     RealTimeChannelDeployHelper.GetChannelAttributeFullName(
-                                        m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.AnalogI);
+                                        m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                                 uint deviceId = HwChannelIdGenerators.Current.Get(channel).ChannelId(device);
                             }
 
@@ -234,49 +207,31 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 List<ChannelSection> rez = new List<ChannelSection>();
                 foreach (var channel in m_StructuresContainer.Channels)
                 {
-                    SerialLineLinkProtocol link = (SerialLineLinkProtocol) (ChannelProperties.LinkProtocol.Get(channel));
-                    SerialPortParameters serialPortParameters = RealTimeChannelDeployHelper.GetSerialPortParameters(m_DeployParams, channel);
                     // Claims the controller's COM port under the key "serial:" plus the port
                     // number, for example "serial:3". A port already claimed by another channel
-                    // makes this one fail.
-                    if (!ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(
-                        HwResourceType.SerialPort, "serial:" + serialPortParameters.CommPortNumber, new Item[]
-                        {
-                            m_DeployParams.Controller,
-                            channel
-                        }))
-                    {
-                        DeployTask.EmitError(m_DeployParams.Controller, new Item[] {m_DeployParams.Controller, channel},
-                            SH.Format(GT._("Port number {0} already used, please select other port"), serialPortParameters.CommPortNumber));
-                        m_DeployParams.ContainsError = true;
-                        // The clashing channel is left out of the image entirely, and the
-                        // remaining channels are still processed.
+                    // makes this one fail: it is left out of the image entirely (an error
+                    // emitted), and the remaining channels are still processed.
+                    SerialChannelSection channelSection = DeploySerialPortChannel(channel);
+                    if (channelSection == null)
                         continue;
-                    }
-
-                    SerialChannelSection channelSection = new SerialChannelSection(m_DeployParams.Image,
-                        this.m_SchedulingPriority, serialPortParameters,
-                        RealTimeChannelDeployHelper.GetStringFNV1Hash32(channel.GetName()));
                     string digitalAttributeName =
                         RealTimeChannelDeployHelper.GetChannelAttributeFullName(
-                            m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.DataI);
+                            m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
                     string analogAttributeName =
                         RealTimeChannelDeployHelper.GetChannelAttributeFullName(
-                            m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.AnalogI);
+                            m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
 
                     EnoceanProtocol protocol = (EnoceanProtocol) (ChannelProperties.CommunicationProtocol.Get(channel));
                     EnoceanProtocolType protocolType = EnoceanProtocol.ProtocolTypeProperty.Get(protocol);
                     List<EnoceanDevice> enoceanDevice = GetChannelDevice(channel);
 
-                    channelSection.DriverSection = new EnoceanSection(m_DeployParams.Image, digitalAttributeName, analogAttributeName,
-                        2 /* in milliseconds*/, protocolType);
+                    EnoceanSection driverSection = new EnoceanSection(m_DeployParams.Image,
+                        new FqNameAndOffset(digitalAttributeName, 0), new FqNameAndOffset(analogAttributeName, 0), 2) { ProtocolType = protocolType };
+                    channelSection.DriverSection = driverSection;
 
-                    Dictionary<Item, VariableGroup[]> deviceVariableGroups = GetChannelVariableGroups();
-                    // A channel without collected variable groups gets a driver section with no
-                    // groups instead of failing.
-                    if (deviceVariableGroups.ContainsKey(channel))
-                        channelSection.DriverSection.VariableGroups.AddRange(deviceVariableGroups[channel]);
+                    // A channel without devices gets a driver section with no groups instead of failing.
+                    driverSection.AddVariableGroups(GetChannelVariableGroups(channel, driverSection));
 
                     rez.Add(channelSection);
                 }
@@ -304,7 +259,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// telegram type and RPS type.
             /// </summary>
             protected override GroupAddress CreateGroupAddress(Item group, Item device, Item channel,
-                VariableAddress[] variableAdresses)
+                VariableGroup variableGroup, Item[] mappedDatapoints)
             {
                 EnoceanGroupParameters p = (EnoceanGroupParameters) DataPointProperties.GroupParameters.Get(group);
                 var dp = (EnoceanDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
@@ -316,14 +271,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 EnoceanTelegramType telegramType = EnoceanGroupParameters.TelegramTypeProperty.Get(p);
                 EnoceanRpsType rpsType = EnoceanGroupParameters.RpsTypeProperty.Get(p);
 
-                return new EnoceanGroupAddress(m_DeployParams.Image, idDevice, action, telegramType, rpsType);
+                return new EnoceanGroupAddress(variableGroup, action) { IdNumber = idDevice, TelegramType = telegramType, RpsTelegramType = rpsType };
             }
 
             /// <summary>
             /// Builds one data point's address from its parsing layout, its bound user variables
             /// and its byte-order discriminator.
             /// </summary>
-            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel)
+            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel, VariableGroup variableGroup)
             {
                 FqNameAndOffset variable =
                     RealTimeChannelDeployHelper.CreateVariableFqNameAndOffset(channel, device, dataPoint, 0);
@@ -336,21 +291,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 string[] userMappedVariableFqNames = null;
                 // Read groups take the reverse-mapped variable names and Write groups the
                 // forward-mapped ones; any other group type leaves the names null.
-                if (groupType == GroupTypeEnum.Read)
+                if (groupType == GroupTypeEnum.ReadOnly)
                 {
                     // First() throws InvalidOperationException when no binding exists for the data
                     // point.
                     userMappedVariableFqNames =
-                        m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint)
-                                              .Select(y => y.RevUserMappedVariableFqNames)
+                        m_DeployParams.Bindings.Where(y => y.Key == dataPoint)
+                                              .Select(y => y.Value.RevUserMappedVariableFqNames)
                                               .First();
                 }
 
-                if (groupType == GroupTypeEnum.Write)
+                if (groupType == GroupTypeEnum.WriteOnly)
                 {
                     userMappedVariableFqNames =
-                        m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint)
-                                              .Select(y => y.FwdUserMappedVariableFqNames)
+                        m_DeployParams.Bindings.Where(y => y.Key == dataPoint)
+                                              .Select(y => y.Value.FwdUserMappedVariableFqNames)
                                               .First();
                 }
 
@@ -398,7 +353,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 var isButton = EnoceanDataPointParameters.RpsButtonProperty.Get(p);
 
-                return new EnoceanVariableAddress(m_DeployParams.Image, variable, userMappedVariableFqNames,
+                return new EnoceanVariableAddress(variableGroup, variable, userMappedVariableFqNames,
                     parameters,
                     writeOffsetGap, frameDiscriminator,
                     isButton);

@@ -204,6 +204,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonEditing = CategoryInternal,
         Dependency = Empty,
         Virtual = Empty,
+        // 152 (EnOcean): its settings (NeverDefault | UsedAtRuntime | Mandatory) are ordinary ones the deploy reads
+        // (saved, copied), saved also when default
+        NeverDefault = Serializable | StoreDefault,
+        UsedAtRuntime = Normal,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
