@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw {
                         Getter = x => SimpleParserProtocol.DefinitionsProperty.Get(x),
                         Setter = (x, value) => SimpleParserProtocol.DefinitionsProperty.Set(x, value),
                         View = new OpenDialogPropertyViewWrapper<SimpleParserCommand[]>(new SimplePropertyView<SimpleParserCommand[]>(target, prop),
-                            (o, rules) => new ViewWrapperDialogLogic<SimpleParserCommand[]>(CommandsEditor.BuildEditor(o))),
+                            (o, rules) => new ViewWrapperDialogLogic<SimpleParserCommand[]>(CommandsEditor.BuildEditor(o)), o => GT._("Command defintions")),
 
                     };
 
@@ -131,12 +131,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw {
                                 var protocol = ChannelProperties.CommunicationProtocol.Get(channel) as SimpleParserProtocol;
                                 if (protocol != null)
                                 {
-                                    // Only main-channel and standby-channel commands can be picked
-                                    // here. The offered strings are still mapped back to an index
+                                    // Only read and write commands can be picked here (the deploy
+                                    // takes no other for a group). The offered strings are still mapped back to an index
                                     // in the full list, which counts every command type.
                                     return SimpleParserProtocol
                                         .DefinitionsProperty.Get(protocol)
-                                        .Where(y =>  y.Type == SimpleParserCommandType.MainChannel || y.Type == SimpleParserCommandType.StandbyChannel)
+                                        .Where(y =>  y.Type == SimpleParserCommandType.Read || y.Type == SimpleParserCommandType.Write)
                                         .Select(z => z.Command)
                                         .ToArray();
                                 }
@@ -167,7 +167,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw {
                     };
                 }
 
-                // Offset, byte count, byte order and gap apply only to the Plc parser type and are
+                // Offset, byte count, byte order and gap apply only to the Binary parser type and are
                 // hidden for any other type.
                 if (prop.Equals(SimpleParserDataPointParameters.BitOffsetProperty) ||
                     prop.Equals(SimpleParserDataPointParameters.ByteCountProperty) ||
@@ -177,7 +177,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw {
                     return new SimplePropertyGridRules<T> {
                         VisibilityPredicate = x => {
                             var parserType = SimpleParserDataPointParameters.VariableParserTypeProperty.Get(x);
-                            return parserType == VariableParserType.Plc;
+                            return parserType == VariableParserType.Binary;
                         }
                     };
                 }

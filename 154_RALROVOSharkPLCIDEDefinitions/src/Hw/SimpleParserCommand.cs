@@ -54,14 +54,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public void ReadFrom(IReader reader)
         {
             // An absent, empty or unknown "cmdtype" makes Enum.Parse throw; the command then falls
-            // back to SimpleParserCommandType.Command instead of failing the whole load.
+            // back to SimpleParserCommandType.Write (the type the commands editor shows by default)
+            // instead of failing the whole load.
             try
             {
                 Type = (SimpleParserCommandType)Enum.Parse(typeof(SimpleParserCommandType), reader.ReadValueAsAttribute(HardwareNamespace, "cmdtype", ""));
             }
             catch (Exception)
             {
-                Type = SimpleParserCommandType.Command;
+                Type = SimpleParserCommandType.Write;
             }
             // Missing attributes load as order 0, empty strings and offset 0, so older files
             // without them still read.

@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [ItemDefinition]
         [Definition(typeof(SimpleParserDataPointParameters))]
         public static readonly PropertyDefinitionBase<VariableParserType> VariableParserTypeProperty =
-            PropertyDefinitions.DefineSimple<VariableParserType>("DataPoint.SimpleParser.VariableParserType", VariableParserType.StringParser);
+            PropertyDefinitions.DefineSimple<VariableParserType>("DataPoint.SimpleParser.VariableParserType", VariableParserType.String);
 
         /// <summary>
         /// No default format string, so it may be null until set.

@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(SimpleParserProtocol))]
         public static readonly PropertyDefinitionBase<SimpleParserCrc> CrcAlgorithmProperty =
             PropertyDefinitions.DefineSimple("Protocol.SimpleParser.CrcAlgorithm",
-                                              SimpleParserCrc.NONE);
+                                              SimpleParserCrc.None);
 
         /// <summary>
         /// Starts in Command mode.
@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(SimpleParserProtocol))]
         public static readonly PropertyDefinitionBase<SimpleParserMode> ProtocolModeProperty =
             PropertyDefinitions.DefineSimple("Protocol.SimpleParser.ProtocolMode",
-                                              SimpleParserMode.Command);
+                                              SimpleParserMode.Text);
 
         #endregion
     }

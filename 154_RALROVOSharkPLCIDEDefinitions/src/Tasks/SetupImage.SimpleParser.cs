@@ -102,9 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 List<ChannelSection> result = new List<ChannelSection>();
 
-                var varLists = GetDeviceVariableGroups();
-
-                Dictionary<System.Net.IPEndPoint, ClientDriverSection> processedEndPoints = new Dictionary<System.Net.IPEndPoint, ClientDriverSection>();
+                Dictionary<System.Net.EndPoint, DriverSection> processedEndPoints = new Dictionary<System.Net.EndPoint, DriverSection>();
 
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
@@ -115,96 +113,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
                             
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Sender)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
-                                string stationAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Request);
-                                string ackAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Ack);
-
-                                uint rsDeviceChannelId = HwChannelIdGenerators.Current.Get(channel).ChannelId(device);
-                                
-                                System.Net.IPAddress ipAddress;
-                                uint port;
-                                GetDeviceLinkTcpParameteres(device, out ipAddress, out port);
-
-                                ClientDriverSection cds = null;
-                                var endPoint = new System.Net.IPEndPoint(ipAddress, (int)port); 
                                 // If the endpoint was seen earlier on this channel, only the
                                 // variable groups are added. The protocol checks and the command
-                                // table were built when the endpoint was first met.
-                                if (processedEndPoints.TryGetValue(endPoint, out cds) == true)
-                                {
-                                    cds.VariableGroups.AddRange(varLists[device]);
-                                } else
-                                {
-                                    var protoDefinitions = (SimpleParserProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
-
-                                    var crcAlg = SimpleParserProtocol.CrcAlgorithmProperty.Get(protoDefinitions);
-                                    if (crcAlg != RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser.SimpleParserCrc.None)
-                                    {
-                                        m_DeployParams.ContainsError = true;
-                                        DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Unsupported CRC algorithm"));
-                                    }
-
-                                    var simpleParserMode = SimpleParserProtocol.ProtocolModeProperty.Get(protoDefinitions);
-                                    SimpleParserCommand[] commandDefinitions = SimpleParserProtocol.DefinitionsProperty.Get(protoDefinitions);
-
-                                    // Init commands are grouped by Order. Fewer groups than init
-                                    // commands means two commands share an order value. For
-                                    // example, orders 1, 1 and 2 give two groups for three
-                                    // commands, which is an error.
-                                    var commandGroups = from x in commandDefinitions where x.Type == SimpleParserCommandType.Init group x by x.Order;
-                                    var commandCnt = from x in commandDefinitions where x.Type == SimpleParserCommandType.Init select x;
-                                    if (commandGroups.Count() != commandCnt.Count())
-                                    {
-                                        m_DeployParams.ContainsError = true;
-                                        DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Channel has invalid order of initialization commands"));
-                                    }
-
-                                    cds = (ClientDriverSection)new RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser.SimpleParserSection(
-                                        m_DeployParams.Image,
-                                        stationAddrFullName,
-                                        ackAddrFullName,
-                                        2, //c_ValidityMask1
-                                        crcAlg,
-                                        simpleParserMode);
-
-
-                                    // The configured commands are copied into the image's command
-                                    // table in their configured order. Order is narrowed to int.
-                                    for (int i = 0; i < commandDefinitions.Length; i++)
-                                    {
-                                        SimpleParserCommandDefinition cd = new SimpleParserCommandDefinition()
-                                        {
-                                            Type = commandDefinitions[i].Type,
-                                            Command = commandDefinitions[i].Command,
-                                            Order = (int)commandDefinitions[i].Order,
-                                            ExpectedResponse = commandDefinitions[i].ExpectedResponse,
-                                            LengthOffset = commandDefinitions[i].LengthOffset
-                                        };
-
-                                        // The image allows at most 100 characters for an expected
-                                        // response. A longer one is reported, but the command is
-                                        // still added, so all errors are listed.
-                                        if (cd.ExpectedResponse.Length > 100)
-                                        {
-                                            m_DeployParams.ContainsError = true;
-                                            DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, SH.Format(GT._("Expected response for command '{0}' too length - maximal length 100 characters"), cd.Command));
-                                        }
-
-                                        (cds as SimpleParserSection).Commands.Add(cd);
-                                    }
-                                    cds.VariableGroups.AddRange(varLists[device]);
-
-                                    // The same port is used on both the local and the remote side,
-                                    // with a 4 second timeout. The endpoint carries the device's
-                                    // channel id and the shared driver section.
-                                    TcpUdpEndPoint ep = RealTimeChannelDeployHelper.CreateTcpUdpEndpoint(m_DeployParams.Image, ipAddress, port, port, TimeSpan.FromSeconds(4), rsDeviceChannelId, cds);
-                                    tcpChannel.EndPoints.Add(ep);
-
-                                    // The endpoint is recorded only after its section is complete.
-                                    // Later devices at this endpoint then reuse it.
-                                    processedEndPoints.Add(endPoint, cds);
-                                }
+                                // table are built when the endpoint is first met (DriverFactory),
+                                // its endpoint with a 4 second timeout and the device's channel id.
+                                m_Channel = channel;
+                                DeployCallbackDevice(ChannelProperties.CommunicationProtocol.Get(channel), null, null, tcpChannel, processedEndPoints, device);
                             }
                         }
                     }
@@ -217,11 +133,78 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return result.ToArray();
             }
 
+            /// <summary>
+            /// The channel whose TCP endpoints DeployTcp is deploying.
+            /// </summary>
+            Item m_Channel;
+
+            /// <summary>
+            /// The driver section of a new endpoint of the channel at hand: the channel's CRC and
+            /// command checks, then its command table.
+            /// </summary>
+            protected override DriverSection DriverFactory(SharkExecutableImage image, FqNameAndOffset fqChannelErrorName, FqNameAndOffset fqChannelPrioRefreshName, bool integrationMode)
+            {
+                Item channel = m_Channel;
+                var protoDefinitions = (SimpleParserProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
+
+                var crcAlg = SimpleParserProtocol.CrcAlgorithmProperty.Get(protoDefinitions);
+                if (crcAlg != RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser.SimpleParserCrc.None)
+                {
+                    m_DeployParams.ContainsError = true;
+                    DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Unsupported CRC algorithm"));
+                }
+
+                var simpleParserMode = SimpleParserProtocol.ProtocolModeProperty.Get(protoDefinitions);
+                SimpleParserCommand[] commandDefinitions = SimpleParserProtocol.DefinitionsProperty.Get(protoDefinitions);
+
+                // Init commands are grouped by Order. Fewer groups than init
+                // commands means two commands share an order value. For
+                // example, orders 1, 1 and 2 give two groups for three
+                // commands, which is an error.
+                var commandGroups = from x in commandDefinitions where x.Type == SimpleParserCommandType.Initialization group x by x.Order;
+                var commandCnt = from x in commandDefinitions where x.Type == SimpleParserCommandType.Initialization select x;
+                if (commandGroups.Count() != commandCnt.Count())
+                {
+                    m_DeployParams.ContainsError = true;
+                    DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Channel has invalid order of initialization commands"));
+                }
+
+                var cds = new SimpleParserSection(image, fqChannelErrorName, fqChannelPrioRefreshName, 2 /*c_ValidityMask1*/)
+                {
+                    CrcAlgorithm = crcAlg,
+                    Mode = simpleParserMode
+                };
+
+                // The configured commands are copied into the image's command
+                // table in their configured order. Order is narrowed to int.
+                for (int i = 0; i < commandDefinitions.Length; i++)
+                {
+                    SimpleParserCommandDefinition cd = new SimpleParserCommandDefinition()
+                    {
+                        Type = commandDefinitions[i].Type,
+                        Command = commandDefinitions[i].Command,
+                        Order = (int)commandDefinitions[i].Order,
+                        ExpectedResponse = commandDefinitions[i].ExpectedResponse,
+                        LengthOffset = commandDefinitions[i].LengthOffset
+                    };
+
+                    // The image allows at most 100 characters for an expected
+                    // response. A longer one is reported, but the command is
+                    // still added, so all errors are listed.
+                    if (cd.ExpectedResponse.Length > 100)
+                    {
+                        m_DeployParams.ContainsError = true;
+                        DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, SH.Format(GT._("Expected response for command '{0}' too length - maximal length 100 characters"), cd.Command));
+                    }
+
+                    cds.Commands.Add(cd);
+                }
+                return cds;
+            }
+
             ChannelSection[] DeployUdp()
             {
                 List<ChannelSection> result = new List<ChannelSection>();
-
-                var varLists = GetDeviceVariableGroups();
 
                 Dictionary<System.Net.IPAddress, ClientDriverSection> processedIpAddreses = new Dictionary<System.Net.IPAddress, ClientDriverSection>();
 
@@ -234,10 +217,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
 
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Sender)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
-                                string stationAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Request);
-                                string ackAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Ack);
+                                string stationAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                                string ackAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                                 uint rsDeviceChannelId = HwChannelIdGenerators.Current.Get(channel).ChannelId(device);
                             }
@@ -259,19 +242,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 List<ChannelSection> result = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
-                    var linkProtocol = (SerialLineLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
-                    SerialPortParameters serialPortParams = GetSerialPortParameters(m_DeployParams, channel);
-
                     // Port resources are keyed as "serial:" followed by the port number. A second
-                    // channel on the same port fails here and gets no section.
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.CommunicationPort, "serial:" + serialPortParams.CommPortNumber, m_DeployParams.Controller, channel))
+                    // channel on the same port fails here (reported) and gets no section. The
+                    // channel id is the FNV-1 32-bit hash of the channel name, so renaming a
+                    // channel changes its id.
+                    SerialChannelSection cs = DeploySerialPortChannel(channel);
+                    if (cs != null)
                     {
-                        // The channel id is the FNV-1 32-bit hash of the channel name, so renaming
-                        // a channel changes its id.
-                        SerialChannelSection cs = new SerialChannelSection(m_DeployParams.Image, 2, serialPortParams, GetStringFNV1Hash32(channel.GetName()));
 
-                        string stationAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Request);
-                        string ackAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Ack);
+                        string stationAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        string ackAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                         var protoDefinitions = (SimpleParserProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
 
@@ -287,14 +267,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         var simpleParserMode = SimpleParserProtocol.ProtocolModeProperty.Get(protoDefinitions);
                         SimpleParserCommand[] commandDefinitions = SimpleParserProtocol.DefinitionsProperty.Get(protoDefinitions);
 
-                        cs.ClientDriverSection = (ClientDriverSection)new SimpleParserSection(
+                        cs.ClientDriverSection = new SimpleParserSection(
                                 m_DeployParams.Image,
-                                stationAddrFullName,
-                                ackAddrFullName,
-                                2, //c_ValidityMask1
-                                crcAlg,
-                                simpleParserMode
-                            );
+                                new FqNameAndOffset(stationAddrFullName, 0),
+                                new FqNameAndOffset(ackAddrFullName, 0),
+                                2 //c_ValidityMask1
+                            ) { CrcAlgorithm = crcAlg, Mode = simpleParserMode };
 
                         for (int i = 0; i < commandDefinitions.Length; i++)
                         {
@@ -318,17 +296,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                         // Variable groups are looked up per channel here, not per device. A
                         // channel without groups gets a section with an empty group list.
-                        var varLists = GetChannelVariableGroups();
-                        if (varLists.ContainsKey(channel))
-                        {
-                            cs.ClientDriverSection.VariableGroups.AddRange(varLists[channel]);
-                        }
+                        cs.ClientDriverSection.AddVariableGroups(GetChannelVariableGroups(channel, cs.ClientDriverSection));
                         result.Add(cs);
-                    }
-                    else
-                    {
-                        DeployTask.EmitError(m_DeployParams.Controller, new Item[] { m_DeployParams.Controller, channel }, string.Format(GT._("Port number {0} already used, please select other port"), serialPortParams.CommPortNumber));
-                        m_DeployParams.ContainsError = true;
                     }
                 }
                 return result.ToArray();
@@ -354,7 +323,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// is capped at 4 and the device key is added on top, so the count written ranges from
             /// 1 to 5. For example, KeysCount 2 is written as 3.
             /// </summary>
-            protected override GroupAddress CreateGroupAddress(Item group, Item device, Item channel, VariableAddress[] variableAdresses)
+            protected override GroupAddress CreateGroupAddress(Item group, Item device, Item channel, VariableGroup variableGroup, Item[] mappedDatapoints)
             {
                 SimpleParserGroupParameters groupParams = (SimpleParserGroupParameters)DataPointProperties.GroupParameters.Get(group);
                 SimpleParserDeviceParameters deviceParams = (SimpleParserDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
@@ -394,14 +363,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 }    
 
 
-                return new SimpleParserGroupAddress(m_DeployParams.Image, (byte)(keysCnt+1), (byte)cmdIdx, listen, keys);
+                return new SimpleParserGroupAddress(variableGroup, (byte)(keysCnt+1), (byte)cmdIdx, listen, keys);
             }
 
             /// <summary>
             /// Makes the address of one data point: its mapped variable names, its built-in type
             /// id, and either a substring format or a binary layout, depending on the parser type.
             /// </summary>
-            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel)
+            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel, VariableGroup variableGroup)
             {
                 SimpleParserDeviceParameters deviceParams = (SimpleParserDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
                 UInt32 keysCnt = SimpleParserDeviceParameters.KeysCountProperty.Get(deviceParams);
@@ -415,13 +384,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 string[] mappedfqNames = null;
                 // Output points take the reverse mapped names and Input points take the forward
                 // ones. Other group types keep the names as null.
-                if (groupType == GroupTypeEnum.Output)
+                if (groupType == GroupTypeEnum.WriteOnly)
                 {
-                    mappedfqNames = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.RevUserMappedVariableFqNames).First();
+                    mappedfqNames = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.RevUserMappedVariableFqNames).First();
                 }
-                if (groupType == GroupTypeEnum.Input)
+                if (groupType == GroupTypeEnum.ReadOnly)
                 {
-                    mappedfqNames = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.FwdUserMappedVariableFqNames).First();
+                    mappedfqNames = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.FwdUserMappedVariableFqNames).First();
                 }
 
                 LibraryElementReference typeReference = DataPointProperties.TypeProperty.Get(dataPoint);
@@ -446,17 +415,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 VariableParserType varDataType = SimpleParserDataPointParameters.VariableParserTypeProperty.Get(pointParams);
                 
 
-                BuiltInTypeVmUids? t = typeReference.GetBuiltInTypeUid();
+                BuiltInTypeVmUids? t = VmHelpers.GetBuiltInTypeUid(typeReference);
 
-                var variableAddress = new SimpleParserVariableAddress(m_DeployParams.Image, fqAndOffset,
+                var variableAddress = new SimpleParserVariableAddress(variableGroup, fqAndOffset,
                     mappedfqNames, (byte)t.Value, varDataType, 0, new string[] { });
 
-                // Empty by default. Only NumberAtSpecifiedSubstring sets a format string.
+                // Empty by default. Only String sets a format string.
                 variableAddress.FormatString = "";
 
                 switch (varDataType)
                 {
-                    case VariableParserType.NumberAtSpecifiedSubstring:
+                    case VariableParserType.String:
                         {
                             string fmtString = "";
                             fmtString = SimpleParserDataPointParameters.FormatStringProperty.Get(pointParams);
@@ -487,7 +456,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         m_DeployParams.ContainsError = true;
                                         DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device, dataPoint }, GT._("Invalid format of format string, base have to be one of hex, bin or oct specifier"));
                                     }
-                                    else if (t == BuiltInTypeVmUids.Real || t == BuiltInTypeVmUids.LReal)
+                                    else if (t == BuiltInTypeVmUids.RealTypeUid || t == BuiltInTypeVmUids.LrealTypeUid)
                                     {
                                         m_DeployParams.ContainsError = true;
                                         DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device, dataPoint }, GT._("Invalid format of format string, base can be specified only for integer types"));
@@ -530,13 +499,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // Binary data is read at a byte offset plus a bit offset, over the received
                     // byte count. The sign comes from the ST type. The byte order is turned into a
                     // layout for that byte count.
-                    case VariableParserType.BinaryData:
+                    case VariableParserType.Binary:
                         {
                             UInt16 dataOffset = SimpleParserDataPointParameters.DataOffsetProperty.Get(pointParams);
                             byte bitOffset = SimpleParserDataPointParameters.BitOffsetProperty.Get(pointParams);
                             UInt16 byteCountRecv = SimpleParserDataPointParameters.ByteCountProperty.Get(pointParams);
 
-                            int arrayTypeLength = DataPointProperties.ArrayTypeLength.Get(dataPoint);
+                            var arrayTypeLength = DataPointProperties.ArrayTypeLength.Get(dataPoint);
                             var commValueType = DataPointProperties.CommValueTypeProperty.Get(dataPoint);
 
                             IOBinaryParsingBaseParameters binpar = new IOBinaryParsingBaseParameters(commValueType, dataOffset, bitOffset, byteCountRecv, 0, signed);

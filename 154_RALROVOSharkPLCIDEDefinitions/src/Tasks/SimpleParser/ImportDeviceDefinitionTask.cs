@@ -395,7 +395,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
 
                 // ChangesOnly marks a write group. CreateDataPoint reads the group type to choose
                 // between read and write layout.
-                GroupParameters.ChangesOnlyProperty.Set(model, groupType == GroupTypeEnum.ChangesOnly);
+                GroupParameters.ChangesOnlyProperty.Set(model, groupType == GroupTypeEnum.WriteOnly);
                 pg1.Set(DataPointProperties.GroupTypeProperty, groupType);
                 pg1.Set(DataPointProperties.GroupParameters, (GroupParameters)model);
                 device.Children.Add(pg1);
@@ -411,7 +411,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
             {
                 try
                 {
-                    var isWrite = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.ChangesOnly;
+                    var isWrite = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.WriteOnly;
                     // Write points get "_write", and the read side of a writable point gets
                     // "_read", so the couple can take the bare name.
                     var fullDataPointName = dataPointName + (isWrite ? "_write" : "");
@@ -434,13 +434,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
                     // The read offset is the element distance from the group start multiplied by
                     // the byte length. A write group carries a single point, so its offset is 0.
                     int byteOffset = isWrite ? 0 : (point.HwAddress.Address - pointsGroup.StartAddress) * len;
-                    int bitOffset = point.HwAddress.StType == STLib.ElementaryType.Bool ? (point.HwAddress.Address - pointsGroup.StartAddress) & 7 : 0;
+                    int bitOffset = point.HwAddress.StType == ElementaryType.Bool ? (point.HwAddress.Address - pointsGroup.StartAddress) & 7 : 0;
                     // When ByteOrder is 0, a default is picked by length: 8 bytes give 78563412,
                     // 3–4 bytes give 3412, 2 bytes give 12, and 1 byte gives 1.
                     int byteOrder = point.HwAddress.ByteOrder == 0 ? (len > 4 ? 78563412 : (len > 2 ? 3412 : (len > 1 ? 12 : 1))) : point.HwAddress.ByteOrder;
 
                     var model = new SimpleParserDataPointParameters();
-                    SimpleParserDataPointParameters.VariableParserTypeProperty.Set(model, VariableParserType.Integer);
+                    SimpleParserDataPointParameters.VariableParserTypeProperty.Set(model, VariableParserType.Binary);
                     // The offset is cast to ushort, so values above 65535 wrap.
                     SimpleParserDataPointParameters.DataOffsetProperty.Set(model, (ushort)byteOffset);
                     SimpleParserDataPointParameters.BitOffsetProperty.Set(model, (byte)bitOffset);
@@ -458,7 +458,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
                     if (point.Multiply != 1.0 || point.Addition != 0.0)
                     {
                         var transformModel = new TransformParameters(
-                        LibraryElementReference.Create("$lib$.$core$.$v1_0$.$linear$"),
+                        LibraryElementReference.Create("$lib$.$core$.$v1_0$.$linear$"), new[] {
                         new ArgumentDefinition()
                         {
                             Name = "k".AsIdentifier(),
@@ -468,7 +468,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
                     {
                         Name = "q".AsIdentifier(),
                         Value = point.Addition.ToString(CultureInfo.InvariantCulture)
-                    });
+                    } });
 
                         DataPointProperties.TransformParametersProperty.Set(dataPoint, (TransformParameters)transformModel);
                     }
@@ -476,10 +476,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
                     ItemProperties.NoteProperty.Set(model, SH.Format(GT._("Element: {0}"), point.HwAddress.Address));
                     dataPoint.Set(DataPointProperties.TypeProperty, LibraryElementReference.Create(st));
 
-                    dataPoint.Set(DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.Data);
+                    dataPoint.Set(DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn);
                     dataPoint.Set(DataPointProperties.GroupProperty, group.GetName());
                     dataPoint.Set(DataPointProperties.GroupTypeProperty, DataPointProperties.GroupTypeProperty.Get(group));
-                    DataPointProperties.GroupReferenceProperty.Set(dataPoint, group.AsWeakKey<object>());
+                    DataPointProperties.GroupReferenceProperty.Set(dataPoint, DefferedExtensions.AsWeakKey<object>(group));
 
                     // Clears the note on the data point itself. The "Element" note above was set
                     // on the parameters model.
@@ -510,8 +510,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
                 dataPoint.SetName(newName);
             device.Children.Add(dataPoint);
 
-            DataPointCoupleProperties.ReadDataPoint.Set(dataPoint, read.AsWeakKey());
-            DataPointCoupleProperties.WriteDataPoint.Set(dataPoint, write.AsWeakKey());
+            DataPointCoupleProperties.ReadDataPoint.Set(dataPoint, DefferedExtensions.AsWeakKey(read));
+            DataPointCoupleProperties.WriteDataPoint.Set(dataPoint, DefferedExtensions.AsWeakKey(write));
 
             DataPointProperties.CommValueTypeProperty.Set(dataPoint, DataPointProperties.CommValueTypeProperty.Get(read));
             DataPointProperties.TypeProperty.Set(dataPoint, DataPointProperties.TypeProperty.Get(read));
@@ -537,7 +537,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
             {
                 var groupName = "group" + i.ToString("D2");
 
-                var pg1 = CreateGroup(device, groupName, pointsGroup[i], GroupTypeEnum.Default);
+                var pg1 = CreateGroup(device, groupName, pointsGroup[i], GroupTypeEnum.ReadOnly);
 
                 var lst = pointsGroup[i].Points;
                 for (int d = 0; d < lst.Count; d++)
@@ -550,7 +550,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.SimpleParser
                     {
                         // Each writable point gets its own write group, and the point index keeps
                         // the group names distinct within a read group.
-                        var pg2 = CreateGroup(device, groupName + "_" + d.ToString() + "_write", pointsGroup[i], GroupTypeEnum.ChangesOnly, lst[d]);
+                        var pg2 = CreateGroup(device, groupName + "_" + d.ToString() + "_write", pointsGroup[i], GroupTypeEnum.WriteOnly, lst[d]);
                         var dataPointW = CreateDataPoint(device, pg2, lst[d].Name, pointsGroup[i], lst[d]);
 
                         var dataPointCouple = CreateCouple(device, dataPoint, dataPointW, lst[d].Name);

@@ -208,6 +208,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // (saved, copied), saved also when default
         NeverDefault = Serializable | StoreDefault,
         UsedAtRuntime = Normal,
+        // 154 (simple parser): its command editor's single values are required (Obligatory, as Mandatory); SuppressNull
+        // names no bit any code reads
+        Obligatory = Mandatory,
+        SuppressNull = Empty,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,

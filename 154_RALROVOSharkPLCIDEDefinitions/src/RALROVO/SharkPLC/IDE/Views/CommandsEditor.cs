@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Views
         public static CommandsEditor BuildEditor(object possibleMultiTarget)
         {
             // The unwrapped target must be an object array; any other type makes this cast throw.
-            return new CommandsEditor((object[])possibleMultiTarget.UnwrapTarget());
+            return new CommandsEditor(SimplePropertyGrid.UnwrapTarget(possibleMultiTarget));
         }
 
         #endregion // Constructor

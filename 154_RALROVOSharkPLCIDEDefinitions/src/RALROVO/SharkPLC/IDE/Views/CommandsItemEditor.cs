@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                 new CommonWrappingRules<object>(),
                 new SimplePropertyGridRules<SimpleParserCommandType>()
                 {
-                    View = new EditablePropertyViewWrapper<SimpleParserCommandType>(new EnumeratedPropertyView<SimpleParserCommandType>())
+                    View = new EditablePropertyViewWrapper<SimpleParserCommandType>(new EnumeratedPropertyView<SimpleParserCommandType>(null, null))
                 }
                     );
             });
