@@ -28,6 +28,7 @@ namespace RALROVO.ApplicationModel.Definitions.Services { }
 namespace RALROVO.ApplicationModel.Extensions { }
 namespace RALROVO.ApplicationModel.Infrastructure.Commands { }
 namespace RALROVO.ApplicationModel.Infrastructure.Document.Commands { }
+namespace RALROVO.ApplicationModel.Infrastructure.Document.Type { }
 namespace RALROVO.ApplicationModel.Infrastructure.Document.Extensions { }
 namespace RALROVO.ApplicationModel.Infrastructure.Extensions { }
 namespace RALROVO.ApplicationModel.Infrastructure.LogicalModel { }
@@ -83,6 +84,7 @@ namespace RALROVO.SharkPLC.IDE.Services.PouEditor { }
 namespace RALROVO.SharkPLC.IDE.Services.Refactor { }
 namespace RALROVO.SharkPLC.IDE.Services.SolutionManagement { }
 namespace RALROVO.SharkPLC.IDE.Solution.Events { }
+namespace RALROVO.SharkPLC.IDE.Views.Dialog.Model { }
 namespace RALROVO.SharkPLC.IDE.Views.DocumentEditor { }
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Dialogs { }
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Markings { }

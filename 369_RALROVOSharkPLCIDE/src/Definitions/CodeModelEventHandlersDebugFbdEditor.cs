@@ -11,7 +11,6 @@ using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using Microsoft.Practices.Composite.Presentation.Events;
 using static RALROVO.Core.Extensions.EventExtensions;
 using static RALROVO.Core.Extensions.ItemPropertyExtensions;
-using static RALROVO.Core.Extensions.TreeModelExtensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

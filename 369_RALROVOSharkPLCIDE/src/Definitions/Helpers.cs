@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

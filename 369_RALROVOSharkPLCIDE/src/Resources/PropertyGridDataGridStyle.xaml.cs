@@ -42,17 +42,17 @@ namespace RALROVO.SharkPLC.IDE.Resources
                 view.SortDescriptions.Clear();
                 view.GroupDescriptions.Add(new PropertyGroupDescription
                 {
-                    PropertyName = nameof(Model.ParameterSetting.VariableKind)
+                    PropertyName = nameof(Definitions.FbdModel.ParameterSetting.VariableKind)
                 });
 
                 // Sorting by VariableKind keeps the groups in a stable order, and Name then orders
                 // rows within each group.
                 view.SortDescriptions.Add(new SortDescription(
-                    nameof(Model.ParameterSetting.VariableKind),
+                    nameof(Definitions.FbdModel.ParameterSetting.VariableKind),
                     ListSortDirection.Ascending));
 
                 view.SortDescriptions.Add(new SortDescription(
-                    nameof(Model.ParameterSetting.Name),
+                    nameof(Definitions.FbdModel.ParameterSetting.Name),
                     ListSortDirection.Ascending));
             };
 

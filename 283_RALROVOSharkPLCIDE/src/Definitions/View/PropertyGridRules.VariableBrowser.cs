@@ -134,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         if (PropertyGridHelpers.IsValueProperty(prop))
         {
           rules = rules ?? new SimplePropertyGridRules<T>();
-          rules.Sensitivity = (x, action) => EventDefinitionExtensions.Subscribe<bool>(
+          rules.Sensitivity = (x, action) => EventExtensions.Subscribe<bool>(
             CodeModelEvents.VariableModelUpdatedEvent,
             _ => ((PropertyDefinitionBase)prop).Refresh(x),
             ThreadOption.UIThread);

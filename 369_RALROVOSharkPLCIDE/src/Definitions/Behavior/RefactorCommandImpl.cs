@@ -16,7 +16,6 @@ using IF = RALROVO.SharkPLC.IDE.Infrastructure;
 using RM = RALROVO.SharkPLC.IDE.Definitions.RefactorModel;
 using System.Collections.Generic;
 using System.Linq;
-using Bind = RALROVO.ApplicationModel.Infrastructure.Bind;
 using AI = RALROVO.ApplicationModel.Infrastructure;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Behavior

@@ -193,7 +193,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			return CreateFrom((Variable)reference.Element);
 		}
 
-		/// <summary>One port a parameter of the callable: its inputs on the left, its outputs on the right.</summary>
+		/// <summary>
+		/// One port a parameter of the callable: its inputs on the left, its outputs on the right,
+		/// each with its settings (shown, not negated, no default value).
+		/// </summary>
 		private void AddParameterPorts(ICallable callable)
 		{
 			var prototype = callable.Prototype;
@@ -202,6 +205,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 				Ports.Add(FbdPort.Create(this, prototype.Variables[i].GetRef(), PortOrientation.Input, index++));
 			foreach (var i in prototype.Outputs)
 				Ports.Add(FbdPort.Create(this, prototype.Variables[i].GetRef(), PortOrientation.Output, index++));
+			foreach (var port in Ports)
+				port.Setting = new ParameterSetting();
 		}
 
 		#endregion

@@ -99,7 +99,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		public ParameterSetting Setting
 		{
 			get { return m_Setting; }
-			set { DoPropertyChange(ref m_Setting, "Setting", value); }
+			set
+			{
+				DoPropertyChange(ref m_Setting, "Setting", value);
+				if (m_Setting != null)
+					m_Setting.Port = this;
+			}
 		}
 
 		/// <summary>
@@ -155,7 +160,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			clone.m_Variable = m_Variable;
 			clone.m_Orientation = m_Orientation;
 			clone.m_Index = m_Index;
-			clone.m_Setting = m_Setting;
+			clone.Setting = m_Setting != null ? (ParameterSetting)m_Setting.Clone() : null;
 			return clone;
 		}
 

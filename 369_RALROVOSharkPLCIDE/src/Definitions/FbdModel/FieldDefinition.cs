@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		}
 
 		public FieldDefinition(IIdentifier name, LibraryElementReference type, LocalDefinitionKind kind, string initialValue = null,
-			Variable.Modifiers modifiers = Variable.Modifiers.None, Variable.Persistency persistency = Variable.Persistency.None)
+			Variable.Modifiers modifiers = Variable.Modifiers.None, Variable.Persistency persistency = Variable.Persistency.Auto)
 		{
 			m_NameIdentifier = name;
 			Type = type;
@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			NameIdentifier = name != null ? name.AsIdentifier(true) : null;
 			Kind = reader.ReadValueAsAttribute(Ns, "kind", LocalDefinitionKind.Local);
 			Modifiers = reader.ReadValueAsAttribute(Ns, "modifiers", Variable.Modifiers.None);
-			Persistency = reader.ReadValueAsAttribute(Ns, "persistency", Variable.Persistency.None);
+			Persistency = reader.ReadValueAsAttribute(Ns, "persistency", Variable.Persistency.Auto);
 			InitialValue = reader.ReadValueAsElement<string>(Ns, "initialValue", null);
 			Type = reader.ReadObject<LibraryElementReference>(Ns, "type");
 		}

@@ -35,7 +35,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     using static RALROVO.Core.Extensions.ItemPropertyExtensions;
     using static RALROVO.Core.Extensions.RefactorChunkExtensions;
     using static RALROVO.Core.Extensions.SynchronizationContextExtensions;
-    using static RALROVO.Core.Extensions.TreeModelExtensions;
 
     internal static class FbdEditorRefactorTask
     {

@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.BuildEngine.CppBuildModel;
-using RALROVO.SharkPLC.IDE.Commands.Constants;
 using RALROVO.SharkPLC.IDE.Controls;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.BlockDefinitionModel;
@@ -26,7 +25,6 @@ using RALROVO.SharkPLC.IDE.Definitions.RefactorModel;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using RALROVO.SharkPLC.IDE.FbdEditor.View;
 using RALROVO.SharkPLC.IDE.Plugins;
-using RALROVO.SharkPLC.IDE.Properties;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.DocumentEditor;
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
@@ -57,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 	  (node, value) =>
 		node.ProcessEqualFields((fd, _value) => { fd.Persistency = _value; }, value
 		  ? Variable.Persistency.Retain
-		  : Variable.Persistency.None), null);
+		  : Variable.Persistency.Auto), null);
 	/// <summary>
 	/// Name.
 	/// </summary>

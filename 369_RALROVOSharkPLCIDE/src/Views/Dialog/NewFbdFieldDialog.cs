@@ -13,6 +13,7 @@ using System.Linq;
 using RALROVO.Core.Gettext;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.View;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {

@@ -21,9 +21,13 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Modules.Core.Services;
+using RALROVO.ApplicationModel.View;
 
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 {
+  // the debug value cell the variable browser shows too (the Views namespace's ValueView is another class)
+  using ValueView = RALROVO.SharkPLC.IDE.Views.VariableBrowser.ValueView;
+
   /// <summary>
   /// View model for a block port: visibility, tooltips, whether the variable resolves, and the live
   /// debug value.
@@ -41,6 +45,8 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
     #region Properties
 
     public string Name => WrappedItem.GetDisplayName();
+
+    public string AutomationDescription => Name;
 
     public string NameTooltipInfo
     {

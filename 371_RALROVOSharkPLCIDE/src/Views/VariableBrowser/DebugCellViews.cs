@@ -4,6 +4,8 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.ImageParser;
+using RALROVO.SharkPLC.IDE.Views.Utility;
+using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 {
@@ -52,10 +54,14 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     }
 
     /// <summary>
-    /// The variable's value read from the controller.
+    /// The variable's value read from the controller, and whether the controller has it in manual mode or
+    /// in communication error (the flags of its root variable's value node; issue 31, for 369's ports).
     /// </summary>
-    public class ValueView : ViewModelBase
+    public class ValueView : ViewModelBase, IVariableRuntimeInfoView, IDisposable
     {
+        private VariableFlagsModel m_Flags;
+        private IDisposable m_FlagsSubscription;
+
         public Item Controller { get; }
         public VariableModel VariableModel { get; }
 
@@ -63,8 +69,42 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
         {
             VariableModel = variableModel;
             Controller = controller;
+            if (variableModel != null && controller != null)
+                SetFlags(VariableFlagsModel.GetCreate(variableModel.VariableModelParentOrSelf, controller));
         }
 
         public Value Value => RuntimeInfoManager.Current.Get(Controller, VariableModel)?.Value;
+
+        public bool IsInManualMode => m_Flags != null && m_Flags.HasFlag(VariableFlags.ManualMode);
+
+        public bool IsInCommError => m_Flags != null && m_Flags.HasFlag(VariableFlags.CommError);
+
+        public void OnVariableValueNodeChanged(Item controller, VariableModel variableModel, VariableValueNode node)
+        {
+            if (controller != Controller)
+                return;
+            if (node != null && node.Flags != m_Flags)
+                SetFlags(node.Flags);
+            RaisePropertyChanged(nameof(Value));
+        }
+
+        private void SetFlags(VariableFlagsModel flags)
+        {
+            m_FlagsSubscription?.Dispose();
+            m_Flags = flags;
+            m_FlagsSubscription = flags?.AddPropertyChangedHandler(_ =>
+            {
+                RaisePropertyChanged(nameof(IsInManualMode));
+                RaisePropertyChanged(nameof(IsInCommError));
+            }, nameof(VariableFlagsModel.Value));
+            RaisePropertyChanged(nameof(IsInManualMode));
+            RaisePropertyChanged(nameof(IsInCommError));
+        }
+
+        public void Dispose()
+        {
+            m_FlagsSubscription?.Dispose();
+            m_FlagsSubscription = null;
+        }
     }
 }

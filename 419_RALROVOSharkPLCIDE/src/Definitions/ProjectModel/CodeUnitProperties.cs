@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
 
         /// <summary>The object a code unit's document and its editors lock on (one per code unit).</summary>
         [ItemDefinition, Definition(FragmentDefinitions.CODEUNIT)]
-        public static readonly SimplePropertyDefinition<object> LockingObjectProperty =
-            PropertyDefinitions.DefineSimple<object>(nameof(CodeUnitProperties) + ".LockingObject", null, x => new object(), PropertyFlags.Internal);
+        public static readonly SimplePropertyDefinition<LockingObject> LockingObjectProperty =
+            PropertyDefinitions.DefineSimple<LockingObject>(nameof(CodeUnitProperties) + ".LockingObject", null, x => new LockingObject(), PropertyFlags.Internal);
     }
 }

@@ -376,6 +376,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
             base.OnGeneralInput(e);
         }
 
+        // no handle of it changes on its own; nothing reads it
+        public override bool HasChangedHandles => false;
+
         public override void UpdateHandles()
         {
             SetMouseCursor();

@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
     using RALROVO.Diagrams.Graphs.Wpf.NodesBase;
     using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
     using RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior;
-    using FbdEditorProperties = Properties.FbdEditor;
+    using FbdEditorProperties = RALROVO.SharkPLC.IDE.Views.FbdEditor.FbdEditorProperties;
     using System.Windows.Threading;
     using System.Windows.Data;
 

@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
     using RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior;
     using SharkPLC.IDE.Views.SharkEntity;
     using SharkPLC.IDE.Models;
-    using FbdEditorProperties = Properties.FbdEditor;
+    using FbdEditorProperties = RALROVO.SharkPLC.IDE.Views.FbdEditor.FbdEditorProperties;
 
     public class DefaultSelectAction : SelectAction
     {

@@ -73,6 +73,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
                 .Sum(p => p.ActualHeight);
         }
 
+        // no handle of it changes on its own; nothing reads it
+        public override bool HasChangedHandles => false;
+
         public override void UpdateHandles()
         {
             //Chcek if we are connecting ports

@@ -133,6 +133,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
             }
         }
 
+        // no handle of it changes on its own; nothing reads it
+        public override bool HasChangedHandles => false;
+
         public override IEnumerable<HandleBase> GetHandles()
         {
             // Handles appear only when exactly one graphical object is selected. For any other

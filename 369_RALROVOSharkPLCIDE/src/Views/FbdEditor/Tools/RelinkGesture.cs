@@ -166,6 +166,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
             }
         }
 
+        // no handle of it changes on its own; nothing reads it
+        public override bool HasChangedHandles => false;
+
         public override void UpdateHandles()
         {
             this.SetMouseCursor();

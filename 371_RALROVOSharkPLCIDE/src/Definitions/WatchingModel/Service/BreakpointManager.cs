@@ -88,6 +88,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel.Service
             return false;
         }
 
+        // issue 31: removes each of the breakpoints (369's and 337's editors delete a line's breakpoints)
+        public void RemoveRange(IEnumerable<Breakpoint> breakpoints)
+        {
+            foreach (var br in breakpoints)
+                Remove(br);
+        }
+
         public void Clear()
         {
             // Loops until the set stays empty, so breakpoints added while clearing are also
