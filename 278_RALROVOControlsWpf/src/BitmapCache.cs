@@ -39,6 +39,35 @@ namespace RALROVO.Controls.Wpf
 			return GetCreate(new Uri(uri), cachingOption, throwOnException);
 		}
 
+		/// <summary>
+		/// issue 31 (369's note images): as GetCreate, with the load error given back beside the image
+		/// instead of thrown (unless throwOnException).
+		/// </summary>
+		public static BitmapCacheItem GetCreateEx(string uri, BitmapCachingOptions cachingOption, bool throwOnException)
+		{
+			try
+			{
+				return new BitmapCacheItem(GetCreate(uri, cachingOption, true), null);
+			}
+			catch (Exception e) when (!throwOnException)
+			{
+				return new BitmapCacheItem(null, e);
+			}
+		}
+
+		public sealed class BitmapCacheItem
+		{
+			public BitmapCacheItem(BitmapSource bitmapSource, Exception exception)
+			{
+				BitmapSource = bitmapSource;
+				Exception = exception;
+			}
+
+			public BitmapSource BitmapSource { get; }
+
+			public Exception Exception { get; }
+		}
+
 		public static MemoryStream PreloadImageData(FileInfo file)
 		{
 			MemoryStream outStream = null;

@@ -67,7 +67,11 @@ namespace RALROVO.Controls.Wpf
         /// <summary>Decodes the whole image at load (BitmapCacheOption.OnLoad), so the file is not held.</summary>
         OnLoad = 1,
         /// <summary>Images wider than 1920 px are decoded at 1920 px.</summary>
-        DownscaleToFullHD = 2
+        DownscaleToFullHD = 2,
+        // issue 31 (369's note images): an image from an external file that may be moved away is read whole
+        // at load (the file is not held); CacheEvickable names no behaviour here (nothing evicts the cache)
+        SaveExternalFile = OnLoad,
+        CacheEvickable = None
     }
 
     /// <summary>The button a MessageBoxWindow was closed with.</summary>

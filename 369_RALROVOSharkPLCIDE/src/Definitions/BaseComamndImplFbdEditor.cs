@@ -409,7 +409,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     if (CommandContext.Current.Workspace.ContainsKey(key))
                     {
                         var metadata = CommandContext.Current.Workspace[key] as Metadata;
-                        var writableMetadata = MetadataProperties.MetadataWritable.Get(node);
+                        var writableMetadata = node.GetMetadataWritable();
 
                         if (writableMetadata != null)
                             RALROVO.ApplicationModel.Infrastructure.Document.Factory.Current.DeepInto(metadata, writableMetadata);
@@ -564,7 +564,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             }
             else if (node.FieldDef != null)
             {
-                if (CodeUnitProperties.CodeUnitKindProperty.Get(node.CodeUnit) == CodeUnitKind.FunctionBlockInstance)
+                if (CodeUnitProperties.CodeUnitKindProperty.Get(node.CodeUnit) == CodeUnitKind.FunctionBlock)
                 {
                     metadata = node.GetVariableModel().GetMetadata();
                 }
@@ -577,6 +577,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             }
 
             return metadata;
+        }
+
+        /// <summary>
+        /// The node's metadata to write into, found as GetMetadata finds it to read (issue 31: the pasted
+        /// node's metadata).
+        /// </summary>
+        static LibraryModel.Metadata GetMetadataWritable(this FbdNode node)
+        {
+            if (node.VariableRef != null || (node.FieldDef != null && CodeUnitProperties.CodeUnitKindProperty.Get(node.CodeUnit) == CodeUnitKind.FunctionBlock))
+                return node.GetVariableModel()?.GetMetadataWritable();
+            if (node.FieldDef != null)
+            {
+                var projectModuleName = node.CodeUnit.ParentsAndSelf().WhereIsItem("project").First().Get(CompilationProperties.ModuleNameProperty);
+                return LibraryElementReference.Create(node.GetCodeUnitFullNameEscaped() + "." + node.FieldDef.FullNameEscaped, projectModuleName).GetMetadataWritable();
+            }
+            return null;
         }
 
         private static IEnumerable<VariableModel> GetFlatChildren(FbdNode node)

@@ -54,13 +54,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           var cuRef = x.CodeUnit.GetRef();
           // In remote debug with a valid scope only that controller gets the breakpoint; otherwise
           // every controller in the global lookup gets one.
-          if (IsCurrent(EditingModes.RemoteDebug) && scope.GetIsValid())
-            Service.BreakpointManager.Current.GetCreate(scope.ControllerRef, cuRef, line);
+          if (EditingModes.RemoteDebug.IsCurrent() && scope.GetIsValid())
+            WatchingModel.Service.BreakpointManager.Current.GetCreate(scope.ControllerRef, cuRef, line);
           else
           {
             // Entries that are not Item are skipped by OfType.
             foreach (var item in ((WFC)GlobalContext.LookupManager.GlobalLookup["controllers"]).OfType<Item>())
-              Service.BreakpointManager.Current.GetCreate(item.GetRef(), cuRef, line);
+              WatchingModel.Service.BreakpointManager.Current.GetCreate(item.GetRef(), cuRef, line);
           }
         }
       }),
@@ -88,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           // Removes every current breakpoint on that line, whatever its controller, and the array
           // is copied before removal.
           var breakpoints = x.Graph.GetCurrentBreakpoints().Where(b => b.Line == line).ToArray();
-          Service.BreakpointManager.Current.RemoveRange(breakpoints);
+          WatchingModel.Service.BreakpointManager.Current.RemoveRange(breakpoints);
         }
       }),
       (WF)((x,element) => x != null && x.GetIsCall())

@@ -288,7 +288,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                // With a kind argument, the dialog offers Basic and Output fields plus fields of
                // that kind; without one, only Local fields.
-               predicate = def => def.Kind == LocalDefinitionKind.Basic || def.Kind == LocalDefinitionKind.Output || def.Kind == (LocalDefinitionKind)arg;
+               predicate = def => def.Kind == LocalDefinitionKind.Local || def.Kind == LocalDefinitionKind.Output || def.Kind == (LocalDefinitionKind)arg;
             }
             else
             {
@@ -493,7 +493,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
       /// Yields only recent locals still declared by a non-call node of the graph, and returns the
       /// graph's current definition rather than the stored copy.
       /// </summary>
-      public static IEnumerable<FieldDefinition> GetRecentlyAddedLocals(FbdGraph graph)
+      public static IEnumerable<FieldDefinition> GetRecentlyAddedLocals(this FbdGraph graph)
       {
          var locals = m_RecentlyAddedLocalsProperty.Get(graph);
          if (locals == null || locals.Length == 0)
@@ -794,7 +794,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                if (targets.Count() == 0)
                   ReplaceCommandContract.DenyOperation();
 
-               if (targets.All(t => t.Graph == targets.FirstOrDefault()))
+               if (targets.All(t => (object)t.Graph == targets.FirstOrDefault()))
                   ReplaceCommandContract.DenyOperation();
             },
 

@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 _trace.Discard();
             else
             {
-                trace.Set(FbdModelProperties.AssociatedNode, node.AsWeakKey());
+                trace.Set(FbdModelProperties.AssociatedNode, DefferedExtensions.AsWeakKey(node));
                 // Both flags are set so that the block is marked as having an error.
                 node.Set(FbdModelProperties.ErrorSignaled, true);
                 node.Set(FbdModelProperties.HasError, true);

@@ -218,6 +218,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// <summary>The code unit of the project whose symbols hold the element.</summary>
         public static ItemReference GetCodeUnitFor(ItemReference project, DeferredReference element) => element?.GetCodeUnitFor(project);
 
+        /// <summary>
+        /// issue 31 (369's project rename): the code unit of the project declaring the called element, whose
+        /// reference still names the project's module by its old name (the rename already applied).
+        /// </summary>
+        public static ItemReference GetCodeUnitForReferenceAndOldProjectName(ItemReference project, DeferredReference element, string oldName)
+        {
+            if (project?.Element == null || element == null || (element.GetModuleName() is string module && module.Length > 0 && module != oldName))
+                return null;
+            var fullName = element.GetFullNameEscaped();
+            return project.Element.Descendants().WhereIsItem("codeunit").OfType<Item>()
+                .FirstOrDefault(cu => CodeUnitProperties.DeclarationFullNameEscapedProperty.Get(cu) == fullName)?.GetRef();
+        }
+
         /// <summary>Reports a refactoring message (the chunk's id in the source) to the results console.</summary>
         public static void EmitTrace(RefactorChunk chunk, string format, params object[] args)
         {

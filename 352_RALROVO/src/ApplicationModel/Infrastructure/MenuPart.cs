@@ -242,6 +242,17 @@ namespace RALROVO.ApplicationModel.Infrastructure
             return Define( path, null, name, string.Empty, null, false, false, null, command, null, visibilityPredicates );
         }
 
+        /// <summary>
+        /// issue 31: a command entry as the FBD editor (369) names it: the command it supports, its label, the
+        /// parameter it hands the command (meta), its icon, and an identifier (kept in the part's metadata as
+        /// "identifier"; nothing reads it).
+        /// </summary>
+        public static MenuPartDefinition Define( MenuPath path, RoutedCommand supportedCommand, string label, MenuEnumerablePredicate[] predicates, object meta = null, string imageName = null, string identifier = null )
+        {
+            var definition = Define( path, meta, supportedCommand, label, string.Empty, imageName, System.Reflection.Assembly.GetCallingAssembly().FullName, false, false, predicates );
+            return identifier == null ? definition : definition.WithMetadata( new Dictionary<string, object> { ["identifier"] = identifier } );
+        }
+
         public static MenuPartDefinition Define( Func<MenuPartDefinition[]> generator, params MenuEnumerablePredicate[] visibilityPredicates )
         {
             // Generator definitions have no path; ToString reports them as DYNAMIC.

@@ -61,6 +61,12 @@ namespace RALROVO.Core.Utility
             return new DelegateComparer<T>(equals, getHashCode);
         }
 
+        /// <summary>issue 31 (369's code generator): T taken from a sequence of it (an anonymous type).</summary>
+        public static IEqualityComparer<T> Create<T>(IEnumerable<T> sample, Func<T, T, bool> equals, Func<T, int> getHashCode)
+        {
+            return Create(equals, getHashCode);
+        }
+
         private sealed class DelegateComparer<T> : IEqualityComparer<T>
         {
             private readonly Func<T, T, bool> m_Equals;

@@ -32,6 +32,20 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>
+        /// issue 31 (369's note images, moved to and back from the recycle bin): moves the file to the target
+        /// (replacing it when overwrite is set), retrying while either is held.
+        /// </summary>
+        public static FileAccessResult MoveFile(this FileInfo source, FileInfo target, bool overwrite, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        {
+            return Retry(() =>
+            {
+                if (overwrite && File.Exists(target.FullName))
+                    File.Delete(target.FullName);
+                source.MoveTo(target.FullName);
+            }, errorMessage, onFinalFailureAction);
+        }
+
+        /// <summary>
         /// Writes the listed files into a new zip archive at zipFile (issue 17: 419's solution
         /// archive), each under its PathInZip; the archive is opened with PerformActionSafe's retries.
         /// </summary>

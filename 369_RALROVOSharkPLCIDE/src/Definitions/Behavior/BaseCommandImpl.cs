@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
             Text = x.VariableRef.Element.NameIdentifier.Value,
             MatchCase = true,
             WholeWord = true,
-            Scope = GlobalSearchInfo.ScopeType.ActiveItem,
+            Scope = GlobalSearchInfo.ScopeType.CurrentProject,
             RegularExpression = string.Empty
           });
         else if (x.NameIdentifier != null && !x.NameIdentifier.Equals(CanonicalIdentifier.Empty))
@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
             Text = x.NameIdentifier.Value,
             MatchCase = true,
             WholeWord = true,
-            Scope = GlobalSearchInfo.ScopeType.ActiveItem,
+            Scope = GlobalSearchInfo.ScopeType.CurrentProject,
             RegularExpression = string.Empty
           });
       }, (x, element) =>

@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
           if (target != null)
           {
             // Falls back to the node itself when the called unit has no document.
-            object document = target.GetDocument() ?? x;
+            object document = (object)target.GetDocument() ?? x;
             var editor = GlobalContext.LookupManager.GlobalLookup["editor"].ToArray().OfType<global::RALROVO.ApplicationModel.Infrastructure.Editor>().Where(
               (candidate) => candidate.Document == document && candidate.ViewKey == "editor"
               ).FirstOrDefault();

@@ -251,6 +251,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			Version = Version + 1;
 		}
 
+		/// <summary>
+		/// Raises the version by step (at least one), so the next build takes the diagram again; unless
+		/// markChanged, a diagram that was saved stays saved (its references were rebound, its content
+		/// the same).
+		/// </summary>
+		public void IncrementVersion(int step, bool markChanged)
+		{
+			var wasSaved = !HasChange;
+			Version = Version + Math.Max(step, 1);
+			if (wasSaved && !markChanged)
+				SavedVersion = Version;
+		}
+
 		/// <summary>Reads the diagram saved by StoreTo in place of the present one.</summary>
 		void IPersistentDocument.LoadFrom(Stream documentData)
 		{
@@ -270,7 +283,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 
 		/// <summary>
 		/// The saved form of a graph: the code unit's kind as the "codeKind" attribute, then the
-		/// nodes (each with its ports), the links (joining those ports by reference) and the notes.
+		/// nodes (each with its ports), the links (joining those ports by reference), the notes and
+		/// the graph's own saved properties (its bounds...).
 		/// </summary>
 		public sealed class Content : IRalrovoSerializable
 		{
@@ -298,6 +312,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 				writer.WriteListOfObjects(Namespace, "nodes", m_Graph.Nodes);
 				writer.WriteListOfObjects(Namespace, "links", m_Graph.Links);
 				writer.WriteListOfObjects(Namespace, "notes", m_Graph.Notes);
+				PropertySerializer.WriteProperties(writer, m_Graph);
 			}
 
 			public void ReadFrom(IReader reader)
@@ -308,6 +323,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 					m_Graph.Links.Add(link);
 				foreach (var note in reader.ReadListOfObjects<FbdNote>(Namespace, "notes"))
 					m_Graph.Notes.Add(note);
+				PropertySerializer.ReadProperties(reader, m_Graph);
 			}
 		}
 

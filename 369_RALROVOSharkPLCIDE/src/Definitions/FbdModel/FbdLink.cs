@@ -76,7 +76,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		/// Only code in this assembly may attach the link to a graph, so Graph stays null for a
 		/// link that was just built, loaded or cloned.
 		/// </summary>
-		public ILogicalGraphModel Graph { get; internal set; }
+		public FbdGraph Graph { get; internal set; }
 
 		#endregion
 

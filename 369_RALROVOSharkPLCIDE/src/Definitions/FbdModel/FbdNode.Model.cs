@@ -123,18 +123,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		}
 
 		/// <summary>The graph holding the node (set when the graph takes it).</summary>
-		public ILogicalGraphModel Graph { get; internal set; }
+		public FbdGraph Graph { get; internal set; }
 
 		/// <summary>The code unit the node's graph belongs to.</summary>
 		public Item CodeUnit
 		{
-			get { return Graph is FbdGraph ? ((FbdGraph)Graph).Parent : null; }
+			get { return Graph != null ? Graph.Parent : null; }
 		}
 
 		/// <summary>The project the node's graph belongs to.</summary>
 		public Item Project
 		{
-			get { return Graph is FbdGraph ? ((FbdGraph)Graph).ParentProject : null; }
+			get { return Graph != null ? Graph.ParentProject : null; }
 		}
 
 		public string AutomationDescription

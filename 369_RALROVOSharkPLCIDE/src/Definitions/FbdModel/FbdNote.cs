@@ -16,16 +16,16 @@ using RALROVO.Core.Text;
 using RALROVO.Core.Utility;
 using RALROVO.Diagrams.Graphs;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor;
-using BitmapCache = System.Windows.Media.BitmapCache;
+using BitmapCache = RALROVO.Controls.Wpf.BitmapCache;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel {
     [SerializationGuidAttribute("69ae1f77-ac92-4da6-8aa9-a911d60e00d2")]
     public class FbdNote : PropertyChangedNotifierBase, IRalrovoSerializable, IExposedChangedNotificationMethod, IDisposable {
-        private ILogicalGraphModel m_Graph;
+        private FbdGraph m_Graph;
         /// <summary>
         ///     Get or Set the owning graph.
         /// </summary>
-        public ILogicalGraphModel Graph {
+        public FbdGraph Graph {
             get { return m_Graph; }
             internal set { DoPropertyChange(ref m_Graph, "Graph", value); }
         }

@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 	/// A port of an FBD node (issue 18: this file came as an empty namespace; written from its
 	/// callers in 369, 312, 262 and 340): the argument it stands for (Variable: a parameter of the
 	/// called block, the node's own field, an expression such as the return value), its side
-	/// (Orientation), its position among the node's ports (Index) and its settings. Saved inside
+	/// (Orientation), its position among the node's ports (LayoutOrder) and its settings. Saved inside
 	/// its node; the links of the graph refer to it.
 	/// </summary>
 	[Undo]
@@ -37,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		private FbdNode m_Node;
 		private DeferredReference m_Variable;
 		private PortOrientation m_Orientation;
-		private int m_Index;
+		private int m_LayoutOrder;
 		private ParameterSetting m_Setting;
 
 		public FbdPort()
@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		/// <summary>A port of the node for the argument, on the given side, at the given position.</summary>
 		public static FbdPort Create(FbdNode node, DeferredReference variable, PortOrientation orientation, int index)
 		{
-			return new FbdPort { m_Node = node, m_Variable = variable, m_Orientation = orientation, m_Index = index };
+			return new FbdPort { m_Node = node, m_Variable = variable, m_Orientation = orientation, m_LayoutOrder = index };
 		}
 
 		public FbdNode Node
@@ -86,12 +86,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			get { return Orientation == PortOrientation.Output; }
 		}
 
-		/// <summary>The port's position among its node's ports.</summary>
+		/// <summary>The port's position among its node's ports on its side.</summary>
 		[Undo]
-		public int Index
+		public int LayoutOrder
 		{
-			get { return m_Index; }
-			set { DoPropertyChange(ref m_Index, "Index", value); }
+			get { return m_LayoutOrder; }
+			set { DoPropertyChange(ref m_LayoutOrder, "LayoutOrder", value); }
 		}
 
 		/// <summary>Its settings (visible, negated, default value...); null when it has none.</summary>
@@ -131,7 +131,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		void IRalrovoSerializable.WriteTo(IWriter writer)
 		{
 			writer.WriteValueAsAttribute(Ns, "orientation", Orientation);
-			writer.WriteValueAsAttribute(Ns, "index", Index);
+			writer.WriteValueAsAttribute(Ns, "layoutOrder", LayoutOrder);
 			writer.WriteAbstractObject(Ns, "variable", Variable);
 			writer.WriteObject(Ns, "setting", Setting);
 			PropertySerializer.WriteProperties(writer, this);
@@ -140,7 +140,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		void IRalrovoSerializable.ReadFrom(IReader reader)
 		{
 			Orientation = reader.ReadValueAsAttribute(Ns, "orientation", PortOrientation.Input);
-			Index = reader.ReadValueAsAttribute(Ns, "index", 0);
+			LayoutOrder = reader.ReadValueAsAttribute(Ns, "layoutOrder", 0);
 			Variable = (DeferredReference)reader.ReadAbstractObject(Ns, "variable");
 			Setting = reader.ReadObject<ParameterSetting>(Ns, "setting");
 			PropertySerializer.ReadProperties(reader, this);
@@ -159,7 +159,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			CloningContext.Current.AddOriginal2CopyMapping(this, clone);
 			clone.m_Variable = m_Variable;
 			clone.m_Orientation = m_Orientation;
-			clone.m_Index = m_Index;
+			clone.m_LayoutOrder = m_LayoutOrder;
 			clone.Setting = m_Setting != null ? (ParameterSetting)m_Setting.Clone() : null;
 			return clone;
 		}

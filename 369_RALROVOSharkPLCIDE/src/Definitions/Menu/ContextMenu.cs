@@ -99,7 +99,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                                  FbdEditorMenuPaths.CM_AddLibraryBoxFolder,
                                  GT._("Add Library Box"),
                                  String.Empty, null, true, false
-                                 , predicates: new[] { FbdEditorMenuPredicates.Predicate & !FbdEditorMenuPredicates.PredicateLadder });
+                                 , visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & !FbdEditorMenuPredicates.PredicateLadder });
 
         [Menu(MenuType = MenuType.Context)]
         private static readonly MenuPartDefinition m_Context_AddBoxMenuItem = MenuPart.Define(MenuPath.Create(FbdEditorMenuPaths.CM_AddLibraryBoxFolder, new[] { "0Add" }),
@@ -112,7 +112,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                         FbdEditorMenuPaths.CM_AddRecentBoxFolder,
                                   GT._("Add Recently Added"),
                                   String.Empty, null, true, true
-                                  , predicates: new[] { FbdEditorMenuPredicates.Predicate & !FbdEditorMenuPredicates.PredicateLadder });
+                                  , visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & !FbdEditorMenuPredicates.PredicateLadder });
         #endregion
 
         #region AddVariable
@@ -128,7 +128,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                                  BaseMenuPaths.CM_Specific_GlobalVariables,
                                  GT._("Global Variables"),
                                  String.Empty, null, true, false
-                                 , predicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
+                                 , visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
 
         [Menu(MenuType = MenuType.Context)]
         private static readonly MenuPartDefinition m_Context_AddVariableMenuItem = MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific_GlobalVariables, new[] { "0 Insert Existing Variable" }),
@@ -151,7 +151,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                                   FbdEditorMenuPaths.CM_AddRecentVarFolder,
                                   GT._("Add Recently Added"),
                                   String.Empty, null, true, true
-                                  , predicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
+                                  , visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
         #endregion
 
 
@@ -162,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                          BaseMenuPaths.CM_Specific_Variables,
                          GT._("Variables"),
                         String.Empty, null, true, false
-                        , predicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
+                        , visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
         /// <summary>
         /// Folder flags differ from the "Variables" folder above: the last flag is true here, as it
         /// is for the other dynamic or sub folders.
@@ -172,7 +172,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                                 FbdEditorMenuPaths.CM_AddNewFolder,
                                 GT._("New Stuff"),
                                 String.Empty, null, true, true
-                                , predicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
+                                , visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
 
         [Menu(MenuType = MenuType.Context)]
         private static readonly MenuPartDefinition m_Context_AddItemInputMenuItem = MenuPart.Define(
@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                                  FbdEditorMenuPaths.CM_AddExistingFolder,
                                  GT._("Add Existing Stuff"),
                                  String.Empty, null, true, true
-                                 , predicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
+                                 , visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
 
         /// <summary>
         /// Builds the recent-locals entries each time the menu opens, from the single FbdGraph in
@@ -270,7 +270,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                                                                              }).WithMetadata(CreateMenuContentMetadata(def));
                                       }).ToArray();
                                   },
-                                  predicates: new[] { FbdEditorMenuPredicates.Predicate }
+                                  visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate }
                                   );
 
         #endregion
@@ -289,12 +289,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                                  // Escaped full name plus module keeps the path key unique for
                                  // boxes with the same name in different modules.
                                  return MenuPart.Define(MenuPath.Create(FbdEditorMenuPaths.CM_AddRecentBoxFolder, new[] { callable.FullNameEscaped + callable.ModuleName }),
-                                                        meta: Tuple.Create<FieldDefinition, LibraryElementReference>(null, callable),
-                                                        supportedCommand: BaseCommands.AddItem,
-                                                        label: GetMenuLabel(callable)
+                                                        parameter: Tuple.Create<FieldDefinition, LibraryElementReference>(null, callable),
+                                                        command: BaseCommands.AddItem,
+                                                        name: GetMenuLabel(callable)
                                                         ).WithMetadata(CreateMenuContentMetadata(callable));
                              }).ToArray();
-                         }, predicates: new[] { FbdEditorMenuPredicates.Predicate & !FbdEditorMenuPredicates.PredicateLadder });
+                         }, visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & !FbdEditorMenuPredicates.PredicateLadder });
         /// <summary>
         /// Recent global variables pass the reference itself as meta, unlike boxes, which wrap it
         /// in a tuple.
@@ -306,12 +306,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                              return RecentlyAddedVariables.Where(variable => variable.IsResolved).Select(variable =>
                              {
                                  return MenuPart.Define(MenuPath.Create(FbdEditorMenuPaths.CM_AddRecentVarFolder, new[] { variable.FullNameEscaped + variable.ModuleName }),
-                                                        meta: variable,
-                                                        supportedCommand: BaseCommands.AddItem,
-                                                        label: GetMenuLabel(variable)
+                                                        parameter: variable,
+                                                        command: BaseCommands.AddItem,
+                                                        name: GetMenuLabel(variable)
                                                         ).WithMetadata(CreateMenuContentMetadata(variable));
                              }).ToArray();
-                         }, predicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
+                         }, visibilityPredicates: new[] { FbdEditorMenuPredicates.Predicate & FbdEditorMenuPredicates.PredicateLadder });
         #endregion
 
         #region AddComment

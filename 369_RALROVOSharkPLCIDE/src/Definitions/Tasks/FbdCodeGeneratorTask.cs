@@ -26,6 +26,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
+using IdentifierExtensions = RALROVO.Core.Extensions.IdentifierExtensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
@@ -158,14 +159,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
       var fbdName = graph.GetCodeUnitFullNameAsIdentifier();
       // Broken or Unsupported called nodes are warned about only when this FBD itself is Stable,
       // Experimental or Obsolete. A null or other status skips the check.
-      var status = LibraryElementReference.Create(fbdName as ICompoundIdentifier).GetStatus();
+      var status = LibraryElementReference.Create(fbdName as ICompoundIdentifier, string.Empty).GetStatus();
 
       if (status != null)
       {
         switch (status.Value)
         {
-          case LibraryElementStatus.Stable:
-          case LibraryElementStatus.Experimental:
+          case LibraryElementStatus.Release:
+          case LibraryElementStatus.Test:
           case LibraryElementStatus.Obsolete:
             foreach (var unsupportedType in graph.Nodes.Where(n => n.Call != null && (n.Call.GetStatus() == LibraryElementStatus.Broken ||
                                                                                       n.Call.GetStatus() == LibraryElementStatus.Unsupported)).ToArray())
@@ -359,7 +360,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                               {
                                                 if (!typeInferenceInfo.TryGetValue(Tuple.Create(port.Node, genericType), out type))
                                                 {
-                                                  type = genericType.GetGenericRepresentants()[0];
+                                                  type = BackendHelpers.GetGenericRepresentants(genericType)[0];
                                                 }
                                               }
 
@@ -530,7 +531,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
       // FBD functions need an explicit retval node, because its type becomes the "rettype" of the
       // generated function. Generation continues after this error.
-      if (ItemPropertyExtensions.Get<CodeUnitKind>(graph.Parent, CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.FUN)
+      if (ItemPropertyExtensions.Get<CodeUnitKind>(graph.Parent, CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.Function)
       {
         if (graph.Nodes.FirstOrDefault(n => n.GetIsRetVal()) == null)
         {
@@ -675,11 +676,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                                                                                                                                                       isOutputs = kind == LocalDefinitionKind.Output,
                                                                                                                                                                       hasKeepAttribute = false,
                                                                                                                                                                       hasPersistentAttribute =
-                                                                                                                                                                        persistency == Variable.Persistency.Persistent,
+                                                                                                                                                                        persistency == Variable.Persistency.Retain,
                                                                                                                                                                       declarations = distinctNodes.Select(
                                                                                                                                                                                                                 decl => new
                                                                                                                                                                                                                         {
-                                                                                                                                                                                                                          node = persistency != Variable.Persistency.Persistent
+                                                                                                                                                                                                                          node = persistency != Variable.Persistency.Retain
                                                                                                                                                                                                                                   ? decl.Item1
                                                                                                                                                                                                                                   : null,
                                                                                                                                                                                                                           // needed to differentiate attribute variables
@@ -698,14 +699,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
       // Non-persistent sections come first, then persistent ones, each grouped by definition kind.
       // Public port sections follow.
-      foreach (var kindGroup in localDeclarations.Where(x => x.Item1.FieldDef.Persistency != Variable.Persistency.Persistent).GroupBy(x => x.Item1.FieldDef.Kind))
+      foreach (var kindGroup in localDeclarations.Where(x => x.Item1.FieldDef.Persistency != Variable.Persistency.Retain).GroupBy(x => x.Item1.FieldDef.Kind))
       {
-        declarationsLst.Add(sectionCreator(kindGroup.Key, Variable.Persistency.NonPersistent, kindGroup, false));
+        declarationsLst.Add(sectionCreator(kindGroup.Key, Variable.Persistency.Auto, kindGroup, false));
       }
 
-      foreach (var kindGroup in localDeclarations.Where(x => x.Item1.FieldDef.Persistency == Variable.Persistency.Persistent).GroupBy(x => x.Item1.FieldDef.Kind))
+      foreach (var kindGroup in localDeclarations.Where(x => x.Item1.FieldDef.Persistency == Variable.Persistency.Retain).GroupBy(x => x.Item1.FieldDef.Kind))
       {
-        declarationsLst.Add(sectionCreator(kindGroup.Key, Variable.Persistency.Persistent, kindGroup, false));
+        declarationsLst.Add(sectionCreator(kindGroup.Key, Variable.Persistency.Retain, kindGroup, false));
       }
 
       var publicPorts = graph.Ports.Where(p => p.Node.IsCall && p.GetIsVisible() && !p.GetIsDynamicInput() && !p.GetIsDynamicOutput() &&
@@ -721,15 +722,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                                                                                                                                 }
                                                                                                                                               };
 
-      var outputs = publicPorts.Where(p => ((Variable)p.Variable.Element).VarPersistency != Variable.Persistency.Persistent)
+      var outputs = publicPorts.Where(p => ((Variable)p.Variable.Element).VarPersistency != Variable.Persistency.Retain)
                                .GroupBy(p => p.Orientation);
 
-      sectionPublicCreator(outputs, Variable.Persistency.NonPersistent);
+      sectionPublicCreator(outputs, Variable.Persistency.Auto);
 
-      var persistedOutputs = publicPorts.Where(p => ((Variable)p.Variable.Element).VarPersistency == Variable.Persistency.Persistent)
+      var persistedOutputs = publicPorts.Where(p => ((Variable)p.Variable.Element).VarPersistency == Variable.Persistency.Retain)
                                         .GroupBy(p => p.Orientation);
 
-      sectionPublicCreator(persistedOutputs, Variable.Persistency.Persistent);
+      sectionPublicCreator(persistedOutputs, Variable.Persistency.Retain);
 
       var declarations = declarationsLst.AsEnumerable();
 
@@ -781,13 +782,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
       switch (codeUnitKind)
       {
-        case CodeUnitKind.FUN:
+        case CodeUnitKind.Function:
           pouKind = "function";
           break;
-        case CodeUnitKind.FB:
+        case CodeUnitKind.FunctionBlock:
           pouKind = "function_block";
           break;
-        case CodeUnitKind.PRO:
+        case CodeUnitKind.Program:
           pouKind = "program";
           break;
       }
@@ -796,7 +797,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
       string name = compilationUnitDescription.codeunit.GetName().AsIdentifier(true).OptEscapedValue;
 
-      global::Antlr4.StringTemplate.Template template_fbdMain = FbdTemplates.TransformationTemplate;
+      ST4::Antlr4.StringTemplate.Template template_fbdMain = FbdTemplates.TransformationTemplate;
 
       template_fbdMain.Add("isfun", pouKind == "function");
       template_fbdMain.Add("poukind", pouKind);
@@ -815,7 +816,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
       // Set even when checks failed, so PreGenerate can always write the generated file.
       compilationUnitDescription.compunit = new CompilationUnit(compilationUnitDescription.codeunitname,
                                                                 template_fbdMain.Render(),
-                                                                compilationUnitDescription.codeunit.AsWeakKey());
+                                                                DefferedExtensions.AsWeakKey(compilationUnitDescription.codeunit));
 
       var commentsToNodes = graph.Nodes.ToDictionary(n => n.GetId().ToString());
 
@@ -855,7 +856,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
       // Stored as two parallel arrays: ascending line numbers and the node for each line, held as
       // weak keys.
-      FbdModelProperties.CodeExtent2NodeMap.Set(graph, new Tuple<int[], WeakReferenceKey<FbdNode>[]>(codeExtent2NodeMap.Keys.ToArray(), codeExtent2NodeMap.Values.Select(v => v.AsWeakKey()).ToArray()));
+      FbdModelProperties.CodeExtent2NodeMap.Set(graph, new Tuple<int[], WeakReferenceKey<FbdNode>[]>(codeExtent2NodeMap.Keys.ToArray(), codeExtent2NodeMap.Values.Select(v => DefferedExtensions.AsWeakKey(v)).ToArray()));
 
       // Set last so that pass 2 runs only for units that deferred in pass 1.
       compilationUnitDescription.Need2ndPass = isCANodeDependable;
@@ -1220,7 +1221,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
       if (node != null)
       {
-        traceEntry.Set(FbdModelProperties.AssociatedNode, node.AsWeakKey());
+        traceEntry.Set(FbdModelProperties.AssociatedNode, DefferedExtensions.AsWeakKey(node));
       }
 
       return traceEntry;

@@ -186,7 +186,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // All FBD graphs in the solution are collected once and shared by the public-port and
             // variable reflection steps.
-            graphs = LookupManager.GlobalLookup["solution_items"].WhereIsItem("codeunit").OfType<Item>().Select((x) =>
+            graphs = GlobalContext.LookupManager.GlobalLookup["solution_items"].WhereIsItem("codeunit").OfType<Item>().Select((x) =>
             {
                 return x.GetDocument() as FbdGraph;
             }).Where(x => x != null).ToArray();
@@ -222,7 +222,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             if (rootchunk is CodeUnitRefactorChunk cucroot &&
                 !string.IsNullOrEmpty(cucroot.FullName))
             {
-                var solutionCodeUnits = LookupManager.GlobalLookup["solution_items"].WhereIsItem("codeunit").OfType<Item>().ToArray();
+                var solutionCodeUnits = GlobalContext.LookupManager.GlobalLookup["solution_items"].WhereIsItem("codeunit").OfType<Item>().ToArray();
                 if (solutionCodeUnits != null && solutionCodeUnits.Length != 0)
                 {
                     var changedCodeUnits = new HashSet<Item>();
@@ -397,7 +397,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 string newModuleName = CompilationProperties.ModuleNameProperty.Get(prc.Refactored.Element);
                 // Update all modulenames in AutomationComponents
-                foreach (Item project in LookupManager.GlobalLookup["codeproj"]
+                foreach (Item project in GlobalContext.LookupManager.GlobalLookup["codeproj"]
                     .Where(x => !x.GetName().AsIdentifier().Equals(newModuleName.AsIdentifier()))
                     .Where(x => CompilationProperties.ModuleReferencesProperty.Get(x).Contains(new ModuleReference() { ModuleRef = projectNameOLD }))
                     .OfType<Item>().ToArray()) // there must be activity that will enumerate array before it gets chaged

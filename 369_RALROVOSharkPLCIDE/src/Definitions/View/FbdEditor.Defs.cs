@@ -2,6 +2,7 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
+using RALROVO.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -109,9 +110,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             return enumerator; // If the cached result is still available
                         }
 
-                        // The subscription is passed by ref so GetProperties can store the new
+                        // The subscription is an out argument, so GetProperties stores the new
                         // one, and OnInvalidated runs when it fires. This runs under the lock.
-                        enumerator = VariablePropertyManager.Current.GetProperties(prime, "RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", OnInvalidated, ref m_InvalidatedSubscription);
+                        enumerator = VariablePropertyManager.Current.GetProperties(prime, "RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", OnInvalidated, out m_InvalidatedSubscription);
 
                         if (enumerator != null)
                         {

@@ -106,7 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
           // scope changes. Reset is used so the row is recreated rather than just re-read.
           return new SimplePropertyGridRules<T>()
           {
-            SensitivityRefreshAction = SensitivityRefreshAction.Reset,
+            SensitivityRefreshAction = SensitivityRefreshAction.RefreshVisual,
             Sensitivity = (x, action) =>
             {
               IDisposable referencesSubscription = ApplicationEvents.ReferencesManagerUpdatedEvent.Subscribe(
@@ -185,7 +185,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         }
 
                     },
-                    SensitivityRefreshAction = SensitivityRefreshAction.Value,
+                    SensitivityRefreshAction = SensitivityRefreshAction.RefreshValue,
                     Sensitivity = (x, action) =>
                     {
                         return ApplicationEvents.ReferencesManagerUpdatedEvent.Subscribe(

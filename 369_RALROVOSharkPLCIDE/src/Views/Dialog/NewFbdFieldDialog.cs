@@ -187,7 +187,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                                          Kind.Value,
                                          InitialValue,
                                          Variable.Modifiers.None,
-                                         Retain ? Variable.Persistency.Retain : Variable.Persistency.None);
+                                         Retain ? Variable.Persistency.Retain : Variable.Persistency.Auto);
             HasResult = true;
 
             // Store the name and type only after a complete result, so half-filled input is not

@@ -43,7 +43,7 @@ using RALROVO.SharkPLC.IDE.Solution.Events;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor.Actions;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools;
 using Microsoft.Practices.Composite.Presentation.Events;
-using BitmapCache = System.Windows.Media.BitmapCache;
+using BitmapCache = RALROVO.Controls.Wpf.BitmapCache;
 
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 {
@@ -353,11 +353,11 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 				RefreshToolMode();
 			}, ThreadOption.PublisherThread);
 			m_RuntimeValuesAddedSubscription = CodeModelEvents.RuntimeInfoManagerValuesAddedEvent.Subscribe(OnRuntimeValuesAdded, ThreadOption.UIThread);
-			m_LockingObjectSubscription = m_LockingObject.AddPropertyChangedHandler(delegate
+			m_LockingObjectSubscription = m_LockingObject.AddPropertyChangedHandler(_ =>
 			{
 				RaisePropertyChanged("IsLocked");
 			}, "IsLocked");
-			m_DebugScopeChangedSubscription = doc.AddPropertyChangedHandler(delegate
+			m_DebugScopeChangedSubscription = doc.AddPropertyChangedHandler(_ =>
 			{
 				RefreshAfterModeChanged();
 				RefreshCurrentDebugState();
@@ -366,7 +366,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 			{
 				RefreshBreakpoints();
 			});
-			m_ParentSubscription = ((INotifyPropertyChanged)base.WrappedItem.Parent).AddPropertyChangedHandler(delegate
+			m_ParentSubscription = ((INotifyPropertyChanged)base.WrappedItem.Parent).AddPropertyChangedHandler(_ =>
 			{
 				RaisePropertyChanged("Name");
 			}, "Name");

@@ -30,7 +30,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 
         public string ExpressionType => m_ExpressionType;
 
-        public DeferredReference Reference => m_Reference;
+        // issue 31: 369's project rename moves an expression's element to the project's new module
+        public DeferredReference Reference
+        {
+            get => m_Reference;
+            set
+            {
+                m_Reference = value;
+                Element = value?.Element;
+            }
+        }
 
         public override bool IsResolved => m_Reference == null || m_Reference.IsResolved;
 

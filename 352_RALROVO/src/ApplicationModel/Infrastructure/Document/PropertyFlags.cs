@@ -176,6 +176,20 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // with the user settings); its other names (NoUidChange, WideColumn…) have no bit left and nothing reads them
         Available = CategoryNormal,
         Changeable = Serializable,
+        // issue 31 (369): the FBD editor's names. Graphical data kept with the document, saved-always ones and the
+        // copy/paste tags (copied as a reference) are saved and copied bits; the generator's results, values never
+        // read back from the document and the editor's recent lists are kept in memory only (the internal category:
+        // neither saved nor copied); the others name no bit that any code reads: declared empty, granting nothing
+        GraphicalServerSideData = Serializable,
+        SaveAlways = Serializable,
+        ExplicitlyCopiedAsReference = Copyable,
+        NotSaved = CategoryInternal,
+        CanNotBeReadFromDocument = CategoryInternal,
+        Loading = CategoryInternal,
+        AffectsParentArrangement = Empty,
+        ApplyToLinks = Empty,
+        Invalidate = Empty,
+        Scalar = Empty,
         // issue 27 (371): the debug engine's runtime values (channel, state, alarms, stamps, port-monitor settings)
         // are not saved: the local category; its NonRuntime, RuntimeReadOnly and Parcel name no bit that any code
         // reads (no bit is left): declared empty, granting nothing

@@ -23,11 +23,12 @@ using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 using RALROVO.Diagrams.Graphs;
 using RALROVO.Diagrams.Graphs.Wpf;
 using RALROVO.ApplicationModel.Infrastructure.Document.Commands;
+using NodesBase = RALROVO.Diagrams.Graphs.Wpf.NodesBase;
 
 
 namespace RALROVO.Core.Extensions
 {
-	public static class FbdHelperExtensions
+	public static partial class FbdHelperExtensions
 	{
 		internal static readonly IIdentifier m_EnIdentifier = "en".AsIdentifier();
 		internal static readonly IIdentifier m_EnoIdentifier = "eno".AsIdentifier();
@@ -418,7 +419,7 @@ namespace RALROVO.Core.Extensions
 			// True only for a local field in a function whose name matches the function name,
 			// which is the return value variable.
 			return (node.FieldDef != null) && // local
-			       (node.CodeUnit.Get(CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.Fun) &&
+			       (node.CodeUnit.Get(CodeUnitProperties.CodeUnitKindProperty) == CodeUnitKind.Function) &&
 			       node.FieldDef.NameIdentifier.Equals(
 				       IdentifierExtensions.AsIdentifier(Compiler.ParseName(node.CodeUnit.GetName())));
 		}
@@ -850,7 +851,7 @@ namespace RALROVO.Core.Extensions
             // IN parameter treated as the source of the element type.
             if (prototype.MaxDynamicCount > 0)
                 return prototype.DynamicVariablesType;
-            if (prototype.TryGetIndexOfParam(CommonStIdentifiers.IN, ref index))
+            if (prototype.TryGetIndexOfParam(CommonStIdentifiers.IN, out index))
 			{
                 // The base type is resolved first, so an alias of an array type still counts; a
                 // non-array IN parameter yields no dynamic input type.
@@ -888,7 +889,7 @@ namespace RALROVO.Core.Extensions
             // type of an array-typed OUT parameter.
             if (prototype.MaxDynamicCount > 0)
                 return prototype.DynamicVariablesType;
-            if (prototype.TryGetIndexOfParam(CommonStIdentifiers.OUT, ref index))
+            if (prototype.TryGetIndexOfParam(CommonStIdentifiers.OUT, out index))
 			{
                 Type type = prototype.Variables[index].Type.GetTypeBaseType(); // need not be typeof(ArrayType)
                 if (type is ArrayType)

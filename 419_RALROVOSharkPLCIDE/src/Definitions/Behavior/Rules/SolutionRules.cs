@@ -43,7 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         }
 
         /// <summary>As <see cref="GlobalCommandCanExecutePredicate"/>, with a solution open.</summary>
-        public static bool GlobalSolutionCommandCanExecutePredicate(object parameter)
+        public static bool GlobalSolutionCommandCanExecutePredicate(object parameter = null)
         {
             return GlobalCommandCanExecutePredicate(parameter) && IsSolutionOpen();
         }
