@@ -19,13 +19,24 @@ namespace RALROVO.Diagrams.Wpf
             Parent,
             Layer,
             Local,
-            Default
+            Default,
+            // issue 31: the names the FBD editor (369) gives them: the diagram's own coordinates, shared by
+            // its elements, are the tool layer's; an object's own are its local ones
+            Global = ToolLayer,
+            CommonSurface = ToolLayer,
+            Diagram = ToolLayer,
+            DiagramTreeCoordinates = ToolLayer,
+            Object = Local
         }
 
         public enum BoundingBoxAccuracyType
         {
             Transformed,
-            Exact
+            Exact,
+            // issue 31: the FBD editor's (369) names: the transformed box, the full (rendered) box the exact one
+            Global = Transformed,
+            FullBoundingBox = Exact,
+            RenderBounds = Exact
         }
 
         #endregion
@@ -513,6 +524,17 @@ namespace RALROVO.Diagrams.Wpf
             }
 
             return result;
+        }
+
+        // issue 31: the bounds in the diagram's coordinates, and in the frame given (the FBD editor's (369) forms)
+        public static Rect ComputeBounds(DependencyObject o)
+        {
+            return ComputeBounds(o, CoordinatesFrameType.ToolLayer, BoundingBoxAccuracyType.Transformed);
+        }
+
+        public static Rect ComputeBounds(DependencyObject o, CoordinatesFrameType frametype)
+        {
+            return ComputeBounds(o, frametype, BoundingBoxAccuracyType.Transformed);
         }
 
         public static Rect ComputeViewBounds(DependencyObject o, CoordinatesFrameType frametype, BoundingBoxAccuracyType bbtype)

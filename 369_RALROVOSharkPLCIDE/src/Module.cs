@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Initialize()
         {
-            ViewsManager.RegisterView<FbdGraph, FbdEditor>("editor");
+            ViewsManager.RegisterView<FbdGraph, Views.FbdEditor.FbdEditor>("editor");
             ViewsManager.RegisterView<FbdGraph, FbdPrintableView>("printableview");
 
             // Gives the default multi tool a composite lookup, so several parts can add entries to

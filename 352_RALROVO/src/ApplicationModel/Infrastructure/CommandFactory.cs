@@ -120,7 +120,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         /// <param name="command">БФК</param>
         /// <param name="afterExecuteHandler">работа, проводимая после основной команды</param>
         /// <returns>созданную команду, которую потом можно добавить строительному CommandColl</returns>
-        public static ICommand CreateFinalizer<Tparam>(RoutedCommand command, Action<Tparam> afterExecuteHandler = null)
+        public static ICommand CreateFinalizer<Tparam>(this RoutedCommand command, Action<Tparam> afterExecuteHandler = null)
         {
             // Always allowed, with no before step; only the after step does work.
             return new RoutedCommandModel<Tparam>(command, _ => { }, afterExecuteHandler, _ => true, null);

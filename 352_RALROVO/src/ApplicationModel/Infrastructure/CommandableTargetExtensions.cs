@@ -12,7 +12,7 @@ namespace RALROVO.Core.Extensions
     /// </summary>
     public static class CommandableTargetExtensions
     {
-        public static CommandContext InvokeIfCan(this object target, RoutedCommand command, object parameter)
+        public static CommandContext InvokeIfCan(this object target, RoutedCommand command, object parameter = null)
         {
             if (target.CanInvoke(command, parameter))
                 return target.Invoke(command, parameter);

@@ -54,6 +54,15 @@ namespace RALROVO.Core.Utility
         }
     }
 
+    /// <summary>issue 31 (369's ladder ordering): a comparer from a comparison.</summary>
+    public static class ComparerFactory
+    {
+        public static IComparer<T> Create<T>(Func<T, T, int> compare)
+        {
+            return Comparer<T>.Create(new Comparison<T>(compare));
+        }
+    }
+
     public static class EqualityComparerFactory
     {
         public static IEqualityComparer<T> Create<T>(Func<T, T, bool> equals, Func<T, int> getHashCode)

@@ -208,7 +208,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 		{
 		  if (fbdNode.GetContext() is var context && context != null)
 		  {
-			return context.OverrideVariableBrowserContext(true);
+			return VariableBrowserUndoHelpers.OverrideVariableBrowserContext(context, true);
 		  }
 		}
 	  }

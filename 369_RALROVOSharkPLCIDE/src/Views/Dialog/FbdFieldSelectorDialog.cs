@@ -421,8 +421,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             dialog.m_InnerSelector = selector;
             // The wrapped selector shows FieldDefinitionView items and maps them back to
             // FieldDefinition through WrappedItem.
-            dialog.m_Selector = selector.Wrap(
-                x => x.WrappedItem,
+            dialog.m_Selector = ViewHelpers.Wrap(selector,
+                (FieldDefinitionView x) => x.WrappedItem,
                 x => new FieldDefinitionView(x));
             dialog.m_FilterVisibility = filterVisibility;
             dialog.m_DataSelectionMode = selectionMode;

@@ -301,7 +301,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             columns.CollectionChanged += hnd;
             // Detaches the handler and disposes the bindable column list when the columns are
             // cleaned up.
-            m_ColumnDisposeCallback = new ActionOnDispose(() =>
+            m_ColumnDisposeCallback = new ActionDisposable(() =>
             {
                 if (columns != null)
                 {

@@ -13,6 +13,7 @@ using System.Linq;
 using RALROVO.Core.Gettext;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.View;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
@@ -183,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
              TypeDialog.HasResult)
          {
             Result = new FieldDefinition(NameDialog.Result.AsIdentifier(),
-                                         TypeDialog.Result.CreateReference(),
+                                         Definitions.CodeModel.LibraryElementReference.Create(TypeDialog.Result),
                                          Kind.Value,
                                          InitialValue,
                                          Variable.Modifiers.None,

@@ -87,7 +87,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
       {
          // -1 means no tab selected, which the default branch treats as no result.
          m_SelectedTab = -1;
-         m_VariableSelector = SelectorViewFactory.GlobalVariableSelector.ToViewSelector().Value;
+         m_VariableSelector = SelectorViewFactory.GlobalVariableViewSelector;
          m_VariableSelector.Text = m_VariableSelector.FilterText;
          m_CreateFieldDialog = newFieldDialog(graph);
          m_CreateVariableDialog = GlobalVariableDialog.Create();

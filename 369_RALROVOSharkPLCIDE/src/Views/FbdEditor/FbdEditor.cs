@@ -248,7 +248,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 		{
 		}
 
-		public FbdEditor(FbdGraph doc, bool skipFocus = false)
+		public FbdEditor(FbdGraph doc, bool ForPrint = false)
 			: base("editor", doc)
 		{
 			m_FbdGraph = doc;

@@ -23,11 +23,13 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor.Actions;
 using RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools;
-using CodeModel = RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using FbdGraph = RALROVO.SharkPLC.IDE.Definitions.FbdModel.FbdGraph;
 
 namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 {
+    // the definitions' code model (the Views namespace has a CodeModel of its own)
+    using CodeModel = RALROVO.SharkPLC.IDE.Definitions.CodeModel;
+
     public class FbdOverview : ModelViewModel<FbdGraph>, ICommandable, IFocusable, IGuiContextProvider, IActivable, IDisposable
     {
         private class ViewFactory : GraphViewFactory

@@ -71,7 +71,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 
       // A layout transform, unlike a render transform, makes the block's measured size follow the
       // scale.
-      diagram.ScrollViewer.Content.SetValue(FrameworkElement.LayoutTransformProperty,
+      ((DependencyObject)diagram.ScrollViewer.Content).SetValue(FrameworkElement.LayoutTransformProperty,
         group);
 
 

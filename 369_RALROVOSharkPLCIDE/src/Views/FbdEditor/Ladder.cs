@@ -140,12 +140,12 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 
       if (Type == LadderType.Left)
       {
-        TransformationsHelper.TranslationSet(this, new Vector(bounds.Left, numY));
+        TransformationsHelper.TranslationSet(this, new Vector(bounds.Left, numY), TransformationsHelper.CoordinatesFrameType.Parent);
       }
       else
       {
         // The right rail's right edge is aligned to the bounds' right edge.
-        TransformationsHelper.TranslationSet(this, new Vector(bounds.Right - 80, numY));
+        TransformationsHelper.TranslationSet(this, new Vector(bounds.Right - 80, numY), TransformationsHelper.CoordinatesFrameType.Parent);
       }
     }
 
@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
       foreach (var el in m_Group)
       {
         // Cells stacked top to bottom in group order, 20 units apart, relative to the rail.
-        TransformationsHelper.TranslationSet(el, new Vector(0, k++ * 20));
+        TransformationsHelper.TranslationSet(el, new Vector(0, k++ * 20), TransformationsHelper.CoordinatesFrameType.Parent);
       }
 
       // Cleared only after the rebuild so the next slot change can schedule another.
@@ -223,8 +223,8 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
       Matrix objectLocalTransform;
       TransformationsHelper.GetObjectLocalTransform(this, out objectLocalTransform);
 
-      TransformationsHelper.ClearRotationTranslation(m_Group);
-      DiagramComponent.SetGeneralTransform(m_Group, objectLocalTransform);
+      TransformationsHelper.ClearRotationTranslation((LogicalGroup)m_Group);
+      DiagramComponent.SetGeneralTransform((LogicalGroup)m_Group, objectLocalTransform);
     }
 
     public FbdEditorViewFactory ViewFactory { get; set; }

@@ -161,7 +161,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
                     {
                         m_SubscriptionEnValueChanged = m_VariableModel.AddOnManualModeChanged(m_DebugScope.Controller, null, () => RaisePropertyChanged(nameof(IsInManualMode)));
                     }
-                    return m_VariableModel.HasValueFlag(m_DebugScope.Controller, null, VariableFlags.ValueForced);
+                    return m_VariableModel.HasValueFlag(m_DebugScope.Controller, null, VariableFlags.ManualMode);
                 }
 
                 return false;
@@ -185,9 +185,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
                     // communication-error flag.
                     if (m_SubscriptionCommErrorValueChanged == null)
                     {
-                        m_SubscriptionCommErrorValueChanged = m_VariableModel.AddOnSimpleFlagChanged(m_DebugScope.Controller, null, VariableFlags.CommunicationError, () => RaisePropertyChanged(nameof(IsInCommError)));
+                        m_SubscriptionCommErrorValueChanged = m_VariableModel.AddOnSimpleFlagChanged(m_DebugScope.Controller, null, VariableFlags.CommError, () => RaisePropertyChanged(nameof(IsInCommError)));
                     }
-                    return m_VariableModel.HasValueFlag(m_DebugScope.Controller, null, VariableFlags.CommunicationError);
+                    return m_VariableModel.HasValueFlag(m_DebugScope.Controller, null, VariableFlags.CommError);
                 }
 
                 return false;
@@ -239,7 +239,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
             UpdateMetadataSubscriptions();
             RefreshResolved();
 
-            // Only DebugStarted passes the filter. The manual-mode subscription is then rebuilt on
+            // Only Start passes the filter. The manual-mode subscription is then rebuilt on
             // the UI thread for the current model and scope.
             m_SubscriptionDebugChange = DebugEvents.DebugModeEvent.Subscribe(
                 x =>
@@ -255,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
                 {
                     var obj = state.Item1;
 
-                    return obj == DebugMode.DebugStarted;
+                    return obj == DebugMode.Start;
                 });
         }
 
@@ -332,7 +332,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 
             // With no debug scope on the graph, the variable model is looked up with a default
             // scope reference.
-            var variableRef = WrappedItem.GetVariableModel(debugScope == null ? default(DebugScopeReference?) : debugScope.ScopeRef);
+            var variableRef = WrappedItem.GetVariableModel(debugScope == null ? default(VariableModelReference) : debugScope.ScopeRef);
             if (variableRef == null)
             {
                 m_VariableModel = null;

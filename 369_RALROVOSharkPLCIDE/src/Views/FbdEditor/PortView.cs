@@ -27,6 +27,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 {
   // the debug value cell the variable browser shows too (the Views namespace's ValueView is another class)
   using ValueView = RALROVO.SharkPLC.IDE.Views.VariableBrowser.ValueView;
+  using NodesBase = RALROVO.Diagrams.Graphs.Wpf.NodesBase;
 
   /// <summary>
   /// View model for a block port: visibility, tooltips, whether the variable resolves, and the live

@@ -31,6 +31,9 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
         /// </summary>
         public string DisplayName => WrappedItem?.Element?.GetDisplayName();
 
+        /// <summary>issue 31 (369's library element selector column): the element's namespace.</summary>
+        public string Namespace => WrappedItem.GetNamespacePlain();
+
         /// <summary>
         /// Gives the type name of a Variable element, and null for any other element.
         /// </summary>

@@ -26,6 +26,13 @@ namespace RALROVO.Diagrams.Graphs.Wpf.Nodes
                 SetBinding(VisibilityProperty, new Binding("Visibility"));
         }
 
+        /// <summary>issue 31 (369's port reordering): the port's position among its node's ports, its view's.</summary>
+        public int LayoutOrder
+        {
+            get { return ((IPortView)AbstractView).LayoutOrder; }
+            set { ((IPortView)AbstractView).LayoutOrder = value; }
+        }
+
         public Point LinkSnapPoint
         {
             get

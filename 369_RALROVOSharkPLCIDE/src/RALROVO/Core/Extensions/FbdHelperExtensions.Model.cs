@@ -76,6 +76,49 @@ namespace RALROVO.Core.Extensions
 
 		#endregion
 
+		#region debug flags
+
+		/// <summary>
+		/// Whether the variable has the flag on the controller (in the runtime info given, else in the
+		/// variable's own there); false while the controller has sent no flags for it.
+		/// </summary>
+		public static bool HasValueFlag(this VariableModel model, Item controller, VariableRuntimeInfo runtimeInfo, VariableFlags flag)
+		{
+			var flags = GetFlags(model, controller, runtimeInfo);
+			return flags != null && flags.HasFlag(flag);
+		}
+
+		/// <summary>Calls back when the flag changes on the controller; null while there are no flags to watch yet.</summary>
+		public static IDisposable AddOnSimpleFlagChanged(this VariableModel model, Item controller, VariableRuntimeInfo runtimeInfo, VariableFlags flag, Action changed)
+		{
+			var flags = GetFlags(model, controller, runtimeInfo);
+			if (flags == null)
+				return null;
+			var had = flags.HasFlag(flag);
+			return flags.AddPropertyChangedHandler(f =>
+			{
+				if (f.HasFlag(flag) != had)
+				{
+					had = !had;
+					changed();
+				}
+			}, nameof(VariableFlagsModel.Value));
+		}
+
+		/// <summary>Calls back when the variable goes into or out of manual mode on the controller.</summary>
+		public static IDisposable AddOnManualModeChanged(this VariableModel model, Item controller, VariableRuntimeInfo runtimeInfo, Action changed)
+		{
+			return model.AddOnSimpleFlagChanged(controller, runtimeInfo, VariableFlags.ManualMode, changed);
+		}
+
+		private static VariableFlagsModel GetFlags(VariableModel model, Item controller, VariableRuntimeInfo runtimeInfo)
+		{
+			return runtimeInfo != null ? VariableFlagsModel.GetCreate(runtimeInfo)
+				: model != null && controller != null ? VariableFlagsModel.GetCreate(model, controller) : null;
+		}
+
+		#endregion
+
 		#region dynamic ports
 
 		/// <summary>The port of the box's IN array its dynamic inputs are elements of (none on a built-in function).</summary>

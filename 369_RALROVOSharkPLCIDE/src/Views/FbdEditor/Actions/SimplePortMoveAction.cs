@@ -3,6 +3,7 @@ using System.Windows;
 using RALROVO.Core.Extensions;
 using RALROVO.Diagrams.Graphs.Wpf;
 using RALROVO.Diagrams.Graphs.Wpf.NodesBase;
+using RALROVO.Diagrams.Graphs.Wpf.Nodes;
 using RALROVO.Diagrams.Wpf;
 using RALROVO.Diagrams.Wpf.ActionsBase;
 using System.Diagnostics.CodeAnalysis;

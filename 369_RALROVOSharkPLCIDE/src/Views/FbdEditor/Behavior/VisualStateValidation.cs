@@ -35,12 +35,12 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior
 			return bounds;
 		}
 
-		public static int GetSlotFromBounds(Rect bounds)
+		public static int GetSlotFromBounds(this Rect bounds)
 		{
 			return (int)Math.Floor(bounds.Y / GridSize);
 		}
 
-		public static int GetSlotFromPosition(Vector position)
+		public static int GetSlotFromPosition(this Vector position)
 		{
 			return (int)Math.Floor(position.Y / GridSize);
 		}
@@ -120,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior
 			return corrected - translation; // correction
 		}
 
-		public static Vector GetPositionCorrection(DependencyObject view)
+		public static Vector GetPositionCorrection(this DependencyObject view)
 		{
 			if(view is GraphicalNode)
 			{
@@ -186,7 +186,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior
 			FbdEditorProperties.Translation.Set(node, FbdEditorProperties.Translation.Get(node) + translationCorrection);
 		}
 
-		public static void ValidatePosition(Graph graph)
+		public static void ValidatePosition(this Graph graph)
 		{
 			// The flag is visible to other code while the corrective moves run, which go through
 			// the normal move actions.
@@ -211,7 +211,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior
 			IsValidating = false;
 		}
 
-		public static void TweakPositions(ILogicalGraphModel graph, LadderType ladderType, IEnumerable<ILogicalNodeModel> nodesToTweak)
+		public static void TweakPositions(this ILogicalGraphModel graph, LadderType ladderType, IEnumerable<ILogicalNodeModel> nodesToTweak)
 		{
 			// Only nodes on the requested rail are kept; they are the nodes that just took their
 			// slots and keep them.
@@ -298,7 +298,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior
 			return null;
 		}
 
-		public static Ladder GetLadder(Graph graph, LadderType type)
+		public static Ladder GetLadder(this Graph graph, LadderType type)
 		{
 			return GetLadderLayer(graph.DiagramComponent.DiagramTree).Children.OfType<Ladder>().Where(l => l.Type == type).FirstOrDefault();
 		}

@@ -298,7 +298,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
               select.Clear(DiagramComponent);
               foreach (FrameworkElement child in elements)
               {
-                select.DoSelect(DiagramComponent, child, SelectedSetOperationKind.Add);
+                select.DoSelect(DiagramComponent, child, SelectedSetOperationKind.Add, SelectType.AddElementsOnly);
               }
 
               select.EndAction(DiagramComponent);
@@ -419,7 +419,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
                     ISelectAction select = ActionsResolver.ResolveAction<ISelectAction>(DiagramComponent);
                     select.StartAction(DiagramComponent);
                     select.Clear(DiagramComponent);
-                    select.DoSelect(DiagramComponent, view, SelectedSetOperationKind.Add);
+                    select.DoSelect(DiagramComponent, view, SelectedSetOperationKind.Add, SelectType.AddElementsOnly);
                     select.EndAction(DiagramComponent);
 
                     UpdateCurrentSetHandles();
@@ -507,8 +507,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
       IGestureTool manipulationGesture = new ManipulatorGesture();
       IGestureTool angularGesture = new AngularLinkGesture();
 
-      IGestureTool selectGesture = new SelectNodeGesture();
-      SelectPortGesture selectPortGesture = new SelectPortGesture();
+      // the diagrams' select gesture, for the boxes and for the ports
+      IGestureTool selectGesture = new SelectGesture();
+      IGestureTool selectPortGesture = new SelectGesture();
       IGestureTool unlockGesture = new UnlockGesture();
       IGestureTool lockGesture = new LockGesture();
 

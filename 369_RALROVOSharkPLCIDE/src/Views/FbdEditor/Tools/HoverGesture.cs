@@ -96,7 +96,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
             PlacementMode ttp = PlacementMode.Bottom;
 
             // no tooltip while dragging, rubber-banding, selecting or linking
-            bool noTooltipDueToDrag = Environment.CurrentManipulatorGesture is DraggingGesture || Environment.CurrentManipulatorGesture is RubberBandGesture || Environment.CurrentManipulatorGesture is SelectNodeGesture || Environment.CurrentManipulatorGesture is FinishLinkingGesture;
+            bool noTooltipDueToDrag = Environment.CurrentManipulatorGesture is DraggingGesture || Environment.CurrentManipulatorGesture is RubberBandGesture || Environment.CurrentManipulatorGesture is RALROVO.Diagrams.Wpf.Tools.GesturesBase.SelectGesture || Environment.CurrentManipulatorGesture is FinishLinkingGesture;
             // search hit list for element to retrieve tooltip...
             foreach (var d in Environment.TreePickedObjects.OfType<DiagramElementBase>()) 
             {

@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
                     fromPointConvert = transform.Transform(fromPointConvert);
                     toPointConvert = transform.Transform(toPointConvert);
 
-                    double zoomRatio = TransformationsHelper.GetDiagramZoomRatio(base.DiagramComponent);
+                    var zoomRatio = TransformationsHelper.GetDiagramZoomRatio(base.DiagramComponent);
                     Vector handleSize = new Vector(RelinkGesture.HANDLE_SIZE, RelinkGesture.HANDLE_SIZE);
 
                     // The translation places the handle's top-left corner, so shifting by half the
