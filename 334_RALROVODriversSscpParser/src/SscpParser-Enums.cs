@@ -130,6 +130,23 @@ namespace RALROVO.Drivers.SscpParser
         CommandNotSupported         = 0x00010,
         InvalidRangeInParameterAccessMessage = 0x00122,
         SSCP_COMM_ERROR_SERVER_CSB_YIELD_MASTERSHIP_ALREADY_SERVER_STATE = 0x00123,
+
+        // issue 27: codes the hardware module 424 (Modbus/Caldelio module commissioning, the address view) tests and
+        // no part gives a value: new values. Device answers and the IDE's own states (a read
+        // not yet made, a driver command without data) take the next free device and client-side values.
+        FrameInvalid                = 0x00011,
+        StatusInit                  = 0x00012,
+        NoDataDefinedByError        = 0x00013,
+        NotCommissioningMode        = 0x00124,
+        ModuleCommissioningNoCommunicationBlock = 0x00125,
+        SERR_ADDRESS_NOT_FOUND      = 0x00126,
+        SERR_MDB_ILLEGAL_DATA_ADDRESS = 0x00127,
+        SERR_INVALID_DRIVER_NAME    = 0x00128,
+        SERR_DRIVER_NOT_SET         = 0x00129,
+        EROFS                       = 0x0012a,
+        EROFS_address               = 0x0012b,
+        EMODPAIR_VALUES             = 0x0012c,
+        EMODRANGE_VALUE             = 0x0012d,
     };
 
     /// <summary>
@@ -269,6 +286,14 @@ namespace RALROVO.Drivers.SscpParser
         DROP                            = 0x0c,
         ES_Step                         = 0x0d,
         Unknown                         = 0xff,
+        // issue 27: the states 424's commissioning dialog tells apart besides those above (a controller after an
+        // online change, not written since power-up, with a valid application and configuration, in an internal
+        // error, in its boot loader); no part gives them: new values after the others
+        OnlineChange                    = 0x0e,
+        NoWriteSincePowerUp             = 0x0f,
+        ApplicationAndConfigurationValid = 0x10,
+        InternalError                   = 0x11,
+        BootLoaderActive                = 0x12,
     };
 
     public enum StackType : byte
@@ -470,7 +495,10 @@ namespace RALROVO.Drivers.SscpParser
         Enable          = 0,
         Disable         = 1,
         Clear           = 2,
-        GetStatus       = 3
+        GetStatus       = 3,
+        // issue 27: the command 424's address view sends to turn a channel's monitor on while keeping what it
+        // recorded ("enabling sends Pause rather than an explicit enable command"); a new value
+        Pause           = 4
     };
 
     public enum VariableMetadataFlags
@@ -522,6 +550,9 @@ namespace RALROVO.Drivers.SscpParser
         M_ERROR                     = 35,
         M_ERROR_COMMISIONING        = 36,
         M_ERROR_PREPARE_ONLY        = 37,
+        // issue 27: the commissioning start 424's commissioning dialog asks for, without running program cycles
+        // while its command runs; a new value after the others
+        CommissioningSkipRunCycle   = 9,
     };
 
     public enum DeviceClass

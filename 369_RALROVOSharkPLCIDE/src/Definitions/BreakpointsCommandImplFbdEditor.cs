@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.IDE.Definitions.WatchingModel;
 using static RALROVO.Core.Extensions.ModeManagerExtensions;
 using static RALROVO.Core.Extensions.FbdHelperExtensions;
 using static RALROVO.Core.Extensions.ItemPropertyExtensions;
-using static RALROVO.Core.Extensions.BreakpointExtensions;
 using static RALROVO.Core.Extensions.DefferedExtensions;
 using static RALROVO.Core.Extensions.CommandableExtensions;
 using static RALROVO.Core.Extensions.AwaitableExtensions;

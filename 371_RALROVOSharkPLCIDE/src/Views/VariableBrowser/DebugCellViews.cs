@@ -73,7 +73,15 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
                 SetFlags(VariableFlagsModel.GetCreate(variableModel.VariableModelParentOrSelf, controller));
         }
 
-        public Value Value => RuntimeInfoManager.Current.Get(Controller, VariableModel)?.Value;
+        /// <summary>The value as text (empty while none is read); the ST editor's watches print it.</summary>
+        public string Value
+        {
+            get
+            {
+                var value = RuntimeInfoManager.Current.Get(Controller, VariableModel)?.Value;
+                return value?.Type == null ? string.Empty : value.Format();
+            }
+        }
 
         public bool IsInManualMode => m_Flags != null && m_Flags.HasFlag(VariableFlags.ManualMode);
 

@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 					{
 						if (secChan != null)
 						{   //map channel enabled
-							var id = m_DeployParams.GetParameterFileId(channel, "Enable");
+							var id = m_DeployParams.GetParameterFileId(channel, "Enable", OemKeyDataType.Boolean);
 							// Key 96 maps the "Enable" parameter of the channel.
 							secChan.ParametersMapping.Add((ushort)96, id);
 						}
@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 						{
 							// Only slave devices that have variables get a driver; others on the
 							// channel are ignored.
-							if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Slave &&
+							if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data &&
 								deviceVariableGroups.ContainsKey(device))
 							{
 								// Devices that share an endpoint within this channel reuse one
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 										// Same keys as for the channel: 8192 for the device
 										// address and 96 for the device enable flag.
 										ds[i].ParametersMapping.Add((ushort)8192, id);
-										var id2 = m_DeployParams.GetParameterFileId(device, "Enable");
+										var id2 = m_DeployParams.GetParameterFileId(device, "Enable", OemKeyDataType.Boolean);
 										ds[i].ParametersMapping.Add((ushort)96, id2);
 									}
 									tcpServerDriver.Devices.AddRange(ds);

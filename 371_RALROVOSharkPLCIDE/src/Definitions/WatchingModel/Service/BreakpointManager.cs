@@ -88,11 +88,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel.Service
             return false;
         }
 
-        // issue 31: removes each of the breakpoints (369's and 337's editors delete a line's breakpoints)
+        /// <summary>Removes the breakpoints given (those still set), reported as one change.</summary>
         public void RemoveRange(IEnumerable<Breakpoint> breakpoints)
         {
-            foreach (var br in breakpoints)
-                Remove(br);
+            var removed = breakpoints.Where(br => m_BreakpointSet.TryRemove(br, out _)).ToArray();
+            if (removed.Length > 0)
+                OnAddRemove(null, removed);
         }
 
         public void Clear()

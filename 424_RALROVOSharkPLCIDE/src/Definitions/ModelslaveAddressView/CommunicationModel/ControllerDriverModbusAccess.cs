@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
         }
 
         private SharkClient<byte> ClientOrThrow()
-            => m_SharkClient ?? throw new SscpErrorException(ErrorCodes.NotConnected);
+            => m_SharkClient ?? throw new SscpErrorException(ErrorCodes.Disconnected);
 
         #region IModbusClient
         public Memory<byte> ReadCoils(uint channelId, byte slaveAddress, ushort startingCoil, ushort count)
@@ -225,9 +225,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
 
                 try
                 {
-                    enabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Start);
+                    enabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Enable);
                 }
-                catch (SscpErrorException e) when (e.ErrorCode == ErrorCodes.PortMonitorRunning)
+                catch (SscpErrorException e) when (e.ErrorCode == ErrorCodes.AlreadyRunning)
                 {
                     enabled = true;
                 }
@@ -238,7 +238,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelslaveAddressView.CommunicationMo
             {
                 // The stop call's result is stored inverted: a true result leaves the flag false,
                 // and a false result leaves it true.
-                bool wasEnabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Stop);
+                bool wasEnabled = ClientOrThrow().PortMonitorControl(m_ControllerAddress, channelId, PortMonitorCommand.Disable);
 
                 ChannelProperties_Communication.PortMonitorEnabledProperty.Set(channel, !wasEnabled);
             }
