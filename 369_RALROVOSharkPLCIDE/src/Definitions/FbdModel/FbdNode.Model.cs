@@ -153,11 +153,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 
 		#region creation
 
-		/// <summary>A node declaring the field.</summary>
+		/// <summary>
+		/// A node declaring the field: an input of the unit is read (get: its value on an output port), an
+		/// output is written (set: the value it takes on an input port), a local both (the ladder side it
+		/// sits on telling which it is, as the node view reads it).
+		/// </summary>
 		public static FbdNode CreateFrom(FieldDefinition fieldDef)
 		{
-			var node = new FbdNode { FieldDef = fieldDef };
-			node.Ports.Add(FbdPort.Create(node, ScopedVariableReference.Create(fieldDef.NameIdentifier), PortOrientation.Output, 0));
+			var get = fieldDef.Kind != LocalDefinitionKind.Output;
+			var set = fieldDef.Kind != LocalDefinitionKind.Input;
+			var node = new FbdNode { FieldDef = fieldDef, GetSet = new GetSetMode(get, set) };
+			if (set)
+				node.Ports.Add(FbdPort.Create(node, ScopedVariableReference.Create(fieldDef.NameIdentifier), PortOrientation.Input, 0));
+			if (get)
+				node.Ports.Add(FbdPort.Create(node, ScopedVariableReference.Create(fieldDef.NameIdentifier), PortOrientation.Output, 0));
 			return node;
 		}
 
