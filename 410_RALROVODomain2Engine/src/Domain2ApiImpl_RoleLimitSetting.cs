@@ -20,12 +20,12 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<GetRoleLimitSettingResponse> GetRoleLimitSettingAsync(GetRoleLimitSettingRequest getRoleLimitSettingRequest, DebugDiagnostic debugDiagnostic)
         {
-             var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleSecurityLimit;
+             var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleLimitSetting;
              // Flags match GetRoleDefaultSettingAsync, with the second flag true for reads.
              return await EngineExtensions.BaseResponseCreator(getRoleLimitSettingRequest, this.Logger, permissionCtx, debugDiagnostic,
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
                  {
-                    return await GetResponse<GetRoleLimitSettingRequest, GetRoleLimitSettingResponse>(req,authUser, authUserChangeAfter1stLogin);
+                    return await GetRoleLimitSettingAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 }, true, true, false, false, null);
         }
 
@@ -34,12 +34,13 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<SetRoleLimitSettingResponse> SetRoleLimitSettingAsync(SetRoleLimitSettingRequest setRoleLimitSettingRequest, DebugDiagnostic debugDiagnostic)
         {
-             var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleSecurityLimit;
+             var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleLimitSetting;
              return await EngineExtensions.BaseResponseCreator(setRoleLimitSettingRequest, this.Logger, permissionCtx, debugDiagnostic,
                 async (req,authUser,authUserChangeAfter1stLogin,auditMessageCtx) =>
                  {
                     // Writes use GetResponseAfterAuthentication, like the other Set handlers.
-                    return await GetResponseAfterAuthentication<SetRoleLimitSettingRequest, SetRoleLimitSettingResponse>(req,authUser, authUserChangeAfter1stLogin);
+                    return await SetRoleLimitSettingAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx)
+;
                 }, true, false, false, false, null);
         }
 

@@ -19,7 +19,10 @@ namespace RALROVO.Domain2.Shared.Permissions
         }
         public static Boolean IsPermissionType_WithoutSelfOrNotSelf(PermissionTypes type)
         {
-            return type == PermissionTypes.PLACEHOLDER_NoRights || type == PermissionTypes.LOGOUT;
+            // issue 29: AUTH and SCHEMA have no _SELF form either (PermissionTypes); without them here the
+            // engine's sign-in check (AUTH, in the user's own domain) asked Enum.Parse for "AUTH_SELF" and failed
+            return type == PermissionTypes.PLACEHOLDER_NoRights || type == PermissionTypes.LOGOUT
+                || type == PermissionTypes.AUTH || type == PermissionTypes.SCHEMA;
         }
         /// <summary>
         /// Only the text before the first underscore is kept, so a key whose base name itself holds
@@ -37,7 +40,7 @@ namespace RALROVO.Domain2.Shared.Permissions
         }
         /// <summary>
         /// Appends "_SELF" to a non-self type; throws if no such member exists.
-        /// PLACEHOLDER_NoRights and LOGOUT come back unchanged.
+        /// PLACEHOLDER_NoRights, LOGOUT, AUTH and SCHEMA (no _SELF form) come back unchanged.
         /// </summary>
         public static PermissionTypes GetPermissionWithSELF(PermissionTypes type)
         {
