@@ -123,18 +123,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 		}
 
 		/// <summary>The graph holding the node (set when the graph takes it).</summary>
-		public ILogicalGraphModel Graph { get; internal set; }
+		public FbdGraph Graph { get; internal set; }
 
 		/// <summary>The code unit the node's graph belongs to.</summary>
 		public Item CodeUnit
 		{
-			get { return Graph is FbdGraph ? ((FbdGraph)Graph).Parent : null; }
+			get { return Graph != null ? Graph.Parent : null; }
 		}
 
 		/// <summary>The project the node's graph belongs to.</summary>
 		public Item Project
 		{
-			get { return Graph is FbdGraph ? ((FbdGraph)Graph).ParentProject : null; }
+			get { return Graph != null ? Graph.ParentProject : null; }
 		}
 
 		public string AutomationDescription
@@ -153,11 +153,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 
 		#region creation
 
-		/// <summary>A node declaring the field.</summary>
+		/// <summary>
+		/// A node declaring the field: an input of the unit is read (get: its value on an output port), an
+		/// output is written (set: the value it takes on an input port), a local both (the ladder side it
+		/// sits on telling which it is, as the node view reads it).
+		/// </summary>
 		public static FbdNode CreateFrom(FieldDefinition fieldDef)
 		{
-			var node = new FbdNode { FieldDef = fieldDef };
-			node.Ports.Add(FbdPort.Create(node, ScopedVariableReference.Create(fieldDef.NameIdentifier), PortOrientation.Output, 0));
+			var get = fieldDef.Kind != LocalDefinitionKind.Output;
+			var set = fieldDef.Kind != LocalDefinitionKind.Input;
+			var node = new FbdNode { FieldDef = fieldDef, GetSet = new GetSetMode(get, set) };
+			if (set)
+				node.Ports.Add(FbdPort.Create(node, ScopedVariableReference.Create(fieldDef.NameIdentifier), PortOrientation.Input, 0));
+			if (get)
+				node.Ports.Add(FbdPort.Create(node, ScopedVariableReference.Create(fieldDef.NameIdentifier), PortOrientation.Output, 0));
 			return node;
 		}
 
@@ -193,7 +202,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 			return CreateFrom((Variable)reference.Element);
 		}
 
-		/// <summary>One port a parameter of the callable: its inputs on the left, its outputs on the right.</summary>
+		/// <summary>
+		/// One port a parameter of the callable: its inputs on the left, its outputs on the right,
+		/// each with its settings (shown, not negated, no default value).
+		/// </summary>
 		private void AddParameterPorts(ICallable callable)
 		{
 			var prototype = callable.Prototype;
@@ -202,6 +214,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 				Ports.Add(FbdPort.Create(this, prototype.Variables[i].GetRef(), PortOrientation.Input, index++));
 			foreach (var i in prototype.Outputs)
 				Ports.Add(FbdPort.Create(this, prototype.Variables[i].GetRef(), PortOrientation.Output, index++));
+			foreach (var port in Ports)
+				port.Setting = new ParameterSetting();
 		}
 
 		#endregion
