@@ -75,13 +75,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                 for(int iii = 0; iii < result.Length; iii++)
                                 {
                                     DataPointProperties.TypeProperty.Set(added[iii], result[iii].Item3);
-                                    DataPointProperties.CommValueTypeProperty.Set(added[iii], IOBinaryParsingBaseParameters.VariableType.REAL);   // Should be intitialized since "Generic" needs it.                                
+                                    DataPointProperties.CommValueTypeProperty.Set(added[iii], IOBinaryParsingBaseParameters.VariableType.BuiltIn);   // Should be intitialized since "Generic" needs it.                                
                                     DataPointParameters addedParameters = DataPointProperties.DataPointParameters.Get(added[iii]);
                                     // The GUID is written only when the data point's parameters
                                     // define that property.
                                     if (addedParameters != null && AlvoTixLinkDataPointParameters.GuidOfSplcVariableProperty.IsDefinedFor(addedParameters))
                                     {
                                         AlvoTixLinkDataPointParameters.GuidOfSplcVariableProperty.Set(addedParameters, result[iii].Item2);
+                                        AlvoTixLinkDataPointParameters.FullNameOfSplcVariableProperty.Set(addedParameters, result[iii].Item1);
                                     }
                                 }
                             }
@@ -97,7 +98,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     return false;
                 // The command is enabled only if every matching device allows the generic device
                 // command.
-                return devices.All(device => SolutionRules.GenericDeviceCommandCanExecutePredicate(device, arg));
+                return devices.All(device => SolutionRules.ItemCommandCanExecutePredicate(device, arg));
             }
         );
 

@@ -198,6 +198,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<Guid> GuidOfSplcVariableProperty = PropertyDefinitions.DefineSimple<Guid>("Datapoint.AlvoTixLink.GuidOfSplcVariable", Guid.Empty,
             null, PropertyFlags.IdeAssignable | PropertyFlags.VariantSpecific | PropertyFlags.PersistentProperty | PropertyFlags.WriteableParameter);
 
+        /// <summary>
+        /// Issue 31: the full name of the variable the GUID was taken from (the hardware editor's column beside the
+        /// GUID), set with it when a variable is chosen.
+        /// </summary>
+        [ItemDefinition]
+        [Definition(typeof(AlvoTixLinkDataPointParameters))]
+        public static readonly PropertyDefinitionBase<string> FullNameOfSplcVariableProperty = PropertyDefinitions.DefineSimple<string>("Datapoint.AlvoTixLink.FullNameOfSplcVariable", "",
+            null, PropertyFlags.IdeAssignable | PropertyFlags.VariantSpecific | PropertyFlags.PersistentProperty | PropertyFlags.WriteableParameter);
+
         public Guid GuidOfSplcVariable
         {
             get => GuidOfSplcVariableProperty.Get(this);

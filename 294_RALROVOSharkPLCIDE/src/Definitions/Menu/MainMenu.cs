@@ -69,13 +69,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// whose data points, groups and devices all lie under a AlvoTix Link channel.
         /// </summary>
         public static readonly MenuEnumerablePredicate m_HwEditorWithAlvoTixLinkDevicePredicate =
-            HwEditor.HwEditorPresent &
+            HwEditorMenuPredicates.HwEditorPresent &
             (
                 PredicateSources.Contexts.IsSingle() &
                 PredicateSources.Contexts.All(IsHwEditorWithAlvoTixLinkDevice)
                 | 
-                PredicateSources.Contexts.Where(DataPoint | IsItem.Group | Device).NotEmpty() &
-                PredicateSources.Contexts.Where(DataPoint | IsItem.Group | Device).All(IsDescendantOfAlvoTixChannel)
+                PredicateSources.Contexts.Where(IsItem.DataPoint | IsItem.Group | IsItem.Device).NotEmpty() &
+                PredicateSources.Contexts.Where(IsItem.DataPoint | IsItem.Group | IsItem.Device).All(IsDescendantOfAlvoTixChannel)
             );
 
         /// <summary>

@@ -67,10 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
       public override ChannelSection[] Deploy()
       {
         var newChannels = new List<ChannelSection>();
-        // Variable groups are built for all devices before the loop, which reports group-size
-        // errors through CreateGroupAddress.
-        var newVariableGroups = GetDeviceVariableGroups();
-        var newDevices = new Dictionary<IPEndPoint, ClientDriverSection>();
+        var newDevices = new Dictionary<EndPoint, DriverSection>();
 
         foreach (var channel in m_StructuresContainer.Channels)
         {
@@ -83,46 +80,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
               var deviceRole = DeviceProperties.DeviceRoleProperty.Get(device);
 
-              // Only server-role devices become client connections, and all other roles are
-              // skipped.
-              if (deviceRole == RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceRole.Server)
+              // Only data devices (the servers) become client connections, and all other roles
+              // are skipped.
+              if (deviceRole == RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceRole.Data)
               {
-                var deviceAttributeFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Default);
-                var deviceAttributeValueChannelId = HwChannelIdGenerators.Current.Get(channel).ChannelId(device);
-
-                IPAddress deviceIp;
-                uint devicePort;
-                GetDeviceLinkTcpParameteres(device, out deviceIp, out devicePort);
-
-                RALROVO.SharkPLC.ExecutableImage.ClientDriverSection newDevice;
-
-                var deviceEndPoint = new IPEndPoint(deviceIp, (int)devicePort);
-
                 // Servers sharing an endpoint in the same channel are merged, so their groups go
-                // to one client section with the first device's credentials.
-                if (newDevices.TryGetValue(deviceEndPoint, out newDevice))
-                {
-                  newDevice.VariableGroups.AddRange(newVariableGroups[device]);
-                }
-                else
-                {
-                  // add new device section if new device
-                  var creds = (AlvoTixLinkDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
-                  var username = AlvoTixLinkDeviceParameters.UsernameProperty.Get(creds);
-                  var password = AlvoTixLinkDeviceParameters.PasswordProperty.Get(creds);
-
-                  GetDeviceLinkTcpParameteres(device, out deviceIp, out devicePort);
-
-                  newDevice = new AlvoTixLinkSection(m_DeployParams.Image, deviceAttributeFullName, 1, username, password);
-                  newDevice.VariableGroups.AddRange(newVariableGroups[device]);
-
-                  // Local and remote port are both set to the device port, with a 4 second
-                  // timeout.
-                  var newEndPoint = CreateTcpUdpEndpoint(m_DeployParams.Image, deviceIp, devicePort, devicePort, TimeSpan.FromSeconds(4), deviceAttributeValueChannelId, newDevice);
-
-                  newChannel.EndPoints.Add(newEndPoint);
-                  newDevices.Add(deviceEndPoint, newDevice);
-                }
+                // to one client section with the first device's credentials (DriverFactory);
+                // the endpoint has a 4 second timeout and the device's channel id.
+                m_Device = device;
+                DeployCallbackDevice(ChannelProperties.CommunicationProtocol.Get(channel), null, null, newChannel, newDevices, device);
               }
             }
           }
@@ -137,15 +103,33 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		return newChannels.ToArray();
       }
 
-      protected override GroupAddress CreateGroupAddress(RALROVO.ApplicationModel.Infrastructure.Document.Item group, RALROVO.ApplicationModel.Infrastructure.Document.Item device, RALROVO.ApplicationModel.Infrastructure.Document.Item channel, VariableAddress[] variableAdresses)
+      /// <summary>
+      /// The device whose endpoint Deploy is deploying.
+      /// </summary>
+      RALROVO.ApplicationModel.Infrastructure.Document.Item m_Device;
+
+      /// <summary>
+      /// The client section of a new endpoint, with the credentials of its first device.
+      /// </summary>
+      protected override DriverSection DriverFactory(SharkExecutableImage image, FqNameAndOffset fqChannelErrorName, FqNameAndOffset fqChannelPrioRefreshName, bool integrationMode)
+      {
+        var creds = (AlvoTixLinkDeviceParameters)DeviceProperties.DeviceParameters.Get(m_Device);
+        return new AlvoTixLinkSection(image, fqChannelErrorName, fqChannelPrioRefreshName, 1)
+        {
+          Username = AlvoTixLinkDeviceParameters.UsernameProperty.Get(creds),
+          Password = AlvoTixLinkDeviceParameters.PasswordProperty.Get(creds),
+        };
+      }
+
+      protected override GroupAddress CreateGroupAddress(RALROVO.ApplicationModel.Infrastructure.Document.Item group, RALROVO.ApplicationModel.Infrastructure.Document.Item device, RALROVO.ApplicationModel.Infrastructure.Document.Item channel, VariableGroup variableGroup, RALROVO.ApplicationModel.Infrastructure.Document.Item[] mappedDatapoints)
       {
         var groupParameters = (AlvoTixLinkGroupParameters)DataPointProperties.GroupParameters.Get(group);
 
         // More than 50 variables in a group is reported as an error on the channel, device and
         // group, but the group address is still returned so the rest of the deploy keeps running.
-        if (variableAdresses.Length > 50)
+        if (mappedDatapoints.Length > 50)
         {
-          DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, group }, SH.Format(GT._("Variable limit exceeded. Group contains {0} variables. Allowed maximum is 50 variables, split the channel into more groups."), variableAdresses.Length));
+          DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, group }, SH.Format(GT._("Variable limit exceeded. Group contains {0} variables. Allowed maximum is 50 variables, split the channel into more groups."), mappedDatapoints.Length));
           m_DeployParams.ContainsError = true;
         }
 
@@ -153,12 +137,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         var linkProtocol = (AlvoTixLinkProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
 
-        return new AlvoTixLinkGroupAddress(m_DeployParams.Image);
+        return new AlvoTixLinkGroupAddress(variableGroup);
       }
 
-      protected override VariableAddress CreateVariableAddress(RALROVO.ApplicationModel.Infrastructure.Document.Item dataPoint, RALROVO.ApplicationModel.Infrastructure.Document.Item group, RALROVO.ApplicationModel.Infrastructure.Document.Item device, RALROVO.ApplicationModel.Infrastructure.Document.Item channel)
+      protected override VariableAddress CreateVariableAddress(RALROVO.ApplicationModel.Infrastructure.Document.Item dataPoint, RALROVO.ApplicationModel.Infrastructure.Document.Item group, RALROVO.ApplicationModel.Infrastructure.Document.Item device, RALROVO.ApplicationModel.Infrastructure.Document.Item channel, VariableGroup variableGroup)
       {
-        var fqNameAndOffset = CreateVariableFqNameAndOffset(channel, device, dataPoint);
+        var fqNameAndOffset = CreateVariableFqNameAndOffset(channel, device, dataPoint, 0);
 
         var alvoTixLinkDataPointParameters = ((AlvoTixLinkDataPointParameters)DataPointProperties.DataPointParameters.Get(dataPoint));
 
@@ -172,18 +156,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         // Inputs map the reverse user-mapped names and outputs the forward ones; First throws when
         // the data point has no binding, and any other group type leaves the names null.
-        if (dataPointGroupType == GroupTypeEnum.Input)
+        if (dataPointGroupType == GroupTypeEnum.ReadOnly)
         {
-          userMappedVariableFqName = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.RevUserMappedVariableFqNames).First();
+          userMappedVariableFqName = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.RevUserMappedVariableFqNames).First();
         }
 
-        if (dataPointGroupType == GroupTypeEnum.Output)
+        if (dataPointGroupType == GroupTypeEnum.WriteOnly)
         {
-          userMappedVariableFqName = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.FwdUserMappedVariableFqNames).First();
+          userMappedVariableFqName = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.FwdUserMappedVariableFqNames).First();
         }
 
         var typeLibraryRef = DataPointProperties.TypeProperty.Get(dataPoint);
-        var splcValueType = AlvoTixValueType.Bytes; // default: string
+        var splcValueType = AlvoTixValueType.STRING; // default: string
 
         ushort splcValueLen = 0;
         bool splcValueSigned = false;
@@ -192,12 +176,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         if (!GetAlvoTixValueTypeAndSTLength(typeLibraryRef.Element as ElementaryType, out splcValueType, out splcValueLen, out splcValueSigned))
           throw new RealTimeChannelSetupImageException(SH.Format(GT._("{0} - Unsupported ST type"), dataPoint.GetDisplayName()));
 
-        return new AlvoTixLinkVariableAddress(m_DeployParams.Image, fqNameAndOffset, userMappedVariableFqName, guidOfSplcVariable, splcValueType, splcValueLen, splcValueSigned);
+        return new AlvoTixLinkVariableAddress(variableGroup, fqNameAndOffset, userMappedVariableFqName, guidOfSplcVariable, splcValueType, splcValueLen, splcValueSigned);
       }
 
       bool GetAlvoTixValueTypeAndSTLength(ElementaryType elementaryType, out AlvoTixValueType splcValueType, out ushort length, out bool signed)
       {
-        splcValueType = AlvoTixValueType.Bytes; // default: string
+        splcValueType = AlvoTixValueType.STRING; // default: string
 
         // The type size comes in bits and is stored in bytes, for example 32 bits gives 4 and BOOL
         // gives 0, which is then raised to 1.
@@ -235,20 +219,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
           case ElementaryType.Kind.Word:
           case ElementaryType.Kind.Dword:
           case ElementaryType.Kind.Lword:
-            splcValueType = AlvoTixValueType.Number;
+            splcValueType = AlvoTixValueType.INT64;
             break;
 
           case ElementaryType.Kind.String:
-            splcValueType = AlvoTixValueType.Bytes;
+            splcValueType = AlvoTixValueType.STRING;
             break;
 
           case ElementaryType.Kind.Real:
           case ElementaryType.Kind.Lreal:
-            splcValueType = AlvoTixValueType.Float;
+            splcValueType = AlvoTixValueType.DOUBLE;
             break;
 
           case ElementaryType.Kind.Time:
-            splcValueType = AlvoTixValueType.Time;
+            splcValueType = AlvoTixValueType.DATETIME;
             break;
 
           // Any other kind is unsupported, and the caller turns a false result into a deploy

@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using RALROVO.SharkPLC.ExecutableImage;
+using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
@@ -59,9 +60,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
           return new SimplePropertyGridRules<Guid>
           {
             View = new OpenDialogPropertyViewWrapper<Guid, IEnumerable<Tuple<string, Guid, RALROVO.SharkPLC.IDE.Definitions.CodeModel.LibraryElementReference>>>(
-              new SimplePropertyView<Guid>(target, prop),
+              new SimplePropertyView<Guid>(target, prop), false,
 
-              () => new RALROVO.SharkPLC.IDE.Views.Dialog.VariableGuidFromAlvoTixProjDialog(DataGridSelectionMode.Single),
+              (o, r) => new RALROVO.SharkPLC.IDE.Views.Dialog.VariableGuidFromAlvoTixProjDialog(DataGridSelectionMode.Single),
 
               (t, rules, result) =>
               {
@@ -69,6 +70,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 // empty result would throw here.
                 var firstResult = result.First();
                 rules.Setter(t, firstResult.Item2); // provede se setter, ktery nastavi hodnotu ve vlastnosti AlvoTixLinkDataPointParameters.GuidOfSplcVariableProperty
+                foreach (var parameters in SimplePropertyGrid.UnwrapTarget(t))
+                  AlvoTixLinkDataPointParameters.FullNameOfSplcVariableProperty.Set(parameters, firstResult.Item1);
 
                 // Type settings are written on the parent binding items (IN or OUT), not on the
                 // data point itself.
@@ -79,7 +82,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                   {
                     // When the selected variable carries a type reference, the binding is switched
                     // to a physical value with that type.
-                    DataPointProperties.CommValueTypeProperty.Set(i, IOBinaryParsingBaseParameters.VariableType.Physical);
+                    DataPointProperties.CommValueTypeProperty.Set(i, IOBinaryParsingBaseParameters.VariableType.BuiltIn);
                     DataPointProperties.TypeProperty.Set(i, firstResult.Item3);  // here we support only anonymous bindings with type. we do not support  anonymous bindings without type (DataPointProperties.TypeProperty.Set(i, null)
                   }
                 }

@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             // Only VariableItemModel children become view items; the descriptor under a leaf is
             // skipped, so a leaf has no view children.
             ChildrenSource = () => itemModel.Children.OfType<VariableItemModel>().AsBindable().AsObservableList();
-            ChildrenCreated += 
+            ChildrenCreated = 
                 delegate
                 {
                     // The three handlers cover a single add, a single remove and a reset of

@@ -226,6 +226,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // names no bit any code reads
         Obligatory = Mandatory,
         SuppressNull = Empty,
+        // 294 (AlvoTix Link): its settings (IdeAssignable | VariantSpecific | PersistentProperty | WriteableParameter)
+        // are ordinary ones assigned in the IDE; VariantSpecific and WriteableParameter name no bit any code reads
+        IdeAssignable = Normal,
+        VariantSpecific = Empty,
+        WriteableParameter = Empty,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
