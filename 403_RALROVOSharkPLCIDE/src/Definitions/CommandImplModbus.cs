@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
           var resultVar = new DetectUniPiModulesResult
                           {
-                            ItemChannel = x
+                            Endpoint = x
                           };
 
           RALROVO.SharkPLC.IDE.Definitions.CommandImplCommon.ExecuteCommissioningCommandAsync(
@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                      ? PrevNextDialogLogic.CreateStage<DriverCommandCommissioningResult>( new DetectModbusModulesRangeDialog( resultVar ) )
                      : prev is DetectModbusModulesRangeDialog
                        ? PrevNextDialogLogic.CreateStage<DriverCommandCommissioningResult>( new DetectModbusModulesProgressDialog( resultVar ), true )
-                       : prev is DetectModbusModulesProgressDialog && resultVar.DetectionTaskResult == ErrorCodes.Success
+                       : prev is DetectModbusModulesProgressDialog && resultVar.DetectionTaskResult == ErrorCodes.NoError
                          ? PrevNextDialogLogic.CreateStage<DriverCommandCommissioningResult>( new DetectUniPiFoundDialog( resultVar ) )
                          : null,
             null,
@@ -93,7 +93,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                       // A ticked module with no matching prototype is reported and skipped; the
                       // remaining modules are still imported.
                       if(!found)
-                        Definitions.Tasks.CommonTaskHelpers.EmitError( "UniPi detect".GT(), "Device prototype for module {0}, type 0x{1:X4}, version 0x{2:X4} not found".GTF( module.Address, upmodule.Type, upmodule.FwVersion ) );
+                        Definitions.Tasks.CommonTaskHelpers.EmitError( "UniPi detect".GT(), SH.Format( "Device prototype for module {0}, type 0x{1:X4}, version 0x{2:X4} not found".GT(), module.Address, upmodule.Type, upmodule.FwVersion ) );
                     }
                   }
                 }
@@ -119,7 +119,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
           var resultVar = new ConfigureModbusModuleResult
                           {
-                            ItemDevice = x
+                            Endpoint = x
                           };
 
           CommandImplCommon.ExecuteCommissioningCommandAsync(
@@ -134,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
               result.OnBeforeAction = param =>
               {
                 // Power watchdog settings
-                var errorPower = ErrorCodes.Success;
+                var errorPower = ErrorCodes.NoError;
                 // Covers registers 102, 202 and 302. The result reflects the last register
                 // written: a later success replaces an earlier error.
                 for(int dstreg = 102; dstreg <= 302; dstreg += 100)
@@ -147,7 +147,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                   {
                     bool success = param.Client.DriverCommand( param.SscpAddress, param.ChannelId, message, out answer, param.CancellationToken );
                     if(success)
-                      errorPower = ErrorCodes.Success;
+                      errorPower = ErrorCodes.NoError;
                   }
                   catch(SscpErrorException sscp)
                   {

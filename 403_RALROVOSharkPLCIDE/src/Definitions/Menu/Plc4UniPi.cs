@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu {
         /// A Modbus device menu entry is shown only when every context object also passes the
         /// manufacturer test.
         /// </summary>
-        public static MenuEnumerablePredicate predUniPiModbusDevice = ModbusPredicates.predModbusDevice & MenuPredicateExtensions.All<object>(PredicateSources.Contexts, m_UniPiManufacturer);
+        public static MenuEnumerablePredicate predUniPiModbusDevice = ModbusPredicates.AllModbusDevice & PredicateSources.Contexts.All(m_UniPiManufacturer);
         private static Func<object, bool> m_SerialLinkProtocol = delegate (object x) {
             return (ChannelProperties.LinkProtocol.Get(x) == SerialLineLinkProtocol.Key);
         };
@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu {
         /// Narrows Modbus channels to those whose link protocol is the serial-line key, since
         /// detection runs over a serial channel.
         /// </summary>
-        public static MenuEnumerablePredicate predModbusSerialChannel = ModbusPredicates.predModbusChannel & MenuPredicateExtensions.All<object>(PredicateSources.Contexts, m_SerialLinkProtocol);
+        public static MenuEnumerablePredicate predModbusSerialChannel = ModbusPredicates.AllModbusChannel & PredicateSources.Contexts.All(m_SerialLinkProtocol);
     }
 
     internal static class MainMenu
