@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 			// whatever the dialogs and the task write to it is what this command reads afterwards.
 			DetectOneWireResult initRes = new DetectOneWireResult() { Endpoint = x };
 
-			DriverCommandCommissioningResult res = await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Detect OneWire Sensors"), initRes, (prev, result) =>
+			DriverCommandCommissioningResult res = (await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Detect OneWire Sensors"), initRes, (prev, result) =>
 			{
 				// Two-stage wizard: a null previous stage starts the progress dialog, the progress
 				// dialog is followed by the found-sensors list, and returning null ends the
@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				if (prev is DetectOneWireProgressDialog)
 					return PrevNextDialogLogic.CreateStage(new DetectOneWireFoundDialog(initRes, false), false, true, 2);
 				return null;
-			});
+			})).GetValueOrDefault();
 
 			// A null result means the commissioning sequence produced nothing to import, so the
 			// solution is left untouched.

@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<DeviceInitializationType> PeriodicInitializationProperty = PropertyDefinitions.DefineAggregable<DeviceInitializationType>
         (
             "Device.I2CLink.PeriodicInitialization",
-            DeviceInitializationType.OnConfiguredFault
+            DeviceInitializationType.StartupOnly
         );
         [ItemDefinition]
         [Definition(typeof(DeviceI2CLinkParameters))]

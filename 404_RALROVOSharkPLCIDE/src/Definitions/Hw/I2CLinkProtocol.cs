@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.I2CBaudRates> BaudRateProperty = PropertyDefinitions.DefineAggregable<RALROVO.SharkPLC.ExecutableImage.I2CBaudRates>
         (
             "I2CLinkProtocol.BaudRate",
-            RALROVO.SharkPLC.ExecutableImage.I2CBaudRates.Rate_Standard_100Khz
+            RALROVO.SharkPLC.ExecutableImage.I2CBaudRates.Speed100kHz
         );
 
         [ItemDefinition]
@@ -61,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.I2CAddressingMode> AddressingModeProperty = PropertyDefinitions.DefineAggregable<RALROVO.SharkPLC.ExecutableImage.I2CAddressingMode>
         (
             "I2CLinkProtocol.AddressingMode",
-            RALROVO.SharkPLC.ExecutableImage.I2CAddressingMode.SevenBit
+            RALROVO.SharkPLC.ExecutableImage.I2CAddressingMode.SevenBits
         );
 
         /// <summary>

@@ -90,8 +90,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition I2CLinkProtocol_AddressingModeEnum_Meatadata = MetadataDefinition.Create(typeof(I2CAddressingMode),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>
             {
-                { I2CAddressingMode.Bit7, GT._(@"7 Bit") },
-                { I2CAddressingMode.Bit10, GT._(@"10 Bit") },
+                { I2CAddressingMode.SevenBits, GT._(@"7 Bit") },
+                { I2CAddressingMode.TenBits, GT._(@"10 Bit") },
             });
 
         /// <summary>I2C bus speed mode property enum type metadata</summary>
@@ -100,9 +100,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition I2CLinkProtocol_BaudRateEnum_Meatadata = MetadataDefinition.Create(typeof(I2CBaudRates),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>
             {
-                { I2CBaudRates.Normal, GT._(@"100 kHz") },
-                { I2CBaudRates.Fast, GT._(@"400 kHz") },
-                { I2CBaudRates.HighSpeed, GT._(@"1 Mbit") },
+                { I2CBaudRates.Speed100kHz, GT._(@"100 kHz") },
+                { I2CBaudRates.Speed400kHz, GT._(@"400 kHz") },
+                { I2CBaudRates.Speed1Mbit, GT._(@"1 Mbit") },
             });
 
         /// <summary>i2c bus device address property metadata</summary>
@@ -125,9 +125,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition I2CLinkProtocol_DeviceInitializationTypeEnum_Meatadata = MetadataDefinition.Create(typeof(DeviceInitializationType),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>
             {
-                { DeviceInitializationType.Startup, GT._(@"Startup Only") },
-                { DeviceInitializationType.Startup_and_group_access, GT._(@"Startup and Device Access") },
-                { DeviceInitializationType.Group_access, GT._(@"Only at Device Access") },
+                { DeviceInitializationType.StartupOnly, GT._(@"Startup Only") },
+                { DeviceInitializationType.StartupAndEveryAccess, GT._(@"Startup and Device Access") },
+                { DeviceInitializationType.EveryAccessOnly, GT._(@"Only at Device Access") },
             });
 
         /// <summary>i2c bus device periodic initialization property metadata</summary>

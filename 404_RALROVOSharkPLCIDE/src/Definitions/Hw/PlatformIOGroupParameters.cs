@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<UInt16> OneWireCommandProperty =
             PropertyDefinitions.DefineSimple<UInt16>("Group.PlatformIO.OneWireCommand", 0,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<UInt16> I2CRegisterProperty =
             PropertyDefinitions.DefineSimple<UInt16>("Group.PlatformIO.I2CRegister", 0,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<UInt16> GPIOStartNumberProperty =
             PropertyDefinitions.DefineSimple<UInt16>("Group.PlatformIO.GPIOStartNumber", 0,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<byte> CommandOrRegisterLengthProperty =
             PropertyDefinitions.DefineSimple<byte>("Group.PlatformIO.CommandOrRegisterLength", 1,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<UInt16> LengthProperty =
             PropertyDefinitions.DefineSimple<UInt16>("Group.PlatformIO.Length", 0,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<bool> BroadcastMessage =
             PropertyDefinitions.DefineSimple("Group.PlatformIO.Broadcast", false,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<bool> ReadBeforeWrite =
             PropertyDefinitions.DefineSimple("Group.PlatformIO.ReadBeforeWrite", false,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<UInt16> StatusBit =
             PropertyDefinitions.DefineSimple<UInt16>("Group.PlatformIO.StatusBit", 0,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -99,8 +99,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<StatusBitPolarity> StatusBitPolarity =
             PropertyDefinitions.DefineSimple("Group.PlatformIO.StatusBitPolarity",
-                ExecutableImage.Communications.Drivers.Client.PlatformIO.StatusBitPolarity.Inverted,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                ExecutableImage.Communications.Drivers.Client.PlatformIO.StatusBitPolarity.ActiveLow,
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<bool> EnableCrcCheck =
             PropertyDefinitions.DefineSimple("Group.PlatformIO.EnableCrcCheck", false,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -119,8 +119,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [ItemDefinition]
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<CrcAlgorithm> UsedCrcAlgorithm =
-            PropertyDefinitions.DefineSimple<CrcAlgorithm>("Group.PlatformIO.UsedCrcAlgorithm", CrcAlgorithm.CRC8,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+            PropertyDefinitions.DefineSimple<CrcAlgorithm>("Group.PlatformIO.UsedCrcAlgorithm", CrcAlgorithm.OneWire,
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<UInt32> CrcOffset =
             PropertyDefinitions.DefineSimple<UInt32>("Group.PlatformIO.CrcOffset", 0,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<string> InputFilterMaskProperty =
             PropertyDefinitions.DefineSimple<string>("Group.PlatformIO.InputFilterMaskProperty", null,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(PlatformIOGroupParameters))]
         public static readonly PropertyDefinitionBase<string> InputExpectedMaskProperty =
             PropertyDefinitions.DefineSimple<string>("Group.PlatformIO.InputExpectedMaskProperty", null,
-                PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
+                null, PropertyFlags.ItemSourceProperty | PropertyFlags.NotSerialized |
                 PropertyFlags.Collectable | PropertyFlags.Generable | PropertyFlags.ChannelSourceProperty);
 
         /// <summary>

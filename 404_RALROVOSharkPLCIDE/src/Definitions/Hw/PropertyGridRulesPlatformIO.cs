@@ -63,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 						{
 							// The masks only appear while the data point's group is a digital
 							// input.
-							return DataPointProperties.GroupTypeProperty.Get(targetSource) == GroupTypeEnum.DigitalInput;
+							return DataPointProperties.GroupTypeProperty.Get(targetSource) == GroupTypeEnum.ReadOnly;
 						}
 					};
 				}
@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                     {
                     	VisibilityPredicate = x =>
                     	{
-                    		return DataPointProperties.GroupTypeProperty.Get(targetSource) == GroupTypeEnum.DigitalInput;
+                    		return DataPointProperties.GroupTypeProperty.Get(targetSource) == GroupTypeEnum.ReadOnly;
                     	}
                     };
                 

@@ -20,7 +20,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.View.Dialog;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using SscpParser = RALROVO.Drivers.SscpParser;
-using StringExtensions = RALROVO.Core.Extensions.StringExtensions;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
@@ -107,7 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 									bool isPresent = param.ItemChannel.Children.WhereIsItem("device").Where(
 										x =>
 										{
-											if (SolutionModel.DeviceProperties.DeviceRoleProperty.Get(x) == SolutionModel.DeviceRole.Device)
+											if (SolutionModel.DeviceProperties.DeviceRoleProperty.Get(x) == SolutionModel.DeviceRole.Data)
 											{
 												DeviceOneWireLinkParameters drOneWireLinkParams = SolutionModel.DeviceProperties.DeviceLinkParameters.Get(x) as DeviceOneWireLinkParameters;
 												if (drOneWireLinkParams != null)
@@ -157,7 +156,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			}
 			catch (Exception)
 			{
-				ret = SscpParser.ErrorCodes.Other;
+				ret = SscpParser.ErrorCodes.Unknown;
 				TaskInstance.Current.OperationResult = TaskOperationResult.Error;
 				TaskInstance.Current.CompletionStatus = 100;
 			}

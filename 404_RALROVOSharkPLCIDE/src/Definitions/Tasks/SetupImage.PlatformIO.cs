@@ -98,7 +98,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // Reserves the bus under the key "i2c:<bus>", so two channels on the same bus
                     // number are rejected. The first channel in iteration order wins the bus.
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "i2c:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "i2c:" + busNum, m_DeployParams.Controller, channel))
                     {
                         // The channel identifier is the 32-bit FNV-1 hash of the channel name.
                         // Renaming a channel therefore changes the identifier stored in the image.
@@ -106,8 +106,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         i2CChannelSection.BusNumber = busNum;
                         i2CChannelSection.BaudRate = I2CLinkProtocol.BaudRateProperty.Get(linkProto);
                         i2CChannelSection.AddressingMode = I2CLinkProtocol.AddressingModeProperty.Get(linkProto);
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         // The status-word and health-data attributes are bound to the driver
                         // section by their fully qualified variable names.
                         PlatformIOSection platformIOSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
@@ -116,7 +116,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         {
                             // Only devices in the server role get register setup data and an
                             // address entry. Other roles are skipped here.
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Server)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 // Only global properties are taken (group is null). Blocks are
                                 // sorted by register, except on 1-Wire.
@@ -222,12 +222,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // Reserves the 1-Wire bus under "onewire:<bus>". A second channel on the same
                     // bus number is reported and skipped.
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "onewire:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "onewire:" + busNum, m_DeployParams.Controller, channel))
                     {
                         OneWireChannelSection oneWireChannelSection = new OneWireChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         oneWireChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                         oneWireChannelSection.ClientDriverSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
 
@@ -286,12 +286,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     byte busNum = SPILinkProtocol.BusNumberProperty.Get(linkProto);
 
                     // Reserves the SPI bus under "spi:<bus>".
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "spi:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "spi:" + busNum, m_DeployParams.Controller, channel))
                     {
                         SPIChannelSection sPIChannelSection = new SPIChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         sPIChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         sPIChannelSection.ClientDriverSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
                         List<VariableGroup> channelVariableGroups = GetChannelVariableGroups(channel, sPIChannelSection.ClientDriverSection);
                         sPIChannelSection.ClientDriverSection.AddVariableGroups(channelVariableGroups);
@@ -324,11 +324,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // the "already used" error.
                     byte busNum = 0;
 
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "gpio:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "gpio:" + busNum, m_DeployParams.Controller, channel))
                     {
                         GPIOChannelSection gpioChannelSection = new GPIOChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
 
                         PlatformIOSection platformIOSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
@@ -337,7 +337,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         PlatformIODeviceConfiguration deviceConfiguration = new PlatformIODeviceConfiguration();
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Server)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 FixedDataBlock[] fdr = ConstructConfigurationFixedData(m_DeployParams.Controller, channel, device);
                                 for (int i = 0; i < fdr.Length; i++)
@@ -397,7 +397,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // set RegisterOrCommand where it applies.
                 ushort registerOrCmd = 0;
                 ushort grpLength = PlatformIOGroupParameters.LengthProperty.Get(grpCfg);
-                Boolean isRead = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.INPUT;
+                Boolean isRead = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.ReadOnly;
                 byte cmdLength = PlatformIOGroupParameters.CommandOrRegisterLengthProperty.Get(grpCfg);
 
                 // The command or register length must be 1 or 2 bytes. The value is reported when
@@ -437,11 +437,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // any other mode, AddressLength keeps the constructor's value.
                     switch(Hw.I2CLinkProtocol.AddressingModeProperty.Get(paramsI2C))
                     {
-                        case I2CAddressingMode.Addressing7Bit:
+                        case I2CAddressingMode.SevenBits:
                             gA.AddressLength = 1;
                             gA.Address = DeviceI2CLinkParameters.DeviceAddressProperty.Get(paramsI2C);
                             break;
-                        case I2CAddressingMode.Addressing10Bit:
+                        case I2CAddressingMode.TenBits:
                             gA.AddressLength = 2;
                             gA.Address = DeviceI2CLinkParameters.DeviceAddressProperty.Get(paramsI2C);
                             break;
@@ -468,7 +468,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     }
                     else
                     {
-                        if (gA.StatusBitPolarity != StatusBitPolarity.NoStatusBit)
+                        if (gA.StatusBitPolarity != StatusBitPolarity.Disabled)
                         {
                             DeployTask.EmitWarning(m_DeployParams.Controller, new[] { channel, device, group }, GT._("Status Bit used in write only group, parameter will be ignored"));
                         }
@@ -498,7 +498,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // checked with length 0, which only requires the offset to be within the
                         // group.
                         UInt32 crcLenght = 0;
-                        if(gA.UsedCrcAlgorithm == CrcAlgorithm.CRC8_OneWire)
+                        if(gA.UsedCrcAlgorithm == CrcAlgorithm.OneWire)
                         {
                             crcLenght = 1;
                         }
@@ -586,11 +586,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 string[] userMappedVariableFqNames = null;
                 // Outputs use the reverse (image to device) bindings and inputs use the forward
                 // bindings. Any other direction leaves the names null.
-                if (direction == GroupTypeEnum.OUTPUT)
+                if (direction == GroupTypeEnum.WriteOnly)
                 {
                     userMappedVariableFqNames = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
                 }
-                if(direction == GroupTypeEnum.INPUT)
+                if(direction == GroupTypeEnum.ReadOnly)
                 {
                     userMappedVariableFqNames = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                 }
@@ -629,7 +629,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // For inputs, the datapoint must lie within the group's read area. For example,
                 // offset 6 with 4 bytes exceeds a group of length 8.
-                if (direction == GroupTypeEnum.INPUT)
+                if (direction == GroupTypeEnum.ReadOnly)
                 {
                     if ((dataOffset + byteCount) > grpLength)
                     {
@@ -656,10 +656,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // A non-zero AND mask on a Binary value switches to the shifted multi-byte type,
                 // so that the masks are applied. With an AND mask of 0 the value stays plain
                 // Binary and the OR mask is ignored.
-                if(andMask != 0 && vD.Type == IOBinaryParsingBaseParameters.VariableType.Binary)
+                if(andMask != 0 && vD.Type == IOBinaryParsingBaseParameters.VariableType.BuiltIn)
                 {
                     // this is hack to signalize that we are reading special type of variable where And&Or masks and shift operation will work
-                    vD.Type = IOBinaryParsingBaseParameters.VariableType.BinaryMultiByteShifted;
+                    vD.Type = IOBinaryParsingBaseParameters.VariableType.BuiltInWIthMasks;
                     // Masks are split least significant byte first. For example, an AND mask of
                     // 0xFF0F with byteCount 2 gives AndMask [0x0F, 0xFF].
                     for (int j = 0; j < byteCount; j++)
@@ -907,19 +907,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // Reserves "i2c:<bus>". A channel whose bus is taken is reported and skipped,
                     // together with all of its devices.
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "i2c:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "i2c:" + busNum, m_DeployParams.Controller, channel))
                     {
                         I2CChannelSection i2CChannelSection = new I2CChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         i2CChannelSection.BusNumber = busNum;
                         i2CChannelSection.BaudRate = I2CLinkProtocol.BaudRateProperty.Get(linkProto);
                         i2CChannelSection.AddressingMode = I2CLinkProtocol.AddressingModeProperty.Get(linkProto);
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         PlatformIOSectionV5p platformIOSection = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
 
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Server)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 FixedDataBlock[] fdr = ConstructConfigurationFixedData(m_DeployParams.Controller, channel, device);
                                 DeviceI2CLinkParameters linkParam = (DeviceI2CLinkParameters)DeviceProperties.DeviceLinkParameters.Get(device);
@@ -928,11 +928,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 // the address length follows each device's own setting.
                                 switch (Hw.I2CLinkProtocol.AddressingModeProperty.Get(linkParam))
                                 {
-                                    case I2CAddressingMode.Addressing7Bit:
+                                    case I2CAddressingMode.SevenBits:
                                         deviceConfiguration.AddressLength = 1;
                                         deviceConfiguration.Address = DeviceI2CLinkParameters.DeviceAddressProperty.Get(linkParam);
                                         break;
-                                    case I2CAddressingMode.Addressing10Bit:
+                                    case I2CAddressingMode.TenBits:
                                         deviceConfiguration.AddressLength = 2;
                                         deviceConfiguration.Address = DeviceI2CLinkParameters.DeviceAddressProperty.Get(linkParam);
                                         break;
@@ -1027,19 +1027,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     var linkProto = (OneWireLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
                     byte busNum = OneWireLinkProtocol.BusNumberProperty.Get(linkProto);
 
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "onewire:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "onewire:" + busNum, m_DeployParams.Controller, channel))
                     {
                         OneWireChannelSection oneWireChannelSection = new OneWireChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         oneWireChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                         PlatformIOSectionV5p clientDriver = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
                         oneWireChannelSection.ClientDriverSection = clientDriver;
 
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Server)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 PlatformIODeviceAddress deviceConfiguration = new PlatformIODeviceAddress(clientDriver);
                                 DeviceOneWireLinkParameters linkParam = (DeviceOneWireLinkParameters)DeviceProperties.DeviceLinkParameters.Get(device);
@@ -1122,12 +1122,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     byte busNum = SPILinkProtocol.BusNumberProperty.Get(linkProto);
 
                     // Reserves "spi:<bus>".
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "spi:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "spi:" + busNum, m_DeployParams.Controller, channel))
                     {
                         SPIChannelSection sPIChannelSection = new SPIChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         sPIChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         PlatformIOSectionV5p platformIOSectionV5P = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
                         sPIChannelSection.ClientDriverSection = platformIOSectionV5P;
                         List<VariableGroup> channelVariableGroups = GetChannelVariableGroups(channel, sPIChannelSection.ClientDriverSection);
@@ -1160,11 +1160,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // Further GPIO channels are reported as using an occupied bus.
                     byte busNum = 0;
 
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Extension, "gpio:" + busNum, m_DeployParams.Controller, channel))
+                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "gpio:" + busNum, m_DeployParams.Controller, channel))
                     {
                         GPIOChannelSection gpioChannelSection = new GPIOChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StatusWord);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.HealthData);
+                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
 
                         PlatformIOSectionV5p platformIOSection = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
@@ -1173,7 +1173,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         deviceConfiguration.Address = 0;
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Server)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 FixedDataBlock[] fdr = ConstructConfigurationFixedData(m_DeployParams.Controller, channel, device);
                                 for (int i = 0; i < fdr.Length; i++)
@@ -1232,7 +1232,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 PlatformIOGroupParameters grpCfg = (PlatformIOGroupParameters)DataPointProperties.GroupParameters.Get(group);
                 ushort registerOrCmd = 0;
                 ushort grpLength = PlatformIOGroupParameters.LengthProperty.Get(grpCfg);
-                Boolean isRead = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.INPUT;
+                Boolean isRead = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.ReadOnly;
                 byte cmdLength = PlatformIOGroupParameters.CommandOrRegisterLengthProperty.Get(grpCfg);
 
                 // The command length must be 1 or 2 bytes. An out-of-range value is reported but
@@ -1293,7 +1293,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     }
                     else
                     {
-                        if (gA.StatusBitPolarity != StatusBitPolarity.NoStatusBit)
+                        if (gA.StatusBitPolarity != StatusBitPolarity.Disabled)
                         {
                             DeployTask.EmitWarning(m_DeployParams.Controller, new[] { channel, device, group }, GT._("Status Bit used in write only group, parameter will be ignored"));
                         }
@@ -1312,7 +1312,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         UInt32 crcLenght = 0;
                         // Only CRC8_OneWire has a non-zero length in this check. For example, with
                         // group length 8 a CRC at offset 7 fits, and at offset 8 it does not.
-                        if (gA.UsedCrcAlgorithm == CrcAlgorithm.CRC8_OneWire)
+                        if (gA.UsedCrcAlgorithm == CrcAlgorithm.OneWire)
                         {
                             crcLenght = 1;
                         }
@@ -1391,11 +1391,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // Outputs take the reverse bindings and inputs take the forward bindings.
                 string[] userMappedVariableFqNames = null;
-                if (direction == GroupTypeEnum.OUTPUT)
+                if (direction == GroupTypeEnum.WriteOnly)
                 {
                     userMappedVariableFqNames = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
                 }
-                if (direction == GroupTypeEnum.INPUT)
+                if (direction == GroupTypeEnum.ReadOnly)
                 {
                     userMappedVariableFqNames = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                 }
@@ -1431,7 +1431,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // Inputs must lie within the group length; for outputs only the write gap is
                 // checked.
-                if (direction == GroupTypeEnum.INPUT)
+                if (direction == GroupTypeEnum.ReadOnly)
                 {
                     if ((dataOffset + byteCount) > grpLength)
                     {
@@ -1456,10 +1456,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 uint orMask = PlatformIODataPointParameters.OrMaskProperty.Get(dpPar);
                 // A non-zero AND mask turns a Binary value into the shifted multi-byte type. With
                 // an AND mask of 0 the OR mask is not used.
-                if (andMask != 0 && vD.Type == IOBinaryParsingBaseParameters.VariableType.Binary)
+                if (andMask != 0 && vD.Type == IOBinaryParsingBaseParameters.VariableType.BuiltIn)
                 {
                     // this is hack to signalize that we are reading special type of variable where And&Or masks and shift operation will work
-                    vD.Type = IOBinaryParsingBaseParameters.VariableType.BinaryMultiByteShifted;
+                    vD.Type = IOBinaryParsingBaseParameters.VariableType.BuiltInWIthMasks;
                     // Masks are split least significant byte first, one byte per counted byte.
                     for (int j = 0; j < byteCount; j++)
                     {

@@ -231,6 +231,20 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         IdeAssignable = Normal,
         VariantSpecific = Empty,
         WriteableParameter = Empty,
+        // 404 (PlatformIO): its settings (Configurable | ImageSupport; the groups' ItemSourceProperty | NotSerialized |
+        // Collectable | Generable | ChannelSourceProperty) are the item's own ordinary ones (saved, copied); its metadata
+        // (NonConfigurable) the internal category as the metadata properties; its assigned-properties editor's rows are
+        // shown (IsVisible) and refreshed when the item's properties change (AutoRefresh); the others name no bit any
+        // code reads
+        Configurable = Normal,
+        ItemSourceProperty = Normal,
+        NonConfigurable = CategoryInternal,
+        IsVisible = Visible,
+        AutoRefresh = RefreshOnItemPropertyChange,
+        ImageSupport = Empty,
+        Collectable = Empty,
+        Generable = Empty,
+        ChannelSourceProperty = Empty,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,

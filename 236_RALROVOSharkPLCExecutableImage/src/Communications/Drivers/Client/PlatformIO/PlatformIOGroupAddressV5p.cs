@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
             
             GenericBitConverter.WriteUInt8(Image.Endianness, (byte)m_StatusBitPolarity, bw);
             // The status bit number is present only when a polarity other than None is set.
-            if(m_StatusBitPolarity != StatusBitPolarity.None)
+            if(m_StatusBitPolarity != StatusBitPolarity.Disabled)
             {
                 GenericBitConverter.WriteUInt16(Image.Endianness, m_StatusBit, bw);
             }
@@ -225,7 +225,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
             byte statusBitPolarity = GenericBitConverter.ReadUInt8(Image.Endianness, br);
             m_StatusBitPolarity = (StatusBitPolarity)statusBitPolarity;
             // Status bit defaults to 0 when the polarity is None, because no value was stored.
-            m_StatusBit = m_StatusBitPolarity != StatusBitPolarity.None ? GenericBitConverter.ReadUInt16(Image.Endianness, br) : (ushort)0;
+            m_StatusBit = m_StatusBitPolarity != StatusBitPolarity.Disabled ? GenericBitConverter.ReadUInt16(Image.Endianness, br) : (ushort)0;
 
             if ((groupFlags & 4) != 0 && partInfo.SectionVersion >= 3)
             {

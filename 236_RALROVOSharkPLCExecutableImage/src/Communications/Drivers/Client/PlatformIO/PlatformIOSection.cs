@@ -120,5 +120,13 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
 
             base.ReadContent(br, sectionLength, strippedImage);
         }
+
+        // issue 31: the addresses the base section's reader makes for its devices, groups and variables (the hardware
+        // module 404 writes this section); their fields are read into them
+        public override DeviceAddress CreateDeviceAddress() => new PlatformIODeviceAddress(this);
+
+        public override GroupAddress CreateGroupAddress(VariableGroup group) => new PlatformIOGroupAddress(group, 0, false, 0);
+
+        public override VariableAddress CreateVariableAddress(VariableGroup group) => new PlatformIOVariableAddress(group, FqNameAndOffset.Empty, null, default, 0, new byte[0]);
     }
 }
