@@ -20,7 +20,10 @@ namespace RALROVO.SharkPLC.ExecutableImage
             // the IDE's data points name these two (a timestamp point, the unset default); no part gives
             // their codes, and the image's I/O tables hold neither (decoding treats them as unknown)
             DateAndTime = 0x03,
-            VarUnknown = 0xFF
+            VarUnknown = 0xFF,
+            // issue 31: a text data point, which the text-parser deploy (320) refuses to map; no part gives its code
+            // (the next free one; decoding treats it as unknown)
+            StringAscii = 0x04
         }
 
         public VariableType Type;

@@ -25,4 +25,16 @@ public enum ParserType : byte
     BoolParser,
     SimpleJSON,
     SimpleText,
+    // issue 31: the formatter kinds the text-parser deploy (320) accepts for a data point's generic parser (text
+    // encodings and fixed-width integers); no image parser reads them (the reader takes them as NoneParser)
+    Utf8,
+    Ascii,
+    IbmHost,
+    IsriM3964R,
+    BigUInt16,
+    BigUInt32,
+    BigUInt64,
+    LittleUInt16,
+    LittleUInt32,
+    LittleUInt64,
 }

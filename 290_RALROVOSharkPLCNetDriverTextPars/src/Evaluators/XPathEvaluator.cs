@@ -119,7 +119,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
             return false;
         }
 
-        internal class BadElementSkippingXmlReader : XmlTextReader
+        public class BadElementSkippingXmlReader : XmlTextReader
         {
             private List<Exception> m_Exceptions = new List<Exception>();
 

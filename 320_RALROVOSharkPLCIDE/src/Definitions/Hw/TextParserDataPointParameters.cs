@@ -68,7 +68,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         private static readonly PropertyDefinitionBase<GenericParserParameters> s_GenericParserProperty = PropertyDefinitions.OverrideAggregable(
             DataPointParametersGenericParser.GenericParserProperty,
             defaultValue: null,
-            valueDefault: _ => new GenericParserParameters()
+            initializer: _ => new GenericParserParameters()
         );
 	}
 

@@ -30,14 +30,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 		[ItemDefinition]
 		public static readonly PropertyDefinitionBase<WebGroupType> WebGroupTypeProperty = PropertyDefinitions.DefineAggregable(
 			"Group.TextParser.WebGroupType",
-			WebGroupType.MasterGroup
+			WebGroupType.ResponseBase
 		);
 		
 		[Definition(typeof(TextParserGroupParameters))]
 		[ItemDefinition]
 		public static readonly PropertyDefinitionBase<WebGroupProcessingMode> ProcessingModeProperty = PropertyDefinitions.DefineAggregable(
 			"Group.TextParser.ProcessingMode",
-			WebGroupProcessingMode.Subgroup
+			WebGroupProcessingMode.Optional
 		);
 		
 		[Definition(typeof(TextParserGroupParameters))]

@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition HttpMethodTypeMetadata = MetadataDefinition.Create(typeof(HttpMethodType),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {
-                { HttpMethodType.Custom, GT._("Custom")},
+                { HttpMethodType.CUSTOM, GT._("Custom")},
                 { HttpMethodType.POST, GT._("POST")},
                 { HttpMethodType.GET, GT._("GET")},
                 { HttpMethodType.TRACE, GT._("TRACE")},
@@ -180,7 +180,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                     { RegexFlags.IgnoreCase, GT._("Ignore case")},
                     { RegexFlags.CultureInvariant, GT._("Culture invariant")},
                     { RegexFlags.Multiline, GT._("Multiline")},
-                    { RegexFlags.SingleLine, GT._("Singleline")}
+                    { RegexFlags.Singleline, GT._("Singleline")}
          }
         );
 

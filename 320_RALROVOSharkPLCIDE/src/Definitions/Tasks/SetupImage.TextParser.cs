@@ -167,12 +167,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     var channelNumber = HwChannelIdGenerators.Current.Get(channel).ChannelId(channel);
 
-                    var channelSection = new TcpChannelSection(m_DeployParams.Image, (uint)EChannelProtocol.Tcp, channelNumber);
+                    var channelSection = new TcpChannelSection(m_DeployParams.Image, 7, channelNumber);
 
                     if (m_StructuresContainer.Devices.ContainsKey(channel))
                     {
-                        var channelErrorAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.CommError);
-                        var channelPrioRefreshAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PrioRefresh);
+                        var channelErrorAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        var channelPrioRefreshAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                         var protocol = ChannelProperties.CommunicationProtocol.Get(channel) as TextParserProtocol;
 
@@ -312,14 +312,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     var channelId = HwChannelIdGenerators.Current.Get(channel).ChannelId(channel);
 
-                    var channelSection = new RALROVO.SharkPLC.ExecutableImage.Communications.Channels.FileChannelSection(m_DeployParams.Image, (uint)EChannelProtocol.File, channelId);
+                    var channelSection = new RALROVO.SharkPLC.ExecutableImage.Communications.Channels.FileChannelSection(m_DeployParams.Image, 1, channelId);
 
                     Item[] devices;
 
                     if (m_StructuresContainer.Devices.TryGetValue(channel, out devices))
                     {
-                        var channelErrorAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.CommError);
-                        var channelPrioRefreshAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PrioRefresh);
+                        var channelErrorAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        var channelPrioRefreshAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                         var protocol = ChannelProperties.CommunicationProtocol.Get(channel) as FileLinkProtocol;
 
@@ -437,7 +437,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 switch (groupParams.EvaluatorType)
                 {
-                    case RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.TextEvaluatorType.RegEx:
+                    case RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.TextEvaluatorType.Regex:
                         parserId = this.EnsureRegexParser(groupParams.RegexPattern, groupParams.RegexFlags);
                         break;
                     case RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.TextEvaluatorType.JPath:
@@ -446,7 +446,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     case RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.TextEvaluatorType.XPath:
                         parserId = this.EnsureXPathParser(groupParams.XPath);
                         break;
-                    case RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.TextEvaluatorType.Generic:
+                    case RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.TextEvaluatorType.ProcessorTemplate:
                         // Generic groups use a message processor instead of a formula, so their
                         // formula id is 0.
                         parserId = 0;
@@ -500,12 +500,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     var type = TextParserGroupParameters.WebGroupTypeProperty.Get(groupParams);
 
-                    if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.Query ||
+                    if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.ArgumentField ||
                         type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.Header)
                     {
                         string headerName;
 
-                        if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.Query)
+                        if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.ArgumentField)
                         {
                             headerName = TextParserGroupParameters.UrlArgumentNameProperty.Get(groupParams);
                         }
@@ -516,11 +516,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                         // Query arguments are only allowed on Reverse groups. After the error the
                         // header name is still set, so the rest of the group is built and checked.
-                        if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.Query && DataPointProperties.GroupTypeProperty.Get(group) != GroupTypeEnum.Reverse)
+                        if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.ArgumentField && DataPointProperties.GroupTypeProperty.Get(group) != GroupTypeEnum.WriteOnly)
                         {
                             EmitDeviceItemError(group, SH.Format(GT._("{0} is only supported by {1} groups"),
-                                RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.Query.GetLocalized(),
-                                GroupTypeEnum.Reverse.GetLocalized()));
+                                RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.ArgumentField.GetLocalized(),
+                                GroupTypeEnum.WriteOnly.GetLocalized()));
                         }
 
                         webGroup.HeaderName = headerName;
@@ -528,7 +528,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // A master group carries its own key, but only if some other group refers to
                     // it. An unreferenced master gets no PairingKey.
-                    if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.Master)
+                    if (type == RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextParser.WebGroupType.ResponseBase)
                     {
                         if (m_GroupPairings.TryGetValue(group, out var key))
                         {
@@ -560,6 +560,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     }
 
                     webGroup.WebGroupType = type;
+                    webGroup.ProcessingMode = TextParserGroupParameters.ProcessingModeProperty.Get(groupParams);
                 }
 
                 return groupAddress;
@@ -656,12 +657,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // Only Reverse and Forward data points take user-mapped variables. Any other
                 // mapping type leaves this null.
-                if (mappingType == GroupTypeEnum.Reverse) // Rx
+                if (mappingType == GroupTypeEnum.WriteOnly) // Rx
                 {
                     fqUserdefinedMaps = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
                 }
 
-                if (mappingType == GroupTypeEnum.Forward) // Tx
+                if (mappingType == GroupTypeEnum.ReadOnly) // Tx
                 {
                     fqUserdefinedMaps = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                 }
@@ -670,7 +671,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // The error is reported, but the address is still built, so later problems with
                 // the same data point are reported in the same run.
-                if (valueType == IOBinaryParsingBaseParameters.VariableType.UInt8Array ||
+                if (valueType == IOBinaryParsingBaseParameters.VariableType.Array ||
                     valueType == IOBinaryParsingBaseParameters.VariableType.StringAscii)
                 {
                     this.EmitError(SH.Format(GT._("Datapoint cannot be mapped as type: {0}"), valueType), device, dataPoint);
@@ -679,16 +680,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var libRef = DataPointProperties.TypeProperty.Get(dataPoint);
                 TextParserVariableType textType;
                 var configuredType = TextParserDataPointParameters.VariableTypeProperty.Get(datapointParams);
-                var targetType = libRef.Element.GetStTargetType();
+                var targetType = libRef.Element.GetStTargetType(true);
 
                 // In Automatic mode, a Bool comm value or a BOOL target type always gives Bool.
                 // Any other type falls back to the built-in type lookup.
-                if (configuredType == TextParserUserVariableType.Automatic)
+                if (configuredType == TextParserUserVariableType.ParserValue)
                 {
-                    if (valueType == IOBinaryParsingBaseParameters.VariableType.CoilBool ||
-                        targetType == StTargetType.ST_TARGET_BOOL)
+                    if (valueType == IOBinaryParsingBaseParameters.VariableType.Bit ||
+                        targetType == StTargetType.Bool)
                     {
-                        textType = TextParserVariableType.Bool;
+                        textType = TextParserVariableType.Boolean;
                     }
                     else
                     {
@@ -709,7 +710,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     SubIndex = (byte)TextParserDataPointParameters.SubindexProperty.Get(datapointParams),
                 };
 
-                if (textType == TextParserVariableType.State)
+                if (textType == TextParserVariableType.GenericParser)
                 {
                     // Register the generic parser
 
@@ -734,7 +735,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     var.Parser = genericParser;
                 }
-                else if (textType == TextParserVariableType.StateList)
+                else if (textType == TextParserVariableType.Mappings)
                 {
                     var mappings = TextParserDataPointParameters.StateMappingsProperty.Get(datapointParams);
 
@@ -742,7 +743,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // mappings.
                     if (mappings == null)
                     {
-                        mappings = new StateMapping[0];
+                        mappings = new StateMappings();
                     }
 
                     // Values are cut to 16 bits. For example, 70000 becomes 4464. The entries are
@@ -770,7 +771,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             /// <summary>
             /// Maps a library type to a numeric parser type. Any type other than the ten integer
-            /// and float types listed gives None.
+            /// and float types listed gives Invalid.
             /// </summary>
             private TextParserVariableType ResolveParserValueType(LibraryElementReference userTypeRef)
             {
@@ -778,22 +779,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 switch (builtInType)
                 {
-                    case BuiltInTypeVmUids.SInt8: return TextParserVariableType.SInt8;
-                    case BuiltInTypeVmUids.UInt8: return TextParserVariableType.UInt8;
+                    case BuiltInTypeVmUids.SINT8: return TextParserVariableType.Int8;
+                    case BuiltInTypeVmUids.UINT8: return TextParserVariableType.Uint8;
 
-                    case BuiltInTypeVmUids.SInt16: return TextParserVariableType.SInt16;
-                    case BuiltInTypeVmUids.UInt16: return TextParserVariableType.UInt16;
+                    case BuiltInTypeVmUids.SINT16: return TextParserVariableType.Int16;
+                    case BuiltInTypeVmUids.UINT16: return TextParserVariableType.Uint16;
 
-                    case BuiltInTypeVmUids.SInt32: return TextParserVariableType.SInt32;
-                    case BuiltInTypeVmUids.UInt32: return TextParserVariableType.UInt32;
+                    case BuiltInTypeVmUids.SINT32: return TextParserVariableType.Int32;
+                    case BuiltInTypeVmUids.UINT32: return TextParserVariableType.Uint32;
 
-                    case BuiltInTypeVmUids.SInt64: return TextParserVariableType.SInt64;
-                    case BuiltInTypeVmUids.UInt64: return TextParserVariableType.UInt64;
+                    case BuiltInTypeVmUids.SINT64: return TextParserVariableType.Int64;
+                    case BuiltInTypeVmUids.UINT64: return TextParserVariableType.Uint64;
 
-                    case BuiltInTypeVmUids.Float32: return TextParserVariableType.Float32;
-                    case BuiltInTypeVmUids.Float64: return TextParserVariableType.Float64;
+                    case BuiltInTypeVmUids.FLOAT32: return TextParserVariableType.Float32;
+                    case BuiltInTypeVmUids.FLOAT64: return TextParserVariableType.Float64;
 
-                    default: return TextParserVariableType.None;
+                    default: return TextParserVariableType.Invalid;
                 }
             }
 

@@ -43,7 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					{
 						Getter = TextParserGroupParameters.PayloadTemplateProperty.Get,
 						Setter = TextParserGroupParameters.PayloadTemplateProperty.Set,
-						VisibilityPredicate = (x) => (TextParserEvaluatorType)TextParserGroupParameters.EvaluatorTypeProperty.Get(x) == TextParserEvaluatorType.Template,
+						VisibilityPredicate = (x) => TextParserGroupParameters.EvaluatorTypeProperty.Get(x) == TextEvaluatorType.ProcessorTemplate,
 						Sensitivity = (x, action) => CreateSensitivity(x, action, TextParserGroupParameters.EvaluatorTypeProperty),
 						View = new ResetPropertyViewWrapper<IProcessorTemplate>(
 							new OpenDialogPropertyViewWrapper<IProcessorTemplate, ProcessorTemplateEditorResult>(
@@ -58,15 +58,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
 									// This assumes every group sits under a device; if none is
 									// found, the lookup of children below dereferences null.
-									var device = group.ParentsFirstOrDefault(ItemIdentifiers.DeviceItemIdentifier);
+									var device = group.ParentsFirstOrDefault(SolutionItemKeys.Device);
 
 									var groupName = ItemProperties.NameProperty.Get(group);
 
 									// Only input data points whose group name matches this group
 									// are passed to the editor. A group with no such points still
 									// opens the dialog, with an empty array.
-									var datapoints = device.Children.WhereIsItem(ItemIdentifiers.DataPointItemIdentifier)
-										.Where(dp => DataPointProperties.GroupProperty.Get(dp) == groupName && DataPointProperties.RoleProperty.Get(dp) == DataPointRole.Input).OfType<Item>().ToArray();
+									var datapoints = device.Children.WhereIsItem(SolutionItemKeys.DataPoint)
+										.Where(dp => DataPointProperties.GroupProperty.Get(dp) == groupName && DataPointProperties.RoleProperty.Get(dp) == DataPointRole.Data).OfType<Item>().ToArray();
 
 									return new ProcessorTemplateEditorDialog(
 										TextParserGroupParameters.PayloadTemplateProperty.Get(parameters), group, datapoints);
@@ -100,8 +100,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 								(x, rules) =>
 								{
 								},
-								GT.@_("Text parser template"), null, null, showByDefault: false,
-								(x, rules) =>
+								GT.@_("Text parser template"), null, null,
+								canOpen: (x, rules) =>
 								{
 									// This check decides whether the template dialog can be
 									// offered at all. It uses the same resolution the open and
@@ -140,7 +140,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 								new EditablePropertyViewWrapper<string>(
 									new SimplePropertyView<string>(target, prop),
 									null, null),
-								canChooseNullValue: true,
+								true,
 								(x, rules) =>
 								{
 									// The first device found among the selected items supplies the
@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 									// device, the property's default value is used instead.
 									var device = (UnwrapTarget(targetSource)
 												  .OfType<Item>()
-												  .Select(item => item.ParentsAndSelfFirstOrDefault(ItemIdentifiers.DeviceItemIdentifier))
+												  .Select(item => item.ParentsAndSelfFirstOrDefault(SolutionItemKeys.Device))
 												  .FirstOrDefault(val => val != null));
 
 									ushort byteLimit = TextParserDeviceParameters.MaxResponseSizeProperty.DefaultValue;
@@ -191,7 +191,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 										// same limit.
 										var devices = (UnwrapTarget(targetSource)
 													  .OfType<Item>()
-													  .Select(item => item.ParentsAndSelfFirstOrDefault(ItemIdentifiers.DeviceItemIdentifier))
+													  .Select(item => item.ParentsAndSelfFirstOrDefault(SolutionItemKeys.Device))
 													  .Distinct());
 
 										foreach (var device in devices)
@@ -226,7 +226,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					{
 						VisibilityPredicate = (x) =>
 										GetLinkProtocol(x) == TcpLinkProtocol.Key &&
-										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.Request,
+										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.ResponseBase,
 						Sensitivity = delegate (object x, Action action)
 						{
 							return CompoundDisposable.Create(
@@ -258,7 +258,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					{
 						VisibilityPredicate = (x) =>
 										GetLinkProtocol(x) == TcpLinkProtocol.Key &&
-										TextParserGroupParameters.WebGroupTypeProperty.Get(x) != WebGroupType.Request,
+										TextParserGroupParameters.WebGroupTypeProperty.Get(x) != WebGroupType.ResponseBase,
 						Sensitivity = delegate (object x, Action action)
 						{
 							return CompoundDisposable.Create(
@@ -274,7 +274,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					return new SimplePropertyGridRules<string>
 					{
 						VisibilityPredicate = (x) =>
-										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.CustomHeader &&
+										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.Header &&
 										GetLinkProtocol(x) == TcpLinkProtocol.Key,
 						Sensitivity = delegate (object x, Action action)
 						{
@@ -290,7 +290,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					return new SimplePropertyGridRules<string>
 					{
 						VisibilityPredicate = (x) =>
-										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.CustomUrlQueryParameter &&
+										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.ArgumentField &&
 										GetLinkProtocol(x) == TcpLinkProtocol.Key,
 						Sensitivity = delegate (object x, Action action)
 						{
@@ -314,7 +314,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 							return new ItemView(itemReference);
 						},
 						Setter = (x, value) => TextParserGroupParameters.MasterGroupProperty.Set(x, value?.WrappedItem),
-						OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.SetAdd,
+						OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ConcatDistinct,
 						OptionGenerator = (object x) => {
 							// The group item owning these parameters is found by searching upward
 							// through the grid targets for one whose self-property target is a
@@ -325,11 +325,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 							{
 								if (targets[targetIndex] is Item groupItem)
 								{
-									var device = groupItem.ParentsFirstOrDefault(ItemIdentifiers.DeviceItemIdentifier);
+									var device = groupItem.ParentsFirstOrDefault(SolutionItemKeys.Device);
 									if (device != null)
 									{
 										var results = new List<ItemView>();
-										foreach (Item item in device.Children.WhereIsItem(ItemIdentifiers.GroupItemIdentifier))
+										foreach (Item item in device.Children.WhereIsItem(SolutionItemKeys.Group))
 										{
 											// A group cannot offer itself as its own master.
 											if (item == groupItem)
@@ -339,7 +339,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 											// Only groups of type Request can serve as masters,
 											// which matches the visibility rule: the master field
 											// appears only for groups that are not requests.
-											if (TextParserGroupParameters.WebGroupTypeProperty.Get(groupParameters) == WebGroupType.Request)
+											if (TextParserGroupParameters.WebGroupTypeProperty.Get(groupParameters) == WebGroupType.ResponseBase)
 											{
 												results.Add(new ItemView(item.GetRef()));
 											}
@@ -357,7 +357,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 								new SimplePropertyView<ItemView>(target, prop)),
 							null, null),
 						VisibilityPredicate = (x) =>
-										TextParserGroupParameters.WebGroupTypeProperty.Get(x) != WebGroupType.Request &&
+										TextParserGroupParameters.WebGroupTypeProperty.Get(x) != WebGroupType.ResponseBase &&
 										GetLinkProtocol(x) == TcpLinkProtocol.Key,
 						Sensitivity = delegate (object x, Action action)
 						{
@@ -375,7 +375,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					{
 						VisibilityPredicate = (x) =>
 										GetLinkProtocol(x) == TcpLinkProtocol.Key &&
-										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.Request,
+										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.ResponseBase,
 						Sensitivity = delegate (object x, Action action)
 						{
 							return CompoundDisposable.Create(
@@ -392,8 +392,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					{
 						VisibilityPredicate = (x) =>
 										GetLinkProtocol(x) == TcpLinkProtocol.Key &&
-										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.Request &&
-										TextParserGroupParameters.HttpMethodProperty.Get(x) == HttpMethodType.CustomMethod,
+										TextParserGroupParameters.WebGroupTypeProperty.Get(x) == WebGroupType.ResponseBase &&
+										TextParserGroupParameters.HttpMethodProperty.Get(x) == HttpMethodType.CUSTOM,
 						Sensitivity = delegate (object x, Action action)
 						{
 							return CompoundDisposable.Create(
@@ -411,7 +411,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 				// on null, so this relies on that extension accepting a null receiver.
 				return (property == BaseProperties.SelfProperty) &&
 					   (targets.Length > 0) &&
-					   (targets[0] as Item).IsItem(ItemIdentifiers.GroupItemIdentifier);
+					   (targets[0] as Item).IsItem(SolutionItemKeys.Group);
 			}
 		}
 
@@ -449,7 +449,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 									// string; renaming that type breaks the lookup without a
 									// compile error.
 									var validation = ValidationManager.Current.BuildMultiValidation<StateMappings>(targets, TextParserDataPointParameters.StateMappingsProperty, "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup");
-									var dlg = new StateMappingsDialog(mappings, new[] { range }, new[] { StateMappingType.WithValue },
+									var dlg = new StateMappingsDialog(mappings, new[] { range }, new[] { StateMappingType.Value },
 											  m =>
 											  {
 												  // When no validation can be built, every mapping is
@@ -458,7 +458,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 													  return null;
 
 												  return validation(m).PickHighestPriorityResult();
-											  }, showAliases: false, showVariableIndexSyntax: false);
+											  }, isDefaultValueVisible: false, isUnknownValueVisible: false);
 									return dlg;
 								},
 								(obj, rules, result) =>
@@ -512,44 +512,29 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 			}
 		}
 
-		static TextEvaluatorType[] m_AvailableEvaluators;
+		// the evaluators the preview dialog makes views for (CreateEvaluatorOptions); nothing else sets them
+		static TextEvaluatorType[] m_AvailableEvaluators = { TextEvaluatorType.Regex, TextEvaluatorType.XPath, TextEvaluatorType.JPath };
 
 		[ItemDefinition]
 		[Definition("datapoint")]
-		static SimplePropertyGridPart m_TextParserDatapointRules = new PropertyGridRulesTextParser.TextParserDataPointRulesGenerator().GeneratePart();
+		static SimplePropertyGridPart m_TextParserDatapointRules = new PropertyGridRulesTextParser.TextParserDataPointRulesGenerator();
 
 
 		[ItemDefinition]
 		[Definition("group")]
-		static SimplePropertyGridPart m_TextParserGroupRules = new PropertyGridRulesTextParser.TextParserGroupRulesGenerator().GeneratePart();
+		static SimplePropertyGridPart m_TextParserGroupRules = new PropertyGridRulesTextParser.TextParserGroupRulesGenerator();
 
 		[ItemDefinition]
 		[Definition("device")]
-		static SimplePropertyGridPart m_TextParserDeviceRules = new PropertyGridRulesTextParser.TextParserDeviceRulesGenerator().GeneratePart();
+		static SimplePropertyGridPart m_TextParserDeviceRules = new PropertyGridRulesTextParser.TextParserDeviceRulesGenerator();
 
 		/// <summary>
-		/// Empty rules for Index and Subindex in a separate part, so that the hide part below can
-		/// decide their visibility per target.
+		/// Index and Subindex keep the empty rules the data point generator gives them, so the hide
+		/// parts below decide their visibility per target.
 		/// </summary>
 		[ItemDefinition]
 		[Definition("datapoint")]
-		static SimplePropertyGridPart m_textParserDataPointIndexingSkip = new SimplePropertyGridPart
-		{
-			Rules =
-			{
-				{ TextParserDataPointParameters.IndexProperty, new SimplePropertyGridRules<int>() },
-				{ TextParserDataPointParameters.SubindexProperty, new SimplePropertyGridRules<int>() }
-			}
-		};
-
-		[ItemDefinition]
-		[Definition("datapoint")]
-		static SimplePropertyGridPart m_textParserDataPointIndexingHide = new SimplePropertyGridPart
-		{
-			Rules =
-			{
-				{
-					SimplePropertyGridRules.Any,
+		static SimplePropertyGridPart m_textParserDataPointIndexingHide = SimplePropertyGridPart.CreateHide(
 					(Func<object, object, PropertyDefinitionBase, bool>)((target, compound, property) =>
 					{
 						// Returning true hides the property. The generic parser settings are
@@ -565,10 +550,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 						
 						return true;
 					})
-				},
+					);
 
-				{
-					SimplePropertyGridRules.Any,
+		[ItemDefinition]
+		[Definition("datapoint")]
+		static SimplePropertyGridPart m_textParserDataPointIndexingHideIndex = SimplePropertyGridPart.CreateHide(
 					(Func<object, object, PropertyDefinitionBase, bool>)((target, compound, property) =>
 					{
 						// Index and subindex are hidden when the data point's group evaluates by
@@ -578,7 +564,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 						{
 							var targets = FindTargetsUpwards(target, compound,
 								(lookupTargets, lookupProperty) => lookupProperty == BaseProperties.SelfProperty &&
-																   (lookupTargets[0] as Item).IsItem(ItemIdentifiers.DataPointItemIdentifier),
+																   (lookupTargets[0] as Item).IsItem(SolutionItemKeys.DataPoint),
 								out var index);
 							// A negative index means the predicate matched nothing; falling back
 							// to 0 keeps the array access in bounds when targets is non-empty.
@@ -590,7 +576,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 								if (groupTarget != null)
 								{
 									var groupParameters = DataPointProperties.GroupParameters.Get(groupTarget);
-									if ((TextParserEvaluatorType)TextParserGroupParameters.EvaluatorTypeProperty.Get(groupParameters) == TextParserEvaluatorType.Template)
+									if (TextParserGroupParameters.EvaluatorTypeProperty.Get(groupParameters) == TextEvaluatorType.ProcessorTemplate)
 									{
 										return true;
 									}
@@ -600,9 +586,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
 						return false;
 					})
-				}
-			}
-		};
+					);
 
 		/// <summary>
 		/// Returns null when the target raises no change notifications; callers and
@@ -690,11 +674,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 					// The group Item is taken from the parent target, because the parameters
 					// object itself does not know its owning item. It must be exactly one item
 					// carrying the group identifier, or the whole lookup fails.
-					var parentTargets = UnwrapTarget(TryGetParentTarget(wrappedTarget, out var parentTarget) ? parentTarget.Item2 : null);
+					var parentTargets = UnwrapTarget(TryGetParentTarget(wrappedTarget) is { } parentTarget ? parentTarget.Item2 : null);
 					if (parentTargets != null && parentTargets.Length == 1)
 					{
 						group = parentTargets[0] as Item;
-						if (group != null && group.IsItem(ItemIdentifiers.GroupItemIdentifier))
+						if (group != null && group.IsItem(SolutionItemKeys.Group))
 							return true;
 					}
 				}

@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
 			// The debug report must stay in scope across TryParse so its error and offset can be
 			// read when building the message.
 			using (var diagnostic = JPathFactory.UseParserDebug(formulaBytes)) {
-				if (!JPathFactory.TryParse(formulaBytes, ref tokens, ref isRecursiveStack)) {
+				if (!JPathFactory.TryParse(formulaBytes, out tokens, out isRecursiveStack)) {
 					validationResult = ValidationResult.CreateError(PrintJPathError(diagnostic, formulaBytes));
 					return false;
 				}
@@ -65,26 +65,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
 		/// </summary>
 		private static string PrintJPathError(JPathFactory.ErrorReport diagnostic, byte[] formulaBytes) {
 			switch (diagnostic.Error) {
-				case JPathFactory.ErrorType.None:
+				case JPathFactory.ErrorType.Unknown:
 					return GT._("Unknown error");
 				case JPathFactory.ErrorType.EmptyBrackets:
 					return SH.Format(
 						GT._("Empty brackets: '{0}'"),
 						Encoding.UTF8.GetString(formulaBytes, diagnostic.Offset, formulaBytes.Length - diagnostic.Offset)
 					);
-				case JPathFactory.ErrorType.Incomplete:
+				case JPathFactory.ErrorType.NotEnoughCharacters:
 					return GT._("Incomplete formula");
-				case JPathFactory.ErrorType.IndexOutOfRange:
+				case JPathFactory.ErrorType.OutOfRangeValue:
 					return SH.Format(
 						GT._("Out of range value: '{0}'"),
 						Encoding.UTF8.GetString(formulaBytes, diagnostic.Offset, formulaBytes.Length - diagnostic.Offset)
 					);
-				case JPathFactory.ErrorType.InvalidFilter:
+				case JPathFactory.ErrorType.UnexpectedFilterValue:
 					return SH.Format(
 						GT._("Unexpected filter value: '{0}'"),
 						Encoding.UTF8.GetString(formulaBytes, diagnostic.Offset, formulaBytes.Length - diagnostic.Offset)
 					);
-				case JPathFactory.ErrorType.InvalidToken:
+				case JPathFactory.ErrorType.UnexpectedToken:
 					return SH.Format(
 						GT._("Unexpected token: '{0}'"),
 						Encoding.UTF8.GetString(formulaBytes, diagnostic.Offset, formulaBytes.Length - diagnostic.Offset)
@@ -176,7 +176,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
 		}
 
 		/// <summary>
-		/// Flags absent from this mapping are ignored; Dot maps to Singleline so "." also matches
+		/// Flags absent from this mapping are ignored; Singleline lets "." also match
 		/// newlines.
 		/// </summary>
 		public static System.Text.RegularExpressions.RegexOptions GetRegexOptions(RegexFlags flags) {
@@ -188,10 +188,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
 			if (flags.HasFlag(RegexFlags.CultureInvariant)) {
 				options |= System.Text.RegularExpressions.RegexOptions.CultureInvariant;
 			}
-			if (flags.HasFlag(RegexFlags.Dot)) {
+			if (flags.HasFlag(RegexFlags.Singleline)) {
 				options |= System.Text.RegularExpressions.RegexOptions.Singleline;
 			}
-			if (flags.HasFlag(RegexFlags.MultiLine)) {
+			if (flags.HasFlag(RegexFlags.Multiline)) {
 				options |= System.Text.RegularExpressions.RegexOptions.Multiline;
 			}
 

@@ -720,6 +720,23 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             return false;
         }
 
+        /// <summary>
+        /// issue 31, written from its caller (320's text-parser deploy): the parser of one data point from its
+        /// generic-parser parameters. The formatter kind must be one the adapter supports; the kinds the text parser
+        /// supports (text encodings, fixed-width integers) have no parser in the image (no part gives one), so the
+        /// data point is reported and gets none.
+        /// </summary>
+        public static bool TryDeployGenericParser<TAdapter>(Item dataPoint, GroupTypeEnum groupType, GenericParserParameters parameters, MappingType outType, out IGenericParser parser, TAdapter adapter = default) where TAdapter : struct, IGenericParserDeployAdapter
+        {
+            parser = null;
+            var formatter = parameters == null ? ParserType.None : GenericParserParameters.FormatterTypeProperty.Get(parameters);
+            if (!adapter.IsFormatterSupported(formatter))
+                adapter.EmitDataPointError(dataPoint, SH.Format(GT._("Formatter '{0}' is not supported here"), formatter));
+            else
+                adapter.EmitDataPointError(dataPoint, SH.Format(GT._("Formatter '{0}' has no parser in the image"), formatter));
+            return false;
+        }
+
         #endregion
     }
 }

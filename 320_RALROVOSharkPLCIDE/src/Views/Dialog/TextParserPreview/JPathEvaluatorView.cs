@@ -145,9 +145,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
       m_IsRecursiveStack = isRecursiveStack;
       m_JPathTokens = jPathTokens;
 
-      m_Owner.SetResult(result,
+      m_Owner.SetResult(result, new[] {
         new FactoryPrototypeSetter(TextParserGroupParameters.EvaluatorTypeProperty,
-          TextEvaluatorType.JPath), new FactoryPrototypeSetter(TextParserGroupParameters.JPathProperty, pattern),
+          TextEvaluatorType.JPath), new FactoryPrototypeSetter(TextParserGroupParameters.JPathProperty, pattern) },
         ValidationResults);
     }
 
@@ -198,9 +198,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
           // Only array, object and comment starts become folds; other token types are skipped.
           switch (type)
           {
-            case FoldType.BeginArray:
-            case FoldType.BeginObject:
-            case FoldType.CommentStart:
+            case FoldType.Array:
+            case FoldType.Object:
+            case FoldType.Comment:
               newList.Add(new NewFolding(startOffset, endOffset));
               break;
           }
@@ -222,8 +222,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
       m_FoldTokens = Array.Empty<FoldToken>();
       try
       {
-        LexerExtensions.ParseLexerTokens(documentChars, ref m_FoldTokens,
-          ref m_HighlightTokens);
+        JsonLexer.ParseLexerTokens(documentChars, out m_FoldTokens,
+          out m_HighlightTokens);
       }
       catch (Exception)
       {
@@ -285,7 +285,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
             currentScope[depth].Reset();
             break;
           case JsonTokenType.PropertyName:
-            currentScope[depth].SetAsProperty(buffer.FindEscapedString(reader, out propertyLength), propertyLength);
+            currentScope[depth].SetAsProperty(reader.FindEscapedString(buffer, out propertyLength), propertyLength);
             break;
           case JsonTokenType.String:
             if (JNode.IncrementArrayElement(depth, currentScope, out openParenthesis))
@@ -293,7 +293,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
             if (JPathRunner.EvaluateJPath(tokens, isRecursiveStack, currentScope.Slice(0, depth + 1), buffer))
             {
               // The string slice and length come from FindEscapedString, not ValueSpan.
-              var value = buffer.Slice(buffer.FindEscapedString(reader, out nextValue), nextValue).GetUTF8String();
+              var value = UTF8Helpers.GetUTF8String(buffer.Slice(reader.FindEscapedString(buffer, out nextValue), nextValue));
               matches.Add(new MatchNode(value));
             }
 
@@ -308,7 +308,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
             {
               // For non-string scalars the raw token text is used, e.g. a number written as 1.50
               // is listed as "1.50".
-              var value = buffer.Slice((int)reader.TokenStartIndex, reader.ValueSpan.Length).GetUTF8String();
+              var value = UTF8Helpers.GetUTF8String(buffer.Slice((int)reader.TokenStartIndex, reader.ValueSpan.Length));
               matches.Add(new MatchNode(value));
             }
 
@@ -366,7 +366,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
         {
           HighlightType.Comment => "Comment",
           HighlightType.String => "String",
-          HighlightType.FieldName => "FieldName",
+          HighlightType.PropertyName => "FieldName",
           HighlightType.Punctuation => "Punctuation",
           HighlightType.Number => "Number",
           HighlightType.Null => "Null",

@@ -93,7 +93,7 @@ public static class JsonLexer
 
         // Emits a Number token only if the digits do not end on a bare '.'. Example: "12." is
         // dropped and "1.5" is kept. It always returns false.
-        bool tryReportNumeric(int end) 
+        bool tryReportNumeric(ReadOnlySpan<char> document, int end) 
         {
             if (startOfNumber != -1)
             {
@@ -121,7 +121,7 @@ public static class JsonLexer
                 case '\n':
                 case '\r':
                 case ' ':
-                    tryReportNumeric(index);
+                    tryReportNumeric(document, index);
 
                     // The newline is consumed here and its next offset is recorded as a line
                     // start, the same way SkipWhiteSpace does it, so CleanupFolds sees every line.
@@ -138,7 +138,7 @@ public static class JsonLexer
                 case ',':
                 case ':':
 					// Numerics can end by any of the special JSON punctuations. 
-					tryReportNumeric(index);
+					tryReportNumeric(document, index);
                     highlights.Add(new HighlightToken
                     {
                         Offset = index,
@@ -190,7 +190,7 @@ public static class JsonLexer
                 // The bracket is left unconsumed so that ParseLexerTokens can pop its fold.
                 case ']':
                 case '}':
-                    tryReportNumeric(index);
+                    tryReportNumeric(document, index);
                     // It's finished reading punctuations{',',':'} because it received a matched ']}'.
                     return;
 
@@ -205,7 +205,7 @@ public static class JsonLexer
         if (startOfNumber != -1)
         {
             // It's reached the end of the file while reading a number.
-            tryReportNumeric(index);
+            tryReportNumeric(document, index);
         }
 
         // Punctuations found.

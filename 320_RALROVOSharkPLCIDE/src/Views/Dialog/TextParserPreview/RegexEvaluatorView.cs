@@ -160,10 +160,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
       }
 
 
-      m_Owner.SetResult(result,
+      m_Owner.SetResult(result, new[] {
         new FactoryPrototypeSetter(TextParserGroupParameters.RegexProperty, pattern),
         new FactoryPrototypeSetter(TextParserGroupParameters.RegexFlagsProperty, flags),
-        new FactoryPrototypeSetter(TextParserGroupParameters.EvaluatorTypeProperty, TextEvaluatorType.Regex),
+        new FactoryPrototypeSetter(TextParserGroupParameters.EvaluatorTypeProperty, TextEvaluatorType.Regex) },
         ValidationResults
       );
     }

@@ -373,7 +373,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
                     using (var s = XmlReader.Create(
                         typeof(SolutionDocument).Assembly.GetManifestResourceStream(resourceName)))
                     {
-                        return ICSharpCode.AvalonEdit.Highlighting.Xshd.HighlightingLoader.Load(s,
+                        return ICSharpCode.AvalonEdit.Highlighting.HighlightingLoader.Load(s,
                             HighlightingManager.Instance);
                     }
                 }

@@ -150,7 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview {
     public void OnTextChanged() {
       var document = m_Owner.PreviewDocument;
       using (TextReader reader = document.CreateReader()) {
-        using (var invalidElementSkipReader = new InvalidElementSkipXmlReader(reader)) {
+        using (var invalidElementSkipReader = new RALROVO.SharkPLC.NetDriver.TextParser.Evaluators.XPathEvaluator.BadElementSkippingXmlReader(reader)) {
           try {
             // The first error offset reported here is discarded, so m_ErrorOffset only changes in
             // the catch branch.
@@ -200,7 +200,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview {
       matches = new List<MatchNode>();
 
       using (TextReader reader = document.CreateReader()) {
-        using (var invalidElementSkipReader = new InvalidElementSkipXmlReader(reader)) {
+        using (var invalidElementSkipReader = new RALROVO.SharkPLC.NetDriver.TextParser.Evaluators.XPathEvaluator.BadElementSkippingXmlReader(reader)) {
           var xmlDoc = new XPathDocument(invalidElementSkipReader);
           var navigator = xmlDoc.CreateNavigator();
 

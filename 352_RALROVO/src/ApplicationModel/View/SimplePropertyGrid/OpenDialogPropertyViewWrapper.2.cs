@@ -37,9 +37,10 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     	/// </summary>
     	/// <summary>
     	/// issue 27: the form of OpenDialogPropertyViewWrapper&lt;T&gt; (a wrapped view, editable or not) for a dialog
-    	/// yielding a Td (424's Modbus server variable mapping calls it).
+    	/// yielding a Td (424's Modbus server variable mapping calls it); canOpen, when given, also decides whether the
+    	/// dialog can be opened for the wrapped item (issue 31: 320's template rules).
     	/// </summary>
-    	public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, bool isWrappedItemEditable, Func<object, SimplePropertyGridRules<T>, IDialogLogic<Td>> dialogFactory, Action<object, SimplePropertyGridRules<T>, Td> onResult, Action<object, SimplePropertyGridRules<T>> onCancel, string title, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
+    	public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, bool isWrappedItemEditable, Func<object, SimplePropertyGridRules<T>, IDialogLogic<Td>> dialogFactory, Action<object, SimplePropertyGridRules<T>, Td> onResult, Action<object, SimplePropertyGridRules<T>> onCancel, string title, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false, Func<object, SimplePropertyGridRules<T>, bool> canOpen = null)
     	    : base(view)
     	{
     	    IsWrappedViewEditable = isWrappedItemEditable;
@@ -50,7 +51,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     	            result => { onResult?.Invoke(WrappedItem, Rules, result); RefreshValue(); },
     	            () => { onCancel?.Invoke(WrappedItem, Rules); RefreshValue(); },
     	            okButtonLabel, cancelButtonLabel, invokeDirectly),
-    	        x => IsWritable);
+    	        x => IsWritable && (canOpen == null || canOpen(WrappedItem, Rules)));
     	}
     	public OpenDialogPropertyViewWrapper(object target, SimplePropertyGridRules<T> rules, Func<object, SimplePropertyGridRules<T>, IDialogLogic<Td>> dialogFactory, string invokeLabel = "", string title = "", string displayName = " ???", Action<object, SimplePropertyGridRules<T>, Td> onResult = null, Action<object, SimplePropertyGridRules<T>> onCancel = null, string okButtonLabel = " ???", string cancelButtonLabel = " ???", bool invokeDirectly = false)
     	    : base(target, rules, invokeLabel, displayName)
