@@ -37,4 +37,6 @@ public enum ParserType : byte
     LittleUInt16,
     LittleUInt32,
     LittleUInt64,
+    // issue 31: the MQTT data points' (315) raw-bytes formatter (any type, no settings); no image parser reads it
+    RawBytes,
 }

@@ -61,8 +61,8 @@ namespace RALROVO.SharkPLC.IDE.Controls.Adapters
         //
         // adapter extending behaviour for MQTT parser editor
         //
-        public static readonly ViewToViewModelAdapter AvalonDockMQTTParserPreviewAdapter = new ViewToViewModelAdapter(adapterName: "mqttparsereditor_adapter",
-            viewModelAction: (x, y) =>
+        public static readonly ViewToViewModelAdapter AvalonDockMQTTParserPreviewAdapter = new ViewToViewModelAdapter("mqttparsereditor_adapter",
+            (x, y) =>
             {
                 //[Comments: Adapters target]
                 if (x is not TextEditor editor || y is not MqttParserEditorDialog editorView) return null;

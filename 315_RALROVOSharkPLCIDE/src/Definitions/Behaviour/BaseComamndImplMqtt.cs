@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behaviour
             var contextDescriptor = "ISelectable";
             var command = BaseCommands.Copy;
             var params1 = new ContractCommandPartColl<ICopyPaste, Tuple<IEnumerable<ICopyPaste>, System.Windows.IDataObject>>();
-            params1.Add(CopyPasteCommandContract.TargetsDetermined.When());  
+            params1.Add(RC.When(CopyPasteCommandContract.TargetsDetermined));  
             params1.Add(CopyPasteCommandContract.OperationChecked); 
             params1.Add((IEnumerable<ICopyPaste> targets, Tuple<IEnumerable<ICopyPaste>, System.Windows.IDataObject> parameter) =>
             {
@@ -57,7 +57,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behaviour
             m_CopyCommandImplementation = CommandFactory.CreateCompound(contextDescriptor, command, params1, (targets, parameter) => true);
 
 
-            m_PasteCommandFinalizer_MqttTemplateRefactor = CommandFactory.CreateFinalizer(BaseCommands.Paste, _ =>
+            m_PasteCommandFinalizer_MqttTemplateRefactor = CommandFactory.CreateFinalizer(BaseCommands.Paste, (object _) =>
             {
                 // Does nothing unless the paste left its acted items in the workspace as a list of
                 // items.
@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behaviour
                     // Pasted data points keyed by the group name they declare; data points with a
                     // null or empty group are left out.
                     var dpDict = new Dictionary<string, List<RALROVO.ApplicationModel.Infrastructure.Document.Item>>();
-                    foreach (var item in pastedItems.SelectMany(i => i.DescendantsAndSelf()))
+                    foreach (var item in pastedItems.SelectMany(i => i.DescendantsAndSelf()).OfType<Item>())
                     {
                         if (item.IsItem("datapoint"))
                         {

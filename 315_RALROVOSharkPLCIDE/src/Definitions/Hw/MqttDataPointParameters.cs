@@ -1,7 +1,8 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt.Parsers;
+using RALROVO.SharkPLC.ExecutableImage.MessageProcessors;
+using RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
@@ -27,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(MqttDataPointParameters))]
         public static readonly PropertyDefinitionBase<ParserType> FormatterTypeProperty =
                                                     PropertyDefinitions.DefineSimple<ParserType>("DataPoint.Mqtt.FormatterType",
-                                                                                                            ParserType.LengthData,
+                                                                                                            ParserType.Length,
                                                                                                             flags: PropertyFlags.Persistent | PropertyFlags.Externalizable | PropertyFlags.Inheritable);
 
         /// <summary>
@@ -119,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(MqttDataPointParameters))]
         public static readonly PropertyDefinitionBase<LengthParser.MeasureType> MeasureTypeProperty =
                                                     PropertyDefinitions.DefineSimple<LengthParser.MeasureType>("DataPoint.Mqtt.MeasureType",
-                                                                                                            LengthParser.MeasureType.Meter,
+                                                                                                            LengthParser.MeasureType.BufferLength,
                                                                                                             flags: PropertyFlags.Persistent | PropertyFlags.Externalizable | PropertyFlags.Inheritable);
 
         /// <summary>
@@ -197,7 +198,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [Definition(typeof(MqttDataPointParameters))]
         public static readonly PropertyDefinitionBase<HexadecimalParser.HexPrefix> HexPrefixProperty =
                                                     PropertyDefinitions.DefineSimple<HexadecimalParser.HexPrefix>("DataPoint.Mqtt.HexPrefix",
-                                                                                                            HexadecimalParser.HexPrefix.HexFormat,
+                                                                                                            HexadecimalParser.HexPrefix.LowerCase,
                                                                                                             flags: PropertyFlags.Persistent | PropertyFlags.Externalizable | PropertyFlags.Inheritable);
 
         /// <summary>

@@ -5,8 +5,8 @@ using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt.Parsers.LengthParser;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt.Parsers.HexadecimalParser;
+using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers.LengthParser;
+using static RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers.HexadecimalParser;
 
 using RALROVO.Core.Gettext;
 
@@ -54,11 +54,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [ItemDefinition, Definition(typeof(System.Type))]
         static readonly MetadataDefinition MeasureTypeEnumMetadata = MetadataDefinition.Create(typeof(MeasureType), 
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>() { 
-                {MeasureType.Buffer, GT._("Buffer length") },
-                {MeasureType.AsciiString, GT._("ASCII string") },
-                {MeasureType.Utf8String, GT._("UTF-8 string") },
-                {MeasureType.Utf16beString, GT._("UTF-16BE string") },
-                {MeasureType.Utf16leString, GT._("UTF-16LE string") },
+                {MeasureType.BufferLength, GT._("Buffer length") },
+                {MeasureType.AsciiChars, GT._("ASCII string") },
+                {MeasureType.Utf8Chars, GT._("UTF-8 string") },
+                {MeasureType.Utf16BEChars, GT._("UTF-16BE string") },
+                {MeasureType.Utf16LEChars, GT._("UTF-16LE string") },
             });
 
         /// <summary>
@@ -69,8 +69,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition HexPrefixTypeEnumMetadata = MetadataDefinition.Create(typeof(HexPrefix), 
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>() { 
                 {HexPrefix.None, GT._("(None)") },
-                {HexPrefix.Lowercase, GT._("0x## (lowercase)") },
-                {HexPrefix.Uppercase, GT._("0X## (uppercase)") }
+                {HexPrefix.LowerCase, GT._("0x## (lowercase)") },
+                {HexPrefix.UpperCase, GT._("0X## (uppercase)") }
             });
 
         #region MQTT Device and Data point and group parameters

@@ -20,7 +20,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Context)]
         static readonly MenuPartDefinition m_Context_MQTTParserEditorDialog_MenuFolder = MenuPart.Define(
             CM_MQTTParserEditorDialog,
-            GT._("Message processor editor")
+            GT._("Message processor editor"),
+            string.Empty, string.Empty, true, false
             );
 
         /// <summary>

@@ -20,7 +20,8 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Communications;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt.Parsers;
+using RALROVO.SharkPLC.ExecutableImage.MessageProcessors;
+using RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
@@ -77,8 +78,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
       private Dictionary<GroupParameters, ushort> m_GroupToProcessorMap;
       private Dictionary<Item, ushort> m_DataPointToIdentifierMap;
 
-      private const byte StringState = 100;
-
       public MqttDeploy(DeployTaskParameters deployParams, Protocol linkProtocol) : base(linkProtocol, MqttProtocol.Key, deployParams)
       {
         m_LinkProtocol = linkProtocol;
@@ -109,16 +108,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
           if (m_StructuresContainer.Devices.ContainsKey(channel) && mqttSection != null)
           {
-            mqttSection.ParametersMapping.Add((ushort)IOLinkMapping.Enable
-              , m_DeployParams.GetParameterFileId(channel, "Enable"));
+            mqttSection.ParametersMapping.Add(0x60
+              , m_DeployParams.GetParameterFileId(channel, "Enable", OemKeyDataType.Boolean));
 
-            var fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelErrorCode);
-            var fqChannelStatusName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelStatus);
+            var fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+            var fqChannelStatusName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.CommunicationStatus);
             var maxTelegramDuration = MqttProtocol.MaxTelegramDurationProperty.Get(linkPars);
 
             foreach (var device in m_StructuresContainer.Devices[channel])
             {
-              if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Master)
+              if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
               {
                 ValidateProperties(device, device);
                 ValidateProperties(DeviceProperties.DeviceParameters.Get(device), device);
@@ -143,9 +142,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                   
                   switch (groupTypeValue)
                   {
-                    case GroupTypeEnum.Read:
+                    case GroupTypeEnum.ReadOnly:
 
-                      if (!ValidateTopic(topic, channel, device, group, GroupTypeEnum.Read)) continue;
+                      if (!ValidateTopic(topic, channel, device, group, GroupTypeEnum.ReadOnly)) continue;
 
                       // Subscribe topics and publish topics are numbered independently, starting
                       // at 0 per device. Groups that share a topic string also share its id.
@@ -163,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                       m_GroupToTopicId.Add(groupParams, subscribeTopicId);
 
                       break;
-                    case GroupTypeEnum.Write:
+                    case GroupTypeEnum.WriteOnly:
 
                       // The will check runs before topic validation, so a will group with an
                       // invalid topic still counts toward the one-per-device limit.
@@ -177,7 +176,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         willPerDevice = true;
                       }
 
-                      if (!ValidateTopic(topic, channel, device, group, GroupTypeEnum.Write)) continue;
+                      if (!ValidateTopic(topic, channel, device, group, GroupTypeEnum.WriteOnly)) continue;
 
                       if (!groupIndexer.TryGetValue(topic, out var publishTopicId))
                       {
@@ -193,19 +192,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                   var templateProp = MqttGroupParameters.PayloadTemplateProperty.Get(groupParams);
 
-                  switch (templateProp)
-                  {
-                    case SimpleJPathTemplate jpathTemplate:
-                      DeploySimpleJpath(group, jpathTemplate, out groupProcessor);
-                      break;
-                    case SimpleTextTemplate textTemplate:
-                      DeploySimpleText(group, textTemplate, out var templatedBlobProcessor);
-                      groupProcessor = templatedBlobProcessor;
-                      break;
-                    default:
-                      EmitDeviceItemError(group, SH.Format(GT._("Unsupported type of template: '{0}'"), templateProp?.GetType().Name ?? "<null>"));
-                      break;
-                  }
+                  // The template (a JPath or text template, 424's) made into the group's processor by 424's
+                  // generic-parser helper; any other template is reported there.
+                  GenericParserDeployHelper.TryDeployProcessorTemplate(group, templateProp, out groupProcessor, new DeployAdapter(this));
 
                   // Processor ids follow the order in which groups are processed.
                   // MessageProcessors is built from the same dictionary's keys, and since nothing
@@ -314,7 +303,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         // An empty topic level ("//") is rejected for every group. The wildcards '#' and '+' are
         // allowed only in subscribe (Read) topics.
-        if (topic.IndexOf("//") >= 0 || ((groupType == GroupTypeEnum.Write) && (topic.IndexOf('#') >= 0 || topic.IndexOf('+') >= 0)))
+        if (topic.IndexOf("//") >= 0 || ((groupType == GroupTypeEnum.WriteOnly) && (topic.IndexOf('#') >= 0 || topic.IndexOf('+') >= 0)))
         {
           m_DeployParams.ContainsError = true;
           DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, group }, GT._("Invalid topic"));
@@ -329,396 +318,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         }
 
         return true;
-      }
-
-      /// <summary>
-      /// Read groups get a JPath matcher processor, while Write groups get a templated blob
-      /// processor. Any other group type throws.
-      /// </summary>
-      private void DeploySimpleJpath(Item group, SimpleJPathTemplate pattern, out IMessageProcessor processor)
-      {
-        var groupType = DataPointProperties.GroupTypeProperty.Get(group);
-
-        switch (groupType)
-        {
-          case GroupTypeEnum.Write:
-            DeploySimpleJpath_WriteGroup(group, pattern, out var fixedProcessor);
-            processor = fixedProcessor;
-            return;
-          case GroupTypeEnum.Read:
-            break;
-          default:
-            throw new NotImplementedException(groupType.ToString());
-        }
-
-        var blobProcessor = new JPathProcessor();
-        var groupMatchers = new Dictionary<string, (int PatternId, int MaxMatch)>();
-        var inputSpan = pattern.Template;
-        var constraints = pattern.DataPointNames;
-        var patterns = new List<(string Pattern, JPathTokenBase[] Tokens, BitStack64 RecursiveFlags)>();
-        JPathTokenBase[] tokens = default;
-        BitStack64 recFlags = default;
-
-        foreach (var kvp in pattern.Keys)
-        {
-          if (!JPathFactory.TryParse(kvp.AsSpan(), ref tokens, ref recFlags))
-          {
-            EmitDeviceItemError(group, SH.Format(GT._("Cannot parse key pattern '{0}'"), kvp));
-            continue;
-          }
-
-          patterns.Add((kvp, tokens, recFlags));
-        }
-
-        byte[] temporaryBuffer = null;
-        SimpleJPathTemplate.SimpleJPathDataPointMapping[] matchers;
-        Utf8JsonReader jsonReader;
-
-        try
-        {
-          // A rented array may be longer than requested, so only byteCount bytes are passed on.
-          // The array is returned in the finally block, even when pattern creation throws.
-          temporaryBuffer = ArrayPool<byte>.Shared.Rent(UTF8Helpers.GetUTF8ByteCount(inputSpan.Span));
-          var byteCount = UTF8Helpers.GetUTF8Bytes(inputSpan.Span, new Span<byte>(temporaryBuffer));
-
-          matchers = SimpleJPathTemplate.CreatePatterns(new Span<byte>(temporaryBuffer, 0, byteCount), constraints.Keys, patterns, new HashSet<string>(), out _, out var unkownDataPoints, out jsonReader);
-
-          foreach (var u in unkownDataPoints)
-            EmitDeviceItemError(group, SH.Format(GT._("Unknown DataPoint '{0}' reference in pattern"), u));
-        }
-        finally
-        {
-          if (temporaryBuffer != null)
-            ArrayPool<byte>.Shared.Return(temporaryBuffer);
-        }
-
-        JsonException exception = null;
-
-        try
-        {
-          // A JSON error is reported with a 1-based line number. The exception's line number
-          // starts at 0.
-          jsonReader.Read();
-        }
-        catch (JsonException e)
-        {
-          exception = e;
-        }
-
-        if (exception != null)
-        {
-          if (exception.LineNumber != null)
-          {
-            EmitDeviceItemError(group, SH.Format(GT._("Failed to read JSON (line: {0})"), exception.LineNumber.Value + 1));
-          }
-          else
-          {
-            EmitDeviceItemError(group, GT._("Failed to read JSON Template"));
-          }
-        }
-
-        if (!m_StructuresContainer.DataPoints.TryGetValue(group, out var datapointsInGroup))
-          datapointsInGroup = Array.Empty<Item>();
-
-        var datapointToMatcher = new Dictionary<Item, SimpleJPathTemplate.SimpleJPathDataPointMapping>();
-
-        foreach (var matcher in matchers)
-        {
-          if (constraints.TryGetValue(matcher.DataPointName, out var constraintItem))
-          {
-            if (constraintItem.Element is Item dataPoint)
-            {
-              // A mapping with Counter 0 is ignored without an error. A data point that is already
-              // mapped, or whose Counter is above 1, is reported as mapped more than once.
-              if (matcher.Counter == 0) continue;
-              else if (!datapointToMatcher.ContainsKey(dataPoint) && matcher.Counter == 1)
-              {
-                datapointToMatcher[dataPoint] = matcher;
-
-                // Pattern ids are assigned in order of first use. MaxMatch keeps the highest match
-                // index seen for each pattern.
-                if (!groupMatchers.TryGetValue(matcher.Pattern, out var state))
-                {
-                  state.PatternId = groupMatchers.Count;
-                  state.MaxMatch = matcher.MatchId;
-                  groupMatchers[matcher.Pattern] = state;
-                }
-                else if (state.MaxMatch < matcher.MatchId)
-                {
-                  state.MaxMatch = matcher.MatchId;
-                  groupMatchers[matcher.Pattern] = state;
-                }
-
-                // Packs the pattern index into the high byte and the match index into the low
-                // byte. For example, PatternId 2 and MatchId 5 give 0x0205 (517). Both parts are
-                // masked to 8 bits, so a MatchId above 255 wraps; that case is reported just
-                // below.
-                m_DataPointToIdentifierMap[dataPoint] = (ushort)((((state.PatternId) << 8) & 0xFF00) | (matcher.MatchId & 0xFF));
-
-                if (matcher.MatchId > byte.MaxValue)
-                {
-                  EmitDeviceItemError(dataPoint, GT._("Match Id of DataPoint cannot exceed 255"));
-                }
-
-                continue;
-              }
-              else
-              {
-                EmitDeviceItemError(dataPoint, GT._("DataPoint is mapped more than once"));
-                continue;
-              }
-            }
-          }
-
-          // Reached both when the name is not among the template's data points and when its
-          // reference is not an Item.
-          EmitDeviceItemError(group, SH.Format(GT._("Unknown DataPoint '{0}' reference in pattern"), matcher.DataPointName));
-        }
-
-        if (groupMatchers.Count > ushort.MaxValue)
-        {
-          EmitDeviceItemError(group, SH.Format(GT._("Group contains more than 255 unique patterns")));
-        }
-
-        var jPathMatchers = new List<JPathFormula>();
-        var tokenIndexer = new Dictionary<JPathTokenBase, int>();
-        JPathTokenBase[] formulaTokens = default;
-        BitStack64 formulaFlags = default;
-
-        // Formulas are emitted in PatternId order, so a formula's index equals the high byte of
-        // the identifiers built above.
-        foreach (var kvp in groupMatchers.OrderBy(kvp => kvp.Value.PatternId))
-        {
-          if (!JPathFactory.TryParse(kvp.Key.AsSpan(), ref formulaTokens, ref formulaFlags))
-          {
-            EmitDeviceItemError(group, SH.Format(GT._("Cannot parse pattern '{0}'"), kvp.Key));
-            continue;
-          }
-
-          // Tokens are deduplicated across all formulas. Each formula stores byte indexes into the
-          // shared Tokens array, so at most 256 distinct tokens can be addressed.
-          var tokenMapping = new byte[formulaTokens.Length];
-
-          for (int i = 0; i < formulaTokens.Length; i++)
-          {
-            if (!tokenIndexer.TryGetValue(formulaTokens[i], out var index))
-            {
-              index = tokenIndexer.Count;
-              tokenIndexer[formulaTokens[i]] = index;
-            }
-
-            tokenMapping[i] = (byte)index;
-          }
-
-          // MaxMatch is stored as a count, which is the highest match index plus one.
-          jPathMatchers.Add(new JPathFormula { MaxMatch = (byte)(kvp.Value.MaxMatch + 1), RecursiveFlags = formulaFlags.Value, TokenMap = tokenMapping });
-        }
-
-        blobProcessor.Tokens = tokenIndexer.Keys.ToArray();
-        blobProcessor.Formulas = jPathMatchers.ToArray();
-        processor = blobProcessor;
-      }
-
-      private void DeploySimpleJpath_WriteGroup(Item group, SimpleJPathTemplate pattern, out TemplatedBlobProcessor templatedBlobProcessor)
-      {
-        var inputSpan = (ReadOnlyMemory<char>)pattern.Template;
-        var constraints = pattern.DataPointNames;
-        var patterns = new List<(string Pattern, JPathTokenBase[] Tokens, BitStack64 RecursiveFlags)>();
-        JPathTokenBase[] tokens = default;
-        BitStack64 recFlags = default;
-
-        foreach (var kvp in pattern.Strings)
-        {
-          if (!JPathFactory.TryParse(kvp.AsSpan(), ref tokens, ref recFlags))
-          {
-            EmitDeviceItemError(group, SH.Format(GT._("Cannot parse string pattern '{0}'"), kvp));
-            continue;
-          }
-
-          patterns.Add((kvp, tokens, recFlags));
-        }
-
-        // Identifiers start at 1 because 0 marks a segment that carries only static content.
-        ushort datapointIdentifierCounter = 1;
-        var segments = new List<TemplatedBlobProcessor.Segment>();
-        var unresolvedKeySegments = SimpleJPathTemplate.CreatePatterns_WriteTemplate(UTF8Helpers.GetUTF8ByteArray(inputSpan.Span).AsMemory(), (IReadOnlyList<string>)pattern.Strings, out var jsonReader);
-
-        foreach (var unresolvedKeySegment in unresolvedKeySegments)
-        {
-          if (unresolvedKeySegment.DataPointNames != null && unresolvedKeySegment.DataPointNames.Length > 0)
-          {
-            // The static bytes before a placeholder are attached only to the first data point in
-            // that segment. Any further data points in the same segment get empty content.
-            ReadOnlyMemory<byte> staticContent = unresolvedKeySegment.Segment;
-
-            for (int i = 0; i < unresolvedKeySegment.DataPointNames.Length; i++)
-            {
-              // A reference counts only when it resolves to an Item whose group name equals this
-              // group's name.
-              if (!(pattern.DataPointNames.TryGetValue(unresolvedKeySegment.DataPointNames[i], out var reference) && (reference?.Element is Item dataPoint) && (DataPointProperties.GroupProperty.Get(dataPoint) == group.GetName())))
-              {
-                EmitDeviceItemError(group, SH.Format(GT._("Unknown DataPoint '{0}' reference in pattern"), unresolvedKeySegment.DataPointNames[i]));
-                continue;
-              }
-
-              // A data point that already has an identifier reuses it, so it can appear in several
-              // segments.
-              if (!m_DataPointToIdentifierMap.TryGetValue(dataPoint, out var identifier))
-              {
-                m_DataPointToIdentifierMap[dataPoint] = identifier = datapointIdentifierCounter++;
-              }
-
-              segments.Add(new TemplatedBlobProcessor.Segment
-              {
-                Content = staticContent,
-                Identifier = identifier,
-              });
-
-              staticContent = ReadOnlyMemory<byte>.Empty;
-            }
-          }
-          else
-          {
-            segments.Add(new TemplatedBlobProcessor.Segment
-            {
-              Content = unresolvedKeySegment.Segment,
-              Identifier = 0,
-            });
-          }
-        }
-
-        JsonException exception = null;
-
-        try
-        {
-          jsonReader.Read();
-        }
-        catch (JsonException e)
-        {
-          exception = e;
-        }
-
-        if (exception != null)
-        {
-          if (exception.LineNumber != null)
-          {
-            EmitDeviceItemError(group, SH.Format(GT._("Failed to read JSON (line: {0})"), exception.LineNumber.Value + 1));
-          }
-          else
-          {
-            EmitDeviceItemError(group, GT._("Failed to read JSON Template"));
-          }
-        }
-
-        templatedBlobProcessor = new TemplatedBlobProcessor { Segments = segments.ToArray() };
-      }
-
-      private void DeploySimpleText(Item group, SimpleTextTemplate textFormatter, out TemplatedBlobProcessor templatedBlobProcessor)
-      {
-        // A doubled start marker is passed as the escape for a literal start marker.
-        if (!SimpleTextTemplate.Parser.TryCreateParser(
-          textFormatter.Template.Span,
-          textFormatter.StartMarker.AsSpan(), textFormatter.EndMarker.AsSpan(), $"{textFormatter.StartMarker}{textFormatter.StartMarker}".AsSpan(),
-          out var parser))
-        {
-          EmitDeviceItemError(group, SH.Format(GT._("Failed to read template.")));
-          templatedBlobProcessor = null;
-          return;
-        }
-
-        // A null name dictionary is treated as empty, so every placeholder is then reported as
-        // unknown.
-        var datapoints = textFormatter.DataPointNames ?? new Dictionary<string, ItemReference>();
-
-        ushort datapointIdentifierCounter = 1;
-        var groupType = DataPointProperties.GroupTypeProperty.Get(group);
-        var segments = new List<TemplatedBlobProcessor.Segment>();
-        var currentSegment = new TemplatedBlobProcessor.Segment();
-
-        while (parser.ReadNextToken())
-        {
-          switch (parser.TokenKind)
-          {
-            case SimpleTextTemplate.Parser.Kind.Blob:
-              currentSegment = new TemplatedBlobProcessor.Segment
-              {
-                Content = parser.GetCleanBlob()
-              };
-              break;
-            case SimpleTextTemplate.Parser.Kind.EscapedDataPoints:
-              var names = parser.GetDataPointNames();
-              // In Read groups, all names in one placeholder share a single identifier. In Write
-              // groups, each name gets its own segment and identifier.
-              ushort identifier = 0;
-
-              if (names.Length > 0)
-              {
-                // The blob read before the placeholder is closed here with the new identifier, and
-                // a fresh segment is started.
-                if (groupType == GroupTypeEnum.Read)
-                {
-                  identifier = datapointIdentifierCounter++;
-                  currentSegment.Identifier = identifier;
-                  segments.Add(currentSegment);
-                  currentSegment = new TemplatedBlobProcessor.Segment();
-                }
-
-                for (int i = 0; i < names.Length; i++)
-                {
-                  if (!(datapoints.TryGetValue(names[i], out var reference) &&
-                    (reference?.Element is Item dataPoint) &&
-                    (DataPointProperties.GroupProperty.Get(dataPoint) == group.GetName())))
-                  {
-                    EmitDeviceItemError(group, SH.Format(GT._("Unknown DataPoint '{0}' reference in pattern"), names[i]));
-                    continue;
-                  }
-
-                  switch (groupType)
-                  {
-                    case GroupTypeEnum.Read:
-                      if (!m_DataPointToIdentifierMap.TryGetValue(dataPoint, out _))
-                      {
-                        m_DataPointToIdentifierMap[dataPoint] = identifier;
-                      }
-                      else
-                      {
-                        EmitDeviceItemError(dataPoint, GT._("DataPoint is mapped more than once"));
-                      }
-
-                      break;
-                    case GroupTypeEnum.Write:
-                      if (!m_DataPointToIdentifierMap.TryGetValue(dataPoint, out identifier))
-                      {
-                        m_DataPointToIdentifierMap[dataPoint] = identifier = datapointIdentifierCounter++;
-                      }
-
-                      currentSegment.Identifier = identifier;
-                      segments.Add(currentSegment);
-                      currentSegment = new TemplatedBlobProcessor.Segment();
-                      break;
-                  }
-                }
-              }
-
-              break;
-            case SimpleTextTemplate.Parser.Kind.Invalid:
-              parser.GetLinePosition(out var line, out var column);
-              EmitDeviceItemError(group, SH.Format(GT._("Failed to read template (Line: {0}, Column: {1})"), line, column));
-              break;
-            case SimpleTextTemplate.Parser.Kind.None:
-            default:
-              throw new NotImplementedException(parser.TokenKind.ToString());
-          }
-        }
-
-        // Trailing text after the last placeholder is kept only if there is content or an
-        // identifier. This avoids an empty final segment.
-        if (!currentSegment.Content.IsEmpty || currentSegment.Identifier != 0)
-        {
-          segments.Add(currentSegment);
-        }
-
-        templatedBlobProcessor = new TemplatedBlobProcessor { Segments = segments.ToArray() };
       }
 
       /// <summary>
@@ -762,6 +361,52 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         var dev = item.ParentsFirstOrDefault("device");
         var chn = dev.ParentsFirstOrDefault("channel");
         DeployTask.EmitWarning(m_DeployParams.Controller, new[] { chn, dev, item }, message);
+      }
+
+      /// <summary>
+      /// issue 31: the deploy as 424's generic-parser helper reports to and maps the groups' data points through
+      /// (the identifiers of a group's processor, read back by CreateVariableAddress). MQTT data points get their
+      /// parsers from their own parameters (CreateVariableAddress), not from the helper: no formatter or local blob
+      /// is asked for here.
+      /// </summary>
+      private readonly struct DeployAdapter : GenericParserDeployHelper.IGenericParserDeployAdapter
+      {
+        private readonly MqttDeploy m_Owner;
+
+        public DeployAdapter(MqttDeploy owner)
+        {
+          m_Owner = owner;
+        }
+
+        public void EmitDataPointError(Item dataPoint, string message) => m_Owner.EmitDeviceItemError(dataPoint, message);
+
+        public void EmitDataPointWarning(Item dataPoint, string message) => m_Owner.EmitDeviceItemWarning(dataPoint, message);
+
+        public void EmitGroupError(Item group, string message) => m_Owner.EmitDeviceItemError(group, message);
+
+        public void EmitGroupWarning(Item group, string message) => m_Owner.EmitDeviceItemWarning(group, message);
+
+        /// <summary>False, keeping the first identifier, when the data point is mapped already.</summary>
+        public bool TryMapDataPoint(Item dataPoint, ushort identifier)
+        {
+          if (m_Owner.m_DataPointToIdentifierMap.ContainsKey(dataPoint))
+            return false;
+          m_Owner.m_DataPointToIdentifierMap[dataPoint] = identifier;
+          return true;
+        }
+
+        /// <summary>The data point's identifier, given the default one when it has none yet.</summary>
+        public ushort GetCreateMapping(Item dataPoint, ushort defaultIdentifier, out bool isNew)
+        {
+          isNew = !m_Owner.m_DataPointToIdentifierMap.TryGetValue(dataPoint, out var identifier);
+          if (isNew)
+            m_Owner.m_DataPointToIdentifierMap[dataPoint] = identifier = defaultIdentifier;
+          return identifier;
+        }
+
+        public int RegisterLocalBlob(string identifier) => throw new NotSupportedException(identifier);
+
+        public bool IsFormatterSupported(ParserType parserType) => false;
       }
 
 
@@ -813,7 +458,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         switch (groupTypeValue)
         {
-          case GroupTypeEnum.Write:
+          case GroupTypeEnum.WriteOnly:
             var retain = MqttGroupParameters.RetainProperty.Get(groupPars);
             var qoS = MqttGroupParameters.QoSProperty.Get(groupPars);
             var isWill = MqttGroupParameters.IsWillProperty.Get(groupPars);
@@ -844,8 +489,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         // Write groups use the reverse bindings and Read groups the forward bindings. Any other
         // group type passes null.
-        if (groupTypeValue == GroupTypeEnum.Write) userMappedVars = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
-        if (groupTypeValue == GroupTypeEnum.Read) userMappedVars = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
+        if (groupTypeValue == GroupTypeEnum.WriteOnly) userMappedVars = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
+        if (groupTypeValue == GroupTypeEnum.ReadOnly) userMappedVars = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
 
         var mqttVarAddress = new MqttVariableAddress(variableGroup, fqName, userMappedVars);
 
@@ -888,12 +533,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         var dataPointMappingType = this.GetMappingType(st);
 
-        // A data point missing from its group's processor falls back to DefaultValue. No case
+        // A data point missing from its group's processor falls back to None. No case
         // below matches that value, so no parser is assigned.
         if (!m_DataPointToIdentifierMap.TryGetValue(dataPoint, out ushort identifier))
         {
           EmitDeviceItemWarning(dataPoint, GT._("DataPoint isn't mapped in the group's processor"));
-          formatterType = ParserType.DefaultValue;
+          formatterType = ParserType.None;
         }
 
         switch (formatterType)
@@ -903,7 +548,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             ushort byteOffset = MqttDataPointParameters.DataOffsetProperty.Get(dataPointParameters);
             byte bitOffset = MqttDataPointParameters.BitOffsetProperty.Get(dataPointParameters);
             ushort byteCount = MqttDataPointParameters.ByteCountProperty.Get(dataPointParameters);
-            string byteOrderString = MqttDataPointParameters.ByteOrderProperty.Get(dataPointParameters);
+            var byteOrderString = MqttDataPointParameters.ByteOrderProperty.Get(dataPointParameters);
             var dataPointVariant = DataPointProperties.CommValueTypeProperty.Get(dataPoint);
 
             if(TryTransformU32ByteOrder(byteOrderString, (ushort)byteCount, out uint byteOrder) != ByteOrderParserResult.Success)
@@ -923,8 +568,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             mqttVarAddress.Parser = new IntegerParser
             {
               OutType = dataPointMappingType,
-              Suffix = suffixStr,
-              Prefix = prefixStr,
+              Suffix = new ShortString(suffixStr),
+              Prefix = new ShortString(prefixStr),
 
               PadSpaces = MqttDataPointParameters.PadSpacesProperty.Get(dataPointParameters),
               ForceSign = MqttDataPointParameters.ForceSignProperty.Get(dataPointParameters),
@@ -932,7 +577,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             };
 
             break;
-          case ParserType.Hex:
+          case ParserType.Hexadecimal:
             byte byteSize = GetMappingTypeSize(dataPointMappingType);
             
             byteSize = 8;
@@ -945,8 +590,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             mqttVarAddress.Parser = new HexadecimalParser
             {
               OutType = dataPointMappingType,
-              Suffix = suffixStr,
-              Prefix = prefixStr,
+              Suffix = new ShortString(suffixStr),
+              Prefix = new ShortString(prefixStr),
 
               PadSpaces = MqttDataPointParameters.PadSpacesProperty.Get(dataPointParameters),
               UpperCase = MqttDataPointParameters.UpperCaseProperty.Get(dataPointParameters),
@@ -957,13 +602,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             };
 
             break;
-          case ParserType.Float:
+          case ParserType.FloatingPoint:
 
             mqttVarAddress.Parser = new FloatParser
             {
               OutType = dataPointMappingType,
-              Suffix = suffixStr,
-              Prefix = prefixStr,
+              Suffix = new ShortString(suffixStr),
+              Prefix = new ShortString(prefixStr),
 
               PadSpaces = MqttDataPointParameters.PadSpacesProperty.Get(dataPointParameters),
               ForceSign = MqttDataPointParameters.ForceSignProperty.Get(dataPointParameters),
@@ -973,7 +618,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             };
 
             break;
-          case ParserType.StateMapping:
+          case ParserType.Mapping:
 
             string[] stateMappingValues;
             int[] stateMappingKeys;
@@ -1001,7 +646,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
               {
                 hasUnknownStateType = true;
 
-                if (DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.Read)
+                if (DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.ReadOnly)
                 {
                   stateMappingValues[i] = string.Empty;
                   stateMappingKeys[i++] = (int)unknownStateMapping.Value;
@@ -1026,20 +671,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             mqttVarAddress.Parser = new StateMappingParser()
             {
               HasUnknownState = hasUnknownStateType,
-              Keys = stateMappingValues,
+              Keys = stateMappingValues.Select(text => new ShortString(text)).ToArray(),
               Values = stateMappingKeys,
-              Prefix = prefixStr,
-              Suffix = suffixStr,
+              Prefix = new ShortString(prefixStr),
+              Suffix = new ShortString(suffixStr),
               OutType = dataPointMappingType,
             };
 
             break;
-          case ParserType.TimestampDate:
-          case ParserType.TimestampTime:
-          case ParserType.TimestampDateTime:
+          case ParserType.Date:
+          case ParserType.Time:
+          case ParserType.DateTime:
             var format = MqttDataPointParameters.FormatStringProperty.Get(dataPointParameters);
 
-            if (TryParseFormatString(formatterType, format, prefixStr, suffixStr, dataPointMappingType, out var formatStringParser))
+            if (GenericParserDeployHelper.TryParseFormatString(formatterType, format, prefixStr, suffixStr, dataPointMappingType, out var formatStringParser))
             {
               mqttVarAddress.Parser = formatStringParser;
             }
@@ -1053,7 +698,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // This is reported as an error, but the parser is still created so the rest of the
             // deploy can go on.
-            if (groupTypeValue == GroupTypeEnum.Write)
+            if (groupTypeValue == GroupTypeEnum.WriteOnly)
             {
               EmitDeviceItemError(dataPoint, GT._("Length is supported only in Read groups"));
             }
@@ -1071,7 +716,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
       }
 
       /// <summary>
-      /// Only elementary base types map to a value type. Anything else yields MappingType.Error.
+      /// Only elementary base types map to a value type. Anything else yields MappingType.NotAvailable.
       /// </summary>
       private MappingType GetMappingType(LibraryElement type)
       {
@@ -1081,56 +726,54 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
           {
             default:
               break;
-            case ElementaryType.Kind.SInt:
+            case ElementaryType.Kind.Sint:
               return MappingType.Int8;
             case ElementaryType.Kind.Int:
               return MappingType.Int16;
-            case ElementaryType.Kind.DInt:
+            case ElementaryType.Kind.Dint:
               return MappingType.Int32;
-            case ElementaryType.Kind.LInt:
+            case ElementaryType.Kind.Lint:
               return MappingType.Int64;
-            case ElementaryType.Kind.USInt:
+            case ElementaryType.Kind.Usint:
               return MappingType.UInt8;
-            case ElementaryType.Kind.UInt:
+            case ElementaryType.Kind.Uint:
               return MappingType.UInt16;
-            case ElementaryType.Kind.UDInt:
+            case ElementaryType.Kind.Udint:
               return MappingType.UInt32;
-            case ElementaryType.Kind.ULInt:
+            case ElementaryType.Kind.Ulint:
               return MappingType.UInt64;
             case ElementaryType.Kind.Real:
               return MappingType.Float32;
-            case ElementaryType.Kind.LReal:
+            case ElementaryType.Kind.Lreal:
               return MappingType.Float64;
             case ElementaryType.Kind.Time:
-              return MappingType.TimeSpan;
-            case ElementaryType.Kind.TimeOfDay:
-              return MappingType.TimeOfDay;
+              return MappingType.Time;
+            case ElementaryType.Kind.Tod:
+              return MappingType.Tod;
             case ElementaryType.Kind.Date:
               return MappingType.Date;
-            case ElementaryType.Kind.DateAndTime:
-              return MappingType.DateTime;
+            case ElementaryType.Kind.Dt:
+              return MappingType.DT;
             case ElementaryType.Kind.Bool:
               return MappingType.Bool;
             case ElementaryType.Kind.Byte:
               return MappingType.Byte;
             case ElementaryType.Kind.Word:
               return MappingType.Word;
-            case ElementaryType.Kind.DWord:
-              return MappingType.DWord;
-            case ElementaryType.Kind.LWord:
-              return MappingType.LWord;
+            case ElementaryType.Kind.Dword:
+              return MappingType.Dword;
+            case ElementaryType.Kind.Lword:
+              return MappingType.Lword;
             case ElementaryType.Kind.String:
               return MappingType.String;
-            case ElementaryType.Kind.WString:
-              return MappingType.WString;
           }
         }
 
-        return MappingType.Error;
+        return MappingType.NotAvailable;
       }
 
       /// <summary>
-      /// Unlisted types default to 1 byte. String, error and default types count as 8 bytes.
+      /// Unlisted types default to 1 byte. String and not-available types count as 8 bytes.
       /// </summary>
       private byte GetMappingTypeSize(MappingType type)
       {
@@ -1146,223 +789,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
           case MappingType.UInt16:
           case MappingType.Int16:
             return 2;
-          case MappingType.DWord:
+          case MappingType.Dword:
           case MappingType.UInt32:
           case MappingType.Int32:
           case MappingType.Float32:
             return 4;
-          case MappingType.LWord:
+          case MappingType.Lword:
           case MappingType.UInt64:
           case MappingType.Int64:
           case MappingType.Float64:
           case MappingType.String:
-          case MappingType.WString:
-          case MappingType.Error:
-          case MappingType.DefaultValue:
+          case MappingType.NotAvailable:
             return 8;
-        }
-      }
-
-      /// <summary>
-      /// The returned value is the slot index into the parameter mapping for this parser type.
-      /// StringState marks the fractional-seconds run, and 255 means the character is literal text.
-      /// </summary>
-      private static byte GetFormatStringCharState(ParserType type, char ch)
-      {
-        switch (type)
-        {
-          case ParserType.TimestampDate:
-            switch (ch)
-            {
-              case 'y':
-                return 0;
-              case 'M':
-                return 1;
-              case 'd':
-                return 2;
-            }
-            break;
-          case ParserType.TimestampTime:
-            switch (ch)
-            {
-              case 'd':
-                return 0;
-              case 'h':
-                return 1;
-              case 'm':
-                return 2;
-              case 's':
-                return 3;
-              case 'f':
-                return StringState;
-            }
-            break;
-          case ParserType.TimestampDateTime:
-            switch (ch)
-            {
-              case 'y':
-                return 0;
-              case 'M':
-                return 1;
-              case 'd':
-                return 2;
-              case 'h':
-                return 3;
-              case 'm':
-                return 4;
-              case 's':
-                return 5;
-              case 'f':
-                return StringState;
-            }
-            break;
-          default:
-            break;
-        }
-
-        return 255;
-      }
-
-      public static bool TryParseFormatString(ParserType type, string formatString, string prefix, string suffix, MappingType outputType, out FormatStringParser parser)
-      {
-        parser = null;
-
-        // An empty or null format string cannot yield any parameter, and the caller reports it as
-        // invalid.
-        if (string.IsNullOrEmpty(formatString))
-          return false;
-
-        StringBuilder stringBufferBuilder = new StringBuilder();
-
-        const byte invalidParameter = 15;
-
-        List<FormatStringParser.FormatStringNode> parts = new List<FormatStringParser.FormatStringNode>();
-        // There are eight slots because eight 4-bit entries fill the 32-bit PartOrder. The state
-        // ids returned for parameters stay below 8.
-        Span<int> mappings = stackalloc int[8];
-        mappings.Fill(-1);
-        int paramCounter = 0;
-        var hadStringState = false;
-
-        byte activeStateId = 255;
-        int startIndex = 0;
-
-        // The prefix and suffix are merged into the same text stream, so they end up as ordinary
-        // static-text nodes.
-        stringBufferBuilder.Append(prefix);
-
-        for (int i = 0; i < formatString.Length; i++)
-        {
-          var ch = formatString[i];
-          var id = GetFormatStringCharState(type, ch);
-
-          if (activeStateId != id)
-          {
-            AppendFormatStringPart(parts, stringBufferBuilder, formatString, mappings, ref paramCounter, activeStateId, ref hadStringState, i - startIndex, startIndex);
-            activeStateId = id;
-            startIndex = 1;
-          }
-          else
-          {
-            startIndex++;
-          }
-        }
-
-        AppendFormatStringPart(parts, stringBufferBuilder, formatString, mappings, ref paramCounter, activeStateId, ref hadStringState, formatString.Length - startIndex, startIndex);
-
-        stringBufferBuilder.Append(suffix);
-        AppendTextNode(parts, stringBufferBuilder);
-
-        uint order = 0;
-
-        for (int i = 0; i < mappings.Length; i++)
-        {
-          // Each of the eight slots takes 4 bits, and an unused slot is written as 15. For
-          // "dd.MM.yyyy" as a date, d is seen first (slot 2 gets 0), then M (slot 1 gets 1), then
-          // y (slot 0 gets 2). That gives 0xFFFFF012.
-          order |= (uint)(((mappings[i] == -1) ? invalidParameter : mappings[i]) << i * 4);
-        }
-
-        parser = new FormatStringParser(type)
-        {
-          OutType = outputType,
-          FormatString = parts.ToArray(),
-          PartCount = (byte)paramCounter,
-          PartOrder = order,
-        };
-
-        // If no parameter letter was found, every nibble is 15 and the order equals uint.MaxValue,
-        // so the format is rejected.
-        return order != uint.MaxValue;
-      }
-
-      private static void AppendFormatStringPart(List<FormatStringParser.FormatStringNode> nodeBuffer, StringBuilder blobBuffer, string formatString, Span<int> paramIndexes, ref int paramCounter, byte stateId, ref bool hadStringState, int stateStart, int stateLength)
-      {
-        if (stateId == StringState)
-        {
-          // Only the first fractional run becomes a string node; any later one is appended as
-          // text.
-          if (!hadStringState)
-          {
-            // Pending literal text is flushed first so that the nodes keep the order they have in
-            // the format string.
-            AppendTextNode(nodeBuffer, blobBuffer);
-            hadStringState = true;
-            nodeBuffer.Add(new FormatStringParser.FormatStringNode() { Type = FormatStringParser.FormatStringNode.NodeType.String, MinLength = (byte)Math.Min(255, stateLength) });
-            return;
-          }
-        }
-        else if (stateId < 255 && paramIndexes[stateId] == -1)
-        {
-          // Only the first run of a given parameter letter assigns its position in the output
-          // order. A later run of the same letter falls through and is copied as literal text.
-          paramIndexes[stateId] = paramCounter++;
-          AppendTextNode(nodeBuffer, blobBuffer);
-          nodeBuffer.Add(new FormatStringParser.FormatStringNode() { Type = FormatStringParser.FormatStringNode.NodeType.Parameter, MinLength = (byte)Math.Min(255, stateLength) });
-          return;
-        }
-
-        blobBuffer.Append(formatString, stateStart, stateLength);
-      }
-
-      private static void AppendTextNode(List<FormatStringParser.FormatStringNode> nodeBuffer, StringBuilder blobBuffer)
-      {
-        if (blobBuffer.Length > 0)
-        {
-          var index = 0;
-          // Text longer than 4 characters, or containing any non-ASCII character, is stored as one
-          // LongStaticText node.
-          var isLong = blobBuffer.Length > 4;
-
-          if (!isLong)
-          {
-            while (index < blobBuffer.Length && !isLong)
-            {
-              isLong = blobBuffer[index++] > 127;
-            }
-          }
-          
-
-          if (isLong)
-          {
-            nodeBuffer.Add(new FormatStringParser.FormatStringNode() { Blob = blobBuffer.ToString(), Type = FormatStringParser.FormatStringNode.NodeType.LongStaticText });
-          }
-          else
-          {
-            index = 0;
-
-            for (int i = 0; i < blobBuffer.Length; i++)
-            {
-              // Short ASCII text is emitted as one node per character. The character is carried in
-              // the low 7 bits of the node type, with bit 7 set. For example, '-' (0x2D) becomes
-              // type 0xAD.
-              nodeBuffer.Add(new FormatStringParser.FormatStringNode() { Type = (FormatStringParser.FormatStringNode.NodeType)(0x80 | ((int)blobBuffer[i]) & 0x7F) });
-            }
-          }
-
-          // The builder is reused for the next run of text, so it must be emptied after each
-          // flush.
-          blobBuffer.Clear();
         }
       }
 

@@ -8,7 +8,8 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt;
-using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt.Parsers;
+using RALROVO.SharkPLC.ExecutableImage.MessageProcessors;
+using RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
@@ -57,12 +58,12 @@ public static class PropertyGridRulesDataPointMqtt
     private static bool HasPrefixSuffix(ParserType type) => type switch
     {
         ParserType.Integer => true,
-        ParserType.Float => true,
+        ParserType.FloatingPoint => true,
         ParserType.Hexadecimal => true,
         ParserType.DateTime => true,
         ParserType.Date => true,
         ParserType.Time => true,
-        ParserType.Bool => true,
+        ParserType.Mapping => true,
         _ => false,
     };
 
@@ -70,7 +71,7 @@ public static class PropertyGridRulesDataPointMqtt
     [PropertyValueValidatorMetadata(typeof(MqttDataPointParameters), null, DefaultValidatorGroupName)]
     private static readonly PropertyValueValidatorBase m_ByteCountValidator = ValidationExtensions.CreateValidator<byte>(
         MqttDataPointParameters.ByteCountProperty,
-        (target, value) => MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.RawBits ? ValidationResult.Ignored :
+        (target, value) => MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.Raw ? ValidationResult.Ignored :
             value >= 1 && value <= 8 ? ValidationResult.OK :
             ValidationResult.CreateError("Value must be between 1 and 8"), true);
 
@@ -83,20 +84,20 @@ public static class PropertyGridRulesDataPointMqtt
             var formatter = MqttDataPointParameters.FormatterTypeProperty.Get(target);
             // Byte order is validated only for the formatters that show it, Hexadecimal and
             // RawBits.
-            if (formatter is ParserType.Hexadecimal or ParserType.RawBits)
+            if (formatter is ParserType.Hexadecimal or ParserType.Raw)
             {
                 // Hexadecimal is checked as 8 bytes. RawBits uses its own ByteCount, which its
                 // validator keeps in 1..8.
-                var byteCount = (byte)(formatter is ParserType.RawBits ? MqttDataPointParameters.ByteCountProperty.Get(target) : 8);
+                var byteCount = (byte)(formatter is ParserType.Raw ? MqttDataPointParameters.ByteCountProperty.Get(target) : 8);
                 var result = RealTimeChannelDeployHelper.TryTransformU32ByteOrder(value, byteCount, out uint result32);
                 switch (result)
                 {
-                    case RealTimeChannelDeployHelper.ByteOrderParserResult.OK:
+                    case RealTimeChannelDeployHelper.ByteOrderParserResult.Success:
                         break;
-                    case RealTimeChannelDeployHelper.ByteOrderParserResult.InvalidFormat:
-                    case RealTimeChannelDeployHelper.ByteOrderParserResult.TooManyDigits:
+                    case RealTimeChannelDeployHelper.ByteOrderParserResult.NegativeValue:
+                    case RealTimeChannelDeployHelper.ByteOrderParserResult.InvalidLength:
                         return ValidationResult.CreateError(GT._("Invalid byte order"));
-                    case RealTimeChannelDeployHelper.ByteOrderParserResult.IndexesOutOfRange:
+                    case RealTimeChannelDeployHelper.ByteOrderParserResult.IndexTooHigh:
                         // The message caps the upper index at 8, so the range text stays at 8 even
                         // for hexadecimal.
                         return ValidationResult.CreateError(GT._("Indexes in byte order must be in range 0..{0}").Format(Math.Min((byte)8, byteCount)));
@@ -113,7 +114,7 @@ public static class PropertyGridRulesDataPointMqtt
             var formatter = MqttDataPointParameters.FormatterTypeProperty.Get(target);
             // Mappings are checked only for the Bool formatter, the same case in which the hide
             // rules show them. Other formatters return Ignored.
-            if (formatter == ParserType.Bool)
+            if (formatter == ParserType.Mapping)
             {
                 if (value is not null)
                 {
@@ -163,7 +164,7 @@ public static class PropertyGridRulesDataPointMqtt
             if (property.Equals(MqttDataPointParameters.MeasureTypeProperty))
             {
                 // The measure type is shown only for RawBCDbytes.
-                if (MqttDataPointParameters.FormatterTypeProperty.Get(target) == ParserType.RawBCDbytes)
+                if (MqttDataPointParameters.FormatterTypeProperty.Get(target) == ParserType.Length)
                     return false;
                 return true;
             }
@@ -171,12 +172,12 @@ public static class PropertyGridRulesDataPointMqtt
                      property.Equals(MqttDataPointParameters.BitOffsetProperty) ||
                      property.Equals(MqttDataPointParameters.ByteCountProperty))
             {
-                return MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.RawBits;
+                return MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.Raw;
             }
             else if (property.Equals(MqttDataPointParameters.ByteOrderProperty))
             {
                 var formatter = MqttDataPointParameters.FormatterTypeProperty.Get(target);
-                if (formatter is ParserType.Hexadecimal or ParserType.RawBits)
+                if (formatter is ParserType.Hexadecimal or ParserType.Raw)
                     return false;
                 return true;
             }
@@ -200,31 +201,31 @@ public static class PropertyGridRulesDataPointMqtt
             {
                 // Decimal places, min length, padding, sign and hex case only shape formatted
                 // output. They are shown only when the parent group is an Output group.
-                return MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.Float ||
-                       !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.Output);
+                return MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.FloatingPoint ||
+                       !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.WriteOnly);
             }
             else if (property.Equals(MqttDataPointParameters.StateMappingsProperty))
             {
-                return MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.Bool;
+                return MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.Mapping;
             }
             else if (property.Equals(MqttDataPointParameters.MinLengthProperty) ||
                      property.Equals(MqttDataPointParameters.PadSpacesProperty))
             {
                 var formatter = MqttDataPointParameters.FormatterTypeProperty.Get(target);
-                return formatter is not ParserType.Float and not ParserType.Integer and not ParserType.Hexadecimal
-                       || !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.Output);
+                return formatter is not ParserType.FloatingPoint and not ParserType.Integer and not ParserType.Hexadecimal
+                       || !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.WriteOnly);
             }
             else if (property.Equals(MqttDataPointParameters.ForceSignProperty))
             {
                 var forceSign = MqttDataPointParameters.FormatterTypeProperty.Get(target);
-                return forceSign is not ParserType.Float and not ParserType.Integer
-                       || !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.Output);
+                return forceSign is not ParserType.FloatingPoint and not ParserType.Integer
+                       || !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.WriteOnly);
             }
             else if (property.Equals(MqttDataPointParameters.UpperCaseProperty) ||
                      property.Equals(MqttDataPointParameters.HexPrefixProperty))
             {
                 return MqttDataPointParameters.FormatterTypeProperty.Get(target) != ParserType.Hexadecimal ||
-                       !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.Output);
+                       !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.DataPointParameters, GroupTypeEnum.WriteOnly);
             }
         }
         return false;
@@ -243,7 +244,7 @@ public static class PropertyGridRulesDataPointMqtt
             {
                 // Will, retain, content type and QoS apply only when publishing, so they are shown
                 // only under Output groups.
-                return !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.GroupParameters, GroupTypeEnum.Output);
+                return !PropertyGridRulnorvaTiaParameters.CheckParentGroupTypes(compoundTarget, DataPointProperties.GroupParameters, GroupTypeEnum.WriteOnly);
             }
         }
         return false;
@@ -278,21 +279,21 @@ public static class PropertyGridRulesDataPointMqtt
 
                         switch (formatter)
                         {
-                            case ParserType.Float:
+                            case ParserType.FloatingPoint:
                                 return CreatePreview(prefix, CreateFloatValue(minLength, decimalPlaces, forceSign), suffix, automatedSpaces);
                             case ParserType.Integer:
                                 return CreatePreview(prefix, CreateIntvalue(minLength, forceSign), suffix, automatedSpaces);
                             case ParserType.Hexadecimal:
                                 return CreatePreview(prefix, CreateHexValue(minLength, upperCase, hexPrefix), suffix, automatedSpaces);
-                            case ParserType.Bool:
+                            case ParserType.Mapping:
                                 return CreatePreview(prefix, "###", suffix, automatedSpaces);
                             case ParserType.DateTime:
                             case ParserType.Date:
                             case ParserType.Time:
                                 return CreatePreview(prefix, MqttDataPointParameters.FormatStringProperty.Get(obj), suffix, automatedSpaces);
                             case ParserType.RawBytes:
-                            case ParserType.RawBCDbytes:
-                            case ParserType.RawBits:
+                            case ParserType.Length:
+                            case ParserType.Raw:
                                 // Raw formatters show no preview, which matches the preview field
                                 // being hidden for them.
                                 return string.Empty;
@@ -303,7 +304,7 @@ public static class PropertyGridRulesDataPointMqtt
                                 throw new NotImplementedException($"{formatter}");
                         }
                     },
-                    SensitivityRefreshAction = SensitivityRefreshAction.BeforeEditingStarts,
+                    SensitivityRefreshAction = SensitivityRefreshAction.RefreshValue,
                     Sensitivity = (obj, action) => (obj as INotifyPropertyChanged)
                         ?.AddPropertyChangedHandler(_ => action(), MqttDataPointParameters.FormatterTypeProperty.Name,
                             MqttDataPointParameters.PrefixProperty.Name,
@@ -340,7 +341,7 @@ public static class PropertyGridRulesDataPointMqtt
                             }
                             var groupType = DataPointProperties.GroupTypeProperty.Get(dataPoint);
                             // RawBCDbytes is accepted only for Input groups.
-                            if (value == ParserType.RawBCDbytes && groupType != GroupTypeEnum.Input)
+                            if (value == ParserType.Length && groupType != GroupTypeEnum.ReadOnly)
                             {
                                 return new WarningException(GT._("Not supported combination of group type and formatter"));
                             }
@@ -371,15 +372,15 @@ public static class PropertyGridRulesDataPointMqtt
                         // Input groups allow MultipleText mappings and other groups allow
                         // SingleText.
                         var allowedTypes = groupType.HasValue
-                            ? new[] { groupType == GroupTypeEnum.Input ? StateMappingType.MultipleText : StateMappingType.SingleText }
-                            : new[] { StateMappingType.MultipleText, StateMappingType.SingleText };
+                            ? new[] { groupType == GroupTypeEnum.ReadOnly ? StateMappingType.TextMapping : StateMappingType.Value }
+                            : new[] { StateMappingType.TextMapping, StateMappingType.Value };
 
                         var genericValidation = ValidationManager.Current.BuildMultiValidation<StateMappings>(unwrappedTargets, MqttDataPointParameters.StateMappingsProperty, DefaultValidatorGroupName);
                         // The dialog result passes the duplicate and unknown-value checks first
                         // and then the registered validators, including the integer and length
                         // checks above.
                         var validationProc = (StateMappings prototypedValue) => ValidateMappings(prototypedValue, genericValidation);
-                        return new StateMappingsDialog(mappings, rangeInfos, allowedTypes, validationProc, multipleMappings: false, readonlyMappings: true);
+                        return new StateMappingsDialog(mappings, rangeInfos, allowedTypes, validationProc, isDefaultValueVisible: false, isUnknownValueVisible: true);
                     },
                         (obj, rules, result) => rules.Setter(obj, result),
                         (obj, rules) =>
@@ -561,9 +562,9 @@ public static class PropertyGridRulesDataPointMqtt
                 return ValidationResult.CreateError(GT._("Only one mapping can be unknown value").Format());
             // MultipleText needs unique texts and SingleText needs unique values. Each check is
             // scoped to the mapping type.
-            if (arg.MappingType == StateMappingType.MultipleText && arg.Count != textSet.Count)
+            if (arg.MappingType == StateMappingType.TextMapping && arg.Count != textSet.Count)
                 return ValidationResult.CreateError(GT._("Duplicit mapping of text '{0}'").Format(duplicitText));
-            if (arg.MappingType == StateMappingType.SingleText && arg.Count != valueSet.Count)
+            if (arg.MappingType == StateMappingType.Value && arg.Count != valueSet.Count)
                 return ValidationResult.CreateError(GT._("Duplicit mapping of value '{0}'").Format(duplicitValue));
             return genericValidation?.Invoke(arg).PickHighestPriorityResult() ?? ValidationResult.OK;
         }
@@ -582,7 +583,7 @@ public static class PropertyGridRulesDataPointMqtt
                     var type = DataPointProperties.TypeProperty.Get(telegramItem).Element as LibType;
                     // Each distinct type adds its range once. A type with no number range adds
                     // nothing.
-                    if (type is not null && collectedTypes.Add(type) && type.TryGetNumberRangeInfo(ref info))
+                    if (type is not null && collectedTypes.Add(type) && type.TryGetNumberRangeInfo(out info))
                     {
                         collectedInfos.Add(info);
                     }
@@ -590,7 +591,7 @@ public static class PropertyGridRulesDataPointMqtt
             }
             // When no data point type gives a range, the Uint range is used so the dialog always
             // has at least one.
-            if (collectedInfos.Count == 0 && ElementaryType.Uint.TryGetNumberRangeInfo(ref info))
+            if (collectedInfos.Count == 0 && ElementaryType.Uint.TryGetNumberRangeInfo(out info))
             {
                 collectedInfos.Add(info);
             }
@@ -609,11 +610,11 @@ public static class PropertyGridRulesDataPointMqtt
                     var et = element as ElementaryType;
                     return et is not null && (et.IsDateTimeVariableType() || et.IsDateVariableType() || et.IsTimeOfDayVariableType() || et.IsTimeVariableType());
                 case ParserType.Integer:
-                case ParserType.Float:
+                case ParserType.FloatingPoint:
                 case ParserType.Hexadecimal:
-                case ParserType.Bool:
-                case ParserType.RawBCDbytes:
-                case ParserType.RawBits:
+                case ParserType.Mapping:
+                case ParserType.Length:
+                case ParserType.Raw:
                     var type = element as LibType;
                     // The numeric formatters and the raw formatters other than RawBytes need an
                     // integer, real or bool type. RawBytes accepts any type.

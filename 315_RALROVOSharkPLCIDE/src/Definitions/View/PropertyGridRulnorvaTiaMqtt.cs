@@ -42,11 +42,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         Getter = MqttGroupParameters.PayloadTemplateProperty.Get,
                         Setter = MqttGroupParameters.PayloadTemplateProperty.Set,
                         View = new ResetPropertyViewWrapper<IProcessorTemplate>(
-                            new OpenDialogPropertyViewWrapper<IProcessorTemplate, MqttParserEditorDialogResult>(
+                            new OpenDialogPropertyViewWrapper<IProcessorTemplate, ProcessorTemplateEditorResult>(
                                 new EditablePropertyViewWrapper<IProcessorTemplate>(
                                     new SimplePropertyView<IProcessorTemplate>(target, prop)),
                                false,
-                                (x, rules) => TryResolveGroup(x, out parameters, out group) ? new MqttParserEditorDialog(MqttGroupParameters.PayloadTemplateProperty.Get(parameters), group, group.ParentsFirstOrDefault("device").Children.WhereIsItem("datapoint").Where(dp => DataPointProperties.GroupProperty.Get(dp) == ItemProperties.NameProperty.Get(group) && DataPointProperties.RoleProperty.Get(dp) == DataPointRole.Primary).OfType<Item>().ToArray()) : null,
+                                (x, rules) => TryResolveGroup(x, out parameters, out group) ? new ProcessorTemplateEditorDialog(MqttGroupParameters.PayloadTemplateProperty.Get(parameters), group, group.ParentsFirstOrDefault("device").Children.WhereIsItem("datapoint").Where(dp => DataPointProperties.GroupProperty.Get(dp) == ItemProperties.NameProperty.Get(group) && DataPointProperties.RoleProperty.Get(dp) == DataPointRole.Data).OfType<Item>().ToArray()) : null,
                                 (x, rules, result) => { if (TryResolveGroup(x, out parameters, out group)) { using (new ChangeContext(MqttGroupParameters.PayloadTemplateProperty.Name + "_DialogEdit")) { MqttGroupParameters.PayloadTemplateProperty.Set(parameters, result.Template); foreach (var dp in result.NewDataPoints) group.Parent.Children.Add(dp.Instantiate<Item>()); } } },
                                 (x, rules) => { },
                                 GT._("MQTT parser template"),

@@ -189,6 +189,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
         Result = Empty,
+        // issue 31 (315): the MQTT settings' names: a configurable one is ordinary (shown, copied, saved), one stored
+        // in the document saved, an externalizable one exported with the instance, a layered or inheritable one
+        // aggregated (its value taken through the prototype's layers)
+        Configurable = Normal,
+        StoreInDocument = Serializable,
+        Externalizable = ExportWithInstance,
+        Layered = Aggregable,
+        Inheritable = Aggregable,
 
     }
 }

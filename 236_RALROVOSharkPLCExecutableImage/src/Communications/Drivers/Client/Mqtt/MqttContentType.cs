@@ -10,6 +10,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt
         Text,
         Json,
         Xml,
-        Raw
+        Raw,
+
+        // the MQTT module's (315) default: the payload published as it is, with no content type marked
+        AsIs = None
     }
 }

@@ -7,6 +7,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt
     {
         QoS0,
         QoS1,
-        QoS2
+        QoS2,
+
+        // the MQTT module's (315) names of the levels
+        AtMostOnce = QoS0,
+        AtLeastOnce = QoS1,
+        ExactlyOnce = QoS2
     }
 }

@@ -8,6 +8,13 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt
     {
         AllMessages,
         OnlyNewMessages,
-        IgnoreRetainMessages
+        IgnoreRetainMessages,
+
+        // the MQTT module's (315) names: retained messages sent at every subscription (its default), only at a new
+        // one, never
+        AlwaysSend = AllMessages,
+        AcceptAll = AllMessages,
+        AcceptNew = OnlyNewMessages,
+        Ignore = IgnoreRetainMessages
     }
 }
