@@ -26,7 +26,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<MoveGroupToAnotherDomainResponse> MoveGroupToAnotherDomainAsync(MoveGroupToAnotherDomainRequest moveGroupToAnotherDomainRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainMoveGroup;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<MoveGroupToAnotherDomainRequest, MoveGroupToAnotherDomainResponse>(
                     moveGroupToAnotherDomainRequest,
                     Logger,
@@ -35,7 +35,7 @@ namespace RALROVO.Domain2.Engine
                     async delegate (MoveGroupToAnotherDomainRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
                     {
                         // The audit records the delete-group permission type for this operation.
-                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.PermDomainDeleteGroup;
+                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.DELETE;
 
                         auditMessageCtx.PermType = permissionType;
 
@@ -50,9 +50,9 @@ namespace RALROVO.Domain2.Engine
                         if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(
                             authUser,
                             groupData,
-                            GroupInfo.GroupInfoKeys.OwnerContext_Domain,
-                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.PermDomainDeleteGroup, null, groupData.OwnerContext_Domain),
-                            PermissionDataKeys.PermissionContext.PermDomainDeleteGroup))
+                            GroupInfo.GroupInfoKeys.DomainInfoRole,
+                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain, null, groupData.OwnerContext_Domain),
+                            PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain))
                         {
                             throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for delete group from his current domain");
                         }
@@ -63,9 +63,9 @@ namespace RALROVO.Domain2.Engine
                         if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(
                             authUser,
                             groupData,
-                            GroupInfo.GroupInfoKeys.OwnerContext_Domain,
-                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.PermDomainCreateGroup, null, req.NewDomain, 0),
-                            PermissionDataKeys.PermissionContext.PermDomainCreateGroup))
+                            GroupInfo.GroupInfoKeys.DomainInfoRole,
+                            PermissionExtension.DeterminePermissionType(authUser, PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain, null, req.NewDomain, 0),
+                            PermissionDataKeys.PermissionContext.MoveGroupToAnotherDomain))
                         {
                             throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for create group in new domain");
                         }
@@ -104,7 +104,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<AssignGroupToGroupResponse> AssignGroupToGroupAsync(AssignGroupToGroupRequest assignGroupToGroupRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainAssignGroupToGroup;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AssignGroupToGroup;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<AssignGroupToGroupRequest, Shared.RemoteData.AssignGroupToGroupResponse>(
                     assignGroupToGroupRequest,
                     Logger,
@@ -145,7 +145,7 @@ namespace RALROVO.Domain2.Engine
 
                         // Authorisation is checked against the parent's Children key, because
                         // nesting changes the parent's membership list.
-                        if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.Children, permissionType, permissionCtx))
+                        if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildGroups, permissionType, permissionCtx))
                         {
                             throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for assign/remove members");
                         }
@@ -167,7 +167,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<RemoveGroupFromGroupResponse> RemoveGroupFromGroupAsync(RemoveGroupFromGroupRequest removeGroupFromGroupRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainRemoveGroupFromGroup;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveGroupFromGroup;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<RemoveGroupFromGroupRequest, Shared.RemoteData.RemoveGroupFromGroupResponse>(
              removeGroupFromGroupRequest,
              Logger,
@@ -202,7 +202,7 @@ namespace RALROVO.Domain2.Engine
                  // NotFound failure above is therefore audited without it.
                  auditMessageCtx.PermType = permissionType;
 
-                 if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.Children, permissionType, permissionCtx))
+                 if (!PermissionManager.IsPermitted<GroupInfo, GroupInfo.GroupInfoKeys>(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildGroups, permissionType, permissionCtx))
                  {
                      throw new DomainException(Shared.Exception.DomainExceptionType.USR_NO_RIGHT, "User hasn't right for assign/remove members");
                  }
@@ -222,7 +222,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<AddGroupPermissionResponse> AddGroupPermissionAsync(AddGroupPermissionRequest addGroupPermissionRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainAddGroupPermissions; 
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AddGroupPermission; 
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<AddGroupPermissionRequest, Shared.RemoteData.AddGroupPermissionResponse>(
                     addGroupPermissionRequest,
                     Logger,
@@ -245,7 +245,7 @@ namespace RALROVO.Domain2.Engine
                         // permissions with Domain null pass. Adding one domain-level permission
                         // makes the same request fail.
                         Engine.Extensions.EngineExtensions.CheckInputValue(req.Domain, "Domain", x => (x == null || x == Guid.Empty) &&
-                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionTypes.GlobalAdmin)));
+                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionGroupKeys.SystemAdmin)));
 
                         // A null domain falls back to the caller's own domain. Guid.Empty is not
                         // null and is passed through as is. If both req.Domain and
@@ -255,7 +255,7 @@ namespace RALROVO.Domain2.Engine
 
                         // The Add state tells the shared helper to grant rather than revoke. The
                         // per-permission rights checks happen inside that helper.
-                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions, PermissionInfo.PermissionInfoKeys_State.Add, null, auditMessageCtx);
+                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions, PermissionInfo.PermissionInfoKeys_State.ENABLE, null, auditMessageCtx);
 
                          return new AddGroupPermissionResponse();
                     },
@@ -271,7 +271,7 @@ namespace RALROVO.Domain2.Engine
         /// </summary>
         public async Task<RemoveGroupPermissionResponse> RemoveGroupPermissionAsync(RemoveGroupPermissionRequest removeGroupPermissionRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.PermDomainRemoveGroupPermissions;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveGroupPermission;
             return await Engine.Extensions.EngineExtensions.BaseResponseCreator<RemoveGroupPermissionRequest, Shared.RemoteData.RemoveGroupPermissionResponse>(
                     removeGroupPermissionRequest,
                     Logger,
@@ -290,12 +290,12 @@ namespace RALROVO.Domain2.Engine
                         // Domain is optional only for a request made up entirely of
                         // GlobalAdmin-group permissions.
                         Engine.Extensions.EngineExtensions.CheckInputValue(req.Domain, "Domain", x => (x == null || x == Guid.Empty) &&
-                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionTypes.GlobalAdmin)));
+                            (req.Permissions.Any(y => AllPermissionDataBase.GetPermission(y).PermGroup.Key != PermissionDataKeys.PermissionGroupKeys.SystemAdmin)));
 
                         Guid? domainOk = req.Domain == null ? authUser.OwnerContext_Domain : req.Domain;
 
                         // The Remove state selects revocation in the shared helper.
-                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions,PermissionInfo.PermissionInfoKeys_State.Remove, null, auditMessageCtx);
+                        await ChangeGroupPermissionAsync(authUser, permissionCtx, req.Group, domainOk.Value, req.Permissions,PermissionInfo.PermissionInfoKeys_State.DISABLE, null, auditMessageCtx);
 
                         return new RemoveGroupPermissionResponse();
                     },
