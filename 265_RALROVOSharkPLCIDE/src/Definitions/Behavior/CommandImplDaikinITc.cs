@@ -37,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 
                     // A Rev group opens the dialog in its Rev mode; the group type decides which
                     // kinds it offers.
-                    var result = await new CreateDaikinUnitDialog(groupType, groupTypeEnum == GroupTypeEnum.Rev).ShowAsync(GT._("Import Variables"));
+                    var result = await new CreateDaikinUnitDialog(groupType, groupTypeEnum == GroupTypeEnum.WriteOnly).ShowAsync(GT._("Import Variables"));
                     if (result.HasValue)
                     {
                         var newDataPointResult = result.Value;
@@ -59,8 +59,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                                 var parameters = DataPointProperties.DataPointParameters.Get(dataPoint);
                                 DaikinItcDataPointParameters.Address.Set(parameters, newDataPointResult.Address);
                                 DataPointProperties.GroupProperty.Set(dataPoint, x.GetName());
-                                // choose IntBased variable type by default
-                                DataPointProperties.CommValueTypeProperty.Set(dataPoint, IOBinaryParsingBaseParameters.VariableType.IntBased);
+                                // choose the built-in (integer based) variable type by default
+                                DataPointProperties.CommValueTypeProperty.Set(dataPoint, IOBinaryParsingBaseParameters.VariableType.BuiltIn);
 
                                 // Created items are matched to imported rows by index. Extra items
                                 // still get the address, group and value type, but no ST type or

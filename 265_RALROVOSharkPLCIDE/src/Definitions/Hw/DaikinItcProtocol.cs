@@ -76,10 +76,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 				var genericType = elementaryType.GetTypeGenericType().Type;
 				switch (genericType)
 				{
-					case GenericType.Kind.Byte:
-					case GenericType.Kind.Word:
-					case GenericType.Kind.Int:
-					case GenericType.Kind.Real:
+					case GenericType.Kind.ANY_BIT:
+					case GenericType.Kind.ANY_INT:
+					case GenericType.Kind.ANY_REAL:
 						return true;
 				}
 			}
@@ -117,7 +116,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
     public class DaikinItcGroupParameters : GroupParameters
     {
         public override Protocol DefiningProtocol => DaikinItcProtocol.Key;
-        public override Type MatchParameterType => typeof(DaikinItcDataPointParameters);
+        public override System.Type MatchParameterType => typeof(DaikinItcDataPointParameters);
 
         [ItemDefinition, Definition]
         public static readonly PropertyDefinitionBase<ItcGroupType> GroupType = PropertyDefinitions

@@ -16,8 +16,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// protocol; groups under other protocols do not get the menu entry.
         /// </summary>
         public static readonly MenuEnumerablePredicate AllDaikinITcGroup =
-            PredicateSources.Contexts.Any(o => o is Item item && item.IsItem(SolutionModel.ItemIds.Group)
-                && item.ParentsFirstOrDefault(SolutionModel.ItemIds.Channel) is Item channel
+            PredicateSources.Contexts.Any(o => o is Item item && item.IsItem(SolutionModel.SolutionItemKeys.Group)
+                && item.ParentsFirstOrDefault(SolutionModel.SolutionItemKeys.Channel) is Item channel
                 && SolutionModel.ChannelProperties.CommunicationProtocol.Get(channel) == DaikinItcProtocol.Key);
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         /// </summary>
         private static IEnumerable<SimpleDataGridColumnRules> GenerateDaikinItcColumnRules(Object target)
         {
-            var editor = target as HwEditor.HwEditor;
+            var editor = target as Views.HwEditor.HwEditor;
             if (editor != null && editor.RootNode != null)
             {
                 var channelelem = editor.RootNode.ParentsAndSelfFirstOrDefault("channel");
@@ -104,8 +104,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         private static Boolean IsRelevantPropertyVariableKindProeperty(PropertyDefinitionBase property, object rowModel, out Item dataPoint)
         {
             ItcGroupType? groupType = null;
-            dataPoint = GetDataPoint(rowModel);
-            if (dataPoint != null && DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.UserVariable)
+            dataPoint = DataGridRulesHwEditorGeneric.GetDataPoint(rowModel);
+            if (dataPoint != null && DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.Data)
             {
                 var groupReference = DataPointProperties.GroupReferenceProperty.Get(dataPoint);
                 if (groupReference.Target is Item groupElement && groupElement.IsItem("group"))
@@ -116,9 +116,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             }
 
             if (property == DaikinItcDataPointParameters.PropertyKind)
-                return groupType == ItcGroupType.Properties;
+                return groupType == ItcGroupType.Property;
             if (property == DaikinItcDataPointParameters.StatusKind)
-                return groupType == ItcGroupType.Statuses;
+                return groupType == ItcGroupType.Status;
 
             // Only the two kind properties may be passed here.
             throw new NotImplementedException("Unknown property " + property.Name);
@@ -136,8 +136,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             {
                 cellViewGenerator = (rowModel, rowView) =>
                 {
-                    var dataPoint = GetDataPoint(rowModel);
-                    if (dataPoint != null && DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.UserVariable)
+                    var dataPoint = DataGridRulesHwEditorGeneric.GetDataPoint(rowModel);
+                    if (dataPoint != null && DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.Data)
                     {
                         var parameters = DataPointProperties.DataPointParameters.Get(dataPoint);
                         if (parameters != null && property.IsDefinedFor(parameters))
@@ -145,7 +145,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     }
                     return UndefinedValueView.Instance;
                 };
-                var genericFormatter = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.UserVariable);
+                var genericFormatter = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.Data);
                 // Cells that don't fit the group type format as null, so they show no text,
                 // including when copied.
                 cellStringFormat = (rowModel) => IsRelevantPropertyVariableKindProeperty(property, rowModel, out var dataPoint) ? genericFormatter(rowModel) : null;
@@ -154,16 +154,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             // sorts on the raw Address property, because sort falls back below.
             if (property.Equals(DaikinItcDataPointParameters.Address))
             {
-                filter = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(VirtualProperties.AddressStringProperty, DataPointRole.UserVariable);
-                cellStringFormat = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(VirtualProperties.AddressStringProperty, DataPointRole.UserVariable);
+                filter = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(VirtualProperties.AddressStringProperty, DataPointRole.Data);
+                cellStringFormat = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(VirtualProperties.AddressStringProperty, DataPointRole.Data);
                 cellViewGenerator = (rowModel, rowView) =>
-                                    DataGridRulesHwEditorGeneric.ParametersHelpers.CreateValueView(rowModel, VirtualProperties.AddressStringProperty, DataPointRole.UserVariable);
+                                    DataGridRulesHwEditorGeneric.ParametersHelpers.CreateValueView(rowModel, VirtualProperties.AddressStringProperty, DataPointRole.Data);
             }
             // Anything not set by the branches above falls back to the generic helpers for the
             // property itself.
-            filter = filter ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(property, DataPointRole.UserVariable);
-            sort = sort ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateSort(property, DataPointRole.UserVariable);
-            cellStringFormat = cellStringFormat ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.UserVariable);
+            filter = filter ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(property, DataPointRole.Data);
+            sort = sort ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateSort(property, DataPointRole.Data);
+            cellStringFormat = cellStringFormat ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.Data);
 
             var result = new ResourceColumnDataGridRules("HwEditor_Value")
             {
@@ -183,7 +183,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         }
 
         [ItemDefinition]
-        [Definition(typeof(HwEditor.HwEditor))]
+        [Definition(typeof(Views.HwEditor.HwEditor))]
         private static IDefinitionChunk m_HwEditorRules =
           new EnumeratedSimpleDataGridRulesGenerator()
           {
@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             {
                 if (HasValue)
                 {
-                    return SimplePropertyGrid.SimplePropertyGrid.GenerateSingle(m_DataPoint, m_Parameters, Property);
+                    return RALROVO.ApplicationModel.View.SimplePropertyGrid.SimplePropertyGrid.GenerateSingle(m_DataPoint, m_Parameters, Property);
                 }
                 else
                     return UndefinedValueView.Instance.ValueEditor;
@@ -258,10 +258,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             var groupType = DaikinItcGroupParameters.GroupType.Get(groupParameters);
             switch (groupType)
             {
-                case ItcGroupType.Properties:
+                case ItcGroupType.Property:
                     HasValue = DaikinItcDataPointParameters.PropertyKind.Equals(Property);
                     break;                   
-                case ItcGroupType.Statuses:
+                case ItcGroupType.Status:
                     HasValue = DaikinItcDataPointParameters.StatusKind.Equals(Property);
                     break;
                 default:

@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return new SimplePropertyGridRules<ItcGroupType>()
                     {
                         OptionGenerator = GetAllowedItcGroupTypesForTarget,
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Union,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ConcatDistinct,
                         Validation = (x, value) =>
                         {
                             Exception exceptionOfMaxLevel = null;
@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             private IEnumerable<ItcGroupType> GetAllowedItcGroupTypesForTarget(object target)
             {
                 if (TryGetGroupFromParameters(target, out Item group) &&
-                    SolutionModel.DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.Signal)
+                    SolutionModel.DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.ReadOnly)
                 {
                     yield return ItcGroupType.Property;
                 }

@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
     {
         [Export(typeof(PropertyValueValidatorBase))]
         [PropertyValueValidatorMetadata(typeof(DaikinItcDeviceParameters), null, 
-            DefaultValidatorGroup.Name)]
+            ValidatorGroups.DefaultValidatorGroup)]
         private static readonly PropertyValueValidatorBase<string> m_EndpointValidation =
             new ValidatorImplementation<string>(
                 DaikinItcDeviceParameters.EndpointProperty,
@@ -52,7 +52,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
         [Export(typeof(PropertyValueValidatorBase))]
         [PropertyValueValidatorMetadata(typeof(DaikinItcGroupParameters), null,
-            DefaultValidatorGroup.Name)]
+            ValidatorGroups.DefaultValidatorGroup)]
         private static readonly PropertyValueValidatorBase<ItcGroupType> m_GroupTypeValidation =
             new ValidatorImplementation<ItcGroupType>(
                 DaikinItcGroupParameters.GroupType,
@@ -62,14 +62,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     // an output, because properties can only be read.
                     if (value == ItcGroupType.Property && 
                         PropertyGridRulnorvaTiaDaikinItc.TryGetGroupFromParameters(target, out var group) &&
-                        SolutionModel.DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.Output)
+                        SolutionModel.DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.WriteOnly)
                     {
                         return ValidationResult.CreateError(GT._("Properties are read-only"));
                     }
 
-                    // isWarningAllowed lets this result be shown as a warning rather than blocking
-                    // the edit.
                     return ValidationResult.OK;
-                }, isWarningAllowed: true);
+                });
     }
 }

@@ -10,7 +10,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 	// columns' own view (GroupPropertyValueView.Group) finds it.
 	public static partial class DataGridRulesHwEditorGeneric
 	{
-		internal static Item GetDataPoint(object rowModel)
+		public static Item GetDataPoint(object rowModel)
 		{
 			return rowModel is Item item && item.IsItem("datapoint") ? item : null;
 		}

@@ -38,9 +38,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.CreateDaikinUnit
     {
       DaikinDataPointView.Create(ItcPropertyKind.MinSetPoint),
       DaikinDataPointView.Create(ItcPropertyKind.MaxSetPoint),
-      DaikinDataPointView.Create(ItcStatusKind.OnOff),
+      DaikinDataPointView.Create(ItcStatusKind.OnOffControl),
       DaikinDataPointView.Create(ItcStatusKind.OperationMode),
-      DaikinDataPointView.Create(ItcStatusKind.SetPoint),
+      DaikinDataPointView.Create(ItcStatusKind.TemperatureSetpoint),
       DaikinDataPointView.Create(ItcStatusKind.FanSpeed),
       DaikinDataPointView.Create(ItcStatusKind.FanDirection),
       DaikinDataPointView.Create(ItcStatusKind.RoomTemperature),
@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.CreateDaikinUnit
       DaikinDataPointView.Create(ItcStatusKind.ThermoOn),
       DaikinDataPointView.Create(ItcStatusKind.Defrost),
       DaikinDataPointView.Create(ItcStatusKind.Error),
-      DaikinDataPointView.Create(ItcStatusKind.ErrorCode),
+      DaikinDataPointView.Create(ItcStatusKind.MalfunctionCode),
       DaikinDataPointView.Create(ItcStatusKind.RemoteControlProhibition)
     };
 
@@ -277,9 +277,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.CreateDaikinUnit
       {
         switch (prototype.GroupType)
         {
-          case ItcGroupType.Properties:
+          case ItcGroupType.Property:
             return false; /* нет прототипов для записи в группе Properties */
-          case ItcGroupType.Statuses:
+          case ItcGroupType.Status:
             return ItcHelpers.IsWriteable(prototype.StatusKind);
           default:
             throw new NotImplementedException($"Unknown group type {m_GroupType}");
@@ -295,10 +295,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.CreateDaikinUnit
 
       switch(m_GroupType)
       {
-        case ItcGroupType.Properties:
+        case ItcGroupType.Property:
           statusName = view.PropertyKind.GetLocalized();
           break;
-        case ItcGroupType.Statuses:
+        case ItcGroupType.Status:
           statusName = view.StatusKind.GetLocalized();
           break;
         default:

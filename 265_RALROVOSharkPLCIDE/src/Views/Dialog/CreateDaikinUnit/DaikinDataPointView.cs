@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.CreateDaikinUnit
     public DaikinDataPointView(ItcPropertyKind propertyKind)
     {
       m_PropertyKind = propertyKind;
-      m_GroupType = ItcGroupType.Properties;
+      m_GroupType = ItcGroupType.Property;
   }
 
     /// <summary>
@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.CreateDaikinUnit
     public DaikinDataPointView(ItcStatusKind statusKind)
     {
       m_StatusKind = statusKind;
-      m_GroupType = ItcGroupType.Statuses;
+      m_GroupType = ItcGroupType.Status;
     }
     #endregion
 

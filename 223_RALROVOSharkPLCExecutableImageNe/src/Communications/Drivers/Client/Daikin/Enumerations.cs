@@ -14,7 +14,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
     ShortName = 0,
     LongName = 1,
     Type = 2,
-    InnerType = 3
+    InnerType = 3,
+    // issue 31: the set-point limits the Daikin module (265) offers; no part gives their codes (the next free ones;
+    // the driver (238) reads no such property)
+    MinSetPoint = 4,
+    MaxSetPoint = 5
     }
 
   /// <summary>
@@ -34,6 +38,12 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
     RoomTemperature = 8,
     FanSpeed = 9,
     FanDirection = 10,
-    FilterSign = 11
+    FilterSign = 11,
+    // issue 31: the status flags the Daikin module (265) offers; no part gives their codes (the next free ones; the
+    // driver (238) reads no such status)
+    ThermoOn = 12,
+    Defrost = 13,
+    Error = 14,
+    RemoteControlProhibition = 15
     }
   }

@@ -54,6 +54,42 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
       }
 
     /// <summary>
+    /// issue 31, written from the Daikin module's (265) callers: the ST types a point of the property kind may have,
+    /// the one GetStType gives; the set-point limits are temperatures (REAL, as the set point).
+    /// </summary>
+    public static StTargetType[] GetCompatibleTypes(ItcPropertyKind propertyKind)
+      {
+      switch(propertyKind)
+        {
+        case ItcPropertyKind.MinSetPoint:
+        case ItcPropertyKind.MaxSetPoint:
+          return new[] { StTargetType.Real };
+        default:
+          return new[] { GetStType(propertyKind) };
+        }
+      }
+
+    /// <summary>
+    /// issue 31: the ST types a point of the status kind may have, the one GetStType gives; EnableDisableTemperature
+    /// a UDINT (the driver (238) reads it as a 32-bit value), the status flags BOOL.
+    /// </summary>
+    public static StTargetType[] GetCompatibleTypes(ItcStatusKind statusKind)
+      {
+      switch(statusKind)
+        {
+        case ItcStatusKind.EnableDisableTemperature:
+          return new[] { StTargetType.Udint };
+        case ItcStatusKind.ThermoOn:
+        case ItcStatusKind.Defrost:
+        case ItcStatusKind.Error:
+        case ItcStatusKind.RemoteControlProhibition:
+          return new[] { StTargetType.Bool };
+        default:
+          return new[] { GetStType(statusKind) };
+        }
+      }
+
+    /// <summary>
     /// Tells which status points may be written to the unit. Every enum member is listed, so the
     /// default only catches values cast from outside the enum.
     /// </summary>
@@ -74,6 +110,10 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
         case ItcStatusKind.MalfunctionCode:
         case ItcStatusKind.EnableDisableTemperature:
         case ItcStatusKind.RoomTemperature:
+        case ItcStatusKind.ThermoOn:
+        case ItcStatusKind.Defrost:
+        case ItcStatusKind.Error:
+        case ItcStatusKind.RemoteControlProhibition:
           return false;
         default:
           throw new ArgumentOutOfRangeException($"Unknown {nameof(ItcStatusKind)}: {statusKind}");

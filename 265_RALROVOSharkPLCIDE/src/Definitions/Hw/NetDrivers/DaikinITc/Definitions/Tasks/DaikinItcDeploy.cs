@@ -67,8 +67,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.DaikinITc.Definitions.T
                 // Channels without devices are still added below, as empty integration channels.
                 if (m_StructuresContainer.Devices.ContainsKey(channel))
                 {
-                    var fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelError);
-                    var fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelPriorityRefresh);
+                    var fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                    var fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                     var protocol = ChannelProperties.CommunicationProtocol.Get(channel) as DaikinItcProtocol;
 
@@ -184,10 +184,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.DaikinITc.Definitions.T
             // null.
             switch (groupTypeEnum)
             {
-                case SolutionModel.GroupTypeEnum.Fwd:
+                case SolutionModel.GroupTypeEnum.ReadOnly:
                     fqnames = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                     break;
-                case SolutionModel.GroupTypeEnum.Rev:
+                case SolutionModel.GroupTypeEnum.WriteOnly:
                     fqnames = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
                     break;
                 default:
@@ -225,7 +225,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.DaikinITc.Definitions.T
 
                         // Property groups accept only Fwd data points. A Rev data point writes
                         // back to the unit, which no property kind allows.
-                        if (groupTypeEnum != SolutionModel.GroupTypeEnum.Fwd)
+                        if (groupTypeEnum != SolutionModel.GroupTypeEnum.ReadOnly)
                         {
                             EmitError(SH.Format(GT._("Value type {0} is not writeable"), propertyKind.GetLocalized()), channel, device, dataPoint);
                             return null;
@@ -247,7 +247,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.DaikinITc.Definitions.T
                         }
 
                         // Status data points may be Rev only when their status kind is writeable.
-                        if (groupTypeEnum != SolutionModel.GroupTypeEnum.Fwd && !ItcHelpers.IsWriteable(statusKind))
+                        if (groupTypeEnum != SolutionModel.GroupTypeEnum.ReadOnly && !ItcHelpers.IsWriteable(statusKind))
                         {
                             EmitError(SH.Format(GT._("Value type {0} is not writeable"), statusKind.GetLocalized()), channel, device, dataPoint);
                             return null;
