@@ -53,13 +53,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                             // x is the wrapped group, and its variable type is read again each
                             // time the predicate runs.
                             ZalratorDbnetVariableType vt = ZalratorDbNetGroupParameters.VariableTypeProperty.Get(x);
-                            return ((vt == ZalratorDbnetVariableType.NMatrix) || (vt == ZalratorDbnetVariableType.LMatrix) || (vt == ZalratorDbnetVariableType.BMatrix));
+                            return ((vt == ZalratorDbnetVariableType.MatrixInteger) || (vt == ZalratorDbnetVariableType.MatrixLong) || (vt == ZalratorDbnetVariableType.MatrixFloat));
                         }),
                         Sensitivity = ((WrappedItem, action) =>
                         {
                             // A weak binding on VariableType makes the grid re-check visibility
                             // when the type changes, without keeping the item alive.
-                            return RALROVO.Core.Utility.EventWeakBinding.Create<System.ComponentModel.INotifyPropertyChanged>(
+                            return RALROVO.Core.Utility.EventWeakBinding.Create(
                                 (System.ComponentModel.INotifyPropertyChanged)WrappedItem,
                                 x =>
                                 {

@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<ZalratorDbNetFunction>
             FunctionProperty = PropertyDefinitions.DefineSimple<ZalratorDbNetFunction>(
             "Device.Zalrator.DbNet.Function",
-            ZalratorDbNetFunction.READ_COILS,
+            ZalratorDbNetFunction.Variable,
             null,
             PropertyFlags.IsBrowsable | PropertyFlags.IsEditable | PropertyFlags.IsSerializable);
 
@@ -63,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<ZalratorDbnetVariableType>
             VariableTypeProperty = PropertyDefinitions.DefineSimple<ZalratorDbnetVariableType>(
             "Device.Zalrator.DbNet.VariableType",
-            ZalratorDbnetVariableType.Bit,
+            ZalratorDbnetVariableType.Integer,
             null,
             PropertyFlags.IsBrowsable | PropertyFlags.IsEditable | PropertyFlags.IsSerializable);
 

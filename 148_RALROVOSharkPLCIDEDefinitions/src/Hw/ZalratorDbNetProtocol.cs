@@ -68,7 +68,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [ItemDefinition, Definition(typeof(ZalratorDbNetGroupParameters))]
         public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbNetFunction> FunctionProperty =
             PropertyDefinitions.DefineSimple<RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbNetFunction>(@"Group.Zalrator.DbNet.Function",
-                RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbNetFunction.ReadUnknown);
+                RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbNetFunction.Variable);
 
         [ItemDefinition, Definition(typeof(ZalratorDbNetGroupParameters))]
         public static readonly PropertyDefinitionBase<ushort> WIDProperty =
@@ -78,7 +78,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         [ItemDefinition, Definition(typeof(ZalratorDbNetGroupParameters))]
         public static readonly PropertyDefinitionBase<RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbnetVariableType> VariableTypeProperty =
             PropertyDefinitions.DefineSimple<RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbnetVariableType>(@"Group.Zalrator.DbNet.VariableType",
-                RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbnetVariableType.BIT);
+                RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.ZalratorDbNet.ZalratorDbnetVariableType.Integer);
 
         /// <summary>
         /// Matrix position and size all default to 1, so a new group covers one cell starting at

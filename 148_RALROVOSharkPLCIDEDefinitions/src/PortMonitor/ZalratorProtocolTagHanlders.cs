@@ -64,7 +64,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
 
 				switch (tagType)
 				{
-					case TagType.ValueTag:
+					case TagType.Value:
 						// Only two-byte value tags are consumed; any other tag length is skipped
 						// by advancing over its binary length below.
 						if (tagLen == 2)
@@ -86,11 +86,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
 						}
 						break;
 
-					case TagType.EnterTag:
+					case TagType.Opening:
 						enterleave++;
 						break;
 
-					case TagType.LeaveTag:
+					case TagType.Closing:
 						enterleave--;
 						// Nested EnterTag/LeaveTag pairs cancel out, so only the LeaveTag with
 						// length zero at depth zero ends the loop.
@@ -151,7 +151,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
 
 				switch (tagType)
 				{
-					case TagType.ValueTag:
+					case TagType.Value:
 						if (tagLen == 2)
 						{
 							#region set value
@@ -169,11 +169,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
 						}
 						break;
 
-					case TagType.EnterTag:
+					case TagType.Opening:
 						enterleave++;
 						break;
 
-					case TagType.LeaveTag:
+					case TagType.Closing:
 						enterleave--;
 						if (enterleave == 0 && tagLen == 0)
 							keep = false;	//end of arraytag
@@ -236,7 +236,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
 
 				switch (tagType)
 				{
-					case TagType.ValueTag:
+					case TagType.Value:
 						if (tagLen == 2)
 						{
 							#region set value
@@ -252,11 +252,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
 						}
 						break;
 
-					case TagType.EnterTag:
+					case TagType.Opening:
 						enterleave++;
 						break;
 
-					case TagType.LeaveTag:
+					case TagType.Closing:
 						enterleave--;
 						if (enterleave == 0 && tagLen == 0)
 							keep = false;	//end of arraytag

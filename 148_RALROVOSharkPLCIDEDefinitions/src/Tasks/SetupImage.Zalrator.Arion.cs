@@ -64,7 +64,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// Builds the address of one data point. It takes the point's offset and element size
             /// and checks them against a fixed data area.
             /// </summary>
-            protected override VariableAddress CreateVariableAddress(Document.Item dataPoint, Document.Item group, Document.Item device, Document.Item channel)
+            protected override VariableAddress CreateVariableAddress(Document.Item dataPoint, Document.Item group, Document.Item device, Document.Item channel, VariableGroup variableGroup)
             {
                 FqNameAndOffset fqNameAndOffset = RealTimeChannelDeployHelper.CreateVariableFqNameAndOffset(channel, device, dataPoint, 0);
 
@@ -76,13 +76,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 string[] mappedVariableNames = null;
                 // A polling group takes the reverse-mapped variable names. First() throws if the
                 // point has no binding.
-                if (groupType == GroupTypeEnum.PollingGroup)
-                    mappedVariableNames = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.RevUserMappedVariableFqNames).First();
+                if (groupType == GroupTypeEnum.ReadOnly)
+                    mappedVariableNames = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.RevUserMappedVariableFqNames).First();
 
                 // An unsolicited group takes the forward-mapped names instead. For any other group
                 // type the names stay null.
-                if (groupType == GroupTypeEnum.UnsolicitedGroup)
-                    mappedVariableNames = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.FwdUserMappedVariableFqNames).First();
+                if (groupType == GroupTypeEnum.WriteOnly)
+                    mappedVariableNames = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.FwdUserMappedVariableFqNames).First();
 
                 // Resolve address
                 ushort dataOffset = ZalratorArionDataPointParameters.DataOffsetProperty.Get(dpp);
@@ -107,7 +107,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (multiByteLen < 1) multiByteLen = 1;
 
                 ushort writeOffsetGap = ZalratorDbNetDataPointParameters.WriteOffsetGapProperty.Get(dpp);
-                int i4 = RealTimeChannelDeployHelper.TransformByteOrder(12345678, 8);
+                var i4 = RealTimeChannelDeployHelper.TransformByteOrder(12345678, 8);
 
                 var variableType = DataPointProperties.CommValueTypeProperty.Get(dataPoint);
                 var readParams = new IOBinaryParsingBaseParameters(
@@ -139,14 +139,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 }
 
                 return new ZalratorArionVariableAddress(
-                    m_DeployParams.Image, fqNameAndOffset, mappedVariableNames, readParams);
+                    variableGroup, fqNameAndOffset, mappedVariableNames, readParams);
             }
 
             /// <summary>
             /// Builds the group request from the group's start offset, length and function code,
             /// plus the owning device's address.
             /// </summary>
-            protected override GroupAddress CreateGroupAddress(Document.Item group, Document.Item device, Document.Item channel, VariableAddress[] variableAdresses)
+            protected override GroupAddress CreateGroupAddress(Document.Item group, Document.Item device, Document.Item channel, VariableGroup variableGroup, Document.Item[] mappedDatapoints)
             {
                 ZalratorArionGroupParameters gp = (ZalratorArionGroupParameters)DataPointProperties.GroupParameters.Get(group);
 
@@ -157,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 ZalratorArionDeviceParameters deviceParam = (ZalratorArionDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
                 byte controllerAddress = ZalratorArionDeviceParameters.DeviceAddressProperty.Get(deviceParam);
 
-                return new ZalratorArionGroupAddress(m_DeployParams.Image, controllerAddress, functionCode, dataStartOffset, dataLen);
+                return new ZalratorArionGroupAddress(variableGroup, controllerAddress, functionCode, dataStartOffset, dataLen);
             }
 
             /// <summary>
@@ -170,19 +170,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 foreach (Document.Item item in m_StructuresContainer.Channels)
                 {
-                    SerialLineLinkProtocol lProtocol = (SerialLineLinkProtocol)ChannelProperties.LinkProtocol.Get(item);
-                    SerialPortParameters cParam = GetSerialPortParameters(m_DeployParams, item);
-
                     // Claims the port on the controller's resources under the key "serial:" plus
-                    // the port number. A second channel on the same port fails this claim.
-                    if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.ClientChannel, "serial:" + cParam.CommPortNumber, new Document.Item[] { m_DeployParams.Controller, item }))
+                    // the port number. A second channel on the same port fails this claim (reported,
+                    // the channel skipped). The channel id is the FNV-1 32-bit hash of the channel
+                    // name, so renaming a channel changes its id.
+                    SerialChannelSection sc = DeploySerialPortChannel(item);
+                    if (sc != null)
                     {
-                        // The channel id is the FNV-1 32-bit hash of the channel name, so renaming
-                        // a channel changes its id.
-                        SerialChannelSection sc = new SerialChannelSection(m_DeployParams.Image, (ushort)RTChannelClientDriverType.Serial, cParam, RealTimeChannelDeployHelper.GetStringFNV1Hash32(item.GetName()));
 
-                        string attributeFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[item], DataPointAttributeRole.ProcessImageEvents);
-                        string attributeCommStatusFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[item], DataPointAttributeRole.StatusCommunication);
+                        string attributeFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[item], DataPointAttributeRole.Error);
+                        string attributeCommStatusFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[item], DataPointAttributeRole.PriorityRefresh);
 
                         ZalratorArionProtocol serialProtocol = (ZalratorArionProtocol)ChannelProperties.CommunicationProtocol.Get(item);
                         // Sync mode and integration mode together are rejected. The section is
@@ -195,20 +192,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                         sc.ClientDriverSection = new ZalratorArionSection(m_DeployParams.Image, attributeFullName, attributeCommStatusFullName, 1, ZalratorArionProtocol.PauseBetweenTelegramsProperty.Get(serialProtocol));
 
-                        // Groups are collected for all channels and then looked up by this
-                        // channel. A channel with no groups gets an empty driver section.
-                        Dictionary<Document.Item, VariableGroup[]> varGroups = GetChannelVariableGroups(false, null, null);
-                        if (varGroups.ContainsKey(item))
-                        {
-                            sc.ClientDriverSection.VariableGroups.AddRange(varGroups[item]);
-                        }
+                        // A channel with no groups gets an empty driver section.
+                        sc.ClientDriverSection.AddVariableGroups(GetChannelVariableGroups(item, sc.ClientDriverSection));
 
                         ret.Add(sc);
-                    }
-                    else
-                    {
-                        DeployTask.EmitError(m_DeployParams.Controller, new Document.Item[] { m_DeployParams.Controller, item }, SH.Format(GT._("Port number {0} already used, please select other port"), cParam.CommPortNumber));
-                        m_DeployParams.ContainsError = true;
                     }
                 }
 

@@ -173,9 +173,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                         matrixColumns = XmlConvert.ToUInt16(matrixDefinition[1]);
 
                         if (splitted[0] == "mi")
-                            return ZalratorDbnetVariableType.MatrixInt16;
+                            return ZalratorDbnetVariableType.MatrixInteger;
                         if (splitted[0] == "ml")
-                            return ZalratorDbnetVariableType.MatrixInt32;
+                            return ZalratorDbnetVariableType.MatrixLong;
                         if (splitted[0] == "mf")
                             return ZalratorDbnetVariableType.MatrixFloat;
                     }
@@ -187,9 +187,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                 matrixColumns = 0;
 
                 if (lowerCase == "i")
-                    return ZalratorDbnetVariableType.Int16;
+                    return ZalratorDbnetVariableType.Integer;
                 if (lowerCase == "l")
-                    return ZalratorDbnetVariableType.Int32;
+                    return ZalratorDbnetVariableType.Long;
                 if (lowerCase == "f")
                     return ZalratorDbnetVariableType.Float;
             }
@@ -425,7 +425,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                 dataPoint.Set(DataPointProperties.GroupTypeProperty, group.Get(DataPointProperties.GroupTypeProperty));
                 // Besides the group name and type copied as plain values, a weak key ties the data
                 // point to its group item.
-                DataPointProperties.GroupReferenceProperty.Set(dataPoint, group.AsWeakKey());
+                DataPointProperties.GroupReferenceProperty.Set(dataPoint, DefferedExtensions.AsWeakKey(group));
                 dataPoint.Set(DataPointProperties.DataPointParameters, dpParams);
 
                 device.Children.Add(dataPoint);
@@ -455,13 +455,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                 // Both ends of the couple point back to it, and the couple copies type, array
                 // length and scaling from the read point; the write point is assumed to match
                 // them.
-                DataPointPropertiesSimpleMode.CoupleReferenceProperty.Set(read, dataPoint.AsWeakKey());
+                DataPointPropertiesSimpleMode.CoupleReferenceProperty.Set(read, DefferedExtensions.AsWeakKey(dataPoint));
                 DataPointCoupleProperties.ReadDataPointName.Set(dataPoint, read.GetName());
-                DataPointCoupleProperties.ReadDataPoint.Set(dataPoint, read.AsWeakKey());
+                DataPointCoupleProperties.ReadDataPoint.Set(dataPoint, DefferedExtensions.AsWeakKey(read));
 
-                DataPointPropertiesSimpleMode.CoupleReferenceProperty.Set(write, dataPoint.AsWeakKey());
+                DataPointPropertiesSimpleMode.CoupleReferenceProperty.Set(write, DefferedExtensions.AsWeakKey(dataPoint));
                 DataPointCoupleProperties.WriteDataPointName.Set(dataPoint, write.GetName());
-                DataPointCoupleProperties.WriteDataPoint.Set(dataPoint, write.AsWeakKey());
+                DataPointCoupleProperties.WriteDataPoint.Set(dataPoint, DefferedExtensions.AsWeakKey(write));
 
                 DataPointProperties.CommValueTypeProperty.Set(dataPoint, DataPointProperties.CommValueTypeProperty.Get(read));
                 DataPointProperties.TypeProperty.Set(dataPoint, DataPointProperties.TypeProperty.Get(read));
@@ -482,11 +482,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
 
             switch (point.HwAddress.VariableType)
             {
-                case ZalratorDbnetVariableType.Int16:
+                case ZalratorDbnetVariableType.Integer:
                     stType = ElementaryType.Int;
                     break;
 
-                case ZalratorDbnetVariableType.Int32:
+                case ZalratorDbnetVariableType.Long:
                     stType = ElementaryType.Dint;
                     break;
 
@@ -494,14 +494,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                     stType = ElementaryType.Real;
                     break;
 
-                case ZalratorDbnetVariableType.MatrixInt16:
+                case ZalratorDbnetVariableType.MatrixInteger:
                     stType = ElementaryType.Int;
                     // An exploded matrix yields one scalar point per cell, so array size is 0;
                     // otherwise the whole matrix is one array, e.g. 3 rows by 4 columns gives 12.
                     arraySize = (uint)(point.Explode ? 0 : point.HwAddress.MatrixRowsCount * point.HwAddress.MatrixColumnsCount);
                     break;
 
-                case ZalratorDbnetVariableType.MatrixInt32:
+                case ZalratorDbnetVariableType.MatrixLong:
                     stType = ElementaryType.Dint;
                     arraySize = (uint)(point.Explode ? 0 : point.HwAddress.MatrixRowsCount * point.HwAddress.MatrixColumnsCount);
                     break;
@@ -559,7 +559,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                 Item groupItem = CreateGroup(device, group.Name, new ZalratorDbNetGroupParameters(), group.GroupType, (itm, parms) =>
                 {
                     // Write groups send only changed values.
-                    if (group.GroupType == GroupTypeEnum.Write)
+                    if (group.GroupType == GroupTypeEnum.WriteOnly)
                     {
                         GroupParameters.ChangesOnlyProperty.Set(parms, true);
                     }
@@ -592,7 +592,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                             {
                                 var point = new TransformParameters(
                                     LibraryElementReference.Create("$lib$.$core$.$v1_0$.$linear$")
-                                    , new ArgumentDefinition
+                                    , new[] { new ArgumentDefinition
                                     {
                                         Name = "k".AsIdentifier(),
                                         Value = dp.K.ToString(CultureInfo.InvariantCulture)
@@ -601,7 +601,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                                     {
                                         Name = "q".AsIdentifier(),
                                         Value = dp.Q.ToString(CultureInfo.InvariantCulture)
-                                    });
+                                    } });
 
                                 DataPointProperties.TransformParametersProperty.Set(itm, point);
                             }
@@ -640,8 +640,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                 ZalratorGroupModel group = new ZalratorGroupModel
                 {
                     Name = "group_" + point.Name,
-                    GroupType = GroupTypeEnum.Read,
-                    Function = ZalratorDbNetFunction.FromID,
+                    GroupType = GroupTypeEnum.ReadOnly,
+                    Function = ZalratorDbNetFunction.Variable,
                     Wid = point.HwAddress.Element,
                     VariableType = point.HwAddress.VariableType,
                     MatrixRow = 0,
@@ -653,13 +653,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
 
                 switch (point.HwAddress.VariableType)
                 {
-                    case ZalratorDbnetVariableType.Int16:
-                    case ZalratorDbnetVariableType.Int32:
+                    case ZalratorDbnetVariableType.Integer:
+                    case ZalratorDbnetVariableType.Long:
                     case ZalratorDbnetVariableType.Float:
                         break;
 
-                    case ZalratorDbnetVariableType.MatrixInt16:
-                    case ZalratorDbnetVariableType.MatrixInt32:
+                    case ZalratorDbnetVariableType.MatrixInteger:
+                    case ZalratorDbnetVariableType.MatrixLong:
                     case ZalratorDbnetVariableType.MatrixFloat:
 
                         for (int r = 0; r < point.HwAddress.MatrixRowsCount; r++)
@@ -698,8 +698,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                                     ZalratorGroupModel writegroup = new ZalratorGroupModel
                                     {
                                         Name = "group_" + point.Name + idx,
-                                        GroupType = GroupTypeEnum.Write,
-                                        Function = ZalratorDbNetFunction.FromID,
+                                        GroupType = GroupTypeEnum.WriteOnly,
+                                        Function = ZalratorDbNetFunction.Variable,
                                         Wid = point.HwAddress.Element,
                                         VariableType = point.HwAddress.VariableType, // Used only for StType variable type
                                         MatrixRow = (ushort)r,
@@ -745,8 +745,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                 ZalratorGroupModel readGroup = new ZalratorGroupModel
                 {
                     Name = "group_" + point.Name,
-                    GroupType = GroupTypeEnum.Read,
-                    Function = ZalratorDbNetFunction.FromID,
+                    GroupType = GroupTypeEnum.ReadOnly,
+                    Function = ZalratorDbNetFunction.Variable,
                     Wid = point.HwAddress.Element,
                     VariableType = point.HwAddress.VariableType, // Used only for StType variable type
                     MatrixRow = 0,
@@ -784,8 +784,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                     ZalratorGroupModel writeGroup = new ZalratorGroupModel
                     {
                         Name = "group_" + point.Name + "_write",
-                        GroupType = GroupTypeEnum.Write,
-                        Function = ZalratorDbNetFunction.FromID,
+                        GroupType = GroupTypeEnum.WriteOnly,
+                        Function = ZalratorDbNetFunction.Variable,
                         Wid = point.HwAddress.Element,
                         VariableType = point.HwAddress.VariableType, // Used only for StType variable type
                         MatrixRow = 0,

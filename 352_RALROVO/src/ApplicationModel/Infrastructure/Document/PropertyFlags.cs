@@ -235,8 +235,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // Collectable | Generable | ChannelSourceProperty) are the item's own ordinary ones (saved, copied); its metadata
         // (NonConfigurable) the internal category as the metadata properties; its assigned-properties editor's rows are
         // shown (IsVisible) and refreshed when the item's properties change (AutoRefresh); the others name no bit any
-        // code reads
-        Configurable = Normal,
+        // code reads (Configurable is 315's, below)
         ItemSourceProperty = Normal,
         NonConfigurable = CategoryInternal,
         IsVisible = Visible,

@@ -18,8 +18,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Zalrato
 		private UInt16 m_RowCount;
 		#endregion
 
-		public ZalratorDbNetGroupAddress(SharkExecutableImage image, byte deviceAddress, UInt32 devicePassword, ZalratorDbNetFunction function, UInt16 wid, ZalratorDbnetVariableType variableType, UInt16 column, UInt16 row, UInt16 columnCount, UInt16 rowCount)
-			: base(image)
+		public ZalratorDbNetGroupAddress(VariableGroup group, byte deviceAddress, UInt32 devicePassword, ZalratorDbNetFunction function, UInt16 wid, ZalratorDbnetVariableType variableType, UInt16 column, UInt16 row, UInt16 columnCount, UInt16 rowCount)
+			: base(group)
 		{
 			this.m_DeviceAddress = deviceAddress;
 			this.m_DevicePassword = devicePassword;
@@ -40,16 +40,16 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Zalrato
 		/// </summary>
 		public override void Write(BinaryWriter bw, ImagePartSimpleInfo partInfo)
 		{
-			GenericBitConverter.WriteUInt8(this.m_Image.Endianness, this.m_DeviceAddress, bw);
-			GenericBitConverter.WriteUInt32(this.m_Image.Endianness, this.m_DevicePassword, bw);
-			GenericBitConverter.WriteUInt8(this.m_Image.Endianness, (Byte)this.m_Function, bw);
+			GenericBitConverter.WriteUInt8(this.Image.Endianness, this.m_DeviceAddress, bw);
+			GenericBitConverter.WriteUInt32(this.Image.Endianness, this.m_DevicePassword, bw);
+			GenericBitConverter.WriteUInt8(this.Image.Endianness, (Byte)this.m_Function, bw);
 			// Functions other than Variable write nothing more, so their record is 6 bytes.
 			switch (this.m_Function)
 			{
 				case ZalratorDbNetFunction.Variable:
 					{
-						GenericBitConverter.WriteUInt16(this.m_Image.Endianness, this.m_Wid, bw);
-						GenericBitConverter.WriteUInt8(this.m_Image.Endianness, (Byte)this.m_VariableType, bw);
+						GenericBitConverter.WriteUInt16(this.Image.Endianness, this.m_Wid, bw);
+						GenericBitConverter.WriteUInt8(this.Image.Endianness, (Byte)this.m_VariableType, bw);
 						switch (this.m_VariableType)
 						{
 							// For the matrix types the range is written as start column, start
@@ -58,10 +58,10 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Zalrato
 							case (ZalratorDbnetVariableType.MatrixLong):
 							case (ZalratorDbnetVariableType.MatrixFloat):
 								{
-									GenericBitConverter.WriteUInt16(this.m_Image.Endianness, this.m_Column, bw);
-									GenericBitConverter.WriteUInt16(this.m_Image.Endianness, this.m_Row, bw);
-									GenericBitConverter.WriteUInt16(this.m_Image.Endianness, this.m_ColumnCount, bw);
-									GenericBitConverter.WriteUInt16(this.m_Image.Endianness, this.m_RowCount, bw);
+									GenericBitConverter.WriteUInt16(this.Image.Endianness, this.m_Column, bw);
+									GenericBitConverter.WriteUInt16(this.Image.Endianness, this.m_Row, bw);
+									GenericBitConverter.WriteUInt16(this.Image.Endianness, this.m_ColumnCount, bw);
+									GenericBitConverter.WriteUInt16(this.Image.Endianness, this.m_RowCount, bw);
 								}
 								break;
 						}
@@ -76,27 +76,27 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Zalrato
 		/// </summary>
 		public override void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
 		{
-			this.m_DeviceAddress = GenericBitConverter.ReadUInt8(this.m_Image.Endianness, br);
-			this.m_DevicePassword = GenericBitConverter.ReadUInt32(this.m_Image.Endianness, br);
+			this.m_DeviceAddress = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
+			this.m_DevicePassword = GenericBitConverter.ReadUInt32(this.Image.Endianness, br);
 			// The byte is cast without a range check, so an unknown value reads as an undefined
 			// function and no further fields are consumed.
-			this.m_Function = (ZalratorDbNetFunction)GenericBitConverter.ReadUInt8(this.m_Image.Endianness, br);
+			this.m_Function = (ZalratorDbNetFunction)GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
 			switch (this.m_Function)
 			{
 				case ZalratorDbNetFunction.Variable:
 					{
-						this.m_Wid = GenericBitConverter.ReadUInt16(this.m_Image.Endianness, br);
-						this.m_VariableType = (ZalratorDbnetVariableType)GenericBitConverter.ReadUInt8(this.m_Image.Endianness, br);
+						this.m_Wid = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+						this.m_VariableType = (ZalratorDbnetVariableType)GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
 						switch (this.m_VariableType)
 						{
 							case (ZalratorDbnetVariableType.MatrixInteger):
 							case (ZalratorDbnetVariableType.MatrixLong):
 							case (ZalratorDbnetVariableType.MatrixFloat):
 								{
-									this.m_Column = GenericBitConverter.ReadUInt16(this.m_Image.Endianness, br);
-									this.m_Row = GenericBitConverter.ReadUInt16(this.m_Image.Endianness, br);
-									this.m_ColumnCount = GenericBitConverter.ReadUInt16(this.m_Image.Endianness, br);
-									this.m_RowCount = GenericBitConverter.ReadUInt16(this.m_Image.Endianness, br);
+									this.m_Column = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+									this.m_Row = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+									this.m_ColumnCount = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+									this.m_RowCount = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
 								}
 								break;
 						}

@@ -52,30 +52,38 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Zalrato
 
 		protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
 		{
-			RALROVO.Core.Platforms.GenericBitConverter.WriteUInt8(this.m_Image.Endianness, this.m_MasterAddress, bw);
-			RALROVO.Core.Platforms.GenericBitConverter.WriteUInt32(this.m_Image.Endianness, this.m_MasterPassword, bw);
+			RALROVO.Core.Platforms.GenericBitConverter.WriteUInt8(this.Image.Endianness, this.m_MasterAddress, bw);
+			RALROVO.Core.Platforms.GenericBitConverter.WriteUInt32(this.Image.Endianness, this.m_MasterPassword, bw);
 			// The flags byte exists only from structure version 2 on; older versions omit it so
 			// earlier images keep their layout.
 			if (this.m_SectionCustomDataLikeVersion >= 2)
 			{
-				RALROVO.Core.Platforms.GenericBitConverter.WriteUInt8(this.m_Image.Endianness, (Byte)this.m_Flags, bw);
+				RALROVO.Core.Platforms.GenericBitConverter.WriteUInt8(this.Image.Endianness, (Byte)this.m_Flags, bw);
 			}
 			base.WriteContent(bw, uidMapper);
 		}
 
 		public override void ReadContent(BinaryReader br, UInt32 sectionLength, bool strippedImage = false)
 		{
-			this.m_MasterAddress = RALROVO.Core.Platforms.GenericBitConverter.ReadUInt8(this.m_Image.Endianness, br);
-			this.m_MasterPassword = RALROVO.Core.Platforms.GenericBitConverter.ReadUInt32(this.m_Image.Endianness, br);
+			this.m_MasterAddress = RALROVO.Core.Platforms.GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
+			this.m_MasterPassword = RALROVO.Core.Platforms.GenericBitConverter.ReadUInt32(this.Image.Endianness, br);
 			// Must use the same version test as WriteContent, or the following base content is
 			// read from the wrong offset. Below version 2 the flags stay as constructed.
 			if (this.m_SectionCustomDataLikeVersion >= 2)
 			{
-				this.m_Flags = (Flags)RALROVO.Core.Platforms.GenericBitConverter.ReadUInt8(this.m_Image.Endianness, br);
+				this.m_Flags = (Flags)RALROVO.Core.Platforms.GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
 			}
 			// The section's own fields precede the base content, matching the write order.
 			base.ReadContent(br, sectionLength, strippedImage);
 		}
 		#endregion
+
+		// issue 31: reading these sections is not supported (their variables' Read throws, as in the first commit), so
+		// the reader's address factories, which 236's current section base declares, are not either
+		public override DeviceAddress CreateDeviceAddress() => throw new NotSupportedException();
+
+		public override GroupAddress CreateGroupAddress(VariableGroup group) => throw new NotSupportedException();
+
+		public override VariableAddress CreateVariableAddress(VariableGroup group) => throw new NotSupportedException();
 	}
 }

@@ -13,12 +13,12 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Zalrato
 		UInt16 m_MaxOffset;
 		#endregion
 
-		public ZalratorDbNetVariableAddress(SharkExecutableImage image, 
+		public ZalratorDbNetVariableAddress(VariableGroup group, 
 									FqNameAndOffset variableAndOffset, 
 									IEnumerable<string> userMappedVariables, 
 									IOBinaryParsingBaseParameters baseParameters, 
 									UInt16 maxOffset)
-			: base(image, variableAndOffset, userMappedVariables)
+			: base(group, variableAndOffset, userMappedVariables)
 		{
 			this.m_BaseParameters = baseParameters;
 			this.m_MaxOffset = maxOffset;
@@ -30,8 +30,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Zalrato
 		public override void Write(BinaryWriter bw, UidMapper uidMapper, ImagePartSimpleInfo partInfo)
 		{
 			base.Write(bw, uidMapper, partInfo);
-			this.m_BaseParameters.Write(this.m_Image.Endianness, bw);
-			GenericBitConverter.WriteUInt16(this.m_Image.Endianness, this.m_MaxOffset, bw);
+			this.m_BaseParameters.Write(this.Image.Endianness, bw);
+			GenericBitConverter.WriteUInt16(this.Image.Endianness, this.m_MaxOffset, bw);
 		}
 
 		/// <summary>

@@ -20,8 +20,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Clien
 		/// <param name="functionCode">The function code</param>
 		/// <param name="dataStartOffset">The start offset in the target device</param>
 		/// <param name="dataLen">The data length</param>
-		public ZalratorArionGroupAddress(SharkExecutableImage image, byte deviceAddress, byte functionCode, ushort dataStartOffset, byte dataLen)
-			: base(image)
+		public ZalratorArionGroupAddress(VariableGroup group, byte deviceAddress, byte functionCode, ushort dataStartOffset, byte dataLen)
+			: base(group)
 		{
 			this.m_DeviceAddress = deviceAddress;
 			this.m_FunctionCode = functionCode;
@@ -37,10 +37,21 @@ namespace RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Clien
 		/// </summary>
 		public override void Write(BinaryWriter bw, ImagePartSimpleInfo partInfo)
 		{
-			GenericBitConverter.WriteUInt8(this.m_Image.Endianness, this.m_DeviceAddress, bw);
-			GenericBitConverter.WriteUInt8(this.m_Image.Endianness, this.m_FunctionCode, bw);
-			GenericBitConverter.WriteUInt8(this.m_Image.Endianness, this.m_DataLen, bw);
-			GenericBitConverter.WriteUInt16(this.m_Image.Endianness, this.m_DataStartOffset, bw);
+			GenericBitConverter.WriteUInt8(this.Image.Endianness, this.m_DeviceAddress, bw);
+			GenericBitConverter.WriteUInt8(this.Image.Endianness, this.m_FunctionCode, bw);
+			GenericBitConverter.WriteUInt8(this.Image.Endianness, this.m_DataLen, bw);
+			GenericBitConverter.WriteUInt16(this.Image.Endianness, this.m_DataStartOffset, bw);
+		}
+
+		/// <summary>
+		/// issue 31: the five bytes in the order Write gives them (236's current group base declares it).
+		/// </summary>
+		public override void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
+		{
+			this.m_DeviceAddress = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
+			this.m_FunctionCode = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
+			this.m_DataLen = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
+			this.m_DataStartOffset = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
 		}
 		#endregion
 	}

@@ -39,11 +39,19 @@ namespace RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Clien
 		{
 			// Fractions of a millisecond are truncated by the cast, so 1.9 ms is written as 1. A
 			// span above about 49.7 days or below zero does not fit a UInt32.
-			RALROVO.Core.Platforms.GenericBitConverter.WriteUInt32(this.m_Image.Endianness, (uint)this.m_PauseBetweenTelegrams.TotalMilliseconds, bw);
+			RALROVO.Core.Platforms.GenericBitConverter.WriteUInt32(this.Image.Endianness, (uint)this.m_PauseBetweenTelegrams.TotalMilliseconds, bw);
 			// The pause is written ahead of the base content, so a reader must consume these four
 			// bytes first.
 			base.WriteContent(bw, uidMapper);
 		}
 		#endregion
+
+		// issue 31: reading these sections is not supported (their variables' Read throws, as in the first commit), so
+		// the reader's address factories, which 236's current section base declares, are not either
+		public override DeviceAddress CreateDeviceAddress() => throw new NotSupportedException();
+
+		public override GroupAddress CreateGroupAddress(VariableGroup group) => throw new NotSupportedException();
+
+		public override VariableAddress CreateVariableAddress(VariableGroup group) => throw new NotSupportedException();
 	}
 }

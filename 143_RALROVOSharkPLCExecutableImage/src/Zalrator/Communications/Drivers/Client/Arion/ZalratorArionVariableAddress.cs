@@ -11,11 +11,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Clien
 		IOBinaryParsingBaseParameters m_BaseParameters;
 		#endregion
 
-		public ZalratorArionVariableAddress(SharkExecutableImage image,
+		public ZalratorArionVariableAddress(VariableGroup group,
 									FqNameAndOffset variableAndOffset,
 									IEnumerable<string> userMappedVariables,
 									IOBinaryParsingBaseParameters baseParameters)
-			: base(image, variableAndOffset, userMappedVariables)
+			: base(group, variableAndOffset, userMappedVariables)
 		{
 			this.m_BaseParameters = baseParameters;
 		}
@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Clien
 		public override void Write(BinaryWriter bw, UidMapper uidMapper, ImagePartSimpleInfo partInfo)
 		{
 			base.Write(bw, uidMapper, partInfo);
-			this.m_BaseParameters.Write(this.m_Image.Endianness, bw);
+			this.m_BaseParameters.Write(this.Image.Endianness, bw);
 		}
 
 		/// <summary>
