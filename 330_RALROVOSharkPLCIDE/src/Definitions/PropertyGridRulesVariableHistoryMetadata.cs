@@ -1,6 +1,7 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
+using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
@@ -56,7 +57,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 							// variable browser.
 							VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(VariableHistoryMetadataProperties.HistoryImportProperty, obj, value);
 						},
-						CanBeSet = (obj) =>
+						WriteabilityPredicate = (obj) =>
 						{
 							// Stays editable when the flag is already set, even if the type no
 							// longer qualifies, so the user can still clear it.

@@ -261,7 +261,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 			{
 				if (m_Icon == null)
 				{
-					m_Icon = BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HistoryEngine;component/Resources/Images/chart_16_enabled.png", BitmapCachingOptions.Default);
+					m_Icon = RALROVO.Controls.Wpf.BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HistoryEngine;component/Resources/Images/chart_16_enabled.png", BitmapCachingOptions.None);
 				}
 
 				return m_Icon;

@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 
 		public VariableProbeCollectionView ProbeCollectionView { get; private set; }
 		public string Name => SharkPLC.IDE.Definitions.ItemProperties.NameProperty.Get(m_Document.Parent);
-		public BitmapSource Icon => BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HistoryEngine;component/Resources/Images/historyLog_16_enabled.png", BitmapCachingOptions.Default);
+		public BitmapSource Icon => BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HistoryEngine;component/Resources/Images/historyLog_16_enabled.png", BitmapCachingOptions.None);
 
 		#endregion
 

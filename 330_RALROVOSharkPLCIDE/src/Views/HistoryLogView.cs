@@ -91,8 +91,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 			IBindableCollection<SimpleDataGridColumnRules> rulesCollection = m_Definition.GetDefinition(WrappedItem)
 				.Metadata[typeof(EnumeratedSimpleDataGridRulesGenerator).ToString()]
 				.OfType<EnumeratedSimpleDataGridRulesGenerator>()
-				.ToArray()
-				.GenerateRulesFor(WrappedItem)
+				.SelectMany(generator => generator.GenerateRulesFor(WrappedItem))
 				.AsBindable();
 
 			IObservableEnumerable<Tuple<DataGridColumn, IDisposable>> result = rulesCollection.Select(rule => rule.CreateColumn(view, TranslateIdataItem)).AsObservable(false);

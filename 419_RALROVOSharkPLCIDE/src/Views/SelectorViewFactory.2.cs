@@ -19,6 +19,12 @@ namespace RALROVO.SharkPLC.IDE.Views
             return new Lazy<ItemSelectorView>(() => new ItemSelectorView(predicate), true);
         }
 
+        /// <summary>issue 31 (330's add-probe dialog: its history logs): the same, as the selector its caller holds.</summary>
+        public static Lazy<ApplicationModel.ISelectorView<Item>> CreateItem(Func<Item, bool> predicate)
+        {
+            return new Lazy<ApplicationModel.ISelectorView<Item>>(() => new ItemSelectorView(predicate), true);
+        }
+
         public class ItemSelectorView : SelectorView<Item>
         {
             private readonly Func<Item, bool> m_Predicate;

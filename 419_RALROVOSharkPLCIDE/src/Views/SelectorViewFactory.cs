@@ -37,6 +37,9 @@ namespace RALROVO.SharkPLC.IDE.Views
         /// <summary>The solution's controllers.</summary>
         public static ISelectorView<Item> ControllerSelector => new ItemSelectorView(x => x.IsItem("controller"));
 
+        /// <summary>issue 31: the controllers, as views (a history probe's controller, 330).</summary>
+        public static ISelectorView<SolutionModel.ItemView> ControllerViewSelector => ControllerSelector.ToViewSelector().Value;
+
         /// <summary>issue 27: the controllers and data sources, as views (an SSCP device's source, 424).</summary>
         public static ISelectorView<SolutionModel.ItemView> ControllerAndDataSourceViewSelector
             => new ItemSelectorView(x => x.IsAnyItemOf("controller", "dataSource")).ToViewSelector().Value;

@@ -174,7 +174,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior {
                     if (plc != null) {
                         // Fills the module tree through the ref argument; false means the
                         // controller has no compiled image to read.
-                        if (!VariableDialogManager.Current.BuildModuleVariableTreeForController(plc, ref children, null)) {
+                        if (!VariableDialogManager.Current.BuildModuleVariableTreeForController(plc, out children, null)) {
                             DeployTask.EmitWarning(plc, new Item[0], GT._("Unable to import variables because no image is present. Recompile Solution"));
                         } else {
                             // A set, so a variable reached through more than one tree node is

@@ -61,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     }
                 }
             },
-            item => item.IsItem("historylog"));
+            filter: item => item.IsItem("historylog"));
 
         [EventSubscription]
         private static readonly IDisposable m_HistoryLogAddedSubscription = Events.SolutionEvents.ItemAddedEvent.Subscribe(
@@ -89,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     updater?.Init(document);
                 }
             },
-            item => item.IsItem("historylog"));
+            filter: item => item.IsItem("historylog"));
 
         [EventSubscription]
         private static readonly IDisposable m_DebugStarted = Events.DebugEvents.DebugModeEvent.Subscribe(arg =>
@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                 }
                 m_HistoryValueUpdaters.Clear();
 
-                if (arg.mode == Events.DebugMode.Started)
+                if (arg.Item1 == Events.DebugMode.Start)
                 {
                     for (int i = 0; i < logItems.Length; i++)
                     {

@@ -210,7 +210,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
                         this.DataSeries = new XyDataSeries<DateTime, double>();
                         break;
                     default:
-                        CommonTaskHelpers.EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), type?.FullNameIdentifier?.Value);
+                        EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), type?.FullNameIdentifier?.Value);
                         return;
                 }
                 // Unsorted data must be accepted because samples can be inserted before the
@@ -221,7 +221,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
             }
             else
             {
-                CommonTaskHelpers.EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), type?.FullNameIdentifier?.Value);
+                EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), type?.FullNameIdentifier?.Value);
             }
         }
 
@@ -286,13 +286,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
                         AppendOrInsert(timeStamp, () => AppendToDataSeries<double>(timeStamp, (double)value.Data), (int i) => InsertToDataSeries<double>(i, timeStamp, (double)value.Data));
                         break;
                     default:
-                        CommonTaskHelpers.EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), elementaryType?.FullNameIdentifier?.Value);
+                        EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), elementaryType?.FullNameIdentifier?.Value);
                         return;
                 }
                 return;
             }
 
-            CommonTaskHelpers.EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), type?.FullNameIdentifier?.Value);
+            EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("Unrecognized HistoryProbe variable type: {0}"), type?.FullNameIdentifier?.Value);
         }
 
         /// <summary>
@@ -304,7 +304,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
             var xyDataSeries = this.DataSeries as XyDataSeries<DateTime, TValue>;
             if (xyDataSeries == null)
             {
-                CommonTaskHelpers.EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("VariableType of HistoryProbe '{0}' was changed"), this.Path);
+                EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("VariableType of HistoryProbe '{0}' was changed"), this.Path);
 
                 this.Initialize();
                 xyDataSeries = this.DataSeries as XyDataSeries<DateTime, TValue>;
@@ -319,7 +319,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
             var xyDataSeries = this.DataSeries as XyDataSeries<DateTime, TValue>;
             if (xyDataSeries == null)
             {
-                CommonTaskHelpers.EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("VariableType of HistoryProbe '{0}' was changed"), this.Path);
+                EmitError(SharkIdeInfTraceTags.RuntimeEngine, null, GT._("VariableType of HistoryProbe '{0}' was changed"), this.Path);
 
                 // After a rebuild the series starts empty, so the old index means nothing and the
                 // sample is appended.
@@ -390,6 +390,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
             ElementaryType.Kind.UINT, ElementaryType.Kind.WORD, ElementaryType.Kind.USINT, ElementaryType.Kind.BYTE, ElementaryType.Kind.SINT,
             ElementaryType.Kind.INT, ElementaryType.Kind.DINT, ElementaryType.Kind.LINT, ElementaryType.Kind.REAL, ElementaryType.Kind.LREAL
         };
+
+        /// <summary>issue 31: an error of the series on the results console, under the engine's tags.</summary>
+        private static void EmitError(TraceTags tags, string source, string format, params object[] args)
+        {
+            CommonTaskHelpers.EmitError(new CommonTraceEntryContent { Item = source, Category = source, Message = SH.Format(format, args) }, tags);
+        }
 
         public static bool IsSupportedType(Compiler.STLib.Type type)
         {

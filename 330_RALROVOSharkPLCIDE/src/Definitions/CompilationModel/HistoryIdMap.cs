@@ -115,8 +115,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
         static readonly MetadataDefinition m_ControllerStandalonePartsMetadata =
                 MetadataDefinition.Create("controller",
                     RALROVO.SharkPLC.IDE.Definitions.MetadataProperties.StandaloneParts,
-                    new RALROVO.ApplicationModel.Infrastructure.HelperStructures.StandalonePartMetadata[]{
-                                                                RALROVO.ApplicationModel.Infrastructure.HelperStructures.StandalonePartMetadata.Create<HistoryIdMap>("histidmap",
+                    new RALROVO.ApplicationModel.Infrastructure.Document.StandalonePartMetadata[]{
+                                                                RALROVO.ApplicationModel.Infrastructure.Document.StandalonePartMetadata.Create<HistoryIdMap>("histidmap",
                                                                     HistoryCompilationProperties.PersistentHistoryIdMapProperty,
                                                                     true)});
         #endregion

@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                     // flag changes.
                     retval.WriteabilityPredicate = x => true;
                     // The wrapped item must implement INotifyPropertyChanged, or this cast throws.
-                    retval.Sensitivity = (WrappedItem, action) => Create<INotifyPropertyChanged>(
+                    retval.Sensitivity = (WrappedItem, action) => Create(
                         (INotifyPropertyChanged)WrappedItem,
                         x => action(),
                         HistoryLogProperties.PlcHistoryProperty.Name);
@@ -75,7 +75,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                         (o, rules) => new ViewWrapperDialogLogic<VariableProbeStateMap[]>(
                             StateMapEditor.BuildEditor(o)));
                     retval.WriteabilityPredicate = x => true;
-                    retval.Sensitivity = (WrappedItem, action) => Create<INotifyPropertyChanged>(
+                    retval.Sensitivity = (WrappedItem, action) => Create(
                         (INotifyPropertyChanged)WrappedItem,
                         x => action(),
                         HistoryLogProperties.PlcHistoryProperty.Name);
@@ -109,7 +109,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                     };
                     retval.Sensitivity =
                         (WrappedItem, action) =>
-                            Create<INotifyPropertyChanged>((INotifyPropertyChanged)WrappedItem,
+                            Create((INotifyPropertyChanged)WrappedItem,
                                 x => action(),
                                 HistoryLogProperties.PlcHistoryProperty.Name);
                     return retval;
@@ -126,7 +126,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                     // visibility rule reads both and must be re-evaluated when either changes.
                     retval.Sensitivity =
                         (WrappedItem, action) =>
-                            Create<INotifyPropertyChanged>((INotifyPropertyChanged)WrappedItem,
+                            Create((INotifyPropertyChanged)WrappedItem,
                                 x => action(),
                                 HistoryLogProperties.PlcHistoryProperty.Name,
                                 HistoryLogProperties.HistoryTypeProperty.Name);
@@ -162,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                                     prop))));
                     retval.Sensitivity =
                         (WrappedItem, action) =>
-                            Create<INotifyPropertyChanged>((INotifyPropertyChanged)WrappedItem,
+                            Create((INotifyPropertyChanged)WrappedItem,
                                 x => action(),
                                 HistoryLogProperties.PlcHistoryProperty.Name);
                     return retval;
@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                                     prop))));
                     retval.Sensitivity =
                         (WrappedItem, action) =>
-                            Create<INotifyPropertyChanged>((INotifyPropertyChanged)WrappedItem,
+                            Create((INotifyPropertyChanged)WrappedItem,
                                 x => action(),
                                 HistoryLogProperties.PlcHistoryProperty.Name);
                     return retval;
@@ -226,7 +226,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                     // the row at once.
                     retval.Sensitivity =
                         (WrappedItem, action) =>
-                            Create<INotifyPropertyChanged>((INotifyPropertyChanged)WrappedItem,
+                            Create((INotifyPropertyChanged)WrappedItem,
                                 x => action(),
                                 HistoryLogProperties.PlcHistoryProperty.Name,
                                 HistoryLogProperties.HistoryTypeProperty.Name,
@@ -239,7 +239,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
                     retval.VisibilityPredicate = (x) => HistoryLogProperties.PlcHistoryProperty.Get(x);
                     retval.Sensitivity =
                         (WrappedItem, action) =>
-                            Create<INotifyPropertyChanged>((INotifyPropertyChanged)WrappedItem,
+                            Create((INotifyPropertyChanged)WrappedItem,
                                 x => action(),
                                 HistoryLogProperties.PlcHistoryProperty.Name);
                     return retval;

@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
 		/// </summary>
 		/// <param name="variableModelRefrence">The variable model reference.</param>
 		/// <returns>Is the variable <paramref name="variableModelRefrence"/> used in history engine.</returns>
-		public static bool IsUsedInHistory(VariableModelReference variableModelRefrence)
+		public static bool IsUsedInHistory(this VariableModelReference variableModelRefrence)
 		{
 			return m_HistoryUsedVariables.Contains(variableModelRefrence);
 		}

@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // The persistent ID map is exported with one HistoryId column for each variable
             // identifier.
             RALROVO.SharkPLC.IDE.Definitions.CompilationModel.HistoryIdMap historyIdMap = RALROVO.SharkPLC.IDE.Definitions.CompilationModel.HistoryCompilationProperties.PersistentHistoryIdMapProperty.Get(param.Controller);
-            VlistExtension result = new VlistExtension();
+            VlistExtension result = new VlistExtension(0);
             result.Keys.Add("HistoryId");
             foreach (KeyValuePair<string, uint> kvp in historyIdMap)
             {
@@ -64,10 +64,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // 0 is returned, which callers skip because they check ContainsError.
             if (param.Image.CommunicationUidSection != null)
             {
-                commUid = param.Image.CommunicationUidSection.GetCommunicationUidByFqName(variable.VariableFullNameEscaped);
+                commUid = param.Image.CommunicationUidSection.GetCommunicationUidByFqName(variable.VariableFullNameEscaped, false);
                 // Priority order: an ID from the fixture wins and overwrites the map, then an ID
                 // already in the persistent map, and only then a newly assigned one.
-                if (historyIdFixture.ExtractValue(assignedVariableName, "HistoryId", ref historyId))
+                if (historyIdFixture.ExtractValue(assignedVariableName, "HistoryId", out historyId))
                 {
                     idMap.AddOrReplaceHistoryId(assignedVariableName, historyId);
                 }
@@ -122,11 +122,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     var doGenerateDefaults = HistoryLogProperties.GenerateDefaultKeysProperty.Get(historyLog);
                     var enableVar = HistoryLogProperties.EnableVariableFqNameProperty.Get(historyLog);
-                    var enableVarFqName = new FqNameAndOffset(enableVar != null ? enableVar.FullNameEscaped : "");
+                    var enableVarFqName = new FqNameAndOffset(enableVar != null ? enableVar.FullNameEscaped : "", 0);
                     var triggerVar = HistoryLogProperties.TriggerVariableFqNameProperty.Get(historyLog);
-                    var triggerVarFqName = new FqNameAndOffset(triggerVar != null ? triggerVar.FullNameEscaped : "");
+                    var triggerVarFqName = new FqNameAndOffset(triggerVar != null ? triggerVar.FullNameEscaped : "", 0);
                     var timestampVar = HistoryLogProperties.TimestampVariableFqNameProperty.Get(historyLog);
-                    var timestampVarFqName = new FqNameAndOffset(timestampVar != null ? timestampVar.FullNameEscaped : "");
+                    var timestampVarFqName = new FqNameAndOffset(timestampVar != null ? timestampVar.FullNameEscaped : "", 0);
 
                     RALROVO.SharkPLC.ExecutableImage.History.History history = null;
                     switch (HistoryLogProperties.HistoryTypeProperty.Get(historyLog))
@@ -205,9 +205,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         if (doGenerateDefaults)
                                         {
                                             isKey = true;
-                                            metadata.Add(new Tuple<string, MetadataType, string>("GUID", MetadataType.Unsigned, historyId.ToString(CultureInfo.InvariantCulture)));
-                                            metadata.Add(new Tuple<string, MetadataType, string>("VariableName", MetadataType.String, assignedVrName));
-                                            metadata.Add(new Tuple<string, MetadataType, string>("CommUid", MetadataType.String, commUid.ToString(CultureInfo.InvariantCulture)));
+                                            metadata.Add(new Tuple<string, MetadataType, string>("GUID", MetadataType.Key, historyId.ToString(CultureInfo.InvariantCulture)));
+                                            metadata.Add(new Tuple<string, MetadataType, string>("VariableName", MetadataType.NonKey, assignedVrName));
+                                            metadata.Add(new Tuple<string, MetadataType, string>("CommUid", MetadataType.NonKey, commUid.ToString(CultureInfo.InvariantCulture)));
                                         }
 
                                         int dp = VariableProbeProperties.DecimalPlacesProperty.Get(probe);
@@ -215,7 +215,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         // written, so DP metadata only appears for other values.
                                         if (dp != 2)
                                         {
-                                            metadata.Add(new Tuple<string, MetadataType, string>("DP", MetadataType.Integer, XmlConvert.ToString(dp)));
+                                            metadata.Add(new Tuple<string, MetadataType, string>("DP", MetadataType.System, XmlConvert.ToString(dp)));
                                         }
 
                                         if (probeMetadata != null)
@@ -223,7 +223,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                             for (int m = 0; m < probeMetadata.Length; m++)
                                             {
                                                 isKey |= probeMetadata[m].IsKey;
-                                                metadata.Add(new Tuple<string, MetadataType, string>(probeMetadata[m].Key, probeMetadata[m].IsKey ? MetadataType.Unsigned : MetadataType.String, probeMetadata[m].Value));
+                                                metadata.Add(new Tuple<string, MetadataType, string>(probeMetadata[m].Key, probeMetadata[m].IsKey ? MetadataType.Key : MetadataType.NonKey, probeMetadata[m].Value));
                                             }
                                         }
 
@@ -268,9 +268,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                             // variable's type; the returned value is the byte size
                                             // of that member and the offset is written to
                                             // ralrovoAddress.
-                                            ralrovoSize = Image.CalculateOffsetByPath(probe.FieldPath.AsSpan(), variableSection.Type, 0, ref ralrovoAddress);
+                                            ralrovoSize = Image.CalculateOffsetByPath(probe.FieldPath.AsSpan(), variableSection.Type, 0, out ralrovoAddress);
                                             var historyType = var.Type.GetStTargetType(true);
-                                            if (historyType != StTargetType.None)
+                                            if (historyType != StTargetType.NotAvailable)
                                             {
                                                 if (historyType == StTargetType.String)
                                                 {

@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     
                     // Same filter as the value pass below, so every column name produced there has
                     // been registered here.
-                    if (kvp.Key.IsResolved && kvp.Value.ErrorCode == ErrorCodes.Success)
+                    if (kvp.Key.IsResolved && kvp.Value.ErrorCode == ErrorCodes.NoError)
                     {
                         var rtId = HistoryLogProperties.RuntimeId.Get(kvp.Key.Element);
                         foreach (var variable in kvp.Value.Variables)
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // iterate all controllers
                 foreach (var kvp in param.Result) {
                     // controller is not resolved or error occurred during data transfer
-                    if (!kvp.Key.IsResolved || kvp.Value.ErrorCode != ErrorCodes.Success)
+                    if (!kvp.Key.IsResolved || kvp.Value.ErrorCode != ErrorCodes.NoError)
                         continue;
 
                     // retrieve controller id used in history log
@@ -154,10 +154,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 // the variable decides how many bytes are read and how they are
                                 // shown.
                                 switch (variableModel.Type.GetStTargetType(true)) {
-                                    case StTargetType.Bit:
+                                    case StTargetType.Bool:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadUInt8(Endianness.Network, virtualSourceValue) != 0);
                                         break;
-                                    case StTargetType.SInt:
+                                    case StTargetType.Sint:
                                         // Reads the single byte directly, with no conversion to a
                                         // signed value.
                                         columnValue = XmlConvert.ToString(virtualSourceValue[0]);
@@ -165,42 +165,42 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     case StTargetType.Int:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadInt16(Endianness.Network, virtualSourceValue));
                                         break;
-                                    case StTargetType.DInt:
+                                    case StTargetType.Dint:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadInt32(Endianness.Network, virtualSourceValue));
                                         break;
-                                    case StTargetType.LInt:
+                                    case StTargetType.Lint:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadInt64(Endianness.Network, virtualSourceValue));
                                         break;
-                                    case StTargetType.USInt:
+                                    case StTargetType.Usint:
                                     case StTargetType.Byte:
                                         columnValue = XmlConvert.ToString(virtualSourceValue[0]);
                                         break;
-                                    case StTargetType.UInt:
+                                    case StTargetType.Uint:
                                     case StTargetType.Word:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadUInt16(Endianness.Network, virtualSourceValue));
                                         break;
-                                    case StTargetType.UDInt:
-                                    case StTargetType.DWord:
+                                    case StTargetType.Udint:
+                                    case StTargetType.Dword:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadUInt32(Endianness.Network, virtualSourceValue));
                                         break;
-                                    case StTargetType.ULInt:
-                                    case StTargetType.LWord:
+                                    case StTargetType.Ulint:
+                                    case StTargetType.Lword:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadUInt64(Endianness.Network, virtualSourceValue));
                                         break;
                                     case StTargetType.Real:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadFloat32(Endianness.Network, virtualSourceValue));
                                         break;
-                                    case StTargetType.LReal:
+                                    case StTargetType.Lreal:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadFloat64(Endianness.Network, virtualSourceValue));
                                         break;
                                     case StTargetType.String:
                                         columnValue = GenericBitConverter.ReadZeroTerminatedString(Endianness.Network, virtualSourceValue, true);
                                         break;
-                                    case StTargetType.StringOem850:
+                                    case StTargetType.StringAscii:
                                         columnValue = GenericBitConverter.ReadZeroTerminatedString(Endianness.Network, virtualSourceValue, false);
                                         break;
                                     
-                                    case StTargetType.DateTime:
+                                    case StTargetType.DT:
                                         // The stored Int64 is taken as DateTime ticks and written
                                         // as UTC.
                                         columnValue = XmlConvert.ToString(new DateTime(GenericBitConverter.ReadInt64(Endianness.Network, virtualSourceValue)), XmlDateTimeSerializationMode.Utc);
@@ -265,7 +265,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 byte session = 0;
                 try
                 {
-                    var parms = ConnectionParametersGroup.CreateClientAndLogin(controller, ref session, ref useTcp);
+                    var parms = ConnectionParametersGroup.CreateClientAndLogin(controller, out session, out useTcp);
 
                     var globalHistoryIds = HistoryCompilationProperties.PersistentHistoryIdMapProperty.Get(controller);
                     var outParam = param.Result[controller.GetRef()];
@@ -337,7 +337,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 }
                 catch (Exception)
                 {
-                    param.Result[controller.GetRef()].ErrorCode = ErrorCodes.ProcessingException;
+                    param.Result[controller.GetRef()].ErrorCode = ErrorCodes.InternalError;
                     errorOccurred = true;
                     TaskInstance.Current.OperationResult = TaskOperationResult.Failure;
                     TaskInstance.Current.CompletionStatus = 100;

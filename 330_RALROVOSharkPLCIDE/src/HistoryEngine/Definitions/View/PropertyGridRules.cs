@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.HistoryEngine.Definitions.View
             {
                 // Rules apply only to the target PLC entry; every other property gets the empty
                 // rules.
-                if (propertyDefinition.Id == TargetPlcTemporaryProperty.Id)
+                if (propertyDefinition.Name == TargetPlcTemporaryProperty.Name)
                 {
                     // The grid works with ItemView wrappers, so the setter unwraps WrappedItem and
                     // the getter wraps the stored reference, returning null when no PLC is set.

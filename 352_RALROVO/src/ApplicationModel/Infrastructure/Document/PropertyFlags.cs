@@ -203,6 +203,21 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
         Result = Empty,
+        // issue 31 (330): the history engine's names. The history id fixture is run-time only (Volatile, the local
+        // category), the persistent history id map's change is not undone (NoUndo), the probes' settings (metadata,
+        // state map, sampling rate, decimal places) are ordinary saved ones (Writeable); the metadata and state-map
+        // editors' cells are edited in place (EditAllowed) and must have a value (Required, Mandatory); the others name
+        // no bit that any code reads: declared empty, granting nothing
+        Volatile = CategoryLocal,
+        NotUndoable = NoUndo,
+        Writeable = Normal,
+        EditAllowed = Editable,
+        Required = Mandatory,
+        EteLink = Empty,
+        IsObjectProxy = Empty,
+        AllowMultiSelect = Empty,
+        IsProperty = Empty,
+        IsDataPointAdapting = Empty,
 
     }
 }

@@ -7,16 +7,17 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     {
         /// <summary>
         /// The form 419's ST type descriptors call (issue 17): the dialog's title is made from the
-        /// target when the dialog opens; the value is read again when it closes.
+        /// target when the dialog opens; the value is read again when it closes (issue 31: 330's probe editors give
+        /// no title: the dialog's own).
         /// </summary>
-        public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Func<object, string> titleFactory)
+        public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Func<object, string> titleFactory = null)
             : base(view)
         {
             this.OpenDialogCommand = new RoutedCommandModel<object>(
                 OpenDialogPropertyViewWrapperCommands.OpenDialog,
                 x => DialogLogicExtension.Show<T>(
                     dialogFactory(this.WrappedItem, this.Rules),
-                    titleFactory(this.WrappedItem),
+                    titleFactory?.Invoke(this.WrappedItem) ?? string.Empty,
                     result => this.RefreshValue(),
                     () => this.RefreshValue()),
                 x => this.IsWritable);
