@@ -38,6 +38,9 @@ namespace RALROVO.Tests.Sscp
             /// <summary>System commands received (command, parameter byte); accepting takes AcceptTime.</summary>
             public readonly List<Tuple<SystemCommand, byte>> SystemCommands = new List<Tuple<SystemCommand, byte>>();
             public TimeSpan AcceptTime;
+            /// <summary>The history records by history uid, in time order, and the history requests answered.</summary>
+            public readonly Dictionary<uint, List<Tuple<DateTime, byte[]>>> History = new Dictionary<uint, List<Tuple<DateTime, byte[]>>>();
+            public int HistoryRequests;
             string m_Upload;
             public int Port => ((IPEndPoint)m_Listener.LocalEndpoint).Port;
 
@@ -166,6 +169,35 @@ namespace RALROVO.Tests.Sscp
                             Thread.Sleep(AcceptTime);
                         }
                         return Reply(function, new byte[0]);
+                    case ProtocolParser.SscpFuncReadHistory:
+                        // per uid asked for: uid, next offset (0: none left), count, then time, value length, value;
+                        // as many records from the range as fit 400 bytes
+                        HistoryRequests++;
+                        var historyFrom = BEConverter.GetDateTimeFromBuffer(f, at + 1);
+                        var historyTo = BEConverter.GetDateTimeFromBuffer(f, at + 9);
+                        var answer = new List<byte>();
+                        for (int q = at + 17; q + 12 <= at + len; q += 12)
+                        {
+                            uint historyUid = BEConverter.GetUint32FromBuffer(f, q);
+                            int skip = (int)BEConverter.GetUint32FromBuffer(f, q + 4), max = (int)BEConverter.GetUint32FromBuffer(f, q + 8);
+                            var inRange = History[historyUid].Where(r => r.Item1 >= historyFrom && r.Item1 <= historyTo).Skip(skip).ToList();
+                            int room = (400 - answer.Count - 10) / (9 + inRange.Select(r => r.Item2.Length).DefaultIfEmpty(0).Max());
+                            var taken = inRange.Take(Math.Min(max, room)).ToList();
+                            var head = new byte[10];
+                            BEConverter.SetUint32ToBuffer(head, 0, historyUid);
+                            BEConverter.SetUint32ToBuffer(head, 4, taken.Count < inRange.Count ? (uint)(skip + taken.Count) : 0);
+                            BEConverter.SetUint16ToBuffer(head, 8, (ushort)taken.Count);
+                            answer.AddRange(head);
+                            foreach (var record in taken)
+                            {
+                                var time = new byte[8];
+                                BEConverter.SetDateTimeToBuffer(time, 0, record.Item1);
+                                answer.AddRange(time);
+                                answer.Add((byte)record.Item2.Length);
+                                answer.AddRange(record.Item2);
+                            }
+                        }
+                        return Reply(function, answer.ToArray());
                     default:
                         return Reply(function, new byte[0]);
                 }
@@ -248,6 +280,32 @@ namespace RALROVO.Tests.Sscp
                 Assert.Equal(Tuple.Create(SystemCommand.AcceptNewImage, (byte)0x05), peer.SystemCommands.Last());
                 Assert.Equal(Tuple.Create(SystemCommand.AcceptNewImage, (byte)0x02), peer.SystemCommands.First());
                 client.Logout(Slave);
+            }
+        }
+
+        // issue 31, job 4: the history download (330's DownloadHistoryImpl) reads a probe's history over the chosen time
+        // range from the controller, request after request from the newest time read until the device has no more
+        [Fact]
+        public void History_over_a_time_range_comes_in_pieces_each_value_once()
+        {
+            using (var peer = new SscpPeer())
+            using (var client = new SharkTcpClient(512, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5)))
+            {
+                var start = new DateTime(2024, 3, 1, 8, 0, 0, DateTimeKind.Utc);
+                peer.History[5] = Enumerable.Range(0, 100).Select(i => Tuple.Create(start.AddSeconds(i), new byte[] { 0, 0, 1, (byte)i })).ToList();
+                client.Connect(new TcpConnectionParameters("127.0.0.1", peer.Port, false, false));
+                Assert.True(client.LoginExtended(Slave, "admin", "secret", null));
+
+                var probe = new HistoryVariableDefinition(5, 0, 100000);
+                HistoryCollections history = null;
+                var from = start.AddSeconds(10);
+                while (client.ReadHistory(Slave, from, start.AddSeconds(79), new[] { probe }, ref history) && history.NextOffsetMap[5] > 0)
+                    from = history.MaximalTimeStamp[5] + TimeSpan.FromTicks(1);
+
+                Assert.Equal(3, peer.HistoryRequests);
+                Assert.Equal(Enumerable.Range(10, 70).Select(i => start.AddSeconds(i)), history.Keys.OrderBy(t => t));
+                Assert.Equal(Enumerable.Range(10, 70).Select(i => 256 + i), history.OrderBy(r => r.Key).Select(r => (int)BEConverter.GetUint32FromBuffer(r.Value[5], 0)));
+                Assert.Equal(start.AddSeconds(79), history.MaximalTimeStamp[5]);
             }
         }
 
