@@ -11,7 +11,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Semantics;
 
-using MT = RALROVO.ApplicationModel.Infrastructure.MetadataType;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel

@@ -23,6 +23,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HistoryModel;
 using RALROVO.SharkPLC.IDE.Definitions.Task;
 using RALROVO.SharkPLC.ImageParser;
 using System.Xml;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
@@ -254,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 									// The HistoryId attribute is written only when the map holds
 									// an entry. The lookup key is EscapedValue, while the exported
 									// name uses OptEscapedValue.
-									if (persistentHistoryIdMap.GetHistoryId(identifier.EscapedValue, ref historyId) == true)
+									if (persistentHistoryIdMap.GetHistoryId(identifier.EscapedValue, out historyId) == true)
 									{
 										newVariable.addOtherAttrib(new ExportToOpcTaskSerializer.ExportOtherVarialbeAttrib(ExportToOpcTaskSerializer.ExportOtherVarialbeAttrib.AttribID.HistoryId, XmlConvert.ToString(historyId)));
 									}

@@ -136,7 +136,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     // old is null for a new key, and null + callback yields just callback.
                     m_OnAnyUpdaters[plcRef] = old + callback;
                 }
-                return new ActionOnDispose(() =>
+                return new ActionDisposable(() =>
                 {
                     lock (m_Locker)
                     {
@@ -157,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     m_OnAddedUpdaters.TryGetValue(plcRef, out var old);
                     m_OnAddedUpdaters[plcRef] = old + callback;
                 }
-                return new ActionOnDispose(() =>
+                return new ActionDisposable(() =>
                 {
                     // Unlike the "any" branch, this removal does not take m_Locker.
                     if (m_OnAddedUpdaters.TryGetValue(plcRef, out var old))

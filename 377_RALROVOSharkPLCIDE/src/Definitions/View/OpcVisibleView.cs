@@ -55,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             else if (!m_GenericUpdater)
             {
                 m_Subscription?.Dispose();
-                m_Subscription = OpcVisibleManager.Current.CreateUpdater(m_Controller, Refresh, isAsync: true);
+                m_Subscription = OpcVisibleManager.Current.CreateUpdater(m_Controller, Refresh, any: true);
                 m_GenericUpdater = true;
             }
         }

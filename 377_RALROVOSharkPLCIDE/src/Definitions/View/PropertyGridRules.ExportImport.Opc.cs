@@ -105,7 +105,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             }
                             return null;
                         },
-                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshGridAndErrors
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh
                     };
                 }
                 else if (prop.Name.StartsWith("IncludePlcInOpcExport.Temporary"))
@@ -142,7 +142,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             }
                             return null;
                         },
-                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshGridAndErrors,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Validation = (x, value) =>
                         {
                             // Check if property used variable exists on PLC
