@@ -14,12 +14,23 @@ namespace RALROVO.Drivers.SscpClient
     /// </summary>
     public delegate void OperationProgressEventHandler(object sender, double percent, object userData);
 
+    /// <summary>
+    /// issue 31: a driver command's progress as the device reports it while busy (its completion and the driver's own
+    /// optional data, e.g. 323's M-Bus secondary search: the mask probed and its outcome), with the caller's userData.
+    /// </summary>
+    public delegate void OperationProgressDriverCommandEventHandler(object sender, DriverCommandProgress progress, object userData);
+
     public abstract partial class SharkClient<T> : IDisposable
     {
         /// <summary>
         /// Raised after each chunk of a file transfer with the part done in percent.
         /// </summary>
         public event OperationProgressEventHandler OperationProgress;
+
+        /// <summary>
+        /// Raised while a driver command is busy, with the progress the device sent.
+        /// </summary>
+        public event OperationProgressDriverCommandEventHandler OperationProgressDriverCommand;
 
         protected byte[] m_DataBuffer;
         protected int m_ReceiveTimeoutMilliseconds;
@@ -217,8 +228,9 @@ namespace RALROVO.Drivers.SscpClient
         /// <summary>
         /// Hands data to the driver of a channel on the device and returns its answer. While the
         /// device answers busy or asynchronous the command is asked again; cancelling gives false.
+        /// userData is handed to the progress events.
         /// </summary>
-        public bool DriverCommand(T header, uint channelId, byte[] data, out byte[] response, CancellationToken token)
+        public bool DriverCommand(T header, uint channelId, byte[] data, out byte[] response, CancellationToken token, object userData = null)
         {
             lock (m_Lock)
             {
@@ -228,7 +240,8 @@ namespace RALROVO.Drivers.SscpClient
                     var result = parser.ProcessDriverCommandMessage(m_DataBuffer, 0, out response, out var progress);
                     if (result == DriverCommandResult.Ok)
                         return true;
-                    OperationProgress?.Invoke(this, progress.CompletionStatus, null);
+                    OperationProgress?.Invoke(this, progress.CompletionStatus, userData);
+                    OperationProgressDriverCommand?.Invoke(this, progress, userData);
                     if (token.WaitHandle.WaitOne(100))
                         return false;
                 }

@@ -18,6 +18,8 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using RALROVO.SharkPLC.ExecutableImage;
+using RALROVO.SharkPLC.IDE.Rpc.MbusTasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -33,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 			// Three stages run in order: address entry, probing progress, then the list of found
 			// variables. The final stage returns the filled result, or null when the wizard is
 			// cancelled.
-			DriverCommandCommissioningResult r = await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Create meter"), result, (prev, res) =>
+			DriverCommandCommissioningResult r = (await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Create meter"), result, (prev, res) =>
 			{
 				if (prev == null)
 				{
@@ -49,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				}
 
 				return null;
-			});
+			})).GetValueOrDefault();
 
 			if (r != null)
 			{
@@ -85,7 +87,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 					return MbusDeviceParameters.ManufacturerProperty.Get(par) == meter.Manufacturer &&
 						   MbusDeviceParameters.VersionProperty.Get(par) == meter.Version &&
 						   MbusDeviceParameters.MediumProperty.Get(par) == meter.Medium;
-				});
+				}, uint.MaxValue);
 
 				if (prototypeItem != null)
 				{
@@ -167,7 +169,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 										DataPointProperties.GroupParameters, p
 									});
 
-									MbusGroupParameters.ResponseStructureProperty.Set(p, MbusGroupCommunicationType.VariableStructure);
+									MbusGroupParameters.ResponseStructureProperty.Set(p, RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mbus.MbusCommunicationType.VariableStructure);
 									// Each group waits up to 1.5 s for the meter's reply and
 									// parses a variable-structure response.
 									MbusGroupParameters.ResponseTimeoutProperty.Set(p, TimeSpan.FromMilliseconds(1500));
@@ -255,7 +257,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 								dp.Properties.AddRange(new object[] 
 								{
 									DataPointProperties.DataPointParameters, p, ItemProperties.NoteProperty, doc,
-									DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.Input, DataPointProperties.TypeProperty, t
+									DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn, DataPointProperties.TypeProperty, t
 								});
 							}
 						}
@@ -280,7 +282,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 			DetectMbusMeterResult result = new DetectMbusMeterResult { Endpoint = x };
 			// The wizard searches for meters and then, for each meter the user marked Create, runs
 			// an explore pass and shows its variables before any device is generated.
-			DriverCommandCommissioningResult r = await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Search For M-Bus Meters"), result, (prev, res) =>
+			DriverCommandCommissioningResult r = (await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Search For M-Bus Meters"), result, (prev, res) =>
 			{
 				if (prev == null)
 				{
@@ -366,7 +368,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				}
 
 				return null;
-			});
+			})).GetValueOrDefault();
 
 			if (r != null)
 			{

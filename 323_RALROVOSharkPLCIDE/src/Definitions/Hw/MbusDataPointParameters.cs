@@ -29,14 +29,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 				"Group.Mbus.ResponseTimeout",
 				TimeSpan.FromMilliseconds(1500));
 		/// <summary>
-		/// Default Rsp_Ud2; flagged Aggregable like TelegramNoProperty.
+		/// Default VariableStructure (the plain REQ_UD2/RSP_UD read); flagged Aggregable like TelegramNoProperty.
 		/// </summary>
 		[ItemDefinition]
 		[Definition( typeof( MbusDataPointParameters ) )]
 		internal static readonly PropertyDefinitionBase< MbusCommunicationType > ResponseStructureProperty =
 			PropertyDefinitions.DefineSimple(
 				"Group.Mbus.ResponseStructure",
-				MbusCommunicationType.Rsp_Ud2,
+				MbusCommunicationType.VariableStructure,
 				null,
 				PropertyFlags.Default | PropertyFlags.Aggregable);
 		/// <summary>

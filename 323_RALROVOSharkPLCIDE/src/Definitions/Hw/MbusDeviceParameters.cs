@@ -8,7 +8,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 	using RALROVO.SharkPLC.IDE.Definitions.Nodes;
 	using RALROVO.SharkPLC.ExecutableImage;
-	using RALROVO.SharkPLC.IDE.Definitions.Task;
 	using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 	using RALROVO.SharkPLC.IDE.Definitions.Properties;
 
@@ -69,7 +68,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 			"Device.Mbus.ReadTimeout");
 
 		/// <summary>
-		/// Flagged DeployValue, so this binding belongs to deployment rather than to the edited
+		/// Kept at run time only (neither saved nor copied), so this binding belongs to deployment rather than to the edited
 		/// configuration. Default null.
 		/// </summary>
 		[ItemDefinition, Definition(typeof(MbusDeviceParameters))]
@@ -77,6 +76,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 			"Device.Mbus.DeployDeviceAddressBinding",
 			null,
 			null,
-			PropertyFlags.DeployValue);
+			PropertyFlags.CategoryLocal);
 	}
 }

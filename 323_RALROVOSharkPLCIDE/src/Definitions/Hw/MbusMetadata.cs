@@ -1,4 +1,4 @@
-using static RALROVO.ApplicationModel.Definitions.CompositionAttributes;
+using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using static RALROVO.Core.Gettext.GT;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using TargetElementP = RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
@@ -126,15 +126,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                                                                     MetadataBaseProperties.LocalizationDictionary,
                                                                          new System.Collections.Generic.Dictionary<object, string>
                                                                {
-                                                                  {MbusCollisionDetection.Indirectly, _("Indirect From Received Data")},                                                                  
-                                                                  {MbusCollisionDetection.CtsNegated, _("CTS Pin (Deasserted while collision)")},
-                                                                  {MbusCollisionDetection.DcdNegated, _("DCD Pin (Deasserted while collision)")},
-                                                                  {MbusCollisionDetection.CtsNegatedCT, _("CTS Pin (Negated)")},
-                                                                  {MbusCollisionDetection.DcdNegatedCT, _("DCD Pin (Negated)")},
-                                                                  {MbusCollisionDetection.CtsNegatedCT_delayed, _("CTS Pin (Wait for pin reset)")},
-                                                                  {MbusCollisionDetection.DcdNegatedCT_delayed, _("DCD Pin (Wait for pin reset)")},
-                                                                  {MbusCollisionDetection.CtsNegatedCT_delayed2, _("CTS Pin (Negated, Wait)")},
-                                                                  {MbusCollisionDetection.DcdNegatedCT_delayed2, _("DCD Pin (Negated, Wait)")},
+                                                                  {MbusCollisionDetection.OnlyReceive, _("Indirect From Received Data")},                                                                  
+                                                                  {MbusCollisionDetection.CTS, _("CTS Pin (Deasserted while collision)")},
+                                                                  {MbusCollisionDetection.DCD, _("DCD Pin (Deasserted while collision)")},
+                                                                  {MbusCollisionDetection.CTS_Inverted, _("CTS Pin (Negated)")},
+                                                                  {MbusCollisionDetection.DCD_Inverted, _("DCD Pin (Negated)")},
+                                                                  {MbusCollisionDetection.CTS_Wait, _("CTS Pin (Wait for pin reset)")},
+                                                                  {MbusCollisionDetection.DCD_Wait, _("DCD Pin (Wait for pin reset)")},
+                                                                  {MbusCollisionDetection.CTS_Inverted_Wait, _("CTS Pin (Negated, Wait)")},
+                                                                  {MbusCollisionDetection.DCD_Inverted_Wait, _("DCD Pin (Negated, Wait)")},
                                                               });
       /// <summary>
       /// The commissioning wait and read timeouts sit before the normal read timeout in the grid,

@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 		[ItemDefinition, Definition(typeof(MbusProtocol))]
 		public static readonly PropertyDefinitionBase<MbusCollisionDetection> CollisionDetectionMethodProperty = PropertyDefinitions.DefineSimple(
 			 "CommProtocol.Mbus.CollisionDetection",
-			MbusCollisionDetection.Disabled );
+			MbusCollisionDetection.OnlyReceive );
 		
 		/// <summary>
 		/// The commissioning-mode wait (1000 ms) is kept apart from the ordinary timeouts below.
@@ -123,16 +123,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 									// defaults applied when the serial link is chosen.
 									SerialLineLinkProtocol.BaudRateProperty.Set(
 										dp,
-										RALROVO.SharkPLC.IDE.Definitions.SolutionModel.SerialPortBaudRates._2400bps);
+										RALROVO.SharkPLC.IDE.Definitions.SolutionModel.SerialPortBaudRates.CBR_2400);
 									SerialLineLinkProtocol.DataBitsProperty.Set(
 										dp,
 										8u);
 									SerialLineLinkProtocol.ParityProperty.Set(
 										dp,
-										RALROVO.SharkPLC.ExecutableImage.Parity.EVEN);
+										RALROVO.SharkPLC.ExecutableImage.Parity.Even);
 									SerialLineLinkProtocol.StopBitsProperty.Set(
 										dp,
-										RALROVO.SharkPLC.ExecutableImage.StopBits._1bit);
+										RALROVO.SharkPLC.ExecutableImage.StopBits.One);
 								}
 							}
 						}

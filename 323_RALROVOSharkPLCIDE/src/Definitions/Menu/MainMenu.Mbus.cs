@@ -17,14 +17,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         /// <summary>
         /// MenuItem called Create M-Bus meter from real device
         /// </summary>
-        [Menu(MenuType = MenuType.CONTEXT_MENU)]
+        [Menu(MenuType = MenuType.Context)]
         static readonly MenuPartDefinition m_Context_CreateMbusDeviceMenuItem =
             MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, new[] { "01 Create mbus device" }), MbusCommands.CreateMbusMeter, GT._("Create M-Bus Meter From Real Device"), MbusMenuPredicates.AllMbusChannel);
 
         /// <summary>
         /// MenuItem called search for M-Bus meters
         /// </summary>
-        [Menu(MenuType = MenuType.CONTEXT_MENU)]
+        [Menu(MenuType = MenuType.Context)]
         static readonly MenuPartDefinition m_Context_SearchForMetersMenuItem =
             MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, new[] { "02 Search for meters" }), MbusCommands.SearchForMeters
                 , GT._("Search M-Bus Meters On Network"), MbusMenuPredicates.AllMbusChannel);

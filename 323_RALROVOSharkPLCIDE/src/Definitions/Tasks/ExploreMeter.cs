@@ -61,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TaskInstance.Current.OperationStatus = GT._("Retrieving meter info");
             TaskInstance.Current.CompletionStatus = 0;
 
-            ErrorCodes error = ErrorCodes.Success;
+            ErrorCodes error = ErrorCodes.NoError;
             string opMsg = GT._("Operation finished");
 
             // tyhle se po≈°lou pokud je chyba komunikace
@@ -81,7 +81,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 msg => ControllerCommonTasks.EmitError(plc, null, msg), msg => ControllerCommonTasks.EmitWarning(plc, null, msg)))
             {
                 TaskInstance.Current.OperationResult = TaskOperationResult.Error;
-                return ErrorCodes.WrongActualParams;
+                return ErrorCodes.InternalError;
             }
 
             string plcUser = ConnectionParametersGroup.User.Get(cpg);
@@ -138,7 +138,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         bool result = false;
                         bool secCheckOK = true;
-                        // At most two attempts; a NoMeter error on the first switches the command
+                        // At most two attempts; an address-not-found error on the first switches the command
                         // code from 5 to 3 and clears secCheckOK, so the second attempt runs
                         // without the secondary-address check and text records are then not
                         // decoded.
@@ -146,13 +146,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         {
                             try
                             {
-                                result = tcpClient.DriverCommand(slvAddress, driverCmdCode, driverCmdData, out driverResponseData);
+                                result = tcpClient.DriverCommand(slvAddress, driverCmdCode, driverCmdData, out driverResponseData, System.Threading.CancellationToken.None);
                                 if (result) break;
                             }
                             catch (SscpErrorException ex)
                             {
                                 // Neexistuj√≠c√≠ identifik√°tor prim√°rn√≠/sekund√°rn√≠ adresy ‚Äì uk√°z√°n√≠ bez kontroly sekund√°rn√≠ adresy
-                                if (ex.ErrorCode == ErrorCodes.NoMeter)
+                                if (ex.ErrorCode == ErrorCodes.SERR_ADDRESS_NOT_FOUND)
                                 {
                                     driverCmdData[0] = 3;
                                     secCheckOK = false;
@@ -290,7 +290,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             catch (Exception)
             {
-                error = ErrorCodes.Uknown;
+                error = ErrorCodes.Unknown;
             }
 
             TaskInstance.Current.OperationStatus = String.Empty;

@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TaskInstance.Current.OperationStatus = GT._("Retrieving meter info");
             TaskInstance.Current.CompletionStatus = 0;
 
-            var result = ErrorCodes.ERR_OK;
+            var result = ErrorCodes.NoError;
             string operationResult = GT._("Operation finished");
             // Defaults stay in place if the meter returns no data or the header is too short.
             param.Manufacturer = GT._("unknown");
@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 	        var channel = param.Channel.Parent as Item;
 
-            // Without a parent item there is no controller connection to use, and ERR_OK is
+            // Without a parent item there is no controller connection to use, and NoError is
             // returned with the defaults unchanged.
             if (channel == null)
             {
@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		            try
 		            {
 		                byte[] meterInfo;
-		                if (client.DriverCommand(addr, descriptorIdFNV, readParams, out meterInfo))
+		                if (client.DriverCommand(addr, descriptorIdFNV, readParams, out meterInfo, System.Threading.CancellationToken.None))
 		                {
                             if (meterInfo != null && meterInfo.Length > 0)
 		                    {
@@ -195,12 +195,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		    }
 		    catch (Exception)
 		    {
-		        result = ErrorCodes.ERR_FAILED;
+		        result = ErrorCodes.InternalError;
 		    }
 
             TaskInstance.Current.OperationStatus  = "";
-			// Success only for ERR_OK; the progress dialog branches on this value.
-			TaskInstance.Current.OperationResult  = result == ErrorCodes.ERR_OK ? TaskOperationResult.Success : TaskOperationResult.Failed;
+			// Success only for NoError; the progress dialog branches on this value.
+			TaskInstance.Current.OperationResult  = result == ErrorCodes.NoError ? TaskOperationResult.Success : TaskOperationResult.Failed;
             TaskInstance.Current.CompletionStatus = 100;
 
             return result;

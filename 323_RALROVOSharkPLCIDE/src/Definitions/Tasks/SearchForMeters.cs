@@ -108,12 +108,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TaskInstance.Current.CompletionStatus = 0;
 
             // Starts as Uknown, so an unsuccessful or empty reply is reported as an error.
-            ErrorCodes error = ErrorCodes.Uknown;
+            ErrorCodes error = ErrorCodes.Unknown;
             string opMsg = GT._("Operation finished");
             // najdu plc
             Item plc = param.Endpoint.ParentsAndSelfFirstOrDefault("controller");
 
-            if (plc == null) return ErrorCodes.Uknown;
+            if (plc == null) return ErrorCodes.Unknown;
 
             ConnectionParametersGroup cpg = ControllerProperties.ConnectionParamsGroup.Get(plc);
 
@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 msg => ControllerCommonTasks.EmitError(plc, null, msg), msg => ControllerCommonTasks.EmitWarning(plc, null, msg)))
             {
                 TaskInstance.Current.OperationResult = TaskOperationResult.Error;
-                return ErrorCodes.WrongActualParams;
+                return ErrorCodes.InternalError;
             }
 
             string plcUser = ConnectionParametersGroup.User.Get(cpg);
@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							}
 
 							param.Meters = detectedMeters.ToArray();
-							error = ErrorCodes.Success;
+							error = ErrorCodes.NoError;
 						}
 					}
 					catch (SscpErrorException ex)
@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 			catch (Exception ex)
 			{
-				error = ErrorCodes.Uknown;
+				error = ErrorCodes.Unknown;
 				opMsg = ex.Message;
 			}
 

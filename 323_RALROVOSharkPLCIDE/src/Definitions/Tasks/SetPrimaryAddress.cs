@@ -46,12 +46,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			TaskInstance.Current.OperationStatus = GT._("Setting meter address");
 			TaskInstance.Current.CompletionStatus = 0;
 
-			ErrorCodes error = ErrorCodes.Uknown;
+			ErrorCodes error = ErrorCodes.Unknown;
 			string opMsg = GT._("Operation finished");
 			// najdu plc
 			Item plc = param.Channel.Parent as Item;
 
-			if (plc == null) return ErrorCodes.Uknown;
+			if (plc == null) return ErrorCodes.Unknown;
 
 			ConnectionParametersGroup cpg = ControllerProperties.ConnectionParamsGroup.Get(plc);
 
@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				msg => ControllerCommonTasks.EmitError(plc, null, msg), msg => ControllerCommonTasks.EmitWarning(plc, null, msg)))
 			{
 				TaskInstance.Current.OperationResult = TaskOperationResult.Error;
-				return ErrorCodes.WrongActualParams;
+				return ErrorCodes.InternalError;
 			}
 
 			string plcUser = ConnectionParametersGroup.User.Get(cpg);
@@ -107,9 +107,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						}
 
 						byte[] responseData;
-						if (tcpClient.DriverCommand(slvAddress, driverCmdCode, driverCmdData, out responseData))
+						if (tcpClient.DriverCommand(slvAddress, driverCmdCode, driverCmdData, out responseData, System.Threading.CancellationToken.None))
 						{
-							error = ErrorCodes.Success;
+							error = ErrorCodes.NoError;
 						}
 					}
 					catch (SscpErrorException ex)
@@ -131,12 +131,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			}
 			catch (Exception ex)
 			{
-				error = ErrorCodes.Uknown;
+				error = ErrorCodes.Unknown;
 				opMsg = ex.Message;
 			}
 
 			TaskInstance.Current.OperationStatus = opMsg;
-			TaskInstance.Current.OperationResult = error == ErrorCodes.Success
+			TaskInstance.Current.OperationResult = error == ErrorCodes.NoError
 				? TaskOperationResult.Success
 				: TaskOperationResult.Error;
 			TaskInstance.Current.CompletionStatus = 100;

@@ -16,6 +16,7 @@ using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mbus;
 using RALROVO.SharkPLC.Compiler.Library;
 using RALROVO.SharkPLC.Compiler.Backend;
 using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.Core.StringHelper;
 
 //
 // This files contains part of binary data passing to target PLC device - MBus driver part.
@@ -135,10 +136,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
 
                         // create communication routing addresses
-                        FqNameAndOffset forwardVariableAddressGrpAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.FwdAttribute);
+                        FqNameAndOffset forwardVariableAddressGrpAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
                         // Forward and reverse attributes give the variable names the driver
                         // section uses for data routing in both directions.
-                        FqNameAndOffset reverseVariableAddressGrpAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.RevAttribute);
+                        FqNameAndOffset reverseVariableAddressGrpAttr = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                         communicationProtocol = (MbusProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
 
@@ -448,9 +449,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 var communicationType = MbusGroupParameters.ResponseStructureProperty.Get(groupParameters);
 
-                // A zero telegram number is rejected for SendSelectedIsSendData, but is still
+                // A zero telegram number is rejected for a selection (VariableStructureWithSelection), but is still
                 // written; subtracting 1 wraps it to 255.
-                if (communicationType == MbusCommunicationType.SendSelectedIsSendData && telegramNo == 0)
+                if (communicationType == MbusCommunicationType.VariableStructureWithSelection && telegramNo == 0)
                 {
                     DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device, group }, GT._("Telegram number cannot be 0."));
                     m_DeployParams.ContainsError = true;
@@ -465,8 +466,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 groupAddress.DeviceAddress = deviceAddress;
 
                 // An error is raised when UseOffsetForValues is set and the type is not
-                // ApplicationLayer.
-                if (groupAddress.UseOffsetForValues == true && communicationType != MbusCommunicationType.ApplicationLayer)
+                // the variable (application-layer) structure.
+                if (groupAddress.UseOffsetForValues == true && communicationType != MbusCommunicationType.VariableStructure)
                 {
                     DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device, group }, GT._("Offset definition is required for selected communication type."));
                     m_DeployParams.ContainsError = true;
@@ -495,12 +496,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 string[] selectedVariableFqNames = null;
                 // Only forward and reverse group types pick user-mapped variable names; any other
                 // type leaves them null.
-                if (groupType == GroupTypeEnum.Reverse)
+                if (groupType == GroupTypeEnum.WriteOnly)
                 {
                     selectedVariableFqNames = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
                 }
 
-                if (groupType == GroupTypeEnum.Forward)
+                if (groupType == GroupTypeEnum.ReadOnly)
                 {
                     selectedVariableFqNames = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                 }
@@ -528,13 +529,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 byte[] manuallyDefinedDifVif = null;
                 try
                 {
-                    manuallyDefinedDifVif = RealTimeChannelDeployHelper.HexStringToByteBuffer(MbusDataPointParameters.DifVifProperty.Get(dataPointParameters));
+                    manuallyDefinedDifVif = Conversions.GetBytesFromHexString(MbusDataPointParameters.DifVifProperty.Get(dataPointParameters));
                 }
                 catch (ArgumentException ex)
                 {
                     // A malformed Dif/Vif string is rethrown as a setup exception naming the
                     // device and data point, so SetupMbus reports it as an item error.
-                    throw new RealTimeChannelSetupImageException("Variable " + variableFqName.VariableFqName + ". Wrong Dif/Vif format: " + ex.Message, device, dataPoint);
+                    throw new RealTimeChannelSetupImageException("Variable " + variableFqName.VariableFqName + ". Wrong Dif/Vif format: " + ex.Message, new[] { device, dataPoint });
                 }
 
                 // The type uid is stored in one byte.

@@ -118,6 +118,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         PhaseU2I = 0x5A,
         Frequency = 0x5B,
         PowerGJh = 0x5C,
-        ApparentPowekVA = 0x5D
+        ApparentPowekVA = 0x5D,
+        /// <summary>
+        /// issue 31: the time points of the pressure VIF range (E1101 101a: a = 0 actual, 1 billing) that the VIF
+        /// decoding names; new codes at the end.
+        /// </summary>
+        PressureTimePointActual = 0x5E,
+        PressureTimePointBilling = 0x5F
     }
 }

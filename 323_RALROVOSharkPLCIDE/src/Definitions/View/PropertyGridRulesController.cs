@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                            VisibilityPredicate = x =>
                             {
                                 var group = MbusGroupParameters.ResponseStructureProperty.Get(x) ==
-                                       MbusCommunicationType.betweenAllDifferent;
+                                       MbusCommunicationType.VariableStructureWithSelection;
                                 return group; 
                             }
                         };

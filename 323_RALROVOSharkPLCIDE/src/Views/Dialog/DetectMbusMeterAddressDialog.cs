@@ -3,6 +3,7 @@ using RALROVO.ApplicationModel.ViewModelWizard;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.DialogViewModel;
 using System;
+using RALROVO.SharkPLC.IDE.Rpc.MbusTasks;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
     /// <summary>

@@ -7,6 +7,8 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.DialogViewModel;
 using System;
+using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.SharkPLC.IDE.Rpc.MbusTasks;
 using System.Collections.Generic;
 using System.Linq;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
@@ -393,6 +395,26 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
         #endregion
 
+        #region constructors
+
+        /// <summary>
+        /// issue 31: written from its caller (the meter search's found stage) and its members: a row per found meter,
+        /// the "all" checkboxes worked out from the rows before their changes are followed, and the address change of
+        /// the selected meter (OnOk) as the dialog's SetPrimaryAddress command.
+        /// </summary>
+        public DetectMbusMeterFoundDialog(DetectMbusMeterResult result)
+        {
+            Result = result;
+            m_MeterViews = (result.Meters ?? new ExploreMbusMeterResult[0]).Select(x => new DetectedMbusMeterView(x)).ToArray();
+            FoundMetersHeader = RALROVO.Core.Gettext.SH.Format(RALROVO.Core.Gettext.GT._("Found meters: {0}"), m_MeterViews.Length);
+            OnImportCreateChanged(null);
+            m_ImportChangedSubscriptions = AllOrPartialLogicHelpers.CreateOnItemStateChangedSubscription(m_MeterViews, null, OnImportCreateChanged);
+            CommandList.Add(new RoutedCommandModel<object>(RALROVO.SharkPLC.IDE.Definitions.Commands.MbusCommands.SetPrimaryAddress, OnOk, CanOk));
+            UpdateResult();
+        }
+
+        #endregion
+
         #region methods
 
         /// <summary>
@@ -494,22 +516,22 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     this.Hint = "";
                     switch (res.TaskBundle.Result)
                     {
-                        case RALROVO.Drivers.SscpParser.ErrorCodes.SSCP_COMMFAILURE:
+                        case RALROVO.Drivers.SscpParser.ErrorCodes.FailedToConnect:
                             this.ErrorMessage = RALROVO.Core.Gettext.GT._("Failed to connect to PLC. Probably incorrect IP settings.");
                             break;
-                        case RALROVO.Drivers.SscpParser.ErrorCodes.SSCP_ERROR_NOT_REGISTERED_ON_PROXY:
+                        case RALROVO.Drivers.SscpParser.ErrorCodes.NotRegistered:
                             this.ErrorMessage = RALROVO.Core.Gettext.GT._("PLC is not registered on Proxy server.");
                             break;
-                        case RALROVO.Drivers.SscpParser.ErrorCodes.SSCP_ERROR_INVALID_OPERATIONAL_MODE:
+                        case RALROVO.Drivers.SscpParser.ErrorCodes.NotCommissioningMode:
                             this.ErrorMessage = RALROVO.Core.Gettext.GT._("PLC must be in Commissioning mode");
                             break;
-                        case RALROVO.Drivers.SscpParser.ErrorCodes.SSCP_ERROR_INVALID_CHANNEL:
+                        case RALROVO.Drivers.SscpParser.ErrorCodes.UnknownChannel:
                             this.ErrorMessage = RALROVO.Core.Gettext.GT._("Selected channel does not exist in the PLC");
                             break;
-                        case RALROVO.Drivers.SscpParser.ErrorCodes.SSCP_ERROR_NOT_SUPPORTED:
+                        case RALROVO.Drivers.SscpParser.ErrorCodes.UnknownDriverCommand:
                             this.ErrorMessage = RALROVO.Core.Gettext.GT._("Selected command not available for selected PLC");
                             break;
-                        case RALROVO.Drivers.SscpParser.ErrorCodes.SSCP_ERROR_METER_TIMEOUT:
+                        case RALROVO.Drivers.SscpParser.ErrorCodes.DriverCommandTimeout:
                             this.ErrorMessage = RALROVO.Core.Gettext.GT._("Timeout while communication with meter");
                             break;
                         // Codes without a dedicated message still show their numeric value to the

@@ -6,6 +6,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.DialogViewModel;
 using RALROVO.SharkPLC.IDE.Views.Status;
 using System;
+using RALROVO.SharkPLC.IDE.Rpc.MbusTasks;
 using System.Linq;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

@@ -47,6 +47,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// </summary>
         protected bool m_DontRemoveEmptyGroups;
 
+        /// <summary>
+        /// The order of a channel's variable groups, set by drivers that read them in a given order (323's M-Bus: by
+        /// meter address, then telegram); null keeps the device order.
+        /// </summary>
+        protected Comparison<VariableGroup> m_GroupsComparison;
+
         #endregion (Safe protected fields)
 
         protected RealTimeChannelDeployHelper(Protocol linkProtocol, Protocol communicationProtocol, DeployTaskParameters deployParams)
@@ -156,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         }
 
         /// <summary>
-        /// The variable groups of every deployed device of a channel, in device order.
+        /// The variable groups of every deployed device of a channel, in device order or m_GroupsComparison's.
         /// </summary>
         protected List<VariableGroup> GetChannelVariableGroups(Item channel, ClientDriverSectionBase driverSection)
         {
@@ -166,6 +172,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 foreach (var device in devices)
                     result.AddRange(GetDeviceVariableGroups(device, driverSection));
             }
+            if (m_GroupsComparison != null)
+                result.Sort(m_GroupsComparison);
             return result;
         }
 
