@@ -16,14 +16,22 @@ namespace RALROVO.SharkPLC.Compiler.STLib
             Temporary = Temp, VarTemp = Temp, VarInput = In, VarOutput = Out, VarInOut = Inout,
             Input = In, Output = Out, InOut = Inout,
             // issue 18: a literal constant's kind (340's metadata export leaves its value to the property); a new value
-            ConstantLiteral = ExtWithDirect + 1
+            ConstantLiteral = ExtWithDirect + 1,
+            // issue 31: the kinds the refactoring module (283) names for a variable bound to hardware and one
+            // mapped through another; the compiler gives no variable these kinds (new values)
+            HardVariable, MappingVia,
+            // issue 31: the kind the ST editor's refactoring (337) names for an enumeration's value; enumeration
+            // values are no variables here, so no variable has it (a new value)
+            EnumerationValue
         }
 
         public enum Modifiers { None, FEdge, REdge, Static, Reference }
 
         public enum AccessModifiers { None, Constant, Public }
 
-        public enum Persistency { Auto, NonRetain, Retain, Constant }
+        // issue 31: Persistent, the persistency the ST and FBD editors (337, 369) name beside Retain; the parser
+        // knows no PERSISTENT section and gives no variable this value (a new value)
+        public enum Persistency { Auto, NonRetain, Retain, Constant, Persistent }
 
         public Type Type { get; set; }
 
