@@ -21,8 +21,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
             // Both views share one key built from the protocol key name, so they differ only in
             // the "editor" and "default" role.
-            ViewsManager.RegisterView<Infrastructure.Document.Item, Views.IEC104ServerEditor.Iec104ServerEditor>("editor", $"hw.server.device_{Iec608705104ServerProtocol.Key.Name}", false);
-            ViewsManager.RegisterView<Infrastructure.Document.Item, SolutionServerDeviceView>("default", $"hw.server.device_{Iec608705104ServerProtocol.Key.Name}", false);
+            ViewsManager.RegisterView<RALROVO.ApplicationModel.Infrastructure.Document.Item, Views.IEC104ServerEditor.Iec104ServerEditor>("editor", $"hw.server.device_{Iec608705104ServerProtocol.Key.Name}", false);
+            ViewsManager.RegisterView<RALROVO.ApplicationModel.Infrastructure.Document.Item, SolutionServerDeviceView>("default", $"hw.server.device_{Iec608705104ServerProtocol.Key.Name}", false);
         }
     }
 }

@@ -10,7 +10,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CommunicationChannel.ViewModel;
 using RALROVO.SharkPLC.IDE.Definitions.Dialogs.ViewModel;
 using RALROVO.SharkPLC.IDE.Definitions.Language.STLibrary.ViewModel;
 using RALROVO.SharkPLC.IDE.Definitions.Solution.ViewModel;
-using RALROVO.SharkPLC.IDE.Definitions.Task.ViewModel;
 using RALROVO.SharkPLC.IDE.Definitions.Xi32ServerEditor.ViewModel;
 using RALROVO.SharkPLC.IDE.Views.Symbolic;
 
@@ -50,8 +49,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                 MenuPath.Create(BaseMenuPaths.CM_ExportImport, "HwServerModeExportIec104Device"), null,
                 Iec104ServerEditorCommands.ExportDevice,
                 GT._("Export"),
-                null,
-                null,
+                (string)null,
+                (string)null,
                 Iec104MenuPredicates.AnyIec104ServerDevice);
         /// <summary>
         /// Import entry with the same placement and predicate as export; its path string differs
@@ -63,8 +62,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                 MenuPath.Create(BaseMenuPaths.CM_ExportImport, "HwServerModelmportIec104Device"), null,
                 Iec104ServerEditorCommands.ImportDevice,
                 GT._("Import"),
-                null,
-                null,
+                (string)null,
+                (string)null,
                 Iec104MenuPredicates.AnyIec104ServerDevice);
         
     }

@@ -10,7 +10,7 @@ using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Iec60870;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.IEC60870.Resources;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
 using System;
 using System.Globalization;
@@ -198,9 +198,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     }, FileMode.Create, FileAccess.Write, FileShare.None, GT._("Error during export of IEC104 device"),
                     (option, e) =>
                     {
-                        // Only the ThrowOriginal option rethrows, with the original stack
+                        // Only the Throw option rethrows, with the original stack
                         // preserved; that exception then reaches the catch below.
-                        if (option == ExceptionHandlingOption.ThrowOriginal)
+                        if (option == ExceptionHandlingOption.Throw)
                             e.ThrowPreserved();
                     });
             }
@@ -210,7 +210,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // thread.
                 GlobalContext.UIContext.Post(_ =>
                     {
-                        new NotificationDialog(exc.Message).Show(GT._("Export of IEC104 device to file failed"));
+                        DialogLogicExtension.Show(new NotificationDialog(exc.Message, null, null), GT._("Export of IEC104 device to file failed"), null, null);
                     },
                     null);
                 failed = true;
@@ -302,7 +302,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         private static string GetVariableRetainState(VariableModelReference reference)
         {
             if (reference?.Element?.Variable is Variable variable)
-                return (variable.VarPersistency == Variable.Persistency.REMAN).ToString();
+                return (variable.VarPersistency == Variable.Persistency.Retain).ToString();
             return MissingValue;
         }
     }

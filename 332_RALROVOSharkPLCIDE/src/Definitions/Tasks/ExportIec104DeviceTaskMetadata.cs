@@ -19,11 +19,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         private static readonly MetadataDefinition m_TaskBundleMetadata = MetadataDefinition.Create(typeof(TaskBundle), MetadataProperties.ResultStringGenerator, ((Func<TaskResultTranslations>)(delegate
         {
             TaskResultTranslations result = new TaskResultTranslations();
-            // The key must match the task name exactly for each result; success is keyed under
-            // Undefined, not a dedicated success value.
+            // The key must match the task name exactly for each result.
             result.Add("RALROVO.SharkPLC.IDE.Definitions.Task.ExportIec104DeviceTask", TaskOperationResult.Cancelled, GT._("Export of IEC104 device failed (cancelled by user)"));
             result.Add("RALROVO.SharkPLC.IDE.Definitions.Task.ExportIec104DeviceTask", TaskOperationResult.Failed, GT._("Export of IEC104 device failed"));
-            result.Add("RALROVO.SharkPLC.IDE.Definitions.Task.ExportIec104DeviceTask", TaskOperationResult.Undefined, GT._("Export of IEC104 device succeeded"));
+            result.Add("RALROVO.SharkPLC.IDE.Definitions.Task.ExportIec104DeviceTask", TaskOperationResult.Succeeded, GT._("Export of IEC104 device succeeded"));
             return result;
         }))());
     }

@@ -105,7 +105,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     SH.Format(GT._("Import datapoints - {0}"), args.ImportMode.GetLocalized());
                                 dialog =
                                     new ImportIec104VariablesDialog(prototypes, args.DefaultModule);
-                                dialog.Show<ImportIec104VariablesDialogResult>(dialogTitle,
+                                DialogLogicExtension.Show<ImportIec104VariablesDialogResult>(dialog, dialogTitle,
                                     (res) =>
                                     {
                                         dialogResult = res;
@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     }
                     finally
                     {
-                        dialog?.Dispose();
+                        ((IDisposable)dialog)?.Dispose();
                     }
                 }
 
@@ -145,7 +145,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         {
                             FullName = kvp.Key,
                             Type = kvp.Value.TypeRef,
-                            Persistency = kvp.Value.Retain ? Variable.Persistency.Persistent : Variable.Persistency.Nonpersistent
+                            Persistency = kvp.Value.Retain ? Variable.Persistency.Persistent : Variable.Persistency.NonRetain
                         });
                     }
                     
@@ -190,7 +190,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     {
                                         Id = "create.global",
                                         FullName = "Globals/imported",
-                                        Kind = CodeUnitKind.Object,
+                                        Kind = CodeUnitKind.Mixed,
                                         ImplementationLanguage = "st",
                                         Children = chunks
                                     });
@@ -573,7 +573,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     GT._("Error during import of IEC104 device"),
                     (option, e) =>
                     {
-                        if (option == ExceptionHandlingOption.Rethrow)
+                        if (option == ExceptionHandlingOption.Throw)
                         {
                             e.ThrowPreserved();
                         }
@@ -585,7 +585,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // closed.
                 GlobalContext.UIContext.Post(_ =>
                 {
-                    new NotificationDialog(exc.Message, null, null).Show(GT._("Import of IEC 104 device from file failed"));
+                    DialogLogicExtension.Show(new NotificationDialog(exc.Message, null, null), GT._("Import of IEC 104 device from file failed"), null, null);
                 }, null);
                 
                 failed = true;
@@ -1013,7 +1013,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             
             // Try parsing the identifier as global and/or field reference
-            result = VariableManager.Current.Get(null, fullPathIdentifier);
+            result = VariableManager.Current.Get((Item)null, fullPathIdentifier);
             if (result is not null)
             {
                 return true;
@@ -1058,12 +1058,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (identifierBuffer is not null && currentIdentifierScope is not null)
                 {
                     // Try to find global
-                    result = VariableManager.Current.Get(null, identifierBuffer);
+                    result = VariableManager.Current.Get((Item)null, identifierBuffer);
                     if (result is not null)
                     {
                         // The compounds after the candidate global are searched as a field path
                         // inside it.
-                        tokens.Reset(IdentifierHelpers.Peek(compounds.AsSpan(identifierTarget), IdentifierRenderType.Original, false), true);
+                        tokens.Reset(IdentifierHelpers.Peek(compounds.AsSpan(identifierTarget), IdentifierRenderType.Value, false), true);
                         
                         // Check if this is a referenced field of the global variable
                         result = VariableManager.Current.SearchForField(ref tokens, result);
@@ -1075,10 +1075,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 }
 
                 // Try resolving this as a field reference
-                result = VariableManager.Current.Get(null, (IIdentifier)compounds[0]);
+                result = VariableManager.Current.Get((Item)null, (IIdentifier)compounds[0]);
                 if (result is not null)
                 {
-                    tokens.Reset(IdentifierHelpers.Peek(compounds.AsSpan(1), IdentifierRenderType.Original, false), true);
+                    tokens.Reset(IdentifierHelpers.Peek(compounds.AsSpan(1), IdentifierRenderType.Value, false), true);
                     
                     // Check if this is a referenced field of the global variable
                     result = VariableManager.Current.SearchForField(ref tokens, result);
@@ -1094,10 +1094,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     // Try to find global
                     var badFull = CasePreservingCompoundIdentifier.Create(compounds.Take(3));
-                    result = VariableManager.Current.Get(null, badFull);
+                    result = VariableManager.Current.Get((Item)null, badFull);
                     if (result is not null)
                     {
-                        tokens.Reset(IdentifierHelpers.Peek(compounds.AsSpan(3), IdentifierRenderType.Original, false), true);
+                        tokens.Reset(IdentifierHelpers.Peek(compounds.AsSpan(3), IdentifierRenderType.Value, false), true);
 
                         // Check if this is a referenced field of the global variable
                         result = VariableManager.Current.SearchForField(ref tokens, result);

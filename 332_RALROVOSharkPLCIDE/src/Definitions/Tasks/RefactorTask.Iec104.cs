@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// Runs as part of the refactor perform-changes step; it edits data point parameters in
         /// place and always returns no new items.
         /// </summary>
-        [Task("RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPerformChangesTask", "RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorCreateUnitsTask", "RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrepareTask", 21)]
+        [Task("RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPerformChangesTask", "RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorCreateUnitsTask", "RALROVO.SharkPLC.IDE.Definitions.Tasks.RefactorPrepareTask", 21, "")]
         private static IEnumerable<Item> PerformChanges(IEnumerable<Item> createdItems, RefactorChunk change)
         {
             // Exit if already failed or no change

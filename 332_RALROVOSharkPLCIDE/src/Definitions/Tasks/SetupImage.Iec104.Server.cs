@@ -257,7 +257,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         {
                             // 1.2. Create an TCP driver for each device (IEC104 device) and put the Iec104TcpServer objects in a dictionary, along with its endpoint as a key.
                             //      If there are more devices with the same endpoint, just add their device address sections to the same Iec104TcpServer driver and reuse it.
-                            if (DeviceProperties.DeviceRoleProperty.Get(wsclient) == DeviceRole.StandardDevice && deviceGroups.ContainsKey(wsclient))
+                            if (DeviceProperties.DeviceRoleProperty.Get(wsclient) == DeviceRole.Data && deviceGroups.ContainsKey(wsclient))
                             {
                                 var driver = DeployCallbackDevice(linkprotocol, channel, deviceAdresses, wsclient) as Iec104TcpServer;
 

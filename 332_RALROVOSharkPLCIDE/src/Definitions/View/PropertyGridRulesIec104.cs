@@ -2,7 +2,7 @@ using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.GlobalContext;
+using static RALROVO.ApplicationModel.Infrastructure.GlobalContext;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
@@ -13,6 +13,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Views;
 using System;
 using System.Collections.Generic;
@@ -57,9 +58,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 new EditablePropertyViewWrapper<VariableModelReference>(
                                     new OpenDialogPropertyViewWrapper<VariableModelReference, IEnumerable<Tuple<VariableModelReference, LibraryElementReference>>>(
                                         new SimplePropertyView<VariableModelReference>(target, prop),
-                                        longOperation: false,
-                                        dialogProvider: (t, rules) => CreateVariableDialog(t,vmProp),
-                                        finishOperation: (t, rules, result) =>
+                                        isWrappedItemEditable: false,
+                                        dialogFactory: (t, rules) => CreateVariableDialog(t,vmProp),
+                                        onResult: (t, rules, result) =>
                                         {
                                             // A null or empty dialog result stores null, which
                                             // clears the mapped variable. Only the first chosen
@@ -68,8 +69,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                             var first = result == null || !result.Any() ? null : result.First().Item1;
                                             vmProp.Set(t, first);
                                         },
-                                        cancelOperation: (a, b) => { },
-                                        dialogTitle: GT._("Select Variable"))))
+                                        onCancel: (a, b) => { },
+                                        title: GT._("Select Variable"))))
                     };
                 }
                 else if (prop.Equals(Iec608705104DataPointParameters.GroupProperty))
@@ -83,9 +84,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                  new EnumeratedPropertyViewWrapper<Iec104ASDUReason>(
                                     new SimplePropertyView<Iec104ASDUReason>(target, prop))),
                         OptionGenerator = GetGroups,
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.SubstituteValue,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Replace,
                         VisibilityPredicate = HasG20OrG37Type,
-                        SensitivityRefreshAction = SensitivityRefreshAction.OnPropertyChanged,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Sensitivity = (x, action) => (x as INotifyPropertyChanged)
                            ?.AddPropertyChangedHandler(_ => action(), Iec608705104DataPointParameters.TypeProperty.Name)
                     };
@@ -112,17 +113,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 new EditablePropertyViewWrapper<VariableModelReference>(
                                     new OpenDialogPropertyViewWrapper<VariableModelReference, IEnumerable<Tuple<VariableModelReference, LibraryElementReference>>>(
                                         new SimplePropertyView<VariableModelReference>(target, prop),
-                                        longOperation: false,
-                                        dialogProvider: (t, rules) => CreateVariableDialog(t, vmProp),
-                                        finishOperation: (t, rules, result) =>
+                                        isWrappedItemEditable: false,
+                                        dialogFactory: (t, rules) => CreateVariableDialog(t, vmProp),
+                                        onResult: (t, rules, result) =>
                                         {
                                             // Empty or null result clears the timestamp variable
                                             // reference.
                                             var first = result == null || !result.Any() ? null : result.First().Item1;
                                             vmProp.Set(t, first);
                                         },
-                                        cancelOperation: (a, b) => { },
-                                        dialogTitle: GT._("Select Variable")))),
+                                        onCancel: (a, b) => { },
+                                        title: GT._("Select Variable")))),
                         VisibilityPredicate = HasTimeType,
                         Sensitivity = (x, action) => (x as INotifyPropertyChanged)?.AddPropertyChangedHandler(_ => action(), Iec608705104DataPointParameters.TypeProperty.Name)
                     };
@@ -139,17 +140,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 new EditablePropertyViewWrapper<VariableModelReference>(
                                     new OpenDialogPropertyViewWrapper<VariableModelReference, IEnumerable<Tuple<VariableModelReference, LibraryElementReference>>>(
                                         new SimplePropertyView<VariableModelReference>(target, prop),
-                                        longOperation: false,
-                                        dialogProvider: (t, rules) => CreateVariableDialog(t,vmProp),
-                                        finishOperation: (t, rules, result) =>
+                                        isWrappedItemEditable: false,
+                                        dialogFactory: (t, rules) => CreateVariableDialog(t,vmProp),
+                                        onResult: (t, rules, result) =>
                                         {
                                             // Empty or null result clears the communication error
                                             // variable reference.
                                             var first = result == null || !result.Any() ? null : result.First().Item1;
                                             vmProp.Set(t, first);
                                         },
-                                        cancelOperation: (a, b) => { },
-                                        dialogTitle: GT._("Select Variable")))),
+                                        onCancel: (a, b) => { },
+                                        title: GT._("Select Variable")))),
                         VisibilityPredicate = HasCommErrorType,
                         Sensitivity = (x, action) => (x as INotifyPropertyChanged)?.AddPropertyChangedHandler(_ => action(), Iec608705104DataPointParameters.TypeProperty.Name)
                     };
@@ -166,17 +167,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 new EditablePropertyViewWrapper<VariableModelReference>(
                                     new OpenDialogPropertyViewWrapper<VariableModelReference, IEnumerable<Tuple<VariableModelReference, LibraryElementReference>>>(
                                         new SimplePropertyView<VariableModelReference>(target, prop),
-                                        longOperation: false,
-                                        dialogProvider: (t, rules) => CreateVariableDialog(t,vmProp),
-                                        finishOperation: (t, rules, result) =>
+                                        isWrappedItemEditable: false,
+                                        dialogFactory: (t, rules) => CreateVariableDialog(t,vmProp),
+                                        onResult: (t, rules, result) =>
                                         {
                                             // Empty or null result clears the flags variable
                                             // reference.
                                             var first = result == null || !result.Any() ? null : result.First().Item1;
                                             vmProp.Set(t, first);
                                         },
-                                        cancelOperation: (a, b) => { },
-                                        dialogTitle: GT._("Select Variable")))),
+                                        onCancel: (a, b) => { },
+                                        title: GT._("Select Variable")))),
                         VisibilityPredicate = HasFlagsVarialeType,
                         Sensitivity = (x, action) => (x as INotifyPropertyChanged)?.AddPropertyChangedHandler(_ => action(), Iec608705104DataPointParameters.TypeProperty.Name)
                     };
@@ -223,9 +224,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                  new EnumeratedPropertyViewWrapper<Iec104IntervalType>(
                                     new SimplePropertyView<Iec104IntervalType>(target, prop))),
                         OptionGenerator = GetDefaultIntervalGroups,
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.SubstituteValue,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Replace,
                         VisibilityPredicate = IsIntervalType,
-                        SensitivityRefreshAction = SensitivityRefreshAction.OnPropertyChanged,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Sensitivity = (x, action) => (x as INotifyPropertyChanged)
                            ?.AddPropertyChangedHandler(_ => action(), Iec608705104DataPointParameters.TypeProperty.Name)
                     };
@@ -272,8 +273,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
                         return AddDataPointDialog.Create(dataPoint, firstValue,
                             selectionMode: System.Windows.Controls.DataGridSelectionMode.Single,
-                            singleSelectionPredicate: validationVarialeTypeFunc,
-                            multipleSelectionPredicate: validationVarialeTypeFunc,
+                            validationFilter: validationVarialeTypeFunc,
+                            visibilityFilter: validationVarialeTypeFunc,
                             DefferedExtensions.GetRefSafe(dataPoint));
                     }
                 }
@@ -336,7 +337,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         // A result at ERROR level or higher rejects the variable
                                         // for every type. Warnings still allow it.
                                         var validationRes = validator.Validate(model, type);
-                                        if (validationRes.Level >= ValidationResult.Levels.ERROR)
+                                        if (validationRes.Level >= ValidationResult.Levels.Error)
                                             return false;
                                     }
 
@@ -349,8 +350,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
                         return AddDataPointDialog.Create(dataPoint, firstValue,
                             selectionMode: System.Windows.Controls.DataGridSelectionMode.Single,
-                            singleSelectionPredicate: validationVarialeTypeFunc,
-                            multipleSelectionPredicate: validationVarialeTypeFunc,
+                            validationFilter: validationVarialeTypeFunc,
+                            visibilityFilter: validationVarialeTypeFunc,
                             DefferedExtensions.GetRefSafe(dataPoint));
                     }
                 }

@@ -588,14 +588,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 switch (baseType.Type)
                 {
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.Date:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.Datetime:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.DateAndTime:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.TimeOfTheDay:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.TimeOfTheDayLegacy:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.LTimeOfTheDay:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.TimeTicks:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.Timespan:
+                    // issue 31: the compiler's date and time kinds (the dates, dates and times, times of day and
+                    // durations, short and long)
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.DATE:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.DT:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.LDT:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.TOD:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.LTOD:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.TIME:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.LTIME:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.LDATE:
                         return true;
                 }
             }
@@ -618,7 +620,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         }
 
         /// <summary>
-        /// Accepts only elementary Byte, USInt, Char and WChar. A non-elementary or null type
+        /// Accepts only elementary Byte and USInt. A non-elementary or null type
         /// returns false.
         /// </summary>
         private static bool IsByteType(RALROVO.SharkPLC.Compiler.STLib.Type type)
@@ -628,10 +630,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 switch (baseType.Type)
                 {
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.Byte:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.USInt:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.Char:
-                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.WChar:
+                    // issue 31: the compiler's one-byte kinds (it has no character kinds)
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.BYTE:
+                    case SharkPLC.Compiler.STLib.ElementaryType.Kind.USINT:
                         return true;
                 }
             }

@@ -15,7 +15,8 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using BaseLibrary = RALROVO.SharkPLC.Compiler.STLib.Library.BaseLibrary;
+using static RALROVO.SharkPLC.Compiler.STLib.Library; // issue 31: BaseLibrary, a member of the class (as 424 names it)
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
@@ -195,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 Variable = var.Reference.GetFullPath();
                 TypeReference =
                     var.Reference.Element?.Type?.GetRef();
-                TypeString = TypeReference?.FullNameIdentifier.Value;
+                TypeString = (TypeReference?.FullNameIdentifier as RALROVO.SharkPLC.Compiler.Utilities.IIdentifier)?.Value;
                 // Retain is read from the declaring variable (VariableParentOrSelf), so a member
                 // of a retained structure shows as retained.
                 Retain = (var.Reference.Element?.VariableParentOrSelf as Compiler.STLib.Variable)?.VarPersistency ==
@@ -273,7 +274,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                         VariableErrorState = TypeManager.Current.AllModulesTable.FindAny(new Namespace[] { BaseLibrary.DefaultNamespace },
                                                                                           m_ParsedVariable.CanonicalForm) !=
                                              null
-                            ? VariableErrorState.AlreadyExists
+                            ? VariableErrorState.InvalidName
                             : VariableErrorState.NoError;
                     }
                 }
@@ -284,7 +285,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             {
                 // For an existing variable only the type can be wrong, and it is reported on the
                 // variable rather than on the type field.
-                VariableErrorState  = isValid ? VariableErrorState.NoError : VariableErrorState.TypeMismatch;
+                VariableErrorState  = isValid ? VariableErrorState.NoError : VariableErrorState.InvalidType;
                 TypeError           = false;
             }
 
@@ -423,7 +424,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             // Cleared first so a name the tool cannot resolve leaves no stale parse result from an
             // earlier commit.
             m_ParsedVariable = null;
-            var selectedVariable = FindSelectedView(VariableSelector)?.WrappedItem;
+            var selectedVariable = FindSelectedView(VariableSelector)?.WrappedItem?.GetRef();
             // When nothing is selected, the typed text is resolved by the tool, which also yields
             // the parsed identifier used for later name checks.
             if (selectedVariable == null && this.GetPredecessor<ImportIec104VariablesTool>().ResolveVariable(VariableSelector.FilterText, out m_ParsedVariable, out var variable))
@@ -434,7 +435,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 VariableReference   = selectedVariable;
                 Variable            = selectedVariable.GetFullPath();
                 TypeReference       = selectedVariable.Element?.Type?.GetRef();
-                TypeString          = TypeReference?.FullNameIdentifier.Value;
+                TypeString          = (TypeReference?.FullNameIdentifier as RALROVO.SharkPLC.Compiler.Utilities.IIdentifier)?.Value;
             }
             else
             {

@@ -36,6 +36,7 @@ using RALROVO.ApplicationModel.View.Sorting;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Definitions.Commands;
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 using FilterHelper = RALROVO.ApplicationModel.View.Filtering.Helper;
 using SortHelper = RALROVO.ApplicationModel.View.Sorting.Helper;
 
@@ -361,7 +362,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 					var typeRef = prototype.TypeReference;
 					var variable = prototype.Variable;
 
-					if ((prototype.VariableErrorState == VariableErrorState.Ok) &&
+					if ((prototype.VariableErrorState == VariableErrorState.NoError) &&
 						(!string.IsNullOrEmpty(variable)) &&
 						(reference != null) &&
 						(typeRef != null))
@@ -397,7 +398,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
 				switch (prototype.VariableErrorState)
 				{
-					case VariableErrorState.Ok:
+					case VariableErrorState.NoError:
 						break;
 
 					case VariableErrorState.InvalidType:
@@ -536,7 +537,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
 		private void IssueViewCollRefresh()
 		{
-			ICollectionViewExtensions.DelayedRefresh(CollectionViewSource.GetDefaultView(Children), 200);
+			RALROVO.Core.Extensions.CollectionViewDelayedRefreshExtensions.DelayedRefresh(CollectionViewSource.GetDefaultView(Children), 200);
+		}
+
+		public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view)
+		{
+			return ColumnProviderHelpers.GetColumnsFromRules(this, view);
 		}
 
 		private Tuple<object, IViewModel> TranslateIdataItem(object dataItem)

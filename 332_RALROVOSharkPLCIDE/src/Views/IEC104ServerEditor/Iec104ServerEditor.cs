@@ -89,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Views.IEC104ServerEditor
             m_Lookup = RALROVO.ApplicationModel.Infrastructure.GlobalContext.LookupManager.GetNewLookup(this, x => new CompositeLookup());
 
             // current active document is always a solution it contains the object
-            m_Lookup.SetValue(RALROVO.ApplicationModel.LookupKeys.ActiveDocument, wrappedItem.ParentsFirstOrDefault("solution"));
+            m_Lookup.SetValue("ActiveDocument", wrappedItem.ParentsFirstOrDefault("solution"));
 
             // The stack lookup is attached as a child, so lookups made through this editor's scope
             // also reach the values it holds.

@@ -33,14 +33,15 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Compile;
 using RALROVO.SharkPLC.IDE.Definitions.Controls.Dialog.ViewModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
-using RALROVO.SharkPLC.IDE.Definitions.LibraryElement;
 using RALROVO.SharkPLC.IDE.Definitions.Persistence.Document.Plugin;
 using RALROVO.SharkPLC.IDE.Definitions.Plugin;
 using RALROVO.SharkPLC.IDE.Definitions.Process;
 using RALROVO.SharkPLC.IDE.Definitions.Services;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
+using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using RALROVO.SharkPLC.IDE.Definitions.View.ModBus;
 using RALROVO.SharkPLC.IDE.View.DataPointDialog;
@@ -269,7 +270,7 @@ namespace RALROVO.SharkPLC.IDE.Views.IEC104ServerEditor
                         foreach (var validator in validators)
                         {
                             var result = validator.Validate(vm, type);
-                            if (result.Level >= ValidationLevel.Error) { anyInvalid = true; break; }
+                            if (result.Level >= ValidationResult.Levels.Error) { anyInvalid = true; break; }
                             else if (result != ValidationResult.Ignored) { anyValid = true; }
                         }
                         if (anyInvalid) { continue; }
@@ -428,6 +429,11 @@ namespace RALROVO.SharkPLC.IDE.Views.IEC104ServerEditor
             {
                 parentLookup.RemoveChild(lookup);
             }
+        }
+
+        public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view)
+        {
+            return ColumnProviderHelpers.GetColumnsFromRules(this, view);
         }
 
         /// <summary>

@@ -47,6 +47,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
             return GetPropertyValidatorsForTarget(target, validatorKeys).Where(x => x.PropertyBase == property);
         }
 
+        /// <summary>
+        /// issue 31 (written from its callers, 332's variable choices for IEC 104 points): the validators of the groups
+        /// given that validate the property for targets of the type given (and of the type id, when one is given): those
+        /// a target of that type would be checked by.
+        /// </summary>
+        public IEnumerable<PropertyValueValidatorBase> GetPropertyValidatorsForType(PropertyDefinitionBase property, Type targetType, string targetTypeId, params string[] validatorKeys)
+        {
+            return m_Validators.Where(x => x.Value.PropertyBase == property && Enumerable.Range(0, x.Metadata.TargetType.Length).Any(i =>
+                    (validatorKeys == null || validatorKeys.Length == 0 || validatorKeys.Contains(x.Metadata.ValidatorKey[i]))
+                    && x.Metadata.TargetType[i] != null && x.Metadata.TargetType[i].IsAssignableFrom(targetType)
+                    && (x.Metadata.TargetTypeId[i] == null || x.Metadata.TargetTypeId[i] == targetTypeId)))
+                .Select(x => x.Value);
+        }
+
         /// <summary>Whether any validator of the groups given (of any group when none is given) validates the property.</summary>
         public bool HasPropertyValidatorsForProperty(PropertyDefinitionBase property, params string[] validatorKeys)
         {
