@@ -105,7 +105,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 FillUpDictionary(VarNames, xmlDictionary.VariableNames);
 
                 CommonTaskHelpers.EmitTrace(GT._("SmaNet"), GT._("SmaNet dictionary successfully loaded. Record count:'{0}'"),
-                    Convert.ToString(DevicePrefixes.Count + VarNames.Count));
+                    (object)Convert.ToString(DevicePrefixes.Count + VarNames.Count));
             }
             catch (Exception)
             {

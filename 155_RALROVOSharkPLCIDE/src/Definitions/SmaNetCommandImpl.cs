@@ -63,9 +63,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 // Two-stage dialog: the first stage collects the address and its Result is passed
                 // to the progress stage, which is marked as the last step.
-                await PrevNextDialogLogic.Create<SetSmaNetDeviceAddressResult>(
-                                                () => PrevNextDialogLogic.CreateStage(new SetSmaNetDeviceAddressDialog(x), false, false, 1, isLastStep: false),
-                                                dd => PrevNextDialogLogic.CreateStage(new SetSmaNetDeviceAddressProgressDialog(dd.Result), false, false, 1, isLastStep: true))
+                await PrevNextDialogLogic.Create<SetSmaNetDeviceAddressResult>((dd, res) =>
+                                                dd == null ? PrevNextDialogLogic.CreateStage(new SetSmaNetDeviceAddressDialog(x), false, false, 1, isLastStep: false)
+                                                : dd is SetSmaNetDeviceAddressDialog ? PrevNextDialogLogic.CreateStage(new SetSmaNetDeviceAddressProgressDialog(dd.Result), false, false, 1, isLastStep: true)
+                                                : null)
                                                 .ShowAsync(GT._("Set device address"))
                                                 .OnResult();
             },

@@ -115,6 +115,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 		/// </summary>
 		public static readonly Protocol Key = new SmaNetProtocol();
 
+		/// <summary>
+		/// issue 31: the operation-class flags of a group's write command (written from its caller, the SMA Net
+		/// deploy, which ORs the write PQ type into their low byte): the value chosen puts the class in the high byte.
+		/// </summary>
+		public enum SmaNetOperationClassConfigKey : ushort
+		{
+			SPECSPEC = 0x0100,
+		}
+
 		public override string Kind
 		{
 			get
@@ -169,7 +178,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 									// Serial-line defaults for the bus: 9600 baud, 8 data bits, no
 									// parity, 1 stop bit. The data bits are cast to uint to match
 									// the property's type.
-									SerialLineLinkProtocol.BaudRateProperty.Set(dp, SerialPortBaudRates.NINETYSIX_HUNDRED);
+									SerialLineLinkProtocol.BaudRateProperty.Set(dp, SerialPortBaudRates.CBR_9600);
 									SerialLineLinkProtocol.DataBitsProperty.Set(dp, (uint)8);
 									SerialLineLinkProtocol.ParityProperty.Set(dp, Parity.None);
 									SerialLineLinkProtocol.StopBitsProperty.Set(dp, StopBits.One);

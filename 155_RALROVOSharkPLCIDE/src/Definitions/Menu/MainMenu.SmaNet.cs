@@ -30,12 +30,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 		/// The numeric prefix in the menu path sets the order of the entries.
 		/// </summary>
 		[Menu(MenuType = MenuType.ContextMenu)]
-		static readonly MenuPartDefinition m_Context_CreateSmaNetDeviceMenuItem = MenuPart.Define(BaseMenuPaths.CM_Specific.Create("01 Create SmaNet device"), SmaNetCommands.CreateSmaNetDevice, GT._("Create SmaNet device"), pred);
+		static readonly MenuPartDefinition m_Context_CreateSmaNetDeviceMenuItem = MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, "01 Create SmaNet device"), SmaNetCommands.CreateSmaNetDevice, GT._("Create SmaNet device"), pred);
 
 		[Menu(MenuType = MenuType.ContextMenu)]
-		static readonly MenuPartDefinition m_Context_SearchForMetersMenuItem = MenuPart.Define(BaseMenuPaths.CM_Specific.Create("02 Search SmaNet devices"), SmaNetCommands.SearchForDevices, GT._("Search SmaNet devices"), pred);
+		static readonly MenuPartDefinition m_Context_SearchForMetersMenuItem = MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, "02 Search SmaNet devices"), SmaNetCommands.SearchForDevices, GT._("Search SmaNet devices"), pred);
 
 		[Menu(MenuType = MenuType.ContextMenu)]
-		static readonly MenuPartDefinition m_Context_SetSmaNetAddress = MenuPart.Define(BaseMenuPaths.CM_Specific.Create("03 Set device address"), SmaNetCommands.SetDeviceAddressTask, GT._("Set device address"), pred);
+		static readonly MenuPartDefinition m_Context_SetSmaNetAddress = MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, "03 Set device address"), SmaNetCommands.SetDeviceAddressTask, GT._("Set device address"), pred);
 	}
 }

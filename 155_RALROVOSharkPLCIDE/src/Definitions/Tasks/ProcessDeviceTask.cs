@@ -69,7 +69,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // Five bytes: command, then the serial number big-endian in four bytes.
                     var sendBuff = new byte[5];
-                    sendBuff[0] = (byte) SmaNetCommands.Read;
+                    sendBuff[0] = (byte) SmaNetDriverCommand.ProcessDevice;
                     sendBuff[1] = (byte) ((param.SerialNumber >> 24) & 0xff);
                     sendBuff[2] = (byte) ((param.SerialNumber >> 16) & 0xff);
                     sendBuff[3] = (byte) ((param.SerialNumber >> 8) & 0xff);
@@ -82,7 +82,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     try
                     {
                         byte[] response;
-                        if (client.DriverCommand(slaveAddress, targetNameHash, sendBuff, out response)
+                        if (client.DriverCommand(slaveAddress, targetNameHash, sendBuff, out response, System.Threading.CancellationToken.None)
                             && (response != null)
                             && (response.Length > 0))
                         {
@@ -216,7 +216,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             catch (Exception)
             {
-                result = ErrorCodes.UnknownError;
+                result = ErrorCodes.Unknown;
             }
 
             TaskInstance.Current.OperationStatus = "";

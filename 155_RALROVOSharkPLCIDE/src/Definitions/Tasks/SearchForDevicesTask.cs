@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TaskInstance.Current.OperationStatus = GT._("Search in progress");
             TaskInstance.Current.CompletionStatus = 0;
 
-            var result = ErrorCodes.UnknownError;
+            var result = ErrorCodes.Unknown;
             var message = GT._("Operation finished");
 
             var controller = param.Channel.Parent as Item;
@@ -71,7 +71,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // bytes, then 1 to readdress devices or 0 not to.
                     var sendBuff = new byte[]
                     {
-                        (byte) SmaNetCommands.Detect,
+                        (byte) SmaNetDriverCommand.SearchDevices,
                         (byte) param.DetectionType,
                         (byte) ((param.ExpectedDeviceCount >> 8) & 0xff),
                         (byte) (param.ExpectedDeviceCount & 0xff),
@@ -147,7 +147,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             catch (Exception ex)
             {
-                result = ErrorCodes.UnknownError;
+                result = ErrorCodes.Unknown;
                 message = ex.Message;
             }
 

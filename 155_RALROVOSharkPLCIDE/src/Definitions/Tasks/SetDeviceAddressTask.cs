@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TaskInstance.Current.OperationStatus = GT._("Setting device address");
             TaskInstance.Current.CompletionStatus = 0;
 
-            var result = ErrorCodes.UnknownError;
+            var result = ErrorCodes.Unknown;
             var message = GT._("Operation finished");
 
             // A channel whose parent is not an Item ends the task with UnknownError, without
@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // 16-bit address big-endian in two bytes.
                     var sendBuff = new byte[]
                     {
-                        (byte) SmaNetCommands.SetAddress,
+                        (byte) SmaNetDriverCommand.SetAddress,
                         (byte) (param.SerialNumber >> 24),
                         (byte) (param.SerialNumber >> 16),
                         (byte) (param.SerialNumber >> 8),
@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         byte[] response;
                         // A false return leaves result as UnknownError even though no exception
                         // was raised.
-                        if (client.DriverCommand(slaveAddress, targetNameHash, sendBuff, out response))
+                        if (client.DriverCommand(slaveAddress, targetNameHash, sendBuff, out response, System.Threading.CancellationToken.None))
                         {
                             result = ErrorCodes.NoError;
                         }
@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             catch (Exception ex)
             {
-                result = ErrorCodes.UnknownError;
+                result = ErrorCodes.Unknown;
                 message = ex.Message;
             }
 

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Linq;
 using static RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet.SmaNetVariableAddress;
 using static RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters;
-using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.RealTimeChannelDataPointParameters;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
@@ -50,7 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 try
                 {
                     var smaNetDeploy = new SmaNetDeploy(deployParams);
-                    deployParams.Image.RealTimePartitionCommunications.Channels.AddRange(smaNetDeploy.Deploy());
+                    deployParams.Image.RealTimePartitionCommunications.AddChannels(smaNetDeploy.Deploy());
                 }
                 catch (RealTimeChannelSetupImageException ex)
                 {
@@ -95,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     var serialPort = $"serial:{serialParameters.CommPortNumber}";
                     // The COM port is reserved per controller under the key "serial:N"; a second
                     // channel on the same port is reported and skipped, so it gets no section.
-                    if (!ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.ComPort, serialPort, m_DeployParams.Controller, channel))
+                    if (!ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.SerialPort, serialPort, m_DeployParams.Controller, channel))
                     {
                         DeployTask.EmitError(m_DeployParams.Controller, new Item[] { m_DeployParams.Controller, channel }, SH.Format(GT._("Port number {0} already used, please select other port"), serialParameters.CommPortNumber));
                         m_DeployParams.ContainsError = true;
@@ -106,8 +105,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // so renaming a channel changes its identifier.
                     var image = new SerialChannelSection(m_DeployParams.Image, 2ul, serialParameters, RealTimeChannelDeployHelper.GetStringFNV1Hash32(channel.GetName()));
 
-                    string dataOffsetFQName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.DataOffset);
-                    string timeOffsetFQName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.TimeOffset);
+                    string dataOffsetFQName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                    string timeOffsetFQName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                     var client = (SmaNetProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
 
@@ -119,14 +118,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // Channels without variable groups still get a section, with an empty group
                     // list.
-                    var varGroups = GetChannelVariableGroups();
-                    if (varGroups.ContainsKey(channel))
+                    var varGroups = GetChannelVariableGroups(channel, image.ClientDriverSection);
                     {
-                        foreach (VariableGroup varGroup in varGroups[channel])
+                        foreach (VariableGroup varGroup in varGroups)
                         {
                             // Addresses are ordered by ascending data offset within each group;
                             // for example, offsets 8, 0, 4 become 0, 4, 8.
-                            varGroup.VariableAddresses.Sort(delegate (VariableAddress x, VariableAddress y)
+                            varGroup.SortVariables(delegate (VariableAddress x, VariableAddress y)
                             {
                                 SmaNetVariableAddress xVariableAddress = (SmaNetVariableAddress)x;
                                 SmaNetVariableAddress yVariableAddress = (SmaNetVariableAddress)y;
@@ -138,7 +136,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             });
                         }
 
-                        image.ClientDriverSection.VariableGroups.AddRange(varGroups[channel]);
+                        ((SmaNetSection)image.ClientDriverSection).AddVariableGroups(varGroups);
                     }
 
                     returnValue.Add(image);
@@ -150,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// <summary>
             /// Packs the group and device settings into a SmaNet group address.
             /// </summary>
-            protected override GroupAddress CreateGroupAddress(Item group, Item device, Item channel, VariableAddress[] variableAdresses)
+            protected override GroupAddress CreateGroupAddress(Item group, Item device, Item channel, VariableGroup variableGroup, Item[] mappedDatapoints)
             {
                 var groupParameters = (SmaNetGroupParameters)DataPointProperties.GroupParameters.Get(group);
                 var channelType = SmaNetGroupParameters.ChannelTypeProperty.Get(groupParameters);
@@ -168,7 +166,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 
                 return new SmaNetGroupAddress(
-                                    m_DeployParams.Image,
+                                    variableGroup,
                                     deviceAddress,
                                     serialNumber,
                                     channelType,
@@ -176,9 +174,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     channelConfig);
             }
 
-            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel)
+            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel, VariableGroup variableGroup)
             {
-                var fqNameAndOffset = CreateVariableFqNameAndOffset(channel, device, dataPoint);
+                var fqNameAndOffset = CreateVariableFqNameAndOffset(channel, device, dataPoint, 0);
                 var sparameters = (SmaNetDataPointParameters)DataPointProperties.DataPointParameters.Get(dataPoint);
                 var gparameters = (SmaNetGroupParameters)DataPointProperties.GroupParameters.Get(group);
                 var groupType = DataPointProperties.GroupTypeProperty.Get(dataPoint);
@@ -186,18 +184,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // Input points take the reverse-mapped user variable names and output points take
                 // the forward-mapped ones; any other group type passes null.
                 string[] revUserMappedVariableFqName = null;
-                // First() throws when no binding refers to this data point, and the outer handler
-                // turns that into a deploy error.
-                if (groupType == GroupTypeEnum.Input)
-                    revUserMappedVariableFqName = m_DeployParams.Bindings
-                                                  .Where(y => y.DataPoint == dataPoint)
-                                                  .Select(y => y.RevUserMappedVariableFqNames)
-                                                  .First();
-                if (groupType == GroupTypeEnum.Output)
-                    revUserMappedVariableFqName = m_DeployParams.Bindings
-                                                  .Where(y => y.DataPoint == dataPoint)
-                                                  .Select(y => y.FwdUserMappedVariableFqNames)
-                                                  .First();
+                // The indexer throws when no binding refers to this data point, and the outer
+                // handler turns that into a deploy error.
+                if (groupType == GroupTypeEnum.ReadOnly)
+                    revUserMappedVariableFqName = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
+                if (groupType == GroupTypeEnum.WriteOnly)
+                    revUserMappedVariableFqName = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
 
 
 
@@ -243,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 
                 return new SmaNetVariableAddress(
-                                                m_DeployParams.Image,
+                                                variableGroup,
                                                 fqNameAndOffset,
                                                 revUserMappedVariableFqName,
                                                 MultiByteBaseParameters,

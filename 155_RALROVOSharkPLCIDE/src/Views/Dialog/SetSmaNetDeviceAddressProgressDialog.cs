@@ -53,22 +53,22 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                         // Faults leave HasResult false, so the dialog cannot finish with a result.
                         switch (tb.TaskBundle.Result)
                         {
-                            case ErrorCodes.ErrorCommunication:
+                            case ErrorCodes.FailedToConnect:
                                 ErrorMessage = GT._("Failed to connect to PLC. Probably incorrect IP settings.");
                                 break;
-                            case ErrorCodes.ERROR_NOT_REGISTERED:
+                            case ErrorCodes.NotRegistered:
                                 ErrorMessage = GT._("PLC is not registered on Proxy server.");
                                 break;
-                            case ErrorCodes.ERROR_NOT_IN_COMMISIONING_MODE:
+                            case ErrorCodes.NotCommissioningMode:
                                 ErrorMessage = GT._("PLC must be in Commissioning mode");
                                 break;
-                            case ErrorCodes.ERROR_CHANNEL_NOT_EXIST:
+                            case ErrorCodes.UnknownChannel:
                                 ErrorMessage = GT._("Selected channel does not exist in the PLC");
                                 break;
-                            case ErrorCodes.ERROR_SMA_NET_COMMAND_NOT_AVAILABLE:
+                            case ErrorCodes.UnknownDriverCommand:
                                 ErrorMessage = GT._("Selected command not available for selected PLC");
                                 break;
-                            case ErrorCodes.ERROR_SMA_NET_COMMUNICATION:
+                            case ErrorCodes.DriverCommandTimeout:
                                 ErrorMessage = GT._("Timeout while communication with meter");
                                 break;
 

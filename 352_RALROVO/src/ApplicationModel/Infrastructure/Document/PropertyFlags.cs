@@ -189,6 +189,12 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
         Result = Empty,
+        // issue 31 (155): the SMA Net device and point settings the device search fills are saved ones
+        // (RuntimeManaged an ordinary property, PersistentNotCached the saved bit); StoredInImage names no bit
+        // any code reads: declared empty, granting nothing
+        RuntimeManaged = Normal,
+        PersistentNotCached = Serializable,
+        StoredInImage = Empty,
 
     }
 }

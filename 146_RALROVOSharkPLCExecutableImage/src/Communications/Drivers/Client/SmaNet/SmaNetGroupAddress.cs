@@ -18,15 +18,16 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
         public UInt16 m_WriteCommand;
 
         /// <summary>
-        /// Values are stored as given; no range checks are made here.
+        /// Values are stored as given; no range checks are made here. issue 31: made for its variable group (236's
+        /// section API).
         /// </summary>
-        public SmaNetGroupAddress(SharkExecutableImage image, 
+        public SmaNetGroupAddress(VariableGroup group, 
                                     UInt16 deviceAddress, 
                                     UInt32 serialNumber, 
                                     UInt16 channelType, 
                                     Byte channelIndex, 
                                     UInt16 writeCommand)
-            : base(image)
+            : base(group)
         {
             m_DeviceAddress = deviceAddress;
             m_SerialNumber = serialNumber;
@@ -40,11 +41,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
         {
             // Fields are written in a fixed order with no padding: 2+4+2+1+2 = 11 bytes per group.
             // Read must consume them in exactly this order, or later fields shift.
-            GenericBitConverter.WriteUInt16(m_Image.Endianness, m_DeviceAddress, bw);
-            GenericBitConverter.WriteUInt32(m_Image.Endianness, m_SerialNumber, bw);
-            GenericBitConverter.WriteUInt16(m_Image.Endianness, m_ChannelType, bw);
-            GenericBitConverter.WriteUInt8(m_Image.Endianness, m_ChannelIndex, bw);
-            GenericBitConverter.WriteUInt16(m_Image.Endianness, m_WriteCommand, bw);
+            GenericBitConverter.WriteUInt16(Image.Endianness, m_DeviceAddress, bw);
+            GenericBitConverter.WriteUInt32(Image.Endianness, m_SerialNumber, bw);
+            GenericBitConverter.WriteUInt16(Image.Endianness, m_ChannelType, bw);
+            GenericBitConverter.WriteUInt8(Image.Endianness, m_ChannelIndex, bw);
+            GenericBitConverter.WriteUInt16(Image.Endianness, m_WriteCommand, bw);
         }
 
         //------------------------------------------------------
@@ -52,11 +53,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
         {
             // Mirrors Write field for field; any change to one method must be made in the other to
             // keep images readable.
-            m_DeviceAddress = GenericBitConverter.ReadUInt16(m_Image.Endianness, br);
-            m_SerialNumber = GenericBitConverter.ReadUInt32(m_Image.Endianness, br);
-            m_ChannelType = GenericBitConverter.ReadUInt16(m_Image.Endianness, br);
-            m_ChannelIndex = GenericBitConverter.ReadUInt8(m_Image.Endianness, br);
-            m_WriteCommand = GenericBitConverter.ReadUInt16(m_Image.Endianness, br);
+            m_DeviceAddress = GenericBitConverter.ReadUInt16(Image.Endianness, br);
+            m_SerialNumber = GenericBitConverter.ReadUInt32(Image.Endianness, br);
+            m_ChannelType = GenericBitConverter.ReadUInt16(Image.Endianness, br);
+            m_ChannelIndex = GenericBitConverter.ReadUInt8(Image.Endianness, br);
+            m_WriteCommand = GenericBitConverter.ReadUInt16(Image.Endianness, br);
         }
 
     } //SmaNetGroupAddress

@@ -8,7 +8,8 @@ using RALROVO.SharkPLC.ExecutableImage.SmaNet;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
 {
     public enum Flags { None = 0x00, IntegrationMode = 0x01 };
-    public enum WritePQType { PowerLimit = 0, PowerFactor };
+    // issue 31: Undefined is 155's default (not set): it adds no bit to the write command, as PowerLimit's 0
+    public enum WritePQType { PowerLimit = 0, PowerFactor, Undefined = PowerLimit };
 
     //------------------------------------------------------
     public class SmaNetSection : ClientDriverSection
@@ -46,18 +47,22 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
         }
 
         //------------------------------------------------------
-        protected override GroupAddress CreateGroupAddressImplementation(SharkExecutableImage image)
+        public override DeviceAddress CreateDeviceAddress()
         {
-            // Group addresses are built directly with the full constructor rather than through
-            // this factory, so calling it throws.
+            // issue 31 (236's section API): the driver keeps no devices; group and variable addresses are built
+            // directly with their full constructors rather than through these factories, so calling them throws.
             throw new NotImplementedException();    //do not use in Plugin
         }
 
         //------------------------------------------------------
-        protected override VariableAddress CreateVariableAddressImplementation(SharkExecutableImage image)
+        public override GroupAddress CreateGroupAddress(VariableGroup group)
         {
-            // Variable addresses are likewise built with their full constructor; calling this
-            // factory throws.
+            throw new NotImplementedException();    //do not use in Plugin
+        }
+
+        //------------------------------------------------------
+        public override VariableAddress CreateVariableAddress(VariableGroup group)
+        {
             throw new NotImplementedException();    //do not use in Plugin
         }
 

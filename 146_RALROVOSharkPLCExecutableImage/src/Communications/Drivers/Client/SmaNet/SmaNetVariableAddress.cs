@@ -18,12 +18,12 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
         public IOBinaryParsingBaseParameters BaseParameters { get { return m_BaseParameters; } }
 
         //------------------------------------------------------
-        public SmaNetVariableAddress(SharkExecutableImage image, 
+        public SmaNetVariableAddress(VariableGroup group, 
                                 FqNameAndOffset variableAndOffset, 
                                 IEnumerable<String> userMappedVariables,
                                 IOBinaryParsingBaseParameters baseParameters,
                                 Byte [] multiByteOrder)
-            : base(image, variableAndOffset, userMappedVariables)
+            : base(group, variableAndOffset, userMappedVariables)
         {
             m_BaseParameters = baseParameters;
             m_MultiByteOrder = multiByteOrder;
@@ -34,18 +34,18 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
                         ImagePartSimpleInfo partInfo)
         {
             base.Write(bw, uidMapper, partInfo);
-            m_BaseParameters.Write(m_Image.Endianness, bw);
+            m_BaseParameters.Write(Image.Endianness, bw);
 
-            // Only Int32 and Float values carry a byte order list; for other types nothing follows
-            // the base parameters, so a reader must know the type before reading further.
-            if ((m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Int32) ||
-                (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Float))
+            // Only multi-byte values (issue 31: 236's BuiltIn kind, the older Int32 and Float) carry a byte order
+            // list; for other types nothing follows the base parameters, so a reader must know the type before
+            // reading further.
+            if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.BuiltIn)
             {
                 // Every entry is written, so the list length sets how many bytes follow; it is not
                 // stored in the image itself.
                 for (int i = 0; i < m_MultiByteOrder.Length; i++)
                 {
-                    GenericBitConverter.WriteUInt8(m_Image.Endianness, m_MultiByteOrder[i], bw);
+                    GenericBitConverter.WriteUInt8(Image.Endianness, m_MultiByteOrder[i], bw);
                 }
             }
         }
