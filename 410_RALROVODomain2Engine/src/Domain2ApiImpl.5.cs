@@ -28,12 +28,12 @@ namespace RALROVO.Domain2.Engine
         public async Task<RegisterDomain_phase2_Response> RegisterDomain_phase2_Async(RegisterDomain_phase2_Request phase2Request,
             DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.SelfTemporary;
+            var permissionCtx = PermissionContext.RegisterDomain_phase2;
 
             var ret = await EngineExtensions.BaseResponseCreator(phase2Request, Logger, permissionCtx,
                 debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    var permissionType = PermissionTypes.Change;
+                    var permissionType = PermissionTypes.CREATE;
                     auditMessageCtx.PermType = permissionType;
 
                     EngineExtensions.CheckInputValue(req.Code, "code", EngineExtensions.CheckInputsNotNullOrEmtyPredicate);
@@ -88,7 +88,7 @@ namespace RALROVO.Domain2.Engine
 
                         //Check state - only waiting for phase 2 allowed
                         if (currentDomain.State !=
-                            DomainInfoDetail.DomainInfoDetailKeys_State.WaitingForPhase2)
+                            DomainInfoDetail.DomainInfoDetailKeys_State.REGISTRATION)
                         {
                             // Only a domain waiting for step two may be activated. Repeating the
                             // call after success fails here.
@@ -97,7 +97,7 @@ namespace RALROVO.Domain2.Engine
                         }
 
                         //Activate domain
-                        currentDomain.State = DomainInfoDetail.DomainInfoDetailKeys_State.Active;
+                        currentDomain.State = DomainInfoDetail.DomainInfoDetailKeys_State.OPENED;
                         // Only State and DeleteAfter are in the key list below, so these are the
                         // only domain fields written.
                         currentDomain.DeleteAfter = null;
@@ -112,7 +112,7 @@ namespace RALROVO.Domain2.Engine
 
                         //Activate user
                         currentAdmin.UserInfoBaseData.State =
-                            UserInfoBaseData.UserInfoBaseDataKeys_State.Active;
+                            UserInfoBaseData.UserInfoBaseDataKeys_State.OK;
                         //Update user
                         await Store.Store.GetInstance().UpdateUserInfoBaseAsync(currentAdmin, null, null,
                             new List<UserInfoBaseData.UserInfoBaseDataKeys>()
@@ -145,11 +145,11 @@ namespace RALROVO.Domain2.Engine
                                 (List<KeyValuePair<string, object>>) req.GetDomainAdminNewAuthInfoRaw());
 
                             //Check domainAdmin - No facilities.
-                            EngineExtensions.CheckInputsToNull(authType, AuthInfo.AuthInfoKeys.User);
+                            EngineExtensions.CheckInputsToNull(authType, AuthInfo.AuthInfoKeys.AuthData);
 
                             //We are no owner by default  
                             EngineExtensions.CheckInputsToNullAnToStringEmpty(authType,
-                                AuthInfo.AuthInfoKeys.OwnerDomain);
+                                AuthInfo.AuthInfoKeys.Type);
 
                             // This takes the same transaction name, so the new login record is
                             // part of the commit or rollback below.
@@ -197,7 +197,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<SetDomainDefaultSettingResponse> SetDomainDefaultSettingAsync(
             SetDomainDefaultSettingRequest setDomainDefaultSettingRequest, DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.Management;
+            var permissionCtx = PermissionContext.SetDomainDefaultSetting;
             var ret = await EngineExtensions.BaseResponseCreator(setDomainDefaultSettingRequest, Logger,
                 permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
@@ -229,13 +229,13 @@ namespace RALROVO.Domain2.Engine
                         // limits untouched, and the reverse.
                         if (ddList != null && ddList.Count > 0)
                         {
-                            await Store.Store.GetInstance().UpdateDomainLimitationsAsync(ddList, req.Domain, transactionName, auditMessageCtx);
+                            await Store.Store.GetInstance().UpdateDomainLimitationsAsync(ddList, req.Domain, transactionName, auditMessageCtx, false /* an existing domain: the audit reads the rows before */);
                         }
 
                         if (policies != null && policies.Count > 0)
                         {
                             await Store.Store.GetInstance()
-                                .UpdateDomainAuthTypePolicyAsync(policies, req.Domain, transactionName, auditMessageCtx);
+                                .UpdateDomainAuthTypePolicyAsync(policies, req.Domain, transactionName, auditMessageCtx, false);
                         }
 
                         Store.Store.GetInstance().CommitTransaction(transactionName);
@@ -259,7 +259,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<SetSystemLimitsResponse> SetSystemLimitsAsync(SetSystemLimitsRequest setSystemLimitsRequest,
             DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.SecurityFull | PermissionContext.ManagementFull;
+            var permissionCtx = PermissionContext.SetSystemLimits | PermissionContext.SetSystemLimits;
             var ret = await EngineExtensions.BaseResponseCreator(setSystemLimitsRequest, Logger,
                 permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
@@ -268,7 +268,7 @@ namespace RALROVO.Domain2.Engine
                         x.GetSystemLimitationRaw() == null);
 
                     // This operation always counts as an Update, whoever the caller is.
-                    var permissionType = PermissionTypes.Update;
+                    var permissionType = PermissionTypes.UPDATE;
                     auditMessageCtx.PermType = permissionType;
 
                     var ddList =
@@ -294,17 +294,17 @@ namespace RALROVO.Domain2.Engine
         public async Task<SetContactInfoResponse> SetContactInfoAsync(SetContactInfoRequest setContactInfoRequest,
             DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.SelfTemporary | PermissionContext.ManagementSelfKey;
+            var permissionCtx = PermissionContext.SetContactInfo | PermissionContext.SetContactInfo;
             var ret = await EngineExtensions.BaseResponseCreator(setContactInfoRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     //O\ check input  
                     EngineExtensions.CheckInputValue(req.OperType, "operType",
-                        (x) => x!= (uint)StoreExtensions.OperationTypes.Insert && x!= (uint)StoreExtensions.OperationTypes.Update);
+                        (x) => x!= (uint)DB.OperType.CreateUpdate && x!= (uint)DB.OperType.Update);
 
                     // An Update must name the contact by Guid. The later req.Guid.Value read
                     // relies on this check.
-                    EngineExtensions.CheckInputValue(req.OperType, "guid", (x) => x == (uint)StoreExtensions.OperationTypes.Update && !req.Guid.HasValue);
+                    EngineExtensions.CheckInputValue(req.OperType, "guid", (x) => x == (uint)DB.OperType.Update && !req.Guid.HasValue);
 
                     EngineExtensions.CheckInputValue((List<KeyValuePair<string, object>>) req.GetContactInfoRaw(), "contactInfo",
                         null);
@@ -320,7 +320,7 @@ namespace RALROVO.Domain2.Engine
                     //Check exist
                     //Determine domain
                     var permissionDomain = Guid.Empty;
-                    if (req.OperType == (uint)StoreExtensions.OperationTypes.Update)
+                    if (req.OperType == (uint)DB.OperType.Update)
                     {
                         //For update automaticaly detect domain not use value in req.Domain in calculation
                         var existingContact = new ContactInfo()
@@ -344,7 +344,7 @@ namespace RALROVO.Domain2.Engine
                         // apply.
                         permissionDomain = existcontactInfo.OwnerContext_Domain;
                     }
-                    else // (uint) StoreExtensions.OperationTypes.Insert
+                    else // (uint) DB.OperType.CreateUpdate
                     {
                         permissionDomain = req.Domain;
                     }
@@ -353,7 +353,7 @@ namespace RALROVO.Domain2.Engine
                         permissionDomain);
 
                     //Update ocur
-                    if (req.OperType == (uint)StoreExtensions.OperationTypes.Insert)
+                    if (req.OperType == (uint)DB.OperType.CreateUpdate)
                     {
                         //Check
                         EngineExtensions.CheckInputsToNull(contactInfo, ContactInfo.ContactInfoKeys.Name);
@@ -367,7 +367,7 @@ namespace RALROVO.Domain2.Engine
                             // On insert, every contact detail entry is checked as well, not just
                             // the contact itself.
                             EngineExtensions.CheckInputsToNullAnToStringEmpty(contactData 
-                                , ContactInfoData.ContactInfoDataKeys.Address
+                                , ContactInfoData.ContactInfoDataKeys.Value
                                 , ContactInfoData.ContactInfoDataKeys.Guid);
                         }
 
@@ -375,7 +375,7 @@ namespace RALROVO.Domain2.Engine
                             authUser, permissionType, permissionCtx, req.OperType,
                             String.Empty, auditMessageCtx);
                     }
-                    else if (req.OperType == (uint)StoreExtensions.OperationTypes.Update)
+                    else if (req.OperType == (uint)DB.OperType.Update)
                     {
                         //Update concrete overriden values with updateGuid value
                         contactInfo.Guid = req.Guid.Value;
