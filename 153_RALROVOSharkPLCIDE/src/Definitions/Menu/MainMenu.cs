@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
            MenuPath.Create(BaseMenuPaths.CM_Specific, "Import Device Definition"),
               ModbusToolsCommands.ImportDefinition,
               _("Import Device Definition"),
-              ModbusPredicates.predModbusChannel);
+              ModbusPredicates.AllModbusChannel);
 
         /// <summary>
         /// Shown only where the server device predicate holds, while the import entry above uses
@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
            MenuPath.Create(BaseMenuPaths.CM_Specific, "Export Server Device Definition"),
               ModbusToolsCommands.ExportServerDeviceDefinition,
               _("Export Server Device Definition"),
-              ModbusServerPredicates.predModbusDevice);
+              ModbusServerPredicates.AllModbusDevice);
 
     }
 }

@@ -87,7 +87,7 @@ namespace RALROVO.SharkPLC.IDE.View.Dialog
                 DoPropertyChange(ref m_ErrorMessage, "ErrorMessage", value);
                 // Forces WPF to re-run CanExecute so commands that depend on the error state
                 // refresh as soon as it changes.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
 
@@ -106,11 +106,11 @@ namespace RALROVO.SharkPLC.IDE.View.Dialog
 							Multiselect=false};
 						// The Browse command parameter selects which property gets the chosen
 						// path; only "importfile", in any case, is handled.
-						dialog.ShowDialog(dialog1=>
+						if(dialog.ShowDialog() == true)
 							{
 								if(string.Equals(parameter.ToString(),"importfile",StringComparison.InvariantCultureIgnoreCase))
 									ImportFile=dialog.FileName;
-							});			
+							}			
 					},
 					parameter=>true)
 			});

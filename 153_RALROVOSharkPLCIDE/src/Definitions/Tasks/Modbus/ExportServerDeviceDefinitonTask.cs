@@ -10,8 +10,8 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DocumentStructure;
 using System;
 using System.Collections.Generic;
@@ -99,7 +99,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
 							{
 								// Enumerated values are exported as an unsigned integer type: Uint
 								// when the value is transformed, Udint when it is copied raw.
-								if (transform != ModbusDataPointSimpleTransform.MemoryCopy)
+								if (transform != ModbusDataPointSimpleTransform.Identity)
 									elementaryType = ElementaryType.Uint;
 								else
 									elementaryType = ElementaryType.Udint;
@@ -132,14 +132,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
 						switch (function)
 						{
 							case ModbusVariableType.Coil:
-							case ModbusVariableType.InputStatus:
+							case ModbusVariableType.DiscreteInput:
 								// Coils and input statuses are single bits, so the count is the
 								// type's size in bits, e.g. 16 for a 16-bit type.
 								file.Write(BackendHelpers.GetTypeSize(elementaryType).ToString() + ",");
 								break;
 							case ModbusVariableType.InputRegister:
 							case ModbusVariableType.HoldingRegister:
-								if (transform != ModbusDataPointSimpleTransform.MemoryCopy)
+								if (transform != ModbusDataPointSimpleTransform.Identity)
 									file.Write("1,");
 								else
 									file.Write((BackendHelpers.GetTypeSize(elementaryType) / 16).ToString() + ",");
@@ -150,7 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
 
 						// Transformed points are described only as bool, int or uint; the exact
 						// elementary type name is written only for raw copies.
-						if (transform != ModbusDataPointSimpleTransform.MemoryCopy)
+						if (transform != ModbusDataPointSimpleTransform.Identity)
 						{
 							if (elementaryType.Equals(ElementaryType.Bool))
 								file.Write("bool");
@@ -163,7 +163,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
 						}
 						file.Write(",");
 
-						if (transform == ModbusDataPointSimpleTransform.MemoryCopy)
+						if (transform == ModbusDataPointSimpleTransform.Identity)
 						{
 							// Byte order digits follow the byte size: 8 bytes give "12345678", 4
 							// give "1234", 2 give "12", 1 gives "1".
@@ -195,22 +195,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
 						switch (transform)
 						{
 							// K is the scale factor and Q the offset, always 0 here.
-							case ModbusDataPointSimpleTransform.Multiply_10:
+							case ModbusDataPointSimpleTransform.Multiple10:
 								file.Write("10,0");
 								break;
 							// Unscaled points leave both K and Q empty, so the line still has ten
 							// columns.
 							case ModbusDataPointSimpleTransform.None:
-							case ModbusDataPointSimpleTransform.MemoryCopy:
+							case ModbusDataPointSimpleTransform.Identity:
 								file.Write(",");
 								break;
-							case ModbusDataPointSimpleTransform.Multiply_100:
+							case ModbusDataPointSimpleTransform.Multiple100:
 								file.Write("100,0");
 								break;
-							case ModbusDataPointSimpleTransform.Divide_10:
+							case ModbusDataPointSimpleTransform.Divide10:
 								file.Write("0.1,0");
 								break;
-							case ModbusDataPointSimpleTransform.Divide_100:
+							case ModbusDataPointSimpleTransform.Divide100:
 								file.Write("0.01,0");
 								break;
 						}

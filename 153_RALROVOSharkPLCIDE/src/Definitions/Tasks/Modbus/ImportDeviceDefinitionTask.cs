@@ -273,7 +273,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                                     errors.Add(SH.Format(GT._("Invalid function {0} for data point {1}"), funcStr, name));
                                 }
                                 string stTypeStr = GetField(fileMap, ImportDeviceColumn.StType, values, "Int");
-                                ElementaryType.Kind stTypeKind = ElementaryType.Kind.TypeInt;
+                                ElementaryType.Kind stTypeKind = ElementaryType.Kind.INT;
                                 ElementaryType type = ElementaryType.Int;
                                 if (!Enum.TryParse<ElementaryType.Kind>(stTypeStr, true, out stTypeKind))
                                 {
@@ -418,14 +418,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                     // group comes from a single function code.
                     ModbusElement funcType = point != null ? point.HwAddress.Function : group.Points[0].HwAddress.Function;
 
-                    if (groupType == GroupTypeEnum.Read)
+                    if (groupType == GroupTypeEnum.ReadOnly)
                     {
                         switch (funcType)
                         {
-                            case ModbusElement.Coil: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.f01_ReadCoils); break;
-                            case ModbusElement.DiscreteInput: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.f02_ReadDiscreteInputs); break;
-                            case ModbusElement.HoldingRegister: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.f03_ReadHoldingRegisters); break;
-                            case ModbusElement.InputRegister: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.f04_ReadInputRegisters); break;
+                            case ModbusElement.Coil: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.ReadCoils); break;
+                            case ModbusElement.DiscreteInput: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.ReadDiscreteInputs); break;
+                            case ModbusElement.HoldingRegister: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.ReadHoldingRegisters); break;
+                            case ModbusElement.InputRegister: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.ReadInputRegister); break;
                         }
                     }
                     else
@@ -434,13 +434,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                         // the function property is left unset.
                         switch (funcType)
                         {
-                            case ModbusElement.HoldingRegister: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.f16_WriteMultipleRegisters); break;
-                            case ModbusElement.Coil: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.f15_WriteMultipleCoils); break;
+                            case ModbusElement.HoldingRegister: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.WriteMultipleRegisters); break;
+                            case ModbusElement.Coil: ModbusGroupParameters.ModbusFunctionProperty.Set(groupParams, ModbusFunctionCodeEnum.WriteMultipleCoils); break;
                         }
                     }
 
                     // Write groups send only changed values, and read groups poll every time.
-                    GroupParameters.ChangesOnlyProperty.Set(groupParams, groupType == GroupTypeEnum.Write);
+                    GroupParameters.ChangesOnlyProperty.Set(groupParams, groupType == GroupTypeEnum.WriteOnly);
 
 
                     grp.Set<GroupTypeEnum>(DataPointProperties.GroupTypeProperty, groupType);
@@ -464,7 +464,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                 {
                     try
                     {
-                        bool write = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.Write;
+                        bool write = DataPointProperties.GroupTypeProperty.Get(group) == GroupTypeEnum.WriteOnly;
 
                         // Names get a "_write" suffix for the write point and a "_read" suffix for
                         // the read point of a writable entry, so the two do not start from the
@@ -525,10 +525,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
 
                         RALROVO.SharkPLC.IDE.Definitions.ItemProperties.NoteProperty.Set(dpParams, SH.Format(GT._("Element: {0}"), point.HwAddress.Element));
                         dp.Set<LibraryElementReference>(DataPointProperties.TypeProperty, LibraryElementReference.Create(type));
-                        dp.Set<IOBinaryParsingBaseParameters.VariableType>(DataPointProperties.CommValueTypeProperty, type == RALROVO.SharkPLC.Compiler.STLib.ElementaryType.Bool ? IOBinaryParsingBaseParameters.VariableType.fb : IOBinaryParsingBaseParameters.VariableType.calc);
+                        dp.Set<IOBinaryParsingBaseParameters.VariableType>(DataPointProperties.CommValueTypeProperty, type == RALROVO.SharkPLC.Compiler.STLib.ElementaryType.Bool ? IOBinaryParsingBaseParameters.VariableType.Bit : IOBinaryParsingBaseParameters.VariableType.BuiltIn);
                         dp.Set<string>(DataPointProperties.GroupProperty, group.GetName());
                         dp.Set<GroupTypeEnum>(DataPointProperties.GroupTypeProperty, DataPointProperties.GroupTypeProperty.Get(group));
-                        DataPointProperties.GroupReferenceProperty.Set(dp, group.AsWeakKey<object>());
+                        DataPointProperties.GroupReferenceProperty.Set(dp, DefferedExtensions.AsWeakKey<object>(group));
                         dp.Set<string>(RALROVO.SharkPLC.IDE.Definitions.ItemProperties.NoteProperty, "");
                     }
                     catch (Exception)
@@ -555,9 +555,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                     device.Children.Add(dp);
 
                     DataPointCoupleProperties.ReadDataPointName.Set(dp, read.GetName());
-                    DataPointCoupleProperties.ReadDataPoint.Set(dp, read.AsWeakKey());
+                    DataPointCoupleProperties.ReadDataPoint.Set(dp, DefferedExtensions.AsWeakKey(read));
                     DataPointCoupleProperties.WriteDataPointName.Set(dp, write.GetName());
-                    DataPointCoupleProperties.WriteDataPoint.Set(dp, write.AsWeakKey());
+                    DataPointCoupleProperties.WriteDataPoint.Set(dp, DefferedExtensions.AsWeakKey(write));
 
                     // The couple copies its type, communication value type and transform from the
                     // read point.
@@ -594,7 +594,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                     {
                         ModbusElement funcType = groups[i].Points[0].HwAddress.Function;
                         string groupName = string.Format("group_{0}_{1}", funcType, groups[i].StartAddress);
-                        RALROVO.ApplicationModel.Infrastructure.Document.Item group = CreateGroup(device, groupName, groups[i], GroupTypeEnum.Read);
+                        RALROVO.ApplicationModel.Infrastructure.Document.Item group = CreateGroup(device, groupName, groups[i], GroupTypeEnum.ReadOnly);
                         var points = groups[i].Points;
 
                         for (int j = 0; j < points.Count; j++)
@@ -606,7 +606,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                                 if (points[j].Writable)
                                 {
                                     string writeGroupName = string.Format("group_{0}_{1}_write", funcType, points[j].HwAddress.Element);
-                                    RALROVO.ApplicationModel.Infrastructure.Document.Item groupWrite = CreateGroup(device, writeGroupName, groups[i], GroupTypeEnum.Write, points[j]);
+                                    RALROVO.ApplicationModel.Infrastructure.Document.Item groupWrite = CreateGroup(device, writeGroupName, groups[i], GroupTypeEnum.WriteOnly, points[j]);
                                     var writePoint = CreateDataPoint(device, groupWrite, points[j].Name, groups[i], points[j]);
                                     // The couple is created even if the write group or write point
                                     // came back null. In that case CreateCouple catches the
