@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
                     // The stage factory returns null after the results dialog, which ends the
                     // wizard. Any other result type or a null terminal list skips the import.
-                    if (await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Detect terminals"), result, (prev, stageResult) =>
+                    if ((await CommandImplCommon.ExecuteAdvancedCommissioningAsync(GT._("Detect terminals"), result, (prev, stageResult) =>
                     {
                         if (prev == null)
                             return PrevNextDialogLogic.CreateStage(new DetectTerminalsProgressDialog(stageResult), true, false, 1, false);
@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             return PrevNextDialogLogic.CreateStage(new DetectTerminalsFoundDialog(stageResult, false), false, false, 1, false);
 
                         return null;
-                    }) is DetectTerminalsResult terminalsResult && terminalsResult.DetectedTerminals != null)
+                    })).GetValueOrDefault() is DetectTerminalsResult terminalsResult && terminalsResult.DetectedTerminals != null)
                     {
                         PropertyBackingStore ctx = PropertyBackingStore.Current;
 

@@ -55,10 +55,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
           // A device is checked against the parent's protocol, but a "channel" item is hashed
           // without any protocol check. Callers are expected to run Match first.
           if (ChannelProperties.LinkProtocol.Get(channelOrDevice.Parent)?.Name == KbusLinkProtocol.Key.Name)
-            channelId = channelOrDevice.Parent.GetName().GetStringFNV1Hash32();
+            channelId = Tasks.RealTimeChannelDeployHelper.GetStringFNV1Hash32(channelOrDevice.Parent.GetName());
         }
         else if (channelOrDevice.IsItem("channel"))
-          channelId = channelOrDevice.GetName().GetStringFNV1Hash32();
+          channelId = Tasks.RealTimeChannelDeployHelper.GetStringFNV1Hash32(channelOrDevice.GetName());
       }
 
       return channelId;

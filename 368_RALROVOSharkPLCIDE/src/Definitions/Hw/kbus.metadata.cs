@@ -29,9 +29,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition TerminalCompareEnum_Meatadata = MetadataDefinition.Create(typeof(KbusTerminalCompare),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {
-                { KbusTerminalCompare.JustByType, GT._("Only By Type") },
-                { KbusTerminalCompare.ByTypeVariant, GT._("By Type and Variant") },
-                { KbusTerminalCompare.ByTypeVariantSeries, GT._("By Type, Variant and Series") }
+                { KbusTerminalCompare.OnlyType, GT._("Only By Type") },
+                { KbusTerminalCompare.TypeVariant, GT._("By Type and Variant") },
+                { KbusTerminalCompare.TypeVariantSeries, GT._("By Type, Variant and Series") }
             });
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         static readonly MetadataDefinition KbusSeriesEnum_Meatadata = MetadataDefinition.Create(typeof(KbusSeries),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {
-                { KbusSeries.Unknown, GT._("Unknown or don't care") },
+                { KbusSeries.UnknownOrDontCare, GT._("Unknown or don't care") },
                 { KbusSeries.Series750, GT._("Series 750") },
                 { KbusSeries.Series753, GT._("Series 753") }
             });

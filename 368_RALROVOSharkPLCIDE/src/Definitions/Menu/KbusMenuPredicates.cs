@@ -31,12 +31,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 		/// An empty selection is rejected first, so the All checks never pass vacuously.
 		/// </summary>
 		public static readonly MenuEnumerablePredicate AllKbusDevice =
-			NotEmpty(Contexts) & All(Contexts, IsItem.Device) & All(Contexts, m_KbusProtocolDevice);
+			Contexts.NotEmpty() & Contexts.All(IsItem.Device) & Contexts.All(m_KbusProtocolDevice);
 
 		/// <summary>
 		/// Same rule for channels: a mixed selection with any non-KBUS channel disables the entry.
 		/// </summary>
 		public static readonly MenuEnumerablePredicate AllKbusChannel =
-			NotEmpty(Contexts) & All(Contexts, IsItem.Channel) & All(Contexts, m_KbusProtocol);
+			Contexts.NotEmpty() & Contexts.All(IsItem.Channel) & Contexts.All(m_KbusProtocol);
 	}
 }

@@ -195,11 +195,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 {
                                     case 0:
                                         if (DetectTerminalsExt(receivedResponse, modules, devicesOnPlc, ref incorrectMapping))
-                                            error = ErrorCodes.OK;
+                                            error = ErrorCodes.NoError;
                                         break;
                                     case 1:
                                         if (DetectTerminalsObsolete(receivedResponse, modules, devicesOnPlc, ref incorrectMapping))
-                                            error = ErrorCodes.OK;
+                                            error = ErrorCodes.NoError;
                                         break;
                                 }
                                 break;
@@ -211,12 +211,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 // A controller without the command answers not-exists. Error is
                                 // set to OK and the loop goes on to the older command.
-                                case ErrorCodes.E_FUNCTION_NOT_EXISTS:
-                                    error = ErrorCodes.OK;
+                                case ErrorCodes.UnknownDriverCommand:
+                                    error = ErrorCodes.NoError;
                                     break;
                                 // Invalid parameter leaves error untouched and falls through to
                                 // the next attempt.
-                                case ErrorCodes.E_INVALID_PARAMETER:
+                                case ErrorCodes.WrongParameter:
                                     break;
                                 // Any other driver error marks the task failed, but the loop still
                                 // tries the remaining command.
@@ -259,12 +259,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             catch (Exception)
             {
-                error = ErrorCodes.UNSPECIFIED_ERROR;
+                error = ErrorCodes.InternalError;
                 TaskInstance.Current.OperationResult = TaskOperationResult.Failure;
                 TaskInstance.Current.CompletionStatus = 100d;
             }
 
-            if (error == ErrorCodes.OK)
+            if (error == ErrorCodes.NoError)
             {
                 TaskInstance.Current.OperationResult = TaskOperationResult.Success;
                 TaskInstance.Current.CompletionStatus = 100d;

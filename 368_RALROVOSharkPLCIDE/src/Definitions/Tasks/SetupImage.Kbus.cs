@@ -320,12 +320,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var extension = SolutionModel.DeviceProperties.DeviceExtension.Get(device);
                 if (extension != null && !(extension is DummyDeviceExtension))
                 {
-                    var extSerial = extension as SerialPortDeviceExtension;
+                    var extSerial = extension as Hw.SerialPortDeviceExtension;
                     if (extSerial != null)
                     {
                         // Any port count other than exactly 1 is an error. The extension section
                         // is still created, so deployment goes on collecting messages.
-                        if (SerialPortDeviceExtension.NumberOfPortsProperty.Get(extSerial) > 1 || SerialPortDeviceExtension.NumberOfPortsProperty.Get(extSerial) < 1)
+                        if (Hw.SerialPortDeviceExtension.NumberOfPortsProperty.Get(extSerial) > 1 || Hw.SerialPortDeviceExtension.NumberOfPortsProperty.Get(extSerial) < 1)
                         {
                             DeployTask.EmitError(deployParams.Controller, new[] {channel, device},
                                 GT._("Only one serial port is supported via extension on Kbus terminal"));
@@ -349,7 +349,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     deployParams.ContainsError = true;
                 }
 
-                (channelSection.ClientDriverSection as KbusSection).AddDevices(term);
+                (channelSection.ClientDriverSection as KbusSection).AddDevices(new[] { term });
 
                 DeployTask.EmitTrace(deployParams.Controller,
                     SH.Format(
@@ -368,7 +368,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     var groupType = SolutionModel.DataPointProperties.GroupTypeProperty.Get(group);
 
                     var dataPoints = structuresContainer.DataPoints[group].Where(dataPoint =>
-                            DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.Logic &&
+                            DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.Data &&
                             DeployTask.CheckIsDataPointMapped(dataPoint, deployParams)).ToArray();
                     // Errors set anywhere earlier, including those from the mapping checks just
                     // above, stop the whole channel setup here.
@@ -382,16 +382,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     var attributes = structuresContainer.GroupAttributes[group];
                     var valueFqName =
                         RealTimeChannelDeployHelper.GetAttributeFqName(attributes,
-                            DataPointAttributeRole.Value);
+                            DataPointAttributeRole.Error);
                     var lowerLimitFqName =
                         RealTimeChannelDeployHelper.GetAttributeFqName(attributes,
-                            DataPointAttributeRole.LowerLimit);
+                            DataPointAttributeRole.Timestamp);
                     var upperLimitFqName =
                         RealTimeChannelDeployHelper.GetAttributeFqName(attributes,
-                            DataPointAttributeRole.UpperLimit);
+                            DataPointAttributeRole.CommunicationBlock);
                     var forceFqName =
                         RealTimeChannelDeployHelper.GetAttributeFqName(attributes,
-                            DataPointAttributeRole.ForceMask);
+                            DataPointAttributeRole.ForceComm);
 
                     var groupParams = SolutionModel.DataPointProperties.GroupParameters.Get(group) as KbusGroupParameters;
                     bool appendDiag = KbusGroupParameters.AppendTerminalDiagnosticsProperty.Get(groupParams);
@@ -407,7 +407,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     switch (groupTypeEnum)
                     {
-                        case GroupTypeEnum.AnalogInput:
+                        case GroupTypeEnum.ReadOnly:
                             {
                                 var readOnlyVariableGroup = new ExecutableImage.ReadOnlyVariableGroup(channelSection.ClientDriverSection,
                                     interval, valueFqName, lowerLimitFqName,
@@ -420,11 +420,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 groupAddress = new KbusGroupAddress(variableGroup,
                                     position, inputDataOffset,
                                     KbusDeviceParameters.DataInAreaSizeProperty.Get(deviceParams),
-                                    appendDiag ? KbusGroupFlags.AppendTerminalStatus : KbusGroupFlags.None);
+                                    appendDiag ? KbusGroupFlags.AppendDiagnostics : KbusGroupFlags.None);
                                 break;
                             }
 
-                        case GroupTypeEnum.DigitalOutput:
+                        case GroupTypeEnum.WriteOnly:
                             {
                                 // Output groups have no diagnostics data. The error is recorded,
                                 // but the group is still built so that later checks can report
@@ -442,14 +442,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                             upperLimitFqName, forceFqName);
                                 groupAddress = new KbusGroupAddress(writeOnlyVariableGroup,
                                     position, outputDataOffset,
-                                    KbusDeviceParameters.DataOutAreaSizeProperty.Get(deviceParams)
-                                );
+                                    KbusDeviceParameters.DataOutAreaSizeProperty.Get(deviceParams),
+                                    KbusGroupFlags.None);
                                 writeOnlyVariableGroup.DoLogicalOrOverlapped = logicalOr;
                                 variableGroup = writeOnlyVariableGroup;
                                 break;
                             }
 
-                        // Only analog input and digital output groups are supported here. Any
+                        // Only read-only (analog input) and write-only (digital output) groups are supported here. Any
                         // other type fails the channel without a message.
                         default:
                             deployParams.ContainsError = true;
@@ -458,7 +458,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     variableGroup.GroupAddress = groupAddress;
                     var variables = dataPoints.Select(x => CreateVariableAddress(x, group, device, channel, variableGroup, deployParams)).Where(itm => itm != null).ToArray();
                     variableGroup.AddVariables(variables);
-                    channelSection.ClientDriverSection.AddVariableGroups(variableGroup);
+                    channelSection.ClientDriverSection.AddVariableGroups(new[] { variableGroup });
                 }
                 // The offsets advance only after all of this module's groups are built, because
                 // those groups use the module's starting offset.
@@ -484,13 +484,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             var groupTypeEnum = SolutionModel.DataPointProperties.GroupTypeProperty.Get(@group);
 
             string[] fqNames = null;
-            if (groupTypeEnum == GroupTypeEnum.DigitalOutput)
+            if (groupTypeEnum == GroupTypeEnum.WriteOnly)
             {
                 // Output groups take the reverse-mapped user variables and input groups the
                 // forward-mapped ones. Any other group type leaves fqNames null.
                 fqNames = deployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
             }
-            if (groupTypeEnum == GroupTypeEnum.AnalogInput)
+            if (groupTypeEnum == GroupTypeEnum.ReadOnly)
             {
                 fqNames = deployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
             }
@@ -529,7 +529,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // With diagnostics appended, an input area grows by one byte per channel. For
                 // example, 8 data bytes and 4 channels allow offsets up to 12 bytes.
                 uint maxSize =
-                    groupTypeEnum == GroupTypeEnum.AnalogInput
+                    groupTypeEnum == GroupTypeEnum.ReadOnly
                         ? (uint) (KbusDeviceParameters.DataInAreaSizeProperty.Get(deviceParams) +
                                  (KbusGroupParameters.AppendTerminalDiagnosticsProperty.Get(groupParameters)
                                      ? KbusDeviceParameters.ChannelCountProperty.Get(deviceParams)
@@ -560,7 +560,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var message = "";
                 if (!parsingParameters.ValidateAgainstDataArea(maxSize,
                     (uint) commonTypeSize,
-                    false, 0, ref message))
+                    false, 0, out message))
                 {
                     DeployTask.EmitError(deployParams.Controller, documentItems, message);
                     deployParams.ContainsError = true;
@@ -783,10 +783,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     var channelAttributes = structuresContainer.ChannelAttributes[channel];
 
                     var cycleFq = RealTimeChannelDeployHelper.GetAttributeFqName(channelAttributes,
-                            DataPointAttributeRole.Cycle);
+                            DataPointAttributeRole.Error);
                     var appCycleFq =
                         RealTimeChannelDeployHelper.GetAttributeFqName(channelAttributes,
-                            DataPointAttributeRole.AppLinkedCycle);
+                            DataPointAttributeRole.PriorityRefresh);
 
                     var kbusProtocol = SolutionModel.ChannelProperties.CommunicationProtocol.Get(channel) as KbusProtocol;
                     var kbusChannelSection = new KbusSection(deployParams.Image,
@@ -801,7 +801,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         return;
                     }
-                    deployParams.Image.RealTimePartitionCommunications.AddChannels(channelSection);
+                    deployParams.Image.RealTimePartitionCommunications.AddChannels(new[] { channelSection });
                 }
             }
             catch (Exception ex)

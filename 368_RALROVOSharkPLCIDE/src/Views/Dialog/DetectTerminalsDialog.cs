@@ -215,16 +215,16 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 								// here show their enum name.
 								switch (taskBundle.Result)
 								{
-									case ErrorCodes.TargetUnreachable:
+									case ErrorCodes.FailedToConnect:
 										result.ErrorStatusText = GT._("Failed to connect to PLC. Probably incorrect IP settings.");
 										break;
-									case ErrorCodes.GlobalIDNotFound:
+									case ErrorCodes.NotRegistered:
 										result.ErrorStatusText = GT._("PLC is not registered on Proxy server.");
 										break;
-									case ErrorCodes.WrongChannelMode:
+									case ErrorCodes.NotCommissioningMode:
 										result.ErrorStatusText = GT._("PLC have to be in commissioning mode");
 										break;
-									case ErrorCodes.ObjectNotFound:
+									case ErrorCodes.UnknownChannel:
 										result.ErrorStatusText = GT._("Selected channel doesn't exists in PLC");
 										break;
 									case ErrorCodes.InvalidFunction:

@@ -72,9 +72,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
 		/// <summary>
 		/// A terminal with no project type counts as incorrectly assigned, and so does one whose
-		/// project type differs from the detected type by exact comparison.
+		/// project type differs from the detected type by exact comparison (type, variant and series).
 		/// </summary>
-		public bool IncorrectAssignment => TypeAssignedInProject == null || !TypeAssignedInProject.Compare(Type, KbusTerminalCompare.Exact);
+		public bool IncorrectAssignment => TypeAssignedInProject == null || !TypeAssignedInProject.Compare(Type, KbusTerminalCompare.TypeVariantSeries);
 
 		public void FillCompatiblePrototypes(bool useOnlyReleaseStatus)
 		{
@@ -88,8 +88,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 					{
 						KbusSeries series = KbusDeviceParameters.DeviceSeriesProperty.Get(kbusDeviceParameters);
 						// Type id and variant must match. The series must match too, unless either
-						// side is KS0000, which acts as a wildcard.
-						bool flag = KbusDeviceParameters.DeviceTypeIdProperty.Get(kbusDeviceParameters) == Type.TypeId && KbusDeviceParameters.DeviceVariant2Property.Get(kbusDeviceParameters) == Type.Variant && (series == Type.Series || series == KbusSeries.KS0000 || Type.Series == KbusSeries.KS0000);
+						// side is UnknownOrDontCare (KS0000), which acts as a wildcard.
+						bool flag = KbusDeviceParameters.DeviceTypeIdProperty.Get(kbusDeviceParameters) == Type.TypeId && KbusDeviceParameters.DeviceVariant2Property.Get(kbusDeviceParameters) == Type.Variant && (series == Type.Series || series == KbusSeries.UnknownOrDontCare || Type.Series == KbusSeries.UnknownOrDontCare);
 						// For variant 9 the extended variant must also match the prototype's
 						// device variant.
 						if (flag && Type.Variant == 9)

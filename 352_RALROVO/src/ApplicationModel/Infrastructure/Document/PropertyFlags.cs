@@ -209,6 +209,15 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         RuntimeManaged = Normal,
         PersistentNotCached = Serializable,
         StoredInImage = Empty,
+        // issue 31 (368): the K-bus settings the user edits are saved and copied (EditableByUser), their change marks
+        // the compilation changed (AffectRebuild, as NeedsRebuild); IgnoreBuild names no bit any code reads: empty
+        EditableByUser = Copyable | Serializable,
+        AffectRebuild = ChangeMarkerMask,
+        IgnoreBuild = Empty,
+        // the K-bus assigned-property editor's single values: edited in place (EditLive, as 282's Editable) and
+        // notified when changed (RaisePropertyChanged, as AutoEvent)
+        EditLive = Editable,
+        RaisePropertyChanged = Notify,
 
     }
 }
