@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
         public ModbusRtuSection(SharkExecutableImage image, FqNameAndOffset primaryDataTimeoutVariable, FqNameAndOffset passiveDataTimeoutVariable,
             ulong sectionCustomDataLikeVersion, TimeSpan maxTelegramDuration, TimeSpan maxTelegramDurationCommissioning,
             TimeSpan pauseBetweenTelegrams, bool multidropMode, bool syncMode)
-            : base(image, FqNameAndOffset.Empty, FqNameAndOffset.Empty, sectionCustomDataLikeVersion, 0x4D444252u)
+            : base(image, FqNameAndOffset.Empty, FqNameAndOffset.Empty, sectionCustomDataLikeVersion, SharkExecutableImage.Marker_ModbusRtu)
         {
             m_PrimaryDataTimeoutVariable = primaryDataTimeoutVariable;
             m_PassiveDataTimeoutVariable = passiveDataTimeoutVariable;

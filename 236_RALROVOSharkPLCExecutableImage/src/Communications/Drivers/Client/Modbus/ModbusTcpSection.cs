@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 
         public ModbusTcpSection(SharkExecutableImage image, FqNameAndOffset commErrorVariable, FqNameAndOffset prioRefreshVariable,
             ulong sectionCustomDataLikeVersion, bool integrationMode)
-            : base(image, commErrorVariable, prioRefreshVariable, sectionCustomDataLikeVersion, 0x4D444254u)
+            : base(image, commErrorVariable, prioRefreshVariable, sectionCustomDataLikeVersion, SharkExecutableImage.Marker_ModbusTcp)
         {
             m_IntegrationMode = integrationMode;
         }
