@@ -1,5 +1,4 @@
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Infrastructure.Resource;
 using RALROVO.Core;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;

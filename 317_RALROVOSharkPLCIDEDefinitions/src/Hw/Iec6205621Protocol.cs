@@ -1,5 +1,3 @@
-using RALROVO.Core.CodeAnalysis.Text;
-using RALROVO.Core.SemanticVersioning;
 using System;
 using System.Collections.Generic;
 using RALROVO.Core.Extensions;
@@ -8,7 +6,6 @@ using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
-using RALROVO.ApplicationModel.Utilities;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Iec62056;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
@@ -16,7 +13,6 @@ using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using System.CodeDom;
 
 using RALROVO.Core;
-using RALROVO.ApplicationModel.Infrastructure.Resource;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.SharkPLC.ExecutableImage.Communications;
 using System.ComponentModel;
@@ -90,7 +86,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// </summary>        
         [ItemDefinition, Definition(typeof(Iec6205621DeviceParameters))]
         public static readonly PropertyDefinitionBase<SerialPortBaudRates> BaudRateProperty
-                                = PropertyDefinitions.DefineSimple ( "Device.Iec6205621.BaudRate", SerialPortBaudRates.Cbr2400 );
+                                = PropertyDefinitions.DefineSimple ( "Device.Iec6205621.BaudRate", SerialPortBaudRates.CBR_2400 );
 
         /// <summary>
         /// Access to the device identification property

@@ -3,7 +3,7 @@
 using System;
 using System.Linq;
 
-using Definitions.Iec6205621Solution;
+using CompositionAttributes = RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Infrastructure.Document;

@@ -7,7 +7,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.Core.CodeAnalysis.Text;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Iec62056;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
@@ -24,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// Runs in the setup image step, only after code recompilation, so the bindings and
         /// variable names it reads are current.
         /// </summary>
-        [Task( "RALROVO.SharkPLC.IDE.Definitions.DeployTask.SetupImage", After = "RALROVO.SharkPLC.IDE.Definitions.DeployTask.RecompileCode" )]
+        [Task( "RALROVO.SharkPLC.IDE.Definitions.DeployTask.SetupImage", "RALROVO.SharkPLC.IDE.Definitions.DeployTask.RecompileCode" )]
         static void SetupIec6205621( DeployTaskParameters deployParams )
         {
             // Any failure is reported as a trace on the controller and marks the deploy as failed
@@ -73,13 +72,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // The port is reserved under the key "serial:" plus the port number, so two
                     // channels on the same number collide, e.g. both on port 3 share "serial:3"
                     // and the second one fails.
-                    if ( ControllerProperties.HwResources.Get ( m_DeployParams.Controller ).TryToAlloc ( HwResourceType.Serial, "serial:" + serialParameters.CommPortNumber, m_DeployParams.Controller, channel ) )
+                    if ( ControllerProperties.HwResources.Get ( m_DeployParams.Controller ).TryToAlloc ( HwResourceType.SerialPort, "serial:" + serialParameters.CommPortNumber, m_DeployParams.Controller, channel ) )
                     {
                         // The channel is identified in the image by a 32-bit FNV-1 hash of its
                         // name, so renaming a channel changes its identifier.
-                        var IecChannel = new SerialChannelSection(base.m_DeployParams.Image, (ulong) SharkCommProtocol.Iec6205621, serialParameters, GetStringFNV1Hash32(channel.GetName()) );
-                        var controllerDriverObSysName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.SystemStateObject);
-                        var controllerDriverStateObMemAddrPath = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.StateObjectPath);
+                        var IecChannel = new SerialChannelSection(base.m_DeployParams.Image, Hw.Base.DeployDefinitions.ExecutableImageRealTimeSerialChannelSectionVersion, serialParameters, GetStringFNV1Hash32(channel.GetName()) );
+                        var controllerDriverObSysName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        var controllerDriverStateObMemAddrPath = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         var editableChannelParameters = (Iec6205621Protocol)(ChannelProperties.CommunicationProtocol.Get(channel));
                         var readTimeout = Iec6205621Protocol.ReadTimeoutMsProperty.Get(editableChannelParameters);
                         var byteTimeout = Iec6205621Protocol.ByteTimeoutMsProperty.Get ( editableChannelParameters );
@@ -90,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                              base.m_DeployParams.Image,
                              controllerDriverObSysName,
                              controllerDriverStateObMemAddrPath,
-                             (ulong)Iec6205621DriverId.Client,
+                             DeployDefinitionsInt.ExecutableImageIec6205621Version,
                              readTimeout,
                              byteTimeout
                             );
@@ -105,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             var deviceRole = (DeviceRole)(DeviceProperties.DeviceRoleProperty.Get(device));
                             // Only slave devices are checked; a null or empty address is treated
                             // as missing.
-                            if ( deviceRole == DeviceRole.Slave)
+                            if ( deviceRole == DeviceRole.Data)
                             {
                                 var address = Iec6205621DeviceParameters.AddressProperty.Get(deviceParameters);
                                 if (address == "" || address == null)
@@ -129,9 +128,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                         // Variable groups are attached only when the channel has an entry; a
                         // channel with none keeps an empty group list.
-                        var variableGroups = GetChannelVariableGroups();
-                        if ( variableGroups.ContainsKey ( channel ) )
-                            IecChannel.ClientDriverSection.VariableGroups.AddRange ( variableGroups [ channel ] );
+                        var variableGroups = GetChannelVariableGroups(channel, IecChannel.ClientDriverSection);
+                        IecChannel.ClientDriverSection.AddVariableGroups(variableGroups);
 
                         Channels.Add (IecChannel);
 
@@ -149,7 +147,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// Each group is addressed by its device's identification and baud rate; a null address
             /// is passed on as an empty string.
             /// </summary>
-            protected override GroupAddress CreateGroupAddress ( Item group, Item device, Item channel, VariableAddress[] variableAdresses )
+            protected override GroupAddress CreateGroupAddress ( Item group, Item device, Item channel, VariableGroup variableGroup, Item[] mappedDatapoints )
             {
                 var groupParameters = (IEC6205621GroupParameters)(DataPointProperties.GroupParameters).Get(group);
                 var deviceParameters = (Iec6205621DeviceParameters)(DeviceProperties.DeviceParameters).Get(device);
@@ -158,14 +156,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // The baud rate enum is cast directly to uint, so its numeric value is what
                 // reaches the image.
-                return new Iec6205621GroupAddress(m_DeployParams.Image, identification ?? "", (uint)baudRate);
+                return new Iec6205621GroupAddress(variableGroup, identification ?? "", (uint)baudRate);
             }
 
             /// <summary>
             /// Builds the address of one data point from its value address, value order, element
             /// type and the user variables bound to it.
             /// </summary>
-            protected override VariableAddress CreateVariableAddress ( Item dataPoint, Item group, Item device, Item channel )
+            protected override VariableAddress CreateVariableAddress ( Item dataPoint, Item group, Item device, Item channel, VariableGroup variableGroup )
             {
                 var variableFqNameAndOffset = CreateVariableFqNameAndOffset(channel, device, dataPoint, 0);
                 var dataPointParameter = (IEC6205621DataPointParameters)(DataPointProperties.DataPointParameters).Get(dataPoint);
@@ -173,12 +171,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var groupType = (GroupTypeEnum)(DataPointProperties.GroupTypeProperty.Get(dataPoint));
 
                 string[] variableFqName = null;
-                // Aggregator groups use the reverse mapped names and disgregator groups the
-                // forward ones; other group types leave the names null.
-                if (groupType == GroupTypeEnum.Aggregator)
-                    variableFqName = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.RevUserMappedVariableFqNames).First();
-                if (groupType == GroupTypeEnum.Disgregator)
-                    variableFqName = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.FwdUserMappedVariableFqNames).First();
+                // Read-only (aggregator) groups use the reverse mapped names and write-only
+                // (disgregator) groups the forward ones; other group types leave the names null.
+                if (groupType == GroupTypeEnum.ReadOnly)
+                    variableFqName = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
+                if (groupType == GroupTypeEnum.WriteOnly)
+                    variableFqName = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
 
                 var valueAddress = IEC6205621DataPointParameters.ValueAddress.Get( dataPointParameter );
                 var valueOrder = IEC6205621DataPointParameters.ValueOrder.Get(dataPointParameter);
@@ -188,7 +186,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // The array length is passed only for array values; any other value type passes 0.
                 var typeParameters = VmHelpers.GetElementaryTypeParameters( type, variableType == IOBinaryParsingBaseParameters.VariableType.Array ? arrayLength : 0 );
                 
-                return new Iec6205621VariableAddress(m_DeployParams.Image, variableFqNameAndOffset, variableFqName, typeParameters, valueAddress, valueOrder);
+                return new Iec6205621VariableAddress(variableGroup, variableFqNameAndOffset, variableFqName, typeParameters, valueAddress, valueOrder);
             }
         }
     }
