@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DeviceProperties;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 {
@@ -23,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
         {
             // The finalizer runs for every device, so it returns early unless the device is
             // defined by the Hauser protocol.
-            if (!x.IsItem("device") || DeviceParameters.Get(x).DefiningProtocol != HauserProtocol.Key)
+            if (!x.IsItem("device") || DeviceProperties.DeviceParameters.Get(x).DefiningProtocol != HauserProtocol.Key)
             {
                 return;
             }
@@ -40,9 +39,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     {
                         // New data points default to REAL sent as a byte-swapped float, overriding
                         // whatever type the add command assigned.
-                        LibraryElementReference realTypeRef = LibraryElementReference.Create(STLib.ElementaryType.Real);
+                        LibraryElementReference realTypeRef = LibraryElementReference.Create(Compiler.STLib.ElementaryType.Real);
                         DataPointProperties.TypeProperty.Set(dataPoint, realTypeRef);
-                        DataPointProperties.CommValueTypeProperty.Set(dataPoint, IOBinaryParsingBaseParameters.VariableType.SWAP_FLOAT);
+                        DataPointProperties.CommValueTypeProperty.Set(dataPoint, IOBinaryParsingBaseParameters.VariableType.BuiltIn);
                     }
                 }
             }

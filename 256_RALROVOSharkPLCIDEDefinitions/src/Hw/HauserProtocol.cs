@@ -66,7 +66,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
       if (linkProperty == ChannelProperties.LinkProtocol)
       {
         // Defaults: 38400 baud, 8 data bits, no parity, one stop bit, no flow control.
-        SerialLineLinkProtocol.BaudRateProperty.Set(target, SerialPortBaudRates.BaudRate38400);
+        SerialLineLinkProtocol.BaudRateProperty.Set(target, SerialPortBaudRates.CBR_38400);
         SerialLineLinkProtocol.DataBitsProperty.Set(target, 8U);
         SerialLineLinkProtocol.ParityProperty.Set(target, ExecutableImage.Parity.None);
         SerialLineLinkProtocol.StopBitsProperty.Set(target, ExecutableImage.StopBits.One);
@@ -86,10 +86,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
       {
         switch (BackendHelpers.GetTypeGenericType(elementaryType).Type)
         {
-          case GenericType.Kind.F32:
-          case GenericType.Kind.F64:
-          case GenericType.Kind.Bool:
-          case GenericType.Kind.BitString:
+          case GenericType.Kind.ANY_REAL:
+          case GenericType.Kind.ANY_BIT:
             return true;
         }
       }

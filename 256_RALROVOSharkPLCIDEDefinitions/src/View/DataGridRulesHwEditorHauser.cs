@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
@@ -31,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
     };
 
     [ItemDefinition]
-    [Definition(typeof(HwEditor.HwEditor))]
+    [Definition(typeof(HwEditor))]
     static IDefinitionChunk m_HwEditorRules = new EnumeratedSimpleDataGridRulesGenerator
     {
       Rules = GenerateDaikinItcColumnRules,
@@ -44,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
     /// </summary>
     static IEnumerable<SimpleDataGridColumnRules> GenerateDaikinItcColumnRules(object target)
     {
-      if ((target is HwEditor.HwEditor edit) && (edit.RootNode != null))
+      if ((target is HwEditor edit) && (edit.RootNode != null))
       {
         var channel = edit.RootNode.ParentsAndSelfFirstOrDefault("channel");
         if (channel != null && ChannelProperties.CommunicationProtocol.Get(channel) == HauserProtocol.Key)
@@ -70,11 +71,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
       Func<object, string> cellStringFormatter = null;
 
       // Each value starts null, so the null-coalescing always takes the shared helper's result.
-      filter = filter ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(property, DataPointRole.DataPoint);
-      sort = sort ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateSort(property, DataPointRole.DataPoint);
-      cellStringFormatter = cellStringFormatter ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.DataPoint);
+      filter = filter ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(property, DataPointRole.Data);
+      sort = sort ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateSort(property, DataPointRole.Data);
+      cellStringFormatter = cellStringFormatter ?? DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.Data);
       createValueView = createValueView ??
-                        ((rowModel, rowView) => DataGridRulesHwEditorGeneric.ParametersHelpers.CreateValueView(rowModel, property, DataPointRole.DataPoint));
+                        ((rowModel, rowView) => DataGridRulesHwEditorGeneric.ParametersHelpers.CreateValueView(rowModel, property, DataPointRole.Data));
 
 
       SimpleDataGridColumnRules columnRules =

@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         }
 
         // Any other group type passes.
-        if (value == GroupTypeEnum.Read)
+        if (value == GroupTypeEnum.ReadOnly)
         {
           // The message names the protocol through its display name.
           return ValidationResult.CreateError(

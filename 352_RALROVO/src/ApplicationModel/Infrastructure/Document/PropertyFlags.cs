@@ -189,6 +189,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
         Result = Empty,
+        // issue 31 (256): the Hauser data points' parameters (saved, IsPersistent); IsSemanticData and
+        // DeferredParsingToInflatedObject name no bit that any code reads: declared empty, granting nothing
+        IsSemanticData = Empty,
+        DeferredParsingToInflatedObject = Empty,
 
     }
 }

@@ -52,10 +52,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Definitions.Task
         {
           var integrationChannelAttributeFqName =
             GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel],
-              DataPointAttributeRole.Integration);
+              DataPointAttributeRole.Error);
           var realTimeChannelAttributes = m_StructuresContainer.ChannelAttributes[channel];
           var realTimeChannelAttributeFqName = GetAttributeFqName(realTimeChannelAttributes,
-            DataPointAttributeRole.RealTime);
+            DataPointAttributeRole.PriorityRefresh);
 
           var selectedDeviceProtocol = ChannelProperties.CommunicationProtocol.Get(channel);
 
@@ -160,10 +160,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Definitions.Task
       // type gets none.
       switch (DataPointProperties.GroupTypeProperty.Get(dataPoint))
       {
-        case GroupTypeEnum.Write:
+        case GroupTypeEnum.WriteOnly:
           aliases = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
           break;
-        case GroupTypeEnum.Read:
+        case GroupTypeEnum.ReadOnly:
           aliases = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
           break;
         default:
@@ -179,7 +179,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Definitions.Task
         EmitError(RALROVO.Core.Gettext.GT._("Unknown or invalid assigned ST type"), dataPoint, device, channel);
         return null;
       }
-      var targetType = stealsttype.Element.GetStTargetType();
+      var targetType = stealsttype.Element.GetStTargetType(true);
       
       ushort deviceAddress = HauserDataPointParameters.DeviceAddress.Get(hauserDataPointParameters);
       byte sensorNumber = HauserDataPointParameters.SensorNumber.Get(hauserDataPointParameters);

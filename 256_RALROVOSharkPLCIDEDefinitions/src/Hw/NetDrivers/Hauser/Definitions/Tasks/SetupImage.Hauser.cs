@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser;
-using RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Services;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Definitions.Tasks
@@ -16,7 +15,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Definitions.Task
         /// </summary>
         /// <param name="deployParams">Deploy parameters.</param>
 #pragma warning disable IDE0051 // Unused method SetupHauser because it is referenced in image definitions files.
-        [Task(IDEConstants.SetupImageTask, taskAppendTo: IDEConstants.RecompileCodeTask)]
+        [Task(DeployTask.DeploySetupImage, DeployTask.DeployRecompileCode)]
 #pragma warning restore IDE0051 // Unused method SetupHauser because it is referenced in image definitions files.
         private static void SetupHauser(DeployTaskParameters deployParams)
         {
@@ -37,11 +36,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Definitions.Task
                 // otherwise only a trace with the message is emitted.
                 if (ex.Items != null)
                 {
-                    _ = DeployTask.EmitError(deployParams.Controller, ex.Items, ex.Message);
+                    DeployTask.EmitError(deployParams.Controller, ex.Items, ex.Message);
                 }
                 else
                 {
-                    _ = DeployTask.EmitTrace(deployParams.Controller, RALROVO.Core.Gettext.GT._("Hauser deploy error: {0}"), ex.Message);
+                    DeployTask.EmitTrace(deployParams.Controller, RALROVO.Core.Gettext.GT._("Hauser deploy error: {0}"), ex.Message);
                 }
                 // Only this exception type is caught and turned into a deploy error flag; any
                 // other exception propagates out of the task.
