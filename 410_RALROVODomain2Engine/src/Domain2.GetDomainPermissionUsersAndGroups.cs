@@ -8,6 +8,7 @@ using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Store;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.Permissions;
+using RALROVO.Domain2.Shared.Exception;
 using Microsoft.Extensions.Logging;
 
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
@@ -22,17 +23,18 @@ namespace RALROVO.Domain2.Engine
     {
         public async Task<GetDomainPermissionUsersAndGroupsResponse> GetDomainPermissionUsersAndGroups(GetDomainPermissionUsersAndGroupsRequest req, UserInfoBase authUser, AuditMessageCtx auditMessageCtx)
         {
+            var permissionCtx = PermissionContext.GetDomainPermissionUsersAndGroups; // issue 29: the operation this method implements (Domain2Names-joins.md)
             // The predicate marks the value invalid when it is missing or Guid.Empty. Later lines
             // read req.Domain.Value, which relies on this check.
-            req.CheckInputValue(req.Domain, "domain", d => !d.HasValue || d == Guid.Empty);
-            req.CheckInputValue(req.Permission, "permission", p => !p.HasValue || p == Guid.Empty);
+            EngineExtensions.CheckInputValue(req.Domain, "domain", d => !d.HasValue || d == Guid.Empty);
+            EngineExtensions.CheckInputValue(req.Permission, "permission", p => !p.HasValue || p == Guid.Empty);
 
             // This level is recorded in the audit context and is also the level passed for the
             // group and external-group checks.
             var permissionType = authUser.DeterminePermissionType(permissionCtx, null, req.Domain, null);
             // Users and external users are always checked against View, whatever the caller's
             // determined level.
-            var permissionChkType = PermissionTypes.View;
+            var permissionChkType = PermissionTypes.READ;
 
             auditMessageCtx.PermType = permissionType;
 
@@ -59,7 +61,7 @@ namespace RALROVO.Domain2.Engine
                 // deniedTmp is reused by all four checks, and each result is OR-ed into isDenied.
                 var deniedTmp = false;
 
-                response.SetUserInfo_CheckPermission(users.ToArray(), authUser, permissionChkType, ref deniedTmp, permissionCtx);
+                response.SetUserInfo_CheckPermission(users.ToArray(), authUser, permissionChkType, out deniedTmp, permissionCtx);
 
                 // A denial in any one category flags the whole reply.
                 isDenied |= deniedTmp;
@@ -81,7 +83,7 @@ namespace RALROVO.Domain2.Engine
                     return u;
                 });
 
-                response.SetExternalUserInfo_CheckPermission(externalUsers_filtered.ToArray(), authUser, permissionChkType, ref deniedTmp, permissionCtx);
+                response.SetExternalUserInfo_CheckPermission(externalUsers_filtered.ToArray(), authUser, permissionChkType, out deniedTmp, permissionCtx);
 
                 isDenied |= deniedTmp;
 
@@ -94,7 +96,7 @@ namespace RALROVO.Domain2.Engine
                     return u;
                 });
 
-                response.SetGroupInfo_CheckPermission(groups.ToArray(), authUser, permissionType, ref deniedTmp, permissionCtx);
+                response.SetGroupInfo_CheckPermission(groups.ToArray(), authUser, permissionType, out deniedTmp, permissionCtx);
 
                 isDenied |= deniedTmp;
 
@@ -112,7 +114,7 @@ namespace RALROVO.Domain2.Engine
                     return u;
                 });
 
-                response.SetExternalGroupInfo_CheckPermission(externalGroups_filtered.ToArray(), authUser, permissionType, ref deniedTmp, permissionCtx);
+                response.SetExternalGroupInfo_CheckPermission(externalGroups_filtered.ToArray(), authUser, permissionType, out deniedTmp, permissionCtx);
 
                 isDenied |= deniedTmp;
 
@@ -120,7 +122,7 @@ namespace RALROVO.Domain2.Engine
                 // the denial.
                 if (isDenied)
                 {
-                    response.GlobalResult = new GlobalResult { Result = (uint)Domain2APIResult.Permission_Denied_Error };
+                    response.GlobalResult = new GlobalResult { Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT };
                 }
                 return response;
             }
