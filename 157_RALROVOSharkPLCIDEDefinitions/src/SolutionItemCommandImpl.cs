@@ -22,7 +22,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using RALROVO.SharkPLC.IDE.Definitions.Typing;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -60,19 +59,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 			{
 				if (item.Variable is Variable variable)
 				{
-					var typeValue = item.Type.FullNameIdentifier.Value;
+					var typeValue = string.Join(".", item.Type.FullNameIdentifier.Value);
 					string itemValue;
 					// Only types under lib.cymerex get a link, since only those are expected to
 					// have their own exported page in the same folder.
 					if (typeValue.StartsWith("lib.cymerex", StringComparison.InvariantCultureIgnoreCase))
 					{
 						var filename = CreateFilename(item);
-						typeValue = "<a href=\"" + filename + "\">" + item.Type.FullNameIdentifier.Value + "</a>";
+						typeValue = "<a href=\"" + filename + "\">" + typeValue + "</a>";
 					}
 					itemValue = template.ItemTemplate.Replace("%name%", item.FieldName);
 					itemValue = itemValue.Replace("%type%", typeValue);
 					// The retain column is written as the Czech words for yes and no.
-					itemValue = itemValue.Replace("%isretain%", variable.VarPersistency == Variable.Persistency.RETAIN ? "Ano" : "Ne");
+					itemValue = itemValue.Replace("%isretain%", variable.VarPersistency == Variable.Persistency.Retain ? "Ano" : "Ne");
 					itemValues.Append(itemValue);
 				}
 			}
@@ -102,7 +101,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 						foreach (var device in devices)
 						{
 							// Devices in any role other than Device are left out of the export.
-							if (device.Get(DeviceProperties.DeviceRoleProperty) != DeviceRole.Device) continue;
+							if (device.Get(DeviceProperties.DeviceRoleProperty) != DeviceRole.Data) continue;
 
 							var allDataPoints = device.Descendants().WhereIsItem("datapoint").OfType<Item>().OrderBy(y => y.GetName()).ToList();
 							// Couplers are appended after all plain data points rather than merged
@@ -119,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
 								// Only items with the DataPoint role produce a row; the mappings
 								// above are read for every item regardless.
-								if (DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.DataPoint)
+								if (DataPointProperties.RoleProperty.Get(dataPoint) == DataPointRole.Data)
 								{
 									tableData.Add(new[] { x.GetName(), channel.GetName(), device.GetName(), dataPoint.GetName(), mappingDefinitionValue, revMappingDefinitionValue });
 								}
@@ -201,13 +200,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 									// Kinds other than input, output and local are not exported.
 									switch ((child.Variable as Variable).VarKind)
 									{
-										case Variable.Kind.INPUT:
+										case Variable.Kind.In:
 											inputItems.Add(child);
 											break;
-										case Variable.Kind.OUTPUT:
+										case Variable.Kind.Out:
 											outputItems.Add(child);
 											break;
-										case Variable.Kind.LOCAL:
+										case Variable.Kind.Local:
 											localItems.Add(child);
 											break;
 									}
