@@ -4,15 +4,11 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Collections;
-using RALROVO.Core.Definitions.BuildAndDeployModel;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
-using RALROVO.Core.Gettext.Generator;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
-using RALROVO.SharkPLC.IDE.Definitions.FdtModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.HmiEditor.Definitions.FdtModel;
 using RALROVO.SharkPLC.ImageParser;
 using System;
 using System.IO;
@@ -138,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 {
                     // Held weakly so the predicate closure does not keep the item alive after the
                     // grid is gone.
-                    var wplc = ((Item)targetSource).AsWeakKey<Item>();
+                    var wplc = DefferedExtensions.AsWeakKey((Item)targetSource);
                     return new SimplePropertyGridRules<int>()
                     {
                         Validation = (val, v) =>
@@ -177,7 +173,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 }
                 if (prop.Equals(LcdParameters.BacklightDelay))
                 {
-                    var wplc = ((Item)targetSource).AsWeakKey<Item>();
+                    var wplc = DefferedExtensions.AsWeakKey((Item)targetSource);
                     return new SimplePropertyGridRules<TimeSpan>()
                     {
                         VisibilityPredicate = x =>

@@ -4,7 +4,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Presentation;
-using RALROVO.Core.Definitions.BuildAndDeployModel;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
@@ -12,8 +11,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiEditor.Definitions.SolutionModel;
-using RALROVO.SharkPLC.Compiler.Data;
-using RALROVO.SharkPLC.Compiler.Definitions.IdentifierModel;
 using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.ImageParser;
 using System;
@@ -226,7 +223,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 // The offset is recomputed from the compiled image because the
                                 // value stored in the menu file may not match the current build.
-                                var varmodel = VariableManager.Current.Get(IdentifierHelpers.TryParse(varname));
+                                var varmodel = IdentifierHelpers.TryParse(varname, out var varIdentifier) ? VariableManager.Current.Get(varIdentifier) : null;
 
                                 if (varmodel != null)
                                 {

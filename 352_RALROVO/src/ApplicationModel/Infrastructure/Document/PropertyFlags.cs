@@ -193,6 +193,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // DeferredParsingToInflatedObject name no bit that any code reads: declared empty, granting nothing
         IsSemanticData = Empty,
         DeferredParsingToInflatedObject = Empty,
+        // issue 31 (370): the LCD parameters, saved in design mode, affect the document's state (as ModifyDocument);
+        // SaveAsSchedule names no bit that any code reads: declared empty, granting nothing
+        SaveInDesignMode = Serializable,
+        AffectState = AffectsDocumentState,
+        SaveAsSchedule = Empty,
 
     }
 }
