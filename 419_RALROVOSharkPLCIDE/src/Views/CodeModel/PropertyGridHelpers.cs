@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
     /// elementary type's CLR value (other types: object). Reading gives the value read; setting it asks for the
     /// value to be written (the runtime info's ValueToWrite). One property per type.
     /// </summary>
-    public static class PropertyGridHelpers
+    public static partial class PropertyGridHelpers
     {
         private static readonly ConcurrentDictionary<StType, PropertyDefinitionBase> m_ValueProperties = new ConcurrentDictionary<StType, PropertyDefinitionBase>();
 
