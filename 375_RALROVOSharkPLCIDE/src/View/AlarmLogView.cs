@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.View
     /// AlarmLogItemView children, offers refresh, CSV export and sorting commands, and closes its
     /// editor when the controller item is removed from the solution.
     /// </summary>
-    public class AlarmLogView : ModelViewModel<AlarmLogDocument>,
+    public partial class AlarmLogView : ModelViewModel<AlarmLogDocument>,
         IColumnProvider
         {
         /// <summary>

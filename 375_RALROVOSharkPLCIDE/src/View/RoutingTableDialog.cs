@@ -4,7 +4,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.View.Dialog;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.Views.SolutionTree;
 using RALROVO.SharkPLC.IDE.Views.SolutionTree;
 using System.Collections;
 using System.Linq;

@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 	using RALROVO.ApplicationModel.View;
 	using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-	using RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
+	using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 
 	/// <summary>
 	///  Mod de afișare a intervalelor de schimbare a orei (DST).

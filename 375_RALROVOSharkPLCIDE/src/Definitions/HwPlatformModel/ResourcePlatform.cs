@@ -1,4 +1,5 @@
 using RALROVO.ApplicationModel.Infrastructure;
+using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Drivers.SscpClient;

@@ -4,6 +4,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System.Threading;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.Drivers.SscpClient;
+using System.Xml;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

@@ -9,7 +9,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.TimeZoneModel;
 using System;
 using System.ComponentModel.Composition;
-using DriverController = RALROVO.SharkPLC.IDE.Definitions.DriverController.DriverController;
 using RALROVO.SharkPLC.IDE.Definitions.X509;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Validation

@@ -24,6 +24,9 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
    /// </summary>
    public class NetworkInterfaceItemView : ViewModelBase, ISolutionItemView, IDeletable, ICompoundView<ISolutionItemView>, IDisposable
    {
+      // issue 31: the tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
+      public string AutomationId => "NetworkInterfaceItemView";
+
       ObservableCollectionImpl<ISolutionItemView> m_Children = new ObservableCollectionImpl<ISolutionItemView>();
 
       public IObservableEnumerable<ISolutionItemView> Children
