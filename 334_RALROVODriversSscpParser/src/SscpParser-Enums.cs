@@ -147,6 +147,11 @@ namespace RALROVO.Drivers.SscpParser
         EROFS_address               = 0x0012b,
         EMODPAIR_VALUES             = 0x0012c,
         EMODRANGE_VALUE             = 0x0012d,
+        // issue 31: the HW tools' (375) runtime upload: a controller that didn't come back with the uploaded runtime
+        // (the wait after the upload; the upload doesn't retry the first chunk on it) and a platform with no runtime
+        // image to upload; no part gives them: new values after the client-side ones above
+        WrongApplicationType        = 0x00015,
+        SizeOverflow                = 0x00016,
     };
 
     /// <summary>

@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             // A connect that ends without a client or an address is reported as a library failure
             // rather than returning nulls.
             if (client == null || slaveAddress == null)
-                throw new SscpErrorException(ErrorCodes.SscpLibFailure);
+                throw new SscpErrorException(ErrorCodes.InternalError);
             return (client, (byte)slaveAddress);
         }
 

@@ -61,9 +61,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 // production platform gets no bracketed details and takes the shorter format
                 // below.
                 var extraDetails = JoinString(", ",
-                        platform.Status != LibraryElementStatus.Production
+                        platform.Status != LibraryElementStatus.Release
                             ? platform.Status.GetLocalized() : string.Empty,
-                        platform.Visibility != SolutionModel.Visibility.Default
+                        platform.Visibility != PlatformVisibility.NoRestriction
                             ? platform.Visibility.GetLocalized() : string.Empty,
                         platform.Valid
                             ? string.Empty

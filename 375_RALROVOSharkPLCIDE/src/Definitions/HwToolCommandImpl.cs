@@ -81,11 +81,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 if (result == null)
                     return;
                 ErrorCodes status = (await UploadRtTask.Bundle.InvokeAsync(result)).TaskBundle.Result;
-                if (status != ErrorCodes.Success)
+                if (status != ErrorCodes.NoError)
                 {
                     // Only a version mismatch gets its own message here; other failures return
                     // silently and the new capabilities are not processed.
-                    if (status == ErrorCodes.VersionMismatch)
+                    if (status == ErrorCodes.InvalidVersion)
                     {
                         // Pokud byla specifikovana minimalni verze firmware, poskytneme uzivateli prislusnou ochranu pred nahrani prilis stare verze
                         MessageBox.Show(result.VersionErrorMessage, GT._("Error"), MessageBoxButton.OK);
@@ -233,33 +233,33 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         static IDefinitionChunk m_StartPlcApplicationFullCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationFullRun, async (x, par) =>
                                                                                                                 {
                                                                                                                     // start full
-                                                                                                                    var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Full, false, false));
+                                                                                                                    var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.FullRun, false, false));
                                                                                                                     _ = await result;
-                                                                                                                }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.GetNames, EvaluatorState.Evaluation));
+                                                                                                                }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_StartPlcApplicationEvalCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationEvaluationOnly, async (x, par) =>
                                                                                                           {
                                                                                                               // start evaluator only
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Evaluation, false, false));
+                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.EvaluationOnly, false, false));
                                                                                                               _ = await result;
-                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.GetNames, EvaluatorState.Evaluation));
+                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_StartPlcApplicationCommCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationCommunicationOnly, async (x, par) =>
                                                                                                           {
                                                                                                               // start communication only
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Commissiong, false, false));
+                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.CommunicationOnly, false, false));
                                                                                                               _ = await result;
-                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.GetNames, EvaluatorState.Evaluation));
+                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_StartPlcCommissioningCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcCommissiongMode, async (x, par) =>
                                                                                                           {
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Simulation, false, false));
+                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Commissioning, false, false));
                                                                                                               _ = await result;
-                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Evaluation));
+                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Commissioning));
 
         /// <summary>
         /// Determines whether schema is not active.
@@ -286,7 +286,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                                                                                   // stop
                                                                                                                   var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStop(x));
                                                                                                                   _ = await result;
-                                                                                                              }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.GetNames));
+                                                                                                              }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Stopped));
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_RebootPlcCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.RebootPlc, async (x, par) =>
@@ -402,7 +402,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 {
                     if (result.ProbeMethod == PlcProbingMethod.Manual)
                         return PrevNextDialogLogic.CreateStage(new DialogAttachManual(result), false, true);
-                    if (result.ProbeMethod == PlcProbingMethod.Active)
+                    if (result.ProbeMethod == PlcProbingMethod.Tcp)
                         return PrevNextDialogLogic.CreateStage(new ControllerCredentialsDialog(result), false, true);
                     return PrevNextDialogLogic.CreateStage(new DialogAttachDetecting(result), false, true);
                 }
@@ -463,7 +463,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 ControllerProperties_Configuration.DeviceId.Set(result.Controller, platform != null ? platform.UniqueDeviceKey : "");
                 ConnectionParametersGroup parsGroup = ControllerProperties.ConnectionParamsGroup.Get(result.Controller);
                 ConnectionParametersGroup.SlaveAddress.Set(parsGroup, result.SelectedController.SlaveAddress);
-                if (result.ProbeMethod == PlcProbingMethod.Active)
+                if (result.ProbeMethod == PlcProbingMethod.Tcp)
                 {
                     ConnectionParametersGroup.User.Set(parsGroup, result.Username);
                     ConnectionParametersGroup.Password.Set(parsGroup, result.Password);
@@ -586,7 +586,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             }
 
             // Cold restart if Persistency changes
-            CompilationProperties.MemoryLayoutChangeCauseColdRestart.Set(result.Controller, RetainPersistanceAction.ColdRestart);
+            CompilationProperties.MemoryLayoutChangeCauseColdRestart.Set(result.Controller, RetainPersistanceAction.DoClear);
 
             // Limits
             RetainConfigurationParameters rtCfg = ControllerProperties.RetainConfiguration.Get(result.Controller);

@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     { LicenseStatus.NotLicensed, GT._("Not licensed") },
                     { LicenseStatus.Invalid, GT._("Invalid") },
                     { LicenseStatus.WrongProduct, GT._("Wrong product") },
-                    { LicenseStatus.WrongHW, GT._("Wrong HW") },
+                    { LicenseStatus.WrongHw, GT._("Wrong HW") },
                 });
     }
 }

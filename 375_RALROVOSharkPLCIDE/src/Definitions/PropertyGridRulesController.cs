@@ -309,7 +309,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 {
                     return new SimplePropertyGridRules<WebServiceState>
                     {
-                        SensitivityRefreshAction = SensitivityRefreshAction.OnStart | SensitivityRefreshAction.OnChange,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh | SensitivityRefreshAction.RefreshValue,
                         Sensitivity = (x, action) =>
                         {
                             var observable = x as INotifyPropertyChanged;
@@ -325,7 +325,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                     RuntimePartParameters.HttpRedirectToHttpsProperty.Name
                                 });
                         },
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Allow,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ConcatDistinct,
                         OptionGenerator = x =>
                         {
                             // IsDefinedFor checks whether the target has the property, not whether

@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                                 {
                                     break;
                                 }
-                                else if(attr.Value == "config.param.Shark" && deviceId != DeviceId.hwconf_RalrovoS7 && deviceId != DeviceId.hwconf_Rpi && deviceId != DeviceId.hwconf_UniPi)
+                                else if(attr.Value == "config.param.Shark" && deviceId != DeviceId.Linux_ralrovo001 && deviceId != DeviceId.Linux_RaspberryPi && deviceId != DeviceId.Linux_UniPi)
                                 {
                                     break;
                                 }
@@ -136,15 +136,15 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                                     {
                                         switch(deviceId)
                                         {
-                                            case DeviceId.hwconf_RalrovoS7:
+                                            case DeviceId.Linux_ralrovo001:
                                                 m_ChangesNeeded.Add(Tuple.Create<XAttribute, XElement, string>(attr, configTypeElement, "config.param.Ralrovo0001"));
                                                 break;
 
-                                            case DeviceId.hwconf_Rpi:
+                                            case DeviceId.Linux_RaspberryPi:
                                                 m_ChangesNeeded.Add(Tuple.Create<XAttribute, XElement, string>(attr, configTypeElement, "config.param.Rpi"));
                                                 break;
 
-                                            case DeviceId.hwconf_UniPi:
+                                            case DeviceId.Linux_UniPi:
                                                 m_ChangesNeeded.Add(Tuple.Create<XAttribute, XElement, string>(attr, configTypeElement, "config.param.UniPi"));
                                                 break;
 

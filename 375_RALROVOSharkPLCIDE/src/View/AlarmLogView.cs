@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.View
                 // The bitmap is fetched once and kept in m_Icon; later reads return the same
                 // instance.
                 return m_Icon ?? ( m_Icon = BitmapCache.GetCreate( "pack://application:,,,/RALROVO.SharkPLC.IDE.HwTools;component/Resources/Images/alarmLog_16_enabled.png",
-                                                                   BitmapCachingOptions.DecodeTargetSize,
+                                                                   BitmapCachingOptions.DownscaleToFullHD,
                                                                    true ) );
                 }
             }

@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
     /// Used as the firmware version when the controller reports Unknown; a "default" element under
     /// "firmware" replaces it.
     /// </summary>
-    private readonly PlcBasicInfoFwVersion m_DefaultFwVersion = new PlcBasicInfoFwVersion(1, 0, 0, 0, PlcBasicInfoFwMaturity.MAT_FINAL);
+    private readonly PlcBasicInfoFwVersion m_DefaultFwVersion = new PlcBasicInfoFwVersion(1, 0, 0, 0, PlcBasicInfoFwMaturity.Final);
     private readonly Dictionary<PlcBasicInfoVersion, RtVersionComparisonDetails> m_VersionMap = new Dictionary<PlcBasicInfoVersion, RtVersionComparisonDetails>();
     private readonly Dictionary<PlcBasicInfoFwVersion, RtVersionComparisonDetails> m_FwVersionMap = new Dictionary<PlcBasicInfoFwVersion, RtVersionComparisonDetails>();
     private PlcBasicInfoVersion m_Version;
@@ -199,7 +199,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
       byte b = 0;
       byte c = 0;
       ushort d = 0;
-      PlcBasicInfoFwMaturity maturity = PlcBasicInfoFwMaturity.MAT_FINAL;
+      PlcBasicInfoFwMaturity maturity = PlcBasicInfoFwMaturity.Final;
       foreach (XmlAttribute attribute in node.Attributes)
       {
         switch (attribute.Name)
@@ -220,16 +220,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
             switch (attribute.Value.ToLowerInvariant())
             {
               case "a":
-                maturity = PlcBasicInfoFwMaturity.MAT_ALPHA;
+                maturity = PlcBasicInfoFwMaturity.Alpha;
                 break;
               case "b":
-                maturity = PlcBasicInfoFwMaturity.MAT_BETA;
+                maturity = PlcBasicInfoFwMaturity.Beta;
                 break;
               case "rc":
-                maturity = PlcBasicInfoFwMaturity.MAT_RELEASE_CANDIDATE;
+                maturity = PlcBasicInfoFwMaturity.RC;
                 break;
               case "f":
-                maturity = PlcBasicInfoFwMaturity.MAT_FINAL;
+                maturity = PlcBasicInfoFwMaturity.Final;
                 break;
             }
             break;
@@ -437,7 +437,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
   /// </summary>
   public class BasePlatform
   {
-    private PlatformId m_PlatformId = (PlatformId)(-1);
+    private PlatformId m_PlatformId = PlatformId.Unknown;
 
     /// <summary>
     /// Device numeric ID.

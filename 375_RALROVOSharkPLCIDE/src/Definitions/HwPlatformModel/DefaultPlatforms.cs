@@ -21,6 +21,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
   /// Linux platform with no runtime image; its capabilities and version rules come from the "linux"
   /// resources.
   /// </summary>
-  [Export(typeof(IControllerPlatform))] private static IControllerPlatform m_LinuxGenericPlatform = new ResourcePlatform(PlatformId.TARGET_SHARK_LINUX, 0, "config.param.Shark", "", "linux", "linux");
+  [Export(typeof(IControllerPlatform))] private static IControllerPlatform m_LinuxGenericPlatform = new ResourcePlatform(PlatformId.Linux, 0, "config.param.Shark", "", "linux", "linux");
   }
 }

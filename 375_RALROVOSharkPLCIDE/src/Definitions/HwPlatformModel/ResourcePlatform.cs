@@ -402,7 +402,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
     public virtual ErrorCodes ProceedWithBootstrapper(SharkClient<byte> client, byte slaveAddress, Item controller, PlcBasicInfoVersion actualVersion, PlcBasicInfoVersion uploadedVersion)
     {
       // no operation for default implementation
-      return ErrorCodes.SUCCESS;
+      return ErrorCodes.NoError;
     }
 
     public virtual string TranslateFwVersion(PlcBasicInfo basicInfo)

@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
 
         public override bool Valid { get { return true; } }
 
-        public override LibraryElementStatus Status { get { return LibraryElementStatus.Loaded; } }
+        public override LibraryElementStatus Status { get { return LibraryElementStatus.Release; } }
 
         public override PlatformVisibility Visibility { get { return PlatformVisibility.HideFromListAndDetection; } }
 

@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         private readonly static MetadataDefinition PlatformIdEnum_Meatadata = MetadataDefinition.Create(typeof(PlatformId),
             MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>()
             {   { RALROVO.Drivers.SscpParser.PlatformId.Windows,       GT._("Windows") },
-                { RALROVO.Drivers.SscpParser.PlatformId.Uplc,          GT._("uPLC") },
+                { RALROVO.Drivers.SscpParser.PlatformId.uPLC,          GT._("uPLC") },
                 { RALROVO.Drivers.SscpParser.PlatformId.Linux,         GT._("Linux") },
                 { RALROVO.Drivers.SscpParser.PlatformId.CaldelioOblerio,     GT._("CaldelioOblerio") },
                 { RALROVO.Drivers.SscpParser.PlatformId.Idekit,        GT._("Idekit") },

@@ -253,6 +253,46 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.GSM })]
         public static readonly PropertyDefinitionBase<string> PinCode =
             PropertyDefinitions.DefineSimple<string>("NetworkInterface.PinCode", null, null, DefaultFlags);
+
+        /// <summary>
+        /// issue 31 (written from its callers, the network tree, its commands and the solution fix that
+        /// writes the interfaces as "Fixed" and "IsDefault" elements): an interface the platform gives (not
+        /// removable), and the default one (it takes the legacy routing settings); both false by default.
+        /// </summary>
+        [CompositionAttributes.ItemDefinition]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.NetworkCard })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.WirelessCard })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Alias })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Vlan })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.N2n })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.OpenVpn })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Bridge })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.GSM })]
+        public static readonly PropertyDefinitionBase<bool> FixedProperty =
+            PropertyDefinitions.DefineSimple<bool>("NetworkInterface.Fixed", false, null, DefaultFlags);
+
+        [CompositionAttributes.ItemDefinition]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.NetworkCard })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.WirelessCard })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Alias })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Vlan })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.N2n })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.OpenVpn })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Bridge })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.GSM })]
+        public static readonly PropertyDefinitionBase<bool> IsDefaultProperty =
+            PropertyDefinitions.DefineSimple<bool>("NetworkInterface.IsDefault", false, null, DefaultFlags);
+
+        /// <summary>
+        /// issue 31: the identifications of the interfaces a bridge joins (the tree shows them as its
+        /// children, AddNetworkInterfaceReference adds one); written as "ReferencedInterfaces" items.
+        /// </summary>
+        [CompositionAttributes.ItemDefinition]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Bridge })]
+        public static readonly PropertyDefinitionBase<IEnumerable<string>> ReferencedInterfaces =
+            PropertyDefinitions.DefineSimple<IEnumerable<string>>("NetworkInterface.ReferencedInterfaces", null, null, DefaultFlags);
+
+        public bool IsFixedNetworkInterface => FixedProperty.Get(this);
     }
 
     /// <summary>

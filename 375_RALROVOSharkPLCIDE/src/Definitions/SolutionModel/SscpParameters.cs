@@ -109,7 +109,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<SerialPortBaudRates> SerialBaudrateProperty =
             PropertyDefinitions.DefineSimple(
                 "RuntimePart.Sscp.Serial.SrBaudrate",
-                SerialPortBaudRates.Baud115200,
+                SerialPortBaudRates.CBR_115200,
                 flags: PropertyFlags.Item | PropertyFlags.Xml | PropertyFlags.Load | PropertyFlags.Notify);
 
         [ItemDefinition]
@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<SerialPortMode> SerialModeProperty =
             PropertyDefinitions.DefineSimple(
                 "RuntimePart.Sscp.Serial.SrMode",
-                SerialPortMode.Rs485,
+                SerialPortMode.Mode485,
                 flags: PropertyFlags.Item | PropertyFlags.Xml | PropertyFlags.Load | PropertyFlags.Notify);
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<SerialPortBaudRates> RouterBaudrateProperty =
             PropertyDefinitions.DefineSimple(
                 "RuntimePart.Sscp.Router.RouterBaudrate",
-                SerialPortBaudRates.Baud115200,
+                SerialPortBaudRates.CBR_115200,
                 flags: PropertyFlags.Item | PropertyFlags.Xml | PropertyFlags.Load | PropertyFlags.Notify);
 
         [ItemDefinition]
@@ -158,7 +158,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<SerialPortMode> RouterSerialModeProperty =
             PropertyDefinitions.DefineSimple(
                 "RuntimePart.Sscp.Router.RouterSrMode",
-                SerialPortMode.Rs485,
+                SerialPortMode.Mode485,
                 flags: PropertyFlags.Item | PropertyFlags.Xml | PropertyFlags.Load | PropertyFlags.Notify);
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     // A failed connection is turned into a protocol error so the catch below
                     // reports it.
-                    throw new SscpErrorException(ErrorCodes.ErrorProtocol);
+                    throw new SscpErrorException(ErrorCodes.FailedToConnect);
                 }
                 long serialNumber = ControllerProperties_Configuration.HwIdentifier.Get(param.Device);
                 // Both serial numbers are printed as 16 hex digits, so a value of 255 shows as
@@ -200,10 +200,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // exception message.
                 switch (ex.ErrorCode)
                 {
-                case ErrorCodes.ErrorTimeout:
+                case ErrorCodes.Timeout:
                     DeployTask.EmitError(param.Device, null, GT._("Target controller does not respond"));
                     break;
-                case ErrorCodes.ErrorUserPassword:
+                case ErrorCodes.WrongLogin:
                     DeployTask.EmitError(param.Device, null, GT._("Target controller rejected supplied credentials"));
                     break;
                 default:

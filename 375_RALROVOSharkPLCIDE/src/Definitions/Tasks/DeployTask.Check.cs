@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // The key is "serial:" plus the port number, so the SSCP server and the router
                 // compete for the same resource; enabling both on one port fails the second
                 // allocation.
-                if (false == hwres.TryToAlloc(HwResourceType.Serial, "serial:" + sscp.SerialPort.ToString()))
+                if (false == hwres.TryToAlloc(HwResourceType.Communication, "serial:" + sscp.SerialPort.ToString()))
                 {
                     DeployTask.EmitError(param.Controller,
                         new Item[] { param.Controller },
@@ -94,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 ushort port = SscpParameters.RouterPortProperty.Get(sscp);
 
-                if (false == hwres.TryToAlloc(HwResourceType.Serial, "serial:" + port.ToString()))
+                if (false == hwres.TryToAlloc(HwResourceType.Communication, "serial:" + port.ToString()))
                 {
                     DeployTask.EmitError(param.Controller,
                         new Item[] { param.Controller },

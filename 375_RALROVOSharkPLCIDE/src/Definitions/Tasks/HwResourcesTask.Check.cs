@@ -39,19 +39,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // services, and default to 0 when the key is absent.
                     int webServerPoints = ttfParams.TryGetValue("capabilities.hmi.web.point", 0);
                     // All three services add to the same counter, so their points are summed.
-                    hwResources.AddResourceUsage(HwResourceType.HwAllocation, "hwAllocationPointsCount", webServerPoints);
+                    hwResources.AddResourceUsage(HwResourceType.SystemResources, "hwAllocationPointsCount", webServerPoints);
                 }
 
                 if (RuntimePartParameters.TorsaRixProperty.Get(runtimeParams).Enable)
                 {
                     int torsaRixPoints = ccfParams.TryGetValue("capabilities.communication.remote.torsarix.point", 0);
-                    hwResources.AddResourceUsage(HwResourceType.HwAllocation, "hwAllocationPointsCount", torsaRixPoints);
+                    hwResources.AddResourceUsage(HwResourceType.SystemResources, "hwAllocationPointsCount", torsaRixPoints);
                 }
 
                 if (RuntimePartParameters.ProxyProperty.Get(runtimeParams).Enable)
                 {
                     int proxyPoints = ccfParams.TryGetValue("capabilities.communication.remote.alvotixproxy.point", 0);
-                    hwResources.AddResourceUsage(HwResourceType.HwAllocation, "hwAllocationPointsCount", proxyPoints);
+                    hwResources.AddResourceUsage(HwResourceType.SystemResources, "hwAllocationPointsCount", proxyPoints);
                 }
             }
         }

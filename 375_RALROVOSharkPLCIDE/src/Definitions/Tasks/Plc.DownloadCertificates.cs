@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         [Task(DownloadCertificatesBundleKey)]
         private static ErrorCodes DownloadCertificates(DownloadCertificatesResult parameter)
         {
-            var result = ErrorCodes.ASE_OK;
+            var result = ErrorCodes.NoError;
             SharkClient<byte> client = null;
             byte? sessionId = 0;
             var ct = TaskInstance.CurrentBundle.Parameters.CancellationToken;
@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // sets the result.
                         if (noCertificates == 0)
                         {
-                            result = ErrorCodes.ASE_OK;
+                            result = ErrorCodes.NoError;
                             return result;
                         }
 
@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                             parameter.RawData[certificate] = rawCertificate.ToArray();
                                     }
                                 }
-                                catch (SscpErrorException exc) when (exc.ErrorCode == ErrorCodes.ASE_DATA_NOT_FOUND)
+                                catch (SscpErrorException exc) when (exc.ErrorCode == ErrorCodes.NoSuchFile)
                                 {
                                     // Error expected in several cases
                                 }
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     else
                     {
                         TaskInstance.Current.OperationStatus = GT._("Unable to retrieve certificates");
-                        result = ErrorCodes.ASE_NOT_IMPLEMENTED;
+                        result = ErrorCodes.NotImplemented;
                     }
                 }
             }
@@ -136,7 +136,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             catch (OperationCanceledException)
             {
                 // Cancellation is mapped to this code, which SetTaskResult reports as Cancelled.
-                result = ErrorCodes.ASE_DATA_BLOCK;
+                result = ErrorCodes.Cancelled;
             }
             finally
             {
@@ -161,10 +161,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Any code other than OK or the cancellation code counts as a failure.
             switch (result)
             {
-                case ErrorCodes.ASE_OK:
+                case ErrorCodes.NoError:
                     TaskInstance.Current.OperationResult = TaskOperationResult.Successful;
                     break;
-                case ErrorCodes.ASE_DATA_BLOCK:
+                case ErrorCodes.Cancelled:
                     TaskInstance.Current.OperationResult = TaskOperationResult.Cancelled;
                     break;
                 default:

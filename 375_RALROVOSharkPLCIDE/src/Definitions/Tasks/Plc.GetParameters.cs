@@ -63,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             AccessMethod = probingMethod;
             Controller = controller;
             m_ConfigurationParameters = configurationParameters;
-            m_ErrorCode = ErrorCodes.ASE_NOT_IMPLEMENTED;
+            m_ErrorCode = ErrorCodes.NotImplemented;
         }
 
         /// <summary>

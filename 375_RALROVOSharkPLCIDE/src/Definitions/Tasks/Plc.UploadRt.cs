@@ -34,14 +34,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             SharkClient<byte> client, byte slaveAddress, 
             System.IO.Stream rtFile, UploadRtParams param)
         {
-            ErrorCodes lastRes = ErrorCodes.UndefinedSscpClientError;
+            ErrorCodes lastRes = ErrorCodes.Unknown;
 
             TaskInstance.Current.CompletionStatus = 30.0;
             TaskInstance.Current.OperationStatus = SH.Format(GT._("Uploading bootstrapper for {0}"), param.ActivePlatform.Name);
             // The runtime is sent only if the bootstrapper step returns OK; otherwise that step's
             // error code is returned unchanged.
             lastRes = param.ActivePlatform.ProceedWithBootstrapper(client, slaveAddress, param.Controller, param.OldVersion, param.UploadedVersion);
-            if (lastRes == ErrorCodes.OK) //if the updater was successful, upload rt and wait for updating
+            if (lastRes == ErrorCodes.NoError) //if the updater was successful, upload rt and wait for updating
             {
                 TaskInstance.Current.CompletionStatus = 35.0;
                 TaskInstance.Current.OperationStatus = SH.Format(GT._("Uploading RT for {0}"), param.ActivePlatform.Name);
@@ -53,9 +53,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     try
                     {
                         if (client.SendData(slaveAddress, rtFile, "/sys/rt", (uint)rtFile.Length, DateTime.UtcNow, CommandContext.CurrentToken))
-                            lastRes = ErrorCodes.OK;
+                            lastRes = ErrorCodes.NoError;
                         else
-                            lastRes = ErrorCodes.UndefinedSscpClientError;
+                            lastRes = ErrorCodes.Unknown;
                     }
                     catch (SscpErrorException ex)
                     {
@@ -74,8 +74,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // Only NotAuthorized, or IllegalOperation/WrongApplicationType on the first
                     // attempt, lead to a new connection and another try; any other result, success
                     // included, ends the loop. With RetryCount 2 the upload is sent at most twice.
-                    if (lastRes != ErrorCodes.NotAuthorized &&
-                        (retryIx != 0 || (lastRes != ErrorCodes.IllegalOperation && lastRes != ErrorCodes.WrongApplicationType)))
+                    if (lastRes != ErrorCodes.InsufficientRights &&
+                        (retryIx != 0 || (lastRes != ErrorCodes.OperationDenied && lastRes != ErrorCodes.WrongApplicationType)))
                     {
                         break;
                     }
@@ -88,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         client.OperationProgress += ProgressStatus;
                         // Reset so that a retry which never completes does not report the earlier
                         // failure as its result.
-                        lastRes = ErrorCodes.UndefinedSscpClientError;
+                        lastRes = ErrorCodes.Unknown;
                     }
                 }
             }
@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TaskInstance.Current.OperationStatus = GT._("Uploading");
             TaskInstance.Current.CompletionStatus = 0.0;
 
-            ErrorCodes lastRes = ErrorCodes.UndefinedSscpClientError;
+            ErrorCodes lastRes = ErrorCodes.Unknown;
 
             byte slaveAddress = 0;
             SharkClient<byte> client = null;
@@ -132,14 +132,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         case RtVersionValidationResult.Unsupported:
                             param.VersionErrorMessage = string.IsNullOrEmpty(message) ? HwTools.Resources.Strings.RuntimeUnsupported : message;
                             hasIdentification = false;
-                            lastRes = ErrorCodes.IllegalArgument;
+                            lastRes = ErrorCodes.InvalidVersion;
                             lastError = param.VersionErrorMessage;
                             break;
 
                         case RtVersionValidationResult.FirmwareTooOld:
                             param.VersionErrorMessage = string.IsNullOrEmpty(message) ? HwTools.Resources.Strings.FirmwareOld : message;
                             hasIdentification = false;
-                            lastRes = ErrorCodes.IllegalArgument;
+                            lastRes = ErrorCodes.InvalidVersion;
                             lastError = param.VersionErrorMessage;
                             break;
 
@@ -190,11 +190,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     lastError = GT._("Failed to connect");
                     break;
 
-                case ErrorCodes.InsufficientDynamicMemory:
+                case ErrorCodes.InsufficientSpace:
                     lastError = GT._("Target controller doesn't have enough free space to perform RT update");
                     break;
 
-                case ErrorCodes.OK:
+                case ErrorCodes.NoError:
                     break;
 
                 default:
@@ -211,7 +211,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 
             // Any non-OK result is shown as Cancelled, not as a failure state.
-            TaskInstance.Current.OperationResult = lastRes == ErrorCodes.OK ? TaskOperationResult.Successful : TaskOperationResult.Cancelled;
+            TaskInstance.Current.OperationResult = lastRes == ErrorCodes.NoError ? TaskOperationResult.Successful : TaskOperationResult.Cancelled;
             TaskInstance.Current.CompletionStatus = 100.0;
 
             return lastRes;
@@ -242,7 +242,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             TimeSpan? timeoutOverride = null)
         {
             var isDone = false;
-            if (resultOfUpload == ErrorCodes.OK)
+            if (resultOfUpload == ErrorCodes.NoError)
             {
                 var group = ControllerProperties.ConnectionParamsGroup.Get(controller);
                 var username = ConnectionParametersGroup.User.Get(group);
@@ -328,7 +328,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // Running out of time or being cancelled without a version match is reported as
                 // WrongApplicationType.
-                resultOfUpload = isDone ? ErrorCodes.OK : ErrorCodes.WrongApplicationType;
+                resultOfUpload = isDone ? ErrorCodes.NoError : ErrorCodes.WrongApplicationType;
             }
 
             return resultOfUpload;
@@ -343,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             resultOfUpload = WaitForUpdate(TaskInstance.Current, resultOfUpload, param.Controller, param.CancellationToken, param.UploadedVersion);
 
             TaskInstance.Current.OperationStatus = GT._("Completed");
-            TaskInstance.Current.OperationResult = resultOfUpload == ErrorCodes.OK ? TaskOperationResult.Successful : TaskOperationResult.Cancelled;
+            TaskInstance.Current.OperationResult = resultOfUpload == ErrorCodes.NoError ? TaskOperationResult.Successful : TaskOperationResult.Cancelled;
             TaskInstance.Current.CompletionStatus = 100;
 
             return resultOfUpload;

@@ -181,7 +181,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
       return;
     Header = GT._("New configuration may limit access to the PLC. Please verify that these changes and their potential effect are desired.");
     var bundle = bundleContext.TaskBundle;
-    if (bundle.Result != ErrorCodes.Success) {
+    if (bundle.Result != ErrorCodes.NoError) {
       ErrorMessage = SH.Format(GT._("Verification of PLC configuration failed: {0}"), bundle.Result.GetLocalized());
       HasResult = true;
       return;

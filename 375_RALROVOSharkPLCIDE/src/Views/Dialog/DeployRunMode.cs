@@ -103,12 +103,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
         public bool EvaluationOnly
         {
-            get { return m_RequestedRunMode == RunMode.EvaluateOnly; }
+            get { return m_RequestedRunMode == RunMode.EvaluationOnly; }
             set
             {
                 if (value)
                 {
-                    m_RequestedRunMode = RunMode.EvaluateOnly;
+                    m_RequestedRunMode = RunMode.EvaluationOnly;
                 }
 
                 RaisePropertyChanged(nameof(EvaluationOnly));
@@ -118,12 +118,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
         public bool CommunicationOnly
         {
-            get { return m_RequestedRunMode == RunMode.CommunicateOnly; }
+            get { return m_RequestedRunMode == RunMode.CommunicationOnly; }
             set
             {
                 if (value)
                 {
-                    m_RequestedRunMode = RunMode.CommunicateOnly;
+                    m_RequestedRunMode = RunMode.CommunicationOnly;
                 }
 
                 RaisePropertyChanged(nameof(CommunicationOnly));
@@ -392,24 +392,24 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                         var text = string.Empty;
                         switch (error.Value)
                         {
-                            case ValidationError.CLSVariableMissing:
+                            case ValidationError.Missing:
                                 text = SH.Format(GT._("Variable '{0}' is missing"), error.Key.Value);
                                 break;
-                            case ValidationError.CLSFieldMissing:
+                            case ValidationError.MissingField:
                                 text = SH.Format(GT._("Field '{0}' is missing"), error.Key.Value);
                                 break;
-                            case ValidationError.CLSTypeIncompatible:
+                            case ValidationError.IncompatibleType:
                                 text = SH.Format(GT._("Variable or field '{0}' has incompatible type"), error.Key.Value);
                                 break;
-                            case ValidationError.CLSBigger:
+                            case ValidationError.SizeTooLarge:
                                 text = SH.Format(GT._("Variable or field '{0}' is larger than current definition"),
                                     error.Key.Value);
                                 break;
-                            case ValidationError.CLSSmaller:
+                            case ValidationError.SizeTooSmall:
                                 text = SH.Format(GT._("Variable or field '{0}' is smaller than current definition"),
                                     error.Key.Value);
                                 break;
-                            case ValidationError.CLSMissingDefinition:
+                            case ValidationError.Changed:
                                 text = SH.Format(
                                     GT._("Cannot find definition for '{0}', please run the build command"),
                                     error.Key.Value);

@@ -108,7 +108,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                                         var info = new FileInfo(value.Value.FileName);
                                         var fileResult = await
                                                 Task.Run(() => FileAccessLock.WriteTextSafe(info, encoded));
-                                        if (fileResult != FileAccessResult.Success)
+                                        if (fileResult != FileAccessResult.Sucess)
                                             context.Notify(SH.Format(GT._("Error saving file: {0}"), info.FullName), ActionMediator.MessageTag.Error);
                                     }
                                 }
@@ -145,7 +145,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             using (var ms = new MemoryStream(data))
             {
                 if (!client.SendData(id, ms, "/certstore/usr_ca", (uint)ms.Length, DateTime.UtcNow, token))
-                    throw new SscpErrorException(ErrorCodes.ErrAddExist);
+                    throw new SscpErrorException(ErrorCodes.WriteFailed);
                 client.RebootPlc(id, false);
             }
         }

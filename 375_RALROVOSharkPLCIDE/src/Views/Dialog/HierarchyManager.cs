@@ -177,12 +177,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                                 using (var stream = new MemoryStream())
                                 {
                                     if (!await Task.Run(() => client.ReceiveData(address, "/certstore/~~~list", stream)))
-                                        throw new SscpErrorException(ErrorCodes.ERR_GENERIC);
+                                        throw new SscpErrorException(ErrorCodes.Unknown);
                                     var result = Encoding.UTF8.GetString(stream.ToArray());
                                     // The listing is tab-separated, and the target must match an
                                     // entry exactly.
                                     if (result.Split('\t').Contains(CertStoreTarget))
-                                        throw new SscpErrorException(ErrorCodes.ERR_GENERIC);
+                                        throw new SscpErrorException(ErrorCodes.Unknown);
                                 }
 
                                 // The local list is cleared only after the controller confirms the
@@ -197,7 +197,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                         {
                             // Only a missing-entry error is shown to the user; other controller
                             // errors are dropped without notice.
-                            if(sse.ErrorCode == ErrorCodes.ERR_NO_ENTRY)
+                            if(sse.ErrorCode == ErrorCodes.NoSuchFile)
                                 context.Notify(SH.Format(GT._("{0} - not present on controller"), TargetUserFriendly), ActionMediator.MessageTag.Error);
                         }
                         catch (Exception ex)

@@ -397,7 +397,7 @@ public sealed class SimpleManager : ViewModelBase, ILocallyCommandable, ICommand
 				    || Encoding.UTF8.GetString(stream.ToArray()).Split('\t').Contains(CertStoreTarget))
 				{
 					// error
-					throw new SscpErrorException(Drivers.SscpParser.ErrorCodes.FilesystemError);
+					throw new SscpErrorException(Drivers.SscpParser.ErrorCodes.WriteFailed);
 				}
 
 				// Clearing the assets makes RemoveCanExecute false, since it needs at least one
@@ -414,7 +414,7 @@ public sealed class SimpleManager : ViewModelBase, ILocallyCommandable, ICommand
 		{
 			// A missing file is reported as not present; any other protocol error returns without
 			// a message.
-			if (ex.ErrorCode == Drivers.SscpParser.ErrorCodes.FileNotFound)
+			if (ex.ErrorCode == Drivers.SscpParser.ErrorCodes.NoSuchFile)
 			{
 				context.Notify(SH.Format(GT._("{0} - not present on controller"), TargetUserFriendly), 
 					ActionMediator.MessageTag.Error);

@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     {
                         result.PlcInfo = basicInfo;
                         ControllerStatus = G._("Ok");
-                        result.CheckErrorCode = ErrorCodes.Ok;
+                        result.CheckErrorCode = ErrorCodes.NoError;
                         HasResult = true;
                     }
 

@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             // Builds an error message from each failed check; any error clears HasResult, while
             // warnings alone do not block the update.
             Result = result;
-            if (result.CheckErrorCode == ErrorCodes.Ok)
+            if (result.CheckErrorCode == ErrorCodes.NoError)
             {
                 //Runtime image found?
                 result.RuntimeImageOk = result.SelectedPlatform != null && result.SelectedPlatform.RuntimeImageFile != null;

@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             CancellationToken = CancellationToken.None;
             // Stays NotProcessed until the check dialog sets a real outcome, so the decision
             // dialog treats an unrun check as an error.
-            CheckErrorCode = ErrorCodes.NotProcessed;
+            CheckErrorCode = ErrorCodes.StatusInit;
             // Defaults to the first compatible platform, or null when none is compatible, which
             // the decision dialog rejects.
             SelectedPlatform = m_AvailablePlatforms.FirstOrDefault();

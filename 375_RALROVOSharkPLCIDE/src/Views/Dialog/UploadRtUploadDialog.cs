@@ -42,15 +42,15 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
 				switch (uploadResult.TaskBundle.Result)
 				{
-					case Drivers.SscpParser.ErrorCodes.ErrAccessDenied:
+					case Drivers.SscpParser.ErrorCodes.OperationDenied:
 						/* update failed due to access denied -- IP address must be reserved for update */
 						break;
 
-					case Drivers.SscpParser.ErrorCodes.Ok:
+					case Drivers.SscpParser.ErrorCodes.NoError:
 						/* get capabilities and initialize retain configuration */
 						var processCapsParams = new ProcessCapabilitiesParams(ApplicationModel.Infrastructure.CommandContext.CurrentToken, result.Controller);
 						var processCapsDownloadResult = await ProcessCapabilitiesTask.BundleDownload.InvokeAsync(processCapsParams);
-						if (processCapsDownloadResult.TaskBundle.Result == Drivers.SscpParser.ErrorCodes.Ok)
+						if (processCapsDownloadResult.TaskBundle.Result == Drivers.SscpParser.ErrorCodes.NoError)
 						{
 							// force parsing
 							var processCapsParseResult = await ProcessCapabilitiesTask.BundleParse.InvokeAsync(processCapsParams);

@@ -16,6 +16,10 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
         /// <summary>
         /// NspIP is not used for direct bindings but used through routing interface
         /// </summary>
-        RoutingTable
+        RoutingTable,
+        /// <summary>
+        /// issue 31: no address set (the network item's DNS mode when no DNS server is given); a new value
+        /// </summary>
+        Disabled
     }
 }

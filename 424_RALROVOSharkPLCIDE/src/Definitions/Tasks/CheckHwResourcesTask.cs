@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             if (endpoint == -1)
             {
-                hwRes.AddResourceUsage(SolutionDef.HwResourceType.Communication, "hwAllocationPointsCount", pointCount);
+                hwRes.AddResourceUsage(SolutionDef.HwResourceType.SystemResources, "hwAllocationPointsCount", pointCount);
             }
             else
             {
@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // with value 4, endpoint 1 and three instances, the total is 4 + 3×1 = 7.
                 if (usageCount.TryGetValue(serverDriverType, out previousPointCount) == false)
                 {
-                    hwRes.AddResourceUsage(SolutionDef.HwResourceType.Communication, "hwAllocationPointsCount", pointCount);
+                    hwRes.AddResourceUsage(SolutionDef.HwResourceType.SystemResources, "hwAllocationPointsCount", pointCount);
                     // The count stored for a type is the number of instances seen so far. Only its
                     // presence changes what gets charged.
                     usageCount.Add(serverDriverType, 1);
@@ -58,7 +58,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 else
                     usageCount[serverDriverType] = previousPointCount + 1;
 
-                hwRes.AddResourceUsage(SolutionDef.HwResourceType.Communication, "hwAllocationPointsCount", endpoint);
+                hwRes.AddResourceUsage(SolutionDef.HwResourceType.SystemResources, "hwAllocationPointsCount", endpoint);
             }
 
         }
@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             if (endpoint == -1)
             {
-                hwRes.AddResourceUsage(SolutionDef.HwResourceType.Communication, "hwAllocationPointsCount", pointCount);
+                hwRes.AddResourceUsage(SolutionDef.HwResourceType.SystemResources, "hwAllocationPointsCount", pointCount);
             }
             else
             {
@@ -86,13 +86,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     // The first instance of this type pays the base count. Later instances only
                     // increment the counter.
-                    hwRes.AddResourceUsage(SolutionDef.HwResourceType.Communication, "hwAllocationPointsCount", pointCount);
+                    hwRes.AddResourceUsage(SolutionDef.HwResourceType.SystemResources, "hwAllocationPointsCount", pointCount);
                     usageCount.Add(clientDriverType, 1);
                 }
                 else
                     usageCount[clientDriverType] = previousPointCount + 1;
 
-                hwRes.AddResourceUsage(SolutionDef.HwResourceType.Communication, "hwAllocationPointsCount", endpoint);
+                hwRes.AddResourceUsage(SolutionDef.HwResourceType.SystemResources, "hwAllocationPointsCount", endpoint);
             }
         }
 

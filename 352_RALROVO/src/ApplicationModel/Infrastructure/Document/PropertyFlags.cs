@@ -185,6 +185,19 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonRuntime = Empty,
         RuntimeReadOnly = Empty,
         Parcel = Empty,
+        // issue 31 (375): the HW tools' settings: item-scoped, XML-saved and loaded ones are ordinary saved ones (the
+        // item's category, saved), import/export ones exported with the instance, public ones open to public access,
+        // strictly mandatory ones mandatory; DocumentNeutral, RuntimeLoad and NotLocalizable name no bit that any code
+        // reads (no bit is left): declared empty, granting nothing
+        Item = CategoryNormal,
+        Xml = Serializable,
+        Load = Serializable,
+        ImportExport = ExportWithInstance,
+        Public = PublicAccess,
+        StrictlyMandatory = Mandatory,
+        DocumentNeutral = Empty,
+        RuntimeLoad = Empty,
+        NotLocalizable = Empty,
 
     }
 }
