@@ -1,3 +1,5 @@
+using System.Xml;
+
 namespace RALROVO.Drivers.SscpClient
 {
     /// <summary>

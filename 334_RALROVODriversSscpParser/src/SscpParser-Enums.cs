@@ -440,6 +440,11 @@ namespace RALROVO.Drivers.SscpParser
         Generic29   = 0x01D0000,
         Generic30   = 0x01E0000,
         Generic31   = 0x01F0000,
+        // issue 31: the HW tools' (375) and the IdeKit platforms' (163) family: its controllers (a Windows runtime,
+        // Linux, Raspberry Pi, Oblerio) are its devices; the platform labels tell it from the others (Windows, uPLC,
+        // Linux, CaldelioOblerio), so it takes the first generic id. No part gives it: chosen
+        Idekit      = Generic05,
+        Legacy      = Idekit,
         Devel       = 0xFFFE0000,
         Unknown     = 0xFFFFFFFF,
     }

@@ -144,6 +144,13 @@ namespace RALROVO.Core.Time
 			return kvpMatch.Key;
 		}
 
+		/// <summary>issue 31 (375's daylight editor preselects the stored zone): FindZone without throwing; false for an unknown or no id.</summary>
+		public static bool TryFindZone(string timeZoneId, out TimeZoneInfo timeZoneInfo)
+		{
+			timeZoneInfo = null;
+			return timeZoneId != null && m_TimeZoneDefinitions.TryGetValue(timeZoneId, out timeZoneInfo);
+		}
+
 		public static bool ZoneExists(string timeZoneId)
 		{
 			return m_TimeZoneDefinitions.ContainsKey(timeZoneId);

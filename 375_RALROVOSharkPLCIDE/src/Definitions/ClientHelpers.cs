@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     public static class ClientHelpers
     {
         public static async System.Threading.Tasks.Task<(SharkClient<byte> client, byte slaveAddress)>
-            CreateClientAndLoginAsync(Item controller, CancellationToken cancellationToken)
+            CreateClientAndLoginAsync(this Item controller, CancellationToken cancellationToken)
         {
             return await System.Threading.Tasks.Task.Run
                 (delegate { return CreateClientAndLogin(controller, cancellationToken); });

@@ -27,6 +27,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.View;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -233,7 +234,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         static IDefinitionChunk m_StartPlcApplicationFullCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationFullRun, async (x, par) =>
                                                                                                                 {
                                                                                                                     // start full
-                                                                                                                    var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.FullRun, false, false));
+                                                                                                                    var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.FullRun, false, false));
                                                                                                                     _ = await result;
                                                                                                                 }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
@@ -241,7 +242,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         static IDefinitionChunk m_StartPlcApplicationEvalCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationEvaluationOnly, async (x, par) =>
                                                                                                           {
                                                                                                               // start evaluator only
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.EvaluationOnly, false, false));
+                                                                                                              var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.EvaluationOnly, false, false));
                                                                                                               _ = await result;
                                                                                                           }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
@@ -249,7 +250,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         static IDefinitionChunk m_StartPlcApplicationCommCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationCommunicationOnly, async (x, par) =>
                                                                                                           {
                                                                                                               // start communication only
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.CommunicationOnly, false, false));
+                                                                                                              var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.CommunicationOnly, false, false));
                                                                                                               _ = await result;
                                                                                                           }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
@@ -257,7 +258,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_StartPlcCommissioningCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcCommissiongMode, async (x, par) =>
                                                                                                           {
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Commissioning, false, false));
+                                                                                                              var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Commissioning, false, false));
                                                                                                               _ = await result;
                                                                                                           }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Commissioning));
 
@@ -284,7 +285,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         [ItemDefinition] [Definition("controller")] static IDefinitionChunk m_StopPlcApplicationCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StopPlcApplication,           async (x, par) =>
                                                                                                               {
                                                                                                                   // stop
-                                                                                                                  var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStop(x));
+                                                                                                                  var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStop(x, null));
                                                                                                                   _ = await result;
                                                                                                               }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Stopped));
 
@@ -297,7 +298,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                                                                    // The reboot task is started without awaiting, so
                                                                                                    // the command returns before the controller
                                                                                                    // restarts.
-                                                                                                   TaskBundleAsyncExtensions.InvokeAsync(RebootPlcTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x, withoutRetain);
+                                                                                                   RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(RebootPlcTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x, withoutRetain);
                                                                                                }, (x, par) => (!cm.IsActiveAnyCommand() || cm.IsInternalContext()) && ModeManagerExtensions.IsCurrent(EditingModes.Default));
 
         [ItemDefinition] [Definition("controller")]
@@ -305,7 +306,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                                                                     {
                                                                                                         // A closed dialog yields null, which counts as No.
                                                                                                         if ((MessageBox.Show(GT._("Reset to factory defaults?"), GT._("Confirmation"), MessageBoxButton.YesNo) ?? false))
-                                                                                                            TaskBundleAsyncExtensions.InvokeAsync(ResetToFactoryDefaultsTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x);
+                                                                                                            RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ResetToFactoryDefaultsTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x);
                                                                                                     },
                                                                                                     (x, par) => (!cm.IsActiveAnyCommand() || cm.IsInternalContext()) && ModeManagerExtensions.IsCurrent(EditingModes.Default));
 

@@ -7,6 +7,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using System.Windows.Controls;
     using System.Windows.Markup;
     using Bindable.Linq;
+    using RALROVO.ApplicationModel;
     using RALROVO.Core.Extensions;
     using RALROVO.SharkPLC.IDE.Views.SolutionTree;
 
@@ -34,10 +35,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 if (networkItemViews == null || networkItemViews.Count() != 1) return;
                 NetworkItemView networkItemView = networkItemViews.First();
                 if (networkItemView == null) return;
-                // The owning controller is found by walking up the tree; without a
-                // SolutionControllerView ancestor there is no document or platform, so nothing is
-                // added.
-                SolutionControllerView solutionView = networkItemView.Parents().OfType<SolutionControllerView>().FirstOrDefault();
+                // The owning controller is found by walking up the tree; without a controller's
+                // tree item above there is no document or platform, so nothing is added.
+                SolutionItemView solutionView = networkItemView.Parents().OfType<SolutionItemView>().FirstOrDefault(view => view.WrappedItem.IsItem("controller"));
 
                 var document = solutionView?.WrappedItem;
                 if (document == null) return;
@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 // The global solution predicate is checked first so the command is disabled
                 // whenever the solution as a whole forbids edits.
-                if (!Behavior.Rules.SolutionRules.GlobalSolutionCommandCanExecutePredicate())
+                if (!Behavior.Rules.SolutionRules.GlobalSolutionCommandCanExecutePredicate(parameter))
                     return false;
 
                 // These checks repeat the execute guards, so the command is enabled exactly when
@@ -100,7 +100,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 if (networkItemViews == null || networkItemViews.Count() != 1) return false;
                 NetworkItemView networkItemView = networkItemViews.First();
                 if (networkItemView == null) return false;
-                SolutionControllerView solutionView = networkItemView.Parents().OfType<SolutionControllerView>().FirstOrDefault();
+                SolutionItemView solutionView = networkItemView.Parents().OfType<SolutionItemView>().FirstOrDefault(view => view.WrappedItem.IsItem("controller"));
 
                 var document = solutionView?.WrappedItem;
                 if (document == null) return false;
@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 // Unlike the execute path, only the first item's parameters are checked, without a
                 // null check on the item view itself.
-                if (!Behavior.Rules.SolutionRules.GlobalSolutionCommandCanExecutePredicate())
+                if (!Behavior.Rules.SolutionRules.GlobalSolutionCommandCanExecutePredicate(parameter))
                     return false;
 
                 if (networkInterfaceItemViews == null || networkInterfaceItemViews.Count() != 1) return false;

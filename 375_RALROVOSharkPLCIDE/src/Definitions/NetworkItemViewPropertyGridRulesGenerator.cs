@@ -80,7 +80,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                     // The dialog receives the underlying NetworkItemView; if the
                                     // wrapped target holds none, it gets null.
                                     NetworkItemView networkItemView = SimplePropertyGrid.UnwrapTarget(wrappedItem).OfType<NetworkItemView>().FirstOrDefault();
-                                    return new View.RoutingTableDialog(networkItemView);
+                                    return new RALROVO.SharkPLC.IDE.View.RoutingTableDialog(networkItemView);
                                 },
                                 (wrappedItem, rules, result) =>
                                 {
@@ -90,10 +90,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                 },
                                 (dialog, wrappedItem) =>
                                 {
-                                })
-                                {
-                                    Title = Core.Gettext.GT._("Edit Routing Table"),
-                                })
+                                },
+                                Core.Gettext.GT._("Edit Routing Table")))
                     };
                 }
                 else if (prop.Equals(NetworkItemViewProperties.DnsProperty))

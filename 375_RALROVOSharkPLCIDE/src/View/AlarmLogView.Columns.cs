@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.View
                 };
             var columns = this.m_Rules.AsBindable().Select( rule => this.m_DataGridSession.CreateColumn( rule, TranslateIdataItem ) );
             columns.CollectionChanged += hnd;
-            this.m_ColumnDisposeCallback = new ActionOnDispose( () =>
+            this.m_ColumnDisposeCallback = new ActionDisposable( () =>
                 {
                 columns.CollectionChanged -= hnd;
                 columns.Dispose();

@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.View
                                                                                 // option is set; otherwise it is never computed.
                                                                                 Lazy<string> header = new Lazy<string>( () => ExportItemTask.CreateHeader( dialogResult, separator ) );
                                                                                 FileInfo file = null;
-                                                                                ExportItemDialog.TryGetFileInfo( result.OutputPath, ref file );
+                                                                                ExportItemDialog.TryGetFileInfo( result.OutputPath, out file );
                                                                                 FileAccessLock.PerformActionSafe( file,
                                                                                                                   fs => {
                                                                                                                        if( fs != null )

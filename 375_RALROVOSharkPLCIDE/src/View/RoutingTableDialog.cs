@@ -75,6 +75,28 @@ namespace RALROVO.SharkPLC.IDE.View
         protected PropertyChangedEventHandler m_RoutingTableItemViewPropertyChangedHandler;
 
         #region Construction
+        /// <summary>
+        /// issue 31 (the constructor never came; written from its callers and the members beside it): the network
+        /// item's routing table as rows (none without a network item); a row's edits, an added or a removed row
+        /// rebuild the result.
+        /// </summary>
+        public RoutingTableDialog(NetworkItemView networkItemView)
+        {
+            m_RoutingTableItemViewPropertyChangedHandler = RoutingTableItemView_PropertyChanged;
+            Items = new ObservableCollectionImpl<RoutingTableItemView>(GetRoutingTableItemViews(networkItemView) ?? Enumerable.Empty<RoutingTableItemView>());
+            foreach (var item in Items)
+                item.PropertyChanged += m_RoutingTableItemViewPropertyChangedHandler;
+            m_Subscription = CompoundDisposable.Create(Items.AddCollectionChangedHandler(Items_OnItemAdded, Items_OnItemRemoved));
+            InitializeCommands();
+            UpdateResult();
+        }
+
+        protected override void OnDisposing()
+        {
+            m_Subscription?.Dispose();
+            base.OnDisposing();
+        }
+
         protected virtual void OnCurrentItemPropertyChanged(object s, PropertyChangedEventArgs e)
         {
             // Only item view senders trigger a result update; any other sender is ignored.

@@ -52,6 +52,24 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         public string DisplayName => IsSet ? $"{ProductName} {VersionNumber}".Trim() : String.Empty;
 
+        /// <summary>
+        /// issue 31 (375's network solution fix asks for the 2.x versions): the version number's dot-separated parts,
+        /// false when it has none or one is no number.
+        /// </summary>
+        public bool GetProductVersionParts(out int[] parts)
+        {
+            parts = null;
+            if (String.IsNullOrEmpty(VersionNumber))
+                return false;
+            var split = VersionNumber.Split('.');
+            var values = new int[split.Length];
+            for (int i = 0; i < split.Length; i++)
+                if (!int.TryParse(split[i], out values[i]))
+                    return false;
+            parts = values;
+            return true;
+        }
+
         public static IdeVersion GetVersion_CurrentIde()
         {
             return GetVersion_IdeExeFile((Assembly.GetEntryAssembly() ?? typeof(IdeVersion).Assembly).Location);

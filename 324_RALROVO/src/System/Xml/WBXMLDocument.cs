@@ -1376,7 +1376,13 @@ namespace System.Xml
             Tag,
             Attribute,
             AttributeValue,
-            All
+            All,
+            // issue 31: the names the SSCP client's hardware-configuration table (319 SerializationHelpers) and the
+            // IDE modules register tokens under: a tag token, an attribute (field) name, all kinds
+            TKN = Tag,
+            Element = Tag,
+            FIELD = Attribute,
+            ALL = All
         }
 
         /// <summary>

@@ -22,6 +22,8 @@ namespace RALROVO.ApplicationModel.Infrastructure
         private readonly Dictionary<RoutedCommand, CommandRegistration> m_Registrations = new Dictionary<RoutedCommand, CommandRegistration>();
         private readonly List<Action<RoutedCommand, ICommand>> m_Attached = new List<Action<RoutedCommand, ICommand>>();
         private int m_ActiveCommands;
+        // issue 31: the commands running now (IsActiveCommandInCategory)
+        private readonly List<RoutedCommand> m_RunningCommands = new List<RoutedCommand>();
 
         public IEnumerable<CommandRegistration> Registrations
         {
@@ -105,12 +107,14 @@ namespace RALROVO.ApplicationModel.Infrastructure
         {
             var context = new CommandContext(command, emitCancel);
             Interlocked.Increment(ref m_ActiveCommands);
+            lock (m_RunningCommands) m_RunningCommands.Add(command);
             int ended = 0;
             IDisposable end = new ActionDisposable(() =>
             {
                 if (Interlocked.Exchange(ref ended, 1) == 0)
                 {
                     Interlocked.Decrement(ref m_ActiveCommands);
+                    lock (m_RunningCommands) m_RunningCommands.Remove(command);
                     context.Dispose();
                 }
             });
@@ -121,6 +125,16 @@ namespace RALROVO.ApplicationModel.Infrastructure
         public bool IsActiveAnyCommand()
         {
             return Volatile.Read(ref m_ActiveCommands) > 0;
+        }
+
+        /// <summary>
+        /// issue 31 (written from 375's start/stop commands, which run one at a time): true while a command of the
+        /// category (its metadata's CommandCategories) runs.
+        /// </summary>
+        public bool IsActiveCommandInCategory(string category)
+        {
+            lock (m_RunningCommands)
+                return m_RunningCommands.Any(command => RALROVO.Core.Extensions.CommandCategoryExtensions.IsInCategory(command, category));
         }
 
         /// <summary>True inside an internal activity (a continuation of the user's earlier action).</summary>

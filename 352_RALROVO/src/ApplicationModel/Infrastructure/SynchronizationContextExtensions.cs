@@ -31,6 +31,12 @@ namespace RALROVO.Core.Extensions
             syncContext.Post(callback, null);
         }
 
+        /// <summary>issue 31 (375's certificate dialog and its action mediator): a send without a state.</summary>
+        public static void Send(this SynchronizationContext syncContext, SendOrPostCallback callback)
+        {
+            syncContext.Send(callback, null);
+        }
+
         private static SendOrPostCallback InCallersContexts(SendOrPostCallback callback)
         {
             var contexts = ActivityContext.Current.Supporting().Where(c => c.TryCapture()).ToList();

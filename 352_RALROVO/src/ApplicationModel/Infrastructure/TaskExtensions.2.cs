@@ -44,5 +44,21 @@ namespace RALROVO.Core.Extensions
         {
             return definition.Invoke(parameters, argument1, argument2, argument3, argument4).AsActivity();
         }
+
+        /// <summary>issue 31: the Tuple&lt;T1, T2, T3&gt; bundle started, its context to await (375's time setup).</summary>
+        public static TaskBundleContext<Tparameter, Tresult> InvokeAsync<Tparameter, Tresult, T1, T2, T3>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2, T3>> definition, Tparameter parameters, T1 argument1, T2 argument2, T3 argument3)
+            where Tparameter : TaskBundleParameters
+        {
+            var bundle = Create<Tparameter, Tresult>(definition, parameters, argument1, argument2, argument3);
+            bundle.Start();
+            return bundle.AsActivity();
+        }
+
+        /// <summary>issue 31: the Tuple&lt;T1, T2&gt; bundle built, not started (375's system log download).</summary>
+        public static TaskBundle<Tparameter, Tresult> Build<Tparameter, Tresult, T1, T2>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2>> definition, Tparameter parameters, T1 argument1, T2 argument2)
+            where Tparameter : TaskBundleParameters
+        {
+            return Create<Tparameter, Tresult>(definition, parameters, argument1, argument2);
+        }
     }
 }

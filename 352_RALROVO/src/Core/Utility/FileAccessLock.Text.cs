@@ -33,5 +33,13 @@ namespace RALROVO.Core.Utility
             Retry(() => data = File.ReadAllBytes(file.FullName), errorMessage, onFinalFailureAction);
             return data;
         }
+
+        /// <summary>issue 31 (375's certificate dialogs, 393): the file's whole text, null when it can't be read.</summary>
+        public static string ReadTextSafe(this FileInfo file, string errorMessage = null, Action<ExceptionHandlingOption, Exception> handler = null)
+        {
+            string text = null;
+            Retry(() => text = File.ReadAllText(file.FullName), errorMessage, handler);
+            return text;
+        }
     }
 }

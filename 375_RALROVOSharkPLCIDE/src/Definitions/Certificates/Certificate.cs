@@ -38,6 +38,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Certificates
         public Certificate Child { get; set; }
         internal bool IsChild { get; set; }
         public IReadOnlyList<CertificateProperty> Properties { get; }
+        /// <summary>The certificates from this one down to the chain's leaf (the tree orders the roots by it).</summary>
+        public int LeafDepth => 1 + (Child?.LeafDepth ?? 0);
 
         public Certificate(X509Certificate2 certificate, X509AssetOrigin origin)
         {

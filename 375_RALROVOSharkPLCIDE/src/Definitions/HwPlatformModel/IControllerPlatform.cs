@@ -85,6 +85,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
         ErrorCodes ProceedWithBootstrapper(SharkClient<byte> client, byte slaveAddress, Item controller, PlcBasicInfoVersion actualVersion, PlcBasicInfoVersion uploadedVersion);
 
         string TranslateFwVersion(PlcBasicInfo basicInfo);
+
+        /// <summary>issue 31: the name prefix of a new network interface of the type (the network tree's add command).</summary>
+        string GetNetworkInterfaceName(Item controller, string nicType);
+
+        /// <summary>issue 31: the default interface an old solution gets (the network solution fix), or null.</summary>
+        NetworkInterfaceParameters GetDefaultInterfaceLegacy(AdvancedNetworkParameters advancedNetwork);
     }
 
     /// <summary>

@@ -405,6 +405,28 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
       return ErrorCodes.NoError;
     }
 
+    /// <summary>
+    /// issue 31 (written from its callers): an interface's name is its type's XML key and a number (nic0,
+    /// wlan0, vlan0…; a prefix chosen here, no part gives the platforms' own).
+    /// </summary>
+    public virtual string GetNetworkInterfaceName(Item controller, string nicType)
+    {
+      return NetworkInterfaceTypeKeys.ConvertTypeKeysToXmlKey(nicType);
+    }
+
+    /// <summary>
+    /// issue 31: an old solution's one interface becomes the platform's first network card, fixed, the
+    /// default one and enabled (the solution fix then fills it from the old interface settings).
+    /// </summary>
+    public virtual NetworkInterfaceParameters GetDefaultInterfaceLegacy(AdvancedNetworkParameters advancedNetwork)
+    {
+      var nic = new NetworkInterfaceParameters(NetworkInterfaceTypeKeys.NetworkCard, GetNetworkInterfaceName(null, NetworkInterfaceTypeKeys.NetworkCard) + "0");
+      NetworkInterfaceParameters.FixedProperty.Set(nic, true);
+      NetworkInterfaceParameters.IsDefaultProperty.Set(nic, true);
+      NetworkInterfaceParameters.EnabledProperty.Set(nic, true);
+      return nic;
+    }
+
     public virtual string TranslateFwVersion(PlcBasicInfo basicInfo)
     {
       return basicInfo.FirmwareVersion.ToString();

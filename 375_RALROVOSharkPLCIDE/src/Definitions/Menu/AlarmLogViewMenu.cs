@@ -19,8 +19,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
       [Menu(MenuType = MenuType.MainMenu)]
       private static readonly MenuPartDefinition m_Ribbon_AlarmLogView_MenuGroup =
          MenuPart.Define(path: BaseMenuPaths.RM_AlarmLog,
-                         header: GT._("Alarm Log"),
-                         enablers: HwToolsMenuPredicates.AnyAlarmLogView);
+                         name: GT._("Alarm Log"),
+                         hint: string.Empty,
+                         icon: null,
+                         compound: true,
+                         expanded: false,
+                         visibilityPredicates: HwToolsMenuPredicates.AnyAlarmLogView);
 
 
       /// <summary>
@@ -31,18 +35,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
       [Menu(MenuType = MenuType.MainMenu)]
       private static readonly MenuPartDefinition m_Ribbon_AlarmLog_Refresh_MenuItem =
          MenuPart.Define(path: RALROVO.ApplicationModel.Infrastructure.MenuPath.Create(BaseMenuPaths.RM_AlarmLog, "1 Refresh"), 
+                         parameter: null,
                          command: AlarmLogCommands.Refresh,
-                         header: GT._("Refresh"),
-                         tooltip: GT._("Refresh Alarm Log"),
-                         imageResourceKey: "alarmLogRefresh");
+                         name: GT._("Refresh"),
+                         hint: GT._("Refresh Alarm Log"),
+                         iconName: "alarmLogRefresh");
 
       [Menu(MenuType = MenuType.MainMenu)]
       private static readonly MenuPartDefinition m_Ribbon_AlarmLog_Save_MenuItem =
          MenuPart.Define(path: RALROVO.ApplicationModel.Infrastructure.MenuPath.Create(BaseMenuPaths.RM_AlarmLog, "2 Save"),
+                         parameter: null,
                          command: AlarmLogCommands.Save,
-                         header: GT._("Save"),
-                         tooltip: GT._("Save Alarm Log"),
-                         imageResourceKey: "alarmLogSave");
+                         name: GT._("Save"),
+                         hint: GT._("Save Alarm Log"),
+                         iconName: "alarmLogSave");
 
       /// <summary>
       /// Context menu entries carry their own enablers. The ribbon items rely on the group, but
@@ -52,20 +58,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
       [Menu(MenuType = MenuType.ContextMenu)]
       private static readonly MenuPartDefinition m_Context_AlarmLog_Refresh_MenuItem =
          MenuPart.Define(path: RALROVO.ApplicationModel.Infrastructure.MenuPath.Create(BaseMenuPaths.CM_Specific, "1 Refresh"),
+                         parameter: null,
                          command: AlarmLogCommands.Refresh,
-                         header: GT._("Refresh"),
-                         tooltip: GT._("Refresh Alarm Log"),
-                         imageResourceKey: "alarmLogRefresh",
-                         enablers: HwToolsMenuPredicates.AnyAlarmLogView);
+                         name: GT._("Refresh"),
+                         hint: GT._("Refresh Alarm Log"),
+                         iconName: "alarmLogRefresh",
+                         visibilityPredicates: HwToolsMenuPredicates.AnyAlarmLogView);
 
       [Menu(MenuType = MenuType.ContextMenu)]
       private static readonly MenuPartDefinition m_Context_AlarmLog_Save_MenuItem =
          MenuPart.Define(path: RALROVO.ApplicationModel.Infrastructure.MenuPath.Create(BaseMenuPaths.CM_Specific, "2 Save"),
+                         parameter: null,
                          command: AlarmLogCommands.Save,
-                         header: GT._("Save"),
-                         tooltip: GT._("Save Alarm Log"),
-                         imageResourceKey: "alarmLogSave",
-                         enablers: HwToolsMenuPredicates.AnyAlarmLogView);
+                         name: GT._("Save"),
+                         hint: GT._("Save Alarm Log"),
+                         iconName: "alarmLogSave",
+                         visibilityPredicates: HwToolsMenuPredicates.AnyAlarmLogView);
    }
 
 } // Namespace RALROVO.SharkPLC.IDE.Definitions.Menu

@@ -29,8 +29,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         GT._("PLC Setup"),
         string.Empty,
         null,
-        isFolder: true,
-        isOptional: false,
+        compound: true,
+        expanded: false,
         MenuPredicates.AllController );
 
         /// <summary>
@@ -123,8 +123,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         GT._("HW Tools"),
         string.Empty,
         null,
-        isFolder: true,
-        isOptional: true );
+        compound: true,
+        expanded: true );
 
         /// <summary>
         /// Sibling order compares the prefixes as text, so "015" and "016" sort before "02" and put
@@ -237,10 +237,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         static readonly MenuPartDefinition m_Ribbon_HwTools_MenuGroup = MenuPart.Define(
             path: BaseMenuPaths.RM_HwTools,
             name: GT._("PLC Control"),
-            description: string.Empty,
-            parameters: null,
-            isFolder: false,
-            isOptional: false,
+            hint: string.Empty,
+            icon: null,
+            compound: false,
+            expanded: false,
             MenuPredicates.AnyController );
 
         /// <summary>
@@ -250,47 +250,47 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
         [Menu(MenuType = MenuType.Application)]
         static readonly MenuPartDefinition m_Ribbon_HwTools_FullRun_MenuItem = MenuPart.Define(
             path: MenuPath.Create( BaseMenuPaths.RM_HwTools, "1 Full Run" ),
-            parameters: null,
+            parameter: null,
             command: ControllerCommands.StartPlcApplicationFullRun,
             name: GT._("Full Run"),
-            description: GT._("Run PLC application in Full mode (Evaluation and communication)."),
-            iconString: "start" );
+            hint: GT._("Run PLC application in Full mode (Evaluation and communication)."),
+            iconName: "start" );
 
         [Menu(MenuType = MenuType.Application)]
         static readonly MenuPartDefinition m_Ribbon_HwTools_EvaluationOnly_MenuItem = MenuPart.Define(
             path: MenuPath.Create( BaseMenuPaths.RM_HwTools, "2 Evaluation Only" ),
-            parameters: null,
+            parameter: null,
             command: ControllerCommands.StartPlcApplicationEvaluationOnly,
             name: GT._("Evaluation Only"),
-            description:  GT._("Run the project, communication is not active."),
-            iconString: "evaluationOnly" );
+            hint:  GT._("Run the project, communication is not active."),
+            iconName: "evaluationOnly" );
 
         [Menu(MenuType = MenuType.Application)]
         static readonly MenuPartDefinition m_Ribbon_HwTools_CommunicationOnly_MenuItem = MenuPart.Define(
             path: MenuPath.Create( BaseMenuPaths.RM_HwTools, "3 Communication Only" ),
-            parameters: null,
+            parameter: null,
             command: ControllerCommands.StartPlcApplicationCommunicationOnly,
             name: GT._("Communication Only"),
-            description: GT._("Run only communication with I/Os."),
-            iconString: "communicationOnly" );
+            hint: GT._("Run only communication with I/Os."),
+            iconName: "communicationOnly" );
 
         [Menu(MenuType = MenuType.Application)]
         static readonly MenuPartDefinition m_Ribbon_HwTools_CommissioningMode_MenuItem = MenuPart.Define(
             path: MenuPath.Create( BaseMenuPaths.RM_HwTools, "4 Commissioning Mode" ),
-            parameters: null,
+            parameter: null,
             command: ControllerCommands.StartPlcCommissiongMode,
             name: GT._("Commissioning Mode"),
-            description: GT._("Direct access to I/O modules, used for configuration and go-live."),
-            iconString: "commissioningMode" );
+            hint: GT._("Direct access to I/O modules, used for configuration and go-live."),
+            iconName: "commissioningMode" );
 
         [Menu(MenuType = MenuType.Application)]
         static readonly MenuPartDefinition m_Ribbon_HwTools_Stop_MenuItem = MenuPart.Define(
             path: MenuPath.Create( BaseMenuPaths.RM_HwTools, "5 Stop" ),
-            parameters: null,
+            parameter: null,
             command: ControllerCommands.StopPlcApplication,
             name: GT._("Stop"),
-            description: GT._("Stop running PLC application."),
-            iconString: "stop" );
+            hint: GT._("Stop running PLC application."),
+            iconName: "stop" );
 
         #endregion
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
@@ -21,21 +22,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [Definition("config.param.Winruntime")]
         [Definition("config.param.Shark")]
         public static readonly PropertyDefinitionBase<RuntimePartParameters> RuntimeProperty =
-            PropertyDefinitions.DefineSimple("Controller.Configuration.Interface", (RuntimePartParameters)null, x => new RuntimePartParameters(IEC: true, CPlus: true, NetDec: true));
+            PropertyDefinitions.DefineSimple("Controller.Configuration.Interface", (RuntimePartParameters)null, x => new RuntimePartParameters(true, true, true));
 
         /// <summary> Свойство runtime-конфигурации freertos.
         ///           <br/> {Type:RuntimePartParameters,Aggregable:false,DefaultValue:null,Scope:item,ModuleBehaviour:EvaluateAsModule}. </summary>
         [ItemDefinition]
         [Definition("config.param.Freertos")]
         public static readonly PropertyDefinitionBase<RuntimePartParameters> RuntimePropertyFree =
-            PropertyDefinitions.OverrideSimple(RuntimeProperty, (RuntimePartParameters)null, x => new RuntimePartParameters(IEC: true, CPlus: true, NetDec: false));
+            PropertyDefinitions.OverrideSimple(RuntimeProperty, (RuntimePartParameters)null, x => new RuntimePartParameters(true, true, false));
 
         /// <summary> Свойство runtime-конфигурации freertos в бесплатном режиме.
         ///           <br/> {Type:RuntimePartParameters,Aggregable:false,DefaultValue:null,Scope:item,ModuleBehaviour:EvaluateAsModule}. </summary>
         [ItemDefinition]
         [Definition("config.param.FreertosLimited")]
         public static readonly PropertyDefinitionBase<RuntimePartParameters> RuntimePropertyFree2 =
-            PropertyDefinitions.OverrideSimple(RuntimeProperty, (RuntimePartParameters)null, x => new RuntimePartParameters(IEC: false, CPlus: true, NetDec: false));
+            PropertyDefinitions.OverrideSimple(RuntimeProperty, (RuntimePartParameters)null, x => new RuntimePartParameters(false, true, false));
 
         /// <summary> Параметры работы с датой-временем.
         ///           <br/> {Type:DateTimeParameters,Aggregable:false,DefaultValue:null,Scope:item,ModuleBehaviour:EvaluateAsModule}. </summary>
@@ -73,6 +74,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [Definition("config.param.Shark")]
         public static readonly PropertyDefinitionBase<bool> EnableDotnetProperty =
             PropertyDefinitions.DefineSimple("Controller.Configuration.EnableDotnet", (bool)false);
+
+        /// <summary> issue 31 (written from the network tree and the logging metadata): the routing table and the
+        ///           logging settings, on the configurations that have the advanced network settings. </summary>
+        [ItemDefinition]
+        [Definition("config.param.Winruntime")]
+        [Definition("config.param.Shark")]
+        [Definition("config.param.Freertos")]
+        public static readonly PropertyDefinitionBase<IEnumerable<RoutingTableItem>> RoutingTableProperty =
+            PropertyDefinitions.DefineSimple("Controller.Configuration.RoutingTable", (IEnumerable<RoutingTableItem>)null);
+
+        [ItemDefinition]
+        [Definition("config.param.Winruntime")]
+        [Definition("config.param.Shark")]
+        [Definition("config.param.Freertos")]
+        public static readonly PropertyDefinitionBase<LoggingParameters> LoggingProperty =
+            PropertyDefinitions.DefineSimple("Controller.Configuration.Logging", (LoggingParameters)null, x => new LoggingParameters());
     }
 
     /// <summary>

@@ -80,6 +80,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		public readonly static PropertyDefinitionBase<string> DnsProperty =
 			PropertyDefinitions.DefineSimple<string>("NetworkService.dns", "192.168.1.1");
 
+		/// <summary>
+		/// issue 31 (written from the network tree's gateway setting): how the default gateway is given: the
+		/// static gateway above (the default), the routing table, or none.
+		/// </summary>
+		[ItemDefinition]
+		[Definition(typeof(NetworkServiceParameters))]
+		public readonly static PropertyDefinitionBase<RALROVO.SharkPLC.IDE.Views.SolutionTree.NspIpMode> DefaultGatewayConfigurationProperty =
+			PropertyDefinitions.DefineSimple<RALROVO.SharkPLC.IDE.Views.SolutionTree.NspIpMode>("NetworkService.defaultgatewayconfiguration", RALROVO.SharkPLC.IDE.Views.SolutionTree.NspIpMode.Static);
+
 		#endregion  // Properties        
 	}
 }

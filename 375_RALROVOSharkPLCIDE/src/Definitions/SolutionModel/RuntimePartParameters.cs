@@ -188,6 +188,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             (x) => new ProxyParameters((x as RuntimePartParameters)?.TypeId.ToLowerInvariant().Contains("ssl") != false),
             PropertyFlags.DocumentNeutral | PropertyFlags.ImportExport | PropertyFlags.Serialize
         );
+        /// <summary>
+        /// issue 31 (written from the certificate metadata, which hides it in favour of its switches): the
+        /// certificate settings, on every runtime variant.
+        /// </summary>
+        [ItemDefinition, Definition(typeof(RuntimePartParameters))]
+        public static readonly PropertyDefinitionBase<CertificateParameters> CertificateProperty = PropertyDefinitions.DefineSimple(
+            "RuntimePart.Certificate",
+            default(CertificateParameters),
+            (x) => new CertificateParameters(),
+            PropertyFlags.DocumentNeutral | PropertyFlags.ImportExport | PropertyFlags.Serialize
+        );
         #endregion
 
 

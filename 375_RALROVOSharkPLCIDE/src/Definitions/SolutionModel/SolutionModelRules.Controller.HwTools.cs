@@ -16,10 +16,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 	static class SolutionModelRulesControllerHwTools
 	{
 		[ItemDefinition, Definition("controller")]
-		static readonly PropertyDefinitionBase<IDisposable> ConfigurationTypeChangedHandlerSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("ConfigurationTypeChangedHandlerSubscriptionProperty", metadata: PropertyFlags.IsTransient);
+		static readonly PropertyDefinitionBase<IDisposable> ConfigurationTypeChangedHandlerSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("ConfigurationTypeChangedHandlerSubscriptionProperty", flags: PropertyFlags.IsTransient);
 
 		[ItemDefinition, Definition("controller")]
-		static readonly PropertyDefinitionBase<IDisposable> DeviceIdChangedHandlerSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("DeviceIdChangedHandlerSubscriptionProperty", metadata: PropertyFlags.IsTransient);
+		static readonly PropertyDefinitionBase<IDisposable> DeviceIdChangedHandlerSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("DeviceIdChangedHandlerSubscriptionProperty", flags: PropertyFlags.IsTransient);
 
 		[EventSubscription]
 		static readonly IDisposable ControllerAdded = SolutionEvents.ItemAddedEvent.Subscribe(x =>

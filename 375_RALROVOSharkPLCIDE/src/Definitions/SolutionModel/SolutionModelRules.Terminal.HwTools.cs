@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		/// DeviceIdChangedHandlerSubscriptionProperty.
 		/// </summary>
 		[ItemDefinition, Definition("terminal")]
-		static readonly PropertyDefinitionBase<IDisposable> DeviceIdChangedHandlerSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("TerminalDeviceIdChangedHandlerSubscriptionProperty", metadata: PropertyFlags.IsTransient);
+		static readonly PropertyDefinitionBase<IDisposable> DeviceIdChangedHandlerSubscriptionProperty = PropertyDefinitions.DefineSimple<IDisposable>("TerminalDeviceIdChangedHandlerSubscriptionProperty", flags: PropertyFlags.IsTransient);
 
 		[EventSubscription]
 		static readonly IDisposable TerminalAdded = SolutionEvents.ItemAddedEvent.Subscribe(x =>

@@ -196,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             PropertyDefinitions.DefineSimple(
                 "RuntimePart.Sscp.Users",
                 defaultValue: null,
-                calculateValue: x => new InterfaceUsersParameters(),
+                initializer: x => new InterfaceUsersParameters(),
                 flags: PropertyFlags.Item | PropertyFlags.Xml | PropertyFlags.Load | PropertyFlags.Notify);
 
         /// <summary>

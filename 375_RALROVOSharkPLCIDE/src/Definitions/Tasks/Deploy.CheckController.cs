@@ -140,10 +140,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         DeployTask.EmitError(param.Device, null, GT._("Target controller does not match the controller attached in project"));
                         param.ContainsError = true;
                     }
-                    if (attachedPLC.CurrentRuntimeVersion != null)
+                    if (attachedPLC.DefaultRuntimeVersion != null)
                     {
                         string message = "";
-                        RtVersionValidationResult result = attachedPLC.CurrentRuntimeVersion.ValidateVersion(info, out message);
+                        RtVersionValidationResult result = attachedPLC.DefaultRuntimeVersion.ValidateVersion(info, out message);
                         // The validator's own message takes priority; the stock text is used only
                         // when it is empty. Obsolete runtime or firmware only warns, while too old
                         // or unsupported fails. A result with no case here adds nothing.

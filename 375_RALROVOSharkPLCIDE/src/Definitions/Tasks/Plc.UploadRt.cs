@@ -97,6 +97,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         }
 
         [Task(UploadRtBundleKey)]
+        /// <summary>
+        /// issue 31 (written from the upload wizard's decision page, as UploadRtImpl judges it): the platform's runtime
+        /// suits the controller unless the version rules call it unsupported or the firmware too old; message is the
+        /// rule's text.
+        /// </summary>
+        public static bool ValidateRuntimeVersion(PlcBasicInfo info, IControllerPlatform platform, out string message)
+        {
+            var result = platform.DefaultRuntimeVersion.ValidateVersion(info, out message);
+            return result != RtVersionValidationResult.Unsupported && result != RtVersionValidationResult.FirmwareTooOld;
+        }
+
         private static ErrorCodes UploadRtImpl(UploadRtParams param)
         {
             TaskInstance.Current.OperationStatus = GT._("Uploading");

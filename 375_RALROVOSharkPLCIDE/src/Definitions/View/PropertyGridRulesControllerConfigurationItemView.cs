@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
 						// Reached when there is no controller, no capability set, or the SD-only
 						// condition fails; every StorageForHistory value is then offered.
-						return Enum.GetValues<StorageForHistory>();
+						return (StorageForHistory[])Enum.GetValues(typeof(StorageForHistory));
 					};
 
 					// VisibilityPredicate solves visible/hidden problem - you can hide rows for some conditions

@@ -155,12 +155,12 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
   public ConfigurationUploadCheck(ControllerOperationResultBase result) {
     m_ConfigurationItems = new ObservableCollectionEx<ChangeNode>();
     ViewSource = new CollectionViewSource();
-    ViewSource.BeginInit();
+    ((System.ComponentModel.ISupportInitialize)ViewSource).BeginInit();
     ViewSource.Source = m_ConfigurationItems;
     // Items are grouped by their Group text, e.g. "Networking/Static" or "SSCP/TCP", so related
     // settings appear together.
     ViewSource.GroupDescriptions.Add(new PropertyGroupDescription("Group"));
-    ViewSource.EndInit();
+    ((System.ComponentModel.ISupportInitialize)ViewSource).EndInit();
     Result = result;
     HasResult = false;
     Header = GT._("Retrieving configuration...");

@@ -374,7 +374,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 // Without a selected set, or when the set's element cannot be resolved, validation
                 // is skipped and the earlier text stays.
                 if (!(SavedVarsCollectionSelector.SelectedItem is ItemView savedVarsCollectionView)) return true;
-                var savedVarsCollection = savedVarsCollectionView.WrappedItem?.GetElement();
+                var savedVarsCollection = savedVarsCollectionView.WrappedItem?.GetElementSafe();
                 if (savedVarsCollection == null) return true;
 
                 var context = await ValidateVariableCollectionTask.Bundle.InvokeAsync(
@@ -464,7 +464,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 // Offers only saved variable sets whose nearest controller ancestor is this
                 // controller. An element with no controller parent makes FirstOrDefault return
                 // null, so Equals would throw on it.
-                m_InnerSavedVarsCollectionSelector = SelectorViewFactory.CreateItem(element =>
+                m_InnerSavedVarsCollectionSelector = SelectorViewFactory.CreateItemSelector(element =>
                         element.IsItem("savedvarscollection") &&
                         element.Parents("controller").FirstOrDefault().Equals(singleController)
                     )

@@ -26,6 +26,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Certificates;
 using RALROVO.SharkPLC.IDE.Definitions.X509;
 using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog {
 public sealed class ManagementTab : RALROVO.ApplicationModel.ListViewModelBase<IX509AssetManager>, IActivable, IFocusable, IGuiContextProvider, ILocallyCommandable, ICommandable, IDisposable {
 	public ActionMediator Mediator { get; }

@@ -147,6 +147,20 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             UpdateResult();
         }
 
+        /// <summary>
+        /// issue 31: the form the controller configuration item's commands use (no manual or address-range choice):
+        /// whether the reboot checkbox shows, its first value and its text.
+        /// </summary>
+        public SelectPlcProbingMethodDialog(ControllerOperationResultBase result, bool showCheckBox, bool defaultCheckBox, string checkBoxContent = null)
+            : this(result, false, false, showCheckBox)
+        {
+            RebootPlc = defaultCheckBox;
+            CheckBoxContent = checkBoxContent;
+        }
+
+        /// <summary>issue 31: the reboot checkbox's text (null: the view's own).</summary>
+        public string CheckBoxContent { get; }
+
         #endregion Constructors
 
         private void UpdateResult()

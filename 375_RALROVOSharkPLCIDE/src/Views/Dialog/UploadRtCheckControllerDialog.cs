@@ -117,7 +117,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     {
                         // No answering agency is reported as a plain connection failure; other
                         // codes are shown as their enum name.
-                        case (ErrorCodes) Drivers.Shark.SCC.ErrorCodes.NO_AGENCY_TO_ANSWER:
+                        case ErrorCodes.NoResponse:
                             ErrorMessage = G._("Failed to connect");
                             break;
 

@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             if (result.CheckErrorCode == ErrorCodes.NoError)
             {
                 //Runtime image found?
-                result.RuntimeImageOk = result.SelectedPlatform != null && result.SelectedPlatform.RuntimeImageFile != null;
+                result.RuntimeImageOk = result.SelectedPlatform != null && result.SelectedPlatform.DefaultRuntimeImageFile != null;
                 if (!result.RuntimeImageOk)
                 {
                     ErrorMessage = result.SelectedPlatform != null
@@ -96,20 +96,20 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 }
 
                 // Only one of these two cases can hold, so at most one night-build warning is set.
-                if (result.PlcInfo.RuntimeVersion.IsNightBuild && !result.SelectedPlatform.CurrentRuntimeVersion.Version.IsNightBuild)
+                if (result.PlcInfo.RuntimeVersion.IsNightBuild && !result.SelectedPlatform.DefaultRuntimeVersion.Version.IsNightBuild)
                 {
                     WarningMessage = SH.Format(G._("Current runtime version ({0}) is NIGHT BUILD. Are you sure you want to update to version ({1})?"),
-                                                 result.PlcInfo.RuntimeVersion.ToString(), result.SelectedPlatform.CurrentRuntimeVersion.Version.ToString());
+                                                 result.PlcInfo.RuntimeVersion.ToString(), result.SelectedPlatform.DefaultRuntimeVersion.Version.ToString());
                 }
 
-                if (!result.PlcInfo.RuntimeVersion.IsNightBuild && result.SelectedPlatform.CurrentRuntimeVersion.Version.IsNightBuild)
+                if (!result.PlcInfo.RuntimeVersion.IsNightBuild && result.SelectedPlatform.DefaultRuntimeVersion.Version.IsNightBuild)
                 {
                     WarningMessage = SH.Format(G._("Are you sure you want to update current version ({0}) with NIGHT BUILD ({1})?"),
-                                                 result.PlcInfo.RuntimeVersion.ToString(), result.SelectedPlatform.CurrentRuntimeVersion.Version.ToString());
+                                                 result.PlcInfo.RuntimeVersion.ToString(), result.SelectedPlatform.DefaultRuntimeVersion.Version.ToString());
                 }
 
                 //Version against tools version check
-                var versionAgainstToolsOk = result.PlcInfo.RuntimeVersion.Compare (result.SelectedPlatform.CurrentRuntimeVersion.Version) > 0;
+                var versionAgainstToolsOk = result.PlcInfo.RuntimeVersion.Compare (result.SelectedPlatform.DefaultRuntimeVersion.Version) > 0;
                 // The runtime on the controller being newer than the IDE's platform version counts
                 // as an error.
                 if (versionAgainstToolsOk)

@@ -1,4 +1,5 @@
 using System;
+using RALROVO.Core.Extensions;
 
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;

@@ -324,9 +324,9 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 
 							// The dialog's result supplies the probing method that the parameter
 							// read uses.
-							var result = await p.ShowAsync<ControllerOperationResultBase>(GT._("Download configuration"));
+							var result = await p.ShowAsync(GT._("Download configuration")).OnResult();
 
-							var GetParams = new GetParametersTaskParams(CommandContext.CurrentToken, Controller, result.ProbeMethod);
+							var GetParams = GetParametersTaskParams.CreateForUpdate(CommandContext.CurrentToken, Controller, result.ProbeMethod);
 
 							await GetControllerParametersTask.Bundle.InvokeAsync(GetParams);
 						},

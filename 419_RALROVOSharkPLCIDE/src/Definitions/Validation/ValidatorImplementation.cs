@@ -18,18 +18,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 
         public override bool CaresAboutTarget { get { return m_CaresAboutTarget; } }
 
+        private readonly bool m_ValidateNullAndEmpty;
+
         /// <summary>
-        /// caresAboutTarget defaults to true; validators that check only the value pass false.
+        /// caresAboutTarget defaults to true; validators that check only the value pass false. issue 31 (375's
+        /// validators name it): without validateNullAndEmpty a null or empty value passes unchecked; by default
+        /// every value reaches the validation.
         /// </summary>
-        public ValidatorImplementation(PropertyDefinitionBase targetProperty, Func<object, TValue, ValidationResult> validation, bool caresAboutTarget = true)
+        public ValidatorImplementation(PropertyDefinitionBase targetProperty, Func<object, TValue, ValidationResult> validation, bool caresAboutTarget = true, bool validateNullAndEmpty = true)
             : base(targetProperty)
         {
             m_Validation = validation;
             m_CaresAboutTarget = caresAboutTarget;
+            m_ValidateNullAndEmpty = validateNullAndEmpty;
         }
 
         public override ValidationResult Validate(object target, TValue value)
         {
+            if (!m_ValidateNullAndEmpty && (value == null || (value is string text && text.Length == 0)))
+                return ValidationResult.OK;
             return m_Validation(target, value);
         }
     }

@@ -26,5 +26,14 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
             : base("default", solutionDocument)
         {
         }
+
+        /// <summary>
+        /// issue 31 (written from 375's tree items, which call it after their children change): the flat list's
+        /// default view is refreshed, so its sort and filter apply again.
+        /// </summary>
+        public void CollectionViewRefresh()
+        {
+            System.Windows.Data.CollectionViewSource.GetDefaultView(m_FlatView)?.Refresh();
+        }
     }
 }

@@ -298,6 +298,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        public DateTimeValue() { }
+
+        /// <summary>issue 31 (375's daylight editor): a holder of the time (none for null).</summary>
+        public DateTimeValue(DateTime? dateTime) { DateTime = dateTime; }
+
         public DateTime? DateTime
         {
             get { return m_DateTime; }
@@ -343,13 +348,26 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
         }
     }
 
-    /// <summary>An IP address edited as its text (EditProperty); ValueProperty is the parsed address.</summary>
+    /// <summary>
+    /// An IP address edited as its text (EditProperty); ValueProperty is the accepted address as its text (null
+    /// while the text is no address; an empty text where allowEmpty). issue 31: the callers (375's network and
+    /// routing editors, 255's BACnet address) build it from the stored text and store ValueProperty back as text.
+    /// </summary>
     public class IPAddressValue : ICloneable, INotifyPropertyChanged
     {
-        private IPAddress m_Value;
+        private string m_Value;
         private string m_Edit;
+        private readonly bool m_AllowEmpty;
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        public IPAddressValue() { }
+
+        public IPAddressValue(string value, bool allowEmpty = false)
+        {
+            m_AllowEmpty = allowEmpty;
+            EditProperty = value;
+        }
 
         /// <summary>Whether the text is an IP address (an empty text only where allowEmpty).</summary>
         public static bool TryParseIPAddress(string text, bool allowEmpty, out IPAddress address)
@@ -360,13 +378,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
             return IPAddress.TryParse(text.Trim(), out address);
         }
 
-        public IPAddress ValueProperty
+        public string ValueProperty
         {
             get { return m_Value; }
             set
             {
                 m_Value = value;
-                m_Edit = value == null ? null : value.ToString();
+                m_Edit = value;
                 OnPropertyChanged(nameof(ValueProperty));
                 OnPropertyChanged(nameof(EditProperty));
             }
@@ -380,7 +398,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
             {
                 m_Edit = value;
                 IPAddress address;
-                m_Value = TryParseIPAddress(value, false, out address) ? address : null;
+                m_Value = TryParseIPAddress(value, m_AllowEmpty, out address) ? (address == null ? string.Empty : address.ToString()) : null;
                 OnPropertyChanged(nameof(EditProperty));
                 OnPropertyChanged(nameof(ValueProperty));
             }

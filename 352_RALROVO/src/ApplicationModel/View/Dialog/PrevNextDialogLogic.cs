@@ -54,6 +54,18 @@ namespace RALROVO.ApplicationModel.View.Dialog
     }
 
     /// <summary>
+    /// issue 31 (375's controller configuration item builds its wizard with it): a page made a stage by itself,
+    /// close = the page ends the wizard (its last step).
+    /// </summary>
+    public static class PrevNextDialogLogicStageExtensions
+    {
+        public static PrevNextDialogLogicStage<T> CreateStage<T>(this IDialogLogic<T> dialog, bool close = false)
+        {
+            return PrevNextDialogLogic.CreateStage(dialog, isLastStep: close);
+        }
+    }
+
+    /// <summary>
     /// The wizard frame: the pages shown so far (the current one last), Next (BaseCommands.Next) asks the factory
     /// for the following page, GoBack returns to an earlier one. The wizard has its result when the factory has no
     /// further page, or when the last page has its result.

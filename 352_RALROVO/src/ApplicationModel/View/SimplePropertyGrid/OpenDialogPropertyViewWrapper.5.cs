@@ -7,16 +7,17 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     {
         /// <summary>
         /// The form 419's ST type descriptors call (issue 17): the dialog's title is made from the
-        /// target when the dialog opens; the value is read again when it closes.
+        /// target when the dialog opens; the value is read again when it closes. issue 31: 375's daylight editor
+        /// gives no title factory (the property's display name is the title).
         /// </summary>
-        public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Func<object, string> titleFactory)
+        public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Func<object, string> titleFactory = null)
             : base(view)
         {
             this.OpenDialogCommand = new RoutedCommandModel<object>(
                 OpenDialogPropertyViewWrapperCommands.OpenDialog,
                 x => DialogLogicExtension.Show<T>(
                     dialogFactory(this.WrappedItem, this.Rules),
-                    titleFactory(this.WrappedItem),
+                    titleFactory != null ? titleFactory(this.WrappedItem) : this.DisplayName,
                     result => this.RefreshValue(),
                     () => this.RefreshValue()),
                 x => this.IsWritable);
