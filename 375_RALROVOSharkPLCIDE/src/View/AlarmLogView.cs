@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.View
     /// AlarmLogItemView children, offers refresh, CSV export and sorting commands, and closes its
     /// editor when the controller item is removed from the solution.
     /// </summary>
-    public class AlarmLogView : ModelViewModel<AlarmLogDocument>,
+    public partial class AlarmLogView : ModelViewModel<AlarmLogDocument>,
         IColumnProvider
         {
         /// <summary>
@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.View
                 // The bitmap is fetched once and kept in m_Icon; later reads return the same
                 // instance.
                 return m_Icon ?? ( m_Icon = BitmapCache.GetCreate( "pack://application:,,,/RALROVO.SharkPLC.IDE.HwTools;component/Resources/Images/alarmLog_16_enabled.png",
-                                                                   BitmapCachingOptions.DecodeTargetSize,
+                                                                   BitmapCachingOptions.DownscaleToFullHD,
                                                                    true ) );
                 }
             }
@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.View
                                                                                 // option is set; otherwise it is never computed.
                                                                                 Lazy<string> header = new Lazy<string>( () => ExportItemTask.CreateHeader( dialogResult, separator ) );
                                                                                 FileInfo file = null;
-                                                                                ExportItemDialog.TryGetFileInfo( result.OutputPath, ref file );
+                                                                                ExportItemDialog.TryGetFileInfo( result.OutputPath, out file );
                                                                                 FileAccessLock.PerformActionSafe( file,
                                                                                                                   fs => {
                                                                                                                        if( fs != null )

@@ -120,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     // A failed connection is turned into a protocol error so the catch below
                     // reports it.
-                    throw new SscpErrorException(ErrorCodes.ErrorProtocol);
+                    throw new SscpErrorException(ErrorCodes.FailedToConnect);
                 }
                 long serialNumber = ControllerProperties_Configuration.HwIdentifier.Get(param.Device);
                 // Both serial numbers are printed as 16 hex digits, so a value of 255 shows as
@@ -140,10 +140,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         DeployTask.EmitError(param.Device, null, GT._("Target controller does not match the controller attached in project"));
                         param.ContainsError = true;
                     }
-                    if (attachedPLC.CurrentRuntimeVersion != null)
+                    if (attachedPLC.DefaultRuntimeVersion != null)
                     {
                         string message = "";
-                        RtVersionValidationResult result = attachedPLC.CurrentRuntimeVersion.ValidateVersion(info, out message);
+                        RtVersionValidationResult result = attachedPLC.DefaultRuntimeVersion.ValidateVersion(info, out message);
                         // The validator's own message takes priority; the stock text is used only
                         // when it is empty. Obsolete runtime or firmware only warns, while too old
                         // or unsupported fails. A result with no case here adds nothing.
@@ -200,10 +200,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // exception message.
                 switch (ex.ErrorCode)
                 {
-                case ErrorCodes.ErrorTimeout:
+                case ErrorCodes.Timeout:
                     DeployTask.EmitError(param.Device, null, GT._("Target controller does not respond"));
                     break;
-                case ErrorCodes.ErrorUserPassword:
+                case ErrorCodes.WrongLogin:
                     DeployTask.EmitError(param.Device, null, GT._("Target controller rejected supplied credentials"));
                     break;
                 default:
