@@ -1,6 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.Core.Persistence.Xml;
-using RALROVO.SharkPLC.IDE.Definitions.BuildEngine.File;
 using System.ComponentModel.Composition;
 using System.Runtime.CompilerServices;
 

@@ -445,6 +445,11 @@ namespace RALROVO.Drivers.SscpParser
         // Linux, CaldelioOblerio), so it takes the first generic id. No part gives it: chosen
         Idekit      = Generic05,
         Legacy      = Idekit,
+        // issue 31: the families the Moxa UC-7112 Plus platforms (160) and the UniPi 2.0 (Neuron, Axon, Lite) platforms
+        // (382) report: their device numbers (0, 1, …) are taken in the Linux family, so each is a family of its own.
+        // No part gives them: chosen, from the top of the generic ids
+        MOXA_UC7112PLUS = Generic30,
+        UniPi       = Generic31,
         Devel       = 0xFFFE0000,
         Unknown     = 0xFFFFFFFF,
     }

@@ -1,7 +1,5 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using System.ComponentModel.Composition;
-using RALROVO.SharkPLC.IDE.Definitions.BuildEngine;
-using RALROVO.SharkPLC.IDE.Definitions.BuildEngine.File;
 using System;
 using RALROVO.Drivers.SscpParser;
 

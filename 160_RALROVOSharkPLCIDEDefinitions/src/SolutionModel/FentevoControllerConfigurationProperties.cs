@@ -1,7 +1,6 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
-using RALROVO.SharkPLC.IDE.Definitions.HwTools;
 using System;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel 
@@ -15,7 +14,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public const string MoxaRuntimeParametersTypeKey = "config.param.moxa_uc7112plus";
 
         /// <summary>
-        /// The runtime defaults keep the existing IP address, node name and TCP port.
+        /// The runtime part with its default services (this generation's runtime part has no switches keeping the
+        /// IP address, node name and TCP port).
         /// </summary>
         [ItemDefinition]
         [Definition(MoxaRuntimeParametersTypeKey)]
@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
           PropertyDefinitions.OverrideSimple(
             ControllerConfigurationProperties.RuntimeProperty,
             null,
-            x => new RuntimePartParameters(maintainIpAddress: true, maintainNodeName: true, maintainTcpPort: true));
+            x => new RuntimePartParameters());
 
         [ItemDefinition]
         [Definition(MoxaRuntimeParametersTypeKey)]
@@ -59,14 +59,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                     "networkinterface.type.nic",
                     "eth0");
                 NetworkInterfaceParameters.IsDefaultProperty.Set(eth0, true);
-                NetworkInterfaceParameters.IpModeProperty.Set(eth0, NicIpMode.DHCP);
+                NetworkInterfaceParameters.IpModeProperty.Set(eth0, NicIpMode.Dhcp);
                 NetworkInterfaceParameters.EnabledProperty.Set(eth0, true);
                 NetworkInterfaceParameters.FixedProperty.Set(eth0, true);
 
                 var eth1 = new NetworkInterfaceParameters(
                     "networkinterface.type.nic",
                     "eth1");
-                NetworkInterfaceParameters.IpModeProperty.Set(eth1, NicIpMode.DHCP);
+                NetworkInterfaceParameters.IpModeProperty.Set(eth1, NicIpMode.Dhcp);
                 NetworkInterfaceParameters.EnabledProperty.Set(eth1, true);
                 NetworkInterfaceParameters.FixedProperty.Set(eth1, true);
 

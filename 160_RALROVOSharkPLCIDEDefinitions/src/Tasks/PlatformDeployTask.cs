@@ -1,36 +1,19 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.Core.Gettext;
-using RALROVO.NetCore.Drivers.Common;
 using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using System.IO.Compression;
 using System.Threading.Tasks;
-using RALROVO.NetCore.JalmeDor.SCADA.Common.Resource.DotNetCore;
-using RALROVO.NetCore.Drivers.Common.DNP3;
-using RALROVO.Core.CoreWrap;
 using RALROVO.ApplicationModel.Infrastructure;
 using System.Diagnostics.Contracts;
 using System.Security;
-using RALROVO.NetCore.Text.Pattern;
-using RALROVO.NetCore.Drivers.Common.Cymerex.Communication;
-using RALROVO.SharkPLC.IDE.Definitions.HwTools;
-using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.ControllerOptions;
-using RALROVO.NetCore.Drivers.Common.NT;
 using System.Runtime.InteropServices;
-using RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.File;
-using RALROVO.SharkPLC.IDE.Definitions.BuildEngine.File;
 using RALROVO.SharkPLC.ExecutableImage;
-using RALROVO.SharkPLC.ExecutableImage.Image;
 using static RALROVO.SharkPLC.IDE.Definitions.Tasks.DeployTask;
-using static RALROVO.SharkPLC.IDE.Definitions.BuildAndDeploy.DeployTaskParametersHelpers;
 using System.Runtime.CompilerServices;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.SharkPLC.IDE.Definitions.HwTools.CoDeSys3.Texts;
-using static RALROVO.SharkPLC.IDE.Definitions.HwCoreImageCompilation;
-using static RALROVO.SharkPLC.IDE.Definitions.ProjectImageCompilation;
-using static RALROVO.SharkPLC.ExecutableImage.Image.ImageCompilationHeader;
 using RALROVO.Drivers.SscpParser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

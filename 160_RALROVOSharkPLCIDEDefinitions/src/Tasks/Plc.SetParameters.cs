@@ -7,7 +7,6 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Gettext;
-using RALROVO.SharkPLC.IDE.Definitions.HwTools;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 

@@ -198,6 +198,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         SaveInDesignMode = Serializable,
         AffectState = AffectsDocumentState,
         SaveAsSchedule = Empty,
+        // issue 31 (160): the Moxa settings (saved, IsPersistent) start from None (no flags); NoProjectToController and
+        // AssociatedBuildResult name no bit that any code reads: declared empty, granting nothing
+        None = Empty,
+        NoProjectToController = Empty,
+        AssociatedBuildResult = Empty,
         // issue 31 (375): the HW tools' settings: item-scoped, XML-saved and loaded ones are ordinary saved ones (the
         // item's category, saved), import/export ones exported with the instance, public ones open to public access,
         // strictly mandatory ones mandatory; DocumentNeutral, RuntimeLoad and NotLocalizable name no bit that any code
