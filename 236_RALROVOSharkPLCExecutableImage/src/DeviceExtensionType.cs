@@ -14,6 +14,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		MpBus = 6,
 		Knx = 7,
 		Lon = 8,
-		SpecificBase = 128
+		SpecificBase = 128,
+		// issue 31: the UniPi controllers' serial port (382's device extension); no part gives its code: the first
+		// specific one after the base (chosen)
+		OpenDevice_UniPi = SpecificBase + 1
 	}
 }

@@ -1,10 +1,7 @@
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
-using RALROVO.ApplicationModel.Infrastructure.Document.Definition;
-using RALROVO.ApplicationModel.Infrastructure.FileBasedTypeResolution;
 using RALROVO.Core.Persistence;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
-using RALROVO.SharkPLC.IDE.Definitions.SolutionModel.ConfigurationParametersCurrent;
 using System;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel

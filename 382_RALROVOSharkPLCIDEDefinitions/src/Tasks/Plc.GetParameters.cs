@@ -8,9 +8,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core;
 using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 using RALROVO.Drivers.SscpParser;
-using RALROVO.Drivers.SscpParser.Devipof;
-using RALROVO.Drivers.SscpParser.Sscp;
-using RALROVO.Drivers.SscpParser.Sscp.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
@@ -33,14 +30,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				IControllerPlatform controllerType = PlatformsManager.Current.Get(param.Controller);
 				// Only these five UniPi configuration types get SSH settings read back. Any other
 				// controller type leaves the project configuration unchanged.
-				if(controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiTypeKey 
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiWiFiTypeKey 
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiSecondEthTypeKey 
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiWiFiLteTypeKey 
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiWiFiSecEthTypeKey)
+				if(controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersTypeKey 
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiTypeKey 
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithSecEthTypeKey 
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiLteTypeKey 
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiSecEthTypeKey)
 				{
 					// Get controller target configuration.
-					ControllerConfigurationParameters configuration = ControllerProperties.Configuration.Get(param.Controller);
+					ControllerConfigurationParameters configuration = ControllerProperties_Configuration.Configuration.Get(param.Controller);
 
 					UnipiSpecificParameters unipiSpecific = RpiControllerConfigurationProperties.UnipiSpecific.Get(configuration);
 					XmlNode runtime = param.Document.SelectSingleNode($"/hwconfiguration/runtime");

@@ -28,14 +28,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				IControllerPlatform controllerType = PlatformsManager.Current.Get(param.Controller);
 				// The same five UniPi types as in the get task. Keep both lists in step, or SSH
 				// settings go one way only.
-				if (controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiTypeKey 
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiWiFiTypeKey 
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiSecondEthTypeKey 
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiWiFiLteTypeKey
-					|| controllerType.ConfigurationTypeId == ControllerConfigurationParameters.UniPiWiFiSecEthTypeKey)
+				if (controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersTypeKey 
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiTypeKey 
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithSecEthTypeKey 
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiLteTypeKey
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiSecEthTypeKey)
 				{
 					// Get controller target configuration.
-					ControllerConfigurationParameters configuration = ControllerProperties.Configuration.Get(param.Controller);
+					ControllerConfigurationParameters configuration = ControllerProperties_Configuration.Configuration.Get(param.Controller);
 
 					UnipiSpecificParameters unipiSpecific = RpiControllerConfigurationProperties.UnipiSpecific.Get(configuration);
 					bool sshEnabled = UnipiSpecificParameters.SshServerEnableProperty.Get(unipiSpecific);
