@@ -10,8 +10,8 @@ using System.ComponentModel.Composition;
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
   /// <summary>
-  /// Rejects the Read group type on groups and data points whose parameters belong to this
-  /// protocol.
+  /// Rejects the write-only group type (the one reading the program's variables) on groups and
+  /// data points whose parameters belong to this protocol.
   /// </summary>
   internal static class PropertyValueValidatorsHauser
   {
@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         }
 
         // Any other group type passes.
-        if (value == GroupTypeEnum.ReadOnly)
+        if (value == GroupTypeEnum.WriteOnly)
         {
           // The message names the protocol through its display name.
           return ValidationResult.CreateError(

@@ -171,11 +171,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var groupType = (GroupTypeEnum)(DataPointProperties.GroupTypeProperty.Get(dataPoint));
 
                 string[] variableFqName = null;
-                // Read-only (aggregator) groups use the reverse mapped names and write-only
+                // Write-only (aggregator) groups use the reverse mapped names and read-only
                 // (disgregator) groups the forward ones; other group types leave the names null.
-                if (groupType == GroupTypeEnum.ReadOnly)
-                    variableFqName = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
                 if (groupType == GroupTypeEnum.WriteOnly)
+                    variableFqName = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
+                if (groupType == GroupTypeEnum.ReadOnly)
                     variableFqName = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
 
                 var valueAddress = IEC6205621DataPointParameters.ValueAddress.Get( dataPointParameter );

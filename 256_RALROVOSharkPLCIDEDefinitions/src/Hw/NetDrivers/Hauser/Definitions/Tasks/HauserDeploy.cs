@@ -156,14 +156,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw.NetDrivers.Hauser.Definitions.Task
       ValidateProperties(hauserDataPointParameters, dataPoint, device, channel);
 
       string[] aliases;
-      // Write points take forward-mapped aliases and read points reverse-mapped ones; any other
-      // type gets none.
+      // Read-only points (written into the program's variables) take forward-mapped aliases and
+      // write-only points (read from them) reverse-mapped ones; any other type gets none.
       switch (DataPointProperties.GroupTypeProperty.Get(dataPoint))
       {
-        case GroupTypeEnum.WriteOnly:
+        case GroupTypeEnum.ReadOnly:
           aliases = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
           break;
-        case GroupTypeEnum.ReadOnly:
+        case GroupTypeEnum.WriteOnly:
           aliases = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
           break;
         default:
