@@ -54,11 +54,26 @@ namespace RALROVO.Core.Utility
         }
     }
 
+    /// <summary>issue 31 (369's ladder ordering): a comparer from a comparison.</summary>
+    public static class ComparerFactory
+    {
+        public static IComparer<T> Create<T>(Func<T, T, int> compare)
+        {
+            return Comparer<T>.Create(new Comparison<T>(compare));
+        }
+    }
+
     public static class EqualityComparerFactory
     {
         public static IEqualityComparer<T> Create<T>(Func<T, T, bool> equals, Func<T, int> getHashCode)
         {
             return new DelegateComparer<T>(equals, getHashCode);
+        }
+
+        /// <summary>issue 31 (369's code generator): T taken from a sequence of it (an anonymous type).</summary>
+        public static IEqualityComparer<T> Create<T>(IEnumerable<T> sample, Func<T, T, bool> equals, Func<T, int> getHashCode)
+        {
+            return Create(equals, getHashCode);
         }
 
         private sealed class DelegateComparer<T> : IEqualityComparer<T>

@@ -166,6 +166,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
             }
         }
 
+        // no handle of it changes on its own; nothing reads it
+        public override bool HasChangedHandles => false;
+
         public override void UpdateHandles()
         {
             this.SetMouseCursor();
@@ -198,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
                     fromPointConvert = transform.Transform(fromPointConvert);
                     toPointConvert = transform.Transform(toPointConvert);
 
-                    double zoomRatio = TransformationsHelper.GetDiagramZoomRatio(base.DiagramComponent);
+                    var zoomRatio = TransformationsHelper.GetDiagramZoomRatio(base.DiagramComponent);
                     Vector handleSize = new Vector(RelinkGesture.HANDLE_SIZE, RelinkGesture.HANDLE_SIZE);
 
                     // The translation places the handle's top-left corner, so shifting by half the
