@@ -230,6 +230,21 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         DocumentNeutral = Empty,
         RuntimeLoad = Empty,
         NotLocalizable = Empty,
+        // issue 31 (155): the SMA Net device and point settings the device search fills are saved ones
+        // (RuntimeManaged an ordinary property, PersistentNotCached the saved bit); StoredInImage names no bit
+        // any code reads: declared empty, granting nothing
+        RuntimeManaged = Normal,
+        PersistentNotCached = Serializable,
+        StoredInImage = Empty,
+        // issue 31 (368): the K-bus settings the user edits are saved and copied (EditableByUser), their change marks
+        // the compilation changed (AffectRebuild, as NeedsRebuild); IgnoreBuild names no bit any code reads: empty
+        EditableByUser = Copyable | Serializable,
+        AffectRebuild = ChangeMarkerMask,
+        IgnoreBuild = Empty,
+        // the K-bus assigned-property editor's single values: edited in place (EditLive, as 282's Editable) and
+        // notified when changed (RaisePropertyChanged, as AutoEvent)
+        EditLive = Editable,
+        RaisePropertyChanged = Notify,
 
     }
 }
