@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows.Input;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.IDE.Definitions.PlcProject;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 

@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 
         #region Items
 
-        [Menu(MenuType = MenuType.CONTEXT_MENU)]
+        [Menu(MenuType = MenuType.ContextMenu)]
         private static readonly MenuPartDefinition m_Context_CreateSmaNetDeviceMenuItem
             = MenuPart.Define(
                 MenuPath.Create(BaseMenuPaths.CM_Specific, "00 Photon Create SmaNet device"),
@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
                 GT._("Photon - Create SmaNet device"),
                 pred);
 
-        [Menu(MenuType = MenuType.CONTEXT_MENU)]
+        [Menu(MenuType = MenuType.ContextMenu)]
         private static readonly MenuPartDefinition m_Context_SearchForMetersMenuItem
             = MenuPart.Define(
                 MenuPath.Create(BaseMenuPaths.CM_Specific, "00 Photon Search SmaNet devices"),
