@@ -27,6 +27,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.View;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -81,11 +82,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 if (result == null)
                     return;
                 ErrorCodes status = (await UploadRtTask.Bundle.InvokeAsync(result)).TaskBundle.Result;
-                if (status != ErrorCodes.Success)
+                if (status != ErrorCodes.NoError)
                 {
                     // Only a version mismatch gets its own message here; other failures return
                     // silently and the new capabilities are not processed.
-                    if (status == ErrorCodes.VersionMismatch)
+                    if (status == ErrorCodes.InvalidVersion)
                     {
                         // Pokud byla specifikovana minimalni verze firmware, poskytneme uzivateli prislusnou ochranu pred nahrani prilis stare verze
                         MessageBox.Show(result.VersionErrorMessage, GT._("Error"), MessageBoxButton.OK);
@@ -233,33 +234,33 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         static IDefinitionChunk m_StartPlcApplicationFullCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationFullRun, async (x, par) =>
                                                                                                                 {
                                                                                                                     // start full
-                                                                                                                    var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Full, false, false));
+                                                                                                                    var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.FullRun, false, false));
                                                                                                                     _ = await result;
-                                                                                                                }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.GetNames, EvaluatorState.Evaluation));
+                                                                                                                }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_StartPlcApplicationEvalCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationEvaluationOnly, async (x, par) =>
                                                                                                           {
                                                                                                               // start evaluator only
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Evaluation, false, false));
+                                                                                                              var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.EvaluationOnly, false, false));
                                                                                                               _ = await result;
-                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.GetNames, EvaluatorState.Evaluation));
+                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_StartPlcApplicationCommCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcApplicationCommunicationOnly, async (x, par) =>
                                                                                                           {
                                                                                                               // start communication only
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Commissiong, false, false));
+                                                                                                              var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.CommunicationOnly, false, false));
                                                                                                               _ = await result;
-                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.GetNames, EvaluatorState.Evaluation));
+                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckState(x, EvaluatorState.Stopped, EvaluatorState.Commissioning));
 
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_StartPlcCommissioningCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StartPlcCommissiongMode, async (x, par) =>
                                                                                                           {
-                                                                                                              var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Simulation, false, false));
+                                                                                                              var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStart(x, null, RunMode.Commissioning, false, false));
                                                                                                               _ = await result;
-                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Evaluation));
+                                                                                                          }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Commissioning));
 
         /// <summary>
         /// Determines whether schema is not active.
@@ -284,9 +285,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         [ItemDefinition] [Definition("controller")] static IDefinitionChunk m_StopPlcApplicationCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.StopPlcApplication,           async (x, par) =>
                                                                                                               {
                                                                                                                   // stop
-                                                                                                                  var result = TaskBundleAsyncExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStop(x));
+                                                                                                                  var result = RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ControllerCommonTasks.StartStopBundle, (TaskBundleParameters)CommandContext.CurrentToken, StartStopPlcParams.CreateStop(x, null));
                                                                                                                   _ = await result;
-                                                                                                              }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.GetNames));
+                                                                                                              }, (x, par) => (cm.IsInternalContext() || !cm.IsActiveCommandInCategory("ControllerCommandsCategory.StateChange")) && CheckNotInState(x, EvaluatorState.Stopped));
 
         [ItemDefinition] [Definition("controller")]
         static IDefinitionChunk m_RebootPlcCommandImplementation = ItemCommandDefinition.Create<Item, Object>(ControllerCommands.RebootPlc, async (x, par) =>
@@ -297,7 +298,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                                                                    // The reboot task is started without awaiting, so
                                                                                                    // the command returns before the controller
                                                                                                    // restarts.
-                                                                                                   TaskBundleAsyncExtensions.InvokeAsync(RebootPlcTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x, withoutRetain);
+                                                                                                   RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(RebootPlcTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x, withoutRetain);
                                                                                                }, (x, par) => (!cm.IsActiveAnyCommand() || cm.IsInternalContext()) && ModeManagerExtensions.IsCurrent(EditingModes.Default));
 
         [ItemDefinition] [Definition("controller")]
@@ -305,7 +306,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                                                                     {
                                                                                                         // A closed dialog yields null, which counts as No.
                                                                                                         if ((MessageBox.Show(GT._("Reset to factory defaults?"), GT._("Confirmation"), MessageBoxButton.YesNo) ?? false))
-                                                                                                            TaskBundleAsyncExtensions.InvokeAsync(ResetToFactoryDefaultsTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x);
+                                                                                                            RALROVO.Core.Extensions.TaskExtensions.InvokeAsync(ResetToFactoryDefaultsTask.Bundle, (TaskBundleParameters)CommandContext.CurrentToken, x);
                                                                                                     },
                                                                                                     (x, par) => (!cm.IsActiveAnyCommand() || cm.IsInternalContext()) && ModeManagerExtensions.IsCurrent(EditingModes.Default));
 
@@ -402,7 +403,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 {
                     if (result.ProbeMethod == PlcProbingMethod.Manual)
                         return PrevNextDialogLogic.CreateStage(new DialogAttachManual(result), false, true);
-                    if (result.ProbeMethod == PlcProbingMethod.Active)
+                    if (result.ProbeMethod == PlcProbingMethod.Tcp)
                         return PrevNextDialogLogic.CreateStage(new ControllerCredentialsDialog(result), false, true);
                     return PrevNextDialogLogic.CreateStage(new DialogAttachDetecting(result), false, true);
                 }
@@ -463,7 +464,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 ControllerProperties_Configuration.DeviceId.Set(result.Controller, platform != null ? platform.UniqueDeviceKey : "");
                 ConnectionParametersGroup parsGroup = ControllerProperties.ConnectionParamsGroup.Get(result.Controller);
                 ConnectionParametersGroup.SlaveAddress.Set(parsGroup, result.SelectedController.SlaveAddress);
-                if (result.ProbeMethod == PlcProbingMethod.Active)
+                if (result.ProbeMethod == PlcProbingMethod.Tcp)
                 {
                     ConnectionParametersGroup.User.Set(parsGroup, result.Username);
                     ConnectionParametersGroup.Password.Set(parsGroup, result.Password);
@@ -586,7 +587,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             }
 
             // Cold restart if Persistency changes
-            CompilationProperties.MemoryLayoutChangeCauseColdRestart.Set(result.Controller, RetainPersistanceAction.ColdRestart);
+            CompilationProperties.MemoryLayoutChangeCauseColdRestart.Set(result.Controller, RetainPersistanceAction.DoClear);
 
             // Limits
             RetainConfigurationParameters rtCfg = ControllerProperties.RetainConfiguration.Get(result.Controller);

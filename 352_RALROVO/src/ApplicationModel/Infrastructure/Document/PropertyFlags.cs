@@ -203,6 +203,33 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
         Result = Empty,
+        // issue 31 (256): the Hauser data points' parameters (saved, IsPersistent); IsSemanticData and
+        // DeferredParsingToInflatedObject name no bit that any code reads: declared empty, granting nothing
+        IsSemanticData = Empty,
+        DeferredParsingToInflatedObject = Empty,
+        // issue 31 (370): the LCD parameters, saved in design mode, affect the document's state (as ModifyDocument);
+        // SaveAsSchedule names no bit that any code reads: declared empty, granting nothing
+        SaveInDesignMode = Serializable,
+        AffectState = AffectsDocumentState,
+        SaveAsSchedule = Empty,
+        // issue 31 (160): the Moxa settings (saved, IsPersistent) start from None (no flags); NoProjectToController and
+        // AssociatedBuildResult name no bit that any code reads: declared empty, granting nothing
+        None = Empty,
+        NoProjectToController = Empty,
+        AssociatedBuildResult = Empty,
+        // issue 31 (375): the HW tools' settings: item-scoped, XML-saved and loaded ones are ordinary saved ones (the
+        // item's category, saved), import/export ones exported with the instance, public ones open to public access,
+        // strictly mandatory ones mandatory; DocumentNeutral, RuntimeLoad and NotLocalizable name no bit that any code
+        // reads (no bit is left): declared empty, granting nothing
+        Item = CategoryNormal,
+        Xml = Serializable,
+        Load = Serializable,
+        ImportExport = ExportWithInstance,
+        Public = PublicAccess,
+        StrictlyMandatory = Mandatory,
+        DocumentNeutral = Empty,
+        RuntimeLoad = Empty,
+        NotLocalizable = Empty,
         // issue 31 (155): the SMA Net device and point settings the device search fills are saved ones
         // (RuntimeManaged an ordinary property, PersistentNotCached the saved bit); StoredInImage names no bit
         // any code reads: declared empty, granting nothing
