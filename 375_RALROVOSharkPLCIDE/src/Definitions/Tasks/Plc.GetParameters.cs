@@ -4,6 +4,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System.Threading;
 using RALROVO.Drivers.SscpParser;
 using RALROVO.Drivers.SscpClient;
+using System.Xml;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
@@ -62,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             AccessMethod = probingMethod;
             Controller = controller;
             m_ConfigurationParameters = configurationParameters;
-            m_ErrorCode = ErrorCodes.ASE_NOT_IMPLEMENTED;
+            m_ErrorCode = ErrorCodes.NotImplemented;
         }
 
         /// <summary>

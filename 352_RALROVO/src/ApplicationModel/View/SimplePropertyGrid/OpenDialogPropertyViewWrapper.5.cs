@@ -7,8 +7,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     {
         /// <summary>
         /// The form 419's ST type descriptors call (issue 17): the dialog's title is made from the
-        /// target when the dialog opens; the value is read again when it closes (issue 31: 330's probe editors give
-        /// no title: the dialog's own).
+        /// target when the dialog opens; the value is read again when it closes. issue 31: 375's daylight editor
+        /// gives no title factory (the property's display name is the title).
         /// </summary>
         public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Func<object, string> titleFactory = null)
             : base(view)
@@ -17,7 +17,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                 OpenDialogPropertyViewWrapperCommands.OpenDialog,
                 x => DialogLogicExtension.Show<T>(
                     dialogFactory(this.WrappedItem, this.Rules),
-                    titleFactory?.Invoke(this.WrappedItem) ?? string.Empty,
+                    titleFactory != null ? titleFactory(this.WrappedItem) : this.DisplayName,
                     result => this.RefreshValue(),
                     () => this.RefreshValue()),
                 x => this.IsWritable);
