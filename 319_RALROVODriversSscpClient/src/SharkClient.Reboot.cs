@@ -3,26 +3,21 @@ using RALROVO.Drivers.SscpParser;
 namespace RALROVO.Drivers.SscpClient
 {
     // issue 18: the reboot the IDE's licensing dialog (273) sends after uploading a licence, written from that caller
-    // through 334's system command (0x601, SystemCommand.WarmRestart, no parameter).
-    // issue 31: the two-argument form 284/375 call: its flag is 375's reboot dialog's result (a cold restart, without
-    // the retain data), SystemCommand.ColdRestart; and the terminals' directory clear (284), SystemCommand.ClearDirectory
-    // with the directory id as its parameter byte.
+    // through 334's system command (0x601, SystemCommand.WarmRestart, no parameter); the two-argument form (a cold
+    // restart or not) is in SharkClient.Controller.cs.
     // issue 27: the new image's acceptance the deploy task (340) asks for after uploading /sys/sexm, the same way.
+    // issue 31: the terminals' directory clear (284), SystemCommand.ClearDirectory with the directory id as its
+    // parameter byte.
     public abstract partial class SharkClient<T>
     {
         /// <summary>
         /// Asks the device to restart; an error answer surfaces as SscpErrorException.
         /// </summary>
-        public bool RebootPlc(T header) => RebootPlc(header, false);
-
-        /// <summary>
-        /// Asks the device to restart, cold (without the retain data) or warm.
-        /// </summary>
-        public bool RebootPlc(T header, bool coldRestart)
+        public bool RebootPlc(T header)
         {
             lock (m_Lock)
             {
-                var parser = ExchangeSystemCommand(header, coldRestart ? SystemCommand.ColdRestart : SystemCommand.WarmRestart, null);
+                var parser = ExchangeSystemCommand(header, SystemCommand.WarmRestart, null);
                 return parser.ProcessExecuteSystemCommandMessage(m_DataBuffer, 0);
             }
         }

@@ -147,6 +147,11 @@ namespace RALROVO.Drivers.SscpParser
         EROFS_address               = 0x0012b,
         EMODPAIR_VALUES             = 0x0012c,
         EMODRANGE_VALUE             = 0x0012d,
+        // issue 31: the HW tools' (375) runtime upload: a controller that didn't come back with the uploaded runtime
+        // (the wait after the upload; the upload doesn't retry the first chunk on it) and a platform with no runtime
+        // image to upload; no part gives them: new values after the client-side ones above
+        WrongApplicationType        = 0x00015,
+        SizeOverflow                = 0x00016,
     };
 
     /// <summary>
@@ -435,6 +440,16 @@ namespace RALROVO.Drivers.SscpParser
         Generic29   = 0x01D0000,
         Generic30   = 0x01E0000,
         Generic31   = 0x01F0000,
+        // issue 31: the HW tools' (375) and the IdeKit platforms' (163) family: its controllers (a Windows runtime,
+        // Linux, Raspberry Pi, Oblerio) are its devices; the platform labels tell it from the others (Windows, uPLC,
+        // Linux, CaldelioOblerio), so it takes the first generic id. No part gives it: chosen
+        Idekit      = Generic05,
+        Legacy      = Idekit,
+        // issue 31: the families the Moxa UC-7112 Plus platforms (160) and the UniPi 2.0 (Neuron, Axon, Lite) platforms
+        // (382) report: their device numbers (0, 1, …) are taken in the Linux family, so each is a family of its own.
+        // No part gives them: chosen, from the top of the generic ids
+        MOXA_UC7112PLUS = Generic30,
+        UniPi       = Generic31,
         Devel       = 0xFFFE0000,
         Unknown     = 0xFFFFFFFF,
     }
