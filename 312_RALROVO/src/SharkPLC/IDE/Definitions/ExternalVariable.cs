@@ -2,7 +2,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.ImageParser;
-using Path = RALROVO.Core.Text.Path;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

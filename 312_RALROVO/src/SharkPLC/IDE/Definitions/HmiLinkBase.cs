@@ -10,7 +10,6 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.ImageParser;
-using Path = RALROVO.Core.Text.Path;
 using RALROVO.ApplicationModel;
 using Dictionary = RALROVO.Core.Extensions.Dictionary;
 

@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         }
 
         //registered links
-        Dictionary<Type,List<WeakReference>> m_registredLinks;
+        Dictionary<System.Type,List<WeakReference>> m_registredLinks;
         /// <summary>
         /// Static even though the link table is an instance field, so the solution-closed handler
         /// can lock it without going through Current.
@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         /// </summary>
         private HmiLinkRefactorManager()
         {
-            m_registredLinks = new Dictionary<Type, List<WeakReference>>();
+            m_registredLinks = new Dictionary<System.Type, List<WeakReference>>();
         }
 
         public void RegisterLink(HmiLinkBase link)

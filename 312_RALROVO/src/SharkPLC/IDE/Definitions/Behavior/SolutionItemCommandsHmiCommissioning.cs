@@ -147,7 +147,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 		[ItemDefinition]
 		private static readonly IDefinitionChunk s_AddLibraryDeviceFinalizer;
 
-		async static Task CreateHmiProjectIfNecessary(UnbundleContext context)
+		async static System.Threading.Tasks.Task CreateHmiProjectIfNecessary(UnbundleContext context)
 		{
             // A project is created only when a prerequisite check asked for one by setting
             // ProjectCreationInfo.

@@ -43,7 +43,7 @@ public sealed class ModbusCommissioningValueStore(ItemReference target, DeployPl
         // The chain runs from the root instance down to the model, so chain[0] selects or creates
         // the root node.
         return !chain.IsEmpty && TryGetCreateRootValueNode(chain[0], out ICommissioningValueNode? root)
-            ? root.ResolveSegment(chain, create: true)
+            ? root.ResolveSegment(chain, createIfNotPresent: true)
             : null;
     }
 

@@ -84,6 +84,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 
 		public override IEnumerable<PropertyDefinitionBase> VirtualProperties => s_Properties;
 		
-		private static readonly PropertyChangeArgs FixedSizeChange = new PropertyChangeArgs(nameof(FixedSize));
+		private const string FixedSizeChange = nameof(FixedSize);
 	}
 }

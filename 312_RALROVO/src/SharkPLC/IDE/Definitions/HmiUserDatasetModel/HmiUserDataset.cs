@@ -155,6 +155,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 
 
             public string DefaultName => XML_DatasetKey;
+            public Guid TypeId => SerializationGuidAttribute.GetTypeGuid(GetType());
 
             public void ReadFrom(IReader reader)
             {

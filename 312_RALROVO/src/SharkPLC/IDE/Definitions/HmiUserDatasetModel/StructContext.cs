@@ -61,8 +61,7 @@ public class StructContext : TypeParametersContext
             }
         );
 
-    private static readonly PropertyChangeArgs FixedSizeChange =
-        new PropertyChangeArgs(nameof(FixedSize));
+    private const string FixedSizeChange = nameof(FixedSize);
 
     #endregion
 

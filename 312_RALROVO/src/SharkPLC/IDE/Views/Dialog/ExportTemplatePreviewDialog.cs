@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using RALROVO.ApplicationModel;
 using System.Linq;
 using System.Windows.Input;
 using RALROVO.ApplicationModel.Definitions.Commands;

@@ -25,7 +25,7 @@ using System.Threading;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
-	public class SelectHmiVariableDialogTreeView : SelectVariableDialogBaseTreeView
+	public partial class SelectHmiVariableDialogTreeView : SelectVariableDialogBaseTreeView
 	{
 		#region Constants
 

@@ -28,8 +28,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
         ITypeEditorEntryView CreatePartFor(IRalrovoSerializable o, TypeNodeView target);
 
-        (TypeParametersContext, IEnumerable<ITypeEditorEntryView>) InitializeContextAndParts(TypeNode node);
-        (TypeParametersContext, IEnumerable<ITypeEditorEntryView>) CreateContextAndParts(TypeParametersContext oldContext = null, IEnumerable<ITypeEditorEntryView> oldParts = null);
+        (TypeParametersContext context, IEnumerable<ITypeEditorEntryView> parts) InitializeContextAndParts(TypeNode node);
+        (TypeParametersContext context, IEnumerable<ITypeEditorEntryView> parts) CreateContextAndParts(TypeParametersContext oldContext = null, IEnumerable<ITypeEditorEntryView> oldParts = null);
         /// <summary>
         /// Creates an empty part row for a new entry.
         /// </summary>

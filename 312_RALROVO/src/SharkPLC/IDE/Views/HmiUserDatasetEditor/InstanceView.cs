@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
     /// flat view while their parent is expanded.
     /// </summary>
     public class InstanceView : ListViewModelBase<InstanceView>, IDatasetEntryView, IViewModel, INamedEntry, INotifyPropertyChanged,
-                                INotifyDataErrorInfo, IModelView<InstanceModel>, IFlatViewItem<InstanceView, InstanceEditorView>,
+                                INotifyDataErrorInfo, ApplicationModel.IModelView<InstanceModel>, IFlatViewItem<InstanceView, InstanceEditorView>,
                                 ITreeOrder<IViewModel>, IChild<IViewModel>, IGuiContextProvider, ICellViewCache, ISelectable,
                                 ICopyPaste, IDeletable, IDisposable
     {

@@ -243,11 +243,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor {
 
         public abstract bool CanCopy();
 
-        public abstract Core.Persistence.Serialization.IRalrovoSerializable Copy();
+        public abstract RALROVO.Core.Persistence.Serialization.IRalrovoSerializable Copy();
 
-        public abstract bool CanPaste(Core.Persistence.Serialization.IRalrovoSerializable o);
+        public abstract bool CanPaste(RALROVO.Core.Persistence.Serialization.IRalrovoSerializable o);
 
-        public abstract void Paste(Core.Persistence.Serialization.IRalrovoSerializable o);
+        public abstract void Paste(RALROVO.Core.Persistence.Serialization.IRalrovoSerializable o);
 
         public abstract void Delete();
     }

@@ -198,19 +198,19 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor {
                 && Adapter != DummyKindViewAdapter.Instance; // NOTE cannot copy/cut invalid type references (won't serialize anyway).
         }
 
-        public override Core.Persistence.Serialization.IRalrovoSerializable Copy() {
+        public override RALROVO.Core.Persistence.Serialization.IRalrovoSerializable Copy() {
             if (!CanCopy()) { throw new InvalidOperationException(nameof(Copy)); }
 
             return new TypeNode() { Name = Name, TypeParameters = Adapter.CreateParameters(this) };
         }
 
-        public override bool CanPaste(Core.Persistence.Serialization.IRalrovoSerializable o) {
+        public override bool CanPaste(RALROVO.Core.Persistence.Serialization.IRalrovoSerializable o) {
             return ParentEditor.SupportsEditing
                 && Adapter.CanHostParts
                 && Adapter.CanCreatePartFor(o, this);
         }
 
-        public override void Paste(Core.Persistence.Serialization.IRalrovoSerializable o) {
+        public override void Paste(RALROVO.Core.Persistence.Serialization.IRalrovoSerializable o) {
             if (!CanPaste(o)) { throw new InvalidOperationException(nameof(Paste)); }
             var newPart = Adapter.CreatePartFor(o, this);
             Parts.Add(newPart);

@@ -16,6 +16,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
     public static class DeployTaskProjectMetadataHmiMetadataPropertiesExports
     {
         private const string DefaultStatesMappingFormatterKey = "DefaultStatesMappingFormatter";
+        /// <summary>
+        /// issue 32 (chosen; the callers named it as the HMI section of the variable property manager): the code
+        /// page of the HMI entries in the deployed project metadata, beside the common page 2 (340).
+        /// </summary>
+        public const int HmiMetadataCodePage = 3;
 
         #region properties
 
@@ -24,23 +29,23 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         /// unique among the HMI section entries.
         /// </summary>
         [VariablePropertyMetadataAttribute("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", new[] { "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates.HmiImport" })]
-        [VariableMetadataSectionProperty(VariablePropertyManager.MetadataSection.HmiSection, 12, "hmiUsed", 45, true)]
+        [VariableMetadataSectionProperty(HmiMetadataCodePage, 12, "hmiUsed", 45, true)]
         private static readonly PropertyDefinitionBase<bool> m_HmiUsedProperty = HmiTemporaryProperties.HmiUsed;
         [VariablePropertyMetadataAttribute("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", new[] { "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates.HmiImport" })]
-        [VariableMetadataSectionProperty(VariablePropertyManager.MetadataSection.HmiSection, 13, "hmiImport", 40, true)]
+        [VariableMetadataSectionProperty(HmiMetadataCodePage, 13, "hmiImport", 40, true)]
         private static readonly PropertyDefinitionBase<bool?> m_HmiImportProperty = HmiTemporaryProperties.HmiImport;
         [VariablePropertyMetadataAttribute("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", new[] { "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates.HmiImport" })]
-        [VariableMetadataSectionProperty(VariablePropertyManager.MetadataSection.HmiSection, 14, "defaultDisplayName", 55, true)]
+        [VariableMetadataSectionProperty(HmiMetadataCodePage, 14, "defaultDisplayName", 55, true)]
         private static readonly PropertyDefinitionBase<string> m_DefaultDisplayNameProperty = HmiTemporaryProperties.DefaultDisplayNameLcd;
         [VariablePropertyMetadataAttribute("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", new[] { "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates.HmiImport" })]
-        [VariableMetadataSectionProperty(VariablePropertyManager.MetadataSection.HmiSection, 15, "defaultFormattingString", 60, true)]
+        [VariableMetadataSectionProperty(HmiMetadataCodePage, 15, "defaultFormattingString", 60, true)]
         private static readonly PropertyDefinitionBase<string> m_DefaultFormattingStringProperty = HmiTemporaryProperties.DefaultFormattingString;
         /// <summary>
         /// This entry names DefaultStatesMappingFormatterKey, so its value is written by the
         /// StateMappingFormatter registered below under the same key.
         /// </summary>
         [VariablePropertyMetadataAttribute("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", new[] { "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates.HmiImport" })]
-        [VariableMetadataSectionProperty(VariablePropertyManager.MetadataSection.HmiSection, 16, "defaultStatesMapping", DefaultStatesMappingFormatterKey, 65, true)]
+        [VariableMetadataSectionProperty(HmiMetadataCodePage, 16, "defaultStatesMapping", DefaultStatesMappingFormatterKey, 65, true)]
         private static readonly PropertyDefinitionBase<StateMappings> m_DefaultStatesMappingProperty = HmiTemporaryProperties.DefaultStatesMapping;
         #endregion
 

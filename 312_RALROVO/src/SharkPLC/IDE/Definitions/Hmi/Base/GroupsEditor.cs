@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         /// check that copy.
         /// </summary>
         private volatile LookupBase m_Lookup;
-        private Infrastructure.Document.Item m_Deploy;
+        private ApplicationModel.Infrastructure.Document.Item m_Deploy;
 
         #endregion
 

@@ -17,7 +17,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors;
-using static RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates;
 using static RALROVO.SharkPLC.IDE.Definitions.VariablePredicates;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;

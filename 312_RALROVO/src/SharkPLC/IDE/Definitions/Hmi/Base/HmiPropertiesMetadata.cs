@@ -12,7 +12,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
-using static RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates;
 using static RALROVO.SharkPLC.IDE.Definitions.VariablePredicates;
 using static RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;

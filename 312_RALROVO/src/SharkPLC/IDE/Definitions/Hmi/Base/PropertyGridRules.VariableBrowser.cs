@@ -58,19 +58,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 		//Variable
 
 		//Variable Int, Real, Bool, String
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, VariablePredicates.AnyVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, VariablePredicates.AnyVariableKey)]
 		private static readonly PropertyDefinitionBase m_HmiImport = HmiTemporaryProperties.HmiImport;
 
 		/// <summary>
 		/// The property is shown for any variable that also satisfies the instance predicate.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, VariablePredicates.AnyVariableKey, VariablePredicates.VariableInstanceKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, VariablePredicates.AnyVariableKey, VariablePredicates.VariableInstanceKey)]
 		private static readonly PropertyDefinitionBase m_HmiUsed = HmiTemporaryProperties.HmiUsed;
 
 		/// <summary>
 		/// The display name is offered only while the variable is marked for import.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, VariablePredicates.AnyVariableKey, HmiImportVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, VariablePredicates.AnyVariableKey, HmiImportVariableKey)]
 		private static readonly PropertyDefinitionBase m_DefaultDisplayNameLcd = HmiTemporaryProperties.DefaultDisplayNameLcd;
 
 		/// <summary>
@@ -78,17 +78,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 		/// enum type, and the second also requires HmiImport. Both must hold before the format
 		/// string is shown.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.Or, VariablePredicates.BoolTypesKey, VariablePredicates.IntegerTypesKey, VariablePredicates.RealTypesKey, VariablePredicates.EnumTypesKey)]
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.And, HmiImportVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.OR, VariablePredicates.BoolTypesKey, VariablePredicates.IntegerTypesKey, VariablePredicates.RealTypesKey, VariablePredicates.EnumTypesKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.AND, HmiImportVariableKey)]
 		private static readonly PropertyDefinitionBase n_DefaultFormattingString = HmiTemporaryProperties.DefaultFormattingString;
 
 		/// <summary>
 		/// States mapping follows the same pattern as the format string, but only bool and integer
 		/// types qualify.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.Or, VariablePredicates.BoolTypesKey,
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.OR, VariablePredicates.BoolTypesKey,
 			VariablePredicates.IntegerTypesKey)]
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.And, HmiImportVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.AND, HmiImportVariableKey)]
 		private static readonly PropertyDefinitionBase m_DefaultStatesMapping = HmiTemporaryProperties.DefaultStatesMapping;
 
 		//Rules generators

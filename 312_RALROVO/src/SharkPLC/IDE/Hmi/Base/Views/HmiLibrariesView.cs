@@ -37,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 
 		#region IViewModel Members
 
-		public override string AutomationId { get { return "HmiLibrariesView"; } }
+		public string AutomationId { get { return "HmiLibrariesView"; } }
 
 		#endregion
 		

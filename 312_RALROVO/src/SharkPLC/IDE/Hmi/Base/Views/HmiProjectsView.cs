@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 
 		#region Overrides
 
-		public override string AutomationId => "HmiProjectsView";
+		public string AutomationId => "HmiProjectsView";
 
 		#endregion
 

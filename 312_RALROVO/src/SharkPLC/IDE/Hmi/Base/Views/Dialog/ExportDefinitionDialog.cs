@@ -8,6 +8,7 @@ using RALROVO.Controls.Wpf;
 using RALROVO.SharkPLC.IDE.Definitions;
 using System;
 using System.ComponentModel;
+using RALROVO.ApplicationModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
