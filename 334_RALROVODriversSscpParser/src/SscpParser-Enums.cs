@@ -152,6 +152,12 @@ namespace RALROVO.Drivers.SscpParser
         // image to upload; no part gives them: new values after the client-side ones above
         WrongApplicationType        = 0x00015,
         SizeOverflow                = 0x00016,
+        // issue 32: the HMI commissioning session (312) drops its cached controller statistics on a refused login: a
+        // wrong login is WrongLogin (the device's answer for user and password alike); its wrong-password and
+        // wrong-address names are in no part and no device sends them: new client-side values, granting nothing
+        InvalidLogin                = WrongLogin,
+        InvalidPassword             = 0x00017,
+        InvalidSlaveAddress         = 0x00018,
     };
 
     /// <summary>

@@ -55,7 +55,7 @@ namespace RALROVO.Controls.Wpf
                                 if (r != null)
                                 {
                                     // Focus goes to the first column of the row.
-                                    DataGridCell c = DataGridExtension.GetCell(this, r, 0);
+                                    DataGridCell c = RALROVO.SharkPLC.IDE.Resources.Dialogs.SelectHmiVariableDialog.GetCell(this, r, 0);
                                     if (c != null)
                                     {
                                         c.Focus();
@@ -117,7 +117,7 @@ namespace RALROVO.Controls.Wpf
                     DataGridRow r = grid.ItemContainerGenerator.ContainerFromItem(e.NewValue) as DataGridRow;
                     if (r != null)
                     {
-                        DataGridCell c = DataGridExtension.GetCell(grid, r, 0);
+                        DataGridCell c = RALROVO.SharkPLC.IDE.Resources.Dialogs.SelectHmiVariableDialog.GetCell(grid, r, 0);
                         if (c != null)
                         {
                             c.Focus();

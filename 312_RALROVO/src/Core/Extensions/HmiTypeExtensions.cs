@@ -141,7 +141,7 @@ namespace RALROVO.Core.Extensions
                 throw new ArgumentException("type");
             }
 
-            if (type.TryGetVariableNumberRange(out var range, out isInteger))
+            if (TypeExtensions.TryGetVariableNumberRange(type, out var range, out isInteger))
             {
                 return range;
             }

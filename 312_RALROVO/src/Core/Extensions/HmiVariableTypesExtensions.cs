@@ -73,7 +73,7 @@ namespace RALROVO.Core.Extensions
         /// <returns>Id from IEC type.</returns>
         public static Int32 GetVariableTypeId(this ElementaryType type)
         {
-            return type.Type.GetVariableTypeId();
+            return GetVariableTypeId(type.Type);
         }
 
         /// <summary>
@@ -83,60 +83,59 @@ namespace RALROVO.Core.Extensions
         /// <returns>Id from IEC type.</returns>
         public static Int32 GetVariableTypeId(ElementaryType.Kind kind)
         {
+            // issue 32: the cases named kinds the compiler doesn't have and gave several kinds another kind's
+            // id; each kind now gives the id of its name in HmiVariableTypes (0..19 as the older TypeExtensions
+            // numbered them, the long kinds 20..23).
             switch (kind)
             {
                 case ElementaryType.Kind.Bool:
-                    return 0;
-                case ElementaryType.Kind.Byte:
-                    return 9;
-                case ElementaryType.Kind.Date:
-                    return 16;
-                case ElementaryType.Kind.Dint:
-                    return 3;
-                case ElementaryType.Kind.DT:
-                case ElementaryType.Kind.Date_And_Time:
-                case ElementaryType.Kind.Udint:
-                    return 18;
-                case ElementaryType.Kind.Dword:
-                    return 11;
+                    return (int)HmiVariableTypes.Bool;
+                case ElementaryType.Kind.Sint:
+                    return (int)HmiVariableTypes.Sint;
                 case ElementaryType.Kind.Int:
-                    return 2;
+                    return (int)HmiVariableTypes.Int;
+                case ElementaryType.Kind.Dint:
+                    return (int)HmiVariableTypes.Dint;
                 case ElementaryType.Kind.Lint:
-                    return 4;
-                case ElementaryType.Kind.Lreal:
-                    return 14;
-                case ElementaryType.Kind.LTime:
-                case ElementaryType.Kind.TIME_OF_DAY:
-                case ElementaryType.Kind.Real:
-                    return 12;
-                case ElementaryType.Kind.SInt:
-                    return 13;
-                case ElementaryType.Kind.STime:
-                    return 1;
-                case ElementaryType.Kind.Time:
-                    return 15;
-                case ElementaryType.Kind.Udint_To_Time:
-                    return 17;
-                case ElementaryType.Kind.Uint:
-                    return 7;
-                case ElementaryType.Kind.Udint_To_DT:
-                case ElementaryType.Kind.Udint_To_Date:
-                case ElementaryType.Kind.Unsized:
-                    return 6;
+                    return (int)HmiVariableTypes.Lint;
                 case ElementaryType.Kind.Usint:
-                    return 8;
+                    return (int)HmiVariableTypes.Usint;
+                case ElementaryType.Kind.Uint:
+                    return (int)HmiVariableTypes.Uint;
+                case ElementaryType.Kind.Udint:
+                    return (int)HmiVariableTypes.Udint;
+                case ElementaryType.Kind.Ulint:
+                    return (int)HmiVariableTypes.Ulint;
+                case ElementaryType.Kind.Byte:
+                    return (int)HmiVariableTypes.Byte;
                 case ElementaryType.Kind.Word:
-                    return 5;
-                case ElementaryType.Kind.Udint_To_TOD:
-                    return 10;
-                case ElementaryType.Kind.Date_To_Udint:
-                    return 20;
-                case ElementaryType.Kind.DT_To_Udint:
-                    return 21;
-                case ElementaryType.Kind.TIME_OF_DAY_TO_UDINT:
-                    return 22;
-                case ElementaryType.Kind.Time_To_udint:
-                    return 23;
+                    return (int)HmiVariableTypes.Word;
+                case ElementaryType.Kind.Dword:
+                    return (int)HmiVariableTypes.Dword;
+                case ElementaryType.Kind.Lword:
+                    return (int)HmiVariableTypes.Lword;
+                case ElementaryType.Kind.Real:
+                    return (int)HmiVariableTypes.Real;
+                case ElementaryType.Kind.Lreal:
+                    return (int)HmiVariableTypes.Lreal;
+                case ElementaryType.Kind.Time:
+                    return (int)HmiVariableTypes.Time;
+                case ElementaryType.Kind.Date:
+                    return (int)HmiVariableTypes.Date;
+                case ElementaryType.Kind.Tod:
+                    return (int)HmiVariableTypes.TOD;
+                case ElementaryType.Kind.Dt:
+                    return (int)HmiVariableTypes.Dt;
+                case ElementaryType.Kind.String:
+                    return (int)HmiVariableTypes.String;
+                case ElementaryType.Kind.Ltime:
+                    return (int)HmiVariableTypes.LTime;
+                case ElementaryType.Kind.Ldate:
+                    return (int)HmiVariableTypes.LDate;
+                case ElementaryType.Kind.Ltod:
+                    return (int)HmiVariableTypes.LTOD;
+                case ElementaryType.Kind.Ldt:
+                    return (int)HmiVariableTypes.LDT;
 
                 default:
                     //unknown type

@@ -71,7 +71,7 @@ namespace RALROVO.Core.Extensions
             IEnumerable<object> datapoints = GlobalContext.LookupManager
                 .GlobalLookup["solution_items"]
                 .WhereIsItem<object>("datapoint")
-                .Where(datapoint => DataPointProperties.RoleProperty.Get(datapoint) == DataPointRole.Generic);
+                .Where(datapoint => DataPointProperties.RoleProperty.Get(datapoint) == DataPointRole.Data);
 
             // Obtener el nombre de las variables de cada Data Point, ya sea en variable o como un nombre simple con puntos
             IEnumerable<IEnumerable<string>> variables = datapoints.Select(dp => DataPointProperties.MappingDefinition.Get(dp)).Concat(datapoints.Select(dp => DataPointProperties.RevMappingDefinition.Get(dp)));
@@ -88,7 +88,7 @@ namespace RALROVO.Core.Extensions
                     varname.AsIdentifier() // crea un CompoundIdentifier
                         as ICompoundIdentifier;
 
-                return LibraryElementReference.Create(identifier);
+                return LibraryElementReference.Create(identifier, string.Empty);
             });
 
             // Dejar solo las referencias resueltas

@@ -12,6 +12,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		SystemResources,
 		LicencedFeature,
 		// issue 17: a serial port claimed by a deploy (424's SSCP/server deploys, 152's EnOcean setup)
-		SerialPort
+		SerialPort,
+		// issue 32: the HMI data files an HMI export claims (312's template validation)
+		HmiData
 	}
 }

@@ -35,18 +35,18 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                                                            {
                                                              // Without a given title, the label reads "Edit"
                                                              // followed by the property's display name.
-                                                             var dialogTitle = string.IsNullOrEmpty(title) ? $"{GT._("Edit")} {View.DisplayName}" : title;
+                                                             var dialogTitle = string.IsNullOrEmpty(title) ? $"{GT._("Edit")} {DisplayName}" : title;
                                                              // Cleared before Show so a re-entrant execution
                                                              // during opening is already blocked.
                                                              dialogFinished = false;
-                                                             dialogFactory(WrappedItem, Rules).Show(dialogTitle, 
+                                                             DialogLogicExtension.Show(dialogFactory(WrappedItem, Rules), dialogTitle, 
                                                                                                     result => 
                                                                                                     {
                                                                                                       // The flag is reset only after onResult and
                                                                                                       // RefreshValue; if either throws, it stays false and
                                                                                                       // the command keeps doing nothing.
                                                                                                       onResult(WrappedItem, Rules, result);
-                                                                                                      View.RefreshValue();
+                                                                                                      RefreshValue();
                                                                                                       dialogFinished = true;
                                                                                                     }, 
                                                                                                     () =>
@@ -54,7 +54,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                                                                                                       onCancel(WrappedItem, Rules);
                                                                                                       // Refreshes even on cancel, since onCancel may have
                                                                                                       // changed the wrapped item.
-                                                                                                      View.RefreshValue();
+                                                                                                      RefreshValue();
                                                                                                       dialogFinished = true;
                                                                                                     },
                                                                                                     okButtonLabel,
@@ -62,7 +62,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                                                                                                     invokeDirectly);
                                                            }
                                                          },
-                                                         x => View.IsWritable);
+                                                         x => IsWritable);
 
       // Registers the command with the entry so the view can bind to it; it is enabled only while
       // the view is writable.

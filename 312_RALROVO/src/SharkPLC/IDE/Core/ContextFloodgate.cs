@@ -108,7 +108,7 @@ namespace RALROVO.SharkPLC.IDE.Core
                 m_Priority = priority;
                 m_Parent = parent;
                 if (activityObject != null)
-                    m_ActivityObjectRef = activityObject.AsWeakKey();
+                    m_ActivityObjectRef = DefferedExtensions.AsWeakKey(activityObject);
                 m_IsRegistered = false;
             }
 
@@ -254,7 +254,7 @@ namespace RALROVO.SharkPLC.IDE.Core
             m_ProceedInvalidatedCallback = proceedInvalidatedCallback;
             if (locker != null)
             {
-                m_locker = locker.AsWeakRef();
+                m_locker = DefferedExtensions.AsWeakRef(locker);
             }
         }
 

@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Core
                 Interlocked.Increment(ref m_TransactionCount);
                 if (IsAlive)
                 {
-                    transaction = new RALROVO.Core.Utility.ActionOnDispose(() =>
+                    transaction = new RALROVO.Core.Utility.ActionDisposable(() =>
                         {
                             Interlocked.Decrement(ref m_TransactionCount);
                         });

@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
     /// </summary>
     public static ValidationResult CreateInvalidOffsetDataError(HmiOffsetData offsetData) {
       return ValidationResult.CreateError(
-          Format(UnableToWriteVarLink, offsetData == null ? string.Empty : offsetData.FullPath )
+          RALROVO.Core.Gettext.SH.Format(UnableToWriteVarLink, offsetData == null ? string.Empty : offsetData.FullPath )
           );
     }
     
@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
     /// </summary>
     public static ValidationResult CreateInvalidVariableTypeError(IIdentifier valueType) {
       return ValidationResult.CreateError(
-        Format(InvalidVariableTypeForProperty, valueType != null ? valueType.Value : string.Empty)
+        RALROVO.Core.Gettext.SH.Format(InvalidVariableTypeForProperty, valueType != null ? valueType.Value : string.Empty)
       );
     }
 
@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
     public static string InvalidVariableTypeForProperty => GT._("Invalid type of variable '{0}' for property.");
 
 
-    public static ValidationResult CreateUnsupportedValueError(object value) => ValidationResult.CreateError(Format(UnsupportedValue, value));
+    public static ValidationResult CreateUnsupportedValueError(object value) => ValidationResult.CreateError(RALROVO.Core.Gettext.SH.Format(UnsupportedValue, value));
 
     #region Terminal
     public static string TooManyTerminalConnections => GT._("Terminal has more connections ({0}) than is allowed ({1}).");
@@ -145,7 +145,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
     }
 
     public static string CreateUnableToWriteConnection(string targetName) {
-      return Format(GT._("Reference to unknown/unresolved device '{0}'."), targetName);
+      return RALROVO.Core.Gettext.SH.Format(GT._("Reference to unknown/unresolved device '{0}'."), targetName);
     }
   }
 }

@@ -313,6 +313,33 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Externalizable = ExportWithInstance,
         Layered = Aggregable,
         Inheritable = Aggregable,
+        // issue 32 (312): the HMI base's names. Saved ones (serialized, persisted, saved with their context or in the
+        // solution file) are the saved bit, cloned ones the copied bit; the shared and writable settings (public,
+        // writable and serialized; common) ordinary ones; the view and runtime states, local settings and dynamic
+        // (computed) values are kept at run time only (the local category); a change that affects the modification
+        // changes the document's state; prototype settings are taken from the device prototype; the others name no
+        // bit that any code reads: declared empty, granting nothing
+        Serialized = Serializable,
+        ShouldPersist = Serializable,
+        ShouldSerialize = Serializable,
+        AllowContextSerialization = Serializable,
+        SOLUTION_FILE = Serializable,
+        ShouldClone = Copyable,
+        PublicWritableAndSerializable = Normal,
+        Writable = Normal,
+        COMMON = CategoryNormal,
+        ViewState = CategoryLocal,
+        LocalSetting = CategoryLocal,
+        Category_Runtime = CategoryLocal,
+        IsDynamicProperty = CategoryLocal,
+        AffectsModification = AffectsDocumentState,
+        Prototype = Prototyped,
+        Collection = Empty,
+        CollectionSelector = Empty,
+        Selectable = Empty,
+        NeverModifies = Empty,
+        AdjustBehavior = Empty,
+        REGISTRY = Empty,
 
     }
 }

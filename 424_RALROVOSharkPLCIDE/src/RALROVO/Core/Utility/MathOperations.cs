@@ -4,11 +4,12 @@ namespace RALROVO.Core.Utility
 {
     /// <summary>
     /// issue 17 (written from its callers, the value-list upload and download tasks' progress): a value held
-    /// within [min, max].
+    /// within [min, max]; an extension since issue 32 (312's Modbus commissioning node and dataset value cells call
+    /// it on the value).
     /// </summary>
     public static class MathOperations
     {
-        public static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
+        public static T Clamp<T>(this T value, T min, T max) where T : IComparable<T>
         {
             if (value.CompareTo(min) < 0)
                 return min;

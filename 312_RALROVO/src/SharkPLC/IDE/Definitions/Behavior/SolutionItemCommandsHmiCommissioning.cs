@@ -163,7 +163,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                 // already in the solution.
                 context.Solution.Children.Add(hmiProject);
 
-                await SaveTask.InvokeSaveMany(default, hmiProject).AsActivity();
+                await SaveTask.InvokeSaveMany(System.Threading.CancellationToken.None, hmiProject).AsActivity();
             }
         }
 

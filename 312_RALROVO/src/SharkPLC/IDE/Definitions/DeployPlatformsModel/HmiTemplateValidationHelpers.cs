@@ -157,24 +157,24 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 				if (LinkHelpers.TryGetTypeSection(hmiLink, out var typeSection))
 				{
 					isCategorySet = true;
-					typeSection.TryGetVariableNumberRange(out numRange, out isIntegerReq);
+					TypeExtensions.TryGetVariableNumberRange(typeSection, out numRange, out isIntegerReq);
 					if (ignoreBool && (typeSection.IsBoolTPG() || (typeSection.TryGetElementaryTypeKind(out var kind) && kind.IsBoolKind())))
 						return ValidationResult.Ignored;
 				}
 				else if (LinkHelpers.TryGetVariableType(hmiLink, out var typeBase))
 				{
 					isCategorySet = true;
-					typeBase.TryGetVariableNumberRange(out numRange, out isIntegerReq);
+					TypeExtensions.TryGetVariableNumberRange(typeBase, out numRange, out isIntegerReq);
 					if (ignoreBool && (typeBase.IsBoolTPG() || typeBase.IsBoolVariableType()))
 						return ValidationResult.Ignored;
 				}
 			}
 
 			// A link with no resolvable type is checked against the Real range.
-			if (!isCategorySet && ElementaryType.Real.TryGetVariableNumberRange(out numRange, out isIntegerReq)) { }
+			if (!isCategorySet && TypeExtensions.TryGetVariableNumberRange(ElementaryType.Real, out numRange, out isIntegerReq)) { }
 			if (numRange != null)
 			{
-				numRange = property.ApplyPropertyValueLimits(target, numRange, minProperty, maxProperty, stepProperty);
+				numRange = HmiTypeExtensions.ApplyPropertyValueLimits(property, target, numRange, minProperty, maxProperty, stepProperty);
 				// For integer types the value is rounded up before the range test, so 4.2 is
 				// checked as 5.
 				if (isIntegerReq) val = Math.Ceiling(val);
@@ -199,7 +199,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 		public static ValidationResult MinMaxStepOffsetTypeValidationImplementation(object target, DataTypeSection typeSection,
 			PropertyDefinitionBase<double?> minProperty, PropertyDefinitionBase<double?> maxProperty, PropertyDefinitionBase<double?> stepProperty )
 		{
-			if (typeSection.TryGetVariableNumberRange(out var numRange, out var isInteger))
+			if (TypeExtensions.TryGetVariableNumberRange(typeSection, out var numRange, out var isInteger))
 			{
 				double minVal = minProperty.Get(target) ?? 0;
 				if (minVal < numRange.Item1)
@@ -241,13 +241,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 			bool isInteger;
 			if (LinkHelpers.TryGetTypeSection(link, out var typeSection))
 			{
-				if (!typeSection.TryGetVariableNumberRange(out typeRange, out isInteger))
-					ElementaryType.Int.TryGetVariableNumberRange(out typeRange, out isInteger);
+				if (!TypeExtensions.TryGetVariableNumberRange(typeSection, out typeRange, out isInteger))
+					TypeExtensions.TryGetVariableNumberRange(ElementaryType.Int, out typeRange, out isInteger);
 			}
 			else if (LinkHelpers.TryGetVariableType(link, out var typeBase))
 			{
-				if (!typeBase.TryGetVariableNumberRange(out typeRange, out isInteger))
-					ElementaryType.Int.TryGetVariableNumberRange(out typeRange, out isInteger);
+				if (!TypeExtensions.TryGetVariableNumberRange(typeBase, out typeRange, out isInteger))
+					TypeExtensions.TryGetVariableNumberRange(ElementaryType.Int, out typeRange, out isInteger);
 			}
 			else return ValidationResult.Ignored;
 			return StateMappingsTypeRangesValidationImplementation(stateMappings, typeRange, isInteger);
@@ -255,9 +255,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 
 		public static ValidationResult StateMappingsTypeRangesValidationImplementation(StateMappings stateMappings, DataTypeSection typeSection)
 		{
-			if (!typeSection.TryGetVariableNumberRange(out var typeRange, out var isInteger))
+			if (!TypeExtensions.TryGetVariableNumberRange(typeSection, out var typeRange, out var isInteger))
 			{
-				ElementaryType.Int.TryGetVariableNumberRange(out typeRange, out isInteger);
+				TypeExtensions.TryGetVariableNumberRange(ElementaryType.Int, out typeRange, out isInteger);
 			}
 			return StateMappingsTypeRangesValidationImplementation(stateMappings, typeRange, isInteger);
 		}
@@ -341,7 +341,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 							foreach (var prop in source.CommonPropertyValidation(parameters.DeployPlatform, parameters.TargetDevice, 
 								ValidationResult.Levels.Error, new[] { "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup" }))
 							{
-								parameters.EmitValidationResult(prop.Item2, new Item[] { templateItem, item }, validatedPropertyModel: prop.Item1);
+								parameters.EmitValidationResult(prop.Item2, new Item[] { templateItem, item }, property: prop.Item1);
 							}
 						}
 					}

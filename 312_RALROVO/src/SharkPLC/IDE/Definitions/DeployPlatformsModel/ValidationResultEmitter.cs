@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             // A null result or a level of None or lower produces no trace entry at all.
             if (validationResult == null)
                 return;
-            if (validationResult.Level <= ValidationLevel.None)
+            if (validationResult.Level <= ValidationResult.Levels.Ok)
                 return;
 
             // When templateItems is null the entry falls back to the single template item given at
@@ -94,21 +94,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 
             // Levels are checked from highest down, so each result is emitted exactly once under
             // the most severe matching kind.
-            if (validationResult.Level >= ValidationLevel.Error)
+            if (validationResult.Level >= ValidationResult.Levels.Error)
             {
                 // use special error tags for marking as errors in Validation view (Tasks (1) view!)
-                traceEntry.EmitError(SharkIdeInfTraceTags.ValidationEngine);
+                CommonTaskHelpers.EmitError(traceEntry, SharkIdeInfTraceTags.ValidationEngine);
                 return;
             }
 
-            if (validationResult.Level >= ValidationLevel.Warn)
+            if (validationResult.Level >= ValidationResult.Levels.Warning)
             {
-                traceEntry.EmitWarning(SharkIdeInfTraceTags.ValidationEngine);
+                CommonTaskHelpers.EmitWarning(traceEntry, SharkIdeInfTraceTags.ValidationEngine);
                 return;
             }
 
             // Anything above None but below Warn is emitted as info.
-            traceEntry.EmitInfo(SharkIdeInfTraceTags.ValidationEngine);
+            CommonTaskHelpers.EmitInfo(traceEntry, SharkIdeInfTraceTags.ValidationEngine);
         }
         #endregion
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.Runtime.InteropServices;
 using RALROVO.ApplicationModel.Definitions.Events;
@@ -187,6 +188,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel
 		{
 			public ItemReference DeviceReference { get; }
 			public string PlatformKey { get; }
+
+			// issue 32: the key's constructor (its other part never came): a device and its deploy platform's key
+			public StoreKey(ItemReference deviceReference, DeployPlatform platform)
+			{
+				DeviceReference = deviceReference;
+				PlatformKey = platform.Key;
+			}
 
 			public bool Equals(StoreKey other)
 			{

@@ -549,7 +549,7 @@ public sealed class HmiCommissioningSession : PropertyChangedNotifierBase
         foreach (var entry in batch.Entries)
         {
             if (entry.HasValue)
-                entry.Node.RootSegment.SetValue(entry.Value, notifyChange: true);
+                entry.Node.RootSegment.SetValue(entry.Value);
 
             if (entry.Written is not null)
             {
@@ -585,16 +585,16 @@ public sealed class HmiCommissioningSession : PropertyChangedNotifierBase
 
         switch (statistics?.RunMode)
         {
-            case RunMode.Running:
+            case RunMode.FullRun:
                 ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate(
                     "pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_Running_16_Enabled.png"));
                 break;
-            case RunMode.Evaluation:
+            case RunMode.EvaluationOnly:
                 ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate(
                     "pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_Evaluation_16_Enabled.png"));
                 break;
             case RunMode.CommunicationOnly:
-            case RunMode.ForceStop:
+            case RunMode.Idle:
                 ItemProperties.OverlayIconProperty.Set(Controller, BitmapCache.GetCreate(
                     "pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_CommunicationOnly_16_Enabled.png"));
                 break;
@@ -621,7 +621,7 @@ public sealed class HmiCommissioningSession : PropertyChangedNotifierBase
             var written = new List<ICommunicationValueSegment>();
             // Snapshot each segment's ValueToWrite before the write. ApplyPending compares against
             // this snapshot to tell whether the operator changed the value in the meantime.
-            if (!node.TryGetValueToWrite(ref value, written))
+            if (!node.TryGetValueToWrite(out value, written))
                 continue;
 
             var taken = new List<WrittenSegment>(written.Count);

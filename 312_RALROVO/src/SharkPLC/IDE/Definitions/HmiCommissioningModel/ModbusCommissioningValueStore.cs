@@ -31,7 +31,7 @@ public sealed class ModbusCommissioningValueStore(ItemReference target, DeployPl
     /// Assumes the target element has Modbus device parameters; any other parameter type fails the
     /// cast.
     /// </summary>
-    public byte DeviceAddress { get; } = ((ModbusDeviceParameters)target.Element!.DeviceParameters()!).DeviceAddress;
+    public byte DeviceAddress { get; } = ((ModbusDeviceParameters)DeviceProperties.DeviceParameters.Get(target.Element!)!).DeviceAddress;
 
     private readonly Dictionary<IIdentifier, ModbusValueNode> m_RootNodes = new();
     private readonly object m_NodesLock = new();

@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel
 				// result is clamped to the ushort range.
 				ElementCount = (ushort)((Function switch
 				{
-					ModbusFunctionCodeEnum.ReadCoils or ModbusFunctionCodeEnum.WriteCoil or ModbusFunctionCodeEnum.WriteMultipleCoils =>
+					ModbusFunctionCodeEnum.ReadCoils or ModbusFunctionCodeEnum.WriteSingleCoil or ModbusFunctionCodeEnum.WriteMultipleCoils =>
 						Type.Size * 8,
 					_ => (Type.Size + 1) / 2
 				}).Clamp(0, 65535));

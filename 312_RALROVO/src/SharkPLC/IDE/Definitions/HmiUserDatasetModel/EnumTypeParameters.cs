@@ -59,7 +59,7 @@ public sealed class EnumTypeParameters : TypeParametersBase
             {
                 builder.Error(
                     DiagnosticTarget.Member( owner.Name, member.Name),
-                    Format( _("Enum member name '{0}' is already defined in '{1}'."), member.Name, owner.Name)
+                    RALROVO.Core.Gettext.SH.Format(_("Enum member name '{0}' is already defined in '{1}'."), member.Name, owner.Name)
                 );
                 error = true;
             }
@@ -71,7 +71,7 @@ public sealed class EnumTypeParameters : TypeParametersBase
             if (!range.IsValid)
             {
                 var target = DiagnosticTarget.Member(owner.Name, member.Name);
-                builder.Error(target, Format( _("{0}: {1}"), target.Describe(), range.Message));
+                builder.Error(target, RALROVO.Core.Gettext.SH.Format(_("{0}: {1}"), target.Describe(), range.Message));
                 error = true;
             }
             
@@ -81,7 +81,7 @@ public sealed class EnumTypeParameters : TypeParametersBase
             {
                 builder.Error(
                     DiagnosticTarget.Member(owner.Name, member.Name),
-                    Format(_("Enum member '{0}' reuses value '{1}', already assigned to member '{2}'."), member.Name, member.Value, usedBy)
+                    RALROVO.Core.Gettext.SH.Format(_("Enum member '{0}' reuses value '{1}', already assigned to member '{2}'."), member.Name, member.Value, usedBy)
                     );
                 error = true;
             }

@@ -127,7 +127,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 
         public HmiUserDataset(Item parentItem)
         {
-            m_ParentItemWeak = parentItem.AsWeakKey();
+            m_ParentItemWeak = DefferedExtensions.AsWeakKey(parentItem);
             m_TypeNodes = [];
             m_InstanceNodes = [];
         }

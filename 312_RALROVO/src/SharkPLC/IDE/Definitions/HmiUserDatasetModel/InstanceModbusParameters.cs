@@ -49,7 +49,7 @@ public class InstanceModbusParameters : InstanceParameters
 
         Function = reader.ReadValueAsAttribute(
             "http://dev.vendor.example/shark-ide-2", "Function",
-            ModbusFunctionCodeEnum.READ_HOLDING_REGISTERS_RW);
+            ModbusFunctionCodeEnum.ReadHoldingRegisters);
 
         Endianness = reader.ReadValueAsAttribute(
             "http://dev.vendor.example/shark-ide-2", "Endianness",
@@ -81,5 +81,5 @@ public class InstanceModbusParameters : InstanceParameters
     /// </summary>
     private int m_StartingElement = 1;
     private Endianness m_Endianness = Endianness.BigEndian;
-    private ModbusFunctionCodeEnum m_Function = ModbusFunctionCodeEnum.WRITE_MULTIPLE_REGISTERS;
+    private ModbusFunctionCodeEnum m_Function = ModbusFunctionCodeEnum.WriteMultipleRegisters;
 }

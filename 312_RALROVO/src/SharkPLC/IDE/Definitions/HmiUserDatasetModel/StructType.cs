@@ -90,7 +90,7 @@ public class StructTypeParameters : TypeParametersBase
                 // An unresolved field still gets a placeholder type so layout can continue and
                 // later errors are reported too.
                 fieldType = CommunicationModel.UnresolvedTypeDefinition.Instance;
-                builder.Error(DiagnosticTarget.Member(owner.Name, field.Name), Format( _("Cannot resolve type for field '{0}'."), field.Name));
+                builder.Error(DiagnosticTarget.Member(owner.Name, field.Name), RALROVO.Core.Gettext.SH.Format(_("Cannot resolve type for field '{0}'."), field.Name));
                 error = true;
             }
 
@@ -104,7 +104,7 @@ public class StructTypeParameters : TypeParametersBase
             {
                 fieldOffset = offset;
                 builder.Error(DiagnosticTarget.Member(owner.Name, field.Name),
-                              Format( _("Field '{0}' is overlapping previous field (Minimal fixed offset is {1})."), field.Name, offset));
+                              RALROVO.Core.Gettext.SH.Format(_("Field '{0}' is overlapping previous field (Minimal fixed offset is {1})."), field.Name, offset));
                 error = true;
             }
 
@@ -121,7 +121,7 @@ public class StructTypeParameters : TypeParametersBase
         if (fixedSize != DynamicSize && fixedSize != actualSize)
         {
             builder.Error(DiagnosticTarget.Type(owner.Name),
-                          Format( _("Actual size '{0}' differs from declared fixed size of '{1}'."), actualSize, fixedSize));
+                          RALROVO.Core.Gettext.SH.Format(_("Actual size '{0}' differs from declared fixed size of '{1}'."), actualSize, fixedSize));
             error = true;
         }
 

@@ -31,7 +31,7 @@ public sealed class LinearTransformArgs :TransformArgsBase
         {
             var target = DiagnosticTarget.Type(owner.Name);
             builder.Warning(target, 
-                            Format(_("Provided value '{0}' of K causes a transformation to constant and cannot be inverted."), K));
+                            RALROVO.Core.Gettext.SH.Format(_("Provided value '{0}' of K causes a transformation to constant and cannot be inverted."), K));
         }
 
         transform = new LinearTransform(underlyingType, K, Q);
@@ -94,7 +94,7 @@ public class TransformTypeParameters : TypeParametersBase
         if (!builder.TryResolveSpecificType<RALROVO.SharkPLC.ImageParser.TypeModel.INumericType>(UnderlyingType,  out numericType))
         {
             builder.Error(DiagnosticTarget.Type(owner.Name),
-                          Format( _("Cannot resolve underlying type '{0}' for '{1}'."), UnderlyingType.Name, owner.Name));
+                          RALROVO.Core.Gettext.SH.Format(_("Cannot resolve underlying type '{0}' for '{1}'."), UnderlyingType.Name, owner.Name));
             return CommunicationModel.UnresolvedTypeDefinition.Instance;
         }
 

@@ -43,7 +43,7 @@ public sealed class UnresolvedTypeParameters: TypeParametersBase
     public override RALROVO.SharkPLC.ImageParser.TypeModel.ITypeDefinition ComposeType<TBuilder>(TypeNode owner, TBuilder builder)
     {
         // The formatted message is discarded and no diagnostic is raised here.
-        Format(_("Unresolved type '{0}'"), owner.Name);
+        RALROVO.Core.Gettext.SH.Format(_("Unresolved type '{0}'"), owner.Name);
         return new CommunicationModel.UnresolvedTypeDefinition(CasePreservingIdentifier.Create(owner.Name));
     }
 

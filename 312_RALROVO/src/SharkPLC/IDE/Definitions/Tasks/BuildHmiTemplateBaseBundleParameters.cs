@@ -214,7 +214,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return;
 
             // Results below Information level are dropped silently.
-            if (validationResult.Level < ValidationLevel.Information)
+            if (validationResult.Level < ValidationResult.Levels.Info)
                 return;
 
             var msg = new CommonTraceEntryContent
@@ -232,12 +232,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             // Only Error level and above marks the bundle as failed; warnings and information do
             // not.
-            if (validationResult.Level >= ValidationLevel.Error)
+            if (validationResult.Level >= ValidationResult.Levels.Error)
             {
                 ContainsError = true;
                 CommonTaskHelpers.EmitError (msg, SharkIdeInfTraceTags.DeployEngine);
             }
-            else if (validationResult.Level >= ValidationLevel.Warning)
+            else if (validationResult.Level >= ValidationResult.Levels.Warning)
                 CommonTaskHelpers.EmitWarning (msg, SharkIdeInfTraceTags.DeployEngine);
 
             else

@@ -39,21 +39,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {
             switch (errorCode)
             {
-                case ErrorCodes.ErrorDeviceNotConnected:
+                case ErrorCodes.FailedToConnect:
                     {
                         string message = GT._("Failed to connect to terminal");
                         DeployTask.EmitError(terminal, new Item[0], message);
                         break;
                     }
 
-                case ErrorCodes.ErrorNotSupported:
+                case ErrorCodes.NotImplemented:
                     {
                         string message = GT._("Target terminal doesn't support requested feature");
                         DeployTask.EmitError(terminal, new Item[0], message);
                         break;
                     }
 
-                case ErrorCodes.ErrorUnknown:
+                case ErrorCodes.Unknown:
                     {
                         string message = GT._("Unknown error occured while deleting files from terminal");
                         DeployTask.EmitError(terminal, new Item[0], message);
@@ -96,7 +96,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     // Any code other than ErrorNoError counts as failure, even codes that
                     // ProcessResultCode does not report.
-                    TaskInstance.Current.OperationResult = ((deleteResult == ErrorCodes.ErrorNoError) ? TaskOperationResult.Success : TaskOperationResult.Failed);
+                    TaskInstance.Current.OperationResult = ((deleteResult == ErrorCodes.NoError) ? TaskOperationResult.Success : TaskOperationResult.Failed);
                 }
             }
             return true;

@@ -182,7 +182,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
             // Clears the guard on every exit path, including an exception thrown while building
             // the views.
-            using var resetHandle = new ActionOnDispose(() => m_IsResettingInstances = false);
+            using var resetHandle = new ActionDisposable(() => m_IsResettingInstances = false);
 
             // Expansion is keyed by full name identifier, because the views are recreated and the
             // old objects cannot be matched by reference.

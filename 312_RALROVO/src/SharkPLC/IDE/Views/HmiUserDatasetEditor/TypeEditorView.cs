@@ -97,7 +97,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
       // Clears the guard on every exit, including when building or adding a node throws, so later
       // reloads are not silently skipped.
-      using ( new ActionOnDispose(() => m_IsResettingNodes = false) )
+      using ( new ActionDisposable(() => m_IsResettingNodes = false) )
       {
         // Expansion is captured by node name before the old views are dropped, because the rebuilt
         // views are new instances.

@@ -364,7 +364,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                     // was stored before the clear.
                     var originalValue = defChange._PreviousValue;
 
-                    context.UndoManager.AddUndoItem(new Core.UndoRedo.DelegatedUndoItem(
+                    context.UndoManager.AddUndoItem(new RALROVO.Core.UndoRedo.DelegatedUndoItem(
                         () => {
                           var conf = confRef.Element;
                           if (conf != null)

@@ -717,14 +717,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
 					switch (endPointType)
 					{
-						case SscpDeviceEndPoint.UseCommunicationParametersFromConfigurationTab:
+						case SscpDeviceEndPoint.Link: // issue 32: the names as 284 pairs them (the link parameters shown for Link; a data source's own connection under HwConfiguration or Proxy)
 							{
 								var linkProtocolParams = TerminalAssignedDeviceProperties.LinkProtocolParameters.Get(terminalAssignedDevice);
 
 								if (linkProtocolParams is DeviceTcpLinkParameters)
 								{
 									hostOrIp = DeviceTcpLinkParameters.DeviceIpAddressProperty.Get(linkProtocolParams);
-									this.Port = DeviceTcpLinkParameters.DevicePortProperty.Get(linkProtocolParams);
+									this.Port = (int)DeviceTcpLinkParameters.DevicePortProperty.Get(linkProtocolParams);
 									this.Ssl = DeviceTcpLinkParameters.UseSslProperty.Get(linkProtocolParams);
 									this.ValidateCertificate = DeviceTcpLinkParameters.ValidateCertificateProperty.Get(linkProtocolParams);
 								}
@@ -734,7 +734,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 								}
 								break;
 							}
-						case SscpDeviceEndPoint.UseCommunicationParametersFromProxyTab:
+						case SscpDeviceEndPoint.HwConfiguration:
+						case SscpDeviceEndPoint.Proxy:
 							{
 								bool success = false;
 								if (assignedDevice != null)
@@ -789,7 +790,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
 								break;
 							}
-						case SscpDeviceEndPoint.UseExternalDevice:
+						case SscpDeviceEndPoint.Direct:
 							{
 								bool success = false;
 								if (assignedDevice != null)

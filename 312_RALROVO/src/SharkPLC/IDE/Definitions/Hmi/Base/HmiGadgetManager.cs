@@ -593,7 +593,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                     {
                         // A candidate is rejected if any result is at Error level or above.
                         // Warnings and lower still let it through.
-                        if (result.Level >= ValidationResultLevel.Error)
+                        if (result.Level >= ValidationResult.Levels.Error)
                         {
                             return false;
                         }

@@ -16,9 +16,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         [ItemDefinition]
         [Definition(typeof(Item))]
         private static readonly MetadataDefinition propertymetadata11 = MetadataDefinition.Create("hmi_project",
-                MetadataProperties.PropertyGridGroupName, Core.Gettext.GT._("HMI Project Properties"),
+                MetadataProperties.PropertyGridGroupName, RALROVO.Core.Gettext.GT._("HMI Project Properties"),
                 MetadataProperties.DocumentFileExtension, "hmiproj",
-                MetadataProperties.Icon, "pack://application:,,,/RALROVO.SharkPLC.IDE.Hmi.Base;component/Resources/Images/hmiproject_16_enabled.png",
+                MetadataProperties.Icon0, "pack://application:,,,/RALROVO.SharkPLC.IDE.Hmi.Base;component/Resources/Images/hmiproject_16_enabled.png",
                 MetadataProperties.ValidChildKeys, new System.Collections.Generic.HashSet<string>() {"hmi_directory"}
                 );
     }

@@ -80,7 +80,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 // Each mapping is copied into a new StateMapping, so later edits do not reach the
                 // descriptor's defaults; a null result gives StateMappings with null mappings.
                 var mappings = descriptor.GetDefaultStateMappings(targetType)?.Select(stateMapping => new StateMapping(stateMapping)).ToArray();
-                return new StateMappings(StateMappingType.NotMapped, mappings);
+                return new StateMappings(StateMappingType.Value, mappings);
             }
 
             return StateMappings.Default;

@@ -200,10 +200,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             switch (ErrorType)
             {
                 case ErrorTypeEnum.LanguageCannotBeEmpty:
-                    return Core.Gettext.GT._("Language can not be empty");
+                    return RALROVO.Core.Gettext.GT._("Language can not be empty");
 
                 case ErrorTypeEnum.DuplicateLanguage:
-                    return Core.Gettext.SH.Format(Core.Gettext.GT._("Duplicate language: \"{0}\""), Item.Value.Language);
+                    return RALROVO.Core.Gettext.SH.Format(RALROVO.Core.Gettext.GT._("Duplicate language: \"{0}\""), Item.Value.Language);
 
                 case ErrorTypeEnum.IllegalCharacter:
                     if (ErrorProperty != null)
@@ -211,10 +211,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                         switch (ErrorProperty.Value)
                         {
                             case ErrorPropertyEnum.Language:
-                                return Core.Gettext.SH.Format(Core.Gettext.GT._("Illegal character \"{0}\" in language \"{1}\""), IllegalChar, Item.Value.Language);
+                                return RALROVO.Core.Gettext.SH.Format(RALROVO.Core.Gettext.GT._("Illegal character \"{0}\" in language \"{1}\""), IllegalChar, Item.Value.Language);
 
                             case ErrorPropertyEnum.Text:
-                                return Core.Gettext.SH.Format(Core.Gettext.GT._("Illegal character \"{0}\" in text \"{1}\" for language \"{2}\""), IllegalChar, Item.Value.Text, Item.Value.Language);
+                                return RALROVO.Core.Gettext.SH.Format(RALROVO.Core.Gettext.GT._("Illegal character \"{0}\" in text \"{1}\" for language \"{2}\""), IllegalChar, Item.Value.Text, Item.Value.Language);
                         }
                     }
 
@@ -225,10 +225,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 case ErrorTypeEnum.LanguageTextTooLong:
                     // The overflow amount is Text.Length minus the limit, e.g. a 25-character text
                     // at limit 20 gives 5.
-                    return Core.Gettext.SH.Format(Core.Gettext.GT._("\"{0}\" - Text length for \"{1}\" exceeds error limit of {2}, by {3} characters)"), Item.Value.Text, ErrorContext, MaxLanguageTextLength, Item.Value.Text.Length - MaxLanguageTextLength);
+                    return RALROVO.Core.Gettext.SH.Format(RALROVO.Core.Gettext.GT._("\"{0}\" - Text length for \"{1}\" exceeds error limit of {2}, by {3} characters)"), Item.Value.Text, ErrorContext, MaxLanguageTextLength, Item.Value.Text.Length - MaxLanguageTextLength);
 
                 case ErrorTypeEnum.LanguageTextOverlap:
-                    return Core.Gettext.SH.Format(Core.Gettext.GT._("\"{0}\" - Text length for \"{1}\" exceeds warning limit of {2}, by {3} characters)"), Item.Value.Text, ErrorContext, MaxLanguageTextLength, Item.Value.Text.Length - MaxLanguageTextLength);
+                    return RALROVO.Core.Gettext.SH.Format(RALROVO.Core.Gettext.GT._("\"{0}\" - Text length for \"{1}\" exceeds warning limit of {2}, by {3} characters)"), Item.Value.Text, ErrorContext, MaxLanguageTextLength, Item.Value.Text.Length - MaxLanguageTextLength);
 
                 default:
                     throw new Exception("Unknown error type: " + ErrorType.ToString());

@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             {
                 mapping = new StateMapping
                 {
-                    MappingType = StateMappingType.GLOBAL,
+                    MappingType = StateMappingType.Value,
                     Value = value,
                     Text = state.Description
                 };
@@ -43,7 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             {
                 mapping = new StateMapping
                 {
-                    MappingType = StateMappingType.GLOBAL,
+                    MappingType = StateMappingType.Value,
                     Value = value,
                     Text = state.Description
                 };
@@ -156,12 +156,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         /// </summary>
         public static Tuple<string, bool> CreateTPGStateNameForGadget(object gadget, decimal stateId)
         {
-            StateMappings stateMappings = CreateTPGStateMappingsForGadget(gadget, (mappings) => new StateMappings(StateMappingType.GLOBAL, mappings), DefaultStateDescriptionConverter, DefaultPersistentStateDescriptionConverter);
+            StateMappings stateMappings = CreateTPGStateMappingsForGadget(gadget, (mappings) => new StateMappings(StateMappingType.Value, mappings), DefaultStateDescriptionConverter, DefaultPersistentStateDescriptionConverter);
 
             if(stateMappings != null)
             {
                 // Takes the first match, so with duplicate values the earlier state wins.
-                StateMapping stateMapping = stateMappings.FirstOrDefault(mapping => mapping.MappingType == StateMappingType.GLOBAL && mapping.Value == stateId);
+                StateMapping stateMapping = stateMappings.FirstOrDefault(mapping => mapping.MappingType == StateMappingType.Value && mapping.Value == stateId);
 
                 if(stateMapping != null)
                 {

@@ -333,7 +333,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                         {
                             // Only Danger or higher blocks a commit. The first such result found
                             // stops both loops, and its message is the one shown.
-                            if (validationResult.Level >= ValidationResultLevel.Danger)
+                            if (validationResult.Level >= ValidationResult.Levels.Error)
                             {
                                 ErrorMessage = validationResult.Message;
                                 flag = true;

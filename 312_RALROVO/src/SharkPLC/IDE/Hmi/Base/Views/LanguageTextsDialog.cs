@@ -266,7 +266,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                 var validationResult = m_Validation(languageTexts[i].Text);
                 // An error ends the scan at once, so only the first error's message is shown, even
                 // if later rows also fail.
-                if (validationResult.Level >= ValidationLevelEnum.Error)
+                if (validationResult.Level >= ValidationResult.Levels.Error)
                 {
                     // Error found, break early.
                     worstResult = validationResult;
@@ -279,12 +279,12 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                 }
             }
 
-            if (worstResult.Level >= ValidationLevelEnum.Error)
+            if (worstResult.Level >= ValidationResult.Levels.Error)
             {
                 ErrorMessage = worstResult.Message;
                 return true;
             }
-            else if (worstResult.Level >= ValidationLevelEnum.Warning)
+            else if (worstResult.Level >= ValidationResult.Levels.Warning)
             {
                 WarningMessage = worstResult.Message;
             }

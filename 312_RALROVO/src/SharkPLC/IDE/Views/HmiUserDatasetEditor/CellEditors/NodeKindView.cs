@@ -21,14 +21,14 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
         internal static readonly MetadataDefinition s_KindMetadata = MetadataDefinition.Create(typeof(TypeKind),
             MetadataBaseProperties.LocalizationDictionary, new System.Collections.Generic.Dictionary<object, string>
             {
-                { TypeKind.Native, Core.Gettext.GT._("Native") },
-                { TypeKind.Enum, Core.Gettext.GT._("Enum") },
-                { TypeKind.Struct, Core.Gettext.GT._("Struct") },
-                { TypeKind.BitFlags, Core.Gettext.GT._("Bit Flags") },
-                { TypeKind.Transform, Core.Gettext.GT._("Transform") },
-                { TypeKind.Derived, Core.Gettext.GT._("Derived") },
+                { TypeKind.Native, RALROVO.Core.Gettext.GT._("Native") },
+                { TypeKind.Enum, RALROVO.Core.Gettext.GT._("Enum") },
+                { TypeKind.Struct, RALROVO.Core.Gettext.GT._("Struct") },
+                { TypeKind.BitFlags, RALROVO.Core.Gettext.GT._("Bit Flags") },
+                { TypeKind.Transform, RALROVO.Core.Gettext.GT._("Transform") },
+                { TypeKind.Derived, RALROVO.Core.Gettext.GT._("Derived") },
             },
-            MetadataBaseProperties.LocalizationFallback, Core.Gettext.GT._("n/a")
+            MetadataBaseProperties.LocalizationFallback, RALROVO.Core.Gettext.GT._("n/a")
         );
 
         /// <summary>
@@ -42,11 +42,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
                 case TypeNodeView nodeView:
                     return new NodeKindView(nodeView);
                 case FieldView _:
-                    return new SimpleKindDisplay(Core.Gettext.GT._("Field"));
+                    return new SimpleKindDisplay(RALROVO.Core.Gettext.GT._("Field"));
                 case MemberView _:
-                    return new SimpleKindDisplay(Core.Gettext.GT._("State"));
+                    return new SimpleKindDisplay(RALROVO.Core.Gettext.GT._("State"));
                 case BitFlagView _:
-                    return new SimpleKindDisplay(Core.Gettext.GT._("Flag"));
+                    return new SimpleKindDisplay(RALROVO.Core.Gettext.GT._("Flag"));
                 default:
                     return PlaceholderView.Instance;
             }

@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationMo
         /// reference.
         /// </summary>
         private SharkClient<byte> ClientOrThrow
-            => m_Client ?? throw new SscpErrorException(ErrorCodes.DeviceNotAvailable);
+            => m_Client ?? throw new SscpErrorException(ErrorCodes.Disconnected);
 
         /// <summary>
         /// The read runs synchronously and its result is wrapped in a completed task, so the
@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationMo
 
                         return data;
                     }
-                case ModbusDriverCommand.WriteSingleHoldingRegister:
+                case ModbusDriverCommand.WriteSingleRegister:
                     {
                         var data = new byte[6];
 
@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationMo
                         return data;
                     }
                 case ModbusDriverCommand.WriteMultipleCoils:
-                case ModbusDriverCommand.WriteMultipleHoldingRegisters:
+                case ModbusDriverCommand.WriteMultipleRegisters:
                     {
                         // we need 6 byte for the header
                         // and TypeSize for writing data
@@ -238,7 +238,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationMo
 
             var frame = new byte[6 + values.Length];
 
-            frame[0] = (byte)ModbusDriverCommand.WriteMultipleHoldingRegisters;
+            frame[0] = (byte)ModbusDriverCommand.WriteMultipleRegisters;
             frame[1] = slaveAddress;
             frame[2] = (byte)(startingAddress >> 8);
             frame[3] = (byte)(startingAddress & 0xFF);
@@ -256,7 +256,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationMo
             ushort startingAddress = (ushort)Math.Max(startingRegister - 1, 0);
 
             var frame = new byte[6];
-            frame[0] = (byte)ModbusDriverCommand.WriteSingleHoldingRegister;
+            frame[0] = (byte)ModbusDriverCommand.WriteSingleRegister;
             frame[1] = slaveAddress;
             frame[2] = (byte)(startingAddress >> 8);
             frame[3] = (byte)(startingAddress & 0xFF);
