@@ -3,7 +3,7 @@ using RALROVO.Core.Utility;
 
 namespace RALROVO.Core.Collections
 {
-    public class NotifyDictionaryChangedEventArgs<Tkey, Tvalue> : EventArgs
+    public class NotifyDictionaryChangedEventArgs<Tkey, Tvalue> : NotifyDictionaryChangedEventArgs
     {
         public readonly Tkey Key;
         public readonly Option<Tvalue> PreviousValue;
@@ -19,5 +19,13 @@ namespace RALROVO.Core.Collections
             this.PreviousValue = oldpresent ? Option.Create(oldval) : Option.Create<Tvalue>();
             this.NewValue = newpresent ? Option.Create(newval) : Option.Create<Tvalue>();
         }
+
+        // issue 32: the untyped view the abstract class (.2.cs) declares; 312's HMI inheritance info raises its changes
+        // as such and its configuration clear reads the removed value through it
+        public override object _Key => Key;
+        public override bool PreviousValuePresent => PreviousValue.HasValue;
+        public override object _PreviousValue => PreviousValue.GetValueOrDefault();
+        public override bool NewValuePresent => NewValue.HasValue;
+        public override object _NewValue => NewValue.GetValueOrDefault();
     }
 }

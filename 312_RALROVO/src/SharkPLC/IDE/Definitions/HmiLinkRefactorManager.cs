@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         private static readonly object CodeUnitRegLock = new object();
 
         [EventSubscription]
-        static readonly IDisposable HmiTemplateManagerInvalidateAfterSolutionOpen = SolutionEvents.ItemAddedEvent.Subscribe(item => RegisterCodeUnit(item), condition: item => item.IsItem("codeunit"));
+        static readonly IDisposable HmiTemplateManagerInvalidateAfterSolutionOpen = SolutionEvents.ItemAddedEvent.Subscribe(item => RegisterCodeUnit(item), matchPredicate: item => item.IsItem("codeunit"));
 
         [EventSubscription]
         static readonly IDisposable HmiTemplateManagerInvalidateAfterSolutionClose = SolutionEvents.SolutionClosedEvent.Subscribe(item =>
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 // Links are keyed by their exact runtime type, so a subclass is stored apart from
                 // its base type and is not returned when asking for the base type.
-                m_registredLinks.GetCreate(link.GetType(), () => new List<WeakReference>()).Add(link.GetCreateWeakRef());
+                m_registredLinks.GetCreate(link.GetType(), () => new List<WeakReference>()).Add(KeyManager.GetCreateWeakRef(link));
             }
         }
 
@@ -627,7 +627,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 					// An index with no field before it is dropped, because there is nothing to
 					// attach it to.
 					if (i != 0)
-						identifiers[identifiers.Count - 1] = IdentifierHelpers.Parse($"${identifiers[^1].Value}{mm.Value}$");
+						identifiers[identifiers.Count - 1] = IdentifierHelpers.Parse($"${identifiers[identifiers.Count - 1].Value}{mm.Value}$");
 					continue;
                 }
 				identifiers.Add(IdentifierHelpers.Parse($"${fieldPath[i]}$"));
@@ -697,7 +697,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 				if (sourceChunk.Original != null && sourceChunk.Original.IsResolved && prjChunk != null && prjChunk.Original != null && prjChunk.Original.IsResolved)
 				{
 					var codeVersion = prjChunk.Original.Element.Get(ProjectProperties.ProjectKind);
-					string oldName = ProjectModelRules.DetermineCodeUnitDeclarationFullName(chunk.Original.Element,projectKind: codeVersion);
+					string oldName = ProjectModelRules.DetermineCodeUnitDeclarationFullName(chunk.Original.Element,codeUnitProjectKind: codeVersion);
 					m_ModuleName = chunk.Original.Element.Get(CompilationProperties.ModuleNameProperty);
 					// When no module name is set, the project name is used; an empty string is the
 					// last resort, so ModuleName is never null after this block.
@@ -941,7 +941,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
 			var codeVer = prj.Get(ProjectProperties.ProjectKind);
 			// The new full name is taken after the namespace change, using the project's kind.
-			var newFullName = ProjectModelRules.DetermineCodeUnitDeclarationFullName(codeUnit, projectKind: codeVer);
+			var newFullName = ProjectModelRules.DetermineCodeUnitDeclarationFullName(codeUnit, codeUnitProjectKind: codeVer);
 
 			var coderRef = new CodeUnitRefactorChunk()
 			{ Original = codeUnit.GetRef(), FullName = newFullName};

@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
             get
             {
-                return TypeSection?.GetFullNameIdentifier() ?? CanonicalIdentifier.Empty;
+                return (IIdentifier)TypeSection?.GetFullNameIdentifier() ?? CanonicalIdentifier.Empty;
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.Compiler.Utilities;
 

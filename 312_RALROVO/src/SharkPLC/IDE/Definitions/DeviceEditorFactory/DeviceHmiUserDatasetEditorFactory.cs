@@ -46,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeviceEditorFactory
             // next check throws.
             if (!datasetRef.IsResolved)
             {
-                ReferencesManager.UpdateSpecific<ItemReference, Item>(new[] { datasetRef });
+                ReferencesManager.UpdateSpecific<ItemReference, WeakReferenceKey<Item>>(new[] { datasetRef });
             }
 
             var dataSet = datasetRef.Element?.GetDocument() as HmiUserDataset;

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.Core;
 using RALROVO.Core.Extensions;
@@ -18,6 +19,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
 
 public static class CommissioningValueHelpers
 {
+    // issue 32 (chosen; the callers named them as the solution rules' texts, which no part has): the value cell's
+    // text for a value that can't be shown and for a value not read yet
+    private static readonly string ValueProcessingErrorMessage = RALROVO.Core.Gettext.GT._("<value error>");
+    private static readonly string NoValueErrorMessage = RALROVO.Core.Gettext.GT._("<no value>");
+
     /// <summary>
     /// Valid is true only when both type and value are present; a null type with a value reports a
     /// processing error, and both null gives no text at all.
@@ -30,12 +36,12 @@ public static class CommissioningValueHelpers
             {
                 return (false, null);
             }
-            return (false, SolutionRules.ValueProcessingErrorMessage);
+            return (false, ValueProcessingErrorMessage);
         }
 
         if (value is null)
         {
-            return (false, SolutionRules.NoValueErrorMessage);
+            return (false, NoValueErrorMessage);
         }
 
         return (true, value.Format());
@@ -231,7 +237,7 @@ public static class CommissioningValueHelpers
                         // rather than a number.
                         if (!byValue.TryGetValue(temp, out string? name))
                         {
-                            return SolutionRules.ValueProcessingErrorMessage;
+                            return ValueProcessingErrorMessage;
                         }
 
                         return name;

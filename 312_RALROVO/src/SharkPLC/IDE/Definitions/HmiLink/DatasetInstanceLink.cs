@@ -106,7 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiLink
                     takeFromEnd++;
                 }
 
-                return IdentifierHelpers.ComposeStringValue(all.Slice(all.Length - takeFromEnd, takeFromEnd));
+                return IdentifierHelpers.ComposeStringValue(all.Slice(all.Length - takeFromEnd, takeFromEnd), IdentifierRenderType.OptEscapedValue);
             }
 
             return path?.OptEscapedValue ?? GT._("n/a");

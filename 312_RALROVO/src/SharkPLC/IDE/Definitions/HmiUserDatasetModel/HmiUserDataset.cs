@@ -183,7 +183,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 
             // Unknown-type diagnostics are reported while the context is still open. With a null
             // sink they are dropped.
-            using (var ctx = new DatasetSerializationContext(diagnosticSink: null)) {
+            using (var ctx = new DatasetSerializationContext(sink: null)) {
                 var reader = new RalrovoXmlSerializer(documentData);
 
                 var proxy = reader.ReadRoot<SerializationProxy>("http://dev.jalmedor.eu/shark-ide-2", XML_DatasetKey, this);

@@ -203,11 +203,11 @@ public class InstanceModel : PropertyChangedNotifierBase, IRalrovoSerializable
                 {
                     if (Parent is null)
                     {
-                        m_FullNameIdentifier = CasePreservingCompoundIdentifier.Create(NameIdentifier, nestedFirst: false);
+                        m_FullNameIdentifier = CasePreservingCompoundIdentifier.Create(new[] { NameIdentifier });
                     }
                     else
                     {
-                        m_FullNameIdentifier = CasePreservingCompoundIdentifier.Create(Parent.FullNameIdentifier, NameIdentifier, nestedFirst: false);
+                        m_FullNameIdentifier = CasePreservingCompoundIdentifier.Create(new[] { Parent.FullNameIdentifier, NameIdentifier });
                     }
                 }
 

@@ -37,7 +37,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             new SimplePropertyDefinition<DependencyBundle>(
                 "DevicePrototype.HmiCommissioning.DependencyBundle",
                 (DependencyBundle)null,
-                writable: false,
-                serializable: false, flags: PropertyFlags.Prototype | PropertyFlags.Serializable | PropertyFlags.Selectable);
+                isReadonly: true, flags: PropertyFlags.Prototype | PropertyFlags.Serializable | PropertyFlags.Selectable);
     }
 }

@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             };
 
             if (traceProps != null)
-                traceProps.ForEach (x => x.Property.Set (msg, x.Value));
+                Array.ForEach (traceProps, x => x.Property.Set (msg, x.Value));
 
             // Only Error level and above marks the bundle as failed; warnings and information do
             // not.

@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return new ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules<TemplateLinkView>
                     {
                         Sensitivity = (source, callback) => CreateTemplateNameSubscription (callback, prop.Get (source) as TemplateLinkBase),
-                        SensitivityRefreshAction = RALROVO.ApplicationModel.View.SimplePropertyGrid.SensitivityRefreshAction.All,
+                        SensitivityRefreshAction = RALROVO.ApplicationModel.View.SimplePropertyGrid.SensitivityRefreshAction.DefaultRefresh | RALROVO.ApplicationModel.View.SimplePropertyGrid.SensitivityRefreshAction.RefreshValue | RALROVO.ApplicationModel.View.SimplePropertyGrid.SensitivityRefreshAction.RefreshVisual,
                     };
                 }
 

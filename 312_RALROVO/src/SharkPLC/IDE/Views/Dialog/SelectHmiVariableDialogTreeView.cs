@@ -384,7 +384,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				// bound commands reflect the empty list.
 				if (isUserFiltering && view.Count == 0)
 				{
-					CommandManager.InvalidateRequerySuggested();
+					System.Windows.Input.CommandManager.InvalidateRequerySuggested();
 				}
 			}
 			catch (OperationCanceledException)

@@ -191,7 +191,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             PropertyDefinitions.DefineSimple<bool>(
                 "Hmi.Base.BaseCommands.GoTo.GroupsEditor",
                 false,
-                memberFlags: PropertyFlags.AdjustBehavior
+                flags: PropertyFlags.AdjustBehavior
             );
 
 
@@ -218,7 +218,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             PropertyDefinitions.DefineSimple<bool>(
                 "Hmi.Base.BaseCommands.GoTo.UserRightsEditor",
                 false,
-                memberFlags: PropertyFlags.AdjustBehavior
+                flags: PropertyFlags.AdjustBehavior
             );
 
         /// <summary>
@@ -245,14 +245,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                             await item.Invoke(SolutionItemCommands.OpenEditor);
                             // The editor is opened first and awaited, so that it exists when the
                             // tab is switched.
-                            SwitchDeviceEditorTab<Views.TerminalEditor.GroupsEditor>(OpenEditorCommandContract.TryGetEditor(item));
+                            SwitchDeviceEditorTab<GroupsEditor>(OpenEditorCommandContract.TryGetEditor(item));
                         }
                         else if (OpenUserRightsEditor.Get(trace))
                         {
                             // GoTo command was triggered; opening the user rights editor
 
                             await item.Invoke(SolutionItemCommands.OpenEditor);
-                            SwitchDeviceEditorTab<Views.TerminalEditor.UserRightsEditor>(OpenEditorCommandContract.TryGetEditor(item));
+                            SwitchDeviceEditorTab<UserRightsEditor>(OpenEditorCommandContract.TryGetEditor(item));
 
                         }
 

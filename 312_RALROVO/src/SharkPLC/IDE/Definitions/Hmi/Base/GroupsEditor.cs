@@ -175,7 +175,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 // The editor is bound to the parent of the given item, and Groups is read from and
                 // written to that parent. If obj is not an Item, the cast gives null and the
                 // member access throws.
-                m_Deploy = (obj as Infrastructure.Document.Item).Parent as Infrastructure.Document.Item;
+                m_Deploy = (obj as ApplicationModel.Infrastructure.Document.Item).Parent as ApplicationModel.Infrastructure.Document.Item;
             }
 
             m_Lookup = GlobalContext.LookupManager.GetLookup(this, x => new CompositeLookup(),

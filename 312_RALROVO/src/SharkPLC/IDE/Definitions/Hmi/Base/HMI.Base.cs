@@ -1,3 +1,5 @@
+// issue 32: 284 (terminal definitions) is referenced under an alias: its View.PropertyGridRules repeats 419's name
+extern alias Terminal;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -20,7 +22,8 @@ using RALROVO.Drivers.SscpClient;
 using RALROVO.SharkPLC.IDE.Definitions.DataSource;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.Terminal;
+using Terminal::RALROVO.SharkPLC.IDE.Definitions.Terminal;
+using SscpTerminalAssignedDeviceParameters = Terminal::RALROVO.SharkPLC.IDE.Definitions.SscpTerminalAssignedDeviceParameters;
 using RALROVO.SharkPLC.IDE.SimpleMode;
 using MovableItem = RALROVO.ApplicationModel.Infrastructure.Document.Item;
 #endif

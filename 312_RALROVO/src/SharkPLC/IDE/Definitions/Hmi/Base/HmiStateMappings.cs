@@ -119,10 +119,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base {
       List<HmiStateMapping> statemappings = new List<HmiStateMapping>();
       // Explicit state descriptions take precedence. The type's default states are used only when
       // there are none.
-      SchedulePersistentStateDescription[] stateDescriptions = HmiTemporaryProperties.TpgStateDescriptions.Get(source);
+      PersistentStateDescription[] stateDescriptions = LibraryModel.TemporaryPropertiesTpg.TpgStateDescriptions.Get(source);
 
       if (stateDescriptions != null) {
-        foreach (SchedulePersistentStateDescription stateDescription in stateDescriptions) {
+        foreach (PersistentStateDescription stateDescription in stateDescriptions) {
           // A value is first converted directly to decimal. If that throws, it is tried as a
           // boolean, so "TRUE" becomes 1. If both fail, the state is silently skipped.
           try {

@@ -205,7 +205,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
                 // Parts are counted from the right but come back in their original order, e.g.
                 // "A.B.C" with first 1 and count 2 gives "B.C".
-                return string.Join(".", name.Split(NameSeparators, StringSplitOptions.None).Reverse().Skip(firstPart - 1).Take(partCount).Reverse());
+                return string.Join(".", ((IEnumerable<string>)name.Split(NameSeparators, StringSplitOptions.None)).Reverse().Skip(firstPart - 1).Take(partCount).Reverse());
             };
         }
     }

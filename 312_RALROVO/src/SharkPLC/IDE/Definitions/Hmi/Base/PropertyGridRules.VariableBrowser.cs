@@ -46,12 +46,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 			(vm, action) => Tuple.Create
 			(
 				HmiTemporaryProperties.GetHmiImportDeferred(vm),
-				(WeakExtensions.AddPropertyChangedHandler<VariableModel>(sender: vm, action: _ => action(), HmiTemporaryProperties.HmiImport.Name)) as IDisposable
+				(WeakExtensions.AddPropertyChangedHandler<VariableModel>(vm, _ => action(), HmiTemporaryProperties.HmiImport.Name)) as IDisposable
 			),
 			(libEl, action) => Tuple.Create
 			(
 				HmiTemporaryProperties.GetHmiImportDeferred(libEl),
-				(ApplicationEvents.PropertyChangedEvent.Subscribe(_ => action(), ThreadOption.PublisherThread, args => args.PropertyDef == HmiTemporaryProperties.HmiImport && args.Source == libEl)) as IDisposable
+				(ApplicationEvents.PropertyChangedEvent.Subscribe(_ => action(), ThreadOption.PublisherThread, args => args.Property == HmiTemporaryProperties.HmiImport && args.Target == libEl)) as IDisposable
 			)
 		);
 
@@ -237,8 +237,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 						Sensitivity = CreateSensitivityDelegate(HmiTemporaryProperties.DefaultStatesMapping),
 						View = new ResetPropertyViewWrapper<StateMappings>(
 							new OpenDialogPropertyViewWrapper<StateMappings>(
-								new SimplePropertyView<StateMappings>(target, prop),
-								rulesGenerator: (x, rules) =>
+								new SimplePropertyView<StateMappings>(target, prop), true,
+								dialogFactory: (x, rules) =>
 								{
 									// The grid target may wrap several selected objects. The
 									// dialog starts from the first non-null mapping among them.
@@ -286,7 +286,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 											  showData: !boolSourceType && !tpgSourceType,
 											  showAlarmQuality: !boolSourceType && !tpgSourceType);
 								},
-								dataSetter: (obj, rules, result) =>
+								onResult: (obj, rules, result) =>
 								{
 									// A single change context wraps the loop.
 									// collapseRecordHistory is false, so each selected object
@@ -299,8 +299,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 										}
 									}
 								},
-								previewer: (obj, rules) => { },
-								caption: GT._("States mapping")
+								onCancel: (obj, rules) => { },
+								title: GT._("States mapping")
 							),
 							CreateResetPropertyDelegate(HmiTemporaryProperties.DefaultStatesMapping)
 						)
@@ -335,7 +335,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 							return new Exception(error.GetErrorMessage());
 						},
 						View = new ResetPropertyViewWrapper<string>(new OpenDialogPropertyViewWrapper<string, Tuple<bool, Func<string, string>>>(new EditablePropertyViewWrapper<string>(new SimplePropertyView<string>(target, prop)), true,
-								rulesGenerator: (x, rules) =>
+								dialogFactory: (x, rules) =>
 								{
 									// The first non-null name in the selection seeds the dialog,
 									// and only objects with a non-empty full path are listed as
@@ -353,7 +353,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 									bool topUsed = propBaseObjects.Length > 1;
 									return LanguageTextsDialog.Create(value, targetNames, (topUsed) ? 1 : 0);
 								},
-								dataSetter: (obj, rules, result)
+								onResult: (obj, rules, result)
 									=> {
 										using (new ApplicationModel.Infrastructure.ChangeContext(HmiTemporaryProperties.DefaultDisplayNameLcd.Name))
 										{
@@ -381,8 +381,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 											}
 										}
 									},
-								previewer: (obj, rules) => { },
-								caption: GT._("LCD name language texts")
+								onCancel: (obj, rules) => { },
+								title: GT._("LCD name language texts")
 							),
 							CreateResetPropertyDelegate(HmiTemporaryProperties.DefaultDisplayNameLcd)
 						)

@@ -133,7 +133,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 // section is found.
                 if(LinkHelpers.TryGetTypeSection(link, out DataTypeSection typeSection))
                 {
-                    typeSection.IsTPG(ref tpgDescriptor);
+                    typeSection.IsTPG(out tpgDescriptor);
                 }
                 else if(LinkHelpers.TryGetVariableType(link, out var type))
                 {

@@ -12,14 +12,14 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 {
     public class HmiGadgetCategoryView : HmiGadgetViewBase
     {
-        private static readonly BitmapSource m_FolderImage = BitmapCache.GetCreate(new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.Hmi.Base;component/Resources/Images/hmiGraphicTemplate_16_enabled.png"));
+        private static readonly BitmapSource m_FolderImage = RALROVO.Controls.Wpf.BitmapCache.GetCreate(new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.Hmi.Base;component/Resources/Images/hmiGraphicTemplate_16_enabled.png"));
 
         public HmiGadgetCategoryView(HmiGadgetCategory wrappedItem)
             : base("HMIGADGETEXPLORER", wrappedItem)
         {
             // When the metadata supplies no icon, m_Image stays null and Image falls back to the
             // shared folder bitmap.
-            m_Image = wrappedItem.Icon != null ? BitmapCache.GetCreate(wrappedItem.Icon) : null;
+            m_Image = wrappedItem.Icon != null ? RALROVO.Controls.Wpf.BitmapCache.GetCreate(wrappedItem.Icon) : null;
         }
         /// <summary>
         /// Only children that implement IHmiGadgetExplorerItem are shown. The bindable chain keeps

@@ -46,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
         }
 
         public HmiGadgetExplorerTool()
-            : base(isAutomaticActivationEnabled: true)
+            : base(true)
         {
             m_Lookup = GlobalContext.LookupManager.GetLookup(this, _ => new CompositeLookup());
 
@@ -207,7 +207,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                 {
                     if (CurrentSort is TreeStructureSort ts)
                     {
-                        Helper.SetSort(ts.CoreSort as SortUnion, (x as SortBase));
+                        RALROVO.ApplicationModel.View.Sorting.Helper.SetSort(ts.CoreSort as SortUnion, (x as SortBase));
                     }
                     
                 }, x => {
@@ -282,7 +282,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
         {
             if (CurrentSort is TreeStructureSort ts)
             {
-                Helper.SetSort(ts.CoreSort as SortUnion, (x as SortBase));
+                RALROVO.ApplicationModel.View.Sorting.Helper.SetSort(ts.CoreSort as SortUnion, (x as SortBase));
             }
         }
     }

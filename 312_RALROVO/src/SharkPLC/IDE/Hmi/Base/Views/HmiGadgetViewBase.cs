@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 		ITreeBranch,
 		IDisposable
 	{
-		protected static BitmapSource BlackBoxImage = BitmapCache.GetCreate(new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/blackBox.png"));
+		protected static BitmapSource BlackBoxImage = RALROVO.Controls.Wpf.BitmapCache.GetCreate(new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/blackBox.png"));
 		private IDisposable m_ChildrenSubscription;
 		private IParentInfo<Object> m_ParentInfo;
 		private bool? m_IsExpandable;
@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 			m_Lookup = new Lazy<LookupBase>(() =>
 				{
 					LookupBase res = GlobalContext.LookupManager.GetLookup(this, true);
-					res.SetValue("ISelectable", new[] { this, WrappedItem });
+					res.SetValue("ISelectable", new object[] { this, WrappedItem });
 					return res;
 				});
 		}

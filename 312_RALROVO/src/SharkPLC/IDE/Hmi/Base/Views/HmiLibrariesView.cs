@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Bindable.Linq;
+using RALROVO.ApplicationModel.Definitions.Commands;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -34,6 +36,22 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 		private int m_AbsoluteOrder;
 		private bool m_IsExpanded;
 		private IDisposable m_Subscription2;
+
+		/// <summary>
+		/// issue 32 (the folder's constructor never came; written from its members, as 419's solution-tree item
+		/// views are made): the solution's HMI projects of kind Library, each shown by the view registered for it
+		/// under "default"; the expanded state taken from the solution; its lookup, its children watch set up.
+		/// </summary>
+		public HmiLibrariesView(Item solution) : base("default")
+		{
+			ParentInfo = new ParentInfo();
+			m_AbsoluteOrder = System.Threading.Interlocked.Increment(ref SolutionDocumentView.ABSOLUTE_ORDER_COUNTER);
+			m_Lookup = GlobalContext.LookupManager.GetLookup(this);
+			ModelCollection = solution?.Children.AsBindable().Where(x => x is Item i && i.IsItem("hmi_project") && HmiProjectProperties.HmiProjectKindProperty.Get(i) == HmiProjectKind.Library).Select(x => (Item)x);
+			m_IsExpanded = solution != null && IsHmiLibrariesExtendedProperty.Get(solution);
+			ChildrenCreated = OnChildrenCreated;
+			InitIcon();
+		}
 
 		#region IViewModel Members
 

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Bindable.Linq;
+using RALROVO.ApplicationModel.Definitions.Commands;
 using System.Windows.Media.Imaging;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
@@ -50,10 +52,24 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 		#region Constructors
 
 		/// <summary>
-		/// Drops every dependent object when a child goes missing.
+		/// issue 32 (the folder's constructor never came; written from its members, as 419's solution-tree item
+		/// views are made): the solution's HMI projects of kind Project, each shown by the view registered for it
+		/// under "default"; the expanded state taken from the solution; its lookup, its children watch and expand/collapse commands set up.
 		/// </summary>
-		public HmiProjectsView() : base(null, droWhenChildIsMissing: RemoveDroPolicy.RemoveAll)
+		public HmiProjectsView(Item solution) : base("default")
 		{
+			ParentInfo = new ParentInfo();
+			m_AbsoluteOrder = System.Threading.Interlocked.Increment(ref SolutionDocumentView.ABSOLUTE_ORDER_COUNTER);
+			m_Lookup = GlobalContext.LookupManager.GetLookup(this);
+			ModelCollection = solution?.Children.AsBindable().Where(x => x is Item i && i.IsItem("hmi_project") && HmiProjectProperties.HmiProjectKindProperty.Get(i) == HmiProjectKind.Project).Select(x => (Item)x);
+			m_IsExpanded = solution != null && IsHmiProjectsExpandedProperty.Get(solution);
+			ChildrenCreated = () =>
+			{
+				OnChildrenCreated();
+				m_Subscription2 = Children.AddCollectionChangedHandler(OnChildAdded, OnChildRemoved, OnChildrenReset);
+			};
+			CommandList.AddRange(new RoutedCommandModel<object>(BaseCommands.Expand, ExpandExecute, CanExpandExecute),
+				new RoutedCommandModel<object>(BaseCommands.Collapse, CollapseExecute, CanCollapseExecute));
 			InitIcon();
 		}
 

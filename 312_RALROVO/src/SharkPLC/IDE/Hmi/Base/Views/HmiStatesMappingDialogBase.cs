@@ -124,7 +124,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
         DoPropertyChange(ref m_ErrorMessage, "ErrorMessage", value);
         // Asks WPF to re-query command CanExecute, so commands whose state depends on the error
         // can update.
-        CommandManager.InvalidateRequerySuggested();
+        System.Windows.Input.CommandManager.InvalidateRequerySuggested();
       }
     }
 

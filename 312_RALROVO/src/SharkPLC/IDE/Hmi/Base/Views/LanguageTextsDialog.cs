@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                 DoPropertyChange(ref m_ErrorMessage, "ErrorMessage", value);
                 // Forces WPF to requery CanExecute, so command buttons react as soon as an error
                 // appears or clears.
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
 

@@ -228,16 +228,16 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 				m_FunctionBlockSelector=SelectorViewFactoryHmi.FunctionBlockViewSelector.Value;
 				InitSelectorValue<LibraryElementView,LibraryElementReference>(m_FunctionBlockSelector,previousValue,s_LastFunctionBlock);
 				m_Subscription=CompoundDisposable.Create(
-					m_FunctionBlockSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector.SelectedItem)),
-					m_FunctionBlockSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(FunctionBlockName)),nameof(ISelector.Text))
+					m_FunctionBlockSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector<object>.SelectedItem)),
+					m_FunctionBlockSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(FunctionBlockName)),nameof(ISelectorView<object>.Text))
 				);
 				break;
 			case HmiTemplateType.Program:
 				m_ProgramSelector=SelectorViewFactoryHmi.ProgramViewSelector.Value;
 				InitSelectorValue<LibraryElementView,LibraryElementReference>(m_ProgramSelector,previousValue,s_LastProgram);
 				m_Subscription=CompoundDisposable.Create(
-					m_ProgramSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector.SelectedItem)),
-					m_ProgramSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(ProgramName)),nameof(ISelector.Text))
+					m_ProgramSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector<object>.SelectedItem)),
+					m_ProgramSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(ProgramName)),nameof(ISelectorView<object>.Text))
 				);
 				break;
 			case HmiTemplateType.PLC:
@@ -245,8 +245,8 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 				InitSelectorValue<ItemView,ItemReference>(m_ControllerSelector,previousValue,s_LastController);
 				m_Subscription=CompoundDisposable.Create(
 					InstallFilterChangeSelectionUpdater(m_ControllerSelector),
-					m_ControllerSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector.SelectedItem)),
-					m_ControllerSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(ControllerName)),nameof(ISelector.Text))
+					m_ControllerSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector<object>.SelectedItem)),
+					m_ControllerSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(ControllerName)),nameof(ISelectorView<object>.Text))
 				);
 				break;
 			case HmiTemplateType.Terminal:
@@ -254,8 +254,8 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 				InitSelectorValue<ItemView,ItemReference>(m_TerminalSelector,previousValue,s_LastTerminal);
 				m_Subscription=CompoundDisposable.Create(
 					InstallFilterChangeSelectionUpdater(m_TerminalSelector),
-					m_TerminalSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector.SelectedItem)),
-					m_TerminalSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(TerminalName)),nameof(ISelector.Text))
+					m_TerminalSelector.AddPropertyChangedHandler(v => UpdateResult(),nameof(ISelector<object>.SelectedItem)),
+					m_TerminalSelector.AddPropertyChangedHandler(v => RaisePropertyChanged(nameof(TerminalName)),nameof(ISelectorView<object>.Text))
 				);
 				break;
 			case HmiTemplateType.UserDataset:
@@ -264,9 +264,9 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 				m_Subscription=CompoundDisposable.Create(
 					InstallFilterChangeSelectionUpdater(m_DatasetSelector),
 					// ReSharper disable once UnusedParameter.Local
-					m_DatasetSelector.AddPropertyChangedHandler(_ => UpdateResult(),nameof(ISelector.SelectedItem)),
+					m_DatasetSelector.AddPropertyChangedHandler(_ => UpdateResult(),nameof(ISelector<object>.SelectedItem)),
 					// ReSharper disable once UnusedParameter.Local
-					m_DatasetSelector.AddPropertyChangedHandler(_ => RaisePropertyChanged(nameof(DatasetName)),nameof(ISelector.Text))
+					m_DatasetSelector.AddPropertyChangedHandler(_ => RaisePropertyChanged(nameof(DatasetName)),nameof(ISelectorView<object>.Text))
 				);
 				break;
 			}
@@ -296,7 +296,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 					lastText=text;
 					// Keep the current selection if it already matches the typed text, so that an
 					// equally named item earlier in the list does not replace it.
-					if(selector.SelectedItem!=null && selector.CompareName(selector.SelectedItem,text,true))
+					if(selector.SelectedItem!=null && selector.CompareName<object>(selector.SelectedItem,text,true))
 						return;
 					foreach(var i in (IEnumerable<TView>)col)
 					{

@@ -22,6 +22,9 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.Core.Gettext;
+using LibraryModel = RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
+using LibraryElementPathLinkParts = RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts;
+using HmiLink = RALROVO.SharkPLC.IDE.Definitions.HmiLink;
 
 namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 {
@@ -58,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 				DoPropertyChange(ref m_ErrorMessage, "ErrorMessage", value);
 				// Re-queries command states so buttons that depend on the error text update at
 				// once.
-				CommandManager.InvalidateRequerySuggested();
+				System.Windows.Input.CommandManager.InvalidateRequerySuggested();
 			}
 		}
 
@@ -314,10 +317,10 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 								varLink.AddMetadata(new ExternalVariableLinkMetadata_StateMappings(
 									"DefaultEnumStates",
 									new LibraryModel.StateMappings(
-										LibraryModel.StateMappingType.ValuesToTexts, enm.ValueNames.Select(
+										LibraryModel.StateMappingType.Value, enm.ValueNames.Select(
 											val => new LibraryModel.StateMapping
 											{
-												MappingType = LibraryModel.StateMappingType.ValuesToTexts,
+												MappingType = LibraryModel.StateMappingType.Value,
 												Value = val.Val,
 												Text = val.Name
 											}
@@ -397,7 +400,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 				}
 
 				if (path.Count > 0)
-				{ return new LibraryElementPathLink(path, isChain: false); }
+				{ return new LibraryElementPathLink(path); }
 			}
 
 
@@ -899,7 +902,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 
 					foreach (var vmW in children)
 					{
-						var chModelFixed = IdentifierHelpers.Parse(vmW.Model.FieldPath, global: true).AsCompound();
+						var chModelFixed = IdentifierHelpers.Parse(vmW.Model.FieldPath).AsCompound();
 
 						int match = 0;
 						// Counts how many leading field-path segments of the link match this
@@ -1043,7 +1046,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 		{
 			// The model chain runs root-first, so the search goes from the outermost variable down
 			// to the target; skipCount drops leading levels.
-			var toFind = target.ParentsAndSelf().Reverse().Skip(skipCount).ToList();
+			var toFind = VariableModel.GetParentsAndSelf(target).ToArray().Skip(skipCount).ToList();
 
 			if (start == null || toFind.Count == 0)
 			{ return null; }
