@@ -13,9 +13,10 @@ namespace RALROVO.ApplicationModel.Infrastructure
         /// <summary>
         /// Shows the dialog (its view comes from the window's data templates); OK hands its
         /// result to onResult, Cancel or closing the window calls onCancel. invokeDirectly is
-        /// taken as the callers pass it (the window is shown either way).
+        /// taken as the callers pass it (the window is shown either way). An extension since issue 32 (312's
+        /// property-grid wrappers call it on the dialog).
         /// </summary>
-        public static void Show<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
+        public static void Show<Td>(this IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
         {
             var frame = new CancelOkDialogLogic<Td>(dialog, okButtonLabel ?? GT._("OK"), cancelButtonLabel ?? GT._("Cancel"));
             ShowInWindow(frame, end => frame.Ended += end, title, onResult, onCancel);

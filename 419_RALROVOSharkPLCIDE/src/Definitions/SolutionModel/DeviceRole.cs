@@ -14,6 +14,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         // library device); new values that no device is given, so its checks of them never hold
         Controller,
         Input,
-        Library
+        Library,
+        // issue 32: the HMI device role 312's commissioning device filter leaves out; a new value no device is given
+        HmiDeviceRole
     }
 }

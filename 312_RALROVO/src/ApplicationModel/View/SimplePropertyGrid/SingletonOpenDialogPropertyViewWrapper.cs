@@ -39,7 +39,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                                                              // Cleared before Show so a re-entrant execution
                                                              // during opening is already blocked.
                                                              dialogFinished = false;
-                                                             DialogLogicExtension.Show(dialogFactory(WrappedItem, Rules), dialogTitle, 
+                                                             dialogFactory(WrappedItem, Rules).Show(dialogTitle, 
                                                                                                     result => 
                                                                                                     {
                                                                                                       // The flag is reset only after onResult and

@@ -39,6 +39,16 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                         setValue(item, value);
                 },
             };
+            return GenerateFromRules(target, property, valueRules, rules);
+        }
+
+        /// <summary>
+        /// The typed rules among the given rules combined over valueRules (earlier ones win), every given rule
+        /// wrapping the result, applied to the rules' view (a simple one when they name none) pointed at the target.
+        /// </summary>
+        private static IViewModel GenerateFromRules<TValue>(object target, PropertyDefinitionBase<TValue> property,
+            SimplePropertyGridRules<TValue> valueRules, SimplePropertyGridRules[] rules)
+        {
             foreach (var typed in (rules ?? new SimplePropertyGridRules[0]).OfType<SimplePropertyGridRules<TValue>>().Reverse())
                 valueRules = typed.Combine(valueRules);
             valueRules.Property = property;
@@ -51,6 +61,25 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             effective.ApplyToView(view);
             view.SetTarget(target, property);
             return view;
+        }
+
+        /// <summary>
+        /// issue 32 (312's dataset-editor cells and commissioning values): the view of one property of the target
+        /// made from several rules, as the compound form above takes them (the typed ones combined, every one wrapping).
+        /// </summary>
+        public static IViewModel GenerateSingle(object target, PropertyDefinitionBase property, params SimplePropertyGridRules[] rules)
+        {
+            var generate = typeof(SimplePropertyGrid).GetMethod(nameof(GenerateFromRules), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .MakeGenericMethod(property.PropertyValueType);
+            var valueRules = Activator.CreateInstance(typeof(SimplePropertyGridRules<>).MakeGenericType(property.PropertyValueType));
+            try
+            {
+                return (IViewModel)generate.Invoke(null, new[] { target, property, valueRules, rules });
+            }
+            catch (System.Reflection.TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
         }
 
         /// <summary>issue 27: as above, of one target (424's address-view section values).</summary>

@@ -207,7 +207,7 @@ public class InstanceModel : PropertyChangedNotifierBase, IRalrovoSerializable
                     }
                     else
                     {
-                        m_FullNameIdentifier = CasePreservingCompoundIdentifier.Create(new[] { Parent.FullNameIdentifier, NameIdentifier });
+                        m_FullNameIdentifier = CasePreservingCompoundIdentifier.Create(new IIdentifier[] { Parent.FullNameIdentifier, NameIdentifier });
                     }
                 }
 

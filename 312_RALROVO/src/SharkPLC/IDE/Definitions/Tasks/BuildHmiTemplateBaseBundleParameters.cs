@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             };
 
             if (traceProps != null)
-                Array.ForEach (traceProps, x => x.Property.Set (msg, x.Value));
+                System.Array.ForEach (traceProps, x => x.Property.Set (msg, x.Value));
 
             // Only Error level and above marks the bundle as failed; warnings and information do
             // not.

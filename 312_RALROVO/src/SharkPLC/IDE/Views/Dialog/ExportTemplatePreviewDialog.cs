@@ -72,10 +72,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         {
             Caption = GT._("Template preview export");
 
-            m_FileNameDialog = ValueDialog<string>.Create(Resources.FileName,
+            m_FileNameDialog = ValueDialog<string>.Create(IDE.Hmi.Base.Resources.Strings.FileName,
                 SolutionRules.ValidateNameNotEmpty, SolutionRules.ValidateFileName);
 
-            m_LocationDialog = ValueDialog<string>.Create(Resources.LocationColon,
+            m_LocationDialog = ValueDialog<string>.Create(IDE.Hmi.Base.Resources.Strings.LocationColon,
                 SolutionRules.ValidateNameNotEmpty, SolutionRules.ValidatePathName);
 
             // Without a solution in the lookup the location starts empty; it defaults to the

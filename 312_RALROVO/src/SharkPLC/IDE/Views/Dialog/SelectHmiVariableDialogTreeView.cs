@@ -460,7 +460,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				}
 
 				if (view.WrappedItem is IDialogItemWrapperWithDataSourceVariable wrapper &&
-					wrapper.Kind == Variable.Kind.ModbusVariable)
+					wrapper.Kind == Variable.Kind.Global)
 				{
 					IDialogItemWrapper parent = view.WrappedItem;
 					while (parent != null)

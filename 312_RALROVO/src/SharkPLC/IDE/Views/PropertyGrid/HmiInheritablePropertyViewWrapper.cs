@@ -52,11 +52,11 @@ namespace RALROVO.SharkPLC.IDE.Views.PropertyGrid
                 switch (GetInheritanceKind())
                 {
                     case HmiInheritance.DefaultValue:
-                        return Hmi.Base.Resources.Strings.ToolTipInheritanceKindDefault;
+                        return IDE.Hmi.Base.Resources.Strings.ToolTipInheritanceKindDefault;
                     case HmiInheritance.InheritedValue:
-                        return Hmi.Base.Resources.Strings.ToolTipInheritanceKindInherited;
+                        return IDE.Hmi.Base.Resources.Strings.ToolTipInheritanceKindInherited;
                     case HmiInheritance.DirectValue:
-                        return Hmi.Base.Resources.Strings.ToolTipInheritanceKindDirect;
+                        return IDE.Hmi.Base.Resources.Strings.ToolTipInheritanceKindDirect;
                     default:
                         return null;
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;

@@ -277,30 +277,29 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
 									// TPG types get only the State mapping kind. All other types
 									// also get Alarm.
-									StateMappingType[] specificationIds = tpgSourceType ? new StateMappingType[] { StateMappingType.State }
-										: new StateMappingType[] { StateMappingType.State, StateMappingType.Alarm };
+									StateMappingType[] specificationIds = tpgSourceType ? new StateMappingType[] { StateMappingType.Value }
+										: new StateMappingType[] { StateMappingType.Value, StateMappingType.Mask };
 									// The data and alarm-quality columns are hidden as soon as any
 									// selected type is bool or TPG.
 									return new StateMappingsDialog(mapping, numberRanges,
 											  specificationIds, null,
-											  showData: !boolSourceType && !tpgSourceType,
-											  showAlarmQuality: !boolSourceType && !tpgSourceType);
+											  isDefaultValueVisible: !boolSourceType && !tpgSourceType,
+											  isUnknownValueVisible: !boolSourceType && !tpgSourceType);
 								},
 								onResult: (obj, rules, result) =>
 								{
-									// A single change context wraps the loop.
-									// collapseRecordHistory is false, so each selected object
-									// keeps its own undo record within that one change.
+									// A single change context wraps the loop; each selected
+									// object keeps its own undo record within that one change.
 									using (new RALROVO.ApplicationModel.Infrastructure.ChangeContext(prop.Name))
 									{
 										foreach (var propBaseObject in SimplePropertyGrid.UnwrapTarget(obj))
 										{
-											VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultStatesMapping, propBaseObject, result, collapseRecordHistory: false);
+											VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultStatesMapping, propBaseObject, result);
 										}
 									}
 								},
 								onCancel: (obj, rules) => { },
-								title: GT._("States mapping")
+								title: GT._("States mapping"), okButtonLabel: null, cancelButtonLabel: null
 							),
 							CreateResetPropertyDelegate(HmiTemporaryProperties.DefaultStatesMapping)
 						)
@@ -351,7 +350,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 									// With more than one object selected, the dialog opens with
 									// mode 1 instead of 0.
 									bool topUsed = propBaseObjects.Length > 1;
-									return LanguageTextsDialog.Create(value, targetNames, (topUsed) ? 1 : 0);
+									return LanguageTextsDialog.Create(value, targetNames, (topUsed) ? 1 : 0, null);
 								},
 								onResult: (obj, rules, result)
 									=> {
@@ -363,7 +362,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 											// own full path.
 											if (result.Item1)
 											{
-												VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, obj, result.Item2(null), collapseRecordHistory: false);
+												VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, obj, result.Item2(null));
 											}
 											else
 											{
@@ -375,7 +374,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 													if (!string.IsNullOrEmpty(name))
 													{
 														result.Item2(name);
-														VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, propBaseObject, result.Item2(name), collapseRecordHistory: false);
+														VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, propBaseObject, result.Item2(name));
 													}
 												}
 											}

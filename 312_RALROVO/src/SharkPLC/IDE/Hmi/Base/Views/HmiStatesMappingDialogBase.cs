@@ -69,6 +69,31 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
     protected VarTypePrecomputedInfo[] m_VarTypePrecomputedInfos;
     protected Func<TMappings, Tuple<bool, string>> m_ExtraValidationMethod;
 
+    /// <summary>
+    /// issue 32 (the dialog's constructor never came; written from its members and its subclass's call): the
+    /// mappings' rows, each watched while edited, the bound types' ranges, the extra check, the commands; the
+    /// result made at once.
+    /// </summary>
+    protected HmiStatesMappingDialogBase(Type[] types, TMappings stateMappings, Func<TMappings, Tuple<bool, string>> extraValidationMethod)
+    {
+      VariableTypes = types ?? new Type[0];
+      m_VarTypePrecomputedInfos = VariableTypes.Select(type => new VarTypePrecomputedInfo(type)).ToArray();
+      m_ExtraValidationMethod = extraValidationMethod;
+      m_StateMappingViewPropertyChangedHandler = OnCurrentItemPropertyChanged;
+      StateMappings = new ObservableCollectionImpl<TMappingView>();
+      foreach (var view in GetStateMappingViews(stateMappings))
+      {
+        view.PropertyChanged += m_StateMappingViewPropertyChangedHandler;
+        StateMappings.Add(view);
+      }
+      m_Subscription = StateMappings.AddCollectionChangedHandler(
+        view => { view.PropertyChanged += m_StateMappingViewPropertyChangedHandler; UpdateResult(); },
+        view => { view.PropertyChanged -= m_StateMappingViewPropertyChangedHandler; UpdateResult(); },
+        () => UpdateResult());
+      InitializeCommands();
+      UpdateResult();
+    }
+
     protected abstract IEnumerable<TMappingView> GetStateMappingViews(TMappings stateMappings);
     protected abstract TMappings GetStateMappings(IEnumerable<TMapping> mappings);
     protected abstract void ValidateStateMappings(TMappings stateMappings);

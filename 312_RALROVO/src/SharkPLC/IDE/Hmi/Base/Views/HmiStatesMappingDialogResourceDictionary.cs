@@ -10,22 +10,22 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
         /// <summary>
         /// AddButtonHotkey
         /// </summary>
-        public static readonly string AddButtonHotkey = CommonDialogMethods.GetHotKey(Definitions.Commands.StatesMappingDialogCommands.AddKeyBindings);
+        public static readonly string AddButtonHotkey = CommonDialogMethods.GetHotKey(IDE.Definitions.Commands.StatesMappingDialogCommands.AddKeyBindings);
 
         /// <summary>
         /// RemoveButtonHotkey
         /// </summary>
-        public static readonly string RemoveButtonHotkey = CommonDialogMethods.GetHotKey(Definitions.Commands.StatesMappingDialogCommands.RemoveKeyBindings);
+        public static readonly string RemoveButtonHotkey = CommonDialogMethods.GetHotKey(IDE.Definitions.Commands.StatesMappingDialogCommands.RemoveKeyBindings);
 
         /// <summary>
         /// MoveUpButtonHotkey
         /// </summary>
-        public static readonly string MoveUpButtonHotkey = CommonDialogMethods.GetHotKey(Definitions.Commands.StatesMappingDialogCommands.MoveUpKeyBindings);
+        public static readonly string MoveUpButtonHotkey = CommonDialogMethods.GetHotKey(IDE.Definitions.Commands.StatesMappingDialogCommands.MoveUpKeyBindings);
 
         /// <summary>
         /// MoveDownButtonHotkey
         /// </summary>
-        public static readonly string MoveDownButtonHotkey = CommonDialogMethods.GetHotKey(Definitions.Commands.StatesMappingDialogCommands.MoveDownKeyBindings);
+        public static readonly string MoveDownButtonHotkey = CommonDialogMethods.GetHotKey(IDE.Definitions.Commands.StatesMappingDialogCommands.MoveDownKeyBindings);
 
 		/// <summary>
 		/// These handlers are wired by name from the XAML event attributes, so renaming one breaks

@@ -598,7 +598,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                         HashSet<string> diffChecker = new HashSet<string>();
 
                         if (!
-                            ParentInfo.Parent.FlatView.Where(a => !a.HasErrors).Select(a => a.Name.ToLowerInvariant())
+                            ParentInfo.Parent.Children.Where(a => !a.HasErrors).Select(a => a.Name.ToLowerInvariant())
                                 .ToList()
                                 .All(x => diffChecker.Add(x.ToLowerInvariant())))
                         {
@@ -639,7 +639,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                 // Siblings that are still in error are revalidated, so that a duplicate-name error
                 // can clear once this name changes. m_Validation keeps the revalidation from
                 // recursing back through this account, and it is reset afterwards.
-                foreach (var sibling in ParentInfo.Parent.FlatView.Where(a => a.HasErrors && a != this && !m_Validation))
+                foreach (var sibling in ParentInfo.Parent.Children.Where(a => a.HasErrors && a != this && !m_Validation))
                 {
                     m_Validation = true;
                     sibling.PerformValidation();
@@ -661,7 +661,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
             if (ParentInfo.Parent != null)
             {
                 // A commit is allowed only when no account in the editor has errors.
-                if (!ParentInfo.Parent.FlatView.Where(a => a.HasErrors).Any())
+                if (!ParentInfo.Parent.Children.Where(a => a.HasErrors).Any())
                 {
                     HasChange = true;
                     ParentInfo.Parent.HasChange = true;

@@ -25,11 +25,11 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.DeployPlatformsModel
                 return false;
             }
             // Runs only after the device check, so non-device items never reach the role lookup.
-            if (DeviceRoleProperty.Get(item) == DeviceRole.HmiDeviceRole)
+            if (DeviceProperties.DeviceRoleProperty.Get(item) == DeviceRole.HmiDeviceRole)
             {
                 return false;
             }
-            return DeviceParameters.Get(item) is ModbusDeviceParameters;
+            return DeviceProperties.DeviceParameters.Get(item) is ModbusDeviceParameters;
         }
 
         private static ControllerHwCapabilities StaticCapabilitiesResolver(Item item)

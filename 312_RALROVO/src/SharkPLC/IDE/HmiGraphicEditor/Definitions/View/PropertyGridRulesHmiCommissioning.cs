@@ -137,7 +137,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.View
                     return false;
                 }
 
-                if (A.DeviceRoleProperty.Get(item) != DeviceRole.Device)
+                if (A.DeviceRoleProperty.Get(item) != DeviceRole.Data)
                 {
                     return false;
                 }

@@ -30,11 +30,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Hmi.Base
         switch (GetInheritanceKind())
         {
           case HmiInheritance.DefaultValue:
-            return Resources.Strings.ToolTipInheritanceKindDefault;
+            return IDE.Hmi.Base.Resources.Strings.ToolTipInheritanceKindDefault;
           case HmiInheritance.InheritedValue:
-            return Resources.Strings.ToolTipInheritanceKindInherited;
+            return IDE.Hmi.Base.Resources.Strings.ToolTipInheritanceKindInherited;
           case HmiInheritance.DirectValue:
-            return Resources.Strings.ToolTipInheritanceKindDirect;
+            return IDE.Hmi.Base.Resources.Strings.ToolTipInheritanceKindDirect;
           default:
             // A kind outside the three known values gets no tooltip.
             return null;

@@ -9,6 +9,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Views.PropertyGrid;
 
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
 {
     /// <summary>

@@ -7,6 +7,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Views.PropertyGrid;
 
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
 {
     /// <summary>Represents the cell representing type of the <see cref="FieldView"/>.</summary>

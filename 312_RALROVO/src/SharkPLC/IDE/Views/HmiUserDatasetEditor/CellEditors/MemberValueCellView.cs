@@ -11,6 +11,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.ImageParser.TypeModel;
 
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
 {
     /// <summary>Provides the <see cref="MemberView"/>'s value editor.</summary>

@@ -5,6 +5,7 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using System;
 using System.Linq;
 
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
 {
     internal sealed class NameView : CellEditorBase<IDatasetEntryView>

@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Views.AddressViewEditor;
 using System;
 
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
 {
     internal static class KindViewFactory

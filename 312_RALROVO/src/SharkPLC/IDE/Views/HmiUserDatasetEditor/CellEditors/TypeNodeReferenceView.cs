@@ -7,6 +7,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Views.PropertyGrid;
 using System;
 
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
 {
     public sealed class TypeNodeReferenceView : ViewModelBase, IDisposable

@@ -20,6 +20,7 @@ using RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.Events;
 
+using static RALROVO.SharkPLC.IDE.Definitions.View.PropertyGridRules;
 namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.DeployPlatforms
 {
     #region [ Editors ]

@@ -296,7 +296,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 					lastText=text;
 					// Keep the current selection if it already matches the typed text, so that an
 					// equally named item earlier in the list does not replace it.
-					if(selector.SelectedItem!=null && selector.CompareName<object>(selector.SelectedItem,text,true))
+					if(selector.SelectedItem is TView selected && selector.CompareName(selected,text,true))
 						return;
 					foreach(var i in (IEnumerable<TView>)col)
 					{
