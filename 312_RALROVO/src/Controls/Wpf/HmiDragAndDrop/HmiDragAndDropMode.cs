@@ -19,6 +19,10 @@ namespace RALROVO.Controls.Wpf.HmiDragAndDrop
         /// <summary>
         /// The dragged items are inserted after the drop target.
         /// </summary>
-        After
+        After,
+        // issue 32: the names the HMI text editor (262) gives the same places
+        Above = Before,
+        Onto = AsChild,
+        Below = After
     }
 }

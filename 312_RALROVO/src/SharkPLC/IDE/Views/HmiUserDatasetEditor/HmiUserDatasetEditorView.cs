@@ -69,8 +69,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
         return new EditorRegistrationParameters(this,
                                                 ResolutionBehaviour.UseDefault,
-                                                isPlatformEditable: false, //deploy platform is also not editable if we open HMI User Dataset
                                                 isTargetEditable: true,
+                                                isPlatformEditable: false, //deploy platform is also not editable if we open HMI User Dataset
                                                 device,
                                                 platform.Key);
       }
@@ -107,8 +107,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
         var lastPlatformKey   = HmiUserDatasetItemProperties.LastDeployPlatformKey.Get(WrappedItem.ParentItem);
 
         return new EditorRegistrationParameters(this, ResolutionBehaviour.UseDefault,
-                                                isPlatformEditable: true,
-                                                isTargetEditable: true, lastTarget, lastPlatformKey);
+                                                isTargetEditable: true,
+                                                isPlatformEditable: true, lastTarget, lastPlatformKey);
       }
 
       RegisterDeployPlatformEditor(CreateParameters());
@@ -255,8 +255,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
     {
       CommandList.AddRange(
               new RoutedCommandModel<object>(
-                      commandTag: HmiUserDatasetEditorCommands.CommitChanges,
-                      execute   : _ =>
+                      command: HmiUserDatasetEditorCommands.CommitChanges,
+                      executeHandler: _ =>
                                   {
                                     // Results are cleared first so the panel only holds the
                                     // diagnostics of this commit; it is brought forward only when
@@ -272,12 +272,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
                                       TryActivateResultsView(resultsView);
                                     }
                                   },
-                      canExecute: _ => SupportsEditing && HasChange && CanCommit
+                      canExecuteHandler: _ => SupportsEditing && HasChange && CanCommit
               ),
 
               new RoutedCommandModel<object>(
-                      commandTag: HmiUserDatasetEditorCommands.DiscardChanges,
-                      execute   : _ =>
+                      command: HmiUserDatasetEditorCommands.DiscardChanges,
+                      executeHandler: _ =>
                                   {
                                     // Discarding rebuilds both editors from the stored nodes, so
                                     // all unsaved edits are lost; HasChange is raised because the
@@ -287,12 +287,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
                                     RaisePropertyChanged(nameof(HasChange));
                                   },
-                      canExecute: _ => SupportsEditing && HasChange
+                      canExecuteHandler: _ => SupportsEditing && HasChange
               ),
 
               new RoutedCommandModel<object>(
-                      commandTag: HmiUserDatasetEditorCommands.DisplayDiagnostics,
-                      execute   : _ =>
+                      command: HmiUserDatasetEditorCommands.DisplayDiagnostics,
+                      executeHandler: _ =>
                                   {
                                     ResultsView resultsView;
                                     // Without a results panel the command does nothing at all, not
@@ -310,7 +310,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
                                     TryActivateResultsView(resultsView);
                                   },
-                      canExecute: _ => EditingModes.Default.IsCurrent()
+                      canExecuteHandler: _ => EditingModes.Default.IsCurrent()
               )
       );
     }
@@ -319,7 +319,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
     {
       TypeEditor     = new TypeEditorView(this, WrappedItem.TypeNodes);
       InstanceEditor = new InstanceEditorView(this, WrappedItem.InstanceNodes);
-      TypeSelector   = SelectorViewFactoryHmi.CreateTypeNode(TypeEditor, _ => true);
+      TypeSelector   = SelectorViewFactoryHmi.CreateTypeNode(TypeEditor, _ => true, includeNativeTypes: true);
     }
 
     //Create subscription to listen to property changes or modifications.

@@ -43,7 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
     [Menu(MenuType = MenuType.Context)]
     internal static readonly MenuPartDefinition s_Context_Specific_AddEntryFolder =
-            MenuPart.Define(CM_Specific_AddEntryFolder, GT._("Add"),
-                            predicates: IsEditorPresent);
+            MenuPart.Define(CM_Specific_AddEntryFolder, GT._("Add"), string.Empty, null, false, false,
+                            IsEditorPresent);
   }
 }

@@ -20,7 +20,6 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
     internal static readonly MenuPartDefinition s_Context_Specific_AddInstance
       = MenuPart.Define( MenuPath.Create( HmiUserDatasetEditorView_Menu.CM_Specific_AddEntryFolder, "3 AddInstance" ),
-                         imageKey: null,
                          HmiUserDatasetEditorCommands.AddRootEntry,
                          "Add New Instance"._(),
                          HmiUserDatasetEditorView_Menu.InstanceEditorPresent );

@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
                 if (!DeployContext.TryGetAssociatedController(out var controller))
                     return;
                 
-                if (args.Item1 != HmiCommissioningMode.Normal)
+                if (args.Item1 != HmiCommissioningMode.Start)
                     return;
 
                 if (!args.Item2.Contains(controller))

@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
             };
             // Both the caller's subscription and the Name watcher are bundled, so Deregister and
             // Clear release them together.
-            reg.Subscription = CompoundDisposable.Create<IDisposable>(
+            reg.Subscription = CompoundDisposable.Create(
                 subscriptionFactory(view),
                 view.AddPropertyChangedHandler(
                      _ => Reindex(reg),

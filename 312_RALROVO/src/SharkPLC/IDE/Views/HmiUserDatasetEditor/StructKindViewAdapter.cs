@@ -98,7 +98,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
         public ITypeEditorEntryView CreateNewPartView()
         {
             // Offset -1 is the value given to a field created in the editor.
-            return new FieldView(new Field(fixedOffset: -1));
+            return new FieldView(new Field(offset: -1));
         }
     }
 }

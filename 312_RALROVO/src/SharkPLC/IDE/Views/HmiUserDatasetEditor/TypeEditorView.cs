@@ -22,6 +22,7 @@ using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Controls;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
+using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel;
 using RALROVO.SharkPLC.IDE.Definitions.SettingsModel;
 
@@ -510,11 +511,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
     internal static readonly MenuPartDefinition s_Ribbon_Communication =
       MenuPart.Define(
           HmiUserDatasetEditorView_Menu.RM_DatasetEditor_Communication,
-          displayLabel: GT._("Comm"),
+          GT._("Comm"),
           string.Empty,
-          command: null,
-          defaultVisible: false,
-          addSeparatorIfMissing: false,
+          null,
+          false,
+          false,
           MenuPredicateExtensions.Any(
               PredicateSources.Contexts,
               Extends<IDeployPlatformSensitiveEditor>.Any)
@@ -537,9 +538,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
           ),
           null,
           HmiCommissioningCommands.StartCommunication,
-          displayLabel: GT._("Start communication"),
-          tooltip: GT._("Start communication"),
-          iconKey: "communicationStart",
+          name: GT._("Start communication"),
+          hint: GT._("Start communication"),
+          iconName: "communicationStart",
           MenuPredicateExtensions.Any(
             PredicateSources.AllContexts,
             c => c.Equals(EditingModes.Default)
@@ -555,9 +556,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
           ),
           null,
           HmiCommissioningCommands.StopCommunication,
-          displayLabel: GT._("Stop communication"),
-          tooltip: GT._("Stop communication"),
-          iconKey: "communicationStop",
+          name: GT._("Stop communication"),
+          hint: GT._("Stop communication"),
+          iconName: "communicationStop",
           MenuPredicateExtensions.Any(
             PredicateSources.AllContexts,
             c => c.Equals(EditingModes.HmiCommissioning)

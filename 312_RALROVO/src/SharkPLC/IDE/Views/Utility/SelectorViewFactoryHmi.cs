@@ -29,10 +29,14 @@ namespace RALROVO.SharkPLC.IDE.Views.Utility
 
         #region Selectors
 
-        public static readonly Lazy<ISelectorView<LibraryElementView>> FunctionBlockViewSelector = SelectorViewFactory.FunctionBlockSelectorLazy.ToViewSelector();
-        public static readonly Lazy<ISelectorView<LibraryElementView>> ProgramViewSelector = SelectorViewFactory.ProgramSelectorLazy.ToViewSelector();
-        public static readonly Lazy<ISelectorView<ItemView>> ControllerViewSelector = SelectorViewFactory.ControllerSelectorLazy.ToViewSelector();
-        public static readonly Lazy<ISelectorView<ItemView>> TerminalViewSelector = SelectorViewFactory.TerminalSelectorLazy.ToViewSelector();
+        // issue 32: the selectors of 419's factory the callers named as lazy ones it doesn't have, made from its own
+        // (function blocks by name among the library elements, programs, controller and terminal items)
+        public static readonly Lazy<ISelectorView<LibraryElementView>> FunctionBlockViewSelector = new Lazy<ISelectorView<RALROVO.SharkPLC.Compiler.STLib.LibraryElement>>(() =>
+            SelectorViewFactory.CreateLibraryElement(x => x is RALROVO.SharkPLC.Compiler.STLib.FunctionBlockType,
+                Comparer<RALROVO.SharkPLC.Compiler.STLib.LibraryElement>.Create((a, b) => string.Compare(a.NameIdentifier.Value, b.NameIdentifier.Value, StringComparison.OrdinalIgnoreCase)))).ToViewSelector();
+        public static readonly Lazy<ISelectorView<LibraryElementView>> ProgramViewSelector = new Lazy<ISelectorView<LibraryElementView>>(() => SelectorViewFactory.ProgramViewSelector);
+        public static readonly Lazy<ISelectorView<ItemView>> ControllerViewSelector = SelectorViewFactory.CreateItem(x => x.IsItem("controller")).ToViewSelector();
+        public static readonly Lazy<ISelectorView<ItemView>> TerminalViewSelector = SelectorViewFactory.CreateItem(x => x.IsItem("terminal")).ToViewSelector();
         public static readonly Lazy<ISelectorView<ItemView>> UserDatasetViewSelector = s_UserDatasetSelector.ToViewSelector();
 
         #endregion

@@ -45,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
         /// The segment's owner must implement ICommissioningValueNode, or this cast throws. Without
         /// a segment the row never reports a communication error.
         /// </summary>
-        public bool IsInCommError => m_Segment != null && ((ICommissioningValueNode)m_Segment.Owner).IsState(CommunicationModel.StatusFlags.IsCommError);
+        public bool IsInCommError => m_Segment != null && ((ICommissioningValueNode)m_Segment.Owner).IsState(Definitions.HmiCommissioningModel.CommunicationModel.StatusFlags.IsCommError);
 
         public bool IsWritable => m_ValueEditor != null;
 
