@@ -38,6 +38,9 @@ namespace RALROVO.Tests.Sscp
             /// <summary>System commands received (command, parameter byte); accepting takes AcceptTime.</summary>
             public readonly List<Tuple<SystemCommand, byte>> SystemCommands = new List<Tuple<SystemCommand, byte>>();
             public TimeSpan AcceptTime;
+            /// <summary>issue 32: the answer to a device-driver command (channel id, the driver's frame); the frames received.</summary>
+            public Func<uint, byte[], byte[]> DriverCommand = (channel, frame) => new byte[0];
+            public readonly List<Tuple<uint, byte[]>> DriverCommands = new List<Tuple<uint, byte[]>>();
             /// <summary>The history records by history uid, in time order, and the history requests answered.</summary>
             public readonly Dictionary<uint, List<Tuple<DateTime, byte[]>>> History = new Dictionary<uint, List<Tuple<DateTime, byte[]>>>();
             public int HistoryRequests;
@@ -198,6 +201,12 @@ namespace RALROVO.Tests.Sscp
                             }
                         }
                         return Reply(function, answer.ToArray());
+                    case ProtocolParser.SscpFuncDriverCommand:
+                        uint channel = BEConverter.GetUint32FromBuffer(f, at);
+                        var driverFrame = new byte[len - 4];
+                        Array.Copy(f, at + 4, driverFrame, 0, driverFrame.Length);
+                        DriverCommands.Add(Tuple.Create(channel, driverFrame));
+                        return Reply(function, DriverCommand(channel, driverFrame));
                     default:
                         return Reply(function, new byte[0]);
                 }

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using RALROVO.Drivers.SscpClient;
+using RALROVO.Tests.Sscp;
+using Xunit;
+
+namespace RALROVO.Tests.SharkIde
+{
+    /// <summary>
+    /// The HMI commissioning session's communication (312): its read and write passes hand each value node to the
+    /// platform's driver, whose Modbus one sends driver commands (command, slave, 0-based start, count or value) on
+    /// the controller's SSCP connection and decodes the reply. Run in a domain based in the shell's folder, where the
+    /// IDE loads the HMI base from (it refers to WPF, which Mono lacks; the driver needs none of it), against the
+    /// loopback SSCP peer. The type ids the HMI data gives variables are checked there too.
+    /// </summary>
+    public class HmiCommissioningDriverTests
+    {
+        static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));
+
+        static T InShellDomain<T>(Func<HmiCommissioningJob, T> run)
+        {
+            var domain = AppDomain.CreateDomain("SharkPLC IDE HMI base", null, new AppDomainSetup { ApplicationBase = ShellDir });
+            try
+            {
+                var job = (HmiCommissioningJob)domain.CreateInstanceFromAndUnwrap(typeof(HmiCommissioningJob).Assembly.Location, typeof(HmiCommissioningJob).FullName);
+                return run(job);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void Modbus_driver_reads_and_writes_registers_through_driver_commands()
+        {
+            using (var peer = new SscpClientTests.SscpPeer())
+            {
+                peer.DriverCommand = (channel, frame) => frame[0] == 2 ? new byte[] { 0x12, 0x34, 0x56, 0x78 } : new byte[0];
+                var read = InShellDomain(job => job.ReadThenWrite(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"), peer.Port));
+
+                Assert.Equal(new byte[] { 0x12, 0x34, 0x56, 0x78 }, read);
+                Assert.Equal(new[] { 0x2A0u, 0x2A0u }, peer.DriverCommands.Select(c => c.Item1));
+                Assert.Equal(new byte[] { 2, 5, 0, 9, 0, 2 }, peer.DriverCommands[0].Item2);           // hold registers 10..11 of slave 5
+                Assert.Equal(new byte[] { 4, 5, 0, 9, 0xAB, 0xCD }, peer.DriverCommands[1].Item2);    // register 10 set to 0xABCD
+            }
+        }
+
+        [Fact]
+        public void Variable_type_ids_follow_the_HMI_type_numbering()
+        {
+            var ids = InShellDomain(job => job.TypeIds(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"),
+                "Bool", "Sint", "Usint", "Uint", "Udint", "Word", "Real", "Lword", "Tod", "Dt", "Ltime", "Ldt"));
+            Assert.Equal(new[] { 0, 1, 5, 6, 7, 10, 13, 12, 17, 18, 20, 23 }, ids);
+        }
+    }
+
+    public class HmiCommissioningJob : MarshalByRefObject
+    {
+        /// <summary>Hold registers 10 and 11 of slave 5 on channel 0x2A0 read, then register 10 set to 0xABCD.</summary>
+        public byte[] ReadThenWrite(string hmiBasePath, int port)
+        {
+            var hmiBase = Assembly.LoadFrom(hmiBasePath);
+            var driverType = hmiBase.GetType("RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationModel.Modbus.ModbusCommissioningDriver");
+            var command = driverType.GetMethod("Read").GetParameters()[0].ParameterType;
+            var driver = Activator.CreateInstance(driverType);
+            using (var client = new SharkTcpClient(512, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5)))
+            {
+                client.Connect(new TcpConnectionParameters("127.0.0.1", port, false, false));
+                client.LoginExtended(1, "admin", "secret", null);
+                driverType.GetMethod("AttachTransport").Invoke(driver, new object[] { client, (byte)1 });
+                var read = (Memory<byte>)driverType.GetMethod("Read").Invoke(driver,
+                    new object[] { Enum.Parse(command, "ReadHoldRegister"), 0x2A0u, (byte)5, (ushort)10, (ushort)2, CancellationToken.None });
+                driverType.GetMethod("WriteSingleRegister").Invoke(driver, new object[] { 0x2A0u, (byte)5, (ushort)10, (ushort)0xABCD });
+                return read.ToArray();
+            }
+        }
+
+        /// <summary>The ids HmiVariableTypesExtensions gives the named elementary kinds.</summary>
+        public int[] TypeIds(string hmiBasePath, params string[] kinds)
+        {
+            var extensions = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.Core.Extensions.HmiVariableTypesExtensions");
+            var getId = extensions.GetMethods().Single(m => m.Name == "GetVariableTypeId" && m.GetParameters()[0].ParameterType.IsEnum);
+            var kind = getId.GetParameters()[0].ParameterType;
+            return kinds.Select(k => (int)getId.Invoke(null, new[] { Enum.Parse(kind, k) })).ToArray();
+        }
+    }
+}
