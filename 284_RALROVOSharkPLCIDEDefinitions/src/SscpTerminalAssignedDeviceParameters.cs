@@ -38,6 +38,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 		[Definition(typeof(SscpTerminalAssignedDeviceParameters))]
 		public static readonly PropertyDefinitionBase<SscpDeviceEndPoint> EndPointProperty = PropertyDefinitions.DefineAggregable<SscpDeviceEndPoint>("TerminalAssignedDevice.Sscp.EndPoint", SscpDeviceEndPoint.Default, flags: PropertyFlags.IsPersistable | PropertyFlags.CanBeSerialized | PropertyFlags.CanBeCopied);
 
+		/// <summary>
+		/// Issue 31: the controller's network interface (its identification in the controller's configuration) the
+		/// device is reached through, chosen where the endpoint is the controller's configuration (its grid rules).
+		/// </summary>
+		[ItemDefinition]
+		[Definition(typeof(SscpTerminalAssignedDeviceParameters))]
+		public static readonly PropertyDefinitionBase<string> InterfaceProperty = PropertyDefinitions.DefineAggregable<string>("TerminalAssignedDevice.Sscp.Interface", null, flags: PropertyFlags.IsPersistable | PropertyFlags.CanBeSerialized | PropertyFlags.CanBeCopied);
+
 		[ItemDefinition]
 		[Definition(typeof(SscpTerminalAssignedDeviceParameters))]
 		public static readonly PropertyDefinitionBase<bool> ShowLinkProtocolParameters = PropertyDefinitions.OverrideGet(DeviceParametersProperties.ShowLinkProtocolParameters, x => (EndPointProperty.Get(x) == SscpDeviceEndPoint.Link));
