@@ -147,14 +147,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 Item channel = m_Channel;
                 var protoDefinitions = (SimpleParserProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
 
-                var crcAlg = SimpleParserProtocol.CrcAlgorithmProperty.Get(protoDefinitions);
-                if (crcAlg != RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser.SimpleParserCrc.None)
-                {
-                    m_DeployParams.ContainsError = true;
-                    DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Unsupported CRC algorithm"));
-                }
-
-                var simpleParserMode = SimpleParserProtocol.ProtocolModeProperty.Get(protoDefinitions);
                 SimpleParserCommand[] commandDefinitions = SimpleParserProtocol.DefinitionsProperty.Get(protoDefinitions);
 
                 // Init commands are grouped by Order. Fewer groups than init
@@ -169,7 +161,28 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Channel has invalid order of initialization commands"));
                 }
 
-                var cds = new SimpleParserSection(image, fqChannelErrorName, fqChannelPrioRefreshName, 2 /*c_ValidityMask1*/)
+                return CreateSection(channel, image, fqChannelErrorName, fqChannelPrioRefreshName);
+            }
+
+            /// <summary>
+            /// The driver section of a channel: its CRC (only none is accepted: another is reported, but
+            /// still passed to the section), its mode and its command table.
+            /// </summary>
+            SimpleParserSection CreateSection(Item channel, SharkExecutableImage image, FqNameAndOffset stationAddress, FqNameAndOffset ackAddress)
+            {
+                var protoDefinitions = (SimpleParserProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
+
+                var crcAlg = SimpleParserProtocol.CrcAlgorithmProperty.Get(protoDefinitions);
+                if (crcAlg != RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser.SimpleParserCrc.None)
+                {
+                    m_DeployParams.ContainsError = true;
+                    DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Unsupported CRC algorithm"));
+                }
+
+                var simpleParserMode = SimpleParserProtocol.ProtocolModeProperty.Get(protoDefinitions);
+                SimpleParserCommand[] commandDefinitions = SimpleParserProtocol.DefinitionsProperty.Get(protoDefinitions);
+
+                var cds = new SimpleParserSection(image, stationAddress, ackAddress, 2 /*c_ValidityMask1*/)
                 {
                     CrcAlgorithm = crcAlg,
                     Mode = simpleParserMode
@@ -253,46 +266,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         string stationAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
                         string ackAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
-                        var protoDefinitions = (SimpleParserProtocol)ChannelProperties.CommunicationProtocol.Get(channel);
-
-                        var crcAlg = SimpleParserProtocol.CrcAlgorithmProperty.Get(protoDefinitions);
-                        // Only SimpleParserCrc.None is accepted. Any other algorithm is reported,
-                        // but it is still passed to the section.
-                        if (crcAlg != RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser.SimpleParserCrc.None)
-                        {
-                            m_DeployParams.ContainsError = true;
-                            DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, GT._("Unsupported CRC algorithm"));
-                        }
-
-                        var simpleParserMode = SimpleParserProtocol.ProtocolModeProperty.Get(protoDefinitions);
-                        SimpleParserCommand[] commandDefinitions = SimpleParserProtocol.DefinitionsProperty.Get(protoDefinitions);
-
-                        cs.ClientDriverSection = new SimpleParserSection(
-                                m_DeployParams.Image,
-                                new FqNameAndOffset(stationAddrFullName, 0),
-                                new FqNameAndOffset(ackAddrFullName, 0),
-                                2 //c_ValidityMask1
-                            ) { CrcAlgorithm = crcAlg, Mode = simpleParserMode };
-
-                        for (int i = 0; i < commandDefinitions.Length; i++)
-                        {
-                            SimpleParserCommandDefinition cd = new SimpleParserCommandDefinition()
-                            {
-                                Type = commandDefinitions[i].Type,
-                                Command = commandDefinitions[i].Command,
-                                Order = (int)commandDefinitions[i].Order,
-                                ExpectedResponse = commandDefinitions[i].ExpectedResponse,
-                                LengthOffset = commandDefinitions[i].LengthOffset
-                            };
-
-                            if (cd.ExpectedResponse.Length > 100)
-                            {
-                                m_DeployParams.ContainsError = true;
-                                DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel }, SH.Format(GT._("Expected response for command '{0}' too length - maximal length 100 characters"), cd.Command));
-                            }
-
-                            (cs.ClientDriverSection as SimpleParserSection).Commands.Add(cd);
-                        }
+                        cs.ClientDriverSection = CreateSection(channel, m_DeployParams.Image,
+                            new FqNameAndOffset(stationAddrFullName, 0), new FqNameAndOffset(ackAddrFullName, 0));
 
                         // Variable groups are looked up per channel here, not per device. A
                         // channel without groups gets a section with an empty group list.
