@@ -417,9 +417,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             if (byteCount < 1 || byteCount > 8)
                 return ByteOrderParserResult.InvalidLength;
 
+            // The data points' default 12345678 (and e.g. 87654321) serves every size: the digits above byteCount
+            // are passed over, so a 2-byte value takes 12 (or 21) from it.
             var digits = byteOrder == 0
                 ? Enumerable.Range(1, byteCount).ToArray()
-                : byteOrder.ToString(System.Globalization.CultureInfo.InvariantCulture).Select(c => c - '0').ToArray();
+                : byteOrder.ToString(System.Globalization.CultureInfo.InvariantCulture).Select(c => c - '0').Where(d => d == 0 || d > 8 || d <= byteCount).ToArray();
             if (digits.Length != byteCount)
                 return ByteOrderParserResult.InvalidLength;
             if (digits.Any(d => d < 1 || d > byteCount) || digits.Distinct().Count() != digits.Length)
