@@ -144,8 +144,11 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 				return;
 			}
 
-			LibraryElement element = Results.SearchTable.FindAny(ScopeRules.ScopeTranslate(ScopeRules.GetParentBlockScopes(node)),
-				CanonicalCompoundIdentifier.Create(node.ObjectName.Split('.'), false));
+			// An escaped name may hold dots ($ch.dev.dp$, the deploy's hardware variables): it names one
+			// identifier first, and only then the path its parts spell.
+			var scopes = ScopeRules.ScopeTranslate(ScopeRules.GetParentBlockScopes(node));
+			LibraryElement element = Results.SearchTable.FindAny(scopes, CanonicalCompoundIdentifier.Create(new[] { node.ObjectName }, false))
+				?? Results.SearchTable.FindAny(scopes, CanonicalCompoundIdentifier.Create(node.ObjectName.Split('.'), false));
 			if (element == null)
 			{
 				SemanticMessage.EmitError(node, CompilerMessageCode.ObjectNotFound, GT._("cannot find {0}: no variable, function or function block of that name is declared"), node.ObjectName);
