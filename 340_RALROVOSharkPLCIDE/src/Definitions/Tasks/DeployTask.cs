@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     .Add("stats", new { Key = "Size", Value = buffer.Length.ToString() + " bytes" })
                     .Add("stats", new { Key = "some other stat", Value = "... todo ..." });
 
-                EmitTrace(param.Controller, recompileStats.ToString());
+                EmitTrace(param.Controller, recompileStats.Render());
             }
 			else
 			{
