@@ -721,20 +721,173 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         }
 
         /// <summary>
-        /// issue 31, written from its caller (320's text-parser deploy): the parser of one data point from its
-        /// generic-parser parameters. The formatter kind must be one the adapter supports; the kinds the text parser
-        /// supports (text encodings, fixed-width integers) have no parser in the image (no part gives one), so the
-        /// data point is reported and gets none.
+        /// issue 31, written from its caller (320's text-parser deploy) and the MQTT deploy (315), which makes its data
+        /// points' parsers from the same settings: the parser of one data point from its generic-parser parameters.
+        /// A kind the image reads (MessageProcessors' IGenericParser.Read) gets its parser, whatever the transport: the
+        /// text parser's reader (290) hands the value its extractor found to the parser's UpdateValue. Of the other
+        /// kinds, the fixed-width unsigned integers an adapter supports are the image's raw parser over that many bytes
+        /// in that byte order; every other kind is reported, unsupported by the adapter or with no parser in the image.
         /// </summary>
         public static bool TryDeployGenericParser<TAdapter>(Item dataPoint, GroupTypeEnum groupType, GenericParserParameters parameters, MappingType outType, out IGenericParser parser, TAdapter adapter = default) where TAdapter : struct, IGenericParserDeployAdapter
         {
             parser = null;
             var formatter = parameters == null ? ParserType.None : GenericParserParameters.FormatterTypeProperty.Get(parameters);
+            ShortString prefix = default, suffix = default;
+            if (parameters != null)
+                GetPrefixAndSuffix(parameters, out prefix, out suffix);
+            switch (formatter)
+            {
+                case ParserType.Integer:
+                    parser = new IntegerParser
+                    {
+                        OutType = outType, Prefix = prefix, Suffix = suffix,
+                        PadSpaces = GenericParserParameters.PadSpacesProperty.Get(parameters),
+                        ForceSign = GenericParserParameters.ForceSignProperty.Get(parameters),
+                        MinLength = GenericParserParameters.MinLengthProperty.Get(parameters),
+                    };
+                    return true;
+                case ParserType.FloatingPoint:
+                    parser = new FloatParser
+                    {
+                        OutType = outType, Prefix = prefix, Suffix = suffix,
+                        PadSpaces = GenericParserParameters.PadSpacesProperty.Get(parameters),
+                        ForceSign = GenericParserParameters.ForceSignProperty.Get(parameters),
+                        MinLength = GenericParserParameters.MinLengthProperty.Get(parameters),
+                        WritePrecision = GenericParserParameters.DecimalPlacesProperty.Get(parameters),
+                    };
+                    return true;
+                case ParserType.Hexadecimal:
+                    // the byte order of all eight bytes of the value, as the MQTT deploy checks it
+                    if (!TryPackByteOrder(dataPoint, GenericParserParameters.ByteOrderProperty.Get(parameters), 8, out var hexByteOrder, adapter))
+                        return false;
+                    parser = new HexadecimalParser
+                    {
+                        OutType = outType, Prefix = prefix, Suffix = suffix, ByteOrder = hexByteOrder,
+                        PadSpaces = GenericParserParameters.PadSpacesProperty.Get(parameters),
+                        UpperCase = GenericParserParameters.UpperCaseProperty.Get(parameters),
+                        MinLength = GenericParserParameters.MinLengthProperty.Get(parameters),
+                        PrefixMode = GenericParserParameters.HexPrefixProperty.Get(parameters),
+                    };
+                    return true;
+                case ParserType.Mapping:
+                    return TryCreateStateMappingParser(dataPoint, groupType, parameters, outType, prefix, suffix, out parser, adapter);
+                case ParserType.Date:
+                case ParserType.Time:
+                case ParserType.DateTime:
+                    if (!TryParseFormatString(formatter, GenericParserParameters.FormatStringProperty.Get(parameters), prefix.StringValue, suffix.StringValue, outType, out var formatStringParser))
+                    {
+                        adapter.EmitDataPointError(dataPoint, GT._("Empty or invalid format string"));
+                        return false;
+                    }
+                    parser = formatStringParser;
+                    return true;
+                case ParserType.Length:
+                    if (groupType == GroupTypeEnum.WriteOnly)
+                    {
+                        adapter.EmitDataPointError(dataPoint, GT._("Length is supported only in Read groups"));
+                        return false;
+                    }
+                    parser = new LengthParser { OutType = outType, LengthType = GenericParserParameters.MeasureTypeProperty.Get(parameters) };
+                    return true;
+                case ParserType.Raw:
+                    return TryCreateRawParser(dataPoint, GenericParserParameters.ByteCountProperty.Get(parameters), GenericParserParameters.ByteOrderProperty.Get(parameters),
+                        GenericParserParameters.DataOffsetProperty.Get(parameters), GenericParserParameters.BitOffsetProperty.Get(parameters), true, out parser, adapter);
+                case ParserType.LocalBlob:
+                    var blobIdentifier = GenericParserParameters.BlobIdentifierProperty.Get(parameters);
+                    if (string.IsNullOrEmpty(blobIdentifier))
+                    {
+                        adapter.EmitDataPointError(dataPoint, SH.Format(GT._("Missing {0}"), GenericParserParameters.BlobIdentifierProperty.GetMetadataDisplayName()));
+                        return false;
+                    }
+                    parser = new BlobParser
+                    {
+                        OutType = outType,
+                        Key = adapter.RegisterLocalBlob(blobIdentifier),
+                        MaxLength = (ushort)Math.Max(0, Math.Min(ushort.MaxValue, GenericParserParameters.MaxLengthProperty.Get(parameters))),
+                    };
+                    return true;
+            }
+
             if (!adapter.IsFormatterSupported(formatter))
+            {
                 adapter.EmitDataPointError(dataPoint, SH.Format(GT._("Formatter '{0}' is not supported here"), formatter));
-            else
-                adapter.EmitDataPointError(dataPoint, SH.Format(GT._("Formatter '{0}' has no parser in the image"), formatter));
+                return false;
+            }
+
+            // the fixed-width unsigned integers: the raw parser over their bytes, the most significant first (big) or
+            // last (little); a byte order as the data points store it (1-based target positions, 0 keeps the order)
+            switch (formatter)
+            {
+                case ParserType.BigUInt16: return TryCreateRawParser(dataPoint, 2, 0, 0, 0, false, out parser, adapter);
+                case ParserType.BigUInt32: return TryCreateRawParser(dataPoint, 4, 0, 0, 0, false, out parser, adapter);
+                case ParserType.BigUInt64: return TryCreateRawParser(dataPoint, 8, 0, 0, 0, false, out parser, adapter);
+                case ParserType.LittleUInt16: return TryCreateRawParser(dataPoint, 2, 21, 0, 0, false, out parser, adapter);
+                case ParserType.LittleUInt32: return TryCreateRawParser(dataPoint, 4, 4321, 0, 0, false, out parser, adapter);
+                case ParserType.LittleUInt64: return TryCreateRawParser(dataPoint, 8, 87654321, 0, 0, false, out parser, adapter);
+            }
+
+            adapter.EmitDataPointError(dataPoint, SH.Format(GT._("Formatter '{0}' has no parser in the image"), formatter));
             return false;
+        }
+
+        private static bool TryPackByteOrder<TAdapter>(Item dataPoint, int byteOrder, int byteCount, out uint packedOrder, TAdapter adapter) where TAdapter : struct, IGenericParserDeployAdapter
+        {
+            if (RealTimeChannelDeployHelper.TryTransformU32ByteOrder(byteOrder, byteCount, out packedOrder) == RealTimeChannelDeployHelper.ByteOrderParserResult.Success)
+                return true;
+            adapter.EmitDataPointError(dataPoint, GT._("Invalid byte order"));
+            return false;
+        }
+
+        /// <summary>
+        /// The raw parser over byteCount bytes of the value in byteOrder: for the raw kind with the data point's
+        /// communication value type, array length and signedness (its type), as the MQTT deploy makes it; for the
+        /// fixed-width kinds one unsigned value.
+        /// </summary>
+        private static bool TryCreateRawParser<TAdapter>(Item dataPoint, int byteCount, int byteOrder, ushort dataOffset, byte bitOffset, bool raw, out IGenericParser parser, TAdapter adapter) where TAdapter : struct, IGenericParserDeployAdapter
+        {
+            parser = null;
+            if (!TryPackByteOrder(dataPoint, byteOrder, byteCount, out var packedOrder, adapter))
+                return false;
+
+            var type = raw ? DataPointProperties.TypeProperty.Get(dataPoint)?.Element as ElementaryType : null;
+            parser = new RawParser
+            {
+                BaseParameters = new ExecutableImage.IOBinaryParsingBaseParameters(
+                    raw ? DataPointProperties.CommValueTypeProperty.Get(dataPoint) : ExecutableImage.IOBinaryParsingBaseParameters.VariableType.BuiltIn,
+                    dataOffset, bitOffset, (ushort)byteCount, raw ? DataPointProperties.ArrayTypeLength.Get(dataPoint) : 0,
+                    type != null && BackendHelpers.IsTypeSigned(type)),
+                ByteOrder = packedOrder,
+            };
+            return true;
+        }
+
+        /// <summary>
+        /// The state mappings as the MQTT deploy writes them: the unknown-state entry first (in a read group with no
+        /// text, its value kept; else its text, value 0), then the others in their order.
+        /// </summary>
+        private static bool TryCreateStateMappingParser<TAdapter>(Item dataPoint, GroupTypeEnum groupType, GenericParserParameters parameters, MappingType outType, ShortString prefix, ShortString suffix, out IGenericParser parser, TAdapter adapter) where TAdapter : struct, IGenericParserDeployAdapter
+        {
+            parser = null;
+            var mappings = GenericParserParameters.StateMappingsProperty.Get(parameters);
+            if (mappings == null || mappings.Count == 0)
+            {
+                adapter.EmitDataPointError(dataPoint, SH.Format(GT._("Missing {0}"), GenericParserParameters.StateMappingsProperty.GetMetadataDisplayName()));
+                return false;
+            }
+
+            var unknown = mappings.FirstOrDefault(m => m.IsUnknownValue);
+            var ordered = (unknown == null ? mappings : new[] { unknown }.Concat(mappings.Where(m => m != unknown))).ToArray();
+            var read = groupType == GroupTypeEnum.ReadOnly;
+            parser = new StateMappingParser
+            {
+                HasUnknownState = unknown != null,
+                Keys = ordered.Select(m => new ShortString(m == unknown && read ? string.Empty : m.Text)).ToArray(),
+                Values = ordered.Select(m => m == unknown && !read ? 0 : (int)m.Value).ToArray(),
+                Prefix = prefix,
+                Suffix = suffix,
+                OutType = outType,
+            };
+            return true;
         }
 
         #endregion
