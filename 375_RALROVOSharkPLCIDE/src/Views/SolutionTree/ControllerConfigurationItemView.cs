@@ -27,6 +27,9 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 {
 	public class ControllerConfigurationItemView : ViewModelBase, ISolutionItemView
 	{
+		// issue 31: the tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
+		public string AutomationId => "ControllerConfigurationItemView";
+
 		#region IChild<SolutionDocumentView>, ISolutionItemView
 
 		private bool m_Disposed;
@@ -321,9 +324,9 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 
 							// The dialog's result supplies the probing method that the parameter
 							// read uses.
-							var result = await p.ShowAsync<ControllerOperationResultBase>(GT._("Download configuration"));
+							var result = await p.ShowAsync(GT._("Download configuration")).OnResult();
 
-							var GetParams = new GetParametersTaskParams(CommandContext.CurrentToken, Controller, result.ProbeMethod);
+							var GetParams = GetParametersTaskParams.CreateForUpdate(CommandContext.CurrentToken, Controller, result.ProbeMethod);
 
 							await GetControllerParametersTask.Bundle.InvokeAsync(GetParams);
 						},

@@ -203,6 +203,63 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
         Result = Empty,
+        // issue 31 (330): the history engine's names. The history id fixture is run-time only (Volatile, the local
+        // category), the persistent history id map's change is not undone (NoUndo), the probes' settings (metadata,
+        // state map, sampling rate, decimal places) are ordinary saved ones (Writeable); the metadata and state-map
+        // editors' cells are edited in place (EditAllowed) and must have a value (Required, Mandatory); the others name
+        // no bit that any code reads: declared empty, granting nothing
+        Volatile = CategoryLocal,
+        NotUndoable = NoUndo,
+        Writeable = Normal,
+        EditAllowed = Editable,
+        Required = Mandatory,
+        EteLink = Empty,
+        IsObjectProxy = Empty,
+        AllowMultiSelect = Empty,
+        IsProperty = Empty,
+        IsDataPointAdapting = Empty,
+        // issue 31 (256): the Hauser data points' parameters (saved, IsPersistent); IsSemanticData and
+        // DeferredParsingToInflatedObject name no bit that any code reads: declared empty, granting nothing
+        IsSemanticData = Empty,
+        DeferredParsingToInflatedObject = Empty,
+        // issue 31 (370): the LCD parameters, saved in design mode, affect the document's state (as ModifyDocument);
+        // SaveAsSchedule names no bit that any code reads: declared empty, granting nothing
+        SaveInDesignMode = Serializable,
+        AffectState = AffectsDocumentState,
+        SaveAsSchedule = Empty,
+        // issue 31 (160): the Moxa settings (saved, IsPersistent) start from None (no flags); NoProjectToController and
+        // AssociatedBuildResult name no bit that any code reads: declared empty, granting nothing
+        None = Empty,
+        NoProjectToController = Empty,
+        AssociatedBuildResult = Empty,
+        // issue 31 (375): the HW tools' settings: item-scoped, XML-saved and loaded ones are ordinary saved ones (the
+        // item's category, saved), import/export ones exported with the instance, public ones open to public access,
+        // strictly mandatory ones mandatory; DocumentNeutral, RuntimeLoad and NotLocalizable name no bit that any code
+        // reads (no bit is left): declared empty, granting nothing
+        Item = CategoryNormal,
+        Xml = Serializable,
+        Load = Serializable,
+        ImportExport = ExportWithInstance,
+        Public = PublicAccess,
+        StrictlyMandatory = Mandatory,
+        DocumentNeutral = Empty,
+        RuntimeLoad = Empty,
+        NotLocalizable = Empty,
+        // issue 31 (155): the SMA Net device and point settings the device search fills are saved ones
+        // (RuntimeManaged an ordinary property, PersistentNotCached the saved bit); StoredInImage names no bit
+        // any code reads: declared empty, granting nothing
+        RuntimeManaged = Normal,
+        PersistentNotCached = Serializable,
+        StoredInImage = Empty,
+        // issue 31 (368): the K-bus settings the user edits are saved and copied (EditableByUser), their change marks
+        // the compilation changed (AffectRebuild, as NeedsRebuild); IgnoreBuild names no bit any code reads: empty
+        EditableByUser = Copyable | Serializable,
+        AffectRebuild = ChangeMarkerMask,
+        IgnoreBuild = Empty,
+        // the K-bus assigned-property editor's single values: edited in place (EditLive, as 282's Editable) and
+        // notified when changed (RaisePropertyChanged, as AutoEvent)
+        EditLive = Editable,
+        RaisePropertyChanged = Notify,
         // issue 31 (315): the MQTT settings' names: a configurable one is ordinary (shown, copied, saved), one stored
         // in the document saved, an externalizable one exported with the instance, a layered or inheritable one
         // aggregated (its value taken through the prototype's layers)
