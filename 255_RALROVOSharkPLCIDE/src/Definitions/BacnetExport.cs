@@ -55,6 +55,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using RALROVO.AppCore.ObjectModel;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -77,7 +78,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     ((IEnumerable<object>)GlobalContext.LookupManager.GlobalLookup["codeproj"])
                         .WhereIsItem("project")
                         .OfType<Item>()
-                        .Select(project => project.Get(MetadataProperties.Metadata))
+                        .Select(project => project.Get(LibraryModel.MetadataProperties.Metadata))
                         .SelectMany(m => m);
 
                 var handledDevices = new HashSet<uint>();
@@ -98,7 +99,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
                         // Variables without an existing reference are skipped because the id map
                         // is keyed by that reference.
-                        if (!variableModel.TryGetExistingRef(ref optvar))
+                        if (!variableModel.TryGetExistingRef(out optvar))
                             continue;
                         
                         var metadata = optvar.GetMetadata();
@@ -255,7 +256,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 { "keyname", device.GetName() },
                 { "device obj.-instance", deviceObjectInstance.ToString(CultureInfo.InvariantCulture) },
                 { "object-name", device.GetName() },
-                { "object-type", ((uint)BacnetObjectType.Device).ToString(CultureInfo.InvariantCulture) },
+                { "object-type", ((uint)Hw.BacnetObject.Device).ToString(CultureInfo.InvariantCulture) },
                 { "object-instance", deviceObjectInstance.ToString(CultureInfo.InvariantCulture) },
             });
         }

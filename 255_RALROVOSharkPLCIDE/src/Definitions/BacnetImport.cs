@@ -16,6 +16,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Task = System.Threading.Tasks.Task;
 using RALROVO.SharkPLC.ExecutableImage;
+using BacnetProperty = RALROVO.SharkPLC.IDE.Definitions.Hw.BacnetProperty;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -279,21 +280,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 BacnetDataPointParameters.ValueTypeProperty.Set(generatedDataPointParameters, BacnetTag.Real);
                 BacnetDataPointParameters.PropertyIdProperty.Set(generatedDataPointParameters, BacnetProperty.PresentValue);
 
-                generatedDataPoint.Properties.AddRange(new object[] { DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.RValue, DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Real) });
+                generatedDataPoint.Properties.AddRange(new object[] { DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn, DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Real) });
             }
             else if (bacnetObject == BacnetObject.BinaryInput || bacnetObject == BacnetObject.BinaryOutput || bacnetObject == BacnetObject.BinaryValue)
             {
                 BacnetDataPointParameters.ValueTypeProperty.Set(generatedDataPointParameters, BacnetTag.Enumerated);
                 BacnetDataPointParameters.PropertyIdProperty.Set(generatedDataPointParameters, BacnetProperty.PresentValue);
 
-                generatedDataPoint.Properties.AddRange(new object[] { DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.RValue, DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool) });
+                generatedDataPoint.Properties.AddRange(new object[] { DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn, DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Bool) });
             }
             else if (bacnetObject == BacnetObject.MultistateInput || bacnetObject == BacnetObject.MultistateOutput || bacnetObject == BacnetObject.MultistateValue)
             {
                 BacnetDataPointParameters.ValueTypeProperty.Set(generatedDataPointParameters, BacnetTag.Enumerated);
                 BacnetDataPointParameters.PropertyIdProperty.Set(generatedDataPointParameters, BacnetProperty.PresentValue);
 
-                generatedDataPoint.Properties.AddRange(new object[] { DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.RValue, DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Udint) });
+                generatedDataPoint.Properties.AddRange(new object[] { DataPointProperties.CommValueTypeProperty, IOBinaryParsingBaseParameters.VariableType.BuiltIn, DataPointProperties.TypeProperty, LibraryElementReference.Create(ElementaryType.Udint) });
             }
         }
     }

@@ -4,6 +4,7 @@ namespace RALROVO.SharkPLC.IDE.Views
     using System.IO;
     using System.Text;
     using System.Windows.Input;
+    using CommandManager = System.Windows.Input.CommandManager;
     using RALROVO.ApplicationModel;
     using RALROVO.ApplicationModel.Definitions.Commands;
     using RALROVO.ApplicationModel.Infrastructure;

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using RALROVO.Core.Gettext;
 using System.Linq;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel
 {
@@ -58,18 +59,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel
 
 
       [ItemDefinition, Definition(typeof(BacnetDataPointDummyProperties))]
-      public static readonly PropertyDefinitionBase<string> ObjectNameProperty = Document.PropertyDefinitions.DefineSimple(
+      public static readonly PropertyDefinitionBase<string> ObjectNameProperty = Document.PropertyDefinitions.DefineSimple<string>(
          name: "DataPoint.BacnetServer.ObjectName",
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
 
       [ItemDefinition, Definition(typeof(BacnetDataPointDummyProperties))]
-      public static readonly PropertyDefinitionBase<VariableModelReference> MappedVariableProperty = Document.PropertyDefinitions.DefineSimple(
+      public static readonly PropertyDefinitionBase<VariableModelReference> MappedVariableProperty = Document.PropertyDefinitions.DefineSimple<VariableModelReference>(
          name: "DataPoint.BacnetServer.MappedVariable",
          defaultValue: null,
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
 
       [ItemDefinition, Definition(typeof(BacnetDataPointDummyProperties))]
-      public static readonly PropertyDefinitionBase<VariableModelReference> AlarmPointProperty = Document.PropertyDefinitions.DefineSimple(
+      public static readonly PropertyDefinitionBase<VariableModelReference> AlarmPointProperty = Document.PropertyDefinitions.DefineSimple<VariableModelReference>(
          name: "DataPoint.BacnetServer.AlarmPoint",
          defaultValue: null,
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
@@ -87,7 +88,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
 
       [ItemDefinition, Definition(typeof(BacnetDataPointDummyProperties))]
-      public static readonly PropertyDefinitionBase<StateMappings> StateMappingsProperty = Document.PropertyDefinitions.DefineSimple(
+      public static readonly PropertyDefinitionBase<StateMappings> StateMappingsProperty = Document.PropertyDefinitions.DefineSimple<StateMappings>(
          name: "DataPoint.BacnetServer.StateMappings",
          defaultValue: null,
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
@@ -105,12 +106,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
 
       [ItemDefinition, Definition(typeof(BacnetDataPointDummyProperties))]
-      public static readonly PropertyDefinitionBase<string> TrueTextProperty = Document.PropertyDefinitions.DefineSimple(
+      public static readonly PropertyDefinitionBase<string> TrueTextProperty = Document.PropertyDefinitions.DefineSimple<string>(
          name: "DataPoint.BacnetServer.TrueText",
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
 
       [ItemDefinition, Definition(typeof(BacnetDataPointDummyProperties))]
-      public static readonly PropertyDefinitionBase<string> FalseTextProperty = Document.PropertyDefinitions.DefineSimple(
+      public static readonly PropertyDefinitionBase<string> FalseTextProperty = Document.PropertyDefinitions.DefineSimple<string>(
          name: "DataPoint.BacnetServer.FalseText",
          flags: PropertyFlags.StronglyIndexed | PropertyFlags.ShowInValueBrowser | PropertyFlags.ShowInPropertyGrid | PropertyFlags.Serializable | PropertyFlags.RequiresRebuild);
 

@@ -71,8 +71,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel {
             BacnetNotificationClassProperties.ObjectNameProperty.Set( ncPrototype1, SH.Format(GT._("Class_{0}"), DefaultNotificationClassId ) );
 
             return new BacnetNotificationClass[] { ncPrototype1 };
-         },
-            isAggregate: false, isNullAllowed: false );
+         });
 
       /// <summary>
       /// Keyed to the "hw.server.device" item rather than to this type; it must match the key used
@@ -80,8 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.BacnetServerModel {
       /// </summary>
       [ItemDefinition]
 	   [Definition( "hw.server.device" )]
-	   public static readonly PropertyDefinitionBase<IPersistentDocument> PersistentObjectIdMapProperty = new SimplePropertyDefinition<IPersistentDocument>( "Device.PersistentObjectIdMap", null, x => new VariableInstanceMap(),
-         isAggregate: false, isNullAllowed: false ); 
+	   public static readonly PropertyDefinitionBase<IPersistentDocument> PersistentObjectIdMapProperty = new SimplePropertyDefinition<IPersistentDocument>( "Device.PersistentObjectIdMap", null, x => new VariableInstanceMap()); 
 
       /// <inheritdoc />
       public override Protocol DefiningProtocol {

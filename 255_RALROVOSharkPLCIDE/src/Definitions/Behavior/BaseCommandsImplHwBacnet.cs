@@ -131,7 +131,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                 // per-variable metadata rather than on the deleted items.
                 var mds = GlobalContext.LookupManager.GlobalLookup["codeproj"]
                     .WhereIsItem("project").OfType<RALROVO.ApplicationModel.Infrastructure.Document.Item>()
-                    .Select(p => p.Get(MetadataProperties.Metadata))
+                    .Select(p => p.Get(LibraryModel.MetadataProperties.Metadata))
                     .SelectMany(m => m);
 
                 var handledVars = new List<int>();

@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
          {
             get
             {
-               return GetType().GetTypeGuid();
+               return SerializationGuidAttribute.GetTypeGuid(GetType());
             }
          }
 
@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
          {
             get
             {
-               return GetType().GetTypeGuid();
+               return SerializationGuidAttribute.GetTypeGuid(GetType());
             }
          }
 

@@ -10,7 +10,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Devices;
 using System;
 using System.Collections.Generic;
 using static RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
-using static RALROVO.SharkPLC.IDE.Definitions.MetadataPropertyEditors;
 using MetadataBaseProperties = RALROVO.ApplicationModel.Definitions.MetadataBaseProperties;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hw

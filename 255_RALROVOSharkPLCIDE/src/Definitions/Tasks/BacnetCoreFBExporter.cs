@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.ExecutableImage;
@@ -65,7 +66,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // The present-value tag and type found here are reused for the weekly schedule,
                 // the exceptions and the default value, so all of them share one encoding.
                 if (outVariableReference.IsResolved &&
-                    TryGetTpgType(outVariableReference.Element.Type.TryToGetElementaryType(), out presentValueTag, out presentValueType))
+                    TryGetTpgType(outVariableReference.Element.Type.TryToGetElementaryType(false), out presentValueTag, out presentValueType))
                 {
                     VariableModelReference tpgValueReference = VariableModelReference.Create(varModel, ".$tpgvalue$");
                     VariableModelReference exceptionsReference = VariableModelReference.Create(varModel, ".$exceptions$");
@@ -155,7 +156,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // and the instance in the lower 22 bits. For example, 9 << 22 | 5 =
                         // 37748741.
                         uint objectId = (9u << 22) | instanceId; // EVENT_ENROLLMENT (9)
-                        string objName = Core.Gettext.SH.Format("Event_{0}", BacnetParameters.ObjectName);
+                        string objName = RALROVO.Core.Gettext.SH.Format("Event_{0}", BacnetParameters.ObjectName);
                         varList.AddRange(BacnetCoreExporter.GetAlarmVariables(alarmPoint, objectId, objName,
                             BacnetParameters.Instance.NotificationClass, BacnetParameters.Device, BacnetParameters.DeployParams.Image, 
                             BacnetParameters, varModel, /*forEventEnrollment*/ true, /*appendAlarmTransitionInStorageString*/true));

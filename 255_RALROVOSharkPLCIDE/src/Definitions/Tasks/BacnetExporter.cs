@@ -87,36 +87,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 		/// <param name="stdObjectType">The Bacnet standard object data type</param>
 		/// <returns>The GtCore BacnetTag datatype present value</returns>
 		static BacnetTag GetPresentValueTypeForStdObjects (BacnetDataPointType stdObjectType) {
-			var presentValueType = BacnetTag.nullType;
+			var presentValueType = BacnetTag.Null;
 			switch (stdObjectType) {
 				case BacnetDataPointType.AnalogInput:
 				case BacnetDataPointType.AnalogOutput:
 				case BacnetDataPointType.AnalogValue:
-					presentValueType = BacnetTag.real;
+					presentValueType = BacnetTag.Real;
 					break;
 				case BacnetDataPointType.BinaryInput:
 				case BacnetDataPointType.BinaryOutput:
 				case BacnetDataPointType.BinaryValue:
-					presentValueType = BacnetTag.enumerated;
+					presentValueType = BacnetTag.Enumerated;
 					break;
 				case BacnetDataPointType.MultistateInput:
 				case BacnetDataPointType.MultistateOutput:
 				case BacnetDataPointType.MultistateValue:
-					presentValueType = BacnetTag.unsignedInt;
-					break;
-				case BacnetDataPointType.Accumulator:
-					break;
-				case BacnetDataPointType.PulseConverter:
-					break;
-				case BacnetDataPointType.Loop:
+					presentValueType = BacnetTag.Uint;
 					break;
 				case BacnetDataPointType.EventEnrollment:
 					break;
 				case BacnetDataPointType.Schedule:
-					break;
-				case BacnetDataPointType.Calendar:
-					break;
-				case BacnetDataPointType.Trendlog:
 					break;
 			}
 
@@ -127,7 +117,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 		/// Only built-in elementary types can be exported by this exporter.
 		/// </summary>
 		public bool Match (LibraryElement variableType) {
-			return (variableType.TryToGetElementaryType(isBuiltIn: true) != null);
+			return (variableType.TryToGetElementaryType(true) != null);
 		}
 
 		public IEnumerable<ServerVariableBase> ExportVariableModel(VariableModel varModel, object parameters) {
@@ -171,28 +161,28 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 						byte[] typeDataBom = { 0x91, 0x09 };
 						var eventStateExportVar = new ServerVariableConstant(bacnetParameters.DeployParams.Image, typeDataBom);
 						eventStateExportVar.Address = new BacnetServerVariableAddress(bacnetParameters.DeployParams.Image, eeObjectId, 37u,
-							BacnetTag.enumerated);
+							BacnetTag.Enumerated);
 						exportedVariables.Add(eventStateExportVar);
 
 						// Write event parameter
 						byte[] eventParam = { 0x9E, 0x0A, 0x01, 0x80, 0x19, 0x00, 0x2E, 0x2F, 0x9F };
 						var eventParamExportVar = new ServerVariableConstant(bacnetParameters.DeployParams.Image, eventParam);
 						eventParamExportVar.Address = new BacnetServerVariableAddress(bacnetParameters.DeployParams.Image, eeObjectId, 83u,
-							BacnetTag.nullType);
+							BacnetTag.Null);
 						exportedVariables.Add(eventParamExportVar);
 
 						// Write monitored object identifier
 						byte[] typeMoi = { 0x0C, (byte)(bacnetParameters.ObjectId >> 24), (byte)(bacnetParameters.ObjectId >> 16), (byte)(bacnetParameters.ObjectId >> 8), (byte)(bacnetParameters.ObjectId & 0xFF), 0x19, 0x55 };
 						var movExportVar = new ServerVariableConstant(bacnetParameters.DeployParams.Image, typeMoi);
 						movExportVar.Address = new BacnetServerVariableAddress(bacnetParameters.DeployParams.Image, eeObjectId, 78u,
-							BacnetTag.nullType);
+							BacnetTag.Null);
 						exportedVariables.Add(movExportVar);
 
 						// Write Acknowledged Transition
 						byte[] ackdTransitionValue = { 0x91, 0x00 };
 						var ackdTransitionModel = new ServerVariableConstant(bacnetParameters.DeployParams.Image, ackdTransitionValue);
 						ackdTransitionModel.Address = new BacnetServerVariableAddress(bacnetParameters.DeployParams.Image, eeObjectId, 103u,
-							BacnetTag.nullType);
+							BacnetTag.Null);
 						exportedVariables.Add(ackdTransitionModel);
 
 						foreach (var currVar in GetAlarmVariables(alarmPointVarModel, eeObjectId, eventEnrollmentName, bacnetParameters.Instance.NotificationClass,
@@ -219,12 +209,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 				case BacnetDataPointType.MultistateInput:
 				case BacnetDataPointType.MultistateOutput:
 				case BacnetDataPointType.MultistateValue: {
-						var presentValueExporter = CreateVariableAddressProperty(presentValue, bacnetParameters, BacnetProperty.PRESENT_VALUE, valueType, varFqNameAndOffset, bacnetParameters.Length);
+						var presentValueExporter = CreateVariableAddressProperty(presentValue, bacnetParameters, BacnetProperty.PresentValue, valueType, varFqNameAndOffset, bacnetParameters.Length);
 						// Multistate present values are stored in the image as booleans and mapped
 						// with a factor of 1 and an offset of 1. This range conversion is done by
 						// the transform and not by the property type.
 						if ((dataType == BacnetDataPointType.MultistateInput) || (dataType == BacnetDataPointType.MultistateOutput) || (dataType == BacnetDataPointType.MultistateValue)) {
-							(presentValueExporter as ServerVariableVM).Transform = new LinearTransform(bacnetParameters.DeployParams.Image, BuiltInTypeVmUids.Bool, 1, 1);
+							(presentValueExporter as ServerVariableVM).Transform = new LinearTransform(bacnetParameters.DeployParams.Image, BuiltInTypeVmUids.UsintTypeUid, 1, 1);
 						}
 						yield return presentValueExporter;
 						break;
@@ -244,17 +234,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 						// published under property 117 as an enumerated value.
 						var busAssignAddressPath = ResolveVariableInstanceMetadataPath("@bacnetUnitId", exportedVariable, varFqNameAndOffset.Offset, bacnetParameters);
 						var busAssignExporter = new ServerVariableMetadata(image, sizeof(ushort), "$uint16$", busAssignAddressPath, varFqNameAndOffset);
-						busAssignExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, 117u, BacnetTag.enumerated);
+						busAssignExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, 117u, BacnetTag.Enumerated);
 						yield return busAssignExporter;
 
 						var minValueMetadataPath = ResolveVariableInstanceMetadataPath("@minValue", exportedVariable, varFqNameAndOffset.Offset, bacnetParameters);
 						var minValueExporter = new ServerVariableMetadata(image, bacnetParameters.Length, presentValue.Type.FullNameIdentifier.EscapedValue, minValueMetadataPath, varFqNameAndOffset);
-						minValueExporter.Address = new BacnetServerVariableAddress(bacnetParameters.DeployParams.Image, bacnetParameters.ObjectId, (uint)BacnetProperty.minPresValue, valueType);
+						minValueExporter.Address = new BacnetServerVariableAddress(bacnetParameters.DeployParams.Image, bacnetParameters.ObjectId, (uint)BacnetProperty.MinPresValue, valueType);
 						yield return minValueExporter;
 
 						var maxValueMetadataPath = ResolveVariableInstanceMetadataPath("@maxValue", exportedVariable, varFqNameAndOffset.Offset, bacnetParameters);
 						var maxValueExporter = new ServerVariableMetadata(image, bacnetParameters.Length, presentValue.Type.FullNameIdentifier.EscapedValue, maxValueMetadataPath, varFqNameAndOffset);
-						maxValueExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.maxPresValue, valueType);
+						maxValueExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.MaxPresValue, valueType);
 						yield return maxValueExporter;
 						break;
 					}
@@ -267,7 +257,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 						// change needs a new export.
 						var polarityPropertyId = PropertyGridRulesBacnetProperties.PolarityTemp.Get(exportedVariable);
 						var polarityExporter = new ServerVariableConstant(image, ((uint)polarityPropertyId));
-						polarityExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.polarity, BacnetTag.enumerated);
+						polarityExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.Polarity, BacnetTag.Enumerated);
 						yield return polarityExporter;
 						break;
 					}
@@ -280,14 +270,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 						var trueTextMetadataPath = ResolveVariableInstanceMetadataPath("@trueText", exportedVariable, varFqNameAndOffset.Offset, bacnetParameters);
 						// The text size is reserved from the configured text. A null text reserves
 						// 0 bytes.
-						var trueTextMetadataExporter = new ServerVariableMetadata(image, GetTextLength(trueTextMetadata, BacnetTag.characterString), "$string$", trueTextMetadataPath, varFqNameAndOffset);
-						trueTextMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.activeText, BacnetTag.characterString);
+						var trueTextMetadataExporter = new ServerVariableMetadata(image, GetTextLength(trueTextMetadata, BacnetTag.CharString), "$string$", trueTextMetadataPath, varFqNameAndOffset);
+						trueTextMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.ActiveText, BacnetTag.CharString);
 						yield return trueTextMetadataExporter;
 
 						var falseactiveTextMetadata = CommonMetadataProperties.FalseTextProperty.Get(exportedVariable);
 						var falseActiveTextMetadataPath = ResolveVariableInstanceMetadataPath("@falseText", exportedVariable, varFqNameAndOffset.Offset, bacnetParameters);
-						var falseActiveTextMetadataExporter = new ServerVariableMetadata(image, GetTextLength(falseactiveTextMetadata, BacnetTag.characterString), "$string$", falseActiveTextMetadataPath, varFqNameAndOffset);
-						falseActiveTextMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.inactiveText, BacnetTag.characterString);
+						var falseActiveTextMetadataExporter = new ServerVariableMetadata(image, GetTextLength(falseactiveTextMetadata, BacnetTag.CharString), "$string$", falseActiveTextMetadataPath, varFqNameAndOffset);
+						falseActiveTextMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.InactiveText, BacnetTag.CharString);
 						yield return falseActiveTextMetadataExporter;
 						break;
 					}
@@ -304,20 +294,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 							// With no mappings the reserved length stays 0.
 							if (name.Count > 0) { // state 0 exists already
 								foreach (var mapping in name) {
-									length += GetTextLength(mapping.Text, BacnetTag.characterString) + 10; // taking care of field alignment 4 byte termination
+									length += GetTextLength(mapping.Text, BacnetTag.CharString) + 10; // taking care of field alignment 4 byte termination
 								}
 							}
 						}
 						var stateStringTextMetadataPath = ResolveVariableInstanceMetadataPath("bacnetStateTexts", exportedVariable, varFqNameAndOffset.Offset, bacnetParameters);
 						var stateStringMetadataExporter = new ServerVariableMetadata(image, length, "$string$", stateStringTextMetadataPath, varFqNameAndOffset);
-						stateStringMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.stateText, BacnetTag.characterString);
+						stateStringMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.StateText, BacnetTag.CharString);
 						yield return stateStringMetadataExporter;
 
 						// The number of states is read from the count of the same state-text
 						// metadata list, so the count and the texts stay in step.
 						var noOfStrStatesMetadataPath = ResolveVariableInstanceMetadataPath("bacnetStateTexts/@count", exportedVariable, varFqNameAndOffset.Offset, bacnetParameters);
 						var noOfStrStatesMetadataExporter = new ServerVariableMetadata(image, sizeof(UInt16), "$uint16$", noOfStrStatesMetadataPath, varFqNameAndOffset);
-						noOfStrStatesMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.numberOfStates, BacnetTag.unsignedInt);
+						noOfStrStatesMetadataExporter.Address = new BacnetServerVariableAddress(image, bacnetParameters.ObjectId, (uint)BacnetProperty.NumberOfStates, BacnetTag.Uint);
 						yield return noOfStrStatesMetadataExporter;
 						break;
 					}
@@ -334,11 +324,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 			// Write object name
 			if (writeName) {
 				var objectNameExporter = new ServerVariableConstant(parameters.DeployParams.Image, eeObjectName);
-				objectNameExporter.Address = new BacnetServerVariableAddress(parameters.DeployParams.Image, eeObjectId, (uint)BacnetProperty.objectName, BacnetTag.characterString);
+				objectNameExporter.Address = new BacnetServerVariableAddress(parameters.DeployParams.Image, eeObjectId, (uint)BacnetProperty.ObjectName, BacnetTag.CharString);
 				yield return objectNameExporter;
 
 				var descriptionExporter = new ServerVariableConstant(parameters.DeployParams.Image, eeObjectName);
-				descriptionExporter.Address = new BacnetServerVariableAddress(parameters.DeployParams.Image, eeObjectId, (uint)BacnetProperty.description, BacnetTag.characterString);
+				descriptionExporter.Address = new BacnetServerVariableAddress(parameters.DeployParams.Image, eeObjectId, (uint)BacnetProperty.Description, BacnetTag.CharString);
 				yield return descriptionExporter;
 			}
 
@@ -383,7 +373,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 			if (writeNotificationClass) {
 				// Write notification class to BacnetObject&EE
 				var ccExporter = new ServerVariableConstant(image, notificationClassId);
-				ccExporter.Address = new BacnetServerVariableAddress(image, eeObjectId, (uint)BacnetProperty.notificationClass, BacnetTag.unsignedInt);
+				ccExporter.Address = new BacnetServerVariableAddress(image, eeObjectId, (uint)BacnetProperty.NotificationClass, BacnetTag.Uint);
 				yield return ccExporter;
 			}
 		}
@@ -426,11 +416,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 			// an octet string 1 byte per character, and a bit string ceil(n/8) bytes (10 bits
 			// gives 2).
 			switch (typeTag) {
-				case BacnetTag.bitString:
+				case BacnetTag.BitString:
 					return (uint)(((activeText.Length + 8 - 1) & -8) / 8);
-				case BacnetTag.characterString:
+				case BacnetTag.CharString:
 					return Convert.ToUInt32(activeText.Length * 2);
-				case BacnetTag.octetString:
+				case BacnetTag.OctetString:
 					return Convert.ToUInt32(activeText.Length);
 				default:
 					return Convert.ToUInt32(activeText.Length * 2);

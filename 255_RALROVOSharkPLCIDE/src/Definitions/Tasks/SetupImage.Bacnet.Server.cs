@@ -69,10 +69,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             if (metadataDocument != null)
                             {
                                 // Name of the variable
-                                metadataDocument.AddNewToken(WBXmlDocument.TokenKind.Attribute, 1, 5, "bacnetName");
+                                metadataDocument.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Attribute, 1, 5, "bacnetName");
                                 
                                 // Event notificaton class
-                                metadataDocument.AddNewToken(WBXmlDocument.TokenKind.Attribute, 1, 7, "bacnetNotificationClass");
+                                metadataDocument.AddNewToken(System.Xml.WBXmlDocument.TokenKind.Attribute, 1, 7, "bacnetNotificationClass");
                                 var bacnetDeploy = new BacnetServerDeploy(UdpLinkProtocol.Key, BacnetServerProtocol.Key, deployParams, metadataDocument);
                                 deployParams.Image.ServerCommunications.AddChannels(bacnetDeploy.Deploy());
                             }

@@ -37,6 +37,9 @@ using System.ComponentModel.Composition;
 using BacnetDeviceAddress = RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Bacnet.BacnetDeviceAddress;
 using BacnetNotificationClass = RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Bacnet.BacnetNotificationClass;
 using MetadataDocument = RALROVO.SharkPLC.ExecutableImage.MetadataDocument;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
+using BacnetProperty = RALROVO.SharkPLC.IDE.Definitions.Hw.BacnetProperty;
+using BacnetVariableAddress = RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Bacnet.BacnetVariableAddress;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
@@ -127,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     var deviceMapping = new List<KeyValuePair<BacnetNetworkAddress, IBacnetAddress>>();
                     if (m_StructuresContainer.Devices.ContainsKey(channel))
                     {
-                        var fqCommunicationErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Status);
+                        var fqCommunicationErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
                         var fqCommPriorityRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         var protocol = ChannelProperties.CommunicationProtocol.Get(channel) as BacnetProtocol;
                         foreach (Item device in m_StructuresContainer.Devices[channel])
@@ -200,7 +203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     // Only points with the Value role count, so attribute points such as status do
                     // not break the single-query limit.
-                    if (m_StructuresContainer.DataPoints[group].Count(dp => DataPointProperties.RoleProperty.Get(dp) == DataPointRole.Value) > 1)
+                    if (m_StructuresContainer.DataPoints[group].Count(dp => DataPointProperties.RoleProperty.Get(dp) == DataPointRole.Data) > 1)
                     {
                         DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device, group }, GT._("Group can contain only one data point"));
                         m_DeployParams.ContainsError = true;
@@ -224,9 +227,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // For group types other than Reverse and Forward, this stays null.
                 string[] mappedVariables = null;
-                if (groupType == GroupTypeEnum.Reverse)
+                if (groupType == GroupTypeEnum.WriteOnly)
                     mappedVariables = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
-                if (groupType == GroupTypeEnum.Forward)
+                if (groupType == GroupTypeEnum.ReadOnly)
                     mappedVariables = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                 ElementaryType datapointType = null;
                 BacnetProtocol protocol = ChannelProperties.CommunicationProtocol.Get(channel) as BacnetProtocol;
@@ -376,7 +379,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // Gathers metadata from every code project, not just this controller's.
                 // FindBacnetVariables then filters by controller reference.
                 var documentsMetadata = from p in GlobalContext.LookupManager.GlobalLookup["codeproj"].WhereIsItem("project").OfType<Item>()
-                                        select p.Get(MetadataProperties.Metadata) into m
+                                        select p.Get(LibraryModel.MetadataProperties.Metadata) into m
                                         from metadata in m
                                         select metadata;
                 var bacnetVariables = FindBacnetVariables(documentsMetadata, controllerRef);
@@ -397,7 +400,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         var devices = m_StructuresContainer.Devices[channel];
                         foreach (var device in devices)
                         {
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Server)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.ServerChannel)
                             {
                                 var bacnetUdpServer = DeployCallbackDevice(protocol, udpSection, serverDevices, device) as BacnetUdpServer;
 

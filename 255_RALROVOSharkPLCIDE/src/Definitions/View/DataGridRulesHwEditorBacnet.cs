@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         };
 
         [ItemDefinition]
-        [Definition(typeof(HwEditor.HwEditor))]
+        [Definition(typeof(Views.HwEditor.HwEditor))]
         static IDefinitionChunk m_HwEditorRules = new EnumeratedSimpleDataGridRulesGenerator
         {
             Rules = GenerateBacnetRules,
@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
         static IEnumerable<SimpleDataGridColumnRules> GenerateBacnetRules(Object target)
         {
-            var hwEditor = target as HwEditor.HwEditor;
+            var hwEditor = target as Views.HwEditor.HwEditor;
             if (hwEditor == null || hwEditor.RootNode == null)
             {
                 return Enumerable.Empty<SimpleDataGridColumnRules>();
@@ -78,16 +78,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     // In this situation, if you change the row model, RALROVO.SharkPLC.IDE.Views.HwEditor.DataGridRulesHwEditorAction
                     // will not be able to retrieve and update the actual row model resulting in 
                     // a dead lock situation.
-                    Filter = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(property, DataPointRole.Unidirectional),
-                    Sort = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateSort(property, DataPointRole.Unidirectional),
+                    Filter = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateFilter(property, DataPointRole.Data),
+                    Sort = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateSort(property, DataPointRole.Data),
                     ComparisonKey = Tuple.Create<string>(property.Name),
                     HeaderGenerator = () => DisplayName.Get(property) ?? property.ShortName,
                     CellViewGenerator = (rowmodel, rowview) =>
                     {
-                        return DataGridRulesHwEditorGeneric.ParametersHelpers.CreateValueView(rowmodel, property, DataPointRole.Unidirectional);
+                        return DataGridRulesHwEditorGeneric.ParametersHelpers.CreateValueView(rowmodel, property, DataPointRole.Data);
                     },
                     Priority = priorityCounter -= 10,
-                    CellStringFormat = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.Unidirectional),
+                    CellStringFormat = DataGridRulesHwEditorGeneric.ParametersHelpers.CreateCellStringFormatter(property, DataPointRole.Data),
                 }).ToArray();
                 
         }

@@ -33,6 +33,8 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.Core.Utility;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
+using SeverityLevel = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult.Levels;
+using ActionOnDispose = RALROVO.Core.Utility.ActionDisposable;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
@@ -146,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     {
                         Setter = (x, value) => { ignoreOwnRefresh = true; SetBacnetVisible(prop as PropertyDefinitionBase<bool>, x, value); },
                         Sensitivity = (x, action) => { var xt = prop.Metadata; return ((x as INotifyPropertyChanged)?.AddPropertyChangedHandler(_ => { if (ignoreOwnRefresh) { ignoreOwnRefresh = false; return; } action(); }, prop.Name)); },
-                        SensitivityRefreshAction = SensitivityRefreshAction.EvaluateAfterModification,
+                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshValue,
                         Validation = (x, value) =>
                         {
                             // Only switching publishing on is checked. Switching it off is always
@@ -157,7 +159,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 var variableExists = false;
                                 // A lookup that can't be completed is a warning, not an error. A
                                 // variable that was found missing is an error.
-                                if (item == null || !CodeModelExtensions.TryCheckIfExistsOnController(model, item, ref variableExists))
+                                if (item == null || !CodeModelExtensions.TryCheckIfExistsOnController(model, item, out variableExists))
                                     return new WarningException(GT._("Unable to check if variable exists"));
                                 if (!variableExists)
                                     return new Exception(GT._("Variable doesn't exist on this PLC"));
@@ -194,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             // empty rather than an error.
                             return itemReference.IsResolved ? itemReference.Element.Children.OfType<Item>().Where(r => r.TypeId == "hw.server.channel" && ChannelProperties.CommunicationProtocol.Get(r).GetType() == typeof(BacnetServerProtocol)).SelectMany(y => y.Children.OfType<Item>()).Where(t => t.TypeId == "hw.server.device").Select(y => new ItemView(y.GetRef())) : new ItemView[0];
                         },
-                        SensitivityRefreshAction = SensitivityRefreshAction.EvaluateAfterModification,
+                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshValue,
                         Sensitivity = (x, action) => { var xt = prop.Metadata; return ((x as INotifyPropertyChanged)?.AddPropertyChangedHandler((_notify, propertyName) => { if (ignoreOwnRefresh) { ignoreOwnRefresh = false; return; }; action(); }, prop.Name)); },
                         View =
                             new EditablePropertyViewWrapper<ItemView>(
@@ -225,9 +227,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             ignoreOwnRefresh = true; SetNotificationClass(prop as PropertyDefinitionBase<byte>, x, value == null ? (byte)0 : value.ClassId);
                         },
                         OptionGenerator = x => GetNotificationClasses(x, prop),
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ToArray,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ConcatDistinct,
                         VisibilityPredicate = x => PropertyGridRulesBacnetProperties.DataPointTypeTemp.Get(x) == BacnetDataPointType.AlarmAsMultistate || !PropertyGridRulesBacnetProperties.AlarmPointTemp.HasDefaultValue(x),
-                        SensitivityRefreshAction = SensitivityRefreshAction.EvaluateOnce,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Sensitivity = (x, action) =>
                         {
                             ItemReference itemReference = prop.Metadata as ItemReference;
@@ -262,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     {
                         Setter = (x, value) => VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(PropertyGridRulesBacnetProperties.DataPointTypeTemp, x, value),
                         OptionGenerator = x => GetBacnetTypesForVariable(x as VariableModel),
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ToArray,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ConcatDistinct,
                         View =
                             ResetPropertyViewWrapper.CreateWithRules<BacnetDataPointType>(
                                 new EditablePropertyViewWrapper<BacnetDataPointType>(
@@ -327,12 +329,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     var value = unwrapped.Select(ut => PropertyGridRulesBacnetProperties.StateMappingsTemp.Get(ut)).FirstOrDefault(val => val != null);
                                     var rangeInfos = GetRangeInfos(unwrapped);
                                     // The dialog offers range mappings only.
-                                    StateMappingType[] stateMappingTypes = { StateMappingType.Range };
-                                    var validation = ValidationManager.Current.BuildMultiValidation<StateMappings>(unwrapped, PropertyGridRulesBacnetProperties.StateMappingsTemp, ValidationManager.DefaultValidatorGroup);
+                                    StateMappingType[] stateMappingTypes = { StateMappingType.Value };
+                                    var validation = ValidationManager.Current.BuildMultiValidation<StateMappings>(unwrapped, PropertyGridRulesBacnetProperties.StateMappingsTemp, ValidatorGroups.DefaultValidatorGroup);
 
                                     // validation is null when no validators apply. In that case
                                     // the dialog gets null per check and performs no validation.
-                                    return new StateMappingsDialog(value, rangeInfos, stateMappingTypes, m => validation?.Invoke(m).PickHighestPriorityResult(), false);
+                                    return new StateMappingsDialog(value, rangeInfos, stateMappingTypes, m => validation?.Invoke(m).PickHighestPriorityResult(), false, false);
                                 },
                                 (obj, rules, result) => rules.Setter(obj, result),
                                 (obj, rules) => { },
@@ -373,7 +375,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             {
                                 Tuple<double, double> rangeInfo = null;
                                 bool isInteger = false;
-                                if (type.TryGetVariableNumberRange(ref rangeInfo, ref isInteger))
+                                if (TypeExtensions.TryGetVariableNumberRange(type, out rangeInfo, out isInteger))
                                     rangeInfoList.Add(new TypeNumberRangeInfo { TypeName = type.FullNameIdentifier, Range = rangeInfo, IsInteger = isInteger });
                             }
                     }
@@ -475,7 +477,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             var notifyClass = notifyClassProp.Get(target);
                             // The old and new notification class are the same value, so undo and
                             // redo leave the class unchanged.
-                            BacnetServerVariablesEditor.RegisterVariableAddUndoRedoAction(visibleProp, assignedProp, notifyClassProp, context, variable, newDeviceRef, previousDevice, notifyClass, notifyClass); // it's OK by default, since we don't change anything there
+                            BacnetServerVariablesEditor.RegisterVariableAddUndoRedoAction(visibleProp, assignedProp, notifyClassProp, context, variable, newDeviceRef, previousDevice, notifyClass, notifyClass, true); // it's OK by default, since we don't change anything there
                         }
                     }
                 }
@@ -525,7 +527,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             }
                             return false;
                         },
-                        SensitivityRefreshAction = SensitivityRefreshAction.EvaluateAfterVisibility,
+                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshVisual,
                         Sensitivity = (x, action) => { var itemReference = prop.Metadata as ItemReference; return ((x as INotifyPropertyChanged)?.AddPropertyChangedHandler((_notify, propertyName) => action(), PropertyGridRulesBacnetProperties.BacnetVisibleTemporaryPropertyName + itemReference.ItemId)); },
                     };
 
@@ -546,7 +548,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             }
                             return false;
                         },
-                        SensitivityRefreshAction = SensitivityRefreshAction.EvaluateAfterVisibility,
+                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshVisual,
                         Sensitivity = (x, action) => { var itemReference = prop.Metadata as ItemReference; return ((x as INotifyPropertyChanged)?.AddPropertyChangedHandler((_notify, propertyName) => action(), PropertyGridRulesBacnetProperties.BacnetVisibleTemporaryPropertyName + itemReference.ItemId, PropertyGridRulesBacnetProperties.AlarmPointTemp.Name)); },
                     };
 
@@ -658,7 +660,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             if (target == null)
                 yield break;
 
-            var validators = ValidationManager.Current.GetPropertyValidatorsForTarget(BacnetDataPointDummyProperties.ObjectTypeProperty, target, ValidationManager.DefaultValidatorGroup).ToArray();
+            var validators = ValidationManager.Current.GetPropertyValidatorsForTarget(BacnetDataPointDummyProperties.ObjectTypeProperty, target, ValidatorGroups.DefaultValidatorGroup).ToArray();
             if (validators.Length == 0)
                 yield break;
 

@@ -17,6 +17,8 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
+using STLib = RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
@@ -28,22 +30,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.AlarmObjectTypeSet")]
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.HasMetadata", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.MultiStateObjectTypeSet")]
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.HasMetadata", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.AlarmObjectTypeSet")]
-        [VariableMetadataSectionProperty(MetadataSectionVersion.V01, (byte)MetadataSectionPropertyVersion01.BacnetStateTexts, "bacnetStateTexts", BacnetFormatterKey, 105, false)]
+        [VariableMetadataSectionProperty(BacnetMetadataCodePage, (byte)MetadataSectionPropertyVersion01.BacnetStateTexts, "bacnetStateTexts", BacnetFormatterKey, 105, false)]
         public static readonly AdvancedTemporaryProperty<StateMappings> StateMappingsTemp = AdvancedTemporaryProperty<StateMappings>.Create(
-            "Metadata", MetadataPropertiesBacnet.StateMappingsProperty, CreateDefaultStateMappings, isMetadataOnly: true, typeSystemOnly: false);
+            "Metadata", MetadataPropertiesBacnet.StateMappingsProperty, CreateDefaultStateMappings, true, false);
 
         /// <summary>
         /// Never read or written itself; it exists only so its attribute registers the per-state
         /// element name that CommonBacnetFormatter looks up when it writes state texts.
         /// </summary>
-        [VariableMetadataSectionProperty(MetadataSectionVersion.V01, (byte)MetadataSectionPropertyVersion01.BacnetStateText, "stateText", 110, false)]
+        [VariableMetadataSectionProperty(BacnetMetadataCodePage, (byte)MetadataSectionPropertyVersion01.BacnetStateText, "stateText", 110, false)]
         static readonly TemporaryPropertyDefinition<string, object> m_StateTextPlaceholder = new TemporaryPropertyDefinition<string, object>("BacnetStateText.Temporary", x => null, (x, y) => { });
 
         /// <summary>
         /// The getter gives the number of state mappings, or 0 when there are none, so a variable
         /// without mappings still exports a count.
         /// </summary>
-        [VariableMetadataSectionProperty(MetadataSectionVersion.V01, (byte)MetadataSectionPropertyVersion01.BacnetNumberOfStates, "count", 115, true)]
+        [VariableMetadataSectionProperty(BacnetMetadataCodePage, (byte)MetadataSectionPropertyVersion01.BacnetNumberOfStates, "count", 115, true)]
         static readonly TemporaryPropertyDefinition<uint, object> m_CountPlaceholder = new TemporaryPropertyDefinition<uint, object>("BacnetNumberOfStates.Temporary", x =>
         {
             var mappings = StateMappingsTemp.Get(x);
@@ -54,9 +56,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
         #region BACNET - CONTROLLER SPECIFIC
         public const string BacnetVisibleTemporaryPropertyPrefix = "BacnetVisible.Temporary";
+        // issue 31: the name 255's property grid rules match the per-controller properties by (a prefix)
+        public const string BacnetVisibleTemporaryPropertyName = BacnetVisibleTemporaryPropertyPrefix;
 
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.HasMetadata", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.AnalogObjectTypeSet")]
-        [VariableMetadataSectionProperty(MetadataSectionVersion.V01, (byte)MetadataSectionPropertyVersion01.BacnetUnitId, "bacnetUnitId", 100, true)]
+        [VariableMetadataSectionProperty(BacnetMetadataCodePage, (byte)MetadataSectionPropertyVersion01.BacnetUnitId, "bacnetUnitId", 100, true)]
         public static readonly TemporaryPropertyDefinition<uint, object> m_BacnetUnitIdPlaceholder = new TemporaryPropertyDefinition<uint, object>("BacnetUnitId.Temporary", x =>
         {
             uint res;
@@ -72,20 +76,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible")]
         public static readonly AdvancedTemporaryProperty<BacnetDataPointType> DataPointTypeTemp = AdvancedTemporaryProperty<BacnetDataPointType>.Create(
-            "Metadata", MetadataPropertiesBacnet.DataPointTypeProperty, CreateDefaultDataPointType, isMetadataOnly: true, typeSystemOnly: false);
+            "Metadata", MetadataPropertiesBacnet.DataPointTypeProperty, CreateDefaultDataPointType, true, false);
 
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible")]
         public static readonly AdvancedTemporaryProperty<string> DataPointNameTemp = AdvancedTemporaryProperty<string>.Create(
-            "Metadata", MetadataPropertiesBacnet.DataPointNameProperty, null, isMetadataOnly: true, typeSystemOnly: false);
+            "Metadata", MetadataPropertiesBacnet.DataPointNameProperty, null, true, false);
 
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible")]
         public static readonly AdvancedTemporaryProperty<VariableModelReference> AlarmPointTemp = AdvancedTemporaryProperty<VariableModelReference>.Create(
-            "Metadata", MetadataPropertiesBacnet.AlarmPointProperty, null, isMetadataOnly: true, typeSystemOnly: false);
+            "Metadata", MetadataPropertiesBacnet.AlarmPointProperty, null, true, false);
 
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BinaryInputObjectTypeSet")]
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BinaryOutputObjectTypeSet")]
         public static readonly AdvancedTemporaryProperty<BacnetPolarity> PolarityTemp = AdvancedTemporaryProperty<BacnetPolarity>.Create(
-            "Metadata", MetadataPropertiesBacnet.PolarityProperty, null, isMetadataOnly: true, typeSystemOnly: false);
+            "Metadata", MetadataPropertiesBacnet.PolarityProperty, null, true, false);
 
         /// <summary>
         /// One formatter serves every property registered under BacnetFormatterKey; each property
@@ -164,7 +168,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         /// instance. Example: ItemId 7 gives "BacnetVisible.Temporary7". The cache is a plain
         /// Dictionary with no locking.
         /// </summary>
-        public static PropertyDefinitionBase<bool> GetBacnetVisible(ItemReference controllerRef)
+        public static PropertyDefinitionBase<bool> GetBacnetVisible(this ItemReference controllerRef)
         {
             var tempPropertyName = BacnetVisibleTemporaryPropertyPrefix + controllerRef.ItemId.ToString();
             PropertyDefinitionBase prop;
@@ -275,11 +279,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         #region BacnetAssignedDevice
 
         public const string BacnetAssignedDeviceTemporaryPropertyPrefix = "BacnetAssignedDevice.Temporary";
+        // issue 31: the name 255's property grid rules match the per-controller properties by (a prefix)
+        public const string BacnetAssignedDeviceTemporaryPropertyName = BacnetAssignedDeviceTemporaryPropertyPrefix;
         /// <summary>
         /// Cached per controller the same way as GetBacnetVisible. The getter returns null when the
         /// variable has no metadata or is not visible on this controller.
         /// </summary>
-        public static PropertyDefinitionBase<ItemReference> GetBacnetAssignedDevice(ItemReference controllerRef)
+        public static PropertyDefinitionBase<ItemReference> GetBacnetAssignedDevice(this ItemReference controllerRef)
         {
             var tempPropertyName = BacnetAssignedDeviceTemporaryPropertyPrefix + controllerRef.ItemId.ToString();
             PropertyDefinitionBase prop;
@@ -336,11 +342,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         #region BacnetNotificationClass
 
         public const string BacnetNotificationClassTemporaryPropertyPrefix = "BacnetNotificationClass.Temporary";
+        // issue 31: the name 255's property grid rules match the per-controller properties by (a prefix)
+        public const string BacnetNotificationClassTemporaryPropertyName = BacnetNotificationClassTemporaryPropertyPrefix;
         /// <summary>
         /// Cached per controller like the other two. The getter returns 0 when there is no metadata
         /// or no instance for the controller, which looks the same as a stored class of 0.
         /// </summary>
-        public static PropertyDefinitionBase<byte> GetBacnetNotificationClass(ItemReference controllerRef)
+        public static PropertyDefinitionBase<byte> GetBacnetNotificationClass(this ItemReference controllerRef)
         {
             var tempPropertyName = BacnetNotificationClassTemporaryPropertyPrefix + controllerRef.ItemId.ToString();
             PropertyDefinitionBase prop;

@@ -8,6 +8,7 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Bacnet;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
+using BacnetProperty = RALROVO.SharkPLC.IDE.Definitions.Hw.BacnetProperty;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {

@@ -1,3 +1,4 @@
+using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
@@ -59,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     {
                         Getter = BacnetDataPointDummyProperties.ObjectTypeProperty.Get,
                         OptionGenerator = GetObjectTypes,
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ClearAndAdd,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Replace,
                         View = new EditablePropertyViewWrapper<BacnetDataPointType>(new EnumeratedPropertyViewWrapper<BacnetDataPointType>(new SimplePropertyView<BacnetDataPointType>(target, prop)))
                     };
                 }
@@ -106,7 +107,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             // invalid.
                             return new ValidationException(Strings.InvalidValue);
                         },
-                        SensitivityRefreshAction = SensitivityRefreshAction.ResetAndRefresh,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Sensitivity = CreatePropertyChangeSensitivity(BacnetDataPointDummyProperties.IsObjectIdentifierValidProperty.Name),
                         View = new EditablePropertyViewWrapper<string>(new SimplePropertyView<string>(target, prop))
                     };
@@ -128,7 +129,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             ? BacnetDataPointDummyProperties.ObjectIdentifierProperty.Get(obj).ToString()
                             : Strings.NotApplicable,
                         WriteabilityPredicate = obj => false,
-                        SensitivityRefreshAction = SensitivityRefreshAction.ResetAndRefresh,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Sensitivity = CreatePropertyChangeSensitivity(BacnetDataPointDummyProperties.IsObjectIdentifierValidProperty.Name),
                         View = new EditablePropertyViewWrapper<string>(new SimplePropertyView<string>(target, prop))
                     };
@@ -152,7 +153,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             : BacnetDataPointDummyProperties.AlarmPointProperty.Get(x),
                         WriteabilityPredicate = CreateObjectTypePredicate(false, BacnetDataPointType.AlarmAsMultistate),
                         Sensitivity = CreatePropertyChangeSensitivity(BacnetDataPointDummyProperties.ObjectTypeProperty.Name),
-                        View = new ResetPropertyViewWrapper<VariableModelReference>(new OpenDialogPropertyViewWrapper<VariableModelReference, IEnumerable<Tuple<VariableModelReference, LibraryElementReference>>>(new SimplePropertyView<VariableModelReference>(target, prop), isModal: false, (x, rules) =>
+                        View = new ResetPropertyViewWrapper<VariableModelReference>(new OpenDialogPropertyViewWrapper<VariableModelReference, IEnumerable<Tuple<VariableModelReference, LibraryElementReference>>>(new SimplePropertyView<VariableModelReference>(target, prop), false, (x, rules) =>
                         {
                             var objects = SimplePropertyGrid.UnwrapTarget(x);
                             // Every selected point contributes its mapped variable element, so the
@@ -243,7 +244,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 // reports as successful are added.
                                 if (model != null && model.Type is Type type &&
                                     resolvedTypes.Add(type) &&
-                                    type.TryGetNumberRangeInfo(ref info))
+                                    type.TryGetNumberRangeInfo(out info))
                                 {
                                     typeRanges.Add(info);
                                 }
@@ -265,7 +266,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // validation may be null when no validator is built. The
                                     // dialog then gets null, not a result, for every mapping.
                                     return validation?.Invoke(m).PickHighestPriorityResult();
-                                }, multiselectable: false, extendible: false);
+                                }, false, false);
                         }, (obj, rules, result) => BacnetDataPointDummyProperties.StateMappingsProperty.Set(obj, result), (obj, rules) => { }, GT._("States mapping"))),
                     };
                 }
@@ -298,7 +299,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         VisibilityPredicate = x => BacnetDataPointDummyProperties.ObjectTypeProperty.Get(x) == BacnetDataPointType.AlarmAsMultistate || BacnetDataPointDummyProperties.AlarmPointProperty.HasDefaultValue(x) == false,
                         Sensitivity = CreatePropertyChangeSensitivity(BacnetDataPointDummyProperties.AlarmPointProperty.Name, BacnetDataPointDummyProperties.ObjectTypeProperty.Name),
                         OptionGenerator = x => GetNotificationClasses(x),
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.ClearAndAdd,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Replace,
                         View = new EditablePropertyViewWrapper<NotificationClassWrapper>(new EnumeratedPropertyViewWrapper<NotificationClassWrapper>(new SimplePropertyView<NotificationClassWrapper>(target, prop)))
                     };
                 }
@@ -508,13 +509,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     }
                     // The type is reduced to its elementary form first, so aliases and similar
                     // wrappers are judged by their base type.
-                    type = type.TryToGetElementaryType();
+                    type = type.TryToGetElementaryType(false);
                     // Bool is rejected for analog types before the numeric kind check. Only int,
                     // real, signed and unsigned kinds pass.
                     if (ElementaryType.Bool.Equals(type) == false)
                     {
                         var kind = BackendHelpers.GetTypeGenericType(type).Type;
-                        if (kind == GenericType.Kind.Int || kind == GenericType.Kind.Real || kind == GenericType.Kind.Signed || kind == GenericType.Kind.Unsigned)
+                        if (kind == GenericType.Kind.ANY_INT || kind == GenericType.Kind.ANY_REAL)
                         {
                             return ValidationResult.OK;
                         }
@@ -541,7 +542,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         }
                         // Binary types accept only a variable whose elementary form is Bool. Every
                         // other type is an error.
-                        type = type.TryToGetElementaryType();
+                        type = type.TryToGetElementaryType(false);
                         if (ElementaryType.Bool.Equals(type) == true)
                         {
                             return ValidationResult.OK;
@@ -574,7 +575,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             return ValidationResult.OK;
                         }
                         var kind = BackendHelpers.GetTypeGenericType(type).Type;
-                        if (kind == GenericType.Kind.Int || kind == GenericType.Kind.Real || kind == GenericType.Kind.Signed || kind == GenericType.Kind.Unsigned)
+                        if (kind == GenericType.Kind.ANY_INT || kind == GenericType.Kind.ANY_REAL)
                         {
                             return ValidationResult.OK;
                         }
@@ -648,11 +649,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     {
                         Setter = (x, value) =>
                         {
-                            ((PropertyDefinitionBase)prop).Set(x, value.ValueProperty);
+                            ((PropertyDefinitionBase)prop).Set(x, value.ValueProperty?.ToString());
                         },
                         Getter = (x) =>
                         {
-                            return new IPAddressValue(BacnetNetworkAddress.IPAddressProperty.Get(x));
+                            return new IPAddressValue { EditProperty = BacnetNetworkAddress.IPAddressProperty.Get(x) };
                         },
                         View = new EditablePropertyViewWrapper<IPAddressValue>(new SimplePropertyView<IPAddressValue>(target, prop))
                     };
@@ -689,11 +690,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     {
                         Setter = (x, value) =>
                         {
-                            ((PropertyDefinitionBase)prop).Set(x, value.ValueProperty);
+                            ((PropertyDefinitionBase)prop).Set(x, value.ValueProperty?.ToString());
                         },
                         Getter = (x) =>
                         {
-                            return new IPAddressValue(BacnetNetworkAddress.IPAddressProperty.Get(x));
+                            return new IPAddressValue { EditProperty = BacnetNetworkAddress.IPAddressProperty.Get(x) };
                         },
                         View = new EditablePropertyViewWrapper<IPAddressValue>(new SimplePropertyView<IPAddressValue>(target, prop))
                     };

@@ -126,6 +126,14 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
 
         #region Implement IColumnProvider
 
+        /// <summary>
+        /// issue 31: the grid's columns (BacnetEditorColumns); a new call drops the previous ones.
+        /// </summary>
+        public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view)
+        {
+            CleanupColumnData();
+            return BacnetEditorColumns.Create(this, view, DataGridSessionKey, TranslateIdataItem, out m_DataGridSession, out m_ColumnDisposeCallback);
+        }
 
         /// <summary>
         /// Current UI filter.
@@ -181,7 +189,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
 
             // Every view in Children, whether added here or by UpdateChildren, gets its HasChanges
             // forwarded. Removing a view detaches the handler again.
-            m_ChildrenSubscription = this.AddCollectionChangedHandler<BacnetNotificationClassView>(Children, added => 
+            m_ChildrenSubscription = Children.AddCollectionChangedHandler<BacnetNotificationClassView>(added => 
                         added.PropertyChanged += OnChildPropertyChanged, 
                     removed =>
                         removed.PropertyChanged -= OnChildPropertyChanged

@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
         {
             // Add commands provided by nested editors.
             var selectElementCommand = new RoutedCommandModel<Object>(
-                NotificationClassesEditorCommands.SelectElement,
+                BacnetServerCommands.SelectElement,
                 (param) =>
                 {
                     // Only VariableModel parameters are handled. Anything else is ignored even

@@ -33,6 +33,8 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
     using System.Linq;
     using System.Windows.Controls;
     using System.Windows.Input;
+    using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
+    using ValidationLevel = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult.Levels;
     #endregion
 
     public class BacnetServerEditorVariableItemView : ModelViewModel<VariableModelReference>, IBacnetServerVariablesEditorItemView, IActivable, IViewModel, ISelectable, IGuiContextProvider, ICommandable, IDeletable, IChild<object>, IDisposable, ILocallyCommandable, IPropertyDefinitionOverride, IFocusSelectOnLoad
@@ -233,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
         /// Each instance gets its own allocation object, which Get hands back for the adapter
         /// property.
         /// </summary>
-        private object m_AdapterAllocations = ViewToViewModelAdapter.CreateEmptyAllocations();
+        private object m_AdapterAllocations = new AdapterAllocations();
 
         /// <summary>
         /// Maps MVVM properties of this class to <see cref="PropertyDefinitionBase"/>, which are defined for <see cref="VariableModel"/>, and the
@@ -396,7 +398,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
             }
             // GetRefSafe is used because no controller may be found among the parents, which
             // leaves the cast result null.
-            var controllerRef = (((TreeModel)sCI).Parents().WhereIsItem("controller").FirstOrDefault() as Item).GetRefSafe();
+            var controllerRef = sCI.ParentsFirstOrDefault("controller").GetRefSafe();
             var deviceRef = sCI.GetRef();
             // The type is read once before the dialog opens, so every candidate is checked against
             // the type of the variable being replaced.
@@ -422,7 +424,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
                     {
                         var curVali = validator.Validate(varModel, types);
                         // Any soft error or worse excludes the candidate at once.
-                        if (curVali.Level >= ValidationLevel.SoftError)
+                        if (curVali.Level >= ValidationLevel.Error)
                         {
                             return false;
                         }

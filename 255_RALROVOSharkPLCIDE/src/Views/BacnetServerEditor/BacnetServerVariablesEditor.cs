@@ -50,6 +50,9 @@ using RALROVO.SharkPLC.IDE.Definitions.Hardware;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
 using RALROVO.SharkPLC.IDE.Definitions.View;
 using Microsoft.Practices.Composite.Presentation.Events;
+using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
+using ValidationLevel = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult.Levels;
+using Helper = RALROVO.ApplicationModel.View.Sorting.Helper;
 
 namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
     /// <summary>
@@ -109,7 +112,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
 
         #region Constructors
 
-        public BacnetServerVariablesEditor(Item bacnetServerDevice) : base(isChildEditable: true) {
+        public BacnetServerVariablesEditor(Item bacnetServerDevice) : base(true) {
             m_WrappedItem = bacnetServerDevice;
             ParentInfo = new ParentInfo();
             InitializeLookup();
@@ -185,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
                                                    }
 
                                                    var controllerRef =
-                                                       this.WrappedItem.Parents().WhereIsItem("controller").FirstOrDefault()
+                                                       this.WrappedItem.ParentsFirstOrDefault("controller")
                                                            .GetRefSafe();
                                                    var deviceRef = WrappedItem.GetRef();
 
@@ -503,7 +506,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
             if (currentItem == null)
                 return; // already disposed
 
-            var controllerRefSafe = currentItem.Parents().WhereIsItem("controller").FirstOrDefault()
+            var controllerRefSafe = currentItem.ParentsFirstOrDefault("controller")
                 .GetRefSafe();
             if (controllerRefSafe == null) return;
             var deviceRef = currentItem.GetRef();
@@ -552,6 +555,14 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// issue 31: the grid's columns (BacnetEditorColumns); a new call drops the previous ones.
+        /// </summary>
+        public IObservableEnumerable<DataGridColumn> GetColumns(System.Windows.FrameworkElement view) {
+            CleanupColumnData();
+            return BacnetEditorColumns.Create(this, view, DataGridSessionKey, TranslateIdataItem, out m_DataGridSession, out m_ColumnDisposeCallback);
         }
 
         private void CleanupColumnData() {

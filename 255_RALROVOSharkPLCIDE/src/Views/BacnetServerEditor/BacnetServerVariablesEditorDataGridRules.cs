@@ -9,6 +9,7 @@ using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using System;
 using System.ComponentModel;
 using System.Linq;
+using MetadataProperties = RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 
 namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
 {

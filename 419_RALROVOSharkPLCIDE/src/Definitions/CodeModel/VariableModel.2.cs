@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
+using RALROVO.Core.Extensions;
+using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.ImageParser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
@@ -18,6 +22,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
             foreach (var model in path)
                 sb.Append(model.FieldPath.Substring(model.Parent?.FieldPath.Length ?? 0));
             return Image.TryCalculateOffsetByPath(sb.ToString().AsSpan(), root, out offset, out _, out type);
+        }
+
+        /// <summary>
+        /// issue 31 (the server deploys of 255, 149 and 151 pass the deploy's compiled image): GetOffsetAndLength
+        /// within the image's section of the model's root variable.
+        /// </summary>
+        public bool GetOffsetAndLength(Image image, out bool readOnly, out uint offset, out uint length)
+        {
+            var key = VariableModelParentOrSelf.GetSectionMapKey();
+            var section = image?.Variables.FirstOrDefault(variable => SectionMapKey.Create(variable).Equals(key));
+            var sectionMap = new Dictionary<SectionMapKey, ProgramPartSection>();
+            if (section != null)
+                sectionMap.Add(key, section);
+            return GetOffsetAndLength(sectionMap, out readOnly, out offset, out length);
         }
     }
 }

@@ -39,6 +39,7 @@ using RALROVO.SharkPLC.IDE.Definitions.TemplateModel;
 using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.ImageParser.Library;
 using RALROVO.SharkPLC.ImageParser.Runtime;
+using Metadata = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Metadata;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 {
@@ -240,7 +241,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 var proj = projOrig.Element;
                 if (proj is null)
                     continue;
-                var metadata = MetadataProperties.Metadata.Get(proj);
+                var metadata = LibraryModel.MetadataProperties.Metadata.Get(proj);
                 if (metadata is null)
                     continue;
 

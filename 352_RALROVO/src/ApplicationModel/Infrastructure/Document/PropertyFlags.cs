@@ -185,6 +185,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonRuntime = Empty,
         RuntimeReadOnly = Empty,
         Parcel = Empty,
+        // issue 31 (255): the BACnet server point's properties: shown in the grid is the ordinary category, a
+        // change needing a rebuild marks the compilation changed; StronglyIndexed and ShowInValueBrowser name no
+        // bit any code reads: declared empty, granting nothing
+        ShowInPropertyGrid = CategoryNormal,
+        RequiresRebuild = NeedsRebuild,
+        StronglyIndexed = Empty,
+        ShowInValueBrowser = Empty,
 
     }
 }
