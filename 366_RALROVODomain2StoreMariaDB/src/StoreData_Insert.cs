@@ -56,11 +56,10 @@ namespace RALROVO.Domain2.Store.MariaDB
                         throw new DomainException(DomainExceptionType.STORE_ERROR,
                             "Domain not found");
                     (String queryString, List<MySql.Data.MySqlClient.MySqlParameter> Parameters) = userInfoBase.UserInfoBaseData.
+                        // issue 29: the Guid is written too: the role row and the detail update below key
+                        // on it (skipped, the row got an empty Guid and the update matched no row)
                         GetInsertBaseString("t_user", null,
-                        new List<UserInfoBaseData.UserInfoBaseDataKeys>
-                        {
-                            UserInfoBaseData.UserInfoBaseDataKeys.Guid
-                        },
+                        null,
                         null,
                         new List<KeyValuePair<String, Object>>
                         {
@@ -298,10 +297,10 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
                     // These lookups go through the transaction's view, so a user or group created
                     // earlier in the same transaction is still found.
-                    Store.MariaDB.DbTableCache.TableData_TUser childUserDbObj =
+                    DbTableCache.TableData_TUser childUserDbObj =
                         (await m_Table_TUser.GetData_TryGetTransaction(transactionName, auditMessageCtx,
                         x => x.Guid == userGuid)).FirstOrDefault();
-                    Store.MariaDB.DbTableCache.TableData_TGroup groupDbObj =
+                    DbTableCache.TableData_TGroup groupDbObj =
                         (await m_Table_TGroup.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => x.Guid == groupGuid)).
                         FirstOrDefault();
                     // If either side is missing from the cache, a targeted insert cannot be built.
@@ -311,7 +310,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         m_Table_TUserGroup.RegisterTransactionOrEnforceDataRefresh(transactionName, auditMessageCtx, true);
                         return;
                     }
-                    await m_Table_TUserGroup.InsertPublicStateData(new Store.MariaDB.DbTableCache.TableData_TUserGroup()
+                    await m_Table_TUserGroup.InsertPublicStateData(new DbTableCache.TableData_TUserGroup()
                     {
                         User = childUserDbObj.Guid,
                         UserId = childUserDbObj.Id,

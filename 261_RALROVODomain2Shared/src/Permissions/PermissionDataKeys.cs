@@ -89,6 +89,46 @@ namespace RALROVO.Domain2.Shared.Permissions
             GetUserDevices,
             GetSystemLimits,
             SetSystemLimits,
+            // issue 29: names the ASP.NET Core generation uses with no operation of this list behind them (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no permission relation names them, so they grant nothing
+            UPDATE_USER_PASSWORD,
+            UPDATE_USER_INFO,
+            UPDATE_USER_PERM,
+            ChangePasswordAfter1stLogin,
+            ViewOven,
+            PMC_NONE,
+            PMC_DOMAIN_LOW_PERMANENTLY_DELETE_OLD_ONES,
+            PMC_USER_LOW,
+            PMC_USER_MEDIUM,
+            PMC_USER_HIGH,
+            PMC_USER_SUPER,
+            PMC_USER_MEDIUM_CRATE_WITHOUT_PASS,
+            PMC_USER_LOW_UPDATE_GROUP,
+            PMC_USER_LOW_OWNER,
+            PMC_USER_SUDO,
+            PMC_USER_GET_DETAIL,
+            PMC_USER_HIGH_DIFF_SUPER_ADMIN,
+            PMC_USER_HIGH_UPDATE_EVERYTHING,
+            PMC_USER_SUPER_ADMIN_CREATE,
+            PMC_USER_LOW_METADATA,
+            PMC_GROUP_LOW,
+            PMC_GROUP_LOW_UPDATE,
+            PMC_GROUP_LOW_UPDATE_GROUP_WITHOUT_PARENT,
+            PMC_GROUP_GET_DETAIL,
+            PMC_GROUP_LOW_UPDATE_PARENT,
+            PMC_GROUP_UPDATE_ANY_GROUP,
+            PMC_GROUP_ADD_ANY_GROUP_TO_GROUP,
+            PMC_GROUP_DELETE_ANY_GROUP_FROM_GROUP,
+            PMC_GROUP_HIGH,
+            DMC_DOMAIN_ADMIN,
+            DMC_DOMAIN_ADMIN_SUDO,
+            DMC_SYSTEM_ADMIN,
+            DMC_SYSTEM_ADMIN_SUDO,
+            DMC_DOMAIN_LOW_PERMANENTLY_DELETE_OLD_ONES,
+            DMC_SYSTEM_ADMIN_LOW,
+            PMC_APPLICATION_LOW,
+            PMC_APPLICATION_MEDIUM,
+            PMC_APPLICATION_HIGH,
+            PMC_APPLICATION_SUPER,
         }; // PermissionContext
 
         /// <summary>
@@ -195,6 +235,20 @@ namespace RALROVO.Domain2.Shared.Permissions
             // Devices
             User_CanManageDevicesSelf,
             User_CanManageDevicesNotSelf,
+            // issue 29: keys the ASP.NET Core generation names with no permission here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no table row and no GUID, so GetPermission finds none and they grant nothing
+            DS_USERS_RANDOM_IMPERSON,
+            DS_DATA_USERS_Read,
+            DS_DATA_USERS_Write,
+            DS_DATA_ITEMS_Read,
+            SpecialRes_HasAdministrativeAccess,
+            Domain_AUTH_UserAccess,
+            Domain_AUTH_GroupAccess,
+            Domain_AUTH_EmployeesAccess,
+            Domain_AUTH_ExclRes,
+            Domain_DOMA_ExclRes,
+            Domain_PERM_ApplicationAccess,
+            Domain_PERM_ExclRes,
+            Domain_STATSSRV_ExclRes,
         }; // PermissionKeys
 
         /// <summary>
@@ -224,6 +278,13 @@ namespace RALROVO.Domain2.Shared.Permissions
             // no pair: SCHEMA reads and loads values without a permission check, PLACEHOLDER_NoRights grants nothing
             SCHEMA,
             PLACEHOLDER_NoRights,
+            // issue 29: type names the ASP.NET Core generation compares with DeterminePermissionType's result or only audits, with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no relation names them, DeterminePermissionType never gives them
+            Organisationsbezogen,
+            Context,
+            PermitReadWrite,
+            PermitReadOnly,
+            PERMISSION_DOMAIN,
+            NotPermitted,
         } // PermissionTypes
 
     } // PermissionDataKeys
