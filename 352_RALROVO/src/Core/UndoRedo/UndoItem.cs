@@ -77,4 +77,15 @@ namespace RALROVO.Core.UndoRedo
 
         protected override void DoRedoCore() { if (m_Redo != null) m_Redo(); }
     }
+
+    /// <summary>
+    /// issue 31: written from its callers (332's device import, 424's table import): an undo step that changes nothing,
+    /// marking where a document's history took a transaction.
+    /// </summary>
+    public class EmptyUndoItem : UndoItem
+    {
+        protected override void DoUndoCore() { }
+
+        protected override void DoRedoCore() { }
+    }
 }

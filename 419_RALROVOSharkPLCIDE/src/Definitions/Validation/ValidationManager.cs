@@ -47,6 +47,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
             return GetPropertyValidatorsForTarget(target, validatorKeys).Where(x => x.PropertyBase == property);
         }
 
+        /// <summary>
+        /// issue 31 (written from its callers, 332's variable choices for IEC 104 points): the validators of the groups
+        /// given that validate the property for targets of the type given (and of the type id, when one is given): those
+        /// a target of that type would be checked by.
+        /// </summary>
+        public IEnumerable<PropertyValueValidatorBase> GetPropertyValidatorsForType(PropertyDefinitionBase property, Type targetType, string targetTypeId, params string[] validatorKeys)
+        {
+            return m_Validators.Where(x => x.Value.PropertyBase == property && Enumerable.Range(0, x.Metadata.TargetType.Length).Any(i =>
+                    (validatorKeys == null || validatorKeys.Length == 0 || validatorKeys.Contains(x.Metadata.ValidatorKey[i]))
+                    && x.Metadata.TargetType[i] != null && x.Metadata.TargetType[i].IsAssignableFrom(targetType)
+                    && (x.Metadata.TargetTypeId[i] == null || x.Metadata.TargetTypeId[i] == targetTypeId)))
+                .Select(x => x.Value);
+        }
+
         /// <summary>Whether any validator of the groups given (of any group when none is given) validates the property.</summary>
         public bool HasPropertyValidatorsForProperty(PropertyDefinitionBase property, params string[] validatorKeys)
         {
@@ -75,22 +89,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         }
 
         /// <summary>
-        /// issue 31 (written from its callers, 255's BACnet server editor and 357): the validators of the groups given
-        /// (of any group when none is given) that validate the property for targets of the type: one of the export's
-        /// attributes names the type or a base of it and, when both name a type id, the same one.
-        /// </summary>
-        public IEnumerable<PropertyValueValidatorBase> GetPropertyValidatorsForType(PropertyDefinitionBase property, Type targetType, string targetTypeId, params string[] validatorKeys)
-        {
-            return m_Validators.Where(x => x.Value.PropertyBase == property && Enumerable.Range(0, x.Metadata.TargetType.Length).Any(i =>
-                    (validatorKeys == null || validatorKeys.Length == 0 || validatorKeys.Contains(x.Metadata.ValidatorKey[i]))
-                    && x.Metadata.TargetType[i] != null && x.Metadata.TargetType[i].IsAssignableFrom(targetType)
-                    && (targetTypeId == null || x.Metadata.TargetTypeId[i] == null || x.Metadata.TargetTypeId[i] == targetTypeId)))
-                .Select(x => x.Value);
-        }
-
-        /// <summary>
-        /// issue 31 (its callers as above): the value validated for the target by the target's validators of the
-        /// property in the groups given, the highest-priority result (OK without any).
+        /// issue 31 (written from its callers, 255's BACnet server editor and 357): the value validated for the target
+        /// by the target's validators of the property in the groups given, the highest-priority result (OK without any).
         /// </summary>
         public static ValidationResult ValidateThroughValidators<T>(object target, T value, PropertyDefinitionBase property, params string[] validatorKeys)
         {

@@ -10,6 +10,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using ActivityContext = RALROVO.ApplicationModel.ActivityContext;
 
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Data;
@@ -33,6 +34,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Events;
 using RALROVO.SharkPLC.IDE.Definitions.Modbus.TableImportExport;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
+using RALROVO.SharkPLC.IDE.Definitions.RefactorModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Infrastructure;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
@@ -45,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     /// <summary>
     ///     Imports the datapoints from external CSV file
     /// </summary>
-    public static partial class ImportModbusTableTask
+    public static class ImportModbusTableTask
     {
         /// <summary>
         ///     The task key
@@ -167,15 +169,111 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return;
             }
 
-            // issue 27: the new variables are declared by the refactor engine (283), in ImportModbusTableTask.Refactor.cs;
-            // without that file (283 doesn't build yet, README.d/h424.md) the import reports them undeclared.
+            var module = defaultModuleReference.Element;
+            List<RefactorChunk>? chunks = new();
+
             if (dialogResult is {NewVariables.Count: > 0})
             {
-                bool declared = false;
-                DeclareNewVariables(args, dialogResult, defaultModuleReference, ref declared);
-                if (!declared)
+                foreach (var newVariable in dialogResult.NewVariables)
                 {
-                    EmitError(args.Device, SH.Format(GT._("{0} new variables were not declared: this build has no refactor engine"), dialogResult.NewVariables.Count));
+                    chunks.Add(new VariableRefactorChunk
+                    {
+                        FullName = newVariable.Key,
+                        Type = (DeferredReference) newVariable.Value.TypeReference,
+                        Persistency = newVariable.Value.Retain
+                            ? Variable.Persistency.Retain
+                            : Variable.Persistency.NonRetain
+                    });
+                }
+
+                // The undo item asks for a full recompile on both undo and redo, so code that
+                // depends on the new globals matches the restored state.
+                var context = args.Device.GetContext();
+
+                var undoManager = context.UndoManager;
+                if (undoManager != null)
+                {
+                    if (context is IUndoTransactionDocumentContext undoTransactionDocumentContext)
+                    {
+                        undoTransactionDocumentContext.TransactionTreatment();
+                    }
+
+                    UndoItem item = new DelegatedUndoItem(DoUndoRedo, DoUndoRedo);
+                    undoManager.AddUndoItem(item);
+
+                    // recompile the project to resolve undo redo issues
+                    void DoUndoRedo()
+                    {
+                        RecompilationManager.Current.IssueRecompile(
+                            GlobalContext.LookupManager.GlobalLookup["codeproj"].OfType<Item>(), TimeSpan.Zero);
+                    }
+                }
+
+                // The undo link stays active only while the refactor runs. If the "imported" code
+                // unit is created during this time, it is hooked when the item-added event
+                // arrives.
+                using (LinkToCodeUnitUndoRedo(module))
+                {
+                    // The captured contexts are owned by the refactor callback once it runs. If
+                    // the callback never runs, clearContext stays true and they are released below
+                    // instead.
+                    var contexts = ActivityContext.CaptureSupporting(ActivityContext.Current);
+                    bool clearContext = true;
+                    using var mre = new ManualResetEventSlim();
+                    // This is an async lambda, so SendInContext may return at the first await. mre
+                    // waits until the refactor task has been queued or has failed.
+                    GlobalContext.UIContext.SendInContext(async _ =>
+                    {
+                        try
+                        {
+                            await RefactorManager.AddRefactorTaskAsync(new RefactorManagerData(() =>
+                            {
+                                using (ActivityContext.MakeCurrent(contexts))
+                                using (contexts.ToDisposable())
+                                {
+                                    clearContext = false;
+                                    return new[]
+                                    {
+                                        new ProjectRefactorChunk
+                                        {
+                                            Original = defaultModuleReference,
+                                            Children =
+                                            {
+                                                new CodeUnitRefactorChunk
+                                                {
+                                                    // The new variables go into a code unit named
+                                                    // "Globals/imported" in the default module.
+                                                    // LinkToCodeUnitUndoRedo looks for the name
+                                                    // "imported", so these names must stay in step.
+                                                    Id = "create.global",
+                                                    FullName = "Globals/imported",
+                                                    Kind = CodeUnitKind.Mixed, // issue 31: a unit of declarations only (283's Mixed)
+                                                    ImplementationLanguage = "st",
+                                                    Children = chunks
+                                                }
+                                            }
+                                        }
+                                    };
+                                }
+                            }, null));
+
+                            mre.Set();
+                        }
+                        // must handle exception as they will be otherwise lost
+                        catch (Exception)
+                        {
+                            mre.Set();
+                        }
+                        // clear context only if it is needed indicated by @clearContext
+                    });
+
+                    mre.Wait();
+
+                    if (clearContext)
+                    {
+                        // make sure to release any captured contexts.
+                        contexts.ToDisposable().Dispose();
+                    }
                 }
             }
 
@@ -203,13 +301,67 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 updatedPrototypes);
         }
 
+        /// <summary>
+        ///     Registers the necessary undoredo events for generation, compilation and refactoring.
+        /// </summary>
+        /// <param name="defaultModule">The default module which is searched for dedicated code unit</param>
+        /// <returns>Undoredo resource which keeps the linked events alive</returns>
+        private static IDisposable LinkToCodeUnitUndoRedo(Item defaultModule)
+        {
+            // If the code unit already exists, it is linked now and nothing needs disposing.
+            // Otherwise a subscription waits for it to be added, and disposing it ends the wait.
+            var codeUnit = defaultModule.Descendants()
+                .FirstOrDefault(i => i is Item item && item.TypeId == "codeunit" &&
+                                     item.GetName() == "imported") as Item;
+
+            if (codeUnit != null)
+            {
+                LinkUndoRedo(codeUnit);
+                return DefaultDisposable.Instance;
+            }
+
+            return SolutionEvents.ItemAddedEvent.Subscribe(item =>
+            {
+                if (item.TypeId == "codeunit" && item.GetName() == "imported")
+                {
+                    LinkUndoRedo(item);
+                }
+            }, Microsoft.Practices.Composite.Presentation.Events.ThreadOption.PublisherThread, null);
+        }
 
         /// <summary>
-        ///     issue 27: declares the dialog's new variables (in ImportModbusTableTask.Refactor.cs, through the refactor
-        ///     engine 283) and sets <paramref name="declared"/>; without that file the call is left out.
+        /// Each undo manager gets an empty undo step, so the refactor changes land in their own
+        /// transaction in every affected document.
         /// </summary>
-        static partial void DeclareNewVariables(ImportModbusTableArgs args, ImportModbusTableEditorResult dialogResult,
-            ItemReference defaultModuleReference, ref bool declared);
+        private static void LinkUndoRedo(Item codeUnit)
+        {
+            var document = codeUnit.GetDocument();
+            if (document is IDocumentContextAware documentContextAware)
+            {
+                IDocumentContext? context = documentContextAware.Context;
+                if (context != null)
+                {
+                    var undoManager = context.UndoManager;
+                    if (context is IUndoTransactionDocumentContext undoTransactionDocumentContext)
+                    {
+                        undoTransactionDocumentContext.TransactionTreatment();
+                    }
+
+                    undoManager.AddUndoItem(new EmptyUndoItem());
+                }
+            }
+
+            var dataPointContext = codeUnit.GetContext();
+            if (dataPointContext != null)
+            {
+                // The getter is read only for its effect. The value is not used.
+                _ = dataPointContext.UndoManager;
+                if (dataPointContext is IUndoTransactionDocumentContext undoTransactionDocumentContext)
+                {
+                    undoTransactionDocumentContext.TransactionTreatment();
+                }
+            }
+        }
 
         private static void ApplyChanges(Item device,
             Item[] newDataPoints, IModbusItemPrototype[] newPrototypes, string[] newDataPointNames,
