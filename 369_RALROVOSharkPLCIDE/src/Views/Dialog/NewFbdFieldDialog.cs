@@ -13,6 +13,8 @@ using System.Linq;
 using RALROVO.Core.Gettext;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.SharkPLC.IDE.Definitions.View;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
@@ -182,11 +184,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
              TypeDialog.HasResult)
          {
             Result = new FieldDefinition(NameDialog.Result.AsIdentifier(),
-                                         TypeDialog.Result.CreateReference(),
+                                         Definitions.CodeModel.LibraryElementReference.Create(TypeDialog.Result),
                                          Kind.Value,
                                          InitialValue,
                                          Variable.Modifiers.None,
-                                         Retain ? Variable.Persistency.Retain : Variable.Persistency.None);
+                                         Retain ? Variable.Persistency.Retain : Variable.Persistency.Auto);
             HasResult = true;
 
             // Store the name and type only after a complete result, so half-filled input is not

@@ -4,6 +4,8 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.ImageParser;
+using RALROVO.SharkPLC.IDE.Views.Utility;
+using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 {
@@ -52,10 +54,14 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     }
 
     /// <summary>
-    /// The variable's value read from the controller.
+    /// The variable's value read from the controller, and whether the controller has it in manual mode or
+    /// in communication error (the flags of its root variable's value node; issue 31, for 369's ports).
     /// </summary>
-    public class ValueView : ViewModelBase
+    public class ValueView : ViewModelBase, IVariableRuntimeInfoView, IDisposable
     {
+        private VariableFlagsModel m_Flags;
+        private IDisposable m_FlagsSubscription;
+
         public Item Controller { get; }
         public VariableModel VariableModel { get; }
 
@@ -63,6 +69,8 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
         {
             VariableModel = variableModel;
             Controller = controller;
+            if (variableModel != null && controller != null)
+                SetFlags(VariableFlagsModel.GetCreate(variableModel.VariableModelParentOrSelf, controller));
         }
 
         /// <summary>The value as text (empty while none is read); the ST editor's watches print it.</summary>
@@ -73,6 +81,38 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
                 var value = RuntimeInfoManager.Current.Get(Controller, VariableModel)?.Value;
                 return value?.Type == null ? string.Empty : value.Format();
             }
+        }
+
+        public bool IsInManualMode => m_Flags != null && m_Flags.HasFlag(VariableFlags.ManualMode);
+
+        public bool IsInCommError => m_Flags != null && m_Flags.HasFlag(VariableFlags.CommError);
+
+        public void OnVariableValueNodeChanged(Item controller, VariableModel variableModel, VariableValueNode node)
+        {
+            if (controller != Controller)
+                return;
+            if (node != null && node.Flags != m_Flags)
+                SetFlags(node.Flags);
+            RaisePropertyChanged(nameof(Value));
+        }
+
+        private void SetFlags(VariableFlagsModel flags)
+        {
+            m_FlagsSubscription?.Dispose();
+            m_Flags = flags;
+            m_FlagsSubscription = flags?.AddPropertyChangedHandler(_ =>
+            {
+                RaisePropertyChanged(nameof(IsInManualMode));
+                RaisePropertyChanged(nameof(IsInCommError));
+            }, nameof(VariableFlagsModel.Value));
+            RaisePropertyChanged(nameof(IsInManualMode));
+            RaisePropertyChanged(nameof(IsInCommError));
+        }
+
+        public void Dispose()
+        {
+            m_FlagsSubscription?.Dispose();
+            m_FlagsSubscription = null;
         }
     }
 }
