@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     public static class ClientHelpers
     {
         public static async System.Threading.Tasks.Task<(SharkClient<byte> client, byte slaveAddress)>
-            CreateClientAndLoginAsync(Item controller, CancellationToken cancellationToken)
+            CreateClientAndLoginAsync(this Item controller, CancellationToken cancellationToken)
         {
             return await System.Threading.Tasks.Task.Run
                 (delegate { return CreateClientAndLogin(controller, cancellationToken); });
@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             // A connect that ends without a client or an address is reported as a library failure
             // rather than returning nulls.
             if (client == null || slaveAddress == null)
-                throw new SscpErrorException(ErrorCodes.SscpLibFailure);
+                throw new SscpErrorException(ErrorCodes.InternalError);
             return (client, (byte)slaveAddress);
         }
 

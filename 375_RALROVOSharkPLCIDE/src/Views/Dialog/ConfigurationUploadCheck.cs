@@ -155,12 +155,12 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
   public ConfigurationUploadCheck(ControllerOperationResultBase result) {
     m_ConfigurationItems = new ObservableCollectionEx<ChangeNode>();
     ViewSource = new CollectionViewSource();
-    ViewSource.BeginInit();
+    ((System.ComponentModel.ISupportInitialize)ViewSource).BeginInit();
     ViewSource.Source = m_ConfigurationItems;
     // Items are grouped by their Group text, e.g. "Networking/Static" or "SSCP/TCP", so related
     // settings appear together.
     ViewSource.GroupDescriptions.Add(new PropertyGroupDescription("Group"));
-    ViewSource.EndInit();
+    ((System.ComponentModel.ISupportInitialize)ViewSource).EndInit();
     Result = result;
     HasResult = false;
     Header = GT._("Retrieving configuration...");
@@ -181,7 +181,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
       return;
     Header = GT._("New configuration may limit access to the PLC. Please verify that these changes and their potential effect are desired.");
     var bundle = bundleContext.TaskBundle;
-    if (bundle.Result != ErrorCodes.Success) {
+    if (bundle.Result != ErrorCodes.NoError) {
       ErrorMessage = SH.Format(GT._("Verification of PLC configuration failed: {0}"), bundle.Result.GetLocalized());
       HasResult = true;
       return;
