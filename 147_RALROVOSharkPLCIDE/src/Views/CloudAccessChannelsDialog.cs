@@ -5,6 +5,7 @@ namespace RALROVO.SharkPLC.IDE.Views
   using System.Linq;
   using System.Text;
   using System.Windows.Input;
+  using CommandManager = System.Windows.Input.CommandManager;
 
   using RALROVO.ApplicationModel.Definitions.Commands;
   using RALROVO.ApplicationModel.Infrastructure;
@@ -152,9 +153,9 @@ namespace RALROVO.SharkPLC.IDE.Views
       {
         var errors = channel.Validate();
 
-        if (!errors.IsValid)
+        if (!errors.Valid)
         {
-          foreach (var error in errors.ErrorMessages)
+          foreach (var error in errors.Errors)
           {
             // Separates messages with line breaks, with none before the first; two errors "A" and
             // "B" become "A", newline, "B".

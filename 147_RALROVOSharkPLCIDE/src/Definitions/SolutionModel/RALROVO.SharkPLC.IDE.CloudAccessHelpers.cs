@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel {
         private static XmlNode GetOrCreateCloudAccessNodes(WBXmlDocument doc, XmlNode rootNode) {
             // The token is registered on every call, before the null check, so it is added even
             // when no node is returned.
-            doc.AddNewToken(WBXmlDocument.TokenKind.Container, 10, 5, "cloudAccess");
+            doc.AddNewToken(WBXmlDocument.TokenKind.Tag, 10, 5, "cloudAccess");
             if (rootNode != null) {
                 XmlNode cloudAccess = rootNode.SelectSingleNode("cloudAccess");
                 if (cloudAccess == null) {
@@ -117,6 +117,24 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel {
         }
 
         /// <summary>
+        /// issue 31 (written from its caller; the controller-parameters task, 375's GetControllerParametersTask, has no
+        /// reader of a url element): the node's first url (urls/url, as WBXmlDocument.CreateUrlNode writes it:
+        /// protocol, host, port, path, username) as a Uri with its protocol and user name, its timeout attribute (0
+        /// without) and whether the protocol is a secured one (ending in "s"); the default uri where the node has no
+        /// url that makes one.
+        /// </summary>
+        private static void ProcessSingleUri(XmlNode rootNode, Uri defaultUri, out Uri uri, out string transportProtocol, out string username, out int networkTimeout, out bool useSsl) {
+            XmlNode url = rootNode.SelectSingleNode("urls/url");
+            string Value(string name) => url?.Attributes?[name]?.Value;
+            if (url == null || !Uri.TryCreate(string.Format("{0}://{1}:{2}{3}", Value("protocol"), Value("host"), Value("port"), Value("path") ?? "/"), UriKind.Absolute, out uri))
+                uri = defaultUri;
+            transportProtocol = uri.Scheme;
+            username = Value("username") ?? string.Empty;
+            networkTimeout = int.TryParse(Value("timeout"), out int timeout) ? timeout : 0;
+            useSsl = transportProtocol.EndsWith("s", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// Loads the networking and web parameters from the cloudAccess element. Enable falls back
         /// to false and the web parameters are cleared when absent, but Timeout is left untouched
         /// when its attribute is missing.
@@ -130,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel {
                 bool useSsl = false;
                 // The tcps URI passed here holds the default host and port 23010, matching the
                 // parameter defaults.
-                GetControllerParametersTask.ProcessSingleUri(rootNode, new Uri("tcps://cloudaccess.relayhost.example:23010"), out cloudAccessUri, out transportProtocol, out username, out networkTimeout, out useSsl);
+                ProcessSingleUri(rootNode, new Uri("tcps://cloudaccess.relayhost.example:23010"), out cloudAccessUri, out transportProtocol, out username, out networkTimeout, out useSsl);
                 if (rootNode.Attributes?["enabled"] != null)
                     CloudAccessNetworkingParameters.Enable.Set(canp, XmlConvert.ToBoolean(rootNode.Attributes["enabled"].Value));
                 else

@@ -1,3 +1,4 @@
+using System.Xml;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

@@ -206,6 +206,18 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         RequiresRebuild = NeedsRebuild,
         StronglyIndexed = Empty,
         ShowInValueBrowser = Empty,
+        // issue 31 (147): the cloud access settings of a controller and of a device's cloud access link are saved but not
+        // copied with their item (the ordinary category, saved, not copied), required ones mandatory, public-read and
+        // public-write ones open to public access; Validatable, LocalConfigurationDependent and HardwareTargetDependent
+        // name no bit any code reads: declared empty, granting nothing
+        NoCopy = NormalNotCopyable,
+        NonCopyable = NormalNotCopyable,
+        Required = Mandatory,
+        PublicRead = PublicAccess,
+        PublicWrite = PublicAccess,
+        Validatable = Empty,
+        LocalConfigurationDependent = Empty,
+        HardwareTargetDependent = Empty,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
