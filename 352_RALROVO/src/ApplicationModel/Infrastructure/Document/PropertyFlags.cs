@@ -207,12 +207,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         StronglyIndexed = Empty,
         ShowInValueBrowser = Empty,
         // issue 31 (147): the cloud access settings of a controller and of a device's cloud access link are saved but not
-        // copied with their item (the ordinary category, saved, not copied), required ones mandatory, public-read and
-        // public-write ones open to public access; Validatable, LocalConfigurationDependent and HardwareTargetDependent
-        // name no bit any code reads: declared empty, granting nothing
+        // copied with their item (the ordinary category, saved, not copied), public-read and public-write ones open to
+        // public access (its required ones are mandatory, as 330's below); Validatable, LocalConfigurationDependent and
+        // HardwareTargetDependent name no bit any code reads: declared empty, granting nothing
         NoCopy = NormalNotCopyable,
         NonCopyable = NormalNotCopyable,
-        Required = Mandatory,
         PublicRead = PublicAccess,
         PublicWrite = PublicAccess,
         Validatable = Empty,
