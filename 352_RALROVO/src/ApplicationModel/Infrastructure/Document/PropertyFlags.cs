@@ -244,6 +244,24 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Collectable = Empty,
         Generable = Empty,
         ChannelSourceProperty = Empty,
+        // issue 31 (255): the BACnet server point's properties: shown in the grid is the ordinary category, a
+        // change needing a rebuild marks the compilation changed; StronglyIndexed and ShowInValueBrowser name no
+        // bit any code reads: declared empty, granting nothing
+        ShowInPropertyGrid = CategoryNormal,
+        RequiresRebuild = NeedsRebuild,
+        StronglyIndexed = Empty,
+        ShowInValueBrowser = Empty,
+        // issue 31 (147): the cloud access settings of a controller and of a device's cloud access link are saved but not
+        // copied with their item (the ordinary category, saved, not copied), public-read and public-write ones open to
+        // public access (its required ones are mandatory, as 330's below); Validatable, LocalConfigurationDependent and
+        // HardwareTargetDependent name no bit any code reads: declared empty, granting nothing
+        NoCopy = NormalNotCopyable,
+        NonCopyable = NormalNotCopyable,
+        PublicRead = PublicAccess,
+        PublicWrite = PublicAccess,
+        Validatable = Empty,
+        LocalConfigurationDependent = Empty,
+        HardwareTargetDependent = Empty,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
