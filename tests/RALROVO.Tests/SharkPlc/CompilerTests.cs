@@ -110,5 +110,20 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Contains(Lines("LUD offset($Main$.$Pair$.$y$)", "ADD", "RDSD", "LSD 7", "MOD", "LSD 2", "DIV"), sasm);
             Assert.Contains(Lines("LF 37.5", "LA address($Main$.$P$.$r$)", "WRF"), sasm);
         }
+
+        // The deploy's transforms are units without ids (340's RecompileCode): each is a unit of its own, so a
+        // program in the second sees a function of the first and both are compiled.
+        [Fact]
+        public void UnitsWithoutIdsAreCompiledEach()
+        {
+            CompilationResults results = Compiler.Compile("Main", new[] {
+                new CompilationUnit("0", "FUNCTION Twice : INT\nVAR_INPUT x : INT; END_VAR\n  Twice := x * 2;\nEND_FUNCTION\n"),
+                new CompilationUnit("1", "PROGRAM P\nVAR n : INT; END_VAR\n  n := Twice(n);\nEND_PROGRAM\n") });
+
+            Assert.Equal(0, results.ErrorCount);
+            string sasm = string.Concat(results.Gold);
+            Assert.Contains("prog $Main$.$P$", sasm);
+            Assert.Contains("$Main$.$Twice$", sasm);
+        }
     }
 }

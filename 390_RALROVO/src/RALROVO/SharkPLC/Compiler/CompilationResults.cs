@@ -927,10 +927,10 @@ namespace RALROVO.SharkPLC.Compiler
         {
             // Changes in the "equals" method in between compilations,
             // indicate that the compilation unit is dirty and needs 
-            // to be scheduled for update.
+            // to be scheduled for update. A unit without an id is only itself (as its hash code says).
             return other != null &&
                 (other == this ||
-                (other.Id == this.Id || Object.Equals(other.Id, this.Id)));
+                (this.Id != null && Object.Equals(other.Id, this.Id)));
         }
     }
 }
