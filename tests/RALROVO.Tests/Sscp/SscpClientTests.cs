@@ -38,6 +38,9 @@ namespace RALROVO.Tests.Sscp
             /// <summary>System commands received (command, parameter byte); accepting takes AcceptTime.</summary>
             public readonly List<Tuple<SystemCommand, byte>> SystemCommands = new List<Tuple<SystemCommand, byte>>();
             public TimeSpan AcceptTime;
+            /// <summary>issue 31: the identification GetBasicInfo answers, and the clock setups received (command, ticks).</summary>
+            public long SerialNumber = 0x1122334455667788;
+            public readonly List<Tuple<TimeSetupCommand, long>> TimeSetups = new List<Tuple<TimeSetupCommand, long>>();
             string m_Upload;
             public int Port => ((IPEndPoint)m_Listener.LocalEndpoint).Port;
 
@@ -166,6 +169,21 @@ namespace RALROVO.Tests.Sscp
                             Thread.Sleep(AcceptTime);
                         }
                         return Reply(function, new byte[0]);
+                    case ProtocolParser.SscpFuncGetBasicInfo:
+                        // version, serial (length 8), little endian, platform|device, runtime version (length 4), no tags
+                        var info = new byte[25];
+                        info[1] = 1; info[2] = 8;
+                        BEConverter.SetUint64ToBuffer(info, 3, (ulong)SerialNumber);
+                        BEConverter.SetUint32ToBuffer(info, 12, (uint)PlatformId.Linux | 3);
+                        info[16] = 4;
+                        BEConverter.SetUint32ToBuffer(info, 17, 0x4C2A0005);
+                        return Reply(function, info);
+                    case ProtocolParser.SscpFuncTimeSetupExtended:
+                        TimeSetups.Add(Tuple.Create((TimeSetupCommand)f[at], (long)BEConverter.GetUint64FromBuffer(f, at + 2)));
+                        return Reply(function, new byte[0]);
+                    case ProtocolParser.SscpFuncDeleteFile:
+                        Files.Remove(Encoding.UTF8.GetString(f, at + 1, f[at]));
+                        return Reply(function, new byte[0]);
                     default:
                         return Reply(function, new byte[0]);
                 }
@@ -248,6 +266,38 @@ namespace RALROVO.Tests.Sscp
                 Assert.Equal(Tuple.Create(SystemCommand.AcceptNewImage, (byte)0x05), peer.SystemCommands.Last());
                 Assert.Equal(Tuple.Create(SystemCommand.AcceptNewImage, (byte)0x02), peer.SystemCommands.First());
                 client.Logout(Slave);
+            }
+        }
+
+        // issue 31, job 5: the requests the HW tools' controller operations (375's tasks behind the commands) send:
+        // the controller's identification, its clock, a reboot without retain data (cold), the factory reset and a
+        // file removed (the certificate store's delete), each reaching the peer as its SSCP request
+        [Fact]
+        public void Controller_operations_of_the_hw_tools_reach_the_peer()
+        {
+            using (var peer = new SscpPeer())
+            using (var client = new SharkTcpClient(512, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5)))
+            {
+                client.Connect(new TcpConnectionParameters("127.0.0.1", peer.Port, false, false));
+                Assert.True(client.LoginExtended(Slave, "admin", "secret", null));
+
+                var info = client.GetBasicInfoSimple(Slave, -1, "admin", "secret");
+                Assert.Equal(peer.SerialNumber, info.SerialNumber);
+                Assert.Equal(PlatformId.Linux, info.PlatformId);
+                Assert.Equal(3, info.DeviceNumericId);
+                Assert.Equal("2.3.0105.5", info.RuntimeVersion.VersionString);
+
+                var time = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+                client.SetPlcRtc(Slave, time, true);
+                Assert.Equal(Tuple.Create(TimeSetupCommand.SetUTC, time.Ticks), peer.TimeSetups.Single());
+
+                Assert.True(client.RebootPlc(Slave, true));
+                Assert.True(client.ResetToFactoryDefaults(Slave));
+                Assert.Equal(new[] { SystemCommand.ColdRestart, SystemCommand.ResetToFactoryDefaults }, peer.SystemCommands.Select(c => c.Item1).ToArray());
+
+                peer.Files["/certstore/usr_ca"] = new byte[10];
+                Assert.True(client.DeleteFile(Slave, "/certstore/usr_ca"));
+                Assert.False(peer.Files.ContainsKey("/certstore/usr_ca"));
             }
         }
 
