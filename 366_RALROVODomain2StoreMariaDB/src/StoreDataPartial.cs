@@ -24,7 +24,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             if (!transaction_isTransactionSet) { transactionName = nameof(DeleteDomainAsync) + "_" + Guid.NewGuid().ToString(); this.StartTransaction(transactionName, false); }
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteDomain", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteDomain");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteDomain");
                 try
                 {
                     var transaction_x = GetConn(transactionName);
@@ -161,7 +161,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             if (!transaction_isTransactionSet) { transactionName = nameof(DeleteContactInfoAsync) + "_" + Guid.NewGuid().ToString(); this.StartTransaction(transactionName, false); }
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteContactInfo", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfo");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfo");
                 try
                 {
                     var transaction_x = GetConn(transactionName);
@@ -231,7 +231,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction transaction_tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteContactInfoData", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfoData");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteContactInfoData");
                 try
                 {
                     Tuple<String, MySqlParameter> cmdData = MariaDBHelpers.GetDeleteBaseString("t_domain_contact_data", "Guid", contactInfoDataGuid);
@@ -283,7 +283,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             MySqlTransaction transaction_tran = null;
             using (new StoreStatisticsOperator_BothCallTogether(transactionName, "DeleteAddressInfo", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteAddressInfo");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteAddressInfo");
                 try
                 {
                     transaction_isTransactionSet = IsTransactionSet(transactionName);
@@ -333,14 +333,14 @@ namespace RALROVO.Domain2.Store.MariaDB
             List<AuthTypePolicyInfo> result = new List<AuthTypePolicyInfo>();
             using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainAuthTypePolicy", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainAuthTypePolicy");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainAuthTypePolicy");
                 try
                 {
                     if (!domainGuid.HasValue)
                     {
                         // Default rows carry no owning domain, so OwnerContext_Domain is left
                         // unset on them; the domain branch below sets it.
-                        foreach (TableData_CAuthTypePolicyDefault d in (await this.m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, (a => a.AuthType == authType))))
+                        foreach (TableData_CAuthTypePolicyDefault d in (await this.m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, (a => !authType.HasValue || a.AuthType == authType)))) // issue 29: no type = every type (267 asks so)
                         {
                             AuthTypePolicyInfo n = new AuthTypePolicyInfo() { AuthType = d.AuthType, Key = d.Key, Value = d.Value };
                             result.Add(n);
@@ -348,7 +348,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     }
                     else
                     {
-                        foreach (TableData_TDomainAuthTypePolicy d in (await this.m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, auditMessageCtx, ((a => ((a.Domain == domainGuid.Value) && (a.AuthType == authType)))))))
+                        foreach (TableData_TDomainAuthTypePolicy d in (await this.m_Table_TDomainAuthTypePolicy.GetData_TryGetTransaction(transactionName, auditMessageCtx, ((a => ((a.Domain == domainGuid.Value) && (!authType.HasValue || a.AuthType == authType)))))))
                         {
                             AuthTypePolicyInfo n = new AuthTypePolicyInfo() { AuthType = d.AuthType, Key = d.Key, Value = d.Value, OwnerContext_Domain = domainGuid.Value };
                             result.Add(n);
@@ -380,12 +380,14 @@ namespace RALROVO.Domain2.Store.MariaDB
             List<DomainLimitation> result = new List<DomainLimitation>();
             using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainLimitations", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitations");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitations");
                 try
                 {
                     if (!domainGuid.HasValue)
                     {
-                        foreach (TableData_CLimitationDefault d in (await this.m_Table_CLimitationDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx)))
+                        // issue 29: the table holds the system limits too (Type 'system', read by GetSystemLimitationsAsync);
+                        // only the other rows are domain limits
+                        foreach (TableData_CLimitationDefault d in (await this.m_Table_CLimitationDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => x.Type != "system")))
                         {
                             // Default keys are stored as strings and parsed into the enum by name.
                             // A stored name that is not a member of the enum makes Enum.Parse
@@ -419,7 +421,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             }
         }
         /// <summary>
-        /// Here a null key means every key, unlike authType in GetDomainAuthTypePolicyAsync. For
+        /// Here a null key means every key, as authType does in GetDomainAuthTypePolicyAsync. For
         /// example, key = null returns every used-limit row for the domain, while a set key returns
         /// at most the rows for that key.
         /// </summary>
@@ -428,7 +430,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             List<DomainLimitation> result = new List<DomainLimitation>();
             using (new StoreStatisticsOperator_MariaDbCacheLayerCall(transactionName, "GetDomainLimitation_Used", auditMessageCtx))
             {
-                var __timeMeasure_id = TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitation_Used");
+                TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.GetDomainLimitation_Used");
                 try
                 {
                     foreach (TableData_VDomainLimitUsed d in (await this.m_Table_VDomainLimitUsed.GetData_TryGetTransaction(transactionName, auditMessageCtx, (a => (a.Domain == domainGuid) && (!key.HasValue || (a.Key == key))))))

@@ -28,7 +28,7 @@ namespace RALROVO.Domain2.Engine
         public async System.Threading.Tasks.Task<MoveUserToAnotherDomainResponse> MoveUserToAnotherDomainAsync(
             MoveUserToAnotherDomainRequest moveUserToAnotherDomainRequest, Shared.DebugDiagnostic.DebugDiagnostic debugDiagnostic)
         {
-            const Shared.Permissions.PermissionDataKeys.PermissionContext permissionCtx = Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserToAnotherDomain;
+            const Shared.Permissions.PermissionDataKeys.PermissionContext permissionCtx = Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain;
 
             return await EngineExtensions.BaseResponseCreator<MoveUserToAnotherDomainRequest, MoveUserToAnotherDomainResponse>(
                 moveUserToAnotherDomainRequest, Logger, permissionCtx, debugDiagnostic,
@@ -39,9 +39,7 @@ namespace RALROVO.Domain2.Engine
                     auditMessageCtx.PermType = PermissionTypes.Context;
 
                     var store = Store.Store.GetInstance();
-                    List<UserInfoBase> usersToMove = await store.GetUserInfoBaseAsync(
-                            null, req.Guid, null, null, null, null, false, true,
-                            auditMessageCtx: auditMessageCtx);
+                    List<UserInfoBase> usersToMove = await store.GetUserInfoBaseAsync(null, req.Guid, null, null, null, null, false, true, false, false, null, auditMessageCtx);
                     // Only the first entry of the lookup is used. On an empty list, indexing
                     // throws ArgumentOutOfRangeException instead of a DomainException.
                     UserInfoBase userToMove = usersToMove[0];
@@ -50,9 +48,9 @@ namespace RALROVO.Domain2.Engine
                     // source domain. This first check is evaluated against the user's current
                     // owner domain.
                     if (!PermissionManager.IsPermitted(authUser, userToMove, default(UserInfoBase.UserInfoBaseKeys), authUser.DeterminePermissionType(
-                            Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserFromSourceDomain,
-                            ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: userToMove.OwnerContext_Domain),
-                        Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserFromSourceDomain))
+                            Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain,
+                            ctxUserGuid: userToMove.OwnerContext_User, ctxDomainGuid: userToMove.OwnerContext_Domain),
+                        Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain))
                     {
                         throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for delete user from his current domain");
                     }
@@ -61,9 +59,9 @@ namespace RALROVO.Domain2.Engine
                     // groupRelationDepth 0, rather than the user's current domain. Passing the
                     // first check does not imply passing this one.
                     if (!PermissionManager.IsPermitted(authUser, userToMove, default(UserInfoBase.UserInfoBaseKeys), authUser.DeterminePermissionType(
-                            Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserToDestinationDomain,
-                            ownerContext_User: userToMove.OwnerContext_User, ownerContext_Domain: req.NewDomain, groupRelationDepth: 0),
-                        Shared.Permissions.PermissionDataKeys.PermissionContext.SaaS_Domain_User_MoveUserToDestinationDomain))
+                            Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain,
+                            ctxUserGuid: userToMove.OwnerContext_User, ctxDomainGuid: req.NewDomain),
+                        Shared.Permissions.PermissionDataKeys.PermissionContext.MoveUserToAnotherDomain))
                     {
                         throw new DomainException(Shared.Exception.DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for create user in new domain");
                     }
@@ -83,7 +81,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<AssignUserToGroupResponse> AssignUserToGroupAsync(AssignUserToGroupRequest assignUserToGroupRequest, DebugDiagnostic debugDiagnostic)
         {
             #region Inicialization
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_AssignUserToGroup;
+            const PermissionContext permissionCtx = PermissionContext.AssignUserToGroup;
 
             return await EngineExtensions.BaseResponseCreator<AssignUserToGroupRequest, AssignUserToGroupResponse>(
                 assignUserToGroupRequest, Logger, permissionCtx, debugDiagnostic,
@@ -91,19 +89,16 @@ namespace RALROVO.Domain2.Engine
                 {
                     var store = Store.Store.GetInstance();
 
-                    var parentGroups = (await store.GetGroupInfoAsync(
-                        groupGuid: req.Group,
-                        auditMessageCtx: auditMessageCtx));
+                    var parentGroups = (await store.GetGroupInfoAsync(null, req.Group, null, null, null, null, false, false, false, false, null, auditMessageCtx));
                     // Only the first group returned is used. An empty result throws on indexing.
                     var parentGroup = parentGroups[0];                   
 
                     // The permission type is derived from the group's owner domain, not the
                     // user's. No owner user or relation depth is passed.
                     var permissionType = authUser.DeterminePermissionType(
-                        permCtx: permissionCtx,
-                        ownerContext_User: null,
-                        ownerContext_Domain: parentGroup.OwnerContext_Domain,
-                        groupRelationDepth: null);
+                        ctx: permissionCtx,
+                        ctxUserGuid: null,
+                        ctxDomainGuid: parentGroup.OwnerContext_Domain);
 
                     // The type is recorded in the audit context before the user lookup, so
                     // failures below are audited with it.
@@ -115,9 +110,7 @@ namespace RALROVO.Domain2.Engine
                     // when no GUID is given and the name is non-empty.
                     if (req.User != null)
                     {
-                        var usersToAssign = await store.GetUserInfoBaseAsync(
-                            userGuid: req.User,
-                            auditMessageCtx: auditMessageCtx);
+                        var usersToAssign = await store.GetUserInfoBaseAsync(null, req.User, null, null, null, null, false, false, false, false, null, auditMessageCtx);
 
                         userToAssign = usersToAssign[0];
                     }
@@ -136,7 +129,7 @@ namespace RALROVO.Domain2.Engine
 
                     // The permission check runs after the user is resolved, so an unknown user
                     // yields DataNotFound even for a caller who lacks the right.
-                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permissionType, permissionCtx))
+                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildUsers, permissionType, permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for assigning user to group");
                     }
@@ -150,7 +143,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<RemoveUserFromGroupResponse> RemoveUserFromGroupAsync(RemoveUserFromGroupRequest removeUserFromGroupRequest, DebugDiagnostic debugDiagnostic)
         {
             #region Inicialization            
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_RemoveUserFromGroup;
+            const PermissionContext permissionCtx = PermissionContext.RemoveUserFromGroup;
 
             return await EngineExtensions.BaseResponseCreator<RemoveUserFromGroupRequest, RemoveUserFromGroupResponse>(
                 removeUserFromGroupRequest, Logger, permissionCtx, debugDiagnostic,
@@ -158,19 +151,16 @@ namespace RALROVO.Domain2.Engine
                 {                    
                     var store = Store.Store.GetInstance();
 
-                    var parentGroups = await store.GetGroupInfoAsync(
-                        groupGuid: req.Group,
-                        auditMessageCtx: auditMessageCtx);
+                    var parentGroups = await store.GetGroupInfoAsync(null, req.Group, null, null, null, null, false, false, false, false, null, auditMessageCtx);
                     // Only the first group returned is used. An empty result throws on indexing.
                     var parentGroup = parentGroups[0];
 
                     // The permission type is derived from the group's owner domain, as in
                     // assignment.
                     var permissionType = authUser.DeterminePermissionType(
-                        permCtx: permissionCtx,
-                        ownerContext_User: null,
-                        ownerContext_Domain: parentGroup.OwnerContext_Domain,
-                        groupRelationDepth: null);
+                        ctx: permissionCtx,
+                        ctxUserGuid: null,
+                        ctxDomainGuid: parentGroup.OwnerContext_Domain);
 
                     auditMessageCtx.PermType = permissionType;
 
@@ -179,9 +169,7 @@ namespace RALROVO.Domain2.Engine
                     // A user GUID takes precedence over the fully qualified name.
                     if (req.User != null)
                     {
-                        var usersToRemove = await store.GetUserInfoBaseAsync(
-                            userGuid: req.User,
-                            auditMessageCtx: auditMessageCtx);
+                        var usersToRemove = await store.GetUserInfoBaseAsync(null, req.User, null, null, null, null, false, false, false, false, null, auditMessageCtx);
 
                         userToRemove = usersToRemove[0];
                     }
@@ -200,7 +188,7 @@ namespace RALROVO.Domain2.Engine
 
                     // The permission check is made against the group's owner domain, after the
                     // user has been resolved.
-                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.OwnerContext_Domain, permissionType, permissionCtx))
+                    if (!PermissionManager.IsPermitted(authUser, parentGroup, GroupInfo.GroupInfoKeys.ChildUsers, permissionType, permissionCtx))
                     {
                         throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for removing user from group");
                     }
@@ -213,7 +201,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<AddUserPermissionResponse> AddUserPermissionAsync(AddUserPermissionRequest addUserPermissionRequest, DebugDiagnostic debugDiagnostic)
         {
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_AddUserPermission;
+            const PermissionContext permissionCtx = PermissionContext.AddUserPermission;
 
             return await EngineExtensions.BaseResponseCreator<AddUserPermissionRequest, AddUserPermissionResponse>(
                 addUserPermissionRequest, Logger, permissionCtx, debugDiagnostic,
@@ -239,7 +227,7 @@ namespace RALROVO.Domain2.Engine
                     // the remove operation passes ACCESS_RESET through the same helper.
                     await ChangeUserPermissionAsync(
                         authUser, permissionCtx, req.User, domainId, req.Permissions,
-                        state: PermissionInfoKeys_State.ACCESS_ALLOWED, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
+                        state: PermissionInfoKeys_State.ENABLE, transactionName: null, auditMessageCtx: auditMessageCtx
                        );
                     return new AddUserPermissionResponse();
                 });
@@ -247,7 +235,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<RemoveUserPermissionResponse> RemoveUserPermissionAsync(RemoveUserPermissionRequest removeUserPermissionRequest, DebugDiagnostic debugDiagnostic)
         {
-            const PermissionContext permissionCtx = PermissionContext.SaaS_Domain_User_RemoveUserPermission;
+            const PermissionContext permissionCtx = PermissionContext.RemoveUserPermission;
 
             return await EngineExtensions.BaseResponseCreator<RemoveUserPermissionRequest, RemoveUserPermissionResponse>(
                 removeUserPermissionRequest, Logger, permissionCtx, debugDiagnostic,
@@ -266,7 +254,7 @@ namespace RALROVO.Domain2.Engine
                     // ChangeUserPermissionAsync with ACCESS_RESET.
                     await ChangeUserPermissionAsync(
                         authUser, permissionCtx, req.User, domainId, req.Permissions,
-                        state: PermissionInfoKeys_State.ACCESS_RESET, domainEffectivePullPolicy: null, auditMessageCtx: auditMessageCtx
+                        state: PermissionInfoKeys_State.DISABLE, transactionName: null, auditMessageCtx: auditMessageCtx
                         );
                     return new RemoveUserPermissionResponse();
                 });

@@ -39,7 +39,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<RemoveUserFromDomainResponse> RemoveUserFromDomainAsync(RemoveUserFromDomainRequest RemoveUserFromDomainRequest, DebugDiagnostic debugDiagnostic)
         {
             const PermissionContext permissionCtx = PermissionContext.RemoveUserFromDomain;
-            RemoveUserFromDomainResponse resp = await this.BaseResponseCreator(RemoveUserFromDomainRequest, Logger, permissionCtx, debugDiagnostic,
+            RemoveUserFromDomainResponse resp = await EngineExtensions.BaseResponseCreator(RemoveUserFromDomainRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     // Rejects a null or empty user list, any null entry, and any entry that has
@@ -115,14 +115,14 @@ namespace RALROVO.Domain2.Engine
                             // names whichever identifier the caller sent.
                             if (user == null)
                             {
-                                throw new DomainException(DomainExceptionType.DomainEntityBadValue, "User not found in request: " + (userDomainRole.User != null ? userDomainRole.User.ToString() : userDomainRole.UserFullyQualifiedName));
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "User not found in request: " + (userDomainRole.User != null ? userDomainRole.User.ToString() : userDomainRole.UserFullyQualifiedName));
                             }
                             
                             // A user cannot be removed from their own native domain; only a domain
                             // joined from outside can be left.
                             if (user.OwnerContext_Domain == req.Domain)
                             {
-                                throw new DomainException(DomainExceptionType.DomainEntityBadValue, "Can not remove role from users native domain");
+                                throw new DomainException(DomainExceptionType.INPUT_ERROR, "Can not remove role from users native domain");
                             }
                             // The user's primary role is used when it already belongs to the
                             // target domain. Otherwise the matching role is searched for among the
@@ -137,23 +137,23 @@ namespace RALROVO.Domain2.Engine
                                 // domain and there is nothing to remove.
                                 if (d == null)
                                 {
-                                    throw new DomainException(DomainExceptionType.DomainEntityBadValue, "User hasn't role in this domain");
+                                    throw new DomainException(DomainExceptionType.INPUT_ERROR, "User hasn't role in this domain");
                                 }
                             }
                             
                             //overime zda muze zmenit na danou UserDomainRole
-                            bool ok = authUser.IsPermitted(
+                            bool ok = PermissionManager.IsPermitted(authUser, 
                                 new UserInfoBase()
                                 {
                                     OwnerContext_Domain = parentDomain.OwnerContext_Domain,
                                     DomainInfoRole = d
                                 },
-                                UserInfoBase.UserInfoBaseKeys.Unknown,
+                                UserInfoBase.UserInfoBaseKeys.Guid,
                                 permissionType,
                                 permissionCtx);
                             if (ok == false)
                             {
-                                throw new DomainException(DomainExceptionType.PermissionNotPermittedOperation, "User hasn't right for changing role of user in this domain");
+                                throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for changing role of user in this domain");
                             }
                             // This runs only after both the role lookup and the permission check
                             // have passed for this user, and it runs under the shared transaction.
@@ -216,7 +216,7 @@ namespace RALROVO.Domain2.Engine
             try
             {
                 // The path string identifies this endpoint to the response creator.
-                return await this.JsonResponseCreator<GetUserBaseInfoRequest, GetUserBaseInfoResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetUserBaseInfoRequest, GetUserBaseInfoResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -269,7 +269,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<GetUserFullInfoRequest, GetUserFullInfoResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetUserFullInfoRequest, GetUserFullInfoResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -314,7 +314,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(
+                return await EngineExtensions.JsonResponseCreator<GetUserPermissionListForDomainRequest, GetUserPermissionListForDomainResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -359,7 +359,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<SetUserRequest, SetUserResponse>(
+                return await EngineExtensions.JsonResponseCreator<SetUserRequest, SetUserResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -403,7 +403,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<SetMetadataRequest, SetMetadataResponse>(
+                return await EngineExtensions.JsonResponseCreator<SetMetadataRequest, SetMetadataResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -447,7 +447,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<MoveUserToAnotherDomainRequest, MoveUserToAnotherDomainResponse>(
+                return await EngineExtensions.JsonResponseCreator<MoveUserToAnotherDomainRequest, MoveUserToAnotherDomainResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -491,7 +491,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<AssignUserToGroupRequest, AssignUserToGroupResponse>(
+                return await EngineExtensions.JsonResponseCreator<AssignUserToGroupRequest, AssignUserToGroupResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,
@@ -535,7 +535,7 @@ namespace RALROVO.Domain2.Engine
             TimePerformanceVer2.GetInstance.Start(debugDiagnostic.DebugDiagnosticId, "Engine.Stream");
             try
             {
-                return await this.JsonResponseCreator<RemoveUserFromGroupRequest, RemoveUserFromGroupResponse>(
+                return await EngineExtensions.JsonResponseCreator<RemoveUserFromGroupRequest, RemoveUserFromGroupResponse>(
                         streamRequest,
                         debugDiagnostic,
                         this,

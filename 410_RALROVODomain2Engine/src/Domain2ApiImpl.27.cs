@@ -23,7 +23,9 @@ namespace RALROVO.Domain2.Engine
         {
             // Checks on users use this merged user context, while the separate domain check below
             // uses App_UserAPI alone.
-            var permissionCtxUser = (PermissionContext)(Extension.ToUserPermissionContext((uint)PermissionContext.App_UserAPI | (uint)PermissionContext.UserManager));
+            // issue 29: the operation this method implements; ToUserPermissionContext has no counterpart
+            // in 261, whose contexts are plain operations (Domain2Names-joins.md)
+            var permissionCtxUser = PermissionContext.GetUserBaseInfo;
             var filterDict = req.Filter.ConvertToDictionary();
 
             // Rejects a request that asks for permission info with no domain, no guid and no login
@@ -34,14 +36,14 @@ namespace RALROVO.Domain2.Engine
             }
 
             var permType = authUser.DeterminePermissionType(permissionCtxUser, req.Guid, req.Domain);
-            var permTypeDomain = authUser.DeterminePermissionType(PermissionContext.App_UserAPI, req.Guid, req.Domain);
+            var permTypeDomain = authUser.DeterminePermissionType(PermissionContext.GetUserBaseInfo, req.Guid, req.Domain);
 
             auditMessageCtx.PermType = permType;
             auditMessageCtx.Message = $"DomainPermType:{permTypeDomain.ToString()}";
 
             // A caller who must change credentials may only act on their own record; any non-self
             // permission type is refused before any data is read.
-            if (authUserChangeAfter1stLogin && !permType.IsPermissionType_SELF())
+            if (authUserChangeAfter1stLogin && !PermissionHelpers.IsPermissionType_SELF(permType))
             {
                 throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User must change his authentication");
             }
@@ -55,7 +57,7 @@ namespace RALROVO.Domain2.Engine
                 // can I read other users ?
                 if (!PermissionManager.IsPermitted(authUser,
                     new UserInfoBase() { Guid = Guid.NewGuid(), OwnerContext_Domain = domain },
-                    UserInfoBase.UserInfoBaseKeys.UserInfoBaseData_UiBase_NativeGuid,
+                    UserInfoBase.UserInfoBaseKeys.Guid,
                     permType,
                     permissionCtxUser
                 ))
@@ -65,9 +67,9 @@ namespace RALROVO.Domain2.Engine
                 if (permTypeDomain == PermissionDataKeys.PermissionTypes.NotPermitted &&
                 !PermissionManager.IsPermitted(authUser,
                     new DomainInfoDetail() { Guid = domain, OwnerContext_Domain = domain },
-                    DomainInfoDetail.DomainInfoDetailKeys.DomainInfoBaseData_UiBase_NativeGuid,
+                    DomainInfoDetail.DomainInfoDetailKeys.Guid,
                     permTypeDomain,
-                    PermissionContext.App_UserAPI
+                    PermissionContext.GetUserBaseInfo
                 ))
                     throw new DomainException(DomainExceptionType.USR_NO_DATA_RIGHT, "User hasn't right for reading domains");
 
@@ -80,11 +82,13 @@ namespace RALROVO.Domain2.Engine
                 filterDict,
                 req.OrderBy.ConvertToDictionary(),
                 req.PageFrom, req.PageTo,
-                includingDomains: req.IncludingDomainInfo == true ? true : false,
-                isConsolidated: true, asynch: true,
-                includeUserPermissions: req.IncludingPermissionInfo == true ? true : false,
+                includingDomainInfoDetail: req.IncludingDomainInfo == true ? true : false,
+                includingUserInfoBaseData: true, includingUserInfoDetail: true, // issue 29: the base info is these two parts
+                includingPermissions: req.IncludingPermissionInfo == true ? true : false,
+                transactionName: null,
                 auditMessageCtx: auditMessageCtx
                 );
+
 
             // Wee need to stop request processing , when user would NOT filter its search criteria byt these params and TOO MANY data would be responsed
             if (req.Domain == null && req.Guid == null &&
@@ -123,8 +127,7 @@ namespace RALROVO.Domain2.Engine
             // were dropped.
             var getUserBaseInfoRes = new GetUserBaseInfoResponse();
             bool removed = false;
-            getUserBaseInfoRes.SetUserInfo_CheckPermission(res.ToArray(), authUser, permType,
-                ref removed,
+            getUserBaseInfoRes.SetUserInfo_CheckPermission(res.ToArray(), authUser, permType, out removed,
                 permissionCtxUser);
 
             // important: If the user changed his auth values after he logged, then he may gets only his record (overwrite priority above all previous)

@@ -43,6 +43,7 @@ namespace RALROVO.Domain2.Engine
 		{
             m_LoggerFactory = loggerFactory;
             Logger = loggerFactory?.CreateLogger<Domain2ApiImpl>();
+            if (Logger != null) AppControl.Instance.Logger = Logger;
 
             // The diagnostic singletons are initialised before the Logger null check so they get
             // the same factory even when startup then fails.
@@ -194,13 +195,14 @@ namespace RALROVO.Domain2.Engine
         {
             // Reading devices accepts both domain-specific and domain-general user rights, while
             // SetDevice accepts only domain-specific and DeleteDevice only domain-general.
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainSpecific | PermissionDataKeys.PermissionContext.UserDomainGeneral | 
-                PermissionDataKeys.PermissionContext.UserDevice;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetUserDevices | PermissionDataKeys.PermissionContext.GetUserDevices | 
+                PermissionDataKeys.PermissionContext.GetUserDevices;
             
-            return await this.BaseResponseCreator(getUserDevices, Logger, permissionCtx, debugDiagnostic,
+            return await EngineExtensions.BaseResponseCreator(getUserDevices, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    return new GetUserDevicesResponse(await Store.Store.GetInstance().GetDevicesView(authUser, permissionCtx, req.Domain, req.User, req.OnlyEnable, req.OnlyUnregistered, req.Application, auditMessageCtx));
+                    // issue 29: the handler on 261's request (Guid, Domain, Application) is GetUserDevices (19.cs)
+                    return await GetUserDevices(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 }, true, true);
         }
 
@@ -211,9 +213,9 @@ namespace RALROVO.Domain2.Engine
         /// <returns></returns>
         public async Task<SetDeviceResponse> SetDeviceAsync(SetDeviceRequest setDeviceRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainSpecific | PermissionDataKeys.PermissionContext.UserDevice;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.SetDevice | PermissionDataKeys.PermissionContext.SetDevice;
 
-            return await this.BaseResponseCreator(setDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>                                                     
+            return await EngineExtensions.BaseResponseCreator(setDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>                                                     
             {
                 Guid? responseGuid = null;
 
@@ -242,7 +244,7 @@ namespace RALROVO.Domain2.Engine
                     DeviceInfo deviceInfoExist = (await Store.Store.GetInstance().GetDeviceInfoAsync(req.User, req.Domain, null, null, auditMessageCtx)).FirstOrDefault(d => d.Guid == req.Guid);
                     if (deviceInfoExist == null)
                     {
-                        throw new DomainException(DomainExceptionType.NotFoundError, $"Device with Guid not found: {req.Guid.ToString()}");
+                        throw new DomainException(DomainExceptionType.NO_DATA_FOUND, $"Device with Guid not found: {req.Guid.ToString()}");
                     }
 
                     ownerDomain = deviceInfoExist.OwnerContext_Domain;
@@ -292,9 +294,10 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<DeleteDeviceResponse> DeleteDeviceAsync(DeleteDeviceRequest deleteDeviceRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainGeneral | PermissionDataKeys.PermissionContext.UserDevice;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.RemoveDevice | PermissionDataKeys.PermissionContext.RemoveDevice;
 
-            return await this.BaseResponseCreator(deleteDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
+
+            return await EngineExtensions.BaseResponseCreator(deleteDeviceRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
             {
                 // A device is identified by DeviceGuid when it is non-null and non-empty,
                 // otherwise by DeviceIdentifier; the call is rejected only when neither is given.
@@ -311,14 +314,14 @@ namespace RALROVO.Domain2.Engine
                     FirstOrDefault(d => req.DeviceGuid != null && req.DeviceGuid != Guid.Empty ? d.Guid == req.DeviceGuid.Value : d.DeviceIdentifier == req.DeviceIdentifier);
                 if (deviceInfo == null)
                 {
-                    throw new DomainException(DomainExceptionType.NotFoundError, "Device not found");
+                    throw new DomainException(DomainExceptionType.NO_DATA_FOUND, "Device not found");
                 }
 
                 // The permission check runs against the stored device, after the lookup, so the
                 // caller's rights are judged on the real record.
-                if (!PermissionManager.IsPermitted<DeviceInfo, DeviceInfo.DeviceInfoKeys>(authUser, deviceInfo, DeviceInfo.DeviceInfoKeys.MinValue, permissionType, permissionCtx))
+                if (!PermissionManager.IsPermitted<DeviceInfo, DeviceInfo.DeviceInfoKeys>(authUser, deviceInfo, DeviceInfo.DeviceInfoKeys.Guid, permissionType, permissionCtx))
                 {
-                    throw new DomainException(DomainExceptionType.UserPermissionError, "User hasn't right for deleting device");
+                    throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for deleting device");
                 }
 
                 await Store.Store.GetInstance().DeleteDeviceAsync(req.User, deviceInfo.Guid.Value, req.Application, string.Empty, auditMessageCtx, false);
@@ -336,7 +339,7 @@ namespace RALROVO.Domain2.Engine
             string rawJsonRequest = string.Empty;
             DebugDiagnostic debugDiagnostic = CreateDebugDiagnostic("GetUserDevices", httpContext);
 
-            return await this.JsonResponseCreator
+            return await EngineExtensions.JsonResponseCreator
 
             <GetUserDevicesRequest, GetUserDevicesResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/get/userDevices", async (req) => await GetUserDevicesAsync(req, debugDiagnostic),
                 (jsonReq) => { rawJsonRequest = jsonReq; });
@@ -347,7 +350,7 @@ namespace RALROVO.Domain2.Engine
             string rawJsonRequest = string.Empty;
             DebugDiagnostic debugDiagnostic = CreateDebugDiagnostic("SetDevice", httpContext);
 
-            return await this.JsonResponseCreator
+            return await EngineExtensions.JsonResponseCreator
 
                 <SetDeviceRequest, SetDeviceResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/set/device", async (req) => await SetDeviceAsync(req, debugDiagnostic),
                 (jsonReq) => { rawJsonRequest = jsonReq; });
@@ -358,77 +361,20 @@ namespace RALROVO.Domain2.Engine
             string rawJsonRequest = string.Empty;
             DebugDiagnostic debugDiagnostic = CreateDebugDiagnostic("DeleteDevice", httpContext);
 
-            return await this.JsonResponseCreator<DeleteDeviceRequest, DeleteDeviceResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/delete/device",
+            return await EngineExtensions.JsonResponseCreator<DeleteDeviceRequest, DeleteDeviceResponse>(streamRequest, debugDiagnostic, this, httpContext, "/admin/json/delete/device",
                 async (req) => await DeleteDeviceAsync(req, debugDiagnostic),
                 (jsonReq) => { rawJsonRequest = jsonReq; });
         }
         #endregion Device JSON
 
         #region Domain Info
-        public async Task<GetDomainInfoResponse> GetDomainInfoAsync(GetDomainInfoRequest getDomainInfoRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainDomainSpecific | PermissionDataKeys.PermissionContext.DomainPublic;
-
-            return await this.BaseResponseCreator(getDomainInfoRequest, Logger, permissionCtx, debugDiagnostic,
-                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-                {
-                    GetDomainInfoResponse getDomainInfo_response = new GetDomainInfoResponse();
-
-                    // Terms of usage are requested whenever TermsOfUsageGuid is present, whatever
-                    // its value.
-                    getDomainInfo_response.DomainInfos.AddRange(await Store.Store.GetInstance().GetDomainInfoAsync(authUser, permissionCtx, req.Domain,
-                        req.OnlyEnable, req.TermsOfUsageGuid != null, false, auditMessageCtx));
-
-                    return getDomainInfo_response;
-                }, true, true);
-        }
         #endregion Domain Info
 
         #region Default Domain Setting
 
-        public async Task<GetDomainDefaultSettingResponse> GetDomainDefaultSettingAsync(GetDomainDefaultSettingRequest getDomainDefaultSettingRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainDomainGeneral;
-
-            return await this.BaseResponseCreator(getDomainDefaultSettingRequest, Logger, permissionCtx, debugDiagnostic,
-                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-                {
-                    GetDomainDefaultSettingResponse result = new GetDomainDefaultSettingResponse();
-
-                    // A null settings list yields an empty response instead of an error.
-                    var domainDefaultSetting = (await Store.Store.GetInstance().GetDomainDefaultSettingAsync(req.Domain, false)).DomainDefaultSettings;
-                    if (domainDefaultSetting != null)
-                    {
-                        result.DomainDefaultSettings.AddRange(domainDefaultSetting);
-                    }
-
-                    return result;
-                }, true, true);
-        }
         #endregion Default Domain Setting
 
         #region Default Domain Setting based on link code
-
-        public async Task<GetDomainDefaultSettingBasedOnLinkCodeResponse> GetDomainDefaultSettingBasedOnLinkCodeAsync(GetDomainDefaultSettingBasedOnLinkCodeRequest GetDomainDefaultSettingBasedOnLinkCodeRequest, DebugDiagnostic debugDiagnostic)
-        {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.UserDomainGeneral | PermissionDataKeys.PermissionContext.DomainPublic;
-
-            return await this.BaseResponseCreator(GetDomainDefaultSettingBasedOnLinkCodeRequest, Logger, permissionCtx, debugDiagnostic,
-                async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
-                {
-                    GetDomainDefaultSettingBasedOnLinkCodeResponse result = new GetDomainDefaultSettingBasedOnLinkCodeResponse();
-
-                    // Guid.Empty is passed instead of a domain from the request, so this call
-                    // always reads the settings stored under the empty domain key.
-                    var domainDefaultSetting = (await Store.Store.GetInstance().GetDomainDefaultSettingAsync(Guid.Empty, false)).DomainDefaultSettings;
-                    if (domainDefaultSetting != null)
-                    {
-                        result.DomainDefaultSettings.AddRange(domainDefaultSetting);
-                    }
-
-                    return result;
-                }, true, true);
-        }
 
         #endregion Default Domain Setting based on link code
          

@@ -109,7 +109,7 @@ namespace RALROVO.Domain2.Engine
 
             try
             {
-                PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_Authentication;
+                PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.Authenticate;
 
                 // When the flag is set no storage or permission logic runs; every caller gets
                 // fixed values built from m_TestGuid, optionally after a blocking sleep.
@@ -123,7 +123,7 @@ namespace RALROVO.Domain2.Engine
                         {
                             TimePerformance.GetInstance.Start("AuthenticateAsync1" + tid);
 
-                            PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.Read;
+                            PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.AUTH;
                             auditMessageCtx.PermType = permissionType;
 
                             // Only the AuthInfo (Item2) is used; the final false arguments relax
@@ -154,7 +154,7 @@ namespace RALROVO.Domain2.Engine
                                     // may read that field of its own record; otherwise it stays
                                     // unset.
                                     isPermitted = PermissionManager.IsPermitted<DomainInfoDetail, DomainInfoDetail.DomainInfoDetailKeys>(internalAuthResult.User,
-                                        internalAuthResult.User.DomainInfoRole.DomainInfo, DomainInfoDetail.DomainInfoDetailKeys.ShortNamePath, permissionType, permissionCtx);
+                                        internalAuthResult.User.DomainInfoRole.DomainInfo, DomainInfoDetail.DomainInfoDetailKeys.DomainName, permissionType, permissionCtx);
                                     if (isPermitted)
                                     {
                                         response.DomainName = internalAuthResult.User.DomainInfoRole.DomainInfo.DomainName;
@@ -179,7 +179,7 @@ namespace RALROVO.Domain2.Engine
                                     // login.
                                     if (internalAuthResult.IsChangeAfter1stLogin)
                                     {
-                                        response.GlobalResult = new GlobalResult { Result = (uint)GlobalResult.AdditionalResultConsts.IS_USER_CHANGE_AFTER_1ST_LOGIN };
+                                        response.GlobalResult = new GlobalResult { Result = (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN };
                                     }
                                 }
                                 else
@@ -249,7 +249,7 @@ namespace RALROVO.Domain2.Engine
         /// <returns></returns>
         public async Task<AuthImpersonResponse> AuthenticateImpersonAsync(AuthImpersonRequest authRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_AuthenticationImpersonate;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AuthenticateImperson;
 
             //if StatServer testing, then provide simple response
             if (!m_IsTestWithoutLogicAndDB)
@@ -261,7 +261,7 @@ namespace RALROVO.Domain2.Engine
                         // nothing is written to the audit for it.
                         EngineExtensions.CheckInputValue(req.UserToImpersonate, nameof(req.UserToImpersonate), EngineExtensions.CheckInputsNotNullOrEmtyPredicate);
 
-                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.Read;
+                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.AUTH;
                         auditMessageCtx.PermType = permissionType;
 
                         AuthInfo authInfo = (await EngineExtensions.CheckBaseInputsGetAuthUserAsync(req, Logger,
@@ -304,7 +304,7 @@ namespace RALROVO.Domain2.Engine
 
                                 if (internalAuthResult.IsChangeAfter1stLogin)
                                 {
-                                    response.GlobalResult = new GlobalResult { Result = (uint)GlobalResult.AdditionalResultConsts.IS_USER_CHANGE_AFTER_1ST_LOGIN };
+                                    response.GlobalResult = new GlobalResult { Result = (uint)DomainExceptionType.CHANGE_AFTER_1ST_LOGIN };
                                 }
                             }
                             else
@@ -349,7 +349,7 @@ namespace RALROVO.Domain2.Engine
 
         public async Task<LogoutResponse> LogoutAsync(LogoutRequest logoutRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_Logout;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.Logout;
 
             if (!m_IsTestWithoutLogicAndDB)
             {
@@ -357,7 +357,7 @@ namespace RALROVO.Domain2.Engine
                     async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                     {
                         // NoCheck is used because any holder of a token may end its own session.
-                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.NoCheck;
+                        PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.LOGOUT;
                         LogoutResponse resp = new LogoutResponse();
 
                         auditMessageCtx.PermType = permissionType;
@@ -400,21 +400,21 @@ namespace RALROVO.Domain2.Engine
 
         private async Task<GetTokenInfoResponse> GetTokenInfoAsync_Internal(GetTokenInfoRequest getTokenInfoRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.DomainAPI_GetTokenInfo;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.GetTokenInfo;
             // Shared by the single and batch entry points. It has no test-mode branch, so callers
             // must check m_IsTestWithoutLogicAndDB first.
             return await EngineExtensions.BaseResponseCreator(getTokenInfoRequest, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.Read;
+                    PermissionDataKeys.PermissionTypes permissionType = PermissionDataKeys.PermissionTypes.READ;
                     auditMessageCtx.PermType = permissionType;
 
                     //test PushToken
-                    if (!string.IsNullOrEmpty(getTokenInfoRequest.MobileDeviceInfo.PushToken))
+                    if (!string.IsNullOrEmpty(getTokenInfoRequest.MobileDeviceInfo?.PushToken))
                     {
                         await AuthProvider.GetInstance().UpdateUserMobileDevicePushTokenVendorAsync(authUser.Guid.Value,
                             getTokenInfoRequest.MobileDeviceInfo.PushToken, getTokenInfoRequest.MobileDeviceInfo.PushTokenVendor,
-                            new StoreCtx(auditMessageCtx));
+                            auditMessageCtx);
                     }
 
                     GetTokenInfoResponse resp = new GetTokenInfoResponse();
@@ -456,7 +456,7 @@ namespace RALROVO.Domain2.Engine
                         Guid = m_TestGuid,
                         Login = "TestLogin",
                         Name = getTokenInfoRequest.ForeignToken,
-                        State = UserInfoBaseData.UserInfoBaseDataKeys_State.Active,
+                        State = UserInfoBaseData.UserInfoBaseDataKeys_State.OK,
                     }
                 });
                 return response;

@@ -20,7 +20,7 @@ namespace RALROVO.Domain2.Engine
         public async Task<GetDomainExternalUsersResponse> GetDomainExternalUsersAsync(GetDomainExternalUsersRequest getDomainExternalUsersRequest,
     DebugDiagnostic debugDiagnostic)
         {
-            var permissionCtx = PermissionContext.DomainApi;
+            var permissionCtx = PermissionContext.GetDomainExternalUsers;
 
             return await EngineExtensions.BaseResponseCreator<GetDomainExternalUsersRequest, GetDomainExternalUsersResponse>(getDomainExternalUsersRequest,
               this.Logger, permissionCtx, debugDiagnostic,
@@ -30,7 +30,7 @@ namespace RALROVO.Domain2.Engine
                   // have a value.
                   EngineExtensions.CheckInputValue(req.Domain, "domain", x => { return !x.HasValue || x == Guid.Empty; });
 
-                  var permissionType = PermissionTypes.Read;
+                  var permissionType = PermissionTypes.READ;
 
                   // Records the read permission type in the audit context.
                   auditMessageCtx.PermType = permissionType;
@@ -44,7 +44,7 @@ namespace RALROVO.Domain2.Engine
                       OwnerContext_Domain = req.Domain.Value
                   };
 
-                  if (!PermissionManager.IsPermitted(authUser, g, UserInfoBase.UserInfoBaseKeys.ChildrenPermissions, permissionType, permissionCtx))
+                  if (!PermissionManager.IsPermitted(authUser, g, UserInfoBase.UserInfoBaseKeys.Guid, permissionType, permissionCtx))
                   {
                       throw new DomainException(DomainExceptionType.USR_UNAUTHORIZED_RIGHTS, "User hasn't right for reading external users in domain");
                   }
@@ -177,7 +177,7 @@ namespace RALROVO.Domain2.Engine
                       Store.Store.GetInstance().CommitTransaction(transactionName);
                   }
 
-              }, isReadOpeartion: true);
+              }, doStartEndOperationAuditMessageLazily: true);
         }
 
     }

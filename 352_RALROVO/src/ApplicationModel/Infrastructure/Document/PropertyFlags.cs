@@ -185,6 +185,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonRuntime = Empty,
         RuntimeReadOnly = Empty,
         Parcel = Empty,
+        // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
+        // bit any code reads: declared empty, granting nothing
+        Optional = Empty,
+        Result = Empty,
         // issue 31 (375): the HW tools' settings: item-scoped, XML-saved and loaded ones are ordinary saved ones (the
         // item's category, saved), import/export ones exported with the instance, public ones open to public access,
         // strictly mandatory ones mandatory; DocumentNeutral, RuntimeLoad and NotLocalizable name no bit that any code
