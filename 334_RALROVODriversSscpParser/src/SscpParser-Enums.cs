@@ -445,6 +445,16 @@ namespace RALROVO.Drivers.SscpParser
         // Linux, CaldelioOblerio), so it takes the first generic id. No part gives it: chosen
         Idekit      = Generic05,
         Legacy      = Idekit,
+        // issue 31: the other platform modules' families: the FreeRTOS controllers (363) are the uPLCs; the old
+        // identifier of the Linux/Intel controllers (308's conversion entries) is Linux, their current one a family of
+        // its own; the Caldelio WPLC (274) is the CaldelioOblerio family; the Fentevo IFG (162) and the MK SSCP 1.0
+        // controllers (164) take the next generic ids. No part gives them: chosen
+        Freertos    = uPLC,
+        Linux_Intel = Linux,
+        digichange20140113 = CaldelioOblerio,
+        Shark_Linux_Intel = Generic06,
+        Ifg         = Generic07,
+        SSCP_1_0_BASE = Generic08,
         Devel       = 0xFFFE0000,
         Unknown     = 0xFFFFFFFF,
     }
