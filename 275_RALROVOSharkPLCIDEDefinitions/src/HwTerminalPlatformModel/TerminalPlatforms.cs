@@ -17,10 +17,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwTerminalPlatformModel
 		[Export(typeof(ITerminalPlatform))]
 		private static ITerminalPlatform m_HL100_TerminalPlatform = 
 			new ResourceTerminalPlatform (
-				terminalTypeName: "hl100_terminal", 
-				assemblyObject: Assembly.GetExecutingAssembly (),
-				terminalParametersResourceObjectName: null,
-				terminalParametersAssignedDeviceResourceObjectName: null,
+				resourceHwCapsName: "hl100_terminal", 
+				sourceAssembly: Assembly.GetExecutingAssembly (),
+				parametersId: null,
+				assignedDeviceParametersId: null,
 				isDslNetworkTerminalConstraint: false);
 
         /// <summary>
@@ -30,10 +30,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwTerminalPlatformModel
         [Export(typeof(ITerminalPlatform))]
         private static ITerminalPlatform m_CloudbowSCADA_TerminalPlatform =
             new ResourceTerminalPlatform(
-                terminalTypeName: "cloudbowscada_terminal",
-                assemblyObject: Assembly.GetExecutingAssembly(),
-                terminalParametersResourceObjectName: "SCADATerminalParameters",
-                terminalParametersAssignedDeviceResourceObjectName: "SCADATerminalAssignedDeviceParameters",
+                resourceHwCapsName: "cloudbowscada_terminal",
+                sourceAssembly: Assembly.GetExecutingAssembly(),
+                parametersId: "SCADATerminalParameters",
+                assignedDeviceParametersId: "SCADATerminalAssignedDeviceParameters",
                 isDslNetworkTerminalConstraint: false);
     }
 }

@@ -129,9 +129,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwTerminalPlatformModel
         /// <summary>
         /// A null assembly falls back to the assembly running this code for resource lookup.
         /// </summary>
-        public ResourceTerminalPlatform( string resourceHwCapsName, Assembly sourceAssembly, string parametersId = null, string assignedDeviceParametersId = null, bool fullResourceName = false )
+        /// <summary>issue 31: a terminal that must sit on a DSL network (275's terminal platforms name it; nothing reads it).</summary>
+        public bool IsDslNetworkTerminalConstraint { get; }
+
+        public ResourceTerminalPlatform( string resourceHwCapsName, Assembly sourceAssembly, string parametersId = null, string assignedDeviceParametersId = null, bool fullResourceName = false, bool isDslNetworkTerminalConstraint = false )
             : base()
         {
+            IsDslNetworkTerminalConstraint = isDslNetworkTerminalConstraint;
             if (sourceAssembly == null)
             {
                 m_SourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
