@@ -21,8 +21,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
 		/// platforms.
 		/// </summary>
 		public override bool Valid { get { return true; } }
-		public override LibraryElementStatus Status { get { return LibraryElementStatus.Deprecated; } }
-		public override PlatformVisibility Visibility { get { return PlatformVisibility.Deprecated; } }
+		public override LibraryElementStatus Status { get { return LibraryElementStatus.Obsolete; } }
+		public override PlatformVisibility Visibility { get { return PlatformVisibility.HideFromListAndDetection; } }
 
 		string m_Name = "";
 		string m_UniqueDeviceKey = "";
