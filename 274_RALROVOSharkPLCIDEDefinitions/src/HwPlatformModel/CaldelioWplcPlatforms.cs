@@ -119,7 +119,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
 
             if (Match(info))
             {
-                var v7 = new PlcBasicInfoFwVersion(2, 7, 0, 0, PlcBasicInfoFwMaturity.Released);
+                var v7 = new PlcBasicInfoFwVersion(2, 7, 0, 0, PlcBasicInfoFwMaturity.Final);
 
                 var versionInfo = info.FirmwareVersion;
                 // Firmware of 2.7.0 Released or newer gets the next image; a null firmware version
