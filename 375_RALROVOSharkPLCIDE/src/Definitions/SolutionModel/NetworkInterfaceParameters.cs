@@ -292,6 +292,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<IEnumerable<string>> ReferencedInterfaces =
             PropertyDefinitions.DefineSimple<IEnumerable<string>>("NetworkInterface.ReferencedInterfaces", null, null, DefaultFlags);
 
+        /// <summary>
+        /// issue 31 (164's MK platforms set it on the interfaces they give): an interface kept out of the uploaded
+        /// configuration (the device sets it up itself); false by default.
+        /// </summary>
+        [CompositionAttributes.ItemDefinition]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.NetworkCard })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.WirelessCard })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Alias })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Vlan })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.N2n })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.OpenVpn })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.Bridge })]
+        [CompositionAttributes.Definition(new[] { NetworkInterfaceTypeKeys.GSM })]
+        public static readonly PropertyDefinitionBase<bool> DontExportToConfigurationProperty =
+            PropertyDefinitions.DefineSimple<bool>("NetworkInterface.DontExportToConfiguration", false, null, DefaultFlags);
+
         public bool IsFixedNetworkInterface => FixedProperty.Get(this);
     }
 
