@@ -152,6 +152,9 @@ namespace RALROVO.Drivers.SscpParser
         // image to upload; no part gives them: new values after the client-side ones above
         WrongApplicationType        = 0x00015,
         SizeOverflow                = 0x00016,
+        // issue 31: the FreeRTOS platforms' (363) runtime migration: the boot loader step interrupted or a runtime that
+        // would undo the migration; a client-side code, the next free value
+        aRtBootLoadInterruptedOrFailed = 0x00017,
     };
 
     /// <summary>

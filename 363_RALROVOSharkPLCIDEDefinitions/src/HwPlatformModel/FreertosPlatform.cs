@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
     public override ErrorCodes ProceedWithBootstrapper(
       SharkClient<byte> client, byte slaveAddress, Item controller, PlcBasicInfoVersion actualVersion, PlcBasicInfoVersion uploadedVersion)
     {
-      ErrorCodes sendResult = ErrorCodes.Success;
+      ErrorCodes sendResult = ErrorCodes.NoError;
 
       if (m_MigrationVersion == null)
         return sendResult;
@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
             // Sends the whole migration image to /sys/rt and treats a false result as a general
             // error.
             sendResult = client.SendData(slaveAddress, bootstrapImageMigration, "/sys/rt", (uint)bootstrapImageMigration.Length, DateTime.UtcNow, CommandContext.CurrentToken)
-              ? ErrorCodes.Success : ErrorCodes.GeneralError;
+              ? ErrorCodes.NoError : ErrorCodes.Unknown;
           }
           catch (SscpErrorException e)
           {
@@ -87,14 +87,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
             sendResult = e.ErrorCode;
           }
 
-          if (sendResult == ErrorCodes.Success)
+          if (sendResult == ErrorCodes.NoError)
           {
             // Waits up to four minutes for the controller to come back reporting the migration
             // version.
-            sendResult = UploadRtTask.WaitForUpdate(sendResult, controller, CommandContext.CurrentToken, m_MigrationVersion, new TimeSpan?(TimeSpan.FromMinutes(4)));
+            sendResult = UploadRtTask.WaitForUpdate(TaskInstance.Current, sendResult, controller, CommandContext.CurrentToken, m_MigrationVersion, new TimeSpan?(TimeSpan.FromMinutes(4)));
             // After migration the uploaded runtime has to be newer than the migration revision; an
             // equal or older one would undo the migration and is rejected.
-            if (sendResult == ErrorCodes.Success && uploadedVersion.Revision <= m_MigrationVersion.Revision)
+            if (sendResult == ErrorCodes.NoError && uploadedVersion.Revision <= m_MigrationVersion.Revision)
               return ErrorCodes.aRtBootLoadInterruptedOrFailed;
           }
           return sendResult;

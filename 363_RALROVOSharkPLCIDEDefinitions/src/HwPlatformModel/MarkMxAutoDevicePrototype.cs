@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
   /// </summary>
   public class MarkMxAutoDevicePrototype : ControllerAutoDevicePrototype
   {
-    const string ComPortPropertyName = "SerialLinkProtocol.ComPort";
+    protected const string ComPortPropertyName = "SerialLinkProtocol.ComPort";
 
     /// <summary>
     /// The COM port that marks a channel as the internal bus; a channel on any other port is never
@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
     /// Looks up a property definition by name and value type; it returns null when nothing is
     /// registered, and callers then skip the step.
     /// </summary>
-    static PropertyDefinitionBase<T> GetProperty<T>(string propertyName)
+    protected static PropertyDefinitionBase<T> GetProperty<T>(string propertyName)
     {
       return
         RALROVO.ApplicationModel.Infrastructure.Document.DefinitionManager.Current.Properties.OfType<PropertyDefinitionBase<T>>()
