@@ -52,11 +52,11 @@ namespace RALROVO.SharkPLC.IDE.Views
 
 
                   // The delegate writes through SetChanel, not by setting the parameter directly;
-                  // b: 1 here and for Register, 0 for the other fields.
+                  // defaultValue: 1 here and for Register, 0 for the other fields.
                   return ApplicationModel.View.SimplePropertyGrid.SimplePropertyGrid.GenerateSingle((object)null, targets, keyPath, valueRetrieveMethod, delegate (PrototypeAssignableProperty x, int v) { x.SetChanel(v); },
 
-                      b: 1,
-                      flags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
+                      defaultValue: 1,
+                      syncFlags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
                       rules: new ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules[]
                       {
                           new CommonWrappingRules<object>(),
@@ -87,8 +87,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 
                return ApplicationModel.View.SimplePropertyGrid.SimplePropertyGrid.GenerateSingle((object)null, targets, keyPath, valueRetrieveMethod, delegate (PrototypeAssignableProperty x,byte v) { x.SetRegister(v); },
                
-                   b:1,
-                   flags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
+                   defaultValue: (byte)1,
+                   syncFlags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
                    rules: new ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules[]
                    {
                        new CommonWrappingRules<object>(),
@@ -135,8 +135,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 
                 return ApplicationModel.View.SimplePropertyGrid.SimplePropertyGrid.GenerateSingle((object)null, targets, keyPath, valueRetrieveMethod, delegate (PrototypeAssignableProperty x, byte v) { x.SetOffset(v); },
                     
-                    b: 0,
-                    flags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
+                    defaultValue: (byte)0,
+                    syncFlags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
                     rules: new ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules[]
                     {
                        new CommonWrappingRules<object>(),
@@ -168,8 +168,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 
                 return ApplicationModel.View.SimplePropertyGrid.SimplePropertyGrid.GenerateSingle((object)null, targets, keyPath, valueRetrieveMethod, delegate (PrototypeAssignableProperty x, byte v) { x.SetByteCount(v); },
                     
-                    b: 0,
-                    flags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
+                    defaultValue: (byte)0,
+                    syncFlags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
                     rules: new ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules[]
                     {
                        new CommonWrappingRules<object>(),
@@ -201,8 +201,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 
                 return ApplicationModel.View.SimplePropertyGrid.SimplePropertyGrid.GenerateSingle((object)null, targets, keyPath, valueRetrieveMethod, delegate (PrototypeAssignableProperty x, byte v) { x.SetShift(v); },
                     
-                    b: 0,
-                    flags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
+                    defaultValue: (byte)0,
+                    syncFlags: PropertyFlags.EditInBrowser | PropertyFlags.IncludeErrors | PropertyFlags.SuppressTrivialValues,
                     rules: new ApplicationModel.View.SimplePropertyGrid.SimplePropertyGridRules[]
                     {
                        new CommonWrappingRules<object>(),

@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<UPLCInternalBusDataType> DataTypeProperty =
             PropertyDefinitions.DefineSimple<UPLCInternalBusDataType>("DataPoint.UPLCInternalBus.DataType",
                 UPLCInternalBusDataType.DigitalIn,
-                PropertyFlags.Selectable | PropertyFlags.StrongReference | PropertyFlags.EnumFlags);
+                flags: PropertyFlags.Selectable | PropertyFlags.StrongReference | PropertyFlags.EnumFlags);
         
         public UPLCInternalBusDataType DataType
         {
@@ -45,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly PropertyDefinitionBase<UInt16> ElementNumberProperty =
             PropertyDefinitions.DefineSimple<UInt16>("DataPoint.UPLCInternalBus.ElementNumber",
                 0,
-                PropertyFlags.Selectable | PropertyFlags.IntRangeFlags);
+                flags: PropertyFlags.Selectable | PropertyFlags.IntRangeFlags);
 
         public UInt16 ElementNumber
         {

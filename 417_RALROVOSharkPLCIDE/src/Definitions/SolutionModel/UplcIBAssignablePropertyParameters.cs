@@ -87,3 +87,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         #endregion
     }
 }
+
+namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
+{
+    /// <summary>
+    /// issue 31 (written from its caller, the assigned-property editor): a prototype property's register placement
+    /// set on its UPLC internal bus parameters (its AssignedParameters), each field by its setter.
+    /// </summary>
+    public static class UplcIBAssignablePropertyExtensions
+    {
+        static UplcIBAssignablePropertyParameters Parameters(PrototypeAssignableProperty property)
+            => PrototypeAssignableProperty.AssignedParameters.Get(property) as UplcIBAssignablePropertyParameters;
+
+        public static void SetChanel(this PrototypeAssignableProperty property, int value) => UplcIBAssignablePropertyParameters.Channel.Set(Parameters(property), value);
+        public static void SetRegister(this PrototypeAssignableProperty property, byte value) => UplcIBAssignablePropertyParameters.Register.Set(Parameters(property), value);
+        public static void SetOffset(this PrototypeAssignableProperty property, byte value) => UplcIBAssignablePropertyParameters.Offset.Set(Parameters(property), value);
+        public static void SetByteCount(this PrototypeAssignableProperty property, byte value) => UplcIBAssignablePropertyParameters.ByteCount.Set(Parameters(property), value);
+        public static void SetShift(this PrototypeAssignableProperty property, byte value) => UplcIBAssignablePropertyParameters.ShiftValue.Set(Parameters(property), value);
+    }
+}

@@ -66,25 +66,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     }
                     // Variable groups are read after the module maps are filled, because creating
                     // the addresses looks up each device's register values.
-                    Dictionary<Item, VariableGroup[]> variables = GetChannelVariableGroups();
-                    if (variables.ContainsKey(cnl))
-                    {
-                        channel.ClientDriverSection.VariableGroups.AddRange(variables[cnl]);
-                    }
+                    channel.ClientDriverSection.VariableGroups.AddRange(GetChannelVariableGroups(cnl, channel.ClientDriverSection));
                     sections.Add(channel);
                 }
                 return sections.ToArray();
             }
 
-            protected override GroupAddress CreateGroupAddress(Item group, Item device, Item channel, VariableAddress[] variableAdresses)
+            protected override GroupAddress CreateGroupAddress(Item group, Item device, Item channel, VariableGroup variableGroup, Item[] mappedDatapoints)
             {
                 var groupPars = (UPLCInternalBusGroupParameters)DataPointProperties.GroupParameters.Get(group);
                 var devPars = (UPLCInternalBusDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
 
-                return new UPLCInternalBusGroupAddress(m_DeployParams.Image);
+                return new UPLCInternalBusGroupAddress(variableGroup);
             }
 
-            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel)
+            protected override VariableAddress CreateVariableAddress(Item dataPoint, Item group, Item device, Item channel, VariableGroup variableGroup)
             {
                 FqNameAndOffset fqNameAndOffset = CreateVariableFqNameAndOffset(channel, device, dataPoint, 0);
                 var variableParameters = (UPLCInternalBusDataPointParameters)DataPointProperties.DataPointParameters.Get(dataPoint);
@@ -110,17 +106,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var groupParameters = (UPLCInternalBusGroupParameters)DataPointProperties.GroupParameters.Get(group);
                 GroupTypeEnum t = DataPointProperties.GroupTypeProperty.Get(dataPoint);
                 String[] variableFullNames = null;
-                if (t == GroupTypeEnum.FeedbackGroup)
+                if (t == GroupTypeEnum.WriteOnly)
                 {
                     // First throws when no binding references the data point; the outer task
                     // catches this.
-                    variableFullNames = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.RevUserMappedVariableFqNames).First();
+                    variableFullNames = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.RevUserMappedVariableFqNames).First();
                 }
-                if (t == GroupTypeEnum.ForwardGroup)
+                if (t == GroupTypeEnum.ReadOnly)
                 {
-                    variableFullNames = m_DeployParams.Bindings.Where(y => y.DataPoint == dataPoint).Select(y => y.FwdUserMappedVariableFqNames).First();
+                    variableFullNames = m_DeployParams.Bindings.Where(y => y.Key == dataPoint).Select(y => y.Value.FwdUserMappedVariableFqNames).First();
                 }
-                return new SharkPLC.ExecutableImage.Communications.Drivers.Client.UPLCInternalBus.UPLCInternalBusVariableAddress(m_DeployParams.Image, 
+                return new SharkPLC.ExecutableImage.Communications.Drivers.Client.UPLCInternalBus.UPLCInternalBusVariableAddress(variableGroup, 
                     fqNameAndOffset, variableFullNames, 
                     (byte)msgType, (byte)ibType, register);
             }

@@ -43,6 +43,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		// issue 31: simple mode's (240) plain (no attribute) and regular attribute roles of an output point; new
 		// values, after the others
 		None,
-		Regular
+		Regular,
+		// issue 31: the UPLC internal bus channels' attribute points: the one whose full name names the client driver
+		// (417) and the Modbus channel's receive/transmit points (269); new values, after the others
+		Common,
+		RX,
+		TX
 	}
 }

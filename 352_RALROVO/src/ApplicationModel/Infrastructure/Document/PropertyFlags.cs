@@ -216,6 +216,17 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         DocumentNeutral = Empty,
         RuntimeLoad = Empty,
         NotLocalizable = Empty,
+        // issue 31 (417): the UPLC internal bus settings: selectable ones ordinary, attribute-saved ones saved; the
+        // assigned-property editor's values edited in place (as 282's Editable); StrongReference, EnumFlags,
+        // IntRangeFlags, IncludeErrors and SuppressTrivialValues name no bit any code reads: declared empty
+        Selectable = Normal,
+        PersistableAsAttribute = Serializable,
+        EditInBrowser = Editable,
+        StrongReference = Empty,
+        EnumFlags = Empty,
+        IntRangeFlags = Empty,
+        IncludeErrors = Empty,
+        SuppressTrivialValues = Empty,
 
     }
 }
