@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 	
 	internal static class SetupImageIcio2xx {
 
-	[Task(Tasks.DeployTask.SetupImage, inputDependency:Tasks.DeployTask.RecompileCode)]
+	[Task(Tasks.DeployTask.DeploySetupImage, pTaskDependsOn:Tasks.DeployTask.DeployRecompileCode)]
 	private static void SetupUPLCInternalBus(DeployTaskParameters deployParams)
 	{
 		// The bus is set up only for controllers on this platform. All other controllers skip it.
@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				DataBits = 8,
 				Parity = Parity.None,
 				StopBits = StopBits.One,
-				Mode = SerialPortMode.RS232,
+				Mode = SerialPortMode.Mode232,
 				FlowControl = SerialPortFlowControl.None
 			};
 		}
@@ -178,7 +178,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							firstRange = lastRange = new ModbusRange();
 
 							foreach (var datapoint in datapoints) {
-								var dp = (UPLCInternalBusDataPointParameters)DataPointParameters.Get(datapoint);
+								var dp = (UPLCInternalBusDataPointParameters)DataPointProperties.DataPointParameters.Get(datapoint);
 					
 								if (!TryGetRegister(dp, out var range)) 
 								{
@@ -220,7 +220,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 								// after its own loop ends, a group is never checked against
 								// itself. Reporting stops at the first conflicting group for each
 								// datapoint.
-								if (GroupTypeProperty.Get(group) == GroupTypeEnum.Write) {
+								if (GroupTypeProperty.Get(group) == GroupTypeEnum.WriteOnly) {
 									foreach (var g in writeGroups) {
 									    if (!m_GroupRanges.ContainsKey(g))
 					                        continue;
@@ -246,7 +246,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							// CreateGroupAddress and CreateVariableAddress then return null for
 							// it.
 							if (firstValue) {
-								if (GroupTypeProperty.Get(group) == GroupTypeEnum.Write) {
+								if (GroupTypeProperty.Get(group) == GroupTypeEnum.WriteOnly) {
 									writeGroups.Add(group);
 								}
 								m_GroupRanges.Add(group, new GroupRange() {FirstRange=firstRange,LastRange=lastRange});
@@ -301,7 +301,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					Address = InternalModuleDeviceAddress,
 					TurnAroundTimeout = maxTelegramDuration,
 				};
-				modbusChannel.AddDevices(deviceAddress);
+				modbusChannel.AddDevices(new DeviceAddress[] { deviceAddress });
 
 				// Packs four 4-bit analog modes into one register, input 0 in the lowest nibble.
 				// For example, modes 1,2,3,4 give 0x4321. A mode above 15 would spill into the
@@ -359,7 +359,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 									} else {
 										DeployTask.EmitError(m_DeployParams.Controller, new RALROVO.ApplicationModel.Infrastructure.Document.Item[]{channel, device},
 											SH.Format(GT._("Setting for '{0}'[{1}] is being redefined from '{2}' to '{3}'"),
-											(UPLCInternalBusDataType.ANALOG_INPUT).GetLocalized(), i, ((CaldelioVRCv2AnalogType)definedInputSettings[i]).GetLocalized(), ((CaldelioVRCv2AnalogType)valueForAddress).GetLocalized()));
+											(UPLCInternalBusDataType.AnalogIn).GetLocalized(), i, ((CaldelioVRCv2AnalogType)definedInputSettings[i]).GetLocalized(), ((CaldelioVRCv2AnalogType)valueForAddress).GetLocalized()));
 										m_DeployParams.ContainsError = true;
 									}
 								}
@@ -387,7 +387,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		    range = new ModbusRange();
 			ushort number = UPLCInternalBusDataPointParameters.ElementNumberProperty.Get(ibdp);
 			switch (UPLCInternalBusDataPointParameters.DataTypeProperty.Get(ibdp)) {
-		        case UPLCInternalBusDataType.ANALOG_OUTPUT:
+		        case UPLCInternalBusDataType.AnalogOut:
 		            if (number >= AnalogOutputCount) 
 						return false;
 		            range.Register = (UInt16)(AnalogOutputStartRegister + number);
@@ -396,7 +396,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		            range.BitOffset = 0;
 		            range.Length = 2;
 		            break;
-		        case UPLCInternalBusDataType.DIGITAL_OUTPUT:
+		        case UPLCInternalBusDataType.DigitalOut:
 		            if (number >= DigitalOutputCount) 
 						return false;
 		            range.Register = DigitalOutputRegister;
@@ -408,7 +408,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		            range.BitOffset = (byte)number;
 		            range.Length = 1;
 		            break;
-				case UPLCInternalBusDataType.DIGITAL_INPUT:
+				case UPLCInternalBusDataType.DigitalIn:
 					if (number >= DigitalInputCount) 
 						return false;
 		            range.Register = DigitalInputRegister;
@@ -418,7 +418,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		            range.Length = 1;
 		            break;
 		        // DataOffset stays 0 here and for counters, as set by the fresh ModbusRange.
-		        case UPLCInternalBusDataType.ANALOG_INPUT:
+		        case UPLCInternalBusDataType.AnalogIn:
 					if (number >= AnalogInputCount) 
 						return false;
 		            range.Register = (UInt16)(AnalogInputStartRegister + number);
@@ -426,7 +426,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		            range.BitOffset = 0;
 		            range.Length = 2;
 		            break;
-				case UPLCInternalBusDataType.COUNTER:
+				case UPLCInternalBusDataType.Counter:
 		            if (number >= CounterCount) 
 						return false;
 		            // Counters take two registers each. For example, counter 3 starts at register
@@ -445,11 +445,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		protected override GroupAddress CreateGroupAddress(Items.Item group, Items.Item device, Items.Item channel, VariableGroup variableGroup, Items.Item[] mappedDatapoints) {
 			if (m_GroupRanges.ContainsKey(group) == false)
 			    return null;
-			_ = (UPLCInternalBusGroupParameters)GroupParameters.Get(group);
+			_ = (UPLCInternalBusGroupParameters)DataPointProperties.GroupParameters.Get(group);
 			_ = (UPLCInternalBusDeviceParameters)DeviceProperties.DeviceParameters.Get(device);
 		    byte unitId = InternalModuleDeviceAddress;
 		    // Read groups use function code 3 and every other group uses 16.
-		    ModbusFunctionCodeEnum functionCode = (GroupTypeProperty.Get(group) == GroupTypeEnum.Read) ? ModbusFunctionCodeEnum.ReadHoldingRegisters : ModbusFunctionCodeEnum.WriteMultipleRegisters;
+		    ModbusFunctionCodeEnum functionCode = (GroupTypeProperty.Get(group) == GroupTypeEnum.ReadOnly) ? ModbusFunctionCodeEnum.ReadHoldingRegisters : ModbusFunctionCodeEnum.WriteMultipleRegisters;
 		    // Register span from the first range to the end of the last. For example, a first
 		    // range at 17 and a last range at 20 with count 1 give 20 - 17 + 1 = 4 registers.
 		    UInt16 length = (UInt16)(m_GroupRanges[group].LastRange.Register - m_GroupRanges[group].FirstRange.Register + m_GroupRanges[group].LastRange.RegisterCount);
@@ -466,7 +466,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			if (m_GroupRanges.ContainsKey(group) == false)
 				    return null;
 			
-		    var dp = (UPLCInternalBusDataPointParameters)(DataPointParameters.Get(dataPoint));
+		    var dp = (UPLCInternalBusDataPointParameters)(DataPointProperties.DataPointParameters.Get(dataPoint));
 		    if (!(TryGetRegister(dp, out var range)))
 		        return null;
 
@@ -474,10 +474,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 	        // leaves the mapped names null.
 	        GroupTypeEnum groupType = GroupTypeProperty.Get(dataPoint);
 	        string[] mappedVariableFqNames = null;
-	        if (groupType == GroupTypeEnum.Write) {
+	        if (groupType == GroupTypeEnum.WriteOnly) {
 	            mappedVariableFqNames = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
 	        }
-	        if (groupType == GroupTypeEnum.Read) {
+	        if (groupType == GroupTypeEnum.ReadOnly) {
 	            mappedVariableFqNames = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
 	        }
 
@@ -507,11 +507,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		    // Byte order codes: 12 keeps a 2-byte value as it is, and 3412 swaps the two 16-bit
 		    // words of a counter.
 		    switch (UPLCInternalBusDataPointParameters.DataTypeProperty.Get(dp)) {
-			    case UPLCInternalBusDataType.ANALOG_INPUT:
-			    case UPLCInternalBusDataType.ANALOG_OUTPUT:
+			    case UPLCInternalBusDataType.AnalogIn:
+			    case UPLCInternalBusDataType.AnalogOut:
 			        outputOrder = 12;
 			        break;
-			    case UPLCInternalBusDataType.COUNTER:
+			    case UPLCInternalBusDataType.Counter:
 			        outputOrder = 3412;
 			        break;
 			    default:

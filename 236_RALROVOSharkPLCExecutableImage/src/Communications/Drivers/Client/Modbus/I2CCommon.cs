@@ -7,13 +7,17 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 		Coil,
 		Register,
 		CoilMultiple,
-		RegisterMultiple
+		RegisterMultiple,
+		// issue 31: the name 269's internal-bus Modbus deploy gives a single 16-bit register write
+		SingleRegister16 = Register
 	}
 
 	public enum ModbusDeviceInitActivation
 	{
 		EveryStart,
-		AfterDeploy
+		AfterDeploy,
+		// issue 31: a write done outside the real-time cycle (269's module settings before the bus runs); a new value
+		OutOfRealTime
 	}
 
 	/// <summary>
