@@ -6,6 +6,8 @@ namespace RALROVO.Drivers.SscpClient
     // through 334's system command (0x601, SystemCommand.WarmRestart, no parameter); the two-argument form (a cold
     // restart or not) is in SharkClient.Controller.cs.
     // issue 27: the new image's acceptance the deploy task (340) asks for after uploading /sys/sexm, the same way.
+    // issue 31: the terminals' directory clear (284), SystemCommand.ClearDirectory with the directory id as its
+    // parameter byte.
     public abstract partial class SharkClient<T>
     {
         /// <summary>
@@ -16,6 +18,18 @@ namespace RALROVO.Drivers.SscpClient
             lock (m_Lock)
             {
                 var parser = ExchangeSystemCommand(header, SystemCommand.WarmRestart, null);
+                return parser.ProcessExecuteSystemCommandMessage(m_DataBuffer, 0);
+            }
+        }
+
+        /// <summary>
+        /// Asks the device to delete every file of one of its known directories.
+        /// </summary>
+        public bool ClearDirectory(T header, KnownDirectoryId directory)
+        {
+            lock (m_Lock)
+            {
+                var parser = ExchangeSystemCommand(header, SystemCommand.ClearDirectory, (byte)directory);
                 return parser.ProcessExecuteSystemCommandMessage(m_DataBuffer, 0);
             }
         }

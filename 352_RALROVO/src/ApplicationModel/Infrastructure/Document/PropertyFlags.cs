@@ -199,6 +199,51 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonRuntime = Empty,
         RuntimeReadOnly = Empty,
         Parcel = Empty,
+        // issue 31 (284): the terminal's settings, saved and copied with their item; its SSCP terminal's connection
+        // settings (Hidden | Publish | Bound | Display) are saved (published to the file), copied with the item (bound
+        // to it) and shown (282's Visible)
+        IsPersistable = Serializable,
+        CanBeSerialized = Serializable,
+        CanBeCopied = Copyable,
+        Publish = Serializable,
+        Bound = Copyable,
+        Display = Visible,
+        // 149/150 (CAN): the CAN device's settings (Scoped | Dependency | Visible) are its own ordinary ones, saved and
+        // copied; the link's exported configuration (Export | Configuration | ReadWrite) is exported with the instance in
+        // the configuration category; the variables' CAN metadata (NonEditing | Serialize | Virtual) is not edited in
+        // the grid (the internal category, as the metadata properties); Dependency and Virtual name no bit any code reads
+        Scoped = Normal,
+        Export = ExportWithInstance,
+        Configuration = CategoryConfiguration,
+        NonEditing = CategoryInternal,
+        Dependency = Empty,
+        Virtual = Empty,
+        // 152 (EnOcean): its settings (NeverDefault | UsedAtRuntime | Mandatory) are ordinary ones the deploy reads
+        // (saved, copied), saved also when default
+        NeverDefault = Serializable | StoreDefault,
+        UsedAtRuntime = Normal,
+        // 154 (simple parser): its command editor's single values are required (Obligatory, as Mandatory); SuppressNull
+        // names no bit any code reads
+        Obligatory = Mandatory,
+        SuppressNull = Empty,
+        // 294 (AlvoTix Link): its settings (IdeAssignable | VariantSpecific | PersistentProperty | WriteableParameter)
+        // are ordinary ones assigned in the IDE; VariantSpecific and WriteableParameter name no bit any code reads
+        IdeAssignable = Normal,
+        VariantSpecific = Empty,
+        WriteableParameter = Empty,
+        // 404 (PlatformIO): its settings (Configurable | ImageSupport; the groups' ItemSourceProperty | NotSerialized |
+        // Collectable | Generable | ChannelSourceProperty) are the item's own ordinary ones (saved, copied); its metadata
+        // (NonConfigurable) the internal category as the metadata properties; its assigned-properties editor's rows are
+        // shown (IsVisible) and refreshed when the item's properties change (AutoRefresh); the others name no bit any
+        // code reads (Configurable is 315's, below)
+        ItemSourceProperty = Normal,
+        NonConfigurable = CategoryInternal,
+        IsVisible = Visible,
+        AutoRefresh = RefreshOnItemPropertyChange,
+        ImageSupport = Empty,
+        Collectable = Empty,
+        Generable = Empty,
+        ChannelSourceProperty = Empty,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
