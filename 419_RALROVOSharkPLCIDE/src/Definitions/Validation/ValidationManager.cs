@@ -88,6 +88,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
             return BuildMultiValidation<T>(targets, (PropertyDefinitionBase)property, validatorKeys);
         }
 
+        /// <summary>
+        /// issue 31 (written from its callers, 255's BACnet server editor and 357): the value validated for the target
+        /// by the target's validators of the property in the groups given, the highest-priority result (OK without any).
+        /// </summary>
+        public static ValidationResult ValidateThroughValidators<T>(object target, T value, PropertyDefinitionBase property, params string[] validatorKeys)
+        {
+            return Current.GetPropertyValidatorsForTarget(property, target, validatorKeys).Select(x => x.Validate(target, value)).PickHighestPriorityResult();
+        }
+
         private static bool InGroups(IValidatorMetadata metadata, string[] validatorKeys)
         {
             return validatorKeys == null || validatorKeys.Length == 0 || metadata.ValidatorKey.Any(validatorKeys.Contains);
