@@ -400,7 +400,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         var devices = m_StructuresContainer.Devices[channel];
                         foreach (var device in devices)
                         {
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.ServerChannel)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
                                 var bacnetUdpServer = DeployCallbackDevice(protocol, udpSection, serverDevices, device) as BacnetUdpServer;
 
