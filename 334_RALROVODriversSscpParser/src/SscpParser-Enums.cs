@@ -152,12 +152,15 @@ namespace RALROVO.Drivers.SscpParser
         // image to upload; no part gives them: new values after the client-side ones above
         WrongApplicationType        = 0x00015,
         SizeOverflow                = 0x00016,
+        // issue 31: the FreeRTOS platforms' (363) runtime migration: the boot loader step interrupted or a runtime that
+        // would undo the migration; a client-side code, the next free value
+        aRtBootLoadInterruptedOrFailed = 0x00017,
         // issue 32: the HMI commissioning session (312) drops its cached controller statistics on a refused login: a
         // wrong login is WrongLogin (the device's answer for user and password alike); its wrong-password and
         // wrong-address names are in no part and no device sends them: new client-side values, granting nothing
         InvalidLogin                = WrongLogin,
-        InvalidPassword             = 0x00017,
-        InvalidSlaveAddress         = 0x00018,
+        InvalidPassword             = 0x00019,
+        InvalidSlaveAddress         = 0x0001a,
     };
 
     /// <summary>
@@ -456,6 +459,16 @@ namespace RALROVO.Drivers.SscpParser
         // No part gives them: chosen, from the top of the generic ids
         MOXA_UC7112PLUS = Generic30,
         UniPi       = Generic31,
+        // issue 31: the other platform modules' families: the FreeRTOS controllers (363) are the uPLCs; the old
+        // identifier of the Linux/Intel controllers (308's conversion entries) is Linux, their current one a family of
+        // its own; the Caldelio WPLC (274) is the CaldelioOblerio family; the Fentevo IFG (162) and the MK SSCP 1.0
+        // controllers (164) take the next generic ids. No part gives them: chosen
+        Freertos    = uPLC,
+        Linux_Intel = Linux,
+        digichange20140113 = CaldelioOblerio,
+        Shark_Linux_Intel = Generic06,
+        Ifg         = Generic07,
+        SSCP_1_0_BASE = Generic08,
         Devel       = 0xFFFE0000,
         Unknown     = 0xFFFFFFFF,
     }

@@ -244,6 +244,24 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Collectable = Empty,
         Generable = Empty,
         ChannelSourceProperty = Empty,
+        // issue 31 (255): the BACnet server point's properties: shown in the grid is the ordinary category, a
+        // change needing a rebuild marks the compilation changed; StronglyIndexed and ShowInValueBrowser name no
+        // bit any code reads: declared empty, granting nothing
+        ShowInPropertyGrid = CategoryNormal,
+        RequiresRebuild = NeedsRebuild,
+        StronglyIndexed = Empty,
+        ShowInValueBrowser = Empty,
+        // issue 31 (147): the cloud access settings of a controller and of a device's cloud access link are saved but not
+        // copied with their item (the ordinary category, saved, not copied), public-read and public-write ones open to
+        // public access (its required ones are mandatory, as 330's below); Validatable, LocalConfigurationDependent and
+        // HardwareTargetDependent name no bit any code reads: declared empty, granting nothing
+        NoCopy = NormalNotCopyable,
+        NonCopyable = NormalNotCopyable,
+        PublicRead = PublicAccess,
+        PublicWrite = PublicAccess,
+        Validatable = Empty,
+        LocalConfigurationDependent = Empty,
+        HardwareTargetDependent = Empty,
         // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
@@ -313,11 +331,22 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Externalizable = ExportWithInstance,
         Layered = Aggregable,
         Inheritable = Aggregable,
+        // issue 31 (417): the UPLC internal bus settings: selectable ones ordinary, attribute-saved ones saved; the
+        // assigned-property editor's values edited in place (as 282's Editable); StrongReference, EnumFlags,
+        // IntRangeFlags, IncludeErrors and SuppressTrivialValues name no bit any code reads: declared empty
+        Selectable = Normal,
+        PersistableAsAttribute = Serializable,
+        EditInBrowser = Editable,
+        StrongReference = Empty,
+        EnumFlags = Empty,
+        IntRangeFlags = Empty,
+        IncludeErrors = Empty,
+        SuppressTrivialValues = Empty,
         // issue 32 (312): the HMI base's names. Saved ones (serialized, persisted, saved with their context or in the
         // solution file) are the saved bit, cloned ones the copied bit; the shared and writable settings (public,
         // writable and serialized; common) ordinary ones; the view and runtime states, local settings and dynamic
         // (computed) values are kept at run time only (the local category); a change that affects the modification
-        // changes the document's state; prototype settings are taken from the device prototype; the others name no
+        // changes the document's state; prototype settings are taken from the device prototype (selectable ones are 417's ordinary ones); the others name no
         // bit that any code reads: declared empty, granting nothing
         Serialized = Serializable,
         ShouldPersist = Serializable,
@@ -336,7 +365,6 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Prototype = Prototyped,
         Collection = Empty,
         CollectionSelector = Empty,
-        Selectable = Empty,
         NeverModifies = Empty,
         AdjustBehavior = Empty,
         REGISTRY = Empty,
