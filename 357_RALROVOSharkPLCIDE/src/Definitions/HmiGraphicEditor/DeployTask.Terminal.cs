@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		/// Runs within controller deployment, ordered at 15 between its neighbouring tasks; skipped
 		/// once an earlier step has reported an error.
 		/// </summary>
-		[Task("RALROVO.SharkPLC.IDE.Definitions.DeployTask.PrepareHmi", "RALROVO.SharkPLC.IDE.Definitions.DeployTask.GenerateCommUidMap", order: 15)]
+		[Task("RALROVO.SharkPLC.IDE.Definitions.DeployTask.PrepareHmi", 15, "RALROVO.SharkPLC.IDE.Definitions.DeployTask.GenerateCommUidMap")]
 		private static void PostCompileExportHmiTemplatesForPlc(DeployTaskParameters param)
 		{
 			if (param.ContainsError)
@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		/// Same export for a terminal deploy, targeting the terminal device instead of the
 		/// controller.
 		/// </summary>
-		[Task("RALROVO.SharkPLC.IDE.Definitions.DeployTerminalTask", "RALROVO.SharkPLC.IDE.Definitions.DeployTerminalCheckTask", order: 28)]
+		[Task("RALROVO.SharkPLC.IDE.Definitions.DeployTerminalTask", 28, "RALROVO.SharkPLC.IDE.Definitions.DeployTerminalCheckTask")]
 		private static void DeployTerminalTaskImpl(TerminalDeployAndUploadTaskParameters param)
 		{
 			if (param.ContainsError)

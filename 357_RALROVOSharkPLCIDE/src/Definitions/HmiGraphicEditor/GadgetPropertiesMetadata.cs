@@ -7,6 +7,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using RALROVO.Core.Gettext;
+using PropertyPath = RALROVO.ApplicationModel.Infrastructure.Document.PropertyPath;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {

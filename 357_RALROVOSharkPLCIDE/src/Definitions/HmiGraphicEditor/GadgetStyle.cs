@@ -140,7 +140,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 {
                     // Held weakly so a style does not keep its parent collection alive. The getter
                     // returns null once that collection is gone.
-                    this.m_ParentStyles = value.AsWeakRef();
+                    this.m_ParentStyles = RALROVO.Core.Extensions.DefferedExtensions.AsWeakRef(value);
                 }
             }
         }
@@ -184,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
         public GadgetStyle(GadgetStyles parentStyles) : this()
         {
-            this.m_ParentStyles = parentStyles.AsWeakRef();
+            this.m_ParentStyles = RALROVO.Core.Extensions.DefferedExtensions.AsWeakRef(parentStyles);
         }
 
         public GadgetStyle()

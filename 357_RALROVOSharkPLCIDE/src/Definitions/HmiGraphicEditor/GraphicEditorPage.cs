@@ -286,7 +286,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 				if( parentItem != null )
 				{
 					var template = parentItem.GetDocument() as HmiGraphicTemplate;
-					m_ParentTemplate = template.AsWeakRef();
+					m_ParentTemplate = RALROVO.Core.Extensions.DefferedExtensions.AsWeakRef(template);
 					return template;
 				}
 				return null;
@@ -469,8 +469,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		{
 			m_IsInDeviceTemplate = null;
 			var item = owner.ParentItem;
-			m_ParentItem = item.AsWeakRef();
-			m_ParentTemplate = owner.AsWeakRef();
+			m_ParentItem = RALROVO.Core.Extensions.DefferedExtensions.AsWeakRef(item);
+			m_ParentTemplate = RALROVO.Core.Extensions.DefferedExtensions.AsWeakRef(owner);
 			m_ParentItemSubscription = item.AddPropertyChangedHandler(OnParentItemPropertyChanged, String.Empty);
 			OnClaimed(owner);
 		}

@@ -274,7 +274,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			m_StyleReference = null;
 			if (m_Styles != null)
 			{
-				m_WeakStyles = m_Styles.AsWeakRef();
+				m_WeakStyles = RALROVO.Core.Extensions.DefferedExtensions.AsWeakRef(m_Styles);
 				m_Styles = null;
 			}
 			else

@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
     /// The serialization GUID identifies this type in saved files, so changing it stops existing
     /// mappings from loading.
     /// </summary>
-    [SerializationGuid(guid: "366D62FC-D96D-42F7-9765-95BFC86E703A")]
+    [SerializationGuid("366D62FC-D96D-42F7-9765-95BFC86E703A")]
     public class HmiGraphicStateMapping : 
         StateMapping,
         IEquatable<HmiGraphicStateMapping>

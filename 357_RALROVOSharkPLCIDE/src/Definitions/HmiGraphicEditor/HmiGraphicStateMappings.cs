@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
     /// <summary>
     /// The serialization GUID identifies this collection type in saved files and must not change.
     /// </summary>
-    [SerializationGuid(guid: "1F1F2080-6B60-4DB5-9243-50D1FCCD0DD1")]
+    [SerializationGuid("1F1F2080-6B60-4DB5-9243-50D1FCCD0DD1")]
     public class HmiGraphicStateMappings : StateMappings<HmiGraphicStateMapping>
     {
         public HmiGraphicStateMappings()

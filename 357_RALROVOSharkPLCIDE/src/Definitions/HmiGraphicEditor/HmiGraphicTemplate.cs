@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -94,6 +95,32 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         {
             foreach (var page in m_EditorPages)
                 page.ClearErrorsAndWarning();
+        }
+
+        /// <summary>
+        /// Recreates, in this template's HMI project, the image resources the read template lists
+        /// (a template copied from another project names resources this one lacks), and points the
+        /// gadgets' and pages' image properties at the items made anew for them.
+        /// </summary>
+        public void ResolveImages(IEnumerable<HmiResourceInfo> resources)
+        {
+            var resourcesFolder = ParentItem?.ParentsFirstOrDefault("hmi_project")?.Children.OfType<Item>()
+                .FirstOrDefault(child => child.IsItem("hmi_resources_root_directory"));
+            if (resourcesFolder == null)
+                return;
+
+            var recreated = HmiResourceInfo.RecreateResources(resources, resourcesFolder);
+            if (recreated == null)
+                return;
+
+            var pages = m_EditorPages.OfType<GraphicEditorPageImpl>().ToList();
+            HmiResourcesManager.Current.UpdateGadgetImages(recreated, pages.SelectMany(page => page.Gadgets));
+            foreach (var page in pages)
+            {
+                var background = GraphicEditorPageProperties.BackgroundImageSourceProperty.Get(page);
+                if (background != null && recreated.TryGetValue(background.ItemId, out var reference))
+                    GraphicEditorPageProperties.BackgroundImageSourceProperty.Set(page, reference);
+            }
         }
 
         #region IPersistentDocument

@@ -33,10 +33,10 @@ using RALROVO.SharkPLC.ExecutableImage;
 using System.ComponentModel.Composition.Hosting;
 using RALROVO.SharkPLC.IDE.HistoryEngine;
 using RALROVO.SharkPLC.Compiler;
-using RALROVO.AppCore;
 using RALROVO.SharkPLC.IDE.Core;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Win32;
+using Image = RALROVO.SharkPLC.ImageParser.Image;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {

@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
@@ -39,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
     /// </summary>
     public class HmiImageResource : PropertyChangedNotifierBase
     {
-        private ImageSource m_Content;
+        private IHmiImageResourceContent m_Content;
         private bool m_Loaded;
 
         public HmiImageResource(Item item)
@@ -57,42 +58,28 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// <summary>An item taken out of the project's tree has no parent any more.</summary>
         public bool IsDeleted => Item.Parent == null;
 
-        /// <summary>The picture, read from <see cref="Source"/> on first use; null when it can't be read.</summary>
-        public ImageSource Content
+        /// <summary>
+        /// The picture and its size, read from <see cref="Source"/> on first use: an
+        /// <see cref="SvgHmiResource"/> for an SVG file, else a <see cref="BitmapHmiResource"/>;
+        /// null when there is no file.
+        /// </summary>
+        public IHmiImageResourceContent Content
         {
             get
             {
                 if (!m_Loaded)
                 {
                     m_Loaded = true;
-                    m_Content = Load(Source);
+                    var source = Source;
+                    if (source != null)
+                        m_Content = SvgHmiResource.IsSvg(source) ? new SvgHmiResource(source) : (IHmiImageResourceContent)new BitmapHmiResource(source);
                 }
                 return m_Content;
             }
         }
 
-        public ImageSource Image => Content;
-
-        /// <summary>A bitmap file read whole; null for none, or for a file WPF can't decode (SVG).</summary>
-        private static ImageSource Load(Uri source)
-        {
-            if (source == null)
-                return null;
-            try
-            {
-                var bitmap = new BitmapImage();
-                bitmap.BeginInit();
-                bitmap.UriSource = source;
-                bitmap.CacheOption = BitmapCacheOption.OnLoad;
-                bitmap.EndInit();
-                bitmap.Freeze();
-                return bitmap;
-            }
-            catch (Exception)
-            {
-                return null;
-            }
-        }
+        /// <summary>The picture of <see cref="Content"/> (an <see cref="ImageSource"/>), or null.</summary>
+        public object Image => Content?.Image;
     }
 
     /// <summary>
@@ -170,6 +157,70 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                         yield return info;
                 }
             }
+        }
+
+        /// <summary>
+        /// The resource item a saved or copied page lists (<see cref="HmiResourceInfo"/>) in the
+        /// project whose resources folder is given: the item of that id where the project has it,
+        /// else a new one made from the listed file under the listed name (a built-in image as its
+        /// default item); <paramref name="isNewResource"/> tells which. Null for a built-in image
+        /// the module doesn't know or with no folder.
+        /// </summary>
+        public Item GetRecreateImageResourceSource(HmiResourceInfo resourceInfo, Item resourcesFolder, out bool isNewResource)
+        {
+            isNewResource = false;
+            if (resourceInfo == null || resourcesFolder == null)
+                return null;
+
+            var existing = new[] { resourcesFolder }.FlattenTree(item => item.Children.OfType<Item>())
+                .FirstOrDefault(item => item.IsAnyItemOf("hmi_resources_image", "hmi_resources_default_image")
+                    && ItemProperties.IdProperty.Get(item) == resourceInfo.ResourceGuid);
+            if (existing != null)
+                return existing;
+
+            if (resourceInfo.IsDefaultResource)
+            {
+                var image = DefaultImages.FirstOrDefault(i => i.Id == resourceInfo.ResourceGuid || i.Source == resourceInfo.ResourcePath);
+                if (image == null)
+                    return null;
+                isNewResource = image.Id != resourceInfo.ResourceGuid;
+                return GetCreateDefaultImageItem(image, resourcesFolder).Element;
+            }
+
+            var name = DetermineNonCollidingNewName(resourcesFolder, resourceInfo.ResourceName ?? resourceInfo.ResourcePath?.Segments.LastOrDefault() ?? "image");
+            var resource = (Item)Factory.Current.Create("hmi_resources_image", new object[]
+            {
+                ItemProperties.NameProperty, name,
+                HmiResourceItemProperties.SourceProperty, resourceInfo.ResourcePath,
+            });
+            resourcesFolder.Children.Add(resource);
+            isNewResource = true;
+            return resource;
+        }
+
+        /// <summary>
+        /// Points the gadgets' image properties that name a resource id of the map at the item the
+        /// map gives for it (the resources <see cref="GetRecreateImageResourceSource"/> made anew).
+        /// </summary>
+        public void UpdateGadgetImages(IDictionary<Guid, ItemReference> recreatedResources, IEnumerable<GadgetBase> gadgets)
+        {
+            if (recreatedResources == null || gadgets == null)
+                return;
+            foreach (var gadget in gadgets)
+            {
+                foreach (var property in ImageProperties)
+                {
+                    if (property.IsDefinedFor(gadget) && property.Get(gadget) is ItemReference reference
+                        && recreatedResources.TryGetValue(reference.ItemId, out var recreated))
+                        property.Set(gadget, recreated);
+                }
+            }
+        }
+
+        /// <summary>The name given, or the first free "name_n" where the folder has a child of that name.</summary>
+        public string DetermineNonCollidingNewName(Item folder, string name)
+        {
+            return SolutionRules.DetermineNonCollidingNewName(name, folder.Children.OfType<Item>().Select(child => ItemProperties.NameProperty.Get(child)));
         }
     }
 }

@@ -49,6 +49,8 @@ using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationR
 using GadgetStylePreviewView = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GadgetStylePreviewView;
 using GraphicGadgetMirror = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GraphicGadgetMirror;
 using ChartMappingsDialog = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.ChartMappingsDialog;
+using HorizontalAlignment = RALROVO.SharkPLC.IDE.HmiData.HorizontalAlignment;
+using VerticalAlignment = RALROVO.SharkPLC.IDE.HmiData.VerticalAlignment;
 
 
 
@@ -391,7 +393,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             /// so the value no longer follows its style. Gadgets without inheritance info are left
             /// unmarked.
             /// </summary>
-            private static void SetInheritanceInfo(GadgetBase gadget, PropertyDefinitionBase prop, HmiInheritance state = HmiInheritance.Overriden)
+            private static void SetInheritanceInfo(GadgetBase gadget, PropertyDefinitionBase prop, HmiInheritance state = HmiInheritance.DirectValue)
             {
                 if (null == gadget)
                 {
@@ -412,7 +414,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             /// multi-selection edit forms a single change.
             /// </summary>
             private static void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value,
-                HmiInheritance state = HmiInheritance.Overriden)
+                HmiInheritance state = HmiInheritance.DirectValue)
             {
                 using (new ChangeContext(prop.Name))
                 {

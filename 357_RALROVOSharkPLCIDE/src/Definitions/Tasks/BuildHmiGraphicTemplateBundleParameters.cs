@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         protected Dictionary<IGraphicEditorPageView, PageInfoStorage> m_RegisteredPages = null;
         public System.IO.DirectoryInfo WorkingDirectory { get; set; }
 
-        public BuildHmiGraphicTemplateBundleParameters(Document.Item targetDevice, HmiGraphicTemplate targetTemplate, DeployPlatformRegistration deployPlatform, TaskBundleParameters parentParameters)
+        public BuildHmiGraphicTemplateBundleParameters(Item targetDevice, HmiGraphicTemplate targetTemplate, DeployPlatformRegistration deployPlatform, TaskBundleParameters parentParameters)
             : base(targetDevice, targetTemplate, deployPlatform, parentParameters)
         {
             m_RegisteredPages = new Dictionary<IGraphicEditorPageView, PageInfoStorage>();
@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }, true);
         }
 
-        public override void RegisterConnection(Document.Item device, HmiConnectionData connectionData)
+        public override void RegisterConnection(Item device, HmiConnectionData connectionData)
         {
             var deviceRef = device.GetRef();
 
@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             throw new Exception();
         }
 
-        public object GetRetrieveHistoryIdMap(Document.Item device)
+        public object GetRetrieveHistoryIdMap(Item device)
         {
             var variableStorage = base.GetConnectionStorage(device.GetRef());
             if (variableStorage == null)
@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             return variableStorage.GetHistoryIdMap(device);
         }
 
-        public uint GetRetrieveHistoryId(Document.Item variableSource, IHmiExportableVariableLink variableLink, HmiOffsetData offsetData)
+        public uint GetRetrieveHistoryId(Item variableSource, IHmiExportableVariableLink variableLink, HmiOffsetData offsetData)
         {
             // A missing link maps to history id 0 rather than an error.
             if (variableLink == null)

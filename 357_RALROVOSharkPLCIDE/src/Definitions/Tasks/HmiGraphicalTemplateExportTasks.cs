@@ -20,7 +20,6 @@ using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.HmiData;
 using IdMap = RALROVO.SharkPLC.IDE.Definitions.CompilationModel.IdMap;
-using SharpVectors.Dom.Svg;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

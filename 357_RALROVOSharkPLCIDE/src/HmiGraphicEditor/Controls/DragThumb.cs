@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls.Primitives;
-using DataType = RALROVO.CommunicationModel.Definitions.PlcIecDataType;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Controls
 {

@@ -12,7 +12,6 @@ using System.Windows.Input;
 
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Refactor;
-using DataType = RALROVO.CommunicationModel.Definitions.PlcIecDataType;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Controls
 {

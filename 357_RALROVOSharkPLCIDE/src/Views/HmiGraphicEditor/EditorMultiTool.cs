@@ -6,7 +6,6 @@ using RALROVO.Core.Gettext;
 using RALROVO.Core.Logging;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.Resources;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Resources;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     using System.Linq;
     using ApplicationModel.View;
     using Core;
-    using Core.Extensions;
+    using RALROVO.Core.Extensions;
     using Common.Events;
     using Microsoft.Practices.Composite.Regions;
     using Definitions.HmiGraphicEditor;

@@ -196,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             }
 			set
             {
-				m_CanvasWeak = value == null ? null : value.AsWeakRef();
+				m_CanvasWeak = value == null ? null : RALROVO.Core.Extensions.DefferedExtensions.AsWeakRef(value);
             }
         }
 

@@ -1,4 +1,5 @@
 using RALROVO.ApplicationModel;
+using ActivableActionDisposable = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.ActivableActionDisposable;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;

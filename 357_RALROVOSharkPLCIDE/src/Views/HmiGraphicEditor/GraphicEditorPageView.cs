@@ -1,4 +1,5 @@
 using System;
+using ActivableActionDisposable = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.ActivableActionDisposable;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
@@ -32,7 +33,6 @@ using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;
-using RALROVO.SharkPLC.IDE.Shell;
 using RALROVO.SharkPLC.IDE.Solution;
 using BaseCommands = RALROVO.ApplicationModel.Definitions.Commands.BaseCommands;
 
@@ -451,9 +451,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
 				SetDimensions(bgGadget, left, top, width, height);
 
-				SetWithInheritance(GadgetProperties.CornerRadiusProperty, bgGadget, 0, HmiInheritance.SetOnlyOnCopy);
-				SetWithInheritance(GadgetProperties.BackgroundProperty, bgGadget, backgroundColor, HmiInheritance.SetOnlyOnCopy);
-				SetWithInheritance(GadgetProperties.ParentGroupIdProperty, bgGadget, groupId, HmiInheritance.SetOnlyOnCopy);
+				SetWithInheritance(GadgetProperties.CornerRadiusProperty, bgGadget, 0, HmiInheritance.DirectValue);
+				SetWithInheritance(GadgetProperties.BackgroundProperty, bgGadget, backgroundColor, HmiInheritance.DirectValue);
+				SetWithInheritance(GadgetProperties.ParentGroupIdProperty, bgGadget, groupId, HmiInheritance.DirectValue);
 
 				gadgets.Add(bgGadget);
 			}
@@ -466,9 +466,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
 				SetDimensions(imgGadget, left, top, width, height);
 
-				SetWithInheritance(GadgetProperties.SourceProperty, imgGadget, bgImageLink, HmiInheritance.SetOnlyOnCopy);
-				SetWithInheritance(GadgetProperties.StretchProperty, imgGadget, templateView.BackgroundImageStretch, HmiInheritance.SetOnlyOnCopy);
-				SetWithInheritance(GadgetProperties.ParentGroupIdProperty, imgGadget, groupId, HmiInheritance.SetOnlyOnCopy);
+				SetWithInheritance(GadgetProperties.SourceProperty, imgGadget, bgImageLink, HmiInheritance.DirectValue);
+				SetWithInheritance(GadgetProperties.StretchProperty, imgGadget, templateView.BackgroundImageStretch, HmiInheritance.DirectValue);
+				SetWithInheritance(GadgetProperties.ParentGroupIdProperty, imgGadget, groupId, HmiInheritance.DirectValue);
 
 				gadgets.Add(imgGadget);
 			}
@@ -483,12 +483,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 					// Nested templates are offset by this template's absolute position and their
 					// new group is attached to this group.
 					CopyGadgets_TemplateGadgetImpl(view as GadgetTemplateView, gadgets, parentPage, guidChanges, out tempGadgetGroup, left, top);
-					SetWithInheritance(GadgetProperties.ParentGroupIdProperty, tempGadgetGroup, groupId, HmiInheritance.SetOnlyOnCopy); // set to new ID
+					SetWithInheritance(GadgetProperties.ParentGroupIdProperty, tempGadgetGroup, groupId, HmiInheritance.DirectValue); // set to new ID
 				}
 				else
 				{
 					GadgetBase newGadget = CopyMirroredGadget(view.WrappedItem, parentPage, guidChanges, left, top);
-					SetWithInheritance(GadgetProperties.ParentGroupIdProperty, newGadget, groupId, HmiInheritance.SetOnlyOnCopy); // set to new ID
+					SetWithInheritance(GadgetProperties.ParentGroupIdProperty, newGadget, groupId, HmiInheritance.DirectValue); // set to new ID
 					gadgets.Add(newGadget);
 				}
 			}
@@ -498,7 +498,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 		/// Marks the property's inheritance state only when the value actually changes, then always
 		/// assigns the value.
 		/// </summary>
-		private static void SetWithInheritance<T>(PropertyDefinitionBase<T> prop, GadgetBase target, T value, HmiInheritance state = HmiInheritance.SetOnlyOnCopy)
+		private static void SetWithInheritance<T>(PropertyDefinitionBase<T> prop, GadgetBase target, T value, HmiInheritance state = HmiInheritance.DirectValue)
 		{
 			var info = GadgetProperties.PropertyInheritanceInfo.Get(target);
 			if (info != null && !Equals(prop.Get(target), value))

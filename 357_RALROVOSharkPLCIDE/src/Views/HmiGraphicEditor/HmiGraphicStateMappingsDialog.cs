@@ -16,6 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     using RALROVO.SharkPLC.IDE.Definitions.Validation;
     using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog;
     using RALROVO.SharkPLC.IDE.Views.Dialog;
+    using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
 
     /// <summary>
     /// Dialog that edits the value-to-state mappings of an HMI graphic. It replaces the base Add

@@ -2,12 +2,10 @@ using System.Windows;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
-    using ApplicationModel.Infrastructure.View;
-    using Core.Extensions;
-    using Core.Gettext;
+    using RALROVO.Core.Extensions;
+    using RALROVO.Core.Gettext;
     using Definitions;
     using Definitions.HmiGraphicEditor;
-    using Definitions.Views;
     using HmiData;
 
 

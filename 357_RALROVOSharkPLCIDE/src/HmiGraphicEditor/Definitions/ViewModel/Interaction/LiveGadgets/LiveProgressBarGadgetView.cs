@@ -7,6 +7,7 @@ using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Evaluators_Refactor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Transforms;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
+using LinearTransform = RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Transforms.LinearTransform;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.LiveGadgets
 {
