@@ -156,6 +156,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         }
 
         /// <summary>
+        /// The connected data sources and controllers: their source settings and images, as the
+        /// text page's terminal validator checks them (the connection count is checked with the
+        /// export model).
+        /// </summary>
+        public void ValidateConnections(BuildHmiGraphicTemplateBundleParameters parameters)
+        {
+            HmiTemplateValidationHelpers.ValidateTerminalConnections(parameters, parameters.TargetTemplate.ParentItem,
+                TerminalProperties.HwCapabilities.Get(parameters.TargetDevice), null);
+        }
+
+        /// <summary>
         /// Measures the files already written into the working directory against the device memory
         /// caps. It must run after the export has produced them.
         /// </summary>

@@ -5,6 +5,12 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
+    // issue 32: the mark GadgetStyleManager's check looks for (a property's default comes from the styles).
+    /// <summary>A default-value generator that takes the value from the gadget's styles.</summary>
+    public interface IDefaultPropertyValueFromStyleGenerator
+    {
+    }
+
     /// <summary>
     /// Takes a gadget's default value from styles, in this order: current style context, a parent
     /// style item, the gadget's style, the page's style, the default styles, then the fallback

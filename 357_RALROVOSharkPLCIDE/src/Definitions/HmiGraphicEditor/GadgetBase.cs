@@ -87,6 +87,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             return true;
         }
 
+        /// <summary>A gadget that follows its linked variable (the mirrors) overrides this; a plain gadget does nothing.</summary>
+        protected virtual void OnLinkedVariableChanged()
+        {
+        }
+
         public virtual bool CanPastePropertyFromAnotherGadget(PropertyDefinitionBase prop, GadgetBase sourceGadget)
         {
             return true;

@@ -28,7 +28,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
-	public partial class SelectHmiResourceDialogTreeView : ListViewModelBase<HmiResourceItemView>, IActivable, IColumnProvider, IFocusable
+	public partial class SelectHmiResourceDialogTreeView : ListViewModelBase<HmiResourceItemView>, IActivable, IColumnProvider, IFocusable, IFlatListView<HmiResourceItemView>
 	{
 		public const string DefaultViewKey = "HMI_RESOURCE_TREE_VIEW";
 		static readonly DefinitionManager m_Definition = DefinitionManager.Current;
@@ -417,6 +417,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		public IObservableList<HmiResourceItemView> FlatView { get; private set; }
 
 		#endregion
+
+		/// <summary>The columns of the rules registered for the dialog's tree (DataGridRulesSelectHmiResourceDialog).</summary>
+		public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view) => ColumnProviderHelpers.GetColumnsFromRules(this, view);
 
 		#region IDisposable Members
 

@@ -40,6 +40,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
     #endregion
     
+    /// <summary>The preview's panel with the parts the style composes.</summary>
+    public override HmiElement GetHmiData() => m_Part_LayoutPanel.WrappedItem;
+
     protected override void InitializeView()
     {
       base.InitializeView();

@@ -5,6 +5,7 @@ using System.Linq;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
+using HmiElement = RALROVO.SharkPLC.IDE.HmiData.HmiElement;
 
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
@@ -48,6 +49,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     {
       get { return false; }
     }
+
+    /// <summary>A group only binds its gadgets in the editor; they are exported themselves, so the group gives no element.</summary>
+    public override HmiElement GetHmiData() => null;
 
     public GadgetGroupingView(object parent)
       : this(new GadgetBase("gadgetGrouping"), parent)

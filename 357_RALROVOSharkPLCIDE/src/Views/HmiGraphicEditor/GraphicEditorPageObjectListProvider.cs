@@ -41,6 +41,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         [Definition(typeof(Type))]
         private readonly static MetadataDefinition VariableModelMetadata2;
 
+        /// <summary>The columns of the rules registered for the object list (DataGridRulesGraphicEditorPageObjectListProvider).</summary>
+        public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view) => ColumnProviderHelpers.GetColumnsFromRules(this, view);
+
         static GraphicEditorPageObjectListProvider()
         {
             var ownerType = typeof(GraphicEditorPageObjectListProvider);

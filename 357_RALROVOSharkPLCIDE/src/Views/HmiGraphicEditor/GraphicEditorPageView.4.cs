@@ -6,7 +6,6 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     using ApplicationModel.View;
     using Core;
     using RALROVO.Core.Extensions;
-    using Common.Events;
     using Microsoft.Practices.Composite.Regions;
     using Definitions.HmiGraphicEditor;
     using IDE.HmiGraphicEditor.Definitions.ViewModel;

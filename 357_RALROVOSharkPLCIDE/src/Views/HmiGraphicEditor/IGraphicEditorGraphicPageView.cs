@@ -45,5 +45,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         /// </summary>
         void RemoveExtraGadgetsFromSelection();
         Page CreateExportPage();
+
+        /// <summary>Adds the selected gadgets to the template's gadget styles (the add-to-styles dialog).</summary>
+        void AddToStylesFromSelection();
     }
 }

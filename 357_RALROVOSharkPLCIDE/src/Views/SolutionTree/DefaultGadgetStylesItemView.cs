@@ -31,6 +31,9 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
         public bool EditNameMode                                    { get { return false; } }
         #endregion
 
+        /// <summary>The view's name, as the HMI base's tree views give theirs.</summary>
+        public string AutomationId => "DefaultGadgetStylesItemView";
+
         #region Testing ViewModelGraphFunc
         public int Depth                                            { get { return 0; } }
         public int AbsoluteOrder                                    { get { return 0; } }
