@@ -14,6 +14,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
+using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 {

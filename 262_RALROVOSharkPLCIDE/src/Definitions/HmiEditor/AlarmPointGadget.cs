@@ -4,12 +4,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Threading.Tasks;
-	using ApplicationModel.Core.Gadgets;
 	using ApplicationModel.Infrastructure;
 	using ApplicationModel.Infrastructure.Document;
-	using Base.Views;
-	using Core.Extensions;
-	using Core.Persistence.Serialization;
+	using RALROVO.Core.Extensions;
+	using RALROVO.Core.Persistence.Serialization;
 	using Definitions.Events;
 	using Definitions.Hmi.Base;
 	using ApplicationModel.Definitions.Events;

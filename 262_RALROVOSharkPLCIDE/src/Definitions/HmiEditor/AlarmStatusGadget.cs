@@ -3,9 +3,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-	using ApplicationModel.Core.Gadgets;
 	using ApplicationModel.Infrastructure.Document;
-	using Core.Persistence.Serialization;
+	using RALROVO.Core.Persistence.Serialization;
 	using Definitions.Hmi.Base;
 
 	[SerializationGuid("B4BE74BC-F8A2-4B43-882E-DD8C4063A83E")]

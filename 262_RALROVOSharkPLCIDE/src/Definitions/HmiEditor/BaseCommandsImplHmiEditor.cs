@@ -17,7 +17,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.HmiEditor.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Infrastructure.HelperStructures;
-using ActivityContextBase = RALROVO.ApplicationModel.Activities.ActivityContextBase;
 using ICommandable = RALROVO.ApplicationModel.ICommandable;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {

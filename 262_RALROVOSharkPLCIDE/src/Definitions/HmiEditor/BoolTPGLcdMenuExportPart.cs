@@ -16,15 +16,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             var falseText = HmiTextGadgetProperties.FalseText.Get(targetGadget) ?? string.Empty;
             // True maps to value 1 and false to value 0; a missing state text is exported as an
             // empty string, not left out.
-            var statesMapping = new StateMappings(StateMappingType.Alias, new[]
+            var statesMapping = new StateMappings(StateMappingType.Value, new[]
                 {
                     new StateMapping()
                     {
-                        MappingType = StateMappingType.Alias, Value = 1, Text = trueText                        
+                        MappingType = StateMappingType.Value, Value = 1, Text = trueText                        
                     },
                     new StateMapping()
                     {
-                        MappingType = StateMappingType.Alias, Value = 0, Text = falseText                        
+                        MappingType = StateMappingType.Value, Value = 0, Text = falseText                        
                     }
                 });
             

@@ -19,17 +19,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         [ItemDefinition, Definition(typeof(HmiTemplateExportInfo))]
         public static readonly PropertyDefinitionBase<TemplateLink> TargetTemplateLink =
             PropertyDefinitions.DefineSimple<TemplateLink>("HmiEditor.HmiTemplateExportInfo.TargetTemplateLink", null, null,
-                PropertyFlags.UndoRedoTracked | PropertyFlags.Browsable | PropertyFlags.Persisted);
+                PropertyFlags.Browsable | PropertyFlags.Serializable);
 
         [ItemDefinition, Definition(typeof(HmiTemplateExportInfo))]
         public static readonly PropertyDefinitionBase<string> ExportPath =
             PropertyDefinitions.DefineSimple<string>("HmiEditor.HmiTemplateExportInfo.ExportPath", null, null,
-                PropertyFlags.UndoRedoTracked | PropertyFlags.Browsable | PropertyFlags.Persisted);
+                PropertyFlags.Browsable | PropertyFlags.Serializable);
 
         [ItemDefinition, Definition(typeof(HmiTemplateExportInfo))]
         public static readonly PropertyDefinitionBase<string> ExportKey =
             PropertyDefinitions.DefineSimple<string>("HmiEditor.HmiTemplateExportInfo.ExportKey", null, null,
-                PropertyFlags.UndoRedoTracked | PropertyFlags.Browsable | PropertyFlags.Persisted);
+                PropertyFlags.Browsable | PropertyFlags.Serializable);
     }
 
     /// <summary>

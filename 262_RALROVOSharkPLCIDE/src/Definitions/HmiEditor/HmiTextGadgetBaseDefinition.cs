@@ -27,6 +27,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		public abstract string Name { get; }
 		public abstract Type Type { get; }
 		public abstract IHmiTextGadget EmptyInstance { get; }
-		public abstract string Key { get; }
+		/// <summary>
+		/// The key is the definition's type name, as HmiTextGadgetDefinitions builds its keys.
+		/// </summary>
+		public virtual string Key { get { return GetType().FullName; } }
 	}
 }

@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		/// </summary>
 		[ItemDefinition, Definition(typeof(IHmiTextGadget))]
 		public static readonly PropertyDefinitionBase<bool> IsLocked =
-			PropertyDefinitions.DefineSimple("HmiEditor.IsLocked", false, flags: PropertyFlags.Store | PropertyFlags.Browsable);
+			PropertyDefinitions.DefineSimple("HmiEditor.IsLocked", false, flags: PropertyFlags.Serializable | PropertyFlags.Browsable);
 
 
 		/// <summary>
@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> DisplayNameLcd =
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.DisplayNameLcd",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 	
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<HmiLinkBase> Link =
 			PropertyDefinitions.DefineSimple<HmiLinkBase>("HmiEditor.LinkedObject", 
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		/// <summary>
 		/// The date-time elements use their own link setting rather than Link, so they carry a
@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		]
 		public static readonly PropertyDefinitionBase<HmiLinkBase> SystemDateTimeConnection = PropertyDefinitions.DefineSimple<HmiLinkBase>("HmiEditor.SystemDateTimeConnection"
 			, defaultValue: null
-			, flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			, flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		/// <summary>
 		/// Only template elements carry this, alongside the Link they share with linked elements.
@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<TemplateLink> Template =
 			PropertyDefinitions.DefineSimple<TemplateLink>("HmiEditor.Template",
 			defaultValue: null, 
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// AnalogIndicatorGadget ---	
@@ -94,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> Unit = 
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.Unit", 
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 
 		/// <summary>
@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> FormattingString =
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.FormattingString",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		/// <summary>
 		/// Step, Min and Max are nullable so an element can be left with no value at all; null is
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<double?> Step =
 			PropertyDefinitions.DefineSimple<double?>("HmiEditor.Step",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// AnalogSetterGadget ---
@@ -135,7 +135,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<double?> Min =
 			PropertyDefinitions.DefineSimple<double?>("HmiEditor.Min",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// AnalogSetterGadget ---
@@ -145,7 +145,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<double?> Max =
 			PropertyDefinitions.DefineSimple<double?>("HmiEditor.Max",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 
 		/// <summary>
@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<StateMappings> StatesMapping =
 			PropertyDefinitions.DefineSimple<StateMappings>("HmiEditor.StatesMapping",
 			defaultValue: StateMappings.Default,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 	
 		
@@ -180,7 +180,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> ActionAlarmAcknowledge =
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.ActionAlarmAcknowledge",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 
 		[ItemDefinition
@@ -191,7 +191,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> ActionAlarmMemoryReset =
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.ActionAlarmMemoryReset",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 
 		/// <summary>
@@ -204,7 +204,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<HmiLinkBase> AlarmStatusVariable =
 			PropertyDefinitions.DefineSimple<HmiLinkBase>("HmiEditor.AlarmStatusVariable",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// AlarmStatusGadget ---
@@ -212,7 +212,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<HmiLinkBase> AcknowledgeVariable =
 			PropertyDefinitions.DefineSimple<HmiLinkBase>("HmiEditor.AcknowledgeVariable",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// AlarmStatusGadget ---
@@ -220,7 +220,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<HmiLinkBase> ResetVariable =
 			PropertyDefinitions.DefineSimple<HmiLinkBase>("HmiEditor.ResetVariable",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// AlarmPointGadget ---
@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<HmiLinkBase> AlarmPointStateVariable =
 			PropertyDefinitions.DefineSimple<HmiLinkBase>("HmiEditor.AlarmPointStateVariable",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 
 		/// <summary>
@@ -241,7 +241,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> Pin =
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.Pin",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		/// <summary>
 		/// The default is TimeSpan.Zero, since a TimeSpan cannot be null; code reading this has to
@@ -253,7 +253,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<TimeSpan> Timeout =
 			PropertyDefinitions.DefineSimple<TimeSpan>("HmiEditor.Timeout",
 			defaultValue: new TimeSpan(),
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 
 		/// <summary>
@@ -267,7 +267,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<bool> ApplyMin =
 			PropertyDefinitions.DefineSimple<bool>("HmiEditor.ApplyMin",
 			defaultValue: false,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// RealTPGGadget --- 
@@ -275,7 +275,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<bool> ApplyMax =
 			PropertyDefinitions.DefineSimple<bool>("HmiEditor.ApplyMax",
 			defaultValue: false,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		/// <summary>
 		/// This reuses the definition from HmiGadgetBaseProperties instead of defining a new one,
@@ -297,7 +297,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> TrueText =
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.TrueText",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		[ItemDefinition
 		// BoolTPGGadget ---		
@@ -305,7 +305,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<string> FalseText =
 			PropertyDefinitions.DefineSimple<string>("HmiEditor.FalseText",
 			defaultValue: null,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 		
 		/// <summary>
 		/// This is the only setting that defaults to true, so elements implementing
@@ -317,7 +317,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 		public static readonly PropertyDefinitionBase<bool> AutomatedSpaces =
 			PropertyDefinitions.DefineSimple<bool>("HmiEditor.AutomatedSpaces",
 			defaultValue: true,
-			flags: PropertyFlags.Browsable | PropertyFlags.Store | PropertyFlags.Overridable);
+			flags: PropertyFlags.Browsable | PropertyFlags.Serializable | PropertyFlags.Overridable);
 
 		/// <summary>
 		/// Keys under which the TPG exporters register the links they derive from a scheduler's

@@ -15,7 +15,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {
     [SerializationGuid("1761E67E-299E-4802-9C68-C35CF5FA95CB")]
     [Undo]
-    public abstract class HmiTextGadgetBase : PropertyChangedNotifierBase, IHmiTextGadget, IRalrovoSerializable
+    public abstract class HmiTextGadgetBase : PropertyChangedNotifierBase, IHmiTextGadget, IRalrovoSerializable, IExposedChangedNotificationMethod
     {
         #region Members: Fields
 

@@ -2,7 +2,6 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.BuildEngine;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
-using RALROVO.SharkPLC.IDE.Definitions.HmiEditor.Gadgets;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;
@@ -902,12 +901,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             decimal value;
                             if (decimal.TryParse(valueAttr.Value, out value))
                             {
-                                stateMappingList.Add(new StateMapping() { MappingType = StateMappingType.Digital, Value = value, Text = text });
+                                stateMappingList.Add(new StateMapping() { MappingType = StateMappingType.Value, Value = value, Text = text });
                             }
                         }
                     }
 
-                    return new StateMappings(StateMappingType.Digital, stateMappingList);
+                    return new StateMappings(StateMappingType.Value, stateMappingList);
                 }
                 else
                 {

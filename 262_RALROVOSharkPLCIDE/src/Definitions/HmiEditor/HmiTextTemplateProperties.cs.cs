@@ -31,6 +31,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 	public static class HmiTextTemplateItemProperties
 	{
 		/// <summary>
+		/// The item type these definitions target: the text template's document key.
+		/// </summary>
+		static class Targets
+		{
+			public const string HmiTextTemplateItemType = SolutionItemKeysHmiText.HmiTextTemplate;
+		}
+
+		/// <summary>
 		/// Gets the properties definition for the 'TypeProperty' property.
 		/// Type of the template.
 		/// </summary>

@@ -1,3 +1,4 @@
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using System;
 using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure;

@@ -8,7 +8,6 @@ using RALROVO.SharkPLC.IDE.Infrastructure;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.HmiEditor;
 using RALROVO.SharkPLC.IDE.Views.SolutionTree;
-using V2 = RALROVO.SharkPLC.IDE.Shared.Controller.Lcd.Util.Text.Serialization.V2;
 
 
 
@@ -76,14 +75,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// Solution validator that imports legacy LCD menus into text templates when a solution is
         /// validated.
         /// </summary>
-        [SolutionValidatorExport(name: "LegacyLcdMenuAutoImport")]
+        [SolutionValidatorExport(id: "LegacyLcdMenuAutoImport")]
         public static SolutionValidatorTask LegacyLcdMenuAutoImportTask = LegacyLcdMenuAutoImport.Create();
 
-        /// <summary>
-        /// Companion validator that repairs text HMI template links.
-        /// </summary>
-        [SolutionValidatorExport(name: "TextHmiLinkUpdateFix")]
-        public static TextHmiLinkUpdateFix HmiLinkUpdateTask = TextHmiLinkUpdateFix.Create();
+        // The companion validator repairing old text HMI template links (TextHmiLinkUpdateFix) is left out: its base never came (README).
         #endregion
     }
 }

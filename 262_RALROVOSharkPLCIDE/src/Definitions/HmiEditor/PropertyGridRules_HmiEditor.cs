@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             }
 
             private void SetInheritanceInfo(IHmiTextGadget gadget, PropertyDefinitionBase prop,
-                HmiInheritance state = HmiInheritance.Imported)
+                HmiInheritance state = HmiInheritance.DirectValue)
             {
                 if (gadget == null) return;
 
@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             }
 
             private void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value,
-                HmiInheritance state = HmiInheritance.Imported)
+                HmiInheritance state = HmiInheritance.DirectValue)
             {
                 // All targets of a multi-selection are changed inside one named change context.
                 using (var changeContext = new ChangeContext(prop.Name))
@@ -393,7 +393,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 if (selectedItem != null)
                     link = SelectHmiVariableDialog.GetHmiLinkFromDialogItem(selectedItem);
 
-                SetPropertyValueWithInheritance(target, prop, link, HmiInheritance.Imported);
+                SetPropertyValueWithInheritance(target, prop, link, HmiInheritance.DirectValue);
             }
 
             #endregion

@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 			// one short target name; a library version not listed here is rejected.
 			if (typeSection != null)
 			{
-				switch (typeSection.GetFullNameIdentifier().CanonicalForm.Value)
+				switch (string.Join(".", typeSection.GetFullNameIdentifier().CanonicalForm.Value))
 				{
 					case "lib.hvac.v1_0.t17_boolean_scheduler":
 					case "lib.hvac.v1_1.t17_boolean_scheduler":

@@ -1,3 +1,4 @@
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions.Commands;

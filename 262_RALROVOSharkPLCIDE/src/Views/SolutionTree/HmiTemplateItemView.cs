@@ -37,7 +37,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
         /// Paste, delete and copy are refused outside the default editing mode, whatever the base
         /// view would allow.
         /// </summary>
-        public override bool CanPaste(Core.Persistence.Serialization.IRalrovoSerializable o)
+        public override bool CanPaste(RALROVO.Core.Persistence.Serialization.IRalrovoSerializable o)
         {
             if (!EditingModes.Default.IsCurrent())
                 return false;

@@ -1,4 +1,3 @@
-using RALROVO.AppCore;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
