@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             double max = HmiTextGadgetProperties.Max.Get(targetGadget).GetValueOrDefault(100);
             double step = HmiTextGadgetProperties.Step.Get(targetGadget).GetValueOrDefault(1);
 
-            STLib.ElementaryType.Kind dataTypeKind;
+            RALROVO.SharkPLC.Compiler.STLib.ElementaryType.Kind dataTypeKind;
             // A bool-linked setter is always forced to the range 0 to 1 with step 1, whatever
             // limits the gadget holds; an unknown or non-elementary type keeps the gadget limits.
             if (type != null && type.TryGetElementaryTypeKind(out dataTypeKind) && dataTypeKind.IsBoolKind())

@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
       // Stays at its default value unless TryGetElementaryTypeKind succeeds, and it is only read
       // when that call succeeds.
       ElementaryType.Kind eleKind = new ElementaryType.Kind();
-      if(typeSection.TryGetElementaryTypeKind(ref eleKind))
+      if(typeSection.TryGetElementaryTypeKind(out eleKind))
       {
         if(eleKind.IsBoolKind())
         {

@@ -19,8 +19,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextMenuEntryMetadata = MetadataDefinition.Create(
-              definesType: typeof(HmiTextMenuEntry),
-              attributes: new object[]
+              target: typeof(HmiTextMenuEntry),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -33,8 +33,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiMirroredTextMenuEntryMetadata = MetadataDefinition.Create(
-              definesType: typeof(HmiMirroredTextMenuEntry),
-              attributes: new object[]
+              target: typeof(HmiMirroredTextMenuEntry),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -45,8 +45,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata1 = MetadataDefinition.Create(
-              definesType: typeof(AlarmStatusGadget),
-              attributes: new object[]
+              target: typeof(AlarmStatusGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -58,8 +58,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadataAlarmPoint = MetadataDefinition.Create(
-              definesType: typeof(AlarmPointGadget),
-              attributes: new object[]
+              target: typeof(AlarmPointGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -69,8 +69,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata2 = MetadataDefinition.Create(
-              definesType: typeof(AnalogIndicatorGadget),
-              attributes: new object[]
+              target: typeof(AnalogIndicatorGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -81,8 +81,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata3 = MetadataDefinition.Create(
-              definesType: typeof(AnalogSetterGadget),
-              attributes: new object[]
+              target: typeof(AnalogSetterGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -93,8 +93,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata4 = MetadataDefinition.Create(
-              definesType: typeof(DigitalIndicatorGadget),
-              attributes: new object[]
+              target: typeof(DigitalIndicatorGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -105,8 +105,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata5 = MetadataDefinition.Create(
-              definesType: typeof(DigitalSetterGadget),
-              attributes: new object[]
+              target: typeof(DigitalSetterGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -117,8 +117,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata6 = MetadataDefinition.Create(
-              definesType: typeof(BoolTPGGadget),
-              attributes: new object[]
+              target: typeof(BoolTPGGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -129,8 +129,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata7 = MetadataDefinition.Create(
-              definesType: typeof(HmiTemplateGadget),
-              attributes: new object[]
+              target: typeof(HmiTemplateGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -141,8 +141,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata8 = MetadataDefinition.Create(
-              definesType: typeof(IntTPGGadget),
-              attributes: new object[]
+              target: typeof(IntTPGGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -153,8 +153,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata9 = MetadataDefinition.Create(
-              definesType: typeof(LoginGadget),
-              attributes: new object[]
+              target: typeof(LoginGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -165,8 +165,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata10 = MetadataDefinition.Create(
-              definesType: typeof(RealTPGGadget),
-              attributes: new object[]
+              target: typeof(RealTPGGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -177,8 +177,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata11 = MetadataDefinition.Create(
-              definesType: typeof(StaticTextGadget),
-              attributes: new object[]
+              target: typeof(StaticTextGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -189,8 +189,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata12 = MetadataDefinition.Create(
-              definesType: typeof(SystemDateTimeIndicatorGadget),
-              attributes: new object[]
+              target: typeof(SystemDateTimeIndicatorGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,
@@ -201,8 +201,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [ItemDefinition, Definition(typeof(Type))]
         private static readonly MetadataDefinition m_HmiTextGadgetMetadata13 = MetadataDefinition.Create(
-              definesType: typeof(SystemDateTimeSetterGadget),
-              attributes: new object[]
+              target: typeof(SystemDateTimeSetterGadget),
+              subitems: new object[]
               {
                     MetadataProperties.PropertyGridGroupName, GT._("HMI"),
                     MetadataProperties.EditableInPropertyGrid, true,

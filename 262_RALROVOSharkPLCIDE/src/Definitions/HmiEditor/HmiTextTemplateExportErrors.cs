@@ -10,5 +10,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         public static string MissingGadget { get { return GT._("Missing Gadget Definition."); } }
         public static string CantExportGadget { get { return GT._("Unable to export Gadget."); } }
+        public static string AssignedTemplateDoesntExist { get { return GT._("The assigned template doesn't exist."); } }
     }
 }

@@ -9,6 +9,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.ExecutableImage;
+using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;

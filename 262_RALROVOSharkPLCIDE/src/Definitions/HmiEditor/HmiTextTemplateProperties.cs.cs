@@ -287,6 +287,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		public TemplateLink(ItemReference templateReference) : base(templateReference) { }
 
 		/// <summary>
+		/// A link to the template's item.
+		/// </summary>
+		public TemplateLink(HmiTextTemplate template) : base(template.ParentItem.GetRef()) { }
+
+		/// <summary>
+		/// The names the editor's views and the export parts use for the reference and the linked template.
+		/// </summary>
+		public ItemReference TemplateRef => TemplateReference;
+
+		public HmiTextTemplate Target => Template as HmiTextTemplate;
+
+		public object TargetObject => Template;
+
+		/// <summary>
 		/// Returns null for a null reference instead of building an empty link.
 		/// </summary>
 		public static TemplateLink Create(ItemReference templateReference)

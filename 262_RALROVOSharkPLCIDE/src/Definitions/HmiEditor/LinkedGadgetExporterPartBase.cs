@@ -101,7 +101,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
             // The kind starts at 0 and is only used if TryGetElementaryTypeKind succeeds.
             ElementaryType.Kind type = 0;
-            if (typeSection.TryGetElementaryTypeKind(ref type))
+            if (typeSection.TryGetElementaryTypeKind(out type))
                 return this.GetVariableTypeId(type);
             else if (typeSection.IsPointerType())
                 return (11); // string

@@ -78,7 +78,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         [SolutionValidatorExport(id: "LegacyLcdMenuAutoImport")]
         public static SolutionValidatorTask LegacyLcdMenuAutoImportTask = LegacyLcdMenuAutoImport.Create();
 
-        // The companion validator repairing old text HMI template links (TextHmiLinkUpdateFix) is left out: its base never came (README).
+        /// <summary>
+        /// Companion validator that repairs text HMI template links.
+        /// </summary>
+        [SolutionValidatorExport(id: "TextHmiLinkUpdateFix")]
+        public static TextHmiLinkUpdateFix HmiLinkUpdateTask = TextHmiLinkUpdateFix.Create();
         #endregion
     }
 }

@@ -114,7 +114,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             #region Default hmi text templates
             public System.Collections.Generic.IEnumerable<TemplateLinkView> GetTemplateViewsForObject(object obj)
             {
-                var tpls = GetTemplatesForObject(obj).Select(t => TemplateLinkView.Create(t.GetRef()));
+                var tpls = GetTemplatesForObject(obj).Select(t => TemplateLinkView.Create(TemplateLink.Create(t.GetRef())));
                 return tpls;
             }
             /// <summary>

@@ -46,19 +46,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 {
                     case HmiTemplateType.Function:
 
-                        return item.Get(HmiTextTemplateItemProperties.AssociatedFunctionBlock);
+                        return item.Get(HmiTextTemplateItemProperties.AssociatedFunctionBlockProperty);
 
                     case HmiTemplateType.Program:
 
-                        return item.Get(HmiTextTemplateItemProperties.AssociatedProgram);
+                        return item.Get(HmiTextTemplateItemProperties.AssociatedProgramProperty);
 
                     case HmiTemplateType.Plc:
 
-                        return item.Get(HmiTextTemplateItemProperties.AssociatedPlc);
+                        return item.Get(HmiTextTemplateItemProperties.AssociatedPlcProperty);
 
                     case HmiTemplateType.Terminal:
 
-                        return item.Get(HmiTextTemplateItemProperties.AssociatedTerminal);
+                        return item.Get(HmiTextTemplateItemProperties.AssociatedTerminalProperty);
 
                     default:
 
@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                         {
                             // For example, project "Line1" and template "Alarm" give
                             // "Line1.Alarm".
-                            FullName = Core.Gettext.SH.Format("{0}.{1}", projectItem.GetName(), templateItem.GetName());
+                            FullName = RALROVO.Core.Gettext.SH.Format("{0}.{1}", projectItem.GetName(), templateItem.GetName());
                         }
                         else
                         {
@@ -217,7 +217,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     {
                         // The reference exists but has no element, so the stored item id is shown
                         // instead of a name.
-                        FullName = Core.Gettext.SH.Format(Core.Gettext.GT._("Unresolved ({0})"), refer.ItemId);
+                        FullName = RALROVO.Core.Gettext.SH.Format(RALROVO.Core.Gettext.GT._("Unresolved ({0})"), refer.ItemId);
                     }
                 }
             }

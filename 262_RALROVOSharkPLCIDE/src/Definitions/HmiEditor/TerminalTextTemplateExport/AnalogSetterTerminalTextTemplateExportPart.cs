@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.TerminalTextTemplateExport
             ElementaryType.Kind kind = default;
             // For boolean variables the range is forced to 0..1 with step 1, whatever the
             // configured values are.
-            if (dt is not null && dt.TryGetElementaryTypeKind(ref kind))
+            if (dt is not null && dt.TryGetElementaryTypeKind(out kind))
             {
                 if (kind.IsBoolKind())
                 {

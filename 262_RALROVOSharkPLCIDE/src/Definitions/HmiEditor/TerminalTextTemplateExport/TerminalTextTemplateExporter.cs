@@ -338,6 +338,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.TerminalTextTemplateExport
 			return null;
 		}
 
+		public void EmitError(String message)
+		{
+			m_CurrentExportParameters.EmitValidationResult(ValidationResult.CreateError(message));
+		}
+
 		public void RegisterUnknownConnection(IHmiTextGadget gadget, PropertyDefinitionBase property, ItemReference connectionRef)
 		{
 			m_CurrentExportParameters.RegisterUnknownConnection(gadget, property, connectionRef);
