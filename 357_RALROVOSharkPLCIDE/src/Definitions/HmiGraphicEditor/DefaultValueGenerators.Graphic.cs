@@ -1,5 +1,7 @@
 #region Using Directives
 
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -1,5 +1,7 @@
 #region
 
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using RALROVO.Controls.Wpf;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;

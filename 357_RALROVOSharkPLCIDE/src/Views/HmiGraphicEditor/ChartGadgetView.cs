@@ -1,5 +1,7 @@
 #region NameSpaces
 
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -18,6 +18,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     {
         private Brush m_Fill;
 
+        public RectangleView() : this(new Rectangle()) { }
+
         public RectangleView(Rectangle rectangle) : base(rectangle) { }
 
         public Brush Fill
@@ -53,6 +55,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     /// <summary>A layout panel part of a gadget (the gadget's frame, its content).</summary>
     public class LayoutPanelView : PanelView<LayoutPanel>
     {
+        public LayoutPanelView() : this(new LayoutPanel()) { }
+
         public LayoutPanelView(LayoutPanel panel) : base(panel) { }
     }
 
@@ -64,6 +68,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     {
         private Brush m_Color;
         private FontFamily m_FontFamily;
+
+        public TextBlockView() : this(new TextBlock()) { }
 
         public TextBlockView(TextBlock textBlock) : base(textBlock) { }
 

@@ -98,4 +98,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             set => DoPropertyChange(ref m_IsSelected, nameof(IsSelected), value);
         }
     }
+
+    /// <summary>WPF's alignments as the HMI data's (the same names), as the state contents take them.</summary>
+    public static class AlignmentExtensions
+    {
+        public static HmiData.HorizontalAlignment ToHmiData(this System.Windows.HorizontalAlignment value) => (HmiData.HorizontalAlignment)System.Enum.Parse(typeof(HmiData.HorizontalAlignment), value.ToString());
+
+        public static HmiData.VerticalAlignment ToHmiData(this System.Windows.VerticalAlignment value) => (HmiData.VerticalAlignment)System.Enum.Parse(typeof(HmiData.VerticalAlignment), value.ToString());
+    }
 }

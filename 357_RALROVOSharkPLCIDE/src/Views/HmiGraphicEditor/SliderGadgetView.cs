@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;

@@ -368,6 +368,26 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NeverModifies = Empty,
         AdjustBehavior = Empty,
         REGISTRY = Empty,
+        // issue 32 (357): the graphic editor's names. A gadget's own properties (Instance) are ordinary ones (saved,
+        // copied with the gadget), as are user-assignable ones; saved-and-restored and storable ones are the saved bit,
+        // clonable and deep-cloned ones the copied bit, copy-serializable ones both; hidden ones the internal
+        // category, grid-displayed ones the ordinary category; a change that dirties the document changes its state;
+        // the others name no bit that any code reads: declared empty, granting nothing
+        Instance = Normal,
+        UserAssignable = Normal,
+        SupportsSaveRestore = Serializable,
+        Storable = Serializable,
+        Clonable = Copyable,
+        DeepClone = Copyable,
+        CopySerializable = Copyable | Serializable,
+        HiddenAttribute = CategoryInternal,
+        PropertyGridDisplayed = CategoryNormal,
+        AffectsDirtying = AffectsDocumentState,
+        LocalRootCoercion = Empty,
+        DoNotCopy = Empty,
+        ExcludeFromUnattendedProjectComparison = Empty,
+        ModificationTrackingIgnored = Empty,
+        Content = Empty,
 
     }
 }

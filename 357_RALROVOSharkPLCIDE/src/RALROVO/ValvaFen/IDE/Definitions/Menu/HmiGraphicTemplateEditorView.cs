@@ -23,11 +23,13 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_Grouping = MenuPart.Define(
-            menuPath: HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Grouping,
-            header: GT._("Grouping"),
-            icon: string.Empty,
-            includeAsUpdateCommand: false,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Grouping,
+            GT._("Grouping"),
+            null,
+            string.Empty,
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Child of the Grouping path. The segment "10 GroupGadgets" has a space after the numeric
@@ -36,14 +38,15 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_GroupGadgets = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Grouping, "10 GroupGadgets"),
-            commandDefinition: HmiGraphicEditorCommands.GroupGadgets,
-            header: GT._("Group Gadgets"),
-            toolTipText: GT._("Locks selected gadgets to a group"),
-            icon: "groupGadgets",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Grouping, "10 GroupGadgets"),
+            null,
+            HmiGraphicEditorCommands.GroupGadgets,
+            GT._("Group Gadgets"),
+            GT._("Locks selected gadgets to a group"),
+            "groupGadgets",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Shares the "10 " prefix with GroupGadgets. Keep the segment text different from its
@@ -51,14 +54,15 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_UngroupGadgets = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Grouping, "10 UngroupGadgets"),
-            commandDefinition: HmiGraphicEditorCommands.UngroupGadgets,
-            header: GT._("Ungroup Gadgets"),
-            toolTipText: GT._("Collapses selected gadget groups"),
-            icon: "ungroupGadgets",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Grouping, "10 UngroupGadgets"),
+            null,
+            HmiGraphicEditorCommands.UngroupGadgets,
+            GT._("Ungroup Gadgets"),
+            GT._("Collapses selected gadget groups"),
+            "ungroupGadgets",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         #endregion
 
@@ -70,11 +74,13 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_ZIndexMenuGroup = MenuPart.Define(
-            menuPath: HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex,
-            header: GT._("Z-Index"),
-            icon: string.Empty,
-            includeAsUpdateCommand: false,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex,
+            GT._("Z-Index"),
+            null,
+            string.Empty,
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// The path key is "02" although this field is declared first. The numeric prefix, not the
@@ -83,14 +89,15 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_SendToBack = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "02SendToBack"),
-            commandDefinition: HmiGraphicEditorCommands.SendToBack,
-            header: GT._("Send To Back"),
-            toolTipText: GT._("Sets lowest Z-Index"),
-            icon: "zOrderToBackground",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "02SendToBack"),
+            null,
+            HmiGraphicEditorCommands.SendToBack,
+            GT._("Send To Back"),
+            GT._("Sets lowest Z-Index"),
+            "zOrderToBackground",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "01" puts Bring To Front ahead of Send To Back in the key sequence, even though it
@@ -98,14 +105,15 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_BringToFront = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "01BringToFront"),
-            commandDefinition: HmiGraphicEditorCommands.BringToFront,
-            header: GT._("Bring To Front"),
-            toolTipText: GT._("Sets highest Z-Index"),
-            icon: "zOrderToForeground",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "01BringToFront"),
+            null,
+            HmiGraphicEditorCommands.BringToFront,
+            GT._("Bring To Front"),
+            GT._("Sets highest Z-Index"),
+            "zOrderToForeground",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Step command: the tooltip promises a change of exactly one Z-Index level. The order
@@ -113,28 +121,30 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_IncreaseZIndex = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "03IncreaseZIndex"),
-            commandDefinition: HmiGraphicEditorCommands.IncreaseZIndex,
-            header: GT._("Increase Z-Index"),
-            toolTipText: GT._("Increases Z-Index by one"),
-            icon: "zOrderIncrease",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "03IncreaseZIndex"),
+            null,
+            HmiGraphicEditorCommands.IncreaseZIndex,
+            GT._("Increase Z-Index"),
+            GT._("Increases Z-Index by one"),
+            "zOrderIncrease",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Counterpart of IncreaseZIndex. Its key "04" keeps it last in the Z-Index sequence.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_DecreaseZIndex = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "04DecreaseZIndex"),
-            commandDefinition: HmiGraphicEditorCommands.DecreaseZIndex,
-            header: GT._("Decrease Z-Index"),
-            toolTipText: GT._("Decreases Z-Index by one"),
-            icon: "zOrderDecrease",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_ZIndex, "04DecreaseZIndex"),
+            null,
+            HmiGraphicEditorCommands.DecreaseZIndex,
+            GT._("Decrease Z-Index"),
+            GT._("Decreases Z-Index by one"),
+            "zOrderDecrease",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         #endregion
 
@@ -146,11 +156,13 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_AlignmentMenuGroup = MenuPart.Define(
-            menuPath: HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment,
-            header: GT._("Alignment"),
-            icon: string.Empty,
-            includeAsUpdateCommand: false,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment,
+            GT._("Alignment"),
+            null,
+            string.Empty,
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Alignment entries all use the physical gadget page predicate. They follow their header,
@@ -158,14 +170,15 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_AlignToLeft = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "10AlignToLeft"),
-            commandDefinition: HmiGraphicEditorCommands.AlignToLeft,
-            header: GT._("Align To Left"),
-            toolTipText: GT._("Align selected gadgets to the leftmost gadget"),
-            icon: "AlignLeft",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "10AlignToLeft"),
+            null,
+            HmiGraphicEditorCommands.AlignToLeft,
+            GT._("Align To Left"),
+            GT._("Align selected gadgets to the leftmost gadget"),
+            "AlignLeft",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// The icon name is a key for an icon resource, not a file name. Its casing differs from
@@ -174,42 +187,45 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_AlignToCenter = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "11AlignToCenter"),
-            commandDefinition: HmiGraphicEditorCommands.AlignToCenter,
-            header: GT._("Align To Center"),
-            toolTipText: GT._("Align selected gadgets to center of the topmost gadget"),
-            icon: "AlignHorizontalCenter",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "11AlignToCenter"),
+            null,
+            HmiGraphicEditorCommands.AlignToCenter,
+            GT._("Align To Center"),
+            GT._("Align selected gadgets to center of the topmost gadget"),
+            "AlignHorizontalCenter",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "12" sits between the center ("11") and top ("13") alignments.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_AlignToRight = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "12AlignToRight"),
-            commandDefinition: HmiGraphicEditorCommands.AlignToRight,
-            header: GT._("Align To Right"),
-            toolTipText: GT._("Align selected gadgets to the rightmost gadget"),
-            icon: "AlignRight",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "12AlignToRight"),
+            null,
+            HmiGraphicEditorCommands.AlignToRight,
+            GT._("Align To Right"),
+            GT._("Align selected gadgets to the rightmost gadget"),
+            "AlignRight",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// From "13" on, the keys cover vertical alignment.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_AlignToTop = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "13AlignToTop"),
-            commandDefinition: HmiGraphicEditorCommands.AlignToTop,
-            header: GT._("Align To Top"),
-            toolTipText: GT._("Align selected gadgets to the topmost gadget"),
-            icon: "AlignTop",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "13AlignToTop"),
+            null,
+            HmiGraphicEditorCommands.AlignToTop,
+            GT._("Align To Top"),
+            GT._("Align selected gadgets to the topmost gadget"),
+            "AlignTop",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// The key "14" places it between top and bottom. The tooltip text is passed to GT._ as a
@@ -217,28 +233,30 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_AlignToMiddle = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "14AlignToMiddle"),
-            commandDefinition: HmiGraphicEditorCommands.AlignToMiddle,
-            header: GT._("Align To Middle"),
-            toolTipText: GT._("Align selected gadgets to the midldle of the leftmost gadget"),
-            icon: "AlignVerticalCenter",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "14AlignToMiddle"),
+            null,
+            HmiGraphicEditorCommands.AlignToMiddle,
+            GT._("Align To Middle"),
+            GT._("Align selected gadgets to the midldle of the leftmost gadget"),
+            "AlignVerticalCenter",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Last alignment key, "15".
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_AlignToBottom = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "15AlignToBottom"),
-            commandDefinition: HmiGraphicEditorCommands.AlignToBottom,
-            header: GT._("Align To Bottom"),
-            toolTipText: GT._("Align selected gadgets to the bottommost gadget"),
-            icon: "AlignBottom",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Alignment, "15AlignToBottom"),
+            null,
+            HmiGraphicEditorCommands.AlignToBottom,
+            GT._("Align To Bottom"),
+            GT._("Align selected gadgets to the bottommost gadget"),
+            "AlignBottom",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         #endregion
 
@@ -250,39 +268,43 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_SizingMenuGroup = MenuPart.Define(
-            menuPath: HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing,
-            header: GT._("Size"),
-            icon: string.Empty,
-            includeAsUpdateCommand: false,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing,
+            GT._("Size"),
+            null,
+            string.Empty,
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Sizing keys start at "20", so they do not overlap the alignment range "10"–"15".
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_MakeSameWidth = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing, "20MakeSameWidth"),
-            commandDefinition: HmiGraphicEditorCommands.MakeSameWidth,
-            header: GT._("Make Same Width"),
-            toolTipText: GT._("Make the same width for selected gadgets according to the leftmost one"),
-            icon: "ResizeSameWidth",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing, "20MakeSameWidth"),
+            null,
+            HmiGraphicEditorCommands.MakeSameWidth,
+            GT._("Make Same Width"),
+            GT._("Make the same width for selected gadgets according to the leftmost one"),
+            "ResizeSameWidth",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "21", matching the width and size entries on either side.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_MakeSameHeight = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing, "21MakeSameHeight"),
-            commandDefinition: HmiGraphicEditorCommands.MakeSameHeight,
-            header: GT._("Make Same Height"),
-            toolTipText: GT._("Make the same height for selected gadgets according to the leftmost one"),
-            icon: "ResizeSameHeight",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing, "21MakeSameHeight"),
+            null,
+            HmiGraphicEditorCommands.MakeSameHeight,
+            GT._("Make Same Height"),
+            GT._("Make the same height for selected gadgets according to the leftmost one"),
+            "ResizeSameHeight",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "22". The tooltip says the reference is the leftmost gadget, the same as the width
@@ -290,14 +312,15 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_MakeSameSize = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing, "22MakeSameSize"),
-            commandDefinition: HmiGraphicEditorCommands.MakeSameSize,
-            header: GT._("Make Same Size"),
-            toolTipText: GT._("Make the same Size for selected gadgets according to the leftmost one"),
-            icon: "ResizeSameSize",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Sizing, "22MakeSameSize"),
+            null,
+            HmiGraphicEditorCommands.MakeSameSize,
+            GT._("Make Same Size"),
+            GT._("Make the same Size for selected gadgets according to the leftmost one"),
+            "ResizeSameSize",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         #endregion
 
@@ -309,11 +332,13 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_SpacingMenuGroup = MenuPart.Define(
-            menuPath: HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing,
-            header: GT._("Spacing"),
-            icon: string.Empty,
-            includeAsUpdateCommand: false,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing,
+            GT._("Spacing"),
+            null,
+            string.Empty,
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// First horizontal spacing entry. The Equate, Increase, Decrease, Remove order is repeated
@@ -321,56 +346,60 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_EquateHorizontalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "30EquateHorizontalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.EquateHorizontalSpacing,
-            header: GT._("Equate Horizontal Spacing"),
-            toolTipText: GT._("Equate Horizontal Spacing for selected gadgets between leftmost and rightmost gadgets"),
-            icon: "hSpacingEqual",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "30EquateHorizontalSpacing"),
+            null,
+            HmiGraphicEditorCommands.EquateHorizontalSpacing,
+            GT._("Equate Horizontal Spacing"),
+            GT._("Equate Horizontal Spacing for selected gadgets between leftmost and rightmost gadgets"),
+            "hSpacingEqual",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// The key "31" keeps the increase entry right after equate.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_IncreaseHorizontalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "31IncreaseHorizontalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.IncreaseHorizontalSpacing,
-            header: GT._("Increase Horizontal Spacing"),
-            toolTipText: GT._("Increase Horizontal Spacing for selected gadgets"),
-            icon: "hSpacingIncrease",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "31IncreaseHorizontalSpacing"),
+            null,
+            HmiGraphicEditorCommands.IncreaseHorizontalSpacing,
+            GT._("Increase Horizontal Spacing"),
+            GT._("Increase Horizontal Spacing for selected gadgets"),
+            "hSpacingIncrease",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "32".
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_DecreaseHorizontalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "32DecreaseHorizontalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.DecreaseHorizontalSpacing,
-            header: GT._("Decrease Horizontal Spacing"),
-            toolTipText: GT._("Decrease Horizontal Spacing for selected gadgets"),
-            icon: "hSpacingDecrease",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "32DecreaseHorizontalSpacing"),
+            null,
+            HmiGraphicEditorCommands.DecreaseHorizontalSpacing,
+            GT._("Decrease Horizontal Spacing"),
+            GT._("Decrease Horizontal Spacing for selected gadgets"),
+            "hSpacingDecrease",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "33" closes the horizontal range. A new horizontal command would take "34"–"39".
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_RemoveHorizontalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "33RemoveHorizontalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.RemoveHorizontalSpacing,
-            header: GT._("Remove Horizontal Spacing"),
-            toolTipText: GT._("Remove Horizontal Spacing for selected gadgets"),
-            icon: "hSpacingRemove",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "33RemoveHorizontalSpacing"),
+            null,
+            HmiGraphicEditorCommands.RemoveHorizontalSpacing,
+            GT._("Remove Horizontal Spacing"),
+            GT._("Remove Horizontal Spacing for selected gadgets"),
+            "hSpacingRemove",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// The vertical block starts at "40". Its tooltip is the same text as the horizontal one
@@ -378,56 +407,60 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_EquateVerticalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "40EquateVerticalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.EquateVerticalSpacing,
-            header: GT._("Equate Vertical Spacing"),
-            toolTipText: GT._("Equate Vertical Spacing for selected gadgets between leftmost and rightmost gadgets"),
-            icon: "vSpacingEqual",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "40EquateVerticalSpacing"),
+            null,
+            HmiGraphicEditorCommands.EquateVerticalSpacing,
+            GT._("Equate Vertical Spacing"),
+            GT._("Equate Vertical Spacing for selected gadgets between leftmost and rightmost gadgets"),
+            "vSpacingEqual",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "41".
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_IncreaseVerticalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "41IncreaseVerticalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.IncreaseVerticalSpacing,
-            header: GT._("Increase Vertical Spacing"),
-            toolTipText: GT._("Increase Vertical Spacing for selected gadgets"),
-            icon: "vSpacingIncrease",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "41IncreaseVerticalSpacing"),
+            null,
+            HmiGraphicEditorCommands.IncreaseVerticalSpacing,
+            GT._("Increase Vertical Spacing"),
+            GT._("Increase Vertical Spacing for selected gadgets"),
+            "vSpacingIncrease",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "42".
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_DecreaseVerticalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "42DecreaseVerticalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.DecreaseVerticalSpacing,
-            header: GT._("Decrease Vertical Spacing"),
-            toolTipText: GT._("Decrease Vertical Spacing for selected gadgets"),
-            icon: "vSpacingDecrease",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "42DecreaseVerticalSpacing"),
+            null,
+            HmiGraphicEditorCommands.DecreaseVerticalSpacing,
+            GT._("Decrease Vertical Spacing"),
+            GT._("Decrease Vertical Spacing for selected gadgets"),
+            "vSpacingDecrease",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "43" closes the vertical range.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_RemoveVerticalSpacing = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "43RemoveVerticalSpacing"),
-            commandDefinition: HmiGraphicEditorCommands.RemoveVerticalSpacing,
-            header: GT._("Remove Vertical Spacing"),
-            toolTipText: GT._("Remove Vertical Spacing for selected gadgets"),
-            icon: "vSpacingRemove",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Spacing, "43RemoveVerticalSpacing"),
+            null,
+            HmiGraphicEditorCommands.RemoveVerticalSpacing,
+            GT._("Remove Vertical Spacing"),
+            GT._("Remove Vertical Spacing for selected gadgets"),
+            "vSpacingRemove",
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         #endregion
 
@@ -440,11 +473,13 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_ZoomMenuGroup = MenuPart.Define(
-            menuPath: HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom,
-            header: GT._("Zoom"),
-            icon: string.Empty,
-            includeAsUpdateCommand: false,
-            toolsPredicate: ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
+            HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom,
+            GT._("Zoom"),
+            null,
+            string.Empty,
+            true,
+            false,
+            ContextMenuPredicates.PhysicalGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Zoom entries use the generic graphic page predicate, unlike every other command in this
@@ -452,42 +487,45 @@ namespace RALROVO.ValvaFen.IDE.Definitions.Menu
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_ZoomIn = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom, "01ZoomIn"),
-            commandDefinition: HmiGraphicEditorCommands.ZoomIn,
-            header: GT._("Zoom In"),
-            toolTipText: GT._("Zoom In"),
-            icon: "ZoomIn",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.GenericGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom, "01ZoomIn"),
+            null,
+            HmiGraphicEditorCommands.ZoomIn,
+            GT._("Zoom In"),
+            GT._("Zoom In"),
+            "ZoomIn",
+            true,
+            false,
+            ContextMenuPredicates.GenericGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "02" follows Zoom In. It uses the same generic predicate.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_ZoomOut = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom, "02ZoomOut"),
-            commandDefinition: HmiGraphicEditorCommands.ZoomOut,
-            header: GT._("Zoom Out"),
-            toolTipText: GT._("Zoom Out"),
-            icon: "ZoomOut",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.GenericGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom, "02ZoomOut"),
+            null,
+            HmiGraphicEditorCommands.ZoomOut,
+            GT._("Zoom Out"),
+            GT._("Zoom Out"),
+            "ZoomOut",
+            true,
+            false,
+            ContextMenuPredicates.GenericGraphicGadgetPagePredicate);
 
         /// <summary>
         /// Key "03". This is the only zoom entry whose tooltip differs from its caption.
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         private static readonly MenuPartDefinition m_Ribbon_HmiGraphicEditor_FitToWidth = MenuPart.Define(
-            menuPath: MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom, "03FitToWidth"),
-            commandDefinition: HmiGraphicEditorCommands.FitToWidth,
-            header: GT._("Fit to Width"),
-            toolTipText: GT._("Changes zoom to use all available width"),
-            icon: "ZoomFit",
-            hasSeparator: false,
-            isLargeMenuItem: true,
-            toolsPredicate: ContextMenuPredicates.GenericGraphicGadgetPagePredicate);
+            MenuPath.Create(HmiGraphicEditorMenuPaths.RM_HmiGraphicEditor_Zoom, "03FitToWidth"),
+            null,
+            HmiGraphicEditorCommands.FitToWidth,
+            GT._("Fit to Width"),
+            GT._("Changes zoom to use all available width"),
+            "ZoomFit",
+            true,
+            false,
+            ContextMenuPredicates.GenericGraphicGadgetPagePredicate);
 
         #endregion
     }
