@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.View.Dialog;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;

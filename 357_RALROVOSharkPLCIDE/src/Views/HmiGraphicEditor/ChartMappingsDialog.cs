@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.Core.Extensions;
 using System.Windows.Controls;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
@@ -60,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             var dialog = SelectHmiVariableDialog.CreateWithPreselectedLink(m_VariableItems.Value, series.Variable,
                 DataGridSelectionMode.Single, m_VariableFilter, m_VariableFilter, m_Template, false);
             var result = await dialog.ShowAsync();
-            if (result.HasValue && result.Value.FirstOrDefault() is IDialogItemWrapper wrapper)
+            if (result.HasValue && result.Value.FirstOrDefault() is { } wrapper)
                 series.Variable = SelectHmiVariableDialog.GetHmiLinkFromDialogItem(wrapper);
         }
     }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.Core.Extensions;
 using System.Windows.Controls;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;

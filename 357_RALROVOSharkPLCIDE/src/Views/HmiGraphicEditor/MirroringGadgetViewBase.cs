@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using RALROVO.Core.Extensions;
 using System.Windows.Media;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;

@@ -17,5 +17,9 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel
         /// </summary>
         public int Width { get; }
         public int Height { get; }
+
+        /// <summary>The editor selects and activates its pages (its tabs) through these.</summary>
+        bool IsSelected { get; set; }
+        bool IsActive { get; set; }
     }
 }
