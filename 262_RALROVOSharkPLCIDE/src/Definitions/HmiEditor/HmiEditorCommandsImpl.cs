@@ -1,3 +1,4 @@
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Extensions;
@@ -279,7 +280,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 // sits among instance records by value order. Example: default values 0,1,2 and
                 // instance values 1,5 give 0, instance 1, 2, 5.
                 unorderedItems.Sort((x, y) => x.Value.CompareTo(y.Value));
-                gadget.Set(HmiTextGadgetProperties.StatesMapping, new StateMappings(StateMappingType.Interpolation, unorderedItems));
+                gadget.Set(HmiTextGadgetProperties.StatesMapping, new StateMappings(StateMappingType.Value, unorderedItems));
               }
             }
           }
@@ -439,7 +440,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         modified = UpdateLinkedGadgets(gadgets);
       }
 
-      var rootGlobal = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(terRef);
+      var rootGlobal = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(terRef, null);
       if (rootGlobal != null)
       {
         var devModified = new Dictionary<DeviceWrapper, List<HmiLinkBase>>();
@@ -627,8 +628,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                       // if normal or funcblock
                       // find libelement/funcblock in parent element (checking for access at these point)
                       newLinkParts.Add(lp.IsSuperBlock ? 
-                        LibraryElementPathLinkPartHelpers.TranslateSuperBlockWrapper(newTarget, lp.NameIdentifier, lp.Target, ref newTarget) :
-                        LibraryElementPathLinkPartHelpers.TranslateLibraryElementWrapper(newTarget, lp.NameIdentifier, lp.Type, ref newTarget));
+                        LibraryElementPathLinkPartHelpers.TranslateSuperBlockWrapper(newTarget, lp.NameIdentifier, lp.Target, out newTarget) :
+                        LibraryElementPathLinkPartHelpers.TranslateLibraryElementWrapper(newTarget, lp.NameIdentifier, lp.Type, out newTarget));
                     }
                     else if (part is LibraryElementPathLinkParts.ArrayIndexPart aip)
                     {
@@ -636,15 +637,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                       // find array in parent element, must be ArrayType (also check access)
                       // apply indexes: [1..10][13][..12][3..]
                       //                      [10][1..9][..11][7..]
-                      newLinkParts.Add(LibraryElementPathLinkPartHelpers.TranslateArrayIndexWrapper(newTarget, aip.ArrayName, aip.Indexes, aip.Type, ref newTarget));
+                      newLinkParts.Add(LibraryElementPathLinkPartHelpers.TranslateArrayIndexWrapper(newTarget, aip.ArrayName, aip.Indexes, aip.Type, out newTarget));
                     }
                     else if (part is LibraryElementPathLinkParts.UnresolvedLibraryElementPart ulp)
                     {
                       // if normal or funcblock 
                       // find libelement/funcblock in parent element (checking for access at these point)
                       newLinkParts.Add(ulp.IsSuperBlock ?
-                        LibraryElementPathLinkPartHelpers.TranslateSuperBlockWrapper(newTarget, ulp.NameIdentifier, ulp.Type, ref newTarget) :
-                        LibraryElementPathLinkPartHelpers.TranslateLibraryElementWrapper(newTarget, ulp.NameIdentifier, ulp.Type, ref newTarget));
+                        LibraryElementPathLinkPartHelpers.TranslateSuperBlockWrapper(newTarget, ulp.NameIdentifier, ulp.Type, out newTarget) :
+                        LibraryElementPathLinkPartHelpers.TranslateLibraryElementWrapper(newTarget, ulp.NameIdentifier, ulp.Type, out newTarget));
                     }
                     else if (part is LibraryElementPathLinkParts.UnresolvedArrayIndexPart uap)
                     {
@@ -652,7 +653,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                       // find array in parent element, must be ArrayType (also check access)
                       // apply indexes: [1..10][13][..12][3..]
                       //                      [10][1..9][..11][7..]
-                      newLinkParts.Add(LibraryElementPathLinkPartHelpers.TranslateArrayIndexWrapper(newTarget, uap.ArrayName, uap.Indexes, uap.Type, ref newTarget));
+                      newLinkParts.Add(LibraryElementPathLinkPartHelpers.TranslateArrayIndexWrapper(newTarget, uap.ArrayName, uap.Indexes, uap.Type, out newTarget));
                     }
                     else
                     {
@@ -961,16 +962,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         if (views == null)
           views = Enumerable.Empty<HmiTextMenuEntryView>();
 
-        var res = await new SelectHmiTemplateDialog().OnResult(res =>
-        res.Value.AsCondition(v => v.Count() != 0, v => v.OnResult(r =>
-        {
-          r.InsertIn = canInsertIn;
-        })).ToImmutable()).ShowAsync(GT._("Add Template"));
+        var res = await SelectHmiTemplateDialog.Create(GlobalContext.LookupManager.GlobalLookup["hmi_text_template"], DataGridSelectionMode.Extended, canInsertIn)
+          .ShowAsync(GT._("Add Template"));
 
-        if (res.HasValue)
+        if (res.HasValue && res.Value.Count != 0)
           using (new ChangeContext("HmiTemplateEditor-AddHmiTemplateCommand"))
           {
-            var templates = res.Value.Select(v => v.GetConfiguration<HmiTextTemplate>()).ToList();
+            var templates = res.Value.Select(v => v.Element?.GetDocument() as HmiTextTemplate).ToList();
 
             var result = new List<HmiTextMenuEntry>();
             int i = 0;

@@ -1,3 +1,4 @@
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Lookup;

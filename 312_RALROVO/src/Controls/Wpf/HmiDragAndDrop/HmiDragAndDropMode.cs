@@ -23,6 +23,7 @@ namespace RALROVO.Controls.Wpf.HmiDragAndDrop
         // issue 32: the names the HMI text editor (262) gives the same places
         Above = Before,
         Onto = AsChild,
+        Into = AsChild,
         Below = After
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -28,11 +30,38 @@ namespace RALROVO.Controls.Wpf.HmiDragAndDrop
         {
             m_Row = row;
             m_Source = source;
+            s_Rows.Remove(source);
+            s_Rows.Add(source, row);
             m_Row.PreviewMouseLeftButtonDown += OnMouseDown;
             m_Row.PreviewMouseMove += OnMouseMove;
         }
 
-        private void OnMouseDown(object sender, MouseButtonEventArgs e) => m_StartPoint = e.GetPosition(m_Row);
+        /// <summary>The row each drag source stands in, and the row pressed last (the commands' selection).</summary>
+        private static readonly ConditionalWeakTable<IHmiDragSource, DataGridRow> s_Rows = new ConditionalWeakTable<IHmiDragSource, DataGridRow>();
+        private static WeakReference<DataGridRow> s_LastRow;
+
+        private void OnMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            m_StartPoint = e.GetPosition(m_Row);
+            s_LastRow = new WeakReference<DataGridRow>(m_Row);
+        }
+
+        /// <summary>
+        /// The selected drag sources that may be copied or moved, of the grid that holds the given source (the grid
+        /// pressed last without one); the given source alone when it isn't selected.
+        /// </summary>
+        public static IEnumerable<IHmiDragSource> GetSelectedDraggableItems(IHmiDragSource source = null)
+        {
+            DataGridRow row = null;
+            if (!(source != null && s_Rows.TryGetValue(source, out row)))
+                s_LastRow?.TryGetTarget(out row);
+            var grid = row == null ? null : ItemsControl.ItemsControlFromItemContainer(row) as DataGrid;
+            var selected = (grid?.SelectedItems.OfType<IHmiDragSource>() ?? Enumerable.Empty<IHmiDragSource>())
+                .Where(x => x.CanDragCopy() || x.CanDragMove()).ToList();
+            if (source != null && !selected.Contains(source))
+                selected = new List<IHmiDragSource> { source };
+            return selected;
+        }
 
         private void OnMouseMove(object sender, MouseEventArgs e)
         {
@@ -44,11 +73,7 @@ namespace RALROVO.Controls.Wpf.HmiDragAndDrop
                 return;
             m_StartPoint = null;
 
-            var grid = ItemsControl.ItemsControlFromItemContainer(m_Row) as DataGrid;
-            var dragged = (grid?.SelectedItems.OfType<IHmiDragSource>() ?? Enumerable.Empty<IHmiDragSource>())
-                .Where(x => x.CanDragCopy() || x.CanDragMove()).ToList();
-            if (!dragged.Contains(m_Source))
-                dragged = new[] { m_Source }.ToList();
+            var dragged = GetSelectedDraggableItems(m_Source).ToList();
             var effects = (dragged.All(x => x.CanDragCopy()) ? DragDropEffects.Copy : DragDropEffects.None)
                           | (dragged.All(x => x.CanDragMove()) ? DragDropEffects.Move : DragDropEffects.None);
             if (effects == DragDropEffects.None)

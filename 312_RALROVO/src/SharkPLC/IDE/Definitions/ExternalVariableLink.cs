@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using RALROVO.Core.Gettext;
 using RALROVO.Core.Persistence.Serialization;
+using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.Utilities;
+using RALROVO.SharkPLC.ImageParser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
@@ -60,6 +62,32 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
             m_Metadata.RemoveAll(m => m.Key == metadata.Key);
             m_Metadata.Add(metadata);
+        }
+
+        /// <summary>
+        /// issue 32 (262's unlock and 357's page check call it): checks the link against the data source's image and
+        /// takes the type of the linked member from it; false when the image holds no such variable or member.
+        /// </summary>
+        public bool UpdateFromImage(Image image)
+        {
+            if (image == null || m_SharkVarId == null)
+                return false;
+
+            var variable = image.Variables.FirstOrDefault(v => Equals(v.GetFullNameIdentifier(), m_SharkVarId));
+            if (variable == null)
+                return false;
+
+            var type = variable.Type;
+            if (m_FieldPath != null && !Image.TryCalculateOffsetByPath(m_FieldPath, variable.Type, out _, out _, out type))
+                return false;
+
+            if (type != null)
+            {
+                var typeName = type.GetFullNameIdentifier();
+                if (!typeName.Equals(CanonicalIdentifier.Empty))
+                    m_Type = typeName;
+            }
+            return true;
         }
 
         /// <summary>The variable's id followed by the field path.</summary>
