@@ -71,7 +71,11 @@ namespace RALROVO.Controls.Wpf
         // issue 31 (369's note images): an image from an external file that may be moved away is read whole
         // at load (the file is not held); CacheEvickable names no behaviour here (nothing evicts the cache)
         SaveExternalFile = OnLoad,
-        CacheEvickable = None
+        CacheEvickable = None,
+        // issue 32 (262's icons): names no behaviour here either
+        CacheImageForSeconds = None,
+        CommonAcrossModules = None,
+        KeepTransientObjectsOnly = None
     }
 
     /// <summary>The button a MessageBoxWindow was closed with.</summary>

@@ -253,7 +253,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             {
                 // The weak key is taken outside the lock. Equal keys for the same entry are what
                 // make the lookup find an earlier registration.
-                var weakKey = item.AsWeakKey();
+                var weakKey = WeakExtensions.AsWeakKey(item);
                 
                 lock(this.m_RegistrationLock)
                 {
@@ -289,7 +289,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         {
             if(!this.TryRunTransaction(out var transaction)) return;
 
-            var weakKey = item.AsWeakKey();
+            var weakKey = WeakExtensions.AsWeakKey(item);
 
             try
             {

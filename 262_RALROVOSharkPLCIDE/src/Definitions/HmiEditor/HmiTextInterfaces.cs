@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
         void IHmiTextGadget.SetParent(HmiTextMenuEntry parentEntry)
         {
-            m_ParentEntry = parentEntry != null ? parentEntry.AsWeakRef() : null;
+            m_ParentEntry = parentEntry != null ? WeakExtensions.AsWeakRef(parentEntry) : null;
         }
 
         bool IHmiTextGadget.TryGetParent(out HmiTextMenuEntry parentEntry)

@@ -172,7 +172,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
         public HmiTextTemplate(Item parentItem)
         {
-            m_ParentItem = parentItem.AsWeakKey();
+            m_ParentItem = WeakExtensions.AsWeakKey(parentItem);
             // A placeholder root exists from construction on, so RootMenuEntry is never null
             // before loading.
             m_TextRootMenuEntry = new HmiTextRootMenuEntry(this);

@@ -189,7 +189,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 {
                     lock (m_RegistrationLock)
                     {
-                        WeakReferenceKey<HmiTextMenuEntry> key = item.AsWeakKey();
+                        WeakReferenceKey<HmiTextMenuEntry> key = WeakExtensions.AsWeakKey(item);
                         TEntryRegistration reg;
                         if (m_EntryRegistrations.TryGetValue(key, out reg) && reg != null)
                         {
@@ -222,7 +222,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             IDisposable disposable;
             if (TryRunTransaction(out disposable))
             {
-                WeakReferenceKey<HmiTextMenuEntry> key = item.AsWeakKey();
+                WeakReferenceKey<HmiTextMenuEntry> key = WeakExtensions.AsWeakKey(item);
                 try
                 {
                     lock (m_RegistrationLock)

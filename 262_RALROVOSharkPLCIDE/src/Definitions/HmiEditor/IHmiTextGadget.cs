@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
     /// Represents all textual HMI gadgets.
     /// </summary>
     public interface IHmiTextGadget
-        : IHmiGadget
+        : IHmiGadget, System.ComponentModel.INotifyPropertyChanged
     {
         #region properties
 

@@ -14,6 +14,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         string Key { get; }
         /// <summary>
+        /// The one name and icon of the definition and of its gadget explorer node.
+        /// </summary>
+        new string Name { get; }
+        new System.Uri Icon { get; }
+        /// <summary>
         /// A template instance of this gadget type.
         /// </summary>
         IHmiTextGadget EmptyInstance { get; }

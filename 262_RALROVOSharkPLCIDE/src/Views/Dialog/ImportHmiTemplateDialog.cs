@@ -331,10 +331,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			// This runs before the change handlers are attached, so the initial selector
 			// assignments above do not trigger it.
 			UpdateResult(fixTypeSelection: true);
-			m_Subscription = CompoundDisposable.Create(m_PlcSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_PlcSelector.AddPropertyChangedHandler(delegate
+			m_Subscription = CompoundDisposable.Create(m_PlcSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_PlcSelector.AddPropertyChangedHandler(delegate(ISelectorView<ItemView> v)
 			{
 				RaisePropertyChanged("PlcName");
-			}, "Text"), m_TerminalSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_TerminalSelector.AddPropertyChangedHandler(delegate
+			}, "Text"), m_TerminalSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_TerminalSelector.AddPropertyChangedHandler(delegate(ISelectorView<ItemView> v)
 			{
 				RaisePropertyChanged("TerminalName");
 			}, "Text"), m_Connections.AddCollectionChangedHandler(OnConnectionCollectionChanged));

@@ -379,7 +379,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
         private BitmapSource m_Icon;
         public BitmapSource Icon
         {
-            get { return m_Icon ?? (m_Icon = BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor;component/Resources/Images/hmiPreview_16_enabled.png", BitmapCachingOptions.KeepTransientObjectsOnly)); }
+            get { return m_Icon ?? (m_Icon = RALROVO.Controls.Wpf.BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor;component/Resources/Images/hmiPreview_16_enabled.png", BitmapCachingOptions.KeepTransientObjectsOnly)); }
         }
 
         public string Id { get { return "HMI_PREVIEW"; } }

@@ -208,9 +208,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 							return;
 						// The filter and all its descendants are cleared. Each returned command
 						// context is awaited before the next filter is cleared.
-						foreach (var child in Helper.DescendantsAndSelf(filter))
+						foreach (var child in RALROVO.ApplicationModel.View.Filtering.Helper.DescendantsAndSelf(filter))
 						{
-							var context = Helper.ClearFilterValue(child) as CommandContext;
+							var context = RALROVO.ApplicationModel.View.Filtering.Helper.ClearFilterValue(child) as CommandContext;
 							if (context != null)
 								await context.AttachConfigureAwait();
 						}
@@ -218,7 +218,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 					x =>
 					{
 						var filter = CurrentFilter;
-						var isFiltering = filter != null && Helper.AnyChildIsFiletring(filter);
+						var isFiltering = filter != null && RALROVO.ApplicationModel.View.Filtering.Helper.AnyChildIsFiletring(filter);
 						var collectionView = CollectionViewSource.GetDefaultView(FlatView) as ListCollectionView;
 						// Enabled only while a filter is active and it hides every row.
 						return isFiltering && collectionView != null && !(collectionView.Count > 0);
@@ -254,7 +254,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 
 
 		private BitmapSource m_Icon;
-		public BitmapSource Icon { get { if (m_Icon == null) m_Icon = BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor;component/Resources/Images/hmiLcdMenuTemplate_16_enabled.png", BitmapCachingOptions.CommonAcrossModules, true); return m_Icon; } }
+		public BitmapSource Icon { get { if (m_Icon == null) m_Icon = RALROVO.Controls.Wpf.BitmapCache.GetCreate("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor;component/Resources/Images/hmiLcdMenuTemplate_16_enabled.png", BitmapCachingOptions.CommonAcrossModules, true); return m_Icon; } }
 
 		#region ILocallyModifiable
 
@@ -735,7 +735,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 			if (HmiPreviewHelper == null)
 				return;
 			if (state)
-				HmiPreviewHelper.ProceedWhenPossible(view.AsWeakKey());
+				HmiPreviewHelper.ProceedWhenPossible(WeakExtensions.AsWeakKey(view));
 			else
 				HmiPreviewHelper.ProceedWhenPossible();
 		}

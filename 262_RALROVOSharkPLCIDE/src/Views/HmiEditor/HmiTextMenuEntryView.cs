@@ -73,7 +73,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
         /// <summary>
         /// Shown by TextGadgetIcon when no gadget icon is set.
         /// </summary>
-        protected static BitmapSource BlackBoxImage = BitmapCache.GetCreate(new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/blackBox.png"), BitmapCachingOptions.CacheImageForSeconds, true);
+        protected static BitmapSource BlackBoxImage = RALROVO.Controls.Wpf.BitmapCache.GetCreate(new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/blackBox.png"), BitmapCachingOptions.CacheImageForSeconds, true);
 
         public string FormatForLcd
         {
@@ -207,7 +207,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             m_Gadget = model.Gadget;
             if (m_Gadget != null)
             {
-                TextGadgetIcon = BitmapCache.GetCreate((m_Gadget.GadgetDefinition).Icon, BitmapCachingOptions.CacheImageForSeconds, true);
+                TextGadgetIcon = RALROVO.Controls.Wpf.BitmapCache.GetCreate((m_Gadget.GadgetDefinition).Icon, BitmapCachingOptions.CacheImageForSeconds, true);
             }
 
             InitializeLookup();
@@ -540,7 +540,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 
                 if (m_Gadget != null)
                 {
-                    TextGadgetIcon = BitmapCache.GetCreate((m_Gadget.GadgetDefinition).Icon, BitmapCachingOptions.CacheImageForSeconds, true);
+                    TextGadgetIcon = RALROVO.Controls.Wpf.BitmapCache.GetCreate((m_Gadget.GadgetDefinition).Icon, BitmapCachingOptions.CacheImageForSeconds, true);
                 }
                 else
                 {
