@@ -633,6 +633,9 @@ namespace RALROVO.Drivers.SscpParser
         // no part gives their ids: the next free ones
         ProgramA    = 6,
         ProgramB    = 7,
+        // issue 32: the terminal's permanent logger data (262's terminal deploy clears it); no part gives its id: the
+        // next free one
+        PermanentLoggerData = 8,
     }
 
     public enum KnownFilesystemId

@@ -21,22 +21,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 		public override string Tooltip => GT._("Type of template: text tree for LCD displays, HT... terminals, and Caldelio Visual");
 
 
+		/// <summary>
+		/// The template types a text template links its entries for (as its links are adapted: a function block's,
+		/// a program's, a controller's and a terminal's); the text kinds of the displays (LCD, HT main, panel,
+		/// dialog, Visual) are the template's export, not its type.
+		/// </summary>
 		static readonly IEnumerable<HmiTemplateType> m_AllowedTemplateTypes = new[]
 		{
-			new HmiTextTemplateType(HmiTextTemplate.LcdTemplateTypeName),
-			new HmiTextTemplateType(HmiTextTemplate.HtMainTemplateTypeName),
-			new HmiTextTemplateType(HmiTextTemplate.HtPanelTemplateTypeName),
-			new HmiTextTemplateType(HmiTextTemplate.HtDialogTemplateTypeName),
-			new HmiTextTemplateType(HmiTextTemplate.VisualTemplateTypeName),
-			
+			HmiTemplateType.FunctionBlock,
+			HmiTemplateType.Program,
+			HmiTemplateType.PLC,
+			HmiTemplateType.Terminal,
 		};
 
 		/// <summary>
-		/// Simple mode offers only the HT main template kind.
+		/// Simple mode offers only the terminal's (the HT main) template.
 		/// </summary>
 		static readonly IEnumerable<HmiTemplateType> m_AllowedTemplateTypesSimpleMode = new[]
 		{
-			new HmiTextTemplateType(HmiTextTemplate.HtMainTemplateTypeName),
+			HmiTemplateType.Terminal,
 		};
 
 		public override IEnumerable<HmiTemplateType> AllowedTypes => m_AllowedTemplateTypes;

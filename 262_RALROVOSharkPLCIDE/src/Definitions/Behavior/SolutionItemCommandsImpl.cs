@@ -54,9 +54,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
         /// </summary>
         [CommandImplementation]
         static ICommand m_AddNewHmiTempalteCommandImplementation = CommandFactory.CreateCompound(
-            text: "ISelectable",
+            lookupkey: "ISelectable",
             command: SolutionItemCommandsHmi.AddNewHmiTemplate,
-            compoundCommandPartColl: new ContractCommandPartColl<Item, Tuple<IEnumerable<Item>, string>>
+            commandParts: new ContractCommandPartColl<Item, Tuple<IEnumerable<Item>, string>>
             {
                 {
                     RC.When(AddNewHmiTemplateCommandContract.CheckDialogResult)
@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     // The item is only instantiated and handed to the contract here. Unlike the
                     // legacy import, this part does not add it to a parent.
                     var prototype = FactoryPrototype.Create(
-                        DocumentType.HmiTextTemplateType,
+                        "hmi_text_template",
                         newHmiTemplate.ToArray());
                     var hmitemp = prototype.Instantiate<Item>();
                     AddNewHmiTemplateCommandContract.SetResultItem(hmitemp);
@@ -132,14 +132,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                 {
                     var hmitemp = AddNewHmiTemplateCommandContract.GetResultItem();
                     var dialogResult1 = AddNewHmiTemplateCommandContract.GetDialogResult();
-                    if (hmitemp == null || !hmitemp.IsItem(DocumentType.HmiTextTemplateType))
+                    if (hmitemp == null || !hmitemp.IsItem("hmi_text_template"))
                         return;
 
                     // Variables are imported only when the dialog asked for it. Otherwise the
                     // template starts empty.
                     if (dialogResult1 != null && dialogResult1.GetImportHmiVariables())
                     {
-                        ICommand cgEditCommand;
+                        RoutedCommand cgEditCommand;
 
                         // This mapping must stay in step with the association chosen when the item
                         // was built. Each type imports from the element it is associated with.
@@ -211,9 +211,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 
         [CommandImplementation]
         static ICommand m_ExportDefinitionsCommandImplementation = CommandFactory.CreateCompound(
-            text: "ISelectable",
+            lookupkey: "ISelectable",
             command: SolutionItemCommandsHmi.ExportDefinition,
-            compoundCommandPartColl: new ContractCommandPartColl<Item, Tuple<IEnumerable<Item>, string>>
+            commandParts: new ContractCommandPartColl<Item, Tuple<IEnumerable<Item>, string>>
             {
                 {
                     RC.When(HmiDefinitionPathLogicCommandContract.TargetsDetermined)
@@ -245,9 +245,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
         /// </summary>
         [CommandImplementation]
         static ICommand m_ShowPreviewCommandImplementation = CommandFactory.CreateCompound(
-            text: "ISelectable",
+            lookupkey: "ISelectable",
             command: SolutionItemCommandsHmi.ShowPreview,
-            compoundCommandPartColl: new ContractCommandPartColl<Item, Tuple<IEnumerable<Item>, string>>
+            commandParts: new ContractCommandPartColl<Item, Tuple<IEnumerable<Item>, string>>
             {
                 {
                     RC.When(HmiDefinitionPathLogicCommandContract.SaveAndBuild)
@@ -277,7 +277,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
             SolutionItemCommandsHmiText.ImportLegacyHmiTemplate,
             async (hmiproject, par) =>
             {
-                var legacyTemplarteImportInfo = await ImportHmiTemplateDialog.Create(hmiproject, ModeManager.IsCurrent(GuiModesSimpleMode.SimpleMode)).ShowAsync(GT._("Import Legacy HMI template"));
+                var legacyTemplarteImportInfo = await ImportHmiTemplateDialog.Create(hmiproject, GuiModesSimpleMode.SimpleMode.IsCurrent()).ShowAsync(GT._("Import Legacy HMI template"));
 
                 var newLegacyImportHmiTemplate = new List<object>();
                 newLegacyImportHmiTemplate.AddRange(new object[]
@@ -309,7 +309,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     default:
                         throw new NotImplementedException($"HmiTemplateType not implemented: {legacyTemplarteImportInfo.Type}");
                 }
-                var hmitemp = FactoryPrototype.Create(DocumentType.HmiTextTemplateType,
+                var hmitemp = FactoryPrototype.Create("hmi_text_template",
                     newLegacyImportHmiTemplate.ToArray()).Instantiate<Item>();
 
                 // The item is added to the project and reported through AddCommandContract before
@@ -377,7 +377,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
            {
                // Only the TextTemplate directory on the terminal is affected. Other terminal
                // content is left alone.
-               DeleteTerminalContent.Bundle.Invoke(CommandContext.CurrentToken, x, KnownDirectoryId.TextTemplate);
+               DeleteTerminalContent.Bundle.Invoke(CommandContext.CurrentToken, x, KnownDirectoryId.HmiText);
            },
             (x, par) =>
             {
@@ -387,7 +387,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                 if (!KeyedSingletonActivityContext.AnyKeyOfType<RoutedCommand>() ||
                     InternalActivityContext.IsActive)
                 {
-                    if (ModeManager.IsCurrent(EditingModes.Default))
+                    if (EditingModes.Default.IsCurrent())
                     {
                         var hwcap = TerminalProperties.HwCapabilities.Get(x);
                         if (hwcap != null)

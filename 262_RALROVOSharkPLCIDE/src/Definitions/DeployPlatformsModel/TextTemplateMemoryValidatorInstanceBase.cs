@@ -69,7 +69,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             m_CapsKey = capsKey;
             m_MemoryCapsKey = memoryCapsKey;
             
-            this.m_ValidationDictionary = ObservableDictionary<string, ValidationResult>.CreateNew();
+            this.m_ValidationDictionary = new ObservableDictionary<string, ValidationResult>();
             
             this.m_EntryRegistrations = new Dictionary<WeakReferenceKey<HmiTextMenuEntry>, TEntryRegistration>();
             this.m_GadgetCount = new Dictionary<IHmiTextGadgetDefinition, int>();
@@ -89,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         {
             // A change that carries no new value (a removal) reaches the callback as a null
             // result. Disposing the returned handle ends the subscription.
-            return this.m_ValidationDictionary.AddOnItemChanged((col, args) => 
+            EventHandler<NotifyDictionaryChangedEventArgs<string, ValidationResult>> handler = (col, args) =>
             {
                 var specific = args as NotifyDictionaryChangedEventArgs<string, ValidationResult>;
                 
@@ -100,7 +100,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
                 }
 
                 callback.Invoke(specific.Key, specific.NewValue);
-            });
+            };
+            this.m_ValidationDictionary.ItemChanged += handler;
+            return new ActionDisposable(() => this.m_ValidationDictionary.ItemChanged -= handler);
         }
         
         /// <summary>

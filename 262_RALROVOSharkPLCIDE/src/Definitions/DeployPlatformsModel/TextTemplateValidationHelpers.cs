@@ -119,11 +119,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 				return;
 			}
 
-			// Levels at or above Error flag the entry with a build error; levels from
-			// ErrorTestOnly up to Error flag a warning; lower levels only emit.
-			if (validationResult.Level >= ValidationRuleLevel.ErrorTestOnly)
+			// Levels at or above Error flag the entry with a build error; warnings
+			// flag a warning; lower levels only emit.
+			if (validationResult.Level >= ValidationResult.Levels.Warning)
 			{
-				if (validationResult.Level >= ValidationRuleLevel.Error)
+				if (validationResult.Level >= ValidationResult.Levels.Error)
 				{
 					entry.HasBuildError = true;
 				}

@@ -192,8 +192,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
             CommandFactory.CreateCompound<object>(
                 BaseCommands.GlobalSearch,
                 new CommandPartColl<object> {
-                    RC.When(GlobalSearchCommandContract.ScopeCheck),
-                    GlobalSearchCommandContract.Search,
+                    RC.When(GlobalSearchCommandContract.ScopeCheck_2),
+                    GlobalSearchCommandContract.Search_3,
                     param => {
                         if (CommandContext.Current.IsCanceled()) {
                             return;

@@ -962,7 +962,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         if (views == null)
           views = Enumerable.Empty<HmiTextMenuEntryView>();
 
-        var res = await SelectHmiTemplateDialog.Create(GlobalContext.LookupManager.GlobalLookup["hmi_text_template"], DataGridSelectionMode.Extended, canInsertIn)
+        var res = await SelectHmiTemplateDialog.Create(GlobalContext.LookupManager.GlobalLookup["hmi_text_template"].OfType<Document.Item>(), DataGridSelectionMode.Extended, canInsertIn)
           .ShowAsync(GT._("Add Template"));
 
         if (res.HasValue && res.Value.Count != 0)

@@ -264,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             foreach (var val in targets)
             {
                 var result = val.Validate(target, gadgetDefinition);
-                if (result.Level >= ValidationResultLevelEnum.Error)
+                if (result.Level >= ValidationResult.Levels.Error)
                     return false;
                 if (result != ValidationResult.Ignored)
                     atLeastOne = true;
@@ -290,7 +290,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 foreach (var val in validators)
                 {
                     var result = val.Validate(target, def);
-                    if (result.Level >= ValidationResultLevelEnum.Error)
+                    if (result.Level >= ValidationResult.Levels.Error)
                     {
                         hasError = true;
                         // One error rejects the definition, so the remaining validators are
@@ -343,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     for (var j = 0; j < validators[i].Length; j++)
                     {
                         var res = validators[i][j].Validate(validationTargets[i], wrapper);
-                        if (res != null && res.Level >= ValidationResultLevelEnum.Error)
+                        if (res != null && res.Level >= ValidationResult.Levels.Error)
                         {
                             valid = false;
                             break;

@@ -73,7 +73,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 var res = v.Validate(target, HmiTextGadgetDefinitions.HmiTemplateGadget);
                 // The first Warning or Error decides the result at once, even if an earlier
                 // validator succeeded.
-                if (res.Level >= ValidationResultLevel.Warning)
+                if (res.Level >= ValidationResult.Levels.Warning)
                     return false;
                 if (res != ValidationResult.Ignored)
                     retVal = true;

@@ -213,7 +213,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             }, prop.Name);
                             // Disposing the returned object removes both subscriptions; the fields
                             // are nulled so a second dispose does nothing.
-                            return new ActionOnDispose(() =>
+                            return new RALROVO.Core.Utility.ActionDisposable(() =>
                             {
                                 if (valueChangedSubscription != null)
                                 {
@@ -422,7 +422,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                                 var msg = propValidator.Validate(dummyGadget, currentValue);
                                 // Only fatal or worse results eliminate a candidate; warnings
                                 // still leave it selectable.
-                                if (msg != null && msg.Level >= ValidationResultLevel.Fatal)
+                                if (msg != null && msg.Level >= ValidationResult.Levels.Error)
                                 {
                                     eliminated[i] = true;
                                     break;

@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             public IDisposable ReadTransaction()
             {
                 Monitor.Enter(((ICollection)this).SyncRoot);
-                return new ActionOnDispose(
+                return new RALROVO.Core.Utility.ActionDisposable(
                 () =>
                 {
                     Monitor.Exit(((ICollection)this).SyncRoot);
@@ -61,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             public IDisposable WriteTransaction()
             {
                 Monitor.Enter(((ICollection)this).SyncRoot);
-                return new ActionOnDispose(
+                return new RALROVO.Core.Utility.ActionDisposable(
                 () =>
                 {
                     Monitor.Exit(((ICollection)this).SyncRoot);

@@ -9,7 +9,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         /// Returns false when the info is null or when its display parameters are not text display
         /// parameters.
         /// </summary>
-        public static bool GetImportHmiVariables(this HmiTemplateInfo hmiTemplateInfo)
+        public static bool GetImportHmiVariables(this NewHmiTemplateDialog.HmiTemplateInfo hmiTemplateInfo)
         {
             var displayTypeParameters = hmiTemplateInfo?.DisplayTypeParameters as HmiTextDisplayTypeParameters;
             if (displayTypeParameters == null)
