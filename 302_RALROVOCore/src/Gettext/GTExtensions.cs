@@ -10,5 +10,11 @@ namespace RALROVO.Core.Gettext
 
         /// <summary>Issue 31: the same under the name 284's solution fixes and metadata call it.</summary>
         public static string GT(this string msgid) => RALROVO.Core.Gettext.GT._(msgid);
+
+        /// <summary>Issue 32: the same under the name 357's menus call it.</summary>
+        public static string LC(this string msgid) => RALROVO.Core.Gettext.GT._(msgid);
+
+        /// <summary>Issue 32: <see cref="SH.Format"/> under the name 357's capability keys and messages call it.</summary>
+        public static string _Format(this string format, params object[] args) => SH.Format(format, args);
     }
 }

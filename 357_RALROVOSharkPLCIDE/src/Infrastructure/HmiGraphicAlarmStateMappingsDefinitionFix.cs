@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
                 // Files that fail to load are skipped, not reported, so one broken file does not
                 // hide issues in the others.
-                if (!TryLoadDocument(hmiGraphicTemplateFile, ref hmiGraphicTemplateDocument, ref ex))
+                if (!TryLoadDocument(hmiGraphicTemplateFile, out hmiGraphicTemplateDocument, out ex))
                 {
                     continue;
                 }
@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 XDocument hmiGraphicGadgetDocument = null;
                 Exception ex = null;
 
-                if (!TryLoadDocument(hmiGraphicGadgetStylesFile, ref hmiGraphicGadgetDocument, ref ex))
+                if (!TryLoadDocument(hmiGraphicGadgetStylesFile, out hmiGraphicGadgetDocument, out ex))
                 {
                     continue;
                 }
@@ -157,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 XDocument hmiGraphicTemplateDocument = null;
                 Exception ex = null;
 
-                if (!TryLoadDocument(hmiGraphicTemplateFile, ref hmiGraphicTemplateDocument, ref ex))
+                if (!TryLoadDocument(hmiGraphicTemplateFile, out hmiGraphicTemplateDocument, out ex))
                 {
                     continue;
                 }
@@ -193,7 +193,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 XDocument hmiGadgetStyleDocument = null;
                 Exception ex = null;
 
-                if (!TryLoadDocument(hmiGraphicGadgetStylesFile, ref hmiGadgetStyleDocument, ref ex))
+                if (!TryLoadDocument(hmiGraphicGadgetStylesFile, out hmiGadgetStyleDocument, out ex))
                 {
                     continue;
                 }

@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                     Exception loadException = null;
                     // A missing or unloadable project file is skipped silently; the load error is
                     // not reported.
-                    if (hmiProjFile.Exists && TryLoadDocument(hmiProjFile, ref hmiProjDocument, ref loadException))
+                    if (hmiProjFile.Exists && TryLoadDocument(hmiProjFile, out hmiProjDocument, out loadException))
                     {
                         foreach (var resource in hmiProjDocument.Descendants().Where(
                             el =>
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                     FileInfo hmiProjFile = new FileInfo(Path.Combine(solutionFile.Directory.FullName, subItemPath));
                     XDocument hmiProjDocument = null;
                     Exception loadException = null;
-                    if (hmiProjFile.Exists && TryLoadDocument(hmiProjFile, ref hmiProjDocument, ref loadException))
+                    if (hmiProjFile.Exists && TryLoadDocument(hmiProjFile, out hmiProjDocument, out loadException))
                     {
                         // Tracks whether any resource was touched so untouched projects are not
                         // rewritten on disk.

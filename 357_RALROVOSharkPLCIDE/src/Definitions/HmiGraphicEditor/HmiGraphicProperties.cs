@@ -1,3 +1,4 @@
+using PropertyPath = RALROVO.ApplicationModel.Infrastructure.Document.PropertyPath;
 using System;
 using System.Collections.Generic;
 using System.Linq;

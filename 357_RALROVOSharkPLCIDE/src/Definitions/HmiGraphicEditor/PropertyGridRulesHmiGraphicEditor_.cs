@@ -1491,7 +1491,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     .Where(val => val != null).FirstOrDefault();
 
                 TypeNumberRangeInfo rangeInfo = default(TypeNumberRangeInfo);
-                ((StType)ElementaryType.Int).TryGetNumberRangeInfo(ref rangeInfo);
+                ((StType)ElementaryType.Int).TryGetNumberRangeInfo(out rangeInfo);
                 TypeNumberRangeInfo[] rangeInfos = new[] { rangeInfo };
                 StateMappingType[] mappingTypes = new[] { StateMappingType.Value, StateMappingType.Range };
 
@@ -1584,7 +1584,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     .Where(val => val != null).FirstOrDefault();
 
                 TypeNumberRangeInfo rangeInfo = default(TypeNumberRangeInfo);
-                ((StType)ElementaryType.Uint).TryGetNumberRangeInfo(ref rangeInfo);
+                ((StType)ElementaryType.Uint).TryGetNumberRangeInfo(out rangeInfo);
                 TypeNumberRangeInfo[] rangeInfos = new[] { rangeInfo };
                 StateMappingType[] mappingTypes = new[] { StateMappingType.Value };
 
@@ -1646,7 +1646,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     .Where(val => val != null).FirstOrDefault();
 
                 TypeNumberRangeInfo rangeInfo = default(TypeNumberRangeInfo);
-                ((StType)ElementaryType.Bool).TryGetNumberRangeInfo(ref rangeInfo);
+                ((StType)ElementaryType.Bool).TryGetNumberRangeInfo(out rangeInfo);
                 TypeNumberRangeInfo[] rangeInfos = new[] { rangeInfo };
                 StateMappingType[] mappingTypes = new[] { StateMappingType.Value };
 
@@ -1677,7 +1677,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             private bool PredicateForIntegerValue(DataTypeSection typeSection)
             {
                 ElementaryType.Kind elementaryType = default(ElementaryType.Kind);
-                return typeSection.TryGetElementaryTypeKind(ref elementaryType)
+                return typeSection.TryGetElementaryTypeKind(out elementaryType)
                     && (elementaryType.IsIntegerKind() || elementaryType.IsBoolKind());
             }
 
@@ -1759,7 +1759,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             private static bool GeneralIsVariableBool(DataTypeSection typeSection)
             {
                 ElementaryType.Kind elementaryType = default(ElementaryType.Kind);
-                return typeSection.TryGetElementaryTypeKind(ref elementaryType)
+                return typeSection.TryGetElementaryTypeKind(out elementaryType)
                     && elementaryType.IsBoolKind();
             }
 

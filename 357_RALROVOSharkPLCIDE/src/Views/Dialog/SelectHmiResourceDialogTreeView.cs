@@ -85,12 +85,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			{
 				new RoutedCommandModel<object>
 				(
-					BaseCommands.Sort, (x) => Helper.SetSort(UserSort, x as SortBase), (x) => true
+					BaseCommands.Sort, (x) => RALROVO.ApplicationModel.View.Sorting.Helper.SetSort(UserSort, x as SortBase), (x) => true
 				),
 
 				new RoutedCommandModel<object>
 				(
-					BaseCommands.SortMultiselect, (x) => Helper.SetSortMultiselect(UserSort, x as SortBase), (x) => true
+					BaseCommands.SortMultiselect, (x) => RALROVO.ApplicationModel.View.Sorting.Helper.SetSortMultiselect(UserSort, x as SortBase), (x) => true
 				),
 
 				new RoutedCommandModel<object>

@@ -382,7 +382,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             base.OnPropertyChanged(propertyName);
             if (propertyName.Equals(nameof(ImageResource)))
             {
-                this.UpdateImageSize(m_Part_Image, ContentWidth, ContentHeight, ImageResource, Stretch, ImageRotation.Degrees0);
+                UpdateImageSize(m_Part_Image, ContentWidth, ContentHeight, ImageResource, Stretch, ImageRotation.Degrees0);
             }
         }
 

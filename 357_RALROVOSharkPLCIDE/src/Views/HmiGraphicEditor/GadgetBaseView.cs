@@ -3,6 +3,11 @@ using System.Windows;
 using System.Windows.Media;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.View;
+using RALROVO.ApplicationModel.Infrastructure.Document;
+using RALROVO.Core.Extensions;
+using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.IDE.Definitions;
+using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction;
@@ -270,5 +275,29 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         public static int GetAbsoluteTop(GadgetBase gadget) => LiveGadgetBaseView.GetAbsoluteTop(gadget);
 
         public static int GetAbsoluteLeft(GadgetBase gadget) => LiveGadgetBaseView.GetAbsoluteLeft(gadget);
+
+        /// <summary>The page view the gadget is drawn on (its parent), null outside a page.</summary>
+        public IGraphicEditorGraphicPageView PageView => ParentInfo?.Parent as IGraphicEditorGraphicPageView;
+
+        /// <summary>
+        /// The elementary type of the variable the gadget's link property names (from the
+        /// controller's image), or the fallback when the link gives none.
+        /// </summary>
+        protected static ElementaryType GetElementaryTypeForLink(IGraphicGadgetView view, PropertyDefinitionBase<HmiLinkBase> linkProperty, ElementaryType fallback)
+        {
+            var link = linkProperty.Get(view.WrappedItem);
+            if (link != null && LinkHelpers.TryGetTypeSection(link, out var typeSection) && typeSection.TryGetElementaryTypeKind(out ElementaryType.Kind kind))
+                return ElementaryType.GetType(kind);
+            return fallback;
+        }
+
+        /// <summary>A value narrowed to the range a float holds (the TPG actions keep their limits as floats).</summary>
+        protected static double TrimToFloat(double value) => Math.Max(float.MinValue, Math.Min(float.MaxValue, value));
+    }
+
+    /// <summary>The brush of a colour, as the parts draw it.</summary>
+    public static class ColorBrushExtensions
+    {
+        public static SolidColorBrush GetBrush(this Color color) => LiveGadgetBaseView.GetBrush(color);
     }
 }

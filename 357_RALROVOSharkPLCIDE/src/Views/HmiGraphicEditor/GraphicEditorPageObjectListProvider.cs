@@ -167,10 +167,10 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             CommandList.AddRange(new ICommand[]
                         {
                             new RoutedCommandModel<object>(BaseCommands.Sort,
-                                x => { Helper.SetSort(UserSort, x as SortBase); },
+                                x => { RALROVO.ApplicationModel.View.Sorting.Helper.SetSort(UserSort, x as SortBase); },
                                 x => UserSort != null),
                             new RoutedCommandModel<object>(BaseCommands.SortMultiselect,
-                                x => { Helper.SetSortMultiselect(UserSort, x as SortBase); },
+                                x => { RALROVO.ApplicationModel.View.Sorting.Helper.SetSortMultiselect(UserSort, x as SortBase); },
                                 x => UserSort != null),
                         });
 

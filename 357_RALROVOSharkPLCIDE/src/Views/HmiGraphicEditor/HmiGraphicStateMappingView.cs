@@ -182,9 +182,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
       Color parsedForegroundColor = default(Color);
       // A colour string that cannot be converted falls back to white text on a transparent
       // background instead of failing.
-      ForegroundColor = ColorConverterHelper.TryConvertToColor(stateMapping.ForegroundColor, ref parsedForegroundColor) ? parsedForegroundColor : Colors.White;
+      ForegroundColor = ColorConverterHelper.TryConvertToColor(stateMapping.ForegroundColor, out parsedForegroundColor) ? parsedForegroundColor : Colors.White;
       Color parsedBackgroundColor = default(Color);
-      BackgroundColor = ColorConverterHelper.TryConvertToColor(stateMapping.BackgroundColor, ref parsedBackgroundColor) ? parsedBackgroundColor : Colors.Transparent;
+      BackgroundColor = ColorConverterHelper.TryConvertToColor(stateMapping.BackgroundColor, out parsedBackgroundColor) ? parsedBackgroundColor : Colors.Transparent;
       FontFamily = stateMapping.FontFamily;
       // The size goes through UnparsedFontSize so that the text box and FontSize start in step and
       // any old error is cleared.

@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                     this.m_ImageResourceSubscription = this.m_ImageResource.AddPropertyChangedHandler(resource =>
                     {
                         this.m_Part_Image.Source = this.m_ImageResource.Source;
-                        this.UpdateImageSize(this.m_Part_Image, this.ContentWidth, this.ContentHeight,
+                        UpdateImageSize(this.m_Part_Image, this.ContentWidth, this.ContentHeight,
                             this.ImageResource, this.Stretch, ImageRotation.Degrees0);
                     }, "Image");
 
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             // picture.
             if (this.ImageResource == null)
             {
-                this.UpdateImageSize(this.m_Part_Image, this.ContentWidth, this.ContentHeight,
+                UpdateImageSize(this.m_Part_Image, this.ContentWidth, this.ContentHeight,
                     this.ImageResource, this.Stretch, ImageRotation.Degrees0);
             }
 
@@ -362,7 +362,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             }
             if (propertyName.Equals("ImageResource"))
             {
-                this.UpdateImageSize(this.m_Part_Image, this.ContentWidth, this.ContentHeight, this.ImageResource,
+                UpdateImageSize(this.m_Part_Image, this.ContentWidth, this.ContentHeight, this.ImageResource,
                     this.Stretch, ImageRotation.Degrees0);
             }
         }

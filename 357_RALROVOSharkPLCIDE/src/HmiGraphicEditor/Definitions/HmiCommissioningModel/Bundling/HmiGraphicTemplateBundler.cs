@@ -119,7 +119,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.HmiCommissioningMode
 
                 // Resources whose reference no longer resolves, or whose type has no bundler, are
                 // skipped.
-                if (resourceItem != null && BundlingManager.Instance.TryGetBundler(resourceItem.TypeId, ref bundler))
+                if (resourceItem != null && BundlingManager.Instance.TryGetBundler(resourceItem.TypeId, out bundler))
                     bundler.Bundle(bundle, resourceItem);
             }
         }

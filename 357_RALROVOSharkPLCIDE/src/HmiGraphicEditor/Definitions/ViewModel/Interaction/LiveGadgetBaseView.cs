@@ -185,7 +185,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 
         // Static helper methods.
         public static void UpdateImageSize(ImageView imageView, int desiredWidth, int desiredHeight,
-            HmiImageResource image, GadgetImageStretch stretch, ImageRotation rotation)
+            HmiImageResource image, GadgetImageStretch stretch, ImageRotation rotation = ImageRotation.Degrees0)
         {
             // The element's frame keeps the requested size. Width and Height take the size the
             // stretch mode computes for the image and rotation. Index 0 is the width and index 1
