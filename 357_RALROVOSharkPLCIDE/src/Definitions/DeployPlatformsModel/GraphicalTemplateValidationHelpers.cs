@@ -1,3 +1,4 @@
+using RALROVO.Core.Gettext;
 using System;
 using System.Collections.Generic;
 using System.Linq;

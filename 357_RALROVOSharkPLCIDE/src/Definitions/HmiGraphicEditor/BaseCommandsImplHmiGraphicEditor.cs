@@ -45,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 DeleteCommandContract.TargetsDetermined,
                 CollectHmiTemplatesUsage,
-                DeleteCommandContract.DataChecked.When(),
+                RC.When(DeleteCommandContract.DataChecked),
                 DeleteCommandContract.OperationPerformed,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 DeleteCommandContract.TargetsDetermined,
                 CollectGadgetStylesUsage,
-                DeleteCommandContract.TargetsDetermined.When(),
+                RC.When(DeleteCommandContract.TargetsDetermined),
                 DeleteCommandContract.OperationChecked,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -193,7 +193,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                         DeleteCommandContract.DenyOperation();
                 },
 
-                DeleteCommandContract.DataChecked.When(),
+                RC.When(DeleteCommandContract.DataChecked),
                 DeleteCommandContract.OperationPerformed,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -214,7 +214,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 DeleteCommandContract.TargetsDetermined,
                 CollectImageResourcesUsage,
-                DeleteCommandContract.TargetsDetermined.When(),
+                RC.When(DeleteCommandContract.TargetsDetermined),
                 DeleteCommandContract.OperationChecked,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -254,7 +254,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                         DeleteCommandContract.DenyOperation();
                 },
 
-                DeleteCommandContract.DataChecked.When(),
+                RC.When(DeleteCommandContract.DataChecked),
                 DeleteCommandContract.OperationPerformed,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -593,7 +593,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             BaseCommands.Copy,
             new ContractCommandPartColl<ICopyPaste, object>()
             {
-                CopyPasteCommandContract.TargetsDetermined.When(),
+                RC.When(CopyPasteCommandContract.TargetsDetermined),
                 CopyPasteCommandContract.OperationChecked,
                 (targets, par) =>
                 {

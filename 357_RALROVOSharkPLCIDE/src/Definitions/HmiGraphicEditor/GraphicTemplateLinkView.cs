@@ -110,7 +110,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 if(m_WrappedItem!=null)
                 {
-                    var refer=m_WrappedItem.TemplateRef;
+                    var refer=m_WrappedItem.TemplateReference;
                     if(refer!=null)
                         return refer.Element;
                 }
@@ -127,7 +127,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 IsDeleted = true;
             else
             {
-                var refer=link.TemplateRef;
+                var refer=link.TemplateReference;
                 // A link with no reference counts as deleted, the same as one whose reference did
                 // not resolve.
                 this.IsDeleted = (refer == null || !refer.IsResolved);
@@ -168,7 +168,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
             if (m_WrappedItem != null)
             {
-                var refer = m_WrappedItem.TemplateRef;
+                var refer = m_WrappedItem.TemplateReference;
 
                 if (refer != null)
                 {
@@ -229,7 +229,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 return;
             }
 
-            var refer = m_WrappedItem.TemplateRef;
+            var refer = m_WrappedItem.TemplateReference;
 
             if (refer == null)
                 this.FullName = string.Empty;

@@ -84,6 +84,29 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         }
 
         /// <summary>
+        /// A state's text, value, image and text formatting, as the default alarm and state
+        /// mappings are built; colours left null keep the defaults.
+        /// </summary>
+        public HmiGraphicStateMapping(string text, decimal value, ItemReference imageSource, string fontFamily, int fontSize,
+            bool bold, bool italic, bool isValueEditable, bool isImageAllowed, string foregroundColor = null, string backgroundColor = null)
+            : this()
+        {
+            Text = text;
+            Value = value;
+            ImageSource = imageSource;
+            FontFamily = fontFamily;
+            FontSize = fontSize;
+            Bold = bold;
+            Italic = italic;
+            IsValueEditable = isValueEditable;
+            IsImageAllowed = isImageAllowed;
+            if (foregroundColor != null)
+                ForegroundColor = foregroundColor;
+            if (backgroundColor != null)
+                BackgroundColor = backgroundColor;
+        }
+
+        /// <summary>
         /// Copies only the base mapping fields; the graphic fields keep the defaults set by
         /// InitializeDefaultValues.
         /// </summary>

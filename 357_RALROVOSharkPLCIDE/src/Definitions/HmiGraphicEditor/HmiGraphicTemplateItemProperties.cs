@@ -93,9 +93,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 				// default, which is built non-editable, silently ignores the new width.
 				var propValue = PageResolution.Get(obj);
 				if (propValue != null && propValue.Editable)
-					PageResolution.Set(obj, new GraphicEditorPageResolution(value, propValue.Height));
+					PageResolution.Set(obj, new GraphicEditorPageResolution(value, propValue.Height, true));
 				else if (propValue == null)
-					PageResolution.Set(obj, new GraphicEditorPageResolution(value, GraphicEditorPageResolutionDefinition.Default.Height));
+					PageResolution.Set(obj, new GraphicEditorPageResolution(value, GraphicEditorPageResolutionDefinition.Default.Height, true));
 			});
 
 		[ItemDefinition]
@@ -114,9 +114,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 				// left unchanged.
 				var propValue = PageResolution.Get(obj);
 				if (propValue != null && propValue.Editable)
-					PageResolution.Set(obj, new GraphicEditorPageResolution(propValue.Width, value));
+					PageResolution.Set(obj, new GraphicEditorPageResolution(propValue.Width, value, true));
 				else if (propValue == null)
-					PageResolution.Set(obj, new GraphicEditorPageResolution(GraphicEditorPageResolutionDefinition.Default.Width, value));
+					PageResolution.Set(obj, new GraphicEditorPageResolution(GraphicEditorPageResolutionDefinition.Default.Width, value, true));
 			});
 
 		/// <summary>

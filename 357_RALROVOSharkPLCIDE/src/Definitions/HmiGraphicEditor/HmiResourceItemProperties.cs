@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		[Definition("hmi_resources_image")]
 		[Definition("hmi_resources_default_image")]
 		public static readonly TemporaryPropertyDefinition<Uri, object> SourceProperty = new TemporaryPropertyDefinition<Uri, object>("Temporary.Source",
-			getFunc: x =>
+			getter: x =>
 			{
 				// The stored value is the relative source, so the absolute path always follows the
 				// nearest definition stream directory and moves with the project.
@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					return null;
 				return ItemProperties.NearestDefinitionStreamDirectoryProperty.Get(x).MakeAbsoluteUriFromRelative(relativeUri);
 			},
-			setAction: (x, value) =>
+			setter: (x, value) =>
 			{
 				// Clearing the absolute source clears the stored relative source too, so the
 				// getter then returns null.
@@ -121,13 +121,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		[Definition("hmi_resources_image")]
 		public static readonly TemporaryPropertyDefinition<HmiImageResource, object> ImagePreviewProperty = new TemporaryPropertyDefinition<HmiImageResource, object>(
 				"Temporary." + typeof(HmiResourceImage).Namespace + ".ImagePreview",
-				getFunc: x =>
+				getter: x =>
 				{
 					if (x is Item item && item.IsAnyItemOf("hmi_resources_default_image", "hmi_resources_image"))
 						return HmiResourcesManager.Current.GetImageResource(item.GetRef());
 					return null;
 				},
-				setAction: (x, value) => { throw new NotSupportedException(); }
+				setter: (x, value) => { throw new NotSupportedException(); }
 			);
 
 		/// <summary>
@@ -163,7 +163,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		/// throws.
 		/// </summary>
 		private static readonly TemporaryPropertyDefinition<string, object> ExtensionProperty = new TemporaryPropertyDefinition<string, object>("Temporary.HmiResourceImage.Extension",
-			getFunc: x =>
+			getter: x =>
 			{
 				Uri sourceUri = RelativeSourceProperty.Get(x);
 				if (sourceUri == null)
@@ -174,14 +174,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					ext = ext.Substring(1);
 				return ext;
 			},
-			setAction: (x, y) => { throw new DivideByZeroException(); }
+			setter: (x, y) => { throw new DivideByZeroException(); }
 		);
 
 		/// <summary>
 		/// File name of source (without extension)
 		/// </summary>
 		private static readonly TemporaryPropertyDefinition<string, object> FileNameProperty = new TemporaryPropertyDefinition<string, object>("Temporary.HmiResourceImage.FileName",
-			getFunc: x =>
+			getter: x =>
 			{
 				// Same unescaping as the extension, so "img%20a.png" gives "img a".
 				Uri sourceUri = RelativeSourceProperty.Get(x);
@@ -189,15 +189,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					return null;
 				return System.IO.Path.GetFileNameWithoutExtension(Uri.UnescapeDataString(sourceUri.OriginalString));
 			},
-			setAction: (x, y) => { throw new DivideByZeroException(); }
+			setter: (x, y) => { throw new DivideByZeroException(); }
 		);
 
 		/// <summary>
 		/// Standalone parts always go under the fixed "HmiResources" folder regardless of the item.
 		/// </summary>
 		private static readonly TemporaryPropertyDefinition<string, object> RelativePathProperty = new TemporaryPropertyDefinition<string, object>("Temporary.HmiResourceImage.RelativePath",
-			getFunc: x => "HmiResources",
-			setAction: (x, y) => { throw new DivideByZeroException(); });
+			getter: x => "HmiResources",
+			setter: (x, y) => { throw new DivideByZeroException(); });
 
 		/// <summary>
 		/// Standalone document parts metadata

@@ -1,3 +1,4 @@
+using RALROVO.Core.Gettext;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;

@@ -1,3 +1,4 @@
+using RALROVO.Core.Gettext;
 using System.Collections.Generic;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;

@@ -292,7 +292,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         }
 
         /// <summary>A value narrowed to the range a float holds (the TPG actions keep their limits as floats).</summary>
-        protected static double TrimToFloat(double value) => Math.Max(float.MinValue, Math.Min(float.MaxValue, value));
+        protected static float TrimToFloat(double value) => (float)Math.Max(float.MinValue, Math.Min(float.MaxValue, value));
     }
 
     /// <summary>The brush of a colour, as the parts draw it.</summary>
