@@ -11,8 +11,8 @@ using RALROVO.SharkPLC.IDE.HistoryEngine;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using Color = System.Windows.Media.Color;
-using HorizontalAlignment = RALROVO.SharkPLC.IDE.HmiData.HorizontalAlignment;
-using VerticalAlignment = RALROVO.SharkPLC.IDE.HmiData.VerticalAlignment;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {

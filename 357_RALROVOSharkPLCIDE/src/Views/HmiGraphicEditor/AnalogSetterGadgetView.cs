@@ -276,8 +276,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 FontWeight = BoldText ? FontWeights.Bold : FontWeights.Normal,
                 FontStyle = ItalicText ? FontStyles.Italic : FontStyles.Normal,
                 Color = GetBrush(Foreground),
-                HorizontalAlignment = HorizontalAlignment,
-                VerticalAlignment = VerticalAlignment,
+                HorizontalAlignment = HorizontalAlignment.ToHmiData(),
+                VerticalAlignment = VerticalAlignment.ToHmiData(),
                 Text = ValuePreview
             });
 

@@ -137,7 +137,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             // call UpdateSwitchStates and fill them.
             m_StateChangeActions = new List<IOnEventVariableAction>();
 
-            m_Part_StateChangeCanvas = new Canvas { Height = this.Height, Width = this.Width, HorizontalAlignment = HorizontalAlignment.Left, VerticalAlignment = VerticalAlignment.Top };
+            m_Part_StateChangeCanvas = new Canvas { Height = this.Height, Width = this.Width, HorizontalAlignment = HmiData.HorizontalAlignment.Left, VerticalAlignment = HmiData.VerticalAlignment.Top };
 
             m_Part_ShowPopupAction = new ShowPopupAction { Event = "onLeftDown", Content = m_Part_StateChangeCanvas };
 

@@ -7,6 +7,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 	using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 	using RALROVO.SharkPLC.IDE.HmiData;
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
 	using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,5 +1,3 @@
-using HorizontalAlignment = System.Windows.HorizontalAlignment;
-using VerticalAlignment = System.Windows.VerticalAlignment;
 using System.Windows;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
@@ -9,6 +7,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     using Definitions;
     using Definitions.HmiGraphicEditor;
     using HmiData;
+    using HorizontalAlignment = System.Windows.HorizontalAlignment;
+    using VerticalAlignment = System.Windows.VerticalAlignment;
 
 
     /// <summary>
