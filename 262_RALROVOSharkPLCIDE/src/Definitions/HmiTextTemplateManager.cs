@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 {
                     HmiTextTemplateItemProperties.UseLazyLoadProperty.Set(item, false);
                 }
-            }, ThreadOption.UIThread, predicate: item => item.IsItem("hmi_text_template"));
+            }, ThreadOption.UIThread, filter: item => item.IsItem("hmi_text_template"));
 
         /// <summary>
         /// A single shared instance, created on first use of Current.

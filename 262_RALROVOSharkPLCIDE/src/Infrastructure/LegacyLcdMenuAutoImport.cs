@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
                 return (Item)Factory.Current.Create(
                     "hmi_project",
-                    HmiProjectProperties.HmiProjectKindProperty, HmiProjectKind.List,
+                    HmiProjectProperties.HmiProjectKindProperty, HmiProjectKind.Project,
                     HmiProjectProperties.NameProperty, hmiProjectName,
                     HmiProjectProperties.DefinitionStreamPathProperty, Path.Combine(file.Directory.FullName, $"{hmiProjectName}.{"hmiproj"}")
                     );

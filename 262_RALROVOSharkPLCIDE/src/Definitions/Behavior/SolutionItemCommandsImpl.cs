@@ -277,7 +277,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
             SolutionItemCommandsHmiText.ImportLegacyHmiTemplate,
             async (hmiproject, par) =>
             {
-                var legacyTemplarteImportInfo = await ImportHmiTemplateDialog.Create(hmiproject, GuiModesSimpleMode.SimpleMode.IsCurrent()).ShowAsync(GT._("Import Legacy HMI template"));
+                var legacyTemplarteImportResult = await ImportHmiTemplateDialog.Create(hmiproject, GuiModesSimpleMode.SimpleMode.IsCurrent()).ShowAsync(GT._("Import Legacy HMI template"));
+                if (!legacyTemplarteImportResult.HasValue)
+                    return;
+                var legacyTemplarteImportInfo = legacyTemplarteImportResult.Value;
 
                 var newLegacyImportHmiTemplate = new List<object>();
                 newLegacyImportHmiTemplate.AddRange(new object[]

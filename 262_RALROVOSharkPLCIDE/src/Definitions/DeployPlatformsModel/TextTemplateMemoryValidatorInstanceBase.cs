@@ -99,7 +99,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
                     return;
                 }
 
-                callback.Invoke(specific.Key, specific.NewValue);
+                callback.Invoke(specific.Key, specific.NewValue.Value);
             };
             this.m_ValidationDictionary.ItemChanged += handler;
             return new ActionDisposable(() => this.m_ValidationDictionary.ItemChanged -= handler);

@@ -343,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
         /// Ignorera att textmall ska öppnas vid navigering.
         /// </summary>
         [ItemDefinition, Definition(typeof(CommonTraceEntryContent))] public static readonly PropertyDefinitionBase<bool> IgnoreTextTemplate =
-            PropertyDefinitions.DefineSimple<bool>("HmiBase.BaseCommands.GoTo.IgnoreTextTemplate", false, null, PropertyFlags.Temporary);
+            PropertyDefinitions.DefineSimple<bool>("HmiBase.BaseCommands.GoTo.IgnoreTextTemplate", false, null, PropertyFlags.TemporaryObject);
 
         /// <summary>Kommandoimplementation som hanterar kommando "GoTo" som sätter fokus i editorn till textmall och dess variabel.</summary>
         [CommandImplementation]

@@ -113,7 +113,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
                 IHmiLinkedGadget linkedGadget = gadget as IHmiLinkedGadget;
                 if (linkedGadget != null)
                 {
-                    return DefaultPropertyValueGeneratorsImpl.GetDefaultNameFromLink(linkedGadget.Link);
+                    return DefaultPropertyValueGeneratorsImpl.GetDefaultNameFromLink(linkedGadget.Link as HmiLinkBase);
                 }
                 // A null result means no name could be taken from a link. This lambda gives no
                 // fallback caption of its own, so the lower-priority generators for the same

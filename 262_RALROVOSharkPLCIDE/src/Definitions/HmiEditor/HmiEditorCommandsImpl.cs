@@ -990,7 +990,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                   newEntry = new HmiTextMenuEntry(template.RootMenuEntry, null);
                 if (newEntry != null)
                 {
-                  var gadget = HmiTextGadgetManager.Current.CreateTextLinkedGadget(new TemplateLink(item.ParentItem));
+                  var gadget = HmiTextGadgetManager.Current.CreateTextLinkedGadget(new TemplateLink(item));
                   HmiTextProperties.TextGadget.Set(newEntry, gadget);
                   result.Add(newEntry);
                 }

@@ -69,7 +69,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 .Select(g => g.GadgetDefinition)
                 .Where(def => def != null)
                 .Distinct();
-            var allowedDefinitions = HmiGadgetManager.Current.GetAllowedDefinitionsToSwitch(gadgetDefinitions.Cast<IHmiGadgetDefinition>()).OfType<IHmiTextGadgetDefinition>();
+            // the definitions every selected gadget may switch to
+            var allowedPerDefinition = gadgetDefinitions.Select(def => HmiGadgetManager.Current.GetAllowedDefinitionsToSwitch(def)).ToList();
+            var allowedDefinitions = (allowedPerDefinition.Count == 0 ? Enumerable.Empty<IHmiGadgetDefinition>() : allowedPerDefinition.Aggregate((all, next) => all.Intersect(next))).OfType<IHmiTextGadgetDefinition>();
             if (hasMenu)
             {
                 // Keeps the existing child entries valid after the switch.

@@ -676,7 +676,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             {
                 // The connection property serves as this gadget's Link, so listeners bound to Link
                 // have to be told when it changes.
-                RaisePropertyChanged(nameof(Link));
+                RaisePropertyChanged(nameof(IHmiLinkedGadget.Link));
             }
         }
 

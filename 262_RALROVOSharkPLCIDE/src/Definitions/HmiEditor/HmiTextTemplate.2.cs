@@ -713,7 +713,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     {
                         case HmiTemplateType.FunctionBlock:
                             {
-                                if (link.TryAdaptForFunctionBlockTemplate(out var adapted, out var valueChanged))
+                                if (LinkHelpers.TryAdaptForFunctionBlockTemplate(link, out var adapted, out var valueChanged))
                                 {
                                     if (valueChanged)
                                     {
@@ -725,7 +725,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             break;
                         case HmiTemplateType.Program:
                             {
-                                if (link.TryAdaptForProgramTemplate(AssociatedProgram, out var adapted, out var valueChanged))
+                                if (LinkHelpers.TryAdaptForProgramTemplate(link, AssociatedProgram, out var adapted, out var valueChanged))
                                 {
                                     if (valueChanged)
                                     {
@@ -737,7 +737,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             break;
                         case HmiTemplateType.Plc:
                             {
-                                if (link.TryAdaptForPlcTemplate(out var adapted, out var valueChanged))
+                                if (LinkHelpers.TryAdaptForPlcTemplate(link, out var adapted, out var valueChanged))
                                 {
                                     if (valueChanged)
                                     {
@@ -756,7 +756,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                                     adaptToNullValue = false;
                                 }
                                 // Adapt plc link.
-                                else if (link.TryAdaptForTerminalTemplate(originalAssociatedSourceReference as ItemReference, out var adapted))
+                                else if (LinkHelpers.TryAdaptForTerminalTemplate(link, originalAssociatedSourceReference as ItemReference, out var adapted))
                                 {
                                     prop.Set(gadget, adapted);
                                     adaptToNullValue = false;

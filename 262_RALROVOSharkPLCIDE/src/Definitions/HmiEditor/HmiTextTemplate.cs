@@ -540,7 +540,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
 		protected void ReadPropertyAsElement<T>(IReader reader, PropertyDefinitionBase<T> prop)
 		{
-			T value = reader.ReadValueAsElement<T>("http://dev.vendor.example/shark-ide-2", prop.ShortName);
+			T value = reader.ReadValueAsElement<T>("http://dev.vendor.example/shark-ide-2", prop.ShortName, default(T));
 			if (value != null)
 				prop.Set(this, value);
 		}
@@ -599,7 +599,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 			if(output != null && currentTemplate != null)
 			{
 				// get and apply all template infos, update RALROVO Ids and so on
-				HmiTemplateProcessorsText.ApplyTemplateInformations(currentTemplate.ParentItem, copy.TemplateInformations, output);
+				HmiTemplateProcessorsText.ApplyTemplateInformations(currentTemplate.ParentItem, copy.TemplateInformations, new[] { output });
 				currentTemplate.AdaptPastedEntry(output, copy.AssociatedSourceReference);
 				HmiTextMenuEntry nextSibbling = null;
 
@@ -746,8 +746,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 					}
 
 					// watch for property changes
-					m_OnGadgetLinkPropertyChanged = gadget.AddPropertyChangedHandler((src, propName, index) =>
+					m_OnGadgetLinkPropertyChanged = gadget.AddPropertyChangedHandler((src, propName) =>
 					{
+						var index = Array.IndexOf(linkPropsNames, propName);
 						// do nothing if we are not watching at the moment
 						if (Volatile.Read(ref m_LinkWatchingState) != 1)
 							return;

@@ -1273,7 +1273,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                         // For each signal, take its nearest ancestor whose type is an alarm type.
                         // The signals merge only if all three share the same alarm variable.
                         List<VariableModel> alarmVariables = variableModels
-                                                                .Select(v => VariableModel.GetParents(v).ToArray().Reverse()
+                                                                .Select(v => Enumerable.Reverse(VariableModel.GetParents(v).ToArray())
                                                                                 .FirstOrDefault(p => (p.Type as Compiler.STLib.Type).IsAlarm()))
                                                                 .ToList();
                         if (alarmVariables[0] != null && alarmVariables[0].Equals(alarmVariables[1]) && alarmVariables[0].Equals(alarmVariables[2]))

@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		public static readonly SimplePropertyDefinition<bool> UseLazyLoadProperty =
 				PropertyDefinitions.DefineSimple<bool>(typeof(HmiTextTemplateItemProperties).FullName, true,
 					null,
-					PropertyFlags.Private);
+					PropertyFlags.Hidden);
 
 
 		/// <summary>
@@ -429,7 +429,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		{
 			// Touches Children before Clear so the existing entry tree is materialized first; the
 			// read result is discarded on purpose.
-			_ = document.RootMenuEntry.Children;
+			var children = document.RootMenuEntry.Children;
 
 			// Undo stays off while the document is replaced wholesale, so the clear and the new
 			// root do not become undoable steps; it is turned back on only after template
@@ -491,7 +491,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 			foreach (HmiTemplateInfo info in templateInformations)
 			{
 				bool replaced = false;
-				var newTemplateItem = HmiTemplateManager.Current.GetRecreateHmiTemplate(info, configuration, ref replaced);
+				var newTemplateItem = HmiTemplateManager.Current.GetRecreateHmiTemplate(info, configuration, out replaced);
 
 				// Dictionary.Add throws if two informations carry the same template guid and both
 				// are replaced.
@@ -520,7 +520,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
 		public string DefaultName => GetType().FullName;
 
-		public Guid TypeId => GetType().GetTypeGuid();
+		public Guid TypeId => SerializationGuidAttribute.GetTypeGuid(GetType());
 
 		public void ReadFrom(IReader reader)
 		{

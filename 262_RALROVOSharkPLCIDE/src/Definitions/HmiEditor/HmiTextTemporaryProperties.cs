@@ -269,14 +269,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// backing  definition for metadata
         /// </summary>
         public static readonly AdvancedTemporaryProperty<string> DefaultTextGadget_Internal =
-             AdvancedTemporaryProperty<string>.Create(typeName: "Metadata", parentDefinition: HmiTextProperties.DefaultTextGadget,
-             getValueOrInit: HmiTemporaryProperties.CreateInheritedGet<string>(() => DefaultTextGadget_Internal));
+             AdvancedTemporaryProperty<string>.Create(key: "Metadata", sourceProperty: HmiTextProperties.DefaultTextGadget,
+             defaultValueOverride: HmiTemporaryProperties.CreateInheritedGet<string>(() => DefaultTextGadget_Internal, null));
         #endregion
         #region DefaultHmiTextTemplate
         public static readonly AdvancedTemporaryProperty<TemplateLink> DefaultHmiTextTemplate =
-             AdvancedTemporaryProperty<TemplateLink>.Create(typeName: "Metadata", parentDefinition: HmiTextProperties.DefaultHmiTextTemplate,
+             AdvancedTemporaryProperty<TemplateLink>.Create(key: "Metadata", sourceProperty: HmiTextProperties.DefaultHmiTextTemplate,
 
-             getValueOrInit: GetDefaultDefaultHmiTextTemplate);
+             defaultValueOverride: GetDefaultDefaultHmiTextTemplate);
         #endregion DefaultTextTemplate
     }
 }

@@ -20,8 +20,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         [Definition("library.metadata.common")]
         public static readonly PropertyDefinitionBase<string> HmiLcdTargetController = PropertyDefinitions.DefineSimple<string>(
             "HmiEditor.HmiLcdTargetController", null, null ,
-            PropertyFlags.Saved |
-            PropertyFlags.DeferredSearch);
+            // saved; the deferred search it also asked for is no flag of the property model
+            PropertyFlags.SavedProperty);
         #endregion Document Property Definitions
     }
 

@@ -66,9 +66,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             // used by the serializer.
             HmiTemplateManager.Current.AddDeserializerProcessor(typeof(HmiTextRootMenuEntry), HmiTemplateProcessorsText.RestoreTextTempalteFromSerializer);
 
-            // Registered without a key, so it acts as the default view for display-type
-            // parameters.
-            ViewsManager.RegisterView<HmiTextDisplayTypeParameters, HmiTextDisplayTypeParametersView>();
+            // The default view for display-type parameters (the new-template dialog asks for it).
+            ViewsManager.RegisterView<HmiTextDisplayTypeParameters, HmiTextDisplayTypeParametersView>("default");
         }
 
         #region FIX OLD LEGACY LCD MENU IN SOLUTIONS WITH TEXT TEMPLATES

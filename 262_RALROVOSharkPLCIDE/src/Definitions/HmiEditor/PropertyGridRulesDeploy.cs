@@ -90,7 +90,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     {
                         Getter = (obj) => RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView.Create(TextMenuProperties.DeviceTemplate.Get(obj)?.TargetTemplateLink?.TemplateReference),
                         Setter = (obj, value) => TextMenuProperties.AssignTemplate(obj as Item, TemplateLink.Create(value?.WrappedItem)),
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Wrap,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Replace,
                         OptionGenerator = (obj) =>
                         {
                             // The choices depend on the item type: controllers get controller
@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             return Enumerable.Empty<RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView>();
                         },
                         VisibilityPredicate = CharDisplayAvailablePredicate,
-                        SensitivityRefreshAction = SensitivityRefreshAction.RunAndCallback,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Sensitivity = (source, callback) => PropertyGridRulesTemplateLink.CreateTemplateNameSubscription(callback, TextMenuProperties.DeviceTemplate.Get(source)?.TargetTemplateLink),
                         View = new ResetPropertyViewWrapper<RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView>(
                             new EnumeratedPropertyViewWrapper<RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView>(new SimplePropertyView<RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView>(target, prop)),

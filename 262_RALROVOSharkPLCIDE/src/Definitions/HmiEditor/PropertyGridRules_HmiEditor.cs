@@ -311,7 +311,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     DataTypeSection typeSection;
                     if (link.TryGetTypeSection(out typeSection))
                     {
-                        if (typeSection.TryGetVariableNumberRange(out range, out isInteger))
+                        if (TypeExtensions.TryGetVariableNumberRange(typeSection, out range, out isInteger))
                         {
                             return true;
                         }
@@ -321,14 +321,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                         Type type;
                         if (link.TryGetVariableType(out type))
                         {
-                            if (type.TryGetVariableNumberRange(out range, out isInteger))
+                            if (TypeExtensions.TryGetVariableNumberRange(type, out range, out isInteger))
                             {
                                 return true;
                             }
                         }
                     }
                 }
-                return fallbackType.TryGetVariableNumberRange(out range, out isInteger);
+                return TypeExtensions.TryGetVariableNumberRange(fallbackType, out range, out isInteger);
             }
 
             /// <summary>
@@ -422,7 +422,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                                 var msg = propValidator.Validate(dummyGadget, currentValue);
                                 // Only fatal or worse results eliminate a candidate; warnings
                                 // still leave it selectable.
-                                if (msg != null && msg.Level >= ValidationResult.Levels.Error)
+                                if (msg != null && msg.Level >= RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult.Levels.Error)
                                 {
                                     eliminated[i] = true;
                                     break;

@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// Only these four properties are subject to the hiding rule below; every other property on
         /// a text template is left to other policies.
         /// </summary>
-        private static readonly PropertyDefinitionBase[] m_AssociatedObjectProperties = new[]
+        private static readonly PropertyDefinitionBase[] m_AssociatedObjectProperties = new PropertyDefinitionBase[]
         {
            HmiTextTemplateItemProperties.AssociatedFunctionBlockProperty,
            HmiTextTemplateItemProperties.AssociatedProgramProperty,

@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                                 (
                                     @"hmi_project",
 
-                                    HmiProjectProperties.HmiProjectKindProperty, HmiProjectKind.EmbeddedSingleTerminal,
+                                    HmiProjectProperties.HmiProjectKindProperty, HmiProjectKind.Project,
                                     HmiProjectProperties.NameProperty, script.Name,
                                     HmiProjectProperties.DefinitionStreamPathProperty, Path.Combine(Path.GetDirectoryName(script.Path), script.Name + @".hmiproj")
                                 );
