@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         static readonly IDisposable HmiTemplateManager_SolutionItemAdded = SolutionEvents.ItemAddedEvent.Subscribe(item =>
             {
                 // Pasted templates have lazy loading turned off on the new item.
-                if (BaseCommands.Paste.IsActive())
+                if (CommandContext.Current != null && CommandContext.Current.Command == BaseCommands.Paste)
                 {
                     HmiTextTemplateItemProperties.UseLazyLoadProperty.Set(item, false);
                 }

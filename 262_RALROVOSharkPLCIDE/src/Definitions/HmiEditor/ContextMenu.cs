@@ -21,34 +21,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_AddVariable =
-        MenuPart.Define(
-
-            menuPath: MenuPath.Create(BaseMenuPaths.CM_Specific, @"0AddVariable"),
-            openSubmenu: null,
-            onClickCommands: HmiEditorCommands.AddVariableEntry,
-            text: GT._("Add Variable"),
-            imageSource: null,
-            groupID: "addVariable",
-
-            isVisible: HmiContextMenuPredicates.AnyHmiTextMenuEntryView | HmiContextMenuPredicates.AnyHmiTemplateEditorView
-        );
+        MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, @"0AddVariable"), HmiEditorCommands.AddVariableEntry, GT._("Add Variable"),
+            HmiContextMenuPredicates.AnyHmiTextMenuEntryView | HmiContextMenuPredicates.AnyHmiTemplateEditorView);
         /// <summary>
         /// The ampersand binds tighter than the pipe, so this reads as (entry view and simple mode)
         /// or (template view and simple mode); simple mode is required in both cases.
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_AddHmiTemplate =
-        MenuPart.Define(
-
-            menuPath: MenuPath.Create(BaseMenuPaths.CM_Specific, @"1AddTemplate"),
-            openSubmenu: null,
-            onClickCommands: HmiEditorCommands.AddHmiTemplateEntry,
-            text: GT._("Add HMI Template"),
-            imageSource: null,
-            groupID: "addTextTemplate",
-            isVisible: HmiContextMenuPredicates.AnyHmiTextMenuEntryView & HmiContextMenuPredicates.AddTemplateSimpleModePredicate |
-            HmiContextMenuPredicates.AnyHmiTemplateEditorView & HmiContextMenuPredicates.AddTemplateSimpleModePredicate
-        );
+        MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, @"1AddTemplate"), HmiEditorCommands.AddHmiTemplateEntry, GT._("Add HMI Template"),
+            HmiContextMenuPredicates.AnyHmiTextMenuEntryView & HmiContextMenuPredicates.AddTemplateSimpleModePredicate |
+            HmiContextMenuPredicates.AnyHmiTemplateEditorView & HmiContextMenuPredicates.AddTemplateSimpleModePredicate);
 
 
         /// <summary>
@@ -57,26 +40,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_UnlockEntryForEditing =
-        MenuPart.Define(
-            menuPath: MenuPath.Create(BaseMenuPaths.CM_Specific, @"3UnlockEntryForEditing"),
-            openSubmenu: null,
-            onClickCommands: HmiEditorCommands.UnlockEntryForEditing,
-            text: GT._("Unlock"),
-            isVisible: HmiContextMenuPredicates.AnyHmiTextMenuEntryView
-        );
+        MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, @"3UnlockEntryForEditing"), HmiEditorCommands.UnlockEntryForEditing, GT._("Unlock"),
+            HmiContextMenuPredicates.AnyHmiTextMenuEntryView);
 
         /// <summary>
         /// Recursive variant of Unlock, offered in the same entry view as the plain Unlock entry.
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_UnlockEntryRecursivelyForEditing =
-        MenuPart.Define(
-            menuPath: MenuPath.Create(BaseMenuPaths.CM_Specific, @"4UnlockEntryRecursivelyForEditing"),
-            openSubmenu: null,
-            onClickCommands: HmiEditorCommands.UnlockEntryRecursivelyForEditing,
-            text: GT._("Unlock Recursively"),
-            isVisible: HmiContextMenuPredicates.AnyHmiTextMenuEntryView
-        );
+        MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific, @"4UnlockEntryRecursivelyForEditing"), HmiEditorCommands.UnlockEntryRecursivelyForEditing, GT._("Unlock Recursively"),
+            HmiContextMenuPredicates.AnyHmiTextMenuEntryView);
 
         
         /// <summary>
@@ -85,13 +58,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         static readonly MenuPartDefinition m_Context_DeleteTextTemplate =
-        MenuPart.Define(
-            menuPath: MenuPath.Create(BaseMenuPaths.CM_Specific_TermnalOperation, @"10 DeleteTextTemplate"),
-            openSubmenu: null,
-            onClickCommands: SolutionItemCommandsHmiText.DeleteTextTemplate,
-            text: GT._("Delete Text Template"),
-            isVisible: RALROVO.ApplicationModel.Infrastructure.PredicateSources.Contexts.All(RALROVO.ApplicationModel.Infrastructure.IsItem.Terminal)
-        );
+        MenuPart.Define(MenuPath.Create(BaseMenuPaths.CM_Specific_TermnalOperation, @"10 DeleteTextTemplate"), SolutionItemCommandsHmiText.DeleteTextTemplate, GT._("Delete Text Template"),
+            RALROVO.ApplicationModel.Infrastructure.PredicateSources.Contexts.All(RALROVO.ApplicationModel.Infrastructure.IsItem.Terminal));
 
     }
 

@@ -990,7 +990,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                   newEntry = new HmiTextMenuEntry(template.RootMenuEntry, null);
                 if (newEntry != null)
                 {
-                  var gadget = HmiTextGadgetManager.Current.CreateTextLinkedGadget(new TemplateLink(item));
+                  // a template gadget mirrors the chosen template's entries
+                  var gadget = new HmiTemplateGadget();
+                  HmiTextGadgetProperties.Template.Set(gadget, new TemplateLink(item));
                   HmiTextProperties.TextGadget.Set(newEntry, gadget);
                   result.Add(newEntry);
                 }

@@ -678,7 +678,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// </summary>
         private IIdentifier ResolveSharkVar(Image img, string sId)
         {
-            List<Token> tokens = IdentifierHelpers.Tokenize(sId.GetEscaped());
+            List<Token> tokens = IdentifierHelpers.Tokenize(sId.GetEscaped(), false);
 
             List<IIdentifier> options = new List<IIdentifier>();
             // Candidates may end only on a non-nesting token, so a prefix never ends on a
@@ -686,21 +686,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             // then a.
             for (int endIndex = tokens.Count - 1; endIndex >= 0; --endIndex)
             {
-                if (tokens[endIndex].Type != TokenType.Nesting)
+                if (tokens[endIndex].Type != TokenType.Operator)
                 {
                     string option = string.Empty;
                     for (int index = 0; index <= endIndex; ++index)
                     {
                         // Nesting tokens are wrapped in dollar signs, and the whole candidate gets
                         // them too, before it is parsed as an identifier.
-                        if (tokens[index].Type == TokenType.Nesting)
+                        if (tokens[index].Type == TokenType.Operator)
                         {
                             option += "$";
                         }
 
                         option += tokens[index].Text;
 
-                        if (tokens[index].Type == TokenType.Nesting)
+                        if (tokens[index].Type == TokenType.Operator)
                         {
                             option += "$";
                         }
@@ -1314,7 +1314,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             // A trailing separator is dropped so that the common path ends on a
                             // name. With nothing in common, the link targets the enclosing
                             // variable itself.
-                            if (rootTokens.Count > 0 && rootTokens[rootTokens.Count - 1].Type == TokenType.Nesting)
+                            if (rootTokens.Count > 0 && rootTokens[rootTokens.Count - 1].Type == TokenType.Operator)
                             {
                                 rootTokens.RemoveAt(rootTokens.Count - 1);
                             }

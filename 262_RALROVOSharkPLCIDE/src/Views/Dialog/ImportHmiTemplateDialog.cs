@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		/// offered again.
 		/// </summary>
 		[EventSubscription]
-		private static readonly IDisposable m_SolutionLoaded = Events.SolutionEvents.SolutionLoadedEvent.Subscribe(delegate
+		private static readonly IDisposable m_SolutionLoaded = SolutionEvents.SolutionLoadedEvent.Subscribe(delegate
 		{
 			m_LastName = null;
 			m_LastPath = null;
@@ -445,7 +445,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			// entries are being added, so only the first occurrence becomes an entry.
 			m_Connections.AddRange(from name in connections
 				where !m_Connections.Any((ConnectionEntry entry) => entry.ConnectionName == name)
-				select new ConnectionEntry(name, SelectorViewFactory.ControllerAndDataSourceSelector));
+				select new ConnectionEntry(name, new SelectorViewFactory.ItemSelectorView(x => x.IsAnyItemOf("controller", "dataSource"))));
 			RaisePropertyChanged("ConnectionsEditorVisible");
 		}
 

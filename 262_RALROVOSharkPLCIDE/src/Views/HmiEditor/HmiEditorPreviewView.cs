@@ -174,8 +174,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             var capsKeyRoot = DeployPlatformsManager.Current.GetCapsKey(activePlatform.Platform, DeployPlatformsHmiEditor.LCDPlatform);
             // Capability keys are built from the platform's LCD root, for example "<root>.chars"
             // and "<root>.previewrows".
-            var charKey = "{0}.chars".FormatInvariant(capsKeyRoot);
-            var rowKey = "{0}.previewrows".FormatInvariant(capsKeyRoot);
+            var charKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}.chars", capsKeyRoot);
+            var rowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}.previewrows", capsKeyRoot);
             // Listens both to the device's capability property and to the global capabilities
             // event, filtered to this device, so either route refreshes the preview.
             m_DeviceCapabilitiesChangedSubscription = device.AddPropertyChangedHandler(

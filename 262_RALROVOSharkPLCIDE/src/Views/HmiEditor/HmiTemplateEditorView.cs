@@ -59,6 +59,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 
 		public IObservableList<HmiTextMenuEntryView> FlatView { get; private set; }
 
+		/// <summary>
+		/// The constructor sets up the column rules itself; no part adds more columns.
+		/// </summary>
+		partial void InitializeColumns();
+
 		static HmiTemplateEditorView()
 		{
 			ViewsManager.RegisterView<HmiTextMenuEntry, HmiTextMenuEntryView>("HMI_TEMPLATE_EDITOR_TEXT_ENTRY_VIEW", null, true);

@@ -469,7 +469,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             // When the gadget's children change, the old child views are removed from the editor's
             // flat view and released before the collection is rebuilt. Without an editor nothing
             // is rebuilt.
-            if (propertyName == HmiTextEntryProperties.Children.Name)
+            if (propertyName == nameof(HmiTextMenuEntry.Children))
             {
                 var root = ParentEditor;
                 if (root != null)

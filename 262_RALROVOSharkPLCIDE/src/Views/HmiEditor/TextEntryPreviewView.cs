@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             {
                 // The gadget belongs to the entry, so its format change is routed through the
                 // entry's change handler to refresh this row.
-                m_GadgetSubscription = gadget.AddPropertyChangedHandler(x => OnWrappedItemPropertyChanged(HmiTextGadget.PropertyFormatForLcd.Name), HmiTextGadget.PropertyFormatForLcd.Name)
+                m_GadgetSubscription = gadget.AddPropertyChangedHandler(x => OnWrappedItemPropertyChanged(nameof(HmiTextGadgetBase.FormatForLcd)), nameof(HmiTextGadgetBase.FormatForLcd))
                     .AndIfNotNull(m_GadgetSubscription);
             }
         }
@@ -107,7 +107,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
         protected override void OnWrappedItemPropertyChanged(string propertyName)
         {
             base.OnWrappedItemPropertyChanged(propertyName);
-            if (propertyName == HmiTextGadget.PropertyFormatForLcd.Name)
+            if (propertyName == nameof(HmiTextGadgetBase.FormatForLcd))
             {
                 if (UpdatePreviewString())
                 {
@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                     RaisePropertyChanged(nameof(Overlap));
                 }
             }
-            if (propertyName == HmiTextMenuEntry.PropertyHasOpenableGadget.Name)
+            if (propertyName == nameof(HmiTextMenuEntry.HasOpenableGadget))
             {
                 if (UpdatePreviewString())
                 {

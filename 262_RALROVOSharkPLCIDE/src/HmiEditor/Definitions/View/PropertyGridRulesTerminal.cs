@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Definitions.View {
                 var original = SimplePropertyGrid.UnwrapTarget(o);
                 // Fast path: when the first unwrapped target already matches key, it is returned
                 // without walking any parents.
-                if (!(original.IsNullOrEmptyArray() || original[0] == null || !(original[0] is Item) || !(original[0].IsItem(key)))) {
+                if (!((original == null || original.Length == 0) || original[0] == null || !(original[0] is Item) || !(original[0].IsItem(key)))) {
                     result = original[0] as Item;
                     return result;
                 }
@@ -55,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Definitions.View {
                 // target.
                 do {
                     var unwrapped = SimplePropertyGrid.UnwrapTarget(parentTarget == null ? o : parentTarget.Item2);
-                    if (!(unwrapped.IsNullOrEmptyArray() || unwrapped[0] == null)) {
+                    if (!((unwrapped == null || unwrapped.Length == 0) || unwrapped[0] == null)) {
                         result = unwrapped[0] as Item;
                         if (result != null && result.IsItem(key)) {
                             break;
@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Definitions.View {
                             if (item != null) {
                                 var templates = Enumerable.Empty<HmiTextTemplate>();
                                 if (item.TypeId == "terminal") {
-                                    templates = HmiTextTemplateManager.Current.GetTemplates(HmiTemplateType.TerminalMenu);
+                                    templates = HmiTextTemplateManager.Current.GetTemplates(HmiTemplateType.TerminalMenu).Select(template => template.GetDocument()).OfType<HmiTextTemplate>();
                                 }
 
                                 foreach (HmiTextTemplate t in templates) {

@@ -316,7 +316,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor.Dialog
             // The selector wraps the template view. Each child view built for it gets an
             // "IsSelected" handler, and that subscription is stored so OnDisposing can release it.
             // The Lazy is forced with .Value at once, so m_Selector is set before Create returns.
-            dialog.m_Selector = new Lazy<ISelectorView<TemplateLinkView>>(() => view.Wrap(x => x.WrappedItem.Element, x =>
+            dialog.m_Selector = new Lazy<ISelectorView<TemplateLinkView>>(() => ViewHelpers.Wrap<TemplateLinkView, Item>(view, x => x.WrappedItem.Element, x =>
             {
                 var res = TemplateLinkView.CreateUpdatable(x.GetRef());
                 dialog.m_ChildrenViewSubscriptions.Add(res.AddPropertyChangedHandler(dialog.OnChildSelectionChange, "IsSelected"));

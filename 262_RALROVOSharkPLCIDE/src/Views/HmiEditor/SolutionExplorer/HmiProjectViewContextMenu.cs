@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor.SolutionExplorer
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         private static readonly MenuPartDefinition m_ContextImportLegacyHmiTemplate =
-            MenuPart.Define(CM_Specific + "ImportLegacyHmiTemplate",
+            MenuPart.Define(MenuPath.Create(CM_Specific, "ImportLegacyHmiTemplate"),
                            null,
                            SolutionItemCommandsHmiText.ImportLegacyHmiTemplate,
                            _("Import Legacy HMI Template"),

@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor.SolutionExplorer
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         private static readonly MenuPartDefinition m_Context_ReImportHmiVariablesMenuItem =
-            MenuPart.Define(CM_Specific + "ReImportHmiVariables", HmiEditorCommands.ReImportHmiVariables, _("Re-Import HMI variables"),
+            MenuPart.Define(MenuPath.Create(CM_Specific, "ReImportHmiVariables"), HmiEditorCommands.ReImportHmiVariables, _("Re-Import HMI variables"),
                             MenuPredicateExtensions.Any(PredicateSources.Contexts, IsItem.OfType("hmi_text_template")));
 
         /// <summary>
@@ -33,12 +33,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor.SolutionExplorer
         /// </summary>
         [Menu(MenuType = MenuType.ContextMenu)]
         private static readonly MenuPartDefinition m_Context_ReAssignHmiTempalteMenuItem =
-            MenuPart.Define(CM_Specific + "ReAssignHmiTemplate_Text", SolutionItemCommandsHmiText.ReAssignHmiTemplate, _("Re-Assign HMI template"),
+            MenuPart.Define(MenuPath.Create(CM_Specific, "ReAssignHmiTemplate_Text"), SolutionItemCommandsHmiText.ReAssignHmiTemplate, _("Re-Assign HMI template"),
                             MenuPredicateExtensions.Any(PredicateSources.Contexts, IsItem.OfType("hmi_text_template")));        
         
         [Menu(MenuType = MenuType.ContextMenu)]
         private static readonly MenuPartDefinition m_Context_ExportTemplatePreview =
-            MenuPart.Define(CM_Specific + "ExportTemplatePreview", SolutionItemCommandsHmiText.ExportTemplatePreview, _("Export template preview"),
+            MenuPart.Define(MenuPath.Create(CM_Specific, "ExportTemplatePreview"), SolutionItemCommandsHmiText.ExportTemplatePreview, _("Export template preview"),
                             MenuPredicateExtensions.Any(PredicateSources.Contexts, IsItem.OfType("hmi_text_template")));
     }
 }

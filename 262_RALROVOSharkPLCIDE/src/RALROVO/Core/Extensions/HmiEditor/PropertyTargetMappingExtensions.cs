@@ -44,13 +44,13 @@ namespace RALROVO.Core.Extensions.HmiEditor
 
             // If any link in the node's variable chain is missing, null is returned, meaning there
             // is nothing to edit.
-            if (variable == null || variable.Variable == null || variable.Variable.Variable == null)
+            if (variable == null || variable.Element == null || variable.Element.Variable == null)
             {
                 return null;
             }
             else
             {
-                return variable.Variable.Variable.MapObjectToPropertyTarget(writable);
+                return variable.Element.Variable.MapObjectToPropertyTarget(writable);
             }
         }
 
