@@ -178,9 +178,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             var rowKey = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}.previewrows", capsKeyRoot);
             // Listens both to the device's capability property and to the global capabilities
             // event, filtered to this device, so either route refreshes the preview.
-            m_DeviceCapabilitiesChangedSubscription = device.AddPropertyChangedHandler(
-                x => OnDeviceCapabilitiesChanged(x, charKey, rowKey), TerminalProperties.HwCapabilities.Name)
-                .AndIfNotNull(HwEvents.HWCapabilitiesChanged.Subscribe(x => OnDeviceCapabilitiesChanged(x, charKey, rowKey), ThreadOption.UIThread, (x) => x == device));
+            m_DeviceCapabilitiesChangedSubscription = RALROVO.Core.Utility.CompoundDisposable.Create(device.AddPropertyChangedHandler(
+                x => OnDeviceCapabilitiesChanged(x, charKey, rowKey), TerminalProperties.HwCapabilities.Name),
+                HwEvents.HWCapabilitiesChanged.Subscribe(x => OnDeviceCapabilitiesChanged(x, charKey, rowKey), ThreadOption.UIThread, (x) => x == device));
             OnDeviceCapabilitiesChanged(device, charKey, rowKey);
         }
 

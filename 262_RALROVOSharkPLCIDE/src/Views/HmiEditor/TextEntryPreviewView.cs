@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
@@ -33,8 +34,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             {
                 // The gadget belongs to the entry, so its format change is routed through the
                 // entry's change handler to refresh this row.
-                m_GadgetSubscription = gadget.AddPropertyChangedHandler(x => OnWrappedItemPropertyChanged(nameof(HmiTextGadgetBase.FormatForLcd)), nameof(HmiTextGadgetBase.FormatForLcd))
-                    .AndIfNotNull(m_GadgetSubscription);
+                m_GadgetSubscription = CompoundDisposable.Create(new[] { gadget.AddPropertyChangedHandler(x => OnWrappedItemPropertyChanged(nameof(HmiTextGadgetBase.FormatForLcd)), nameof(HmiTextGadgetBase.FormatForLcd)),
+                    m_GadgetSubscription }.Where(subscription => subscription != null));
             }
         }
 
