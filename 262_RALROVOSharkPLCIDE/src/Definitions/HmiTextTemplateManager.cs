@@ -36,11 +36,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         static readonly IDisposable HmiTemplateManager_SolutionItemAdded = SolutionEvents.ItemAddedEvent.Subscribe(item =>
             {
                 // Pasted templates have lazy loading turned off on the new item.
-                if (BaseCommands.Paste.IsActive())
+                if (CommandContext.Current != null && CommandContext.Current.Command == BaseCommands.Paste)
                 {
                     HmiTextTemplateItemProperties.UseLazyLoadProperty.Set(item, false);
                 }
-            }, ThreadOption.UIThread, predicate: item => item.IsItem("hmi_text_template"));
+            }, ThreadOption.UIThread, filter: item => item.IsItem("hmi_text_template"));
 
         /// <summary>
         /// A single shared instance, created on first use of Current.
