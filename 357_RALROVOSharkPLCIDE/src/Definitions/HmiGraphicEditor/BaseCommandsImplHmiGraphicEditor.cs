@@ -1,3 +1,4 @@
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Definitions.Commands;

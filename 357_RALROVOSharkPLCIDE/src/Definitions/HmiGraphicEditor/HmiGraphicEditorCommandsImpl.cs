@@ -1,3 +1,4 @@
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
     /// Editor-side view model of one gadget on the page canvas. It combines geometry, selection,
     /// grouping, diagnostics and export hooks.
     /// </summary>
-    public interface IGraphicGadgetView : IHmiGadgetView, ISelectable, IChild<object>, IDisposable
+    public interface IGraphicGadgetView : IHmiGadgetView, ISelectable, IChild<object>, IDisposable, System.ComponentModel.INotifyPropertyChanged
     {
         String Name { get; set; }
         int Width { get; set; }

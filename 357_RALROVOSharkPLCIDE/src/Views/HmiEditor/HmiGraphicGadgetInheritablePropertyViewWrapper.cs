@@ -23,13 +23,13 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
         {
             PropertyDefinitionBase prop = Property;
             if(prop == null)
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
 
             object[] targets = RALROVO.ApplicationModel.View.SimplePropertyGrid.SimplePropertyGrid.UnwrapTarget(WrappedItem);
             // An empty selection, or one that mixes in non-gadget targets, has no shared kind.
             // This check also makes First() below safe.
             if(targets == null || targets.Length == 0 || !targets.All(tar => tar is GadgetBase))
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
 
             List<GadgetBase> gadgets = targets.OfType<GadgetBase>().ToList();
             HmiInheritance inheritanceKindOfFirstTarget = gadgets.First().InheritanceInfo.GetInheritanceInfoForProperty(prop);
@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             if(gadgets.Skip(1).All(ut => ut.InheritanceInfo.GetInheritanceInfoForProperty(prop) == inheritanceKindOfFirstTarget))
                 return inheritanceKindOfFirstTarget;
 
-            return HmiInheritance.Undefined;
+            return HmiInheritance.Unknown;
         }
     }
 

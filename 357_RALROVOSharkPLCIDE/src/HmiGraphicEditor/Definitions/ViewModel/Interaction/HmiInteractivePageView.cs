@@ -83,7 +83,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
       set
       {
         GraphicEditorPageProperties.ZoomLevel.Set(WrappedItem, value);
-        RaisePropertyChanged();
+        RaisePropertyChanged(nameof(Zoom));
       }
     }
 
@@ -93,7 +93,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
       set
       {
         GraphicEditorPageProperties.HorizontalOffset.Set(WrappedItem, value);
-        RaisePropertyChanged();
+        RaisePropertyChanged(nameof(HorizontalOffset));
       }
     }
 
@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
       set
       {
         GraphicEditorPageProperties.VerticalOffset.Set(WrappedItem, value);
-        RaisePropertyChanged();
+        RaisePropertyChanged(nameof(VerticalOffset));
       }
     }
 
