@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
   using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
   using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.References;
 
-  using GT = Core.Gettext.GT;
+  using GT = RALROVO.Core.Gettext.GT;
 
   static class WebEditorCommandImpl {
     private static Factory m_Factory = Factory.Current;
@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
       (x, par) => {
         // Disabled while another routed command runs, unless an internal activity is active, and
         // outside the default editing mode.
-        if ((!CommandContext.AnyKeyOfType<RoutedCommand>() || InternalActivityContext.IsActive) && EditingModes.Default.IsCurrent()) {
+        if ((!KeyedSingletonActivityContext.AnyKeyOfType<RoutedCommand>() || InternalActivityContext.IsActive) && EditingModes.Default.IsCurrent()) {
           var capabilities = TerminalProperties.HwCapabilities.Get(x);
           if (capabilities != null) {
             // Requires the hardware capability flag; a missing value reads as 0, which disables

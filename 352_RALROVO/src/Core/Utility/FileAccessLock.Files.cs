@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Threading;
 using RALROVO.Core.Archives;
 
@@ -57,6 +59,27 @@ namespace RALROVO.Core.Utility
                 {
                 }
             }, FileMode.Create, FileAccess.ReadWrite, FileShare.None, errorMessage, onFinalFailureAction);
+        }
+
+        /// <summary>
+        /// issue 31 (393's legacy web definitions, zipped, unpacked into a folder of the solution): writes each
+        /// entry of the zip archive under the folder at its path in the archive; the archive is opened with
+        /// PerformActionSafe's retries.
+        /// </summary>
+        public static FileAccessResult UnZipFilesToDirectory(this FileInfo zipFile, DirectoryInfo directory, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
+        {
+            return zipFile.PerformActionSafe(stream =>
+            {
+                using (var archive = new ZipArchive(stream, ZipArchiveMode.Read))
+                    foreach (var entry in archive.Entries.Where(e => e.Name.Length > 0))
+                    {
+                        var target = new FileInfo(Path.Combine(directory.FullName, entry.FullName));
+                        target.Directory.Create();
+                        using (var source = entry.Open())
+                        using (var output = target.Create())
+                            source.CopyTo(output);
+                    }
+            }, FileMode.Open, FileAccess.Read, FileShare.Read, errorMessage, onFinalFailureAction);
         }
 
         private static FileAccessResult Retry(Action action, string errorMessage, Action<ExceptionHandlingOption, Exception> onFinalFailureAction)

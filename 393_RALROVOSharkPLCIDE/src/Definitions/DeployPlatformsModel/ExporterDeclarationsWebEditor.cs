@@ -7,7 +7,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
-using RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 

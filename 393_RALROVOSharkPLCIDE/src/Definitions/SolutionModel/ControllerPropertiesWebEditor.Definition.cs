@@ -9,10 +9,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		[RALROVO.ApplicationModel.Definitions.CompositionAttributes.ItemDefinition]
 		[RALROVO.ApplicationModel.Definitions.CompositionAttributes.Definition("controller")]
 		[RALROVO.ApplicationModel.Definitions.CompositionAttributes.Definition("terminal")]
-		public static readonly PropertyDefinitionBase<string> DefinitionDirectory = PropertyDefinitions.DefineSimple<string>("Hmi.WebDefinitionDirectory", defaultValue: null, defaultValueProvider: null, flags: PropertyFlags.PersistencyMask | PropertyFlags.OwnerScope);
+		public static readonly PropertyDefinitionBase<string> DefinitionDirectory = PropertyDefinitions.DefineSimple<string>("Hmi.WebDefinitionDirectory", defaultValue: null, initializer: null, flags: PropertyFlags.PersistencyMask | PropertyFlags.OwnerScope);
 		[RALROVO.ApplicationModel.Definitions.CompositionAttributes.ItemDefinition]
 		[RALROVO.ApplicationModel.Definitions.CompositionAttributes.Definition("controller")]
 		[RALROVO.ApplicationModel.Definitions.CompositionAttributes.Definition("terminal")]
-		public static readonly PropertyDefinitionBase<HmiGraphicTemplateExportInfo> DeviceTemplate = PropertyDefinitions.DefineAggregable<HmiGraphicTemplateExportInfo>("Hmi.WebDeviceTemplate", defaultValue: null, defaultValueProvider: null, flags: PropertyFlags.PersistencyMask | PropertyFlags.OwnerScope);
+		public static readonly PropertyDefinitionBase<HmiGraphicTemplateExportInfo> DeviceTemplate = PropertyDefinitions.DefineAggregable<HmiGraphicTemplateExportInfo>("Hmi.WebDeviceTemplate", defaultValue: null, initializer: null, flags: PropertyFlags.PersistencyMask | PropertyFlags.OwnerScope);
 	}
 }

@@ -45,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // Only the web directory is cleared and the device restarts afterwards;
                         // any code other than Success counts as failure.
                         var errorcode = uploader.ClearDirectory(new ClearDirectoryParameters { Device = controllerOtTerminal, DirectoryIds = new[] { KnownDirectoryId.Web }, RestartAfterDelete = true});
-                        TaskInstance.Current.OperationResult = errorcode == ErrorCodes.Success ? TaskOperationResult.SuccessCompletion : TaskOperationResult.FailureCompletion;
+                        TaskInstance.Current.OperationResult = errorcode == ErrorCodes.NoError ? TaskOperationResult.SuccessCompletion : TaskOperationResult.FailureCompletion;
                     }
                 }
             }

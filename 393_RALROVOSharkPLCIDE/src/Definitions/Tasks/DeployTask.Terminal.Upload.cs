@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		{
 			if (param.ContainsError)
 			{
-				DeployTask.EmitError(param.Device, message: GT._("Upload of terminal interrupted due to errors."));
+				DeployTask.EmitError(param.Device, null, GT._("Upload of terminal interrupted due to errors."));
 				return;
 			}
 

@@ -18,6 +18,9 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
+    // issue 31: the library's Core (its Gettext), not the HMI base's RALROVO.SharkPLC.IDE.Core
+    using Core = RALROVO.Core;
+
     public static class DeployTaskWeb
     {
         private const int MAX_FILE_PATH_LENGTH = 31;
@@ -266,7 +269,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var sscpErr = exc as SscpErrorException;
                 // Error code 0x011E is reported as insufficient space on the target; other SSCP
                 // codes are shown by number.
-                if (sscpErr.ErrorCode == 0x011E)
+                if (sscpErr.ErrorCode == ErrorCodes.InsufficientSpace)
                 {
                     DeployTask.EmitError(plc, null, Core.Gettext.GT._("Insufficient space on target PLC while web upload."));
                 }
@@ -340,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     clientInstance.ChangeTimeouts(TimeSpan.FromSeconds(30.0), TimeSpan.FromSeconds(30.0));
                                     clientInstance.TimeoutForSystemCommandExecution = TimeSpan.FromSeconds(30.0);
 
-                                    clientInstance.ClearDirectory(sessionID, KnownDirectoryId.FPANEL);
+                                    clientInstance.ClearDirectory(sessionID, KnownDirectoryId.Web);
 
                                     clientInstance.TimeoutForSystemCommandExecution = originalTimeout;
                                     performDelete = false;

@@ -40,6 +40,7 @@ using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.Infrastructure.Service;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using RALROVO.SharkPLC.ImageParser;
+using Image = RALROVO.SharkPLC.ImageParser.Image;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
@@ -1678,10 +1679,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			Bundle = new TaskBundleDefinition<BuildHmiGraphicTemplateBundleParameters>(CreatePlcWebTemplateStartTask);
 			SystemLogFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.SystemLogPrototype, false);
 			ReadAlarmsFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.AlarmsViewPrototype, false);
-			AcknowledgeAlarmsFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.AlarmsViewPrototype, acknowledge: true);
+			AcknowledgeAlarmsFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.AlarmsViewPrototype, writeOnly: true);
 			ReadSystemConfigurationFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.SystemConfigurationPrototype, false);
-			WriteSystemConfigurationFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.SystemConfigurationPrototype, acknowledge: true);
-			WriteRTCFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.WriteRTC, acknowledge: true);
+			WriteSystemConfigurationFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.SystemConfigurationPrototype, writeOnly: true);
+			WriteRTCFeatureKey = new FeatureMapKey(GroupsParametersPrototypes.WriteRTC, writeOnly: true);
 			m_NonGzippableFiles = new HashSet<string> { "webconfig.json", "credentials.cfg" };
 			m_LocalAssembly = typeof(PlcWebTemplateExporter).Assembly;
 			m_WebpanelRoot = new WebpanelDirectory

@@ -30,8 +30,7 @@ using RALROVO.SharkPLC.HmiGraphicEditor.DataMerge;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.ExportInfo;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.FeatureMap;
-using RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
-using RALROVO.SharkPLC.IDE.Definitions.ItemProperties.ControllerProperties;
+using static RALROVO.SharkPLC.IDE.Definitions.ItemProperties;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 using IDE.Definitions.HmiGraphicEditor;

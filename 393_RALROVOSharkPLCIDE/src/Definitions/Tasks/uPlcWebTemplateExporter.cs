@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			PlcWebTemplateExporter.CreatePlcWebTemplateStartImpl(parameters);
 			// Settings are created on first access and shared between tasks, so writes to them go
 			// under the lock returned with them.
-			var hmiSettings = parameters.Workspace.GetCreateWorkItem(WebTemplateExportWorkspaceKeys.HmiSettings, () => new HmiSettings(), out var hmiSettingsLock);
+			var hmiSettings = parameters.Workspace.GetCreateWorkItem(WebTemplateExportWorkspaceKeys.HmiSettingsKey, () => new HmiSettings(), out var hmiSettingsLock);
 			lock (hmiSettingsLock)
 			{
 				// These handlers are switched off here, and schemas.cgi and variables.cgi are
@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 										stream.Dispose();
 									}
 								}
-							}, FileMode.Create, FileAccess.ReadWrite, FileShare.None, default, static (opt, e) => { if (opt == ExceptionHandlingOption.ThrowException) e.ThrowPreserved(); });
+							}, FileMode.Create, FileAccess.ReadWrite, FileShare.None, default, static (opt, e) => { if (opt == ExceptionHandlingOption.Throw) e.ThrowPreserved(); });
 						}
 					}
 					catch (Exception e)
@@ -227,7 +227,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			var pages  = parameters.GetRegisteredPages();
 			var workDir = parameters.WorkingDirectory;
 			var device = parameters.TargetDevice;
-			if (!parameters.Workspace.TryGetWorkItem(WebTemplateExportWorkspaceKeys.WebConfig, out HmiWebConfig webConfig, out var webConfigLock))
+			if (!parameters.Workspace.TryGetWorkItem(WebTemplateExportWorkspaceKeys.WebConfigKey, out HmiWebConfig webConfig, out var webConfigLock))
 			{
 				// Without a web config no response files are written and nothing is reported.
 				return;

@@ -3,6 +3,7 @@ namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
     // issue 18: the forms the build/deploy module's tasks (340) are declared with: the source line and
     // file the task stands at, with no, one or two tasks it runs after; and a task's order among the
     // others with the tasks it runs after (named arguments order:, after:).
+    // issue 31: the web editor's (393) tasks stand at their line after two, three or four tasks (the file optional).
     public partial class TaskAttribute
     {
         public TaskAttribute(string id, int line, string file)
@@ -19,8 +20,22 @@ namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
             File = file;
         }
 
-        public TaskAttribute(string id, string pTaskDependsOn1, string pTaskDependsOn2, int line, string file)
+        public TaskAttribute(string id, string pTaskDependsOn1, string pTaskDependsOn2, int line, string file = "")
             : this(id, false, pTaskDependsOn1, pTaskDependsOn2)
+        {
+            Line = line;
+            File = file;
+        }
+
+        public TaskAttribute(string id, string pTaskDependsOn1, string pTaskDependsOn2, string pTaskDependsOn3, int line, string file = "")
+            : this(id, false, pTaskDependsOn1, pTaskDependsOn2, pTaskDependsOn3)
+        {
+            Line = line;
+            File = file;
+        }
+
+        public TaskAttribute(string id, string pTaskDependsOn1, string pTaskDependsOn2, string pTaskDependsOn3, string pTaskDependsOn4, int line, string file = "")
+            : this(id, false, pTaskDependsOn1, pTaskDependsOn2, pTaskDependsOn3, pTaskDependsOn4)
         {
             Line = line;
             File = file;

@@ -49,6 +49,9 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Persistent = Serializable,
         Persistable = Serializable,
         PersistentProperty = Serializable,
+        // issue 31: the web editor's (393) device properties: saved (the persistency bits), the item's own category
+        PersistencyMask = Serializable,
+        OwnerScope = CategoryNormal,
         // the flags every Define* takes when none are given
         Default = Normal,
 

@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.ApplicationModel.Infrastructure.Document.Metadata;
+using RALROVO.Core.Extensions;
 using RALROVO.Core.Gettext;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
@@ -50,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation.WebEditor
 					{
 						// A missing history record only warns; the level check keeps the first
 						// such warning and skips later ones.
-						if (linkedVariable.HistoryId == 0u && result.Level < ValidationResult.ValidationLevel.Warning)
+						if (linkedVariable.HistoryId == 0u && result.Level < ValidationResult.Levels.Warning)
 						{
 							result = ValidationResult.CreateWarning(SH.Format(HmiGraphicTemplateExportErrors.NoVariableHistoryIdOnSeries, linkedVariable.GetVariablePath(), seriesDefinitions[numberOfValidVariables - 1].Name));
 						}

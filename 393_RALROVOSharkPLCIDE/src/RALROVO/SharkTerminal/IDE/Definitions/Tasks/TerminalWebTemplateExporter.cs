@@ -90,7 +90,7 @@ namespace RALROVO.SharkTerminal.IDE.Definitions.Tasks
 
       // The settings object is a shared workspace item that other tasks in this bundle also read
       // and export. All writes to it happen under the lock object handed back with it.
-      var settings = parameters.Workspace.GetCreateWorkItem(WebTemplateExportWorkspaceKeys.HmiSettings, () => new HmiSettings(), out object lockObj);
+      var settings = parameters.Workspace.GetCreateWorkItem(WebTemplateExportWorkspaceKeys.HmiSettingsKey, () => new HmiSettings(), out object lockObj);
       lock (lockObj)
       {
         settings.Culture = culture;
@@ -213,7 +213,7 @@ namespace RALROVO.SharkTerminal.IDE.Definitions.Tasks
       PlcWebTemplateExporter.CreateWebConfigImpl(parameters);
 
       // add connections
-      var webConfig = parameters.Workspace.GetCreateWorkItem(WebTemplateExportWorkspaceKeys.WebConfig, () => new HmiWebConfig(), out var lockObj);
+      var webConfig = parameters.Workspace.GetCreateWorkItem(WebTemplateExportWorkspaceKeys.WebConfigKey, () => new HmiWebConfig(), out var lockObj);
       var connections = parameters.GetRegisteredConnections();
       for (int i = 0; i < connections.Length; i++)
       {
