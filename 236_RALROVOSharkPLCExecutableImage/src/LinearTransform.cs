@@ -22,6 +22,16 @@ namespace RALROVO.SharkPLC.ExecutableImage
             set { m_Q = value; }
         }
 
+        /// <summary>
+        /// issue 31: the FenteVo server deploy's (151) limit check: a scaled value out of the return type's range is
+        /// replaced by OutOfRangeValue. Written as 236's LinearTransformSection (version 2) writes it, a flags byte (bit 0:
+        /// check limits) and then the value in its own size, in the infrastructure sub-part version 5 only (the FenteVo
+        /// server section's; no other section reaches it): the gate is chosen, no part gives it.
+        /// </summary>
+        public bool CheckLimits { get; set; }
+
+        public object OutOfRangeValue { get; set; }
+
         public LinearTransform(SharkExecutableImage image)
             : this(image, (BuiltInTypeVmUids)0, 0, 0)
         {
@@ -42,6 +52,24 @@ namespace RALROVO.SharkPLC.ExecutableImage
             // by truncation, e.g. 1.239 is written as 123 and reads back as 1.23.
             GenericBitConverter.WriteInt32(Image.Endianness, (System.Int32)(m_K * 100), bw);
             GenericBitConverter.WriteInt32(Image.Endianness, (System.Int32)(m_Q * 100), bw);
+
+            if (partInfo.InfrastructureSubPartsVersion >= 5)
+            {
+                GenericBitConverter.WriteUInt8(Image.Endianness, (byte)(CheckLimits ? 0x01 : 0x00), bw);
+                if (CheckLimits)
+                {
+                    if (OutOfRangeValue is byte b)
+                        GenericBitConverter.WriteUInt8(Image.Endianness, b, bw);
+                    else if (OutOfRangeValue is ushort u16)
+                        GenericBitConverter.WriteUInt16(Image.Endianness, u16, bw);
+                    else if (OutOfRangeValue is uint u32)
+                        GenericBitConverter.WriteUInt32(Image.Endianness, u32, bw);
+                    else if (OutOfRangeValue is float f)
+                        GenericBitConverter.WriteFloat(Image.Endianness, f, bw);
+                    else
+                        throw new System.ArgumentException("Unsupported type of OutOfRangeValue");
+                }
+            }
         }
 
         public override void Read(System.IO.BinaryReader br, ImagePartSimpleInfo partInfo)
@@ -50,6 +78,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
             m_K = GenericBitConverter.ReadInt32(Image.Endianness, br) / 100.0;
             m_Q = GenericBitConverter.ReadInt32(Image.Endianness, br) / 100.0;
+            // as the section form: only the flag is read back
+            if (partInfo.InfrastructureSubPartsVersion >= 5)
+                CheckLimits = (GenericBitConverter.ReadUInt8(Image.Endianness, br) & 0x01) != 0;
         }
     }
 }

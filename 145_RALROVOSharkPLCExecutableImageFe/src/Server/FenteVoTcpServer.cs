@@ -40,7 +40,7 @@ public class FenteVoTcpServer : ServerDriverSection
 		}
 	}
 
-	protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper, bool strippedImage)
+	protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
 	{
 		// The address is stored as ASCII with a one-byte length prefix, so its length is taken
 		// modulo 256: a 300-byte address would record 44 while still writing all 300 bytes.
@@ -54,7 +54,7 @@ public class FenteVoTcpServer : ServerDriverSection
 		GenericBitConverter.WriteUInt16(base.Image.Endianness, AirgateUdpPort, bw);
 		// The driver-specific fields come first and the base content after, so a reader must
 		// follow the same order.
-		base.WriteContent(bw, uidMapper, strippedImage);
+		base.WriteContent(bw, uidMapper);
 	}
 
 	protected override ServerDeviceAddress CreateServerDeviceAddress()

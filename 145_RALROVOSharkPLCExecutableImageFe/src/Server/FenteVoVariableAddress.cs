@@ -78,7 +78,7 @@ public class FenteVoVariableAddress : ServerVariableAddress
 	}
 
 	public FenteVoVariableAddress(SharkExecutableImage image)
-		: this(image, FenteVoComObjType.CO_UNKNOW_OBJECT, 0, FenteVoVarAccess.Read)
+		: this(image, FenteVoComObjType.None, 0, FenteVoVarAccess.ReadOnly)
 	{
 	}
 

@@ -11,7 +11,7 @@ public class FentevoMtuGroupAddress : GroupAddress
 {
 	private ushort m_DeviceAddress;
 
-	public FentevoMtuGroupAddress(CommunicationGroup group, ushort deviceAddress)
+	public FentevoMtuGroupAddress(VariableGroup group, ushort deviceAddress)
 		: base(group)
 	{
 		m_DeviceAddress = deviceAddress;

@@ -15,13 +15,21 @@ public class FentevoMtuSection : ClientDriverSection
 	{
 	}
 
-	protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper, bool strippedImage)
+	protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
 	{
-		base.WriteContent(bw, uidMapper, strippedImage);
+		base.WriteContent(bw, uidMapper);
 	}
 
 	public override void ReadContent(BinaryReader br, uint sectionLength, bool strippedImage = false)
 	{
 		base.ReadContent(br, sectionLength, strippedImage);
 	}
+
+	// issue 31: the readers' address factories (the section writes no devices, only its groups; a variable's byte order
+	// is the 8 bytes 424's TransformByteOrder gives)
+	public override DeviceAddress CreateDeviceAddress() => throw new System.NotSupportedException();
+
+	public override GroupAddress CreateGroupAddress(VariableGroup group) => new FentevoMtuGroupAddress(group, 0);
+
+	public override VariableAddress CreateVariableAddress(VariableGroup group) => new FentevoMtuVariableAddress(group, FqNameAndOffset.Empty, null, default, new byte[8]);
 }

@@ -15,7 +15,7 @@ public class FentevoMtuVariableAddress : VariableAddress
 
 	private byte[] m_MultiByteOrder;
 
-	public FentevoMtuVariableAddress(CommunicationGroup group, FqNameAndOffset variableAndOffset, IEnumerable<string> userMappedVariables, IOBinaryParsingBaseParameters baseParameters, byte[] multiByteOrder)
+	public FentevoMtuVariableAddress(VariableGroup group, FqNameAndOffset variableAndOffset, IEnumerable<string> userMappedVariables, IOBinaryParsingBaseParameters baseParameters, byte[] multiByteOrder)
 		: base(group, variableAndOffset, userMappedVariables)
 	{
 		m_BaseParameters = baseParameters;
@@ -26,9 +26,9 @@ public class FentevoMtuVariableAddress : VariableAddress
 	{
 		base.Write(bw, uidMapper, partInfo);
 		m_BaseParameters.Write(base.Image.Endianness, bw);
-		// Only float and numerical arrays carry byte order bytes; any other type writes nothing
-		// further.
-		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.FloatArray || m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.NumericalArray)
+		// Only arrays carry byte order bytes (the image's one array kind; this part named float and numerical
+		// arrays); any other type writes nothing further.
+		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Array)
 		{
 			for (int i = 0; i < m_MultiByteOrder.Length; i++)
 			{
@@ -41,7 +41,7 @@ public class FentevoMtuVariableAddress : VariableAddress
 	{
 		base.Read(br, partInfo);
 		m_BaseParameters.Read(base.Image.Endianness, br);
-		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.FloatArray || m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.NumericalArray)
+		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Array)
 		{
 			// The array is filled in place, so its length must be set before Read and must match
 			// what was written.

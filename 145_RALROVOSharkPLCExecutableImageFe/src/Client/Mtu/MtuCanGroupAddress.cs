@@ -37,7 +37,7 @@ public class MtuCanGroupAddress : GroupAddress
 		}
 	}
 
-	public MtuCanGroupAddress(CommunicationGroup group)
+	public MtuCanGroupAddress(VariableGroup group)
 		: base(group)
 	{
 	}

@@ -78,7 +78,7 @@ public class MtuCanSection : ClientDriverSection
 	/// Write order is master address, then device address, then the two times; ReadContent must
 	/// mirror it.
 	/// </summary>
-	protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper, bool strippedImage)
+	protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
 	{
 		GenericBitConverter.WriteUInt32(base.Image.Endianness, m_MasterAddress, bw);
 		GenericBitConverter.WriteUInt32(base.Image.Endianness, m_DeviceAddress, bw);
@@ -86,7 +86,7 @@ public class MtuCanSection : ClientDriverSection
 		// is stored as 1. Values outside the uint range do not round-trip.
 		GenericBitConverter.WriteUInt32(base.Image.Endianness, (uint)m_MgmFramePeriod.TotalMilliseconds, bw);
 		GenericBitConverter.WriteUInt32(base.Image.Endianness, (uint)m_MgmTimeout.TotalMilliseconds, bw);
-		base.WriteContent(bw, uidMapper, strippedImage);
+		base.WriteContent(bw, uidMapper);
 	}
 
 	public override void ReadContent(BinaryReader br, uint sectionLength, bool strippedImage = false)
@@ -99,4 +99,12 @@ public class MtuCanSection : ClientDriverSection
 		m_MgmTimeout = TimeSpan.FromMilliseconds(GenericBitConverter.ReadUInt32(base.Image.Endianness, br));
 		base.ReadContent(br, sectionLength, strippedImage);
 	}
+
+	// issue 31: the readers' address factories (the section writes no devices, only its groups; a variable's byte order
+	// is the 8 bytes 424's TransformByteOrder gives)
+	public override DeviceAddress CreateDeviceAddress() => throw new System.NotSupportedException();
+
+	public override GroupAddress CreateGroupAddress(VariableGroup group) => new MtuCanGroupAddress(group);
+
+	public override VariableAddress CreateVariableAddress(VariableGroup group) => new MtuCanVariableAddress(group, FqNameAndOffset.Empty, null, default, new byte[8]);
 }

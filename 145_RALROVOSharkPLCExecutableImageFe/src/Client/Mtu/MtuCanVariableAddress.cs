@@ -15,7 +15,7 @@ public class MtuCanVariableAddress : VariableAddress
 
 	private byte[] m_MultiByteOrder;
 
-	public MtuCanVariableAddress(CommunicationGroup group, FqNameAndOffset variableAndOffset, IEnumerable<string> userMappedVariables, IOBinaryParsingBaseParameters baseParameters, byte[] multiByteOrder)
+	public MtuCanVariableAddress(VariableGroup group, FqNameAndOffset variableAndOffset, IEnumerable<string> userMappedVariables, IOBinaryParsingBaseParameters baseParameters, byte[] multiByteOrder)
 		: base(group, variableAndOffset, userMappedVariables)
 	{
 		m_BaseParameters = baseParameters;
@@ -26,9 +26,9 @@ public class MtuCanVariableAddress : VariableAddress
 	{
 		base.Write(bw, uidMapper, partInfo);
 		m_BaseParameters.Write(base.Image.Endianness, bw);
-		// Byte order bytes are present only for float and numerical arrays, one per element of
-		// m_MultiByteOrder; other types write none.
-		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.FloatArray || m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.NumericalArray)
+		// Byte order bytes are present only for arrays (the image's one array kind; this part named float and
+		// numerical arrays), one per element of m_MultiByteOrder; other types write none.
+		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Array)
 		{
 			for (int i = 0; i < m_MultiByteOrder.Length; i++)
 			{
@@ -41,7 +41,7 @@ public class MtuCanVariableAddress : VariableAddress
 	{
 		base.Read(br, partInfo);
 		m_BaseParameters.Read(base.Image.Endianness, br);
-		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.FloatArray || m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.NumericalArray)
+		if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.Array)
 		{
 			// The count read comes from the existing array length, so the array given to the
 			// constructor must already be the length that was written.
