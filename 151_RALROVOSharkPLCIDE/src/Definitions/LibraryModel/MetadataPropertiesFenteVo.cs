@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         public static readonly PropertyDefinitionBase<FenteVoVarAccess> VarAccess = PropertyDefinitions
             .DefineSimple<FenteVoVarAccess>(
                 "Library.Metadata.FenteVoServer.FenteVoVarAccess",
-                FenteVoVarAccess.Read,
+                FenteVoVarAccess.ReadOnly,
                 flags: PropertyFlags.ReadOnly
                     | PropertyFlags.AlwaysTransfer
                     | PropertyFlags.HasUiVisibility);

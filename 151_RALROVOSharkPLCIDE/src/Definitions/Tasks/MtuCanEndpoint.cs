@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// Every instance starts on port 0 at 125 kbit and the port parameters cannot be swapped,
         /// so only the device address tells two fresh endpoints apart.
         /// </summary>
-        private readonly CanPortParameters m_CanPortParameters = new CanPortParameters(0, CanPortBitRates.BitRate125kbit);
+        private readonly CanPortParameters m_CanPortParameters = new CanPortParameters(0, CanPortBitRates.CBR_125000);
 
         private uint m_DeviceAddress;
         public uint DeviceAddress

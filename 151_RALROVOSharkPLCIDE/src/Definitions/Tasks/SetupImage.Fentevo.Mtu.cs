@@ -85,8 +85,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     if (m_StructuresContainer.Devices.ContainsKey(channel))
                     {
                         // data pool variable names
-                        FqNameAndOffset fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelError);
-                        FqNameAndOffset fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelPriorityRefreshKey);
+                        FqNameAndOffset fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         // The "as" cast gives null when the channel's communication protocol is
                         // not a FentevoMtuProtocol, and that null is passed on to
                         // DeployCallbackDevice.
@@ -158,9 +158,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 string[] userMappedVarFwdFqNames = null;
                 // Fwd and Rev data points take their user-mapped names from the matching binding
                 // list; any other group type leaves the list null.
-                if (groupType == GroupTypeEnum.Rev)
+                if (groupType == GroupTypeEnum.WriteOnly)
                     userMappedVarFwdFqNames = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
-                if (groupType == GroupTypeEnum.Fwd)
+                if (groupType == GroupTypeEnum.ReadOnly)
                     userMappedVarFwdFqNames = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                 ushort dataOffset = FentevoMtuDataPointParameters.DataOffsetProperty.Get(fentevoMtuDataPointParameters);
                 byte bitOffset = FentevoMtuDataPointParameters.BitOffsetProperty.Get(fentevoMtuDataPointParameters);

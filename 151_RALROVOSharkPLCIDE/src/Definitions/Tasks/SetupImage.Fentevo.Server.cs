@@ -160,7 +160,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 de.CfgTable.AddDescription(new RALROVO.FenteVo.UnitConfiguration.CommunicationObjectDescription()
                 {
-                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read,
+                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly,
                     ComObjNumber = 0x5FAC,
                     Dimension = string.Empty,
                     Name = "CFG Len",
@@ -169,7 +169,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 de.CfgTable.AddDescription(new RALROVO.FenteVo.UnitConfiguration.CommunicationObjectDescription()
                 {
-                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read,
+                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly,
                     ComObjNumber = 0x5FFD,
                     Dimension = string.Empty,
                     Name = "CFG Crc",
@@ -178,7 +178,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 de.CfgTable.AddDescription(new RALROVO.FenteVo.UnitConfiguration.CommunicationObjectDescription()
                 {
-                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read,
+                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly,
                     ComObjNumber = 0x5FFB,
                     Dimension = string.Empty,
                     Name = "Controler type",
@@ -187,7 +187,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 de.CfgTable.AddDescription(new RALROVO.FenteVo.UnitConfiguration.CommunicationObjectDescription()
                 {
-                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read,
+                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly,
                     ComObjNumber = 0x20C9,
                     Dimension = string.Empty,
                     Name = "Controler version",
@@ -196,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 de.CfgTable.AddDescription(new RALROVO.FenteVo.UnitConfiguration.CommunicationObjectDescription()
                 {
-                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read,
+                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly,
                     ComObjNumber = 0x2203,
                     Dimension = string.Empty,
                     Name = "Controler branch",
@@ -205,7 +205,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 de.CfgTable.AddDescription(new RALROVO.FenteVo.UnitConfiguration.CommunicationObjectDescription()
                 {
-                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read,
+                    Access = RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly,
                     ComObjNumber = 0x2120,
                     Dimension = string.Empty,
                     Name = "Controler application",
@@ -228,7 +228,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // Each constant variable is given a zero buffer of the right size; the actual
                 // bytes travel in the address's value argument.
                 ServerVariableBase serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary, 65000, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.ByteArray, 65000, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
 
@@ -237,23 +237,23 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 value = BitConverter.GetBytes(de.CfgTable.Checksum);
 
                 serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32, 0x5FFD, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32, 0x5FFD, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
 
                 value = BitConverter.GetBytes(de.CfgTable.Length);
 
                 serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32, 0x5FAC, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32, 0x5FAC, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
 
                 value = new byte[4];
                 uint v = 0x4F043F8A;
-                GenericBitConverter.WriteUInt32(Endianness.LittleEndian, v, value);
+                GenericBitConverter.WriteUInt32(Endianness.LittleEndian, value, v);
 
                 serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32, 0x5FFB, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32, 0x5FFB, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
 
@@ -265,25 +265,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 value[0] = (byte)(u & 0xFF);
                 value[1] = (byte)((u >> 8) & 0xFF);
                 serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned16, 0x5F50, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned16, 0x5F50, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
 
                 value = new byte[1] { FenteVoServerProtocol.ControllerVersion.Get(de.Protocol) };
                 serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8, 0x20C9, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8, 0x20C9, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
 
                 value = new byte[1] { FenteVoServerProtocol.ControllerBranch.Get(de.Protocol) };
                 serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8, 0x2203, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8, 0x2203, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
 
                 value = new byte[1] { FenteVoServerProtocol.ControllerApplication.Get(de.Protocol) };
                 serverVariable = new ServerVariableConstant(m_DeployParams.Image, new byte[value.Length]);
-                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8, 0x2120, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.Read, value);
+                serverVariable.Address = new FenteVoVariableAddress(m_DeployParams.Image, RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8, 0x2120, RALROVO.FenteVo.UnitConfiguration.FenteVoVarAccess.ReadOnly, value);
 
                 ((ServerDeviceAddress)de.Device).Variables.Add(serverVariable);
             }
@@ -338,9 +338,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         foreach (Item device in m_StructuresContainer.Devices[channelItem])
                         {
-                            // Only client-role devices get a server driver; devices with any other
+                            // Only data-role devices (the server's clients) get a server driver; devices with any other
                             // role are skipped.
-                            if (DeviceProperties.DeviceRoleProperty.Get(device) != DeviceRole.Client)
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) != DeviceRole.Data)
                                 continue;
 
                             EndPoint address;
@@ -397,7 +397,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // own, for variables that are flagged for this controller's server.
                 var projects = GlobalContext.LookupManager.GlobalLookup["codeproj"].WhereIsItem<object>("project").OfType<WeakItem>();
 
-                var metadatas = projects.Select(p => p.Get(MetadataProperties.Metadata)).SelectMany(m => m);
+                var metadatas = projects.Select(p => p.Get(LibraryModel.MetadataProperties.Metadata)).SelectMany(m => m);
 
                 var varFenteVoMetadata = metadatas.Where(v => ((v.Value.GetSafe(MetadataPropertiesFenteVo.IncludePlcInFenteVoServer) ?? new ItemReference[0]).Any(r => r.Element == m_DeployParams.Controller)));
 
@@ -507,11 +507,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // 100 gives precision 2. A factor of 1 gives 0.
                     precision = (int)Math.Log10(t.Koef);
                 }
-                else if (fenteVoVariable.Transform is LinearTransformSection)
-                {
-                    LinearTransformSection t = (LinearTransformSection)fenteVoVariable.Transform;
-                    precision = (int)Math.Log10(t.Koef);
-                }
 
                 var meta = varModel.GetRef().GetMetadata();
                 string userFriendlyName = meta.GetSafe(MetadataPropertiesFenteVo.UserFriendlyName);
@@ -612,9 +607,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     baseType = (baseType as ST.DerivedType).BaseType;
 
                 // Classification uses the declared type and not the unwrapped base, so a derived
-                // alias of an elementary type is treated as Unknown and gets no scaling transform.
+                // alias of an elementary type is treated as Invalid (no type) and gets no scaling transform.
                 RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids vmUid = GetVmUidType(varModel.Type);
-                if (vmUid == RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown)
+                if (vmUid == RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid)
                 {
                     if (!(baseType is StringType) && !(baseType is ArrayType))
                     {
@@ -639,20 +634,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 ServerVariableVM variable = new ServerVariableVM(m_DeployParams.Image, new FqNameAndOffset(varModel.VariableFullNameEscaped, offset), length, varModel.Type.FullNameIdentifier.EscapedValue);
                 variable.Address = new FenteVoVariableAddress(m_DeployParams.Image, comobjtype, comobject, varaccess, null);
-                variable.Transform = new RALROVO.SharkPLC.ExecutableImage.Communications.NoneTransformSection(m_DeployParams.Image);
+                variable.Transform = new RALROVO.SharkPLC.ExecutableImage.NoneTransform(m_DeployParams.Image);
 
-                if (vmUid != RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown)
+                if (vmUid != RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid)
                 {
                     RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids vmUidCo = GetVmUidTypeFromFenteVoObjType(comobjtype);
                     // REAL and LREAL are always scaled to an integer object. For example, 2
                     // decimal places give factor 100, so 12.34 is sent as 1234, and out-of-range
                     // values are replaced by the type's sentinel.
-                    if (vmUid == RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_real || vmUid == RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_lreal)
+                    if (vmUid == RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.FLOAT32 || vmUid == RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.FLOAT64)
                     {
-                        LinearTransformSection lt = new LinearTransformSection(m_DeployParams.Image);
+                        RALROVO.SharkPLC.ExecutableImage.LinearTransform lt = new RALROVO.SharkPLC.ExecutableImage.LinearTransform(m_DeployParams.Image);
                         lt.Koef = System.Math.Pow(10, decimalPlaces);
                         lt.Quocient = 0;
-                        ((IServerVariableTransformSection)lt).ReturnType = GetElementaryTypeFromFenteVoObjType(comobjtype);
+                        lt.ReturnBuiltinType = GetVmUidTypeFromFenteVoObjType(comobjtype);
                         lt.CheckLimits = true;
                         lt.OutOfRangeValue = GetOutOfRangeValueFromFenteVoObjType(comobjtype);
                         variable.Transform = lt;
@@ -664,10 +659,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         if (vmUidCo != vmUid)
                         {
                             // only for different data types
-                            LinearTransformSection lt = new LinearTransformSection(m_DeployParams.Image);
+                            RALROVO.SharkPLC.ExecutableImage.LinearTransform lt = new RALROVO.SharkPLC.ExecutableImage.LinearTransform(m_DeployParams.Image);
                             lt.Koef = 1;
                             lt.Quocient = 0;
-                            ((IServerVariableTransformSection)lt).ReturnType = GetElementaryTypeFromFenteVoObjType(comobjtype);
+                            lt.ReturnBuiltinType = GetVmUidTypeFromFenteVoObjType(comobjtype);
                             variable.Transform = lt;
                         }
                     }
@@ -682,37 +677,37 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 switch (comObjType)
                 {
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed8:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_sint;
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer8:
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.SINT8;
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed16:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_int;
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer16:
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.SINT16;
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed32:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_dint;
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer32:
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.SINT32;
                         break;
                     case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_usint;
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT8;
                         break;
                     case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned16:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_uint;
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT16;
                         break;
                     case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_udint;
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT32;
                         break;
-                    // The FenteVo-specific char, short and UDInt kinds map to the same unsigned VM
+                    // The binary (bit-field) kinds of 8, 16 and 32 bits map to the same unsigned VM
                     // types as the plain unsigned kinds.
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoSChar:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_usint;
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary8:
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT8;
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoShort:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_uint;
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary16:
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT16;
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoUDInt:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_udint;
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary32:
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT32;
                         break;
                     default:
-                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                        result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
                         break;
                 }
                 return result;
@@ -724,13 +719,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 switch (comObjType)
                 {
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed8:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer8:
                         result = "sint";
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed16:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer16:
                         result = "int";
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed32:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer32:
                         result = "dint";
                         break;
                     case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8:
@@ -742,13 +737,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32:
                         result = "udint";
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoSChar:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary8:
                         result = "usint";
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoShort:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary16:
                         result = "uint";
                         break;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoUDInt:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary32:
                         result = "udint";
                         break;
                     default:
@@ -769,11 +764,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 switch (comObjType)
                 {
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed8:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer8:
                         return (byte)128;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed16:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer16:
                         return (ushort)32768;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Signed32:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Integer32:
                         return (uint)2147483648;
                     case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned8:
                         return (byte)128;
@@ -781,11 +776,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         return (ushort)32768;
                     case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Unsigned32:
                         return (uint)2147483648;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoSChar:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary8:
                         return (byte)128;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoShort:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary16:
                         return (ushort)32768;
-                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.FenteVoUDInt:
+                    case RALROVO.FenteVo.UnitConfiguration.FenteVoComObjType.Binary32:
                         return (uint)2147483648;
                 }
                 return null;
@@ -793,7 +788,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             private RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids GetVmUidType(ST.LibraryElement variableType)
             {
-                RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
 
                 if (variableType is ST.ElementaryType)
                 {
@@ -801,78 +796,69 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         case ST.ElementaryType.Kind.Bool:
                             // BOOL goes out as an unsigned 8-bit value.
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_usint;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT8;
                             break;
                         case ST.ElementaryType.Kind.Byte:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_usint;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT8;
                             break;
                         case ST.ElementaryType.Kind.Word:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_uint;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT16;
                             break;
-                        case ST.ElementaryType.Kind.DWord:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_udint;
+                        case ST.ElementaryType.Kind.Dword:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT32;
                             break;
-                        case ST.ElementaryType.Kind.LWord:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_ulint;
+                        case ST.ElementaryType.Kind.Lword:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT64;
                             break;
-                        case ST.ElementaryType.Kind.SInt:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_sint;
+                        case ST.ElementaryType.Kind.Sint:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.SINT8;
                             break;
                         case ST.ElementaryType.Kind.Int:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_int;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.SINT16;
                             break;
-                        case ST.ElementaryType.Kind.DInt:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_dint;
+                        case ST.ElementaryType.Kind.Dint:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.SINT32;
                             break;
-                        case ST.ElementaryType.Kind.LInt:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_lint;
+                        case ST.ElementaryType.Kind.Lint:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.SINT64;
                             break;
-                        case ST.ElementaryType.Kind.USInt:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_usint;
+                        case ST.ElementaryType.Kind.Usint:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT8;
                             break;
-                        case ST.ElementaryType.Kind.UInt:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_uint;
+                        case ST.ElementaryType.Kind.Uint:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT16;
                             break;
-                        case ST.ElementaryType.Kind.UDInt:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_udint;
+                        case ST.ElementaryType.Kind.Udint:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT32;
                             break;
-                        case ST.ElementaryType.Kind.ULInt:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_ulint;
+                        case ST.ElementaryType.Kind.Ulint:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.UINT64;
                             break;
                         case ST.ElementaryType.Kind.Real:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_real;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.FLOAT32;
                             break;
-                        case ST.ElementaryType.Kind.LReal:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.T_lreal;
+                        case ST.ElementaryType.Kind.Lreal:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.FLOAT64;
                             break;
                         case ST.ElementaryType.Kind.String:
                             // Text, bit and time kinds have no numeric object type; they are
-                            // handled as Unknown and get no transform.
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
-                            break;
-                        case ST.ElementaryType.Kind.Char:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
-                            break;
-                        case ST.ElementaryType.Kind.Bit:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                            // handled as Invalid (no type) and get no transform.
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
                             break;
                         case ST.ElementaryType.Kind.Time:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
                             break;
                         case ST.ElementaryType.Kind.Date:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
                             break;
-                        case ST.ElementaryType.Kind.TimeOfDay:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                        case ST.ElementaryType.Kind.Tod:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
                             break;
-                        case ST.ElementaryType.Kind.DateAndTime:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
-                            break;
-                        case ST.ElementaryType.Kind.None:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                        case ST.ElementaryType.Kind.Dt:
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
                             break;
                         default:
-                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Unknown;
+                            result = RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid;
                             break;
 
                     }

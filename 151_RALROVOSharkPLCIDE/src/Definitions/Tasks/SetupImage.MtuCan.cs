@@ -66,8 +66,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 WeakItem channel = device.Parent as WeakItem;
 
                 // data pool variable names
-                FqNameAndOffset fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelError);
-                FqNameAndOffset fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelPriorityRefreshKey);
+                FqNameAndOffset fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                FqNameAndOffset fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
                 uint channelId = SolutionModel.HwChannelIdGenerators.Current.Get(channel).ChannelId(device);
 
@@ -178,8 +178,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     if (m_StructuresContainer.Devices.ContainsKey(channel))
                     {
                         // data pool variable names
-                        FqNameAndOffset fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelError);
-                        FqNameAndOffset fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.ChannelPriorityRefreshKey);
+                        FqNameAndOffset fqChannelErrorName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset fqChannelPrioRefreshName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         // The "as" cast gives null when the channel's communication protocol is
                         // not MtuCanProtocol. DeployCanCallbackDevice then reads properties from
                         // that null protocol.
@@ -246,9 +246,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 MtuCanGroupParameters groupParameters = (MtuCanGroupParameters)DataPointProperties.GroupParameters.Get(group);
                 GroupTypeEnum groupType = DataPointProperties.GroupTypeProperty.Get(dataPoint);
                 string[] userMappedVarFwdFqNames = null;
-                if (groupType == GroupTypeEnum.Rev)
+                if (groupType == GroupTypeEnum.WriteOnly)
                     userMappedVarFwdFqNames = m_DeployParams.Bindings[dataPoint].RevUserMappedVariableFqNames;
-                if (groupType == GroupTypeEnum.Fwd)
+                if (groupType == GroupTypeEnum.ReadOnly)
                     userMappedVarFwdFqNames = m_DeployParams.Bindings[dataPoint].FwdUserMappedVariableFqNames;
                 ushort dataOffset = MtuCanDataPointParameters.DataOffsetProperty.Get(dataPointParameters);
                 byte bitOffset = MtuCanDataPointParameters.BitOffsetProperty.Get(dataPointParameters);

@@ -144,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             var comObj = PropertyGridRulesFenteVoProperties.ComObjTypeTemp.Get(x);
                             // Bit names apply only to the three bit-sized object types; any other
                             // type hides the row.
-                            return comObj is FenteVoComObjType.CO_BitReadOnly or FenteVoComObjType.CO_BitReadWrite or FenteVoComObjType.CO_ConstBit;
+                            return comObj is FenteVoComObjType.Binary8 or FenteVoComObjType.Binary16 or FenteVoComObjType.Binary32;
                         },
                         Sensitivity = (x, action) => (x as INotifyPropertyChanged)!.AddPropertyChangedHandler(_ => action(),
                             PropertyGridRulesFenteVoProperties.ComObjTypeTemp.Name),

@@ -48,15 +48,15 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         {
             switch (comObjType)
             {
-                case FenteVoComObjType.et_bits8:
+                case FenteVoComObjType.Binary8:
                     InitValues(8, bitsUserFriendlyName);
                     break;
 
-                case FenteVoComObjType.et_bits16:
+                case FenteVoComObjType.Binary16:
                     InitValues(16, bitsUserFriendlyName);
                     break;
 
-                case FenteVoComObjType.et_bits32:
+                case FenteVoComObjType.Binary32:
                     InitValues(32, bitsUserFriendlyName);
                     break;
 

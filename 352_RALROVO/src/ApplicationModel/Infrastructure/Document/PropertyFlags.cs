@@ -342,6 +342,17 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         IntRangeFlags = Empty,
         IncludeErrors = Empty,
         SuppressTrivialValues = Empty,
+        // issue 31 (151): the FenteVo settings. The server's protocol and device settings, held by any item type and
+        // target (TypeConstrainedAny, TargetConstrainedAny), are ordinary ones, their values taken through the layers
+        // (CommonInheritForFragments, as Inheritable); the MTU parameters and the variables' FenteVo metadata are always
+        // carried with their item (AlwaysTransfer: copied and saved), the metadata shown (HasUiVisibility, as Visible);
+        // ReverseReferenceCheck names no bit any code reads: declared empty, granting nothing
+        TypeConstrainedAny = Normal,
+        TargetConstrainedAny = Normal,
+        CommonInheritForFragments = Aggregable,
+        AlwaysTransfer = Copyable | Serializable,
+        HasUiVisibility = Visible,
+        ReverseReferenceCheck = Empty,
 
     }
 }
