@@ -155,6 +155,12 @@ namespace RALROVO.Drivers.SscpParser
         // issue 31: the FreeRTOS platforms' (363) runtime migration: the boot loader step interrupted or a runtime that
         // would undo the migration; a client-side code, the next free value
         aRtBootLoadInterruptedOrFailed = 0x00017,
+        // issue 32: the HMI commissioning session (312) drops its cached controller statistics on a refused login: a
+        // wrong login is WrongLogin (the device's answer for user and password alike); its wrong-password and
+        // wrong-address names are in no part and no device sends them: new client-side values, granting nothing
+        InvalidLogin                = WrongLogin,
+        InvalidPassword             = 0x00019,
+        InvalidSlaveAddress         = 0x0001a,
     };
 
     /// <summary>

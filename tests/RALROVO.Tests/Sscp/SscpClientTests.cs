@@ -38,6 +38,9 @@ namespace RALROVO.Tests.Sscp
             /// <summary>System commands received (command, parameter byte); accepting takes AcceptTime.</summary>
             public readonly List<Tuple<SystemCommand, byte>> SystemCommands = new List<Tuple<SystemCommand, byte>>();
             public TimeSpan AcceptTime;
+            /// <summary>issue 32: the answer to a device-driver command (channel id, the driver's frame); the frames received.</summary>
+            public Func<uint, byte[], byte[]> DriverCommand = (channel, frame) => new byte[0];
+            public readonly List<Tuple<uint, byte[]>> DriverCommands = new List<Tuple<uint, byte[]>>();
             /// <summary>issue 31: the identification GetBasicInfo answers, and the clock setups received (command, ticks).</summary>
             public long SerialNumber = 0x1122334455667788;
             public readonly List<Tuple<TimeSetupCommand, long>> TimeSetups = new List<Tuple<TimeSetupCommand, long>>();
@@ -216,6 +219,12 @@ namespace RALROVO.Tests.Sscp
                             }
                         }
                         return Reply(function, answer.ToArray());
+                    case ProtocolParser.SscpFuncDriverCommand:
+                        uint channel = BEConverter.GetUint32FromBuffer(f, at);
+                        var driverFrame = new byte[len - 4];
+                        Array.Copy(f, at + 4, driverFrame, 0, driverFrame.Length);
+                        DriverCommands.Add(Tuple.Create(channel, driverFrame));
+                        return Reply(function, DriverCommand(channel, driverFrame));
                     default:
                         return Reply(function, new byte[0]);
                 }

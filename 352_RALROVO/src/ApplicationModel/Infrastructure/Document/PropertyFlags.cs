@@ -353,6 +353,32 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         AlwaysTransfer = Copyable | Serializable,
         HasUiVisibility = Visible,
         ReverseReferenceCheck = Empty,
+        // issue 32 (312): the HMI base's names. Saved ones (serialized, persisted, saved with their context or in the
+        // solution file) are the saved bit, cloned ones the copied bit; the shared and writable settings (public,
+        // writable and serialized; common) ordinary ones; the view and runtime states, local settings and dynamic
+        // (computed) values are kept at run time only (the local category); a change that affects the modification
+        // changes the document's state; prototype settings are taken from the device prototype (selectable ones are 417's ordinary ones); the others name no
+        // bit that any code reads: declared empty, granting nothing
+        Serialized = Serializable,
+        ShouldPersist = Serializable,
+        ShouldSerialize = Serializable,
+        AllowContextSerialization = Serializable,
+        SOLUTION_FILE = Serializable,
+        ShouldClone = Copyable,
+        PublicWritableAndSerializable = Normal,
+        Writable = Normal,
+        COMMON = CategoryNormal,
+        ViewState = CategoryLocal,
+        LocalSetting = CategoryLocal,
+        Category_Runtime = CategoryLocal,
+        IsDynamicProperty = CategoryLocal,
+        AffectsModification = AffectsDocumentState,
+        Prototype = Prototyped,
+        Collection = Empty,
+        CollectionSelector = Empty,
+        NeverModifies = Empty,
+        AdjustBehavior = Empty,
+        REGISTRY = Empty,
 
     }
 }

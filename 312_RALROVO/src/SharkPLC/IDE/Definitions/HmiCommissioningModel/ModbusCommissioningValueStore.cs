@@ -31,7 +31,7 @@ public sealed class ModbusCommissioningValueStore(ItemReference target, DeployPl
     /// Assumes the target element has Modbus device parameters; any other parameter type fails the
     /// cast.
     /// </summary>
-    public byte DeviceAddress { get; } = ((ModbusDeviceParameters)target.Element!.DeviceParameters()!).DeviceAddress;
+    public byte DeviceAddress { get; } = ((ModbusDeviceParameters)DeviceProperties.DeviceParameters.Get(target.Element!)!).DeviceAddress;
 
     private readonly Dictionary<IIdentifier, ModbusValueNode> m_RootNodes = new();
     private readonly object m_NodesLock = new();
@@ -43,7 +43,7 @@ public sealed class ModbusCommissioningValueStore(ItemReference target, DeployPl
         // The chain runs from the root instance down to the model, so chain[0] selects or creates
         // the root node.
         return !chain.IsEmpty && TryGetCreateRootValueNode(chain[0], out ICommissioningValueNode? root)
-            ? root.ResolveSegment(chain, create: true)
+            ? root.ResolveSegment(chain, createIfNotPresent: true)
             : null;
     }
 

@@ -127,7 +127,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 
         public HmiUserDataset(Item parentItem)
         {
-            m_ParentItemWeak = parentItem.AsWeakKey();
+            m_ParentItemWeak = DefferedExtensions.AsWeakKey(parentItem);
             m_TypeNodes = [];
             m_InstanceNodes = [];
         }
@@ -155,6 +155,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 
 
             public string DefaultName => XML_DatasetKey;
+            public Guid TypeId => SerializationGuidAttribute.GetTypeGuid(GetType());
 
             public void ReadFrom(IReader reader)
             {
@@ -182,7 +183,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
 
             // Unknown-type diagnostics are reported while the context is still open. With a null
             // sink they are dropped.
-            using (var ctx = new DatasetSerializationContext(diagnosticSink: null)) {
+            using (var ctx = new DatasetSerializationContext(sink: null)) {
                 var reader = new RalrovoXmlSerializer(documentData);
 
                 var proxy = reader.ReadRoot<SerializationProxy>("http://dev.jalmedor.eu/shark-ide-2", XML_DatasetKey, this);

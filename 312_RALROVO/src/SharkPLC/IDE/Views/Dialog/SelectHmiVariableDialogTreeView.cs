@@ -25,7 +25,7 @@ using System.Threading;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
-	public class SelectHmiVariableDialogTreeView : SelectVariableDialogBaseTreeView
+	public partial class SelectHmiVariableDialogTreeView : SelectVariableDialogBaseTreeView
 	{
 		#region Constants
 
@@ -384,7 +384,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				// bound commands reflect the empty list.
 				if (isUserFiltering && view.Count == 0)
 				{
-					CommandManager.InvalidateRequerySuggested();
+					System.Windows.Input.CommandManager.InvalidateRequerySuggested();
 				}
 			}
 			catch (OperationCanceledException)
@@ -460,7 +460,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				}
 
 				if (view.WrappedItem is IDialogItemWrapperWithDataSourceVariable wrapper &&
-					wrapper.Kind == Variable.Kind.ModbusVariable)
+					wrapper.Kind == Variable.Kind.Global)
 				{
 					IDialogItemWrapper parent = view.WrappedItem;
 					while (parent != null)

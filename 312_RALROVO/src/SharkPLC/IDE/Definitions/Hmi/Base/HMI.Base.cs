@@ -1,3 +1,5 @@
+// issue 32: 284 (terminal definitions) is referenced under an alias: its View.PropertyGridRules repeats 419's name
+extern alias Terminal;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -20,7 +22,8 @@ using RALROVO.Drivers.SscpClient;
 using RALROVO.SharkPLC.IDE.Definitions.DataSource;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.Terminal;
+using Terminal::RALROVO.SharkPLC.IDE.Definitions.Terminal;
+using SscpTerminalAssignedDeviceParameters = Terminal::RALROVO.SharkPLC.IDE.Definitions.SscpTerminalAssignedDeviceParameters;
 using RALROVO.SharkPLC.IDE.SimpleMode;
 using MovableItem = RALROVO.ApplicationModel.Infrastructure.Document.Item;
 #endif
@@ -717,14 +720,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
 					switch (endPointType)
 					{
-						case SscpDeviceEndPoint.UseCommunicationParametersFromConfigurationTab:
+						case SscpDeviceEndPoint.Link: // issue 32: the names as 284 pairs them (the link parameters shown for Link; a data source's own connection under HwConfiguration or Proxy)
 							{
 								var linkProtocolParams = TerminalAssignedDeviceProperties.LinkProtocolParameters.Get(terminalAssignedDevice);
 
 								if (linkProtocolParams is DeviceTcpLinkParameters)
 								{
 									hostOrIp = DeviceTcpLinkParameters.DeviceIpAddressProperty.Get(linkProtocolParams);
-									this.Port = DeviceTcpLinkParameters.DevicePortProperty.Get(linkProtocolParams);
+									this.Port = (int)DeviceTcpLinkParameters.DevicePortProperty.Get(linkProtocolParams);
 									this.Ssl = DeviceTcpLinkParameters.UseSslProperty.Get(linkProtocolParams);
 									this.ValidateCertificate = DeviceTcpLinkParameters.ValidateCertificateProperty.Get(linkProtocolParams);
 								}
@@ -734,7 +737,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 								}
 								break;
 							}
-						case SscpDeviceEndPoint.UseCommunicationParametersFromProxyTab:
+						case SscpDeviceEndPoint.HwConfiguration:
+						case SscpDeviceEndPoint.Proxy:
 							{
 								bool success = false;
 								if (assignedDevice != null)
@@ -789,7 +793,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
 								break;
 							}
-						case SscpDeviceEndPoint.UseExternalDevice:
+						case SscpDeviceEndPoint.Direct:
 							{
 								bool success = false;
 								if (assignedDevice != null)

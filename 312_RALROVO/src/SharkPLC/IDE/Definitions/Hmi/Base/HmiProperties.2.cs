@@ -17,7 +17,6 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilationModel;
 using RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors;
-using static RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates;
 using static RALROVO.SharkPLC.IDE.Definitions.VariablePredicates;
 using RALROVO.ApplicationModel.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hw.Base;
@@ -81,7 +80,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 // Each mapping is copied into a new StateMapping, so later edits do not reach the
                 // descriptor's defaults; a null result gives StateMappings with null mappings.
                 var mappings = descriptor.GetDefaultStateMappings(targetType)?.Select(stateMapping => new StateMapping(stateMapping)).ToArray();
-                return new StateMappings(StateMappingType.NotMapped, mappings);
+                return new StateMappings(StateMappingType.Value, mappings);
             }
 
             return StateMappings.Default;

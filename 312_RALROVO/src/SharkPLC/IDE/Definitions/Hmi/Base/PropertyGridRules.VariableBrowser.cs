@@ -46,31 +46,31 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 			(vm, action) => Tuple.Create
 			(
 				HmiTemporaryProperties.GetHmiImportDeferred(vm),
-				(WeakExtensions.AddPropertyChangedHandler<VariableModel>(sender: vm, action: _ => action(), HmiTemporaryProperties.HmiImport.Name)) as IDisposable
+				(WeakExtensions.AddPropertyChangedHandler<VariableModel>(vm, _ => action(), HmiTemporaryProperties.HmiImport.Name)) as IDisposable
 			),
 			(libEl, action) => Tuple.Create
 			(
 				HmiTemporaryProperties.GetHmiImportDeferred(libEl),
-				(ApplicationEvents.PropertyChangedEvent.Subscribe(_ => action(), ThreadOption.PublisherThread, args => args.PropertyDef == HmiTemporaryProperties.HmiImport && args.Source == libEl)) as IDisposable
+				(ApplicationEvents.PropertyChangedEvent.Subscribe(_ => action(), ThreadOption.PublisherThread, args => args.Property == HmiTemporaryProperties.HmiImport && args.Target == libEl)) as IDisposable
 			)
 		);
 
 		//Variable
 
 		//Variable Int, Real, Bool, String
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, VariablePredicates.AnyVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, VariablePredicates.AnyVariableKey)]
 		private static readonly PropertyDefinitionBase m_HmiImport = HmiTemporaryProperties.HmiImport;
 
 		/// <summary>
 		/// The property is shown for any variable that also satisfies the instance predicate.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, VariablePredicates.AnyVariableKey, VariablePredicates.VariableInstanceKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, VariablePredicates.AnyVariableKey, VariablePredicates.VariableInstanceKey)]
 		private static readonly PropertyDefinitionBase m_HmiUsed = HmiTemporaryProperties.HmiUsed;
 
 		/// <summary>
 		/// The display name is offered only while the variable is marked for import.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, VariablePredicates.AnyVariableKey, HmiImportVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, VariablePredicates.AnyVariableKey, HmiImportVariableKey)]
 		private static readonly PropertyDefinitionBase m_DefaultDisplayNameLcd = HmiTemporaryProperties.DefaultDisplayNameLcd;
 
 		/// <summary>
@@ -78,17 +78,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 		/// enum type, and the second also requires HmiImport. Both must hold before the format
 		/// string is shown.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.Or, VariablePredicates.BoolTypesKey, VariablePredicates.IntegerTypesKey, VariablePredicates.RealTypesKey, VariablePredicates.EnumTypesKey)]
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.And, HmiImportVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.OR, VariablePredicates.BoolTypesKey, VariablePredicates.IntegerTypesKey, VariablePredicates.RealTypesKey, VariablePredicates.EnumTypesKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.AND, HmiImportVariableKey)]
 		private static readonly PropertyDefinitionBase n_DefaultFormattingString = HmiTemporaryProperties.DefaultFormattingString;
 
 		/// <summary>
 		/// States mapping follows the same pattern as the format string, but only bool and integer
 		/// types qualify.
 		/// </summary>
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.Or, VariablePredicates.BoolTypesKey,
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.OR, VariablePredicates.BoolTypesKey,
 			VariablePredicates.IntegerTypesKey)]
-		[VariablePropertyMetadata(VariablePropertyManager.AddToPropertyGrid, CommonGroup, PredicateMode.And, HmiImportVariableKey)]
+		[VariablePropertyMetadata(PropertyGridRulesVariableTemporaryProperties.AddToPropertyGridKey, CommonGroup, PredicateMode.AND, HmiImportVariableKey)]
 		private static readonly PropertyDefinitionBase m_DefaultStatesMapping = HmiTemporaryProperties.DefaultStatesMapping;
 
 		//Rules generators
@@ -237,8 +237,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 						Sensitivity = CreateSensitivityDelegate(HmiTemporaryProperties.DefaultStatesMapping),
 						View = new ResetPropertyViewWrapper<StateMappings>(
 							new OpenDialogPropertyViewWrapper<StateMappings>(
-								new SimplePropertyView<StateMappings>(target, prop),
-								rulesGenerator: (x, rules) =>
+								new SimplePropertyView<StateMappings>(target, prop), true,
+								dialogFactory: (x, rules) =>
 								{
 									// The grid target may wrap several selected objects. The
 									// dialog starts from the first non-null mapping among them.
@@ -277,30 +277,29 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
 									// TPG types get only the State mapping kind. All other types
 									// also get Alarm.
-									StateMappingType[] specificationIds = tpgSourceType ? new StateMappingType[] { StateMappingType.State }
-										: new StateMappingType[] { StateMappingType.State, StateMappingType.Alarm };
+									StateMappingType[] specificationIds = tpgSourceType ? new StateMappingType[] { StateMappingType.Value }
+										: new StateMappingType[] { StateMappingType.Value, StateMappingType.Mask };
 									// The data and alarm-quality columns are hidden as soon as any
 									// selected type is bool or TPG.
 									return new StateMappingsDialog(mapping, numberRanges,
 											  specificationIds, null,
-											  showData: !boolSourceType && !tpgSourceType,
-											  showAlarmQuality: !boolSourceType && !tpgSourceType);
+											  isDefaultValueVisible: !boolSourceType && !tpgSourceType,
+											  isUnknownValueVisible: !boolSourceType && !tpgSourceType);
 								},
-								dataSetter: (obj, rules, result) =>
+								onResult: (obj, rules, result) =>
 								{
-									// A single change context wraps the loop.
-									// collapseRecordHistory is false, so each selected object
-									// keeps its own undo record within that one change.
+									// A single change context wraps the loop; each selected
+									// object keeps its own undo record within that one change.
 									using (new RALROVO.ApplicationModel.Infrastructure.ChangeContext(prop.Name))
 									{
 										foreach (var propBaseObject in SimplePropertyGrid.UnwrapTarget(obj))
 										{
-											VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultStatesMapping, propBaseObject, result, collapseRecordHistory: false);
+											VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultStatesMapping, propBaseObject, result);
 										}
 									}
 								},
-								previewer: (obj, rules) => { },
-								caption: GT._("States mapping")
+								onCancel: (obj, rules) => { },
+								title: GT._("States mapping"), okButtonLabel: null, cancelButtonLabel: null
 							),
 							CreateResetPropertyDelegate(HmiTemporaryProperties.DefaultStatesMapping)
 						)
@@ -335,7 +334,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 							return new Exception(error.GetErrorMessage());
 						},
 						View = new ResetPropertyViewWrapper<string>(new OpenDialogPropertyViewWrapper<string, Tuple<bool, Func<string, string>>>(new EditablePropertyViewWrapper<string>(new SimplePropertyView<string>(target, prop)), true,
-								rulesGenerator: (x, rules) =>
+								dialogFactory: (x, rules) =>
 								{
 									// The first non-null name in the selection seeds the dialog,
 									// and only objects with a non-empty full path are listed as
@@ -351,9 +350,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 									// With more than one object selected, the dialog opens with
 									// mode 1 instead of 0.
 									bool topUsed = propBaseObjects.Length > 1;
-									return LanguageTextsDialog.Create(value, targetNames, (topUsed) ? 1 : 0);
+									return LanguageTextsDialog.Create(value, targetNames, (topUsed) ? 1 : 0, null);
 								},
-								dataSetter: (obj, rules, result)
+								onResult: (obj, rules, result)
 									=> {
 										using (new ApplicationModel.Infrastructure.ChangeContext(HmiTemporaryProperties.DefaultDisplayNameLcd.Name))
 										{
@@ -363,7 +362,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 											// own full path.
 											if (result.Item1)
 											{
-												VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, obj, result.Item2(null), collapseRecordHistory: false);
+												VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, obj, result.Item2(null));
 											}
 											else
 											{
@@ -375,14 +374,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 													if (!string.IsNullOrEmpty(name))
 													{
 														result.Item2(name);
-														VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, propBaseObject, result.Item2(name), collapseRecordHistory: false);
+														VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction(HmiTemporaryProperties.DefaultDisplayNameLcd, propBaseObject, result.Item2(name));
 													}
 												}
 											}
 										}
 									},
-								previewer: (obj, rules) => { },
-								caption: GT._("LCD name language texts")
+								onCancel: (obj, rules) => { },
+								title: GT._("LCD name language texts")
 							),
 							CreateResetPropertyDelegate(HmiTemporaryProperties.DefaultDisplayNameLcd)
 						)
