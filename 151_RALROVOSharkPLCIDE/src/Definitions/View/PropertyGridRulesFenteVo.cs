@@ -164,7 +164,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // property groups it as one change.
                                     using (new ChangeContext(prop!.Name))
                                         PropertyGridRulesFenteVoProperties.BitsUserFriendlyNameTemp.Set(x, result);
-                                }, (x, rules) => Debug.WriteLine("Cancel"), GT._("Bits User Friendly Name"), null, null, false, null))
+                                }, (x, rules) => Debug.WriteLine("Cancel"), GT._("Bits User Friendly Name"), null, null, false))
 
                     };
                 }
