@@ -469,6 +469,10 @@ namespace RALROVO.Drivers.SscpParser
         Shark_Linux_Intel = Generic06,
         Ifg         = Generic07,
         SSCP_1_0_BASE = Generic08,
+        // issue 31: the Fentevo 1 platforms (161) are the Fentevo IFG family (their IFG 001 is 162's, device number 0x100);
+        // the UPC 001 (165) takes the next generic id. No part gives it: chosen
+        FentevoPlatform = Ifg,
+        Upc001      = Generic09,
         Devel       = 0xFFFE0000,
         Unknown     = 0xFFFFFFFF,
     }
