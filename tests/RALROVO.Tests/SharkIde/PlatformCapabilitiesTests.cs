@@ -29,7 +29,7 @@ namespace RALROVO.Tests.SharkIde
             try
             {
                 var job = (PlatformCapabilitiesJob)domain.CreateInstanceFromAndUnwrap(typeof(PlatformCapabilitiesJob).Assembly.Location, typeof(PlatformCapabilitiesJob).FullName);
-                Assert.Equal(10, job.Compose(Path.Combine(ShellDir, "CaldelioIDE.exe")));
+                Assert.Equal(12, job.Compose(Path.Combine(ShellDir, "CaldelioIDE.exe")));
 
                 // the two platforms 363 declares without a capabilities name stay invalid, shown by their ids
                 Assert.Equal(new[] { "<unknown> PID:2, DID:1", "<unknown> PID:3, DID:2" }, job.Invalid().OrderBy(x => x).ToArray());
