@@ -17,7 +17,6 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.HmiEditor.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Infrastructure.HelperStructures;
-using ActivityContextBase = RALROVO.ApplicationModel.Activities.ActivityContextBase;
 using ICommandable = RALROVO.ApplicationModel.ICommandable;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
@@ -193,8 +192,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
             CommandFactory.CreateCompound<object>(
                 BaseCommands.GlobalSearch,
                 new CommandPartColl<object> {
-                    RC.When(GlobalSearchCommandContract.ScopeCheck),
-                    GlobalSearchCommandContract.Search,
+                    RC.When(GlobalSearchCommandContract.ScopeCheck_2),
+                    GlobalSearchCommandContract.Search_3,
                     param => {
                         if (CommandContext.Current.IsCanceled()) {
                             return;
@@ -344,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
         /// Ignorera att textmall ska öppnas vid navigering.
         /// </summary>
         [ItemDefinition, Definition(typeof(CommonTraceEntryContent))] public static readonly PropertyDefinitionBase<bool> IgnoreTextTemplate =
-            PropertyDefinitions.DefineSimple<bool>("HmiBase.BaseCommands.GoTo.IgnoreTextTemplate", false, null, PropertyFlags.Temporary);
+            PropertyDefinitions.DefineSimple<bool>("HmiBase.BaseCommands.GoTo.IgnoreTextTemplate", false, null, PropertyFlags.TemporaryObject);
 
         /// <summary>Kommandoimplementation som hanterar kommando "GoTo" som sätter fokus i editorn till textmall och dess variabel.</summary>
         [CommandImplementation]

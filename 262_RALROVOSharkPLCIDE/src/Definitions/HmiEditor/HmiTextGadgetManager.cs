@@ -69,7 +69,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 .Select(g => g.GadgetDefinition)
                 .Where(def => def != null)
                 .Distinct();
-            var allowedDefinitions = HmiGadgetManager.Current.GetAllowedDefinitionsToSwitch(gadgetDefinitions.Cast<IHmiGadgetDefinition>()).OfType<IHmiTextGadgetDefinition>();
+            // the definitions every selected gadget may switch to
+            var allowedPerDefinition = gadgetDefinitions.Select(def => HmiGadgetManager.Current.GetAllowedDefinitionsToSwitch(def)).ToList();
+            var allowedDefinitions = (allowedPerDefinition.Count == 0 ? Enumerable.Empty<IHmiGadgetDefinition>() : allowedPerDefinition.Aggregate((all, next) => all.Intersect(next))).OfType<IHmiTextGadgetDefinition>();
             if (hasMenu)
             {
                 // Keeps the existing child entries valid after the switch.
@@ -264,7 +266,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             foreach (var val in targets)
             {
                 var result = val.Validate(target, gadgetDefinition);
-                if (result.Level >= ValidationResultLevelEnum.Error)
+                if (result.Level >= ValidationResult.Levels.Error)
                     return false;
                 if (result != ValidationResult.Ignored)
                     atLeastOne = true;
@@ -290,7 +292,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 foreach (var val in validators)
                 {
                     var result = val.Validate(target, def);
-                    if (result.Level >= ValidationResultLevelEnum.Error)
+                    if (result.Level >= ValidationResult.Levels.Error)
                     {
                         hasError = true;
                         // One error rejects the definition, so the remaining validators are
@@ -343,7 +345,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     for (var j = 0; j < validators[i].Length; j++)
                     {
                         var res = validators[i][j].Validate(validationTargets[i], wrapper);
-                        if (res != null && res.Level >= ValidationResultLevelEnum.Error)
+                        if (res != null && res.Level >= ValidationResult.Levels.Error)
                         {
                             valid = false;
                             break;

@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             }
 
             private void SetInheritanceInfo(IHmiTextGadget gadget, PropertyDefinitionBase prop,
-                HmiInheritance state = HmiInheritance.Imported)
+                HmiInheritance state = HmiInheritance.DirectValue)
             {
                 if (gadget == null) return;
 
@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             }
 
             private void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value,
-                HmiInheritance state = HmiInheritance.Imported)
+                HmiInheritance state = HmiInheritance.DirectValue)
             {
                 // All targets of a multi-selection are changed inside one named change context.
                 using (var changeContext = new ChangeContext(prop.Name))
@@ -213,7 +213,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             }, prop.Name);
                             // Disposing the returned object removes both subscriptions; the fields
                             // are nulled so a second dispose does nothing.
-                            return new ActionOnDispose(() =>
+                            return new RALROVO.Core.Utility.ActionDisposable(() =>
                             {
                                 if (valueChangedSubscription != null)
                                 {
@@ -311,7 +311,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     DataTypeSection typeSection;
                     if (link.TryGetTypeSection(out typeSection))
                     {
-                        if (typeSection.TryGetVariableNumberRange(out range, out isInteger))
+                        if (TypeExtensions.TryGetVariableNumberRange(typeSection, out range, out isInteger))
                         {
                             return true;
                         }
@@ -321,14 +321,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                         Type type;
                         if (link.TryGetVariableType(out type))
                         {
-                            if (type.TryGetVariableNumberRange(out range, out isInteger))
+                            if (TypeExtensions.TryGetVariableNumberRange(type, out range, out isInteger))
                             {
                                 return true;
                             }
                         }
                     }
                 }
-                return fallbackType.TryGetVariableNumberRange(out range, out isInteger);
+                return TypeExtensions.TryGetVariableNumberRange(fallbackType, out range, out isInteger);
             }
 
             /// <summary>
@@ -393,7 +393,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 if (selectedItem != null)
                     link = SelectHmiVariableDialog.GetHmiLinkFromDialogItem(selectedItem);
 
-                SetPropertyValueWithInheritance(target, prop, link, HmiInheritance.Imported);
+                SetPropertyValueWithInheritance(target, prop, link, HmiInheritance.DirectValue);
             }
 
             #endregion
@@ -422,7 +422,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                                 var msg = propValidator.Validate(dummyGadget, currentValue);
                                 // Only fatal or worse results eliminate a candidate; warnings
                                 // still leave it selectable.
-                                if (msg != null && msg.Level >= ValidationResultLevel.Fatal)
+                                if (msg != null && msg.Level >= RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult.Levels.Error)
                                 {
                                     eliminated[i] = true;
                                     break;

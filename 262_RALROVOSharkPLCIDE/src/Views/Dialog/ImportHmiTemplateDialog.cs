@@ -1,3 +1,4 @@
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions.Commands;
@@ -101,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		/// offered again.
 		/// </summary>
 		[EventSubscription]
-		private static readonly IDisposable m_SolutionLoaded = Events.SolutionEvents.SolutionLoadedEvent.Subscribe(delegate
+		private static readonly IDisposable m_SolutionLoaded = SolutionEvents.SolutionLoadedEvent.Subscribe(delegate
 		{
 			m_LastName = null;
 			m_LastPath = null;
@@ -330,10 +331,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			// This runs before the change handlers are attached, so the initial selector
 			// assignments above do not trigger it.
 			UpdateResult(fixTypeSelection: true);
-			m_Subscription = CompoundDisposable.Create(m_PlcSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_PlcSelector.AddPropertyChangedHandler(delegate
+			m_Subscription = CompoundDisposable.Create(m_PlcSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_PlcSelector.AddPropertyChangedHandler(delegate(ISelectorView<ItemView> v)
 			{
 				RaisePropertyChanged("PlcName");
-			}, "Text"), m_TerminalSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_TerminalSelector.AddPropertyChangedHandler(delegate
+			}, "Text"), m_TerminalSelector.AddPropertyChangedHandler((ISelectorView<ItemView> v) => UpdateResult(), "SelectedItem"), m_TerminalSelector.AddPropertyChangedHandler(delegate(ISelectorView<ItemView> v)
 			{
 				RaisePropertyChanged("TerminalName");
 			}, "Text"), m_Connections.AddCollectionChangedHandler(OnConnectionCollectionChanged));
@@ -444,7 +445,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			// entries are being added, so only the first occurrence becomes an entry.
 			m_Connections.AddRange(from name in connections
 				where !m_Connections.Any((ConnectionEntry entry) => entry.ConnectionName == name)
-				select new ConnectionEntry(name, SelectorViewFactory.ControllerAndDataSourceSelector));
+				select new ConnectionEntry(name, new SelectorViewFactory.ItemSelectorView(x => x.IsAnyItemOf("controller", "dataSource"))));
 			RaisePropertyChanged("ConnectionsEditorVisible");
 		}
 
