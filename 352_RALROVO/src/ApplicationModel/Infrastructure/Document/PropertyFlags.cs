@@ -49,6 +49,9 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Persistent = Serializable,
         Persistable = Serializable,
         PersistentProperty = Serializable,
+        // issue 31: the web editor's (393) device properties: saved (the persistency bits), the item's own category
+        PersistencyMask = Serializable,
+        OwnerScope = CategoryNormal,
         // the flags every Define* takes when none are given
         Default = Normal,
 
@@ -342,6 +345,17 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         IntRangeFlags = Empty,
         IncludeErrors = Empty,
         SuppressTrivialValues = Empty,
+        // issue 31 (151): the FenteVo settings. The server's protocol and device settings, held by any item type and
+        // target (TypeConstrainedAny, TargetConstrainedAny), are ordinary ones, their values taken through the layers
+        // (CommonInheritForFragments, as Inheritable); the MTU parameters and the variables' FenteVo metadata are always
+        // carried with their item (AlwaysTransfer: copied and saved), the metadata shown (HasUiVisibility, as Visible);
+        // ReverseReferenceCheck names no bit any code reads: declared empty, granting nothing
+        TypeConstrainedAny = Normal,
+        TargetConstrainedAny = Normal,
+        CommonInheritForFragments = Aggregable,
+        AlwaysTransfer = Copyable | Serializable,
+        HasUiVisibility = Visible,
+        ReverseReferenceCheck = Empty,
         // issue 32 (312): the HMI base's names. Saved ones (serialized, persisted, saved with their context or in the
         // solution file) are the saved bit, cloned ones the copied bit; the shared and writable settings (public,
         // writable and serialized; common) ordinary ones; the view and runtime states, local settings and dynamic
