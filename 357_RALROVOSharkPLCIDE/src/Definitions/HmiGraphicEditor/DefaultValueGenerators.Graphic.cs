@@ -1,5 +1,6 @@
 #region Using Directives
 
+using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using System;

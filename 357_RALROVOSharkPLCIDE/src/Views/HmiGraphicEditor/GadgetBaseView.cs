@@ -291,6 +291,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             return fallback;
         }
 
+        /// <summary>The action that sets a bool variable to the value (its variable and event are set by the caller).</summary>
+        public static IOnEventVariableAction CreateBoolSetValueAction(bool value) => new BoolSetValueAction { Value = value };
+
         /// <summary>A value narrowed to the range a float holds (the TPG actions keep their limits as floats).</summary>
         protected static float TrimToFloat(double value) => (float)Math.Max(float.MinValue, Math.Min(float.MaxValue, value));
     }
