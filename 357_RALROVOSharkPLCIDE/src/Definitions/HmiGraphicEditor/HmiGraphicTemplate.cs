@@ -54,6 +54,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
         public string TemplateName => ParentItem.Get(ItemProperties.NameProperty);
 
+        /// <summary>
+        /// The element the template is made for, by its type (as the text template's): the function
+        /// block, controller, program or terminal; none for another type.
+        /// </summary>
+        public IDeferredReference AssociatedReference
+        {
+            get
+            {
+                switch (TemplateType)
+                {
+                    case HmiTemplateType.FunctionBlock: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedFunctionBlockProperty);
+                    case HmiTemplateType.Plc: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedPlcProperty);
+                    case HmiTemplateType.Program: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedProgramProperty);
+                    case HmiTemplateType.Terminal: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedTerminalProperty);
+                    default: return null;
+                }
+            }
+        }
+
         /// <summary>The template's pages in their order.</summary>
         public IObservableList<GraphicEditorPageBase> EditorPages => m_EditorPages;
 
