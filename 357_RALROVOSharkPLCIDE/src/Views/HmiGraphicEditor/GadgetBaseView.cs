@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using RALROVO.ApplicationModel;
@@ -6,6 +7,7 @@ using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;
+using RALROVO.SharkPLC.ImageParser;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
@@ -293,6 +295,85 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
         /// <summary>The action that sets a bool variable to the value (its variable and event are set by the caller).</summary>
         public static IOnEventVariableAction CreateBoolSetValueAction(bool value) => new BoolSetValueAction { Value = value };
+
+        /// <summary>
+        /// The HMI data's typed actions of each numeric elementary type: set a value, increment,
+        /// decrement, and the text input of a value (399's classes, one a type).
+        /// </summary>
+        private static readonly Dictionary<ElementaryType.Kind, (Func<ISetValueAction> Set, Func<IIncrementValueAction> Increment, Func<IDecrementValueAction> Decrement, Func<IInputSetValueAction> Input)> m_NumericActions =
+            new Dictionary<ElementaryType.Kind, (Func<ISetValueAction>, Func<IIncrementValueAction>, Func<IDecrementValueAction>, Func<IInputSetValueAction>)>
+            {
+                [ElementaryType.Kind.SINT] = (() => new SintSetValueAction(), () => new SintIncrementValueAction(), () => new SintDecrementValueAction(), () => new TextInputSintSetValueAction()),
+                [ElementaryType.Kind.INT] = (() => new IntSetValueAction(), () => new IntIncrementValueAction(), () => new IntDecrementValueAction(), () => new TextInputIntSetValueAction()),
+                [ElementaryType.Kind.DINT] = (() => new DintSetValueAction(), () => new DintIncrementValueAction(), () => new DintDecrementValueAction(), () => new TextInputDintSetValueAction()),
+                [ElementaryType.Kind.LINT] = (() => new LIntSetValueAction(), () => new LintIncrementValueAction(), () => new LintDecrementValueAction(), () => new TextInputLintSetValueAction()),
+                [ElementaryType.Kind.USINT] = (() => new UsintSetValueAction(), () => new UsintIncrementValueAction(), () => new UsintDecrementValueAction(), () => new TextInputUsintSetValueAction()),
+                [ElementaryType.Kind.UINT] = (() => new UintSetValueAction(), () => new UintIncrementValueAction(), () => new UintDecrementValueAction(), () => new TextInputUintSetValueAction()),
+                [ElementaryType.Kind.UDINT] = (() => new UdintSetValueAction(), () => new UdintIncrementValueAction(), () => new UdintDecrementValueAction(), () => new TextInputUdintSetValueAction()),
+                [ElementaryType.Kind.ULINT] = (() => new UlintSetValueAction(), () => new UlintIncrementValueAction(), () => new UlintDecrementValueAction(), () => new TextInputUlintSetValueAction()),
+                [ElementaryType.Kind.REAL] = (() => new RealSetValueAction(), () => new RealIncrementValueAction(), () => new RealDecrementValueAction(), () => new TextInputRealSetValueAction()),
+                [ElementaryType.Kind.LREAL] = (() => new LRealSetValueAction(), () => new LrealIncrementValueAction(), () => new LrealDecrementValueAction(), () => new TextInputLrealSetValueAction()),
+            };
+
+        /// <summary>The numeric actions of the type, else of the fallback type; false when neither is numeric.</summary>
+        private static bool TryGetNumericActions(ElementaryType type, ElementaryType fallback, out (Func<ISetValueAction> Set, Func<IIncrementValueAction> Increment, Func<IDecrementValueAction> Decrement, Func<IInputSetValueAction> Input) actions)
+        {
+            actions = default;
+            return (type != null && m_NumericActions.TryGetValue(type.Type, out actions))
+                || (fallback != null && m_NumericActions.TryGetValue(fallback.Type, out actions));
+        }
+
+        /// <summary>The action that sets a numeric variable to the value; null when the type (and the fallback) is not numeric.</summary>
+        public static IOnEventVariableAction CreateNumericalSetValueActionOrDefault(ElementaryType type, double value, ElementaryType fallback = null)
+        {
+            if (!TryGetNumericActions(type, fallback, out var actions))
+                return null;
+            var action = actions.Set();
+            action.Value = value;
+            return action;
+        }
+
+        /// <summary>The action that adds the step to a numeric variable up to the maximum; null when not numeric.</summary>
+        public static IOnEventVariableAction CreateIncrementNumericalValueActionOrDefault(ElementaryType type, double maxValue, double step, ElementaryType fallback = null)
+        {
+            if (!TryGetNumericActions(type, fallback, out var actions))
+                return null;
+            var action = actions.Increment();
+            action.MaxValue = maxValue;
+            action.Step = step;
+            return action;
+        }
+
+        /// <summary>The action that takes the step from a numeric variable down to the minimum; null when not numeric.</summary>
+        public static IOnEventVariableAction CreateDecrementNumericalValueActionOrDefault(ElementaryType type, double minValue, double step, ElementaryType fallback = null)
+        {
+            if (!TryGetNumericActions(type, fallback, out var actions))
+                return null;
+            var action = actions.Decrement();
+            action.MinValue = minValue;
+            action.Step = step;
+            return action;
+        }
+
+        /// <summary>The text input of a numeric variable's value within the range; null when not numeric.</summary>
+        public static IInputSetValueAction CreateAnalogInputActionOrDefault(ElementaryType type, double minValue, double maxValue, double step, ElementaryType fallback = null)
+        {
+            if (!TryGetNumericActions(type, fallback, out var actions))
+                return null;
+            var action = actions.Input();
+            action.MinValue = minValue;
+            action.MaxValue = maxValue;
+            action.Step = step;
+            return action;
+        }
+
+        /// <summary>The action that sets the bits of the AND mask and keeps those of the NOP mask, of a variable of the type.</summary>
+        public static IOnEventVariableAction CreateSetMaskAction(ulong andMask, ulong nopMask, ElementaryType variableType) =>
+            new SetMaskAction { AndMask = andMask, NopMask = nopMask, VariableType = variableType == null ? null : ElementaryType.GetTypename(variableType.Type).ToString() };
+
+        /// <summary>The elementary type of a variable's type section, null when it has none.</summary>
+        protected static ElementaryType GetElementaryTypeForTypeSection(DataTypeSection typeSection) =>
+            typeSection != null && typeSection.TryGetElementaryTypeKind(out ElementaryType.Kind kind) ? ElementaryType.GetType(kind) : null;
 
         /// <summary>A value narrowed to the range a float holds (the TPG actions keep their limits as floats).</summary>
         protected static float TrimToFloat(double value) => (float)Math.Max(float.MinValue, Math.Min(float.MaxValue, value));
