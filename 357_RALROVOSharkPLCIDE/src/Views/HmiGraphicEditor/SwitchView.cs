@@ -20,6 +20,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         }
 
         /// <summary>The state shown in the editor.</summary>
+        /// <summary>The switch's states (each a state id and its content), as the HMI data holds them.</summary>
+        public System.Collections.Generic.List<SwitchState> States => WrappedItem.States;
+
         public string PreviewState
         {
             get => m_PreviewState;

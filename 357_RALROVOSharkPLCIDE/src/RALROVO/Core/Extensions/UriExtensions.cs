@@ -9,7 +9,7 @@ namespace RALROVO.Core.Extensions
         /// Null input gives null. The extended path prefix is removed before parsing because the
         /// resulting path must be an absolute URI.
         /// </summary>
-        public static Uri CreateRelativeUri(string fullPath, string rootPart)
+        public static Uri CreateRelativeUri(this string fullPath, string rootPart)
         {
             if (fullPath == null)
                 return null;
@@ -24,7 +24,7 @@ namespace RALROVO.Core.Extensions
         /// <summary>
         /// Either argument being null gives null.
         /// </summary>
-        public static Uri CreateRelativeUri(Uri fullUri, string rootPart)
+        public static Uri CreateRelativeUri(this Uri fullUri, string rootPart)
         {
             if (rootPart == null || fullUri == null)
                 return null;
@@ -43,7 +43,7 @@ namespace RALROVO.Core.Extensions
             return baseUri.MakeRelativeUri(fullUri);
         }
 
-        public static Uri MakeAbsoluteUriFromRelative(string rootPart, Uri relativePart)
+        public static Uri MakeAbsoluteUriFromRelative(this string rootPart, Uri relativePart)
         {
             if (rootPart == null || relativePart == null)
                 return null;
