@@ -49,8 +49,8 @@ using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationR
 using GadgetStylePreviewView = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GadgetStylePreviewView;
 using GraphicGadgetMirror = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GraphicGadgetMirror;
 using ChartMappingsDialog = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.ChartMappingsDialog;
-using HorizontalAlignment = RALROVO.SharkPLC.IDE.HmiData.HorizontalAlignment;
-using VerticalAlignment = RALROVO.SharkPLC.IDE.HmiData.VerticalAlignment;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 
 
@@ -520,7 +520,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 }
 
                 return targetAsNotifyPropertyChanged.AddPropertyChangedHandler(
-                    delegate { refresh(); }, GadgetProperties.ParentGroupIdProperty.Name);
+                    _ => refresh(), GadgetProperties.ParentGroupIdProperty.Name);
             }
 
             /// <summary>
@@ -547,7 +547,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 }
 
                 return targetAsNotifyPropertyChanged.AddPropertyChangedHandler(
-                    delegate { refresh(); }, GadgetProperties.ParentGroupIdProperty.Name,
+                    _ => refresh(), GadgetProperties.ParentGroupIdProperty.Name,
                     GadgetProperties.AutoUpdateSizeProperty.Name);
             }
 
@@ -1796,7 +1796,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 if (obj is INotifyPropertyChanged targetAsNotifyPropertyChanged)
                 {
                     return targetAsNotifyPropertyChanged.AddPropertyChangedHandler(
-                        delegate { action(); },
+                        _ => action(),
                                             GadgetProperties.VariableProperty.Name);
                 }
                 return null;
