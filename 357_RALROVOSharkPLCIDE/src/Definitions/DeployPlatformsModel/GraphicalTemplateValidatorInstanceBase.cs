@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         {
             m_TargetDevice = targetDevice;
             m_ParentEditor = editor;
-            m_ValidationDictionary = ObservableDictionary<string, ValidationResult>.CreateNew();
+            m_ValidationDictionary = new ObservableDictionary<string, ValidationResult>();
             m_CapsKey = capskey;
             // Init runs before the editor subscription, so the capability limits are known when
             // the first page events arrive.
@@ -48,14 +48,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         {
             // A removed key reaches the callback as a null result, which lets listeners tell a
             // removal from a new value.
-            return m_ValidationDictionary.AddOnItemChanged((col, args) =>
+            EventHandler<NotifyDictionaryChangedEventArgs<string, ValidationResult>> handler = (col, casted) =>
             {
-                var casted = args as NotifyDictionaryChangedEventArgs<string, ValidationResult>;
                 if (!casted.NewValuePresent)
                     callback(casted.Key, (ValidationResult)null);
                 else
-                    callback(casted.Key, casted.NewValue);
-            });
+                    callback(casted.Key, casted.NewValue.Value);
+            };
+            m_ValidationDictionary.ItemChanged += handler;
+            return new ActionDisposable(() => m_ValidationDictionary.ItemChanged -= handler);
         }
         /// <summary>
         /// Инициализирует объект, вызывает <see cref="OnCapabilitiesChanged"/>. Подписывается на <see cref="HwEvents.HWCapabilitiesChanged"/>.

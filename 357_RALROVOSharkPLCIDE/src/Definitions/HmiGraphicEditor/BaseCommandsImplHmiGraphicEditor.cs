@@ -341,7 +341,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private static ICommand m_GlobalSearchCommandImplementation = CommandFactory.CreateCompound<object>(BaseCommands.GlobalSearch,
             new CommandPartColl<object>()
             {
-                GlobalSearchCommandContract.ScopeCheck_2.When(),
+                RC.When(GlobalSearchCommandContract.ScopeCheck_2),
                 GlobalSearchCommandContract.Search_3,
                 param =>
                 {

@@ -272,7 +272,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private static bool TryConvertStateDescription(IStateDescription state, out HmiGraphicStateMapping mapping)
         {
             decimal mapValue;
-            if ((TryGetMappingValue(state.Value, valueOut: out mapValue) == false))
+            if ((TryGetMappingValue(state.Value, mappingValue: out mapValue) == false))
             {
                 mapping = null;
                 return false;
@@ -296,7 +296,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private static bool TryConvertPersistentStateDescription(PersistentStateDescription state, out HmiGraphicStateMapping mapping)
         {
             decimal mapValue;
-            if ((TryGetMappingValue(state.Value, valueOut: out mapValue) == false))
+            if ((TryGetMappingValue(state.Value, mappingValue: out mapValue) == false))
             {
                 mapping = null;
                 return false;

@@ -376,7 +376,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					FileMode.Create,
 					FileAccess.ReadWrite,
 					FileShare.Inheritable,
-					dataLoss: (op, e) =>
+					onFinalFailureAction: (op, e) =>
 					{
 						// Only the Throw option rethrows. Other data-loss outcomes are ignored.
 						if (op == ExceptionHandlingOption.Throw) e.ThrowPreserved();
@@ -482,7 +482,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					FileMode.Create,
 					FileAccess.ReadWrite,
 					FileShare.Inheritable,
-					dataLoss: (op, e) =>
+					onFinalFailureAction: (op, e) =>
 					{
 						if (op == ExceptionHandlingOption.Throw) e.ThrowPreserved();
 					});

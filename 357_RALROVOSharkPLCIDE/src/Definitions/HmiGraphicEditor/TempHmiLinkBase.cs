@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
 		public virtual void ReadFrom(IReader reader)
 		{
-			var urlContent = reader.ReadValueAsElement<string>("http://schemas.example/shark-ide-2", "Url");
+			var urlContent = reader.ReadValueAsElement<string>("http://schemas.example/shark-ide-2", "Url", null);
 			// The loaded URL replaces the factory, and Deserialize runs afterwards so it can read
 			// UrlString. Path still comes from CreatePath.
 			m_UrlString = new Lazy<string>(() => urlContent);

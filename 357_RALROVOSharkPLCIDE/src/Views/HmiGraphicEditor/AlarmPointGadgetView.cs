@@ -127,13 +127,13 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                     {
                         MappingType = StateMappingType.IsEquals,
                         Value = 0
-                    }, Compiler.STLib.ElementaryType.Int, isConstant: false)
+                    }, Compiler.STLib.ElementaryType.Int, false)
                 };
             }
 
             return new IntStateEvaluator
             {
-                DefaultState = StateMappingHelper.GetStateId(m_LocalStateMappings.GetDefaultStateMapping(), Compiler.STLib.ElementaryType.Int, isConstant: false)
+                DefaultState = StateMappingHelper.GetStateId(m_LocalStateMappings.GetDefaultStateMapping(), Compiler.STLib.ElementaryType.Int, false)
             };
         }
 
@@ -151,13 +151,13 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             HmiLinkBase variableLink = GadgetProperties.VariableProperty.Get(WrappedItem);
             // A missing link gives a null field, which GetHmiData and LinkedVariables treat as "no
             // variable".
-            m_AlarmPointLinkedVariable = variableLink == null ? null : new LinkedVariable(GadgetProperties.VariableProperty, variableLink, isWritable: true);
+            m_AlarmPointLinkedVariable = variableLink == null ? null : new LinkedVariable(GadgetProperties.VariableProperty, variableLink, isWrite: true);
         }
 
         protected virtual void UpdateAlarmPointStateVariable()
         {
             HmiLinkBase variableLink = GadgetProperties.AlarmPointStateVariableProperty.Get(WrappedItem);
-            m_AlarmPointStateLinkedVariable = variableLink == null ? null : new LinkedVariable(GadgetProperties.AlarmPointStateVariableProperty, variableLink, isWritable: true);
+            m_AlarmPointStateLinkedVariable = variableLink == null ? null : new LinkedVariable(GadgetProperties.AlarmPointStateVariableProperty, variableLink, isWrite: true);
         }
 
         protected override void UpdateLocalStateMappings()

@@ -428,8 +428,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 			// Lookup updates are held back while selection, command or rubberband contexts are
 			// active, and the latest selection is applied once they end.
 			m_LookupUpdateHelper.TrackContext<KeyedSingletonActivityContext>(ViewToViewModelAdapters.SelectableAdapterApplicationToken);
-			m_LookupUpdateHelper.TrackContext<CommandContext>(key: null);
-			m_LookupUpdateHelper.TrackContext<RubberbandSelectionContext>(key: null);
+			m_LookupUpdateHelper.TrackContext<CommandContext>(activityObject: null);
+			m_LookupUpdateHelper.TrackContext<RubberbandSelectionContext>(activityObject: null);
 		}
 
 		private void UpdateLookup(IEnumerable<object> selected)

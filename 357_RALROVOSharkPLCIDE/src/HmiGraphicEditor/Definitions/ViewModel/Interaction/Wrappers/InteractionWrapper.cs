@@ -1,3 +1,4 @@
+using RALROVO.Core.Extensions;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
