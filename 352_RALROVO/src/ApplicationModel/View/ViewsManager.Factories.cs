@@ -25,5 +25,22 @@ namespace RALROVO.ApplicationModel.View
 
             m_Factories[Tuple.Create(key, typeof(TTarget))] = factory;
         }
+
+        /// <summary>
+        /// Issue 32: the view a <see cref="ViewFactoryKey{TResult, TArg1}"/> registered under the view key for the
+        /// target's type (or the nearest base type), made with the argument (357's page views take their gadget-view
+        /// factory); null when none is registered.
+        /// </summary>
+        public static TResult GetView<TResult, TArg1>(string viewKey, object target, TArg1 arg1)
+            where TResult : class
+        {
+            ViewFactoryKey key = new ViewFactoryKey<TResult, TArg1>(viewKey);
+            for (var type = target?.GetType(); type != null; type = type.BaseType)
+            {
+                if (m_Factories.TryGetValue(Tuple.Create(key, type), out var factory))
+                    return ((Func<object, TArg1, TResult>)factory)(target, arg1);
+            }
+            return null;
+        }
     }
 }

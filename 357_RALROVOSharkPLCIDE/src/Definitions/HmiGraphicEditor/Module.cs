@@ -13,6 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 	using RALROVO.Core.Persistence.Xml;
 	using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 	using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
+	using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
 	using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Infrastructure.SolutionValidator;
 	using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views;
 	using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.SolutionExplorer;
@@ -83,6 +84,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			}
 
 			ViewsManager.RegisterView<HmiGraphicTemplate, HmiGraphicTemplateEditorView>("editor");
+			// The editor's page views, made with the gadget-view factory the default editor factory passes.
+			new ViewFactoryKey<IGraphicEditorPageView, IGraphicEditorViewFactory<IGraphicEditorPageView, IGraphicGadgetView>>(HmiGraphicTemplateEditorView.DefaultViewKey)
+				.RegisterView<GraphicEditorPage, GraphicEditorPageView>();
 			// Project-tree items share the Item type, so the second key selects the view by item
 			// kind; the three resource directory kinds reuse one view.
 			ViewsManager.RegisterView<Item, HmiGraphicTemplateItemView>("default", "hmi_graphic_template");
