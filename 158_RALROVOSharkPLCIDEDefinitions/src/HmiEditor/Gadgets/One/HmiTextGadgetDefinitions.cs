@@ -17,6 +17,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.Gadgets.One
               new Uri( "pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.Gadgets.1;component/Resources/Images/Gadgets/textSetter_16.png" ),
               typeof( TextSetterGadget ),
               "RALROVO.SharkPLC.IDE.Definitions.HmiEditor.Gadgets.One.TextSetterGadgetDefinition",
-              createGadgetDelegate: null );
+              emptyInstanceFactory: null );
 	}
 }
