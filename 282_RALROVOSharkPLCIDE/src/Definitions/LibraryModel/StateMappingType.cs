@@ -18,23 +18,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         /// </summary>
         TextMapping = 2,
 
-        // issue 32: the names the graphic editor (357) gives these kinds. A mapping of one value (a bool's, a
-        // number's, a discrete or set value) is a value mapping; one of a bit mask (the low 8 or 32 bits, an AND and
-        // a don't-care mask, a set mask) a mask mapping. A range of values is a kind of its own (the alarm states
-        // dialog offers it beside the value mapping; no evaluator reads it)
-        Bool = Value,
-        Numeric = Value,
-        Discrete = Value,
-        Specific = Value,
-        IsEquals = Value,
-        Variable = Value,
-        ValueBased = Value,
-        SetValue = Value,
-        BitsLow8 = Mask,
-        Bits32 = Mask,
-        BitmaskAndNop = Mask,
-        MaskBased = Mask,
-        SetMask = Mask,
+        // issue 32: a range of values, a kind of its own that the graphic editor's alarm states dialog (357) offers
+        // beside the value mapping; no evaluator reads it
         Range = 3
     }
 }

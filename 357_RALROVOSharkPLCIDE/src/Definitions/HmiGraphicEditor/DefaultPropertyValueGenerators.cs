@@ -483,7 +483,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.FormatProperty,
                 GetDefaultFormattingString_StringType,
-                HmiInheritance.LocalVarOnly);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// This constant "##.#" is registered at 100 for the same three gadget keys where
@@ -534,7 +534,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.StepValueProperty,
                 GetDefaultStep,
-                HmiInheritance.LocalVarThenReferencedVar);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the Min property.
@@ -547,7 +547,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.MinValueProperty,
                 GetDefaultMin,
-                HmiInheritance.LocalVarThenReferencedVar);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the Max property.
@@ -560,7 +560,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.MaxValueProperty,
                 GetDefaultMax,
-                HmiInheritance.LocalVarOnly);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the Max property.
@@ -573,7 +573,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.MaxValueProperty,
                 GetDefaultMaxInherited,
-                HmiInheritance.LocalVarThenReferencedVar);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the States Mapping property of an tpgInt variable.
@@ -585,7 +585,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.IntTpgStatesMappingProperty,
                 GetDefaultIntTpgStates,
-                HmiInheritance.LocalVarOnly);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the States Mapping property of an tpgBool variable.
@@ -597,7 +597,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.BoolTpgStatesMappingProperty,
                 GetDefaultBoolTpgStates,
-                HmiInheritance.LocalVarOnly);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the States Mapping property.
@@ -611,7 +611,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetDefaultStatesMapping,
-                HmiInheritance.LocalVarOnly);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the States Mapping property.
@@ -625,7 +625,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetInheritedStatesMapping,
-                HmiInheritance.LocalVarThenReferencedVar);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Defines a generator which returns the States Mapping property of an Enumerated variable.
@@ -639,7 +639,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetDefaultStatesMapping_EnumeratedType,
-                HmiInheritance.LocalVarOnly);
+                HmiInheritance.InheritedValue);
 
         #endregion
 
@@ -655,7 +655,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 GadgetProperties.VariableProperty,
                 GadgetProperties.GadgetStylesProperty,
                 GetDefaultGadgetStyle,
-                HmiInheritance.LocalVarThenReferencedVar);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Returns the value that should be generated for the Gadget Style property.

@@ -46,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [HmiPropertyDefaultValueGeneratorExport(typeof(GadgetBase), 100)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator GadgetStyle =
             LinkedVariableGeneratorFactory.CreateCustom<ItemReference, HmiLinkBase>(GadgetProperties.VariableProperty, GadgetProperties.GadgetStylesProperty,
-                GetDefaultGadgetStyle, HmiInheritance.InheritedOnly);
+                GetDefaultGadgetStyle, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Takes the gadget style from the parent page's GadgetStyles property. It returns null for
@@ -174,7 +174,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetDefaultStatesMapping,
-                HmiInheritance.NotInheritedOnly);
+                HmiInheritance.DirectValue);
 
         /// <summary>
         /// Builds the non-inherited state mappings from the shared default set. The result is
@@ -209,7 +209,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetDefaultStatesMapping_Buttons,
-                HmiInheritance.NotInheritedOnly);
+                HmiInheritance.DirectValue);
 
         /// <summary>
         /// Default event for inheritable and non-inheritable properties of FalseStateDescription and
@@ -253,7 +253,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetInheritedStatesMapping,
-                HmiInheritance.InheritedOnly);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Buttons counterpart of the inherited generator, registered at the same 110.
@@ -264,7 +264,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetInheritedStatesMapping_Buttons,
-                HmiInheritance.InheritedOnly);
+                HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Returns null when no variable is linked or the variable carries no DefaultStatesMapping.
@@ -326,7 +326,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetDefaultStatesMapping_EnumeratedType,
-                HmiInheritance.NotInheritedOnly);
+                HmiInheritance.DirectValue);
 
         /// <summary>
         /// Buttons counterpart of the enumerated-type generator, registered at the same 120.
@@ -337,7 +337,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.StatesMappingProperty,
                 GetDefaultStatesMapping_EnumeratedType_Buttons,
-                HmiInheritance.NotInheritedOnly);
+                HmiInheritance.DirectValue);
 
         private static Tuple<HmiGraphicStateMappings, bool> GetDefaultStatesMapping_EnumeratedType(object target, object variable)
         {
@@ -410,7 +410,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicIntTPGStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.IntTpgStatesMappingProperty,
                 GetDefaultIntTpgStates,
-                HmiInheritance.NotInheritedOnly);
+                HmiInheritance.DirectValue);
 
         /// <summary>
         /// Default event for boolean type TPG gadgets.
@@ -423,7 +423,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicBoolTPGStateMappings, HmiLinkBase>(GadgetProperties.VariableProperty,
                 GadgetProperties.BoolTpgStatesMappingProperty,
                 GetDefaultBoolTpgStates,
-                HmiInheritance.NotInheritedOnly);
+                HmiInheritance.DirectValue);
 
         /// <summary>
         /// Builds boolean TPG mappings from the gadget when the helper can create them. Otherwise
@@ -516,7 +516,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public static IHmiGadgetPropertyDefaultValueGenerator NameGeneratorInherited = LinkedVariableGeneratorFactory.CreateCustom<string, HmiLinkBase>(
             GadgetProperties.VariableProperty,
             GadgetProperties.NameProperty,
-            GetInheritedName, HmiInheritance.InheritedOnly);
+            GetInheritedName, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Generator for name property.
@@ -755,7 +755,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [HmiPropertyDefaultValueGeneratorExport("valueindicator", 120), HmiPropertyDefaultValueGeneratorExport("textSetter", 120)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator FormattingStringGenerator_StringType =
             LinkedVariableGeneratorFactory.CreateCustom<string, HmiLinkBase>(GadgetProperties.VariableProperty,
-                GadgetProperties.FormatProperty, GetDefaultFormattingString_StringType, HmiInheritance.NotInheritedOnly);
+                GadgetProperties.FormatProperty, GetDefaultFormattingString_StringType, HmiInheritance.DirectValue);
 
         /// <summary>
         /// numeric type variable default gadget value is '##.#'
@@ -764,7 +764,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [HmiPropertyDefaultValueGeneratorExport("textSetter", 105)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator FormattingStringGenerator_NumericType =
             LinkedVariableGeneratorFactory.CreateCustom<string, HmiLinkBase>(GadgetProperties.VariableProperty,
-                GadgetProperties.FormatProperty, GetDefaultFormattingString_NumericType, HmiInheritance.NotInheritedOnly);
+                GadgetProperties.FormatProperty, GetDefaultFormattingString_NumericType, HmiInheritance.DirectValue);
 
         /// <summary>
         /// fall back values. numbers with one digit before and one after (12.3).
@@ -912,7 +912,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [HmiPropertyDefaultValueGeneratorExport("slider", 110)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator StepGenerator =
             LinkedVariableGeneratorFactory.CreateCustom<double?, HmiLinkBase>(GadgetProperties.VariableProperty,
-                GadgetProperties.StepValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultStep, HmiInheritance.InheritedOnly);
+                GadgetProperties.StepValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultStep, HmiInheritance.InheritedValue);
 
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("analogsetter", 110)]
@@ -922,7 +922,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [HmiPropertyDefaultValueGeneratorExport("progressBar", 110)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator MinGenerator =
             LinkedVariableGeneratorFactory.CreateCustom<double?, HmiLinkBase>(GadgetProperties.VariableProperty,
-                GadgetProperties.MinValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultMin, HmiInheritance.InheritedOnly);
+                GadgetProperties.MinValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultMin, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Max has separate non-inherited (105) and inherited (110) generators, each backed by its
@@ -936,7 +936,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [HmiPropertyDefaultValueGeneratorExport("progressBar", 105)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator MaxGenerator =
             LinkedVariableGeneratorFactory.CreateCustom<double?, HmiLinkBase>(GadgetProperties.VariableProperty,
-                GadgetProperties.MaxValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultMax, HmiInheritance.NotInheritedOnly);
+                GadgetProperties.MaxValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultMax, HmiInheritance.DirectValue);
 
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("analogsetter", 110)]
@@ -946,7 +946,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [HmiPropertyDefaultValueGeneratorExport("progressBar", 110)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator MaxGenerator_Inherited =
             LinkedVariableGeneratorFactory.CreateCustom<double?, HmiLinkBase>(GadgetProperties.VariableProperty,
-                GadgetProperties.MaxValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultMaxInherited, HmiInheritance.InheritedOnly);
+                GadgetProperties.MaxValueProperty, DefaultPropertyValueGeneratorsImpl.GetDefaultMaxInherited, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Registered for every gadget under the number 10 and supplies the property's declared

@@ -187,7 +187,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// </summary>
         public HmiGraphicBoolTPGStateMappings()
           :
-          base(StateMappingType.Bool, Enumerable.Empty<HmiGraphicStateMapping>())
+          base(StateMappingType.Value, Enumerable.Empty<HmiGraphicStateMapping>())
         {
         }
 
@@ -209,7 +209,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// <param name="mappings">The other <see cref="HmiGraphicStateMappings"/>.</param>
         public HmiGraphicBoolTPGStateMappings(IEnumerable<HmiGraphicStateMapping> mappings)
           :
-          base(StateMappingType.Bool, mappings)
+          base(StateMappingType.Value, mappings)
         {
             // The BOOL state values are fixed at 0 and 1, so every incoming mapping is forced to
             // non-editable, whatever the source collection said.
@@ -306,8 +306,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// </summary>
         public static readonly HmiGraphicBoolTPGStateMappings DefaultWithoutImages = new HmiGraphicBoolTPGStateMappings(new[]
         {
-            new HmiGraphicStateMapping { MappingType = StateMappingType.Bool, Value = 0, Text = "OFF", IsValueEditable = false },
-            new HmiGraphicStateMapping { MappingType = StateMappingType.Bool, Value = 1, Text = "ON", IsValueEditable = false }
+            new HmiGraphicStateMapping { MappingType = StateMappingType.Value, Value = 0, Text = "OFF", IsValueEditable = false },
+            new HmiGraphicStateMapping { MappingType = StateMappingType.Value, Value = 1, Text = "ON", IsValueEditable = false }
         });
 
         #endregion
@@ -324,7 +324,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// </summary>
         public HmiGraphicIntTPGStateMappings()
           :
-          base(StateMappingType.Bool, Enumerable.Empty<HmiGraphicStateMapping>())
+          base(StateMappingType.Value, Enumerable.Empty<HmiGraphicStateMapping>())
         {
         }
 
@@ -378,7 +378,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// <param name="mappings">The other <see cref="HmiGraphicStateMappings"/>.</param>
         public HmiGraphicIntTPGStateMappings(IEnumerable<HmiGraphicStateMapping> mappings)
           :
-          base(StateMappingType.Bool, mappings)
+          base(StateMappingType.Value, mappings)
         {
         }
 
@@ -422,8 +422,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// </summary>
         public static readonly HmiGraphicIntTPGStateMappings DefaultWithoutImages = new HmiGraphicIntTPGStateMappings(new[]
         {
-            new HmiGraphicStateMapping { MappingType = StateMappingType.Bool, Value = 0, Text = "OFF", IsValueEditable = false },
-            new HmiGraphicStateMapping { MappingType = StateMappingType.Bool, Value = 1, Text = "ON", IsValueEditable = false }
+            new HmiGraphicStateMapping { MappingType = StateMappingType.Value, Value = 0, Text = "OFF", IsValueEditable = false },
+            new HmiGraphicStateMapping { MappingType = StateMappingType.Value, Value = 1, Text = "ON", IsValueEditable = false }
         });
 
         #endregion

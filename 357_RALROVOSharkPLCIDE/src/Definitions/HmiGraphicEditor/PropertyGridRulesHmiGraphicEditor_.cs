@@ -647,13 +647,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 ImageRotation oldRotation = GadgetProperties.SourceRotationProperty.Get(obj);
                 bool swapWidthHeight;
-                if (value == ImageRotation.Unset || value == ImageRotation.Degrees180)
+                if (value == ImageRotation.Degrees0 || value == ImageRotation.Degrees180)
                 {
                     swapWidthHeight = (oldRotation == ImageRotation.Degrees90 || oldRotation == ImageRotation.Degrees270);
                 }
                 else
                 {
-                    swapWidthHeight = (oldRotation == ImageRotation.Unset || oldRotation == ImageRotation.Degrees180);
+                    swapWidthHeight = (oldRotation == ImageRotation.Degrees0 || oldRotation == ImageRotation.Degrees180);
                 }
 
                 // Turning within the same orientation group (for example 90 to 270) keeps the

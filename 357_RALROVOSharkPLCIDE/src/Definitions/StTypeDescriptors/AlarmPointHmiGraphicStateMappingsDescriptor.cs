@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
             {
                 var result = mappings.Select(mapping => new HmiGraphicStateMapping(mapping) { IsValueEditable = false }).ToArray();
 
-                return new HmiGraphicStateMappings(StateMappingType.Discrete, result);
+                return new HmiGraphicStateMappings(StateMappingType.Value, result);
             }
             else
             {
@@ -78,7 +78,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
                     }
                 }).ToArray();
 
-                return new HmiGraphicStateMappings(StateMappingType.Discrete, result);
+                return new HmiGraphicStateMappings(StateMappingType.Value, result);
             }
         }
     }

@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 {
                     DefaultState = StateMappingHelper.GetStateId(new HmiGraphicStateMapping
                     {
-                        MappingType = StateMappingType.IsEquals,
+                        MappingType = StateMappingType.Value,
                         Value = 0
                     }, Compiler.STLib.ElementaryType.Int, false)
                 };

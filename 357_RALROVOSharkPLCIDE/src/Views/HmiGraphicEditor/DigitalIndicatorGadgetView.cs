@@ -76,7 +76,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 {
                     switch (m_LocalStateMappings.MappingType)
                     {
-                        case StateMappingType.BitsLow8:
+                        case StateMappingType.Mask:
                             // Unknown-value entries are left out of the mask list; the default
                             // state covers values that match no mask.
                             var mappings = m_LocalStateMappings.Where(lsm => !lsm.IsUnknownValue).Select(lsm => new MaskStateMapping
@@ -94,9 +94,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             }
 
             if (variableType.Equals(ElementaryType.Bool))
-                return new BoolStateEvaluator { DefaultState = StateMappingHelper.GetStateId(new HmiGraphicStateMapping { MappingType = StateMappingType.Bits32, Value = 0 }, variableType, false) };
+                return new BoolStateEvaluator { DefaultState = StateMappingHelper.GetStateId(new HmiGraphicStateMapping { MappingType = StateMappingType.Mask, Value = 0 }, variableType, false) };
             else
-                return new IntStateEvaluator { DefaultState = StateMappingHelper.GetStateId(new HmiGraphicStateMapping { MappingType = StateMappingType.Bits32, Value = 0 }, variableType, false) };
+                return new IntStateEvaluator { DefaultState = StateMappingHelper.GetStateId(new HmiGraphicStateMapping { MappingType = StateMappingType.Mask, Value = 0 }, variableType, false) };
         }
 
         protected override void InitializeView()

@@ -703,7 +703,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
             switch (mapping.MappingType)
             {
-                case StateMappingType.Variable:
+                case StateMappingType.Value:
                     if (!variableType.IsBoolVariableType())
                     {
                         action = GadgetBaseView.CreateNumericalSetValueActionOrDefault(variableType, (double)mapping.Value, ElementaryType.Int);
@@ -732,7 +732,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
             switch (mapping.MappingType)
             {
-                case StateMappingType.Variable:
+                case StateMappingType.Value:
                     if (!variableType.IsBoolVariableType())
                     {
                         action = GadgetBaseView.CreateNumericalSetValueActionOrDefault(variableType, (double)mapping.Value, ElementaryType.Int);
@@ -757,7 +757,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         {
             switch (mappingType)
             {
-                case StateMappingType.Variable:
+                case StateMappingType.Value:
                     if (variableType.IsBoolVariableType())
                     {
                         setStateString = StateMappingHelper.GetStateId(currentMapping, variableType, false);

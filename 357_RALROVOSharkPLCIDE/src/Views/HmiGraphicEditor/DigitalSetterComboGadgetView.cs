@@ -87,7 +87,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
                 switch (m_LocalStateMappings.MappingType)
                 {
-                    case StateMappingType.BitmaskAndNop:
+                    case StateMappingType.Mask:
                         // The unknown-value mapping is left out of the mask table because it is
                         // covered by DefaultState instead.
                         var maskmappings = m_LocalStateMappings.Where(lsm => !lsm.IsUnknownValue).Select(lsm => new MaskStateMapping
@@ -306,7 +306,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 return CreateNumericalSetValueActionOrDefault(m_CurrentVariableType, (double)state.Item1.Value);
             }
 
-            if (state.Item1.MappingType == StateMappingType.BitmaskAndNop)
+            if (state.Item1.MappingType == StateMappingType.Mask)
             {
                 var action = new SetMaskAction
                 {

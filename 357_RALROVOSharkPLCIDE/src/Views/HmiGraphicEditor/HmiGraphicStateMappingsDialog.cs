@@ -375,21 +375,21 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             {
                 switch (errorInfo.Kind)
                 {
-                    case StateMappingsErrorKind.Duplicity:
+                    case StateMappingsErrorKind.DuplicateValue:
                     {
                         this.ErrorMessage = GT._("{0} mappings have the same value: {1}").Format(errorInfo.DuplicityCount.Value, errorInfo.Value);
                         this.HasResult = false;
                         this.Result = default;
                         return;
                     }
-                    case StateMappingsErrorKind.ValueOutOfRange:
+                    case StateMappingsErrorKind.OutOfRangeValue:
                     {
                         this.ErrorMessage = GT._("Value {0} is out of range. Valid values of type '{1}' are from {2} to {3}.").Format(errorInfo.Value, errorInfo.TypeName.Value, errorInfo.MinValue, errorInfo.MaxValue);
                         this.HasResult = false;
                         this.Result = default;
                         return;
                     }
-                    case StateMappingsErrorKind.DuplicatedTextDecimal:
+                    case StateMappingsErrorKind.Other:
                     {
                         // For duplicated decimal texts the validator supplies the full message
                         // text, and only the first one is shown.
@@ -398,7 +398,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                         this.Result = default;
                         return;
                     }
-                    case StateMappingsErrorKind.DecimalSymbolNonDecimalVariable:
+                    case StateMappingsErrorKind.DecimalValue:
                     {
                         // The first text reported by the validator is inserted into the message as
                         // the offending value.

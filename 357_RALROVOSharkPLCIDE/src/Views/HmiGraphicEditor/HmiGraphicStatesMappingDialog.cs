@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             {
                 switch (error.Kind)
                 {
-                    case StateMappingsErrorKind.Duplicity:
+                    case StateMappingsErrorKind.DuplicateValue:
                         {
                             ErrorMessage = GT._("{0} mappings have the same value: {1}").Format(error.DuplicityCount.Value, error.Value);
                             HasResult = false;

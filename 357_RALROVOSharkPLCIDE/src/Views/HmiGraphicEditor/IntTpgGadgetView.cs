@@ -194,7 +194,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 				{
 					DefaultState = new HmiGraphicStateMapping
 					{
-						MappingType = StateMappingType.Specific,
+						MappingType = StateMappingType.Value,
 						Value = 0
 					}.GetStateId(Compiler.STLib.ElementaryType.Int, false),
 				};

@@ -29,15 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         New = DefaultValue,
         NotInherited = DirectValue,
         NonInheritable = DirectValue,
-        None = Unknown,
-
-        // issue 32: the states the graphic editor (357) gives a generated value: from the link (InheritedOnly, and
-        // LocalVarOnly / LocalVarThenReferencedVar, taken from the linked variable), or set on the gadget
-        // (NotInheritedOnly)
-        InheritedOnly = InheritedValue,
-        LocalVarOnly = InheritedValue,
-        LocalVarThenReferencedVar = InheritedValue,
-        NotInheritedOnly = DirectValue
+        None = Unknown
     }
 
     /// <summary>

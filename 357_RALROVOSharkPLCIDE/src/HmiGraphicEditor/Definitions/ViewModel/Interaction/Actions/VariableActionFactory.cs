@@ -25,9 +25,9 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 
             switch (mapping.MappingType)
             {
-                case StateMappingType.SetValue:
+                case StateMappingType.Value:
                     return new SetValueAction(segment, mapping);
-                case StateMappingType.SetMask:
+                case StateMappingType.Mask:
                     return new SetMaskAction(segment, mapping);
                 default:
                     // A new mapping type must be added here, otherwise creating the action throws

@@ -15,8 +15,8 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
     {
       switch(mappings.MappingType)
       {
-        case StateMappingType.ValueBased: return new ValueStateEvaluator<TTarget>(mappings, segment, target, setter);
-        case StateMappingType.MaskBased:  return new MaskStateEvaluator<TTarget>(mappings, segment, target, setter);
+        case StateMappingType.Value: return new ValueStateEvaluator<TTarget>(mappings, segment, target, setter);
+        case StateMappingType.Mask:  return new MaskStateEvaluator<TTarget>(mappings, segment, target, setter);
         default:
           // Any mapping type other than these two throws instead of falling back to a default.
           throw Exceptions.UnhandledEnumValue(nameof(mappings.MappingType), mappings.MappingType);
