@@ -31,6 +31,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 	public static class HmiTextTemplateItemProperties
 	{
 		/// <summary>
+		/// The item type these definitions target: the text template's document key.
+		/// </summary>
+		static class Targets
+		{
+			public const string HmiTextTemplateItemType = SolutionItemKeysHmiText.HmiTextTemplate;
+		}
+
+		/// <summary>
 		/// Gets the properties definition for the 'TypeProperty' property.
 		/// Type of the template.
 		/// </summary>
@@ -277,6 +285,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		public TemplateLink() { }
 
 		public TemplateLink(ItemReference templateReference) : base(templateReference) { }
+
+		/// <summary>
+		/// A link to the template's item.
+		/// </summary>
+		public TemplateLink(HmiTextTemplate template) : base(template.ParentItem.GetRef()) { }
+
+		/// <summary>
+		/// The names the editor's views and the export parts use for the reference and the linked template.
+		/// </summary>
+		public ItemReference TemplateRef => TemplateReference;
+
+		public HmiTextTemplate Target => Template as HmiTextTemplate;
+
+		public object TargetObject => Template;
 
 		/// <summary>
 		/// Returns null for a null reference instead of building an empty link.
