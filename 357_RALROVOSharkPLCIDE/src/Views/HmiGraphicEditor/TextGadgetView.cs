@@ -1,13 +1,13 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System.Windows;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
-    using ApplicationModel.Infrastructure.View;
-    using Core.Extensions;
-    using Core.Gettext;
+    using RALROVO.Core.Extensions;
+    using RALROVO.Core.Gettext;
     using Definitions;
     using Definitions.HmiGraphicEditor;
-    using Definitions.Views;
     using HmiData;
 
 
