@@ -134,9 +134,9 @@ namespace RALROVO.SharkPLC.IDE.Views
         /// An item passes only if it is one of the three known wrapper kinds and its type is
         /// non-null and satisfies the matching predicate; any other item is rejected.
         /// </summary>
-        private static bool FilterVariableDialogItem(SharkPLC.IDE.Definitions.SelectVariableDialog.IDialogItemWrapper dialogItem, Func<SharkPLC.Compiler.STLib.Type, bool> typePredicate, Func<SharkPLC.ImageParser.DataTypeSection, bool> typeSectionPredicate)
+        private static bool FilterVariableDialogItem(SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapper dialogItem, Func<SharkPLC.Compiler.STLib.Type, bool> typePredicate, Func<SharkPLC.ImageParser.DataTypeSection, bool> typeSectionPredicate)
         {
-            if (dialogItem is SharkPLC.IDE.Definitions.SelectVariableDialog.IDialogItemWrapperWithDataSourceVariable dataSourceVariableWrapper)
+            if (dialogItem is SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapperWithDataSourceVariable dataSourceVariableWrapper)
             {
                 var dataSourceVariable = dataSourceVariableWrapper.Type;
                 if (dataSourceVariable != null && typeSectionPredicate(dataSourceVariable))
@@ -144,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                     return true;
                 }
             }
-            else if (dialogItem is SharkPLC.IDE.Definitions.SelectVariableDialog.IDialogItemWrapperWithLibraryElement libraryElementWrapper)
+            else if (dialogItem is SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapperWithLibraryElement libraryElementWrapper)
             {
                 var type = libraryElementWrapper.Type;
                 if (type != null && typePredicate(type))
@@ -152,7 +152,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                     return true;
                 }
             }
-            else if (dialogItem is SharkPLC.IDE.Definitions.SelectVariableDialog.IDialogItemWrapperWithVariableModel variableModelWrapper)
+            else if (dialogItem is SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapperWithVariableModel variableModelWrapper)
             {
                 var type = variableModelWrapper.Type;
                 if (type != null && typePredicate(type))
@@ -167,14 +167,14 @@ namespace RALROVO.SharkPLC.IDE.Views
         {
             // The same DInt predicate is passed for both library types and data-source type
             // sections, so only whole-number variables of that kind are offered.
-            Func<SharkPLC.IDE.Definitions.SelectVariableDialog.IDialogItemWrapper, bool> filterFunc = item => FilterVariableDialogItem(item, PropertyGridRulesValidationEwMkGadget.DIntTypePredicate, PropertyGridRulesValidationEwMkGadget.DIntTypePredicate);
+            Func<SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapper, bool> filterFunc = item => FilterVariableDialogItem(item, PropertyGridRulesValidationEwMkGadget.DIntTypePredicate, PropertyGridRulesValidationEwMkGadget.DIntTypePredicate);
 
             var root = HmiGraphicTemplateManager.Current.CreateHmiVariableDialogRoot(target?.Template, filterFunc);
             // Without a variable root for the template the dialog still opens, but empty and
             // without filters or a preselected link.
             if (root == null)
             {
-                return SelectHmiVariableDialog.Create(Enumerable.Empty<SharkPLC.IDE.Definitions.SelectVariableDialog.IDialogItemWrapper>(),
+                return SelectHmiVariableDialog.Create(Enumerable.Empty<SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapper>(),
                     null, System.Windows.Controls.DataGridSelectionMode.Single,
                     null, null, null, false);
             }

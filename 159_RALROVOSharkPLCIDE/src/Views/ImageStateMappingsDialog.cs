@@ -15,6 +15,7 @@ using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.ApplicationModel.View;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
+using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog;
 using RALROVO.SharkPLC.IDE.Views.Dialog;

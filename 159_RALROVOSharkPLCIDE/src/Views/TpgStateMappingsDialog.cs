@@ -10,6 +10,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
+using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog;
 using RALROVO.ApplicationModel.View;

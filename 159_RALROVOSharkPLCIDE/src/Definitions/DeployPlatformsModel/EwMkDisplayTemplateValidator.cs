@@ -133,7 +133,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         /// </summary>
         public IDisposable AttachToEditor(IDeployPlatformSensitiveEditor editor, Item targetDevice,
             DeployPlatform platform,
-            Core.Collections.ObservableDictionary<string, Validation.ValidationResult> validationDictionary)
+            RALROVO.Core.Collections.ObservableDictionary<string, Validation.ValidationResult> validationDictionary)
         {
             if (editor is HmiGraphicTemplateEditorView graphicEditor)
             {

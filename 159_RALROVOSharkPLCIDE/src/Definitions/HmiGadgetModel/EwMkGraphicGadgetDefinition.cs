@@ -15,10 +15,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         /// Converts an editor gadget into its embedded display counterpart using the given export
         /// parameters.
         /// </summary>
-        public Func<GadgetBase, EwMkDisplayTemplateExportParameters, HmiData.EmbeddedWizard.MK.GadgetBase> EwMkExport { get; private set; }
+        public Func<GadgetBase, EwMkDisplayTemplateExportParameters, RALROVO.HmiData.EmbeddedWizard.MK.GadgetBase> EwMkExport { get; private set; }
 
 	    public EwMkGraphicGadgetDefinition(string name, string category, Uri icon, string typeId, Type type,
-                                           Func<GadgetBase, EwMkDisplayTemplateExportParameters, HmiData.EmbeddedWizard.MK.GadgetBase> ewMkExport)
+                                           Func<GadgetBase, EwMkDisplayTemplateExportParameters, RALROVO.HmiData.EmbeddedWizard.MK.GadgetBase> ewMkExport)
             : base(name, category, icon, typeId, type)
         {
             // The delegate is stored unchecked, so a null here surfaces only when export is

@@ -13,6 +13,7 @@ using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Resources;
 using GT = RALROVO.Core.Gettext.GT;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
     /// <summary>

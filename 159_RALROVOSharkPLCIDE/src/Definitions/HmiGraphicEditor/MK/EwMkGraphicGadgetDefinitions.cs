@@ -1,7 +1,6 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
 
 using RALROVO.HmiData.EmbeddedWizard.MK;
-using HmiSizeInfo = HmiData.EmbeddedWizard.MK.HmiSizeInfo;
 using System.Windows.Media;
 using System.ComponentModel.Composition;
 using System.Windows;
@@ -9,7 +8,7 @@ using System;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
-using ColorData = HmiData.EmbeddedWizard.MK.ColorData;
+using ColorData = RALROVO.HmiData.EmbeddedWizard.MK.ColorData;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using System.Linq;
@@ -201,13 +200,13 @@ public static class EwMkGraphicGadgetDefinitions
     /// <summary>
     /// Text and Image map directly. Any other editor button type is exported as Icon.
     /// </summary>
-    internal static HmiData.EmbeddedWizard.MK.ButtonType ToEwMkButtonType(this ButtonType buttonType)
+    internal static RALROVO.HmiData.EmbeddedWizard.MK.ButtonType ToEwMkButtonType(this ButtonType buttonType)
     {
         return buttonType switch
         {
-            ButtonType.Text => HmiData.EmbeddedWizard.MK.ButtonType.Text,
-            ButtonType.Image => HmiData.EmbeddedWizard.MK.ButtonType.Image,
-            _ => HmiData.EmbeddedWizard.MK.ButtonType.Icon
+            ButtonType.Text => RALROVO.HmiData.EmbeddedWizard.MK.ButtonType.Text,
+            ButtonType.Image => RALROVO.HmiData.EmbeddedWizard.MK.ButtonType.Image,
+            _ => RALROVO.HmiData.EmbeddedWizard.MK.ButtonType.Icon
         };
     }
 

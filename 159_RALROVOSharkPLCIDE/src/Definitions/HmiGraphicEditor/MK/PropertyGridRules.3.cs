@@ -15,12 +15,12 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
+using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using Item = RALROVO.ApplicationModel.Infrastructure.Document.Item;
-using PropertyCategories = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.PropertyGrid.PropertyCategories;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                 // no template reference.
                 if (linkRoot == null)
                 {
-                    return SelectHmiVariableDialog.Create(Enumerable.Empty<RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.IDialogItemWrapper>(), null, DataGridSelectionMode.Single, null, null, null, bCopyReferences: false);
+                    return SelectHmiVariableDialog.Create(Enumerable.Empty<RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapper>(), null, DataGridSelectionMode.Single, null, null, null, bCopyReferences: false);
                 }
                 // The same predicate is passed twice, once to filter the shown items and once to
                 // decide which of them can be selected.
@@ -104,7 +104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                 SetPropertyValueWithInheritance(target, prop, hmiLinkBase);
             }
 
-            private static void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value, HmiInheritance state = HmiInheritance.On)
+            private static void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value, HmiInheritance state = HmiInheritance.DirectValue)
             {
                 // All targets are written inside one change context named after the property, so a
                 // multi-selection edit forms a single change.
@@ -124,7 +124,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                 }
             }
 
-            private static void SetInheritanceInfo(GadgetBase? gadget, PropertyDefinitionBase prop, HmiInheritance state = HmiInheritance.On)
+            private static void SetInheritanceInfo(GadgetBase? gadget, PropertyDefinitionBase prop, HmiInheritance state = HmiInheritance.DirectValue)
             {
                 (gadget?.Get(GadgetProperties.PropertyInheritanceInfo))?.SetInheritance(prop, state);
             }

@@ -32,7 +32,7 @@ internal static partial class PropertyGridRules
 			{
 				return new SimplePropertyGridRules<string>
 					{
-						VisibilityPredicate = (x) => IsEwMkTemplate(x as GraphicEditorPage) && EwMkGraphicEditorPageProperties.PinTypeProperty.Get(x as GraphicEditorPage) == PinType.constant,
+						VisibilityPredicate = (x) => IsEwMkTemplate(x as GraphicEditorPage) && EwMkGraphicEditorPageProperties.PinTypeProperty.Get(x as GraphicEditorPage) == PinType.Text,
 
 						Sensitivity = (x, action) => SetSensitivity(x, action, EwMkGraphicEditorPageProperties.PinTypeProperty.Name),
 
@@ -79,7 +79,7 @@ internal static partial class PropertyGridRules
 					{
 					},
 
-					VisibilityPredicate = (x) => IsEwMkTemplate(x as GraphicEditorPage) && EwMkGraphicEditorPageProperties.PinTypeProperty.Get(x as GraphicEditorPage) == PinType.variable,
+					VisibilityPredicate = (x) => IsEwMkTemplate(x as GraphicEditorPage) && EwMkGraphicEditorPageProperties.PinTypeProperty.Get(x as GraphicEditorPage) == PinType.Variable,
 
 					Sensitivity = (x, action) => SetSensitivity(x, action, EwMkGraphicEditorPageProperties.PinTypeProperty.Name),
 

@@ -45,7 +45,7 @@ public static class PropertyGridRulesValidationEwMkGraphicEditorPage
     /// </summary>
     [Export(typeof(PropertyValueValidatorBase))]
     [PropertyValueValidatorMetadata(typeof(GraphicEditorPage), null, "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.LinkDialogTargetFilter")]
-    private static readonly ValidatorImplementation<SelectVariableDialog.IDialogItemWrapper> m_PinVariableValidator = new(
+    private static readonly ValidatorImplementation<SelectVariableDialog.Wrappers.IDialogItemWrapper> m_PinVariableValidator = new(
         EwMkGraphicEditorPageProperties.PinVariableProperty,
         HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate(
                 PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate,

@@ -1,6 +1,6 @@
 using System;
 using RALROVO.SharkPLC.IDE.HmiData;
-using S = RALROVO.SharkPLC.IDE.Resources.Localization.Strings;
+using S = RALROVO.SharkPLC.IDE.HmiEditor.MK.Resources.Strings;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using System.ComponentModel.Composition;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
