@@ -192,8 +192,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
             CommandFactory.CreateCompound<object>(
                 BaseCommands.GlobalSearch,
                 new CommandPartColl<object> {
-                    RC.When(GlobalSearchCommandContract.ScopeCheck),
-                    GlobalSearchCommandContract.Search,
+                    RC.When(GlobalSearchCommandContract.ScopeCheck_2),
+                    GlobalSearchCommandContract.Search_3,
                     param => {
                         if (CommandContext.Current.IsCanceled()) {
                             return;
@@ -343,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
         /// Ignorera att textmall ska öppnas vid navigering.
         /// </summary>
         [ItemDefinition, Definition(typeof(CommonTraceEntryContent))] public static readonly PropertyDefinitionBase<bool> IgnoreTextTemplate =
-            PropertyDefinitions.DefineSimple<bool>("HmiBase.BaseCommands.GoTo.IgnoreTextTemplate", false, null, PropertyFlags.Temporary);
+            PropertyDefinitions.DefineSimple<bool>("HmiBase.BaseCommands.GoTo.IgnoreTextTemplate", false, null, PropertyFlags.TemporaryObject);
 
         /// <summary>Kommandoimplementation som hanterar kommando "GoTo" som sätter fokus i editorn till textmall och dess variabel.</summary>
         [CommandImplementation]

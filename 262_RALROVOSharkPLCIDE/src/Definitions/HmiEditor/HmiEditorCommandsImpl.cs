@@ -962,7 +962,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         if (views == null)
           views = Enumerable.Empty<HmiTextMenuEntryView>();
 
-        var res = await SelectHmiTemplateDialog.Create(GlobalContext.LookupManager.GlobalLookup["hmi_text_template"], DataGridSelectionMode.Extended, canInsertIn)
+        var res = await SelectHmiTemplateDialog.Create(GlobalContext.LookupManager.GlobalLookup["hmi_text_template"].OfType<Document.Item>(), DataGridSelectionMode.Extended, canInsertIn)
           .ShowAsync(GT._("Add Template"));
 
         if (res.HasValue && res.Value.Count != 0)
@@ -990,7 +990,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                   newEntry = new HmiTextMenuEntry(template.RootMenuEntry, null);
                 if (newEntry != null)
                 {
-                  var gadget = HmiTextGadgetManager.Current.CreateTextLinkedGadget(new TemplateLink(item.ParentItem));
+                  // a template gadget mirrors the chosen template's entries
+                  var gadget = new HmiTemplateGadget();
+                  HmiTextGadgetProperties.Template.Set(gadget, new TemplateLink(item));
                   HmiTextProperties.TextGadget.Set(newEntry, gadget);
                   result.Add(newEntry);
                 }

@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             public IDisposable ReadTransaction()
             {
                 Monitor.Enter(((ICollection)this).SyncRoot);
-                return new ActionOnDispose(
+                return new RALROVO.Core.Utility.ActionDisposable(
                 () =>
                 {
                     Monitor.Exit(((ICollection)this).SyncRoot);
@@ -61,7 +61,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             public IDisposable WriteTransaction()
             {
                 Monitor.Enter(((ICollection)this).SyncRoot);
-                return new ActionOnDispose(
+                return new RALROVO.Core.Utility.ActionDisposable(
                 () =>
                 {
                     Monitor.Exit(((ICollection)this).SyncRoot);
@@ -469,7 +469,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             // When the gadget's children change, the old child views are removed from the editor's
             // flat view and released before the collection is rebuilt. Without an editor nothing
             // is rebuilt.
-            if (propertyName == HmiTextEntryProperties.Children.Name)
+            if (propertyName == nameof(HmiTextMenuEntry.Children))
             {
                 var root = ParentEditor;
                 if (root != null)
