@@ -8,7 +8,6 @@ using System.Windows.Media;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;
 using System.Windows.Markup;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
-using static RALROVO.Drivers.Sscp.Client.HmiAllocationStructs;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;
 using System.Windows.Markup;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
-using static RALROVO.Drivers.Sscp.Client.HmiAllocationStructs;
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;
 using System.Windows.Markup;
-using static RALROVO.Drivers.Sscp.Client.HmiAllocationStructs;
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
