@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [Definition(typeof(PropertyDefinitionBase))]
         private static readonly MetadataDefinition m_PinTypePropertyMetadata =
             MetadataDefinition.Create(PinTypeProperty,
-                                      MetadataProperties.DisplayName, Core.Gettext.GT.@_("PIN Type"),
+                                      MetadataProperties.DisplayName, RALROVO.Core.Gettext.GT.@_("PIN Type"),
                                       MetadataProperties.PropertyGridOrder, 90,
                                       MetadataProperties.EditableInPropertyGrid, true);
 
@@ -36,9 +36,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             MetadataDefinition.Create(typeof(PinType),
                                       LocalizationDictionary, new Dictionary<object, string>
                                                               {
-                                                                  { PinType.None,     Core.Gettext.GT.@_("None") },
-                                                                  { PinType.Text,     Core.Gettext.GT.@_("Text") },
-                                                                  { PinType.Variable, Core.Gettext.GT.@_("Variable") },
+                                                                  { PinType.None,     RALROVO.Core.Gettext.GT.@_("None") },
+                                                                  { PinType.Text,     RALROVO.Core.Gettext.GT.@_("Text") },
+                                                                  { PinType.Variable, RALROVO.Core.Gettext.GT.@_("Variable") },
                                                               });
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [Definition(typeof(PropertyDefinitionBase))]
         private static readonly MetadataDefinition m_PinTextPropertyMetadata =
                                 MetadataDefinition.Create(PinTextProperty,
-                                                          MetadataProperties.DisplayName, Core.Gettext.GT.@_("PIN Text"),
+                                                          MetadataProperties.DisplayName, RALROVO.Core.Gettext.GT.@_("PIN Text"),
                                                           MetadataProperties.PropertyGridOrder, 91,
                                                           MetadataProperties.EditableInPropertyGrid, true);
 
@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [Definition(typeof(PropertyDefinitionBase))]
         private static readonly MetadataDefinition m_PinVariablePropertyMetadata =
                                 MetadataDefinition.Create(PinVariableProperty,
-                                                          MetadataProperties.DisplayName, Core.Gettext.GT.@_("PIN Variable"),
+                                                          MetadataProperties.DisplayName, RALROVO.Core.Gettext.GT.@_("PIN Variable"),
                                                           MetadataProperties.PropertyGridOrder, 92,
                                                           MetadataProperties.EditableInPropertyGrid, true);
         #endregion Pin definition
@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [Definition(typeof(PropertyDefinitionBase))]
         private static readonly MetadataDefinition m_PageTypePropertyMetadata =
             MetadataDefinition.Create(PageTypeProperty,
-                                      MetadataProperties.DisplayName, Core.Gettext.GT.@_("Page Type"),
+                                      MetadataProperties.DisplayName, RALROVO.Core.Gettext.GT.@_("Page Type"),
                                       MetadataProperties.PropertyGridOrder, 100,
                                       MetadataProperties.EditableInPropertyGrid, true);
 
@@ -87,8 +87,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             MetadataDefinition.Create(typeof(PageType),
                                       LocalizationDictionary, new Dictionary<object, string>
                                                               {
-                                                                  { PageType.Page,        Core.Gettext.GT.@_("Page") },
-                                                                  { PageType.ScreenSaver, Core.Gettext.GT.@_("Screen Saver") },
+                                                                  { PageType.Page,        RALROVO.Core.Gettext.GT.@_("Page") },
+                                                                  { PageType.ScreenSaver, RALROVO.Core.Gettext.GT.@_("Screen Saver") },
                                                               });
 
         #endregion PageType definition

@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 			m_Part_Image = new ImageView(new RALROVO.SharkPLC.IDE.HmiData.Image());
 			// The preview is loaded from a pack URI in the HmiEditor.MK assembly; the file name
 			// carries the image's pixel size.
-			m_Part_Image.SetImageSource(Controls.Wpf.BitmapHelpers.TryGetBitmapImage(String.Format("pack://application:,,,/{0};component/Resources/Images/{1}", "RALROVO.SharkPLC.IDE.HmiEditor.MK", "digitalClock24h_120x45.png")));
+			m_Part_Image.SetImageSource(RALROVO.Controls.Wpf.BitmapHelpers.TryGetBitmapImage(String.Format("pack://application:,,,/{0};component/Resources/Images/{1}", "RALROVO.SharkPLC.IDE.HmiEditor.MK", "digitalClock24h_120x45.png")));
 			// Set layout for part
 			// It is recommended to use just Top and Left propertie for "graphic only parts" - nonfunctional parts of gadget 
 			m_Part_Image.Top = base.Top;

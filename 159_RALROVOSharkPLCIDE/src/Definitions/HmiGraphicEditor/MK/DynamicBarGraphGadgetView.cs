@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 			m_Part_BackgroundRectangle.CornerRadius = 5;
 			// Creation of Image part
 			m_Part_Image = new ImageView(new RALROVO.SharkPLC.IDE.HmiData.Image());
-			m_Part_Image.SetImageSource(Controls.Wpf.BitmapHelpers.TryGetBitmapImage(String.Format("pack://application:,,,/{0};component/Resources/Images/{1}", "RALROVO.SharkPLC.IDE.HmiEditor.MK", "dynamicBarGraph_75x210.png")));
+			m_Part_Image.SetImageSource(RALROVO.Controls.Wpf.BitmapHelpers.TryGetBitmapImage(String.Format("pack://application:,,,/{0};component/Resources/Images/{1}", "RALROVO.SharkPLC.IDE.HmiEditor.MK", "dynamicBarGraph_75x210.png")));
 			m_Part_Image.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
 			m_Part_Image.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
 			// Creation of LayoutPanel part

@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK;
 
 using RALROVO.HmiData.EmbeddedWizard.MK;
@@ -243,12 +245,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition AutoModeIndicator =
         new(
-            caption: "Auto Mode Indicator",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/autoModeIndicator_16.png"),
-            elementName: "ew_AutoModeIndicator",
-            editorType: typeof(AutoModeIndicatorGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Auto Mode Indicator",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/autoModeIndicator_16.png"),
+            typeId: "ew_AutoModeIndicator",
+            type: typeof(AutoModeIndicatorGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Every conversion function below starts the same way: Left and Top are divided by
                 // the gadget's grid size and cast to uint, so the display receives positions in
@@ -269,12 +271,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition LinkButton =
         new(
-            caption: "Link Button",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/linkButton_16.png"),
-            elementName: "ew_LinkButton",
-            editorType: typeof(LinkButtonGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Link Button",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/linkButton_16.png"),
+            typeId: "ew_LinkButton",
+            type: typeof(LinkButtonGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // The display addresses pages by their position in EditorPages, not by the
                 // editor's page id, so the id is looked up and replaced by its index.
@@ -322,12 +324,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition Button =
         new(
-            caption: "Button",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/button_16.png"),
-            elementName: "ew_Button",
-            editorType: typeof(ButtonGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Button",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/button_16.png"),
+            typeId: "ew_Button",
+            type: typeof(ButtonGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Same layout as the link button, but the press is bound to a variable instead of
                 // a page index.
@@ -355,12 +357,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition BarDigitalSetter =
         new(
-            caption: "Bar Digital Setter",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/barDigitalSetter_16.png"),
-            elementName: "ew_BarDigitalSetter",
-            editorType: typeof(BarDigitalSetterGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Bar Digital Setter",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/barDigitalSetter_16.png"),
+            typeId: "ew_BarDigitalSetter",
+            type: typeof(BarDigitalSetterGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var barDigitalSetterGadget = new BarDigitalSetter
                 {
@@ -377,12 +379,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition CircleDigitalSetter =
         new(
-            caption: "Circle Digital Setter",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/circleDigitalSetter_16.png"),
-            elementName: "ew_CircleDigitalSetter",
-            editorType: typeof(CircleDigitalSetterGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Circle Digital Setter",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/circleDigitalSetter_16.png"),
+            typeId: "ew_CircleDigitalSetter",
+            type: typeof(CircleDigitalSetterGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var circleDigitalSetterGadget = new CircleDigitalSetter
                 {
@@ -399,12 +401,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition AnalogClock11 =
         new(
-            caption: "Analog Clock 11x11",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/analogClock11_16.png"),
-            elementName: "ew_AnalogClock11",
-            editorType: typeof(AnalogClock11GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Analog Clock 11x11",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/analogClock11_16.png"),
+            typeId: "ew_AnalogClock11",
+            type: typeof(AnalogClock11GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var analogClock11Gadget = new AnalogClock11
                 {
@@ -421,12 +423,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition AnalogClock16 =
         new(
-            caption: "Analog Clock 16x16",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/analogClock16_16.png"),
-            elementName: "ew_AnalogClock16",
-            editorType: typeof(AnalogClock16GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Analog Clock 16x16",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/analogClock16_16.png"),
+            typeId: "ew_AnalogClock16",
+            type: typeof(AnalogClock16GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var analogClock16Gadget = new AnalogClock16
                 {
@@ -443,12 +445,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition DigitalClock12h =
         new(
-            caption: "Digital Clock 12h",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/digitalClock12h_16.png"),
-            elementName: "ew_DigitalClock12h",
-            editorType: typeof(DigitalClock12hGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Digital Clock 12h",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/digitalClock12h_16.png"),
+            typeId: "ew_DigitalClock12h",
+            type: typeof(DigitalClock12hGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var digitalClock12hGadget = new DigitalClock12h
                 {
@@ -465,12 +467,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition DigitalClock24h =
         new(
-            caption: "Digital Clock 24h",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/digitalClock24h_16.png"),
-            elementName: "ew_DigitalClock24h",
-            editorType: typeof(DigitalClock24hGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Digital Clock 24h",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/digitalClock24h_16.png"),
+            typeId: "ew_DigitalClock24h",
+            type: typeof(DigitalClock24hGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var digitalClock24hGadget = new DigitalClock24h
                 {
@@ -487,12 +489,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition Date =
         new(
-            caption: "Date",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/date_16.png"),
-            elementName: "ew_Date",
-            editorType: typeof(DateGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Date",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/date_16.png"),
+            typeId: "ew_Date",
+            type: typeof(DateGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var dateGadget = new Date
                 {
@@ -509,12 +511,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition VerticalAnalogSetter =
         new(
-            caption: "Vertical Analog Setter",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalAnalogSetter_16.png"),
-            elementName: "ew_VerticalAnalogSetter",
-            editorType: typeof(VerticalAnalogSetterView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Vertical Analog Setter",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalAnalogSetter_16.png"),
+            typeId: "ew_VerticalAnalogSetter",
+            type: typeof(VerticalAnalogSetterView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Min and Max are linked variables. An unlinked bound is exported as a default
                 // DataPointer.
@@ -536,12 +538,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition HorizontalAnalogSetter =
         new(
-            caption: "Horizontal Analog Setter",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalAnalogSetter_16.png"),
-            elementName: "ew_HorizontalAnalogSetter",
-            editorType: typeof(HorizontalAnalogSetterView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Horizontal Analog Setter",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalAnalogSetter_16.png"),
+            typeId: "ew_HorizontalAnalogSetter",
+            type: typeof(HorizontalAnalogSetterView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var horizontalAnalogSetterGadget = new HorizontalAnalogSetter
                 {
@@ -561,12 +563,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition VerticalDigitalSetter =
         new(
-            caption: "Vertical Digital Setter",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalDigitalSetter_16.png"),
-            elementName: "ew_VerticalDigitalSetter",
-            editorType: typeof(VerticalDigitalSetterGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Vertical Digital Setter",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalDigitalSetter_16.png"),
+            typeId: "ew_VerticalDigitalSetter",
+            type: typeof(VerticalDigitalSetterGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var verticalDigitalSetterGadget = new VerticalDigitalSetter
                 {
@@ -583,12 +585,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition HorizontalDigitalSetter =
         new(
-            caption: "Horizontal Digital Setter",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalDigitalSetter_16.png"),
-            elementName: "ew_HorizontalDigitalSetter",
-            editorType: typeof(HorizontalDigitalSetterGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Horizontal Digital Setter",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalDigitalSetter_16.png"),
+            typeId: "ew_HorizontalDigitalSetter",
+            type: typeof(HorizontalDigitalSetterGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var horizontalDigitalSetterGadget = new HorizontalDigitalSetter
                 {
@@ -605,12 +607,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition TemperatureSetter =
         new(
-            caption: "Temperature Setter",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/temperatureSetter_16.png"),
-            elementName: "ew_TemperatureSetter",
-            editorType: typeof(TemperatureSetterView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Temperature Setter",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/temperatureSetter_16.png"),
+            typeId: "ew_TemperatureSetter",
+            type: typeof(TemperatureSetterView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // DisplayLimits is exported as 1 or 0, the same way as DisplayIcons on the analog
                 // setters.
@@ -632,12 +634,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition RoomTemperatureIndicator =
         new(
-            caption: "Room Temperature Indicator",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/roomTemperatureIndicator_16.png"),
-            elementName: "ew_RoomTemperatureIndicator",
-            editorType: typeof(RoomTemperatureIndicatorGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Room Temperature Indicator",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/roomTemperatureIndicator_16.png"),
+            typeId: "ew_RoomTemperatureIndicator",
+            type: typeof(RoomTemperatureIndicatorGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var roomTemperatureIndicatorGadget = new RoomTemperatureIndicator
                 {
@@ -654,12 +656,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition IconStatic =
         new(
-            caption: "Icon Static",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/iconStatic_16.png"),
-            elementName: "ew_IconStatic",
-            editorType: typeof(IconStaticGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Icon Static",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/iconStatic_16.png"),
+            typeId: "ew_IconStatic",
+            type: typeof(IconStaticGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // The static icon has no value variable. Only the fixed icon id is exported.
                 var iconGadget = new IconStatic
@@ -677,12 +679,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition IconDynamic =
         new(
-            caption: "Icon Dynamic",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/iconDynamic_16.png"),
-            elementName: "ew_IconDynamic",
-            editorType: typeof(IconDynamicGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Icon Dynamic",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/iconDynamic_16.png"),
+            typeId: "ew_IconDynamic",
+            type: typeof(IconDynamicGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // The map is built only when state mappings exist. Without them, IconMapData is
                 // assigned null through the null-forgiving operator.
@@ -713,12 +715,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition VerticalText =
         new(
-            caption: "Vertical Text",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalText_16.png"),
-            elementName: "ew_VerticalText",
-            editorType: typeof(VerticalTextGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Vertical Text",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalText_16.png"),
+            typeId: "ew_VerticalText",
+            type: typeof(VerticalTextGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Vertical text uses the vertical alignment and exports only a height. The
                 // horizontal variant below uses the horizontal alignment and exports only a width.
@@ -743,12 +745,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition HorizontalText =
         new(
-            caption: "Horizontal Text",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalText_16.png"),
-            elementName: "ew_HorizontalText",
-            editorType: typeof(HorizontalTextGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Horizontal Text",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalText_16.png"),
+            typeId: "ew_HorizontalText",
+            type: typeof(HorizontalTextGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var horizontalTextGadget = new HorizontalText
                 {
@@ -771,12 +773,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition VerticalTextIndicator =
         new(
-            caption: "Vertical Text Indicator",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalTextIndicator_16.png"),
-            elementName: "ew_VerticalTextIndicator",
-            editorType: typeof(VerticalTextIndicatorGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Vertical Text Indicator",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/verticalTextIndicator_16.png"),
+            typeId: "ew_VerticalTextIndicator",
+            type: typeof(VerticalTextIndicatorGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Like Vertical Text, but the shown text comes from the linked variable rather
                 // than a fixed string.
@@ -801,12 +803,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition HorizontalTextIndicator =
         new(
-            caption: "Horizontal Text Indicator",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalTextIndicator_16.png"),
-            elementName: "ew_HorizontalTextIndicator",
-            editorType: typeof(HorizontalTextIndicatorGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Horizontal Text Indicator",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/horizontalTextIndicator_16.png"),
+            typeId: "ew_HorizontalTextIndicator",
+            type: typeof(HorizontalTextIndicatorGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var horizontalTextIndicatorGadget = new HorizontalTextIndicator
                 {
@@ -833,12 +835,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition Timer =
         new(
-            caption: "Timer",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/timer_16.png"),
-            elementName: "ew_Timer",
-            editorType: typeof(TimerGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Timer",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/timer_16.png"),
+            typeId: "ew_Timer",
+            type: typeof(TimerGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // IncrementBy is cast straight to uint, so the editor value is taken as a
                 // non-negative whole number.
@@ -859,12 +861,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition ValueBlock4 =
         new(
-            caption: "Value Block 4",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock4_16.png"),
-            elementName: "ew_ValueBlock4",
-            editorType: typeof(ValueBlock4GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Value Block 4",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock4_16.png"),
+            typeId: "ew_ValueBlock4",
+            type: typeof(ValueBlock4GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // The four value blocks differ only in the element type they produce. Their
                 // conversion is otherwise identical.
@@ -885,12 +887,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition ValueBlock3 =
         new(
-            caption: "Value Block 3",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock3_16.png"),
-            elementName: "ew_ValueBlock3",
-            editorType: typeof(ValueBlock3GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Value Block 3",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock3_16.png"),
+            typeId: "ew_ValueBlock3",
+            type: typeof(ValueBlock3GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var valueBlock3 = new ValueBlock3
                 {
@@ -909,12 +911,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition ValueBlock2 =
         new(
-            caption: "Value Block 2",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock2_16.png"),
-            elementName: "ew_ValueBlock2",
-            editorType: typeof(ValueBlock2GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Value Block 2",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock2_16.png"),
+            typeId: "ew_ValueBlock2",
+            type: typeof(ValueBlock2GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var valueBlock2 = new ValueBlock2
                 {
@@ -933,12 +935,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition ValueBlock1 =
         new(
-            caption: "Value Block 1",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock1_16.png"),
-            elementName: "ew_ValueBlock1",
-            editorType: typeof(ValueBlock1GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Value Block 1",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/valueBlock1_16.png"),
+            typeId: "ew_ValueBlock1",
+            type: typeof(ValueBlock1GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var valueBlock1 = new ValueBlock1
                 {
@@ -961,12 +963,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition Graph =
         new(
-            caption: "Graph",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/graph_16.png"),
-            elementName: "ew_Graph",
-            editorType: typeof(GraphGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Graph",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/graph_16.png"),
+            typeId: "ew_Graph",
+            type: typeof(GraphGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // A data series is exported only when its value variable is linked. Min, Max,
                 // Label and Color are ignored for an unlinked series, and the series is left null.
@@ -1017,12 +1019,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition SchedulerInt =
         new(
-            caption: "Scheduler Int",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/schedulerInt_16.png"),
-            elementName: "ew_SchedulerInt",
-            editorType: typeof(SchedulerIntGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Scheduler Int",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/schedulerInt_16.png"),
+            typeId: "ew_SchedulerInt",
+            type: typeof(SchedulerIntGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Integer and bool schedulers share the int preset conversion. Only the mapping
                 // property read differs.
@@ -1042,12 +1044,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition SchedulerBool =
         new(
-            caption: "Scheduler Bool",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/schedulerBool_16.png"),
-            elementName: "ew_SchedulerBool",
-            editorType: typeof(SchedulerBoolGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Scheduler Bool",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/schedulerBool_16.png"),
+            typeId: "ew_SchedulerBool",
+            type: typeof(SchedulerBoolGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var schedulerGadget = new SchedulerBool
                 {
@@ -1065,12 +1067,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition SchedulerReal =
         new(
-            caption: "Scheduler Real",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/schedulerReal_16.png"),
-            elementName: "ew_SchedulerReal",
-            editorType: typeof(SchedulerRealGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Scheduler Real",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/schedulerReal_16.png"),
+            typeId: "ew_SchedulerReal",
+            type: typeof(SchedulerRealGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Only the real scheduler carries Min, Max and Format. Its presets keep float
                 // values instead of int.
@@ -1093,12 +1095,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition Image =
         new(
-            caption: "Image",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/image_16.png"),
-            elementName: "ew_Image",
-            editorType: typeof(ImageGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Image",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/image_16.png"),
+            typeId: "ew_Image",
+            type: typeof(ImageGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var image = new Image
                 {
@@ -1117,12 +1119,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition Gauge18 =
         new(
-            caption: "Gauge 18x14",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/gauge18_16.png"),
-            elementName: "ew_Gauge18",
-            editorType: typeof(Gauge18GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Gauge 18x14",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/gauge18_16.png"),
+            typeId: "ew_Gauge18",
+            type: typeof(Gauge18GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Both gauges differ only in element type. Segment bounds are resolved against
                 // GaugeSegmentsProperty itself.
@@ -1147,12 +1149,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition Gauge12 =
         new(
-            caption: "Gauge 12x8",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/gauge12_16.png"),
-            elementName: "ew_Gauge12",
-            editorType: typeof(Gauge12GadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Gauge 12x8",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/gauge12_16.png"),
+            typeId: "ew_Gauge12",
+            type: typeof(Gauge12GadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var gauge = new Gauge12
                 {
@@ -1175,12 +1177,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition DynamicBarGraph =
         new(
-            caption: "Dynamic Bar Graph",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/dynamicBarGraph_16.png"),
-            elementName: "ew_DynamicBarGraph",
-            editorType: typeof(DynamicBarGraphGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Dynamic Bar Graph",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/dynamicBarGraph_16.png"),
+            typeId: "ew_DynamicBarGraph",
+            type: typeof(DynamicBarGraphGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // Under and over limits come from two separate lists. A null list gives an empty
                 // limits object, not null.
@@ -1206,12 +1208,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition BipolarDynamicBarGraph =
         new(
-            caption: "Bipolar Dynamic Bar Graph",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/bipolarDynamicBarGraph_16.png"),
-            elementName: "ew_BipolarDynamicBarGraph",
-            editorType: typeof(BipolarDynamicBarGraphGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Bipolar Dynamic Bar Graph",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/bipolarDynamicBarGraph_16.png"),
+            typeId: "ew_BipolarDynamicBarGraph",
+            type: typeof(BipolarDynamicBarGraphGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var barGraphGadget = new BipolarDynamicBarGraph
                 {
@@ -1236,12 +1238,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition SwitchButton =
         new(
-            caption: "Switch Button",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/switchButton_16.png"),
-            elementName: "ew_SwitchButton",
-            editorType: typeof(SwitchButtonGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Switch Button",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/switchButton_16.png"),
+            typeId: "ew_SwitchButton",
+            type: typeof(SwitchButtonGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // The map is built only when button state mappings exist. Otherwise
                 // SwitchButtonMapData is null.
@@ -1280,12 +1282,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition ImageDynamic =
         new(
-            caption: "Image Dynamic",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/imageDynamic_16.png"),
-            elementName: "ew_ImageDynamic",
-            editorType: typeof(ImageDynamicGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Image Dynamic",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/imageDynamic_16.png"),
+            typeId: "ew_ImageDynamic",
+            type: typeof(ImageDynamicGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // The map is built only when image state mappings exist. Otherwise ImageMapData is
                 // null.
@@ -1321,12 +1323,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition PushButton =
         new(
-            caption: "Push Button",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/button_16.png"),
-            elementName: "ew_PushButton",
-            editorType: typeof(PushButtonGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Push Button",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/button_16.png"),
+            typeId: "ew_PushButton",
+            type: typeof(PushButtonGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 var pushButton = new PushButton
                 {
@@ -1355,12 +1357,12 @@ public static class EwMkGraphicGadgetDefinitions
     [Export(typeof(IHmiGadgetDefinition))]
     public static EwMkGraphicGadgetDefinition InfoGraph =
         new(
-            caption: "Info Graph",
-            group: "Embedded Graphic Gadgets/Standard",
-            imageSource: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/graph_16.png"),
-            elementName: "ew_InfoGraph",
-            editorType: typeof(InfoGraphGadgetView),
-            conversionFunction: (gadget, exportParameters) =>
+            name: "Info Graph",
+            category: "Embedded Graphic Gadgets/Standard",
+            icon: new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/graph_16.png"),
+            typeId: "ew_InfoGraph",
+            type: typeof(InfoGraphGadgetView),
+            ewMkExport: (gadget, exportParameters) =>
             {
                 // The whole data block depends on the main value variable being linked. Without
                 // it, the unit, colours, icon and text are not exported and Data is null.

@@ -6,6 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
     using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
     using RALROVO.SharkPLC.IDE.Definitions;
     using GT = RALROVO.Core.Gettext.GT;
+    using MetadataProperties = RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 
     /// <summary>
     /// The HMI graphic template item properties support class. A static class that defines its properties and metadata.

@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK;
 using RALROVO.SharkPLC.IDE.ValueEditors.Base;

@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
     {
       base.InitializeView();
       this.m_Part_Image = new ImageView(new Image());
-      this.m_Part_Image.SetImageSource(Controls.Wpf.BitmapHelpers.TryGetBitmapImage("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/roomTemperatureIndicator_120x120.png"));
+      this.m_Part_Image.SetImageSource(RALROVO.Controls.Wpf.BitmapHelpers.TryGetBitmapImage("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/roomTemperatureIndicator_120x120.png"));
       this.m_Part_Image.Top = this.Top;
       this.m_Part_Image.Left = this.Left;
       this.m_Part_Image.Width = this.Width;

@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiEditor.MK;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
@@ -34,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
       this.m_Part_BackgroundRectangle.VerticalAlignment = VerticalAlignment.Stretch;
       this.m_Part_BackgroundRectangle.CornerRadius = 5;
       this.m_Part_Image = new ImageView(new Image());
-      this.m_Part_Image.SetImageSource(Controls.Wpf.BitmapHelpers.TryGetBitmapImage("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/scheduler_480x210.png"));
+      this.m_Part_Image.SetImageSource(RALROVO.Controls.Wpf.BitmapHelpers.TryGetBitmapImage("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/scheduler_480x210.png"));
       this.m_Part_Image.HorizontalAlignment = HorizontalAlignment.Stretch;
       this.m_Part_Image.VerticalAlignment = VerticalAlignment.Stretch;
       this.m_Part_LayoutPanel = new LayoutPanelView(new LayoutPanel());

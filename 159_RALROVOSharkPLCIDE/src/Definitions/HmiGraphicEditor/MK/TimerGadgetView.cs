@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
 	using RALROVO.Core.Extensions;

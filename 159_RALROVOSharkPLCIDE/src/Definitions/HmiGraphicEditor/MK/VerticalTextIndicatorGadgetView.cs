@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;

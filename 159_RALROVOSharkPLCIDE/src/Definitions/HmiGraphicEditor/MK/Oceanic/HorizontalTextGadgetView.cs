@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System.Windows;
 using System.Windows.Media;
 using RALROVO.SharkPLC.IDE.HmiData;

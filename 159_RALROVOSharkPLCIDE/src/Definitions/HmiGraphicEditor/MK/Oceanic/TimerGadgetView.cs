@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 #nullable enable
 
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
