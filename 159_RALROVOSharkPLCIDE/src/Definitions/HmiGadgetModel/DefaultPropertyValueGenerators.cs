@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
             HmiGraphicStateMappings stateMappings =
                 StateMappingsHelpersHmi.CreateTPGStateMappingsForGadget<HmiGraphicStateMappings, HmiGraphicStateMapping>(
                     target,
-                    (mappings) => new HmiGraphicStateMappings(StateMappingType.TPG, mappings),
+                    (mappings) => new HmiGraphicStateMappings(StateMappingType.Value, mappings),
                     stateMapping.DefaultGraphicStateDescriptionConverter,
                     stateMapping.DefaultGraphicPersistentStateDescriptionConverter);
 
@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
             HmiGraphicStateMappings stateMappings =
                 StateMappingsHelpersHmi.CreateTPGStateMappingsForGadget<HmiGraphicStateMappings, HmiGraphicStateMapping>(
                     target,
-                    (mappings) => new HmiGraphicStateMappings(StateMappingType.TPG, mappings),
+                    (mappings) => new HmiGraphicStateMappings(StateMappingType.Value, mappings),
                     stateMapping.DefaultGraphicStateDescriptionConverter,
                     stateMapping.DefaultGraphicPersistentStateDescriptionConverter);
 
@@ -108,7 +108,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
             HmiGraphicStateMappings stateMappings =
                 StateMappingsHelpersHmi.CreateTPGStateMappingsForGadget<HmiGraphicStateMappings, HmiGraphicStateMapping>(
                     target,
-                    (mappings) => new HmiGraphicStateMappings(StateMappingType.TPG, mappings),
+                    (mappings) => new HmiGraphicStateMappings(StateMappingType.Value, mappings),
                     stateMapping.DefaultGraphicStateDescriptionConverter,
                     stateMapping.DefaultGraphicPersistentStateDescriptionConverter);
 
@@ -591,7 +591,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_HorizontalText", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> HorizontalText_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -646,7 +646,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_HorizontalTextIndicator", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> HorizontalTextIndicator_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -1287,7 +1287,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_VerticalText", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> VerticalText_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -1341,7 +1341,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_VerticalTextIndicator", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> VerticalTextIndicator_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.

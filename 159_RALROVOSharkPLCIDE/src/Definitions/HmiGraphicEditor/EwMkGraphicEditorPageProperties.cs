@@ -15,27 +15,27 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// </summary>
         [ItemDefinition]
         [Definition(typeof(GraphicEditorPage))]
-        public static readonly PropertyDefinitionBase<PinType> PinTypeProperty = PropertyDefinitions.DefineSimple("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PinType", PinType.None, flags: PropertyFlags.EditableInPropertyGrid | PropertyFlags.SerializedAsAttribute | PropertyFlags.Clonable);
+        public static readonly PropertyDefinitionBase<PinType> PinTypeProperty = PropertyDefinitions.DefineSimple("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PinType", PinType.None, flags: PropertyFlags.Normal | PropertyFlags.Serializable | PropertyFlags.Clonable);
 
         /// <summary>
         /// Defines the page pin text property.
         /// </summary>
         [ItemDefinition]
         [Definition(typeof(GraphicEditorPage))]
-        public static readonly PropertyDefinitionBase<string> PinTextProperty = PropertyDefinitions.DefineSimple("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PinText", string.Empty, flags: PropertyFlags.EditableInPropertyGrid | PropertyFlags.SerializedAsAttribute | PropertyFlags.Clonable);
+        public static readonly PropertyDefinitionBase<string> PinTextProperty = PropertyDefinitions.DefineSimple("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PinText", string.Empty, flags: PropertyFlags.Normal | PropertyFlags.Serializable | PropertyFlags.Clonable);
 
         /// <summary>
         /// Defines the page pin variable property.
         /// </summary>
         [ItemDefinition]
         [Definition(typeof(GraphicEditorPage))]
-        public static readonly PropertyDefinitionBase<HmiLinkBase> PinVariableProperty = PropertyDefinitions.DefineSimple<HmiLinkBase>("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PinVariable", default, flags: PropertyFlags.EditableInPropertyGrid | PropertyFlags.SerializedAsAttribute | PropertyFlags.Clonable);
+        public static readonly PropertyDefinitionBase<HmiLinkBase> PinVariableProperty = PropertyDefinitions.DefineSimple<HmiLinkBase>("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PinVariable", default, flags: PropertyFlags.Normal | PropertyFlags.Serializable | PropertyFlags.Clonable);
 
         /// <summary>
         /// Defines the page type.
         /// </summary>
         [ItemDefinition]
         [Definition(typeof(GraphicEditorPage))]
-        public static readonly PropertyDefinitionBase<PageType> PageTypeProperty = PropertyDefinitions.DefineSimple("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PageType", PageType.Page, flags: PropertyFlags.EditableInPropertyGrid | PropertyFlags.SerializedAsAttribute | PropertyFlags.Clonable);
+        public static readonly PropertyDefinitionBase<PageType> PageTypeProperty = PropertyDefinitions.DefineSimple("RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.PageType", PageType.Page, flags: PropertyFlags.Normal | PropertyFlags.Serializable | PropertyFlags.Clonable);
     }
 }

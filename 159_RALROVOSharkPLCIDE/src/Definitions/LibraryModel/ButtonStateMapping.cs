@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         {
             // The mapping type is fixed at HexValue and the setter discards input, as are the
             // masks and IsUnknownValue below.
-            get => StateMappingType.HexValue;
+            get => StateMappingType.Value;
             set { }
         }
         /// <inheritdoc/>

@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         [Browsable(false)]
         public StateMappingType MappingType
         {
-            get => StateMappingType.HexValue;
+            get => StateMappingType.Value;
             set { }
         }
 

@@ -184,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
         public static readonly SimplePropertyDefinition<Func<GadgetBase, IEnumerable<EwMkExtractedLink>>> HmiLinkPropertiesGetter =
             PropertyDefinitions.DefineSimple("Metadata.HmiLinkPropertiesGetter",
                 (Func<GadgetBase, IEnumerable<EwMkExtractedLink>>)null,
-                x => MetadataDefinition.GetValue(x, HmiLinkPropertiesGetter), PropertyFlags.SupressMetadata);
+                x => MetadataDefinition.GetValue(x, HmiLinkPropertiesGetter), PropertyFlags.Internal);
 
         /// <summary>
         /// For items typed by id, the getter is looked up with the type-id match above, so metadata
@@ -195,7 +195,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
         [Definition(typeof(ITypedById))]
         private static readonly PropertyDefinitionBase<Func<GadgetBase, IEnumerable<EwMkExtractedLink>>> m_TypedByIdHmiLinkPropertiesGetter =
             PropertyDefinitions.Override(HmiLinkPropertiesGetter,
-                defaultValueOverride: (Func<GadgetBase, IEnumerable<EwMkExtractedLink>>)null,
-                getValueOverride: x => MetadataDefinition.GetValue(x, HmiLinkPropertiesGetter, m_IsOfType));
+                defaultValue: (Func<GadgetBase, IEnumerable<EwMkExtractedLink>>)null,
+                initializer: x => MetadataDefinition.GetValue(x, HmiLinkPropertiesGetter, m_IsOfType));
     }
 }

@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.ScreenSaverEnabled",
             false,
             (object _) => false,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert screen saver page id.
@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.ScreenSaverPageId",
             Guid.Empty,
             null,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert screen saver brightness level.
@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.Brightness",
             0U,
             (object _) => 100U,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert screen saver time interval property.
@@ -55,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.TimeInterval",
             0U,
             (object _) => 60U,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert display initial properties.
@@ -66,7 +66,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.DisplayInitialProperties",
             false,
             (object _) => true,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert current page id variable.
@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.CurrentPageIdVariable",
             (HmiLinkBase)null,
             null,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
     }
 

@@ -146,17 +146,17 @@ public class HorizontalTextGadgetView : GadgetBaseView
         // grid size of 20, Large gives Height 40 and Small gives 20.
         switch (fontSize)
         {
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Huge:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Title:
                 m_Part_TextBlock.FontSize = 33;
                 // Writing Height here raises a height change, which calls this method again; the
                 // recomputed value is the same, so the loop settles after one pass.
                 Height = 2 * WrappedItem.GetGridSize();
                 break;
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Large:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Header:
                 m_Part_TextBlock.FontSize = 21;
                 Height = 2 * WrappedItem.GetGridSize();
                 break;
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Small:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption:
                 m_Part_TextBlock.FontSize = 11;
                 Height = WrappedItem.GetGridSize();
                 break;

@@ -307,7 +307,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                         });
 
                                     /// get supported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     // Only the widgets are needed here; the template item output
                                     // is discarded because the icon dialog does not take one.
@@ -387,7 +387,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                         });
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     // Unlike the icon mappings, the image dialog also receives the
                                     // template item that ResolveGadgets reports, so it can resolve
@@ -455,7 +455,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                         });
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     // As with image mappings, the template item is passed on so
                                     // the button dialog can resolve resources against the
@@ -521,7 +521,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     TypeNumberRangeInfo[] variableNumberRanges = new[] { numberRange };
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     GadgetBase[] gadgets = ResolveGadgets(targetObjects, out _);
 
@@ -582,7 +582,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     TypeNumberRangeInfo[] variableNumberRanges = new[] { numberRange };
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     GadgetBase[] gadgets = ResolveGadgets(targetObjects, out _);
 
@@ -640,7 +640,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     TypeNumberRangeInfo[] variableNumberRanges = new[] { numberRange };
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     GadgetBase[] gadgets = ResolveGadgets(targetObjects, out _);
 

@@ -211,7 +211,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             {
                 // Any unknown size value is treated as Normal.
                 default:
-                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Normal:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Body:
                 {
                     m_Part_TextBlock.FontSize = 14;
 
@@ -219,7 +219,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 
                     break;
                 }
-                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Large:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Header:
                 {
                     m_Part_TextBlock.FontSize = 21;
 
@@ -227,7 +227,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 
                     break;
                 }
-                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Huge:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Title:
                 {
                     m_Part_TextBlock.FontSize = 33;
 
@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 
                     break;
                 }
-                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Small:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption:
                 {
                     m_Part_TextBlock.FontSize = 11;
 

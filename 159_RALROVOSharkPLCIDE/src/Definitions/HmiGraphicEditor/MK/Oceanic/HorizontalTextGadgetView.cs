@@ -155,15 +155,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic
             // grid of 20 that is a height of 40 or 20. Unknown sizes fall back to 14.
             switch(fontSize)
             {
-                case FontSize.XThick:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Title:
                     m_Part_TextBlock.FontSize = 33;
                     Height = 2 * WrappedItem.GetGridSize();
                     break;
-                case FontSize.Thick:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Header:
                     m_Part_TextBlock.FontSize = 21;
                     Height = 2 * WrappedItem.GetGridSize();
                     break;
-                case FontSize.Light:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption:
                     m_Part_TextBlock.FontSize = 11;
                     Height = WrappedItem.GetGridSize();
                     break;

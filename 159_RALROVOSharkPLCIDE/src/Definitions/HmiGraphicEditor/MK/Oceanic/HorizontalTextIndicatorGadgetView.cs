@@ -140,15 +140,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic
             FontSize fontSize = EwMkGadgetProperties.FontSizeProperty.Get(WrappedItem);
             switch(fontSize)
             {
-                case FontSize.XThick:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Title:
                     m_Part_TextBlock.FontSize = 33;
                     Height = 2 * WrappedItem.GetGridSize();
                     break;
-                case FontSize.Thick:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Header:
                     m_Part_TextBlock.FontSize = 21;
                     Height = 2 * WrappedItem.GetGridSize();
                     break;
-                case FontSize.Light:
+                case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption:
                     m_Part_TextBlock.FontSize = 11;
                     Height = WrappedItem.GetGridSize();
                     break;

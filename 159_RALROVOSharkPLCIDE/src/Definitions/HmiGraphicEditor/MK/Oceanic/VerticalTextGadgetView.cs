@@ -189,19 +189,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic
       // example, with a grid size of 10, Large gives a width of 20.
       switch (fontSize)
       {
-        case FontSize.Double:
+        case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Title:
           m_Part_TextBlock.FontSize = 33;
           // Assigning Width writes back to the model, which can raise a Width change notification
           // and call this method again.
           Width = 2 * WrappedItem.GetGridSize();
           break;
 
-        case FontSize.Large:
+        case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Header:
           m_Part_TextBlock.FontSize = 21;
           Width = 2 * WrappedItem.GetGridSize();
           break;
 
-        case FontSize.Small:
+        case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption:
           m_Part_TextBlock.FontSize = 11;
           Width = WrappedItem.GetGridSize();
           break;

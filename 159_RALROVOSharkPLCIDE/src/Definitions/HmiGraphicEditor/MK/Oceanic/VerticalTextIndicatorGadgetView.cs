@@ -176,15 +176,15 @@ public class VerticalTextIndicatorGadgetView : GadgetBaseView
         var fontSize = EwMkGadgetProperties.FontSizeProperty.Get(WrappedItem);
         switch (fontSize)
         {
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.EW1_Oceanic_X_Large:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Title:
                 m_Part_TextBlock.FontSize = 33;
                 Width = 2 * WrappedItem.GetGridSize();
                 break;
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.EW2_Oceanic_Medium:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Header:
                 m_Part_TextBlock.FontSize = 21;
                 Width = 2 * WrappedItem.GetGridSize();
                 break;
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.EW4_Oceanic_Small:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption:
                 m_Part_TextBlock.FontSize = 11;
                 Width = WrappedItem.GetGridSize();
                 break;
