@@ -1,3 +1,4 @@
+using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 using RALROVO.ApplicationModel;
 using RALROVO.ApplicationModel.Data;
 using RALROVO.ApplicationModel.Definitions.Commands;
@@ -45,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 DeleteCommandContract.TargetsDetermined,
                 CollectHmiTemplatesUsage,
-                DeleteCommandContract.DataChecked.When(),
+                RC.When(DeleteCommandContract.DataChecked),
                 DeleteCommandContract.OperationPerformed,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -148,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 DeleteCommandContract.TargetsDetermined,
                 CollectGadgetStylesUsage,
-                DeleteCommandContract.TargetsDetermined.When(),
+                RC.When(DeleteCommandContract.TargetsDetermined),
                 DeleteCommandContract.OperationChecked,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -193,7 +194,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                         DeleteCommandContract.DenyOperation();
                 },
 
-                DeleteCommandContract.DataChecked.When(),
+                RC.When(DeleteCommandContract.DataChecked),
                 DeleteCommandContract.OperationPerformed,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -214,7 +215,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             {
                 DeleteCommandContract.TargetsDetermined,
                 CollectImageResourcesUsage,
-                DeleteCommandContract.TargetsDetermined.When(),
+                RC.When(DeleteCommandContract.TargetsDetermined),
                 DeleteCommandContract.OperationChecked,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -254,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                         DeleteCommandContract.DenyOperation();
                 },
 
-                DeleteCommandContract.DataChecked.When(),
+                RC.When(DeleteCommandContract.DataChecked),
                 DeleteCommandContract.OperationPerformed,
 
                 delegate(IEnumerable<IDeletable> x, object parameter)
@@ -593,7 +594,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             BaseCommands.Copy,
             new ContractCommandPartColl<ICopyPaste, object>()
             {
-                CopyPasteCommandContract.TargetsDetermined.When(),
+                RC.When(CopyPasteCommandContract.TargetsDetermined),
                 CopyPasteCommandContract.OperationChecked,
                 (targets, par) =>
                 {
