@@ -12,6 +12,7 @@ using System.Windows.Media;
 using static RALROVO.Core.Gettext.GT;
 using static RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.GadgetProperties;
 using static RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.EwMkGadgetProperties;
+using ButtonType = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.ButtonType;
 using stateMapping = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.HmiGraphicStateMapping;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
@@ -591,7 +592,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_HorizontalText", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> HorizontalText_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -646,7 +647,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_HorizontalTextIndicator", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> HorizontalTextIndicator_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -1287,7 +1288,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_VerticalText", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> VerticalText_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -1341,7 +1342,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_VerticalTextIndicator", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> VerticalTextIndicator_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
