@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Views
             m_Subscriptions.Add(this.AddPropertyChangedHandler(_ => RaisePropertyChanged(nameof(DisplayValue)), nameof(Color)));
 
             // A missing or unreadable stored colour becomes white.
-            Color = stateMapping.ForegroundColor.ConvertToColor(Colors.White);
+            Color = (stateMapping.ForegroundColor.TryConvertToColor(out var foregroundColor) ? foregroundColor : Colors.White);
         }
 
         public override HmiGraphicStateMapping GetStateMapping() =>

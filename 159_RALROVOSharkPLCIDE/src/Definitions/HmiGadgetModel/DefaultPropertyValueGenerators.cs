@@ -948,7 +948,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerBool_BoolTpgStateMappingsDefaultGenerator =
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.BoolTpgStateMappingsProperty,
-																								(target, variable) => GetDefaultBoolTpgStateMappings(target, variable), HmiInheritance.Global);
+																								(target, variable) => GetDefaultBoolTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
 
         //SchedulerInt
@@ -981,7 +981,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerInt_IntTpgStateMappingsDefaultGenerator =
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.IntTpgStateMappingsProperty,
-																								 (target, variable) => GetDefaultIntTpgStateMappings(target, variable), HmiInheritance.Global);
+																								 (target, variable) => GetDefaultIntTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
 
         //SchedulerReal
@@ -1014,7 +1014,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerReal_RealTpgStateMappingsDefaultGenerator =
             LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.RealTpgStateMappingsProperty,
-																								 (target, variable) => GetDefaultRealTpgStateMappings(target, variable), HmiInheritance.Global);
+																								 (target, variable) => GetDefaultRealTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
 
 

@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
             // number without inheritance info.
             if (setInheritanceInfo)
             {
-                SetInheritanceInfo(gadget, HmiInheritance.DefaultGridBased);
+                SetInheritanceInfo(gadget, HmiInheritance.DefaultValue);
             }
 
             return true;

@@ -298,14 +298,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
             switch (ButtonType)
             {
                 case HmiGraphicEditor.MK.ButtonType.Icon:
-                    return SH.Format("{0} → '{1}' (IconId)", StateMappingHelper.GetStateId(this), IconId);
+                    return SH.Format("{0} → '{1}' (IconId)", StateMappingHelper.GetStateId(this, (RALROVO.SharkPLC.Compiler.STLib.ElementaryType)null), IconId);
                 case HmiGraphicEditor.MK.ButtonType.Image:
                     // When no image is chosen the display falls back to Text, which for an image
                     // button may be stale or null.
-                    return SH.Format("{0} → '{1}' (ImageSource)", StateMappingHelper.GetStateId(this), ImageSource is not null ? ImageSource.GetName() : Text);
+                    return SH.Format("{0} → '{1}' (ImageSource)", StateMappingHelper.GetStateId(this, (RALROVO.SharkPLC.Compiler.STLib.ElementaryType)null), ImageSource is not null ? ImageSource.GetName() : Text);
             }
 
-            return SH.Format("{0} → '{1}' (Text)", StateMappingHelper.GetStateId(this), Text);
+            return SH.Format("{0} → '{1}' (Text)", StateMappingHelper.GetStateId(this, (RALROVO.SharkPLC.Compiler.STLib.ElementaryType)null), Text);
         }
     }
 }

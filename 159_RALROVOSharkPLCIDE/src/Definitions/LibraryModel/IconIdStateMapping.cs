@@ -182,7 +182,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         /// <inheritdoc/>
         public override string ToString()
         {
-            return SH.Format("{0} → '{1}' (IconId)", StateMappingHelper.GetStateId(this), IconId);
+            return SH.Format("{0} → '{1}' (IconId)", StateMappingHelper.GetStateId(this, (RALROVO.SharkPLC.Compiler.STLib.ElementaryType)null), IconId);
         }
     }
 }

@@ -186,7 +186,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         /// <inheritdoc/>
         public override string ToString()
         {
-            return SH.Format("{0} → '{1}' (ImageSource)", StateMappingHelper.GetStateId(this), ImageSource is not null ? ImageSource.GetName() : Text);
+            return SH.Format("{0} → '{1}' (ImageSource)", StateMappingHelper.GetStateId(this, (RALROVO.SharkPLC.Compiler.STLib.ElementaryType)null), ImageSource is not null ? ImageSource.GetName() : Text);
         }
     }
 }

@@ -79,12 +79,12 @@ public static class EwMkGraphicGadgetDefinitions
 
     /// <summary>
     /// Converts one state mapping into a value and colour pair for integer and bool schedulers.
-    /// Colors.White is passed as the fallback colour for ConvertToColor. The value is cast to int.
+    /// Colors.White stands for a colour that does not parse. The value is cast to int.
     /// </summary>
     internal static (int value, ColorData color) ToIntValueColorDataTuple(
         this HmiGraphicStateMapping tpgStateMapping)
     {
-        var color = tpgStateMapping.ForegroundColor.ConvertToColor(Colors.White);
+        var color = (tpgStateMapping.ForegroundColor.TryConvertToColor(out var foregroundColor) ? foregroundColor : Colors.White);
         return ((int)tpgStateMapping.Value, color.ToColorData());
     }
 
@@ -110,7 +110,7 @@ public static class EwMkGraphicGadgetDefinitions
     internal static (float value, ColorData color) ToFloatValueColorDataTuple(
         this HmiGraphicStateMapping tpgStateMapping)
     {
-        var color = tpgStateMapping.ForegroundColor.ConvertToColor(Colors.White);
+        var color = (tpgStateMapping.ForegroundColor.TryConvertToColor(out var foregroundColor) ? foregroundColor : Colors.White);
         return ((float)tpgStateMapping.Value, color.ToColorData());
     }
 

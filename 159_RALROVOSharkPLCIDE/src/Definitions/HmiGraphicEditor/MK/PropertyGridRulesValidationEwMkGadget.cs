@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             // Any type that is not elementary after reduction, such as a structure or array, is
             // rejected.
             return      (type is ElementaryType elementaryType)
-                   &&   (elementaryType.Type == ElementaryType.Kind.dint);
+                   &&   (elementaryType.Type == ElementaryType.Kind.DINT);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
         /// elementary kind cannot be read is rejected.
         /// </summary>
         public static bool DIntTypePredicate(DataTypeSection typeSection)
-            => typeSection.TryGetElementaryTypeKind(out var typeKind) && (typeKind == ElementaryType.Kind.dint);
+            => typeSection.TryGetElementaryTypeKind(out var typeKind) && (typeKind == ElementaryType.Kind.DINT);
 
         /// <summary>
         /// Binds the visibility-variable validator to every gadget type listed below. Each listed
@@ -378,8 +378,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.VisibilityVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -608,8 +608,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.VariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -784,8 +784,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate
                ),
                false
            );
@@ -809,8 +809,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate
                ),
                false
            );
@@ -835,8 +835,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate
                ),
                false
            );
@@ -859,8 +859,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate
                ),
                false
            );
@@ -958,8 +958,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.MinVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1054,8 +1054,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.MaxVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1194,8 +1194,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data0_ValueVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1213,8 +1213,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data0_MinVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1232,8 +1232,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data0_MaxVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1252,8 +1252,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data1_ValueVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1271,8 +1271,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data1_MinVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1290,8 +1290,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data1_MaxVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
