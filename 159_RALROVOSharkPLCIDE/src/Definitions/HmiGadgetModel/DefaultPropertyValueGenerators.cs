@@ -940,13 +940,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         /// Unlike the constant entries, this value is produced by a callback from the gadget and
         /// its linked variable. CreateCustom is told which property holds the variable link and
         /// which property receives the resulting state table. Each scheduler kind writes to its own
-        /// target property: bool, int or real. HmiInheritance.Global is passed to the factory along
+        /// target property: bool, int or real. HmiInheritance.InheritedValue is passed to the factory along
         /// with them.
         /// </summary>
         [HmiPropertyDefaultValueGeneratorExport("ew_SchedulerBool", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerBool_BoolTpgStateMappingsDefaultGenerator =
-            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
+            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(linkProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.BoolTpgStateMappingsProperty,
 																								(target, variable) => GetDefaultBoolTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
@@ -979,7 +979,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
          [HmiPropertyDefaultValueGeneratorExport("ew_SchedulerInt", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerInt_IntTpgStateMappingsDefaultGenerator =
-            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
+            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(linkProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.IntTpgStateMappingsProperty,
 																								 (target, variable) => GetDefaultIntTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
@@ -1012,7 +1012,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
          [HmiPropertyDefaultValueGeneratorExport("ew_SchedulerReal", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerReal_RealTpgStateMappingsDefaultGenerator =
-            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
+            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(linkProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.RealTpgStateMappingsProperty,
 																								 (target, variable) => GetDefaultRealTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 

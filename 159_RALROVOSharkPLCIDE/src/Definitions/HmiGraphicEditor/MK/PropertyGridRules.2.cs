@@ -94,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Visibility variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -128,7 +128,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                 }, GT._("Select Base variable"), null, null, false,
                                 new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                 {
-                                }, null)
+                                })
                     };
                 }
 
@@ -162,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                 }, GT._("Select Min variable"), null, null, false,
                                 new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                 {
-                                }, null)
+                                })
                     };
                 }
 
@@ -196,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                 }, GT._("Select Max variable"), null, null, false,
                                 new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                 {
-                                }, null)
+                                })
                     };
                 }
 
@@ -753,7 +753,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 0 Value variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -786,7 +786,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 0 Min variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -819,7 +819,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 0 Max variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -852,7 +852,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 1 Value variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -885,7 +885,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 1 Min variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -918,7 +918,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 1 Max variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 

@@ -97,12 +97,12 @@ internal static partial class PropertyGridRules
 							null,
 							false,
 							new ApplicationModel.View.Dialog.WindowParameters(
-								windowInitialWidth: Double.NaN,
-								windowInitialHeight: Double.NaN,
-								windowMinimumWidth: 0,
-								windowMinimumHeight: 0,
-								windowResizeMode: ResizeMode.NoResize,
-								windowSizeToContent: System.Windows.SizeToContent.WidthAndHeight,
+								width: Double.NaN,
+								height: Double.NaN,
+								minWidth: 0,
+								minHeight: 0,
+								resizeMode: ResizeMode.NoResize,
+								sizeToContent: System.Windows.SizeToContent.WidthAndHeight,
 								windowStartupLocation: System.Windows.WindowStartupLocation.CenterScreen)
 							{
 								Width = 600,
@@ -111,8 +111,7 @@ internal static partial class PropertyGridRules
 								ResizeMode = ResizeMode.CanResizeWithGrip
 							}),
 
-							(obj) => { },
-							null)
+							(obj) => { })
 					{
 					},
 				};

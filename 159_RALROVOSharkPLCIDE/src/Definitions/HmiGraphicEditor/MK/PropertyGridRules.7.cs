@@ -100,15 +100,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     };
 
                     itemType.View = new SingletonOpenDialogPropertyViewWrapper<string, RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog.SelectHmiVariableResult>(
-                            viewModel: new EditablePropertyViewWrapper<string>(
-                                viewModel: new SimplePropertyView<string>(target, property)
+                            view: new EditablePropertyViewWrapper<string>(
+                                view: new SimplePropertyView<string>(target, property)
                                 ),
-                            dialogSingletonToken: false,
-                            dialogLogicFactory: (wrappedItem, rules) => PropertyGridRules.GadgetRulesGenerator.SelectHmiVariableDialogFactory(wrappedItem, EwMkGraphicTemplateItemProperties.CurrentPageIdVariableProperty),
-                            dialogResultDelegate: (wrappedItem, rules, result) => PropertyGridRules.GadgetRulesGenerator.OnSelectHmiVariableDialogResult(wrappedItem, result, EwMkGraphicTemplateItemProperties.CurrentPageIdVariableProperty),
-                            dialogDenialDelegate: (obj, rules) => { },
+                            isWrappedItemEditable: false,
+                            dialogFactory: (wrappedItem, rules) => PropertyGridRules.GadgetRulesGenerator.SelectHmiVariableDialogFactory(wrappedItem, EwMkGraphicTemplateItemProperties.CurrentPageIdVariableProperty),
+                            onResult: (wrappedItem, rules, result) => PropertyGridRules.GadgetRulesGenerator.OnSelectHmiVariableDialogResult(wrappedItem, result, EwMkGraphicTemplateItemProperties.CurrentPageIdVariableProperty),
+                            onCancel: (obj, rules) => { },
                             title: GT._("Select Current Page Id variable"),
-                            parameters: new RALROVO.ApplicationModel.View.Dialog.WindowParameters()
+                            windowParameters: new RALROVO.ApplicationModel.View.Dialog.WindowParameters()
                             {
                                 Width = 600,
                                 Height = 600,

@@ -20,7 +20,10 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                                                   string title,
                                                   string okButtonLabel = null,
                                                   string cancelButtonLabel = null,
-                                                  bool invokeDirectly = false) : base(view)
+                                                  bool invokeDirectly = false,
+                                                  // issue 32: the dialog window's size and resizing that 159's callers give; the
+                                                  // dialog layer (DialogLogicExtension.Show) takes no window parameters, so none applies
+                                                  RALROVO.ApplicationModel.View.Dialog.WindowParameters windowParameters = null) : base(view)
     {
       // Captured by the command and both callbacks, so it is shared across every execution of this
       // entry's command.
