@@ -81,6 +81,28 @@ namespace RALROVO.SharkPLC.IDE.Views
 
         private BarGraphLimitsDialog() { }
 
+        /// <summary>
+        /// issue 32 (written from its caller, the bar graph's property-grid rule, as the gauge segments'
+        /// dialog): a view per limit of <paramref name="barGraphLimits"/> (none when null); each view's
+        /// changes, and added and removed views, update the result.
+        /// </summary>
+        public BarGraphLimitsDialog(IEnumerable<BarGraphLimit> barGraphLimits, Item template)
+        {
+            Template = template;
+            m_BarGraphLimitViewPropertyChangedHandler = OnCurrentItemPropertyChanged;
+            BarGraphLimits = new ObservableCollectionImpl<BarGraphLimitView>();
+            foreach (var barGraphLimitView in GetBarGraphLimitViews(barGraphLimits) ?? Enumerable.Empty<BarGraphLimitView>())
+            {
+                barGraphLimitView.PropertyChanged += m_BarGraphLimitViewPropertyChangedHandler;
+                BarGraphLimits.Add(barGraphLimitView);
+            }
+            m_Subscriptions.Add(BarGraphLimits.AddCollectionChangedHandler<BarGraphLimitView>(
+                added => { added.PropertyChanged += m_BarGraphLimitViewPropertyChangedHandler; UpdateResult(); },
+                removed => { removed.PropertyChanged -= m_BarGraphLimitViewPropertyChangedHandler; UpdateResult(); }));
+            InitializeCommands();
+            UpdateResult();
+        }
+
         protected virtual void OnCurrentItemPropertyChanged(object source, PropertyChangedEventArgs e)
         {
             var barGraphLimitView = source as BarGraphLimitView;

@@ -104,13 +104,13 @@ namespace RALROVO.SharkPLC.IDE.Views
 
 					View = new SingletonOpenDialogPropertyViewWrapper<string, SelectHmiVariableResult>(
 						new EditablePropertyViewWrapper<string>(new SimplePropertyView<string>(target, property)),
-						isMultipleFilesSelectDialog: false,
+						isWrappedItemEditable: false,
 						(t, rules) => CreateSelectHmiVariableDialog(t as GaugeSegmentView, FromProperty),
 						(t, rules, result) => OnSelectHmiVariableDialogResult(t as GaugeSegmentView, result,
 							FromProperty),
 						(t, r) => { },
 						title: GT._("Select From Variable"),
-						wpfWindowParameters: new ApplicationModel.View.Dialog.WindowParameters()
+						windowParameters: new ApplicationModel.View.Dialog.WindowParameters()
 						{
 							Width = 600,
 							Height = 600,
@@ -138,13 +138,13 @@ namespace RALROVO.SharkPLC.IDE.Views
 
 					View = new SingletonOpenDialogPropertyViewWrapper<string, SelectHmiVariableResult>(
 						new EditablePropertyViewWrapper<string>(new SimplePropertyView<string>(target, property)),
-						isMultipleFilesSelectDialog: false,
+						isWrappedItemEditable: false,
 						(t, rules) => CreateSelectHmiVariableDialog(t as GaugeSegmentView, ToProperty),
 						(t, rules, result) => OnSelectHmiVariableDialogResult(t as GaugeSegmentView, result,
 							ToProperty),
 						(t, r) => { },
 						title: GT._("Select To Variable"),
-						wpfWindowParameters: new ApplicationModel.View.Dialog.WindowParameters()
+						windowParameters: new ApplicationModel.View.Dialog.WindowParameters()
 						{
 							Width = 600,
 							Height = 600,

@@ -74,6 +74,28 @@ namespace RALROVO.SharkPLC.IDE.Views
         }
 
         /// <summary>
+        /// issue 32 (written from its caller, the gauge's property-grid rule, as 282's state-mapping dialog
+        /// builds its list): a view per segment of <paramref name="gaugeSegments"/> (none when null); each
+        /// view's changes, and added and removed views, update the result.
+        /// </summary>
+        public GaugeSegmentsDialog(IEnumerable<GaugeSegment> gaugeSegments, Item template)
+        {
+            Template = template;
+            m_GaugeSegmentViewPropertyChangedHandler = OnCurrentItemPropertyChanged;
+            GaugeSegments = new ObservableCollectionImpl<GaugeSegmentView>();
+            foreach (var gaugeSegmentView in GetGaugeSegmentViews(gaugeSegments) ?? Enumerable.Empty<GaugeSegmentView>())
+            {
+                gaugeSegmentView.PropertyChanged += m_GaugeSegmentViewPropertyChangedHandler;
+                GaugeSegments.Add(gaugeSegmentView);
+            }
+            m_Subscriptions.Add(GaugeSegments.AddCollectionChangedHandler<GaugeSegmentView>(
+                added => { added.PropertyChanged += m_GaugeSegmentViewPropertyChangedHandler; UpdateResult(); },
+                removed => { removed.PropertyChanged -= m_GaugeSegmentViewPropertyChangedHandler; UpdateResult(); }));
+            InitializeCommands();
+            UpdateResult();
+        }
+
+        /// <summary>
         /// Called when any property of a gauge segment changes.
         /// </summary>
         protected virtual void OnCurrentItemPropertyChanged(Object source, PropertyChangedEventArgs e)

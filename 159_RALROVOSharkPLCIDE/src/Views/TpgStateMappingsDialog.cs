@@ -44,26 +44,26 @@ namespace RALROVO.SharkPLC.IDE.Views
             {
                 switch (validateResult.Kind)
                 {
-                    case StateMappingsErrorKind.DuplicatedValue:
+                    case StateMappingsErrorKind.DuplicateValue:
                         ErrorMessage = SH.Format(GT._("{0} mappings have the same value: {1}"), validateResult.DuplicityCount.Value, validateResult.Value);
                         HasResult = false;
                         Result = null;
                         return;
 
-                    case StateMappingsErrorKind.OutOfRange:
+                    case StateMappingsErrorKind.OutOfRangeValue:
                         ErrorMessage = SH.Format(GT._("Value {0} is out of range. Valid values of type '{1}' are from {2} to {3}."), validateResult.Value,
                             validateResult.TypeName.Value, validateResult.MinValue, validateResult.MaxValue);
                         HasResult = false;
                         Result = null;
                         return;
-                    case StateMappingsErrorKind.DuplicateState:
+                    case StateMappingsErrorKind.Other:
                         // The first text is enough, since only one error message is shown at a
                         // time.
                         ErrorMessage = validateResult.DuplicitiesTexts.First();
                         HasResult = false;
                         Result = null;
                         return;
-                    case StateMappingsErrorKind.MappingTypeIsNotMatch:
+                    case StateMappingsErrorKind.DecimalValue:
                         ErrorMessage = SH.Format(GT._("Only non-decimal values are allowed for non-decimal variables ({0})."), validateResult.DuplicitiesTexts.First());
                         HasResult = false;
                         Result = null;

@@ -1062,14 +1062,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     };
                 }
                 // The page link is stored as a page id, but the grid offers page objects. The
-                // Getter and Setter translate between the two using the editor's visible pages.
+                // Getter and Setter translate between the two using the template's pages.
                 if (prop.Equals(EwMkGadgetProperties.PageIdProperty))
                 {
                     var page = new SimplePropertyGridRules<GraphicEditorPageBase>()
                     {
                         OptionGenerator = o =>
                         {
-                            return EditorInstance.GraphicEditor.VisiblePages;
+                            // issue 32: the pages of the gadget's template that a link can open (PropertyGridRules.5's PageRules)
+                            return new PageRules<GraphicEditorPageBase>().GetSourceValues(o);
                         },
                         Setter = (x, value) =>
                         {
@@ -1092,9 +1093,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                             // A stored id with no matching visible page, or a null id, shows as no
                             // selection.
                             Guid? id = EwMkGadgetProperties.PageIdProperty.Get(g);
-                            return EditorInstance.GraphicEditor.VisiblePages.FirstOrDefault(p => p.Id == id);
+                            return new PageRules<GraphicEditorPageBase>().GetSourceValues(g)?.FirstOrDefault(p => p.Id == id);
                         },
-                        OptionGeneratorResultsOperation = ApplicationModel.View.SimplePropertyGrid.OptionGeneratorResultsOperation.FilterIncompatible,
+                        OptionGeneratorResultsOperation = ApplicationModel.View.SimplePropertyGrid.OptionGeneratorResultsOperation.Intersect,
                         View = new ResetPropertyViewWrapper<GraphicEditorPageBase>(
                             new EnumeratedPropertyViewWrapper<GraphicEditorPageBase>(
                                 new SimplePropertyView<GraphicEditorPageBase>(target, prop) ),

@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                 // no template reference.
                 if (linkRoot == null)
                 {
-                    return SelectHmiVariableDialog.Create(Enumerable.Empty<RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapper>(), null, DataGridSelectionMode.Single, null, null, null, bCopyReferences: false);
+                    return SelectHmiVariableDialog.Create(Enumerable.Empty<RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers.IDialogItemWrapper>(), null, DataGridSelectionMode.Single, null, null, null, false);
                 }
                 // The same predicate is passed twice, once to filter the shown items and once to
                 // decide which of them can be selected.

@@ -147,8 +147,8 @@ internal static partial class PropertyGridRules
 				// only final after this call returns.
 				var numberRanges = HmiTemplateValidationHelpers.ExtractNumberRanges(
 					objectsSource.Select(gadget => EwMkGadgetProperties.VariableProperty.Get(gadget)),
-					checkType: typeChecker,
-					checkTypeSection: typeSectionChecker
+					typeAction: typeChecker,
+					typeSectionAction: typeSectionChecker
 				);
 
 				// Only the default mapping type is offered.
@@ -177,10 +177,10 @@ internal static partial class PropertyGridRules
 						currentStates ?? [],
 						numberRanges,
 						mappingTypes,
-						validator: dialogValue =>
+						extraValidationMethod: dialogValue =>
 							validationMethod(dialogValue).PickHighestPriorityResult(),
-						shouldEnableOperator: !isVariableTypeBool,
-						shouldEnableUsedVariable: !isVariableTypeBool
+						isDefaultValueVisible: !isVariableTypeBool,
+						isUnknownValueVisible: !isVariableTypeBool
 					);
 				return dialog;
 			}
@@ -217,8 +217,8 @@ internal static partial class PropertyGridRules
 
 				var numberRanges = HmiTemplateValidationHelpers.ExtractNumberRanges(
 					objectsSource.Select(gadget => EwMkGadgetProperties.VariableProperty.Get(gadget)),
-					checkType: typeChecker,
-					checkTypeSection: typeSectionChecker
+					typeAction: typeChecker,
+					typeSectionAction: typeSectionChecker
 				);
 
 				var mappingTypes = new[] { default(StateMappingType) };
@@ -241,11 +241,11 @@ internal static partial class PropertyGridRules
 						currentStates ?? [],
 						numberRanges,
 						mappingTypes,
-						validator: dialogValue =>
+						extraValidationMethod: dialogValue =>
 							validationMethod(dialogValue).PickHighestPriorityResult(),
-						shouldEnableOperator: !isVariableTypeBool,
-						shouldEnableUsedVariable: !isVariableTypeBool,
-						xmlSerializerOptions: xmlSerializerOptions
+						isDefaultValueVisible: !isVariableTypeBool,
+						isUnknownValueVisible: !isVariableTypeBool,
+						resourceFolder: xmlSerializerOptions
 					);
 
 				return dialog;
@@ -283,8 +283,8 @@ internal static partial class PropertyGridRules
 
 				var numberRanges = HmiTemplateValidationHelpers.ExtractNumberRanges(
 					objectsSource.Select(gadget => EwMkGadgetProperties.VariableProperty.Get(gadget)),
-					checkType: typeChecker,
-					checkTypeSection: typeSectionChecker
+					typeAction: typeChecker,
+					typeSectionAction: typeSectionChecker
 				);
 
 				var mappingTypes = new[] { default(StateMappingType) };
@@ -307,11 +307,11 @@ internal static partial class PropertyGridRules
 						currentStates ?? [],
 						numberRanges,
 						mappingTypes,
-						validator: dialogValue =>
+						extraValidationMethod: dialogValue =>
 							validationMethod(dialogValue).PickHighestPriorityResult(),
-						shouldEnableOperator: !isVariableTypeBool,
-						shouldEnableUsedVariable: !isVariableTypeBool,
-						xmlSerializerOptions: xmlSerializerOptions
+						isDefaultValueVisible: !isVariableTypeBool,
+						isUnknownValueVisible: !isVariableTypeBool,
+						resourceFolder: xmlSerializerOptions
 					);
 
 				return dialog;

@@ -50,6 +50,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             => typeSection.TryGetElementaryTypeKind(out var typeKind) && (typeKind == ElementaryType.Kind.DINT);
 
         /// <summary>
+        /// issue 32: the form the link dialog's predicate takes (a variable's type definition, as 357's
+        /// predicates have it): a data type section is tested as above, any other definition is rejected.
+        /// </summary>
+        public static bool DIntTypePredicate(RALROVO.SharkPLC.ImageParser.TypeModel.ITypeDefinition definition)
+            => definition is DataTypeSection typeSection && DIntTypePredicate(typeSection);
+
+        /// <summary>
         /// Binds the visibility-variable validator to every gadget type listed below. Each listed
         /// gadget's visibility variable must be DINT. A new gadget type needs its own entry in this
         /// list, with its Oceanic variant added separately.

@@ -1,5 +1,3 @@
-using HorizontalAlignment = System.Windows.HorizontalAlignment;
-using VerticalAlignment = System.Windows.VerticalAlignment;
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
 	using RALROVO.Core.Extensions;
@@ -7,6 +5,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 	using RALROVO.SharkPLC.IDE.HmiEditor.MK;
 	using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 	using System.Windows;
+	using HorizontalAlignment = System.Windows.HorizontalAlignment;
+	using VerticalAlignment = System.Windows.VerticalAlignment;
 	using RALROVO.Controls.Wpf;
 
 	public class TimerGadgetView : GadgetBaseView

@@ -51,7 +51,7 @@ public class VerticalTextIndicatorGadgetView : GadgetBaseView
         base.InitializeView();
         m_Part_TextBlock = new TextBlockView(new TextBlock());
         // Sample text shown until the user's Text is applied on a later Text change notification.
-        m_Part_TextBlock.Text = VerticalTextGadgetView.ConvertTextToVertical(Core.Gettext.GT._("V Text I"));
+        m_Part_TextBlock.Text = VerticalTextGadgetView.ConvertTextToVertical(RALROVO.Core.Gettext.GT._("V Text I"));
         m_Part_TextBlock.HorizontalAlignment = HorizontalAlignment.Center;
         m_Part_TextBlock.VerticalAlignment = VerticalAlignment;
         m_Part_TextBlock.FontFamily = FontFamiliesMK.GothamBook;
