@@ -6,6 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
     using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
     using RALROVO.SharkPLC.IDE.Definitions;
     using GT = RALROVO.Core.Gettext.GT;
+    using MetadataProperties = RALROVO.SharkPLC.IDE.Definitions.MetadataProperties;
 
     /// <summary>
     /// The HMI graphic template item properties support class. A static class that defines its properties and metadata.
@@ -21,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.ScreenSaverEnabled",
             false,
             (object _) => false,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert screen saver page id.
@@ -32,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.ScreenSaverPageId",
             Guid.Empty,
             null,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert screen saver brightness level.
@@ -43,7 +44,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.Brightness",
             0U,
             (object _) => 100U,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert screen saver time interval property.
@@ -54,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.TimeInterval",
             0U,
             (object _) => 60U,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert display initial properties.
@@ -65,7 +66,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicTemplateItemProperties.DisplayInitialProperties",
             false,
             (object _) => true,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
         /// <summary>
         /// HMI property: Xpert current page id variable.
@@ -76,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             "RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.EwMkGraphicEditorPageProperties.CurrentPageIdVariable",
             (HmiLinkBase)null,
             null,
-            PropertyFlags.PersistentProperty | PropertyFlags.UndoableProperty | PropertyFlags.NotifyingProperty);
+            PropertyFlags.PersistentProperty | PropertyFlags.Undoable | PropertyFlags.Notify);
 
     }
 

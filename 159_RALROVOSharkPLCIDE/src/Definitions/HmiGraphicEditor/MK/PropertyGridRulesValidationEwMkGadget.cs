@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             // Any type that is not elementary after reduction, such as a structure or array, is
             // rejected.
             return      (type is ElementaryType elementaryType)
-                   &&   (elementaryType.Type == ElementaryType.Kind.dint);
+                   &&   (elementaryType.Type == ElementaryType.Kind.DINT);
         }
 
         /// <summary>
@@ -47,7 +47,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
         /// elementary kind cannot be read is rejected.
         /// </summary>
         public static bool DIntTypePredicate(DataTypeSection typeSection)
-            => typeSection.TryGetElementaryTypeKind(out var typeKind) && (typeKind == ElementaryType.Kind.dint);
+            => typeSection.TryGetElementaryTypeKind(out var typeKind) && (typeKind == ElementaryType.Kind.DINT);
+
+        /// <summary>
+        /// issue 32: the form the link dialog's predicate takes (a variable's type definition, as 357's
+        /// predicates have it): a data type section is tested as above, any other definition is rejected.
+        /// </summary>
+        public static bool DIntTypePredicate(RALROVO.SharkPLC.ImageParser.TypeModel.ITypeDefinition definition)
+            => definition is DataTypeSection typeSection && DIntTypePredicate(typeSection);
 
         /// <summary>
         /// Binds the visibility-variable validator to every gadget type listed below. Each listed
@@ -378,8 +385,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.VisibilityVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -608,8 +615,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.VariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -784,8 +791,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.StringGadgetTypePredicate
                ),
                false
            );
@@ -809,8 +816,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.BoolTpgGadgetTypePredicate
                ),
                false
            );
@@ -835,8 +842,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.IntTpgGadgetTypePredicate
                ),
                false
            );
@@ -859,8 +866,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                EwMkGadgetProperties.VariableProperty,
                (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                (
-                   typePredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate,
-                   typeSectionPredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate
+                   stTypePredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate,
+                   typeDefinitionPredicate: PropertyGridRulesValidationGadgetBase.RealTpgGadgetTypePredicate
                ),
                false
            );
@@ -958,8 +965,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.MinVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1054,8 +1061,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.MaxVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1194,8 +1201,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data0_ValueVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1213,8 +1220,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data0_MinVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1232,8 +1239,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data0_MaxVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1252,8 +1259,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data1_ValueVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1271,8 +1278,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data1_MinVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );
@@ -1290,8 +1297,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     EwMkGadgetProperties.Data1_MaxVariableProperty,
                     (Func<object, IDialogItemWrapper, ValidationResult>)HmiTemplateValidationHelpers.CreateDefaultLinkDialogPredicate
                         (
-                            typePredicate: DIntTypePredicate,
-                            typeSectionPredicate: DIntTypePredicate
+                            stTypePredicate: DIntTypePredicate,
+                            typeDefinitionPredicate: DIntTypePredicate
                         ),
                     false
                 );

@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System.Windows;
 using System.Windows.Media;
 using RALROVO.ApplicationModel.Infrastructure.Document;
@@ -49,7 +51,7 @@ public class VerticalTextIndicatorGadgetView : GadgetBaseView
         base.InitializeView();
         m_Part_TextBlock = new TextBlockView(new TextBlock());
         // Sample text shown until the user's Text is applied on a later Text change notification.
-        m_Part_TextBlock.Text = VerticalTextGadgetView.ConvertTextToVertical(Core.Gettext.GT._("V Text I"));
+        m_Part_TextBlock.Text = VerticalTextGadgetView.ConvertTextToVertical(RALROVO.Core.Gettext.GT._("V Text I"));
         m_Part_TextBlock.HorizontalAlignment = HorizontalAlignment.Center;
         m_Part_TextBlock.VerticalAlignment = VerticalAlignment;
         m_Part_TextBlock.FontFamily = FontFamiliesMK.GothamBook;
@@ -174,15 +176,15 @@ public class VerticalTextIndicatorGadgetView : GadgetBaseView
         var fontSize = EwMkGadgetProperties.FontSizeProperty.Get(WrappedItem);
         switch (fontSize)
         {
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.EW1_Oceanic_X_Large:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Title:
                 m_Part_TextBlock.FontSize = 33;
                 Width = 2 * WrappedItem.GetGridSize();
                 break;
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.EW2_Oceanic_Medium:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Header:
                 m_Part_TextBlock.FontSize = 21;
                 Width = 2 * WrappedItem.GetGridSize();
                 break;
-            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.EW4_Oceanic_Small:
+            case RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption:
                 m_Part_TextBlock.FontSize = 11;
                 Width = WrappedItem.GetGridSize();
                 break;
