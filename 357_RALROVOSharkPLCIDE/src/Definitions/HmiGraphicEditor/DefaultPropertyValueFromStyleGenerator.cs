@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 {
                     // Records that the value came from a style, only when a value was actually
                     // found.
-                    gadget.InheritanceInfo.SetInheritance(this.Property, HmiInheritance.StyleInheritance);
+                    gadget.InheritanceInfo.SetInheritance(this.Property, HmiInheritance.InheritedValue);
                 }
 
                 return true;

@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 							var info = gadget.InheritanceInfo;
 							// Only gadgets that take their style from the page receive it; gadgets
 							// with their own style are left unchanged.
-							if( info != null && info.GetInheritanceInfoForProperty(GadgetProperties.GadgetStylesProperty) == HmiInheritance.FromStyle )
+							if( info != null && info.GetInheritanceInfoForProperty(GadgetProperties.GadgetStylesProperty) == HmiInheritance.InheritedValue )
 							{
 								GadgetProperties.GadgetStylesProperty.Set(gadget, referencedStyles);
 							}

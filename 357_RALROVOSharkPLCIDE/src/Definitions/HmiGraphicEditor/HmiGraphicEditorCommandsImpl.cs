@@ -1,3 +1,4 @@
+using RALROVO.ApplicationModel;
 using MessageBox = RALROVO.SharkPLC.IDE.Controls.MessageBox;
 using System;
 using System.Collections.Generic;

@@ -208,7 +208,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 
                 // With ignoreInherited set, only links overridden on the gadget itself are
                 // returned. The cast assumes every gadget handed in is a GadgetBase.
-                if (!ignoreInherited || actualGadget.InheritanceInfo.GetInheritanceInfoForProperty(result.Item3) == HmiInheritance.Overriden)
+                if (!ignoreInherited || actualGadget.InheritanceInfo.GetInheritanceInfoForProperty(result.Item3) == HmiInheritance.DirectValue)
                 {
                     yield return new Tuple<GadgetBase, HmiLinkBase, PropertyDefinitionBase<HmiLinkBase>>(actualGadget, result.Item2, result.Item3);
                 }

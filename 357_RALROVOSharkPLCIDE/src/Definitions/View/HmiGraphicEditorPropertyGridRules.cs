@@ -1,3 +1,4 @@
+using RALROVO.ApplicationModel;
 using System.Runtime.CompilerServices;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;

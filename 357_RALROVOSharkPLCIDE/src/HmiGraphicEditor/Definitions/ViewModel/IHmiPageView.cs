@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel
     /// <summary>
     /// Minimal page view shared by the editor and the live preview.
     /// </summary>
-    public interface IHmiPageView : IViewModel, ICommandable, System.ComponentModel.INotifyPropertyChanged
+    public interface IHmiPageView : IViewModel, ICommandable, System.ComponentModel.INotifyPropertyChanged, IChild<object>
     {
         public Guid Id { get; }
         public string Title { get; }
