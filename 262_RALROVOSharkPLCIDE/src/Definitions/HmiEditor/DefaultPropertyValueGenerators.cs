@@ -120,7 +120,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
                 // property have to cover that case.
                 return null;
             },
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// This priority-100 generator supplies the fixed caption "RoomTemp" when the linked
@@ -237,7 +237,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.TrueText,
             gadget => StateMappingsHelpersHmi.CreateTPGStateNameForGadget(gadget, decimal.One),
             "True",
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// This generator asks for the state name at 0, the counterpart of TrueTextGenerator's 1.
@@ -252,7 +252,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.FalseText,
             gadget => StateMappingsHelpersHmi.CreateTPGStateNameForGadget(gadget, decimal.Zero),
             "False",
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// The fallback "##.#" allows at most one decimal place. For example, 21.46 is shown as
@@ -347,7 +347,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.Link,
             HmiTextGadgetProperties.StatesMapping,
             DefaultPropertyValueGeneratorsImpl.GetDefaultStatesMapping_EnumeratedType,
-            HmiInheritance.NonInheritable);
+            HmiInheritance.DirectValue);
 
         /// <summary>
         /// IntTPG gadgets derive their state list from the TPG helper, and fall back to
@@ -361,7 +361,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.StatesMapping,
             DefaultPropertyValueGeneratorsImpl.GetDefaultStateMappings_TPG,
             StateMappings.Default,
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Default generator for <see cref="HmiTemplateGadget.Template"/>
@@ -400,7 +400,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.Step,
             DefaultPropertyValueGeneratorsImpl.GetDefaultStep,
             1.0,
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Default generator for <see cref="AnalogSetterGadget.Min"/> and <see cref="RealTPGGadget.Min"/>.
@@ -414,7 +414,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.Min,
             DefaultPropertyValueGeneratorsImpl.GetDefaultMin,
             0.0,
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Default generator for <see cref="AnalogSetterGadget.Max"/> and <see cref="RealTPGGadget.Max"/>.
@@ -428,7 +428,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.Max,
             DefaultPropertyValueGeneratorsImpl.GetDefaultMax,
             100.0,
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Default generator for <see cref="AnalogSetterGadget.Max"/> and <see cref="RealTPGGadget.Max"/> when the
@@ -442,7 +442,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
             HmiTextGadgetProperties.Link,
             HmiTextGadgetProperties.Max,
             DefaultPropertyValueGeneratorsImpl.GetDefaultMaxInherited,
-            HmiInheritance.Inheritable);
+            HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Default generator for <see cref="LoginGadget.DisplayNameLcd"/>.

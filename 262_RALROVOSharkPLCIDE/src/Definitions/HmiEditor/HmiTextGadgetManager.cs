@@ -242,7 +242,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 var gadget = tuple.Item1 as IHmiTextGadget;
                 // The cast assumes every gadget passed in is a text gadget; a non-text gadget
                 // would give null here and throw.
-                if (ignoreInherited && gadget.InheritanceInfo.GetInheritanceInfoForProperty(tuple.Item3) != HmiInheritance.NotInherited)
+                if (ignoreInherited && gadget.InheritanceInfo.GetInheritanceInfoForProperty(tuple.Item3) != HmiInheritance.DirectValue)
                     continue;
                 else
                     yield return new Tuple<IHmiTextGadget, HmiLinkBase, PropertyDefinitionBase<HmiLinkBase>>(gadget, tuple.Item2, tuple.Item3);

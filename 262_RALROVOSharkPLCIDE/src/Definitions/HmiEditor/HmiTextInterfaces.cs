@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             {
                 var inheritanceStatus = InheritanceInfo.GetInheritanceInfoForProperty(prop);
 
-                if (inheritanceStatus == HmiInheritance.Linked)
+                if (inheritanceStatus == HmiInheritance.InheritedValue)
                     return false;
             }
 
@@ -298,7 +298,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
         #region Members: Variable Link
 
-        private static readonly HmiInheritance[] InheritedInheritanceTypes = { HmiInheritance.Linked, HmiInheritance.Unlinked };
+        private static readonly HmiInheritance[] InheritedInheritanceTypes = { HmiInheritance.InheritedValue, HmiInheritance.DefaultValue };
 
         /// <summary>
         /// A changed link resets every inherited or linked property to its default from the new

@@ -167,7 +167,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             menu.Set(HmiTextTemporaryProperties.TextDisplayType,
                                 defaultDefinition as IHmiTextGadgetDefinition);
                             menu.Gadget.InheritanceInfo.SetInheritance(HmiTextTemporaryProperties.TextDisplayType,
-                                HmiInheritance.New);
+                                HmiInheritance.DefaultValue);
                         }
                     }
                 }

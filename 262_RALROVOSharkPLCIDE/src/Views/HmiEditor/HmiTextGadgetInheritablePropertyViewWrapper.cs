@@ -19,12 +19,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
         {
             var prop = Property;
             if(prop == null)
-                return HmiInheritance.None;
+                return HmiInheritance.Unknown;
             var unwrappedTargets = SimplePropertyGrid.UnwrapTarget(WrappedItem);
             // If the selection is empty or any target is not a text gadget, the result is None
             // instead of a partial answer.
             if(unwrappedTargets == null || unwrappedTargets.Length == 0 || !unwrappedTargets.All(tar => tar is IHmiTextGadget))
-                return HmiInheritance.None;
+                return HmiInheritance.Unknown;
 
             var targets = unwrappedTargets.OfType<IHmiTextGadget>().ToList();
 
@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             if(targets.Skip(1).All(ut => ut.InheritanceInfo.GetInheritanceInfoForProperty(prop) == inheritanceKindOfFirstTarget))
                 return inheritanceKindOfFirstTarget;
 
-            return HmiInheritance.None;
+            return HmiInheritance.Unknown;
         }
     }
 

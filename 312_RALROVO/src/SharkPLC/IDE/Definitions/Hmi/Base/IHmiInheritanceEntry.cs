@@ -17,19 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         DefaultValue = 1,
         InheritedValue = 2,
         DirectValue = 3,
-        Unknown = 4,
-
-        // issue 32: the names the text editor (262) gives these states: a value from the link (Linked, and
-        // Inheritable for a generated value the link keeps up to date), from the defaults (Unlinked, New for a
-        // reset), set on the gadget (NotInherited, NonInheritable for a generated value that stays), and no
-        // common state of several gadgets (None)
-        Linked = InheritedValue,
-        Inheritable = InheritedValue,
-        Unlinked = DefaultValue,
-        New = DefaultValue,
-        NotInherited = DirectValue,
-        NonInheritable = DirectValue,
-        None = Unknown
+        Unknown = 4
     }
 
     /// <summary>
