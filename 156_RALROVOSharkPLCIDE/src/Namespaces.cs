@@ -52,17 +52,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack { }
 namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative { }
 namespace RALROVO.NetCore.JalmeDor.RT2Com { }
 namespace RALROVO.NetCore.SharkPLC.IDE.HmiData { }
-namespace RALROVO.SCADA.Data.AlvoTixDPCores { }
-namespace RALROVO.SCADA.Data.BasicDPCores { }
-namespace RALROVO.SCADA.Data.BasicDPProperties { }
-namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties { }
-namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2 { }
-namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack { }
-namespace RALROVO.SCADA.History.BasicPack { }
-namespace RALROVO.SCADA.History.BasicPack.Shared { }
 namespace RALROVO.SCADA.Modules.Schemas.ControlSystemModel { }
-namespace RALROVO.SCADA.Modules.Schemas.Shared { }
-namespace RALROVO.SCADA.Modules.Schemas.Shared.Rights { }
 namespace RALROVO.SCADA.Server.Shared.Exceptions { }
 namespace RALROVO.SCADA.Shared.Data.Commons { }
 namespace RALROVO.SCADA.Shared.Data.DataPoints { }
@@ -124,6 +114,7 @@ namespace RALROVO.SharkPLC.IDE.Runtime.Task.Maintenance { }
 namespace RALROVO.SharkPLC.IDE.Runtime.Task.Scada { }
 namespace RALROVO.SharkPLC.IDE.Runtime.Tools { }
 namespace RALROVO.SharkPLC.IDE.Runtime.VisualizationManager { }
+namespace RALROVO.SharkPLC.IDE.Services { }
 namespace RALROVO.SharkPLC.IDE.ScadaAccess.Services { }
 namespace RALROVO.SharkPLC.IDE.ScadaAccess.Services.Features.Archiving { }
 namespace RALROVO.SharkPLC.IDE.ScadaAccess.Services.Features.Configuration { }

@@ -17,7 +17,6 @@ using Xaml = System.Windows.Markup.XamlReader;
 using UI = System.Windows.Controls;
 using Window = System.Windows.Window;
 using SysIo = System.IO;
-using Misc = RALROVO.Core.Misc;
 using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
@@ -41,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         /// <summary>
         /// HMI variable import is turned off for this display type.
         /// </summary>
-        public override bool CanUseHmiImport
+        public bool CanUseHmiImport
         {
             get { return false;}
         }
@@ -84,6 +83,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     GT._("There already exists template with the given name."));
         }
 
+
+        /// <summary>
+        /// The new-template dialog edits these (whether the SCADA-import variables are added to the new table).
+        /// </summary>
+        public override HmiDisplayTypeParameters CreateDisplayTypeParameters()
+        {
+            return new DpTableDisplayTypeParameters();
+        }
 
         /// <summary>
         /// Singleton instance.

@@ -2,7 +2,6 @@ using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.Core.Persistence.Xml;
 using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
-using Log = RALROVO.Core.Misc.DebugLogger.STHmiLogger;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {

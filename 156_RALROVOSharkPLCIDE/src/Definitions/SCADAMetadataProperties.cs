@@ -2,6 +2,7 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
+using StateMappings = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.StateMappings;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.FbdModel;

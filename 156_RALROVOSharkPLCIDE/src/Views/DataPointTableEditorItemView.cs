@@ -131,6 +131,11 @@ namespace RALROVO.SharkPLC.IDE.Views
       prop.Set(WrappedItem, value);
     }
 
+    public bool TryGetNonDefaultValue(PropertyDefinitionBase prop, out object value)
+    {
+      return prop.TryGetNonDefaultValue(WrappedItem, out value);
+    }
+
     #endregion
 
     public void Refresh()

@@ -29,6 +29,11 @@ namespace RALROVO.SharkPLC.IDE.Views
 
     #endregion
 
+    /// <summary>
+    /// The tree filter's marks of this item (expanded by the user, by the filter).
+    /// </summary>
+    public TreeStructureFilterItemFlags Flags { get; set; }
+
     #region Expandable
 
     public abstract bool IsExpandable { get; }

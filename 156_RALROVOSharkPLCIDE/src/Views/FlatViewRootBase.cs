@@ -25,14 +25,13 @@ using RALROVO.Core.Extensions.Functional;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Controls;
 using Microsoft.Practices.Composite.Presentation.Commands;
-using Core = RALROVO.Core.Base.Core;
 
 namespace RALROVO.SharkPLC.IDE.Views
 {
-	public class FlatViewRootBase<TRootModel, TItemModel, TItemView> : TreeModelViewModelSlim<TRootModel, TItemModel>, IFlatListView<TItemView>
+	public class FlatViewRootBase<TRootModel, TItemModel, TItemView> : TreeModelViewModelSlim<TRootModel, TItemModel>, IFlatListView<TItemView>, ISelectionContextTracker
 		where TRootModel : class
 		where TItemModel : class
-		where TItemView : class, IFlatViewItemBase, IModelView<TItemModel>
+		where TItemView : class, IFlatViewItemBase, RALROVO.ApplicationModel.View.IModelView<TItemModel>
 	{
 		public FlatViewRootBase(string viewname, TRootModel wrappedItem)
 			: base(viewname, wrappedItem)

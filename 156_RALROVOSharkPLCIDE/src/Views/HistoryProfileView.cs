@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Data;
 using RALROVO.ApplicationModel;
 using RALROVO.Controls.Wpf;
+using RALROVO.Controls.Wpf.Commands;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;

@@ -1,6 +1,6 @@
 namespace RALROVO.SharkPLC.IDE.Views
 {
-    using Core.Collections;
+    using RALROVO.Core.Collections;
     using RALROVO.ApplicationModel;
     using RALROVO.ApplicationModel.Infrastructure;
     using RALROVO.ApplicationModel.View.Dialog;

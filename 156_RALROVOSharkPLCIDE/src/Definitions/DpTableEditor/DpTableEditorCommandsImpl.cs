@@ -14,6 +14,7 @@ using RALROVO.SharkPLC.IDE.ExportImport.Scada;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilerModel;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;

@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE;
 using Gettext = RALROVO.Core.Gettext.GT;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
+using StateMappings = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.StateMappings;
 using RALROVO.SCADA.Data.BasicDPCores;
 using PropertyGridGroupPaths = RALROVO.SharkPLC.IDE.Definitions.PropertyGridGroupPaths;
 using DataPointType = RALROVO.SharkPLC.IDE.Definitions.DataPointType;

@@ -8,6 +8,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.Properties;
 using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Resources;
 using RALROVO.SharkPLC.ImageParser;

@@ -5,6 +5,7 @@ using RALROVO.Core.Extensions;
 using Item = RALROVO.ApplicationModel.Infrastructure.Document.Item;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using System;
 using System.Collections.Generic;

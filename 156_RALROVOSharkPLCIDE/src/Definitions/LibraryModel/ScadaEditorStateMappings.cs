@@ -4,10 +4,10 @@ using RALROVO.SharkPLC.IDE.Managers.LibraryBrowser.LibraryModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
 {
-    public class ScadaEditorStateMappings : StateMappingsBase<ScadaEditorStateMapping>
+    public class ScadaEditorStateMappings : StateMappings<ScadaEditorStateMapping>
     {
         public ScadaEditorStateMappings(System.Collections.Generic.IEnumerable<ScadaEditorStateMapping> mappings)
-            : base(mappings)
+            : base(StateMappingType.Mask, mappings)
         {
         }
 
@@ -26,9 +26,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         /// <summary>
         /// Produces a new array in the current order; an empty list yields an empty array.
         /// </summary>
-        public StateMappings ToScadaStateMappings()
+        public RALROVO.SCADA.Data.BasicDPProperties.ValueProperties.StateMappings ToScadaStateMappings()
         {
-            return new StateMappings
+            return new RALROVO.SCADA.Data.BasicDPProperties.ValueProperties.StateMappings
             {
                 Mappings = this.Select(m => m.ToScadaStateMapping()).ToArray()
             };

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using RALROVO.ApplicationModel.Definitions;
+using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Definitions.Asynchronous;
 using RALROVO.ApplicationModel.Definitions.ContentTypes;
 using RALROVO.ApplicationModel.Definitions.Tasks;

@@ -190,7 +190,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
         /// so ids run 0, 1, 2… in registration order. The check and the add share one lock so two
         /// threads cannot both add the same device.
         /// </summary>
-        public void RegisterConnection(Item device, HmiConnectionData connectionData, PlcEnvironment environment)
+        internal void RegisterConnection(Item device, HmiConnectionData connectionData, PlcEnvironment environment)
         {
             ItemReference device_ref = device.GetRef();
             lock (m_MainLock)
@@ -241,7 +241,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
                     ? tempStorage.GetImage(variableSource) : null;
         }
 
-        public PlcEnvironment GetPlcEnvironment(Item item)
+        internal PlcEnvironment GetPlcEnvironment(Item item)
         {
             ScadaConnectionInfoStorage tempStorage;
             return TryGetConnectionStorage(item.GetRef(), out tempStorage)

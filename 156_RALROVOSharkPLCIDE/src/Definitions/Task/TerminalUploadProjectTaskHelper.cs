@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.ApplicationModel.Infrastructure;
+using Document = RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Access.Client;
 using RALROVO.Core.Access.Server;
 using RALROVO.Core.Gettext;

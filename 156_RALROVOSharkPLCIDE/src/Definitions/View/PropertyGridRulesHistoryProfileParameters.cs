@@ -1,3 +1,4 @@
+using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.View;
 using RALROVO.ApplicationModel.View.SimplePropertyGrid;
