@@ -17,13 +17,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
     /// </summary>
     [SerializationGuid("7FEB9176-56F8-45EB-B60C-B9BD8E0127D2")]
     [Undo]
-    public class DpTableGadget : PropertyChangedNotifierBase, IHmiGadget, IPropertyGridChildTarget
+    public class DpTableGadget : PropertyChangedNotifierBase, IHmiGadget, IHmiLinkedGadget, IRalrovoSerializable, IExposedChangedNotificationMethod, IPropertyGridChildTarget
     {
         /// <summary>
         /// Inheritance states under which a property counts as inherited rather than set on this
         /// gadget.
         /// </summary>
-        private static readonly HmiInheritance[] InheritedInheritanceTypes = new[] { HmiInheritance.Automatic, HmiInheritance.ExplicitUnmodified };
+        private static readonly HmiInheritance[] InheritedInheritanceTypes = new[] { HmiInheritance.InheritedValue, HmiInheritance.DefaultValue };
 
         #region Properties.
 

@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         /// A DpTableItem target records inheritance on its gadget but gets the value set on the
         /// item itself.
         /// </summary>
-        public static void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value, HmiInheritance state = HmiInheritance.Current | HmiInheritance.Hmi)
+        public static void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value, HmiInheritance state = HmiInheritance.DirectValue)
         {
             var unwrapped = SimplePropertyGrid.UnwrapTarget(wrappedTarget);
 
