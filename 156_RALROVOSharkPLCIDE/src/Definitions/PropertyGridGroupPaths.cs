@@ -17,5 +17,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
             "SCADA API"
         };
+
+        /// <summary>
+        /// The same group under the name the data point table gadget's metadata uses.
+        /// </summary>
+        public static readonly PropertyPath ScadaPropertinorvaTiaPath = SCADAPropertinorvaTiaPath;
     }
 }

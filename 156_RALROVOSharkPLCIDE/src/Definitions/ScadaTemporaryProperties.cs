@@ -348,7 +348,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // Bool states are stored as 1 for true and 0 for false.
                     stateMappings = descriptions.Select(stateDescription => new ScadaTpgStateMapping
                         {
-                            MappingType = StateMappingType.CodeDefault,
+                            MappingType = StateMappingType.Value,
                             Value = stateDescription.Value ? 1 : 0,
                             Text = stateDescription.Description,
                             Color = stateDescription.Color,
@@ -360,7 +360,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     var descriptions = GetTpgStateDescriptions<ushort>(variableModel);
                     stateMappings = descriptions.Select(stateDescription => new ScadaTpgStateMapping
                     {
-                        MappingType = StateMappingType.CodeDefault,
+                        MappingType = StateMappingType.Value,
                         Value = stateDescription.Value,
                         Text = stateDescription.Description,
                         Color = stateDescription.Color,
@@ -374,7 +374,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // binary rounding in the mapping.
                     stateMappings = descriptions.Select(stateDescription => new ScadaTpgStateMapping
                         {
-                            MappingType = StateMappingType.CodeDefault,
+                            MappingType = StateMappingType.Value,
                             Value = (decimal)stateDescription.Value,
                             Text = stateDescription.Description,
                             Color = stateDescription.Color,
@@ -386,7 +386,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             // Matching no TPG type gives null. An empty description list still gives an empty,
             // non-null mapping set, which clears alarm export for that variable.
             if (stateMappings != null)
-                return new StateMappings<ScadaTpgStateMapping>(StateMappingType.CodeDefault, stateMappings);
+                return new StateMappings<ScadaTpgStateMapping>(StateMappingType.Value, stateMappings);
             else
                 return null;
         }

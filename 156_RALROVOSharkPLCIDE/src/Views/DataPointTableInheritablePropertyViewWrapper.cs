@@ -28,14 +28,14 @@ namespace RALROVO.SharkPLC.IDE.Views
         protected override HmiInheritance GetInheritanceKind()
         {
             PropertyDefinitionBase prop = Property;
-            if (prop == null)   { return HmiInheritance.Undefined; }
+            if (prop == null)   { return HmiInheritance.Unknown; }
 
             object[] targets = SimplePropertyGrid.UnwrapTarget(WrappedItem);
             // Empty, missing or mixed-type selections give Undefined instead of a guessed state.
             if ((targets == null) || (targets.Length == 0))
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
             if      (!targets.All(tar => tar is DpTableGadget))
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
 
             List<DpTableGadget> props = targets.OfType
                                          <DpTableGadget>().ToList();
@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                  == inheritanceKindOfFirstTarget))
             { return inheritanceKindOfFirstTarget; }
 
-            return HmiInheritance.Undefined;
+            return HmiInheritance.Unknown;
         }
     }
 }

@@ -19,15 +19,15 @@ namespace RALROVO.SharkPLC.IDE.Views
         {
             var prop = Property;
             if (prop == null)
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
 
             var targets = SimplePropertyGrid.UnwrapTarget(WrappedItem);
             if ((targets == null) || (targets.Length == 0))
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
 
             if (!targets.All(tar => tar is ApplicationModel
                 .Infrastructure.Document.DpTableItem))
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
 
             // Items without a gadget property are ignored; the query is lazy and is re-evaluated
             // by Any, First and Skip.
@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                       == inheritanceFirst))
                     return inheritanceFirst;
 
-                return HmiInheritance.Undefined;
+                return HmiInheritance.Unknown;
             }
             // When no selected item carries a gadget property, the property is reported as
             // Inherited.

@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         }
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("dp_analogOutput", 110)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator IncrementInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Increment, GetInheritedIncrement, HmiInheritance.LinkBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator IncrementInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Increment, GetInheritedIncrement, HmiInheritance.InheritedValue);
 
         public static Tuple<double, bool> GetInheritedIncrement(object gadget, object variable)
         {
@@ -133,7 +133,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         }
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("dp_analogOutput", 110)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator DecrementInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Decrement, GetInheritedDecrement, HmiInheritance.LinkBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator DecrementInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Decrement, GetInheritedDecrement, HmiInheritance.InheritedValue);
 
         public static Tuple<double, bool> GetInheritedMin(object gadget, object variable)
         {
@@ -157,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [HmiPropertyDefaultValueGeneratorExport("dp_analogInput", 110)]
         [HmiPropertyDefaultValueGeneratorExport("dp_analogOutput", 110)]
         [HmiPropertyDefaultValueGeneratorExport("dp_tpg", 110)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator MinInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Min, GetInheritedMin, HmiInheritance.LinkBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator MinInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Min, GetInheritedMin, HmiInheritance.InheritedValue);
 
         public static Tuple<double, bool> GetInheritedMax(object gadget, object variable)
         {
@@ -181,7 +181,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [HmiPropertyDefaultValueGeneratorExport("dp_analogInput", 110)]
         [HmiPropertyDefaultValueGeneratorExport("dp_analogOutput", 110)]
         [HmiPropertyDefaultValueGeneratorExport("dp_tpg", 110)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator MaxInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Max, GetInheritedMax, HmiInheritance.LinkBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator MaxInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Max, GetInheritedMax, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// The step has no range clamping. Only a value explicitly set on the variable is
@@ -201,7 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
 
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("dp_tpg", 110)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator StepInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Step, GetInheritedStep, HmiInheritance.LinkBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator StepInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<double, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.Step, GetInheritedStep, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Only a non-blank default name derived from the link is used. Blank or whitespace-only
@@ -248,7 +248,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         }
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport(typeof(DpTableGadget), 110)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator NameInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<string, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableItemProperties.Name, GetInheritedName, HmiInheritance.LinkBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator NameInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<string, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableItemProperties.Name, GetInheritedName, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Returns null when the gadget is not linked, or when no source yields mappings. The
@@ -282,12 +282,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
                         // result.
                         var mappings = enumSection.ValueNames.Select(value => new ScadaStateMapping
                         {
-                            MappingType = StateMappingType.MapByValue,
+                            MappingType = StateMappingType.Value,
                             Value = (decimal)value.Val,
                             Text = value.Name
                         }).ToArray();
 
-                        return Tuple.Create(new StateMappings<ScadaStateMapping>(StateMappingType.MapByValue, mappings), true);
+                        return Tuple.Create(new StateMappings<ScadaStateMapping>(StateMappingType.Value, mappings), true);
                     }
                 }
                 else
@@ -331,7 +331,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [HmiPropertyDefaultValueGeneratorExport("dp_alarmPoint", 110)]
         [HmiPropertyDefaultValueGeneratorExport("dp_alarmStatus", 110)]
         [HmiPropertyDefaultValueGeneratorExport("dp_controllerConnectionStatus", 110)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator StateMappingsInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<StateMappings<ScadaStateMapping>, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.StateMappings, CreateDefaultStateMappings, HmiInheritance.LinkBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator StateMappingsInheritedGenerator = LinkedVariableGeneratorFactory.CreateCustom<StateMappings<ScadaStateMapping>, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableGadgetProperties.StateMappings, CreateDefaultStateMappings, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// Relative generators point the alarm links at members under the main variable.
@@ -371,7 +371,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [HmiPropertyDefaultValueGeneratorExport("dp_digitalInput", 10)]
         [HmiPropertyDefaultValueGeneratorExport("dp_digitalOutput", 10)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator DigitalStateMappingsDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<StateMappings<ScadaStateMapping>>(DpTableGadgetProperties.StateMappings, new StateMappings<ScadaStateMapping>(StateMappingType.MapByValue,
+            new ConstantDefaultPropertyValueGenerator<StateMappings<ScadaStateMapping>>(DpTableGadgetProperties.StateMappings, new StateMappings<ScadaStateMapping>(StateMappingType.Value,
                 ScadaStateMapping.DefaultDigitalMappings.CloneTyped()));
 
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
@@ -379,14 +379,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         public static readonly IHmiGadgetPropertyDefaultValueGenerator ControllerConnectionErrorDefaultGenerator =
             new ConstantDefaultPropertyValueGenerator<StateMappings<ScadaStateMapping>>
             (DpTableGadgetProperties.StateMappings,
-                new StateMappings<ScadaStateMapping>(StateMappingType.MapByValue, ScadaStateMapping.DefaultControllerConnectionMappings.CloneTyped()));
+                new StateMappings<ScadaStateMapping>(StateMappingType.Value, ScadaStateMapping.DefaultControllerConnectionMappings.CloneTyped()));
 
 
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("dp_alarmPoint", 10)]
         [HmiPropertyDefaultValueGeneratorExport("dp_alarmStatus", 10)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator AlarmStateMappingsDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<StateMappings<ScadaStateMapping>>(DpTableGadgetProperties.StateMappings, new StateMappings<ScadaStateMapping>(StateMappingType.MapByValue,
+            new ConstantDefaultPropertyValueGenerator<StateMappings<ScadaStateMapping>>(DpTableGadgetProperties.StateMappings, new StateMappings<ScadaStateMapping>(StateMappingType.Value,
                 ScadaStateMapping.DefaultAlarmMappings.CloneTyped()));
 
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]

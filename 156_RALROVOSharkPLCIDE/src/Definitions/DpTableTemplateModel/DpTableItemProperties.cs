@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
@@ -49,6 +50,37 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [Definition("dpt_group")]
         public static readonly PropertyDefinitionBase<DpTableTemplate> ParentTemplate =
             PropertyDefinitions.DefineSimple<DpTableTemplate>("ExportImport.Scada.Item.ParentTemplate", null, null, PropertyFlags.Transient);
+
+        // issue 31: the data point's gadget (its type and SCADA settings), the id its validation errors carry and its
+        // type's definition, as the table's helpers, id generators, deploy platform and exports use them
+
+        /// <summary>
+        /// The data point's gadget: its type id and SCADA settings, saved with the table.
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<DpTableGadget> GadgetProperty =
+            PropertyDefinitions.DefineSimple<DpTableGadget>("ExportImport.Scada.DataPoint.Gadget", null, null, PropertyFlags.Normal);
+
+        /// <summary>
+        /// The id the deploy platform gives the point's validation errors (DeployPlatformsScada.GetCreateErrorId); not saved.
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<int?> ErrorIdProperty =
+            PropertyDefinitions.DefineSimple<int?>("ExportImport.Scada.DataPoint.ErrorId", null, null, PropertyFlags.Transient);
+
+        /// <summary>
+        /// The definition of the point's gadget type (its name names a point that has none).
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<DpTableGadgetDefinition> DataPointTypeProperty =
+            PropertyDefinitions.DefineGet("ExportImport.Scada.DataPoint.DataPointType",
+                x => GadgetProperty.Get(x) is DpTableGadget gadget
+                    ? ScadaGadgetManager.Current.DpTableGadgetDefinitions?.FirstOrDefault(definition => definition.TypeId == gadget.TypeId)
+                    : null,
+                PropertyFlags.Transient);
     }
 
     /// <summary>

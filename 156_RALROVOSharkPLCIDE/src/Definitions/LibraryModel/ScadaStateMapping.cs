@@ -70,13 +70,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         {
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 0,
                 Text = "OFF"
             },
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 1,
                 Text = "ON"
             }
@@ -90,34 +90,34 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         {
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 0,
                 Text = "Normal",
                 IsDefaultState = true
             },
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 1,
                 Text = "Active",
                 IsAlarmState = true
             },
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 2,
                 Text = "Active Acknowledged",
                 IsAlarmState = true
             },
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 3,
                 Text = "Memory Acknowledged"
             },
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 4,
                 Text = "Memory"
             }
@@ -130,13 +130,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         {
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 0,
                 Text = "Connected"
             },
             new ScadaStateMapping
             {
-                MappingType = StateMappingType.ValueMapping,
+                MappingType = StateMappingType.Value,
                 Value = 1,
                 Text = "Disconnected",
                 IsAlarmState = true

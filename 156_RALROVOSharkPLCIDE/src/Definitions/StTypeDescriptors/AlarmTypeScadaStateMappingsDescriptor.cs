@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 		{
 			return new StateMappings<ScadaStateMapping>
 				(
-				StateMappingType.User,
+				StateMappingType.Value,
 				GetDefaultStateMappings(type)
 					.Select(mapping =>
 						new ScadaStateMapping(mapping)
@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 		{
 			return new StateMappings<ScadaStateMapping>
 				(
-				StateMappingType.User,
+				StateMappingType.Value,
 				GetDefaultStateMappings(null)
 					.Select(mapping =>
 						new ScadaStateMapping(mapping)

@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 		{
 			return new StateMappings<ScadaStateMapping>
 				(
-				StateMappingType.User,
+				StateMappingType.Value,
 				GetDefaultStateMappings(type)
 					.Select(mapping => new ScadaStateMapping(mapping))
 					.ToArray()
@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 		{
 			return new StateMappings<ScadaStateMapping>
 				(
-				StateMappingType.User,
+				StateMappingType.Value,
 				GetDefaultStateMappings(ElementaryType.Bool)
 					.Select(mapping => new ScadaStateMapping(mapping))
 					.ToArray()

@@ -344,6 +344,12 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         EnumFlags = Empty,
         IntRangeFlags = Empty,
         IncludeErrors = Empty,
+        // issue 31 (156): the SCADA data point table's names: a data point gadget's own properties are ordinary ones
+        // (MountingPropertyFlags); a history profile's name, URL and user must have a value (NotNull, as Required);
+        // UniqueItem names no bit any code reads: declared empty, granting nothing
+        MountingPropertyFlags = Normal,
+        NotNull = Mandatory,
+        UniqueItem = Empty,
         SuppressTrivialValues = Empty,
         // issue 31 (151): the FenteVo settings. The server's protocol and device settings, held by any item type and
         // target (TypeConstrainedAny, TargetConstrainedAny), are ordinary ones, their values taken through the layers
