@@ -4,7 +4,6 @@ namespace CommunicationProtocolManager.Exceptions { }
 namespace CommunicationProtocolManager.Services { }
 namespace Data.XmlMapping { }
 namespace Extensions { }
-namespace RALROVO.ApplicationModel.Collections.Specialized { }
 namespace RALROVO.ApplicationModel.Data.Dynamitey.Dynamic { }
 namespace RALROVO.ApplicationModel.Definitions.Asynchronous { }
 namespace RALROVO.ApplicationModel.Definitions.Behavior.Rules { }

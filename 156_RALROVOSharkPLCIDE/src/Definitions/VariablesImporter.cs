@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             var deviceTreeWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(associatedTerminalRef, filter);
             if (deviceTreeWrapper is not null)
             {
-                var controllerWrappers = deviceTreeWrapper.Children.OfType<SelectVariableDialog.DeviceWrapper>().ToArray();
+                var controllerWrappers = deviceTreeWrapper.Children.OfType<SelectVariableDialog.Wrappers.DeviceWrapper>().ToArray();
                 using var dpIdGenerator = DpIdGenerator.GetGenerator(dpTableTemplate);
 
                 foreach (var controllerWrapper in controllerWrappers)
@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // Distinct drops a variable reached through more than one tree branch, so each
                     // gets at most one new point.
                     var variablesToImport = controllerWrapper.FlatChildren
-                        .OfType<SelectVariableDialog.VariableWrapper>()
+                        .OfType<SelectVariableDialog.Wrappers.VariableWrapper>()
                         .Select(variableWrapper => variableWrapper.Model)
                         .OfType<VariableModel>()
                         .Where(variableModel => ScadaTemporaryProperties.GetSCADAImportDeferred(variableModel))

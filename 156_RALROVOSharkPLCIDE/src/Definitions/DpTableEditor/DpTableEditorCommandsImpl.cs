@@ -376,7 +376,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 			switch (dpTableTemplate.TemplateType)
 			{
 				case HmiTemplateType.Terminal:
-					return VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal);
+					return VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal, null);
 				default:
 					return null;
 			}
@@ -566,7 +566,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 
 			List<DpTableItem> newDataPoints = new List<DpTableItem>();
 
-			var terminalWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(terminalReference);
+			var terminalWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(terminalReference, null);
 
 			if (terminalWrapper == null)
 				return;

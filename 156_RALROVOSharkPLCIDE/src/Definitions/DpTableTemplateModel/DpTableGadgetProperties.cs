@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
 		/// </summary>
 		[ItemDefinitionAttribute]
 		[Definition(typeof(DpTableGadget))]
-		internal static readonly PropertyDefinitionBase<Guid> m_IdProperty = Infrastructure.Document.ItemProperties.IdProperty;
+		internal static readonly PropertyDefinitionBase<Guid> m_IdProperty = RALROVO.SharkPLC.IDE.Definitions.ItemProperties.IdProperty;
 
 		/// <summary>
 		/// This is a read-only view of the item's own id under the Scada key, so a data point's id
@@ -243,17 +243,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
 		#region TemporaryProperties
 
 		/// <summary>
+		/// issue 31: a gadget's lifetime mark in a data point import (DataPointStorage clears it on a gadget the import
+		/// meets again); not saved.
+		/// </summary>
+		[ItemDefinitionAttribute]
+		[Definition(typeof(DpTableGadget))]
+		public static readonly PropertyDefinitionBase<object> TemporaryTTLProperty =
+			PropertyDefinitions.DefineSimple<object>("Temporary.ExportImport.Scada.DataPoint.TTL", null, null, PropertyFlags.Transient);
+
+		/// <summary>
 		/// The "Temporary." prefix keeps these names apart from the stored ExportImport.Scada keys
 		/// above.
 		/// </summary>
-		public static TemporaryPropertyDefinition<HmiLinkBase, object> TpgExceptionsLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.TpgExceptionsLink", get: target=> throw new NotImplementedException(), set: (target, value) => throw new NotImplementedException());
+		public static TemporaryPropertyDefinition<HmiLinkBase, object> TpgExceptionsLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.TpgExceptionsLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
 
-        public static TemporaryPropertyDefinition<HmiLinkBase, object> TpgValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.TpgValueLink", get: target => throw new NotImplementedException(), set: (target, value) => throw new NotImplementedException());
+        public static TemporaryPropertyDefinition<HmiLinkBase, object> TpgValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.TpgValueLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
 
-        public static TemporaryPropertyDefinition<HmiLinkBase, object> TpgDefaultValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.TpgDefaultValueLink", get: target => throw new NotImplementedException(), set: (target, value) => throw new NotImplementedException());
+        public static TemporaryPropertyDefinition<HmiLinkBase, object> TpgDefaultValueLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.TpgDefaultValueLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
 
 
-        public static TemporaryPropertyDefinition<HmiLinkBase, object> AlarmPointStateLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.AlarmPointStateLink", get: target => throw new NotImplementedException(), set: (target, value) => throw new NotImplementedException());
+        public static TemporaryPropertyDefinition<HmiLinkBase, object> AlarmPointStateLinkProperty = new TemporaryPropertyDefinition<HmiLinkBase, object>("Temporary.ExportImport.Scada.DataPoint.AlarmPointStateLink", getter: target => throw new NotImplementedException(), setter: (target, value) => throw new NotImplementedException());
 
 
         #endregion TemporaryProperties

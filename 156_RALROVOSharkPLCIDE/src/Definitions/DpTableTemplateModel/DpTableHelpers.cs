@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
 {
     public static class DpTableHelpers
     {
-        public static IEnumerable<DpTableItem> GetDescendantDataPoints(IEnumerable<DpTableItem> dpTableItems)
+        public static IEnumerable<DpTableItem> GetDescendantDataPoints(this IEnumerable<DpTableItem> dpTableItems)
         {
             // Breadth-first walk: a group's children are visited after its siblings, so output
             // order is level by level, not document order.

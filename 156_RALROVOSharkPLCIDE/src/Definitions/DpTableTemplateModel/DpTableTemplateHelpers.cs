@@ -142,7 +142,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
 
             // The link's own default name is used only when none of the branches above produced a
             // name.
-            result = dataPointName ?? link.GetDefaultNameFromLink()?.Item1;
+            result = dataPointName ?? (link as HmiLinkBase).GetDefaultNameFromLink()?.Item1;
 
             return result;
         }
@@ -151,6 +151,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         {
             // For a compound identifier only the last part is used; null input gives null.
             return identifier is ICompoundIdentifier compoundId ? compoundId.Last().Value : identifier?.Value;
+        }
+
+        /// <summary>
+        /// The same for a variable's path as text: its last member ("RoomTemp" for "Heating.RoomTemp").
+        /// </summary>
+        public static string GetNameFromIdentifier(string path)
+        {
+            return path?.Substring(path.LastIndexOf('.') + 1);
         }
 
         /// <summary>

@@ -1,6 +1,9 @@
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules;
+using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
+using RALROVO.SharkPLC.ImageParser;
+using RALROVO.SharkPLC.ImageParser.TypeModel;
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
@@ -74,6 +77,57 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
                 return DataPointType.StringInput;
 
             return DataPointType.NotSet;
+        }
+
+        // issue 31: the default gadget (data point table row type) of a linked object, a variable type and an image's
+        // type section, as the SCADA temporary properties and the table's helpers ask for it: the data point kind
+        // above, as its input gadget
+
+        /// <summary>
+        /// The input gadget of the target's default data point kind; null when no rule matches.
+        /// </summary>
+        public static DpTableGadgetDefinition GetDefaultGadgetDefinition(object target)
+        {
+            return target == null ? null : GetGadgetDefinition(GetDefaultDataPointTypeForVariable(target));
+        }
+
+        public static DpTableGadgetDefinition GetDefaultGadgetDefinitionForType(Type type)
+        {
+            return GetDefaultGadgetDefinition(type);
+        }
+
+        /// <summary>
+        /// An image's type section: a bool or an enumeration is digital, another number analog, a string a string;
+        /// others have no default.
+        /// </summary>
+        public static DpTableGadgetDefinition GetDefaultGadgetDefinitionForTypeSection(DataTypeSection typeSection)
+        {
+            if (typeSection is StringSection)
+                return GetGadgetDefinition(DataPointType.StringInput);
+            if (typeSection is EnumSection || (typeSection as IPrimitiveType)?.ClrType == typeof(bool))
+                return GetGadgetDefinition(DataPointType.DigitalInput);
+            if (typeSection is INumericType)
+                return GetGadgetDefinition(DataPointType.AnalogInput);
+            return null;
+        }
+
+        private static DpTableGadgetDefinition GetGadgetDefinition(DataPointType dataPointType)
+        {
+            switch (dataPointType)
+            {
+                case DataPointType.DigitalInput: return DpTableGadgetDefinitions.DigitalInput;
+                case DataPointType.DigitalOutput: return DpTableGadgetDefinitions.DigitalOutput;
+                case DataPointType.AnalogInput: return DpTableGadgetDefinitions.AnalogInput;
+                case DataPointType.AnalogOutput: return DpTableGadgetDefinitions.AnalogOutput;
+                case DataPointType.StringInput: return DpTableGadgetDefinitions.StringInput;
+                case DataPointType.StringOutput: return DpTableGadgetDefinitions.StringOutput;
+                case DataPointType.DateTimeInput: return DpTableGadgetDefinitions.DateTimeInput;
+                case DataPointType.DateTimeOutput: return DpTableGadgetDefinitions.DateTimeOutput;
+                case DataPointType.TimeSpanInput: return DpTableGadgetDefinitions.TimeSpanInput;
+                case DataPointType.TimeSpanOutput: return DpTableGadgetDefinitions.TimeSpanOutput;
+                case DataPointType.Tpg: return DpTableGadgetDefinitions.Tpg;
+                default: return null;
+            }
         }
     }
 }

@@ -15,6 +15,7 @@ using RALROVO.Core.Utility;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions;
+using DpTableTemplateModel = RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
