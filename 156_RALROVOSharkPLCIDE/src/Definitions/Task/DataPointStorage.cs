@@ -4,8 +4,6 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
-using ScadaStateMapping = RALROVO.SCADA.Data.BasicDPProperties.ValueProperties.StateMapping;
-using ScadaStateMappings = RALROVO.SCADA.Data.BasicDPProperties.ValueProperties.StateMappings;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Task
 {
@@ -233,10 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 									if (mergeModified)
 									{
 										DpTableGadgetProperties.StateMappings.Set(currentGadget,
-										                                          new ScadaStateMappings
-										                                          {
-											                                          Mappings = mergeStateMappings.ToArray()
-										                                          });
+										                                          new StateMappings<ScadaStateMapping>(currentMappings.MappingType, mergeStateMappings.ToArray()));
 									}
 								}
 								break;
