@@ -69,7 +69,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             m_CapsKey = capsKey;
             m_MemoryCapsKey = memoryCapsKey;
             
-            this.m_ValidationDictionary = ObservableDictionary<string, ValidationResult>.CreateNew();
+            this.m_ValidationDictionary = new ObservableDictionary<string, ValidationResult>();
             
             this.m_EntryRegistrations = new Dictionary<WeakReferenceKey<HmiTextMenuEntry>, TEntryRegistration>();
             this.m_GadgetCount = new Dictionary<IHmiTextGadgetDefinition, int>();
@@ -89,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         {
             // A change that carries no new value (a removal) reaches the callback as a null
             // result. Disposing the returned handle ends the subscription.
-            return this.m_ValidationDictionary.AddOnItemChanged((col, args) => 
+            EventHandler<NotifyDictionaryChangedEventArgs<string, ValidationResult>> handler = (col, args) =>
             {
                 var specific = args as NotifyDictionaryChangedEventArgs<string, ValidationResult>;
                 
@@ -99,8 +99,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
                     return;
                 }
 
-                callback.Invoke(specific.Key, specific.NewValue);
-            });
+                callback.Invoke(specific.Key, specific.NewValue.Value);
+            };
+            this.m_ValidationDictionary.ItemChanged += handler;
+            return new ActionDisposable(() => this.m_ValidationDictionary.ItemChanged -= handler);
         }
         
         /// <summary>
@@ -253,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             {
                 // The weak key is taken outside the lock. Equal keys for the same entry are what
                 // make the lookup find an earlier registration.
-                var weakKey = item.AsWeakKey();
+                var weakKey = WeakExtensions.AsWeakKey(item);
                 
                 lock(this.m_RegistrationLock)
                 {
@@ -289,7 +291,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         {
             if(!this.TryRunTransaction(out var transaction)) return;
 
-            var weakKey = item.AsWeakKey();
+            var weakKey = WeakExtensions.AsWeakKey(item);
 
             try
             {

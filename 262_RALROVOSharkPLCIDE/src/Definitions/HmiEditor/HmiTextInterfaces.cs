@@ -15,7 +15,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {
     [SerializationGuid("1761E67E-299E-4802-9C68-C35CF5FA95CB")]
     [Undo]
-    public abstract class HmiTextGadgetBase : PropertyChangedNotifierBase, IHmiTextGadget, IRalrovoSerializable
+    public abstract class HmiTextGadgetBase : PropertyChangedNotifierBase, IHmiTextGadget, IRalrovoSerializable, IExposedChangedNotificationMethod
     {
         #region Members: Fields
 
@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
         void IHmiTextGadget.SetParent(HmiTextMenuEntry parentEntry)
         {
-            m_ParentEntry = parentEntry != null ? parentEntry.AsWeakRef() : null;
+            m_ParentEntry = parentEntry != null ? WeakExtensions.AsWeakRef(parentEntry) : null;
         }
 
         bool IHmiTextGadget.TryGetParent(out HmiTextMenuEntry parentEntry)
@@ -676,7 +676,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             {
                 // The connection property serves as this gadget's Link, so listeners bound to Link
                 // have to be told when it changes.
-                RaisePropertyChanged(nameof(Link));
+                RaisePropertyChanged(nameof(IHmiLinkedGadget.Link));
             }
         }
 

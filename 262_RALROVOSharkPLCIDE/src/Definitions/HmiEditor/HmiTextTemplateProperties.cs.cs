@@ -31,6 +31,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 	public static class HmiTextTemplateItemProperties
 	{
 		/// <summary>
+		/// The item type these definitions target: the text template's document key.
+		/// </summary>
+		static class Targets
+		{
+			public const string HmiTextTemplateItemType = SolutionItemKeysHmiText.HmiTextTemplate;
+		}
+
+		/// <summary>
 		/// Gets the properties definition for the 'TypeProperty' property.
 		/// Type of the template.
 		/// </summary>
@@ -95,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		public static readonly SimplePropertyDefinition<bool> UseLazyLoadProperty =
 				PropertyDefinitions.DefineSimple<bool>(typeof(HmiTextTemplateItemProperties).FullName, true,
 					null,
-					PropertyFlags.Private);
+					PropertyFlags.Hidden);
 
 
 		/// <summary>
@@ -279,6 +287,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		public TemplateLink(ItemReference templateReference) : base(templateReference) { }
 
 		/// <summary>
+		/// A link to the template's item.
+		/// </summary>
+		public TemplateLink(HmiTextTemplate template) : base(template.ParentItem.GetRef()) { }
+
+		/// <summary>
+		/// The names the editor's views and the export parts use for the reference and the linked template.
+		/// </summary>
+		public ItemReference TemplateRef => TemplateReference;
+
+		public HmiTextTemplate Target => Template as HmiTextTemplate;
+
+		public object TargetObject => Template;
+
+		/// <summary>
 		/// Returns null for a null reference instead of building an empty link.
 		/// </summary>
 		public static TemplateLink Create(ItemReference templateReference)
@@ -407,7 +429,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		{
 			// Touches Children before Clear so the existing entry tree is materialized first; the
 			// read result is discarded on purpose.
-			_ = document.RootMenuEntry.Children;
+			var children = document.RootMenuEntry.Children;
 
 			// Undo stays off while the document is replaced wholesale, so the clear and the new
 			// root do not become undoable steps; it is turned back on only after template
@@ -469,7 +491,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 			foreach (HmiTemplateInfo info in templateInformations)
 			{
 				bool replaced = false;
-				var newTemplateItem = HmiTemplateManager.Current.GetRecreateHmiTemplate(info, configuration, ref replaced);
+				var newTemplateItem = HmiTemplateManager.Current.GetRecreateHmiTemplate(info, configuration, out replaced);
 
 				// Dictionary.Add throws if two informations carry the same template guid and both
 				// are replaced.
@@ -498,7 +520,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
 		public string DefaultName => GetType().FullName;
 
-		public Guid TypeId => GetType().GetTypeGuid();
+		public Guid TypeId => SerializationGuidAttribute.GetTypeGuid(GetType());
 
 		public void ReadFrom(IReader reader)
 		{

@@ -73,7 +73,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 var res = v.Validate(target, HmiTextGadgetDefinitions.HmiTemplateGadget);
                 // The first Warning or Error decides the result at once, even if an earlier
                 // validator succeeded.
-                if (res.Level >= ValidationResultLevel.Warning)
+                if (res.Level >= ValidationResult.Levels.Warning)
                     return false;
                 if (res != ValidationResult.Ignored)
                     retVal = true;
@@ -114,7 +114,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             #region Default hmi text templates
             public System.Collections.Generic.IEnumerable<TemplateLinkView> GetTemplateViewsForObject(object obj)
             {
-                var tpls = GetTemplatesForObject(obj).Select(t => TemplateLinkView.Create(t.GetRef()));
+                var tpls = GetTemplatesForObject(obj).Select(t => TemplateLinkView.Create(TemplateLink.Create(t.GetRef())));
                 return tpls;
             }
             /// <summary>

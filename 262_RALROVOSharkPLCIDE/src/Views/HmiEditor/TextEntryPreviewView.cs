@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using RALROVO.ApplicationModel.View;
 using RALROVO.Core.Extensions;
@@ -33,8 +34,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             {
                 // The gadget belongs to the entry, so its format change is routed through the
                 // entry's change handler to refresh this row.
-                m_GadgetSubscription = gadget.AddPropertyChangedHandler(x => OnWrappedItemPropertyChanged(HmiTextGadget.PropertyFormatForLcd.Name), HmiTextGadget.PropertyFormatForLcd.Name)
-                    .AndIfNotNull(m_GadgetSubscription);
+                m_GadgetSubscription = CompoundDisposable.Create(new[] { gadget.AddPropertyChangedHandler(x => OnWrappedItemPropertyChanged(nameof(HmiTextGadgetBase.FormatForLcd)), nameof(HmiTextGadgetBase.FormatForLcd)),
+                    m_GadgetSubscription }.Where(subscription => subscription != null));
             }
         }
 
@@ -107,7 +108,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
         protected override void OnWrappedItemPropertyChanged(string propertyName)
         {
             base.OnWrappedItemPropertyChanged(propertyName);
-            if (propertyName == HmiTextGadget.PropertyFormatForLcd.Name)
+            if (propertyName == nameof(HmiTextGadgetBase.FormatForLcd))
             {
                 if (UpdatePreviewString())
                 {
@@ -115,7 +116,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                     RaisePropertyChanged(nameof(Overlap));
                 }
             }
-            if (propertyName == HmiTextMenuEntry.PropertyHasOpenableGadget.Name)
+            if (propertyName == nameof(HmiTextMenuEntry.HasOpenableGadget))
             {
                 if (UpdatePreviewString())
                 {
