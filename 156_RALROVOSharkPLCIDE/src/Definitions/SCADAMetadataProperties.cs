@@ -239,8 +239,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<bool?>.Create("Metadata",
                                                     SCADAMetadataProperties.SCADAImport,
                                                     GetDefaulSCADAImport(() => SCADAImport),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
         /// <summary>
         /// Holds the nullable stored value. It is read only through DataPointType_Temporary, which
@@ -252,16 +252,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                     CommonMetadataProperties.CreateInheritedGet<DataPointType?>(
                                                         () => DataPointType_Internal,
                                                         DataPointType.NotSet),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
         /// <summary>
         /// DataPointType
         /// </summary>
         public static readonly TemporaryPropertyDefinition<DataPointType, object> DataPointType_Temporary =
             new TemporaryPropertyDefinition<DataPointType, object>(
-                id: "Temporary.Library.Metadata.ExportImportScada_DataPointType",
-                getterGenerator: (target) =>
+                name: "Temporary.Library.Metadata.ExportImportScada_DataPointType",
+                getter: (target) =>
                 {
                     // A null target gives NotSet and never reaches the inheritance lookup.
                     if (target == null)
@@ -275,7 +275,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                         return value.Value;
                     return LibraryModel.DataPointTypeMapper.GetDefaultDataPointTypeForVariable(target);
                 },
-                 setterGenerator: (target, value) =>
+                 setter: (target, value) =>
                  {
                      // Writes to a null target are dropped quietly to match the getter.
                      if (target == null)
@@ -293,8 +293,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<StateMappings>.Create("Metadata",
                                                     SCADAMetadataProperties.StateMappings,
                                                     CommonMetadataProperties.CreateInheritedGet<StateMappings>(() => StateMappings, default(StateMappings)),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
 
         /// <summary>
@@ -304,8 +304,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<bool>.Create("Metadata",
                                                     SCADAMetadataProperties.CheckAlarmMin,
                                                     CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckAlarmMin, false),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
 
         /// <summary>
@@ -315,8 +315,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<bool>.Create("Metadata",
                                                     SCADAMetadataProperties.CheckAlarmMax,
                                                     CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckAlarmMax, false),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
 
         /// <summary>
@@ -326,8 +326,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<AnalogOutputType>.Create("Metadata",
                                                     SCADAMetadataProperties.AnalogOutputType,
                                                     CommonMetadataProperties.CreateInheritedGet<AnalogOutputType>(() => AnalogOutputType, IDE.Definitions.AnalogOutputType.PlusMinusInit),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
         /// <summary>
         /// CheckLowLimit
@@ -336,8 +336,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<bool>.Create("Metadata",
                                                     SCADAMetadataProperties.CheckLowLimit,
                                                     CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckLowLimit, false),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
 
         /// <summary>
@@ -347,8 +347,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<bool>.Create("Metadata",
                                                     SCADAMetadataProperties.CheckHighLimit,
                                                     CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckHighLimit, false),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
         /// <summary>
         /// Decrement
@@ -357,8 +357,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<double>.Create("Metadata",
                                                     SCADAMetadataProperties.Decrement,
                                                     CommonMetadataProperties.CreateInheritedGet<double>(() => Decrement, -1.0),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
 
         /// <summary>
@@ -368,8 +368,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<double>.Create("Metadata",
                                                     SCADAMetadataProperties.Increment,
                                                     CommonMetadataProperties.CreateInheritedGet<double>(() => Increment, 1.0),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
 
         /// <summary>
@@ -378,9 +378,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         public static readonly AdvancedTemporaryProperty<AnalogButtons> AnalogButtons =
             AdvancedTemporaryProperty<AnalogButtons>.Create("Metadata",
                                                     SCADAMetadataProperties.AnalogButtons,
-                                                    CommonMetadataProperties.CreateInheritedGet<AnalogButtons>(() => AnalogButtons, null),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    CommonMetadataProperties.CreateInheritedGet<AnalogButtons>(() => AnalogButtons, default(AnalogButtons)),
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
 
         /// <summary>
@@ -390,8 +390,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             AdvancedTemporaryProperty<string>.Create("Metadata",
                                                     SCADAMetadataProperties.UserFriendlyName,
                                                     CommonMetadataProperties.CreateInheritedGet<string>(() => UserFriendlyName, null),
-                                                    inheritable: true,
-                                                    inheritedProperty: false
+                                                    delegatePropertyChanges: true,
+                                                    nullAsTakeSourcePropertyDefault: false
                                                     );
     }
 }

@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.SCADAImport,
                     GetDefaulSCADAImport(() => SCADAImport),
-                    getDefaultValue: true
+                    delegatePropertyChanges: true
                 );
         public static readonly AdvancedTemporaryProperty<string> DataPointType_Internal =
             AdvancedTemporaryProperty<string>.Create
@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     // datapoint type
                     // explicitne nastaveny vlastnostou DataPointType
                     var dp = ((Func<object, string>)
-                    CommonMetadataProperties.CreateInheritedGet<string>(() => DataPointType_Internal))(x);
+                    CommonMetadataProperties.CreateInheritedGet<string>(() => DataPointType_Internal, null))(x);
                     // An explicitly set or inherited DataPointType wins. Only when it is null is
                     // the gadget default consulted, and that may also be null.
                     if (dp != null)
@@ -45,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     var defaultGadgetDefinition = DataPointTypeMapper.GetDefaultGadgetDefinition(x);
                     return defaultGadgetDefinition?.DataPointTypeKey;
                 },
-                getDefaultValue: true
+                delegatePropertyChanges: true
             );
         /// <summary>
         /// A bridge for editing by gadget definition. Reads map the stored key to its definition,
@@ -80,7 +80,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.StateMappings,
                     CreateDefaultStateMappings,
-                    getDefaultValue: true
+                    delegatePropertyChanges: true
                 );
 
         ///<summary>
@@ -91,7 +91,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.TpgStateMappings,
                     CreateDefaultTpgStateMappings,
-                    getDefaultValue: true
+                    delegatePropertyChanges: true
                 );
 
         ///<summary>
@@ -103,8 +103,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.CheckAlarmMin,
                     (Func<object, bool>)
-                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckAlarmMin),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckAlarmMin, false),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<bool> CheckAlarmMax =
@@ -113,8 +113,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.CheckAlarmMax,
                     (Func<object, bool>)
-                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckAlarmMax),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckAlarmMax, false),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<AnalogOutputType> AnalogOutputType =
@@ -123,8 +123,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.AnalogOutputType,
                     (Func<object, AnalogOutputType>)
-                    CommonMetadataProperties.CreateInheritedGet<AnalogOutputType>(() => AnalogOutputType, AnalogOutputType.PlusMinusInit),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<AnalogOutputType>(() => AnalogOutputType, RALROVO.SharkPLC.IDE.Definitions.AnalogOutputType.PlusMinusInit),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<bool> CheckLowLimit =
@@ -133,8 +133,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.CheckLowLimit,
                     (Func<object, bool>)
-                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckLowLimit, defaultValue: true),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckLowLimit, defaultVal: true),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<bool> CheckHighLimit =
@@ -143,8 +143,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.CheckHighLimit,
                     (Func<object, bool>)
-                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckHighLimit, defaultValue: true),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<bool>(() => CheckHighLimit, defaultVal: true),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<bool> AlarmMemoryEnabled =
@@ -153,8 +153,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.AlarmMemoryEnabled,
                     (Func<object, bool>)
-                    CommonMetadataProperties.CreateInheritedGet<bool>(() => AlarmMemoryEnabled, defaultValue: true),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<bool>(() => AlarmMemoryEnabled, defaultVal: true),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<TimeSpan> AlarmDelay =
@@ -163,8 +163,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.AlarmDelay,
                     (Func<object, TimeSpan>)
-                    CommonMetadataProperties.CreateInheritedGet<TimeSpan>(() => AlarmDelay, defaultValue: TimeSpan.Zero),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<TimeSpan>(() => AlarmDelay, defaultVal: TimeSpan.Zero),
+                    delegatePropertyChanges: true
                 );
 
         /// <summary>
@@ -177,8 +177,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.Decrement,
                     (Func<object, double>)
-                    CommonMetadataProperties.CreateInheritedGet<double>(() => Decrement, defaultValue: -1.0d),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<double>(() => Decrement, defaultVal: -1.0d),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<double> Increment =
@@ -187,8 +187,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.Increment,
                     (Func<object, double>)
-                    CommonMetadataProperties.CreateInheritedGet<double>(() => Increment, defaultValue: 1.0d),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<double>(() => Increment, defaultVal: 1.0d),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<AnalogButtons> AnalogButtons =
@@ -197,8 +197,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.AnalogButtons,
                     (Func<object, AnalogButtons>)
-                    CommonMetadataProperties.CreateInheritedGet<AnalogButtons>(() => AnalogButtons),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<AnalogButtons>(() => AnalogButtons, default(AnalogButtons)),
+                    delegatePropertyChanges: true
                 );
 
         public static readonly AdvancedTemporaryProperty<string> UserFriendlyName =
@@ -207,8 +207,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     "Metadata",
                     ScadaMetadataProperties.UserFriendlyName,
                     (Func<object, string>)
-                    CommonMetadataProperties.CreateInheritedGet<string>(() => UserFriendlyName),
-                    getDefaultValue: true
+                    CommonMetadataProperties.CreateInheritedGet<string>(() => UserFriendlyName, null),
+                    delegatePropertyChanges: true
                 );
         #endregion
 
