@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
             if (LinkHelpers.TryGetTypeSection(link, out typeSection))
             {
                 bool isAnalog;
-                typeSection.TryGetVariableNumberRange(out result, out isAnalog);
+                RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(typeSection, out result, out isAnalog);
             }
             else
             {
@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
                 if (LinkHelpers.TryGetVariableType(link, out type))
                 {
                     bool isAnalog;
-                    type.TryGetVariableNumberRange(out result, out isAnalog);
+                    RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(type, out result, out isAnalog);
                 }
             }
 
@@ -513,7 +513,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         /// </summary>
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport(typeof(DpTableGadget), 10)]
-        public static readonly IHmiGadgetPropertyDefaultValueGenerator NameDefaultGenerator = LinkedVariableGeneratorFactory.CreateCustom<string, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableItemProperties.Name, GetNameFromDpType, HmiInheritance.TypeBased);
+        public static readonly IHmiGadgetPropertyDefaultValueGenerator NameDefaultGenerator = LinkedVariableGeneratorFactory.CreateCustom<string, IHmiLinkBase>(DpTableGadgetProperties.VariableLinkProperty, DpTableItemProperties.Name, GetNameFromDpType, HmiInheritance.InheritedValue);
 
         /// <summary>
         /// The range 0 to 100 is the fallback when no range can be inherited from the linked

@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
                 this.RaisePropertyChanging(nameof(Parent));
 
                 if (value == null) m_ParentRef = null;
-                else m_ParentRef = value.AsWeakRef();
+                else m_ParentRef = WeakExtensions.AsWeakRef(value);
 
                 this.RaisePropertyChanged(nameof(Parent));
             }

@@ -71,6 +71,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
             PropertyDefinitions.DefineSimple<int?>("ExportImport.Scada.DataPoint.ErrorId", null, null, PropertyFlags.Transient);
 
         /// <summary>
+        /// Set when a deploy validation reports an error or a warning on the point (DeployPlatformsScada); a build's
+        /// start clears them (DpTableTemplate.ClearErrorsAndWarnings). Not saved.
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<bool> HasErrorProperty =
+            PropertyDefinitions.DefineSimple("ExportImport.Scada.DataPoint.HasError", false, null, PropertyFlags.Transient);
+
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<bool> HasWarningProperty =
+            PropertyDefinitions.DefineSimple("ExportImport.Scada.DataPoint.HasWarning", false, null, PropertyFlags.Transient);
+
+        /// <summary>
         /// The definition of the point's gadget type (its name names a point that has none).
         /// </summary>
         [ItemDefinition]
@@ -135,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [Definition("dpt_data_point")]
         public static readonly PropertyDefinitionBase<AnalogOutputType> AnalogOutputType =
             PropertyDefinitions.DefineSimple("ExportImport.Scada.DataPoint.AnalogOutputType",
-                AnalogOutputType.PlusMinusInit);
+                RALROVO.SharkPLC.IDE.Definitions.AnalogOutputType.PlusMinusInit);
 
         /// <summary>
         /// The high limit definition is keyed "CheckHiLimit", not "CheckHighLimit"; changing either

@@ -50,6 +50,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         }
         public UndoableCollection<DpTableItem> Items { get { return m_Items; } private set { m_Items = value; } }
 
+        /// <summary>
+        /// issue 31: clears the error and warning marks the last deploy validation left on the data points (a build's
+        /// start calls it, BuildEventsHandlers.Scada).
+        /// </summary>
+        public void ClearErrorsAndWarnings()
+        {
+            foreach (var dataPoint in Items.GetDescendantDataPoints())
+            {
+                DpTableItemProperties.HasErrorProperty.Set(dataPoint, false);
+                DpTableItemProperties.HasWarningProperty.Set(dataPoint, false);
+            }
+        }
+
         private IDisposable m_Subscription;
         private UndoableCollection<DpTableItem> m_Items;
 
@@ -95,7 +108,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         {
             // Held as a weak key so the table does not keep its solution item alive; ParentItem
             // returns null once that item is collected.
-            m_ParentItem = parentItem.AsWeakKey();
+            m_ParentItem = WeakExtensions.AsWeakKey(parentItem);
         }
 
 

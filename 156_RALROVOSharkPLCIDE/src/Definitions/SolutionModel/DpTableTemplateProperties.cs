@@ -111,5 +111,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [Definition("terminal")]
         public static readonly PropertyDefinitionBase<TemplateExportInfo> DeviceTemplate =
             PropertyDefinitions.DefineAggregable("SCADATerminalProperties.DeviceTemplate", (TemplateExportInfo)null);
-    }
+    
+        /// <summary>
+        /// issue 31: the data point table and the graphical schema exported to the terminal's SCADA project (the
+        /// deploy exporter and the schema export read them, removing a template clears them), as the device template.
+        /// </summary>
+        [ItemDefinition]
+        [Definition("terminal")]
+        public static readonly PropertyDefinitionBase<TemplateExportInfo> DataPointTableProperty =
+            PropertyDefinitions.DefineAggregable("SCADATerminalProperties.DataPointTable", (TemplateExportInfo)null);
+
+        [ItemDefinition]
+        [Definition("terminal")]
+        public static readonly PropertyDefinitionBase<TemplateExportInfo> SchemaProperty =
+            PropertyDefinitions.DefineAggregable("SCADATerminalProperties.Schema", (TemplateExportInfo)null);
+}
 }

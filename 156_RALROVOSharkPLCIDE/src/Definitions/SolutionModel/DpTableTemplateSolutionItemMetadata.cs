@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 
                 MetadataProperties.PropertyGridGroupName, Gettext._("Data Point Table Template Properties"),
                 MetadataProperties.DocumentFileExtension, "dptable",
-                MetadataProperties.Icon, "pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/File_16_enabled.png"
+                MetadataProperties.Icon0, "pack://application:,,,/RALROVO.SharkPLC.IDE.Solution;component/Resources/Images/File_16_enabled.png"
                 );
         
         /// <summary>

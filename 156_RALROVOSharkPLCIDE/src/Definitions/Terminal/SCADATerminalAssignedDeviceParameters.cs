@@ -77,5 +77,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 PropertyFlags.Persistent |
                 PropertyFlags.Serializable                                        // Property flags.  
                 );
-    }
+    
+        /// <summary>
+        /// issue 31: the history profile the assigned controller's saved variables are logged with (the history
+        /// profiles cache lists it as the controller's profile).
+        /// </summary>
+        [ItemDefinition]
+        [Definition(typeof(SCADATerminalAssignedDeviceParameters))]
+        public static readonly PropertyDefinitionBase<HistoryProfileParameters>
+            PlcHistoryProfile = PropertyDefinitions.DefineSimple(
+                "SCADATerminalAssignedDeviceParameters.PlcHistoryProfile", default(HistoryProfileParameters), null,
+                PropertyFlags.Persistent | PropertyFlags.Serializable);
+}
 }

@@ -134,5 +134,29 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 PropertyFlags.Persistent |
                 PropertyFlags.Serializable                                          // Property flags.
                 );
-    }
+    
+        // issue 31: the SCADA project's domain and default schema rights (the schema export sets its groups' rights
+        // from them) and the terminal's own history profiles (the history profiles cache lists them)
+
+        [ItemDefinition]
+        [Definition(typeof(SCADATerminalParameters))]
+        public static readonly PropertyDefinitionBase<string>
+            ScadaProjectDomain = PropertyDefinitions.DefineSimple(
+                "SCADATerminalParameters.ProjectDomain", default(string), null,
+                PropertyFlags.Persistent | PropertyFlags.Serializable);
+
+        [ItemDefinition]
+        [Definition(typeof(SCADATerminalParameters))]
+        public static readonly PropertyDefinitionBase<Task.DefaultScadaRights>
+            ScadaProjectDefaultRights = PropertyDefinitions.DefineSimple(
+                "SCADATerminalParameters.ProjectDefaultRights", Task.DefaultScadaRights.EveryoneReadWrite, null,
+                PropertyFlags.Persistent | PropertyFlags.Serializable);
+
+        [ItemDefinition]
+        [Definition(typeof(SCADATerminalParameters))]
+        public static readonly PropertyDefinitionBase<HistoryProfileParameters[]>
+            ScadaHistoryProfiles = PropertyDefinitions.DefineSimple(
+                "SCADATerminalParameters.HistoryProfiles", default(HistoryProfileParameters[]), null,
+                PropertyFlags.Persistent | PropertyFlags.Serializable);
+}
 }

@@ -161,15 +161,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
             if (LinkHelpers.TryGetTypeSection(linkBase, out DataTypeSection? typeSec))
             {
-                typeSec.TryGetVariableNumberRange(out range, out onlyUnsigned);
+                RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(typeSec, out range, out onlyUnsigned);
             }
             else if (LinkHelpers.TryGetVariableType(linkBase, out Type? type))
             {
-                type.TryGetVariableNumberRange(out range, out onlyUnsigned);
+                RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(type, out range, out onlyUnsigned);
             }
             else
             {
-                ElementaryType.Real.TryGetVariableNumberRange(out range, out onlyUnsigned);
+                RALROVO.Core.Extensions.TypeExtensions.TryGetVariableNumberRange(ElementaryType.Real, out range, out onlyUnsigned);
             }
 
             if (range != null)

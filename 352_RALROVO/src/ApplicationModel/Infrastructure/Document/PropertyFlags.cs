@@ -346,8 +346,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         IncludeErrors = Empty,
         // issue 31 (156): the SCADA data point table's names: a data point gadget's own properties are ordinary ones
         // (MountingPropertyFlags); a history profile's name, URL and user must have a value (NotNull, as Required);
+        // the table template's view state (visual tree key, hierarchy) is not saved with it (TransientByDefault, as Transient);
         // UniqueItem names no bit any code reads: declared empty, granting nothing
         MountingPropertyFlags = Normal,
+        TransientByDefault = Transient,
         NotNull = Mandatory,
         UniqueItem = Empty,
         SuppressTrivialValues = Empty,
