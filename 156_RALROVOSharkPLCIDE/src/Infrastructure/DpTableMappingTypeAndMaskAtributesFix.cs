@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 solutionChanged = true;
                 // Only elements without any mappingType get the default, so values already present
                 // are never overwritten.
-                element.SetAttributeValue("mappingType", StateMappingType.StateMappingDefinition);
+                element.SetAttributeValue("mappingType", StateMappingType.Mask);
             }
             return solutionChanged;
         }

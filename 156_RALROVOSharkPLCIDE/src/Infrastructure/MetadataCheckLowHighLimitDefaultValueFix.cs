@@ -29,9 +29,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
             // are taken to write both limit elements already.
             if (version.RevisionNumberAsInt > 133720) return;
 
-            var metadataFiles = (from fileInfo in solutionDocument.GetSolutionSubItems(fileName)
+            var metadataFiles = (from fileInfo in SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                                  where fileInfo.Extension == ".spr"
-                                 from hmiProjFileInfo in fileInfo.GetMetadataFiles()
+                                 from hmiProjFileInfo in SolutionValidatorHelpers.GetMetadataFiles(fileInfo)
                                  select hmiProjFileInfo).ToArray();
 
             foreach (var metadataFileInfo in metadataFiles)
@@ -63,9 +63,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
         public override void FixIssue(XDocument solutionDocument, string fileName)
         {
-            var metadataFiles = (from fileInfo in solutionDocument.GetSolutionSubItems(fileName)
+            var metadataFiles = (from fileInfo in SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                                  where fileInfo.Extension == ".spr"
-                                 from hmiProjFileInfo in fileInfo.GetMetadataFiles()
+                                 from hmiProjFileInfo in SolutionValidatorHelpers.GetMetadataFiles(fileInfo)
                                  select hmiProjFileInfo).ToArray();
 
             foreach (var metadataFileInfo in metadataFiles)

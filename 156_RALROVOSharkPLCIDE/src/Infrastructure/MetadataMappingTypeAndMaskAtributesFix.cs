@@ -25,9 +25,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
         {
             IssueDetected = false;
 
-            var metadataFiles = (from fileInfo in solutionDocument.GetSolutionSubItems(fileName)
+            var metadataFiles = (from fileInfo in SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                                  where fileInfo.Extension == ".spr"
-                                 from hmiProjFileInfo in fileInfo.GetMetadataFiles()
+                                 from hmiProjFileInfo in SolutionValidatorHelpers.GetMetadataFiles(fileInfo)
                                  select hmiProjFileInfo).ToArray();
 
             foreach (var metadataFileInfo in metadataFiles)
@@ -59,9 +59,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
         public override void FixIssue(XDocument solutionDocument, string fileName)
         {
-            var metadataFiles = (from fileInfo in solutionDocument.GetSolutionSubItems(fileName)
+            var metadataFiles = (from fileInfo in SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                                  where fileInfo.Extension == ".spr"
-                                 from hmiProjFileInfo in fileInfo.GetMetadataFiles()
+                                 from hmiProjFileInfo in SolutionValidatorHelpers.GetMetadataFiles(fileInfo)
                                  select hmiProjFileInfo).ToArray();
 
             foreach (var metadataFileInfo in metadataFiles)
@@ -87,12 +87,12 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
         {
             //check 'and' and 'nop' attributes first
             var hasObsoleteAttributes =  metadataDocument.Descendants().Where(element => element.Name.LocalName.Equals("s", StringComparison.InvariantCultureIgnoreCase) &&
-                                                                                        (element.GetAttributeByInvariantName("and") != null ||
-                                                                                         element.GetAttributeByInvariantName("nop") != null)).Any();
+                                                                                        (SolutionValidatorHelpers.GetAttributeByInvariantName(element, "and") != null ||
+                                                                                         SolutionValidatorHelpers.GetAttributeByInvariantName(element, "nop") != null)).Any();
 
             //check for empty mapping type attribute
             var hasEmptyMappingTypeAttribute = metadataDocument.Descendants().Where(element => element.Name.LocalName.Equals("ExportImportScada_StateMappings", StringComparison.InvariantCultureIgnoreCase))
-                                                             .Where(element => element != null && element.GetAttributeByInvariantName("mappingType") == null)
+                                                             .Where(element => element != null && SolutionValidatorHelpers.GetAttributeByInvariantName(element, "mappingType") == null)
                                                              .Any();
 
             return hasObsoleteAttributes || hasEmptyMappingTypeAttribute;
@@ -110,8 +110,8 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 //fix 'and' and 'nop' attributes first
                 var resultElements = (from element in metadataDocument.Descendants()
                                       where element.Name.LocalName.Equals("s", StringComparison.InvariantCultureIgnoreCase) &&
-                                            (element.GetAttributeByInvariantName("and") != null ||
-                                             element.GetAttributeByInvariantName("nop") != null)
+                                            (SolutionValidatorHelpers.GetAttributeByInvariantName(element, "and") != null ||
+                                             SolutionValidatorHelpers.GetAttributeByInvariantName(element, "nop") != null)
                                       select element).ToArray();
 
                 // Setting an attribute value to null removes it, so after the copy only the new
@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 {
                     result = true;
 
-                    var andAttribute = resultElement.GetAttributeByInvariantName("and");
+                    var andAttribute = SolutionValidatorHelpers.GetAttributeByInvariantName(resultElement, "and");
                     if (andAttribute != null)
                     {
                         // The value is copied unchanged, for example and="61696" becomes
@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                         resultElement.SetAttributeValue("and", null);
                     }
 
-                    var nopAttribute = resultElement.GetAttributeByInvariantName("nop");
+                    var nopAttribute = SolutionValidatorHelpers.GetAttributeByInvariantName(resultElement, "nop");
                     if (nopAttribute != null)
                     {
                         resultElement.SetAttributeValue("nopMask", nopAttribute.Value);
@@ -141,7 +141,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
             var stateMappingsElements = (from element in metadataDocument.Descendants()
                                 where element.Name.LocalName.Equals("ExportImportScada_StateMappings", StringComparison.InvariantCultureIgnoreCase)
-                                where element != null && element.GetAttributeByInvariantName("mappingType") == null
+                                where element != null && SolutionValidatorHelpers.GetAttributeByInvariantName(element, "mappingType") == null
                                 select element).ToArray();
 
             foreach (var resultElement in stateMappingsElements)
@@ -150,7 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
                 // Mappings without a mapping type get Independent; an existing mappingType, even
                 // an empty string, is left alone because only a missing attribute matches.
-                resultElement.SetAttributeValue("mappingType", StateMappingType.Independent);
+                resultElement.SetAttributeValue("mappingType", StateMappingType.Mask);
             }
 
             return result;

@@ -39,9 +39,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
         {
             IssueDetected = false;
 
-            var dpTableTemplates = (from fileInfo in solutionDocument.GetSolutionSubItems(fileName)
+            var dpTableTemplates = (from fileInfo in SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                                     where fileInfo.Extension == ".hmiproj"
-                                    from hmiProjFileInfo in fileInfo.GetTemplateFiles("dp_table_template")
+                                    from hmiProjFileInfo in SolutionValidatorHelpers.GetTemplateFiles(fileInfo, "dp_table_template")
                                     select hmiProjFileInfo).ToArray();
 
             foreach (var dpTableTemplateFileInfo in dpTableTemplates)
@@ -76,9 +76,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
         public override void FixIssue(XDocument solutionDocument, string fileName)
         {
-            var dpTableTemplates = (from fileInfo in solutionDocument.GetSolutionSubItems(fileName)
+            var dpTableTemplates = (from fileInfo in SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                                     where fileInfo.Extension == ".hmiproj"
-                                    from hmiProjFileInfo in fileInfo.GetTemplateFiles("dp_table_template")
+                                    from hmiProjFileInfo in SolutionValidatorHelpers.GetTemplateFiles(fileInfo, "dp_table_template")
                                     select hmiProjFileInfo).ToArray();
 
             foreach (var dpTableTemplateFileInfo in dpTableTemplates)
@@ -115,8 +115,8 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
              */
 
             var hasObsoleteTags = dpTableTemplateDocument.Descendants().Where(element => element.Name.LocalName.Equals("StateMappings", StringComparison.InvariantCultureIgnoreCase) &&
-                                                                                         element.GetAttributeByInvariantName("type") == null &&
-                                                                                         element.GetAttributeByInvariantName("asm") == null).Any();
+                                                                                         SolutionValidatorHelpers.GetAttributeByInvariantName(element, "type") == null &&
+                                                                                         SolutionValidatorHelpers.GetAttributeByInvariantName(element, "asm") == null).Any();
 
             return hasObsoleteTags;
         }
@@ -135,8 +135,8 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
             var resultElements = (from element in dpTableTemplateDocument.Descendants()
                                   where element.Name.LocalName.Equals("StateMappings", StringComparison.InvariantCultureIgnoreCase) &&
-                                        element.GetAttributeByInvariantName("type") == null &&
-                                        element.GetAttributeByInvariantName("asm") == null
+                                        SolutionValidatorHelpers.GetAttributeByInvariantName(element, "type") == null &&
+                                        SolutionValidatorHelpers.GetAttributeByInvariantName(element, "asm") == null
                                   select element).ToArray();
 
             foreach (var resultElement in resultElements)
@@ -148,11 +148,11 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
                 result = true;
 
-                var stateMappingsElements = resultElement.GetElementByInvariantName("m");
+                var stateMappingsElements = SolutionValidatorHelpers.GetElementByInvariantName(resultElement, "m");
 
                 if (stateMappingsElements != null)
                 {
-                    stateMappingsElements.FixXElementNameNamespace(BasicPropsNamespace, "http://dev.jalmedor.eu/shark-ide-2");
+                    SolutionValidatorHelpers.FixXElementNameNamespace(stateMappingsElements, BasicPropsNamespace, "http://dev.jalmedor.eu/shark-ide-2");
 
                     // Only direct "s" children of the first "m" element are converted; any other
                     // "m" elements keep the old namespace.
@@ -160,24 +160,24 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
                     foreach (var entryElement in entryElements)
                     {
-                        entryElement.FixXElementNameNamespace(BasicPropsNamespace, "http://dev.jalmedor.eu/shark-ide-2");
+                        SolutionValidatorHelpers.FixXElementNameNamespace(entryElement, BasicPropsNamespace, "http://dev.jalmedor.eu/shark-ide-2");
 
                         // Values held as child elements named and, nop or text are lifted into
                         // attributes of the same name, and an existing attribute keeps its value
                         // only when no such child exists.
-                        var andAttribute = entryElement.GetElementByInvariantName("and");
+                        var andAttribute = SolutionValidatorHelpers.GetElementByInvariantName(entryElement, "and");
                         if (andAttribute != null)
                         {
                             entryElement.SetAttributeValue("and", andAttribute.Value);
                         }
 
-                        var nopAttribute = entryElement.GetElementByInvariantName("nop");
+                        var nopAttribute = SolutionValidatorHelpers.GetElementByInvariantName(entryElement, "nop");
                         if (nopAttribute != null)
                         {
                             entryElement.SetAttributeValue("nop", nopAttribute.Value);
                         }
 
-                        var textAttribute = entryElement.GetElementByInvariantName("text");
+                        var textAttribute = SolutionValidatorHelpers.GetElementByInvariantName(entryElement, "text");
                         if (textAttribute != null)
                         {
                             entryElement.SetAttributeValue("text", textAttribute.Value);
