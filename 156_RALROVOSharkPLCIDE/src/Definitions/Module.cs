@@ -26,8 +26,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             ApplicationModel.View.ViewsManager.RegisterView<DpTableTemplate, Views.DataPointTableEditor>("editor");
             ApplicationModel.View.ViewsManager.RegisterView<ApplicationModel.Infrastructure.Document.Item
                                     , Views.SolutionExplorer.DataPointTableEditorSolutionItemView>(
-                                viewKind: "default",
-                                constraint: "dp_table_template");
+                                viewkey: "default",
+                                objectkey: "dp_table_template");
         }
     }
 }

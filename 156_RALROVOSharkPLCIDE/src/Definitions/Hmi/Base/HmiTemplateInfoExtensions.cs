@@ -1,3 +1,4 @@
+using RALROVO.SharkPLC.IDE.Views.Dialog;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using static RALROVO.SharkPLC.IDE.Views.Dialog.NewHmiTemplateDialog;
 
@@ -7,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
     {
         #region NoInitDisplayTypeParameters
 
-        public static bool GetImportScadaVariables(this HmiTemplateInfo hmiTemplateInfo)
+        public static bool GetImportScadaVariables(this NewHmiTemplateDialog.HmiTemplateInfo hmiTemplateInfo)
         {
             // Returns false when the template is null or its display parameters are not table
             // parameters, rather than throwing.
