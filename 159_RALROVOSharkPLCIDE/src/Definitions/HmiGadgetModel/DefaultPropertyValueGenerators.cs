@@ -12,6 +12,7 @@ using System.Windows.Media;
 using static RALROVO.Core.Gettext.GT;
 using static RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.GadgetProperties;
 using static RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.EwMkGadgetProperties;
+using ButtonType = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.ButtonType;
 using stateMapping = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.HmiGraphicStateMapping;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
@@ -44,7 +45,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
             HmiGraphicStateMappings stateMappings =
                 StateMappingsHelpersHmi.CreateTPGStateMappingsForGadget<HmiGraphicStateMappings, HmiGraphicStateMapping>(
                     target,
-                    (mappings) => new HmiGraphicStateMappings(StateMappingType.TPG, mappings),
+                    (mappings) => new HmiGraphicStateMappings(StateMappingType.Value, mappings),
                     stateMapping.DefaultGraphicStateDescriptionConverter,
                     stateMapping.DefaultGraphicPersistentStateDescriptionConverter);
 
@@ -79,7 +80,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
             HmiGraphicStateMappings stateMappings =
                 StateMappingsHelpersHmi.CreateTPGStateMappingsForGadget<HmiGraphicStateMappings, HmiGraphicStateMapping>(
                     target,
-                    (mappings) => new HmiGraphicStateMappings(StateMappingType.TPG, mappings),
+                    (mappings) => new HmiGraphicStateMappings(StateMappingType.Value, mappings),
                     stateMapping.DefaultGraphicStateDescriptionConverter,
                     stateMapping.DefaultGraphicPersistentStateDescriptionConverter);
 
@@ -108,7 +109,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
             HmiGraphicStateMappings stateMappings =
                 StateMappingsHelpersHmi.CreateTPGStateMappingsForGadget<HmiGraphicStateMappings, HmiGraphicStateMapping>(
                     target,
-                    (mappings) => new HmiGraphicStateMappings(StateMappingType.TPG, mappings),
+                    (mappings) => new HmiGraphicStateMappings(StateMappingType.Value, mappings),
                     stateMapping.DefaultGraphicStateDescriptionConverter,
                     stateMapping.DefaultGraphicPersistentStateDescriptionConverter);
 
@@ -591,7 +592,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_HorizontalText", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> HorizontalText_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -646,7 +647,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_HorizontalTextIndicator", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> HorizontalTextIndicator_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -939,15 +940,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         /// Unlike the constant entries, this value is produced by a callback from the gadget and
         /// its linked variable. CreateCustom is told which property holds the variable link and
         /// which property receives the resulting state table. Each scheduler kind writes to its own
-        /// target property: bool, int or real. HmiInheritance.Global is passed to the factory along
+        /// target property: bool, int or real. HmiInheritance.InheritedValue is passed to the factory along
         /// with them.
         /// </summary>
         [HmiPropertyDefaultValueGeneratorExport("ew_SchedulerBool", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerBool_BoolTpgStateMappingsDefaultGenerator =
-            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
+            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(linkProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.BoolTpgStateMappingsProperty,
-																								(target, variable) => GetDefaultBoolTpgStateMappings(target, variable), HmiInheritance.Global);
+																								(target, variable) => GetDefaultBoolTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
 
         //SchedulerInt
@@ -978,9 +979,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
          [HmiPropertyDefaultValueGeneratorExport("ew_SchedulerInt", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerInt_IntTpgStateMappingsDefaultGenerator =
-            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
+            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(linkProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.IntTpgStateMappingsProperty,
-																								 (target, variable) => GetDefaultIntTpgStateMappings(target, variable), HmiInheritance.Global);
+																								 (target, variable) => GetDefaultIntTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
 
         //SchedulerReal
@@ -1011,9 +1012,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
          [HmiPropertyDefaultValueGeneratorExport("ew_SchedulerReal", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator SchedulerReal_RealTpgStateMappingsDefaultGenerator =
-            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(variableProperty: EwMkGadgetProperties.VariableProperty,
+            LinkedVariableGeneratorFactory.CreateCustom<HmiGraphicStateMappings, HmiLinkBase>(linkProperty: EwMkGadgetProperties.VariableProperty,
 																								 targetProperty: EwMkGadgetProperties.RealTpgStateMappingsProperty,
-																								 (target, variable) => GetDefaultRealTpgStateMappings(target, variable), HmiInheritance.Global);
+																								 (target, variable) => GetDefaultRealTpgStateMappings(target, variable), HmiInheritance.InheritedValue);
 
 
 
@@ -1287,7 +1288,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_VerticalText", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> VerticalText_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.
@@ -1341,7 +1342,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGadgetModel
         [HmiPropertyDefaultValueGeneratorExport("ew_VerticalTextIndicator", order: 10)]
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         public static readonly ConstantDefaultPropertyValueGenerator<FontSize> VerticalTextIndicator_FontSizeDefaultGenerator =
-            new ConstantDefaultPropertyValueGenerator<FontSize>(FontSizeProperty, FontSize.EW_MK_FONT_SIZE_12);
+            new ConstantDefaultPropertyValueGenerator<FontSize>(EwMkGadgetProperties.FontSizeProperty, RALROVO.HmiData.EmbeddedWizard.MK.FontSize.Caption);
 
         /// <summary>
         /// Not bold by default.

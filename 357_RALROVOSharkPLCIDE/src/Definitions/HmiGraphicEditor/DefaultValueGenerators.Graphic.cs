@@ -1,5 +1,8 @@
 #region Using Directives
 
+using RALROVO.SharkPLC.IDE.Definitions.HmiEditor;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -7,6 +9,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 using RALROVO.Core.Gettext;
+using PropertyPath = RALROVO.ApplicationModel.Infrastructure.Document.PropertyPath;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {

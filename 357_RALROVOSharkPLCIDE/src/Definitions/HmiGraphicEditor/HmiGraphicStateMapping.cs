@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
     /// The serialization GUID identifies this type in saved files, so changing it stops existing
     /// mappings from loading.
     /// </summary>
-    [SerializationGuid(guid: "366D62FC-D96D-42F7-9765-95BFC86E703A")]
+    [SerializationGuid("366D62FC-D96D-42F7-9765-95BFC86E703A")]
     public class HmiGraphicStateMapping : 
         StateMapping,
         IEquatable<HmiGraphicStateMapping>
@@ -81,6 +81,29 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public HmiGraphicStateMapping() : base()
         {
             InitializeDefaultValues();
+        }
+
+        /// <summary>
+        /// A state's text, value, image and text formatting, as the default alarm and state
+        /// mappings are built; colours left null keep the defaults.
+        /// </summary>
+        public HmiGraphicStateMapping(string text, decimal value, ItemReference imageSource, string fontFamily, int fontSize,
+            bool bold, bool italic, bool isValueEditable, bool isImageAllowed, string foregroundColor = null, string backgroundColor = null)
+            : this()
+        {
+            Text = text;
+            Value = value;
+            ImageSource = imageSource;
+            FontFamily = fontFamily;
+            FontSize = fontSize;
+            Bold = bold;
+            Italic = italic;
+            IsValueEditable = isValueEditable;
+            IsImageAllowed = isImageAllowed;
+            if (foregroundColor != null)
+                ForegroundColor = foregroundColor;
+            if (backgroundColor != null)
+                BackgroundColor = backgroundColor;
         }
 
         /// <summary>
@@ -249,7 +272,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private static bool TryConvertStateDescription(IStateDescription state, out HmiGraphicStateMapping mapping)
         {
             decimal mapValue;
-            if ((TryGetMappingValue(state.Value, valueOut: out mapValue) == false))
+            if ((TryGetMappingValue(state.Value, mappingValue: out mapValue) == false))
             {
                 mapping = null;
                 return false;
@@ -273,7 +296,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private static bool TryConvertPersistentStateDescription(PersistentStateDescription state, out HmiGraphicStateMapping mapping)
         {
             decimal mapValue;
-            if ((TryGetMappingValue(state.Value, valueOut: out mapValue) == false))
+            if ((TryGetMappingValue(state.Value, mappingValue: out mapValue) == false))
             {
                 mapping = null;
                 return false;

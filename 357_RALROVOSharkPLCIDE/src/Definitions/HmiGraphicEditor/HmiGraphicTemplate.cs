@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -53,6 +54,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
         public string TemplateName => ParentItem.Get(ItemProperties.NameProperty);
 
+        /// <summary>
+        /// The element the template is made for, by its type (as the text template's): the function
+        /// block, controller, program or terminal; none for another type.
+        /// </summary>
+        public IDeferredReference AssociatedReference
+        {
+            get
+            {
+                switch (TemplateType)
+                {
+                    case HmiTemplateType.FunctionBlock: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedFunctionBlockProperty);
+                    case HmiTemplateType.Plc: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedPlcProperty);
+                    case HmiTemplateType.Program: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedProgramProperty);
+                    case HmiTemplateType.Terminal: return ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedTerminalProperty);
+                    default: return null;
+                }
+            }
+        }
+
         /// <summary>The template's pages in their order.</summary>
         public IObservableList<GraphicEditorPageBase> EditorPages => m_EditorPages;
 
@@ -94,6 +114,32 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         {
             foreach (var page in m_EditorPages)
                 page.ClearErrorsAndWarning();
+        }
+
+        /// <summary>
+        /// Recreates, in this template's HMI project, the image resources the read template lists
+        /// (a template copied from another project names resources this one lacks), and points the
+        /// gadgets' and pages' image properties at the items made anew for them.
+        /// </summary>
+        public void ResolveImages(IEnumerable<HmiResourceInfo> resources)
+        {
+            var resourcesFolder = ParentItem?.ParentsFirstOrDefault("hmi_project")?.Children.OfType<Item>()
+                .FirstOrDefault(child => child.IsItem("hmi_resources_root_directory"));
+            if (resourcesFolder == null)
+                return;
+
+            var recreated = HmiResourceInfo.RecreateResources(resources, resourcesFolder);
+            if (recreated == null)
+                return;
+
+            var pages = m_EditorPages.OfType<GraphicEditorPageImpl>().ToList();
+            HmiResourcesManager.Current.UpdateGadgetImages(recreated, pages.SelectMany(page => page.Gadgets));
+            foreach (var page in pages)
+            {
+                var background = GraphicEditorPageProperties.BackgroundImageSourceProperty.Get(page);
+                if (background != null && recreated.TryGetValue(background.ItemId, out var reference))
+                    GraphicEditorPageProperties.BackgroundImageSourceProperty.Set(page, reference);
+            }
         }
 
         #region IPersistentDocument

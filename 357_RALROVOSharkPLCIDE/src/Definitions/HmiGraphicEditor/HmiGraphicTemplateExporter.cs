@@ -33,10 +33,10 @@ using RALROVO.SharkPLC.ExecutableImage;
 using System.ComponentModel.Composition.Hosting;
 using RALROVO.SharkPLC.IDE.HistoryEngine;
 using RALROVO.SharkPLC.Compiler;
-using RALROVO.AppCore;
 using RALROVO.SharkPLC.IDE.Core;
 using Microsoft.Practices.Composite.Presentation.Events;
 using Microsoft.Win32;
+using Image = RALROVO.SharkPLC.ImageParser.Image;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
@@ -376,7 +376,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					FileMode.Create,
 					FileAccess.ReadWrite,
 					FileShare.Inheritable,
-					dataLoss: (op, e) =>
+					onFinalFailureAction: (op, e) =>
 					{
 						// Only the Throw option rethrows. Other data-loss outcomes are ignored.
 						if (op == ExceptionHandlingOption.Throw) e.ThrowPreserved();
@@ -482,7 +482,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					FileMode.Create,
 					FileAccess.ReadWrite,
 					FileShare.Inheritable,
-					dataLoss: (op, e) =>
+					onFinalFailureAction: (op, e) =>
 					{
 						if (op == ExceptionHandlingOption.Throw) e.ThrowPreserved();
 					});

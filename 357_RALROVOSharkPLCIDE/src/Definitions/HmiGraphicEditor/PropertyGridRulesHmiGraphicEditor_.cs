@@ -49,6 +49,8 @@ using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationR
 using GadgetStylePreviewView = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GadgetStylePreviewView;
 using GraphicGadgetMirror = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GraphicGadgetMirror;
 using ChartMappingsDialog = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.ChartMappingsDialog;
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 
 
 
@@ -391,7 +393,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             /// so the value no longer follows its style. Gadgets without inheritance info are left
             /// unmarked.
             /// </summary>
-            private static void SetInheritanceInfo(GadgetBase gadget, PropertyDefinitionBase prop, HmiInheritance state = HmiInheritance.Overriden)
+            private static void SetInheritanceInfo(GadgetBase gadget, PropertyDefinitionBase prop, HmiInheritance state = HmiInheritance.DirectValue)
             {
                 if (null == gadget)
                 {
@@ -412,7 +414,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             /// multi-selection edit forms a single change.
             /// </summary>
             private static void SetPropertyValueWithInheritance<T>(object wrappedTarget, PropertyDefinitionBase<T> prop, T value,
-                HmiInheritance state = HmiInheritance.Overriden)
+                HmiInheritance state = HmiInheritance.DirectValue)
             {
                 using (new ChangeContext(prop.Name))
                 {
@@ -518,7 +520,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 }
 
                 return targetAsNotifyPropertyChanged.AddPropertyChangedHandler(
-                    delegate { refresh(); }, GadgetProperties.ParentGroupIdProperty.Name);
+                    _ => refresh(), GadgetProperties.ParentGroupIdProperty.Name);
             }
 
             /// <summary>
@@ -545,7 +547,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 }
 
                 return targetAsNotifyPropertyChanged.AddPropertyChangedHandler(
-                    delegate { refresh(); }, GadgetProperties.ParentGroupIdProperty.Name,
+                    _ => refresh(), GadgetProperties.ParentGroupIdProperty.Name,
                     GadgetProperties.AutoUpdateSizeProperty.Name);
             }
 
@@ -1489,7 +1491,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     .Where(val => val != null).FirstOrDefault();
 
                 TypeNumberRangeInfo rangeInfo = default(TypeNumberRangeInfo);
-                ((StType)ElementaryType.Int).TryGetNumberRangeInfo(ref rangeInfo);
+                ((StType)ElementaryType.Int).TryGetNumberRangeInfo(out rangeInfo);
                 TypeNumberRangeInfo[] rangeInfos = new[] { rangeInfo };
                 StateMappingType[] mappingTypes = new[] { StateMappingType.Value, StateMappingType.Range };
 
@@ -1582,7 +1584,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     .Where(val => val != null).FirstOrDefault();
 
                 TypeNumberRangeInfo rangeInfo = default(TypeNumberRangeInfo);
-                ((StType)ElementaryType.Uint).TryGetNumberRangeInfo(ref rangeInfo);
+                ((StType)ElementaryType.Uint).TryGetNumberRangeInfo(out rangeInfo);
                 TypeNumberRangeInfo[] rangeInfos = new[] { rangeInfo };
                 StateMappingType[] mappingTypes = new[] { StateMappingType.Value };
 
@@ -1644,7 +1646,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     .Where(val => val != null).FirstOrDefault();
 
                 TypeNumberRangeInfo rangeInfo = default(TypeNumberRangeInfo);
-                ((StType)ElementaryType.Bool).TryGetNumberRangeInfo(ref rangeInfo);
+                ((StType)ElementaryType.Bool).TryGetNumberRangeInfo(out rangeInfo);
                 TypeNumberRangeInfo[] rangeInfos = new[] { rangeInfo };
                 StateMappingType[] mappingTypes = new[] { StateMappingType.Value };
 
@@ -1675,7 +1677,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             private bool PredicateForIntegerValue(DataTypeSection typeSection)
             {
                 ElementaryType.Kind elementaryType = default(ElementaryType.Kind);
-                return typeSection.TryGetElementaryTypeKind(ref elementaryType)
+                return typeSection.TryGetElementaryTypeKind(out elementaryType)
                     && (elementaryType.IsIntegerKind() || elementaryType.IsBoolKind());
             }
 
@@ -1757,7 +1759,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             private static bool GeneralIsVariableBool(DataTypeSection typeSection)
             {
                 ElementaryType.Kind elementaryType = default(ElementaryType.Kind);
-                return typeSection.TryGetElementaryTypeKind(ref elementaryType)
+                return typeSection.TryGetElementaryTypeKind(out elementaryType)
                     && elementaryType.IsBoolKind();
             }
 
@@ -1794,7 +1796,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 if (obj is INotifyPropertyChanged targetAsNotifyPropertyChanged)
                 {
                     return targetAsNotifyPropertyChanged.AddPropertyChangedHandler(
-                        delegate { action(); },
+                        _ => action(),
                                             GadgetProperties.VariableProperty.Name);
                 }
                 return null;

@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -380,7 +382,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             base.OnPropertyChanged(propertyName);
             if (propertyName.Equals(nameof(ImageResource)))
             {
-                this.UpdateImageSize(m_Part_Image, ContentWidth, ContentHeight, ImageResource, Stretch, ImageRotation.Degrees0);
+                UpdateImageSize(m_Part_Image, ContentWidth, ContentHeight, ImageResource, Stretch, ImageRotation.Degrees0);
             }
         }
 

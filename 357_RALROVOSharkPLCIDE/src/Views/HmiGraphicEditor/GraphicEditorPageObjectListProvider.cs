@@ -41,6 +41,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         [Definition(typeof(Type))]
         private readonly static MetadataDefinition VariableModelMetadata2;
 
+        /// <summary>The columns of the rules registered for the object list (DataGridRulesGraphicEditorPageObjectListProvider).</summary>
+        public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view) => ColumnProviderHelpers.GetColumnsFromRules(this, view);
+
         static GraphicEditorPageObjectListProvider()
         {
             var ownerType = typeof(GraphicEditorPageObjectListProvider);
@@ -164,10 +167,10 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             CommandList.AddRange(new ICommand[]
                         {
                             new RoutedCommandModel<object>(BaseCommands.Sort,
-                                x => { Helper.SetSort(UserSort, x as SortBase); },
+                                x => { RALROVO.ApplicationModel.View.Sorting.Helper.SetSort(UserSort, x as SortBase); },
                                 x => UserSort != null),
                             new RoutedCommandModel<object>(BaseCommands.SortMultiselect,
-                                x => { Helper.SetSortMultiselect(UserSort, x as SortBase); },
+                                x => { RALROVO.ApplicationModel.View.Sorting.Helper.SetSortMultiselect(UserSort, x as SortBase); },
                                 x => UserSort != null),
                         });
 

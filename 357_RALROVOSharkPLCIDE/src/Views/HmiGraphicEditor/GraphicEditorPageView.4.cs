@@ -5,8 +5,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     using System.Linq;
     using ApplicationModel.View;
     using Core;
-    using Core.Extensions;
-    using Common.Events;
+    using RALROVO.Core.Extensions;
     using Microsoft.Practices.Composite.Regions;
     using Definitions.HmiGraphicEditor;
     using IDE.HmiGraphicEditor.Definitions.ViewModel;

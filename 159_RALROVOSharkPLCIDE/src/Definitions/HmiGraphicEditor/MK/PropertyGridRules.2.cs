@@ -94,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Visibility variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -128,7 +128,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                 }, GT._("Select Base variable"), null, null, false,
                                 new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                 {
-                                }, null)
+                                })
                     };
                 }
 
@@ -162,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                 }, GT._("Select Min variable"), null, null, false,
                                 new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                 {
-                                }, null)
+                                })
                     };
                 }
 
@@ -196,7 +196,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                 }, GT._("Select Max variable"), null, null, false,
                                 new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                 {
-                                }, null)
+                                })
                     };
                 }
 
@@ -307,7 +307,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                         });
 
                                     /// get supported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     // Only the widgets are needed here; the template item output
                                     // is discarded because the icon dialog does not take one.
@@ -387,7 +387,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                         });
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     // Unlike the icon mappings, the image dialog also receives the
                                     // template item that ResolveGadgets reports, so it can resolve
@@ -455,7 +455,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                         });
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     // As with image mappings, the template item is passed on so
                                     // the button dialog can resolve resources against the
@@ -521,7 +521,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     TypeNumberRangeInfo[] variableNumberRanges = new[] { numberRange };
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     GadgetBase[] gadgets = ResolveGadgets(targetObjects, out _);
 
@@ -582,7 +582,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     TypeNumberRangeInfo[] variableNumberRanges = new[] { numberRange };
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     GadgetBase[] gadgets = ResolveGadgets(targetObjects, out _);
 
@@ -640,7 +640,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     TypeNumberRangeInfo[] variableNumberRanges = new[] { numberRange };
 
                                     /// get suported state mapping types
-                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Default };
+                                    StateMappingType[] enabledStateMappingTypes = new StateMappingType[] { StateMappingType.Value };
 
                                     GadgetBase[] gadgets = ResolveGadgets(targetObjects, out _);
 
@@ -753,7 +753,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 0 Value variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -786,7 +786,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 0 Min variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -819,7 +819,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 0 Max variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -852,7 +852,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 1 Value variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -885,7 +885,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 1 Min variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -918,7 +918,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     }, GT._("Select Data 1 Max variable"), null, null, false,
                                     new WindowParameters { Width = 600, Height = 600, SizeToContent = SizeToContent.Manual, ResizeMode = ResizeMode.CanResizeWithGrip }), obj =>
                                     {
-                                    }, null)
+                                    })
                     };
                 }
 
@@ -1062,14 +1062,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     };
                 }
                 // The page link is stored as a page id, but the grid offers page objects. The
-                // Getter and Setter translate between the two using the editor's visible pages.
+                // Getter and Setter translate between the two using the template's pages.
                 if (prop.Equals(EwMkGadgetProperties.PageIdProperty))
                 {
                     var page = new SimplePropertyGridRules<GraphicEditorPageBase>()
                     {
                         OptionGenerator = o =>
                         {
-                            return EditorInstance.GraphicEditor.VisiblePages;
+                            // issue 32: the pages of the gadget's template that a link can open (PropertyGridRules.5's PageRules)
+                            return new PageRules<GraphicEditorPageBase>().GetSourceValues(o);
                         },
                         Setter = (x, value) =>
                         {
@@ -1092,9 +1093,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                             // A stored id with no matching visible page, or a null id, shows as no
                             // selection.
                             Guid? id = EwMkGadgetProperties.PageIdProperty.Get(g);
-                            return EditorInstance.GraphicEditor.VisiblePages.FirstOrDefault(p => p.Id == id);
+                            return new PageRules<GraphicEditorPageBase>().GetSourceValues(g)?.FirstOrDefault(p => p.Id == id);
                         },
-                        OptionGeneratorResultsOperation = ApplicationModel.View.SimplePropertyGrid.OptionGeneratorResultsOperation.FilterIncompatible,
+                        OptionGeneratorResultsOperation = ApplicationModel.View.SimplePropertyGrid.OptionGeneratorResultsOperation.Intersect,
                         View = new ResetPropertyViewWrapper<GraphicEditorPageBase>(
                             new EnumeratedPropertyViewWrapper<GraphicEditorPageBase>(
                                 new SimplePropertyView<GraphicEditorPageBase>(target, prop) ),

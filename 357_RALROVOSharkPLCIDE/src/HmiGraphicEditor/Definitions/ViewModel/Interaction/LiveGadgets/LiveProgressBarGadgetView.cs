@@ -1,3 +1,5 @@
+using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using VerticalAlignment = System.Windows.VerticalAlignment;
 using System;
 using System.Windows;
 using RALROVO.Core.Utility;
@@ -7,6 +9,7 @@ using RALROVO.SharkPLC.IDE.HmiData;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Evaluators_Refactor;
 using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Transforms;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
+using LinearTransform = RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Transforms.LinearTransform;
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.LiveGadgets
 {
