@@ -81,7 +81,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
                 UpdateDataPoints();
             },
             ThreadOption.UIThread,
-            item => m_SolutionLoaded && item.Item1.IsItem( "terminalAssignedDevice" ) );
+            item => m_SolutionLoaded && item.IsItem( "terminalAssignedDevice" ) );
 
         /// <summary>
         /// On removals, both SCADA terminals and assigned devices trigger a refresh, since removing

@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
                                          params FactoryPrototypeSetter[] traceProps)
         {
             if (validationResult == null) return;
-            if (validationResult.Level < ValidationResultLevel.Info) return;
+            if (validationResult.Level < ValidationResult.Levels.Info) return;
 
             // SubItems is never null. An empty array is used when no template items are given.
             CommonTraceEntryContent validationResoultTrace =
@@ -170,12 +170,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
                     traceProps[i].Property.Set(validationResoultTrace, traceProps[i].Value);
             }
 
-            if (validationResult.Level >= ValidationResultLevel.Error)
+            if (validationResult.Level >= ValidationResult.Levels.Error)
             {
                 ContainsError = true;
                 CommonTaskHelpers.EmitError(validationResoultTrace, SharkIdeInfTraceTags.DeployEngine);
             }
-            else if (validationResult.Level >= ValidationResultLevel.Warning)
+            else if (validationResult.Level >= ValidationResult.Levels.Warning)
             {
                 CommonTaskHelpers.EmitWarning(validationResoultTrace, SharkIdeInfTraceTags.DeployEngine);
             }

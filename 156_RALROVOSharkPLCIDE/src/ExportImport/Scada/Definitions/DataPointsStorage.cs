@@ -348,8 +348,8 @@ namespace RALROVO.SharkPLC.IDE.ExportImport.Scada.Definitions
 
         private bool Match_AlarmDelay(DpTableGadget dpTableGadget1, DpTableGadget dpTableGadget2)
         {
-            int alarmDelayMs1 = DpTableGadgetProperties.AlarmDelay.Get(dpTableGadget1);
-            int alarmDelayMs2 = DpTableGadgetProperties.AlarmDelay.Get(dpTableGadget2);
+            var alarmDelayMs1 = DpTableGadgetProperties.AlarmDelay.Get(dpTableGadget1);
+            var alarmDelayMs2 = DpTableGadgetProperties.AlarmDelay.Get(dpTableGadget2);
             return alarmDelayMs1 == alarmDelayMs2;
         }
 
