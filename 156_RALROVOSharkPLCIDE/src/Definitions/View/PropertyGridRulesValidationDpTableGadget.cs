@@ -16,6 +16,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.ImageParser;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.Composition;
 using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel.Extensions;
@@ -57,7 +58,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     // Request/response mappings must have distinct Value entries. HashSet.Add
                     // returns false on the second occurrence, so the later mapping is the one
                     // reported.
-                    case StateMappingType.RequestResponse:
+                    case StateMappingType.Value:
                         // Mappings flagged IsUnknownValue are never added to the set, so any
                         // number of them may share a value.
                         if (!m.IsUnknownValue && !requestValues.Add(m.Value))
@@ -66,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     // AND/NOP mask mappings are unique by the pair (AndMask, NopMask). Two
                     // mappings with (0xFF, 0x01) collide, while (0xFF, 0x01) and (0xFF, 0x02) do
                     // not.
-                    case StateMappingType.AndNopMask:
+                    case StateMappingType.Mask:
                         if (!m.IsUnknownValue && !nopMaskMappings.Add((m.AndMask, m.NopMask)))
                             return ValidationResult.CreateError(SH.Format(GT._("Duplicit state and / nop mask value ({0:X}, {1:X})"), m.AndMask, m.NopMask));
                         break;
