@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure.Document;
@@ -8,6 +9,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 using RALROVO.SharkPLC.IDE;
 using Gettext = RALROVO.Core.Gettext.GT;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
+using StateMappings = RALROVO.SharkPLC.IDE.Definitions.LibraryModel.StateMappings;
 using RALROVO.SCADA.Data.BasicDPCores;
 using PropertyGridGroupPaths = RALROVO.SharkPLC.IDE.Definitions.PropertyGridGroupPaths;
 using DataPointType = RALROVO.SharkPLC.IDE.Definitions.DataPointType;
@@ -48,6 +50,51 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [Definition("dpt_group")]
         public static readonly PropertyDefinitionBase<DpTableTemplate> ParentTemplate =
             PropertyDefinitions.DefineSimple<DpTableTemplate>("ExportImport.Scada.Item.ParentTemplate", null, null, PropertyFlags.Transient);
+
+        // issue 31: the data point's gadget (its type and SCADA settings), the id its validation errors carry and its
+        // type's definition, as the table's helpers, id generators, deploy platform and exports use them
+
+        /// <summary>
+        /// The data point's gadget: its type id and SCADA settings, saved with the table.
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<DpTableGadget> GadgetProperty =
+            PropertyDefinitions.DefineSimple<DpTableGadget>("ExportImport.Scada.DataPoint.Gadget", null, null, PropertyFlags.Normal);
+
+        /// <summary>
+        /// The id the deploy platform gives the point's validation errors (DeployPlatformsScada.GetCreateErrorId); not saved.
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<int?> ErrorIdProperty =
+            PropertyDefinitions.DefineSimple<int?>("ExportImport.Scada.DataPoint.ErrorId", null, null, PropertyFlags.Transient);
+
+        /// <summary>
+        /// Set when a deploy validation reports an error or a warning on the point (DeployPlatformsScada); a build's
+        /// start clears them (DpTableTemplate.ClearErrorsAndWarnings). Not saved.
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<bool> HasErrorProperty =
+            PropertyDefinitions.DefineSimple("ExportImport.Scada.DataPoint.HasError", false, null, PropertyFlags.Transient);
+
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<bool> HasWarningProperty =
+            PropertyDefinitions.DefineSimple("ExportImport.Scada.DataPoint.HasWarning", false, null, PropertyFlags.Transient);
+
+        /// <summary>
+        /// The definition of the point's gadget type (its name names a point that has none).
+        /// </summary>
+        [ItemDefinition]
+        [Definition("dpt_data_point")]
+        public static readonly PropertyDefinitionBase<DpTableGadgetDefinition> DataPointTypeProperty =
+            PropertyDefinitions.DefineGet("ExportImport.Scada.DataPoint.DataPointType",
+                x => GadgetProperty.Get(x) is DpTableGadget gadget
+                    ? ScadaGadgetManager.Current.DpTableGadgetDefinitions?.FirstOrDefault(definition => definition.TypeId == gadget.TypeId)
+                    : null,
+                PropertyFlags.Transient);
     }
 
     /// <summary>
@@ -102,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         [Definition("dpt_data_point")]
         public static readonly PropertyDefinitionBase<AnalogOutputType> AnalogOutputType =
             PropertyDefinitions.DefineSimple("ExportImport.Scada.DataPoint.AnalogOutputType",
-                AnalogOutputType.PlusMinusInit);
+                RALROVO.SharkPLC.IDE.Definitions.AnalogOutputType.PlusMinusInit);
 
         /// <summary>
         /// The high limit definition is keyed "CheckHiLimit", not "CheckHighLimit"; changing either

@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
                                          params FactoryPrototypeSetter[] traceProps)
         {
             if (validationResult == null) return;
-            if (validationResult.Level < ValidationResultLevel.Info) return;
+            if (validationResult.Level < ValidationResult.Levels.Info) return;
 
             // SubItems is never null. An empty array is used when no template items are given.
             CommonTraceEntryContent validationResoultTrace =
@@ -170,12 +170,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
                     traceProps[i].Property.Set(validationResoultTrace, traceProps[i].Value);
             }
 
-            if (validationResult.Level >= ValidationResultLevel.Error)
+            if (validationResult.Level >= ValidationResult.Levels.Error)
             {
                 ContainsError = true;
                 CommonTaskHelpers.EmitError(validationResoultTrace, SharkIdeInfTraceTags.DeployEngine);
             }
-            else if (validationResult.Level >= ValidationResultLevel.Warning)
+            else if (validationResult.Level >= ValidationResult.Levels.Warning)
             {
                 CommonTaskHelpers.EmitWarning(validationResoultTrace, SharkIdeInfTraceTags.DeployEngine);
             }
@@ -190,7 +190,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
         /// so ids run 0, 1, 2… in registration order. The check and the add share one lock so two
         /// threads cannot both add the same device.
         /// </summary>
-        public void RegisterConnection(Item device, HmiConnectionData connectionData, PlcEnvironment environment)
+        internal void RegisterConnection(Item device, HmiConnectionData connectionData, PlcEnvironment environment)
         {
             ItemReference device_ref = device.GetRef();
             lock (m_MainLock)
@@ -241,7 +241,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
                     ? tempStorage.GetImage(variableSource) : null;
         }
 
-        public PlcEnvironment GetPlcEnvironment(Item item)
+        internal PlcEnvironment GetPlcEnvironment(Item item)
         {
             ScadaConnectionInfoStorage tempStorage;
             return TryGetConnectionStorage(item.GetRef(), out tempStorage)
