@@ -349,6 +349,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 PropertyFlags.Instance |
                 PropertyFlags.LocalRootCoercion);
 
+        // issue 32: set by the gadget sets whose views draw a frame of their own (159); false leaves the frame off
+        [ItemDefinition]
+        [Definition(typeof(GadgetBase))]
+        public static readonly SimplePropertyDefinition<bool> ShowGadgetBorderProperty =
+            new SimplePropertyDefinition<bool>(
+                $"{typeof(GadgetProperties).FullName}.ShowGadgetBorder",
+                false,
+                null,
+                false,
+                false,
+                PropertyFlags.Persistable |
+                PropertyFlags.Instance |
+                PropertyFlags.LocalRootCoercion);
+
         /// <summary>
         /// Listed under both preview parts because the radius shapes the border and the background
         /// fill alike.

@@ -44,8 +44,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
         public IParentInfo<object> ParentInfo { get; set; }
 
-        /// <summary>The HMI data of the gadget: the element its parts wrap.</summary>
-        public abstract HmiElement GetHmiData();
+        /// <summary>The HMI data of the gadget: the element its parts wrap; null for a view that exports none
+        /// (the page's export leaves it out).</summary>
+        public virtual HmiElement GetHmiData() => null;
 
         /// <summary>Builds the gadget's visual parts from its current properties.</summary>
         protected virtual void InitializeView()

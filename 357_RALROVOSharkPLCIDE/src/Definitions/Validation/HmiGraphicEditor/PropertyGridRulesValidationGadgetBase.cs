@@ -1862,6 +1862,28 @@ public static partial class PropertyGridRulesValidationGadgetBase {
 
     #endregion DateTimeGadget
 
+    #region String and DT links
+
+    // issue 32: the string and DT link predicates other gadget sets (159) pass for both the type and the type-definition form
+
+    public static bool StringGadgetTypePredicate(Type type) {
+        return type.GetTypeBaseType() is StringType;
+    }
+
+    public static bool StringGadgetTypePredicate(ITypeDefinition definition) {
+        return definition is DataTypeSection typeSection && typeSection.IsStringType();
+    }
+
+    public static bool DtGadgetTypePredicate(Type type) {
+        return type.GetTypeBaseType().IsDateTimeVariableType();
+    }
+
+    public static bool DtGadgetTypePredicate(ITypeDefinition definition) {
+        return definition is DataTypeSection typeSection && typeSection.TryGetElementaryTypeKind(out var kind) && kind.IsDateTimeKind();
+    }
+
+    #endregion String and DT links
+
     #region TextSetter gadget
 
     public static bool TextGadgetTypePredicate(Type type) {
