@@ -171,7 +171,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 return true;
 
             // Gathers the distinct templates already linked to the selected gadgets.
-            var variables = gadgets.Select(gadget => GadgetProperties.TemplateProperty.Get(gadget)).Where(link => link != null).Select(link => link.Target).Distinct().OfType<HmiGraphicTemplate>().ToList();
+            var variables = gadgets.Select(gadget => GadgetProperties.TemplateProperty.Get(gadget)).Where(link => link != null).Select(link => link.Template).Distinct().OfType<HmiGraphicTemplate>().ToList();
 
             // No template is linked yet, so the rule is the same as for a new gadget.
             if (!variables.Any())

@@ -171,12 +171,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 
         public DeployPlatformSensitivePropertyValueValidator(PropertyDefinitionBase targetProperty,
             Func<object, TValue, DeployPlatformRegistration, Item, ValidationResult> validation,
-            bool caresAboutTarget = true)
+            bool caresAboutTarget = true, bool coerceOnInvalid = false)
             : base(targetProperty)
         {
             m_Validation = validation;
             m_CaresAboutTarget = caresAboutTarget;
+            CoerceOnInvalid = coerceOnInvalid;
         }
+
+        /// <summary>issue 32: as <see cref="ValidatorImplementation{TValue}.CoerceOnInvalid"/>.</summary>
+        public bool CoerceOnInvalid { get; }
 
         /// <summary>
         /// Uses whatever platform and device are active at call time, so results can change when

@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 								// instead of throwing, so the export goes on after the duplicate
 								// error above. The index passed in is the device's position among
 								// resolved devices.
-								HmiConnectionData hmiData = m_Connections[deviceRef] = new HmiConnectionData(terminalAssignedDevice, i);
+								HmiConnectionData hmiData = m_Connections[deviceRef] = new HmiConnectionData(templateTarget, terminalAssignedDevice);
 								if (hmiData.IpValidity != null)
 								{
 									CommonTraceEntryContent content = new CommonTraceEntryContent
@@ -153,7 +153,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 										// the task engine.
 										if (taskInstance != null)
 										{
-											taskInstance.OperationResult = TaskOperationResult.Quit;
+											taskInstance.OperationResult = TaskOperationResult.Failed;
 										}
 									}
 								}
@@ -182,7 +182,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 				if (deviceRef.IsResolved)
 				{
 					// A controller is its own single variable source, so it always gets index 0.
-					m_Connections[deviceRef] = new HmiConnectionData(templateTarget, i);
+					m_Connections[deviceRef] = new HmiConnectionData(templateTarget, templateTarget);
 					i++;
 				}
 			}
@@ -325,7 +325,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					if (validCultures == null || !validCultures.Contains(culture))
 					{
 						HmiGraphicTemplateEditorView.EmitError(
-							SH.Format(HmiGraphicTemplateExportErrors.UnsupportedLangugeForExport, culture, GT._("web export")), null);
+							SH.Format(HmiTemplateValidationErrors.UnsupportedLangugeForExport, culture, GT._("web export")), null);
 					}
 				}
 				else

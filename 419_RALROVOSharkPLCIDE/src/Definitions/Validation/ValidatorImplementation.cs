@@ -25,13 +25,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         /// validators name it): without validateNullAndEmpty a null or empty value passes unchecked; by default
         /// every value reaches the validation.
         /// </summary>
-        public ValidatorImplementation(PropertyDefinitionBase targetProperty, Func<object, TValue, ValidationResult> validation, bool caresAboutTarget = true, bool validateNullAndEmpty = true)
+        public ValidatorImplementation(PropertyDefinitionBase targetProperty, Func<object, TValue, ValidationResult> validation, bool caresAboutTarget = true, bool validateNullAndEmpty = true, bool coerceOnInvalid = false)
             : base(targetProperty)
         {
+            CoerceOnInvalid = coerceOnInvalid;
             m_Validation = validation;
             m_CaresAboutTarget = caresAboutTarget;
             m_ValidateNullAndEmpty = validateNullAndEmpty;
         }
+
+        /// <summary>issue 32: the page-size validators (357) mark an invalid value as one to be coerced; no setter path
+        /// of the property system coerces yet, so the value is only reported.</summary>
+        public bool CoerceOnInvalid { get; }
 
         public override ValidationResult Validate(object target, TValue value)
         {

@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
     /// Reads only the cached segment and does not trigger resolution; it is false until the segment
     /// has been resolved.
     /// </summary>
-    public bool IsInCommError => ((ICommissioningValueNode) m_Segment?.Owner)?.IsState(StatusFlags.Error) ?? false;
+    public bool IsInCommError => ((ICommissioningValueNode) m_Segment?.Owner)?.IsState(StatusFlags.IsCommError) ?? false;
 
     /// <summary>
     /// A pending write or a missing value is reported only while the owning node has no

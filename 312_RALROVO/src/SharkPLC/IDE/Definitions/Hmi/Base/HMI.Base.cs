@@ -868,6 +868,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 			}
 		}
 
+		/// <summary>
+		/// issue 32: a data source that is the export's variable source itself (no terminal, no TAD): its own SSCP
+		/// connection parameters under the given connection name; <paramref name="index"/> is its position among the
+		/// export's sources, which the name already carries. A data source names no user (empty).
+		/// </summary>
+		public HmiConnectionData(ItemReference dataSource, int index, string connectionName)
+		{
+			Source = dataSource.Element;
+			ConnectionName = connectionName;
+			var parameters = DataSourceConnectionParameters.ConnectionParametersDefinition.Get(DataSourceProperties.ConnectionParameters.Get(Source));
+			HostnameOrIp = SscpTcpDataSourceParameters.Host.Get(parameters);
+			Port = SscpTcpDataSourceParameters.TcpPort.Get(parameters);
+			Ssl = SscpTcpDataSourceParameters.UseSsl.Get(parameters);
+			ValidateCertificate = SscpTcpDataSourceParameters.ValidateCertificate.Get(parameters);
+			SSCPAddress = SscpTcpDataSourceParameters.SlaveAddress.Get(parameters);
+			ProxyID = SscpTcpDataSourceParameters.ProxyId.Get(parameters);
+			UserName = string.Empty;
+			Password = string.Empty;
+		}
+
 		private void ProcessIpString(MovableItem targetDevice, string ipString, SscpDeviceEndPoint endpointType)
 		{
 			if (targetDevice != null) // When this is proper TAD with terminal
