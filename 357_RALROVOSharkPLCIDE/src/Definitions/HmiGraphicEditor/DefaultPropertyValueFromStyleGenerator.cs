@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
             if (gadgetStyles == null)
             {
-                GraphicEditorPageImpl page = gadget.ParentPage;
+                GraphicEditorPageBase page = gadget.ParentPage;
 
                 if (page != null)
                 {

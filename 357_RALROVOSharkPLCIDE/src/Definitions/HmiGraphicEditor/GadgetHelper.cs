@@ -184,9 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     },
                     FileMode.Open,
                     FileAccess.Read,
-                    FileShare.Read,
-                    FileOptions.SequentialScan,
-                    65536
+                    FileShare.Read
                 );
             }
 

@@ -1288,7 +1288,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public static readonly SimplePropertyDefinition<OpenUrlTarget> UrlTargetProperty =
             new SimplePropertyDefinition<OpenUrlTarget>(
                 $"{typeof(GadgetProperties).FullName}.OpenUrlTarget",
-                OpenUrlTarget.BlankPage,
+                OpenUrlTarget._blank,
                 null,
                 false,
                 false,
@@ -1559,7 +1559,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         #region Progress Bar
 
         /// <summary>
-        /// Shared by slider and progress bar; defaults to Flow.Left.
+        /// Shared by slider and progress bar; defaults to left to right.
         /// </summary>
         [StyleableProperty]
         [ItemDefinition]
@@ -1568,7 +1568,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public static readonly SimplePropertyDefinition<Flow> FlowProperty =
             PropertyDefinitions.DefineSimple<Flow>(
                 $"{typeof(GadgetProperties).FullName}.Flow",
-                Flow.Left,
+                Flow.LeftToRight,
                 null,
                 PropertyFlags.Persistable |
                 PropertyFlags.Instance |

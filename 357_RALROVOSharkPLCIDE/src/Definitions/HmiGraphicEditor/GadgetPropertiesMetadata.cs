@@ -406,10 +406,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			// needs a translation to display well.
 			m_OpenUrlTargetMeta = MetadataDefinition.Create(typeof(OpenUrlTarget),
 				MetadataBaseProperties.LocalizationDictionary, new Dictionary<object, string>() {
-					{ OpenUrlTarget.Blank, GT._("OpenUrlTarget.Blank") },
-					{ OpenUrlTarget.Parent, GT._("OpenUrlTarget.Parent") },
-					{ OpenUrlTarget.Self, GT._("OpenUrlTarget.Self") },
-					{ OpenUrlTarget.Top, GT._("OpenUrlTarget.Top") } });
+					{ OpenUrlTarget._blank, GT._("OpenUrlTarget.Blank") },
+					{ OpenUrlTarget._parent, GT._("OpenUrlTarget.Parent") },
+					{ OpenUrlTarget._self, GT._("OpenUrlTarget.Self") },
+					{ OpenUrlTarget._top, GT._("OpenUrlTarget.Top") } });
 
 			// Hidden properties get only HideInPropertyGrid. They have no label, group or order,
 			// because nothing is displayed for them.

@@ -203,7 +203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             }
             else
             {
-                gadget = new GadgetBase();
+                gadget = new GadgetBase(null);
             }
 
             // Dereferences ParentStyles, so a preview can only be built while the parent

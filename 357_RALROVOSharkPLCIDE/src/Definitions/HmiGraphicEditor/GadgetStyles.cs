@@ -32,7 +32,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             m_ParentItem = new WeakReference<Item>(parentItem);
         }
 
-        public Item ParentItem => m_ParentItem.TryGetTarget(out var item) ? item : null;
+        public Item ParentItem
+        {
+            get => m_ParentItem.TryGetTarget(out var item) ? item : null;
+            // a restored set is rebound to the item created for it (HmiGraphicEditorConfiguration)
+            set => m_ParentItem.SetTarget(value);
+        }
 
         /// <summary>The styles, one per gadget type.</summary>
         public IObservableList<GadgetStyle> Styles => m_Styles;

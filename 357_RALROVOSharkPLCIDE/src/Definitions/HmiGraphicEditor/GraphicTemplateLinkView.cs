@@ -144,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// name.
         /// </summary>
         public GraphicTemplateLinkView(HmiGraphicTemplate template)
-            : this(template != null ? new GraphicTemplateLink(template) : null)
+            : this(template != null ? new GraphicTemplateLink(template.ParentItem.GetRef()) : null)
         {
         }
 

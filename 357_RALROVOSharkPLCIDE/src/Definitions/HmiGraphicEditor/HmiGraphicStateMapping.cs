@@ -321,7 +321,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public override string ToString()
         {
             string pattern = "{0} → '{1}'";
-            string stateId = StateMappingHelper.GetStateId(this);
+            string stateId = StateMappingHelper.GetStateId(this, (RALROVO.SharkPLC.Compiler.STLib.ElementaryType)null);
             string dependedItemName = ImageSource?.GetName();
             string dependedItemNameOrText = dependedItemName ?? Text;
             return SH.Format(pattern, stateId, dependedItemNameOrText);

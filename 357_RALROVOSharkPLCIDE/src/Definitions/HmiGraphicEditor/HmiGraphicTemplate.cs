@@ -55,6 +55,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public string TemplateName => ParentItem.Get(ItemProperties.NameProperty);
 
         /// <summary>
+        /// issue 32: the page size of a terminal template's display, from the terminal's hardware capabilities
+        /// (capabilities.hmi.graphicaldisplay.width/height); else, and for other templates, the default resolution's.
+        /// </summary>
+        public int HwCapsPageWidth => GetHwCapsPageSize("width", GraphicEditorPageResolutionDefinition.Default.Width);
+
+        public int HwCapsPageHeight => GetHwCapsPageSize("height", GraphicEditorPageResolutionDefinition.Default.Height);
+
+        private int GetHwCapsPageSize(string side, int fallback)
+        {
+            var terminal = TemplateType == HmiTemplateType.Terminal ? (AssociatedReference as ItemReference)?.Element : null;
+            var capabilities = terminal != null ? TerminalProperties.HwCapabilities.Get(terminal) : null;
+            return capabilities?.TryGetValue("capabilities.hmi.graphicaldisplay." + side, fallback) ?? fallback;
+        }
+
+        /// <summary>
         /// The element the template is made for, by its type (as the text template's): the function
         /// block, controller, program or terminal; none for another type.
         /// </summary>

@@ -198,7 +198,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
 			HmiTemplateType parentTemplateType = default(HmiTemplateType);
 			Item parentTemplateItem = null;
-			GraphicEditorPageImpl parentPage = gadget.ParentPage;
+			GraphicEditorPageBase parentPage = gadget.ParentPage;
 			if (parentPage != null)
 			{
 				HmiGraphicTemplate parentTemplate = parentPage.ParentTemplate;

@@ -266,12 +266,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             new HmiGraphicTemplateItemRulesGenerator();
 
         /// <summary>
-        /// The only URL targets offered in the grid, even if OpenUrlTarget has further members.
+        /// The only URL targets offered in the grid, even if OpenUrlTarget has further members:
+        /// inside the HMI's own window (_self) or in a new browser window (_blank).
         /// </summary>
         private static OpenUrlTarget[] m_UrlTargetOptions = new[]
         {
-            OpenUrlTarget.Internal,
-            OpenUrlTarget.Browser,
+            OpenUrlTarget._self,
+            OpenUrlTarget._blank,
         };
 
         /// <summary>

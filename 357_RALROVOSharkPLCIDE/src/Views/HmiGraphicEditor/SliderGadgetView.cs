@@ -242,7 +242,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 			// True for the left-right and right-left flows. In those flows the buttons sit at the
 			// left and right ends, so the width is split between them; otherwise the height is
 			// split.
-			get { return Orientation == Flow.LeftRight || Orientation == Flow.RightLeft; }
+			get { return Orientation == Flow.LeftToRight || Orientation == Flow.RightToLeft; }
 		}
 
 		public SliderGadgetView(GadgetBase wrappedItem, object parent) : base(wrappedItem, parent)
@@ -333,14 +333,14 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 		}
 
 		/// <summary>
-		/// Places decrease at the start and increase at the end of the flow. For example, UpDown
+		/// Places decrease at the start and increase at the end of the flow. For example, bottom-to-top
 		/// puts increase at the top.
 		/// </summary>
 		private void UpdateButtonFlow()
 		{
 			switch (Orientation)
 			{
-				case Flow.UpDown:
+				case Flow.BottomToTop:
 					{
 						m_Part_DecreaseImage.VerticalAlignment = VerticalAlignment.Bottom;
 						m_Part_DecreaseImage.HorizontalAlignment = HorizontalAlignment.Center;
@@ -348,7 +348,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 						m_Part_IncreaseImage.HorizontalAlignment = HorizontalAlignment.Center;
 						break;
 					}
-				case Flow.DownUp:
+				case Flow.TopToBottom:
 					{
 						m_Part_DecreaseImage.VerticalAlignment = VerticalAlignment.Top;
 						m_Part_DecreaseImage.HorizontalAlignment = HorizontalAlignment.Center;
@@ -356,7 +356,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 						m_Part_IncreaseImage.HorizontalAlignment = HorizontalAlignment.Center;
 						break;
 					}
-				case Flow.LeftRight:
+				case Flow.LeftToRight:
 					{
 						m_Part_DecreaseImage.VerticalAlignment = VerticalAlignment.Center;
 						m_Part_DecreaseImage.HorizontalAlignment = HorizontalAlignment.Left;
@@ -364,7 +364,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 						m_Part_IncreaseImage.HorizontalAlignment = HorizontalAlignment.Right;
 						break;
 					}
-				case Flow.RightLeft:
+				case Flow.RightToLeft:
 					{
 						m_Part_DecreaseImage.VerticalAlignment = VerticalAlignment.Center;
 						m_Part_DecreaseImage.HorizontalAlignment = HorizontalAlignment.Right;

@@ -163,9 +163,9 @@ public static partial class PropertyGridRulesValidationGadgetBase {
 
             // The inner size runs across the flow direction's own axis, minus the border on both
             // sides. Example: height 50, border 4, vertical flow gives 42.
-            if (flow is Flow.TopBottom or Flow.BottomTop) {
+            if (flow is Flow.TopToBottom or Flow.BottomToTop) {
                 dimension = Gadgets.HeightProperty.Get(gadget) - 2 * Gadgets.BorderThicknessProperty.Get(gadget);
-            } else if (flow is Flow.LeftRight or Flow.RightLeft) {
+            } else if (flow is Flow.LeftToRight or Flow.RightToLeft) {
                 dimension = Gadgets.WidthProperty.Get(gadget) - 2 * Gadgets.BorderThicknessProperty.Get(gadget);
             } else {
                 // With a flow value outside the four known directions, there is no axis to

@@ -56,7 +56,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
                             fs.Read(Data, 0, Data.Length);
                             fs.Close();
                         }
-                    }, FileMode.Open, FileAccess.Read, FileShare.Read) == FileAccessResult.Success)
+                    }, FileMode.Open, FileAccess.Read, FileShare.Read) == FileAccessResult.Sucess)
                     base.StoreTo(documentData);
 
                 // Data is released after every store, whether or not reading the file succeeded.

@@ -61,13 +61,13 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
             // otherwise the slider's own step applies.
             m_StepSize = SnapToTicks ? range.CalculateTicks().Step ?? Range.SliderStep : Range.SliderStep;
 
-            // Backwards and Forward lay the slider out horizontally; every other flow is vertical.
-            OrientationWpf         = flow == Flow.Backwards || flow == Flow.Forward
+            // The horizontal flows lay the slider out horizontally; every other flow is vertical.
+            OrientationWpf         = flow == Flow.RightToLeft || flow == Flow.LeftToRight
                 ? Orientation.Horizontal
                 : Orientation.Vertical;
-            // Backwards and Upwards run the value against the default direction, so the slider
-            // reverses for exactly those two flows.
-            IsDirectionReversed    = flow == Flow.Backwards || flow == Flow.Upwards;
+            // Right-to-left and top-to-bottom run the value against the slider's default direction
+            // (left to right, bottom to top), so the slider reverses for exactly those two flows.
+            IsDirectionReversed    = flow == Flow.RightToLeft || flow == Flow.TopToBottom;
 
             var white             = System.Windows.Media.Brushes.White;
             // A frozen brush can be shared across threads and needs no change tracking; freezing

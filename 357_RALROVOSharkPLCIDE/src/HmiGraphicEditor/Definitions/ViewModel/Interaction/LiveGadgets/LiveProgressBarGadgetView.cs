@@ -134,9 +134,9 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 		private RectangleView CreateIndicator(int cornerRadius)
 		{
 			// The horizontal flows drive Width and the vertical flows drive Height. The bar is
-			// anchored on the side named by Flow. Any flow other than Left or Right falls into the
-			// vertical branch, and everything except Top anchors at the bottom.
-			if (Flow == Flow.Right || Flow == Flow.Left)
+			// anchored on the side the flow starts from. Any flow other than the horizontal ones falls into the
+			// vertical branch, and everything except top-to-bottom anchors at the bottom.
+			if (Flow == Flow.RightToLeft || Flow == Flow.LeftToRight)
 			{
 				var indicator = new RectangleView
 				{
@@ -144,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 					CornerRadius = cornerRadius,
 					Height = ContentHeight,
 					VerticalAlignment = VerticalAlignment.Bottom,
-					HorizontalAlignment = Flow == Flow.Left ? HorizontalAlignment.Left : HorizontalAlignment.Right,
+					HorizontalAlignment = Flow == Flow.LeftToRight ? HorizontalAlignment.Left : HorizontalAlignment.Right,
 				};
 
 				m_ProgressEvaluator = new ProgressEvaluator<RectangleView>(Segment, indicator,
@@ -159,7 +159,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 					Fill = GetBrush(IndicatorColor),
 					CornerRadius = cornerRadius,
 					Width = ContentWidth,
-					VerticalAlignment = Flow == Flow.Top ? VerticalAlignment.Top : VerticalAlignment.Bottom,
+					VerticalAlignment = Flow == Flow.TopToBottom ? VerticalAlignment.Top : VerticalAlignment.Bottom,
 					HorizontalAlignment = HorizontalAlignment.Center,
 				};
 

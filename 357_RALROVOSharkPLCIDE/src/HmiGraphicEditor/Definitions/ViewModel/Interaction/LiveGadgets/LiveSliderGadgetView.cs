@@ -38,9 +38,9 @@ public sealed class LiveSliderGadgetView : LinkedLiveGadgetBaseView
         SnapToTicks = GadgetProperties.SnapToTicksProperty.Get(definition);
         Orientation = GadgetProperties.FlowProperty.Get(definition);
 
-        // Relies on the Flow enum ordering every horizontal member before Top; reordering the enum
-        // would flip this test.
-        IsFlowHorizontal = Orientation < Flow.Top;
+        // Relies on the Flow enum ordering both horizontal members before the vertical ones;
+        // reordering the enum would flip this test.
+        IsFlowHorizontal = Orientation < Flow.BottomToTop;
 
         TrackColor = GadgetProperties.TrackColorProperty.Get(definition);
         TrackThickness = GadgetProperties.TrackThicknessProperty.Get(definition);
@@ -210,7 +210,7 @@ public sealed class LiveSliderGadgetView : LinkedLiveGadgetBaseView
     }
 
     /// <summary>
-    /// First item aligns the decrease button, second the increase button; for Top flow the decrease
+    /// First item aligns the decrease button, second the increase button; for a bottom-to-top flow the decrease
     /// button sits at the bottom. Unlisted Flow values leave both at default alignment.
     /// </summary>
     private (Aligment Buttom, Aligment Right) GetAlignments()
@@ -220,19 +220,19 @@ public sealed class LiveSliderGadgetView : LinkedLiveGadgetBaseView
 
         switch (Orientation)
         {
-            case Flow.Top:
+            case Flow.BottomToTop:
                 bTop.Set(HorizontalAlignment.Center, VerticalAlignment.Bottom);
                 bRight.Set(HorizontalAlignment.Center, VerticalAlignment.Top);
                 break;
-            case Flow.Bottom:
+            case Flow.TopToBottom:
                 bTop.Set(HorizontalAlignment.Center, VerticalAlignment.Top);
                 bRight.Set(HorizontalAlignment.Center, VerticalAlignment.Bottom);
                 break;
-            case Flow.Right:
+            case Flow.LeftToRight:
                 bTop.Set(HorizontalAlignment.Left, VerticalAlignment.Center);
                 bRight.Set(HorizontalAlignment.Right, VerticalAlignment.Center);
                 break;
-            case Flow.Left:
+            case Flow.RightToLeft:
                 bTop.Set(HorizontalAlignment.Right, VerticalAlignment.Center);
                 bRight.Set(HorizontalAlignment.Left, VerticalAlignment.Center);
                 break;
