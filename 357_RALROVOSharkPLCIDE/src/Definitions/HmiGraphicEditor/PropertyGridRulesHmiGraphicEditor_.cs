@@ -2019,7 +2019,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 {
                     for (int i = 0; i < validators.Length; ++i)
                     {
-                        if (validators[i].Validate(null, wrapper).Level >= ValidationLevel.Error)
+                        if (validators[i].Validate(null, wrapper).Level >= ValidationResult.Levels.Error)
                         {
                             return false;
                         }

@@ -48,6 +48,42 @@ public static partial class PropertyGridRulesValidationGadgetBase {
         ValidatorImplementation<GraphicTemplateLink> s_DisallowMirroringCycles
             = new(Gadgets.TemplateProperty, DisallowMirroringCycles, true);
 
+    /// <summary>
+    /// issue 32: a template or pop-up gadget may not show, directly or through the gadgets of the template it
+    /// links, the template that holds it (its mirror would contain itself).
+    /// </summary>
+    private static ValidationResult DisallowMirroringCycles(object target, GraphicTemplateLink link) {
+        var ownTemplate = (target as GadgetBase)?.ParentPage?.ParentTemplate;
+        if (ownTemplate == null || link == null) {
+            return ValidationResult.OK;
+        }
+
+        var visited = new HashSet<HmiGraphicTemplate>();
+        var pending = new Stack<HmiGraphicTemplate>();
+        if (link.Template is HmiGraphicTemplate linked) {
+            pending.Push(linked);
+        }
+
+        while (pending.Count > 0) {
+            var template = pending.Pop();
+            if (template == ownTemplate) {
+                return ValidationResult.CreateError(GT._("The template shows itself through its template gadgets."));
+            }
+
+            if (!visited.Add(template)) {
+                continue;
+            }
+
+            foreach (var gadget in template.EditorPages.OfType<GraphicEditorPageImpl>().SelectMany(page => page.Gadgets)) {
+                if (Gadgets.TemplateProperty.Get(gadget)?.Template is HmiGraphicTemplate next) {
+                    pending.Push(next);
+                }
+            }
+        }
+
+        return ValidationResult.OK;
+    }
+
     [Export(typeof(PropertyValueValidatorBase))]
     [PropertyValueValidatorMetadata(typeof(GadgetBase), "popup", "RALROVO.SharkPLC.IDE.Definitions.Validation.DefaultValidatorGroup")]
     private static readonly
@@ -1184,7 +1220,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
     /// </summary>
     public static bool ValueIndicatorGadgetTypePredicate(RuntimeType runtimeType) {
         var baseType = runtimeType.GetBaseType();
-        return baseType is IEnumType || baseType is ISimpleType;
+        return baseType is IEnumType || baseType is IPrimitiveType;
     }
 
     /// <summary>
@@ -1250,7 +1286,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
 
     public static bool AnalogSetterGadgetTypePredicate(RuntimeType type) {
         type = type.GetBaseType();
-        return type is IEnumType || type is ISimpleType;
+        return type is IEnumType || type is IPrimitiveType;
     }
 
     public static bool AnalogSetterGadgetTypePredicate(ITypeDefinition typeDefinition) {
@@ -1580,7 +1616,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
         bool DefaultDataSourceProgramVariablePredicate(ITypeDefinition definition) =>
             definition is FBSection fb && !fb.IsTPG();
 
-        if (value.EvaluateIDialogItemVariableTypePredicate(DefaultProgramVariablePredicate,
+        if (HmiTemplateValidationHelpers.EvaluateIDialogItemVariableTypePredicate(value, DefaultProgramVariablePredicate,
                                                               DefaultDataSourceProgramVariablePredicate)) {
             return ValidationResult.OK;
         }
@@ -1615,7 +1651,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
         switch (currentTemplate.TemplateType) {
         // Program templates need a non-TPG function block instance.
         case HmiTemplateType.Program:
-            if (value.EvaluateIDialogItemVariableTypePredicate(type =>
+            if (HmiTemplateValidationHelpers.EvaluateIDialogItemVariableTypePredicate(value, type =>
                                                                    type is FunctionBlockType && type.IsTPG() == false,
                                                                definition =>
                                                                    definition is FBSection fb && !fb.IsTPG())) {
@@ -1853,7 +1889,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
             return ValidationResult.OK;
         }
 
-        if (!value.EvaluateIDialogItemVariableTypePredicate(DateTimeGadgetTypePredicate, DateTimeGadgetTypePredicate)) {
+        if (!HmiTemplateValidationHelpers.EvaluateIDialogItemVariableTypePredicate(value, DateTimeGadgetTypePredicate, DateTimeGadgetTypePredicate)) {
             return HmiTemplateValidationErrors.InvalidVariableTypeGenericError;
         }
 
@@ -1987,7 +2023,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
             if (type != null && ValueIndicatorGadgetTypePredicate(type)) {
                 // A missing history id only warns. The first such warning is kept, and checking
                 // continues so that a later type error can still take over.
-                if (value.HistoryId == 0 && result.Level < ValidationResultLevel.Error) {
+                if (value.HistoryId == 0 && result.Level < ValidationResult.Levels.Error) {
                     result = ValidationResult.CreateWarning(SH.Format(
                                                                 HmiGraphicTemplateExportErrors.NoVariableHistoryIdOnSeries,
                                                                 value.GetVariablePath(),
