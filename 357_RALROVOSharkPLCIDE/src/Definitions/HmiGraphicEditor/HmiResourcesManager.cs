@@ -10,6 +10,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules;
+using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
@@ -221,6 +222,31 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public string DetermineNonCollidingNewName(Item folder, string name)
         {
             return SolutionRules.DetermineNonCollidingNewName(name, folder.Children.OfType<Item>().Select(child => ItemProperties.NameProperty.Get(child)));
+        }
+    }
+    /// <summary>
+    /// issue 32: the image-resource folders the property grid's image pickers offer: a gadget's (or a style
+    /// preview's) own HMI project's resources folder, and those of every HMI project in the solution.
+    /// </summary>
+    public static class HmiResourcesFolderExtensions
+    {
+        public static Item GetProjectResources(this GadgetBase gadget) => GetProjectResources(gadget?.ParentItem);
+
+        public static Item GetProjectResources(this GadgetStylePreviewView view) => GetProjectResources(view?.WrappedItem.ParentStyles?.ParentItem);
+
+        public static IEnumerable<Item> GetSolutionResources(this GadgetBase gadget) => GetSolutionResources(gadget?.ParentItem);
+
+        public static IEnumerable<Item> GetSolutionResources(this GadgetStylePreviewView view) => GetSolutionResources(view?.WrappedItem.ParentStyles?.ParentItem);
+
+        private static Item GetProjectResources(Item item) =>
+            item?.ParentsFirstOrDefault("hmi_project")?.Children.OfType<Item>().FirstOrDefault(child => child.IsItem("hmi_resources_root_directory"));
+
+        private static IEnumerable<Item> GetSolutionResources(Item item)
+        {
+            var root = item?.ParentsAndSelf().OfType<Item>().LastOrDefault();
+            return root == null
+                ? Enumerable.Empty<Item>()
+                : root.Descendants().OfType<Item>().Where(child => child.IsItem("hmi_resources_root_directory")).ToList();
         }
     }
 }

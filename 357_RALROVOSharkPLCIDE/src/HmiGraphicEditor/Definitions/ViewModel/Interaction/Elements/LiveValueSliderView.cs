@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
                     self =>
                     {
                         // Editing is allowed while the owning node is not flagged Offline.
-                        IsEditable = ! self.Status.HasFlag(StatusFlags.IsCommError);
+                        IsEditable = ! self.Status.HasFlag(RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationModel.StatusFlags.IsCommError);
                     },
                     "Status"
                 );
@@ -112,7 +112,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
                 WriteCallback = value => modbusSegment.ValueToWrite = Value.Create(null, m_Segment.Type, value, m_Segment.Offset);
                 // Sets the starting state, because the handler above fires only on later Status
                 // changes.
-                IsEditable    = ! modbusSegment.Owner.Status.HasFlag(StatusFlags.IsCommError);
+                IsEditable    = ! modbusSegment.Owner.Status.HasFlag(RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel.CommunicationModel.StatusFlags.IsCommError);
             }
 
         }
