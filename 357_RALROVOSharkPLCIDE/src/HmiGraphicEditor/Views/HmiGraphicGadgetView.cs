@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views
                 // Gadgets without an icon fall back to the shared black-box image, so the explorer
                 // never shows an empty tile.
                 return WrappedItem.Icon != null
-                           ? BitmapCache.GetCreate(WrappedItem.Icon)
+                           ? RALROVO.Controls.Wpf.BitmapCache.GetCreate(WrappedItem.Icon)
                            : BlackBoxImage;
             }
         }

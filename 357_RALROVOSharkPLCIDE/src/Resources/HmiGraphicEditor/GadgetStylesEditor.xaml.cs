@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Resources.HmiGraphicEditor
             {
                 if (m_LeftClickGesture.Matches(sender, e) || m_LeftControlClickGesture.Matches(sender, e))
                 {
-                    ScrollViewer scrollViewer = previewItem.FindVisualParent<ScrollViewer>();
+                    ScrollViewer scrollViewer = RALROVO.Controls.Wpf.VisualTreeHelpers.FindVisualParent<ScrollViewer>(previewItem);
 
                     if (scrollViewer == null)
                         return;

@@ -269,17 +269,17 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                     CornerRadius = Math.Max(CappedCornerRadius - CappedBorderThickness, 0)
                 };
 
-            m_Part_TextBlock = new TextBlockView(new TextBlock
+            m_Part_TextBlock = new TextBlockView(new TextBlock())
             {
                 FontSize = FontSize,
                 FontFamily = HmiGraphicTemplateManager.Current.GetFontFamily(FontFamily),
                 FontWeight = BoldText ? FontWeights.Bold : FontWeights.Normal,
                 FontStyle = ItalicText ? FontStyles.Italic : FontStyles.Normal,
                 Color = GetBrush(Foreground),
-                HorizontalAlignment = HorizontalAlignment.ToHmiData(),
-                VerticalAlignment = VerticalAlignment.ToHmiData(),
+                HorizontalAlignment = HorizontalAlignment,
+                VerticalAlignment = VerticalAlignment,
                 Text = ValuePreview
-            });
+            };
 
             m_Part_TextEvaluator = new TextValueEvaluator
             {

@@ -38,11 +38,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor {
         /// </summary>
         void IRalrovoSerializable.ReadFrom(RALROVO.Core.Persistence.Serialization.IReader reader) {
             // A missing attribute reads as false, which is also what default(BoolMeta) holds.
-            this.Value = reader.ReadValueAsAttribute<bool>(HmiNamespace.Uri, ValueAttribute, false);
+            this.Value = reader.ReadValueAsAttribute<bool>(RALROVO.SharkPLC.IDE.HmiData.Definitions.XML_NAMESPACE, ValueAttribute, false);
         }
 
         void IRalrovoSerializable.WriteTo(RALROVO.Core.Persistence.Serialization.IWriter writer) {
-            writer.WriteValueAsAttribute<bool>(HmiNamespace.Uri, ValueAttribute, this.Value);
+            writer.WriteValueAsAttribute<bool>(RALROVO.SharkPLC.IDE.HmiData.Definitions.XML_NAMESPACE, ValueAttribute, this.Value);
         }
         #endregion
     }

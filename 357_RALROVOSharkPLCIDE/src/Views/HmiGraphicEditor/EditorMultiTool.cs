@@ -10,6 +10,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Resources;
 using System.Collections.Generic;
 using System.Linq;
+using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {

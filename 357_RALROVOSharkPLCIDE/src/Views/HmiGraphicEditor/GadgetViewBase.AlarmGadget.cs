@@ -242,8 +242,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             // With no mappings yet, the default state is the numeric value 0 read as an Int, so
             // the evaluator always has a valid default.
             if (m_LocalStateMappings == null)
-                return new IntStateEvaluator {DefaultState = StateMappingHelper.GetStateId(new HmiGraphicStateMapping{MappingType = StateMappingType.Value, Value = 0}, STLib.ElementaryType.Int, false)};
-            return new IntStateEvaluator { DefaultState = StateMappingHelper.GetStateId(m_LocalStateMappings.GetDefaultStateMapping(), STLib.ElementaryType.Int, false) };
+                return new IntStateEvaluator {DefaultState = StateMappingHelper.GetStateId(new HmiGraphicStateMapping{MappingType = StateMappingType.Value, Value = 0}, RALROVO.SharkPLC.Compiler.STLib.ElementaryType.Int, false)};
+            return new IntStateEvaluator { DefaultState = StateMappingHelper.GetStateId(m_LocalStateMappings.GetDefaultStateMapping(), RALROVO.SharkPLC.Compiler.STLib.ElementaryType.Int, false) };
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
     public Guid TypeId
     {
-      get { return GetType().GetTypeGuid(); }
+      get { return SerializationGuidAttribute.GetTypeGuid(GetType()); }
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.HmiData;
+using RALROVO.SharkPLC.IDE.Definitions;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {

@@ -181,7 +181,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog
             set
             {
                 DoPropertyChange(ref m_ErrorMessage, "ErrorMessage", value);
-                CommandManager.InvalidateRequerySuggested();
+                System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             }
         }
 

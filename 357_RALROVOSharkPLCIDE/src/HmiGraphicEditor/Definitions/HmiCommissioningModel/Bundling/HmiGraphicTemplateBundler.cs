@@ -22,6 +22,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using RALROVO.ApplicationModel.Infrastructure;
 
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.HmiCommissioningModel.Bundling

@@ -15,6 +15,7 @@ using VerticalAlignment = System.Windows.VerticalAlignment;
 using FontFamily = System.Windows.Media.FontFamily;
 using GadgetProperties = RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.GadgetProperties;
 using Math = System.Math;
+using RALROVO.Core.Utility;
 
 
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.LiveGadgets
