@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 				// dialog opens with no items.
 				var selectDialog = rootVariable == null
 					? SelectHmiVariableDialog.Create(new IDialogItemWrapper[0], selectionMode: DataGridSelectionMode.Single)
-					: SelectHmiVariableDialog.CreateWithPreselectedLink(rootVariable.Children, selectionMode: DataGridSelectionMode.Single, filterItem: filterValue, selectableItemFilter: filterValue, associatedTerminal: template.ParentItem.GetRefSafe());
+					: SelectHmiVariableDialog.CreateWithPreselectedLink(rootVariable.Children, null, selectionMode: DataGridSelectionMode.Single, visibilityFilter: filterValue, validationFilter: filterValue, saveObject: template.ParentItem.GetRefSafe());
 
 				var selectResult = await selectDialog.ShowAsync(GT._("Add Data Point"));
 				if (!selectResult.HasValue)
@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 
 				var selectDialog = rootVariable == null
 					? SelectHmiVariableDialog.Create(new IDialogItemWrapper[0], selectionMode: DataGridSelectionMode.Single)
-					: SelectHmiVariableDialog.CreateWithPreselectedLink(rootVariable.Children, selectionMode: DataGridSelectionMode.Single, filterItem: filterValue, selectableItemFilter: filterValue, associatedTerminal: template.ParentItem.GetRefSafe());
+					: SelectHmiVariableDialog.CreateWithPreselectedLink(rootVariable.Children, null, selectionMode: DataGridSelectionMode.Single, visibilityFilter: filterValue, validationFilter: filterValue, saveObject: template.ParentItem.GetRefSafe());
 
 				var selectResult = await selectDialog.ShowAsync(GT._("Add Data Point"));
 				if (!selectResult.HasValue)
@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 
 					// The nearest group among the selected item and its ancestors receives the new
 					// group. Otherwise the new group goes to the template root.
-					var groupView = itemViews.First().ParentsAndSelf().OfType<GroupView>().FirstOrDefault();
+					var groupView = RALROVO.ApplicationModel.ChildExtensions.Parents(itemViews.First()).Prepend(itemViews.First()).OfType<GroupView>().FirstOrDefault();
 					if (groupView != null)
 					{
 						var wrappedGroupView = groupView.WrappedItem;
