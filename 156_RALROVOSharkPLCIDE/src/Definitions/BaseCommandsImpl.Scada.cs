@@ -32,7 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         [CommandImplementation]
         private static ICommand m_DeleteCommandImplementation = CommandFactory.CreateCompound<IDeletable>(
-            targetType: "ISelectable",
+            lookupkey: "ISelectable",
             command: BaseCommands.Delete,
             commandParts: new ContractCommandPartColl<IDeletable, object>
             {
@@ -150,7 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     }
                 }},
 
-            enablePredicate: (items, parameter) =>
+            canExecuteHandler: (items, parameter) =>
             {
                 // Always enabled; the compound parts decide what happens for each target.
                 return true;

@@ -41,9 +41,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
     [CommandImplementation]
     private static ICommand m_DeleteCommandImplementation = CommandFactory.CreateCompound<IDeletable>(
-      commandViews: "ISelectable",
+      lookupkey: "ISelectable",
       command: BaseCommands.Delete,
-      parts: new ContractCommandPartColl<IDeletable, object>
+      commandParts: new ContractCommandPartColl<IDeletable, object>
         {
             DeleteCommandContract.TargetsDetermined,
             (x, parameter) =>
@@ -90,7 +90,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 if (rightOperation) DeleteCommandContract.SetDeleteData(HmiTemplateKey, TerminalsKey);
 
             },
-            DeleteCommandContract.DataChecked.When(),
+            RC.When(DeleteCommandContract.DataChecked),
             DeleteCommandContract.OperationPerformed,
             (x, parameter) =>
             {
