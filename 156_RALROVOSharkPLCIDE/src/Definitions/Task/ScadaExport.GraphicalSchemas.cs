@@ -1327,10 +1327,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 			// chain, not from the outer link that carries the device.
 			var deviceVariable = (hmiLink is IHmiDeviceVariableLink) ? ((IHmiChainLink)(hmiLink as IHmiDeviceVariableLink)).InnerLink : hmiLink;
 			var image = parameters.GetImage(device);
+			var idMap = parameters.GetIdMap(device);
 			// Offsets are cached per export run; HmiExportOffsetCache.Current is only set inside
 			// the using block in RegisterSchemasDataPointsImpl, so this method must only run from
 			// there.
-			var offsetData = HmiExportOffsetCache.Current.GetCreateHmiOffsetData(deviceVariable, image, device);
+			var offsetData = HmiExportOffsetCache.Current.GetCreateHmiOffsetData(deviceVariable, image, idMap as CompilationModel.IdMap, device, idMap as ExecutableImage.CommunicationUidSection);
 			linkedVariable.OffsetData = offsetData;
 
 			// A null or incorrect offset fails the gadget; callers then skip creating its data
@@ -1362,7 +1363,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 			{
 				var deviceVariable = (hmiLink is IHmiDeviceVariableLink) ? ((IHmiChainLink)(hmiLink as IHmiDeviceVariableLink)).InnerLink : hmiLink;
 				var image = parameters.GetImage(device);
-				var offsetData = HmiExportOffsetCache.Current.GetCreateHmiOffsetData(deviceVariable, image, device);
+				var idMap = parameters.GetIdMap(device);
+				var offsetData = HmiExportOffsetCache.Current.GetCreateHmiOffsetData(deviceVariable, image, idMap as CompilationModel.IdMap, device, idMap as ExecutableImage.CommunicationUidSection);
 				linkedVariable.OffsetData = offsetData;
 
 				if (offsetData == null || !offsetData.IsCorrect)

@@ -234,11 +234,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
         /// The lookup uses the given item's own reference, so only an item registered through
         /// RegisterConnection finds an image. Any other item returns null.
         /// </summary>
-        public SharkExecutableImage GetImage(Item variableSource)
+        public SharkPLC.ImageParser.Image GetImage(Item variableSource)
         {
             ScadaConnectionInfoStorage tempStorage;
             return TryGetConnectionStorage(variableSource.GetRef(), out tempStorage)
                     ? tempStorage.GetImage(variableSource) : null;
+        }
+
+        /// <summary>
+        /// The registered item's id map (a controller's IdMap or a data source's CommunicationUidSection), as the
+        /// offset cache reads it beside the image; null for any other item.
+        /// </summary>
+        public object GetIdMap(Item variableSource)
+        {
+            ScadaConnectionInfoStorage tempStorage;
+            return TryGetConnectionStorage(variableSource.GetRef(), out tempStorage)
+                    ? tempStorage.GetIdMap(variableSource) : null;
         }
 
         internal PlcEnvironment GetPlcEnvironment(Item item)
