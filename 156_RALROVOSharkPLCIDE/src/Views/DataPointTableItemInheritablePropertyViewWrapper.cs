@@ -51,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Views
             }
             // When no selected item carries a gadget property, the property is reported as
             // Inherited.
-            return HmiInheritance.Inherited;
+            return HmiInheritance.InheritedValue;
         }
     }
 }
