@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
     public class HmiResourcesManager
     {
         private static HmiResourcesManager m_Current;
-        private readonly ConditionalWeakTable<Item, HmiImageResource> m_Resources = new ConditionalWeakTable<Item, HmiImageResource>();
+        private ConditionalWeakTable<Item, HmiImageResource> m_Resources = new ConditionalWeakTable<Item, HmiImageResource>();
 
         /// <summary>The gadget properties that hold an image resource.</summary>
         private static readonly PropertyDefinitionBase<ItemReference>[] ImageProperties =
@@ -222,6 +222,43 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public string DetermineNonCollidingNewName(Item folder, string name)
         {
             return SolutionRules.DetermineNonCollidingNewName(name, folder.Children.OfType<Item>().Select(child => ItemProperties.NameProperty.Get(child)));
+        }
+
+        /// <summary>
+        /// The folder the project's image files are kept in: "HmiResources" under the definition directory given
+        /// (the resources' relative sources are relative to it), created when missing.
+        /// </summary>
+        public System.IO.DirectoryInfo GetCreateResourcesDirectory(string definitionStreamDirectory)
+        {
+            return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(definitionStreamDirectory, "HmiResources"));
+        }
+
+        /// <summary>
+        /// The recreated-resources table of a resources folder, for one bundler at a time: the folder is held
+        /// until the returned transaction is disposed, so two templates needing the same image recreate it once.
+        /// </summary>
+        public IDisposable ResourceRecreationTransaction(Item resourcesFolder, out Dictionary<Guid, ItemReference> recreatedResources)
+        {
+            System.Threading.Monitor.Enter(resourcesFolder);
+            recreatedResources = HmiResourceItemProperties.RecreatedResourcesProperty.Get(resourcesFolder);
+            return new ActionDisposable(() => System.Threading.Monitor.Exit(resourcesFolder));
+        }
+
+        /// <summary>A pasted resource's source was rewritten: its picture is read again from the new file.</summary>
+        public void RegisterPastedImageResource(Item item) => m_Resources.Remove(item);
+
+        // The solution's events and its save (HmiResourcesManagerSubscriptions): a resource added, removed or saved
+        // is read again on next use, and a closed solution's resources are forgotten.
+        internal void OnResourceItemAdded(Item item) => m_Resources.Remove(item);
+
+        internal void OnResourceItemRemoved(Item item) => m_Resources.Remove(item);
+
+        internal void OnSolutionClosed() => m_Resources = new ConditionalWeakTable<Item, HmiImageResource>();
+
+        internal void OnItemsSaved(Item[] items)
+        {
+            foreach (var item in items ?? Array.Empty<Item>())
+                m_Resources.Remove(item);
         }
     }
     /// <summary>

@@ -298,11 +298,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				var imageResource = resInfo.Content;
 				if (imageResource is SvgHmiResource)
 				{
-					this.ImagePreview = (imageResource as SvgHmiResource).Image;
+					this.ImagePreview = (imageResource as SvgHmiResource).Image as ImageSource;
 				}
 				if (imageResource is BitmapHmiResource)
 				{
-					ImagePreview = (imageResource as BitmapHmiResource).Image;
+					ImagePreview = (imageResource as BitmapHmiResource).Image as ImageSource;
 				}
 			}
 

@@ -169,7 +169,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.HmiCommissioningMode
              * Since ItemFactory will first call InitialItemGeneration and later internalize, this process is also managed here.
              */
 
-            Item project = ((IEnumerable<object>)LookupManager.GlobalLookup["solution_items"]).WhereIsItem("hmi_project").FirstOrDefault() as Item;
+            Item project = ((IEnumerable<object>)GlobalContext.LookupManager.GlobalLookup["solution_items"]).WhereIsItem("hmi_project").FirstOrDefault() as Item;
 
             int contentSize;
             // The buffer is rented from the shared pool and can be longer than contentSize, so
@@ -219,7 +219,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.HmiCommissioningMode
 
         private static bool TryFindItem(string key, out Item project)
         {
-            project = ((IEnumerable<object>)LookupManager.GlobalLookup["solution_items"]).WhereIsItem(key).FirstOrDefault() as Item;
+            project = ((IEnumerable<object>)GlobalContext.LookupManager.GlobalLookup["solution_items"]).WhereIsItem(key).FirstOrDefault() as Item;
             return project != null;
         }
         #endregion
