@@ -75,7 +75,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
                 var resolved = declaration.TargetTemplate;
 
                 if (resolved == null)
-                    DeployTask.EmitWarning(device, device, HmiTemplateValidationErrors.UnresolvedTemplateReferenceExportSkipped);
+                    DeployTask.EmitWarning(device, new[] { device }, HmiTemplateValidationErrors.UnresolvedTemplateReferenceExportSkipped);
 
                 return resolved;
             }

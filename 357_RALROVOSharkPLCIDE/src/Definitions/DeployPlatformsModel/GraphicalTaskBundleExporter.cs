@@ -97,7 +97,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             catch (Exception ex)
             {
                 // template is non-null here because the earlier return guards it.
-                DeployTask.EmitError(device, template.ParentItem, GT.@_("Unhandled exception during HMI Graphic export: {0}").Format(ex));
+                DeployTask.EmitError(device, new[] { template.ParentItem }, GT.@_("Unhandled exception during HMI Graphic export: {0}").Format(ex));
                 containsError = true;
             }
             finally

@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			}
 			// Skips changes made while opening or during undo/redo, which would otherwise push
 			// extra empty steps.
-			if (ApplicationModel.Definitions.Commands.BaseCommands.Open.IsActive() || currentContext.IsPerformingUndoRedo())
+			if (RALROVO.ApplicationModel.Infrastructure.CommandExtensions.IsActive(ApplicationModel.Definitions.Commands.BaseCommands.Open) || currentContext.IsPerformingUndoRedo())
 			{
 				return;
 			}

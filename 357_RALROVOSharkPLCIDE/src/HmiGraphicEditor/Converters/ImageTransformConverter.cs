@@ -44,8 +44,8 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Converters
 		{
 			switch( mirror)
 			{
-				case ImageMirror.HorizontalExplicit: return m_HorizontalMirror;
-				case ImageMirror.VerticalExplicit: return m_VerticalTransform;
+				case ImageMirror.Horizontal: return m_HorizontalMirror;
+				case ImageMirror.Vertical: return m_VerticalTransform;
 				default: return null;
 			}
 		}

@@ -263,7 +263,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.WebExport
 			{
 				webConn = new Connection
 				{
-					Host = conn.IpAddress.ToString(),
+					Host = conn.HostnameOrIp,
 					Port = conn.Port,
 					Name = conn.Name,
 					User = conn.UserName,

@@ -147,7 +147,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.View
                                 }
                             }
                         },
-                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.None,
+                        OptionGeneratorResultsOperation = OptionGeneratorResultsOperation.Replace,
                         OptionGenerator = obj =>
                         {
                             var asItem = obj as Item;
@@ -180,7 +180,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.View
                             return retVal;
                         },
                         VisibilityPredicate = GraphicsDisplayAvailablePredicate,
-                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshInArea,
+                        SensitivityRefreshAction = SensitivityRefreshAction.DefaultRefresh,
                         Sensitivity = (source, callback) =>
                         {
                             // The callback is subscribed to the template's name, so the grid
