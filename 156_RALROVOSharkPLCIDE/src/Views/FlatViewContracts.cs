@@ -20,6 +20,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 
         void AddSelfAndVisibleChildren();
 
+        void RemoveSelfAndVisibleChildren();
+
         void SetIsExpandedInternal(bool isExpanded);
     }
 

@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Views
         /// <summary>
         /// Changing the error text forces WPF to re-query command CanExecute states.
         /// </summary>
-        public string ErrorMessage { get => m_ErrorMessage; set { DoPropertyChange(ref m_ErrorMessage, nameof(ErrorMessage), value); CommandManager.InvalidateRequerySuggested(); } }
+        public string ErrorMessage { get => m_ErrorMessage; set { DoPropertyChange(ref m_ErrorMessage, nameof(ErrorMessage), value); System.Windows.Input.CommandManager.InvalidateRequerySuggested(); } }
 
 
 

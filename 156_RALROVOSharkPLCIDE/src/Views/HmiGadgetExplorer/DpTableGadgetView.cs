@@ -14,6 +14,7 @@ using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
 using RALROVO.SharkPLC.IDE.Hmi.Base.Views;
 using System.Windows.Media.Imaging;
 using RALROVO.Controls.Wpf.HmiDragAndDrop;
+using RALROVO.ApplicationModel.Infrastructure;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGadgetExplorer;
 /// <summary>
@@ -26,7 +27,7 @@ public class DpTableGadgetView : HmiGadgetViewBase, IHmiDragSource, ISelectable,
 	public override string Name => WrappedItem.Name;
 
 	/// <inheritdoc />
-	public override BitmapSource? Image => (WrappedItem.Icon != null) ? BitmapCache.GetCreate(WrappedItem.Icon) : BlackBoxImage;
+	public override BitmapSource? Image => (WrappedItem.Icon != null) ? RALROVO.Controls.Wpf.BitmapCache.GetCreate(WrappedItem.Icon) : BlackBoxImage;
 
 	/// <summary>
 	/// Gets the wrapped dp table gadget definition
@@ -61,14 +62,14 @@ public class DpTableGadgetView : HmiGadgetViewBase, IHmiDragSource, ISelectable,
 		// Adds this gadget's lookup to the explorer's lookup while it is selected; OnDeselected
 		// removes it again, so both must stay paired. Without an explorer ancestor nothing
 		// happens.
-		gadgetExplorer?.GetLookup(true).AddChild(Lookup);
+		if (gadgetExplorer != null) GlobalContext.LookupManager.GetLookup(gadgetExplorer, true).AddChild(Lookup);
 	}
 
 	/// <inheritdoc />
 	protected override void OnDeselected()
 	{
 		HmiGadgetExplorerTool? gadgetExplorer = this.GetPredecessor<HmiGadgetExplorerTool>();
-		gadgetExplorer?.GetLookup(true).RemoveChild(Lookup);
+		if (gadgetExplorer != null) GlobalContext.LookupManager.GetLookup(gadgetExplorer, true).RemoveChild(Lookup);
 	}
 	#endregion
 

@@ -255,7 +255,7 @@ namespace RALROVO.ApplicationModel.View
 
 				// Goes through the block from the bottom up so that the item below the block
 				// passes each member, ending before the block.
-				foreach (var currentItem in currentItemsOrdered.Reverse().ToArray())
+				foreach (var currentItem in Enumerable.Reverse(currentItemsOrdered).ToArray())
 				{
 					MoveDown(currentItem, getItemIndex, setItemIndex, () => getItemsOrderedTruncateed);
 				}
