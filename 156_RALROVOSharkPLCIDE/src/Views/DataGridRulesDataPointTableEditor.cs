@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 								// Priority goes down 1000, 999, 998 for Name, Variable and PLC.
 								Priority = 1000,
 								ComparisonKey = "DataPointTableEditor_Name",
-								Filter = ContainFilter.Create<String>(ItemProperties.NameProperty),
+								Filter = ContainFilter.Create<String>(x => (ItemProperties.NameProperty.Get(x), ItemProperties.NameProperty.IsDefinedFor(x))),
 								Sort = Sort.Create<String>(ItemProperties.NameProperty)
 							},
 
@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 							{
 								Priority = 999,
 								ComparisonKey = "DataPointTableEditor_Variable",
-								Filter = ContainFilter.Create<String>(itemView => itemView is DataPointView ? new Tuple<String, Boolean>((itemView as DataPointView).VariableName, true) : new Tuple<String, Boolean>(null, false)),
+								Filter = ContainFilter.Create<String>(itemView => itemView is DataPointView ? ((itemView as DataPointView).VariableName, true) : ((String)null, false)),
 								Sort = Sort.Create<String>(itemView => itemView is DataPointView ? new Tuple<String, Boolean>((itemView as DataPointView).VariableName, true) : new Tuple<String, Boolean>(null, false))
 							},
 
@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 							{
 								Priority = 998,
 								ComparisonKey = "DataPointTableEditor_PLC",
-								Filter = ContainFilter.Create<String>(itemView => itemView is DataPointView ? new Tuple<String, Boolean>((itemView as DataPointView).TargetPlcName, true) : new Tuple<String, Boolean>(null, false)),
+								Filter = ContainFilter.Create<String>(itemView => itemView is DataPointView ? ((itemView as DataPointView).TargetPlcName, true) : ((String)null, false)),
 								Sort = Sort.Create<String>(itemView => itemView is DataPointView ? new Tuple<String, Boolean>((itemView as DataPointView).TargetPlcName, true) : new Tuple<String, Boolean>(null, false))
 							}
 					}
