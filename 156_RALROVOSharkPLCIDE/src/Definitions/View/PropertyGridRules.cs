@@ -43,9 +43,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_SCADAImportVariablePredicate 
             = new SimpleVariablePredicate(
-                id: SCADAImportVariablePredicateKey,
-                predicate: target => SCADATemporaryProperties.SCADAImport.Get(target) == true,
-                dependencyProperty: SCADATemporaryProperties.SCADAImport);
+                key: SCADAImportVariablePredicateKey,
+                vmLibElPredicate: target => SCADATemporaryProperties.SCADAImport.Get(target) == true,
+                sensitivityProperty: SCADATemporaryProperties.SCADAImport);
         
         /// <summary>
         /// This predicate reads DataPointType_Temporary, while the analog predicates below read
@@ -55,39 +55,39 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_DigitalInOutDpTypePredicate 
             = new SimpleVariablePredicate(
-                id: DigitalInOutDpTypePredicateKey,
-                predicate: target => 
+                key: DigitalInOutDpTypePredicateKey,
+                vmLibElPredicate: target => 
                     (SCADATemporaryProperties.DataPointType_Temporary.Get(target) == DataPointType.DigitalInput) ||
                     (SCADATemporaryProperties.DataPointType_Temporary.Get(target) == DataPointType.DigitalOutput),
-                dependencyProperty: SCADATemporaryProperties.DataPointType_Temporary);
+                sensitivityProperty: SCADATemporaryProperties.DataPointType_Temporary);
 
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_AnalogInDpTypePredicate
             = new SimpleVariablePredicate(
-                id: AnalogInDpTypePredicateKey,
-                predicate: target => SCADATemporaryProperties.DataPointType_Internal.Get(target) == DataPointType.AnalogInput,
-                dependencyProperty: SCADATemporaryProperties.DataPointType_Internal);
+                key: AnalogInDpTypePredicateKey,
+                vmLibElPredicate: target => SCADATemporaryProperties.DataPointType_Internal.Get(target) == DataPointType.AnalogInput,
+                sensitivityProperty: SCADATemporaryProperties.DataPointType_Internal);
 
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_AnalogOutDpTypePredicate
             = new SimpleVariablePredicate(
-                id: AnalogOutDpTypePredicateKey,
-                predicate: target => SCADATemporaryProperties.DataPointType_Internal.Get(target) == DataPointType.AnalogOutput,
-                dependencyProperty: SCADATemporaryProperties.DataPointType_Internal);
+                key: AnalogOutDpTypePredicateKey,
+                vmLibElPredicate: target => SCADATemporaryProperties.DataPointType_Internal.Get(target) == DataPointType.AnalogOutput,
+                sensitivityProperty: SCADATemporaryProperties.DataPointType_Internal);
 
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_PlusMinusInitAnalogOutputTypePredicate
             = new SimpleVariablePredicate(
-                id: PlusMinusInitAnalogOutputTypePredicateKey,
-                predicate: target => SCADATemporaryProperties.AnalogOutputType.Get(target) == AnalogOutputType.PlusMinusInit,
-                dependencyProperty: SCADATemporaryProperties.AnalogOutputType);
+                key: PlusMinusInitAnalogOutputTypePredicateKey,
+                vmLibElPredicate: target => SCADATemporaryProperties.AnalogOutputType.Get(target) == AnalogOutputType.PlusMinusInit,
+                sensitivityProperty: SCADATemporaryProperties.AnalogOutputType);
 
         [Export(typeof(VariablePredicate))]
         private static readonly VariablePredicate m_DiscreteValuesAnalogOutputTypePredicate
             = new SimpleVariablePredicate(
-                id: DiscreteValuesAnalogOutputTypePredicateKey,
-                predicate: target => SCADATemporaryProperties.AnalogOutputType.Get(target) == AnalogOutputType.DiscreteValues,
-                dependencyProperty: SCADATemporaryProperties.AnalogOutputType);
+                key: DiscreteValuesAnalogOutputTypePredicateKey,
+                vmLibElPredicate: target => SCADATemporaryProperties.AnalogOutputType.Get(target) == AnalogOutputType.DiscreteValues,
+                sensitivityProperty: SCADATemporaryProperties.AnalogOutputType);
 
         #endregion VariablePredicates
 
@@ -128,7 +128,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         // SCADAImport predicate appear or disappear immediately.
                                         prop.Refresh(obj);
                                     },
-                        View = new EditablePropertyViewWrapper<bool>(new SimplePropertyView<bool>(), setter: null)
+                        View = new EditablePropertyViewWrapper<bool>(new SimplePropertyView<bool>())
                     };    
                 }
                 else if (prop.Equals(SCADATemporaryProperties.DataPointType_Temporary))
@@ -152,10 +152,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                                    view: new SimplePropertyView<StateMappings>(
                                                         target: target,
                                                         property: prop), 
-                                                   dialogGeneratorSync: (wrappedItem, rules) => 
+                                                   dialogFactory: (wrappedItem, rules) => 
                                                         StateMappingsDialog.Create(rules.Getter(wrappedItem)), 
-                                                   applyCallbackSync: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result), 
-                                                   dialogUpdateCallbackAsync: (dialog, wrappedItem) => { }, 
+                                                   onResult: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result), 
+                                                   onCancel: null, 
                                                    title: GT._("State mappings"))
                                });
                 }
@@ -231,10 +231,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         view: new SimplePropertyView<AnalogButtons>(
                                                 target: target,
                                                 property: prop),
-                                        dialogGeneratorSync: (wrappedItem, rules) =>
+                                        dialogFactory: (wrappedItem, rules) =>
                                             AnalogButtonsDialog.Create(rules.Getter(wrappedItem)),
-                                        applyCallbackSync: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result),
-                                        dialogUpdateCallbackAsync: (dialog, wrappedItem) => { },
+                                        onResult: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result),
+                                        onCancel: null,
                                         title: GT._("Analog Buttons"))
                                 });
                 }
@@ -532,9 +532,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     view: new SimplePropertyView<StateMappings>(
                                             target: target, 
                                             property: prop), 
-                                    dialogGeneratorSync: (wrappedItem, rules) => StateMappingsDialog.Create(rules.Getter(wrappedItem)),
-                                    applyCallbackSync: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result),
-                                    dialogUpdateCallbackAsync: (dialog, wrappedItem) => { },
+                                    dialogFactory: (wrappedItem, rules) => StateMappingsDialog.Create(rules.Getter(wrappedItem)),
+                                    onResult: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result),
+                                    onCancel: null,
                                     title: GT._("State mappings"))
                     };
                 }
@@ -622,9 +622,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         view: new SimplePropertyView<AnalogButtons>(
                                                 target: target,
                                                 property: prop),
-                                        dialogGeneratorSync: (wrappedItem, rules) => AnalogButtonsDialog.Create(rules.Getter(wrappedItem)),
-                                        applyCallbackSync: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result),
-                                        dialogUpdateCallbackAsync: (dialog, wrappedItem) => { },
+                                        dialogFactory: (wrappedItem, rules) => AnalogButtonsDialog.Create(rules.Getter(wrappedItem)),
+                                        onResult: (wrappedItem, rules, result) => rules.Setter(wrappedItem, result),
+                                        onCancel: null,
                                         title: GT._("Analog Buttons"))
                                     
                     };
