@@ -276,7 +276,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Controls
 
             // Only Item entries of the copied data count; other model objects in the XML are
             // ignored.
-            IEnumerable<DataModelBase> copyData = CopyHelper.FromXml(xml);
+            var copyData = CopyHelper.FromXml(xml);
             return copyData.OfType<Item>();
         }
 

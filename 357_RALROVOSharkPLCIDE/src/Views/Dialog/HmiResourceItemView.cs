@@ -14,7 +14,7 @@ using RALROVO.ApplicationModel.Data;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
-    public class HmiResourceItemView : TreeModelViewModelSlim<ItemReference>, IFlatViewItem<HmiResourceItemView, SelectHmiResourceDialogTreeView>, ITreeOrder<object>, IFocusSelectOnLoad, ITreeBranch
+    public class HmiResourceItemView : TreeModelViewModelSlim<ItemReference>, IFlatViewItem<HmiResourceItemView, SelectHmiResourceDialogTreeView>, ITreeOrder<object>, IFocusSelectOnLoad, ITreeBranch, IExpandable
     {
         IDisposable m_Subscription;
 

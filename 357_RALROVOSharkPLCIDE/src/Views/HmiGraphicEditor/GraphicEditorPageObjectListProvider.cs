@@ -547,7 +547,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         {
             // The selection is taken from a copy of FlatView, because deselecting an item may
             // change the list while it is being iterated.
-            foreach (var item in FlatView.ToList().Where(i => i.IsSelected))
+            foreach (var item in FlatView.OfType<ISelectable>().ToList().Where(i => i.IsSelected))
             {
                 // A selected item stays selected only if it is a gadget item whose gadget is in
                 // ignored. Every other selected entry, including ones that are not gadget items,

@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.DeviceEditorFactory
 			// A reference that is not yet resolved is updated first, so Element can be read below.
 			if (!template.IsResolved)
 			{
-				ReferencesManager.UpdateSpecific<ItemReference, WeakReferenceKey<Item>>(template);
+				ReferencesManager.UpdateSpecific<ItemReference, WeakReferenceKey<Item>>(new[] { template });
 			}
 
 			var resolvedTemplate = template.Element?.GetDocument() as HmiGraphicTemplate;
