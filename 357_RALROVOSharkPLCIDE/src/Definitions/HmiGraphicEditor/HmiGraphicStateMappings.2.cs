@@ -141,9 +141,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
 		public override object Clone()
 		{
-			// The constructor clears IsValueEditable again on the copied mappings. DefaultState is
-			// copied separately because the constructor does not set it.
-			return new HmiGraphicAlarmStateMappings(CloneContent(this)) { DefaultState = this.DefaultState };
+			// The constructor clears IsValueEditable again on the copied mappings.
+			return new HmiGraphicAlarmStateMappings(CloneContent(this));
 		}
 
 	}

@@ -25,6 +25,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         {
         }
 
+        /// <summary>issue 32: value mappings (the kind the parameterless form gives), as the alarm and default-state callers build them.</summary>
+        public HmiGraphicStateMappings(IEnumerable<HmiGraphicStateMapping> mappings)
+          : this(StateMappingType.Value, mappings)
+        {
+        }
+
         /// <summary>
         /// Wraps each base mapping in a graphic mapping, so the graphic fields start at their
         /// defaults.
