@@ -347,7 +347,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("alarm", 100)]
         public static readonly IHmiGadgetPropertyDefaultValueGenerator AlarmStatesMappingGenerator =
-            new DefaultPropertyValueFromStyleGenerator<HmiGraphicAlarmStateMappings>((GadgetProperties.AlarmStatesMappingProperty), true);
+            new DefaultPropertyValueFromStyleGenerator<HmiGraphicStateMappings>((GadgetProperties.AlarmStatesMappingProperty), true);
 
         /// <summary>
         /// Defines a generator which returns the tpgInt States Mapping property.
@@ -709,6 +709,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             // This method never returns null, whether or not the variable is null. At priority 99
             // it is therefore the fallback below the inherited (110) and enumerated (120) states
             // mapping generators.
+            return Tuple.Create(mapping, true);
+        }
+
+        /// <summary>
+        /// issue 32: the states of the enumerated type of the gadget's linked variable (as the text editor's
+        /// generator makes them), formatted as the gadget's text; null for a link of another type.
+        /// </summary>
+        private static Tuple<HmiGraphicStateMappings, bool> GetDefaultStatesMapping_EnumeratedType(object obj, object variable)
+        {
+            if (!(variable is IHmiLinkBase link) || !link.TryGetVariableType(out var type) || !(type is EnumeratedType enumeratedType))
+                return null;
+
+            var mapping = new HmiGraphicStateMappings(LibraryModel.StateMappings.CreateFromEnumeratedType(enumeratedType));
+            if (obj is GadgetBase component)
+                HmiGraphicStateMappings.CopyTextFormatting(component, mapping);
             return Tuple.Create(mapping, true);
         }
 
