@@ -55,6 +55,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public string TemplateName => ParentItem.Get(ItemProperties.NameProperty);
 
         /// <summary>
+        /// issue 32: the solution tree's name postfix, the kind of element the template is made for followed by the
+        /// graphic template's document extension (as the text template's ".fb.text"…); none for another kind.
+        /// </summary>
+        public string Postfix
+        {
+            get
+            {
+                switch (TemplateType)
+                {
+                    case HmiTemplateType.FunctionBlock: return ".fb.ghmi";
+                    case HmiTemplateType.Plc: return ".plc.ghmi";
+                    case HmiTemplateType.Program: return ".program.ghmi";
+                    case HmiTemplateType.Terminal: return ".terminal.ghmi";
+                    default: return null;
+                }
+            }
+        }
+
+        /// <summary>
         /// issue 32: the page size of a terminal template's display, from the terminal's hardware capabilities
         /// (capabilities.hmi.graphicaldisplay.width/height); else, and for other templates, the default resolution's.
         /// </summary>

@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		[Definition("hmi_resources_image")]
 		public static readonly SimplePropertyDefinition<ApplicationModel.Infrastructure.HelperStructures.DummyCopyDocument> ImageDocumentProperty
 			= new SimplePropertyDefinition<ApplicationModel.Infrastructure.HelperStructures.DummyCopyDocument>(nameof(ImageDocumentProperty), null,
-				i => new ApplicationModel.Infrastructure.HelperStructures.DummyCopyDocument(FileInfoProperty, i), getOverridable: false, setOverridable: false, PropertyFlags.CopySerializable);
+				i => new ApplicationModel.Infrastructure.HelperStructures.DummyCopyDocument(FileInfoProperty, i), isInternal: false, isReadonly: false, flags: PropertyFlags.CopySerializable);
 
 		/// <summary>
 		/// Preview comes from the resources manager and is computed on each read; any other item

@@ -118,13 +118,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
       /// </summary>
       [Menu(MenuType = MenuType.ContextMenu)]
       static readonly MenuPartDefinition m_Context_ExportItem_MenuItem
-         = MenuPart.Define( path:             MenuPath.Create( BaseMenuPaths.CM_Specific, "04 Export" ),
-                            parentItemPath:   null,
-                            command:          SolutionItemCommandsHmiGraphic.ExportItem,
-                            nameText:         GT._("Export"),
-                            icon:             null,
-                            dropDownItemPath: "",
-                            predicates:       SolutionMenuPredicatesHmiGraphic.AnyHmiImageOrDefaultImage );
+         = MenuPart.Define( path:                 MenuPath.Create( BaseMenuPaths.CM_Specific, "04 Export" ),
+                            command:              SolutionItemCommandsHmiGraphic.ExportItem,
+                            name:                 GT._("Export"),
+                            visibilityPredicates: SolutionMenuPredicatesHmiGraphic.AnyHmiImageOrDefaultImage );
 
    }
 }

@@ -26,7 +26,7 @@ namespace RALROVO.Core.Extensions
         /// Two nulls look the same, one null does not. Solid brushes compare by opacity and colour;
         /// other brushes fall back to Equals after the opacity check.
         /// </summary>
-        public static bool LooksSame(Brush brushA, Brush brushB)
+        public static bool LooksSame(this Brush brushA, Brush brushB)
         {
             if (brushA == null || brushB == null)
                 return (brushA == null && brushB == null);
