@@ -598,7 +598,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 					var pageModel = (HmiData.Page)pageModelItem.Value;
 					lock (pageModelsLock)
 					{
-						var imageElements = pageModel.Content.Descendants().OfType<Image>();
+						var imageElements = pageModel.Content.Descendants().OfType<HmiData.Image>();
 						foreach (var imageElement in imageElements)
 						{
 							var uri = imageElement.Source;
@@ -674,7 +674,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 						else
 							throw new FileNotFoundException(String.Empty, pageFile.FullName);
 					},
-					FileMode.Create, FileAccess.ReadWrite, FileShare.None, null, (opt, e) => { if (opt == ExceptionHandlingOption.Rethrow) e.ThrowPreserved(); });
+					FileMode.Create, FileAccess.ReadWrite, FileShare.None, null, (opt, e) => { if (opt == ExceptionHandlingOption.Throw) e.ThrowPreserved(); });
 				}
 				catch (Exception ex)
 				{
@@ -752,7 +752,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 					else
 						throw new FileNotFoundException(null, schemasFile.FullName);
 				},
-				FileMode.Create, FileAccess.ReadWrite, FileShare.Inheritable, null, (opt, e) => { if (opt == ExceptionHandlingOption.Rethrow) e.ThrowPreserved(); });
+				FileMode.Create, FileAccess.ReadWrite, FileShare.Inheritable, null, (opt, e) => { if (opt == ExceptionHandlingOption.Throw) e.ThrowPreserved(); });
 			}
 			catch (Exception ex)
 			{
@@ -807,9 +807,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 
 					var deviceName = (variableLink as PlcVariableLink)?.DeviceName;
 					if (deviceName != null)
-						dpGroupGenerator.AddDataPointItems(deviceName, item);
+						dpGroupGenerator.AddDataPointItems(deviceName, new[] { item });
 					else
-						dpGroupGenerator.AddDataPointItems(null, item);
+						dpGroupGenerator.AddDataPointItems(null, new[] { item });
 				}
 			}
 
@@ -965,7 +965,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 										var format = serie.FormatString;
 										// Only the decimal count is kept from the format, e.g. a
 										// format with two decimals yields DecimalPlaces = 2.
-										Conversions.CreateCFormattingString(format, out _, out int numberOfDecimals);
+										Hmi.Base.HmiTemplateExportHelpers.CreateCFormattingString(format, out _, out int numberOfDecimals);
 										DpTableGadgetProperties.DecimalPlaces.Set(dpTableGadgetChartSerie, (ushort)numberOfDecimals);
 
 										var vm = (lv.HmiLinkBase as PlcVariableLink)?.InnerLink?.Reference?.Element;
@@ -1042,7 +1042,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 					)
 					{
 						var format = GadgetProperties.FormatProperty.Get(gadget);
-						Conversions.CreateCFormattingString(format, out _, out int numberOfDecimals);
+						Hmi.Base.HmiTemplateExportHelpers.CreateCFormattingString(format, out _, out int numberOfDecimals);
 						DpTableGadgetProperties.DecimalPlaces.Set(dpTableGadgetAnalogIndicator, (ushort)numberOfDecimals);
 					}
 					DpTableGadgetProperties.VariableLinkProperty.Set(dpTableGadgetAnalogIndicator, linkAnalogIndicator);
@@ -1088,7 +1088,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 						DpTableGadgetProperties.Increment.Set(dpTableGadgetAnalogSetter, stepValue);
 
 						var format = GadgetProperties.FormatProperty.Get(gadget);
-						Conversions.CreateCFormattingString(format, out _, out int numberOfDecimals);
+						Hmi.Base.HmiTemplateExportHelpers.CreateCFormattingString(format, out _, out int numberOfDecimals);
 						DpTableGadgetProperties.DecimalPlaces.Set(dpTableGadgetAnalogSetter, (ushort)numberOfDecimals);
 					}
 

@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 		{
 			CreateBackground(Width, Height, ContentWidth, ContentHeight, CappedCornerRadius, CappedBorderThickness, Background, BorderColor, out m_Part_BorderRectangle, out m_Part_BackgroundRectangle);
 			m_SourceImageRef = Source;
-			m_Part_Image = CreateImage(m_SourceImageRef, ContentWidth, ContentHeight, Stretch, ImageHorizontalAlignment, ImageVerticalAlignment, ImageRotation.None, ImageMirror.None);
+			m_Part_Image = CreateImage(m_SourceImageRef, ContentWidth, ContentHeight, Stretch, ImageHorizontalAlignment, ImageVerticalAlignment, ImageRotation.Degrees0, ImageMirror.None);
 			m_Part_TextBlock = CreateTextBlock(HmiGraphicTemplateManager.Current.GetFontFamily(FontFamily), FontSize, BoldText, ItalicText, Foreground, HorizontalAlignment, VerticalAlignment);
 			m_Part_TextValueEvaluator = new TextValueEvaluator();
 			m_Part_TextBlock.Evaluators.Add(m_Part_TextValueEvaluator);
@@ -97,7 +97,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 		{
 			// String variables are printed with a plain %s, because a numeric format from Format
 			// would not apply to text.
-			var formattedTextFormat = HasStringVariable ? "%s" : StringHelper.Conversions.CreateCFormattingString(format);
+			var formattedTextFormat = HasStringVariable ? "%s" : Hmi.Base.HmiTemplateExportHelpers.CreateCFormattingString(format);
 			return HmiTemplateExportHelpers.CombineFormattingString(
 				text,
 				formattedTextFormat,
