@@ -95,7 +95,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             var capsKey = DeployPlatformsManager.Current.GetCapsKey(platform.Platform, DeployPlatformsHmiGraphicEditor.DisplayPlatform);
 
             // Only visible pages are checked; hidden pages are neither validated nor warned about.
-            var enabledPages = editor.Pages.Where(pageView => GraphicEditorPageBaseProperties.VisibleProperty.Get(pageView.WrappedItem)).ToArray();
+            var enabledPages = editor.Pages.OfType<IGraphicEditorPageView>().Where(pageView => GraphicEditorPageBaseProperties.VisibleProperty.Get(pageView.WrappedItem)).ToArray();
 
             GraphicalTemplateValidationHelpers.GraphicalPagesDataModelValidationImplementation(output, targetDevice, platform, enabledPages, capabilities);
 
@@ -166,7 +166,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
         public void ValidateSchemaExportModel(IValidationResultEmitter output, Task.BuildScadaBundleParameters parameters, HmiGraphicTemplate template, HmiGraphicTemplateEditorView editorView)
         {
             // Same visibility filter as the data-model check, so both passes see the same pages.
-            var enabledPages = editorView.Pages.Where(pageView => GraphicEditorPageBaseProperties.VisibleProperty.Get(pageView.WrappedItem)).ToArray();
+            var enabledPages = editorView.Pages.OfType<IGraphicEditorPageView>().Where(pageView => GraphicEditorPageBaseProperties.VisibleProperty.Get(pageView.WrappedItem)).ToArray();
 
             GraphicalTemplateValidationHelpers.GraphicalPagesExportModelValidationImplementation(output, parameters.TargetDevice, parameters.DeployPlatform, enabledPages);
         }

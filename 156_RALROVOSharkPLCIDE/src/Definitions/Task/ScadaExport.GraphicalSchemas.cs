@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 
 						// Each page is told the export started before any task reads gadgets from
 						// it.
-						foreach (var page in editor.Pages)
+						foreach (var page in editor.Pages.OfType<IGraphicEditorPageView>())
 							page.ExportStarted();
 
 						views.Add(graphicTemplate, editor);
@@ -559,7 +559,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 						if (!(page is IGraphicEditorGraphicPageView graphicPage))
 							continue;
 
-						var visible = GraphicEditorPageBaseProperties.VisibleProperty.Get(page.WrappedItem);
+						var visible = GraphicEditorPageBaseProperties.VisibleProperty.Get(graphicPage.WrappedItem);
 						if (!visible)
 							continue;
 
