@@ -64,6 +64,18 @@ namespace RALROVO.SharkPLC.IDE.Views
         {
         }
 
+        /// <summary>
+        /// One row for each given entry in its order; a row's changes, and each row added or removed, rebuild the
+        /// result (issue 31: written from the dialog's members, its factory calls it).
+        /// </summary>
+        private AnalogButtonsDialog(AnalogButtons source)
+        {
+            m_AnalogButtonViewPropertyChangedHandler = OnAnalogButtonViewPropertyChanged;
+            AnalogButtons = new ObservableCollectionImpl<AnalogButtonView>((source.Buttons ?? new AnalogButton[0]).Select((entry, index) => new AnalogButtonView(entry, index)));
+            m_Subscription = AnalogButtons.SubscribeWay(SubscribeAnalogButtonViewPropertyChanged, UnsubscribeAnalogButtonViewPropertyChanged, null, UpdateResult);
+            InitializeCommands();
+        }
+
         #endregion
 
         #region Methods

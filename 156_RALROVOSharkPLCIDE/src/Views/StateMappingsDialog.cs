@@ -64,6 +64,18 @@ namespace RALROVO.SharkPLC.IDE.Views
         {
         }
 
+        /// <summary>
+        /// One row for each given mapping in its order; a row's changes, and each row added or removed, rebuild the
+        /// result (issue 31: written from the dialog's members, its factory calls it).
+        /// </summary>
+        private StateMappingsDialog(StateMappings source)
+        {
+            m_StateMappingViewPropertyChangedHandler = OnStateMappingViewPropertyChanged;
+            StateMappings = new ObservableCollectionImpl<StateMappingView>((source.Mappings ?? new StateMapping[0]).Select((entry, index) => new StateMappingView(entry, index)));
+            m_Subscription = StateMappings.SubscribeWay(SubscribeStateMappingViewPropertyChanged, UnsubscribeStateMappingViewPropertyChanged, null, UpdateResult);
+            InitializeCommands();
+        }
+
         #endregion
 
         #region Methods
