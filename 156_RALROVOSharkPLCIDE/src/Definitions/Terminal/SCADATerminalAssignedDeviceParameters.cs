@@ -49,6 +49,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 );
 
         /// <summary>
+        /// The period the SCADA reads the device's SSCP read groups at (issue 31: declared from its validator, which
+        /// refuses a zero period; the default is chosen).
+        /// </summary>
+        [ItemDefinition]
+        [Definition(typeof(SCADATerminalAssignedDeviceParameters))]
+        public static readonly PropertyDefinitionBase<TimeSpan>
+            SscpReadGroupUpdatePeriod = PropertyDefinitions.DefineSimple(
+                "SCADATerminalAssignedDeviceParameters.SscpReadGroupUpdatePeriod",
+                TimeSpan.FromSeconds(1),
+                null,
+                PropertyFlags.Persistent |
+                PropertyFlags.Serializable
+                );
+
+        /// <summary>
         /// Gets the definition of <see cref="GenerateRtcDataPoint"/> property.
         /// </summary>
         [ItemDefinition]
