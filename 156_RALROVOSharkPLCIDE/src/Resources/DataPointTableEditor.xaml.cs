@@ -52,7 +52,7 @@ namespace Resources
                     // deselected, so a plain click leaves a single selection.
                     RALROVO.SharkPLC.IDE.Views.DataPointTableEditorItemView[]
                         selectableItems =
-                        SegLibEditor.Lookup["ISelectable"]
+                        RALROVO.ApplicationModel.Infrastructure.GlobalContext.LookupManager.GetLookup(SegLibEditor)["ISelectable"]
                             .OfType
                             <RALROVO.SharkPLC.IDE.Views.
                                 DataPointTableEditorItemView>
