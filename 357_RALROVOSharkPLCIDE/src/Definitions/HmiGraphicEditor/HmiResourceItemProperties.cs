@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		[ItemDefinition]
 		[Definition("hmi_resources_image")]
 		public static readonly SimplePropertyDefinition<Guid> CopyPasteContentGuidProperty = PropertyDefinitions
-			.DefineSimple<Guid>(typeof(HmiResourceImage).FullName + ".CopyPasteContentGuid", Guid.Empty, null,
+			.DefineSimple<Guid>(typeof(HmiImageResource).FullName + ".CopyPasteContentGuid", Guid.Empty, null,
 				PropertyFlags.CopySerializable | PropertyFlags.HiddenAttribute | PropertyFlags.AffectsDirtying);
 
 		/// <summary>
@@ -120,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		[ItemDefinition]
 		[Definition("hmi_resources_image")]
 		public static readonly TemporaryPropertyDefinition<HmiImageResource, object> ImagePreviewProperty = new TemporaryPropertyDefinition<HmiImageResource, object>(
-				"Temporary." + typeof(HmiResourceImage).Namespace + ".ImagePreview",
+				"Temporary." + typeof(HmiImageResource).Namespace + ".ImagePreview",
 				getter: x =>
 				{
 					if (x is Item item && item.IsAnyItemOf("hmi_resources_default_image", "hmi_resources_image"))
@@ -208,7 +208,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			MetadataProperties.StandaloneParts,
 				new[]
 				{
-					ApplicationModel.Infrastructure.HelperStructures.StandalonePartMetadata.Create(ImageDocumentProperty, ExtensionProperty, FileNameProperty, RelativePathProperty)
+					StandalonePartMetadata.Create(ImageDocumentProperty, ExtensionProperty, FileNameProperty, RelativePathProperty)
 				}
 		);
 
@@ -221,7 +221,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			MetadataProperties.StandaloneParts,
 				new[]
 				{
-					ApplicationModel.Infrastructure.HelperStructures.StandalonePartMetadata.Create(ImageDocumentProperty, ExtensionProperty, FileNameProperty, RelativePathProperty)
+					StandalonePartMetadata.Create(ImageDocumentProperty, ExtensionProperty, FileNameProperty, RelativePathProperty)
 				}
 		);
 	}

@@ -28,6 +28,31 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             return new StandalonePartMetadata(extension, property, canOverwrite);
         }
 
+        /// <summary>
+        /// issue 32 (357's image resources, each kept in a file of its own): a part whose extension, file name
+        /// (without extension) and folder are read from the item; an existing file is kept.
+        /// </summary>
+        public static StandalonePartMetadata Create<T>(PropertyDefinitionBase<T> property, PropertyDefinitionBase<string> extensionProperty,
+            PropertyDefinitionBase<string> fileNameProperty, PropertyDefinitionBase<string> relativePathProperty)
+        {
+            return new StandalonePartMetadata(null, property, false)
+            {
+                m_ExtensionProperty = extensionProperty,
+                m_FileNameProperty = fileNameProperty,
+                m_RelativePathProperty = relativePathProperty
+            };
+        }
+
+        private PropertyDefinitionBase<string> m_ExtensionProperty;
+        private PropertyDefinitionBase<string> m_FileNameProperty;
+        private PropertyDefinitionBase<string> m_RelativePathProperty;
+
+        /// <summary>The part's file extension for the item: the fixed one, or the one read from it.</summary>
+        public string GetExtension(object item) => m_ExtensionProperty != null ? m_ExtensionProperty.Get(item) : Extension;
+
+        /// <summary>The part's file name (without extension) read from the item; null where the item's name is used.</summary>
+        public string GetFileName(object item) => m_FileNameProperty?.Get(item);
+
         /// <summary>The item's part document (null where the property holds none).</summary>
         public IPersistentDocument GetPartDocument(object item)
         {
@@ -37,7 +62,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// <summary>The part's folder, relative to the item's definition folder: the same folder.</summary>
         public string GetRelativePath(object item)
         {
-            return string.Empty;
+            return m_RelativePathProperty?.Get(item) ?? string.Empty;
         }
     }
 }

@@ -258,7 +258,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         /// <summary>The file name a standalone part of the item is saved under.</summary>
         public static string DetermineDocumentName(Item item, StandalonePartMetadata part)
         {
-            return string.IsNullOrEmpty(part.Extension) ? item.GetName() : item.GetName() + "." + part.Extension;
+            var name = part.GetFileName(item) ?? item.GetName();
+            var extension = part.GetExtension(item);
+            return string.IsNullOrEmpty(extension) ? name : name + "." + extension;
         }
 
         /// <summary>The file name of a project's or solution's definition, in the item's own folder.</summary>
