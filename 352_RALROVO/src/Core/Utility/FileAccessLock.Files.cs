@@ -82,6 +82,40 @@ namespace RALROVO.Core.Utility
             }, FileMode.Open, FileAccess.Read, FileShare.Read, errorMessage, onFinalFailureAction);
         }
 
+        /// <summary>
+        /// issue 32 (357's SVG copy in the graphic export): opens the files, each with its mode, access and share and
+        /// retrying while it is held, and hands the streams to the action (closed after it); a file that can't be
+        /// opened is null in its place. An exception of the action goes to onFinalFailureAction with
+        /// ExceptionHandlingOption.Throw and no file (thrown without one).
+        /// </summary>
+        public static FileAccessResult PerformMultiActionSafe(FileInfo[] files, FileMode[] modes, FileAccess[] accesses, FileShare[] shares, Action<FileStream[]> action,
+            string errorMessage = null, Action<ExceptionHandlingOption, FileInfo, Exception> onFinalFailureAction = null)
+        {
+            var streams = new FileStream[files.Length];
+            try
+            {
+                for (int i = 0; i < files.Length; i++)
+                {
+                    var index = i;
+                    Retry(() => streams[index] = files[index].Open(modes[index], accesses[index], shares[index]), errorMessage, (option, ex) => { });
+                }
+                action(streams);
+                return FileAccessResult.Sucess;
+            }
+            catch (Exception ex)
+            {
+                if (onFinalFailureAction == null)
+                    throw;
+                onFinalFailureAction(ExceptionHandlingOption.Throw, null, ex);
+                return FileAccessResult.Abort;
+            }
+            finally
+            {
+                foreach (var stream in streams)
+                    stream?.Dispose();
+            }
+        }
+
         private static FileAccessResult Retry(Action action, string errorMessage, Action<ExceptionHandlingOption, Exception> onFinalFailureAction)
         {
             for (int attempt = 0; ; attempt++)

@@ -647,8 +647,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				return false;
 			}
 
-			var bytes1 = FileAccessLock.ReadAllBytes(file1);
-			var bytes2 = FileAccessLock.ReadAllBytes(file2);
+			var bytes1 = file1.ReadDataSafe(onFinalFailureAction: (option, e) => { });
+			var bytes2 = file2.ReadDataSafe(onFinalFailureAction: (option, e) => { });
 			if (bytes1 == null || bytes2 == null) {
 				return null;
 			}
