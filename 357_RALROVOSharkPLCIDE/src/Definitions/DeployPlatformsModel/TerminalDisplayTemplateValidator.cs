@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             if (view != null)
             {
                 var template = view.WrappedItem;
-                var pages    = view.Pages.ToArray();
+                var pages    = view.Pages.OfType<IGraphicEditorPageView>().ToArray();
 
                 template.ClearErrorsAndWarnings();
                 ValidationResultEmitter.ClearValidationResults();

@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// </summary>
         public MirroredGraphicEditorPage()
         {
-            Gadgets = Core.Collections.DummyObservable<GadgetBase>.Empty();
+            Gadgets = RALROVO.Core.Collections.DummyObservable<GadgetBase>.Empty();
         }
 
         /// <summary>
