@@ -35,14 +35,14 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 
             // Null means there is no value or stepping would not change it, so the action is
             // unavailable at the limit.
-            return m_BaseType.DispatchTo(ref m_Dispatcher) != null;
+            return m_BaseType.DispatchTo<DecrementDispatcher, object>(ref m_Dispatcher) != null;
         }
 
         public override void Execute()
         {
             m_Dispatcher.Data = m_Segment.ValueToWrite?.Data ?? m_Segment.Value?.Data;
 
-            var result = m_BaseType.DispatchTo(ref m_Dispatcher);
+            var result = m_BaseType.DispatchTo<DecrementDispatcher, object>(ref m_Dispatcher);
             if(result != null)
                 m_Segment.ValueToWrite = Value.Create(null, m_Segment.Type, result, m_Segment.Offset);
         }

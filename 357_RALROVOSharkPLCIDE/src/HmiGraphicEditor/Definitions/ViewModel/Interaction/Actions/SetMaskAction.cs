@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
             // here.
             m_Dispatcher.Data = m_Segment.Value?.Data ?? m_Segment.ValueToWrite?.Data;
 
-            var result = m_BaseType.DispatchTo(ref m_Dispatcher);
+            var result = m_BaseType.DispatchTo<MaskDispatcher, object>(ref m_Dispatcher);
 
             if(result == null)
                 return;

@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
         {
             var converter = new StateMappingValueConverter(m_BaseType, segment.Offset, value);
             // Converted once at construction, so every Execute writes the same precomputed Value.
-            m_Value = m_BaseType.DispatchTo(ref converter);
+            m_Value = m_BaseType.DispatchTo<StateMappingValueConverter, Value>(ref converter);
         }
 
         public override bool CanExecute()
