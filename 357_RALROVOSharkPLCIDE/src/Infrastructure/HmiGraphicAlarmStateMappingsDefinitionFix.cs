@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Solution;
+using RALROVO.Core.Text.RegularExpressions;
 
 namespace RALROVO.SharkPLC.IDE.Infrastructure
 {

@@ -25,14 +25,14 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Infrastructure.SolutionValidator
 
             // Only solutions at or below revision 161372 are checked; newer revisions are treated
             // as never needing this conversion.
-            if (solutionDocument.GetRevision() > 161372)
+            if (SolutionValidatorHelpers.GetRevision(solutionDocument) > 161372)
             {
                 return;
             }
 
-            var templateFiles = solutionDocument.GetSolutionSubItems(fileName)
+            var templateFiles = SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                 .Where(fileInfo => fileInfo.Extension == ".hmiproj")
-                .SelectMany(hmiProjFileInfo => hmiProjFileInfo.GetTemplateFiles("hmi_graphic_template"))
+                .SelectMany(hmiProjFileInfo => SolutionValidatorHelpers.GetTemplateFiles(hmiProjFileInfo, "hmi_graphic_template"))
                 .ToArray();
 
             foreach (var templateFile in templateFiles)
@@ -63,9 +63,9 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Infrastructure.SolutionValidator
         /// </summary>
         public override void FixIssue(XDocument solutionDocument, string fileName)
         {
-            var templateFiles = solutionDocument.GetSolutionSubItems(fileName)
+            var templateFiles = SolutionValidatorHelpers.GetSolutionSubItems(solutionDocument, fileName)
                 .Where(fileInfo => fileInfo.Extension == ".hmiproj")
-                .SelectMany(hmiProjFileInfo => hmiProjFileInfo.GetTemplateFiles("hmi_graphic_template"))
+                .SelectMany(hmiProjFileInfo => SolutionValidatorHelpers.GetTemplateFiles(hmiProjFileInfo, "hmi_graphic_template"))
                 .ToArray();
 
             foreach (var templateFile in templateFiles)
