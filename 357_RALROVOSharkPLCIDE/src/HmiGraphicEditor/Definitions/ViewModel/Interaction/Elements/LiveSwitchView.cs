@@ -52,7 +52,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
       get { return m_State; }
       set
       {
-        if (TryChangeProperty(ref m_State, value))
+        if (ChangeProperty(ref m_State, value))
         {
             // The view is only rebuilt when the state really changes, so setting the same value
             // again does nothing.
