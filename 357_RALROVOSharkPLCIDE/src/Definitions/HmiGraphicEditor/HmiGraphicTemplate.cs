@@ -144,6 +144,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             return bottoms.DefaultIfEmpty(0).Max();
         }
 
+        /// <summary>
+        /// The rightmost gadget edge (left + width) over the template's pages: a page width below it would move or
+        /// resize gadgets (the page-width validation warns).
+        /// </summary>
+        public int GetMinimalWidthBeforeMove()
+        {
+            return m_EditorPages.OfType<GraphicEditorPageImpl>()
+                .SelectMany(page => page.Gadgets)
+                .Select(gadget => GadgetProperties.LeftProperty.Get(gadget) + GadgetProperties.WidthProperty.Get(gadget))
+                .DefaultIfEmpty(0).Max();
+        }
+
         public void ClearErrorsAndWarnings()
         {
             foreach (var page in m_EditorPages)

@@ -368,6 +368,27 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             return action;
         }
 
+        /// <summary>
+        /// issue 32 (the date-time setter): the input action of a date, date-and-time, time-of-day or duration variable,
+        /// 399's class of its type; false (no action) for another type.
+        /// </summary>
+        protected static bool TryCreateDateOrTimeInputAction(ElementaryType type, out IOnEventVariableAction action)
+        {
+            switch (type?.Type)
+            {
+                case ElementaryType.Kind.Date: action = new InputDateSetValueAction(); break;
+                case ElementaryType.Kind.Ldate: action = new InputLdateSetValueAction(); break;
+                case ElementaryType.Kind.Dt: action = new InputDtSetValueAction(); break;
+                case ElementaryType.Kind.Ldt: action = new InputLdtSetValueAction(); break;
+                case ElementaryType.Kind.Tod: action = new InputTodSetValueAction(); break;
+                case ElementaryType.Kind.Ltod: action = new InputLtodSetValueAction(); break;
+                case ElementaryType.Kind.Time: action = new InputTimeSetValueAction(); break;
+                case ElementaryType.Kind.Ltime: action = new InputLtimeSetValueAction(); break;
+                default: action = null; break;
+            }
+            return action != null;
+        }
+
         /// <summary>The action that sets the bits of the AND mask and keeps those of the NOP mask, of a variable of the type.</summary>
         public static IOnEventVariableAction CreateSetMaskAction(ulong andMask, ulong nopMask, ElementaryType variableType) =>
             new SetMaskAction { AndMask = andMask, NopMask = nopMask, VariableType = variableType == null ? null : ElementaryType.GetTypename(variableType.Type).ToString() };
