@@ -389,6 +389,40 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             return action != null;
         }
 
+        private static readonly Dictionary<ElementaryType.Kind, Func<double, double, double, ValueSliderBase>> m_ValueSliders =
+            new Dictionary<ElementaryType.Kind, Func<double, double, double, ValueSliderBase>>
+            {
+                [ElementaryType.Kind.SINT] = (min, max, step) => Slider(new SintValueSlider(), min, max, step),
+                [ElementaryType.Kind.INT] = (min, max, step) => Slider(new IntValueSlider(), min, max, step),
+                [ElementaryType.Kind.DINT] = (min, max, step) => Slider(new DintValueSlider(), min, max, step),
+                [ElementaryType.Kind.LINT] = (min, max, step) => Slider(new LintValueSlider(), min, max, step),
+                [ElementaryType.Kind.USINT] = (min, max, step) => Slider(new UsintValueSlider(), min, max, step),
+                [ElementaryType.Kind.UINT] = (min, max, step) => Slider(new UintValueSlider(), min, max, step),
+                [ElementaryType.Kind.UDINT] = (min, max, step) => Slider(new UdintValueSlider(), min, max, step),
+                [ElementaryType.Kind.ULINT] = (min, max, step) => Slider(new UlintValueSlider(), min, max, step),
+                [ElementaryType.Kind.REAL] = (min, max, step) => Slider(new RealValueSlider(), min, max, step),
+                [ElementaryType.Kind.LREAL] = (min, max, step) => Slider(new LrealValueSlider(), min, max, step),
+            };
+
+        /// <summary>
+        /// issue 32 (the slider gadget): 399's value slider of the numeric type, else of the fallback type, over the range
+        /// and step given in that type; null when neither is numeric.
+        /// </summary>
+        protected static ValueSliderBase CreateValueSliderOrDefault(ElementaryType type, double minValue, double maxValue, double step, ElementaryType fallback = null)
+        {
+            if ((type != null && m_ValueSliders.TryGetValue(type.Type, out var create)) || (fallback != null && m_ValueSliders.TryGetValue(fallback.Type, out create)))
+                return create(minValue, maxValue, step);
+            return null;
+        }
+
+        private static ValueSliderBase Slider<T>(ValueSliderBase<T> slider, double minValue, double maxValue, double step)
+        {
+            slider.Min = (T)Convert.ChangeType(minValue, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            slider.Max = (T)Convert.ChangeType(maxValue, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            slider.Step = (T)Convert.ChangeType(step, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            return slider;
+        }
+
         /// <summary>The action that sets the bits of the AND mask and keeps those of the NOP mask, of a variable of the type.</summary>
         public static IOnEventVariableAction CreateSetMaskAction(ulong andMask, ulong nopMask, ElementaryType variableType) =>
             new SetMaskAction { AndMask = andMask, NopMask = nopMask, VariableType = variableType == null ? null : ElementaryType.GetTypename(variableType.Type).ToString() };
