@@ -156,6 +156,58 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 .DefaultIfEmpty(0).Max();
         }
 
+        private static readonly SimplePropertyDefinition<HmiLinkBase>[] m_AdaptableLinkProperties =
+        {
+            GadgetProperties.VariableProperty,
+            GadgetProperties.AlarmStatusVariableProperty,
+            GadgetProperties.AlarmPointStateVariableProperty,
+            GadgetProperties.ResetVariableProperty,
+            GadgetProperties.AcknowledgeVariableProperty,
+        };
+
+        /// <summary>
+        /// issue 32 (written from the page view's paste, as the text template's AdaptPastedEntry): the links of a pasted
+        /// gadget are rewritten for this template's type (a terminal template keeps device links and adapts a link from
+        /// the source's device); a link that can't be adapted is cleared, so no link foreign to this template stays.
+        /// </summary>
+        public void AdaptPastedGadget(GadgetBase gadget, IDeferredReference originalAssociatedSourceReference)
+        {
+            if (gadget == null)
+                return;
+
+            foreach (var property in m_AdaptableLinkProperties)
+            {
+                if (!property.IsDefinedFor(gadget) || !(property.Get(gadget) is HmiLinkBase link))
+                    continue;
+
+                HmiLinkBase adapted = null;
+                bool valueChanged = false, kept;
+                switch (TemplateType)
+                {
+                    case HmiTemplateType.FunctionBlock:
+                        kept = LinkHelpers.TryAdaptForFunctionBlockTemplate(link, out adapted, out valueChanged);
+                        break;
+                    case HmiTemplateType.Program:
+                        kept = LinkHelpers.TryAdaptForProgramTemplate(link, ParentItem.Get(HmiGraphicTemplateItemProperties.AssociatedProgramProperty), out adapted, out valueChanged);
+                        break;
+                    case HmiTemplateType.Plc:
+                        kept = LinkHelpers.TryAdaptForPlcTemplate(link, out adapted, out valueChanged);
+                        break;
+                    case HmiTemplateType.Terminal:
+                        kept = link is DeviceLink || (valueChanged = LinkHelpers.TryAdaptForTerminalTemplate(link, originalAssociatedSourceReference as ItemReference, out adapted));
+                        break;
+                    default:
+                        kept = false;
+                        break;
+                }
+
+                if (!kept)
+                    property.Set(gadget, null);
+                else if (valueChanged)
+                    property.Set(gadget, adapted);
+            }
+        }
+
         public void ClearErrorsAndWarnings()
         {
             foreach (var page in m_EditorPages)
