@@ -137,13 +137,10 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 						}),
 
 					new RoutedCommandModel<object>(HmiGraphicEditorCommands.AddGadgetToStyles,
-						async _ =>
+						_ =>
 						{
-							IHmiDataProvider hmiDataProvider = m_ObjectListProvider.GetHmiDataProvider();
-							if (hmiDataProvider != null)
-							{
-								await hmiDataProvider.AddGadgetToStyles();
-							}
+							// The page view's own add-to-styles (the object list's selection, else the page's).
+							((IGraphicEditorGraphicPageView)this).AddToStylesFromSelection();
 						},
 						_ =>
 						{
