@@ -315,8 +315,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             if (reader is RalrovoXmlSerializer xmlSerializer)
             {
                 //This is necessary because old gadget clipboard copy contains legacy hmi template type
-                Module.HmiLinkUpdateTask.FixGadgetSerializer(xmlSerializer, HmiTemplateType.Interface);
-                Module.BoolStretchFixTask.FixGadgetSerializer(xmlSerializer);
+                Module.GraphicHmiLinkUpdateFix.FixGadgetSerializer(xmlSerializer, HmiTemplateType.Interface);
+                Module.BoolStretchToGadgetStretchFix.FixGadgetSerializer(xmlSerializer);
             }
 
             // Gadgets are read last so that the serializer fixups above are already in place when
