@@ -53,6 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         private object m_ScrollIntoView;
         private bool m_IsDefaultStateVisible;
         private bool m_IsUnknownValueVisible;
+        private bool m_IsMappingTypeVisible;
         protected string m_HintMessage;
         protected string m_WarningMessage;
         protected string m_ErrorMessage;
@@ -126,6 +127,15 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             private set => DoPropertyChange(ref m_IsUnknownValueVisible, nameof(IsUnknownValueVisible), value);
         }
 
+        /// <summary>
+        /// Whether the dialog offers the choice of <see cref="MappingType"/> among <see cref="MappingTypes"/>.
+        /// </summary>
+        public bool IsMappingTypeVisible
+        {
+            get => m_IsMappingTypeVisible;
+            private set => DoPropertyChange(ref m_IsMappingTypeVisible, nameof(IsMappingTypeVisible), value);
+        }
+
         public string HintMessage
         {
             get => m_HintMessage;
@@ -162,16 +172,19 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         /// issue 18 (written from its caller, StateMappingsDialog, and the members below): the dialog
         /// edits a view per mapping of <paramref name="stateMappings"/> under its mapping type; each
         /// view's changes revalidate the set, as do added and removed views and a new mapping type.
+        /// The mapping-type choice shows unless <paramref name="isMappingTypeVisible"/> is false
+        /// (159's TPG dialogs, which offer one type).
         /// </summary>
         protected StateMappingsDialogBase(TMappings stateMappings, IEnumerable<TypeNumberRangeInfo> typeRanges,
             IEnumerable<StateMappingType> mappingTypes, Func<TMappings, ValidationResult> extraValidationMethod,
-            bool isDefaultStateVisible, bool isUnknownValueVisible)
+            bool isDefaultStateVisible, bool isUnknownValueVisible, bool isMappingTypeVisible = true)
         {
             m_TypeRanges = typeRanges;
             m_MappingTypes = mappingTypes;
             m_ExtraValidationMethod = extraValidationMethod;
             m_IsDefaultStateVisible = isDefaultStateVisible;
             m_IsUnknownValueVisible = isUnknownValueVisible;
+            m_IsMappingTypeVisible = isMappingTypeVisible;
             m_MappingType = stateMappings?.MappingType ?? mappingTypes.FirstOrDefault();
             m_StateMappingViewPropertyChangedHandler = StateMappingView_PropertyChanged;
 
