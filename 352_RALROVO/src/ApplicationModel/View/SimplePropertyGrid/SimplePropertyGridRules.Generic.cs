@@ -28,6 +28,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             get { return View != null; }
         }
 
+        public override Type ValueType => typeof(T);
+
         public override SimplePropertyView GetView
         {
             get { return View; }

@@ -135,6 +135,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         public abstract SimplePropertyGridRules ApplyOverrides(object target);
 
         public abstract bool HasView { get; }
+        /// <summary>The type of the property value these rules show (T of <see cref="SimplePropertyGridRules{T}"/>).</summary>
+        public abstract Type ValueType { get; }
         public abstract SimplePropertyView GetView { get; }
 
         public abstract SimplePropertyGridRules CreateEmpty();
