@@ -122,6 +122,86 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
         }
 
         /// <summary>
+        /// Exports the template to the result file: resolves the offsets of every variable link
+        /// of the template item, its pages and their gadgets (the link properties and the links
+        /// the gadget metadata lists), writes the 010 document (metadata and one page per editor
+        /// page, the page id being its position) and copies the images the gadgets use into the
+        /// working directory's <c>img</c> folder, named as the gadgets address them.
+        /// </summary>
+        /// <param name="parameters">An object that specifies the export settings.</param>
+        [Task(ExportTask, ValidateDataModelTask)]
+        public static void ExportImpl(EwMkDisplayTemplateExportParameters parameters) {
+            if (parameters.ContainsError) {
+                return;
+            }
+            HmiGraphicTemplate template = parameters.TargetTemplate;
+            Document.Item templateItem = template.ParentItem;
+            GraphicEditorPageImpl[] editorPages = template.EditorPages.Cast<GraphicEditorPageImpl>().ToArray();
+            GadgetBase[] gadgets = editorPages.SelectMany(page => page.Gadgets).ToArray();
+
+            // Every link property set on a target is resolved; an unresolved link keeps no
+            // offset and is exported as an empty pointer.
+            var linkProperties = Document.DefinitionManager.Current.Properties.OfType<Document.PropertyDefinitionBase<HmiLinkBase>>().ToArray();
+            foreach (object target in new object[] { templateItem }.Concat(editorPages).Concat(gadgets)) {
+                foreach (var linkProperty in linkProperties.Where(property => property.IsDefinedFor(target))) {
+                    HmiLinkBase link = linkProperty.Get(target);
+                    if (link != null) {
+                        parameters.AddUpdateExtractedLinkHmiOffsetData(new EwMkExtractedLink((target, null, linkProperty)) { HmiOffsetData = GetHmiOffsetData(parameters, link) });
+                    }
+                }
+            }
+            foreach (var extractedLink in GetHmiLinksFromGadgetsMetadata(gadgets).Where(extractedLink => extractedLink.HmiLink != null)) {
+                extractedLink.HmiOffsetData = GetHmiOffsetData(parameters, extractedLink.HmiLink);
+                parameters.AddUpdateExtractedLinkHmiOffsetData(extractedLink);
+            }
+
+            var definitions = HmiGraphicGadgetManager.Current.HmiGraphicGadgetDefinitions.OfType<EwMkGraphicGadgetDefinition>()
+                .GroupBy(definition => definition.TypeId).ToDictionary(group => group.Key, group => group.First());
+            var document = new RALROVO.HmiData.EmbeddedWizard.MK.Document {
+                Metadata = new Metadata {
+                    Width = (uint)HmiGraphicTemplateItemProperties.PageWidth.Get(templateItem),
+                    Height = (uint)HmiGraphicTemplateItemProperties.PageHeight.Get(templateItem),
+                    DisplayInitialProperties = EwMkGraphicTemplateItemProperties.DisplayInitialProperties.Get(templateItem) ? 1u : 0u,
+                    CurrentPageIdVariable = parameters.GetVariableLinkHmiOffsetData(templateItem, EwMkGraphicTemplateItemProperties.CurrentPageIdVariableProperty).ToEwMkDataPointer()
+                },
+                Pages = editorPages.Select((page, index) => GetEwMkPage(page, (uint)index, definitions, parameters)).ToArray()
+            };
+            byte[] bytes = document.GetBytes().ToArray();
+            parameters.ResultFile.PerformActionSafe(stream => stream.Write(bytes, 0, bytes.Length), FileMode.Create, FileAccess.Write);
+
+            // The gadgets address an image as /img/<file name without extension>; the upload task
+            // sends each file of the img folder to the display's image folder under its own name.
+            var imageDirectory = new DirectoryInfo(Path.Combine(parameters.WorkingDirectory.FullName, "img"));
+            foreach (var imageItem in gadgets.SelectMany(GetImageResources).Select(reference => reference.Element).Where(item => item != null).Distinct()) {
+                Uri source = HmiResourceItemProperties.SourceProperty.Get(imageItem);
+                if (source != null) {
+                    imageDirectory.CreateDirectory(GT._("Error during creation of export directory"));
+                    new FileInfo(source.LocalPath).CopyFile(new FileInfo(Path.Combine(imageDirectory.FullName, Path.GetFileNameWithoutExtension(source.LocalPath))), true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the offset of a variable link in the image of the device it names, or of the
+        /// exported device for a link without one; <c>null</c> when it is not found.
+        /// </summary>
+        private static HmiOffsetData GetHmiOffsetData(EwMkDisplayTemplateExportParameters parameters, HmiLinkBase link) {
+            Document.Item source = parameters.TargetDevice;
+            IHmiLinkBase exportedLink = link;
+            if (link is IHmiDeviceVariableLink deviceLink) {
+                if (deviceLink.ItemReference == null || !deviceLink.ItemReference.IsResolved) {
+                    return null;
+                }
+                source = deviceLink.ItemReference.Element;
+                exportedLink = deviceLink.InnerLink;
+            }
+            object idMap = parameters.GetRetrieveIdMap(source);
+            HmiOffsetData offsetData = HmiExportOffsetCache.Current.GetCreateHmiOffsetData(exportedLink, parameters.GetRetrieveImage(source),
+                idMap as RALROVO.SharkPLC.IDE.Definitions.CompilationModel.IdMap, source, idMap as RALROVO.SharkPLC.ExecutableImage.CommunicationUidSection);
+            return offsetData != null && offsetData.IsCorrect ? offsetData : null;
+        }
+
+        /// <summary>
         /// Gets a <see cref="IPage"/> for the Embedded Wizard x HMI display from the provided
         /// editor page.
         /// </summary>
