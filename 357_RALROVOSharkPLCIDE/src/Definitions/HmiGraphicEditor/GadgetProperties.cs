@@ -349,6 +349,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 PropertyFlags.Instance |
                 PropertyFlags.LocalRootCoercion);
 
+        // issue 32: set by the gadget sets whose views draw a frame of their own (159); false leaves the frame off
+        [ItemDefinition]
+        [Definition(typeof(GadgetBase))]
+        public static readonly SimplePropertyDefinition<bool> ShowGadgetBorderProperty =
+            new SimplePropertyDefinition<bool>(
+                $"{typeof(GadgetProperties).FullName}.ShowGadgetBorder",
+                false,
+                null,
+                false,
+                false,
+                PropertyFlags.Persistable |
+                PropertyFlags.Instance |
+                PropertyFlags.LocalRootCoercion);
+
         /// <summary>
         /// Listed under both preview parts because the radius shapes the border and the background
         /// fill alike.
@@ -1274,7 +1288,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public static readonly SimplePropertyDefinition<OpenUrlTarget> UrlTargetProperty =
             new SimplePropertyDefinition<OpenUrlTarget>(
                 $"{typeof(GadgetProperties).FullName}.OpenUrlTarget",
-                OpenUrlTarget.BlankPage,
+                OpenUrlTarget._blank,
                 null,
                 false,
                 false,
@@ -1545,7 +1559,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         #region Progress Bar
 
         /// <summary>
-        /// Shared by slider and progress bar; defaults to Flow.Left.
+        /// Shared by slider and progress bar; defaults to left to right.
         /// </summary>
         [StyleableProperty]
         [ItemDefinition]
@@ -1554,7 +1568,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public static readonly SimplePropertyDefinition<Flow> FlowProperty =
             PropertyDefinitions.DefineSimple<Flow>(
                 $"{typeof(GadgetProperties).FullName}.Flow",
-                Flow.Left,
+                Flow.LeftToRight,
                 null,
                 PropertyFlags.Persistable |
                 PropertyFlags.Instance |

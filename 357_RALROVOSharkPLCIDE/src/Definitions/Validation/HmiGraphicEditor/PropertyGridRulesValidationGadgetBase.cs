@@ -163,9 +163,9 @@ public static partial class PropertyGridRulesValidationGadgetBase {
 
             // The inner size runs across the flow direction's own axis, minus the border on both
             // sides. Example: height 50, border 4, vertical flow gives 42.
-            if (flow is Flow.TopBottom or Flow.BottomTop) {
+            if (flow is Flow.TopToBottom or Flow.BottomToTop) {
                 dimension = Gadgets.HeightProperty.Get(gadget) - 2 * Gadgets.BorderThicknessProperty.Get(gadget);
-            } else if (flow is Flow.LeftRight or Flow.RightLeft) {
+            } else if (flow is Flow.LeftToRight or Flow.RightToLeft) {
                 dimension = Gadgets.WidthProperty.Get(gadget) - 2 * Gadgets.BorderThicknessProperty.Get(gadget);
             } else {
                 // With a flow value outside the four known directions, there is no axis to
@@ -1861,6 +1861,28 @@ public static partial class PropertyGridRulesValidationGadgetBase {
     }
 
     #endregion DateTimeGadget
+
+    #region String and DT links
+
+    // issue 32: the string and DT link predicates other gadget sets (159) pass for both the type and the type-definition form
+
+    public static bool StringGadgetTypePredicate(Type type) {
+        return type.GetTypeBaseType() is StringType;
+    }
+
+    public static bool StringGadgetTypePredicate(ITypeDefinition definition) {
+        return definition is DataTypeSection typeSection && typeSection.IsStringType();
+    }
+
+    public static bool DtGadgetTypePredicate(Type type) {
+        return type.GetTypeBaseType().IsDateTimeVariableType();
+    }
+
+    public static bool DtGadgetTypePredicate(ITypeDefinition definition) {
+        return definition is DataTypeSection typeSection && typeSection.TryGetElementaryTypeKind(out var kind) && kind.IsDateTimeKind();
+    }
+
+    #endregion String and DT links
 
     #region TextSetter gadget
 
