@@ -14,6 +14,7 @@ using RALROVO.SharkPLC.IDE.ExportImport.Scada;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog;
+using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.CompilerModel;
 using RALROVO.SCADA.Data.BasicDPProperties.ValueProperties;
@@ -375,7 +376,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 			switch (dpTableTemplate.TemplateType)
 			{
 				case HmiTemplateType.Terminal:
-					return VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal);
+					return VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal, null);
 				default:
 					return null;
 			}
@@ -565,7 +566,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 
 			List<DpTableItem> newDataPoints = new List<DpTableItem>();
 
-			var terminalWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(terminalReference);
+			var terminalWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(terminalReference, null);
 
 			if (terminalWrapper == null)
 				return;

@@ -17,13 +17,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
     /// </summary>
     [SerializationGuid("7FEB9176-56F8-45EB-B60C-B9BD8E0127D2")]
     [Undo]
-    public class DpTableGadget : PropertyChangedNotifierBase, IHmiGadget, IPropertyGridChildTarget
+    public class DpTableGadget : PropertyChangedNotifierBase, IHmiGadget, IHmiLinkedGadget, IRalrovoSerializable, IExposedChangedNotificationMethod, IPropertyGridChildTarget
     {
         /// <summary>
         /// Inheritance states under which a property counts as inherited rather than set on this
         /// gadget.
         /// </summary>
-        private static readonly HmiInheritance[] InheritedInheritanceTypes = new[] { HmiInheritance.Automatic, HmiInheritance.ExplicitUnmodified };
+        private static readonly HmiInheritance[] InheritedInheritanceTypes = new[] { HmiInheritance.InheritedValue, HmiInheritance.DefaultValue };
 
         #region Properties.
 
@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
                 this.RaisePropertyChanging(nameof(Parent));
 
                 if (value == null) m_ParentRef = null;
-                else m_ParentRef = value.AsWeakRef();
+                else m_ParentRef = WeakExtensions.AsWeakRef(value);
 
                 this.RaisePropertyChanged(nameof(Parent));
             }
