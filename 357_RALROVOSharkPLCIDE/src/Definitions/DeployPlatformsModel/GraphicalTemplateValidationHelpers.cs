@@ -311,6 +311,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             output.EmitValidationResult(validationResult, pageId: errorId, property: property);
         }
         // ******************************************************************
+        // ******************************************************************
+        /// <summary>
+        /// Reports a gadget's or page's result as the emitter reports any other; no emitter carries the
+        /// gadget and page error ids, so they are not passed on.
+        /// </summary>
+        public static void EmitValidationResult(this IValidationResultEmitter output,
+            ValidationResult validationResult,
+            int errorId = -1,
+            int pageId = -1,
+            PropertyDefinitionBase property = null)
+        {
+            output.EmitValidationResult(validationResult, property: property);
+        }
         #endregion // Validation post helpers
         #region Security validator tags
         public readonly static FactoryPrototypeSetter[] UserRightsValidatorTags = new[]

@@ -90,6 +90,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             }
         }
 
+        /// <summary>Pages of the remaining templates that name a user group being deleted fall back to no group (0).</summary>
+        private static void HandleDeletedUserGroups(IEnumerable<IDeletable> targets, object parameter)
+        {
+            var deleted = DeleteCommandContract.GetUnwrappedTargets().OfType<GroupsParameters>().Select(group => group.ID).ToHashSet();
+            if (deleted.Count == 0)
+                return;
+            foreach (var (_, template) in GetRemainingTemplates(BaseCommandsImplHmiBase.GetRemovedItems().ToHashSet()))
+                foreach (var page in template.EditorPages.OfType<GraphicEditorPageBase>().Where(page => deleted.Contains(page.UserGroup)))
+                    page.UserGroup = 0;
+        }
+
         private static IEnumerable<(Item item, HmiGraphicTemplate template)> GetRemainingTemplates(HashSet<Item> removedItems) =>
             GlobalContext.LookupManager.GlobalLookup["solution_items"].WhereIsItem("hmi_graphic_template").OfType<Item>()
                 .Where(item => !removedItems.Contains(item))

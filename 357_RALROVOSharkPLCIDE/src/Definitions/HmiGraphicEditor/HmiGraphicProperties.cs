@@ -223,6 +223,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         }
 
         /// <summary>
+        /// The states of a variable's (or a link's target's) BOOL TPG, as the property grid gives them;
+        /// null when it has none or they lack the OFF (0) or ON (1) state.
+        /// </summary>
+        public static HmiGraphicBoolTPGStateMappings CreateFromTPG(object variable)
+        {
+            var states = HmiGraphicIntTPGStateMappings.CreateTPGStates(variable);
+            if (states == null || !DefaultWithoutImages.All(mapping => states.Any(state => state.Value == mapping.Value)))
+                return null;
+            return new HmiGraphicBoolTPGStateMappings(states);
+        }
+
+        /// <summary>
         /// Reads data for this object into a serialization stream.
         /// </summary>
         /// <param name="reader"></param>
@@ -381,6 +393,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
           base(StateMappingType.Value, mappings)
         {
         }
+
+        /// <summary>
+        /// The states of a variable's (or a link's target's) INT TPG, as the property grid gives them; null when it has none.
+        /// </summary>
+        public static HmiGraphicIntTPGStateMappings CreateFromTPG(object variable)
+        {
+            var states = CreateTPGStates(variable);
+            return states == null ? null : new HmiGraphicIntTPGStateMappings(states);
+        }
+
+        internal static IList<HmiGraphicStateMapping> CreateTPGStates(object variable) =>
+            Hmi.Base.StateMappingsHelpersHmi.CreateTPGStatesForPropertyGridTarget(variable is HmiLinkBase link ? link.TargetObject : variable,
+                HmiGraphicStateMapping.DefaultGraphicStateDescriptionConverter, HmiGraphicStateMapping.DefaultGraphicPersistentStateDescriptionConverter);
 
         /// <summary>
         /// Gets the HMI data for this document (if any).

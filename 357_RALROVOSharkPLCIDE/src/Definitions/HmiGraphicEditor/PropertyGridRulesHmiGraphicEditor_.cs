@@ -552,6 +552,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     GadgetProperties.AutoUpdateSizeProperty.Name);
             }
 
+            /// <summary>
+            /// The gadget properties' own rules; none is written yet (the per-property rules never came), so the
+            /// grid shows each gadget property through its metadata's default view.
+            /// </summary>
+            private SimplePropertyGridRules GenerateRulesForImpl<T>(PropertyDefinitionBase<T> prop, object targetSource, object target) => null;
+
 			/// <summary>
 			/// Inner rules are built by GenerateRulesForImpl. When inheritance wrapping is enabled,
 			/// the view is wrapped per value type through a reflected generic Wrap, because the
@@ -2532,9 +2538,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
             /// <summary>
             /// Replaces the page with a mirrored copy at the same index. It copies the page, links
-            /// the source template, deletes the old page, adds the copy, and then moves the copy
-            /// from its appended position back to pos. The added instance is read back from the
-            /// command result, because the stored page may differ from newPage.
+            /// the source template and puts the copy in the old page's place in the template's pages.
             /// </summary>
             private void ConvertToMirroredPage(object target, TemplateLinkView linkView)
             {
@@ -2556,17 +2560,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     return;
                 }
 
-                Item parItem = parTmpl.ParentItem;
                 GraphicEditorPageBase newPage = new MirroredGraphicEditorPage();
                 Factory.Current.DeepInto(gep, newPage);
 
                 SetSourceTemplate(newPage, linkView);
 
-                parItem.Invoke(SolutionItemCommandsHmiGraphic.DeleteGraphicTemplatePage, gep);
-                parItem.Invoke(SolutionItemCommandsHmiGraphic.AddGraphicTemplatePage, newPage);
-                newPage = parItem.TryGetResult<GraphicEditorPageBase>();
-                int newPos = parTmpl.EditorPages.IndexOf(newPage);
-                parItem.Invoke(SolutionItemCommandsHmiGraphic.MoveGraphicTemplatePage, Tuple.Create(newPos, pos));
+                parTmpl.EditorPages[pos] = newPage;
             }
 
             /// <summary>
@@ -2605,7 +2604,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
             #region RevertToRegularPage
             /// <summary>
-            /// The reverse of ConvertToMirroredPage, with the same delete, add and move order.
+            /// The reverse of ConvertToMirroredPage: the regular copy takes the mirrored page's place.
             /// Pages that are not mirrored, or are not found in their template, are skipped.
             /// </summary>
             private void RevertToRegularPage(object obj)
@@ -2625,15 +2624,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                         continue;
                     }
 
-                    Item parItem = template.ParentItem;
                     GraphicEditorPageBase newPage = new GraphicEditorPage();
                     Factory.Current.DeepInto(item, newPage);
 
-                    parItem.Invoke(SolutionItemCommandsHmiGraphic.DeleteGraphicTemplatePage, item);
-                    parItem.Invoke(SolutionItemCommandsHmiGraphic.AddGraphicTemplatePage, newPage);
-                    newPage = parItem.TryGetResult<GraphicEditorPageBase>();
-                    int newPos = template.EditorPages.IndexOf(newPage);
-                    parItem.Invoke(SolutionItemCommandsHmiGraphic.MoveGraphicTemplatePage, Tuple.Create(newPos, pos));
+                    template.EditorPages[pos] = newPage;
                 }
             }
 

@@ -145,7 +145,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			// with the flag set to true.
 			if (link is DeviceRTCLink || link.GetType().Equals(typeof(DeviceLink))) {
 				string timeZoneSource =
-						(link as DeviceRTCLink)?.TargetObject is IExecutable t ? CommonMetadataProperties.TimeZoneSource.Get(t)
+						(link as DeviceRTCLink)?.TargetObject is Item t ? CommonMetadataProperties.TimeZoneSource.Get(t)
 							: CommonMetadataProperties.TimeZoneSource.DefaultValue;
 				var sv = parameters.GetCreateSystemDateTimeVariable(variableSourceRef, timeZoneSource);
 				linkedVariable.Uri = new System.Uri($"varRef://{connection.Name}/{sv.Name}");
@@ -175,7 +175,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				);
 				linkedVariable.HistoryId = historyId;
 
-				string timeZone = (link2 as IHmiExportableVariableLink)?.TargetObject is IExecutable t ?
+				string timeZone = (link2 as IHmiExportableVariableLink)?.TargetObject is Item t ?
 					CommonMetadataProperties.TimeZoneSource.Get(t) : CommonMetadataProperties.TimeZoneSource.DefaultValue;
 
 				var v = parameters.GetCreateVariable(variableSourceRef, offsetData, timeZone);

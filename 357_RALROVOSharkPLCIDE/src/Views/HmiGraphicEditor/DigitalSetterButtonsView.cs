@@ -689,6 +689,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 new SwitchState { Content = pressedButton, State = setStateString }
             });
             switchView.UpdatePreviewState();
+            switchView.UpdateContent();
 
             return switchView;
         }

@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
     public class SwitchView : HmiElementView<Switch>
     {
         private string m_PreviewState;
-        private HmiElement m_Content;
+        private IHmiElementView m_Content;
 
         public SwitchView(Switch element)
             : base(element)
@@ -29,8 +29,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             private set => DoPropertyChange(ref m_PreviewState, nameof(PreviewState), value);
         }
 
-        /// <summary>The content of the preview state, or null.</summary>
-        public HmiElement Content
+        /// <summary>
+        /// The view of the preview state's content (a panel of rectangles, images and texts, as the digital setter
+        /// buttons resize it), or null when it has none or holds another kind of element.
+        /// </summary>
+        public IHmiElementView Content
         {
             get => m_Content;
             private set => DoPropertyChange(ref m_Content, nameof(Content), value);
@@ -47,7 +50,26 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         /// <summary>Shows the content of the preview state.</summary>
         public void UpdateContent()
         {
-            Content = WrappedItem.States.FirstOrDefault(s => s.State == PreviewState)?.Content;
+            Content = CreateView(WrappedItem.States.FirstOrDefault(s => s.State == PreviewState)?.Content);
+        }
+
+        /// <summary>A panel's view holds a view of each child (its own children are set from them), so every child needs one.</summary>
+        private static IHmiElementView CreateView(HmiElement element)
+        {
+            switch (element)
+            {
+                case Rectangle rectangle: return new RectangleView(rectangle);
+                case Image image: return new ImageView(image);
+                case TextBlock text: return new TextBlockView(text);
+                case LayoutPanel panel:
+                    var children = panel.Children.Select(CreateView).ToArray();
+                    if (children.Contains(null))
+                        return null;
+                    var view = new LayoutPanelView(panel);
+                    view.AddChildren(children);
+                    return view;
+                default: return null;
+            }
         }
     }
 }
