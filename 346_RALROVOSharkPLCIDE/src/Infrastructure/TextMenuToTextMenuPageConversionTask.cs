@@ -75,7 +75,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
             }
             if (IssueDetected)
             {
-                Message = Core.Gettext.GT.@_("Addition of TextTemplates changed, existing text templates will be added to graphical ones.");
+                Message = global::RALROVO.Core.Gettext.GT.@_("Addition of TextTemplates changed, existing text templates will be added to graphical ones.");
             }
         }
 

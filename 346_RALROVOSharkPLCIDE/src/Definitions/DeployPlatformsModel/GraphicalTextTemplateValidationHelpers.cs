@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             Item templateItem, IGraphicEditorPageView[] pages)
         {
             // Capabilities and caps keys are resolved once and reused for every page.
-            var specialCaps = targetDevice.HwCapabilities();
+            var specialCaps = TerminalProperties.HwCapabilities.Get(targetDevice);
             var displayCapsKey = DeployPlatformsManager.Current.GetCapsKey(platform.Platform, DeployPlatformsHmiGraphicEditor.DisplayPlatform);
             var lcdCapsKey = DeployPlatformsManager.Current.GetCapsKey(platform.Platform, DeployPlatformsHmiEditor.LCDPlatform);
             var templates = new HashSet<HmiTextTemplate>();

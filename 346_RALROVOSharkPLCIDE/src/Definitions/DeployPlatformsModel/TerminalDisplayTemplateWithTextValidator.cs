@@ -187,7 +187,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 
             // Measures the exported files in the working directory against the display caps and
             // memory caps. The results are grouped under the "HMI Export statistics" heading.
-            var results = HmiTemplateValidationHelpers.ValidateMemoryConstraintsForExport(targetDevice, GT._("HMI Export statistics"), displayPlatformKey, platformCapsKey, outputFolder.FullName);
+            var results = HmiTemplateValidationHelpers.ValidateMemoryConstraintsForExport(targetDevice, GT._("HMI Export statistics"), displayPlatformKey, platformCapsKey, outputFolder.FullName, false);
 
             // Every memory result is forwarded, whatever its level.
             foreach (var validationResult in results)

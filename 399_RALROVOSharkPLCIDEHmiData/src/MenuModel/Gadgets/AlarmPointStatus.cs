@@ -14,6 +14,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData.MenuModel.Gadgets
 		private const string XML_SCHEMA_namespace = "http://dev.vendor.example/xml/lcd";
 		public const string XML_ELEMENT_alarmPointStatus = "alarmPointStatus";
 		public const string XML_ELEMENT_alarmStatusVariable = "alarmStatusVariable";
+		public const string XML_ELEMENT_alarmPointStateVariable = "alarmPointStateVariable";
 		private const string XML_ELEMENT_activeAlarmText = "activeAlarmText";
 		private const string XML_ELEMENT_alarmAcknowledgedText = "alarmAcknowledgedText";
 		private const string XML_ELEMENT_alarmMemoryText = "alarmMemoryText";
@@ -25,6 +26,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData.MenuModel.Gadgets
 		#region [Properties]
 
 		public Uri AlarmStatusVariableReference { get; set; }
+		public Uri AlarmPointStateVariableReference { get; set; }
 		public string Text { get; set; }
 		public string StringFormat { get; set; }
 		public string ActiveAlarmText { get; set; }
@@ -68,6 +70,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData.MenuModel.Gadgets
 			ActionAlarmAcknowledge = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_actionAlarmAcknowledge, "ACK");
 			ActionAlarmMemoryReset = reader.ReadValueAsElement<string>(XML_SCHEMA_namespace, XML_ELEMENT_actionAlarmMemoryReset, "RST");
 			AlarmStatusVariableReference = reader.ReadValueAsElement<Uri>(XML_SCHEMA_namespace, XML_ELEMENT_alarmStatusVariable, null);
+			AlarmPointStateVariableReference = reader.ReadValueAsElement<Uri>(XML_SCHEMA_namespace, XML_ELEMENT_alarmPointStateVariable, null);
 		}
 
 		/// <summary>
@@ -116,6 +119,11 @@ namespace RALROVO.SharkPLC.IDE.HmiData.MenuModel.Gadgets
 			if (this.AlarmStatusVariableReference != null)
 			{
 				writer.WriteValueAsElement<Uri>(XML_SCHEMA_namespace, XML_ELEMENT_alarmStatusVariable, this.AlarmStatusVariableReference);
+			}
+
+			if (this.AlarmPointStateVariableReference != null)
+			{
+				writer.WriteValueAsElement<Uri>(XML_SCHEMA_namespace, XML_ELEMENT_alarmPointStateVariable, this.AlarmPointStateVariableReference);
 			}
 
 			base.WriteTo(writer);

@@ -25,10 +25,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         /// validators name it): without validateNullAndEmpty a null or empty value passes unchecked; by default
         /// every value reaches the validation.
         /// </summary>
-        public ValidatorImplementation(PropertyDefinitionBase targetProperty, Func<object, TValue, ValidationResult> validation, bool caresAboutTarget = true, bool validateNullAndEmpty = true, bool coerceOnInvalid = false)
+        public ValidatorImplementation(PropertyDefinitionBase targetProperty, Func<object, TValue, ValidationResult> validation, bool caresAboutTarget = true, bool validateNullAndEmpty = true, bool coerceOnInvalid = false, bool hasCustomValidation = false)
             : base(targetProperty)
         {
             CoerceOnInvalid = coerceOnInvalid;
+            HasCustomValidation = hasCustomValidation;
             m_Validation = validation;
             m_CaresAboutTarget = caresAboutTarget;
             m_ValidateNullAndEmpty = validateNullAndEmpty;
@@ -37,6 +38,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         /// <summary>issue 32: the page-size validators (357) mark an invalid value as one to be coerced; no setter path
         /// of the property system coerces yet, so the value is only reported.</summary>
         public bool CoerceOnInvalid { get; }
+
+        /// <summary>issue 32: the text-menu page's validators (346) mark themselves as custom; nothing reads it.</summary>
+        public bool HasCustomValidation { get; }
 
         public override ValidationResult Validate(object target, TValue value)
         {

@@ -84,7 +84,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Text
       RALROVO.Core.Persistence.Xml.RalrovoXmlSerializer.PopulateAbstractObjectIdentificationTable();
       // Ties the page model to its WPF view under the default template-editor view key. Without
       // this line the editor has no view to show for the page.
-      Views.HmiGraphicEditor.HmiGraphicTemplateEditorView.DefaultViewKey.RegisterView<TextMenuGraphicEditorPage, Views.HmiGraphicEditor.Text.TextMenuGraphicEditorPageView>();
+      RALROVO.ApplicationModel.View.ViewsManager.RegisterView<TextMenuGraphicEditorPage, Views.HmiGraphicEditor.Text.TextMenuGraphicEditorPageView>(Views.HmiGraphicEditor.HmiGraphicTemplateEditorView.DefaultViewKey);
       // The extractor turns a TextMenuGraphicEditorPage into a template. It is keyed by the exact
       // page type, so a derived page type would need its own registration.
       RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.HmiTemplateManager.Current.AddExtractor( typeof( TextMenuGraphicEditorPage ), HmiTemplateProcessorsGraphicText.TextMenuGraphicEditorPageToTemplate );

@@ -25,17 +25,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Text.TextGadgetExpor
 
             // The bool value is mapped to a two-entry table. 0 gives the false text and 1 gives
             // the true text. Either text may be null.
-            m_StateMappings = new Definitions.LibraryModel.StateMappings(Definitions.LibraryModel.StateMappingType.Bool, new Definitions.LibraryModel.StateMapping[]
+            m_StateMappings = new Definitions.LibraryModel.StateMappings(Definitions.LibraryModel.StateMappingType.Value, new Definitions.LibraryModel.StateMapping[]
             {
                 new Definitions.LibraryModel.StateMapping()
                 {
-                    MappingType = Definitions.LibraryModel.StateMappingType.Bool,
+                    MappingType = Definitions.LibraryModel.StateMappingType.Value,
                     Value = decimal.Zero,
                     Text = falseText,
                 },
                 new Definitions.LibraryModel.StateMapping()
                 {
-                    MappingType = Definitions.LibraryModel.StateMappingType.Bool,
+                    MappingType = Definitions.LibraryModel.StateMappingType.Value,
                     Value = decimal.One,
                     Text = trueText,
                 },
