@@ -156,7 +156,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 									return;
 								}
 
-								string tr = new Uri(ItemProperties.NearestDefinitionStreamDirectoryProperty.Get(obj) + Path.DirectorySeparatorChar).MakeRelativeUri(new Uri(template.GetWorkingDirectory(obj as Item))).OriginalString;
+								string tr = new Uri(ItemProperties.NearestDefinitionStreamDirectoryProperty.Get(obj) + Path.DirectorySeparatorChar).MakeRelativeUri(new Uri(Path.Combine(ItemProperties.NearestDefinitionStreamDirectoryProperty.Get(obj), template.CreateRelativeWorkingDirectoryPath(obj as Item)))).OriginalString;
 								string r = Uri.UnescapeDataString(tr).Replace("/", "\\");
 
 								SolutionModel.ControllerPropertiesWebEditor.DefinitionDirectory.Set(obj, r);

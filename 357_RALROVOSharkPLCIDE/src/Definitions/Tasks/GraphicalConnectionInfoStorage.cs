@@ -43,6 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 Password = connectionData.Password,
                 SscpAddress = connectionData.SSCPAddress,
                 ProxyId = connectionData.ProxyID,
+                TimeZone = connectionData.TimeZone,
             };
             lock (connectionProfile)
                 connectionProfile.Connections.Add(Connection);
@@ -143,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var variable = Connection.Variables.FirstOrDefault(v => v.Name == name);
                 if (variable == null)
                 {
-                    variable = new Variable { Name = name, Type = (byte)HmiVariableTypesExtensions.GetVariableTypeId(ElementaryType.Kind.Dt) };
+                    variable = new Variable { Name = name, TimeZoneSource = timeZoneSource, Type = (byte)HmiVariableTypesExtensions.GetVariableTypeId(ElementaryType.Kind.Dt) };
                     Connection.Variables.Add(variable);
                 }
                 return variable;

@@ -27,5 +27,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             HmiGraphicalTemplateExportTasks.RegisterPageResourcesBundle.Invoke(parameters);
             HmiGraphicalTemplateExportTasks.CreatePageModelsBundle.Invoke(parameters);
         }
+
+        // issue 31: the single steps, as the web exporters (393) hand theirs to this export.
+        public static void RegisterTerminalPagesImpl(BuildHmiGraphicTemplateBundleParameters parameters) =>
+            HmiGraphicalTemplateExportTasks.RegisterPagesBundle.Invoke(parameters);
+
+        public static void RegisterPageVariablesImpl(BuildHmiGraphicTemplateBundleParameters parameters) =>
+            HmiGraphicalTemplateExportTasks.RegisterPageVariablesBundle.Invoke(parameters);
+
+        public static void RegisterPageResourcesImpl(BuildHmiGraphicTemplateBundleParameters parameters) =>
+            HmiGraphicalTemplateExportTasks.RegisterPageResourcesBundle.Invoke(parameters);
+
+        public static void CreatePageExportModelsImpl(BuildHmiGraphicTemplateBundleParameters parameters) =>
+            HmiGraphicalTemplateExportTasks.CreatePageModelsBundle.Invoke(parameters);
     }
 }

@@ -155,6 +155,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 		private static WebpanelDirectory[] m_WebpanelDirectories;
 
+		// issue 31: an alarm variable's communication uid, as the HMI offsets resolve it (the id map of a
+		// controller or the uid section of a data source); 0 when the variable has none.
+		private static uint GetCommUid(VariableSection section, object idMap)
+		{
+			HmiExportOffsetCache.GetUID(section.GetFullNameIdentifier(), idMap as RALROVO.SharkPLC.IDE.Definitions.CompilationModel.IdMap, idMap as CommunicationUidSection, out uint uid);
+			return uid;
+		}
+
 		private static IEnumerable<AlarmPointVariable> PrepareAlarmPoints(Image image, DataTypeSection alarmType, MetadataDocument metaDocument, object idMap, bool useVmForDescription)
 		{
 			Dictionary<VariableSection, uint> commIds = new Dictionary<VariableSection, uint>();
@@ -831,8 +839,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				EnsureWebConfigConnection(webConfig, webConfigLocker, conn);
 			}
 			List<(UserRightsParameters User, List<GroupsParameters> ReadGroups, List<GroupsParameters> ReadWriteGroups)> usedUsers = (from u in UserRightsProperties.UserRightProperty.Get(targetDevice)
-				select (User: u, ReadGroups: GroupsEditorHelpers.GetUserGroups(u, isWriteGroups: false).ToList(), ReadWriteGroups: GroupsEditorHelpers.GetUserGroups(u, isWriteGroups: true).ToList())).ToList();
-			GroupsParameters[] groups = GroupsEditorHelpers.GetGroups(includeNonReadWrites: true).ToArray();
+				select (User: u, ReadGroups: GroupsEditorHelpers.GetUserGroups(u, write: false).ToList(), ReadWriteGroups: GroupsEditorHelpers.GetUserGroups(u, write: true).ToList())).ToList();
+			GroupsParameters[] groups = GroupsEditorHelpers.GetGroups(includeInternal: true).ToArray();
 			HashSet<UserRightsParameters> differentUsers = new HashSet<UserRightsParameters>();
 			if (parameters.Workspace.TryGetWorkItem("RALROVO.SharkPLC.IDE.Definitions.Tasks.WebTemplateExportWorkspaceKeys.FeatureMap", out Dictionary<FeatureMapKey, string> featureMap, out var featureMapSync))
 			{
@@ -991,7 +999,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			IGraphicEditorPageView[] visualisationPages = parameters.GetRegisteredPages();
 			Lazy<Tuple<HashSet<UserRightsParameters>, object>> uniqueUsersLazy = parameters.Workspace.GetCreateWorkItemLazy("RALROVO.SharkPLC.IDE.Definitions.Tasks.WebTemplateExportWorkspaceKeys.UsedUsers", () => new HashSet<UserRightsParameters>());
 			List<(UserRightsParameters User, List<GroupsParameters> ReadGroups, List<GroupsParameters> ReadWriteGroups)> userRights = (from u in UserRightsProperties.UserRightProperty.Get(targetDevice)
-				select (User: u, ReadGroups: GroupsEditorHelpers.GetUserGroups(u, isWriteGroups: false).ToList(), ReadWriteGroups: GroupsEditorHelpers.GetUserGroups(u, isWriteGroups: true).ToList())).ToList();
+				select (User: u, ReadGroups: GroupsEditorHelpers.GetUserGroups(u, write: false).ToList(), ReadWriteGroups: GroupsEditorHelpers.GetUserGroups(u, write: true).ToList())).ToList();
 			List<string> rwUsers = (from u in userRights
 				where WriteRTCFeatureKey.EvaluateUser(u.ReadGroups, u.ReadWriteGroups)
 				select u.User.Name).ToList();
@@ -1213,7 +1221,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				{
 					Guid pageId = page.Id;
 					Schema pageSchemaStruct = webConfig.Schemas.FirstOrDefault((Schema schema) => schema.Id == pageId);
-					if (pageSchemaStruct != null && parameters.TryGetPageWorkItem(page, "RALROVO.SharkPLC.IDE.Definitions.Tasks.HmiGraphicalTemplateExportTasks.PageWorkSpaceKeys.PageResultName", ref resultFile, ref sync))
+					if (pageSchemaStruct != null && parameters.TryGetPageWorkItem(page, "RALROVO.SharkPLC.IDE.Definitions.Tasks.HmiGraphicalTemplateExportTasks.PageWorkSpaceKeys.PageResultName", out resultFile, out sync))
 					{
 						string ext = Path.GetExtension(resultFile);
 						if (ext.Length > 0 && ext[0] == '.')
@@ -1246,7 +1254,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			foreach (IGraphicEditorPageView page in pages)
 			{
 				IRalrovoSerializable pageModel = null;
-				if (!parameters.TryGetPageWorkItem(page, "RALROVO.SharkPLC.IDE.Definitions.Tasks.HmiGraphicalTemplateExportTasks.PageWorkSpaceKeys.PageModel", ref pageModel, ref sync) || !parameters.TryGetPageWorkItem(page, "RALROVO.SharkPLC.IDE.Definitions.Tasks.HmiGraphicalTemplateExportTasks.PageWorkSpaceKeys.PageResultName", ref resultName, ref resultNameSync))
+				if (!parameters.TryGetPageWorkItem(page, "RALROVO.SharkPLC.IDE.Definitions.Tasks.HmiGraphicalTemplateExportTasks.PageWorkSpaceKeys.PageModel", out pageModel, out sync) || !parameters.TryGetPageWorkItem(page, "RALROVO.SharkPLC.IDE.Definitions.Tasks.HmiGraphicalTemplateExportTasks.PageWorkSpaceKeys.PageResultName", out resultName, out resultNameSync))
 				{
 					continue;
 				}
@@ -1448,7 +1456,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				FileInfo zippedFile = new FileInfo(originalFile.FullName + ".gz");
 				try
 				{
-					FileAccessLock.PerformMultiActionSafe(delegate (FileStream[] streams)
+					FileAccessLock.PerformMultiActionSafe(new FileInfo[2] { originalFile, zippedFile }, new FileMode[2] { FileMode.Open, FileMode.Create }, new FileAccess[2] { FileAccess.Read, FileAccess.ReadWrite }, new FileShare[2] { FileShare.Read, FileShare.None }, delegate (FileStream[] streams)
 					{
 						FileStream sourceStream = streams[0];
 						FileStream targetStream = streams[1];
@@ -1460,13 +1468,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						{
 							sourceStream.CopyTo(output);
 						}
-					}, delegate (ExceptionHandlingOption op, FileInfo badFile, Exception e)
+					}, null, delegate (ExceptionHandlingOption op, FileInfo badFile, Exception e)
 					{
 						if (op == ExceptionHandlingOption.Throw)
 						{
 							e.ThrowPreserved();
 						}
-					}, null, new object[8] { originalFile, FileMode.Open, FileShare.Read, FileAccess.Read, zippedFile, FileMode.Create, FileShare.None, FileAccess.ReadWrite });
+					});
 					FileAccessLock.DeleteFile(originalFile);
 				}
 				catch (Exception ex)

@@ -157,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			foreach (var page in pages)
 			{
 				// Pages without a serializable page model are skipped without a message.
-				if (parameters.TryGetPageWorkItem<IRalrovoSerializable>(page, HmiGraphicalTemplateExportTasks.PageWorkSpaceKeys.PageModel, out var pageModel, out var modelLock))
+				if (parameters.TryGetPageWorkItem<IRalrovoSerializable>(page, HmiGraphicalTemplateExportTasks.PageModelKey, out var pageModel, out var modelLock))
 				{
 					// For page Id "main" this gives "main.cgi.gz" with gzip and "main.cgi"
 					// without.

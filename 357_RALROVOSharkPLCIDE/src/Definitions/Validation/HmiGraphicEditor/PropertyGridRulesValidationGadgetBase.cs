@@ -2197,7 +2197,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
     /// A link is correct only if it exists, has offset data, and that data reports IsCorrect. The
     /// offset data is handed back even when it is incorrect, so callers can describe the error.
     /// </summary>
-    private static bool IsCorrectCheck(LinkedVariable linkedVariable, out HmiOffsetData offsetData) {
+    public static bool IsCorrectCheck(LinkedVariable linkedVariable, out HmiOffsetData offsetData) {
         offsetData = null;
         if (linkedVariable != null) {
             offsetData = linkedVariable.OffsetData;
@@ -2209,7 +2209,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
     /// <summary>
     /// Materialises the sequence once. A null sequence returns false and a null array.
     /// </summary>
-    private static bool TryGetArray<T>(IEnumerable<T> enumerable, out T[] array) {
+    public static bool TryGetArray<T>(IEnumerable<T> enumerable, out T[] array) {
         if (enumerable == null) {
             array = null;
             return false;

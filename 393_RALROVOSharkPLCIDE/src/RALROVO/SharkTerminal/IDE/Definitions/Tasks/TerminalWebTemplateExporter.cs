@@ -53,7 +53,7 @@ namespace RALROVO.SharkTerminal.IDE.Definitions.Tasks
       // The caps key is looked up for the web platform and is used only for the culture lookup
       // below.
       string capsKey = parameters.GetCapsKey(DeployPlatformsWebEditor.WebPlatform);
-      string deployPlatform = parameters.DeployPlatform;
+      string deployPlatform = parameters.DeployPlatform.Platform.Key;
 
       // Sets the category used for the messages this bundle emits.
       parameters.LogCategory = "HMI Web Template Export";
