@@ -103,7 +103,7 @@ public class ScadaTpgStateMappingView : StateMappingViewBase<ScadaTpgStateMappin
 		// Ok, but extensible
 		return new ScadaTpgStateMapping
 		{
-			MappingType = StateMappingType.Scada,
+			MappingType = StateMappingType.Value,
 			Value = Value,
 			Text = Text,
 			Color = Color.ToString()

@@ -1122,7 +1122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 
 					// Only button setters with a selection mapping, which write outputs, get the
 					// generated unset-mask actions.
-					var generateUnsetMask = gadget.TypeId == "digitalsetterbuttons" && dpTableGadgetDigital.TypeId == "dp_digitalOutput" && scadaStateMappingsDigital.MappingType == StateMappingType.Selection;
+					var generateUnsetMask = gadget.TypeId == "digitalsetterbuttons" && dpTableGadgetDigital.TypeId == "dp_digitalOutput" && scadaStateMappingsDigital.MappingType == StateMappingType.Mask;
 					DpTableGadgetProperties.GenerateUnsetMaskActionProperties.Set(dpTableGadgetDigital, generateUnsetMask);
 
 					RegisterDpTableGadget(gadget, variableDigital, linkDigital, parameters, dpTableGadgetDigital, emitter);

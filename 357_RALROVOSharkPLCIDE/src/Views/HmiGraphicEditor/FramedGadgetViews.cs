@@ -87,12 +87,4 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
         protected override string ContentText => GadgetProperties.TextProperty.Get(WrappedItem);
     }
-
-    /// <summary>The digital setter (a button stepping through its states): the text of its default state.</summary>
-    public class DigitalSetterGadgetView : FramedGadgetViewBase
-    {
-        public DigitalSetterGadgetView(GadgetBase gadget, object parent) : base(gadget, parent, "digitalsetter") { }
-
-        protected override string ContentText => GadgetProperties.StatesMappingProperty.Get(WrappedItem)?.GetDefaultStateMapping()?.Text;
-    }
 }

@@ -39,16 +39,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 			// The base call is kept only for its out strings; its returned evaluator is discarded.
 			base.CreateStateEvaluator(stateMappings, currentMapping, mappingType, variableType, out setStateString, out unsetStateString);
 
-			// A boolean variable with an Unknown mapping uses the unset string from the base call
+			// A boolean variable with a Value mapping uses the unset string from the base call
 			// as its default state.
-			if (mappingType == StateMappingType.Unknown && variableType.IsBoolVariableType())
+			if (mappingType == StateMappingType.Value && variableType.IsBoolVariableType())
 			{
 				return new ScadaStateEvaluator()
 				{
 					DefaultState = unsetStateString
 				};
 			}
-			if (mappingType == StateMappingType.Unknown || mappingType == StateMappingType.Default)
+			if (mappingType == StateMappingType.Value || mappingType == StateMappingType.Mask)
 			{
 				// A default mapping yields the known-value marker and any other mapping the
 				// default-value marker.
@@ -73,15 +73,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 
 			switch (mapping.MappingType)
 			{
-				case StateMappingType.Default:
-					// The set action of a Default mapping writes the text or state id with an
+				case StateMappingType.Mask:
+					// The set action of a Mask mapping writes the text or state id with an
 					// "_unset" suffix, e.g. text "On" becomes "On_unset".
 					return new ScadaSetValueAction()
 					{
 						Value = SH.Format("{0}_unset", string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text),
 						Event = "onLeftDown"
 					};
-				case StateMappingType.Unknown:
+				case StateMappingType.Value:
 					return new ScadaSetValueAction()
 					{
 						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text,
@@ -102,13 +102,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 
 			switch (mapping.MappingType)
 			{
-				case StateMappingType.Default:
+				case StateMappingType.Mask:
 					return new ScadaSetValueAction()
 					{
 						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text,
 						Event = "onLeftDown"
 					};
-				case StateMappingType.Unknown:
+				case StateMappingType.Value:
 					return new ScadaSetValueAction()
 					{
 						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text,

@@ -58,13 +58,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 
 			switch (state.Item1.MappingType)
 			{
-				case StateMappingType.Default:
+				case StateMappingType.Mask:
 					return new ScadaSetValueAction()
 					{
 						Value = string.IsNullOrWhiteSpace(state.Item1.Text) ? state.Item1.GetStateId() : state.Item1.Text,
 						Event = "onLeftDown"
 					};
-				case StateMappingType.Unknown:
+				case StateMappingType.Value:
 					return new ScadaSetValueAction()
 					{
 						Value = string.IsNullOrWhiteSpace(state.Item1.Text) ? state.Item1.GetStateId() : state.Item1.Text,

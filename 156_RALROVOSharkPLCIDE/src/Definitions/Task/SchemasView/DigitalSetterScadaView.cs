@@ -73,19 +73,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 					{
 						switch (nextMapping.MappingType)
 						{
-							case StateMappingType.Default:
+							case StateMappingType.Mask:
 								return new ScadaSetValueAction()
 								{
 									Value = string.IsNullOrWhiteSpace(nextMapping.Text) ? nextMapping.GetStateId() : nextMapping.Text,
 									Event = "onLeftDown"
 								};
-							case StateMappingType.Unknown:
+							case StateMappingType.Value:
 								return new ScadaSetValueAction()
 								{
 									Value = string.IsNullOrWhiteSpace(nextMapping.Text) ? nextMapping.GetStateId() : nextMapping.Text,
 									Event = "onLeftDown"
 								};
-							// Mapping types other than Default and Unknown produce no action.
+							// Mapping types other than Mask and Value produce no action.
 							default:
 								return null;
 						}
