@@ -318,21 +318,21 @@ namespace RALROVO.SharkPLC.IDE.Views
             if (historyProfile == null)
                 return;
 
-            Id = historyProfile.Id;
-            Name = historyProfile.Name;
-            Url = historyProfile.Url;
-            User = historyProfile.User;
-            Password = historyProfile.Password;
-            DecimalPlaces = historyProfile.DecimalPlaces;
-            ReadOnly = historyProfile.ReadOnly;
-            SamplingPeriodEnabled = historyProfile.SamplingPeriodEnabled;
-            SamplingPeriod.TimeSpan = historyProfile.SamplingPeriod;
-            HysteresisEnabled = historyProfile.HysteresisEnabled;
-            Hysteresis = historyProfile.Hysteresis;
-            HysteresisParameter = historyProfile.HysteresisParameter;
-            HysteresisMinSavePeriod.TimeSpan = historyProfile.HysteresisMinSavePeriod;
+            Id = HistoryProfileParameters.Id.Get(historyProfile);
+            Name = HistoryProfileParameters.Name.Get(historyProfile);
+            Url = HistoryProfileParameters.Url.Get(historyProfile);
+            User = HistoryProfileParameters.User.Get(historyProfile);
+            Password = HistoryProfileParameters.Password.Get(historyProfile);
+            DecimalPlaces = HistoryProfileParameters.DecimalPlaces.Get(historyProfile);
+            ReadOnly = HistoryProfileParameters.ReadOnly.Get(historyProfile);
+            SamplingPeriodEnabled = HistoryProfileParameters.SamplingPeriodEnabled.Get(historyProfile);
+            SamplingPeriod.TimeSpan = HistoryProfileParameters.SamplingPeriod.Get(historyProfile);
+            HysteresisEnabled = HistoryProfileParameters.HysteresisEnabled.Get(historyProfile);
+            Hysteresis = HistoryProfileParameters.Hysteresis.Get(historyProfile);
+            HysteresisParameter = HistoryProfileParameters.HysteresisParameter.Get(historyProfile);
+            HysteresisMinSavePeriod.TimeSpan = HistoryProfileParameters.HysteresisMinSavePeriod.Get(historyProfile);
 
-            var dbKeys = historyProfile.DbKeys;
+            var dbKeys = HistoryProfileParameters.DbKeys.Get(historyProfile);
             if (dbKeys != null && dbKeys.Count() > 0)
             {
                 int orderIndex = 0;
@@ -348,23 +348,23 @@ namespace RALROVO.SharkPLC.IDE.Views
         {
             var historyProfile = new HistoryProfileParameters();
 
-            historyProfile.Id = Id;
-            historyProfile.Name = Name;
-            historyProfile.Url = Url;
-            historyProfile.User = User;
-            historyProfile.Password = Password;
-            historyProfile.DecimalPlaces = DecimalPlaces;
-            historyProfile.ReadOnly = ReadOnly;
-            historyProfile.SamplingPeriodEnabled = SamplingPeriodEnabled;
+            HistoryProfileParameters.Id.Set(historyProfile, Id);
+            HistoryProfileParameters.Name.Set(historyProfile, Name);
+            HistoryProfileParameters.Url.Set(historyProfile, Url);
+            HistoryProfileParameters.User.Set(historyProfile, User);
+            HistoryProfileParameters.Password.Set(historyProfile, Password);
+            HistoryProfileParameters.DecimalPlaces.Set(historyProfile, DecimalPlaces);
+            HistoryProfileParameters.ReadOnly.Set(historyProfile, ReadOnly);
+            HistoryProfileParameters.SamplingPeriodEnabled.Set(historyProfile, SamplingPeriodEnabled);
             // An empty time value leaves the default of the new parameters object in place instead
             // of storing null.
             if (SamplingPeriod.TimeSpan.HasValue)
-                historyProfile.SamplingPeriod = SamplingPeriod.TimeSpan.Value;
-            historyProfile.HysteresisEnabled = HysteresisEnabled;
-            historyProfile.Hysteresis = Hysteresis;
-            historyProfile.HysteresisParameter = HysteresisParameter;
+                HistoryProfileParameters.SamplingPeriod.Set(historyProfile, SamplingPeriod.TimeSpan.Value);
+            HistoryProfileParameters.HysteresisEnabled.Set(historyProfile, HysteresisEnabled);
+            HistoryProfileParameters.Hysteresis.Set(historyProfile, Hysteresis);
+            HistoryProfileParameters.HysteresisParameter.Set(historyProfile, HysteresisParameter);
             if (HysteresisMinSavePeriod.TimeSpan.HasValue)
-                historyProfile.HysteresisMinSavePeriod = HysteresisMinSavePeriod.TimeSpan.Value;
+                HistoryProfileParameters.HysteresisMinSavePeriod.Set(historyProfile, HysteresisMinSavePeriod.TimeSpan.Value);
 
             // Keys are written in OrderIndex order, not storage order, so a reorder in the view is
             // what gets persisted; the indices themselves are not written and are rebuilt as
@@ -373,7 +373,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                          .OrderBy(i => i.OrderIndex)
                          .Select(i => i.GetDbKey())
                          .ToArray();
-            historyProfile.DbKeys = dbKeys;
+            HistoryProfileParameters.DbKeys.Set(historyProfile, dbKeys);
 
             return historyProfile;
         }

@@ -36,8 +36,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
 		}
 
 		public ScadaEditorStateMapping(string text, ulong andMask, ulong nopMask, bool alarmState)
-			: base(text, andMask, true)
 		{
+			// The text and the AND mask in the base value, a mask mapping (as its collection's type)
+			Text = text;
+			AndMask = andMask;
+			MappingType = StateMappingType.Mask;
 			m_NopMask = nopMask;
 			m_AlarmState = alarmState;
 		}

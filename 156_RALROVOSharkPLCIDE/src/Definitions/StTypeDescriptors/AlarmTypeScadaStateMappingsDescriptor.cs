@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 			return new StateMappings<ScadaStateMapping>
 				(
 				StateMappingType.Value,
-				GetDefaultStateMappings(null)
+				GetDefaultStateMappings((Compiler.STLib.Type)null)
 					.Select(mapping =>
 						new ScadaStateMapping(mapping)
 						{

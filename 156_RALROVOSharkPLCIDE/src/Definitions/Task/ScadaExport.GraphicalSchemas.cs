@@ -76,7 +76,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 		private static IGraphicEditorPageView CreatePageView(GraphicEditorPageBase page)
 		{
 			if (page is GraphicEditorPage)
-				return new GraphicEditorPageView((GraphicEditorPage)page);
+				return new GraphicEditorPageView((GraphicEditorPage)page, ScadaExportViewFactory);
 
 			if (page is MirroredGraphicEditorPage)
 				return new MirroredGraphicEditorPageView((MirroredGraphicEditorPage)page);
@@ -202,7 +202,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 					HmiGraphicTemplateEditorView editor;
 					if (!views.TryGetValue(graphicTemplate, out editor))
 					{
-						editor = new HmiGraphicTemplateEditorView(graphicTemplate, true, ScadaExportViewFactory);
+						editor = new HmiGraphicTemplateEditorView(graphicTemplate, ScadaExportViewFactory);
 
 						// Each page is told the export started before any task reads gadgets from
 						// it.
@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 				// A missing user-rights list validates as empty rather than being skipped.
 				var usersRights = (UserRightsProperties.UserRightProperty.Get(parameters.TargetDevice) ?? Enumerable.Empty<UserRightsParameters>()).ToArray();
 
-				ValidationResult[] usersRightValidationResults = validatorScadaUI.ValidateUsers(parameters.TargetDevice, usersRights);
+				var usersRightValidationResults = validatorScadaUI.ValidateUsers(parameters.TargetDevice, usersRights);
 
 				foreach (var validationResult in usersRightValidationResults)
 					parameters.EmitValidationResult(validationResult, null, -1, -1, null, GraphicalTemplateValidationHelpers.UserRightsValidatorTags);
@@ -767,14 +767,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 				case DefaultScadaRights.EveryoneReadWrite:
 					DeployTaskTerminalSCADA.CreateDefaultRightsFor_EveryoneReadWrite(group, p =>
 					{
-						p.Add(new SchemaPermissionItem(SchemaPermission.Access, true));
+						p.Add(new SchemaPermissionItem(SchemaPermission.View, true));
 					});
 					break;
 				case DefaultScadaRights.DefaultReadWriteGroups:
 					DeployTaskTerminalSCADA.CreateDefaultRightsFor_DefaultReadWriteGroups(group, projectId, domain, (read, write) =>
 					{
-						read.Add(new SchemaPermissionItem(SchemaPermission.Access, true));
-						write.Add(new SchemaPermissionItem(SchemaPermission.Access, true));
+						read.Add(new SchemaPermissionItem(SchemaPermission.View, true));
+						write.Add(new SchemaPermissionItem(SchemaPermission.View, true));
 					});
 					break;
 			}

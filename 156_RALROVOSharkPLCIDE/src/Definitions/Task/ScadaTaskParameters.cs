@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Extensions;
@@ -302,5 +303,27 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
             Environment = environment;
         }
         #endregion Creation
+
+        /// <summary>
+        /// issue 31: written from its caller (the SCADA task parameters): the controller's history probe of the
+        /// variable at the offset and the history definition its executable image keeps for it, matched by the
+        /// variable's full name; false when the item has no environment or either is missing.
+        /// </summary>
+        public bool TryGetHistoryInfo(Item item, HmiOffsetData offsetData, out HistoryProbeStruct historyInfo)
+        {
+            historyInfo = default(HistoryProbeStruct);
+            var plcEnvironment = Environment?.TryGetPlcEnvironment(item);
+            if (plcEnvironment == null || offsetData == null || !offsetData.IsCorrect)
+                return false;
+            var probe = plcEnvironment.AllPlcProbes.FirstOrDefault(p =>
+                string.Equals(p.VariableFullNameEscaped + (string.IsNullOrEmpty(p.FieldPath) ? string.Empty : "." + p.FieldPath), offsetData.FullPath, StringComparison.OrdinalIgnoreCase));
+            var definition = plcEnvironment.SharkImage.History?.HistoryDefinition
+                .SelectMany(history => history.Variables)
+                .FirstOrDefault(variable => string.Equals(variable.FqName, offsetData.FullPath, StringComparison.OrdinalIgnoreCase));
+            if (probe == null || definition == null)
+                return false;
+            historyInfo = new HistoryProbeStruct { IdeHistoryProbe = probe, ImageHistoryProbe = definition };
+            return true;
+        }
     }
 }

@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 			var terminalParameters = TerminalProperties.ConnectionParameters.Get(param.Device);
 			var deviceParams = TerminalConnectionParameters.ConnectionParametersDefinition.Get(terminalParameters);
 			var credentials = new ServerCredentials(SCADATerminalProtocolParameters.User.Get(deviceParams),
-				new PasswordEntry(PasswordEncoding.PlainText, SCADATerminalProtocolParameters.Password.Get(deviceParams)));
+				new PasswordEntry(PasswordEncoding.ClearText, SCADATerminalProtocolParameters.Password.Get(deviceParams)));
 
 			var uriString = SCADATerminalProtocolParameters.Uri.Get(deviceParams);
 			// The client is disposed after the whole stop, upload and start sequence, including
@@ -51,26 +51,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 			{
 				// both states 'IsStopped' cannot occur at once (the project is PLC device and should be present in configuration
 				// + currently not running)
-				await WaitForState(credentials, sc, deployData.Project.Id, IsNotStopped, ProjectStateCommand.STOP, IsStopped);
+				await WaitForState(credentials, sc, deployData.Project.Id, IsNotStopped, ProjectStateCommand.Stop, IsStopped);
 
 				await UploadProjectData(credentials, sc, deployData.Project);
 
 				// Sends no command and only waits until the project reports Stopped again after
-				// the data upload, so the following START begins from the stopped state.
-				await WaitForState(credentials, sc, deployData.Project.Id, stat => false, ProjectStateCommand.START, IsStopped);
+				// the data upload, so the following Start begins from the stopped state.
+				await WaitForState(credentials, sc, deployData.Project.Id, stat => false, ProjectStateCommand.Start, IsStopped);
 
-				// Sends START only if the project is still exactly Stopped, then waits for any
-				// status carrying the Operational flag.
-				var projectStatus = await WaitForState(credentials, sc, deployData.Project.Id, IsStopped, ProjectStateCommand.START, IsRunning);
+				// Sends Start only if the project is still exactly Stopped, then waits for any
+				// status carrying the run bit.
+				var projectStatus = await WaitForState(credentials, sc, deployData.Project.Id, IsStopped, ProjectStateCommand.Start, IsRunning);
 				DeployTask.EmitTrace(param.Device, GT._("SCADA Export finished successfully. Project status: ") + projectStatus);
 			}
 		}
 
 		private static bool IsRunning(ProjectStatus status)
 		{
-			// Uses a flag test, so any combined status that includes Operational counts as
+			// Uses a flag test, so any combined status that includes the run bit (LocalRun) counts as
 			// running.
-			return status.HasFlag(ProjectStatus.Operational);
+			return status.HasFlag(ProjectStatus.LocalRun);
 		}
 
 		private static bool IsStopped(ProjectStatus status)
@@ -293,10 +293,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 				Url = SCADATerminalParameters.ScadaDbUrl.Get(terminalParameters),
 				UserName = SCADATerminalParameters.ScadaDbUser.Get(terminalParameters),
 				Password = new PasswordEntry(
-					PasswordEncoding.PlainText,
+					PasswordEncoding.ClearText,
 					SCADATerminalParameters.ScadaDbPassword.Get(terminalParameters)),
 				FileOverflowBuffersEnabled = false,
-				Access = HistoryAccess.ReadWrite,
+				Access = HistoryAccess.Read | HistoryAccess.Write,
 				AsyncGetDataUnsupported = false
 			};
 
@@ -329,6 +329,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 			}
 
 			return plcEnv;
+		}
+
+		/// <summary>issue 31: the environment already made for the controller, or null.</summary>
+		internal PlcEnvironmentItem TryGetPlcEnvironment(Document.Item plc)
+		{
+			return m_Mapping.TryGetValue(plc, out var plcEnv) ? plcEnv : null;
 		}
 
 		/// <summary>

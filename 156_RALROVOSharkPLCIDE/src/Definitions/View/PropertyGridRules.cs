@@ -379,15 +379,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             // setting handled in apply callback for select dialog
                         },
                         View = new ResetPropertyViewWrapper<string>(
-                                    view: new SingletonOpenDialogPropertyViewWrapper<string, SelectHmiVariableResult>(
+                                    viewModel: new SingletonOpenDialogPropertyViewWrapper<string, SelectHmiVariableResult>(
                                     view: new EditablePropertyViewWrapper<string>(
                                             view: new SimplePropertyView<string>(
                                                     target: target,
-                                                    property: prop),
-                                            getter: null,
-                                            setter: null),
-                                    isSingleUse: false,
-                                    dialogGeneratorSync: (x, rules) =>
+                                                    property: prop)),
+                                    isWrappedItemEditable: false,
+                                    dialogFactory: (x, rules) =>
                                     {
                                         object[] tagets = SimplePropertyGrid.UnwrapTarget(x);
                                         // Every selected target is searched for an existing link,
@@ -457,7 +455,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         }
                                     },
                                         
-                                    applyCallbackSync: (obj, rules, result) =>
+                                    onResult: (obj, rules, result) =>
                                     {
                                         // All link writes for one apply share a single change
                                         // context, so a multi-selection is grouped as one change.
@@ -482,13 +480,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                             }
                                         }
                                     },
-                                    dialogUpdateCallbackAsync: (obj, rules) => { },
-                                    title: GT._("Select variable"),
-                                    textParse: null,
-                                    textFormat: null,
-                                    topItemIsAlwaysUsable: false),
-                                    resetCallback: obj  => DataPointItemProperties.VariableLink.Set(obj, DataPointItemProperties.VariableLink.DefaultValue),
-                                    showResetButton: true)
+                                    onCancel: null,
+                                    title: GT._("Select variable")),
+                                    resetAction: obj  => DataPointItemProperties.VariableLink.Set(obj, DataPointItemProperties.VariableLink.DefaultValue),
+                                    isPropertyResetEnabled: true)
                     };
                 }
                 
@@ -514,7 +509,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // mappings stay visible until the variable can be resolved.
                                     if (variableReference != null && variableReference.IsResolved)
                                     {
-                                        isEnumeratedType = variableReference.Element.IsEnumeratedTypeVariable();
+                                        isEnumeratedType = variableReference.Element.IsEnumeratedTypeVariableModel();
                                     }
                                 }
                             }
@@ -527,7 +522,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         },
                         Sensitivity = (t, action) => SetSensitivity( t, action, DataPointItemProperties.DataPointType.Name,
                                                                                 DataPointItemProperties.VariableLink.Name),
-                        SensitivityRefreshAction = SensitivityRefreshAction.Revalidate,
+                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshVisual,
                         View = new OpenDialogPropertyViewWrapper<StateMappings>(
                                     view: new SimplePropertyView<StateMappings>(
                                             target: target, 

@@ -90,11 +90,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         [PropertyValueValidatorMetadata(typeof(DpTableGadget), DpTableGadgetType.AlarmPointKey)]
         [PropertyValueValidatorMetadata(typeof(DpTableGadget), DpTableGadgetType.AlarmStatusKey)]
         [PropertyValueValidatorMetadata(typeof(DpTableGadget), DpTableGadgetType.ControllerConnectionStatusKey)]
-        private static readonly ValidatorImplementation<StateMappings<ScadaStateMapping>?> m_StateMappings_StatesValidator = new ValidatorImplementation<StateMappings<ScadaStateMapping>?>(DpTableGadgetProperties.StateMappings, (target, value) => ValidateStates(value), readOnly: false);
+        private static readonly ValidatorImplementation<StateMappings<ScadaStateMapping>?> m_StateMappings_StatesValidator = new ValidatorImplementation<StateMappings<ScadaStateMapping>?>(DpTableGadgetProperties.StateMappings, (target, value) => ValidateStates(value));
 
         [Export(typeof(PropertyValueValidatorBase))]
         [PropertyValueValidatorMetadata(typeof(DpTableGadget), DpTableGadgetType.TPGKey)]
-        private static readonly ValidatorImplementation<StateMappings<ScadaTpgStateMapping>?> m_TpgStateMappings_StatesValidator = new ValidatorImplementation<StateMappings<ScadaTpgStateMapping>?>(DpTableGadgetProperties.TpgStateMappings, (target, value) => ValidateStates(value), readOnly: false);
+        private static readonly ValidatorImplementation<StateMappings<ScadaTpgStateMapping>?> m_TpgStateMappings_StatesValidator = new ValidatorImplementation<StateMappings<ScadaTpgStateMapping>?>(DpTableGadgetProperties.TpgStateMappings, (target, value) => ValidateStates(value));
 
         [Export(typeof(PropertyValueValidatorBase))]
         [PropertyValueValidatorMetadata(typeof(DpTableGadget), DpTableGadgetType.AnalogOutputKey)]

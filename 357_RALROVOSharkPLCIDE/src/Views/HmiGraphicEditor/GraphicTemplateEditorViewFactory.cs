@@ -1,5 +1,6 @@
 using System;
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
+using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
@@ -7,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 	/// Pairs a page-view factory with a gadget-view factory so an editor can build a page and its
 	/// gadgets from one object; swapping the instance changes both.
 	/// </summary>
-	public class GraphicTemplateEditorViewFactory
+	public class GraphicTemplateEditorViewFactory : IGraphicEditorViewFactory<IGraphicEditorPageView, IGraphicGadgetView>
 	{
 
 		/// <summary>
@@ -32,6 +33,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 		public IGraphicGadgetView CreateGadgetView(object gadget, IGraphicEditorPageView page)
 		{
 			return this.m_CreateGadgetView(gadget, page);
+		}
+
+		// issue 31: the editor view takes its factories in the interface's form (the export's editor, 156's SCADA export)
+		IGraphicGadgetView IHmiGadgetViewFactory<IGraphicGadgetView>.CreateGadgetView(GadgetBase gadget, IHmiPageView parent)
+		{
+			return CreateGadgetView(gadget, parent as IGraphicEditorPageView);
 		}
 
 	}

@@ -78,13 +78,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 					// "_unset" suffix, e.g. text "On" becomes "On_unset".
 					return new ScadaSetValueAction()
 					{
-						Value = SH.Format("{0}_unset", string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text),
+						Value = SH.Format("{0}_unset", string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId(variableType) : mapping.Text),
 						Event = "onLeftDown"
 					};
 				case StateMappingType.Value:
 					return new ScadaSetValueAction()
 					{
-						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text,
+						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId(variableType) : mapping.Text,
 						Event = "onLeftDown"
 					};
 				default:
@@ -105,13 +105,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 				case StateMappingType.Mask:
 					return new ScadaSetValueAction()
 					{
-						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text,
+						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId(variableType) : mapping.Text,
 						Event = "onLeftDown"
 					};
 				case StateMappingType.Value:
 					return new ScadaSetValueAction()
 					{
-						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId() : mapping.Text,
+						Value = string.IsNullOrWhiteSpace(mapping.Text) ? mapping.GetStateId(variableType) : mapping.Text,
 						Event = "onLeftDown"
 					};
 				default:

@@ -61,13 +61,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 				case StateMappingType.Mask:
 					return new ScadaSetValueAction()
 					{
-						Value = string.IsNullOrWhiteSpace(state.Item1.Text) ? state.Item1.GetStateId() : state.Item1.Text,
+						Value = string.IsNullOrWhiteSpace(state.Item1.Text) ? state.Item1.GetStateId(VariableTypeSnapshot) : state.Item1.Text,
 						Event = "onLeftDown"
 					};
 				case StateMappingType.Value:
 					return new ScadaSetValueAction()
 					{
-						Value = string.IsNullOrWhiteSpace(state.Item1.Text) ? state.Item1.GetStateId() : state.Item1.Text,
+						Value = string.IsNullOrWhiteSpace(state.Item1.Text) ? state.Item1.GetStateId(VariableTypeSnapshot) : state.Item1.Text,
 						Event = "onLeftDown"
 					};
 				default:

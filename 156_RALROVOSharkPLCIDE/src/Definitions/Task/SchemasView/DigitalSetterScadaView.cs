@@ -76,13 +76,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 							case StateMappingType.Mask:
 								return new ScadaSetValueAction()
 								{
-									Value = string.IsNullOrWhiteSpace(nextMapping.Text) ? nextMapping.GetStateId() : nextMapping.Text,
+									Value = string.IsNullOrWhiteSpace(nextMapping.Text) ? nextMapping.GetStateId(VariableTypeSnapshot) : nextMapping.Text,
 									Event = "onLeftDown"
 								};
 							case StateMappingType.Value:
 								return new ScadaSetValueAction()
 								{
-									Value = string.IsNullOrWhiteSpace(nextMapping.Text) ? nextMapping.GetStateId() : nextMapping.Text,
+									Value = string.IsNullOrWhiteSpace(nextMapping.Text) ? nextMapping.GetStateId(VariableTypeSnapshot) : nextMapping.Text,
 									Event = "onLeftDown"
 								};
 							// Mapping types other than Mask and Value produce no action.

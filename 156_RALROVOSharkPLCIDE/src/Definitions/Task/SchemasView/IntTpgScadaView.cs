@@ -121,12 +121,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task.SchemasView
 			HmiElement data = base.GetHmiData();
 			if (m_TpgVariable is LinkedScadaVariable scadaVariable)
 			{
-				m_Part_StateEvaluator.VariableReference = scadaVariable.CreatePropertyUri(StStructure.DP_APROP_ActualIntOutputValue);
-				m_Part_SetValueAction.SchedulesVarRef = scadaVariable.CreatePropertyUri(StStructure.DP_APROP_Source);
+				m_Part_StateEvaluator.VariableReference = scadaVariable.CreatePropertyUri("ActualIntOutputValue");
+				m_Part_SetValueAction.SchedulesVarRef = scadaVariable.CreatePropertyUri("Source");
 				// Schedules and exceptions both point to the Source property of the same data
 				// point.
-				m_Part_SetValueAction.ExceptionsVarRef = scadaVariable.CreatePropertyUri(StStructure.DP_APROP_Source);
-				m_Part_SetValueAction.DefaultVarRef = scadaVariable.CreatePropertyUri(StStructure.DP_APROP_DefaultValue);
+				m_Part_SetValueAction.ExceptionsVarRef = scadaVariable.CreatePropertyUri("Source");
+				m_Part_SetValueAction.DefaultVarRef = scadaVariable.CreatePropertyUri("DefaultValue");
 			}
 			return data;
 		}

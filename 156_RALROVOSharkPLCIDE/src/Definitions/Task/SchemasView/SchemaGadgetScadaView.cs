@@ -619,9 +619,9 @@ public abstract class SchemaGadgetScadaView : ViewModelBase, IGraphicGadgetView
 		}
 		Image image = new Image();
 		image.Source = imageResource.Source;
-		// Only the stretch mode maps to Fill; every other mode maps to UniformToFill, and the
+		// Only the stretch mode maps to Fill; every other mode maps to None (the HMI data's two modes), and the
 		// final width and height come from the resource size, rotation and stretch below.
-		image.Stretch = (GadgetImageStretchHelpers.IsStretch(stretch) ? HmiData.Stretch.Fill : HmiData.Stretch.UniformToFill);
+		image.Stretch = (GadgetImageStretchHelpers.IsStretch(stretch) ? HmiData.Stretch.Fill : HmiData.Stretch.None);
 		image.HorizontalAlignment = imageHorizontalAlignment.ToHmiData();
 		image.VerticalAlignment = imageVerticalAlignment.ToHmiData();
 		image.Rotation = (int)rotation;

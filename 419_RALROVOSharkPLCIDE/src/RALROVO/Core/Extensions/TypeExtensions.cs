@@ -164,6 +164,19 @@ namespace RALROVO.Core.Extensions
             return typeSection is EnumSection;
         }
 
+        // issue 31: the SCADA data point gadget rules (156) accept subrange variables
+        public static bool IsSubrangeType(this Type type)
+        {
+            return type is SubrangeType;
+        }
+
+        public static bool IsSubrangeType(this DataTypeSection typeSection)
+        {
+            while (typeSection is DerivedTypeSection dt)
+                typeSection = dt.Type;
+            return typeSection is SubrangeSection;
+        }
+
         public static bool IsPointerType(this DataTypeSection typeSection)
         {
             while (typeSection is DerivedTypeSection dt)

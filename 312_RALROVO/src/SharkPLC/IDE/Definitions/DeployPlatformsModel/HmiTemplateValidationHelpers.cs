@@ -524,5 +524,57 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 				return HmiTemplateValidationErrors.InvalidVariableTypeGenericError;
 			};
 		}
+
+		// issue 31: the forms the SCADA data point table's gadget rules (156) call: their predicates judge an ST type
+		// and a data type section (the image's type, which is the dialog items' type definition where one is a section)
+
+		/// <summary>The link's data type section, else its ST type, judged by the predicates; false without either.</summary>
+		public static bool EvaluateLinkVariableTypePredicate(IHmiLinkBase link, Func<Type, bool> stTypePredicate, Func<DataTypeSection, bool> typeSectionPredicate)
+		{
+			if (link == null)
+				return false;
+			if (LinkHelpers.TryGetTypeSection(link, out var typeSection))
+				return typeSectionPredicate(typeSection);
+			return LinkHelpers.TryGetVariableType(link, out var type) && type != null && stTypePredicate(type);
+		}
+
+		/// <summary>A link validator: OK on a match, Ignored without a link, else the generic invalid type error.</summary>
+		public static Func<object, HmiLinkBase, ValidationResult> CreateDefaultLinkValidator(Func<Type, bool> stTypePredicate, Func<DataTypeSection, bool> typeSectionPredicate)
+		{
+			return (_, link) =>
+			{
+				if (EvaluateLinkVariableTypePredicate(link, stTypePredicate, typeSectionPredicate))
+					return ValidationResult.OK;
+				return link == null ? ValidationResult.Ignored : HmiTemplateValidationErrors.InvalidVariableTypeGenericError;
+			};
+		}
+
+		/// <summary>A linked variable validator: its correct offset data's type section judged, else the offset data error.</summary>
+		public static Func<object, ILinkedVariable, ValidationResult> CreateDefaultLinkedVariablePredicate(Func<DataTypeSection, bool> typeSectionPredicate)
+		{
+			return (_, variable) =>
+			{
+				if (!variable.GetOffsetDataSafe(out var offsetData))
+					return HmiTemplateValidationErrors.CreateInvalidOffsetDataError(offsetData);
+				return offsetData.TypeSection is DataTypeSection section && typeSectionPredicate(section)
+					? ValidationResult.OK
+					: HmiTemplateValidationErrors.InvalidVariableTypeGenericError;
+			};
+		}
+
+		public static bool EvaluateIDialogItemVariableTypePredicate(IDialogItemWrapper item, Func<Type, bool> stTypePredicate, Func<DataTypeSection, bool> typeSectionPredicate)
+		{
+			return EvaluateIDialogItemVariableTypePredicate(item, stTypePredicate, AsTypeDefinitionPredicate(typeSectionPredicate));
+		}
+
+		public static Func<object, IDialogItemWrapper, ValidationResult> CreateDefaultLinkDialogPredicate(Func<Type, bool> stTypePredicate, Func<DataTypeSection, bool> typeSectionPredicate)
+		{
+			return CreateDefaultLinkDialogPredicate(stTypePredicate, AsTypeDefinitionPredicate(typeSectionPredicate));
+		}
+
+		private static Func<ITypeDefinition, bool> AsTypeDefinitionPredicate(Func<DataTypeSection, bool> typeSectionPredicate)
+		{
+			return type => type is DataTypeSection section && typeSectionPredicate(section);
+		}
 	}
 }
