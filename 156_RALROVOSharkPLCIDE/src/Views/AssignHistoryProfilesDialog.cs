@@ -27,6 +27,21 @@ namespace RALROVO.SharkPLC.IDE.Views
         {}
 
         /// <summary>
+        /// One row for each history profile the solution's terminals hold (the history profiles cache), the given
+        /// ones assigned; each assignment change rebuilds the result (issue 31: written from the dialog's members, its
+        /// factory calls it). The controller is the one the profiles are assigned to.
+        /// </summary>
+        AssignHistoryProfilesDialog(IEnumerable<Guid> historyProfileIds, ItemReference plcReference)
+        {
+            var assigned = new HashSet<Guid>(historyProfileIds ?? Enumerable.Empty<Guid>());
+            HistoryProfiles = new ObservableCollectionImpl<HistoryProfileInfoView>(HistoryProfilesCache.GetHistoryProfiles()
+                .Select(info => new HistoryProfileInfoView(info) { IsAssigned = assigned.Contains(info.Id) }));
+            m_Subscription = CompoundDisposable.Create(HistoryProfiles
+                .Select(row => row.AddPropertyChangedHandler(_ => UpdateResult(), nameof(HistoryProfileInfoView.IsAssigned))).ToArray());
+            UpdateResult();
+        }
+
+        /// <summary>
         /// Both arguments go straight to the constructor that takes them.
         /// </summary>
         public static AssignHistoryProfilesDialog

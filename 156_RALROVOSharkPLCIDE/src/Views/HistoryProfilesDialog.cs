@@ -23,6 +23,24 @@ namespace RALROVO.SharkPLC.IDE.Views
         private Guid m_ProjectId;
         private HistoryProfilesDialog() { }
 
+        /// <summary>
+        /// One row for each given profile in its order; a row's changes, and each row added or removed, rebuild the
+        /// result (issue 31: written from the dialog's members, its factory calls it). New profiles' root key is the
+        /// project id.
+        /// </summary>
+        private HistoryProfilesDialog(IEnumerable<HistoryProfileParameters> historyProfiles, Guid projectId)
+        {
+            m_ProjectId = projectId;
+            PropertyChangedEventHandler onRowChanged = (s, e) => UpdateResult();
+            HistoryProfiles = new ObservableCollectionImpl<HistoryProfileView>((historyProfiles ?? Enumerable.Empty<HistoryProfileParameters>())
+                .Select((historyProfile, index) => new HistoryProfileView(historyProfile) { OrderIndex = index }));
+            m_Subscription = HistoryProfiles.SubscribeWay(
+                row => { row.PropertyChanged += onRowChanged; UpdateResult(); },
+                row => { row.PropertyChanged -= onRowChanged; UpdateResult(); },
+                null, UpdateResult);
+            InitializeCommands();
+        }
+
         public static HistoryProfilesDialog Create(IEnumerable<HistoryProfileParameters> historyProfiles, Guid projectId)
         {
             var dialog = new HistoryProfilesDialog(historyProfiles, projectId);

@@ -94,7 +94,7 @@ public class ScadaTpgStateMappingView : StateMappingViewBase<ScadaTpgStateMappin
 
 		// Black is the fallback for colour text that does not convert. GetStateMapping writes the
 		// colour back as text with Color.ToString, e.g. black becomes #FF000000.
-		m_Color = ColorConverterHelper.ConvertToColor(stateMapping.Color, Colors.Black);
+		m_Color = ColorConverterHelper.TryConvertToColor(stateMapping.Color, out var color) ? color : Colors.Black;
 	}
 
 	/// <inheritdoc />

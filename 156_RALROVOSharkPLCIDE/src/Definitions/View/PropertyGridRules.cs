@@ -397,7 +397,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                                                             .Where(linkItem => linkItem != null)
                                                                             .FirstOrDefault();
 
-                                        SelectVariableDialog.IDialogItemWrapperWithChildren selectVariableDialogWrapper = null;
+                                        SelectVariableDialog.Wrappers.IDialogItemWrapperWithChildren selectVariableDialogWrapper = null;
                                         // The template is resolved from the first selected target
                                         // only, so all selected items are assumed to belong to the
                                         // same table. If no template is found, the delegate
@@ -416,7 +416,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         switch (dpTableTemplate.TemplateType)
                                         {
                                             case HmiTemplateType.CategoricalVariable:
-                                                selectVariableDialogWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal);
+                                                selectVariableDialogWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal, null);
                                                 break;
 
                                             default:
@@ -426,7 +426,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         // Every tree item and package is accepted, so the only
                                         // restriction on what can be picked is which items the
                                         // tree builder returned.
-                                        Func<SelectVariableDialog.IDialogItemWrapper, bool> validationPredicate = di => true;
+                                        Func<SelectVariableDialog.Wrappers.IDialogItemWrapper, bool> validationPredicate = di => true;
                                         
                                         // The tree builder may return null for a terminal; the
                                         // dialog is then opened with no items and no preselection,
@@ -434,24 +434,22 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         if (selectVariableDialogWrapper == null)
                                         {
                                             return SelectHmiVariableDialog.Create(
-                                                    items: Enumerable.Empty<SelectVariableDialog.IDialogItemWrapper>(),
-                                                    rootItem: null,
+                                                    rootVariables: Enumerable.Empty<SelectVariableDialog.Wrappers.IDialogItemWrapper>(),
+                                                    preselectedItem: null,
                                                     selectionMode: DataGridSelectionMode.Single,
-                                                    validationPredicate: null,
-                                                    packagePredicate: null,
-                                                    itemToOpen: null,
-                                                    hmiIsExecutable: false);
+                                                    validationFilter: null,
+                                                    visibilityFilter: null,
+                                                    saveObject: null);
                                         }
                                         else
                                         {
                                             return SelectHmiVariableDialog.CreateWithPreselectedLink(
-                                                    items: selectVariableDialogWrapper.Children,
-                                                    selectedHmiLink: variableLink as HmiLinkBase,
+                                                    rootVariables: selectVariableDialogWrapper.Children,
+                                                    preselectedItem: variableLink as HmiLinkBase,
                                                     selectionMode: DataGridSelectionMode.Single,
-                                                    validationPredicate: validationPredicate,
-                                                    packagePredicate: validationPredicate,
-                                                    itemToOpen: dpTableTemplate.ParentItem.GetRefSafe(),
-                                                    hmiIsExecutable: false);
+                                                    validationFilter: validationPredicate,
+                                                    visibilityFilter: validationPredicate,
+                                                    saveObject: dpTableTemplate.ParentItem.GetRefSafe());
                                         }
                                     },
                                         

@@ -23,6 +23,13 @@ namespace RALROVO.Core.Utility
             if (part != null) m_Parts.Add(part);
         }
 
+        /// <summary>issue 31: several parts at once (156's history profile view adds its subscriptions so).</summary>
+        public void Add(T part, params T[] parts)
+        {
+            Add(part);
+            foreach (var other in parts) Add(other);
+        }
+
         public void Dispose()
         {
             var parts = m_Parts;

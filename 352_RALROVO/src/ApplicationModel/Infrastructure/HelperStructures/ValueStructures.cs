@@ -271,6 +271,9 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
             }
         }
 
+        /// <summary>issue 31: a property's error as the history profiles dialog (156) reads it: text that is no time span.</summary>
+        public string this[string propertyName] => propertyName == nameof(StringValue) && m_TimeSpan == null ? "Invalid time span" : null;
+
         public object Clone()
         {
             var copy = (TimeSpanValue)MemberwiseClone();
