@@ -81,7 +81,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             // The parser is created with this driver's maximum data size and shares the header
             // array, so changing the slave id in m_SscpHeader changes the header of every message
             // it builds.
-            this.m_Parser = new ProtocolParser((ushort)MaxClientDataSize, this.m_SscpHeader, ProtocolParser.ChecksumType.CRC16_ONLY);
+            this.m_Parser = new ProtocolParser((ushort)MaxClientDataSize, this.m_SscpHeader, ProtocolParser.ChecksumType.ModbusCrc16);
         }
 
         public override void OnDisconnect()
@@ -122,16 +122,16 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 if (this.m_Parser.ServerProtocolVersion < (byte)7)
                     length = this.m_Parser.CreateTimeSetupMessage(this.m_WriteBuffer, 0, new DateTime?());
                 else
-                    length = this.m_Parser.CreateTimeSetupExtendedMessage(this.m_WriteBuffer, 0, TimeSetupCommand.APPLY_NONE, (byte)0, new DateTime?());
+                    length = this.m_Parser.CreateTimeSetupExtendedMessage(this.m_WriteBuffer, 0, TimeSetupCommand.GetUTC, (byte)0, new DateTime?());
                 await this.m_Channel.WriteAsync(this.m_WriteBuffer, 0, length);
                 await this.ReceiveResponseAsync();
                 if (this.m_Parser.ServerProtocolVersion < (byte)7)
                 {
                     if (!this.m_Parser.ProcessTimeSetupMessage(this.m_ReadBuffer, 0, out timeStamp))
-                        throw new SscpErrorException(ErrorCodes.SSCP_E_TAG_ERROR);
+                        throw new SscpErrorException(ErrorCodes.Unknown);
                 }
-                else if (!this.m_Parser.ProcessTimeSetupExtendedMessage(this.m_ReadBuffer, 0, TimeSetupCommand.APPLY_NONE, out timeStamp, out timeZoneOffset))
-                    throw new SscpErrorException(ErrorCodes.SSCP_E_TAG_ERROR);
+                else if (!this.m_Parser.ProcessTimeSetupExtendedMessage(this.m_ReadBuffer, 0, TimeSetupCommand.GetUTC, out timeStamp, out timeZoneOffset))
+                    throw new SscpErrorException(ErrorCodes.Unknown);
                 readGroup.UpdateRTCTimeElement(timeStamp);
             }
             else
@@ -167,7 +167,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                             // This error means the values are too large to return in a direct
                             // reply, so the loop stops and the data is fetched from the
                             // "/var/direct" file instead.
-                            if (ex.ErrorCode == ErrorCodes.SSCP_E_BAD_DIRECT_VARIABLE)
+                            if (ex.ErrorCode == ErrorCodes.NoDirectRamAccess)
                                 flag = true;
                             else
                                 throw;
@@ -224,7 +224,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         // A login error while already marked as logged in means the session has
                         // expired on the controller; the flag is cleared and the read repeats at
                         // once, which logs in again.
-                        if ((errorCode == ErrorCodes.SSCP_E_BAD_LOGIN || errorCode == ErrorCodes.SSCP_E_BAD_LOGIN_DATA) && this.m_Logged)
+                        if ((errorCode == ErrorCodes.WrongLogin || errorCode == ErrorCodes.NotLogged) && this.m_Logged)
                         {
                             this.m_Logged = false;
                             retry = true;
@@ -269,11 +269,11 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 AlarmCommandAction action = alarmPointElement.CommandParams.Action;
                 AlarmCommandDefinition definition = new AlarmCommandDefinition()
                 {
-                    Command = action == AlarmCommandAction.Ack ? AlarmCommand.ACK : AlarmCommand.CLR,
+                    Command = action == AlarmCommandAction.Ack ? AlarmCommand.Acknowledge : AlarmCommand.Reset,
                     Offset = addr.Offset,
                     Uid = addr.CommId
                 };
-                int length = this.m_Parser.CreateAlarmCommandMessage(this.m_WriteBuffer, 0, ValueTransferFlags.NONE, new List<AlarmCommandDefinition>()
+                int length = this.m_Parser.CreateAlarmCommandMessage(this.m_WriteBuffer, 0, ValueTransferFlags.None, new List<AlarmCommandDefinition>()
         {
           definition
         }, "SCADA", alarmPointElement.AlarmCommandUser);
@@ -291,7 +291,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                     if (this.m_Parser.ServerProtocolVersion < (byte)7)
                         length = this.m_Parser.CreateTimeSetupMessage(this.m_WriteBuffer, 0, new DateTime?((DateTime)elementToWrite.Value));
                     else
-                        length = this.m_Parser.CreateTimeSetupExtendedMessage(this.m_WriteBuffer, 0, TimeSetupCommand.APPLY_FORCE, (byte)0, new DateTime?((DateTime)elementToWrite.Value));
+                        length = this.m_Parser.CreateTimeSetupExtendedMessage(this.m_WriteBuffer, 0, TimeSetupCommand.SetUTC, (byte)0, new DateTime?((DateTime)elementToWrite.Value));
                     
                     await this.m_Channel.WriteAsync(this.m_WriteBuffer, 0, length);
                     await this.ReceiveResponseAsync();
@@ -299,10 +299,10 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                     if (this.m_Parser.ServerProtocolVersion < (byte)7)
                     {
                         if (!this.m_Parser.ProcessTimeSetupMessage(this.m_ReadBuffer, 0, out timeStamp))
-                            throw new SscpErrorException(ErrorCodes.SSCP_E_TAG_ERROR);
+                            throw new SscpErrorException(ErrorCodes.Unknown);
                     }
-                    else if (!this.m_Parser.ProcessTimeSetupExtendedMessage(this.m_ReadBuffer, 0, TimeSetupCommand.APPLY_FORCE, out timeStamp, out TimeSpan _))
-                        throw new SscpErrorException(ErrorCodes.SSCP_E_TAG_ERROR);
+                    else if (!this.m_Parser.ProcessTimeSetupExtendedMessage(this.m_ReadBuffer, 0, TimeSetupCommand.SetUTC, out timeStamp, out TimeSpan _))
+                        throw new SscpErrorException(ErrorCodes.Unknown);
                     return;
                 }
 
@@ -346,14 +346,14 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             int messageLength = 0;
             try
             {
-                messageLength = this.m_Parser.CreateWriteVariablesDirectlyMessage(this.m_WriteBuffer, 0, ValueTransferFlags.DIRECT_ACCESS, (byte)0, (IEnumerable<RawHiLoValue>)sscpValues);
+                messageLength = this.m_Parser.CreateWriteVariablesDirectlyMessage(this.m_WriteBuffer, 0, ValueTransferFlags.UseOffsetAndLength, (byte)0, (IEnumerable<RawHiLoValue>)sscpValues);
             }
             catch (SscpErrorException ex)
             {
                 // E2BIG means the values do not fit in one direct-write message; they are then
                 // uploaded as "/var/direct" and the write request is rebuilt with
                 // USE_FILE_TRANSFER so it refers to that upload.
-                if (ex.ErrorCode == ErrorCodes.E2BIG)
+                if (ex.ErrorCode == ErrorCodes.DataTooLong)
                     useFileTransfer = true;
                 else
                     throw;
@@ -384,7 +384,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
 
                 using (MemoryStream memoryStream = new MemoryStream(data, 0, data.Length))
                     await this.SendDataViaFileTransferAsync((Stream)memoryStream, "/var/direct", (uint)data.Length, DateTime.UtcNow);
-                messageLength = this.m_Parser.CreateWriteVariablesDirectlyMessage(this.m_WriteBuffer, 0, ValueTransferFlags.DIRECT_ACCESS | ValueTransferFlags.USE_FILE_TRANSFER, (byte)0, (IEnumerable<RawHiLoValue>)sscpValues);
+                messageLength = this.m_Parser.CreateWriteVariablesDirectlyMessage(this.m_WriteBuffer, 0, ValueTransferFlags.UseOffsetAndLength | ValueTransferFlags.WriteLargeData, (byte)0, (IEnumerable<RawHiLoValue>)sscpValues);
             }
 
             await this.m_Channel.WriteAsync(this.m_WriteBuffer, 0, messageLength);
@@ -411,7 +411,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 {
                     // Unlike the read path, only SSCP_E_BAD_LOGIN_DATA triggers an immediate login
                     // retry here.
-                    if (ex is SscpErrorException && ((SscpErrorException)ex).ErrorCode == ErrorCodes.SSCP_E_BAD_LOGIN_DATA && this.m_Logged)
+                    if (ex is SscpErrorException && ((SscpErrorException)ex).ErrorCode == ErrorCodes.NotLogged && this.m_Logged)
                     {
                         this.m_Logged = false;
                         retry = true;
@@ -464,7 +464,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 }
                 catch (SscpErrorException ex)
                 {
-                    if (ex.ErrorCode == ErrorCodes.SSCP_E_PROTOCOL_VERSION && i > (byte)1)
+                    if (ex.ErrorCode == ErrorCodes.InvalidVersion && i > (byte)1)
                     {
                         byte num = i;
                         i = (byte)((uint)num - 1U);
@@ -524,16 +524,16 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 await this.ReceiveResponseAsync();
                 // The parser moves indexToRead forward and reports when the last chunk has
                 // arrived; a chunk it cannot process ends the transfer with a tag error.
-                if (!this.m_Parser.ProcessReceiveDataChunk(this.m_ReadBuffer, 0, ref indexToRead, destinationStream, out cont, out info))
+                if (!this.m_Parser.ProcessReceiveDataChunk(this.m_ReadBuffer, 0, ref indexToRead, destinationStream, out cont, ref info))
                     retryWithFileTransfer = true;
             }
             while (!cont && !retryWithFileTransfer);
             if (retryWithFileTransfer)
-                throw new SscpErrorException(ErrorCodes.SSCP_E_TAG_ERROR);
+                throw new SscpErrorException(ErrorCodes.Unknown);
             // The CRC the controller reported for the file must match the one computed over the
             // received chunks, otherwise the data is rejected.
             if ((int)info.CalculatedCrc != (int)info.Crc)
-                throw new SscpErrorException(ErrorCodes.SSCP_E_BAD_CRC, "Invalid CRC");
+                throw new SscpErrorException(ErrorCodes.InvalidDataFormat, "Invalid CRC");
         }
 
         private async Task SendDataViaFileTransferAsync(
@@ -564,7 +564,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 {
                     try
                     {
-                        length = this.m_Parser.CreateSendDataChunkMessage(this.m_WriteBuffer, 0, sourceData, out seek, out endOfStream);
+                        length = this.m_Parser.CreateSendDataChunkMessage(this.m_WriteBuffer, 0, sourceData, ref seek, out endOfStream);
                         await this.m_Channel.WriteAsync(this.m_WriteBuffer, 0, length);
                         await this.ReceiveResponseAsync();
                         this.m_Parser.ProcessSendDataChunk(this.m_ReadBuffer, 0, out uint _);
@@ -572,7 +572,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                     }
                     catch (SscpErrorException ex)
                     {
-                        if (ex.ErrorCode == ErrorCodes.SSCP_E_WRONG_ENDIAN)
+                        if (ex.ErrorCode == ErrorCodes.Timeout)
                             seek = indexToWrite;
                         else
                             throw;
@@ -580,7 +580,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 }
 
                 if (!writeOk)
-                    throw new SscpErrorException(ErrorCodes.SSCP_E_WRONG_ENDIAN);
+                    throw new SscpErrorException(ErrorCodes.Timeout);
                 // The finish message is sent only after the chunk that reached the end of the
                 // stream has been acknowledged.
                 if (endOfStream)

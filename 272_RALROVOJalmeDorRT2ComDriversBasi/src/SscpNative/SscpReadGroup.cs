@@ -236,7 +236,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
         {
             int result = 0;
 
-            if ((TransferFlags & ValueTransferFlags.Timestamped) == ValueTransferFlags.Timestamped)
+            if ((TransferFlags & ValueTransferFlags.UseOffsetAndLength) == ValueTransferFlags.UseOffsetAndLength)
             {
                 result = (bufferLength - TelegramHeaderFooterReserve) / 12;
             }
@@ -257,7 +257,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
         private int GetRequestLengthLimitForDirect(int variableCount)
         {
             int length;
-            if ((TransferFlags & ValueTransferFlags.Timestamped) == ValueTransferFlags.Timestamped)
+            if ((TransferFlags & ValueTransferFlags.UseOffsetAndLength) == ValueTransferFlags.UseOffsetAndLength)
             {
                 length = (variableCount * 12) + TelegramHeaderFooterReserve;
             }

@@ -95,7 +95,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
         /// <param name="timeOfDay">resultant time</param>
         private void ParseExceptionItem(byte[] buffer, int offset, out int? year, out int? month, out int day, out TimeSpan timeOfDay)
         {
-            uint dateTimeRaw = ParsingHelpers.GetUInt32FromBuffer(buffer, offset, isLittleEndian: true);
+            uint dateTimeRaw = ParsingHelpers.GetUInt32FromBuffer(buffer, offset, bigEndian: false);
             // The top byte holds the year; 255 means any year and is returned as null.
             int sinceYear = (int)((dateTimeRaw >> 24) & 0xff);
 
@@ -147,7 +147,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             {
                 // A slot counts as used when its 8 date bytes are not all zero; the value bytes
                 // are not checked.
-                if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, isLittleEndian: true) != 0)
+                if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, bigEndian: false) != 0)
                     usedCount++;
             }
 
@@ -157,10 +157,10 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
 
                 for (int i = 0; i < tpgValue.SpecialEvents.Length; i++)
                 {
-                    if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, isLittleEndian: true) != 0)
+                    if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, bigEndian: false) != 0)
                     {
                         BasicTpgSpecialEvent npgSpecialEvent = new BasicTpgSpecialEvent();
-                        npgSpecialEvent.Kind = BasicTpgSpecialEvent.SpecialEventKind.Holiday;
+                        npgSpecialEvent.Kind = BasicTpgSpecialEvent.SpecialEventKind.FixedDay;
                         npgSpecialEvent.TpgItems = new BasicTpgSpecialEventItem[1];
 
                         BasicTpgSpecialEventItem tpgSpecialEventItem = new BasicTpgSpecialEventItem();
@@ -214,8 +214,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 uint startPacked = GetExceptionItem(specialEvent.StartYear, specialEvent.StartMonth.Value, specialEvent.StartDay, specialEvent.TpgItems[0].StartTime);
                 uint endPacked = GetExceptionItem(specialEvent.EndYear, specialEvent.EndMonth.Value, specialEvent.EndDay, specialEvent.TpgItems[0].EndTime);
 
-                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength, isLittleEndian: true, value: startPacked);
-                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength + 4, isLittleEndian: true, value: endPacked);
+                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength, bigEndian: false, value: startPacked);
+                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength + 4, bigEndian: false, value: endPacked);
                 SetItemState(exceptionsBuffer, i * itemLength + 8, specialEvent.TpgItems[0].BoolValue, (ushort)specialEvent.TpgItems[0].Int16Value, specialEvent.TpgItems[0].Float32Value);
             }
         }

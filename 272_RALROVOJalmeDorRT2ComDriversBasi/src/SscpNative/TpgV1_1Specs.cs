@@ -66,7 +66,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
         /// <param name="timeOfDay">resultant time</param>
         private void ParseExceptionItem(byte[] buffer, int offset, out int? year, out int? month, out int day, out TimeSpan timeOfDay)
         {
-            uint dateTimeRaw = ParsingHelpers.GetUInt32FromBuffer(buffer, offset, isLittleEndian: true);
+            uint dateTimeRaw = ParsingHelpers.GetUInt32FromBuffer(buffer, offset, bigEndian: false);
 
             int sinceYear = (int)((dateTimeRaw >> 23) & 0xff);
 
@@ -110,7 +110,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             {
                 // An item is used when its start or end word is not zero. Every encoded date has
                 // bits 11-13 set, so a written item never reads as empty.
-                if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, isLittleEndian: true) != 0)
+                if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, bigEndian: false) != 0)
                     usedCount++;
             }
 
@@ -120,10 +120,10 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
 
                 for (int i = 0; i < tpgValue.SpecialEvents.Length; i++)
                 {
-                    if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, isLittleEndian: true) != 0)
+                    if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, bigEndian: false) != 0)
                     {
                         BasicTpgSpecialEvent npgSpecialEvent = new BasicTpgSpecialEvent();
-                        npgSpecialEvent.Kind = BasicTpgSpecialEvent.SpecialEventKind.Holiday;
+                        npgSpecialEvent.Kind = BasicTpgSpecialEvent.SpecialEventKind.FixedDay;
                         npgSpecialEvent.TpgItems = new BasicTpgSpecialEventItem[1];
 
                         BasicTpgSpecialEventItem tpgSpecialEventItem = new BasicTpgSpecialEventItem();
@@ -174,8 +174,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 uint startPacked = GetExceptionItem(specialEvent.StartYear, specialEvent.StartMonth.Value, specialEvent.StartDay, specialEvent.TpgItems[0].StartTime);
                 uint endPacked = GetExceptionItem(specialEvent.EndYear, specialEvent.EndMonth.Value, specialEvent.EndDay, specialEvent.TpgItems[0].EndTime);
 
-                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength, isLittleEndian: true, value: startPacked);
-                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength + 4, isLittleEndian: true, value: endPacked);
+                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength, bigEndian: false, value: startPacked);
+                ParsingHelpers.PlaceUInt32ToBuffer(exceptionsBuffer, i * itemLength + 4, bigEndian: false, value: endPacked);
                 SetItemState(exceptionsBuffer, i * itemLength + 8, specialEvent.TpgItems[0].BoolValue, (ushort)specialEvent.TpgItems[0].Int16Value, specialEvent.TpgItems[0].Float32Value);
             }
         }
