@@ -225,7 +225,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 			var tcpPort = 12346;
 			switch (connectionParams.TypeId)
 			{
-				// For a proxy, the proxy id becomes the device's idComputer and the address and
+				// For a proxy, the proxy id becomes the device's proxy id and the address and
 				// port come from the proxy URI.
 				case "Proxy":
 					host = ConnectionProperties.ProxyId.Get(connectionParams);                  // e.g. controllerconnectionproxy0001
@@ -259,8 +259,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 
 			Rt2Driver = new SscpNativeDriver(tcpChannel);
 			Device = new SscpDevice(ConnectionParametersGroup.SlaveAddress.Get(connectionItem),
-					idComputer: host,
-					userName: ConnectionParametersGroup.User.Get(connectionItem),
+					proxyId: host,
+					user: ConnectionParametersGroup.User.Get(connectionItem),
 					password: ConnectionParametersGroup.Password.Get(connectionItem));
 			Rt2Driver.AddDevice(Device);
 			ReadGroup = null;
