@@ -55,9 +55,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
         public static readonly Guid ProjectSchemasSerializationGuid = new Guid(ProjectSchemasGuidString);
 
         /// <summary>
-        /// XMl namespace
+        /// XMl namespace (the one the export gives the schemas.config root and the SCADA server's schema module reads
+        /// its content in)
         /// </summary>
-        public const string SchemasFileXmlNamespace = "http://dev.vendor.example/scada/schemas";
+        public const string SchemasFileXmlNamespace = "http://dev.jalmedor.eu/scada/schemas";
         private Dictionary<Guid, Schema> m_Schemas;
         private List<TaggableGroup<TaggableSchemaItem>> m_SchemaGroups;
 

@@ -1,0 +1,104 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using RALROVO.Core.Access.Authentication;
+using RALROVO.Core.Access.Control;
+using RALROVO.Core.Collections.Groups;
+using RALROVO.Core.Persistence.Serialization;
+using RALROVO.Core.Persistence.Xml;
+using Xunit;
+
+namespace RALROVO.Tests.SharkIde
+{
+    /// <summary>
+    /// The SCADA export (issue 31, job 7; 156): the schemas configuration the export writes for a terminal's SCADA
+    /// project (one schema a page in the project's "schema_group", the group's default rights by the terminal's
+    /// setting, written as ExportSchemasConfig writes it) is read back by the SCADA server's schema module (325's
+    /// ProjectSchemas, as its schemas cache reads schemas.config). The writer runs in a domain based in the shell's
+    /// folder, where the IDE loads 156 from (it refers to WPF, which Mono lacks; the writing needs none of it), the
+    /// reader in one based in the SCADA server's folder.
+    /// </summary>
+    public class ScadaSchemasExportTests
+    {
+        static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../");
+        static readonly string ShellDir = Path.GetFullPath(Path.Combine(Root, "301_RALROVO/bin/Debug/net48"));
+        static readonly string ScadaDir = Path.GetFullPath(Path.Combine(Root, "423_RALROVOSCADAServerHost/bin/Debug/net48"));
+
+        [Theory]
+        [InlineData("EveryoneReadWrite", new[] { "Everyone : View" })]
+        [InlineData("DefaultReadWriteGroups", new[] { "Role 0B5E2F6A-7C1D-4E3F-9A8B-1C2D3E4F5A6B_READ: View", "Role 0B5E2F6A-7C1D-4E3F-9A8B-1C2D3E4F5A6B_WRITE: View" })]
+        public void Exported_schemas_config_is_read_by_the_scada_schema_module(string defaultRights, string[] rights)
+        {
+            var projectId = new Guid("0b5e2f6a-7c1d-4e3f-9a8b-1c2d3e4f5a6b");
+            var pageId = Guid.NewGuid();
+            var written = Run<ScadaSchemasWriteJob, byte[]>(ShellDir, job => job.Write(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.ExportImport.Scada.dll"), projectId, pageId, defaultRights));
+            var read = Run<ScadaSchemasReadJob, string[]>(ScadaDir, job => job.Read(Path.Combine(ScadaDir, "Modules", "RALROVO.SCADA.Modules.Schemas.Shared.dll"), written));
+            Assert.Equal(new[] { $"schema {pageId} Overview", "group schema_group: 1 schema" }.Concat(rights), read);
+        }
+
+        static TResult Run<TJob, TResult>(string baseDir, Func<TJob, TResult> call)
+        {
+            var domain = AppDomain.CreateDomain("SCADA schemas " + typeof(TJob).Name, null, new AppDomainSetup { ApplicationBase = baseDir });
+            try
+            {
+                return call((TJob)domain.CreateInstanceFromAndUnwrap(typeof(TJob).Assembly.Location, typeof(TJob).FullName));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+
+    public class ScadaSchemasWriteJob : MarshalByRefObject
+    {
+        /// <summary>
+        /// The schemas configuration of one exported page, its group's rights set by 156's export (SetRights) from
+        /// the terminal's default-rights setting, written with the root the export gives schemas.config.
+        /// </summary>
+        public byte[] Write(string modulePath, Guid projectId, Guid pageId, string defaultRights)
+        {
+            // The serializer's type table is filled before the module loads: its scan of every type would meet the
+            // module's WPF types, which Mono lacks (writing looks up none of them).
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RalrovoXmlSerializer).TypeHandle);
+            var module = Assembly.LoadFrom(modulePath);
+            Type T(string name) => module.GetType("RALROVO.SharkPLC.IDE.Definitions.Task." + name, true);
+            var projectSchemas = (IRalrovoSerializable)Activator.CreateInstance(T("ProjectSchemas"));
+            var group = Activator.CreateInstance(typeof(TaggableGroup<>).MakeGenericType(T("TaggableSchemaItem")), "schema_group");
+            T("ProjectSchemas").GetMethod("AddSchemaGroup").Invoke(projectSchemas, new[] { group });
+            var schema = Activator.CreateInstance(T("Schema"), pageId, "Overview");
+            T("ProjectSchemas").GetMethod("AddSchema").Invoke(projectSchemas, new[] { schema });
+            group.GetType().GetMethod("Add", new[] { T("TaggableSchemaItem") }).Invoke(group, new[] { Activator.CreateInstance(T("TaggableSchemaItem"), schema) });
+            T("ScadaExportTaskGraphicalSchemas").GetMethod("SetRights", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new[] { projectId, group, "scada", Enum.Parse(T("DefaultScadaRights"), defaultRights) });
+
+            var stream = new MemoryStream();
+            new RalrovoXmlSerializer(stream).WriteRoot("http://dev.jalmedor.eu/scada/schemas", "schemaConfig", projectSchemas);
+            return stream.ToArray();
+        }
+    }
+
+    public class ScadaSchemasReadJob : MarshalByRefObject
+    {
+        /// <summary>The schemas, the groups and their permission assignments as the SCADA schema module reads them.</summary>
+        public string[] Read(string schemasSharedPath, byte[] schemasConfig)
+        {
+            var shared = Assembly.LoadFrom(schemasSharedPath);
+            var projectSchemasType = shared.GetType("RALROVO.SCADA.Modules.Schemas.Shared.ProjectSchemas", true);
+            var serializer = new RalrovoXmlSerializer(new MemoryStream(schemasConfig), new SerializationParameters());
+            var projectSchemas = typeof(RalrovoXmlSerializer).GetMethod("ReadRoot").MakeGenericMethod(projectSchemasType)
+                .Invoke(serializer, new object[] { "http://dev.jalmedor.eu/scada/schemas", "schemaConfig", new object[0] });
+
+            object Get(object o, string name) => o.GetType().GetProperty(name).GetValue(o);
+            var schemas = ((IEnumerable)Get(projectSchemas, "Schemas")).Cast<object>().Select(s => $"schema {Get(s, "Id")} {Get(s, "Name")}");
+            var groups = ((IEnumerable)Get(projectSchemas, "SchemaGroups")).Cast<object>().ToArray();
+            var groupLines = groups.Select(g => $"group {Get(g, "Name")}: {((IEnumerable)Get(g, "SimpleElements")).Cast<object>().Count()} schema");
+            var rights = groups.SelectMany(g => ((IEnumerable)Get(g, "Tags")).OfType<PermissionCollectionTag>())
+                .SelectMany(tag => tag.Assignments)
+                .Select(a => $"{a.PermissionOwner.Type} {a.PermissionOwner.Name}: " + string.Join(",", a.Permissions.Where(p => p.Allow).Select(p => p.Name)));
+            return schemas.Concat(groupLines).Concat(rights).ToArray();
+        }
+    }
+}
