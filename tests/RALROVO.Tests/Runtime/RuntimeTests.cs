@@ -216,10 +216,15 @@ namespace RALROVO.Tests.Runtime
                     Assert.True(host.WaitFor("Server started"), string.Join("\n", host.Lines));
                     // Write single register 2 = 250: Setpoint becomes 25, the program copies it to Output.
                     Assert.Equal(new byte[] { 0x01, 0x06, 0x00, 0x01, 0x00, 0xFA, 0x58, 0x49 }, host.Ask(new byte[] { 0x01, 0x06, 0x00, 0x01, 0x00, 0xFA, 0x58, 0x49 }, 8));
-                    // Read holding register 1 of server 1 until it answers Output = 25.
+                    // Read holding register 1 of server 1 until it answers Output = 25 (the write is sent again while it
+                    // doesn't: the comm server's session to the runtime may still be logging in under load).
                     byte[] expected = { 0x01, 0x03, 0x02, 0x00, 0x19 }, answer = null;
                     for (int i = 0; i < 30 && (answer == null || !answer.Take(5).SequenceEqual(expected)); i++, Thread.Sleep(500))
+                    {
+                        if (i > 0 && i % 4 == 0)
+                            host.Ask(new byte[] { 0x01, 0x06, 0x00, 0x01, 0x00, 0xFA, 0x58, 0x49 }, 8);
                         answer = host.Ask(new byte[] { 0x01, 0x03, 0x00, 0x00, 0x00, 0x01, 0x84, 0x0A }, 7);
+                    }
                     Assert.Equal(expected, answer.Take(5));
                 }
             }

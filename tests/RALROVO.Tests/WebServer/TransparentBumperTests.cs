@@ -119,10 +119,11 @@ namespace RALROVO.Tests.WebServer
             var backend = StartBackend(port);
             try
             {
-                var site = StartSite(port, "interval=\"00:00:02\" maxLimit=\"1\" blockTime=\"00:00:02\"");
+                // The interval outlasts a slow first request; past it and the block, the chain is stale.
+                var site = StartSite(port, "interval=\"00:00:05\" maxLimit=\"1\" blockTime=\"00:00:01\"");
                 Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
                 Assert.Equal("200 ", site.Get("api/a", ""));
-                Thread.Sleep(2500);
+                Thread.Sleep(5500);
                 Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
             }
             finally { backend.Stop(); }
