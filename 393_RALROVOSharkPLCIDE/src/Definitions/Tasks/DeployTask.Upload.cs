@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             return WEB_PREFIX + s;
         }
 
-        private static string[] RemoveHiddenFiles(string pathPrefix, string[] files)
+        internal static string[] RemoveHiddenFiles(string pathPrefix, string[] files)
         {
             // The prefix length should include the trailing separator so that a leading dot in a
             // top-level name is detected. Any path segment starting with '.' hides the file, along

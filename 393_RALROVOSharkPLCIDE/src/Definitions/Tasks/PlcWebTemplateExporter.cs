@@ -1036,9 +1036,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						}
 					}
 				}
-				IEnumerable<IGrouping<HmiData.Connection, Tuple<LinkedVariable, HmiData.Variable, HmiData.Connection>>> writeVariables = from v in parameters.GetRegisteredPageVariables(page, writeVariables: true)
+				IEnumerable<IGrouping<HmiData.Connection, Tuple<LinkedVariable, HmiData.Variable, HmiData.Connection>>> writeVariables = from v in parameters.GetRegisteredPageVariables(page, systemDateTimeVariables: true)
 					group v by v.Item3;
-				IEnumerable<IGrouping<HmiData.Connection, Tuple<LinkedVariable, HmiData.Variable, HmiData.Connection>>> readVariables = from v in parameters.GetRegisteredPageVariables(page, writeVariables: false)
+				IEnumerable<IGrouping<HmiData.Connection, Tuple<LinkedVariable, HmiData.Variable, HmiData.Connection>>> readVariables = from v in parameters.GetRegisteredPageVariables(page, systemDateTimeVariables: false)
 					group v by v.Item3;
 				foreach (IGrouping<HmiData.Connection, Tuple<LinkedVariable, HmiData.Variable, HmiData.Connection>> writeGroup in writeVariables)
 				{
