@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 		{
 			// If GetSpecialGroups returns null, an empty sequence is used instead, so validation
 			// still runs with no special groups.
-			var specialGroups = ((IUserRightsValidator) this).GetSpecialGroups()?.ToArray() ?? Enumerable.Empty<GroupsParameters>();
+			var specialGroups = ((IUserRightsValidator) this).GetSpecialGroups()?.ToArray() ?? System.Array.Empty<GroupsParameters>();
 			
 			var allUsersDefinedGroups = HmiTemplateValidationHelpers.GetDirectlyAssignedGroups(users, false);
 			var internalUsersDefinedGroups = HmiTemplateValidationHelpers.GetDirectlyAssignedGroups(users, true);

@@ -117,7 +117,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
                     "All", 
                     "All", 
                     isAdmin: true, 
-                    isUndoLogEnabled: true, 
+                    isDefault: true, 
                     isReadGroupsLocked: true, 
                     isWriteGroupsLocked: true);
             }
