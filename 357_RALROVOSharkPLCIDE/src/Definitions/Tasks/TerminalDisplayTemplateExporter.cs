@@ -32,6 +32,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         private static void ExportImpl(BuildHmiGraphicTemplateBundleParameters parameters)
         {
             HmiGraphicalTemplateExportTasks.RegisterPagesBundle.Invoke(parameters);
+            RegisterConnectionsImpl(parameters);
             HmiGraphicalTemplateExportTasks.RegisterPageVariablesBundle.Invoke(parameters);
             HmiGraphicalTemplateExportTasks.RegisterPageResourcesBundle.Invoke(parameters);
             HmiGraphicalTemplateExportTasks.CreatePageModelsBundle.Invoke(parameters);
