@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using RALROVO.Core.Persistence.Xml;
@@ -11,24 +12,51 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// Job 1 of issue 19 (HMI text panel exported as the HMI data the device reads): the IDE side
-    /// (the text editor 262, the text page 346 and its exporters) is WPF and doesn't build yet, so
-    /// only its last step runs here: the menu the text page's CreateExportMenu builds from its
-    /// exporters' gadgets (each entry's children as its SubItems), written by 399's writer.
+    /// Job 1 (HMI text panel exported through the export command): the command deploys the terminal, whose display
+    /// exporter (346's GraphicalTextTaskBundleExporter) marks its parameters as a text export and runs 357's page
+    /// steps; 346's text-page steps join them under the same task ids, and a text page's model is the LCD menu
+    /// CreateExportMenu builds from its template's entries, which the page writer writes with 399's writer. Under
+    /// Mono the page's view (a static ImageSource field) and its entries' gadget properties (DefinitionManager, over
+    /// 419's ItemProperties with WPF-typed fields) don't load, so here the page bundles of a text export are built
+    /// (in a domain based in the shell's folder) and a menu as the page step hands it on is written as the writer does.
     /// </summary>
     public class HmiTextExportTests
     {
+        static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));
+
         [Fact]
-        public void ExportMenuIsWrittenWithEachEntrysChildrenInsideIt()
+        public void Text_page_steps_join_the_page_steps_of_a_text_export()
         {
-            var indicator = new DigitalIndicator { Text = "Pump", StringFormat = "Pump %1s", VariableReference = new Uri("sscp://plc/pump") };
+            var domain = AppDomain.CreateDomain("SharkPLC IDE HMI text export", null, new AppDomainSetup { ApplicationBase = ShellDir });
+            try
+            {
+                var job = (HmiTextExportJob)domain.CreateInstanceFromAndUnwrap(typeof(HmiTextExportJob).Assembly.Location, typeof(HmiTextExportJob).FullName);
+                Assert.Equal(new[]
+                {
+                    "True",
+                    "RegisterPagesImpl RegisterTextPagesImpl",
+                    "RegisterPageVariablesImpl RegisterTextPageVariablesImpl",
+                    "CreatePageModelsImpl CreateTextPageModelsImpl"
+                }, job.PageStepsOfTextExport());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void Page_model_menu_is_written_with_each_entrys_children_inside_it()
+        {
+            var indicator = new DigitalIndicator { Text = "Pump", StringFormat = "Pump %1s", VariableReference = new Uri("varref://plc/v1") };
             var entry = new StaticText { Text = "Heating" };
             entry.SubItems.Add(indicator);
             var menu = new LcdMenu();
             menu.Menu.Add(entry);
 
+            // as the page writer writes a page model: its own element name, in the HMI namespace
             var stream = new MemoryStream();
-            new RalrovoXmlSerializer(stream, null).WriteRoot("http://dev.vendor.example/xml/lcd", LcdMenu.XML_ELEMENT_lcdMenu, menu);
+            new RalrovoXmlSerializer(stream, null).WriteRoot("http://schemas.example/shark-hmi", menu.DefaultName, menu);
             var root = XDocument.Parse(Encoding.UTF8.GetString(stream.ToArray()).TrimStart('\uFEFF')).Root;
 
             XElement Child(XElement e, string name) => e.Elements().Single(c => c.Name.LocalName == name);
@@ -38,7 +66,43 @@ namespace RALROVO.Tests.SharkIde
             Assert.Equal("Heating", Child(heating, "text").Value);
             var pump = Child(Child(heating, "subItems"), "digitalIndicator");
             Assert.Equal("Pump %1s", Child(pump, "stringFormat").Value);
-            Assert.Equal("sscp://plc/pump", Child(pump, "variable").Value);
+            Assert.Equal("varref://plc/v1", Child(pump, "variable").Value);
+        }
+    }
+
+    public class HmiTextExportJob : MarshalByRefObject
+    {
+        const string Tasks = "RALROVO.SharkPLC.IDE.Definitions.Tasks.";
+
+        /// <summary>
+        /// The display exporter's parameters marked as a text export (as its CreateExportParameters does), then 357's
+        /// page bundles (pages, their variables, their models) built through AppCore's task manager with the graphic
+        /// and text export steps registered: the mark and the steps each bundle holds. (Running them needs the pages'
+        /// views, which don't load here.)
+        /// </summary>
+        public string[] PageStepsOfTextExport()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var appCore = Assembly.LoadFrom(Path.Combine(dir, "RALROVO.AppCore.dll"));
+            var graphic = Assembly.LoadFrom(Path.Combine(dir, "RALROVO.SharkPLC.IDE.HmiGraphicEditor.dll"));
+            var text = Assembly.LoadFrom(Path.Combine(dir, "RALROVO.SharkPLC.IDE.HmiGraphicEditor.Text.dll"));
+            var graphicSteps = graphic.GetType(Tasks + "HmiGraphicalTemplateExportTasks");
+            var textSteps = text.GetType(Tasks + "HmiGraphicalTemplateExportTasksText");
+
+            var parameters = graphic.GetType(Tasks + "BuildHmiGraphicTemplateBundleParameters").GetConstructors().Single().Invoke(new object[4]);
+            textSteps.GetMethod("SetIsExportingText").Invoke(null, new[] { parameters });
+
+            var taskManager = RefactorEngineJob.StartTaskManager(appCore, new[] { graphicSteps, textSteps });
+            var build = taskManager.GetType().GetMethod("BuildInvocation", new[] { typeof(string), appCore.GetType("RALROVO.ApplicationModel.Infrastructure.TaskBundleParameters"), typeof(object[]) });
+            var action = appCore.GetType("RALROVO.ApplicationModel.Infrastructure.TaskDefinitionBase").GetField("Action", BindingFlags.Instance | BindingFlags.NonPublic);
+            var steps = new[] { "RegisterPagesTask", "RegisterPageVariablesTask", "CreatePageModelsTask" }.Select(step =>
+            {
+                var bundle = build.Invoke(taskManager, new[] { graphicSteps.GetField(step).GetValue(null), parameters, new object[0] });
+                return string.Join(" ", ((System.Collections.IEnumerable)bundle.GetType().GetProperty("Subtasks").GetValue(bundle)).Cast<object>()
+                    .Select(t => (Delegate)action.GetValue(t.GetType().GetField("Definition").GetValue(t)))
+                    .Where(a => a.Method.DeclaringType == graphicSteps || a.Method.DeclaringType == textSteps).Select(a => a.Method.Name).OrderBy(n => n));
+            });
+            return new[] { textSteps.GetMethod("IsExportingText").Invoke(null, new[] { parameters }).ToString() }.Concat(steps).ToArray();
         }
     }
 }

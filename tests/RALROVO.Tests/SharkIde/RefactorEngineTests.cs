@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
@@ -98,7 +99,7 @@ namespace RALROVO.Tests.SharkIde
             ((IList)Get(unit, "Children")).Add(usingChunk);
             ((IList)Get(project, "Children")).Add(unit);
 
-            var taskManager = StartTaskManager();
+            var taskManager = StartTaskManager(m_AppCore, new[] { "Tasks.RefactorTask", "Tasks.MappingEditorRefactorTask" }.Select(x => m_Refactor.GetType(Refactor + x)));
             var bundle = taskManager.GetType().GetMethod("BuildInvocation", new[] { typeof(string), m_AppCore.GetType(AppCore + "Infrastructure.TaskBundleParameters"), typeof(object[]) })
                 .Invoke(taskManager, new object[] { Refactor + "Tasks.RefactorPrePrepareTask", Activator.CreateInstance(m_AppCore.GetType(AppCore + "Infrastructure.TaskBundleParameters")), new[] { project } });
             bundle.GetType().GetMethod("Start").Invoke(bundle, null);
@@ -144,13 +145,14 @@ namespace RALROVO.Tests.SharkIde
         /// AppCore's task manager in its global context (UI context, lookups, events, factory) with the module's tasks
         /// and bundles registered as the base module registers the exports of its parts, then initialised. Not the
         /// metadata task: it reads 419's metadata properties, whose class holds WPF-typed fields and doesn't load here.
+        /// (Also the HMI text export's page steps, HmiTextExportTests.)
         /// </summary>
-        object StartTaskManager()
+        internal static object StartTaskManager(Assembly m_AppCore, IEnumerable<System.Type> taskTypes)
         {
             var global = m_AppCore.GetType(AppCore + "Infrastructure.GlobalContext");
             global.GetProperty("UIContext").SetValue(null, new SynchronizationContext());
             var parts = new[] { "Infrastructure.TaskManager", "Infrastructure.LookupManager", "Infrastructure.EventAggregator", "Infrastructure.Document.Factory" }.Select(x => m_AppCore.GetType(AppCore + x))
-                .Concat(new[] { "Tasks.RefactorTask", "Tasks.MappingEditorRefactorTask" }.Select(x => m_Refactor.GetType(Refactor + x)));
+                .Concat(taskTypes);
             var container = new CompositionContainer(new TypeCatalog(parts));
             global.GetProperty("Container").SetValue(null, container);
 
