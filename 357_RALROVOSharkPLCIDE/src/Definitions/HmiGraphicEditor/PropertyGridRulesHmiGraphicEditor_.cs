@@ -552,12 +552,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     GadgetProperties.AutoUpdateSizeProperty.Name);
             }
 
-            /// <summary>
-            /// The gadget properties' own rules; none is written yet (the per-property rules never came), so the
-            /// grid shows each gadget property through its metadata's default view.
-            /// </summary>
-            private SimplePropertyGridRules GenerateRulesForImpl<T>(PropertyDefinitionBase<T> prop, object targetSource, object target) => null;
-
 			/// <summary>
 			/// Inner rules are built by GenerateRulesForImpl. When inheritance wrapping is enabled,
 			/// the view is wrapped per value type through a reflected generic Wrap, because the
