@@ -112,6 +112,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
         public IDocumentContext Context => m_Context;
 
+        /// <summary>A page of the template item's page size added after the last one (the editor's and the solution's add page).</summary>
+        public GraphicEditorPage AddPage()
+        {
+            var item = ParentItem;
+            var page = new GraphicEditorPage(HmiGraphicTemplateItemProperties.PageWidth.Get(item), HmiGraphicTemplateItemProperties.PageHeight.Get(item));
+            m_EditorPages.Add(page);
+            return page;
+        }
+
         private void EditorPages_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.NewItems == null || ParentItem == null)

@@ -159,9 +159,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         /// <summary>Adds a page of the template's page size after the last one and selects it.</summary>
         public void AddPage()
         {
-            var item = WrappedItem.ParentItem;
-            var page = new GraphicEditorPage(HmiGraphicTemplateItemProperties.PageWidth.Get(item), HmiGraphicTemplateItemProperties.PageHeight.Get(item));
-            WrappedItem.EditorPages.Add(page);
+            var page = WrappedItem.AddPage();
             var view = m_Pages.FirstOrDefault(p => PageOf(p) == page);
             if (view != null)
             {
