@@ -113,7 +113,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             foreach (var page in parameters.GetRegisteredPages())
             {
-                if (!parameters.TryGetPageWorkItem(page, HmiGraphicalTemplateExportTasks.PageModelKey, out HmiData.Page pageModel, out object pageModelLock) || pageModel.Content == null)
+                // a text page's model is its LCD menu (346), with no images
+                if (!parameters.TryGetPageWorkItem(page, HmiGraphicalTemplateExportTasks.PageModelKey, out RALROVO.Core.Persistence.Serialization.IRalrovoSerializable model, out object pageModelLock)
+                    || !(model is HmiData.Page pageModel) || pageModel.Content == null)
                     continue;
 
                 lock (pageModelLock)
