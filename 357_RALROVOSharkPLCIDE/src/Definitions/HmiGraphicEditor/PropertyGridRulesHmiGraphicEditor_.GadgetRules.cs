@@ -1,57 +1,28 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
-using RALROVO.ApplicationModel;
-using RALROVO.ApplicationModel.Data;
-using RALROVO.ApplicationModel.Definitions;
-using RALROVO.ApplicationModel.View.SimplePropertyGrid;
-using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 using RALROVO.ApplicationModel.Infrastructure;
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
-using RALROVO.Controls.Wpf;
-using RALROVO.Core;
-using RALROVO.Core.Gettext;
-using RALROVO.Core.Nt;
-using RALROVO.Core.Collections;
+using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 using RALROVO.Core.Extensions;
-using RALROVO.SharkPLC.Compiler.STLib;
-using RALROVO.SharkPLC.Compiler.Utilities;
+using RALROVO.Core.Gettext;
 using RALROVO.Core.Utility;
-
-using RALROVO.SharkPLC.IDE.Definitions;
-using RALROVO.SharkPLC.IDE.Definitions.Commands;
+using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
-using RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 using RALROVO.SharkPLC.IDE.Definitions.View;
-using RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers;
-using RALROVO.SharkPLC.IDE.HmiGraphicEditor.Views.Dialog;
 using RALROVO.SharkPLC.IDE.HmiData;
-using RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog;
-using RALROVO.SharkPLC.IDE.Views.HmiEditor;
 using RALROVO.SharkPLC.IDE.Views.SolutionModel;
-using RALROVO.SharkPLC.ImageParser;
 
-using Type = System.Type;
 using StType = RALROVO.SharkPLC.Compiler.STLib.Type;
 using ValidationResult = RALROVO.SharkPLC.IDE.Definitions.Validation.ValidationResult;
-using GadgetStylePreviewView = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GadgetStylePreviewView;
-using GraphicGadgetMirror = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.GraphicGadgetMirror;
-using ChartMappingsDialog = RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor.ChartMappingsDialog;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
-
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
@@ -262,8 +233,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             }
 
             /// <summary>
-            /// The digital states dialog, as the alarm states': the gadgets' mappings, else the defaults the variable's
-            /// type describes; a button set's new state takes the buttons' background, another gadget's the default
+            /// The digital states dialog, as the alarm states': the gadgets' mappings, else the gadget manager's default
+            /// for the first gadget; a button set's new state takes the buttons' background, another gadget's the default
             /// mapping's foreground.
             /// </summary>
             private IDialogLogic<HmiGraphicStateMappings> StatesMappingDialogFactory(object x, SimplePropertyGridRules<HmiGraphicStateMappings> rules)
@@ -283,17 +254,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     ?? EmptyMultiValidation<HmiGraphicStateMappings>;
 
                 if (mappings == null && firstGadget != null)
-                {
-                    HmiLinkBase link = GadgetProperties.VariableProperty.Get(firstGadget);
-                    IStTypeHmiGraphicStateMappingsDescriptor descriptor;
-                    if (LinkHelpers.TryGetTypeSection(link, out DataTypeSection typeSection))
-                    {
-                        if (typeSection.TryFindDescriptor(out IIdentifier identifier, out descriptor))
-                            mappings = descriptor.GetDefaultHmiGraphicStateMappings(identifier, resourcesFolder);
-                    }
-                    else if (LinkHelpers.TryGetVariableType(link, out StType variableType) && variableType.TryFindDescriptor(out StType descriptorType, out descriptor))
-                        mappings = descriptor.GetDefaultHmiGraphicStateMappings(descriptorType, resourcesFolder);
-                }
+                    mappings = HmiGadgetManager.Current.GetDefaultValueForProperty(GadgetProperties.StatesMappingProperty, firstGadget, false);
 
                 Action<HmiGraphicStateMapping> formatter = firstGadget != null && PredicateGadgetForButtons(firstGadget)
                     ? FormatDigitalDefaultButtonMapping
