@@ -60,7 +60,7 @@ namespace RALROVO.Tests.Clients
 
                 // Stopped as the README says (TERM to the lock's PID): the application ends, its refreshers with it, and so does the process.
                 Process.Start("kill", "-TERM " + File.ReadAllText(lockFile).Trim()).WaitForExit();
-                Assert.True(service.WaitForExit(20000));
+                Assert.True(service.WaitForExit(45000)); // the stand-in waits up to 20 s for the application to unload
             }
             finally
             {
