@@ -92,7 +92,10 @@ namespace RALROVO.Tests.RuntimeChannels
                 {
                     object value = null;
                     for (int i = 0; i < 100 && !Equals(value, expected); i++, Thread.Sleep(100))
-                        value = dataAccess.AlvoTixDataStorage.GetVariablesByGUIDs(new[] { variable.GUID })[0].Value;
+                    {
+                        var images = dataAccess.AlvoTixDataStorage.GetVariablesByGUIDs(new[] { variable.GUID });
+                        value = images.Count > 0 ? images[0].Value : null; // none until the runtime has loaded the project
+                    }
                     return Convert.ToDouble(value);
                 }, value =>
                 {
