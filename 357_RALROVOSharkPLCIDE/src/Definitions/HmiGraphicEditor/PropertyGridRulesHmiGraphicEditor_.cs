@@ -2203,7 +2203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             }
         }
 
-        private class PageRulesGenerator : SimplePropertyGridRulesGenerator
+        private partial class PageRulesGenerator : SimplePropertyGridRulesGenerator
         {
             #region Title
             /// <summary>
@@ -2223,13 +2223,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                             int index = tmpl.EditorPages.IndexOf(gp);
                             if (-1 != index)
                             {
-                                GraphicEditorPageBaseProperties.TitleProperty.Set(x, SH.Format(GT._("Page {0}"), index + 1));
+                                GraphicEditorPageBaseProperties.TitleProperty.Set(page, SH.Format(GT._("Page {0}"), index + 1));
                                 continue;
                             }
                         }
                     }
 
-                    GraphicEditorPageBaseProperties.TitleProperty.Set(x, GraphicEditorPageBaseProperties.TitleProperty.DefaultValue);
+                    GraphicEditorPageBaseProperties.TitleProperty.Set(page, GraphicEditorPageBaseProperties.TitleProperty.DefaultValue);
                 }
             }
             #endregion
@@ -2715,7 +2715,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         }
 
 
-        private class HmiGraphicTemplateItemRulesGenerator : SimplePropertyGridRulesGenerator
+        private partial class HmiGraphicTemplateItemRulesGenerator : SimplePropertyGridRulesGenerator
         {
             /// <summary>
             /// Custom keeps the current size but makes it editable, falling back to the default
