@@ -379,15 +379,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             // setting handled in apply callback for select dialog
                         },
                         View = new ResetPropertyViewWrapper<string>(
-                                    view: new SingletonOpenDialogPropertyViewWrapper<string, SelectHmiVariableResult>(
+                                    viewModel: new SingletonOpenDialogPropertyViewWrapper<string, SelectHmiVariableResult>(
                                     view: new EditablePropertyViewWrapper<string>(
                                             view: new SimplePropertyView<string>(
                                                     target: target,
-                                                    property: prop),
-                                            getter: null,
-                                            setter: null),
-                                    isSingleUse: false,
-                                    dialogGeneratorSync: (x, rules) =>
+                                                    property: prop)),
+                                    isWrappedItemEditable: false,
+                                    dialogFactory: (x, rules) =>
                                     {
                                         object[] tagets = SimplePropertyGrid.UnwrapTarget(x);
                                         // Every selected target is searched for an existing link,
@@ -399,7 +397,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                                                             .Where(linkItem => linkItem != null)
                                                                             .FirstOrDefault();
 
-                                        SelectVariableDialog.IDialogItemWrapperWithChildren selectVariableDialogWrapper = null;
+                                        SelectVariableDialog.Wrappers.IDialogItemWrapperWithChildren selectVariableDialogWrapper = null;
                                         // The template is resolved from the first selected target
                                         // only, so all selected items are assumed to belong to the
                                         // same table. If no template is found, the delegate
@@ -418,7 +416,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         switch (dpTableTemplate.TemplateType)
                                         {
                                             case HmiTemplateType.CategoricalVariable:
-                                                selectVariableDialogWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal);
+                                                selectVariableDialogWrapper = VariableDialogManager.Current.BuildCategoricalVariableTreeForTerminal(dpTableTemplate.AssociatedTerminal, null);
                                                 break;
 
                                             default:
@@ -428,7 +426,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         // Every tree item and package is accepted, so the only
                                         // restriction on what can be picked is which items the
                                         // tree builder returned.
-                                        Func<SelectVariableDialog.IDialogItemWrapper, bool> validationPredicate = di => true;
+                                        Func<SelectVariableDialog.Wrappers.IDialogItemWrapper, bool> validationPredicate = di => true;
                                         
                                         // The tree builder may return null for a terminal; the
                                         // dialog is then opened with no items and no preselection,
@@ -436,28 +434,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                         if (selectVariableDialogWrapper == null)
                                         {
                                             return SelectHmiVariableDialog.Create(
-                                                    items: Enumerable.Empty<SelectVariableDialog.IDialogItemWrapper>(),
-                                                    rootItem: null,
+                                                    rootVariables: Enumerable.Empty<SelectVariableDialog.Wrappers.IDialogItemWrapper>(),
+                                                    preselectedItem: null,
                                                     selectionMode: DataGridSelectionMode.Single,
-                                                    validationPredicate: null,
-                                                    packagePredicate: null,
-                                                    itemToOpen: null,
-                                                    hmiIsExecutable: false);
+                                                    validationFilter: null,
+                                                    visibilityFilter: null,
+                                                    saveObject: null);
                                         }
                                         else
                                         {
                                             return SelectHmiVariableDialog.CreateWithPreselectedLink(
-                                                    items: selectVariableDialogWrapper.Children,
-                                                    selectedHmiLink: variableLink as HmiLinkBase,
+                                                    rootVariables: selectVariableDialogWrapper.Children,
+                                                    preselectedItem: variableLink as HmiLinkBase,
                                                     selectionMode: DataGridSelectionMode.Single,
-                                                    validationPredicate: validationPredicate,
-                                                    packagePredicate: validationPredicate,
-                                                    itemToOpen: dpTableTemplate.ParentItem.GetRefSafe(),
-                                                    hmiIsExecutable: false);
+                                                    validationFilter: validationPredicate,
+                                                    visibilityFilter: validationPredicate,
+                                                    saveObject: dpTableTemplate.ParentItem.GetRefSafe());
                                         }
                                     },
                                         
-                                    applyCallbackSync: (obj, rules, result) =>
+                                    onResult: (obj, rules, result) =>
                                     {
                                         // All link writes for one apply share a single change
                                         // context, so a multi-selection is grouped as one change.
@@ -482,13 +478,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                             }
                                         }
                                     },
-                                    dialogUpdateCallbackAsync: (obj, rules) => { },
-                                    title: GT._("Select variable"),
-                                    textParse: null,
-                                    textFormat: null,
-                                    topItemIsAlwaysUsable: false),
-                                    resetCallback: obj  => DataPointItemProperties.VariableLink.Set(obj, DataPointItemProperties.VariableLink.DefaultValue),
-                                    showResetButton: true)
+                                    onCancel: null,
+                                    title: GT._("Select variable")),
+                                    resetAction: obj  => DataPointItemProperties.VariableLink.Set(obj, DataPointItemProperties.VariableLink.DefaultValue),
+                                    isPropertyResetEnabled: true)
                     };
                 }
                 
@@ -514,7 +507,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     // mappings stay visible until the variable can be resolved.
                                     if (variableReference != null && variableReference.IsResolved)
                                     {
-                                        isEnumeratedType = variableReference.Element.IsEnumeratedTypeVariable();
+                                        isEnumeratedType = variableReference.Element.IsEnumeratedTypeVariableModel();
                                     }
                                 }
                             }
@@ -527,7 +520,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         },
                         Sensitivity = (t, action) => SetSensitivity( t, action, DataPointItemProperties.DataPointType.Name,
                                                                                 DataPointItemProperties.VariableLink.Name),
-                        SensitivityRefreshAction = SensitivityRefreshAction.Revalidate,
+                        SensitivityRefreshAction = SensitivityRefreshAction.RefreshVisual,
                         View = new OpenDialogPropertyViewWrapper<StateMappings>(
                                     view: new SimplePropertyView<StateMappings>(
                                             target: target, 
