@@ -43,6 +43,12 @@ namespace RALROVO.Tests.SharkIde
             var domain = AppDomain.CreateDomain("SCADA schemas " + typeof(TJob).Name, null, new AppDomainSetup { ApplicationBase = baseDir });
             try
             {
+                // The serializer fills its type table from the domain's assemblies once: a serializer is made there
+                // before this test assembly, whose references bring the installer's WPF assembly in under Mono once
+                // another test loaded it, and before the module with its WPF types (none of them is looked up). The
+                // serializer itself doesn't cross back (not serializable).
+                try { domain.CreateInstanceFromAndUnwrap(typeof(RalrovoXmlSerializer).Assembly.Location, typeof(RalrovoXmlSerializer).FullName, false, BindingFlags.Public | BindingFlags.Instance, null, new object[] { new MemoryStream(), null }, null, null); }
+                catch (System.Runtime.Serialization.SerializationException) { }
                 return call((TJob)domain.CreateInstanceFromAndUnwrap(typeof(TJob).Assembly.Location, typeof(TJob).FullName));
             }
             finally
@@ -60,9 +66,6 @@ namespace RALROVO.Tests.SharkIde
         /// </summary>
         public byte[] Write(string modulePath, Guid projectId, Guid pageId, string defaultRights)
         {
-            // The serializer's type table is filled before the module loads: its scan of every type would meet the
-            // module's WPF types, which Mono lacks (writing looks up none of them).
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RalrovoXmlSerializer).TypeHandle);
             var module = Assembly.LoadFrom(modulePath);
             Type T(string name) => module.GetType("RALROVO.SharkPLC.IDE.Definitions.Task." + name, true);
             var projectSchemas = (IRalrovoSerializable)Activator.CreateInstance(T("ProjectSchemas"));
@@ -86,6 +89,7 @@ namespace RALROVO.Tests.SharkIde
         public string[] Read(string schemasSharedPath, byte[] schemasConfig)
         {
             var shared = Assembly.LoadFrom(schemasSharedPath);
+            RalrovoXmlSerializer.PopulateAbstractObjectIdentificationTable(shared); // loaded after the table was filled
             var projectSchemasType = shared.GetType("RALROVO.SCADA.Modules.Schemas.Shared.ProjectSchemas", true);
             var serializer = new RalrovoXmlSerializer(new MemoryStream(schemasConfig), new SerializationParameters());
             var projectSchemas = typeof(RalrovoXmlSerializer).GetMethod("ReadRoot").MakeGenericMethod(projectSchemasType)
