@@ -118,6 +118,9 @@ namespace RALROVO.Tests.Domain2
         public string Token(string login, string password, string domain)
         {
             var resp = SignIn(login, password, domain);
+            // a user just made may not be in the store's cached tables yet (STORE_ERROR "user not found"): ask again a while
+            for (int i = 0; i < 20 && resp.GlobalResult?.Result == (uint)DomainExceptionType.STORE_ERROR; i++, System.Threading.Thread.Sleep(500))
+                resp = SignIn(login, password, domain);
             return resp.GlobalResult?.Result == (uint)DomainExceptionType.OK && resp.Token != null ? resp.Token
                 : throw new Exception("sign-in of " + login + " refused: " + resp.GlobalResult?.Result + " " + resp.GlobalResult?.ResultStr);
         }
