@@ -4,7 +4,6 @@ using System.Windows;
 using System.Runtime.InteropServices;
 using System.Windows.Controls.Primitives;
 using RALROVO.ApplicationModel;
-using RALROVO.AppCore;
 
 namespace RALROVO.Controls.Wpf
 {
