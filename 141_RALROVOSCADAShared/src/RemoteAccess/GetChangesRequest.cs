@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using RALROVO.Core.Persistence.InversionOfControl;
 
 namespace RALROVO.SCADA.Shared.RemoteAccess
 {
