@@ -104,13 +104,13 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 			validConversion = true;
 			switch (varValue.Value.HistoryValueType)
 			{
-				case HistoryValueType.Int64Value:
+				case HistoryValueType.Int64:
 					return varValue.Value.Int64Value;
-				case HistoryValueType.BooleanValue:
+				case HistoryValueType.Boolean:
 					// Booleans map to 1 and 0. String and DateTime values give an invalid
 					// conversion.
 					return varValue.Value.BooleanValue.Value ? 1L : 0L;
-				case HistoryValueType.DoubleValue:
+				case HistoryValueType.Double:
 					return (Int64)(varValue.Value.DoubleValue.Value);
 			}
 			validConversion = false;
@@ -122,13 +122,13 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 			validConversion = true;
 			switch (varValue.Value.HistoryValueType)
 			{
-				case HistoryValueType.DoubleValue:
+				case HistoryValueType.Double:
 					// This returns the nullable field itself rather than its .Value, unlike the
 					// other branches.
 					return varValue.Value.DoubleValue;
-				case HistoryValueType.Int64Value:
+				case HistoryValueType.Int64:
 					return (double)varValue.Value.Int64Value.Value;
-				case HistoryValueType.BooleanValue:
+				case HistoryValueType.Boolean:
 					return varValue.Value.BooleanValue.Value ? 1.0 : 0.0;
 			}
 			validConversion = false;
@@ -138,7 +138,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 		private static object ConvertToString(IConversionContext conversionContext, CymerexDbReadElement instance, ref VariableValue varValue, out bool validConversion)
 		{
 			validConversion = true;
-			if (varValue.Value.HistoryValueType == HistoryValueType.StringValue)
+			if (varValue.Value.HistoryValueType == HistoryValueType.String)
 			{
 				return varValue.Value.StringValue;
 			}
@@ -149,7 +149,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 		private static object ConvertToDateTime(IConversionContext conversionContext, CymerexDbReadElement instance, ref VariableValue varValue, out bool validConversion)
 		{
 			validConversion = true;
-			if (varValue.Value.HistoryValueType == HistoryValueType.DateTimeValue)
+			if (varValue.Value.HistoryValueType == HistoryValueType.ISODateTime)
 			{
 				return varValue.Value.DateTimeValue;
 			}
