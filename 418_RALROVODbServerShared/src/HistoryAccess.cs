@@ -439,7 +439,9 @@ namespace RALROVO.Db.Server.Shared
         // earliest, the latest, the latest valid through, and the closest before or after the reference.
         LastBeforeRefTime = MinTimestamp, FirstAfterRefTime = MaxTimestamp, LastBeforeRefTimeEx = MaxGoodThroughTime,
         ClosestBeforeToRefTime = FirstLessThanReferenceDateTime, ClosestBeforeToRefTimeUnsigned = FirstLessThanOrEqualThanReferenceTime,
-        ClosestToRefTime = FirstGreaterThanReferenceDateTime, ClosestToRefTimeUnsigned = FirstGreaterThanOrEqualThanReferenceTime
+        ClosestToRefTime = FirstGreaterThanReferenceDateTime, ClosestToRefTimeUnsigned = FirstGreaterThanOrEqualThanReferenceTime,
+        // 272's CymerexDb device's default: the value valid at the reference time (chosen here).
+        OutsideValues = FirstLessThanOrEqualThanReferenceTime
     }
 
 

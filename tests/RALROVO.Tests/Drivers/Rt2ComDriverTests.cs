@@ -12,7 +12,7 @@ namespace RALROVO.Tests.Drivers
     /// <summary>
     /// The RT2Com drivers and channels (013, 272 on 293; 012, 422) as the SCADA server (229) loads them:
     /// their plug-in assemblies from plugins/, then the project's ProjectRt2ComConfiguration read by the
-    /// serializer; 272's SSCP driver loads with the others. Their types carry
+    /// serializer; 272's SSCP and CymerexDb drivers load with the others. Their types carry
     /// AutoLicenceCheck, which refuses without the vendor's licence (none is made here), so no RT2Com
     /// driver or channel comes to run.
     /// </summary>
@@ -52,7 +52,7 @@ namespace RALROVO.Tests.Drivers
                 .Where(t => !t.IsAbstract && (typeof(AsyncDriverBase).IsAssignableFrom(t) || typeof(IAsyncCommunicationChannel).IsAssignableFrom(t)))
                 .ToList();
 
-            Assert.Superset(types.Select(t => t.Name).ToHashSet(), new[] { "RcLinkDriver", "SbusDriver", "SplcNativeDriver", "ModbusAsyncDriver", "SscpNativeDriver",
+            Assert.Superset(types.Select(t => t.Name).ToHashSet(), new[] { "RcLinkDriver", "SbusDriver", "SplcNativeDriver", "ModbusAsyncDriver", "SscpNativeDriver", "CymerexDbDriver",
                 "InspectorDriver", "TcpCommunicationChannel", "UdpCommunicationChannel", "SerialCommunicationChannel",
                 "HttpCommunicationChannel", "DataSpyCommunicationChannel" }.ToHashSet());
             foreach (var type in types)
