@@ -23,7 +23,17 @@ namespace RALROVO.SharkPLC.ExecutableImage
             VarUnknown = 0xFF,
             // issue 31: a text data point, which the text-parser deploy (320) refuses to map; no part gives its code
             // (the next free one; decoding treats it as unknown)
-            StringAscii = 0x04
+            StringAscii = 0x04,
+            // the WattPrice driver's (251) name for a single value
+            Scalar = BuiltIn
+        }
+
+        /// <summary>
+        /// The bit offset the WattPrice driver (251) gives a value that is no bit: no part shows other members.
+        /// </summary>
+        public enum Attributes : byte
+        {
+            NONE = 0
         }
 
         public VariableType Type;

@@ -50,5 +50,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		Real32 = Real,
 		Real64 = Lreal,
 		TimeOfDay = Tod,
+		// the names the WattPrice driver (251) uses
+		Real_T = Real,
+		LReal_T = Lreal,
+		Int32_T = Dint,
 	}
 }

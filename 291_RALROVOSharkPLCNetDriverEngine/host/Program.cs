@@ -29,10 +29,12 @@ namespace RALROVO.SharkPLC.NetDriver.Host
                 new ISectionCreator[] {
                     new RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.SollaRixDriverSectionCreator(loggerFactory),
                     new RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.DaikinItcDriverSectionCreator(loggerFactory),
-                    new RALROVO.SharkPLC.ExecutableImage.Net.TextParser.TextParserDriverSectionCreator(loggerFactory) },
+                    new RALROVO.SharkPLC.ExecutableImage.Net.TextParser.TextParserDriverSectionCreator(loggerFactory),
+                    new RALROVO.SharkPLC.ExecutableImage.Net.WattPrice.WattPriceDriverSectionCreator(loggerFactory) },
                 new INetChannelFactory[] { new BasicNetChannelFactory(loggerFactory), new FileChannelFactory(loggerFactory) },
                 new INetDriverFactory[] { new SollaRixDriverFactory(), new RALROVO.SharkPLC.NetDriver.DaikinITc.ItcDriverFactory(loggerFactory),
-                    new RALROVO.SharkPLC.NetDriver.TextParser.TextParserFactory(loggerFactory) });
+                    new RALROVO.SharkPLC.NetDriver.TextParser.TextParserFactory(loggerFactory),
+                    new RALROVO.SharkPLC.NetDriver.WattPrice.WattPriceDriverFactory() });
         }
 
         public static int Main(string[] args)

@@ -372,10 +372,10 @@ namespace RALROVO.SharkPLC.NetDriver.WattPrice
             var quarterHoursPerResolution = resolutionTimeSpan.Ticks / QUARTER_HOUR.Ticks;
             for (var pointIndex = 0; pointIndex < periodPrices.Length; pointIndex++)
             {
-                var pointStartUtc = periodStartUtc + resolutionTimeSpan * pointIndex;
+                var pointStartUtc = periodStartUtc + TimeSpan.FromTicks(resolutionTimeSpan.Ticks * pointIndex);
                 for (var quarterHourIndex = 0; quarterHourIndex < quarterHoursPerResolution; quarterHourIndex++)
                 {
-                    if (!TryAddSlotPrice(slotPrices, pointStartUtc + QUARTER_HOUR * quarterHourIndex, periodPrices[pointIndex].Value, resolutionTimeSpan))
+                    if (!TryAddSlotPrice(slotPrices, pointStartUtc + TimeSpan.FromTicks(QUARTER_HOUR.Ticks * quarterHourIndex), periodPrices[pointIndex].Value, resolutionTimeSpan))
                     {
                         return false;
                     }
@@ -426,7 +426,7 @@ namespace RALROVO.SharkPLC.NetDriver.WattPrice
             // Takes consecutive slots from local midnight and stops at the first missing one, so
             // orderedPrices is always a gap-free prefix of the day.
             while (orderedPrices.Count < quarterHoursInDay
-                && slotPrices.TryGetValue(m_DayStartUtc + QUARTER_HOUR * orderedPrices.Count, out var slotPrice))
+                && slotPrices.TryGetValue(m_DayStartUtc + TimeSpan.FromTicks(QUARTER_HOUR.Ticks * orderedPrices.Count), out var slotPrice))
             {
                 orderedPrices.Add(slotPrice.Price);
             }
@@ -436,7 +436,7 @@ namespace RALROVO.SharkPLC.NetDriver.WattPrice
             // shifted to the wrong quarter-hours.
             for (var laterQuarterHour = orderedPrices.Count; laterQuarterHour < quarterHoursInDay; laterQuarterHour++)
             {
-                if (slotPrices.ContainsKey(m_DayStartUtc + QUARTER_HOUR * laterQuarterHour))
+                if (slotPrices.ContainsKey(m_DayStartUtc + TimeSpan.FromTicks(QUARTER_HOUR.Ticks * laterQuarterHour)))
                 {
                     // A quarter-hour exists after a gap, ENTSO-E does not provide Null values.
                     if (orderedPrices.Count == 0)
@@ -477,8 +477,8 @@ namespace RALROVO.SharkPLC.NetDriver.WattPrice
 
                 foreach (var price in orderedPrices)
                 {
-                    minimum = double.Min(minimum, price);
-                    maximum = double.Max(maximum, price);
+                    minimum = Math.Min(minimum, price);
+                    maximum = Math.Max(maximum, price);
                     sum += price;
                 }
 

@@ -279,7 +279,7 @@ public class EntsoeRestDailyMarketService : IDailyMarketService
 				}
 				SetBackoff(CONFIGURATION_ERROR_BACKOFF);
 				break;
-			case HttpStatusCode.TooManyRequests:
+			case (HttpStatusCode)429: // Too Many Requests
 			case HttpStatusCode.ServiceUnavailable:
 				// Without a usable Retry-After header, wait 10 minutes.
 				var backoff = GetRetryAfter(response) ?? RATE_LIMIT_DEFAULT_BACKOFF;
@@ -392,11 +392,9 @@ public class EntsoeRestDailyMarketService : IDailyMarketService
 	private static string TruncateForLog(string text, int maximumLength = 500)
 		=> text?.Length > maximumLength ? text[..maximumLength] + "…" : text;
 
-	private static HttpMessageHandler CreateHttpMessageHandler() => new SocketsHttpHandler
+	private static HttpMessageHandler CreateHttpMessageHandler() => new HttpClientHandler
 	{
 		AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate,
-		// This is a very infrequent API, so not many connections are really needed
-		PooledConnectionLifetime = TimeSpan.FromMinutes(15),
 	};
 
 	/// <summary>

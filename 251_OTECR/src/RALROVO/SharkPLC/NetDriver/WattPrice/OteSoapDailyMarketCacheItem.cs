@@ -175,8 +175,8 @@ public class OteSoapDailyMarketCacheItem : IDailyMarketCacheItem
 		for (var index = 1; index <= quarterHoursAvailable; index++)
 		{
 			var periodPrice = periodPrices[index - 1]!.Value;
-			priceMinimum = decimal.Min(priceMinimum, periodPrice);
-			priceMaximum = decimal.Max(priceMaximum, periodPrice);
+			priceMinimum = Math.Min(priceMinimum, periodPrice);
+			priceMaximum = Math.Max(priceMaximum, periodPrice);
 			priceSum += periodPrice;
 
 			m_ComputedValues[$"priceinqh_{index:000}"] = (double)periodPrice;

@@ -1,6 +1,4 @@
 using RALROVO.Core.Time;
-using RALROVO.SharkPLC.ExecutableImage.Net.WattPrice.Survey.PriceApi;
-using RALROVO.SharkPLC.ExecutableImage.Net.WattPrice.Survey.PriceApi.Ote;
 using Microsoft.Extensions.Logging;
 using OTE_CR;
 using System;

@@ -6,6 +6,7 @@ using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.WattPrice;
 using RALROVO.SharkPLC.NetDriver.Shared;
 using RALROVO.SharkPLC.NetDriver.BasicChannels;
 using Microsoft.Extensions.Logging;
+using Task = System.Threading.Tasks.Task;
 
 namespace RALROVO.SharkPLC.NetDriver.WattPrice;
 
@@ -306,11 +307,11 @@ public class WattPriceDriver : INetDriver
             }
 
             return CommunicationFrame.CreateReadGroupResponse(
-                errorResponse: false,
-                utcTime: m_ServerSink.UtcNow,
-                version: protocolVersion,
-                buffer: buffer,
-                data: values.ToArray()
+                commError: false,
+                timestamp: m_ServerSink.UtcNow,
+                protocolVersion: protocolVersion,
+                shortBuffer: buffer,
+                serializationInfos: values.ToArray()
             );
         }
 

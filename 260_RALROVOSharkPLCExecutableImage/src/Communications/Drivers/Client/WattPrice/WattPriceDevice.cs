@@ -8,6 +8,8 @@ public enum PriceApiType
     None,
     Soap,
     EntsoeRest,
+    // the WattPrice driver's (251) name for the OTE SOAP service
+    OteSoap = Soap,
 }
 
 public class WattPriceDevice(ClientDriverSectionBase driver) : DeviceAddress(driver)

@@ -18,12 +18,24 @@ public class WattPriceVariable(
     public string VariableIdentifier { get; set; }
 
     /// <summary>
-    /// Field order must match Read: base fields first, then VariableIdentifier.
+    /// A single value (Scalar) or an array (the quarter-hour prices); written after VariableIdentifier as one byte.
+    /// </summary>
+    public IOBinaryParsingBaseParameters.VariableType VariableType { get; set; }
+
+    /// <summary>
+    /// The element count of an array; written after VariableType as a UInt32.
+    /// </summary>
+    public uint ArrayLength { get; set; }
+
+    /// <summary>
+    /// Field order must match Read: base fields first, then VariableIdentifier, VariableType and ArrayLength.
     /// </summary>
     public override void Write(BinaryWriter binaryWriter, UidMapper uidMapper, ImagePartSimpleInfo partInfo)
     {
         base.Write(binaryWriter, uidMapper, partInfo);
         GenericBitConverter.WriteTerminatedString(this.Image.Endianness, this.VariableIdentifier, true, binaryWriter);
+        GenericBitConverter.WriteUInt8(this.Image.Endianness, (byte)this.VariableType, binaryWriter);
+        GenericBitConverter.WriteUInt32(this.Image.Endianness, this.ArrayLength, binaryWriter);
     }
 
     /// <summary>
@@ -41,5 +53,7 @@ public class WattPriceVariable(
         // The identifier is read in every supported version, because no version condition guards
         // it in Write.
         this.VariableIdentifier = GenericBitConverter.ReadTerminatedString(this.Image.Endianness, true, binaryReader);
+        this.VariableType = (IOBinaryParsingBaseParameters.VariableType)GenericBitConverter.ReadUInt8(this.Image.Endianness, binaryReader);
+        this.ArrayLength = GenericBitConverter.ReadUInt32(this.Image.Endianness, binaryReader);
     }
 }
