@@ -3,6 +3,7 @@ using System.Buffers.Binary;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -25,6 +26,7 @@ namespace RALROVO.Tests.SharkPlc
     {
         private const string Area = "10YCZ-CEPS-----N";
         private const string Token = "test-token";
+        private const string OteNamespace = "http://www.ote-cr.cz/schema/service/public";
         private const string EntsoeNamespace = "urn:iec62325.351:tc57wg16:451-3:publicationdocument:7:3";
 
         /// <summary>
@@ -236,6 +238,43 @@ namespace RALROVO.Tests.SharkPlc
                     Assert.Equal(7, answer.Length);
                 }
                 Assert.Equal(3, requests.Count);
+            }
+            finally
+            {
+                peer.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Job 3: through the OTE SOAP service the driver asks the loopback peer for the day's quarter-hour prices
+        /// (GetDamPricePeriodE for today's Prague date, PT15M, periods 1 to 100). Mono's WCF client hands a
+        /// Task-returning operation's reply back as no task at all, so the driver logs the failure and the group read
+        /// answers RemoteDataProcessingError with no price in it (README: the rest is followed through the code).
+        /// </summary>
+        [Fact]
+        public void OteSoapAsksTheDaysPricesAndGivesNoPriceWithoutAReply()
+        {
+            int peerPort = FreePort();
+            var requests = new ConcurrentQueue<HttpListenerRequest>();
+            var bodies = new ConcurrentQueue<System.Xml.Linq.XDocument>();
+            var peer = StartPeer(peerPort, requests, (request, body) =>
+            {
+                bodies.Enqueue(System.Xml.Linq.XDocument.Parse(body));
+                return (200, "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" +
+                    $"<GetDamPricePeriodEResponse xmlns=\"{OteNamespace}\"><Result /></GetDamPricePeriodEResponse></s:Body></s:Envelope>");
+            });
+            try
+            {
+                var answer = UploadAndRead(Image(PriceApiType.OteSoap, $"http://127.0.0.1:{peerPort}/ote"), 10)[0];
+                Assert.True(requests.TryDequeue(out var request) && requests.IsEmpty);
+                Assert.Equal($"\"{OteNamespace}/GetDamPricePeriodE\"", request.Headers["SOAPAction"]);
+                Func<string, string> field = name => bodies.Single().Descendants(System.Xml.Linq.XName.Get(name, OteNamespace)).Single().Value;
+                var today = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Europe/Prague"));
+                Assert.Equal(today.ToString("yyyy-MM-dd"), field("StartDate"));
+                Assert.Equal("PT15M", field("PeriodResolution"));
+                Assert.Equal(0xC100, FunctionOf(answer));
+                Assert.Equal((byte)ErrorCode.RemoteDataProcessingError, answer[6]);
+                Assert.Equal(7, answer.Length);
             }
             finally
             {
