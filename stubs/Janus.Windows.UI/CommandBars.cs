@@ -70,7 +70,21 @@ namespace Janus.Windows.UI.CommandBars
         public CommandStyle CommandStyle { get; set; }
         public CommandType CommandType { get; set; }
         public UICommandCollection Commands { get; } = new UICommandCollection();
-        public Control Control { get; set; }
+        Control m_control;
+        UICommand m_master;
+        /// <summary>The control the command hosts. Asked for, a command of an editable control without one gets a
+        /// combo box of the edit controls library; a bar's or menu's command of the same Key gives the manager's.</summary>
+        public Control Control
+        {
+            get
+            {
+                if (m_master != null) return m_master.Control;
+                if (m_control == null && IsEditableControl == InheritableBoolean.True)
+                    m_control = (Control)Activator.CreateInstance(Type.GetType("Janus.Windows.EditControls.UIComboBox, Janus.Windows.EditControls", true));
+                return m_control;
+            }
+            set { m_control = value; }
+        }
         public int ControlWidth { get; set; }
         public Icon Icon { get; set; }
         public Image Image { get; set; }
@@ -89,11 +103,12 @@ namespace Janus.Windows.UI.CommandBars
         internal ToolStripItem CreateItem(bool inMenu, UICommandManager manager, CommandEventHandler ownerClick)
         {
             UICommand master = manager?.Commands[Key] ?? this;
+            if (master != this) m_master = master;
             UICommandCollection subs = Commands.Count > 0 ? Commands : master.Commands;
             CommandType type = master.CommandType != CommandType.Command ? master.CommandType : CommandType;
             if (type == CommandType.Separator || Key == "Separator") return new ToolStripSeparator();
             if (type == CommandType.Label) return new ToolStripLabel(master.Text);
-            if (master.Control != null && !inMenu) return new ToolStripControlHost(master.Control) { Width = master.ControlWidth > 0 ? master.ControlWidth : master.Control.Width };
+            if (master.m_control != null && !inMenu) return new ToolStripControlHost(master.m_control) { Width = master.ControlWidth > 0 ? master.ControlWidth : master.m_control.Width };
             ToolStripItem item = inMenu || subs.Count > 0 ? new ToolStripMenuItem() : (ToolStripItem)new ToolStripButton();
             void Apply()
             {

@@ -24,6 +24,8 @@ namespace Janus.Windows.UI.Tab
     public class UITabPage : TabPage
     {
         public bool TabVisible { get; set; } = true;
+        /// <summary>The page's position among its tab control's pages (-1 outside one).</summary>
+        public int Index => Parent is TabControl tab ? tab.TabPages.IndexOf(this) : -1;
     }
 
     public class UITab : TabControl, ISupportInitialize
@@ -33,6 +35,7 @@ namespace Janus.Windows.UI.Tab
         public bool ShowCloseButton { get; set; }
         public TabVisualStyle VisualStyle { get; set; }
         public TextOrientation TextOrientation { get; set; }
+        public new UITabPage SelectedTab { get => base.SelectedTab as UITabPage; set => base.SelectedTab = value; }
         public event TabEventHandler SelectedTabChanged;
         public event TabCancelEventHandler ClosingTab;
         public event TabEventHandler TabClosed;

@@ -9,9 +9,6 @@ using System.Reflection;
 
 using RALROVO.JalmeDor.SCADA.Prototype.SchemaEditor;
 using RALROVO.JalmeDor.SCADA.Prototype.Interfaces;
-using RALROVO.JalmeDor.SCADA.Prototype.MDIForms.ProjectFormFiles;
-using RALROVO.JalmeDor.SCADA.Application.Shared.Configuration;
-using RALROVO.JalmeDor.SCADA.Application.Shared.Exceptions;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.AccessoryClasses;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Projects;
@@ -26,11 +23,7 @@ using Janus.Windows.UI.StatusBar;
 using Janus.Windows.EditControls;
 using Janus.Windows.ExplorerBar;
 using Janus.Windows.GridEX;
-using RALROVO.JalmeDor.ASP;
-using RALROVO.JalmeDor.SCADA.Touchscreen.TouchscreenConfigurator;
-using RALROVO.JalmeDor.SCADA.Touchscreen;
 using Janus.Windows.GridEX.EditControls;
-using Janus.Windows.GridEX.Export;
 
 using RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses;
 
