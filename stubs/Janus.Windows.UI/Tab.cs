@@ -42,7 +42,28 @@ namespace Janus.Windows.UI.Tab
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
-            var page = SelectedTab as UITabPage;
+            RaiseSelectedTabChanged();
+        }
+        /// <summary>The first page added becomes the selected tab, also before the control has a handle (where
+        /// the TabControl selects it without raising SelectedIndexChanged).</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (SelectedIndex < 0 && TabCount == 1)
+            {
+                SelectedIndex = 0;
+                RaiseSelectedTabChanged();
+            }
+        }
+        protected override void OnControlRemoved(ControlEventArgs e)
+        {
+            base.OnControlRemoved(e);
+            if (e.Control == m_previous) m_previous = null;
+        }
+        void RaiseSelectedTabChanged()
+        {
+            var page = SelectedTab;
+            if (page == m_previous) return;
             SelectedTabChanged?.Invoke(this, new TabEventArgs(page, m_previous));
             m_previous = page;
         }
