@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 
 using RALROVO.JalmeDor.SCADA.Application.Shared.Projects;
 using RALROVO.JalmeDor.SCADA.Prototype.MDIForms;
