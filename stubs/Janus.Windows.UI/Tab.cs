@@ -24,6 +24,8 @@ namespace Janus.Windows.UI.Tab
     public class UITabPage : TabPage
     {
         public bool TabVisible { get; set; } = true;
+        /// <summary>The page's position among its tab control's pages (-1 outside one).</summary>
+        public int Index => Parent is TabControl tab ? tab.TabPages.IndexOf(this) : -1;
     }
 
     public class UITab : TabControl, ISupportInitialize
@@ -33,13 +35,35 @@ namespace Janus.Windows.UI.Tab
         public bool ShowCloseButton { get; set; }
         public TabVisualStyle VisualStyle { get; set; }
         public TextOrientation TextOrientation { get; set; }
+        public new UITabPage SelectedTab { get => base.SelectedTab as UITabPage; set => base.SelectedTab = value; }
         public event TabEventHandler SelectedTabChanged;
         public event TabCancelEventHandler ClosingTab;
         public event TabEventHandler TabClosed;
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
-            var page = SelectedTab as UITabPage;
+            RaiseSelectedTabChanged();
+        }
+        /// <summary>The first page added becomes the selected tab, also before the control has a handle (where
+        /// the TabControl selects it without raising SelectedIndexChanged).</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (SelectedIndex < 0 && TabCount == 1)
+            {
+                SelectedIndex = 0;
+                RaiseSelectedTabChanged();
+            }
+        }
+        protected override void OnControlRemoved(ControlEventArgs e)
+        {
+            base.OnControlRemoved(e);
+            if (e.Control == m_previous) m_previous = null;
+        }
+        void RaiseSelectedTabChanged()
+        {
+            var page = SelectedTab;
+            if (page == m_previous) return;
             SelectedTabChanged?.Invoke(this, new TabEventArgs(page, m_previous));
             m_previous = page;
         }
