@@ -55,6 +55,9 @@ namespace RALROVO.SCADA.Extensions.Iis
                 // The raw XML of the section is parsed instead of the typed section, so only
                 // attributes written literally in that file are seen.
                 string sectionXml = cs.SectionInformation.GetRawXml();
+                // Mono keeps no raw XML of the section (it ignores IIS's section): read from the file.
+                if (string.IsNullOrEmpty(sectionXml) && System.IO.File.Exists(configuration.FilePath))
+                    sectionXml = XDocument.Load(configuration.FilePath).Root.Element("system.webServer")?.ToString();
                 if (string.IsNullOrEmpty(sectionXml))
                 {
                     throw new ArgumentException("webServer section does not exist#2");

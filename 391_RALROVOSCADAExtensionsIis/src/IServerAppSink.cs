@@ -6,13 +6,10 @@ using System.Runtime.Serialization.Json;
 using System.Xml.XPath;
 using System.Web;
 using RALROVO.Core.Access.Client;
-using RALROVO.SCADA.Shared.IDomain;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using RALROVO.SCADA.Shared.RemoteAccess.Client;
-using RALROVO.SCADA.Shared.RemoteAccess.ClusterConfiguration;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.SCADA.ServerAccess;
-using SimpExpr = System.Linq.Expressions.Expression<System.Func<RALROVO.SCADA.Shared.Domain.ITag, bool>>;
 
 namespace RALROVO.SCADA.Extensions.Iis
 {

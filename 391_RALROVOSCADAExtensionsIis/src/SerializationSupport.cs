@@ -79,7 +79,7 @@ namespace RALROVO.SCADA.Extensions.Iis
 
     public static Task PreprocessRequest<T>(HttpContext context, ProcessRequestCallback<T> processCallback)
     {
-      return PreprocessRequest(context, m_SerializationCache.Deserialize<T>, processCallback);
+      return PreprocessRequest(context, stream => m_SerializationCache.Deserialize<T>(stream), processCallback);
     }
 
     public static async Task PreprocessRequest<T>(HttpContext context, Func<Stream, T> deserializeEngine, ProcessRequestCallback<T> processCallback)
@@ -169,7 +169,7 @@ namespace RALROVO.SCADA.Extensions.Iis
       {
         // xmlFormat is still false if the failure came before the format switch, for example from
         // an invalid format value, so such errors are reported in JSON.
-        RespondWithError(context, exc, xmlFormat);
+        RespondWithError(context, exc, xmlFormat).CopyTo(context.Response.OutputStream);
       }
       finally
       {

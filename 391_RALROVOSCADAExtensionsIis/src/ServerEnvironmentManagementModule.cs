@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using RALROVO.SCADA.Shared.RemoteAccess;
-using RALROVO.SCADA.Shared.RemoteAccess.ClusterConfiguration;
 using RALROVO.SCADA.Shared.RemoteAccess.Client;
 using RALROVO.SCADA.Shared.Data;
 using RALROVO.Core.Access.Client;
