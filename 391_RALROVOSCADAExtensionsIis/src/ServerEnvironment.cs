@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
 using Microsoft.Extensions.Logging;
+using RALROVO.Core.Access.Client;
 using RALROVO.Core.Configuration;
 using RALROVO.SCADA.Shared;
 using RALROVO.SCADA.Shared.Data;
@@ -109,7 +110,7 @@ namespace RALROVO.SCADA.Extensions.Iis
             });
         }
 
-        public Task<ScadaServerAccess> GetScadaServerAccess(Core.Access.Client.ServerCredentials credentials, Guid projId)
+        public Task<ScadaServerAccess> GetScadaServerAccess(ServerCredentials credentials, Guid projId)
         {
             return m_RoutingTables.GetScadaServerAccess(credentials, projId);
         }
