@@ -20,7 +20,7 @@ namespace RALROVO.SCADA.Extensions.Iis
 		#region IRalrovoSerializable Members
 
 		public string DefaultName { get { return "server"; } }
-		public Guid TypeId { get { return this.GetType().GetTypeGuid(); } }
+		public Guid TypeId { get { return SerializationGuidAttribute.GetTypeGuid(GetType()); } }
 		public void ReadFrom(IReader reader)
 		{
 			// Missing attributes read as empty strings, not null.
@@ -59,7 +59,7 @@ namespace RALROVO.SCADA.Extensions.Iis
 		}
 
 		#region IRalrovoSerializable Members
-		public Guid TypeId { get { return this.GetType().GetTypeGuid(); } }
+		public Guid TypeId { get { return SerializationGuidAttribute.GetTypeGuid(GetType()); } }
 		public string DefaultName { get { return "clusterConfig"; } }
 		public void ReadFrom(IReader reader)
 		{
