@@ -111,6 +111,18 @@ namespace RALROVO.Tests.SharkPlc
             }
         }
 
+        // The image goes up over the signaling channel in one segment (init with its length, the segment, start).
+        internal static void UploadImage(NetworkStream signaling, byte[] image)
+        {
+            var init = new byte[5];
+            BinaryPrimitives.WriteInt32BigEndian(init.AsSpan(1), image.Length);
+            Assert.Equal(0x8013, FunctionOf(Exchange(signaling, 0x0013, init)));
+            var segment = new byte[4 + image.Length];
+            image.CopyTo(segment, 4);
+            Assert.Equal(0x8014, FunctionOf(Exchange(signaling, 0x0014, segment)));
+            Assert.Equal(0x8015, FunctionOf(Exchange(signaling, 0x0015, new byte[] { 0 })));
+        }
+
         internal static NetworkStream OpenChannel(TcpClient client, int port, ChannelType type)
         {
             Connect(client, port);
@@ -159,13 +171,7 @@ namespace RALROVO.Tests.SharkPlc
                 using (var dataClient = new TcpClient())
                 {
                     var signaling = OpenChannel(signalingClient, serverPort, ChannelType.Signaling);
-                    var init = new byte[5];
-                    BinaryPrimitives.WriteInt32BigEndian(init.AsSpan(1), image.Length);
-                    Assert.Equal(0x8013, FunctionOf(Exchange(signaling, 0x0013, init)));
-                    var segment = new byte[4 + image.Length];
-                    image.CopyTo(segment, 4);
-                    Assert.Equal(0x8014, FunctionOf(Exchange(signaling, 0x0014, segment)));
-                    Assert.Equal(0x8015, FunctionOf(Exchange(signaling, 0x0015, new byte[] { 0 })));
+                    UploadImage(signaling, image);
                     var status = Exchange(signaling, 0x0010, new byte[0]);
                     Assert.Equal((byte)ServerState.Running, status[6 + 20]);
 

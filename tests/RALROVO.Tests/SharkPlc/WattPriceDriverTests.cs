@@ -117,13 +117,7 @@ namespace RALROVO.Tests.SharkPlc
                 using (var dataClient = new TcpClient())
                 {
                     var signaling = OpenChannel(signalingClient, serverPort, ChannelType.Signaling);
-                    var init = new byte[5];
-                    BinaryPrimitives.WriteInt32BigEndian(init.AsSpan(1), image.Length);
-                    Assert.Equal(0x8013, FunctionOf(Exchange(signaling, 0x0013, init)));
-                    var segment = new byte[4 + image.Length];
-                    image.CopyTo(segment, 4);
-                    Assert.Equal(0x8014, FunctionOf(Exchange(signaling, 0x0014, segment)));
-                    Assert.Equal(0x8015, FunctionOf(Exchange(signaling, 0x0015, new byte[] { 0 })));
+                    UploadImage(signaling, image);
                     Assert.Equal((byte)ServerState.Running, Exchange(signaling, 0x0010, new byte[0])[6 + 20]);
                     var data = OpenChannel(dataClient, serverPort, ChannelType.Data);
                     var answers = new byte[channelIds.Length][];
