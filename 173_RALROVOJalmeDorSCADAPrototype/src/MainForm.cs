@@ -6,8 +6,9 @@ using RALROVO.JalmeDor.SCADA.Prototype.MDIForms;
 namespace RALROVO.JalmeDor.SCADA.Prototype
 {
 	/// <summary>
-	/// The program's start: the project form on the project file named on the command line, or on
-	/// a new project without one. The forms take their message captions from APPLICATION_NAME.
+	/// The program's start: the project form on the project file named on the command line (by its
+	/// full path: 020's loader makes the file's folder the working directory), or on a new project
+	/// without one. The forms take their message captions from APPLICATION_NAME.
 	/// </summary>
 	public class MainForm
 	{
@@ -17,7 +18,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype
 		public static void Main(string[] args)
 		{
 			System.Windows.Forms.Application.EnableVisualStyles();
-			System.Windows.Forms.Application.Run(args.Length > 0 ? new ProjectForm(args[0]) : new ProjectForm(TouchEditProject.GetDefaultInstance()));
+			System.Windows.Forms.Application.Run(args.Length > 0 ? new ProjectForm(System.IO.Path.GetFullPath(args[0])) : new ProjectForm(TouchEditProject.GetDefaultInstance()));
 		}
 	}
 }

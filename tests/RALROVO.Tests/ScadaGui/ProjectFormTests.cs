@@ -7,6 +7,7 @@ using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.AccessoryClasses;
 using RALROVO.JalmeDor.SCADA.Application.Shared.Projects;
 using RALROVO.JalmeDor.SCADA.BasicGadgets;
+using RALROVO.JalmeDor.SCADA.Prototype;
 using RALROVO.JalmeDor.SCADA.Prototype.Dialogs;
 using RALROVO.JalmeDor.SCADA.Prototype.MDIForms;
 using RALROVO.JalmeDor.SCADA.Prototype.SchemaEditor;
@@ -141,6 +142,44 @@ namespace RALROVO.Tests.ScadaGui
 
                 TouchEditProject saved = TouchEditProject.LoadFromXML(Path.Combine(dir, "plant.touch"));
                 Assert.Equal("Tank level", ((IndicatorGadget)saved.Schemas[0].Single()).AttachedValue.VariableName);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void MainOpensAProjectNamedByItsBareFileNameWithItsPanel()
+        {
+            string dir = TempDir(), cwd = Environment.CurrentDirectory;
+            Directory.SetCurrentDirectory(dir); // the folder holding the project, as in a shell
+            try
+            {
+                var project = TouchEditProject.GetDefaultInstance();
+                project.Path = dir;
+                project.Name = "boiler";
+                var panel = GadgetsContainer.GetDefaultInstance();
+                panel.PanelName = "Boiler";
+                project.Schemas.Add(panel);
+                project.SaveToXML();
+
+                string shown = null;
+                using (var timer = new Timer { Interval = 100 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        var form = Application.OpenForms.OfType<ProjectForm>().FirstOrDefault();
+                        if (form == null) return;
+                        timer.Stop();
+                        shown = ((TabControl)form.Controls.Find("uiTabSchemas", true).Single()).TabPages[0].Text;
+                        CloseSaved(form);
+                    };
+                    timer.Start();
+                    MainForm.Main(new[] { "boiler.touch" });
+                }
+                Assert.Equal("Boiler", shown);
             }
             finally
             {
