@@ -92,9 +92,9 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.Dialogs
 			btCancel.Size = new Size(75, 23);
 			btCancel.Text = "Cancel";
 
+			pnButtons.Size = new Size(784, 40); // the dialog's width, which the buttons' anchors keep to
 			pnButtons.Controls.AddRange(new Control[] { btCommonSettings, btOK, btCancel });
 			pnButtons.Dock = DockStyle.Bottom;
-			pnButtons.Height = 40;
 
 			AcceptButton = btOK;
 			CancelButton = btCancel;
