@@ -53,8 +53,9 @@ namespace RALROVO.AlvoTix.DataAccess
 
     /// <summary>
     /// Run mode bits. The callers name the same values differently; the aliases keep each name.
+    /// Not [Flags], whose ToString lists every zero alias beside the set bits: ToString gives the one
+    /// name its search of the sorted values meets (Stopped, RunRT, EvaluationOnly, Monitor, ShutDown).
     /// </summary>
-    [Flags]
     public enum DeviceRunMode
     {
         None = 0,
@@ -72,8 +73,8 @@ namespace RALROVO.AlvoTix.DataAccess
         FullRun = RunRT | RunEvaluation,
         Full = FullRun,
         RunMode = FullRun,
-        Monitor = FullRun,
         Trial = FullRun,
+        Monitor = FullRun,
         /// <summary>Stop has been requested and the runtime is shutting down.</summary>
         StopRequestSent = 0x04,
         ShuttingDown = StopRequestSent,
