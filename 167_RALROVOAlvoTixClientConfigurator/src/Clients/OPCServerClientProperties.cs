@@ -21,7 +21,7 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
 
         public const string OPC_SERVER_XML_CONNECTION_SPECIFIC_NODE_NAME = "opc";
         public const string OPC_SERVER_XML_COMMON_NODE_NAME = "opcServerCommonProperties";
-        public const string OPC_SERVER_XMLNS = "http://dev.vendor.example/xml/config/client/opc";
+        public const string OPC_SERVER_XMLNS = "http://dev.jalmedor.net/xml/config/client/opc";
 
         /// <summary>
         /// This value is -1 and is passed through unchanged by MaxAllowedConnections.

@@ -15,7 +15,7 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
         {
             if (writer != null)
             {
-                writer.WriteStartElement("opcServerCommonProperties", "http://dev.vendor.example/xml/config/client/opc");
+                writer.WriteStartElement("opcServerCommonProperties", "http://dev.jalmedor.net/xml/config/client/opc");
                 writer.WriteEndElement();
             }
         }

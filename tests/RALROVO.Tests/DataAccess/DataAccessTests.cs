@@ -80,7 +80,8 @@ namespace RALROVO.Tests.DataAccess
         public FileManagerCommandResult ExecuteFileManagerCommand(FileManagerCommand c, CancelFileTransferDelegate d) { throw new NotImplementedException(); }
         public void SetHwPriorityUpdate(Guid[] g, TimeSpan p) { }
         public VariableDescriptionList Descriptions;
-        public VariableDescriptionList ListAvailableVariables(VariableSelection s) { return Descriptions; }
+        public VariableSelection Selection; // the last set asked for
+        public VariableDescriptionList ListAvailableVariables(VariableSelection s) { Selection = s; return Descriptions; }
         public VariableDescriptionList GetDescriptionsByName(string[] names)
         {
             VariableDescriptionList list = new VariableDescriptionList(Version);

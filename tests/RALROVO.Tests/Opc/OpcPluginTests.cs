@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using QuaveTo;
+using RALROVO.AlvoTix.Client.Configurator;
+using RALROVO.AlvoTix.Client.Configurator.Clients.Properties;
 using RALROVO.AlvoTix.DataAccess.RemoteAccess;
 using RALROVO.AlvoTix.DataAccess.Server;
 using RALROVO.EvaluationEngine.FBD.Variables;
@@ -16,6 +18,7 @@ namespace RALROVO.Tests.Opc
     /// device of the DataAccess tests), wired as the server's managed half (002 DASserverCLR) wires
     /// it: DefineCallbacks, then CreateServerItems; the callbacks stand for the native item cache.
     /// </summary>
+    [Collection("AlvoTix runtime on 12345")] // one WinForms test at a time (167's settings panel)
     public class OpcPluginTests
     {
         static readonly Guid Level = new Guid("0F4C2E6B-6A43-4F0B-9A3D-3E1B8C7A5D21");
@@ -25,7 +28,9 @@ namespace RALROVO.Tests.Opc
         readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
         readonly Dictionary<int, short> m_qualities = new Dictionary<int, short>();
 
-        AppPlugin Start(TestRuntime runtime)
+        static readonly string ConfigFile = Path.Combine(Path.GetDirectoryName(typeof(AppPlugin).Assembly.Location), "alvotix_opc.config");
+
+        AppPlugin Start(TestRuntime runtime, bool writeConfig = true)
         {
             RemoteVersion version = new RemoteVersion(1, 0, 0, 0);
             runtime.Descriptions = new VariableDescriptionList(version);
@@ -34,7 +39,7 @@ namespace RALROVO.Tests.Opc
             runtime.Values[Level] = new VariableImage(Level, 21.5, VariableType.VT_Double, ValueAttributes.NowAndGood);
             runtime.Values[Pump] = new VariableImage(Pump, true, VariableType.VT_Bool, ValueAttributes.NowAndGood);
             // alvotix_opc.config beside the plug-in, in the client config format, pointing at the runtime.
-            File.WriteAllText(Path.Combine(Path.GetDirectoryName(typeof(AppPlugin).Assembly.Location), "alvotix_opc.config"), string.Format(
+            if (writeConfig) File.WriteAllText(ConfigFile, string.Format(
                 "<opcServerConfig xmlns='http://dev.jalmedor.net/xml/config/client/tcp'><connection cid='AlvoTix'>" +
                 "<host>127.0.0.1</host><port>{0}</port><credentials><user>admin</user><password>rw</password></credentials>" +
                 "<performance><refreshRate>50</refreshRate></performance></connection></opcServerConfig>", runtime.Port));
@@ -69,6 +74,40 @@ namespace RALROVO.Tests.Opc
                     lock (runtime.Values) runtime.Values[Level] = new VariableImage(Level, 7.25, VariableType.VT_Double, ValueAttributes.NowAndGood);
                     for (int i = 0; i < 60 && !Equals(ValueOf("AlvoTix.Tank.Level"), 7.25); i++) Thread.Sleep(50);
                     Assert.Equal(7.25, ValueOf("AlvoTix.Tank.Level"));
+                }
+                finally
+                {
+                    plugin.ShutdownSignal();
+                }
+            }
+        }
+
+        // An OPC client configuration made with 167 (a connection, its variable selection and branch
+        // separator set on its panel) is the one the plug-in reads.
+        [Fact]
+        public void ReadsTheConfigurationTheConfiguratorWrites()
+        {
+            using (TestRuntime runtime = new TestRuntime())
+            {
+                var manager = new ClientConfigurationManager();
+                foreach (IClientConfigurationProperties client in manager.GetClients())
+                    if (client.ID == "OPC")
+                        manager.ClientConfiguration.ClientConfigurationProperties = client;
+                manager.ClientConfiguration.ClientConfig.SaveClientCommonSpecificToXml += manager.ClientConfiguration.ClientCommon.SaveToXML;
+                manager.CreateNewConnection("AlvoTix", "127.0.0.1", runtime.Port, "admin", "rw");
+                var panel = (OPCServerProperties)manager.ClientConfiguration.ClientConfigurationProperties.ConnectionSpecificEditControl;
+                IClientConnectionSpecificConfiguration opc = manager.ClientConfiguration.GetClientConnectionSpecific("AlvoTix");
+                opc.FillValues(panel);
+                panel.VariablesSelect = VariableSelection.Used;
+                panel.OPCBranchSeparator = "/";
+                opc.GetValues(panel);
+                Assert.True(manager.SaveConfiguration(ConfigFile));
+
+                AppPlugin plugin = Start(runtime, false);
+                try
+                {
+                    Assert.Equal(VariableSelection.Used, runtime.Selection);
+                    Assert.Equal(new[] { "AlvoTix/Pump/On", "AlvoTix/Tank/Level" }, new SortedSet<string>(m_items.Keys));
                 }
                 finally
                 {
