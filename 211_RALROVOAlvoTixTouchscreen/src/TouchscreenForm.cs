@@ -1183,7 +1183,8 @@ namespace RALROVO.AlvoTix.Touchscreen
                     {
                         alarm_form.WindowState = FormWindowState.Normal;
                         alarm_form.StartPosition = FormStartPosition.CenterParent;
-                        alarm_form.Size = m_visuals.TouchWindowSize;
+                        // set on load: the form's autoscaling, which runs just before, would enlarge it past the touch window
+                        alarm_form.Load += delegate { alarm_form.Size = m_visuals.TouchWindowSize; };
                         alarm_form.FormBorderStyle = FormBorderStyle.FixedDialog;
                     }
                     else
