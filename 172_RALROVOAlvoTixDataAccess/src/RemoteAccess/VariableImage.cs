@@ -44,9 +44,10 @@ namespace RALROVO.AlvoTix.DataAccess.RemoteAccess
         AllVariables = All,
         Used = 2,
         Execution = Used,
+        // The order keeps OPC the name ToString gives (167's list shows it and finds it again on reopening).
+        OPCVariables = 3,
+        VisibleVars = OPCVariables,
         OPC = 3,
-        OPCVariables = OPC,
-        VisibleVars = OPC,
         ReadMonitoredVariables = OPC,
         Alarms = 4,
         ReadAlarms = Alarms,

@@ -98,7 +98,7 @@ namespace RALROVO.Tests.Opc
                 var panel = (OPCServerProperties)manager.ClientConfiguration.ClientConfigurationProperties.ConnectionSpecificEditControl;
                 IClientConnectionSpecificConfiguration opc = manager.ClientConfiguration.GetClientConnectionSpecific("AlvoTix");
                 opc.FillValues(panel);
-                panel.VariablesSelect = VariableSelection.Used;
+                panel.VariablesSelect = VariableSelection.OPC; // by the name 167's list shows
                 panel.OPCBranchSeparator = "/";
                 opc.GetValues(panel);
                 Assert.True(manager.SaveConfiguration(ConfigFile));
@@ -106,7 +106,7 @@ namespace RALROVO.Tests.Opc
                 AppPlugin plugin = Start(runtime, false);
                 try
                 {
-                    Assert.Equal(VariableSelection.Used, runtime.Selection);
+                    Assert.Equal(VariableSelection.OPC, runtime.Selection);
                     Assert.Equal(new[] { "AlvoTix/Pump/On", "AlvoTix/Tank/Level" }, new SortedSet<string>(m_items.Keys));
                 }
                 finally
