@@ -474,9 +474,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus.Editor
 			}
 
 			FillValues();
-			// The OK button has no DialogResult, so callers should read ChangedParameters to know
-			// whether values were saved.
-			Close();
+			// closes the dialog as confirmed, which the editor reports as parameters set
+			DialogResult = DialogResult.OK;
 		}
 
 		private void btClose_Click(object sender, System.EventArgs e)

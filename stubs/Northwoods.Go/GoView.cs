@@ -365,7 +365,7 @@ namespace Northwoods.Go
         }
     }
 
-    /// <summary>A right click: selects the object hit (keeps a selection it belongs to) and calls its OnContextClick.</summary>
+    /// <summary>A right click: selects the object hit (keeps a selection it belongs to; on the background clears it) and calls its OnContextClick.</summary>
     public class GoToolContext : GoTool
     {
         public GoToolContext(GoView view) : base(view) { }
@@ -373,8 +373,8 @@ namespace Northwoods.Go
         public override bool CanStart() => LastInput.Buttons == MouseButtons.Right;
         public override void DoMouseDown()
         {
-            GoObject hit = View.PickObject(true, false, LastInput.DocPoint, true);
-            if (hit != null && (SingleSelection || !Selection.Contains(hit))) DoSelect(LastInput);
+            if (View.PickObject(true, false, LastInput.DocPoint, true) == null) Selection.Clear();
+            DoSelect(LastInput);
         }
         public override void DoMouseUp()
         {

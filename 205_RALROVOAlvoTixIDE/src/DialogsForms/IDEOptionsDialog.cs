@@ -53,7 +53,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 		public int HWKeyPort
 		{
 			get { return DontUseHWKey ? 0 : (int)nmHWKeyPort.Value; }
-			set { nmHWKeyPort.Value = Math.Max(nmHWKeyPort.Minimum, Math.Min(nmHWKeyPort.Maximum, value)); }
+			set { DontUseHWKey = value == 0; nmHWKeyPort.Value = Math.Max(nmHWKeyPort.Minimum, Math.Min(nmHWKeyPort.Maximum, value)); }
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 	/// The box of a gadget on the schema: a rectangle with the node's name and one terminal per
 	/// node terminal, inputs and parameters on its left side, outputs on its right.
 	/// </summary>
-	public class PLCVisualBox : PLCVisualNodeBase, IPLCVisualBox, IObstacle
+	public class PLCVisualBox : PLCVisualNodeBase, IPLCVisualBox, IObstacle, IJanusContextMenuProvider, IJanusContextMenuHandler
 	{
 		private Gadget m_parent_gadget;
 		private PLCBoxDescriptor m_descriptor;
@@ -140,6 +140,34 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			}
 			return true;
 		}
+
+		#region context menu: the box's name
+
+		private JanusContextMenuAdapter m_adapter;
+
+		public JanusContextMenuAdapter Adapter
+		{
+			get { return m_adapter ?? (m_adapter = new JanusContextMenuAdapter(this)); }
+		}
+
+		public void OnMenuPopUp(object sender, EventArgs e) { }
+
+		public void OnMenuCommand(object sender, string e)
+		{
+			PLCVisualSchema schema = sender as PLCVisualSchema;
+			if (e != "SetFUPLABoxName" || m_parent_gadget == null || schema == null || schema.SchemaLocked)
+				return;
+			using (InputBoxForm dlg = new InputBoxForm("Box name", BoxName))
+			{
+				if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK && dlg.tbInput.Text.Trim() != "")
+				{
+					m_parent_gadget.NodeName = dlg.tbInput.Text.Trim();
+					ParentSchemaDocument.SchemaChanged = true;
+				}
+			}
+		}
+
+		#endregion
 
 		public void UpdateValues()
 		{

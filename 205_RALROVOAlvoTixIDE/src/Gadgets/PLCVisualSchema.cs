@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using Northwoods.Go;
 using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
@@ -40,6 +41,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 			Document = new PLCSchemaDocument(p_store);
 			SchemaManipulatorLayer = Layers.CreateNewLayerAfter(null);
 			toolContextClick = new PLCToolContextClick(this);
+			// a right click picks the context menu of the object under the mouse
+			MouseDownTools[MouseDownTools.IndexOf(MouseDownTools.OfType<GoToolContext>().First())] = toolContextClick;
 			toolLinkModify = new PLCToolLinkModify(this);
 			toolDragging = new GoToolDragging(this);
 			toolRelinking = new GoToolRelinking(this);
@@ -74,14 +77,37 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public bool SchemaLocked { get { return m_mode == "Locked"; } }
 
-		// the context menu of the object under the mouse (none on empty space)
+		private JanusContextMenuAdapter m_context_adapter;
+		private Janus.Windows.UI.CommandBars.UIContextMenu m_context_menu;
+
+		// the context menu of the object under the mouse (none on empty space); its commands go to
+		// the object's handler
 		public void SetContextMenu(IJanusContextMenuProvider p_provider)
 		{
-			Janus.Windows.UI.CommandBars.UIContextMenu menu = p_provider != null && p_provider.Adapter != null ? p_provider.Adapter.GetActualContextMenu(this) : null;
+			m_context_adapter = p_provider != null ? p_provider.Adapter : null;
+			Janus.Windows.UI.CommandBars.UIContextMenu menu = m_context_adapter != null ? m_context_adapter.GetActualContextMenu(this) : null;
 			if (menu != null && menu.CommandManager != null)
+			{
+				if (m_context_menu == null || m_context_menu.CommandManager != menu.CommandManager)
+					menu.CommandManager.CommandClick += OnContextCommand;
+				m_context_adapter.ContextCommandHandled -= OnContextCommandHandled;
+				m_context_adapter.ContextCommandHandled += OnContextCommandHandled;
+				m_context_menu = menu;
 				menu.CommandManager.SetContextMenu(this, menu);
+			}
 			else
 				ContextMenuStrip = null;
+		}
+
+		private void OnContextCommand(object sender, Janus.Windows.UI.CommandBars.CommandEventArgs e)
+		{
+			if (ContextMenuStrip != null && m_context_adapter != null && m_context_menu.Commands[e.Command.Key] != null)
+				m_context_adapter.OnMenuCommand(this, e.Command.Key);
+		}
+
+		private void OnContextCommandHandled(object sender, EventArgs e)
+		{
+			Invalidate();
 		}
 
 		public void RaiseUserActionEvent(PLCUserActionsEventArgs e)
@@ -96,7 +122,9 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
 		public PLCSchemaDocument SchemaDocument { get { return Document as PLCSchemaDocument; } }
 
-		public ISchemaPrintDocument PrintDocument { get { return null; } }
+		private PLCSchemaPrintDocument m_print_document;
+
+		public ISchemaPrintDocument PrintDocument { get { return m_print_document ?? (m_print_document = new PLCSchemaPrintDocument(SchemaDocument)); } }
 
 		public void RaiseUserAction(PLCUserActionsEventArgs e)
 		{

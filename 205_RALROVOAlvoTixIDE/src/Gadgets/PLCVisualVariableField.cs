@@ -9,7 +9,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 	/// One row of a ladder: the variable's name in the list body and a line to its terminal on
 	/// the schema side. An empty row has no variable and shows its line only.
 	/// </summary>
-	public class PLCVisualVariableField : PLCVisualGroupBase
+	public class PLCVisualVariableField : PLCVisualGroupBase, IJanusContextMenuProvider, IJanusContextMenuHandler
 	{
 		private PLCVisualVarList m_list;
 		private PLCVisualVariableTerminal m_terminal;
@@ -26,6 +26,25 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		public PLCVisualVariableTerminal VariableTerminal { get { return m_terminal; } }
 
 		public PLCVisualVarList ParentList { get { return m_list; } }
+
+		private JanusContextMenuAdapter m_adapter;
+
+		// a row holding a variable offers the variable's menu, an empty row its own
+		public JanusContextMenuAdapter Adapter
+		{
+			get { return m_terminal.VariableGuId != Guid.Empty ? m_terminal.Adapter : m_adapter ?? (m_adapter = new JanusContextMenuAdapter(this)); }
+		}
+
+		public void OnMenuPopUp(object sender, EventArgs e) { }
+
+		// a new variable placed at this row (the schema's window asks for it); "create variable" is
+		// the window's own command
+		public void OnMenuCommand(object sender, string e)
+		{
+			PLCVisualSchema schema = sender as PLCVisualSchema;
+			if (e == "PlaceVariable" && schema != null && !schema.SchemaLocked)
+				schema.RaiseUserAction(m_terminal.UserAction(PLCUserActionType.CONTEXT_COMMAND_CREATE_VARIABLE));
+		}
 
 		protected override RectangleF ComputeBounds()
 		{

@@ -12,7 +12,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 	/// A project variable on the left (read by the schema) or right (written by it) ladder, as a
 	/// port: a left variable drives its net, a right one is driven.
 	/// </summary>
-	public class PLCVisualVariableTerminal : PLCVisualPort
+	public class PLCVisualVariableTerminal : PLCVisualPort, IJanusContextMenuHandler
 	{
 		public static bool ShowAddress;
 
@@ -61,6 +61,65 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				return ShowAddress ? item.EngineVariable.Name + " (" + item.AccessGUID + ")" : item.EngineVariable.Name;
 			}
 		}
+
+		#region context menu: the variable of a row
+
+		private JanusContextMenuAdapter m_adapter;
+
+		public JanusContextMenuAdapter Adapter
+		{
+			get { return m_adapter ?? (m_adapter = new JanusContextMenuAdapter(this)); }
+		}
+
+		// an action on this row's variable for the schema's window
+		internal PLCUserActionsEventArgs UserAction(PLCUserActionType type)
+		{
+			PLCUserActionsEventArgs e = new PLCUserActionsEventArgs(type, null, null);
+			PLCSchemaDocument doc = m_field.ParentList.ParentSchemaDocument;
+			e.ClickedVariableAccessor = m_variable_guid != Guid.Empty && doc != null ? doc.ParentGadgetStore.GetVariableAccessor(m_variable_guid) : null;
+			e.ClickedVariableIndex = Index;
+			e.ClickedVariableSide = ParentListSide;
+			return e;
+		}
+
+		public void OnMenuPopUp(object sender, EventArgs e) { }
+
+		public void OnMenuCommand(object sender, string e)
+		{
+			PLCVisualSchema schema = sender as PLCVisualSchema;
+			if (schema == null)
+				return;
+			if (e == "SetVariable")
+			{
+				schema.RaiseUserAction(UserAction(PLCUserActionType.VARIABLE_LEFT_CLICKED));
+				return;
+			}
+			if (schema.SchemaLocked || (e != "ReplaceVariable" && e != "ClearField"))
+				return;
+			PLCVisualVarList list = m_field.ParentList;
+			int index = Index;
+			if (e == "ReplaceVariable")
+			{
+				// the window places a new variable (its dialog filled from this one) at this row,
+				// which moves this row down; the links go over to the new one
+				Guid old_guid = m_variable_guid;
+				schema.RaiseUserAction(UserAction(PLCUserActionType.CONTEXT_COMMAND_CREATE_VARIABLE));
+				PLCVisualVariableField placed = list.GetVariableField(index);
+				if (placed == null || placed.VariableTerminal.VariableGuId == old_guid)
+					return;
+				foreach (IGoLink link in new System.Collections.Generic.List<IGoLink>(Links))
+					list.ParentSchemaDocument.RelinkLink((IPLCVisualLinkBase)link, this, placed.VariableTerminal, false);
+			}
+			else
+			{
+				foreach (IGoLink link in new System.Collections.Generic.List<IGoLink>(Links))
+					((IPLCVisualLinkBase)link).RemoveFromDocument();
+			}
+			list.RemoveVariable(Index);
+			list.ParentSchemaDocument.SchemaChanged = true;
+		}
+
+		#endregion
 
 		public override TerminalLogicalDirection LogicalDirection
 		{

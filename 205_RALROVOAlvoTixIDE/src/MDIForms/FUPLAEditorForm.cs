@@ -1379,6 +1379,10 @@ namespace RALROVO.AlvoTix.IDE.MDIForms
                 m_fupla_schema.GadgetsStore.VisualDocument = m_plc_schema;
                 
                 goView1.UserActionEvent += new SchemaUserActionDelegate( OnSchemaUserAction );
+                // the menus of a box, of a ladder variable and of an empty ladder row
+                JanusContextMenuAdapter.SetContextMenu( goView1, typeof( PLCVisualBox ), uiFUPLABoxMenu );
+                JanusContextMenuAdapter.SetContextMenu( goView1, typeof( PLCVisualVariableTerminal ), uiFUPLAVariableMenu );
+                JanusContextMenuAdapter.SetContextMenu( goView1, typeof( PLCVisualVariableField ), uiFUPLAVariableFieldMenu );
 
                 goView1.Visible = true;
 

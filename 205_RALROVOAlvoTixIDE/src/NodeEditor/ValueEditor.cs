@@ -19,14 +19,15 @@ namespace RALROVO.AlvoTix.IDE.NodeEditor
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			StartPosition = FormStartPosition.CenterParent;
 			MaximizeBox = MinimizeBox = false;
-			ClientSize = new Size(240, 120);
 			m_field = new ValueEditField();
+			// the field's full size, with a row for the buttons under it
+			ClientSize = new Size(m_field.Width, m_field.Height + 37);
 			m_field.Dock = DockStyle.Top;
 			Controls.Add(m_field);
 			m_field.Value = variable;
 			Button btOK = new Button();
 			btOK.Text = "OK";
-			btOK.SetBounds(72, 88, 75, 25);
+			btOK.SetBounds(ClientSize.Width - 162, ClientSize.Height - 31, 75, 25);
 			btOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			btOK.Click += delegate
 			{
@@ -36,7 +37,7 @@ namespace RALROVO.AlvoTix.IDE.NodeEditor
 			Button btCancel = new Button();
 			btCancel.Text = "Cancel";
 			btCancel.DialogResult = DialogResult.Cancel;
-			btCancel.SetBounds(153, 88, 75, 25);
+			btCancel.SetBounds(ClientSize.Width - 81, ClientSize.Height - 31, 75, 25);
 			btCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 			Controls.Add(btOK);
 			Controls.Add(btCancel);

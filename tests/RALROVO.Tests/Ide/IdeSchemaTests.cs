@@ -11,6 +11,7 @@ using RALROVO.AlvoTix.IDE.DialogsForms;
 using RALROVO.AlvoTix.IDE.FUPLA;
 using RALROVO.AlvoTix.IDE.GadgetVisualAttributes;
 using RALROVO.AlvoTix.IDE.Gadgets;
+using RALROVO.AlvoTix.IDE.HWAccess;
 using RALROVO.AlvoTix.IDE.HWVisuals;
 using RALROVO.AlvoTix.IDE.Projects;
 using RALROVO.EvaluationEngine.FBD;
@@ -194,6 +195,76 @@ namespace RALROVO.Tests.Ide
             Assert.NotEmpty(device.ConnectedVariables);
             Assert.All(device.ConnectedVariables, v => Assert.Contains("<Address>12</Address>", Parameters(v)));
             Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void ASchemasPrintDocumentDrawsItsPageGridPageByPage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-print-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            PLCProject project = NewProject(dir);
+            FUPLASchema schema = project.FUPLA.AddSchemaNode().Schema;
+            PLCVisualSchema view = Show(schema);
+            AddBox(schema, project);
+            ISchemaPrintDocument print = view.PrintDocument;
+            print.PrintScale = 3; // the schema spreads over several pages
+            print.PrintDecors = false; // what the pages show is the schema alone
+            PLCSchemaPrintLayoutData layout = view.SchemaDocument.SchemaPrintLayoutData;
+            int pages = layout.HorizontalPagesCount * layout.VerticalPagesCount;
+            Assert.True(pages > 1);
+
+            // as a print (or its preview) asks for the pages, on 10 x 10 inch paper
+            var inked = new System.Collections.Generic.List<bool>();
+            System.Drawing.Printing.PrintPageEventArgs e;
+            print.BeginPrint(null, new System.Drawing.Printing.PrintEventArgs());
+            do
+            {
+                using (var page = new System.Drawing.Bitmap(1000, 1000))
+                {
+                    using (var g = System.Drawing.Graphics.FromImage(page))
+                    {
+                        g.Clear(System.Drawing.Color.White);
+                        e = new System.Drawing.Printing.PrintPageEventArgs(g, new System.Drawing.Rectangle(100, 100, 800, 800),
+                            new System.Drawing.Rectangle(0, 0, 1000, 1000), new System.Drawing.Printing.PageSettings());
+                        print.PrintDocumentPage(null, e);
+                    }
+                    inked.Add(Enumerable.Range(0, 100).Any(i => page.GetPixel(100 + i * 8, 100 + i * 8).ToArgb() != System.Drawing.Color.White.ToArgb()));
+                }
+            } while (e.HasMorePages && inked.Count < 100);
+            print.EndPrint(null, new System.Drawing.Printing.PrintEventArgs());
+            Assert.Equal(pages, inked.Count);
+            Assert.True(inked[0]); // the left ladder's top rows
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void TheHWEditorAddsAChannelWithADeviceAndRemovesThem()
+        {
+            // the IDE's plug-ins as MainForm.CreateAutomationImplementation loads them (the drivers before the device tools)
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-hw-" + Guid.NewGuid().ToString("N"));
+            var drivers = new DriversManager(Path.Combine(Bin, "Drivers"));
+            var ide = new IDEAutomation(null, new BoxPluginsManipulation(Path.Combine(Bin, "FBoxLibrary")), null, drivers, new ChannelsManager(Path.Combine(Bin, "Channels")),
+                null, null, null, new ChannelToolsManipulation(Path.Combine(Bin, "HWEditors")), new DeviceToolsManipulation(Path.Combine(Bin, "HWEditors")), null, new UserSettings());
+            var project = new PLCProject("p", dir, new AlvoTixSettings(ide.HWDrivers, ide.HWChannels, ide.BoxPlugins, Guid.NewGuid(), Guid.Empty), ide);
+            using (var editor = new RALROVO.AlvoTix.IDE.MDIForms.HWEditor(ide, project))
+            {
+                // a TCP channel run by the Modbus driver, and a Caldelio M200 (four relays) on it, as the tree's menu adds them
+                IChannelTool tcp = ide.ChannelTools.Cast<ChannelToolsManipulation.ChannelToolInfo>().Single(i => i.ChannelTool.DefaultName == "tcp").ChannelTool;
+                ChannelBox channel = editor.AddChannel(tcp, new Guid("5B0C3E9E-6A51-4F7B-9C2D-0D7E2A86B3C1"));
+                Assert.Equal("Modbus TCP / RTU", channel.GetChannelInfo().Driver.DriverDescription);
+                DeviceBox device = editor.AddDevice(channel, new Guid("AC64DE18-2845-428d-8980-D991A7B11089"));
+                Assert.Equal(4, device.ConnectedVariables.Count);
+                Assert.All(device.ConnectedVariables, v => Assert.NotNull(project.Evaluation.Variables[v.GUID]));
+                TreeNode node = Assert.Single(project.VisualHWEditor.VisualTree.Nodes.Cast<TreeNode>());
+                Assert.Same(device, Assert.Single(node.Nodes.Cast<TreeNode>()).Tag);
+
+                Assert.True(editor.Remove(device));
+                Assert.All(device.ConnectedVariables, v => Assert.Null(project.Evaluation.Variables[v.GUID]));
+                Assert.Empty(node.Nodes);
+                Assert.True(editor.Remove(channel));
+                Assert.Empty(project.PLCSettings.Channels.Cast<object>());
+                Assert.Empty(project.VisualHWEditor.VisualTree.Nodes);
+            }
         }
 
         static string Parameters(RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable variable)
