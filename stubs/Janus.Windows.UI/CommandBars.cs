@@ -25,7 +25,7 @@ namespace Janus.Windows.UI
         public T this[string key] { get { foreach (T x in List) if (KeyOf(x) == key) return x; return null; } }
         public int Add(T item) { int i = List.Add(item); Added?.Invoke(item); return i; }
         public void AddRange(T[] items) { foreach (T x in items) Add(x); }
-        public void Remove(T item) { List.Remove(item); Removed?.Invoke(item); }
+        public void Remove(T item) { if (!List.Contains(item)) return; List.Remove(item); Removed?.Invoke(item); }
         public bool Contains(T item) => List.Contains(item);
     }
 }
@@ -83,8 +83,9 @@ namespace Janus.Windows.UI.CommandBars
                     m_control = (Control)Activator.CreateInstance(Type.GetType("Janus.Windows.EditControls.UIComboBox, Janus.Windows.EditControls", true));
                 return m_control;
             }
-            set { m_control = value; }
+            set { m_control = value; Manager?.RebuildBars(); }
         }
+        internal UICommandManager Manager;
         public int ControlWidth { get; set; }
         public Icon Icon { get; set; }
         public Image Image { get; set; }
@@ -100,7 +101,9 @@ namespace Janus.Windows.UI.CommandBars
         internal event EventHandler Expanding;
         public void Expand() { Expanding?.Invoke(this, EventArgs.Empty); }
 
-        internal ToolStripItem CreateItem(bool inMenu, UICommandManager manager, CommandEventHandler ownerClick)
+        /// <summary>The item showing the command: on a bar (<paramref name="onBar"/>) the command's control is hosted (a popup
+        /// control in the drop-down of a button); in a drop-down a combo box control lists its items as sub-items.</summary>
+        internal ToolStripItem CreateItem(bool inMenu, bool onBar, UICommandManager manager, CommandEventHandler ownerClick)
         {
             UICommand master = manager?.Commands[Key] ?? this;
             if (master != this) m_master = master;
@@ -108,8 +111,12 @@ namespace Janus.Windows.UI.CommandBars
             CommandType type = master.CommandType != CommandType.Command ? master.CommandType : CommandType;
             if (type == CommandType.Separator || Key == "Separator") return new ToolStripSeparator();
             if (type == CommandType.Label) return new ToolStripLabel(master.Text);
-            if (master.m_control != null && !inMenu) return new ToolStripControlHost(master.m_control) { Width = master.ControlWidth > 0 ? master.ControlWidth : master.m_control.Width };
-            ToolStripItem item = inMenu || subs.Count > 0 ? new ToolStripMenuItem() : (ToolStripItem)new ToolStripButton();
+            Control control = master.Control;
+            ToolStripControlHost Host(int width) => new ToolStripControlHost(control) { AutoSize = false, Size = new Size(width, control.Height) };
+            if (control != null && onBar && type != CommandType.ControlPopup) return Host(master.ControlWidth > 0 ? master.ControlWidth : control.Width);
+            var combo = onBar ? null : control as ComboBox;
+            ToolStripItem item = control != null && onBar ? new ToolStripDropDownButton { DropDown = new ToolStripDropDown { Items = { Host(control.Width) } } }
+                : inMenu || subs.Count > 0 || combo != null ? new ToolStripMenuItem() : (ToolStripItem)new ToolStripButton();
             void Apply()
             {
                 item.Text = master.Text ?? Text;
@@ -122,16 +129,38 @@ namespace Janus.Windows.UI.CommandBars
             }
             Apply();
             master.Changed += (s, e) => Apply();
+            if (combo != null)
+            {
+                var menu = (ToolStripMenuItem)item;
+                void FillCombo()
+                {
+                    menu.DropDownItems.Clear();
+                    for (int i = 0; i < combo.Items.Count; i++)
+                    {
+                        int index = i;
+                        menu.DropDownItems.Add(new ToolStripMenuItem(combo.GetItemText(combo.Items[i]), null, (s, e) =>
+                        {
+                            combo.SelectedIndex = index;
+                            var args = new CommandEventArgs(master);
+                            master.Click?.Invoke(master, args);
+                            ownerClick?.Invoke(this, args);
+                        }) { Checked = combo.SelectedIndex == i });
+                    }
+                }
+                FillCombo();
+                menu.DropDownOpening += (s, e) => FillCombo();
+                return item;
+            }
             if (item is ToolStripMenuItem mi)
             {
-                void Fill() { mi.DropDownItems.Clear(); foreach (UICommand c in subs) mi.DropDownItems.Add(c.CreateItem(true, manager, ownerClick)); }
+                void Fill() { mi.DropDownItems.Clear(); foreach (UICommand c in subs) mi.DropDownItems.Add(c.CreateItem(true, false, manager, ownerClick)); }
                 Fill();
                 mi.DropDownOpening += (s, e) => Fill();
                 master.Expanding += (s, e) => mi.ShowDropDown();
             }
             item.Click += (s, e) =>
             {
-                if (subs.Count > 0) return;
+                if (subs.Count > 0 || item is ToolStripDropDownButton) return;
                 if (type == CommandType.Check || type == CommandType.CheckButton) master.Checked = master.IsChecked ? InheritableBoolean.False : InheritableBoolean.True;
                 var args = new CommandEventArgs(master);
                 master.Click?.Invoke(master, args);
@@ -157,7 +186,7 @@ namespace Janus.Windows.UI.CommandBars
         internal void Rebuild()
         {
             Items.Clear();
-            foreach (UICommand c in Commands) Items.Add(c.CreateItem(CommandBarType != CommandBarType.ToolBar, CommandManager, RaiseCommandClick));
+            foreach (UICommand c in Commands) Items.Add(c.CreateItem(CommandBarType != CommandBarType.ToolBar, true, CommandManager, RaiseCommandClick));
         }
         public string Key { get; set; }
         public UICommandCollection Commands { get; } = new UICommandCollection();
@@ -210,7 +239,7 @@ namespace Janus.Windows.UI.CommandBars
             Strip.Opening += (s, e) =>
             {
                 Strip.Items.Clear();
-                foreach (UICommand c in Commands) Strip.Items.Add(c.CreateItem(true, CommandManager, (o, a) => CommandManager?.RaiseCommandClick(a)));
+                foreach (UICommand c in Commands) Strip.Items.Add(c.CreateItem(true, false, CommandManager, (o, a) => CommandManager?.RaiseCommandClick(a)));
                 e.Cancel = Strip.Items.Count == 0;
             };
         }
@@ -238,8 +267,8 @@ namespace Janus.Windows.UI.CommandBars
     /// <summary>Holds the commands, bars and context menus of a form and raises CommandClick for any of them.</summary>
     public class UICommandManager : Component, ISupportInitialize
     {
-        public UICommandManager() { }
-        public UICommandManager(IContainer container) { container?.Add(this); }
+        public UICommandManager() { Commands.Added = c => c.Manager = this; }
+        public UICommandManager(IContainer container) : this() { container?.Add(this); }
         public Guid Id { get; set; }
         public UICommandCollection Commands { get; } = new UICommandCollection();
         public UICommandBarCollection CommandBars { get; } = new UICommandBarCollection();
@@ -262,6 +291,8 @@ namespace Janus.Windows.UI.CommandBars
         public void UnmergeCommandManager() { }
         public void SetContextMenu(Control control, UIContextMenu menu) { control.ContextMenuStrip = menu?.Strip; }
         internal bool Initialized;
+        /// <summary>A command's control given after the bars are built: the bars show it.</summary>
+        internal void RebuildBars() { if (Initialized) foreach (UICommandBar bar in CommandBars) bar.Rebuild(); }
         public void BeginInit() { }
         public void EndInit()
         {

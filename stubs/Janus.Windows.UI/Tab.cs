@@ -60,6 +60,17 @@ namespace Janus.Windows.UI.Tab
             base.OnControlRemoved(e);
             if (e.Control == m_previous) m_previous = null;
         }
+        /// <summary>A page removed: the tab then selected is shown and raised as SelectedTabChanged.</summary>
+        protected override Control.ControlCollection CreateControlsInstance() => new PageCollection(this);
+        class PageCollection : TabControl.ControlCollection
+        {
+            readonly UITab m_owner;
+            public PageCollection(UITab owner) : base(owner) { m_owner = owner; }
+            public override void Remove(Control value) { base.Remove(value); m_owner.SelectedTab?.Show(); m_owner.RaiseSelectedTabChanged(); }
+        }
+        /// <summary>The focus leaving a page being removed passes to the tab control before its selected index
+        /// follows the removal: no selected page is entered then.</summary>
+        protected override void OnEnter(EventArgs e) { if (SelectedIndex < TabCount) base.OnEnter(e); }
         void RaiseSelectedTabChanged()
         {
             var page = SelectedTab;

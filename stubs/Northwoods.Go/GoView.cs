@@ -23,6 +23,7 @@ namespace Northwoods.Go
         {
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
             BackColor = Color.White;
+            AllowDrop = true;
             Selection = new GoSelection(this);
             Layers = new GoLayerCollection(null, this);
             Grid = new GoGrid();
@@ -233,6 +234,8 @@ namespace Northwoods.Go
         protected override void OnMouseUp(MouseEventArgs e) { Input(e); base.OnMouseUp(e); Tool.DoMouseUp(); }
         protected override void OnMouseWheel(MouseEventArgs e) { Input(e); base.OnMouseWheel(e); Tool.DoMouseWheel(); }
         protected override void OnMouseHover(EventArgs e) { base.OnMouseHover(e); Tool.DoMouseHover(); }
+        /// <summary>Drops are taken as copies where the source allows one; a subclass may set another effect.</summary>
+        protected override void OnDragEnter(DragEventArgs e) { e.Effect = e.AllowedEffect & DragDropEffects.Copy; base.OnDragEnter(e); }
         protected override void OnKeyDown(KeyEventArgs e)
         {
             LastInput.KeyEventArgs = e; LastInput.Key = e.KeyCode; LastInput.Modifiers = e.Modifiers;

@@ -130,13 +130,22 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		// a box dragged from the library panel is placed where it is dropped
 		protected override void OnDragOver(System.Windows.Forms.DragEventArgs e)
 		{
-			e.Effect = !SchemaLocked && e.Data.GetDataPresent(typeof(RALROVO.EvaluationEngine.FBD.FBDDescription)) ? System.Windows.Forms.DragDropEffects.Copy : System.Windows.Forms.DragDropEffects.None;
+			e.Effect = !SchemaLocked && DroppedDescription(e.Data) != null ? System.Windows.Forms.DragDropEffects.Copy : System.Windows.Forms.DragDropEffects.None;
 			base.OnDragOver(e);
+		}
+
+		// the library panel drags the box's description under the name of its own type, a subclass of FBDDescription
+		private static RALROVO.EvaluationEngine.FBD.FBDDescription DroppedDescription(System.Windows.Forms.IDataObject data)
+		{
+			foreach (string format in data.GetFormats())
+				if (data.GetData(format) is RALROVO.EvaluationEngine.FBD.FBDDescription description)
+					return description;
+			return null;
 		}
 
 		protected override void OnDragDrop(System.Windows.Forms.DragEventArgs e)
 		{
-			RALROVO.EvaluationEngine.FBD.FBDDescription description = e.Data.GetData(typeof(RALROVO.EvaluationEngine.FBD.FBDDescription)) as RALROVO.EvaluationEngine.FBD.FBDDescription;
+			RALROVO.EvaluationEngine.FBD.FBDDescription description = DroppedDescription(e.Data);
 			if (description != null && !SchemaLocked)
 			{
 				Gadget gadget = m_store.CreateNodeGadget(m_store.CreateEngineNode(description), true, description);

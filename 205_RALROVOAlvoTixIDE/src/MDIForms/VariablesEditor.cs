@@ -149,8 +149,9 @@ namespace RALROVO.AlvoTix.IDE.MDIForms
 			panel.Text = "History - " + project.Name;
 			panel.InnerContainer = new UIPanelInnerContainer();
 			graph.Dock = DockStyle.Fill;
+			graph.Tag = project;
 			panel.InnerContainer.Controls.Add(graph);
-			panel.Tag = project;
+			panel.Tag = "History"; // the tool panels the main form removes before saving its layout are known by their tag
 			m_history_panels.Add(panel);
 			(ide_automation.MainForm as MainForm).uiMainPanelManager.Panels.Add(panel);
 		}
@@ -159,7 +160,7 @@ namespace RALROVO.AlvoTix.IDE.MDIForms
 		public static void CleanupVariablesInHistoryWindow(PLCProject project, IIDEAutomation ide_automation)
 		{
 			foreach (UIPanel panel in m_history_panels)
-				if (panel.Tag == project)
+				if (panel.InnerContainer.Controls[0].Tag == project)
 					(panel.InnerContainer.Controls[0] as HistoryMonitorGraph).CleanupLines(project.Evaluation.Variables);
 		}
 
