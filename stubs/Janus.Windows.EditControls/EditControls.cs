@@ -48,6 +48,8 @@ namespace Janus.Windows.EditControls
         public Janus.Windows.UI.BorderStyle BorderStyle { get; set; }
         public Janus.Windows.UI.VisualStyle VisualStyle { get; set; }
         public new UIComboBoxItem SelectedItem { get => base.SelectedItem as UIComboBoxItem; set => base.SelectedItem = value; }
+        /// <summary>The selected item's value.</summary>
+        public new object SelectedValue => SelectedItem?.Value;
         public Control TextBox => this;
         public event EventHandler Closed { add => DropDownClosed += value; remove => DropDownClosed -= value; }
     }
