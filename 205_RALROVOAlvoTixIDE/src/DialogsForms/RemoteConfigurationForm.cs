@@ -117,14 +117,15 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 			FileManager.SendLocalFileToRemoteDevice(owner, project.RemoteDeviceSynchronizer, environment.ConfigurationFile, project.ProjectFolder + Path.DirectorySeparatorChar, environment.DeviceDirectory);
 		}
 
+		/// <summary>
+		/// Turns the periodic reading of the device's values on or off: the synchronizer's thread,
+		/// started on connect, reads only while DoDataRetrieval is set.
+		/// </summary>
 		public static void SetRemoteRefresh(PLCProject project, bool start)
 		{
 			if (!Connected(project))
 				return;
-			if (start)
-				project.RemoteDeviceSynchronizer.StartSynchronization();
-			else
-				project.RemoteDeviceSynchronizer.StopSynchronization();
+			project.RemoteDeviceSynchronizer.DoDataRetrieval = start;
 		}
 
 		public static void SendOrReceiveValues(PLCProject project, bool send)

@@ -248,11 +248,11 @@ namespace RALROVO.Tests.Ide
                 Assert.True(File.Exists(Path.Combine(dir, "Prj.splcproj")));
                 project.RemoteDeviceSynchronizer.StopRemoteProgram();
                 project.RemoteDeviceSynchronizer.RunRemoteProgram(DeviceRunMode.FullRun);
-                for (int i = 0; i < 50 && b.EngineVariable.GetDoubleValue() != 5.0; i++)
-                {
+                // its values come in through the synchronizer MainForm.ConnectToDevice starts and Remote, Start remote refresh
+                project.RemoteDeviceSynchronizer.StartSynchronization();
+                RemoteConfigurationForm.SetRemoteRefresh(project, true);
+                for (int i = 0; i < 100 && b.EngineVariable.GetDoubleValue() != 5.0; i++)
                     Thread.Sleep(100);
-                    project.RemoteDeviceSynchronizer.SendOrReceiveValues(false);
-                }
                 Assert.Equal(5.0, b.EngineVariable.GetDoubleValue());
                 project.RemoteDeviceSynchronizer.DisconnectDevice();
             }
