@@ -137,7 +137,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		}
 
 		// Rebuilds the port links from the engine: each input is linked to the port that
-		// drives its attached variable.
+		// drives its attached variable, a link the engine already holds.
 		public void ConnectPorts(bool p_force, bool p_visual, bool p_save_undo)
 		{
 			foreach (GadgetIOPort port in m_ports)
@@ -145,8 +145,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 				if (port.IsInput() && port.Terminal.AttachedVariable != null)
 				{
 					IGadgetIOPort source = m_parent.FindTerminalSourcePort(port.Terminal);
-					if (source != null)
-						port.Connect(source, p_force, p_visual, p_save_undo);
+					if (source != null && port.Connect(source, p_force, p_visual, p_save_undo))
+						port.LinkedInEngine = true;
 				}
 			}
 		}

@@ -34,7 +34,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		private Terminal m_terminal;
 		private List<GadgetIOPortSource> m_port_sources = new List<GadgetIOPortSource>();
 
-		// the engine terminal has the link's variable attached (set by Gadget.SetInEnginePresence)
+		// the engine terminal has the link's variable attached (set by Gadget.SetInEnginePresence,
+		// or by Gadget.ConnectPorts for a link read from the engine)
 		internal bool LinkedInEngine;
 
 		public GadgetIOPort(GadgetsStore p_parent_gadgets_store, Gadget p_parent, Terminal p_terminal)

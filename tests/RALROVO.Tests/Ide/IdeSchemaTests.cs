@@ -132,6 +132,34 @@ namespace RALROVO.Tests.Ide
             Directory.Delete(dir, true);
         }
 
+        [Fact]
+        public void ClearFieldOnAReopenedSchemaDetachesTheVariableFromTheBoxInput()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-clear-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            PLCProject project = NewProject(dir);
+            FUPLASchema schema = project.FUPLA.AddSchemaNode().Schema;
+            PLCVisualSchema view = Show(schema);
+            Gadget min = AddBox(schema, project);
+            var input = new DoubleVariable("in", "", Guid.NewGuid(), 3.0);
+            project.Evaluation.Variables.InsertVariable(input.GUID, new VariableItem(input));
+            view.CreateVariable(input.GUID, Side.LEFT);
+            view.SchemaDocument.CreateLink(view.SchemaDocument.LeftVars.GetVariableField(input.GUID).VariableTerminal, ((PLCVisualBox)min.VisualBox).getTerminalById("x1"));
+            string file = schema.FindFileName();
+            schema.SaveToXML(file);
+            schema.GadgetsStore.FillEngine(project.Evaluation); // the project's save puts the boxes into the engine (FillEvaluation)
+
+            // reopened: the project's load fills the schema's gadgets from the engine (SchemaNode.LoadFromXML), then its window reads the drawing
+            var reopened = new FUPLASchema(project.FUPLA.IDEAutomation, schema.Name, project.FUPLA.RootNode, schema.GUID, project.Evaluation);
+            reopened.GadgetsStore.EasyFillGadgets(project.Evaluation, false);
+            PLCVisualSchema view2 = Show(reopened);
+            Assert.True(reopened.LoadFromXML(file));
+            view2.SchemaDocument.LeftVars.GetVariableField(input.GUID).VariableTerminal.OnMenuCommand(view2, "ClearField");
+            Assert.Empty(view2.SchemaDocument.LinksLayer.OfType<IGoLink>());
+            Assert.NotSame(input, min.Node.Inputs["x1"].AttachedVariable);
+            Directory.Delete(dir, true);
+        }
+
         // the user, under Xvfb, answers the modal dialog named form_type
         static void Answer(string form_type, Action<Form> answer)
         {
