@@ -162,9 +162,10 @@ namespace Northwoods.Go
             foreach (GoObject o in Document) if (o.Selectable && o.CanView()) Selection.Add(o);
             SelectionFinished?.Invoke(this, EventArgs.Empty);
         }
+        /// <summary>Removes the deletable selected objects; a link leaves its ports first (their setters run while it is in the document).</summary>
         public void DeleteSelection(GoSelection sel)
         {
-            foreach (GoObject o in sel.ToArray()) if (o.Deletable) o.Remove();
+            foreach (GoObject o in sel.ToArray()) if (o.Deletable) { (o as GoLink)?.Unlink(); o.Remove(); }
             sel.Clear();
         }
         internal void RaiseSelectionStarting() { SelectionStarting?.Invoke(this, EventArgs.Empty); }

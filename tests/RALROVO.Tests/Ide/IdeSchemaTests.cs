@@ -160,6 +160,28 @@ namespace RALROVO.Tests.Ide
             Directory.Delete(dir, true);
         }
 
+        // a link deleted as the Delete key deletes the view's selection
+        [Fact]
+        public void ALinkDeletedFromTheSchemaDetachesTheVariableFromTheBoxInput()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-delete-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            PLCProject project = NewProject(dir);
+            FUPLASchema schema = project.FUPLA.AddSchemaNode().Schema;
+            PLCVisualSchema view = Show(schema);
+            Gadget min = AddBox(schema, project);
+            var input = new DoubleVariable("in", "", Guid.NewGuid(), 3.0);
+            project.Evaluation.Variables.InsertVariable(input.GUID, new VariableItem(input));
+            view.CreateVariable(input.GUID, Side.LEFT);
+            var link = view.SchemaDocument.CreateLink(view.SchemaDocument.LeftVars.GetVariableField(input.GUID).VariableTerminal, ((PLCVisualBox)min.VisualBox).getTerminalById("x1"));
+            Assert.Same(input, min.Node.Inputs["x1"].AttachedVariable);
+            view.Selection.Add((GoObject)link);
+            view.DeleteSelection(view.Selection);
+            Assert.Empty(view.SchemaDocument.LinksLayer.OfType<IGoLink>());
+            Assert.NotSame(input, min.Node.Inputs["x1"].AttachedVariable);
+            Directory.Delete(dir, true);
+        }
+
         // the user, under Xvfb, answers the modal dialog named form_type
         static void Answer(string form_type, Action<Form> answer)
         {
