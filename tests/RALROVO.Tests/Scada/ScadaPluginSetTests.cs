@@ -15,6 +15,7 @@ namespace RALROVO.Tests.Scada
     /// Loader finds each folder's libraries, and creating them (the kernel's LibraryClient) meets
     /// the licence check every module library holds: no key is made, so it refuses.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class ScadaPluginSetTests
     {
         static readonly string HostDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../423_RALROVOSCADAServerHost/bin/Debug/net48"));

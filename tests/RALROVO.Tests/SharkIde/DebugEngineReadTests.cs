@@ -18,6 +18,7 @@ namespace RALROVO.Tests.SharkIde
     /// Run in a domain based in the shell's folder, where the IDE loads the debug engine from (it refers to WPF,
     /// which Mono lacks; the reading itself needs none of it), against the loopback SSCP peer.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class DebugEngineReadTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

@@ -11,6 +11,7 @@ namespace RALROVO.Tests.SharkIde
     /// reverses it, and an order that leaves out a byte of the value is refused. Run in a domain based in the shell's
     /// folder, where the IDE loads 424 from (it refers to WPF, which Mono lacks; the rule needs none of it).
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class DeployByteOrderTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

@@ -16,6 +16,7 @@ namespace RALROVO.Tests.SharkIde
     /// IDE loads the HMI base from (it refers to WPF, which Mono lacks; the driver needs none of it), against the
     /// loopback SSCP peer. The type ids the HMI data gives variables are checked there too.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class HmiCommissioningDriverTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

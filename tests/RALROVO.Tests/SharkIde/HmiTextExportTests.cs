@@ -20,6 +20,7 @@ namespace RALROVO.Tests.SharkIde
     /// 419's ItemProperties with WPF-typed fields) don't load, so here the page bundles of a text export are built
     /// (in a domain based in the shell's folder) and a menu as the page step hands it on is written as the writer does.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class HmiTextExportTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

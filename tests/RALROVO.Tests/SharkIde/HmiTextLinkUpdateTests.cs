@@ -15,6 +15,7 @@ namespace RALROVO.Tests.SharkIde
     /// class holds WPF-typed fields and doesn't load under Mono.) Run in a domain based in the shell's folder, where
     /// the IDE loads 262 from.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class HmiTextLinkUpdateTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

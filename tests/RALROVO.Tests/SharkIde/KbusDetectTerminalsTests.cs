@@ -16,6 +16,7 @@ namespace RALROVO.Tests.SharkIde
     /// based in the shell's folder, where the IDE loads the module from (it refers to WPF, which Mono lacks; the
     /// listing needs none of it).
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class KbusDetectTerminalsTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

@@ -12,6 +12,7 @@ namespace RALROVO.Tests.SharkIde
     /// folder (419 refers to WPF, which Mono lacks, so it is not loaded into the tests' domain); the
     /// installed-product query that follows is Windows only (msi.dll).
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class LauncherVersionTests
     {
         static readonly string LauncherDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../252_RALROVOSharkPLCIDELauncher/bin/Debug/net48"));

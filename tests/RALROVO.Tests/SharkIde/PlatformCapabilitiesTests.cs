@@ -18,6 +18,7 @@ namespace RALROVO.Tests.SharkIde
     /// module list names, loaded by its own GetModulesCatalog, in a domain based in the shell's folder (the modules
     /// refer to WPF, which Mono lacks; none of it runs here).
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class PlatformCapabilitiesTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

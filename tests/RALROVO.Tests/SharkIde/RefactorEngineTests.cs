@@ -21,6 +21,7 @@ namespace RALROVO.Tests.SharkIde
     /// where the IDE loads the module from (it and AppCore refer to WPF, which Mono lacks; what runs here needs none
     /// of it): AppCore's task manager gets the module's tasks and bundle as the base module registers its exports.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class RefactorEngineTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

@@ -20,6 +20,7 @@ namespace RALROVO.Tests.SharkIde
     /// folder, where the IDE loads 156 from (it refers to WPF, which Mono lacks; the writing needs none of it), the
     /// reader in one based in the SCADA server's folder.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class ScadaSchemasExportTests
     {
         static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../");

@@ -16,6 +16,7 @@ namespace RALROVO.Tests.SharkIde
     /// projects' outputs land beside the shell (its project references them): the list names exactly
     /// the IDE assemblies there, but those Bootstrapper.Run catalogs itself.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class ShellModulesTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

@@ -18,6 +18,7 @@ namespace RALROVO.Tests.SharkIde
     /// the code RecompileCode compiles with the run projects) and the FBD pre-compile step's group (369's FbdTemplates,
     /// a diagram's code unit), each rendered over attributes shaped as their callers add them and compiled by 390.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class StringTemplateResourcesTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));

@@ -20,6 +20,7 @@ namespace RALROVO.Tests.SharkIde
     /// WPF-typed fields), so its file steps run here through 393's own helpers, in a domain based in the shell's
     /// folder where the IDE loads 393 from, against the loopback SSCP peer.
     /// </summary>
+    [Collection(OtherFoldersLast.Collection)]
     public class WebUploadTests
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));
