@@ -179,7 +179,6 @@ namespace RALROVO.AlvoTix.Touchscreen
             
             m_once_connected = false;
             m_tries = 0;
-            m_no_config_file = false;
             m_logout_counter = 0;
             m_logout_timeout = DEFAULT_LOGOUT_TIMEOUT;
 
