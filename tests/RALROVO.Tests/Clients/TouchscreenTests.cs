@@ -1,7 +1,10 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using RALROVO.AlvoTix.DataAccess;
 using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.DataAccess.RemoteAccess;
@@ -85,6 +88,37 @@ namespace RALROVO.Tests.Clients
                 runtime.StopDevice();
                 File.Delete(config);
             }
+        }
+
+        // 211 started on a config file that doesn't exist: "Config file not found" is the only
+        // message, and Load closes the form before any communication starts.
+        [Fact]
+        public void MissingConfigFileEndsTheTouchscreenOnLoad()
+        {
+            int messages = 0;
+            var dismiss = new System.Windows.Forms.Timer { Interval = 200 };
+            dismiss.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().DeclaringType == typeof(MessageBox)).ToList())
+                {
+                    messages++;
+                    box.Close();
+                }
+            };
+            dismiss.Start();
+            var form = new TouchscreenForm("nosuch.config", new Rectangle(0, 0, 640, 480), true, false, false, false, false, 60);
+            form.Show();
+            for (int i = 0; i < 20 && !form.IsDisposed; i++)
+            {
+                Thread.Sleep(100);
+                Application.DoEvents();
+            }
+            dismiss.Stop();
+            bool ended = form.IsDisposed;
+            if (!ended)
+                form.Close();
+            Assert.True(ended);
+            Assert.Equal(1, messages);
         }
     }
 }
