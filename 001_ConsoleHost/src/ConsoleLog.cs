@@ -28,7 +28,7 @@ namespace ConsoleHost
         public virtual void WriteLine(string text, EventLogEntryType type, params object[] parms)
         {
             // The type chooses no icon here; only the text and parameters reach the console.
-            Console.WriteLine(string.Format("{0} {1}", text, parms));
+            Console.WriteLine(parms == null || parms.Length == 0 ? text : string.Format(text, parms));
         }
 
         /// <summary>
