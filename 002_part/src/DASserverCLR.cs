@@ -125,7 +125,7 @@ public partial class AppWrapper
         int result;
         var handles = new int[numItems];
         for (int i = 0, loopTo = numItems; i < loopTo; i++)
-            handles[i] = *(int*)((int)appHandles + i * checked((int)sizeof(int)));
+            handles[i] = appHandles[i];
         int m_retVal;
         m_retVal = m_drv.RefreshItems(handles);
 
