@@ -235,10 +235,10 @@ namespace RALROVO.Audit.Shared
 
             // numbers here - but remove , which may be there in case of several languages in one system
             value = value.Replace(',', '.');
-            // A dot selects double, a leading minus selects long, and anything else selects ulong.
+            // A dot or an exponent selects double, a leading minus selects long, and anything else selects ulong.
             // So 5 reads back as ulong 5 and -5 as long, whatever the original type. Unparseable
             // text stays a string.
-            if(value.Contains(".") == true)
+            if(value.Contains(".") == true || value.IndexOfAny(new char[] { 'E', 'e' }) >= 0)
             {
                 double res;
 
@@ -315,10 +315,19 @@ namespace RALROVO.Audit.Shared
                 res = new object[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    res[i] = ConvertStringToObject(list[i]);
+                    res[i] = ConvertStringToObject(EscapeSplitPart(list[i]));
                 }
             }
             return res;
+        }
+
+        private static string EscapeSplitPart(string part)
+        {
+            if (part != null && part.Length >= 2 && part[0] == '"' && part[part.Length - 1] == '"')
+            {
+                return SerializeString(part.Substring(1, part.Length - 2), true);
+            }
+            return part;
         }
 
         /// <summary>
