@@ -365,8 +365,12 @@ namespace RALROVO.Audit.Shared
                 builder.Append(parameters[i].Item1);
 
                 Func<object, string> serializer = null;
-                // A null value is treated as a string for the type lookup, so it passes null to
-                // the string serializer.
+                // A null value is written with the [null] tag and never reaches a serializer.
+                if (parameters[i].Item2 == null)
+                {
+                    builder.Append("[null]/");
+                    continue;
+                }
                 Type type = (parameters[i].Item2 ?? String.Empty).GetType();
                 if (type.IsEnum)
                 {
