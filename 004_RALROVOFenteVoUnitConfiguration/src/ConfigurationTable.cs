@@ -468,13 +468,13 @@ namespace RALROVO.FenteVo.UnitConfiguration
             {
                 float val = BitConverter.ToSingle(temp, 0);
                 val *= ((float)Math.Pow(10, co.DecimalPlaces));
-                temp = BitConverter.GetBytes((long)val);
+                temp = BitConverter.GetBytes((long)Math.Round(val, MidpointRounding.AwayFromZero));
             }
             else if (stType == StType.Lreal)
             {
                 double val = BitConverter.ToDouble(temp, 0);
                 val *= (Math.Pow(10, co.DecimalPlaces));
-                temp = BitConverter.GetBytes((long)val);
+                temp = BitConverter.GetBytes((long)Math.Round(val, MidpointRounding.AwayFromZero));
             }
 
             // Keeps the low-order bytes, because the host is little-endian; larger values are
