@@ -79,7 +79,7 @@ namespace RALROVO.Drivers.SscpParser
         /// <summary>
         /// 
         /// </summary>
-        Format          = (int)ExceptionCategory.BuiltIn,
+        Format          = (int)ExceptionCategory.Format,
 
         /// <summary>
         /// 

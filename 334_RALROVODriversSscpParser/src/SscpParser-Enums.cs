@@ -234,11 +234,7 @@ namespace RALROVO.Drivers.SscpParser
     public enum ExceptionErrorCode
     {
         NoError                         = 0,
-        /// <summary>
-        /// Format uses bit 25, the same value as BuiltIn and as ExceptionCategory.BuiltIn, not
-        /// ExceptionCategory.Format (bit 24). Both names therefore parse to one value.
-        /// </summary>
-        Format                          = (1 << 25),
+        Format                          = (int)ExceptionCategory.Format,
         BuiltIn                         = (1 << 25),
         /// <summary>
         /// The interpreter codes OR a sequence number into bit 26, so the low bits give the index
