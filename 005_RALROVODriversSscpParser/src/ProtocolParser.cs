@@ -383,7 +383,7 @@ namespace RALROVO.Drivers.SscpParser {
                 offset += proxyIdBytes.Length;
             }
 
-            int packetSize = offset;
+            int packetSize = offset - origOffset;
 
             PlaceChecksum(buffer, origOffset, packetSize, out int checksumLen);
             return packetSize + checksumLen;
@@ -403,8 +403,8 @@ namespace RALROVO.Drivers.SscpParser {
         /// <param name="requestedSize">Number of bytes to be returned in the response</param>
         /// <returns>Length of created message.</returns>
         public int CreateGetBasicInfo(byte[] buffer, int offset, long serialNumber, string userName, string password, int startOffset, int requestedSize) {
-            byte[] userNameBytes = Encoding.UTF8.GetBytes(userName);
-            byte[] pswBytes = Encoding.UTF8.GetBytes(password);
+            byte[] userNameBytes = Encoding.UTF8.GetBytes(userName ?? string.Empty);
+            byte[] pswBytes = Encoding.UTF8.GetBytes(password ?? string.Empty);
 
             int origoffset = offset;
             int headerLen;
@@ -462,8 +462,8 @@ namespace RALROVO.Drivers.SscpParser {
         /// <returns>Length of created message.</returns>
         public int CreateSetBasicInfo(byte[] buffer, int offset, long serialNumber, string userName, string password,
                                        byte sequenceId, int configurationSize, int startOffset, int dataSize, byte[] data) {
-            byte[] userNameBytes = Encoding.UTF8.GetBytes(userName);
-            byte[] pswBytes = Encoding.UTF8.GetBytes(password);
+            byte[] userNameBytes = Encoding.UTF8.GetBytes(userName ?? string.Empty);
+            byte[] pswBytes = Encoding.UTF8.GetBytes(password ?? string.Empty);
 
             int origoffset = offset;
             offset = PlaceHeader(buffer, offset, out _);
@@ -1336,6 +1336,13 @@ namespace RALROVO.Drivers.SscpParser {
         private ErrorCodes CheckCommonErrorCodes(byte[] buffer, int offset, ushort originalFunction) {
             ushort packetFunction = BEConverter.GetUint16FromBuffer(buffer, offset);
 
+            if (packetFunction == 0xFFFF) {
+                return ErrorCodes.InsufficientRights;
+            }
+            if (packetFunction == 0xFFFE) {
+                return ErrorCodes.InvalidFunction;
+            }
+
             // Check for mismatched function and for invalid message errorcodes
             if ((packetFunction & ProtocolParser.SscpFunctionMask) != originalFunction) {
                 if (packetFunction == 0xFFFD) {
@@ -1343,13 +1350,6 @@ namespace RALROVO.Drivers.SscpParser {
                 } else {
                     throw new SscpErrorException(ErrorCodes.InvalidFunction);
                 }
-            }
-
-            if (packetFunction == 0xFFFF) {
-                return ErrorCodes.InsufficientRights;
-            }
-            if (packetFunction == 0xFFFE) {
-                return ErrorCodes.InvalidFunction;
             }
 
             if ((packetFunction & ProtocolParser.SscpErrorMask) == ProtocolParser.SscpErrorMask) {
@@ -1809,11 +1809,12 @@ namespace RALROVO.Drivers.SscpParser {
             ushort packetSize = BEConverter.GetUint16FromBuffer(buffer, offset + 2);
 
             plcStatistics = new PlcStatistics();
-            offset = 5;
+            offset += 4;
+            int payloadEnd = offset + packetSize;
             plcStatistics.Version = buffer[offset++];
 
             if (plcStatistics.Version >= 4) {
-                int maxOffset = packetSize + 5;
+                int maxOffset = payloadEnd;
                 while (offset < maxOffset) {
                     var blockType = (StatisticsBlockType)buffer[offset++];
                     var sectionLength = buffer[offset++];
@@ -1941,7 +1942,7 @@ namespace RALROVO.Drivers.SscpParser {
                 offset += 8;
                 plcStatistics.FailedTasksMask = BEConverter.GetUint64FromBuffer(buffer, offset);
                 offset += 8;
-                if ((plcStatistics.Version >= 2) && (packetSize > offset)) {
+                if ((plcStatistics.Version >= 2) && (payloadEnd > offset)) {
                     plcStatistics.ContainsMemoryUsage = true;
                     plcStatistics.TotalHeap = BEConverter.GetUint16FromBuffer(buffer, offset);
                     offset += 2;

@@ -502,7 +502,7 @@ namespace RALROVO.Drivers.SscpParser
                 offset += proxyIdEncoded.Length;
             }
 
-            int messageLen = offset;
+            int messageLen = offset - messageStart;
 
             int footerLen;
             PlaceChecksum(buffer, messageStart, messageLen, out footerLen);
@@ -512,8 +512,8 @@ namespace RALROVO.Drivers.SscpParser
 
         public int CreateGetBasicInfo(byte[] buffer, int offset, Int64 serialNumber, string userName, string password, int startOffset, int requestedSize)
         {
-            byte[] userNameEncoded = Encoding.UTF8.GetBytes(userName);
-            byte[] passwordEncoded = Encoding.UTF8.GetBytes(password);
+            byte[] userNameEncoded = Encoding.UTF8.GetBytes(userName ?? string.Empty);
+            byte[] passwordEncoded = Encoding.UTF8.GetBytes(password ?? string.Empty);
 
             int messageLen = offset;
 
@@ -567,8 +567,8 @@ namespace RALROVO.Drivers.SscpParser
 
         public int CreateSetBasicInfo(byte[] buffer, int offset, Int64 serialNumber, string userName, string password, byte sequenceId, int configurationSize, int startOffset, int dataSize, byte[] data)
         {
-            byte[] userNameEncoded = Encoding.UTF8.GetBytes(userName);
-            byte[] passwordEncoded = Encoding.UTF8.GetBytes(password);
+            byte[] userNameEncoded = Encoding.UTF8.GetBytes(userName ?? string.Empty);
+            byte[] passwordEncoded = Encoding.UTF8.GetBytes(password ?? string.Empty);
 
             int messageLen = offset;
 
@@ -625,8 +625,8 @@ namespace RALROVO.Drivers.SscpParser
 
         public int CreateRebootPlcBasic(byte[] buffer, int offset, Int64 serialNumber, string userName, string password)
         {
-            byte[] userNameEncoded = Encoding.UTF8.GetBytes(userName);
-            byte[] passwordEncoded = Encoding.UTF8.GetBytes(password);
+            byte[] userNameEncoded = Encoding.UTF8.GetBytes(userName ?? string.Empty);
+            byte[] passwordEncoded = Encoding.UTF8.GetBytes(password ?? string.Empty);
 
             int messageLen = offset;
 
@@ -2416,13 +2416,14 @@ namespace RALROVO.Drivers.SscpParser
 
             plcStatistics = new PlcStatistics();
 
-            offset = 5;
+            offset += 4;
+            int dataEnd = offset + dataLen;
 
             plcStatistics.Version = buffer[offset++];
 
             if(plcStatistics.Version >= 4)
             {
-            	int end = dataLen + 5;
+            	int end = dataEnd;
             	
             	while(offset < end)
             	{
@@ -2604,7 +2605,7 @@ namespace RALROVO.Drivers.SscpParser
                 plcStatistics.FailedTasksMask = BEConverter.GetUint64FromBuffer(buffer, offset);
                 offset += 8;
 
-                if (plcStatistics.Version >= 2 && dataLen > offset)
+                if (plcStatistics.Version >= 2 && dataEnd > offset)
                 {
                     plcStatistics.ContainsMemoryUsage = true;
                     plcStatistics.TotalHeap = BEConverter.GetUint16FromBuffer(buffer, offset);
