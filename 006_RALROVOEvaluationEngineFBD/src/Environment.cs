@@ -88,8 +88,8 @@ namespace RALROVO.EvaluationEngine.FBD
             {
                 m_current_simulation_time = newTime;
             }
-            // The next delta is measured from the adjusted time, not from the raw newTime.
-            m_last_simulation_time = m_current_simulation_time;
+            // The next delta is measured from the raw newTime, so the simulation time resyncs.
+            m_last_simulation_time = newTime;
         }
 
         /// <summary>
