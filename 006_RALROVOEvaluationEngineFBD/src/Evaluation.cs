@@ -600,7 +600,7 @@ namespace RALROVO.EvaluationEngine.FBD
 		internal static void InitializeSingleExpression(Evaluation evaluation, FunctionNode expression, InitializationReason reason)
 		{
 			// 17.5.2006: Node state obsolete
-			if (expression.IsObsoleteNode())
+			if (reason == InitializationReason.Compilation && expression.IsObsoleteNode())
 			{
 				evaluation.CompilerResults.AddMessage(new CompilerMessage(CompilerMessageType.Warning, "W002", string.Format("The node \"{0}\" is obsolete. Consider its replacement.", expression.NodeName), expression));
 			}
