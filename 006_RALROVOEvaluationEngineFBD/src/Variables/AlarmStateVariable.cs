@@ -205,7 +205,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		}
 		public override void SetStringValue(string val, ValueAttributes value_attribs)
 		{
-			// A failed conversion stages 0 but keeps the previous staged attributes.
+			// A failed conversion stages a low byte of 0, keeping the alarm-state bits and the previous staged attributes.
 			try
 			{
 				SetInt64Value(Convert.ToInt64(val), value_attribs);
@@ -213,7 +213,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			catch
 			{
 				lock (m_value_access_lock)
-					m_temp_value = 0; //Not sure what else to do here
+					m_temp_value = m_value & 0xFFFFFF00; //Not sure what else to do here
 			}
 		}
 
@@ -241,7 +241,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			catch
 			{
 				lock (m_value_access_lock)
-					m_temp_value = 0; //Not sure what else to do here
+					m_temp_value = m_value & 0xFFFFFF00; //Not sure what else to do here
 			}
 		}
 
