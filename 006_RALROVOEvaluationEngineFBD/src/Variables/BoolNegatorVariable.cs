@@ -154,7 +154,7 @@ internal class BoolNegatorVariable : IVariable, IInputTransformationVariable
   {
     // Convert.ToBoolean accepts only "True" or "False" (case-insensitive) here; any other text
     // throws FormatException.
-    m_source.SetStringValue((!Convert.ToBoolean(val)).ToString(CultureInfo.InvariantCulture), value_attribs);
+    m_source.SetStringValue(System.Xml.XmlConvert.ToString(!Convert.ToBoolean(val)), value_attribs);
   }
 
   public override object GetValue()
