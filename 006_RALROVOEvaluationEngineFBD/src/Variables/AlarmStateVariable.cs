@@ -33,6 +33,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
             {
                 m_value = 0; //not sure what else to do here
             }
+            m_temp_value = m_value;
 		}
 
 		public override Type UnderlyingType

@@ -32,6 +32,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			}
 			catch
 			{}
+			m_temp_value = m_value;
 		}
 
 		public BoolVariable (string variable_name, string unit, object init_value, FunctionNode parent_node) : this (variable_name, unit, Guid.Empty, init_value, parent_node)

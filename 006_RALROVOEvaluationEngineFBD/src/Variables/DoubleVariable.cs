@@ -36,6 +36,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				m_value = double.NaN;
 			}
+			m_temp_value = m_value;
 		}
 
         public DoubleVariable(string variable_name, string unit, Guid guid, object init_value)

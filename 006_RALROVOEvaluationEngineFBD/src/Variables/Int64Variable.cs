@@ -51,6 +51,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				m_value = 0;
 			}
+			m_temp_value = m_value;
 		}
 
 		public Int64Variable(string variable_name, string unit,

@@ -53,6 +53,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				m_value = TPGValue.CreateMinimalWellDefined();
 			}
+			TPGValue.Assign(ref m_temp_value, m_value);
 		}
 
 		/// <summary>

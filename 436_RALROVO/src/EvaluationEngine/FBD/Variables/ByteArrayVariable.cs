@@ -49,6 +49,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
                 // data array. CreateStringValue handles a null array.
                 m_value = default(ByteArrayValue);
             }
+            m_temp_value = m_value;
         }
 
         /// <summary>
