@@ -268,7 +268,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		public override void SetFromStorageString(string val)
 		{
 			lock (m_value_access_lock)
-				m_value = XmlConvert.ToInt64(val);
+				m_temp_value = m_value = XmlConvert.ToInt64(val);
 		}
 	}
 }

@@ -319,9 +319,9 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		{
 			lock (m_value_access_lock)
 			{
-				// Writes the value directly, bypassing the pending value; an invalid string throws
-				// and leaves it unchanged.
-				m_value = XmlConvert.ToBoolean (val);
+				// Writes the value and the pending value directly; an invalid string throws
+				// and leaves them unchanged.
+				m_temp_value = m_value = XmlConvert.ToBoolean (val);
 			}
 		}
 		#endregion

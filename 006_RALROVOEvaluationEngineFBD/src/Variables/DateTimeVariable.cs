@@ -329,7 +329,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
     public override void SetFromStorageString(string val)
     {
       lock(m_value_access_lock)
-        m_value = new DateTime(XmlConvert.ToInt64(val));
+        m_temp_value = m_value = new DateTime(XmlConvert.ToInt64(val));
     }
   }
 }

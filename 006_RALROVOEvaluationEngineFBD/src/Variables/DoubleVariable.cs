@@ -275,12 +275,13 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				return XmlConvert.ToString(m_value);
 		}
 		/// <summary>
-		/// Writes the committed value directly, bypassing staging and the cycle baseline.
+		/// Writes the committed value directly, bypassing the cycle baseline; the staged value is
+		/// set to match.
 		/// </summary>
 		public override void SetFromStorageString(string val)
 		{
 			lock (m_value_access_lock)
-				m_value = XmlConvert.ToDouble(val);
+				m_temp_value = m_value = XmlConvert.ToDouble(val);
 		}
 	}
 }

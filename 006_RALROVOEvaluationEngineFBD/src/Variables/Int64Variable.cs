@@ -358,9 +358,9 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 		{
 			lock (m_value_access_lock)
 			{
-				// Writes the committed value directly, skipping staging and attributes; an
+				// Writes the committed and the staged value directly, skipping attributes; an
 				// unparseable string throws.
-				m_value = XmlConvert.ToInt64(val);
+				m_temp_value = m_value = XmlConvert.ToInt64(val);
 			}
 		}
 	}

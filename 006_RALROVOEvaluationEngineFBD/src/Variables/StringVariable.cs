@@ -18,7 +18,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 
 		/// <summary>
 		/// Committed value returned by every getter and written to storage. The constructor and the
-		/// storage path set it directly, bypassing the staging step.
+		/// storage path set it directly and set the staged value to match.
 		/// </summary>
 		private string m_value;
 
@@ -49,6 +49,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				m_value = "";
 			}
+			m_temp_value = m_value;
 		}
 
 		/// <summary>
@@ -120,7 +121,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			{
 				value_attribs = m_value_attributes;
 				// A null m_value makes ToUpper throw. Every setter maps null to an empty string,
-				// but the staged value starts as null if CommitValue runs before any setter.
+				// and the staged value starts equal to the committed value.
 				return m_value.ToUpper() == "TRUE";
 			}
 		}
@@ -356,9 +357,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			lock (m_value_access_lock)
 			{
 				m_temp_value_attributes = value_attribs;
-				// Unlike the XmlConvert read path, this formats with the current culture. A
-				// decimal comma written here can fail to parse back as a double.
-				m_temp_value = val.ToString();
+				// Formatted culture-invariant, so the XmlConvert read path parses it back.
+				m_temp_value = val.ToString(CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -475,9 +475,10 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			lock (m_value_access_lock)
 			{
 				if (val == null) val = string.Empty;
-				// Restored values skip staging and change tracking, and go straight to the
-				// committed value.
+				// Restored values skip change tracking, and go straight to the committed value;
+				// the staged value is set to match.
 				m_value = val;
+				m_temp_value = val;
 			}
 		}
 

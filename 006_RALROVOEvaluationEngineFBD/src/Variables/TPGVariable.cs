@@ -607,6 +607,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
                     // instead of failing the restore.
                     m_value = TPGValue.CreateMinimalWellDefined();
                 }
+                TPGValue.Assign(ref m_temp_value, m_value);
             }
         }
         #endregion

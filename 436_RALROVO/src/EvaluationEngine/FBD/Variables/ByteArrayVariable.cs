@@ -466,6 +466,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				{
 					m_value = default(ByteArrayValue);
 				}
+				m_temp_value = m_value;
 			}
 		}
         #endregion OVERRIDES
