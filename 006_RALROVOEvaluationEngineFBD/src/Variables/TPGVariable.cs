@@ -314,8 +314,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				// lengths.
 				if (m_CycleInitValue.SpecialEvents != null) oldLength = m_CycleInitValue.SpecialEvents.Length;
 				if (m_value.SpecialEvents != null) newLength = m_value.SpecialEvents.Length;
-				// If the item count or the special-event count differs, the method returns true
-				// without updating the baseline. The next call then reports the change again.
+				// If the item count or the special-event count differs, the method updates the
+				// baseline and returns true.
 				if (old_items.Length == new_items.Length && oldLength == newLength)
 				{
 					bool equal = true;
@@ -338,11 +338,12 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 							}
 						}
 					}
-					// The baseline only moves forward after a same-length comparison, whether the
+					// The baseline moves forward after every comparison, whether the
 					// values are equal or not.
 					TPGValue.Assign(ref m_CycleInitValue, m_value);
 				    return !equal;
 				}
+				TPGValue.Assign(ref m_CycleInitValue, m_value);
 			    return true;
 			}
 		}
