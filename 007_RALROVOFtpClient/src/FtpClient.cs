@@ -232,7 +232,7 @@ namespace RALROVO.FtpClient
                         {
                             // Integer arithmetic: with fileSize 5000 and 2048 bytes sent, this
                             // yields 40; an empty file reports 0 instead of dividing by zero.
-                            pc = fileSize <= 0 ? 0 : (100 * totalReadBytes) / fileSize;
+                            pc = fileSize <= 0 ? 0 : (int)((100L * totalReadBytes) / fileSize);
                             OnUploadProgressChanged(this, pc);
                         }
                     }
@@ -295,7 +295,7 @@ namespace RALROVO.FtpClient
                                 else
                                 {
                                     // Integer percentage: 4096 of 8192 bytes gives 50.
-                                    OnDownloadProgressChanged(this, (100 * totalReadBytes) / fileSize);
+                                    OnDownloadProgressChanged(this, (int)((100L * totalReadBytes) / fileSize));
                                 }
                             }
                         }
