@@ -30,9 +30,9 @@ namespace RALROVO.Graphs.Implementation.Bar
         }
 
         /// <summary>
-        /// Brushes.Black is a SolidBrush, so the cast gives a non-null brush.
+        /// Constructors that take no brush make their own black one, so BarColor can be set.
         /// </summary>
-        public BarDrawingProperties(Pen pn, Font fnt, Color fnt_clr) : this(Brushes.Black as SolidBrush, pn, fnt, fnt_clr)
+        public BarDrawingProperties(Pen pn, Font fnt, Color fnt_clr) : this(new SolidBrush(Color.Black), pn, fnt, fnt_clr)
         { 
         }
 
@@ -47,15 +47,15 @@ namespace RALROVO.Graphs.Implementation.Bar
         { 
         }
 
-        public BarDrawingProperties(Pen pn) : this(Brushes.Black as SolidBrush, pn, BarGraph.m_default_font, Color.Black) 
+        public BarDrawingProperties(Pen pn) : this(new SolidBrush(Color.Black), pn, BarGraph.m_default_font, Color.Black) 
         {
         }
 
-        public BarDrawingProperties(Font fnt, Color fnt_clr) : this(Brushes.Black as SolidBrush, Pens.Black, fnt, fnt_clr) 
+        public BarDrawingProperties(Font fnt, Color fnt_clr) : this(new SolidBrush(Color.Black), Pens.Black, fnt, fnt_clr) 
         {
         }
 
-        public BarDrawingProperties() : this(Brushes.Black as SolidBrush, Pens.Black, BarGraph.m_default_font, Color.Black) 
+        public BarDrawingProperties() : this(new SolidBrush(Color.Black), Pens.Black, BarGraph.m_default_font, Color.Black) 
         {
         }
 
