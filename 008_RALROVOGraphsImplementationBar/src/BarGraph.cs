@@ -410,6 +410,8 @@ namespace RALROVO.Graphs.Implementation.Bar
 			set 
 			{	
 				// flip image
+				if(m_horizontal_orientation == value)
+					return;
 				m_horizontal_orientation = value;
 				// Only the image is rotated, 90 degrees when turned on and back when turned off.
 				// m_width and m_height are not changed.
@@ -508,14 +510,14 @@ namespace RALROVO.Graphs.Implementation.Bar
 			m_active_bar_drawing_properties = new BarDrawingProperties[m_max_possible_subbars_count];
 			m_inactive_bar_drawing_properties = new BarDrawingProperties[m_max_possible_subbars_count];
 
-			m_inactive_bar_drawing_properties[0] = new BarDrawingProperties((SolidBrush)Brushes.LightCoral, Pens.DarkRed, new Font("Arial", 8), Color.Black);
-			m_active_bar_drawing_properties[0] = new BarDrawingProperties((SolidBrush)Brushes.IndianRed, Pens.Black, new Font("Arial", 10), Color.Black);
+			m_inactive_bar_drawing_properties[0] = new BarDrawingProperties(new SolidBrush(Color.LightCoral), Pens.DarkRed, new Font("Arial", 8), Color.Black);
+			m_active_bar_drawing_properties[0] = new BarDrawingProperties(new SolidBrush(Color.IndianRed), Pens.Black, new Font("Arial", 10), Color.Black);
 
-			m_inactive_bar_drawing_properties[1] = new BarDrawingProperties((SolidBrush)Brushes.YellowGreen, Pens.DarkGreen, new Font("Arial", 8), Color.Black);
-			m_active_bar_drawing_properties[1] = new BarDrawingProperties((SolidBrush)Brushes.OliveDrab, Pens.Black, new Font("Arial", 10), Color.Black);
+			m_inactive_bar_drawing_properties[1] = new BarDrawingProperties(new SolidBrush(Color.YellowGreen), Pens.DarkGreen, new Font("Arial", 8), Color.Black);
+			m_active_bar_drawing_properties[1] = new BarDrawingProperties(new SolidBrush(Color.OliveDrab), Pens.Black, new Font("Arial", 10), Color.Black);
 
-			m_inactive_bar_drawing_properties[2] = new BarDrawingProperties((SolidBrush)Brushes.LightSteelBlue, Pens.DarkBlue, new Font("Arial", 8), Color.Black);
-			m_active_bar_drawing_properties[2] = new BarDrawingProperties((SolidBrush)Brushes.RoyalBlue, Pens.Black, new Font("Arial", 10), Color.Black);
+			m_inactive_bar_drawing_properties[2] = new BarDrawingProperties(new SolidBrush(Color.LightSteelBlue), Pens.DarkBlue, new Font("Arial", 8), Color.Black);
+			m_active_bar_drawing_properties[2] = new BarDrawingProperties(new SolidBrush(Color.RoyalBlue), Pens.Black, new Font("Arial", 10), Color.Black);
 		}
 		~BarGraph()
 		{
@@ -849,6 +851,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 				for(int i=left; i<=right; i++)
 					m_x_legend_fit[i]=true;
 			}
+			g.Dispose();
 		}
 
 		/// <summary>
@@ -867,6 +870,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 				// Translucent blue over the full height of the bars rectangle marks the selected
 				// bar.
 				g.FillRectangle(	new SolidBrush(System.Drawing.Color.FromArgb(50, System.Drawing.Color.Blue)),	select_rect);
+				g.Dispose();
 			}
 		}
 
@@ -897,6 +901,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 			g.DrawString(text, used_font, used_brush, points[0].X, points[0].Y);
 
 			transform_invert.Reset();
+			g.Dispose();
 		}
 
 
@@ -1239,6 +1244,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 				draw_prop.BarBrush.Color = draw_filler;
 				draw_prop.BarPen.Color = draw_border;
 			}
+			g.Dispose();
 		}
 
 		/// <summary>
@@ -1255,6 +1261,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 
 			g.FillRectangle(draw_prop.BarBrush, bar_position, bar_y, bar_width, height);
 			g.DrawRectangle(draw_prop.BarPen, bar_position, bar_y, bar_width, height);
+			g.Dispose();
 		}
 
 		private void DrawSubBarInfoBox(double val2show, string info_text, double max, double min, IDrawingPropertiesProvider draw_prop,float bar_position, float bar_width)
@@ -1309,9 +1316,9 @@ namespace RALROVO.Graphs.Implementation.Bar
 			double x_r_shift = m_3D_depth * bar_width / gv.GetSubValuesCount();
 			double y_r_shift = Math.Sin(m_3D_tilt_angle) * x_r_shift;
 
-			// A bar is not drawn at all when three shifts would be wider than the whole bar. The
-			// 3D faces would leave no front face.
-			if(x_r_shift * 3 > bar_width)
+			// A bar is not drawn at all when the shifts of all sub-values would be wider than the
+			// whole bar. The 3D faces would leave no front face.
+			if(x_r_shift * gv.GetSubValuesCount() > bar_width)
 				return;
 			// The layer width is reduced by all the shifts so the deepest layer still ends inside
 			// the bar slot. In the example, 46 - 3 * 7.67 leaves about 23 px.
@@ -1421,6 +1428,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 
 				g.DrawLine(gv.DrawingPen, x1, y1, x2, y2);
 			}
+			g.Dispose();
 		}
 
 		/// <summary>
@@ -1707,6 +1715,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 				if(m_function_value_list == null || m_function_value_list.Count == 0)
 				{
 					DrawNoData(g);
+					g.Dispose();
 					return;
 				}
 
@@ -1729,7 +1738,9 @@ namespace RALROVO.Graphs.Implementation.Bar
 
 			if(m_show_info_box)
 				foreach(GraphBarSubValue gbsv in this.DataBuffer.GetSelectedSubBars())
-					DrawActualSubBarInfo(Graphics.FromImage(m_internal_image), gbsv);
+					using(Graphics info_g = Graphics.FromImage(m_internal_image))
+						DrawActualSubBarInfo(info_g, gbsv);
+			g.Dispose();
 		}
 
 		/// <summary>
@@ -1836,8 +1847,9 @@ namespace RALROVO.Graphs.Implementation.Bar
 			if(index < 0 || index >= m_max_possible_subbars_count)
 				return;
 		
-			if(m_inactive_bar_drawing_properties[index] != null)
-				m_inactive_bar_drawing_properties[index].BarBrush.Color = col;
+			BarDrawingProperties[] props = active ? m_active_bar_drawing_properties : m_inactive_bar_drawing_properties;
+			if(props[index] != null)
+				props[index].BarBrush.Color = col;
 		}
 
 		public void Dispose()

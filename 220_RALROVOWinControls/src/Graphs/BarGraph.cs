@@ -469,10 +469,12 @@ namespace RALROVO.WinControls.Graphs
 			// With true, the marker at the previous position is first removed, then drawn at the
 			// new one. Repaint passes false because the fresh bitmap has already covered it.
 			if (redraw_old_background)
-				m_bar_graph.DrawActualValueInfo(CreateGraphics(), m_last_mouse_pos.X, m_last_mouse_pos.Y, true, false);
+				using (Graphics g = CreateGraphics())
+					m_bar_graph.DrawActualValueInfo(g, m_last_mouse_pos.X, m_last_mouse_pos.Y, true, false);
 			m_last_mouse_pos.X = x;
 			m_last_mouse_pos.Y = y;
-			m_bar_graph.DrawActualValueInfo(CreateGraphics(), x, y,	false, true);
+			using (Graphics g = CreateGraphics())
+				m_bar_graph.DrawActualValueInfo(g, x, y,	false, true);
 		}
 		#endregion
 		#endregion
@@ -530,7 +532,8 @@ namespace RALROVO.WinControls.Graphs
 		/// </summary>
 		private void Repaint()
 		{
-			CreateGraphics().DrawImageUnscaled(m_bar_graph.BitmapBuffer, 0, 0);
+			using (Graphics g = CreateGraphics())
+				g.DrawImageUnscaled(m_bar_graph.BitmapBuffer, 0, 0);
 			DrawActualValueLinesAndText(m_last_mouse_pos.X, m_last_mouse_pos.Y, false);
 		}
 		#endregion

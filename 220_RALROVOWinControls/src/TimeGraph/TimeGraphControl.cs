@@ -299,10 +299,10 @@ namespace RALROVO.WinControls.TimeGraph
 
         public void DrawBitmap()
         {
-            Graphics gr = this.CreateGraphics();
             // The chart is painted through a fresh Graphics from CreateGraphics rather than
             // through the paint event's Graphics. OnDraw is raised after every such copy.
-            gr.DrawImageUnscaled(m_graph_implementation.Bitmap, 0, 0);
+            using (Graphics gr = this.CreateGraphics())
+                gr.DrawImageUnscaled(m_graph_implementation.Bitmap, 0, 0);
 
             if (OnDraw != null) OnDraw(this);
         }
@@ -509,8 +509,8 @@ namespace RALROVO.WinControls.TimeGraph
                     }
                 }
 
-                Graphics gr = this.CreateGraphics();
-                gr.DrawImageUnscaled(m_bitmap, 0, 0);
+                using (Graphics gr = this.CreateGraphics())
+                    gr.DrawImageUnscaled(m_bitmap, 0, 0);
 
                 m_last_mouse_pos.X = e.X;
                 m_last_mouse_pos.Y = e.Y;
