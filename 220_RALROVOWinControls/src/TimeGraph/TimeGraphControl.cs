@@ -339,6 +339,10 @@ namespace RALROVO.WinControls.TimeGraph
 
                 m_graph_implementation.Resize(this.Width, this.Height);
 
+                if (m_graphics != null)
+                {
+                    m_graphics.Dispose();
+                }
                 if (m_bitmap != null)
                 {
                     m_bitmap.Dispose();

@@ -218,6 +218,10 @@ namespace RALROVO.Graphs.Implementation.TimeGraph
 			// non-degenerate.
 			m_width = Math.Max(new_size_x, 10);
 			m_height = Math.Max(new_size_y, 10);
+			if(m_graphics!=null)
+				m_graphics.Dispose();
+			if(m_graphics_for_info_box_placement!=null)
+				m_graphics_for_info_box_placement.Dispose();
 			if(m_bitmap!=null)
 				m_bitmap.Dispose();
 			if(m_bitmap_for_info_box_placement!=null)
