@@ -469,6 +469,7 @@ namespace RALROVO.Graphs.Implementation.Bar
 			if(index < 0 || index >= GetSubValuesCount())
 				return false;
 			m_values.RemoveAt(index);
+			RecountMaxMin();
 			return true;
 		}
 
