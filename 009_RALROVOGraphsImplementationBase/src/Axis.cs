@@ -356,7 +356,7 @@ namespace RALROVO.Graphs.Implementation.Base
             {
                 if ((i < 0) || (i >= is_pixel_used.Length) || 
                     is_pixel_used[i] == PixelUsage.DummyBounds || 
-                    is_pixel_used[i] == PixelUsage.TextLegend)
+                    (is_pixel_used[i] & PixelUsage.TextLegend) != 0)
                 {
                     return false;
                 }

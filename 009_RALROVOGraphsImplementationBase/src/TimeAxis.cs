@@ -538,7 +538,7 @@ namespace RALROVO.Graphs.Implementation.Base
 				&& pp < is_pixel_used.Length
 				&& is_pixel_used[pp] != PixelUsage.DummyBounds)
 			{
-				if (is_pixel_used[pp] == PixelUsage.GridLine)
+				if ((is_pixel_used[pp] & PixelUsage.GridLine) != 0)
 					return null;
 				is_pixel_used[pp] |= PixelUsage.GridLine;
 						
