@@ -62,7 +62,7 @@ namespace RALROVO.Graphs.Implementation.Base
         /// </summary>
         public static void DrawTextOnGraphWithsSemiTrasparentBackground(string text, PointF left_bottom, Graphics g, Font font)
         {
-            DrawTextOnGraphWithsSemiTrasparentBackground(text, left_bottom, g, font, new RectangleF(Single.MinValue, Single.MinValue, Single.MaxValue, Single.MaxValue));
+            DrawTextOnGraphWithsSemiTrasparentBackground(text, left_bottom, g, font, RectangleF.FromLTRB(Single.MinValue, Single.MinValue, Single.MaxValue, Single.MaxValue));
         }
         public static void DrawTextOnGraphWithsSemiTrasparentBackground(string text, PointF left_bottom, Graphics g, Font font, RectangleF allowed_area)
         {
