@@ -147,10 +147,11 @@ namespace RALROVO.Graphs.Implementation.Base
                 return AddValue(gv);
             
             index = m_values.IndexOf(nearest_value);
-            if (nearest_value.X > gv.X) index--;
+            if (nearest_value.X < gv.X) index++;
             // Clamped so a value before the first point goes to index 0.
             index = Math.Max(index, 0);
             m_values.Insert(index, gv);
+            RecountValues();
             return gv;
         }
 
@@ -207,15 +208,28 @@ namespace RALROVO.Graphs.Implementation.Base
             int match;
 
             if (m_values == null) return null;    
-            // Searches with a double key through GraphValue.CompareTo, which sorts a
-            // non-GraphValue as smaller, so the result may not follow X; a miss gives the
+            // Searches with a double key compared against each point's X; a miss gives the
             // complement of the insert index.
-            match = m_values.BinarySearch(x);
+            match = m_values.BinarySearch(x, new XKeyComparer());
             if (match < 0)
                 match = ~match;
             if (match < m_values.Count)
                 return m_values[match] as GraphValue;
             else return null;
+        }
+
+        private class XKeyComparer : IComparer
+        {
+            public int Compare(object a, object b)
+            {
+                return XOf(a).CompareTo(XOf(b));
+            }
+
+            private static double XOf(object o)
+            {
+                GraphValue gv = o as GraphValue;
+                return gv != null ? gv.X : (double)o;
+            }
         }
 
 
@@ -257,6 +271,12 @@ namespace RALROVO.Graphs.Implementation.Base
             InicializeMaxMin();
             foreach(GraphValue gv in m_values)
                 RecountLastValue(gv);
+            for (int i = 1; i < m_values.Count; i++)
+            {
+                GraphValue prev_gv = m_values[i-1] as GraphValue;
+                GraphValue cur_gv = m_values[i] as GraphValue;
+                prev_gv.Angle = Math.Atan2(cur_gv.Y - prev_gv.Y, cur_gv.X - prev_gv.X);
+            }
         }
         //遍历
         public IEnumerator GetEnumerator()
