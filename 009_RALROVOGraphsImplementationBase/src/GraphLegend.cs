@@ -209,9 +209,9 @@ namespace RALROVO.Graphs.Implementation.Base
 		/// <returns>Čára, která se nachází na daném bodě.</returns>
 		public GraphLine GetLineAtPos(Graphics g, Rectangle drawable_area, Point position)
 		{
-			// Y is made relative to the legend top so it can be compared with the running row
+			// Y is made relative to the top of the first row so it can be compared with the running row
 			// offsets.
-			position.Y = position.Y - GetLegendArea(g, drawable_area).Top;
+			position.Y = position.Y - GetLegendArea(g, drawable_area).Top - m_dummy_space_on_sides;
 
 			SizeF sizef = SizeF.Empty;
 			int top = 0;
