@@ -747,7 +747,7 @@ namespace RALROVO.Graphs.Implementation.Base
 				return;
 			Region saved_clip = g.Clip;
 
-			// A NaN start point makes the first distance test fail, so the first point is never
+			// A NaN start point means no marker was drawn yet, so the first point is always
 			// drawn as alone.
 			PointF last_screen_point = new PointF(float.NaN, float.NaN);
 			bool alone = true;
@@ -760,7 +760,7 @@ namespace RALROVO.Graphs.Implementation.Base
 				{
 					// Points closer than m_min_highlighted_points_distance to the last drawn
 					// marker are skipped. The next drawn one is then painted fainter, as crowded.
-					if (BaseFunctions.MeasurePointsDistance(point, last_screen_point) > m_min_highlighted_points_distance)
+					if (float.IsNaN(last_screen_point.X) || BaseFunctions.MeasurePointsDistance(point, last_screen_point) > m_min_highlighted_points_distance)
 					{
 						DrawGraphPoint(g, line_pen, point, alone);
 						last_screen_point = point;
@@ -965,7 +965,7 @@ namespace RALROVO.Graphs.Implementation.Base
 		public GraphLine(GraphLine origin)
 		{
 			// A null origin leaves every field unset. Otherwise only the axes, pen and style are
-			// copied; data, transform and name are not, and m_transform stays null.
+			// copied; data, transform settings and name are not, and m_transform starts as identity.
 			if (origin != null)
 			{
 				m_data_buffer = new GraphDataBuffer();
@@ -973,6 +973,10 @@ namespace RALROVO.Graphs.Implementation.Base
 				m_y_axis = origin.YAxis;
 
 				m_pen = new Pen(origin.Color, origin.Width);
+				m_color_brush_255 = new SolidBrush(m_pen.Color);
+				m_color_brush_150 = new SolidBrush(Color.FromArgb(150, m_pen.Color));
+				m_color_brush_80 = new SolidBrush(Color.FromArgb(80, m_pen.Color));
+				m_transform = new LineTransformDefinition(this);
 				m_show_measured_points = origin.ShowMeasuredValues;
 				m_drawing_style = origin.DrawingStyle;
 
