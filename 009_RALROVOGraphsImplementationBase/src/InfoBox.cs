@@ -310,7 +310,7 @@ namespace RALROVO.Graphs.Implementation.Base
         {
             // When clever placement is off nothing is drawn at all, not even at the last position.
             if (m_clever_placement == false) return;
-            if (solve_placement) SolveInfoBoxPlacement();
+            if (solve_placement && PlacementBitmap != null) SolveInfoBoxPlacement();
             DrawInfoBoxBitmap(g);
         }
         /// <summary>
