@@ -90,11 +90,11 @@ namespace RALROVO.Graphs.Implementation.Base
 
             // Large change never exceeds the full scrollbar scale.
             m_scrollbar_large_change = Math.Min(
-                temp_max_min_spread, (int)((m_parent_axis.RealDataSpread / m_parent_axis.ShownDataSpread) * temp_max_min_spread));
+                temp_max_min_spread, (int)(((double)m_parent_axis.ShownDataSpread / m_parent_axis.RealDataSpread) * temp_max_min_spread));
 
             double temp_shown_data_min_coef = (m_parent_axis.ShownDataMin - m_parent_axis.RealDataMin) / m_parent_axis.RealDataSpread;
 
-            m_scrollbar_value = (int)(temp_shown_data_min_coef) * (m_scrollbar_min + (m_scrollbar_max - m_scrollbar_large_change));
+            m_scrollbar_value = (int)(temp_shown_data_min_coef * (m_scrollbar_min + (m_scrollbar_max - m_scrollbar_large_change)));
 
             // Keeps the value within the scrollbar min and max.
             if( m_scrollbar_value > m_scrollbar_max)
