@@ -60,7 +60,7 @@ namespace RALROVO.DataSpy.Server.Shared
         /// </summary>
         public async Task<bool> CheckChannelCredentials(string channeId, string user, string password)
         {
-            var requestUrl = m_BaseUrl.AbsoluteUri + "/" + "CheckChannelCredentials";
+            var requestUrl = m_BaseUrl.AbsoluteUri.TrimEnd('/') + "/" + "CheckChannelCredentials";
 
             var msg = new CheckChannelCredentialsInputMessage
             {
