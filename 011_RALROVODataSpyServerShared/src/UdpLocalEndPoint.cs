@@ -71,7 +71,8 @@ namespace RALROVO.DataSpy.Server.Shared
             m_Socket.DualMode = true;
 #pragma warning restore CA1416 // This call site is reachable on all platforms. 'Socket.DualMode' is unsupported on: 'ios', 'maccatalyst', 'tvos'
 
-            m_Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive, true);
+            m_Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            m_Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, true);
 
             m_Socket.Bind(localEndpoint);
 
