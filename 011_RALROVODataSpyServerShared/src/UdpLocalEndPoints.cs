@@ -113,7 +113,7 @@ namespace RALROVO.DataSpy.Server.Shared
         /// <summary>
         /// Returns the existing endpoint for sourceEndPoint or creates and starts one. With
         /// useGateway the gateway endpoint is returned as is, which may be null if no gateway
-        /// endpoint was created yet.
+        /// endpoint is currently registered.
         /// </summary>
         public UdpLocalEndPoint EnsureEndPointAndCallbackClient(EndPoint localEndPoint, EndPoint sourceEndPoint, bool useGateway, bool gatewayEndPoint, TimeSpan expirationPeriod, IUdpLocalPointReceiverClient callbackClient)
         {
@@ -151,6 +151,11 @@ namespace RALROVO.DataSpy.Server.Shared
                             expiredEndpoints.Add(kvp.Key);
 
                             kvp.Value.Stop();
+
+                            if (kvp.Value == m_GatewayLocalEndpoint)
+                            {
+                                m_GatewayLocalEndpoint = null;
+                            }
                         }
                     }
 
@@ -198,6 +203,7 @@ namespace RALROVO.DataSpy.Server.Shared
                 }
 
                 m_EndPoints_ReqOwnLock.Clear();
+                m_GatewayLocalEndpoint = null;
             }
 
             return Task.WhenAll(tasks);
@@ -245,6 +251,11 @@ namespace RALROVO.DataSpy.Server.Shared
                 if (ep != null)
                 {
                     m_EndPoints_ReqOwnLock.Remove(ep);
+                }
+
+                if (m_GatewayLocalEndpoint == udpLocalEndPoint)
+                {
+                    m_GatewayLocalEndpoint = null;
                 }
             }
         }
