@@ -96,11 +96,11 @@ namespace RALROVO.SCADA.ServerAccess
         LoginDataProviderDelegate m_LoginDataProvider;
 
         /// <summary>
-        /// Uses the path of baseUri as the client id, so two URIs differing only in host share an
-        /// id.
+        /// Uses the whole baseUri as the client id, so URIs differing only in host get different
+        /// ids.
         /// </summary>
         public ScadaSingleUserClient(Uri baseUri, LoginDataProviderDelegate loginDataProvider, IEnumerable<InitPluginParams> plugins)
-            : this(baseUri.AbsolutePath, baseUri, loginDataProvider, plugins)
+            : this(baseUri.AbsoluteUri, baseUri, loginDataProvider, plugins)
         {
         }
 

@@ -66,10 +66,10 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
     #region KONSTRUKTORY
 
     public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams>? initPlugins) :
-      this(id: baseUri.AbsolutePath, baseUri: baseUri, initPlugins: initPlugins, proxyUri: null, proxyCredentials: null, loggerFactory: null) { }
+      this(id: baseUri.AbsoluteUri, baseUri: baseUri, initPlugins: initPlugins, proxyUri: null, proxyCredentials: null, loggerFactory: null) { }
 
     public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams> initPlugins, ILoggerFactory loggerFactory) :
-      this(id: baseUri.AbsolutePath, baseUri: baseUri, initPlugins: initPlugins, proxyUri: null, proxyCredentials: null, loggerFactory: loggerFactory) { }
+      this(id: baseUri.AbsoluteUri, baseUri: baseUri, initPlugins: initPlugins, proxyUri: null, proxyCredentials: null, loggerFactory: loggerFactory) { }
 
     public ScadaClient(string id, Uri baseUri, IEnumerable<InitPluginParams>? initPlugins) :
       this(id: id, baseUri: baseUri, initPlugins: initPlugins, proxyUri: null, proxyCredentials: null, loggerFactory: null) { }
@@ -78,10 +78,10 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
       this(id: id, baseUri: baseUri, initPlugins: initPlugins, proxyUri: null, proxyCredentials: null, loggerFactory: loggerFactory) { }
 
     public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams>? initPlugins, Uri? proxyUri, ICredentials? proxyCredentials) :
-      this(id: baseUri.AbsolutePath, baseUri: baseUri, initPlugins: initPlugins, proxyUri: proxyUri, proxyCredentials: proxyCredentials, loggerFactory: null) { }
+      this(id: baseUri.AbsoluteUri, baseUri: baseUri, initPlugins: initPlugins, proxyUri: proxyUri, proxyCredentials: proxyCredentials, loggerFactory: null) { }
 
     public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams> initPlugins, Uri? proxyUri, ICredentials? proxyCredentials, ILoggerFactory loggerFactory) :
-      this(id: baseUri.AbsolutePath, baseUri: baseUri, initPlugins: initPlugins, proxyUri: proxyUri, proxyCredentials: proxyCredentials, loggerFactory: loggerFactory) { }
+      this(id: baseUri.AbsoluteUri, baseUri: baseUri, initPlugins: initPlugins, proxyUri: proxyUri, proxyCredentials: proxyCredentials, loggerFactory: loggerFactory) { }
 
     public ScadaClient(string id, Uri baseUri, IEnumerable<InitPluginParams>? initPlugins, Uri? proxyUri, ICredentials? proxyCredentials, ILoggerFactory? loggerFactory)
     {

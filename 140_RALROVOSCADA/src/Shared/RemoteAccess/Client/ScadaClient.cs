@@ -72,16 +72,16 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
 		}
 
 		/// <summary>
-		/// Without an explicit id, the path part of the base URI serves as the Id, so two servers
-		/// on different hosts with the same path share an Id in ServerAliveCheck.
+		/// Without an explicit id, the whole base URI serves as the Id, so servers on different
+		/// hosts get different Ids in ServerAliveCheck.
 		/// </summary>
 		public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams> initPlugins)
-			: this(baseUri.AbsolutePath, baseUri, initPlugins, null, null, null)
+			: this(baseUri.AbsoluteUri, baseUri, initPlugins, null, null, null)
 		{
 		}
 
 		public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams> initPlugins, Microsoft.Extensions.Logging.ILoggerFactory loggerFactory)
-			: this(baseUri.AbsolutePath, baseUri, initPlugins, null, null, loggerFactory)
+			: this(baseUri.AbsoluteUri, baseUri, initPlugins, null, null, loggerFactory)
 		{
 		}
 
@@ -96,12 +96,12 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
 		}
 
 		public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams> initPlugins, Uri proxyUri, ICredentials proxyCredentials)
-			: this(baseUri.AbsolutePath, baseUri, initPlugins, proxyUri, proxyCredentials, null)
+			: this(baseUri.AbsoluteUri, baseUri, initPlugins, proxyUri, proxyCredentials, null)
 		{
 		}
 
 		public ScadaClient(Uri baseUri, IEnumerable<InitPluginParams> initPlugins, Uri proxyUri, ICredentials proxyCredentials, Microsoft.Extensions.Logging.ILoggerFactory loggerFactory)
-			: this(baseUri.AbsolutePath, baseUri, initPlugins, proxyUri, proxyCredentials, loggerFactory)
+			: this(baseUri.AbsoluteUri, baseUri, initPlugins, proxyUri, proxyCredentials, loggerFactory)
 		{
 		}
 
