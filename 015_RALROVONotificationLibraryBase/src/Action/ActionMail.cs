@@ -58,7 +58,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                     throw new Exception($"Recipient's mail was not resolved");
                 }
             }
-            m_Logger.LogTrace($"ActionMail END: ResolveTemplates:{m_MailDataResolved.AddrToTemplate}: {result.ToString()}");
+            m_Logger.LogTrace($"ActionMail END: ResolveTemplates:{m_MailDataResolved?.AddrToTemplate}: {result.ToString()}");
             return result;
         }
 
