@@ -89,7 +89,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
 
                 //AcknowledgeMessage
                 messageToResolve = await ResolveAckCodes(messageToResolve, ackCodeManager, graphStateCtx.GroupId,
-                    etValues != null ? etValues.Last() : null, graphStateCtx.ActionMessageResolver.GetConditionEvalCtxDataKey());
+                    etValues != null && etValues.Length > 0 ? etValues.Last() : null, graphStateCtx.ActionMessageResolver.GetConditionEvalCtxDataKey());
 
                 return messageToResolve;
             };
@@ -418,11 +418,11 @@ namespace RALROVO.NotificationLibrary.Base.Action
             string bodyMessage = parsedClip.Item1.BodyGroup;
             if (bodyMessage.Length > maxLength)
             {
-                // The result is exactly maxLength long, including the replacement. Example: a
-                // 30-character body, MaxLength=10 and "..." give the first 7 characters plus
-                // "...". A replacement longer than maxLength makes the Substring length negative,
-                // and Substring throws.
-                bodyMessage = bodyMessage.Substring(0, maxLength - replacement.Length) + replacement;
+                // The result is maxLength long, including the replacement, unless the replacement
+                // alone is longer. Example: a 30-character body, MaxLength=10 and "..." give the
+                // first 7 characters plus "...". A replacement longer than maxLength is returned
+                // on its own.
+                bodyMessage = bodyMessage.Substring(0, Math.Max(0, maxLength - replacement.Length)) + replacement;
             }
 
             return bodyMessage;
@@ -943,11 +943,11 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 foreach (var stringToResolve in stringsToResolve)
                 {
                     int lastFirstIndex = inputString.IndexOf(stringToResolve.Key, startIndex);
-                    // The loop stops when the key is at index 0 (the test is "> 0"), or when it
+                    // The loop stops when the key is no longer found, or when it
                     // first shows up at or after maxIndex. ReplaceFirst always replaces the first
                     // match in the whole string, even one before startIndex. Example:
                     // startIndex=10 with a match at 3 and at 12 replaces the one at 3.
-                    while (lastFirstIndex > 0 && lastFirstIndex < maxIndex)
+                    while (lastFirstIndex >= 0 && lastFirstIndex < maxIndex)
                     {
                         inputString = ReplaceFirst(inputString, stringToResolve.Key, stringToResolve.Value);
                         lastFirstIndex = inputString.IndexOf(stringToResolve.Key, startIndex);
@@ -982,9 +982,9 @@ namespace RALROVO.NotificationLibrary.Base.Action
             List<ResolverParsedData> lstReplacedClips = new List<ResolverParsedData>();
 
             // The GUID text stands in for an escaped "\[" while scanning, so an escaped bracket is
-            // not taken as the split between params and body; it is put back as "\[" in the params
-            // and body groups. WholeGroup and every index are taken from the substituted text, so
-            // they can differ from the caller's string when "\[" occurs before them.
+            // not taken as the split between params and body; it is put back as "\[" in the whole,
+            // params and body groups. Every index is taken from the substituted text, so it can
+            // differ from the caller's string when "\[" occurs before it.
             string specialEscapeSequenceForReplace = new Guid("{D5013BEB-E165-44FF-84D6-1CB2B38D2B0E}").ToString();
             inputString = inputString.Replace("\\[", specialEscapeSequenceForReplace);
 
@@ -1016,7 +1016,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 int endLoopIndex = inputString.IndexOf(endString, startLoopIndex);
                 if (endLoopIndex > 0)
                 {
-                    repalcedData.WholeGroup = inputString.Substring(startLoopIndex, endLoopIndex + endString.Length - startLoopIndex);
+                    repalcedData.WholeGroup = inputString.Substring(startLoopIndex, endLoopIndex + endString.Length - startLoopIndex).Replace(specialEscapeSequenceForReplace, "\\[");
                     repalcedData.WholeGroupIndex = startLoopIndex;
 
                     // The first "[" after the start splits params from body. When it is missing or
@@ -1148,6 +1148,13 @@ namespace RALROVO.NotificationLibrary.Base.Action
             }
             foreach (var loopData in loopsData)
             {
+                if (loopData.BodyGroup == null)
+                {
+                    success = false;
+                    errorTexts.Add($"Loop body not found");
+                    continue;
+                }
+
                 if (loopData.ParamsParsed.Any(x => !(new string[] { "Delimiter", "DataType", "Limit" }).Contains(x.Key)))
                 {
                     success = false;
@@ -1201,7 +1208,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
             {
                 // The index is valid only inside a loop body; outside one it would never be
                 // replaced.
-                if (!loopsData.Any(l => l.BodyGroupIndex <= loopItemIndex && (l.BodyGroupIndex + l.BodyGroup.Length) > loopItemIndex))
+                if (!loopsData.Any(l => l.BodyGroup != null && l.BodyGroupIndex <= loopItemIndex && (l.BodyGroupIndex + l.BodyGroup.Length) > loopItemIndex))
                 {
                     success = false;
                     errorTexts.Add($"{{LOOP.Index}} is outside of loop");

@@ -471,8 +471,8 @@ namespace RALROVO.NotificationLibrary.Base.Action
             {
                 // Keeps MaxLength characters in total, replacement included. For example,
                 // MaxLength 10 with "..." keeps 7 characters and then "...". A replacement longer
-                // than MaxLength makes Substring get a negative length.
-                bodyGroup = bodyGroup.Substring(0, clipMaxLengthLimit - replacement.Length) + replacement;
+                // than MaxLength is kept on its own.
+                bodyGroup = bodyGroup.Substring(0, Math.Max(0, clipMaxLengthLimit - replacement.Length)) + replacement;
             }
 
             // Replaces every copy of the same clip text, not only this occurrence.
@@ -1142,9 +1142,8 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 {
                     int iOf = retString.IndexOf(stringR.Key, startIndex);
                     // The bound moves by the growth of the string so far, so maxIndex keeps
-                    // pointing at the same place in the original text. A match at index 0 is never
-                    // replaced, because the test is iOf > 0.
-                    while (iOf > 0 && iOf < maxIndex - (inputString.Length - retString.Length))
+                    // pointing at the same place in the original text.
+                    while (iOf >= 0 && iOf < maxIndex - (inputString.Length - retString.Length))
                     {
                         // ReplaceFirst looks again from index 0, not from startIndex, so a key
                         // that appears before startIndex is replaced first.
@@ -1162,8 +1161,8 @@ namespace RALROVO.NotificationLibrary.Base.Action
             List<ResolverParsedData> retData = new List<ResolverParsedData>();
 
             // Escaped brackets "\[" are swapped for this fixed token, so a literal "[" in the text
-            // is not taken as the start of a loop or clip body. Params and body turn the token
-            // back into "\[".
+            // is not taken as the start of a loop or clip body. Whole group, params and body turn
+            // the token back into "\[".
             string inputGuid = Guid.Parse("{D5013BEB-E165-44FF-84D6-1CB2B38D2B0E}").ToString();
             inputString = inputString.Replace("\\[", inputGuid);
 
@@ -1195,7 +1194,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 // A start tag with no matching end tag is skipped and gives no entry.
                 if (inputStringDynamicEndIndex > 0)
                 {
-                    currentParamsAndBody.WholeGroup = inputString.Substring(inputStringDynamicIndex, inputStringDynamicEndIndex + endString.Length - inputStringDynamicIndex);
+                    currentParamsAndBody.WholeGroup = inputString.Substring(inputStringDynamicIndex, inputStringDynamicEndIndex + endString.Length - inputStringDynamicIndex).Replace(inputGuid, "\\[");
                     currentParamsAndBody.WholeGroupIndex = inputStringDynamicIndex;
 
                     // The first "[" after the start tag splits params from body. When it lies past
@@ -1347,6 +1346,13 @@ namespace RALROVO.NotificationLibrary.Base.Action
 
             foreach (var loop in allInputDynamic)
             {
+                if (loop.BodyGroup == null)
+                {
+                    retResult = false;
+                    errorTexts.Add($"Loop body not found");
+                    continue;
+                }
+
                 if (loop.ParamsParsed.Any(x => !(new string[] { "Delimiter", "DataType", "Limit" }).Contains(x.Key)))
                 {
                     retResult = false;
@@ -1411,7 +1417,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
             {
                 // Checked against the original message. The position must fall inside some loop
                 // body.
-                if (!allInputDynamic.Any(l => l.BodyGroupIndex <= index
+                if (!allInputDynamic.Any(l => l.BodyGroup != null && l.BodyGroupIndex <= index
                     && (l.BodyGroupIndex + l.BodyGroup.Length) > index))
                 {
                     retResult = false;
