@@ -89,19 +89,19 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 result = false;
             }
 
-            if (!actionMessageResolver.ValidateMessageToResolve(MailData.AddrToTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(MailData?.AddrToTemplate, out errorMessage))
             {
                 errMsgs.Add($"ActionMail: {nameof(MailData.AddrToTemplate)} error: " + errorMessage);
                 result = false;
             }
 
-            if (!actionMessageResolver.ValidateMessageToResolve(MailData.MessageTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(MailData?.MessageTemplate, out errorMessage))
             {
                 errMsgs.Add($"ActionMail: {nameof(MailData.MessageTemplate)} error: " + errorMessage);
                 result = false;
             }
 
-            if (!actionMessageResolver.ValidateMessageToResolve(MailData.SubjectTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(MailData?.SubjectTemplate, out errorMessage))
             {
                 errMsgs.Add($"ActionMail: {nameof(MailData.SubjectTemplate)} error: " + errorMessage);
                 result = false;

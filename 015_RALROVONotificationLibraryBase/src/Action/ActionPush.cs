@@ -71,9 +71,9 @@ namespace RALROVO.NotificationLibrary.Base.Action
                     throw new Exception($"Recipient's push was not resolved");
                 }
             }
-            // If Check failed, m_PushDataResolved is still unset (or from an earlier run), so this
-            // log line depends on a previous resolution.
-            m_Logger.LogTrace($"ActionPUSH END: ResolveTemplates:{m_PushDataResolved.ToTemplate}: {result.ToString()}");
+            // If Check failed, m_PushDataResolved may still be unset (or from an earlier run), so this
+            // log line tolerates a null copy.
+            m_Logger.LogTrace($"ActionPUSH END: ResolveTemplates:{m_PushDataResolved?.ToTemplate}: {result.ToString()}");
             return result;
         }
 
@@ -96,12 +96,18 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 result = false;
             }
 
-            // A null PushData is reported here, but the following checks still read
-            // PushData.ToTemplate.
+            // A null PushData is reported here, and the following checks, which read
+            // PushData.ToTemplate, are then skipped.
             if (PushData == null || string.IsNullOrEmpty(PushData.ToTemplate) || string.IsNullOrEmpty(PushData.TitleTemplate))
             {
                 errMsgs.Add($"ActionPush: PushData is not in correct format. These properties have not to be empty: {nameof(PushData.ToTemplate)}, {nameof(PushData.TitleTemplate)}");
                 result = false;
+            }
+
+            if (PushData == null)
+            {
+                errorMessage = string.Join("; ", errMsgs);
+                return false;
             }
 
             if (!actionMessageResolver.ValidateMessageToResolve(PushData.ToTemplate, out errorMessage))

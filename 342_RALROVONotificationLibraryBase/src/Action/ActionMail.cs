@@ -112,21 +112,19 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 isValid = false;
             }
 
-            // These checks dereference MailData, so a null MailData throws here instead of being
-            // reported.
-            if (!actionMessageResolver.ValidateMessageToResolve(this.MailData.AddrToTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(this.MailData?.AddrToTemplate, out errorMessage))
             {
                 errorMessages.Add("ActionMail: AddrToTemplate error: " + errorMessage);
                 isValid = false;
             }
 
-            if (!actionMessageResolver.ValidateMessageToResolve(this.MailData.MessageTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(this.MailData?.MessageTemplate, out errorMessage))
             {
                 errorMessages.Add("ActionMail: MessageTemplate error: " + errorMessage);
                 isValid = false;
             }
 
-            if (!actionMessageResolver.ValidateMessageToResolve(this.MailData.SubjectTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(this.MailData?.SubjectTemplate, out errorMessage))
             {
                 errorMessages.Add("ActionMail: SubjectTemplate error: " + errorMessage);
                 isValid = false;
