@@ -55,7 +55,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                     throw new Exception($"Recipient's phone number was not resolved");
                 }
             }
-            m_Logger.LogTrace($"ActionSms END: ResolveTemplates:{m_SmsDataResolved.PhoneNumberTemplate}: {result.ToString()}");
+            m_Logger.LogTrace($"ActionSms END: ResolveTemplates:{m_SmsDataResolved?.PhoneNumberTemplate}: {result.ToString()}");
             return result;
         }
 
@@ -85,13 +85,13 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 result = false;
             }
 
-            if (!actionMessageResolver.ValidateMessageToResolve(SmsData.PhoneNumberTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(SmsData?.PhoneNumberTemplate, out errorMessage))
             {
                 errMsgs.Add($"ActionSms: {nameof(SmsData.PhoneNumberTemplate)} error: " + errorMessage);
                 result = false;
             }
 
-            if (!actionMessageResolver.ValidateMessageToResolve(SmsData.MessageTemplate, out errorMessage))
+            if (!actionMessageResolver.ValidateMessageToResolve(SmsData?.MessageTemplate, out errorMessage))
             {
                 errMsgs.Add($"ActionSms: TextTemplate error: " + errorMessage);
                 result = false;
