@@ -292,7 +292,7 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
                 // A prefix letter found inside an ordinary word also produces a candidate.
                 // Candidates that are not in the map are dropped with a warning below.
                 if (!string.IsNullOrEmpty(code))
-                    temp.Add(code);
+                    temp.Add(codePrefix + code.Substring(Math.Min(codePrefix.Length, code.Length)));
 
                 // Math.Min keeps the start index at or below the length, which IndexOf accepts and
                 // which ends the loop.

@@ -380,6 +380,10 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
                     code += inputString[pos].ToString();
                 }
                 this.m_Logger.LogTrace("code found: " + code);
+                if (code.StartsWith(codePrefix, StringComparison.InvariantCultureIgnoreCase))
+                {
+                    code = codePrefix + code.Substring(codePrefix.Length);
+                }
 
                 //get codes
                 if (string.IsNullOrEmpty(code) == false && this.m_AckMessageCodes.ContainsKey(code) == true)
