@@ -40,32 +40,41 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
             // elsewhere is never found.
             foreach (var fileName in Directory.GetFiles(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "*.dll"))
             {
-                // Any failure for one file (not a .NET assembly, type load error, duplicate key,
-                // constructor or Initialize throwing) is swallowed and scanning moves on to the
-                // next file; controllers from that file added before the failure stay registered.
+                // A file that cannot be loaded (not a .NET assembly, type load error) is logged
+                // and scanning moves on to the next file; a failing controller (constructor or
+                // Initialize throwing, duplicate key) is logged and skipped without registering it.
                 try
                 {
                     Assembly asm = Assembly.Load(AssemblyName.GetAssemblyName(fileName).FullName);
                     // Interfaces are excluded, but abstract classes are not, and
                     // Activator.CreateInstance throws on them or on types without a public
-                    // parameterless constructor, ending that file's loop.
+                    // parameterless constructor, skipping that type.
                     foreach (var item in asm.GetTypes().Where(x => typeof(IActionController).IsAssignableFrom(x) && x.IsClass).ToArray())
                     {
-                        IActionController controller = (IActionController)Activator.CreateInstance(item);
+                        try
+                        {
+                            IActionController controller = (IActionController)Activator.CreateInstance(item);
 
-                        #region [Register controller]
-                        // Registered before Initialize, so a controller whose Initialize throws is
-                        // still in the dictionary; a second controller with an existing key makes
-                        // Add throw and is dropped.
-                        m_Controllers.Add(controller.GetKey(), controller);
-                        #endregion
+                            controller.Initialize(loggerFactory, auditWithCategory, readMessageInterval, storeSynchroInterval, notificationGateClient, domain2Client, domain2Credentials, requestToChangeCtxDataStateCallback, store, requestToActiveRateControllerData, ackCodeManager);
 
-                        controller.Initialize(loggerFactory, auditWithCategory, readMessageInterval, storeSynchroInterval, notificationGateClient, domain2Client, domain2Credentials, requestToChangeCtxDataStateCallback, store, requestToActiveRateControllerData, ackCodeManager);
-                        m_Logger.LogInformation("Action controller instantiated: " + item.Name);
+                            #region [Register controller]
+                            // Registered only after Initialize succeeds; a second controller with an
+                            // existing key makes Add throw and is dropped.
+                            m_Controllers.Add(controller.GetKey(), controller);
+                            #endregion
+
+                            m_Logger.LogInformation("Action controller instantiated: " + item.Name);
+                        }
+                        catch (Exception ex)
+                        {
+                            m_Logger.LogError(ex, "Action controller could not be instantiated: " + item.Name);
+                        }
                     }
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    m_Logger.LogDebug(ex, "Assembly skipped while scanning for action controllers: " + fileName);
+                }
             }
         }
 

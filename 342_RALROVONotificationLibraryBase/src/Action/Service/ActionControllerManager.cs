@@ -51,8 +51,8 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
                 {
                     var assembly = Assembly.LoadFrom(pluginFile);
 
-                    // Interface types are left out by IsClass, but abstract classes still match,
-                    // and creating one throws and ends the scan of that file.
+                    // Interface types are left out by IsClass, but abstract classes still match;
+                    // creating one throws, is logged, and that type is skipped.
                     var types = (from t in assembly.GetTypes()
                                  where typeof(IActionController).IsAssignableFrom(t)
                                        && t.IsClass
@@ -60,23 +60,29 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
 
                     foreach (Type iType in types)
                     {
-                        IActionController controller = (IActionController)Activator.CreateInstance(iType);
-                        // A duplicate key makes Add throw, so later controller types in the same
-                        // file are skipped, while controllers already added from that file stay
-                        // registered.
-                        m_Controllers.Add(controller.GetKey(), controller);
-
-                        //  V nastavení mohu mít nastavení pro nějaký kanál, počáteční hodnoty apod
-                        ActionControllerInitializer actionControllerInitializer = null;
-                        if (actionControllerInitializers != null)
+                        try
                         {
-                            // Settings are matched by the full type name; with no match the
-                            // controller receives null and must fall back to its own defaults.
-                            actionControllerInitializer = actionControllerInitializers.FirstOrDefault(x => x.Type == iType.FullName);
-                        }
+                            IActionController controller = (IActionController)Activator.CreateInstance(iType);
 
-                        controller.Initialize(loggerFactory, audit, readMessageInterval, storeSynchroInterval, notificationGateClient, domain2Client, domain2Credentials, requestToChangeCtxDataStateCallback, store, requestToActiveRateControllerData, ackCodeManager, actionControllerInitializer);
-                        m_Logger.LogInformation("Action controller instantiated: " + iType.Name);
+                            //  V nastavení mohu mít nastavení pro nějaký kanál, počáteční hodnoty apod
+                            ActionControllerInitializer actionControllerInitializer = null;
+                            if (actionControllerInitializers != null)
+                            {
+                                // Settings are matched by the full type name; with no match the
+                                // controller receives null and must fall back to its own defaults.
+                                actionControllerInitializer = actionControllerInitializers.FirstOrDefault(x => x.Type == iType.FullName);
+                            }
+
+                            controller.Initialize(loggerFactory, audit, readMessageInterval, storeSynchroInterval, notificationGateClient, domain2Client, domain2Credentials, requestToChangeCtxDataStateCallback, store, requestToActiveRateControllerData, ackCodeManager, actionControllerInitializer);
+                            // Registered only after Initialize succeeds; a duplicate key makes Add
+                            // throw and only that controller is dropped.
+                            m_Controllers.Add(controller.GetKey(), controller);
+                            m_Logger.LogInformation("Action controller instantiated: " + iType.Name);
+                        }
+                        catch (Exception ex)
+                        {
+                            m_Logger.LogError(ex, "Action controller could not be instantiated: " + iType.Name);
+                        }
                     }
                 }
                 catch (Exception ex)
