@@ -28,6 +28,7 @@ namespace RALROVO.NotificationLibrary.Base.Condition
 	    /// </summary>
 	    public sealed override ConditionEvalResult Evaluate(ConditionEvalCtx ctxEvalData, GraphStateCtx graphStateCtx)
 	    {
+			m_GraphStateCtx_Local = new GraphStateCtx(null, null, null);
 			ConditionEvalResult res = EvaluateWithOwnGraphStateCtx(ctxEvalData, m_GraphStateCtx_Local);
 		    if (res.Result)
 		    {
