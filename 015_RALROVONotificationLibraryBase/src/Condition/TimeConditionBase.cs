@@ -15,11 +15,12 @@ namespace RALROVO.NotificationLibrary.Base.Condition
 	    protected List<Tuple<TimeSpan, TimeSpan>> EnabledTimes { get; set; }
 
 	    /// <summary>
-	    /// This constructor leaves EnabledTimes null, so Evaluate is false and GetConditionAsString
-	    /// throws until the list is set.
+	    /// This constructor starts with an empty EnabledTimes list, so Evaluate is false until
+	    /// windows are added.
 	    /// </summary>
 	    public TimeConditionBase() : base(Guid.Empty)
 	    {
+			EnabledTimes = new List<Tuple<TimeSpan, TimeSpan>>();
 	    }
 
 	    public TimeConditionBase(Guid id) : base(id)

@@ -341,7 +341,9 @@ namespace RALROVO.NotificationLibrary.Base.Condition
         protected List<Tuple<TimeSpan, TimeSpan>> EnabledTimes { get; set; }
 
         public TimeConditionBase()
-        { }
+        {
+            EnabledTimes = new List<Tuple<TimeSpan, TimeSpan>>();
+        }
 
         public TimeConditionBase(Guid id, bool enableChangeGraphCtxData)
             : base(id, enableChangeGraphCtxData)
