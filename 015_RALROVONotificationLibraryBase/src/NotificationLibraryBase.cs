@@ -510,8 +510,13 @@ namespace RALROVO.NotificationLibrary.Base
 
                 String groupVersion = null;
 
-                var result = MakeChangeToGroupInWriteLock(groupId, true, (Group group, bool groupGraphsReadyToRun, ConditionEvalCtx condEvalCtx, List<GraphState> actualGraphStates) =>
+                var result = MakeChangeToGroupInWriteLock(groupId, false, (Group group, bool groupGraphsReadyToRun, ConditionEvalCtx condEvalCtx, List<GraphState> actualGraphStates) =>
                 {
+                    if (group == null)
+                    {
+                        return new Result(ResultCodeType.LibraryGraphNotFound, "Internal critical error: Group does not exist: " + groupId.ToString());
+                    }
+
                     groupVersion = group.Version;
                     ClearGroup_NeedToLock(group);
 
@@ -1479,8 +1484,8 @@ namespace RALROVO.NotificationLibrary.Base
                 else if (m_Groups.ContainsKey(groupId))
                 {
                     group = m_Groups[groupId];
-                    condEvalCtx = ConditionEvalCtx[groupId];
-                    actualGraphStates = m_GraphStates[groupId];
+                    condEvalCtx = ConditionEvalCtx.ContainsKey(groupId) ? ConditionEvalCtx[groupId] : null;
+                    actualGraphStates = m_GraphStates.ContainsKey(groupId) ? m_GraphStates[groupId] : null;
                 }
 
                 // The ready flag is read whether or not the group exists. An unknown id gives
@@ -1795,15 +1800,16 @@ namespace RALROVO.NotificationLibrary.Base
                     var result = MakeChangeToGroupInUpgradableLock(graph.Key.Item1, true, (ReaderWriterLockSlim groupsLock, Group currentGroup, bool currentGroupGraphsReadyToRun, ConditionEvalCtx condEvalCtx, List<GraphState> actualGraphStates) =>
                     {
                         var graphState = actualGraphStates.FirstOrDefault(ags => ags.ParentGraph_ForReadOnly.Id == graph.Key.Item2);
-                        // A graph without a running state, including a brand-new graph, cannot be
-                        // applied from the queue. Its entry is dropped with an error log.
+                        // A graph without a running state, including a brand-new graph, has
+                        // nothing active to wait for and is applied from the queue.
                         if (graphState != null)
                         {
                             readyToAddOrReplace = !graphState.IsActive;
                             return new Result(ResultCodeType.Ok);
                         }
 
-                        return new Result(ResultCodeType.LibraryGraphNotFound, $"Graph not found: group:{graph.Key.Item1}, graph:{graph.Key.Item2}");
+                        readyToAddOrReplace = true;
+                        return new Result(ResultCodeType.Ok);
                     });
 
                     if (result.ResultCodeType == ResultCodeType.Ok)
@@ -2014,7 +2020,7 @@ namespace RALROVO.NotificationLibrary.Base
         }
 
         /// <summary>
-        /// Refuses removal while any group graph still records usage of the prototype. An unknown
+        /// Refuses removal while any group held in memory or queued still records usage of the prototype. An unknown
         /// prototype type throws and is reported as LibraryInternalError.
         /// </summary>
         public Result RemovePrototype(string prototypeType, Guid prototypeId)
@@ -2030,6 +2036,33 @@ namespace RALROVO.NotificationLibrary.Base
                 try
                 {
                     var groupsAndGraphsUsingPrototype = GetGroupAndGraphContainPrototype_InternalHelper_NeedToLock(prototypeType, prototypeId);
+
+                    m_GroupsOrGraphsAddOrReplaceAfterFinishLock.Wait();
+                    try
+                    {
+                        GroupsLock.EnterReadLock();
+                        try
+                        {
+                            foreach (var usingGroupId in groupsAndGraphsUsingPrototype.Keys.ToArray())
+                            {
+                                if (!m_Groups.ContainsKey(usingGroupId)
+                                    && !m_GroupsAddOrReplaceAfterFinish.ContainsKey(usingGroupId)
+                                    && !m_GraphsAddOrReplaceAfterFinish.Keys.Any(k => k.Item1 == usingGroupId))
+                                {
+                                    groupsAndGraphsUsingPrototype.Remove(usingGroupId);
+                                }
+                            }
+                        }
+                        finally
+                        {
+                            GroupsLock.ExitReadLock();
+                        }
+                    }
+                    finally
+                    {
+                        m_GroupsOrGraphsAddOrReplaceAfterFinishLock.Release();
+                    }
+
                     if (groupsAndGraphsUsingPrototype.Count > 0)
                     {
                         return new Result(ResultCodeType.LibraryValidationFailed, $"Prototype is not possible to delete. Prototype is using in groups {String.Join(";", groupsAndGraphsUsingPrototype.Keys.Select(x => x.ToString()))}");

@@ -514,8 +514,13 @@ namespace RALROVO.NotificationLibrary.Base
 
         groupVersion = null;
 
-        Result result = MakeChangeToGroupInWriteLock(groupId, true, (group, groupGraphsReadyToRun, condEvalCtx, actualGraphStates) =>
+        Result result = MakeChangeToGroupInWriteLock(groupId, false, (group, groupGraphsReadyToRun, condEvalCtx, actualGraphStates) =>
         {
+          if (group == null)
+          {
+            return new Result(ResultCodeType.NotExists, "Internal critical error: Group does not exist: " + groupId.ToString());
+          }
+
           groupVersion = group.Version;
           ClearGroup_NeedToLock(group);
 
@@ -1594,8 +1599,8 @@ namespace RALROVO.NotificationLibrary.Base
     }
 
     /// <summary>
-    /// Removal is refused while any group graph still references the prototype according to
-    /// m_GroupPrototypes.
+    /// Removal is refused while any group held in memory or queued still references the prototype
+    /// according to m_GroupPrototypes.
     /// </summary>
     public Result RemovePrototype(string prototypeType, Guid prototypeId)
     {
@@ -1613,6 +1618,34 @@ namespace RALROVO.NotificationLibrary.Base
         try
         {
           Dictionary<Guid, List<Guid>> usingGroupsGraphs = GetGroupAndGraphContainPrototype_InternalHelper_NeedToLock(prototypeType, prototypeId);
+
+          // Usage entries of removed groups stay recorded; only groups still held or queued count.
+          m_GroupsOrGraphsAddOrReplaceAfterFinishLock.Wait();
+          try
+          {
+            GroupsLock.EnterReadLock();
+            try
+            {
+              foreach (Guid usingGroupId in usingGroupsGraphs.Keys.ToArray())
+              {
+                if (!m_Groups.ContainsKey(usingGroupId)
+                    && !m_GroupsAddOrReplaceAfterFinish.ContainsKey(usingGroupId)
+                    && !m_GraphsAddOrReplaceAfterFinish.Keys.Any(k => k.Item1 == usingGroupId))
+                {
+                  usingGroupsGraphs.Remove(usingGroupId);
+                }
+              }
+            }
+            finally
+            {
+              GroupsLock.ExitReadLock();
+            }
+          }
+          finally
+          {
+            m_GroupsOrGraphsAddOrReplaceAfterFinishLock.Release();
+          }
+
           removeCleanly = usingGroupsGraphs.Count == 0;
           if (!removeCleanly)
           {
@@ -2046,8 +2079,7 @@ namespace RALROVO.NotificationLibrary.Base
         ConditionEvalCtx condEvalCtx = null;
         List<GraphState> actualGraphStates = null;
         // With needToExists false, a missing group passes nulls to lockFun, and lockFun must
-        // handle them. A group that exists without a context or state entry throws
-        // KeyNotFoundException here.
+        // handle them; so does a group that exists without a context or state entry.
         if (needToExists)
         {
           if (!m_Groups.ContainsKey(groupId))
@@ -2071,8 +2103,8 @@ namespace RALROVO.NotificationLibrary.Base
           if (m_Groups.ContainsKey(groupId))
           {
             group = m_Groups[groupId];
-            condEvalCtx = ConditionEvalCtx[groupId];
-            actualGraphStates = m_GraphStates[groupId];
+            condEvalCtx = ConditionEvalCtx.ContainsKey(groupId) ? ConditionEvalCtx[groupId] : null;
+            actualGraphStates = m_GraphStates.ContainsKey(groupId) ? m_GraphStates[groupId] : null;
           }
         }
 
@@ -2389,15 +2421,9 @@ namespace RALROVO.NotificationLibrary.Base
           Result r = MakeChangeToGroupInUpgradableLock(graph.Key.Item1, true, (groupsLock, currentGroup, currentGroupGraphsReadyToRun, condEvalCtx, actualGraphStates) =>
           {
             var gs = actualGraphStates.FirstOrDefault(ags => ags.ParentGraph_ForReadOnly.Id == graph.Key.Item2);
-            if (gs != null)
-            {
-              readyToAddOrReplace = !gs.IsActive;
-              return new Result(ResultCodeType.Ok);
-            }
-            else
-            {
-              return new Result(ResultCodeType.NotExists, $"Graph not found: group:{graph.Key.Item1}, graph:{graph.Key.Item2}");
-            }
+            // A graph without a running state, a new one included, has nothing active to wait for.
+            readyToAddOrReplace = gs == null || !gs.IsActive;
+            return new Result(ResultCodeType.Ok);
           });
 
           if (r.ResultCodeType == ResultCodeType.Ok)
@@ -2406,7 +2432,7 @@ namespace RALROVO.NotificationLibrary.Base
           }
           else if (r.ResultCodeType == ResultCodeType.NotExists)
           {
-            // A deferred graph whose group or running state is gone is dropped, not added.
+            // A deferred graph whose group is gone is dropped, not added.
             m_Logger.LogError($"Group NOT FOUND, record is giong to remove from memory. {graph.Key.Item1}");
             graphToRemove.Add(graph.Key);
           }
