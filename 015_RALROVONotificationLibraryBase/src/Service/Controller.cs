@@ -80,7 +80,13 @@ namespace RALROVO.NotificationLibrary.Base.Service
 
 					try
 					{
-						foreach (var instance in m_NotificationLibraryInstances)
+						List<INotificationLibrary> instances;
+						lock (m_ControllerLock)
+						{
+							instances = new List<INotificationLibrary>(m_NotificationLibraryInstances);
+						}
+
+						foreach (var instance in instances)
 						{
 							string logOperation = "Controller.ProcessNotificationLibraryInstances => " + instance.GetLibraryType();
 							try

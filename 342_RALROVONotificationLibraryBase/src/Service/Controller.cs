@@ -89,10 +89,15 @@ namespace RALROVO.NotificationLibrary.Base.Service
                     await m_ControllerSemaphor.WaitAsync();
                     try
                     {
-                        // The list is enumerated outside m_ControllerLock, so registering or
-                        // deregistering during a cycle can make enumeration throw; that exception
-                        // is not caught per library and ends the cycle.
-                        foreach (INotificationLibrary notificationLibrary in m_NotificationLibraryInstances.Where(x => x.IsProcessGraphsEnabled()))
+                        // A copy taken under m_ControllerLock is enumerated, so registering or
+                        // deregistering during a cycle does not disturb it.
+                        INotificationLibrary[] instances;
+                        lock (m_ControllerLock)
+                        {
+                            instances = m_NotificationLibraryInstances.ToArray();
+                        }
+
+                        foreach (INotificationLibrary notificationLibrary in instances.Where(x => x.IsProcessGraphsEnabled()))
                         {
                             string logOperation = $"{GetType().Name}.{nameof(ProcessNotificationLibraryInstances)} => {notificationLibrary.GetLibraryType()}";
                             try
