@@ -184,7 +184,7 @@ namespace RALROVO.NotificationLibrary.Base.Store.Service
                         // so a restart in the same tick always wins over a save. Both queues are
                         // keyed by graph id only, not by group.
                         statesToChange = m_StatesToChange.Where((s) => { return !m_StatesToRestart.Keys.Contains(s.Key); }).Select(x => x.Value).ToArray();
-                        statesToRestart = m_StatesToRestart.Values.ToArray();
+                        statesToRestart = m_StatesToRestart.Values.Where(s => s != null).ToArray();
                         m_StatesToChange.Clear();
                         m_StatesToRestart.Clear();
 
@@ -193,14 +193,20 @@ namespace RALROVO.NotificationLibrary.Base.Store.Service
                         // still in progress.
                         foreach (StoreGraphState newState in statesToChange)
                         {
-                            m_Cache[newState.GroupId][newState.ParentGraph] = newState;
+                            if (m_Cache.ContainsKey(newState.GroupId) && m_Cache[newState.GroupId].ContainsKey(newState.ParentGraph))
+                            {
+                                m_Cache[newState.GroupId][newState.ParentGraph] = newState;
+                            }
                         }
 
                         foreach (StoreGraphState state in statesToRestart)
                         {
                             // A restart clears the cached entry but keeps the key, so the graph
                             // stays registered and can still accept new states.
-                            m_Cache[state.GroupId][state.ParentGraph] = null;
+                            if (m_Cache.ContainsKey(state.GroupId) && m_Cache[state.GroupId].ContainsKey(state.ParentGraph))
+                            {
+                                m_Cache[state.GroupId][state.ParentGraph] = null;
+                            }
                         }
                     }
 

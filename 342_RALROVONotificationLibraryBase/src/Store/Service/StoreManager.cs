@@ -196,13 +196,19 @@ namespace RALROVO.NotificationLibrary.Base.Store.Service
                         {
                             // The cache is updated before the stores are written, so GetState
                             // already returns the new state while the writes are still running.
-                            m_Cache[state.GroupId][state.ParentGraph] = state;
+                            if (m_Cache.ContainsKey(state.GroupId) && m_Cache[state.GroupId].ContainsKey(state.ParentGraph))
+                            {
+                                m_Cache[state.GroupId][state.ParentGraph] = state;
+                            }
                         }
                         foreach (var state in stateToRestart)
                         {
                             // After a restart the cached state is null, so LoadState leaves the
                             // live graph state as it is until a new change is queued.
-                            m_Cache[state.GroupId][state.ParentGraph] = null;
+                            if (m_Cache.ContainsKey(state.GroupId) && m_Cache[state.GroupId].ContainsKey(state.ParentGraph))
+                            {
+                                m_Cache[state.GroupId][state.ParentGraph] = null;
+                            }
                         }
                     }
 
