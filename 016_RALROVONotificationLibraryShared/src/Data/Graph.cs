@@ -371,6 +371,10 @@ namespace RALROVO.NotificationLibrary.Shared.Data
                 }
 
                 GraphItem gi = t.Item;
+                if (gi == null)
+                {
+                    continue;
+                }
 
                 // GraphItemId check stackoverflow
                 if (!isGraphRepetitive && CheckLoop(gi))

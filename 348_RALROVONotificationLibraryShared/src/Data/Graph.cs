@@ -472,8 +472,11 @@ namespace RALROVO.NotificationLibrary.Shared.Data
                     errorMessage += string.Format("Transition has not set Id or Item. Id={0}; ", transition.Id);
                 }
 
-                // Can be null after the check above; the ContainsKey call below then throws.
                 GraphItem gi = transition.Item;
+                if (gi == null)
+                {
+                    continue;
+                }
 
                 // With no internal loop allowed, any path from an item back to itself is an error.
                 if (!isGraphRepetitive && this.CheckLoop(gi))
