@@ -95,8 +95,8 @@ namespace RALROVO.NotificationLibrary.Shared.Data
         {
             get
             {
-                // Max throws InvalidOperationException when no action has been counted yet.
-                int iMaxValue = ActionsRepetitionCount.Max(ac => ac.Value);
+                // With no action counted yet the highest count is taken as 0.
+                int iMaxValue = ActionsRepetitionCount.Select(ac => ac.Value).DefaultIfEmpty(0).Max();
                 // The first run is not a repeat. For example counts {A:3, B:1} give 2, and a
                 // highest count of 1 gives 0.
                 return Math.Max(0, iMaxValue - 1);
