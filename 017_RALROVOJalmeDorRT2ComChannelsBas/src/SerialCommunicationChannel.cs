@@ -236,7 +236,7 @@ namespace RALROVO.JalmeDor.RT2Com.Channels.BasicTransport
                     }
                     // The post-increment allows attempts 0 to 10 before timing out, even if bytes
                     // are still arriving.
-                    if (attemptNo++ == 10)
+                    if (totalLength < count && attemptNo++ == 10)
                         throw new TimeoutException("ReadBlockAsync() timeout.");
                 } while (totalLength < count);
             }

@@ -209,9 +209,9 @@ namespace RALROVO.JalmeDor.RT2Com.Channels.BasicTransport
                         totalLength += readCount;
                     }
 
-                    // Checked after each round, even one that read data, so the limit counts
-                    // rounds rather than idle waits.
-                    if (attemptNo++ == 10)
+                    // Checked after each round that leaves the block incomplete, even one that
+                    // read data, so the limit counts rounds rather than idle waits.
+                    if (totalLength < count && attemptNo++ == 10)
                     {
                         throw new TimeoutException("ReadBlockAsync() timeout.");
                     }
