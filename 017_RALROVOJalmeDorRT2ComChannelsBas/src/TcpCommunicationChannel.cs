@@ -197,18 +197,18 @@ namespace RALROVO.JalmeDor.RT2Com.Channels.BasicTransport
         }
 
         /// <summary>
-        /// Sends until count bytes are accepted. The buffer window is set once, so a partial send
-        /// repeats from the same offset.
+        /// Sends until count bytes are accepted. The buffer window moves past the bytes already
+        /// accepted, so a partial send continues where it stopped.
         /// </summary>
         public async Task WriteAsync(byte[] buffer, int offset, int count)
         {
             try
             {
                 await OpenAsync();
-                m_Awaitable.m_EventArgs.SetBuffer(buffer, offset, count);
                 int totalSent = 0;
                 do
                 {
+                    m_Awaitable.m_EventArgs.SetBuffer(buffer, offset + totalSent, count - totalSent);
                     await m_Socket.SendAsync(m_Awaitable);
                     int bytesTransferred = m_Awaitable.m_EventArgs.BytesTransferred;
                     if (bytesTransferred == 0)

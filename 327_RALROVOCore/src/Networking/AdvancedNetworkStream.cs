@@ -38,11 +38,10 @@ namespace RALROVO.Core.Networking
 
         public override async Task WriteAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken)
         {
-            m_Awaitable.m_EventArgs.SetBuffer(buffer, offset, count);
-
             var totalSent = 0;
             do
             {
+                m_Awaitable.m_EventArgs.SetBuffer(buffer, offset + totalSent, count - totalSent);
                 await Socket.SendAsync(m_Awaitable, m_WriteTimeout);
                 var send = m_Awaitable.m_EventArgs.BytesTransferred;
 
