@@ -234,7 +234,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
             int offset = RcLinkPacketHeader.HeaderLength;
             // The reply echoes the requested address as a null-terminated string; offset receives
             // the position right after it.
-            string ADR = ParsingHelpers.GetNullTerminatedStringFromBuffer(m_ReadBuffer, 0, out offset, "windows-1250");
+            string ADR = ParsingHelpers.GetNullTerminatedStringFromBuffer(m_ReadBuffer, RcLinkPacketHeader.HeaderLength, out offset, "windows-1250");
             if(requestAddress != ADR)
                 throw new RcLinkException(RcLinkErrorCodes.ProtocolFault, String.Format("Protocol fault. DP address mismatch. Expected {0}. Got {1}.", requestAddress, ADR));            
             ParseDPValue(element, m_ReadBuffer, offset);
@@ -486,6 +486,9 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                 Rt2TraceSource.TraceEvent(TraceEventType.Error, 0, "{0}", rcex.ToString());
                 if (rcex.ErrorCode != RcLinkErrorCodes.BadResponse)
                 {
+                    // A NAK or bad CRC keeps the session and the next poll goes on; values that do
+                    // not change would never clear the flag.
+                    SetCommErrors(readGroup);
                     m_Logged = false;
                     if (rcex.ErrorCode == RcLinkErrorCodes.ProtocolFault)
                         forceDisconnect = true;
@@ -494,6 +497,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
             catch (Exception ex)
             {
                 m_Logged = false;                
+                SetCommErrors(readGroup);
                 Rt2TraceSource.TraceEvent(TraceEventType.Error, 0, "Reading from device error: {0}", ex.ToString());
             }            
 

@@ -288,7 +288,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
 
             // Advances responseOffset past the echoed address and its terminator, so it points at
             // the value record.
-            string sAddr = ParsingHelpers.GetNullTerminatedStringFromBuffer(m_ReadBuffer, 0, out responseOffset, "windows-1250");
+            string sAddr = ParsingHelpers.GetNullTerminatedStringFromBuffer(m_ReadBuffer, responseOffset, out responseOffset, "windows-1250");
 
             if (address != sAddr)
             {
@@ -647,6 +647,9 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
 
                 if (rcex.ErrorCode != RcLinkErrorCodes.BadResponse)
                 {
+                    // A NAK or bad CRC keeps the session and the next poll goes on; values that do
+                    // not change would never clear the flag.
+                    SetCommErrors(readGroup);
                     m_Logged = false;
 
                     if (rcex.ErrorCode == RcLinkErrorCodes.ProtocolFault)
@@ -660,6 +663,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                 // Failures outside RcLink, such as channel errors, force a new login but do not
                 // close the channel here.
                 m_Logged = false;
+                SetCommErrors(readGroup);
                 Rt2TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Reading from device error: {0}", ex.Message);
             }
 
