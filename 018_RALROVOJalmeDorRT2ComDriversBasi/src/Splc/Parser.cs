@@ -92,6 +92,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc {
                 {
                     var buffer = m_ReaderStream.GetBuffer();
                     var read = await m_Channel.ReadAsync( buffer, writePosition, capacity - writePosition);
+                    if (read <= 0)
+                        throw new EndOfStreamException();
                     writePosition +=  read;
                     totalCount += read;
                 }
@@ -657,7 +659,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc {
         {
             // 1.6.0.0 is needed for versioned tpg
 
-            if (m_RTversion[0] >= 0 && m_RTversion[1] >= 6 && m_RTversion[2] >= 0 && m_RTversion[3] >= 0)
+            if (m_RTversion[0] > 1 || (m_RTversion[0] == 1 && m_RTversion[1] >= 6 && m_RTversion[2] >= 0 && m_RTversion[3] >= 0))
             {
                 return true;
             }

@@ -968,7 +968,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
 
         private bool HasVersionedTpg()
         {
-            if (m_RTversion[0] >= 0 && m_RTversion[1] >= 6 && m_RTversion[2] >= 0 && m_RTversion[3] >= 0)
+            if (m_RTversion[0] > 1 || (m_RTversion[0] == 1 && m_RTversion[1] >= 6 && m_RTversion[2] >= 0 && m_RTversion[3] >= 0))
                 return true;
 
             return false;
