@@ -410,13 +410,14 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                     await this.m_Channel.WriteAsync(m_WriteBuffer, 0, bytesToSend);
                     await ReceiveResponseAsync();
 
-                    // A login response that parses as false without an exception goes round the
-                    // loop again with the same version. Only a true result sets m_Logged.
+                    // A login response that parses as false without an exception ends the login
+                    // with an error. Only a true result sets m_Logged.
                     if (m_Parser.ProcessLoginResponse(m_ReadBuffer, 0))
                     {
                         m_Logged = true;
                         break;
                     }
+                    throw new SscpErrorException(ErrorCodes.UndefinedError);
                 }
                 catch (SscpErrorException ex)
                 {
@@ -540,6 +541,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
 
                         // return back chunk offset - resend requested data
                         chunkOffset = currentChunkOffset;
+                        sourceData.Position = currentChunkOffset;
                     }
                     currentAttempt++;
                 }

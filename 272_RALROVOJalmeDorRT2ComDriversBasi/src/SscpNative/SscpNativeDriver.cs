@@ -459,8 +459,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                     // A login response that is processed without error but reports failure ends
                     // the attempt at once with false; the version is only lowered on the
                     // protocol-version exception.
-                    if (this.m_Parser.ProcessLoginResponse(this.m_ReadBuffer, 0))
-                        return true;
+                    return this.m_Parser.ProcessLoginResponse(this.m_ReadBuffer, 0);
                 }
                 catch (SscpErrorException ex)
                 {
