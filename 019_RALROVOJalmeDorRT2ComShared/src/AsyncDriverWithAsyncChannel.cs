@@ -55,13 +55,13 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
             base.SetStopSignal(stopTimeout);
             // The channel is force-closed right after the stop is signalled, so any pending reads
             // or writes end as well.
-            this.m_Channel.Close(true);
+            if (this.m_Channel != null) { this.m_Channel.Close(true); }
         }
 
         public override void Join()
         {
             base.Join();
-            this.m_Channel.Destroy();
+            if (this.m_Channel != null) { this.m_Channel.Destroy(); }
         }
 
         public override bool HasFinished(out string driverName_OnlyOnFinished, out bool timeoutExceeded)
@@ -69,7 +69,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
             bool hasFinished = base.HasFinished(out driverName_OnlyOnFinished, out timeoutExceeded);
             // Destroy is called every time HasFinished returns true, so it may run more than once
             // across repeated polls or after Join.
-            if (hasFinished) { this.m_Channel.Destroy(); }
+            if (hasFinished && this.m_Channel != null) { this.m_Channel.Destroy(); }
             return hasFinished;
         }
 

@@ -567,18 +567,20 @@ namespace RALROVO.JalmeDor.RT2Com.Shared {
 		public override void SetStopSignal(DateTime? stopTimeout) {
 			base.SetStopSignal(stopTimeout);
 			// The channel is closed after the loop is told to stop.
-			m_Channel.Close(true);
+			if (m_Channel != null)
+				m_Channel.Close(true);
 		}
 
 		public override void Join() {
 			base.Join();
 			// The channel is destroyed only after the loop has stopped, or after Join has thrown.
-			m_Channel.Destroy();
+			if (m_Channel != null)
+				m_Channel.Destroy();
 		}
 
 		public override bool HasFinished(out string driverName_OnlyOnFinished , out bool timeoutExceeded) {
 			bool result = base.HasFinished(out driverName_OnlyOnFinished, out timeoutExceeded);
-			if (result == true)
+			if (result == true && m_Channel != null)
 				m_Channel.Destroy();
 			return result;
 		}
