@@ -205,7 +205,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
                 (EndYear.HasValue ? EndYear.GetHashCode() : 0) +
                 (EndMonth.HasValue ? EndMonth.GetHashCode() : 0) +
                 EndDay.GetHashCode() +
-                WeekMask.GetHashCode() + DayMask.GetHashCode() + TpgItems.GetHashCode()
+                WeekMask.GetHashCode() + DayMask.GetHashCode() + (TpgItems != null ? TpgItems.Aggregate(0, (h, i) => unchecked(h + i.GetHashCode())) : 0)
                 + Kind.GetHashCode()
                 + CalendarId.GetHashCode();
         }
@@ -213,6 +213,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
         {
             if (x.StartYear == y.StartYear && x.StartMonth == y.StartMonth && x.StartDay == y.StartDay &&
                 x.EndYear == y.EndYear && x.EndMonth == y.EndMonth && x.EndDay == y.EndDay &&
+                x.WeekMask == y.WeekMask && x.DayMask == y.DayMask &&
                 x.CalendarId == y.CalendarId && x.Kind == y.Kind)
             {
                 // Two null item arrays count as equal. A null array never equals an empty one, and
@@ -368,7 +369,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
         }
         /// <summary>
         /// Unless all four arrays are null, equality needs WeekItems equal in order, CurrentValue
-        /// equal, and both SpecialEvents non-null and equal in order.
+        /// equal, and both SpecialEvents null, or both non-null and equal in order.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -392,6 +393,9 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 
                 // Two null CurrentValues match; otherwise both must hold equal items.
                 ok = ok && (other.CurrentValue == CurrentValue || (CurrentValue.HasValue && other.CurrentValue.HasValue && (CurrentValue.Value == other.CurrentValue.Value)));
+
+                if (SpecialEvents == null && other.SpecialEvents == null)
+                    return ok;
 
 
                 if (SpecialEvents != null && other.SpecialEvents != null &&

@@ -10,7 +10,6 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 {
     /// <summary>
     /// A calendar exception to the weekly program: a date range plus items that apply inside it.
-    /// WeekMask and DayMask do not take part in == or Equals.
     /// </summary>
     [SerializationGuid("F011D3E3-738E-440C-A867-00E31173452E")]
     public struct BasicTpgSpecialEvent : IRalrovoSerializable
@@ -73,6 +72,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
              if (x.EndYear != y.EndYear) return false;
              if (x.EndMonth != y.EndMonth) return false;
              if (x.EndDay != y.EndDay) return false;
+             if (x.WeekMask != y.WeekMask || x.DayMask != y.DayMask) return false;
              if (x.CalendarId != y.CalendarId) return false;
              if (x.Kind != y.Kind) return false;
              if (x.TpgItems == null && y.TpgItems == null) return true;

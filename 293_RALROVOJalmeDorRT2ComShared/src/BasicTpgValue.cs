@@ -63,8 +63,8 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
         }
 
         /// <summary>
-        /// Returns true when all four arrays are null. Otherwise it needs non-null SpecialEvents of
-        /// equal length on both sides, matching WeekItems, and equal CurrentValue.
+        /// Returns true when all four arrays are null. Otherwise it needs SpecialEvents null on both
+        /// sides or of equal length and matching, matching WeekItems, and equal CurrentValue.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -86,6 +86,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
                     b = true;
                 }
                 b &= (this.CurrentValue == other.CurrentValue);
+                if (this.SpecialEvents == null && other.SpecialEvents == null) return b;
                 if (this.SpecialEvents != null && other.SpecialEvents != null && this.SpecialEvents.Length == other.SpecialEvents.Length)
                 {
                     for (int i = 0; i < this.SpecialEvents.Length; i++)
