@@ -36,6 +36,10 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
     {
       return this.Type == VariableType.Bit ? true : false;
     }
+    private int OrderAt(int itemByteIndex)
+    {
+      return (this.BuiltInByteOrder == null || this.BuiltInByteOrder.Length == 0) ? itemByteIndex + 1 : this.BuiltInByteOrder[itemByteIndex];
+    }
     /// <summary>
     /// The value is assembled most significant first, so with order {2,1} and bytes 0x34,0x12 at
     /// offset the result is 0x1234.
@@ -46,7 +50,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 
       // basic checks
       if ((buff == null) || (maxOffset < offset + count) || (offset < 0)
-        || (this.BuiltInByteOrder.Length < count)) return false;
+        || (this.BuiltInByteOrder != null && this.BuiltInByteOrder.Length != 0 && this.BuiltInByteOrder.Length < count)) return false;
 
       ulong tempValue = 0;
       // buffer is in the little-endian format
@@ -54,7 +58,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
       {
         tempValue <<= 8;
         // An order entry of 0 reads offset-1, which may be outside the field or the buffer.
-        tempValue |= buff[offset + this.BuiltInByteOrder[itemByteIndex] - 1]; // UInt8 value is read and tempValue is enriched by it
+        tempValue |= buff[offset + OrderAt(itemByteIndex) - 1]; // UInt8 value is read and tempValue is enriched by it
       } // endfor di
       value = getValue(tempValue);
       return true;
@@ -67,7 +71,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
       value = null;
 
       if ((buff == null) || (maxOffset < offset + count) || (offset < 0)
-      || (this.BuiltInByteOrder.Length < count)) return false;
+      || (this.BuiltInByteOrder != null && this.BuiltInByteOrder.Length != 0 && this.BuiltInByteOrder.Length < count)) return false;
 
       // make float endianness to reflect processor little endian architecture
       byte[] fb = new byte[count];
@@ -75,7 +79,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
       {
         // Bytes are stored reversed into fb because BitConverter expects least significant first
         // on a little-endian host.
-        fb[count - itemByteIndex - 1] = buff[offset + this.BuiltInByteOrder[itemByteIndex] - 1];
+        fb[count - itemByteIndex - 1] = buff[offset + OrderAt(itemByteIndex) - 1];
       }
       if (count == 4)
       {

@@ -122,25 +122,29 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 			}
 			return success;
 		}
+		private int OrderAt(int ctr)
+		{
+			return (BuiltInByteOrder == null || BuiltInByteOrder.Length == 0) ? ctr + 1 : BuiltInByteOrder[ctr];
+		}
 		/// <summary>
 		/// Builds the value most significant byte first, taking byte n from position
 		/// BuiltInByteOrder[n] (1-based) of the field. With order 2,1 and bytes 0x34 0x12 the
-		/// result is 0x1234. A null order throws, which the caller turns into false; a zero entry
-		/// reads the byte before the field.
+		/// result is 0x1234. A null or empty order reads the field as stored, most significant
+		/// first, as PlaceValueToBuffer writes it; a zero entry reads the byte before the field.
 		/// </summary>
 		private bool ParseBufferIntegral(byte[] buff, int offset, int maxOffset, int count, Func<ulong, object> getValue, out object value)
 		{
 			value = null;
 			// maxOffset is treated as exclusive: a 2-byte field at offset 8 needs maxOffset of at
 			// least 10.
-			if (buff == null || maxOffset < (offset + count) || offset < 0 || BuiltInByteOrder.Length < count)
+			if (buff == null || maxOffset < (offset + count) || offset < 0 || (BuiltInByteOrder != null && BuiltInByteOrder.Length != 0 && BuiltInByteOrder.Length < count))
 				return false;
 			ulong val = 0;
 			for (int ctr = 0; ctr < count; ctr++)
 			{
 				val <<= 8;		// Сдвигаем предыдущие байты для подготовки к
 								// приему текущего байта
-				val |= buff[offset + BuiltInByteOrder[ctr] - 1];
+				val |= buff[offset + OrderAt(ctr) - 1];
 			}
 			value = getValue(val);
 			return true;
@@ -154,11 +158,11 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 			if (!BitConverter.IsLittleEndian)
 				throw new NotImplementedException("Big Endian platform unuspported.");
 			value = null;
-			if (buff == null || maxOffset < (offset + count) || offset < 0 || BuiltInByteOrder.Length < count)
+			if (buff == null || maxOffset < (offset + count) || offset < 0 || (BuiltInByteOrder != null && BuiltInByteOrder.Length != 0 && BuiltInByteOrder.Length < count))
 				return false;
 			byte[] buffConv = new byte[count];
 			for (int ctr = 0; ctr < count; ctr++)
-				buffConv[count - ctr - 1] = buff[offset + BuiltInByteOrder[ctr] - 1];
+				buffConv[count - ctr - 1] = buff[offset + OrderAt(ctr) - 1];
 			if (count == 4)
 				value = BitConverter.ToSingle(buffConv, 0);
 			else
