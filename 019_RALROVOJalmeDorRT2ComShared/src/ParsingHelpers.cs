@@ -202,8 +202,10 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
         {
             // lastIndex is the position of the terminator when one is written, or else the last
             // character's position. The returned next offset is always lastIndex + 1. The check
-            // counts one byte per character, which holds for single-byte encodings such as ascii.
-            int lastIndex = nullTerminated ? value.Length + offset : value.Length + offset - 1;
+            // counts the encoded bytes of the string in the requested encoding.
+            Encoding stringEncoding = Encoding.GetEncoding(encoding);
+            int byteCount = stringEncoding.GetByteCount(value);
+            int lastIndex = nullTerminated ? byteCount + offset : byteCount + offset - 1;
 
             // If lastIndex equals buffer.Length, this check passes and the terminator write below
             // then throws IndexOutOfRangeException rather than ArgumentException.
@@ -213,7 +215,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
             }
 
             // A null value throws before this line when value.Length is read above.
-            Encoding.GetEncoding(encoding).GetBytes(value, 0, value.Length, buffer, offset);
+            stringEncoding.GetBytes(value, 0, value.Length, buffer, offset);
 
             if (nullTerminated)
             {

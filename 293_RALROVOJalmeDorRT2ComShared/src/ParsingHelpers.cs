@@ -130,14 +130,15 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 		public static int PlaceStringToBuffer(byte[] buffer, int offset, string value,
 			bool nullTerminated = true, string encoding = "ascii")
 		{
-			// lastOffset is where the terminator goes. The check assumes one byte per character,
-			// so multi-byte encodings can overrun. Without the terminator the returned offset is
-			// offset plus length.
-			int lastOffset = (nullTerminated ? value.Length + offset : value.Length + offset - 1);
+			// lastOffset is where the terminator goes, after the encoded bytes. Without the
+			// terminator the returned offset is offset plus the byte count.
+			System.Text.Encoding enc = System.Text.Encoding.GetEncoding(encoding);
+			int byteCount = enc.GetByteCount(value);
+			int lastOffset = (nullTerminated ? byteCount + offset : byteCount + offset - 1);
 			if (lastOffset > buffer.Length)
 				throw new System.ArgumentException("Allocated buffer is too short for the input string.");
 			//
-			System.Text.Encoding.GetEncoding(encoding).GetBytes(value, 0, value.Length, buffer, offset);
+			enc.GetBytes(value, 0, value.Length, buffer, offset);
 			if (nullTerminated)
 				buffer[lastOffset] = 0;
 			return lastOffset + 1;
