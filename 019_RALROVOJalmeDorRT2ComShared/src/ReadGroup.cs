@@ -104,9 +104,9 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
         /// <returns>Returns true if read group contains a particular read element.</returns>
         public bool Contains(RGET element)
         {
-            // A null element array throws on the line below in release builds. Membership is
+            // A null element array means the group has no elements. Membership is
             // checked by reference, not equality.
-            System.Diagnostics.Debug.Assert(this.m_ReadElements != null);
+            if (this.m_ReadElements == null) { return false; }
 
             for (int i = 0; i < this.m_ReadElements.Length; ++i)
             {
