@@ -19,11 +19,11 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
       lock (m_WatchdogItems)
       {
         // Registering the same item twice throws because Dictionary.Add rejects duplicate keys;
-        // the timestamp is taken once here and never updated.
+        // the timestamp is taken here and updated at each check.
         m_WatchdogItems.Add(item, new Tuple<TimeSpan, DateTime>(checkInterval, DateTime.UtcNow));
 
         // A new thread is started only if none is marked running; an old thread still sleeping
-        // after the flag cleared may keep running alongside.
+        // after the flag cleared exits when it wakes.
         if (m_WatchdogThread == null || m_WatchdogThreadRunning == false)
         {
           m_WatchdogThread = new Thread(DriveWatchdogExecute);
@@ -63,14 +63,20 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 
         lock (m_WatchdogItems)
         {
-          foreach (var item in m_WatchdogItems)
+          if (m_WatchdogThread != Thread.CurrentThread)
+            break;
+
+          foreach (var item in m_WatchdogItems.ToList())
           {
-            // Only after the check interval has passed since registration is the item asked; the
-            // short-circuit skips CheckAndSetWatchdogState until then.
-            if (((DateTime.UtcNow - item.Value.Item2) > item.Value.Item1)
-              && (item.Key.CheckAndSetWatchdogState() == false))
+            // Only after the check interval has passed since the last check is the item asked;
+            // CheckAndSetWatchdogState is skipped until then.
+            if ((DateTime.UtcNow - item.Value.Item2) > item.Value.Item1)
             {
-              Rt2TraceSource.TraceEvent(TraceEventType.Error, 0, "__WATCHDOG_MARKER__" + item.Key.GetWatchdogLog());
+              m_WatchdogItems[item.Key] = new Tuple<TimeSpan, DateTime>(item.Value.Item1, DateTime.UtcNow);
+              if (item.Key.CheckAndSetWatchdogState() == false)
+              {
+                Rt2TraceSource.TraceEvent(TraceEventType.Error, 0, "__WATCHDOG_MARKER__" + item.Key.GetWatchdogLog());
+              }
             }
           } // foreach watchdogItem
         } // lock watchdogItems

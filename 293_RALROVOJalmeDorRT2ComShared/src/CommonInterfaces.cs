@@ -41,7 +41,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
   }
 
   /// <summary>
-  /// Polled by SimpleWatchdog every 2 s after the item's interval passes; returning false causes
+  /// Polled by SimpleWatchdog once per the item's interval (2 s granularity); returning false causes
   /// GetWatchdogLog to be traced as an error.
   /// </summary>
   public interface IWatchdogItem

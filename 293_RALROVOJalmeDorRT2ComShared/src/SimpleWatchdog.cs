@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using RALROVO.Core.License;
 
@@ -36,11 +37,11 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
       lock (m_WatchdogItems)
       {
         // Dictionary.Add throws if the same item is registered twice. The timestamp recorded here
-        // is the start of its interval.
+        // is the start of its interval; each check starts the next one.
         m_WatchdogItems.Add(item, new Tuple<TimeSpan, DateTime>(checkInterval, DateTime.UtcNow));
 
         // A new thread is started when none exists or the previous one was told to stop. A thread
-        // still finishing its last 2 s sleep can overlap the new one briefly.
+        // still finishing its last 2 s sleep exits when it wakes.
         if (m_WatchdogThread == null || !m_WatchdogThreadRunning)
         {
           m_WatchdogThread = new Thread(DriveWatchdogExecute);
@@ -77,12 +78,13 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
         Thread.Sleep(2000);
         lock (m_WatchdogItems)
         {
-          foreach (var item in m_WatchdogItems)
+          if (m_WatchdogThread != Thread.CurrentThread)
+            break;
+          foreach (var item in m_WatchdogItems.ToList())
           {
-            // The stored timestamp is never refreshed, so once its interval has passed an item is
-            // checked on every 2 s pass.
             if (DateTime.UtcNow - item.Value.Item2 > item.Value.Item1)
             {
+              m_WatchdogItems[item.Key] = new Tuple<TimeSpan, DateTime>(item.Value.Item1, DateTime.UtcNow);
               if (!item.Key.CheckAndSetWatchdogState())
               {
                 // Pokud item vrati false, je treba provest adekvatni zalohovani logu
