@@ -158,7 +158,8 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.Accesso
             if (m_variable == VariableDescriptor.Empty)
             {
                 MessageBox.Show("You have to specific both connection string and variable name.");
-                m_variable = new VariableDescriptor(connectionString, variableName, Guid.Empty, null, VariableDescriptor.AlvoTixVariableType.Undefined);
+                if (!ReferenceEquals(this, m_empty) && !ReferenceEquals(this, m_empty_unneccessary))
+                    m_variable = new VariableDescriptor(connectionString, variableName, Guid.Empty, null, VariableDescriptor.AlvoTixVariableType.Undefined);
             }
             else if (m_variableSelectorDialog != null && m_variableSelectorDialog.VariablesConnectionsContainer != null)
             {
