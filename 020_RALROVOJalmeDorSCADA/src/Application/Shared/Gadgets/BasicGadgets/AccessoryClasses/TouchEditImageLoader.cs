@@ -29,11 +29,8 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.Accesso
 				{
 					try
 					{
-						using (Stream imageStream = File.OpenRead(path))
-						{
-							// The bitmap is created inside the stream's using block.
-							bitmap = (Bitmap)Image.FromStream(imageStream);
-						}
+						// The bitmap keeps its own copy of the file's bytes for as long as it lives.
+						bitmap = (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(path)));
 
 						if (!stretch)
 						{
@@ -140,10 +137,7 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets.BasicGadgets.Accesso
 			{
 				try
 				{
-					using (Stream imageStream = File.OpenRead(path))
-					{
-						bitmap = (Bitmap)Image.FromStream(imageStream);
-					}
+					bitmap = (Bitmap)Image.FromStream(new MemoryStream(File.ReadAllBytes(path)));
 
 					if (bitmap.RawFormat.Guid == ImageFormat.Gif.Guid || bitmap.RawFormat.Guid == ImageFormat.Jpeg.Guid || bitmap.RawFormat.Guid == ImageFormat.Png.Guid)
 					{
