@@ -242,8 +242,8 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets
             // loading.
             foreach (XmlNode currentNode in attributes_node.ChildNodes)
             {
-                // Only XmlException is caught, such as a malformed number or boolean from
-                // XmlConvert. The error is shown and that element keeps its default value; other
+                // XmlException and FormatException are caught, such as a malformed number or boolean
+                // from XmlConvert. The error is shown and that element keeps its default value; other
                 // exception types propagate to the caller.
                 try
                 {
@@ -300,6 +300,10 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Gadgets
                     }
                 }
                 catch (XmlException ex)
+                {
+                    MessageBox.Show(ex.ToString(), "JalmeDor HMI Editor", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                catch (FormatException ex)
                 {
                     MessageBox.Show(ex.ToString(), "JalmeDor HMI Editor", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
