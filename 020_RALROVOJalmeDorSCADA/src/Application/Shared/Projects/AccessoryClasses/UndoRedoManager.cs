@@ -47,7 +47,7 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Projects.AccessoryClasses
 		{
 			if (m_undoActionList.Count < MAX_UNDO_STEPS_COUNT)
 			{
-				m_undoActionList.Add(action);
+				m_undoActionList.Insert(0, action);
 			}
 			else
 			{
