@@ -273,7 +273,7 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Variables
         /// <returns>Cloned variable descriptor.</returns>
         public VariableDescriptor VirtualClone()
         {
-            return new VariableDescriptor(this.ConnectionString, this.Name, this.GUID, this.Value, this.Type);
+            return new VariableDescriptor(this.ConnectionString, this.Name, this.GUID, this.Value, this.Type, this.m_valid);
         }
         #endregion
 
