@@ -1136,7 +1136,7 @@ namespace RALROVO.JalmeDor.SCADA.Application.Shared.Variables
 
         public bool ShowAdvancedTools
         {
-            get { return !tbManagingTools.Visible; }
+            get { return tbManagingTools.Visible; }
             set
             {
                 SetAdvancedToolsVisibility(value);
