@@ -324,14 +324,17 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses
 							// directory was saved. An empty name leaves the load path empty.
 							var filename = System.IO.Path.GetFileName(childNode.Attributes["Value"].Value);
 							var loadpath = "";
-							// The StretchImage element written by SaveToXML is not read back here,
-							// so Stretch keeps its default of true after a load.
+							// The StretchImage element written by SaveToXML is read back in its
+							// own case below.
 							if (filename != "")
 								loadpath = System.IO.Directory.GetCurrentDirectory() + "\\images\\" +
 								           System.IO.Path.GetFileName(childNode.Attributes["Value"].Value);
 							retVal.m_bitmapPath = TouchEditImageLoader.LoadBitmap(loadpath, ref retVal.m_bitmap,
 																				  ref retVal.m_bitmapLoaded);
 						}
+						break;
+					case "StretchImage":
+						retVal.m_stretch = XmlConvert.ToBoolean(childNode.Attributes["Value"].Value);
 						break;
 					case "ActiveImageFile":
 						{
