@@ -460,7 +460,7 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
             }
             // When neither a defined format nor a unit was stored, the plain formatString element
             // is used as the display format; otherwise the display format is rebuilt from the
-            // defined format and unit and the stored formatString is ignored.
+            // defined format, unit and prefix and the stored formatString is ignored.
             if (String.IsNullOrEmpty(analogPlusMinus.InitButtonValueDefinedFormatString) && String.IsNullOrEmpty(analogPlusMinus.InitButtonValueUnit))
             {
                 analogPlusMinus.InitButtonValueFormatString = legacyValueFormatString;
@@ -468,7 +468,7 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
             else
             {
                 // Writes the field directly so no change notification is raised while loading.
-                analogPlusMinus.m_InitButtonValueFormatString = analogPlusMinus.InitButtonValueDefinedFormatString + " " + analogPlusMinus.InitButtonValueUnit;
+                analogPlusMinus.m_InitButtonValueFormatString = IndicatorGadget.ComposeFormatString(analogPlusMinus.m_InitButtonValuePrefix, analogPlusMinus.m_InitButtonValueUnit, analogPlusMinus.m_InitButtonValueDefinedFormatString);
             }
             return analogPlusMinus;
         }
