@@ -210,6 +210,10 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
         {
             IndicatorGadget iGadget = new IndicatorGadget(GadgetBase.LoadFromXml(node));
             string formatString = "";
+            // Old project files have no DefinedFormatString or Unit: the constructor's defaults
+            // are cleared so that their saved FormatString is kept below.
+            iGadget.m_definedFormatString = "";
+            iGadget.m_unit = "";
             foreach (XmlNode n in node.ChildNodes)
             {
                 switch (n.Name)

@@ -290,6 +290,10 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
             MeterGadget gadget = new MeterGadget(GadgetBase.LoadFromXml(node));
 
             string formatString = "";
+            // Old project files have no DefinedFormatString or Unit: the constructor's defaults
+            // are cleared so that their saved FormatString is kept below.
+            gadget.m_definedFormatString = "";
+            gadget.m_unit = "";
 
             foreach (XmlNode attributeNode in node.ChildNodes)
             {

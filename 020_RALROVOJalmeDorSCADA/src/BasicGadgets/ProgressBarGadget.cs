@@ -293,6 +293,10 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
 			// the defined format and the unit came back empty.
 			ProgressBarGadget retVal = new ProgressBarGadget(GadgetBase.LoadFromXml(node));
 			string temp_formatString = "";
+			// Old project files have no DefinedFormatString or Unit: the constructor's defaults are
+			// cleared so that their saved FormatString is kept below.
+			retVal.m_definedFormatString = "";
+			retVal.m_unit = "";
 			for (int i = 0; i < node.ChildNodes.Count; i++)
 			{
 				switch (node.ChildNodes[i].Name)
