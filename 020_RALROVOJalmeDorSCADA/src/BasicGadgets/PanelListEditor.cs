@@ -57,9 +57,9 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
                 edSvc.DropDownControl(m_listBox);
                 try
                 {
-                    // If nothing was picked, SelectedItem is null and the value becomes null
-                    // rather than staying as it was.
-                    value = (PanelLink)m_listBox.SelectedItem;
+                    // If nothing was picked, SelectedItem is null and the value stays as it was.
+                    if (m_listBox.SelectedItem != null)
+                        value = (PanelLink)m_listBox.SelectedItem;
                 }
                 catch
                 {
