@@ -298,10 +298,10 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
             gClone.Text = Text;
             foreach (DigitalIndicatorValue div in m_digitalIndicatorValues)
             {
-                // Each state description is cloned with this gadget passed in, and added straight
-                // to the list rather than through Add, so the clone's entries do not have their
-                // parent reassigned here.
-                gClone.m_digitalIndicatorValues.Add(div.VirtualClone(this));
+                // Each state description is cloned with the new clone passed in as its parent, and
+                // added straight to the list rather than through Add, so the clone's entries do not
+                // have their parent reassigned here.
+                gClone.m_digitalIndicatorValues.Add(div.VirtualClone(gClone));
             }
             return gClone;
         }
