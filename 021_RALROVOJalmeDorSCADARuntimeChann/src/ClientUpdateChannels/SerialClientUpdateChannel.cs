@@ -106,9 +106,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
                 else
                 {
                     // The socket's pending bytes are first moved into the ring buffer, then served
-                    // from there; this shares the caller's buffer as scratch space, so buffer must
-                    // be at least as large as the socket's pending data.
-                    FillMiniPLCConverterBuffer(buffer);
+                    // from there; mTmpBuffer is used as scratch space, so this must not be called
+                    // while Write is using that buffer.
+                    FillMiniPLCConverterBuffer(mTmpBuffer);
                     count = mUdpReceiveBuffer.GetData(buffer, offset, max_length);
                 }
                 // Only non-empty reads reach the traffic monitor.
@@ -131,8 +131,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
             int length = mMiniPLCConverterSocket.Available;
             if (length > 0)
             {
-                mMiniPLCConverterSocket.Receive(buffer, 0, length, SocketFlags.None);
-                mUdpReceiveBuffer.AddData(buffer, 0, length);
+                int received = mMiniPLCConverterSocket.Receive(buffer, 0, Math.Min(length, buffer.Length), SocketFlags.None);
+                mUdpReceiveBuffer.AddData(buffer, 0, received);
             }
         }
 
