@@ -572,7 +572,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
 						m_client_socket_stream.Flush();
 						// Keep-alive is set only on the socket recreated by this retry path, not
 						// on the first Open.
-						m_client_socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.KeepAlive, true);
+						m_client_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 
 						if(OnDataTransmitted != null && PortMonitorActive)
 						{

@@ -485,6 +485,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
 			}
 			catch(Exception exc)
 			{
+				bool resent = false;
 				if(m_opened)
 				{
 					// Close clears m_opened, so Open connects again with the same host type.
@@ -492,14 +493,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
 					Open();
 					
 					// A failed write is sent again only after an IOException; for other exceptions
-					// the data is dropped after reconnecting.
+					// Write throws after reconnecting.
 					if(exc.GetType() == typeof(System.IO.IOException))
 					{
 						m_client_socket_stream.Write(buffer, offset, length);
 						m_client_socket_stream.Flush();
 						
 						// Keep-alive is set only on a socket made by a reconnect.
-						m_client_socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.KeepAlive, true);
+						m_client_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
+						resent = true;
 						
 						if(OnDataTransmitted != null && PortMonitorActive)
 							OnDataTransmitted(new TransmittedDataDescription(TransmittedDataDirection.Tx, buffer, offset, length));
@@ -510,10 +512,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
 					Close();
 				}
 				
-				// A write error is reported only to the port monitor; Write itself throws only
-				// when the reconnect or the retry fails.
+				// A write error is reported to the port monitor; Write then throws unless the
+				// data was sent again.
 				if(PortMonitorActive)
 					LaunchDataTransmissionEvent(new TransmittedDataDescription(@"Exception while write to TCP: " + exc.Message + @" / " + exc.GetType().ToString()));
+				if(!resent)
+					throw new ClientDataUpdateChannelException("Error on Write", exc);
 			}
 		}
 
