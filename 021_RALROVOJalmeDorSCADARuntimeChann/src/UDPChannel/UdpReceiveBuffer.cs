@@ -4,7 +4,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.UDPChannel
 {
     /// <summary>
     /// Ring buffer. mHead is the read index and mTail the write index; mHead equal to mTail means
-    /// empty, so there is no overflow check and data that wraps past mHead is lost.
+    /// empty, so the buffer grows when incoming data would reach mHead.
     /// </summary>
     class UdpReceiveBuffer
     {
@@ -40,10 +40,19 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.UDPChannel
         /// </summary>
         public void AddData(byte[] data, int offset, int length)
         {
+            if (length >= mBufferLength - Length)
+            {
+                byte[] grown = new byte[Math.Max(mBufferLength * 2, Length + length + 1)];
+                int count = GetData(grown, 0, Length);
+                mBuffer = grown;
+                mBufferLength = grown.Length;
+                mHead = 0;
+                mTail = count;
+            }
             int l = Math.Min(mBufferLength - mTail, length);
             Array.Copy(data, offset, mBuffer, mTail, l);
             // The wrap uses the full length. Data longer than the space left to the end is split,
-            // with the remainder written from index 0. A length above mBufferLength would overrun.
+            // with the remainder written from index 0. The buffer was grown above if needed.
             mTail = (mTail + length) % mBufferLength;
             if (length - l > 0)
             {
