@@ -224,7 +224,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.AlvoTixChannel
 			// was null or unsuccessful, or anything in the try threw. The client is closed and
 			// dropped so the next Open builds a new SocketClient and DeviceAccess from the current
 			// parameters.
-			m_socket_client.Close();
+			if (m_socket_client != null)
+				m_socket_client.Close();
 
 			// let's wait for a second, in case the other connectin holder hasn't yet released the socket
 			Thread.Sleep(1000);
