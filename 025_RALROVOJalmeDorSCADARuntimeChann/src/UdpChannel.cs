@@ -108,10 +108,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.UDPChannel
                 int available_data_length = m_client_socket.Available;
                 if (available_data_length > 0)
                 {
-                    // Caps the count at max_length - offset, so max_length is treated as an end
-                    // index in the buffer rather than a count.
-                    if (available_data_length > (max_length - offset))
-                        available_data_length = max_length - offset;
+                    // Caps the count at max_length.
+                    if (available_data_length > max_length)
+                        available_data_length = max_length;
                     // For a datagram socket, a request shorter than the pending datagram returns
                     // only part of it; the rest of that datagram is not kept.
                     int read = m_client_socket.Receive(buffer, offset, available_data_length,
@@ -146,6 +145,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.UDPChannel
                             TimeSpan tm_out)
         {
             int read = 0;
+
+            if (m_ReadWholePackets)
+            {
+                WaitForData(tm_out, max_length);
+                return Read(buffer, offset, max_length);
+            }
 
             // Only on success is the requested length honoured; on timeout, whatever is buffered
             // is returned up to the buffer's current length.
@@ -189,9 +194,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.UDPChannel
                 }
                 else
                 {
-                    // The test is strictly greater than length, so exactly length bytes pending
-                    // does not count as ready in this mode.
-                    if (m_client_socket.Available > length)
+                    // Exactly length bytes pending counts as ready in this mode.
+                    if (m_client_socket.Available >= length)
                     {
                         return true;  
                     }
