@@ -222,7 +222,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
 				if (((item.CommVariable.CommunicationBlock & CommunicationBlockStatus.Read) == 0) &&
 					 ((GetGlobalCommunicationBlockStatus() & CommunicationBlockStatus.Read) == 0))
 				{
-                    m_update_driver.UpdateItem(item);
+                    try
+                    {
+                        m_update_driver.UpdateItem(item);
+                    }
+                    catch
+                    {
+                        m_update_queue.RemoveItem(item);
+                        throw;
+                    }
 				}
 				else
 				{
@@ -269,6 +277,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
                         }
                         catch (Exception)
                         {
+                            Thread.Sleep(10);
                             
                         }
                     }
