@@ -637,9 +637,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Aurora
                                 break;
                             case Command.NewStateRequest:
                                 {
-                                    // Uses byte 0, the transmission state, which is always OK at
-                                    // this point.
-                                    byte val1 = buffer[0];
+                                    // Uses byte 1, the global state, since byte 0 (the
+                                    // transmission state) is always OK at this point.
+                                    byte val1 = buffer[1];
                                     SetItemValue(item, val1, val1, val1 != 0);
                                 }
                                 break;
