@@ -396,6 +396,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
                         }
                     }
                 }
+                if (!response || (m_BacnetClient.LastStatus != BacnetLastOperStatus.NoError))
+                {
+                    return false;
+                }
             }
 
             return true;
@@ -972,10 +976,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
                                 for (int j = 0; j < m_registered_items.Count; j++)
                                 {
                                     BACNetHWAddress cura = m_registered_items[j].CommVariable.CommunicationParameters as BACNetHWAddress;
-                                    // Each device pass clears Disable for every item. An item can
-                                    // then be disabled by a later device whose name differs from
-                                    // its DeviceName, so the final flag depends on the last device
-                                    // whose map was read.
+                                    // Items bound by object name to another device are left for
+                                    // that device's pass. Other items have Disable cleared here.
+                                    if ((cura.UseObjectName) && (cura.UseDevice) && (cura.DeviceName.ToLower() != m_driver_parameters.Devices[i].Name.ToLower()))
+                                    {
+                                        continue;
+                                    }
                                     cura.Disable = false;
                                     if ((cura.UseObjectName) && (cura.UseDevice))
                                     {
