@@ -280,6 +280,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
         var result = new BACNetHWAddress();
         result.BacnetAddress.NetworkAddress.Assign(m_BacnetAddress.NetworkAddress);  
         result.BacnetAddress.ObjectId = m_BacnetAddress.ObjectId;
+        result.BacnetAddress.ObjectName = m_BacnetAddress.ObjectName;
         result.BacnetAddress.PropertyId = m_BacnetAddress.PropertyId;
         result.BacnetAddress.PropertyType = m_BacnetAddress.PropertyType;
         result.BacnetAddress.ArrayIndex = m_BacnetAddress.ArrayIndex;
