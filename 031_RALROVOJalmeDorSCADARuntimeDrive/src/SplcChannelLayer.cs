@@ -81,17 +81,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
                 // Remote destinations are marked as forwarded; every other address type goes out
                 // as a plain BVLC NPDU.
                 BacnetVlc link_service = address.AddressType == BacnetNetAddressType.Remote ? BacnetVlc.Forwarded : BacnetVlc.BvlcNpdu;
-                // The header is written at the given offset but the frame is sent from index 0,
+                // The header is written at index 0 and the frame is sent from index 0,
                 // and the length field counts the 4 header bytes: a 20-byte payload gives 24,
                 // stored as 0x00 0x18.
-                int vlc_length = BuildVlc(m_PacketWrite, offset, length + 4, link_service);
+                int vlc_length = BuildVlc(m_PacketWrite, 0, length + 4, link_service);
 
 
                 for (int i = 0; i < length; i++)
                 {
-                    // Payload bytes are copied straight after the header, at index vlc_length, so
-                    // they are read from packet[0] rather than from the offset argument.
-                    m_PacketWrite[i + vlc_length] = packet[i];
+                    // Payload bytes are copied straight after the header, at index vlc_length, and
+                    // they are read starting from the offset argument.
+                    m_PacketWrite[i + vlc_length] = packet[offset + i];
                 }
 
                 // The reported count excludes the 4 header bytes actually written.
@@ -116,17 +116,21 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
                 lSentBytes = m_client_channel.Read(m_Packet, 0, maxLength);
 
                 // Only frames whose first byte is 0x81 lose the 4-byte link header; any other
-                // frame is returned as read and packet is left untouched.
-                if (m_Packet[offset] == 0x81) // is IP 
+                // frame is returned as read.
+                if (m_Packet[0] == 0x81) // is IP 
                 {
-                    for (int i = 0; i < lSentBytes; i++)
+                    for (int i = 0; i < lSentBytes - 4; i++)
                     {
-                        packet[i] = m_Packet[i + 4];
+                        packet[offset + i] = m_Packet[i + 4];
                     }
 
                     // Subtracting the header length keeps the returned count equal to the payload
                     // copied out.
                     lSentBytes -= 4;
+                }
+                else if (lSentBytes > 0)
+                {
+                    Array.Copy(m_Packet, 0, packet, offset, lSentBytes);
                 }
 
                 return lSentBytes;
