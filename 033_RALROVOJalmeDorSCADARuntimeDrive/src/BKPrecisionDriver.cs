@@ -134,7 +134,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BKPrecision
                 // Read-modify-write: the block is read first so that m_ReadBuffer holds current
                 // bytes 3..24, which the write frame then repeats with only the target field
                 // changed.
-                if (addr.CommunicationType == CommunicationType.StructRW)
+                if ((addr.CommunicationType == CommunicationType.StructRW) ||
+                    (addr.CommunicationType == CommunicationType.SimpleRW))
                 {
                     // Přečti blok a změň pouze potřebný bit
                     if (m_ClientChannel.PortMonitorActive)
