@@ -45,19 +45,23 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BKPrecision
             switch (type)
             {
                 case DataType.BOOL:
-                    // BOOL keeps the low nibble in the byte at offset and also writes it at offset
-                    // + 2.
+                    // BOOL keeps the low nibble in the byte at offset and also writes it into a
+                    // nibble of a neighbouring byte.
                     buffer[offset] = (byte)(value & 0xF);
 
                     byte valueTemp;
-                    // At offset 3 the upper nibble of byte 5 is kept; elsewhere the nibble comes
-                    // from byte offset - 2.
+                    // At offset 3 the upper nibble of byte 5 is kept; elsewhere the value goes
+                    // into the upper nibble of byte offset - 2, keeping its lower nibble.
                     if (offset == 3)
+                    {
                         valueTemp = (byte)(buffer[offset + 2] & 0xF0);
+                        buffer[offset + 2] = (byte)(valueTemp | (byte)(value & 0xF));
+                    }
                     else
-                        valueTemp = (byte)((buffer[offset - 2] >> 4) & 0xF0);
-
-                    buffer[offset + 2] = (byte)(valueTemp | (byte)(value & 0xF));
+                    {
+                        valueTemp = (byte)(buffer[offset - 2] & 0x0F);
+                        buffer[offset - 2] = (byte)(valueTemp | (byte)((value & 0xF) << 4));
+                    }
                     break;
                 case DataType.BYTE:
                     buffer[offset] = (byte)value;
