@@ -70,7 +70,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus
 			catch(Exception ex)
 			{
 				// Exceptions are reported to the channel without checking PortMonitorActive and
-				// without raising OnCommunicationError.
+				// also raise OnCommunicationError.
+				if(OnCommunicationError != null)
+				{
+					OnCommunicationError(this, itemToUpdate);
+				}
 				m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(String.Format("UpdateItem: Unhandled exception {0}",ex.Message)));
 			}
 		}
