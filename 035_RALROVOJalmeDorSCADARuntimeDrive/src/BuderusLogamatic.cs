@@ -163,14 +163,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus
 						m_ClientChannel.Write(m_WriteBuffer, 0, bytes_to_write);
 
 						i++;
-						// Up to three sends. It stops at the first DLE acknowledge, then falls
-						// through to return true even if none was acknowledged.
+						// Up to three sends. It stops at the first DLE acknowledge, and reports
+						// false if none was acknowledged.
 						if(WaitForControlChar((byte)ControlChars.DLE))
 						{
 							return true;
 						}
 					}
 					while(i < 3);
+					return false;
 				}
 				return true;
 			}
