@@ -189,13 +189,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus
 				}
 			}
 			byte[] tempArray = new byte[total+1];
-			Array.Copy(arrayToExpand, tempArray, total-1);
+			Array.Copy(arrayToExpand, tempArray, length);
 
-			for(int i = 0; i < total; ++i)
+			for(int i = 0, j = 0; i < length; ++i, ++j)
 			{
+				arrayToExpand[j] = tempArray[i];
 				if(tempArray[i] == (byte)ControlChars.DLE)
 				{
-					Array.Copy(arrayToExpand, i, tempArray, i+1, 2);
+					++j;
+					arrayToExpand[j] = tempArray[i];
 				}
 			}
 			return total;
@@ -203,7 +205,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus
 
 		protected void RemoveDoubleDLE(byte[] arrayToShrink)
 		{
-			for(int i = 0; i < arrayToShrink.Length; ++i)
+			for(int i = 0; i < arrayToShrink.Length - 1; ++i)
 			{
 				if((arrayToShrink[i] == (byte)ControlChars.DLE) && (arrayToShrink[i+1] == (byte)ControlChars.DLE))
 				{
