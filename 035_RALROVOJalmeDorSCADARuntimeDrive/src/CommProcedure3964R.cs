@@ -224,7 +224,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Buderus {
                     buffer[i + 1] = 0x10;
                     // Steps past the inserted DLE; with the loop's own increment, the next byte
                     // checked is the one that followed the original DLE.
-                    i += 2;
+                    i += 1;
                     length++;
                     if (length == buffer.Length) {
                         return length;
