@@ -100,9 +100,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 				List<CommunicationVariable> variableGroup = m_VariableGroupDictionary[fenteVoPXHWAddress.GroupId];
 
 				// This lookup assumes the address is already in m_AllowedHosts; with checking off
-				// nothing adds it, so the indexer throws and the outer catch reports the item as a
-				// communication error.
-				if (m_AllowedHosts[fenteVoPXHWAddress.Address] == false)
+				// nothing adds it, so the lookup is made only when checking is on.
+				if (m_DriverParameters.CheckConfigurationIntegrity && m_AllowedHosts[fenteVoPXHWAddress.Address] == false)
 				{
 					// For a rejected controller each value is written back unchanged rather than
 					// read from the device.
@@ -466,8 +465,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 
 		/// <summary>
 		/// Only the first call for a controller talks to the device; after that the stored result
-		/// is returned. The controller is entered as allowed before the reads, so a failed read
-		/// still leaves it allowed, and it is never checked again.
+		/// is returned. The controller is entered as allowed before the reads; a failed read
+		/// removes the entry, so it is checked again on a later poll.
 		/// </summary>
 		private bool CheckConfigurationIntegrity(FenteVoPXHWAddress hwAddress)
 		{
@@ -491,6 +490,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 				else
 				{
 					// Answer not received, controller not connected
+					m_AllowedHosts.Remove(hwAddress.Address);
 					return false;
 				}
 
@@ -508,6 +508,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 				else
 				{
 					// Answer not received, controller not connected
+					m_AllowedHosts.Remove(hwAddress.Address);
 					return false;
 				}
 			}
