@@ -179,6 +179,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
             text_writer.WriteElementString("Length", XmlConvert.ToString(m_Length));
             text_writer.WriteElementString("CommObjectDataType", Enum.GetName(typeof(FenteVoCommObjectDataType), m_CommObjectDataType));
             text_writer.WriteElementString("WriteCommandCommId", XmlConvert.ToString(m_WriteCommandCommId));
+            text_writer.WriteElementString("DecimalPlaces", XmlConvert.ToString(m_DecimalPlaces));
             text_writer.WriteElementString("VersionCommId", XmlConvert.ToString(m_VersionCommId));
             text_writer.WriteElementString("VariableCategory", Enum.GetName(typeof(PXVariableCategory), m_VariableCategory));
             text_writer.WriteElementString("ConfigurationCrc", XmlConvert.ToString(m_ConfigurationCrc));
@@ -213,6 +214,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
                         try
                         {
                             m_CommId = XmlConvert.ToUInt16(comm_params_reader.ReadString());
+                        }
+                        catch { }
+                        break;
+                    case "DBFId":
+                        try
+                        {
+                            m_DBF_Id = XmlConvert.ToUInt16(comm_params_reader.ReadString());
                         }
                         catch { }
                         break;
