@@ -339,13 +339,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 			LockChannel();
 
 			ManualResetEvent dataTransmissionErrorEvent = new ManualResetEvent(false);
+			m_DataTransmissionErrorEvent = dataTransmissionErrorEvent;
 
 			try
 			{
-				m_Channel.OnDataTransmittedError += delegate(object sender, TransmittedDataDescription td)
-				{
-					dataTransmissionErrorEvent.Set();
-				};
+				m_Channel.OnDataTransmittedError += OnChannelDataTransmittedError;
 
 				if (m_Channel.Send(m_RequestBuffer) == false)
 				{
@@ -406,7 +404,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 
 					// Returns as soon as the channel reports a transmission error, without waiting
 					// out the whole timeout.
-					if (dataTransmissionErrorEvent.WaitOne(waitTS, false))
+					if (dataTransmissionErrorEvent.WaitOne(waitTS > TimeSpan.Zero ? waitTS : TimeSpan.Zero, false))
 					{
 						// Error
 						return false;
@@ -423,10 +421,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 			}
 			finally
 			{
-				m_Channel.OnDataTransmittedError -= delegate(object sender, TransmittedDataDescription td)
-				{
-					dataTransmissionErrorEvent.Set();
-				};
+				m_Channel.OnDataTransmittedError -= OnChannelDataTransmittedError;
 
 				dataTransmissionErrorEvent.Close();
 				UnLockChannel();
@@ -451,17 +446,24 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 		private static Mutex ChannelLockMutex = new Mutex(false);
 		private static ManualResetEvent TxLineIdle = new ManualResetEvent(false);
 
+		private ManualResetEvent m_DataTransmissionErrorEvent;
+
+		private void OnChannelDataTransmittedError(object sender, TransmittedDataDescription td)
+		{
+			m_DataTransmissionErrorEvent.Set();
+		}
+
 		private ushort ProcessChar(byte rData)
 		{
 			//Process the character received from the serial or TCP.
-			return crc16Table[m_CRC ^ rData];
+			return (ushort)((m_CRC << 8) ^ crc16Table[((m_CRC >> 8) ^ rData) & 0xFF]);
 		}
 
 		private void CalculateCrc16(byte rData)
 		{
-			// The table value plus 1 is stored, and CheckControlSum subtracts 1 from the received
+			// The updated CRC plus 1 is stored, and CheckControlSum subtracts 1 from the received
 			// value to match.
-			m_CRC = (ushort)(crc16Table[m_CRC ^ rData] + 1);
+			m_CRC = (ushort)(((m_CRC << 8) ^ crc16Table[((m_CRC >> 8) ^ rData) & 0xFF]) + 1);
 		}
 
 		private void ComputeCrc16(int Length)
@@ -537,19 +539,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 		}
 
 		/// <summary>
-		/// Only the first nested lock takes the process-wide mutex; TxLineIdle stays reset until
-		/// the last unlock.
+		/// Every lock takes the process-wide mutex (nested locks re-enter it); TxLineIdle stays
+		/// reset until the last unlock.
 		/// </summary>
 		private void LockChannel()
 		{
 			TxLineIdle.Reset();
 
-			m_ChannelLockCounter++; // Pridam uzivatele channelu.
+			S_AcquireChannelAccessPermition();
 
-			if (m_ChannelLockCounter == 1)
-			{
-				S_AcquireChannelAccessPermition();
-			}
+			m_ChannelLockCounter++; // Pridam uzivatele channelu.
 		}
 
 		private void UnLockChannel()
@@ -559,8 +558,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 			if (m_ChannelLockCounter == 0)
 			{
 				TxLineIdle.Set();
-				S_ReleaseChannelAccessPermition();
 			}
+
+			S_ReleaseChannelAccessPermition();
 		}
 		#endregion
 
@@ -611,7 +611,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 					m_ReceiveBuffer[1] == (FenteVoPXProtocolLayer.STX << 2) +
 													(FenteVoPXProtocolLayer.DriverVersion >> 8) &&
 					m_ReceiveBuffer[2] == (FenteVoPXProtocolLayer.DriverVersion & 0xFF) &&
-					m_ReceiveBuffer[3] == (((byte)FenteVoPXCommands.readCommObjValue << 6) | 2) &&
+					m_ReceiveBuffer[3] == unchecked((byte)(((byte)FenteVoPXCommands.readCommObjValue << 6) | 2)) &&
 					m_ReceiveBuffer[6] == FenteVoPXProtocolLayer.ETX &&
 					CheckControlSum(0, 8))
 				{
