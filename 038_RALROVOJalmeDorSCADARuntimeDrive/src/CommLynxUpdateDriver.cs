@@ -349,14 +349,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.CommLynx
 				{
 					// relation the same subnetaddress
 					case ItemRelation.SameSubnetAddress:
-						// hwAddress is not null-checked. An item without a CommLynx address throws
-						// here once a registered item has one.
+						// An item without a CommLynx address has no related items.
 						foreach(UpdaterItem current in m_RegisteredItems)
 						{
 							// get communication parameters of actually item
 							CommLynxHWAddress hwItemAddress = current.CommVariable.CommunicationParameters as CommLynxHWAddress;
 							// find subnet address
-							if((hwItemAddress != null) &&
+							if((hwItemAddress != null) && (hwAddress != null) &&
 								(hwAddress.Network == hwItemAddress.Network) &&
 								(hwAddress.Subnet == hwItemAddress.Subnet) &&
 								(hwAddress.Address == hwItemAddress.Address))
