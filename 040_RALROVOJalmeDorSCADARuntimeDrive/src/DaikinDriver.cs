@@ -127,6 +127,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
                     this.m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("No response from host. Response buffer length = 0."));
                     if (OnCommunicationError != null)
                         OnCommunicationError(this, itemToUpdate);
+                    return;
                 }
                 // Parsed at once, because the status request below reuses m_ResponseBuffer.
                 ParseCurrentACProperty();
@@ -138,6 +139,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
                     this.m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("No response from host. Response buffer length = 0."));
                     if (OnCommunicationError != null)
                         OnCommunicationError(this, itemToUpdate);
+                    return;
                 }
                 ParseCurrentACStatus();
             }
@@ -176,6 +178,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
                 {
                     if (antiHangUp++ >= 3)
                     {
+                        m_LastWrittenValuesDictionary.Remove(itemToWrite.CommVariable);
                         this.m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("Cannot write value. No ACK write response."));
                         if (OnCommunicationError != null)
                             OnCommunicationError(this, itemToWrite);
@@ -191,6 +194,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
                 this.m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("Exception: " + ex.Message));
                 if (OnCommunicationError != null)
                     OnCommunicationError(this, itemToWrite);
+                m_LastWrittenValuesDictionary.Remove(itemToWrite.CommVariable);
                 return false;
             }
         }
@@ -534,11 +538,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
         {
             int length = DaikinHelpers.GetInt32LE(0, m_ResponseBuffer);
             if (length != MaximumACPropertyResponseLength)
-                new ArgumentException("Unexpected length of ACProperty response frame.");
+                throw new ArgumentException("Unexpected length of ACProperty response frame.");
 
             int commandID = DaikinHelpers.GetInt32LE(4, m_ResponseBuffer);
             if (commandID != CMD_GETCONTROLINFO_RESPONSE)
-                new ArgumentException("Unexpected commandID of ACStatus response frame. " + 
+                throw new ArgumentException("Unexpected commandID of ACStatus response frame. " + 
                     "Expected " + CMD_GETCONTROLINFO_RESPONSE + ", got " + commandID + ".");
 
             //go through units
@@ -558,11 +562,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
         {
             int length = DaikinHelpers.GetInt32LE(0, m_ResponseBuffer);
             if (length < 32 || length > MaximumACStatusResponseLength)
-                new ArgumentException("Unexpected length of ACStatus response frame.");
+                throw new ArgumentException("Unexpected length of ACStatus response frame.");
 
             int commandID = DaikinHelpers.GetInt32LE(4, m_ResponseBuffer);
             if (commandID != CMD_GETCURRENTSTATUS_RESPONSE)
-                new ArgumentException("Unexpected commandID of ACStatus response frame. " +
+                throw new ArgumentException("Unexpected commandID of ACStatus response frame. " +
                     "Expected " + CMD_GETCURRENTSTATUS_RESPONSE + ", got " + commandID + ".");
 
             //go through units
@@ -710,12 +714,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Daikin
         {
             int length = DaikinHelpers.GetInt32LE(0, m_ResponseBuffer);
             if (length != MaximumWriteResponseLength)
-                new ArgumentException("Setting A/C status response frame too short. Expected " + 
+                throw new ArgumentException("Setting A/C status response frame too short. Expected " + 
                     "36" + ", got " + m_ResponseBuffer.Length + ".");
 
             int commandID = DaikinHelpers.GetInt32LE(4, m_ResponseBuffer);
             if (commandID != CMD_SETCONTROLINFO_RESPONSE)
-                new ArgumentException("Bad response command ID - expected " + CMD_SETCONTROLINFO_RESPONSE +
+                throw new ArgumentException("Bad response command ID - expected " + CMD_SETCONTROLINFO_RESPONSE +
                     ", got " + commandID + ".");
 
             // Per-unit acknowledge flags start at offset 20 and are indexed by unit address. Only
