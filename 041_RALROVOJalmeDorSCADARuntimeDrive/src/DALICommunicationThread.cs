@@ -268,6 +268,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DALI
 					}
 				} while (m_ReadOnlyListNextPosition != i);
 			}
+			if (retVal == null)
+				m_WriteInRowCount = 0;
 			return retVal;
 		}
 
