@@ -146,6 +146,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta
 					}
 					else
 					{
+						m_CommunicationErrorKind = CommunicationErrorKind.NoCommunicationError;
 						ParseResponse(itemToUpdate, receivedLength);
 					}
 
@@ -220,8 +221,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta
 			ArrayList relatedItems = new ArrayList();
 
 			// The related items depend on the error kind set by the most recent failure. The field
-			// is never reset to NoCommunicationError, so after one error only the
-			// UnexpectedValueEncodingError branch can still return items.
+			// is reset to NoCommunicationError whenever a valid reply is received.
 			if (m_CommunicationErrorKind == CommunicationErrorKind.NoCommunicationError)
 			{
 				DeltaHWAddress itemAddress = item.CommVariable.CommunicationParameters as DeltaHWAddress;
