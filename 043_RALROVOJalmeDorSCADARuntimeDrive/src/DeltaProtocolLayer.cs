@@ -364,9 +364,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Delta
                     }
                     else
                     {
-                        // ToString(0, i-1) returns i-1 characters, so the character just before
-                        // the NUL is also left out.
-                        return sb.ToString(0, i-1);
+                        // ToString(0, i) returns the i characters before the NUL.
+                        return sb.ToString(0, i);
                     }
                 }
                 else
