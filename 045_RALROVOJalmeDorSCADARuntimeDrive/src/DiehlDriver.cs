@@ -979,7 +979,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Diehl
                     if (addr.ObjectType == ObjectType.PhaseShiftAngle)
                     {
                         //Сдвиг фаз записан как угол (-90 до +90), а нам нужно значение cosphi
-                        temp = Math.Cos(temp / 100.0 * (Math.PI / 180.0)) * Math.Sign(temp);
+                        temp = Math.Cos(temp / 100.0 * (Math.PI / 180.0)) * (temp < 0 ? -1.0 : 1.0);
                         temp = Math.Round(temp, 2, MidpointRounding.AwayFromZero);
                     }
 
