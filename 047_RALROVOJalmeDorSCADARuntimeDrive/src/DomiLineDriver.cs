@@ -220,8 +220,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DomiLine
         public int BuildShortRequestMessage(UpdaterItem[] items)
         {
             // Top two bits 0xC0 mark the header and the low 6 bits hold the length. For 3 items:
-            // 3*3+1 = 10, giving 0xCA. The length counts every item, even duplicates that are
-            // skipped below.
+            // 3*3+1 = 10, giving 0xCA. The length counts only the entries actually written, so it
+            // is set again after the loop.
             m_WriteBuffer[0] = (byte)((items.Length * 3) + 1) ;
             m_WriteBuffer[0] = (byte)(m_WriteBuffer[0] | 0xC0);
             int iWrite = 1;
@@ -247,6 +247,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DomiLine
                 }
             }
             // The check byte covers the header and every entry, and goes right after them.
+            m_WriteBuffer[0] = (byte)(iWrite | 0xC0);
             m_WriteBuffer[iWrite] = CalculateCRC(m_WriteBuffer, iWrite);
             return iWrite + 1;
         }
@@ -324,7 +325,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DomiLine
         {
             // Two entries are requested, both with message ID 119, with second parameters 100 and
             // 116.
-            m_WriteBuffer[0] = 0xc4;
+            m_WriteBuffer[0] = 0xc7;
             m_WriteBuffer[1] = (byte)DomiLineHWAddress.MessageID.DateTimeRequest;
             m_WriteBuffer[2] = 1;
             m_WriteBuffer[3] = 100;
