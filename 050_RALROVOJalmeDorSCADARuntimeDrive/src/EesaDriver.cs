@@ -598,8 +598,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Eesa
 
 		/// <summary>
 		/// The check requires the address, the length byte equal to responseLength, and the
-		/// checksum at index responseLength. The XOR covers indices 1..responseLength - 2. For
-		/// example, a length of 6 puts the checksum at index 6 and covers indices 1..4.
+		/// checksum at index responseLength. The XOR covers indices 1..responseLength - 1. For
+		/// example, a length of 6 puts the checksum at index 6 and covers indices 1..5.
 		/// </summary>
 		private bool CheckResponse(EesaHWAddress address, int responseLength)
 		{
@@ -625,7 +625,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Eesa
 				return false;
 			}
 
-			var calculateCrc = CalculateCrc(m_ReadBuffer, 1, responseLength - 2);
+			var calculateCrc = CalculateCrc(m_ReadBuffer, 1, responseLength - 1);
 
 			if (calculateCrc != m_ReadBuffer[responseLength])
 			{
