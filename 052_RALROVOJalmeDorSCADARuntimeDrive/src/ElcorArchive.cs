@@ -240,11 +240,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
 					ValueSelection.Value,
 					out runtimeAtr,
 					ValueTransformation.Default); else return false;
-			if(m_LastMonthStateCommVar != null) m_LastMonthState = m_LastMonthStateCommVar.GetDouble(
+			if(m_LastHourStateCommVar != null) m_LastHourState = m_LastHourStateCommVar.GetDouble(
 					ValueSelection.Value,
 					out runtimeAtr,
 					ValueTransformation.Default);else return false;
-			if(m_CurrentMonthStateCommVar != null) m_CurrentMonthState = m_CurrentMonthStateCommVar.GetDouble(
+			if(m_CurrentHourStateCommVar != null) m_CurrentHourState = m_CurrentHourStateCommVar.GetDouble(
 					ValueSelection.Value,
 					out runtimeAtr,
 					ValueTransformation.Default); else return false;
@@ -353,10 +353,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
 			m_TimeBase.CalculateTimeStamps(meterTime, m_StartHour);
 
 			// pripraviem pamat pre aktualizaciu archivnej pamati
-			int daysInLastMonth = DateTime.DaysInMonth(meterTime.Year, meterTime.Month==1 ? 12 : meterTime.Month - 1);
+			DateTime moveStart = m_MeterTime.Subtract(new TimeSpan(m_StartHour, 0, 0));
+			int daysInLastMonth = DateTime.DaysInMonth(moveStart.Year, moveStart.Month==1 ? 12 : moveStart.Month - 1);
 			// Records from the start of the previous month up to the current hour. Example:
 			// previous month of 30 days, now day 3 at 05:00, gives 720 + 48 + 5 + 1 = 774.
-			int prevoiusMonthMeasurementCount = daysInLastMonth*24 + (m_MeterTime.Day-1)*24 + m_MeterTime.Hour + 1;// measured dynamically
+			int prevoiusMonthMeasurementCount = daysInLastMonth*24 + (moveStart.Day-1)*24 + moveStart.Hour + 1;// measured dynamically
 
 			// Index of the oldest wanted record. The ring holds 5800 records, so a negative index
 			// wraps around to the end.
@@ -545,6 +546,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
 			m_TimeBase = new ArchiveTimeBase();
 			m_UpdateMode = ElcorArchiveUpdateMode.Initialization;
 			m_StartHour = hourOfStartOfEnergeticDay;
+			m_Address = address;
 		}
 
 		/// <summary>
