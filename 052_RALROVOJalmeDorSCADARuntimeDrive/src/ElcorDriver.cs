@@ -152,7 +152,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
 
 				// Initialize sttistics about time difference between
 				// meter and PC
-				if (m_MeterTimeCommVariable != null)
+				if (m_MeterTimeCommVariable != null && ((ElcorHWAddress)m_MeterTimeCommVariable.CommunicationParameters).Address == archiveStorage.Address)
 					m_MeterTimeCommVariable.SetValue(ValueSelection.PrimaryValue, 
 						                             meterTime, 
 						                             RuntimeValueAttributes.NowAndGood, 
@@ -202,7 +202,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
 						System.DateTime meterTime = GetDateTimeFromBuffer(5);
 
 						// Update statistics about time difference betweeb meter and PC
-            if (m_MeterTimeCommVariable != null)
+            if (m_MeterTimeCommVariable != null && ((ElcorHWAddress)m_MeterTimeCommVariable.CommunicationParameters).Address == archiveStorage.Address)
             {
               m_MeterTimeCommVariable.SetValue(ValueSelection.PrimaryValue,
                 meterTime,
@@ -893,9 +893,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elcor94
 				case ElcorVariableTypes.MeterTime:
 					ReadElcorVariable(hwAddress.Address, 39);
 			        System.DateTime meterTime = GetDateTimeFromBuffer(5);
-					// This writes to the meter-time variable chosen in RegisterData. That is the
-					// last meter-time item in the list, not necessarily the item being processed.
-					m_MeterTimeCommVariable.SetValue(ValueSelection.PrimaryValue, (Object)meterTime, 
+					// This writes to the meter-time variable of the item being processed.
+					commVariable.SetValue(ValueSelection.PrimaryValue, (Object)meterTime, 
 						RuntimeValueAttributes.NowAndGood, ValueTransformation.GOT_As_Source);
 					break;
 
