@@ -65,9 +65,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Elink
 			bool bStartDetected = false;
 			int cur_offset = offset;
 			// Each wait is up to 2000 ms, so a station that keeps sending bytes without a valid
-			// end can hold this loop open indefinitely.
+			// end can hold this loop open until the buffer is full.
 			while (m_ClientChannel.WaitForData(TimeSpan.FromMilliseconds(2000)))
 			{
+				if (cur_offset >= buffer.Length)
+				{
+					break;
+				}
 				// Reads append at cur_offset, so a telegram split across several reads is
 				// reassembled in one buffer.
 				int offset_Increment = m_ClientChannel.Read(buffer, cur_offset, buffer.Length - cur_offset);
