@@ -171,7 +171,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
 
 					int bytes_recieved = m_ProtocolLayer.SendRequestAndWaitForResponse(bytes_to_send);
 
-					HandleCommunicationErrors(itemToWrite, bytes_recieved);
+					if (!HandleCommunicationErrors(itemToWrite, bytes_recieved)) return false;
 				}
 			}
 			catch (Exception ex)
@@ -398,6 +398,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Fronius
 				return false;
 			}
 
+			this.m_CommunicationErrorKind = CommunicationErrorKind.NoError;
 			return true;
 		}
 
