@@ -154,7 +154,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.GFR
 		}
 
 		/// <summary>
-		/// Copies only station, row, column, signal number, output and chart. Every other field
+		/// Copies only station, NT type, row, column, signal number, output and chart. Every other field
 		/// takes its constructor default.
 		/// </summary>
 		public ICommunicationParameters CloneCommunicationParameters()
@@ -162,6 +162,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.GFR
 			GFRHWAddress clone = new GFRHWAddress();
 
 			clone.StationAddress = this.StationAddress;
+			clone.NtType = this.NtType;
 			clone.Row = this.Row;
 			clone.Column = this.Column;
 			clone.SignalNumber = this.SignalNumber;
