@@ -176,6 +176,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.HMP64M
 				if (attemp == attempsCountBadValue)
 				{
 					m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("WriteItem error: Write of value failed. Attemp no. " + attemp.ToString()));
+					// Pøepnout zpìt do režimu ètení
+					int len = BuildWriteTelegram(TelegramType.Standard, MemoryDestination.ROM, 0xF0, 1, 0);
+					m_ClientChannel.Write(m_WriteBuffer, 0, len);
+					int recLen;
+					ReceiveResponseTelegram(1000, out recLen);
 					return false;
 				}
 
