@@ -85,6 +85,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.HMP64M
 						Length = Convert.ToByte(data3[6], 16);
 						BitLength = Convert.ToByte(data3[7], 16);
 						break;					
+					default:
+						reader.Read();
+						break;
 				}
 
 				if ((reader.LocalName == "CommVariableTag" || reader.LocalName == "DeviceItemTag") && (reader.NodeType == XmlNodeType.EndElement))
