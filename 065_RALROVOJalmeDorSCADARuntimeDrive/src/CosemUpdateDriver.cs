@@ -160,12 +160,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
             {
                 m_client_channel.Open();
                 if (m_driver_params == null) m_driver_params = new CosemDriverParams();
-                // The protocol object uses the channel only after a successful open; if the open
-                // fails it has no channel.
+                // The protocol object is given the channel whether or not the open succeeds, so a
+                // later reopen in UpdateItem leaves it usable.
                 m_Cosem.Channel = m_client_channel;
             }
             catch (ClientDataUpdateChannelException)
             {
+                m_Cosem.Channel = m_client_channel;
                 // A null item means the whole driver failed to start, not one variable.
                 if (d != null) d(this, null);
             }
