@@ -223,7 +223,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056 {
                int bytes_read = m_client_channel.Read(m_read_buffer,0,m_read_buffer.Length);
                for (int i = 0;i < bytes_read;i++) {
                   if (m_read_buffer[i] == 0x02) {
-                     start_ind = i+1;
+                     start_ind = bytes_read - i - 1;
+                     Array.Copy(m_read_buffer,i+1,m_read_buffer,0,start_ind);
                      start_received = true;
                      break;
                   }
@@ -239,9 +240,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056 {
             return false;
          }
 
-         while (m_client_channel.WaitForData(m_ByteTimeout)) {
-            int bytes_read = m_client_channel.Read(m_read_buffer,start_ind,m_read_buffer.Length-start_ind);
-            if (bytes_read > 0) {
+         bool pending = start_ind > 0;
+         while (pending || m_client_channel.WaitForData(m_ByteTimeout)) {
+            int bytes_read = pending ? 0 : m_client_channel.Read(m_read_buffer,start_ind,m_read_buffer.Length-start_ind);
+            if (bytes_read > 0 || pending) {
+               pending = false;
                start_ind += bytes_read;
                bool end_received = false;
                int i = start_ind - 1;
@@ -382,7 +385,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056 {
 
                               if (m_client_channel.PortMonitorActive) m_client_channel.LaunchDataTransmissionEvent(new TransmittedDataDescription("Header received"));
                               // The acknowledge is ACK, '0', a rate digit and '0', then CR LF. The
-                              // digit is '0' to '4' for 300 to 4800 baud. Any other fast rate
+                              // digit is '0' to '6' for 300 to 19200 baud. Any other fast rate
                               // leaves '0'.
                               if (m_driver_params.InitialBaudRate != m_driver_params.FastBaudRate) {
                                  m_write_buffer[0] = 0x06;
@@ -394,6 +397,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056 {
                                     case 1200: m_write_buffer[2] = (byte) '2'; break;
                                     case 2400: m_write_buffer[2] = (byte) '3'; break;
                                     case 4800: m_write_buffer[2] = (byte) '4'; break;
+                                    case 9600: m_write_buffer[2] = (byte) '5'; break;
+                                    case 19200: m_write_buffer[2] = (byte) '6'; break;
                                  }
                                  m_write_buffer[3] = (byte)'0';
                                  m_write_buffer[4] = (byte)13;		 // CR
@@ -418,6 +423,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056 {
                            StringBuilder rcv_data_builder = new StringBuilder();
                             bool tel_rec;
                            if (ReadResponse(rcv_data_builder,out tel_rec)) {
+                              if (rcv_data_builder.Length > 0 && rcv_data_builder[0] == 0x02) rcv_data_builder.Remove(0,1);
                               not_updated = UpdateValues(rcv_data_builder,emu_address);
                               Thread.Sleep(m_driver_params.PauseBetweenTelegrams);
                               // A received telegram ends the retries whether or not its values
