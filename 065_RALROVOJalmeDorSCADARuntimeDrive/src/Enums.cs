@@ -50,7 +50,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
         aare = 0x61,
         aarq = 0x60,
         actionRequest = 0xc3,
-        actionResponse = 0xc6,
+        actionResponse = 0xc7,
         confirmedServiceError = 14,
         eventNotificationRequest = 0xc2,
         exceptionResponse = 0xd8,
