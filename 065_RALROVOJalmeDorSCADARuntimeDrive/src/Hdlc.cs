@@ -41,15 +41,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
 			if (address > 0x3FFF)
 			{
 				// more then two bytes
-				buffer[offset++] = (byte)((address >> 23) & 0xFE);
+				buffer[offset++] = (byte)((address >> 22) & 0xFE);
 				buffer[offset++] = (byte)((address >> 15) & 0xFE);
-				buffer[offset++] = (byte)((address >> 7) & 0xFE);
+				buffer[offset++] = (byte)((address >> 6) & 0xFE);
 				buffer[offset++] = (byte)(address << 1);
 			}
 			else if (address > 0x7F)
 			{
 				// two bytes
-				buffer[offset++] = (byte)((address >> 7) & 0xFE);
+				buffer[offset++] = (byte)((address >> 6) & 0xFE);
 				buffer[offset++] = (byte)(address << 1);
 			}
 			else
@@ -154,7 +154,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
 		private int CreateInformationFrame(byte[] buffer, bool segmentated, int destinationAddress, int sourceAddress, byte recvInvokeId, byte sendInvokeId, bool poll, byte[] userInformation, int userOffset, int userLength)
 		{
 			// control byte encoding
-			byte control = (byte)(((recvInvokeId << 5) & 0xE0) | (sendInvokeId << 1) | (poll ? 0x10 : 0x00));
+			byte control = (byte)(((recvInvokeId << 5) & 0xE0) | ((sendInvokeId << 1) & 0x0E) | (poll ? 0x10 : 0x00));
 
 			int offset = CreateBaseFrameHeader(buffer, 0, userLength, segmentated, destinationAddress, sourceAddress, control);
 
@@ -329,7 +329,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.IEC62056
 
 					while ((timeout > 0) && (offset < frameLength))
 					{
-						int read = m_ClientChannel.Read(m_WorkBufferReadSegment, offset, m_WorkBufferReadSegment.Length - offset);
+						int read = m_ClientChannel.Read(m_WorkBufferReadSegment, offset, Math.Min(frameLength, m_WorkBufferReadSegment.Length) - offset);
 						if (read == 0)
 						{
 							Thread.Sleep(10);
