@@ -245,10 +245,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.INELS
 								}	
 								if(item_to_update.CommVariable.UnderlyingType==typeof(Double)) {
 									updated=true;
-									int val=(m_packet_to_receive[4]<<8) + m_packet_to_receive[3];
+									int val=(short)((m_packet_to_receive[4]<<8) + m_packet_to_receive[3]);
 									// The raw value is scaled at 1/16 per count, so 400 gives
-									// 25.0. No sign extension is done, so the result is never
-									// negative.
+									// 25.0. The raw value is sign-extended from 16 bits, so
+									// readings below zero stay negative.
 									double e=val*0.0625;
 									// Values outside the open range -70..150 are not stored.
 									// Instead the previous input value is rewritten with a good
