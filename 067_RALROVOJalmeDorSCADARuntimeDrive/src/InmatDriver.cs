@@ -97,7 +97,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Inmat
             }
             catch
             {
-
+                if (OnCommunicationError != null)
+                    OnCommunicationError(this, item_to_update);
             }
 		}
 
