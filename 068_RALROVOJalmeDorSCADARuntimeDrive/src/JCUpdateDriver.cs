@@ -316,7 +316,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
     /// <summary>
     /// Returns false, which the caller treats as a communication error, when the answer is too
     /// short, does not start with 'A', fails a checksum or has a type not handled below. Clock
-    /// answers also return false even when a value was set.
+    /// answers return true once a value was set.
     /// </summary>
     private bool ParseAnswerAndUpdate(UpdaterItem item)
     {
@@ -437,6 +437,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
                 // of failing the item.
                 item.CommVariable.SetValue(ValueSelection.Current, DateTime.Now, RuntimeValueAttributes.NowAndGood, ValueTransformation.Raw);
               }
+              ret = true;
             }
             // dla harmonogramu
             if(item.CommVariable.UnderlyingType == typeof(TPGValue))
@@ -742,8 +743,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
 
       for(int i = 0; i < itms.Count && ret.Length < 96; i += 2) // ret.Length < 96 to tylko na wszelki wypadek, w przypadku, gdy 
       {
-        string window = String.Format("{0:D2}{1:D2}{2:D2}{3:D2}", itms[i].Start.Hours, itms[i].Start.Minutes, itms[i + 1].Start.Hours, itms[i + 1].Start.Minutes);
-        string days = String.Format("{0:D2}00", 1 << (int)itms[i].Start.Days);
+        string window = String.Format("{0:D2}{1:D2}{2:D2}{3:D2}", itms[i].Start.Minutes, itms[i].Start.Hours, itms[i + 1].Start.Minutes, itms[i + 1].Start.Hours);
+        string days = String.Format("{0:X2}00", 1 << (int)itms[i].Start.Days);
         
         // IndexOf returns -1 when the window is not found, and -1 % 12 is not 0, so the window is
         // appended. A match at a window boundary only ORs the day bit into that window's mask, so
@@ -847,7 +848,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
 
     /// <summary>
     /// The answer is read until CR so it does not remain in the input, but it is not parsed. The
-    /// method returns true even when an exception was reported.
+    /// method returns false when an exception was reported.
     /// </summary>
     public bool WriteItem(UpdaterItem item_to_write)
     {
@@ -867,12 +868,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
           m_readen = m_client_channel.ReadBlock(m_read_buffer, 0, 1, TimeSpan.FromMilliseconds(600));
           if(m_readen > 0)
           {
-            // Unlike UpdateItem this loop does not stop on an empty read, so it ends only at CR or
-            // 256 characters.
-            while(m_readen < 256 && m_read_buffer[m_readen - 1] != (byte)'\r')
+            // Like UpdateItem this loop ends at CR, at 256 characters or on an empty read.
+            int single_readen = 1;
+            while(m_readen < 256 && single_readen != 0 && m_read_buffer[m_readen - 1] != (byte)'\r')
             {
               // w przypadku zapytania z zapisem odpowiedź na MULTIPOINCIE musi zostać przeczytana cała - zaobserwowano to na przykładzie temperatury nastawy
-              m_readen += m_client_channel.ReadBlock(m_read_buffer, m_readen, 1, TimeSpan.FromMilliseconds(50)); 
+              single_readen = m_client_channel.ReadBlock(m_read_buffer, m_readen, 1, TimeSpan.FromMilliseconds(50)); 
+              m_readen += single_readen;
             }
           }
         }
@@ -880,6 +882,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
       catch(Exception e)
       {
         m_client_channel.LaunchDataTransmissionEvent(new TransmittedDataDescription("Write item: '" + item_to_write.CommVariable.Name + "', Exc=" + e.Message));
+        return false;
       }
       return true;
     }
