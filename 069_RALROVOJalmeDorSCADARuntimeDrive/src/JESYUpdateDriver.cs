@@ -119,12 +119,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JESY
 			
 			for(int pos = 0; pos < length; pos++)
 			{            
-				// A '#' anywhere in the reply keeps the current value but stamps it fresh and
-				// good, so a rejected read still looks updated.
+				// A '#' anywhere in the reply keeps the current value with its previous
+				// attributes, so a rejected read does not look updated.
 				if(buffer[pos] == (byte)'#')
 				{
 					object o = item_to_update.CommVariable.GetValue(ValueSelection.Value, out RuntimeValueAttributes o_attr, ValueTransformation.None);
-					item_to_update.CommVariable.SetValue(ValueSelection.Value, o, RuntimeValueAttributes.NowAndGood, ValueTransformation.None);						// write back the old value
+					item_to_update.CommVariable.SetValue(ValueSelection.Value, o, o_attr, ValueTransformation.None);						// write back the old value
 					return EINVALID;	// no incompatible data
 				}
 			}
@@ -429,8 +429,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JESY
 					len = ECOMMERR;
 				}
 			}
-            // Outcomes are only reported through events: this method returns false even after a
-            // successful write.
+            // Failures are also reported through events; the method returns true only after a
+            // confirmed write.
             if(len < 0)
 			{
 				switch(len)
@@ -455,7 +455,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JESY
 						break;
 				}
 			}
-            return false;
+            return len == EOK;
         }
 
         public void InitDriver(IDriverInitializationData init_data)
