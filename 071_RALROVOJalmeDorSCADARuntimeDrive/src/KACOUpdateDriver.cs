@@ -115,7 +115,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO
                                         // With a limit of 80 and Q_Ind = 0.95 this gives "b018
                                         // 080\rb048 080 0??? i950\r". The factor is truncated to
                                         // two digits, so 0.955 is sent as 95.
-                                        m_ReadTelegramBuilder.AppendFormat("b018 {0:D3}\rb048 {0:D3} 0??? {1}{2:D2}0\r", intVal, (addr.ValueOrder == 2) ? 'i' : 'c', (int)(val * 100));
+                                        m_ReadTelegramBuilder.AppendFormat("b018 {0:D3}\rb048 {0:D3} 0??? {1}{2:D2}0\r", intVal, (addr.ValueOrder == 2) ? 'i' : 'c', (int)((decimal)val * 100));
                                         break;
                                     }
                                 }
@@ -162,7 +162,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO
                                         // Same combined telegram as the power limit case. Here the
                                         // 'i'/'c' choice comes from the written item, and the
                                         // limit comes from a registered PowerLimit item.
-                                        m_ReadTelegramBuilder.AppendFormat("b018 {0:D3}\rb048 {0:D3} 0??? {1}{2:D2}0\r", intVal, (itemAddress.ValueOrder == 2) ? 'i' : 'c', (int)(val * 100));
+                                        m_ReadTelegramBuilder.AppendFormat("b018 {0:D3}\rb048 {0:D3} 0??? {1}{2:D2}0\r", intVal, (itemAddress.ValueOrder == 2) ? 'i' : 'c', (int)((decimal)val * 100));
                                         break;
                                     }
                                 }
@@ -170,12 +170,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.KACO
                                 {
                                     // When no valid power limit item is registered, the limit
                                     // defaults to 100 percent.
-                                    m_ReadTelegramBuilder.AppendFormat("b018 100\rb048 100 0??? {0}{1:D2}0\r", (itemAddress.ValueOrder == 2) ? 'i' : 'c', (int)(val * 100));
+                                    m_ReadTelegramBuilder.AppendFormat("b018 100\rb048 100 0??? {0}{1:D2}0\r", (itemAddress.ValueOrder == 2) ? 'i' : 'c', (int)((decimal)val * 100));
                                 }
                             }
                             else
                             {
-                                m_ReadTelegramBuilder.AppendFormat("b048 100 0000 {0}{1:D2}0 \r", (itemAddress.ValueOrder == 2) ? 'i' : 'c', (int)(val * 100));
+                                m_ReadTelegramBuilder.AppendFormat("b048 100 0000 {0}{1:D2}0 \r", (itemAddress.ValueOrder == 2) ? 'i' : 'c', (int)((decimal)val * 100));
                             }
                         }
                         break;
