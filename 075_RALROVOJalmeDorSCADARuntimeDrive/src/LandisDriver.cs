@@ -179,6 +179,10 @@ namespace  RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis
             }
           }
         }
+        if(dataRcvd >= m_TmpReadBuffer.Length)
+        {
+          break;
+        }
         // Pauses between reads so that a telegram is not picked up in fragments, which would leave
         // it waiting for the next 2 s timeout.
         System.Threading.Thread.Sleep(20); // important, if too fast, receives partial telegram, and then need to wait 2 seconds !!
@@ -361,6 +365,7 @@ namespace  RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis
                 m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription ("Landis - UpdateItem, commerror - Wrong telegram"));
                 if(OnCommunicationError != null)
                   OnCommunicationError(this, item_to_update);
+                break;
               }
             }
             else
@@ -566,7 +571,7 @@ namespace  RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis
     {
       uint pl2 = (uint) (pl[0] << 24 | pl[1] << 16 | pl[2] << 8 | pl[3]);
 
-      uint e = ((pl2 >> 24) + 126);
+      uint e = ((pl2 >> 24) + 126) & 0xFF;
       uint s = (pl2 >> 16) & 0x80;
       uint m = (pl2 << 1) & 0x7fffff;
 
