@@ -175,8 +175,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis
 			// The subaddress is saved as its numeric byte value. Convert.ToByte throws for a char
 			// above 255.
 			text_writer.WriteElementString("SubAddressByte", XmlConvert.ToString(Convert.ToByte(mSubAddress)));
-			// Saved under "ConfigAddress", but loading only reads "ConfigNumber", so this value
-			// comes back as 0.
+			// Saved under "ConfigAddress"; loading accepts both "ConfigAddress" and "ConfigNumber".
 			text_writer.WriteElementString("ConfigAddress", XmlConvert.ToString(mConfigNumber));
 			text_writer.WriteElementString("TelegramType", mTelegramType.ToString());
 			text_writer.WriteElementString("AdrIndex", m_AdrIndex.ToString());
@@ -223,6 +222,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Landis
 							catch { }
 							break;
 						case "ConfigNumber":
+						case "ConfigAddress":
 							try { mConfigNumber = XmlConvert.ToInt32(comm_params_reader.ReadString()); }
 							catch { }
 							break;
