@@ -66,11 +66,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.LG_PI485
         //---------------------------------------
         void TransformRoomTemperature(ref int value)
         {
-            // Raw bytes below 0x4c clamp to 40 and above 0xa2 clamp to 10, matching the table's
+            // Raw bytes below 0x4c clamp to 40 and at or above 0xa2 clamp to 10, matching the table's
             // ends. Example: raw 0x4c gives 40, raw 0x4e gives 39, raw 0x58 gives 35.
             if (value < 0x4c)
                 value = 40;
-            else if (value > 0xa2)
+            else if (value >= 0xa2)
                 value = 10;
             else
                 value = RoomTempTransformationTable[value - 0x4c];
