@@ -104,7 +104,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
 
             Int32 value = 0;
 
-            if (currentOffset == keyEndOffset && input[currentOffset] == 'x')
+            if (currentOffset == keyEndOffset && currentOffset < input.Length && input[currentOffset] == 'x')
             {
                 value = -1;
                 currentOffset++;
@@ -159,7 +159,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Luxmate
                 }
             }
             
-            if (currentOffset == keyEndOffset && input[currentOffset] == 'x')
+            if (currentOffset == keyEndOffset && currentOffset < input.Length && input[currentOffset] == 'x')
             {
                 currentOffset++;
             }
