@@ -80,7 +80,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
 		{
 			m_FunctionField = (FunctionField)((DIF[0] & 0x30) >> 4);
 			m_DataField = (DataField)(DIF[0] & 0xF);
-			m_StorageNumber = 0;
+			m_StorageNumber = (ulong)((DIF[0] & 0x40) >> 6);
 			m_TariffNumber = 0;
 			m_DeviceSubunit = 0;
 
@@ -93,8 +93,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
 				while(i < 11 && i < DIF.Length && DIF[i] != 0)
 				{
 					// Each extension byte adds 4 storage bits and 2 tariff bits above the earlier
-					// ones. For example, storage nibbles 3 and then 1 give 3 | (1 << 4) = 19.
-					m_StorageNumber |= ((ulong)(DIF[i] & 0xF)) << (i - 1) * 4;
+					// ones. For example, with DIF bit 6 clear, storage nibbles 3 and then 1 give
+					// (3 << 1) | (1 << 5) = 38.
+					m_StorageNumber |= ((ulong)(DIF[i] & 0xF)) << ((i - 1) * 4 + 1);
 					m_TariffNumber |= (uint)(((DIF[i] & 0x30) >> 4) << (i - 1) * 2);
 					m_DeviceSubunit |= (ushort)(((DIF[i] & 0x50) >> 6) << (i - 1));
 					i++;
