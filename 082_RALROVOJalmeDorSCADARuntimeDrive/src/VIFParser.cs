@@ -75,7 +75,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
                                                                                new VIFUnitRecord(7, 3, -6, "Volume Flow", "m3/h"),
                                                                                new VIFUnitRecord(8, 3, -7, "Volume Flow ext.", "m3/min"),
                                                                                new VIFUnitRecord(9, 3, -9, "Volume Flow ext.", "m3/s"),
-                                                                               new VIFUnitRecord(10, 2, -3, "Mass flow", "kg/h"),
+                                                                               new VIFUnitRecord(10, 3, -3, "Mass flow", "kg/h"),
                                                                                new VIFUnitRecord(22, 2, -3, "Flow temperature", "°C"),
                                                                                new VIFUnitRecord(23, 2, -3, "Return temperature", "°C"),
                                                                                new VIFUnitRecord(24, 2, -3, "Temperature difference", "K"),
@@ -111,7 +111,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
                                                                                         new VIFUnitRecord(12, 1, 2, "Mass", "t"),
                                                                                         new VIFUnitRecord(20, 1, -1, "Power", "MW"),
                                                                                         new VIFUnitRecord(24, 1, -1, "Power", "GJ/h"),
-                                                                                        new VIFUnitRecord(22, 1, -1 , "Flow temperature", "°F"),
+                                                                                        new VIFUnitRecord(22, 2, -3 , "Flow temperature", "°F"),
                                                                                         new VIFUnitRecord(23, 2, -3, "Return temperature", "°F"),
                                                                                         new VIFUnitRecord(24, 2, -3, "Temperature difference", "°F"),
                                                                                         new VIFUnitRecord(25, 2, -3, "External temperature", "°F"),
@@ -195,15 +195,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MBus
 
 			if(offset != -1)
 			{
-				// A VIFE of 0x70-0x73 scales k by 10^(n-6). For example, 0x72 multiplies k by
+				// A VIFE of 0x70-0x77 scales k by 10^(n-6). For example, 0x72 multiplies k by
 				// 10^-4.
 				if((VIF[offset] & 0x78) == 0x70)
 				{
-					k = k * Math.Pow(10, (VIF[offset] & 0x03) - 6);
+					k = k * Math.Pow(10, (VIF[offset] & 0x07) - 6);
 				}
-				else if((VIF[offset] & 0x78) == 0x70)
+				else if((VIF[offset] & 0x7C) == 0x78)
 				{
-					q = Math.Pow(10, (VIF[offset] & 0x03) - 6);
+					// A VIFE of 0x78-0x7B adds 10^(n-3) in the unit of the VIF.
+					q = k * Math.Pow(10, (VIF[offset] & 0x03) - 3);
 				}
 				else if(VIF[offset] == 0x7D)
 				{
