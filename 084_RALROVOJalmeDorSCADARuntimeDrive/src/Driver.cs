@@ -123,7 +123,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MelsecA1S
                 // After the third failed attempt the error is reported and false is returned, but
                 // only if a handler is attached. Without a handler the loop keeps retrying until a
                 // good reply arrives.
-                if ((error_count > attempsAfterError) && this.OnCommunicationError != null)
+                if (send_repeat && (error_count > attempsAfterError) && this.OnCommunicationError != null)
                 {
                     this.OnCommunicationError(this, item_to_write);
                     return false;
@@ -174,7 +174,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MelsecA1S
             }
             UpdaterItem[] ret_val = new UpdaterItem[tmp.Count];
             tmp.CopyTo(ret_val);
-            return null;
+            return ret_val;
         }
         public bool SupportsChannel(Guid channel_type_guid)
         {
@@ -405,10 +405,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MelsecA1S
             byte reading_length_mask = maxPointCountInResponse;
             if (hwAddress.CurrentDeviceType == DeviceType.Bit)
             {
-                // For bit devices each requested point is treated as 32 bit addresses when testing
-                // the end. Example: base 6400 gives an end of 8448, an excess of 257, 257 / 16 =
-                // 16, so 48 points are requested.
-                Int32 current_end_buffer_address = basics_adress + 32 * maxPointCountInResponse;
+                // For bit devices each requested point is treated as 16 bit addresses when testing
+                // the end. Example: base 7184 gives an end of 8208, an excess of 17, 17 / 16 =
+                // 1, so 63 points are requested.
+                Int32 current_end_buffer_address = basics_adress + 16 * maxPointCountInResponse;
                 Int32 error_address = current_end_buffer_address - maxDeviceAddress;
                 if (error_address > 0)
                 {
@@ -417,11 +417,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MelsecA1S
             }
             if (hwAddress.CurrentDeviceType == DeviceType.Word)
             {
-                // For word devices each requested point is treated as 2 addresses when testing the
-                // end. Example: base 8100 gives an end of 8228, an excess of 37, so 27 points are
+                // For word devices each requested point is treated as 1 address when testing the
+                // end. Example: base 8150 gives an end of 8214, an excess of 22, so 42 points are
                 // requested.
-                Int32 current_end_buffer_address = basics_adress + 2 * maxPointCountInResponse;
-                Int32 error_address = current_end_buffer_address - maxDeviceAddress;
+                Int32 current_end_buffer_address = basics_adress + maxPointCountInResponse;
+                Int32 error_address = current_end_buffer_address - (maxDeviceAddress + 1);
                 if (error_address > 0)
                 {
                     reading_length_mask = (byte)(maxPointCountInResponse - error_address);
@@ -555,7 +555,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MelsecA1S
             for (int j = 0; j < m_RegisteredItems.Count; j++)
             {
                 MelsecHWAddress item2_hwAddr = m_RegisteredItems[j].CommVariable.CommunicationParameters as MelsecHWAddress;
-                if (item2_hwAddr.DeviceCode == hwAddr.DeviceCode)
+                if (item2_hwAddr.DeviceCode == hwAddr.DeviceCode && item2_hwAddr.Destination == hwAddr.Destination)
                 {
                     if(item2_hwAddr.BaseAddress == hwAddr.BaseAddress)
                     {
