@@ -147,9 +147,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
             // discard input in buffer
             m_client_channel.ClearInput();
             m_client_channel.Write(data_to_send, 0, data_length);
-            // Read return values are not checked here; a short reply leaves older bytes in the
-            // buffer.
-            m_client_channel.ReadBlock(m_read_bytes, 0, m_function_pos + 1, mDriverParameters.MaxTelegramDuration);
+            // A short header read is marked like a failed read; later read return values are not
+            // checked, so a short reply there leaves older bytes in the buffer.
+            if (m_client_channel.ReadBlock(m_read_bytes, 0, m_function_pos + 1, mDriverParameters.MaxTelegramDuration) != m_function_pos + 1)
+            {
+                m_read_bytes[0] = 0xff;
+                m_read_bytes[1] = 0xff;
+                m_read_bytes[7] = 0;
+            }
 
             int function_code = m_read_bytes[m_function_pos] & 0xff;
             if (function_code == 5 || function_code == 6 || function_code == 15 || function_code == 16)
