@@ -361,7 +361,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
 					break;
 				case AnalogType.Word32:
         case AnalogType.Word32_NoRotate:
-					res.SizeInBits = 16;
+					res.SizeInBits = 32;
 					break;
 				case AnalogType.Int48:
 					res.SizeInBits = 48;
