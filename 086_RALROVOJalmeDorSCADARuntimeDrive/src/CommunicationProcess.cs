@@ -165,7 +165,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
             else if (function_code == 133 || function_code == 134)
             {
                 // An exception reply (0x80 plus 5 or 6) carries one exception code byte.
-                m_client_channel.ReadBlock(m_read_bytes, m_function_pos + 1, 1, mDriverParameters.MaxTelegramDuration);
+                m_client_channel.ReadBlock(m_read_bytes, m_function_pos + 1, 1 + m_crc_len, mDriverParameters.MaxTelegramDuration);
             }
             else if (function_code == INGECON_FUNCTION_CODE)
             {

@@ -175,11 +175,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus
           bool correct;
           if (receivedTelegram == null || receivedTelegram.Length < 3)
               return false;
-          // Writes 05, 06, 0F and 10 are answered with a fixed 8-byte frame; all other replies
-          // give a byte count at index 2.
+          // Exception replies are a fixed 5-byte frame; writes 05, 06, 0F and 10 are answered with
+          // a fixed 8-byte frame; all other replies give a byte count at index 2.
           byte functioncode = receivedTelegram[1];
           //Trata los casos de respuesta conocida
-          if (functioncode == 0x05 || functioncode == 0x06 || functioncode == 0x10 || functioncode == 0x0F)
+          if (functioncode == m_function_code + 0x80)
+          {
+              if (receivedTelegram.Length < 5)
+                  return false;
+              correct = CRC.CheckCrc(receivedTelegram, 5);
+          }
+          else if (functioncode == 0x05 || functioncode == 0x06 || functioncode == 0x10 || functioncode == 0x0F)
           {
               if (receivedTelegram.Length < 8)
                   return false;
