@@ -488,20 +488,26 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus.Editor
 		private void FillValues()
 		{
 			HWAddress.StationNumber = Convert.ToByte( nb_station.Value );
-			string _sReadType = comboReadType.Text.Trim();
-			// This keeps only the enum name, so "[03] Read_Holding_Registers" becomes
-			// "Read_Holding_Registers".
-			_sReadType = _sReadType.Substring(_sReadType.IndexOf(' ')+1,_sReadType.Length-(_sReadType.IndexOf(' ')+1));
-			HWAddress.ReadFunctionCode = (FunctionCode) Enum.Parse(typeof(FunctionCode), _sReadType);
-			// The one-based entry is turned back to zero-based, so 1 becomes 0 and 65536 becomes
-			// 65535.
-			HWAddress.ReadStartingAddress = Convert.ToInt32( nb_read_addr.Value ) - 1;
-			HWAddress.ReadQuantityInputs = Convert.ToInt32( nb_read_quantity.Value );
+			if((m_value_access == ValueAccess.Read) || (m_value_access == ValueAccess.ReadWrite))
+			{
+				string _sReadType = comboReadType.Text.Trim();
+				// This keeps only the enum name, so "[03] Read_Holding_Registers" becomes
+				// "Read_Holding_Registers".
+				_sReadType = _sReadType.Substring(_sReadType.IndexOf(' ')+1,_sReadType.Length-(_sReadType.IndexOf(' ')+1));
+				HWAddress.ReadFunctionCode = (FunctionCode) Enum.Parse(typeof(FunctionCode), _sReadType);
+				// The one-based entry is turned back to zero-based, so 1 becomes 0 and 65536 becomes
+				// 65535.
+				HWAddress.ReadStartingAddress = Convert.ToInt32( nb_read_addr.Value ) - 1;
+				HWAddress.ReadQuantityInputs = Convert.ToInt32( nb_read_quantity.Value );
+			}
 			m_changed = true;
-			string _sWriteType = comboWriteType.Text.Trim();
-			_sWriteType = _sWriteType.Substring(_sWriteType.IndexOf(' ')+1,_sWriteType.Length-(_sWriteType.IndexOf(' ')+1));
-			HWAddress.WriteFunctionCode = (FunctionCode) Enum.Parse(typeof(FunctionCode), _sWriteType);
-			HWAddress.WriteStartingAddress = Convert.ToInt32( nb_write_addr.Value ) - 1;
+			if((m_value_access == ValueAccess.Write) || (m_value_access == ValueAccess.ReadWrite))
+			{
+				string _sWriteType = comboWriteType.Text.Trim();
+				_sWriteType = _sWriteType.Substring(_sWriteType.IndexOf(' ')+1,_sWriteType.Length-(_sWriteType.IndexOf(' ')+1));
+				HWAddress.WriteFunctionCode = (FunctionCode) Enum.Parse(typeof(FunctionCode), _sWriteType);
+				HWAddress.WriteStartingAddress = Convert.ToInt32( nb_write_addr.Value ) - 1;
+			}
 			HWAddress.RealRW = chkRealRW.Checked;
 			m_changed = true;
 			if(rad_hilo.Checked)
@@ -584,6 +590,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Modbus.Editor
 
 		private bool CheckParameters()
 		{
+			if(Convert.ToInt32( nb_station.Value ) > 255)
+				return false;
 			if((m_value_access == ValueAccess.Read) || (m_value_access == ValueAccess.ReadWrite))
 				if(!CheckReadQuantity())
 					return false;
