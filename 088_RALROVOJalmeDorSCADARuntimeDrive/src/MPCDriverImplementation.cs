@@ -96,7 +96,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
                         solver.Kill();
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         private void InitProcess(Process solver)
