@@ -88,7 +88,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
                     text2write = SolveTimeSeries(vStorage, text2write, lists[1], driverParameters.PredictionHorizon, driverParameters.Period, driverParameters.TSeriesExportType);
 
                 // get and replace actual values variables
-                text2write = SolveActualValues(vStorage, text2write, lists[0], driverParameters.TSeriesExportType);
+                text2write = SolveActualValues(vStorage, text2write, lists[0], driverParameters != null ? driverParameters.TSeriesExportType : MPCDriverOutputFile.TimeSeriesExportType.CSV);
 
                 // try to write the string to the given file
                 try
@@ -221,7 +221,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
                             {
                                 List<Dictionary<DateTime, double>> dbVals = TorsaRixImplementation.GetHistoryData(driverParameters.DbParameters,
                                     MPCDriverInputFile.TruncateVariablePrefix(var));
-                                return WriteDbValsToString(dbVals);
+                                text2write = text2write.Replace(String.Format("{{{0}}}", varTemplate), WriteDbValsToString(dbVals));
                             }
                             break;
 
@@ -234,8 +234,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
                     }
 
                     // A name repeated within one block is collected only once.
-                    if ((vals != null) && !valsList.ContainsKey(var))
-                        valsList.Add(var, vals);
+                    if (!valsList.ContainsKey(var))
+                        valsList.Add(var, vals ?? new Dictionary<DateTime, double>());
                 }
 
                 // put the time series into output template
