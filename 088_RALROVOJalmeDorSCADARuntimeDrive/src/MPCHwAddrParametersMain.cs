@@ -40,7 +40,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
 
         /// <summary>
         /// Each list starts with one sample entry. Loading from XML clears a list only if its
-        /// section element is present and non-empty, so the sample entries survive whenever a
+        /// section element is present, so the sample entries survive whenever a
         /// section is missing.
         /// </summary>
         public MPCHwAddrParametersMain(MPCDriverImplementation parentDriver)
@@ -114,20 +114,21 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
         }
 
         /// <summary>
-        /// Walks the reader until the enclosing CommParams end element. Each non-empty section
-        /// element replaces its list. Empty elements such as &lt;Processes/&gt; are skipped, which
-        /// keeps the current entries.
+        /// Walks the reader until the enclosing CommParams end element. Each section
+        /// element replaces its list. Empty elements such as &lt;Processes/&gt; clear the list.
         /// </summary>
         public void LoadCommunicationParametersFromXMLImplementation(System.Xml.XmlReader comm_params_reader, MPCDriverImplementation parentDriver)
         {            
             while (Auxiliary.ReadAndMoveToContent(comm_params_reader))
             {
-                if (comm_params_reader.NodeType == XmlNodeType.Element && !comm_params_reader.IsEmptyElement)
+                if (comm_params_reader.NodeType == XmlNodeType.Element)
                     switch (comm_params_reader.LocalName)
                     {
                         case "Processes":
                             {                                    
                                 m_Procesess.Clear();
+                                if (comm_params_reader.IsEmptyElement)
+                                    break;
                                 while (Auxiliary.ReadAndMoveToContent(comm_params_reader))
                                 {
                                     if (comm_params_reader.NodeType == XmlNodeType.Element && !comm_params_reader.IsEmptyElement)
@@ -181,6 +182,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
                         case "InputFiles":
                             {                                
                                 m_InputFiles.Clear();
+                                if (comm_params_reader.IsEmptyElement)
+                                    break;
                                 while (Auxiliary.ReadAndMoveToContent(comm_params_reader))
                                 {
                                     if (comm_params_reader.NodeType == XmlNodeType.Element && !comm_params_reader.IsEmptyElement)
@@ -218,6 +221,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.MPC
                         case "OutputFiles":
                             {                                
                                 m_OutputFiles.Clear();
+                                if (comm_params_reader.IsEmptyElement)
+                                    break;
                                 while (Auxiliary.ReadAndMoveToContent(comm_params_reader))
                                 {
                                     if (comm_params_reader.NodeType == XmlNodeType.Element && !comm_params_reader.IsEmptyElement)
