@@ -129,13 +129,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Oelmaier
         }
 
         /// <summary>
-        /// CustomParameter is not copied, so a clone carries the default char.
+        /// CustomParameter is copied along with the station address and parameter.
         /// </summary>
         public ICommunicationParameters CloneCommunicationParameters()
         {
             OelmaierHWAddress addr = new OelmaierHWAddress();
             addr.StationAddress = this.StationAddress;
             addr.Parameter = this.Parameter;
+            addr.CustomParameter = this.CustomParameter;
             return addr;
         }
 
