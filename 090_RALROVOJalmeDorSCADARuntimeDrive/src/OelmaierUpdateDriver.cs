@@ -116,20 +116,20 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Oelmaier
                         receivedLength = m_ClientChannel.ReadBlock(m_ReadBuffer, count, 1, m_bytetimeout);
                         count += receivedLength;
                     }
-                    // The frame test and checksum below look at the request buffer and length, not
-                    // m_ReadBuffer, so a reply whose framing is not 0x02...0x03 is returned
-                    // unchecked.
-                    if (count > 5 && buffer[0] == 0x02 && buffer[count - 1] == 0x03)
+                    // The frame test and checksum below look at the reply in m_ReadBuffer; a reply
+                    // whose framing is not 0x02...0x03 is retried like a checksum mismatch.
+                    if (count > 5 && m_ReadBuffer[0] == 0x02 && m_ReadBuffer[count - 1] == 0x03)
                     {
                         // Sum covers bytes after the start marker up to the four hex checksum
                         // characters and end marker.
-                        short crc = CalcCrc(buffer, 1, length - 6);
-                        string crcstr = Encoding.ASCII.GetString(buffer, length - 5, 4);
+                        short crc = CalcCrc(m_ReadBuffer, 1, count - 6);
+                        string crcstr = Encoding.ASCII.GetString(m_ReadBuffer, count - 5, 4);
                         // A non-hex checksum text throws out of here; UpdateItem catches it and
                         // logs the exception.
                         short tmp = short.Parse(crcstr, System.Globalization.NumberStyles.HexNumber);
                         if (tmp != crc) continue; // wenn crc nicht passt wird versucht Nachricht neu zu empfangen
                     }
+                    else continue;
                     return count;
                 }
                 else
