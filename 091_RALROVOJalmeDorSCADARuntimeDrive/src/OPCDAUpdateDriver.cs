@@ -94,7 +94,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
 			this.m_opc_item_server_handle = new Hashtable();
 
 			// Sized for every registered item, but only items with an OPCItemAddress fill it.
-			// Trailing entries stay null when some items have other parameters.
+			// Trailing entries stay null when some items have other parameters, until the array
+			// is trimmed to the filled entries before the items are added.
 			OPCItemDef[] opc_items = new OPCItemDef[this.m_registered_items.Count];
 
 			// Client handles start at 1000 and only increase within one subscription. The
@@ -118,6 +119,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
 				}
 			}
 			OPCItemResult[] results;
+			Array.Resize( ref opc_items, opc_items_count );
 			m_group.AddItems( opc_items, out results );
 
 			int j;
@@ -251,9 +253,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
 						}
 
 						int[] pErrors;
-						// Per-item write errors in pErrors are not examined. Once a write is
-						// issued, the method reports success.
+						// A per-item write error in pErrors makes the method report failure.
 						this.m_group.Write( new int[]{item_result.HandleServer}, new object[]{converted_val}, out pErrors );
+						if ( pErrors != null && pErrors.Length > 0 && pErrors[0] < 0 )
+						{
+							return false;
+						}
 
 						// generate data transmission event
 						try
@@ -513,7 +518,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
 				}
 				if ( (short)(item_state.Quality & 0x14) == 0x14 )
 				{
-					quality = quality & ValueQuality.LogicOverriden;
+					quality = quality | ValueQuality.LogicOverriden;
 				}
 				if ( (short)(item_state.Quality & 0x14) == 0x18 )
 				{
