@@ -606,6 +606,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RSZ
 			catch ( Exception e )
 			{
 				m_client_channel.LaunchDataTransmissionEvent(new TransmittedDataDescription("UpdateItem: Exception thrown '" + e.Message + "'"));
+				if ( OnCommunicationError != null ) OnCommunicationError(this,item_to_update);
 			}
 		}
 
