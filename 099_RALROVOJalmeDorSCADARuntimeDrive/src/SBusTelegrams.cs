@@ -34,7 +34,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SBus
             {
                 if (tpgsPerDayCounters[i] > maxTpgsPerDay)
                 {
-                    while (tpgItems[j++].Start.Days != i && j < tpgItems.Count);
+                    while ((j < tpgItems.Count) && (tpgItems[j].Start.Days != i)) j++;
                     int delCount = tpgsPerDayCounters[i] - maxTpgsPerDay;
 
 
@@ -249,11 +249,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SBus
                 // Walks back over the last two checksum bytes in the raw buffer, counting an extra
                 // byte for each escape found, so crcLength ends as the raw width of the escaped
                 // checksum. Example: checksum bytes 12 34 give 2, and 12 C5 00 give 3. The
-                // indexing uses telegramLength without offset, so it matches the frame only when
-                // offset is zero.
+                // indexing adds offset, so it follows the frame wherever it starts in the buffer.
                 while (((telegramLength - crcLength) >= 0) && (count < 2))
                 {
-                    if (buffer[telegramLength - crcLength] == 0xC5)
+                    if (buffer[offset + telegramLength - crcLength] == 0xC5)
                     {
                         crcLength++;
                     }
