@@ -141,7 +141,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Seconet
 					// so silence counts as confirmation and not as staleness.
 					if (start > updated)
 					{
-						m_RegisteredItems[i].CommVariable.SetInt64Value(ValueSelection.RawOrCurrentValue, value, RuntimeValueAttributes.NowAndGood, ValueTransformation.ValueTransformed);
+						m_RegisteredItems[i].CommVariable.SetInt64Value(ValueSelection.RawOrCurrentValue, value, RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
 					}
 				}
 				return true;
@@ -577,7 +577,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Seconet
 				return false;
 			}
 			/* Read rest of the frame. */
-			m_ClientChannel.ReadBlock(m_ReadBuffer, 6, length-6, TimeSpan.FromMilliseconds(1000));
+			if (m_ClientChannel.ReadBlock(m_ReadBuffer, 6, length-6, TimeSpan.FromMilliseconds(1000)) != length-6)
+			{
+				return false;
+			}
 
 			/* Parse N3 envelope. */
 			if (!envelope.Parse(m_ReadBuffer))
