@@ -99,7 +99,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.TorsaRix.HistoryReferenc
         
         /// <remarks/>
         [System.Diagnostics.DebuggerStepThroughAttribute()]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://historydb.example/esgdb/GetVariablesArrayData", RequestNamespace="http://historydb.example/esgdb", ResponseNamespace="http://historydb.example/esgdb", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://historydb.example/esgdb/HistoryDbAccess/GetVariablesArrayData", RequestNamespace="http://historydb.example/esgdb", ResponseNamespace="http://historydb.example/esgdb", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute("ArrayOfValueRecord", Namespace="http://schemas.datacontract.org/2004/07/RALROVO.Db.Server.Shared")]
         [return: System.Xml.Serialization.XmlArrayItemAttribute(Namespace="http://schemas.datacontract.org/2004/07/RALROVO.Db.Server.Shared", NestingLevel=1)]
         [return: System.Xml.Serialization.XmlArrayAttribute(IsNullable=true)]
