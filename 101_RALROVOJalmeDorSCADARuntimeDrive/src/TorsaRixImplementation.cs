@@ -108,13 +108,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.TorsaRix
                 catch (Exception e2)
                 {
                     Console.WriteLine("\n\nDB2SCILAB\n\n{0}\n\n{1}\n\n{2}", e2.Message, e2.StackTrace, e2.Source);
+                    throw;
                 }
 
+                DateTime nextFrom = DateTime.MaxValue;
                 if (records != null)
                 {
                     for (int j = 0; j < records.Length; j++)
                     {
                         read = 0;
+                        DateTime last = from;
                         ValueRecord[] rec = records[j];
                         // Result arrays are matched to variables by position, so the server must
                         // return them in request order.
@@ -124,7 +127,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.TorsaRix
                             foreach (ValueRecord rc in rec)
                             {
                                 read++;
-                                // Each page restarts at the latest timestamp already read, so a
+                                // Each page restarts at a timestamp already read, so a
                                 // record whose start time is already stored is skipped. A record
                                 // at 10:00:00 good through 10:00:05 with Interval 1 adds five
                                 // values, 10:00:00 to 10:00:04.
@@ -134,18 +137,25 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.TorsaRix
                                         vals.Add(d, rc.DoubleValue);
                                     }
                                 // Paging moves forward through from, not offset.
-                                if (from < rc.UtcTimeStamp)
+                                if (last < rc.UtcTimeStamp)
                                 {
-                                    from = rc.UtcTimeStamp;
+                                    last = rc.UtcTimeStamp;
                                 }
                             }
                         }
+                        if (read > 0 && read % 1000 == 0 && last < nextFrom)
+                        {
+                            nextFrom = last;
+                        }
                     }
                 }
-                // read is reset for each variable, so this uses the count from the last result
-                // array. Another request is made only when that count is a nonzero multiple of the
-                // page size of 1000.
-                moreDataAvailable = (read > 0 && read % 1000 == 0) ? true : false; //we have alredy read all records for this moment, moveon
+                // Another request is made only when some result array holds a nonzero multiple of
+                // the page size of 1000; it starts at the earliest last timestamp among those arrays.
+                moreDataAvailable = nextFrom != DateTime.MaxValue; //we have alredy read all records for this moment, moveon
+                if (moreDataAvailable)
+                {
+                    from = nextFrom;
+                }
             }
 
             return values;
