@@ -10,8 +10,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather
 {
     /// <summary>
     /// Static wrapper around one shared web service proxy; every call rewrites its Url and Proxy
-    /// from the given parameters, so concurrent calls with different parameters can see each
-    /// other's settings.
+    /// from the given parameters, so calls are serialized to keep each call's settings its own.
     /// </summary>
     public class RcWeatherImplementation
     {
@@ -21,6 +20,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather
         /// </summary>
         private static RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather.eu.jalmedor.weather.DataAccess m_WeatherDataService = new RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather.eu.jalmedor.weather.DataAccess();
 
+        private static readonly object m_ServiceLock = new object();
+
 
         /// <summary>
         /// Returns the forecast value for one variable at fcstHour; on null parameters or any
@@ -28,6 +29,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather
         /// </summary>
         public static double GetWeatherData(RcWeatherParameters parameters, string variable, double fcstHour, out int err)
         {
+            lock (m_ServiceLock)
             try
             {
                 if (parameters != null)
@@ -92,6 +94,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather
         /// </summary>
         public static Dictionary<DateTime, double> GetWeatherDataInterval(RcWeatherParameters parameters, string variable, DateTime begin, DateTime end, double timeStep, out int err)
         {
+            lock (m_ServiceLock)
             try
             {
                 if (parameters != null)
@@ -178,6 +181,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.RcWeather
         {
             int err;
             bool modifiedNames = true;
+            lock (m_ServiceLock)
             try
             {
                 // Unlike the other calls, null parameters throw here and are caught, giving an
