@@ -57,7 +57,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
         {
             if (parser.GetAPDUFormat() == APDU_Format.I)
             {
-                Last_R_ACK = parser.GetNs();
                 Last_S_ACK = parser.GetNr();
                 S_ACK_Timestamp = DateTime.UtcNow;
                 // The receive count wraps within 0..32767.
