@@ -58,8 +58,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
 
         public int GetInformationObjectCount()
         {
-            // Only the whole byte is returned, so the count always ranges 0 to 255.
-            return m_Buffer[7];
+            // The sequence flag bit is masked off, so the count always ranges 0 to 127.
+            return m_Buffer[7] & 0x7F;
         }
 
         public int GetNr()
