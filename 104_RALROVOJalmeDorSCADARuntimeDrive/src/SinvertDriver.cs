@@ -329,8 +329,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Sinvert
 			m_WriteBuffer[1] = ByteToHexChar((byte)(hwAddress.Address / 10));
 			m_WriteBuffer[2] = ByteToHexChar((byte)(hwAddress.Address % 10));
 			//Code
-			m_WriteBuffer[3] = ByteToHexChar((byte)(hwAddress.Code / 16));
-			m_WriteBuffer[4] = ByteToHexChar((byte)(hwAddress.Code % 16));
+			m_WriteBuffer[3] = ByteToHexChar((byte)(hwAddress.Code / 10));
+			m_WriteBuffer[4] = ByteToHexChar((byte)(hwAddress.Code % 10));
 			//End char
 			m_WriteBuffer[5] = (byte)13;
 			return 6;
