@@ -136,13 +136,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SmartServer
 				string value = ConvertItemToWrite(item_to_write);
 
 				result = SendControlRequestAndParseResponse(
-					string.Format("set {0} {1}", address.ToString(), value.ToLower()), 30);
+					string.Format("set {0} {1}", address.ToString(),
+						(address.CurrentInterfaceType == KnxInterfaceType.EIS12_ASCII_Char || address.CurrentInterfaceType == KnxInterfaceType.EIS15_String) ? value : value.ToLower()), 30);
 
 				// 200, 201 and 300 are all accepted as success replies to a set; anything else,
 				// including -1 for an unparsable reply, raises a communication error.
 				if(result != 200 && result != 201 && result !=300)
+				{
 					if(CommError != null)
 						CommError(this, item_to_write);
+					return false;
+				}
 			}
 			catch(IOException)
 			{
@@ -459,15 +463,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SmartServer
                     {
 
                         SmartServerHWAddress addr = m_RegisteredItems[j].CommVariable.CommunicationParameters as SmartServerHWAddress;
-                        // Every registered item with the same address text matches, but the value
-                        // is always parsed into the item being updated.
+                        // Every registered item with the same address text matches, and the value
+                        // is parsed into each matching registered item.
                         if(addr.ToString() == tokens[0].ToString())
                         {
                             m_ClientChannel.LaunchDataTransmissionEvent(
                                 new TransmittedDataDescription(string.Format(
                                     "ExpectedType : {0}", Enum.GetName(typeof(KnxInterfaceType), addr.CurrentInterfaceType))));
 
-						    ParseResponse(item_to_update, tokens[1]);
+						    ParseResponse(m_RegisteredItems[j], tokens[1]);
                         }
                     }
 			}
