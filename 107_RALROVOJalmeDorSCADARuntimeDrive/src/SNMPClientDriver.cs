@@ -354,6 +354,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient
                 value = value.Trim();
                 int startIndex = 0;
                 for (; startIndex < value.Length && !char.IsDigit(value[startIndex]); startIndex++);
+                if (startIndex > 0 && startIndex < value.Length && value[startIndex - 1] == '-')
+                    tempValue.Append('-');
                 bool pointFound = false;
                 int i = startIndex;
                 for (; i < value.Length; i++)
@@ -376,7 +378,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient
                     }
                 }
                 double tempDbVal = 0;
-                if (tempValue.Capacity > 0 && double.TryParse(tempValue.ToString(), System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out tempDbVal))
+                if (tempValue.Capacity > 0 && double.TryParse(tempValue.ToString(), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out tempDbVal))
                     updaterItem.CommVariable.SetDoubleValue(ValueSelection.Actual, tempDbVal, RuntimeValueAttributes.NowAndGood, ValueTransformation.UserToRuntime);
                 else
                     updaterItem.CommVariable.SetStringValue(ValueSelection.Actual, value, RuntimeValueAttributes.NowAndGood, ValueTransformation.UserToRuntime);
@@ -591,7 +593,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient
                 {
                     SNMPClientAddress address = (SNMPClientAddress)variables[i].CommVariable.CommunicationParameters;
                     IPEndPoint endPoint = SNMPClientAuxiliary.GetIPEndpoint(address.Host, address.Port);
-                    if (endPoint.Address.Equals(senderEndPoint.Address))
+                    if (endPoint != null && endPoint.Address.Equals(senderEndPoint.Address))
                     {
                         RuntimeValueAttributes attributes;
                         long temp = variables[i].CommVariable.GetInt64(ValueSelection.Actual, out attributes, ValueTransformation.NoChange);
@@ -701,7 +703,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient
                         {
                             SNMPClientAddress address = (SNMPClientAddress)variables[j].CommVariable.CommunicationParameters;
                             IPEndPoint endpointVariable = SNMPClientAuxiliary.GetIPEndpoint(address.Host, address.Port);
-                            if (endpointVariable.Equals(endPoint) && (((variables[j].CommVariable.CommunicationBlock & CommunicationBlock.Read) != CommunicationBlock.Read) && !SNMPClientAuxiliary.ParseVariable(snmpItems[i], variables[j])) && m_CommunicationChannel.PortMonitorActive)
+                            if (endpointVariable != null && endPoint != null && endpointVariable.Address.Equals(endPoint.Address) && (((variables[j].CommVariable.CommunicationBlock & CommunicationBlock.Read) != CommunicationBlock.Read) && !SNMPClientAuxiliary.ParseVariable(snmpItems[i], variables[j])) && m_CommunicationChannel.PortMonitorActive)
                             {
                                 m_CommunicationChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(string.Format("Update trap variables: {0}. Unsupported variable type: {1}.", variables[j].CommVariable.Name, SnmpConstants.GetTypeName(snmpItems[i].Value.Type))));
                             }
