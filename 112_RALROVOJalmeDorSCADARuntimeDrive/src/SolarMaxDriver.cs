@@ -72,6 +72,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SolarMax
 
                 if (!isPQparameter)
                 {
+                    m_ResponseDataStringBuilder.Remove(0, m_ResponseDataStringBuilder.Length);
                     WriteRequest(address.Key, (int)dValue, address.Address);
                     int responseLength = ReceiveSplittedResponse();
                     if (CheckResponseAndExtractData(responseLength, address.Address))
@@ -204,7 +205,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SolarMax
                 if ((address.Address == inverterAddress) && (address.Key == key))
                 {
                     RuntimeValueAttributes attr;
-                    value = m_RegisteredItems[i].CommVariable.GetDouble(ValueSelection.Default, out attr, ValueTransformation.CommunicationRawToSCADARaw);
+                    value = m_RegisteredItems[i].CommVariable.GetDouble(ValueSelection.Default, out attr, ValueTransformation.SCADARawToCommunicationRaw);
                     return true;
                 }
             }
@@ -742,7 +743,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SolarMax
                 endPosition = frame.IndexOf(')', startPosition);   // RPR er
                 if (endPosition == -1)
                 {
-                    endPosition = frame.IndexOf('}');   // pri normalnom prijme sa nepouzivaju zatvorky je tam 0x7d
+                    endPosition = frame.IndexOf('}', startPosition);   // pri normalnom prijme sa nepouzivaju zatvorky je tam 0x7d
                     if (endPosition == -1)
                     {
                         m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("ResponseCheck: Cannot find '}' ETX."));
