@@ -119,8 +119,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Solutronic
                 catch (ClientDataUpdateChannelException ex)
                 {
                     m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(String.Format("UpdateItem: Channel open error. {0}", ex.Message)));
-                    // The error event is not raised when the channel cannot be opened; only a log
-                    // entry is made.
+                    // The error event is raised when the channel cannot be opened.
+                    if (OnCommunicationError != null)
+                    {
+                        OnCommunicationError(this, itemToUpdate);
+                    }
                     return;
                 }
 
@@ -242,8 +245,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Solutronic
             else if (adr.ParameterNo == 388 || adr.ParameterNo == SolutronicDriver.SolutronicTelegramLength) // Reactive Power const., Cos
             {
                 // Raw value is thousandths away from 1 with the sign kept; raw 50 gives 0.95.
-                // Because rawVal comes from an unsigned field it is never negative here, so the
-                // result is always positive.
+                // The sign of rawVal gives the sign of the result.
                 commVar.SetDoubleValue(ValueSelection.Device,
                                         ((rawVal >= 0) ? 1 : -1) * (1000 - Math.Abs(rawVal)) / 1000,
                                         RuntimeValueAttributes.NowAndGood, ValueTransformation.AsIs);
@@ -273,11 +275,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Solutronic
             double rawVal;
             ParseTelegram(out destAdr, out sourceAdr, out paramNo, out channelAction, out rawVal);
 
-            // destination address must be 0
-            if (destAdr != 0)
+            // destination address must be the configured source address used for writes
+            if (destAdr != m_DriverParameters.SourceAddress)
             {
-                m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(String.Format("ParseWriteResponse: Bad destination address. Expected 0. Got {0}.",
-                    destAdr)));
+                m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(String.Format("ParseWriteResponse: Bad destination address. Expected {0}. Got {1}.",
+                    m_DriverParameters.SourceAddress, destAdr)));
                 return false;
             }
 
@@ -435,7 +437,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Solutronic
             // high 6 bits flags.
             parameterNo = (ushort)(tmp & 0x3ff);
             channelAction = (SolutronicChannelAction)(tmp & 0xfc00);
-            rawValue = GetUInt32FromBuffer(m_ReadBuffer, 7);
+            rawValue = unchecked((int)GetUInt32FromBuffer(m_ReadBuffer, 7));
         }
 
         /// <summary>
