@@ -409,6 +409,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                     // Nepodari sa nadviazat spojenie
                     if (OnCommunicationError != null)
                         OnCommunicationError(this, itemToWrite);
+                    return false;
                 }
             }
             catch(Exception e)
