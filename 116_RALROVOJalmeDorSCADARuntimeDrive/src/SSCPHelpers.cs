@@ -167,10 +167,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                 case ElementarySTType.USINT:
                 case ElementarySTType.BYTE:
                     {
-                        // An unboxing cast, so value must be boxed as exactly a byte or this
-                        // throws; the other integer cases go through Convert and accept any
-                        // numeric type.
-                        buffer[0] = (byte)value;
+                        // Converted through Int64 and truncated, so any numeric type is accepted
+                        // and a negative SINT keeps its bit pattern.
+                        buffer[0] = unchecked((byte)Convert.ToInt64(value));
                         break;
                     }
 
@@ -182,9 +181,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                 case ElementarySTType.UINT:
                 case ElementarySTType.WORD:
                     {
-                        // Convert.ToUInt16 throws OverflowException for negatives, so a negative
-                        // INT such as -1 must be passed as its unsigned bit pattern, 65535.
-                        BEConverter.SetUint16ToBuffer(buffer, 0, Convert.ToUInt16(value));
+                        // A negative INT such as -1 is written as its unsigned bit pattern, 65535.
+                        BEConverter.SetUint16ToBuffer(buffer, 0, unchecked((UInt16)Convert.ToInt64(value)));
                         break;
                     }
 
@@ -196,7 +194,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                 case ElementarySTType.UDINT:
                 case ElementarySTType.DWORD:
                     {
-                        BEConverter.SetUint32ToBuffer(buffer, 0, Convert.ToUInt32(value));
+                        BEConverter.SetUint32ToBuffer(buffer, 0, unchecked((UInt32)Convert.ToInt64(value)));
                         break;
                     }
 
@@ -208,7 +206,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                 case ElementarySTType.ULINT:
                 case ElementarySTType.LWORD:
                     {
-                        BEConverter.SetUint64ToBuffer(buffer, 0, Convert.ToUInt64(value));
+                        BEConverter.SetUint64ToBuffer(buffer, 0, value is UInt64 ? (UInt64)value : unchecked((UInt64)Convert.ToInt64(value)));
                         break;
                     }
 
@@ -458,14 +456,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
             TPGItem[] items = new TPGItem[count];
             for (int i = 0; i < count; ++i)
             {
-                items[i].DoubleValue = BEConverter.GetFloat32FromBuffer(buffer, (i * 8 + 4));
-                items[i].Start = TimeSpan.FromSeconds(BEConverter.GetUint32FromBuffer(buffer, (i * 8)));
+                items[i].DoubleValue = BEConverter.GetFloat32FromBuffer(buffer, offset + (i * 8 + 4));
+                items[i].Start = TimeSpan.FromSeconds(BEConverter.GetUint32FromBuffer(buffer, offset + (i * 8)));
                 // Each item ends where the next one starts, and the last item's End is left at its
                 // default because no record follows it. For example, starts of 0 s and 3600 s give
                 // a first item covering 0 to 1 h.
                 if (i != (count - 1))
                 {
-                    items[i].End = TimeSpan.FromSeconds(BEConverter.GetUint32FromBuffer(buffer, ((i + 1) * 8)));
+                    items[i].End = TimeSpan.FromSeconds(BEConverter.GetUint32FromBuffer(buffer, offset + ((i + 1) * 8)));
                 }
             }
             return TPGValue.CreateWellDefined(items);

@@ -138,22 +138,22 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                 case ElementarySTType.SINT:
                 case ElementarySTType.USINT:
                 case ElementarySTType.BYTE:
-                    buffer[offset] = (byte)value;
+                    buffer[offset] = unchecked((byte)Convert.ToInt64(value));
                     break;
                 case ElementarySTType.INT:
                 case ElementarySTType.UINT:
                 case ElementarySTType.WORD:
-                    BEConverter.SetUint16ToBuffer(buffer, offset, Convert.ToUInt16(value));
+                    BEConverter.SetUint16ToBuffer(buffer, offset, unchecked((UInt16)Convert.ToInt64(value)));
                     break;
                 case ElementarySTType.DINT:
                 case ElementarySTType.UDINT:
                 case ElementarySTType.DWORD:
-                    BEConverter.SetUint32ToBuffer(buffer, offset, Convert.ToUInt32(value));
+                    BEConverter.SetUint32ToBuffer(buffer, offset, unchecked((UInt32)Convert.ToInt64(value)));
                     break;
                 case ElementarySTType.LINT:
                 case ElementarySTType.ULINT:
                 case ElementarySTType.LWORD:
-                    BEConverter.SetUint64ToBuffer(buffer, offset, Convert.ToUInt64(value));
+                    BEConverter.SetUint64ToBuffer(buffer, offset, value is UInt64 ? (UInt64)value : unchecked((UInt64)Convert.ToInt64(value)));
                     break;
                 case ElementarySTType.BOOL:
                     // Unlike the other cases, BOOL is always written at index 0, whatever offset

@@ -88,24 +88,24 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 case ElementType.SINT:
                 case ElementType.USINT:
                 case ElementType.BYTE:
-                    // Convert.ToByte throws OverflowException for values outside 0 to 255, so
-                    // negative SINT values cannot be written through this path.
-                    buffer[offset] = Convert.ToByte(value);
+                    // Converted through Int64 and truncated, so a negative SINT keeps its bit
+                    // pattern.
+                    buffer[offset] = unchecked((byte)Convert.ToInt64(value));
                     break;
                 case ElementType.INT:
                 case ElementType.UINT:
                 case ElementType.WORD:
-                    BEConverter.SetUint16ToBuffer(buffer, offset, Convert.ToUInt16(value));
+                    BEConverter.SetUint16ToBuffer(buffer, offset, unchecked((UInt16)Convert.ToInt64(value)));
                     break;
                 case ElementType.DINT:
                 case ElementType.UDINT:
                 case ElementType.DWORD:
-                    BEConverter.SetUint32ToBuffer(buffer, offset, Convert.ToUInt32(value));
+                    BEConverter.SetUint32ToBuffer(buffer, offset, unchecked((UInt32)Convert.ToInt64(value)));
                     break;
                 case ElementType.LINT:
                 case ElementType.ULINT:
                 case ElementType.LWORD:
-                    BEConverter.SetUint64ToBuffer(buffer, offset, Convert.ToUInt64(value));
+                    BEConverter.SetUint64ToBuffer(buffer, offset, value is UInt64 ? (UInt64)value : unchecked((UInt64)Convert.ToInt64(value)));
                     break;
                 case ElementType.BOOL:
                     buffer[offset] = Convert.ToByte(value);
