@@ -181,7 +181,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Teco
                 return true;
 
               // check the answer
-              if (CheckSequenceId(0))
+              if (CheckResponse(0, iByteCount))
                 return true;
             }
           }
@@ -889,7 +889,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Teco
                 // An event with the same time and value on another day is merged into an existing
                 // triplet by setting that day's bit. Example: 06:00 on with days 0 and 1 gives the
                 // flags 0x01 | 0x02 | 0x04 = 0x07.
-                for ( int k = 0; k < addr.TpgCount && !itemFound; k++ )
+                for ( int k = 0; k < cnt && !itemFound; k++ )
                 {
                   if ( buffer[pTpg + k * 3]  == item.Start.Hours &&
                        buffer[pTpg + k * 3 + 1] == item.Start.Minutes &&
