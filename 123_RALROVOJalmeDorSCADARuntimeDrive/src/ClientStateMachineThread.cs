@@ -358,6 +358,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolClient
                 m_ClientChannel.Write(m_TelegramBuilder.Buffer, 0, m_TelegramBuilder.GetLength() + 2);
                 m_TelegramParser.CopyBuffer(m_TelegramBuilder);
                 m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("TX :" + m_TelegramParser));
+                m_AcknowledgeStorage.UpdateRSCountersAfterSend(APDU_Format.I);
                 m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("RX : #(I) Unknown or unexpected command frame (ACK is sent)."));
 
             }
