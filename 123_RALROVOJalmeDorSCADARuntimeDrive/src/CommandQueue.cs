@@ -141,7 +141,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolClient
             lock (m_CommandQueue)
             {
                 enqueue = false;
-                for (int i = 0; i < m_CommandQueue.Count; i++)
+                for (int i = m_CommandOffset; i < m_CommandQueue.Count; i++)
                 {
                     // A variable that already has a command still in Ready state is not queued
                     // twice; the pending entry stands for the new write.
