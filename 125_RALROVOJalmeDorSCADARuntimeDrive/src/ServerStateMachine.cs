@@ -228,6 +228,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                         {
                             return HandleIFormat();
                         }
+                        // Other formats need no reply here, remove them from the queue
+                        m_ReceivedQueue.Dequeue();
                         action |=  ChannelAction.Receive;
                         break;
                     }
@@ -292,8 +294,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                             break;
                         }
 
-                        // The flag is set before the object is built, so an item that does not fit
-                        // is still marked and will not be picked up by the next scan.
+                        // The flag is set before the object is built; an item that does not fit
+                        // has it cleared again and is picked up by the next scan.
                         current.WaitForRead = true;
 
                         // Read the actual value
@@ -305,6 +307,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                         // end reached in this telegram there is no more space we have to wait for the next one
                         if (nPtr >= 253)
                         {
+                            current.WaitForRead = false;
                             break;
                         }
                         else
@@ -407,14 +410,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                 // Handle the information for supported commands
                 if (tp.ContainsSupportedCommandASDUType() == true)
                 {
-                    // ProcessCommand already copies the telegram and sets its cause; the copy
-                    // below overwrites that and always sets Activation_Con.
+                    // ProcessCommand already copies the telegram and sets its cause.
                     ProcessCommand(tp);
                 }
-
-                // Repeat the telegram as activation confirmation
-                m_TelegramBuilder.Copy_APDU_FromBuffer(tp.Buffer);
-                m_TelegramBuilder.SetTransmissionCause(ASDU_Transmission_Causes.Activation_Con);
+                else
+                {
+                    // Repeat the telegram as activation confirmation
+                    m_TelegramBuilder.Copy_APDU_FromBuffer(tp.Buffer);
+                    m_TelegramBuilder.SetTransmissionCause(ASDU_Transmission_Causes.Activation_Con);
+                }
 
                 // Send information and go back in idle mode
                 return ChannelAction.Send;
@@ -471,9 +475,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
 
             m_TelegramBuilder.Copy_APDU_FromBuffer(telegramParser.Buffer);
 
+            // An executed command is confirmed (cause 7), as the client (123) awaits it.
             if (isCommandExecuted == true)
             {
-                m_TelegramBuilder.SetTransmissionCause(ASDU_Transmission_Causes.Activation_Conf);
+                m_TelegramBuilder.SetTransmissionCause(ASDU_Transmission_Causes.Activation_Con);
             }
             else
             {
@@ -512,27 +517,35 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                 case States.AwaitResponse:
                     {
                         action = ChannelAction.Receive;
-                            // Wait for response
-                            while (m_ReceivedQueue.Count > 0)
+                        bool confirmed = false;
+                            // Wait for response, other telegrams are queued again in their order
+                            for (int pending = m_ReceivedQueue.Count; pending > 0; pending--)
                         {
                             TelegramParser tp = m_ReceivedQueue.Dequeue();
 
                             // Read the format and wait for the FormatU APDU
-                            if (tp.GetAPDUFormat() == APDU_Format.FormatU)
+                            if (!confirmed && tp.GetAPDUFormat() == APDU_Format.FormatU)
                             {
                                 FormatU FormatU = tp.ParseFormatUControlField();
 
                                 if ((FormatU & FormatU.TESTFR) == FormatU.TESTFR && (FormatU & FormatU.CON) == FormatU.CON)
                                 {
-                                    m_CurrentState = States.TaskInit;
-                                    m_CurrentTask = TelecontrolTask.Idle;
-
-                                    // simply leave the method here and query for getting the newtask
-                                    // we don't have information that is to be replied to master and is not
-                                    // relevant  in answering the control direction procedure
-                                    return ChannelAction.NoAction;
+                                    confirmed = true;
+                                    continue;
                                 }
                             }  
+                            m_ReceivedQueue.Enqueue(tp);
+                        }
+
+                        if (confirmed)
+                        {
+                            m_CurrentState = States.TaskInit;
+                            m_CurrentTask = TelecontrolTask.Idle;
+
+                            // simply leave the method here and query for getting the newtask
+                            // we don't have information that is to be replied to master and is not
+                            // relevant  in answering the control direction procedure
+                            return ChannelAction.NoAction;
                         }
                         break;
                     }
