@@ -103,12 +103,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                 catch
                 { }         
                 m_tcp_listener = new TcpListener(ip_listen, m_port);                
+                // Start is called once; once the listener is stopped,
+                // AcceptSocket throws and the catch ends the thread.
+                m_tcp_listener.Start();
                 while (true)
                 {
-                    // Start is called on every loop pass; once the listener is stopped,
-                    // AcceptSocket throws and the catch ends the thread.
-                    m_tcp_listener.Start();
-
                     Socket socket = m_tcp_listener.AcceptSocket();
                     IPEndPoint remote_endpoint = socket.RemoteEndPoint as IPEndPoint;
                     // create the socket server, ans start the telecontrol communication
@@ -120,8 +119,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                             remote_endpoint.Port.ToString())));
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(
+                    string.Format("Listener : Stopped, {0}", ex.Message)));
             }
             finally
             {
