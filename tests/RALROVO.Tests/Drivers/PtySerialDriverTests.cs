@@ -26,6 +26,7 @@ namespace RALROVO.Tests.Drivers
     {
         static readonly Guid DeltaDriver = new Guid("4c210091-777c-49ea-ade9-8dd8eb93c795");
         static readonly Guid CommLynxDriver = new Guid("6c090b18-ebe5-4d34-b17e-8cebc5e82c0a");
+        static readonly Guid EesaDriver = new Guid("B7C8D258-36B8-4c4c-805F-53246A961348");
 
         static XmlReader Xml(string xml)
         {
@@ -242,6 +243,32 @@ namespace RALROVO.Tests.Drivers
                     Assert.Same(item, failed);
                 }
                 finally { driver.StopDriver(); }
+            }
+        }
+
+        /// <summary>
+        /// An Eesa heat meter on BitBus: address, length n, value id, the value in ASCII, then at
+        /// index n the two's complement of the XOR of indices 1..n-1.
+        /// </summary>
+        [Fact]
+        public void EesaDriverReadsABitBusValueOverAPty()
+        {
+            byte[] reply = { 2, 7, 2, (byte)'1', (byte)'2', (byte)'.', (byte)'5', 0 };
+            byte xor = 0;
+            for (int i = 1; i < 7; i++) xor ^= reply[i];
+            reply[7] = (byte)(~xor + 1);
+            using (var device = new PtyDevice(r => reply, f => f.Count >= 5))
+            {
+                var driver = device.Driver(EesaDriver);
+                var items = new UpdaterItemsList();
+                var heat = Register(driver, items, "heat", 3, "<Address>2</Address><ValueId>2</ValueId><CommType>BitBus</CommType>");
+                driver.RegisterData(items);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+                driver.InitDriver(null);
+                try { driver.UpdateItem(heat); } finally { driver.StopDriver(); }
+                Assert.Null(failed);
+                Assert.Equal(12.5, Input(heat));
             }
         }
     }
