@@ -240,5 +240,26 @@ namespace RALROVO.Tests.Drivers
                 Assert.Equal(new byte[] { 0xC0, 0x01, 0x81, 0x00, 0x03, 1, 0, 1, 8, 0, 255, 2, 0 }, request.Skip(11).Take(13).ToArray());
             }
         }
+    
+
+        [Fact]
+        public void Iec62056DriverSendsAFourByteHdlcAddressSevenBitsABytePerHalf()
+        {
+            // Upper HDLC address 1 and lower 145 (above 127), stored as upper << 16 | lower.
+            using (var line = new Line(CosemMeter))
+            {
+                IDataUpdateChannel channel = new SerialClientUpdateChannel { Name = "iec", InstanceGUID = Guid.NewGuid() };
+                channel.LoadFromXML(Xml($"<ChannelParams><PortName>{line.Port}</PortName><BaudRate>9600</BaudRate></ChannelParams>"));
+                var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder()).CreateDriverInstance(CosemDriver, channel);
+                var variable = new DoubleCommunicationVariable("energy", "Wh", ValueAccess.Read, -1, Guid.NewGuid());
+                driver.LoadCommunicationParametersFromXML(variable, Xml("<CommParams><DestinationAddress>65681</DestinationAddress><Class>Register</Class>"
+                    + "<OBIS>1.0.1.8.0.255</OBIS><Attribute>2</Attribute></CommParams>"));
+                driver.InitDriver(null);
+                try { driver.UpdateItem(new UpdaterItem(variable)); } finally { driver.StopDriver(); }
+
+                Assert.Equal(new byte[] { 0x00, 0x02, 0x02, 0x23 }, line.Requests.Single().Skip(3).Take(4).ToArray());
+                Assert.Equal(12345.0, variable.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
+            }
+        }
     }
 }
