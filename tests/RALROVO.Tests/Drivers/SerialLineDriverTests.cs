@@ -261,5 +261,37 @@ namespace RALROVO.Tests.Drivers
                 Assert.Equal(12345.0, variable.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
             }
         }
+    
+
+        [Fact]
+        public void Iec62056SerialDriverReadsTheDataThatArrivesWithTheStartCharacter()
+        {
+            // At one rate throughout, the meter answers "/?!001" CR LF with its identification
+            // line and, straight after it, STX, the data lines, ETX and the block check.
+            using (var line = new Line(r => r.Count > 1 && r[r.Count - 1] == '\n' ? System.Text.Encoding.ASCII.GetBytes(
+                "/EMU5\r\n\u00021.8.0(001234.5*kWh)\r\n!\r\n\u0003\u0001") : null))
+            {
+                IDataUpdateChannel channel = new SerialClientUpdateChannel { Name = "emu", InstanceGUID = Guid.NewGuid() };
+                channel.LoadFromXML(Xml($"<ChannelParams><PortName>{line.Port}</PortName><BaudRate>9600</BaudRate></ChannelParams>"));
+                var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder()).CreateDriverInstance(new Guid("B95A4550-A488-4ed1-8E95-DE77B9C09144"), channel);
+                driver.LoadFromXML(Xml("<DriverParams><InitialBaudRate>9600</InitialBaudRate><FastBaudRate>9600</FastBaudRate><ReadTimeout>2000</ReadTimeout>"
+                    + "<ByteTimeout>300</ByteTimeout><PauseBetweenTelegrams>0</PauseBetweenTelegrams><ErrorPause>0</ErrorPause></DriverParams>"));
+                var variable = new DoubleCommunicationVariable("energy", "kWh", ValueAccess.Read, -1, Guid.NewGuid());
+                driver.LoadCommunicationParametersFromXML(variable, Xml("<CommParams><Address>001</Address><VariableID>1.8.0</VariableID>"
+                    + "<VariableOrder>1</VariableOrder></CommParams>"));
+                var item = new UpdaterItem(variable);
+                var items = new UpdaterItemsList();
+                items.Add(item);
+                driver.RegisterData(items);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+                driver.InitDriver(null);
+                try { driver.UpdateItem(item); } finally { driver.StopDriver(); }
+
+                Assert.Null(failed);
+                Assert.Equal(1234.5, variable.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
+                Assert.Equal("/?!FECE001\r\n", System.Text.Encoding.ASCII.GetString(line.Requests.First()));
+            }
+        }
     }
 }
