@@ -121,5 +121,58 @@ namespace RALROVO.Tests.Drivers
             }
             finally { driver.StopDriver(); }
         }
+
+        [Fact]
+        public void ServerConfirmsACommandOnlyForARegisteredAddress()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+
+            IDataUpdateChannel channel = new TcpClientUpdateChannel { Name = "iec104", InstanceGUID = Guid.NewGuid() };
+            channel.LoadFromXML(XmlOf($"<ChannelParams><Host>127.0.0.1</Host><Port>{port}</Port></ChannelParams>"));
+            var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ServerDriver, channel);
+            var variable = new DoubleCommunicationVariable("p", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
+            driver.LoadCommunicationParametersFromXML(variable, XmlOf("<CommParams><InformationObjectAddress>100</InformationObjectAddress><TelegramType>M_ME_NC_1</TelegramType></CommParams>"));
+            var switched = new DoubleCommunicationVariable("s", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
+            driver.LoadCommunicationParametersFromXML(switched, XmlOf("<CommParams><InformationObjectAddress>200</InformationObjectAddress><TelegramType>C_DC_NA_1</TelegramType></CommParams>"));
+            var item = new UpdaterItem(variable);
+            var items = new UpdaterItemsList();
+            items.Add(item);
+            items.Add(new UpdaterItem(switched));
+            driver.RegisterData(items);
+            try
+            {
+                using (var station = new TcpClient())
+                {
+                    for (int i = 0; !station.Connected; i++)
+                    {
+                        try { station.Connect(IPAddress.Loopback, port); }
+                        catch (SocketException) when (i < 50) { Thread.Sleep(100); }
+                    }
+                    var stream = station.GetStream();
+                    stream.ReadTimeout = 10000;
+                    for (int i = 0; i < 50; i++)
+                    {
+                        driver.UpdateItem(item);
+                        Thread.Sleep(20);
+                    }
+                    Assert.Equal(new byte[] { 0x68, 0x04, 0x0B, 0, 0, 0 }, Exchange(stream, 0x07)); // STARTDT act -> con
+
+                    // C_DC_NA_1 (46), activation, common address 1, double command on (2): object 200 is
+                    // registered and confirmed (cause 7), object 300 is not and gets cause 47.
+                    var known = new byte[] { 0x68, 0x0E, 0, 0, 0, 0, 46, 1, 6, 0, 1, 0, 200, 0, 0, 2 };
+                    stream.Write(known, 0, known.Length);
+                    var reply = ReadApdu(stream);
+                    Assert.Equal(new byte[] { 46, 7 }, new[] { reply[6], reply[8] });
+                    var unknown = new byte[] { 0x68, 0x0E, 2, 0, 0, 0, 46, 1, 6, 0, 1, 0, 0x2C, 1, 0, 2 };
+                    stream.Write(unknown, 0, unknown.Length);
+                    reply = ReadApdu(stream);
+                    Assert.Equal(new byte[] { 46, 47 }, new[] { reply[6], reply[8] });
+                }
+            }
+            finally { driver.StopDriver(); }
+        }
     }
 }
