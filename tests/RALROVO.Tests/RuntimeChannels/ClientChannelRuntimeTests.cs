@@ -173,5 +173,25 @@ namespace RALROVO.Tests.RuntimeChannels
                     });
             }
         }
+
+        [Fact]
+        public void SscpDriverWritesANegativeDintOfAPeerInTheRuntime()
+        {
+            using (var peer = new SscpClientTests.SscpPeer(ProtocolParser.ChecksumType.ModbusCrc16))
+            {
+                peer.Variables[7] = new byte[] { 0, 0, 0, 5 };
+                RunProject(TcpClientChannel, $"<Host>127.0.0.1</Host><Port>{peer.Port}</Port>", new Guid("ADEFB3CA-5C3C-4A71-97E1-8877844AE876"),
+                    "<DriverParams><UserName>admin</UserName><Password>secret</Password></DriverParams>", ValueAccess.ReadWrite,
+                    "<CommParams><CommId>7</CommId><Length>4</Length><ElementaryType>DINT</ElementaryType></CommParams>", (read, write) =>
+                    {
+                        Assert.Equal(5, read(5));
+                        write(-1);
+                        var written = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF };
+                        for (int i = 0; i < 100 && !written.SequenceEqual(peer.Variables[7]); i++)
+                            Thread.Sleep(100);
+                        Assert.Equal(written, peer.Variables[7]);
+                    });
+            }
+        }
     }
 }
