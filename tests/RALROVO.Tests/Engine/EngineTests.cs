@@ -88,6 +88,19 @@ namespace RALROVO.Tests.Engine
         }
 
         [Fact]
+        public void SimulationTimeFollowsTheClockAgainAfterAStall()
+        {
+            var evaluation = new Evaluation();
+            // A scan after a stall of more than 100 s advances by the substitute 0.1 s step.
+            evaluation.EvaluateAllExpressionsWithForcedEnvironment(DateTime.UtcNow, 250.0);
+            Assert.Equal(0.1, evaluation.SimulationDeltaT, 6);
+            // A second later the scans follow the clock again.
+            evaluation.EvaluateAllExpressionsWithForcedEnvironment(DateTime.UtcNow, 251.0);
+            Assert.Equal(1.0, evaluation.SimulationDeltaT, 6);
+            Assert.Equal(251.0, evaluation.TotalSimulationTime, 6);
+        }
+
+        [Fact]
         public void SavedEngineLoadsBackItsVariablesAndTimeZone()
         {
             var saved = new Evaluation();
