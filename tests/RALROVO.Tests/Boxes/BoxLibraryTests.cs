@@ -66,6 +66,26 @@ namespace RALROVO.Tests.Boxes
         }
 
         [Fact]
+        public void ProgramWithAnObsoleteBoxStartsInTheRuntime()
+        {
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            FunctionNode bits = boxes.CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes.BD17_BitDecompositionNode", Guid.NewGuid());
+            bits.Inputs["x"].AttachedVariable = new Int64Variable("x", "", Guid.NewGuid(), 5L);
+            var list = new ExpressionItemsList("Program");
+            list.AddExpression("bits", bits);
+            var group = new ExpressionGroup("Main");
+            group.AddExpressionsList(list);
+            var evaluation = new Evaluation();
+            evaluation.ExpressionGroups.AddGroup(group);
+
+            // The runtime starts a program uncompiled, as DeviceConfiguration does.
+            evaluation.InitializeExpressions(InitializationReason.RuntimeEvaluationStartup, null);
+            evaluation.EvaluateAllExpressions();
+            Assert.True(bits.Outputs["by1"].Variable.GetBoolValue());
+            Assert.False(bits.Outputs["by2"].Variable.GetBoolValue());
+        }
+
+        [Fact]
         public void ProjectWithAMinimumBoxLoadsAndCountsOnlyTheInputsInUse()
         {
             // The program is saved and loaded back through AlvoTixSettings, as the device loads its project.
