@@ -91,6 +91,13 @@ namespace RALROVO.Tests.Scada
         }
 
         [Fact]
+        public void EventSystemParameters_ReadBackAPathWithItsBackslashes()
+        {
+            string serialized = AuditParameters.Create_FromTypedParameters(@"\\srv\share", 5).SerializedEventSystemParameters;
+            Assert.Equal(new object[] { @"\\srv\share", 5UL }, AuditParameters.Create_FromSerializedEventSystemParameters(serialized).TypedParameters);
+        }
+
+        [Fact]
         public void WithoutAServer_RecordsGoToTheQueueStore()
         {
             string file = Path.Combine(Path.GetTempPath(), "auditqueue_" + Guid.NewGuid().ToString("N") + ".db");
