@@ -84,6 +84,42 @@ namespace RALROVO.Tests.Drivers
             return reader;
         }
 
+        /// <summary>A UDP channel (025) that sends to the port on loopback.</summary>
+        static IClientDataUpdateChannel UdpChannelTo(int port)
+        {
+            var channel = new ChannelsManager(DriverPluginTests.PluginFolder("Channels")).CreateChannelInstance(UdpChannel, "bacnet", Guid.NewGuid());
+            // The channel listens on its port base plus its instance index, on every address: that sum is a
+            // port free on every address.
+            var free = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
+            int local = ((IPEndPoint)free.Client.LocalEndPoint).Port;
+            free.Close();
+            local -= (int)channel.GetType().GetField("m_InstanceIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel);
+            channel.LoadFromXML(XmlOf($"<ChannelParams><Host>127.0.0.1</Host><Port>{port}</Port><ListeningPortBase>{local}</ListeningPortBase></ChannelParams>"));
+            return (IClientDataUpdateChannel)channel;
+        }
+
+        [Fact]
+        public void UdpChannelReadBlockReturnsTheAnswer()
+        {
+            using (var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                var channel = UdpChannelTo(((IPEndPoint)peer.Client.LocalEndPoint).Port);
+                channel.Open();
+                try
+                {
+                    channel.Write(new byte[] { 1, 2, 3 }, 0, 3);
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    Assert.Equal(new byte[] { 1, 2, 3 }, peer.Receive(ref from));
+                    peer.Send(new byte[] { 4, 5, 6, 7 }, 4, from);
+
+                    var answer = new byte[4];
+                    Assert.Equal(4, channel.ReadBlock(answer, 0, 4, TimeSpan.FromSeconds(2)));
+                    Assert.Equal(new byte[] { 4, 5, 6, 7 }, answer);
+                }
+                finally { channel.Close(); }
+            }
+        }
+
         [Fact]
         public void DriverReadsAndWritesAPresentValueOverBacnetIp()
         {
@@ -91,14 +127,7 @@ namespace RALROVO.Tests.Drivers
             using (var device = new BacnetDevice())
             {
                 device.PresentValues[analogValue1] = 21.5f;
-                var channel = new ChannelsManager(DriverPluginTests.PluginFolder("Channels")).CreateChannelInstance(UdpChannel, "bacnet", Guid.NewGuid());
-                // The channel listens on its port base plus its instance index, on every address: that sum is a
-                // port free on every address.
-                var free = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
-                int local = ((IPEndPoint)free.Client.LocalEndPoint).Port;
-                free.Close();
-                local -= (int)channel.GetType().GetField("m_InstanceIndex", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel);
-                channel.LoadFromXML(XmlOf($"<ChannelParams><Host>127.0.0.1</Host><Port>{device.Port}</Port><ListeningPortBase>{local}</ListeningPortBase></ChannelParams>"));
+                var channel = UdpChannelTo(device.Port);
                 var driver = (IClientUpdatesDriver)new DriversManager(DriverPluginTests.PluginFolder("Drivers")).CreateDriverInstance(BacnetDriver, channel);
                 Assert.True(driver.SupportsChannel(UdpChannel));
 
