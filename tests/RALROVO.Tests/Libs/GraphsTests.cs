@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using RALROVO.Graphs.Implementation.Bar;
 using RALROVO.Graphs.Implementation.TimeGraph;
 using Xunit;
 
@@ -34,6 +36,33 @@ namespace RALROVO.Tests.Libs
             var graph = Graph();
             Assert.Equal(0, graph.YAxis.ShownDataMin);
             Assert.Equal(100, graph.YAxis.ShownDataMax);
+        }
+
+        [Fact]
+        public void AClickOnTheLastPixelOfALegendRowSelectsThatRowsLine()
+        {
+            var graph = Graph(1, 2);
+            graph.LinesBuffer[0].Name = "first";
+            graph.LinesBuffer.AddLine().Name = "second";
+            graph.Draw();
+            using (var g = Graphics.FromImage(graph.Bitmap))
+            using (var font = new Font("Arial", 10))
+            {
+                var area = graph.Legend.GetLegendArea(g, graph.LinesArea);
+                // Rows are drawn from 5 px below the box top, each max(text, 12) + 2 px high.
+                int row = Math.Max((int)g.MeasureString("first", font).Height, 12) + 2;
+                var line = graph.Legend.GetLineAtPos(g, graph.LinesArea, new Point(area.Left + 10, area.Top + 5 + row - 1));
+                Assert.Equal("first", line.Name);
+            }
+        }
+
+        [Fact]
+        public void SettingTheActiveBarColourRecoloursTheActiveStyleOnly()
+        {
+            var bars = new BarGraph(200, 100);
+            bars.SetBarFillColor(0, true, Color.Red);
+            Assert.Equal(Color.Red.ToArgb(), bars.GetDrawingProperties(0, true).BarColor.ToArgb());
+            Assert.Equal(Color.LightCoral.ToArgb(), bars.GetDrawingProperties(0, false).BarColor.ToArgb());
         }
     }
 }
