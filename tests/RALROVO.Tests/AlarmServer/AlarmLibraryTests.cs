@@ -157,5 +157,34 @@ namespace RALROVO.Tests.AlarmServer
                 await library.Stop();
             }
         }
+
+        // A disabled group is held without running state; sending it again replaces it, and it can be removed.
+        [Fact]
+        public async Task DisabledGroup_IsReplacedAndRemoved()
+        {
+            var library = await StartLibrary(AlarmServerServiceTests.FreePort());
+            try
+            {
+                var group = BoilerGroup(new AlarmPoint(Guid.NewGuid(), "Boiler1", AlarmState.Ok) { ProjectId = Guid.NewGuid() });
+                group.Enabled = false;
+                Assert.Equal(ResultCodeType.Ok, (await library.AddOrReplaceGroup(group, true, DateTime.UtcNow)).ResultCodeType);
+                var replaced = await library.AddOrReplaceGroup(group, true, DateTime.UtcNow);
+                Assert.True(replaced.ResultCodeType == ResultCodeType.Ok, replaced.ToString());
+                Assert.Equal(ResultCodeType.Ok, library.RemoveGroup(group.Id).ResultCodeType);
+            }
+            finally
+            {
+                await library.Stop();
+            }
+        }
+
+        // A message that starts with a placeholder gets it filled in like one further on.
+        [Fact]
+        public void PlaceholderAtTheStartOfAMessage_IsResolved()
+        {
+            var resolved = ActionMessageResolverBase.ResolveAllUpToIndex("{AP.TreePath@CommonPrefix}: boilers in alarm",
+                new Dictionary<string, string> { { "{AP.TreePath@CommonPrefix}", "Plant/Hall1" } }, int.MaxValue);
+            Assert.Equal("Plant/Hall1: boilers in alarm", resolved);
+        }
     }
 }
