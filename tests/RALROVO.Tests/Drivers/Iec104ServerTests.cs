@@ -66,17 +66,41 @@ namespace RALROVO.Tests.Drivers
                 if ((n = stream.Read(buffer, read, buffer.Length - read)) == 0) throw new EndOfStreamException();
         }
 
-        [Fact]
-        public void ServerConfirmsStartOfDataTransferAndAnswersAGeneralInterrogation()
+        /// <summary>The server driver on the TCP channel at a free loopback port.</summary>
+        static IClientUpdatesDriver Server(out int port)
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
 
             IDataUpdateChannel channel = new TcpClientUpdateChannel { Name = "iec104", InstanceGUID = Guid.NewGuid() };
             channel.LoadFromXML(XmlOf($"<ChannelParams><Host>127.0.0.1</Host><Port>{port}</Port></ChannelParams>"));
-            var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ServerDriver, channel);
+            return (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ServerDriver, channel);
+        }
+
+        /// <summary>A station connected to the server once the runtime's update cycle marked the connection initialized.</summary>
+        static NetworkStream Connect(TcpClient station, int port, IClientUpdatesDriver driver, UpdaterItem item)
+        {
+            for (int i = 0; !station.Connected; i++)
+            {
+                try { station.Connect(IPAddress.Loopback, port); }
+                catch (SocketException) when (i < 50) { Thread.Sleep(100); }
+            }
+            var stream = station.GetStream();
+            stream.ReadTimeout = 10000;
+            for (int i = 0; i < 50; i++)
+            {
+                driver.UpdateItem(item);
+                Thread.Sleep(20);
+            }
+            return stream;
+        }
+
+        [Fact]
+        public void ServerConfirmsStartOfDataTransferAndAnswersAGeneralInterrogation()
+        {
+            var driver = Server(out int port);
             var variable = new DoubleCommunicationVariable("p", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
             driver.LoadCommunicationParametersFromXML(variable, XmlOf("<CommParams><InformationObjectAddress>100</InformationObjectAddress><TelegramType>M_ME_NC_1</TelegramType></CommParams>"));
             // The value the runtime hands the driver; the update cycle takes it over when the station connects.
@@ -89,19 +113,7 @@ namespace RALROVO.Tests.Drivers
             {
                 using (var station = new TcpClient())
                 {
-                    for (int i = 0; !station.Connected; i++)
-                    {
-                        try { station.Connect(IPAddress.Loopback, port); }
-                        catch (SocketException) when (i < 50) { Thread.Sleep(100); }
-                    }
-                    var stream = station.GetStream();
-                    stream.ReadTimeout = 10000;
-                    // The runtime's update cycle marks a new connection initialized.
-                    for (int i = 0; i < 50; i++)
-                    {
-                        driver.UpdateItem(item);
-                        Thread.Sleep(20);
-                    }
+                    var stream = Connect(station, port, driver, item);
 
                     Assert.Equal(new byte[] { 0x68, 0x04, 0x0B, 0, 0, 0 }, Exchange(stream, 0x07)); // STARTDT act -> con
                     Assert.Equal(new byte[] { 0x68, 0x04, 0x83, 0, 0, 0 }, Exchange(stream, 0x43)); // TESTFR act -> con
@@ -125,14 +137,7 @@ namespace RALROVO.Tests.Drivers
         [Fact]
         public void ServerConfirmsACommandOnlyForARegisteredAddress()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-
-            IDataUpdateChannel channel = new TcpClientUpdateChannel { Name = "iec104", InstanceGUID = Guid.NewGuid() };
-            channel.LoadFromXML(XmlOf($"<ChannelParams><Host>127.0.0.1</Host><Port>{port}</Port></ChannelParams>"));
-            var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ServerDriver, channel);
+            var driver = Server(out int port);
             var variable = new DoubleCommunicationVariable("p", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
             driver.LoadCommunicationParametersFromXML(variable, XmlOf("<CommParams><InformationObjectAddress>100</InformationObjectAddress><TelegramType>M_ME_NC_1</TelegramType></CommParams>"));
             var switched = new DoubleCommunicationVariable("s", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
@@ -146,18 +151,7 @@ namespace RALROVO.Tests.Drivers
             {
                 using (var station = new TcpClient())
                 {
-                    for (int i = 0; !station.Connected; i++)
-                    {
-                        try { station.Connect(IPAddress.Loopback, port); }
-                        catch (SocketException) when (i < 50) { Thread.Sleep(100); }
-                    }
-                    var stream = station.GetStream();
-                    stream.ReadTimeout = 10000;
-                    for (int i = 0; i < 50; i++)
-                    {
-                        driver.UpdateItem(item);
-                        Thread.Sleep(20);
-                    }
+                    var stream = Connect(station, port, driver, item);
                     Assert.Equal(new byte[] { 0x68, 0x04, 0x0B, 0, 0, 0 }, Exchange(stream, 0x07)); // STARTDT act -> con
 
                     // C_DC_NA_1 (46), activation, common address 1, double command on (2): object 200 is

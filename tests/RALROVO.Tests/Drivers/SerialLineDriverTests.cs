@@ -240,7 +240,6 @@ namespace RALROVO.Tests.Drivers
                 Assert.Equal(new byte[] { 0xC0, 0x01, 0x81, 0x00, 0x03, 1, 0, 1, 8, 0, 255, 2, 0 }, request.Skip(11).Take(13).ToArray());
             }
         }
-    
 
         [Fact]
         public void Iec62056DriverSendsAFourByteHdlcAddressSevenBitsABytePerHalf()
@@ -261,7 +260,6 @@ namespace RALROVO.Tests.Drivers
                 Assert.Equal(12345.0, variable.GetDouble(ValueSelection.Input, out _, ValueTransformation.None));
             }
         }
-    
 
         [Fact]
         public void Iec62056SerialDriverReadsTheDataThatArrivesWithTheStartCharacter()
