@@ -46,7 +46,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
 						{
 							RuntimeValueAttributes rva;
 							object val = m_RegisteredItems[j].CommVariable.GetValue(ValueSelection.VsRefresh, out rva, ValueTransformation.vtRaw);
-							m_RegisteredItems[j].CommVariable.SetValue(ValueSelection.VsCurrent, val, RuntimeValueAttributes.NowAndGood, ValueTransformation.vtScaled);
+							m_RegisteredItems[j].CommVariable.SetValue(ValueSelection.VsCurrent, val, RuntimeValueAttributes.NowAndGood, ValueTransformation.vtRaw);
 						}
 						(m_Listener.RunningServers[i] as TelecontrolSocketServer).SetInitialized(true);
 					}
