@@ -144,7 +144,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
 
                         // Called after sending, so the action it returns is only carried out on
                         // the next pass.
-                        channel_action = m_state_machine.ProcessTask();
+                        channel_action |= m_state_machine.ProcessTask();
 
                         // Check if data should be read
                         if (ReceiveTelegram())
@@ -257,9 +257,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolServer
                 m_LastSocketDataFlow = DateTime.UtcNow;
             }
 
-            // A short read or an empty read that timed out is normal; only an empty read with any
-            // other error means the peer closed the connection.
-            if ((errorCode == SocketError.Success || errorCode == SocketError.WouldBlock)
+            // A short read or an empty read that timed out is normal; an empty read that succeeded
+            // or failed with any other error means the peer closed the connection.
+            if (errorCode == SocketError.Success && readbytes == 0 && size > 0)
+            {
+                throw new Exception("Client disconnected - Connection shutdown by client.");
+            }
+            else if ((errorCode == SocketError.Success || errorCode == SocketError.WouldBlock
+                || errorCode == SocketError.TimedOut)
                 && readbytes < size)
             {
                 if (m_AcknowledgeStorage.CheckIfNoResponseTimeoutOccured(m_DriverParameters.T3))
