@@ -245,7 +245,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Term4
 
         /// <summary>
         /// Makes up to three attempts. Each one sends COMM_START followed by READ_REQUEST. Any
-        /// exception is swallowed, so the caller never sees it.
+        /// exception is reported through the error event, not thrown to the caller.
         /// </summary>
         public void UpdateItem(UpdaterItem itemToUpdate)
         {
@@ -313,6 +313,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Term4
             }
             catch
             {
+                if (OnCommunicationError != null)
+                {
+                    OnCommunicationError(this, itemToUpdate);
+                }
                 
             }
         }
@@ -365,7 +369,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Term4
 
                 }
 
-                m_ClientChannel.Write(m_WriteBuffer, 0, 11);
+                m_ClientChannel.Write(m_WriteBuffer, 0, (item_to_write.CommVariable.UnderlyingType == typeof(Int64)) ? 10 : 11);
 
                 bool read_success = m_ClientChannel.WaitForData(TimeSpan.FromMilliseconds(1000));
                 int r = 0;
@@ -659,7 +663,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Term4
             {
                 return false;
             }
-            strVal = strVal.PadLeft(6, '0');
+            if (strVal.StartsWith("-", StringComparison.Ordinal))
+            {
+                strVal = "-" + strVal.Substring(1).PadLeft(5, '0');
+            }
+            else
+            {
+                strVal = strVal.PadLeft(6, '0');
+            }
 
             strVal = strVal.Substring(0, 6);
             for (int i = 0; i < 6; ++i)
