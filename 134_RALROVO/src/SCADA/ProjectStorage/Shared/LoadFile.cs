@@ -4,6 +4,7 @@ using System;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace RALROVO.SCADA.ProjectStorage.Shared
 {
@@ -53,7 +54,7 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
         public bool Equals(LoadFileOutput other) {
             if(other == null) { return false; }
             if(!FileInfo.EqualsPair(other.FileInfo)) { return false; }
-            if(!FileStream.Equals(other.FileStream)) { return false; }
+            if(FileStream == null ? other.FileStream != null : other.FileStream == null || !FileStream.ToArray().SequenceEqual(other.FileStream.ToArray())) { return false; }
             if(!String.Equals(Encoding, other.Encoding)) { return false; }
             return true;
         }
