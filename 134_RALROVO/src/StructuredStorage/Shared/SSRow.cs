@@ -115,7 +115,8 @@ namespace RALROVO.StructuredStorage.Shared
         {
             // The value is checked against the type implied by the overload that was called.
             SSColumn.CheckType(columnType, value);
-            Values[column.GetIndex()] = value;
+            // Stored as the column's type (FixValue, as AddRowAllValues does), so a typed Get reads it.
+            Values[column.GetIndex()] = SSColumn.FixValue("Set", column.GetFullName(), column.Type, value);
         }
 
         #region Set
