@@ -124,9 +124,8 @@ namespace RALROVO.StructuredStorage.Shared
             // Enumerator for dictionary will ensure that definitions of columns nicely ordered in copy.
             foreach (var pair in m_Columns)
             {
-                // The column clones are created with this table as parent, not with the new
-                // instance.
-                newInstance.m_Columns.Add(pair.Key, pair.Value.CloneForParent(this));
+                // The column clones are created with the new instance as parent.
+                newInstance.m_Columns.Add(pair.Key, pair.Value.CloneForParent(newInstance));
             }
             // can be nil if there is no primary key descriped.
             newInstance.m_PrimaryKey = SSUtils.CloneStringArray(m_PrimaryKey);
@@ -454,11 +453,9 @@ namespace RALROVO.StructuredStorage.Shared
                 (m_PrimaryKey != null) && (prevTable.m_PrimaryKey != null) && !m_PrimaryKey.SequenceEqual(prevTable.m_PrimaryKey, StringComparer.OrdinalIgnoreCase))
                 throw new StructuredStorageException("Mismatch primary key.");
 
-            // This clears the key on this instance itself, not on the diff, so the table keeps no
-            // primary key after the call.
-            m_PrimaryKey = null;
-
             SSTableDef diff = new SSTableDef(Name);
+            // The diff carries no primary key; this table keeps its own key.
+            diff.m_PrimaryKey = null;
             foreach (var numberedDefinition in m_Columns)
             {
                 SSColumn prevTableColumnDefinition;

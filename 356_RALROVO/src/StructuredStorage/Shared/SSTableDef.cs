@@ -54,7 +54,7 @@ namespace RALROVO.StructuredStorage.Shared
             clone.m_Schema = parentSchema;
 
             foreach (var item in m_Columns)
-                clone.m_Columns.Add(item.Key, item.Value.CloneForParent(this));
+                clone.m_Columns.Add(item.Key, item.Value.CloneForParent(clone));
 
             // The key array is cloned so later changes to either table's key array cannot reach
             // the other.
@@ -338,8 +338,6 @@ namespace RALROVO.StructuredStorage.Shared
             if ((m_PrimaryKey != null && prevTable.m_PrimaryKey == null) ||
                 (m_PrimaryKey != null && prevTable.m_PrimaryKey != null && m_PrimaryKey.SequenceEqual(prevTable.m_PrimaryKey, StringComparer.OrdinalIgnoreCase) == false))
                 throw new StructuredStorageException("Mismatch primary key.");
-            // This clears the key on this table itself, not on the result.
-            m_PrimaryKey = null;
 
             SSTableDef rs = new SSTableDef(this.Name);
 
