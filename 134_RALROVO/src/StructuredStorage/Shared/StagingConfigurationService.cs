@@ -195,7 +195,7 @@ namespace RALROVO.StructuredStorage.Shared
         }
 
         public StructuredStorageException(Exception innerException, string message)
-            : this(innerException, message, new object[] { })
+            : this(innerException, "{0}", message)
         {
         }
 
