@@ -254,8 +254,8 @@ namespace RALROVO.SCADA.Data.BasicDPCores
 
 					currentTpgValue.BoolValue = Convert.ToBoolean(boolValue);
 					currentTpgValue.Float32Value = Convert.ToSingle(boolValue);
-					// Convert.ToInt16 throws OverflowException for values outside -32768..32767.
-					currentTpgValue.Int16Value = Convert.ToInt16(boolValue);
+					// Values outside -32768..32767 are clamped to that range before Convert.ToInt16.
+					currentTpgValue.Int16Value = Convert.ToInt16(Math.Max(Int16.MinValue, Math.Min(Int16.MaxValue, Convert.ToDouble(boolValue))));
 
 				}
 				else

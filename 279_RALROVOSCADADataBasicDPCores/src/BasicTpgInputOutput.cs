@@ -278,7 +278,8 @@ namespace RALROVO.SCADA.Data.BasicDPCores
 
                     currentTpgValue.BoolValue = Convert.ToBoolean(tpgStateValue);
                     currentTpgValue.Float32Value = Convert.ToSingle(tpgStateValue);
-                    currentTpgValue.Int16Value = Convert.ToInt16(tpgStateValue);
+                    // Values outside -32768..32767 are clamped to that range before Convert.ToInt16.
+                    currentTpgValue.Int16Value = Convert.ToInt16(Math.Max(Int16.MinValue, Math.Min(Int16.MaxValue, Convert.ToDouble(tpgStateValue))));
                 }
                 else outputProperty = null;
 
