@@ -69,6 +69,12 @@ namespace RALROVO.SCADA.Data.BasicDPCores
     {
       LocalRunResult localRunResult;
 
+      if (m_Source == null || m_Output == null)
+      {
+        localRunResult.CommErrorOnOutputProperty = false;
+        return localRunResult;
+      }
+
       ValuePropertyAttributes attributes;
 
       string currValue = m_Source.GetTypedValue<string>(out attributes);
