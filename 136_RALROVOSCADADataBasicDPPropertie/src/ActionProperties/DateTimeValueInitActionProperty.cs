@@ -59,9 +59,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 
             if (property != null)
             {
-                // The cast assumes a parameter was supplied; with non-interactive input the
-                // parameter is null and this throws before the configured value could be used.
-                var value = (DateTime) parameter.Value;
+                // With non-interactive input no parameter is supplied, so the configured value is used.
+                var value = parameter != null ? (DateTime) parameter.Value : m_NonInteractiveValue;
                 property.SetValue(value, Shared.Data.ValuePropertyAttributes.NowAndGood, false);
                 // Unlike the TPG action, the written value is included in the log entry as the
                 // third format value.
