@@ -222,6 +222,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.DataBuffer
 			{
 				fileName = GetOldestBufferFileName(m_FilePath, true);
 				filePos = 0;
+				readItemsCount = 0;
 			}
 			// Records the confirmed offset so a partial send can be resaved without advancing past
 			// the unsent record.
@@ -414,8 +415,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.DataBuffer
 		public void SaveSentItemsInfo(long savedItemsCount)
 		{
 			ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Verbose, 0, $"{savedItemsCount} items from buffer file {m_LastReadFileName} successfuly sent to torsarix up to position {m_LastReadFilePos}.");
+			// The file is not checked for deletion here: the pointer stays at the record start until
+			// TreatGetDataResponse confirms the whole record.
 			SaveLastReadFileInfo(m_LastReadFileName, m_LastFinishedReadFilePos, m_LastReadAndSavedItemsCount + savedItemsCount);
-			CheckReadBufferFile();
 		}
 
 		//funkcia ktora vrati pocet položiek, ktoré boli poslané, alebo nulu ak sa začia čitať súbory buffers.. t.j. začnu sa posielat naraz
