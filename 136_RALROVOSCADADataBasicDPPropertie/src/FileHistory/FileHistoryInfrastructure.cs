@@ -45,12 +45,17 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
 				return;
 			}
 
-            // Blocks on the async load. A missing configuration file gives null here, and the next
-            // line then throws NullReferenceException.
+            // Blocks on the async load. A missing configuration file gives null here, and the
+            // project is then started without a file history engine.
             ProjectFileHistoryConfiguration hwConf =ProjectFileHistoryConfiguration.LoadConfiguration(
                 startingParams.Project, 
                 startingParams.ServerEnvironment
                 ).Result;
+
+			if (hwConf == null)
+			{
+				return;
+			}
 
 			if (hwConf.Project.Id != startingParams.Project.Id)
 			{
