@@ -33,6 +33,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
         private string m_Path;
         private ProjectFileHistoryConfiguration.FileCreationPeriod m_FileCreationPeriod;
         private bool m_DataPointsLegacyIdentification;
+        private string m_LastHeaderFileName;
+        private string m_LastHeader;
 
 
         public FileHistoryWriter(string path, bool forceUseLocalTime, ProjectFileHistoryConfiguration.FileCreationPeriod fileCreationPeriod)
@@ -64,8 +66,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
                     switch (record.HistoryValueType)
                     {
                         case HistoryValueType.Boolean:
-                            // A Boolean column is written as True or False, which the double parse
-                            // in CreateValueItem does not accept, so such an item is dropped.
+                            // A Boolean column is written as True or False, which CreateValueItem
+                            // reads back as 1 or 0 for a property that accepts double.
                             sb.Append(string.Format("\t{0}", record.BooleanValue));
                             break;
                         case HistoryValueType.Double:
@@ -95,20 +97,23 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
             if (!Directory.Exists(m_Path))
                 Directory.CreateDirectory(m_Path);
 
-            // The header is written only when the file does not yet exist. If group members change
-            // within one file period, the old header stays and the columns no longer line up.
-            if (!File.Exists(GetHistoyFileName()))
-            {
-                WriteFileHeader(group);
-            }
+            // The file name is taken once, and a header is written with the row when the file is
+            // new or the group columns differ from the header last written to that file.
+            string fileName = GetHistoyFileName();
+            string header = GetFileHeader(group);
 
             lock (m_FileInUseLock)
             {
+                bool writeHeader = !File.Exists(fileName) || fileName != m_LastHeaderFileName || header != m_LastHeader;
                 // FileShare.Read lets readers open the file while a line is being appended.
-                using (StreamWriter sr = new StreamWriter(new FileStream(GetHistoyFileName(), FileMode.Append, FileAccess.Write, FileShare.Read)))
+                using (StreamWriter sr = new StreamWriter(new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.Read)))
                 {
+                    if (writeHeader)
+                        sr.WriteLine(header);
                     sr.WriteLine(sb.ToString());
                 }
+                m_LastHeaderFileName = fileName;
+                m_LastHeader = header;
             }
             // Returns the number of records passed in, not the number of columns written.
             return records.Count;
@@ -286,8 +291,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
                 try
                 {
                     // The interval is fixed at 60. A value that does not parse as an
-                    // invariant-culture double is dropped.
-                    retVal = new ValueItem(timeStamp.ToUniversalTime(), timeStamp.ToUniversalTime(), 60, Double.Parse(data, CultureInfo.InvariantCulture));
+                    // invariant-culture double or as True or False is dropped.
+                    retVal = new ValueItem(timeStamp.ToUniversalTime(), timeStamp.ToUniversalTime(), 60, ParseHistoryDouble(data));
                 }
                 catch
                 {
@@ -373,6 +378,26 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
             { 
                 return false;
             }
+        }
+
+        private static double ParseHistoryDouble(string data)
+        {
+            bool boolValue;
+            if (Boolean.TryParse(data, out boolValue))
+                return boolValue ? 1 : 0;
+            return Double.Parse(data, CultureInfo.InvariantCulture);
+        }
+
+        private static string GetFileHeader(SaveGroup group)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append("#DATE-TIME");
+            foreach (FileHistorySettingsValueProperty property in group.ValuesToSave)
+            {
+                FileHistorySettingsValue fileHistorySettingsValue = property.GetTypedValue<FileHistorySettingsValue>();
+                sb.Append(string.Format("\t#{0}", fileHistorySettingsValue.Id));
+            }
+            return sb.ToString();
         }
 
         private static void GetNextMonth(int year, int month, out int nextYear, out int nextMonth)

@@ -29,6 +29,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
         private string m_Path;
         private ProjectFileHistoryConfiguration.FileCreationPeriod m_FileCreationPeriod;
         private bool m_DataPointsLegacyIdentification;
+        private string m_LastHeaderFileName;
+        private string m_LastHeader;
         private static ILogger m_Logger = ScadaServerTraceSource.LoggerFactory?.CreateLogger<FileHistoryWriter>();
 
         public FileHistoryWriter(string path, bool forceUseLocalTime, ProjectFileHistoryConfiguration.FileCreationPeriod fileCreationPeriod)
@@ -86,22 +88,23 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
                 Directory.CreateDirectory(m_Path);
             }
 
-            // The header is only written when the period's file does not exist yet. The existence
-            // check and the append are not under the same lock, and the file name is computed
-            // again, so a period boundary between them can put the header and the row in different
-            // files.
-            if (!File.Exists(GetHistoryFileName()))
-            {
-                WriteFileHeader(group);
-            }
+            // The file name is taken once, and a header goes with the row when the file is new or
+            // the group's columns differ from the header last written to that file.
+            string fileName = GetHistoryFileName();
+            string header = GetFileHeader(group);
 
             lock(m_FileInUseLock)
             {
-                using (StreamWriter f = new StreamWriter(new FileStream(GetHistoryFileName(), FileMode.Append, FileAccess.Write, FileShare.Read)))
+                bool writeHeader = !File.Exists(fileName) || fileName != m_LastHeaderFileName || header != m_LastHeader;
+                using (StreamWriter f = new StreamWriter(new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.Read)))
                 {
+                    if (writeHeader)
+                        f.WriteLine(header);
                     f.WriteLine(row.ToString());
                     f.Flush();
                 }
+                m_LastHeaderFileName = fileName;
+                m_LastHeader = header;
             }
             
             // Returns the input count whether or not every record matched a column; callers
@@ -137,13 +140,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
         /// <param name="group"></param>
         internal void WriteFileHeader(SaveGroup group)
         {
-            StringBuilder headerRow = new StringBuilder();
-            headerRow.Append("#DATE-TIME");
-            foreach (var item in group.ValuesToSave)
-            {
-                var itemValue = item.GetTypedValue<FileHistorySettingsValue>();         
-                headerRow.Append(string.Format("\t#{0}", itemValue.Id));
-            }
+            string header = GetFileHeader(group);
             if (!Directory.Exists(m_Path))
             {
                 Directory.CreateDirectory(m_Path);
@@ -151,12 +148,27 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
 
             lock (m_FileInUseLock)
             {
-                using (StreamWriter f = new StreamWriter(new FileStream(GetHistoryFileName(), FileMode.Append, FileAccess.Write, FileShare.Read)))
+                string fileName = GetHistoryFileName();
+                using (StreamWriter f = new StreamWriter(new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.Read)))
                 {
-                    f.WriteLine(headerRow.ToString());
+                    f.WriteLine(header);
                     f.Flush();
                 }
+                m_LastHeaderFileName = fileName;
+                m_LastHeader = header;
             }
+        }
+
+        private static string GetFileHeader(SaveGroup group)
+        {
+            StringBuilder headerRow = new StringBuilder();
+            headerRow.Append("#DATE-TIME");
+            foreach (var item in group.ValuesToSave)
+            {
+                var itemValue = item.GetTypedValue<FileHistorySettingsValue>();         
+                headerRow.Append(string.Format("\t#{0}", itemValue.Id));
+            }
+            return headerRow.ToString();
         }
 
         /// <summary>
@@ -325,7 +337,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
                 try
                 {
                     // Both timestamps are the UTC form of the row time; the 60 is passed as is.
-                    valueItem = new ValueItem(timeStamp.ToUniversalTime(), timeStamp.ToUniversalTime(), 60, double.Parse(data, CultureInfo.InvariantCulture));
+                    // Boolean columns are written as True or False and read back as 1 or 0.
+                    valueItem = new ValueItem(timeStamp.ToUniversalTime(), timeStamp.ToUniversalTime(), 60, bool.TryParse(data, out bool boolValue) ? (boolValue ? 1 : 0) : double.Parse(data, CultureInfo.InvariantCulture));
                 }
                 catch { }
             }
