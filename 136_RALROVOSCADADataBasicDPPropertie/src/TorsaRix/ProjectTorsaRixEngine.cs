@@ -307,8 +307,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                             int take = Math.Min(m_RecordsToSave_ReqOwnLockBecauseOfHyst.Count, m_DbConfiguration.MaxValueRecordsInOneSave);
                             fileBufferData = new List<Db.Server.Shared.ValueRecord>(take);
                             // Records are copied under the lock but dequeued only after the file
-                            // write succeeds; if SaveData fails the loop repeats on the same head
-                            // records.
+                            // write succeeds; if SaveData fails the spill ends for this pass and the
+                            // records stay queued.
                             Db.Server.Shared.ValueRecord[] queuedRecords = m_RecordsToSave_ReqOwnLockBecauseOfHyst.ToArray();
                             for(int i = 0; i < take; i++)
                             {
@@ -327,6 +327,10 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                                 m_RecordsToSave_ReqOwnLockBecauseOfHyst.Dequeue();
                             }
                         }
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
                 while(fileBufferData != null);
@@ -457,9 +461,10 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
             HysteresisContext hystContext = torsaRixSettingsValueProperty.HysteresisContext; // kvuli uvolneni prop
             if(hystContext != null)
             {
-                // The context stays in m_HysteresisContexts; only the event subscription and
-                // property link are removed.
+                // The context is removed from m_HysteresisContexts together with the event
+                // subscription and property link.
                 hystContext.SaveItemParameters.PropertyToSave.DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess -= PropertyToSave_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess;
+                m_HysteresisContexts.Remove(hystContext.SaveItemParameters.PropertyToSave);
                 torsaRixSettingsValueProperty.HysteresisContext = null;
             }
         }

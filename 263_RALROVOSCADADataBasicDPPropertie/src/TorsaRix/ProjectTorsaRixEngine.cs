@@ -198,9 +198,7 @@ internal class ProjectTorsaRixEngine : IDisposable
 
                 if (reqForFileList != null)
                 {
-                    // If SaveData fails, the records stay queued. The loop then ends because the
-                    // next pass finds the queue still over the limit and retries, so a
-                    // persistently failing buffer keeps this thread writing.
+                    // If SaveData fails, the records stay queued and the spill ends for this pass.
                     if (m_FileBuffer.SaveData(reqForFileList))
                     {
                         lock (m_RecordsToSave_ReqOwnLockBecauseOfHyst)
@@ -213,6 +211,10 @@ internal class ProjectTorsaRixEngine : IDisposable
                                 m_RecordsToSave_ReqOwnLockBecauseOfHyst.Dequeue();
                             }
                         }
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             } while (reqForFileList != null);
@@ -352,8 +354,9 @@ internal class ProjectTorsaRixEngine : IDisposable
 
         if (hysteresisContext != null)
         {
-            // Unsubscribes the handler, but the context stays in m_HysteresisContexts.
+            // Unsubscribes the handler and removes the context from m_HysteresisContexts.
             hysteresisContext.SaveItemParameters.PropertyToSave!.DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess -= PropertyToSave_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess;
+            m_HysteresisContexts.Remove(hysteresisContext.SaveItemParameters.PropertyToSave!);
             torsaRixSettingsValueProperty.HysteresisContext = null;
         }
     }
