@@ -657,7 +657,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                     // is shared by every instance.
                     if (m_AsyncGetDataUnsupported)
                     {
-                        result = new List<MultipleValueRecord>(rcwdb.GetData(keys, utcFrom, utcTo, 0, 1, out nextVariableOffsetLocal, series.Offset, valueCount, out nextValueOffset, out string error));
+                        result = new List<MultipleValueRecord>(rcwdb.GetData(keys, utcFrom, utcTo, nextVariableOffset++, 1, out nextVariableOffsetLocal, series.NextValueOffset, valueCount, out nextValueOffset, out string error));
                     }
                     else
                     {
@@ -670,7 +670,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
 
                 // The series is updated only with a matching record, so on a mismatch it keeps its
                 // previous page.
-                if (AreKeysEqual(keys, result[0].Keys) || MissingInnerId(keys, result[0].Keys))
+                if (result.Count > 0 && (AreKeysEqual(keys, result[0].Keys) || MissingInnerId(keys, result[0].Keys)))
                 {
                     series.SetData(result, nextValueOffset);
                 }
@@ -1449,8 +1449,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
         }
 
         /// <summary>
-        /// Loads the configuration and runs the action with a connected client. Every exception
-        /// from the action is swallowed, and the client is always closed.
+        /// Loads the configuration and runs the action with a connected client. Exceptions from
+        /// the action are passed on to the caller, and the client is always closed.
         /// </summary>
         private async Task DoOperationWithTorsaRixSettings(DataPoint dataPoint, Func<TorsaRixClient, TorsaRixSettingsValueProperty, TorsaRixSettingsValue, Task> action)
         {
@@ -1482,6 +1482,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                     }
                     catch
                     {
+                        throw;
                     }
                     finally
                     {
@@ -1648,7 +1649,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                 // decides the record kind.
                 if (property.CanGetType(typeof(bool)))
                 {
-                    res = new ValueRecord(historyItem.TimeStamp, (double)historyItem.Value);
+                    res = new ValueRecord(historyItem.TimeStamp, Convert.ToDouble(historyItem.Value));
                 }
                 else if (property.CanGetType(typeof(double)))
                 {
