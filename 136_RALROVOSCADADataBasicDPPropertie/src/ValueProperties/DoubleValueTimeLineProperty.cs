@@ -126,7 +126,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
             if (t == typeof(DoubleValueTimeLineValue[]))
             {
-                return this.m_Value;
+                return this.m_Value == null ? null : (DoubleValueTimeLineValue[])this.m_Value.Clone();
             }
 
             throw new ApplicationException("Unexpected exception in GetTypedValue_AlreadyLockedBySyncLockForDPPropertyAccess.");
