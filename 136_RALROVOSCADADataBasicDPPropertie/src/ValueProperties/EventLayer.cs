@@ -183,10 +183,10 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 {
                     DateTime from = DateTime.Today;
                     // Calculating beginning of week - date + how many day is left to monday + 1
-                    from = from.AddDays(-(int)DateTime.Today.DayOfWeek + 1).ToUniversalTime();
+                    from = from.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7)).ToUniversalTime();
                     DateTime to = DateTime.Today;
                     // Calculating end of week - date + how many day is left to Sunday + 1
-                    to = to.AddDays(-(int)DateTime.Today.DayOfWeek + 8).ToUniversalTime().AddTicks(-1);
+                    to = to.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7) + 7).ToUniversalTime().AddTicks(-1);
                     Dictionary<int, PlanningCalendarEvent> eventsToWeek = GetLayerEventsFromTo(from, to);
 
                     writer.WriteListOfObjects("http://dev.jalmedor.eu/scada/basic-props", "events", "e", eventsToWeek.Values.OrderBy(ii => ii.Definition.Start).ToArray());

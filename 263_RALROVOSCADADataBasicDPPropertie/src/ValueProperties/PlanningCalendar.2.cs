@@ -309,11 +309,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 {
                     // Week runs Monday to Sunday from local today: DayOfWeek is 0 on Sunday, so
                     // e.g. on Wednesday (3) lower is today-2 (Monday) and higher is today+5 (next
-                    // Monday) minus one tick. On Sunday lower is today+1, the following Monday,
-                    // not the one six days back. Both ends are local midnights converted to UTC,
-                    // matching the UTC interval GetLayerEventsFromTo expects.
-                    DateTime lower = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek + 1).ToUniversalTime();
-                    DateTime higher = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek + 8).ToUniversalTime().AddTicks(-1);
+                    // Monday) minus one tick; on Sunday lower is today-6. Both ends are local
+                    // midnights converted to UTC, matching the UTC interval GetLayerEventsFromTo
+                    // expects.
+                    DateTime lower = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7)).ToUniversalTime();
+                    DateTime higher = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7) + 7).ToUniversalTime().AddTicks(-1);
 
                     var events = GetLayerEventsFromTo(lower, higher);
                     // Dictionary value order is not relied on; events are re-sorted by start
