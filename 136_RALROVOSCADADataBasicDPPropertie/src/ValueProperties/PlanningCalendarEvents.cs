@@ -51,11 +51,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         }
         public static bool operator ==( PlanningCalendarEvents x , PlanningCalendarEvents y )
         {
-            if( x.Layers.Count != y.Layers.Count )
+            if( ( x.Layers == null ) != ( y.Layers == null ) || ( x.Layers != null && x.Layers.Count != y.Layers.Count ) )
             {
                 return false;
             }
-            foreach( EventLayer EventLayer in x.Layers.Values.ToArray( ) )
+            foreach( EventLayer EventLayer in ( x.Layers != null ? x.Layers.Values.ToArray( ) : new EventLayer[ 0 ] ) )
             {
                 if( y.Layers[ EventLayer.Name ] == null )
                 {
@@ -243,15 +243,24 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                         idxSum++;
                         decrementMAinIdx = false;
                     }
-                    else if( result[ result.Count - 1 ].Definition.End < events[ idxSum ].Definition.End )
+                    else
                     {
-                        PlanningCalendarEvent temp = events[ idxSum ].Clone( );
-                        temp.Definition.Start = result[ result.Count - 1 ].Definition.End;
-                        if( idxMain + 1 < eventsMain.Length && eventsMain[ idxMain + 1 ].Definition.Start < temp.Definition.End )
+                        if( !decrementMAinIdx )
                         {
-                            temp.Definition.End = eventsMain[ idxMain + 1 ].Definition.Start;
+                            PlanningCalendarEvent temp4 = eventsMain[ idxMain ].Clone( );
+                            temp4.Definition.ParentLayer = layerName;
+                            result.Add( result.Count , temp4 );
                         }
-                        result.Add( result.Count , temp );
+                        if( result[ result.Count - 1 ].Definition.End < events[ idxSum ].Definition.End )
+                        {
+                            PlanningCalendarEvent temp = events[ idxSum ].Clone( );
+                            temp.Definition.Start = result[ result.Count - 1 ].Definition.End;
+                            if( idxMain + 1 < eventsMain.Length && eventsMain[ idxMain + 1 ].Definition.Start < temp.Definition.End )
+                            {
+                                temp.Definition.End = eventsMain[ idxMain + 1 ].Definition.Start;
+                            }
+                            result.Add( result.Count , temp );
+                        }
                     }
 
                     if( decrementMAinIdx )
@@ -398,6 +407,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             }
             int maxRevision = 0;
             int maxEventId = 0;
+            List<PlanningCalendarApplyChangesResultItem> allResultItems = new List<PlanningCalendarApplyChangesResultItem>();
             PlanningCalendarEvent[ ] tempLayerEvents = this.Events_MustBeSortedByStart;
             for( int tempLayerIndex = 0 ; tempLayerIndex < changes.Layers.Length ; tempLayerIndex++ )
             {
@@ -480,8 +490,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 EventLayer tempEventLayer = Layers[ tempChangesLayer.Name ].Clone( );
                 tempEventLayer.Events_MustBeSortedByStart = Events.Values.OrderBy( ii => ii.Definition.Start ).ToArray( );
                 tempResult.Layers[ tempChangesLayer.Name ] = tempEventLayer;
+                allResultItems.AddRange( resultItems );
             }
-            result = new PlanningCalendarApplyChangesResult( ) { Result = new List<PlanningCalendarApplyChangesResultItem>( ).ToArray( ) };
+            result = new PlanningCalendarApplyChangesResult( ) { Result = allResultItems.ToArray( ) };
             tempResult.DefaultValue = DefaultValue;
             tempResult.EmailForNotifications = EmailForNotifications;
             tempResult.Events_MustBeSortedByStart = Events_MustBeSortedByStart;
@@ -632,7 +643,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                     {
                         commentChanges += "Upravena událost: ";
                     }
-                    commentChanges += "<strong>" + item.Definition.Comment + "</strong>";
+                    commentChanges += "<strong>" + System.Net.WebUtility.HtmlEncode( item.Definition.Comment ) + "</strong>";
                     commentChanges += "</p>";
                 }
             }
@@ -804,7 +815,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                         }
                         else
                         {
-                            PlanningCalendarEvent eventTemp = Events[ cloned.Definition.Id ];
+                            PlanningCalendarEvent eventTemp;
+                            if( !Events.TryGetValue( cloned.Definition.Id , out eventTemp ) && cloned.Command == RALROVO.SCADA.Data.BasicDPProperties.ActionProperties.PlanningEventCommand.Delete )
+                            {
+                                continue;
+                            }
                             if( cloned.Command == RALROVO.SCADA.Data.BasicDPProperties.ActionProperties.PlanningEventCommand.Delete )
                             {
                                 changedEvents.Add( new PlanningEventChange( eventTemp.Definition , cloned.Command ) );
@@ -825,7 +840,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                             {
                                 changedDays.Add( tempStart.AddDays( days ).ToString( "dd.MM.yyyy" ) );
                             }
-                        } while( tempStart.AddDays( days++ ).ToString( "dd.MM.yyyy" ) != tempEnd.ToString( "dd.MM.yyyy" ) );
+                        } while( tempStart.AddDays( days++ ).Date < tempEnd.Date );
                         if( start > tempStart )
                         {
                             start = DateTime.SpecifyKind( tempStart , DateTimeKind.Utc );

@@ -681,7 +681,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                         {
                             PlanningCalendarEvent planCalEvent;
 
-                            planCalEvent = eventsInLayer[(int)change.Definition.Id];
+                            // A delete of an unknown id changes nothing, as in the apply below.
+                            if (!eventsInLayer.TryGetValue((int)change.Definition.Id, out planCalEvent) && change.Command == PlanningEventCommand.Delete)
+                                continue;
                             if (change.Command == PlanningEventCommand.Delete)
                             {
                                 changedEvents.Add(new PlanningEventChange(planCalEvent.Definition, change.Command));
@@ -698,8 +700,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                             }
                         }
 
-                        // Runs at least once and stops when the day string reaches the end's day.
-                        // Example: 22:00 on one day to 01:00 two days later adds three day
+                        // Runs at least once and stops at the end's day, or at once if the end is
+                        // earlier. Example: 22:00 on one day to 01:00 two days later adds three day
                         // strings.
                         int ii = 0;
                         DateTime dd;
@@ -709,7 +711,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                                 changedDays.Add(minDateInLayer.AddDays(ii).ToString("dd.MM.yyyy"));
 
                             dd = minDateInLayer.AddDays(ii++);
-                        } while (dd.ToString("dd.MM.yyyy") != maxDateInLayer.ToString("dd.MM.yyyy"));
+                        } while (dd.Date < maxDateInLayer.Date);
 
                         if (minDate > minDateInLayer)
                             minDate = DateTime.SpecifyKind(minDateInLayer, DateTimeKind.Utc);
@@ -827,6 +829,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             int maxRevision = 0;
             int maxId = 0;
             PlanningCalendarEvent[] events_MustBeSortedByStart = this.Events_MustBeSortedByStart;
+            List<PlanningCalendarApplyChangesResultItem> resultItems = new List<PlanningCalendarApplyChangesResultItem>();
 
             for (int i = 0; i < changes.Layers.Length; i++)
             {
@@ -857,7 +860,6 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
                 maxRevision++;
                 maxId++;
-                List<PlanningCalendarApplyChangesResultItem> resultItems = new List<PlanningCalendarApplyChangesResultItem>();
 
                 Dictionary<int, bool> deletedIds = new Dictionary<int, bool>();
 
@@ -916,7 +918,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 newValue.Layers[actualLayer.Name] = newLayer;
             }
 
-            result = new PlanningCalendarApplyChangesResult { Result = new List<PlanningCalendarApplyChangesResultItem>().ToArray() };
+            result = new PlanningCalendarApplyChangesResult { Result = resultItems.ToArray() };
 
             newValue.DefaultValue = this.DefaultValue;
             newValue.EmailForNotifications = this.EmailForNotifications;
