@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Media;
 
 using RALROVO.Core.Persistence.Serialization;
@@ -102,14 +103,14 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
 
         /// <summary>
-        /// Type, Min, Max and HasExceptions must match, and the two Items values must satisfy
-        /// List.Equals or both be null.
+        /// Type, Min, Max and HasExceptions must match, and the two Items values must hold equal
+        /// items in the same order or both be null.
         /// </summary>
         public static bool operator ==(TPGSetupValue x, TPGSetupValue y)
         {
 
             return (x.Type == y.Type) && (x.Max == y.Max) && (x.Min == y.Min) && (x.HasExceptions == y.HasExceptions)
-                   &&((x.Items == null && y.Items == null) || (x.Items != null && x.Items.Equals(y.Items)));
+                   &&((x.Items == null && y.Items == null) || (x.Items != null && y.Items != null && x.Items.SequenceEqual(y.Items)));
         }
 
         public static bool operator !=(TPGSetupValue x, TPGSetupValue y)
@@ -126,13 +127,13 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Type.GetHashCode() ^ HasExceptions.GetHashCode();
         }
 
         
         public override string ToString()
         {
-            return String.Format("Type: {0} Items: {1}", Type, Items.Count);
+            return String.Format("Type: {0} Items: {1}", Type, Items != null ? Items.Count : 0);
         }
 
         

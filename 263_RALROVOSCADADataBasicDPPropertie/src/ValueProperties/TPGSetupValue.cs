@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 
 using RALROVO.Core.Extensions;
@@ -132,7 +133,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         (x.NoExceptions == y.NoExceptions) &&
         (x.MaxTpgItems == y.MaxTpgItems) &&
         (x.MaxExceptions == y.MaxExceptions) &&
-        ((x.Items == null && y.Items == null) || ((x.Items != null && x.Items.Equals(y.Items))));
+        ((x.Items == null && y.Items == null) || ((x.Items != null && y.Items != null && x.Items.SequenceEqual(y.Items))));
     }
 
     /// <summary>
@@ -166,7 +167,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
     /// <inheritdoc/>
     public override string ToString()
     {
-      return string.Format("Type: {0} Items: {1}", Type, Items.Count);
+      return string.Format("Type: {0} Items: {1}", Type, Items != null ? Items.Count : 0);
     }
 
     /// <summary>
