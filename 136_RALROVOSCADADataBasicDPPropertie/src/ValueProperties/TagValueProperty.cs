@@ -125,7 +125,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
             if (t == typeof(TagTupleCollection))
             {
-                return this.m_Value;
+                return this.m_Value == null ? null : this.m_Value.Clone();
             }
 
             throw new ApplicationException("Unexpected exception in GetTypedValue_AlreadyLockedBySyncLockForDPPropertyAccess.");
