@@ -29,7 +29,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
             
         }
 
-        static readonly System.Type[] m_SupportedGetTypes = new System.Type[] { typeof(byte[]), typeof(Double) };
+        static readonly System.Type[] m_SupportedGetTypes = new System.Type[] { typeof(byte[]) };
         static readonly System.Type[] m_SupportedSetTypes = new System.Type[] { typeof(byte[]) };
 
         public override Type[] SupportedGetTypes { get { return m_SupportedGetTypes; } }
