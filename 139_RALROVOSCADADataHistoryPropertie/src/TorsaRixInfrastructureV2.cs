@@ -107,12 +107,12 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
             if (dataPoints != null)
             {
                 DPValuePropertyCollection result = new DPValuePropertyCollection();
-                // Declared outside the loop, so a data point without settings reuses the previous
-                // point's settings.
+                // Declared outside the loop and reset for each data point.
                 TorsaRixSettingsValue? rcwdbSettings = null;
 
                 for (int i = 0; i < dataPoints.Count; i++)
                 {
+                    rcwdbSettings = null;
                     // The settings are read from the value property named TorsaRix_V2.
                     var rcwdbSettingsProp = dataPoints[i].ValueProperties["TorsaRix_V2"] as TorsaRixSettingsValueProperty;
                     if (rcwdbSettingsProp != null)
@@ -275,6 +275,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 
                 for (int i = 0; i < dataPoints.Count; i++)
                 {
+                    rcwdbSettings = null;
                     var rcwdbSettingsProp = dataPoints[i].ValueProperties["TorsaRix_V2"] as TorsaRixSettingsValueProperty;
                     if (rcwdbSettingsProp != null)
                         rcwdbSettings = rcwdbSettingsProp.GetTypedValue<TorsaRixSettingsValue>();
@@ -392,10 +393,9 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                         {
                             VariableAggregate row = vaResult[r];
                             KeyValuePair[] itemKeysToMatch = myKeys;
-                            // The match is tested against the whole result, not this row, so every
-                            // row is added once any row matches, each time to the same property
-                            // instance.
-                            if (FindPropertyHistoryInTransformedData(vaResult, itemKeysToMatch) != null)
+                            // The match is tested against this row; matching rows add their data to
+                            // the same property instance, which is listed once.
+                            if (FindPropertyHistoryInTransformedData(new List<VariableAggregate> { row }, itemKeysToMatch) != null)
                             {
 
                                 CreateHistoryWithoutDp(propertyWithHistory, row.Data, null, aggregationRequest);
@@ -404,7 +404,8 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                                     propertyWithHistory.HistoryEnvironment.DpId = dataPoint.Id;
                                     propertyWithHistory.HistoryEnvironment.ProjectId = dataPoint.ParentProject.Id;
                                 }
-                                resultList.PropertyList.Add(propertyWithHistory);
+                                if (!resultList.PropertyList.Contains(propertyWithHistory))
+                                    resultList.PropertyList.Add(propertyWithHistory);
                             }
                         }
                         vaResult = null;
@@ -530,7 +531,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 
         /// <summary>
         /// Runs the action only when the data point has TorsaRix_V2 settings; exceptions from the
-        /// action are traced, not rethrown, and the client is always closed.
+        /// action are traced and rethrown, and the client is always closed.
         /// </summary>
         private async Task DoOperationWithTorsaRixProfile(DataPoint dataPoint, TorsaRixProfile profile, Func<TorsaRixClient, TorsaRixSettingsValue, Task> action)
         {
@@ -554,6 +555,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                     {
                         ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Error, 0,
                             "Exception on JalmeDor DB v2 call: dp: {1}, project: {2}, exc: {0}", exc.ToString(), dataPoint.Id, dataPoint.ParentProject?.Id);
+                        throw;
                     }
                     finally
                     {
@@ -568,8 +570,8 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
         {
             TorsaRixProfile profile = m_TorsaRixEngines.FindProfileInstance(dataPoint);
             TorsaRixProfileAssociation profileAssociation = m_TorsaRixEngines.GetProfileAssociation(dataPoint);
-            // The lambda reports failures through this captured variable because the wrapper
-            // swallows exceptions; it is rethrown after the wrapper returns.
+            // The lambda reports parse and save failures through this captured variable; it is
+            // rethrown after the wrapper returns.
             Exception setHistExc = null;
             await DoOperationWithTorsaRixProfile(dataPoint, profile,
                 async (rcwdb, rcwdbSettings) =>
@@ -831,16 +833,15 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                 {
                     Data[0] = data[0];
                 }
-                // When more data exists, Offset moves to the offset the previous page announced
-                // (the start of this page); on the last page it advances by the page size instead,
-                // e.g. Offset 500 plus 120 values gives 620.
+                // Offset moves to the offset the previous page announced (the start of this page),
+                // also on the last page.
                 if (nextValueOffset != -1)
                 {
                     Offset = NextValueOffset;
                 }
                 else
                 {
-                    Offset += data[0].Values.Count;
+                    Offset = NextValueOffset;
                 }
                 NextValueOffset = nextValueOffset;
                 ActualOffset = 0;
@@ -969,9 +970,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                 {
                     if (m_AsyncGetDataUnsupported)
                     {
-                        // The synchronous call pages by series.Offset while the async one pages by
-                        // series.NextValueOffset; these are equal until SetData has run once on
-                        // the series.
+                        // Both the synchronous and the async call page by series.NextValueOffset.
                         varResult = new List<MultipleValueRecord>(
                             rcwdb.GetData(
                                 keys,
@@ -980,7 +979,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                                 nextVariableOffset++,
                                 1,
                                 out returnedVariableOffset,
-                                series.Offset,
+                                series.NextValueOffset,
                                 valueCount,
                                 out nextLineOffset,
                                 out string resultTypeSuggested
@@ -1027,7 +1026,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                         tmpKeys.Add(series.Keys);
                         await SetDataEqualKeys(rcwdb, utcFrom, utcTo, valueCount, tmpKeys, series);
                         //Search for oldest ts
-                        if(series.Data[0].Values.Count > 0)
+                        if(series.Data.Count > 0 && series.Data[0].Values.Count > 0)
                         {
                             if (series.Data[0].Values[0].UtcTimeStamp < oldestTS)
                             {
@@ -1074,7 +1073,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                             tmpKeys.Add(m_Data[nextIndex].Keys);
                             await SetDataEqualKeys(rcwdb, utcFrom, utcTo, valueCount, tmpKeys, m_Data[nextIndex]);
                         }
-                        if (m_Data[nextIndex].Data[0].Values.Count > 0)
+                        if (m_Data[nextIndex].Data.Count > 0 && m_Data[nextIndex].Data[0].Values.Count > 0)
                         {
                             // Find value with TS sloser to this gap TS
                             while (m_Data[nextIndex].ActualOffset < m_Data[nextIndex].Data[0].Values.Count && m_Data[nextIndex].Data[0].Values[m_Data[nextIndex].ActualOffset].UtcTimeStamp < previousTs)
@@ -1128,7 +1127,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                             tmpKeys.Add(m_Data[nextIndex].Keys);
                             await SetDataEqualKeys(rcwdb, utcFrom, utcTo, valueCount, tmpKeys, m_Data[nextIndex]);
                         }
-                        if (m_Data[nextIndex].Data[0].Values.Count > 0)
+                        if (m_Data[nextIndex].Data.Count > 0 && m_Data[nextIndex].Data[0].Values.Count > 0)
                         {
                             // Skip all values before the last combine value.
                             while (m_Data[nextIndex].ActualOffset < m_Data[nextIndex].Data[0].Values.Count &&
@@ -1213,7 +1212,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                 // Ten hlavni cyklus s podporou pro vice polí.
                 do
                 {
-                    if (m_Data[ActiveVariableIndex].Data[0].Values.Count == 0)
+                    if (m_Data[ActiveVariableIndex].Data.Count == 0 || m_Data[ActiveVariableIndex].Data[0].Values.Count == 0)
                     {
                         // Return empty list. Variable hasn't got any more data.
                         return new List<ValueItem>();

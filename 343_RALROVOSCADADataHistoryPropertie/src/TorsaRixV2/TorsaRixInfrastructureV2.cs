@@ -135,6 +135,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 				DPValuePropertyCollection result = new DPValuePropertyCollection();
 				TorsaRixSettingsValue? rcwdbSettings = null;
 				for (int i = 0; i < dataPoints.Count; i++) {
+					rcwdbSettings = null;
 					if (dataPoints[i] != null) {
 						TorsaRixSettingsValueProperty prop = dataPoints[i].ValueProperties["TorsaRix_V2"] as TorsaRixSettingsValueProperty;
 						if (prop != null) {
@@ -344,6 +345,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 				DPValuePropertyCollection result = new DPValuePropertyCollection();
 				TorsaRixSettingsValue? rcwdbSettings = null;
 				for (int i = 0; i < dataPoints.Count; i++) {
+					rcwdbSettings = null;
 					if (dataPoints[i] != null) {
 						TorsaRixSettingsValueProperty prop = dataPoints[i].ValueProperties["TorsaRix_V2"] as TorsaRixSettingsValueProperty;
 						if (prop != null) {
@@ -453,18 +455,18 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 							}
 						}
 
-						// The check matches the requested primary keys anywhere in allData, while
-						// each record's own Data is appended. The same property instance is added
-						// once per record.
+						// Each record whose primary keys match the requested ones appends its Data;
+						// the property instance is listed once.
 						for (int i = 0; i < allData.Count; i++) {
 							VariableAggregate dataRecord = allData[i];
-							if (FindPropertyHistoryInTransformedData(allData, Keys) != null) {
+							if (FindPropertyHistoryInTransformedData(new List<VariableAggregate> { dataRecord }, Keys) != null) {
 								CreateHistoryWithoutDp(propertyWithHistory, dataRecord.Data, null, aggregationRequest);
 								if (propertyWithHistory.HistoryEnvironment != null) {
 									propertyWithHistory.HistoryEnvironment.DpId = dataPoint.Id;
 									propertyWithHistory.HistoryEnvironment.ProjectId = dataPoint.ParentProject.Id;
 								}
-								result.PropertyList.Add(propertyWithHistory);
+								if (!result.PropertyList.Contains(propertyWithHistory))
+									result.PropertyList.Add(propertyWithHistory);
 							}
 						}
 					}
@@ -518,20 +520,9 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 				{
 					Data[0] = data[0];
 				}
-				if (nextValueOffset != -1)
-				{
-					// When the server reports more values to come, the next page starts where the
-					// previous page was expected to end, so the new piece replaces rather than
-					// follows the old one. When it reports none, the offset advances by the number
-					// of values just read.
-					Offset = NextValueOffset; // Two data pieces were combined into one because Limit was increased.
-				}
-				else
-				{
-					// Example: Offset 1000 with 300 values returned and nextValueOffset -1 gives
-					// Offset 1300.
-					Offset += data[0].Values.Count;
-				}
+				// The page just read starts where the previous page announced the next one, also
+				// on the last page.
+				Offset = NextValueOffset; // Two data pieces were combined into one because Limit was increased.
 				NextValueOffset = nextValueOffset;
 				// ActualOffset counts values consumed inside Data[0], so it restarts at zero
 				// whenever Data[0] is replaced.
@@ -672,8 +663,8 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 					{
 						// Asking for limit + 1 variables lets the server return a next-offset hint
 						// when exactly limit variables exist. valueCount values are read starting
-						// at series.Offset.
-						data = new List<MultipleValueRecord>(rcwdb.GetData(keys, utcFrom, utcTo, variableOffset, limit + 1, out variableOffset, series.Offset,
+						// at series.NextValueOffset, as the async call does.
+						data = new List<MultipleValueRecord>(rcwdb.GetData(keys, utcFrom, utcTo, variableOffset, limit + 1, out variableOffset, series.NextValueOffset,
 							valueCount, out nextValueOffset, out HistoryState));
 							// Limit + 1 -> if there are enough data for the limit, we get a hint to call the next GetData, but without the counted offset.
 							// The same concerns the Offset of values.
@@ -759,8 +750,8 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 					while (true) // ASS-5176
 					{
 						takeIndex = SwitchSeriesIndex(takeIndex);
-						// A series that was never loaded is fetched here. Data[0] is then read as
-						// if the fetch always fills it.
+						// A series that was never loaded is fetched here; one that received no
+						// data is passed over.
 						if (m_Data[takeIndex].Data.Count == 0)
 						{
 							List<KeyValuePair[]> keyList = new List<KeyValuePair[]>();
@@ -768,7 +759,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 							await SetDataEqualKeys(rcwdb, utcFrom, utcTo, valueCount,
 								keyList, m_Data[takeIndex]);
 						}
-						if (m_Data[takeIndex].Data[0].Values.Count != 0)
+						if (m_Data[takeIndex].Data.Count > 0 && m_Data[takeIndex].Data[0].Values.Count != 0)
 						{
 							// Values before previousTs (the GoodThrough of the last emitted value)
 							// are skipped so merged output never goes back in time. A new page is
@@ -829,7 +820,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 								await SetDataEqualKeys(rcwdb, utcFrom, utcTo, valueCount,
 									keyList, m_Data[takeIndex]);
 							}
-							if (m_Data[takeIndex].Data[0].Values.Count != 0)
+							if (m_Data[takeIndex].Data.Count > 0 && m_Data[takeIndex].Data[0].Values.Count != 0)
 							{
 								while (m_Data[takeIndex].ActualOffset < m_Data[takeIndex].Data[0].Values.Count &&
 									   m_Data[takeIndex].Data[0].Values[m_Data[takeIndex].ActualOffset].UtcTimeStamp < previousTs)
@@ -1349,6 +1340,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 					catch (Exception exc) {
 						ILogger logger = m_Logger;
 						logger?.LogError("Exception on JalmeDor DB v2 call: dp: {1}, project: {2}, exc: {0}", exc.ToString(), dataPoint.Id, dataPoint.ParentProject?.Id);
+						throw;
 					}
 					finally {
 						if (rcwdb != null) {
@@ -1365,8 +1357,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 			TorsaRixProfileAssociation profileAssociation = m_TorsaRixEngines.GetProfileAssociation(dataPoint);
 
 #pragma warning disable 219 // Value is assigned inside lambda.
-			// Set inside the lambda. A parse or save failure is rethrown here, because
-			// DoOperationWithTorsaRixProfile only logs exceptions.
+			// Set inside the lambda. A parse or save failure is thrown here.
 			Exception setHistExc = null;
 #pragma warning restore 219
 
