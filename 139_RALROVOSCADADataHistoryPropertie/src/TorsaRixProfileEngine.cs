@@ -125,9 +125,10 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2 {
                 profileAssociation.Triggers.Conditions[c] as OnChangeTriggerCondition, m_DbProfile);
             }
 
-            // A condition that is neither sampling nor on-change is stored as a null group under
-            // its id. That id then throws below every time it is used.
-            m_SaveGroups.Add(profileAssociation.Triggers.Conditions[c].GetId(), saveGroup);
+            // A condition that is neither sampling nor on-change gets no group and throws below.
+            if (saveGroup != null) {
+              m_SaveGroups.Add(profileAssociation.Triggers.Conditions[c].GetId(), saveGroup);
+            }
           }
 
           if (saveGroup != null && profileAssociation is TorsaRixProfileAssociation) {
@@ -220,12 +221,12 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2 {
       while (!m_CommunicationState_ReqStateLock.StopRequest) {
         try {
           FillNewValues(DateTime.UtcNow);
-          await AsyncSleepHelper.TimeBase500ms.Sleep(sleeper, 500);
         } catch (Exception exc) {
           ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0,
             "Error in queue filling in RCWDBv2 {0}. Project: {1},\r\nexc:{2}", m_DbProfile.Url, m_Project.Name,
             exc.ToString());
         }
+        await AsyncSleepHelper.TimeBase500ms.Sleep(sleeper, 500);
       }
     }
 
@@ -382,14 +383,16 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2 {
             }
           }
         }
-        // If the disk write fails, the records stay in the queue. The loop then repeats the same
-        // chunk while the queue is still over the limit.
+        // If the disk write fails, the records stay in the queue. The loop then ends and the next
+        // pass tries again.
         if (valueRecords != null && m_FileBuffer.SaveData(valueRecords)) {
           lock (m_RecordsToSave) {
             for (int a = 0; a < valueRecords.Count; a++) {
               m_RecordsToSave.Dequeue();
             }
           }
+        } else {
+          valueRecords = null;
         }
       } while (valueRecords != null);
     } // method ends

@@ -102,9 +102,10 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 							saveGroup = new TriggeredSamplingSaveGroup(profileAssociation.Triggers.Conditions[i] as SamplingTriggerCondition);
 						if (profileAssociation.Triggers.Conditions[i] is OnChangeTriggerCondition)
 							saveGroup = new TriggeredOnChangeSaveGroup(profileAssociation.Triggers.Conditions[i] as OnChangeTriggerCondition, m_DbProfile);
-						// A condition that is neither sampling nor on-change stores a null group
-						// under its id. The property is then refused by the throw below.
-						m_SaveGroups.Add(profileAssociation.Triggers.Conditions[i].GetId(), saveGroup);
+						// A condition that is neither sampling nor on-change gets no group. The
+						// property is then refused by the throw below.
+						if (saveGroup != null)
+							m_SaveGroups.Add(profileAssociation.Triggers.Conditions[i].GetId(), saveGroup);
 					}
 					if (saveGroup != null && profileAssociation is TorsaRixProfileAssociation)
 						saveGroup.AddProperty(valueProperty, profileAssociation as TorsaRixProfileAssociation, profileAssociation.Triggers.Conditions[i]);
@@ -199,13 +200,13 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 				try
 				{
 					FillNewValues(DateTime.UtcNow);
-					await AsyncSleepHelper.TimeBase500ms.Sleep(sleeper, 500);
 				}
 				catch (Exception ex)
 				{
 					m_Logger?.LogError("Error in queue filling in RCWDBv2 {0}. Project: {1},\r\nexc:{2}",
 						m_DbProfile.Url, m_Project.Name, ex.ToString());
 				}
+				await AsyncSleepHelper.TimeBase500ms.Sleep(sleeper, 500);
 			}
 		}
 		private async Task CommunicateWithTorsaRixServer()
@@ -407,6 +408,8 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 								m_RecordsToSave.Dequeue();
 						}
 					}
+					else
+						valueRecordToSave = null;
 				} while (valueRecordToSave != null);
 			}
 		}
