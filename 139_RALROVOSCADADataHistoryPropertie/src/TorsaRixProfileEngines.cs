@@ -130,10 +130,12 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2 {
         Initialize(project);
         m_DbProfilesMappingInitialized = true;
       }
-      if (m_DbProfilesMapping.ContainsKey(project.Id) && m_DbProfilesMapping[project.Id].ContainsKey(dbProfileId)) {
-        return m_DbProfilesMapping[project.Id][dbProfileId];
-      } else {
-        return null;
+      lock (m_DbProfilesMapping) {
+        if (m_DbProfilesMapping.ContainsKey(project.Id) && m_DbProfilesMapping[project.Id].ContainsKey(dbProfileId)) {
+          return m_DbProfilesMapping[project.Id][dbProfileId];
+        } else {
+          return null;
+        }
       }
     }
 
@@ -192,7 +194,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2 {
         Dictionary<string, TorsaRixProfileEngine> dbEngines;
         if (m_Engines.TryGetValue(projId, out dbEngines)) {
           // Associations whose profile has no engine are skipped without notice.
-          for (int a = 0; a < settings.Associations.Length; a++) {
+          for (int a = 0; settings.Associations != null && a < settings.Associations.Length; a++) {
             TorsaRixProfileEngine dbEngine;
             TorsaRixProfileAssociation dbAssoc = settings.Associations[a] as TorsaRixProfileAssociation;
             if (dbAssoc != null && dbEngines.TryGetValue(dbAssoc.ProfileId, out dbEngine)) {
@@ -216,7 +218,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2 {
       lock (m_Engines) {
         Dictionary<string, TorsaRixProfileEngine> dbEngines;
         if (m_Engines.TryGetValue(projId, out dbEngines)) {
-          for (int assocIdx = 0; assocIdx < settings.Associations.Length; assocIdx++) {
+          for (int assocIdx = 0; settings.Associations != null && assocIdx < settings.Associations.Length; assocIdx++) {
             TorsaRixProfileEngine profile;
             TorsaRixProfileAssociation dbAssoc = settings.Associations[assocIdx] as TorsaRixProfileAssociation;
             if (dbAssoc != null && dbEngines.TryGetValue(dbAssoc.ProfileId, out profile)) {

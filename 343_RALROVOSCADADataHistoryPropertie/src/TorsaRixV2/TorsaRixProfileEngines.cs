@@ -167,13 +167,16 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 				m_DbProfilesMappingInitialized = true;
 			}
 
-			if (
-				  m_DbProfilesMapping.ContainsKey(project.Id)
-				  &&
-				  m_DbProfilesMapping[project.Id].ContainsKey(dbProfileId)
-				)
+			lock (m_DbProfilesMapping)
 			{
-				return m_DbProfilesMapping[project.Id][dbProfileId];
+				if (
+					  m_DbProfilesMapping.ContainsKey(project.Id)
+					  &&
+					  m_DbProfilesMapping[project.Id].ContainsKey(dbProfileId)
+					)
+				{
+					return m_DbProfilesMapping[project.Id][dbProfileId];
+				}
 			}
 
 			return null;
@@ -248,7 +251,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 
 			if (projectEngines != null)
 			{
-				for (int i = 0; i < b.Associations.Length; i++)
+				for (int i = 0; b.Associations != null && i < b.Associations.Length; i++)
 					if (b.Associations[i] is TorsaRixProfileAssociation edbpa && projectEngines.TryGetValue(edbpa.ProfileId, out TorsaRixProfileEngine profileEngine))
 						profileEngine.AddProperty(valueProperty, edbpa);
 			}
@@ -274,7 +277,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 
 			if (projectEngines != null)
 			{
-				for (int i = 0; i < b.Associations.Length; i++)
+				for (int i = 0; b.Associations != null && i < b.Associations.Length; i++)
 					if (b.Associations[i] is TorsaRixProfileAssociation edbpa && projectEngines.TryGetValue(edbpa.ProfileId, out TorsaRixProfileEngine profileEngine))
 						profileEngine.RemoveProperty(torsaRixSettingsValueProperty);
 			}
