@@ -226,14 +226,17 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
         {
             Queue<ValueRecord> recordsToSave_ReqOwnLock = new Queue<ValueRecord>();
 
-            // Items are read under the m_ItemsToSave lock. The output goes into a local queue
+            // Items are copied under the m_ItemsToSave lock and read outside it. The output goes into a local queue
             // first, so m_PendingRecordsToSave is never held while items are read.
+            OnChangeSaveItem[] items;
             lock (m_ItemsToSave)
             {
-                for (int i = 0; i < m_ItemsToSave.Count; i++)
-                {
-                    m_ItemsToSave[i].GetPendingRecordToSave(recordsToSave_ReqOwnLock, dbProfile);
-                }
+                items = m_ItemsToSave.ToArray();
+            }
+
+            for (int i = 0; i < items.Length; i++)
+            {
+                items[i].GetPendingRecordToSave(recordsToSave_ReqOwnLock, dbProfile);
             }
 
             lock (m_PendingRecordsToSave)
@@ -255,8 +258,10 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
             var toSaveItem = new OnChangeSaveItem(valueProperty, profileAssociation, condition);
             // Every item subscribes to its own property's change event. The handler then looks up
             // all items that watch that property.
-            toSaveItem.SaveParameters.PropertyToSave.DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess += TriggeredOnChangeSaveGroup_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess;
-            m_ItemsToSave.Add(toSaveItem);
+            if (toSaveItem.SaveParameters.PropertyToSave != null)
+                toSaveItem.SaveParameters.PropertyToSave.DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess += TriggeredOnChangeSaveGroup_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess;
+            lock (m_ItemsToSave)
+                m_ItemsToSave.Add(toSaveItem);
         }
 
         private void TriggeredOnChangeSaveGroup_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess(DPProperty property)
@@ -296,9 +301,12 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
         {
             // An item is matched by its owning settings property and the stored property's name.
             // Only the first match is removed.
-            var index = m_ItemsToSave.FindIndex((sip) => sip.SaveParameters.DbSettingsValueProperty == valueProperty && sip.SaveParameters.PropertyToSave.Name == (profileAssociation.ValueProvider as DpValuePropertyValueProvider).NameOfPropertyToStore);
-            if (index >= 0 && index < m_ItemsToSave.Count)
-                m_ItemsToSave.RemoveAt(index);
+            lock (m_ItemsToSave)
+            {
+                var index = m_ItemsToSave.FindIndex((sip) => sip.SaveParameters.DbSettingsValueProperty == valueProperty && sip.SaveParameters.PropertyToSave?.Name == (profileAssociation.ValueProvider as DpValuePropertyValueProvider).NameOfPropertyToStore);
+                if (index >= 0 && index < m_ItemsToSave.Count)
+                    m_ItemsToSave.RemoveAt(index);
+            }
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
             int itemsCount = GetItemsToSaveCount();
             for (int itemsIdx = 0; itemsIdx < itemsCount; itemsIdx++)
             {
-                GetSaveItem(itemsIdx).GetPendingRecordToSave(pendingRecordsToSave, dbProfile);
+                GetSaveItem(itemsIdx)?.GetPendingRecordToSave(pendingRecordsToSave, dbProfile);
             }
             // Draining under the lock keeps change events from adding to the queue halfway through
             // the move.
@@ -98,7 +98,8 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
             OnChangeSaveItem itemToSave = new OnChangeSaveItem(valueProperty, profileAssociation, condition);
             // The handler is subscribed before the item is in the list; a change fired in between
             // finds no matching item and queues nothing.
-            itemToSave.SaveParameters.PropertyToSave.DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess += TriggeredOnChangeSaveGroup_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess;
+            if (itemToSave.SaveParameters.PropertyToSave != null)
+                itemToSave.SaveParameters.PropertyToSave.DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess += TriggeredOnChangeSaveGroup_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess;
             lock (m_ItemsToSave)
             {
                 m_ItemsToSave.Add(itemToSave);
@@ -120,7 +121,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                     item = GetSaveItem(itemsIdx);
                     // Compares by reference, so one property change triggers every item bound to
                     // that same property object.
-                    if (item.SaveParameters.PropertyToSave == property)
+                    if (item != null && item.SaveParameters.PropertyToSave == property)
                     {
                         var valueRecord = item.GetRecordToSave_LaunchedUnderSyncLockForDPPropertyAccess(m_DbProfile);
                         if (valueRecord != null)
@@ -148,7 +149,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
                 // Matches on the settings property plus the stored property name; the cast assumes
                 // the provider is DpValuePropertyValueProvider, which SaveItemParameters demands
                 // when items are built.
-                index = m_ItemsToSave.FindIndex(sip => sip.SaveParameters.DbSettingsValueProperty == valueProperty && sip.SaveParameters.PropertyToSave.Name == (profileAssociation.ValueProvider as DpValuePropertyValueProvider).NameOfPropertyToStore);
+                index = m_ItemsToSave.FindIndex(sip => sip.SaveParameters.DbSettingsValueProperty == valueProperty && sip.SaveParameters.PropertyToSave?.Name == (profileAssociation.ValueProvider as DpValuePropertyValueProvider).NameOfPropertyToStore);
             }
 
             int itemsCount = GetItemsToSaveCount();
