@@ -129,8 +129,9 @@ namespace RALROVO.SCADA.Shared.Authorization
 			(request.Headers["Cookie"] ?? "")
 				.Split(new[] { ';' })
 				.Where(i => i.Contains("="))
-				.Select(i => i.Trim().Split(new[] { '=' }))
-				.ToDictionary(i => i.First(), i => i.Last())
+				.Select(i => i.Trim().Split(new[] { '=' }, 2))
+				.GroupBy(i => i.First())
+				.ToDictionary(g => g.Key, g => g.First().Last())
 				.TryGetValue(ScadaTokenCookieName, out token_Cookie);
 
 			// Get the value from an additional header (this is the actually offcially supported option).
