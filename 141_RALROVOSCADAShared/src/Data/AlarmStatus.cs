@@ -66,7 +66,7 @@ namespace RALROVO.SCADA.Shared.Data
                 x.LogLine == y.LogLine &&
                 x.Importance == y.Importance &&
                 x.MemoryAppearedTime == y.MemoryAppearedTime &&
-                x.IncidentId == y.IncidentId;
+                x.m_IncidentId == y.m_IncidentId;
         }
 
         public static bool operator !=(AlarmStatus x, AlarmStatus y)
