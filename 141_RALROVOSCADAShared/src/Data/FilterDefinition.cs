@@ -377,7 +377,7 @@ namespace RALROVO.SCADA.Shared.Data
 	public class ActionRegister : IActionsRegister
 	{
 	    /// <summary>
-	    /// The register holds at most this many actions.
+	    /// Default number of actions the register holds at most.
 	    /// </summary>
 	    private const int m_MaximumWaitingActions = 10;
 
@@ -390,9 +390,15 @@ namespace RALROVO.SCADA.Shared.Data
 	        set;
 	    }
 
+		/// <summary>
+		/// The register holds at most this many actions.
+		/// </summary>
+		private readonly int m_MaximumWaitingActionsLimit;
+
 		public ActionRegister(int maximumWaitingActions = m_MaximumWaitingActions)
 		{
-			// The constructor argument is not stored, so the limit stays at the constant.
+			// The constructor argument sets the limit of the register.
+			m_MaximumWaitingActionsLimit = maximumWaitingActions;
 			m_WaitingPendingActions_ReqLock = new List<Tuple<DataPoint, Action>>();
 		}
 
@@ -411,7 +417,7 @@ namespace RALROVO.SCADA.Shared.Data
                 lock (m_WaitingPendingActions_ReqLock)
                 {
                     // A full register rejects the action and returns false; nothing is evicted.
-                    if (m_WaitingPendingActions_ReqLock.Count < m_MaximumWaitingActions)
+                    if (m_WaitingPendingActions_ReqLock.Count < m_MaximumWaitingActionsLimit)
                     {
                         m_WaitingPendingActions_ReqLock.Add(Tuple.Create(dp, action));
                     }
