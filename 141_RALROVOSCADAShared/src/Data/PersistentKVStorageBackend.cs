@@ -262,8 +262,16 @@ namespace RALROVO.SCADA.Shared.Data
                     continue;
                 }
 
-                // Assumes the stored entry has non-null data; an item read without data fails
-                // here.
+                // A stored entry without data is replaced by the other entry when that one has data.
+                if(lhs.Data == null)
+                {
+                    if(item.Value.Data != null)
+                    {
+                        m_Items[item.Key] = item.Value;
+                    }
+                    continue;
+                }
+
                 lhs.Data.Merge(item.Value.Data);
             }
         }

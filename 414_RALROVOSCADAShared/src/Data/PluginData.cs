@@ -11,7 +11,7 @@ namespace RALROVO.SCADA.Shared.Data
     {
         public Guid Id;
         /// <summary>
-        /// Merge calls Data.Merge on existing items, so an item with null Data fails there.
+        /// Merge calls Data.Merge on existing items; an item with null Data is replaced instead.
         /// </summary>
         public Core.Extensibility.IMergeableAndSerializable Data;
 
@@ -101,6 +101,13 @@ namespace RALROVO.SCADA.Shared.Data
                 if (!m_Items.TryGetValue(item.Key, out existingItem))
                 {
                     m_Items.Add(item.Key, item.Value);
+                }
+                else if (existingItem.Data == null)
+                {
+                    if (item.Value.Data != null)
+                    {
+                        m_Items[item.Key] = item.Value;
+                    }
                 }
                 else
                 {
