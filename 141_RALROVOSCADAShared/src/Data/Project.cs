@@ -170,8 +170,9 @@ namespace RALROVO.SCADA.Shared.Data
         public Project CloneForModification(DataPointsCollection newData, bool includeStats)
         {
             // The clone always starts with status NotLoadedYet, whatever the source status is. The
-            // domain is not copied.
+            // domain is copied.
             var sb = new Project(m_Name, m_Id);
+            sb.m_Domain = m_Domain;
 
             sb.m_SuggestedEvalPeriod = m_SuggestedEvalPeriod;
             if (m_Location != null)
