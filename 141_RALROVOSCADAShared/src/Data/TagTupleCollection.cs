@@ -181,8 +181,8 @@ namespace RALROVO.SCADA.Shared.Data
                 else
                 {
                     // If either side is null, the other side's array is taken by reference and is
-                    // not copied. If the other side is null, this collection's tuples become null.
-                    this.m_TagTuples = (other as TagTupleCollection).TagTuples;
+                    // not copied. If the other side is null, this collection's tuples are kept.
+                    this.m_TagTuples = (other as TagTupleCollection).TagTuples ?? this.m_TagTuples;
                 }
                 return true;
             }
