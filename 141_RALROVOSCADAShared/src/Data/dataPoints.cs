@@ -216,7 +216,7 @@ namespace RALROVO.SCADA.Shared.Data
             {
                 foreach (String valuePropertyName in valuePropertyNames)
                 {
-                    DPValueProperty valueProp = m_ValueProperties[valuePropertyName];
+                    DPValueProperty valueProp = GetValueProperty(valuePropertyName);
                     if (valueProp != null)
                     {
                         valueProp.Unit = unit;
@@ -947,14 +947,18 @@ namespace RALROVO.SCADA.Shared.Data
         private void MergeValueProperties(DataPoint origDp, DPPropertyCollection<DPValueProperty> secondSet)
         {
             DPPropertyCollection<DPValueProperty> origSet = origDp.ValueProperties;
+            if (secondSet == null)
+            {
+                return;
+            }
             foreach (KeyValuePair<string, DPValueProperty> pair in secondSet)
             {
-                DPValueProperty origProp = origSet[pair.Key];
+                DPValueProperty origProp = origDp.GetValueProperty(pair.Key);
 
                 if (origProp == null)
                 {
                     // The property is not present in the original set.
-                    origSet.Set(pair.Value);
+                    origDp.AddValueProperty(pair.Value);
                 }
                 else
                 {

@@ -442,6 +442,11 @@ namespace RALROVO.SCADA.Shared.Data
         {
             var result = true;
 
+            // Either side may have no value properties at all (a data point read without "v").
+            if (secondSet == null)
+                return result;
+            if (origDp.ValueProperties == null)
+                origDp.ValueProperties = new DPPropertyCollection<DPValueProperty>(origDp);
             var firstSet = origDp.ValueProperties;
             projectId = m_ParentProject?.Id ?? projectId;
             var dpId = origDp.Id;
