@@ -365,7 +365,7 @@ namespace RALROVO.SCADA.Shared.Diagnostics
         {
             statusInfo = ConsolidateStatus(statusInfo);
 
-            if (statusInfo.Status == DiagStatus.Starting)
+            if (statusInfo.Status == DiagStatus.Starting && (m_LastStatus == null || m_LastStatus.Status != DiagStatus.Starting))
             {
                 m_Errors = null;
                 m_Warnings = null;
