@@ -195,13 +195,13 @@ namespace RALROVO.SCADA.Shared.History
 			HistoryState = reader.ReadValueAsAttribute<string>(ValuePropertyHistoryFileXmlNamespace, "historyState", string.Empty);
 			NextValueOffset = reader.ReadValueAsAttribute<int>(ValuePropertyHistoryFileXmlNamespace,  "nextValOfs", 0);
 			ErrorMessage = reader.ReadValueAsElement<string>(ValuePropertyHistoryFileXmlNamespace,  "errMsg", string.Empty);
-			// A missing "vals" list leaves History null, not empty; WriteTo skips both null and
+			// A missing "vals" list leaves History empty; WriteTo skips both null and
 			// empty lists.
 			IList<ValuePropertyHistoryItem> list = reader.ReadListOfObjects<ValuePropertyHistoryItem>(ValuePropertyHistoryFileXmlNamespace, "vals");
 			if (list != null)
 				History = new List<ValuePropertyHistoryItem>(list);
 			else
-				History = null;
+				History = new List<ValuePropertyHistoryItem>();
 		}
 
 		public void WriteTo(IWriter writer)

@@ -193,9 +193,8 @@ namespace RALROVO.SCADA.Shared.History
             }
             else
             {
-                // A missing list gives a null History, not an empty one, so readers of History
-                // must handle null.
-                History = null;
+                // A missing list gives an empty History, as a new instance has.
+                History = new List<ValuePropertyHistoryItem>();
             }
         }
 
@@ -209,7 +208,7 @@ namespace RALROVO.SCADA.Shared.History
             writer.WriteValueAsAttribute(ValuePropertyHistoryFileXmlNamespace, "nextValOfs", NextValueOffset);
             writer.WriteValueAsElement(ValuePropertyHistoryFileXmlNamespace, "errMsg", ErrorMessage);
 
-            // Empty or null histories write no "vals" element, which reads back as a null History.
+            // Empty or null histories write no "vals" element, which reads back as an empty History.
             if (History != null
                 && History.Count > 0)
             {
