@@ -73,7 +73,7 @@ namespace RALROVO.SCADA.Shared.Kernel
         foreach (KeyValuePair<Guid, ProjectBehavior> proj in otherBehaviors.m_Behaviors)
         {
           ProjectBehavior pb;
-          if (m_Behaviors.TryGetValue(proj.Key, out pb))
+          if (m_Behaviors.TryGetValue(proj.Key, out pb) && pb != null)
           {
             if (pb.StartupRunSettings.RunCommand == RALROVO.SCADA.Shared.Data.RunCommand.Stop)
             {
@@ -85,7 +85,7 @@ namespace RALROVO.SCADA.Shared.Kernel
           }
           else
           {
-            m_Behaviors.Add(proj.Key, proj.Value);
+            m_Behaviors[proj.Key] = proj.Value;
           }
         }
       }
@@ -98,9 +98,12 @@ namespace RALROVO.SCADA.Shared.Kernel
     public void CropToProject(Guid projectId)
     {
       ProjectBehavior pb;
-      m_Behaviors.TryGetValue(projectId, out pb);
-      m_Behaviors.Clear();
-      m_Behaviors.Add(projectId, pb);
+      lock (m_Behaviors)
+      {
+        m_Behaviors.TryGetValue(projectId, out pb);
+        m_Behaviors.Clear();
+        m_Behaviors.Add(projectId, pb);
+      }
     }
 
     public byte[] SaveBehaviorsToBuffer()
