@@ -383,8 +383,8 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage.FileSystemStorage
           var nameStart = filter.Name == null ? "*" : filter.Name;
           var nameType = filter.Type == null ? "*" : filter.Type;
           // A non-exact variation becomes "*", so for a filter named "main" of type "xml" the mask
-          // "main*.xml" matches the master and every variation. It can also match other names that
-          // start with "main".
+          // "main*.xml" matches the master and every variation. The mask can also match other names
+          // that start with "main"; those are skipped when enumerating below.
           var nameVariation = filter.ExactVariation
             ? (string.IsNullOrEmpty(filter.Variation)
               ? string.Empty
@@ -403,6 +403,12 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage.FileSystemStorage
             // The substring assumes every enumerated path starts with m_BasePath, which holds
             // because filterDir is built from it.
             var fileDataId = ScadaDataId.FromProjectFilePath(foundFilePath.Substring(m_BasePath.Length), false);
+            if (!filter.IsDirectory() && !filter.ExactVariation && filter.Name != null
+                && filter.Name.IndexOfAny(new[] { '*', '?' }) < 0
+                && !string.Equals(fileDataId.Name, filter.Name, StringComparison.OrdinalIgnoreCase))
+            {
+              continue;
+            }
             FileVariation variation = null;
             try
             {
