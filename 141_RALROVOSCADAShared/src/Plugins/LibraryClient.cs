@@ -71,8 +71,8 @@ namespace RALROVO.SCADA.Shared.Plugins
         public static List<PluginAssemblyInfo> LoadImplementingTypes(string path, string searchPattern)
         {
             List<PluginAssemblyInfo> pluginAssemblyInfos = new List<PluginAssemblyInfo>();
-            // Any error during the search ends it and returns only the types found up to that
-            // point; files after a failing one are not searched.
+            // A file that fails to load is traced and skipped; the search goes on with the next
+            // file.
             try
             {
                 // implementing types in DefaultAssembly
@@ -81,6 +81,8 @@ namespace RALROVO.SCADA.Shared.Plugins
                     string[] assemblyNames = Directory.GetFiles(path, searchPattern);
                     foreach (string file in assemblyNames)
                     {
+                        try
+                        {
                         // get Assembly from file name
                         Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
                         // every exported type
@@ -111,6 +113,11 @@ namespace RALROVO.SCADA.Shared.Plugins
                                 pai.ImplementingType = t;
                                 pluginAssemblyInfos.Add(pai);
                             }
+                        }
+                        }
+                        catch (Exception exc)
+                        {
+                            ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, "Plugin assembly loading problem. File:{0}, exc:{1}", file, exc.ToString());
                         }
                     }
                 }
