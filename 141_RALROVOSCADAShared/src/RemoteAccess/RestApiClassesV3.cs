@@ -4,6 +4,7 @@ using System.Linq;
 using RALROVO.Core2.Rest;
 using RALROVO.SCADA.Shared.Data;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace RALROVO.SCADA.Shared.RemoteAccess
 {
@@ -151,7 +152,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
             
             /// <summary>
             /// Reads and writes HistoryData with a fixed property order: clientReference, provider,
-            /// meta, values. Input in any other order leaves the out-of-order properties unset.
+            /// meta, values. Input in any other order is read back in that order.
             /// </summary>
             public class HistoryValueJsonConverter : JsonConverter
             {
@@ -170,9 +171,17 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
 
                     HistoryData obj = new HistoryData();
 
+                    // The object is loaded whole and its properties are read back in the fixed
+                    // order below; a missing property is read as null.
+                    JObject loaded = JObject.Load(reader);
+                    JObject ordered = new JObject();
+                    foreach (string name in new[] { "clientReference", "provider", "meta", "values" })
+                        ordered[name] = loaded[name] ?? JValue.CreateNull();
+                    reader = ordered.CreateReader();
+                    reader.Read();
+
                     // Each step reads the next property name and only matches it at its exact
-                    // position. If clientReference is absent, the provider name has already been
-                    // consumed, so the provider will not be found either.
+                    // position.
                     if (reader.Read() &&
                         reader.TokenType == JsonToken.PropertyName &&
                         ((string) reader.Value) == "clientReference" &&
@@ -210,11 +219,11 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                             HistoryValue historyValue = null;
 
                             // Each object in the values array becomes one HistoryValue. A new
-                            // instance is created only when "v" is read, so "v" must come before
-                            // "i", "ts" and "gt". Otherwise the earlier fields go onto the
-                            // previous value or hit a null.
+                            // instance is created for each object, so "v", "i", "ts" and "gt"
+                            // may come in any order.
                             while (reader.Read() && reader.TokenType == JsonToken.StartObject)
                             {
+                                historyValue = new HistoryValue();
                                 while (reader.Read() && reader.TokenType == JsonToken.PropertyName)
                                 {
                                     if (((string) reader.Value) == "v" &&
@@ -223,7 +232,6 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                                         object value;
                                         if (RALROVODynamicJsonHelper.TryReadJsonValue(reader, serializer, obj.Meta.Type, out value))
                                         {
-                                            historyValue = new HistoryValue();
                                             historyValue.Value = value;
                                         }
                                         else
@@ -242,8 +250,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                                         reader.Skip();
                                 }
 
-                                // An object without "v" adds the previous value again, or null if
-                                // it is the first one.
+                                // An object without "v" adds a value whose Value is null.
                                 obj.Values.Add(historyValue);
                             }
                         }
@@ -251,8 +258,8 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                             reader.Skip();
                     }
 
-                    // Moves past the end of the HistoryData object so the outer reader continues
-                    // after it.
+                    // Moves the copy past the end of its object; the outer reader already stands
+                    // on the end of the HistoryData object.
                     reader.Read();
 
                     return obj;
