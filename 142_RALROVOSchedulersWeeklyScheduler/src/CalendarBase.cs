@@ -151,11 +151,10 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 
 		private Point DateToPos(DateTime date)
 		{
-			var weekOfYear = m_CZ_Culture.Calendar.GetWeekOfYear(date, m_CZ_Culture.DateTimeFormat.CalendarWeekRule, m_CZ_Culture.DateTimeFormat.FirstDayOfWeek);
-			var weekOfYearFOCM = m_CZ_Culture.Calendar.GetWeekOfYear(m_FirstDayOfCurrentMonth, m_CZ_Culture.DateTimeFormat.CalendarWeekRule, m_CZ_Culture.DateTimeFormat.FirstDayOfWeek);
-			// Week offset from the first row. Across a year boundary the 52 is subtracted per year
-			// of difference, so a 53-week year shifts the row by one.
-			var weekOfMonth = weekOfYear - weekOfYearFOCM - 52 * (m_FirstDayOfCurrentMonth.Year - date.Year); //52-53 depends on the year
+			// Week offset from the first row, counted in whole weeks from the Monday on or before
+			// the 1st of the shown month.
+			var firstMonday = m_FirstDayOfCurrentMonth.AddDays(-GetCZDayOfWeek(m_FirstDayOfCurrentMonth.DayOfWeek));
+			var weekOfMonth = (int)Math.Floor((date.Date - firstMonday).TotalDays / 7.0);
 			var DOW = GetCZDayOfWeek(date.DayOfWeek);
 
 			return new Point(DOW, weekOfMonth);
@@ -174,9 +173,9 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 
 		private int GetDayHeight()
 		{
-			// Five week rows share the height below the header. One pixel per row is left for the
+			// Six week rows share the height below the header. One pixel per row is left for the
 			// grid line.
-			return ((Height - GetHeaderHeight()) / 5) - 1; //-1 is for black lines
+			return ((Height - GetHeaderHeight()) / 6) - 1; //-1 is for black lines
 		}
 
 		private int GetDayWidth()
@@ -205,9 +204,9 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 			m_FirstDayOfCalendar = m_FirstDayOfCurrentMonth.AddDays(-GetCZDayOfWeek(m_FirstDayOfCurrentMonth.DayOfWeek)); //nastaveni na prvni pondeli zobrazeneho mesice
 
 			var date = m_FirstDayOfCalendar;
-			// Only 35 cells (five rows) are drawn. GetDayHeight and the visibility checks below
-			// also assume five rows.
-			for (int i = 0; i < 35; i++) //max 5 tydnu
+			// Only 42 cells (six rows) are drawn. GetDayHeight and the visibility checks below
+			// also assume six rows.
+			for (int i = 0; i < 42; i++) //max 6 tydnu
 			{
 				var pos = DateToPos(date);
 
@@ -243,9 +242,9 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 					Point start = DateToPos(ev.Start.Ticks);
 					Point end = DateToPos(ev.End.Ticks);
 
-					// The event is skipped unless its start row is above the fifth row and its end
+					// The event is skipped unless its start row is above the sixth row and its end
 					// row is not before the first.
-					if ((start.Y < 5) && end.Y > -1) //only if month is visible
+					if ((start.Y < 6) && end.Y > -1) //only if month is visible
 					{
 						DateTime startDay = new DateTime(ev.Start.Ticks);
 						DateTime currentDateTime = new DateTime(startDay.Year, startDay.Month, startDay.Day, 0, 0, 0);
@@ -256,8 +255,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 						{
 							Point currPos = DateToPos(currentDateTime);
 
-							// Days outside the five visible rows are stepped over but not painted.
-							if ((currPos.Y > -1) && (currPos.Y < 5))//only if line is visible
+							// Days outside the six visible rows are stepped over but not painted.
+							if ((currPos.Y > -1) && (currPos.Y < 6))//only if line is visible
 							{
 								using (var b = new SolidBrush(GetColorFromString(ev.StringValue)))
 								{
