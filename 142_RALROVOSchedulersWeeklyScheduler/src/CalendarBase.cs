@@ -276,6 +276,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 					}
 				}
 			}
+			g.Dispose();
 		}
 
 		private Color GetColorFromString(string str)

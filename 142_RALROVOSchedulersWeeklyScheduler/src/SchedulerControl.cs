@@ -522,8 +522,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
         /// </summary>
         private void DrawBitmap()
         {
-            Graphics g = CreateGraphics();
-            g.DrawImageUnscaled(m_scheduler.Bitmap, 0, 0);
+            using (Graphics g = CreateGraphics())
+                g.DrawImageUnscaled(m_scheduler.Bitmap, 0, 0);
         }
 
         /// <summary>
