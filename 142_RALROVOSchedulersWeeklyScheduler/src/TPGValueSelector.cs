@@ -344,6 +344,13 @@ namespace RALROVO.Schedulers.WeeklyScheduler
                 e.Cancel = true;
                 this.tbValue.Select();
             }
+            catch (OverflowException)
+            {
+                System.Windows.Forms.MessageBox.Show("Invalide number format.");
+                // Cancel keeps the focus in the box until the number parses.
+                e.Cancel = true;
+                this.tbValue.Select();
+            }
         }
 
         /// <summary>
