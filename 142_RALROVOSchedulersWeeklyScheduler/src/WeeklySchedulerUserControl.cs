@@ -597,9 +597,10 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 			
 			if(tpgWin.ShowDialog() == DialogResult.OK)
 			{
-				// On OK, FillTPG rebuilds the events without splitting them into days, unlike
+				// On OK, FillTPG rebuilds the events, which are then split into days as in
 				// InitializeTPGEvents.
 				FillTPG(tpgWin.TPGValueAttribute);
+				schTPGValue.SchedulerEvents.SplitTimeContinousEventsIntoDays();
 			}
 			else
 			{
