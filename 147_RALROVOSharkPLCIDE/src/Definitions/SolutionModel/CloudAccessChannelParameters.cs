@@ -27,10 +27,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 			ChannelId.Set(this, channelId);
 			User.Set(this, user);
 			Password.Set(this, password);
-			// Port is declared ushort but taken here as short and set through the untyped base, so
-			// the value passes through without a compile-time type match.
+			// Port is declared ushort but taken here as short, so its bits are reinterpreted as
+			// ushort before being set through the typed definition.
 			Address.Set(this, address);
-			((PropertyDefinitionBase)Port).Set(this, port);
+			Port.Set(this, unchecked((ushort)port));
 		}
 
 		/// <summary>
