@@ -32,8 +32,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel {
                 return null;
         }
         /// <summary>
-        /// When node is null the document element is used as the parent. Channel and web entries
-        /// are appended, so existing urls and items children are kept and grow on each call.
+        /// When node is null the document element is used as the parent. Existing urls and items
+        /// children are replaced on each call.
         /// </summary>
         public static void ProcessCloudAccessConfiguration(WBXmlDocument doc, XmlNode node, CloudAccessNetworkingParameters canp, CloudAccessWebParameters wp) {
             XmlNode parentNode = node ?? ((XmlDocument)doc).DocumentElement;
@@ -70,7 +70,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel {
                     // and nothing is written after this point.
                     Uri url = new Uri(s0);
 
-                    // A url node is appended on every call, even if urlsNode already holds one.
+                    // Any url nodes already held by urlsNode are replaced by the one built here.
+                    while (urlsNode.HasChildNodes)
+                        urlsNode.RemoveChild(urlsNode.FirstChild);
                     XmlNode urlNode = doc.CreateUrlNode(url, 0, "", "", 0, false);
                     urlsNode.AppendChild(urlNode);
 
@@ -79,6 +81,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel {
                         itemsNode = ((XmlDocument)doc).CreateElement("items");
                         rootNode.AppendChild(itemsNode);
                     }
+                    while (itemsNode.HasChildNodes)
+                        itemsNode.RemoveChild(itemsNode.FirstChild);
                     // A null channel list writes no channel items, but the items element is still
                     // created.
                     var channelParameters = CloudAccessNetworkingParameters.Channels.Get(canp);
