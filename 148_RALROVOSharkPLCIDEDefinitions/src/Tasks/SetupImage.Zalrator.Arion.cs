@@ -92,12 +92,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 Document.Item[] errItems = new Document.Item[] { channel, device, dataPoint };
                 DeferredReference<LibraryElement> deref = DataPointProperties.TypeProperty.Get(dataPoint);
-                // Reports the error but does not return. Evaluation continues with the same
-                // reference below.
+                // Reports the error and returns without building an address for this point.
                 if (deref == null || !(deref.Element is ElementaryType))
                 {
                     m_DeployParams.ContainsError = true;
                     DeployTask.EmitError(m_DeployParams.Controller, errItems, GT._("Unknown or invalid assigned ST type"));
+                    return null;
                 }
                 LibraryElement lE = deref.Element;
                 bool isSigned = BackendHelpers.IsTypeSigned(lE as ElementaryType);
