@@ -101,14 +101,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Zalrator
                             // A space or tab ends a field only outside brackets and quotes, and
                             // only when the previous char is not a space, so "a  b" yields two
                             // fields and not an empty one between them.
-                            if (bracket == 0 && !citation && pos > 0 && line[pos - 1] != ' ')
+                            if (bracket == 0 && !citation && pos > 0 && line[pos - 1] != ' ' && line[pos - 1] != '\t')
                             {
                                 field++;
 
                                 // skip multiple separator chars
                                 while (pos < line.Length - 2)
                                 {
-                                    if (line[pos + 1] != ' ')
+                                    if (line[pos + 1] != ' ' && line[pos + 1] != '\t')
                                         break;
                                     pos++;
                                 }
