@@ -215,7 +215,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // An unsupported type is reported against the channel and device, but the variable
                 // is still added below.
-                BuiltInTypeVmUids vmType = GetVmUidType(varModel.Type);
+                BuiltInTypeVmUids vmType = GetVmUidType(baseType);
 
                 if (vmType == BuiltInTypeVmUids.Undefined)
                     DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device }, SH.Format(GT._("Invalid ST type of variable '{0}'. Only communication object compatible type allowed."), varModel.VariableFullNameEscaped));

@@ -606,9 +606,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 while (baseType is ST.DerivedType)
                     baseType = (baseType as ST.DerivedType).BaseType;
 
-                // Classification uses the declared type and not the unwrapped base, so a derived
-                // alias of an elementary type is treated as Invalid (no type) and gets no scaling transform.
-                RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids vmUid = GetVmUidType(varModel.Type);
+                // Classification uses the unwrapped base, so a derived alias of an elementary type is
+                // classified as that type.
+                RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids vmUid = GetVmUidType(baseType);
                 if (vmUid == RALROVO.SharkPLC.ExecutableImage.BuiltInTypeVmUids.Invalid)
                 {
                     if (!(baseType is StringType) && !(baseType is ArrayType))
