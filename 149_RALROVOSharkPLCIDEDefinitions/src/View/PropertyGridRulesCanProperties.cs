@@ -84,6 +84,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
               rgcandevices = rgcandevices.Where((val, i) => idx != i).ToArray();
               md.Set(MetadataPropertiesCan.CanAssignedDevice, rgcandevices);
             }
+            x.RaisePropertyChanged(name);
           }, iref);
       }
 
