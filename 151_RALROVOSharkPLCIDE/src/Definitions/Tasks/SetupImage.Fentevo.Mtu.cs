@@ -169,12 +169,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 WeakItem[] items = new WeakItem[] { channel, device, dataPoint };
                 // retrieve type signedness
                 LibraryElementReference elementReference = DataPointProperties.TypeProperty.Get(dataPoint);
-                // When this check fails, the error is only recorded and execution goes on, so
-                // elementReference.Element is still read below.
+                // When this check fails, the error is recorded and no variable address is
+                // returned.
                 if (elementReference == null || !(elementReference.Element is ST.ElementaryType))
                 {
                     m_DeployParams.ContainsError = true;
                     DeployTask.EmitError(m_DeployParams.Controller, items, GT._("Unknown or invalid assigned ST type"));
+                    return null;
                 }
                 ST.LibraryElement type = elementReference.Element;
                 bool signedness = RALROVO.SharkPLC.Compiler.Backend.BackendHelpers.IsTypeSigned(type as RALROVO.SharkPLC.Compiler.STLib.ElementaryType);
