@@ -143,6 +143,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     if (channelSection is CanChannelSection cs)
                         cs.AddEndpoints(new[] { canEndpoint });
                     // add driver section to address dictionary
+                    driverSection = mtuSection;
                     addressDictionary.Add(endpoint, driverSection);
                 }
                 else
@@ -257,12 +258,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 WeakItem[] items = new WeakItem[] { channel, device, dataPoint };
                 // retrieve type signedness
                 LibraryElementReference elementReference = DataPointProperties.TypeProperty.Get(dataPoint);
-                // A failed type check is only recorded, and elementReference.Element is still read
-                // right after it.
+                // When this check fails, the error is recorded and no variable address is
+                // returned.
                 if (elementReference == null || !(elementReference.Element is ST.ElementaryType))
                 {
                     m_DeployParams.ContainsError = true;
                     DeployTask.EmitError(m_DeployParams.Controller, items, GT._("Unknown or invalid assigned ST type"));
+                    return null;
                 }
                 ST.LibraryElement type = elementReference.Element;
                 bool signedness = RALROVO.SharkPLC.Compiler.Backend.BackendHelpers.IsTypeSigned(type as RALROVO.SharkPLC.Compiler.STLib.ElementaryType);
