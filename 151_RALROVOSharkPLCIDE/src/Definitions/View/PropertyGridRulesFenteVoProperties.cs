@@ -87,6 +87,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                     compArr = compArr.Where((val, i) => idx != i).ToArray();
                                     MetadataPropertiesFenteVo.FenteVoAssignedDevice.Set(metaW, compArr);
                                 }
+
+                                x.RaisePropertyChanged(key);
                             },
                         iref);
             }
