@@ -488,7 +488,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                         // 100 gets byte 1, bit 5. Write points always start at offset 0 because
                         // each one has a group of its own.
                         int dataOffset = write ? 0 : type == ElementaryType.Bool ? ((point.HwAddress.Element - pointsGroup.StartAddress) >> 3) : ((point.HwAddress.Element - pointsGroup.StartAddress) * 2);
-                        int bitOffset = type == ElementaryType.Bool ? ((point.HwAddress.Element - pointsGroup.StartAddress) & 0x7) : 0;
+                        int bitOffset = !write && type == ElementaryType.Bool ? ((point.HwAddress.Element - pointsGroup.StartAddress) & 0x7) : 0;
                         // Byte size is the type's bit size divided by 8, but never less than 1, so
                         // a Bool still takes one byte.
                         int bytesToUse = Math.Max(1, BackendHelpers.GetTypeSize(type) / 8);
@@ -622,8 +622,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                     }
                 }
             }
-            // This is overwritten on every call, so after a multi-channel import only the last
-            // channel's devices are kept.
+            // This is overwritten on every call, so for a multi-channel import the caller gathers
+            // each channel's devices.
             importDeviceDefinitionParams.AddedDevices = addedChildren.ToArray();
         }
 
@@ -650,11 +650,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks.Modbus
                     {
                         if(errors.Count == 0)
                         {
+                            var allAddedDevices = new List<RALROVO.ApplicationModel.Infrastructure.Document.Item>();
                             foreach(var channel in station.Channels)
                             {
                                 var structure = ProcessDatapoints(channel.Value, importDeviceDefinitionParams);
                                 GeneratePoints(importDeviceDefinitionParams, "", 0, structure);
+                                allAddedDevices.AddRange(importDeviceDefinitionParams.AddedDevices);
                             }
+                            importDeviceDefinitionParams.AddedDevices = allAddedDevices.ToArray();
                             result = true;
                         }
                         else
