@@ -134,7 +134,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 
             /// <summary>
-            /// The channel whose TCP endpoints DeployTcp is deploying.
+            /// The channel whose TCP or UDP endpoints DeployTcp or DeployUdp is deploying.
             /// </summary>
             Item m_Channel;
 
@@ -219,7 +219,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 List<ChannelSection> result = new List<ChannelSection>();
 
-                Dictionary<System.Net.IPAddress, ClientDriverSection> processedIpAddreses = new Dictionary<System.Net.IPAddress, ClientDriverSection>();
+                Dictionary<System.Net.EndPoint, DriverSection> processedIpAddreses = new Dictionary<System.Net.EndPoint, DriverSection>();
 
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
@@ -232,10 +232,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                             if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
                             {
-                                string stationAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                                string ackAddrFullName = GetChannelAttributeFullName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
-
-                                uint rsDeviceChannelId = HwChannelIdGenerators.Current.Get(channel).ChannelId(device);
+                                // As DeployTcp, with UDP endpoints.
+                                m_Channel = channel;
+                                DeployCallbackDevice(ChannelProperties.CommunicationProtocol.Get(channel), null, null, udpChannel, processedIpAddreses, device);
                             }
                         }
                     }
@@ -289,7 +288,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (m_LinkProtocol == TcpLinkProtocol.Key)
                     return DeployTcp();
                 if (m_LinkProtocol == UdpLinkProtocol.Key)
-                    return DeployTcp();
+                    return DeployUdp();
                 return null;
             }
 
