@@ -151,7 +151,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
             if (CommonMetadataProperties.MinProperty.HasDefaultValue(variable))
                 return null;
 
-            return null;
+            return new Tuple<double, bool>(res, true);
         }
         [Export(typeof(IHmiGadgetPropertyDefaultValueGenerator))]
         [HmiPropertyDefaultValueGeneratorExport("dp_analogInput", 110)]
