@@ -251,7 +251,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                     SCADAMetadataProperties.DataPointType,
                                                     CommonMetadataProperties.CreateInheritedGet<DataPointType?>(
                                                         () => DataPointType_Internal,
-                                                        DataPointType.NotSet),
+                                                        default(DataPointType?)),
                                                     delegatePropertyChanges: true,
                                                     nullAsTakeSourcePropertyDefault: false
                                                     );
