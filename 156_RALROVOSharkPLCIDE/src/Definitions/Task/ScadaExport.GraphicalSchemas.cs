@@ -873,11 +873,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 					var typeSection = variable.OffsetData?.TypeSection;
 					var stateMapping = GadgetProperties.AlarmStatesMappingProperty.Get(gadget);
 					// When the gadget has no alarm mapping, the default is taken from the variable
-					// type's descriptor; if neither exists, stateMapping stays null.
+					// type's descriptor; if neither exists, no data point is registered.
 					if (stateMapping == null && typeSection.TryFindDescriptor<IStTypeHmiGraphicStateMappingsDescriptor>(out var identifier, out var stTypeHmiGraphicStateMappingsDescriptor))
 					{
 						stateMapping = stTypeHmiGraphicStateMappingsDescriptor.GetDefaultHmiGraphicStateMappings(identifier, null);
 					}
+					if (stateMapping == null)
+						break;
 					var stateMappings = stateMapping.Select(hmiStateMapping => new ScadaStateMapping(hmiStateMapping)).ToArray();
 					var scadaStateMappings = new StateMappings<ScadaStateMapping>(stateMapping.MappingType, stateMappings);
 
@@ -903,6 +905,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 					{
 						stateMappingAlarmPoint = stTypeHmiGraphicStateMappingsDescriptorAlarmPoint.GetDefaultHmiGraphicStateMappings(identifierAlarmPoint, null);
 					}
+					if (stateMappingAlarmPoint == null)
+						break;
 					var stateMappingsAlarmPoint = stateMappingAlarmPoint.Select(hmiStateMapping => new ScadaStateMapping(hmiStateMapping)).ToArray();
 					var scadaStateMappingsAlarmPoint = new StateMappings<ScadaStateMapping>(stateMappingAlarmPoint.MappingType, stateMappingsAlarmPoint);
 
