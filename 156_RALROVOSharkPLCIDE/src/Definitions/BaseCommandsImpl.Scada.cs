@@ -66,7 +66,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             var templateExportInfo = SCADATerminalProperties.DataPointTableProperty.Get(terminal);
                             if (templateExportInfo == null)
                                 return null;
-                            return templateExportInfo.Template.GetDocument() as DpTableTemplate;
+                            return templateExportInfo.Template?.GetDocument() as DpTableTemplate;
                         })
                         .Where(group => group.Key != null)
                         .ToList();
@@ -141,7 +141,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     foreach (var item in usedTemplates)
                     {
                         var templateExportInfo = SCADATerminalProperties.DataPointTableProperty.Get(item);
-                        if (templateExportInfo != null && dpTableTemplates.Contains<IDocument>(templateExportInfo.Template.GetDocument()))
+                        if (templateExportInfo != null && dpTableTemplates.Contains<IDocument>(templateExportInfo.Template?.GetDocument()))
                         {
                             // Clearing the property removes the link to a template that no longer
                             // exists.

@@ -69,7 +69,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                         // null key, and that group is then filtered out.
                                         var deviceTemplate = SCADATerminalProperties.DeviceTemplate.Get(terminal);
                                         if (deviceTemplate == null) return null;
-                                        return deviceTemplate.Template.GetDocument() as DpTableTemplateModel.DpTableTemplate;
+                                        return deviceTemplate.Template?.GetDocument() as DpTableTemplateModel.DpTableTemplate;
                                     })
                                     .Where(group => group.Key != null)
                                     .ToList();
@@ -129,7 +129,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     if (deviceTemplate == null) continue;
                     // Only links pointing to a deleted template are cleared; other templates are
                     // kept.
-                    if (!templateModels.Contains(deviceTemplate.Template.GetDocument())) continue;
+                    if (!templateModels.Contains(deviceTemplate.Template?.GetDocument())) continue;
                     SCADATerminalProperties.DeviceTemplate.Set(terminal, null);
                 }
             }

@@ -51,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         {
             // Returns null while the reference cannot be resolved, so callers must handle a
             // missing template even when a reference is stored.
-            get { var v = TemplateReference; return v.IsResolved ? v.Element : null; }
+            get { var v = TemplateReference; return (v != null && v.IsResolved) ? v.Element : null; }
             // Assigning null clears the stored reference instead of keeping a reference to
             // nothing.
             set { TemplateReference = (value == null) ? null : value.GetRef(); }
