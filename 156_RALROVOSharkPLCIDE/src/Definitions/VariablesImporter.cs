@@ -35,9 +35,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 return;
             }
 
-            // Stays empty for AddNew, so no existing point is updated and none is treated as
-            // already present when adding.
-            var dataPoints = Array.Empty<DpTableItem>();
+            // Holds the existing points for every method, so points already present are not
+            // added again; only the update methods update them.
+            var dataPoints = dpTableTemplate.Items.GetDescendantDataPoints().ToArray();
             if (importMethod != ImportScadaVariablesMethod.AddNew)
             {
                 // in case of 'UpdateExisting' or 'UpdateExistingAndAddNew'
