@@ -161,7 +161,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 }
                 else if (prop.Equals(SCADATemporaryProperties.CheckAlarmMin))
                 {
-                    return new SimplePropertyGridRules<DataPointType>()
+                    return new SimplePropertyGridRules<bool>()
                     {
                         WriteabilityPredicate = CommonWritabilityPredicate,
                         Setter = (obj, value) => VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction
@@ -170,7 +170,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 }
                 else if (prop.Equals(SCADATemporaryProperties.CheckAlarmMax))
                 {
-                    return new SimplePropertyGridRules<DataPointType>()
+                    return new SimplePropertyGridRules<bool>()
                     {
                         WriteabilityPredicate = CommonWritabilityPredicate,
                         Setter = (obj, value) => VariableBrowserUndoHelpers.SetPropertyWithUndoRedoAction
@@ -357,7 +357,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             {
                 if (prop.Equals(DataPointItemProperties.DataPointType))
                 {
-                    return new SimplePropertyGridRules<StateMappings>()
+                    return new SimplePropertyGridRules<DataPointType>()
                     {
                         WriteabilityPredicate = CommonWritabilityPredicate
                     };
