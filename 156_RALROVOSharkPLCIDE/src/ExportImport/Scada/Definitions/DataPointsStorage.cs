@@ -84,7 +84,12 @@ namespace RALROVO.SharkPLC.IDE.ExportImport.Scada.Definitions
                         {
                             // Several gadgets of one type may be stored for the same link. Add
                             // does not check for duplicates.
-                            GetOrCreateDpTableGadgetsStorage(hmiLink).Add(dpTableGadget);
+                            DpTableGadgetsStorage dpTableGadgetsStorage;
+                            lock (m_DpTableGadgets)
+                            {
+                                dpTableGadgetsStorage = GetOrCreateDpTableGadgetsStorage(hmiLink);
+                            }
+                            dpTableGadgetsStorage.Add(dpTableGadget);
 
                             Guid currentDpId = ItemProperties.IdProperty.Get(dpTableGadget);
                             m_DpIdGenerator.AddGuid(currentDpId);
