@@ -13,27 +13,27 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		public bool IsImportMethod_AddAll
 		{
 			get { return Result == ImportSCADAVariablesMethod.AddAll; }
-			// The assigned value is ignored: binding a checked radio button selects this mode, and
+			// Only a true value is applied: binding a checked radio button selects this mode, and
 			// unchecking one never clears the result.
-			set { Result = ImportSCADAVariablesMethod.AddAll; }
+			set { if (value) Result = ImportSCADAVariablesMethod.AddAll; }
 		}
 
 		public bool IsImportMethod_AddNewOnly
 		{
 			get { return Result == ImportSCADAVariablesMethod.AddNewOnly; }
-			set { Result = ImportSCADAVariablesMethod.AddNewOnly; }
+			set { if (value) Result = ImportSCADAVariablesMethod.AddNewOnly; }
 		}
 
 		public bool IsImportMethod_UpdateExisting
 		{
 			get { return Result == ImportSCADAVariablesMethod.UpdateExisting; }
-			set { Result = ImportSCADAVariablesMethod.UpdateExisting; }
+			set { if (value) Result = ImportSCADAVariablesMethod.UpdateExisting; }
 		}
 
 		public bool IsImportMethod_UpdateExistingAndAddNew
 		{
 			get { return Result == ImportSCADAVariablesMethod.UpdateExistingAndAddNew; }
-			set { Result = ImportSCADAVariablesMethod.UpdateExistingAndAddNew; }
+			set { if (value) Result = ImportSCADAVariablesMethod.UpdateExistingAndAddNew; }
 		}
 
 		private IDisposable m_Subscription;
