@@ -281,10 +281,33 @@ namespace RALROVO.SharkPLC.IDE.Views
         },
         () =>
         {
-          // On a reset the item is collapsed, which takes all of its visible descendants out of
-          // the flat list.
+          // On a reset the children are already gone, so the visible descendants are found in the
+          // flat list itself and taken out before the item is collapsed.
+          var root = RootView;
+          if (IsExpanded && root != null)
+          {
+            using ((root.FlatView as ObservableCollectionEx<FlatViewItemBase<TItemModel, TRootView>>).DeferNotifications())
+            {
+              foreach (var item in root.FlatView.Where(IsDescendant).ToList())
+              {
+                root.FlatView.Remove(item);
+              }
+            }
+          }
           IsExpanded = false;
         });
+    }
+
+    private bool IsDescendant(FlatViewItemBase<TItemModel, TRootView> item)
+    {
+      var parent = item.ParentInfo.Parent;
+      while (parent is FlatViewItemBase<TItemModel, TRootView>)
+      {
+        if (ReferenceEquals(parent, this))
+          return true;
+        parent = ((FlatViewItemBase<TItemModel, TRootView>)parent).ParentInfo.Parent;
+      }
+      return false;
     }
 
     #endregion
