@@ -70,8 +70,8 @@ public class DataPointTableItemView : SolutionItemView
 		// issue #180: Disable commands with exception of copy and export if design mode is not active
 		if (!EditingModes.Default.IsCurrent())
 		{
-			// Copying is refused outside design mode too, like paste and delete.
-			return false;
+			// Copying stays available outside design mode, unlike paste and delete.
+			return base.CanCopy();
 		}
 
 		return base.CanCopy();
