@@ -348,6 +348,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             //если нашли ресурс - подписываемся на событие изменения изображения в ресурсе
             if (imageResource != null)
             {
+                DisposeImageResourceSubscription();
                 //подписка с автоматической отменой подписки на событие в случае отсутствия единиц хранения
                 m_ImageResourceSubscription = imageResource.AddPropertyChangedHandler(
                     obj =>
