@@ -30,7 +30,9 @@ public class HorizontalDigitalSetterGadgetView : GadgetBaseView
         m_Part_Image.Top = Top;
         m_Part_Image.Left = Left;
         m_Part_Image.Width = Width;
+        m_Part_Image.ObjectWidth = Width;
         m_Part_Image.Height = Height;
+        m_Part_Image.ObjectHeight = Height;
         m_Part_Image.MetadataName = Name;
         m_Part_Image.MetadataTooltip = Tooltip;
         m_Part_Image.GadgetName = WrappedItem.TypeId;
