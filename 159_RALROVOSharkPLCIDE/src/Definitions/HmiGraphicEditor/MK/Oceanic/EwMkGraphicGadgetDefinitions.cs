@@ -734,7 +734,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic
                     "Embedded Graphic Gadgets/Oceanic",
                     new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/gauge12_16.png"),
                     "ew_Gauge8_Oceanic",
-                    typeof(Gauge14GadgetView),
+                    typeof(Gauge8GadgetView),
                     (gadget, exportParameters) => new Gauge8
                     {
                         X = ((uint)(GadgetProperties.LeftProperty.Get(gadget) / gadget.GetGridSize())),
