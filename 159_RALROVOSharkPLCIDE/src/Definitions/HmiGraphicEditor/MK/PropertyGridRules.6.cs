@@ -46,7 +46,7 @@ internal static partial class PropertyGridRules
 								// Leading of trailing whitespaces are not allowed.
 								return new ValidationException(GT._("Value contains leading or trailing whitespace characters"));
 							}
-							else if (!val.All(ch => Char.IsNumber(ch)))
+							else if (val != null && !val.All(ch => Char.IsNumber(ch)))
 							{
 								return new ValidationException(GT._("Only \"0\" to \"9\" characters are allowed"));
 							}
