@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                                     action,
                                     EwMkGraphicEditorPageProperties.PinTypeProperty.Name),
                         Validator = (x, val) => (val?.Trim() != val) ? new ValidationException(GT._("Value contains leading or trailing whitespace characters")) :
-                                        !val.All(ch => char.IsNumber(ch)) ? new ValidationException(GT._("Only \"0\" to \"9\" characters are allowed")) :
+                                        (val != null && !val.All(ch => char.IsNumber(ch))) ? new ValidationException(GT._("Only \"0\" to \"9\" characters are allowed")) :
                                         (((val?.Length > 0) && (val?.Length < 4)) || (val?.Length > 8)) ? new ValidationException(GT._("Expected numeric value with 4 to 8 digits")) :
                                         null
                     };
