@@ -77,6 +77,7 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.Oceanic
         /// The Id sequence continues through this entry, so 704 belongs to it. A new icon must not
         /// take this number.
         /// </summary>
+        [Export]
         public static IconInfo Bathroom_2x2IconInfo = new IconInfo()
         {
             Name = GT._("Bathroom 2x2 - Oceanic"),
