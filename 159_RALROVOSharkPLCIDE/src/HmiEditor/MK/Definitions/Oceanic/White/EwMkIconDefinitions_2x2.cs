@@ -33,6 +33,7 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.MK.Definitions.Oceanic.White {
 		[Export]
 		public static IconInfo OffButton_2x2IconInfo = new IconInfo { Name = GT._( "Off Button 2x2 - Oceanic White" ), Id = 0x323, GridWidth = 2, GridHeight = 2, UriString = "pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/Oceanic/Icons_30x30_white/offButton_30x30_white.png" };
 
+		[Export]
 		public static IconInfo Bathroom_2x2IconInfo = new IconInfo { Name = GT._( "Bathroom 2x2 - Oceanic White" ), Id = 0x324, GridWidth = 2, GridHeight = 2, UriString = "pack://application:,,,/RALROVO.SharkPLC.IDE.HmiEditor.MK;component/Resources/Images/Oceanic/Icons_30x30_white/bathroom_30x30_white.png" };
 
 		[Export]
