@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 // Only the Moxa instance is matched, so the other platform with the same id and
                 // configuration key never gets these flags.
-                if (platform.Equals(Platforms.m_Moxa_uc7112plus_Platform))
+                if (object.Equals(platform, Platforms.m_Moxa_uc7112plus_Platform))
                 {
                     var config = ControllerProperties_Configuration.Configuration.Get(param.Controller);
                     var moxa = FentevoControllerConfigurationProperties.MoxaSpecific.Get(config);

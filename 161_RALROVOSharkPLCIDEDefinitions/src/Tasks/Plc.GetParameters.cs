@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         // Only the IFG001 platform is singled out here, and its branch is empty, so every platform
         // currently goes straight to the result below.
-        if(lPlatform.Equals(Fentevo1Platforms.m_Ifg001))
+        if(lPlatform != null && lPlatform.Equals(Fentevo1Platforms.m_Ifg001))
         {
         }
       }

@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // Only the DMINI02 platform gets a branch here; every other platform resolved for
                 // the controller passes straight through.
-                if( PlatformsManager.Current.Get( param.Controller ).Equals( Platforms.uPlcDMINI02_Platform ) )
+                if( object.Equals( PlatformsManager.Current.Get( param.Controller ), Platforms.uPlcDMINI02_Platform ) )
                 {
                 }
             }

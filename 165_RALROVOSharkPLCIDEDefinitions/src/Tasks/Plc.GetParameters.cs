@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Same check as the write task: no prior error and the controller resolves to this
             // platform.
             if (!param.ContainsError)
-                if (PlatformsManager.Current.Get(param.Controller).Equals(Platforms.m_Upc001))
+                if (object.Equals(PlatformsManager.Current.Get(param.Controller), Platforms.m_Upc001))
                 {
                 }
 

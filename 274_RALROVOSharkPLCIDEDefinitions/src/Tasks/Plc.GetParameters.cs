@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {
             // The empty branch is intended: a task with this name must be defined on this platform
             // for the task chain to run it for these controllers.
-            if (!param.ContainsError && PlatformsManager.Current.Get(param.Controller).Equals(CaldelioWplcPlatforms.m_wplc750_8101_Platform))
+            if (!param.ContainsError && object.Equals(PlatformsManager.Current.Get(param.Controller), CaldelioWplcPlatforms.m_wplc750_8101_Platform))
             {
                 // nic tady samotny nedelam, jenom musi byt ale definovany task stejnemu jako na WplcPlatform, aby se mi provedl task
             }                      

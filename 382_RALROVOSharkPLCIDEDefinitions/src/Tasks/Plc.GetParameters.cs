@@ -30,11 +30,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				IControllerPlatform controllerType = PlatformsManager.Current.Get(param.Controller);
 				// Only these five UniPi configuration types get SSH settings read back. Any other
 				// controller type leaves the project configuration unchanged.
-				if(controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersTypeKey 
+				if(controllerType != null && (controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersTypeKey 
 					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiTypeKey 
 					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithSecEthTypeKey 
 					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiLteTypeKey 
-					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiSecEthTypeKey)
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiSecEthTypeKey))
 				{
 					// Get controller target configuration.
 					ControllerConfigurationParameters configuration = ControllerProperties_Configuration.Configuration.Get(param.Controller);
