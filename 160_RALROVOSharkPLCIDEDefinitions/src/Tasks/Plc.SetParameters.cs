@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 IControllerPlatform platform = PlatformsManager.Current.Get(param.Controller);
 
-                if (platform.Equals(Platforms.m_Moxa_uc7112plus_Platform))
+                if (platform != null && platform.Equals(Platforms.m_Moxa_uc7112plus_Platform))
                 {
                     var config = ControllerProperties_Configuration.Configuration.Get(param.Controller);
                     var moxa = FentevoControllerConfigurationProperties.MoxaSpecific.Get(config);

@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         // Singles out IFG001 only, and the branch is empty, so no platform gets extra write
         // handling in this step.
-        if(lPlatform.Equals(Fentevo1Platforms.m_Ifg001))
+        if(lPlatform != null && lPlatform.Equals(Fentevo1Platforms.m_Ifg001))
         {
         }
       }

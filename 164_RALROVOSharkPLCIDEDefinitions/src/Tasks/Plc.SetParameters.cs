@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // Only the DMINI02 platform gets a branch here; other platforms pass through with
                 // no change.
-                if( PlatformsManager.Current.Get( param.Controller ).Equals( Platforms.uPlcDMINI02_Platform ) )
+                if( object.Equals( PlatformsManager.Current.Get( param.Controller ), Platforms.uPlcDMINI02_Platform ) )
                 {
                 }
             }

@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Runs only when earlier steps reported no error and the controller resolves to this
             // platform.
             if (!param.ContainsError)
-                if (PlatformsManager.Current.Get(param.Controller).Equals(Platforms.m_Upc001))
+                if (object.Equals(PlatformsManager.Current.Get(param.Controller), Platforms.m_Upc001))
                 {
                 }
             // The result is taken from the shared parameter object, so any error set by an earlier

@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {
             // The empty branch is intended: the task must be defined under this name on this
             // platform so that it is scheduled for these controllers.
-            if (!param.ContainsError && PlatformsManager.Current.Get(param.Controller).Equals(CaldelioWplcPlatforms.m_wplc750_8101_Platform))
+            if (!param.ContainsError && object.Equals(PlatformsManager.Current.Get(param.Controller), CaldelioWplcPlatforms.m_wplc750_8101_Platform))
             {
                 // nic tady samotny nedelam, jenom musi byt ale definovany task stejnemu jako na WplcPlatform, aby se mi provedl task
             }

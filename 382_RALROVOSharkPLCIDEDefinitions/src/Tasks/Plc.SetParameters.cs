@@ -28,11 +28,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				IControllerPlatform controllerType = PlatformsManager.Current.Get(param.Controller);
 				// The same five UniPi types as in the get task. Keep both lists in step, or SSH
 				// settings go one way only.
-				if (controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersTypeKey 
+				if (controllerType != null && (controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersTypeKey 
 					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiTypeKey 
 					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithSecEthTypeKey 
 					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiLteTypeKey
-					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiSecEthTypeKey)
+					|| controllerType.ConfigurationTypeId == RpiControllerConfigurationProperties.UniPiParametersWithWifiSecEthTypeKey))
 				{
 					// Get controller target configuration.
 					ControllerConfigurationParameters configuration = ControllerProperties_Configuration.Configuration.Get(param.Controller);
