@@ -425,6 +425,7 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Configuration
                                         // alarm nasiel svoju variable
 
                                         ai = new ReactionDefinition();
+                                        ai.ConnectionID = variableConnectionId;
                                         ai.Variable = vi;
                                     }
                                     else
@@ -436,9 +437,7 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Configuration
                                         // zalozena StateVariable len z GUID a Name
 
                                         ai = new ReactionDefinition();
-                                        // ConnectionID is only set on this path; with a storage
-                                        // present the item keeps the default ConnectionID of
-                                        // ReactionDefinition.
+                                        // ConnectionID is taken from the saved cId on both paths.
                                         ai.ConnectionID = variableConnectionId;
                                         // Without storage a placeholder long variable with value 0
                                         // is built from the saved GUID and name only.
