@@ -92,11 +92,9 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Configuration
                                                 {
                                                         if (maskNode.LocalName == "StateMapping")
                                                         {
-                                                                // Values are written as Int64 but parsed here with
-                                                                // Int32.Parse. A mapping value outside the Int32
-                                                                // range makes the whole definition load as null.
+                                                                // Values are written and parsed as Int64.
                                                                 variable.StateMappings.Add(
-                                                                        new StateMask(Int32.Parse(Auxiliary.StringFromXMLAttribute(maskNode.Attributes["Value"])),
+                                                                        new StateMask(Int64.Parse(Auxiliary.StringFromXMLAttribute(maskNode.Attributes["Value"])),
                                                                         Auxiliary.StringFromXMLAttribute(maskNode.Attributes["Text"]))
                                                                         );
                                                         }
