@@ -52,6 +52,7 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime
 					id.VariableGuid = variableGuid;
 					id.VariableId = variableId;
 					id.Hour = alarmHour;
+					id.PhoneNumber = phoneNumber;
 					id.FullId = long.Parse(String.Format("{0}{1}", alarmHour, id.Id));
 					fullId = id.FullId;
 					break;
