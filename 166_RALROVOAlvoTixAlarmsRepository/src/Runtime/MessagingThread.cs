@@ -183,7 +183,10 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime
                     if (InitializeGsmModem())
                     {
                         actualSms.Counter--;
-                        mSmsQueue.Dequeue(); // Dequeue after check for validity, not after successful sending
+                        lock (mSmsQueue)
+                        {
+                            mSmsQueue.Dequeue(); // Dequeue after check for validity, not after successful sending
+                        }
 
                         ProcessGsmModemResult(SMSSender.SendSMS(mGsmModem, actualSms.Sms));
                     }
