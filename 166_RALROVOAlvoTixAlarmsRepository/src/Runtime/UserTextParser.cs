@@ -135,7 +135,7 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime
             string message = "";
 
             if (userText != null && // Text cannot be null
-                (userText.Variables.Count == 0 && connectionsManager == null || // If text does not require variable input, ConnectionsManager can be null
+                (userText.Variables.Count == 0 || // If text does not require variable input, ConnectionsManager can be null
                                                                                // (e.g. this can be set for debugging purposes)
                  userText.Variables.Count != 0 && connectionsManager != null))
             {
@@ -214,9 +214,9 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime
             }
             catch
             {
-                // will be returned automatically
+                // reported to the caller below
             }
-            return 0;
+            throw new FormatException();
         }
 
         internal static void SetDataFromUserText(UserText userText, System.Collections.ArrayList textValues, ConnectionsManager connectionsManager)
