@@ -1587,12 +1587,22 @@ this.ResumeLayout(false);
 			using(Process process = Process.Start(startInfo))
 			{
 				process.WaitForExit();
+				// RALROVO.FileManipulator.exe ends with 1 after a copy, 254 or 255 on failure.
+				if (process.ExitCode != 1)
+				{
+					throw new System.IO.IOException(String.Format("Copying the configuration file failed with exit code {0}.", process.ExitCode));
+				}
 			}
 		}
 
 		private void StoreEditedConfiguration( )
 		{
-            SetConnectionParameters(m_client_config_manager.ClientConfiguration.ClientConfig[cmbClientConnection.Text], cmbClientConnection.Text);
+            ConnectionConfig connection = m_client_config_manager.ClientConfiguration.ClientConfig[m_last_selected_connection];
+            SetConnectionParameters(connection, m_last_selected_connection);
+            if (connection != null)
+            {
+                m_last_selected_connection = connection.CID;
+            }
 		}
 
 		private void ClearConfig( bool edit_controls, bool configuration )
@@ -1729,10 +1739,14 @@ this.ResumeLayout(false);
 					else
 					{
 						// Yes is returned only after a successful save. A cancelled or failed save
-						// falls through to the final Ignore.
+						// returns Cancel so the caller stops.
 						if ( result == DialogResult.No || ( result == DialogResult.Yes && SaveConfigFile( false ) ) )
 						{
 							return result;
+						}
+						if ( result == DialogResult.Yes )
+						{
+							return DialogResult.Cancel;
 						}
 
 					}
