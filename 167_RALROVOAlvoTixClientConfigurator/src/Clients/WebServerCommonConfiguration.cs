@@ -272,8 +272,7 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
         }
 
         /// <summary>
-        /// Only user name, password, PIN and timeout are compared, so a change to port, protocol or
-        /// key settings alone reports no change.
+        /// User name, password, PIN, timeout, port, protocol and key settings are all compared.
         /// </summary>
         public bool ValuesChanged(Control edit_control)
         {
@@ -285,7 +284,11 @@ namespace RALROVO.AlvoTix.Client.Configurator.Clients
                 if ((p.tbUserName.Text != m_user_name) ||
                     (p.tbPassword.Text != m_password) ||
                     (p.tbPIN.Text != m_pin) ||
-                    (p.dtTimeout.Value != (timeoutBreakPoint + TimeSpan.FromSeconds(m_timeout))))
+                    (p.dtTimeout.Value != (timeoutBreakPoint + TimeSpan.FromSeconds(m_timeout))) ||
+                    ((int)p.nmPort.Value != m_port) ||
+                    ((p.cmbProtocol.SelectedIndex == 1) != m_secure) ||
+                    (p.tbKeyFile.Text != m_key_file) ||
+                    (p.tbKeyPassword.Text != m_key_password))
                 {
                     return (true);
                 }
