@@ -184,6 +184,10 @@ namespace RALROVO.AlvoTix.CommServer.SerialChannel
             }
             // The parser wait and this join each get the full timeout, so the call can take up to
             // twice the timeout in total.
+            if (mServerThread == null)
+            {
+                return true;
+            }
             return mServerThread.Join(timeout);
         }
 
@@ -277,7 +281,7 @@ namespace RALROVO.AlvoTix.CommServer.SerialChannel
         {
             if (mSerialChannel != null)
             {
-                mSerialChannel.WaitForData(timeout);
+                return mSerialChannel.WaitForData(timeout);
             }
             return false;
         }
@@ -312,6 +316,7 @@ namespace RALROVO.AlvoTix.CommServer.SerialChannel
                     Thread.Sleep(1000);
                 }
             }
+            mSerialChannel.Close();
         }
     }
 }
