@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using RALROVO.AlvoTix.DataAccess.Server;
 
 namespace RALROVO.AlvoTix.DataAccess.Client
@@ -51,9 +52,10 @@ namespace RALROVO.AlvoTix.DataAccess.Client
         public void Read(BinaryReader reader)
         {
             int count = reader.ReadInt32();
-            m_variable_guids = new Guid[count];
+            List<Guid> guids = new List<Guid>();
             for (int i = 0; i < count; ++i)
-                m_variable_guids[i] = new Guid(reader.ReadBytes(16));
+                guids.Add(new Guid(reader.ReadBytes(16)));
+            m_variable_guids = guids.ToArray();
         }
         #endregion
         #region IServerMessageObject Members
@@ -69,14 +71,15 @@ namespace RALROVO.AlvoTix.DataAccess.Client
 
             // get count of variables
             int length = RALROVO.Core.Platforms.GenericBitConverter.ReadInt32(RALROVO.Core.Platforms.Endianness.Intel, stream);
-            m_variable_guids = new Guid[length];
+            List<Guid> guids = new List<Guid>();
 
             // get requested guids
             for (int i = 0; i < length; ++i)
             {
                 await JalmeDor.SCADA.Runtime.Shared.Helpers.EnsureByteCount(dataCommunicator, stream, 16);
-                m_variable_guids[i] = new Guid(RALROVO.Core.Platforms.GenericBitConverter.ReadBytes(stream, 16));
+                guids.Add(new Guid(RALROVO.Core.Platforms.GenericBitConverter.ReadBytes(stream, 16)));
             }
+            m_variable_guids = guids.ToArray();
         }
         #endregion
         #region IServerMessageObject Members
