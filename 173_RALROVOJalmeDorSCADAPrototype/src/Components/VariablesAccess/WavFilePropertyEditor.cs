@@ -24,7 +24,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.Components.VariablesAccess {
         }
 
         public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
-            return base.GetEditStyle(context);
+            return UITypeEditorEditStyle.Modal;
         }
 
         public override void PaintValue(PaintValueEventArgs e) {
