@@ -289,14 +289,16 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.Dialogs
 
 			if (edSvc != null) 
 			{
+				m_listBox.SelectedIndex = -1;
 				// Blocks until the drop-down closes, either by a click in the list or by
 				// dismissal.
 				edSvc.DropDownControl(m_listBox);			
 				try
 				{
-					// If nothing is selected, SelectedIndex is -1 and that value is returned as
-					// the port.
-					value = m_listBox.SelectedIndex;
+					// If nothing is selected, SelectedIndex is -1 and the incoming value is
+					// kept.
+					if (m_listBox.SelectedIndex >= 0)
+						value = m_listBox.SelectedIndex;
 				}
 				catch
 				{
