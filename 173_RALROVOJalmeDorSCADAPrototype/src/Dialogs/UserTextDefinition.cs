@@ -250,6 +250,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.Dialogs
                 tbKeyword.Text = mUserText.Keyword;
                 foreach(UserTextPart utp in mUserText.TextParts)
                     tbUserText.Text += utp.Text;
+                lbVariables.Items.Clear();
                 foreach (VariableDefinition vd in mUserText.Variables)
                     lbVariables.Items.Add(vd);
             }
