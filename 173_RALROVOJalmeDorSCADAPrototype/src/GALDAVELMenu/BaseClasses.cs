@@ -524,9 +524,9 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.GALDAVELMenu
             {
                 if (maxCount > -1)
                 {
-                    // The post-increment check fails only after maxCount + 1 entries, so with a
-                    // cap of 8 nine states are written.
-                    if (count++ > maxCount)
+                    // The check stops once maxCount entries have been written, so with a
+                    // cap of 8 eight states are written.
+                    if (count++ >= maxCount)
                         break;
                 }
 
@@ -554,14 +554,14 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.GALDAVELMenu
             }
 
             int count = 0;
-            // Order follows dictionary enumeration order, and the same maxCount + 1 cut-off
+            // Order follows dictionary enumeration order, and the same maxCount cut-off
             // applies.
             Dictionary<int, string>.Enumerator enumerator = states.GetEnumerator();
             while (enumerator.MoveNext())
             {
                 if (maxCount > -1)
                 {
-                    if (count++ > maxCount)
+                    if (count++ >= maxCount)
                         break;
                 }
 
