@@ -217,10 +217,18 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.GALDAVELMenu
 
 			string value_string = string.Format(general_string, value);
 
-			// Every space in the number string is replaced, so with zero fill " 3.1" becomes
-			// "03.1".
+			// Every leading space is replaced, placed after any minus sign, so with zero fill
+			// " 3.1" becomes "03.1".
 			if (m_fill_with_zeros)
-				value_string = value_string.Replace(' ', '0');
+			{
+				string trimmed = value_string.TrimStart(' ');
+				string zeros = new string('0', value_string.Length - trimmed.Length);
+				string negative_sign = System.Globalization.NumberFormatInfo.CurrentInfo.NegativeSign;
+				if (trimmed.StartsWith(negative_sign, StringComparison.Ordinal))
+					value_string = negative_sign + zeros + trimmed.Substring(negative_sign.Length);
+				else
+					value_string = zeros + trimmed;
+			}
 
 			return value_string;
 		}
