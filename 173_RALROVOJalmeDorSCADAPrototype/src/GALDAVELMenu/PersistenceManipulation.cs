@@ -448,13 +448,14 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.GALDAVELMenu
 				{
 					// Writes with display timeout 0.
 					MemoryStream stream = this.GetHT100MenuDefinitionStream(0);
-					// If GetHT100MenuDefinitionStream returned null, this throws and the empty
-					// catch leaves the created file empty.
+					// If GetHT100MenuDefinitionStream returned null, this throws and the
+					// exception is passed on to the caller.
 					stream.WriteTo(file);
 					stream.Close();					
 				}
 				catch
 				{
+					throw;
 				}
 				finally
 				{
