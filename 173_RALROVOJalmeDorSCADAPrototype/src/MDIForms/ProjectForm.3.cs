@@ -375,7 +375,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.MDIForms
                         }
 
                         // This rebuilds the connections with the same rules as ExportConfigFile.
-                        // Unlike that path, it does not set SimplifiedLogin here.
+                        // Like that path, it also sets SimplifiedLogin here.
                         foreach (VariablesConnection connection in Project.VariableSelectorDialog.VariablesConnectionsContainer)
                         {
                             if (connection.VariablesProvider.VariablesConnectionType == VariablesProviderTypeEnum.Remote)
@@ -390,6 +390,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.MDIForms
                                     connectionConfig.Credentials.User = remoteVariablesProvider.UserName;
                                     connectionConfig.Credentials.Password = remoteVariablesProvider.Password;
                                     clientConfig.AddConnection(connectionConfig);
+                                    clientConfig[remoteVariablesProvider.ConnectionString].Platform.TCPNativeConfig.SimplifiedLogin = remoteVariablesProvider.MiniPLCLogin;
                                 }
                             }
                             else
