@@ -405,8 +405,9 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.MDIForms
 					// stay open for as long as an image loaded from it is used, so the bitmap
 					// should not rely on it afterwards.
 					using (Stream stream = File.OpenRead(s))
+					using (Image image = Image.FromStream(stream))
 					{
-						gadgetsImageList.Images.Add((Bitmap)Image.FromStream(stream));
+						gadgetsImageList.Images.Add(new Bitmap(image));
 					}
 				}
 
