@@ -220,8 +220,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.SchemaEditor
         m_gadgetsContainer.AddGadget(gadget);
       }
       m_selectionInProgress = false;
-      // Passes this panel's whole container, not just the gadgets that were added.
-      OnGadgetSelectionFinished(GadgetsContainer);
+      schemaDisplay1_SelectionFinished(this, null);
     }
 
     private void schemaDisplay1_ObjectDoubleClicked(object sender, GoObjectEventArgs e)
@@ -388,7 +387,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.SchemaEditor
       foreach (GoObject gadget in tmpArray)
         schemaDisplay1.Selection.Add(gadget);
       m_selectionInProgress = false;
-      OnGadgetSelectionFinished(GadgetsContainer);
+      schemaDisplay1_SelectionFinished(this, null);
     }
 
     #endregion
