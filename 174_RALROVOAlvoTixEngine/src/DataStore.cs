@@ -168,7 +168,7 @@ namespace RALROVO.AlvoTix.Engine
                 }
                 else
                 {
-                    System.Diagnostics.Process.Start("date", date);
+                    System.Diagnostics.Process.Start("date", "-u " + date);
                 }
             }
             else
