@@ -1831,8 +1831,29 @@ namespace RALROVO.AlvoTix.Engine
             StopUpdaters();
           }
         }
-        catch
+        catch(Exception ex)
         {
+          Trace.WriteLine("Engine loop terminated: " + ex.ToString(), "Runtime");
+
+          if(proxy_updater != null)
+          {
+            try{proxy_updater.Stop();}catch{}
+          }
+
+          if(jalmedor_db_store != null)
+          {
+            try{jalmedor_db_store.Stop();}catch{}
+          }
+
+          if(alarm_server_client != null)
+          {
+            try{alarm_server_client.Stop();}catch{}
+          }
+
+          if((RunMode & DeviceRunMode.RunRT) != 0)
+          {
+            try{StopUpdaters();}catch{}
+          }
         }
       }
       finally
@@ -1966,6 +1987,12 @@ namespace RALROVO.AlvoTix.Engine
             }
 
             StartUpdaters(m_alvotix_device.InternalDataStore);
+          }
+          catch
+          {
+            try{StopUpdaters();}catch{}
+            RunMode = DeviceRunMode.None;
+            throw;
           }
           finally
           {
