@@ -1355,8 +1355,8 @@ namespace RALROVO.AlvoTix.Engine
 
             Stream reqStream = null;
             string strRes = "";
-            // Every failure, whether on the request or the response, is swallowed and the result
-            // is then "". This is why UploadFile never throws on network errors.
+            // Every failure, whether on the request or the response, is passed on to the caller,
+            // so UploadFile throws on network and server errors.
             try
             {
                 reqStream = req.GetRequestStream();
@@ -1372,12 +1372,14 @@ namespace RALROVO.AlvoTix.Engine
                         int total = 0;
                     using (Stream respStream = resp.GetResponseStream())
                     {
-                            // The read stops when ContentLength bytes have been received. If the
-                            // length is -1 (unknown), nothing is read and an empty string is
-                            // returned.
+                            // The read stops when ContentLength bytes have been received or the
+                            // stream ends. If the length is -1 (unknown), nothing is read and an
+                            // empty string is returned.
                             while (total < len)
                             {
                                 int count = respStream.Read(buffer, 0, 2048);
+                                if (count <= 0)
+                                    break;
                                 total += count;
                                 ms.Write(buffer, 0, count);
                             }
@@ -1389,6 +1391,7 @@ namespace RALROVO.AlvoTix.Engine
             }
             catch (Exception)
             {
+                throw;
             }
 
             return strRes;
@@ -1415,7 +1418,7 @@ namespace RALROVO.AlvoTix.Engine
                     if (node.Name == "appSettings")
                         foreach (XmlNode node1 in node.ChildNodes)
                         {
-					if (node1.Attributes["key"] != null && node1.Attributes["key"].Value == "LCD_MENU_PATH")
+					if (node1.Attributes != null && node1.Attributes["key"] != null && node1.Attributes["key"].Value == "LCD_MENU_PATH")
 						return node1.Attributes["value"].Value;
 				}
                 }           
