@@ -56,7 +56,7 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
       }
       int j;
       int result = 0;
-      // On the REST path result stays 0, so a REST send that throws nothing still returns ERROR.
+      // On the REST path result is set to 1 once a send returns without throwing.
       bool useRestForValuePush = false;
       ValueItem valueItem;      
       AlvoTixDevice.EventLog.WriteLineToBuffer(2, 12, string.Format("0Enter InsertIntoTorsaRix with {0} values", valuesToSave.Count));      
@@ -74,6 +74,7 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
         if (valuesToSave.Count <= valuesInRequest) {
           if (useRestForValuePush) {
             mRestDataWriter.WriteValuesWebService(mValuePushAddresses, -1, AlvoTixRtId, false, valuesToSave);            
+            result = 1;
           } else {
             result = mDataManipulation.SetVariablesValues(valuesToSave);
           }
@@ -92,22 +93,30 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
           RALROVO.AlvoTix.Engine.SavingManagement.WSComparer comparer = new RALROVO.AlvoTix.Engine.SavingManagement.WSComparer(2, valuesInRequest);          
 
           // Each hit covers the slice StartIndex..StartIndex+Count. For example, 2500 values with
-          // valuesInRequest 1000 would be expected to give slices of 1000, 1000 and 500. Only the
-          // last slice's result is kept in result.
+          // valuesInRequest 1000 would be expected to give slices of 1000, 1000 and 500. If any
+          // slice fails, the whole result fails.
+          bool sliceFailed = false;
           foreach (RALROVO.AlvoTix.Engine.SavingManagement.WSAccessData wsData in webServicePurgeList.Hits(comparer)) {
             if (useRestForValuePush) {
               ValueItemsList sendValuesToSave = new ValueItemsList();
               sendValuesToSave.AddRange(valuesToSave.GetRange(wsData.StartIndex, wsData.Count));
               sendValuesToSave.ListDescription = valuesToSave.ListDescription;
               mRestDataWriter.WriteValuesWebService(mValuePushAddresses, -1, AlvoTixRtId, false, sendValuesToSave);              
+              result = 1;
             } else {
               //insert values to TorsaRix via webservice
               AlvoTixDataStorage dataStorage = new AlvoTixDataStorage(wsData.WS);
               result = dataStorage.SetVariablesValues(valuesToSave.GetRange(wsData.StartIndex, wsData.Count), System.Guid.NewGuid());
+              if (result < 1) {
+                sliceFailed = true;
+              }
             }
             wsData.Timeout = timeout;            
           }
 
+          if (sliceFailed) {
+            result = 0;
+          }
           valueItem = valuesToSave[valuesToSave.Count - 1];
         }
         // Logs the last sent item. Value.GetType() throws when Value is null, and the method then
