@@ -234,7 +234,7 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
                             break;
                         }
 
-                        startIndex += numberSaved;
+                        startIndex = i;
                     }
                 }
                 catch (Exception exc)
