@@ -154,7 +154,7 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
         IFormatter formatter = new BinaryFormatter();
         // Any exception here, including a truncated record at the end of a file, results in null.
         // The pointer is then left unchanged, so the same failing record is retried on every call.
-        Stream readStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+        using (Stream readStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)) {
         readStream.Seek(filePos, SeekOrigin.Begin);
         BinaryReader br = new BinaryReader(readStream, System.Text.Encoding.Default);
         var timestamp = br.ReadInt64();
@@ -174,6 +174,7 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
         decompressStream.Close();
 
         return valuesToSave;
+        }
       }
       catch (Exception){
       }
