@@ -620,10 +620,12 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 					}
 					
 					// With createNewGuid set, pasted variables get a fresh identity and the stored
-					// GUID is ignored. Unlike LoadDataFromXML, there is no null check on the
-					// created variable.
+					// GUID is ignored. As in LoadDataFromXML, a variable of an unknown type is
+					// skipped.
 					CommunicationVariable comm_variable =
                         CommunicationVariable.CreateVariable(type, name, unit, createNewGuid ? Guid.NewGuid() : new Guid(guid)); 
+					if (comm_variable == null)
+						break;
                     
                     driver.CreateCommunicationParameters(comm_variable);
                     BlockingVariableDefinition blocking_variable;
