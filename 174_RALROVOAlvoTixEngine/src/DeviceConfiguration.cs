@@ -1759,7 +1759,7 @@ namespace RALROVO.AlvoTix.Engine
 
             if(GetSaveRequestAndIfNeedBeResetRequest() || save_variables)
             {
-              string var_path = Path.GetDirectoryName(m_alvotix_settings.ProjectFileName)+System.IO.Path.DirectorySeparatorChar+Path.GetFileNameWithoutExtension(m_alvotix_settings.ProjectFileName)+".vars";
+              string var_path = Path.Combine(Path.GetDirectoryName(m_alvotix_settings.ProjectFileName) ?? "",Path.GetFileNameWithoutExtension(m_alvotix_settings.ProjectFileName)+".vars");
 
               // 1. saves current values
               m_alvotix_settings.SaveToXML(var_path,false,true,true,SaveMode.CurrentValues);
@@ -2091,7 +2091,7 @@ namespace RALROVO.AlvoTix.Engine
 
       if(save_data)
       {
-        string var_path = Path.GetDirectoryName(m_alvotix_settings.ProjectFileName)+System.IO.Path.DirectorySeparatorChar+Path.GetFileNameWithoutExtension(m_alvotix_settings.ProjectFileName)+".vars";
+        string var_path = Path.Combine(Path.GetDirectoryName(m_alvotix_settings.ProjectFileName) ?? "",Path.GetFileNameWithoutExtension(m_alvotix_settings.ProjectFileName)+".vars");
         m_alvotix_settings.SaveToXML(var_path,false,true,false,SaveMode.CurrentValues);
       }
     }

@@ -527,18 +527,21 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 			try
 			{
 				// Path.GetDirectoryName returns an empty string for a bare file name, and
-				// CreateDirectory throws on it; the outer catch handles that.
-				Directory.CreateDirectory(Path.GetDirectoryName(filename));
+				// CreateDirectory throws on it, so the directory is created only when one is given.
+				string directory_name = Path.GetDirectoryName(filename);
+				if (directory_name != null && directory_name.Length > 0)
+					Directory.CreateDirectory(directory_name);
 
-				string filename_temp = Path.GetDirectoryName(filename) + Path.DirectorySeparatorChar + 
-									   XmlConvert.ToString(Guid.NewGuid()) + ".tmp";
+				string filename_temp = Path.Combine(directory_name, 
+									   XmlConvert.ToString(Guid.NewGuid()) + ".tmp");
 
 				bool success = false;
 				Trace.WriteLine("4Saving project to '" + filename_temp + "' mode = " + saveMode.ToString(), "Runtime");
 
 				using(FileStream stream = new FileStream(filename_temp, System.IO.FileMode.Create, FileAccess.Write, FileShare.None))
 				{
-					success = this.SaveToXML(stream, change_project_guid, swallow_exceptions, saveMode);
+					lock(m_load_save_lock)
+						success = this.SaveToXML(stream, change_project_guid, swallow_exceptions, saveMode);
 				}
 
 				if (success == true && filename != null)
@@ -676,12 +679,11 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 								{
 									// Read the attributes
 									Guid guid = new Guid(Auxiliary.StringFromXMLAttribute(xmltr, "guid"));
-									// The time and quality attributes are read after ReadString;
-									// this relies on Auxiliary.StringFromXMLAttribute locating the
-									// attributes from the reader's new position.
-									string val = xmltr.ReadString();
+									// The time and quality attributes are read before ReadString,
+									// while the reader is still on the element.
 									string stime = Auxiliary.StringFromXMLAttribute(xmltr, "time");
 									string sstatus = Auxiliary.StringFromXMLAttribute(xmltr, "quality");
+									string val = xmltr.ReadString();
 
 									RuntimeValueAttributes attrs = new RuntimeValueAttributes();
 									if (stime != "" && sstatus != "")
@@ -897,7 +899,7 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 
 				// check if the variables are .vars or .vars2 
 				// if two file are existing we try the newest first and then the other
-				string varsfilename = Path.GetDirectoryName(m_project_file_name) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(m_project_file_name) + ".vars";
+				string varsfilename = Path.Combine(Path.GetDirectoryName(m_project_file_name), Path.GetFileNameWithoutExtension(m_project_file_name) + ".vars");
 				DateTime varsmtime = DateTime.MinValue;
 				DateTime vars2mtime = DateTime.MinValue;
 
