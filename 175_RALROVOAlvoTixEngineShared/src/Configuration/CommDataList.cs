@@ -181,10 +181,12 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 				m_variables_store.Replace(new_variable, eng_variable);
 				
 				// Hashtable.Add throws if the key is already present, and that exception is
-				// swallowed. The block-mode GUID lookup table is not updated here.
+				// swallowed. The block-mode GUID lookup table is pointed at the new variable.
 				try
 				{
 					IVariable blk_variable = m_hw_variable_to_blocking_mode[old_variable] as IVariable;
+					if (blk_variable != null)
+						m_blocking_mode_to_hw_variable[blk_variable.GUID] = new_variable;
 					m_hw_variable_to_blocking_mode.Remove(old_variable);
 					m_hw_variable_to_blocking_mode.Add(new_variable, blk_variable);
 				}
@@ -231,7 +233,11 @@ namespace RALROVO.AlvoTix.Engine.Shared.Configuration
 				if (blk_controlling != null)
 				{
 					m_variables_store.Remove(blk_controlling.GUID, false);
+					blk_controlling.OnVariableValueChanged -=
+						new VariableValueChangedDelegate(blocking_mode_engine_variable_OnVariableValueChanged);
+					m_blocking_mode_to_hw_variable.Remove(blk_controlling.GUID);
 				}
+				m_hw_variable_to_blocking_mode.Remove(comm_variable);
 
 				return true;
 			}
