@@ -236,6 +236,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
         public Boolean PrepareMappingDictionary()
         {
             m_MappingDictionary.Clear();
+            m_DefaultNotMappedValue = 0;
 
             try
             {
@@ -252,7 +253,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
 
                     if(name == String.Empty)
                     {
-                        // A mapping with no empty-name entry keeps the previous default value.
+                        // A mapping with no empty-name entry uses a default value of 0.
                         if (offset == m_FormatString.Length)//default
                         {
                             m_DefaultNotMappedValue = value64;
