@@ -24,7 +24,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
 
 			TimeVal[] p;
 			int beginning, n, p_length;
-			double tau, default_output;
+			double tau, default_output, spacing;
 
 			double buffer, buffer_t;
 			long buffer_count;
@@ -66,6 +66,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
 					else
 					{
 						this.tau = tau;
+						spacing = Math.Max(minimal_dt, tau/p_max_length);
 						// The ring is sized to one slot per minimal_dt of dead time, capped, plus
 						// margin. For tau = 10 s that is 10/0.005 + 10 = 2010 slots; the cap gives
 						// 19010. The array only ever grows, so a smaller tau reuses the larger
@@ -97,13 +98,13 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
 					return default_output;
 				}
 
-				// Samples that arrive less than minimal_dt after the youngest stored point are
+				// Samples whose average lies less than the spacing after the youngest stored point are
 				// averaged into one stored point. With a 0.001 s step, about five samples become
 				// one point, so the ring holds roughly tau/minimal_dt entries.
 				buffer_t += t;
 				buffer += input;
 				buffer_count ++;
-				if (Math.Abs(t-YoungestItem.time) >= minimal_dt)
+				if (Math.Abs(buffer_t / buffer_count - YoungestItem.time) >= spacing)
 				{
 					Add(buffer_t / buffer_count, buffer / buffer_count);
 					buffer = buffer_t = 0.0;
@@ -277,7 +278,8 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
 
 				// The state is (y, y', y''). Starting at y_init with zero derivatives makes the
 				// system begin at rest.
-				m_solution[1] = y_init;
+				if (m_order != ODEOrder.ZeroOrder)
+					m_solution[1] = y_init;
 				for (int i=2; i<=m_solution.Getn(); i++) // initial conditions set to 0
 					m_solution[i] = 0.0;
 			}
