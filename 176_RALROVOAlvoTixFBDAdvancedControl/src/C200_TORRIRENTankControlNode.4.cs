@@ -669,6 +669,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
 										case 2:
 
 											m_sub_faze++;
+											Inputs["tank_povoleni_otevreni_vody"].Variable.SetInt64Value(0, ValueAttributes.NowAndGood);
 											Inputs["tank_povoleni_zap_reg_pretlaku"].Variable.SetInt64Value(0, ValueAttributes.NowAndGood);
 											// Permission 2 also switches FIC and PIC to automatic.
 											// Permission 1 leaves them in manual.
