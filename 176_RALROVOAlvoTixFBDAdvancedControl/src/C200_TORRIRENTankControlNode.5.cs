@@ -480,6 +480,11 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
                                 fs = new FileStream(fileName, FileMode.Truncate, FileAccess.Write, FileShare.Read);
                             }
                         }
+                        else if (reader.BaseStream.Length > 0)
+                        {
+                            fs.Close();
+                            fs = new FileStream(fileName, FileMode.Truncate, FileAccess.Write, FileShare.Read);
+                        }
 
                         using (XmlTextWriter xmlAlarmWriter = new XmlTextWriter(fs, System.Text.Encoding.Default))
                         {
