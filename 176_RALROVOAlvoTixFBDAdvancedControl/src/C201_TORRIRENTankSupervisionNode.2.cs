@@ -377,7 +377,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
                     }
                 }
             }
-            catch (XmlException)
+            catch (Exception)
             {
                 Outputs["xml_error"].Variable.SetBoolValue(true, ValueAttributes.NowAndGood);
             }
