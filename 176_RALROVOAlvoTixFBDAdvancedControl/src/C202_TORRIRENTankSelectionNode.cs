@@ -320,6 +320,7 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
                     if (sw.BaseStream is FileStream && ((FileStream)sw.BaseStream).Name != this.Parameters["status_log"].Variable.GetStringValue(""))
                     {
                         sw.Close();
+                        sw = null;
                         sw = new StreamWriter(Parameters["status_log"].Variable.GetStringValue(""), true);
                         sw.AutoFlush = true;
                     }
