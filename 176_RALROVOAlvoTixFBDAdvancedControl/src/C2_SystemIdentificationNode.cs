@@ -303,9 +303,10 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
                 for (int i = 0; i <= m_input_list.Count - 1; i++)
                 {
                     val = ((TimeVal)m_input_list[i]).Val;
-                    // Samples within tol of y_infty are dropped because the log argument there is
-                    // near zero or negative. Only the rising part of the response enters the fit.
-                    if (System.Math.Abs(val - y_infty) >= tol)
+                    // Samples within tol of y_infty, or beyond it (overshoot), are dropped because
+                    // the log argument there is near zero or negative. Only the rising part of the
+                    // response enters the fit.
+                    if ((y_infty - val) * System.Math.Sign(y_infty - y_0_mean) >= tol)
                     {
                         linearized_input_list.Add(m_input_list[i] as TimeVal);
                     }
