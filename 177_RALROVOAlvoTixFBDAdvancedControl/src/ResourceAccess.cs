@@ -20,7 +20,10 @@ public class ResourceAccess
 		if (str == null)
 			return null;
 
-		return Image.FromStream(str);
+		MemoryStream ms = new MemoryStream();
+		str.CopyTo(ms);
+		ms.Position = 0;
+		return Image.FromStream(ms);
 		} //using (Stream str...
 	}
 }

@@ -29,7 +29,10 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
                // callers can end up with null images.
                return null;
             }
-            return Image.FromStream( stream );
+            System.IO.MemoryStream ms = new System.IO.MemoryStream();
+            stream.CopyTo( ms );
+            ms.Position = 0;
+            return Image.FromStream( ms );
          }
       }
    }

@@ -21,7 +21,10 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
                 }
                 else
                 {
-                    System.Drawing.Image image = System.Drawing.Image.FromStream(stream); 
+                    MemoryStream ms = new MemoryStream();
+                    stream.CopyTo(ms);
+                    ms.Position = 0;
+                    System.Drawing.Image image = System.Drawing.Image.FromStream(ms); 
                     return image;
                 }
 

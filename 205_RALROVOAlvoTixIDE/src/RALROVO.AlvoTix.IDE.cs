@@ -15,7 +15,10 @@ namespace RALROVO.AlvoTix.IDE {
                 if ((stream == null)) {
                     return null;
                 }
-                return System.Drawing.Image.FromStream(stream);
+                System.IO.MemoryStream ms = new System.IO.MemoryStream();
+                stream.CopyTo(ms);
+                ms.Position = 0;
+                return System.Drawing.Image.FromStream(ms);
             }
         }
         
