@@ -431,7 +431,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 			// A zero or negative band switches to on/off control against w + Of. For example,
 			// direct acting with w = 50 and Of = 2 gives MIN for x <= 52 and MAX above that. It
 			// also keeps the 100/Xp divisions below from running with Xp <= 0.
-			if( Xp <= 0) //amplification of the relay
+			if( Xp <= 0 && !(Inputs["enable"].Status == TerminalStatus.Relevant && !Inputs["enable"].Variable.GetBoolValue()) ) //amplification of the relay
 			{				
 				if( m_acting == ActingType.direct && x <= w + Of)
 					Outputs["y"].Variable.SetDoubleValue(MIN, ValueAttributes.NowAndGood);
