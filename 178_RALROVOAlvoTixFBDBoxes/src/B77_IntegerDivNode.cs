@@ -197,12 +197,12 @@ namespace RALROVO.AlvoTix.FBDBoxes
               Int64 x = Inputs["x"].Variable.GetInt64Value();
               
                 // Integer division truncates toward zero. Example: -7 / 2 = -3, not -4.
-                Int64 y = x / A;
+                Int64 y = (A == -1) ? unchecked(-x) : x / A;
 
               Outputs["y"].Variable.SetInt64Value(y, ValueAttributes.NowAndGood);
               // The remainder takes the sign of x. Example: -7 % 2 = -1 and 7 % -2 = 1, so x
               // always equals y*A + mod.
-              Outputs["mod"].Variable.SetInt64Value(x % A, ValueAttributes.NowAndGood);
+              Outputs["mod"].Variable.SetInt64Value((A == -1) ? 0 : x % A, ValueAttributes.NowAndGood);
               Outputs["err"].Variable.SetBoolValue(false, ValueAttributes.NowAndGood);
 
               // A zero quotient counts as non-negative. A quotient truncated to 0, such as -1 / 2,
