@@ -388,10 +388,9 @@ namespace RALROVO.AlvoTix.FBDBoxes
             for (int i = 0; i < PointCount; i++)
             {
                 m_boolMem_E[i] = new BoolVariableMemory();
-                // The edge memory is seeded from the default enable values rather than the current
-                // ones. A point whose E is already true at start can then show a rising edge on
-                // the first calibration cycle if its default was false.
-                m_boolMem_E[i].Val = Parameters["E" + (i + 1)].DefaultValue.GetBoolValue();
+                // The edge memory is seeded from the current enable values. A point whose E is
+                // already true at start does not show a rising edge on the first calibration cycle.
+                m_boolMem_E[i].Val = Parameters["E" + (i + 1)].Variable.GetBoolValue();
             }
         }
 
@@ -519,10 +518,10 @@ namespace RALROVO.AlvoTix.FBDBoxes
             //
             for (int i = 0; i < m_pointArraySorted.Length - 1; i++)
             {
-                // This check runs before the range test for each pair. So any two adjacent sorted
-                // points whose X values are within 0.00001 end the search and return the Y of the
-                // first of them, even when x lies in a later segment.
-                if (Math.Abs(m_pointArraySorted[i].x - m_pointArraySorted[i + 1].x) <= 0.00001)
+                // This check runs before the range test for each pair. Two adjacent sorted points
+                // whose X values are within 0.00001 return the Y of the first of them only when x
+                // lies within that pair; otherwise the search goes on to later segments.
+                if (Math.Abs(m_pointArraySorted[i].x - m_pointArraySorted[i + 1].x) <= 0.00001 && x <= m_pointArraySorted[i + 1].x)
                 {
                     return m_pointArraySorted[i].y;
                 }
