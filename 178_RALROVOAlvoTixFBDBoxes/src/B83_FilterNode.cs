@@ -123,7 +123,7 @@ namespace RALROVO.AlvoTix.FBDBoxes {
             mXy = mXy_prev = Inputs["x"].Variable.GetDoubleValue();	/* Start value */
             mXQ = 0;		   				    /* Average Norm */
 
-            mXI = 0;	/* The number of calls from the beginning */
+            mXI = 1;	/* The number of calls from the beginning */
 
             dt_buffer = x_buffer = 0; // Buffer data reset
             n_buffer = 0; // Buffer data reset
