@@ -278,6 +278,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
                 // because the off phase follows.
                 Tres = T - dT;
             }
+            Outputs["by"].Variable.SetBoolValue(!m_LastOutValue, ValueAttributes.NowAndGood);
+            Outputs["byn"].Variable.SetBoolValue(m_LastOutValue, ValueAttributes.NowAndGood);
             Outputs["Tres"].Variable.SetDoubleValue(Tres, ValueAttributes.NowAndGood);
         }
 
