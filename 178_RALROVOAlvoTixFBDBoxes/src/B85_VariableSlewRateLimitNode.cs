@@ -122,10 +122,10 @@ namespace RALROVO.AlvoTix.FBDBoxes
         return;
       }
 
-      // A zero or negative time passes the input straight through and leaves bs and bsn unchanged.
+      // A zero or negative time passes the input straight through and sets bs and bsn from its sign.
       if (time <= 0)  //if Tup == 0 -> immediate change - same as "no box".
       {
-        Outputs["y"].Variable.SetDoubleValue(m_memx.Val, ValueAttributes.NowAndGood);
+        SetOutput(m_memx.Val);
         return;
       }
 
