@@ -122,8 +122,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
             Outputs["mon"].Variable.SetInt64Value(datetime.Month, ValueAttributes.NowAndGood);
             Outputs["year"].Variable.SetInt64Value(datetime.Year, ValueAttributes.NowAndGood);
             // The elapsed seconds since RuntimeValueAttributes.m_epoch_start are cut toward zero
-            // by the int cast, then widened to Int64. For example, 90.7 seconds gives 90.
-            Outputs["tot"].Variable.SetInt64Value((Int64)(int)new TimeSpan(datetime.Ticks - RuntimeValueAttributes.m_epoch_start.Ticks).TotalSeconds, ValueAttributes.NowAndGood);
+            // by the Int64 cast. For example, 90.7 seconds gives 90.
+            Outputs["tot"].Variable.SetInt64Value((Int64)new TimeSpan(datetime.Ticks - RuntimeValueAttributes.m_epoch_start.Ticks).TotalSeconds, ValueAttributes.NowAndGood);
         }
 
         /// <summary>
