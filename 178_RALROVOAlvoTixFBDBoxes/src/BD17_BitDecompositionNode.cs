@@ -76,7 +76,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
                 // sign false with by1 and by3 set.
                 if (arg < 0)
                 {
-                    arg = Math.Abs(arg);
+                    arg = unchecked(-arg);
                     Outputs["sign"].Variable.SetBoolValue(false, ValueAttributes.NowAndGood);
                 }
                 else

@@ -111,9 +111,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
 				// from the absolute value. Example: x = -5 gives bs false and by1, by3 true.
 				if (x < 0)
 				{
-					// Math.Abs throws OverflowException for Int64.MinValue, so that input does not
-					// reach the outputs.
-					x = Math.Abs(x);
+					// Int64.MinValue has no positive counterpart and stays as it is.
+					x = unchecked(-x);
 					Outputs["bs"].Variable.SetBoolValue(false,
                         ValueAttributes.NowAndGood);
 				}

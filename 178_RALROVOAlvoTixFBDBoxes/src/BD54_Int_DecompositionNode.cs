@@ -146,7 +146,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
          // works on the magnitude of x.
          if (x_value < 0)
           {
-            x_value = Math.Abs(x_value);
+            x_value = unchecked(-x_value);
             this.Outputs["bs"].Variable.SetBoolValue(false, ValueAttributes.NowAndGood);
           }
           else
