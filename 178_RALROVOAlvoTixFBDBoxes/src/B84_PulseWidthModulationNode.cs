@@ -208,17 +208,15 @@ namespace RALROVO.AlvoTix.FBDBoxes
                 {
                     Outputs["by"].Variable.SetBoolValue(false, ValueAttributes.NowAndGood);
                     Outputs["byn"].Variable.SetBoolValue(true, ValueAttributes.NowAndGood);
-                    // Tres is cleared so that the next rising edge backdates the phase start by a
-                    // full period (see below).
+                    // Tres is cleared; the next rising edge starts a fresh period (see below).
                     Tres = 0;
                     Outputs["Tres"].Variable.SetDoubleValue(Tres, ValueAttributes.NowAndGood);
                     return;
                 }
                 if (_enable.IsRisingEdge)
                 {
-                    // Backdates the last change so that dT starts at T - Tres. For example, with T
-                    // = 10 and Tres = 0 after a disable, the change time becomes now - 10.
-                    m_LastOutChangeTime = environment.CurrentSimulationTime + Tres - T;
+                    // The fresh period is timed from this call, starting with the on phase.
+                    m_LastOutChangeTime = environment.CurrentSimulationTime;
                     // m_LastOutValue holds the inverse of "by". false means the output is in its
                     // on phase.
                     m_LastOutValue = false;
@@ -299,8 +297,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
         private BoolVariableMemory _enable;
 
         /// <summary>
-        /// Tres keeps its value between evaluations because the rising-edge branch reads it to
-        /// restore the phase position.
+        /// Time left in the current period, as last written to the Tres output.
         /// </summary>
         private double Tres;
         private double m_LastOutChangeTime;

@@ -71,6 +71,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
             // The first cycle is timed from initialization. m_LastOutValue starts false, so "by"
             // is on for Ttrue before the first switch.
             m_LastOutChangeTime = environment.CurrentSimulationTime;
+            Outputs["by"].Variable.SetBoolValue(!m_LastOutValue, ValueAttributes.NowAndGood);
+            Outputs["byn"].Variable.SetBoolValue(m_LastOutValue, ValueAttributes.NowAndGood);
             // An enable terminal that is not connected counts as enabled, so a later connection
             // that reads true is not taken as a rising edge.
             if (Inputs["enable"].Status == TerminalStatus.Active)
@@ -124,8 +126,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
                     Outputs["byn"].Variable.SetBoolValue(true, ValueAttributes.NowAndGood);
                     if (!Parameters["pausing"].Variable.GetBoolValue())
                     {
-                        // Without pausing, Tres = 0 makes the rising-edge branch start from a
-                        // fresh period.
+                        // Without pausing, Tres is reset to 0 and the rising-edge branch starts
+                        // a fresh period.
                         Tres = 0;
                         Outputs["Tres"].Variable.SetDoubleValue(Tres, ValueAttributes.NowAndGood);
                     }
@@ -153,9 +155,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
                     }
                     else
                     {
-                        m_LastOutChangeTime = environment.CurrentSimulationTime + Tres - Ttotal;
-                        // With Tres = 0, the change time is now - Ttotal, so elapsed equals Ttotal
-                        // on this same call.
+                        m_LastOutChangeTime = environment.CurrentSimulationTime;
+                        // The fresh period is timed from this call, starting with the on phase.
                         m_LastOutValue = false;
                         Outputs["by"].Variable.SetBoolValue(true, ValueAttributes.NowAndGood);
                         Outputs["byn"].Variable.SetBoolValue(false, ValueAttributes.NowAndGood);
