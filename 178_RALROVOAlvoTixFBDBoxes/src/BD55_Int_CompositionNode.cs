@@ -213,10 +213,10 @@ namespace RALROVO.AlvoTix.FBDBoxes
                 lo_bit = lo_bit > 63 ? 63 : lo_bit < 0 ? 0 : lo_bit;
                 hi_bit = hi_bit > 63 ? 63 : hi_bit < 0 ? 0 : hi_bit;
 
-                // A range with hi equal to lo, or hi below lo, adds nothing, so a one-bit field
-                // never reaches the output; both range parameters default to 1, so by default
-                // every input is skipped and y is 0.
-                if (hi_bit > lo_bit)
+                // A range with hi below lo adds nothing; hi equal to lo keeps a one-bit field,
+                // so with both range parameters at their default of 1 each input contributes
+                // its lowest bit.
+                if (hi_bit >= lo_bit)
                 {
                     // The field keeps hi-lo+1 bits of the input, but it is shifted up by lo, not
                     // placed after the previous field; with lo=2, hi=5 it keeps 4 bits and shifts
