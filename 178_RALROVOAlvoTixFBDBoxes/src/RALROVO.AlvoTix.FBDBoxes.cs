@@ -298,8 +298,8 @@ namespace RALROVO.AlvoTix.FBDBoxes
             if (this.Inputs["year"].Status == TerminalStatus.Required)
             {
                 year = this.Inputs["year"].Variable.GetInt64Value();
-                // Only a lower bound is applied; earlier years are moved up to 1970.
-                if (year < 1970)
+                // Earlier years are moved up to 1970; years above DateTime's limit also become 1970.
+                if (year < 1970 || year > DateTime.MaxValue.Year)
                     year = 1970;
             }
             
@@ -344,7 +344,7 @@ namespace RALROVO.AlvoTix.FBDBoxes
 
             // Months and years are validated before the day because the day limit depends on both.
             // Every field has been forced into its range by this point, so the constructor gets a
-            // valid date for years from 1970 up.
+            // valid date for any year input.
             DateTime dtTest = new DateTime( (int)year, (int) mon, (int) day, (int) hour, (int) min, (int) sec);
             // The result is signed seconds relative to the runtime's epoch_start value. Two inputs
             // one day apart differ by 86400.
