@@ -70,6 +70,7 @@ public class C103_StringToInt64MappingNodeEditor : RALROVO.EvaluationEngine.FBD.
 		try
 		{	grfx.DrawImage(m_image, new RectangleF( 0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height ));	}
 		catch	{ }
+		grfx.Dispose();
 	}
 
 	public object GetSmallImage(A.FunctionNode box)

@@ -74,6 +74,7 @@ public class C1_SystemSimulationNodeEditor : RALROVO.EvaluationEngine.FBD.UI.IFB
 		try
 		{	grfx.DrawImage(m_image, new RectangleF( 0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height ));	}
 		catch	{ }
+		grfx.Dispose();
 	}
 
 	public object GetSmallImage(A.FunctionNode box)

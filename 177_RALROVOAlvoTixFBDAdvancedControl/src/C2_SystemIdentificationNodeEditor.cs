@@ -73,6 +73,7 @@ public class C2_SystemIdentificationNodeEditor : RALROVO.EvaluationEngine.FBD.UI
 		try
 		{	grfx.DrawImage(m_image, new RectangleF( 0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height ));	}
 		catch	{ }
+		grfx.Dispose();
 	}
 
 	public object GetSmallImage(A.FunctionNode box)

@@ -80,6 +80,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{}
 			//</Generazione automatica del codice: 16-06-2005 9.49.26>
+			graph.Dispose();
 		}
 
 		/// <summary>

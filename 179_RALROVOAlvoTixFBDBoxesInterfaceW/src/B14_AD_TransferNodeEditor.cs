@@ -70,6 +70,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          catch
          {
          }
+         graphics.Dispose();
       }
 
       /// <summary>

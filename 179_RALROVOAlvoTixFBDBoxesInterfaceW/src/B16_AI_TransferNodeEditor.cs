@@ -80,6 +80,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{}
 			//</Generazione automatica del codice: 01-07-2005 15.47.39>
+			graph.Dispose();
 		}
 
 		/// <summary>

@@ -80,6 +80,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{}
 			//</Generazione automatica del codice: 28-07-2005 19.34.42>
+			graph.Dispose();
 		}
 
 		/// <summary>

@@ -61,6 +61,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             // scaled into the rectangle (0,0,40,60).
             try { g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); }
             catch { }
+            g.Dispose();
         }
 
         /* you shouldn't: call DrawBox from GetSmallImage */

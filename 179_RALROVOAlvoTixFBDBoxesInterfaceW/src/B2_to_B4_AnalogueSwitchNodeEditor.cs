@@ -162,6 +162,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
                      catch
                      {
                      }
+      g.Dispose();
     }
 
     /// <summary>

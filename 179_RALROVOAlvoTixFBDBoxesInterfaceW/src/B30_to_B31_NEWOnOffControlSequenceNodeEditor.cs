@@ -112,6 +112,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             }
             catch
             {}
+            gr.Dispose();
         }
 
         public Object GetSmallImage(FunctionNode box)

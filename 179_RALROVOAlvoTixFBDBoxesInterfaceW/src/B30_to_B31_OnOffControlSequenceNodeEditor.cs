@@ -118,6 +118,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             catch { }
             #endregion
 
+			g.Dispose();
 		}
 		//------------------------------------------------------------------------------------
 		/// <summary>

@@ -285,6 +285,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{}
 			//</Generazione automatica del codice: 06-07-2005 7.38.13>
+			graph.Dispose();
 		}
 
 		/// <summary>

@@ -77,6 +77,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             catch
             {
             }
+            newgr.Dispose();
         }
 
         /// <summary>

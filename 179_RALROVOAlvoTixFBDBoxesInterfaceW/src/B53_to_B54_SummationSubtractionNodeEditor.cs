@@ -119,6 +119,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             catch { }
             #endregion
 
+			g.Dispose();
 		}
 		//------------------------------------------------------------------------------------
 		/// <summary>

@@ -88,6 +88,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
                 }
             }
             catch {}
+             g.Dispose();
         }
 
         public object GetSmallImage(FunctionNode box) {

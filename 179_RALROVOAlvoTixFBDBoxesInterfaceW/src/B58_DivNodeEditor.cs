@@ -74,6 +74,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             }
             catch
             {}
+            gr.Dispose();
         }
 
         public Object GetSmallImage(FunctionNode box)

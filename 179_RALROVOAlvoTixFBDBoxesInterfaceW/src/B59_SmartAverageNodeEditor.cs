@@ -56,6 +56,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             g.DrawImage(m_image, new RectangleF(0.0f, 0.0f, (float)((Bitmap)bitmap).Width, (float)((Bitmap)bitmap).Height));
             }
             catch {}
+            g.Dispose();
         }
 
         public object GetSmallImage(FunctionNode box) {

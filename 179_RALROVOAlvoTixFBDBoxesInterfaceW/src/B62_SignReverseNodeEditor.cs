@@ -58,6 +58,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             // The image is scaled to the full bitmap rectangle.
             try { g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); }
             catch { }
+            g.Dispose();
         }
 
         /* you shouldn't: call DrawBox from GetSmallImage */

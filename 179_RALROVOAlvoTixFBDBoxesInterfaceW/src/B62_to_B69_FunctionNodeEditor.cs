@@ -197,6 +197,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
                     g.DrawImage(m_image_cos, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); 
             }
             catch { }
+            g.Dispose();
         }
 
         /* you shouldn't: call DrawBox from GetSmallImage */

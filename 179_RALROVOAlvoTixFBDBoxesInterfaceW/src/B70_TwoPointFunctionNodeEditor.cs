@@ -69,6 +69,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          catch
          {
          }
+         graphics.Dispose();
       }
 
       /// <summary>

@@ -135,6 +135,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{}
 			//</Generazione automatica del codice: 23-06-2005 12.18.30>
+			graph.Dispose();
 		}
 
 		/// <summary>

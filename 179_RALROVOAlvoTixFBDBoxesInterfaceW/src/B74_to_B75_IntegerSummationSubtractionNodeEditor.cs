@@ -64,6 +64,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             catch
             {
             }
+            newgr.Dispose();
         }
 
         /// <summary>

@@ -59,6 +59,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             // The image is stretched to fill the bitmap, whatever its own size.
             try { g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); }
             catch { }
+            g.Dispose();
         }
 
         /* you shouldn't: call DrawBox from GetSmallImage */

@@ -126,6 +126,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{
 			}
+			draw_board.Dispose();
 		}
 
 		/// <summary>

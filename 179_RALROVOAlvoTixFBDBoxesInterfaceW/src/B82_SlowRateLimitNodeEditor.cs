@@ -50,6 +50,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             catch(Exception e)
             {
             }
+            newgr.Dispose();
         }
 
         public System.Object GetSmallImage(RALROVO.EvaluationEngine.FBD.FunctionNode box)

@@ -80,6 +80,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{}
 			//</Generazione automatica del codice: 13-07-2005 15.01.25>
+			graph.Dispose();
 		}
 
 		/// <summary>

@@ -60,6 +60,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             // (0,0,50,50).
             try { g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); }
             catch { }
+            g.Dispose();
         }
 
         /* you shouldn't: call DrawBox from GetSmallImage */

@@ -74,6 +74,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
       catch
       {
       }
+      g.Dispose();
     }
 
     public object GetSmallImage(EvaluationEngine.FBD.FunctionNode box)

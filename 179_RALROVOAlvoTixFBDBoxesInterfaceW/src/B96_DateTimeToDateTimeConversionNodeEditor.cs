@@ -74,6 +74,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          catch
          {
          }
+         graphics.Dispose();
       }
 
       /// <summary>

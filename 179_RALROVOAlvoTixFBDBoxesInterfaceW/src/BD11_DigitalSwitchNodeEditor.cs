@@ -83,6 +83,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{
 			}
+			draw_board.Dispose();
 		}
 
 		public object GetSmallImage(EvaluationEngine.FBD.FunctionNode box)

@@ -71,6 +71,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height));            
          }
          catch  { }            
+         g.Dispose();
       }
       //------------------------------------------------------------------------------------
       /// <summary>

@@ -80,6 +80,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			catch
 			{}
 			//</Generazione automatica del codice: 30-06-2005 17.17.54>
+			graph.Dispose();
 		}
 
 		/// <summary>

@@ -199,6 +199,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          catch
          {
          }
+         graphics.Dispose();
       }
 
       /// <summary>

@@ -71,6 +71,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             catch
             {
             }
+            g.Dispose();
         }
 
 

@@ -78,6 +78,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
              catch
              {
              }
+            g.Dispose();
         }
 
         /// <summary>

@@ -64,6 +64,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms {
 				gr.DrawImage(m_image, new RectangleF(0,0,(bitmap as Bitmap).Width, (bitmap as Bitmap).Height));
 			}
 			catch{}
+			gr.Dispose();
 		}
 
 		/// <summary>

@@ -139,6 +139,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          catch
          {
          }
+         graphics.Dispose();
       }
 
       /// <summary>

@@ -36,6 +36,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             Graphics g = Graphics.FromImage(bitmap as Bitmap);
             try { g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); }
             catch { }
+            g.Dispose();
         }
 
         public object GetSmallImage(FunctionNode box) { return m_SMALL_image; }

@@ -37,6 +37,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
             Graphics g = Graphics.FromImage(bitmap as Bitmap);
             try { g.DrawImage(m_image, new RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height)); }
             catch { }
+            g.Dispose();
         }
 
         public object GetSmallImage(FunctionNode box) { return m_SMALL_image; }

@@ -88,6 +88,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
 			catch (Exception)
 			{
 			}
+			g.Dispose();
 		}
 
 		/// <summary>

@@ -86,6 +86,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
             catch {}
 
 
+            g.Dispose();
             return;
         }
 

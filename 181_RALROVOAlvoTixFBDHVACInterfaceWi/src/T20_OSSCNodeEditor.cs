@@ -85,6 +85,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
             catch {}
 
 
+            g.Dispose();
             return;
         }
 

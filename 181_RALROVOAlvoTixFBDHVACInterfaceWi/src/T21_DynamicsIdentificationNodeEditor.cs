@@ -84,6 +84,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
             catch {}
 
 
+            g.Dispose();
             return;
         }
 

@@ -63,6 +63,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
 				g.DrawImage(m_image,	new System.Drawing.RectangleF(0, 0, (bitmap as Bitmap).Width, (bitmap as Bitmap).Height));
 			}
 			catch { }
+			g.Dispose();
 		}	
 
 		public object GetSmallImage(FunctionNode box)

@@ -101,6 +101,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms
 				}
 			}
 			catch { }
+			g.Dispose();
 		}	
 
 		public object GetSmallImage(FunctionNode box)
