@@ -50,6 +50,10 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
             catch(Exception e)
             {
             }
+            finally
+            {
+            newgr.Dispose();
+            }
         }
 
         public System.Object GetSmallImage(RALROVO.EvaluationEngine.FBD.FunctionNode box)
