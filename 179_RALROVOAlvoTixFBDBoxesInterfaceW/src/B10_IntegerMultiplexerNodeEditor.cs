@@ -72,6 +72,10 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
       catch
       {
       }
+      finally
+      {
+        g.Dispose();
+      }
     }
 
     public object GetSmallImage(EvaluationEngine.FBD.FunctionNode box)
