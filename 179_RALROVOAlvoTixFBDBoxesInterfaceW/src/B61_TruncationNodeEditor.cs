@@ -79,6 +79,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
 			}
 			catch
 			{}
+			graph.Dispose();
 			//</Generazione automatica del codice: 23-06-2005 12.18.30>
 		}
 
