@@ -66,17 +66,32 @@ namespace RALROVO.Tests.Drivers
                 if ((n = stream.Read(buffer, read, buffer.Length - read)) == 0) throw new EndOfStreamException();
         }
 
-        /// <summary>The server driver on the TCP channel at a free loopback port.</summary>
-        static IClientUpdatesDriver Server(out int port)
+        /// <summary>The server driver on the TCP channel at a free loopback port; driverParams and the channel's messages when given.</summary>
+        static IClientUpdatesDriver Server(out int port, string driverParams = null, DataTransmittedDelegate messages = null)
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
 
-            IDataUpdateChannel channel = new TcpClientUpdateChannel { Name = "iec104", InstanceGUID = Guid.NewGuid() };
+            var channel = new TcpClientUpdateChannel { Name = "iec104", InstanceGUID = Guid.NewGuid() };
             channel.LoadFromXML(XmlOf($"<ChannelParams><Host>127.0.0.1</Host><Port>{port}</Port></ChannelParams>"));
-            return (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ServerDriver, channel);
+            if (messages != null)
+                channel.OnDataTransmitted += messages;
+            var driver = (IClientUpdatesDriver)new DriversManager(PluginFolder("Drivers")).CreateDriverInstance(ServerDriver, channel);
+            if (driverParams != null)
+                driver.LoadFromXML(XmlOf(driverParams));
+            return driver;
+        }
+
+        /// <summary>One measured value (short float) at object 100, registered with the driver.</summary>
+        static UpdaterItem RegisterValue(IClientUpdatesDriver driver)
+        {
+            var variable = new DoubleCommunicationVariable("p", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
+            driver.LoadCommunicationParametersFromXML(variable, XmlOf("<CommParams><InformationObjectAddress>100</InformationObjectAddress><TelegramType>M_ME_NC_1</TelegramType></CommParams>"));
+            var item = new UpdaterItem(variable);
+            driver.RegisterData(new UpdaterItemsList { item });
+            return item;
         }
 
         /// <summary>A station connected to the server once the runtime's update cycle marked the connection initialized.</summary>
@@ -165,6 +180,52 @@ namespace RALROVO.Tests.Drivers
                     reply = ReadApdu(stream);
                     Assert.Equal(new byte[] { 46, 47 }, new[] { reply[6], reply[8] });
                 }
+            }
+            finally { driver.StopDriver(); }
+        }
+
+        [Fact]
+        public void ServerSendsTheTerminationOnceTheStationAcknowledgesAFullWindow()
+        {
+            // k = 2: the confirmation and the value fill the send window, so the termination
+            // waits for the station's S-frame.
+            var driver = Server(out int port, "<DriverParams><K>2</K></DriverParams>");
+            var item = RegisterValue(driver);
+            try
+            {
+                using (var station = new TcpClient())
+                {
+                    var stream = Connect(station, port, driver, item);
+                    Assert.Equal(new byte[] { 0x68, 0x04, 0x0B, 0, 0, 0 }, Exchange(stream, 0x07)); // STARTDT act -> con
+
+                    var interrogation = new byte[] { 0x68, 0x0E, 0, 0, 0, 0, 100, 1, 6, 0, 1, 0, 0, 0, 0, 20 };
+                    stream.Write(interrogation, 0, interrogation.Length);
+                    Assert.Equal(7, ReadApdu(stream)[8]); // activation confirmed
+                    Assert.Equal(13, ReadApdu(stream)[6]); // the value
+                    Thread.Sleep(1000);
+                    stream.Write(new byte[] { 0x68, 0x04, 0x01, 0, 4, 0 }, 0, 6); // S-frame, N(R) = 2
+                    var termination = ReadApdu(stream);
+                    Assert.Equal(new byte[] { 100, 10 }, new[] { termination[6], termination[8] });
+                }
+            }
+            finally { driver.StopDriver(); }
+        }
+
+        [Fact]
+        public void ServerDropsTheConnectionOfAStationThatClosedIt()
+        {
+            var removed = new ManualResetEventSlim();
+            var driver = Server(out int port, messages: d => { if (d.Comment != null && d.Comment.Contains("Client socket removed")) removed.Set(); });
+            var item = RegisterValue(driver);
+            try
+            {
+                using (var station = new TcpClient())
+                {
+                    var stream = Connect(station, port, driver, item);
+                    Assert.Equal(new byte[] { 0x68, 0x04, 0x0B, 0, 0, 0 }, Exchange(stream, 0x07)); // STARTDT act -> con
+                }
+                // Well before the 5 * T3 (150 s) of silence that would end it otherwise.
+                Assert.True(removed.Wait(5000));
             }
             finally { driver.StopDriver(); }
         }
