@@ -6,6 +6,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using RALROVO.SCADA.Shared;
 using RALROVO.SCADA.Shared.Data;
+using RALROVO.SCADA.Shared.Diagnostics;
 using Xunit;
 
 namespace RALROVO.Tests.Scada
@@ -52,6 +53,21 @@ namespace RALROVO.Tests.Scada
 
             // The kernel's data classes refuse alike: no project or data point can be created.
             Assert.Throws<TypeInitializationException>(() => new Project());
+        }
+
+        [Fact]
+        public void StartDiagnosticsKeepAnErrorRecordedWhileStarting()
+        {
+            // As 423's OnStart: the root goes to Configure, a system module fails to load
+            // (SystemModules records it on the root), the kernel starts a project, and the root's
+            // status is read on the way (CheckCancelation reads every ancestor) before Running.
+            var scada = new DiagScada(null, "SCADA");
+            scada.SetStatus(DiagStatus.Configure);
+            scada.AddError("Loading SystemModule[m][x] failed.");
+            scada.Projects[Guid.NewGuid()].SetStatus(DiagStatus.InProgress);
+            Assert.Equal(DiagStatus.Starting, scada.Status);
+            scada.SetStatus(DiagStatus.Running);
+            Assert.Equal(DiagStatus.StartFailed, scada.Status);
         }
     }
 }
