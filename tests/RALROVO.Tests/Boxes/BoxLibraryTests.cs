@@ -5,6 +5,7 @@ using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using RALROVO.EvaluationEngine.FBD;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Channels;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers;
+using RALROVO.EvaluationEngine.FBD.Terminals;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using Xunit;
 
@@ -63,6 +64,76 @@ namespace RALROVO.Tests.Boxes
             evaluation.EvaluateAllExpressions();
             Assert.Equal(2L, mux.Outputs["validsel"].Variable.GetInt64Value());
             Assert.Equal("second", mux.Outputs["y"].Variable.GetStringValue(""));
+        }
+
+        /// <summary>A basic box alone in a program, its terminals connected to variables holding the values given, started as the runtime starts it.</summary>
+        static Evaluation Start(string box, out FunctionNode node, params (string terminal, object value)[] values)
+        {
+            node = new BoxPluginsManipulation(FBoxLibrary).CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes." + box, Guid.NewGuid());
+            foreach (var (terminal, value) in values)
+                Set(node, terminal, value);
+            var list = new ExpressionItemsList("Program");
+            list.AddExpression("box", node);
+            var group = new ExpressionGroup("Main");
+            group.AddExpressionsList(list);
+            var evaluation = new Evaluation();
+            evaluation.ExpressionGroups.AddGroup(group);
+            evaluation.InitializeExpressions(InitializationReason.RuntimeEvaluationStartup, null);
+            return evaluation;
+        }
+
+        static void Set(FunctionNode node, string terminal, object value)
+        {
+            Terminal t = node.Inputs[terminal] ?? node.Parameters[terminal];
+            t.Status = TerminalStatus.Enabled; // in use, as a connected terminal is
+            t.AttachedVariable = IVariable.CreateVariable(terminal, "", Guid.NewGuid(), value.GetType(), value);
+        }
+
+        [Fact]
+        public void PidControllerSwitchedOffGivesItsDisabledValueAlsoAsARelay()
+        {
+            // Xp = 0 makes the P controller an on/off relay; enable connected and false
+            Evaluation evaluation = Start("B32_to_B37_PIDNode", out FunctionNode pid, ("x", 20.0), ("w", 50.0), ("Xp", 0.0), ("disval", 42.0), ("enable", false));
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal(42.0, pid.Outputs["y"].Variable.GetDoubleValue());
+        }
+
+        [Fact]
+        public void PulseWidthModulationStartsEachPeriodWithItsOnPhase()
+        {
+            // T = 10 s, x = 30 of 0..100: 3 s on, 7 s off
+            Evaluation evaluation = Start("B84_PulseWidthModulationNode", out FunctionNode pwm, ("x", 30.0), ("T", 10.0), ("enable", true));
+            bool At(double seconds, bool enable = true)
+            {
+                pwm.Inputs["enable"].Variable.SetBoolValue(enable, ValueAttributes.NowAndGood);
+                pwm.Inputs["enable"].Variable.CommitValue(true, true);
+                evaluation.EvaluateAllExpressionsWithForcedEnvironment(DateTime.UtcNow, seconds);
+                Assert.NotEqual(pwm.Outputs["by"].Variable.GetBoolValue(), pwm.Outputs["byn"].Variable.GetBoolValue());
+                return pwm.Outputs["by"].Variable.GetBoolValue();
+            }
+            Assert.True(At(1));
+            Assert.False(At(4));
+            Assert.False(At(5, enable: false));
+            // enabled again: a fresh period, on first
+            Assert.True(At(6));
+            Assert.True(At(8));
+            Assert.False(At(9.5));
+        }
+
+        [Fact]
+        public void LinearInterpolationAndIntegerCompositionUseEveryPointAndField()
+        {
+            // a step at x = 5: (0,0) (5,10) (5,30) (10,40); calibration off
+            var points = new[] { (0.0, 0.0), (5.0, 10.0), (5.0, 30.0), (10.0, 40.0) }.SelectMany((p, i) => new[] {
+                ("X" + (i + 1), (object)p.Item1), ("Y" + (i + 1), (object)p.Item2), ("E" + (i + 1), (object)true) });
+            Evaluation evaluation = Start("B80_LinearInterpolationNode", out FunctionNode table, points.Append(("calibration_mode", false)).Append(("x", 8.0)).ToArray());
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal(36.0, table.Outputs["y"].Variable.GetDoubleValue(), 6);
+
+            // one-bit fields: x1 into bit 1 (the default), x2 into bit 2
+            evaluation = Start("BD55_Int_CompositionNode", out FunctionNode composition, ("x1", 1L), ("dx1", 0.0), ("x2", 1L), ("dx2", 0.0), ("in2lo", 2L), ("in2hi", 2L));
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal(3L, composition.Outputs["y"].Variable.GetInt64Value());
         }
 
         [Fact]
