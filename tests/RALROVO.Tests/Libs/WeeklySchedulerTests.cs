@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.Schedulers.WeeklyScheduler;
 using Xunit;
@@ -27,6 +29,25 @@ namespace RALROVO.Tests.Libs
             var items = control.CreateTPGValue().GetItemsCopy();
             Assert.Equal(new[] { monday22, tuesday02 }, items.Select(i => i.Start));
             Assert.Equal(new[] { true, false }, items.Select(i => i.BoolValue));
+        }
+
+        // The special-days calendar (CalendarForm's CalendarControl): January 2021, whose 1st lies in week 53 of 2020,
+        // and August 2021, which spans six weeks, are drawn with each day in its week row (cell = row, column).
+        [Fact]
+        public void AMonthIsDrawnWithEachDayInItsWeekRow()
+        {
+            var control = new CalendarControl { Size = new Size(700, 660) };
+            var grid = control.Controls.OfType<CalendarBase>().Single();
+            int Cell(DateTime month, int row, int column)
+            {
+                control.ShownMonth = month;
+                var drawn = (Bitmap)typeof(CalendarBase).GetField("m_Bitmap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
+                return drawn.GetPixel((int)((column + 0.7) * grid.Width / 7), (int)((row + 0.6) * grid.Height / 6)).ToArgb();
+            }
+            var weekday = Color.AliceBlue.ToArgb();
+            Assert.Equal(weekday, Cell(new DateTime(2021, 1, 1), 1, 0));     // Monday 4 January
+            Assert.Equal(weekday, Cell(new DateTime(2021, 8, 1), 5, 1));     // Tuesday 31 August
+            Assert.NotEqual(weekday, Cell(new DateTime(2021, 8, 1), 5, 3));  // Thursday 2 September
         }
     }
 }
