@@ -137,6 +137,33 @@ namespace RALROVO.Tests.Boxes
         }
 
         [Fact]
+        public void SystemSimulationDelaysItsInputByTheDeadTime()
+        {
+            // A ramp x = t through a dead time of 1 s, scanned every millisecond: xlag is x of 1 s before.
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            FunctionNode sim = boxes.CreateNode(AdvancedControl, "RALROVO.AlvoTix.FBDAdvancedControl.C1_SystemSimulationNode", Guid.NewGuid());
+            var x = new DoubleVariable("x", "", Guid.NewGuid(), 0.0);
+            sim.Inputs["x"].AttachedVariable = x;
+            sim.Parameters["tau"].AttachedVariable = new DoubleVariable("tau", "", Guid.NewGuid(), 1.0);
+            var list = new ExpressionItemsList("Program");
+            list.AddExpression("sim", sim);
+            var group = new ExpressionGroup("Main");
+            group.AddExpressionsList(list);
+            var evaluation = new Evaluation();
+            evaluation.ExpressionGroups.AddGroup(group);
+            evaluation.InitializeExpressions(InitializationReason.ProgramStart, null);
+
+            DateTime start = DateTime.UtcNow;
+            for (int ms = 1; ms <= 1500; ms++)
+            {
+                x.SetDoubleValue(ms / 1000.0, ValueAttributes.NowAndGood);
+                x.CommitValue(false, true);
+                evaluation.EvaluateAllExpressionsWithForcedEnvironment(start.AddMilliseconds(ms), ms / 1000.0);
+            }
+            Assert.Equal(0.5, sim.Outputs["xlag"].Variable.GetDoubleValue(), 2);
+        }
+
+        [Fact]
         public void ProgramWithAnObsoleteBoxStartsInTheRuntime()
         {
             var boxes = new BoxPluginsManipulation(FBoxLibrary);
