@@ -38,8 +38,38 @@ namespace RALROVO.Tests.RuntimeChannels
         /// <summary>Runs the host on the project and hands check a reader of the variable that waits (bounded) for a value.</summary>
         static void RunProject(Guid channelType, string channelParams, Action<Func<double, double>> check)
         {
-            RunProject(channelType, channelParams, ModbusDriver, null, ValueAccess.Read, "<CommParams><Station>1</Station><Read><StartingAddress>4</StartingAddress>"
-                + "<QuantityInputs>1</QuantityInputs><FunctionCode>ReadHoldingRegisters</FunctionCode></Read></CommParams>", (read, write) => check(read));
+            RunProject(channelType, channelParams, ModbusDriver, null, ValueAccess.Read, HoldingRegister4, (read, write) => check(read));
+        }
+
+        const string HoldingRegister4 = "<CommParams><Station>1</Station><Read><StartingAddress>4</StartingAddress>"
+            + "<QuantityInputs>1</QuantityInputs><FunctionCode>ReadHoldingRegisters</FunctionCode></Read></CommParams>";
+
+        static AlvoTixSettings NewSettings(string dir) => new AlvoTixSettings(new DriversManager(Path.Combine(dir, "Drivers")),
+            new ChannelsManager(Path.Combine(dir, "Channels")), new BoxPluginsManipulation(Path.Combine(dir, "FBoxLibrary")), Guid.NewGuid(), Guid.Empty);
+
+        /// <summary>A project of one channel, the driver on it and one variable, with the plug-ins of dir.</summary>
+        static AlvoTixSettings ProjectOfOneVariable(string dir, Guid channelType, string channelParams, Guid driverType, string driverParams,
+            ValueAccess access, string commParams, out CommunicationVariable variable)
+        {
+            var settings = NewSettings(dir);
+            IDataUpdateChannel channel = new ChannelsManager(Path.Combine(dir, "Channels")).CreateChannelInstance(channelType, "line", Guid.NewGuid());
+            var reader = XmlReader.Create(new StringReader("<ChannelParams>" + channelParams + "</ChannelParams>"));
+            reader.MoveToContent();
+            channel.LoadFromXML(reader);
+            var driver = (IClientUpdatesDriver)new DriversManager(Path.Combine(dir, "Drivers")).CreateDriverInstance(driverType, channel);
+            if (driverParams != null)
+            {
+                reader = XmlReader.Create(new StringReader(driverParams));
+                reader.MoveToContent();
+                driver.LoadFromXML(reader);
+            }
+            settings.Channels.Add(channel, driver, settings.Evaluation.Variables);
+            variable = new DoubleCommunicationVariable("v", "", access, 0, Guid.NewGuid());
+            reader = XmlReader.Create(new StringReader(commParams));
+            reader.MoveToContent();
+            driver.LoadCommunicationParametersFromXML(variable, reader);
+            settings.Channels[channel.InstanceGUID].DataList.Add(variable, null);
+            return settings;
         }
 
         /// <summary>
@@ -56,25 +86,7 @@ namespace RALROVO.Tests.RuntimeChannels
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(f, to);
             }
-            var settings = new AlvoTixSettings(new DriversManager(Path.Combine(dir, "Drivers")), new ChannelsManager(Path.Combine(dir, "Channels")),
-                new BoxPluginsManipulation(Path.Combine(dir, "FBoxLibrary")), Guid.NewGuid(), Guid.Empty);
-            IDataUpdateChannel channel = new ChannelsManager(Path.Combine(dir, "Channels")).CreateChannelInstance(channelType, "line", Guid.NewGuid());
-            var reader = XmlReader.Create(new StringReader("<ChannelParams>" + channelParams + "</ChannelParams>"));
-            reader.MoveToContent();
-            channel.LoadFromXML(reader);
-            var driver = (IClientUpdatesDriver)new DriversManager(Path.Combine(dir, "Drivers")).CreateDriverInstance(driverType, channel);
-            if (driverParams != null)
-            {
-                reader = XmlReader.Create(new StringReader(driverParams));
-                reader.MoveToContent();
-                driver.LoadFromXML(reader);
-            }
-            settings.Channels.Add(channel, driver, settings.Evaluation.Variables);
-            var variable = new DoubleCommunicationVariable("v", "", access, 0, Guid.NewGuid());
-            reader = XmlReader.Create(new StringReader(commParams));
-            reader.MoveToContent();
-            driver.LoadCommunicationParametersFromXML(variable, reader);
-            settings.Channels[channel.InstanceGUID].DataList.Add(variable, null);
+            var settings = ProjectOfOneVariable(dir, channelType, channelParams, driverType, driverParams, access, commParams, out CommunicationVariable variable);
             using (var file = File.Create(Path.Combine(dir, "plain.splcproj")))
                 Assert.True(settings.SaveToXML(file, false, false, SaveMode.Authoring));
 
@@ -109,6 +121,39 @@ namespace RALROVO.Tests.RuntimeChannels
             {
                 host.Kill();
                 host.WaitForExit(5000);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void SavedValuesComeBackWithTheirTimeAndQuality()
+        {
+            // The runtime saves its current values beside the project (.vars) and loads them with it.
+            string dir = Path.Combine(Path.GetTempPath(), "alvotix-vars-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var saved = ProjectOfOneVariable(HostDir, TcpClientChannel, "<Host>127.0.0.1</Host><Port>1</Port>", ModbusDriver, null, ValueAccess.Read,
+                    HoldingRegister4, out CommunicationVariable variable);
+                var time = new DateTime(2020, 1, 2, 3, 4, 5, 678);
+                IVariable value = saved.Evaluation.Variables[variable.GUID].EngineVariable;
+                value.SetDoubleValue(21.5, new ValueAttributes(new RuntimeValueAttributes(time, ValueQuality.Bad)));
+                value.CommitValue(false, true);
+                string project = Path.Combine(dir, "plain.splcproj");
+                using (var file = File.Create(project))
+                    Assert.True(saved.SaveToXML(file, false, false, SaveMode.Authoring));
+                saved.SaveToXML(Path.Combine(dir, "plain.vars"), false, false, false, SaveMode.CurrentValues);
+
+                var loaded = NewSettings(HostDir);
+                Assert.True(loaded.LoadFromXML(project, true, true));
+                VariableItem item = loaded.Evaluation.Variables[variable.GUID];
+                Assert.Equal(21.5, item.EngineVariable.GetDoubleValue());
+                RuntimeValueAttributes attrs = item.CommunicationVariable.GetValueData(ValueSelection.Input);
+                Assert.Equal(time, attrs.Time);
+                Assert.Equal(ValueQuality.Bad, attrs.Quality);
+            }
+            finally
+            {
                 Directory.Delete(dir, true);
             }
         }
