@@ -5,11 +5,13 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using RALROVO.AlvoTix.AlarmsRepository.Configuration;
 using RALROVO.AlvoTix.AlarmsRepository.Runtime;
 using RALROVO.AlvoTix.DataAccess;
 using RALROVO.AlvoTix.DataAccess.Client;
 using RALROVO.AlvoTix.DataAccess.RemoteAccess;
 using RALROVO.AlvoTix.DataAccess.Server;
+using RALROVO.AlvoTix.GeneralRuntimeAccessor;
 using RALROVO.AlvoTix.Touchscreen;
 using RALROVO.EvaluationEngine.FBD.Variables;
 using Xunit;
@@ -106,6 +108,65 @@ namespace RALROVO.Tests.Clients
                 TouchscreenConfiguration.CurrentConfiguration.AlarmDefinitionFile = "";
                 if (!host.HasExited) host.Kill();
                 host.WaitForExit(5000);
+            }
+        }
+
+        // 166's SMS job as 211 wires it: the alarm controller on the touchscreen's connections loads
+        // its reactions file (user texts, GSM rights) and a text the modem reads goes to SMSOperator.
+        [Fact]
+        public void SmsKeywordsAreAnsweredAndSetStatesAndAnAlarmIsAcknowledgedByItsRecipient()
+        {
+            Guid mode = Guid.NewGuid(), pump = Guid.NewGuid();
+            using (var runtime = new RALROVO.Tests.DataAccess.TestRuntime())
+            {
+                runtime.Values[mode] = new VariableImage(mode, 5L, VariableType.Integer, ValueAttributes.NowAndGood);
+                string config = Path.GetTempFileName(), reactions = Path.GetTempFileName();
+                File.WriteAllText(config, "<touchscreenConfig xmlns='http://dev.jalmedor.net/xml/config/client/tcp'><connection cid='AlvoTix'><host>127.0.0.1</host><port>" +
+                    runtime.Port + "</port><credentials><user>admin</user><password>rw</password></credentials></connection></touchscreenConfig>");
+                var rc = new ReactionConfiguration();
+                rc.CommonGsmModemSettings.ComPort = 0; // "don't use GSM": no modem here, its texts are handed over below
+                rc.CommonGsmModemSettings.Rights.Add(new GSMRight("+111", GSMAccessRight.Read | GSMAccessRight.Write));
+                var hello = new UserText { Keyword = "HELLO" };
+                hello.TextParts.Add(new UserTextPart(UserTextPart.PartType.Static, "Plant OK", "", ""));
+                var modeText = new UserText { Keyword = "MODE" };
+                modeText.TextParts.Add(new UserTextPart(UserTextPart.PartType.Variable, "#", "", ""));
+                var definition = new VariableDefinition("AlvoTix", "Mode", mode, VariableDefinition.VariableRepresentation.Digital);
+                definition.StateMappings.Add(new VariableDefinition.StateMask(1L << 32, "HIGH")); // past Int32
+                modeText.Variables.Add(definition);
+                rc.MessagingUserTexts.Add(hello);
+                rc.MessagingUserTexts.Add(modeText);
+                rc.SaveToXML(reactions);
+
+                var connections = new ConnectionsManager(new ClientConfig(config));
+                var alarms = new AlarmsController(connections);
+                alarms.LoadConfiguration(reactions, false);
+                connections.StartRefresh();
+                try
+                {
+                    Assert.True(WaitFor(() => connections.LoggedIn, () => { }));
+                    Func<string, string, SmsInfo> sms = (number, text) => SMSOperator.ProcessSms(number, text, connections, null,
+                        alarms.AlarmReactionConfiguration.MessagingUserTexts, alarms.AlarmReactionConfiguration.CommonGsmModemSettings, alarms.AlarmsID);
+
+                    Assert.Equal("Plant OK", sms("+111", "HELLO").Text); // a keyword without variables answers its text
+                    sms("+111", "MODE HIGH");
+                    sms("+111", "MODE nonsense"); // no state of MODE: the variable keeps its value
+
+                    // An alarm SMS's number, as the controller gives it, taken by another alarm an hour later:
+                    // its acknowledgement comes from that alarm's recipient.
+                    alarms.AlarmsID.CreateID(mode, "svc://AlvoTix/" + mode, 10, "+222");
+                    alarms.AlarmsID.ReleaseID(mode);
+                    long id = alarms.AlarmsID.CreateID(pump, "svc://AlvoTix/" + pump, 11, "+333");
+                    sms("+333", "A " + id);
+                    Assert.True(WaitFor(() => runtime.Values.ContainsKey(pump), () => { })); // the runtime takes the writes in turn
+                    Assert.Equal(1L, Convert.ToInt64(runtime.Values[pump].Value));
+                    Assert.Equal(1L << 32, Convert.ToInt64(runtime.Values[mode].Value));
+                }
+                finally
+                {
+                    connections.StopRefresh();
+                    File.Delete(config);
+                    File.Delete(reactions);
+                }
             }
         }
     }
