@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using RALROVO.AlvoTix.Client.Configurator;
 using RALROVO.AlvoTix.DataAccess.Client;
 using Xunit;
@@ -44,6 +46,42 @@ namespace RALROVO.Tests.Clients
             Assert.Equal(clientId, reopened.ClientConfiguration.ClientConfigurationProperties.ID);
             Assert.Equal("First", (string)reopened.GetConnections()[0]);
             File.Delete(file);
+        }
+
+        // The form as 173 starts it on a file (-o, relative): a connection renamed in its name box
+        // and saved with Save is written under its new name.
+        [Fact]
+        public void ConnectionRenamedInTheFormIsSavedUnderItsNewName()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "clientcfg_" + Guid.NewGuid().ToString("N")), cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(dir);
+            var manager = new ClientConfigurationManager();
+            foreach (IClientConfigurationProperties client in manager.GetClients())
+                if (client.ID == "General")
+                    manager.ClientConfiguration.ClientConfigurationProperties = client;
+            manager.ClientConfiguration.ClientConfig.SaveClientCommonSpecificToXml += manager.ClientConfiguration.ClientCommon.SaveToXML;
+            manager.CreateNewConnection("First", "127.0.0.1", 12346, "admin", "rw");
+            Assert.True(manager.SaveConfiguration(Path.Combine(dir, "client.config")));
+            Directory.SetCurrentDirectory(dir);
+            try
+            {
+                using (var form = new ClientConfigurationForm(new[] { "-o", "client.config" }))
+                {
+                    form.Show();
+                    form.Controls.Find("tbConnectionID", true)[0].Text = "Second";
+                    BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                    typeof(ClientConfigurationForm).GetMethod("tbConnectionID_Leave", flags).Invoke(form, new object[] { null, EventArgs.Empty }); // the user leaves the box
+                    ((Button)form.Controls.Find("btSave", true)[0]).PerformClick();
+                }
+                var read = new ClientConfig(Path.Combine(dir, "client.config"));
+                Assert.Equal(1, read.Count);
+                Assert.Equal("Second", read[0].CID);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+                Directory.Delete(dir, true);
+            }
         }
     }
 }
