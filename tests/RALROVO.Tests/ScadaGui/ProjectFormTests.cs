@@ -242,5 +242,39 @@ namespace RALROVO.Tests.ScadaGui
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void AfterAnAlignmentThePropertiesShowTheSelectedGadgetsOnly()
+        {
+            string dir = TempDir(), cwd = Environment.CurrentDirectory;
+            try
+            {
+                // a panel "Hall" with three indicators
+                var project = TouchEditProject.GetDefaultInstance();
+                project.Path = dir;
+                project.Name = "plant";
+                var panel = GadgetsContainer.GetDefaultInstance();
+                panel.PanelName = "Hall";
+                project.Schemas.Add(panel);
+                for (int i = 0; i < 3; i++)
+                    panel.AddGadget((IndicatorGadget)IndicatorGadget.GetDefaultInstance().VirtualClone());
+                project.SaveToXML();
+
+                var form = new ProjectForm(Path.Combine(dir, "plant.touch"));
+                form.Show();
+                var tabs = (TabControl)form.Controls.Find("uiTabSchemas", true).Single();
+                PanelControl shown = ((UiTabPanel)tabs.TabPages[0]).Panel;
+                foreach (GadgetBase gadget in shown.GadgetsContainer.Cast<GadgetBase>().Take(2))
+                    shown.SchemaDisplay.Selection.Add(gadget.GoObject); // the user selects two of them
+                Click(form, "Lefts");
+                Assert.Equal(2, ((PropertyGrid)form.Controls.Find("pgExistingGadgetProp", true).Single()).SelectedObjects.Length);
+                CloseSaved(form);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
