@@ -72,13 +72,19 @@ namespace RALROVO.Tests.Boxes
             node = new BoxPluginsManipulation(FBoxLibrary).CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes." + box, Guid.NewGuid());
             foreach (var (terminal, value) in values)
                 Set(node, terminal, value);
+            return Program(node);
+        }
+
+        /// <summary>A program of the one box, initialized for the reason given (the runtime starts a program uncompiled, as DeviceConfiguration does).</summary>
+        static Evaluation Program(FunctionNode node, InitializationReason reason = InitializationReason.RuntimeEvaluationStartup)
+        {
             var list = new ExpressionItemsList("Program");
             list.AddExpression("box", node);
             var group = new ExpressionGroup("Main");
             group.AddExpressionsList(list);
             var evaluation = new Evaluation();
             evaluation.ExpressionGroups.AddGroup(group);
-            evaluation.InitializeExpressions(InitializationReason.RuntimeEvaluationStartup, null);
+            evaluation.InitializeExpressions(reason, null);
             return evaluation;
         }
 
@@ -145,13 +151,7 @@ namespace RALROVO.Tests.Boxes
             var x = new DoubleVariable("x", "", Guid.NewGuid(), 0.0);
             sim.Inputs["x"].AttachedVariable = x;
             sim.Parameters["tau"].AttachedVariable = new DoubleVariable("tau", "", Guid.NewGuid(), 1.0);
-            var list = new ExpressionItemsList("Program");
-            list.AddExpression("sim", sim);
-            var group = new ExpressionGroup("Main");
-            group.AddExpressionsList(list);
-            var evaluation = new Evaluation();
-            evaluation.ExpressionGroups.AddGroup(group);
-            evaluation.InitializeExpressions(InitializationReason.ProgramStart, null);
+            Evaluation evaluation = Program(sim, InitializationReason.ProgramStart);
 
             DateTime start = DateTime.UtcNow;
             for (int ms = 1; ms <= 1500; ms++)
@@ -169,16 +169,7 @@ namespace RALROVO.Tests.Boxes
             var boxes = new BoxPluginsManipulation(FBoxLibrary);
             FunctionNode bits = boxes.CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes.BD17_BitDecompositionNode", Guid.NewGuid());
             bits.Inputs["x"].AttachedVariable = new Int64Variable("x", "", Guid.NewGuid(), 5L);
-            var list = new ExpressionItemsList("Program");
-            list.AddExpression("bits", bits);
-            var group = new ExpressionGroup("Main");
-            group.AddExpressionsList(list);
-            var evaluation = new Evaluation();
-            evaluation.ExpressionGroups.AddGroup(group);
-
-            // The runtime starts a program uncompiled, as DeviceConfiguration does.
-            evaluation.InitializeExpressions(InitializationReason.RuntimeEvaluationStartup, null);
-            evaluation.EvaluateAllExpressions();
+            Program(bits).EvaluateAllExpressions();
             Assert.True(bits.Outputs["by1"].Variable.GetBoolValue());
             Assert.False(bits.Outputs["by2"].Variable.GetBoolValue());
         }
