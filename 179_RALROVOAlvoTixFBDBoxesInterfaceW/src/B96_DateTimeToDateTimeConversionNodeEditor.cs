@@ -30,7 +30,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          // stopping the other loads.
          try
          {
-            m_image = ResourceAccess.GetImageResource( "B98_TotalSecToDateTimeConversionNode.png" );
+            m_image = ResourceAccess.GetImageResource( "B96_DateTimeToDateTimeConversionNode.png" );
          }
          catch
          {
@@ -38,7 +38,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          }
          try
          {
-            m_SMALL_image = ResourceAccess.GetImageResource( "SMALL_B98_TotalSecToDateTimeConversionNode.gif" );
+            m_SMALL_image = ResourceAccess.GetImageResource( "SMALL_B96_DateTimeToDateTimeConversionNode.gif" );
          }
          catch
          {
@@ -46,7 +46,7 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms
          }
          try
          {
-            m_resources = new ResourceManager( "RALROVO.AlvoTix.FBDBoxes.Interface.WinForms.IntegratedHelp.B98", System.Reflection.Assembly.GetExecutingAssembly() );
+            m_resources = new ResourceManager( "RALROVO.AlvoTix.FBDBoxes.Interface.WinForms.IntegratedHelp.B96", System.Reflection.Assembly.GetExecutingAssembly() );
          }
          catch
          {
