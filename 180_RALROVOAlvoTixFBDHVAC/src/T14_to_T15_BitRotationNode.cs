@@ -137,11 +137,14 @@ namespace RALROVO.AlvoTix.FBDHVAC
                 {
                     n_of_enabled_outputs++;
                     list_of_enabled[n_of_enabled_outputs] = i;
-                    // The enabled outputs start from their ini values. shift is not reset here, so
-                    // the rotation resumes at the last offset.
+                    // The enabled outputs start from their ini values. shift is kept (set back to 0
+                    // below only when it no longer fits the enabled outputs), so the rotation resumes
+                    // at the last offset.
                     Outputs["by" + i.ToString()].Variable.SetBoolValue(Parameters["ini" + i.ToString()].Variable.GetBoolValue(), ValueAttributes.NowAndGood);
                 }
             }
+
+            if (shift > n_of_enabled_outputs - 1) shift = 0;
 
             // The previous states take the current inputs, so a level that is already high or low
             // at start gives no edge.
