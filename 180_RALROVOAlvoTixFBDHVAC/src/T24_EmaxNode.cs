@@ -181,7 +181,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
 					m_group[n_groups].bygrp = Outputs["bygrp" + (j + 1)];
 					m_group[n_groups].d = Parameters["d" + (j + 1)];
 					m_group[n_groups].Initialize();
-					m_group[n_groups].OnInit(tnow);
+					m_group[n_groups].OnInit(m_t_in.Val);
 					m_group[n_groups].name = j + 1;
 					n_groups++;
 				}
@@ -248,6 +248,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
 			else
 				Outputs["bwarn"].Variable.SetBoolValue(false, ValueAttributes.NowAndGood);
 
+			double tlast = m_t_in.LastVal + time_period * tperiod;
 			// start of a new period
 			if (m_t_in.LastVal > m_t_in.Val + 0.2 * tperiod)
 				time_period++;
@@ -255,7 +256,6 @@ namespace RALROVO.AlvoTix.FBDHVAC
 			// so a scheduled switch-on time set in one period still compares correctly against
 			// times in the next. With tperiod 900 and two finished periods, a tin of 30 gives tnow
 			// 1830.
-			double tlast = m_t_in.LastVal + time_period * tperiod;
 			double tnow = m_t_in.Val + time_period * tperiod;
 
 			// On rollover, every group that is off is asked to switch on and the lists are
@@ -405,6 +405,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
 				{
 					bygrp.Variable.SetBoolValue(true, ValueAttributes.NowAndGood);
 					t_last_on = tnow;
+					t_on_Tfmax = -1.0;
 					return;
 				}
 				// minimum off time not yet elapsed, switch on later
