@@ -74,10 +74,9 @@ namespace RALROVO.AlvoTix.FBDHVAC
       const double A = 17.2694;
       const double B = 238.3;
 
-      // RH is clamped to 0..100 % and temp to at least 0 °C, so a negative temperature is computed
-      // as 0 °C.
+      // RH is clamped to 0..100 %.
       double RH = Math.Min(100, Math.Max (0, Parameters["RH"].Variable.GetDoubleValue()));
-      double temp = Math.Max(0, Parameters["temp"].Variable.GetDoubleValue());
+      double temp = Parameters["temp"].Variable.GetDoubleValue();
 
       double Dp  = 0;
 
