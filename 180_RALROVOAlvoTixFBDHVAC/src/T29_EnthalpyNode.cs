@@ -42,7 +42,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
 
             // Pressure comes in as an input terminal because it may be wired from other logic.
             // Temperature and RH are parameters with the defaults 22 °C and 70 %.
-            DoubleVariable pVariable = new DoubleVariable("p", "Pa", 0, this);
+            DoubleVariable pVariable = new DoubleVariable("p", "Pa", 101325, this);
             m_inputs.AddTerminal(new InputTerminal(
                 TerminalParameters.CreateParameters(
                 this,
