@@ -279,7 +279,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
 			if(m_t_nochange <= environment.CurrentSimulationTime)
 			{
 				// If the value drifted more than d since the last change
-				if(Math.Abs(mx - mx_prev) >= d)
+				if(Math.Abs(mx - mx_prev) > d)
 				{
 					// Pulse length is the stroke fraction times the full-stroke time. Example: 20
 					// % -> 50 % with Trun 65 s gives 0.30 * 65 = 19.5 s of open.
