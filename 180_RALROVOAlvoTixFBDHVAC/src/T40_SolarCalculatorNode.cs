@@ -254,9 +254,9 @@ namespace RALROVO.AlvoTix.FBDHVAC
             DateTime tmeAktuellerSonnenstand
                 = (DateTime)Inputs[TERMINALNAME_INPUT].Variable.GetValue();
             double longitude
-                = (double)Parameters[TERMINALNAME_LONGITUDE].Variable.GetValue();
+                = Convert.ToDouble(Parameters[TERMINALNAME_LONGITUDE].Variable.GetValue());
             double latitude
-                = (double)Parameters[TERMINALNAME_LATITUDE].Variable.GetValue();
+                = Convert.ToDouble(Parameters[TERMINALNAME_LATITUDE].Variable.GetValue());
 
 
             int year = tmeAktuellerSonnenstand.Year;
@@ -265,10 +265,10 @@ namespace RALROVO.AlvoTix.FBDHVAC
             // Seconds are ignored. Example: 14:30:59 gives 14.5.
             double h = (double)
                 tmeAktuellerSonnenstand.Hour + ((double)tmeAktuellerSonnenstand.Minute / 60);
-            // Offset of this machine's zone at evaluation time, not at the input date.
-            // TimeSpan.Hours keeps only whole hours, so +05:30 gives 5.
+            // Offset of this machine's zone at the input date.
+            // TimeSpan.TotalHours keeps fractional hours, so +05:30 gives 5.5.
             double zonestd
-                = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours;
+                = System.TimeZone.CurrentTimeZone.GetUtcOffset(tmeAktuellerSonnenstand).TotalHours;
             // Universal time in hours. Example: 14:30 local with offset 2 gives 12.5.
             double hour = h - zonestd;
             // Main variables
