@@ -357,9 +357,10 @@ namespace RALROVO.AlvoTix.FBDHVAC
         public override void Evaluate(RALROVO.EvaluationEngine.FBD.Environment environment)
         {
             m_TimeBase.UpdateTime();
-            // The time is captured here, before any statistic runs, and this is the value written
-            // as LastEnergeticTimeStamp.
-            m_LastDateTimeInXml = m_TimeBase.Time;
+            // The time is captured here, before any statistic runs (on the first generation, after
+            // the sync with the stored state), and this is the value written as LastEnergeticTimeStamp.
+            if (environment.CurrentGeneration != 1)
+                m_LastDateTimeInXml = m_TimeBase.Time;
             // All interval boundary signals are handled first, before any input is read. This
             // happens in the same evaluation that follows the one where the boundary was detected.
             for (int i = 0; i < m_intervals.Length; i++)
@@ -426,6 +427,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
                 // The time is refreshed after the zero updates so that the boundary check at the
                 // end of this evaluation sees the current clock.
                 m_TimeBase.UpdateTime();
+                m_LastDateTimeInXml = m_TimeBase.Time;
             }
             else
             {
