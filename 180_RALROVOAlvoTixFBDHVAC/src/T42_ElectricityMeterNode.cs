@@ -495,7 +495,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
             }
 
             // Any drop of the raw value without a reset edge is treated as a rollover.
-            if (c_mem.Difference < 0)
+            if (c_mem.Difference < 0 && !rst_mem.IsRisingEdge)
             {
                 //roll-over/OF
                 m_add[(int)type] += c_mem.LastVal - c_mem.Val + 1;
