@@ -271,9 +271,9 @@ namespace RALROVO.AlvoTix.FBDHVAC
         /// -----------------------------------------------------------------------------
         private bool RegulationProlonged(Environment environment)
         {
-            // This reads the raw input without the 0–100 clamp that Evaluate applies, so it is
-            // compared and passed to Set unclamped.
-            double desired_val = Inputs["x"].Variable.GetDoubleValue();
+            // This reads the input with the same 0–100 clamp that Evaluate applies, so it is
+            // compared and passed to Set clamped.
+            double desired_val = Math.Max(0, Math.Min(100, Inputs["x"].Variable.GetDoubleValue()));
 
             // Left arrow 
             if (IsLeftRegulating() && desired_val < m_desired_val)
