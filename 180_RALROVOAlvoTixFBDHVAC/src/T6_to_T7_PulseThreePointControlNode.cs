@@ -334,7 +334,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
                 // Dead band. A change smaller than tol since the last acted-on demand gives no
                 // pulse. mx_prev is not updated here, so small drifts accumulate until they reach
                 // tol.
-                if (Math.Abs(mx - mx_prev) >= tol)
+                if (Math.Abs(mx - mx_prev) >= tol && mx != mx_prev)
                 {
                     if (mx > mx_prev)
                         m_status = StatusType.open;
