@@ -710,7 +710,7 @@ namespace RALROVO.AlvoTix.FBDHVAC
             int nnn1 = (int)Math.Floor((environment.CurrentSimulationTime - environment.SimulationDeltaT) / T);
             int nnn2 = (int)Math.Floor((environment.CurrentSimulationTime) / T);
             if (nnn1 != nnn2)
-            { return (is_T_protaceni = true); }
+            { return true; }
             else
                 return false;
         }
@@ -758,11 +758,11 @@ namespace RALROVO.AlvoTix.FBDHVAC
         private void Update_y(Environment environment)
         {
             double update = 0;
-            // The position estimate moves by DeltaT / Trun * 100 percent per driven step. For
+            // The position estimate moves by DeltaT / (Trclose or Tropen) * 100 percent per driven step. For
             // example, 0.1 / 65 * 100 ≈ 0.154 % per step, and it is clamped to 0..100. It has to
             // run every step, before the outputs for this step change.
-            if (m__close & !m__open) { update = -environment.SimulationDeltaT / Trun * 100; }
-            else { if (!m__close & m__open) { update = environment.SimulationDeltaT / Trun * 100; } }
+            if (m__close & !m__open) { update = -environment.SimulationDeltaT / Trc * 100; }
+            else { if (!m__close & m__open) { update = environment.SimulationDeltaT / Tro * 100; } }
             m__y += update;
             m__y = Math.Min(100, Math.Max(0, m__y));
             Outputs["y"].Variable.SetDoubleValue(m__y, ValueAttributes.NowAndGood);
