@@ -461,11 +461,11 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
                 MessageBox.Show("BoolTPG_Load: problem during transforming FunctionNode to TPGSetup! " + ex.Message);
             }
 
-            // Reads only the first two selector items, so the loaded setup must hold at least two.
+            // Reads at most the first two selector items; missing items are skipped.
             // Each is matched by its value text, case-insensitively, so the order in the XML does
             // not matter. An item whose value is neither "false" nor "true" is ignored, and its
             // box keeps the designer default ("Off"/Blue or "On"/Red).
-            for (int i = 0; i < 2; ++i)
+            for (int i = 0; i < 2 && i < m_tpgsetup.SelectorItems.Count; ++i)
             {
                 TPGSetup.SelectorItem si = m_tpgsetup.SelectorItems[i] as TPGSetup.SelectorItem;
                 object val = si.Value;
@@ -636,7 +636,8 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
             // Runtime attributes are applied first, so they are stored even when SaveXMLString
             // rejects equal colours.
             ApplyRuntimeAttributes();
-            SaveXMLString();
+            if (SaveXMLString() == "")
+                this.DialogResult = DialogResult.None;
         }
     }
 }
