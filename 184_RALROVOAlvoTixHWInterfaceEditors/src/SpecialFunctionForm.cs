@@ -528,7 +528,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
 
             }
 
-            Clipboard.SetText(strings_to_copy.ToString());
+            if (strings_to_copy.Length > 0)
+                Clipboard.SetText(strings_to_copy.ToString());
         }
     }
 }
