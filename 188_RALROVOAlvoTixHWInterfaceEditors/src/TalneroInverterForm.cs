@@ -15,6 +15,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Talnero
 			InitializeComponent();
 			m_CommVars = comm_vars;
 			SetControls();
+			FormClosing += TalneroInverterForm_FormClosing;
 		}
 
 		private void SetControls()
@@ -66,14 +67,23 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Talnero
 			{
 				try
 				{
-                    // If DeviceId isn't numeric, the exception skips this variable, leaving its
-                    // address and name unchanged.
+                    // FormClosing keeps OK from closing the form while DeviceId isn't numeric.
                     TalneroCommon.SetDeviceVariableAddress(comm_var, (int)(udNodeId.Value), Convert.ToInt32(tbDeviceId.Text));
 					comm_var.Name = tb.Text;
 				}
 				catch { }
 			}
 			);
+		}
+
+		private void TalneroInverterForm_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			int device_id;
+			if (DialogResult == DialogResult.OK && !int.TryParse(tbDeviceId.Text, out device_id))
+			{
+				MessageBox.Show(this, "DeviceId must be an integer.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				e.Cancel = true;
+			}
 		}
 
 		private void AddPrefix(TextBox tb, CommunicationVariable comm_var)

@@ -558,6 +558,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Talnero
 			// This runs after InitializeComponent because it looks up the designer-created
 			// controls by name.
 			SetControls();
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.TalneroStringForm_FormClosing);
 		}
 		
 		#region Commands
@@ -622,9 +623,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Talnero
 			{
 				try 
 				{
-					// Every variable gets the same node and device address. If the DeviceId text
-					// is not an integer, this throws before the name is set, so neither address
-					// nor name changes.
+					// Every variable gets the same node and device address. FormClosing keeps
+					// OK from closing the form while the DeviceId text is not an integer.
 					TalneroCommon.SetDeviceVariableAddress(comm_var,(int)udNodeId.Value,System.Convert.ToInt32(tbDeviceId.Text));
                     comm_var.Name = tb.Text;
 				}
@@ -632,6 +632,16 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Talnero
 				return;
 			}
 			);
+		}
+		
+		private void TalneroStringForm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+		{
+			int device_id;
+			if(DialogResult==System.Windows.Forms.DialogResult.OK && !int.TryParse(tbDeviceId.Text,out device_id))
+			{
+				System.Windows.Forms.MessageBox.Show(this,"DeviceId must be an integer.",Text,System.Windows.Forms.MessageBoxButtons.OK,System.Windows.Forms.MessageBoxIcon.Error);
+				e.Cancel=true;
+			}
 		}
 		
 		private void AddPrefix(System.Windows.Forms.TextBox tb,RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable comm_var)
