@@ -215,15 +215,16 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 				try
 				{
 					// The driver is started for each batch and always stopped in the finally
-					// block, even when a write throws. Errors are then caught here and not passed
-					// to the caller.
+					// block, even when a write throws. A write the device doesn't confirm, and any
+					// error, is passed on to the caller.
 					m_driver.InitDriver(null);
 					try
 					{
 						for (int I = 0; I < variables_to_write.Length; I++)
 						{
 							RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem item = new RALROVO.JalmeDor.SCADA.Runtime.Shared.DataUpdating.UpdaterItem(variables_to_write[I]);
-							m_driver.WriteItem(item);
+							if (!m_driver.WriteItem(item))
+								throw new InvalidOperationException("The device did not confirm the write.");
 						}
 					}
 					finally
@@ -233,6 +234,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 				}
 				catch
 				{
+					throw;
 				}
 			}
 		}
@@ -299,19 +301,33 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 		}
 
         /// <summary>
-        /// The restart message is shown whether or not the write succeeded.
+        /// The restart message is shown only when the write succeeded.
         /// </summary>
         private void btSetAddress_Click(object sender, System.EventArgs e)
         {
-            SetAddress(m_detected_device.Address, (byte) nmAddress.Value);
-            ShowReinitMessage();
+            try
+            {
+                SetAddress(m_detected_device.Address, (byte) nmAddress.Value);
+                ShowReinitMessage();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "JalmeDor AlvoTix", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void btSetBaudRate_Click(object sender, System.EventArgs e)
         {
             // This is the inverse of the constructor's decoding: index 3 is sent as code 13.
-            SetBaudrate(m_detected_device.Address, 10 + cmbBaudRate.SelectedIndex);
-            ShowReinitMessage();
+            try
+            {
+                SetBaudrate(m_detected_device.Address, 10 + cmbBaudRate.SelectedIndex);
+                ShowReinitMessage();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "JalmeDor AlvoTix", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
     }
