@@ -95,10 +95,9 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
             CommunicationVariable[] own_variables, CommDataList data_list)
         {
             List<CommunicationVariable> variables = CommonFunctions.ReplaceVariables(own_variables, data_list);
-            // Replaced variables get fixed update periods of 0 and 10 seconds and read access.
-            // This differs from the ReadWrite access and the 5 or 20 second periods that newly
-            // created variables get.
-            CommonFunctions.SetUpdatePeriodsAndAccess(variables, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(10), ValueAccess.Read);
+            // Replaced variables get fixed update periods of 0 and 10 seconds and the ReadWrite
+            // access of newly created variables, whose periods are 5 or 20 seconds.
+            CommonFunctions.SetUpdatePeriodsAndAccess(variables, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(10), ValueAccess.ReadWrite);
             return variables;
         }
 

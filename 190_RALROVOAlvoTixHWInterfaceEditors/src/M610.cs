@@ -140,8 +140,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 
         /// <summary>
         /// This overwrites the update periods and access that CreateVariable set. Replaced
-        /// variables end up ReadOnly, even though this output module's channels are created
-        /// ReadWrite.
+        /// variables end up ReadWrite, matching how this output module's channels are created.
         /// </summary>
         public List<CommunicationVariable> ReplaceVariables(
             RALROVO.JalmeDor.SCADA.Runtime.Shared.Data.CommunicationVariable[]
@@ -152,7 +151,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
                 CommonFunctions.ReplaceVariables(own_variables, data_list);
             CommonFunctions.SetUpdatePeriodsAndAccess(variables,
                                                                  TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(10),
-                                                                 ValueAccess.ReadOnly);
+                                                                 ValueAccess.ReadWrite);
             return variables;
         }
 

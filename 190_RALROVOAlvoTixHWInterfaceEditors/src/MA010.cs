@@ -99,9 +99,13 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
     /// <returns>List v¨ech promenn√Ωch, kter√© se nepodarilo nahradit</returns>
     public List<CommunicationVariable> ReplaceVariables(CommunicationVariable[] own_variables, CommDataList data_list) {
       // Variables that could not be replaced get the default update periods, 0 s and 10 s, and
-      // read access.
+      // read access; the outputs keep the write access CreateVariable gives them.
       List<CommunicationVariable> unreplaced = CommonFunctions.ReplaceVariables(own_variables, data_list);
       CommonFunctions.SetUpdatePeriodsAndAccess(unreplaced, TimeSpan.FromSeconds(0.0), TimeSpan.FromSeconds(10.0), ValueAccess.Read);
+      foreach (CommunicationVariable variable in unreplaced) {
+        if ((variable.CommunicationParameters as ModbusHWAddress).WriteFunctionCode == FunctionCode.ForceMultipleCoils)
+          variable.Access = ValueAccess.Write;
+      }
       return unreplaced;
     }
 
