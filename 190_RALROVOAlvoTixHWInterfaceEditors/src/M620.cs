@@ -107,7 +107,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 		{
 			List<CommunicationVariable> vars_replaced = CommonFunctions.ReplaceVariables(own_variables, data_list);
 			// Replaced variables get the same periods of 0 s and 10 s that CreateVariable uses.
-			CommonFunctions.SetUpdatePeriodsAndAccess(vars_replaced, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(10), ValueAccess.ReadOnly);
+			CommonFunctions.SetUpdatePeriodsAndAccess(vars_replaced, TimeSpan.FromSeconds(0), TimeSpan.FromSeconds(10), ValueAccess.ReadWrite);
 			return vars_replaced;
 		}
 
