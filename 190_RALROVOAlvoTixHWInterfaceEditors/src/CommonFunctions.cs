@@ -68,18 +68,6 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 					    ShowAccessToRangeSettings();
 				    }
 			    }
-			    else
-			    {
-				    // On cancel these modules still rerun SetupTransformations with K/Q applied
-				    // for every variable.
-				    if ((device_tool is M550) || (device_tool is M560) || (device_tool is M500) || (device_tool is M504 || ((device_tool is M610) || (device_tool is M620))))
-				    {
-					    for (int i = 0; i < variable_count; i++)
-					    {
-                            M500FormEditor.writeLimitationsAndTransforms.SetupTransformations(device_tool, variables[i], i, true);
-					    }
-				    }
-			    }
 		    }
 
 	    }

@@ -331,15 +331,6 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
                     }
                     CommonFunctions.ShowAccessToRangeSettings(); // accessible tranformations for read/write variables
                 }
-                else
-                {
-                    // On cancel, names and addresses stay unchanged, but the transformations of
-                    // the analog groups are still set up from the dialog controls.
-                    for (byte i = 0; i < 8; ++i)
-                        form.writeLimitsAI.SetupTransformations(this, variables[16 + i], i, true);
-                    for (byte i = 0; i < 5; ++i)
-                        form.writeLimitsAO.SetupTransformations(this, variables[24 + i], i, false);
-                }
             }
 		}
 

@@ -286,8 +286,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 					{
 						(variables[i].CommunicationParameters as ModbusHWAddress).StationNumber = module_addr;
 						variables[i].Name = form.m_DOTtbs[i].Text;
-						// The last argument is true only for the AI group, both here and in the
-						// cancel branch.
+						// The last argument is true only for the AI group.
 						form.writeLimitsDO.SetupTransformations(this, variables[i], i, false);
 					}
 
@@ -305,16 +304,6 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 						form.writeLimitsAO.SetupTransformations(this, variables[i + 6], i, false);
 					}
 
-				}
-				else
-				{
-					// Even on cancel, SetupTransformations is still called for AI and AO. DO is
-					// left out of this branch.
-					for (byte i = 0; i < 4; i++)
-						form.writeLimitsAI.SetupTransformations(this, variables[i + 2], i, true);
-
-					for (byte i = 0; i < 1; i++)
-						form.writeLimitsAO.SetupTransformations(this, variables[i + 6], i, false);
 				}
 			}
 		}

@@ -249,15 +249,6 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
               frm.writeLimitsAO.SetupTransformations(this, variables[15 + i], i, false);
           }
           CommonFunctions.ShowAccessToRangeSettings();
-        } else {
-          // revert old selection of transformation
-          for (byte i = 0; i < 4; i++) {
-            frm.writeLimitsAI.SetupTransformations(this, variables[11 + i], i, true);
-          }
-
-          for (byte i = 0; i < 2; i++) {
-            frm.writeLimitsAO.SetupTransformations(this, variables[15 + i], i, false);
-          }
         }
       }
     }

@@ -384,19 +384,6 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
                     // This is reached only after an OK, once every point has been updated.
                     CommonFunctions.ShowAccessToRangeSettings();
                 }
-                else
-                {
-                    // On cancel SetupTransformations still runs for the analog blocks, with the
-                    // same flags as the OK branch, but the digital blocks are left alone.
-                    for (byte i = 0; i < 16; ++i)
-                    {
-                        mbef.writeLimitsAI.SetupTransformations(this, variables[64 + i], i, true);
-                    }
-                    for (byte i = 0; i < 8; i++)
-                    {
-                        mbef.writeLimitsAO.SetupTransformations(this, variables[80 + i], i, false);
-                    }
-                }
             }
             
             
