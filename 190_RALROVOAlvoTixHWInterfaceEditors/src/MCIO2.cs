@@ -311,19 +311,6 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Caldelio
 					// This runs only after OK, once every variable has been updated.
 					CommonFunctions.ShowAccessToRangeSettings();
 				}
-				else
-				{
-					// pro analogove vystupy, vsechny predchozi transformace ponechame
-					for (byte i = 0; i < 8; i++)
-					{
-						frm.writeLimitsAI.SetupTransformations(this, variables[16 + i], i, true);
-					}
-
-					for (byte i = 0; i < 5; i++)
-					{
-						frm.writeLimitsAO.SetupTransformations(this, variables[24 + i], i, false);
-					}
-				}
 			}
 		}
 
