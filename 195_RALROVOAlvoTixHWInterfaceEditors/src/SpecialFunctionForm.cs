@@ -84,7 +84,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Landis
 			// btEditSelected
 			// 
 			this.btEditSelected.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			this.btEditSelected.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.btEditSelected.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.btEditSelected.Location = new System.Drawing.Point(13, 201);
 			this.btEditSelected.Name = "btEditSelected";
 			this.btEditSelected.Size = new System.Drawing.Size(98, 23);
@@ -345,7 +345,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Landis
 		{
 			if (lbLog.SelectedIndex >= 0)
 			{
-				LandisHWAddress address = (lbLog.Items[lbLog.SelectedIndex] as ListItem).Address;
+				ListItem item = lbLog.Items[lbLog.SelectedIndex] as ListItem;
+				LandisHWAddress address = item != null ? item.Address : null;
 				if (address != null)
 				{
 					LandisDriverParameters pars = m_channel_info.Driver.DriverParameters as LandisDriverParameters;
