@@ -50,11 +50,10 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Mastervolt
         Sunmaster_QS3500_MAX_I = 251,
         Sunmaster_QS3500_1 = 252,
         /// <summary>
-        /// Several members share the value 252. When more than one name has the same value,
-        /// Enum.GetName returns one of them.
+        /// Each member has its own value, so Enum.GetName returns a single name for each code.
         /// </summary>
-        Sunmaster_QS3500_MAX_I_1 = 252,
-        Sunmaster_XS6500 = 252,
+        Sunmaster_QS3500_MAX_I_1 = 253,
+        Sunmaster_XS6500 = 254,
         Sunmaster_XS4300_1 = 255,
     }
     /// <summary>
