@@ -155,7 +155,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void tbInPath_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_InputFlie != null)
             {
                 this.m_InputFlie.FileName = this.tbInPath.Text;
                 // Only a path edit refreshes the caption from ToString. The regex edits leave it
@@ -170,7 +170,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void tbRegEx_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_InputFlie != null)
             {
                 this.m_InputFlie.ReadingRegex = this.tbRegEx.Text;
                 if (this.OnInputFileChanged != null)
@@ -182,7 +182,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void tbRegExParams_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_InputFlie != null)
             {
                 this.m_InputFlie.ReadingRegexVariables = this.tbRegExParams.Text;
                 if (this.OnInputFileChanged != null)

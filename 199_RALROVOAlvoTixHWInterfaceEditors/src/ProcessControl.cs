@@ -64,8 +64,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
         }
 
         /// <summary>
-        /// m_Process stays null until Process is assigned. The handlers write into it, so Process
-        /// must be set before the control takes input.
+        /// m_Process stays null until Process is assigned. The handlers write into it only while
+        /// it is set.
         /// </summary>
         public ProcessControl()
         {
@@ -74,7 +74,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void tbExecutablePath_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_Process != null)
             {
                 this.m_Process.ExecutablePath = this.tbExecutablePath.Text;
                 if (this.OnProcessChanged != null)
@@ -86,7 +86,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void tbExecutableParams_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_Process != null)
             {
                 this.m_Process.ExecutableArguments = this.tbExecutableParams.Text;
                 if (this.OnProcessChanged != null)
@@ -98,7 +98,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void nudWaitBeforeKill_ValueChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_Process != null)
             {
                 // The value is in milliseconds. Each spin step adds 1000, so one click is one
                 // second.
@@ -112,7 +112,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void nudOrder_ValueChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_Process != null)
             {
                 this.m_Process.Order = (int)this.nudOrder.Value;
                 if (this.OnProcessChanged != null)
@@ -127,7 +127,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
         /// </summary>
         private void textBox1_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_Process != null)
             {
                 this.m_Process.WorkingDirectory = this.tbWorkingDir.Text;
                 if (this.OnProcessChanged != null)
