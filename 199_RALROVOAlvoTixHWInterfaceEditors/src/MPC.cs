@@ -263,7 +263,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
                             // not only in the prefix. Example: renaming "A" to "B" turns "A.Task
                             // start" into "B.Tbsk stbrt". An empty old identification leaves the
                             // name unchanged.
-                            var.Name = var.Name.Replace(old_identification, foundAddress.Identification);
+                            if (!string.IsNullOrEmpty(old_identification))
+                                var.Name = var.Name.Replace(old_identification, foundAddress.Identification);
                         }
                     }
                 }
