@@ -223,7 +223,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void tbOutPath_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_OutputFile != null)
             {
                 this.m_OutputFile.FileName = this.tbOutPath.Text;
                 // Only a path edit refreshes the caption from ToString.
@@ -237,7 +237,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void cbAppend_CheckedChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_OutputFile != null)
             {
                 this.m_OutputFile.Append = this.cbAppend.Checked;
                 if (this.OnOutputFileChanged != null)
@@ -249,7 +249,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
 
         private void tbOutTemplate_TextChanged(object sender, EventArgs e)
         {
-            if (!this.m_LockGui)
+            if (!this.m_LockGui && this.m_OutputFile != null)
             {
                 // The template is stored verbatim. A trailing newline, which the label says solver
                 // input files need, must be typed by the user.
