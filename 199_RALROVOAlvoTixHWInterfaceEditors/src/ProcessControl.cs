@@ -166,7 +166,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
             base.SuspendLayout();
             this.nudWaitBeforeKill.Increment = new decimal(new int[] { 0x3e8, 0, 0, 0 });
             this.nudWaitBeforeKill.Location = new Point(0x7b, 120);
-            this.nudWaitBeforeKill.Maximum = new decimal(new int[] { 0x4e729fff, 0x918, 0, 0 });
+            this.nudWaitBeforeKill.Maximum = new decimal(new int[] { 0x7fffffff, 0, 0, 0 });
             this.nudWaitBeforeKill.Name = "nudWaitBeforeKill";
             this.nudWaitBeforeKill.Size = new Size(120, 20);
             this.nudWaitBeforeKill.TabIndex = 12;
@@ -230,7 +230,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
             this.groupBox1.TabStop = false;
             this.groupBox1.Text = "groupBox1";
             this.nudOrder.Location = new Point(0x7b, 0x10);
-            this.nudOrder.Maximum = new decimal(new int[] { 0x4e729fff, 0x918, 0, 0 });
+            this.nudOrder.Maximum = new decimal(new int[] { 0x7fffffff, 0, 0, 0 });
             this.nudOrder.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
             this.nudOrder.Name = "nudOrder";
             this.nudOrder.Size = new Size(120, 20);
