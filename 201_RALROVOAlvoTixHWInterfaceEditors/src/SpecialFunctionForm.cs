@@ -130,7 +130,9 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Sbus {
                                         }
                                         break;
                                 }
-                                addr.ElementCount = newElementCount;
+                                if (newElementCount > 0) {
+                                    addr.ElementCount = newElementCount;
+                                }
                             }
                         }
                     }
