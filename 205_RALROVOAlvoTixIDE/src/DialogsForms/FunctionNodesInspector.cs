@@ -87,7 +87,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
                 {
                     if (m_evaluation != null)
                     {
-                        FUPLASchema schema = m_editor.GetSchemaWithNode(node.GUID);
+                        FUPLASchema schema = m_editor != null ? m_editor.GetSchemaWithNode(node.GUID) : null;
                         if (schema != null)
                             schema.RemoveNode(node.GUID);
                         // The node leaves m_function_nodes before DisconnectNode runs, so only the
