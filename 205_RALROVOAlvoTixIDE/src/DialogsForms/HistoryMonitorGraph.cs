@@ -456,6 +456,29 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 				// above.
 				foreach(RALROVO.Graphs.Implementation.Base.GraphLine gl in to_delete)
 					tgHistory.GraphImplementation.LinesBuffer.DeleteLine(gl);
+
+				lock(m_lock)
+				{
+					if( to_delete.Count > 0 && m_monitored_items != null && m_all_lines != null )
+					{
+						List<VariableItem> kept_items = new List<VariableItem>();
+						List<Line> kept_lines = new List<Line>();
+						for(int i=0; i<m_monitored_items.Length && i<m_all_lines.Length; i++)
+						{
+							bool removed = false;
+							foreach(RALROVO.Graphs.Implementation.Base.GraphLine gl in to_delete)
+								if( object.Equals(gl.Tag, (object)m_monitored_items[i].AccessGUID) )
+									removed = true;
+							if( !removed )
+							{
+								kept_items.Add(m_monitored_items[i]);
+								kept_lines.Add(m_all_lines[i]);
+							}
+						}
+						m_monitored_items = kept_items.ToArray();
+						m_all_lines = kept_lines.ToArray();
+					}
+				}
 						
 				to_delete.Clear();
 			}
@@ -539,8 +562,8 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 
 			try
 			{
-				// Graph lines and sample buffers are paired by index, so lines removed by
-				// CleanupLines can shift this pairing.
+				// Graph lines and sample buffers are paired by index; CleanupLines removes the
+				// matching buffers to keep this pairing.
 				for(int i=0; i<tgHistory.GraphImplementation.LinesBuffer.Count; i++)
 				{
 					RALROVO.Graphs.Implementation.Base.GraphLine gl = tgHistory.GraphImplementation.LinesBuffer[i];
