@@ -206,6 +206,8 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
         public void Add( Object o )
         {
             AddString( o as string, true );
+            if (History.Count > 0)
+                LastItem = History[0];
         }
 
         internal void AddString( string new_history_string,     bool addAtTheEnd )
