@@ -151,12 +151,15 @@ namespace RALROVO.AlvoTix.IDE.FUPLA
 
                         File.Move(tmp_file, p_xml_file);
                     }
-                    catch (Exception ) {}
+                    catch (Exception )
+                    {
+                        MessageBox.Show("Project's FUPLA tree file wasn't saved.", "JalmeDor AlvoTix", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
                     finally
                     {
-                        // Removes the temporary file only when the move did not happen; after a
-                        // successful move it no longer exists.
-                        if (File.Exists(tmp_file))
+                        // Removes the temporary file only when the move did not happen and the
+                        // target file still exists; otherwise it is kept as the only saved copy.
+                        if (File.Exists(tmp_file) && File.Exists(p_xml_file))
                         {
                             File.Delete(tmp_file);
                         }
