@@ -35,13 +35,13 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses
 					RectangleF pbnds = path.GetBounds();
 					// Scales the path into the new rectangle, e.g. a path spanning (0,0)-(10,5)
 					// set to (20,20,30,10) scales by 3 and 2, then translates by (20,20). A path
-					// with zero width or height divides by zero.
-					float f_dx = value.Width / pbnds.Width;
-					float f_dy = value.Height / pbnds.Height;
+					// with zero width or height keeps a scale of 1 on that axis.
+					float f_dx = pbnds.Width != 0 ? value.Width / pbnds.Width : 1f;
+					float f_dy = pbnds.Height != 0 ? value.Height / pbnds.Height : 1f;
 
 					this.Matrix.Reset();
 					this.Matrix.Scale(f_dx, f_dy);
-					this.Matrix.Translate(value.X - pbnds.X *f_dx, value.Y - pbnds.Y * f_dy);
+					this.Matrix.Translate(value.X - pbnds.X *f_dx, value.Y - pbnds.Y * f_dy, MatrixOrder.Append);
 					// The transform is applied to the path itself, so every later Bounds get
 					// returns the new extent.
 					path.Transform(this.Matrix);
