@@ -213,11 +213,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses
 
 
         /// <summary>
-        /// The bounds start at p1 and span p2.Y - p1.Y in height.
+        /// The bounds start at p1 and span p2.X - p1.X in width and p2.Y - p1.Y in height.
         /// </summary>
         protected override RectangleF ComputeBounds()
         {
-            return new RectangleF(p1.X, p1.Y, 0, p2.Y - p1.Y);
+            return new RectangleF(p1.X, p1.Y, p2.X - p1.X, p2.Y - p1.Y);
         }
 }
     
@@ -337,7 +337,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.FUPLAEditorDesignClasses
                 {
                     if (m_handleOnRightTopSide)
                     {
-                        res = new RectangleF(p1.X, p1.Y + 10, p2.X - p1.X, 10);
+                        res = new RectangleF(p1.X, p1.Y - 10, p2.X - p1.X, 10);
                     }
                     else
                     {
