@@ -58,7 +58,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                                     {
                                         case "Inputs":
                                             // A node with no Inputs element keeps a null Inputs
-                                            // dictionary, and GetSuggestedNode then throws on it.
+                                            // dictionary, which GetSuggestedNode skips.
                                             nodeInfo.Inputs = new Dictionary<string, List<NodeConnections.ConnectionInfo>>();
                                             foreach (XmlNode termNode in termExchangeNode.ChildNodes)
                                             {
@@ -163,12 +163,12 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                 if (nodeConnection.Name == node)
                 {
                     List<NodeConnections.ConnectionInfo> connectionsList = null;
-                    // Throws if this node entry was loaded without Inputs or Outputs, since either
-                    // dictionary can be null.
-                    if (nodeConnection.Inputs.ContainsKey(port))
+                    // Either dictionary can be null if this node entry was loaded without Inputs
+                    // or Outputs.
+                    if (nodeConnection.Inputs != null && nodeConnection.Inputs.ContainsKey(port))
                         connectionsList = nodeConnection.Inputs[port];
                     // When a port name exists as both input and output, the output list wins.
-                    if (nodeConnection.Outputs.ContainsKey(port))
+                    if (nodeConnection.Outputs != null && nodeConnection.Outputs.ContainsKey(port))
                         connectionsList = nodeConnection.Outputs[port];
                     if (connectionsList != null)
                     {
