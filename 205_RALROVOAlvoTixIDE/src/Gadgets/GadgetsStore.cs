@@ -179,7 +179,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 					// keyword is used.
 					int last_pos = p_description.HelpKeyword.LastIndexOf('\\');
 
-					new_node.NodeName = p_description.HelpKeyword.Substring((last_pos > 0) && (last_pos < p_description.Name.Length - 1) ? last_pos + 1 : 0);
+					new_node.NodeName = p_description.HelpKeyword.Substring((last_pos > 0) && (last_pos < p_description.HelpKeyword.Length - 1) ? last_pos + 1 : 0);
 				}
 
 				// Runs even when the name was kept, so a pasted or copied node gets a free name.
