@@ -180,6 +180,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 							trn.Intersect(predtrn);
 							node = pred;
 							pred = (PLCLineRoutingAlgorithm2.SearchNode)node.Predecessor;
+							predtrn = pred.EfectivePredTransition;
 						}
 
 						float intermRange1 = 0;
