@@ -363,7 +363,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 			{
 				base.BoundaryRect = value;
 				// Setting the boundary drops all obstacle segments, leaving only the inverse
-				// boundary, while the tree keeps its old nodes until the next add.
+				// boundary; the base setter's ResetCurrentLayout rebuilds the tree from it.
 				InitSegments();
 			}
 		}
@@ -372,6 +372,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 		{
 			base.ResetCurrentLayout ();
 			InitSegments();
+			tree = SubTreeFromSegments(OrthoOrientation.HORIZONTAL,
+				currentVerticalSegments, currentHorizontalSegments);
 		}
 
 		public override void AddToCurrentLayout(IObstacle[] ObjectsToAdd)
