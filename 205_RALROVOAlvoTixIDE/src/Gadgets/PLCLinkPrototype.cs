@@ -201,7 +201,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
         /// </summary>
         protected void MoveSegment(int index, float offset)
         {
-            if (index > 0 || index < this.PointsCount - 2)
+            if (index > 0 && index < this.PointsCount - 2)
             {
                 PointF P2 = GetPoint(index + 1);
                 PointF P1 = GetPoint(index);
@@ -227,7 +227,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
         /// </summary>
         protected void MovePoint(int index, SizeF offset)
         {
-            if (index > 0 || index < this.PointsCount - 1)
+            if (index > 0 && index < this.PointsCount - 1)
             {
                 for (int i = -1; i <= 0; i++)
                 {
