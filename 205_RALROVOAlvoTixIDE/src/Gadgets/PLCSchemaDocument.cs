@@ -770,8 +770,13 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                 vars = RightVars;
             }
 
-            // Throws when the list has no field for the guid. No null is returned, so the load
-            // fallbacks that test for null are never reached in that case.
+            // Returns null when the list has no field for the guid, so the load fallbacks that
+            // test for null can try the other side.
+            if (vars.GetVariableField(guid) == null)
+            {
+                return null;
+            }
+
             return vars.GetVariableField(guid).VariableTerminal;
         }
 
@@ -1823,8 +1828,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                 {
                     Guid variableGuid = XmlConvert.ToGuid(To_b);
                     // The old format without a side looks up the To end on the right first, using
-                    // the raw string instead of the mapped guid.
-                    ToPort = GetVariableTerminalByGuid(To_b, Side.RIGHT);
+                    // the mapped guid.
+                    ToPort = GetVariableTerminalByGuid(ParentGadgetStore.GetCurrentGuid(variableGuid), Side.RIGHT);
                     if (ToPort == null)
                     {
                         ToPort = GetVariableTerminalByGuid(ParentGadgetStore.GetCurrentGuid(variableGuid), Side.LEFT);
