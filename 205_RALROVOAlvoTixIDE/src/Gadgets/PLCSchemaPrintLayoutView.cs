@@ -932,7 +932,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
       }
       void m_SSManipulator_ActionAdjusted(object sender, GoInputEventArgs e)
       {
-        PointF loc = Position;
+        PointF loc = VectorMath.Add(m_ActionStartingPoint, m_ActionStartingPointOffset);
         // This drag applies the pointer movement in reverse (position minus delta), unlike the
         // move button, which follows the pointer.
         PointF ap = VectorMath.Sub(loc, VectorMath.Sub(e.DocPoint, m_ActionStartingPoint));
