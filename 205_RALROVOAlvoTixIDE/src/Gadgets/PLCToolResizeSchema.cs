@@ -312,6 +312,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 		
 		public override void Stop()
 		{
+			if(startedSizing)
+			{
+				startedSizing=false;
+				StopTransaction();
+			}
 			base.Stop ();
 			UpdateManipulators();
 			LeftVarsMan.Active=RightVarsMan.Active=SchemaHeightMan.Active=SchemaWidthMan.Active=false;
