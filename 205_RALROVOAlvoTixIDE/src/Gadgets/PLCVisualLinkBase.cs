@@ -22,7 +22,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
         public const int ChangedFromPort = 11000;
         public const int ChangedToPort = 11001;
-        public const int ChangedVisualState = 11000;
+        public const int ChangedVisualState = 11002;
 
         protected bool Printing = false;
 
