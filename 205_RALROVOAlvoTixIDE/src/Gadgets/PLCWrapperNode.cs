@@ -439,6 +439,12 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
             public override void OnActionCancelled(GoView view)
             {
+                if (this.IsRelinking)
+                {
+                    return;
+                }
+                // Closes the transaction opened in OnActionActivated without keeping the move.
+                base.Document.AbortTransaction();
             }
 
             public override void Paint(System.Drawing.Graphics g, GoView view)
