@@ -480,6 +480,14 @@ namespace RALROVO.AlvoTix.IDE.HWPortMonitor
 		
 		protected override void Dispose (bool disposing)
 		{
+			if (disposing)
+			{
+				DisconnectChannel ();
+				if (mTimer != null)
+				{
+					mTimer.Dispose ();
+				}
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose ();
