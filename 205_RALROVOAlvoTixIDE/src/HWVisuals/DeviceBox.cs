@@ -153,9 +153,8 @@ namespace RALROVO.AlvoTix.IDE.HWVisuals
         }
 
         // ignore_references is true, so removal skips the CanRemoveVariables check, and
-        // get_current is true, so the field is first reloaded from GetVariables if that returns a
-        // list.
-        this.RemoveVariablesFromEngine(true);
+        // get_current is false, so only the removed variables are taken out of the DataList.
+        this.AddVariablesToEngine(false, false, true);
         m_connected_variables.Clear();
       }
 
