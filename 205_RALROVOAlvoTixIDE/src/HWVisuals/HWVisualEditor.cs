@@ -696,17 +696,15 @@ namespace RALROVO.AlvoTix.IDE.HWVisuals
 					}
 					try
 					{
-						// The existing file is deleted before the move because File.Move does not
-						// overwrite an existing destination. Errors here are swallowed, so the
-						// method can still return true when the final file was not replaced.
-						if (File.Exists(file_name))
-							File.Delete(file_name);
-
-						File.Move(temp_file_name, file_name);
+						// The temporary file is copied over the existing file, so the existing
+						// file is never removed beforehand. Errors here make the method return
+						// false.
+						File.Copy(temp_file_name, file_name, true);
 
 					}
 					catch (System.Exception )
 					{
+						return false;
 					}
 					finally
 					{
