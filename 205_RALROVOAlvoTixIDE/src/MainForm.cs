@@ -3176,6 +3176,7 @@ namespace RALROVO.AlvoTix.IDE
 			}
 			catch (Exception exc)
 			{
+				project.Evaluation.CompilerResults.AddMessage(new CompilerMessage(CompilerMessageType.Error, "", "Platform specific compilation failed.", null));
 				MessageBox.Show("An exception during platform compilation: " + exc.ToString());
 			}
 		}
