@@ -57,8 +57,8 @@ namespace RALROVO.AlvoTix.IDE.NodeEditor
 		/// </summary>
 		public string Type
 		{
-            // Reading the type requires the terminal to have a default value.
-            get{ return Auxiliary.GetTypeString(m_terminal.DefaultValue.UnderlyingType); }
+            // A terminal without a default value has no type and reads as an empty string.
+            get{ return m_terminal.DefaultValue == null ? "" : Auxiliary.GetTypeString(m_terminal.DefaultValue.UnderlyingType); }
 		}
 		/// <summary>
 		/// Returns / sets the description of the terminal.
