@@ -350,7 +350,11 @@ namespace RALROVO.AlvoTix.IDE.NodeEditor
 					val = DateTime.ParseExact(this.tbStringValue.Text, "dd.MM yyyy HH:mm:ss.fff",
 						System.Globalization.CultureInfo.InvariantCulture);
 				}
-				catch { }
+				catch
+				{
+					m_retrieved_value = m_edited_value.GetValue();
+					return;
+				}
 
 				m_retrieved_value = val;
 
