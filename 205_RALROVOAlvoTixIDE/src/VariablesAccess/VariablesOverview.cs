@@ -523,7 +523,7 @@ namespace RALROVO.AlvoTix.IDE.VariablesAccess
 				{
 					if (!(one_grid_row.DataRow is Variable))
 						continue;
-					RALROVO.EvaluationEngine.FBD.Variables.IVariable var = one_grid_row.DataRow as RALROVO.EvaluationEngine.FBD.Variables.IVariable;
+					object var = ((Variable)one_grid_row.DataRow).DataStoreItem.EngineVariable;
 					{
 						if(ReferenceEquals(var,variable_item.EngineVariable))
 						{
@@ -564,7 +564,7 @@ namespace RALROVO.AlvoTix.IDE.VariablesAccess
 		{
 			// After Space on a record row, the cursor advances to the next row, so repeated
 			// presses work down the list.
-			if(e.KeyCode == System.Windows.Forms.Keys.Space && dgVariables.Row >= 0 && dgVariables.Row < dgVariables.RecordCount)
+			if(e.KeyCode == System.Windows.Forms.Keys.Space && dgVariables.Row >= 0 && dgVariables.Row < dgVariables.RecordCount - 1)
 			{
 				dgVariables.Row++;
 			}
