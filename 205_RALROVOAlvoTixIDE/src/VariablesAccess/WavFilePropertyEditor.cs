@@ -32,7 +32,7 @@ namespace RALROVO.AlvoTix.IDE.VariablesAccess
         public override UITypeEditorEditStyle GetEditStyle(System.ComponentModel.ITypeDescriptorContext context)
         {
             
-            return base.GetEditStyle(context);
+            return UITypeEditorEditStyle.Modal;
         }
 
         public override void  PaintValue(PaintValueEventArgs e)
