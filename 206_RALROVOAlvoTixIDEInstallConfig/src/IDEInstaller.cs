@@ -77,6 +77,7 @@ namespace RALROVO.AlvoTix.IDE.InstallConfig
 				foreach(System.Exception loadException in exception.LoaderExceptions)
 				{
 				}
+				throw;
 				
 			}
 		}
