@@ -794,7 +794,8 @@ namespace RALROVO.AlvoTix.Platforms.MiniPLC
                     }
                     else
                     {
-                        files = Directory.GetFiles(tbWebFilesDirectory.Text + Path.DirectorySeparatorChar + "images");
+                        string imagesDir = tbWebFilesDirectory.Text + Path.DirectorySeparatorChar + "images";
+                        files = Directory.Exists(imagesDir) ? Directory.GetFiles(imagesDir) : new string[0];
                         remote_directory = "/A:/WEB/IMAGES/";
                     }
 
@@ -830,7 +831,7 @@ namespace RALROVO.AlvoTix.Platforms.MiniPLC
             }
             catch
             {
-                return true;
+                return false;
             }
             return true;
         }
@@ -874,7 +875,8 @@ namespace RALROVO.AlvoTix.Platforms.MiniPLC
                 }
             }
 
-            if (!CheckFilesLength(files, Directory.GetFiles(tbWebFilesDirectory.Text + Path.DirectorySeparatorChar + "images")))
+            string imagesDir = tbWebFilesDirectory.Text + Path.DirectorySeparatorChar + "images";
+            if (!CheckFilesLength(files, Directory.Exists(imagesDir) ? Directory.GetFiles(imagesDir) : new string[0]))
             {
                 MessageBox.Show("Files occupy too much space and do not fit on the target device. Try to use smaller images or less detailed schemas.", "JalmeDor AlvoTix", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
