@@ -114,11 +114,17 @@ namespace RALROVO.AlvoTix.Platforms.MiniPLC
                 {
                     using (FileStream local_stream = new FileStream(local_temp_file, FileMode.Create))
                     {
-                        // Reads from the current position in a single call and assumes the whole
-                        // length arrives. Streams longer than int.MaxValue do not fit the cast.
+                        // Reads the whole stream from its start until the length is filled or the
+                        // stream ends. Streams longer than int.MaxValue do not fit the cast.
                         byte[] buffer = new byte[stream.Length];
-                        stream.Read(buffer, 0, (int)stream.Length);
-                        local_stream.Write(buffer, 0, (int)stream.Length);
+                        stream.Position = 0;
+                        int total_read = 0;
+                        int read;
+                        while (total_read < buffer.Length && (read = stream.Read(buffer, total_read, buffer.Length - total_read)) > 0)
+                        {
+                            total_read += read;
+                        }
+                        local_stream.Write(buffer, 0, total_read);
                     }
 
                     m_ftp_client.UploadFile(local_temp_file, remote_dir, remote_file_name);
