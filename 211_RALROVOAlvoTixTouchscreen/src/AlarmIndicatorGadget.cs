@@ -170,6 +170,7 @@ namespace RALROVO.AlvoTix.Touchscreen
                         if (!igstate_found)
                         {
                             indicator_label.Text = "---";
+                            m_first_refresh = true;
                         }
                     }
                     else
