@@ -41,10 +41,12 @@ namespace RALROVO.AlvoTix.Touchscreen
 		#region Private methods
 		private void DrawBitmap()
 		{
-			Graphics g = CreateGraphics();
-			// Draws at the origin without scaling, so the bitmap must match the control size that
-			// OnResize passes to the graph.
-			g.DrawImageUnscaled(m_time_graph_implementation.Bitmap, 0, 0);
+			using (Graphics g = CreateGraphics())
+			{
+				// Draws at the origin without scaling, so the bitmap must match the control size that
+				// OnResize passes to the graph.
+				g.DrawImageUnscaled(m_time_graph_implementation.Bitmap, 0, 0);
+			}
 		}
 		#endregion Private methods
 
