@@ -38,7 +38,7 @@ namespace RALROVO.AlvoTix.Touchscreen
 		{
 			// PasswordChar '\0' means the text box shows the typed characters; any other value
 			// masks them.
-			get{return (this.tbPasswd.PasswordChar != '\0');}
+			get{return (this.tbPasswd.PasswordChar == '\0');}
 			// True shows plain text, false masks input with '*'.
 			set{this.tbPasswd.PasswordChar = (value) ? '\0' : '*';}
 		}
