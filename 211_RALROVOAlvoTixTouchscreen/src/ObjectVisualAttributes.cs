@@ -107,11 +107,17 @@ namespace RALROVO.AlvoTix.Touchscreen
 				{
 					// Byte order is alpha, red, green, blue, so "FF0000FF" gives opaque blue;
 					// fewer than eight characters throws and falls through to the name lookup.
-					return Color.FromArgb(
-						Convert.ToInt32(value.Substring(0, 2), 16),
+					int alpha = Convert.ToInt32(value.Substring(0, 2), 16);
+					Color hexColor = Color.FromArgb(
+						noTransparency ? 255 : alpha,
 						Convert.ToInt32(value.Substring(2, 2), 16),
 						Convert.ToInt32(value.Substring(4, 2), 16),
 						Convert.ToInt32(value.Substring(6, 2), 16));
+					if (hexColor.A != 255)
+					{
+						AnyTransparency = true;
+					}
+					return hexColor;
 				}
 				catch (Exception e)
 				{
