@@ -572,10 +572,10 @@ namespace RALROVO.AlvoTix.Touchscreen
                                                             break;
                                                     }
                                                 }
-                                                if (reader.LocalName == "TouchScreenObjects" && reader.NodeType == XmlNodeType.EndElement)
-                                                {
-                                                    break;
-                                                }
+                                            }
+                                            if (reader.LocalName == "TouchScreenObjects" && reader.NodeType == XmlNodeType.EndElement)
+                                            {
+                                                break;
                                             }
                                             #endregion
                                         }
