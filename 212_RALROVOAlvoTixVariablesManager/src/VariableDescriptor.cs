@@ -182,7 +182,7 @@ namespace RALROVO.AlvoTix.VariablesManager
 
 
 
-            ialarm = (rctype == "RALROVO.EvaluationEngine.FBD.Variables.AlarmState");
+            ialarm = ialarm || (rctype == "RALROVO.EvaluationEngine.FBD.Variables.AlarmState");
 
 			VariableDescriptor retval = new VariableDescriptor(string.Empty, sid, guid, val, ialarm);
 			if (retval != null)
