@@ -496,7 +496,7 @@ namespace RALROVO.AlvoTix.VariablesManager
         /// <summary>
         /// Control.DoDragDrop blocks until the drop ends, so a drag starts on the first move with
         /// the left button down, with no distance threshold. The flag stops further moves from
-        /// starting another drag until MouseUp clears it.
+        /// starting another drag until the drag ends or MouseUp clears it.
         /// </summary>
         private void tvVariablesTree_MouseMove(object sender, MouseEventArgs e)
         {
@@ -505,7 +505,14 @@ namespace RALROVO.AlvoTix.VariablesManager
                 if(!mIsUserDragging)
                 {                
                     mIsUserDragging = true;
-                    CallDoDragDrop();
+                    try
+                    {
+                        CallDoDragDrop();
+                    }
+                    finally
+                    {
+                        mIsUserDragging = false;
+                    }
                 }
             }
         }
