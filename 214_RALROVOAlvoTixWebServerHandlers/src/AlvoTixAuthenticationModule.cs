@@ -58,7 +58,7 @@ namespace RALROVO.AlvoTix.WebServer.Handlers
 	        Encoding.ASCII.GetChars(decodedBytes, 0, decodedBytes.Length, asciiChars, 0);
 	        decodedStr = new string(asciiChars);
 
-	        credentials = decodedStr.Split(new Char[] {':'});
+	        credentials = decodedStr.Split(new Char[] {':'}, 2);
 
             string username = credentials[0];
             string password = credentials[1];
