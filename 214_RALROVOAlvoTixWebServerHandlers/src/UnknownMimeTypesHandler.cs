@@ -37,7 +37,7 @@ namespace RALROVO.AlvoTix.WebServer.Handlers
                             // set svg mime type
                             contentType = "image/svg+xml";
                             context.Response.CacheControl = "public"; 
-                            noGz = accepts;
+                            noGz = accepts && ext == ".svg";
                             break;
                         case ".js":
                             // set javascript mime type
@@ -65,6 +65,8 @@ namespace RALROVO.AlvoTix.WebServer.Handlers
 
                 if (!noGz)
                 {
+                    if (Path.GetExtension(path) == ".svgz")
+                        context.Response.AppendHeader("Content-Encoding", "gzip");
                     context.Response.WriteFile(path);
                 }
                 else
