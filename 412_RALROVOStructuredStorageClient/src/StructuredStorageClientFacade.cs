@@ -114,14 +114,16 @@ namespace RALROVO.StructuredStorage.Client
             // Reads the static delegates without taking m_StorageUrlGetterLock, unlike the two
             // static getters above.
             var id = projectId == null ? m_GetCentralStorageIdentification() : m_GetProjectStorageIdentification(projectId.Value);
-            // The dictionary is a plain Dictionary with no lock, so concurrent first calls for a
-            // new address can race here.
-            if (!m_Clients.TryGetValue(id.Address, out var client))
+            // The dictionary is locked, so concurrent first calls for a new address share one client.
+            lock (m_Clients)
             {
-                client = new StructuredStorageClient(m_Schema, id.Address, id.Id, m_LoggerFactory, m_StatisticsService, m_LogLocalStorageDetailsIfUsed, timeoutInMiliseconds: STRUCTURED_STORAGE_HTTP_TIMEOUT_IN_MS);
-                m_Clients.Add(id.Address, client);
+                if (!m_Clients.TryGetValue(id.Address, out var client))
+                {
+                    client = new StructuredStorageClient(m_Schema, id.Address, id.Id, m_LoggerFactory, m_StatisticsService, m_LogLocalStorageDetailsIfUsed, timeoutInMiliseconds: STRUCTURED_STORAGE_HTTP_TIMEOUT_IN_MS);
+                    m_Clients.Add(id.Address, client);
+                }
+                return client;
             }
-            return client;
         }
 
         /// <summary>

@@ -141,11 +141,14 @@ namespace RALROVO.StructuredStorage.Client
                // Clients are cached per server address and not per id, so two projects that
                // resolve to the same address share one StructuredStorageClient. The dictionary
                // ignores case, so "Host" and "host" map to one client.
-               if (!m_Clients.TryGetValue(identification.Address, out result))
+               lock (m_Clients)
                {
-                    result = new StructuredStorageClient(schema: m_Schema, baseUrl: identification.Address, clientId: identification.Id,
-                        loggerFactory: m_LoggerFactory, statisticsService: m_StatisticsService, logLocalStorageDetailsIfUsed: m_LogLocalStorageDetailsIfUsed);
-                    m_Clients.Add(identification.Address, result);
+                    if (!m_Clients.TryGetValue(identification.Address, out result))
+                    {
+                         result = new StructuredStorageClient(schema: m_Schema, baseUrl: identification.Address, clientId: identification.Id,
+                             loggerFactory: m_LoggerFactory, statisticsService: m_StatisticsService, logLocalStorageDetailsIfUsed: m_LogLocalStorageDetailsIfUsed);
+                         m_Clients.Add(identification.Address, result);
+                    }
                }
                return result;
           }
