@@ -65,7 +65,7 @@ namespace RALROVO.SCADA.Orchestrator.Client
         result.IsConnected = (r.OrchestratorResultCode == OrchestratorResultCode.Ok) || r.ResultSource == RemoteMethodResultSource.Server;
         // Readiness needs a connection and an explicit true from the server. A null IsReady counts
         // as not ready.
-        result.IsReady = result.IsConnected && (r.Response.IsReady == true);
+        result.IsReady = result.IsConnected && (r.Response?.IsReady == true);
         result.PingOutput = r.Response;
 
         if (!result.IsConnected) result.ErrorMessageShort = "Not connected.";

@@ -81,7 +81,7 @@ namespace RALROVO.SCADA.ProjectStorage.Client
 				result.IsConnected = ping.ProjectStorageResultCode == ProjectStorageResultCode.NoError || ping.ResultSource == RemoteMethodResultSource.Server;
 				// The connection test runs first, so Response is not read when the server never
 				// answered. A missing IsReady flag counts as not ready.
-				result.IsReady = result.IsConnected && (ping.Response.IsReady == true);
+				result.IsReady = result.IsConnected && (ping.Response?.IsReady == true);
 				result.PingOutput = ping.Response;
 
 				if (!result.IsConnected)

@@ -99,7 +99,7 @@ public class StructuredStorageClient : IStructuredStorageClient, IDisposable
             checkResult.IsConnected = resp.Result.StructuredStorageCode == 0 || (m_HttpClientBase != null && resp.Result.Source == StructuredStorageResultSource.Server);
             // Readiness requires connection first, and IsReady must be exactly true; a null or
             // false flag in the reply means not ready.
-            checkResult.IsReady = checkResult.IsConnected && resp.Data.IsReady == true;
+            checkResult.IsReady = checkResult.IsConnected && resp.Data?.IsReady == true;
             checkResult.PingOutput = resp.Data;
 
             if (!checkResult.IsConnected)

@@ -118,7 +118,7 @@ namespace RALROVO.StructuredStorage.Client
                 // m_HttpClientBase check excludes them, so locally only Ok means connected.
                 checkResult.IsConnected = response.Result.StructuredStorageCode == StructuredStorageResultCode.Ok || (m_HttpClientBase != null && response.Result.Source == StructuredStorageResultSource.Server);
                 // Ready needs a connection and an explicit true from the backend.
-                checkResult.IsReady = checkResult.IsConnected && response.Data.IsReady == true;
+                checkResult.IsReady = checkResult.IsConnected && response.Data?.IsReady == true;
                 checkResult.PingOutput = response.Data;
 
 
