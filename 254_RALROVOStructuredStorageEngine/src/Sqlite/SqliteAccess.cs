@@ -311,7 +311,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
         }
 
         /// <summary>
-        /// return table and view names
+        /// return table names
         /// </summary>
         /// <returns></returns>
         public async Task<HashSet<string>> ListTablesAsync(string databaseName, CancellationToken cancellationToken)
@@ -321,8 +321,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 // Names that differ only in case count as one entry.
                 var tables = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
 
-                var command = this.CreateCommandText("SELECT table_name FROM information_schema.tables WHERE table_schema = @schema");
-                command.Parameters.AddWithValue("@schema", databaseName);
+                var command = this.CreateCommandText($"SELECT name FROM \"{databaseName.Replace("\"", "\"\"")}\".sqlite_master WHERE type = 'table'");
 
                 using (var reader = await command.ExecuteReaderAsync(cancellationToken))
                 {

@@ -352,9 +352,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 // Names are compared without regard to case, so two tables whose names differ only
                 // in case count as one entry.
                 HashSet<string> tables = new HashSet<string>(StringComparer.InvariantCultureIgnoreCase);
-                System.Data.SQLite.SQLiteCommand command = CreateCommandText("SELECT table_name FROM information_schema.tables WHERE table_schema = @schema");
-                // A null schema is bound as an empty string, not as a database NULL.
-                command.Parameters.AddWithValue("@schema", databaseName ?? string.Empty);
+                System.Data.SQLite.SQLiteCommand command = CreateCommandText(string.Format("SELECT name FROM {0} WHERE type = 'table'", string.IsNullOrEmpty(databaseName) ? "sqlite_master" : databaseName + ".sqlite_master"));
                 using (DbDataReader dataReader = await command.ExecuteReaderAsync(cancellationToken))
                 {
                    while (await dataReader.ReadAsync(cancellationToken))
