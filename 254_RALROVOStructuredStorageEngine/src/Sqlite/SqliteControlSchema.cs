@@ -81,10 +81,10 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 					+ $"FOREIGN KEY(`schema_id`) REFERENCES {TableName_Schema}(`id`) ",
 					cancellationToken);
 
-			// This unique key covers only the two version values, not schema_id, so two schemas
-			// cannot share a version pair.
+			// This unique key covers schema_id and the two version values, so a version pair cannot
+			// repeat within one schema.
 			await m_DbAccess.CreateIndexAsync(TableName_SchemaVersion, "uk_schema_version__versions", true,
-				"`main_version`, `auto_version`", cancellationToken);
+				"`schema_id`, `main_version`, `auto_version`", cancellationToken);
 		}
 
 		private async Task CreateTable_ProjectAsync(CancellationToken cancellationToken)

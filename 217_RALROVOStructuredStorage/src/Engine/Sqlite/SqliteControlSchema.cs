@@ -84,9 +84,9 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 				"`json_full_def` TEXT NOT NULL, " +
 				$"FOREIGN KEY(`schema_id`) REFERENCES {TableName_Schema}(`id`) ",
 				cancellationToken);
-			// This unique index covers only main_version and auto_version, not schema_id, so the
-			// same version pair cannot repeat across different schemas.
-			await m_DbAccess.CreateIndexAsync(TableName_SchemaVersion, "uk_schema_version__versions", true, "`main_version`, `auto_version`", cancellationToken);
+			// This unique index covers schema_id, main_version and auto_version, so the same
+			// version pair cannot repeat within one schema.
+			await m_DbAccess.CreateIndexAsync(TableName_SchemaVersion, "uk_schema_version__versions", true, "`schema_id`, `main_version`, `auto_version`", cancellationToken);
 		}
 
 		private async Task CreateTable_ProjectAsync(CancellationToken cancellationToken)
