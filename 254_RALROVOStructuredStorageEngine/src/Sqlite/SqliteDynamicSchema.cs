@@ -362,8 +362,8 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 string defaultValue = SqliteSchemaConv.ConvertDefaultValueToReal(diffColumn.Type, diffColumn.DefaultValue);
                 string notStr = diffColumn.Type.IsAutoIncrementedPrimaryKey() || !diffColumn.Type.IsNullable() ? "NOT" : string.Empty;
                 // The primary key is set only when the table is being created. SQLite cannot add a
-                // primary key through ALTER TABLE.
-                bool pk = isNewTable && diffPrimaryKey != null && diffPrimaryKey.Contains(diffColumn.Name);
+                // primary key through ALTER TABLE. A key of several columns is a table constraint.
+                bool pk = isNewTable && diffPrimaryKey != null && diffPrimaryKey.Count == 1 && diffPrimaryKey.Contains(diffColumn.Name);
 
                 // Column order in the format is name, type, PRIMARY KEY, AUTOINCREMENT, then NOT
                 // NULL or just NULL, then the default clause.
@@ -382,14 +382,15 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     // also named _project.
                     string schemaProjectColumnStr = string.Format("`{0}` INTEGER NULL,", ColumnName_Project);
                     string schemaProjectFKStr = string.Format("FOREIGN KEY(`{0}`) REFERENCES {1}(`id`) ", ColumnName_Project, ColumnName_Project);
+                    string primaryKeyStr = diffPrimaryKey != null && diffPrimaryKey.Count > 1 ? string.Format("PRIMARY KEY({0}),\r\n", string.Join(", ", diffPrimaryKey.Select(o => "`" + EscapeSqlIdentifier(realColumnNameDict[o]) + "`"))) : string.Empty;
 
-                    sqlString = string.Format("CREATE TABLE `{0}` (\r\n{1}\r\n{2},\r\n{3}\r\n);", EscapeSqlIdentifier(realTableName), schemaProjectColumnStr, tableColumnsStr, schemaProjectFKStr);
+                    sqlString = string.Format("CREATE TABLE `{0}` (\r\n{1}\r\n{2},\r\n{3}{4}\r\n);", EscapeSqlIdentifier(realTableName), schemaProjectColumnStr, tableColumnsStr, primaryKeyStr, schemaProjectFKStr);
                 }
                 else
                 {
-                    // SQLite's ALTER TABLE takes only one ADD COLUMN per statement, so this join
-                    // is valid only when a single column is added.
-                    sqlString = string.Format("ALTER TABLE `{0}` {1}", EscapeSqlIdentifier(realTableName), tableColumnsStr);
+                    // SQLite's ALTER TABLE takes only one ADD COLUMN per statement, so each added
+                    // column gets its own statement.
+                    sqlString = string.Join(";\r\n", realColumnsDefs.Select(o => string.Format("ALTER TABLE `{0}` {1}", EscapeSqlIdentifier(realTableName), o)));
                 }
 
                 await m_DbAccess.CreateCommandText(sqlString).ExecuteNonQueryAsync(cancellationToken);
@@ -404,7 +405,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 
                 foreach (var diffIndex in diffIndexes)
                 {
-                    string realIndexName = GenerateIndexName(diffTableDef.Name, diffIndex);
+                    string realIndexName = GenerateIndexName(realTableName, diffIndex);
 
                     // Called for its size check, which throws when the index is too large.
                     int? sizeForVariableColumn = ComputeSizeForVariableColumnInIndex(diffTableDef.Name, oldAndNewColumns, diffIndex);

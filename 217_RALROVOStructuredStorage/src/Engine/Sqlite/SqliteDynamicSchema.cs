@@ -51,11 +51,10 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             // make Add throw.
             var tableDefs = new Dictionary<string, SSTableDef>(StringComparer.OrdinalIgnoreCase);
 
-            var cmdFindTables = m_DbAccess.CreateCommandText($"SELECT name FROM {m_DbAccess.DatabaseName}.sqlite_master where type = 'table' and name LIKE @namePattern;");
-            // The pattern matches tables whose names start with the schema's real name plus one
-            // more character. In LIKE, "_" is a one-character wildcard, so the separator itself is
-            // not matched literally.
-            cmdFindTables.Parameters.AddWithValue("@namePattern", schemaRecord.RealName + "_%");
+            var cmdFindTables = m_DbAccess.CreateCommandText($"SELECT name FROM {m_DbAccess.DatabaseName}.sqlite_master where type = 'table' and name LIKE @namePattern ESCAPE '\\';");
+            // The pattern matches tables whose names start with the schema's real name followed by
+            // the "_" separator. LIKE wildcards are escaped, so both are matched literally.
+            cmdFindTables.Parameters.AddWithValue("@namePattern", schemaRecord.RealName.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "\\_%");
             using (var rdrFindTables = await cmdFindTables.ExecuteReaderAsync(cancellationToken))
             {
                 while (await rdrFindTables.ReadAsync(cancellationToken))
@@ -211,7 +210,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 
                 // Protože v tabulce nemusí existovat všechny sloupce z nového definičního schematu,
                 // nevytvářím na ně constraint - ten je tvořen následně v indexech.
-                bool isPrimaryKeyColumn = !tableExists && primaryKeyColumns != null && primaryKeyColumns.Contains(col.Name);
+                bool isPrimaryKeyColumn = !tableExists && primaryKeyColumns != null && primaryKeyColumns.Count() == 1 && primaryKeyColumns.Contains(col.Name);
 
                 // Format slots in order: ADD COLUMN prefix, real name, type, PRIMARY KEY,
                 // AUTOINCREMENT, "NOT" or empty before NULL, then the default clause. An empty
@@ -229,8 +228,8 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 
             if (columnDefParts.Count > 0)
             {
-                // The parts are joined with commas, so an ALTER TABLE carrying more than one ADD
-                // COLUMN part becomes one statement.
+                // The parts are joined with commas for CREATE TABLE; an ALTER TABLE gets one
+                // statement per ADD COLUMN part.
                 var tableColumnDefs = string.Join(",\r\n", columnDefParts);
                 string sqlCommand;
                 if (!tableExists)
@@ -239,11 +238,14 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                     // by id; the read path skips this column again.
                     string columnDefs = $"`{ ColumnName_Project }` INTEGER NULL,";
                     string columnProject = $"FOREIGN KEY(`{ ColumnName_Project }`) REFERENCES { ColumnName_Project }(`id`) ";
-                    sqlCommand = $"CREATE TABLE `{realTableName}` (\r\n{ columnDefs }\r\n{ tableColumnDefs },\r\n{ columnProject }\r\n);";
+                    string columnPrimaryKey = string.Empty;
+                    if (primaryKeyColumns != null && primaryKeyColumns.Count() > 1)
+                        columnPrimaryKey = "PRIMARY KEY(" + string.Join(", ", primaryKeyColumns.Select(o => "`" + realColumnNameDict[o] + "`")) + "),\r\n";
+                    sqlCommand = $"CREATE TABLE `{realTableName}` (\r\n{ columnDefs }\r\n{ tableColumnDefs },\r\n{ columnPrimaryKey }{ columnProject }\r\n);";
                 }
                 else
                 {
-                    sqlCommand = $"ALTER TABLE `{realTableName}` {tableColumnDefs}";
+                    sqlCommand = string.Join(";\r\n", columnDefParts.Select(o => $"ALTER TABLE `{realTableName}` {o}"));
                 }
 
 
@@ -264,7 +266,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
 
                 foreach (var index in indexes)
                 {
-                    string indexName = GenerateIndexName(diffTableDef.Name, index);
+                    string indexName = GenerateIndexName(realTableName, index);
                     // Pokud je sloupec je číslo, tak nám prefixLimitation v indexu nepomůže, není tam díky sloučení:
                     // Ref: https://www.sqlite.org/optoverview.html#uniqueidx
                     int? sizeForVariableColumn = ComputeSizeForVariableColumnInIndex(diffTableDef.Name, oldAndNewColumns, index);
