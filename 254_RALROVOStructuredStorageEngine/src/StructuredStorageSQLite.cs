@@ -26,9 +26,8 @@ namespace RALROVO.StructuredStorage.Engine
 
         public int GetHashCode(DbNameAndToken obj)
         {
-            // Uses the case-sensitive string hash although Equals ignores case, so names differing
-            // only in case can land in different buckets.
-            return obj.DatabaseToken.GetHashCode() ^ obj.DatabaseName.GetHashCode();
+            // The name is hashed ignoring case, matching Equals.
+            return obj.DatabaseToken.GetHashCode() ^ StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.DatabaseName);
         }
     }
 
@@ -70,7 +69,7 @@ namespace RALROVO.StructuredStorage.Engine
             m_LoggerFactory = loggerFactory;
             m_Logger = loggerFactory?.CreateLogger<CmdLocks>();
 
-            m_DML_ReqLock = new Dictionary<DbNameAndToken, DMLSync>();
+            m_DML_ReqLock = new Dictionary<DbNameAndToken, DMLSync>(new DbNameAndToken());
 
             if (maxConcurrentDML != null)
                 m_MaxConcurrentDML = maxConcurrentDML.Value;

@@ -20,9 +20,9 @@ namespace RALROVO.StructuredStorage.Engine
 
         public int GetHashCode(DbNameAndToken obj)
         {
-            // The name's default hash is case-sensitive, so names that differ only in case can
-            // hash differently even though Equals treats them as equal.
-            return obj.DatabaseToken.GetHashCode() ^ obj.DatabaseName.GetHashCode();
+            // The name is hashed ignoring case, so names that differ only in case hash alike,
+            // matching Equals.
+            return obj.DatabaseToken.GetHashCode() ^ StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.DatabaseName);
         }
     }
 
@@ -57,7 +57,7 @@ namespace RALROVO.StructuredStorage.Engine
             m_LoggerFactory = loggerFactory;
             m_Logger = loggerFactory?.CreateLogger<CmdLocks>();
 
-            m_DML_ReqLock = new System.Collections.Generic.Dictionary<DbNameAndToken, DMLSync>();
+            m_DML_ReqLock = new System.Collections.Generic.Dictionary<DbNameAndToken, DMLSync>(new DbNameAndToken());
             if (maxConcurrentDML.HasValue)
                 m_MaxConcurrentDML = maxConcurrentDML.Value;
             m_Logger?.LogInformation("MaxConcurrentDML: {0}", m_MaxConcurrentDML);
