@@ -39,7 +39,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                     return 2;
                 case IOBinaryParsingBaseParameters.VariableType.Double:
                 case IOBinaryParsingBaseParameters.VariableType.Long:
-                    return 3;
+                    return 4;
                 case IOBinaryParsingBaseParameters.VariableType.MillisecondsTime:
                 case IOBinaryParsingBaseParameters.VariableType.Binary_3:
                 case IOBinaryParsingBaseParameters.VariableType.Binary_4:
