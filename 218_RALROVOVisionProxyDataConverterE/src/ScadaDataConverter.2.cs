@@ -387,7 +387,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                         }
                     }
                 }
-                projectsConfigWriter.WriteRoot("http://dev.jalmedor.eu/vision-proxy", "projects", projects);
+                projectsConfigWriter.WriteRoot("http://dev.jalmedor.eu/scada/projects", "projects", projects);
 
                 RalrovoXmlSerializer projectBehaviorsWriter = new RalrovoXmlSerializer($"{baseOutputPath}scada\\cfg\\behaviors.config", null);
                 projectBehaviorsWriter.WriteRoot("http://dev.jalmedor.eu/scada/project-behaviors", "projectBehaviors", projectBehaviors);
