@@ -171,7 +171,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
             }
             // "Output" is only looked up when a mapping exists. Its value drives the state
             // evaluator.
-            return CreateButtonGadgetStates(gadgetControl, buttonGadget, dpAction, actionProperty, toBeModifiedProperty, downDpAction, downActionProperty, (dpMapping != null ? (DPValueProperty)dpMapping.NewDp.ValueProperties["Output"] : null), timerButton);
+            return CreateButtonGadgetStates(gadgetControl, buttonGadget, dpAction, actionProperty, toBeModifiedProperty, downDpAction, downActionProperty, ((dpMapping != null && dpMapping.NewDp != null) ? (DPValueProperty)dpMapping.NewDp.GetValueProperty("Output") : null), timerButton);
         }
 
         /// <summary>
@@ -783,16 +783,20 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                         curveControl.MaxY = extGadget.Data.Eqt.MaxY;
                                     
                         DataPointMapping dpMapping = m_DpTracker.GetMapping(extGadget.Data.Eqt.CurrOutsideEquip, extGadget.Data.Eqt.CurrOutsideGroup, extGadget.Data.Eqt.CurrOutsideNumber);
-                        curveControl.CurrentOutsideTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
+                        if (dpMapping != null && dpMapping.NewDp.GetValueProperty("Output") != null)
+                            curveControl.CurrentOutsideTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
                     
                         dpMapping = m_DpTracker.GetMapping(extGadget.Data.Eqt.CurrOutputEquip, extGadget.Data.Eqt.CurrOutputGroup, extGadget.Data.Eqt.CurrOutputNumber);
-                        curveControl.CurrentOutputTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
+                        if (dpMapping != null && dpMapping.NewDp.GetValueProperty("Output") != null)
+                            curveControl.CurrentOutputTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
                     
                         dpMapping = m_DpTracker.GetMapping(extGadget.Data.Eqt.OutMaxEquip, extGadget.Data.Eqt.OutMaxGroup, extGadget.Data.Eqt.OutMaxNumber);
-                        curveControl.OutputMaxTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
+                        if (dpMapping != null && dpMapping.NewDp.GetValueProperty("Output") != null)
+                            curveControl.OutputMaxTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
                     
                         dpMapping = m_DpTracker.GetMapping(extGadget.Data.Eqt.OutMinEquip, extGadget.Data.Eqt.OutMinGroup, extGadget.Data.Eqt.OutMinNumber);
-                        curveControl.OutputMinTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
+                        if (dpMapping != null && dpMapping.NewDp.GetValueProperty("Output") != null)
+                            curveControl.OutputMinTemperatureReference = RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.ResourceReference.CreateFromDpProperty(dpMapping.NewDp.GetValueProperty("Output"));
 
                         foreach (SchemaExtGadgetEqtLine line in extGadget.Data.Eqt.Lines)
                         {
