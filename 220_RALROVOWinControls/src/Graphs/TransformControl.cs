@@ -174,6 +174,8 @@ namespace RALROVO.WinControls.Graphs
 			{
 				m_mouse_down_mouse_pos = e.Y;
 				m_mouse_down_min_max_pixel_sptread = GetPadPos(PadType.Max) - GetPadPos(PadType.Mid);
+				if (float.IsInfinity(m_mouse_down_min_max_pixel_sptread))
+					m_mouse_down_min_max_pixel_sptread = GetPadPos(PadType.Mid) - GetPadPos(PadType.Min);
 				m_mouse_down_shift = m_line.Transform.Shift;
 				m_mouse_down_multiplication = m_line.Transform.Multiplication;
 			}
