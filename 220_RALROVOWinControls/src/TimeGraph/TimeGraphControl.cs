@@ -964,6 +964,7 @@ namespace RALROVO.WinControls.TimeGraph
                 m_moving_point = gv;
                 m_moving_point_without_grid = new GraphValue(m_moving_point.X, m_moving_point.Y);
                 m_moving_point_line = gl;
+                m_zooming = false;
             }
             else
             {
