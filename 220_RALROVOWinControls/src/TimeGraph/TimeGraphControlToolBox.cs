@@ -89,10 +89,10 @@ namespace RALROVO.WinControls.TimeGraph
 			// The WinForms scroll bar cannot go above Maximum - LargeChange + 1, so the usable
 			// travel is 1000 - 0 - 50 = 950 steps.
 			int maximum = sbScrollBar.Maximum - sbScrollBar.Minimum - sbScrollBar.LargeChange;
-			// Value still holds the old position during Scroll, so dif is old minus new. Example:
-			// 300 to 395 gives -95, a ratio of -0.1, and both ends move by -10% of
+			// Value still holds the old position during Scroll, so dif is new minus old. Example:
+			// 300 to 395 gives 95, a ratio of 0.1, and both ends move by 10% of
 			// ShownDataSpread.
-			int dif = sbScrollBar.Value - e.NewValue;
+			int dif = e.NewValue - sbScrollBar.Value;
 			double shift_ratio = (double)dif / maximum;
 			double shift = shift_ratio * time_axis.ShownDataSpread;
 			time_axis.ShownDataMin += shift;
