@@ -114,9 +114,9 @@ namespace RALROVO.Controls.Wpf.Adapters
                             using (context)
                             {
                                 // Only positive changes (becoming active or visible) are handled
-                                // here. When the content is not IHiddeable, hiddable is null and
-                                // an "IsVisible" notification throws on this line.
-                                if ((args.PropertyName == "IsActive" && activable.IsActive) || (args.PropertyName == "IsVisible" && hiddable.IsVisible))
+                                // here. An "IsVisible" notification counts only for content that
+                                // is IHiddeable.
+                                if ((args.PropertyName == "IsActive" && activable.IsActive) || (args.PropertyName == "IsVisible" && hiddable != null && hiddable.IsVisible))
                                 {
                                     if (activable.IsActive)
                                     {
@@ -140,7 +140,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                                         }
                                     }
                                 }
-                                else if (args.PropertyName == "IsVisible")
+                                else if (args.PropertyName == "IsVisible" && hiddable != null)
                                 {
                                     // A model turning invisible hides its anchorable; documents
                                     // ignore this.

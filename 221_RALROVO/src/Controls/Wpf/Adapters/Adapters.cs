@@ -278,7 +278,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                                         // Only a transition to active or visible pulls the pane
                                         // forward; becoming inactive never deactivates the layout,
                                         // while becoming invisible hides an anchorable.
-                                        if ((args.PropertyName == "IsActive" && activable.IsActive) || (args.PropertyName == "IsVisible" && hiddeable.IsVisible))
+                                        if ((args.PropertyName == "IsActive" && activable.IsActive) || (args.PropertyName == "IsVisible" && hiddeable != null && hiddeable.IsVisible))
                                         {
                                             if (activable.IsActive)
                                             {
@@ -299,10 +299,10 @@ namespace RALROVO.Controls.Wpf.Adapters
                                                 }
                                             }
                                         }
-                                        else if (args.PropertyName == "IsVisible")
+                                        else if (args.PropertyName == "IsVisible" && hiddeable != null)
                                         {
-                                            // This branch assumes the content is IHiddeable
-                                            // whenever an "IsVisible" change is raised.
+                                            // This branch runs only when the content is
+                                            // IHiddeable and an "IsVisible" change is raised.
                                             if (_layoutContentTarget is LayoutAnchorable)
                                                 ((LayoutAnchorable)_layoutContentTarget).IsVisible = hiddeable.IsVisible;
                                         }

@@ -131,11 +131,10 @@ namespace RALROVO.Controls.Wpf.Adapters
                                 using (activityContext)
                                 {
                                     // Becoming active or visible makes the pane active and shows a
-                                    // hidden anchorable; for a visibility change mh is
-                                    // dereferenced, so content raising IsVisible is expected to
-                                    // implement IHiddeable.
+                                    // hidden anchorable; a visibility change counts only for
+                                    // content that implements IHiddeable.
                                     if ((args.PropertyName == "IsActive" && ml.IsActive) ||
-                                        (args.PropertyName == "IsVisible" && mh.IsVisible))
+                                        (args.PropertyName == "IsVisible" && mh != null && mh.IsVisible))
                                     {
                                         // An active view model is also marked visible, even if
                                         // only IsVisible changed.
@@ -161,7 +160,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                                             }
                                         }
                                     }
-                                    else if (args.PropertyName == "IsVisible" &&
+                                    else if (args.PropertyName == "IsVisible" && mh != null &&
                                              layoutContent is LayoutAnchorable)
                                     {
                                         // Make sure LayoutContent visibility equals ViewModel visibility
