@@ -338,6 +338,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Bawit
 
 			writer.WriteElementString("ResponseTimeout", m_DriverParameters.ResponseTimeout.ToString());
 			writer.WriteElementString("PauseBetweenRequests", m_DriverParameters.PauseBetweenRequests.ToString());
+			writer.WriteElementString("User", m_DriverParameters.User);
+			writer.WriteElementString("Password", m_DriverParameters.Password);
 		}
 
 
