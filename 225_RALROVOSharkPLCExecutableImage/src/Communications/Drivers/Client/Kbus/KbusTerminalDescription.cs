@@ -310,7 +310,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Kbus
                         GenericBitConverter.WriteUInt8(Image.Endianness, (byte)registerPair.Key, bw);
                     }
                     GenericBitConverter.WriteUInt16(Image.Endianness, registerPair.Value, bw);
-                    if (subCount++ >= byteCount)
+                    if (++subCount >= byteCount)
                     { 
                         break;
                     }
