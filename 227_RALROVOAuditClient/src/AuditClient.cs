@@ -858,6 +858,9 @@ namespace RALROVO.Audit.Client
 				status = m_CurrentAuditServerStatus_ReqLock;
 			}
 
+			if (!m_AuditServerEnabled)
+				return new AuditMethodClientResult<TResp>(RemoteMethodResultSource.Client, AuditResultCode.Disabled, "Audit server is not configured");
+
 			if (status == null || !status.IsReady)
 			{
 				if (waitToReady)
