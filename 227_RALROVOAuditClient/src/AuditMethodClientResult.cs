@@ -64,11 +64,12 @@ namespace RALROVO.Audit.Client
 
 		/// <summary>
 		/// Keeps the error but drops the payload so it can be passed on as a result of another
-		/// response type; server results keep their audit code, others keep their raw number.
+		/// response type; server results and results built from an audit code keep their audit
+		/// code, others keep their raw number.
 		/// </summary>
 		public AuditMethodClientResult<TResp2> ConvertError<TResp2>()
 		{
-			if (ResultSource == RemoteMethodResultSource.Server)
+			if (ResultSource == RemoteMethodResultSource.Server || ResultCodeText != null)
 				return new AuditMethodClientResult<TResp2>(ResultSource, AuditResultCode, ErrorMessage);
 			else
 				return new AuditMethodClientResult<TResp2>(ResultSource, ResultCode, ErrorMessage);
