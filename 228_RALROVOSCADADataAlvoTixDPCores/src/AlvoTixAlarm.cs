@@ -176,9 +176,9 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
       m_Source = m_ParentDataPoint.GetValueProperty("Source");
       m_Output = m_ParentDataPoint.GetValueProperty("Output");
 
-      // Success is returned even when Source or Output is missing. LocalRun reads m_Source without
+      // Failure is returned when Source or Output is missing. LocalRun reads m_Source without
       // a null check.
-      if (m_Source == null || m_Output == null) return true;
+      if (m_Source == null || m_Output == null) return false;
 
       return m_Source.CanGetType(typeof(System.Int64)) && m_Output.CanGetType(typeof(System.String));
     }

@@ -200,9 +200,9 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
       m_AlarmAcknowledge = m_ParentDataPoint.GetValueProperty(AlarmAcknowledgePropertyName);
       m_AlarmReset = m_ParentDataPoint.GetValueProperty(AlarmResetPropertyName);
 
-      // A missing property returns success without any type check. LocalRun then still
-      // dereferences m_Source.
-      if (m_Source == null || m_Output == null || m_AlarmAcknowledge == null || m_AlarmReset == null) return true;
+      // A missing property returns failure, since LocalRun dereferences m_Source without a null
+      // check.
+      if (m_Source == null || m_Output == null || m_AlarmAcknowledge == null || m_AlarmReset == null) return false;
 
       return m_Source.CanGetType(typeof(System.Int64)) && m_Output.CanGetType(typeof(System.String)) &&
              m_AlarmAcknowledge.CanSetType(typeof(System.Int64)) && m_AlarmReset.CanSetType(typeof(System.Int64));

@@ -111,14 +111,15 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             m_Source = m_ParentDataPoint.GetValueProperty(TPGPropertyNames[0]);
             m_TPGSetup = m_ParentDataPoint.GetValueProperty(TPGSetupPropertyNames[0]);
             m_Output = m_ParentDataPoint.GetValueProperty(StringPropertyNames[0]);
-            // If any of the three properties is missing, initialization reports success. When all
-            // three exist, Source must give a TPGValue and TPGSetup must give a TPGSetupValue.
+            // A missing Source or Output fails, since LocalRun reads both without a null check. A
+            // missing TPGSetup still succeeds; when it exists, Source must give a TPGValue and
+            // TPGSetup must give a TPGSetupValue.
             return
-                m_Source == null ||
-                m_TPGSetup == null ||
-                m_Output == null ||
+                m_Source != null &&
+                m_Output != null &&
+                (m_TPGSetup == null ||
                 (m_Source.CanGetType(typeof(TPGValue)) &&
-                m_TPGSetup.CanGetType(typeof(TPGSetupValue)));
+                m_TPGSetup.CanGetType(typeof(TPGSetupValue))));
         }
         public override LocalRunResult LocalRun(ILocalRunServices localRunServices)
         {
