@@ -260,7 +260,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     endTPGItem = monday + item.End;
 
                     //check for splitted months, if new TPGDefinition is added for the next months
-                    if (startTPGItem.Month > month)
+                    if (startTPGItem.Month == month % 12 + 1)
                     {
                         items = tpgValueNext.GetItemsCopy();
                         specialEvents = tpgValueNext.GetSpecialEventsCopy();
@@ -281,11 +281,11 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         endTPGItem = monday + items[0].End;
                         i = 0;
                         // This walks the new month's items until one ends at or after the month
-                        // start. The loop has no bound on items.Length.
-                        while (startTPGItem.Ticks > endTPGItem.Ticks)
+                        // start, stopping at the last item.
+                        while (startTPGItem.Ticks > endTPGItem.Ticks && i + 1 < items.Length)
                         {
-                            endTPGItem = monday + items[i].End;
                             i++;
+                            endTPGItem = monday + items[i].End;
                         }
                         item.End = items[i].End;
 
@@ -295,7 +295,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     }
 
                     //check for splitted months, if the end of the month is not calculated correctly
-                    if (endTPGItem.Month > month)
+                    if (endTPGItem.Month == month % 12 + 1)
                     {
                         // An item reaching past the month is cut at the month's last second,
                         // 23:59:59.
@@ -380,7 +380,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
                                 // ---000000000000000000000000000000000000------   interval
                                 //                       2222222222222222222      special event
-                                if ((endTPGItem.Ticks > specialEvent.Start.Ticks) && (specialEvent.End.Ticks > endTPGItem.Ticks))
+                                if ((endTPGItem.Ticks > specialEvent.Start.Ticks) && (specialEvent.End.Ticks >= endTPGItem.Ticks))
                                 {
                                     //Add event before special
                                     //Update end of event
@@ -434,6 +434,11 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                                         specialEvent = specialEvents[event_idx];
                                     continue;
                                 }
+
+                                //Special event does not overlap the interval: get new special event
+                                event_idx++;
+                                if (event_idx < specialEvents.Length)
+                                    specialEvent = specialEvents[event_idx];
                             } //while special event is inside actual interval
                         }
                     }

@@ -258,7 +258,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     // Once an item begins in a later month, the remaining items come from the next
                     // month's program and the current item is cut to start at 00:00 on the 1st of
                     // that month.
-                    if (dtItemStart.Month > month)
+                    if (dtItemStart.Month == month % 12 + 1)
                     {
                         items = tpgValueNext.GetItemsCopy();
                         specialItems = tpgValueNext.GetSpecialEventsCopy();
@@ -278,10 +278,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
                         // Advances to the next-month item whose end first reaches the new month
                         // start, so that item's end closes the cut item.
-                        while (dtItemStart.Ticks > dtItemEnd.Ticks)
+                        while (dtItemStart.Ticks > dtItemEnd.Ticks && index + 1 < items.Length)
                         {
-                            dtItemEnd = dtStart + items[index].End;
                             ++index;
+                            dtItemEnd = dtStart + items[index].End;
                         }
 
                         item.End = items[index].End;
@@ -290,7 +290,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
                     // An item running past month end is clipped to 23:59:59 on the last day, so
                     // the next month's program takes over from midnight.
-                    if (dtItemEnd.Month > month)
+                    if (dtItemEnd.Month == month % 12 + 1)
                     {
                         //we are at next month
                         var synchroTime = new DateTime(
@@ -354,7 +354,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                                         specialItem = specialItems[specialItemIndex];
                                     }
                                 }
-                                else if ((dtItemEnd.Ticks > specialItem.Start.Ticks) && (specialItem.End.Ticks > dtItemEnd.Ticks))
+                                else if ((dtItemEnd.Ticks > specialItem.Start.Ticks) && (specialItem.End.Ticks >= dtItemEnd.Ticks))
                                 {
                                     if (prevDt.Ticks < specialItem.Start.Ticks)
                                     {
@@ -383,6 +383,15 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                                     calendarEvent.Definition.End = staticDt + specialItem.End;
                                     PlanningCalendarEvent newEv = createPlannigCalendarEvent(staticDt + specialItem.Start, staticDt + specialItem.End + TimeSpan.FromSeconds(-1), (int)specialItem.Int64Value);
                                     events.Add(events.Count, newEv);
+                                    specialItemIndex++;
+                                    if (specialItemIndex < specialItems.Length)
+                                    {
+                                        specialItem = specialItems[specialItemIndex];
+                                    }
+                                }
+                                else
+                                {
+                                    // The special event does not overlap the item: go on with the next one.
                                     specialItemIndex++;
                                     if (specialItemIndex < specialItems.Length)
                                     {
