@@ -414,7 +414,8 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 var actionValue = (PlanningCalendarSetActionWrapperValue)parameter.Value;
                 if (calendarValueProperty != null)
                 {
-                    lock (m_ActionExecutionLock)
+                    m_ActionExecutionLock.Wait();
+                    try
                     {
                         var oldValue = calendarValueProperty.GetTypedValue<PlanningCalendarEvents>();
                         DateTime changesStart;
@@ -462,6 +463,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
                         calendarValueProperty.SetValue(newValue, ValuePropertyAttributes.NowAndGood);
                         m_NextCalculation = RALROVO.Core.Time.DateTimeHelper.UtcMin;
+                    }
+                    finally
+                    {
+                        m_ActionExecutionLock.Release();
                     }
 
                     result.LogWritten = false;

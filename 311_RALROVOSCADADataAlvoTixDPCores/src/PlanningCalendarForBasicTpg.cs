@@ -349,7 +349,8 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 {
                     Shared.Data.ValuePropertyAttributes attr = new Shared.Data.ValuePropertyAttributes(parameter?.Timestamp ?? DateTime.UtcNow, Shared.Data.ValuePropertyQuality.Good);
 
-                    lock (m_ActionExecutionLock)
+                    m_ActionExecutionLock.Wait();
+                    try
                     {
                         PlanningCalendarEvents actValue = definition.GetTypedValue<PlanningCalendarEvents>();
 
@@ -404,6 +405,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         definition.SetValue(newValue, attr, false);
 
                         m_NextCalculation = DateTimeHelper.UtcMin;
+                    }
+                    finally
+                    {
+                        m_ActionExecutionLock.Release();
                     }
 
                     // LogWritten stays false, so the caller is the one that records the action
