@@ -303,10 +303,9 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
 			if (m_FirstRun)
 			{
-				// On the first run m_LastAlarmState is still the value set by ResetHelperFields
-				// (Ok) because it is assigned after this switch. So this branch always cancels,
-				// never raises, even if the source is already active.
-				switch (m_LastAlarmState)
+				// On the first run the current source state decides whether the alarm is
+				// cancelled or raised, so an already active source raises it.
+				switch ((SscpAlarmStateType)sourceValue.State)
 				{
 					case SscpAlarmStateType.Ok:
 					case SscpAlarmStateType.Memory:
