@@ -157,7 +157,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
                 {
                     bool valuesChanged = false;
 
-                    if (valueItem.ValidValue)
+                    if (valueItem.ValidValue && !commError)
                     {
                         // Unlike all other DaPropertyBase classes, we need an unconditional call to SetTimestampAndQualityAndIndicateChange()
                         // because while repeatedly connection errors, we do not set the value of the inheriting DaPropertyBase class, and,
@@ -194,7 +194,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
                     }
                     else
                     {
-                        // An invalid read keeps the last value and timestamp and updates only the
+                        // An invalid read or a communication error keeps the last value and timestamp and updates only the
                         // quality.
                         valuesChanged = m_ValueAttributes_UseSetAndIndicateChangeForSets.SetAndIndicateChange(new ValuePropertyAttributes(m_ValueAttributes_UseSetAndIndicateChangeForSets.TimeStamp, quality), false);
                     }
@@ -278,7 +278,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPPropertiesRT2
                     }
                 }
 
-                m_WriteElement.QueueWriteElement(this, value, attributes.TimeStamp);
+                m_WriteElement?.QueueWriteElement(this, value, attributes.TimeStamp);
 
                 // Asks for a quick reread so the written value comes back soon and ends the
                 // WaitingForRead phase.
