@@ -234,8 +234,10 @@ namespace RALROVO.Core.Access.Authentication
 
     public override int GetHashCode()
     {
-      // The hash uses Domain with the default already applied, as Equals does.
-      return HashUtils.CombineHashCodes(m_Type.GetHashCode(), Domain?.GetHashCode() ?? 0, m_Name?.GetHashCode() ?? 0);
+      // The hash uses only the type, with LoggedUser folded into PersistentUser as Equals does,
+      // because a shared Id alone can make keys with different names and domains equal.
+      DomainEntityType type = m_Type == DomainEntityType.LoggedUser ? DomainEntityType.PersistentUser : m_Type;
+      return type.GetHashCode();
     }
 
     public override string ToString()

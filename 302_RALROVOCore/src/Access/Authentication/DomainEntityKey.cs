@@ -242,7 +242,9 @@ namespace RALROVO.Core.Access.Authentication
 
 		public override int GetHashCode()
 		{
-			return HashUtils.CombineHashCodes(m_Type.GetHashCode(), (this.Domain == null) ? (0) : (this.Domain.GetHashCode()), (m_Name == null) ? (0) : (m_Name.GetHashCode()));
+			// LoggedUser is hashed as PersistentUser, as Equals treats them as the same type.
+			DomainEntityType nt = (m_Type == DomainEntityType.LoggedUser) ? (DomainEntityType.PersistentUser) : (m_Type);
+			return HashUtils.CombineHashCodes(nt.GetHashCode(), (this.Domain == null) ? (0) : (this.Domain.GetHashCode()), (m_Name == null) ? (0) : (m_Name.GetHashCode()));
 		}
 
 		public override string ToString()
