@@ -147,8 +147,8 @@ namespace RALROVO.Core.Access.Client
         }
         public override string ToString()
         {
-            // The output includes the password text as stored.
-            return string.Format("Creds: {0}/{1}, Token:{2}", Name, Password, Token);
+            // The output masks the password and token values.
+            return string.Format("Creds: {0}/{1}, Token:{2}", Name, Password == null ? null : "***", Token == null ? null : "***");
         }
 
         public string DefaultName
