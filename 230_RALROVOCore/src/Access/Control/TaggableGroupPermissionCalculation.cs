@@ -307,8 +307,7 @@ namespace RALROVO.Core.Access.Control
                     IDictionary<object, Permissions> xPermissions = TaggableGroupPermissionCalculation<T>.CalculateRights(sessionLessPrincipal, x,  true, true);
                     IDictionary<object, Permissions> yPermissions = TaggableGroupPermissionCalculation<T>.CalculateRights(sessionLessPrincipal, y, true, true);
                                       
-                    // Only x keys are walked; extra objects present only in y do not cause a
-                    // mismatch.
+                    // x keys are walked here; objects present only in y are checked below.
                     foreach (KeyValuePair<object, Permissions> element in xPermissions)
                     {
                         object findKey = findByKey(yPermissions, element.Key);
@@ -321,6 +320,13 @@ namespace RALROVO.Core.Access.Control
                         Permissions br = yPermissions[findKey];
 
                         if (Permissions.AreEqual(ar, br) == false)
+                        {
+                            throw new ArgumentException();
+                        }
+                    }
+                    foreach (KeyValuePair<object, Permissions> element in yPermissions)
+                    {
+                        if (findByKey(xPermissions, element.Key) == null)
                         {
                             throw new ArgumentException();
                         }
