@@ -211,9 +211,10 @@ namespace RALROVO.Core.Access.Tree
             // For each node in the tree level
             for (int i = 0; i < subNodes.Count; i++)
             {
-                // Any exception for a node skips that node and its subtree silently. If the throw
-                // happens after the push, the stack keeps an extra level for the remaining
-                // siblings.
+                // Any exception for a node skips that node and its subtree silently. The stack is
+                // restored to its depth before the node, so the remaining siblings do not inherit
+                // a level left by the failed node.
+                int depthBeforeNode = accumulatedPermissions.Count;
                 try
                 {
                     // A direct cast, unlike the as used in the path mapping; a non-null item of
@@ -256,7 +257,11 @@ namespace RALROVO.Core.Access.Tree
                         accumulatedPermissions.Pop();
                     }
                 }
-                catch { }
+                catch
+                {
+                    while (accumulatedPermissions.Count > depthBeforeNode)
+                        accumulatedPermissions.Pop();
+                }
             }
         }
 

@@ -256,7 +256,9 @@ namespace RALROVO.Core.Access.Tree
 			for (int n= 0; n < subNodes.Count; n++)
 			{
 				// Any failure while processing a node, including a failed cast, skips that node
-				// and its whole subtree, and the loop goes on with the next sibling.
+				// and its whole subtree, and the loop goes on with the next sibling. The stack is
+				// restored to its depth before the node.
+				int depthBeforeNode = accumulatedPermissions.Count;
 				try
 				{					
 					PermissionTreeItem item= (PermissionTreeItem) subNodes[n].Item;
@@ -298,7 +300,8 @@ namespace RALROVO.Core.Access.Tree
 				}
 				catch
 				{
-					// Do nothing here.
+					while (accumulatedPermissions.Count > depthBeforeNode)
+						accumulatedPermissions.Pop();
 				}
 			}
 		}
