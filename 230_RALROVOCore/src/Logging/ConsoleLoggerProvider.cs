@@ -77,7 +77,7 @@ namespace RALROVO.Core.Logging
 
                 // Padding uses MaxShortNameLength as it is now, so the column widens when a longer
                 // category is registered later.
-                headerBuilder.Append(categoryName.PadRight(m_Categories.MaxShortNameLength + 1, ' '));
+                headerBuilder.Append((categoryName ?? string.Empty).PadRight(m_Categories.MaxShortNameLength + 1, ' '));
             }
 
             headerBuilder.Append($"[{ LoggerUtils.GetLogLevelText(logLevel)}]".PadRight(10, ' '));
