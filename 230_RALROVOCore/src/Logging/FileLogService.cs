@@ -588,7 +588,7 @@ namespace RALROVO.Core.Logging
                     {
                         // limit violated, delete elements from head
 
-                        int deleteFromHeadCount = files2delete - m_Rotate.MaxFileCount.Value;
+                        int deleteFromHeadCount = Math.Min(files2delete - m_Rotate.MaxFileCount.Value, foundFiles.Count);
 
                         for (int i = 0; i < deleteFromHeadCount; i++)
                         {

@@ -437,7 +437,7 @@ namespace RALROVO.Core.Logging
 			int logFileTotalCount = allPrevLogFiles.Count + (m_FileStream == null ? 0 : 1);
 			if (m_Rotate.MaxFileCount != null && logFileTotalCount > m_Rotate.MaxFileCount.Value) {
 				// then delete in the order: oldest first
-				int removeByNum = logFileTotalCount - m_Rotate.MaxFileCount.Value;
+				int removeByNum = Math.Min(logFileTotalCount - m_Rotate.MaxFileCount.Value, allPrevLogFiles.Count);
 				for (int i = 0; i < removeByNum; i++) {
 					DeleleOldLogFile(allPrevLogFiles[i]);
 				}
