@@ -165,9 +165,10 @@ namespace RALROVO.Core.Multithreading
             {
                 // Clears any sentinel left by a previous wake-up so the sleeper can be reused.
                 sleeper.Reset();
-                sleeper.TotalMs = timeout;
                 lock (m_SleepersQueue)
                 {
+                    // Adds the time already passed since the last tick, which the next tick subtracts.
+                    sleeper.TotalMs = timeout + (m_StopWatch.ElapsedMilliseconds - m_LastElapsedMs);
                     m_SleepersQueue.Add(sleeper);
                 }
                 await sleeper;

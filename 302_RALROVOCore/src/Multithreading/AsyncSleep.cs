@@ -120,10 +120,11 @@ namespace RALROVO.Core.Multithreading
             {
                 // Clearing the continuation lets the same sleeper be reused for another wait.
                 sleeper.Reset();
-                sleeper.TotalMs = timeout;
 
                 lock (m_SleepersQueue)
                 {
+                    // Adds the time already passed since the last tick, which the next tick subtracts.
+                    sleeper.TotalMs = timeout + (m_StopWatch.ElapsedMilliseconds - m_LastElapsedMs);
                     m_SleepersQueue.Add(sleeper);
                 }
 
