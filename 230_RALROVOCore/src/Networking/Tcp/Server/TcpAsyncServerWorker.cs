@@ -118,7 +118,7 @@ namespace RALROVO.Core.Networking.Tcp.Server
                     {
                         this.Awaitable.m_EventArgs.SetBuffer(
                             buffer,
-                            bytesSended,
+                            offset + bytesSended,
                             count - bytesSended);
                         await this.Socket.SendAsync(this.Awaitable);
                         bytesSended += this.Awaitable.m_EventArgs.BytesTransferred;
@@ -204,8 +204,8 @@ namespace RALROVO.Core.Networking.Tcp.Server
             {
                 // Disposing with a wait handle signals when any running maintenance callback has
                 // finished, so connections are not closed concurrently with it.
-                m_MaintenanceTimer.Dispose(autoResetEvent);
-                autoResetEvent.WaitOne();
+                if (m_MaintenanceTimer.Dispose(autoResetEvent))
+                    autoResetEvent.WaitOne();
             }
 
             // then we can close everything
