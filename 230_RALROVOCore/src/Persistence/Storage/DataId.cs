@@ -51,6 +51,7 @@ namespace RALROVO.Core.Persistence.Storage
             // length is the index of the last character, so an empty path never enters the loop
             // and fails validity for having zero segments.
             var length = path.Length - 1;
+            var lastSegmentPending = false;
             for (var i = 0; i <= length; i++)
             {
                 // A doubled separator is an escaped literal; the next character is consumed and
@@ -64,6 +65,7 @@ namespace RALROVO.Core.Persistence.Storage
                         // separator, which is the escaped separator itself or the first character
                         // of the next segment.
                         i++;
+                        lastSegmentPending = i == length;
                         if (path[i]==separator) 
                             addSegment = false;
                     } else            
@@ -83,6 +85,9 @@ namespace RALROVO.Core.Persistence.Storage
                 }
                 currentSegment.Append (path[i]);
             }
+
+            if (lastSegmentPending)
+                segments.Add(currentSegment.ToString());
 
             var dataId = new DataId(segments.ToArray());
             // Rejects a result with zero segments, which happens for an empty input string.

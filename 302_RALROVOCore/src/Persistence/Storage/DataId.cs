@@ -28,6 +28,8 @@ namespace RALROVO.Core.Persistence.Storage
 
             List<string> segments = new List<string>();
             StringBuilder segmentText = new StringBuilder(5);
+            // Set when the peek below consumes the last character, which the loop then no longer adds.
+            bool lastSegmentPending = false;
 
             for (int i = path.Length - 1, j = 0; j <= i; j++)
             {
@@ -40,6 +42,7 @@ namespace RALROVO.Core.Persistence.Storage
                     if (j < i)
                     {
                         j++;
+                        lastSegmentPending = j == i;
 
                         if (path[j] == separator)
                         {
@@ -68,6 +71,11 @@ namespace RALROVO.Core.Persistence.Storage
                 }
 
                 segmentText.Append(path[j]);
+            }
+
+            if (lastSegmentPending)
+            {
+                segments.Add(segmentText.ToString());
             }
 
             DataId id = new DataId(segments.ToArray());
