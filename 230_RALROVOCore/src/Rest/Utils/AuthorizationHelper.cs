@@ -16,7 +16,7 @@ namespace RALROVO.Core.Rest.Utils
         }
 
         /// <summary>
-        /// Returns null when there is no Basic header. The "Basic " prefix check is case-sensitive.
+        /// Returns null when there is no well-formed Basic header. The "Basic " prefix check is case-sensitive.
         /// </summary>
         public static AuthenticationInformation GetBasicAuthData(HttpContext context)
         {
@@ -25,10 +25,23 @@ namespace RALROVO.Core.Rest.Utils
             {
                 // The header splits into at most two parts on spaces, and everything after the
                 // scheme is taken as base64.
-                string base64String = authorization.Split(AuthHeaderSeparators, 2, StringSplitOptions.RemoveEmptyEntries)[1]?.Trim();
+                string[] headerParts = authorization.Split(AuthHeaderSeparators, 2, StringSplitOptions.RemoveEmptyEntries);
+                if (headerParts.Length < 2)
+                    return null;
+                string base64String = headerParts[1]?.Trim();
                 // Splits only at the first ':' so the password may contain colons. "alice:a:b"
                 // gives the user "alice" and the password "a:b".
-                string[] credentials = Encoding.UTF8.GetString(Convert.FromBase64String(base64String)).Split(PasswordSeparators, 2);
+                string[] credentials;
+                try
+                {
+                    credentials = Encoding.UTF8.GetString(Convert.FromBase64String(base64String)).Split(PasswordSeparators, 2);
+                }
+                catch (FormatException)
+                {
+                    return null;
+                }
+                if (credentials.Length < 2)
+                    return null;
                 string userName = credentials[0];
                 string password = credentials[1];
                 return new AuthenticationInformation() { UserName = userName, Password = password };
