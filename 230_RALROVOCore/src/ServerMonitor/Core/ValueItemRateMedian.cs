@@ -54,10 +54,7 @@ namespace RALROVO.Core.ServerMonitor.Core
             if (m_Samples.Count > 0)
             {
                 DateTime minSampleElapsedTime = DateTime.UtcNow - m_RateInterval;
-                while (m_Samples.Count > 0 && m_Samples[0].Item2 < minSampleElapsedTime)
-                {
-                    m_Samples.RemoveAt(0);
-                }
+                m_Samples.RemoveAll(x => x.Item2 < minSampleElapsedTime);
             }
 
             double median = 0;
@@ -69,8 +66,7 @@ namespace RALROVO.Core.ServerMonitor.Core
                     totalCount += item.Item3;
                 }
                 // The list is sorted and kept sorted by value, so time order is lost after the
-                // first recount. Expiry then removes from the front by value only while the front
-                // sample is old.
+                // first recount. Expiry therefore checks the time of every sample.
                 m_Samples = m_Samples.OrderBy(x => x.Item1).ToList();
                 // E.g. counts 3 and 2 give 5 values and index 2; an even total gives a half index
                 // and averages two positions.
@@ -109,11 +105,11 @@ namespace RALROVO.Core.ServerMonitor.Core
             foreach(var item in m_Samples)
             {
                 sumIndex += item.Item3;
+                result = item;
                 if (sumIndex > targetIndex)
                 {
                     return true;
                 }
-                result = item;
             }
 
             if (sumIndex == targetIndex) //on __|__ border like [0,1][2|3][4,5...]  targetIndex == 2, sumIndex == 2
