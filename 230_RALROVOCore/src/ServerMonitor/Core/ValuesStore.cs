@@ -178,6 +178,10 @@ namespace RALROVO.Core.ServerMonitor.Core
                     m_Values.Add(key, valueItem);
                 }
 
+                if (valueItem.Value == null)
+                {
+                    valueItem.Value = 0d;
+                }
                 if (valueItem.Value.GetType() == typeof(double))
                 {
                     try
@@ -209,11 +213,11 @@ namespace RALROVO.Core.ServerMonitor.Core
                     m_Values.Add(key, valueItem);
                     return;
                 }
-                if (valueItem.Value.GetType() != typeof(double))
+                if (valueItem.Value != null && valueItem.Value.GetType() != typeof(double))
                 {
                     throw new ArgumentException("Not compatible stored value type: " + valueItem.Value.GetType()?.ToString());
                 }
-                if (value < (double)valueItem.Value)
+                if (valueItem.Value == null || value < (double)valueItem.Value)
                 {
                     valueItem.Value = value;
                 }
@@ -231,11 +235,11 @@ namespace RALROVO.Core.ServerMonitor.Core
                     m_Values.Add(key, valueItem);
                     return;
                 }
-                if (valueItem.Value.GetType() != typeof(double))
+                if (valueItem.Value != null && valueItem.Value.GetType() != typeof(double))
                 {
                     throw new ArgumentException("Not compatible stored value type: " + valueItem.Value.GetType()?.ToString());
                 }
-                if (value > (double)valueItem.Value)
+                if (valueItem.Value == null || value > (double)valueItem.Value)
                 {
                     valueItem.Value = value;
                 }
