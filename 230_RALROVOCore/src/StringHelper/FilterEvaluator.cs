@@ -71,9 +71,10 @@ namespace RALROVO.Core.StringHelper
 			if (m_Parts == null)
 				return true;
 
-			bool result = false;
-			// Matching is a lowercase substring test. Terms are folded strictly left to right, so
-			// "a OR b AND c" means ((a OR b) AND c).
+			bool result = true;
+			bool groupResult = false;
+			// Matching is a lowercase substring test. Terms of each AND group are ORed, then the
+			// groups are ANDed, so "a OR b AND c" means ((a OR b) AND c).
 			textToCompare = textToCompare.ToLower();
 
 			
@@ -81,13 +82,16 @@ namespace RALROVO.Core.StringHelper
 			{
 				var contains = textToCompare.Contains(m_Parts[i].FilterText);
 				if (m_Parts[i].Operation ==FilterOperation.AND)
-					result &= contains;
+				{
+					result &= groupResult;
+					groupResult = contains;
+				}
 				else if (m_Parts[i].Operation == FilterOperation.OR)
-					result |= contains;
+					groupResult |= contains;
 				else
 				throw new ArgumentException("Invalid operation");
 			}
-			return result;
+			return result & groupResult;
 		}
 	}
 }
