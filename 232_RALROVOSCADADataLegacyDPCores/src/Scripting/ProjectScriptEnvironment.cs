@@ -85,7 +85,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
                         if (legacyActionProperty != null)
                         {
                             // Action property scripts run through this environment; the handler is
-                            // never removed here, so it stays attached after Destroy.
+                            // removed again in Destroy.
                             legacyActionProperty.OnScriptExecute_LaunchedUnderSyncLockForDPPropertyAccess += ExecuteScriptMethod;
                         }
                     }
@@ -144,7 +144,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
                 m_Project.DataPointsCollection.KeyValueStorage.TryGetValueFromKeyValueStorage(LegacyCoresLibrary.ON_RUN_KEY, out source);
             }
             // Missing stored text leaves the body empty, giving an empty function.
-            sb.AppendLine(string.Format("function OnRun(){0}{1}{2}", '{',source, '}'));
+            sb.AppendLine(string.Format("function OnRun(){0}{1}\n{2}", '{',source, '}'));
         }
 
         private void AddOnStopHandler(StringBuilder sb)
@@ -154,7 +154,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
             {
                 m_Project.DataPointsCollection.KeyValueStorage.TryGetValueFromKeyValueStorage(LegacyCoresLibrary.ON_STOP_KEY, out source);
             }
-            sb.AppendLine(string.Format("function OnStop(){0}{1}{2}", '{', source, '}'));
+            sb.AppendLine(string.Format("function OnStop(){0}{1}\n{2}", '{', source, '}'));
         }
 
         private void AddOnRefreshCycleBegin(StringBuilder sb)
@@ -166,7 +166,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
             }
 
             // Unless only the first evaluation problem is to be reported, errors are reported again from each cycle begin on.
-            sb.AppendLine(string.Format("function OnRunCycleBegin( logOnlyFirst : Boolean ){0}{1}{2}{3}", '{', "if ( !logOnlyFirst && !m_sendError) { m_sendError = true; }", source, '}'));
+            sb.AppendLine(string.Format("function OnRunCycleBegin( logOnlyFirst : Boolean ){0}{1}{2}\n{3}", '{', "if ( !logOnlyFirst && !m_sendError) { m_sendError = true; }", source, '}'));
         }
 
         private void AddOnRefreshCycleEnd(StringBuilder sb)
@@ -226,6 +226,7 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
                             string dpMethodName = string.Format("DP_BT_{0}", dpIdAsString);
                             sb.AppendFormat(CultureInfo.InvariantCulture, "function {0}() {{JalmeDorApp.SetCurrentDP({1},{2},{3});", dpMethodName, value.DpAddr.Equip, value.DpAddr.Group, value.DpAddr.Number);
                             sb.Append(legacyScriptActionProperty.ScriptSource);
+                            sb.AppendLine();
                             sb.Append("}");
                             sb.AppendLine();
                             registerHandlersSb.AppendFormat("m_ScriptMethods[new Guid(\"{0}\")] = {1};", XmlConvert.ToString(legacyScriptActionProperty.Id), dpMethodName);
@@ -253,6 +254,17 @@ namespace RALROVO.SCADA.Data.LegacyDPCores.Scripting
         /// </summary>
         internal void Destroy()
         {
+            foreach (var dp in m_Project.DataPointsCollection.DataPoints)
+            {
+                if (dp.ActionProperties == null)
+                    continue;
+                foreach (var actionProperty in dp.ActionProperties)
+                {
+                    LegacyUserScriptActionProperty legacyActionProperty = actionProperty.Value as LegacyUserScriptActionProperty;
+                    if (legacyActionProperty != null)
+                        legacyActionProperty.OnScriptExecute_LaunchedUnderSyncLockForDPPropertyAccess -= ExecuteScriptMethod;
+                }
+            }
             if (m_JalmeDorApp != null)
             {
                 System.Runtime.Remoting.RemotingServices.Disconnect(m_JalmeDorApp);
