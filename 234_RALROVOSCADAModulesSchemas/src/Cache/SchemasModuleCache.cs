@@ -407,23 +407,19 @@ namespace RALROVO.SCADA.Modules.Schemas.Cache
                 }
 
                 var projectSchemas = await this.GetProjectSchemasAsync(serverEnvironment, projectId);
-                // The rights table is computed once per cached ProjectSchemas instance, using this
-                // caller's principal, and then reused until the cache entry is dropped.
-                if (projectSchemas.SchemaRightsTable == null)
-                {
-                    var schemaPermission = principalState.Principal.TransformExternalPermissions
-                        <Shared.Rights.SchemaPermission, Shared.Rights.SchemaPermissionItem>(
-                        Shared.Rights.SchemaExternalPermissions.SchemaMapping);
-                    projectSchemas.SchemaRightsTable = new Core.Access.Control.GenericEffectiveRightsTable(
-                        Core.Access.Control.TaggableGroupPermissionCalculation<TaggableSchemaItem>.
-                        CalculateRightsWithExternalDomainRights(principalState.Principal, projectSchemas.Schemas,
-                        projectSchemas.SchemaGroups, true, false, schemaPermission,
-                        serverEnvironment.CreateProjectGetter((p) => p.Domain)));
-                }
+                // The rights table is computed on each call for this caller's principal.
+                var schemaPermission = principalState.Principal.TransformExternalPermissions
+                    <Shared.Rights.SchemaPermission, Shared.Rights.SchemaPermissionItem>(
+                    Shared.Rights.SchemaExternalPermissions.SchemaMapping);
+                var schemaRightsTable = new Core.Access.Control.GenericEffectiveRightsTable(
+                    Core.Access.Control.TaggableGroupPermissionCalculation<TaggableSchemaItem>.
+                    CalculateRightsWithExternalDomainRights(principalState.Principal, projectSchemas.Schemas,
+                    projectSchemas.SchemaGroups, true, false, schemaPermission,
+                    serverEnvironment.CreateProjectGetter((p) => p.Domain)));
                 var schema = projectSchemas.Schemas.FirstOrDefault(x => x.Id == schemaId);
                 // Only users allowed to view the schema get their version bumped; a schema id not
                 // in the project is ignored.
-                if (schema != null && projectSchemas.SchemaRightsTable.PermissionGranted(
+                if (schema != null && schemaRightsTable.PermissionGranted(
                     schema, Shared.Rights.SchemaPermissionItem.ViewSchemaItem))
                 {
                     DateTime now = DateTime.UtcNow;

@@ -131,20 +131,17 @@ namespace RALROVO.SCADA.Modules.Schemas.Cache
             if (projectItemsInfo != null)
             {
                 //SCHEMAS
-                if (projectItemsInfo.SchemaRightsTable == null)
-                {
-                    var schemasTransformedPermissions = principalState.Principal.TransformExternalPermissions<SchemaPermission, SchemaPermissionItem>(SchemaExternalPermissions.SchemaMapping);
+                var schemasTransformedPermissions = principalState.Principal.TransformExternalPermissions<SchemaPermission, SchemaPermissionItem>(SchemaExternalPermissions.SchemaMapping);
 
-                    projectItemsInfo.SchemaRightsTable = new GenericEffectiveRightsTable(
-                        TaggableGroupPermissionCalculation<TaggableSchemaItem>.CalculateRightsWithExternalDomainRights(
-                            principalState.Principal,
-                            projectItemsInfo.Schemas,
-                            projectItemsInfo.SchemaGroups,
-                            true,
-                            false,
-                            schemasTransformedPermissions,
-                            m_ServerEnvironment.CreateProjectGetter(p => p.Domain)));
-                }
+                var schemaRightsTable = new GenericEffectiveRightsTable(
+                    TaggableGroupPermissionCalculation<TaggableSchemaItem>.CalculateRightsWithExternalDomainRights(
+                        principalState.Principal,
+                        projectItemsInfo.Schemas,
+                        projectItemsInfo.SchemaGroups,
+                        true,
+                        false,
+                        schemasTransformedPermissions,
+                        m_ServerEnvironment.CreateProjectGetter(p => p.Domain)));
 
                 foreach (var schema in projectItemsInfo.Schemas)
                 {
@@ -153,7 +150,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Cache
                         // Schema and prototype order determine the string and so the hash. The
                         // same rights produce the same hash only while both enumerations keep a
                         // stable order.
-                        sb.Append(projectItemsInfo.SchemaRightsTable.PermissionGranted(schema, p));
+                        sb.Append(schemaRightsTable.PermissionGranted(schema, p));
                     }
                 }
 
