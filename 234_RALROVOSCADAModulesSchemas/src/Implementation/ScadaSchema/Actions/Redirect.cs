@@ -32,7 +32,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Actions
         {
             base.ReadFrom(reader);
             string str = reader.ReadValueAsAttribute("http://dev.vendor.example/scada/schemas", "uri", "empty://");
-            this.Uri = new Uri(str);
+            this.Uri = new Uri(str, UriKind.RelativeOrAbsolute);
             this.Parameters = reader.ReadValueAsAttribute("http://dev.vendor.example/scada/schemas", "params", string.Empty);
         }
 

@@ -44,7 +44,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Action
         public override void ReadFrom(IReader reader)
         {
             base.ReadFrom(reader);
-            Uri = new Uri(reader.ReadValueAsAttribute("http://dev.jalmedor.eu/scada/schemas", "uri", "empty://"));
+            Uri = new Uri(reader.ReadValueAsAttribute("http://dev.jalmedor.eu/scada/schemas", "uri", "empty://"), UriKind.RelativeOrAbsolute);
             Parameters = reader.ReadValueAsAttribute("http://dev.jalmedor.eu/scada/schemas", "params", string.Empty);
 
         }
