@@ -51,9 +51,9 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Actions
         }
 
         /// <summary>
-        /// Declared virtual, not override.
+        /// Overrides the inherited name.
         /// </summary>
-        public virtual string DefaultName
+        public override string DefaultName
         {
             get { return "resRefAction"; }
         }
