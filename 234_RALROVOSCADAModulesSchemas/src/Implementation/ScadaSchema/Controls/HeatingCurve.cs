@@ -95,9 +95,10 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls
 
 		public HeatingCurve (string name)
 		{
-			// Stored only in a private field; nothing in this class reads it back, and the base
-			// Name is left unchanged.
+			// Stored in a private field that nothing in this class reads back, and also given to
+			// the base Name.
 			this.m_Name = name;
+			this.Name = name;
 		}
 
 		private string m_Name;

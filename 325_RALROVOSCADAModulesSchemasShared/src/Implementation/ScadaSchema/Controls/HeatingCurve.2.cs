@@ -120,6 +120,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
         public HeatingCurve(String name)
         {
             m_Name = name;
+            Name = name;
         }
 
         #endregion
