@@ -19,8 +19,8 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls
         /// </summary>
         private List<ScriptResourceReference> m_ResourceReferences;
         /// <summary>
-        /// Stays null until the first AddMapping call or a read. The getter below calls AsReadOnly
-        /// on it, so reading StateMappings before any mapping exists throws.
+        /// Stays null until the first AddMapping call or a read. The getter below returns an empty
+        /// sequence while it is null.
         /// </summary>
         private List<ScriptStateToStateMapping> m_StateMappings;
         private bool m_DisablePopupWithReferences;
@@ -34,13 +34,17 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls
         }
 
         /// <summary>
-        /// Throws while m_ResourceReferences is still null, because AsReadOnly is called on it
-        /// directly.
+        /// Returns an empty sequence while m_ResourceReferences is still null.
         /// </summary>
         public IEnumerable<ScriptResourceReference> ResourceReferences
         {
             get
             {
+                if (m_ResourceReferences == null)
+                {
+                    return new ScriptResourceReference[0];
+                }
+
                 return m_ResourceReferences.AsReadOnly();
             }
         }
@@ -49,6 +53,11 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls
         {
             get
             {
+                if (m_StateMappings == null)
+                {
+                    return new ScriptStateToStateMapping[0];
+                }
+
                 return m_StateMappings.AsReadOnly();
             }
         }

@@ -30,12 +30,12 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
 
 		public IEnumerable<ScriptResourceReference> ResourceReferences
 		{
-			get { return m_ResourceReferences.AsReadOnly(); }
+			get { return m_ResourceReferences != null ? (IEnumerable<ScriptResourceReference>)m_ResourceReferences.AsReadOnly() : new ScriptResourceReference[0]; }
 		}
 
 		public IEnumerable<ScriptStateToStateMapping> StateMappings
 		{
-			get { return m_StateMappings.AsReadOnly(); }
+			get { return m_StateMappings != null ? (IEnumerable<ScriptStateToStateMapping>)m_StateMappings.AsReadOnly() : new ScriptStateToStateMapping[0]; }
 		}
 
 		#endregion properties
