@@ -17,9 +17,9 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls
 		{
 			get
 			{
-				// Throws while the list is still null, which holds before any AddMapping call or
-				// read.
-				return m_StateMappings.AsEnumerable();
+				// Yields an empty sequence while the list is still null, which holds before any
+				// AddMapping call or read.
+				return m_StateMappings != null ? m_StateMappings.AsEnumerable() : Enumerable.Empty<TextToStateMapping>();
 			}
 		}
 

@@ -26,9 +26,9 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
         /// <value> The state mappings.</value>
         public IEnumerable<TextToStateMapping> StateMappings
         {
-            // This list is null until AddMapping is called or a list is read, and AsEnumerable on
-            // null throws.
-            get { return m_StateMappings.AsEnumerable(); }
+            // This list is null until AddMapping is called or a list is read; an empty sequence
+            // is returned meanwhile.
+            get { return m_StateMappings != null ? m_StateMappings.AsEnumerable() : Enumerable.Empty<TextToStateMapping>(); }
         }
         #endregion
 
