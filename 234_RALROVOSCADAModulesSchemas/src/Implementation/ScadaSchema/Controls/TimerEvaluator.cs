@@ -25,7 +25,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls
         #region Properties
         public IEnumerable<TimeSpanToStateMapping> StateMappings
         {
-            get { return this.m_StateMappings.AsEnumerable(); }
+            get { return this.m_StateMappings != null ? this.m_StateMappings.AsEnumerable() : Enumerable.Empty<TimeSpanToStateMapping>(); }
         }
         #endregion
 

@@ -26,8 +26,8 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
         /// <value> The state mappings.</value>
         public IEnumerable<TimeSpanToStateMapping> StateMappings
         {
-            // This throws when no mapping has been added or read, because the list is still null.
-            get { return m_StateMappings.AsEnumerable(); }
+            // An empty sequence while no mapping has been added or read, because the list is still null.
+            get { return m_StateMappings != null ? m_StateMappings.AsEnumerable() : Enumerable.Empty<TimeSpanToStateMapping>(); }
         }
         #endregion
 
