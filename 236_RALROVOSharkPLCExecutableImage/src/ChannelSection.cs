@@ -198,9 +198,13 @@ namespace RALROVO.SharkPLC.ExecutableImage
         {
             m_Channels.Clear();
 
-            // Reading never consumes the mapped variable count that WriteContent adds from version
-            // 2.
+            // The mapped variable count that WriteContent adds from version 2 is consumed and
+            // skipped.
             uint channelCount = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
+            if (SectionCustomDataLikeVersion > 1)
+            {
+                GenericBitConverter.ReadUInt32(this.Image.Endianness, br);
+            }
 
             for (uint i = 0; i < channelCount; i++)
             {
