@@ -57,6 +57,13 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mbus
         /// </summary>
         public override void ReadContent(BinaryReader br, UInt32 sectionLength, bool strippedImage = false)
         {
+            // Skip the section-specific bytes laid out by WriteContent before the shared content.
+            int specificLength = (m_SectionCustomDataLikeVersion == 1) ? 6 : (m_SectionCustomDataLikeVersion >= 1 ? 2 : 0);
+            if (m_SectionCustomDataLikeVersion >= 4)
+            {
+                specificLength += 1;
+            }
+            br.ReadBytes(specificLength);
             base.ReadContent(br, sectionLength, strippedImage);
         }
     }
