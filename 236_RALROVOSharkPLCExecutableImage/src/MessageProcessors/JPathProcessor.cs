@@ -58,7 +58,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
             JPathFormula[] jpfs = Formulas;
             byte jpfc = (byte)Math.Min(255, jpfs.Length);
             GenericBitConverter.WriteUInt8(endian, jpfc, bw);
-            for (int i = 0; i < jpfs.Length; i++)
+            for (int i = 0; i < jpfc; i++)
                 jpfs[i].Write(endian, bw);
 
             JPathTokenBase[] thc = RootTokens;

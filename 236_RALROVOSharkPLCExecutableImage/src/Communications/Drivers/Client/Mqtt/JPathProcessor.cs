@@ -104,12 +104,12 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt
 
             {
                 JPathFormula[] formulas = Formulas;
-                // The count is capped at 255, but the loop below writes every formula. With more
-                // than 255 formulas, the stored count and the data no longer agree.
+                // The count is capped at 255, and the loop below writes only that many formulas,
+                // so the stored count and the data agree.
                 byte formulaLen = (byte)Math.Min(byte.MaxValue, formulas.Length);
 
                 GenericBitConverter.WriteUInt8(endian, formulaLen, bw);
-                for (int i = 0; i < formulas.Length; i++)
+                for (int i = 0; i < formulaLen; i++)
                 {
                     formulas[i].Write(endian, bw);
                 }
