@@ -80,9 +80,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt.Pa
             // PartOrder is written as a 32-bit value here and read as a 32-bit value.
             PartOrder = GenericBitConverter.ReadUInt32(kind, br);
 
-            // The map size is read LSB here but written MSB below. The blob-size field written
-            // after it is not read here, and per-node settings are not restored.
-            int mapByteSize = GenericBitConverter.ReadVarLength32IntLSB(kind, br);
+            // The map size and blob-size fields are read MSB, matching the writer below.
+            int mapByteSize = GenericBitConverter.ReadVarLength32IntMSB(kind, br);
+            int blobSize = GenericBitConverter.ReadVarLength32IntMSB(kind, br);
             long endOfMap = (br.BaseStream.Position + mapByteSize);
 
             List<FormatStringNode> formatStrings = new List<FormatStringNode>();
@@ -104,6 +104,26 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mqtt.Pa
             }
 
             FormatString = formatStrings.ToArray();
+
+            for (int i = 0; i < FormatString.Length; i++)
+            {
+                switch (FormatString[i].Type)
+                {
+                    case FormatStringNode.NodeType.Integer:
+                        FormatString[i].MinLength = GenericBitConverter.ReadUInt8(kind, br);
+                        GenericBitConverter.ReadUInt8(kind, br);
+                        break;
+                    case FormatStringNode.NodeType.Hex:
+                        FormatString[i].MinLength = GenericBitConverter.ReadUInt8(kind, br);
+                        GenericBitConverter.ReadUInt8(kind, br);
+                        FormatString[i].ByteOrder = GenericBitConverter.ReadUInt32(kind, br);
+                        break;
+                    case FormatStringNode.NodeType.DigitChars:
+                        FormatString[i].MinLength = GenericBitConverter.ReadUInt8(kind, br);
+                        break;
+                }
+            }
+            br.BaseStream.Position = endOfMap + blobSize;
         }
 
         protected override void WriteContent(Endianness kind, BinaryWriter bw, ImagePartSimpleInfo partInfo)
