@@ -99,10 +99,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net
             {
               using (XmlWriter xmlWriter = XmlWriter.Create(memoryStream, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment }))
               {
-                // With no parameters an empty fragment is written, giving a length of zero.
                 if (m_DriverParameters != null) { m_DriverParameters.SaveToXML(xmlWriter); }
               }
-              serializedData = memoryStream.ToArray();
+              // With no parameters nothing is kept, not even the writer's byte-order mark, giving a
+              // length of zero.
+              serializedData = m_DriverParameters != null ? memoryStream.ToArray() : new byte[0];
             }
             // write the length of the array
             GenericBitConverter.WriteInt32(m_Image.Endianness, serializedData.Length, bw);
