@@ -446,6 +446,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
             // skipped.
             int read_before_write = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
             m_ReadBeforeWrite = (read_before_write & 0x01) != 0;
+            m_EnableCrcCheck = (read_before_write & 0x04) != 0;
                         
             // The skipped byte is discarded, so the two-byte command flag is not restored by Read.
             if ((read_before_write & 0x02) != 0)
