@@ -442,13 +442,14 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
             m_RegisterOrCommand = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
             m_Length = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
 
-            // Bit 1 is not kept in a field here; it only decides whether the padding byte is
+            // Bit 1 is the two-byte command flag; it also decides whether the padding byte is
             // skipped.
             int read_before_write = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
             m_ReadBeforeWrite = (read_before_write & 0x01) != 0;
+            m_TwoByteCommand = (read_before_write & 0x02) != 0;
             m_EnableCrcCheck = (read_before_write & 0x04) != 0;
                         
-            // The skipped byte is discarded, so the two-byte command flag is not restored by Read.
+            // The padding byte's value is discarded.
             if ((read_before_write & 0x02) != 0)
             {
                 // Already in rrr group space, save 8 bits

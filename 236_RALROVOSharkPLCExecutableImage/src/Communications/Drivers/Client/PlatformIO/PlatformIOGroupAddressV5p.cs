@@ -213,10 +213,13 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
             m_RegisterOrCommand = GenericBitConverter.ReadUInt16(Image.Endianness, br);
             m_Length = GenericBitConverter.ReadUInt16(Image.Endianness, br);
 
-            // Only the read-before-write bit is restored here; the two-byte, CRC and broadcast
-            // bits are not kept in their properties.
+            // The read-before-write, two-byte, CRC and broadcast bits are restored into their
+            // properties.
             byte groupFlags = GenericBitConverter.ReadUInt8(Image.Endianness, br);
             m_ReadBeforeWrite = (groupFlags & 1) != 0;
+            m_TwoByteCommand = (groupFlags & 2) != 0;
+            m_EnableCrcCheck = (groupFlags & 4) != 0;
+            m_SendAsBroadcast = (groupFlags & 8) != 0;
             if((groupFlags & 2) != 0)
             {
                 GenericBitConverter.ReadUInt8(Image.Endianness, br);
