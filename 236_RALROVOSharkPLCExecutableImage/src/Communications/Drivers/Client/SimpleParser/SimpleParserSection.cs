@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleP
 {
 		/// <summary>
 		/// One request/response step. Order is written as a single byte, so only 0 to 255 survive.
-		/// LengthOffset is read back but never written.
+		/// LengthOffset is neither written nor read back.
 		/// </summary>
 		public class SimpleParserCommandDefinition
 		{
@@ -211,12 +211,16 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleP
 				}
 
 				/// <summary>
-				/// The mode byte is not read here, so m_Mode keeps whatever value it had before,
-				/// and a LengthOffset byte is expected for version 2 and above.
+				/// From custom version 2 the mode byte is read after the CRC byte, matching
+				/// WriteContent; no LengthOffset byte is stored.
 				/// </summary>
 				public override void ReadContent(BinaryReader br, uint sectionLength, bool strippedImage = false)
 				{
 						m_CrcAlgorithm = (SimpleParserCrc)GenericBitConverter.ReadUInt8(Image.Endianness, br);
+						if (m_SectionCustomDataLikeVersion > 1)
+						{
+								m_Mode = (SimpleParserMode)GenericBitConverter.ReadUInt8(Image.Endianness, br);
+						}
 						ushort commandsCount = GenericBitConverter.ReadUInt16(Image.Endianness, br);
 						if (m_Commands != null)
 						{
@@ -228,7 +232,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleP
 										command.Order = GenericBitConverter.ReadUInt8(Image.Endianness, br);
 										if (m_SectionCustomDataLikeVersion > 1)
 										{
-												command.LengthOffset = GenericBitConverter.ReadUInt8(Image.Endianness, br);
+												command.LengthOffset = 0;
 												if (m_Mode == SimpleParserMode.Binary)
 												{
 														int commandLen = GenericBitConverter.ReadUInt8(Image.Endianness, br);
