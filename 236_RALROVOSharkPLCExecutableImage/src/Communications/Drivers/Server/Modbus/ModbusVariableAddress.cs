@@ -68,8 +68,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus
         {
             var other = (ModbusVariableAddress)obj;
             return
-                ((this.m_ElementAddress + this.m_ElementCount < other.m_ElementAddress)
-                || (this.m_ElementAddress < other.m_ElementAddress + other.m_ElementCount))
+                ((other.m_ElementAddress < this.m_ElementAddress + this.m_ElementCount)
+                && (this.m_ElementAddress < other.m_ElementAddress + other.m_ElementCount))
                 && (this.m_FunctionCode == other.m_FunctionCode);
         }
     }
