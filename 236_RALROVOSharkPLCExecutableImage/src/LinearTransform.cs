@@ -48,10 +48,10 @@ namespace RALROVO.SharkPLC.ExecutableImage
         {
             base.Write(bw, uidMapper, partInfo);
 
-            // Both values are stored as Int32 hundredths, so precision beyond two decimals is lost
-            // by truncation, e.g. 1.239 is written as 123 and reads back as 1.23.
-            GenericBitConverter.WriteInt32(Image.Endianness, (System.Int32)(m_K * 100), bw);
-            GenericBitConverter.WriteInt32(Image.Endianness, (System.Int32)(m_Q * 100), bw);
+            // Both values are stored as Int32 hundredths, rounded to the nearest, e.g. 1.239 is
+            // written as 124 and reads back as 1.24.
+            GenericBitConverter.WriteInt32(Image.Endianness, (System.Int32)System.Math.Round(m_K * 100), bw);
+            GenericBitConverter.WriteInt32(Image.Endianness, (System.Int32)System.Math.Round(m_Q * 100), bw);
 
             if (partInfo.InfrastructureSubPartsVersion >= 5)
             {

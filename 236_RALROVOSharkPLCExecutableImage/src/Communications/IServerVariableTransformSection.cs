@@ -99,10 +99,10 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications
         protected override void WriteContent(BinaryWriter bw, UidMapper uidMapper)
         {
             base.WriteContent(bw,uidMapper);
-            // Truncates toward zero: 1.239 is stored as 123 and reads back as 1.23; values above
+            // Rounds to the nearest hundredth: 1.239 is stored as 124 and reads back as 1.24; values above
             // about 21.47 million overflow the int.
-            GenericBitConverter.WriteInt32(this.Image.Endianness,(int)(m_K * 100), bw); // save as int - limit 0.01
-            GenericBitConverter.WriteInt32(this.Image.Endianness, (int)(m_Q * 100), bw);
+            GenericBitConverter.WriteInt32(this.Image.Endianness,(int)Math.Round(m_K * 100), bw); // save as int - limit 0.01
+            GenericBitConverter.WriteInt32(this.Image.Endianness, (int)Math.Round(m_Q * 100), bw);
 
             // Version 1 stops after the two factors; from version 2 a flags byte follows, bit 0
             // meaning check limits.
