@@ -127,9 +127,8 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
             if (m_SectionCustomDataLikeVersion > 1)
             {
-                // The flag is read but not stored, so EnableExecExceptions keeps its constructor
-                // value.
-                GenericBitConverter.ReadBool(Image.Endianness, br);
+                // The flag is read and stored in EnableExecExceptions.
+                m_EnableExecExceptions = GenericBitConverter.ReadBool(Image.Endianness, br);
 
                 // section version 3+
                 if (m_SectionCustomDataLikeVersion > 2)
