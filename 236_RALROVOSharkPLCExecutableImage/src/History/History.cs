@@ -368,10 +368,10 @@ namespace RALROVO.SharkPLC.ExecutableImage.History
 
             GenericBitConverter.WriteUInt32(Image.Endianness, m_MemoryBufferSize, bw);
 
-            GenericBitConverter.WriteInt32(Image.Endianness, m_Variables.Count, bw);
+            GenericBitConverter.WriteInt32(Image.Endianness, Image.CommunicationUidSection != null ? m_Variables.Count : 0, bw);
 
-            // Without a communication UID section, only the count is written and no variable
-            // entries follow, so a reader will expect entries that are not there.
+            // Without a communication UID section, a count of zero is written and no variable
+            // entries follow.
             if (Image.CommunicationUidSection != null)
             {
                 foreach (var var in m_Variables)
