@@ -395,8 +395,8 @@ namespace RALROVO.SharkPLC.ExecutableImage
         {
             bool ret = false;
             errorMessage = "";
-            // A Bit entry with a zero length also fails here.
-            if (MultiByteLen <= 0)
+            // Only a non-bit entry needs a length greater than zero.
+            if ((Type != VariableType.Bit) && (MultiByteLen <= 0))
                 errorMessage = GT._("MultiByteLength have to be greater than zero");
             if ((DataOffset + MultiByteLen) > workingAreaSize)
                 errorMessage = GT._("DataOffset + MultiByteLength exceeds working area size");

@@ -193,7 +193,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 IOBinaryParsingBaseParameters parametersNow = new IOBinaryParsingBaseParameters(variableTypeProperty, dataOffset, bitOffset, byteCount, arrayTypeLength, signedness);
                 // Both range checks only report. The variable address is returned anyway, and
                 // ContainsError stops the later steps.
-                if (parametersNow.MultiByteLen <= 0)
+                if ((parametersNow.Type != IOBinaryParsingBaseParameters.VariableType.Bit) && (parametersNow.MultiByteLen <= 0))
                 {
                     m_DeployParams.ContainsError = true;
                     DeployTask.EmitError(m_DeployParams.Controller, items, SH.Format("MultiByteLength have to be greater than zero"));

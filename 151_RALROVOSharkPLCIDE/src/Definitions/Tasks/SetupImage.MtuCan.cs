@@ -277,7 +277,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                 IOBinaryParsingBaseParameters.VariableType variableTypeProperty = DataPointProperties.CommValueTypeProperty.Get(dataPoint);
                 IOBinaryParsingBaseParameters parametersNow = new IOBinaryParsingBaseParameters(variableTypeProperty, dataOffset, bitOffset, byteCount, arrayTypeLength, signedness);
-                if (parametersNow.MultiByteLen <= 0)
+                if ((parametersNow.Type != IOBinaryParsingBaseParameters.VariableType.Bit) && (parametersNow.MultiByteLen <= 0))
                 {
                     m_DeployParams.ContainsError = true;
                     DeployTask.EmitError(m_DeployParams.Controller, items, SH.Format("MultiByteLength have to be greater than zero"));
