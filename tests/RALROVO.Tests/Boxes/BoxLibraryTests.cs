@@ -68,8 +68,11 @@ namespace RALROVO.Tests.Boxes
 
         /// <summary>A basic box alone in a program, its terminals connected to variables holding the values given, started as the runtime starts it.</summary>
         static Evaluation Start(string box, out FunctionNode node, params (string terminal, object value)[] values)
+            => Start(Basic, "RALROVO.AlvoTix.FBDBoxes." + box, out node, values);
+
+        static Evaluation Start(Guid library, string type, out FunctionNode node, params (string terminal, object value)[] values)
         {
-            node = new BoxPluginsManipulation(FBoxLibrary).CreateNode(Basic, "RALROVO.AlvoTix.FBDBoxes." + box, Guid.NewGuid());
+            node = new BoxPluginsManipulation(FBoxLibrary).CreateNode(library, type, Guid.NewGuid());
             foreach (var (terminal, value) in values)
                 Set(node, terminal, value);
             return Program(node);
@@ -140,6 +143,80 @@ namespace RALROVO.Tests.Boxes
             evaluation = Start("BD55_Int_CompositionNode", out FunctionNode composition, ("x1", 1L), ("dx1", 0.0), ("x2", 1L), ("dx2", 0.0), ("in2lo", 2L), ("in2hi", 2L));
             evaluation.EvaluateAllExpressions();
             Assert.Equal(3L, composition.Outputs["y"].Variable.GetInt64Value());
+        }
+
+        static readonly Guid Hvac = new Guid("2BB319EE-3702-41eb-8A46-901978A1227B");
+
+        static void Scan(Evaluation evaluation, double seconds) => evaluation.EvaluateAllExpressionsWithForcedEnvironment(DateTime.UtcNow, seconds);
+
+        /// <summary>A new value of a connected variable, as the runtime commits it before a scan.</summary>
+        static void Put(FunctionNode node, string input, object value)
+        {
+            node.Inputs[input].Variable.SetValue(value, ValueAttributes.NowAndGood);
+            node.Inputs[input].Variable.CommitValue(true, true);
+        }
+
+        [Fact]
+        public void SolarCalculatorTakesAnIntegerLatitude()
+        {
+            // Latitude takes an Int64 variable as well as a Double one
+            Evaluation evaluation = Start(Hvac, "RALROVO.AlvoTix.FBDHVAC.T40_SolarCalculatorNode", out FunctionNode sun,
+                ("datetime", new DateTime(2024, 6, 21, 12, 0, 0)), ("Latitude", 50L));
+            evaluation.EvaluateAllExpressions();
+            Assert.NotEqual(DateTime.MinValue, (DateTime)sun.Outputs["Sunrise"].Variable.GetValue());
+        }
+
+        [Fact]
+        public void ThreePointDrivesStopOnceTheDemandIsReached()
+        {
+            // no minimum step (dT = 0) and a steady demand: no close pulse
+            Evaluation evaluation = Start(Hvac, "RALROVO.AlvoTix.FBDHVAC.T2_to_T3_ThreePointControlNode", out FunctionNode drive, ("x", 50.0), ("dT", 0.0));
+            evaluation.EvaluateAllExpressions();
+            Assert.False(drive.Outputs["close"].Variable.GetBoolValue());
+
+            // with feedback: a demand of 120 % drives to 100 % (5 s, plus 1 s overshoot at the end stop), then stops
+            evaluation = Start(Hvac, "RALROVO.AlvoTix.FBDHVAC.T4_ThreePointControlWithFeedbackNode", out FunctionNode valve, ("x", 120.0), ("fbk", 50.0));
+            Scan(evaluation, 1);
+            Assert.True(valve.Outputs["open"].Variable.GetBoolValue());
+            Put(valve, "fbk", 100.0);
+            Scan(evaluation, 8);
+            Assert.False(valve.Outputs["open"].Variable.GetBoolValue());
+        }
+
+        [Fact]
+        public void EmaxGroupSwitchedOnLateInAPeriodComesBackAfterTheRollover()
+        {
+            // groups 1 and 2 (10 kWh each) shed at 800 s of a 900 s, 100 kWh period; group 1 may come back only 100 s later
+            Evaluation evaluation = Start(Hvac, "RALROVO.AlvoTix.FBDHVAC.T24_EmaxNode", out FunctionNode emax, ("tin", 0.0), ("Ein", 0.0), ("Tfmin1", 100.0));
+            void At(double tin, double ein)
+            {
+                Put(emax, "tin", tin);
+                Put(emax, "Ein", ein);
+                evaluation.EvaluateAllExpressions();
+            }
+            At(800, 95);
+            Assert.False(emax.Outputs["bygrp1"].Variable.GetBoolValue());
+            At(850, 70); // enough reserve: group 2 back, group 1 due at 900 s
+            At(880, 70);
+            At(10, 0);   // the next period
+            Assert.True(emax.Outputs["bygrp1"].Variable.GetBoolValue());
+        }
+
+        [Fact]
+        public void ElectricityMeterRestartsAtZeroWhenResetAsItsCounterDrops()
+        {
+            FunctionNode meter = new BoxPluginsManipulation(FBoxLibrary).CreateNode(Hvac, "RALROVO.AlvoTix.FBDHVAC.T42_ElectricityMeterNode", Guid.NewGuid());
+            foreach (var (terminal, value) in new (string, object)[] { ("q", 0L), ("x_act", 100.0), ("x_ind", 0.0), ("x_cap", 0.0), ("bx_act_rst", false), ("bx_ind_rst", false), ("bx_cap_rst", false) })
+                Set(meter, terminal, value);
+            Evaluation evaluation = Program(meter, InitializationReason.Compilation); // the IDE's compile gives the parameters their defaults
+            evaluation.InitializeExpressions(InitializationReason.RuntimeEvaluationStartup, null);
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal(100.0, meter.Outputs["y_act"].Variable.GetDoubleValue());
+            // the meter replaced: its raw count falls to 0 in the cycle the reset rises
+            Put(meter, "x_act", 0.0);
+            Put(meter, "bx_act_rst", true);
+            evaluation.EvaluateAllExpressions();
+            Assert.Equal(0.0, meter.Outputs["y_act"].Variable.GetDoubleValue());
         }
 
         [Fact]
