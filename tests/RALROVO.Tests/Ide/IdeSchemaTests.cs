@@ -182,6 +182,32 @@ namespace RALROVO.Tests.Ide
             Directory.Delete(dir, true);
         }
 
+        // a drawing saved before links named their variable's list side
+        [Fact]
+        public void AnOldDrawingsLinkFromARightListVariableIsLoaded()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-oldlink-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            PLCProject project = NewProject(dir);
+            FUPLASchema schema = project.FUPLA.AddSchemaNode().Schema;
+            PLCVisualSchema view = Show(schema);
+            Gadget min = AddBox(schema, project);
+            var output = new DoubleVariable("out", "", Guid.NewGuid(), 0.0);
+            project.Evaluation.Variables.InsertVariable(output.GUID, new VariableItem(output));
+            view.CreateVariable(output.GUID, Side.RIGHT);
+            view.SchemaDocument.CreateLink(view.SchemaDocument.RightVars.GetVariableField(output.GUID).VariableTerminal, ((PLCVisualBox)min.VisualBox).getTerminalById("x1"));
+            string file = schema.FindFileName();
+            schema.SaveToXML(file);
+            File.WriteAllText(file, File.ReadAllText(file).Replace(":RIGTH\"", "\"")); // the side as the drawing spells it
+
+            var reopened = new FUPLASchema(project.FUPLA.IDEAutomation, schema.Name, project.FUPLA.RootNode, schema.GUID, project.Evaluation);
+            PLCVisualSchema view2 = Show(reopened);
+            Assert.True(reopened.LoadFromXML(file));
+            IGoLink link = Assert.Single(view2.SchemaDocument.LinksLayer.OfType<IGoLink>());
+            Assert.Equal(output.GUID, ((PLCVisualVariableTerminal)link.FromPort).VariableGuId);
+            Directory.Delete(dir, true);
+        }
+
         // the user, under Xvfb, answers the modal dialog named form_type
         static void Answer(string form_type, Action<Form> answer)
         {
