@@ -177,6 +177,31 @@ namespace RALROVO.Tests.Ide
             }
         }
 
+        // a history window (VariablesEditor.CreateHistoryWindow) on a and b after a leaves the project (CleanupVariablesInHistoryWindow)
+        [Fact]
+        public void AHistoryGraphDrawsEachVariableOnItsOwnLineAfterAnEarlierOneLeaves()
+        {
+            IDEAutomation ide = Automation();
+            PLCProject project = NewSolutionAndProject(ide, TempDir());
+            VariableItem a = AddVariable(project, "a", 3.0), b = AddVariable(project, "b", 7.0);
+            using (var form = new System.Windows.Forms.Form())
+            {
+                var graph = new HistoryMonitorGraph { Dock = System.Windows.Forms.DockStyle.Fill };
+                graph.FillLines(new[] { a, b });
+                form.Controls.Add(graph);
+                form.Show();
+                project.Evaluation.Variables.Remove(a.EngineVariable.GUID, false);
+                graph.CleanupLines(project.Evaluation.Variables);
+                var line = graph.Controls.OfType<RALROVO.WinControls.TimeGraph.TimeGraphControl>().Single().GraphImplementation.LinesBuffer[0];
+                for (int i = 0; i < 600 && line.DataBuffer.Count < 3; i++) { System.Windows.Forms.Application.DoEvents(); Thread.Sleep(50); }
+                graph.CleanResources();
+                Assert.True(line.DataBuffer.Count >= 3); // its first value and samples
+                for (int i = 0; i < line.DataBuffer.Count; i++)
+                    Assert.Equal(7.0, line.DataBuffer[i].Y);
+            }
+            Directory.Delete(project.ParentSolution.FilePath, true);
+        }
+
         [Fact]
         public void ValuesAreSentToAndReceivedFromARunningRuntime()
         {
