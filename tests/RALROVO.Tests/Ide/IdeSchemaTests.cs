@@ -274,6 +274,23 @@ namespace RALROVO.Tests.Ide
         }
 
         [Fact]
+        public void ADateTimeValueThatDoesNotParseLeavesTheVariablesValue()
+        {
+            // the value dialog a double click in the Variables window opens (VariablesEditor), on a DT variable
+            var when = new DateTime(2020, 5, 6, 7, 8, 9);
+            using (var editor = new RALROVO.AlvoTix.IDE.NodeEditor.ValueEditor(new DateTimeVariable("t", "", when), null))
+            {
+                Answer("ValueEditor", dialog =>
+                {
+                    dialog.Controls.Find("tbStringValue", true).Single().Text = "6.5.2020 7:08";
+                    ((Button)dialog.AcceptButton).PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, editor.ShowDialog());
+                Assert.Equal(when, editor.RawValue);
+            }
+        }
+
+        [Fact]
         public void ASchemasPrintDocumentDrawsItsPageGridPageByPage()
         {
             string dir = Path.Combine(Path.GetTempPath(), "ralrovo-ide-print-" + Guid.NewGuid().ToString("N"));
