@@ -111,6 +111,50 @@ namespace RALROVO.Tests.Clients
             }
         }
 
+        // An alarm indicator on a panel as 211 builds it: a value no state describes shows "---",
+        // and the state's text comes back with the value it describes.
+        [Fact]
+        public void AlarmIndicatorShowsItsStateAgainAfterAnUndescribedValue()
+        {
+            Guid trip = Guid.NewGuid();
+            using (var runtime = new RALROVO.Tests.DataAccess.TestRuntime())
+            {
+                string config = Path.GetTempFileName(), layout = Path.GetTempFileName();
+                File.WriteAllText(config, "<touchscreenConfig xmlns='http://dev.jalmedor.net/xml/config/client/tcp'><connection cid='AlvoTix'><host>127.0.0.1</host><port>" +
+                    runtime.Port + "</port><credentials><user>admin</user><password>rw</password></credentials></connection></touchscreenConfig>");
+                File.WriteAllText(layout, "<config xmlns:esgid='http://dev.jalmedor.net/xml/esgid'><alvoTixVariables><connection esgid:cId='AlvoTix'><variables><v esgid:sId='Trip' esgid:guid='" + trip +
+                    "'/></variables></connection></alvoTixVariables><TouchScreenObjects><Panel Name='Pump' Guid='" + Guid.NewGuid() + "'><Objects><AlarmIndicator>" +
+                    "<Location><X>0</X><Y>0</Y><W>200</W><H>40</H></Location><Value Name='Trip' esgid:cId='AlvoTix'/><StatesDescription>" +
+                    "<State><Text Value='Tripped'/><bitConfig><b pos='0'>1</b></bitConfig></State></StatesDescription></AlarmIndicator></Objects></Panel></TouchScreenObjects></config>");
+                TouchscreenConfiguration.CurrentConfiguration.Load(config);
+                VisualsManipulation visuals = new VisualsManipulation();
+                try
+                {
+                    visuals.LoadVisuals(layout);
+                    Panel panel = new Panel();
+                    visuals.PopulatePanel(panel, ((VisualsManipulation.TouchPanel)visuals.Panels[0]).PanelGuid, (b, g) => { });
+                    MyLabel label = panel.Controls[0].Controls.OfType<MyLabel>().Single();
+                    Assert.True(visuals.StartCommunication());
+                    Func<long, string> shown = value =>
+                    {
+                        lock (runtime.Values) runtime.Values[trip] = new VariableImage(trip, value, VariableType.Integer, ValueAttributes.NowAndGood);
+                        Assert.True(WaitFor(() => { VariableImage image = visuals.GetValueImage("svc://AlvoTix/" + trip); return image != null && Convert.ToInt64(image.Value) == value; }, () => { }));
+                        visuals.Refresh();
+                        return label.Text;
+                    };
+                    Assert.Equal("Tripped", shown(1));
+                    Assert.Equal("---", shown(2));
+                    Assert.Equal("Tripped", shown(1));
+                }
+                finally
+                {
+                    visuals.StopCommunication();
+                    File.Delete(config);
+                    File.Delete(layout);
+                }
+            }
+        }
+
         // 166's SMS job as 211 wires it: the alarm controller on the touchscreen's connections loads
         // its reactions file (user texts, GSM rights) and a text the modem reads goes to SMSOperator.
         [Fact]
