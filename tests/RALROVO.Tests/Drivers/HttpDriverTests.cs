@@ -225,6 +225,32 @@ namespace RALROVO.Tests.Drivers
         }
 
         /// <summary>
+        /// The Bawit driver's portal login, saved in its DriverParams as the channel configuration
+        /// saves a driver, comes back when that configuration is loaded into a new driver.
+        /// </summary>
+        [Fact]
+        public void BawitDriverKeepsItsPortalLoginThroughSaveAndLoad()
+        {
+            var drivers = new DriversManager(PluginFolder("Drivers"));
+            var bawit = new Guid("6C4FC11C-B349-4a0f-BD96-6AF8A591B613");
+            var channel = new ChannelsManager(PluginFolder("Channels")).CreateChannelInstance(GenericChannel, "http", Guid.NewGuid());
+            var driver = drivers.CreateDriverInstance(bawit, channel);
+            driver.LoadFromXML(Xml("<DriverParams><User>plant</User><Password>s3cret</Password></DriverParams>"));
+            var saved = new StringWriter();
+            using (var writer = XmlWriter.Create(saved))
+            {
+                writer.WriteStartElement("DriverParams");
+                driver.SaveToXML(writer);
+                writer.WriteEndElement();
+            }
+            var reloaded = drivers.CreateDriverInstance(bawit, channel);
+            reloaded.LoadFromXML(Xml(saved.ToString()));
+            object parameters = reloaded.DriverParameters;
+            Assert.Equal("plant", parameters.GetType().GetProperty("User").GetValue(parameters));
+            Assert.Equal("s3cret", parameters.GetType().GetProperty("Password").GetValue(parameters));
+        }
+
+        /// <summary>
         /// 095 RcWeather asks the weather forecast web service for a value through 102's SOAP client.
         /// The vendor's service can't be had: a loopback stand-in takes the request and fails it
         /// (HTTP 500), which the driver reports as a communication error, keeping the value.
