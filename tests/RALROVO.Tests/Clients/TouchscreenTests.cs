@@ -90,6 +90,29 @@ namespace RALROVO.Tests.Clients
             }
         }
 
+        // A graph gadget takes no transparency: its background given as ARGB hex text with an
+        // alpha below FF is read opaque, and the panel shows the graph.
+        [Fact]
+        public void GraphWithTranslucentHexBackgroundIsShownOpaque()
+        {
+            string layout = Path.GetTempFileName();
+            File.WriteAllText(layout, "<config><TouchScreenObjects><Panel Name='Trend' Guid='" + Guid.NewGuid() + "'><Objects><Graph Kind='Graph'><Location><X>0</X><Y>0</Y><W>300</W><H>200</H></Location>" +
+                "<VisualAttributes><BackgroundColor>80FFFFFF</BackgroundColor></VisualAttributes></Graph></Objects></Panel></TouchScreenObjects></config>");
+            VisualsManipulation visuals = new VisualsManipulation();
+            try
+            {
+                visuals.LoadVisuals(layout);
+                Panel panel = new Panel();
+                visuals.PopulatePanel(panel, ((VisualsManipulation.TouchPanel)visuals.Panels[0]).PanelGuid, (b, g) => { });
+                GraphComponent graph = Assert.Single(panel.Controls.OfType<GraphComponent>());
+                Assert.Equal(Color.FromArgb(255, 255, 255, 255), graph.BackColor);
+            }
+            finally
+            {
+                File.Delete(layout);
+            }
+        }
+
         // 211 started on a config file that doesn't exist: "Config file not found" is the only
         // message, and Load closes the form before any communication starts.
         [Fact]
