@@ -170,6 +170,21 @@ namespace RALROVO.Tests.DbServer
         }
 
         [Fact]
+        public void Variable_list_filter_binds_OR_tighter_than_AND()
+        {
+            var server = StartPastLicence();
+            typeof(ServerImplementation).GetMethod("AddUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new AddUserInputMessage { User = new UserInfo(null, "writer", "secret") } });
+            var history = new HistoryAccess(server);
+            var t0 = new DateTime(2024, 3, 1, 0, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(3, history.SaveData(new Credentials("writer", "secret"), new List<ValueRecord> { Record("pump1", t0, 1), Record("pump2", t0, 2), Record("fan2", t0, 3) }));
+            history.WaitForQueues();
+            // "pump AND 1 OR 2" means pump AND (1 OR 2), so fan2 is left out.
+            var outMsg = new GetAllVariablesOutputMessage();
+            typeof(ServerImplementation).GetMethod("FillAllVariables", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new GetAllVariablesInputMessage { FilterText = "pump AND 1 OR 2" }, outMsg });
+            Assert.Equal(new[] { "pump1", "pump2" }, outMsg.Variables.Select(v => v.Keys.First(k => k.Key == "Name").Value).OrderBy(n => n).ToArray());
+        }
+
+        [Fact]
         public void History_access_answers_over_basic_http_on_loopback()
         {
             var server = StartPastLicence();
