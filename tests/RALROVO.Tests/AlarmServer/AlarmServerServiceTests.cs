@@ -182,5 +182,22 @@ namespace RALROVO.Tests.AlarmServer
                 try { Directory.Delete(dir, true); } catch { }
             }
         }
+
+        [Fact]
+        public void SlotStorage_TellsApartIdsEndingInOneCharacterSegments()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ralrovo-slots-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var storage = new SlotStorage(new FileSystemPersistentStore(dir));
+                storage.SaveToPersistentStorage(DataId.FromPath(@"cfg\a"), new MetadataClientPart("a"), new Content(new byte[] { 1 }));
+                storage.SaveToPersistentStorage(DataId.FromPath(@"cfg\b"), new MetadataClientPart("b"), new Content(new byte[] { 2 }));
+                Assert.Equal(new byte[] { 1 }, storage.GetDataFromPersistentStorage(DataId.FromPath(@"cfg\a")).Data);
+            }
+            finally
+            {
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
     }
 }
