@@ -33,6 +33,18 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Contains("temp", text);
         }
 
+        // Exec exceptions left off in an execution parameters section of version 2 are read back off.
+        [Fact]
+        public void ExecExceptionsLeftOffAreReadBack()
+        {
+            var written = SharkImages.Create("dmVuZG9y", 18080);
+            written.ExecParamsSection = new ExecutionParamsSection(written, 2, 0, 0, false);
+
+            var read = SharkExecutableImage.ReadFromStream(new MemoryStream(SharkImages.ToBytes(written)), false, null, new OemParametersStorage(new Dictionary<string, object>()));
+
+            Assert.False(read.ExecParamsSection.EnableExecExceptions);
+        }
+
         // A damaged image is refused by its checksum.
         [Fact]
         public void DamagedImageIsRefused()
