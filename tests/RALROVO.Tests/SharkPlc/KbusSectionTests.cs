@@ -32,5 +32,14 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Equal(new byte[] { 1, 0 }, new[] { builtIn[19], builtIn[20] });
             Assert.Equal(8 + 4 + 11, Write(IOBinaryParsingBaseParameters.VariableType.Array).Length);
         }
+
+        // A bit entry (length 0, as Read leaves it) passes the deploy's data area check.
+        [Fact]
+        public void BitEntryPassesDataAreaCheck()
+        {
+            var bit = new IOBinaryParsingBaseParameters(IOBinaryParsingBaseParameters.VariableType.Bit, 4, 3, 0, 1, false);
+            Assert.True(bit.ValidateAgainstDataArea(16, 1, false, 0, out string message));
+            Assert.Equal("", message);
+        }
     }
 }
