@@ -29,7 +29,10 @@ namespace RALROVO.Tests.DbServer
             try { Directory.Delete(m_Dir, true); } catch (IOException) { }
         }
 
-        static SSSchemaDef Schema(uint version, bool withNote)
+        static SSSchemaDef Schema(uint version, bool withNote) =>
+            Schema("favorites", new Guid("5a1d7b0e-3f64-4c0a-9b1e-2f0b7c4d9e11"), version, withNote ? new[] { "note" } : new string[0]);
+
+        static SSSchemaDef Schema(string name, Guid token, uint version, params string[] notes)
         {
             var table = new SSTableDef("Favorite")
                 .AddColumnAutoIncrementedPK("id")
@@ -37,9 +40,27 @@ namespace RALROVO.Tests.DbServer
                 .AddColumn("rank", SSColumnType.Int32)
                 .AddColumn("created", SSColumnType.DateTime)
                 .AddIndex(true, "user_name", "rank");
-            if (withNote)
-                table.AddColumn("note", SSColumnType.LongString);
-            return new SSSchemaDef("favorites", new Guid("5a1d7b0e-3f64-4c0a-9b1e-2f0b7c4d9e11"), version, table);
+            foreach (var note in notes)
+                table.AddColumn(note, SSColumnType.LongString);
+            return new SSSchemaDef(name, token, version, table);
+        }
+
+        static IStructuredStorageClientFacade Facade(SSSchemaDef schema) =>
+            StructuredStorageClientFacade.CreateInstance(schema, SSErrorHandling.HandledByClient, null, TimeSpan.FromSeconds(30), null, null);
+
+        static async Task InsertAsync(IStructuredStorageClientFacade facade, string user)
+        {
+            var operation = (await facade.BeginOperationForCentralStorageAsync(null, new[] { "Favorite" })).DataOrThrow("Begin");
+            try
+            {
+                var inserter = facade.Tables["Favorite"].InsertCreator("user_name", "rank", "created");
+                inserter.AddRowAllValues(user, 1, new DateTime(2026, 1, 5, 0, 0, 0, DateTimeKind.Utc));
+                (await inserter.InsertAsync(operation)).DataOrThrow("Insert");
+            }
+            finally
+            {
+                (await operation.EndOperation()).ThrowIfNotOK("End");
+            }
         }
 
         static async Task<List<string>> ReadAsync(IStructuredStorageClientFacade facade, SSFilter filter)
@@ -96,6 +117,29 @@ namespace RALROVO.Tests.DbServer
             {
                 Assert.Equal(new[] { "alice:7:2026-02-06", "bob:3:2026-03-07", "alice:1:2026-01-05" }, await ReadAsync(facade, null));
             }
+        }
+
+        [Fact]
+        public async Task A_schema_upgrade_adding_two_columns_keeps_the_rows()
+        {
+            using (var facade = Facade(Schema(1, false)))
+                await InsertAsync(facade, "alice");
+            using (var facade = Facade(Schema("favorites", new Guid("5a1d7b0e-3f64-4c0a-9b1e-2f0b7c4d9e11"), 2, "note", "tag")))
+                Assert.Equal(new[] { "alice:1:2026-01-05" }, await ReadAsync(facade, null));
+        }
+
+        [Fact]
+        public async Task Two_schemas_with_the_same_table_keep_their_own_rows_in_one_storage()
+        {
+            var bookmarks = Schema("bookmarks", new Guid("0c8e2a51-7d3b-4f19-a6e4-93b1d5f07c22"), 1);
+            using (var facade = Facade(Schema(1, false)))
+                await InsertAsync(facade, "alice");
+            using (var facade = Facade(bookmarks))
+                await InsertAsync(facade, "bob");
+            using (var facade = Facade(Schema(1, false)))
+                Assert.Equal(new[] { "alice:1:2026-01-05" }, await ReadAsync(facade, null));
+            using (var facade = Facade(bookmarks))
+                Assert.Equal(new[] { "bob:1:2026-01-05" }, await ReadAsync(facade, null));
         }
     }
 }
