@@ -41,5 +41,27 @@ namespace RALROVO.Tests.SharkPlc
             Assert.True(bit.ValidateAgainstDataArea(16, 1, false, 0, out string message));
             Assert.Equal("", message);
         }
+
+        // A channel with more presets than the format holds writes as many register entries as its count byte says (63).
+        [Fact]
+        public void RegisterPresetsStopAtTheCountWritten()
+        {
+            var image = SharkImages.Create("dmVuZG9y", 18080);
+            var kbus = new KbusSection(image, new FqNameAndOffset("err", 0), new FqNameAndOffset("err", 0), 3, false);
+
+            byte[] Write(int presets)
+            {
+                var term = new KbusTerminalDescription(kbus, 1, new KbusType(), 0, 8, 0, 8, KbusDiagnostics.None, 0, 1, KbusDataType.Unknown);
+                for (ushort r = 0; r < presets; r++)
+                    term.RegisterContent[0].Add(r, 7);
+                var ms = new MemoryStream();
+                term.Write(new BinaryWriter(ms), new ImagePartSimpleInfo(3, 0, 1, false));
+                return ms.ToArray();
+            }
+
+            byte[] none = Write(0), full = Write(70);
+            Assert.Equal(63, full[none.Length - 1]);
+            Assert.Equal(none.Length + 63 * 3, full.Length);   // one byte register number, two bytes value
+        }
     }
 }
