@@ -91,6 +91,22 @@ namespace RALROVO.Tests.Scada
         }
 
         [Fact]
+        public void WithoutAServerAddress_HistoryAnswersDisabled()
+        {
+            var client = new AuditClient("", "SCADA", "console", null, new NullStatisticsService(), null, CancellationToken.None);
+            try
+            {
+                var history = System.Threading.Tasks.Task.Run(() => client.GetHistoryAsync(new GetAuditHistoryInput(), CancellationToken.None));
+                Assert.True(history.Wait(TimeSpan.FromSeconds(10)), "history request never answered");
+                Assert.Equal(AuditResultCode.Disabled, history.Result.AuditResultCode);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
+        [Fact]
         public void EventSystemParameters_ReadBackAPathWithItsBackslashes()
         {
             string serialized = AuditParameters.Create_FromTypedParameters(@"\\srv\share", 5).SerializedEventSystemParameters;
