@@ -385,12 +385,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                         byte[] tmpBuffer = new byte[received];
                         Array.Copy(myRxBuffer, tmpBuffer, received);
                         BacnetPacket packet = new BacnetPacket(DateTime.Now, NetworkAddress, tmpBuffer);
-                        m_AsyncReceivedPackets.Add(packet);
+                        lock (m_ReceiveLock) m_AsyncReceivedPackets.Add(packet);
                     }
                 }
                 try
                 {
                     //Check timeout packet removal
+                    lock (m_ReceiveLock)
                     for (int i = 0; i < m_AsyncReceivedPackets.Count; i++)
                     {
                         BacnetPacket packet = m_AsyncReceivedPackets[i];
@@ -406,7 +407,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                 Thread.Sleep(10);
 
             }
-            m_AsyncReceivedPackets.Clear();
+            lock (m_ReceiveLock) m_AsyncReceivedPackets.Clear();
         }
 
         /// <summary>
@@ -420,6 +421,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         private int ReceivePacket(ref byte[] packet, ref BacnetNetworkAddress sender, BacnetPDU type, object service, byte invokeId)
         {
             int bytesReceived = 0;
+            lock (m_ReceiveLock)
             for (int i = 0; i < m_AsyncReceivedPackets.Count; i++)
             {
                 BacnetPacket recPacket = m_AsyncReceivedPackets[i];
@@ -481,6 +483,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         /// <param name="packet"></param>
         private void MarkPacketAsProcessed(ref byte[] packet)
         {
+            lock (m_ReceiveLock)
             for (int i = 0; i < m_AsyncReceivedPackets.Count; i++)
             {
                 BacnetPacket recPacket = m_AsyncReceivedPackets[i];
