@@ -120,11 +120,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
 
                 recCounter--;
 
-                m_Flags |= m_MaxMatch < m_MatchCounter ? active : (byte)0;
+                m_Flags |= m_MatchCounter < m_MaxMatch ? active : (byte)0;
             }
             else if (depth == recCounter + 1)
             {
-                m_Flags |= m_MaxMatch < m_MatchCounter ? active : (byte)0;
+                m_Flags |= m_MatchCounter < m_MaxMatch ? active : (byte)0;
             }
         }
         public bool Evaluate(MatcherState state, int depth, out int matchId)
@@ -163,6 +163,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
                             tokenEndItr = tokenItr;
                             for (int i = state.TokenMap.Length - 2; i >= tokenItr; i--)
                             {
+                                if (i < state.TokenMap.Length - 2)
+                                    stackItr--;
                                 state.Depth = stackItr;
                                 if (!EvaluateToken(state, i))
                                     return false;
