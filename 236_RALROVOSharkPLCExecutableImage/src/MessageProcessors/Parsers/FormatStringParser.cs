@@ -461,7 +461,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
             long seconds1 = (long)hours * 3600 + minutes * 60 + seconds;
             long timeSum = ((seconds1 * NanoSecondsPerMicrosec + milisecs) * TicksPerMilisecs);
             bool overflow = false;
-            long daysComponent = days * TicksPerDay;
+            long daysComponent = days < 0 ? 0 : days * TicksPerDay;
             if(daysComponent < 0)
             {
                 long prev = timeSum;
@@ -742,12 +742,20 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
             int remainingDays = (int)(ticks / TicksPerDay);
             int periods400 = Math.DivRem(remainingDays, 146097, out remainingDays);
             int periods100 = Math.DivRem(remainingDays, 36524, out remainingDays);
+            if (periods100 == 4)
+            {
+                periods100 = 3;
+                remainingDays += 36524;
+            }
             int periods4 = Math.DivRem(remainingDays, 1461, out remainingDays);
             int years = Math.DivRem(remainingDays, 365, out remainingDays);
             // The last day of a 4-year cycle gives years == 4. It belongs to the cycle's leap
             // year, so it is counted as year 3, day 365.
             if (years == 4)
+            {
                 years = 3;
+                remainingDays += 365;
+            }
             year = periods400 * 400 + periods100 * 100 + periods4 * 4 + years + 1;
             month = 1;
             // Selects year 4 (leap) or year 1 (common), so that DateTime.DaysInMonth returns the
