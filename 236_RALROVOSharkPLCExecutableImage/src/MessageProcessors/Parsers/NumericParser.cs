@@ -83,9 +83,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
                 value = div;
             } while (value != 0);
 
-            // The sign sits next to the digits, so with zero padding "-5" at length 3 becomes
-            // "00-5".
-            if (isNegative | forceSign)buffer[--start] = isNegative ? (byte) '-' : (byte)'+';
+            // With space padding the sign sits next to the digits; with zero padding it leads, so
+            // "-5" at length 3 becomes "-005".
+            if (isNegative | forceSign)buffer[padSpaces ? --start : bytesWritten++] = isNegative ? (byte) '-' : (byte)'+';
 
             while (bytesWritten < start)
                 buffer[bytesWritten++] = padSpaces ? (byte)' ' : (byte)'0';
@@ -220,7 +220,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
             {
                 var missingPrecision = precision - decimalPoint;
                 if (bytesWritten + missingPrecision > buffer.Length) return false;
-                buffer.Slice(written, missingPrecision).Fill((byte) '0');
+                buffer.Slice(bytesWritten, missingPrecision).Fill((byte) '0');
                 bytesWritten += missingPrecision;
             }
 
