@@ -210,9 +210,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
                 return false;
             // The search starts at 1 when HasUnknownState is set, so the fallback value is never
             // written back as text.
-            int index = Array.IndexOf(Values, intValue, HasUnknownState ? 1 : 0);
-            // This adds 1 to an index that is already absolute, so with HasUnknownState a match at
-            // 2 selects Keys[3].
+            int index = Values.AsSpan(HasUnknownState ? 1 : 0).IndexOf(intValue);
+            // With HasUnknownState the index is counted from entry 1, so 1 is added to make it
+            // absolute.
             if (HasUnknownState)
                 index = index < 0 ? index : (index + 1);
             if (index < 0)
