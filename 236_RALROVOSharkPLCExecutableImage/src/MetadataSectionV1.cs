@@ -35,13 +35,12 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
         public override void ReplaceMeta(string key, string value, bool canAdd)
         {
-            // Absent keys are added only when canAdd is set; otherwise the indexer assignment
-            // below still adds them.
+            // Absent keys are added only when canAdd is set; otherwise they are left absent.
             if (!m_Metadata.ContainsKey(key) & canAdd)
             {
                 AddMeta(key, value);
             }
-            else
+            else if (m_Metadata.ContainsKey(key))
             {
                 m_Metadata[key] = value;
             }
