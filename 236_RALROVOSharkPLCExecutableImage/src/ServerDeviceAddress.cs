@@ -2,6 +2,7 @@ using RALROVO.Core.Platforms;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace RALROVO.SharkPLC.ExecutableImage
 {
@@ -43,9 +44,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
             WriteAddress(bw, uidMapper, partInfo);
 
-            // The count includes null entries, but nothing is written for them, so the reader
-            // would see fewer records than the count.
-            GenericBitConverter.WriteUInt32(Image.Endianness, (uint)m_Variables.Count, bw);
+            // Nothing is written for null entries, so they are left out of the count to keep the
+            // reader aligned.
+            GenericBitConverter.WriteUInt32(Image.Endianness, (uint)m_Variables.Count(v => v != null), bw);
             foreach (var variable in Variables)
             {
                 variable?.Write(bw, uidMapper, partInfo);
