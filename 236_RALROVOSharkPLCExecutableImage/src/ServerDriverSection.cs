@@ -31,9 +31,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
             // Create a simple info object used in client partition
             ImagePartSimpleInfo simpleInfo = new ImagePartSimpleInfo(m_SectionCustomDataLikeVersion, 0, this.m_InfrastructureSubPartsVersion, false);
 
-            // The count includes null entries, but those entries write no bytes, so a null in the
-            // list makes the count disagree with the data.
-            GenericBitConverter.WriteUInt32(Image.Endianness, (System.UInt32)this.Devices.Count, bw);
+            // Null entries write no bytes, so they are left out of the count to keep the count
+            // in agreement with the data.
+            GenericBitConverter.WriteUInt32(Image.Endianness, (System.UInt32)this.Devices.Count(d => d != null), bw);
 
             foreach (ServerDeviceAddress dev in Devices)
             {
