@@ -128,6 +128,12 @@ namespace RALROVO.SharkPLC.ExecutableImage
         protected override void WriteDescendantSpecificData(System.IO.BinaryWriter bw, UidMapper uidMapper,
             ImagePartSimpleInfo partInfo)
         {
+            // A null value has a cache size of zero, so nothing is written
+            if (m_Value == null)
+            {
+                return;
+            }
+
             // If value is a byte[], struct and array data is serialized without any alignment
             if (m_Value is byte[])
             {
