@@ -406,6 +406,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
                         ReadCommUidMapping(br, si, strippedImage);
                         break;
 
+                    case Marker_RealTimePartitionCommunications:
+                        ReadRealTimePartitionCommunications(br, si, strippedImage);
+                        break;
                     case Marker_IntegrationPartitionCommunications:
                         ReadIntegrationPartitionCommunications(br, si, strippedImage);
                         break;
