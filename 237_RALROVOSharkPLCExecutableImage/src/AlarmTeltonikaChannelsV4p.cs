@@ -150,9 +150,9 @@ namespace RALROVO.SharkPLC.ExecutableImage
             string password = string.Empty;
             if (!string.IsNullOrEmpty(m_Server.UserInfo))
             {
-                // Only the first colon divides login from password, and any text after a second
-                // colon is dropped; with no colon the password is written as empty.
-                var chunks = m_Server.UserInfo.Split(':');
+                // Only the first colon divides login from password; with no colon the password is
+                // written as empty.
+                var chunks = m_Server.UserInfo.Split(new[] { ':' }, 2);
                 username = chunks[0];
                 password = chunks.Length > 1 ? chunks[1] : string.Empty;
             }
