@@ -994,8 +994,9 @@ namespace RALROVO.SharkPLC.NetDriver.DaikinITc
                     flags |= 1U << 6;
                     statusFrame.Span[21] = serializationInfo.ByteValue;
                     break;
-                // FilterSign writes its byte without setting a flag bit.
+                // FilterSign writes its byte and sets flag bit 7.
                 case ItcStatusKind.FilterSign:
+                    flags |= 1U << 7;
                     statusFrame.Span[22] = serializationInfo.ByteValue;
                     break;
                 default:
