@@ -102,8 +102,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 else
                 {
                     MatchItemState state = null;
-                    // One state is shared across all matching couples.
-                    foreach (var m in matches) state = MatchItems(dp, m, state, added ? MatchType.Set : MatchType.Reset);
+                    // Each matching couple gets its own state.
+                    foreach (var m in matches)
+                    {
+                        state = MatchItems(dp, m, null, added ? MatchType.Set : MatchType.Reset);
+                        if (added)
+                        {
+                            if (DataPointCoupleProperties.ReadDataPointName.Get(m) == dpname) DataPointCoupleProperties.ReadDataPoint.Set(m, DefferedExtensions.AsWeakKey(dp));
+                            if (DataPointCoupleProperties.WriteDataPointName.Get(m) == dpname) DataPointCoupleProperties.WriteDataPoint.Set(m, DefferedExtensions.AsWeakKey(dp));
+                        }
+                    }
                 }
             }
         }
