@@ -30,8 +30,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                                     .Select(p => CodeUnitProperties.DeclarationReference.Get(p));
 
 
-            // First throws when the solution holds no controller.
-            var controller = solution.Descendants().OfType<Item>().First(p => p.IsItem("controller"));
+            // With no controller in the solution nothing changes.
+            var controller = solution.Descendants().OfType<Item>().FirstOrDefault(p => p.IsItem("controller"));
+            if (controller == null)
+                return;
             // Only the first task counts as the default; with no task nothing changes.
             var defaultTask = ControllerProperties.TaskDefinition.Get(controller).FirstOrDefault();
             if (defaultTask != null)
