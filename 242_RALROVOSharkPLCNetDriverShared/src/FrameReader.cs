@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.NetDriver.Shared
             Function? function = null;
             while (true)
             {
-                var l = await stream.ReadAsync(buffer.Slice(readLength));
+                var l = await stream.ReadAsync(buffer.Slice(readLength, (function.HasValue ? frameLength : 6) - readLength));
                 if (l == 0)
                 {
                     // A read of 0 bytes means the peer closed the stream, and that is reported as
