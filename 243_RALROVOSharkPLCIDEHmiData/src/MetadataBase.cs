@@ -162,7 +162,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData
 		/// <returns>The <see cref="IEnumerable{string}"/>.</returns>
 		public IEnumerable<string> GetMetadataKeys<TValue>()
 		{
-			return m_Metadata.OfType<MetadataItem<TValue>>().Select( metadataItem => metadataItem.Key ).ToArray();
+			return m_Metadata.Where( metadataItem => metadataItem.Value is GenericValue<TValue> ).Select( metadataItem => metadataItem.Key ).ToArray();
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData
 		/// <returns>The <see cref="IEnumerable{Tuple{string, TValue}}"/>.</returns>
 		public IEnumerable<Tuple<string, TValue>> GetMetadataKeyValuePairs<TValue>()
 		{
-			return m_Metadata.OfType<MetadataItem<TValue>>().Select( metadataItem => Tuple.Create( metadataItem.Key, metadataItem.Value ) ).ToArray();
+			return m_Metadata.Where( metadataItem => metadataItem.Value is GenericValue<TValue> ).Select( metadataItem => Tuple.Create( metadataItem.Key, metadataItem.Value.GetValue( default( TValue ) ) ) ).ToArray();
 		}
 	}
 }

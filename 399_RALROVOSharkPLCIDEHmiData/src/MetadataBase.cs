@@ -113,9 +113,8 @@ namespace RALROVO.SharkPLC.IDE.HmiData
         /// <typeparam name="TValue">Type of metadata item.</typeparam>
         public IEnumerable<string> GetMetadataKeys<TValue>()
         {
-            // The dictionary yields key/value pairs, so this filter runs over those pairs and not
-            // over the stored values.
-            return (from metadataItem in m_Metadata.OfType<MetadataItem<TValue>>() select metadataItem.Key).ToArray();
+            // Only entries whose stored value is a GenericValue<TValue> are taken.
+            return (from metadataItem in m_Metadata where metadataItem.Value is GenericValue<TValue> select metadataItem.Key).ToArray();
         }
 
         /// <summary>
@@ -124,11 +123,12 @@ namespace RALROVO.SharkPLC.IDE.HmiData
         /// <typeparam name="TValue">Type of metadata item.</typeparam>
         public IEnumerable<Tuple<string, TValue>> GetMetadataKeyValuePairs<TValue>()
         {
-            // The same pair-based filter applies here; the result is a copied array of tuples.
+            // The same filter applies here; the result is a copied array of tuples.
             return
                 (from metadataItem
-                     in m_Metadata.OfType<MetadataItem<TValue>>()
-                 select Tuple.Create(metadataItem.Key, metadataItem.Value)).ToArray();
+                     in m_Metadata
+                 where metadataItem.Value is GenericValue<TValue>
+                 select Tuple.Create(metadataItem.Key, metadataItem.Value.GetValue(default(TValue)))).ToArray();
         }
 
         /// <summary>
