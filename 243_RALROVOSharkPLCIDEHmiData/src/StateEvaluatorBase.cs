@@ -27,9 +27,8 @@ namespace RALROVO.SharkPLC.IDE.HmiData
     {
         public new T DefaultState
         {
-            // Throws if the base holds a value of another type; a null base gives default(T) only
-            // for reference or nullable T.
-            get { return (T)base.DefaultState; }
+            // Throws if the base holds a value of another type; a null base gives default(T).
+            get { return base.DefaultState == null ? default(T) : (T)base.DefaultState; }
             set { base.DefaultState = value; }
         }
 
