@@ -90,9 +90,9 @@ namespace RALROVO.Core.Persistence.Json.Stj
         {
             // The buffer size is taken from Length, so the stream must support Length and be small
             // enough for int. A zero-length stream gives buffer size 0, which StreamReader
-            // rejects. The encoding throws on invalid UTF-8, and because BOM detection is off, a
-            // leading BOM is kept in the text.
-            using var reader = new StreamReader(sourceStream, encoding: m_UTF8Encoding, detectEncodingFromByteOrderMarks: false, (int)sourceStream.Length, leaveOpen);
+            // rejects. The encoding throws on invalid UTF-8, and a leading BOM is detected and
+            // removed from the text.
+            using var reader = new StreamReader(sourceStream, encoding: m_UTF8Encoding, detectEncodingFromByteOrderMarks: true, (int)sourceStream.Length, leaveOpen);
 
             var serialized = reader.ReadToEnd();
             var value = CreateJsonSerializer(options).Deserialize<T>(serialized);
