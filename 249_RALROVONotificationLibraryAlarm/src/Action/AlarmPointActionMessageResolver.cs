@@ -366,9 +366,10 @@ namespace RALROVO.NotificationLibrary.Alarm.Action
                   if ((m_CommonPrefixOfLoopAps == null) || (m_CommonPrefixOfLoopAps.Count == 0))
                   { return string.Empty; }
 
-                  // Removes every occurrence of the prefix text, and the leading '/' remains, e.g.
-                  // "A/B/C" minus "A/B" gives "/C".
-                  return alarmPointPath.Replace(string.Join(Path.AltDirectorySeparatorChar.ToString(), m_CommonPrefixOfLoopAps), string.Empty);
+                  // Removes the prefix text only where the path starts with it, and the leading '/'
+                  // remains, e.g. "A/B/C" minus "A/B" gives "/C".
+                  string prefixText = string.Join(Path.AltDirectorySeparatorChar.ToString(), m_CommonPrefixOfLoopAps);
+                  return alarmPointPath.StartsWith(prefixText, StringComparison.Ordinal) ? alarmPointPath.Substring(prefixText.Length) : alarmPointPath;
                 }
 
                 // With no recognised parameter, the whole path is returned.
