@@ -260,7 +260,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                 return splitted.ToArray();
             }
             else
-                return new string[] { };
+                return new[] { first, last }.Where(s => !String.IsNullOrEmpty(s)).ToArray();
         }
 
         private static List<string> SplitTreePath(string treePath)
