@@ -142,10 +142,10 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                     }
                     case ChangeContextDataType.AddOrReaplaceData:
                     {
-                        // Ids not yet present are added. Ids already present are queued for
-                        // removal and are not re-added.
-                        listAddRange.AddRange(data.Where(ap1 => AlarmPointCustomLst.FirstOrDefault(ap2 => ap2.GetId() == ap1.GetId()) == null));
-                        listRemove.AddRange(data.Where(ap1 => AlarmPointCustomLst.FirstOrDefault(ap2 => ap2.GetId() == ap1.GetId()) != null));
+                        // Ids not yet present are added. Existing points with the same ids are
+                        // removed and replaced by the given points.
+                        listAddRange.AddRange(data);
+                        listRemove.AddRange(AlarmPointCustomLst.Where(ap2 => data.FirstOrDefault(ap1 => ap1.GetId() == ap2.GetId()) != null));
                         break;
                     }
                     case ChangeContextDataType.RemoveData:
@@ -158,7 +158,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                         {
                             return new Result(ResultCodeType.NotExists, "PointId does not exist in current set: " + firstPointId);
                         }
-                        listRemove.AddRange(data);
+                        listRemove.AddRange(AlarmPointCustomLst.Where(ap2 => data.FirstOrDefault(ap1 => ap1.GetId() == ap2.GetId()) != null));
                         break;
                     }
                     case ChangeContextDataType.ReplaceData:
@@ -171,9 +171,8 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                         {
                             return new Result(ResultCodeType.NotExists, "PointId does not exist in current set: " + firstPointId);
                         }
-                        // Edit removes and then re-adds the same objects. List.Remove matches by
-                        // Equals, so the outcome depends on how AlarmPoint defines equality.
-                        listRemove.AddRange(data);
+                        // Edit removes the existing points with the same ids and adds the given ones.
+                        listRemove.AddRange(AlarmPointCustomLst.Where(ap2 => data.FirstOrDefault(ap1 => ap1.GetId() == ap2.GetId()) != null));
                         listAddRange.AddRange(data);
                         break;
                     }
