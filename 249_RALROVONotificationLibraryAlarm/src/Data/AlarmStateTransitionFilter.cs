@@ -38,7 +38,7 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
 
         public AlarmStateTransitionFilter Copy()
         {
-            var copy = new AlarmStateTransitionFilter();
+            var copy = new AlarmStateTransitionFilter(null, null);
             if (AlarmStateFilterMask_BEFORE != null)
             {
                 copy.AlarmStateFilterMask_BEFORE = AlarmStateFilterMask_BEFORE.Copy();
