@@ -58,7 +58,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             else if (valueToSet.EnumValue != null)
             {
                 // Enum names are compared case-sensitively here, and a name that is not in the
-                // list makes FirstOrDefault return null, so reading Val throws.
+                // list gives the default ValueName, so its value 0.
                 int newValue = (value.Type as EnumSection).ValueNames.Where(x => x.Name == valueToSet.EnumValue.Value).FirstOrDefault().Val;
 
                 return CloneWithNewData(value, newValue);
@@ -162,31 +162,35 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
                 }
             }
 
-            // Every element up to the declared count is read from the initializer by position, so
-            // a shorter initializer list throws ArgumentOutOfRangeException.
+            // Each initializer entry covers as many elements as its Arity; elements beyond the
+            // initializer keep the data read from the image.
             if ((baseValue.Type as ArraySection) != null && baseValue.SubData != null && (merged as ArrayInitialvalue) != null)
             {
                 var arrayValue = merged as ArrayInitialvalue;
                 var binType = (baseValue.Type as ArraySection);
 
                 //For each element of this value(array elements)
-                for (int i = 0; i < binType.Count; i++)
+                int i = 0;
+                for (int v = 0; v < arrayValue.Values.Count && i < binType.Count; v++)
                 {
-                    var initializer = arrayValue.Values[i];
-                    if (initializer.Value is StructInitialvalue)
+                    var initializer = arrayValue.Values[v];
+                    for (int a = 0; a < initializer.Arity && i < binType.Count; a++, i++)
                     {
-                        //If the initializer is STRUCT, ARRAY or FB the method recursively calls with the new value for merging(The structure inside the structure)
-                        baseValue.SubData[i] = MergeValues(baseValue.SubData[i], initializer.Value);
-                    }
-                    else if (initializer.Value is ArrayInitialvalue)
-                    {
-                        baseValue.SubData[i] = MergeValues(baseValue.SubData[i], initializer.Value);
-                    }
-                    else if (initializer.Value is SimpleInitialvalue)
-                    {
-                        var simpleValue = initializer.Value as SimpleInitialvalue;
-                        //If the initializer is simple value we update the data of the current value.
-                        baseValue.SubData[i] = UpdateData(baseValue.SubData[i], simpleValue);
+                        if (initializer.Value is StructInitialvalue)
+                        {
+                            //If the initializer is STRUCT, ARRAY or FB the method recursively calls with the new value for merging(The structure inside the structure)
+                            baseValue.SubData[i] = MergeValues(baseValue.SubData[i], initializer.Value);
+                        }
+                        else if (initializer.Value is ArrayInitialvalue)
+                        {
+                            baseValue.SubData[i] = MergeValues(baseValue.SubData[i], initializer.Value);
+                        }
+                        else if (initializer.Value is SimpleInitialvalue)
+                        {
+                            var simpleValue = initializer.Value as SimpleInitialvalue;
+                            //If the initializer is simple value we update the data of the current value.
+                            baseValue.SubData[i] = UpdateData(baseValue.SubData[i], simpleValue);
+                        }
                     }
                 }
             }
@@ -226,9 +230,10 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
                 //if the value data is equal to the enum, numeric, real or string data of the initialValue
                 if (value.Data != null)
                 {
-                    // This compares with ==, so an enum only matches when both sides are the same
-                    // reference.
-                    if (value.Data == initVal.EnumValue)
+                    // The enum name is looked up in the enum type and its number is compared with
+                    // the data.
+                    var enumType = value.Type.Unwrap<DataTypeSection>() as EnumSection;
+                    if (initVal.EnumValue != null && enumType != null && enumType.ValueNames.Any(x => x.Name == initVal.EnumValue.Value && value.GetValueOrNullOnMismatch<Decimal>() == x.Val))
                     {
                         return true;
                     }
