@@ -101,16 +101,15 @@ namespace RALROVO.SharkPLC.NetDriver.WattPrice
 
         /// <summary>
         /// Resolves <c>pricecurrent</c> to the price of the quarter-hour containing the current time. Only resolved
-        /// for today (<see cref="DateShiftDays"/> 0); for shifted days 0 is returned.
+        /// for today (<see cref="DateShiftDays"/> 0); for shifted days no value is returned.
         /// </summary>
         private bool TryGetPriceCurrentValue(out object value)
         {
-            // Shifted days have no current quarter-hour; 0 is returned as a value and reported as
-            // found.
+            // Shifted days have no current quarter-hour, so no value is reported.
             if (DateShiftDays != 0)
             {
-                value = 0.0d; // best effort
-                return true;
+                value = null;
+                return false;
             }
 
             var currentTimeUtc = DateTime.UtcNow;

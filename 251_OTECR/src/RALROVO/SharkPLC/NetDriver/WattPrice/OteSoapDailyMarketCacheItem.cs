@@ -63,12 +63,12 @@ public class OteSoapDailyMarketCacheItem : IDailyMarketCacheItem
 
 	private bool TryGetPriceCurrentValue(out object value)
 	{
-		// For a shifted (future) day there is no current quarter hour, so 0 is reported as
-		// success.
+		// For a shifted (future) day there is no current quarter hour, so no value is
+		// reported.
 		if (DateShiftDays != 0)
 		{
-			value = 0d;
-			return true;
+			value = null;
+			return false;
 		}
 
 		var utcNow = DateTime.UtcNow;
