@@ -362,10 +362,11 @@ namespace RALROVO.AlarmServer
                             // Each watched point starts in Error, and its client gets the maximum
                             // 10 min grace period before the next check can declare it missing.
                             m_ServerEngine.DoSetAlarmChanges_ReqConfReadLock(new AlarmRecord[] { CreateAlarmState(ap, utcNow, State.Error, "Reconfigration of alarm server") }, null, false);
-                            // Add throws on a duplicate key, so a point carrying the activity key
-                            // twice, or two points sharing one submitter id, makes this call fail.
-                            m_ClientActivityTracker.Add(ap.Id, tmiActivity);
-                            m_Items_ReqItemsLock.Add(tmiActivity.SubmitterId, new ControllingClient(newExpiration));
+                            // A point carrying the activity key twice, or two points sharing one
+                            // submitter id, keeps a single entry per key.
+                            m_ClientActivityTracker[ap.Id] = tmiActivity;
+                            if (!m_Items_ReqItemsLock.ContainsKey(tmiActivity.SubmitterId))
+                                m_Items_ReqItemsLock.Add(tmiActivity.SubmitterId, new ControllingClient(newExpiration));
                         }
                     }
                 }
