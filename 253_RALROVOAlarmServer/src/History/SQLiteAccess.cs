@@ -44,7 +44,11 @@ namespace RALROVO.AlarmServer.History
 			// stored.
 			m_ConnectionString = "DateTimeKind=Utc;Data Source=" + dbFileName;
 			m_ServerTraceSource = serverTraceSource;
-			Directory.CreateDirectory(Path.GetDirectoryName(dbFileName));
+			string dbDirectory = Path.GetDirectoryName(dbFileName);
+			if (!String.IsNullOrEmpty(dbDirectory))
+			{
+				Directory.CreateDirectory(dbDirectory);
+			}
 			m_ServerTraceSource.TraceEvent(TraceEventType.Information, 0, "Starting SQLite history engine on {0}", m_ConnectionString);
 			// A failure is only logged; Initialized then stays false and later calls still try the
 			// database.
