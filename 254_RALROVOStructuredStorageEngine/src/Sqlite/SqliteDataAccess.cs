@@ -247,7 +247,6 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             IReadOnlyList<SSColumnOrder> orders = sort?.ColumnOrderList;
             if (orders != null && orders.Count > 0)
             {
-                dest.Append(prefix);
                 bool notFirst = true;
                 foreach (SSColumnOrder order in orders)
                 {
@@ -266,8 +265,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                             continue;
                     }                    
                     
-                    if (!notFirst)
-                        dest.Append(", ");
+                    dest.Append(notFirst ? prefix : ", ");
                     dest.Append(realNamesAndTypesDict[order.Column].RealName);
                     dest.Append(op);
                     notFirst = false;
@@ -433,7 +431,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 sbSql.Append(")");
             }
             
-            sbSql.Append("; SELECT LAST_INSERT_ROWID(); ");
+            sbSql.Append("; SELECT LAST_INSERT_ROWID() - CHANGES() + 1; ");
 
             using (SQLiteCommand cmd = CreateCommandInTransactionText(sbSql.ToString()))
             {

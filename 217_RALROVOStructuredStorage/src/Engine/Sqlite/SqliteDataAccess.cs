@@ -271,7 +271,6 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             var columnOrderList = sort?.ColumnOrderList;
             if (columnOrderList != null && columnOrderList.Count > 0)
             {
-                dest.Append(prefix);
                 bool first = true;
                 foreach (var sortItm in columnOrderList)
                 {
@@ -283,7 +282,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                         case SSOrder.DESC: orderStr = " DESC"; break;
                         default: throw new StructuredStorageServerException(String.Format("Unknown order '{0}'.", sortItm.Order));
                     }
-                    if (!first) dest.Append(", ");
+                    dest.Append(first ? prefix : ", ");
                     dest.Append(realNamesAndTypesDict[sortItm.Column].RealName);
                     dest.Append(orderStr);
                     first = false;
@@ -445,7 +444,7 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
                 }
                 sb.Append(")");
             }
-            sb.Append("; SELECT LAST_INSERT_ROWID(); ");
+            sb.Append("; SELECT LAST_INSERT_ROWID() - CHANGES() + 1; ");
 
             uint lastInsertedRowId = 0;
             using (SQLiteCommand cmd = this.CreateCommandInTransactionText(sb.ToString()))
