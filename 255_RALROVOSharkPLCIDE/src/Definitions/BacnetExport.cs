@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             }
             catch (Exception e)
             {
-
+                RALROVO.SharkPLC.IDE.Controls.MessageBox.Show(e.Message, GT._("Bacnet EDE Export"));
             }
         }
 
