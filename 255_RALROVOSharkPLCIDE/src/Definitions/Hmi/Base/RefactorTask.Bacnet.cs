@@ -220,6 +220,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                                 // reference is also a key.
                                 map.Remove(orig);
                                 map[refact] = val;
+                                alteredItems.Add(instanceMaps[i].ParentDevice);
                             }
                         }
                     }
