@@ -430,8 +430,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             {
                                 // The device and the class are read before the change, so undoing
                                 // a switch-on can restore them.
-                                var previousDevice = assignedProp.Get(x);
-                                var oldNotifyClass = notifyClassProp.Get(x);
+                                var previousDevice = assignedProp.Get(variable);
+                                var oldNotifyClass = notifyClassProp.Get(variable);
                                 if (context is IUndoTransactionDocumentContext txContext)
                                     txContext.TransactionTreatment();
                                 context.UndoManager.AddUndoItem(VariableBrowserUndoHelpers.CreateWeakUndoItem(variable, v =>
