@@ -105,7 +105,7 @@ namespace RALROVO.SharkPLC.IDE.Views
             // initial result never sees a null encoding.
             SelectedEncoding = ENCODING_ASCII;
             // Changing of any of the User Interface elements uppdates the result/message
-            m_Subscriptions.Add(this.AddPropertyChangedHandler(x => UpdateResult(), nameof(FileName), nameof(MaxGroupSize)));
+            m_Subscriptions.Add(this.AddPropertyChangedHandler(x => UpdateResult(), nameof(FileName), nameof(MaxGroupSize), nameof(SelectedEncoding)));
             InitializeCommands();
 
             UpdateResult();
