@@ -435,7 +435,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
             var parameters = DeviceProperties.DeviceParameters.Get(WrappedItem);
             if(parameters != null)
             {
-                newChildren = BacnetDeviceParameters.NotificationClassesProperty.Get(parameters);
+                newChildren = BacnetDeviceParameters.NotificationClassesProperty.Get(parameters)?.ToArray();
             }
             // With no parameters, or no stored classes, the list is emptied from the end and
             // nothing else runs.
@@ -601,6 +601,9 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
         private bool CheckChanges()
         {
             if (Children.Any(ch => ch.IsNew)) return true;
+            var parameters = DeviceProperties.DeviceParameters.Get(WrappedItem);
+            var stored = parameters != null ? BacnetDeviceParameters.NotificationClassesProperty.Get(parameters) : null;
+            if (Children.Count(ch => !ch.IsNew) != (stored == null ? 0 : stored.Length)) return true;
             return Children.Any(ch => ch.CheckChanges());
         }
         #endregion
