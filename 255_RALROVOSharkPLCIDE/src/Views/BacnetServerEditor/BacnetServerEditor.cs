@@ -109,16 +109,16 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
             Boolean IPropertyDefinitionOverride.TryGetNonDefaultValue(PropertyDefinitionBase prop, out Object value)
             {
                 Boolean sourceHasDefault = prop.HasDefaultValue(m_Source);
-                // This check is the opposite of the one in HasDefaultValue: an override is
-                // reported as non-default only when the source holds the default and the override
-                // equals the default value.
+                // This check is the negation of the one in HasDefaultValue: an override is
+                // reported as non-default when the source holds the default or the override
+                // differs from the default value.
                 if (m_Changes.TryGetValue(prop, out value))
                 {
-                    if (!sourceHasDefault)
+                    if (sourceHasDefault)
                         // The default property value within the source and overrides shouldn't be mixed.
-                        return false;
+                        return true;
                     else
-                        return Object.Equals(value, prop.DefaultValue);
+                        return !Object.Equals(value, prop.DefaultValue);
                 }
                 else
                     return !sourceHasDefault;
