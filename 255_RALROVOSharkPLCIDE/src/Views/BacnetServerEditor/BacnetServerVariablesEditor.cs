@@ -627,17 +627,17 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
             if (context != null && context.UndoManager != null) {
                 // Undo gives newIdentifier back to the variable that held it before the swap. It
                 // then restores varRef's old number, or removes its entry if it had none. Redo
-                // repeats the swap. Both fetch the map again instead of keeping the one captured
-                // here.
+                // repeats the swap. Both fetch the device's map again instead of keeping the one
+                // captured here, so they still apply after the editor is closed.
                 context.UndoManager.AddUndoItem(new DelegatedUndoItem(() => {
-                    TryGetIdMap(out var _idMap);
+                    if (!(BacnetDeviceParameters.PersistentObjectIdMapProperty.Get(currentItem) is Dictionary<VariableModelReference, uint> _idMap)) return;
                     if (existingVar.Key != null) {
                         SetObjectIdentifierImpl(existingVar.Key, false, newIdentifier, _idMap);
                     }
 
                     SetObjectIdentifierImpl(varRef, oldIdentifier == 0, oldIdentifier, _idMap);
                 }, () => {
-                    TryGetIdMap(out var _idMap);
+                    if (!(BacnetDeviceParameters.PersistentObjectIdMapProperty.Get(currentItem) is Dictionary<VariableModelReference, uint> _idMap)) return;
                     if (existingVar.Key != null) {
                         SetObjectIdentifierImpl(existingVar.Key, true, 0, _idMap);
                     }
@@ -645,19 +645,6 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
                     SetObjectIdentifierImpl(varRef, false, newIdentifier, _idMap);
                 }));
             }
-        }
-
-        private bool TryGetIdMap(out Dictionary<VariableModelReference, uint> idMap) {
-            idMap = null;
-            var currentItem = Interlocked.CompareExchange(ref m_WrappedItem, m_WrappedItem, m_WrappedItem);
-            if (currentItem == null)
-                return false; // already disposed
-            idMap = BacnetDeviceParameters.PersistentObjectIdMapProperty.Get(currentItem) as
-                        Dictionary<VariableModelReference, uint> ??
-                    null;
-            if (idMap == null)
-                return false;
-            return true;
         }
 
         internal void SetObjectIdentifierImpl(VariableModelReference existingVar, bool remove, uint identifier,
