@@ -211,7 +211,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
 
                if (lastElement is CasePreservingCompoundIdentifier cs)
                {
-                  ExpandIdentifiers(cs.m_IdentifiersWithOperators, ref outputBuffer, out int innerIdCount, false);
+                  outputBuffer.AddRange(ExpandIdentifiers(cs.m_IdentifiersWithOperators, ref outputBuffer, out int innerIdCount, false));
                   identifierCount += innerIdCount;
                }
                else if (lastElement is CanonicalCompoundIdentifier cci)
@@ -262,12 +262,12 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
 
                if (lastElement is CasePreservingCompoundIdentifier cs)
                {
-                  ExpandIdentifiers(cs.m_IdentifiersWithOperators.AsSpan(), ref outputBuffer, out int innerIdCount, false);
+                  outputBuffer.AddRange(ExpandIdentifiers(cs.m_IdentifiersWithOperators.AsSpan(), ref outputBuffer, out int innerIdCount, false));
                   identifierCount += innerIdCount;
                }
                else if (lastElement is CanonicalCompoundIdentifier cci)
                {
-                  ExpandIdentifiers(cci.m_IdentifiersWithOperators.AsSpan(), ref outputBuffer, out int innerIdCount, false);
+                  outputBuffer.AddRange(ExpandIdentifiers(cci.m_IdentifiersWithOperators.AsSpan(), ref outputBuffer, out int innerIdCount, false));
                   identifierCount += innerIdCount;
                }
                else if (lastElement is ICompoundIdentifier)
