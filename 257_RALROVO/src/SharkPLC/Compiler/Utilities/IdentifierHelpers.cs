@@ -454,8 +454,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         /// <summary>
         /// Builds a new compound from the parts of baseIdentifier followed by the parsed path.
         /// Example: base "a.b" plus ".c[1]" gives parts a . b . c [1] with 3 identifiers. The path
-        /// is tokenized in non-partial mode, so its handling of a leading '.' or '[' depends on
-        /// that mode.
+        /// is tokenized in partial mode, so it may begin with a '.' or '['.
         /// </summary>
         public static IIdentifier Append(IIdentifier baseIdentifier, string path, bool cache = false)
         {
@@ -478,8 +477,11 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                     break;
             }
 
+            if (path.Length > 0 && path[0] == '.')
+                buffer.Add(PointCompoundOperator.GetOrCreate());
+
             var tokenizer = new Tokenizer();
-            tokenizer.Reset(path.AsSpan(), false);
+            tokenizer.Reset(path.AsSpan(), true);
 
             int identifierCount;
             TokenizeToBuffer(ref buffer, tokenizer, out identifierCount);
