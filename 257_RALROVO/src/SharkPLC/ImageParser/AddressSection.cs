@@ -42,9 +42,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
     bool INumericType.TryFromDecimal(decimal decimalValue, out object typeValue)
     {
-      // Negative or fractional decimals are converted by a plain cast, and the method always
-      // reports success.
-      var num = (ulong)decimalValue;
+      // Fractions are truncated. A value outside the ulong range returns false.
+      var truncated = decimal.Truncate(decimalValue);
+      if (truncated < 0 || truncated > ulong.MaxValue)
+      {
+        typeValue = null;
+        return false;
+      }
+      var num = (ulong)truncated;
       typeValue = num;
       return true;
     }
