@@ -60,10 +60,17 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryToDecimal(Object typeValue, out Decimal decimalValue)
         {
-            // NaN, infinities and magnitudes beyond decimal's range throw OverflowException
-            // instead of returning false.
-            decimalValue = Convert.ToDecimal((Single)typeValue);
-            return true;
+            // NaN, infinities and magnitudes beyond decimal's range return false.
+            try
+            {
+                decimalValue = Convert.ToDecimal((Single)typeValue);
+                return true;
+            }
+            catch (OverflowException)
+            {
+                decimalValue = default;
+                return false;
+            }
         }
 
         TResult IPrimitiveType.DispatchTo<TDispatcher, TResult>(ref TDispatcher dispatcher)
