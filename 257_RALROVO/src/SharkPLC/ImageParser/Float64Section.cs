@@ -56,9 +56,17 @@ namespace RALROVO.SharkPLC.ImageParser
         bool INumericType.TryToDecimal(Object typeValue, out Decimal decimalValue)
         {
             // NaN, infinities and values beyond decimal's roughly 7.9e28 range throw
-            // OverflowException.
-            decimalValue = Convert.ToDecimal((Double)typeValue);
-            return true;
+            // OverflowException, which is reported as a false result.
+            try
+            {
+                decimalValue = Convert.ToDecimal((Double)typeValue);
+                return true;
+            }
+            catch (OverflowException)
+            {
+                decimalValue = 0m;
+                return false;
+            }
         }
 
         #region IPrimitiveType implementation.
