@@ -191,7 +191,7 @@ namespace RALROVO.SharkPLC.ImageParser
         /// <param name="buffer">Character buffer to format into.</param>
         /// <param name="value">Data to format.</param>
         public override void FormatDataToBuffer(System.Text.StringBuilder buffer, Value value)
-            => buffer.Append(value.Data);
+            => buffer.Append(FormatData(value));
 
         /// <summary>
         /// Protected so that only the concrete primitive types can be created.
