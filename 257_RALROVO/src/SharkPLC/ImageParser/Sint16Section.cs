@@ -44,9 +44,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // Truncates toward zero. A value outside -32768..32767 throws OverflowException
-            // instead of returning false.
-            typeValue = (Int16)decimalValue;
+            // Fractions are truncated. A value outside -32768..32767 returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < Int16.MinValue || truncated > Int16.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (Int16)truncated;
             return true;
         }
 

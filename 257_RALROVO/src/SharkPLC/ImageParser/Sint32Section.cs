@@ -45,9 +45,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // Truncates toward zero, so -1.9 becomes -1. Values outside the Int32 range throw
-            // OverflowException.
-            typeValue = (Int32)decimalValue;
+            // Fractions are truncated. A value outside the Int32 range returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < Int32.MinValue || truncated > Int32.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (Int32)truncated;
             return true;
         }
 

@@ -44,9 +44,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // Truncates toward zero. Values outside the Int64 range throw OverflowException. The
-            // method never returns false.
-            typeValue = (Int64)decimalValue;
+            // Fractions are truncated. A value outside the Int64 range returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < Int64.MinValue || truncated > Int64.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (Int64)truncated;
             return true;
         }
 

@@ -49,8 +49,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // Truncates toward zero. A value outside -128..127 throws OverflowException.
-            typeValue = (SByte)decimalValue;
+            // Fractions are truncated. A value outside -128..127 returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < SByte.MinValue || truncated > SByte.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (SByte)truncated;
             return true;
         }
 

@@ -45,9 +45,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // Fractions are truncated. A value outside 0..65535 throws OverflowException instead
-            // of returning false.
-            typeValue = (UInt16)decimalValue;
+            // Fractions are truncated. A value outside 0..65535 returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < UInt16.MinValue || truncated > UInt16.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (UInt16)truncated;
             return true;
         }
 

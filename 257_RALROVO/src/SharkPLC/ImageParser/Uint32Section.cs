@@ -47,9 +47,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // Fractions are truncated. A value outside the UInt32 range throws OverflowException.
-            // The method never returns false.
-            typeValue = (UInt32)decimalValue;
+            // Fractions are truncated. A value outside the UInt32 range returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < UInt32.MinValue || truncated > UInt32.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (UInt32)truncated;
             return true;
         }
 

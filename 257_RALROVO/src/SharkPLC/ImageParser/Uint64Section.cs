@@ -45,9 +45,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // Fractions are truncated. Negative values or values above UInt64.MaxValue throw
-            // OverflowException.
-            typeValue = (UInt64)decimalValue;
+            // Fractions are truncated. A value outside the UInt64 range returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < UInt64.MinValue || truncated > UInt64.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (UInt64)truncated;
             return true;
         }
 

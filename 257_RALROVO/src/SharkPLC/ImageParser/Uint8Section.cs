@@ -48,9 +48,14 @@ namespace RALROVO.SharkPLC.ImageParser
 
         bool INumericType.TryFromDecimal(Decimal decimalValue, out Object typeValue)
         {
-            // The cast truncates toward zero, and a value outside 0..255 throws OverflowException.
-            // The method never returns false.
-            typeValue = (Byte)decimalValue;
+            // Fractions are truncated. A value outside 0..255 returns false.
+            Decimal truncated = Decimal.Truncate(decimalValue);
+            if (truncated < Byte.MinValue || truncated > Byte.MaxValue)
+            {
+                typeValue = null;
+                return false;
+            }
+            typeValue = (Byte)truncated;
             return true;
         }
 
