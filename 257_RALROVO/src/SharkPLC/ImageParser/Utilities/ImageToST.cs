@@ -283,6 +283,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             {
                 GenerateVariableDecl(OneItemColl(section), Flags.None, true);
                 GenerateVariableDecl(OneItemColl(section), Flags.Retain, true);
+                GenerateVariableDecl(OneItemColl(section), Flags.NonRetain, true);
             }
         }
         private IEnumerable<ProgramPartSection> OneItemColl(ProgramPartSection item)
