@@ -305,6 +305,7 @@ namespace RALROVO.SharkPLC.ImageParser
                                 // Indexes outside LowIndex..LowIndex+Count-1 are skipped without
                                 // adding an offset. Example: LowIndex 1, element size 8, index 4
                                 // gives offset 24.
+                                if (arr == null) { found = false; break; }
                                 if (indexes[i] < arr.LowIndex || indexes[i] >= (arr.LowIndex + arr.Count))
                                     continue;
                                 root = arr.Type;
@@ -494,10 +495,11 @@ namespace RALROVO.SharkPLC.ImageParser
                 // check for array operator
                 else if(identifierBuf[i] is ArrayOperator indexOperator)
                 {
-                    // If root is not an array, arr is null and dereferencing it throws.
+                    // If root is not an array, arr is null and the index is not resolved.
                     var arr = root as ArraySection;
                     for (int indIt = 0; indIt < indexOperator.Indexes.Length; indIt++)
                     {
+                        if (arr == null) { found = false; break; }
                         if (indexOperator.Indexes[indIt] < arr.LowIndex || indexOperator.Indexes[indIt] >= (arr.LowIndex + arr.Count))
                             continue;
                         root = arr.Type;
