@@ -52,9 +52,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Versioning
                                 {
                                     VersionFull = param.Substring(VERSION_PARAMETER.Length, param.Length - VERSION_PARAMETER.Length).Trim();
                                     Int32 i = VersionFull.IndexOf(' ');
-                                    // A version with no space gives an empty short version, not
-                                    // the full text.
-                                    VersionShort = i > 0 ? VersionFull.Substring(0, i) : String.Empty;
+                                    // A version with no space gives the full text as the short
+                                    // version.
+                                    VersionShort = i > 0 ? VersionFull.Substring(0, i) : VersionFull;
                                     return true;
                                 }
                             }
