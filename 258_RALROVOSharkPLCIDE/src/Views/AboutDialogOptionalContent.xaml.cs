@@ -149,9 +149,9 @@ namespace RALROVO.SharkPLC.IDE.Views
         private void InitializeModules()
         {
             AttributedModelServices.ComposeParts(GlobalContext.Container, this);
-            // GetAttribute returns null when an assembly has no AssemblyFileVersionAttribute, so
-            // reading .Version would throw and stop the dialog from opening.
-            object[] modules = m_Modules.Select(m => new { Name = m.GetType().Assembly.GetName(), Version = GetAttribute<AssemblyFileVersionAttribute>(m.GetType().Assembly).Version }).ToArray();
+            // GetAttribute returns null when an assembly has no AssemblyFileVersionAttribute; such
+            // a module is listed with a null version.
+            object[] modules = m_Modules.Select(m => new { Name = m.GetType().Assembly.GetName(), Version = GetAttribute<AssemblyFileVersionAttribute>(m.GetType().Assembly) != null ? GetAttribute<AssemblyFileVersionAttribute>(m.GetType().Assembly).Version : null }).ToArray();
             this.Modules = modules;
         }
 
