@@ -136,6 +136,8 @@ namespace RALROVO.Domain2.Shared.DataModel
       }
       if (this.GroupDetail != null)
         groupInfoForCopy.GroupDetail = this.GroupDetail.Copy();
+      if (groupInfoForCopy.Guid.HasValue && !computedParentsFlatListForCheckStackOverflow.ContainsKey(groupInfoForCopy.Guid.Value))
+        computedParentsFlatListForCheckStackOverflow.Add(groupInfoForCopy.Guid.Value, groupInfoForCopy);
       if (this.ParentGroups != null)
       {
         if (copyGroupParentTreeToo == true)
