@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Resources;
+using System.Runtime.CompilerServices;
 
 namespace RALROVO.Domain2.Shared.DataModel
 {
@@ -372,7 +373,7 @@ namespace RALROVO.Domain2.Shared.DataModel
             var output = new List<KeyValuePair<string, object>>(enumKeys.Count());
             if (passedDataForCheckStackOverflow == null)
             {
-                passedDataForCheckStackOverflow = new Dictionary<IKVData, List<KeyValuePair<string, object>>>();
+                passedDataForCheckStackOverflow = new Dictionary<IKVData, List<KeyValuePair<string, object>>>(new ReferenceComparer());
             }
             // This object is registered with its output list before that list is filled. A nested
             // object that refers back to this one gets the same list reference, which is completed
@@ -683,7 +684,7 @@ namespace RALROVO.Domain2.Shared.DataModel
             var output = new List<KeyValuePair<string, object>>(enumKeys.Count());
             if (passedDataForCheckStackOverflow == null)
             {
-                passedDataForCheckStackOverflow = new Dictionary<IKVData, List<KeyValuePair<string, object>>>();
+                passedDataForCheckStackOverflow = new Dictionary<IKVData, List<KeyValuePair<string, object>>>(new ReferenceComparer());
             }
             // Registration happens before the keys are read, for the same reason as in GetKVData.
             // A cycle back to this object returns the still-filling output list rather than
@@ -791,7 +792,7 @@ namespace RALROVO.Domain2.Shared.DataModel
                             {
                                 //IKVData
                                 var cast = val as IKVData;
-                                if (cast != null)
+                                if (cast != null && cast.OwnerContext_User != value)
                                 {
                                     cast.OwnerContext_User = value;
                                 }
@@ -805,7 +806,10 @@ namespace RALROVO.Domain2.Shared.DataModel
                                     var cast = (IEnumerable<IKVData>)val;
                                     foreach (var ikvdata in cast)
                                     {
-                                        ikvdata.OwnerContext_User = value;
+                                        if (ikvdata.OwnerContext_User != value)
+                                        {
+                                            ikvdata.OwnerContext_User = value;
+                                        }
                                     }
                                 }
                             }
@@ -835,7 +839,7 @@ namespace RALROVO.Domain2.Shared.DataModel
                             {
                                 //IKVData
                                 var cast = val as IKVData;
-                                if(cast != null)
+                                if(cast != null && cast.OwnerContext_Domain != value)
                                 {
                                     cast.OwnerContext_Domain = value;
                                 }
@@ -849,7 +853,10 @@ namespace RALROVO.Domain2.Shared.DataModel
                                     var cast = (IEnumerable<IKVData>)val;
                                     foreach (var ikvdata in cast)
                                     {
-                                        ikvdata.OwnerContext_Domain = value;
+                                        if (ikvdata.OwnerContext_Domain != value)
+                                        {
+                                            ikvdata.OwnerContext_Domain = value;
+                                        }
                                     }
                                 }
                             }
@@ -922,6 +929,19 @@ namespace RALROVO.Domain2.Shared.DataModel
         public virtual T Copy()
         {
             return (T)this.MemberwiseClone();
+        }
+
+        private sealed class ReferenceComparer : IEqualityComparer<IKVData>
+        {
+            public bool Equals(IKVData x, IKVData y)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            public int GetHashCode(IKVData obj)
+            {
+                return RuntimeHelpers.GetHashCode(obj);
+            }
         }
         #endregion
     }
