@@ -169,7 +169,7 @@ namespace RALROVO.Domain2.Shared.Extensions
                         }
                         catch(System.Exception exc)
                         {
-                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type of Enum. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)propVal).Value.ToString(), prop.Name), exc);
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type of Enum. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)propVal).Value, prop.Name), exc);
                         }
                     }
                     else if(propVal is JValue) //if simple property is set
@@ -190,7 +190,7 @@ namespace RALROVO.Domain2.Shared.Extensions
                         }
                         catch(System.Exception exc)
                         {
-                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)propVal).Value.ToString(), prop.Name), exc);
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)propVal).Value, prop.Name), exc);
                         }
                     }
                     else
@@ -281,8 +281,11 @@ namespace RALROVO.Domain2.Shared.Extensions
                         var jObjectTokenTyped = (JProperty)jObjectToken;
 
                         // Keys come back with the first letter in upper case, undoing the
-                        // lower-casing done when writing. The id marker itself is also copied in
+                        // lower-casing done when writing. The id marker itself is not copied in
                         // as an entry.
+                        if (jObjectTokenTyped.Name == JsonExtensions.RalrovoJsonIdWhenRecursion)
+                            continue;
+
                         converted_jObject.Add(new KeyValuePair<string, object>(
                             jObjectTokenTyped.Name.FirstLetterToUpper(),
                             jObjectTokenTyped.Value.JsonTokenToKVListConverter(passedDataForCheckRcursion, debugWrite))
@@ -315,8 +318,8 @@ namespace RALROVO.Domain2.Shared.Extensions
                 var jval = (JValue)jToken;
 
                 // Dates and time spans become XML-format strings, dates in UTC; every other value
-                // becomes its string form, so leaf values in key-value data are always strings. A
-                // JSON null leaf has a null Value, so ToString on it throws.
+                // becomes its string form, so leaf values in key-value data are strings. A JSON
+                // null leaf becomes null.
                 if (jval.Type == JTokenType.Date)
                 {
                     return XmlConvert.ToString((DateTime)jval.Value, XmlDateTimeSerializationMode.Utc);
@@ -327,7 +330,7 @@ namespace RALROVO.Domain2.Shared.Extensions
                     return XmlConvert.ToString((TimeSpan)jval.Value);
                 }
 
-                return jval.Value.ToString();
+                return jval.Value == null ? null : jval.Value.ToString();
             }
             throw new DomainException(DomainExceptionType.INPUT_ERROR, "JSON request message converter: JsonTokenToKVListConverter bad type: " + jToken.GetType().Name);
         }
@@ -360,6 +363,11 @@ namespace RALROVO.Domain2.Shared.Extensions
                 if (jValue.Type == JTokenType.TimeSpan)
                     return jValue.Value;
                 else return XmlConvert.ToTimeSpan(jValue.Value.ToString());
+            }
+
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, jValue.Value.ToString());
             }
 
             // Uses the current culture for strings such as numbers with decimals.
@@ -527,6 +535,11 @@ namespace RALROVO.Domain2.Shared.Extensions
                 );
             }
 
+            if (value == null)
+            {
+                return JValue.CreateNull();
+            }
+
             if (value.GetType().IsArray)
             {
                 JArray jarray = new JArray();
@@ -536,7 +549,11 @@ namespace RALROVO.Domain2.Shared.Extensions
                 {
                     // Message objects in arrays are converted as whole messages with their own
                     // tracking, so lists shared across them are not linked.
-                    if (o.GetType().IsSubclassOf(typeof(ResponseMessageBase)))
+                    if (o == null)
+                    {
+                        jarray.Add(JValue.CreateNull());
+                    }
+                    else if (o.GetType().IsSubclassOf(typeof(ResponseMessageBase)))
                     {
                         jarray.Add(((ResponseMessageBase)o).ObjectToJsonConverter(debugWrite));
                     }
