@@ -42,8 +42,8 @@ namespace RALROVO.Domain2.Shared.Permissions
             /// <summary>
             /// Determines whether the specified object is equal to the current object
             /// </summary>
-            /// <param name="other">The object to compare with the current object: check only hash codes</param>
-            public bool Equals(Group other) => this.GetHashCode() == (other?.GetHashCode() ?? 0);
+            /// <param name="other">The object to compare with the current object: check key, guid and name</param>
+            public bool Equals(Group other) => !Object.ReferenceEquals(other, null) && Key == other.Key && Guid == other.Guid && string.Equals(Name, other.Name);
 
             /// <summary>
             /// Determines whether the specified object is equal to the current object
@@ -131,8 +131,8 @@ namespace RALROVO.Domain2.Shared.Permissions
             /// <summary>
             /// Determines whether the specified object is equal to the current object
             /// </summary>
-            /// <param name="other">The object to compare with the current object: check only hash codes</param>
-            public bool Equals(Permission other) => this.GetHashCode() == (other?.GetHashCode() ?? 0);
+            /// <param name="other">The object to compare with the current object: check key, guid, name, group and app name</param>
+            public bool Equals(Permission other) => !Object.ReferenceEquals(other, null) && Key == other.Key && Guid == other.Guid && string.Equals(Name, other.Name) && Object.Equals(PermGroup, other.PermGroup) && string.Equals(AppName, other.AppName);
 
             /// <summary>
             /// Determines whether the specified object is equal to the current object
@@ -181,8 +181,7 @@ namespace RALROVO.Domain2.Shared.Permissions
                     return Object.ReferenceEquals(p2, null);
                 }
 
-                // With a null p2, Equals compares this hash with 0, so it is not a plain reference
-                // check.
+                // With a null p2, Equals returns false.
                 return p1.Equals(p2);
             }
         } // Permission
