@@ -78,9 +78,8 @@ namespace RALROVO.Domain2.Shared.Permissions
             }
 
             // For UserInfoBaseData, a creator may act on their own temporary user record. The
-            // condition needs type to equal four different values at once, so this block is never
-            // entered.
-            if (typeof(T) == typeof(UserInfoBaseData) && type == PermissionDataKeys.PermissionTypes.CREATE_SELF && type == PermissionDataKeys.PermissionTypes.READ_SELF && type == PermissionDataKeys.PermissionTypes.UPDATE_SELF && type == PermissionDataKeys.PermissionTypes.DELETE_SELF)
+            // condition accepts any one of the four SELF types.
+            if (typeof(T) == typeof(UserInfoBaseData) && (type == PermissionDataKeys.PermissionTypes.CREATE_SELF || type == PermissionDataKeys.PermissionTypes.READ_SELF || type == PermissionDataKeys.PermissionTypes.UPDATE_SELF || type == PermissionDataKeys.PermissionTypes.DELETE_SELF))
             {
                 //check isTemp -> if true and creator = current user -> all type SELF are ok
                 UserInfoBaseData userInfoToCheck = objToCheck as UserInfoBaseData;
