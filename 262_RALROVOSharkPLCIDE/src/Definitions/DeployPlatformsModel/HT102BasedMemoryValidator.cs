@@ -99,7 +99,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             get { return HT102ObjectSizes; }
         }
 
-        public override int AppHeapMax { get { return DefaultAppHeap; } }
+        public override int AppHeapMax { get { return m_MaxAppHeap; } }
         protected override int FirstTPGExtraAppSize { get { return 5104; } }
         public override int ConnectionAppSize { get { return 510; } }
         public override int OsHeapMax { get { return int.MaxValue; } }
