@@ -122,11 +122,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 		public static IHmiGadgetTypeSwitchRules IntTPGGadgetRules = new AnalogTextGadgetTypeSwitchRules();
 
 		/// <summary>
-		/// Note: this entry is tied to IntTPGGadget, like the one above it, and uses the analog
+		/// Note: this entry is tied to BoolTPGGadget and uses the analog
 		/// rules.
 		/// </summary>
 		[Export(typeof(IHmiGadgetTypeSwitchRules))]
-		[HmiPropertyDefaultValueGeneratorExport(typeof(IntTPGGadget), 100)]
+		[HmiPropertyDefaultValueGeneratorExport(typeof(BoolTPGGadget), 100)]
 		public static IHmiGadgetTypeSwitchRules BoolTPGGadgetRules = new AnalogTextGadgetTypeSwitchRules();
 
 		[Export(typeof(IHmiGadgetTypeSwitchRules))]
