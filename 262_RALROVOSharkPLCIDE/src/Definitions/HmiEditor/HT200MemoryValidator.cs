@@ -48,6 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 					m_MaxRowCount = DefaultMaxRowCount;
 					m_MaxLevels = DefaultMaxLevelsCount;
 				}
+				m_RowCountPct = null;
 				RaisePropertyChanged("RowCountMax");
 				RaisePropertyChanged("RowCountPct");
 				return;
@@ -56,6 +57,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor {
 			// properties; a level-limit change just updates the stored maximum.
 			if(capability.Name.Equals("capabilities.terminal.hmi.chardisplay.rows")) {
 				m_MaxRowCount = caps.TryGetValue("capabilities.terminal.hmi.chardisplay.rows", DefaultMaxRowCount);
+				m_RowCountPct = null;
 				RaisePropertyChanged("RowCountMax");
 				RaisePropertyChanged("RowCountPct");
 			}
