@@ -695,9 +695,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 continue;
 
               RALROVO.SharkPLC.Compiler.Utilities.ICompoundIdentifier pgName = pgRef.GetNameIdentifier().AsCompound();
-              // prevPgRef is dereferenced here without the null check applied to the
-              // function-block case.
-              RALROVO.SharkPLC.Compiler.Utilities.ICompoundIdentifier ppgName = prevPgRef.GetNameIdentifier().AsCompound();
+              // prevPgRef may be null. The previous program prefix is then taken from the first
+              // link in the loop below.
+              RALROVO.SharkPLC.Compiler.Utilities.ICompoundIdentifier ppgName = prevPgRef?.GetNameIdentifier().AsCompound();
 
               var gadgets = tpl.FlatChildren.Where(ch => !(ch is HmiMirroredTextMenuEntry)).Select(entry => entry.Gadget).OfType<IHmiTextGadget>();
               var links = HmiTextGadgetManager.Current.ExtractLinksFromTextGadgets(gadgets, true, true);
@@ -726,6 +726,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                     continue;
 
                   var linkPgName = linkPgRef.FullNameIdentifier;
+                  if (ppgName == null)
+                    ppgName = linkPgName;
                   // When a link's program prefix differs from the previous program, a warning is
                   // emitted and that prefix becomes the one stripped, for this link and for every
                   // later link in the loop.
