@@ -214,6 +214,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 return;
             }
 
+            m_Mirror?.Dispose();
             ResetChildren();
 
             m_Mirror = HmiTextEntryMirror.MirrorEntryChildren(root, parentMenuEntry, false);
