@@ -166,6 +166,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 if (m_IsMirroringChildren)
                 {
                     m_IsMirroringChildren = false;
+                    if (m_CollectionChangedSubscription != null)
+                    {
+                        m_CollectionChangedSubscription.Dispose();
+                        m_CollectionChangedSubscription = null;
+                    }
                     StopAllChildMirrors();
                 }
             }
