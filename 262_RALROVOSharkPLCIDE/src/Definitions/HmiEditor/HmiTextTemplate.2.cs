@@ -116,7 +116,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         /// <summary>
         /// Returns the cached root; only the first caller that wins TryEnterLoading runs the lazy
         /// loader. Later callers wait up to 10 seconds on m_LoadLocker for that load, then return
-        /// whatever root is cached.
+        /// whatever root is cached, or raise the error of a failed load again.
         /// </summary>
         public HmiTextRootMenuEntry RootMenuEntry
         {
@@ -131,14 +131,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                         // The lock is held for the whole load, so threads in the else branch block
                         // on TryEnter until loading ends.
                         Monitor.Enter(m_LoadLocker);
-
-                        // Lazy initializer in progress.
-                        var doLoad = m_LoadHelper.Value;
-                        // Clearing the helper makes later reads skip the whole loading block and
-                        // return the cached root directly.
-                        m_LoadHelper = null;
-
-                        Monitor.Exit(m_LoadLocker);
+                        try
+                        {
+                            // Lazy initializer in progress.
+                            var doLoad = m_LoadHelper.Value;
+                            // Clearing the helper makes later reads skip the whole loading block and
+                            // return the cached root directly.
+                            m_LoadHelper = null;
+                        }
+                        finally
+                        {
+                            Monitor.Exit(m_LoadLocker);
+                        }
                     }
                     else
                     {
@@ -152,6 +156,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             if (Monitor.TryEnter(m_LoadLocker, 10000))
                             {
                                 Monitor.Exit(m_LoadLocker);
+                                // A failed load leaves the helper set; reading it raises the stored error again.
+                                var pending = m_LoadHelper;
+                                if (pending != null)
+                                {
+                                    var loaded = pending.Value;
+                                }
                             }
                         }
                     }
@@ -397,9 +407,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
         /// <summary>
         /// Parses the stream and replaces the root, falling back to an empty root when nothing was
-        /// read. It applies template informations and resolves FB links. Any exception is
-        /// swallowed, and EnableUndo always runs in finally, so the document counts as loaded even
-        /// after a failed parse.
+        /// read. It applies template informations and resolves FB links. Any exception is passed
+        /// on to the caller, and EnableUndo always runs in finally.
         /// </summary>
         private void LoadImplementation(Stream documentData)
         {
@@ -449,6 +458,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
