@@ -341,9 +341,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 			// init or reset the link event subscription to the gadget
 			lock (m_LinkLock)
 			{
-				// The subscription is rebuilt for the new gadget, but the old one is not released
-				// first. Once InitLinkSubscription is called it replaces m_GadgetLinks and the
-				// handler field.
+				// The subscription is rebuilt for the new gadget. InitLinkSubscription releases the
+				// old one first, then replaces m_GadgetLinks and the handler field.
 				InitLinkSubscription();
 			}
 
@@ -726,6 +725,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 
 		private void InitLinkSubscription()
 		{
+			StopLinkSubscription();
+
 			IHmiTextGadget gadget;
 			// Nothing is set up when there is no gadget, or when the gadget has no link
 			// properties. In that case StopLinkSubscription has nothing to release.
