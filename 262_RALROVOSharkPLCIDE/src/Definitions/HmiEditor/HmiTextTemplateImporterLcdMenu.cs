@@ -254,11 +254,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                                     m_ConnectionInfos = conInfos;
                                     m_Connections = connections.ToDictionary(c => c.Key, c => c.Value.Item1);
 
-                                    // The images are assigned after the check above, so every key
-                                    // seen here has a matching ConnectionInfo.
+                                    // The images are assigned after the check above; entries
+                                    // without a matching ConnectionInfo are skipped.
                                     foreach (var keyValuePair in connections)
                                     {
-                                        m_ConnectionInfos[keyValuePair.Key].SetImage(keyValuePair.Value.Item2);
+                                        ConnectionInfo conInfo;
+                                        if (m_ConnectionInfos.TryGetValue(keyValuePair.Key, out conInfo))
+                                        {
+                                            conInfo.SetImage(keyValuePair.Value.Item2);
+                                        }
                                     }
                                 }
                                 else { throw new ArgumentException($"Invalid template type {Enum.GetName(typeof(HmiTemplateType), template.TemplateType)}"); }
