@@ -70,7 +70,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             if(returnValue != null)
                 return returnValue;
 
-            var targets = validationTargets.OfType<HmiTextMenuEntry>().ToArray();
+            var targets = validationTargets.All(t => t is IHmiTextGadget)
+                ? validationTargets.OfType<IHmiTextGadget>().Select(gadget => HmiTextTemplateManager.Current.GetEntryFromGadget(gadget)).ToArray()
+                : validationTargets.OfType<HmiTextMenuEntry>().ToArray();
             int maxAllowedLength, maxOverlapLength;
             HmiTextTemplateManager.GetMaxAllowedLenghts(targets.FirstOrDefault(), out maxAllowedLength, out maxOverlapLength);
 
