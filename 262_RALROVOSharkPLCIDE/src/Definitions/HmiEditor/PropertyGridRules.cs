@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
         #region Default hmi text templates
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.AddToPropertyGrid",
             "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", ValidForHmiTemplateGadgetKey, "RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.VariablePredicates.HmiImport")]
-        private static readonly PropertyDefinitionBase m_DefaultHmiTextTemplate = HmiTextTemporaryProperties.DefaultTextGadget;
+        private static readonly PropertyDefinitionBase m_DefaultHmiTextTemplate = HmiTextTemporaryProperties.DefaultHmiTextTemplate;
 
         #endregion
         #region Predicates
