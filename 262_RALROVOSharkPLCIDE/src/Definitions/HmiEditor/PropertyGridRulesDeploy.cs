@@ -122,7 +122,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                         Sensitivity = (source, callback) => PropertyGridRulesTemplateLink.CreateTemplateNameSubscription(callback, TextMenuProperties.DeviceTemplate.Get(source)?.TargetTemplateLink),
                         View = new ResetPropertyViewWrapper<RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView>(
                             new EnumeratedPropertyViewWrapper<RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView>(new SimplePropertyView<RALROVO.SharkPLC.IDE.Definitions.View.TemplateLinkView>(target, prop)),
-                            (_) => TextMenuProperties.DefinitionPath.Set(_, null)),
+                            (_) =>
+                            {
+                                TextMenuProperties.DefinitionPath.Set(_, null);
+                                TextMenuProperties.DeviceTemplate.Set(_, null);
+                            }),
                     };
                 }
                 else if (prop.Equals(TextMenuProperties.ScrollSpeed))

@@ -203,6 +203,7 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Definitions.View {
                                 new SimplePropertyView<TemplateLink>(target, prop)
                             ), obj => {
                                 TextMenuProperties.DefinitionPath.Set(obj, null);
+                                TextMenuProperties.DeviceTemplate.Set(obj, null);
                             }
                         ),
                         VisibilityPredicate = obj => {

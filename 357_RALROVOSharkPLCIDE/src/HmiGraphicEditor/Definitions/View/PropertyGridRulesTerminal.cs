@@ -190,9 +190,9 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.View
                         },
                         View = new ResetPropertyViewWrapper<TemplateLinkView>(new EnumeratedPropertyViewWrapper<TemplateLinkView>(new SimplePropertyView<TemplateLinkView>(target, prop)), obj =>
                         {
-                            // This reset clears only the path. The template itself is cleared by
-                            // the wrapper's own reset of this property.
+                            // This reset clears the path and the template itself.
                             GraphicProperties.DefinitionPath.Set(obj, null);
+                            GraphicProperties.DeviceTemplate.Set(obj, null);
                         })
                     };
                 }
