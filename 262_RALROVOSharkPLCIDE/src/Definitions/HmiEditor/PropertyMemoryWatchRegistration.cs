@@ -196,8 +196,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
     }
 
     /// <summary>
-    /// Does not call the base implementation, so the property subscription is not disposed here and
-    /// the parent reference is kept.
+    /// Removes the held connection, then calls the base implementation, so the property subscription
+    /// is disposed and the parent reference is dropped.
     /// </summary>
     protected override void DisposeInternal()
     {
@@ -206,6 +206,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
       {
         m_Parent.RemoveConnection(m_OldTargetGuid);
       }
+
+      base.DisposeInternal();
     }
   }
 
