@@ -148,8 +148,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                             IsDeleted = !changedRefer.IsResolved;
                             // The reference can be re-resolved to a different element, so the name
                             // handlers are rebuilt against the current element and its panel
-                            // project; the name is not recomputed here, only when a name property
-                            // fires.
+                            // project, and the name is recomputed for the current element.
+                            UpdateName();
                             UpdateSubscriptions();
                         }, 
                         nameof(ItemReference.IsResolved)

@@ -180,6 +180,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                         (refr) =>
                         {
                             this.IsDeleted = !refr.IsResolved;
+                            this.UpdateName();
                             // Calling this from inside the handler disposes the subscription that
                             // is running it and attaches a fresh one on the same reference.
                             this.UpdateSubscriptions();
