@@ -8,8 +8,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor.TerminalTextTemplateExport
         {
             StringBuilder res = new StringBuilder();
 
-            // The tag already ends in a comma, so the connection field follows it directly.
-            Write_Text(res, "dateTime,");
+            // The tag has no trailing comma, since the connection field adds its own separator.
+            Write_Text(res, "dateTime");
             Write_Connection(res, targetGadget, HmiTextGadgetProperties.SystemDateTimeConnection, parent);
             // The flag is 1 only for the setter subclass, which allows the date and time to be
             // edited. Otherwise the gadget only displays it.
