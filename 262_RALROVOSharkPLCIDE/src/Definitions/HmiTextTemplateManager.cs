@@ -181,10 +181,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             var hwCaps = TerminalProperties.HwCapabilities.Get(target);
             if (hwCaps != null)
             {
-                // A missing maxchars key falls back to 63 rather than -1, so any device with a
-                // capabilities set supplies a max length of 63 unless the file says otherwise;
-                // only an explicit -1 in the file leaves the deploy value in place.
-                var maxLengthFromFile = hwCaps.TryGetValue("capabilities.hmi.chardisplay.maxchars", 63);
+                // A missing maxchars key falls back to -1, so the deploy value stays in place
+                // unless the file supplies a max length.
+                var maxLengthFromFile = hwCaps.TryGetValue("capabilities.hmi.chardisplay.maxchars", -1);
                 if (maxLengthFromFile != -1)
                 {
                     maxLength = maxLengthFromFile;
@@ -463,9 +462,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             return this.GetTemplates().Where(template =>
                 {
                     var associatedRef = this.GetAssociatedReference(template, HmiTextTemplateItemProperties.TypeProperty.Get(template));
-                    // Matches by object identity, not equality, so an equal but separate reference
-                    // instance finds nothing.
-                    return ReferenceEquals(associatedRef, reference);
+                    // Matches by equality, so an equal but separate reference instance is found.
+                    return Equals(associatedRef, reference);
                 });
         }
 
