@@ -101,7 +101,7 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Views
                         {
                             // The overflow starts where the visible part ended: "S12" for the
                             // example above.
-                            return this.m_FullFormattingStringLcd.Substring(this.m_MaxLength - 1);
+                            return this.m_FullFormattingStringLcd.Substring(Math.Max(0, this.m_MaxLength - 1));
                         }
                     }
                     else
@@ -133,11 +133,9 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Views
 
             if (propertyName == "HasOpenableGadget")
             {
-                if (this.UpdatePreviewString())
-                {
-                    this.RaisePropertyChanged("FullFormattingStringLcd");
-                    this.RaisePropertyChanged("Overlap");
-                }
+                this.UpdatePreviewString();
+                this.RaisePropertyChanged("FullFormattingStringLcd");
+                this.RaisePropertyChanged("Overlap");
             }
 
             // The gadget was replaced, so the row resubscribes before refreshing the text from the

@@ -118,11 +118,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
             }
             if (propertyName == nameof(HmiTextMenuEntry.HasOpenableGadget))
             {
-                if (UpdatePreviewString())
-                {
-                    RaisePropertyChanged(nameof(FullFormattingStringLcd));
-                    RaisePropertyChanged(nameof(Overlap));
-                }
+                UpdatePreviewString();
+                RaisePropertyChanged(nameof(FullFormattingStringLcd));
+                RaisePropertyChanged(nameof(Overlap));
             }
             if (propertyName == HmiTextProperties.TextGadget.Name)
             {
