@@ -173,7 +173,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
         }
 
         /// <summary>
-        /// Every affected property found is removed from the gadget even when it has no Url or no
+        /// Every affected property holding a Url child is removed from the gadget even when no
         /// new link can be built, and it still counts as fixed, so such a property disappears from
         /// the saved file.
         /// </summary>
@@ -188,7 +188,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 {
                     // find each possibly affected property child element
                     XElement propXml = gadget.Elements().FirstOrDefault(el => el.Name.LocalName.Equals(property, StringComparison.InvariantCultureIgnoreCase));
-                    if (propXml != null)
+                    if (propXml != null && propXml.Elements().Any(el => el.Name.LocalName.Equals("Url", StringComparison.InvariantCultureIgnoreCase)))
                     {
                         isFixed = true;
                         // Removing the element detaches it from the gadget, but its own children
