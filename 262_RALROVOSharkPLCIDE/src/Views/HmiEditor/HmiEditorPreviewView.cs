@@ -136,6 +136,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                     nameof(IEditorDeployContext.ActivePlatform));
                 // Subscribe to changes of target capabilities and call handler initially
                 OnEditorRegistrationChanged(currEditorRegistration);
+                UpdateRows();
                 return;
             }
 
@@ -164,9 +165,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 
             DisposeHelpers.Cleanup(ref m_DeviceCapabilitiesChangedSubscription);
 
-            // When both are absent, the rows and width are cleared. The lookup below uses both
+            // When either is absent, the rows and width are cleared. The lookup below uses both
             // values, so both are needed to get here.
-            if (activePlatform == null && device == null)
+            if (activePlatform == null || device == null)
             {
                 OnDeviceCapabilitiesChanged(null, null, null);
                 return;
