@@ -582,9 +582,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 						skipped.Add(target);
 						continue;
 					}
-					// Reversed back into document order so the dropped block keeps its original
+					// Kept in document order so the dropped block keeps its original
 					// order after the target.
-					var rescueEntries = entries.Except(skipped).Reverse().ToArray();
+					var rescueEntries = entries.Except(skipped).ToArray();
 					if (rescueEntries.Any() && target != null)
 						target.Drop(rescueEntries, HmiDragAndDropMode.After, DragDropEffects.Move, true);
 					break;
