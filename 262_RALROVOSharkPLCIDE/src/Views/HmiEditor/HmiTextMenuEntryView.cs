@@ -1451,9 +1451,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                     {
                         HmiTextMenuEntry newLastEntry = null;
 
-                        // PasteGadgets is given the whole array on each pass, so the set is pasted
-                        // once per dragged template. For Below the position is also
-                        // pre-incremented on every pass.
+                        // PasteGadgets is given one template on each pass, and the position moves
+                        // on after every pass so the templates keep their dragged order.
                         foreach (var template in templateGadgets)
                         {
                             switch (dropMode)
@@ -1461,16 +1460,16 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                                 // Paste after the target, we need to paste it to the parent
                                 // and +1 so it is directly after the target
                                 case HmiDragAndDropMode.Below:
-                                    newLastEntry = this.WrappedItem.ParentEntry.PasteGadgets(templateGadgets, selectOnDrop, ++originalPosition).LastOrDefault();
+                                    newLastEntry = this.WrappedItem.ParentEntry.PasteGadgets(new[] { template }, selectOnDrop, ++originalPosition).LastOrDefault();
                                     break;
                                 // Paste before the target, we need to paste it to the parent
                                 // at the original position of the target
                                 case HmiDragAndDropMode.Above:
-                                    newLastEntry = this.WrappedItem.ParentEntry.PasteGadgets(templateGadgets, selectOnDrop, originalPosition).LastOrDefault();
+                                    newLastEntry = this.WrappedItem.ParentEntry.PasteGadgets(new[] { template }, selectOnDrop, originalPosition++).LastOrDefault();
                                     break;
                                 // Paste onto the target, paste to this location with no absolute pos
                                 case HmiDragAndDropMode.Onto:
-                                    newLastEntry = this.WrappedItem.PasteGadgets(templateGadgets, selectOnDrop).LastOrDefault();
+                                    newLastEntry = this.WrappedItem.PasteGadgets(new[] { template }, selectOnDrop).LastOrDefault();
                                     break;
                             }
                         }
