@@ -156,12 +156,14 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Views
 
         /// <summary>
         /// Returns true when the shown text may have changed. With no gadget it returns true and
-        /// leaves the old values in place.
+        /// clears the old values.
         /// </summary>
         private bool UpdatePreviewString()
         {
             if (this.WrappedItem.Gadget == null)
             {
+                this.m_FullFormattingStringLcd = null;
+                this.m_HasOpenableGadget = false;
                 return true;
             }
 

@@ -98,7 +98,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                 {
                     if (m_MaxLength < m_FullFormattingStringLcd.Length)
                     {
-                        return m_FullFormattingStringLcd.Substring(m_MaxLength);
+                        return m_FullFormattingStringLcd.Substring(Math.Max(0, m_MaxLength));
                     }
                 }
                 return string.Empty;
@@ -137,10 +137,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 
         bool UpdatePreviewString()
         {
-            // With no gadget, the stored text and flag keep their values, but true still asks
-            // listeners to refresh.
+            // With no gadget, the stored text and flag are cleared, and true asks listeners to
+            // refresh.
             if (WrappedItem.Gadget == null)
             {
+                m_FullFormattingStringLcd = null;
+                m_HasOpenableGadget = false;
                 return true;
             }
             m_HasOpenableGadget = WrappedItem.HasOpenableGadget;
