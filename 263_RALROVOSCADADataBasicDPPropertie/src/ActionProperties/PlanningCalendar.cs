@@ -94,7 +94,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 
         public void WriteTo(IWriter writer)
         {
-            // Nothing is written when Changes is null or empty, so such a layer saves no content.
+            // The name is always written; the changes list is written only when Changes holds entries.
+            writer.WriteValueAsAttribute("http://dev.jalmedor.eu/scada/basic-props", "name", Name ?? "");
             if (Changes is not { Length: > 0 }) return;
             writer.WriteListOfObjects("http://dev.jalmedor.eu/scada/basic-props", "changes", "ch", Changes);
         }
@@ -149,9 +150,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 
         public void WriteTo(IWriter writer)
         {
-            // Only Changes is written, and only when it holds at least one entry.
-            if (Changes is not { Length: > 0 }) return;
-            writer.WriteListOfObjects("http://dev.jalmedor.eu/scada/basic-props", "changes", "ch", Changes);
+            // Both are read from the one "changes" list, so Layers, when they hold entries, are
+            // written in place of Changes; Changes only when it holds entries.
+            if (Layers is { Length: > 0 })
+                writer.WriteListOfObjects("http://dev.jalmedor.eu/scada/basic-props", "changes", "layer", Layers);
+            else if (Changes is { Length: > 0 })
+                writer.WriteListOfObjects("http://dev.jalmedor.eu/scada/basic-props", "changes", "ch", Changes);
         }
     }
 
