@@ -160,7 +160,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
                 // The old value is read before SetValue so the log can show both old and new
                 // values.
                 var oldValue = property.GetTypedValue<string>();
-                var newValue = (string)parameter.Value;
+                var newValue = m_InteractiveValueInput ? (string)parameter.Value : m_NonInteractiveValue;
                 // The value is written with the NowAndGood attributes.
                 property.SetValue(newValue, ValuePropertyAttributes.NowAndGood);
                 // The same unit is logged for the old and new value, because the property's unit

@@ -103,8 +103,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
             if (property != null)
             {
                 var oldValue = property.GetTypedValue<TimeSpan>();
-                // Unboxing: the parameter must hold a TimeSpan. Null or another type throws here.
-                var newValue = (TimeSpan)parameter.Value;
+                // A non-interactive action has no parameter and writes the configured value.
+                var newValue = m_InteractiveValueInput ? (TimeSpan)parameter.Value : m_NonInteractiveValue;
                 property.SetValue(newValue, ValuePropertyAttributes.NowAndGood);
                 result.LogWritten = LogValueChangedByActionInDefaultManner(eventSystems,
                     principal?.Identity, m_TargetPropertyName, "TimeSpan", oldValue, property.Unit, newValue,
