@@ -356,8 +356,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
                     valueProperty.LocalRunServices.OnAlarmStateChanged_LaunchedUnderSyncLockForAlarmAndBlockLock += SendNewState_ThreadSafe_LaunchedUnderSyncLockForAlarmAndBlockLock;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                m_Logger?.LogError($"Cannot register alarm property for alarm server {m_AlarmConfiguration.Url}. Project: {m_Project.Name}. Exception: {ex}");
             }
         }
 
