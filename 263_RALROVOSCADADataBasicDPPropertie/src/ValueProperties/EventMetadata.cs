@@ -26,8 +26,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
         public static bool operator ==(EventMetadata x, EventMetadata y)
         {
-            // Both operands are dereferenced, so comparing a null EventMetadata with == throws
-            // instead of returning false.
+            // Two null references are equal; a null and a non-null reference are not.
+            if (ReferenceEquals(x, y))
+                return true;
+            if (ReferenceEquals(x, null) || ReferenceEquals(y, null))
+                return false;
             return
                 x.Key == y.Key &&
                 x.Value == y.Value;
