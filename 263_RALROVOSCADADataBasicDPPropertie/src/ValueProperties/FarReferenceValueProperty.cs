@@ -59,9 +59,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
         public override int GetHashCode()
         {
-            // Throws NullReferenceException when PropertyName is null, which the parameterless
-            // constructor chain allows.
-            return ProjectId.GetHashCode() + DataPointId.GetHashCode() + PropertyName.GetHashCode();
+            // A null PropertyName, which the parameterless constructor chain allows, hashes as 0.
+            return ProjectId.GetHashCode() + DataPointId.GetHashCode() + (PropertyName?.GetHashCode() ?? 0);
         }
 
         public override string ToString()
