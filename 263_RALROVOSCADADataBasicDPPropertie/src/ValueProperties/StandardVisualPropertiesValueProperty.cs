@@ -224,9 +224,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
           @"props", @"p");
         if (props != null)
         {
-          // The array is sized to all read items but filled only with IStandardVisualProperties,
-          // so skipped items leave null entries at the end, e.g. 3 read with 1 unrelated gives 2
-          // values and one trailing null.
+          // The array is sized to all read items, filled only with IStandardVisualProperties,
+          // then trimmed to the items kept, e.g. 3 read with 1 unrelated gives 2 values.
           Properties = new IStandardVisualProperties[props.Count];
           int i = 0;
           foreach (IRalrovoSerializable p in props)
@@ -236,6 +235,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
               Properties[i++] = (IStandardVisualProperties)p;
             }
           }
+          Array.Resize(ref Properties, i);
         }
       }
       catch (Exception)
