@@ -138,15 +138,17 @@ public struct StateMapping : IRalrovoSerializable
     }
 
     /// <summary>
-    /// Only AlarmState, the masks and Text take part in equality; Id, Value and Type are ignored,
-    /// so mappings differing only there compare equal.
+    /// AlarmState, the masks, Text, Id, Value and Type all take part in equality.
     /// </summary>
     public static bool operator ==(StateMapping x, StateMapping y)
     {
         return  x.AlarmState == y.AlarmState
                && x.AndMask == y.AndMask
                && x.NopMask == y.NopMask
-               && x.Text == y.Text;
+               && x.Text == y.Text
+               && x.Id == y.Id
+               && x.Value == y.Value
+               && x.Type == y.Type;
     }
 
     public static bool operator !=(StateMapping x, StateMapping y) { return !(x == y); }
@@ -313,9 +315,11 @@ public struct StateMappings : IRalrovoSerializable
     }
     public static bool operator ==(StateMappings x, StateMappings y)
     {
-        // Two null mapping arrays compare equal at once, before the unknown and default states are
-        // compared.
-        if (x.Mappings == null && y.Mappings == null)
+        // Two null mapping arrays compare equal at once when the unknown and default states are
+        // the same references.
+        if (x.Mappings == null && y.Mappings == null
+            && ReferenceEquals(x.UnknownState, y.UnknownState)
+            && ReferenceEquals(x.DefaultState, y.DefaultState))
         {
             return true;
         }
