@@ -82,7 +82,7 @@ public class TagValueProperty : DPValueProperty
     {
         if (other is TagValueProperty tp)
         {
-            if (m_Value.TagTuples != null)
+            if (m_Value?.TagTuples != null)
             {
                 return m_Value.Merge(tp.m_Value);
             }
