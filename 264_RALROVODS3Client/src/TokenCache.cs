@@ -61,7 +61,14 @@ namespace RALROVO.DS3.Client
             CancellationToken cancellationToken)
         {
             // Initial start, now otherwise needs to wait period first.
-            await Task.Run(() => doWork(cancellationToken, null), cancellationToken).ConfigureAwait(false);
+            try
+            {
+                await Task.Run(() => doWork(cancellationToken, null), cancellationToken).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                m_Logger?.LogError(ex, "Background process for refresh tokens failed.");
+            }
 
             // Background
             while (true)
@@ -183,7 +190,7 @@ namespace RALROVO.DS3.Client
             if (request.Request.ForeignTokens.ValueOrDefault?.Count > 0)
             {
                 // specify if set by caller
-                if (m_Options.RequestSelect != null)
+                if (m_Options?.RequestSelect != null)
                 {
                     request.DataSpecification = new RequestDataSpecification();
                     request.DataSpecification.Select = m_Options.RequestSelect;
