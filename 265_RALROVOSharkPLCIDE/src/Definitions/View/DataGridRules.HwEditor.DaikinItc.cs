@@ -308,8 +308,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             if (group != null)
             {
                 var groupParameters = DataPointProperties.GroupParameters.Get(group);
-                subscriptions.Add(groupParameters.AddPropertyChangedHandler(_ => RefreshValues(),
-                                                          DaikinItcGroupParameters.GroupType.Name));
+                if (groupParameters != null)
+                    subscriptions.Add(groupParameters.AddPropertyChangedHandler(_ => RefreshValues(),
+                                                              DaikinItcGroupParameters.GroupType.Name));
             }
 
             // Shows edits to this kind made from elsewhere, such as the property grid.
