@@ -29,10 +29,9 @@ namespace RALROVO.Domain2.Store.Cache
         private TimeSpan m_CacheCheckElementsValidity;
 
         /// <summary>
-        /// Keyed by transaction name, so each transaction holds only its latest held-back key and
-        /// an earlier one is overwritten.
+        /// Keyed by transaction name; each transaction holds every key it has held back.
         /// </summary>
-        private Dictionary<String, K> m_DelayedItemsToClear;
+        private Dictionary<String, List<K>> m_DelayedItemsToClear;
 
         /// <summary>
         /// Holds the name of the transaction whose end should trigger a full reset; null when none
@@ -98,7 +97,11 @@ namespace RALROVO.Domain2.Store.Cache
                 if (!Store.GetInstance().IsTransactionSet(transactionName))
                     m_Cache.RemoveItem(key);
                 else
-                    m_DelayedItemsToClear[transactionName] = key;
+                {
+                    if (!m_DelayedItemsToClear.ContainsKey(transactionName))
+                        m_DelayedItemsToClear[transactionName] = new List<K>();
+                    m_DelayedItemsToClear[transactionName].Add(key);
+                }
             }
         }
 
@@ -123,7 +126,7 @@ namespace RALROVO.Domain2.Store.Cache
                 // new cache is already empty.
                 m_Cache = new SimpleCache<K, V>(m_CacheCheckElementsValidity);
 
-                m_DelayedItemsToClear = new Dictionary<String, K>();
+                m_DelayedItemsToClear = new Dictionary<String, List<K>>();
                 m_DelayedResetCache = null;
             }
         }
@@ -145,7 +148,8 @@ namespace RALROVO.Domain2.Store.Cache
 
                     if (!Store.GetInstance().IsTransactionSet(item.Key))
                     {
-                        m_Cache.RemoveItem(item.Value);
+                        foreach (var delayedKey in item.Value)
+                            m_Cache.RemoveItem(delayedKey);
                         m_DelayedItemsToClear.Remove(item.Key);
                     }
                 }
