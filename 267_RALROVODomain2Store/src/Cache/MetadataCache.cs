@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Store.Cache
             await m_CacheLock.WaitAsync();
             try
             {
-                var res = (await GetMetadataInternal_NeedToLock(user)).Select(x => x.Copy());
+                var res = (await GetMetadataInternal_NeedToLock(user)).Select(x => x.Copy()).ToList();
                 // With a null appId, every application's entries are returned. Entries without
                 // ApplicationInfo are dropped only when filtering.
                 if (appId != null)
