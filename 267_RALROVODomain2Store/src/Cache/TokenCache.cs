@@ -169,6 +169,8 @@ namespace RALROVO.Domain2.Store.Cache
                 }
             if (doCleanIfNeeded)
             {
+                try
+                {
                 DateTime now = DateTime.UtcNow;
                 if (m_NextCleaning <= now)
                 {
@@ -203,9 +205,12 @@ namespace RALROVO.Domain2.Store.Cache
                     //Schedule next cleaning
                     m_NextCleaning = now.Add(m_CleaningPeriod);
                 }
-
+                }
+                finally
+                {
                 lock (m_CleanIfNeededRunningLock)
                     m_CleanIfNeededRunning = false;
+                }
             }
         }
         #endregion
