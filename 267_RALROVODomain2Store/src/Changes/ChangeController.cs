@@ -115,8 +115,8 @@ namespace RALROVO.Domain2.Store.Changes
 		/// <param name="groupId">indicates groupId changed</param>
 		public void GroupChanged(GroupInfo group, ChangeRegisterType type)
 		{
-			// Passes OwnerContext_User as the group id, exactly as the user overload does.
-			GroupChanged(group.OwnerContext_Domain, group.OwnerContext_User, type);
+			// Passes the group's own id as the group id.
+			GroupChanged(group.OwnerContext_Domain, group.Guid.Value, type);
 		}
 		public void GroupChanged(Guid domainId, Guid groupId, ChangeRegisterType type)
 		{
