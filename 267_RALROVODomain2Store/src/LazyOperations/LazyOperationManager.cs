@@ -253,13 +253,21 @@ namespace RALROVO.Domain2.Store.LazyOperations
 					Store.GetInstance().CommitTransaction(transactionNameBundle);
 				}
 			}
-			// This is not inside a finally. If setup or the bundle commit throws, the flag stays
-			// true and every later tick returns early.
+			// This is not inside a finally. If setup or the bundle commit throws, the flag is
+			// reset by DoLazyActionsEvent instead.
 			m_IsLazyActionsInProgess = false;
 		}
 		private static void DoLazyActionsEvent(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			DoLazyActionsEventHandler();
+			try
+			{
+				DoLazyActionsEventHandler();
+			}
+			catch
+			{
+				m_IsLazyActionsInProgess = false;
+				throw;
+			}
 		}
 	}
 }
