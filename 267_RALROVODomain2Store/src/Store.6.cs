@@ -221,7 +221,7 @@ namespace RALROVO.Domain2.Store
                     m_UserAuthInfoLastLogin_ForDbUpdate[userGuid][authInfoType] = new Tuple<DateTime, DateTime>(lastLogin, storedTime == DateTime.MinValue ? newTime : storedTime);
                 }
 
-                m_UserAuthInfoLastLogin[userGuid][authInfoType] = newTime;
+                m_UserAuthInfoLastLogin[userGuid][authInfoType] = lastLogin;
             }
             finally
             {
