@@ -160,14 +160,14 @@ namespace RALROVO.Domain2.Store
                 if (metadataList == null)
                     throw new DomainException(DomainExceptionType.ParameterReferencedIsNull, $"{nameof(metadataList)} cannot be null");
 
-                // The key lookup spans all owners, so a matching key from another user supplies
-                // its Guid too.
+                // The key lookup spans all owners; only a matching key of the same owner supplies
+                // its Guid.
                 var existingKeys = await GetUserMetadataInfoDataByKeys(metadataList.Select(x => x.Key).ToList(), null, transactionName, auditMessageCtx, getPropertiesInfo: false);
 
                 // Replace repeated by existing metadata info 
                 metadataList.ForEach(x => {
                     // With duplicate keys stored, the first match returned supplies the Guid.
-                    var existingKey = existingKeys.FirstOrDefault(y => y.Key == x.Key);
+                    var existingKey = existingKeys.FirstOrDefault(y => y.Key == x.Key && y.OwnerUserGuid == x.OwnerUserGuid);
                     if (existingKey != null)
                     {
                         x.Guid = existingKey.Guid;
@@ -199,7 +199,7 @@ namespace RALROVO.Domain2.Store
                     var existingKeys = await GetUserMetadataInfoDataByKeys(metadataList.Select(x => x.Key).ToList(), null, transactionName, auditMessageCtx, getPropertiesInfo: false);
 
                     // Remove keys from ownerUserGuids that already exist with the same owneruser
-                    existingKeys = existingKeys.Where(x => x.OwnerUserGuid.Value != ownerUserGuids.First()).ToList();
+                    existingKeys = existingKeys.Where(x => !metadataList.Any(m => m.Key == x.Key && m.OwnerUserGuid == x.OwnerUserGuid)).ToList();
 
                     if (existingKeys.Any() && repeatedKeysAllowed == false)
                         throw new DomainException(DomainExceptionType.NonVitalException, $"UserMetadataInfoData keys repeated. Key values {String.Join(",", existingKeys.Select(x => x.Key).ToList())} are repeated, not allowed.");
