@@ -106,9 +106,9 @@ namespace RALROVO.Core.JPath
             tokens = Array.Empty<JPathTokenBase>();
             isRecursiveStack = default;
 
-            // The first byte must be '$'; an empty span throws here rather than reporting an
-            // error.
-            if (path[0] != GlobalMarker)
+            // The first byte must be '$'; an empty span is reported as an unexpected token at
+            // offset 0.
+            if (path.IsEmpty || path[0] != GlobalMarker)
             {
                 SetUnexpectedToken(0);
                 return false;
@@ -671,21 +671,21 @@ namespace RALROVO.Core.JPath
 
         /// <summary>
         /// Reads a literal at offset: false, true, null, a quoted string or a number. On success,
-        /// offset ends just past the literal. The keyword checks read fixed positions ahead without
-        /// a bounds test, so a keyword cut off at the end of the content throws instead of failing.
+        /// offset ends just past the literal. The keyword checks first make sure enough bytes
+        /// remain, so a keyword cut off at the end of the content fails.
         /// </summary>
         private static bool TryParseFiltervalue(ReadOnlySpan<byte> content, ref int offset, out FilterValue value)
         {
             ConsumeSpaces(content, ref offset);
 
-            var ch = content[offset];
+            var ch = offset < content.Length ? content[offset] : (byte)0;
             switch (ch)
             {
                 case LowerCaseF:
                     {
                         // Compares the bytes after 'f' with the rest of the keyword "false", which
                         // is why the value spans 5 bytes.
-                        if (content[offset + 1] == 97 && content[offset + 2] == 108 &&
+                        if (content.Length > offset + 4 && content[offset + 1] == 97 && content[offset + 2] == 108 &&
                             content[offset + 3] == 115 && content[offset + 4] == 101)
                         {
                             value = new FilterValue()
@@ -702,7 +702,7 @@ namespace RALROVO.Core.JPath
                     }
                 case LowerCaseT:
                     {
-                        if (content[offset + 1] == 114 && content[offset + 2] == 117 && content[offset + 3] == 101)
+                        if (content.Length > offset + 3 && content[offset + 1] == 114 && content[offset + 2] == 117 && content[offset + 3] == 101)
                         {
                             value = new FilterValue()
                             {
@@ -719,7 +719,7 @@ namespace RALROVO.Core.JPath
                     }
                 case LowerCaseN:
                     {
-                        if (content[offset + 1] == 117 && content[offset + 2] == 108 && content[offset + 3] == 108)
+                        if (content.Length > offset + 3 && content[offset + 1] == 117 && content[offset + 2] == 108 && content[offset + 3] == 108)
                         {
                             value = new FilterValue()
                             {
@@ -1098,18 +1098,18 @@ namespace RALROVO.Core.JPath
                             break;
                         }
                     // "!@.name" means the attribute is absent. It works only for plain names, and
-                    // the bytes are read without bounds checks.
+                    // a filter that ends early fails.
                     case ExclamationMark:
                         {
                             offset++;
-                            if (content[offset] != AtSign)
+                            if (offset >= content.Length || content[offset] != AtSign)
                             {
                                 return false;
                             }
 
                             offset++;
 
-                            if (content[offset] != Dot)
+                            if (offset >= content.Length || content[offset] != Dot)
                             {
                                 return false;
                             }
@@ -1242,13 +1242,22 @@ namespace RALROVO.Core.JPath
                     // On '||', any open '&&' run ends at this index and is added as one node. Then
                     // the term before the '||' is added on its own, but only when it did not
                     // belong to the run.
+                    if (andStart == -1)
+                    {
+                        andOrBuffer.Add(group[i - 1]);
+                    }
+
                     andStart = CommitAndGroup(group, andOrBuffer, andStart, i);
-                    andOrBuffer.Add(group[i - 1]);
                 }
             }
 
             // The final term sits at Count-1 and is never visited by the loop, so it closes any
-            // open run here. When no run is open, it is never added to the buffer.
+            // open run here. When no run is open, it is added to the buffer on its own.
+            if (andStart == -1)
+            {
+                andOrBuffer.Add(group[group.Count - 1]);
+            }
+
             CommitAndGroup(group, andOrBuffer, andStart, group.Count - 1);
 
             //Resolve result
@@ -1323,7 +1332,7 @@ namespace RALROVO.Core.JPath
                 case ExclamationMark: //NotEqual
                     {
                         offset++;
-                        if (content[offset] != EqualSign)
+                        if (offset >= content.Length || content[offset] != EqualSign)
                         {
                             return false;
                         }
@@ -1338,7 +1347,7 @@ namespace RALROVO.Core.JPath
                 case EqualSign: //DoubleEquals
                     {
                         offset++;
-                        if (content[offset] != EqualSign)
+                        if (offset >= content.Length || content[offset] != EqualSign)
                         {
                             return false;
                         }
@@ -1353,7 +1362,7 @@ namespace RALROVO.Core.JPath
                 case LowerSign: // Lower
                     {
                         offset++;
-                        if (content[offset] == EqualSign)
+                        if (offset < content.Length && content[offset] == EqualSign)
                         {
                             offset++;
                             numberFunction = NumberCompareFunction.LowerOrEqual;
@@ -1367,7 +1376,7 @@ namespace RALROVO.Core.JPath
                 case GreaterSign: // Greater
                     {
                         offset++;
-                        if (content[offset] == EqualSign)
+                        if (offset < content.Length && content[offset] == EqualSign)
                         {
                             offset++;
                             numberFunction = NumberCompareFunction.GreaterOrEqual;
