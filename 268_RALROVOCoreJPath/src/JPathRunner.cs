@@ -182,7 +182,7 @@ namespace RALROVO.Core.JPath
                 state.Depth = nodeItr;
 
                 // On a match, try to solve the rest of the tokens from the next node. If that
-                // fails, fall through and try the next node as the start.
+                // fails, a recursive token falls through and tries the next node as the start.
                 if (tokens[tokenItr].Match(state))
                 {
                     if (SolveTokensRecursively(
@@ -198,11 +198,12 @@ namespace RALROVO.Core.JPath
                         return true;
                     }
                 }
-                else if (!isRecursive.Get(tokenItr))
+
+                if (!isRecursive.Get(tokenItr))
                     break;
 
-                // A failed recursive token skips this node and tries the next one. A matched token
-                // that could not finish the rest also moves on and retries.
+                // A failed recursive token skips this node and tries the next one. A matched recursive
+                // token that could not finish the rest also moves on and retries.
                 nodeItr++;
             }
 
