@@ -203,7 +203,7 @@ namespace RALROVO.Core.JPath.Tokens {
                     hexValue -= (byte)('A' - 10);
                 else if (hexValue >= 'a' && hexValue <= 'z')
                     hexValue -= (byte)('a' - 10);
-                else continue;
+                else break;
 
                 hexCursor++;
                 value = (ushort)((value << 4) | hexValue);
