@@ -519,11 +519,24 @@ namespace RALROVO.Core.JPath.Utility
 				indexText += mismatchIndex - 1;
 				indexPrefix += mismatchIndex - 1;
 
+				// A matched run ending in an odd count of backslashes split an escape, so step back
+				// onto its first byte.
+				int trailingBackslashes = 0;
+				while (trailingBackslashes < mismatchIndex - 1 && text[indexText - trailingBackslashes - 1] == Backslash)
+					trailingBackslashes++;
+				if ((trailingBackslashes & 1) == 1)
+				{
+					indexText--;
+					indexPrefix--;
+				}
+
 				// Whichever side holds the backslash is treated as escaped and the other side as
 				// literal. The text side is tried first.
 				if (text[indexText] == Backslash)
 				{
 					if (TryConsumeEscapedUnicode(text, ref indexText, prefix, ref indexPrefix))
+						continue;
+					if (prefix[indexPrefix] == Backslash && TryConsumeEscapedUnicode(prefix, ref indexPrefix, text, ref indexText))
 						continue;
 
 					break;
@@ -676,6 +689,9 @@ namespace RALROVO.Core.JPath.Utility
 			var unescapedValue = (byte)0;
 			switch (escaped[indexEscaped + 1])
 			{
+				case Backslash:
+					unescapedValue = Backslash;
+					break;
 				case DoubleQuote:
 					unescapedValue = DoubleQuote;
 					break;
@@ -726,7 +742,7 @@ namespace RALROVO.Core.JPath.Utility
 			{
 				// Double slashes are two Unicode characters and aren't necessarily escaped, so we use forward looking approach
 				// Minor extra work, but simpler to track what we're doing
-				if (escaped.Length > indexEscaped+1)
+				if (escaped.Length > indexEscaped+2 && unescaped.Length > indexUnescaped+2)
 				{
 					preIndexEscapedPrefix = indexEscaped+2;
 					preIndexUnescaped = indexUnescaped+2;
@@ -807,17 +823,17 @@ namespace RALROVO.Core.JPath.Utility
 				byte length = 6;
 
 				// 2 byte characters use 2 pairs of \uxxxx strings to produce 1, these seem to be an invalid char combo
-				if (firstCharCode > HighSurrogateStart
-					&& firstCharCode < HighSurrogateEnd
+				if (firstCharCode > LowSurrogateStart
+					&& firstCharCode < LowSurrogateEnd
 					&& indexEscaped >= 11
 					&& escaped[indexEscaped-11] == Backslash
 					&& escaped[indexEscaped-10] == LowercaseU
 					&& TryReadCharCode(escaped.Slice(indexEscaped-9), out var secondCharCode)
-					&& secondCharCode > LowSurrogateStart
-					&& secondCharCode < LowSurrogateEnd
+					&& secondCharCode > HighSurrogateStart
+					&& secondCharCode < HighSurrogateEnd
 					)
 				{
-					fullCharCode = (uint)(0x10000 + ((firstCharCode - HighSurrogateStart) << 10) + (secondCharCode - LowSurrogateStart));
+					fullCharCode = (uint)(0x10000 + ((secondCharCode - HighSurrogateStart) << 10) + (firstCharCode - LowSurrogateStart));
 					length += 6;
 				}
 
