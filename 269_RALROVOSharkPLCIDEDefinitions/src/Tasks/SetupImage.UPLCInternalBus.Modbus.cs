@@ -112,12 +112,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {}
 
 		private static bool IsOverlapped(GroupRange groupRange, ModbusRange range) {
-		    // A range at or below the group's first register overlaps when its end reaches that
+		    // A range at or below the group's first register overlaps when its end passes that
 		    // start; otherwise it overlaps when it starts before the group's last register ends.
-		    // The end comparison uses >=, so a range that ends exactly where the group begins also
-		    // counts as overlapping.
+		    // The end comparison is strict, so a range that ends exactly where the group begins
+		    // does not count as overlapping.
 		    return range.Register <= groupRange.FirstRange.Register ?
-		        (range.Register + range.RegisterCount >= groupRange.FirstRange.Register) :
+		        (range.Register + range.RegisterCount > groupRange.FirstRange.Register) :
 		        (range.Register < groupRange.LastRange.Register + groupRange.LastRange.RegisterCount);
 		}
 
@@ -493,10 +493,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		    UInt16 finalDataOffset = (UInt16)(dataOffset + length);
 
 			LibraryElementReference tr = RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties.TypeProperty.Get(dataPoint);
-			// A missing or non-elementary ST type returns null without setting ContainsError.
+			// A missing or non-elementary ST type returns null and sets ContainsError.
 			if (tr == null || !(tr.Element is ElementaryType et)) {
 				DeployTask.EmitError(m_DeployParams.Controller, new RALROVO.ApplicationModel.Infrastructure.Document.Item[]{channel, device, dataPoint},
 					GT._("Unknown or invalid assigned ST type"));
+				m_DeployParams.ContainsError = true;
 				return null;
 			}
 			bool isSigned = et.IsTypeSigned();
