@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace RALROVO.Bacnet.Ede.Import
@@ -19,10 +20,10 @@ namespace RALROVO.Bacnet.Ede.Import
         /// </summary>
         private Dictionary<string, Action<Model, string>> m_HeaderSettersDictionary = new Dictionary<string, Action<Model, string>>() {
             {"PROJECT_NAME", (model, stringValue) => { model.ProjectName = stringValue; }},
-            {"VERSION_OF_REFERENCEFILE", (model, stringValue) => { model.VersionOfReferenceFile = double.TryParse(stringValue, out double value) ? value : 0d; }},
+            {"VERSION_OF_REFERENCEFILE", (model, stringValue) => { model.VersionOfReferenceFile = double.TryParse(stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? value : 0d; }},
             {"TIMESTAMP_OF_LAST_CHANGE", (model, stringValue) => { model.TimeStampOfLastChange = stringValue; }},
             {"AUTHOR_OF_LAST_CHANGE", (model, stringValue) => { model.AuthorOfLastChange = stringValue; }},
-            {"VERSION_OF_LAYOUT", (model, stringValue) => { model.VersionOfLayout = double.TryParse(stringValue, out double value) ? value : 0d; }},
+            {"VERSION_OF_LAYOUT", (model, stringValue) => { model.VersionOfLayout = double.TryParse(stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value) ? value : 0d; }},
         };
 
         /// <summary>
@@ -63,7 +64,7 @@ namespace RALROVO.Bacnet.Ede.Import
                 if (cellsInRow != null && CsvHelpers.GetCellContent(cellsInRow, 0, out string key) && CsvHelpers.GetCellContent(cellsInRow, 1, out string stringValue))
                 {
                     // Keys match case-insensitively. Unknown keys are ignored, and numbers that
-                    // fail to parse become 0 under the current culture's rules.
+                    // fail to parse become 0 under the invariant culture's rules.
                     key = key.ToUpperInvariant().Trim();
                     if (m_HeaderSettersDictionary.ContainsKey(key))
                     {
