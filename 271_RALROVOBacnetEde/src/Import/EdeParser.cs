@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace RALROVO.Bacnet.Ede.Import
 {
@@ -47,9 +48,9 @@ namespace RALROVO.Bacnet.Ede.Import
 
         public void CreateData(string str)
         {
-            // The text is split at every '#'. Part 1 is the header block, part 2 the mandatory row
-            // and part 3 the column names plus data. A '#' inside a data value shifts these parts.
-            string[] DevicePart = str.Split('#');
+            // The text is split at the first three '#'. Part 1 is the header block, part 2 the mandatory row
+            // and part 3 the column names plus data. A '#' inside a data value stays in part 3.
+            string[] DevicePart = str.Split(new char[] { '#' }, 4);
 
             // Runs before ProcessDataPart and sets m_ProjectName, which is copied to the model at
             // the end.
@@ -80,9 +81,9 @@ namespace RALROVO.Bacnet.Ede.Import
                 } else if (Assignments[0].Contains("VERSION_OF_REFERENCEFILE") && Assignments[1] != "") {
                     try
                     {
-                        // double.Parse uses the current culture, so the decimal separator depends
-                        // on the machine.
-                        m_Model.VersionOfReference = double.Parse(Assignments[1]);
+                        // double.Parse uses the invariant culture, so the decimal separator is a dot
+                        // on every machine.
+                        m_Model.VersionOfReference = double.Parse(Assignments[1], CultureInfo.InvariantCulture);
                     }
                     catch(FormatException)
                     {
@@ -105,7 +106,7 @@ namespace RALROVO.Bacnet.Ede.Import
             // Line 0 of this part holds the column names, which become SDNames for each row.
             m_DescriptionRow = "#" + dev[0] + "\r\n";
 
-            for (int i = 0; i < rows-1; i++)
+            for (int i = 0; i < dev.Length-1; i++)
             {
                 // Blank lines are skipped, so a trailing newline produces no empty row.
                 if ((dev[i+1]).Count() != 0) 
