@@ -47,10 +47,10 @@ namespace RALROVO.Bacnet.Ede.Import
                 // RemoveEmptyEntries also moves columns left, so an empty first field puts the
                 // description into the code slot.
                 string[] subSubDevice = lines[i].Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries);
-                if(subSubDevice == null || subSubDevice.Length == 0)
+                if(subSubDevice == null || subSubDevice.Length < 2)
                 {
                     // Only one non-empty field remains for a single-value line, so
-                    // subSubDevice[1-flip] can go out of range.
+                    // such a line is skipped.
                     continue;
                 }
                 int code = 0;
@@ -58,10 +58,10 @@ namespace RALROVO.Bacnet.Ede.Import
                 //to avoid that
                 try
                 {
-                    // A non-numeric code falls back to 0 instead of skipping the row.
+                    // A row with a non-numeric code is skipped.
                     code = Convert.ToInt32(subSubDevice[flip]);
                 }
-                catch(FormatException){}
+                catch(FormatException){ continue; }
 
 
 
