@@ -17,13 +17,13 @@ namespace RALROVO.Bacnet.Ede.Import {
 
         public void CreateList(string data) {
             //Splitting the data in order to assign values
-            string[] lines = data.Split(new string[]{"\r\n", "\n"}, StringSplitOptions.None);
+            string[] lines = data.Split(new string[]{"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
 
             for (int i = 0; i < lines.Length; i++) {
                 var fLine = new List<string>();
 
-                // Each line is expected to hold "name;...;/type". A line without '/', such as an
-                // empty trailing line, throws IndexOutOfRange.
+                // Each line is expected to hold "name;...;/type". Empty lines are skipped by the split;
+                // a non-empty line without '/' throws IndexOutOfRange.
                 string[] sublines = lines[i].Split('/');
                 string parType = sublines[1];
 
