@@ -203,12 +203,14 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Modbus
 
                 await m_Channel.WriteAsync(m_CommunicationBuffer, 0, writtenCount);
 
-                // The response is read only to consume it from the channel; its contents and any
-                // failure are ignored.
-                await ReadFrame();
+                // The response is read and an exception response or any failure is passed on to
+                // the caller.
+                if (await ReadFrame() == 0)
+                    throw new InvalidDataException("Modbus exception response received.");
             }
             catch
             {
+                throw;
             }
         }
 
