@@ -375,7 +375,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                     {
                         var value = ParsingHelpers.GetUInt16FromBuffer(buffer, baseOffset + 4, false);
                         var item = new BasicTpgValueItem();
-                        item.StartTime = ParseRcTpgTime(buffer, baseOffset);
+                        item.StartTime = ParseRcTpgTime(buffer, baseOffset) + TimeSpan.FromDays(day - baseOffset / RCTPG_DAY_OFFSET);
                         item.Int16Value = (short)value;
                         item.Float32Value = item.Int16Value;
                         item.BoolValue = item.Int16Value > 0;
@@ -579,7 +579,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                         // Build the real RC value.
                         var value = ParsingHelpers.GetUInt16FromBuffer(buffer, baseOffset + 4);
                         var item = new BasicTpgValueItem();
-                        item.StartTime = ParseRcTpgTime(buffer, baseOffset);
+                        item.StartTime = ParseRcTpgTime(buffer, baseOffset) + TimeSpan.FromDays(day - baseOffset / RCTPG_DAY_OFFSET);
                         item.Int16Value = (short)value;
                         item.Float32Value = item.Int16Value;
                         item.BoolValue = item.Int16Value > 0;
@@ -634,9 +634,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
 
                             // The closing off is dropped on the last day or when the next day
                             // starts with the same value, since the state then simply continues.
-                            // This reads weekItems[day + 1][0], so the next day must have at least
-                            // one item unless day is 6.
-                            if (day == 6 || weekItems[day + 1][0].Int16Value == weekItems[day][i + 1].Int16Value)
+                            // An empty next day keeps the closing off.
+                            if (day == 6 || (weekItems[day + 1].Length != 0 && weekItems[day + 1][0].Int16Value == weekItems[day][i + 1].Int16Value))
                             {
                                 weekItems[day][i + 1].StartTime = TimeSpan.MinValue;
                             }
