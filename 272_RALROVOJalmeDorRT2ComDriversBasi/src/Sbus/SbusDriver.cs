@@ -53,6 +53,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus
 		public SbusDriver(IAsyncCommunicationChannel channel, DriverMode driverMode, TimeSpan parityTimeout, TimeSpan responseTimeout, TimeSpan oneByteTimeout)
 			: base(channel)
 		{
+			m_DriverMode = driverMode;
 			m_ParityTimeout = parityTimeout;
 			m_ResponseTimeout = responseTimeout;
 			m_ByteTimeout = oneByteTimeout;
