@@ -58,6 +58,10 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus
 				totalElements += deviceElements;
 				totalGroups += devices[k].ReadGroupsCount;
 			}
+			if (!Directory.Exists(m_LogRoot))
+			{
+				Directory.CreateDirectory(m_LogRoot);
+			}
 			// The summary file name holds the device, group and element totals, e.g. 2 devices, 5
 			// groups, 40 elements gives _0002_g0005_e00040.sts.
 			using (StreamWriter streamWriter = new StreamWriter($"{m_LogRoot}{m_ChannelName}_{devices.Length:D4}_g{totalGroups:D4}_e{totalElements:D5}.sts"))
