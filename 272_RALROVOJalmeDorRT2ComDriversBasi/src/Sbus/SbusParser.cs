@@ -69,7 +69,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus
 				// Data mode first builds the plain telegram in tmpBuffer, then copies it escaped
 				// into buffer. The two buffers must differ.
 				var bytesCount = BuildReadTelegram(tmpBuffer, 0, device, readGroup);
-				bytesCount = CreateDataModeTelegram(tmpBuffer, buffer, 0, bytesCount);
+				bytesCount = CreateDataModeTelegram(tmpBuffer, buffer, 0, bytesCount - 1);
 				return bytesCount;
 			}
 			else
@@ -391,12 +391,12 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus
 						buffer[index + 3] = (Byte)(value & 0xFF);
 						break;
 					case SbusDataType.TPG_FourTransitionsPerDay:
-						if (i % 2 == 0)
+						if (i % 2 == 0 && i + 1 < items.Count)
 						{
 							// Each day takes 16 bytes, which is four slots. Each slot packs an
 							// ON/OFF pair as two 16-bit times, so 6:00 to 18:00 becomes (600 <<
-							// 16) + 1800. Items are read in pairs, so an odd count makes i + 1 run
-							// past the list.
+							// 16) + 1800. Items are read in pairs, so a trailing unpaired item is
+							// skipped.
 							Int32 indexX = offset + (4 * 4 * items[i].StartTime.Days + 4 * indexInDay[items[i].StartTime.Days]);
 							Int32 value3 = items[i].StartTime.Hours * 100 + items[i].StartTime.Minutes;
 							value3 <<= 16;
