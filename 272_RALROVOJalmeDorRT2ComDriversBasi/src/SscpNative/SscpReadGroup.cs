@@ -109,7 +109,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             m_Segments.Clear();
             // Everything fits in one telegram, both by byte length and by variable count, so a
             // single segment holds all aggregated entries.
-            if((m_SegmentLengthLimit >= TotalLength) && (GetMaximalVariablesCountForDirect(m_SegmentLengthLimit) >= TotalCount ))
+            if((m_SegmentLengthLimit - TelegramHeaderFooterReserve >= TotalLength) && (GetMaximalVariablesCountForDirect(m_SegmentLengthLimit) >= TotalCount ))
             {
                 SscpReadGroupSegment segment = new SscpReadGroupSegment();
                 for(int i = 0; i < m_AggregatedElements.Length; i++)
