@@ -155,7 +155,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             {
                 tpgValue.SpecialEvents = new BasicTpgSpecialEvent[usedCount];
 
-                for (int i = 0; i < tpgValue.SpecialEvents.Length; i++)
+                for (int i = 0, j = 0; i < allItemsCount; i++)
                 {
                     if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, bigEndian: false) != 0)
                     {
@@ -179,7 +179,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         // Adding the day difference between end and start turns EndTime into a
                         // span measured from the start date.
                         npgSpecialEvent.TpgItems[0].EndTime += timeOffset;
-                        tpgValue.SpecialEvents[i] = npgSpecialEvent;
+                        tpgValue.SpecialEvents[j++] = npgSpecialEvent;
                     }
                 }
             }
