@@ -118,7 +118,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             {
                 tpgValue.SpecialEvents = new BasicTpgSpecialEvent[usedCount];
 
-                for (int i = 0; i < tpgValue.SpecialEvents.Length; i++)
+                for (int i = 0, j = 0; i < allItemsCount; i++)
                 {
                     if (ParsingHelpers.GetUInt64FromBuffer(buffer, i * itemLength, bigEndian: false) != 0)
                     {
@@ -134,14 +134,17 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         ParseExceptionItem(buffer, i * GetExceptionItemLength(), out npgSpecialEvent.StartYear, out npgSpecialEvent.StartMonth, out npgSpecialEvent.StartDay, out npgSpecialEvent.TpgItems[0].StartTime);
                         ParseExceptionItem(buffer, i * GetExceptionItemLength() + 4, out npgSpecialEvent.EndYear, out npgSpecialEvent.EndMonth, out npgSpecialEvent.EndDay, out npgSpecialEvent.TpgItems[0].EndTime);
 
-                        // EndMonth.Value and StartMonth.Value throw if a month field decodes as
-                        // the any-month value 15.
+                        // If either month field decodes as the any-month value 15, both dates use
+                        // the same base month so only the day difference counts.
                         int endYearBase  = !npgSpecialEvent.StartYear.HasValue ? 2000 : npgSpecialEvent.StartYear.Value;
-                        TimeSpan timeOffset = new DateTime(!npgSpecialEvent.EndYear.HasValue ? 2000 : npgSpecialEvent.EndYear.Value, npgSpecialEvent.EndMonth.Value, npgSpecialEvent.EndDay) - new DateTime(endYearBase, npgSpecialEvent.StartMonth.Value, npgSpecialEvent.StartDay);
+                        bool anyMonth = !npgSpecialEvent.StartMonth.HasValue || !npgSpecialEvent.EndMonth.HasValue;
+                        int startMonthBase = anyMonth ? 1 : npgSpecialEvent.StartMonth.Value;
+                        int endMonthBase = anyMonth ? 1 : npgSpecialEvent.EndMonth.Value;
+                        TimeSpan timeOffset = new DateTime(!npgSpecialEvent.EndYear.HasValue ? 2000 : npgSpecialEvent.EndYear.Value, endMonthBase, npgSpecialEvent.EndDay) - new DateTime(endYearBase, startMonthBase, npgSpecialEvent.StartDay);
                         // After this addition, EndTime holds the span from the start date to the
                         // end time.
                         npgSpecialEvent.TpgItems[0].EndTime += timeOffset;
-                        tpgValue.SpecialEvents[i] = npgSpecialEvent;
+                        tpgValue.SpecialEvents[j++] = npgSpecialEvent;
                     }
                 }
             }
