@@ -302,7 +302,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             int registeredConnections = parameters.GetRegisteredConnections().Length;
             // Reaching the limit exactly is allowed; only a count strictly greater than it is an
             // error.
-            if (registeredConnections > maxConnections)
+            if (maxConnections >= 0 && registeredConnections > maxConnections)
             {
                 parameters.EmitValidationResult(ValidationResult.CreateError(
                     SH.Format(HmiTemplateValidationErrors.TooManyTerminalConnections, registeredConnections,

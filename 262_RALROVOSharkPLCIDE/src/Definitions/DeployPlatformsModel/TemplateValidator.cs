@@ -33,8 +33,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             
             var target = parameters.TargetDevice;
             
-            // If the device does not state the capability, -1 is used, and then any connection
-            // count, even 0, is greater and reports an error.
+            // If the device does not state the capability, -1 is used, and then the connection
+            // count is not limited.
             var maxconnections = TerminalProperties.HwCapabilities.Get(target)
                 .TryGetValue<Int32>("capabilities.communication.maxconnectioncount", -1);
             
@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             
             var fact = connections.Length;
             
-            if(fact > maxconnections)
+            if(maxconnections >= 0 && fact > maxconnections)
             {
                 parameters.EmitValidationResult(ValidationResult.CreateError(
                     SH.Format(HmiTemplateValidationErrors.TooManyTerminalConnections, 

@@ -147,9 +147,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             var maximumConnections = hwCaps.TryGetValue("capabilities.communication.maxconnectioncount", -1);
             var connections        = parameters.GetRegisteredConnections().Length;
             // Connection count rule: if the device caps carry no max-connection entry, the
-            // fallback of -1 makes any design with even one connection fail, so an unknown limit
-            // rejects rather than allows connections. Zero connections always pass.
-            if (connections > maximumConnections)
+            // fallback of -1 sets no limit.
+            if (maximumConnections >= 0 && connections > maximumConnections)
             {
                 parameters.EmitValidationResult(ValidationResult.CreateError(SH.Format(HmiTemplateValidationErrors.TooManyTerminalConnections, connections, maximumConnections)));
             }

@@ -352,11 +352,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 
 			if (connectionLimitCaps != null)
 			{
-				// A missing limit reads as -1, so any connection at all is then reported as too
-				// many.
+				// A missing limit reads as -1, and then the connection count is not limited.
 				var conLimit = caps.TryGetValue(connectionLimitCaps, -1);
 				var connectionCount = connections.Length;
-				if (connectionCount > conLimit)
+				if (conLimit >= 0 && connectionCount > conLimit)
 				{
 					parameters.EmitValidationResult(ValidationResult.CreateError(SH.Format(HmiTemplateValidationErrors.TooManyTerminalConnections, connectionCount, conLimit)));
 				}
