@@ -120,11 +120,12 @@ namespace RALROVO.Controls.Wpf
                 // replaced by step-to-frame indices below.
                 animationSteps[i] = frameLength;
 
-                // The previous frame's disposal decides the base: 1 draws over the previous
-                // rendered frame, 3 over the one before it, anything else over the background
-                // colour.
+                // The previous frame's disposal decides the base: 0 (after the first frame) and 1
+                // draw over the previous rendered frame, 3 over the one before it, anything else
+                // over the background colour.
                 switch (previousDisposalMethod)
                 {
+                    case 0 when i > 0:
                     case 1:
                         animationFrames[i] = RenderOnFrame(frame, image, animationFrames, i - 1);
                         break;
@@ -152,6 +153,13 @@ namespace RALROVO.Controls.Wpf
                 // lands on every frame boundary. For 100, 50 and 150 ms the tick is 50.
                 step = GetDenominator(step, animationSteps[i]);
                 stepLength += animationSteps[i];
+            }
+
+            if (step == 0)
+            {
+                // Every frame has a zero delay; each is shown for the default length instead.
+                step = DefaultFrameLength;
+                stepLength = DefaultFrameLength * animationSteps.Length;
             }
 
             // Number of ticks in one loop. With 100, 50 and 150 ms the total is 300 ms, giving 6
