@@ -248,10 +248,15 @@ namespace RALROVO.Controls.Wpf
 				return bitmapSource;
 			}
 
+			if (bitmapSource.Format != PixelFormats.Bgra32)
+			{
+				bitmapSource = BitmapSourceToBrga32(bitmapSource);
+			}
+
 			var width = bitmapSource.PixelWidth;
 			var height = bitmapSource.PixelHeight;
-			// The stride is bytes per pixel times width, rounded up per pixel. The result is
-			// labelled Bgra32 whatever the source format was.
+			// The stride is bytes per pixel times width, rounded up per pixel. The source is
+			// converted to Bgra32 above, so the pixels match the Bgra32 label.
 			var stride = width * ((bitmapSource.Format.BitsPerPixel + 7) / 8);
 			var pixelData = new byte[stride * height];
 			bitmapSource.CopyPixels(pixelData, stride, 0);
