@@ -64,6 +64,15 @@ namespace RALROVO.Controls.Wpf.ByteEditor
         public ByteEditorBox()
         {
             this.Loaded += OnLoaded;
+            CommandManager.AddPreviewExecutedHandler(this, OnPreviewCommandExecuted);
+        }
+
+        private void OnPreviewCommandExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (e.Command == ApplicationCommands.Cut || e.Command == ApplicationCommands.Paste)
+            {
+                e.Handled = true;
+            }
         }
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
