@@ -36,12 +36,11 @@ namespace RALROVO.Controls.Wpf
 			var gPrime = g / 255.0;
 			var bPrime = b / 255.0;
 
-			// Pure black gives k = 1, so the next three divisions are 0/0 and C, M and Y come out
-			// NaN.
+			// Pure black gives k = 1, so C, M and Y are taken as 0 rather than dividing 0 by 0.
 			var k = 1 - Math.Max(Math.Max(rPrime, gPrime), bPrime);
-			var c = (1 - rPrime - k) / (1 - k);
-			var m = (1 - gPrime - k) / (1 - k);
-			var y = (1 - bPrime - k) / (1 - k);
+			var c = k < 1 ? (1 - rPrime - k) / (1 - k) : 0;
+			var m = k < 1 ? (1 - gPrime - k) / (1 - k) : 0;
+			var y = k < 1 ? (1 - bPrime - k) / (1 - k) : 0;
 
 			return new CMYKColor(c, m, y, k);
 		}
