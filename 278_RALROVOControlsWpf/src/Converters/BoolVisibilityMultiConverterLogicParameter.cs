@@ -22,7 +22,7 @@ namespace RALROVO.Controls.Wpf.Converters
             {
                 case BoolMultiConverterOperation.AND:   evalResult = values.All(b => b);            break;
                 case BoolMultiConverterOperation.OR:    evalResult = values.Any(b => b);            break;
-                case BoolMultiConverterOperation.XOR:   evalResult = values.Aggregate((a, b) => a ^ b); break;
+                case BoolMultiConverterOperation.XOR:   evalResult = values.Aggregate(false, (a, b) => a ^ b); break;
                 case BoolMultiConverterOperation.NAND:  evalResult = !values.All(b => b);           break;
             }
 
