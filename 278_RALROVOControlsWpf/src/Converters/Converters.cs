@@ -111,8 +111,11 @@ namespace RALROVO.Controls.Wpf.Converters
 	{
 		public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
 		{
-			// Any value that is not a palette throws, including null and the unset value a binding
-			// passes before its sources are ready.
+			// Null and the unset value a binding passes before its sources are ready give an unset
+			// result; any other value that is not a palette throws.
+			if (values.Any(o => o == null || o == DependencyProperty.UnsetValue)) {
+				return DependencyProperty.UnsetValue;
+			}
 			if (values.Any(o => !(o is IEnumerable<ColorDescription>))) {
 				throw new ArgumentException("All Color Palettes has to be of type IEnumerable<ColorDescription>");
 			}
