@@ -40,7 +40,7 @@ namespace RALROVO.Controls.Wpf.Converters
             {
 
                 // clone the drawing group of the drawing brush
-                DrawingGroup dGroup = (brush.Drawing as DrawingGroup).Clone();
+                DrawingGroup dGroup = brush.Drawing is DrawingGroup ? (brush.Drawing as DrawingGroup).Clone() : new DrawingGroup { Children = { brush.Drawing.Clone() } };
 
                 // calculate ratio to fit drawing in target size
                 double ratioWidth = targetWidth / brush.Drawing.Bounds.Width;
