@@ -25,10 +25,12 @@ namespace RALROVO.Controls.Wpf.Converters
 			double width = double.Parse(size[0], System.Globalization.CultureInfo.InvariantCulture);
 			double height = double.Parse(size[1], System.Globalization.CultureInfo.InvariantCulture);
 
-			// Scale is target size over clip bounds: a 32-wide clip drawn at 16 gives 0.5.
+			// Scale is target size over clip bounds (or drawing bounds when there is no clip):
+			// a 32-wide clip drawn at 16 gives 0.5.
+			Rect bounds = drawing.ClipGeometry != null ? drawing.ClipGeometry.Bounds : drawing.Bounds;
 			ScaleTransform scaleTransform = new ScaleTransform(
-				 width / drawing.ClipGeometry.Bounds.Width,
-				height / drawing.ClipGeometry.Bounds.Height);
+				 width / bounds.Width,
+				height / bounds.Height);
 
 			drawing.Transform = scaleTransform;
 
