@@ -234,17 +234,17 @@ namespace RALROVO.Controls.Wpf
                         // further down subscribes to later collections.
                         if (dataGrid.ItemsSource != null)
                         {
-                            // Every existing item must implement INotifyPropertyChanged; the
-                            // direct cast throws InvalidCastException on the first item that does
-                            // not.
+                            // Existing items that implement INotifyPropertyChanged are
+                            // subscribed; other items are skipped.
                             foreach (var item in dataGrid.ItemsSource)
                             {
                                 // A property change on any item refreshes the view, so filtered
                                 // rows are re-evaluated after edits.
-                                INotifyPropertyChanged inpc = (INotifyPropertyChanged)item;
+                                INotifyPropertyChanged inpc = item as INotifyPropertyChanged;
                                 // Subscription only; these handlers are never removed here, so
                                 // items keep a reference to the helper.
-                                inpc.PropertyChanged += new PropertyChangedEventHandler(filteringHelper.RefreshCollectionView);
+                                if (inpc != null)
+                                    inpc.PropertyChanged += new PropertyChangedEventHandler(filteringHelper.RefreshCollectionView);
                             }
                             // The ItemsSource might not have been loaded yet, or this 
                             // DataGrid is bound to a flat enumeration...
@@ -256,18 +256,32 @@ namespace RALROVO.Controls.Wpf
 
                         // A descriptor is used because DataGrid has no ItemsSourceChanged event.
                         DependencyPropertyDescriptor descr = DependencyPropertyDescriptor.FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
-                        // The handler is added per Filtering change and never removed. When
-                        // ItemsSource is replaced, the old collection's subscription stays in
-                        // place.
-                        descr.AddValueChanged(dataGrid, delegate(object a, EventArgs b)
+                        // The handler is added per Filtering change, removed while the grid is
+                        // unloaded and added again when it loads. When ItemsSource is replaced,
+                        // the old collection's subscription is removed.
+                        INotifyCollectionChanged subscribedSource = dataGrid.ItemsSource as INotifyCollectionChanged;
+                        EventHandler itemsSourceChanged = delegate(object a, EventArgs b)
                         {
+                            if (subscribedSource != null)
+                            {
+                                subscribedSource.CollectionChanged -= new NotifyCollectionChangedEventHandler(filteringHelper.InitItemsOnCollectionChanged);
+                            }
+                            subscribedSource = dataGrid.ItemsSource as INotifyCollectionChanged;
                             // Only the CollectionChanged hook is set up for a new source; its
                             // existing items are not subscribed to PropertyChanged here.
                             if (dataGrid.ItemsSource != null && dataGrid.ItemsSource is INotifyCollectionChanged)
                             {
                                 (dataGrid.ItemsSource as INotifyCollectionChanged).CollectionChanged += new NotifyCollectionChangedEventHandler(filteringHelper.InitItemsOnCollectionChanged);
                             }
-                        });
+                        };
+                        descr.AddValueChanged(dataGrid, itemsSourceChanged);
+                        dataGrid.Unloaded += delegate { descr.RemoveValueChanged(dataGrid, itemsSourceChanged); };
+                        dataGrid.Loaded += delegate
+                        {
+                            descr.RemoveValueChanged(dataGrid, itemsSourceChanged);
+                            descr.AddValueChanged(dataGrid, itemsSourceChanged);
+                            itemsSourceChanged(dataGrid, EventArgs.Empty);
+                        };
                     }
                 }));
 
@@ -388,6 +402,7 @@ namespace RALROVO.Controls.Wpf
                         // The items collection of a DataGrid implements INotifyCollectionChanged,
                         // so the cast holds for any DataGrid.
                         DataGrid dataGrid = d as DataGrid;
+                        ICollectionView watchedView = null;
                         ((INotifyCollectionChanged)dataGrid.Items).CollectionChanged +=
                             delegate(object sender, NotifyCollectionChangedEventArgs args)
                             {
@@ -397,12 +412,13 @@ namespace RALROVO.Controls.Wpf
 
                                 // No view means no sort descriptions to watch yet; the next items
                                 // change tries again.
-                                if (view == null)
+                                if (view == null || view == watchedView)
                                 {
                                     // Exits only this handler call; the items subscription stays
                                     // in place.
                                     return;
                                 }
+                                watchedView = view;
 
                                 ((INotifyCollectionChanged)view.SortDescriptions).CollectionChanged +=
                                    delegate(object se, NotifyCollectionChangedEventArgs ar)
