@@ -305,7 +305,7 @@ namespace RALROVO.Controls.Wpf.DataGridExtensions
 			// Sort and filter data are read only for visible columns, so a hidden column always
 			// keeps sort order 0, no direction and no filter.
 			if (Visibility == Visibility.Visible) {
-				SortOrder = reader.ReadValueAsElement(XML_NAMESPACE, XML_ATTRIBUTE_sortOrder, 0);
+				SortOrder = reader.ReadValueAsAttribute(XML_NAMESPACE, XML_ATTRIBUTE_sortOrder, 0);
 				string sortDirectionStr = reader.ReadValueAsAttribute(
 					XML_NAMESPACE, XML_ELEMENT_sortDirection, (string)null);
 				ListSortDirection sortDirection;
