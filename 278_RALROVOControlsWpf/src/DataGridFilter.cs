@@ -125,9 +125,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell always passes NotEqual.
                                 if (cellValue == null)
                                 {
-                                    // Returning true here accepts the whole row and skips any
-                                    // remaining column filters.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // A matching value fails NotEqual.
@@ -147,9 +147,8 @@ namespace RALROVO.Controls.Wpf
                             bool boolFilterValue = (bool)filterValue;
                             // The cell value is read as an object.
                             object boolCellValue = columnPropertyInfo.GetValue(currentItem);
-                            // The cast happens before the null checks below, so a null cell throws
-                            // here.
-                            bool boolCellValueX = (bool)boolCellValue;
+                            // A null cell is left to the null checks below.
+                            bool boolCellValueX = boolCellValue != null && (bool)boolCellValue;
 
                             // Equal test on bools.
                             if (filterCondition == FilterCondition.Equal)
@@ -174,9 +173,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotEqual.
                                 if (boolCellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // A matching value fails NotEqual.
@@ -218,9 +217,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotEqual.
                                 if (enumCellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // Equal underlying values fail NotEqual.
@@ -255,9 +254,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotContain.
                                 if (enumCellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // A shared bit, such as 5 & 4 = 4, rejects the row.
@@ -273,25 +272,29 @@ namespace RALROVO.Controls.Wpf
                         if (propertyType == typeof(int) || propertyType == typeof(short) || propertyType == typeof(Int32))
                         {
                             // The numeric filter value is expected as text; a non-string value
-                            // becomes null, and int.Parse then throws.
+                            // becomes null, and this column is then skipped.
                             string strFilterValue = filterValue as string;
 
-                            // An empty text accepts the whole row, skipping later columns.
+                            // An empty text skips this column; later columns are still checked.
                             if (strFilterValue == string.Empty)
                             {
-                                // The row is accepted.
-                                return true;
+                                // The column is skipped.
+                                continue;
                             }
 
                             // Parsed with the invariant culture, so "-12" works, but "1,000" or
-                            // decimals throw.
-                            int intFilterValue = int.Parse(strFilterValue, CultureInfo.InvariantCulture.NumberFormat);
+                            // decimals skip this column.
+                            int intFilterValue;
+                            if (!int.TryParse(strFilterValue, NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat, out intFilterValue))
+                            {
+                                continue;
+                            }
 
                             // The cell is read as an object.
                             object intCellValue = columnPropertyInfo.GetValue(currentItem);
-                            // Unboxing to int throws for short properties, even though short is
-                            // admitted above, and for a null cell before the null checks run.
-                            int intCellValueX = (int)intCellValue;
+                            // Converted to int so short properties work; a null cell is left to the
+                            // null checks below.
+                            int intCellValueX = intCellValue != null ? Convert.ToInt32(intCellValue, CultureInfo.InvariantCulture) : 0;
 
                             // Equal test on ints.
                             if (filterCondition == FilterCondition.Equal)
@@ -316,9 +319,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotEqual.
                                 if (intCellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // An equal value fails NotEqual.
@@ -405,21 +408,25 @@ namespace RALROVO.Controls.Wpf
                             // As with int, the filter value must be text.
                             string strFilterValue = filterValue as string;
 
-                            // An empty text accepts the row without checking later columns.
+                            // An empty text skips this column; later columns are still checked.
                             if (strFilterValue == string.Empty)
                             {
-                                // The row is accepted.
-                                return true;
+                                // The column is skipped.
+                                continue;
                             }
 
                             // Uses the invariant culture, so the decimal separator is '.': "2.5"
-                            // parses, while "2,5" throws.
-                            double dblFilterValue = double.Parse(strFilterValue, CultureInfo.InvariantCulture.NumberFormat);
+                            // parses, while text that does not parse skips this column.
+                            double dblFilterValue;
+                            if (!double.TryParse(strFilterValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture.NumberFormat, out dblFilterValue))
+                            {
+                                continue;
+                            }
                             // The cell is read as an object.
                             object dblCellValue = columnPropertyInfo.GetValue(currentItem);
-                            // The unboxing throws for a null cell before the checks below, and for
+                            // A null cell is left to the checks below; the unboxing throws for
                             // float properties.
-                            double dblCellValueX = (double)dblCellValue;
+                            double dblCellValueX = dblCellValue != null ? (double)dblCellValue : 0;
 
                             // Exact floating-point equality: a stored 0.1+0.2 does not equal a
                             // filter of "0.3".
@@ -445,9 +452,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotEqual.
                                 if (dblCellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // An exactly equal value fails NotEqual.
@@ -534,8 +541,8 @@ namespace RALROVO.Controls.Wpf
                             DateTime dateTimeFilterValue = (DateTime)filterValue;
                             // The cell is read as an object.
                             object dateTimeCellValue = columnPropertyInfo.GetValue(currentItem);
-                            // The unboxing throws for a null cell before the null checks.
-                            DateTime dateTimeCellValueX = (DateTime)dateTimeCellValue;
+                            // A null cell is left to the null checks below.
+                            DateTime dateTimeCellValueX = dateTimeCellValue != null ? (DateTime)dateTimeCellValue : default(DateTime);
 
                             // Equal test on DateTime values.
                             if (filterCondition == FilterCondition.Equal)
@@ -561,9 +568,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotEqual.
                                 if (dateTimeCellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // An equal value fails NotEqual.
@@ -689,9 +696,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotEqual.
                                 if (cellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
 
                                 // An exact match fails NotEqual.
@@ -724,9 +731,9 @@ namespace RALROVO.Controls.Wpf
                                 // A null cell passes NotContain.
                                 if (cellValue == null)
                                 {
-                                    // Returning true accepts the row without checking later
-                                    // columns.
-                                    return true;
+                                    // This column passes; the remaining column filters are
+                                    // still checked.
+                                    continue;
                                 }
                                 // An empty filter text rejects every non-null cell.
                                 if (strCellValue.ToLowerInvariant().Contains(strFilterValue.ToLowerInvariant()))
@@ -740,7 +747,7 @@ namespace RALROVO.Controls.Wpf
                 }
             }
 
-            // Reached only when no active column rejected or accepted the row early.
+            // Reached only when no active column rejected the row.
             return true;
         }
 
