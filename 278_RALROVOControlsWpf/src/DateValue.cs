@@ -27,9 +27,9 @@ namespace RALROVO.Controls.Wpf
             if (other == null)
                 return false;
 
-            if (this["IsReccurent"] == other["IsReccurent"])
-                return true;
-            if (this["IsReccurent"] != other["IsReccurent"] && this.Value == other.Value)
+            if (!object.Equals(this["IsReccurent"], other["IsReccurent"]))
+                return false;
+            if (this.Value == other.Value)
                 return true;
 
             return false;
