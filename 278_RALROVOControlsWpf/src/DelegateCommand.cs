@@ -160,15 +160,19 @@ public class DelegateCommand<T> : DisposableBase, ICommand
                 TypeConverter converter = TypeDescriptor.GetConverter(typeof(T));
                 if (converter.CanConvertFrom(parameter.GetType()))
                 {
+                    T converted;
                     try
                     {
-                        m_Execute.Invoke((T)converter.ConvertFrom(parameter));
-                        return;
+                        converted = (T)converter.ConvertFrom(parameter);
                     }
                     catch
                     {
                         //No Action
+                        m_Execute.Invoke(default);
+                        return;
                     }
+                    m_Execute.Invoke(converted);
+                    return;
                 }
             }
             // Null or unconvertible parameters execute with default(T).
