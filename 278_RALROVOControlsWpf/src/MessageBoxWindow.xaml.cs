@@ -148,11 +148,14 @@ namespace RALROVO.Controls.Wpf
 				while (remainingText.Contains(startAnchorSymbol) && remainingText.Contains(middleAnchorSymbol) && remainingText.Contains(endAnchorSymbol))
 				{
 					int startAnchorSymbol_BeginIndex = remainingText.IndexOf(startAnchorSymbol);
-					// Searches from startAnchorSymbol.Length (9), an offset from the start of the
-					// string rather than from the anchor found above.
-					int middleAnchorSymbol_BeginIndex = remainingText.IndexOf(middleAnchorSymbol, startAnchorSymbol.Length);
+					// Searches from the end of the anchor found above.
+					int middleAnchorSymbol_BeginIndex = remainingText.IndexOf(middleAnchorSymbol, startAnchorSymbol_BeginIndex + startAnchorSymbol.Length);
 					int middleAnchorSymbol_EndIndex = (middleAnchorSymbol_BeginIndex + middleAnchorSymbol.Length);
-					int endAnchorSymbol_BeginIndex = remainingText.IndexOf(endAnchorSymbol);
+					int endAnchorSymbol_BeginIndex = middleAnchorSymbol_BeginIndex < 0 ? -1 : remainingText.IndexOf(endAnchorSymbol, middleAnchorSymbol_EndIndex);
+					if (endAnchorSymbol_BeginIndex < 0)
+					{
+						break;
+					}
 
 					string run1Text = remainingText.Substring(0, startAnchorSymbol_BeginIndex);
 					string urlText = remainingText.Substring((startAnchorSymbol_BeginIndex + startAnchorSymbol.Length), (middleAnchorSymbol_BeginIndex - (startAnchorSymbol_BeginIndex + startAnchorSymbol.Length)));
