@@ -306,7 +306,7 @@ namespace RALROVO.Controls.Wpf
 			m_PopUpWindow.MaxHeight = size.Y;
 
 			Point realSize = source.CompositionTarget.TransformToDevice.Transform(
-										new Point(m_PopUpWindow.Width, m_PopUpWindow.Height));
+										new Point(m_PopUpWindow.ActualWidth, m_PopUpWindow.ActualHeight));
 
 			int top = m_MouseTop - (int)(realSize.Y / 2);
 			int left = m_MouseLeft - (int)(realSize.X / 2);
