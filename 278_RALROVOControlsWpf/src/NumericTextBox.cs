@@ -284,7 +284,7 @@ namespace RALROVO.Controls.Wpf
                 if (!double.TryParse(numericTextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat,
                                      out doubleValue))
                 {
-                    doubleValue = (double) DoubleValueProperty.DefaultMetadata.DefaultValue;
+                    doubleValue = (int) IntValueProperty.DefaultMetadata.DefaultValue;
                 }
                 numericTextBox.Text = ((int) doubleValue).ToString();
             }
@@ -320,6 +320,8 @@ namespace RALROVO.Controls.Wpf
                 // is.
                 doubleValue = Math.Round(doubleValue, DecimalPrecision);
 
+                if (IsPositive)
+                    doubleValue = Math.Max(doubleValue, 0);
                 doubleValue = Math.Max(doubleValue, MinValue);
                 doubleValue = Math.Min(doubleValue, MaxValue);
 
@@ -337,6 +339,8 @@ namespace RALROVO.Controls.Wpf
                     intValue = (int) IntValueProperty.DefaultMetadata.DefaultValue;
 
                 // The int is widened to double for the bound comparison, then truncated back.
+                if (IsPositive)
+                    intValue = Math.Max(intValue, 0);
                 intValue = (int) Math.Max(intValue, MinValue);
                 intValue = (int) Math.Min(intValue, MaxValue);
 
