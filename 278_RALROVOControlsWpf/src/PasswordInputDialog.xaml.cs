@@ -173,8 +173,10 @@ namespace RALROVO.Controls.Wpf
             if (this.ValidationErrors.Count > 0)
                 return;
 
+            this.Value = pbValue.Password;
+
             // Setting DialogResult closes a window shown with ShowDialog; the password is then
-            // read from the box, not from Value.
+            // read from Value.
             this.DialogResult = true;
         }
 
