@@ -181,9 +181,11 @@ namespace RALROVO.Controls.Wpf
                 return;
             }
 
-            m_PopupWindow.Close();
+            var popupWindow = m_PopupWindow;
 
             DeinitializePopupWindow();
+
+            popupWindow.Close();
         }
 
         private void InitializePopupWindow()
@@ -239,9 +241,14 @@ namespace RALROVO.Controls.Wpf
             // such as IsOpen can follow.
             m_PopupWindow.Closing += new CancelEventHandler((s, e) =>
             {
-                if (CancelCommand != null && CancelCommand.CanExecute(null, m_PopupWindow))
+                if (m_PopupWindow == s)
                 {
-                    CancelCommand.Execute(null, m_PopupWindow);
+                    DeinitializePopupWindow();
+                }
+
+                if (CancelCommand != null && CancelCommand.CanExecute(null, s as IInputElement))
+                {
+                    CancelCommand.Execute(null, s as IInputElement);
                 }
             });
 
@@ -297,6 +304,9 @@ namespace RALROVO.Controls.Wpf
             // Clears the bindings to this element so the closed window no longer keeps tracking
             // it.
             BindingOperations.ClearAllBindings(m_PopupWindow);
+
+            // Releases the content so the next window can adopt it as its logical child.
+            m_PopupWindow.Content = null;
 
             m_PopupWindow = null;
         }
