@@ -120,14 +120,15 @@ namespace RALROVO.Controls.Wpf {
                     arrangeLine(uv, lineSize.Height, start, i);
                     uv += lineSize.Height;
                     lineSize = child.DesiredSize;
+                    start = i;
                     if (child.DesiredSize.Width > finalSize.Width) {
-                        // The pre-increment also skips the oversized child in the outer loop,
-                        // since it has already been arranged on its own line.
-                        arrangeLine(uv, child.DesiredSize.Height, i, ++i);
+                        // The oversized child is arranged on its own line, so the next line
+                        // starts after it.
+                        arrangeLine(uv, child.DesiredSize.Height, i, i + 1);
                         uv += child.DesiredSize.Height;
                         lineSize = new Size();
+                        start = i + 1;
                     }
-                    start = i;
                 } else {
                     lineSize.Width += child.DesiredSize.Width;
                     lineSize.Height = Math.Max(child.DesiredSize.Height, lineSize.Height);
