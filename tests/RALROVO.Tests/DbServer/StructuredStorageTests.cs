@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using RALROVO.StructuredStorage.Client;
 using RALROVO.StructuredStorage.Shared;
@@ -116,6 +117,47 @@ namespace RALROVO.Tests.DbServer
             using (var facade = StructuredStorageClientFacade.CreateInstance(Schema(2, true), SSErrorHandling.HandledByClient, null, TimeSpan.FromSeconds(30), null, null))
             {
                 Assert.Equal(new[] { "alice:7:2026-02-06", "bob:3:2026-03-07", "alice:1:2026-01-05" }, await ReadAsync(facade, null));
+            }
+        }
+
+        // A multi-row insert gives the ids of its rows from the first one on; a sort whose orders are all
+        // None reads the rows unsorted.
+        [Fact]
+        public async Task A_multi_row_insert_gives_its_rows_ids_and_a_sort_of_only_None_orders_reads()
+        {
+            using (var facade = Facade(Schema(1, false)))
+            {
+                var operation = (await facade.BeginOperationForCentralStorageAsync(null, new[] { "Favorite" })).DataOrThrow("Begin");
+                try
+                {
+                    var inserter = facade.Tables["Favorite"].InsertCreator("user_name", "rank", "created");
+                    inserter.AddRowAllValues("alice", 1, new DateTime(2026, 1, 5, 0, 0, 0, DateTimeKind.Utc));
+                    inserter.AddRowAllValues("bob", 2, new DateTime(2026, 1, 5, 0, 0, 0, DateTimeKind.Utc));
+                    inserter.AddRowAllValues("carol", 3, new DateTime(2026, 1, 5, 0, 0, 0, DateTimeKind.Utc));
+                    var inserted = (await inserter.InsertAsync(operation)).DataOrThrow("Insert");
+                    Assert.Equal(new long[] { 1, 2, 3 }, new[] { 0, 1, 2 }.Select(i => inserted.GetAutoincrementedRowValueAsInt64(i)));
+                }
+                finally
+                {
+                    (await operation.EndOperation()).ThrowIfNotOK("End");
+                }
+
+                operation = (await facade.BeginOperationForCentralStorageAsync(new[] { "Favorite" })).DataOrThrow("Begin");
+                var found = new List<string>();
+                try
+                {
+                    var reader = facade.Tables["Favorite"].SelectCreator().Projection("user_name")
+                        .SetSort(SSSort.New("rank", SSOrder.None)).GetReader(operation);
+                    while (await reader.ReadAsync())
+                        foreach (var row in reader.Rows)
+                            found.Add(row.GetString("user_name"));
+                    reader.ThrowIfNotOK("Select");
+                }
+                finally
+                {
+                    (await operation.EndOperation()).ThrowIfNotOK("End");
+                }
+                Assert.Equal(new[] { "alice", "bob", "carol" }, found.OrderBy(n => n));
             }
         }
 
