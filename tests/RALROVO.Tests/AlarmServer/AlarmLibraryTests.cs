@@ -14,6 +14,7 @@ using RALROVO.NotificationLibrary.Alarm.Data;
 using RALROVO.NotificationLibrary.Base.Action;
 using RALROVO.NotificationLibrary.Base.Action.Data;
 using RALROVO.NotificationLibrary.Base.Condition;
+using RALROVO.NotificationLibrary.Shared;
 using RALROVO.NotificationLibrary.Shared.Action;
 using RALROVO.NotificationLibrary.Shared.Data;
 using RALROVO.NotificationLibrary.Shared.Event;
@@ -176,6 +177,41 @@ namespace RALROVO.Tests.AlarmServer
             {
                 await library.Stop();
             }
+        }
+
+        // The library changes a group's points with copies of the given ones: an edit replaces the point of the
+        // same id, a removal takes it out.
+        [Fact]
+        public void ChangingAGroupsPoints_ReplacesAndRemovesThemById()
+        {
+            var pump = new AlarmPoint(Guid.NewGuid(), "Pump", AlarmState.Ok) { ProjectId = Guid.NewGuid() };
+            var fan = new AlarmPoint(Guid.NewGuid(), "Fan", AlarmState.Ok) { ProjectId = pump.ProjectId };
+            var points = new AlarmPoints();
+            points.AlarmPointCustomLst.AddRange(new[] { pump, fan });
+            Func<string, AlarmPoint> renamed = name => { var p = pump.CopyTyped(); p.PointName = name; return p; };
+
+            Assert.Equal(ResultCodeType.Ok, points.ChangeContextDataCustomInLock(new[] { renamed("Pump2") }, ChangeContextDataType.AddOrReaplaceData).ResultCodeType);
+            Assert.Equal(new[] { "Fan", "Pump2" }, points.AlarmPointCustomLst.Select(p => p.PointName).OrderBy(n => n));
+            Assert.Equal(ResultCodeType.Ok, points.ChangeContextDataCustomInLock(new[] { renamed("Pump3") }, ChangeContextDataType.ReplaceData).ResultCodeType);
+            Assert.Equal(new[] { "Fan", "Pump3" }, points.AlarmPointCustomLst.Select(p => p.PointName).OrderBy(n => n));
+            Assert.Equal(ResultCodeType.Ok, points.ChangeContextDataCustomInLock(new[] { fan.CopyTyped() }, ChangeContextDataType.RemoveData).ResultCodeType);
+            Assert.Equal(new[] { "Pump3" }, points.AlarmPointCustomLst.Select(p => p.PointName));
+        }
+
+        // A filter on the state left only (any state now) is copied as such: its copy still passes Active -> Ok.
+        [Fact]
+        public void CopyOfAFilterWithoutCurrentStateMask_PassesAnyCurrentState()
+        {
+            var leftAlarm = new AlarmStateTransitionFilter(new AlarmStateFilterMask(), null);
+            Assert.True(leftAlarm.Copy().Evaluate(AlarmState.Active, AlarmState.Ok));
+        }
+
+        // A point of a project's root group has the project and its own name as its full tree path.
+        [Fact]
+        public void PointInTheRootGroup_HasProjectAndPointAsFullTree()
+        {
+            var point = new AlarmPoint(Guid.NewGuid(), "Pump", AlarmState.Ok) { ProjectName = "Plant", ProjectGroupName = "ROOT" };
+            Assert.Equal("Plant/Pump", point.PointFullTree);
         }
 
         // A message that starts with a placeholder gets it filled in like one further on.
