@@ -183,6 +183,60 @@ namespace RALROVO.Tests.AlarmServer
             }
         }
 
+        // Two points watching the same client's activity: the server starts with both.
+        [Fact]
+        public void TwoPointsWatchingOneClient_TheServerStarts()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alarmserver_" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var config = new ServerConfiguration();
+                config.DomainServer = new ServerIdentity("http://127.0.0.1:1/domain", "admin", new PasswordEntry(PasswordEncoding.ClearText, "pw"));
+                var ids = new[] { Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
+                foreach (var id in ids)
+                {
+                    var point = new AlarmPoint("Watch" + id, new AlarmRecord(id, DateTime.UtcNow, DateTime.MinValue, State.Ok, AlarmCommand.NoCommand,
+                        RecordFlags.Updated, 1, RecordKind.StateChange, "test", "admin", "test", "test", Guid.Empty, "", "", ""));
+                    point.Metadata.Set(new MetadataItem("system.client.activity.check.name", "Scada1"));
+                    config.AlarmPoints.Add(point);
+                }
+                using (var ms = new MemoryStream())
+                {
+                    config.Save(ms, null);
+                    new SlotStorage(new FileSystemPersistentStore(Path.Combine(dir, "storage")))
+                        .SaveToPersistentStorage(ServerConfiguration.AlarmServerConfigurationDataId, new MetadataClientPart("Alarm server configuration"), new Content(ms.ToArray()));
+                }
+
+                var server = CreateServer(dir);
+                var loaded = (ServerConfiguration)typeof(ServerImplementation).GetField("m_Configuration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server);
+                Assert.All(ids, id => Assert.NotNull(loaded.AlarmPoints[id]));
+            }
+            finally
+            {
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
+
+        // A history database named without a folder is made in the working directory.
+        [Fact]
+        public void HistoryDatabaseNamedWithoutAFolder_IsMadeInTheWorkingDirectory()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alarmhistory_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string cwd = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = dir;
+                new SQLiteAccess("alarms.sqlite", AlarmsTraceSource.Engine);
+                Assert.True(File.Exists(Path.Combine(dir, "alarms.sqlite")));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
+
         [Fact]
         public void SlotStorage_TellsApartIdsEndingInOneCharacterSegments()
         {
