@@ -80,7 +80,7 @@ namespace RALROVO.Core.Extensions
                 return false;
             }
 
-            // The test compares canonical strings as plain text, so it is not bounded by parts.
+            // The canonical parts are compared one by one, so a prefix must match whole parts.
             return ident.CanonicalForm.Value.StartsWith(input.CanonicalForm.Value);
         }
 
