@@ -113,6 +113,17 @@ namespace RALROVO.Tests.SharkImage
         }
 
         [Fact]
+        public void A_path_holding_a_compound_resolves_the_compound_parts()
+        {
+            var image = Image.Parse(MakeImage(((7u << 24) | (1 << 3) | (1 << 4) | (1 << 5) | (1 << 6), new uint[] { 300, 4, 4, 0, 2 })), false);
+            var nested = RALROVO.SharkPLC.Compiler.Utilities.CanonicalCompoundIdentifier.Create(
+                new object[] { RALROVO.SharkPLC.Compiler.Utilities.IdentifierHelpers.Parse("[1]", true) });
+
+            Assert.True(Image.TryCalculateOffsetByPath(nested, (DataTypeSection)image.GetSectionForUID(300), out var offset, out _, out _));
+            Assert.Equal(2u, offset);
+        }
+
+        [Fact]
         public void Numeric_try_conversions_report_unrepresentable_values_as_false()
         {
             var uint16 = (RALROVO.SharkPLC.ImageParser.TypeModel.INumericType)new Image().GetSectionForUID(3);
