@@ -253,7 +253,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.FileHistory
                 return valueItems;
             }
 
-            using (var sr = new StreamReader(new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read)))
+            using (var sr = new StreamReader(new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 string fileRowLine;
                 // -1 until a header containing the requested id is seen; rows before any matching
