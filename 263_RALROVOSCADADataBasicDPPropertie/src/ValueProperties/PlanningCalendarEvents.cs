@@ -99,7 +99,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
                 foreach (EventLayer layer in x.Layers.Values.ToArray())
                 {
-                    if (y.Layers[layer.Name] == null)
+                    if (!y.Layers.ContainsKey(layer.Name) || y.Layers[layer.Name] == null)
                         return false;
 
                     EventLayer otherLayer = y.Layers[layer.Name];
@@ -617,6 +617,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             // The clone has its own dictionary, so replacing the entry leaves this value's map as
             // it is.
             newValue.Layers[actualLayer.Name] = newLayer;
+            // Sum layers are cloned too, so rebuilding the sum leaves this value's sum layer as it is.
+            foreach (string layerKey in newValue.Layers.Keys.ToArray())
+            {
+                if (newValue.Layers[layerKey].IsSumLayer())
+                    newValue.Layers[layerKey] = newValue.Layers[layerKey].Clone();
+            }
             newValue.MergeLayersToSum();
 
             return newValue;
