@@ -10,11 +10,11 @@ using Xunit;
 namespace RALROVO.Tests.Scada
 {
     /// <summary>
-    /// The planning calendar of the basic properties plug-in (263), loaded from the Properties/
-    /// folder beside the SCADA host as the kernel finds it: the set action's value as it travels
-    /// to the server, and the calendar value the server edits.
+    /// Values of the basic properties plug-in (263), loaded from the Properties/ folder beside the
+    /// SCADA host as the kernel finds it: the planning calendar's set action value as it travels
+    /// to the server, the calendar value the server edits, and the state mappings a setter compares.
     /// </summary>
-    public class PlanningCalendarTests
+    public class BasicPropertiesTests
     {
         static readonly Assembly Props = Assembly.LoadFrom(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
             "../../../../../423_RALROVOSCADAServerHost/bin/Debug/net48/Properties/RALROVO.SCADA.Data.BasicDPProperties.dll")));
@@ -80,6 +80,20 @@ namespace RALROVO.Tests.Scada
             renamed.Add("Sum", layers["Sum"]);
             object other = New("ValueProperties.PlanningCalendarEvents", ("Layers", renamed), ("Events_MustBeSortedByStart", Get(before, "Events_MustBeSortedByStart")));
             Assert.False((bool)eventsType.GetMethod("op_Equality").Invoke(null, new[] { other, before }));
+        }
+
+        [Fact]
+        public void State_mappings_differing_in_compare_value_or_unknown_state_are_not_equal()
+        {
+            Type mappingType = T("ValueProperties.StateMapping");
+            object byValue = Enum.ToObject(T("ValueProperties.StateMappingType"), 1);
+            object Mappings(decimal value) => New("ValueProperties.StateMappings", ("Mappings", Of("ValueProperties.StateMapping",
+                Activator.CreateInstance(mappingType, 0UL, 0UL, "On", false, (decimal?)value, byValue, "on"))));
+            MethodInfo equal = T("ValueProperties.StateMappings").GetMethod("op_Equality");
+
+            Assert.False((bool)equal.Invoke(null, new[] { Mappings(1), Mappings(2) }));
+            object withUnknown = New("ValueProperties.StateMappings", ("UnknownState", New("ValueProperties.UnknownMappingState", ("Text", "?"))));
+            Assert.False((bool)equal.Invoke(null, new[] { New("ValueProperties.StateMappings"), withUnknown }));
         }
     }
 }
