@@ -37,6 +37,24 @@ namespace RALROVO.Tests.SharkIde
                 AppDomain.Unload(domain);
             }
         }
+
+        [Fact]
+        public void Property_without_an_address_is_kept()
+        {
+            const string template = @"<HmiTextTemplate xmlns='http://dev.vendor.example/shark-ide-2'><HmiTextMenuEntry><TextGadget>
+                <LinkedObject><VariableModelLink><Module>Main</Module></VariableModelLink></LinkedObject><Text>Pump</Text></TextGadget></HmiTextMenuEntry></HmiTextTemplate>";
+            var domain = AppDomain.CreateDomain("SharkPLC IDE HMI text editor", null, new AppDomainSetup { ApplicationBase = ShellDir });
+            try
+            {
+                var job = (HmiTextLinkUpdateJob)domain.CreateInstanceFromAndUnwrap(typeof(HmiTextLinkUpdateJob).Assembly.Location, typeof(HmiTextLinkUpdateJob).FullName);
+                var gadget = XDocument.Parse(job.Fix(template, "PLC")).Descendants().Single(e => e.Name.LocalName == "TextGadget");
+                Assert.Equal(new[] { "LinkedObject", "Text" }, gadget.Elements().Select(e => e.Name.LocalName));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
     }
 
     public class HmiTextLinkUpdateJob : MarshalByRefObject
