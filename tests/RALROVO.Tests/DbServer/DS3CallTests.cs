@@ -81,5 +81,13 @@ namespace RALROVO.Tests.DbServer
             Assert.Equal("alice", info.Response.Data.Single().User.Value.Login.Value);
             Assert.Equal(new[] { "login alice", "/api/get/tokensInfo t-1 t-1" }, seen);
         }
+
+        // issue 58: a token cache made without options (its constructor allows it) asks the service on a miss.
+        [Fact]
+        public async Task Token_cache_without_options_looks_a_missing_token_up()
+        {
+            var client = new DS3Client(new DS3ClientSettings { ServiceBaseUri = "http://127.0.0.1:" + Domain2.Domain2HostFixture.FreePort(), StatisticsService = new NullStatisticsService() });
+            Assert.Null(await new TokenCache(client, null, null).GetTokenInfo("t-1", CancellationToken.None));
+        }
     }
 }
