@@ -138,9 +138,12 @@ namespace RALROVO.Tests.Domain2
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.SetGroupAsync(sg).Result));
                 var grp = Assert.Single(c.GetGroupInfoAsync(new GetGroupInfoRequest { AppId = AppId, Token = t, Domain = dom }).Result.GetGroupInfo());
                 Assert.Equal("Operators", grp.GroupDetail.Name);
+                var beforeUpdate = DateTime.UtcNow;
                 var ug = new SetGroupRequest { AppId = AppId, Token = t, OperType = 1, Domain = dom, Guid = grp.Guid };
                 ug.SetGroupInfo(new GroupInfo { Guid = grp.Guid, GroupDetail = new GroupDetail { Guid = grp.Guid, Name = "PlantOperators" } });
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.SetGroupAsync(ug).Result));
+                // issue 58: the change is recorded under the group's own id
+                Assert.True(c.GetIsChangeAsync(new GetIsChangeRequest { AppId = AppId, Token = t, From = beforeUpdate, DomainId = dom, GroupId = grp.Guid }).Result.IsChange);
                 Assert.Equal(new[] { "PlantOperators" }, Query("select Name from t_group where Guid = @g", Arg("@g", grp.Guid.Value.ToByteArray())));
 
                 // and away again
