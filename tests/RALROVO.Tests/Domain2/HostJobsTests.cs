@@ -80,6 +80,9 @@ namespace RALROVO.Tests.Domain2
                 var info = c.GetTokenInfoAsync(new GetTokenInfoRequest { AppId = AppId, Token = auth.Token, ForeignToken = auth.Token }).Result;
                 Assert.Equal((uint)DomainExceptionType.OK, Result(info));
                 Assert.Equal("admin", info.GetUserBaseInfo().UserInfoBaseData.Login);
+                // issue 58: the last login read back is the sign-in time, not the store write's due time
+                var me = c.GetUserFullInfoAsync(new GetUserFullInfoRequest { AppId = AppId, Token = auth.Token, Domain = SystemDomain, Guid = info.GetUserBaseInfo().Guid, IncludingAuthInfo = true }).Result;
+                Assert.True(Assert.Single(me.GetUserInfoFull()).AuthInfo.Single(a => a.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD).LastLogin <= DateTime.UtcNow);
                 Assert.Contains(auth.Token, Query("select Token from t_token"));
 
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.LogoutAsync(new LogoutRequest { AppId = AppId, Token = auth.Token }).Result));
