@@ -389,7 +389,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc {
         private SplcTpgValue ConvertBasicTpgToSplcTpg( RALROVO.JalmeDor.RT2Com.Shared.BasicTpgValue basicTpgValue)
         {
             // sort week items
-            Array.Sort(basicTpgValue.WeekItems, (x, y) => x.StartTime > y.StartTime ? 1 : -1);
+            Array.Sort(basicTpgValue.WeekItems, (x, y) => x.StartTime.CompareTo(y.StartTime));
             SplcTpgValue result = new SplcTpgValue();
             result.Items = new SplcTpgItem[basicTpgValue.WeekItems.Length];
 

@@ -131,9 +131,9 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                 return offset + RCTPG_LENGTH;
             }
 
-            // The comparer never returns 0, so equal start times keep no defined order;
+            // The sort is not stable, so equal start times keep no defined order;
             // GetTransitionIndexer needs the array sorted so each day's items are contiguous.
-            Array.Sort(weekItems, (x, y) => x.StartTime > y.StartTime ? 1 : -1);
+            Array.Sort(weekItems, (x, y) => x.StartTime.CompareTo(y.StartTime));
             var transitionIndexer = TransitionIndexerItem.GetTransitionIndexer(weekItems);
 
             for (int dayNumber = 0; dayNumber < 7; ++dayNumber)
@@ -176,7 +176,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
 
             // Here we need to take TPG and format (validate) it according to the Saia TPG specification.
             weekItems = CreateWellDefinedTpg(weekItems).WeekItems;
-            Array.Sort(weekItems, (x, y) => x.StartTime > y.StartTime ? 1 : -1);
+            Array.Sort(weekItems, (x, y) => x.StartTime.CompareTo(y.StartTime));
             var transitionIndexer = TransitionIndexerItem.GetTransitionIndexer(weekItems);
 
             // Carries "output still on at midnight" from one day into the next; the Saia layout
@@ -292,7 +292,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
 
             // Same sort and per-day placement as the common format; the only difference is the
             // first item rule below.
-            Array.Sort(weekItems, (x, y) => x.StartTime > y.StartTime ? 1 : -1);
+            Array.Sort(weekItems, (x, y) => x.StartTime.CompareTo(y.StartTime));
             var transitionIndexer = TransitionIndexerItem.GetTransitionIndexer(weekItems);
 
             bool isFirstItemWritten = false;
@@ -393,7 +393,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                 return BasicTpgValue.CreateMinimalWellDefined();
             }
 
-            Array.Sort(weekItems, (x, y) => x.StartTime > y.StartTime ? 1 : -1);
+            Array.Sort(weekItems, (x, y) => x.StartTime.CompareTo(y.StartTime));
             return CreateWellDefinedTpg(weekItems);
         }
 

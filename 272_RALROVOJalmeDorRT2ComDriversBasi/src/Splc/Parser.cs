@@ -584,9 +584,9 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
         /// <returns></returns>
         private SplcTpgValue ConvertBasicTpgToSplcTpg(BasicTpgValue basicTpgValue)
         {
-            // This sorts the caller's array in place. The comparer never returns 0, so the order
+            // This sorts the caller's array in place. The sort is not stable, so the order
             // of equal start times is not fixed.
-            Array.Sort(basicTpgValue.WeekItems, (x, y) => x.StartTime > y.StartTime ? +1 : -1);
+            Array.Sort(basicTpgValue.WeekItems, (x, y) => x.StartTime.CompareTo(y.StartTime));
 
             var splcTpgValue = new SplcTpgValue();
             splcTpgValue.Items = new SplcTpgItem[basicTpgValue.WeekItems.Length];
