@@ -302,9 +302,9 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 case ElementType.BASIC_INT_TPG:
                     {
                         int num = 0;
-                        // This scan and the item reads below start at index 0, not at offset, so
-                        // the schedule is expected at the start of the buffer.
-                        for (int i = 0; i < data.Length; i += 4)
+                        // This scan and the item reads below start at offset, where the schedule
+                        // is expected.
+                        for (int i = offset; i < data.Length; i += 4)
                         {
                             // A start time above 10080 minutes (one week, 7 × 1440) marks the end
                             // of the schedule; this matches the ushort.MaxValue padding written
@@ -319,8 +319,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         for (int j = 0; j < num; j++)
                         {
                             BasicTpgValueItem basicTpgValueItem = default;
-                            basicTpgValueItem.StartTime = TimeSpan.FromMinutes(BEConverter.GetUint16FromBuffer(data, 4 * j));
-                            basicTpgValueItem.Int16Value = (short)BEConverter.GetUint16FromBuffer(data, 4 * j + 2);
+                            basicTpgValueItem.StartTime = TimeSpan.FromMinutes(BEConverter.GetUint16FromBuffer(data, offset + 4 * j));
+                            basicTpgValueItem.Int16Value = (short)BEConverter.GetUint16FromBuffer(data, offset + 4 * j + 2);
                             // Float and bool views are derived from the same 16-bit value; for
                             // example 5 gives 5.0f and true, while 0 or a negative value gives
                             // false.
