@@ -43,6 +43,25 @@ namespace RALROVO.Tests.Ede
         }
 
         [Fact]
+        public void VersionsReadTheSameUnderACommaCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var model = new Model(string.Empty);
+                model.CsvImportEde("#Engineering-Data-Exchange\nVERSION_OF_REFERENCEFILE;3.7\nVERSION_OF_LAYOUT;2.2");
+
+                Assert.Equal(3.7, model.VersionOfReferenceFile);
+                Assert.Equal(2.2, model.VersionOfLayout);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void NonNumericObjectTypeThrowsWhenDevicesAreListed()
         {
             var model = new Model(string.Empty);
