@@ -45,6 +45,18 @@ namespace RALROVO.Tests.SharkPlc
             Assert.False(read.ExecParamsSection.EnableExecExceptions);
         }
 
+        // An image read back keeps its real-time communication section and can be written again.
+        [Fact]
+        public void ImageReadBackIsWrittenAgain()
+        {
+            var bytes = SharkImages.ToBytes(SharkImages.Create("dmVuZG9y"));
+            var read = SharkExecutableImage.ReadFromStream(new MemoryStream(bytes), false, null, new OemParametersStorage(new Dictionary<string, object>()));
+
+            Assert.NotNull(read.RealTimePartitionCommunications);
+            var again = SharkExecutableImage.ReadFromStream(new MemoryStream(SharkImages.ToBytes(read)), false, null, new OemParametersStorage(new Dictionary<string, object>()));
+            Assert.Equal(read.ImageGuid, again.ImageGuid);
+        }
+
         // A damaged image is refused by its checksum.
         [Fact]
         public void DamagedImageIsRefused()
