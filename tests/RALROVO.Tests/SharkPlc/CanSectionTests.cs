@@ -47,5 +47,29 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Equal(8, device.DataLength);
             Assert.True(device.Equals(server.Devices[0]));
         }
+
+        // A null device or variable in a server's lists is left out of the written counts, so the
+        // section reads back with only what was written.
+        [Fact]
+        public void NullServerEntriesAreLeftOutOfTheCounts()
+        {
+            var image = new SharkExecutableImage(Endianness.Little, 1, Guid.NewGuid(), 7);
+            var server = new CanServer(image, 1);
+            var device = new CanDeviceAddress(image, CanDeviceType.FenteVoCan, CanDeviceMode.Receiving, 8,
+                new FenteVoCanAddressParameters(image) { DestinationAddress = 0x21, SourceAddress = 0x42, Module = FenteVoCanAddressParameters.ModuleType.Controller });
+            device.Variables.Add(null);
+            server.Devices.Add(null);
+            server.Devices.Add(device);
+
+            var ms = new MemoryStream();
+            server.Write(new BinaryWriter(ms), image.UidMapper);
+            var br = new BinaryReader(new MemoryStream(ms.ToArray()));
+            var info = SharkExecutableImage.ReadSectionInfo(Endianness.Little, br, true);
+            var read = new CanServer(image, info.SectionCustomDataLikeVersion);
+            read.ReadContent(br, info.SectionLength, false);
+
+            Assert.Empty(((CanDeviceAddress)Assert.Single(read.Devices)).Variables);
+            Assert.Equal(br.BaseStream.Length, br.BaseStream.Position);
+        }
     }
 }
