@@ -103,7 +103,7 @@ namespace RALROVO.Controls.Wpf
             // Cleans the ticks by ordering and removing duplicates (e.g. 3.9999999999 and 4.0000000000001).
             ticks.Sort();
             // Distinct only merges values that are exactly equal, which works because each tick
-            // has already been rounded to the precision of the step.
+            // has already been rounded to the precision of the step and the minimum.
             ticks = ticks.Distinct().ToList();
 
             double? uiStep = null;
@@ -127,7 +127,8 @@ namespace RALROVO.Controls.Wpf
         {
             var multiple = Math.Round((value - minimum) / step, MidpointRounding.AwayFromZero);
             double tick = minimum + multiple * step;
-            return RoundToStepPrecision(tick, step);
+            int decimals = Math.Min(15, Math.Max(GetStepDecimals(step), GetStepDecimals(minimum)));
+            return Math.Round(tick, decimals, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
