@@ -54,6 +54,8 @@ namespace RALROVO.Controls.Wpf {
             obj.SetValue(EnableItemMovingProperty, value);
         }
 
+        private static bool classHandlersRegistered;
+
         static void tabControl_Initialized(object sender, EventArgs e) {
             var tabControl = sender as TabControl;
             if (tabControl == null)
@@ -69,13 +71,16 @@ namespace RALROVO.Controls.Wpf {
                 };
 
             tabControl.Loaded += delegate(object ss, RoutedEventArgs ee) {
-                // Class handlers apply to every TabItem in the application and are added again on
-                // each Loaded, so handlers pile up; each handler checks its own TabControl's
+                // Class handlers apply to every TabItem in the application and are added only
+                // once; each handler checks its own TabControl's
                 // flags.
-                EventManager.RegisterClassHandler(typeof(TabItem),
-                    TabItem.PreviewMouseDownEvent, new MouseButtonEventHandler(TabItem_PreviewMouseDown));
-                EventManager.RegisterClassHandler(typeof(TabItem),
-                    TabItem.MouseEnterEvent, new MouseEventHandler(TabItem_MouseEnterEvent));
+                if (!classHandlersRegistered) {
+                    classHandlersRegistered = true;
+                    EventManager.RegisterClassHandler(typeof(TabItem),
+                        TabItem.PreviewMouseDownEvent, new MouseButtonEventHandler(TabItem_PreviewMouseDown));
+                    EventManager.RegisterClassHandler(typeof(TabItem),
+                        TabItem.MouseEnterEvent, new MouseEventHandler(TabItem_MouseEnterEvent));
+                }
                 HookManager.MouseUp += mouseUpEventHandler;
             };
             tabControl.Unloaded += delegate(object ss, RoutedEventArgs ee) {
