@@ -42,7 +42,11 @@ namespace RALROVO.Controls.Wpf {
                     // other parent updates no menu.
                     var tabMenu = tabMenuItem.Parent as TabMenu;
 
-                    if (tabMenu != null) { tabMenu.SelectedTabMenuItem = tabMenuItem; }
+                    if (tabMenu != null) {
+                        var previous = tabMenu.SelectedTabMenuItem as TabMenuItem;
+                        tabMenu.SelectedTabMenuItem = tabMenuItem;
+                        if (previous != null && previous != tabMenuItem) { previous.IsSelected = false; }
+                    }
                 }
             }));
         #endregion
