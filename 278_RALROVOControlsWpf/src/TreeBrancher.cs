@@ -154,7 +154,9 @@ namespace RALROVO.Controls.Wpf
             typeof(TreeBrancher),
             new FrameworkPropertyMetadata
             (
-                false
+                false,
+                FrameworkPropertyMetadataOptions.AffectsRender,
+                IsExpandedChanged
             )
         );
         public bool IsExpandable
@@ -456,6 +458,36 @@ namespace RALROVO.Controls.Wpf
         public TreeBrancher()
         {
             this.Unloaded += OnUnloaded;
+            this.Loaded += OnLoaded;
+        }
+        /// <summary>
+        /// On each load the unload handler is attached again and the ParentStates subscription is
+        /// recreated if it was dropped.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            this.Unloaded -= OnUnloaded;
+            this.Unloaded += OnUnloaded;
+            TreeBranchParentStates states = ParentStates;
+            if (m_ParentStatesSubscription == null && states != null)
+            {
+                m_ParentStatesSubscription = states.AddOnChanged((TreeBranchParentStates state) =>
+                {
+                    m_ParentLinesInvalidated = true;
+                    InvalidateVisual();
+                }, "ParentState");
+                m_ParentLinesInvalidated = true;
+                InvalidateVisual();
+            }
+        }
+        protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+        {
+            base.OnRenderSizeChanged(sizeInfo);
+            if (sizeInfo.HeightChanged)
+            {
+                InvalidateAllLines();
+                InvalidateVisual();
+            }
         }
         /// <summary>
         /// The handler removes itself and drops the ParentStates subscription, so the states object
