@@ -55,14 +55,15 @@ namespace RALROVO.Controls.Wpf
         #region Dependency Properties
 
         /// <summary>
-        /// Handlers are attached each time the target changes and are never detached, so setting it
-        /// repeatedly adds more handlers.
+        /// Handlers are attached each time the target changes; those of the previous target and
+        /// its window are detached first.
         /// </summary>
         public static readonly DependencyProperty PlacementTargetProperty =
             DependencyProperty.Register("PlacementTarget", typeof(UIElement), typeof(WindowTrackingUIElement),
             new UIPropertyMetadata(null, (d, e) =>
             {
                 var window = d as WindowTrackingUIElement;
+                window.UnregisterEvents(e.OldValue as UIElement);
                 window.RegisterPlacementTargetEvents();
                 window.RegisterParentWindowAndEvents();
             }));
@@ -95,6 +96,7 @@ namespace RALROVO.Controls.Wpf
             this.PlacementTarget = placementTarget;
             this.Placement = placement;
             this.Loaded += (s, e) => FocusFirstFocusableChild();
+            this.Closed += (s, e) => UnregisterEvents(PlacementTarget);
         }
 
         #endregion
@@ -123,7 +125,46 @@ namespace RALROVO.Controls.Wpf
                 return;
             }
 
-            PlacementTarget.LayoutUpdated += (s, e) => UpdatePosition();
+            PlacementTarget.LayoutUpdated += OnTrackedLayoutChanged;
+        }
+
+        private void UnregisterEvents(UIElement placementTarget)
+        {
+            if (placementTarget != null)
+            {
+                placementTarget.LayoutUpdated -= OnTrackedLayoutChanged;
+            }
+
+            if (m_ParentWindow != null)
+            {
+                m_ParentWindow.MouseEnter -= OnParentWindowActivityGained;
+                m_ParentWindow.MouseLeave -= OnParentWindowActivityLost;
+                m_ParentWindow.GotKeyboardFocus -= OnParentWindowActivityGained;
+                m_ParentWindow.LostKeyboardFocus -= OnParentWindowActivityLost;
+                m_ParentWindow.LocationChanged -= OnTrackedLayoutChanged;
+                m_ParentWindow.Closed -= OnParentWindowClosed;
+                m_ParentWindow = null;
+            }
+        }
+
+        private void OnTrackedLayoutChanged(object sender, EventArgs e)
+        {
+            UpdatePosition();
+        }
+
+        private void OnParentWindowActivityGained(object sender, RoutedEventArgs e)
+        {
+            SetTopMost();
+        }
+
+        private void OnParentWindowActivityLost(object sender, RoutedEventArgs e)
+        {
+            this.Topmost = false;
+        }
+
+        private void OnParentWindowClosed(object sender, EventArgs e)
+        {
+            this.Close();
         }
 
         private void RegisterParentWindowAndEvents()
@@ -143,17 +184,17 @@ namespace RALROVO.Controls.Wpf
             // with it.
             this.Owner = m_ParentWindow;
 
-            m_ParentWindow.MouseEnter += (s, e) => SetTopMost();
-            m_ParentWindow.MouseLeave += (s, e) => this.Topmost = false;
+            m_ParentWindow.MouseEnter += OnParentWindowActivityGained;
+            m_ParentWindow.MouseLeave += OnParentWindowActivityLost;
 
-            m_ParentWindow.GotKeyboardFocus += (s, e) => SetTopMost();
-            m_ParentWindow.LostKeyboardFocus += (s, e) => this.Topmost = false;
+            m_ParentWindow.GotKeyboardFocus += OnParentWindowActivityGained;
+            m_ParentWindow.LostKeyboardFocus += OnParentWindowActivityLost;
 
-            m_ParentWindow.LocationChanged += (s, e) => UpdatePosition();
+            m_ParentWindow.LocationChanged += OnTrackedLayoutChanged;
 
             // Closing the owner closes the popup too, so no orphan top-level window is left
             // behind.
-            m_ParentWindow.Closed += (s, e) => this.Close();
+            m_ParentWindow.Closed += OnParentWindowClosed;
         }
 
         private void SetTopMost()
