@@ -78,7 +78,7 @@ namespace RALROVO.Controls.Wpf
                 {
                     // Reads the current status at dispatch time, not at event time, so quick
                     // consecutive changes may deliver the same latest value twice.
-                    WorkItemStatus = WorkItem.WorkStatus;
+                    WorkItemStatus = ((IWorkItem)sender).WorkStatus;
                     if (WorkItemStatusChanged != null)
                         WorkItemStatusChanged(this, EventArgs.Empty);
                 }));
