@@ -224,8 +224,8 @@ namespace RALROVO.SCADA.Data.BasicDPCores
         {
           bool b;
           // Converts numeric history for Output to state text, including the mask-action fallback;
-          // negative values cause Convert.ToUInt64 to throw.
-          historyItem.Value = GetMappedStateString(Convert.ToUInt64(historyItem.Value), out b);
+          // negative values are folded to their magnitude, as in LocalRun.
+          historyItem.Value = GetMappedStateString(Convert.ToUInt64(Math.Abs(Convert.ToInt64(historyItem.Value))), out b);
           base.AddHistoryValue<string>(propertyWithHistory, historyItem);
           return;
         }

@@ -364,9 +364,9 @@ namespace RALROVO.SCADA.Data.BasicDPCores
         if (propertyWithHistory != null && 
             propertyWithHistory.Name == "Output")
         {
-          // The value is converted to unsigned without taking its magnitude, so a negative stored
-          // value throws here, whereas the live path folds it to its magnitude.
-          historyItem.Value = GetMappedStateString(Convert.ToUInt64(historyItem.Value), out _, null);
+          // The value is folded to its magnitude before conversion to unsigned, matching the live
+          // path.
+          historyItem.Value = GetMappedStateString(Convert.ToUInt64(Math.Abs(Convert.ToInt64(historyItem.Value))), out _, null);
           base.AddHistoryValue<String>(propertyWithHistory, historyItem);
           return;
         }
