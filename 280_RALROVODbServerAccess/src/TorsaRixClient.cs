@@ -44,8 +44,8 @@ namespace RALROVO.Db.ServerAccess {
         private Uri m_BaseUri = new Uri("http://localhost:9876/");
         /// <summary>
         /// Only "TorsaRixAccess" (HTTP) and "TorsaRixHttpsAccess" (HTTPS) are accepted; any
-        /// other name throws NotSupportedException. When serverUrl is null, the address passed to
-        /// the client is null.
+        /// other name throws NotSupportedException. When serverUrl is null, the server's default
+        /// address (TorsaRixAccess on the default base URI) is passed to the client.
         /// </summary>
         public TorsaRixClient(bool useSynchronizationContext, string endPointConfigurationName, Uri serverUrl) {
             if (useSynchronizationContext) {
@@ -54,6 +54,9 @@ namespace RALROVO.Db.ServerAccess {
             EndpointAddress address = null;
             if (serverUrl != null) {
                 address = new EndpointAddress(serverUrl);
+            }
+            else {
+                address = new EndpointAddress(new Uri(m_BaseUri, "TorsaRixAccess"));
             }
 
             switch (endPointConfigurationName) {
