@@ -33,11 +33,13 @@ namespace RALROVO.FileManipulator
 
         private static void MoveFile(string src, string dest)
         {
-            // File.Move throws if dest exists, so an existing target is deleted first; if the move
-            // then fails, that target stays deleted.
+            // File.Move throws if dest exists, so an existing target is overwritten by a copy and
+            // the source is deleted afterwards.
             if (File.Exists(dest))
             {
-                File.Delete(dest);
+                File.Copy(src, dest, true);
+                File.Delete(src);
+                return;
             }
             File.Move(src, dest);
         }
