@@ -38,6 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         public StateMapping() { }
         public StateMapping(IStateMapping stateMapping)
         {
+            MappingType = stateMapping.MappingType;
             IsUnknownValue = stateMapping.IsUnknownValue;
             AndMask = stateMapping.AndMask;
             NopMask = stateMapping.NopMask;
