@@ -445,6 +445,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
             if (m_Mappings == null || m_Mappings.Length == 0) 
                 return;
 
+            TStateMapping defaultMapping = GetDefaultStateMapping();
+            if (this.MappingType == StateMappingType.TextMapping && defaultMapping != null)
+                writer.WriteValueAsAttribute<string>(Namespace, "DefaultState", defaultMapping.Text);
+
             writer.WriteListOfObjects(Namespace, "m", "s", m_Mappings);
         }
 
