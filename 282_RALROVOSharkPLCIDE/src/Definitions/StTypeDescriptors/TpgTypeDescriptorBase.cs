@@ -71,6 +71,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
                 // value instead of returning the schedule that was just replaced.
                 TpgCacheProperty.Set(x, PropertyDefinitionBase.UnsetValue);
                 setter(x, value);
+                if (value == null) {
+                    return;
+                }
                 SetTpgDesc(x, value.StateDescriptions == null ? null : value.StateDescriptions.Select(d => TimeProgramDefinitionHelpers.Convert<T>(d)).ToArray());
             }, type.GetRef());
         }

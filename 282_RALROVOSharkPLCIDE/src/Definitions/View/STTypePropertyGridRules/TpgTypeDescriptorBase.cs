@@ -104,6 +104,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
                     TpgCacheProperty.Set(x, PropertyDefinitionBase.UnsetValue);
 
                     setter(x, value);
+                    if (value == null)
+                    {
+                        return;
+                    }
                     SetTpgDesc(x, value.StateDescriptions == null ? null :
                         value.StateDescriptions.Select(d => d.Convert<T>()).ToArray());
                 }, type.GetRef());
