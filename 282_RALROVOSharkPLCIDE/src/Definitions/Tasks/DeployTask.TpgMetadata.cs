@@ -274,7 +274,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// Returns true when every instance state has a matching entry among the element's stored
         /// states, comparing color and description case-insensitively and the value with
         /// object.Equals. Each match consumes one stored state, so duplicates must be matched by
-        /// distinct entries. Extra stored states do not make the result false.
+        /// distinct entries. Extra stored states make the result false.
         /// </summary>
         private static bool IsVariableStates(PersistentStateDescription[] instanceStates, LibraryElement? variable)
         {
@@ -294,11 +294,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return false;
             }
 
-            // If the element's state descriptions are still at the default, the result is true
-            // without comparing anything.
+            // If the element's state descriptions are still at the default, the result is false,
+            // since the instance states have already been found to differ from the type's defaults.
+            if (MetadataPropertiesTpg.TpgStateDescriptions.HasDefaultValue(metadata))
+            {
+                return false;
+            }
+
             if (!MetadataPropertiesTpg.TpgStateDescriptions.HasDefaultValue(metadata))
             {
                 var states = MetadataPropertiesTpg.TpgStateDescriptions.Get(metadata).ToList();
+
+                if (instanceStates.Length != states.Count)
+                {
+                    return false;
+                }
 
                 foreach (var state in instanceStates)
                 {
