@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         chunkMap[oldIdent] = renamedchunk;
 
                     ICompoundIdentifier newIdent = renamedchunk.Refactored?.FullNameIdentifier ??
-                                                   renamedchunk.Refactored.Element?.FullNameIdentifier;
+                                                   renamedchunk.Refactored?.Element?.FullNameIdentifier;
                     if (newIdent != null)
                         chunkMap[newIdent] = renamedchunk;
                 }
