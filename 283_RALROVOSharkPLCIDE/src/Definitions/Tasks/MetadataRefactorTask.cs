@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (metasrc == null)
                     continue;
 
-                var keys = metasrc.Keys;
+                var keys = metasrc.Keys.ToList();
                 if (keys.Count <= 0)
                     continue;
 
