@@ -166,6 +166,8 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                     continue;
                 }
 
+                try
+                {
                 // Chunks are built only now, when the command can run, so they reflect the state
                 // after earlier refactors.
                 var refactorChank = actTask.ChunksGetter();
@@ -205,6 +207,15 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                 {
                     CommonTaskHelpers.EmitTrace(SharkIdeInfTraceTags.RuntimeEngine,
                         "Refactor Warning", GT._("RefactorManager: refactorChunks are empty, system skipped this chunk"));
+                }
+                }
+                catch (Exception ex)
+                {
+                    CommonTaskHelpers.EmitTrace(SharkIdeInfTraceTags.RuntimeEngine,
+                        "Refactor Error", GT._("RefactorManager: refactor task failed") + " " + ex.Message);
+
+                    RemoveFromQueue(actTask);
+                    continue;
                 }
 
                 // Removing only after the work finishes keeps the queue non-empty, so new callers
