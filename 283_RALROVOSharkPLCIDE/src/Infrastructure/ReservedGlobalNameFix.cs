@@ -255,11 +255,14 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
       XName XNAME_ReferencedProjectPaths = XName.Get("SubItemsPathsProperty", "http://dev.jalmedor.eu/shark-ide-2");
 
-      // FirstOrDefault is followed at once by Descendants, so a solution document without this
-      // element throws here instead of returning an empty array.
-      return solutionDocument.Descendants(XNAME_ReferencedProjectPaths)
-                             .FirstOrDefault()
-                             .Descendants()
+      // A solution document without this element yields an empty array.
+      XElement referencedProjectPaths = solutionDocument.Descendants(XNAME_ReferencedProjectPaths)
+                                                        .FirstOrDefault();
+      if (referencedProjectPaths == null)
+      {
+        return System.Array.Empty<FileInfo>();
+      }
+      return referencedProjectPaths.Descendants()
                              .Where(item => string.Equals(item.Name.LocalName, "item",
                                                           StringComparison.InvariantCultureIgnoreCase)
                                             && item.HasAttributes)
