@@ -160,12 +160,12 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure.Service
               }
             }
 
-            // Wrapping is skipped when the text already starts with the bracket, so a nested
-            // result that was already wrapped is not wrapped twice. For example, elements 1 and 2
+            // Structure wrapping is skipped when the text already starts with the bracket, so a
+            // nested result that was already wrapped is not wrapped twice. For example, elements 1 and 2
             // give "[1, 2]", and a struct with members a and b gives "(a := 1, b := 2)".
             if (initialValue is ArrayInitialvalue)
             {
-              if (sb.Length != 0 && sb[0] != '[')
+              if (sb.Length != 0)
               {
                 sb.Insert(0, "[").Append("]");
               }
