@@ -117,6 +117,7 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
                             // new value, the rest keep their instance initial value.
                             if (commonRoot.Value.Any(x => x != x.VariableModelParentOrSelf))
                             {
+                                bool rootNotFullyExpanded;
                                 refactors.Add(commonRoot.Key,
                                     InitialValueCreator.CreateInitialValue(initialValueResolver, commonRoot.Key,
                                         varModel => commonRoot.Value.Contains(varModel) ? _value : varModel.GetInstanceInitialValue(),
@@ -165,7 +166,8 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
                                             }
                                             return false;
                                         },
-                                        true, out isNotFullyExpanded));
+                                        true, out rootNotFullyExpanded));
+                                isNotFullyExpanded |= rootNotFullyExpanded;
                             }
                             else
                             {
