@@ -63,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			// differs from the original, so an unchanged name does not clash with the variable
 			// itself.
 			Func<string, bool> isGlobalVariableNameUnique = name => !EditMode ||
-				!CanonicalCompoundIdentifier.Create(RALROVO.SharkPLC.Compiler.Compiler.ParseName(m_VariableRefactorChunk.FullName), false).Equals(CanonicalCompoundIdentifier.Create(RALROVO.SharkPLC.Compiler.Compiler.ParseName(NameDialog.Value), false))
+				!CanonicalCompoundIdentifier.Create(RALROVO.SharkPLC.Compiler.Compiler.ParseName(m_OriginalName), false).Equals(CanonicalCompoundIdentifier.Create(RALROVO.SharkPLC.Compiler.Compiler.ParseName(NameDialog.Value), false))
 					? VariableHelpers.IsVariableNameUnique(name, new Namespace[] { Library.BaseLibrary.DefaultNamespace })
 					: true;
 
@@ -106,6 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			set
 			{
 				m_VariableRefactorChunk = value;
+				m_OriginalName = value.FullName;
 
 				// Stops the property setters below from each rebuilding the result halfway; a
 				// single rebuild follows once all fields are set.
@@ -122,10 +123,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				if (projectItem != null)
 					ProjectSelector.SelectedItem = new ItemView(projectItem.GetRef());
 
-				InitialValue = (string)m_VariableRefactorChunk.InitVal;
+				var initVal = (string)m_VariableRefactorChunk.InitVal;
+				InitialValue = initVal;
 				Retain = m_VariableRefactorChunk.Persistency.GetValueOrDefault() == Variable.Persistency.Retain;
 				m_SkipUpdateResult = false;
 				UpdateResult(fixSelection: true);
+				InitialValue = initVal;
 				// init keeps the loaded initial value instead of clearing it as a type change
 				// does.
 				UpdateInitialValueEditor(init: true);
@@ -219,6 +222,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		private string										m_TypeErrorMessage;
 		private string										m_ProjectErrorMessage;
 		private VariableRefactorChunk						m_VariableRefactorChunk;
+		private string										m_OriginalName;
 		private bool										m_NameSelectedAll;
 		private ISelectorView<LibraryElementView>			m_TypeSelector;
 		private IViewModel									m_InitialValueEditor;
