@@ -38,6 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
 		private string m_NewName;
 		private bool m_IsCodeUnit;
+		private bool m_IsRenaming;
 
 		private bool m_HasError;
 		private string m_ErrorMessage;
@@ -109,18 +110,28 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				new RoutedCommandModel<Void>(RefactorCommands.Rename,
 				async (none) =>
 				{
-					HintMessage = GT._("Renaming...");
-					var chunk = CreateRefactorChunk();
-					// HasResult is set only after the refactor completes, so the command's
-					// CanExecute keeps blocking a second rename while this one is running.
-					await RefactorCommands.Refactor.Invoke(chunk);
+					if(m_IsRenaming || HasResult)
+						return;
+					m_IsRenaming = true;
+					try
+					{
+						HintMessage = GT._("Renaming...");
+						var chunk = CreateRefactorChunk();
+						// HasResult is set only after the refactor completes, so m_IsRenaming
+						// blocks a second rename while this one is running.
+						await RefactorCommands.Refactor.Invoke(chunk);
 
-					if(m_InternalCanClose)
-						HintMessage = GT._("You may now close the dialog.");
+						if(m_InternalCanClose)
+							HintMessage = GT._("You may now close the dialog.");
 
-					HasResult = true;
+						HasResult = true;
+					}
+					finally
+					{
+						m_IsRenaming = false;
+					}
 				},
-				none => !HasResult && !HasError)
+				none => !m_IsRenaming && !HasResult && !HasError)
 			});
 
 			BeginSearch();
