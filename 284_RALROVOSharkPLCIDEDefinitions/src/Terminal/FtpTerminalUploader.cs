@@ -26,8 +26,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
 
         public override ErrorCodes UploadFiles(UploadFileParameters param)
         {
-            // Stays Unspecified when there are no files, when cancellation is requested before the
-            // first file, when no local file exists, or when an exception is swallowed below.
+            // Stays Unknown when there are no files, when cancellation is requested before the
+            // first file or when no local file exists; an exception below also gives Unknown.
             ErrorCodes errorCode = ErrorCodes.Unknown;
 
             // Open connection to terminal via FTP.
@@ -91,6 +91,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
             }
             catch (Exception)
             {
+                errorCode = ErrorCodes.Unknown;
             }
 
             return errorCode;
