@@ -203,7 +203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
 
         /// <summary>
         /// Returns Ok only when login succeeds and nothing throws; an SscpErrorException returns
-        /// the device's error code, and any other failure keeps whatever code was set last.
+        /// the device's error code, and any other failure returns the default error.
         /// </summary>
         public override ErrorCodes UploadFiles(UploadFileParameters param)
         {
@@ -241,8 +241,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
 
                 UpdateTimeouts(sscpClient, information, true);
 
-                // Set only after login, so any later exception other than SscpErrorException still
-                // returns Ok.
+                // Set only after login; any later exception replaces it with an error code.
                 lastError = ErrorCodes.NoError;
 
                 // Removed again before logout; if an exception skips that step, the client is
@@ -305,6 +304,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
             }
             catch
             {
+                lastError = defaultError;
             }
             finally
             {
