@@ -151,9 +151,9 @@ namespace RALROVO.Diagrams.Graphs.Wpf.AccessoryObjects
             m_portWidth = portWidth;
             m_portHeigth = portHeight;
 
-            // Each port is 20 by 20, added through the same list the handler above watches.
+            // Each port uses the given port size, added through the same list the handler above watches.
             for (int i = 0; i < count; i++)
-                ((ILogicalNodeModel)this).Ports.Add(new SimplePort(parent, this, 20, 20));
+                ((ILogicalNodeModel)this).Ports.Add(new SimplePort(parent, this, m_portWidth, m_portHeigth));
 
             // Virtual call from the constructor: an override runs before a derived constructor's
             // body.
