@@ -40,6 +40,8 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 
 		private IDisposable m_Subscription;
 
+		private readonly HashSet<object> m_PendingNodeCleanups = new HashSet<object>();
+
 		private DiagramComponent m_Diagram;
 		private ILogicalGraphModel m_UnderlayGraph;
 
@@ -148,9 +150,9 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 		public void AddModels(IObservableEnumerable<object> models)
 		{
 			// The handler is attached before the existing items are replayed, so items added later
-			// are also shown.
-			m_NotesSubscription = models.AddCollectionChangedHandler(added => { OnElementAdded(added); },
-				removed => { OnElementRemoved(removed); }, () => { });
+			// are also shown; Dispose detaches the handlers of every call.
+			m_NotesSubscription = CompoundDisposable.Create(m_NotesSubscription, models.AddCollectionChangedHandler(added => { OnElementAdded(added); },
+				removed => { OnElementRemoved(removed); }, () => { }));
 			foreach (object model in models)
 			{
 				OnElementAdded(model);
@@ -298,6 +300,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 			var NodeModel = added as ILogicalNodeModel;
 			var PortModel = added as ILogicalPortModel;
 			DiagramElementBase GraphicsElement = null;
+			m_PendingNodeCleanups.Remove(added);
 
 			// The as-casts yield null for the wrong types, so the first overload whose type
 			// matches creates or fetches the view.
@@ -334,12 +337,13 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 			{
 				// Node cleanup is posted to the UI context and runs later; the element is already
 				// off the layer and out of the selection.
+				m_PendingNodeCleanups.Add(removed);
 				GlobalContext.UIContext.PostInContext(state =>
 				{
 					var tuple = (Tuple<DiagramElementBase, object>)state;
-					// Cleanup runs only if the map still holds the model, so an element is never
-					// cleaned up twice.
-					if (m_LogicToGraphicsMap.Remove(tuple.Item2))
+					// Cleanup runs only if the model was not added again meanwhile and the map still
+					// holds it, so an element is never cleaned up twice.
+					if (m_PendingNodeCleanups.Remove(tuple.Item2) && m_LogicToGraphicsMap.Remove(tuple.Item2))
 					{
 						CleanupGraphicalElement(tuple.Item1);
 					}
@@ -377,6 +381,10 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 			if (m_Subscription != null)
 			{
 				m_Subscription.Dispose();
+			}
+			if (m_NotesSubscription != null)
+			{
+				m_NotesSubscription.Dispose();
 			}
 
 			// Copied and cleared before disposing, so removal callbacks that fire during disposal
