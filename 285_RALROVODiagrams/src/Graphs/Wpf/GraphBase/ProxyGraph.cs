@@ -3,6 +3,7 @@ using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;
 using RALROVO.Core.Utility;
 using System;
+using System.Linq;
 
 namespace RALROVO.Diagrams.Graphs.Wpf.GraphBase
 {
@@ -71,7 +72,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf.GraphBase
                     {
                         // Removing a node detaches each of its ports from every link and drops
                         // them from Ports.
-                        foreach (var port in removed.Ports)
+                        foreach (var port in removed.Ports.ToList())
                         {
                             foreach (var link in Links)
                             {
@@ -88,8 +89,8 @@ namespace RALROVO.Diagrams.Graphs.Wpf.GraphBase
                     added =>
                     {
                         // Adding a port here also registers its node through the Ports handler.
-                        if (!Ports.Contains(added.From)) Ports.Add(added.From);
-                        if (!Ports.Contains(added.To)) Ports.Add(added.To);
+                        if (added.From != null && !Ports.Contains(added.From)) Ports.Add(added.From);
+                        if (added.To != null && !Ports.Contains(added.To)) Ports.Add(added.To);
                     },
                     removed =>
                     {
