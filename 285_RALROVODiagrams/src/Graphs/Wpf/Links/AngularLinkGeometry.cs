@@ -85,10 +85,14 @@ namespace RALROVO.Diagrams.Graphs.Wpf.Links
                 }
             }
 
-            // The second-to-last point takes the end's Y, so the final segment is horizontal and
-            // meets the end snap point.
-            controlpointsList[controlpointsList.Count-2] = new Point(controlpointsList[controlpointsList.Count - 2].X,
-                controlpointsList[controlpointsList.Count-1].Y);
+            // The second-to-last point takes the end's Y (even index, horizontal final segment) or
+            // the end's X (odd index, vertical final segment), so the final segment meets the end snap point.
+            if ((controlpointsList.Count - 2) % 2 == 0)
+                controlpointsList[controlpointsList.Count-2] = new Point(controlpointsList[controlpointsList.Count - 2].X,
+                    controlpointsList[controlpointsList.Count-1].Y);
+            else
+                controlpointsList[controlpointsList.Count-2] = new Point(controlpointsList[controlpointsList.Count - 1].X,
+                    controlpointsList[controlpointsList.Count-2].Y);
 
             // Existing entries are overwritten, extra ones appended and the surplus trimmed (each
             // change is told: RALROVO.AppCore's ObservableCollectionEx, which deferred them, is not
