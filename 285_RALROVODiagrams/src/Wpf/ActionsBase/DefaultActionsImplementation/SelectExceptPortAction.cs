@@ -75,8 +75,8 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
             m_PickedObjects.Clear();
             m_PickedObjects.AddRange(elems.OfType<FrameworkElement>());
 
-            // This overload goes over elems as given, without the port filter.
-            foreach (FrameworkElement t in elems)
+            // This overload goes over the filtered view of elems, so ports are never selected.
+            foreach (FrameworkElement t in m_FilteredPickedObjects)
             {
                 DiagramComponent.LogicalSelection.PerformSelectOperation(t, selKind, selType);
             }
