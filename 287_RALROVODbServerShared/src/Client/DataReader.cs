@@ -178,15 +178,15 @@ namespace RALROVO.Db.Server.Shared.Client
             switch (toleranceType)
             {
                 case ToleranceType.BEFORE:
-                    // BEFORE with tolerance 10 gives from = timestamp - 9 minutes, so the window
-                    // holds 10 whole minutes counting the timestamp's own minute.
-                    fromTime = timestamp.AddMinutes(1 - toleranceInMinutes);
+                    // BEFORE with tolerance 10 gives from = timestamp - 10 minutes, so the window
+                    // holds the 10 minutes up to the timestamp.
+                    fromTime = timestamp.AddMinutes(-toleranceInMinutes);
                     break;
                 case ToleranceType.AFTER:
                     toTime = timestamp.AddMinutes(toleranceInMinutes);
                     break;
                 case ToleranceType.BEFOREANDAFTER:
-                    fromTime = timestamp.AddMinutes(1 - toleranceInMinutes);
+                    fromTime = timestamp.AddMinutes(-toleranceInMinutes);
                     toTime = timestamp.AddMinutes(toleranceInMinutes);
                     break;
             }

@@ -216,19 +216,18 @@ namespace RALROVO.Db.Server.Shared.Client
       DateTime from = timestamp;
       DateTime to = timestamp;
       // The arithmetic runs in whole minutes. For BEFOREANDAFTER with a tolerance of 10 at 12:00,
-      // to becomes 11:51 and from becomes 12:10.
+      // to becomes 11:50 and from becomes 12:10.
       switch (toleranceType)
       {
         case ToleranceType.BEFORE:
-          // For BEFORE, only to moves; the value 1 - tolerance places it one minute later than
-          // timestamp minus the tolerance.
-          to = timestamp.AddMinutes(1 - toleranceInMinutes);
+          // For BEFORE, only to moves, to the timestamp minus the tolerance.
+          to = timestamp.AddMinutes(-toleranceInMinutes);
           break;
         case ToleranceType.AFTER:
           from = timestamp.AddMinutes(toleranceInMinutes);
           break;
         case ToleranceType.BEFOREANDAFTER:
-          to = timestamp.AddMinutes(1 - toleranceInMinutes);
+          to = timestamp.AddMinutes(-toleranceInMinutes);
           from = timestamp.AddMinutes(toleranceInMinutes);
           break;
       }
