@@ -27,7 +27,7 @@ namespace RALROVO.Db.Server.Engine.Administration
     {
         private ServerImplementation m_ServerImplementation;
         private static readonly String m_AdminUser     = AppSettingsGetter.GetString("AdminUserName", "admin");
-        private static readonly String m_AdminPassword = AppSettingsGetter.GetString("AdminPassword", "CHANGE_ME");
+        private static readonly String m_AdminPassword = AppSettingsGetter.GetString("AdminPassword", null);
 
         public AdministrationApiAccess(ServerImplementation serverImplementation)
         {
@@ -42,7 +42,8 @@ namespace RALROVO.Db.Server.Engine.Administration
 
         private static bool ValidCredentials(InputMessage msg)
         {
-            return FixedTimeEquals(msg.Credentials.User,     m_AdminUser) &
+            return (m_AdminPassword != null) &
+                   FixedTimeEquals(msg.Credentials.User,     m_AdminUser) &
                    FixedTimeEquals(msg.Credentials.Password, m_AdminPassword);
         }
 
@@ -215,12 +216,13 @@ namespace RALROVO.Db.Server.Engine.Administration
                                                                                                       }
                                                                                                       else
                                                                                                       {
-                                                                                                          outMsg.SetResultException(new Exception(impResCode));
+                                                                                                          throw new Exception(impResCode);
                                                                                                       }
                                                                                                   }
                                                                                                   catch (Exception exc)
                                                                                                   {
                                                                                                       outMsg.SetResultException(exc);
+                                                                                                      throw;
                                                                                                   }
                                                                                               });
         }
@@ -254,12 +256,13 @@ namespace RALROVO.Db.Server.Engine.Administration
                                                                                                               }
                                                                                                               else
                                                                                                               {
-                                                                                                                  outMsg.SetResultException(new Exception(impResCode));
+                                                                                                                  throw new Exception(impResCode);
                                                                                                               }
                                                                                                           }
                                                                                                           catch (Exception exc)
                                                                                                           {
                                                                                                                outMsg.SetResultException(exc);
+                                                                                                               throw;
                                                                                                           }
                                                                                                       });
         }
@@ -308,6 +311,7 @@ namespace RALROVO.Db.Server.Engine.Administration
                                                                                                           catch (Exception exc)
                                                                                                           {
                                                                                                               outMsg.SetResultException(exc);
+                                                                                                              throw;
                                                                                                           }
                                                                                                       });
         }
