@@ -22,7 +22,7 @@ namespace RALROVO.Db.Server.Engine.Administration.Users
 
         public override string ToString()
         {
-            return String.Format("{0} [{1}]", Name, Password);
+            return String.Format("{0} [{1}]", Name, Id);
         }
     }
 }
