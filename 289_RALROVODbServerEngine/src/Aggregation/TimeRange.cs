@@ -470,7 +470,7 @@ namespace RALROVO.Db.Server.Engine.Aggregation
                 return true;
             }
 
-            if ( mode == InterpolationType.Linear )
+            if ( ( mode == InterpolationType.Linear ) || ( mode == InterpolationType.DoubleProlonged ) )
             {
                 if ( ClipLine( buf, prev, next ) ) // stop premature if source returns false.
                 {
@@ -486,7 +486,7 @@ namespace RALROVO.Db.Server.Engine.Aggregation
             TimeValue prevPoint = prev;
             while ( prevStamp < next.Stamp )
             {
-                // A mode not listed below, such as DoubleProlonged, leaves interPoint as the
+                // A mode not listed below leaves interPoint as the
                 // zeroed struct with a MinValue stamp.
                 TimeValue interPoint = new TimeValue();
                 if ( mode == InterpolationType.Default )
