@@ -70,7 +70,7 @@ namespace RALROVO.Db.Server.Engine
                         bool notEmpty;
                         try
                         {
-                            m_DistributionUnit.GetWorkItems(executionState.PriorityQueue, queueIndex, executionState.Items, 1000);
+                            m_DistributionUnit.GetWorkItems(executionState.PriorityQueue, m_DistributionQueueIndexes[queueIndex], executionState.Items, 1000);
                             if (executionState.Items.Count > 0)
                             {
                                 m_DataStorage.ProcessData_ThreadSafe(executionState.Items, m_DistributionUnit);
@@ -127,15 +127,17 @@ namespace RALROVO.Db.Server.Engine
             // One last drain on the calling thread empties what was queued before the timers
             // stopped.
             TimerExecution(m_NormalQueueState);
+            SpinWait.SpinUntil(() => !m_PriorityQueueState.Executing);
             TimerExecution(m_PriorityQueueState);
+            SpinWait.SpinUntil(() => !m_PriorityQueueState.Executing);
 
             bool allQueuesEmpty = true;
             for (int queueIndex = 0; queueIndex < m_DistributionQueueIndexes.Length; queueIndex++)
             {
                 // Both the normal and the priority queue at each index are checked; leftover work
                 // is only logged, and shutdown goes on.
-                if (!m_DistributionUnit.QueueEmpty(false, queueIndex)) allQueuesEmpty = false;
-                if (!m_DistributionUnit.QueueEmpty(true, queueIndex)) allQueuesEmpty = false;
+                if (!m_DistributionUnit.QueueEmpty(false, m_DistributionQueueIndexes[queueIndex])) allQueuesEmpty = false;
+                if (!m_DistributionUnit.QueueEmpty(true, m_DistributionQueueIndexes[queueIndex])) allQueuesEmpty = false;
             }
 
             if (!allQueuesEmpty)
