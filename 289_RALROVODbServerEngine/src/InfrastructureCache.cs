@@ -513,6 +513,7 @@ namespace RALROVO.Db.Server.Engine {
                 if (m_UserVariableCache.TryGetValue(u.Id, out cache))
                 {
                     cache.PreselectVariablesByKeyValues(result, parts, MatchLevel.UserMatches);
+                    if (result.Count == 0) result.AddRange(cache.AllVariables);
                 }
                 filterText = filterText.Substring(parts[0].Length).TrimStart(new char[0]);
                 if (filterText.StartsWith("AND")) filterText = filterText.Substring("AND".Length).TrimStart(new char[0]);
@@ -570,9 +571,17 @@ namespace RALROVO.Db.Server.Engine {
                 {
                     string filterText = inMsg.FilterText;
                     var preselectedQuery = PreselectVariablesByKeyValues_ReqReadConfLock(ref filterText);
-                    if (preselectedQuery.Count > 0)
+                    if (preselectedQuery.Count > 0 || filterText != inMsg.FilterText)
                     {
-                        query = preselectedQuery;
+                        if (!string.IsNullOrEmpty(inMsg.UserId))
+                        {
+                            Guid restrictedUserId = XmlConvert.ToGuid(inMsg.UserId);
+                            query = preselectedQuery.Where(x => x.UserId == restrictedUserId);
+                        }
+                        else
+                        {
+                            query = preselectedQuery;
+                        }
                     }
                     StringBuilder sb = new StringBuilder();
                     FilterEvaluator filterEval = new FilterEvaluator(filterText);
