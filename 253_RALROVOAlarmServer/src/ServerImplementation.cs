@@ -172,7 +172,7 @@ namespace RALROVO.AlarmServer
 
 			// Init monitoring
 			m_ServerMonitoringValues = new ValuesStore(RALROVO.Core.Configuration.AppSettingsGetter.GetString("ServerMonitoringServerName", "SCADA Server"));
-			m_ServerMonitoringDataServer = new DataServer(this.m_ServerMonitoringValues, RALROVO.Core.Configuration.AppSettingsGetter.GetString("ServerMonitoringUserName", "admin"), RALROVO.Core.Configuration.AppSettingsGetter.GetString("ServerMonitoringPassword", "rw"));
+			m_ServerMonitoringDataServer = new DataServer(this.m_ServerMonitoringValues, RALROVO.Core.Configuration.AppSettingsGetter.GetString("ServerMonitoringUserName", "admin"), RALROVO.Core.Configuration.AppSettingsGetter.GetString("ServerMonitoringPassword", Guid.NewGuid().ToString("N")));
 			m_ServerMonitoringValues.SetValue(ServerMonitoringLicensedAlarmPointsCount, AlarmPointLicenseLimitCount);
 			m_ServerMonitoringValues.SetValue(ServerMonitoringLicenseExpiration, LicenseValidity);
 

@@ -270,7 +270,7 @@ namespace RALROVO.Db.Server.Engine
 			// Init monitoring
 			m_PendingRequestCounter=new ServerRequestCounter();
 			ServerMonitoringValues=new ValuesStore(AppSettingsGetter.GetString("ServerMonitoringServerName","JalmeDor DB Server"));
-			m_ServerMonitoringDataServer=new DataServer(ServerMonitoringValues,AppSettingsGetter.GetString("ServerMonitoringUserName","admin"),AppSettingsGetter.GetString("ServerMonitoringPassword","rw"));
+			m_ServerMonitoringDataServer=new DataServer(ServerMonitoringValues,AppSettingsGetter.GetString("ServerMonitoringUserName","admin"),AppSettingsGetter.GetString("ServerMonitoringPassword",Guid.NewGuid().ToString("N")));
 			m_NextServerMonitoringKick=DateTime.MinValue;
 			#endregion
 			// Administration server

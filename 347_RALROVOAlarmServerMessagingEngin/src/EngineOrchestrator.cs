@@ -322,10 +322,10 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2 {
             m_AsLoader = GetASDSLoader();
 
             m_MonitoringValues = new ValuesStore(clientInstanceId);
-            // Monitoring credentials come from app settings, with built-in values used when the
-            // keys are absent.
+            // Monitoring credentials come from app settings; without a password key nobody can
+            // log in, as the password is then random.
             string userName = AppSettingsGetter.GetString("ServerMonitoringUserName", "admin");
-            string password = AppSettingsGetter.GetString("ServerMonitoringPassword", "rw");
+            string password = AppSettingsGetter.GetString("ServerMonitoringPassword", Guid.NewGuid().ToString("N"));
             m_MonitoringDataServer = new DataServer(m_MonitoringValues, userName, password);
         }
 
