@@ -101,13 +101,15 @@ namespace RALROVO.Db.Server.Engine.Variables {
 		}
 		internal bool EvaluateVariable(CachedVariable cached) {
 			bool lastBlockOrResult = false;
+			bool hasOrPart = false;
 			if (m_CheckUserGuid) {
 				if (cached.UserId != m_UserGuid) {
 					return false;
 				}
 			}
 			// Every AND part must hold, and at least one OR part must hold. A filter with only AND
-			// parts therefore never matches, because the OR result stays false.
+			// parts therefore never matches, because the OR result stays false, unless its user
+			// part became the user id check.
 			for (int i = 0; i < m_FilterParts.Length; i++) {
 				FilterPart filterPart = m_FilterParts[i];
 				// jaky je aktualni operand?
@@ -119,9 +121,10 @@ namespace RALROVO.Db.Server.Engine.Variables {
 					}
 				} else if (filterPart.Operation == FilterOperation.OR) {
 					lastBlockOrResult |= evaluation;
+					hasOrPart = true;
 				}
 			}
-			return lastBlockOrResult;
+			return lastBlockOrResult || (m_CheckUserGuid && !hasOrPart);
 		}
 
 		private static readonly char[] m_TrimContentChars = new char[] { '[', ']' };
