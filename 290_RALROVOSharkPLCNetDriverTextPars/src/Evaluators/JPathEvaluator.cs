@@ -20,8 +20,8 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
     public class JPathEvaluator : TextEvaluatorBase
     {
         /// <summary>
-        /// Nesting depth is used directly as an index into m_Stack, so a reply nested deeper than
-        /// this overruns the stack.
+        /// Nesting depth is used directly as an index into m_Stack, so tokens of a reply nested
+        /// deeper than this are skipped.
         /// </summary>
         private const int MaxStackCount = 64;
 
@@ -77,6 +77,10 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
             while (reader.ReadSafe(false))
             {
                 var depth = reader.CurrentDepth;
+                if (depth >= stack.Length)
+                {
+                    continue;
+                }
 
                 switch (reader.TokenType)
                 {
