@@ -88,7 +88,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
                                 break;
                             }
 
-                            this.m_Matches[this.m_MatchCount] = resultIterator.Current;
+                            this.m_Matches[this.m_MatchCount] = resultIterator.Current.Clone();
                             ++this.m_MatchCount;
                         }
 
