@@ -565,6 +565,10 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser
                     {
                         ResponseHeaders[kvp.Key] = kvp.Value.ToArray();
                     }
+                    foreach (var kvp in response.Content.Headers)
+                    {
+                        ResponseHeaders[kvp.Key] = kvp.Value.ToArray();
+                    }
                 }
             }
 
