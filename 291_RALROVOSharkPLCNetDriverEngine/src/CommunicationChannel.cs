@@ -142,9 +142,9 @@ namespace RALROVO.SharkPLC.NetDriver.Engine
                 }
                 else
                 {
-                    // The reply reports the full buffer length, 10240, not the capped size chosen
+                    // The reply reports the capped size chosen
                     // for the responder.
-                    return (responder, CommunicationFrame.CreateSetChannelTypeResponse((uint)bufferForResponseFrame.Length, bufferForResponseFrame), channelType);
+                    return (responder, CommunicationFrame.CreateSetChannelTypeResponse(maxPacketSize, bufferForResponseFrame), channelType);
                 }
             }
             else
