@@ -430,10 +430,9 @@ namespace RALROVO.SCADA.Server.Data
                                 catch (Exception e)
                                 {
                                     diagDatapoint.SetStatus(DiagStatus.Error, e);
-                                    // The first data point whose start throws ends the start loop
-                                    // for this project. Later points stay without StartPhase and
-                                    // Running.
-                                    break;
+                                    // A data point whose start throws stays without StartPhase and
+                                    // Running. The start loop goes on with the later points.
+                                    continue;
                                 }
                             }
                         }
@@ -1096,15 +1095,29 @@ namespace RALROVO.SCADA.Server.Data
                     }
 
                     // Each batch gets a budget of 1800 ms from when this method was entered.
-                    // Actions reached after that point are not invoked, and they are not put back,
-                    // because the queue was already cleared above.
+                    // Actions reached after that point are not invoked in this batch. They are put
+                    // back into the queue for a later call.
                     DateTime timeLimit = execTime.AddMilliseconds(1800);
 
                     foreach (var action in toRun)
                     {
                         if (DateTime.UtcNow < timeLimit)
                         {
-                            action.Item2();
+                            try
+                            {
+                                action.Item2();
+                            }
+                            catch (Exception ex)
+                            {
+                                ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, "Execute waiting actions error " + ex.Message);
+                            }
+                        }
+                        else
+                        {
+                            lock (queue.m_WaitingPendingActions_ReqLock)
+                            {
+                                queue.m_WaitingPendingActions_ReqLock.Add(action);
+                            }
                         }
                     }
                 }
