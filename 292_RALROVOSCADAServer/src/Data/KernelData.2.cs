@@ -232,7 +232,7 @@ namespace RALROVO.SCADA.Server.Data
 
                     // -1 tells the client that every descriptor was examined and there is no
                     // further page.
-                    if (currentOffset == dpDesc.Length)
+                    if (dpDesc == null || currentOffset == dpDesc.Length)
                         currentOffset = -1;
 
                     // The hash of the user's rights changes goes with the values so the client can
@@ -311,7 +311,7 @@ namespace RALROVO.SCADA.Server.Data
                         if (includedDps != null)
                         {
                             var userRightsChangesHash = UserRightsChangesCache.GetInstance.GetUserProjectsDPRightsChangesHash(principalState.Principal.Id, dataContext.ProjectId).Item1;
-                            wholeResponse.Values.Add(new DataPointValues(dataContext.ProjectId, dataContext.ProjectData.DataVersion, currentServerTime,
+                            wholeResponse.Values.Add(new DataPointValues(dataContext.ProjectId, userRightsChangesHash, currentServerTime,
                                 includedDps.ToArray(), propsToSerialize));
                         }
                     }
