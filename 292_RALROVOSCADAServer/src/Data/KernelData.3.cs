@@ -229,7 +229,7 @@ namespace RALROVO.SCADA.Server.Data
 
                 // Provider still undefined.
                 // Next try project default provider.
-                if (providerId == Guid.Empty)
+                if (actualProviders == null || actualProviders.Count == 0)
                 {
                     List<Guid> providerIds =
                         Core.Configuration.AppSettingsGetter.GetString("DefaultHistoryValuesProviderIdList",
