@@ -304,6 +304,7 @@ namespace RALROVO.SCADA.Server.Data
                             catch (Exception ex)
                             {
                                 diagProj.SetStatus(DiagStatus.Error, ex, $"Unload failed ({ctx}).");
+                                throw;
                             }
                         }
                     )
