@@ -463,10 +463,9 @@ namespace RALROVO.SCADA.Server.Favorites
                 foreach (var item in input.ItemsToSet)
                 {
                     var setItem = new FavoriteRecord(item, true);
-                    // Duplicates within the same input are not detected against each other here.
-                    // Only existing rows are checked, so the batch insert below may hit a unique
-                    // key violation.
-                    if (existingRecords.ContainsKey(setItem) == false)
+                    // Items are checked against existing rows and against items already queued
+                    // from the same input, so the batch insert gets each key once.
+                    if (existingRecords.ContainsKey(setItem) == false && itemsToAdd.Contains(setItem) == false)
                     {
                         itemsToAdd.Add(setItem);
                     }
@@ -531,7 +530,7 @@ namespace RALROVO.SCADA.Server.Favorites
                 r.Set("user_name", identity.Name);
                 foreach (var columnName in columns)
                 {
-                    if (record.TryGetValue(columnName, out var oldValue))
+                    if (columnName != "user_domain" && columnName != "user_name" && record.TryGetValue(columnName, out var oldValue))
                     {
                         r.Set(columnName, oldValue);
                     }
@@ -573,7 +572,7 @@ namespace RALROVO.SCADA.Server.Favorites
                     r.Set("user_name", identity.Name);
                     foreach (var columnName in columns)
                     {
-                        if (record.TryGetValue(columnName, out var oldValue))
+                        if (columnName != "user_domain" && columnName != "user_name" && record.TryGetValue(columnName, out var oldValue))
                         {
                             r.Set(columnName, oldValue);
                         }
