@@ -110,7 +110,7 @@ namespace RALROVO.SCADA.Server.Kernel
             try
             {
               // An exception from one action is logged and does not stop the remaining actions.
-              action.Execute();
+              action.CheckSchedulePeriodAndPossiblyExecute(DateTime.UtcNow);
             }
             catch(Exception ex)
             {
