@@ -405,7 +405,7 @@ namespace RALROVO.SCADA.Server.ProjectStorage
       if (res.ProjectStorageResultCode != ProjectStorageResultCode.OK)
         throw new Exception(string.Format("Loading projects error. {0}", res));
 
-      Func<Guid, string> projectGetter = m_KernelImplementation.CreateProjectGetter(p => p.Domain);
+      Func<Guid, string> projectGetter = m_KernelImplementation?.CreateProjectGetter(p => p.Domain) ?? (id => null);
       return ProjectStorageConverters.ConvertProjectList(res.Response.Projects, projectGetter);
     }
 
