@@ -91,7 +91,7 @@ namespace RALROVO.SCADA.Server.Kernel
             var chart = charts?[chartId];
             if (chart == null)
                 throw new ArgumentException("Chart not found: " + chartId);
-            // The caller's own chart rights (the cached charts may hold another principal's table).
+            // The caller's own chart rights (the cached charts are shared by all principals).
             var principal = principalState.Principal;
             var chartRights = new RALROVO.Core.Access.Control.GenericEffectiveRightsTable(RALROVO.Core.Access.Control.TaggableGroupPermissionCalculation<TaggableChartItem>.CalculateRightsWithExternalDomainRights(
                 principal, charts.Charts, charts.ChartGroups, true, false, principal.TransformExternalPermissions(Runtime.ScadaExternalPermissions.ChartMapping), CreateProjectGetter<string>(p => p.Domain)));

@@ -293,13 +293,13 @@ namespace RALROVO.SCADA.Server.Runtime
             var projectCharts = projectChartsGetter(projectId);
             if (projectCharts != null)
             {
-                // The chart rights table is built only if absent and then stored on the shared
-                // ProjectCharts object. Later recounts reuse it until something resets it to null.
-                if (projectCharts.ChartRightsTable == null)
+                // The chart rights table is built for this user on every recount and kept local,
+                // because the ProjectCharts object is shared by all users.
+                Core.Access.Control.GenericEffectiveRightsTable chartRightsTable;
                 {
                     var extPermissions = principalState.Principal.TransformExternalPermissions(ScadaExternalPermissions.ChartMapping);
 
-                    projectCharts.ChartRightsTable = new Core.Access.Control.GenericEffectiveRightsTable(
+                    chartRightsTable = new Core.Access.Control.GenericEffectiveRightsTable(
                         RALROVO.Core.Access.Control.TaggableGroupPermissionCalculation<RALROVO.SCADA.Shared.History.Chart.TaggableChartItem>.CalculateRightsWithExternalDomainRights(
                             principalState.Principal, projectCharts.Charts, projectCharts.ChartGroups,
                             true, false, extPermissions, ServerEnvironment.CreateProjectGetter<string>(p => p.Domain)));
@@ -308,7 +308,7 @@ namespace RALROVO.SCADA.Server.Runtime
                 foreach (var curChart in projectCharts.Charts)
                     foreach (var p in ChartPermissionItem.AllAvailablePermissionItemPrototypes)
                     {
-                        var pg = projectCharts.ChartRightsTable.PermissionGranted(curChart, p);
+                        var pg = chartRightsTable.PermissionGranted(curChart, p);
                         projectChartsRightsStringBuilder.Append(pg);
                     }
 
