@@ -135,6 +135,7 @@ namespace RALROVO.SCADA.Server
                             // The stream is rewound again so the normalized template is written
                             // from the start of the same buffer.
                             memoryStream.Position = 0L;
+                            memoryStream.SetLength(0L);
                             // A chart without an Id gets a fresh Guid. The Id serves both as the
                             // chart key and as the storage file name, so it must not be empty.
                             if (chartTemplate.Id == Guid.Empty)
