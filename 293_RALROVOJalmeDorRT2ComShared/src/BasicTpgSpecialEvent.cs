@@ -114,6 +114,11 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
             actual_start_month = StartMonth.HasValue ? StartMonth.Value : now.Month;
             actual_end_year = EndYear.HasValue ? EndYear.Value : now.Year;
             actual_end_month = EndMonth.HasValue ? EndMonth.Value : now.Month;
+            if (!StartYear.HasValue && !EndYear.HasValue && actual_end_month < actual_start_month)
+            {
+                if (now.Month <= actual_end_month) actual_start_year--;
+                else actual_end_year++;
+            }
             switch (Kind)
             {
                 case SpecialEventKind.FixedDay:
@@ -162,7 +167,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
         private static int GetSetBitIndex(int n, int setBitOrder)                          
         {
             int index = 0;
-            int setBit = 1;
+            int setBit = 0;
             for (int i = 0; i < 32; i++)
             {
                 if (((n >> i) & 1) == 1)
