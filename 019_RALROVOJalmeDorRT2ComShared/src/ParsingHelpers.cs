@@ -428,12 +428,11 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 
             int bytesLength = bytes.Length;
 
-            // A length of 0 means the whole buffer. A nonzero length is treated as an end index,
-            // because the loop below starts at offset and stops at bytesLength; it is not a count
-            // from offset.
+            // A length of 0 means the whole buffer. A nonzero length counts bytes from offset,
+            // because the loop below starts at offset and stops at bytesLength.
             if (length != 0)
             {
-                bytesLength = Math.Min(length, bytes.Length);
+                bytesLength = Math.Min(offset + length, bytes.Length);
             }
 
             char[] HexChars = "0123456789ABCDEF".ToCharArray();
@@ -446,7 +445,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
             int lineLength = firstBlockColumn + bytesPerLine + Environment.NewLine.Length;
             // The line buffer is reused for every row. Every column written in the inner loop is
             // overwritten each row, so no stale characters carry over.
-            char[] line = (new String(' ', lineLength - 2) + Environment.NewLine).ToCharArray();
+            char[] line = (new String(' ', lineLength - Environment.NewLine.Length) + Environment.NewLine).ToCharArray();
             StringBuilder result = new StringBuilder((bytesLength + bytesPerLine - 1) / bytesPerLine * lineLength);
 
             for (int i = offset; i < bytesLength; i += bytesPerLine)

@@ -275,7 +275,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 			int bytesLength = bytes.Length;
 
 			if (length != 0)
-				bytesLength = Math.Min(length, bytes.Length);
+				bytesLength = Math.Min(offset + length, bytes.Length);
 
 			char[] HexChars = "0123456789ABCDEF".ToCharArray();
 
@@ -298,7 +298,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 
 			// One line buffer is reused for every line; cells past the end are blanked so text
 			// from the previous line does not remain.
-			char[] line = (new String(' ', lineLength - 2) + Environment.NewLine).ToCharArray();
+			char[] line = (new String(' ', lineLength - Environment.NewLine.Length) + Environment.NewLine).ToCharArray();
 
 			var expectedLines = (bytesLength + bytesPerLine - 1) / bytesPerLine;
 
