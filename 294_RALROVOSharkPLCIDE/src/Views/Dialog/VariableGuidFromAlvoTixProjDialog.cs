@@ -49,6 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
     public class VariableItemView : TreeModelViewModel<VariableItemModel>, IFlatViewItem<VariableItemView, VariableGuidFromAlvoTixProjDialog>
     {
         private IDisposable m_Subscription;
+        private List<VariableItemView> m_ChildrenSnapshot = new List<VariableItemView>();
         private static int m_AbsoluteOrderCounter = 0;
 
         public string Name => WrappedItem.Name;
@@ -77,6 +78,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             ChildrenCreated = 
                 delegate
                 {
+                    m_ChildrenSnapshot = Children.Cast<VariableItemView>().ToList();
                     // The three handlers cover a single add, a single remove and a reset of
                     // Children.
                     m_Subscription = Children.AddCollectionChangedHandler(
@@ -90,6 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                                 if(root != null)
                                     ((VariableItemView)x).AddSelfAndVisibleChildren(root);
                             }
+                            m_ChildrenSnapshot = Children.Cast<VariableItemView>().ToList();
                             RaisePropertyChanged("IsExpandable");
                         },
                         x =>
@@ -100,22 +103,25 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                                 if(root != null)
                                     ((VariableItemView)x).RemoveSelfAndVisibleChildren(root);
                             }
+                            m_ChildrenSnapshot = Children.Cast<VariableItemView>().ToList();
                             if(IsExpandable)
                                 RaisePropertyChanged("IsExpandable");
                         },
                         delegate
                         {
-                            // On a reset the flat rows under this node are rebuilt from the
-                            // current Children.
+                            // On a reset the rows of the previous children are removed and rows
+                            // for the current Children are added.
                             if(IsExpanded)
                             {
                                 VariableGuidFromAlvoTixProjDialog root = ((IChild<object>)this).GetPredecessor<VariableGuidFromAlvoTixProjDialog>();
                                 if(root != null)
                                 {
-                                    RemoveVisibleChildren(root);
+                                    foreach(VariableItemView child in m_ChildrenSnapshot)
+                                        child.RemoveSelfAndVisibleChildren(root);
                                     AddVisibleChildren(root);
                                 }
                             }
+                            m_ChildrenSnapshot = Children.Cast<VariableItemView>().ToList();
                             RaisePropertyChanged("IsExpandable");
                         }
                     );
