@@ -157,7 +157,7 @@ namespace RALROVO.Controls.Wpf
                     int start = lastIndex < newIndex ? lastIndex : newIndex;
                     int end = lastIndex > newIndex ? lastIndex : newIndex;
 
-                    for (int i = start; i <= end; i++)
+                    for (int i = start; start >= 0 && i <= end; i++)
                     {
                         TreeListViewItem container = (TreeListViewItem)FlatenedView[i].ParentItemsControl.
                                 ItemContainerGenerator.ContainerFromItem(FlatenedView[i].Item);
@@ -421,14 +421,14 @@ namespace RALROVO.Controls.Wpf
             ScrollBar horizSB = (ScrollBar)this.GetTemplateChild("PART_HorizontalScrollBar");
 
             Vector diff = this.m_startDragPoint - e.GetPosition(this);
-            // A drag starts only when both axes pass the system threshold, so a purely horizontal
-            // or vertical move never starts one.
+            // A drag starts when either axis passes the system threshold, so a purely horizontal
+            // or vertical move also starts one.
             if (e.LeftButton == MouseButtonState.Pressed
                 && SelectedItem != null
                 && horizSB != null && !horizSB.IsMouseOver
                 && vertSB != null && !vertSB.IsMouseOver
-                && Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance
-                && Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance)
+                && (Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance
+                || Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance))
             {
                 PrepareDragArgs args = new PrepareDragArgs();
                 args.DraggedItem = SelectedItem;
