@@ -45,15 +45,6 @@ namespace RALROVO.Controls.Wpf
                             bSel.Path = new PropertyPath("IsSelected");
                             bSel.Mode = BindingMode.TwoWay;
                             BindingOperations.SetBinding(me, TreeListViewItem.IsSelectedProperty, bSel);
-                            // Each View change adds another pair of value-changed handlers on the
-                            // same item; the descriptor keeps a strong reference to the item
-                            // through them.
-                            DependencyPropertyDescriptor.FromProperty(TreeListViewItem.IsSelectedProperty, typeof(TreeListViewItem)).AddValueChanged(me, (object Sender, EventArgs EventData) =>
-                            {
-                            });
-                            DependencyPropertyDescriptor.FromProperty(TreeListViewItem.IsExpandedProperty, typeof(TreeListViewItem)).AddValueChanged(me, (object Sender, EventArgs EventData) =>
-                            {
-                            });
                         })
             ));
         /// <summary>
