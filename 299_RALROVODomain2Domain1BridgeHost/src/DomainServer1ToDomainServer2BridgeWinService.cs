@@ -35,8 +35,8 @@ namespace RALROVO.Domain2.Domain1Bridge.Host
 			Run(service);
 		}
 		/// <summary>
-		/// Failures are logged but never rethrown, so the service still reports as started even
-		/// when the bridge did not start.
+		/// Failures are logged and rethrown, so the service manager sees that the bridge did not
+		/// start.
 		/// </summary>
 		protected override void OnStart(string[] args)
 		{
@@ -52,10 +52,12 @@ namespace RALROVO.Domain2.Domain1Bridge.Host
 			catch (AddressAccessDeniedException e)
 			{
 				BridgeTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Critical, 0, "Zalnofen Domain Server cannot be started - the process must have rights for HTTP server communication: {0}", e.ToString()); ;
+				throw;
 			}
 			catch (Exception e)
 			{
 				BridgeTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Critical, 0, "Domain server cannot be started: {0}", e.ToString());
+				throw;
 			}
 			finally
 			{
