@@ -81,6 +81,11 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase
 				this.m_BarrierCollection.Clear();
 				this.PerObjectState.Clear();
 			}
+			else
+			{
+				this.m_BarrierCollection.Remove(o);
+				this.PerObjectState.Remove(o);
+			}
 		}
 	}
 }
