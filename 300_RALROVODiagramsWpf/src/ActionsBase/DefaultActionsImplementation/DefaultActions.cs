@@ -15,7 +15,7 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
         Delete = 2,
         Zoom = 4,
         Resize = 8,
-        RubberBand = 15,
+        RubberBand = 128,
         Select = 16,
         Scale = 32,
         Rotate = 64
