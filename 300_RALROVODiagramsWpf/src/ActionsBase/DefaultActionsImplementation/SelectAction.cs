@@ -105,8 +105,13 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
         {
             // Check if the Action for the object has been started
             CheckAction(o);
-            // Unlike the other overloads, this one leaves the highlight state unchanged.
+            // Like the other overloads, the highlight follows the selection count.
             DiagramComponent.LogicalSelection.PerformSelectOperation(elem, selKind, selType);
+
+            if (DiagramComponent.LogicalSelection.Count == 0)
+                DiagramComponent.SetSelectedHighlightEnabled(DiagramComponent.DiagramTree, false);
+            else
+                DiagramComponent.SetSelectedHighlightEnabled(DiagramComponent.DiagramTree, true);
         }
 
         /// <summary>

@@ -91,12 +91,20 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
         }
 
         /// <summary>
-        /// This overload does no filtering and does not update the highlight.
+        /// This overload does no filtering; the highlight follows the selection count as in the others.
         /// </summary>
         public void DoSelect(DependencyObject o, DependencyObject elem, SelectedSetOperationKind selKind, SelectType selType)
         {
             CheckAction(o);
             DiagramComponent.LogicalSelection.PerformSelectOperation(elem, selKind, selType);
+            if (DiagramComponent.LogicalSelection.Count == 0)
+            {
+                DiagramComponent.SetSelectedHighlightEnabled(DiagramComponent.DiagramTree, false);
+            }
+            else
+            {
+                DiagramComponent.SetSelectedHighlightEnabled(DiagramComponent.DiagramTree, true);
+            }
         }
 
         public void Select(DependencyObject o, DependencyObject elem, SelectedSetOperationKind selKind, SelectType selType)
