@@ -168,9 +168,8 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
                 }
                 if(m_CenterKind != CenteredLocationKind.E && m_CenterKind != CenteredLocationKind.W)
                 {
-                    // Y is snapped with the horizontal snap too, so both axes use the same
-                    // spacing.
-                    relativeSzChangeFinal.Y += grid.SnapHorizontal(newCenterPosition.Y) - newCenterPosition.Y;
+                    // Y is snapped with the vertical snap, so each axis uses its own spacing.
+                    relativeSzChangeFinal.Y += grid.SnapVertical(newCenterPosition.Y) - newCenterPosition.Y;
                 }
             }
 
