@@ -127,8 +127,8 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase.DefaultActionsImplementation
                 }
                 if (m_CenterKind != CenteredLocationKind.E && m_CenterKind != CenteredLocationKind.W)
                 {
-                    // The vertical axis is snapped with the horizontal snap too.
-                    relativeSzChanged.Y += grid.SnapHorizontal(newCenterPosition.Y) - newCenterPosition.Y;
+                    // The vertical axis is snapped with the vertical snap.
+                    relativeSzChanged.Y += grid.SnapVertical(newCenterPosition.Y) - newCenterPosition.Y;
                 }
             }
 
