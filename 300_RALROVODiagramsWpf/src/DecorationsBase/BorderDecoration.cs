@@ -68,6 +68,17 @@ namespace RALROVO.Diagrams.Wpf.DecorationsBase
 
         protected override void OnRender(DrawingContext drawingContext)
         {
+            // Drawn before the border and only outside the tree area, so the border and the tree
+            // area stay visible.
+            if (OuterAreaBrush != null)
+            {
+                // Covers the element from its origin to ActualWidth by ActualHeight, less the tree area.
+                Geometry outerArea = new CombinedGeometry(GeometryCombineMode.Exclude,
+                    new RectangleGeometry(new Rect(new Point(0, 0), new Point(ActualWidth, ActualHeight))),
+                    new RectangleGeometry(new Rect((Point)DiagramTreeOffset, DiagramTreeSize)));
+                drawingContext.DrawGeometry(OuterAreaBrush, null, outerArea);
+            }
+
             if (BorderBrush != null)
             {
                 Rect innerRect = new Rect((Point)DiagramTreeOffset, DiagramTreeSize);
@@ -77,15 +88,6 @@ namespace RALROVO.Diagrams.Wpf.DecorationsBase
                 Pen borderPen = new Pen(BorderBrush, 1);
                 drawingContext.DrawRectangle(null, borderPen, innerRect);
             }
-
-            // Drawn after the border and across the whole element, so this rectangle lies on top
-            // of the border and the tree area.
-            if (OuterAreaBrush != null)
-            {
-                // Covers the element from its origin to ActualWidth by ActualHeight.
-                drawingContext.DrawRectangle(OuterAreaBrush, null,
-                    new Rect(new Point(0, 0), new Point(ActualWidth, ActualHeight)));
-            }            
         }
 
         protected override Size MeasureOverride(Size availableSize)
