@@ -18,6 +18,7 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
         private ObservableCollectionEx<Point> m_Points;
         private double m_ArcMaxSize;
         private GeneralTransform m_Transform;
+        private System.Collections.Specialized.NotifyCollectionChangedEventHandler m_Rebuild;
 
         protected PathGeometry Geometry
         {
@@ -34,7 +35,7 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
         public double ArcMaxSize
         {
             get { return m_ArcMaxSize; }
-            set { m_ArcMaxSize = value; }
+            set { m_ArcMaxSize = value; m_Rebuild(m_Points, null); }
         }
         /// <summary>
         /// Falls back to identity, so Points are used as given when no transform is set.
@@ -42,7 +43,7 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
         public GeneralTransform Transform
         {
             get { return (m_Transform != null) ? m_Transform : System.Windows.Media.Transform.Identity; }
-            set { m_Transform = value; }
+            set { m_Transform = value; m_Rebuild(m_Points, null); }
         }
 
         public DiagramArcPolyLineGeometry()
@@ -62,7 +63,7 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
 
             // Rebuilds segments from Points after each change. Existing segment slots are reused,
             // and extra ones are trimmed afterwards.
-            this.Points.CollectionChanged += delegate(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+            this.Points.CollectionChanged += m_Rebuild = delegate(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
             {
                 int nsegs = 0;
                 List<Point> transPts = new List<Point>();
