@@ -242,7 +242,8 @@ namespace RALROVO.Diagrams.Wpf.GeometriesBase
       // it.
       this.m_GDrawing = new GeometryDrawing();
       this.MyGeometry = geom;
-      this.MyPen = new Pen();
+      this.MyPen = new Pen(this.Stroke, this.StrokeThickness);
+      this.m_GDrawing.Brush = this.Fill;
       // Flat caps mean GeometryScaleAction.ScaleAbsolute applies OveralTransform rather than the
       // stroke-preserving bounds transform, which requires both caps to be Round.
       this.MyPen.StartLineCap = PenLineCap.Flat;
