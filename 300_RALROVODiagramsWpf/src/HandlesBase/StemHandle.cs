@@ -43,9 +43,9 @@ namespace RALROVO.Diagrams.Wpf.HandlesBase
         static private object CoerceSize(DependencyObject o, Object value)
         {
             StemHandle s = (StemHandle)o;
-            // Example: X1 (10,10) and X2 (40,30) give Size 30x20. Size cannot be negative, so X2
-            // must not lie left of or above X1.
-            return new Size(s.X2.X - s.X1.X, s.X2.Y - s.X1.Y);
+            // Example: X1 (10,10) and X2 (40,30) give Size 30x20. Size cannot be negative, so a
+            // negative difference is taken as zero.
+            return new Size(Math.Max(0, s.X2.X - s.X1.X), Math.Max(0, s.X2.Y - s.X1.Y));
         }
         static StemHandle()
         {
