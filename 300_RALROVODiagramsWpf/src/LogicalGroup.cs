@@ -44,7 +44,7 @@ namespace RALROVO.Diagrams.Wpf
 
         /// <summary>
         /// Rebuilds only the chained matrix: the group's own matrix is kept and the parent's
-        /// chained matrix is prepended, so the parent's transform is applied first. With no parent
+        /// chained matrix is appended, so the group's own transform is applied first. With no parent
         /// the chain equals the own matrix.
         /// </summary>
         public void ParentTransformChanged()
@@ -53,7 +53,7 @@ namespace RALROVO.Diagrams.Wpf
             var transform = CachedTransform.Matrix;
 
             if (parent != null)
-                transform.Prepend(parent.CachedChainedTransform.Value);
+                transform.Append(parent.CachedChainedTransform.Value);
 
             CachedChainedTransform.Matrix = transform;
 
