@@ -87,16 +87,16 @@ namespace RALROVO.Diagrams.Wpf.Persistence
       nmgr.AddNamespace("diagram", nameSpace);
       var nl = diagramRepresentation.SelectNodes("//diagram:xaml", nmgr);
       // sort the readed items according to their zOrders.
-      var orderedItems = new SortedList<int, object>();
+      var orderedItems = new List<KeyValuePair<int, object>>();
       foreach (var node in nl)
       {
         var Hostnode = node.ParentElement;
         var rd = node.GetChildElement(0).GetXmlReader();
         var obj = XamlReader.Load(rd);
-        orderedItems.Add(Panel.GetZIndex(obj as UIElement), obj);
+        orderedItems.Add(new KeyValuePair<int, object>(Panel.GetZIndex(obj as UIElement), obj));
         table.Add(Hostnode.GetGuidFromAttribute(ElIdName, Guid.Empty), obj);
       }
-      foreach (FrameworkElement o in orderedItems.Values)
+      foreach (FrameworkElement o in orderedItems.OrderBy(p => p.Key).Select(p => p.Value))
       {
         DiagramComponent.DiagramTree.Layers[0].AddElement(o);
       }
