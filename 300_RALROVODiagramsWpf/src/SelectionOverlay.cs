@@ -32,10 +32,15 @@ namespace RALROVO.Diagrams.Wpf
 
         protected override void OnPropertyChangedOverride(DependencyPropertyChangedEventArgs e)
         {
-            // Child is null until a decoration property has been set, so EditMode should be set
-            // after the template or content.
-            if (e.Property == EditModeProperty)
+            // Child is null until a decoration property has been set; OnChildCreated then passes
+            // the EditMode set before it on.
+            if (e.Property == EditModeProperty && Child != null)
                 SetEditMode(Child, (bool)e.NewValue);
+        }
+
+        protected override void OnChildCreated()
+        {
+            SetEditMode(Child, EditMode);
         }
 
 
