@@ -10,13 +10,12 @@ namespace RALROVO.Diagrams.Wpf.Tools
 
         internal void RaiseOpenedItemsFilter(ToolEnvironmentBase env)
         {
-            // Nothing is retargeted when no filter handler is attached.
-            if (OpenedItemsFilter != null)
+            // Items are retargeted whether or not a filter handler is attached.
                 foreach (DependencyObject itm in Items)
                 {
                     // The filter runs before the retargeting, so a handler can change an item's
                     // ItemTargetType and affect how it is routed.
-                    OpenedItemsFilter(env, itm);
+                    if (OpenedItemsFilter != null) OpenedItemsFilter(env, itm);
                     switch (GetItemTargetType(itm))
                     {
                         case ItemTargetType.DiagramComponent:
