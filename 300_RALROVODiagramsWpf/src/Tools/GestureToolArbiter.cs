@@ -387,8 +387,10 @@ namespace RALROVO.Diagrams.Wpf.Tools {
 		#region Handles management 
 
 		protected void UpdateCurrentSetHandles() {
-			// This throws when no current set exists, because the pool property is then null.
-			// Callers check CurrentGestureSet first.
+			// Nothing is updated when no current set exists, because the pool property is then null.
+			if(CurrentManipulatingGesturesPool == null) {
+				return;
+			}
 			foreach(IGestureTool t in CurrentManipulatingGesturesPool) {
 				if(t is IHandleProvider) {
 					UpdateHandles(t);
