@@ -95,6 +95,7 @@ namespace RALROVO.Diagrams.Wpf.Tools.GesturesBase
 			{
 				this.m_CurrentManipulator.EndAction(null);
 				this.m_CurrentManipulator.HighLight = false;
+				this.m_Manipulating = false;
 			}
 			else
 			{
