@@ -141,6 +141,10 @@ namespace RALROVO.Diagrams.Wpf.Tools.GesturesBase
                     HasStopped = true;
                 }
             }
+            else if (m_pressed && !TestButtons(e))
+            {
+                m_pressed = false;
+            }
         }
 
         public override void OnReset()
