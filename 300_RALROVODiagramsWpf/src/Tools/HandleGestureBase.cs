@@ -141,8 +141,7 @@ namespace RALROVO.Diagrams.Wpf.Tools
 					else
 						EndAction(e);
 
-					
-
+					HasStopped = true;
 				}
 			}
 			else if (!TestingPhase && e.ChangedButton == MouseButton.Right)
