@@ -161,8 +161,8 @@ namespace RALROVO.Diagrams.Wpf
             bool indiagramA = DiagramComponent.IsInDiagram(A) && !DiagramComponent.IsInTree(A);
             bool indiagramB = DiagramComponent.IsInDiagram(B) && !DiagramComponent.IsInTree(B);
 
-            // When A is not in the diagram, chainedA is returned unchanged, which is A's chained
-            // transform alone with no relation to B.
+            // When A is not in the diagram, A's chained transform is carried into B's frame,
+            // passing from the diagram tree into the diagram first when B belongs to the diagram.
             if (indiagramA)
             {
                 if (indiagramB)
@@ -180,6 +180,16 @@ namespace RALROVO.Diagrams.Wpf
                     chainedA.Append(GetMatrixToDiagramTree(dcA));
                     chainedA.Append(chainedB);
                 }
+            }
+            else
+            {
+                chainedB.Invert();
+                if (indiagramB)
+                {
+                    // object A belongs to the diagram tree, B to the diagram
+                    chainedA.Append(GetMatrixFromDiagramTree(dcA));
+                }
+                chainedA.Append(chainedB);
             }
 
             return chainedA;
@@ -326,9 +336,13 @@ namespace RALROVO.Diagrams.Wpf
 
         public static void RemoveRotationComponent(ref Matrix m)
         {
-            // Zeroing only the off-diagonal terms keeps M11 and M22. With rotation these still
-            // hold cos times scale, so the result is not the pure scale. Example: a 90° rotation
-            // gives M11 = 0, so the element collapses.
+            // The scale is the length of each row; the second row carries the sign of the
+            // determinant so a mirrored matrix stays mirrored.
+            double sx = Math.Sqrt(m.M11 * m.M11 + m.M12 * m.M12);
+            double sy = Math.Sqrt(m.M21 * m.M21 + m.M22 * m.M22);
+            if (m.Determinant < 0) sy = -sy;
+            m.M11 = sx;
+            m.M22 = sy;
             m.M12 = 0;
             m.M21 = 0;
         }
@@ -363,10 +377,11 @@ namespace RALROVO.Diagrams.Wpf
 
         public static void RemoveScaleComponent(ref Matrix m)
         {
-            // Overwrites the diagonal with 1 and leaves the off-diagonals, so for a rotated matrix
-            // this also alters the rotation part.
-            m.M11 = 1;
-            m.M22 = 1;
+            // Divides each row by its length, so the rotation part and the offsets stay.
+            double sx = Math.Sqrt(m.M11 * m.M11 + m.M12 * m.M12);
+            double sy = Math.Sqrt(m.M21 * m.M21 + m.M22 * m.M22);
+            if (sx > 0) { m.M11 /= sx; m.M12 /= sx; } else { m.M11 = 1; }
+            if (sy > 0) { m.M21 /= sy; m.M22 /= sy; } else { m.M22 = 1; }
         }
 
         public static Transform RemoveScaleComponent(Transform tr)
