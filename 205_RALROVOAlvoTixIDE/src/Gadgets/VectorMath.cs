@@ -313,10 +313,9 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
         public static OrthoOrientation DirectionToOrientation(float dir)
         {
-            // Maps an angle in degrees to a quadrant band: 0..89 is horizontal, 90..179 vertical,
-            // 180..269 horizontal. The cast truncates toward zero, and for negative angles the
-            // remainder is zero or negative, so -90 to -179 also fall into the horizontal branch.
-            if (((int)dir/90)%2 <=0)
+            // Maps an angle in degrees to the closest orientation: rounded to the nearest multiple
+            // of 90, an even one (positive or negative) is horizontal and an odd one vertical.
+            if (Math.Abs((int)Math.Round(dir / 90.0) % 2) == 0)
             {
                 return OrthoOrientation.HORIZONTAL;
                 

@@ -113,10 +113,10 @@ namespace RALROVO.Diagrams.Wpf.Utilities
         /// <returns>HORIZONTAL for {0º, 180º} and VERTICAL for {90º, 270º}</returns>
         public static OrthoOrientation DirectionToOrientation(float dir)
         {
-            // The angle is in degrees. The cast truncates it: 0 to 89 gives HORIZONTAL and 90 to
-            // 179 gives VERTICAL. A negative value such as -100 gives -1 % 2 = -1, which is
+            // The angle is in degrees. It is rounded to the nearest multiple of 90: an odd
+            // multiple, positive or negative, gives VERTICAL and an even one gives
             // HORIZONTAL.
-            if ((((int)(dir) / 90) % 2) > 0) { return OrthoOrientation.VERTICAL; } else { return OrthoOrientation.HORIZONTAL; }
+            if ((Math.Abs((int)Math.Round(dir / 90.0) % 2)) > 0) { return OrthoOrientation.VERTICAL; } else { return OrthoOrientation.HORIZONTAL; }
         }
     }
 }
