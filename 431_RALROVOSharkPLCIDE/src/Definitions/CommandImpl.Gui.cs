@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
                             // Removal runs only after all scans finish, so the collections being
                             // walked are never changed during the walk.
                             foreach(var anch in anchorablesToRemove) {
-                                layout.RemoveChild(anch);
+                                anch.Parent.RemoveChild(anch);
                             }
 
                             // Truncating before writing keeps stale bytes from a longer old layout

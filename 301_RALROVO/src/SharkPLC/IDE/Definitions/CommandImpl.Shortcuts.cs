@@ -139,7 +139,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
               foreach (var anchorable in anchorablesToRemove)
               {
-                layout.RemoveChild(anchorable);
+                anchorable.Parent.RemoveChild(anchorable);
               }
 
               // The cleaned layout replaces the file contents. Without truncation, a shorter
