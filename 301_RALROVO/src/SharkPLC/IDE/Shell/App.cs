@@ -6,6 +6,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -275,7 +276,8 @@ namespace RALROVO.SharkPLC.IDE.Shell
       Thread.CurrentThread.CurrentCulture = cultureInfo;
       Thread.CurrentThread.CurrentUICulture = cultureInfo;
 
-      Task.Run(async () => await new Bootstrapper().Run(this, e));
+      Task.Run(async () => await new Bootstrapper().Run(this, e))
+        .ContinueWith(t => Dispatcher.BeginInvoke(new Action(() => ExceptionDispatchInfo.Capture(t.Exception.InnerException ?? t.Exception).Throw())), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs args)
