@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Shell
             this.ConfigureDefaultRegionBehaviors();
             // Everything that touches WPF objects runs on the application dispatcher, and the
             // awaited delegate finishes only after the command-line files are opened.
-            await currentApplication.Dispatcher.InvokeAsync<System.Threading.Tasks.Task>(new System.Func<System.Threading.Tasks.Task>(async delegate ()
+            await await currentApplication.Dispatcher.InvokeAsync<System.Threading.Tasks.Task>(new System.Func<System.Threading.Tasks.Task>(async delegate ()
             {
                 RALROVO.ApplicationModel.Infrastructure.GlobalContext.Container = this.Container;
                 // Captured inside the dispatcher delegate, so this is the UI thread's
