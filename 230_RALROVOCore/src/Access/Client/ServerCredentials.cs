@@ -50,8 +50,7 @@ namespace RALROVO.Core.Access.Client
         [DataMember(Name = "at", EmitDefaultValue = false)]
         public string ApplicationToken;
         /// <summary>
-        /// MobileLoginToken is in the data contract but WriteTo and ReadFrom skip it, so it is lost
-        /// through the IRalrovoSerializable path.
+        /// Mobile login token; WriteTo and ReadFrom carry it as "mt", like the data contract.
         /// </summary>
         [DataMember(Name = "mt", EmitDefaultValue = false)]
         public string MobileLoginToken;
@@ -200,6 +199,10 @@ namespace RALROVO.Core.Access.Client
             {
                 writer.WriteValueAsAttribute(AuthenticationXmlNamespace, "at", ApplicationToken);
             }
+            if (MobileLoginToken != null)
+            {
+                writer.WriteValueAsAttribute(AuthenticationXmlNamespace, "mt", MobileLoginToken);
+            }
             
             if (ImpersonationData != null)
             {
@@ -220,6 +223,7 @@ namespace RALROVO.Core.Access.Client
             PasswordEncoding = (PasswordEncoding)reader.ReadValueAsAttribute<int>(AuthenticationXmlNamespace,"pe",0);
             Token = reader.ReadValueAsAttribute<string>(AuthenticationXmlNamespace, "t", null);
             ApplicationToken = reader.ReadValueAsAttribute<string>(AuthenticationXmlNamespace, "at", null);
+            MobileLoginToken = reader.ReadValueAsAttribute<string>(AuthenticationXmlNamespace, "mt", null);
             
             ImpersonationData = reader.ReadValueAsAttribute<string>(AuthenticationXmlNamespace, "i", null);
 

@@ -169,6 +169,9 @@ namespace RALROVO.Core.Access.Client
 			if (this.ApplicationToken != null)
 				writer.WriteValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "at", this.ApplicationToken);
 
+			if (this.MobileLoginToken != null)
+				writer.WriteValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "mt", this.MobileLoginToken);
+
 			if (this.ImpersonationData != null)
 				writer.WriteValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "i", this.ImpersonationData);
 
@@ -184,6 +187,7 @@ namespace RALROVO.Core.Access.Client
 			this.PasswordEncoding = (PasswordEncoding)reader.ReadValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "pe", 0);
 			this.Token = reader.ReadValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "t", (string)null);
 			this.ApplicationToken = reader.ReadValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "at", (string)null);
+			this.MobileLoginToken = reader.ReadValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "mt", (string)null);
 			this.ImpersonationData = reader.ReadValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "i", (string)null);
 			this.Domain = reader.ReadValueAsAttribute(ServerCredentials.AuthenticationXmlNamespace, "d", (string)null);
 		}

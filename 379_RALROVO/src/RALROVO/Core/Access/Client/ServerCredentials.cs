@@ -104,6 +104,8 @@ namespace RALROVO.Core.Access.Client
         writer.WriteValueAsAttribute<String>(AuthenticationXmlNamespace, "t", Token);
       if (ApplicationToken != null)
         writer.WriteValueAsAttribute<String>(AuthenticationXmlNamespace, "at", ApplicationToken);
+      if (MobileLoginToken != null)
+        writer.WriteValueAsAttribute<String>(AuthenticationXmlNamespace, "mt", MobileLoginToken);
       
       if (ImpersonationData != null)
         writer.WriteValueAsAttribute<String>(AuthenticationXmlNamespace, "i", ImpersonationData);
@@ -116,6 +118,7 @@ namespace RALROVO.Core.Access.Client
       this.PasswordEncoding = (PasswordEncoding)reader.ReadValueAsAttribute<Int32>(AuthenticationXmlNamespace, "pe", (int)PasswordEncoding.ClearText);
       this.Token = reader.ReadValueAsAttribute<String>(AuthenticationXmlNamespace, "t", null);
       this.ApplicationToken = reader.ReadValueAsAttribute<String>(AuthenticationXmlNamespace, "at", null);
+      this.MobileLoginToken = reader.ReadValueAsAttribute<String>(AuthenticationXmlNamespace, "mt", null);
 
       this.ImpersonationData = reader.ReadValueAsAttribute<String>(AuthenticationXmlNamespace, "i", null);
     }
