@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using RALROVO.Core.Collections;
 
@@ -32,8 +33,12 @@ internal class BitAssignmentsPermissions
             if (!m_Masks_ReqOwnLock.TryGetValue(permissionItem, out long result))
             {
                 // Each new distinct item gets the next bit: the first gets 1, the second 2, the
-                // third 4. C# uses only the low six bits of a long shift count, so a 65th item
-                // would get 1 again.
+                // third 4. A long has only 64 bits, so a 65th distinct item cannot get its own bit.
+                if (m_Masks_ReqOwnLock.Count >= 64)
+                {
+                    throw new InvalidOperationException("No more than 64 distinct permission items can be assigned a bit mask.");
+                }
+
                 result = 1L << m_Masks_ReqOwnLock.Count;
                 m_Masks_ReqOwnLock.Add(permissionItem, result);
             }
