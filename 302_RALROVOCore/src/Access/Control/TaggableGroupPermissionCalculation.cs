@@ -271,6 +271,9 @@ namespace RALROVO.Core.Access.Control
 					var calculatedRights2 = CalculateRights(principal, y, true, true);
 
 					// porovname Ukly
+					if (calculatedRights1.Count != calculatedRights2.Count)
+						throw new ArgumentException();
+
 					foreach (var pair in calculatedRights1)
 					{
 						// findByKey maps an object from the x table to its counterpart in the y

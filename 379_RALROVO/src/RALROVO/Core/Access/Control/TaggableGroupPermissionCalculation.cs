@@ -238,6 +238,11 @@ namespace RALROVO.Core.Access.Control
                     IDictionary<object, Permissions> rightsX = CalculateRights(principal, x, true, true);
                     IDictionary<object, Permissions> rightsY = CalculateRights(principal, y, true, true);
 
+                    if (rightsX.Count != rightsY.Count)
+                    {
+                        throw new System.ArgumentException();
+                    }
+
                     foreach (KeyValuePair<object, Permissions> pair in rightsX)
                     {
                         // We have to search by the keys - we cannot work with identical reference (because we use deserializing and thus
