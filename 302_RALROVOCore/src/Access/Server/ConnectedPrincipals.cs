@@ -507,10 +507,10 @@ namespace RALROVO.Core.Access.Server
 				{
 					foreach (KeyValuePair<ConnectedPrincipalKey, ConnectedPrincipal> kvp in principalsToUpdate)
 					{
-						if (kvp.Value != null)
+						if (kvp.Value != null && m_ConnectedPrincipals.ContainsKey(kvp.Key))
 						{
-							// A refreshed entry is written back even if it was removed during the
-							// await, which brings it back into the cache.
+							// A refreshed entry is written back only if it is still cached, so one
+							// removed during the await stays removed.
 							m_ConnectedPrincipals[kvp.Key]= kvp.Value;
 						}
 					}
