@@ -587,7 +587,7 @@ namespace RALROVO.Core.Collections.Groups
 			{
 				currGroup.GetSubGroupOrItem( pathSeg, simpleElementSuitability, out currGroup, out currElement );
 				// A segment resolved to an element. When the transformation succeeds, that single
-				// item is returned at once. Otherwise the walk continues, with currGroup now null.
+				// item is returned at once. Otherwise an empty array is returned.
 				if( currGroup == null )
 				{
 					Tuple<bool, K> t = elementTransformation( currElement );
@@ -595,6 +595,7 @@ namespace RALROVO.Core.Collections.Groups
 					{
 						return new K[] { t.Item2 };
 					}
+					return new K[] { };
 				}
 			}
 
@@ -818,7 +819,7 @@ namespace RALROVO.Core.Collections.Groups
 
 			// Own duplicates are merged first, so each set holds distinct tags before the
 			// cross-set merge. MergeOwnTags empties the list it is given.
-			secondTagSet = MergeOwnTags( secondTagSet );
+			secondTagSet = MergeOwnTags( new List<RALROVO.Core.Extensibility.ITag>( secondTagSet ) );
 
 			if( firstTagSet == null )
 			{
@@ -828,7 +829,7 @@ namespace RALROVO.Core.Collections.Groups
 			firstTagSet = MergeOwnTags( firstTagSet );
 
 			// Copied so that removing merged tags does not change the list of the group it came
-			// from. MergeOwnTags has already emptied that original list.
+			// from.
 			secondTagSet = new List<RALROVO.Core.Extensibility.ITag>( secondTagSet ); // copy from second set
 
 			// try to merge second tags
