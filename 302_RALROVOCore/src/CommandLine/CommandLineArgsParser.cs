@@ -70,7 +70,7 @@ namespace RALROVO.Core.CommandLine
                 var comm = l.LastIndexOf('#');
 
                 // Remove comments
-                if (comm > 0 && l.IndexOf('"', comm) == -1)
+                if (comm >= 0 && l.IndexOf('"', comm) == -1)
                 {
                     l = l.Remove(comm);
                 }
