@@ -156,14 +156,18 @@ namespace RALROVO.Core.Persistence.Storage.FileSystemStorage
 
         private static void SaveContent(Content content, string fileSystemPath)
         {
-            // If the folder cannot be created, the content is silently not written, yet SaveData
-            // still goes on to save metadata and return true.
+            // If the folder cannot be created, an IOException is thrown, which SaveData reports
+            // as a failed save.
             if (CheckPath(fileSystemPath))
             {
                 using (System.IO.FileStream fileStream = new System.IO.FileStream(fileSystemPath, System.IO.FileMode.Create))
                 {
                     fileStream.Write(content.Data, 0, content.Data.Length);
                 }
+            }
+            else
+            {
+                throw new System.IO.IOException("The folder for the data cannot be created.");
             }
         }
 
@@ -322,7 +326,8 @@ namespace RALROVO.Core.Persistence.Storage.FileSystemStorage
         }
 
         /// <summary>
-        /// For a folder, this lists the names of the files directly inside it without recursing;
+        /// For a folder, this lists the names of the data files directly inside it without recursing,
+        /// skipping the metadata files;
         /// for a file, it returns just that name. GetAttributes throws when the path does not
         /// exist.
         /// </summary>
@@ -334,7 +339,9 @@ namespace RALROVO.Core.Persistence.Storage.FileSystemStorage
 
             if (attr.HasFlag(System.IO.FileAttributes.Directory))
             {
-                return System.IO.Directory.GetFiles(path).Select(x => System.IO.Path.GetFileName(x));
+                return System.IO.Directory.GetFiles(path)
+                    .Where(x => !x.EndsWith(MetadataExtension, StringComparison.Ordinal))
+                    .Select(x => System.IO.Path.GetFileName(x));
             }
             else
             {

@@ -112,6 +112,10 @@ namespace RALROVO.Core.Persistence.Storage.FileSystemStorage
                     fs.Write(content.Data, 0, content.Data.Length);
                 }
             }
+            else
+            {
+                throw new IOException("The folder for the data cannot be created.");
+            }
         }
 
         private static bool CheckPath(string fileSystemPath)
@@ -247,7 +251,7 @@ namespace RALROVO.Core.Persistence.Storage.FileSystemStorage
             var attr = File.GetAttributes(fileName);
             if (attr.HasFlag(FileAttributes.Directory))
             {
-                return Directory.GetFiles(fileName).Select(x => Path.GetFileName(x));
+                return Directory.GetFiles(fileName).Where(x => !x.EndsWith(MetadataExtension, StringComparison.Ordinal)).Select(x => Path.GetFileName(x));
             }
             else
             {
