@@ -519,6 +519,8 @@ namespace RALROVO.DS3.Shared
         {
             // This reads NativeDomain and its Name before the group's own Name and joins them with
             // a single backslash, for example "Sales" and "Admins" give "Sales\Admins".
+            if (!NativeDomain.HasValue || NativeDomain.Value == null)
+                return Name.Value;
             return NativeDomain.Value.Name.Value + "\\" + Name.Value;
         }
     }
