@@ -58,7 +58,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
         /// </summary>
         private static string Filter_GetOperator(string value)
         {
-            if (value.StartsWith("=") || value.StartsWith(">") || value.StartsWith("<"))
+            if ((value.StartsWith("=") || value.StartsWith(">") || value.StartsWith("<")) && value.Contains(' '))
             {
                 string op = value.Substring(0, value.IndexOf(' '));
                 if (FilterOperators.Contains(op))
