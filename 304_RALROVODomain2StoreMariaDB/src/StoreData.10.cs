@@ -207,8 +207,16 @@ namespace RALROVO.Domain2.Store.MariaDB
                         RollbackTransaction(transactionName);
                     }
                     // Database errors are wrapped so callers only see DomainException. Other
-                    // exception types pass through without a rollback.
+                    // exception types pass through unwrapped.
                     throw new DomainException(DomainExceptionType.EXCEPTION, me);
+                }
+                catch (Exception)
+                {
+                    if (!isTransactionSet)
+                    {
+                        RollbackTransaction(transactionName);
+                    }
+                    throw;
                 }
             }
         }
@@ -452,9 +460,8 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // The failing SQL and parameters are logged before the rollback.
                                 // The log can contain metadata values.
                                 Domain2TraceSource.Engine.TraceEvent(TraceEventType.Error, Thread.CurrentThread.ManagedThreadId, $"SQL = {sql}");
-                                // A parameter whose Value is null would throw here, before the
-                                // rollback and before the wrapped exception are reached.
-                                Domain2TraceSource.Engine.TraceEvent(TraceEventType.Error, Thread.CurrentThread.ManagedThreadId, $"PARMS = {String.Join(";", parms.Select(x => $"{x.ToString()}={x.Value.ToString()}"))}");
+                                // A parameter whose Value is null is logged with an empty value.
+                                Domain2TraceSource.Engine.TraceEvent(TraceEventType.Error, Thread.CurrentThread.ManagedThreadId, $"PARMS = {String.Join(";", parms.Select(x => $"{x.ToString()}={x.Value?.ToString()}"))}");
 
                                 try
                                 {

@@ -224,7 +224,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     if (m_Logger != null)
                     {
                         m_Logger.LogError($"SQL = {sql}");
-                        m_Logger.LogError($"PARMS = {String.Join(";", parms.Select(x => ((Object)x).ToString() + "=" + x.Value.ToString()))}");
+                        m_Logger.LogError($"PARMS = {String.Join(";", parms.Select(x => ((Object)x).ToString() + "=" + x.Value?.ToString()))}");
                         try
                         {       // Get ACTUAL values for MySQL
                             (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);

@@ -188,6 +188,14 @@ namespace RALROVO.Domain2.Store.MariaDB
 	    }
 	    throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
       }
+      catch (Exception)
+      {
+	    if (!isTransactionSet)
+	    {
+		    RollbackTransaction(transactionName, auditMessageCtx, true);
+	    }
+	    throw;
+      }
       finally
       {
 	    TimePerformanceVer2.GetInstance.Stop(
