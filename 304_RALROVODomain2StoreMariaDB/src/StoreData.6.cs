@@ -27,9 +27,6 @@ namespace RALROVO.Domain2.Store.MariaDB
             try
             {
                 bool isTransactionSet = IsTransactionSet(transactionName);
-                var connTran = GetConn(transactionName);
-                var conn = connTran.Item1;
-                var tran = connTran.Item2;
                 // A non-empty name that is already registered means the caller owns the
                 // transaction, so this method must neither commit nor roll back. Otherwise it
                 // opens its own writable transaction under a unique name.
@@ -38,6 +35,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     transactionName = "UpdateSystemLimitationsAsync_" + Guid.NewGuid();
                     this.StartTransaction(transactionName, false);
                 }
+                var connTran = GetConn(transactionName);
+                var conn = connTran.Item1;
+                var tran = connTran.Item2;
 
                 using (new StoreStatisticsOperator(transactionName, "UpdateSystemLimitations"))
                 {
@@ -95,6 +95,14 @@ namespace RALROVO.Domain2.Store.MariaDB
                             this.RollbackTransaction(transactionName);
                         }
                         throw ce;
+                    }
+                    catch (MySqlException)
+                    {
+                        if (!isTransactionSet)
+                        {
+                            this.RollbackTransaction(transactionName);
+                        }
+                        throw;
                     }
                 }
             }

@@ -446,9 +446,6 @@ namespace RALROVO.Domain2.Store.MariaDB
             {
                 bool isTransactionSet = IsTransactionSet(transactionName);
 
-                // Get connection to use in store
-                (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);
-
                 if (!isTransactionSet)
                 {
                     // A caller that passed no open transaction gets a private one with a
@@ -457,6 +454,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     transactionName = $"{nameof(UpdateSystemLimitationsAsync)}_{Guid.NewGuid().ToString()}";
                     StartTransaction(transactionName, false);
                 }
+
+                // Get connection to use in store
+                (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);
 
                 using (new StoreStatisticsOperator_BothCallTogether(transactionName, "UpdateSystemLimitations", auditMessageCtx))
                 {
@@ -518,6 +518,14 @@ namespace RALROVO.Domain2.Store.MariaDB
                             RollbackTransaction(transactionName, auditMessageCtx);
                         }
                         throw ex;
+                    }
+                    catch (MySqlException)
+                    {
+                        if (!isTransactionSet)
+                        {
+                            RollbackTransaction(transactionName, auditMessageCtx);
+                        }
+                        throw;
                     }
                     finally
                     {
