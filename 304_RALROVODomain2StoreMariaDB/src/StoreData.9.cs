@@ -65,9 +65,8 @@ namespace RALROVO.Domain2.Store.MariaDB
                             {
                                 cmd.Parameters.AddWithValue("@Role", (uint)role);
                                 // Each permission needs a Guid value, otherwise .Value throws
-                                // InvalidOperationException. That exception is not caught here, so
-                                // a transaction opened by this method is not rolled back on that
-                                // path.
+                                // InvalidOperationException. A transaction opened by this method
+                                // is rolled back on that path before the exception is rethrown.
                                 cmd.Parameters.AddWithValue("@Permission", p.Guid.Value.ToByteArray());
                                 // The inserts run synchronously on the same connection and
                                 // transaction as the async delete.
@@ -112,6 +111,11 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // transaction opened by this method.
                     if (transactioAlone) RollbackTransaction(transactionName);
                     throw new DomainException(DomainExceptionType.store_UnknownError, e);
+                }
+                catch (Exception)
+                {
+                    if (transactioAlone) RollbackTransaction(transactionName);
+                    throw;
                 }
             }
         }

@@ -256,6 +256,16 @@ namespace RALROVO.Domain2.Store.MariaDB
                     // if some error occured, roll back and throw wrapped mysql exception
                     throw new DomainException(DomainExceptionType.STORE_ERROR, mre);
                 }
+                catch (Exception)
+                {
+                    // Any other failure, e.g. a permission without a Guid, also undoes a
+                    // transaction opened here; rollback unregisters it from the cached tables.
+                    if (isTransactionSet == false)
+                    {
+                        RollbackTransaction(transactionName, auditMessageCtx, true);
+                    }
+                    throw;
+                }
                 finally
                 {
                     TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.UpdateRoleLimitPermissions", null, false);
