@@ -18,6 +18,9 @@ namespace RALROVO.Domain2.Store.MariaDB
 {
     internal partial class StoreData : I_DS_API_InternalStore
     {
+        // Groups on the current tree-loading path of one GetGroupInfoAsync call chain.
+        private static readonly System.Threading.AsyncLocal<HashSet<Guid>> groupTreeLoadPath = new System.Threading.AsyncLocal<HashSet<Guid>>();
+
         public async Task<List<GroupInfo>> GetGroupInfoAsync(Guid? domainGuid = null, Guid? groupGuid = null,
                    IDictionary<string, string> filter = null, IDictionary<string, string> orderBy = null,
                     uint? pageFrom = null, uint? pageTo = null,
@@ -26,6 +29,8 @@ namespace RALROVO.Domain2.Store.MariaDB
         {
             // No matching rows gives an empty list, not null.
             List<GroupInfo> res = new List<GroupInfo>();
+            if (groupTreeLoadPath.Value == null)
+                groupTreeLoadPath.Value = new HashSet<Guid>();
 
             // The caller's transaction is reused when one is named, so every nested call below
             // shares one connection and only the outermost call commits.
@@ -284,12 +289,15 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // Each pair gives a related group GUID (Item1) and the time the link
                             // was created (Item2).
                             var p_d = await GetGroupParentGroupsAsync(el.Guid.Value, transactionName, auditMessageCtx);
+                            groupTreeLoadPath.Value.Add(el.Guid.Value);
                             foreach (var d_d in p_d)
                             {
+                                if (groupTreeLoadPath.Value.Contains((Guid)d_d.Item1))
+                                    continue;
                                 // The recursion passes only includingParentTree. Parents therefore
                                 // carry their own parent chain but no child tree, and they reuse
-                                // this call's transaction. Without such a guard, a cycle in the
-                                // group links would never end.
+                                // this call's transaction. Groups already on the current path are
+                                // skipped, so a cycle in the group links ends.
                                 var parent = await GetGroupInfoAsync(groupGuid: d_d.Item1, includingPermissions: includingPermissions, includingDomainInfoDetail: includingDomainInfoDetail, includingParentTree: true, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
                                 // A relation whose target yields anything other than exactly one
                                 // row is skipped silently.
@@ -301,6 +309,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                     el.ParentGroups.Add(parent[0]);
                                 }
                             }
+                            groupTreeLoadPath.Value.Remove(el.Guid.Value);
                         }
                     }
 
@@ -311,8 +320,11 @@ namespace RALROVO.Domain2.Store.MariaDB
                             el.ChildGroups = new List<GroupInfo>();
 
                             var p_d = await GetGroupGroupsAsync(el.Guid.Value, transactionName, auditMessageCtx);
+                            groupTreeLoadPath.Value.Add(el.Guid.Value);
                             foreach (var d_d in p_d)
                             {
+                                if (groupTreeLoadPath.Value.Contains((Guid)d_d.Item1))
+                                    continue;
                                 // The child recursion mirrors the parent one: only
                                 // includingChildTree is passed on, so children do not load parent
                                 // trees.
@@ -323,6 +335,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                     el.ChildGroups.Add(child[0]);
                                 }
                             }
+                            groupTreeLoadPath.Value.Remove(el.Guid.Value);
                         }
                     }
                 }
