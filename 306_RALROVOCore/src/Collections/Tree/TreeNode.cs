@@ -89,7 +89,7 @@ namespace RALROVO.Core.Collections.Tree
             while (parentNode != null)
             {
                 // Only ancestor names are escaped, and the node's own name never is. Parent "x/y"
-                // with leaf "z" gives "/x/\y/z".
+                // with leaf "z" gives "/x\/y/z".
                 path = (escapeSlashes ? EscapeSlashes(pathNameCreator(parentNode.Item)) : pathNameCreator(parentNode.Item)) + "/" + path;
                 parentNode = parentNode.Parent;
             }
@@ -98,8 +98,8 @@ namespace RALROVO.Core.Collections.Tree
 
         private static string EscapeSlashes(string pathString)
         {
-            // in current implementation we choose "/\" as the escaping sequence
-            return pathString.Replace("/", "/\\");
+            // in current implementation we choose "\/" as the escaping sequence
+            return pathString.Replace("/", "\\/");
         }
 
         /// <summary>
