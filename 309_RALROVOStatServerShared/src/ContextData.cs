@@ -24,7 +24,7 @@ namespace RALROVO.StatServer.Shared
 
         public override int GetHashCode()
         {
-            return Key.GetHashCode() ^ Value.GetHashCode() ^ IsKey.GetHashCode();
+            return (Key == null ? 0 : Key.GetHashCode()) ^ Value.GetHashCode() ^ IsKey.GetHashCode();
         }
 
         public override bool Equals(object obj)

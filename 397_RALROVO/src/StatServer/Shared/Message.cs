@@ -131,14 +131,14 @@ namespace RALROVO.StatServer.Shared
         {
             Key = key;
             // Value is never null, which protects GetHashCode and the encoder. Key is not
-            // normalized and must not be null.
+            // normalized and may be null.
             Value = value ?? string.Empty;
             IsKey = isKey;
         }
 
         public override int GetHashCode()
         {
-            return Key.GetHashCode() ^ Value.GetHashCode() ^ IsKey.GetHashCode();
+            return (Key == null ? 0 : Key.GetHashCode()) ^ Value.GetHashCode() ^ IsKey.GetHashCode();
         }
 
         public override bool Equals(object obj)
