@@ -73,12 +73,12 @@ namespace RALROVO.StatServer.Shared
         #endregion
 
         /// <summary>
-        /// Weight is hashed but not compared in Equals. Entries that are equal but differ in weight
-        /// can therefore hash differently.
+        /// Weight is neither hashed nor compared in Equals, so entries that differ only in weight
+        /// hash the same.
         /// </summary>
         public override int GetHashCode()
         {
-            int hashCode = Id.GetHashCode() ^ Value.GetHashCode() ^ Weight.GetHashCode() ^ Operation.GetHashCode();
+            int hashCode = Id.GetHashCode() ^ Value.GetHashCode() ^ Operation.GetHashCode();
             if (Unit != null)
             {
                 hashCode ^= Unit.GetHashCode();

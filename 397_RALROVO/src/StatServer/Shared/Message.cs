@@ -96,8 +96,8 @@ namespace RALROVO.StatServer.Shared
         public override int GetHashCode()
         {
             // Throws if Id or Value1 is null. The XOR makes swapped field values give the same
-            // hash.
-            var hs = Id.GetHashCode() ^ Value1.GetHashCode() ^ Value2.GetHashCode() ^ Operation.GetHashCode();
+            // hash. Value2 is not compared in Equals, so it is not hashed either.
+            var hs = Id.GetHashCode() ^ Value1.GetHashCode() ^ Operation.GetHashCode();
             return Unit != null ? hs ^ Unit.GetHashCode() : hs;
         }
 
