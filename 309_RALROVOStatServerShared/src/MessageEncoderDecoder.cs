@@ -289,9 +289,10 @@ namespace RALROVO.StatServer.Shared
                 }
                 else
                 {
-                    // If even the first entry does not fit after the header, splitting cannot
+                    // If an entry does not fit even right after the header, splitting cannot
                     // help, so encoding fails.
-                    if (messageBufferBytes.Count == headerBytes.Count)
+                    if (messageBufferBytes.Count == headerBytes.Count
+                        || headerBytes.Count + mdBytes.Count > maxMessageSize)
                     {
                         throw new Exception("Message length limit is too small for this message, overflow threatened");
                     }
