@@ -39,7 +39,7 @@ namespace RALROVO.StatServer.Shared
             this.CallName = callName.Trim('/');
             this.m_StatServerClient = statServerClient;
             this.m_ClosingDelegate = finalizeCallback;
-            this.Message = new Message(serverId, dataSource, ctxData != null ? ctxData.ToList() : null);
+            this.Message = new Message(serverId, dataSource, ctxData != null ? new List<ContextData>() : null);
             if (ctxData != null)
             {
                 this.Message.ContextData.AddRange(ctxData);
