@@ -192,7 +192,10 @@ namespace RALROVO.AlvoTix.Host.WinService
                                                             HostType.Service,
                                                             out bad_params);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    AlvoTixDevice.WriteLogLine("Device creation failed: " + ex.Message, true);
+                }
 
                 if(m_alvotix_device != null)
                 {
@@ -201,7 +204,7 @@ namespace RALROVO.AlvoTix.Host.WinService
 
                 try
                 {
-                    if (m_alvotix_device.RunAfterStartup)
+                    if (m_alvotix_device != null && m_alvotix_device.RunAfterStartup)
                     {
                         m_alvotix_device.AlvoTixDeviceConfiguration.Run(true, DeviceRunMode.Trial);
                     }
