@@ -138,7 +138,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             // back to a formatted value.
             if (output == string.Empty)
             {
-                output = TPGValue.GetStringValue(DateTime.UtcNow, readValue);
+                output = TPGValue.GetStringValue(DateTime.Now, readValue);
                 if ((output == null) || (output == string.Empty) || (output.Length == 0))
                 {
                     // This is the last fallback and shows all three current values, for example

@@ -190,7 +190,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             if (actVal == string.Empty)
             {
                 // Get actual value
-                actVal = TPGValue.GetStringValue(DateTime.UtcNow, srcValue);
+                actVal = TPGValue.GetStringValue(DateTime.Now, srcValue);
                 // If that is also empty, the current bool, integer and double values are shown,
                 // for example "B:True I:3 D:1.5".
                 if (actVal == null || actVal == string.Empty || actVal.Length == 0)
