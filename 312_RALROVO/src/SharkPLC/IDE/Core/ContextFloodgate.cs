@@ -152,12 +152,15 @@ namespace RALROVO.SharkPLC.IDE.Core
                     m_storedContext.Disposing -= OnStoredContextDisposing;
                     m_IsRegistered = null;
                     m_storedContext = currentContext;
+                    if (m_storedContext != null)
+                        m_storedContext.Disposing += OnStoredContextDisposing;
                     return true;
                 }
                 else if (m_storedContext == null && currentContext != null)
                 {
                     m_storedContext = currentContext;
                     m_storedContext.Disposing += OnStoredContextDisposing;
+                    m_IsRegistered = true;
                 }
                 return false;
             }
