@@ -42,6 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Core.Service
 				}
 				catch (Exception)
 				{
+					throw;
 				}
 			}
 		}
