@@ -176,8 +176,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 
                         var buildTaskResult = await BuildTask.ManyBundle.InvokeAsync(new BuildTaskParameters(CommandContext.CurrentToken), projects);
 
-                        // When the build does not succeed nothing here calls DenyOperation, so the
-                        // later steps still run unless the bundle or the contract stops them.
+                        // When the build does not succeed the operation is denied, so the later
+                        // steps do not run.
                         if (buildTaskResult.TaskBundle.OperationResult == TaskOperationResult.Success)
                         {
                             // Deploy works on _targets, the selection the command was invoked on,
@@ -198,6 +198,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                             if (deployTaskResult.TaskBundle.OperationResult == TaskOperationResult.Failure)
                                 HmiDefinitionPathLogicCommandContract.DenyOperation();
                         }
+                        else
+                            HmiDefinitionPathLogicCommandContract.DenyOperation();
                     },
                     RC.When(HmiDefinitionPathLogicCommandContract.SaveAndBuild),
                     HmiDefinitionPathLogicCommandContract.ExportDefinition,
@@ -221,8 +223,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                                 var extension = Path.GetExtension(menuPath.Value);
                                 try
                                 {
-                                    // Any copy failure is swallowed, so a file that exists with
-                                    // Overwrite off, or an unwritable folder, is silently skipped
+                                    // Any copy failure, such as a file that exists with Overwrite
+                                    // off or an unwritable folder, is reported as an error task
                                     // and the remaining files are still tried. Every file of one
                                     // target is written as result.FileName plus its own extension,
                                     // so two menu paths with the same extension overwrite each
@@ -232,9 +234,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                                         Path.Combine(targetDirectory.FullName, result.FileName + extension),
                                         result.Overwrite);
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
-                                    // ignored
+                                    CommonTaskHelpers.EmitError(GT._("HMI"), GT._("Unable to export HMI definition. (reason: {0})"), ex.ToString());
                                 }
                             }
                         }
@@ -295,6 +297,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                             if (deployTaskResult.TaskBundle.OperationResult == TaskOperationResult.Failure)
                                 HmiDefinitionPathLogicCommandContract.DenyOperation();
                         }
+                        else
+                            HmiDefinitionPathLogicCommandContract.DenyOperation();
                     },
                     RC.When(HmiDefinitionPathLogicCommandContract.SaveAndBuild),
                     HmiDefinitionPathLogicCommandContract.GetMenuPaths,
