@@ -370,7 +370,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                           if (conf != null)
                           {
                               var backstore_ = conf.GetConfigurationBackstore();
-                              backstore.Set(key, originalValue);
+                              backstore_.Set(key, originalValue);
                           }
                         },
                         () => {
@@ -378,7 +378,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                           if (conf != null)
                           {
                               var backstore_ = conf.GetConfigurationBackstore();
-                              backstore.Remove(key);
+                              backstore_.Remove(key);
                           }
                         }
                     ));
