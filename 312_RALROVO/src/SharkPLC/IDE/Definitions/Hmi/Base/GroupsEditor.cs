@@ -202,6 +202,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                         Children.Add(new GroupsEditorParametersView(group));
                     }
 
+                    HasChange = true;
                     CommitChanges();
                 }
 
@@ -366,7 +367,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             // commit.
             if (HasChange && CanCommit)
             {
-                var definitions = Groups.ToList();
+                var definitions = (Groups ?? Enumerable.Empty<GroupsParameters>()).ToList();
                 var children = Children.ToList();
                 var wrappedItems = children.Select(ch => ch.WrappedItem).ToList();
 
