@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
     {
         /// <summary>
         /// These numbers are written to files, so they must not change; Unknown is written as -1
-        /// but read back from 4.
+        /// and read back from -1 or 4.
         /// </summary>
         public const int DefaultValue = 1;
         public const int InheritedValue = 2;
@@ -70,8 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         }
 
         /// <summary>
-        /// Unknown maps to -1, which the int overload below does not accept, so a written Unknown
-        /// throws when read back.
+        /// Unknown maps to -1, which the int overload below reads back as Unknown.
         /// </summary>
         public int ConvertValue(HmiInheritance inheritance)
         {
@@ -100,7 +99,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                     return HmiInheritance.InheritedValue;
                 case DirectValue:
                     return HmiInheritance.DirectValue;
-                // 4 is the only number accepted for Unknown; any other unlisted number throws.
+                // -1 and 4 are the numbers accepted for Unknown; any other unlisted number throws.
+                case -1:
                 case 4:
                     return HmiInheritance.Unknown;
                 default:
