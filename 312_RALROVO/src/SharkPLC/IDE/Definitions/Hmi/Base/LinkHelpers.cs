@@ -897,9 +897,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             // When the second path does not start at the same root, the root segments before any
             // repeat of its first segment are put in front, so it becomes relative to the same
             // start.
-            if (!CanonicalCompare(secondparts.FirstOrDefault(), firstRootPart))
+            var firstSecondPart = secondparts.FirstOrDefault();
+            if (!CanonicalCompare(firstSecondPart, firstRootPart) && rootparts.Any(part => CanonicalCompare(part, firstSecondPart)))
             {
-                secondparts = rootparts.TakeWhile(part => !CanonicalCompare(part, firstRootPart))
+                secondparts = rootparts.TakeWhile(part => !CanonicalCompare(part, firstSecondPart))
                     .Concat(secondparts).ToArray();
             }
 
