@@ -290,9 +290,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         /// </summary>
         public virtual LanguageTextErrorInfo FindIllegalChar(IEnumerable<LanguageText> languageTexts)
         {
+            if (languageTexts == null)
+            {
+                return null;
+            }
+
             foreach (char currentIllegalChar in IllegalChars)
             {
-                // There is no null check on languageTexts here, unlike the other checks.
+                // A null languageTexts is answered above, as in the other checks.
                 LanguageText? firstLanguage = languageTexts.Where(lt => lt.Language != null && lt.Language.Contains(currentIllegalChar)).Select(lt => (LanguageText?)lt).FirstOrDefault();
                 if (firstLanguage != null)
                 {
@@ -320,9 +325,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 return "";
             }
             
-            LanguageText longestLanguageText = parsedLanuageTexts.OrderByDescending(langText => langText.Text.Length).First();
+            LanguageText longestLanguageText = parsedLanuageTexts.OrderByDescending(langText => (langText.Text ?? string.Empty).Length).First();
 
-            return longestLanguageText.Text; 
+            return longestLanguageText.Text ?? ""; 
         }
 
         public virtual LanguageText GetLongestLanguageText(IEnumerable<LanguageText> col, out int index)
