@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         public virtual StatesMappingErrorInfo FindNonIntegerValue(TMappings stateMappings, IEnumerable<Type> valueTypes)
         {
             // Fractions are allowed unless at least one value type is integer or bool.
-            if (!valueTypes.Any(type => (type.IsIntegerVariableType() || type.IsBoolVariableType() || type.IsIntTPG() || type.IsBoolTPG())))
+            if (stateMappings == null || !valueTypes.Any(type => (type.IsIntegerVariableType() || type.IsBoolVariableType() || type.IsIntTPG() || type.IsBoolTPG())))
             {
                 return null;
             }
