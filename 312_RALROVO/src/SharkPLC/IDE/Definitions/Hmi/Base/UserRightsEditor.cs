@@ -155,7 +155,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             // CommitChanges still returns early unless HasChange and CanCommit are both true at
             // this point.
             if (UserRights == null)
+            {
+                m_HasCollectionChange = true;
+                UpdateHasChange();
                 CommitChanges();
+            }
         }
 
         /// <summary>
@@ -368,7 +372,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             // The method returns early unless there is a change and validation passes.
             if (!HasChange || !CanCommit)
                 return;
-            var list1 = UserRights.ToList();
+            var list1 = (UserRights ?? Enumerable.Empty<UserRightsParameters>()).ToList();
             var list2 = Children.ToList();
             var list3 = list2.Select(ch => ch.WrappedItem).ToList();
             // Stored users still in the view keep their stored entries. Users added in this
