@@ -142,6 +142,13 @@ public static class CommissioningValueHelpers
                             true,
                             false
                         },
+                        Sensitivity = (target, action) => (target as INotifyPropertyChanged)
+                            .AddPropertyChangedHandler(
+                                _ =>
+                                {
+                                    action();
+                                },
+                                nameof(ICommissioningValueSegment.Value)),
                         View = new EditablePropertyViewWrapper<bool>(
                             new EnumeratedPropertyViewWrapper<bool>(
                                 new SimplePropertyView<bool>(_target, _property)))
