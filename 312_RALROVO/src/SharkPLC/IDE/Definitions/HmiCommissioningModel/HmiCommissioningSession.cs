@@ -223,7 +223,7 @@ public sealed class HmiCommissioningSession : PropertyChangedNotifierBase
                     m_Statistics = null;
                 }
                 SetState(CommunicationState.Disconnected);
-                UpdateSessionStatus(m_Statistics);
+                GlobalContext.UIContext.Post(obj => UpdateSessionStatus(obj as PlcStatistics), m_Statistics);
 
                 try
                 {
