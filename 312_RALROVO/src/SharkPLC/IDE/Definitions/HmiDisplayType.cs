@@ -92,10 +92,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
 
     private HmiDisplayTypeManager() {
       // Composition runs under the shared composition lock so it does not overlap other MEF
-      // composition. If ComposeParts throws, the lock is not released.
+      // composition. The lock is released even if ComposeParts throws.
       Monitor.Enter(CompositionLock.Locker);
-      GlobalContext.Container.ComposeParts(this);
-      Monitor.Exit(CompositionLock.Locker);
+      try {
+        GlobalContext.Container.ComposeParts(this);
+      } finally {
+        Monitor.Exit(CompositionLock.Locker);
+      }
     }
   }
 }
