@@ -372,7 +372,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
 					// Walks up to the outermost project chunk, so a nested project still resolves
 					// to the top project's name.
-					while (prj.ProjectChunk != null)
+					while (prj is not null && prj.ProjectChunk != null)
 					{
 						prj = prj.ProjectChunk;
 					}
@@ -957,6 +957,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 					varRef.FullName = $"${coderRef.FullName}$."+ node.NameIdentifier.EscapedValue;
 					return varRef;
 				}).AsEnumerable());			
+			UpdateHmiLinks(coderRef);
         }
     }
 }
