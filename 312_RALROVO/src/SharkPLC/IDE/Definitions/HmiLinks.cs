@@ -98,7 +98,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            return (m_ProgramName != null ? m_ProgramName.GetHashCode() : string.Empty.GetHashCode()) ^ (ModuleName ?? string.Empty).GetHashCode();
+            return (m_ProgramName != null ? m_ProgramName.GetHashCode() : string.Empty.GetHashCode()) ^ StringComparer.InvariantCultureIgnoreCase.GetHashCode(ModuleName ?? string.Empty);
         }
 
         /// <inheritdoc />
