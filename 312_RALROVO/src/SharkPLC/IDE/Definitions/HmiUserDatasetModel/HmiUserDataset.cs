@@ -328,9 +328,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel
                 result.Offset = 0;
                 result.ValueIndex = 0;
                 result.Depth = 0;
-                // The `as` cast yields null for a type that is not a RuntimeType, and then falls
-                // into the unsupported branch below.
-                result.IsComposed = ProcessInstanceType(result, resolvedType as RuntimeType);
+                // A type that is not primitive, struct or bit flags falls into the unsupported
+                // branch below.
+                result.IsComposed = ProcessInstanceType(result, resolvedType);
 
                 return result;
             }
