@@ -19,7 +19,7 @@ public class StructContext : TypeParametersContext
     /// <summary>
     /// -1 stands for "no fixed size"; IsFixedSize switches between -1 and a positive size.
     /// </summary>
-    private int m_FixedSize;
+    private int m_FixedSize = -1;
     public int FixedSize
     {
         get => m_FixedSize;
