@@ -133,13 +133,19 @@ public class StructTypeParameters : TypeParametersBase
 
     public override void ReadFrom(IReader reader)
     {
-        // Only Fields is persisted; FixedSize is never read or written, so it keeps DynamicSize
-        // after loading.
+        // A missing FixedSize attribute reads back as DynamicSize, so skipping it on write
+        // round-trips.
+        FixedSize = reader.ReadValueAsAttribute(SharkIdeSchema.Effective, "FixedSize", DynamicSize);
         Fields = reader.ReadListOfObjects<Field>(SharkIdeSchema.Effective, "Fields", "Field").ToArray();
     }
 
     public override void WriteTo(IWriter writer)
     {
+        if (FixedSize != DynamicSize)
+        {
+            writer.WriteValueAsAttribute(SharkIdeSchema.Effective, "FixedSize", FixedSize);
+        }
+
         writer.WriteListOfObjects(SharkIdeSchema.Effective, "Fields", "Field", Fields);
     }
 }
