@@ -80,9 +80,9 @@ public struct TypeReference: IRalrovoSerializable, IEquatable<TypeReference>
     {
         var my    = Target;
         var their = other.Target;
-        // Resolved targets compare by identity; if either side is unlinked or this one is the
+        // Resolved targets compare by identity; if either side is unlinked or either one is the
         // sentinel, names decide instead.
-        if (my != null && their != null && my != TypeNode.UnresolvedInstance)
+        if (my != null && their != null && my != TypeNode.UnresolvedInstance && their != TypeNode.UnresolvedInstance)
         {
             return ReferenceEquals(my, their);
         }
