@@ -106,9 +106,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
                 // silent.
                 if (!Equals(elementType, Type))
                 {
-                    // GetRefSafe is used here and in the helpers wherever the type may be missing,
-                    // while the superblock branch below calls GetRef on a type that may also be
-                    // missing.
+                    // GetRefSafe is used here and in the helpers wherever the type may be missing.
                     m_TypeReference = elementType.GetRefSafe();
                     RaisePropertyChanged("Type");
                 }
@@ -117,10 +115,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
 
         private void OnReferencePropertyChanged(LibraryElementReference obj, string propertyName)
         {
-            // Only a "Variable" change can swap the array and so its element type. Every
+            // Only an "Element" change can swap the array and so its element type. Every
             // notification is still forwarded unchanged, so listeners on this part see the same
             // property names as on the reference.
-            if (propertyName.Equals("Variable"))
+            if (propertyName.Equals("Element"))
             {
                 UpdateType();
             }
@@ -309,7 +307,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
                         }
                     }
                 }
-                else if (m_Indexes != null && ap.m_Indexes != null || (m_Indexes.Length > 0 && ap.m_Indexes.Length > 0))
+                else if (m_Indexes != null && m_Indexes.Length > 0 || ap.m_Indexes != null && ap.m_Indexes.Length > 0)
                 {
                     return false;
                 }
@@ -508,7 +506,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
                         }
                     }
                 }
-                else if (m_Indexes != null && ap.m_Indexes != null || (m_Indexes.Length > 0 && ap.m_Indexes.Length > 0))
+                else if (m_Indexes != null && m_Indexes.Length > 0 || ap.m_Indexes != null && ap.m_Indexes.Length > 0)
                 {
                     return false;
                 }
@@ -967,7 +965,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
             {
                 // The unresolved part is created with the superblock flag set, so it still shows
                 // "base".
-                return new UnresolvedLibraryElementPart(elementName, fallbackType.GetRef(), true);
+                return new UnresolvedLibraryElementPart(elementName, fallbackType.GetRefSafe(), true);
             }
 
             newElement = fb.SuperBlock;
