@@ -41,7 +41,9 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Resources.UserRightsEditor
             int? input = e.Changes.Select(a => a.AddedLength).FirstOrDefault();
             if (input == 1 && text.EndsWith(" "))
             {
+                int caret = textBox.CaretIndex;
                 textBox.Text = text.Remove(text.Length - 1);
+                textBox.CaretIndex = Math.Min(caret, textBox.Text.Length);
             }
         }
 
