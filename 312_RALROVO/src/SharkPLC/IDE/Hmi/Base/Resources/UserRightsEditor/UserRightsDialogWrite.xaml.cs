@@ -67,6 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Resources.UserRightsEditor
             if (input == 1 && text.EndsWith(" "))
             {
                 textBox.Text = text.Remove(text.Length - 1);
+                textBox.CaretIndex = textBox.Text.Length;
             }
         }
 
