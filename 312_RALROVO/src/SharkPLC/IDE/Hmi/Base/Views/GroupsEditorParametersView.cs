@@ -257,18 +257,16 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                     }
                     else
                     {
-                        HashSet<string> diffChecker = new HashSet<string>();
                         // Only groups currently without errors take part in the check; a duplicate
                         // name in a group that already has errors does not make this one
                         // non-unique. Names are compared case-insensitively, so "Admin" and
                         // "admin" collide.
                         var names = ParentInfo.Parent.Children
-                            .Where(a => !a.HasErrors)
+                            .Where(a => a != this && !a.HasErrors)
                             .Select(a => a.Name.ToLowerInvariant())
                             .ToList();
-                        // HashSet.Add returns false on the first repeat, so All stops there and
-                        // any duplicate among the siblings flags this group.
-                        if (!names.All(x => diffChecker.Add(x.ToLowerInvariant())))
+                        // This group is flagged when any other group already uses its name.
+                        if (names.Any(x => x == Name.ToLowerInvariant()))
                         {
                             nameErrors.Add(Strings.GroupName_IsNotUnique);
                         }
@@ -301,10 +299,9 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                         {
                             if (result <= MaxIDValue)
                             {
-                                HashSet<int> diffChecker = new HashSet<int>();
                                 // Sibling IDs are compared as ints, so "007" and "7" count as the
-                                // same ID.
-                                if (!ParentInfo.Parent.Children.Where(a => !a.HasErrors).All(x => diffChecker.Add(Convert.ToInt32(x.ID))))
+                                // same ID; this group is flagged when any other group uses its ID.
+                                if (ParentInfo.Parent.Children.Where(a => a != this && !a.HasErrors).Any(x => Convert.ToInt32(x.ID) == result))
                                 {
                                     idErrors.Add(Strings.GroupID_IsNotUnique);
                                 }
@@ -346,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 
                 foreach (var child in ParentInfo.Parent.Children.Where(a => a.HasErrors == true && a != this && !m_Validation))
                 {
-                    m_Validation = true;
+                    child.m_Validation = true;
                     child.PerformValidation();
                 }
                 // Reset here so the next user edit again refreshes the siblings.
@@ -476,7 +473,8 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
             // The model is deep-copied first so properties not edited here are kept, then the
             // edited fields overwrite it.
             Factory.Current.DeepInto(this.WrappedItem, model);
-            model.ID = Convert.ToInt32(ID);
+            if (int.TryParse(ID, out int id))
+                model.ID = id;
             model.IsDefault = IsDefault;
             model.Name = Name;
             return model;

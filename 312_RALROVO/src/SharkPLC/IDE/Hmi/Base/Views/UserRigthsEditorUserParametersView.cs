@@ -592,15 +592,10 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                     }
                     else
                     {
-                        // Uniqueness is checked case-insensitively and only among accounts that
-                        // currently have no errors. HashSet.Add returns false on the first
-                        // duplicate, so All stops there. For example, "Op" and "op" together fail.
-                        HashSet<string> diffChecker = new HashSet<string>();
-
-                        if (!
-                            ParentInfo.Parent.Children.Where(a => !a.HasErrors).Select(a => a.Name.ToLowerInvariant())
-                                .ToList()
-                                .All(x => diffChecker.Add(x.ToLowerInvariant())))
+                        // Uniqueness is checked case-insensitively against the other accounts
+                        // that currently have no errors. For example, "Op" and "op" collide.
+                        if (ParentInfo.Parent.Children.Where(a => a != this && !a.HasErrors)
+                                .Any(a => a.Name.ToLowerInvariant() == Name.ToLowerInvariant()))
                         {
                             nameErrors.Add(Strings.Username_IsNotUnique);
                         }
@@ -637,11 +632,11 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
                 PropertyErrorsChanged("Password");
 
                 // Siblings that are still in error are revalidated, so that a duplicate-name error
-                // can clear once this name changes. m_Validation keeps the revalidation from
-                // recursing back through this account, and it is reset afterwards.
+                // can clear once this name changes. The sibling's m_Validation keeps its
+                // revalidation from recursing back, and it resets it afterwards.
                 foreach (var sibling in ParentInfo.Parent.Children.Where(a => a.HasErrors && a != this && !m_Validation))
                 {
-                    m_Validation = true;
+                    sibling.m_Validation = true;
                     sibling.PerformValidation();
                 }
 
