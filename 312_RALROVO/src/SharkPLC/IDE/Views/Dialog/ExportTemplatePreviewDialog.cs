@@ -123,11 +123,16 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             // HasResult is cleared first so every early return leaves the dialog without a result.
             HasResult = false;
 
-            // Only the file name's validity is checked here; the location's own validation is not
-            // consulted.
+            // The file name's validity is checked first, then the location's own validation.
             if (!m_FileNameDialog.HasResult)
             {
                 ErrorMessage = m_FileNameDialog.ErrorMessage;
+                return;
+            }
+
+            if (!m_LocationDialog.HasResult)
+            {
+                ErrorMessage = m_LocationDialog.ErrorMessage;
                 return;
             }
 
