@@ -32,10 +32,10 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
         {
             get
             {
-                if (!CommissioningValueHelpers.TryGetGenericValueProperty(m_Segment, out var property))
+                if (m_ValueEditor == null)
                     return null;
 
-                return SimplePropertyGrid.GenerateSingle(m_Segment, property, CommissioningValueHelpers.GenerateRules(m_Segment, property));
+                return m_ValueEditor.Value;
             }
         }
 
@@ -65,6 +65,12 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
             // results.
             if (m_Segment != null)
             {
+                if (CommissioningValueHelpers.TryGetGenericValueProperty(m_Segment, out var property))
+                {
+                    var segment = m_Segment;
+                    m_ValueEditor = new Lazy<IViewModel>(() => SimplePropertyGrid.GenerateSingle(segment, property, CommissioningValueHelpers.GenerateRules(segment, property)));
+                }
+
                 // Both subscriptions are held in one disposable so that a rebind or Dispose
                 // detaches them together.
                 m_ValueSubscription = CompoundDisposable.Create(
@@ -96,6 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
             RaisePropertyChanged(nameof(HasChange));
             RaisePropertyChanged(nameof(IsInCommError));
             RaisePropertyChanged(nameof(IsWritable));
+            RaisePropertyChanged(nameof(ValueEditor));
         }
 
         public void Dispose()
@@ -109,11 +116,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.CellEditors
         #region Helpers
         void CleanupEditor()
         {
-            if (m_ValueEditor?.IsValueCreated == true && ValueEditor is SimplePropertyView view)
+            if (m_ValueEditor?.IsValueCreated == true && m_ValueEditor.Value is SimplePropertyView view)
             {
                 view.ResetRulesAndTarget();
-                m_ValueEditor = null;
             }
+            m_ValueEditor = null;
         }
         #endregion
 
