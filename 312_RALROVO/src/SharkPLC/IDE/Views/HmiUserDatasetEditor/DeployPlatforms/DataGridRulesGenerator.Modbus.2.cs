@@ -36,10 +36,10 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor.DeployPlatforms
             m_Target = view;
             m_PropertyName = propertyName;
 
-            // Only the ActiveParameters subscription is made here. The per-parameters subscription
-            // is created in OnActiveParametersChanged, so until ActiveParameters changes once,
-            // edits to the current parameters do not raise Value.
+            // The per-parameters subscription is created in OnActiveParametersChanged, which is
+            // also called once here so that edits to the current parameters raise Value.
             m_OnActiveParametersChanged = view.AddPropertyChangedHandler(OnActiveParametersChanged, nameof(InstanceView.ActiveParameters));
+            OnActiveParametersChanged(view);
         }
         public abstract string Value { get; }
         public abstract IViewModel ValueEditor { get; }
