@@ -113,7 +113,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
           Priority           = int.MaxValue,
           ComparisonKey      = DGKey_Value,
           HeaderGenerator    = () => "Value"._(),
-          WriteabilityPredicate  = () => context.TryGetRelevantSession( out _ ),
+          WriteabilityPredicate  = () => context?.TryGetRelevantSession( out _ ) == true,
           UseCellViewCache   = true,
           CellViewGenerator  = ( _, view )
                                  => new InstanceValueView( context?.ActiveTarget,
