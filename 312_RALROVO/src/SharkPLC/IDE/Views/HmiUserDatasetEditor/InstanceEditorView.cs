@@ -337,6 +337,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
                 CollectionViewSource.GetDefaultView(Children).Refresh();
             }
             catch (OperationCanceledException) { } // not necessarily an error in general, see documentation
+            catch (InvalidOperationException) { } // refresh is not allowed while a row is being added or edited
         }
 
         private void OnCurrentFilterPropertyChanged(object sender, object args)

@@ -247,7 +247,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
       System.Tuple.Create<object, IViewModel>(null, arg as ITypeEditorEntryView);
 
     /// <summary>
-    /// Cancellation of the refresh is ignored so the caller is not interrupted.
+    /// Cancellation of the refresh is ignored so the caller is not interrupted, and so is a
+    /// refresh refused while a row is being added or edited.
     /// </summary>
     private void IssueViewCollRefresh()
     {
@@ -256,6 +257,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
         ((System.Windows.Data.ListCollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(Children)).Refresh();
       }
       catch ( System.OperationCanceledException )
+      {
+      }
+      catch ( System.InvalidOperationException )
       {
       }
     }
