@@ -30,11 +30,6 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
                                 ITreeOrder<IViewModel>, IChild<IViewModel>, IGuiContextProvider, ICellViewCache, ISelectable,
                                 ICopyPaste, IDeletable, IDisposable
     {
-        /// <summary>
-        /// Shared by every row whose model has no children, so nothing may ever be added to it;
-        /// PopulateChildrenFromNode allocates a private collection before adding rows.
-        /// </summary>
-        private static readonly IObservableList<InstanceView> s_EmptyChildren = new ObservableCollectionImpl<InstanceView>();
         internal static int s_AbsoluteOrderCounter = 0;
         internal const int k_DepthStep = 15;              // logical depth-indent increment per tree level (roots 0, children k_DepthStep)
 
@@ -393,13 +388,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
                 while (Children.Count > 0)
                     Children.RemoveAt(Children.Count - 1);
             }
-            // Removal above happens before this switch, so the shared empty collection is never
-            // emptied itself, because it is never filled.
-            if (WrappedItem.Children.Count == 0)
-            {
-                Children = s_EmptyChildren;
-                return;
-            }
+            // Each row has a collection of its own: Children can be assigned only once, and a
+            // reload may give children to a row that had none.
             if (Children == null)
                 Children = new ObservableCollectionImpl<InstanceView>();
             foreach (InstanceModel child in WrappedItem.Children)
@@ -476,6 +466,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
                     // again.
                     removedChild.Dispose();
                 }
+            }
+            if (args.NewItems != null && IsExpanded)
+            {
+                foreach (InstanceView addedChild in args.NewItems.OfType<InstanceView>())
+                    addedChild.AddSelfAndVisibleChildren(editor);
             }
             RaisePropertyChanged(nameof(IsExpandable));
         }
