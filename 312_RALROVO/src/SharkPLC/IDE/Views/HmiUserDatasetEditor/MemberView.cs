@@ -91,7 +91,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
             else if (propertyName == "Value")
             {
                 // Has no null check, so this throws if the row has no TypeNodeView ancestor.
-                return this.GetPredecessor<TypeNodeView>().ValidateInScope(this, "Value", Value);
+                return this.GetPredecessor<TypeNodeView>().ValidateInScope(this, "Value", candidate);
             }
             else
             {
