@@ -40,10 +40,10 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
                 // one kind never builds a set.
                 if (types != properties)
                 {
-                    // Built from the first row's list each time, not from the last result.
+                    // Built from the last result, or from the first row's list when there is none yet.
                     // Example: field rows and bit flag rows have no properties in common, so
                     // mixing them gives an empty set and returns at once.
-                    intersection = new HashSet<PropertyDefinitionBase>(properties)
+                    intersection = new HashSet<PropertyDefinitionBase>(intersection ?? properties)
                         .Intersect(types)
                         .ToHashSet();
                     if (intersection.Count == 0)
