@@ -53,6 +53,16 @@ namespace RALROVO.Tests.SmallPrograms
         }
 
         [Fact]
+        public void FileManipulator_MoveOfMissingSourceKeepsTarget()
+        {
+            string dir = TempDir();
+            File.WriteAllText(Path.Combine(dir, "b.txt"), "data");
+            Assert.Equal(255, Run("RALROVO.FileManipulator.exe", dir, out _, "move", "missing.txt", "b.txt"));
+            Assert.Equal("data", File.ReadAllText(Path.Combine(dir, "b.txt")));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void ServiceManipulator_UnreachableService_Returns255()
         {
             Assert.Equal(255, Run("RALROVO.ServiceManipulator.exe", Path.GetTempPath(), out string output, "NoSuchService", "start"));
