@@ -66,6 +66,10 @@ namespace RALROVO.Tests.SharkIde
                 Assert.Contains("Globals", report);
                 Assert.Contains("uint16", report);
                 Assert.DoesNotContain("speed", report);
+
+                // a solution that lists no projects (no SubItemsPathsProperty) has no issue, the validator doesn't throw
+                File.WriteAllText(Path.Combine(dir, "empty.ssn"), $"<solution xmlns='{ns}'/>");
+                Assert.Equal("False ", InShellDomain(job => job.DetectReservedNames(Path.Combine(dir, "empty.ssn"))));
             }
             finally
             {
