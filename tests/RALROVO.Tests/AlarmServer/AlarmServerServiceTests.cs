@@ -238,6 +238,17 @@ namespace RALROVO.Tests.AlarmServer
         }
 
         [Fact]
+        public void TreePath_UnderAFolderNamedWithASlash_FindsItsPointAgain()
+        {
+            var tree = new Tree<string>("plant");
+            var folder = new TreeNode<string>("Hall A/B");
+            var point = new TreeNode<string>("Pump");
+            folder.SubNodes.Add(point);
+            tree.RootNodes.Add(folder);
+            Assert.Same(point, tree.GetPathNode(point.GetFullPath(x => x), x => x));
+        }
+
+        [Fact]
         public void SlotStorage_TellsApartIdsEndingInOneCharacterSegments()
         {
             string dir = Path.Combine(Path.GetTempPath(), "ralrovo-slots-" + Guid.NewGuid().ToString("N"));
