@@ -236,7 +236,7 @@ namespace RALROVO.Core.Access.Tree
                                 PermissionAssignment assignment = item.m_PermissionAssignments[j];
 
                                 // If the permission assignment is related to one principal in the list of current principals
-                                if ((assignment != null) && (assignment.PermissionOwner.IsPermitted(principal)))
+                                if ((assignment != null) && (assignment.PermissionOwner != null) && (assignment.PermissionOwner.IsPermitted(principal)))
                                 {
                                     // Merge the permissions to the local permission set of this object.
                                     Permissions.MergePermissions(currentNodePermissions, assignment.Permissions, preferDeny, true);

@@ -275,7 +275,7 @@ namespace RALROVO.Core.Access.Tree
 								PermissionAssignment permissionAssignment= item.m_PermissionAssignments[p];
 								// Only assignments whose owner permits this principal count toward
 								// the level.
-								if (permissionAssignment != null && permissionAssignment.PermissionOwner.IsPermitted(principal))
+								if (permissionAssignment != null && permissionAssignment.PermissionOwner != null && permissionAssignment.PermissionOwner.IsPermitted(principal))
 								{
                                     Permissions.MergePermissions(levelPermissions, permissionAssignment.Permissions, preferDeny, true);
 								}
