@@ -264,6 +264,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     {
                         items = tpgValueNext.GetItemsCopy();
                         specialEvents = tpgValueNext.GetSpecialEventsCopy();
+                        event_idx = 0;
 
                         //check if specialEvent structure is already initialized with a default value
                         if (specialEvents.Length != 0)

@@ -262,6 +262,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     {
                         items = tpgValueNext.GetItemsCopy();
                         specialItems = tpgValueNext.GetSpecialEventsCopy();
+                        specialItemIndex = 0;
                         if (specialItems.Length != 0)
                         {
                             specialItem = specialItems[0];
