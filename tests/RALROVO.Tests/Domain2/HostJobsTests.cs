@@ -271,6 +271,20 @@ namespace RALROVO.Tests.Domain2
             });
         }
 
+        [Fact]
+        public void Job6_ASystemLimitsRequestThatFailsChangesNoLimit()
+        {
+            if (Skipped()) return;
+            mHost.Check(() =>
+            {
+                // issue 60: the second item has no key, so the request fails, and the first item's change is undone with it
+                var req = new SetSystemLimitsRequest { AppId = AppId, Token = mHost.Token("admin", "admin", "system") };
+                req.SetSystemimitation(new[] { new SystemLimitation { Key = SystemLimitation.SystemLimitationKeys_Key.Domains, Value = "5" }, new SystemLimitation { Value = "7" } });
+                Assert.NotEqual((uint)DomainExceptionType.OK, Result(mHost.Client.SetSystemLimitsAsync(req).Result));
+                Assert.Equal(new[] { "1000" }, Query("select Value from c_limitation_default where Type = 'system'"));
+            });
+        }
+
         /// <summary>The bridge 299 (with 365) started with its shipped config pointed at this server's system domain.</summary>
         sealed class BridgeProcess : IDisposable
         {
