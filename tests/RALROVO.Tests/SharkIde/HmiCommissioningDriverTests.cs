@@ -14,7 +14,8 @@ namespace RALROVO.Tests.SharkIde
     /// platform's driver, whose Modbus one sends driver commands (command, slave, 0-based start, count or value) on
     /// the controller's SSCP connection and decodes the reply. Run in a domain based in the shell's folder, where the
     /// IDE loads the HMI base from (it refers to WPF, which Mono lacks; the driver needs none of it), against the
-    /// loopback SSCP peer. The type ids the HMI data gives variables are checked there too.
+    /// loopback SSCP peer. The type ids the HMI data gives variables, the stored number of an unknown
+    /// inheritance state and the program links' hash codes are checked there too.
     /// </summary>
     [Collection(OtherFoldersLast.Collection)]
     public class HmiCommissioningDriverTests
@@ -57,6 +58,18 @@ namespace RALROVO.Tests.SharkIde
                 "Bool", "Sint", "Usint", "Uint", "Udint", "Word", "Real", "Lword", "Tod", "Dt", "Ltime", "Ldt"));
             Assert.Equal(new[] { 0, 1, 5, 6, 7, 10, 13, 12, 17, 18, 20, 23 }, ids);
         }
+
+        [Fact]
+        public void Unknown_inheritance_state_reads_back_as_written()
+        {
+            Assert.Equal("Unknown", InShellDomain(job => job.UnknownStateReadBack(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"))));
+        }
+
+        [Fact]
+        public void Program_links_equal_by_module_name_case_hash_alike()
+        {
+            Assert.Equal(new[] { true, true }, InShellDomain(job => job.ProgramLinksMainAndMAIN(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"))));
+        }
     }
 
     public class HmiCommissioningJob : MarshalByRefObject
@@ -87,6 +100,25 @@ namespace RALROVO.Tests.SharkIde
             var getId = extensions.GetMethods().Single(m => m.Name == "GetVariableTypeId" && m.GetParameters()[0].ParameterType.IsEnum);
             var kind = getId.GetParameters()[0].ParameterType;
             return kinds.Select(k => (int)getId.Invoke(null, new[] { Enum.Parse(kind, k) })).ToArray();
+        }
+
+        /// <summary>The number HmiPropertyInheritanceEntryV2 writes for the state Unknown, read back as a state.</summary>
+        public string UnknownStateReadBack(string hmiBasePath)
+        {
+            var entryType = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.HmiPropertyInheritanceEntryV2");
+            var entry = Activator.CreateInstance(entryType);
+            var state = entryType.GetProperty("State").PropertyType;
+            var written = entryType.GetMethod("ConvertValue", new[] { state }).Invoke(entry, new[] { Enum.Parse(state, "Unknown") });
+            return entryType.GetMethod("ConvertValue", new[] { typeof(int) }).Invoke(entry, new[] { written }).ToString();
+        }
+
+        /// <summary>Two external program links of modules "Main" and "MAIN": equal, and equal hash codes.</summary>
+        public bool[] ProgramLinksMainAndMAIN(string hmiBasePath)
+        {
+            var linkType = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.SharkPLC.IDE.Definitions.ExternalProgramLink");
+            var main = Activator.CreateInstance(linkType, new object[] { null, "Main" });
+            var upper = Activator.CreateInstance(linkType, new object[] { null, "MAIN" });
+            return new[] { main.Equals(upper), main.GetHashCode() == upper.GetHashCode() };
         }
     }
 }
