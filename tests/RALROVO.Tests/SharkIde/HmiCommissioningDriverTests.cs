@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using RALROVO.Core.Persistence.Serialization;
+using RALROVO.Core.Persistence.Xml;
 using RALROVO.Drivers.SscpClient;
 using RALROVO.Tests.Sscp;
 using Xunit;
@@ -14,8 +16,9 @@ namespace RALROVO.Tests.SharkIde
     /// platform's driver, whose Modbus one sends driver commands (command, slave, 0-based start, count or value) on
     /// the controller's SSCP connection and decodes the reply. Run in a domain based in the shell's folder, where the
     /// IDE loads the HMI base from (it refers to WPF, which Mono lacks; the driver needs none of it), against the
-    /// loopback SSCP peer. The type ids the HMI data gives variables, the stored number of an unknown
-    /// inheritance state and the program links' hash codes are checked there too.
+    /// loopback SSCP peer. The type ids the HMI data gives variables, the stored number of an unknown inheritance
+    /// state, the program links' hash codes, a user struct type's saved parameters and the equality of array index
+    /// path parts are checked there too.
     /// </summary>
     [Collection(OtherFoldersLast.Collection)]
     public class HmiCommissioningDriverTests
@@ -27,6 +30,10 @@ namespace RALROVO.Tests.SharkIde
             var domain = AppDomain.CreateDomain("SharkPLC IDE HMI base", null, new AppDomainSetup { ApplicationBase = ShellDir });
             try
             {
+                // The serializer fills its type table from the domain's assemblies once: one is made there before the
+                // HMI base (and its WPF types) is loaded, as ScadaSchemasExportTests does.
+                try { domain.CreateInstanceFromAndUnwrap(typeof(RalrovoXmlSerializer).Assembly.Location, typeof(RalrovoXmlSerializer).FullName, false, BindingFlags.Public | BindingFlags.Instance, null, new object[] { new MemoryStream(), null }, null, null); }
+                catch (System.Runtime.Serialization.SerializationException) { }
                 var job = (HmiCommissioningJob)domain.CreateInstanceFromAndUnwrap(typeof(HmiCommissioningJob).Assembly.Location, typeof(HmiCommissioningJob).FullName);
                 return run(job);
             }
@@ -69,6 +76,18 @@ namespace RALROVO.Tests.SharkIde
         public void Program_links_equal_by_module_name_case_hash_alike()
         {
             Assert.Equal(new[] { true, true }, InShellDomain(job => job.ProgramLinksMainAndMAIN(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"))));
+        }
+
+        [Fact]
+        public void A_struct_type_keeps_its_fixed_size_when_saved_and_loaded()
+        {
+            Assert.Equal(8, InShellDomain(job => job.StructFixedSizeAfterXml(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"), 8)));
+        }
+
+        [Fact]
+        public void Array_index_parts_without_indexes_equal_each_other()
+        {
+            Assert.Equal(new[] { true, true }, InShellDomain(job => job.EmptyArrayIndexPartsEqual(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"))));
         }
     }
 
@@ -119,6 +138,28 @@ namespace RALROVO.Tests.SharkIde
             var main = Activator.CreateInstance(linkType, new object[] { null, "Main" });
             var upper = Activator.CreateInstance(linkType, new object[] { null, "MAIN" });
             return new[] { main.Equals(upper), main.GetHashCode() == upper.GetHashCode() };
+        }
+
+        /// <summary>The FixedSize of struct type parameters without fields, written to XML and read back.</summary>
+        public int StructFixedSizeAfterXml(string hmiBasePath, int fixedSize)
+        {
+            const string ns = "http://dev.jalmedor.eu/shark-ide-2";
+            var hmiBase = Assembly.LoadFrom(hmiBasePath);
+            var parametersType = hmiBase.GetType("RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel.StructTypeParameters");
+            var parameters = Activator.CreateInstance(parametersType);
+            parametersType.GetProperty("FixedSize").SetValue(parameters, fixedSize);
+            parametersType.GetProperty("Fields").SetValue(parameters, Array.CreateInstance(hmiBase.GetType("RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel.Field"), 0));
+            var xml = RalrovoXmlSerializer.ToXml(ns, "parameters", (IRalrovoSerializable)parameters, null);
+            var read = typeof(RalrovoXmlSerializer).GetMethod("ReadFromXml").MakeGenericMethod(parametersType).Invoke(null, new object[] { ns, "parameters", xml, null, new object[0] });
+            return (int)parametersType.GetProperty("FixedSize").GetValue(read);
+        }
+
+        /// <summary>An array index part with no indexes compared with itself, and a part just loaded (no index list) with it.</summary>
+        public bool[] EmptyArrayIndexPartsEqual(string hmiBasePath)
+        {
+            var partType = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts.ArrayIndexPart");
+            var part = partType.GetConstructors().Single(c => c.GetParameters().Length == 2).Invoke(new object[] { null, new int[0] });
+            return new[] { part.Equals(part), Activator.CreateInstance(partType).Equals(part) };
         }
     }
 }
