@@ -182,6 +182,39 @@ namespace RALROVO.Tests.DbServer
             var outMsg = new GetAllVariablesOutputMessage();
             typeof(ServerImplementation).GetMethod("FillAllVariables", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new GetAllVariablesInputMessage { FilterText = "pump AND 1 OR 2" }, outMsg });
             Assert.Equal(new[] { "pump1", "pump2" }, outMsg.Variables.Select(v => v.Keys.First(k => k.Key == "Name").Value).OrderBy(n => n).ToArray());
+
+            // A leading [user], or the user id, keeps the list to that user's variables.
+            typeof(ServerImplementation).GetMethod("AddUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new AddUserInputMessage { User = new UserInfo(null, "other", "secret") } });
+            Assert.Equal(1, history.SaveData(new Credentials("other", "secret"), new List<ValueRecord> { Record("pump3", t0, 4) }));
+            history.WaitForQueues();
+            var users = new GetAllUsersOutputMessage();
+            typeof(ServerImplementation).GetMethod("FillAllUsers", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { users });
+            foreach (var (input, expected) in new[] { (new GetAllVariablesInputMessage { FilterText = "[other] AND pump" }, new[] { "pump3" }),
+                                                      (new GetAllVariablesInputMessage { FilterText = "pump1", UserId = users.Users.Single(u => u.Name == "other").Id }, new string[0]) })
+            {
+                outMsg = new GetAllVariablesOutputMessage();
+                typeof(ServerImplementation).GetMethod("FillAllVariables", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { input, outMsg });
+                Assert.Equal(expected, outMsg.Variables.Select(v => v.Keys.First(k => k.Key == "Name").Value).OrderBy(n => n).ToArray());
+            }
+        }
+
+        [Fact]
+        public void Double_prolonged_aggregation_joins_a_long_gap_with_a_line()
+        {
+            var server = StartPastLicence();
+            typeof(ServerImplementation).GetMethod("AddUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, new object[] { new AddUserInputMessage { User = new UserInfo(null, "writer", "secret") } });
+            var history = new HistoryAccess(server);
+            var me = new Credentials("writer", "secret");
+            var t0 = new DateTime(2024, 4, 1, 0, 0, 0, DateTimeKind.Utc);
+            Assert.Equal(2, history.SaveData(me, new List<ValueRecord> { Record("gap", t0, 10), Record("gap", t0.AddMinutes(10), 20) }));
+            history.WaitForQueues();
+            // Samples 10 minutes apart, far past their 60 s interval: the gap is one line from 10 to 20.
+            var request = new AggregationRequest { From = t0, To = t0.AddMinutes(10), IsoPattern = new[] { "PT10M" }, Interpolation = InterpolationType.DoubleProlonged,
+                MaxNeighborDistance = TimeSpan.FromHours(1), Types = new[] { AggregationType.Min, AggregationType.WeightedAvg } };
+            var interval = history.GetTransformedData(me, request, new List<KeyValuePair[]> { Keys("gap") }, 0, 10, out _, 0, 100, out _, out string rc).Single().Data.Single();
+            Assert.Equal(ReturnCodes.OK, rc);
+            Assert.Equal(10, interval.Min.Value);
+            Assert.Equal(15, interval.WeightedAvg.Value, 6);
         }
 
         [Fact]
