@@ -238,5 +238,31 @@ namespace RALROVO.Tests.SharkPlc
             server.ValidStateForFunction(Function.Echo, out var state);
             Assert.Equal(ServerState.Ready, state);
         }
+
+        // A channel asking for less than the server's 10 KiB is told the size it asked for.
+        [Fact]
+        public void ServerReportsTheNegotiatedPacketSize()
+        {
+            int serverPort = FreePort();
+            var workDir = Path.Combine(Path.GetTempPath(), "netdriver-" + Guid.NewGuid().ToString("N"));
+            var server = StartServer(serverPort, workDir);
+            try
+            {
+                using (var signalingClient = new TcpClient())
+                {
+                    Connect(signalingClient, serverPort);
+                    var signaling = signalingClient.GetStream();
+                    var body = new byte[6];
+                    BinaryPrimitives.WriteUInt32BigEndian(body.AsSpan(1), 4096);
+                    body[5] = (byte)ChannelType.Signaling;
+                    Assert.Equal(4096u, BinaryPrimitives.ReadUInt32BigEndian(Exchange(signaling, 0x0001, body).AsSpan(6)));
+                }
+            }
+            finally
+            {
+                server.Stop().Wait();
+                Directory.Delete(workDir, true);
+            }
+        }
     }
 }

@@ -141,5 +141,18 @@ namespace RALROVO.Tests.SharkPlc
                 Directory.Delete(workDir, true);
             }
         }
+
+        // An XPath selecting two nodes keeps each node's own value.
+        [Fact]
+        public void XPathKeepsEveryMatchedNode()
+        {
+            var xpath = new RALROVO.SharkPLC.NetDriver.TextParser.Evaluators.XPathEvaluator(1);
+            xpath.InitParser(0, "/pumps/pump/temp");
+            xpath.SelectFormula(0);
+            Assert.True(xpath.ProcessFormula(Encoding.UTF8.GetBytes("<pumps><pump><temp>21.5</temp></pump><pump><temp>19</temp></pump></pumps>"), 2, false, out _));
+            Assert.True(xpath.GetResult(0, 0, out var first));
+            Assert.True(xpath.GetResult(1, 0, out var second));
+            Assert.Equal(new[] { "21.5", "19" }, new[] { first, second });
+        }
     }
 }
