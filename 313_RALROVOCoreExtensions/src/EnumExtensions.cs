@@ -12,7 +12,7 @@ namespace RALROVO.Core.Extensions
 		public static bool TryParse<T>(string value, bool ignoreCase, out T enumValue)
 		{
 			// A name not defined in T returns false with default(T) instead of throwing.
-			if (Enum.IsDefined(typeof(T), value) == false)
+			if (IsDefinedName(typeof(T), value, ignoreCase) == false)
 			{
 				enumValue = default(T);
 				return false;
@@ -24,7 +24,7 @@ namespace RALROVO.Core.Extensions
 
 		public static bool TryParse(Type enumType, string value, bool ignoreCase, out object enumValue)
 		{
-			if (Enum.IsDefined(enumType, value) == false)
+			if (IsDefinedName(enumType, value, ignoreCase) == false)
 			{
 				enumValue = null;
 				return false;
@@ -32,6 +32,20 @@ namespace RALROVO.Core.Extensions
 
 			enumValue = Enum.Parse(enumType, value, ignoreCase);
 			return true;
+		}
+
+		private static bool IsDefinedName(Type enumType, string value, bool ignoreCase)
+		{
+			if (Enum.IsDefined(enumType, value))
+				return true;
+			if (ignoreCase == false)
+				return false;
+			foreach (string name in Enum.GetNames(enumType))
+			{
+				if (string.Equals(name, value, StringComparison.OrdinalIgnoreCase))
+					return true;
+			}
+			return false;
 		}
 
 	}
