@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace RALROVO.Core.Extensions;
@@ -11,9 +12,17 @@ public static class Streams
     public static byte[] ConvertToByteArray(this Stream stream, int position)
     {
         stream.Position = position;
-        byte[] content = new byte[stream.Length];
-        // A single Read may return fewer bytes than requested, leaving the tail of the array zero.
-        stream.Read(content, 0, content.Length);
+        byte[] content = new byte[stream.Length - position];
+        // A single Read may return fewer bytes than requested, so read until the array is full or the stream ends.
+        int total = 0, read;
+        while (total < content.Length && (read = stream.Read(content, total, content.Length - total)) > 0)
+        {
+            total += read;
+        }
+        if (total < content.Length)
+        {
+            Array.Resize(ref content, total);
+        }
         return content;
     }
 
