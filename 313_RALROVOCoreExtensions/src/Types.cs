@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace RALROVO.Core.Extensions;
 
@@ -20,11 +21,30 @@ public static class Types
             throw new ArgumentNullException(nameof(assemblyQualifiedName));
         }
 
-        string[] splitted = assemblyQualifiedName.Split(',');
+        string[] splitted = SplitTopLevel(assemblyQualifiedName);
         if (splitted.Length < 2)
         {
             throw new ArgumentException("Not a qualified name.");
         }
         return splitted[0].Trim() + ", " + splitted[1].Trim();
+    }
+
+    private static string[] SplitTopLevel(string s)
+    {
+        var parts = new List<string>();
+        int depth = 0, start = 0;
+        for (int i = 0; i < s.Length; i++)
+        {
+            char c = s[i];
+            if (c == '[') depth++;
+            else if (c == ']') depth--;
+            else if (c == ',' && depth == 0)
+            {
+                parts.Add(s.Substring(start, i - start));
+                start = i + 1;
+            }
+        }
+        parts.Add(s.Substring(start));
+        return parts.ToArray();
     }
 }
