@@ -502,6 +502,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         if (st == null)
         {
           DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, dataPoint }, GT._("Unknown or invalid assigned ST type"));
+          m_DeployParams.ContainsError = true;
           return null;
         }
 
@@ -579,8 +580,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             break;
           case ParserType.Hexadecimal:
             byte byteSize = GetMappingTypeSize(dataPointMappingType);
-            
-            byteSize = 8;
             
             if (TryTransformU32ByteOrder(MqttDataPointParameters.ByteOrderProperty.Get(dataPointParameters), byteSize, out uint hexByteOrder) != ByteOrderParserResult.Success)
             {

@@ -757,8 +757,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     };
                     return true;
                 case ParserType.Hexadecimal:
-                    // the byte order of all eight bytes of the value, as the MQTT deploy checks it
-                    if (!TryPackByteOrder(dataPoint, GenericParserParameters.ByteOrderProperty.Get(parameters), 8, out var hexByteOrder, adapter))
+                    // the byte order of the value's own bytes (eight for a string or unknown type), as the MQTT deploy packs it
+                    if (!TryPackByteOrder(dataPoint, GenericParserParameters.ByteOrderProperty.Get(parameters), outType < MappingType.String ? IGenericParser.GetByteSize(outType) : 8, out var hexByteOrder, adapter))
                         return false;
                     parser = new HexadecimalParser
                     {
