@@ -20,14 +20,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
     public static class PropertyGridRulesDeviceMqtt
     {
         /// <summary>
-        /// Rejects only negative spans, so a zero QoS timeout passes even though the message says
-        /// "greater than zero".
+        /// Rejects zero and negative spans, so the QoS timeout must be greater than zero.
         /// </summary>
         [Export(typeof(PropertyValueValidatorBase))]
         [PropertyValueValidatorMetadata(typeof(MqttDeviceParameters))]
         private static readonly PropertyValueValidatorBase<TimeSpan> m_QosTimeoutValidator =
                 new ValidatorImplementation<TimeSpan>(MqttDeviceParameters.QoSTimeoutProperty,
-                                                       (target, value) => (value.Ticks) >= 0 ? ValidationResult.OK : ValidationResult.CreateError("Value must be greater than zero."));
+                                                       (target, value) => (value.Ticks) > 0 ? ValidationResult.OK : ValidationResult.CreateError("Value must be greater than zero."));
 
         /// <summary>
         /// Compares TotalSeconds, so fractional values count: 1.9 s is rejected, 2.0 s is accepted.
