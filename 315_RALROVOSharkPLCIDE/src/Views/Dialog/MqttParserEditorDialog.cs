@@ -50,19 +50,19 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         /// </summary>
         private void UpdateTimer(EventHandler action)
         {
+            if (m_Timer == null)
+            {
+                m_Timer = new System.Windows.Threading.DispatcherTimer();
+                m_Timer.Tick += action;
+                m_Timer.Interval = TimeSpan.FromSeconds(2);
+            }
             if (m_Dialog.IsActive)
             {
-                if (m_Timer == null)
-                {
-                    m_Timer = new System.Windows.Threading.DispatcherTimer();
-                    m_Timer.Tick += action;
-                    m_Timer.Interval = TimeSpan.FromSeconds(2);
-                }
                 m_Timer.Start();
             }
             else
             {
-                m_Timer?.Stop();
+                m_Timer.Stop();
             }
         }
         public void AddToTextView(TextView textView)

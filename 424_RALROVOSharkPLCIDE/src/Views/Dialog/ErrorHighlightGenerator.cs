@@ -74,16 +74,16 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         /// </summary>
         private void UpdateTimer(EventHandler action)
         {
+            // The tick handler is attached only when the timer is first created; the later
+            // calls with a null action just restart or stop it.
+            if (m_Timer == null)
+            {
+                m_Timer = new DispatcherTimer();
+                m_Timer.Tick += action;
+                m_Timer.Interval = TimeSpan.FromSeconds(2);
+            }
             if (m_Dialog.IsActive)
             {
-                // The tick handler is attached only when the timer is first created; the later
-                // calls with a null action just restart or stop it.
-                if (m_Timer == null)
-                {
-                    m_Timer = new DispatcherTimer();
-                    m_Timer.Tick += action;
-                    m_Timer.Interval = TimeSpan.FromSeconds(2);
-                }
                 m_Timer.Start();
             }
             else
