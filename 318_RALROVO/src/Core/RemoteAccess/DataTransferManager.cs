@@ -257,7 +257,7 @@ namespace RALROVO.Core.RemoteAccess
         // If true is returned, file transfer was taken care of by these layers.
         public virtual bool ReactOnTransferCompleted(DataIdentification dataIdentification, string transferId, DataTransferResult result)
 		{
-			return true;
+			return false;
 		}
 		
 		// Frees the transfer slot and returns the data identification and ID the transfer held.

@@ -195,7 +195,7 @@ namespace RALROVO.Core.RemoteAccess
 
         public virtual bool ReactOnTransferCompleted(DataIdentification dataIdentification, string transferId, DataTransferResult result)
         {
-            return true;
+            return false;
         }
 
         private DataIdentification FreeTransferSlot(DataTransfer transfer, out string transferId)
