@@ -70,7 +70,7 @@ namespace RALROVO.Core.RemoteAccess.WebAdministration
         internal void SetResultException(Exception exc)
         {
             Error.Code = "1000;UnhandledException";
-            Error.Message = exc.ToString();
+            Error.Message = "Unhandled exception.";
         }
     }
 }
