@@ -431,7 +431,7 @@ namespace RALROVO.Core.RemoteAccess
                 if (isFile)
                 {
                     // bezpecnostni kontrola, zda soubor je podadresar adresare s dokumentama documentRootPath (nepovoli se jit hlouber do adresarove struktury prostrednictvim relativnich cest apod.)
-                    if (Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(documentRootPath)))
+                    if (Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(documentRootPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar))
                     {
                         FileInfo fi = new FileInfo(filePath);
                         SetWebResponseMime(httpContext, GetContentTypeByFileExt(fi.Extension));
@@ -474,7 +474,7 @@ namespace RALROVO.Core.RemoteAccess
                 if (isFile)
                 {
                     // bezpecnostni kontrola, zda soubor je podadresar adresare s dokumentama documentRootPath (nepovoli se jit hlouber do adresarove struktury prostrednictvim relativnich cest apod.)
-                    if (Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(documentRootPath)))
+                    if (Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(documentRootPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar))
                     {
                         FileInfo fi = new FileInfo(filePath);
                         SetWebResponseMime(context, GetContentTypeByFileExt(fi.Extension));
