@@ -205,9 +205,8 @@ namespace RALROVO.Service.Shared.Cache
             bool hasNoData;
             try
             {
-                // With zero or one version nothing is renumbered; the single version keeps its old
-                // number rather than resetToVersion.
-                if (m_Versions_ReqRWLock.Count >= 2)
+                // With zero versions nothing changes; a single version is renumbered too.
+                if (m_Versions_ReqRWLock.Count >= 1)
                 {
                     int previousVersionCount = m_Versions_ReqRWLock.Count;
                     CacheSingleObjectVersion<T> lastVersion = m_Versions_ReqRWLock[m_Versions_ReqRWLock.Count - 1];

@@ -169,8 +169,8 @@ namespace RALROVO.Service.Shared.Cache.Obsolete
         }
 
         /// <summary>
-        /// Collapses history to the last committed value, relabelled as resetToVersion. With fewer
-        /// than two entries, nothing changes, not even the version number.
+        /// Collapses history to the last committed value, relabelled as resetToVersion. With no
+        /// entries, nothing changes.
         /// </summary>
         protected override int ClearKeepOnlyLastVersionAndResetSelf(int resetToVersion)
         {
@@ -179,7 +179,7 @@ namespace RALROVO.Service.Shared.Cache.Obsolete
             bool hasNoData;
             try
             { 
-                if (m_Versions_ReqRWLock.Count >= 2) 
+                if (m_Versions_ReqRWLock.Count >= 1) 
                 {                    
                     var last = m_Versions_ReqRWLock[m_Versions_ReqRWLock.Count - 1];
                     var newVO = new CacheSingleObjectVersion<T>(resetToVersion, last.HasData, last.Data);
