@@ -74,6 +74,8 @@ namespace RALROVO.Drivers.SscpClient
             SignalingFrame frame = await DataSpyProtocolParser.WriteRequestAndReadSignalingFrame(socketStream, buffer);
 
             UseChannelIdResponse useChannelIdResponse = DataSpyProtocolParser.ParseUseChannelIdResponse(frame, out bool error);
+            if (error)
+                throw new InvalidOperationException("Channel request was not accepted.");
         }
 
 		#region DriverBase Members
