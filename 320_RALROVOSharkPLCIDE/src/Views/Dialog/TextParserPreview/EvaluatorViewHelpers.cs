@@ -23,8 +23,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
         var t = SimplePropertyGrid.GenerateSingle(owner, owner, valueProperty);
         result = Interlocked.CompareExchange(ref valueHolder, t, null) ?? t;
         // The caller lost the race: the winner's editor is returned and ResetRulesAndTarget is
-        // called on it.
-        if (!ReferenceEquals(t, result) && result is SimplePropertyView s)
+        // called on the discarded one.
+        if (!ReferenceEquals(t, result) && t is SimplePropertyView s)
           s.ResetRulesAndTarget();
       }
       return result;
