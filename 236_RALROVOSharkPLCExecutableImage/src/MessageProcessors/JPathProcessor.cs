@@ -114,8 +114,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
         {
             bool writeError = default;
             Utf8JsonReader reader = new Utf8JsonReader(message, JsonExtensions.DefaultOptions);
-            // One node per possible JSON depth; the reader's MaxDepth bounds CurrentDepth.
-            Span<JNode> depthDict = new JNode[JsonExtensions.DefaultOptions.MaxDepth];
+            // One node per possible JSON depth; a scalar in the deepest container the reader allows sits at MaxDepth, hence the one more.
+            Span<JNode> depthDict = new JNode[JsonExtensions.DefaultOptions.MaxDepth + 1];
 
             JPathFormula[] jpfs = Formulas;
             // New contexts are built for every message, so match state never carries over between

@@ -243,9 +243,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       }
 
       reader = new Utf8JsonReader(buffer, JsonExtensions.DefaultOptions);
-      // The stack is sized to the reader's MaxDepth, so CurrentDepth always indexes inside it.
+      // The stack is sized to the reader's MaxDepth plus one, so CurrentDepth always indexes inside it.
       // Slot 0 is the root.
-      var stack = new JNode[JsonExtensions.DefaultOptions.MaxDepth].AsSpan();
+      var stack = new JNode[JsonExtensions.DefaultOptions.MaxDepth + 1].AsSpan();
       stack[0].SetAsRoot();
 
       var tokenList = new List<KeyToken>();
@@ -417,7 +417,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       var buffer = templateBytes.Span;
 
       reader = new Utf8JsonReader(buffer, JsonExtensions.DefaultOptions);
-      var stack = new JNode[JsonExtensions.DefaultOptions.MaxDepth].AsSpan();
+      var stack = new JNode[JsonExtensions.DefaultOptions.MaxDepth + 1].AsSpan();
       stack[0].SetAsRoot();
       var list = new List<SimpleJPathWriteSegment>();
       var lastOffset = 0;
@@ -754,7 +754,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       // carries the element node so paths can still match.
       var fragment = document.Slice(rootNode.StartIndex);
       reader = new Utf8JsonReader(fragment, JsonExtensions.DefaultOptions);
-      var stack = new JNode[JsonExtensions.DefaultOptions.MaxDepth].AsSpan();
+      var stack = new JNode[JsonExtensions.DefaultOptions.MaxDepth + 1].AsSpan();
       stack[0] = rootNode;
       while (JsonExtensions.ReadSafe(ref reader))
       {

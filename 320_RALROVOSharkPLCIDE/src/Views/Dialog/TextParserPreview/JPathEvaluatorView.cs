@@ -257,9 +257,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
       matches = new List<MatchNode>();
 
       var reader = new Utf8JsonReader(buffer, JsonExtensions.DefaultOptions);
-      // Sized to the reader's MaxDepth, so currentScope[depth] stays in range for any depth the
-      // reader accepts.
-      Span<JNode> currentScope = stackalloc JNode[JsonExtensions.DefaultOptions.MaxDepth];
+      // Sized to the reader's MaxDepth plus one, so currentScope[depth] stays in range for any depth
+      // the reader accepts.
+      Span<JNode> currentScope = stackalloc JNode[JsonExtensions.DefaultOptions.MaxDepth + 1];
       currentScope[0].SetAsRoot();
       int propertyLength, arrayIndex, nextValue, openParenthesis;
       while (reader.ReadSafe())
