@@ -108,6 +108,7 @@ public static class JsonLexer
                 }
                 startOfNumber = -1;
             }
+            decimalState = 0;
             return false;
         }
 
@@ -169,8 +170,8 @@ public static class JsonLexer
                     }
                     break;
 
-                // A '.' received while no number is open still changes decimalState, and nothing
-                // resets it within this call.
+                // A '.' received while no number is open still changes decimalState, and only the
+                // next delimiter resets it.
                 case '.':
                     switch (decimalState)
                     {
@@ -767,6 +768,12 @@ public static class JsonLexer
         int start = index;
         var startLine = line;
 
+        if (index >= utf8Document.Length)
+        {
+            Report($"WalkMultilineComment", utf8Document, start, index);
+            return false;
+        }
+
         if (utf8Document[index] == '\n')
         {
             line++;
@@ -833,6 +840,14 @@ public static class JsonLexer
                     index++;
                     Report($"WalkString", document, start, index);
 					return false;
+
+                case '\\':
+                    // Skip the escaped character so an escaped quote does not close the string.
+                    if (index + 1 < document.Length && document[index + 1] != '\n' && document[index + 1] != '\r')
+                    {
+                        index++;
+                    }
+                    break;
 
                 case '"':
 				case '\'':

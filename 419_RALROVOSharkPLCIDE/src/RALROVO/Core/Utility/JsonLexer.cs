@@ -528,6 +528,7 @@ namespace RALROVO.Core.Utility
                             }
                             number = -1;
                         }
+                        status = idle;
                         highlights.Add(new HighlightToken
                         {
                             Offset = index,
@@ -569,6 +570,7 @@ namespace RALROVO.Core.Utility
                             }
                             number = -1;
                         }
+                        status = idle;
                         // The newline is consumed here and its next offset is appended to the line
                         // table, because the main loop will not see it.
                         if (document[index] == '\n')
