@@ -226,7 +226,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview
         {
           var group = match.Groups[k];
           ParserResults.Add(new TextParserItemView(group.Value, i, k, 0, 0));
-          if (group.Index == byte.MaxValue)
+          if (k == byte.MaxValue)
             break;
         }
 
