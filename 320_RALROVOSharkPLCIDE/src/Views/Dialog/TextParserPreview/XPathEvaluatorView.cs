@@ -180,7 +180,13 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.TextParserPreview {
       if (m_XPathExpression == null)
         return;
 
-      EvaluateXPath(m_Owner.PreviewDocument, m_XPathExpression, out var results);
+      List<MatchNode> results;
+      try {
+        EvaluateXPath(m_Owner.PreviewDocument, m_XPathExpression, out results);
+      }
+      catch (System.Xml.XmlException) {
+        return;
+      }
       // Index is the match position; subindex is always 0 for XPath.
       for (int i = 0; i < results.Count; i++) {
         ParserResults.Add(new TextParserItemView(
