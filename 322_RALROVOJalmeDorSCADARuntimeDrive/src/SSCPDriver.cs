@@ -260,6 +260,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 
 			try
 			{
+				SSCPHWAddress hwAddress = itemToWrite.CommVariable.CommunicationParameters as SSCPHWAddress;
+				m_SscpHeader[0] = (byte) hwAddress.Address;
+
 				if (!InitConnection())
 				{
 					OnCommunicationError?.Invoke(this, itemToWrite);
@@ -274,9 +277,6 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 
 				m_UpdaterItemGroup.Clear();
 				m_UpdaterItemGroup.Add(itemToWrite);
-
-				SSCPHWAddress hwAddress = itemToWrite.CommVariable.CommunicationParameters as SSCPHWAddress;
-				m_SscpHeader[0] = (byte) hwAddress.Address;
 
 				object valueToWrite = itemToWrite.CommVariable.GetValue(ValueSelection.Login, out attribs, ValueTransformation.ToDriverData);
 
@@ -971,11 +971,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 							messageLength = m_SscpProtocolParser.CreateSendDataChunkMessage(m_WriteBuffer, 0, sourceData, ref chunkOffset, out lastChunk);
 							m_ClientChannel.Write(m_WriteBuffer, 0, messageLength);
 							// A false ReceiveResponse does not mark the chunk done, so the loop
-							// tries again without rewinding the offset.
+							// rewinds the offset and tries the same chunk again.
 							if (ReceiveResponse())
 							{
 								m_SscpProtocolParser.ProcessSendDataChunk(m_ReadBuffer, 0, out _);
 								chunkTransferred = true;
+							}
+							else
+							{
+								chunkOffset = tempChunkOffset;
 							}
 						}
 						catch (SscpErrorException errex)
@@ -1063,6 +1067,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 						PrepareCommunicationGroups();
 						break;
 					}
+
+					throw new SscpErrorException(ErrorCodes.Unknown);
 				}
 				catch (SscpErrorException sscpException)
 				{
@@ -1109,6 +1115,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 						throw new SocketException(10060);
 					}
 				}
+			}
+			else
+			{
+				throw new SocketException(10060);
 			}
 		}
 
