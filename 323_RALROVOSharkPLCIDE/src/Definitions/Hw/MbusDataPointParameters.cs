@@ -82,7 +82,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 		public UInt16 Offset
 		{
 			get { return OffsetProperty.Get(this); }
-			set { OffsetProperty.Set(this, value); }
+			set { OffsetProperty.Set(this, ( byte ) value); }
 		}
 		public bool SignedValue
 		{
