@@ -148,6 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     if (dib != parsingDib)
                                     {
                                         offset = 19;
+                                        parsingDib = dib;
                                     }
 
                                     var vib = meterInfo[pos++];
