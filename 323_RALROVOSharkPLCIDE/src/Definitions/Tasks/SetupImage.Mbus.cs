@@ -247,11 +247,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 // New address to build
                                 if (mbusDevice == null)
                                 {
-                                    // The range check below reads SecondaryAddress on the new
-                                    // object before the value is assigned to it.
+                                    // The range check below reads the configured secondary
+                                    // address before it is converted to BCD.
                                     mbusDevice = new MbusDeviceAddress(clientDriverSection);
 
-                                    if (mbusDevice.SecondaryAddress > 99999999)
+                                    if (MbusDeviceParameters.SecondaryMeterAddressProperty.Get(deviceParameters) > 99999999)
                                     {
                                         DeployTask.EmitError(m_DeployParams.Controller, new Item[] { channel, device }, GT._("A M-Bus secondary address must have 8 digits or less."));
                                         m_DeployParams.ContainsError = true;
