@@ -222,7 +222,18 @@ namespace RALROVO.Core.Persistence.Json
             {
                 foreach (Assembly asm in assemblies.Where(x => (!x.FullName.StartsWith("Microsoft.") && !x.FullName.StartsWith("System."))))
                 {
-                    foreach (Type t in asm.GetTypes())
+                    // GetTypes throws ReflectionTypeLoadException if any type of the assembly
+                    // cannot be loaded; the types that did load are used then.
+                    Type[] types;
+                    try
+                    {
+                        types = asm.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException ex)
+                    {
+                        types = ex.Types.Where(x => x != null).ToArray();
+                    }
+                    foreach (Type t in types)
                     {
 
                         if (!t.IsAbstract) // Abstract nás nezajímají. 

@@ -195,8 +195,16 @@ namespace RALROVO.Core.Persistence.Json
 				foreach (Assembly ass in assemblies)
 				{
 					// GetTypes throws ReflectionTypeLoadException if any type of the assembly
-					// cannot be loaded, which aborts the whole population.
-					Type[] types = ass.GetTypes();
+					// cannot be loaded; the types that did load are used then.
+					Type[] types;
+					try
+					{
+						types = ass.GetTypes();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						types = ex.Types.Where(x => x != null).ToArray();
+					}
 
 					foreach (Type t in types)
 					{

@@ -206,8 +206,8 @@ namespace RALROVO.Core.Persistence.Xml
         /// <summary>
         /// Scans non-abstract types implementing IRalrovoSerializable and maps each non-empty type
         /// GUID to its type. Assemblies whose names start with Microsoft. or System. are skipped.
-        /// On a duplicate GUID the later type wins. GetTypes can throw for assemblies that fail to
-        /// load, and that exception propagates, also out of the static constructor.
+        /// On a duplicate GUID the later type wins. Types of an assembly that can't be loaded are
+        /// skipped, the others scanned.
         /// </summary>
         public static void PopulateAbstractObjectIdentificationTable(params Assembly[] assemblies)
         {
@@ -221,7 +221,17 @@ namespace RALROVO.Core.Persistence.Xml
                 {
                     try
                     {
-                        foreach (Type t in assembly.GetTypes())
+                        Type[] types;
+                        try
+                        {
+                            types = assembly.GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException ex)
+                        {
+                            types = ex.Types.Where(x => x != null).ToArray();
+                        }
+
+                        foreach (Type t in types)
                         {
                             try
                             {
