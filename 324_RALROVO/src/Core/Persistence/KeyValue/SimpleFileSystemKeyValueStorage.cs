@@ -75,8 +75,8 @@ namespace RALROVO.Core.Persistence.KeyValue
         }
 
         /// <summary>
-        /// Overwrites any existing file. After three failed attempts the method returns without an
-        /// error, so the write can be lost silently.
+        /// Overwrites any existing file. After three failed attempts the last error is passed on
+        /// to the caller.
         /// </summary>
         public void SetItem (byte[] domain, byte[] key, T value)
         {
@@ -99,6 +99,8 @@ namespace RALROVO.Core.Persistence.KeyValue
                 }
                 catch
                 {
+                    if (retry == 0)
+                        throw;
                     Thread.Sleep (100);
                 }
             }
