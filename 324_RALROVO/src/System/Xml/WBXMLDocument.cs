@@ -693,10 +693,9 @@ namespace System.Xml
                                         // middle of an entry is refused.
                                         if (stringTable.ContainsKey(reference))
                                         {
-                                            // Table entries are appended without EncodeString, so
-                                            // markup characters inside them reach LoadXml as they
-                                            // are.
-                                            builder.Append(stringTable[reference]);
+                                            // Table entries are escaped like inline text, because
+                                            // they are spliced into XML source.
+                                            builder.Append(this.EncodeString(stringTable[reference]));
                                             continue;
                                         }
                                         throw new WBXmlException("Partial references to string table not supported !");
@@ -799,6 +798,7 @@ namespace System.Xml
                             // In attribute state, bytes below 0x80 start a new attribute name.
                             // Bytes from 0x80 up are attribute-value tokens whose text is appended
                             // to the open value.
+                            tokenId = token;
                             if (token < 0x80)
                             {
                                 string attributeName = "";
@@ -861,6 +861,7 @@ namespace System.Xml
         /// </summary>
         private void PopulateStringGraph(XmlNode node)
         {
+            if (node.Attributes != null)
             foreach (XmlAttribute attribute in node.Attributes)
             {
                 if (((attribute.Value.Length > 3) && ((attribute.Value[0] & 240) != 0x30)))
