@@ -39,12 +39,11 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
         public string GadgetType { get; set; }
 
         /// <summary>
-        /// Reading this before any action is added or read throws, because AsEnumerable is called
-        /// on a null list.
+        /// Reading this before any action is added or read gives an empty sequence.
         /// </summary>
         public IEnumerable<SchemaAction> Actions
         {
-            get { return m_Actions.AsEnumerable(); }
+            get { return m_Actions != null ? m_Actions.AsEnumerable() : Enumerable.Empty<SchemaAction>(); }
         }
 
         public Control()

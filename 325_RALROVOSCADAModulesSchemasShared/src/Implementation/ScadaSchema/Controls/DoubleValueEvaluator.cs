@@ -9,13 +9,13 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
     public class DoubleValueEvaluator : ResourceReferencingEvaluator
     {
         /// <summary>
-        /// Null until a mapping is added or read; StateMappings throws while it is null.
+        /// Null until a mapping is added or read; StateMappings is empty while it is null.
         /// </summary>
         private List<DoubleToStateMapping> m_StateMappings;
 
         public IEnumerable<DoubleToStateMapping> StateMappings
         {
-            get { return m_StateMappings.AsEnumerable(); }
+            get { return m_StateMappings != null ? m_StateMappings.AsEnumerable() : Enumerable.Empty<DoubleToStateMapping>(); }
         }
 
         public DoubleValueEvaluator() { }

@@ -83,12 +83,12 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
         #region Properties
 
         /// <summary>
-        /// Throws if no mapping has been added or read yet, because the list is only created
+        /// Empty if no mapping has been added or read yet, because the list is only created
         /// lazily.
         /// </summary>
         public IEnumerable<MaskToStateMapping> StateMappings
         {
-            get { return m_StateMappings.AsEnumerable(); }
+            get { return m_StateMappings != null ? m_StateMappings.AsEnumerable() : Enumerable.Empty<MaskToStateMapping>(); }
         }
 
         #endregion
