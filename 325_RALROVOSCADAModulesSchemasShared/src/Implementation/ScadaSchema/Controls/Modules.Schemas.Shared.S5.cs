@@ -113,7 +113,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
             {
                 var control = controlObj as RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Controls.Control;
                 if (control != null)
-                    this.m_Children.Add(control);
+                    this.AddChild(control);
             }
         }
 
