@@ -233,7 +233,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared.Implementation.ScadaSchema.Contro
 
 		public override string ToString()
 		{
-			return m_Uri.ToString();
+			return m_Uri != null ? m_Uri.ToString() : string.Empty;
 		}
 }
 
