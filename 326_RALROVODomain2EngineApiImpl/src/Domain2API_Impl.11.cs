@@ -289,6 +289,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
             {
                 // The try starts before the transaction opens. A failure in validation or
                 // permission checks therefore reaches the catch with no transaction to roll back.
+                String startedTransaction = null;
                 try
                 {
                     req.GetDomainInfoRaw().CheckInputValue("domainInfo");
@@ -302,6 +303,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                     String transactionName = "RegisterDomain_phase1_Async_" + Guid.NewGuid().ToString();
 
                     Store.Store.GetInstance().StartTransaction(transactionName, true);
+                    startedTransaction = transactionName;
 
                     if (domainInfo.DomainInfoDetail != null)
                     {
@@ -419,11 +421,15 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                     }
 
 
-                    // The catch below rolls back nothing, so a failure between StartTransaction
-                    // and this commit leaves the transaction open.
+                    // The catch below rolls back the transaction if any step between
+                    // StartTransaction and this commit fails.
                     Store.Store.GetInstance().CommitTransaction(transactionName);
                 } catch (Exception ex)
                 {
+                    if (startedTransaction != null)
+                    {
+                        Store.Store.GetInstance().RollbackTransaction(startedTransaction);
+                    }
                     // Only store errors are translated. Every other exception, including
                     // DomainException from the input checks, is rethrown unchanged.
                     if (ex is PostgreSQLException)
