@@ -98,7 +98,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                             // Copied onto the record so the update targets the existing row; Guid
                             // is known to be set because operType 1 without it was rejected above.
                             addressInfoNet.Guid = req.Guid.Value;
-                            await this.UpdateAddressAsync(new List<AddressInfo>() { addressInfoNet }, req.Domain, authUser, permissionType, permissionCtx,
+                            await this.UpdateAddressAsync(new List<AddressInfo>() { addressInfoNet }, domainNetToStore, authUser, permissionType, permissionCtx,
                                  req.OperType, string.Empty, auditMessageCtx);
                             break;
                         // Unreachable: any operType other than 0 or 1 has already been rejected by
