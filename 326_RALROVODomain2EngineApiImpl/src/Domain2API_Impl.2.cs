@@ -163,10 +163,10 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                     auditMessageCtx.PermType = permissionType;
 
                     var devices = await Store.Store.GetInstance().GetDeviceInfoAsync(req.User, req.Domain, null, auditMessageCtx);
-                    // When DeviceGuid has a value, only the Guid is matched and DeviceIdentifier
-                    // is ignored. The identifier is used only when no Guid was sent.
+                    // When DeviceGuid has a non-empty value, only the Guid is matched and DeviceIdentifier
+                    // is ignored. The identifier is used only when no non-empty Guid was sent.
                     var device = devices.FirstOrDefault(d =>
-                    req.DeviceGuid.HasValue ? d.Guid == req.DeviceGuid.Value : d.DeviceIdentifier == req.DeviceIdentifier);
+                    req.DeviceGuid.HasValue && req.DeviceGuid.Value != Guid.Empty ? d.Guid == req.DeviceGuid.Value : d.DeviceIdentifier == req.DeviceIdentifier);
 
                     if (device == null)
                     {
