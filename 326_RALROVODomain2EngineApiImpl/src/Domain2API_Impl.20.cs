@@ -198,6 +198,8 @@ namespace RALROVO.Domain2.Engine.ApiImpl
            
             try
             {
+                Store.GetInstance().StartTransaction(transactionLock, true);
+
                 if (this.IsTest_LogTRACEDebug)
                     Domain2TraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Information, System.Threading.Thread.CurrentThread.ManagedThreadId, " >> DEBUG Engine 3 ({0})", req.MarkToLog);
 
@@ -302,7 +304,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         var qCount = query.Count(val => val == null);
 
                         //at least some group has been changed...
-                        if (qCount > 0)
+                        if (qCount > 0 || tmpGuidGroup.Count == 0)
                         {
                             foreach (var v in tmpGroups)
                             {
@@ -340,12 +342,12 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         if (gf != null && gf.ReferencedPermissionInfo != null)
                             foreach (PermissionInfo pi1 in gf.ReferencedPermissionInfo)
                             {
-                                if (pi1.ForUser_MemberOf != null)
+                                if (pi1.ForGroup_MemberOf != null)
                                 {
                                     // The group reference in a nested permission is replaced by
                                     // the instance from the collected list, so both point to the
                                     // same filled object.
-                                    GroupInfo gf_inPerm = ListGroupInfo.Where(item => item._Guid.Equals((Guid)pi1.ForUser_MemberOf._Guid)).SingleOrDefault();
+                                    GroupInfo gf_inPerm = ListGroupInfo.Where(item => item._Guid.Equals((Guid)pi1.ForGroup_MemberOf._Guid)).SingleOrDefault();
                                     if (gf_inPerm != null)
                                         pi1.ForGroup_MemberOf = gf_inPerm;
                                 }
