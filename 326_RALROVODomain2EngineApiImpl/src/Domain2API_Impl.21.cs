@@ -300,13 +300,13 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                             req.MinDateContactFromUsers = DateTime.UtcNow.AddDays((int)req.MaxDaysFromPriorDomainUpDateWhenfetchingContactsFromUsers * -1);
                         var lastUpdateToUSer = GetLastUpdateFromDate(domainInfoFull.LastUpdate, req.MinDateContactFromUsers);
 
-                        foreach (var user in domainInfoFull.Users)
+                        foreach (var user in domainInfoFull.Users ?? new List<UserInfoBase>())
                         {
                             // The contacts permission is evaluated at most once per domain. After
                             // the first success, the short-circuit skips the check for the
                             // remaining users.
                             if (!checkPerm && PermissionManager.IsPermitted<UserInfoBase, UserInfoBase.UserInfoBaseKeys>(authUser,
-                                new UserInfoBase() { OwnerContext_Domain = domainInfoFull.Guid, DomainInfoRole = domainInfoFull.DomainRoles[0] }, UserInfoBaseKeys.UserInfoFull_Contacts, permType, this.permissionCtx))
+                                new UserInfoBase() { OwnerContext_Domain = domainInfoFull.Guid, DomainInfoRole = domainInfoFull.DomainRoles?.FirstOrDefault() ?? new DomainInfoRole() { OwnerContext_Domain = domainInfoFull.Guid } }, UserInfoBaseKeys.UserInfoFull_Contacts, permType, this.permissionCtx))
                                 checkPerm = true;
 
                             var filterFullyQualifiedNameIsOnPrefixDomainPath = false;
@@ -382,7 +382,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                     {
                         if (fi == 0)
                         {
-                            if (domainsInfoFulls[0].Users != null)
+                            if (domainsInfoFulls.Count > 0 && domainsInfoFulls[0].Users != null)
                             {
                                 foreach (var user in domainsInfoFulls[0].Users)
                                 {
@@ -497,10 +497,10 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         if (req.MaxDaysFromPriorDomainUpDateWhenfetchingContactsFromUsers != 0 && req.MinDateContactFromUsers == null)
                             req.MinDateContactFromUsers = DateTime.UtcNow.AddDays((int)req.MaxDaysFromPriorDomainUpDateWhenfetchingContactsFromUsers * -1);
 
-                        foreach (var user in domainInfoFull.Users)
+                        foreach (var user in domainInfoFull.Users ?? new List<UserInfoBase>())
                         {
                             if (!checkPerm && PermissionManager.IsPermitted<UserInfoBase, UserInfoBase.UserInfoBaseKeys>(authUser,
-                                new UserInfoBase() { OwnerContext_Domain = domainInfoFull.Guid, DomainInfoRole = domainInfoFull.DomainRoles[0] }, UserInfoBaseKeys.UserInfoFull_Contacts, permType, this.permissionCtx))
+                                new UserInfoBase() { OwnerContext_Domain = domainInfoFull.Guid, DomainInfoRole = domainInfoFull.DomainRoles?.FirstOrDefault() ?? new DomainInfoRole() { OwnerContext_Domain = domainInfoFull.Guid } }, UserInfoBaseKeys.UserInfoFull_Contacts, permType, this.permissionCtx))
                                 checkPerm = true;
                         }
 
@@ -563,6 +563,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         auditMessageCtx,
                         false)).Last();
 
+                Store.Store.GetInstance().CommitTransaction(ctxId);
                 return new GetDomainInfoResponse() { DomainsInfoFulls = domainsInfoFulls, DomainsLimitations = filteredDomainLimits, DomainsAuthTypePolicies = filteredAuth };
             }
             catch (Exception)
