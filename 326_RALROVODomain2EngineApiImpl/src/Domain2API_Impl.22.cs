@@ -37,8 +37,8 @@ namespace RALROVO.Domain2.Engine.ApiImpl
             if (authUserChangeAfter1stLogin)
             {
                 // A caller who still has to change the login may only query with SELF permission
-                // and without any of the extra include flags. Anything else is rejected before the
-                // store is read.
+                // and without any of the extra include flags but the auth policy, which the login
+                // change needs. Anything else is rejected before the store is read.
                 if (!PermissionHelpers.IsPermissionType_SELF(permissiontype)
                     ||
                     (req.IncludingAddressInfo == true ||
@@ -68,7 +68,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                 {
                     // One admin lookup per domain row. Each admin is expanded into full user info
                     // before it is attached.
-                    i2.AdminInfo = (await Store.Store.GetInstance().GetDomainAdminInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx)).Select(async x => await this.GetUserInfoFull(authUser, x, auditMessageCtx: auditMessageCtx, markToLog: getDomainInfoRequest.MarkToLog)).Select(x => x.Result).ToList();
+                    i2.AdminInfo = (await Store.Store.GetInstance().GetDomainAdminInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx)).Select(async x => await this.GetUserInfoFull(authUser, x, auditMessageCtx: auditMessageCtx, markToLog: req.MarkToLog)).Select(x => x.Result).ToList();
                 }
 
                 if (req.IncludingContactInfo == true)
