@@ -105,9 +105,9 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                                          newValue.ShrinkingMissingAttributesOnMetadataAllowed != currentValue.ShrinkingMissingAttributesOnMetadataAllowed)
                                 ;
 
-                // The change is stored only when one of the three shrinking flags differs and the
-                // caller-controlled state is Backward. In every other case the response returns
-                // without writing anything.
+                // The authorization permission is appended only when one of the three shrinking
+                // flags differs and the caller-controlled state is Backward. The change is stored
+                // in every case.
                 if ((newValue.ShrinkingDocumentLimitOnMetadataAllowed != currentValue.ShrinkingDocumentLimitOnMetadataAllowed ||
                      newValue.ShrinkingMetadataLimitOnMetadataAllowed != currentValue.ShrinkingMetadataLimitOnMetadataAllowed ||
                      newValue.ShrinkingMissingAttributesOnMetadataAllowed != currentValue.ShrinkingMissingAttributesOnMetadataAllowed) &&
@@ -121,8 +121,9 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 
                     // The permission is appended to the audit context before the store change is
                     // made.
-                    Domain2.Store.Helpers.StoreChangeHelper.RoleQuotas.ChangeRoleQuotaItem(datacache, newValue);
                 }
+
+                Domain2.Store.Helpers.StoreChangeHelper.RoleQuotas.ChangeRoleQuotaItem(datacache, newValue);
 
 
                 return response;
@@ -321,7 +322,11 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         // into parents, the same as Flat.
                         if (includingGroupsResultType > (UInt32)GroupInfoParentOutputType.Flat && giToAdd.ParentGroups != null && giToAdd.ParentGroups.Count > 0)
                         {
-                            foreach (var pg2 in giToAdd.ParentGroups)
+                            var parentsToWalk = giToAdd.ParentGroups.ToList();
+                            if (includingGroupsResultType == (UInt32)GroupInfoParentOutputType.Tree && ReferenceEquals(giClone, giToAdd))
+                                giClone.ParentGroups = null;
+
+                            foreach (var pg2 in parentsToWalk)
                             {
                                 fillGroupInfoToResult(giClone, pg2, pg2.ContextRelationCreated);
                             }
