@@ -399,7 +399,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                                 //Check permissions for delete
                                 if (PermissionManager.IsPermitted<DeviceInfo, DeviceInfo.DeviceInfoKeys>(authUser, deviceInfo, 0, permissionType.TransmutatePermissionToDelete(), permissionCtx))
                                 {
-                                    await Store.Store.GetInstance().DeleteDeviceAsync(userInfo.UserInfoBase.Guid.Value, deviceInfo.Guid.Value, transactionName, auditMessageCtx);
+                                    await Store.Store.GetInstance().DeleteDeviceAsync(userInfo.OwnerContext_User, deviceInfo.Guid.Value, transactionName, auditMessageCtx);
                                     updateUserLastUpdate |= YES;
                                 }
                                 else
