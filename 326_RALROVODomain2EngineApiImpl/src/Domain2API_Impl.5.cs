@@ -71,10 +71,9 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 							changedKeys.Remove(ContactInfo.ContactInfoKeys.DomainGuid);
 						if (changedKeys.Count > 0)
 						{
-							// Whatever fields were set, only ContactDetail is passed as the key to
-							// update.
+							// The set fields are passed as the keys to update.
 							if (PermissionManager.IsPermitted<ContactInfo, ContactInfo.ContactInfoKeys>(authUser, contact, (ContactInfo.ContactInfoKeys)0, permissionType, permissionCtx))
-								await Store.Store.GetInstance().UpdateContactInfoAsync(contact, new List<ContactInfo.ContactInfoKeys>() { ContactInfo.ContactInfoKeys.ContactDetail }, transactionName, auditMessageCtx);
+								await Store.Store.GetInstance().UpdateContactInfoAsync(contact, changedKeys, transactionName, auditMessageCtx);
 							else
 								throw new DomainException(DomainExceptionType.PERMISSION_EXCEPTION, "User hasn't rights to update ContactInfo");
 						}
@@ -274,8 +273,8 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 				PermissionInfo sysAdminPermission = (PermissionInfo)commonPermissions.FirstOrDefault(p => p.Name == PermissionInfo.permissionsSystem.AnyPermission.ToString());
 				if (sysAdminPermission != null)
 				{
-					// PermissionInfo_Effective must be non-null here whenever the common
-					// AnyPermission entry exists.
+					// A user whose PermissionInfo_Effective is not loaded is not matched here.
+					if (user.PermissionInfo_Effective != null)
 					foreach (PermissionInfo p in user.PermissionInfo_Effective)
 						if (p.Guid == sysAdminPermission.Guid)
 							return DomainInfoRole.DomainInfoRoleKeys_Role.SYSTEM_ADMINISTRATOR;
