@@ -29,7 +29,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     //srv itself
-                    EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable", (x) => { return (req.PermissionsToEnable == null || req.PermissionsToEnable.Length == 0 || req.PermissionsToEnable.Any(y => { return y == null; }) || req.PermissionsToEnable.Any(y => { return Shared.Permissions.PermissionDataBase.GetPermission(y.Permission) == null; })) && (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0 || req.PermissionsToDisable.Any(y => { return y == null; }) || req.PermissionsToDisable.Any(y => { return Shared.Permissions.PermissionDataBase.GetPermission(y.Permission) == null; })); });
+                    EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable", (x) => { return ((req.PermissionsToEnable == null || req.PermissionsToEnable.Length == 0) && (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0)) || (req.PermissionsToEnable != null && req.PermissionsToEnable.Any(y => { return y == null || Shared.Permissions.PermissionDataBase.GetPermission(y.Permission) == null; })) || (req.PermissionsToDisable != null && req.PermissionsToDisable.Any(y => { return y == null || Shared.Permissions.PermissionDataBase.GetPermission(y.Permission) == null; })); });
                     // An entry with no domain takes the caller's owner domain at the grouping step
                     // below, but that is refused for any permission whose group key is not 0. So
                     // only key-0 permissions may leave the domain out.
@@ -58,7 +58,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                                 // domain go through as two separate calls.
                                 foreach(var g in req.PermissionsToEnable.GroupBy(p => { return p.Domain; }))
                                 {
-                                    var domain = g.Key == null ? authUser.OwnerContext_Domain : g.Key.Value;
+                                    var domain = (g.Key == null || g.Key == Guid.Empty) ? authUser.OwnerContext_Domain : g.Key.Value;
 
                                     await this.ChangeGroupPermissionAsync(authUser, permissionCtx, group, domain, g.Select(p => { return p.Permission; }).ToArray(), Shared.DataModel.PermissionInfo.PermissionInfoKeys_State.Enable, null, auditMessageCtx);
                                 }
@@ -70,7 +70,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                             {
                                 foreach (var g in req.PermissionsToDisable.GroupBy(p => { return p.Domain; }))
                                 {
-                                    var domain = g.Key == null ? authUser.OwnerContext_Domain : g.Key.Value;
+                                    var domain = (g.Key == null || g.Key == Guid.Empty) ? authUser.OwnerContext_Domain : g.Key.Value;
 
                                     await this.ChangeGroupPermissionAsync(authUser, permissionCtx, group, domain, g.Select(p => { return p.Permission; }).ToArray(), Shared.DataModel.PermissionInfo.PermissionInfoKeys_State.Disable, null, auditMessageCtx);
                                 }

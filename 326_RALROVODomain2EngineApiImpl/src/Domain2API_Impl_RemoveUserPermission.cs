@@ -81,7 +81,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         {
                             foreach (IGrouping<Guid?, Shared.RemoteData.ChangeUsersPermissionRequestItem> g in req.PermissionsToEnable.GroupBy(p => p.Domain))
                             {
-                                Guid domainId = (g.Key != null ? g.Key.GetValueOrDefault() : authUser.OwnerContext_Domain);
+                                Guid domainId = (g.Key != null && g.Key != Guid.Empty ? g.Key.GetValueOrDefault() : authUser.OwnerContext_Domain);
 
                                 await ChangeUserPermissionAsync(authUser, permissionCtx, user, domainId, g.Select(p => p.Permission).ToArray(), Shared.DataModel.PermissionInfo.PermissionInfoKeys_State.Enable, null, auditMessageCtx);
                             }
@@ -95,7 +95,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         {
                             foreach (IGrouping<Guid?, Shared.RemoteData.ChangeUsersPermissionRequestItem> g in req.PermissionsToDisable.GroupBy(p => p.Domain))
                             {
-                                Guid domainId = (g.Key != null ? g.Key.GetValueOrDefault() : authUser.OwnerContext_Domain);
+                                Guid domainId = (g.Key != null && g.Key != Guid.Empty ? g.Key.GetValueOrDefault() : authUser.OwnerContext_Domain);
                             
                                 await ChangeUserPermissionAsync(authUser, permissionCtx, user, domainId, g.Select(p => p.Permission).ToArray(), Shared.DataModel.PermissionInfo.PermissionInfoKeys_State.Disable, null, auditMessageCtx);
                             }

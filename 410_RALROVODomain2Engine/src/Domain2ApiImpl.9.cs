@@ -31,7 +31,7 @@ namespace RALROVO.Domain2.Engine
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
                     //Validating and checking of input values :
-                    EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable", x => (null == req.PermissionsToEnable || req.PermissionsToEnable.Length == 0 || req.PermissionsToEnable.Any(y => null == y) || req.PermissionsToEnable.Any(y => (AllPermissionDataBase.GetPermission(y.Permission) == null))) && (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0 || req.PermissionsToDisable.Any(y => null == y) || req.PermissionsToDisable.Any(y => (AllPermissionDataBase.GetPermission(y.Permission) == null))));
+                    EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable", x => ((null == req.PermissionsToEnable || req.PermissionsToEnable.Length == 0) && (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0)) || (req.PermissionsToEnable != null && req.PermissionsToEnable.Any(y => null == y || AllPermissionDataBase.GetPermission(y.Permission) == null)) || (req.PermissionsToDisable != null && req.PermissionsToDisable.Any(y => null == y || AllPermissionDataBase.GetPermission(y.Permission) == null)));
                     // A permission entry may omit its domain only if its permission group key is
                     // the default one; any other permission group must name a domain.
                     EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable domain or permission missing", x => x != null && x.Any(y => ((y.Domain == null || y.Domain == Guid.Empty) && (AllPermissionDataBase.GetPermission(y.Permission).PermGroup.Key != default(PermissionDataKeys.PermissionGroupKeys)))));
@@ -53,11 +53,11 @@ namespace RALROVO.Domain2.Engine
                             if (req.PermissionsToEnable != null && req.PermissionsToEnable.Length > 0)
                             {
                                 // Permissions are batched by requested domain, so one call is made
-                                // per domain; a null domain falls back to the caller's own owner
-                                // domain.
+                                // per domain; a null or empty domain falls back to the caller's own
+                                // owner domain.
                                 foreach (var g in req.PermissionsToEnable.GroupBy(p => p.Domain))
                                 {
-                                    Guid Domain = g.Key.HasValue ? g.Key.Value : authUser.OwnerContext_Domain;
+                                    Guid Domain = g.Key.HasValue && g.Key.Value != Guid.Empty ? g.Key.Value : authUser.OwnerContext_Domain;
                                     await ChangeGroupPermissionAsync(authUser, permissionCtx, group, Domain, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.ENABLE, null, auditMessageCtx);
                                 }
                             }
@@ -69,7 +69,7 @@ namespace RALROVO.Domain2.Engine
                             {
                                 foreach (var g in req.PermissionsToDisable.GroupBy(p => p.Domain))
                                 {
-                                    Guid Domain = g.Key.HasValue ? g.Key.Value : authUser.OwnerContext_Domain;
+                                    Guid Domain = g.Key.HasValue && g.Key.Value != Guid.Empty ? g.Key.Value : authUser.OwnerContext_Domain;
                                     await ChangeGroupPermissionAsync(authUser, permissionCtx, group, Domain, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.DISABLE, null, auditMessageCtx);
                                 }
                             }

@@ -73,9 +73,9 @@ public partial class Domain2ApiImpl : IDisposable
                         // three entries over two domains make two calls per user.
                         foreach (var g in req.PermissionsToEnable.GroupBy(p => p.Domain))
                         {
-                            // A null domain key means the entries in this group had no domain.
+                            // A null or empty domain key means the entries in this group had no domain.
                             // They are applied in the caller's own owner domain.
-                            Guid owner = g.Key ?? authUser.OwnerContext_Domain;
+                            Guid owner = (g.Key == null || g.Key == Guid.Empty) ? authUser.OwnerContext_Domain : g.Key.Value;
                             await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.ENABLE, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
                         }
                     }
@@ -84,7 +84,7 @@ public partial class Domain2ApiImpl : IDisposable
                     {
                         foreach (var g in req.PermissionsToDisable.GroupBy(p => p.Domain))
                         {
-                            Guid owner = g.Key ?? authUser.OwnerContext_Domain;
+                            Guid owner = (g.Key == null || g.Key == Guid.Empty) ? authUser.OwnerContext_Domain : g.Key.Value;
                             await ChangeUserPermissionAsync(authUser, permissionCtx, user, owner, g.Select(p => p.Permission).ToArray(), PermissionInfo.PermissionInfoKeys_State.DISABLE, transactionName: transactionName, auditMessageCtx: auditMessageCtx);
                         }
                     }
