@@ -36,7 +36,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
             {
                 // Rejects a missing or empty domain before any permission or store work is done.
                 req.Domain.CheckInputValue("domain", x => x == null || x == Guid.Empty);
-                PermissionTypes permissionType = PermissionTypes.Write; 
+                PermissionTypes permissionType = PermissionTypes.Read; 
                 auditMessageCtx.PermType = permissionType;
 
                 // Builds a probe object carrying only the owner context, so the permission check
