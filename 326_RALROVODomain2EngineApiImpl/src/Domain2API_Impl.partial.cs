@@ -486,7 +486,7 @@ IncludeExceptionDetailInFaults = true)]
 						Result__HasValue = true,
 						Result__Value = new GetGroupInfoResponsePayload
 						{
-							GroupInfoSelectGridResult_Rows = sourceGroupList.ConvertAll(_ => this.CreateNewGroupInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(_, null, guidOfCallingUser)),
+							GroupInfoSelectGridResult_Rows = sourceGroupList.ConvertAll(_ => this.CreateNewGroupInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(_, null, ownerInfoBase.OwnerContext_Domain)),
 							LogicExit = new LogicExit { ExitCode = (ulong)LogicExit.LogicExitCodeKeys.LogicSuccess, ExitMessage = "Show Groups successfully done" }
 						},
 					};
@@ -535,6 +535,8 @@ IncludeExceptionDetailInFaults = true)]
                                                                      // Pripravim si pro skupinu nove Domain na FE - cimz se odstrani zvazne veci a vlastni konstruktor zajisti mapovani
                                                                      // a nastavim skupine referenci na domenu na FE (ktera v DB neexistuje - zde se "hackuje" prpraveni na FE)
                                                                      GroupInfo groupInfoOnFE = this.CreateNewGroupInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(sourceGroupList[0], sourceGroupList[0].DomainInfoRole == null ? null : sourceGroupList[0].DomainInfoRole.Role, ownerInfoBase.OwnerContext_Domain);
+                                                                     groupInfoOnFE.DomainInfoRole_Add = sourceGroupList[0].DomainInfoRole_Add;
+                                                                     groupInfoOnFE.DomainInfoRole_Remove = sourceGroupList[0].DomainInfoRole_Remove;
 
                                                                      // ------------------------------
                                                                      // GetGroupMembersAndGroupsAsync
