@@ -159,15 +159,15 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 
                     Func<UserInfoBase, DomainInfoRole.DomainInfoRoleKeys_Role, UserInfoBase> checkPermissionHelperFunc = (userToCheck, userRole) =>
                     {
+                        // Narrows the effective permissions to req.Domain. This changes
+                        // the user object, which is then returned.
+                        if (userToCheck.PermissionInfo_Effective != null)
+                            userToCheck.PermissionInfo_Effective = userToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
+
                         if (!checkPermissionCache.ContainsKey(userToCheck.OwnerContext_Domain))
                         {
                             try {
 
-                                // Narrows the effective permissions to req.Domain. This changes
-                                // the user object, which is then returned.
-                                if (userToCheck.PermissionInfo_Effective != null)
-                                    userToCheck.PermissionInfo_Effective = userToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
-                                
                                 userToCheck.GetKVData_CheckPermissions(authUser, permissionType, out bool result, permissionCtx);
                                 // The flag from the check is stored inverted. A cached true means
                                 // full details may be shown.
@@ -238,11 +238,12 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         var externalUsersData_FromDomainGroup = new Dictionary<Guid, UserInfoBase>();
                         foreach (var kvp in externalUsers.Item2.Keys)
                         {
-                            // A user who holds both a direct role and a group role is loaded once,
-                            // and the same object is reused.
+                            // A user who holds both a direct role and a group role is loaded again,
+                            // so each list holds its own object.
                             if (externalUsersData_FromDomainRole.ContainsKey(kvp))
                             {
-                                externalUsersData_FromDomainGroup.Add(kvp, externalUsersData_FromDomainRole[kvp]); // to avoid duplicities read in case #1 and during this case
+                                var param1Own = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, kvp, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
+                                externalUsersData_FromDomainGroup.Add(kvp, param1Own[0]); // separate object from the one read in case #1
                             } else
                             {
                                 var param1 = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, kvp, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
@@ -250,9 +251,8 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                             }                            
                         }
 
-                        // The helper runs again for reused users and overwrites their role with
-                        // the group role. Because the first array holds the same objects, its
-                        // entries change as well.
+                        // The helper sets the group role on each user. These objects are separate
+                        // from those in the first array, so its entries keep their roles.
                         resp.SetExtUsersFromDomainGroup(
                             externalUsersData_FromDomainGroup.Select(uib => checkPermissionHelperFunc(uib.Value, externalUsers.Item2[uib.Key])).ToArray()
                             );

@@ -120,17 +120,17 @@ namespace RALROVO.Domain2.Engine
                             }
                         }
 
+                        // Effective permissions are narrowed to the requested domain for every
+                        // user, before the permission check reads the user's data.
+                        if (userToCheck.PermissionInfo_Effective != null)
+                        {
+                            userToCheck.PermissionInfo_Effective = userToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
+                        }
+
                         if (!checkPermissionCache.ContainsKey(userToCheck.OwnerContext_Domain))
                         {
                             try
                             {
-                                // Effective permissions are narrowed to the requested domain
-                                // before the permission check reads the user's data.
-                                if (userToCheck.PermissionInfo_Effective != null)
-                                {
-                                    userToCheck.PermissionInfo_Effective = userToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
-                                }
-
                                 userToCheck.GetKVData_CheckPermissions(authUser, permissionType, out bool restricted, permissionCtx);
                                 checkPermissionCache[userToCheck.OwnerContext_Domain] = !restricted;
                             }

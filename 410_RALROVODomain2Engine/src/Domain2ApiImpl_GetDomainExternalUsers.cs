@@ -70,15 +70,15 @@ namespace RALROVO.Domain2.Engine
                           }
                       }
                       
+                      if (userToCheck.PermissionInfo_Effective != null)
+                      {
+                          userToCheck.PermissionInfo_Effective = userToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
+                      }
+
                       if (!checkPermissionCache.ContainsKey(userToCheck.OwnerContext_Domain))
                       {
                           try
                           {
-                              if (userToCheck.PermissionInfo_Effective != null)
-                              {
-                                  userToCheck.PermissionInfo_Effective = userToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
-                              }
-
                               userToCheck.GetKVData_CheckPermissions(authUser, permissionType, out bool anyDenied, permissionCtx);
 
                               checkPermissionCache[userToCheck.OwnerContext_Domain] = !anyDenied;
@@ -149,21 +149,13 @@ namespace RALROVO.Domain2.Engine
 
                       foreach (var externalUserGuid in externalUsers.Item2.Keys)
                       {
-                          if (externalUsersData_FromDomainRole.ContainsKey(externalUserGuid))
-                          {
-                              // A user holding both a role and a group membership keeps the same
-                              // UserInfoBase instance in both lists instead of being loaded a
-                              // second time.
-                              externalUsersData_FromDomainGroup.Add(externalUserGuid, externalUsersData_FromDomainRole[externalUserGuid]);
-                          }
-                          else
-                          {
-                              externalUsersData_FromDomainGroup.Add(externalUserGuid,
-                                  (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, externalUserGuid, null, null, null, null,
-                                  true, true,
-                                  req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true,
-                                  transactionName, auditMessageCtx))[0]);
-                          }
+                          // A user holding both a role and a group membership is loaded again, so
+                          // each list holds its own object and keeps its own role.
+                          externalUsersData_FromDomainGroup.Add(externalUserGuid,
+                              (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, externalUserGuid, null, null, null, null,
+                              true, true,
+                              req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true,
+                              transactionName, auditMessageCtx))[0]);
                       }
 
                       resp.SetExtUsersFromDomainGroup(externalUsersData_FromDomainGroup.Select(uib => checkPermissionHelperFunc(uib.Value, externalUsers.Item2[uib.Key])).ToArray());
