@@ -67,7 +67,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                 var permissionType =
                     PermissionExtension.DeterminePermissionType(authUser,
                         permissionCtx,
-                        req.Guid,
+                        req.User,
                         req.Domain);
                 
                 auditMessageCtx.PermType = permissionType;

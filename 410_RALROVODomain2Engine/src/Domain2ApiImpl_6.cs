@@ -193,7 +193,7 @@ public partial class Domain2ApiImpl : IDisposable
             // App takes precedence over AppId when both are present.
             uint app = req.App ?? req.AppId.Value;
 
-            PermissionDataKeys.PermissionTypes permissionType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, req.Guid, req.Domain);
+            PermissionDataKeys.PermissionTypes permissionType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, req.User, req.Domain);
             auditMessageCtx.PermType = permissionType;
 
             // When no guid is given, the key is resolved for this user and app into a metadata
