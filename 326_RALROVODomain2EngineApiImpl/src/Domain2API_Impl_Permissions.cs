@@ -120,7 +120,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                     updatePermissionsFn(externalUsers.SelectMany(u => u.PermissionInfo_Effective));
 
                     // Groups Permissions
-                    updatePermissionsFn((await Store.GetInstance().GetGroupInfoAsync(req.Domain, includeParentGroups: true, includeUsers: false, includePermissions: false, includeChildren: false, storeTransactionGuid: storeTransactionGuid, auditMessageCtx: auditMessageCtx)).SelectMany(u => u.PermissionInfo_Effective));
+                    updatePermissionsFn((await Store.GetInstance().GetGroupInfoAsync(req.Domain, includeParentGroups: true, includeUsers: false, includePermissions: true, includeChildren: false, storeTransactionGuid: storeTransactionGuid, auditMessageCtx: auditMessageCtx)).SelectMany(u => u.PermissionInfo_Effective));
 
                     // External Groups Permissions
                     Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role> extGroups = await this.GetDomainExternalGroupsAsync_InternalMerged(req.Domain.Value, storeTransactionGuid, auditMessageCtx);
