@@ -47,10 +47,12 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 
                 #region Input Validation
                 EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable",
-                                            x => (req.PermissionsToEnable == null || req.PermissionsToEnable.Length == 0 ||
-                                                req.PermissionsToEnable.Any(y => y == null) || req.PermissionsToEnable.Any(y => PermissionDataBase.GetPermission(y.Permission) == null)) &&
-                                            (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0 ||
-                                                req.PermissionsToDisable.Any(y => y == null) || req.PermissionsToDisable.Any(y => PermissionDataBase.GetPermission(y.Permission) == null))
+                                            x => ((req.PermissionsToEnable == null || req.PermissionsToEnable.Length == 0) &&
+                                                (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0)) ||
+                                            (req.PermissionsToEnable != null &&
+                                                (req.PermissionsToEnable.Any(y => y == null) || req.PermissionsToEnable.Any(y => PermissionDataBase.GetPermission(y.Permission) == null))) ||
+                                            (req.PermissionsToDisable != null &&
+                                                (req.PermissionsToDisable.Any(y => y == null) || req.PermissionsToDisable.Any(y => PermissionDataBase.GetPermission(y.Permission) == null)))
                 );
 
                 EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable domain or permission missing",

@@ -38,15 +38,13 @@ public partial class Domain2ApiImpl : IDisposable
 
         return await EngineExtensions.BaseResponseCreator(changeUsersPermissionRequest, Logger, permissionCtx, debugDiagnostic, async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
         {
-            // The request is rejected only when neither list is usable. A missing, empty or
-            // invalid list is fine as long as the other one passes.
+            // The request is rejected when both lists are missing or empty, or when either list
+            // holds a null entry or an unknown permission.
             EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable/Disable", x =>
-                (req.PermissionsToEnable == null || req.PermissionsToEnable.Length == 0 ||
-                 req.PermissionsToEnable.Any(y => y == null) ||
-                 req.PermissionsToEnable.Any(y => AllPermissionDataBase.GetPermission(y.Permission) == null)) &&
-                (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0 ||
-                 req.PermissionsToDisable.Any(y => y == null) ||
-                 req.PermissionsToDisable.Any(y => AllPermissionDataBase.GetPermission(y.Permission) == null)));
+                ((req.PermissionsToEnable == null || req.PermissionsToEnable.Length == 0) &&
+                 (req.PermissionsToDisable == null || req.PermissionsToDisable.Length == 0)) ||
+                (req.PermissionsToEnable != null && req.PermissionsToEnable.Any(y => y == null || AllPermissionDataBase.GetPermission(y.Permission) == null)) ||
+                (req.PermissionsToDisable != null && req.PermissionsToDisable.Any(y => y == null || AllPermissionDataBase.GetPermission(y.Permission) == null)));
             // An entry may leave its domain out only for a permission in the NoGroup group. Such
             // entries fall back to the caller's OwnerContext_Domain further down.
             EngineExtensions.CheckInputValue(req.PermissionsToEnable, "PermissionsEnable domain or permission missing",
