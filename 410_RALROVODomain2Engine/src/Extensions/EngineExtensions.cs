@@ -110,9 +110,10 @@ namespace RALROVO.Domain2.Engine.Extensions
 				// The client key is built from the remote IP and token; baseReq may still be null
 				// here if parsing failed.
 				engineInstance.RateIt(methodName, requestContentLength, ((double)resultContent.Length) / ((double)1024), GetClientKey(baseReq, baseResp, endpoint), handlerMilisec, concurrentRequests, debugDiagnostic, true);
-				// baseReq is dereferenced here without a null check when extra logging is on.
+				// baseReq is still null if the request creator threw, so the mark is then logged as
+				// empty.
 				if (engineInstance.IsTest_AdditionalLogging)
-					engineInstance.Logger.LogInformation(" >> AdditionalLog: END ({0})", baseReq.MarkToLog);
+					engineInstance.Logger.LogInformation(" >> AdditionalLog: END ({0})", baseReq?.MarkToLog);
 
 				return resultContent;
 			}

@@ -112,9 +112,9 @@ namespace RALROVO.Domain2.Engine.Extensions
 				// Ritorna stream
 				if (engineInstance.IsTest_AdditionalLogging)
 				{
-					// baseReq is still null if the request creator threw, so this line can fail
-					// when additional logging is on.
-					Domain2TraceSource.Engine.TraceEvent(TraceEventType.Information, Thread.CurrentThread.ManagedThreadId, " >> AdditionalLog: END ({0})", baseReq.MarkToLog);
+					// baseReq is still null if the request creator threw, so the mark is then
+					// logged as empty.
+					Domain2TraceSource.Engine.TraceEvent(TraceEventType.Information, Thread.CurrentThread.ManagedThreadId, " >> AdditionalLog: END ({0})", baseReq?.MarkToLog);
 				}
 				return stream1;
 			}
