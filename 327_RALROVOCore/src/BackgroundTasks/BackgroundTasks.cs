@@ -27,10 +27,10 @@ namespace RALROVO.Core.BackgroundTasks
             lock (m_QueuedTasks_ReqOwnLock)
             {
                 m_QueuedTasks_ReqOwnLock.Enqueue(task);
-                // Called while the queue lock is held, so CheckQueue takes the running lock inside
-                // the queue lock.
-                CheckQueue();
             }
+            // Called after the queue lock is released, so the running lock is always taken
+            // before the queue lock.
+            CheckQueue();
         }
 
         private void CheckQueue()
@@ -82,6 +82,7 @@ namespace RALROVO.Core.BackgroundTasks
         public BackgroundTaskState GetTaskResult(string backgroundTaskId, out T result)
         {
             result = default;
+            lock (m_RunningTasks_ReqOwnLock)
             lock (m_CompletedTasks_ReqOwnLock)
             {
                 // Expired results are dropped before lookup, so an old Id can report
@@ -94,8 +95,11 @@ namespace RALROVO.Core.BackgroundTasks
                     var inProgressTask = m_RunningTasks_ReqOwnLock.FirstOrDefault(x => x.Id == backgroundTaskId);
                     if (inProgressTask == null)
                     {
-                        var queuedTask = m_QueuedTasks_ReqOwnLock.FirstOrDefault(x => x.Id == backgroundTaskId);
-                        return queuedTask == null ? BackgroundTaskState.UndefinedTask : BackgroundTaskState.Queued;
+                        lock (m_QueuedTasks_ReqOwnLock)
+                        {
+                            var queuedTask = m_QueuedTasks_ReqOwnLock.FirstOrDefault(x => x.Id == backgroundTaskId);
+                            return queuedTask == null ? BackgroundTaskState.UndefinedTask : BackgroundTaskState.Queued;
+                        }
                     }
                     return BackgroundTaskState.InProgress;
                 }
