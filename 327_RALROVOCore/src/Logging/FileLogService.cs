@@ -402,7 +402,12 @@ namespace RALROVO.Core.Logging
 				}
 
 				if (m_DeleteHistory) {
-					DeleteHistory();
+					try {
+						DeleteHistory();
+					}
+					catch (Exception ex) {
+						Write(string.Format("# Old log pruning failed ({0}): {1}{2}", ex.GetType().Name, ex.Message, Environment.NewLine));
+					}
 					m_DeleteHistory = false;
 					m_NewWrittenBytesFromLastHistoryDeletion = 0;
 				}
