@@ -131,7 +131,11 @@ namespace Microsoft.Extensions.Logging
 
             string logMesage = string.Empty;
             if (formatter != null)
+            {
                 logMesage = formatter(state, exception);
+                if (exception != null)
+                    logMesage += Environment.NewLine + exception;
+            }
             else
             {
                 if (state != null)
