@@ -102,7 +102,20 @@ namespace RALROVO.Core.Networking.Tcp.Server
                     // handed to the worker or closed.
                     m_SocketEventArgs.AcceptSocket = null; // enable reuse of an event args
                 }
-            } while (!m_ListenSocket.AcceptAsync(m_SocketEventArgs));
+            } while (!AcceptNext());
+        }
+
+        private bool AcceptNext()
+        {
+            try
+            {
+                return m_ListenSocket.AcceptAsync(m_SocketEventArgs);
+            }
+            catch (ObjectDisposedException)
+            {
+                m_Stopped = true;
+                return true;
+            }
         }
 
         public void Start()
@@ -131,6 +144,10 @@ namespace RALROVO.Core.Networking.Tcp.Server
             // Clearing m_Running first lets the accept loop tell the error caused by closing the
             // listen socket from a real accept failure.
             m_Running = false;
+            if (m_ListenSocket == null)
+            {
+                return;
+            }
             m_TraceSource?.TraceEvent(TraceEventType.Information, 0, "Closing listen socket");
             m_Logger?.LogInformation("Closing listen socket");
             try
