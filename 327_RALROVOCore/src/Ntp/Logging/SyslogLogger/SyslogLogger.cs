@@ -47,6 +47,10 @@ namespace RALROVO.Core.Ntp.Logging.SyslogLogger
 			}
 
 			string message = formatter(state, exception);
+			if (exception != null)
+			{
+				message = message + " " + exception.ToString();
+			}
 
 			// Message templates pass their named values as key/value lists, which become
 			// structured data.
