@@ -40,7 +40,8 @@ namespace RALROVO.Core.Ntp.Multithreading
       {
         if (m_Task != null)
         {
-          m_Task.Dispose();
+          if (m_Task.IsCompleted)
+            m_Task.Dispose();
           m_Task = null;
         }
 
