@@ -20,9 +20,9 @@ namespace RALROVO.SharkPLC.IDE.Controls
             // one, so an old collection still calls Update.
             var surface = d as MultiseriesChart;
 
-            // SeriesCollection is dereferenced here without a null check, although
-            // UpdateRenderableSeries allows it to be null.
-            if (surface.ChartSource != null)
+            // SeriesCollection is checked for null here, as UpdateRenderableSeries
+            // allows it to be null.
+            if (surface.ChartSource != null && surface.ChartSource.SeriesCollection != null)
             {
                 surface.ChartSource.SeriesCollection.CollectionChanged += (s, a) => surface.Update();
             }
