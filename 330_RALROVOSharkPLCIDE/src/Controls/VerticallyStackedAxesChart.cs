@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Controls
         {
             var surface = d as VerticallyStackedAxesChart;
 
-            if (surface.ChartSource != null)
+            if (surface.ChartSource != null && surface.ChartSource.SeriesCollection != null)
             {
                 // Every change to the collection rebuilds the panels, series, axes and annotations
                 // in full.
