@@ -96,7 +96,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior {
                             if (listSettings.KeepThis)
                                 HistoryLogProperties.Probes.Set(o, newProbes2.Except(oldProbes, eqCmp).ToList());
                             else
-                                HistoryLogProperties.Probes.Set(historyLog, oldProbes.Except(newProbes2, eqCmp).ToList());
+                                HistoryLogProperties.Probes.Set(historyLog, HistoryLogProperties.Probes.Get(historyLog).Except(newProbes2, eqCmp).ToList());
                         }
                     }
                 }
