@@ -88,8 +88,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
         private static readonly IDisposable m_UpdateOnPlcChange =
             ApplicationEvents.PropertyChangedEvent.Subscribe(x =>
             {
-                // Runs on a background thread, so UpdateProbes here may run concurrently with the
-                // UI thread.
+                // Runs on the UI thread, so UpdateProbes here does not run concurrently with other
+                // UI thread work.
                 var logs = ((IEnumerable<object>)RALROVO.ApplicationModel.Infrastructure.GlobalContext.LookupManager.GlobalLookup["solution_items"]).OfType<Item>().WhereIsItem(HistoryItemKeys.HistoryLog);
                 foreach (var log in logs.ToArray())
                 {
@@ -97,7 +97,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
                     logdoc.UpdateProbes();
                 }
             },
-                ThreadOption.BackgroundThread,
+                ThreadOption.UIThread,
                 x => ReferenceEquals(x.Item2, ItemProperties.NameProperty) && x.Item1.IsItem("controller"));
 
         /// <summary>
