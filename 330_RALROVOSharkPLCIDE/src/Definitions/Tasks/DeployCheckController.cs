@@ -70,6 +70,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (historyIdFixture.ExtractValue(assignedVariableName, "HistoryId", out historyId))
                 {
                     idMap.AddOrReplaceHistoryId(assignedVariableName, historyId);
+                    if (historyId > maxHistoryId)
+                    {
+                        maxHistoryId = historyId;
+                    }
                 }
                 else if (!idMap.GetHistoryId(assignedVariableName, out historyId))
                 {
