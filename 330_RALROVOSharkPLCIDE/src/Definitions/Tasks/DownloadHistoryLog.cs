@@ -115,6 +115,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         var rtId = HistoryLogProperties.RuntimeId.Get(kvp.Key.Element);
                         foreach (var variable in kvp.Value.Variables)
                         {
+                            if (variable.Variable == null)
+                                continue;
                             var columnName = GetColumnName(kvp.Key.Element, rtId, variable.Variable);
                             sContent.RegisterColumn(columnName);
                         }
@@ -158,9 +160,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadUInt8(Endianness.Network, virtualSourceValue) != 0);
                                         break;
                                     case StTargetType.Sint:
-                                        // Reads the single byte directly, with no conversion to a
-                                        // signed value.
-                                        columnValue = XmlConvert.ToString(virtualSourceValue[0]);
+                                        // Reads the single byte directly as a signed value.
+                                        columnValue = XmlConvert.ToString((sbyte)virtualSourceValue[0]);
                                         break;
                                     case StTargetType.Int:
                                         columnValue = XmlConvert.ToString(GenericBitConverter.ReadInt16(Endianness.Network, virtualSourceValue));
