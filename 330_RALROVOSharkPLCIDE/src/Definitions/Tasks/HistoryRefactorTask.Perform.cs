@@ -374,9 +374,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     }
                 }
 
-                // The write is posted to the UI context, so it may happen after this method
-                // returns and after the save has been requested.
-                GlobalContext.UIContext.Post((state) =>
+                // The write is sent to the UI context and completes before this method returns,
+                // so it is in place before the save is requested.
+                GlobalContext.UIContext.Send((state) =>
                                              {
                                                  m_historyLog.Set(HistoryLogProperties.Probes,
                                                                   probes);
