@@ -232,7 +232,8 @@ namespace RALROVO.SharkPLC.IDE.View.Dialog
             // Counts the selected variables not yet charted for this controller on the chosen
             // panel, matching by probe target and variable. Example: 3 selected, 1 already charted
             // gives 2.
-            var variablesInTheChart = variables.Where(v => SelectedChartTool.Chart.SeriesCollection.OfType<HistoryLogSeries>().Where(sm
+            var selectedChartTool = SelectedChartTool;
+            var variablesInTheChart = selectedChartTool == null ? variables.Length : variables.Where(v => selectedChartTool.Chart.SeriesCollection.OfType<HistoryLogSeries>().Where(sm
                                                         => sm.Probe.TargetPlc == SelectedPlc && sm.Probe.Variable == v).Count() == 0).Count();
 
             if (variables.Length == 0)
