@@ -47,11 +47,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Configuration
 				// Cleared only after a successful load, so a failed reread keeps the old settings
 				// unless a duplicate key throws partway through.
 				m_config_properties.Clear();
-				if (doc.ChildNodes.Count > 1)
+				if (doc.DocumentElement != null)
 				{
-					// Assumes node 0 is the XML declaration and node 1 is the configuration root,
-					// so a file without a declaration is read from its second top-level node.
-					XmlNode xmlNode2 = doc.ChildNodes[1];
+					// Reads from the document's root element, whatever nodes precede it.
+					XmlNode xmlNode2 = doc.DocumentElement;
 					foreach (XmlNode xmlNode in xmlNode2.ChildNodes)
 					{
 						if (xmlNode.Name == "appSettings")
