@@ -129,7 +129,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 			double d_val;
 			try
 			{
-				d_val = Convert.ToDouble(val);
+				d_val = Convert.ToDouble(val, CultureInfo.InvariantCulture);
 			}
 			catch
 			{
