@@ -186,8 +186,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 			foreach(TPGSetup.SelectorItem selItem in tpg_setup.SelectorItems)
 			{
 				// Angle brackets become underscores so the label cannot break the markup; an
-				// ampersand is left as it is, and a null Label throws.
-				string label = selItem.Label.Replace("<","_");
+				// ampersand is written as an entity, and a null Label throws.
+				string label = selItem.Label.Replace("&","&amp;").Replace("<","_");
 				label = label.Replace(">","_");
 				// Values that are not bool, double or int are written as an empty V element.
 				string val = "";
@@ -239,11 +239,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 							}
 							else 
 							{
-								// Anything that is not true, false or an integer leaves Value
-								// null, so a double written by the save method comes back as null,
-								// and "2.0" is not read as 2.
+								// Anything that is not true, false, an integer or a double leaves
+								// Value null; integral text is read as an int, other numbers as a
+								// double.
 								try {selItem.Value = XmlConvert.ToInt32(node.InnerText);} 
-								catch(Exception){} 
+								catch(Exception)
+								{
+									try {selItem.Value = XmlConvert.ToDouble(node.InnerText);} 
+									catch(Exception){} 
+								} 
 							}								
 							break;
 						case "C":
