@@ -306,7 +306,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data {
 				return result;
 
 			} catch {
-				return new TPGValue();
+				return CreateMinimalWellDefined();
 			}
 		}
 
