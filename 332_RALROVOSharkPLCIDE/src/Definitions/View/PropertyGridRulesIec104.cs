@@ -411,13 +411,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
             /// <summary>
             /// Accepts both ',' and '.' as decimal separators and always parses with the invariant
-            /// culture. Empty input and text ending in '.' are rejected, so a half-typed value like
-            /// "1." is not stored and reformatted to "1" while the user is still typing.
+            /// culture. Empty input and text ending in '.' or ',' are rejected, so a half-typed value like
+            /// "1." or "1," is not stored and reformatted to "1" while the user is still typing.
             /// </summary>
             private static bool TryParseThreshold(object target, string value, out float result, out bool isTruncated)
             {
-                // Do not try to parse if the value ends with '.'
-                if (!string.IsNullOrEmpty(value) && value[value.Length - 1] != '.' &&
+                // Do not try to parse if the value ends with '.' or ','
+                if (!string.IsNullOrEmpty(value) && value[value.Length - 1] != '.' && value[value.Length - 1] != ',' &&
                     float.TryParse(value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var tmp))
                 {
                     // The parsed value is clamped or truncated to what the current point type
