@@ -193,6 +193,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             else
             {
                 IsNew = false;
+                VariableReference = var.Reference;
                 Variable = var.Reference.GetFullPath();
                 TypeReference =
                     var.Reference.Element?.Type?.GetRef();
