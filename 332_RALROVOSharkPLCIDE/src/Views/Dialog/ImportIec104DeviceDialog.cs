@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     // A mode passed as the command parameter overrides the one picked in the form.
                     if (param is Iec104DeviceImportMode s)
                     {
-                        Result.ImportMode = s;
+                        m_Result.ImportMode = s;
                     }
                 }, p => { return true; }),
 
