@@ -224,7 +224,7 @@ namespace RALROVO.Drivers.SscpParser
             for (var i = 0; i < ln; i++)
             {
                 buffer[offset + ln - i - 1]
-                    = (Byte)((data & 0x7F) | (UInt32)(i < (ln - 1) ? 0x80 : 0));
+                    = (Byte)((data & 0x7F) | (UInt32)(i > 0 ? 0x80 : 0));
                 data >>= 7;
             }
             return offset + ln;
