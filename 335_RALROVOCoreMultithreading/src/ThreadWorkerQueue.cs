@@ -186,7 +186,22 @@ namespace RALROVO.Core.Multithreading
                     // The delegate runs outside the lock, and only this single worker ever touches
                     // the batch queue. A delegate that keeps returning false makes this loop retry
                     // without end.
-                    if (m_WorkItem(m_WorkItemsQueue))
+                    bool processed;
+                    try
+                    {
+                        processed = m_WorkItem(m_WorkItemsQueue);
+                    }
+                    catch (Exception ex)
+                    {
+                        // Keep the batch for the next worker and let a later Add start one.
+                        Debug.WriteLine(ex);
+                        lock (m_Queue)
+                        {
+                            m_Processing_ReqQueueLock = false;
+                        }
+                        return;
+                    }
+                    if (processed)
                     {
                         m_WorkItemsQueue.Clear();
                     }

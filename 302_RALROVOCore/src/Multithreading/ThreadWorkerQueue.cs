@@ -75,7 +75,22 @@ namespace RALROVO.Core.Multithreading
                 if (processed == true)
                 {
                     // Call delegate routine
-                    if (m_WorkItem(m_WorkItemsQueue))
+                    Boolean done;
+                    try
+                    {
+                        done = m_WorkItem(m_WorkItemsQueue);
+                    }
+                    catch (Exception ex)
+                    {
+                        // Keep the batch for the next worker and let a later Add start one.
+                        System.Diagnostics.Debug.WriteLine(ex);
+                        lock (m_Queue)
+                        {
+                            m_Processing_ReqQueueLock = false;
+                        }
+                        return;
+                    }
+                    if (done)
                     {
                         // Everything processed -> clear
                         m_WorkItemsQueue.Clear();
