@@ -369,7 +369,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
                 // that is not inside a project.
                 parentProject = Parent.ParentsFirstOrDefault("project");
             }
-            return new PinningContext(this, parent, parentProject, null);
+            return new PinningContext(this, parent, parentProject);
         }
 
         /// <summary>
@@ -705,6 +705,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
             using (var writer = new StreamWriter(documentData, new UTF8Encoding(false, true), 1024, true))
             {
                 writer.Write(Document.CreateSnapshot().Text);
+                writer.Flush();
                 // SavedVersion is updated only after the write has succeeded; a failed write
                 // leaves the document marked as changed.
                 SavedVersion = Version;
