@@ -159,7 +159,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				FindNamespaceVisitor = new FunctionVisitor<TS.STNode>
 				{
 					SkipChildren = (n, visitor) => n is TS.TypeSpecNode || n is TS.VarDeclNode || n is TS.StatementNode,
-					Match = (n, visitor) => (n is TS.NamespaceNode || n is TS.ExecutableBlockNode) && refactoredNamespaceString.StartsWith(((TST::LibraryElement)n.Metadata).FullNameIdentifier.OptEscapedValue),
+					Match = (n, visitor) => (n is TS.NamespaceNode || n is TS.ExecutableBlockNode) && IsNamespacePrefix(refactoredNamespaceString, ((TST::LibraryElement)n.Metadata).FullNameIdentifier.OptEscapedValue),
 					Function = (node, visitor) => node
 				},
 				LastUsingVisitor = new FunctionVisitor<TS.UsingNode>
@@ -225,6 +225,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					yield return replacement;
 				}
 			}
+		}
+
+		private static bool IsNamespacePrefix(string full, string prefix)
+		{
+			return string.IsNullOrEmpty(prefix) || full == prefix || full.StartsWith(prefix + ".");
 		}
 
 		static IEnumerable<Replacement> ComputeReplacement(ActionVisitor visitor, TS.CompilationUnitNode o, TRM.VariableRefactorChunk chunk)
@@ -297,7 +302,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							// The declaration is rewritten in place only when it stays in the same
 							// namespace and keeps its persistency; otherwise it is cut here and a
 							// new one is inserted in the target scope below.
-							if (visitor.Scope.Peek().FullNameIdentifier.Equals(refactoredNamespaceIdentifier) && chunk.Persistency == null || var.VarPersistency == chunk.Persistency)
+							if (visitor.Scope.Peek().FullNameIdentifier.Equals(refactoredNamespaceIdentifier) && (chunk.Persistency == null || var.VarPersistency == chunk.Persistency))
 							{
 								newText = string.Format(newInitVal == null ? "{0}: {1};" : "{0}: {1} := {2};",
 														TSC::Compiler.SimplifyNamePart(refactoredName),
@@ -544,7 +549,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 			foreach (var str in deltaNamespaceStr)
 			{
-				refactoredNamespaceSegment.AppendFormat(@"END_NAMESPACE");
+				refactoredNamespaceSegment.AppendFormat(@"END_NAMESPACE ");
 
 			}
 			if (deltaNamespaceStr.Count() > 0)
