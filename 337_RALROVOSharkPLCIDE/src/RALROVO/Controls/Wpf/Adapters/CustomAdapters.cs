@@ -84,8 +84,6 @@ namespace RALROVO.Controls.Wpf.Adapters
             });
 
 
-        private static IDisposable m_EventSubscriptions;
-
         /// <summary>
         /// A single static timer is shared by every editor instance. It debounces recompilation,
         /// which fires 15 s after the last key release.
@@ -353,12 +351,11 @@ namespace RALROVO.Controls.Wpf.Adapters
                         }
                     };
 
+                IDisposable eventSubscriptions;
                 if (StEditorSettingsProperties.EnableFolding.Get(SettingsService.Current.Settings))
                 {
-                    // This assigns the static field, so a later editor overwrites the subscription
-                    // of the one before it. Only the latest editor's subscription is disposed on
-                    // teardown.
-                    m_EventSubscriptions =
+                    // Each editor keeps its own subscription, which its own teardown disposes.
+                    eventSubscriptions =
                         editorView.WrappedItem.Parent
                             .AddPropertyChangedHandler(item =>
                             {
@@ -380,7 +377,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                 }
                 else
                 {
-                    m_EventSubscriptions = null;
+                    eventSubscriptions = null;
                 }
 
                 EventHandler caret_PositionChanged = (s, e) =>
@@ -451,8 +448,8 @@ namespace RALROVO.Controls.Wpf.Adapters
 
                     completionTriggers.Dispose();
                     subscriptions.Dispose();
-                    if (m_EventSubscriptions != null)
-                        m_EventSubscriptions.Dispose();
+                    if (eventSubscriptions != null)
+                        eventSubscriptions.Dispose();
 
                     editor.TextArea.TextView.ElementGenerators.OfType<IDisposable>().ToDisposable().Dispose();
                     editor.TextArea.TextEntered -= editor_TextEnteredHandler;
