@@ -155,6 +155,12 @@ namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
 				var currentWord = stdoc.GetWordAtOffset(currentOffset); // this may be empty if there's a dot before the caret
 				int wordOffset = currentOffset - currentWord.Length;
 				var scopes = SearchForScopes(stdoc, wordOffset);
+				if (scopes == null)
+				{
+					if (m_CompletionWindow != null)
+						m_CompletionWindow.Close();
+					return;
+				}
 				// The list is rebuilt only when the scopes or the filter differ from the last
 				// lookup. Equality needs the same filter delegate instance and the same set of
 				// scope elements.
