@@ -305,6 +305,7 @@ namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
             // A mode change redraws so that the boxes appear or vanish.
             m_SubscriptionToken = ApplicationEvents.EditingModeChangedEvent.Subscribe(arg =>
             {
+                UpdateTimer(null);
                 textView.Redraw(DispatcherPriority.Loaded);
             }, ThreadOption.UIThread);
             // A change of debug scope redraws the view, and a change of IsActive starts or stops
