@@ -147,9 +147,9 @@ namespace RALROVO.Core.Rest.Validation
                 m_Root.m_Validators = new Dictionary<Type, Action<RalrovoValidationContext, object>>();
             }
 
-            // Add throws on a second registration for the same type anywhere in the tree, because
-            // the dictionary is shared on the root.
-            m_Root.m_Validators.Add(typeof(T), (ctx, obj) => { validate(ctx, (T)obj); });
+            // A later registration for the same type anywhere in the tree replaces the earlier one,
+            // because the dictionary is shared on the root.
+            m_Root.m_Validators[typeof(T)] = (ctx, obj) => { validate(ctx, (T)obj); };
         }
 
         /// <summary>
