@@ -110,7 +110,7 @@ namespace RALROVO.Core2.Rest
         /// <summary>
         /// Gets whether the converter can read input objects.
         /// </summary>
-        public override bool CanRead { get { return false; } }
+        public override bool CanRead { get { return true; } }
 
         /// <summary>
         /// Gets whether the converter can write input objects.
@@ -130,7 +130,7 @@ namespace RALROVO.Core2.Rest
         }
 
         /// <summary>
-        /// Method used to perform custom deserialization - not supported.
+        /// Method used to perform custom deserialization.
         /// </summary>
         /// <param name="reader"></param>
         /// <param name="objectType"></param>
@@ -139,9 +139,11 @@ namespace RALROVO.Core2.Rest
         /// <returns></returns>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            // CanRead is false, so Json.NET does not call this; incoming wrappers are built
-            // through the JsonConstructor.
-            throw new NotSupportedException();
+            // The JSON holds only the inner value; an explicit null yields a wrapper holding null.
+            Type inner = objectType.GetGenericArguments()[0];
+            object val = (reader.TokenType == JsonToken.Null) ? null : serializer.Deserialize(reader, inner);
+            ConstructorInfo ctor = objectType.GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { inner }, null);
+            return ctor.Invoke(new object[] { val });
         }
 
         /// <summary>

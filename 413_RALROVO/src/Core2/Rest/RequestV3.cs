@@ -66,14 +66,13 @@ namespace RALROVO.Core2.Rest
     }
 
     /// <summary>
-    /// Write-only converter: it writes the wrapped value directly instead of an object with a Value
-    /// property.
+    /// It writes and reads the wrapped value directly instead of an object with a Value property.
     /// </summary>
     public class NullableWrapperConverter : JsonConverter
     {
         public override bool CanRead
         {
-            get { return false; }
+            get { return true; }
         }
 
         public override bool CanWrite
@@ -92,8 +91,10 @@ namespace RALROVO.Core2.Rest
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            // It should not happen since NullableWrapper has only private constructor
-            throw new NotImplementedException();        
+            // The JSON holds only the inner value; an explicit null yields a wrapper holding null.
+            var inner = objectType.GetGenericArguments()[0];
+            var v = reader.TokenType == JsonToken.Null ? null : serializer.Deserialize(reader, inner);
+            return objectType.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { inner }, null).Invoke(new[] { v });
         }
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

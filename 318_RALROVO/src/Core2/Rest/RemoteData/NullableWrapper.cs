@@ -76,14 +76,13 @@ namespace RALROVO.Core2.Rest.RemoteData
     }
 
     /// <summary>
-    /// Write-only converter: reading falls back to default deserialization through the
-    /// JsonConstructor.
+    /// Writes and reads the wrapped value in place of the wrapper object.
     /// </summary>
     public class NullableWrapperConverter : JsonConverter
     {
         public override Boolean CanRead
         {
-            get { return false; }
+            get { return true; }
         }
 
         public override Boolean CanWrite
@@ -100,7 +99,10 @@ namespace RALROVO.Core2.Rest.RemoteData
 
         public override Object ReadJson(JsonReader reader, Type objectType, Object existingValue, JsonSerializer serializer)
         {
-            throw new NotSupportedException();
+            // The JSON holds only the inner value; an explicit null yields a wrapper holding null.
+            var inner = objectType.GetGenericArguments()[0];
+            var attrValue = reader.TokenType == JsonToken.Null ? null : serializer.Deserialize(reader, inner);
+            return objectType.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { inner }, null).Invoke(new[] { attrValue });
         }
 
         public override void WriteJson(JsonWriter writer, Object value, JsonSerializer serializer)
