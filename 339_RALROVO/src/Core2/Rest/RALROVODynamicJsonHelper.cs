@@ -44,7 +44,9 @@ namespace RALROVO.Core2.Rest
             {
                 // Json.NET reads numbers as long or double, so ChangeType coerces them to the
                 // declared type, e.g. 5 read as long becomes an int.
-                value = Convert.ChangeType(serializer.Deserialize<dynamic>(reader), t);
+                value = t == typeof(TimeSpan)
+                    ? serializer.Deserialize(reader, t)
+                    : Convert.ChangeType(serializer.Deserialize<dynamic>(reader), t);
                 return true;
             }
             return false;

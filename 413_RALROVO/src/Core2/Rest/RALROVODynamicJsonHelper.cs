@@ -45,9 +45,11 @@ namespace RALROVO.Core2.Rest
             if (StringToValueType(stringType, out convertingType))
             {
                 // Reads the raw JSON value and converts it to the tagged type, e.g. a JSON integer
-                // tagged "double" becomes a double; a failed conversion throws rather than
-                // returning false.
-                value = Convert.ChangeType((dynamic)serializer.Deserialize<object>(reader), convertingType);
+                // tagged "double" becomes a double; a time span, written as its text, is read as one;
+                // a failed conversion throws rather than returning false.
+                value = convertingType == typeof(TimeSpan)
+                    ? serializer.Deserialize(reader, convertingType)
+                    : Convert.ChangeType((dynamic)serializer.Deserialize<object>(reader), convertingType);
                 return true;
             }
             return false;
