@@ -444,6 +444,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             {
                registration.Dispose();
                m_RegisteredEditors.Remove( editor );
+               if ( ReferenceEquals( m_ActiveRegistration, registration ) )
+                  UpdateActiveEditor( null );
             }
          }
       }
