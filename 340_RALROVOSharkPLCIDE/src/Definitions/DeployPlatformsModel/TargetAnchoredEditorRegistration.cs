@@ -38,9 +38,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel {
 
     public override void UpdateActiveTarget(Item update, DeployPlatformRegistration oldActivePlatform = null) {
       // Rebinding the same target is a no-op; a capabilities change calls this method with the
-      // current target, so that path must pass through another way. Here it is the subscription
-      // handler reaching the same reference, which returns early.
-      if (ReferenceEquals(update, ActiveTarget)) { return; }
+      // current target, so that path must pass through another way. Here the subscription handler
+      // marks its call so that the same reference is resolved again.
+      if (ReferenceEquals(update, ActiveTarget) && !m_IsCapabilitiesUpdate) { return; }
       // Forces the validator to reattach for the new target even when the resolved platform keeps
       // the same validator.
       m_ShouldValidatorReattach = true;
@@ -153,7 +153,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel {
     }
 
     private void OnCapabilitiesChanged(Item target) {
-      UpdateActiveTarget(target, ActivePlatform);
+      m_IsCapabilitiesUpdate = true;
+      try {
+        UpdateActiveTarget(target, ActivePlatform); }
+      finally {
+        m_IsCapabilitiesUpdate = false; }
     }
 
     /// <summary>
@@ -169,6 +173,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel {
       DisposeHelpers.Cleanup(ref m_CapabilitiesSubscription);
     }
     private bool m_ShouldValidatorReattach;
+    private bool m_IsCapabilitiesUpdate;
     private IDisposable m_CapabilitiesSubscription;
   }
 }
