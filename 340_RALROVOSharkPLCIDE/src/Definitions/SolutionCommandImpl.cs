@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
                         // A failed rebuild cancels the close only when the command allows
                         // cancelling; otherwise closing proceeds despite the failure.
-                        if (result.TaskBundle.OperationResult != TaskOperationResult.Success && CommandContext.Current.HasCancel)
+                        if (result.TaskBundle.OperationResult != TaskOperationResult.Succeeded && CommandContext.Current.HasCancel)
                         {
                             MessageBox.Show(GT._("Rebuild of solution failed!"), GT._("Closing solution"));
                             CommandContext.Current.CancelationSource.Cancel();
