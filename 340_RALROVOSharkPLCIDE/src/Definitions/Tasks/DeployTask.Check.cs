@@ -301,7 +301,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // Collects the trigger variables of every task by their escaped full name,
                 // lower-cased, so the match against datapoint mappings below ignores case.
-                var workingArr = taskDefinitions.SelectMany(x => ((x.Parameters as TaskEventParameters).Variables)).Select(x => (x.FullNameIdentifier).OptEscapedValue.ToLowerInvariant()).ToArray();
+                var workingArr = taskDefinitions.Where(x => (x.Parameters as TaskEventParameters).Variables != null).SelectMany(x => ((x.Parameters as TaskEventParameters).Variables)).Select(x => (x.FullNameIdentifier).OptEscapedValue.ToLowerInvariant()).ToArray();
                 // mapping, check validity
                 var datapoints = Flatten<object>(param.Controller.Children, x => (x as Item).Children).WhereIsItem("datapoint");
                 // Datapoints without a mapping definition are filtered out before SelectMany, so
