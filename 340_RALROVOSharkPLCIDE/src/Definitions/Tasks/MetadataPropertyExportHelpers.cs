@@ -326,16 +326,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 }
                 else
                 {
-                    // Setting Value on an XmlElement throws InvalidOperationException, so element
-                    // output without a formatter fails here.
-                    valueElement.Value = ToXmlString(prop.PropertyValueType, value);
+                    // The text is written through InnerText, because setting Value on an XmlElement
+                    // throws InvalidOperationException.
+                    valueElement.InnerText = ToXmlString(prop.PropertyValueType, value);
                 }
 
                 parentNode.AppendChild(valueElement);
 
                 if (isVariableModel)
                 {
-                    vlistExt.Values[variablePath] = new[] { valueElement.Value };
+                    vlistExt.Values[variablePath] = new[] { valueElement.InnerText };
                 }
             }
         }
@@ -440,7 +440,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         if (fieldNode != null)
                         {
                             // look for value in parent
-                            if (typeNode.SelectSingleNode(metadataPath) != null)
+                            if (fieldNode.SelectSingleNode(metadataPath) != null)
                             {
                                 resolvedPath = $"types/t[F1A={parentTypeId}]/structured/fields/f[F1A='{offset}']/{metadataPath}";
                                 return true;
