@@ -261,6 +261,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 					 {
 						 i.IsSelected = value ?? false;
 					 }
+					 UpdateOnlineChangesEnabled();
 				 });
 
 			m_ColumnRules = new []
@@ -312,7 +313,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 		{
 			// Any one qualifying controller among the selected devices is enough to enable online
 			// changes. Terminals and unverified controllers never qualify.
-			OnlineChangesEnabled = Result.Items.Any(item =>
+			OnlineChangesEnabled = Result.Items != null && Result.Items.Any(item =>
 			{
 				if (item.ControllerOrTerminal.IsItem("controller"))
 				{
