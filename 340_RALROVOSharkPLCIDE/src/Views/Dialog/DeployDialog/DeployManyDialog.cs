@@ -352,6 +352,28 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DeployDialog
 						if (ParentInfo.Parent != null)
 							ParentInfo.Parent.RefreshCheckBoxState(propName);
 					}
+
+					//program and lcd
+					if (programView is ProgramAndLcd)
+					{
+						var current = programView as ProgramAndLcd;
+
+						switch (propName)
+						{
+							case "Program":
+								{
+									m_ResultItem.DeployProgram = current.Program.Value;
+									break;
+								}
+							case "Lcd":
+								{
+									m_ResultItem.DeployLcd = current.Lcd.Value;
+									break;
+								}
+						}
+						if (ParentInfo.Parent != null)
+							ParentInfo.Parent.RefreshCheckBoxState(propName);
+					}
 				}, string.Empty);
 
 				// ProgramView is handled fully here; none of the later property checks apply to
