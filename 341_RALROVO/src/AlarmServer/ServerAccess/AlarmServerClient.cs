@@ -31,6 +31,8 @@ namespace RALROVO.AlarmServer.ServerAccess
 		private const string ConfigurationRelativeUri = "/sys/cfg";
 		private const string ClientDataRelativeUri = "/clients";
 		private AlarmServerDataTransferManager m_DataTransfers;
+		// Context the transfer completion events are raised on; null raises them on the worker thread.
+		private SynchronizationContext m_SynchronizationContext;
 
 
 		public event EventHandler<CompleteGetChangedItemsCompletedEventArgs<AlarmRecord>> GetChangedStatesCompleted;
@@ -75,11 +77,9 @@ namespace RALROVO.AlarmServer.ServerAccess
 			m_GetStatesDataId = System.Xml.XmlConvert.ToString(Guid.NewGuid());
 			m_GetMetadataDataId = System.Xml.XmlConvert.ToString(Guid.NewGuid());
 
-			SynchronizationContext sync = null;
-
 			if (useSynchronizationContext)
 			{
-				sync = SynchronizationContext.Current;
+				m_SynchronizationContext = SynchronizationContext.Current;
 			}
 
 			m_BaseClient = new AlarmServerAccessClient(endPointConfigurationName);
@@ -125,6 +125,14 @@ namespace RALROVO.AlarmServer.ServerAccess
 			m_DataTransfers.OnConfigurationUploadCompleted += m_DataTransfers_OnConfigurationUploadCompleted;
 		}
 
+		private void RaiseEvent(Action raise)
+		{
+			if (m_SynchronizationContext != null)
+				m_SynchronizationContext.Post(state => raise(), null);
+			else
+				raise();
+		}
+
 		/// <summary>
 		/// Transfer completions are raised with this client as sender. The caller's state is
 		/// unwrapped from the SystemDataUserState passed at start.
@@ -135,7 +143,8 @@ namespace RALROVO.AlarmServer.ServerAccess
 			{
 				DataTransferCompletedEventArgs eventArgs = new DataTransferCompletedEventArgs(result.Error, result.Cancelled,
 					TransferUserStateWrapper.GetRawUserData(result.DataIdentification.UserStateWrapper), transferId);
-				this.ConfigurationUploadCompleted(this, eventArgs);
+				EventHandler<DataTransferCompletedEventArgs> handler = this.ConfigurationUploadCompleted;
+				RaiseEvent(() => handler(this, eventArgs));
 			}
 		}
 
@@ -145,7 +154,8 @@ namespace RALROVO.AlarmServer.ServerAccess
 			{
 				DataTransferCompletedEventArgs eventArgs = new DataTransferCompletedEventArgs(result.Error, result.Cancelled,
 					TransferUserStateWrapper.GetRawUserData(result.DataIdentification.UserStateWrapper), transferId);
-				this.ClientDataUploadCompleted(this, eventArgs);
+				EventHandler<DataTransferCompletedEventArgs> handler = this.ClientDataUploadCompleted;
+				RaiseEvent(() => handler(this, eventArgs));
 			}
 		}
 
@@ -155,7 +165,8 @@ namespace RALROVO.AlarmServer.ServerAccess
 			{
 				ClientDataDownloadCompletedEventArgs eventArgs = new ClientDataDownloadCompletedEventArgs(result.Error, result.Cancelled,
 					TransferUserStateWrapper.GetRawUserData(result.DataIdentification.UserStateWrapper), transferId, result.Data);
-				this.ClientDataDownloadCompleted(this, eventArgs);
+				EventHandler<ClientDataDownloadCompletedEventArgs> handler = this.ClientDataDownloadCompleted;
+				RaiseEvent(() => handler(this, eventArgs));
 			}
 		}
 
@@ -165,7 +176,8 @@ namespace RALROVO.AlarmServer.ServerAccess
 			{
 				ConfigurationDownloadCompletedEventArgs eventArgs = new ConfigurationDownloadCompletedEventArgs(result.Error, result.Cancelled,
 					TransferUserStateWrapper.GetRawUserData(result.DataIdentification.UserStateWrapper), transferId, result.Data as ServerConfiguration);
-				this.ConfigurationDownloadCompleted(this, eventArgs);
+				EventHandler<ConfigurationDownloadCompletedEventArgs> handler = this.ConfigurationDownloadCompleted;
+				RaiseEvent(() => handler(this, eventArgs));
 			}
 		}
 

@@ -57,6 +57,11 @@ namespace RALROVO.AlarmServer.ServerAccess.V2
         private const string ConfigurationRelativeUri = @"/sys/cfg";
         private const string ClientDataRelativeUri = @"/clients";
         private AlarmServerDataTransferManager m_DataTransfers;
+
+        /// <summary>
+        /// Context on which completion events are raised, or null to raise them on the worker thread.
+        /// </summary>
+        private SynchronizationContext m_SynchronizationContext;
       
         #region Events
         /// <summary>
@@ -125,7 +130,7 @@ namespace RALROVO.AlarmServer.ServerAccess.V2
 
             if (useSynchronizationContext)
             {
-                SynchronizationContext context = SynchronizationContext.Current;
+                m_SynchronizationContext = SynchronizationContext.Current;
             }
 
             // The WCF client is built from the named endpoint in the application configuration.
@@ -162,6 +167,18 @@ namespace RALROVO.AlarmServer.ServerAccess.V2
             m_DataTransfers.OnConfigurationUploadCompleted += m_DataTransfers_OnConfigurationUploadCompleted;
         }
 
+        /// <summary>
+        /// Raises an event on the captured synchronization context when there is one.
+        /// </summary>
+        private void RaiseEvent(Action raise)
+        {
+            SynchronizationContext context = m_SynchronizationContext;
+            if (context != null)
+                context.Post(state => raise(), null);
+            else
+                raise();
+        }
+
         private void m_DataTransfers_OnConfigurationUploadCompleted(string transferId,
                                                                     DataTransferResult result)
         {
@@ -179,7 +196,8 @@ namespace RALROVO.AlarmServer.ServerAccess.V2
                                                                                               ),
                                                                                       transferId
                     );
-                ConfigurationUploadCompleted(this, e);
+                EventHandler<DataTransferCompletedEventArgs> handler = ConfigurationUploadCompleted;
+                RaiseEvent(() => handler(this, e));
             }
         }
 
@@ -197,7 +215,8 @@ namespace RALROVO.AlarmServer.ServerAccess.V2
                                                                                               ),
                                                                                       transferId
                     );
-                ClientDataUploadCompleted(this, e);
+                EventHandler<DataTransferCompletedEventArgs> handler = ClientDataUploadCompleted;
+                RaiseEvent(() => handler(this, e));
             }
         }
 
@@ -218,7 +237,8 @@ namespace RALROVO.AlarmServer.ServerAccess.V2
                                                                                                           ),
                                                                                                   transferId,
                                                                                                   result.Data);
-                ClientDataDownloadCompleted(this, e);
+                EventHandler<ClientDataDownloadCompletedEventArgs> handler = ClientDataDownloadCompleted;
+                RaiseEvent(() => handler(this, e));
             }
         }
 
@@ -244,7 +264,8 @@ namespace RALROVO.AlarmServer.ServerAccess.V2
                                                                                                         transferId,
                                                                                                         result.Data as
                                                                                                         ServerConfiguration);
-                ConfigurationDownloadCompleted(this, e);
+                EventHandler<ConfigurationDownloadCompletedEventArgs> handler = ConfigurationDownloadCompleted;
+                RaiseEvent(() => handler(this, e));
             }
         }
 
