@@ -342,14 +342,14 @@ namespace RALROVO.NotificationLibrary.Base.Action.Service
         {
             List<AckMessageCode> result = new List<AckMessageCode>();
 
-            // The scan reads tokens starting at pos, not at the match index i. The first token is
-            // read from the start of the text, and each following one starts right after the
-            // previous delimiter.
+            // The scan reads each token starting at the match index i. The token ends at the next
+            // delimiter, and the next search starts right after that delimiter.
             int pos = 0;
             int i = inputString.IndexOf(codePrefix, pos, StringComparison.InvariantCultureIgnoreCase);
             while (i >= 0)
             {
                 string code = "";
+                pos = i;
                 for (; pos < inputString.Length; pos++)
                 {
                     bool exitNow = false;
