@@ -88,12 +88,12 @@ namespace RALROVO.NotificationLibrary.Base.Condition.CustomValue
                 ret.Result = DoComparation(graphStateCtx);
 
                 // Erasing takes precedence over recording; the context is erased or changed
-                // whatever the comparison returned.
-                if (true == EraseGraphCtxData)
+                // only when the comparison returned true.
+                if (ret.Result && true == EraseGraphCtxData)
                 {
                     graphStateCtx.EraseContext();
                 }
-                else if (true == EnableChangeGraphCtxData)
+                else if (ret.Result && true == EnableChangeGraphCtxData)
                 {
                     graphStateCtx.AddOrReplaceContextFromCondition(this, null, GraphStateCtxItemsOperationType.DoNothing);
                 }
