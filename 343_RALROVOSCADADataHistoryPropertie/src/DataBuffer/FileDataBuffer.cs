@@ -313,11 +313,12 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.DataBuffer
             }
 
             // A missing or stale pointer falls back to the oldest buffer file at position 0. The
-            // count of items sent is kept as read.
+            // count of items sent is reset to 0.
             if (!File.Exists(fileName))
             {
                 fileName = GetOldestBufferFileName(m_FilePath, true);
                 filePos = 0;
+                readItemsCount = 0;
             }
 
             m_LastFinishedReadFilePos = filePos;
@@ -396,7 +397,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.DataBuffer
                 {
                     // Once the whole file has been sent it is deleted, and the pointer moves to
                     // the oldest remaining file.
-                    if (m_LastReadFilePos >= GetFileSize(m_LastReadFileName))
+                    if (m_LastFinishedReadFilePos >= GetFileSize(m_LastReadFileName))
                     {
                         m_Logger?.LogTrace($"Buffer file {m_LastReadFileName} will be deleted.");
 
