@@ -141,7 +141,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();            
+            return m_DestinationType_AssignThroughPropertyOnly.GetHashCode();
         }
         public override bool Equals(object obj)
         {

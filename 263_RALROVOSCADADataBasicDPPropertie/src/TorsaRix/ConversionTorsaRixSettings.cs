@@ -314,7 +314,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return m_DestinationType_AssignThroughPropertyOnly.GetHashCode();
 		}
 
 		public override bool Equals(object obj)
