@@ -51,11 +51,11 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 			if (m_DetailedParameters != null)
 			{
 				return m_DetailedParameters.GetKeys(
-					(this.m_ProfileId != null ? profile.SaveParams.GetKeys(null, idKeysOnly) : null),
+					(!string.IsNullOrEmpty(this.m_ProfileId) ? profile.SaveParams.GetKeys(null, idKeysOnly) : null),
 					idKeysOnly
 				);
 			}
-			else if (this.m_ProfileId != null)
+			else if (!string.IsNullOrEmpty(this.m_ProfileId))
 			{
 				return profile.SaveParams.GetKeys(null, idKeysOnly);
 			}
@@ -84,8 +84,7 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 		{
 			base.ReadFrom(reader);
 
-			// A missing attribute reads as an empty string, not null, so GetKeys will still query
-			// the profile.
+			// A missing attribute reads as an empty string, which GetKeys takes as no profile id.
 			m_ProfileId = reader.ReadValueAsAttribute<string>("http://dev.vendor.example/scada/hist-props", "pid", String.Empty);
 			m_DetailedParameters = reader.ReadObject<TorsaRixSaveParams>("http://dev.vendor.example/scada/hist-props", "dp", Array.Empty<object>());
 		}
