@@ -202,20 +202,12 @@ namespace RALROVO.JalmeDor.Domain.Shared.RemoteAccess
             }
 
             /// <summary>
-            /// Every field feeds the hash even though equality needs only one of them to match, so
-            /// records that compare equal usually hash apart. Hash-based collections therefore fail
-            /// to find them. A null field throws here.
+            /// Equality needs only one field to match, so no field can feed the hash; every user
+            /// hashes alike, so records that compare equal always share a bucket.
             /// </summary>
             public int GetHashCode(UserInfo obj)
             {
-                return obj.Name.GetHashCode()
-                    ^ obj.Email1.GetHashCode()
-                    ^ obj.Email2.GetHashCode()
-                    ^ obj.Id.GetHashCode()
-                    ^ obj.Twitter.GetHashCode()
-                    ^ obj.Skype.GetHashCode()
-                    ^ obj.TelephoneNumber1.GetHashCode()
-                    ^ obj.TelephoneNumber2.GetHashCode();
+                return 0;
             }
 
             /// <summary>

@@ -267,19 +267,12 @@ namespace RALROVO.JalmeDor.Domain.Shared.RemoteAccess
       }
 
       /// <summary>
-      /// Every field is read here, so any null field throws.
+      /// Equality needs only one field to match, so no field can feed the hash; every user
+      /// hashes alike, so records that compare equal always share a bucket.
       /// </summary>
       public int GetHashCode (UserInfo obj)
       {
-        return
-            obj.Name.GetHashCode ()
-            ^ obj.Email1.GetHashCode ()
-            ^ obj.Email2.GetHashCode ()
-            ^ obj.Id.GetHashCode ()
-            ^ obj.Twitter.GetHashCode ()
-            ^ obj.Skype.GetHashCode ()
-            ^ obj.TelephoneNumber1.GetHashCode ()
-            ^ obj.TelephoneNumber2.GetHashCode ();
+        return 0;
       }
     }
     /// <summary>
