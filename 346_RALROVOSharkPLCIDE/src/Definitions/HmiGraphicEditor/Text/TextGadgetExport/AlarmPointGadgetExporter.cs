@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.Text.TextGadgetExpor
 
             if(alarmPointStateVariable != null)
             {
-                m_AlarmPointStateVariable = new LinkedVariable(HmiTextGadgetProperties.Link, alarmPointStateVariable);
+                m_AlarmPointStateVariable = new LinkedVariable(HmiTextGadgetProperties.AlarmPointStateVariable, alarmPointStateVariable);
             }
 
             // Values are read once here, so later edits to the gadget do not reach an exporter
