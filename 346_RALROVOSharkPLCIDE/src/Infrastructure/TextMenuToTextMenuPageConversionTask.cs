@@ -221,7 +221,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                                 new XAttribute("type", "hmi_graphic_template"),
                                 new XElement(DefaultNamespace + ItemProperties.NameProperty.ShortName, graphicalTemplateInfo.Name),
                                 new XElement(DefaultNamespace + HmiGraphicTemplateItemProperties.TypeProperty.ShortName, HmiTemplateType.TextTemplateTextMenu.ToString()),
-                                new XElement(DefaultNamespace + HmiGraphicTemplateItemProperties.AssociatedTerminalProperty.ShortName, new XAttribute("id", graphicalTemplateInfo.Associated)),
+                                new XElement(DefaultNamespace + HmiGraphicTemplateItemProperties.AssociatedTerminalProperty.ShortName, graphicalTemplateInfo.Associated != null ? new XAttribute("id", graphicalTemplateInfo.Associated) : null),
                                 new XElement(DefaultNamespace + ItemProperties.IdProperty.ShortName, graphicalTemplateInfo.Id.ToString()),
                                 new XElement(DefaultNamespace + ItemProperties.DocumentStreamPathProperty.ShortName, graphicalTemplateInfo.Id.ToString() + ".ghmi"))
                                 );
