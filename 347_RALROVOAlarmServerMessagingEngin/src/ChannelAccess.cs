@@ -32,6 +32,10 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
         /// </summary>
         private List<ChannelBase> m_ChannelSet = new List<ChannelBase>();
         /// <summary>
+        /// The channels as added, before any wrapping; each configuration cycle wraps these again.
+        /// </summary>
+        private List<ChannelBase> m_ConfiguredChannels = new List<ChannelBase>();
+        /// <summary>
         /// Filled by the running loop and drained by PopMessage; both sides touch it from different
         /// threads, hence the shared SyncRoot.
         /// </summary>
@@ -97,6 +101,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
             // the next MSG_CHANGE_INIT.
             if (this.IsRunning) throw new ApplicationException();
             this.m_ChannelSet.Add(chnl);
+            this.m_ConfiguredChannels.Add(chnl);
         }
         protected void MyFinalize()
         {
@@ -227,10 +232,12 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
         {
             var wcf_defined = MessagingSettings.DefineWcfChannel;
             var test_defined = MessagingSettings.DefineTestChannel;
-            // Snapshot first because m_ChannelSet is refilled with the wrapped layers inside the
-            // loop.
-            var chnlcurr_copy = m_ChannelSet.ToArray();
+            // Work from the channels as added, because m_ChannelSet is refilled with the wrapped
+            // layers inside the loop.
+            var chnlcurr_copy = m_ConfiguredChannels.ToArray();
             m_ChannelSet.Clear();
+            m_Channels.Clear();
+            m_GsmDefaultChannel = m_SmtpDefaultChannel = m_TelrirelWsDefaultChannel = m_SkypeDefaultChannel = m_TwitterDefaultChannel = null;
             foreach (var chnl in chnlcurr_copy)
             {
                 var ch_wr = chnl;
