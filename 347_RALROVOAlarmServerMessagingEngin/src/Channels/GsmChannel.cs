@@ -264,9 +264,12 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels
                     if (Info.IsOk)
                     {
                         string from = null, msg = null;
+                        bool gotMessage = false;
 
                         foreach (GSMModem m in GetAllModems())
                         {
+                            if (gotMessage)
+                                break;
                             bool mustBreak = false;
                             // Reads up to 10 slots per modem, starting where the last read
                             // stopped; slots are numbered 1 to 10, for example m_ActiveSlot 12
@@ -282,11 +285,11 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels
                                     user.TelephoneNumber1 = from;
                                     user.TelephoneNumber2 = from;
                                     message = msg;
+                                    gotMessage = true;
                                     m_ActiveSlot++;
                                     Trace.LogInformation(MessagingTraces.Channels, "\ngot MESSAGE\n\t\"{0}\"\nFROM\n\t{1}\n", msg.Replace(Environment.NewLine, "\n\t"), from);
-                                    // This break only stops the current modem; the next modem can
-                                    // still read a message, which then replaces the one already
-                                    // found.
+                                    // This break stops the current modem; the remaining modems
+                                    // are not read in this poll once a message has been found.
                                     break;
                                 }
 
