@@ -68,7 +68,16 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels
             // returns null from then on.
             if (!Finished)
             {
-                m_CoreChannel.Receive(out m_Message, out m_User);
+                try
+                {
+                    m_CoreChannel.Receive(out m_Message, out m_User);
+                }
+                catch (System.Exception e)
+                {
+                    // A failed read is logged and the next poll reads again; an exception left to
+                    // the pool thread would end the process.
+                    Trace.LogError(MessagingTraces.Channels, "An exception has occured during receiving a message", e);
+                }
                 // The result fields are written without the lock, but the busy flag is cleared
                 // last, and the caller reads them only when the flag is false.
                 m_WorkerIsBusy = false;
