@@ -51,22 +51,19 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels
         internal override void Send(MessageDefinition msg)
         {
             ThreadWorkerQueue<WorkItem> q;
-            // The first lookup is made without the lock, and a second check inside the lock keeps
-            // two callers from creating two queues for the same ID.
-            if (!m_QueueTable.TryGetValue(m_QueueId, out q))
+            // The lookup is made inside the lock, which keeps two callers from creating two
+            // queues for the same ID.
+            lock (m_Locker)
             {
-                lock (m_Locker)
+                if (!m_QueueTable.TryGetValue(m_QueueId, out q))
                 {
-                    if (!m_QueueTable.TryGetValue(m_QueueId, out q))
-                    {
-                        q = new ThreadWorkerQueue<WorkItem>(DoSend, /*workerCount*/1);
-                        m_QueueTable[m_QueueId] = q;
-                    }
+                    q = new ThreadWorkerQueue<WorkItem>(DoSend, /*workerCount*/1);
+                    m_QueueTable[m_QueueId] = q;
                 }
             }
             // The work item stores the underlying channel, so the worker sends through it
             // directly, whichever instance created the queue.
-            m_QueueTable[m_QueueId].Add(new WorkItem(OriginalChannel, msg));
+            q.Add(new WorkItem(OriginalChannel, msg));
         }
 
         internal override void Receive(out string message, out UserInfo user)
