@@ -155,7 +155,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels {
 					var to = msg.TargetUser.Email1 != null ? msg.TargetUser.Email1 : msg.TargetUser.Email2;
 
 					// this step will reconnect the client if it is somehow disconnected
-					ConnectOAuth2SmtpClient();
+					Info.IsOk = ConnectOAuth2SmtpClient();
 
 					var message = new MimeMessage();
 					try {
@@ -165,11 +165,13 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels {
 						message.From.Add(MailboxAddress.Parse(m_Sender));
 
 						m_OAuth2SmtpClient.Send(message);
+						Info.IsOk = true;
 					}
 					catch (ParseException e) {
 						Trace.LogError(MessagingTraces.Channels, $"Creating mail message to {msg.TargetUser.Name} using oauth2 exception", e);
 					}
 					catch (Exception e) {
+						Info.IsOk = false;
 						Trace.LogError(MessagingTraces.Channels, $"Sending mail to {msg.TargetUser.Name} using oauth2 exception", e);
 					}
 				}
