@@ -69,9 +69,10 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Channels {
 							parameters.Add( TwitterParameterNames.SinceDate, m_ReceiveStartTime );
 							var t = new Twitter( Name, Password );
 							TwitterStatusCollection tStatus = t.DirectMessages.DirectMessages( parameters );
-							if ( tStatus.Count > 1 ) {
+							if ( tStatus.Count > 0 ) {
+								DateTime since = m_ReceiveStartTime;
 								foreach ( TwitterStatus status in tStatus ) {
-									if ( status.Created > m_ReceiveStartTime ) {
+									if ( status.Created > since ) {
 										m_ReceiveStartTime = status.Created >= m_ReceiveStartTime ? status.Created : m_ReceiveStartTime;
 										m_ReceivedStatus.Add( status );
 									}
