@@ -150,6 +150,8 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
 
             try
             {
+                if (ar.Error != null)
+                    throw ar.Error;
                 res.Result = res.Result + cd.Ap.Name + " ok" + Environment.NewLine;
             }
             catch (Exception ex)
