@@ -94,8 +94,18 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
                         }
                         catch (Exception ex)
                         {
+                            // A failed push gets no callback: its point is reported here, and the
+                            // last pending point sends the reply.
+                            res.Result = res.Result + ap.Name + " chyba" + Environment.NewLine;
                             if (res.Dec() == 0)
+                            {
+                                MessageDefinition msg = new MessageDefinition(res.CommandDef.OutgoingMessageProto);
+                                msg.Originator = this;
+                                msg.Text = res.Result;
+                                msg.Subject = "";
+                                CommandProcessor.ChannelAcc.PushMessage(msg);
                                 res.Finished.Set();
+                            }
 
                             Trace.LogInformation(MessagingTraces.CommandProc, "it was not possible to commit change to AS", ex);
                         }

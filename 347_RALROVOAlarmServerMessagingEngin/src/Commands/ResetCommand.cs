@@ -90,9 +90,19 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
                         catch (Exception e)
                         {
                             // A failed push never gets a callback, so the count is lowered here;
-                            // if this was the last pending point, the waiting thread is released.
+                            // if this was the last pending point, the reply is sent and the waiting
+                            // thread is released.
+                            cc.Result = string.Concat(cc.Result, ap.Name, " chyba", Environment.NewLine);
                             if (cc.Dec() == 0)
+                            {
+                                CommandProcessor.ChannelAcc.PushMessage(new Messaging.EngineV2.MessageProcessing.MessageDefinition(cc.CommandDef.OutgoingMessageProto)
+                                {
+                                    Originator = this,
+                                    Text = cc.Result,
+                                    Subject = "",
+                                });
                                 cc.Finished.Set();
+                            }
                             Trace.LogInformation(MessagingTraces.CommandProc, "it was not possible to commit change to AS", e);
                         }
 
@@ -160,6 +170,8 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.Commands
             var cdef = cr.CommandDef;
             try
             {
+                if (ar.Error != null)
+                    throw new InvalidOperationException("reset was not acknowledged", ar.Error);
                 cr.Result = string.Concat(cr.Result, cd.Ap.Name, " ok", Environment.NewLine);
             }
             catch (Exception e)
