@@ -79,6 +79,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
                     }
 
                     m_IsRunning = false;
+                    OnTransitionFinished();
                 }
                 finally
                 {
@@ -124,8 +125,8 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
 
             try
             {
-                // While running, removal waits until the next transition ends, so the barrier
-                // count never drops while parts may be waiting on it.
+                // While running, removal waits until a later transition ends or the engine stops,
+                // so the barrier count never drops while parts may be waiting on it.
                 if (m_IsRunning)
                 {
                     this.m_PartsToRemove.Add(part);
@@ -174,7 +175,13 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
         /// </summary>
         private void OnTransitionFinished()
         {
-            m_RunLock.EnterWriteLock();
+            // A short read elsewhere is waited out; while the lock stays held (e.g. Stop joining
+            // the parts, AddPart waiting for the barrier) pending removals are left for a later
+            // transition or for Stop.
+            if (!m_RunLock.TryEnterWriteLock(1000))
+            {
+                return;
+            }
 
             try
             {
@@ -364,6 +371,8 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
             if (m_IsRemoved)
             {
                 ParentEngine = null;
+                m_IsStopping = false;
+                m_IsRunning = false;
             }
 
             m_IsRemoved = false;
@@ -409,6 +418,11 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
 
             lock (m_StateTransitionBarrierLock)
             {
+                while (m_TransitionBarrierCount != 0 && m_NextState == m_CurrentState)
+                {
+                    Monitor.Wait(m_StateTransitionBarrierLock);
+                }
+
                 // An issue while parts are still in the barrier for another state throws; issuing
                 // the same state again returns false.
                 if (m_TransitionBarrierCount != 0 && m_NextState != m_CurrentState)
