@@ -491,7 +491,14 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
 			}
 			else if (parent == null)
 			{
-				m_ToBeRemovedParts.Add(part);
+				if (!m_ToBeRemovedParts.Contains(part))
+				{
+					m_ToBeRemovedParts.Add(part);
+				}
+			}
+			else
+			{
+				m_ToBeRemovedParts.Remove(part);
 			}
 		}
 	}
