@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RALROVO.AlarmServer.Shared.Data;
 using RALROVO.AlarmServer.Shared.Definition;
 
@@ -35,7 +36,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 			// Missing or unparsable dates keep the point. The window is open at from and closed at
 			// to.
 			return alarmPoint.Metadata[m_BlockMetaKeyTo] != null && alarmPoint.Metadata[m_BlockMetaKeyFrom] != null
-				&& DateTime.TryParse(alarmPoint.Metadata[m_BlockMetaKeyFrom].Value, out from) && DateTime.TryParse(alarmPoint.Metadata[m_BlockMetaKeyTo].Value, out to)
+				&& DateTime.TryParse(alarmPoint.Metadata[m_BlockMetaKeyFrom].Value, null, DateTimeStyles.AdjustToUniversal, out from) && DateTime.TryParse(alarmPoint.Metadata[m_BlockMetaKeyTo].Value, null, DateTimeStyles.AdjustToUniversal, out to)
 				&& from < to
 				&& from < now
 				&& to >= now;
