@@ -22,10 +22,13 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
       switch (ParentEvaluation.CurrentState)
       {
         case 1:
-          // The first evaluation in state 1 only starts the timer, so the default timeout of 5
+          // The first evaluation in state 1 only starts the timer and clears the value, so the default timeout of 5
           // seconds gives true from about 5 seconds later.
           if (m_DueTime == DateTime.MinValue)
+          {
             m_DueTime = ParentEvaluation.NowTime + Timeout;
+            LogicalValue.Value = false;
+          }
           else
             LogicalValue.Value = ParentEvaluation.NowTime > m_DueTime;
           return;
