@@ -48,8 +48,8 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
             switch (Kind)
             {
                 case SendKind.Sms:
-                    // A null To is not equal to the empty string, so a null To is yielded as well.
-                    if (To != string.Empty)
+                    // A null or empty To is not yielded.
+                    if (!string.IsNullOrEmpty(To))
                     {
                         yield return new UserInfo { TelephoneNumber1 = To, TelephoneNumber2 = To };
                     }
@@ -60,7 +60,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
                     break;
 
                 case SendKind.Mail:
-                    if (To != string.Empty)
+                    if (!string.IsNullOrEmpty(To))
                     {
                         yield return new UserInfo { Email1 = To, Email2 = To };
                     }
@@ -71,7 +71,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
                     break;
 
                 case SendKind.Skype:
-                    if (To != string.Empty)
+                    if (!string.IsNullOrEmpty(To))
                     {
                         yield return new UserInfo { Skype = To };
                     }
