@@ -29,7 +29,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing
     private static List<MessageApFilter> m_ApFilters = new List<MessageApFilter>();
     /// <summary>
     /// Parsers are cached by template text, so the same template is parsed once; the dictionary is
-    /// static and not locked, so concurrent first use of a new template may race.
+    /// static and every access to it is locked, so concurrent first use of a new template is safe.
     /// </summary>
     private static readonly Dictionary<string, MessageTemplateParser<EngineTemplateContext>> m_Builders =
       new Dictionary<string, MessageTemplateParser<EngineTemplateContext>>();
@@ -100,6 +100,8 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing
     private static MessageTemplateParser<EngineTemplateContext> CreateBuilder(ReactionSend reaction)
     {
       MessageTemplateParser<EngineTemplateContext> bldr;
+      lock (m_Builders)
+      {
       if (reaction.DefaultMessageTemplate)
       {
 
@@ -117,6 +119,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing
           bldr = new MessageTemplateParser<EngineTemplateContext>(m_TokenDictionary, reaction.MessageTemplate);
           m_Builders[reaction.MessageTemplate] = bldr;
         }
+      }
       }
       return bldr;
     }
