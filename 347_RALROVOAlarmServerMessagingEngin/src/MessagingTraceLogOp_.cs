@@ -45,6 +45,11 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
         static SpinLock m_Lock;
 
         /// <summary>
+        /// Size of m_Activities at which entries of collected targets are dropped next
+        /// </summary>
+        static int m_PurgeAt;
+
+        /// <summary>
         /// critical section lock
         /// </summary>
         static object m_AliasesLock = new object();
@@ -319,6 +324,7 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
                     lock (m_AliasesLock)
                     {
                         MyWeakRef key = new MyWeakRef(obj);
+                        PurgeDeadActivities();
                         m_Activities[key] = g;
                     }
                     TEType = TraceEventType.Resume;
@@ -520,14 +526,25 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2
                 {
                     MyWeakRef r = new MyWeakRef(obj);
                     value = Guid.NewGuid();
-                    // Entries are never removed, so a wrapper whose target was collected stays in
-                    // the map; its Equals then returns false and the entry can no longer be
-                    // matched.
+                    // Entries whose target was collected can no longer be matched; they are
+                    // dropped whenever the map has doubled in size since the last purge.
+                    PurgeDeadActivities();
                     m_Activities[r] = value;
                 }
 
                 return value;
             });
+        }
+
+        /// <summary>
+        /// Rebuilds the object -> guid map without entries of collected targets. Called under the lock.
+        /// </summary>
+        private static void PurgeDeadActivities()
+        {
+            if (m_Activities.Count < m_PurgeAt)
+                return;
+            m_Activities = m_Activities.Where(kv => !(kv.Key is WeakReference) || ((WeakReference)kv.Key).IsAlive).ToDictionary(kv => kv.Key, kv => kv.Value);
+            m_PurgeAt = m_Activities.Count * 2 + 1;
         }
     }
 }
