@@ -417,9 +417,9 @@ namespace RALROVO.NotificationLibrary.Shared.Data
                     }
                 }
 
-                // Skipped for graphs filled from a prototype; the prototype's ids were already
-                // checked.
-                if (!IsPrototypeEvaluated)
+                // Skipped for graphs filled from a prototype, whose ids were already checked, and
+                // for graphs already extended by repetition, which now hold the reserved ids.
+                if (!IsPrototypeEvaluated && !this.IsGraphExtendetByGraphRepetition)
                 {
                     string strErrMsg = "";
                     if (this.CheckGraphIdsToReservedIds(out strErrMsg))
