@@ -1233,9 +1233,9 @@ namespace RALROVO.DomainWrapper.Client.Clients
                             if (result.Result != null && ((result.Result.Code == 0 || result.Result.Code == (uint)RALROVO.Core.Rest.RemoteData.GlobalResultCode.DB_DATA_VALUE_NOT_FOUND)
                                 || result.Result.Code == (uint)RALROVO.Core.Rest.RemoteData.GlobalResultCode.TOKEN_IS_ABOUT_TO_EXPIRE))
                             {
-                                var domainInfoFull = domainInfoResp.GetDomainInfo()[0];
+                                var domainInfoFull = domainInfoResp.GetDomainInfo()?.FirstOrDefault();
 
-                                if (domainInfoFull.AuthTypePolicyInfo != null)
+                                if (domainInfoFull != null && domainInfoFull.AuthTypePolicyInfo != null)
                                 {
                                     result.Data = new DomainWrapperClient.Ds2DomainAuthPolicyResult();
                                     foreach (AuthTypePolicyInfo atpi in domainInfoFull.AuthTypePolicyInfo)
