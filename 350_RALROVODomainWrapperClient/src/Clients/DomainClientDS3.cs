@@ -419,9 +419,8 @@ namespace RALROVO.DomainWrapper.Client.Clients
 		{
 			ServerCredentialsV3 credentialsV3 = ConvertCredentials(credentials);
 
-			// The lookup uses the token carried in the credentials, not the token parameter. The
-			// parameter is only echoed back in the result.
-			AmTokenInfo tokenInfo = await GetTokenInfoDS3(credentialsV3, credentialsV3.Token, propertySet: 1, throwInvalidCredentialsIfNotExists: false);
+			// The lookup uses the token parameter; the credentials only authenticate the call.
+			AmTokenInfo tokenInfo = await GetTokenInfoDS3(credentialsV3, token, propertySet: 1, throwInvalidCredentialsIfNotExists: false);
 			
 			// A missing token info is reported as IsOk = false rather than as an exception.
 			if (tokenInfo == null)
@@ -846,9 +845,12 @@ namespace RALROVO.DomainWrapper.Client.Clients
 				}
 			});
 			
-			// Only transport failures are detected here. A non-OK DS3 result is still reported as
-			// success, with an empty response.
+			// Transport failures throw here. A non-OK DS3 result is returned as an error response.
 			var response = this.ValidateCall(result, "CreateUser");
+			if (response.Result.Code != 0)
+			{
+				return new GlobalResponse<DomainWrapperClient.Ds2SetDeviceResponse>(new global::RALROVO.Core.Rest.RemoteData.Result(response.Result.Code, response.Result.CodeTxt, response.Result.Message));
+			}
 			var respDS2 = new DomainWrapperClient.Ds2SetDeviceResponse()
 			{
 			};
