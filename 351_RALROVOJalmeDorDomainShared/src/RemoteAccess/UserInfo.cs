@@ -251,6 +251,7 @@ namespace RALROVO.JalmeDor.Domain.Shared.RemoteAccess
       {
         return fromPartialInformation != null
                && fromPartialInformation != string.Empty
+               && realUser != null
                && realUser.Contains (fromPartialInformation);
       }
 
