@@ -16,10 +16,10 @@ namespace RALROVO.ApplicationModel
             {
                 if (m_IsActive != value)
                 {
-                    // The target is notified from the value before the change, so leaving the
-                    // active state calls OnProxyActivated and entering it calls
+                    // The target is notified from the new value, so entering the
+                    // active state calls OnProxyActivated and leaving it calls
                     // OnProxyDeactivated.
-                    if (m_IsActive)
+                    if (value)
                         m_Target.OnProxyActivated(this);
                     else
                         m_Target.OnProxyDeactivated(this);
