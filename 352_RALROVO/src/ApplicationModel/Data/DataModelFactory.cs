@@ -77,11 +77,11 @@ namespace RALROVO.ApplicationModel.Data
             }
             if (context != null)
             {
-                // Handlers are attached before the object is recorded in the map, so a child that
-                // refers back to this object during the property walk is adapted again.
+                // The object is recorded in the map before handlers are attached, so a child that
+                // refers back to this object during the property walk finds it already adapted.
+                DataModelFactory.m_ContextsMap.AsDictionary.Add(target, new WeakReferenceKey<IDocumentContext>(context));
                 DataModelFactory.AdaptProperties(context, target);
                 DataModelFactory.AdaptCollection(context, target);
-                DataModelFactory.m_ContextsMap.AsDictionary.Add(target, new WeakReferenceKey<IDocumentContext>(context));
             }
             return target;
         }
@@ -100,7 +100,7 @@ namespace RALROVO.ApplicationModel.Data
                 if (propertyInfo.GetIndexParameters().Length == 0 && !propertyInfo.PropertyType.IsValueType)
                 {
                     object value = propertyInfo.GetValue(target, null);
-                    if (value != null)
+                    if (value != null && !(value is string))
                     {
                         DataModelFactory.Adapt(context, value);
                     }
@@ -145,7 +145,7 @@ namespace RALROVO.ApplicationModel.Data
                     {
                         _pi.SetValue(x, _newValue, null);
                     }));
-                    if (_pi.PropertyType.IsClass)
+                    if (_pi.PropertyType.IsClass && _newValue != null)
                     {
                         // A newly assigned object is adapted so its own changes are recorded too.
                         DataModelFactory.Adapt(context, _newValue);
@@ -159,13 +159,12 @@ namespace RALROVO.ApplicationModel.Data
             {
                 return;
             }
-            if (!(target is INotifyCollectionChanged) || !(target is ICollection))
+            if (!(target is INotifyCollectionChanged) || !(target is IList))
             {
                 return;
             }
             INotifyCollectionChanged notifier = (INotifyCollectionChanged)target;
-            // The cast requires the collection to implement IList; an ICollection that is not an
-            // IList throws here.
+            // The cast requires the collection to implement IList, which the guard above ensures.
             IList list = (IList)target;
             bool undoRedo = false;
             notifier.CollectionChanged += delegate (object x, NotifyCollectionChangedEventArgs args)
@@ -181,7 +180,7 @@ namespace RALROVO.ApplicationModel.Data
                 {
                     foreach (object item in args.NewItems)
                     {
-                        if (item.GetType().IsClass)
+                        if (item != null && item.GetType().IsClass)
                         {
                             DataModelFactory.Adapt(context, item);
                         }
