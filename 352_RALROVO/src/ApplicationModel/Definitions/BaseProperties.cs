@@ -136,7 +136,7 @@ namespace RALROVO.ApplicationModel.Definitions
         [ItemDefinition]
         public readonly static GetPropertyDefinition<string> DefinitionStreamDirectoryProperty =
             PropertyDefinitions.DefineGet("DefinitionStreamDirectory",
-                x => System.IO.Directory.GetParent(DefinitionStreamPathProperty.Get(x)).FullName);
+                x => DefinitionStreamPathProperty.Get(x) == null ? null : System.IO.Directory.GetParent(DefinitionStreamPathProperty.Get(x)).FullName);
 
         /// <summary>
         /// Returns the path of the document stream.
