@@ -42,9 +42,12 @@ namespace RALROVO.ApplicationModel.Infrastructure
                     canQueryExecute &= rc == null || rc.BeforeExecute(parameter);
                 }
 
-                for (int i = 0; i < commands.Count; ++i)
+                if (canQueryExecute)
                 {
-                    commands[i].Execute(parameter);
+                    for (int i = 0; i < commands.Count; ++i)
+                    {
+                        commands[i].Execute(parameter);
+                    }
                 }
 
                 // AfterExecute is handed to the captured contexts only after every command has
