@@ -57,6 +57,8 @@ namespace RALROVO.ApplicationModel.Infrastructure
 			m_Subscription = this.m_Lookup.GlobalLookup.Subscribe(lookupkey, (sender, e) =>
 			{
 				// A null sender means the lookup is gone, so all targets are dropped.
+				lock (this.locker)
+				{
 				if (sender != null)
 				{
 					switch (e.Action)
@@ -91,6 +93,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
 				else
 				{
 					this.m_Targets.Clear();
+				}
 				}
 				// Runs after every change, including the null-sender case.
 				if (refresh != null) refresh(this);
