@@ -48,9 +48,12 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                             }
 
                             GlobalMetadata = DefinitionChunk.Merge(m_GlobalMetadata).LocalMetadata;
-                            // Assumes the merged metadata contains the PropertyDefinitionBase
-                            // category; the lookup throws if it is absent.
-                            Properties = GlobalMetadata[typeof(PropertyDefinitionBase).ToString()].OfType<PropertyDefinitionBase>();
+                            // When the merged metadata has no PropertyDefinitionBase category,
+                            // Properties is empty.
+                            object[] globalProperties;
+                            Properties = GlobalMetadata.TryGetValue(typeof(PropertyDefinitionBase).ToString(), out globalProperties)
+                                ? globalProperties.OfType<PropertyDefinitionBase>()
+                                : Enumerable.Empty<PropertyDefinitionBase>();
                             // Set last, so the lookups that check m_Initialized see finished
                             // GlobalMetadata and Properties.
                             m_Initialized = true;
