@@ -273,6 +273,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                 return (Tkey)record;
             }
 
+            if (record is KeyManagerRecord<Tkey>)
+            {
+                record = (record as KeyManagerRecord<Tkey>).Key;
+            }
+
             return (Tkey)record;
         }
 
