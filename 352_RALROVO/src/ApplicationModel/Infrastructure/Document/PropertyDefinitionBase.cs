@@ -526,7 +526,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 				return ((IPropertyDefinitionOverride)target).IsDefinedFor(this);
 
 			if(this is IPropertyDefinitionOverrideSource)
-				return ((IPropertyDefinitionOverrideSource)this).GetOverrideFor(target).IsDefinedFor(this);
+			{
+				IPropertyDefinitionOverride ov = ((IPropertyDefinitionOverrideSource)this).GetOverrideFor(target);
+				if(ov != null)
+					return ov.IsDefinedFor(this);
+			}
 
 			return GetImplementingPropertyFor(target) != null;
 		}
