@@ -29,7 +29,8 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 			Id = id;
 			InternalId = Guid.NewGuid().ToString("D");
 			BackedByKeyManager = useKeyManager;
-			Wrapped = new KeyManagerDictionaryAccessor();
+			if (useKeyManager) Wrapped = new KeyManagerDictionaryAccessor();
+			else Wrapped = new WeakReclaimableDictionary<PropertyKey, object>();
 		}
 
 		/// <summary>
