@@ -891,7 +891,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
 		void IDictionary<PropertyKey, object>.Add(PropertyKey key, object value)
 		{
-			if (TryGetValue(key, out var record))
+			if (!TryGetValue(key, out var record))
 			{
 				record = PropertyKey.CreateRecord(key.Target, key.Property);
 			}
