@@ -92,7 +92,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
     /// <param name="obj">The object.</param>
     public static void WriteObject<T>(IWriter writer, T obj, string elementname)
     {
-      ((ValueWriteAction<T>)ValueWritersCache.GetCreate(typeof(T), () => MakeValueWriter<T>()))(writer, elementname, obj);
+      Delegate writeAction;
+      lock (ValueWritersCache)
+        writeAction = ValueWritersCache.GetCreate(typeof(T), () => MakeValueWriter<T>());
+      ((ValueWriteAction<T>)writeAction)(writer, elementname, obj);
     }
 
     /// <summary>
@@ -102,7 +105,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
     {
       // Readers and writers are built once per type and cached by Type. A missing element returns
       // default(T), because Value is then default.
-      return ((ValueReadAction<T>)ValueReadersCache.GetCreate(typeof(T), () => MakeValueReader<T>()))(reader, elementname).Value;
+      Delegate readAction;
+      lock (ValueReadersCache)
+        readAction = ValueReadersCache.GetCreate(typeof(T), () => MakeValueReader<T>());
+      return ((ValueReadAction<T>)readAction)(reader, elementname).Value;
     }
     #endregion public static methods
 
@@ -131,6 +137,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
       // The implementing property for this instance takes precedence. It is also the cache key, so
       // each concrete property gets its own writer.
       property = property.GetImplementingPropertyFor(source) ?? property;
+      lock (WritersCache)
       if (!WritersCache.TryGetValue(property, out writeAction) && property.GetType().IsGenericType)
       {
         var arguments = property.GetType().GetGenericArguments();
@@ -154,6 +161,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
       // Must match the resolution in WriteProperty, so that a property is read from the same
       // element names it was written under.
       property = property.GetImplementingPropertyFor(source) ?? property;
+      lock (ReadersCache)
       if (!ReadersCache.TryGetValue(property, out readAction) && property.GetType().IsGenericType)
       {
         var arguments = property.GetType().GetGenericArguments();
