@@ -35,6 +35,8 @@ namespace RALROVO.Tests.Sscp
             public readonly Dictionary<uint, byte[]> Variables = new Dictionary<uint, byte[]>();
             public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
             public bool CorruptChunks;
+            /// <summary>issue 62: this many file chunks sent to the peer get no reply (as if lost on the line).</summary>
+            public int DropChunkReplies;
             /// <summary>System commands received (command, parameter byte); accepting takes AcceptTime.</summary>
             public readonly List<Tuple<SystemCommand, byte>> SystemCommands = new List<Tuple<SystemCommand, byte>>();
             public TimeSpan AcceptTime;
@@ -76,7 +78,8 @@ namespace RALROVO.Tests.Sscp
                                 ushort function = (ushort)((frame[1] << 8) | frame[2]);
                                 var reply = m_Requests.CheckChecksum(frame, 0, 5 + len, 5 + len) ? Answer(frame, function, 5, len)
                                     : m_Replies.CreateErrorResponse(function, ErrorCodes.InvalidCrc);
-                                stream.Write(reply, 0, reply.Length);
+                                if (reply != null)
+                                    stream.Write(reply, 0, reply.Length);
                             }
                         }
                     }
@@ -138,6 +141,7 @@ namespace RALROVO.Tests.Sscp
                         Files[m_Upload] = new byte[BEConverter.GetUint32FromBuffer(f, at + 1 + f[at])];
                         return Reply(function, new byte[0]);
                     case ProtocolParser.SscpFuncSendDataChunk:
+                        if (DropChunkReplies > 0) { DropChunkReplies--; return null; }
                         uint chunkAt = BEConverter.GetUint32FromBuffer(f, at);
                         Array.Copy(f, at + 4, Files[m_Upload], chunkAt, len - 4);
                         var confirmed = new byte[4];
