@@ -285,6 +285,27 @@ namespace RALROVO.Tests.Domain2
             });
         }
 
+        [Fact]
+        public void Job7_APermissionChangeNamingAnUnknownPermissionIsRefusedWhole()
+        {
+            if (Skipped()) return;
+            mHost.Check(() =>
+            {
+                // issue 62: the enable list names a permission that does not exist, the disable list a valid one
+                var t = mHost.Token("admin", "admin", "system");
+                Assert.Equal((uint)DomainExceptionType.OK, Result(NewUser(t, SystemDomain, "ida", "ida-pw1")));
+                var ida = User(t, SystemDomain, "ida");
+                var createUser = AllPermissionDataBase.GetPermissionDatabase().Single(p => p.Key == PermissionDataKeys.PermissionKeys.Domain_CreateUser).Guid;
+                Assert.Equal((uint)DomainExceptionType.INPUT_ERROR, Result(mHost.Client.ChangeUsersPermissionAsync(new ChangeUsersPermissionRequest
+                {
+                    AppId = AppId, Token = t, Users = new[] { ida.Guid.Value },
+                    PermissionsToEnable = new[] { new ChangeUsersPermissionRequestItem { Permission = Guid.NewGuid(), Domain = SystemDomain } },
+                    PermissionsToDisable = new[] { new ChangeUsersPermissionRequestItem { Permission = createUser, Domain = SystemDomain } },
+                }).Result));
+                Assert.Equal(0, Query("select count(*) from t_user_permissions_diff where User = @u", Arg("@u", ida.Guid.Value.ToByteArray())).Select(int.Parse).Single());
+            });
+        }
+
         /// <summary>The bridge 299 (with 365) started with its shipped config pointed at this server's system domain.</summary>
         sealed class BridgeProcess : IDisposable
         {
