@@ -82,6 +82,41 @@ namespace RALROVO.Tests.DbServer
             Assert.Equal(new[] { "login alice", "/api/get/tokensInfo t-1 t-1" }, seen);
         }
 
+        // issue 62: 350's DS3 domain client asked for another token's info looks that token up, not its own credentials'.
+        [Fact]
+        public async Task Domain_client_reads_the_info_of_the_token_asked_for()
+        {
+            var options = StjSerializer.CreateJsonOptions(DS3ApiInfo.CallerSerializationConverters);
+            int port = Domain2.Domain2HostFixture.FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            var served = Task.Run(() =>
+            {
+                var ctx = listener.GetContext();
+                var request = JsonSerializer.Deserialize<RequestV3<GetTokensInfoRequest>>(new StreamReader(ctx.Request.InputStream).ReadToEnd(), options);
+                string asked = request.Request.ForeignTokens.Value.Single();
+                byte[] answer = JsonSerializer.SerializeToUtf8Bytes(new ResponseV3<IEnumerable<AmTokenInfo>>
+                {
+                    Data = new List<AmTokenInfo> { new AmTokenInfo { Token = asked, User = new AmUser { Guid = Guid.NewGuid(), Login = asked == "t-bob" ? "bob" : "alice",
+                        NativeDomain = new AmDomainBase { Guid = Guid.NewGuid(), Name = "main" } } } }
+                }, options);
+                ctx.Response.ContentType = "application/json";
+                ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+                ctx.Response.Close();
+            });
+
+            var client = new RALROVO.DomainWrapper.Client.DomainWrapperClient(new RALROVO.DomainWrapper.Client.DomainWrapperClientConfig
+                { DSUri = "http://127.0.0.1:" + port, DSType = RALROVO.DomainWrapper.Client.DomainWrapperClient.DomainClientType.DS3 }, 2, "test", "1", new NullStatisticsService(), null);
+            var info = await client.GetTokenInfo(new RALROVO.DomainWrapper.Client.DomainWrapperClient.CredentialsToken { Token = "t-alice" }, "t-bob");
+            await served;
+            listener.Stop();
+
+            Assert.True(info.IsOk);
+            Assert.Equal("t-bob", info.Token);
+            Assert.Equal("bob", info.Login);
+        }
+
         // issue 58: a token cache made without options (its constructor allows it) asks the service on a miss.
         [Fact]
         public async Task Token_cache_without_options_looks_a_missing_token_up()
