@@ -11,11 +11,13 @@ namespace RALROVO.Core.Networking
     {
         private const int BufferSize = 2048;
         private SocketAwaitable m_Awaitable;
+        private SocketAwaitable m_WriteAwaitable;
 
         public AdvancedNetworkStream(Socket socket)
             : base(socket)
         {
             m_Awaitable = new SocketAwaitable();
+            m_WriteAwaitable = new SocketAwaitable();
         }
 
         private TimeSpan m_ConnectTimeout = TimeSpan.FromSeconds(60);
@@ -41,9 +43,9 @@ namespace RALROVO.Core.Networking
             var totalSent = 0;
             do
             {
-                m_Awaitable.m_EventArgs.SetBuffer(buffer, offset + totalSent, count - totalSent);
-                await Socket.SendAsync(m_Awaitable, m_WriteTimeout);
-                var send = m_Awaitable.m_EventArgs.BytesTransferred;
+                m_WriteAwaitable.m_EventArgs.SetBuffer(buffer, offset + totalSent, count - totalSent);
+                await Socket.SendAsync(m_WriteAwaitable, m_WriteTimeout);
+                var send = m_WriteAwaitable.m_EventArgs.BytesTransferred;
 
                 if (send == 0)
                     throw new SocketException((int)SocketError.ConnectionAborted);
@@ -59,6 +61,7 @@ namespace RALROVO.Core.Networking
             if (disposing)
             {
                 m_Awaitable.Dispose();
+                m_WriteAwaitable.Dispose();
             }
         }
     }
