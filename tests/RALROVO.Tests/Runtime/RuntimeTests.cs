@@ -59,6 +59,20 @@ namespace RALROVO.Tests.Runtime
             return output;
         }
 
+        // The host reads its settings through ConfigurationReader; a config written without the XML
+        // declaration is as valid and gives the same settings.
+        [Fact]
+        public void AConfigWithoutAnXmlDeclarationGivesItsSettings()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(file, File.ReadAllLines(Path.Combine(TestDir, "alvotix.config")).Skip(1));
+                Assert.Equal("12345", new RALROVO.JalmeDor.SCADA.Runtime.Shared.Configuration.ConfigurationReader(file)["DATA_ACCESS_TCP_PORT"]);
+            }
+            finally { File.Delete(file); }
+        }
+
         [Fact]
         public void DeviceManagersFindTheDriverAndChannelPluginsBesideTheHost()
         {
