@@ -31,6 +31,18 @@ namespace RALROVO.Tests.Libs
             Assert.Equal(new[] { true, false }, items.Select(i => i.BoolValue));
         }
 
+        // A selector setup as 181's TPG dialogs save and load it: a label with an ampersand and a
+        // fractional value come back as saved.
+        [Fact]
+        public void ASelectorSetupComesBackAsSaved()
+        {
+            var setup = new TPGSetupToXMLStringConversions.TPGSetup(TPGSetupToXMLStringConversions.TPGSetup.TPGType.Double);
+            setup.SelectorItems.Add(new TPGSetupToXMLStringConversions.TPGSetup.SelectorItem(2.5, "Heat & cool"));
+            var item = (TPGSetupToXMLStringConversions.TPGSetup.SelectorItem)TPGSetupToXMLStringConversions.LoadTPGSetupItems(TPGSetupToXMLStringConversions.SaveTPGSetupItems(setup)).SelectorItems[0];
+            Assert.Equal("Heat & cool", item.Label);
+            Assert.Equal(2.5, item.Value);
+        }
+
         // The special-days calendar (CalendarForm's CalendarControl): January 2021, whose 1st lies in week 53 of 2020,
         // and August 2021, which spans six weeks, are drawn with each day in its week row (cell = row, column).
         [Fact]
