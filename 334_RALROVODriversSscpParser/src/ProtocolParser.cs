@@ -171,11 +171,13 @@ namespace RALROVO.Drivers.SscpParser
                     }
                     else if (contentLength < 65535)
                     {
+                        buffer[offset++] = 254;
                         buffer[offset++] = (byte)(contentLength >> 8);
                         buffer[offset++] = (byte)(contentLength & 255);
                     }
                     else
                     {
+                        buffer[offset++] = 255;
                         buffer[offset++] = (byte)(contentLength >> 24);
                         buffer[offset++] = (byte)(contentLength >> 16);
                         buffer[offset++] = (byte)(contentLength >> 8);
@@ -2213,7 +2215,7 @@ namespace RALROVO.Drivers.SscpParser
 
             UInt16 dataLen = BEConverter.GetUint16FromBuffer(buffer, offset + 2);
 
-            ProcessGetAlarmsBuffer(buffer, offset + 4, dataLen - offset - 4, out alarms);
+            ProcessGetAlarmsBuffer(buffer, offset + 4, dataLen, out alarms);
 
             return true;
         }
