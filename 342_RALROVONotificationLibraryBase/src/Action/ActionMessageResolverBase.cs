@@ -298,7 +298,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
             // Each "{LOOP.SkippedCount}" outside the loops is tied to a loop. The tie goes to the
             // last loop, in dictionary order, whose text first appears before the placeholder. If
             // no loop appears earlier, it goes to the first loop. When there are no loops at all,
-            // the list keeps null entries.
+            // the list keeps null entries, which are written as 0.
             List<int> skippedCount_AllPositions = AllIndexesOf(messageToResolveOriginal, "{LOOP.SkippedCount}");
             List<Tuple<int, string>> skippedCountPlacements = new List<Tuple<int, string>>(skippedCount_AllPositions.Select(x => (Tuple<int, string>)null));
             for (int i = 0; i < skippedCount_AllPositions.Count; i++)
@@ -341,7 +341,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                 foreach (var item in skippedCountPlacements)
                 {
                     Regex regex = new Regex("{LOOP.SkippedCount}");
-                    messageToResolveIter = regex.Replace(messageToResolveIter, item.Item1.ToString(), 1);
+                    messageToResolveIter = regex.Replace(messageToResolveIter, (item?.Item1 ?? 0).ToString(), 1);
                 }
 
                 Dictionary<string, string> lstOfResolvedLoops_Replacement = new Dictionary<string, string>();
@@ -1143,7 +1143,7 @@ namespace RALROVO.NotificationLibrary.Base.Action
                     int iOf = retString.IndexOf(stringR.Key, startIndex);
                     // The bound moves by the growth of the string so far, so maxIndex keeps
                     // pointing at the same place in the original text.
-                    while (iOf >= 0 && iOf < maxIndex - (inputString.Length - retString.Length))
+                    while (iOf >= 0 && iOf < (long)maxIndex - (inputString.Length - retString.Length))
                     {
                         // ReplaceFirst looks again from index 0, not from startIndex, so a key
                         // that appears before startIndex is replaced first.
