@@ -143,25 +143,20 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 
         public void RemoveProperty(TorsaRixSettingsValueProperty valueProperty, TorsaRixProfileAssociation profileAssociation)
         {
-            int index = -1;
+            OnChangeSaveItem itemToRemove;
             lock (m_ItemsToSave)
             {
                 // Matches on the settings property plus the stored property name; the cast assumes
                 // the provider is DpValuePropertyValueProvider, which SaveItemParameters demands
-                // when items are built.
-                index = m_ItemsToSave.FindIndex(sip => sip.SaveParameters.DbSettingsValueProperty == valueProperty && sip.SaveParameters.PropertyToSave?.Name == (profileAssociation.ValueProvider as DpValuePropertyValueProvider).NameOfPropertyToStore);
+                // when items are built. The item is found and removed under the same lock.
+                itemToRemove = m_ItemsToSave.Find(sip => sip.SaveParameters.DbSettingsValueProperty == valueProperty && sip.SaveParameters.PropertyToSave?.Name == (profileAssociation.ValueProvider as DpValuePropertyValueProvider).NameOfPropertyToStore);
+                if (itemToRemove != null)
+                    m_ItemsToSave.Remove(itemToRemove);
             }
 
-            int itemsCount = GetItemsToSaveCount();
-            // The index is checked against a fresh count because the list may have changed between
-            // the two locks.
-            if (index >= 0 && index < itemsCount)
-            {
-                lock (m_ItemsToSave)
-                {
-                    m_ItemsToSave.RemoveAt(index);
-                }
-            }
+            // The change handler AddProperty subscribed for the item is unsubscribed with it.
+            if (itemToRemove?.SaveParameters.PropertyToSave != null)
+                itemToRemove.SaveParameters.PropertyToSave.DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess -= TriggeredOnChangeSaveGroup_DPPropertyChanged_LaunchedUnderSyncLockForDPPropertyAccess;
         }
 
 
