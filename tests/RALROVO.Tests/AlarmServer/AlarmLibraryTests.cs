@@ -179,6 +179,30 @@ namespace RALROVO.Tests.AlarmServer
             }
         }
 
+        // A valid repeating graph gets its repetition loop; the same group sent again is validated with that loop
+        // in it and still runs.
+        [Fact]
+        public async Task RepeatingGroupSentAgain_StaysRunnable()
+        {
+            var library = await StartLibrary(AlarmServerServiceTests.FreePort());
+            try
+            {
+                var group = BoilerGroup(new AlarmPoint(Guid.NewGuid(), "Boiler1", AlarmState.Ok) { ProjectId = Guid.NewGuid() });
+                var graph = group.NotificationGraphs[0];
+                graph.GraphRepetitionEnabled = true;
+                graph.GraphRepetitionLimit = 2;
+                graph.GraphRepetitionCondition = new ConditionTrue(Guid.NewGuid(), false);
+                Assert.Equal(ResultCodeType.Ok, (await library.AddOrReplaceGroup(group, true, DateTime.UtcNow)).ResultCodeType);
+                var again = await library.AddOrReplaceGroup(group, true, DateTime.UtcNow);
+                Assert.True(again.ResultCodeType == ResultCodeType.Ok, again.ToString());
+                Assert.True(graph.IsRunnable);
+            }
+            finally
+            {
+                await library.Stop();
+            }
+        }
+
         // The library changes a group's points with copies of the given ones: an edit replaces the point of the
         // same id, a removal takes it out.
         [Fact]
