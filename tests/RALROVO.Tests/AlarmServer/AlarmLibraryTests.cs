@@ -246,5 +246,14 @@ namespace RALROVO.Tests.AlarmServer
                 new Dictionary<string, string> { { "{AP.TreePath@CommonPrefix}", "Plant/Hall1" } }, int.MaxValue);
             Assert.Equal("Plant/Hall1: boilers in alarm", resolved);
         }
+
+        // A placeholder used twice is filled in both times, also when its value is longer than the placeholder.
+        [Fact]
+        public void PlaceholderUsedTwice_IsResolvedBothTimes()
+        {
+            var resolved = ActionMessageResolverBase.ResolveAllUpToIndex("{AP.Name} in alarm, check {AP.Name}",
+                new Dictionary<string, string> { { "{AP.Name}", "Boiler 1 of the east hall" } }, int.MaxValue);
+            Assert.Equal("Boiler 1 of the east hall in alarm, check Boiler 1 of the east hall", resolved);
+        }
     }
 }
