@@ -174,5 +174,82 @@ namespace RALROVO.Tests.AlarmServer
                 if (File.Exists(device)) File.Delete(device);
             }
         }
+
+        // A modem stand-in as above on a pty of its own: answer gives the reply to each command line.
+        // Returns the port number GsmChannel opens it by.
+        static int StartModem(Func<string, string> answer, List<Action> cleanup)
+        {
+            int number = 100 + new Random().Next(800);
+            while (File.Exists("/dev/ttyS" + (number - 1))) number++;
+            string device = "/dev/ttyS" + (number - 1);
+            int tcp = AlarmServerServiceTests.FreePort();
+            var socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={device} tcp-listen:{tcp},bind=127.0.0.1,reuseaddr") { UseShellExecute = false });
+            var line = new TcpClient();
+            cleanup.Add(() => { line.Close(); if (!socat.HasExited) socat.Kill(); if (File.Exists(device)) File.Delete(device); });
+            for (int i = 0; i < 50 && !line.Connected; i++)
+            {
+                try { line.Connect(IPAddress.Loopback, tcp); } catch (SocketException) { Thread.Sleep(100); }
+            }
+            new Thread(() =>
+            {
+                var stream = line.GetStream();
+                var text = new StringBuilder();
+                var buffer = new byte[256];
+                try
+                {
+                    for (int n; (n = stream.Read(buffer, 0, buffer.Length)) > 0;)
+                    {
+                        text.Append(Encoding.ASCII.GetString(buffer, 0, n));
+                        if (!text.ToString().EndsWith("\r\n")) continue;
+                        byte[] bytes = Encoding.ASCII.GetBytes(answer(text.ToString()));
+                        text.Clear();
+                        stream.Write(bytes, 0, bytes.Length);
+                    }
+                }
+                catch (IOException) { }
+                catch (ObjectDisposedException) { }
+            }) { IsBackground = true }.Start();
+            return number;
+        }
+
+        // Two modems each hold one unread SMS (in every slot, until it is deleted): one poll takes the
+        // first, the next poll the second; none is deleted without being handed on.
+        [Fact]
+        public void GsmChannel_ReceivesTheSmsOfEachOfTwoModems()
+        {
+            Func<string, Func<string, string>> holding = from =>
+            {
+                bool held = true;
+                return command =>
+                {
+                    if (command.StartsWith("AT+CPIN?")) return "\r\n+CPIN: READY\r\n\r\nOK\r\n";
+                    if (command.StartsWith("AT+CMGR=") && held) return "\r\n+CMGR: \"REC UNREAD\",\"" + from + "\",,\"24/01/01,10:00:00+04\"\r\nack\r\n\r\nOK\r\n";
+                    if (command.StartsWith("AT+CMGD=")) held = false;
+                    return "\r\nOK\r\n";
+                };
+            };
+            var cleanup = new List<Action>();
+            try
+            {
+                string ports = StartModem(holding("+420111111111"), cleanup) + "," + StartModem(holding("+420222222222"), cleanup);
+                var gsm = Channels(new Def.GsmChannel { Id = "gsm1", ModemPorts = ports, ModemType = RALROVO.GSMSMS.GSMModemKind.General }).Single();
+                Call(gsm, "Initialize");
+                Assert.True(gsm.Info.IsOk);
+                var senders = new List<string>();
+                for (int i = 0; i < 2; i++)
+                {
+                    var args = new object[2];
+                    Call(gsm, "Receive", args);
+                    Assert.Equal("ack", args[0]);
+                    senders.Add(((UserInfo)args[1]).TelephoneNumber1);
+                }
+                Assert.Equal(new[] { "+420111111111", "+420222222222" }, senders);
+                Call(gsm, "Finish");
+            }
+            finally
+            {
+                cleanup.ForEach(a => a());
+            }
+        }
     }
 }
