@@ -251,5 +251,20 @@ namespace RALROVO.Tests.AlarmServer
                 cleanup.ForEach(a => a());
             }
         }
+
+        // Each object a trace names gets an activity id in a static map; a running engine names new
+        // messages and reaction instances all the time, so the map must let go of those collected.
+        [Fact]
+        public void TraceActivityMap_LetsGoOfCollectedObjects()
+        {
+            for (int round = 0; round < 10; round++)
+            {
+                for (int i = 0; i < 1000; i++) RALROVO.AlarmServer.Messaging.EngineV2.MessagingTraceLogOp_.GetActivityIdForObject(new object());
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+            var map = typeof(RALROVO.AlarmServer.Messaging.EngineV2.MessagingTraceLogOp_).GetField("m_Activities", BindingFlags.Static | BindingFlags.NonPublic);
+            Assert.True(((System.Collections.ICollection)map.GetValue(null)).Count < 5000);
+        }
     }
 }
