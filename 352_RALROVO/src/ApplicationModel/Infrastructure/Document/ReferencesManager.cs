@@ -153,7 +153,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                                     var ident = (IIdentification)item.Key;
 
                                     // Registrations with no updater for their id are skipped.
-                                    var updater = stateDict.GetCreate(ident.Id, () => null);
+                                    var updater = stateDict.ContainsKey(ident.Id) ? stateDict[ident.Id] : null;
 
                                     if (updater == null)
                                         return;
@@ -183,6 +183,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                                 ApplicationEvents.ReferencesManagerUpdatedEvent.Publish(false);
                             }
                         });
+                    task.ContinueWith(t =>
+                    {
+                        lock (m_UpdateTaskLock)
+                        {
+                            if (m_UpdateTask == t)
+                                m_UpdateTask = null;
+                        }
+                    }, TaskContinuationOptions.OnlyOnCanceled);
                 }
             }
 
@@ -245,7 +253,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                                 {
                                     var ident = (IIdentification)item.Key;
 
-                                    var updater = stateDict.GetCreate(ident.Id, () => null);
+                                    var updater = stateDict.ContainsKey(ident.Id) ? stateDict[ident.Id] : null;
                                     if (updater == null)
                                         return;
 
@@ -268,6 +276,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                                 ApplicationEvents.ReferencesManagerUpdatedEvent.Publish(false);
                             }
                         });
+                    task.ContinueWith(t =>
+                    {
+                        lock (m_UpdateTaskLock)
+                        {
+                            if (m_UpdateTask == t)
+                                m_UpdateTask = null;
+                        }
+                    }, TaskContinuationOptions.OnlyOnCanceled);
                 }
                 // This is inside the lock, unlike the same step in UpdateAsync. If a run is
                 // already going, this also returns that whole run's task rather than a specific
