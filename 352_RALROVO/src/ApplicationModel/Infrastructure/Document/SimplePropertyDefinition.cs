@@ -122,10 +122,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             }
             else
             {
-                // For reference types, a value equal to the default is removed even when an
+                // For reference types, a value equal to the default is removed only when no
                 // initializer exists.
                 if (value == UnsetValue
-                    || (EqualityComparer<T>.Default.Equals((T)value, DefaultValue)))
+                    || (EqualityComparer<T>.Default.Equals((T)value, DefaultValue)
+                        && Initializer == null))
                 {
                     if (GetRepository(state).Remove(state.Key) != null)
                         state.Refresh();
