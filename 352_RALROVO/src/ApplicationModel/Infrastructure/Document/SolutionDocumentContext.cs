@@ -45,14 +45,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             get { return m_Manager != null; }
             set
             {
-                // Turning undo off throws away the whole undo history. Setting it to true again
-                // replaces the manager, even if one already exists.
+                // Turning undo off throws away the whole undo history. Setting it to true creates
+                // a manager only if none exists yet.
                 if (AllowUndo && !value)
                 {
                     m_Manager.ClearUndoItems();
                     m_Manager = null;
                 }
-                else if (value)
+                else if (value && !AllowUndo)
                 {
                     m_Manager = new UndoRedo.UndoManager();
                 }
@@ -137,13 +137,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
             else if (lrt != null)
                 throw new InvalidOperationException();
 
-            // Child property values are adapted before the context is set on the target. If a
-            // cycle leads back to the target, it is walked again.
+            // The context is set on the target before child property values are adapted, so a
+            // cycle that leads back to the target stops at the check above.
+            DocumentContext.Set(target, context);
             context.AdaptInstallCustomHooks(target);
             AdaptProperties(context, target);
             AdaptCollection(context, target);
             AdaptPropertyDictionary(context, target);
-            DocumentContext.Set(target, context);
             return target;
         }
 
@@ -349,10 +349,9 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
         private static void AdaptCollection(SolutionDocumentContext context, object target)
         {
-            // The target is cast to IList, yet the check is only for ICollection. A collection
-            // that does not implement IList throws here.
+            // The target is cast to IList, so only collections that implement IList are adapted.
             if (!(target is INotifyCollectionChanged) ||
-                !(target is ICollection))
+                !(target is IList))
                 return;
 
             INotifyCollectionChanged collection = (INotifyCollectionChanged)target;
@@ -362,9 +361,10 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
             collection.CollectionChanged += (x, args) =>
             {
-                // Only Add and Remove can be undone. Undo and redo do nothing for Replace, Move
-                // and Reset, but these still record an undo item.
-                undoRedo = context.IsUndoRedoPossible();
+                // Add, Remove, Replace and Move can be undone. Reset carries no old items, so it
+                // records no undo item.
+                undoRedo = context.IsUndoRedoPossible() &&
+                           args.Action != NotifyCollectionChangedAction.Reset;
 
                 if (undoRedo)
                 {
@@ -389,6 +389,22 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                                     list.Insert(args.OldStartingIndex + i, args.OldItems[i]);
                                 }
                                 break;
+                            case NotifyCollectionChangedAction.Replace:
+                                for (int i = 0; i < args.OldItems.Count; ++i)
+                                {
+                                    list[args.OldStartingIndex + i] = args.OldItems[i];
+                                }
+                                break;
+                            case NotifyCollectionChangedAction.Move:
+                                for (int i = 0; i < args.NewItems.Count; ++i)
+                                {
+                                    list.RemoveAt(args.NewStartingIndex);
+                                }
+                                for (int i = 0; i < args.OldItems.Count; ++i)
+                                {
+                                    list.Insert(args.OldStartingIndex + i, args.OldItems[i]);
+                                }
+                                break;
                         }
                     }, () =>
                     {
@@ -406,6 +422,22 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
                                     // Removing at the same start index Count times deletes the
                                     // block again, items from the old index onward.
                                     list.RemoveAt(args.OldStartingIndex);
+                                }
+                                break;
+                            case NotifyCollectionChangedAction.Replace:
+                                for (int i = 0; i < args.NewItems.Count; ++i)
+                                {
+                                    list[args.NewStartingIndex + i] = args.NewItems[i];
+                                }
+                                break;
+                            case NotifyCollectionChangedAction.Move:
+                                for (int i = 0; i < args.OldItems.Count; ++i)
+                                {
+                                    list.RemoveAt(args.OldStartingIndex);
+                                }
+                                for (int i = 0; i < args.NewItems.Count; ++i)
+                                {
+                                    list.Insert(args.NewStartingIndex + i, args.NewItems[i]);
                                 }
                                 break;
                         }
