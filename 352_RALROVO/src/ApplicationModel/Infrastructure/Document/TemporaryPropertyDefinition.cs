@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
@@ -36,8 +37,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// Each thread keeps its own weak reference to the target, so an override on one thread
         /// does not leak another thread's target or keep the target alive.
         /// </summary>
-        [ThreadStatic]
-        static WeakReference<Ttarget> m_Target = null;
+        readonly ThreadLocal<WeakReference<Ttarget>> m_TargetPerThread = new ThreadLocal<WeakReference<Ttarget>>();
+
+        WeakReference<Ttarget> m_Target
+        {
+            get { return m_TargetPerThread.Value; }
+            set { m_TargetPerThread.Value = value; }
+        }
 
         /// <summary>
         /// The direct Get, Set, Refresh and HasDefault members throw. This class is only usable
