@@ -62,6 +62,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
 			if (collection != null)
 				collection.CollectionChanged += OnCollectionChanged;
+			TargetControl.DataContext = this.Region.Views.FirstOrDefault();
 		}
 
 		public void Detach()
