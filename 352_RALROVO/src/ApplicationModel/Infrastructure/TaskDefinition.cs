@@ -41,11 +41,11 @@ namespace RALROVO.ApplicationModel.Infrastructure
                 foreach (var task in TaskList)
                     task.Id = task.Id + " " + index++;
 
-                // Throws if TaskList is empty; the return type becomes null when children mix
+                // Throws if TaskList is empty; the return type becomes object when children mix
                 // element types.
                 ReturnType = GetElementType(TaskList.First().ReturnType);
-                // A null ReturnType is not typeof(void), so it reaches MakeGenericMethod below.
-                ReturnType = TaskList.All(x => GetElementType(x.ReturnType) == ReturnType) ? ReturnType : null;
+                // A mixed ReturnType falls back to object, so child results are gathered as objects.
+                ReturnType = TaskList.All(x => GetElementType(x.ReturnType) == ReturnType) ? ReturnType : typeof(object);
                 InvocationDependencies = TaskList.Select(x => x.Id).ToArray();
 
                 //Setup the Action.
