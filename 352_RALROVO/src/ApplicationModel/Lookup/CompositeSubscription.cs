@@ -94,8 +94,9 @@ namespace RALROVO.ApplicationModel.Lookup
 			{
 				if (args[i].Action == NotifyCollectionChangedAction.Reset)
 				{
-					// Reset carries no item lists, so it cannot be merged.
-					throw new NotSupportedException();
+					// Reset carries no item lists, so it cannot be merged; one Reset stands for all queued changes.
+					yield return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
+					yield break;
 				}
 
 				if (args[i].OldItems != null)
