@@ -44,10 +44,10 @@ namespace RALROVO.ApplicationModel.View.Filtering
 				if (!resultFrom.Item2) // Not defined
 					return false;
 
-				// A valid bound holding null accepts the target at once, skipping the other
-				// bound's check entirely.
+				// A valid bound holding null imposes no lower limit; the other bound is
+				// still checked.
 				if (!rangeFilterValue.FilterValueFrom.Value.Value.HasValue)
-					return true;
+					accepted = true;
 				else if (!resultFrom.Item1.HasValue)
 					accepted = false;
 				else
@@ -66,7 +66,7 @@ namespace RALROVO.ApplicationModel.View.Filtering
 					return false;
 
 				if (!rangeFilterValue.FilterValueTo.Value.Value.HasValue)
-					return true;
+					accepted2 = true;
 				else if (!resultTo.Item1.HasValue)
 					accepted2 = false;
 				else
