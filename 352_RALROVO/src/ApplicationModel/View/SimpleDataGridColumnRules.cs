@@ -110,7 +110,7 @@ namespace RALROVO.ApplicationModel.View
         {
             // Calls the typed Equals, so two rules with equal ComparisonKey are equal; two with
             // null keys are equal too.
-            return base.Equals(obj as SimpleDataGridColumnRules);
+            return Equals(obj as SimpleDataGridColumnRules);
         }
         public override int GetHashCode()
         {
