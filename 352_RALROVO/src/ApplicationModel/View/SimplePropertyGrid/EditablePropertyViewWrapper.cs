@@ -136,10 +136,12 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                     {
                         if (this.m_Empty)
                         {
-                            // Only OriginalValue is reloaded here; m_Value is not rebuilt, so a
-                            // setter called before any getter relies on a working copy from an
-                            // earlier read.
+                            // The originals are reloaded and fresh working copies are built before
+                            // the edit is stored.
                             this.OriginalValue = Array.ConvertAll(SimplePropertyGrid.UnwrapTarget(this.WrappedItem), x => this.m_OriginalGetter(x));
+                            this.m_Value = this.PrepareWorkingCopy(this.OriginalValue);
+                            this.m_AssignAllFromFirst = false;
+                            this.m_Empty = false;
                         }
                         // Writing through the wrapped item stands for the whole selection: every
                         // slot takes the value, and commit will copy the first slot to all
@@ -185,7 +187,6 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                                 // The combined value is the common value if all slots are equal,
                                 // otherwise default(T). For example, slots {3,3} read as 3, and
                                 // slots {3,4} read as default (0 for int).
-                                this.m_AssignAllFromFirst = true;
                                 T candidate = m_Value[0];
                                 for (int i = 1; i < m_Value.Length; ++i)
                                 {
