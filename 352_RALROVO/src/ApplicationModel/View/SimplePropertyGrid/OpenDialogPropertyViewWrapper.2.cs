@@ -26,8 +26,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     	        x => DialogLogicExtension.Show<Td>(
     	            dialogFactory(),
     	            string.IsNullOrEmpty(title) ? GT._("Edit") + " " + DisplayName : title,
-    	            result => { onResult(WrappedItem, Rules, result); RefreshValue(); },
-    	            () => { onCancel(WrappedItem, Rules); RefreshValue(); },
+    	            result => { if (onResult != null) onResult(WrappedItem, Rules, result); RefreshValue(); },
+    	            () => { if (onCancel != null) onCancel(WrappedItem, Rules); RefreshValue(); },
     	            okButtonLabel, cancelButtonLabel, invokeDirectly),
     	        x => IsWritable);
     	}
@@ -60,8 +60,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     	        x => DialogLogicExtension.Show<Td>(
     	            dialogFactory(WrappedItem, Rules),
     	            string.IsNullOrEmpty(title) ? GT._("Edit") + " " + DisplayName : title,
-    	            result => { onResult(WrappedItem, Rules, result); RefreshValue(); },
-    	            () => { onCancel(WrappedItem, Rules); RefreshValue(); },
+    	            result => { if (onResult != null) onResult(WrappedItem, Rules, result); RefreshValue(); },
+    	            () => { if (onCancel != null) onCancel(WrappedItem, Rules); RefreshValue(); },
     	            okButtonLabel, cancelButtonLabel, invokeDirectly),
     	        x => IsWritable);
     	}
