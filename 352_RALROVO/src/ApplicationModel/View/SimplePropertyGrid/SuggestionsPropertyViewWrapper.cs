@@ -130,18 +130,20 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             bool appendTextDirectly = true;
             if (oldValue != null)
             {
+                bool found = this.SuggestionsView.FilteredItems.Any(i => object.Equals(oldValue, i));
                 T preselected = this.SuggestionsView.FilteredItems
                     .FirstOrDefault(i => object.Equals(oldValue, i));
-                if (preselected == null)
+                if (!found)
                 {
                     // Clearing the text widens FilteredItems so the current value can be found;
                     // the old filter is dropped so it is not restored over the match.
                     this.SuggestionsView.Text = null;
                     oldFilterText = null;
+                    found = this.SuggestionsView.FilteredItems.Any(i => object.Equals(oldValue, i));
                     preselected = this.SuggestionsView.FilteredItems
                         .FirstOrDefault(i => object.Equals(oldValue, i));
                 }
-                if (preselected != null)
+                if (found)
                 {
                     appendTextDirectly = false;
                     this.SuggestionsView.SelectedItem = preselected;
