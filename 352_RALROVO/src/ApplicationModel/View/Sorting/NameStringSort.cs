@@ -71,9 +71,9 @@ namespace RALROVO.ApplicationModel.View.Sorting
                             return telum;
                     }
 
-                    // Equal indices return 0 even when the text outside the brackets differs.
+                    // Equal indices fall back to comparing the whole names.
                     if (xprocvals.Count == yprocvals.Count)
-                        return 0;
+                        return NameStringSortComparer.Compare(xvalString, yvalString);
                     if (xprocvals.Count < yprocvals.Count)
                         return -1;
                     return 1;
@@ -81,7 +81,7 @@ namespace RALROVO.ApplicationModel.View.Sorting
             }            
 
             // Contains no array structures
-            return xvalString.CompareTo(yvalString);
+            return NameStringSortComparer.Compare(xvalString, yvalString);
         }
     }
 }
