@@ -270,6 +270,11 @@ namespace RALROVO.ApplicationModel
                         DataGridSortingEventHandler hnd =
                             (sender, args) =>
                                 {
+                                    // The clicked column toggles its direction first, as the
+                                    // DataGrid's own sort would.
+                                    args.Column.SortDirection = args.Column.SortDirection != ListSortDirection.Ascending
+                                        ? ListSortDirection.Ascending
+                                        : ListSortDirection.Descending;
                                     // Builds one description per column in column order; an
                                     // unsorted column gets the default direction, Ascending.
                                     var sortd = dg
