@@ -303,12 +303,17 @@ namespace RALROVO.ApplicationModel
 
         /// <summary>
         /// Always detaches what is attached, then attaches one disposable per adapter name: within
-        /// a name group the first adapter that returns non-null wins. Assumes the attached list
-        /// exists, which OnAdaptersChanged ensures before the binding is set.
+        /// a name group the first adapter that returns non-null wins. Creates the attached list
+        /// when it does not exist yet.
         /// </summary>
         private static void UpdateAdapters(DependencyObject d, object view, IEnumerable<ViewToViewModelAdapter> newValues)
         {
             List<IDisposable> attached = GetAttachedAdapters(d);
+            if (attached == null)
+            {
+                attached = new List<IDisposable>();
+                SetAttachedAdapters(d, attached);
+            }
             if (attached.Count > 0)
             {
                 // Inside a window-close batch, disposal is deferred to the context instead of
