@@ -22,6 +22,10 @@ namespace RALROVO.Core.Collections {
 		/// Group rows each followed by their items when expanded; read only while grouping.
 		/// </summary>
 		private List<object> m_FlatList;
+		/// <summary>
+		/// Stands in for a null group name as a dictionary key.
+		/// </summary>
+		private static readonly object s_NullGroupName = new object();
 
 		// Construction
 		public FlatGroupListCollectionView(IList list) : base(list) {
@@ -90,9 +94,9 @@ namespace RALROVO.Core.Collections {
 			// Reconstruct the group and items structures and notify listeners
 			ActualizeGroups();
 			// Groups must be rebuilt before the flat list, which reads them; listeners are told
-			// only after both are current.
+			// only after both are current, with a Reset since source indexes do not match the flat list.
 			ActualizeFlatList();
-			base.OnCollectionChanged(args);
+			base.OnCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
 		}
 
 		// Reconstruct the actual base group and item list
@@ -109,14 +113,15 @@ namespace RALROVO.Core.Collections {
 			// Reconstruct group conversion dictionary
 			Dictionary<object, Group> groupDictionary = new Dictionary<object, Group>();
 			foreach(CollectionViewGroup group in base.Groups) {
-				if(!m_GroupConversionDictionary.ContainsKey(group.Name)) {
+				object groupName = group.Name ?? s_NullGroupName;
+				if(!m_GroupConversionDictionary.ContainsKey(groupName)) {
 					// Wrappers are reused by group name, so IsExpanded persists across rebuilds of
 					// the same group.
-					m_GroupConversionDictionary.Add(group.Name, new Group(group));
+					m_GroupConversionDictionary.Add(groupName, new Group(group));
 				}
-				Group newGroup = m_GroupConversionDictionary[group.Name];
+				Group newGroup = m_GroupConversionDictionary[groupName];
 				newGroup.Update(group);
-				groupDictionary.Add(group.Name, newGroup);
+				groupDictionary.Add(groupName, newGroup);
 			}
 
 			// Find groups to delete
@@ -124,8 +129,9 @@ namespace RALROVO.Core.Collections {
 			// Surviving groups are removed from the lookup, leaving only new groups to append at
 			// the end.
 			foreach(Group group in m_BaseGroups) {
-				if(groupDictionary.ContainsKey(group.CollectionViewGroup.Name)) {
-					groupDictionary.Remove(group.CollectionViewGroup.Name);
+				object groupName = group.CollectionViewGroup.Name ?? s_NullGroupName;
+				if(groupDictionary.ContainsKey(groupName)) {
+					groupDictionary.Remove(groupName);
 				} else {
 					toDelete.Add(group);
 				}
