@@ -44,15 +44,26 @@ namespace RALROVO.Core.Collections
 
             // get the actions that can be presented as itemset
             if (Args.Any(arg => arg.Action == NotifyCollectionChangedAction.Reset))
-                throw new NotSupportedException();
+            {
+                Args.Clear();
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                return;
+            }
 
             // combine the changes to Add/Remove 
             var buffer = Args.SelectMany(x => (x.NewItems ?? m_Empty).OfType<object>().Select(y => Tuple.Create(y, false)).Concat(
                                             (x.OldItems ?? m_Empty).OfType<object>().Select(y => Tuple.Create(y, true))))
                              .GroupBy(item => item.Item1)
-                             .GroupBy(grouped => grouped.Last().Item2);
+                             .Where(grouped => grouped.Count(i => i.Item2) != grouped.Count(i => !i.Item2))
+                             .GroupBy(grouped => grouped.Count(i => i.Item2) > grouped.Count(i => !i.Item2));
 
             buffer = buffer.ToArray();
+
+            if (!buffer.Any())
+            {
+                Args.Clear();
+                return;
+            }
 
             // There are at most two groups, so the side that is not the first one, if it exists,
             // is the second.
