@@ -209,6 +209,7 @@ namespace RALROVO.Controls.Wpf
             }
 
             el.Unloaded -= new RoutedEventHandler(ElementUnloaded_RemoveSubscription);
+            el.Loaded -= new RoutedEventHandler(ElementLoaded_RestoreSubscription);
 
             var prop = GetCommandableLookupChangePropertyRefresh(el);
             if (prop == null)
@@ -236,9 +237,24 @@ namespace RALROVO.Controls.Wpf
                 });
 
             SetCommandableLookupSubscription(el, sub);
-            // The subscription is disposed on Unloaded and is not restored if the element loads
+            // The subscription is disposed on Unloaded and is restored if the element loads
             // again.
             el.Unloaded += new RoutedEventHandler(ElementUnloaded_RemoveSubscription);
+            el.Loaded += new RoutedEventHandler(ElementLoaded_RestoreSubscription);
+        }
+
+        private static void ElementLoaded_RestoreSubscription(object sender, RoutedEventArgs args)
+        {
+            FrameworkElement el = sender as FrameworkElement;
+            if (el == null)
+            {
+                return;
+            }
+
+            if (GetCommandableLookupSubscription(el) == null && GetCommandableLookupChangePropertyRefresh(el) != null)
+            {
+                OnCommandableLookupChangePropertyRefreshPropertyChanged(el, default(DependencyPropertyChangedEventArgs));
+            }
         }
 
         private static void ElementUnloaded_RemoveSubscription(object sender, RoutedEventArgs args)
@@ -416,11 +432,11 @@ namespace RALROVO.ApplicationModel
 
         private void OnChildrenCollectionChanged(INotifyCollectionChanged col, NotifyCollectionChangedEventArgs args)
         {
-            // Removed children that implement IDisposable are disposed, so a child moved elsewhere
-            // would arrive there already disposed.
+            // Removed children that are no longer in Children and implement IDisposable are
+            // disposed, so a child moved elsewhere would arrive there already disposed.
             if (args.OldItems != null)
             {
-                foreach (var item in args.OldItems.OfType<IDisposable>())
+                foreach (var item in args.OldItems.OfType<IDisposable>().Where(t => !this.Children.OfType<object>().Contains(t)))
                 {
                     item.Dispose();
                 }
@@ -538,9 +554,9 @@ namespace RALROVO.ApplicationModel
 
         public static IEnumerable<ActivityContextBase> CaptureSupporting(this IEnumerable<ActivityContextBase> contexts, int times = 1)
         {
-            // The times argument is not passed on here, so each supporting context is captured
-            // once.
-            return contexts.Where(t => t.ExtendsLifetime).Capture();
+            // The times argument is passed on here, so each supporting context is captured
+            // that many times.
+            return contexts.Where(t => t.ExtendsLifetime).Capture(times);
         }
 
         public static IEnumerable<ActivityContextBase> Supporting(this IEnumerable<ActivityContextBase> contexts)
