@@ -58,6 +58,8 @@ namespace RALROVO.Core.Extensions
       binding.Mode = BindingMode.OneWay;
       binding.Source = valueSource;
       BindingOperations.SetBinding( this, ValueProperty, binding );
+      // No callback is raised when the initial value equals the default, so stop skipping here.
+      m_SkipFirst = false;
     }
 
     public DependencyObject Source
