@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using RALROVO.Core.Extensions;
 
 namespace RALROVO.Core.Logging
@@ -8,8 +9,8 @@ namespace RALROVO.Core.Logging
 	public static class TraceManager
 	{
 		/// <summary>
-		/// Plain dictionaries with no locking, so access from several threads at once is not
-		/// guarded.
+		/// Plain dictionaries; each is locked on itself while it is read or filled, so access from
+		/// several threads at once is guarded.
 		/// </summary>
 		private static readonly Dictionary<TraceKey, RalrovoTraceSource> m_TraceCache = new Dictionary<TraceKey, RalrovoTraceSource>();
 		private static readonly Dictionary<TraceTags, RalrovoTraceSource> m_TaggedTraceCache = new Dictionary<TraceTags, RalrovoTraceSource>();
@@ -31,48 +32,63 @@ namespace RALROVO.Core.Logging
 		/// </summary>
 		public static RalrovoTraceSource Get(TraceKey key)
 		{
-			return m_TraceCache.GetCreate(key, () => new RalrovoTraceSource(key.Item1 + ":" + key.Item2));
+			lock (m_TraceCache)
+			{
+				return m_TraceCache.GetCreate(key, () => new RalrovoTraceSource(key.Item1 + ":" + key.Item2));
+			}
 		}
 
 		/// <summary>
 		/// Gets the cached instance of RalrovoTraceSource, creating it on first use.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static RalrovoTraceSource Get(TraceTags tags)
+		{
+			return GetTagged(tags, Assembly.GetCallingAssembly());
+		}
+
+		private static RalrovoTraceSource GetTagged(TraceTags tags, Assembly callingAssembly)
 		{
 			// The calling assembly's full name is added as a tag, so identical tags asked for from
 			// two assemblies yield two separate cached sources.
-			var caller = Assembly.GetCallingAssembly().FullName;
+			var caller = callingAssembly.FullName;
 			tags = tags.UnionWith(caller);
 			// The cache key includes the assembly tag, so repeated calls from one assembly return
 			// the same source.
-			return m_TaggedTraceCache.GetCreate(tags, () => new TaggedTraceSource(tags, TaggedTrace));
+			lock (m_TaggedTraceCache)
+			{
+				return m_TaggedTraceCache.GetCreate(tags, () => new TaggedTraceSource(tags, TaggedTrace));
+			}
 		}
 
 
 		/// <summary>
 		/// Gets the cached instance of RalrovoTraceSource, creating it on first use.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static RalrovoTraceSource Get(Type sourceType, TraceTags tags)
 		{
 			// Type overloads add the type's full name before the assembly name is added in
-			// Get(TraceTags).
-			return Get(tags.UnionWith(sourceType.FullName));
+			// GetTagged.
+			return GetTagged(tags.UnionWith(sourceType.FullName), Assembly.GetCallingAssembly());
 		}
 
 		/// <summary>
 		/// Gets the cached instance of RalrovoTraceSource, creating it on first use.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static RalrovoTraceSource Get(Type sourceType, params string[] tags)
 		{
-			return Get(TraceTags.Create(tags).UnionWith(sourceType.FullName));
+			return GetTagged(TraceTags.Create(tags).UnionWith(sourceType.FullName), Assembly.GetCallingAssembly());
 		}
 
 		/// <summary>
 		/// Gets the cached instance of RalrovoTraceSource, creating it on first use.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static RalrovoTraceSource Get(params string[] tags)
 		{
-			return Get(TraceTags.Create(tags));
+			return GetTagged(TraceTags.Create(tags), Assembly.GetCallingAssembly());
 		}
 	}
 }
