@@ -611,6 +611,7 @@ namespace RALROVO.Core.UndoRedo
             campusItem = new CompoundUndoItem(transaction);
 
           m_UndoQueue.RemoveRange(idx, m_UndoQueue.Count - idx);
+          ResetMap();
           // Re-adding goes through merging, and for the outermost transaction through trimming,
           // like any other add.
           AddUndoItem(campusItem);
