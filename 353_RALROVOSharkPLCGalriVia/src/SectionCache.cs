@@ -168,7 +168,7 @@ namespace RALROVO.SharkPLC.GalriVia
                     if (m_PersistentStore.GetItem(null, key, out item))
                     {
                         m_MemoryCache_ReqOwnLock[stringKey] = item;
-                        return true;
+                        return item.MetaAndHistHash == metaAndHistHash;
                     }
                 }
                 catch { }
