@@ -99,6 +99,7 @@ namespace NetCoreServiceShell
                 programService.StartProcess();
                 ProgramTraceSource.Engine.TraceEvent(TraceEventType.Information, 0, "Press enter to stop the Net.core process");
                 Console.ReadLine();
+                programService.m_Stopping = true;
                 programService.StopProcess();
             }
             catch (Exception x)
