@@ -240,11 +240,11 @@ namespace RALROVO.SCADA.ProjectStorage.Shared
     }
 
     /// <summary>
-    /// This throws if this instance's Project is null and other is not null.
+    /// A null Project equals only another null Project.
     /// </summary>
     public bool Equals(ReadProjectOutput other)
     {
-      return (other != null && Project.Equals(other.Project));
+      return (other != null && Collections.EqualsPair(Project, other.Project));
     }
   }
 
