@@ -33,8 +33,6 @@ namespace RALROVO.StructuredStorage.Shared
 
     public bool Equals(SchemaVersionKey other)
     {
-      // The auto version compares case-insensitively, yet the comparer below hashes it with the
-      // default case-sensitive string hash.
       return other != null && this.MainVersion == other.MainVersion && string.Equals(this.AutoVersion, other.AutoVersion, StringComparison.InvariantCultureIgnoreCase);
     }
 
@@ -59,7 +57,7 @@ namespace RALROVO.StructuredStorage.Shared
     public int GetHashCode(SchemaVersionKey obj)
     {
       if (obj == null) return 0;
-      return obj.MainVersion.GetHashCode() ^ (obj.AutoVersion == null ? 0 : obj.AutoVersion.GetHashCode());
+      return obj.MainVersion.GetHashCode() ^ (obj.AutoVersion == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.AutoVersion));
     }
   }
 

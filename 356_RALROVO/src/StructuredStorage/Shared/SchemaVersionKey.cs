@@ -55,12 +55,12 @@ namespace RALROVO.StructuredStorage.Shared
     }
 
     /// <summary>
-    /// This hash uses case-sensitive string hashing while Equals ignores case. Keys that differ
-    /// only in letter case are equal but may hash differently.
+    /// This hash uses case-insensitive string hashing, matching Equals. Keys that differ
+    /// only in letter case are equal and hash the same.
     /// </summary>
     public int GetHashCode(SchemaVersionKey obj)
     {
-      return obj == null ? 0 : obj.MainVersion.GetHashCode() ^ (obj.AutoVersion == null ? 0 : obj.AutoVersion.GetHashCode());
+      return obj == null ? 0 : obj.MainVersion.GetHashCode() ^ (obj.AutoVersion == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(obj.AutoVersion));
     }
   }
 }
