@@ -250,8 +250,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
             lock (m_GadgetsLocker)
             {
-                // Only Add and Remove are handled; Replace, Move and Reset change neither
-                // ownership nor link registration here.
+                // Add and Remove are handled per item; Replace and Reset release gadgets no longer
+                // in the list and own the current ones; Move changes neither.
                 if (args.Action == NotifyCollectionChangedAction.Add && args.NewItems != null)
                 {
                     foreach (var gadget in args.NewItems.OfType<GadgetBase>())
@@ -276,6 +276,37 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
                         if (IsInDeviceTemplate)
                             UnregisterGadgetLinkSubscriptions(gadget);
+                    }
+
+                    UpdateZIndexes();
+                }
+
+                if (args.Action == NotifyCollectionChangedAction.Replace || args.Action == NotifyCollectionChangedAction.Reset)
+                {
+                    var current = new HashSet<GadgetBase>((IEnumerable<GadgetBase>)m_Gadgets ?? Enumerable.Empty<GadgetBase>());
+                    var removed = (args.OldItems?.OfType<GadgetBase>() ?? Enumerable.Empty<GadgetBase>())
+                        .Concat(m_GadgetLinkSubscriptions.Keys)
+                        .Concat(m_GadgetLinks.Keys)
+                        .Where(gadget => !current.Contains(gadget))
+                        .Distinct()
+                        .ToList();
+
+                    foreach (var gadget in removed)
+                    {
+                        gadget.ParentItem = null;
+                        gadget.ParentPage = null;
+
+                        if (IsInDeviceTemplate)
+                            UnregisterGadgetLinkSubscriptions(gadget);
+                    }
+
+                    foreach (var gadget in current)
+                    {
+                        gadget.ParentItem = ParentItem;
+                        gadget.ParentPage = this;
+
+                        if (IsInDeviceTemplate && !m_GadgetLinkSubscriptions.ContainsKey(gadget))
+                            RegisterGadgetLinkSubscriptions(gadget);
                     }
 
                     UpdateZIndexes();
