@@ -62,10 +62,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 if (template == null)
                 {
                     template = gadgetView.GetPredecessor<HmiGraphicTemplateEditorView>();
-                    // GetPredecessor can return null when a view is not inside a template editor,
-                    // and that null is dereferenced here. Callers must pass only views that sit in
-                    // a template editor.
-                    if (template.IsLocked)
+                    // GetPredecessor can return null when a view is not inside a template editor;
+                    // such a view has no template lock to respect.
+                    if (template?.IsLocked == true)
                     {
                         return false;
                     }
