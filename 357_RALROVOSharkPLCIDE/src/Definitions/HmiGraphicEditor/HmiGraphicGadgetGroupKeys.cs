@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// <remarks>
         /// This category contains all static graphic gadgets (labels, images and picture groups).
         /// </remarks>
-        public static string Static { get { return string.Format("{0}", MainCategoryName, GT._("Static")); } }
+        public static string Static { get { return string.Format("{0}/{1}", MainCategoryName, GT._("Static")); } }
 
         /// <summary>
         /// Gets the group key for the gadget-indicators category.
@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// <remarks>
         /// This category contains all graphic indicator gadgets (text groups, lights, numeric displays, etc.).
         /// </remarks>
-        public static string Indicators { get { return string.Format("{0}", MainCategoryName, GT._("Indicators")); } }
+        public static string Indicators { get { return string.Format("{0}/{1}", MainCategoryName, GT._("Indicators")); } }
 
         /// <summary>
         /// Gets the group key for the gadget-setters category.
@@ -36,6 +36,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         /// <remarks>
         /// This category contains all graphic gadgets that allow the retrieving and modification of a value (buttons, numeric inputs, text inputs, etc.).
         /// </remarks>
-        public static string Setters { get { return string.Format("{0}", MainCategoryName, GT._("Setters")); } }
+        public static string Setters { get { return string.Format("{0}/{1}", MainCategoryName, GT._("Setters")); } }
     }
 }
