@@ -248,12 +248,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             if (m_Mappings == null || m_Mappings.Length < DefaultWithoutImages.m_Mappings.Length)
             {
                 // handle cases of wrong serialization so that a value of 0 or 1 is possible
-                m_Mappings = DefaultWithoutImages.ToArray();
+                m_Mappings = CloneContent(DefaultWithoutImages).ToArray();
             }
             else if (!DefaultWithoutImages.All(mapping => m_Mappings.Any(otherMapping => otherMapping.Value == mapping.Value)))
             {
                 // handle cases of wrong serialization so that a value of 0 or 1 is possible
-                m_Mappings = DefaultWithoutImages.ToArray();
+                m_Mappings = CloneContent(DefaultWithoutImages).ToArray();
             }
 
             // Read data may carry editable flags, so they are cleared again after loading,
