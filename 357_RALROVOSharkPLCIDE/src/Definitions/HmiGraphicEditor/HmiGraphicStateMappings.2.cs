@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		}
 
 		/// <summary>
-		/// After loading, the mappings fall back to HmiGraphicStateMappings.Default when there are
+		/// After loading, the mappings fall back to a copy of the five default alarm states when there are
 		/// fewer than five or when any of the five alarm values is missing. Extra mappings are
 		/// kept.
 		/// </summary>
@@ -62,11 +62,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			base.ReadFrom(reader);
 			if(m_Mappings == null || m_Mappings.Length < DefaultWithoutImages.m_Mappings.Length)
 			{
-				m_Mappings = HmiGraphicStateMappings.Default.ToArray();
+				m_Mappings = ((HmiGraphicAlarmStateMappings)DefaultWithoutImages.Clone()).m_Mappings;
 			}
 			else if (!DefaultWithoutImages.All(mapping => m_Mappings.Any(otherMapping => otherMapping.Value == mapping.Value)))
 			{
-				m_Mappings = HmiGraphicStateMappings.Default.ToArray();
+				m_Mappings = ((HmiGraphicAlarmStateMappings)DefaultWithoutImages.Clone()).m_Mappings;
 			}
 		}
 
