@@ -263,7 +263,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 					new UPLCVariable
 					{
 						Name = v.Name,
-						Access = v.WriteAccess.Contains(usr.Name) ? "rw" : (v.ReadAccess.Contains(usr.Name) ? "r" : null),
+						Access = usr == null ? null : (v.WriteAccess.Contains(usr.Name) ? "rw" : (v.ReadAccess.Contains(usr.Name) ? "r" : null)),
 						CommId = v.CommId,
 						Length = v.Length,
 						Offset = v.Offset,
@@ -285,7 +285,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			// Only screens whose access list contains the chosen user are listed, in the same way
 			// as the variables.
 			schemasResponse.Schemas =
-				webConfig.Schemas.Where(s => s.Access.Contains(usr.Name)).Select(
+				webConfig.Schemas.Where(s => usr != null && s.Access.Contains(usr.Name)).Select(
 					s => new UPLCSchema { Title = s.Title, Id = s.Id }
 					).ToArray();
 			var schemasFile = new FileInfo(Path.Combine(workingDir.FullName, "schemas.cgi"));
