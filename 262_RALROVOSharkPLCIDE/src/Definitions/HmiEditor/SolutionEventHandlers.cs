@@ -129,7 +129,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                 {
                     var target = tuple.Item1;
 
-                    // Stays null only for other item kinds, which the filter below excludes.
+                    // Null when the capabilities are changed to null; null capabilities leave the
+                    // values as they are.
                     ControllerHwCapabilities hwc = null;
 
                     if (target.IsItem(@"controller"))
@@ -141,7 +142,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
                         hwc = TerminalProperties.HwCapabilities.Get(target);
                     }
 
-                    if (hwc.TryGetValue(@"capabilities.hmi.chardisplay.available", 0) == 0)
+                    if (hwc != null && hwc.TryGetValue(@"capabilities.hmi.chardisplay.available", 0) == 0)
                     {
                         TextMenuProperties.DefinitionPath.Set(target, PropertyDefinitionBase.UnsetValue);
                         TextMenuProperties.DeviceTemplate.Set(target, PropertyDefinitionBase.UnsetValue);

@@ -61,9 +61,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 			return ApplicationModel.Definitions.Events.ApplicationEvents.PropertyChangedEvent.Subscribe(delegate(ValueTuple<object, PropertyDefinitionBase> tuple)
 			{
 				object item = tuple.Item1;
-				// Unlike the capabilities-changed handler, there is no null check on the
-				// capabilities here.
-				if (TerminalProperties.HwCapabilities.Get(item).TryGetValue<int>("capabilities.hmi.graphicaldisplay.available", 0) == 0)
+				// As in the capabilities-changed handler, null capabilities leave the values as
+				// they are.
+				ControllerHwCapabilities capabilities = TerminalProperties.HwCapabilities.Get(item);
+				if (capabilities != null && capabilities.TryGetValue<int>("capabilities.hmi.graphicaldisplay.available", 0) == 0)
 				{
 					GraphicProperties.DefinitionPath.Set(item, PropertyDefinitionBase.UnsetValue);
 					GraphicProperties.DeviceTemplate.Set(item, PropertyDefinitionBase.UnsetValue);
