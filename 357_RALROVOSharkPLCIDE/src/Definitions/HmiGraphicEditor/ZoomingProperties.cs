@@ -45,18 +45,19 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 				double zoom = (editor.LayoutTransform as ScaleTransform ?? new ScaleTransform()).ScaleX * (me.Delta > 0 ? 200f / 150f : 150f / 200f);
 				zoom = zoom < 0.01 ? 0.01 : zoom;
 				zoom = zoom > 100 ? 100 : zoom;
-				var newLayout = new ScaleTransform(zoom, zoom);
-				editor.LayoutTransform = newLayout;
-
+				me.Handled = true;
 				var ep = me.GetPosition(editor);
 				var mp = me.GetPosition(editor.ScrollViewer);
-				var rp = editor.TranslatePoint(ep, editor.ScrollViewer) - mp;
+
+				var newLayout = new ScaleTransform(zoom, zoom);
+				editor.LayoutTransform = newLayout;
 
 				// Scrolling resets to the origin and layout is updated so that the new scale is
 				// measured before the target offset is applied.
 				editor.ScrollViewer.ScrollToHorizontalOffset(0.0f);
 				editor.ScrollViewer.ScrollToVerticalOffset(0.0f);
 				editor.UpdateLayout();
+				var rp = editor.TranslatePoint(ep, editor.ScrollViewer) - mp;
 
 				// Negative offsets are not valid scroll positions, so they are clamped to zero.
 				rp.X = rp.X < 0 ? 0 : rp.X;
