@@ -267,13 +267,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			if (usedNames.Contains(name)) {
 				// find new name
 				int suffix = 1;
-				// The suffix goes after the whole name, extension included. For example, "a.png"
-				// collides and becomes "a.png_1", then "a.png_2". The caller must add the returned
+				// The suffix goes before the extension. For example, "a.png"
+				// collides and becomes "a_1.png", then "a_2.png". The caller must add the returned
 				// name to usedNames, or the next call can return the same name.
-				string newName = $"{name}_{suffix}";
+				string baseName = Path.GetFileNameWithoutExtension(name);
+				string extension = Path.GetExtension(name);
+				string newName = $"{baseName}_{suffix}{extension}";
 				while (usedNames.Contains(newName)) {
 					++suffix;
-					newName = $"{name}_{suffix}";
+					newName = $"{baseName}_{suffix}{extension}";
 				}
 				name = newName;
 			}
@@ -612,7 +614,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			// Paths are made distinct first, so the same file listed by several gadgets is not
 			// reported as its own duplicate. The sort is stable, so files of equal length keep
 			// their registration order.
-			var orderedFiles = files.DistinctBy(fileInfo => fileInfo.FullName).OrderBy(file => file.Length);
+			var orderedFiles = files.DistinctBy(fileInfo => fileInfo.FullName).OrderBy(file => file.Exists ? file.Length : 0);
 
 			var orderedList = orderedFiles.ToList();
 			// Refresh makes the Exists and Length values read by CompareFiles reflect the disk
