@@ -41,9 +41,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation.HmiGraphicEditor
                     return ValidationResult.CreateError(GT._("Height cannot be lower or equal to 0"));
                 }
 
-                // HeaderHeightPctProperty is handed over unchanged as the header height here. The
-                // header-height validator instead passes pageHeight * value.
-                double headerHeight = HmiGraphicTemplateItemProperties.HeaderHeightPctProperty.Get(target);
+                // HeaderHeightPctProperty is scaled by the new page height to give the header height
+                // here, as the header-height validator does with pageHeight * value.
+                double headerHeight = value * HmiGraphicTemplateItemProperties.HeaderHeightPctProperty.Get(target);
                 return ValidatePageHeight(value, headerHeight, target);
             },
             coerceOnInvalid: true);
