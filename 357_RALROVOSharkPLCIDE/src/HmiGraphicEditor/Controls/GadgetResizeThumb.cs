@@ -131,6 +131,10 @@ internal sealed class
 
     foreach (IGraphicGadgetView item in items)
     {
+      // The first delta of a gesture records the gadget's starting size, the aspect lock uses it
+      // for every following step.
+      if (!GestureSourceSizes.ContainsKey(item))
+        GestureSourceSizes.Add(item, (item.Width, item.Height));
       Resize(item, edges, dx, dy, gridSize, PageView.Width, PageView.Height, preserveAspectRatio);
     }
   }
@@ -140,6 +144,8 @@ internal sealed class
   OnGestureCompleted(
     IReadOnlyList<IGraphicGadgetView> items)
   {
+    GestureSourceSizes.Clear();
+
     // Commit all gadgets within one change context
     using (new ChangeContext("HmiGraphicEditor-DragResize"))
     {
@@ -153,6 +159,12 @@ internal sealed class
   }
 
   #region internals
+
+  //---------------------------------------------------------------------------
+  /// <summary>Gadget sizes at the start of the running resize gesture</summary>
+  //---------------------------------------------------------------------------
+  static readonly Dictionary<IGraphicGadgetView, (Int32 Width, Int32 Height)>
+    GestureSourceSizes = new();
 
   //---------------------------------------------------------------------------
   static void
@@ -235,8 +247,10 @@ internal sealed class
     ref Int32 right,
     ref Int32 bottom)
   {
-    Int32 sourceWidth = gadget.Width;
-    Int32 sourceHeight = gadget.Height;
+    (Int32 sourceWidth, Int32 sourceHeight) =
+      GestureSourceSizes.TryGetValue(gadget, out var sourceSize)
+        ? sourceSize
+        : (gadget.Width, gadget.Height);
 
     // A gadget with zero or negative size has no usable ratio, so the snapped bounds are kept
     // unlocked.
