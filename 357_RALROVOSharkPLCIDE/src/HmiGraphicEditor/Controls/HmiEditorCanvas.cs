@@ -523,6 +523,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Controls
 
         private static void MoveGadgets(List<IGraphicGadgetView> selectedItems, int pageWidth, int pageHeight, int gridSize, ScrollViewer scrollViewer)
         {
+            if(selectedItems.Count == 0) { return; }
             int horizontalMoveDelta = 0;
             int verticalMoveDelta = 0;
 
