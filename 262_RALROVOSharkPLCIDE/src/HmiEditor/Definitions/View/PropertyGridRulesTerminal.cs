@@ -120,9 +120,9 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Definitions.View {
                                             // is unescaped and / becomes \.
                                             var relativeUri = Uri.UnescapeDataString(templateDir.MakeRelativeUri(dependant).OriginalString).Replace("/", "\\");
 
-                                            TextMenuProperties.DefinitionPath.Set(wrappedItem, relativeUri);
+                                            TextMenuProperties.DefinitionPath.Set(t, relativeUri);
 
-                                            TextMenuProperties.DeviceTemplate.Set(wrappedItem, null);
+                                            TextMenuProperties.DeviceTemplate.Set(t, null);
                                         }
                                     }
                                 }

@@ -79,8 +79,8 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.View
                                         // ..\gfx\menu.zip. Unescaping restores spaces, and the
                                         // slashes are turned into backslashes.
                                         var retval = Uri.UnescapeDataString(new Uri(absolutePath).MakeRelativeUri(new Uri(((OpenFileDialog)dialog).FileName)).OriginalString).Replace("/", "\\");
-                                        GraphicProperties.DefinitionPath.Set(wrappedItem, retval);
-                                        GraphicProperties.DeviceTemplate.Set(wrappedItem, null);
+                                        GraphicProperties.DefinitionPath.Set(targetItemAsItem, retval);
+                                        GraphicProperties.DeviceTemplate.Set(targetItemAsItem, null);
                                     }
                                 }
                             }
