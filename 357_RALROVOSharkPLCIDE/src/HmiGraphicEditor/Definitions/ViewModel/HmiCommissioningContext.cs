@@ -26,8 +26,8 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel
             Target = context.ActiveTarget;
             Platform = context.ActivePlatform?.Platform;
 
-            // Must run after Target is set because GetSession reads it; a null ActiveTarget would
-            // throw here.
+            // Must run after Target is set because GetSession reads it; a null ActiveTarget leaves
+            // Session null.
             Session = GetSession();
         }
 
@@ -46,7 +46,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel
         {
             // Session lives on the enclosing controller; with no controller ancestor the result is
             // null.
-            var controller = Target.ParentsFirstOrDefault("controller");
+            var controller = Target?.ParentsFirstOrDefault("controller");
             return controller?.Get<HmiCommissioningSession>(ControllerPropertiesHmiCommissioning.HmiCommissioningSession);
         }
     }
