@@ -35,9 +35,9 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 
         public override void Execute()
         {
-            // Unlike increment and decrement, the read value is preferred over a pending write
+            // Like increment and decrement, a pending write is preferred over the read value
             // here.
-            m_Dispatcher.Data = m_Segment.Value?.Data ?? m_Segment.ValueToWrite?.Data;
+            m_Dispatcher.Data = m_Segment.ValueToWrite?.Data ?? m_Segment.Value?.Data;
 
             var result = m_BaseType.DispatchTo<MaskDispatcher, object>(ref m_Dispatcher);
 
