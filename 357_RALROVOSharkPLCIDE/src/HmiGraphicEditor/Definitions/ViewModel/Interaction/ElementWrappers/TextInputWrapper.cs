@@ -68,6 +68,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
             // The input is cleared through the field, so no change is raised and no validation
             // runs for it.
             m_Input = null;
+            CanCommit = false;
             IsEditing = false;
           }, _ => CanCommit),
         new RoutedCommandModel<object>(BaseCommands.Cancel,  
