@@ -106,6 +106,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
                     "Value",
                     "ValueToWrite"
                 );
+                DomainValue = (modbusSegment.ValueToWrite ?? modbusSegment.Value)?.Data;
 
                 // Writes go through ValueToWrite at the segment's own type and offset; the device
                 // value itself is not touched here.
