@@ -42,16 +42,16 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 		//
 
 		public override int CappedBorderThickness => Math.Min(BorderThickness,
-															Math.Min(Orientation ? Width / StateCount : Width,
-																	 Orientation ? Height : Height / StateCount));
+															Math.Min(Orientation ? Width / Math.Max(1, StateCount) : Width,
+																	 Orientation ? Height : Height / Math.Max(1, StateCount)));
 
 		/// <summary>
 		/// The radius is capped by a single button's size, not the whole gadget. For example, a
 		/// horizontal ContentWidth of 90 with 3 states caps it at 30.
 		/// </summary>
 		public override int CappedCornerRadius => Math.Min(CornerRadius,
-														   Math.Min(Orientation ? ContentWidth / StateCount : ContentWidth,
-																	Orientation ? ContentHeight : ContentHeight / StateCount));
+														   Math.Min(Orientation ? ContentWidth / Math.Max(1, StateCount) : ContentWidth,
+																	Orientation ? ContentHeight : ContentHeight / Math.Max(1, StateCount)));
 
 		public bool Orientation => GadgetProperties.OrientationProperty.Get(Definition);
 
@@ -400,6 +400,8 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 		private PlacementState CalculatePlacementState(bool arrangeSwitchesHorizontally)
 		{
 			int totalSeparatorLength = SeparatorCount * SeparatorThickness;
+			if (StateCount == 0)
+				return new PlacementState(0, 0, 0);
 			if (arrangeSwitchesHorizontally)
 			{
 				// Integer division leaves a remainder, kept as the overlap. For example,
