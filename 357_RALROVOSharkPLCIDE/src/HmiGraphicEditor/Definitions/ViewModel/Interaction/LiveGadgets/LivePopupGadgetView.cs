@@ -51,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 			PopupWidth = GadgetProperties.PopupWidthProperty.Get(Definition);
 			PopupHeight = GadgetProperties.PopupHeightProperty.Get(Definition);
 			// Must be resolved before InitializePopupDimensions, which divides by SourcePage.Width
-			// and Height; a null page (unresolved template) makes that step throw.
+			// and Height; a null page (unresolved template) leaves the scale unset.
 			SourcePage = ResolvePageOrNull();
 			MirrorPredecessor = PopupService.FindMirrorPredecessor(Definition);
 			PopupPredecessor = PopupService.FindPopupPredecessor(Definition);
@@ -210,9 +210,9 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 				Height = VisibleHeight,
 			};
 
-			// Unlike the image lookup below, this line does not guard SourcePage with a null
-			// check.
-			var backgroundBrush = GraphicEditorPageProperties.BackgroundProperty.Get(SourcePage).GetBrush();
+			// As in the image lookup below, a null SourcePage (unresolved template) gives no
+			// background.
+			var backgroundBrush = SourcePage == null ? null : GraphicEditorPageProperties.BackgroundProperty.Get(SourcePage).GetBrush();
 			
 				if (backgroundBrush.IsVisible())
 				{
@@ -243,8 +243,8 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 							Source = backgroundImageResource.Source
 						};
 
-						// Sized against the button's Width and Height, not the popup size.
-						UpdateImageSize(backgroundImageView, Width, Height, backgroundImageResource, imageStretch, ImageRotation.Degrees0);
+						// Sized against the popup size.
+						UpdateImageSize(backgroundImageView, PopupWidth, PopupHeight, backgroundImageResource, imageStretch, ImageRotation.Degrees0);
 
 						popupView.AddChild(backgroundImageView);
 					}
@@ -301,8 +301,11 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 			// ScaleX 2.0 and ScaleY 0.5.
 			var rect = CalculateContentArea(PopupWidth, PopupHeight, PageView);
 
-			ScaleX = (double)PopupWidth / SourcePage.Width;
-			ScaleY = (double)PopupHeight / SourcePage.Height;
+			if (SourcePage != null)
+			{
+				ScaleX = (double)PopupWidth / SourcePage.Width;
+				ScaleY = (double)PopupHeight / SourcePage.Height;
+			}
 			// Offsets are relative to the button's absolute position, so children can be placed
 			// from the button's coordinate space into the popup area.
 			ChildrenOffsetX = rect.Left - GetAbsoluteLeft(Definition);
