@@ -300,8 +300,9 @@ public sealed class LiveSliderGadgetView : LinkedLiveGadgetBaseView
 
     public override void Dispose()
     {
-        // Releases the slider and clears the field; only the slider is cleaned up here.
+        // Releases the slider and clears the field, then lets the base class release its resources.
         DisposeHelpers.Cleanup(ref m_SliderView);
+        base.Dispose();
     }
 
     #endregion
