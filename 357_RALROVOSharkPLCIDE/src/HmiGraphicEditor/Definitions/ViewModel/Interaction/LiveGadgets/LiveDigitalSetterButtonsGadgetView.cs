@@ -255,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 			//
 			// Create the background
 			//
-			if (ColorConverter.ConvertFromString(mapping.BackgroundColor) is Color color
+			if (TryConvertColor(mapping.BackgroundColor) is Color color
 				&& color.A > 0)
 			{
 				var view = new RectangleView
@@ -353,7 +353,7 @@ namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interactio
 
 			// The mapping's foreground colour applies only if it parses. Otherwise the gadget's
 			// Foreground is used.
-			Color color = ColorConverter.ConvertFromString(mapping.ForegroundColor) is Color overrideColor
+			Color color = TryConvertColor(mapping.ForegroundColor) is Color overrideColor
 				? overrideColor
 				: Foreground;
 

@@ -1,5 +1,6 @@
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
+using System;
 using System.Windows;
 using System.Windows.Media;
 
@@ -41,7 +42,7 @@ public abstract class LiveStateMappedGadgetViewBase : LinkedLiveGadgetBaseView
             Width = ContentWidth,
             Height = ContentHeight,
         };
-        if (ColorConverter.ConvertFromString(mapping.BackgroundColor) is Color bgColor && bgColor.A > 0) // Transparent
+        if (TryConvertColor(mapping.BackgroundColor) is Color bgColor && bgColor.A > 0) // Transparent
             stackedElement.AddChild(new RectangleView()
             {
                 Fill = GetBrush(bgColor),
@@ -68,7 +69,7 @@ public abstract class LiveStateMappedGadgetViewBase : LinkedLiveGadgetBaseView
         {
             // An unparsable foreground colour falls back to the gadget's own Foreground; a mapping
             // without a font family uses the gadget's font.
-            var fgColor = ColorConverter.ConvertFromString(mapping.ForegroundColor) is Color result ? result : Foreground;
+            var fgColor = TryConvertColor(mapping.ForegroundColor) is Color result ? result : Foreground;
             var textBox = new TextBlockView()
             {
                 Text = mapping.Text,
@@ -83,6 +84,18 @@ public abstract class LiveStateMappedGadgetViewBase : LinkedLiveGadgetBaseView
             stackedElement.AddChild(textBox);
         }
         return stackedElement;
+    }
+
+    protected static object TryConvertColor(string value)
+    {
+        try
+        {
+            return ColorConverter.ConvertFromString(value);
+        }
+        catch (FormatException)
+        {
+            return null;
+        }
     }
 
     #endregion
