@@ -243,7 +243,7 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
                 foreach (var gadgetElement in gadgetElements)
                 {
-                    var fixedGadget = FixGadget(gadgetElement, templateType);
+                    var fixedGadget = FixGadget(gadgetElement, templateType, true);
 
                     // Accumulated with |= so every gadget is processed even after one reports a
                     // change.
