@@ -105,9 +105,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 						break;
 					}
 
-			// The exceptions link is taken without checking offset data, unlike the output, value
-			// and default links.
-			if (m_ExceptionsVariable != null)
+			if (m_ExceptionsVariable != null && m_ExceptionsVariable.OffsetData != null && m_ExceptionsVariable.OffsetData.IsCorrect)
 			{
 				m_Part_SetValueAction.ExceptionsVarRef = m_ExceptionsVariable.Uri;
 			}

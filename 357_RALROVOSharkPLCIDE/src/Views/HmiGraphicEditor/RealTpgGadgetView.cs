@@ -292,8 +292,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 				}
 			}
 
-			// The exceptions link is taken without the offset check applied to the other links.
-			if (m_ExceptionsVariable != null)
+			if (m_ExceptionsVariable != null && m_ExceptionsVariable.OffsetData != null && m_ExceptionsVariable.OffsetData.IsCorrect)
 			{
 				m_Part_SetValueAction.ExceptionsVarRef		= m_ExceptionsVariable.Uri;
 			}

@@ -172,7 +172,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 }
             }
 
-            if (m_ExceptionsVariable != null)
+            if (m_ExceptionsVariable != null && m_ExceptionsVariable.OffsetData != null && (m_ExceptionsVariable.OffsetData.IsCorrect))
             {
                 m_Part_SetValueAction.ExceptionsVarRef = m_ExceptionsVariable.Uri;
             }
