@@ -439,7 +439,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 						var x = y.Element;
 						if (
 							x == null
-							&& x.Children.Any()
+							&& y.Children.Any()
 						)
 						{
 							continue;
