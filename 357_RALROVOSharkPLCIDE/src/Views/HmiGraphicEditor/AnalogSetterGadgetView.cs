@@ -235,14 +235,35 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
             m_Part_TextEvaluator.VariableReference = m_ValueVariable?.Uri;
 
-            // This removes the center panel from the layout that is about to be exported and never
-            // adds it back here. A later export or edit therefore sees a tree without it.
+            // This removes the center panel from the layout that is about to be exported. It is
+            // put back once the value is visible again.
             if (!ValueVisible)
             {
                 m_Part_InnerLayoutPanel.RemoveChild(m_Part_CenterLayoutPanel);
+                m_CenterLayoutPanelRemoved = true;
+            }
+            else
+            {
+                RestoreCenterLayoutPanel();
             }
 
             return m_Part_OuterLayoutPanel.WrappedItem;
+        }
+
+        void RestoreCenterLayoutPanel()
+        {
+            if (!m_CenterLayoutPanelRemoved)
+            {
+                return;
+            }
+
+            // The buttons are re-added after the center panel to keep the drawing order.
+            m_Part_InnerLayoutPanel.RemoveChild(m_Part_IncreaseImage);
+            m_Part_InnerLayoutPanel.RemoveChild(m_Part_DecreaseImage);
+            m_Part_InnerLayoutPanel.AddChild(m_Part_CenterLayoutPanel);
+            m_Part_InnerLayoutPanel.AddChild(m_Part_IncreaseImage);
+            m_Part_InnerLayoutPanel.AddChild(m_Part_DecreaseImage);
+            m_CenterLayoutPanelRemoved = false;
         }
 
         protected override void InitializeView()
@@ -641,6 +662,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 if (ValueVisible)
                 {
                     m_Part_CenterLayoutPanel.AddChild(m_Part_TextBlock);
+                    RestoreCenterLayoutPanel();
                 }
                 else
                 {
@@ -794,6 +816,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         LayoutPanelView m_Part_OuterLayoutPanel;
         LayoutPanelView m_Part_InnerLayoutPanel;
         LayoutPanelView m_Part_CenterLayoutPanel;
+        bool m_CenterLayoutPanelRemoved;
 
         TextBlockView m_Part_TextBlock;
         ImageView m_Part_IncreaseImage;
