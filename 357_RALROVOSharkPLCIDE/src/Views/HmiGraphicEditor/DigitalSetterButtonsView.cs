@@ -770,7 +770,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                     }
                     else
                     {
-                        ValueStateMapping[] mappings = null;
+                        ValueStateMapping[] mappings = new[] { new ValueStateMapping { Value = currentMapping.Value, State = StateMappingHelper.GetStateId(currentMapping, variableType, false) } };
                         setStateString = StateMappingHelper.GetStateId(currentMapping, variableType, false);
                         unsetStateString = currentMapping.IsDefaultState ? KNOWN_VALUE : DEFAULT_VALUE;
 
