@@ -104,9 +104,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 			Editor.ReclaimFocus = page;
 			// If deleting moved the active page, selection goes back to the page that handled the
 			// delete.
-			if (ActivePage != page)
+			var current = ActivePage;
+			if (current != page)
 			{
-				ActivePage.IsSelected = false;
+				if (current != null)
+					current.IsSelected = false;
 				page.IsSelected = true;
 			}
 		}
