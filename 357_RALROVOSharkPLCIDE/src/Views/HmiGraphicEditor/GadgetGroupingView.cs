@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             if (m_GadgetSubscriptions.TryGetValue(removed, out subscription))
             {
               subscription?.Dispose();
-              subscription = null;
+              m_GadgetSubscriptions.Remove(removed);
             }
               
             if (m_Children.Remove(removed))
@@ -178,7 +178,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             if (m_GadgetSubscriptions.TryGetValue(removed, out subscription))
             {
               subscription?.Dispose();
-              subscription = null;
+              m_GadgetSubscriptions.Remove(removed);
             }
               
             if (m_Children.Remove(removed))
