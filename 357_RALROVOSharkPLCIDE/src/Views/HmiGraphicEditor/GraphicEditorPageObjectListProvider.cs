@@ -265,11 +265,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
             if (args.Action == NotifyCollectionChangedAction.Reset)
             {
-                // Children is not cleared here, so every root item first takes its visible subtree
-                // out of FlatView before the flat list is emptied and rebuilt from the page.
-                foreach (GadgetObjectListItemView item in Children)
+                // Every root item is removed from Children, which takes its visible subtree out of
+                // FlatView and disposes it, before the flat list is emptied and rebuilt from the page.
+                foreach (GadgetObjectListItemView item in Children.ToList())
                 {
-                    item.RemoveSelfAndVisibleChildren(this);
+                    Children.Remove(item);
                 }
 
                 // Each RemoveSelfAndVisibleChildren call is expected to take that item and its
