@@ -71,13 +71,13 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 }
                 int highestZIndex = -1;
                 int containerInsertIndex = -1;
-                // find the index of the gadget with the highest z-index above the grouping
+                // find the index of the gadget with the lowest z-index above the grouping
                 for (int i = 0; i < base.WrappedItem.Gadgets.Count; i++)
                 {
                     GadgetBase g = base.WrappedItem.Gadgets[i];
 
                     int curZIndex = GadgetProperties.ZIndexProperty.Get(g);
-                    if (curZIndex > highestZIndex && groupingZIndex < curZIndex)
+                    if ((highestZIndex == -1 || curZIndex < highestZIndex) && groupingZIndex < curZIndex)
                     {
                         highestZIndex = curZIndex;
                         containerInsertIndex = i;
