@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                                                          .ThenBy(g => g.ZIndex)
                                                          .First();
                 var gadgetMiddle = firstSelectedGadget.Top + (firstSelectedGadget.Height / 2);
-                foreach (Definitions.HmiGraphicEditor.IGraphicGadgetView gadgetView in SelectedGadgets)
+                foreach (Definitions.HmiGraphicEditor.IGraphicGadgetView gadgetView in selectedGadgets)
                 {
                     // Centring by subtracting half of each gadget's own height keeps gadgets of
                     // different heights on one centre line.
