@@ -386,7 +386,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 						if(!alreadyPresent)
 						{
 							var view = m_GadgetViewFactory.CreateGadgetView(gadget, this);
-							Gadgets.Add(view);
+							if (view != null)
+								Gadgets.Add(view);
 						}
 					}
                 }
