@@ -299,9 +299,14 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         ChartMappings sourceChartMappings = chartMappingsProperty.Get(source);
         if (sourceChartMappings != null)
         {
+          if (m_NonPersistentPropertyHolder == null)
+          {
+            // without a holder there is no cache, so the source mappings are used as they are
+            ret = sourceChartMappings;
+          }
           // With no series there is nothing to rebind, so the source object is returned itself and
           // any cached copy and key are cleared.
-          if (!sourceChartMappings.SeriesCollection.Any())
+          else if (!sourceChartMappings.SeriesCollection.Any())
           {
             // only one possible sensible choice for mapping
             ret = sourceChartMappings;
