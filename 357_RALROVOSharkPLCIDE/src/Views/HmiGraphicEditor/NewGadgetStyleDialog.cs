@@ -105,12 +105,13 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         else
         {
           
-          // Setting each item's IsSelected does not call UpdateResult from here, so Result and
-          // PartialSelect are rebuilt only on a SourceStyles change.
+          // Setting each item's IsSelected does not call UpdateResult by itself, so Result and
+          // PartialSelect are rebuilt once after the loop.
           foreach (var item in m_UnusedGadgetStyles)
           {
             item.IsSelected = value.Value;
           }
+          UpdateResult();
         }
       }
     }
