@@ -130,6 +130,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 		{
 			base.OnWrappedItemPropertyChanged(propertyName);
 
+			if (propertyName.Equals(GadgetProperties.NameProperty.Name))
+				m_Part_SetValueAction.Title = Name;
+
 			if (propertyName.Equals(GadgetProperties.IntTpgStatesMappingProperty.Name))
 			{
 				// State definitions are rebuilt from the stored mappings, falling back to the

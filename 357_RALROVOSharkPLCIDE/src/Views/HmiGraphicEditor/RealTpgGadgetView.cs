@@ -332,6 +332,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 			if (propertyName.Equals(ItemProperties.NameProperty.Name))
 			{
 				m_Part_LayoutPanel.MetadataName			= this.Name;
+				m_Part_SetValueAction.Title				= this.Name;
 			}
 			if (propertyName.Equals(GadgetProperties.TooltipProperty.Name))
 			{

@@ -201,6 +201,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         {
             base.OnWrappedItemPropertyChanged(propertyName);
 
+            if (propertyName.Equals(GadgetProperties.NameProperty.Name))
+            {
+                m_Part_SetValueAction.Title = Name;
+            }
+
             // A changed state mapping rebuilds both the local copy and the runtime state
             // definitions. Null mappings fall back to the image-less defaults.
             if (propertyName.Equals(GadgetProperties.BoolTpgStatesMappingProperty.Name))
