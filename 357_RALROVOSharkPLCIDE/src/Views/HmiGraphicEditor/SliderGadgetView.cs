@@ -150,7 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 					m_IncrementImageResourceSubscription = m_IncrementImageResource.AddPropertyChangedHandler(obj =>
 					{
 						m_Part_IncreaseImage.Source = m_IncrementImageResource.Source;
-						UpdateImageSize(m_Part_IncreaseImage, ButtonSide, ContentHeight, value, IncreaseButtonStretch, ImageRotation.Degrees0);
+						UpdateImageSize(m_Part_IncreaseImage, CappedButtonWidth, CappedButtonHeight, value, IncreaseButtonStretch, ImageRotation.Degrees0);
 					}, nameof(HmiImageResource.Image));
 					m_Part_IncreaseImage.Source = m_IncrementImageResource.Source;
 				}
@@ -179,7 +179,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 					m_DecrementImageResourceSubscription = m_DecrementImageResource.AddPropertyChangedHandler(obj =>
 					{
 						m_Part_DecreaseImage.Source = m_DecrementImageResource.Source;
-						UpdateImageSize(m_Part_DecreaseImage, ButtonSide, ContentHeight, value, DecreaseButtonStretch, ImageRotation.Degrees0);
+						UpdateImageSize(m_Part_DecreaseImage, CappedButtonWidth, CappedButtonHeight, value, DecreaseButtonStretch, ImageRotation.Degrees0);
 					}, nameof(HmiImageResource.Image));
 					m_Part_DecreaseImage.Source = m_DecrementImageResource.Source;
 				}
@@ -473,6 +473,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 			// value
 			if (propertyName.Equals(GadgetProperties.VariableProperty.Name))
 			{
+				HmiLinkBase link = GadgetProperties.VariableProperty.Get(WrappedItem);
+				m_ValueVariable = link != null ? new LinkedVariable(GadgetProperties.VariableProperty, link, true) : null;
 				ElementaryType currentVariableType = VariableTypeSnapshot;
 				// Rebuild the slider only when the resolved type really changes, because a link
 				// edit to another variable of the same type needs no rebuild.
