@@ -578,7 +578,15 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
         protected virtual HmiElement CreateStateBackground(HmiGraphicStateMapping mapping, string backgroundColor, int contentWidth, int contentHeight)
         {
-            var backgroundBrush = System.Windows.Media.ColorConverter.ConvertFromString(mapping.BackgroundColor);
+            object backgroundBrush;
+            try
+            {
+                backgroundBrush = System.Windows.Media.ColorConverter.ConvertFromString(mapping.BackgroundColor);
+            }
+            catch (FormatException)
+            {
+                backgroundBrush = null;
+            }
             // Only a fully transparent alpha, A == 0, drops the rectangle; partly transparent
             // colours are kept.
             if (!(backgroundBrush is System.Windows.Media.Color) || ((System.Windows.Media.Color)backgroundBrush).A == 0)
