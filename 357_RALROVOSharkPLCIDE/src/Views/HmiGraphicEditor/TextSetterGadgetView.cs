@@ -184,7 +184,10 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 
             m_Part_TextValueEvaluator = new TextValueEvaluator() { StringFormat = this.StringFormat };
 
-            m_Part_TextBlock.WrappedItem.Evaluators.Add(m_Part_TextValueEvaluator);
+            if (ValueVisible)
+            {
+                m_Part_TextBlock.WrappedItem.Evaluators.Add(m_Part_TextValueEvaluator);
+            }
 
             m_Part_LayoutPanel = new LayoutPanelView(new LayoutPanel());
             m_Part_LayoutPanel.Width = Width;
@@ -196,13 +199,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             m_Part_LayoutPanel.AddChild(m_Part_BackgroundRectangle);
             m_Part_LayoutPanel.AddChild(m_Part_Image);
 
-            // The text block joins the panel only if the value is visible at this point. Toggling
-            // ValueVisible later changes only the evaluator and the text; it does not add or
-            // remove this child.
-            if (ValueVisible)
-            {
-                m_Part_LayoutPanel.AddChild(m_Part_TextBlock);
-            }
+            // The text block always joins the panel. Toggling ValueVisible later changes only the
+            // evaluator and the text; it does not add or remove this child.
+            m_Part_LayoutPanel.AddChild(m_Part_TextBlock);
 
             m_Part_LayoutPanel.Top = Top;
             m_Part_LayoutPanel.Left = Left;
@@ -240,7 +239,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             }
 
             //Tool tip updated
-            if (propertyName.Equals(GadgetProperties.NameProperty.Name))
+            if (propertyName.Equals(GadgetProperties.TooltipProperty.Name))
             {
                 m_Part_LayoutPanel.MetadataTooltip = Tooltip;
             }
