@@ -221,6 +221,11 @@ namespace RALROVO.JalmeDor.Domain.Client
 
         private static void PushDomainAccess(string uri, DomainClient domain)
         {
+            if (domain.State == CommunicationState.Faulted)
+            {
+                domain.Abort();
+                return;
+            }
             lock (m_UsedDomains)
             {
                 if (m_UsedDomains.TryGetValue(uri, out Stack<DomainClient> stack))
