@@ -212,7 +212,7 @@ namespace RALROVO.Core.Access.Client
                         ms.Write(chunk, 0, chunk.Length);
                     }
                     content = new Content(ms.ToArray());
-                    metadata = Metadata.Empty;
+                    metadata = fdi.Metadata;
                     this.LaunchProgressCallbackAndThrowIfActionIsCancelled(asyncResult, ms.Position, fdi.FileLength);
                 }
             }
@@ -230,7 +230,13 @@ namespace RALROVO.Core.Access.Client
                 throw e;
             }
             if (exception != null)
-                server.CancelDataTransfer(fdi.SessionId);
+            {
+                try
+                {
+                    server.CancelDataTransfer(fdi.SessionId);
+                }
+                catch (CommunicationException) { }
+            }
             return exception;
         }
 
@@ -279,7 +285,13 @@ namespace RALROVO.Core.Access.Client
                 throw e;
             }
             if (exception != null)
-                server.CancelDataTransfer(uploadSessionId);
+            {
+                try
+                {
+                    server.CancelDataTransfer(uploadSessionId);
+                }
+                catch (CommunicationException) { }
+            }
             return exception;
         }
         #endregion

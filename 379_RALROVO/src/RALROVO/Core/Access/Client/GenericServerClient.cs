@@ -196,7 +196,7 @@ namespace RALROVO.Core.Access.Client
       catch (CommunicationException ex) { ret = ex; }
       catch (Exception ex) { server.CancelDataTransfer(download.SessionId); throw ex; }
       if (ret != null)
-        server.CancelDataTransfer(download.SessionId);
+        try { server.CancelDataTransfer(download.SessionId); } catch (CommunicationException) { }
 
       return ret;
     }
@@ -234,7 +234,7 @@ namespace RALROVO.Core.Access.Client
       catch (CommunicationException ex) { ret = ex; }
       catch (Exception ex) { server.CancelDataTransfer(sessionId); throw ex; }
       if (ret != null)
-        server.CancelDataTransfer(sessionId);
+        try { server.CancelDataTransfer(sessionId); } catch (CommunicationException) { }
 
       return ret;
     }
