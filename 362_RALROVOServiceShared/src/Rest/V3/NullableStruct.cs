@@ -121,9 +121,19 @@ namespace RALROVO.Service.Shared.Rest.V3
 
         public override Boolean Equals (Object other)
         {
-            // Equality uses CompareTo, so two hollow instances are equal, and a hollow instance
-            // differs from a present default.
-            return other is NullableStruct<T> && CompareTo((NullableStruct<T>)other) == 0;
+            // Equality uses the default equality comparer, so two hollow instances are equal, and a
+            // hollow instance differs from a present default.
+            return other is NullableStruct<T> && EqualsCore((NullableStruct<T>)other);
+        }
+
+        private Boolean EqualsCore (NullableStruct<T> other)
+        {
+            if (m_HasValue != other.m_HasValue)
+            {
+                return false;
+            }
+
+            return !m_HasValue || EqualityComparer<T>.Default.Equals(m_Value, other.m_Value);
         }
 
         public override Int32 GetHashCode()
@@ -301,12 +311,12 @@ namespace RALROVO.Service.Shared.Rest.V3
 
         public static Boolean operator == (NullableStruct<T> value1, NullableStruct<T> value2)
         {
-            return value1.CompareTo(value2) == 0;
+            return value1.EqualsCore(value2);
         }
 
         public static Boolean operator != (NullableStruct<T> value1, NullableStruct<T> value2)
         {
-            return value1.CompareTo(value2) != 0;
+            return !value1.EqualsCore(value2);
         }
 
         public static Boolean operator > (NullableStruct<T> value1, NullableStruct<T> value2)
