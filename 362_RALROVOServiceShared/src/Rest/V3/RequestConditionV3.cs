@@ -93,10 +93,9 @@ namespace RALROVO.Service.Shared.Rest.V3
                 throw ApiExceptionV3.CreateInputErrorException("Specifying both 'condition' and 'conditions' is not allowed.");
             }
 
-            // When 'conditions' is non-null it wins, even if it is empty and 'condition' is set.
-            // The checks above make that case unreachable, so the single child is wrapped only
-            // when 'conditions' is absent.
-            var listOfConditions = abstractCondition.Conditions != null ? abstractCondition.Conditions : new List<RequestConditionV3> { abstractCondition.Condition! };
+            // A non-empty 'conditions' list is used as is; otherwise the single 'condition' child
+            // is wrapped in a list.
+            var listOfConditions = abstractCondition.Conditions != null && abstractCondition.Conditions.Count > 0 ? abstractCondition.Conditions : new List<RequestConditionV3> { abstractCondition.Condition! };
 
             var conditionLogic = new RequestConditionLogicV3
                                 {
