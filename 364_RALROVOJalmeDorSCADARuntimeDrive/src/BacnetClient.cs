@@ -732,20 +732,20 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client.DataTypes
             m_Hour = m_AnyHour ? 0 : m_Hour;
             m_Minute = m_AnyMinute ? 0 : m_Minute;
             m_Seconds = m_AnySeconds ? 0 : m_Seconds;
-            m_MiliSecs = m_AnyMiliSecs ? 0 : m_MiliSecs;
+            m_MiliSecs = m_AnyMiliSecs ? 0 : m_MiliSecs * 10;
 
             return 5;
         }
 
         public int Encode(BacnetClient client, byte[] value, int offset)
         {
-            // 0xB4 is application tag 11 (Time) with a length of 4. The fourth byte is stored as
-            // given.
+            // 0xB4 is application tag 11 (Time) with a length of 4. The fourth byte holds
+            // hundredths of a second.
             value[offset] = 0xb4;
             value[offset + 1] = (byte)(m_AnyHour ? 0xff : m_Hour);
             value[offset + 2] = (byte)(m_AnyMinute ? 0xff : m_Minute);
             value[offset + 3] = (byte)(m_AnySeconds ? 0xff : m_Seconds);
-            value[offset + 4] = (byte)(m_AnyMiliSecs ? 0xff : m_MiliSecs);
+            value[offset + 4] = (byte)(m_AnyMiliSecs ? 0xff : m_MiliSecs / 10);
             return 5;
         }
 
@@ -812,8 +812,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client.DataTypes
 
             // Built from the decoded parts. Wildcard date parts have already been turned into
             // defaults, so this cannot fail for them.
-            m_DateTime = new DateTime(m_BacnetDate.Year, m_BacnetDate.Month, m_BacnetDate.Day,
-                m_BacnetTime.Hour, m_BacnetTime.Minute, m_BacnetTime.Seconds, m_BacnetTime.MiliSecs);
+            try
+            {
+                m_DateTime = new DateTime(m_BacnetDate.Year, m_BacnetDate.Month, m_BacnetDate.Day,
+                    m_BacnetTime.Hour, m_BacnetTime.Minute, m_BacnetTime.Seconds, m_BacnetTime.MiliSecs);
+            }
+            catch (ArgumentOutOfRangeException) { }
             return offset;
         }
 
