@@ -49,6 +49,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         /// <param name="arg">(Optional) An object that will be sent as an argument to the callbackFunction</param>
         public static void EnumerateDeviceObjects(BacnetClient client, BacnetDevice device, int RootObject, int PropertyId, string path, BacnetEnumerateCallback callbackFunction, object arg)
         {
+            EnumerateDeviceObjects(client, device, RootObject, PropertyId, path, callbackFunction, arg, new HashSet<int>());
+        }
+
+        private static void EnumerateDeviceObjects(BacnetClient client, BacnetDevice device, int RootObject, int PropertyId, string path, BacnetEnumerateCallback callbackFunction, object arg, HashSet<int> visited)
+        {
             // An empty path falls back to the device name so nested paths start with it; a null
             // path is left as is.
             if (path == "")
@@ -64,7 +69,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                     // The callback fires for every listed object before any recursion into it, so
                     // parents are reported before their children.
                     if (callbackFunction != null) callbackFunction(client, device, objectId, path, arg);
-                    if ((objectType == BacnetObject.SiemensHiearchy) || (objectType == BacnetObject.SiemensBlock))
+                    if (((objectType == BacnetObject.SiemensHiearchy) || (objectType == BacnetObject.SiemensBlock)) && visited.Add(objectId))
                     {
                         List<BacnetFullAddress> propertyIds = new List<BacnetFullAddress>();
                         propertyIds.Add(new BacnetFullAddress(device, objectId, BacnetProperty.ObjectName, BacnetValueType.Null, typeof(string), -1));
@@ -75,11 +80,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                         if (ret != null)
                         {
                             string _path = path + "." + SafeValue(ret[1], SafeValue(ret[0], ""));
-                            // Recurses without tracking visited objects, so the depth depends
-                            // entirely on the device's tree.
-                            EnumerateDeviceObjects(client, device, objectId, (int)BacnetProperty.PropSubordinateList, _path, callbackFunction, arg);
+                            // Recurses into each hierarchy or block object only once, tracked in
+                            // visited.
+                            EnumerateDeviceObjects(client, device, objectId, (int)BacnetProperty.PropSubordinateList, _path, callbackFunction, arg, visited);
                             if (objectType == BacnetObject.SiemensBlock)
-                                EnumerateDeviceObjects(client, device, objectId, (int)BacnetProperty.PropHierarchicalParent, _path, callbackFunction, arg);
+                                EnumerateDeviceObjects(client, device, objectId, (int)BacnetProperty.PropHierarchicalParent, _path, callbackFunction, arg, visited);
                         }
                     }
                 }
