@@ -76,7 +76,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client {
         
         public long NeuronId {
             get { return (m_Address & (0x0000ffffffffffff)); }
-            set { m_Address = (m_Address & (0x0000ffffffffffff)) | value; }
+            set { m_Address = (m_Address & (0x00ff000000000000)) | (value & (0x0000ffffffffffff)); }
         }
         
         public string AddressString {
