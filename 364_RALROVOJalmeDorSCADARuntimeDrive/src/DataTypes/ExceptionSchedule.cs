@@ -174,7 +174,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client.DataTypes
                             item.Type = ExceptionScheduleItemType.CalendarEntry;
                             item.CalendarEntry = new DateListItem();
                             retVal++;
-                            retVal += item.CalendarEntry.Decode(client, value, retVal, valueLength - retVal);
+                            retVal += item.CalendarEntry.Decode(client, value, retVal, endPos - retVal);
                             retVal++;
                             break;
                         // Calendar object reference
