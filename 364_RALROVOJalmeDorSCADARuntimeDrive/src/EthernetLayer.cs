@@ -90,7 +90,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client {
                     int packetApduPosition = Functions.GetPacketAPDUPos(Buffer);
                     int apduOffset = packetApduPosition + 4;//segmental offset
                     int apduLength = Length - apduOffset;
-                    int[] segmentOffset = new int[16];
+                    int[] segmentOffset = new int[256];
                     byte segments = 0;
                     byte segmentCount = 0;
                     byte localWindowSize = 4;
@@ -398,6 +398,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client {
                         byte[] copy = new byte[pduLen];
                         Array.Copy(packet, copy, pduLen);
 
+                        lock (m_PacketQueue) {
                         m_PacketQueue.Add(copy);
                         try {
                             if (m_PacketQueue.Count > m_MaxPacketQueueLength) {
@@ -407,13 +408,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client {
                         catch {
 
                         }
+                        }
                     }
                 }
                 catch (Exception) {
                 }
                 Thread.Sleep(50);
             }
-            m_PacketQueue.Clear();
+            lock (m_PacketQueue) { m_PacketQueue.Clear(); }
         }
 
         private int ReceivePacket(ref byte[] packet, ref BacnetNetworkAddress sender, object type, object service, int invokeId, int timeout) {
@@ -421,6 +423,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client {
             int loops = (int)((ts.TotalMilliseconds / 10));
             while (loops-- > 0) {
                 //try till timeout
+                lock (m_PacketQueue) {
                 for (int i = 0; i < m_PacketQueue.Count; i++) {
                     if (m_PacketQueue[i] != null) {
                         int packetApduPos = Functions.GetPacketAPDUPos(m_PacketQueue[i]);
@@ -451,6 +454,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client {
                             }
                         }
                     }
+                }
                 }
                 Thread.Sleep(10);
             }
