@@ -51,7 +51,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client {
                 IPHostEntry hostInfo = Dns.GetHostEntry(host);
                 IPAddress[] addresses = hostInfo.AddressList;
                 if (addresses.Length > 0) {
-                    //use the first one
+                    //use the first IPv4 one, else the first one
+                    foreach (IPAddress address in addresses) {
+                        if (address.AddressFamily == AddressFamily.InterNetwork) {
+                            return address;
+                        }
+                    }
                     return addresses[0];
                 }
             } catch (Exception) {
