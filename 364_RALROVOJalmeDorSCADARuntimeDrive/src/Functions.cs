@@ -350,7 +350,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                         bacnetAddress.SubnetId = packet[pos + 3];
                         for (int i = 0; i < 6; i++)
                         {
-                            bacnetAddress.NeuronId = (bacnetAddress.NeuronId | (packet[pos + i + 4] << (i * 8)));
+                            bacnetAddress.NeuronId <<= 8;
+                            bacnetAddress.NeuronId |= packet[pos + 9 - i];
                         }
                         break;
                 }
