@@ -249,6 +249,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                 int start_index = 0;
 
                 pending_infos.Clear();
+                current_address = null;
 
                 // This pass gathers all requests for one address into pending_infos; the first
                 // remaining entry fixes the address and entries for other devices are skipped for
@@ -257,8 +258,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                 {
                     BacnetNetworkAddress addr = local_infos[start_index].NetworkAddress;
 
-                    // current_address keeps its value from the previous pass, so later passes only
-                    // take requests that share that address.
+                    // current_address is set by the first entry taken in this pass, so the pass
+                    // only takes requests that share that address.
                     if ((current_address != null) && (!addr.Compare(current_address)))
                     {
                         start_index++;
@@ -455,11 +456,20 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                     ObjectsPropertiesDevice objects2 = result[props[0].NetworkAddress];
                     Dictionary<string, int> list2 = new Dictionary<string, int>();
 
-                    for (int i = 0; i < objects2.Count; i++)
+                    for (int i = 0; i < objects.Count; i++)
                     {
+                        int objId = (int)objects[i];
+                        if (!objects2.ContainsKey(objId))
+                        {
+                            continue;
+                        }
+                        string name = (string)objects2[objId][BacnetProperty.ObjectName].Value;
+                        if (name == null)
+                        {
+                            continue;
+                        }
                         // A duplicate object name makes Add throw.
-                        list2.Add((string)objects2[(int)objects[i]][BacnetProperty.ObjectName].Value,
-                            (int)objects[i]);
+                        list2.Add(name, objId);
                     }
 
                     return list2;
