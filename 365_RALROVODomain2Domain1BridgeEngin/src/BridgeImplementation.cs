@@ -1194,6 +1194,9 @@ namespace RALROVO.Domain2.Domain1Bridge.Engine
                     }
                 }
 
+                //logout
+                this.LogoutToken(token, callId);
+
                 if (user != null)
                 {
                     if (fillGroups)
