@@ -183,8 +183,9 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
                             }
                         });
 
-                        // Stays null if this call only waited while another call loaded the data.
-                        return result;
+                        // If this call only waited while another call loaded the data, the loaded
+                        // copy is read here.
+                        return result ?? GetLoadedTransactionData(transaction, auditMessageCtx, filter, orderBy, pageFrom, pageTo);
                     }
                 }
 
@@ -247,8 +248,9 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
                         }
                     }); 
 
-                    // Null when another call performed the load while this one waited.
-                    return result;
+                    // When another call performed the load while this one waited, the loaded copy
+                    // is read here.
+                    return result ?? GetLoadedTransactionData(transaction, auditMessageCtx, filter, orderBy, pageFrom, pageTo);
                 }
 
                 return await GetData_CurrentPublicState(filter, transaction, auditMessageCtx, orderBy, pageFrom, pageTo);
@@ -285,7 +287,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 
                 // Stores a copy, so later changes by the caller to its own instance do not reach
                 // the cache.
-                RegisterDataUnderTransactionChanger(transaction, DbTableBaseHelper.DataOperationType.Insert, null, null, new[] { (T)recordToInsert.Copy() }, auditMessageCtx);
+                RegisterDataUnderTransactionChanger(transaction, DbTableBaseHelper.DataOperationType.Insert, null, null, new[] { (T)recordToInsert.Copy() }.Select(x => x.Copy()).OfType<T>(), auditMessageCtx);
             }
             finally
             {
@@ -569,6 +571,28 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
             finally
             {
                 TimePerformanceVer2.GetInstance.Stop(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, diagKey);
+            }
+        }
+
+        /// <summary>
+        /// Returns the loaded private copy of the transaction, or null when it is not loaded.
+        /// </summary>
+        private List<T> GetLoadedTransactionData(String transaction, AuditMessageCtx auditMessageCtx, Predicate<T> filter,
+                                      Func<IEnumerable<T>, IEnumerable<T>> orderBy, uint? pageFrom, uint? pageTo)
+        {
+            m_AllDataLock.EnterReadLock();
+            try
+            {
+                List<T> loaded;
+                if (m_TransactionData.TryGetValue(transaction, out loaded) && loaded != null)
+                {
+                    return GetData_NeedToReadLock(auditMessageCtx, loaded, filter, orderBy, pageFrom, pageTo);
+                }
+                return null;
+            }
+            finally
+            {
+                m_AllDataLock.ExitReadLock();
             }
         }
 
