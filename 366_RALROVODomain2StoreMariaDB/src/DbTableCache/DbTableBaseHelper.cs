@@ -104,6 +104,11 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 						// with no operator is compared with "=". Only the six listed operators are
 						// recognized, and any other text that follows the prefix is treated as
 						// "=".
+						if ((filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=")) && filterItem.Value.IndexOf(' ') < 0)
+						{
+							logger.LogWarning($"Operator in filter must be followed by a space. Value: {filterItem.Value}, Name: {typeAndName.Item2}");
+							continue;
+						}
 						string operationNum = filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=") ? filterItem.Value.Substring(0, filterItem.Value.IndexOf(' ')) : "=";
 						string value2Num = filterItem.Value.Substring(filterItem.Value.IndexOf(' ') + 1);
 
@@ -174,6 +179,11 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 						break;
 
 					case PredicateSupportedType._enum:
+						if ((filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=")) && filterItem.Value.IndexOf(' ') < 0)
+						{
+							logger.LogWarning($"Operator in filter must be followed by a space. Value: {filterItem.Value}, Name: {typeAndName.Item2}");
+							continue;
+						}
 						string operationEnum = filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=") ? filterItem.Value.Substring(0, filterItem.Value.IndexOf(' ')) : "=";
 						string value2 = filterItem.Value.Substring(filterItem.Value.IndexOf(' ') + 1);
 						bool okQ = false;
@@ -274,8 +284,13 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 						break;
 
 					case PredicateSupportedType._dateTime:
+						if ((filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=")) && filterItem.Value.IndexOf(' ') < 0)
+						{
+							logger.LogWarning($"Operator in filter must be followed by a space. Value: {filterItem.Value}, Name: {typeAndName.Item2}");
+							continue;
+						}
 						string operationDt = filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=") ? filterItem.Value.Substring(0, filterItem.Value.IndexOf(' ')) : "=";
-						string value2Dt = filterItem.Value.Substring(filterItem.Value.IndexOf(' ') + 1);
+						string value2Dt = filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=") ? filterItem.Value.Substring(filterItem.Value.IndexOf(' ') + 1) : filterItem.Value;
 						// If parsing fails, the compare value stays at DateTime.MinValue, and the
 						// predicate is still added. DateTime.TryParse uses the current culture.
 						DateTime value2Dt2 = new DateTime();
