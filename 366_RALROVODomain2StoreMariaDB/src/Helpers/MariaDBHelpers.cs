@@ -23,7 +23,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
             {
                 // When the value holds filter characters it is matched both exactly and as a LIKE
                 // pattern, so the same value works either way.
-                return new Tuple<string, MySqlParameter>(string.Format(" and ({0} = @filter_{0} or {0} like @filter_{0})", key), new MySqlParameter("@filter_" + key, Filter_HandleEscapeChars(value)));
+                return new Tuple<string, MySqlParameter>(string.Format(" and ({0} = @filter_{0} or {0} like @filter_{0})", key), new MySqlParameter("@filter_" + key, Filter_HandleEscapeChars(value, true)));
             }
             return new Tuple<string, MySqlParameter>(string.Format(" and {0} = @filter_{0}", key), new MySqlParameter("@filter_" + key, Filter_HandleEscapeChars(value)));
         }
@@ -57,7 +57,7 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
         internal static Tuple<string, MySqlParameter> GetFilterDateParam(string key, string value)
         {
             if (
-                DataModelHelpers.TryParseDateTime(value.Substring(value.IndexOf(' ') + 1), out DateTime datum))
+                DataModelHelpers.TryParseDateTime(value.StartsWith("=") || value.StartsWith(">") || value.StartsWith("<") ? value.Substring(value.IndexOf(' ') + 1) : value, out DateTime datum))
             {
                 return new Tuple<string, MySqlParameter>(
                     string.Format(" and {0}{1}@filter_{0}", key, GetFilterOperator(key, value)),
@@ -70,17 +70,17 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
         
         /// <summary>
         /// Turns '/' escapes into backslash escapes: "//" becomes a literal '/', "/_" and "/%" keep
-        /// '_' and '%' as escaped characters, and a quote gets a backslash. Placeholder strings
-        /// keep earlier swaps safe from the later Replace calls, so the order of the calls matters.
+        /// '_' and '%' as escaped characters for LIKE (as plain characters otherwise), and a quote
+        /// stays as it is. Placeholder strings keep earlier swaps safe from the later Replace calls,
+        /// so the order of the calls matters.
         /// </summary>
-        private static string Filter_HandleEscapeChars(string filter)
+        private static string Filter_HandleEscapeChars(string filter, bool forLike = false)
         {
             if (filter.Contains('/') || filter.Contains('\\') || filter.Contains('\''))
             {
                 var replaceChar1 = Guid.Parse("{592CEC8E-5056-4826-9126-999D5C70CEE5}").ToString();
                 var replaceChar2 = Guid.Parse("{9159FF3E-4922-4104-BAEC-2AC96A508108}").ToString();
                 var replaceChar3 = Guid.Parse("{2930BBD5-7E29-4926-8260-80B2EBC922DB}").ToString();
-                var replaceStr = '\'';
                 var replaceStr2 = '\\';
                 var replaceStr3 = '%';
 
@@ -88,9 +88,8 @@ namespace RALROVO.Domain2.Store.MariaDB.Helpers
                     .Replace("/_", replaceChar2)
                     .Replace($"/{replaceStr3}",
                         replaceChar3)
-                    .Replace(replaceStr.ToString(), $"{replaceStr2}{replaceStr}")
-                    .Replace('/', replaceStr2).Replace(replaceChar3, replaceStr3.ToString())
-                    .Replace(replaceChar2, '_'.ToString()).Replace(replaceChar1, '/'.ToString());
+                    .Replace('/', replaceStr2).Replace(replaceChar3, forLike ? $"{replaceStr2}{replaceStr3}" : replaceStr3.ToString())
+                    .Replace(replaceChar2, forLike ? $"{replaceStr2}_" : "_").Replace(replaceChar1, '/'.ToString());
             }
             return filter;
         }
