@@ -95,7 +95,7 @@ namespace RALROVO.Domain2.Store.MariaDB
             // and an incoming 3 store 3, while an incoming 0 leaves 1 in place.
             void addOrUpdateDictionary(Guid userId, Guid userDomain, DomainInfoRoleKeys_Role role, Dictionary<Guid, DomainInfoRoleKeys_Role> sourceDictionary)
             {
-                if (domainGuid != userDomain)
+                if (domainGuid == userDomain)
                 {
                     if (sourceDictionary.ContainsKey(userId))
                     {
