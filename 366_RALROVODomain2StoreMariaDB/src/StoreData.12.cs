@@ -935,7 +935,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         result.Add(resultUser);
                     }
                 }
-                return null;
+                return new Tuple<List<Domain2.Shared.DataModel.UserInfo>, Dictionary<DomainInfoRoleKeys_Role, Dictionary<Guid, List<Tuple<Guid, DomainInfoRoleKeys_Role>>>>>(result, null);
             }
             catch (DomainException)
             {
