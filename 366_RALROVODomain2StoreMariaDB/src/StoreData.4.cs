@@ -100,6 +100,10 @@ namespace RALROVO.Domain2.Store.MariaDB
                         // The owning domain is set from the view row. The parent, child and
                         // external-domain logic compares on this value.
                         group.OwnerContext_Domain = dbGroup.Domain;
+                        if (includingDomainInfoDetail)
+                        {
+                            group.DomainInfoRole.DomainInfo = (await GetDomainInfoDetailAsync(dbGroup.Domain, null, null, null, null, transactionName, auditMessageCtx))[0];
+                        }
                         ret.Add(group);
                     }
 
