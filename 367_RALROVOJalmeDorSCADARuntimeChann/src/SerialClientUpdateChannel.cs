@@ -190,7 +190,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
         }
 
         /// <summary>
-        /// Errors are swallowed, so a failed write looks like success. The monitor event fires only
+        /// Errors are raised as ClientDataUpdateChannelException. The monitor event fires only
         /// after the port accepted the whole buffer.
         /// </summary>
         public void Write(byte[] buffer, int offset, int length)
@@ -201,8 +201,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels
                 if( PortMonitorActive )
                     LaunchDataTransmissionEvent(new TransmittedDataDescription(TransmittedDataDirection.SentData, buffer, offset, length));
             }
-            catch
+            catch (Exception ex)
             {
+                throw new ClientDataUpdateChannelException(ex.Message, ex);
             }
         }
 
