@@ -27,13 +27,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 
     public override string Name { get { return "KBUSLink"; } }
 
-    public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols;
+    public override IEnumerable<Protocol> SupportedCoProtocols =>
+      m_SupportedCoProtocols ?? (m_SupportedCoProtocols = new Protocol[] { KbusProtocol.Key });
 
     /// <summary>
-    /// Only KbusProtocol can run on top of this link. This field is initialised before Key, since
-    /// instance field initialisers run inside the constructor called by Key's initialiser.
+    /// Only KbusProtocol can run on top of this link. This field is filled on first access, after
+    /// both protocols' static setup has completed.
     /// </summary>
-    private Protocol[] m_SupportedCoProtocols = new Protocol[] { KbusProtocol.Key };
+    private Protocol[] m_SupportedCoProtocols = null;
 
     /// <summary>
     /// A shared singleton. Other code reads Key.Name and uses it as a co-protocol entry.
