@@ -201,6 +201,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 result[slotNumber].Add(kRegister, 0);
                             }
+                            var byteOffset = offset;
                             for (int i = 0; i < rangeCnt; i++)
                             {
                                 // Each iteration takes byte i of the value (bits 8*i..8*i+7) and
@@ -211,8 +212,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 // the cast. Bits are ORed, so several properties that share one
                                 // register combine, and overlapping bits are never cleared.
                                 result[slotNumber][kRegister] |=
-                                    (ushort) (((calculatedValue >> (i << 3)) & 0xFF) << (offset * 8));
-                                offset++;
+                                    (ushort) (((calculatedValue >> (i << 3)) & 0xFF) << (byteOffset * 8));
+                                byteOffset++;
                             }
                         }
                     }
@@ -511,8 +512,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             var stType = SolutionModel.DataPointProperties.TypeProperty.Get(dataPoint);
             if (stType == null || !(stType.Element is ElementaryType))
+            {
                 DeployTask.EmitError(deployParams.Controller, new[] {dataPoint},
                     GT._("Unknown or invalid assigned ST type"));
+                deployParams.ContainsError = true;
+            }
             var elementaryType = stType?.Element as ElementaryType;
             if (elementaryType != null)
             {
