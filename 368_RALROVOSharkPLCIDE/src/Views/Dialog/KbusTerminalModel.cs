@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			}
 		}
 
-		public bool CanBeImported => WrappedItem.CompatiblePrototypes.Any();
+		public bool CanBeImported => (WrappedItem.CompatiblePrototypes ?? Enumerable.Empty<Item>()).Any();
 
 		public uint Position => WrappedItem.Position;
 
@@ -107,7 +107,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			// The list is built with release-status prototypes only, which matches the dialog's
 			// UseOnlyReleaseStatus default of true.
 			terminal.FillCompatiblePrototypes(true);
-			m_CompatiblePrototypesView = terminal.CompatiblePrototypes.Select((Item x) => new KbusCompatiblePrototypeView(x)).ToArray();
+			m_CompatiblePrototypesView = (terminal.CompatiblePrototypes ?? Enumerable.Empty<Item>()).Select((Item x) => new KbusCompatiblePrototypeView(x)).ToArray();
 			// Picks the view that wraps the model's selection. This is the last prototype unless
 			// one was already chosen.
 			m_SelectedPrototype = m_CompatiblePrototypesView.FirstOrDefault((KbusCompatiblePrototypeView x) => x.WrappedItem == terminal.SelectedPrototype);
@@ -120,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 				WrappedItem.FillCompatiblePrototypes(useOnlyReleaseStatus);
 				// New view wrappers are created, so the old selection has to be looked up again by
 				// its wrapped item.
-				m_CompatiblePrototypesView = WrappedItem.CompatiblePrototypes.Select((Item x) => new KbusCompatiblePrototypeView(x)).ToArray();
+				m_CompatiblePrototypesView = (WrappedItem.CompatiblePrototypes ?? Enumerable.Empty<Item>()).Select((Item x) => new KbusCompatiblePrototypeView(x)).ToArray();
 				RaisePropertyChanged("CompatiblePrototypes");
 				SelectedPrototype = m_CompatiblePrototypesView.FirstOrDefault((KbusCompatiblePrototypeView x) => x.WrappedItem == WrappedItem.SelectedPrototype);
 				RaisePropertyChanged("CanBeImported");
