@@ -149,17 +149,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                         // in the getters.
                         reference = variableModel.GetMetadataRef();
                     }
-                    else if (fbdPort.Node != null)
+                    else
                     {
-                        var nodeModel = fbdPort.Node.GetVariableModel();
-                        // A resolved node that is not inside a Program leaves reference null
-                        // rather than falling back to the library element as the getters do.
-                        if (nodeModel != null && nodeModel.IsResolved)
+                        var nodeModel = fbdPort.Node != null ? fbdPort.Node.GetVariableModel() : null;
+                        // A resolved node inside a Program is watched through the port's own
+                        // metadata; otherwise the library element is used, as in the getters.
+                        if (nodeModel != null && nodeModel.IsResolved && nodeModel.Element.Variable.GetFurthestNonNamespaceParent() is Compiler.STLib.Program)
                         {
-                            if (nodeModel.Element.Variable.GetFurthestNonNamespaceParent() is Compiler.STLib.Program)
-                                reference = variableModel.GetMetadataRef();
+                            reference = variableModel.GetMetadataRef();
                         }
-                        else if (nodeModel != null)
+                        else if (nodeModel != null && !nodeModel.IsResolved)
                         {
                             // The node's model is not yet resolved, so the subscription waits on
                             // it before the Program check can be made.
@@ -167,8 +166,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                         }
                         else
                         {
-                            // Only reached when the port has a node but that node has no variable
-                            // model; a port without a node leaves reference null.
+                            // Reached when the port has no node, the node has no variable model,
+                            // or the resolved node is not inside a Program.
                             var libraryElementRef = variable.GetRefSafe();
                             if (libraryElementRef == null)
                                 return null;
