@@ -850,7 +850,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             codeExtent2NodeMap.Add(currentLine, node);
           }
 
-          i += guid_strlen;
+          i += guid_strlen - 1;
         }
       }
 
@@ -1163,9 +1163,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                                                                   : new FieldDefinition(argnode.Call, LocalDefinitionKind.Local, null))
                                 : tempNeeded;
 
-                // Prefers the source's dynamic output array port over the single connected port.
+                // A dynamic output element maps to the source's dynamic output array port.
                 arg.argport = (connectedPort != null && argtemp == null)
-                                ? (argnode.GetSet == null ? (argnode.GetDynamicOutputArrayPort() ?? connectedPort) : null)
+                                ? (argnode.GetSet == null ? (connectedPort.GetIsDynamicOutput() ? argnode.GetDynamicOutputArrayPort() : connectedPort) : null)
                                 : null;
 
 
