@@ -596,8 +596,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 
             var cucparts = Compiler.ParseName(chunk.CodeUnitChunk.FullName);
-            var cuc_viprefix = parts.Take(parts.Length - 1).ToArray();
-            var cuc_viprefixname = viprefix.AsIdentifier();
+            var cuc_viprefix = cucparts.ToArray();
+            var cuc_viprefixname = cuc_viprefix.AsIdentifier();
 
 
             return viprefixname.Equals(cuc_viprefixname);
@@ -1148,7 +1148,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // name. They are ordered by how many ports in other code units use them in turn,
                 // so the most-used ports come first.
                 var portsToProcess = graphs.SelectMany(g => g.Ports)
-                    .Where(p => chunks.FirstOrDefault(c => c.Item1.Original.GetNameIdentifier().Equals(p.Variable.GetNameIdentifier())) != null && p.GetIsPublicInputOutput())
+                    .Where(p => p.Variable != null && chunks.FirstOrDefault(c => c.Item1.Original.GetNameIdentifier().Equals(p.Variable.GetNameIdentifier())) != null && p.GetIsPublicInputOutput())
                     .OrderByDescending(p => GetAllPortsThatUsePublicInOutVariable(p.CreatePublicPortFullName(), p.GetCodeUnit(), externalPortMap, 1).Count())
                     .ToArray();
 
