@@ -23,6 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 		/// Starts at -1 so that the first lookup misses, unless a selection happens to hash to -1.
 		/// </summary>
 		static int m_PreviousHash = -1;
+		static List<object> m_PreviousTargets;
 
 		/// <summary>
 		/// Called when the properties change. It drops the cache and the subscription together, so
@@ -41,6 +42,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 			}
 		}
 
+		static bool SameTargets(object[] targets, List<object> previous)
+		{
+			if(previous == null || targets.Length != previous.Count) return false;
+			var rest = new List<object>(previous);
+			foreach(var x in targets) if(!rest.Remove(x)) return false;
+			return true;
+		}
+
 		/// <summary>
 		/// Non-editable PG settings
 		/// Single large entry to reduce config
@@ -52,8 +61,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 			{
 				if(targets.Length > 0 && targets[0] is CodeModel.VariableModel)
 				{
-					// The selection is identified by XOR-ing the hashes of its targets. The same
-					// set in any order gives the same key, and so can two different sets.
+					// The selection is identified by XOR-ing the hashes of its targets, so the same
+					// set in any order gives the same key; the targets themselves are compared too.
 					int hash = targets[0].GetHashCode();
 					for(int i = 1; i < targets.Length; i++)
 					{
@@ -72,7 +81,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 					IEnumerable<PropertyDefinitionBase> result = null;
 					lock(m_Locker)
 					{
-						if(hash == m_PreviousHash)
+						if(hash == m_PreviousHash && SameTargets(targets, m_PreviousTargets))
 						{
 							result = m_CachedResult;
 						}
@@ -91,6 +100,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 						{
 							m_CachedResult = result;
 							m_PreviousHash = hash;
+							m_PreviousTargets = new List<object>(targets);
 						}
 
 						// When GetProperties returns null, this returns the previous cache, which

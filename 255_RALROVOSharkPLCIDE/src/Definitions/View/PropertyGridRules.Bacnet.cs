@@ -43,6 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         #region Property generator
 
         static int m_PreviousHash;
+        static List<object> m_PreviousTargets;
         static IEnumerable<PropertyDefinitionBase> m_CachedResult;
         static IDisposable m_Subscription;
 
@@ -54,8 +55,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     return VariablePropertyManager.EmptyProperties;
 
                 // The cache key XORs the hash codes of all selected targets, so the same set in
-                // any order gives the same key. Two different selections can collide. Selecting
-                // the same object twice cancels out: A^A is 0.
+                // any order gives the same key. Two different selections can collide (A^A is 0),
+                // so the targets themselves are compared too.
                 int curHash = targets[0].GetHashCode();
                 for (int i = 1; i < targets.Length; i++)
                     curHash ^= targets[i].GetHashCode();
@@ -69,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 // A matching hash reuses the cached list and keeps the current subscription. A
                 // different hash first drops the old subscription, because the list is about to be
                 // rebuilt for a new selection.
-                if (curHash == m_PreviousHash)
+                if (curHash == m_PreviousHash && SameTargets(targets, m_PreviousTargets))
                     result = m_CachedResult;
                 else if (m_Subscription != null)
                 {
@@ -120,9 +121,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 // never pairs one selection's hash with another selection's list.
                 m_CachedResult = result;
                 m_PreviousHash = curHash;
+                m_PreviousTargets = new List<object>(targets);
                 Monitor.Exit(m_Locker);
                 return m_CachedResult;
             });
+
+        static bool SameTargets(object[] targets, List<object> previous)
+        {
+            if (previous == null || targets.Length != previous.Count) return false;
+            var rest = new List<object>(previous);
+            foreach (var x in targets) if (!rest.Remove(x)) return false;
+            return true;
+        }
 
         /// <summary>
         /// This matches the three entries per controller written above.

@@ -20,6 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         /// -1 marks that nothing has been cached yet.
         /// </summary>
         private static int m_PreviousHash = -1;
+        private static List<object> m_PreviousItems;
         private static IEnumerable<RALROVO.ApplicationModel.Infrastructure.Document.PropertyDefinitionBase> m_CachedResult;
         private static IDisposable m_InvalidatedSubscription;
 
@@ -39,6 +40,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             }
 
             System.Threading.Monitor.Exit(m_Locker);
+        }
+
+        private static bool SameItems(List<object> a, List<object> b)
+        {
+            if (b == null || a.Count != b.Count) return false;
+            List<object> rest = new List<object>(b);
+            foreach (var x in a) if (!rest.Remove(x)) return false;
+            return true;
         }
 
         #region Entry Point
@@ -94,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         // A matching hash with a cache cleared by OnInvalidated falls through and
                         // rebuilds. A different selection drops the old subscription so it can no
                         // longer clear the new cache.
-                        if (hash == m_PreviousHash)
+                        if (hash == m_PreviousHash && SameItems(prime, m_PreviousItems))
                             enumerator = m_CachedResult;
                         else if (m_InvalidatedSubscription != null)
                         {
@@ -118,6 +127,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         {
                             m_CachedResult = enumerator;
                             m_PreviousHash = hash;
+                            m_PreviousItems = prime;
                         }
 
                         System.Threading.Monitor.Exit(m_Locker);
