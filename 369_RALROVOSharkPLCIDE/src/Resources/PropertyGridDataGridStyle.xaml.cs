@@ -33,8 +33,15 @@ namespace RALROVO.SharkPLC.IDE.Resources
                 // and sort descriptions of a ListCollectionView is rejected while one is open.
                 if (view is ListCollectionView listView && (listView.IsAddingNew || listView.IsEditingItem))
                 {
-                    listView.CommitEdit();
-                    listView.CancelEdit();
+                    if (listView.IsAddingNew)
+                    {
+                        listView.CommitNew();
+                    }
+
+                    if (listView.IsEditingItem)
+                    {
+                        listView.CommitEdit();
+                    }
                 }
 
                 // Clearing first keeps repeated calls from stacking duplicate descriptions.
@@ -56,11 +63,19 @@ namespace RALROVO.SharkPLC.IDE.Resources
                     ListSortDirection.Ascending));
             };
 
-            // This handler is attached on every Loaded event, so a grid that loads more than once
-            // gets one more handler each time.
-            DependencyPropertyDescriptor
-                .FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid))
-                .AddValueChanged(dataGrid, (s, a) => resetDescriptions());
+            // This handler is attached on every Loaded event and detached on the matching Unloaded
+            // event, so a grid that loads more than once keeps a single handler.
+            var descriptor = DependencyPropertyDescriptor
+                .FromProperty(ItemsControl.ItemsSourceProperty, typeof(DataGrid));
+            EventHandler valueChanged = (s, a) => resetDescriptions();
+            descriptor.AddValueChanged(dataGrid, valueChanged);
+            RoutedEventHandler unloaded = null;
+            unloaded = (s, a) =>
+            {
+                descriptor.RemoveValueChanged(dataGrid, valueChanged);
+                dataGrid.Unloaded -= unloaded;
+            };
+            dataGrid.Unloaded += unloaded;
             resetDescriptions();
         }
     }
