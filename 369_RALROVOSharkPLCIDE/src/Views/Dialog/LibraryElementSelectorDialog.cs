@@ -264,6 +264,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 m_Subscription = null;
             }
 
+            CleanupColumns();
+
             // Both the wrapping view selector and the inner selector are disposed, since the
             // dialog holds the only reference to each.
             if (m_InnerSelector is IDisposable)
