@@ -107,7 +107,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
          // HasResult can be read safely at this point.
          Kind = kind;
          // Kind can be chosen freely only when none was passed in; a preset kind marks it fixed.
-         IsKindRestricted = !kind.HasValue;
+         IsKindRestricted = kind.HasValue;
 
          (NameDialog as ValueDialog<string>).Value = m_Name;
          // Preselect the remembered name so typing replaces it at once.
