@@ -91,11 +91,11 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Actions
                 var intersectedPortBounds = intersectedPort.Bounds;
                 // After a free move, the port is pushed vertically out of any overlap with the
                 // neighbour it hit.
-                if (bounds.Top < intersectedPortBounds.Bottom)
+                if (bounds.Top >= intersectedPortBounds.Top && bounds.Top < intersectedPortBounds.Bottom)
                 {
                     TransformationsHelper.TranslationAdd(o, new Vector(0, intersectedPortBounds.Bottom - bounds.Top), coordType);
                 }
-                else if (bounds.Bottom > intersectedPortBounds.Top)
+                else if (bounds.Top < intersectedPortBounds.Top && bounds.Bottom > intersectedPortBounds.Top)
                 {
                     TransformationsHelper.TranslationAdd(o, new Vector(0, intersectedPortBounds.Top - bounds.Bottom), coordType);
                 }
