@@ -28,10 +28,11 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Behavior
 		/// </summary>
 		public static Rect GetProperBounds(Rect bounds)
 		{
+			Point bottomRight = bounds.BottomRight;
 			bounds.X = Math.Floor(bounds.X / GridSize) * GridSize;
 			bounds.Y = Math.Floor(bounds.Y / GridSize) * GridSize;
-			bounds.Width = Math.Ceiling(bounds.BottomRight.X / GridSize) * GridSize - bounds.X;
-			bounds.Height = Math.Ceiling(bounds.BottomRight.Y / GridSize) * GridSize - bounds.Y;
+			bounds.Width = Math.Ceiling(bottomRight.X / GridSize) * GridSize - bounds.X;
+			bounds.Height = Math.Ceiling(bottomRight.Y / GridSize) * GridSize - bounds.Y;
 			return bounds;
 		}
 
