@@ -780,6 +780,11 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 			m_BreakpointsChangedSubscription.Dispose();
 			m_DebugScopeChangedSubscription.Dispose();
 			m_RuntimeValuesAddedSubscription.Dispose();
+			if (m_LockingObjectSubscription != null)
+			{
+				m_LockingObjectSubscription.Dispose();
+				m_LockingObjectSubscription = null;
+			}
 			SolutionDocumentContext solutionDocumentContext = ((IDocumentContextAware)m_FbdGraph).Context as SolutionDocumentContext;
 			if (solutionDocumentContext != null)
 			{
