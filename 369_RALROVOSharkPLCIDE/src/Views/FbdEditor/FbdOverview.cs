@@ -117,7 +117,14 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
                                                                                  // Runs after the handler is dropped so a public port
                                                                                  // still on the outline is taken away when its
                                                                                  // document port leaves.
-                                                                                 OnPublicPortChange(fbdOutsideViewBox, removed, doc);
+                                                                                 if (removed.Setting != null && removed.Variable != null)
+                                                                                 {
+                                                                                     FbdPort existentPort = fbdOutsideViewBox.Ports.FirstOrDefault(p => p.Variable.GetNameIdentifier().Equals(removed.CreatePublicPortName()));
+                                                                                     if (existentPort != null)
+                                                                                     {
+                                                                                         fbdOutsideViewBox.Ports.Remove(existentPort);
+                                                                                     }
+                                                                                 }
                                                                              },
                                                                              () =>
                                                                              {
