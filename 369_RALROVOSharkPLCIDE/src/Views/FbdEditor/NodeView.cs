@@ -342,11 +342,13 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
                 m_VariableModel = variableRef.Element;
                 if (m_VariableModel != null)
                 {
-                    // The manual-mode subscription belongs to the previous model. It is dropped
-                    // here, and the IsInManualMode getter re-creates it for the new model on its
+                    // The flag subscriptions belong to the previous model. They are dropped
+                    // here, and the flag getters re-create them for the new model on their
                     // next read.
                     m_SubscriptionEnValueChanged?.Dispose();
                     m_SubscriptionEnValueChanged = null;
+                    m_SubscriptionCommErrorValueChanged?.Dispose();
+                    m_SubscriptionCommErrorValueChanged = null;
 
                     if (skipLookupCheck || (!skipLookupCheck && m_LookupCreated))
                     {
@@ -543,6 +545,10 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
                 if (WrappedItem.Call != null)
                 {
                     m_CallMetadataRef = WrappedItem.Call.GetModuleScopedRef().GetMetadataRef();
+                }
+                else
+                {
+                    m_CallMetadataRef = null;
                 }
 
                 // The metadata-backed properties are refreshed only when the call now points to
