@@ -261,6 +261,11 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
         m_FbdGraphVersion = nodeGraphVersion;
         m_DebugScope = debugScope;
 
+        m_ValuePropertyChangedSubscription?.Dispose();
+        m_ValuePropertyChangedSubscription = null;
+        m_Value?.Dispose();
+        m_Value = null;
+
         if (debugScope == null || debugScope.Controller == null)
         {
           return null;
