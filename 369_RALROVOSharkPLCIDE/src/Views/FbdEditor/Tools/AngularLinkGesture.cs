@@ -150,10 +150,10 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
                         // shift. Here Count-3 equals n-1.
                         int pointToRemoveIndex = (int)m_CurrentParameters.HandleToRemove.Tag;
 
-                        if (pointToRemoveIndex > pointsCollection.Count - 3)
+                        if (pointToRemoveIndex >= pointsCollection.Count - 3)
                             pointToRemoveIndex -= pointsCollection.Count - 3;
 
-                        if (pointToRemoveIndex > pointsCollection.Count - 3)
+                        if (pointToRemoveIndex >= pointsCollection.Count - 3)
                             pointToRemoveIndex--;
                         pointToRemoveIndex++;
 
