@@ -119,7 +119,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
                 const int COLLUMNS = 1;
                 double visiblePortsHeight = GetVisiblePortsHeight(m_CurrentNode, preferredOrientation);
                 Vector topLeft = GetTransformedHandleTopLeft(m_CurrentNode.Bounds, preferredOrientation, visiblePortsHeight);
-                Size handleSize = GetTransformedHandleSize(1);
+                Size handleSize = GetTransformedHandleSize();
 
                 int handleIndex;
                 // Rows run to Length / COLLUMNS + 1, one more than the hidden ports fill; the
@@ -304,7 +304,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
 
         /// <summary>
         /// The default doubles the base size, e.g. 80 by 40 before the transform; the row step in
-        /// expanded mode uses 1, so each row is 20 high before the transform.
+        /// expanded mode uses the default too, so each row is 40 high before the transform.
         /// </summary>
         private Size GetTransformedHandleSize(double multiplication = 2)
         {
