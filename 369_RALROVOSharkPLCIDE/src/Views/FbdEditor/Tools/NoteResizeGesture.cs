@@ -59,14 +59,14 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor.Tools
             {
                 // The anchor passed to the action is the side opposite the dragged handle.
                 // Dragging the right edge pins the left side, and dragging the bottom-right corner
-                // pins the bottom-left.
+                // pins the top-left.
                 switch(SelectionGestureBase.GetLocationKind(CurrentHandle))
                 {
                     case CenteredLocationKind.CenteredRight:
                         m_ResizeAction.StartAction(LogicalSelection, CenteredLocationKind.CenteredTopLeft);
                         break;
                     case CenteredLocationKind.BottomRight:
-                        m_ResizeAction.StartAction(LogicalSelection, CenteredLocationKind.BottomLeft);
+                        m_ResizeAction.StartAction(LogicalSelection, CenteredLocationKind.CenteredTopLeft);
                         break;
                 }
             }
