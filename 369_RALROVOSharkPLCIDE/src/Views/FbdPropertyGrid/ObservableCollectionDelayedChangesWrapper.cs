@@ -205,9 +205,27 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdPropertyGrid
                         OuterCollection[args.NewStartingIndex + i] = (T)args.NewItems[i];
                     }
                     break;
-                // Reset rebuilds from the current wrapped contents, which may already include
-                // changes still waiting in the queue.
+                case NotifyCollectionChangedAction.Move:
+                    for (int i = 0; i < args.OldItems.Count; i++)
+                    {
+                        OuterCollection.RemoveAt(args.OldStartingIndex);
+                    }
+                    for (int i = 0; i < args.NewItems.Count; i++)
+                    {
+                        OuterCollection.Insert(i + args.NewStartingIndex,
+                                               (T)args.NewItems[i]);
+                    }
+                    break;
+                // Reset rebuilds from the current wrapped contents, which already include the
+                // changes still waiting in the queue, so those queued changes are dropped.
                 case NotifyCollectionChangedAction.Reset:
+                    if (m_DelayedArgsQueue != null)
+                    {
+                        lock (m_QueueLocker)
+                        {
+                            m_DelayedArgsQueue.Clear();
+                        }
+                    }
                     OuterCollection.Clear();
                     if (Wrapped != null)
                     {
