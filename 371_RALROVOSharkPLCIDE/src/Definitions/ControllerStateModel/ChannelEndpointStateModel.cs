@@ -51,6 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
 
       public bool Update(ChannelEndpointStateModel source)
       {
+         this.EndpointName = source.EndpointName;
          this.AvgCycleDuration = source.AvgCycleDuration;
          this.MaxCycleDuration = source.MaxCycleDuration;
          this.MinCycleDuration = source.MinCycleDuration;
