@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
 
                     var currentParent = parent;
                     // The loop variable is copied into a local before the lambda captures it.
-                    var foundtemp = currentObjs.FirstOrDefault(info => object.Equals(info.VariableModel, currentParent));
+                    var foundtemp = currentObjs.FirstOrDefault(info => info is AlarmPathModel && object.Equals(info.VariableModel, currentParent));
                     if (foundtemp == null)
                     {
                         // The first level takes this model as its parent; deeper levels take the
