@@ -151,10 +151,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
                 // The cast yields null for a non-numeric value, so reading Value then throws.
                 int value = (entry.ValueBase as PMValueNumeric).Value;
                 // Values above 4096 bytes are shown in kB with one decimal place, so 5120 gives
-                // "5.0 kB" and 4096 gives "4096 B". result is not copied into processed.
+                // "5.0 kB" and 4096 gives "4096 B". result is copied into processed.
                 string result = value > 0x1000
                                    ? String.Format("{0:0.0} kB", (value / 1024.0))
                                    : String.Format("{0} B", value);
+                processed = result;
                 return true;
 
 
