@@ -140,14 +140,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         // timeout.
                         waitTask.Join();
 
-                        // The client is released only when this method created it; a caller's
-                        // client must remain logged in.
-                        if (startStopParams.ClientInstance == null)
-                        {
-                            workingClient.Logout(slaveAddress);
-                            workingClient.Disconnect();
-                        }
-
                         // If the command or the wait fails, OperationResult is left unset here and
                         // the returned state stays Unknown/Local.
                         if (waitTask.OperationResult == TaskOperationResult.Success)
@@ -166,6 +158,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     return false;
                 });
+
+                // The client is released only when this method created it; a caller's
+                // client must remain logged in.
+                if (startStopParams.ClientInstance == null)
+                {
+                    workingClient.Logout(slaveAddress);
+                    workingClient.Disconnect();
+                }
             }
             catch (SscpErrorException e)
             {
@@ -408,7 +408,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             // Cancellation leaves dontWait false, so a cancelled wait reports
                             // Error.
                             if (TaskInstance.Current.Task.IsCanceled)
+                            {
+                                iter = maxIterations;
                                 break;
+                            }
 
                             if (usedClient.GetPlcStatistics(slaveAddress, out controller_stat))
                             {
