@@ -143,6 +143,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                             (double)(1) / 1);
                                     }
                                 }
+                                else
+                                    throw;
                             }
                             // Pushes read values into the runtime info of this controller before
                             // building the result.
