@@ -244,14 +244,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                         TaskInstance.Current.CompletionStatus = 0x064;
 
                                         // When a restart is requested, NoErrors is set only if the
-                                        // Run start succeeds. A failed start leaves the earlier
-                                        // result, including any write error code.
+                                        // write and the Run start succeed. Otherwise the earlier
+                                        // result stays, including any write error code.
                                         if (startBundle.OperationResult ==
-                                                TaskOperationResult.Success)
+                                                TaskOperationResult.Success && result == (ErrorCodes)0xFFF)
 
                                             result = ErrorCodes.NoErrors;
                                     }
-                                    else
+                                    else if (result == (ErrorCodes)0xFFF)
                                         result = ErrorCodes.NoErrors;
                                 }
                                 else
