@@ -68,13 +68,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel
 
 		public override int GetHashCode()
 		{
-			// ExecUid and ExecOffset are hashed but not compared in Equals. Scopes that are equal
-			// by Equals can therefore hash differently if their addresses differ.
+			// ExecUid and ExecOffset are neither hashed nor compared in Equals, so scopes that are
+			// equal by Equals hash the same even if their addresses differ.
 			return ControllerRef.GetHashCode()
 				^ (ScopeRef == null ? 0 : ScopeRef.GetHashCode())
 				^ Line.GetHashCode()
-				^ ExecOffset.GetHashCode()
-				^ ExecUid.GetHashCode()
+				^ (CodeUnitRef == null ? 0 : CodeUnitRef.GetHashCode())
 				^ TaskNumber.GetHashCode();
 		}
 
