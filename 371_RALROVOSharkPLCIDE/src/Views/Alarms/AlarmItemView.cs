@@ -192,6 +192,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
 						},
 						() =>
 						{
+							var oldChildren = m_LastChildren;
 							UpdateChildrenStates();
 							RaisePropertyChanged("IsExpandable"); 
 							if (IsExpanded)
@@ -199,7 +200,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
 								var browser = this.GetPredecessor<AlarmsView>();
 								if (browser != null)
 								{
-									RemoveVisibleChildren(browser);
+									foreach (var ch in oldChildren)
+										ch.RemoveSelfAndVisibleChildren(browser);
 									AddVisibleChildren(browser);
 								}
 							}
@@ -297,6 +299,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
 
 		StatesCollection m_ChildStates = default(StatesCollection);
 		IDisposable m_ChildStatesSubscription;
+		AlarmItemView[] m_LastChildren = new AlarmItemView[0];
 		public StatesCollection ChildStates
 		{
 			get
@@ -341,6 +344,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
 				)
 				.ToDisposable();
 
+			m_LastChildren = children;
 			ChildStates = GetUpdatedChildrenStates();
 
 		}

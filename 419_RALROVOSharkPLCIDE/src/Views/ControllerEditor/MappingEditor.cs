@@ -397,6 +397,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
             {
                 // The subscription keeps the flat list in sync while this node is expanded. Added,
                 // removed and reset children are mirrored into the editor's FlatView.
+                m_LastChildren = Children.OfType<MappingEditorItemView>().ToArray();
                 m_Subscription = Children.AddCollectionChangedHandler(OnAddedToLocalChildren,
                     OnRemovedFromLocalChildren, OnLocalChildrenReset);
             };
@@ -404,6 +405,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 
         private void OnAddedToLocalChildren(IViewModel x)
         {
+            m_LastChildren = Children.OfType<MappingEditorItemView>().ToArray();
             if (IsExpanded)
             {
                 var browser = this.GetPredecessor<MappingEditor>();
@@ -416,6 +418,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 
         private void OnRemovedFromLocalChildren(IViewModel x)
         {
+            m_LastChildren = Children.OfType<MappingEditorItemView>().ToArray();
             if (IsExpanded)
             {
                 var browser = this.GetPredecessor<MappingEditor>();
@@ -431,12 +434,15 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
         /// </summary>
         private void OnLocalChildrenReset()
         {
+            var oldChildren = m_LastChildren;
+            m_LastChildren = Children.OfType<MappingEditorItemView>().ToArray();
             if (IsExpanded)
             {
                 var browser = this.GetPredecessor<MappingEditor>();
                 if (browser != null)
                 {
-                    RemoveVisibleChildren(browser);
+                    foreach (var child in oldChildren)
+                        child.RemoveSelfAndVisibleChildren(browser);
                     AddVisibleChildren(browser);
                 }
             }
@@ -500,6 +506,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 
         private Lazy<LookupBase> m_Lookup;
         private IDisposable m_Subscription;
+        private MappingEditorItemView[] m_LastChildren = new MappingEditorItemView[0];
         private bool? m_IsExpandable;
         private bool m_IsExpanded;
 
