@@ -357,7 +357,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
             Name = alarmPointModel.VariableModel.FieldName ?? alarmPointModel.VariableModel.GetFullNameIdent().Value;
 
             // Description of alarm source variable
-            string srcVarDesc = RALROVO.SharkPLC.IDE.Definitions.CommonMetadataProperties.DescriptionProperty.Get(alarmPointModel.AlarmDefinition.VariableWithFieldPathRef.Element);
+            string srcVarDesc = alarmPointModel.AlarmDefinition.VariableWithFieldPathRef != null
+                ? RALROVO.SharkPLC.IDE.Definitions.CommonMetadataProperties.DescriptionProperty.Get(alarmPointModel.AlarmDefinition.VariableWithFieldPathRef.Element)
+                : null;
             if (!string.IsNullOrEmpty(srcVarDesc))
             {
                 Description = srcVarDesc;
