@@ -23,6 +23,7 @@ namespace RALROVO.WebServer.Protection
 		int m_OkayCount;
 		int m_EvalCount;
 		int m_TotalCount;
+		string m_ClosedResult;
 
 		#endregion
 		#region Constructors
@@ -73,6 +74,9 @@ namespace RALROVO.WebServer.Protection
 				if(m_CountChangedHandler != null)
 					m_CountChangedHandler(m_NextUtc, m_EvalCount);
 
+				if(m_OkayCount > 0 || m_EvalCount > 0)
+					m_ClosedResult = FormatPercentCount(m_OkayCount, m_EvalCount);
+
 				m_StartUtc = m_NextUtc;
 				m_NextUtc = m_NextUtc.Add(m_Period);
 				m_OkayCount = 0;
@@ -110,8 +114,8 @@ namespace RALROVO.WebServer.Protection
 		}
 
 		/// <summary>
-		/// Returns the success rate of the last period closed by this call, or null when no period
-		/// was closed or it was empty.
+		/// Returns the success rate of the last non-empty period closed since the previous call, or
+		/// null when no such period was closed.
 		/// </summary>
 		public string Register(DateTime stampUtc, bool success)
 		{
@@ -119,6 +123,9 @@ namespace RALROVO.WebServer.Protection
 
 			lock(m_Lock)
 			{
+				result = m_ClosedResult;
+				m_ClosedResult = null;
+
 				// This loop does not call the count handler, unlike CheckPosition_ReqLock.
 				while(m_NextUtc <= stampUtc)
 				{
