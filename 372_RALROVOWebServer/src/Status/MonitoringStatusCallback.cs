@@ -227,6 +227,7 @@ namespace RALROVO.WebServer.Status
 		/// </summary>
 		IHistoryAccess CreateDbService()
 		{
+			IHistoryAccess result = null;
 			try
 			{
 				// Create service
@@ -234,13 +235,15 @@ namespace RALROVO.WebServer.Status
 					m_DbEndpoint,
 					m_DbGZip,
 					m_DbSSL);
-				var result = factory.CreateChannel(new System.ServiceModel.EndpointAddress(m_DbUrl));
+				result = factory.CreateChannel(new System.ServiceModel.EndpointAddress(m_DbUrl));
+				((System.ServiceModel.ICommunicationObject) result).Closed += (s, a) => CloseChannel(factory);
 
 				// Check access
 				if(!result.CheckCredentials(m_DbCredentials))
 				{
 					if(m_Trace != null)
 						m_Trace.TraceEvent(TraceEventType.Error, 0, "Source credentials not valid.");
+					CloseChannel(result);
 					return null;
 				}
 
@@ -254,7 +257,23 @@ namespace RALROVO.WebServer.Status
 						0,
 						"Ralrovo DB access failed. Exception: {0}.",
 						ex.Message);
+				CloseChannel(result);
 				return null;
+			}
+		}
+
+		private static void CloseChannel(object channel)
+		{
+			var comm = channel as System.ServiceModel.ICommunicationObject;
+			if(comm == null)
+				return;
+			try
+			{
+				comm.Close();
+			}
+			catch(Exception)
+			{
+				comm.Abort();
 			}
 		}
 
@@ -322,7 +341,14 @@ namespace RALROVO.WebServer.Status
 								monitored);
 					}
 
-				service.SaveData(m_DbCredentials, records);
+				try
+				{
+					service.SaveData(m_DbCredentials, records);
+				}
+				finally
+				{
+					CloseChannel(service);
+				}
 			}
 		}
 
