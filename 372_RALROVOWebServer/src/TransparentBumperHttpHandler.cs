@@ -133,7 +133,11 @@ namespace RALROVO.WebServer {
                 cookie.Path = httpCookie.Path;
                 cookie.Secure = httpCookie.Secure;
                 cookie.Value = httpCookie.Value;
-                handler.CookieContainer.Add(cookie);
+                try {
+                    handler.CookieContainer.Add(cookie);
+                } catch (CookieException) {
+                    // value not accepted by the container, this cookie is not forwarded
+                }
             }
         }
 
@@ -158,7 +162,13 @@ namespace RALROVO.WebServer {
                     default:
                         try {
                             // AddHeader keeps http status OK in any case
-                            httpResponse.AddHeader(pair.Key, CreateHeaderStringFromCollection(pair.Value));
+                            if (string.Equals(pair.Key, "Set-Cookie", StringComparison.OrdinalIgnoreCase)) {
+                                foreach (var cookieValue in pair.Value) {
+                                    httpResponse.AddHeader(pair.Key, cookieValue);
+                                }
+                            } else {
+                                httpResponse.AddHeader(pair.Key, CreateHeaderStringFromCollection(pair.Value));
+                            }
                         } catch {
                             // header already exists
                         }
@@ -235,9 +245,9 @@ namespace RALROVO.WebServer {
 
             if (content != null) {
                 try {
-                    // Sets the body charset name, such as "utf-8", as Content-Encoding. A failure
-                    // to add is ignored.
-                    content.Headers.Add("Content-Encoding", httpRequest.ContentEncoding.WebName);
+                    // Sets the request Content-Type, which carries the body charset when the client
+                    // sent one. A failure to add is ignored.
+                    content.Headers.Add("Content-Type", httpRequest.ContentType);
                 } catch {
                     // header already exists
                 }
