@@ -139,8 +139,8 @@ namespace RALROVO.Service.Server.ApiProcessor
 
 		public virtual void LogError(string message, params object[] args)
 		{
-			// Message-only errors are written at debug level, not error level.
-			m_Logger?.ScopeLogDebug(m_LogScope, message, args);
+			// Message-only errors are written at error level.
+			m_Logger?.ScopeLogError(m_LogScope, (Exception)null, message, args);
 		}
 
 		public virtual void LogError(Exception ex, string message, params object[] args)
