@@ -125,7 +125,8 @@ namespace RALROVO.Service.Server.Exceptions
 						publicErrorMessageTemp = errorV3.Message;
 					// Each ApiExceptionV3 in the chain overwrites this, so the innermost one with
 					// problems wins.
-					validationProblems = errorV3.Problems?.Problems?.ToArray();
+					if (errorV3.Problems?.Problems?.Count > 0)
+						validationProblems = errorV3.Problems.Problems.ToArray();
 					if (errorV3.Problems?.Errors?.Count > 0)
 					{
 						string errors = string.Join(" ", errorV3.Problems.Errors);
