@@ -91,13 +91,20 @@ namespace RALROVO.Service.Server.Middleware
 			// pipeline runs.
 			context.Response.Body = responseBody;
 
-			await m_Next(context);
+			try
+			{
+				await m_Next(context);
+			}
+			finally
+			{
+				context.Response.Body = originalResponseBodyReference;
+			}
 
-			context.Response.Body.Seek(0, SeekOrigin.Begin);
-			var responseBodyText = await new StreamReader(context.Response.Body).ReadToEndAsync();
+			responseBody.Seek(0, SeekOrigin.Begin);
+			var responseBodyText = await new StreamReader(responseBody).ReadToEndAsync();
 
 			// Rewinds again so the copy back to the real response body sends every byte.
-			context.Response.Body.Seek(0, SeekOrigin.Begin);
+			responseBody.Seek(0, SeekOrigin.Begin);
 
 			string traceWithoutColons = context.TraceIdentifier?.Replace(":", "");
 
