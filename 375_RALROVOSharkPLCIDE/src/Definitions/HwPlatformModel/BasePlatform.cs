@@ -404,7 +404,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
         }
 
         // FW unspported status has second higher priority
-        if ((fwResult != RtVersionValidationResult.Ok) && (fwResult == RtVersionValidationResult.FirmwareTooOld) && (result != RtVersionValidationResult.Ok))
+        if ((fwResult != RtVersionValidationResult.Ok) && ((result == RtVersionValidationResult.Ok) || ((fwResult == RtVersionValidationResult.FirmwareTooOld) && (result != RtVersionValidationResult.Unsupported))))
         {
           result = fwResult;
           message = fwResultMessage;
