@@ -101,11 +101,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
             m_NextRuntimeVersion = LoadRtVersionDescription(
                 sourceAssembly, $"RALROVO.SharkPLC.IDE.Resources.Versions.{nextResourceVersionName}.xml");
 
-            // The image stream opens on first use only, and the same stream is then reused on
-            // every call.
-            m_NextRuntimeImageStream = new Lazy<Stream>(() =>
+            // A new image stream is opened on every call, as the caller disposes the one it gets.
+            m_NextRuntimeImageStream = () =>
                     sourceAssembly.GetManifestResourceStream(
-                        $"RALROVO.SharkPLC.IDE.Resources.RTImages.{nextRuntimeName}"));
+                        $"RALROVO.SharkPLC.IDE.Resources.RTImages.{nextRuntimeName}");
         }
 
         /// <summary>
@@ -115,7 +114,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
         public override bool TryGetRuntimeStream(PlcBasicInfo info, out Stream rtFile, out PlcBasicInfoVersion uploadedVersion)
         {
             rtFile = DefaultRuntimeImageFile;
-            uploadedVersion = DefaultRuntimeVersion.Version;
+            uploadedVersion = DefaultRuntimeVersion != null ? DefaultRuntimeVersion.Version : default(PlcBasicInfoVersion);
 
             if (Match(info))
             {
@@ -126,8 +125,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
                 // keeps the default one.
                 if (versionInfo != null && v7.Compare(versionInfo) <= 0)
                 {
-                    rtFile = m_NextRuntimeImageStream.Value;
-                    uploadedVersion = m_NextRuntimeVersion.Version;
+                    rtFile = m_NextRuntimeImageStream();
+                    uploadedVersion = m_NextRuntimeVersion != null ? m_NextRuntimeVersion.Version : default(PlcBasicInfoVersion);
                 }
 
                 return true;
@@ -137,7 +136,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
         }
 
         private RtVersionDescription m_NextRuntimeVersion;
-        private Lazy<Stream> m_NextRuntimeImageStream;
+        private Func<Stream> m_NextRuntimeImageStream;
     }
 
     internal static class CaldelioWplcPlatforms

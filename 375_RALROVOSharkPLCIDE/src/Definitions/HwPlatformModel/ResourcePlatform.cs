@@ -73,12 +73,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
       get
       {
         // An empty runtime name means the platform has no runtime image and this returns null.
-        if ((m_RuntimeImageStream == null) && (m_ResourceRtName != ""))
+        if (m_ResourceRtName != "")
         {
           m_RuntimeImageStream = m_SourceAssembly.GetManifestResourceStream("RALROVO.SharkPLC.IDE.Resources.RTImages." + m_ResourceRtName);
         }
 
-        // The cached stream is shared, so it is rewound on every access; a non-seekable stream is
+        // The stream is rewound before it is returned; a non-seekable stream is
         // returned at its current position.
         if ((m_RuntimeImageStream != null) && m_RuntimeImageStream.CanSeek)
         {
@@ -276,7 +276,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
       m_ResourceVersionName = resourceVersionName;
 
       // An empty version name leaves DefaultRuntimeVersion null, which TryGetRuntimeStream
-      // dereferences.
+      // reports as no uploaded version (null).
       if (m_ResourceVersionName != "")
       {
         m_CurrentRuntimeVersion = LoadRtVersionDescription(m_SourceAssembly, "RALROVO.SharkPLC.IDE.Resources.Versions." + m_ResourceVersionName + ".xml");
@@ -439,7 +439,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
     public virtual bool TryGetRuntimeStream(PlcBasicInfo info, out Stream rtFile, out PlcBasicInfoVersion uploadedVersion)
     {
       rtFile = DefaultRuntimeImageFile;
-      uploadedVersion = DefaultRuntimeVersion.Version;
+      uploadedVersion = DefaultRuntimeVersion != null ? DefaultRuntimeVersion.Version : default(PlcBasicInfoVersion);
       return Match(info);
     }
 
