@@ -64,7 +64,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 					if (adjRule != null)
 					{
 						var daylightYearStart = DaylightOffsets.ConvertTransitionToDateTime(adjRule.DaylightTransitionStart, nowYear + year);
-						var daylightYearEnd = DaylightOffsets.ConvertTransitionToDateTime(adjRule.DaylightTransitionEnd, nowYear + year);
+						var daylightYearEnd = DaylightOffsets.ConvertTransitionToDateTime(adjRule.DaylightTransitionEnd, nowYear + year) - adjRule.DaylightDelta;
 
 						// Years beyond the editor array are skipped.
 						if (year < offsets.Length)

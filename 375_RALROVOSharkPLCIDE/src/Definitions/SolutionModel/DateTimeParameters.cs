@@ -178,7 +178,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         /// </summary>
         private static DateTime ConvertRelativeDateToFixed(TimeZoneInfo.TransitionTime transition, Int32 year)
         {
-            var calendar = System.Globalization.CultureInfo.CurrentCulture.Calendar;
+            var calendar = new System.Globalization.GregorianCalendar();
             int firstPosition = (transition.Week * 7) - 6;
             int firstDay = (int)calendar.GetDayOfWeek(new DateTime(year, transition.Month, 1));
             int destinationDay = (int)transition.DayOfWeek, totalDay;
@@ -238,7 +238,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                     if (adjustment != null)
                     {
                         m_Start = ConvertTransitionToDateTime(adjustment.DaylightTransitionStart, year);
-                        m_End = ConvertTransitionToDateTime(adjustment.DaylightTransitionEnd, year);
+                        m_End = ConvertTransitionToDateTime(adjustment.DaylightTransitionEnd, year) - adjustment.DaylightDelta;
                         m_Offset = adjustment.DaylightDelta.TotalHours;
                     }
                 }
