@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 					// newline, because an endpoint with spaces could not be parsed. With
 					// validateNullAndEmpty set, null and empty values also reach this lambda, and
 					// an empty value passes because the loop has nothing to check.
-					foreach (var ch in value)
+					foreach (var ch in value ?? string.Empty)
 						if (char.IsWhiteSpace(ch))
 							return HwToolsTemplateValidationErrors.CreateContainsWhiteSpaceError();
 
@@ -42,7 +42,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 				{
 					// This is the same whitespace rule applied to the database URL: an empty value
 					// passes, and any space inside it fails.
-					foreach (var ch in value)
+					foreach (var ch in value ?? string.Empty)
 						if (char.IsWhiteSpace(ch))
 							return HwToolsTemplateValidationErrors.CreateContainsWhiteSpaceError();
 
@@ -57,7 +57,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 				(target, value) =>
 				{
 					// This is the same whitespace rule applied to the proxy host name.
-					foreach (var ch in value)
+					foreach (var ch in value ?? string.Empty)
 						if (char.IsWhiteSpace(ch))
 							return HwToolsTemplateValidationErrors.CreateContainsWhiteSpaceError();
 
