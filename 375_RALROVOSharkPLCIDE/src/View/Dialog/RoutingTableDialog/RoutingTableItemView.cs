@@ -107,6 +107,7 @@ namespace RALROVO.SharkPLC.IDE.View.Dialog.RoutingTableDialog
         public void InitializeView(RoutingTableItem routingTableItem, IEnumerable<string> interfaces, int orderIndex = 0)
         {
             m_NetworkInterfaces = interfaces;
+            m_Interfaces = interfaces;
             RaisePropertyChanged(nameof(Interfaces));
             OrderIndex = orderIndex;
             if (routingTableItem == null) return;
