@@ -81,6 +81,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 					else
 					{
 						HintMessage = GT._("DST not defined for some years");
+						if (year < offsets.Length)
 						foreach (var off in offsets[year].Targets)
 						{
 							// A year with no rule gets start equal to end at 1 January UTC and
@@ -101,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 				HintMessage = GT._("Selected zone does not use DST");
 				var now = DateTime.Now;
 				var nowYear = now.Year - 1;
-				for (var year = 0; year < 20; year++)
+				for (var year = 0; year < 20 && year < offsets.Length; year++)
 				{
 					foreach (var off in offsets[year].Targets)
 					{
