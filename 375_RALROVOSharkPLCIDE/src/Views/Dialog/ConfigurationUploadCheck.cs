@@ -453,7 +453,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
     }
     // An Error when the host is empty while the proxy is enabled, or when any comma-separated
     // entry fails URI parsing.
-    if (string.IsNullOrEmpty(remoteConfigurationRuntimeProxy.Host) && remoteConfigurationRuntimeProxy.Enable || !ValidateHostUri(remoteConfigurationRuntimeProxy.Host)) {
+    if (string.IsNullOrEmpty(remoteConfigurationRuntimeProxy.Host) ? remoteConfigurationRuntimeProxy.Enable : !ValidateHostUri(remoteConfigurationRuntimeProxy.Host)) {
       proxyHostChangeLevel = ConfigurationChangeLevel.Error;
     }
 
