@@ -381,8 +381,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     CommandContext.CurrentToken,
                     singleController,
                     savedVarsCollection).ConfigureAwait().Post();
-                // When the result is not an error, ValidationResultText is not reset here. Earlier
-                // error text stays until the toggle is switched off.
+                // When the result is not an error, ValidationResultText is cleared, so earlier
+                // error text does not stay.
                 var result = context.TaskBundle.Result;
                 if (result.IsError)
                 {
@@ -426,6 +426,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     }
 
                     ValidationResultText = res.ToString();
+                }
+                else
+                {
+                    ValidationResultText = "";
                 }
             }
             catch
