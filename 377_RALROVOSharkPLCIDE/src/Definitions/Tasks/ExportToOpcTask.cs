@@ -170,6 +170,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							}
 						}
 
+						if (exportPlcCommunicationItem == null)
+						{
+							continue;
+						}
+
 						// These fields are common to every connection type and are filled whether
 						// or not validation passed.
 						exportPlcCommunicationItem.ConnType = connParam.TypeId.ToString();
