@@ -38,8 +38,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 SolutionRules.ValidateNameNotEmpty,
                 SolutionRules.ValidatePathName);
 
-            // With no solution document in the lookup the location starts empty, so the result is
-            // then the bare file name.
+            // With no solution document in the lookup the location starts empty, so there is no
+            // result until a location is given.
             var sln = GlobalContext.LookupManager.GlobalLookup["solution_items"].OfType<SolutionDocument>().FirstOrDefault();
             Location = sln == null ? string.Empty : ItemProperties.DefinitionStreamDirectoryProperty.Get(sln);
 
@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         }
 
         /// <summary>
-        /// Only the file name child's result is checked here; the location is used as typed.
+        /// The file name and location children's results are checked before the path is combined.
         /// </summary>
         protected virtual void UpdateResult()
         {
@@ -131,6 +131,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             if (!m_FileNameDialog.HasResult)
             {
                 ErrorMessage = m_FileNameDialog.ErrorMessage;
+                return;
+            }
+
+            if (!m_LocationDialog.HasResult)
+            {
+                ErrorMessage = m_LocationDialog.ErrorMessage;
                 return;
             }
 
