@@ -184,7 +184,7 @@ namespace RALROVO.Core.Access.Client
           }
 
           content = new Content(ms.ToArray());
-          metadata = Metadata.Empty;
+          metadata = download.Metadata;
           LaunchProgressCallbackAndThrowIfActionIsCancelled(asyncResult, ms.Position, download.FileLength);
         }
 
