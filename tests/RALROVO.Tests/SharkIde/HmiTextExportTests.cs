@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,6 +44,23 @@ namespace RALROVO.Tests.SharkIde
             finally
             {
                 AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void Related_files_of_one_name_keep_their_extension_and_a_missing_one_is_no_duplicate()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hmi-related-" + Guid.NewGuid().ToString("N"))).FullName;
+            var domain = AppDomain.CreateDomain("SharkPLC IDE HMI related files", null, new AppDomainSetup { ApplicationBase = ShellDir });
+            try
+            {
+                var job = (HmiTextExportJob)domain.CreateInstanceFromAndUnwrap(typeof(HmiTextExportJob).Assembly.Location, typeof(HmiTextExportJob).FullName);
+                Assert.Equal(new[] { "pump_1.png", "b/pump.png -> a/pump.png" }, job.RelatedFiles(dir));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
             }
         }
 
@@ -104,6 +122,21 @@ namespace RALROVO.Tests.SharkIde
                     .Where(a => a.Method.DeclaringType == graphicSteps || a.Method.DeclaringType == textSteps).Select(a => a.Method.Name).OrderBy(n => n));
             });
             return new[] { textSteps.GetMethod("IsExportingText").Invoke(null, new[] { parameters }).ToString() }.Concat(steps).ToArray();
+        }
+
+        /// <summary>
+        /// The page export's related-files helpers: the name a second "pump.png" from another folder is exported
+        /// under, and the duplicates found among two equal images and one that no longer exists.
+        /// </summary>
+        public string[] RelatedFiles(string dir)
+        {
+            var steps = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RALROVO.SharkPLC.IDE.HmiGraphicEditor.dll")).GetType(Tasks + "HmiGraphicalTemplateExportTasks");
+            foreach (var folder in new[] { "a", "b" })
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, folder)).FullName, "pump.png"), "png");
+            var files = new[] { "a/pump.png", "b/pump.png", "gone.png" }.Select(f => new FileInfo(Path.Combine(dir, f))).ToArray();
+            var name = (string)steps.GetMethod("GetValidUniqueFileName").Invoke(null, new object[] { new HashSet<string> { "pump.png" }, files[1] });
+            var duplicates = (Dictionary<string, string>)steps.GetMethod("FindDuplicitFiles").Invoke(null, new object[] { files });
+            return new[] { name }.Concat(duplicates.Select(d => d.Key.Substring(dir.Length + 1) + " -> " + d.Value.Substring(dir.Length + 1))).ToArray();
         }
     }
 }
