@@ -154,9 +154,6 @@ namespace RALROVO.Domain2.Store.MariaDB
             {
                 bool isTransactionSet = IsTransactionSet(transactionName);
 
-                // Get connection to use in store
-                (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);
-
                 if (!isTransactionSet)
                 {
                     // A caller that passed no open transaction gets a private one, named after the
@@ -166,6 +163,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     transactionName = $"{nameof(UpdateDomainAuthTypePolicyAsync)}_{Guid.NewGuid().ToString()}";
                     StartTransaction(transactionName, false);
                 }
+
+                // Get connection to use in store
+                (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);
 
                 using (new StoreStatisticsOperator_BothCallTogether(transactionName, "UpdateDomainAuthTypePolicy", auditMessageCtx))
                 {
@@ -259,7 +259,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             CommitTransaction(transactionName);
                         }
                     }
-                    catch (DomainException ex)
+                    catch (Exception ex) when (ex is DomainException || ex is MySqlException)
                     {
                         // Only a private transaction is unregistered and rolled back here. With a
                         // caller's transaction the exception is rethrown and the caller decides
@@ -301,9 +301,6 @@ namespace RALROVO.Domain2.Store.MariaDB
             {
                 bool isTransactionSet = IsTransactionSet(transactionName);
 
-                // Get connection to use in store
-                (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);
-
                 if (!isTransactionSet)
                 {
                     // A caller that passed no open transaction gets a private one, named after the
@@ -312,6 +309,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     transactionName = $"{nameof(UpdateDomainLimitationsAsync)}_{Guid.NewGuid().ToString()}";
                     StartTransaction(transactionName, false);
                 }
+
+                // Get connection to use in store
+                (MySqlConnection conn, MySqlTransaction tran) = GetConn(transactionName);
 
                 using (new StoreStatisticsOperator_BothCallTogether(transactionName, "UpdateDomainLimitations", auditMessageCtx))
                 {
@@ -406,7 +406,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                             CommitTransaction(transactionName);
                         }
                     }
-                    catch (DomainException ex)
+                    catch (Exception ex) when (ex is DomainException || ex is MySqlException)
                     {
                         if (!isTransactionSet)
                         {
