@@ -77,7 +77,7 @@ namespace RALROVO.Core.Access.Client
 
     public override string ToString()
     {
-      return String.Format("Creds: {0}/{1}, Token:{2}", Name, Password, Token);
+      return String.Format("Creds: {0}/{1}, Token:{2}", Name, Password != null ? "***" : null, Token != null ? "***" : null);
     }
 
     #region IRalrovoSerializable Members
