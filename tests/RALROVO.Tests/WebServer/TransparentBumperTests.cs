@@ -26,6 +26,14 @@ namespace RALROVO.Tests.WebServer
                     return "timeout";
                 return request.Status + " " + writer;
             }
+
+            public string SetCookies(string path)
+            {
+                var request = new Request(path, "", new StringWriter());
+                HttpRuntime.ProcessRequest(request);
+                request.Done.Wait(20000);
+                return string.Join("|", request.Cookies);
+            }
         }
 
         class Request : SimpleWorkerRequest
@@ -42,6 +50,9 @@ namespace RALROVO.Tests.WebServer
                 if (Body != null && index == HeaderContentType) return "text/plain";
                 return base.GetKnownRequestHeader(index);
             }
+            public readonly System.Collections.Generic.List<string> Cookies = new System.Collections.Generic.List<string>();
+            public override void SendKnownResponseHeader(int index, string value) { if (index == HeaderSetCookie) Cookies.Add(value); base.SendKnownResponseHeader(index, value); }
+            public override void SendUnknownResponseHeader(string name, string value) { if (name == "Set-Cookie") Cookies.Add(value); base.SendUnknownResponseHeader(name, value); }
             public Request(string page, string query, TextWriter output) : base(page, query, output) { }
             public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
             public override void EndOfRequest() { base.EndOfRequest(); Done.Set(); }
@@ -57,7 +68,7 @@ namespace RALROVO.Tests.WebServer
         }
 
         // Backend on loopback answering with the method, path, query and body it was sent.
-        static HttpListener StartBackend(int port)
+        static HttpListener StartBackend(int port, params string[] cookies)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -70,6 +81,8 @@ namespace RALROVO.Tests.WebServer
                     var posted = new StreamReader(ctx.Request.InputStream).ReadToEnd();
                     var body = System.Text.Encoding.UTF8.GetBytes(ctx.Request.HttpMethod + " backend:" + ctx.Request.Url.PathAndQuery + posted);
                     ctx.Response.ContentType = "text/plain";
+                    foreach (var cookie in cookies)
+                        ctx.Response.AppendHeader("Set-Cookie", cookie);
                     ctx.Response.OutputStream.Write(body, 0, body.Length);
                     ctx.Response.Close();
                 }
@@ -108,6 +121,18 @@ namespace RALROVO.Tests.WebServer
                     Assert.Equal("200 GET backend:/a", site.Get("api/a", ""));
                 // The sixth request within 10 s is past maxLimit 5: the handler answers nothing.
                 Assert.Equal("200 ", site.Get("api/a", ""));
+            }
+            finally { backend.Stop(); }
+        }
+
+        [Fact]
+        public void EveryCookieTheBackendSetsReachesTheClient()
+        {
+            int port = FreePort();
+            var backend = StartBackend(port, "a=1", "b=2");
+            try
+            {
+                Assert.Equal("a=1|b=2", StartSite(port, null).SetCookies("api/a"));
             }
             finally { backend.Stop(); }
         }
