@@ -42,6 +42,21 @@ namespace RALROVO.Tests.SharkIde
                 }
             }
         }
+
+        [Fact]
+        public void Port_monitor_shows_the_free_buffer_size()
+        {
+            var domain = AppDomain.CreateDomain("SharkPLC IDE port monitor", null, new AppDomainSetup { ApplicationBase = ShellDir });
+            try
+            {
+                var job = (DebugEngineReadJob)domain.CreateInstanceFromAndUnwrap(typeof(DebugEngineReadJob).Assembly.Location, typeof(DebugEngineReadJob).FullName);
+                Assert.Equal("4000 B", job.BufferFree(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.DebugEngine.dll"), 4000));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
     }
 
     public class DebugEngineReadJob : MarshalByRefObject
@@ -65,6 +80,20 @@ namespace RALROVO.Tests.SharkIde
                 var values = (IDictionary)accessType.GetMethod("ReadData", new[] { chunks.GetType() }).Invoke(access, new object[] { chunks });
                 return chunks.Cast<object>().Select((chunk, i) => image.Variables[i].Name + "=" + Convert.ToString(((Value)values[chunk]).Data, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             }
+        }
+
+        /// <summary>The port monitor's text for a buffer-free entry (tag 2) of the given size.</summary>
+        public string BufferFree(string debugEnginePath, int bytes)
+        {
+            var engine = Assembly.LoadFrom(debugEnginePath);
+            var value = Activator.CreateInstance(engine.GetType("RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel.PMValueNumeric"));
+            value.GetType().GetProperty("Value").SetValue(value, bytes);
+            var entry = Activator.CreateInstance(engine.GetType("RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel.PortMonitorEntry"), 2);
+            entry.GetType().GetProperty("ValueBase").SetValue(entry, value);
+            var handler = Activator.CreateInstance(engine.GetType("RALROVO.SharkPLC.IDE.Definitions.PortMonitor.BufferFreeTagHandler"));
+            var args = new object[] { entry, null };
+            handler.GetType().GetMethod("ProcessTag").Invoke(handler, args);
+            return (string)args[1];
         }
 
         /// <summary>
