@@ -51,10 +51,40 @@ namespace RALROVO.Tests.SharkIde
                 AppDomain.Unload(domain);
             }
         }
+
+        [Fact]
+        public void A_controller_whose_firmware_is_below_the_minimal_supported_is_refused()
+        {
+            var domain = AppDomain.CreateDomain("SharkPLC IDE runtime version", null, new AppDomainSetup { ApplicationBase = ShellDir });
+            try
+            {
+                var job = (PlatformCapabilitiesJob)domain.CreateInstanceFromAndUnwrap(typeof(PlatformCapabilitiesJob).Assembly.Location, typeof(PlatformCapabilitiesJob).FullName);
+                // the runtime passes its rule, the firmware 1.0.0.0 is below the minimal supported 2.0.0.0
+                Assert.Equal("FirmwareTooOld", job.ValidateVersion("<version major='3' minor='1'><minimalsupported major='3' minor='1'/>"
+                    + "<firmware><minimalsupported a='2' b='0' c='0' d='0'/></firmware></version>", 3, 1, 1));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
     }
 
     public class PlatformCapabilitiesJob : MarshalByRefObject
     {
+        /// <summary>375's RtVersionDescription (as a platform reads it from its version file) judging a controller's runtime and firmware, as the deploy check does.</summary>
+        public string ValidateVersion(string versionXml, uint major, uint minor, byte firmware)
+        {
+            var node = new System.Xml.XmlDocument();
+            node.LoadXml(versionXml);
+            var description = Activator.CreateInstance(Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RALROVO.SharkPLC.IDE.HwTools.dll")).GetType(Model + "HwPlatformModel.RtVersionDescription"),
+                BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { node.DocumentElement }, null);
+            var info = new RALROVO.Drivers.SscpParser.PlcBasicInfo { RuntimeVersion = new RALROVO.Drivers.SscpParser.PlcBasicInfoVersion(major, minor, 0, 0, 0),
+                FirmwareVersion = new RALROVO.Drivers.SscpParser.PlcBasicInfoFwVersion(firmware, 0, 0, 0, RALROVO.Drivers.SscpParser.PlcBasicInfoFwMaturity.Final) };
+            var args = new object[] { info, null };
+            return description.GetType().GetMethod("ValidateVersion", new[] { info.GetType(), typeof(string).MakeByRefType() }).Invoke(description, args).ToString();
+        }
+
         const string Model = "RALROVO.SharkPLC.IDE.Definitions.";
         object m_Platforms, m_Terminals;
 
