@@ -156,9 +156,15 @@ namespace RALROVO.Service.Shared.Cache
                 // deadlocking.
                 CommitSelfAction(lastCommitedVersion);
             }
-            // Clearing after the callback means a Set that arrives during the commit is dropped
-            // rather than staged for the next version.
-            ClearPendingInfo();
+            // Clearing only when the staged change is still the committed snapshot keeps a Set that
+            // arrives during the commit staged for the next version.
+            lock (this)
+            {
+                if (m_VersionInfo_ReqLockByThis.Equals(versionInfo))
+                {
+                    ClearPendingInfo();
+                }
+            }
             return true;
         }
 

@@ -89,7 +89,7 @@ namespace RALROVO.Service.Shared.Cache.Obsolete
 
         /// <summary>
         /// The pending snapshot is taken before the write lock, so a Set between the two is left
-        /// pending and is cleared without being committed by ClearPendingInfo at the end.
+        /// pending for the next version: ClearPendingInfo runs only while the snapshot is still staged.
         /// </summary>
         protected override bool CommitSelf(int version)
         {
@@ -127,7 +127,9 @@ namespace RALROVO.Service.Shared.Cache.Obsolete
             if (CommitSelfAction is not null)
                 CommitSelfAction(coVersion!);
 
-            ClearPendingInfo();
+            lock (this)
+                if (m_VersionInfo_ReqLockByThis.Equals(versionInfo))
+                    ClearPendingInfo();
 
             return true;
         }
