@@ -750,7 +750,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
 
                     int origOff = offset;
                     int strLen = valueChar.Length + 1;
-                    if (strLen <= 5)
+                    if (strLen <= 4)
                         packet[offset++] = (byte)(0x70 | strLen);
                     else if (strLen < 254)
                     {
@@ -1749,7 +1749,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                         DateTime date = new DateTime(valueYear, valueMonth, valueDay);
                         DateTime oldtime = new DateTime(1970, 1, 1);
                         TimeSpan timespan = date - oldtime;
-                        value = timespan.TotalDays;
+                        value = (int)timespan.TotalDays;
                     }
                     else if (type == typeof(String))
                     {
@@ -2032,11 +2032,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
             m_NetworkLayer.SendApduMessage(bacnetAddress.Device, m_PacketWrite, numTotalBytesSent, BacnetNPDUPriority.Normal);
             
 
-            int bytesRcv = ReceivePacket(ref m_Packet, BacnetPDU.ComplexACK, BacnetConfService.WriteProperty, m_InvokeId);
+            int bytesRcv = ReceivePacket(ref m_Packet, BacnetPDU.SimpleAck, BacnetConfService.WriteProperty, m_InvokeId);
             // Bytes Received? this m_Packet, is a global so we should check only byte.lentgh
             if (bytesRcv > 0)
             {
-                found = ParseAnswer(m_Packet, bytesRcv, 0, null, out byte[] _, out int _);
+                found = ParseAnswer(m_Packet, bytesRcv, m_InvokeId, null, out byte[] _, out int _);
             }
             else
             {
