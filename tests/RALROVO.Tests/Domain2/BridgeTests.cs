@@ -306,6 +306,20 @@ namespace RALROVO.Tests.Domain2
         }
 
         [Fact]
+        public void UserLookupByPartialInformationSignsItsDomain2SessionOut()
+        {
+            using (var bridge = new Bridge())
+                bridge.Check(() =>
+                {
+                    // the alarm server's impersonation (253): signs in to Domain2 for the lookup, and out again
+                    var jan = DomainServerClient.GetUserFromPartialInformation(bridge.DomainUri, "jan", "pw",
+                        new RALROVO.JalmeDor.Domain.Shared.RemoteAccess.UserInfo { Name = "jan" }, true, out _, out _);
+                    Assert.Equal(JanId, jan.Id);
+                    Assert.Contains("/admin/json/get/logout", bridge.Peer.Requests);
+                });
+        }
+
+        [Fact]
         public void RegisteredAndRfidTokensAuthenticateUntilUnregistered()
         {
             using (var bridge = new Bridge())
