@@ -159,7 +159,7 @@ namespace RALROVO.Core.Access.Control
                 // First calculate permissions up-to-down - overriding with the lastly found ones
                 Permissions[] permArray = accumulatedLevelPermissions.ToArray();
                 Permissions calculatedObjectPermissions = new Permissions();
-                for (int i = 0; i < permArray.Length; i++)
+                for (int i = permArray.Length - 1; i >= 0; i--)
                 {
                     Permissions.MergePermissions(calculatedObjectPermissions, permArray[i], preferDeny, false);
                 }
