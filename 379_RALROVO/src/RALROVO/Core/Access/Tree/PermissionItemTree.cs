@@ -316,6 +316,7 @@ namespace RALROVO.Core.Access.Tree
         {
             for (int i = 0; i < subNodes.Count; i++)
             {
+                int depthBeforeNode = accumulatedPermissions.Count;
                 try
                 {
                     var permissionItem = subNodes[i].Item as PermissionTreeItem;
@@ -327,7 +328,7 @@ namespace RALROVO.Core.Access.Tree
                             for (int assignmentIndex = 0; assignmentIndex < permissionItem.m_PermissionAssignments.Count; assignmentIndex++)
                             {
                                 PermissionAssignment assignment = permissionItem.m_PermissionAssignments[assignmentIndex];
-                                if (assignment != null)
+                                if (assignment != null && assignment.PermissionOwner != null)
                                 {
                                     RALROVO.Core.Access.Authentication.PermissionOwner owner = assignment.PermissionOwner;
                                     // Unauthenticated principals match no owner, not even
@@ -351,14 +352,15 @@ namespace RALROVO.Core.Access.Tree
 
                         AssignPermissions<T>(principal, accumulatedPermissions, foundPermissions, subNodes[i].SubNodes, preferDeny);
 
-                        // If a nested call throws, this Pop is skipped and the stack keeps a stale
-                        // level. The exception is then swallowed below, and later siblings inherit
-                        // that level.
+                        // If a nested call throws, this Pop is skipped; the catch below restores the
+                        // stack to its depth before the node, so later siblings inherit no stale level.
                         accumulatedPermissions.Pop();
                     }
                 }
                 catch
                 {
+                    while (accumulatedPermissions.Count > depthBeforeNode)
+                        accumulatedPermissions.Pop();
                 }
             }
         }
