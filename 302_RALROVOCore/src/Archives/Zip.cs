@@ -29,7 +29,7 @@ public class Zip : IDisposable
             throw new ArgumentNullException(nameof(stream));
         }
 
-        m_DefaultFileMode = mode;
+        m_DefaultFileMode = mode == FileMode.Create ? FileMode.OpenOrCreate : mode;
 
         m_Stream = stream;
         // Writes only reach the stream when the package is flushed or closed. Dispose closes it,

@@ -29,9 +29,10 @@ namespace RALROVO.Core.Archives
         {
             if (stream == null)
                 throw new ArgumentNullException("stream");
-            m_DefaultFileMode = mode;
+            m_DefaultFileMode = mode == FileMode.Create ? FileMode.OpenOrCreate : mode;
             m_Stream = stream;
-            // The mode given here is also the default that GetFile(string) uses later.
+            // The mode given here is also the default that GetFile(string) uses later (Create as
+            // OpenOrCreate, so part content is kept).
             m_Package = Package.Open(m_Stream, mode, access);
         }
 

@@ -23,9 +23,9 @@ namespace RALROVO.Core.Archives
             if(stream == null) {
                 throw new ArgumentNullException("stream");
             }
-            // Kept so that GetFile(path) opens parts with the same mode the package itself was
-            // opened with.
-            m_DefaultFileMode = mode;
+            // Kept so that GetFile(path) opens parts with the mode the package itself was opened
+            // with, except that Create becomes OpenOrCreate so existing part content is kept.
+            m_DefaultFileMode = mode == FileMode.Create ? FileMode.OpenOrCreate : mode;
             m_Stream = stream;
             m_Package = Package.Open(m_Stream, mode, access);
         }
