@@ -149,9 +149,6 @@ namespace RALROVO.Core.RemoteAccess
                     TransferParameters transferParameters = (TransferParameters)ar.AsyncState;
                     using (var compressedStream = WebServerUtilities.CreatePossiblyCompressedStream(requestStream, transferParameters.Compression, CompressionMode.Compress, false))
                     {
-
-                        SetUploadCompressionHeader(m_WebRequest, compressedStream);
-
                         using (var notifyingStream = new NotifyingStream(compressedStream, this, true, m_WebRequest.ContentLength))
                         {
                             if (transferParameters.AsyncWriter != null)
@@ -238,6 +235,11 @@ namespace RALROVO.Core.RemoteAccess
                 {
                     m_WebRequest.Method = "POST";
                     m_WebRequest.ContentType = "application/octet-stream";
+                    // The header has to be added before the request stream is obtained.
+                    using (var compressionProbe = WebServerUtilities.CreatePossiblyCompressedStream(Stream.Null, transferParams.Compression, CompressionMode.Compress, false))
+                    {
+                        SetUploadCompressionHeader(m_WebRequest, compressionProbe);
+                    }
 
                     m_WebRequest.BeginGetRequestStream(new AsyncCallback(UploadData), transferParams);
                 }

@@ -253,9 +253,6 @@ namespace RALROVO.Core.RemoteAccess
                     var transferParams = (TransferParameters)ar.AsyncState;
                     using ( var possiblyCompressedStream = WebServerUtilities.CreatePossiblyCompressedStream( stream, transferParams.Compression, CompressionMode.Compress, false ) )
                     {
-                        // The header has to be added before the request is sent, while the request
-                        // stream is still open.
-                        SetUploadCompressionHeader( m_WebRequest, possiblyCompressedStream );
                         // Here the notifier sits above the compressor, so progress counts
                         // uncompressed bytes against ContentLength.
                         using ( var notifierStream = new NotifyingStream( possiblyCompressedStream, this, true, m_WebRequest.ContentLength ) )
@@ -333,6 +330,12 @@ namespace RALROVO.Core.RemoteAccess
                 {
                     m_WebRequest.Method = "POST";
                     m_WebRequest.ContentType = "application/octet-stream";
+                    // The header has to be added before the request stream is obtained, since the
+                    // headers are sent at that point.
+                    using ( var compressionProbe = WebServerUtilities.CreatePossiblyCompressedStream( Stream.Null, transferParams.Compression, CompressionMode.Compress, false ) )
+                    {
+                        SetUploadCompressionHeader( m_WebRequest, compressionProbe );
+                    }
                     m_WebRequest.BeginGetRequestStream( new AsyncCallback( UploadData ), transferParams );
                 }
                 return true;
