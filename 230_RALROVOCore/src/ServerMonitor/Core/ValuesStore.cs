@@ -337,10 +337,9 @@ namespace RALROVO.Core.ServerMonitor.Core
                 ValueItem valueItem;
                 if (!m_Values.TryGetValue(key, out valueItem))
                 {
-                    // This item is not added to m_RatingValues, so the sample timer and the minute
-                    // recount never visit it.
                     valueItem = new ValueItemRateUnique(key, new TimeSpan(0, 0, 60), string.IsNullOrEmpty(unit) ? "uniqueValues/min" : unit + "/min");
                     m_Values.Add(key, valueItem);
+                    m_RatingValues.Add((IValueItemRate)valueItem);
                 }
                 ValueItemRateUnique item = valueItem as ValueItemRateUnique;
                 if (item == null)

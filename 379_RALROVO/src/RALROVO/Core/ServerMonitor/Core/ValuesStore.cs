@@ -78,6 +78,7 @@ namespace RALROVO.Core.ServerMonitor.Core
         {
           valueItem = new ValueItemRateUnique(key, new TimeSpan(0, 0, 60), "uniqueValues/min");
           this.m_Values.Add(key, valueItem);
+          this.m_RatingValues.Add(valueItem as IValueItemRate);
         }
 
         ValueItemRateUnique valueItemRateMin = valueItem as ValueItemRateUnique;
