@@ -188,11 +188,12 @@ namespace RALROVO.Domain2.Store.Cache
 
                                 // Storage is deleted before the cache entry is removed. If the
                                 // delete throws, the entry stays cached and is retried on a later
-                                // cleanup.
-                                await StoreProvider.GetProvider().GetStore().DeleteDeviceAsync(deviceToDelete.Key.Item1, deviceToDelete.Key.Item2, deviceToDelete.Key.Item3, transactionName: null, auditMessageCtx: null);
+                                // cleanup. The calls are waited on synchronously: the write lock has
+                                // thread affinity and must be left on the thread that entered it.
+                                StoreProvider.GetProvider().GetStore().DeleteDeviceAsync(deviceToDelete.Key.Item1, deviceToDelete.Key.Item2, deviceToDelete.Key.Item3, transactionName: null, auditMessageCtx: null).GetAwaiter().GetResult();
                                 m_DeviceCache.Remove(deviceToDelete.Key);
 
-                                await StoreRules.InsertAuditDataMessageAsync(new AuditMessageCtx(1000, null, null, null), "Device deleted (ValidTill)", transactionName: null, orig: deviceInfoCopy);
+                                StoreRules.InsertAuditDataMessageAsync(new AuditMessageCtx(1000, null, null, null), "Device deleted (ValidTill)", transactionName: null, orig: deviceInfoCopy).GetAwaiter().GetResult();
                             }
                         }
                         finally

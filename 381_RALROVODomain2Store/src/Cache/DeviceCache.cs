@@ -179,9 +179,9 @@ namespace RALROVO.Domain2.Store.Cache
                     var devicesToUpdate = m_DeviceCache.Where(x => x.Value.Item1.ValidTill != null && x.Value.Item1.ValidTill < DateTime.UtcNow).ToArray();
                     if (devicesToUpdate.Length > 0)
                     {
-                        // The write lock is held across awaits. ReaderWriterLockSlim has thread
-                        // affinity, so the code depends on the continuation resuming on the thread
-                        // that entered the lock.
+                        // The store calls are waited on synchronously while the write lock is held.
+                        // ReaderWriterLockSlim has thread affinity, so the lock must be released on
+                        // the thread that entered it.
                         m_CacheLock.EnterWriteLock();
                         try
                         {
@@ -189,9 +189,9 @@ namespace RALROVO.Domain2.Store.Cache
                             foreach (var deviceToUpdate in devicesToUpdate)
                             {
                                 var deviceInfoCopy = deviceToUpdate.Value.Item1.Copy();
-                                await StoreProvider.GetProvider().GetStore().DeleteDeviceAsync(deviceToUpdate.Key.Item1, deviceToUpdate.Key.Item2);
+                                StoreProvider.GetProvider().GetStore().DeleteDeviceAsync(deviceToUpdate.Key.Item1, deviceToUpdate.Key.Item2).GetAwaiter().GetResult();
                                 m_DeviceCache.Remove(deviceToUpdate.Key);
-                                await StoreRules.InsertAuditDataMessageAsync(new AuditMessageCtx(prmExtensions: (uint)1000, permissionCtx: PermissionDataKeys.PermissionContext.AuthServer, parentLogName: "_EVENT_"), "Device deleted (ValidTill)", null, deviceContext: deviceInfoCopy);
+                                StoreRules.InsertAuditDataMessageAsync(new AuditMessageCtx(prmExtensions: (uint)1000, permissionCtx: PermissionDataKeys.PermissionContext.AuthServer, parentLogName: "_EVENT_"), "Device deleted (ValidTill)", null, deviceContext: deviceInfoCopy).GetAwaiter().GetResult();
                             }
                         }
                         finally
