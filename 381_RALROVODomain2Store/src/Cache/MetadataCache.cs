@@ -92,13 +92,13 @@ namespace RALROVO.Domain2.Store.Cache
         try
         {
           // Copy to prevent block the object from the cache
-          IEnumerable<UserMetadataInfo> res = (await GetMetadataInternal_NeedToLock(user)).Select(x => x.Copy());
+          IEnumerable<UserMetadataInfo> res = (await GetMetadataInternal_NeedToLock(user)).Select(x => x.Copy()).ToList();
 
           // If appId is provided, filter out metadata with different appId
           if (appId != null)
             return res.Where(x => x.ApplicationInfo != null && x.ApplicationInfo.Id == appId).AsEnumerable();
-          // The sequence is lazy, but Select's source list is captured before release, so items
-          // are copied on enumeration, outside the lock.
+          // The items are copied into a new list before release, so enumeration does not touch
+          // the cached list.
           return res;
         }
         finally
