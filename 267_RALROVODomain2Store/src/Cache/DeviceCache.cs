@@ -205,12 +205,12 @@ namespace RALROVO.Domain2.Store.Cache
                 finally
                 {
                     m_CacheLock.ExitUpgradeableReadLock();
-                }
 
-                // The flag is reset only after both locks are released, so another cleanup cannot
-                // start while this one still holds them.
-                lock (m_CleanIfNeededRunningLock)
-                    m_CleanIfNeededRunning = false;
+                    // The flag is reset only after both locks are released, so another cleanup
+                    // cannot start while this one still holds them; also when a delete threw.
+                    lock (m_CleanIfNeededRunningLock)
+                        m_CleanIfNeededRunning = false;
+                }
             }
         }
         /// <summary>

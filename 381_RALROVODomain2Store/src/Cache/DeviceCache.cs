@@ -203,12 +203,12 @@ namespace RALROVO.Domain2.Store.Cache
                 finally
                 {
                     m_CacheLock.ExitUpgradeableReadLock();
-                }
-                // The flag is cleared only after the locks are released. If an exception escapes
-                // before this point, the flag stays true and no further cleaning runs.
-                lock (m_CleanIfNeededRunningLock)
-                {
-                    m_CleanIfNeededRunning = false;
+                    // The flag is cleared only after the locks are released, also when a delete
+                    // threw, so later cleanings still run.
+                    lock (m_CleanIfNeededRunningLock)
+                    {
+                        m_CleanIfNeededRunning = false;
+                    }
                 }
             }
         }

@@ -145,6 +145,8 @@ namespace RALROVO.Domain2.Store.Cache
 
       if (updateCache)
       {
+        try
+        {
         DateTime now = DateTime.UtcNow;
 
         // m_NextCleaning is read and written outside any lock; the running flag keeps this section
@@ -186,10 +188,13 @@ namespace RALROVO.Domain2.Store.Cache
           // Calculate the next check
           m_NextCleaning = now.Add(m_CleaningPeriod);
         }
-
+        }
+        finally
+        {
         lock (m_CleanIfNeededRunningLock)
         {
           m_CleanIfNeededRunning = false;
+        }
         }
       }
     }
