@@ -155,6 +155,8 @@ namespace RALROVO.Domain2.Store.LazyOperations
             if (!m_IsLazyActionsInProgess)
             {
                 m_IsLazyActionsInProgess = true;
+                try
+                {
                 // The count is a snapshot. Actions added while the batch runs wait for the next
                 // tick.
                 int numberOfLazyActions = GetActionLstCount();
@@ -212,7 +214,11 @@ namespace RALROVO.Domain2.Store.LazyOperations
                         }
                     }
                 }
-                m_IsLazyActionsInProgess = false;
+                }
+                finally
+                {
+                    m_IsLazyActionsInProgess = false;
+                }
             }
         }
         private static void DoLazyActionsEvent(object sender, ElapsedEventArgs e)
