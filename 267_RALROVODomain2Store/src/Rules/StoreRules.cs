@@ -1069,11 +1069,11 @@ namespace RALROVO.Domain2.Store.Rules
             {
                 return weakSet ?? ret;
             }
+            // A parent skipped on a circular reference may still have no effective list.
+            weakSet ??= new List<PermissionInfo>();
             foreach (var strongProp in strongSet)
             {
                 bool found = false;
-                // weakSet is iterated without a null check, so callers must pass a non-null weak
-                // list whenever strongSet is non-null.
                 foreach (var weakProp in weakSet)
                 {
                     if (strongProp.Permission == weakProp.Permission)

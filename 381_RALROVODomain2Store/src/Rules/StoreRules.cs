@@ -1631,6 +1631,11 @@ namespace RALROVO.Domain2.Store.Rules
                 return weakSet == null ? retList : weakSet;
             }
 
+            if (weakSet == null)
+            {
+                weakSet = new List<PermissionInfo>();
+            }
+
             //itemize by strong set of permission
             foreach (PermissionInfo strongPermission in strongSet)
             {
@@ -1714,7 +1719,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             // The diff list is read because IsSystemAdmin depends on it.
             UserInfoBase userDB = (await Store.GetInstance().GetUserInfoBaseAsync(null, (Guid)user.Guid, null, null, null, null,
-                readDomainInfoRole: false,
+                readDomainInfoRole: true,
                 readUserInfoBaseData: true,
                 readPermissionInfoEffective: false,
                 readPermissionDiffList: true, //We need to read user permission, becuase of we need to check if userDB isn't system admin
