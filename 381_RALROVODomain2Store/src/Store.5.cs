@@ -541,7 +541,7 @@ namespace RALROVO.Domain2.Store
                     }
                     // The group-count limit is checked both before and after the add. The check
                     // after the add, together with the external-group limit, sees the group as
-                    // already counted. This method opens no transaction of its own.
+                    // already counted. Without a caller transaction, the add runs in one started here.
                     await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitationsKeys_Key.DomainLimitationsKeys_GroupCount, transactionName, auditMessageCtx);
                     // The group's own domain role is included, so adding the group to its owner
                     // domain is refused the same way as a duplicate external role.
@@ -553,25 +553,47 @@ namespace RALROVO.Domain2.Store
                         throw new DomainException(DomainExceptionType.DomainStoreError, "this group already have an role in this domain");
                     }
                     // The limits are re-checked after the add. If one fails, the added role is
-                    // undone only through a transaction supplied by the caller.
-                    await StoreProvider.GetProvider().GetStore().AddGroupToDomainAsync(groupInfo, domainInfoRole, transactionName);
-                    //Check limits - after add
-                    await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitationsKeys_Key.DomainLimitationsKeys_GroupCount, transactionName, auditMessageCtx);
-                    await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitationsKeys_Key.DomainLimitationsKeys_ExternalGroupsInDomain, transactionName, auditMessageCtx);
-                    await
-                    StoreRules.InsertAuditDataMessageAsync(
-                         auditMessageCtx,
-                         string.Format("Group {2} role in domain {0} added: {1}"
-                                , domainInfoRole.DomainInfo.Guid.ToString(), domainInfoRole.Role, groupInfo.Guid.ToString()),
-                         transactionName);
+                    // undone by rolling back the transaction.
+                    //transaction setup
+                    bool isTransactionSet = IsTransactionSet(transactionName);
+                    if (!isTransactionSet)
+                    {
+                        transactionName = "AddGroupToDomainAsync_" + Guid.NewGuid().ToString();
+                        StartTransaction(transactionName, false);
+                    }
+                    try
+                    {
+                        await StoreProvider.GetProvider().GetStore().AddGroupToDomainAsync(groupInfo, domainInfoRole, transactionName);
+                        //Check limits - after add
+                        await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitationsKeys_Key.DomainLimitationsKeys_GroupCount, transactionName, auditMessageCtx);
+                        await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitationsKeys_Key.DomainLimitationsKeys_ExternalGroupsInDomain, transactionName, auditMessageCtx);
+                        await
+                        StoreRules.InsertAuditDataMessageAsync(
+                             auditMessageCtx,
+                             string.Format("Group {2} role in domain {0} added: {1}"
+                                    , domainInfoRole.DomainInfo.Guid.ToString(), domainInfoRole.Role, groupInfo.Guid.ToString()),
+                             transactionName);
 
-                    // Only this group's cache entry is cleared. Both the domain notification and
-                    // the whole-tree change processing still run after it.
-                    m_GroupCache.ClearCachedItem(groupInfo.Guid.Value);
-                    //Notify about user tree changes
-                    ChangeController.Instance.DomainChanged(domainInfoRole.DomainInfo.Guid.Value);
-                    //Change changes 
-                    await ChangeController.Instance.GroupChanged_ProcessWholeTree(groupInfo.Guid.Value, transactionName, auditMessageCtx);
+                        // Only this group's cache entry is cleared. Both the domain notification and
+                        // the whole-tree change processing still run after it.
+                        m_GroupCache.ClearCachedItem(groupInfo.Guid.Value);
+                        //Notify about user tree changes
+                        ChangeController.Instance.DomainChanged(domainInfoRole.DomainInfo.Guid.Value);
+                        //Change changes 
+                        await ChangeController.Instance.GroupChanged_ProcessWholeTree(groupInfo.Guid.Value, transactionName, auditMessageCtx);
+                        if (!isTransactionSet)
+                        {
+                            CommitTransaction(transactionName);
+                        }
+                    }
+                    catch
+                    {
+                        if (!isTransactionSet)
+                        {
+                            RollbackTransaction(transactionName);
+                        }
+                        throw;
+                    }
                 }
                 catch (DomainException ex)
                 {
