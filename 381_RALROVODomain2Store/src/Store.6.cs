@@ -588,9 +588,6 @@ namespace RALROVO.Domain2.Store
                         // The cache entry is dropped before the write, so the next read loads from
                         // the store.
                         m_DomainRoleDefaultPermissionCache.ClearCachedItem(cacheKey);
-                        // DomainChanged is signalled before the store update and outside the
-                        // transaction opened below.
-                        Changes.ChangeController.Instance.DomainChanged(domainGuid.Value);
                     }
 
                     // The transaction check comes after the audit read, so that read runs under
@@ -621,6 +618,14 @@ namespace RALROVO.Domain2.Store
                         if (!transactionIsSet)
                         {
                             CommitTransaction(transactionName);
+                        }
+
+                        // The cache entry is dropped again after the write and DomainChanged is
+                        // signalled, so reads made meanwhile do not keep the old defaults.
+                        if (domainGuid != null)
+                        {
+                            m_DomainRoleDefaultPermissionCache.ClearCachedItem(new Tuple<Guid, DomainInfoRoleKeys_Role>(domainGuid.Value, role));
+                            Changes.ChangeController.Instance.DomainChanged(domainGuid.Value);
                         }
                     }
                     catch
