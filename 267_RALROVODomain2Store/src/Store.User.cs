@@ -59,12 +59,12 @@ namespace RALROVO.Domain2.Store
                         // A last login written lazily exists only in this cache until it is
                         // flushed. It takes precedence over the stored value, so callers see the
                         // newest login before it reaches the store.
-                        DateTime? cachedValue = GetUserAuthInfoLastLoginFromCache(user.Guid.Value, record.Type.Value);
+                        DateTime? cachedValue = user != null ? GetUserAuthInfoLastLoginFromCache(user.Guid.Value, record.Type.Value) : null;
                         if (cachedValue.HasValue)
                         {
                             record.LastLogin = cachedValue;
                         }
-                        cachedValue = GetUserAuthInfoLastAccessFromCache(user.Guid.Value, record.Type.Value);
+                        cachedValue = user != null ? GetUserAuthInfoLastAccessFromCache(user.Guid.Value, record.Type.Value) : null;
                         // When no separate last access is cached, LastAccess falls back to
                         // LastLogin. If neither exists, LastAccess is set to null, overwriting
                         // whatever the record held.

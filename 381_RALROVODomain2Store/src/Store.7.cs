@@ -173,7 +173,7 @@ namespace RALROVO.Domain2.Store
                 }
 
                 // handle cache
-                m_UserAuthInfoLastLogin[userGuid][authInfoType] = updateTime;
+                m_UserAuthInfoLastLogin[userGuid][authInfoType] = lastLogin;
             }
             finally
             {
@@ -505,7 +505,7 @@ namespace RALROVO.Domain2.Store
 
                     List<AuthInfo> allUserAuthInfo = null;
 
-                    if (user != null)
+                    if (user != null && user.Guid.HasValue)
                     {
                         // The cache holds every auth info of a user, not just one type, so one
                         // entry serves requests for any type.
@@ -516,10 +516,10 @@ namespace RALROVO.Domain2.Store
                     {
                         // When a user is given, the store is queried without a type filter so that
                         // the complete list can be cached. The type filter is passed only when
-                        // there is no user.
-                        allUserAuthInfo = await StoreProvider.GetProvider().GetStore().GetUserAuthInfoAsync(user, user == null ? type : null, domainGuid, transactionName, null);
+                        // there is no user guid.
+                        allUserAuthInfo = await StoreProvider.GetProvider().GetStore().GetUserAuthInfoAsync(user, (user == null || !user.Guid.HasValue) ? type : null, domainGuid, transactionName, null);
 
-                        if (user != null)
+                        if (user != null && user.Guid.HasValue)
                         {
                             // values will be updated independently 
                             m_UserAuthInfoCache.SetItemToCache((Guid)user.Guid, allUserAuthInfo);
@@ -547,13 +547,13 @@ namespace RALROVO.Domain2.Store
                     {
                         // In-memory sign-in times are newer than the database values until the
                         // delayed write has run, so they take precedence.
-                        var lastLogin = GetUserAuthInfoLastLoginFromCache((Guid)user.Guid, (AuthInfoKeys_Type)ai.Type);
+                        var lastLogin = (user == null || !user.Guid.HasValue) ? (DateTime?)null : GetUserAuthInfoLastLoginFromCache((Guid)user.Guid, (AuthInfoKeys_Type)ai.Type);
                         if (lastLogin.HasValue)
                         {
                             ai.LastLogin = lastLogin;
                         }
 
-                        var lastAccess = GetUserAuthInfoLastAccessFromCache((Guid)user.Guid, (AuthInfoKeys_Type)ai.Type);
+                        var lastAccess = (user == null || !user.Guid.HasValue) ? (DateTime?)null : GetUserAuthInfoLastAccessFromCache((Guid)user.Guid, (AuthInfoKeys_Type)ai.Type);
                         // When no access has been recorded, the last sign-in stands in as the last
                         // access.
                         if (null == lastAccess && ai.LastLogin.HasValue)
