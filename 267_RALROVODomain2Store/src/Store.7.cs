@@ -161,8 +161,10 @@ namespace RALROVO.Domain2.Store
 					if (userInfoBase.UserInfoBaseData == null)
 						throw new DomainException(DomainExceptionType.STORE_ERROR, "Store error: BaseData not found");
 
-					await StoreRules.CheckDomainIsReadyToCreateUser(userInfoBase.OwnerContext_Domain, transactionName, auditMessageCtx);
-					await StoreRules.CheckDomainLimits(userInfoBase.OwnerContext_Domain, default(DomainLimitation.DomainLimitationsKeys_Key), transactionName, auditMessageCtx);
+					// The domain may be given only through DomainInfoRole, as 410's SetUser does.
+					Guid userDomainGuid = userInfoBase.OwnerContext_Domain != Guid.Empty ? userInfoBase.OwnerContext_Domain : userInfoBase.DomainInfoRole.DomainInfo.Guid.Value;
+					await StoreRules.CheckDomainIsReadyToCreateUser(userDomainGuid, transactionName, auditMessageCtx);
+					await StoreRules.CheckDomainLimits(userDomainGuid, default(DomainLimitation.DomainLimitationsKeys_Key), transactionName, auditMessageCtx);
 
 					bool isTransactionSet = IsTransactionSet(transactionName);
 					if (!isTransactionSet)
@@ -177,7 +179,7 @@ namespace RALROVO.Domain2.Store
 
 						await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, $"User inserted: {userGuid.ToString()}", transactionName, null, userInfoBase);
 
-						ChangeController.Instance.DomainChanged(userInfoBase.OwnerContext_Domain, ChangeController.ChangeRegisterType.All);
+						ChangeController.Instance.DomainChanged(userDomainGuid, ChangeController.ChangeRegisterType.All);
 
 						if (!isTransactionSet)
 						{

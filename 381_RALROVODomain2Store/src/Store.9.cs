@@ -51,10 +51,11 @@ namespace RALROVO.Domain2.Store
                     {
                         throw new DomainException(DomainExceptionType.Store_ErrorGeneral, "Store error: BaseData not found");
                     }
-                    // These checks and the limit both use OwnerContext_Domain, even when the
-                    // domain was given only through DomainInfoRole.
-                    await StoreRules.CheckDomainIsReadyToCreateUser(userInfoBase.OwnerContext_Domain, transactionName, auditMessageCtx);
-                    await StoreRules.CheckDomainLimits(userInfoBase.OwnerContext_Domain, DomainLimitation.DomainLimitationsKeys_Key.MaxUsersPerDomain, transactionName, auditMessageCtx);
+                    // These checks and the limit use OwnerContext_Domain, or the domain from
+                    // DomainInfoRole when OwnerContext_Domain is empty.
+                    System.Guid userDomainGuid = userInfoBase.OwnerContext_Domain != System.Guid.Empty ? userInfoBase.OwnerContext_Domain : userInfoBase.DomainInfoRole.DomainInfo.Guid.Value;
+                    await StoreRules.CheckDomainIsReadyToCreateUser(userDomainGuid, transactionName, auditMessageCtx);
+                    await StoreRules.CheckDomainLimits(userDomainGuid, DomainLimitation.DomainLimitationsKeys_Key.MaxUsersPerDomain, transactionName, auditMessageCtx);
 
                     //Start Transaction if local
                     bool tranSetByLocalUs = IsTransactionSet(transactionName) == false;
@@ -72,7 +73,7 @@ namespace RALROVO.Domain2.Store
                         await StoreRules.InsertAuditDataMessageAsync(auditMessageCtx, "User inserted: " + userGuid.ToString(), transactionName, null, userInfoBase, null, null);
 
                         // OTHER INSTANCES INFO
-                        ChangeController.Instance.DomainChanged(userInfoBase.OwnerContext_Domain);
+                        ChangeController.Instance.DomainChanged(userDomainGuid);
 
                         //Commit Transaction if local
                         if (tranSetByLocalUs)
@@ -381,10 +382,18 @@ namespace RALROVO.Domain2.Store
         /// </summary>
         public async Task AddUserToDomainAsync(UserInfoBase userInfoBase, DomainInfoRole domainInfoRole, string transactionName, AuditMessageCtx auditMessageCtx)
         {
+            bool tranSetByLocalUs = IsTransactionSet(transactionName) == false;
+
             using (new StoreStatisticsOperator(transactionName, "AddUserToDomain"))
             {
                 try
                 {
+                    if (tranSetByLocalUs)
+                    {
+                        transactionName = "AddUserToDomainAsync_" + System.Guid.NewGuid().ToString();
+                        StartTransaction(transactionName);
+                    }
+
                     if (domainInfoRole.DomainInfo == null ||
                         !domainInfoRole.DomainInfo.Guid.HasValue ||
                         !domainInfoRole.Role.HasValue ||
@@ -396,7 +405,7 @@ namespace RALROVO.Domain2.Store
                     // The user limit is checked before the insert so that a full domain is
                     // rejected early. It is checked again after the insert, together with the
                     // admin limit, so the count then includes the new role. A failure there throws
-                    // after the write, and this method opens no transaction of its own to undo it.
+                    // after the write, and a transaction opened here is rolled back.
                     await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.MaxUsersPerDomain, transactionName, auditMessageCtx);
 
 
@@ -430,13 +439,19 @@ namespace RALROVO.Domain2.Store
                     ChangeController.Instance.UserChanged(userInfoBase);
                     ChangeController.Instance.DomainChanged(domainInfoRole.DomainInfo.Guid.Value);
 
+                    if (tranSetByLocalUs)
+                        CommitTransaction(transactionName);
                 }
                 catch (DomainException err)
                 {
+                    if (tranSetByLocalUs)
+                        RollbackTransaction(transactionName);
                     throw err;
                 }
                 catch (System.Exception err)
                 {
+                    if (tranSetByLocalUs)
+                        RollbackTransaction(transactionName);
                     throw new DomainException(DomainExceptionType.Store_ErrorGeneral, err);
                 }
             }
