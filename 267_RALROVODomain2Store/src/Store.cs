@@ -266,12 +266,17 @@ namespace RALROVO.Domain2.Store
                 m_DelayedUpdateDbItemTimerRunning = true;
 
                 // Tokens, devices and user last-login data are flushed in this order, one after
-                // another, on the timer thread.
-                TokenCache.GetInstance().UpdateDbTokenEvent(sender, e);
-                DeviceCache.GetInstance().UpdateDbDeviceEvent(sender, e);
-                UpdateUserAuthInfoLastLoginCacheEvent(sender, e);
-
-                m_DelayedUpdateDbItemTimerRunning = false;
+                // another, on the timer thread. An exception in any of them still clears the flag.
+                try
+                {
+                    TokenCache.GetInstance().UpdateDbTokenEvent(sender, e);
+                    DeviceCache.GetInstance().UpdateDbDeviceEvent(sender, e);
+                    UpdateUserAuthInfoLastLoginCacheEvent(sender, e);
+                }
+                finally
+                {
+                    m_DelayedUpdateDbItemTimerRunning = false;
+                }
             }
         }
         #region Application

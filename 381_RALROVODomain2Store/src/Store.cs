@@ -329,13 +329,19 @@ namespace RALROVO.Domain2.Store
             if (!m_DelayedUpdateDbItemTimerRunning)
             {
                 // The steps run synchronously in this order: tokens, then devices, then last-login
-                // data. An exception in any of them leaves the flag true, and every later tick
-                // then skips all work.
+                // data. An exception in any of them still clears the flag, so later ticks run
+                // again.
                 m_DelayedUpdateDbItemTimerRunning = true;
-                TokenCache.GetInstance().UpdateDbTokenEvent(sender, e);
-                DeviceCache.GetInstance().UpdateDbDeviceEvent(sender, e);
-                UpdateUserAuthInfoLastLoginCacheEvent(sender, e);
-                m_DelayedUpdateDbItemTimerRunning = false;
+                try
+                {
+                    TokenCache.GetInstance().UpdateDbTokenEvent(sender, e);
+                    DeviceCache.GetInstance().UpdateDbDeviceEvent(sender, e);
+                    UpdateUserAuthInfoLastLoginCacheEvent(sender, e);
+                }
+                finally
+                {
+                    m_DelayedUpdateDbItemTimerRunning = false;
+                }
             }
         }
 
