@@ -107,8 +107,8 @@ namespace RALROVO.Db.Server.DataStorage
 				return CompareArrays<byte> ((byte[])this.Value, (byte[])x.Value);
 			}
 
-			// Throws if this Value is null.
-			return this.Value.Equals (x.Value);
+			// Two null values are equal; a null and a non-null value are not.
+			return object.Equals (this.Value, x.Value);
 		}
 
 
@@ -165,6 +165,7 @@ namespace RALROVO.Db.Server.DataStorage
 			if (this.GoodThrough <= deleteTo)
 			{
 				this.GoodThrough = deleteFrom; // does not cause additonal optimizations since this is to be deleted
+				this.CalculateProlongationLimit ();
 				return true;
 			}
 
