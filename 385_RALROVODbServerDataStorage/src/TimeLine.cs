@@ -375,9 +375,9 @@ namespace RALROVO.Db.Server.DataStorage
 						if (elem.Timestamp > newValue.GoodThroughProlongationLimit)
 							break;
 
-						// values that differ or are explicitly marked as must-store are skipped
+						// values that differ or are explicitly marked as must-store end the scan
 						if (!elem.ValueEquals(ref newValue) || elem.ForceSave)
-							continue;
+							break;
 
 						if (elem.Timestamp > newValue.Timestamp)
 						{
