@@ -98,8 +98,11 @@ namespace RALROVO.Dialogs.Wpf
             {
                 if (connectionProfile.ContainsMetadataKey(ConnectionProfile.MEATADATAKEY_IS_SELECTED) && (bool)connectionProfile.GetMetadata(ConnectionProfile.MEATADATAKEY_IS_SELECTED))
                     selectedConnectionProfile = connectionProfile;
-                if (connectionProfile.ContainsMetadataKey(ConnectionProfile.MEATADATAKEY_RECENTLYUSED) && (bool)connectionProfile.GetMetadata(ConnectionProfile.MEATADATAKEY_RECENTLYUSED) && selectedConnectionProfile == null)
-                    selectedConnectionProfile = connectionProfile;
+                if (connectionProfile.ContainsMetadataKey(ConnectionProfile.MEATADATAKEY_RECENTLYUSED) && (bool)connectionProfile.GetMetadata(ConnectionProfile.MEATADATAKEY_RECENTLYUSED))
+                {
+                    if (selectedConnectionProfile == null)
+                        selectedConnectionProfile = connectionProfile;
+                }
                 else
                     SaveConnectionProfile(connectionProfile);
             }
@@ -110,7 +113,7 @@ namespace RALROVO.Dialogs.Wpf
         {
             connectionProfile.Name = Resources.FileConnectionProfilesService.RecentlyUsed;
             connectionProfile.SetMetadata(ConnectionProfile.MEATADATAKEY_RECENTLYUSED, true);
-            string recentlyUsedConnectionProfileFilename = String.Format("{0}\\{1}", DIRECTORY_JalmeDorCommonConnectionProfilesDirectory, FILENAME_RecentlyUsedConnectionProfile);
+            string recentlyUsedConnectionProfileFilename = String.Format("{0}\\{1}", m_ConnectionProfilesDirectory, FILENAME_RecentlyUsedConnectionProfile);
             connectionProfile.SetMetadata(FileConnectionProfilesService.MEATADATAKEY_FILENAME, recentlyUsedConnectionProfileFilename);
             SaveConnectionProfile(connectionProfile);
         }
@@ -137,7 +140,7 @@ namespace RALROVO.Dialogs.Wpf
                 return (string)connectionProfile.GetMetadata(MEATADATAKEY_FILENAME);
             foreach (char character in m_InvalidFilenameCharacters)
                 filename = filename.Replace(character, '_');
-            filename = String.Format("{0}\\{1}.{2}", DIRECTORY_JalmeDorCommonConnectionProfilesDirectory, filename, FILEEXTENSION_ConnectionProfile);
+            filename = String.Format("{0}\\{1}.{2}", m_ConnectionProfilesDirectory, filename, FILEEXTENSION_ConnectionProfile);
             return filename;
         }
         #endregion
