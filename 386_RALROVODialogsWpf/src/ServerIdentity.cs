@@ -178,7 +178,8 @@ namespace RALROVO.Dialogs.Wpf
         {
             get
             {
-                m_View = Copy();
+                if (m_View == null)
+                    m_View = Copy();
                 return m_View;
             }
         }
@@ -202,9 +203,9 @@ namespace RALROVO.Dialogs.Wpf
         }
         public void Update()
         {
-            Address = m_View.Address;
-            UserName = m_View.UserName;
-            Password = m_View.Password;
+            Address = View.Address;
+            UserName = View.UserName;
+            Password = View.Password;
         }
         public void SetMetadata(string key, object value)
         {
