@@ -231,7 +231,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                                     subsItem.DpIds = subsItem.DpIds.Take(countRemaining).ToList();
 
                                     // Never mind that content of projects is perhaps other than  the next project in projects[]
-                                    outResponse.NextOffset = loadedDpCount - 1;
+                                    outResponse.NextOffset = req.Offset + req.Count;
 
                                     // We have enough of dps, no need to read rest of projects
                                     break;
@@ -239,7 +239,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                                 else if (loadedDpCount == req.Count && projects.Count() != i + 1)
                                 {
                                     // or we have exactly count and it was not last competent project
-                                    outResponse.NextOffset = loadedDpCount - 1;
+                                    outResponse.NextOffset = req.Offset + loadedDpCount;
                                     break;
                                 }
                             }
