@@ -211,9 +211,9 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                 {
                     foreach (DataPoint dp in dps)
                     {
-                        if (m_NotificationsAlarmHistoryIncidents.ContainsKey(dp.Id))
+                        if (m_NotificationsAlarmHistoryIncidents.ContainsKey(project.Id))
                         {
-                            m_NotificationsAlarmHistoryIncidents.Remove(dp.Id);
+                            m_NotificationsAlarmHistoryIncidents[project.Id].Remove(dp.Id);
                         }
                     }
                     ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Verbose, Thread.CurrentThread.ManagedThreadId, "AlarmHistoryManager.ProjectStopping: opened incidents removed, projId={0}, incCount={1}", project.Id, dps.Length);
@@ -341,6 +341,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                             NotificationsAlarmHistoryIncident incidentToClose = null;
                             NotificationsAlarmHistoryIncident incidentToCreate = null;
                             NotificationsAlarmHistoryIncident incidentWithoutChange = null;
+                            NotificationsAlarmHistoryIncident previousIncident = null;
                             // An upgradeable read lock lets this thread decide and then move to
                             // the write lock without releasing the lock in between. Only one
                             // thread at a time may hold it.
@@ -366,7 +367,8 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                                         // The previous incident is copied before it is marked
                                         // closed, so the map entry is not changed outside the
                                         // write lock.
-                                        incidentToClose = m_NotificationsAlarmHistoryIncidents[projectIdWithValues.Key][dpIdWithValues.Key].Copy();
+                                        previousIncident = m_NotificationsAlarmHistoryIncidents[projectIdWithValues.Key][dpIdWithValues.Key];
+                                        incidentToClose = previousIncident.Copy();
                                         incidentToClose.End = incData.StoredTime;
                                         incidentToClose.State = NotificationsAlarmHistoryIncidentState.Closed;
                                         m_NotificationsAlarmHistoryIncidentsLock.EnterWriteLock();
@@ -422,7 +424,32 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                             if (incidentToCreate != null)
                             {
                                 ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Verbose, Thread.CurrentThread.ManagedThreadId, "AlarmHistoryManager.CheckDataToProcessFromEvent: START SetNewIncident for projectId={0} and dpId={1}", projectIdWithValues.Key, dpIdWithValues.Key);
-                                await this.SetNewIncident(incidentToCreate);
+                                try
+                                {
+                                    await this.SetNewIncident(incidentToCreate);
+                                }
+                                catch
+                                {
+                                    // The insert did not complete, so the map is put back to the
+                                    // incident it held before this change.
+                                    m_NotificationsAlarmHistoryIncidentsLock.EnterWriteLock();
+                                    try
+                                    {
+                                        if (previousIncident != null)
+                                        {
+                                            m_NotificationsAlarmHistoryIncidents[projectIdWithValues.Key][dpIdWithValues.Key] = previousIncident;
+                                        }
+                                        else
+                                        {
+                                            m_NotificationsAlarmHistoryIncidents[projectIdWithValues.Key].Remove(dpIdWithValues.Key);
+                                        }
+                                    }
+                                    finally
+                                    {
+                                        m_NotificationsAlarmHistoryIncidentsLock.ExitWriteLock();
+                                    }
+                                    throw;
+                                }
                                 ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Verbose, Thread.CurrentThread.ManagedThreadId, "AlarmHistoryManager.CheckDataToProcessFromEvent: END SetNewIncident for projectId={0} and dpId={1}", projectIdWithValues.Key, dpIdWithValues.Key);
                                 m_NotificationsAlarmHistoryIncidentsLock.EnterWriteLock();
                                 try
