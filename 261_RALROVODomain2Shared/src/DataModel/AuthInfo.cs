@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 
 namespace RALROVO.Domain2.Shared.DataModel
 {
@@ -79,21 +80,21 @@ namespace RALROVO.Domain2.Shared.DataModel
 		}
 
 		/// <summary>
-		/// Byte arrays hash by reference, so two equal instances with different array objects can
-		/// hash differently.
+		/// Byte arrays hash by content, so two equal instances with different array objects hash
+		/// alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
 			int result = base.GetHashCode();
 
 			if (AuthData1 != null)
-				result ^= AuthData1.GetHashCode();
+				result ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData1);
 			if (AuthData2 != null)
-				result ^= AuthData2.GetHashCode();
+				result ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData2);
 			if (AuthData3 != null)
-				result ^= AuthData3.GetHashCode();
+				result ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData3);
 			if (AuthData4 != null)
-				result ^= AuthData4.GetHashCode();
+				result ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData4);
 
 			return result;
 		}
@@ -109,13 +110,13 @@ namespace RALROVO.Domain2.Shared.DataModel
 
 			if (result)
 			{
-				// Array Equals compares references, so identical bytes in separate arrays count as
-				// unequal.
+				// The structural comparer compares contents, so identical bytes in separate arrays
+				// count as equal.
 				result &=
-					((check.AuthData1 == null && AuthData1 == null) || check.AuthData1 != null && check.AuthData1.Equals(AuthData1)) &&
-					((check.AuthData2 == null && AuthData2 == null) || check.AuthData2 != null && check.AuthData2.Equals(AuthData2)) &&
-					((check.AuthData3 == null && AuthData3 == null) || check.AuthData3 != null && check.AuthData3.Equals(AuthData3)) &&
-					((check.AuthData4 == null && AuthData4 == null) || check.AuthData4 != null && check.AuthData4.Equals(AuthData4));
+					((check.AuthData1 == null && AuthData1 == null) || check.AuthData1 != null && StructuralComparisons.StructuralEqualityComparer.Equals(check.AuthData1, AuthData1)) &&
+					((check.AuthData2 == null && AuthData2 == null) || check.AuthData2 != null && StructuralComparisons.StructuralEqualityComparer.Equals(check.AuthData2, AuthData2)) &&
+					((check.AuthData3 == null && AuthData3 == null) || check.AuthData3 != null && StructuralComparisons.StructuralEqualityComparer.Equals(check.AuthData3, AuthData3)) &&
+					((check.AuthData4 == null && AuthData4 == null) || check.AuthData4 != null && StructuralComparisons.StructuralEqualityComparer.Equals(check.AuthData4, AuthData4));
 			}
 
 			return result;

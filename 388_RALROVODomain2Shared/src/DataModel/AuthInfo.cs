@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
 using RALROVO.Domain2.Shared.Extensions;
 using System.Security.Cryptography;
@@ -73,27 +74,27 @@ namespace RALROVO.Domain2.Shared.DataModel
         }
 
         /// <summary>
-        /// The byte arrays hash by reference, so equal contents in different array instances
-        /// usually give different hashes.
+        /// The byte arrays hash by content, so equal contents in different array instances
+        /// give the same hash.
         /// </summary>
         public override int GetHashCode()
         {
             var hashCode = base.GetHashCode();
             if (AuthData1 != null)
             {
-                hashCode ^= AuthData1.GetHashCode();
+                hashCode ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData1);
             }
             if (AuthData2 != null)
             {
-                hashCode ^= AuthData2.GetHashCode();
+                hashCode ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData2);
             }
             if (AuthData3 != null)
             {
-                hashCode ^= AuthData3.GetHashCode();
+                hashCode ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData3);
             }
             if (AuthData4 != null)
             {
-                hashCode ^= AuthData4.GetHashCode();
+                hashCode ^= StructuralComparisons.StructuralEqualityComparer.GetHashCode(AuthData4);
             }
             return hashCode;
         }
@@ -111,12 +112,12 @@ namespace RALROVO.Domain2.Shared.DataModel
             retBool &= base.Equals(obj);
             if (retBool)
             {
-                // Array.Equals compares references, not contents, so two copies of the same bytes
-                // are treated as not equal.
-                retBool &= (((autCompared.AuthData1 == null && AuthData1 == null) || (autCompared.AuthData1 != null && autCompared.AuthData1.Equals(AuthData1)))
-                    && ((autCompared.AuthData2 == null && AuthData2 == null) || (autCompared.AuthData2 != null && autCompared.AuthData2.Equals(AuthData2)))
-                    && ((autCompared.AuthData3 == null && AuthData3 == null) || (autCompared.AuthData3 != null && autCompared.AuthData3.Equals(AuthData3)))
-                    && ((autCompared.AuthData4 == null && AuthData4 == null) || (autCompared.AuthData4 != null && autCompared.AuthData4.Equals(AuthData4))));
+                // The structural comparer compares contents, so two copies of the same bytes
+                // are treated as equal.
+                retBool &= (((autCompared.AuthData1 == null && AuthData1 == null) || (autCompared.AuthData1 != null && StructuralComparisons.StructuralEqualityComparer.Equals(autCompared.AuthData1, AuthData1)))
+                    && ((autCompared.AuthData2 == null && AuthData2 == null) || (autCompared.AuthData2 != null && StructuralComparisons.StructuralEqualityComparer.Equals(autCompared.AuthData2, AuthData2)))
+                    && ((autCompared.AuthData3 == null && AuthData3 == null) || (autCompared.AuthData3 != null && StructuralComparisons.StructuralEqualityComparer.Equals(autCompared.AuthData3, AuthData3)))
+                    && ((autCompared.AuthData4 == null && AuthData4 == null) || (autCompared.AuthData4 != null && StructuralComparisons.StructuralEqualityComparer.Equals(autCompared.AuthData4, AuthData4))));
             }
             return retBool;
         }
