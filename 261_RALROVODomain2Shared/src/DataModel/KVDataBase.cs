@@ -462,8 +462,8 @@ namespace RALROVO.Domain2.Shared.DataModel
                         List<KeyValuePair<string, object>> lastOutput = new List<KeyValuePair<string, object>>();
                         // Forbidden items are counted, not added. If all items are forbidden, the
                         // whole key becomes "__NORIGHTS__". If only some are, one extra entry is
-                        // appended that takes its key from the last permitted item's first pair
-                        // and has "__NORIGHTS__" as its value. For example, with 3 items and 1
+                        // appended that takes its key from the last non-empty permitted item's
+                        // first pair and has "__NORIGHTS__" as its value. For example, with 3 items and 1
                         // forbidden, the result has 2 entries plus the marker.
                         int countOfForbidenData = 0;
                         // The list elements are cast to IKVData, so this branch expects a list of
@@ -483,8 +483,11 @@ namespace RALROVO.Domain2.Shared.DataModel
                                 }
                                 else if (checkPermission)
                                 {
-                                    lastOutput = lPropData.GetKVData_CheckPermissions(user, type, out filledPartly, context, passedDataForCheckStackOverflow);
-                                    outputAll.Add(lastOutput);
+                                    var itemOutput = lPropData.GetKVData_CheckPermissions(user, type, out bool itemFilledPartly, context, passedDataForCheckStackOverflow);
+                                    filledPartly |= itemFilledPartly;
+                                    outputAll.Add(itemOutput);
+                                    if (itemOutput.Count > 0)
+                                        lastOutput = itemOutput;
                                 }
                                 else
                                 {
@@ -512,7 +515,7 @@ namespace RALROVO.Domain2.Shared.DataModel
                                 //of no data have permissions, return '__NORIGHTS__'
                                 return "__NORIGHTS__";
                             }
-                            else
+                            else if (lastOutput.Count > 0)
                             {
                                 //Simple but importan information for rendering in client site => It is List, not data, 
                                 outputAll.Add(new List<KeyValuePair<string, object>>() { new KeyValuePair<string, object>(lastOutput[0].Key, "__NORIGHTS__") });

@@ -369,10 +369,16 @@ namespace RALROVO.Domain2.Shared.DataModel
                             {
                                 if (checkPermission)
                                 {
-                                    collectionDummy = c.GetKVData_CheckPermissions(user,
-                                        type, out filledPartly,
+                                    bool itemFilledPartly;
+                                    var itemKVData = c.GetKVData_CheckPermissions(user,
+                                        type, out itemFilledPartly,
                                         context);
-                                    vals.Add(collectionDummy);
+                                    filledPartly |= itemFilledPartly;
+                                    vals.Add(itemKVData);
+                                    if (itemKVData.Count > 0)
+                                    {
+                                        collectionDummy = itemKVData;
+                                    }
                                 }
                                 else
                                 {
@@ -395,9 +401,8 @@ namespace RALROVO.Domain2.Shared.DataModel
 
                         // If every element was denied the whole list becomes the marker; otherwise
                         // one extra entry holding the first key of the last successfully read
-                        // element with the marker value is appended. This indexes
-                        // collectionDummy[0], so it relies on at least one permitted element
-                        // having returned a non-empty list.
+                        // non-empty element with the marker value is appended. The entry is only
+                        // added when at least one permitted element returned a non-empty list.
                         if (checkPermission && IDataModelCountNoRight > 0)
                         {
                             if (IDataModelCountNoRight == ((IList)value).Count)
@@ -405,7 +410,7 @@ namespace RALROVO.Domain2.Shared.DataModel
                                 // !VALUE!,User have no data rights - But all entries must have same data structure as all IKVData entries !!!!!
                                 return "__NORIGHTS__";
                             }
-                            else
+                            else if (collectionDummy.Count > 0)
                             {
                                 //Fill dummy contents - reused last loaded collection object twice beacuse content data structure is allways the  same
                                 vals.Add(new List<KeyValuePair<string, object>>() { new KeyValuePair<string, object>(collectionDummy[0].Key, "__NORIGHTS__") });
