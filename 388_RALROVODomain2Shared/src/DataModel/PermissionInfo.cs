@@ -116,10 +116,10 @@ namespace RALROVO.Domain2.Shared.DataModel
 
         public override PermissionInfo Copy()
         {
-            // The base copy is followed by its own copy of the permission; m_Permission must not
-            // be null here, because Copy is called on it without a check.
+            // The base copy is followed by its own copy of the permission, which stays null when
+            // no permission is set.
             var copy = base.Copy();
-            copy.m_Permission = m_Permission.Copy();
+            copy.m_Permission = m_Permission == null ? null : m_Permission.Copy();
             return copy;
         }
     }
