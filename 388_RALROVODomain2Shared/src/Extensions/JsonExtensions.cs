@@ -112,7 +112,7 @@ namespace RALROVO.Domain2.Shared.Extensions
                         }
                         catch (System.Exception exc)
                         {
-                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type of Enum. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)jToken).Value.ToString(), prop.Name), exc);
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type of Enum. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)jToken).Value?.ToString(), prop.Name), exc);
                         }
                     }
                     else if (jToken is JValue)
@@ -133,7 +133,7 @@ namespace RALROVO.Domain2.Shared.Extensions
                         }
                         catch (System.Exception exc)
                         {
-                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)jToken).Value.ToString(), prop.Name), exc);
+                            throw new DomainException(DomainExceptionType.INPUT_ERROR, string.Format("JSON request message converter: JValue could not be convert to property type. Type={0}, Value={1}, Property={2}", prop.PropertyType.Name, ((JValue)jToken).Value?.ToString(), prop.Name), exc);
                         }
                     }
                     else
@@ -217,7 +217,7 @@ namespace RALROVO.Domain2.Shared.Extensions
                 }
                 else
                 {
-                    return jVal.Value.ToString();
+                    return jVal.Value?.ToString();
                 }
             }
             else
@@ -351,11 +351,11 @@ namespace RALROVO.Domain2.Shared.Extensions
             else if (value.GetType().IsArray)
             {
                 var retArr = new JArray();
-                // The cast to object[] works only for arrays of reference types. Strings count as
-                // classes here, so each string element goes through JObject.FromObject.
-                foreach (var valuePart in (object[])value)
+                // Elements are read through Array, so arrays of value types work too. Strings are
+                // written as simple values, not through JObject.FromObject.
+                foreach (var valuePart in (Array)value)
                 {
-                    if (valuePart.GetType().IsClass)
+                    if (valuePart.GetType().IsClass && !(valuePart is string))
                         retArr.Add(JObject.FromObject(valuePart)); //Add JObject representation of a whole object
                     else
                         retArr.Add(JToken.FromObject(valuePart)); //Add JToken representation of a simple type
