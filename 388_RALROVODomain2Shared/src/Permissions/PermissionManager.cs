@@ -77,10 +77,10 @@ namespace RALROVO.Domain2.Shared.Permissions
                 }
             }
             if (typeof(T) == typeof(UserInfoBaseData) &&
-                type == PermissionDataKeys.PermissionTypes.CREATE_SELF &&
-                type == PermissionDataKeys.PermissionTypes.READ_SELF &&
-                type == PermissionDataKeys.PermissionTypes.UPDATE_SELF &&
-                type == PermissionDataKeys.PermissionTypes.DELETE_SELF)
+                (type == PermissionDataKeys.PermissionTypes.CREATE_SELF ||
+                type == PermissionDataKeys.PermissionTypes.READ_SELF ||
+                type == PermissionDataKeys.PermissionTypes.UPDATE_SELF ||
+                type == PermissionDataKeys.PermissionTypes.DELETE_SELF))
             {
                 UserInfoBaseData userForCreation = objToCheck as UserInfoBaseData;
                 if (userForCreation.Creator.HasValue)
