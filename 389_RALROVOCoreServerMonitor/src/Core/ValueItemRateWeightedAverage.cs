@@ -45,7 +45,7 @@ namespace RALROVO.Core.ServerMonitor.Core
         /// <param name="weight">Weighted count value</param>
         public void RateIt(double value, double weight)
         {
-            // Sampling does not reset the totals, so each sample holds running totals.
+            // Totals accumulate until the next sample is taken, which resets them.
             try
             {
                 m_Counter += value;
@@ -77,6 +77,8 @@ namespace RALROVO.Core.ServerMonitor.Core
             {
                 // The weight is truncated to int when stored. Example: 2.7 is stored as 2.
                 m_Samples.Add(new Tuple<double, int, DateTime>(m_Counter, (int)m_CounterCount, elapsedUtcTime));
+                m_Counter = 0;
+                m_CounterCount = 0;
             }
             catch (OverflowException)
             {
@@ -109,13 +111,14 @@ namespace RALROVO.Core.ServerMonitor.Core
                     {
                         // mark first found sample that is out of interval
                         m_Samples.RemoveAt(i);
+                        i--;
                     }
                 }
             }
 
             try
             {
-                m_Value = sumAll / count;
+                m_Value = count != 0 ? sumAll / count : 0;
             }
             catch (Exception)
             {
