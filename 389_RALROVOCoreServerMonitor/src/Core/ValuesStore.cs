@@ -499,12 +499,12 @@ namespace RALROVO.Core.ServerMonitor.Core
 				item = creator();
 				m_Values.Remove(key);
 				m_Values.Add(key, item);
-				// Removes every rate entry of type T from the sampling list, including entries for
-				// other keys, and then adds the new item.
+				// Removes the rate entry of this key from the sampling list, and then adds the new
+				// item.
 				for (int i = 0; i < m_RatingValues.Count; i++)
 				{
 					if (
-						m_RatingValues[i].GetType() == typeof(T)
+						(m_RatingValues[i] as ValueItem)?.Id == key
 						)
 					{
 						m_RatingValues.RemoveAt(i);
