@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.Compiler.Ast
                 // Children are visited only when OnVisiting returns true; an exception from a
                 // child stops the remaining siblings, yet OnVisited still runs for this node.
                 try { foreach (STNode child in ast.Children) CastAndRecurse(child); }
-                catch { }
+                catch { m_Visitor.OnVisited(ast); throw; }
             }
             m_Visitor.OnVisited(ast);
         }
