@@ -521,12 +521,12 @@ namespace RALROVO.SharkPLC.Compiler.Backend
           l_error = node.IntegerValue == null || node.IntegerValue.Value < 0 || node.IntegerValue.Value > ulong.MaxValue;
         else if(t.NameIdentifier.Equals((IIdentifier)ElementaryType.GetTypename(ElementaryType.Kind.REAL)))
         {
-          // A decimal too large for float throws OverflowException on the cast. That exception is
-          // the REAL range check, so a value beyond about 3.4e38 fails REAL but still fits LREAL.
+          // A floating value whose magnitude exceeds float.MaxValue fails REAL but still fits
+          // LREAL, so a value beyond about 3.4e38 is typed LREAL.
           try
           {
             if(node.FPValue.HasValue)
-              _ = (float)node.FPValue.Value;
+              l_error = Math.Abs(node.FPValue.Value) > float.MaxValue;
             else if(node.IntegerValue.HasValue)
               _ = (float)node.IntegerValue.Value;
             else
@@ -1570,7 +1570,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
           bool l_res = true;
           for(int i = 0; i < etFrom.Values.Length && l_res; i++)
           {
-            l_res &= !ReferenceEquals(etFrom.Values[i], etTo.Values[i]);
+            l_res &= Equals(etFrom.Values[i], etTo.Values[i]);
           }
           ret = l_res;
         }
