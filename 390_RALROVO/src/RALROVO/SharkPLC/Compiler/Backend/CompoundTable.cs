@@ -28,6 +28,8 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             {
                 if (Children[i].Count < 10000)
                 {
+                    if (ReferenceEquals(Children[0], SymbolTable.BaseLibrary))
+                        Children[0] = new SymbolTable(Library.BaseLibrary);
                     Children[0].Insert(Children[i]);
                     Children.RemoveAt(i);
                     --i;
