@@ -336,9 +336,9 @@ namespace RALROVO.SharkPLC.Compiler.Backend
                     k.Add(v);
                 }
 
-                // This runs only for a new value, after the edit scope has closed. The type's
-                // metadata is attached to the variable declaration.
-                AddSasmPart("var {0}: {1} = {2}, {3}", GetFullSasmName(v), GetFullSasmName(v.Type), GetSasmStringValue(value), GetMetadata(t));
+                // This runs only for a new value, after the edit scope has closed. The variable's
+                // own metadata is attached to its declaration.
+                AddSasmPart("var {0}: {1} = {2}, {3}", GetFullSasmName(v), GetFullSasmName(v.Type), GetSasmStringValue(value), GetMetadata(v));
             }
 
             return v;
