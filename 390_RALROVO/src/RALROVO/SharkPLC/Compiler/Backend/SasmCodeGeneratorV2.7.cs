@@ -406,7 +406,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
                     case ElementaryType.Kind.INT:
                         // The same shift count is pushed twice by DUP and used for both the SHL
                         // and the SHR.
-                        AppendInstr("LUB", "15");
+                        AppendInstr("LUB", "16");
                         AppendInstr("DUP");
                         AppendInstr("SHL");
                         AppendInstr("SHR");
@@ -569,8 +569,9 @@ namespace RALROVO.SharkPLC.Compiler.Backend
 
         public void GenerateCopy(Type type)
         {
-            // Unlike GenerateStore, the type is not reduced to its base type first, so an alias of
-            // a string or block type falls through to the raw MEMCPY path.
+            // As in GenerateStore, the type is reduced to its base type first, so an alias of
+            // a string or block type takes the same path as that type.
+            type = BackendHelpers.GetTypeBaseType(type);
             if (type is StringType strp)
             {
                 AppendInstr("LUD", GetSasmStringValue(strp.Length));
