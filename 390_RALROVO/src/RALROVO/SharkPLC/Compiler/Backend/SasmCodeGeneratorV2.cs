@@ -199,7 +199,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
                 AppendInstr("MOD");
                 AppendInstr("ROL");
                 AppendInstr("DUP");
-                AppendInstr("LUB", (32 - size).ToString(CultureInfo.InvariantCulture));
+                AppendInstr("LUB", size.ToString(CultureInfo.InvariantCulture));
                 AppendInstr("SHR");
                 AppendInstr("OR");
             }
