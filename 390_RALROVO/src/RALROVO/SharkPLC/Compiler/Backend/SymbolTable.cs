@@ -462,6 +462,10 @@ namespace RALROVO.SharkPLC.Compiler.Backend
             {
                 var name = state.NameAsCompound[i].CanonicalForm;
                 var entry = GetEntry(name);
+                if (entry == null)
+                {
+                    break;
+                }
                 var isLast = (i == state.Nmax - 1);
                 if (entry != null)
                 {
@@ -525,6 +529,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
                         state.Scope.Init(state.Result.Array, state.Result.Count);
                         state.SetScopeIndex(-1);
                         state.Result.Init(scopeQueue, 0);
+                        state.ResultWeight.Reset();
                     }
                 }
             }
