@@ -1069,7 +1069,9 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
         /// </summary>
         private void ProcessDefferedTypeRegistrations()
         {
-            foreach (Tuple<TypeSpecNode, STLib.Type, Namespace> t in m_DefferedTypeRegistrations)
+            var deferred = m_DefferedTypeRegistrations.ToList();
+            m_DefferedTypeRegistrations.Clear();
+            foreach (Tuple<TypeSpecNode, STLib.Type, Namespace> t in deferred)
             {
                 m_NamespacesStack.Push(t.Item3);
                 MergeWithSEquiv(t.Item1, t.Item2);
