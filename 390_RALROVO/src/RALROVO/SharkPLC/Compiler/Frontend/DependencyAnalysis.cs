@@ -304,7 +304,7 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			// Marks from earlier calls are lower than the new round, so no per-call reset of marks
 			// is needed. The method is lazy, so marking happens only while the result is
 			// enumerated.
-			int round = m_Round++;
+			int round = ++m_Round;
 
 			Stack<Node> nodeStack = new Stack<Node>(40);
 			Stack<int> traversalState = new Stack<int>(40);
