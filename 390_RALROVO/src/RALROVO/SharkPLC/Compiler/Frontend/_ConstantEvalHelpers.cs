@@ -478,7 +478,7 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
                         {
                             var val = (ulong) op1.IntegerValue.Value;
                             var exp = (ulong) op2.IntegerValue.Value;
-                            ret = ((ulong) Math.Pow(val, exp) & ((1UL << maskBits) - 1));
+                            ret = ((ulong) Math.Pow(val, exp) & (maskBits < 64 ? ((1UL << maskBits) - 1) : ulong.MaxValue));
                         }
 
                         constantNode = new ConstantNode(0, null, ret);
@@ -998,6 +998,10 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
                     if (signExtension)
                     {
                         diagnostic[i] |= ~((1 << maskBits) - 1);
+                    }
+                    else
+                    {
+                        diagnostic[i] &= (1 << maskBits) - 1;
                     }
                 }
 
