@@ -127,7 +127,7 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
             try
             {
                 DateTime dateTime = new DateTime(dateTimeYear, dateTimeMonth, dateTimeDay, dateTimeHour, dateTimeMinutes, (int)Math.Floor(dateTimeSeconds),
-                                                 (int)((dateTimeSeconds - Math.Floor(dateTimeSeconds)) * 1000.0), DateTimeKind.Utc);
+                                                 (int)(((decimal)dateTimeSeconds - Math.Floor((decimal)dateTimeSeconds)) * 1000m), DateTimeKind.Utc);
                 long truncatedTicks = MilisecondsToTicks * (dateTime.Ticks / MilisecondsToTicks);
                 return truncatedTicks.ToString(CultureInfo.InvariantCulture);
             }
