@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.Compiler
 			// Special case: the original tokens are used up up to the last one.
 			// The rest of the tokens (including EOF) is taken from the lexer.
 
-			if (m_ExistingIndex == m_ExistingStream.Count - 1)
+			if (m_ExistingIndex == m_ExistingStream.Count - 1 && !m_ChangeProcessed)
 			{
 				token = NextTokenSource();
 				m_PrevToken = token;
