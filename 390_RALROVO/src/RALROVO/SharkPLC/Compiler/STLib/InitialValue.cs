@@ -215,8 +215,9 @@ namespace RALROVO.SharkPLC.Compiler.STLib
                     {
                         temp.Arity -= count - maxcount;
                         overrideiv.Values[i] = temp;
-                        // Entries after the cut are kept. Only the exact-count branch removes
-                        // trailing entries.
+                        // Entries after the cut are removed, as in the exact-count branch.
+                        if (i < overrideiv.Values.Count - 1)
+                            overrideiv.Values.RemoveRange(i + 1, (overrideiv.Values.Count - 1) - i);
                         break;
                     }
                     else if (count == maxcount)
