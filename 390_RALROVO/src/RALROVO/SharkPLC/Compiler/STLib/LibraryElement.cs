@@ -432,7 +432,8 @@ namespace RALROVO.SharkPLC.Compiler.STLib
                 }
                 m_InnerList = newChildren;
                 for (int i = 0; i < m_InnerList.Count; ++i)
-                    SetParent(m_InnerList[i]);
+                    if (m_InnerList[i].ParentElement != m_Parent)
+                        SetParent(m_InnerList[i]);
             }
 
             /// <summary>
