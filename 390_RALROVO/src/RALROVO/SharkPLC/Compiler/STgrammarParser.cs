@@ -466,9 +466,9 @@ public partial class STgrammarParser : Parser
             	    	// element.
             	    	int LA50_0 = input.LA(1);
 
-            	    	// The range tests depend on the numeric order of the token constants, not
-            	    	// only on the names in the grammar comment.
-            	    	if ((LA50_0 == IDENTIFIER || LA50_0 == Keyword_DATE || LA50_0 == Keyword_PROGRAM || (LA50_0 >= Literal_BININTEGER && LA50_0 <= Literal_HEXINTEGER) || (LA50_0 >= Literal_LDATE && LA50_0 <= Literal_OCTINTEGER) || LA50_0 == Literal_TIME_OF_DAY || LA50_0 == Special_DOUBLE_PERIOD || LA50_0 == Special_HASH || LA50_0 == Special_PERIOD))
+            	    	// Each accepted token type is tested by name, matching the list in the
+            	    	// grammar comment.
+            	    	if ((LA50_0 == IDENTIFIER || LA50_0 == Keyword_DATE || LA50_0 == Keyword_PROGRAM || LA50_0 == Literal_REAL || LA50_0 == Literal_INTEGER || LA50_0 == Literal_BININTEGER || LA50_0 == Literal_OCTINTEGER || LA50_0 == Literal_HEXINTEGER || LA50_0 == Literal_LDATE || LA50_0 == Literal_TIME_OF_DAY || LA50_0 == Literal_DATE || LA50_0 == Special_DOUBLE_PERIOD || LA50_0 == Special_HASH || LA50_0 == Special_PERIOD))
             	    	{
             	    	    alt50 = 1;
             	    	}
@@ -486,7 +486,7 @@ public partial class STgrammarParser : Parser
             			    	// This repeats the lookahead test because the matched element can
             			    	// be any member of the token set. Matching happens by this test
             			    	// plus a direct Consume rather than through Match.
-            			    	if ((input.LA(1) >= Literal_BININTEGER && input.LA(1) <= Literal_HEXINTEGER) || input.LA(1) == IDENTIFIER || input.LA(1) == Keyword_DATE || input.LA(1) == Keyword_PROGRAM || (input.LA(1) >= Literal_LDATE && input.LA(1) <= Literal_OCTINTEGER) || input.LA(1) == Literal_TIME_OF_DAY || input.LA(1) == Special_DOUBLE_PERIOD || input.LA(1) == Special_HASH || input.LA(1) == Special_PERIOD)
+            			    	if (input.LA(1) == Literal_BININTEGER || input.LA(1) == Literal_HEXINTEGER || input.LA(1) == Literal_INTEGER || input.LA(1) == Literal_OCTINTEGER || input.LA(1) == Literal_REAL || input.LA(1) == Literal_DATE || input.LA(1) == IDENTIFIER || input.LA(1) == Keyword_DATE || input.LA(1) == Keyword_PROGRAM || input.LA(1) == Literal_LDATE || input.LA(1) == Literal_TIME_OF_DAY || input.LA(1) == Special_DOUBLE_PERIOD || input.LA(1) == Special_HASH || input.LA(1) == Special_PERIOD)
             			    	{
             			    	    input.Consume();
             			    	    if ( state.backtracking == 0 )
