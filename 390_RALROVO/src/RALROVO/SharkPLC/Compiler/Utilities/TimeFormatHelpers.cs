@@ -209,7 +209,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
 
             // Seconds keep their fraction as a double. For example, 45015000000 ticks is 1 h, 15
             // min and 15000000 ticks, giving "tod#01:15:01.5". The double is appended with the
-            // thread's current culture, which decides the decimal separator.
+            // invariant culture, so the decimal separator is always a dot.
             double sec = (ticks) / 10000000.0;
 
             m_ToDStStringBuffer.AppendFormat("{0:d2}", hrs);
@@ -219,7 +219,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
             // Pads the integer part of the seconds to two digits, because double formatting has no
             // leading-zero width.
             if (sec < 10.0) m_ToDStStringBuffer.Append('0');
-            m_ToDStStringBuffer.Append(sec);
+            m_ToDStStringBuffer.Append(sec.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             return m_ToDStStringBuffer.ToString();
         }
@@ -252,7 +252,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                 double sec = (minRemainingTicks) / 1000000000.0;
                 if (sec < 10.0) 
                     buildy.Append("0");
-                buildy.AppendFormat("{0}", sec);
+                buildy.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "{0}", sec);
             }
             else
             {
