@@ -206,7 +206,7 @@ public class TypeStructuralEqualityComparer : IEqualityComparer<STLib.LibraryEle
    static object _GetKey(RALROVO.SharkPLC.Compiler.STLib.StructureType l1)
    {
       return Tuple.Create(typeof(RALROVO.SharkPLC.Compiler.STLib.StructureType),
-         l1.Fields.Select(x => GetKey(x)).ToArray());
+         l1.Fields.Aggregate((object)null, (acc, x) => Tuple.Create(acc, GetKey(x))));
    }
 
    static object _GetKey(RALROVO.SharkPLC.Compiler.STLib.StructureField l1)
@@ -218,7 +218,7 @@ public class TypeStructuralEqualityComparer : IEqualityComparer<STLib.LibraryEle
    static object _GetKey(RALROVO.SharkPLC.Compiler.STLib.ArrayType l1)
    {
       return Tuple.Create(typeof(RALROVO.SharkPLC.Compiler.STLib.ArrayType),
-         l1.Dimensions.Select(x => _GetKey(x)).ToArray(),
+         l1.Dimensions.Aggregate((object)null, (acc, x) => Tuple.Create(acc, _GetKey(x))),
          GetKey(l1.ElementType), l1.OverallElementCount);
    }
 
