@@ -285,7 +285,14 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
             {
 	            string nl = System.Environment.NewLine;
 	            System.Text.StringBuilder buildy = new System.Text.StringBuilder();
-	            buildy.AppendFormat("method {0}: {1}", x.NameIdentifier.Value, x.Prototype.ReturnType.NameIdentifier.Value).AppendLine();
+	            if (x.Prototype.HasReturnValue)
+	            {
+		            buildy.AppendFormat("method {0}: {1}", x.NameIdentifier.Value, x.Prototype.ReturnType.NameIdentifier.Value).AppendLine();
+	            }
+	            else
+	            {
+		            buildy.AppendFormat("method {0}", x.NameIdentifier.Value).AppendLine();
+	            }
 	            foreach (STLib.Variable var in x.Variables)
 	            {
 		            buildy.AppendLine(Format(format, var, formatProvider));
