@@ -68,10 +68,9 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         }
         private static object _GetKey(RALROVO.SharkPLC.Compiler.STLib.StructureType l1)
         {
-            // Field keys are kept in an array. Tuple equality compares a nested array by
-            // reference, so two structures with equal fields do not produce equal keys through
-            // this array.
-            return Tuple.Create(typeof(RALROVO.SharkPLC.Compiler.STLib.StructureType), l1.Fields.Select<RALROVO.SharkPLC.Compiler.STLib.StructureField, object>(x => GetKey(x)).ToArray());
+            // Field keys are nested in tuples, which compare item by item, so two structures with
+            // equal fields produce equal keys.
+            return Tuple.Create(typeof(RALROVO.SharkPLC.Compiler.STLib.StructureType), l1.Fields.Aggregate((object)null, (acc, x) => Tuple.Create(acc, _GetKey(x))));
         }
         private static object _GetKey(RALROVO.SharkPLC.Compiler.STLib.StructureField l1)
         {
@@ -81,10 +80,10 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         }
         private static object _GetKey(RALROVO.SharkPLC.Compiler.STLib.ArrayType l1)
         {
-            // The dimension array has the same reference-equality limit as the structure fields.
+            // The dimension keys are nested in the same way as the structure fields.
             // The overall element count is also stored in the key.
             return Tuple.Create(typeof(RALROVO.SharkPLC.Compiler.STLib.ArrayType),
-                l1.Dimensions.Select<RALROVO.SharkPLC.Compiler.STLib.ArrayType.Dimension, object>(x => _GetKey(x)).ToArray(),
+                l1.Dimensions.Aggregate((object)null, (acc, x) => Tuple.Create(acc, _GetKey(x))),
                 GetKey(l1.ElementType), l1.OverallElementCount);
         }
         private static object _GetKey(STLib.ArrayType.Dimension l1)
