@@ -103,9 +103,9 @@ public partial class STgrammarLexer : Antlr.Runtime.Lexer
 				Match("$l"); if (state.failed) return ;
 				if (state.backtracking == 0)
 				{
-				// Both $l and $p yield the character 0x0000 here, unlike $n, $r and $t, which map
+				// $l yields LF and $p yields form feed, alongside $n, $r and $t, which map
 				// to LF, CR and TAB.
-				data = (char)0x0000;
+				data = (char)0x000A;
 				}
 
 				}
@@ -127,7 +127,7 @@ public partial class STgrammarLexer : Antlr.Runtime.Lexer
 				Match("$p"); if (state.failed) return ;
 				if (state.backtracking == 0)
 				{
-				data = (char)0x0000;
+				data = (char)0x000C;
 				}
 
 				}
