@@ -283,11 +283,10 @@ public partial class STgrammarParser : Parser
                                             {
                                                 adaptor.AddChild(root_1, stream_paramAssignments.NextTree());
                                             }
-                                            // Reset lets the stream be read again if this
-                                            // alternative runs on a later loop pass. The argument
-                                            // tree from the most recent call stays in
-                                            // stream_paramAssignments.
-                                            stream_paramAssignments.Reset();
+                                            // A new stream is started so that a later call on a
+                                            // later loop pass reads only its own argument tree,
+                                            // or none when it has no arguments.
+                                            stream_paramAssignments = new RewriteRuleSubtreeStream(adaptor, "rule paramAssignments");
 
                                             adaptor.AddChild(root_0, root_1);
                                         }
