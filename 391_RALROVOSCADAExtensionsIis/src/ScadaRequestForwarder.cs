@@ -67,8 +67,9 @@ namespace RALROVO.SCADA.Extensions.Iis
         ).ConfigureAwait(false))
       {
         var httpResponse = context.Response;
-        // Throws if the backend reply has no Content-Type header.
-        httpResponse.ContentType = response.Content.Headers.ContentType.ToString();
+        // Left at its default if the backend reply has no Content-Type header.
+        if (response.Content.Headers.ContentType != null)
+          httpResponse.ContentType = response.Content.Headers.ContentType.ToString();
         httpResponse.StatusCode = (int)(response.StatusCode);
 
         string headerString = CreateHeaderStringFromCollection(response.Content.Headers.ContentEncoding);
