@@ -13,9 +13,10 @@ namespace RALROVO.SCADA.Extensions.Iis
 
 		public TaskExecutionSummary(Task<T> task)
 		{
-			// Reading Result blocks until the task completes and rethrows a fault as
-			// AggregateException, so the task must have succeeded.
-			this.Result = task.Result;
+			// Blocks until the task completes; Result is read only when the task succeeded,
+			// otherwise it is left as the default value and the exception is kept.
+			this.Result = task.ContinueWith(t => t.Status == TaskStatus.RanToCompletion ? t.Result : default(T),
+				System.Threading.CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default).Result;
 			this.Exception = task.Exception;
 		}
 	}
