@@ -125,9 +125,9 @@ namespace RALROVO.AlarmServer.Messaging.Host
 
         protected override void OnStart(string[] args)
         {
-            // Engine construction retries inside this call, so OnStart does not return until an
-            // engine is built or a setting is missing.
-            this.m_Engine2 = CreateAndStartEngine2();
+            // Engine construction retries on a background thread, so OnStart returns at once and
+            // m_Engine2 stays null until an engine is built.
+            new Thread(() => this.m_Engine2 = CreateAndStartEngine2()) { IsBackground = true }.Start();
 
             // setup a timer that will monitor the state of the engine
             // and throw an exception if it quits working
