@@ -59,10 +59,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             break;
                     }
                     
-                    // The next step asks for the parent of the value the previous parent
-                    // definition yields, not of the original object; the loop ends when no parent
-                    // target exists.
-                    res = SimplePropertyGrid.TryGetParentTarget(res != null ? res.Item1.Get(res.Item2) : o);
+                    // The next step asks for the parent of the previous parent target, so each
+                    // pass climbs one level; the loop ends when no parent target exists.
+                    res = SimplePropertyGrid.TryGetParentTarget(res != null ? res.Item2 : o);
                 }
                 while (res != null);
 

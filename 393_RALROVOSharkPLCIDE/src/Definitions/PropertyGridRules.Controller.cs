@@ -60,9 +60,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 							break;
 						}
 					}
-					// The next step resolves the parent through its property value, so each pass
+					// The next step resolves the parent of the current parent target, so each pass
 					// climbs one level; the loop ends when no parent target is left.
-					p = TryGetParentTarget(p != null ? p.Item1.Get(p.Item2) : o);
+					p = TryGetParentTarget(p != null ? p.Item2 : o);
 				}
 				while (p != null);
 
@@ -180,11 +180,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
 								// Only terminals and controllers get template options; any other
 								// type gets an empty list. item is null when src is not an Item.
-								if (item.TypeId == "terminal")
+								if (item?.TypeId == "terminal")
 								{
 									templates = HmiGraphicTemplateManager.Current.GetTemplates(HmiTemplateType.Terminal);
 								}
-								else if (item.TypeId == "controller")
+								else if (item?.TypeId == "controller")
 								{
 									templates = HmiGraphicTemplateManager.Current.GetTemplates(HmiTemplateType.Controller);
 								}

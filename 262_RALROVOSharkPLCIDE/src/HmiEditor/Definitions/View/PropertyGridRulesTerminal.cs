@@ -62,9 +62,9 @@ namespace RALROVO.SharkPLC.IDE.HmiEditor.Definitions.View {
                         }
                     }
 
-                    // The next parent is looked up from the value the previous parent definition
-                    // holds, not from the definition itself.
-                    parentTarget = SimplePropertyGrid.TryGetParentTarget(parentTarget == null ? o : parentTarget.Item1.Get(parentTarget.Item2));
+                    // The next parent is looked up from the previous parent target, so each pass
+                    // climbs one level.
+                    parentTarget = SimplePropertyGrid.TryGetParentTarget(parentTarget == null ? o : parentTarget.Item2);
 
                 } while (parentTarget != null);
 
