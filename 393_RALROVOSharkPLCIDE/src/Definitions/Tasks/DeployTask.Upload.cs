@@ -155,13 +155,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         FileAccessLock.CreateDirectory(tempDir);
 
                         string relDir = webFolder + Path.DirectorySeparatorChar + desiredWorkingFolder;
+                        if (relDir.EndsWith("\\") || relDir.EndsWith("/"))
+                            relDir = relDir.Substring(0, relDir.Length - 1);
                         ret = tempDir.FullName;
 
                         var files = RemoveHiddenFiles(relDir, Directory.GetFiles(relDir, "*", SearchOption.AllDirectories));
                         for (int i = 0; i < files.Length; i++)
                         {
-                            // The +1 skips the separator after relDir; this assumes relDir has no
-                            // trailing separator, unlike the non-gzip branch, which trims one.
+                            // The +1 skips the separator after relDir; relDir has its trailing
+                            // separator trimmed above, as in the non-gzip branch.
                             var relFn = files[i].Substring(relDir.Length + 1);
                             var newFn = Path.Combine(ret, relFn);
 
