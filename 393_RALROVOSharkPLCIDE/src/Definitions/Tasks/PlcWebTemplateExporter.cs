@@ -891,7 +891,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 					{
 						LogView = forWebConfig.Contains(SystemLogFeatureKey),
 						AlarmView = forWebConfig.Contains(ReadAlarmsFeatureKey),
-						SystemConfiguration = forWebConfig.Contains(ReadSystemConfigurationFeatureKey)
+						SystemConfiguration = forWebConfig.Contains(ReadSystemConfigurationFeatureKey),
+						ChartView = true
 					};
 				}
 			}
