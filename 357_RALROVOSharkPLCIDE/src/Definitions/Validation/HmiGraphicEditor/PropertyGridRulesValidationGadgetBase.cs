@@ -2027,7 +2027,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
                     result = ValidationResult.CreateWarning(SH.Format(
                                                                 HmiGraphicTemplateExportErrors.NoVariableHistoryIdOnSeries,
                                                                 value.GetVariablePath(),
-                                                                series[index - 1].Name));
+                                                                index <= series.Length ? series[index - 1].Name : string.Empty));
                 }
 
                 continue;

@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation.WebEditor
 						// such warning and skips later ones.
 						if (linkedVariable.HistoryId == 0u && result.Level < ValidationResult.Levels.Warning)
 						{
-							result = ValidationResult.CreateWarning(SH.Format(HmiGraphicTemplateExportErrors.NoVariableHistoryIdOnSeries, linkedVariable.GetVariablePath(), seriesDefinitions[numberOfValidVariables - 1].Name));
+							result = ValidationResult.CreateWarning(SH.Format(HmiGraphicTemplateExportErrors.NoVariableHistoryIdOnSeries, linkedVariable.GetVariablePath(), numberOfValidVariables <= seriesDefinitions.Length ? seriesDefinitions[numberOfValidVariables - 1].Name : string.Empty));
 						}
 					}
 					else
