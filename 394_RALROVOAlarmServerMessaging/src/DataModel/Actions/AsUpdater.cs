@@ -55,13 +55,16 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Actions
       var idchannelprefix = m_Document.ClientDefinition.GetChannelApId("");
       var iderrorprefix = m_Document.ClientDefinition.GetInternalErrorApId("");
 
-      // Private alarm points with no matching channel are dropped; e.g. "<channelprefix>A" stays
-      // while channel A exists.
+      // Private alarm points with no matching channel, other than the fixed checks, are dropped;
+      // e.g. "<channelprefix>A" stays while channel A exists.
       var obsolete = m_Document.AlarmServerConfiguration.
         AlarmPoints.
         GetAllAlarmPoints().
         GroupJoin(channels, a => a.Id, chan => idchannelprefix + chan.Id, (a, chans) => new { AlarmPoint = a, Channels = chans }).
-        Where(a => a.AlarmPoint.Id.StartsWith(idprefix) && a.Channels.Count() == 0).
+        Where(a => a.AlarmPoint.Id.StartsWith(idprefix) && a.Channels.Count() == 0 &&
+          a.AlarmPoint.Id != idprefix + m_Document.ClientDefinition.ClientAsConnectionError &&
+          a.AlarmPoint.Id != idprefix + "is-alive" &&
+          a.AlarmPoint.Id != iderrorprefix + "evaluation").
         Select(a => a.AlarmPoint).
         ToArray();
 
