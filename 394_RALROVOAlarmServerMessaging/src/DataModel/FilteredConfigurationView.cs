@@ -63,8 +63,8 @@ namespace RALROVO.AlarmServer.Messaging.DataModel
 
 		private void RefreshItems()
 		{
-			// Items is a lazy query. The chain is built here, but filters read their Inputs only
-			// when the tree is enumerated. Each refresh raises Items changed so bindings rebuild.
+			// Items is a lazy query. Each level's chain is built and evaluated when that level is
+			// created. Each refresh raises Items changed so bindings rebuild.
 			Items = CreateFilterChain(Configuration.Successors).Select(i => new FilteredConfigurationNodeView(CreateFilterChain, i));
 		}
 
@@ -75,16 +75,15 @@ namespace RALROVO.AlarmServer.Messaging.DataModel
 		private IEnumerable<NodeDataModel> CreateFilterChain(IEnumerable<NodeDataModel> inputs)
 		{
 			IConfigurationViewFilter ih = new NopFilter() { Inputs = inputs };
-			// The same filter instances are rewired on every call. Each child level's call
-			// therefore re-points their Inputs, so the last call decides what a lazily enumerated
-			// filter reads.
+			// The same filter instances are rewired on every call, so the chain's result is taken
+			// before a child level's call re-points their Inputs.
 			foreach (IConfigurationViewFilter item in FilterChainView.Items)
 			{
 				item.Inputs = ih.Outputs;
 				ih = item;
 			}
 
-			return new NopFilter() { Inputs = ih.Outputs }.Outputs;
+			return new NopFilter() { Inputs = ih.Outputs }.Outputs.ToList();
 		}
 
 		public CommandModel Refresh { get; set; }
