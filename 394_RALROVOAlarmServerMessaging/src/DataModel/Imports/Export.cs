@@ -202,7 +202,7 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Imports
                                 Id = item.Id + idx++
                             };
                 
-                if (succ is ReactionReferenceModel && ((ReactionReferenceModel) succ).Reference != null)
+                if (succ is ReactionReferenceModel)
                 {
                     // A reference that is not a sequential reaction throws on this cast rather
                     // than yielding null.
