@@ -155,7 +155,7 @@ namespace RALROVO.AlarmServer.Messaging.DataModel
                 {
                     // For "/a/bc|" with the cursor at 5, lastSep is 2 and one character (position
                     // 3) is removed before the completion is inserted at 3.
-                    if (lastSep + 1 < cursorPosition - 1)
+                    if (lastSep + 1 < cursorPosition)
                     {
                         inputText = inputText.Remove(lastSep + 1, cursorPosition - 1 - lastSep);
                     }
