@@ -114,10 +114,9 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.SpecialViews
         {
             State o = State.Unknown;
             State[] states = new State[]{State.Active, State.Acknowledged, State.Memory, State.Ok};
-            // This order must match the states array: Acknowledged pairs with Active and Active
-            // with Acknowledged, mirroring SetStateToLocalValues. Reordering one array without the
-            // other swaps the two bits.
-            Boolean?[] values = new Boolean?[] {Acknowledged, Active, Memory, Ok};
+            // This order must match the states array, as in SetStateToLocalValues. Reordering one
+            // array without the other swaps the two bits.
+            Boolean?[] values = new Boolean?[] {Active, Acknowledged, Memory, Ok};
 
             for (int i = 0; i < 4; i++)
             {
@@ -158,10 +157,9 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.SpecialViews
                 }
             }
 
-            // Indices follow statesEnum, so Acknowledged takes the Active bit and Active takes the
-            // Acknowledged bit, the reverse of GetStateFromLocalValues.
-            Acknowledged = statesBool[0];
-            Active = statesBool[1];
+            // Indices follow statesEnum, as in GetStateFromLocalValues.
+            Acknowledged = statesBool[1];
+            Active = statesBool[0];
             Memory = statesBool[2];
             Ok = statesBool[3];
         }
