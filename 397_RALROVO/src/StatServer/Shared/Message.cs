@@ -207,6 +207,7 @@ namespace RALROVO.StatServer.Shared
             var messageSegmentBuf = buffer2.AsSpan(currLen);
             var ratingAdded = version >= ProtocolVersion.ProtocolVersion_5;
             var skipRating = false;
+            var itemsStart = buffer.Length;
             List<byte[]> segments = null;
             // message is known to be non-null here, so the null-conditional only guards nothing.
             // The loop bound is re-read on every pass because i is moved back on overflow.
@@ -215,9 +216,8 @@ namespace RALROVO.StatServer.Shared
                 var md = message.MessageData[i];
                 if (ratingAdded)
                 {
-                    // After a split, the retried item must not get a second LossRate. So the first
-                    // pass after a split skips it, and the next pass writes it into the new
-                    // segment before the retried item.
+                    // After a split, the first pass writes a fresh LossRate into the new segment
+                    // before the retried item.
                     if (skipRating)
                     {//Lossrate byl odstaven na predesli pruchod
                         skipRating = false;
@@ -232,6 +232,7 @@ namespace RALROVO.StatServer.Shared
                         encodedLen = EncodeMessageData(new MessageData("LossRate", (double)messageCounter, MessageOperation.RATE_LOSSRATE), version, messageSegmentBuf);
                         messageSegmentBuf = messageSegmentBuf.Slice(encodedLen);
                         currLen += encodedLen;
+                        itemsStart = currLen;
                     }
                 }
                 encodedLen = EncodeMessageData(md, version, messageSegmentBuf);
@@ -245,9 +246,9 @@ namespace RALROVO.StatServer.Shared
                     // currLen goes back to the last length that fit. The item's bytes stay in the
                     // buffer past that point and are overwritten on the next pass.
                     currLen -= encodedLen; //navracime jmp na znamou delku
-                    // Nothing but the prefix fits before this item, so splitting again would loop
-                    // forever.
-                    if (currLen == buffer.Length)
+                    // Nothing but the prefix (and LossRate) fits before this item, so splitting
+                    // again would loop forever.
+                    if (currLen == itemsStart)
                     {
                         throw new Exception("Message length limit is too small for this message, overflow threatened");
                     }
@@ -266,7 +267,7 @@ namespace RALROVO.StatServer.Shared
                     if (version >= ProtocolVersion.ProtocolVersion_5)
                     {
                         ratingAdded = true;
-                        skipRating = true;
+                        skipRating = false;
                     }
                 }
             }
