@@ -96,8 +96,8 @@ namespace RALROVO.StatServer.Shared
 					// Divides by 1000, not 1024: 2500 bytes are sent as 2.5 kB.
 					var kilobytesReceived = (double)(rating.RequestLength.Value / 1000.0);
 
-					messageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath, kilobytesReceived, MessageOperation.RATE_AVERAGE, Units.kB.ToString()));
-					messageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath + path, kilobytesReceived, MessageOperation.RATE_AVERAGE, Units.kB.ToString()));
+					messageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath, kilobytesReceived, MessageOperation.RATE, Units.kB.ToString()));
+					messageData.Add(new MessageData(ServerMonitoringBytesReceivedPerMinuteRatePath + path, kilobytesReceived, MessageOperation.RATE, Units.kB.ToString()));
 
 					messageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath, kilobytesReceived, MessageOperation.INCREMENT, Units.kB.ToString()));
 					messageData.Add(new MessageData(ServerMonitoringBytesReceivedTotalCountPath + path, kilobytesReceived, MessageOperation.INCREMENT, Units.kB.ToString()));
@@ -106,8 +106,8 @@ namespace RALROVO.StatServer.Shared
 				{
 					var kilobytesTransmitted = (double)(rating.ResponseLength.Value / 1000.0);
 
-					messageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath, kilobytesTransmitted, MessageOperation.RATE_AVERAGE, Units.kB.ToString()));
-					messageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath + path, kilobytesTransmitted, MessageOperation.RATE_AVERAGE, Units.kB.ToString()));
+					messageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath, kilobytesTransmitted, MessageOperation.RATE, Units.kB.ToString()));
+					messageData.Add(new MessageData(ServerMonitoringBytesTransmittedPerMinuteRatePath + path, kilobytesTransmitted, MessageOperation.RATE, Units.kB.ToString()));
 
 					messageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath, kilobytesTransmitted, MessageOperation.INCREMENT, Units.kB.ToString()));
 					messageData.Add(new MessageData(ServerMonitoringBytesTransmittedTotalCountPath + path, kilobytesTransmitted, MessageOperation.INCREMENT, Units.kB.ToString()));
