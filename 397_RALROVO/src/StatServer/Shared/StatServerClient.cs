@@ -24,11 +24,11 @@ namespace RALROVO.StatServer.Shared
         private object m_IPAddressFromHostNameLock = new object();
 
         /// <summary>
-        /// These statics are replaced in every InitStatServerClient call, so creating another
-        /// client resets message numbering for all instances.
+        /// These statics are created once and shared by all instances, so message numbering
+        /// continues across clients.
         /// </summary>
-        private static Dictionary<string, long> m_MessageCounter;
-        private static object m_MessageCounterLock;
+        private static Dictionary<string, long> m_MessageCounter = new Dictionary<string, long>();
+        private static object m_MessageCounterLock = new object();
 
         private string m_HostName;                      // (optional if m_IPAddressFromHostName has value) resolved into m_IPAddressFromHostName
         private IPAddress m_IPAddressFromHostName;      // optional,  resolved from m_HostName in case that IP address is missing
@@ -92,9 +92,6 @@ namespace RALROVO.StatServer.Shared
 
             m_MaxMessageSize = maxMessageSize;
             m_ProtocolVersion = protocolVersion;
-
-            m_MessageCounter = new Dictionary<string, long>();
-            m_MessageCounterLock = new object();
         }
 
         private void ResolveHostNameToIpAddress()
