@@ -137,9 +137,9 @@ public class StatisticsServiceSettings
                 var uri = new Uri(m_OriginalUri);
                 Protocol = uri.Scheme;
                 Host = uri.Host;
-                // Uri.Port gives the scheme default, or -1 when the scheme has none, so Port is
-                // always overwritten here.
-                Port = uri.Port;
+                // Uri.Port gives the scheme default, or -1 when the scheme has none; -1 clears
+                // Port so that its default applies.
+                m_Port = uri.Port != -1 ? uri.Port : (int?)null;
 
                 NameValueCollection queryP = HttpUtility.ParseQueryString(uri.Query);
                 for (int i = 0; i < queryP.Count; i++)
