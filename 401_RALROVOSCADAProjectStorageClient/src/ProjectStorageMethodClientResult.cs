@@ -63,12 +63,12 @@ namespace RALROVO.SCADA.ProjectStorage.Client
 
     /// <summary>
     /// Carries only the error to a result of another response type. Server results keep their enum
-    /// code, others keep their raw code; the new object's ResultSource stays the same, but
+    /// code, and so do Client results; Comm results keep their raw code; the new object's ResultSource stays the same, but
     /// ResultCodeText is rebuilt from the enum or lost.
     /// </summary>
     public ProjectStorageMethodClientResult<TResp2> ConvertError<TResp2>()
     {
-      if (this.ResultSource == RemoteMethodResultSource.Server)
+      if (this.ResultSource == RemoteMethodResultSource.Server || this.ResultSource == RemoteMethodResultSource.Client)
         return new ProjectStorageMethodClientResult<TResp2>(ResultSource, ProjectStorageResultCode, ErrorMessage);
       else
         return new ProjectStorageMethodClientResult<TResp2>(ResultSource, ResultCode, ErrorMessage);
