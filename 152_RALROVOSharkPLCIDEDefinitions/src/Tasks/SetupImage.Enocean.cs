@@ -315,16 +315,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 uint arrayLength = DataPointProperties.ArrayTypeLength.Get(dataPoint);
 
                 LibraryElementReference typeReference = DataPointProperties.TypeProperty.Get(dataPoint);
-                // An error is emitted here, but execution continues, so a null type reference
-                // fails on the next line.
+                // An error is emitted here and execution continues with an unsigned, zero-sized
+                // type.
                 if (typeReference == null || !(typeReference.Element is ElementaryType))
                     DeployTask.EmitError(m_DeployParams.Controller, new Item[] {dataPoint},
                         GT._("Unknown or invalid assigned ST type"));
-                LibraryElement libraryElement = typeReference.Element;
-                bool signed = BackendHelpers.IsTypeSigned(libraryElement as ElementaryType);
+                LibraryElement libraryElement = typeReference?.Element;
+                bool signed = libraryElement is ElementaryType && BackendHelpers.IsTypeSigned(libraryElement as ElementaryType);
                 // GetTypeSize is divided by 8, which implies it returns bits; for example 32
                 // becomes 4 bytes.
-                int dataTypeSize = BackendHelpers.GetTypeSize(libraryElement as ElementaryType) / 8;
+                int dataTypeSize = libraryElement is ElementaryType ? BackendHelpers.GetTypeSize(libraryElement as ElementaryType) / 8 : 0;
 
                 ushort writeOffsetGap = EnoceanDataPointParameters.WriteOffsetGapProperty.Get(p);
 

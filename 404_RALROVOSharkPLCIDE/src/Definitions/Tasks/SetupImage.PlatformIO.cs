@@ -607,9 +607,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     DeployTask.EmitError(m_DeployParams.Controller, new[] { dataPoint }, GT._("Unknown or invalid assigned ST type"));
                 }
 
-                ElementaryType eT = dpType.Element as ElementaryType;
-                Boolean isSigned = BackendHelpers.IsTypeSigned(eT);
-                int eTypeSize = BackendHelpers.GetTypeSize(eT) / 8;
+                ElementaryType eT = dpType?.Element as ElementaryType;
+                Boolean isSigned = eT != null && BackendHelpers.IsTypeSigned(eT);
+                int eTypeSize = eT != null ? BackendHelpers.GetTypeSize(eT) / 8 : 0;
 
                 UInt16 writeOffsetGap = PlatformIODataPointParameters.WriteOffsetGapProperty.Get(dpPar);
                 // byte order
@@ -955,10 +955,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                     }
                                 }
                                 ulong deviceAddress = DeviceI2CLinkParameters.DeviceAddressProperty.Get(linkParam);
-                                // The duplicate check compares address and address length across
-                                // every I2C channel of this deploy, not only the current bus. A
-                                // 7-bit and a 10-bit device with equal numbers do not collide.
-                                if (m_DeviceAddresses.Any(x => x.Value.AddressLength == deviceConfiguration.AddressLength && x.Value.Address == deviceConfiguration.Address))
+                                // The duplicate check compares address and address length among
+                                // the devices of the current channel only. A 7-bit and a 10-bit
+                                // device with equal numbers do not collide.
+                                if (m_DeviceAddresses.Any(x => m_StructuresContainer.Devices[channel].Cast<Item>().Contains(x.Key) && x.Value.AddressLength == deviceConfiguration.AddressLength && x.Value.Address == deviceConfiguration.Address))
                                 {
                                     DeployTask.EmitError(m_DeployParams.Controller, new[] { m_DeployParams.Controller, channel, device }, (SH.Format(GT._("Duplicate device address {0} found on this device"), deviceAddress)));
                                     m_DeployParams.ContainsError = true;
@@ -983,13 +983,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         for (int i = 0; i < channelVariableGroups.Count; i++)
                         {
                             Boolean groupResolved = false;
-                            var plGroupAddr = (channelVariableGroups[i].GroupAddress as PlatformIOGroupAddress);
-                            if (plGroupAddr.AddressLength == 0)
+                            var plGroupAddr = (channelVariableGroups[i].GroupAddress as PlatformIOGroupAddressV5p);
+                            if (plGroupAddr.SendAsBrodcast)
                             {
                                 for (int j = 0; j < i2CChannelSection.ClientDriverSection.VariableGroups.Count && !groupResolved; j++)
                                 {
-                                    var cfgGroupAddr = (i2CChannelSection.ClientDriverSection.VariableGroups[j].GroupAddress as PlatformIOGroupAddress);
-                                    if (cfgGroupAddr.AddressLength == 0 && plGroupAddr.RegisterOrCommand == cfgGroupAddr.RegisterOrCommand)
+                                    var cfgGroupAddr = (i2CChannelSection.ClientDriverSection.VariableGroups[j].GroupAddress as PlatformIOGroupAddressV5p);
+                                    if (cfgGroupAddr.SendAsBrodcast && plGroupAddr.RegisterOrCommand == cfgGroupAddr.RegisterOrCommand)
                                     {
                                         i2CChannelSection.ClientDriverSection.VariableGroups[j].AddVariables(channelVariableGroups[i].VariableAddresses);
                                         groupResolved = true;
@@ -1110,8 +1110,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
             #region SPI deploy
             /// <summary>
-            /// Builds SPI channel sections. No device address entries are created, so SPI groups
-            /// resolve only if the device was registered elsewhere in m_DeviceAddresses.
+            /// Builds SPI channel sections. One address entry with a zero address is shared by
+            /// every server device of the channel.
             /// </summary>
             public ChannelSection[] DeploySPI()
             {
@@ -1129,6 +1129,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
                         FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         PlatformIOSectionV5p platformIOSectionV5P = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        PlatformIODeviceAddress deviceConfiguration = new PlatformIODeviceAddress(platformIOSectionV5P);
+                        deviceConfiguration.AddressLength = 0;
+                        deviceConfiguration.Address = 0;
+                        foreach (Item device in m_StructuresContainer.Devices[channel])
+                        {
+                            if (DeviceProperties.DeviceRoleProperty.Get(device) == DeviceRole.Data)
+                            {
+                                m_DeviceAddresses.Add(device, deviceConfiguration);
+                            }
+                        }
+                        platformIOSectionV5P.AddDevices(new[] { deviceConfiguration });
                         sPIChannelSection.ClientDriverSection = platformIOSectionV5P;
                         List<VariableGroup> channelVariableGroups = GetChannelVariableGroups(channel, sPIChannelSection.ClientDriverSection);
                         sPIChannelSection.ClientDriverSection.AddVariableGroups(channelVariableGroups);
@@ -1410,9 +1421,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     DeployTask.EmitError(m_DeployParams.Controller, new[] { dataPoint }, GT._("Unknown or invalid assigned ST type"));
                 }
 
-                ElementaryType eT = dpType.Element as ElementaryType;
-                Boolean isSigned = BackendHelpers.IsTypeSigned(eT);
-                int eTypeSize = BackendHelpers.GetTypeSize(eT) / 8;
+                ElementaryType eT = dpType?.Element as ElementaryType;
+                Boolean isSigned = eT != null && BackendHelpers.IsTypeSigned(eT);
+                int eTypeSize = eT != null ? BackendHelpers.GetTypeSize(eT) / 8 : 0;
 
                 UInt16 writeOffsetGap = PlatformIODataPointParameters.WriteOffsetGapProperty.Get(dpPar);
                 // byte order
