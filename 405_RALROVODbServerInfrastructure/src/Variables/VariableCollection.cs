@@ -234,19 +234,29 @@ namespace RALROVO.Db.Server.Infrastructure.Variables {
                 throw new System.ArgumentNullException("variable");
             }
 
-            var cacheKey = CreateCacheKey(variable);
+            CachedVariable stored;
+            if (!this.m_Variables.TryGetValue(variable.Id, out stored)) {
+                return;
+            }
 
-            // Both Remove calls do nothing when the entry is missing, so removing an unknown
+            var cacheKey = CreateCacheKey(stored.UserId, stored.Variable.Keys);
+
+            // Nothing is done when the entry is missing, so removing an unknown
             // variable does not throw.
             this.m_Variables.Remove(variable.Id);
-            // The key is built from the passed variable, not the stored one; if its keys differ
-            // from the stored keys, the old cache key entry stays.
+            // The key is built from the stored variable, so its cache key entry is dropped even
+            // when the passed variable carries different keys.
             this.m_VariablesByCacheKey.Remove(cacheKey);
         }
 
         public void Set(Variable variable) {
             if (variable == null) {
                 throw new System.ArgumentNullException("variable");
+            }
+
+            CachedVariable owner;
+            if (this.m_VariablesByCacheKey.TryGetValue(CreateCacheKey(variable), out owner) && !owner.Id.Equals(variable.Id)) {
+                throw new System.ArgumentException("Variable keys already exist: " + CreateCacheKey(variable));
             }
 
             // Remove old
@@ -264,8 +274,8 @@ namespace RALROVO.Db.Server.Infrastructure.Variables {
             // Prepare new
             var cacheKey = CreateCacheKey(variable);
 
-            // Unlike Add, there is no check that another variable already owns the new cache key;
-            // the indexer below overwrites that entry.
+            // As in Add, a cache key owned by another variable is rejected above, so the indexer
+            // below only replaces this variable's own entry.
             this.m_KeyCache.EnsureKeyNames_ReqWriteLock(variable.Keys);
             var keys = this.m_KeyCache.ConvertKeys(variable.Keys, true);
 
