@@ -72,7 +72,7 @@ namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
             // The map is written only when it is non-empty, and ReadFrom restores an empty map
             // when none is stored.
             if (m_MetaMap.Count > 0)
-                writer.WriteValueAsAttribute("http://dev.jalmedor.eu/config/alarm-server-client/messaging", "meta", m_MetaMap);
+                writer.WriteObject("http://dev.jalmedor.eu/config/alarm-server-client/messaging", "meta", m_MetaMap);
         }
     }
 
