@@ -103,7 +103,7 @@ namespace RALROVO.AlarmServer.Messaging {
 						m_Recipient = user.Email2;
 					break;
 				// Skype and Twitter take the user value as is, so Recipient can be null here, and
-				// Serialize then throws on Replace.
+				// Serialize then writes it as an empty field.
 				case Channel.Skype:
 					m_Recipient = user.Skype;
 					break;
@@ -187,7 +187,7 @@ namespace RALROVO.AlarmServer.Messaging {
 			serializedMessage.Append(",");
 			serializedMessage.Append("\"" + message.RecipientName.Replace("\"", "\"\"") + "\"");
 			serializedMessage.Append(",");
-			serializedMessage.Append("\"" + message.Recipient.Replace("\"", "\"\"") + "\"");
+			serializedMessage.Append("\"" + (message.Recipient ?? string.Empty).Replace("\"", "\"\"") + "\"");
 			serializedMessage.Append(",");
 			serializedMessage.Append("\"" + message.Text.Replace("\"", "\"\"") + "\"");	// Safe for CSV format.
 			serializedMessage.Append(",");
@@ -195,7 +195,7 @@ namespace RALROVO.AlarmServer.Messaging {
 			// Deserialize parses it again.
 			serializedMessage.Append('"');
 			var cnt = 0;
-			foreach (string alarmPointId in message.AlarmPointIds) {
+			foreach (string alarmPointId in message.AlarmPointIds ?? Enumerable.Empty<string>()) {
 				if (cnt != 0)
 					serializedMessage.Append(",");
 				// Each id is quoted with its quotes doubled, then the whole piece is doubled again
