@@ -32,20 +32,21 @@ namespace RALROVO.AlarmServer.Messaging {
 			do {
 				string fileName = CreateFilename(monthDate);
 				if (File.Exists(MessageLogDirectory + fileName)) {
-					var textReader = new TextFieldParser(MessageLogDirectory + fileName);
-					textReader.HasFieldsEnclosedInQuotes = true;
-					textReader.Delimiters = new[] { "," };
-					while (!textReader.EndOfData) {
-						try {
-							// A null result from Deserialize throws on the Timestamp access, and
-							// that line is then caught and logged like any other bad line.
-							var message = Message.Deserialize(textReader.ReadFields());
-							// Both bounds are inclusive and are compared against UTC timestamps,
-							// so the caller should pass UTC.
-							if (message.Timestamp >= from && message.Timestamp <= to)
-								messages.Add(message);
-						} catch (Exception e) {
-							Console.WriteLine(e.Source + " " + e.Message + " " + (e.InnerException?.ToString()));
+					using (var textReader = new TextFieldParser(MessageLogDirectory + fileName)) {
+						textReader.HasFieldsEnclosedInQuotes = true;
+						textReader.Delimiters = new[] { "," };
+						while (!textReader.EndOfData) {
+							try {
+								// A null result from Deserialize throws on the Timestamp access, and
+								// that line is then caught and logged like any other bad line.
+								var message = Message.Deserialize(textReader.ReadFields());
+								// Both bounds are inclusive and are compared against UTC timestamps,
+								// so the caller should pass UTC.
+								if (message.Timestamp >= from && message.Timestamp <= to)
+									messages.Add(message);
+							} catch (Exception e) {
+								Console.WriteLine(e.Source + " " + e.Message + " " + (e.InnerException?.ToString()));
+							}
 						}
 					}
 				}
