@@ -57,6 +57,7 @@ namespace RALROVO.AlarmServer.Messaging.MessageTemplate {
 		}
 
 		public ClipMessageTemplateParser(TokenDictionary dict, string template) : base(dict, template) {
+			this.Size = int.MaxValue;
 		}
 		public ClipMessageTemplateParser(TokenDictionary dict, string template, string param) : base(dict, template) {
 			// A parameter that is missing or not an integer means no clipping.
@@ -141,6 +142,7 @@ namespace RALROVO.AlarmServer.Messaging.MessageTemplate {
 	/// <summary>Limits the subordinate templates processing to a specified count.</summary>
 	public class LimitApMessageTemplateParser<T> : MessageTemplateParser<T> where T : MessageTemplateContext, new() {
 		public LimitApMessageTemplateParser(TokenDictionary dict, string template) : base(dict, template) {
+			m_Parameter = int.MaxValue;
 		}
 		public LimitApMessageTemplateParser(TokenDictionary dict, string template, string param) : base(dict, template) {
 			// A parameter that is missing or not an integer means no limit.
@@ -230,11 +232,10 @@ namespace RALROVO.AlarmServer.Messaging.MessageTemplate {
 			}
 			// If we have an empty prefix (prefixSize == 0) then we just ignore it, treating it as null and carry on.
 			if (prefixSize > 0) {
-				// The prefix is rebuilt with a leading "/", which assumes GetPointPath starts with
-				// "/". For example, "/a/b/x" and "/a/b/y" give prefix "/a/b" and rests "/x" and
+				// The prefix is rebuilt by joining the shared segments with "/", so a leading "/"
+				// is kept. For example, "/a/b/x" and "/a/b/y" give prefix "/a/b" and rests "/x" and
 				// "/y".
-				foreach (var bit in prefixBits)
-					prefix += "/" + bit;
+				prefix = string.Join("/", prefixBits);
 				foreach (var ap in context.Actual) {
 					string pathBack = context.GetPointPath(ap).Substring(prefix.Length);
 					context.StoreMeta("CommonPrefix", ap, prefix);
