@@ -393,6 +393,7 @@ namespace RALROVO.AlarmServer.Messaging.Editor
         if (string.IsNullOrEmpty(cstr))
         {
           MessageBox.Show(System.Windows.Application.Current.Windows[0], "Selected client name must be neither empty nor null", "Loading error");
+          return;
         }
       }
 
@@ -566,6 +567,7 @@ namespace RALROVO.AlarmServer.Messaging.Editor
           if (cstr == null || cstr == string.Empty)
           {
             MessageBox.Show(System.Windows.Application.Current.Windows[0], "Selected client name must be neither empty nor null", "Uploading error");
+            return;
           }
           clid = new ClientDefinition(cstr);
         }
