@@ -94,7 +94,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
             foreach (var permission in permissions)
             {
                 //Compare permissions to those effective permissions..
-                var pToCheck = user2updateRefreshed.PermissionInfo_Effective.FirstOrDefault(p => p.Guid == permission.Guid);
+                var pToCheck = user2updateRefreshed.PermissionInfo_Effective.FirstOrDefault(p => p.Guid == permission.Guid && p.Domain == domain);
 
                 if (pToCheck != null)
                 {
@@ -185,7 +185,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
             foreach (var permission in permissions)
             {
                 //Compare permissions to those effective permissions..
-                var pToCheck = group2updateRefreshed.PermissionInfo_Effective.FirstOrDefault(p => p.Guid == permission.Guid);
+                var pToCheck = group2updateRefreshed.PermissionInfo_Effective.FirstOrDefault(p => p.Guid == permission.Guid && p.Domain == domain);
 
                 if (pToCheck != null)
                 {

@@ -290,7 +290,8 @@ namespace RALROVO.Domain2.Engine
 		    foreach (PermissionInfo permission in permissions)
 		    {
 				//It is effective
-			    PermissionInfo oldEffectivePermission = group2updateFinal.PermissionInfo_Effective.FirstOrDefault(p => p.Guid == permission.Guid);
+			    PermissionInfo oldEffectivePermission = group2updateFinal.PermissionInfo_Effective.FirstOrDefault(p => p.Guid == permission.Guid &&
+			                                                                                                          p.Domain == domain);
 			    //Exist in eff
 			    if (oldEffectivePermission != null)
 			    {
