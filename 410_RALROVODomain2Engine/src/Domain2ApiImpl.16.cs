@@ -218,7 +218,7 @@ namespace RALROVO.Domain2.Engine
                     // the Permissions check, which guarantees the list is non-null before Any
                     // runs.
                     req.Domain.CheckInputValue(nameof(req.Domain), domain => (domain == null || domain == Guid.Empty) &&
-                        req.Permissions.Any(y => Shared.Permissions.InternalDs2PermissionDataBase.GetPermission(y).PermGroup.Key != 0));
+                        req.Permissions.Any(y => Shared.Permissions.AllPermissionDataBase.GetPermission(y).PermGroup.Key != 0));
 
                     // With no domain in the request, the change is applied in the authenticated
                     // user's own owner domain.
