@@ -160,7 +160,7 @@ namespace RALROVO.Domain2.Engine
             // The call id is the prefix plus a random string, so ids for the same method are told
             // apart only by the random part.
             string callId = idPrefix + "_" + CallIdentifier.GetInstance.GetRandomString();            
-            return new DebugDiagnostic(callId, httpContext.Connection?.RemoteIpAddress.ToString(), httpContext.Request.Path);
+            return new DebugDiagnostic(callId, httpContext.Connection?.RemoteIpAddress?.ToString(), httpContext.Request.Path);
         }
 
         private void UnhandledExpetionHandler(object sender, UnhandledExceptionEventArgs args)
