@@ -50,7 +50,8 @@ namespace RALROVO.Domain2.Engine
                     null,
                     domain.OwnerContext_Domain
                     );
-                auditMessageCtx.PermType = permType;
+                if (auditMessageCtx != null)
+                    auditMessageCtx.PermType = permType;
                 
                 // A failure on any entry also undoes the entries already changed in this loop.
                 foreach (var usr in req.Users)
