@@ -142,6 +142,7 @@ namespace WpfSetup {
 
         private WixSharp.UI.GenericSetup _GenericSetupReference;
         private TaskCompletionSource<object> _InstallationTask;
+        private bool _MsiSetupFailed;
 
         public ActionCollector() : base() {
             CanExit = true;
@@ -168,6 +169,7 @@ namespace WpfSetup {
         protected async Task StartInstallation() {
             Application.Current.Dispatcher.Invoke(() => CanExit = false, DispatcherPriority.Send);
             List<ProductGroupBase> addList = this.Products.Where(a => a.InstallationAction == InstallationAction.Add).ToList();
+            _MsiSetupFailed = false;
             List<ProductGroupBase> removeList = this.Products.Where(a => a.InstallationAction == InstallationAction.Remove).ToList();
             
             var mosAdd = new MsiOperationSequence(addList);
@@ -277,7 +279,7 @@ namespace WpfSetup {
             // Global post-steps run only if every step of every operation succeeded, including
             // earlier results still in the list. A single failure anywhere reports "Error" and
             // skips the web server restart.
-            if (OperationResults.All(or => or.Result)) {
+            if (!_MsiSetupFailed && OperationResults.All(or => or.Result)) {
                 Application.Current.Dispatcher.Invoke(() => IsBusy = true, DispatcherPriority.Send);
                 GlobalPostInstall(operationSequenceAdd);
                 Application.Current.Dispatcher.Invoke(() => IsBusy = false, DispatcherPriority.Send);
@@ -295,6 +297,7 @@ namespace WpfSetup {
         protected async Task UninstallAll() {
             Application.Current.Dispatcher.Invoke(() => CanExit = false, DispatcherPriority.Send);
             List<ProductGroupBase> products = this.Products.Where(a => a.InstallationAction == InstallationAction.Remove).ToList();
+            _MsiSetupFailed = false;
             var mos = new MsiOperationSequence(products);
 
             // A full uninstall walks the packages in reversed sequence order. Each package is
@@ -332,7 +335,7 @@ namespace WpfSetup {
                 });
                 Application.Current.Dispatcher.Invoke(() => IsBusy = false, DispatcherPriority.Send);
             }
-            if (OperationResults.All(or => or.Result))
+            if (!_MsiSetupFailed && OperationResults.All(or => or.Result))
                 Application.Current.Dispatcher.Invoke(() => MsiStatus = "Uninstallation Complete", DispatcherPriority.Send);
             else {
                 Application.Current.Dispatcher.Invoke(() => MsiStatus = "Error", DispatcherPriority.Send);
@@ -344,6 +347,7 @@ namespace WpfSetup {
         protected async Task StartUpgrade() {
             Application.Current.Dispatcher.Invoke(() => CanExit = false, DispatcherPriority.Send);
             List<ProductGroupBase> products = this.Products.Where(a => a.InstallationAction == InstallationAction.Upgrade).ToList();
+            _MsiSetupFailed = false;
             var mos = new MsiOperationSequence(products);
 
             var operationSequence = mos.GetResult();
@@ -389,7 +393,7 @@ namespace WpfSetup {
                 });
                 Application.Current.Dispatcher.Invoke(() => IsBusy = false, DispatcherPriority.Send);
             }
-            if (OperationResults.All(or => or.Result)) Application.Current.Dispatcher.Invoke(() => MsiStatus = "Upgrade Complete", DispatcherPriority.Send);
+            if (!_MsiSetupFailed && OperationResults.All(or => or.Result)) Application.Current.Dispatcher.Invoke(() => MsiStatus = "Upgrade Complete", DispatcherPriority.Send);
             else {
                 Application.Current.Dispatcher.Invoke(() => MsiStatus = "Error", DispatcherPriority.Send);
             }
@@ -500,6 +504,7 @@ namespace WpfSetup {
                 MsiCurrentAction = "-";
             } else {
                 MsiStatus = "MSI Setup Error";
+                _MsiSetupFailed = true;
                 MsiMessage = MsiErrorCodesDictionary.GetByErrorCode(errorCode);
             }
 
