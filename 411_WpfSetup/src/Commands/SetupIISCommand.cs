@@ -57,13 +57,13 @@ namespace WpfSetup.Commands
 
         /// <summary>
         /// async void: an exception thrown here cannot be awaited by the caller. OnFinished
-        /// receives true whatever DISM's exit code was.
+        /// receives true only when DISM's exit code reports success.
         /// </summary>
         public async void Execute(object parameter)
         {
             OnStarted(true);
             string res = await Setup();
-            OnFinished(true);
+            OnFinished(_TaskCompletionSourceEnd.Task.Result);
         }
 
 
@@ -131,7 +131,7 @@ namespace WpfSetup.Commands
             Process process = sender as Process;
             // If Exited fired twice, a second SetResult on the same source would throw.
             if (process != null && process.HasExited)
-                _TaskCompletionSourceEnd.SetResult(true);
+                _TaskCompletionSourceEnd.SetResult(process.ExitCode == 0 || process.ExitCode == 3010);
             else
             {
             }
