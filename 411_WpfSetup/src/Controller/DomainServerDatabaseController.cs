@@ -117,7 +117,7 @@ namespace WpfSetup.Controller
         #region Private methods
 
         /// <summary>
-        /// Searching for unregister update scripts in the registry.
+        /// Searching for unregister or failed update scripts in the registry.
         /// </summary>
         /// <returns></returns>
         private List<string> GetValidScripts()
@@ -129,7 +129,7 @@ namespace WpfSetup.Controller
             {
                 value = RegistryController.GetFromProductRegistry(_ProductName, item.Split('.')[4]);
 
-                if (string.IsNullOrEmpty(value))
+                if (string.IsNullOrEmpty(value) || value == "False")
                 {
                     list.Add(item);
                 }
