@@ -35,7 +35,7 @@ namespace WpfSetup.Controller
 
         public Site GetSite(string siteName)
         {
-            return GetSites()?.Where(a => a.Name == siteName)?.First();
+            return GetSites()?.Where(a => a.Name == siteName)?.FirstOrDefault();
         }
         #endregion
 
@@ -49,7 +49,7 @@ namespace WpfSetup.Controller
             {
                 foreach (Binding binding in item.Bindings)
                 {
-                    if (binding.EndPoint.Port == port)
+                    if (binding.EndPoint != null && binding.EndPoint.Port == port)
                     {
                         if (item.State == ObjectState.Started)
                         {
@@ -178,7 +178,8 @@ namespace WpfSetup.Controller
 
                 if (item == null)
                 {
-                    siteX.Applications.Add(path, physicalPath);
+                    Application application = siteX.Applications.Add(path, physicalPath);
+                    application.ApplicationPoolName = applicationPoolName;
                     _ServerManager.CommitChanges();
                 }
             }
