@@ -63,7 +63,7 @@ namespace WpfSetup.Controller
                 if (!output)
                 {
                     LogController.Error($"DS2 - Write to file({_FilePath}) - Error in processing multiple values.");
-                    break;
+                    return false;
                 }
             }
             return true;
