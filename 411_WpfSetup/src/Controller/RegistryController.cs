@@ -159,9 +159,8 @@ namespace WpfSetup.Controller
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true);
 
             RegistryKey caldelioKey = key.OpenSubKey("Caldelio Control System s.r.o.");
-            // Unlike the methods above, a missing company key is not checked here, so OpenSubKey
-            // is called on null and throws.
-            RegistryKey zalnofenKey = caldelioKey.OpenSubKey("Zalnofen SCADA");
+            // A missing company key is treated like a missing product key and gives null.
+            RegistryKey zalnofenKey = caldelioKey != null ? caldelioKey.OpenSubKey("Zalnofen SCADA") : null;
             if (zalnofenKey != null)
             {
                 RegistryKey productKey = zalnofenKey.OpenSubKey(productName);
@@ -189,7 +188,7 @@ namespace WpfSetup.Controller
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true);
 
             RegistryKey caldelioKey = key.OpenSubKey("Caldelio Control System s.r.o.");
-            RegistryKey zalnofenKey = caldelioKey.OpenSubKey("Zalnofen SCADA");
+            RegistryKey zalnofenKey = caldelioKey != null ? caldelioKey.OpenSubKey("Zalnofen SCADA") : null;
             if (zalnofenKey != null)
             {
                 RegistryKey productKey = zalnofenKey.OpenSubKey(productName);
@@ -216,7 +215,7 @@ namespace WpfSetup.Controller
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true);
 
             RegistryKey caldelioKey = key.OpenSubKey("Caldelio Control System s.r.o.");
-            RegistryKey zalnofenKey = caldelioKey.OpenSubKey("Zalnofen SCADA");
+            RegistryKey zalnofenKey = caldelioKey != null ? caldelioKey.OpenSubKey("Zalnofen SCADA") : null;
             if (zalnofenKey != null)
             {
                 object value = zalnofenKey.GetValue("Source Package Version");
@@ -240,7 +239,7 @@ namespace WpfSetup.Controller
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true);
 
             RegistryKey caldelioKey = key.OpenSubKey("Caldelio Control System s.r.o.");
-            RegistryKey zalnofenKey = caldelioKey.OpenSubKey("Zalnofen SCADA");
+            RegistryKey zalnofenKey = caldelioKey != null ? caldelioKey.OpenSubKey("Zalnofen SCADA") : null;
             if (zalnofenKey != null)
             {
                 RegistryKey productKey = zalnofenKey.OpenSubKey(productName);
@@ -386,9 +385,8 @@ namespace WpfSetup.Controller
                 regeditKey.CreateSubKey("Zalnofen SCADA");
                 regeditKey = regeditKey.OpenSubKey("Zalnofen SCADA", true);
 
-                // Deletes a subkey by this name, not a value; DeleteSubKey throws if that subkey
-                // has child keys.
-                regeditKey.DeleteSubKey(key);
+                // DeleteValue throws when the value does not exist, which surfaces here as false.
+                regeditKey.DeleteValue(key);
                 return true;
             }
             catch
@@ -436,10 +434,12 @@ namespace WpfSetup.Controller
                         foreach (var keyName in subKeysNames)
                         {
                             RegistryKey countryKeys = zalnofenKey.OpenSubKey(keyName);
-                            // Every product subkey must carry both "Msi Package Name" and "Msi
-                            // Package Version"; a subkey without them makes ToString throw and
-                            // stops the whole listing.
-                            ProductRegistryModel model = new ProductRegistryModel(keyName, countryKeys.GetValue("Msi Package Name").ToString(), new Version(countryKeys.GetValue("Msi Package Version").ToString()));                            
+                            // Product subkeys lacking "Msi Package Name" or "Msi Package Version"
+                            // are skipped.
+                            object packageName = countryKeys.GetValue("Msi Package Name");
+                            object packageVersion = countryKeys.GetValue("Msi Package Version");
+                            if (packageName == null || packageVersion == null) continue;
+                            ProductRegistryModel model = new ProductRegistryModel(keyName, packageName.ToString(), new Version(packageVersion.ToString()));
                             list.Add(model);
                         }
                         return list;
