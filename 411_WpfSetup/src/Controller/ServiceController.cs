@@ -252,6 +252,8 @@ namespace WpfSetup.Controller
                 Process proc = new Process();
                 proc.StartInfo = startInfo;
                 proc.Start();
+                // Output is read while the process runs, so a long output cannot fill the pipe.
+                var output = proc.StandardOutput.ReadToEndAsync();
 
                 // After 30000 ms the process is killed, but the result is still logged as success
                 // and its partial output returned.
@@ -261,9 +263,7 @@ namespace WpfSetup.Controller
                 }
 
                 LogController.Info(String.Format("Success from {0}", executableFile));
-                // Output is read only after exit; a process writing more than the pipe buffer
-                // blocks until the timeout kill.
-                return proc.StandardOutput.ReadToEnd();
+                return output.Result;
             }
             catch (Exception exc)
             {
