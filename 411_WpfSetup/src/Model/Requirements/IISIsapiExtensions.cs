@@ -54,8 +54,7 @@ namespace WpfSetup.Model.Requirements
 		}
 
 		/// <summary>
-		/// If the IIS components key is absent, neither branch runs, so Result and Hint keep
-		/// whatever they held before.
+		/// If the IIS components key is absent, the requirement is reported as an error.
 		/// </summary>
 		public override void CheckInternal()
 		{
@@ -87,6 +86,11 @@ namespace WpfSetup.Model.Requirements
 						Result = RequirementResult.Error;
 						Hint = Name + " is not installed as component of IIS.";
 					}
+				}
+				else
+				{
+					Result = RequirementResult.Error;
+					Hint = Name + " is not installed as component of IIS.";
 				}
 			}
 		}

@@ -54,7 +54,7 @@ namespace WpfSetup.Model.Requirements
 		}
 
 		/// <summary>
-		/// If the IIS components key is absent, Result and Hint are left unchanged.
+		/// If the IIS components key is absent, the requirement is reported as an error.
 		/// </summary>
 		public override void CheckInternal()
 		{
@@ -87,6 +87,11 @@ namespace WpfSetup.Model.Requirements
 						Hint = Name + " is not installed as component of IIS.";
 					}
 
+				}
+				else
+				{
+					Result = RequirementResult.Error;
+					Hint = Name + " is not installed as component of IIS.";
 				}
 			}
 		}
