@@ -230,10 +230,8 @@ namespace WpfSetup.Model
             string InfrastructureDataPath = Path.Combine(RootInstallationPath, "Zalnofen Database Warehouse");
             Directory.CreateDirectory(InfrastructureDataPath);
 
-            // The path is built from Name, the localized display name, while InstallationPath uses
-            // InstallationFolderName; the two point at the same folder only while the translation
-            // of "Zalnofen Database" equals the folder name.
-            XDocument configFile = XDocument.Load(Path.Combine(RootInstallationPath, Name, ConfigFileName));
+            // The path is built from InstallationFolderName, the same folder InstallationPath uses.
+            XDocument configFile = XDocument.Load(Path.Combine(RootInstallationPath, InstallationFolderName, ConfigFileName));
             var appSettings = configFile.Root.Descendants("appSettings").Descendants();
             // First() throws InvalidOperationException when the config has no entry with this key,
             // and a descendant without a "key" attribute throws NullReferenceException, so the
@@ -257,13 +255,13 @@ namespace WpfSetup.Model
             }
             // Saving rewrites the file the service reads at start, so this must happen before the
             // service is registered and started below.
-            configFile.Save(Path.Combine(RootInstallationPath, Name, ConfigFileName));
+            configFile.Save(Path.Combine(RootInstallationPath, InstallationFolderName, ConfigFileName));
 
-            var text = File.ReadAllText(Path.Combine(RootInstallationPath, Name, "admin", "config.js"));
+            var text = File.ReadAllText(Path.Combine(RootInstallationPath, InstallationFolderName, "admin", "config.js"));
             // Replace is case-sensitive and ordinal; if the admin page title is already changed or
             // spelled differently, the file is written back unchanged.
             text = text.Replace("Cymerex DB Administration", "Zalnofen DB Administration");
-            File.WriteAllText(Path.Combine(RootInstallationPath, Name, "admin", "config.js"), text);
+            File.WriteAllText(Path.Combine(RootInstallationPath, InstallationFolderName, "admin", "config.js"), text);
 
             // Produces arguments such as --installService --instanceName ZalnofenDB --configFile
             // <escaped path>, with "--" as the key prefix and a space between key and value.
@@ -346,7 +344,7 @@ namespace WpfSetup.Model
             string InfrastructureDataPath = Path.Combine(RootInstallationPath, "Zalnofen Database Warehouse");
             Directory.CreateDirectory(InfrastructureDataPath);
 
-            XDocument configFile = XDocument.Load(Path.Combine(RootInstallationPath, Name, ConfigFileName));
+            XDocument configFile = XDocument.Load(Path.Combine(RootInstallationPath, InstallationFolderName, ConfigFileName));
             var appSettings = configFile.Root.Descendants("appSettings").Descendants();
             appSettings.Where(a => a.Attribute("key").Value == "InfrastructureDataPath").Attributes("value").First().Value = InfrastructureDataPath;
             appSettings.Where(a => a.Attribute("key").Value == "LogsPath").Attributes("value").First().Value = InfrastructureDataPath;
@@ -360,11 +358,11 @@ namespace WpfSetup.Model
                 Directory.CreateDirectory(logPath);
                 LogPath.Attribute("initializeData").Value = Path.Combine(logPath, "torsarixserver.log");
             }
-            configFile.Save(Path.Combine(RootInstallationPath, Name, ConfigFileName));
+            configFile.Save(Path.Combine(RootInstallationPath, InstallationFolderName, ConfigFileName));
 
-            var text = File.ReadAllText(Path.Combine(RootInstallationPath, Name, "admin", "config.js"));
+            var text = File.ReadAllText(Path.Combine(RootInstallationPath, InstallationFolderName, "admin", "config.js"));
             text = text.Replace("Cymerex DB Administration", "Zalnofen DB Administration");
-            File.WriteAllText(Path.Combine(RootInstallationPath, Name, "admin", "config.js"), text);
+            File.WriteAllText(Path.Combine(RootInstallationPath, InstallationFolderName, "admin", "config.js"), text);
 
             string processResult = ServiceController.RunServiceExecutable(InstallationPath, ServiceExecutionName, new Dictionary<string, string>(){
                                 { "installService", string.Empty },
