@@ -441,7 +441,7 @@ namespace WpfSetup.Model
                 }, "--", " ");
 
             if (msg.Contains("Module licensed successfully: RALROVO.SCADA.Server.Host") || 
-                msg.Contains(""))
+                string.IsNullOrEmpty(msg))
                 return OperationResult.ResultOK;
             else
                 return OperationResult.ResultServiceNotRemoved;
