@@ -587,9 +587,18 @@ namespace WpfSetup.Model
                 }
             });
 
-            // Unlike CreateDefaultDomain, this call has no retry; an exception here leaves the
-            // worker thread unhandled.
-            AuthResponse result = _Domain2Client.AuthenticateAsync(request).ConfigureAwait(false).GetAwaiter().GetResult();
+            // Unlike CreateDefaultDomain, this call has no retry; an exception here is logged and
+            // treated as a failed sign-in.
+            AuthResponse result;
+            try
+            {
+                result = _Domain2Client.AuthenticateAsync(request).ConfigureAwait(false).GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                LogController.Error("Service account cannot be authenticated.", ex);
+                return default;
+            }
 
             if (result.GlobalResult.Result == 0)
             {
