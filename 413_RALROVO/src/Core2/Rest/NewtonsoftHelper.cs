@@ -77,13 +77,15 @@ namespace RALROVO.Core2.Rest
             // copy original settings into the serializer, so the serializer is independent of the original settings
 
             JsonSerializer serializer = new JsonSerializer();
-            // Only the contract resolver, null handling, date options and converters are copied;
-            // any other option set on the given settings, such as TypeNameHandling or
-            // DefaultValueHandling, is ignored by the serializer built here.
+            // Only the contract resolver, null and default value handling, type name handling,
+            // date options and converters are copied; any other option set on the given settings
+            // is ignored by the serializer built here.
             JsonSerializerSettings originalSettings = settings ?? m_DefaultJsonSerializerSettings;
 
             serializer.ContractResolver = originalSettings.ContractResolver;
             serializer.NullValueHandling = originalSettings.NullValueHandling;
+            serializer.DefaultValueHandling = originalSettings.DefaultValueHandling;
+            serializer.TypeNameHandling = originalSettings.TypeNameHandling;
             serializer.DateFormatHandling = originalSettings.DateFormatHandling;
             serializer.DateFormatString = originalSettings.DateFormatString;
             serializer.DateTimeZoneHandling = originalSettings.DateTimeZoneHandling;
@@ -126,10 +128,9 @@ namespace RALROVO.Core2.Rest
         /// <returns>Returns a deserialized object built from Json by Json.NET.</returns>
         public static T DeserializeFromStream<T>(Stream sourceStream, bool leaveOpen = false, JsonSerializerSettings settings = null)
         {
-            // The buffer is sized to the whole stream, at least 1 byte, so a 5000-byte body is
-            // read in one pass; this needs a stream that reports Length, and an unseekable one
-            // throws here.
-            using (var textReader = new StreamReader(sourceStream, m_UTF8Encoding, false, Math.Max(1, (int)sourceStream.Length), leaveOpen))
+            // A fixed 1024-byte buffer is used, so streams that do not report Length, such as an
+            // HTTP request body, can be read as well.
+            using (var textReader = new StreamReader(sourceStream, m_UTF8Encoding, false, 1024, leaveOpen))
             using (JsonTextReader jReader = new JsonTextReader(textReader))
             {
                 var serializer = CreateJsonSerializer(settings);

@@ -88,11 +88,10 @@ namespace RALROVO.Core.Persistence.Json.Stj
         /// <returns>The deserialized object.</returns>
         public static T DeserializeFromStream<T>(Stream sourceStream, bool leaveOpen = false, JsonSerializerOptions options = null)
         {
-            // The buffer size is taken from Length, so the stream must support Length and be small
-            // enough for int. A zero-length stream gives buffer size 0, which StreamReader
-            // rejects. The encoding throws on invalid UTF-8, and a leading BOM is detected and
-            // removed from the text.
-            using var reader = new StreamReader(sourceStream, encoding: m_UTF8Encoding, detectEncodingFromByteOrderMarks: true, (int)sourceStream.Length, leaveOpen);
+            // A fixed 1024-byte buffer is used, so streams that do not report Length, such as an
+            // HTTP request body, can be read as well. The encoding throws on invalid UTF-8, and a
+            // leading BOM is detected and removed from the text.
+            using var reader = new StreamReader(sourceStream, encoding: m_UTF8Encoding, detectEncodingFromByteOrderMarks: true, 1024, leaveOpen);
 
             var serialized = reader.ReadToEnd();
             var value = CreateJsonSerializer(options).Deserialize<T>(serialized);
