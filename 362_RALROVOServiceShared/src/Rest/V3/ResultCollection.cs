@@ -67,7 +67,7 @@ namespace RALROVO.Service.Shared.Rest.V3
             var mainResult = ResultCollectionHelper.CreateMainResult(m_ContextedResults);
             // After this only failed items remain in the serialized "results", so calling
             // BuildResponse twice would count only failures the second time.
-            m_ContextedResults = m_ContextedResults.Where(o => o.Result.Code != (int)V3BaseResultCode.Ok).ToList();
+            m_ContextedResults = m_ContextedResults.Where(o => o.Result?.Code != (int)V3BaseResultCode.Ok).ToList();
             return new ResponseV3<ResultCollection>(mainResult, this);
         }
     }

@@ -243,7 +243,7 @@ namespace RALROVO.Core2.Rest
             var resultCollection = ResultCollectionHelper.CreateMainResult(m_ContextedResults);
 
             //ESGB-336: We will write only non successful results in the result collection.
-            m_ContextedResults = m_ContextedResults.Where(w => w.Result.Code != (int) V3BaseResultCode.Ok).ToList();
+            m_ContextedResults = m_ContextedResults.Where(w => w.Result?.Code != (int) V3BaseResultCode.Ok).ToList();
 
             return new ResponseV3<ResultCollection>(resultCollection, this);
         }

@@ -63,7 +63,7 @@ namespace RALROVO.Core2.Rest.RemoteData
             ResultV3 mainResult = ResultCollectionHelper.CreateMainResult(m_ContextedResults);
 
             //Cut of the successful results to not flood the network
-            m_ContextedResults = m_ContextedResults.Where(o => o.Result.Code != (int)V3BaseResultCode.Ok).ToList();
+            m_ContextedResults = m_ContextedResults.Where(o => o.Result?.Code != (int)V3BaseResultCode.Ok).ToList();
 
             // This method replaces the list, so after one call the collection holds only failed
             // items and calling it again gives a different main result.
