@@ -218,8 +218,8 @@ namespace RALROVO.SCADA.Shared.Data
 			// Acknowledges only once per activation, while active, or while latched in memory when
 			// KeepAck is set; forceAcknowledge skips the active and memory test but not the
 			// already-acknowledged test.
-			if ((forceAcknowledge || (((m_AlarmStatus.State & AlarmState.Active) == AlarmState.Active) || (m_AlarmDefintion.KeepAcknowledgeWhenNonActiveMemory && ((m_AlarmStatus.State & AlarmState.Memory) == AlarmState.Memory)))
-				&& (m_AlarmStatus.AcknowledgedTime == DateTime.MinValue)))
+			if ((forceAcknowledge || ((m_AlarmStatus.State & AlarmState.Active) == AlarmState.Active) || (m_AlarmDefintion.KeepAcknowledgeWhenNonActiveMemory && ((m_AlarmStatus.State & AlarmState.Memory) == AlarmState.Memory)))
+				&& (m_AlarmStatus.AcknowledgedTime == DateTime.MinValue))
 			{
 				DateTime now = DateTime.UtcNow;
 				m_AlarmStatus.State |= AlarmState.Acknowledged;
