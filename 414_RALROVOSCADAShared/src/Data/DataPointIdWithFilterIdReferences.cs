@@ -16,9 +16,9 @@ namespace RALROVO.SCADA.Shared.Data
     {
         public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
         {
-            // Reports the struct type itself as a source, while ConvertFrom handles only strings
+            // Reports strings as a source, matching ConvertFrom, which handles only strings
             // and leaves other values to the base class.
-            return sourceType == typeof(DpIdWithFilterIdReferences) || base.CanConvertFrom(context, sourceType);
+            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
         }
 
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
