@@ -31,8 +31,8 @@ namespace RALROVO.SCADA.Shared.Diagnostics
     }
 
     /// <summary>
-    /// This loop takes no lock, so projects added or removed by another thread during the report
-    /// can break the enumeration.
+    /// Reached only through AddToStringBuilder, which holds the shared Lock that the indexer and
+    /// RemoveProject take too, so no project is added or removed during the report.
     /// </summary>
     protected override void AddChildrenToStringBuilder(StringBuilder sb, DiagSerializationParams serializationParams)
     {
