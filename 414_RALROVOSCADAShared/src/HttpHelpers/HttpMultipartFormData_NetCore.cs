@@ -27,9 +27,12 @@ namespace RALROVO.SCADA.Shared.HttpHelpers
           throw new ArgumentOutOfRangeException("File too large.");
         }
         byte[] result = new byte[file.Length];
-        // A single ReadAsync call may return fewer bytes than asked. A short read is therefore
-        // rejected instead of looped.
-        var testKolik = await str.ReadAsync(result, 0, (int)file.Length);
+        // A single ReadAsync call may return fewer bytes than asked, so reads are looped until the
+        // buffer is full or the stream ends.
+        var testKolik = 0;
+        int read;
+        while(testKolik < result.Length && (read = await str.ReadAsync(result, testKolik, result.Length - testKolik)) > 0)
+        { testKolik += read; }
         if(testKolik != file.Length)
         { throw new ArgumentException("Not whole file read."); }
         return result;
