@@ -309,13 +309,14 @@ namespace RALROVO.SCADA.Shared.Plugins
         {
             try
             {
-                // If loading fails, the failure is only traced and m_Plugins stays null, so later
-                // enumeration throws.
+                // If loading fails, the failure is traced and rethrown, so no set is built
+                // without its plugins.
                 m_Plugins = new LibraryClient<T>(serverEnvironment, pluginsPath);
             }
             catch (Exception exc)
             {
                 ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, "Library loading problem. PluginsPath:{0}, exc:{1}", pluginsPath, exc.ToString());
+                throw;
             }
         }
 

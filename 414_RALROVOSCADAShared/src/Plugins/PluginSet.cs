@@ -38,8 +38,8 @@ namespace RALROVO.SCADA.Shared.Plugins
 			// skipped rather than failing.
 			m_Logger = loggerFactory?.CreateLogger<PluginSet<T>>();
 
-			// A loading failure is only logged, leaving m_Plugins null, so any later enumeration
-			// of the plugins throws a NullReferenceException.
+			// A loading failure is logged and then rethrown, so no set is built without its
+			// plugins.
 			try
 			{
 				m_Plugins = new LibraryClient<T>(serverEnvironment,pluginsPath, loggerFactory);
@@ -47,6 +47,7 @@ namespace RALROVO.SCADA.Shared.Plugins
 			catch (Exception e)
 			{
 				m_Logger?.LogError("Library loading problem. PluginsPath:{0}, exc:{1}", pluginsPath, e.ToString());
+				throw;
 			}
 		}
 
