@@ -50,10 +50,11 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
 		public override void ReadFrom(IReader reader)
 		{
 			base.ReadFrom(reader);
-			// An absent or empty id list leaves ProjectIds null, meaning no project filter.
+			// An absent id list leaves ProjectIds null, meaning no project filter; an empty one, told
+			// by its element, gives an empty array, meaning none.
 			ProjectIds = null;
 			System.Collections.Generic.IList<Guid> list = reader.ReadListOfValues<Guid>("http://dev.jalmedor.eu/scada/request", "projIds", "projId");
-			if (list != null && list.Count > 0)
+			if (list != null && (list.Count > 0 || reader.ReadValueAsElement<string>("http://dev.jalmedor.eu/scada/request", "projIds", null) != null))
 			{
 				ProjectIds = list.ToArray();
 			}

@@ -58,11 +58,12 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
         public override void ReadFrom(IReader reader)
         {
             base.ReadFrom(reader);
-            // An empty projIds list is read back as null, which means all accessible projects, not
-            // none; an empty array therefore does not survive being written and read.
+            // An absent projIds list is read back as null, which means all accessible projects; an
+            // empty list is read back as an empty array, which means none. The reader gives an empty
+            // list for both, so an empty one is told by its element.
             ProjectIds = null;
             var projectIds = reader.ReadListOfValues<Guid>(RequestXmlNamespace, "projIds", "projId");
-            if (projectIds != null && projectIds.Count > 0)
+            if (projectIds != null && (projectIds.Count > 0 || reader.ReadValueAsElement<string>(RequestXmlNamespace, "projIds", null) != null))
             {
                 ProjectIds = projectIds.ToArray();
             }
