@@ -142,9 +142,8 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
 
                 if (request == null)
                     throw ApiExceptionV3.CreateInputErrorException("Unexpected json format or data.");
-                // This response is overwritten by the handler's result below, so it reaches the
-                // client only if conversion or the handler throws a ResponseExceptionV3-free path
-                // that leaves it untouched.
+                // When this response is set, the handler below is skipped and it reaches the
+                // client unless conversion throws.
                 if (credentialsRequired &&
                     string.IsNullOrEmpty(request.CredentialsV3.Token) &&
                     string.IsNullOrEmpty(request.CredentialsV3.Name) &&
@@ -158,7 +157,8 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
                 
                 try
                 {
-                    response = await responseCreator(request);
+                    if (response == null)
+                        response = await responseCreator(request);
                 }
                 finally
                 {
