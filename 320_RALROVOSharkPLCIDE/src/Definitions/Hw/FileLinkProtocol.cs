@@ -17,13 +17,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 
 		public override string Name => "File (.NET)";
 
-		private Protocol[] m_SupportedCoProtocols = new[]
-		{
-			TextParserProtocol.Key
-		};
+		private Protocol[] m_SupportedCoProtocols;
 
 		
-		public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols;
+		public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols ?? (m_SupportedCoProtocols = new[] { TextParserProtocol.Key });
 		
 
 		protected override void ReadFrom(IReader reader)

@@ -26,20 +26,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         {
             // Returns the same array instance every time, so the GUI combo list always offers
             // exactly these four co-protocols in this order.
-            get { return m_SupportedCoProtocols; }
+            get { return m_SupportedCoProtocols ?? (m_SupportedCoProtocols = new Protocol[] { I2CLinkProtocol.Key, OneWireLinkProtocol.Key, SPILinkProtocol.Key, GPIOLinkProtocol.Key }); }
         }
 
         /// <summary>
         /// The order here is the order shown in the co-protocol combo. A new link protocol only
         /// appears as a co-protocol choice once its key is added here.
         /// </summary>
-        private Protocol[] m_SupportedCoProtocols =
-        {
-            I2CLinkProtocol.Key,
-            OneWireLinkProtocol.Key,
-            SPILinkProtocol.Key,
-            GPIOLinkProtocol.Key,
-        };
+        private Protocol[] m_SupportedCoProtocols;
 
         /// <summary>
         /// Protocol singleton.

@@ -16,14 +16,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// <summary>
         /// The internal bus runs only together with the link protocol listed here.
         /// </summary>
-        Protocol[] m_SupportedCoProtocols = new [] { UPLCInternalBusLinkProtocol.Key };
+        Protocol[] m_SupportedCoProtocols;
         #region Protocol implementation
 
         public override string Kind => "communication";
 
         public override string Name => "uPLCInternalBus";
 
-        public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols;
+        public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols ?? (m_SupportedCoProtocols = new [] { UPLCInternalBusLinkProtocol.Key });
         
         /// <summary>
         /// Caldelio analog type properties that can be assigned to devices using this protocol; a

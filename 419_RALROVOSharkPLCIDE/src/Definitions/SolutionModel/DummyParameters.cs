@@ -34,9 +34,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     /// </summary>
     public class DummyLinkProtocol : Protocol
     {
-        private Protocol[] m_SupportedCoProtocols = new Protocol[] { DummyProtocol.Key };
+        private Protocol[] m_SupportedCoProtocols;
         public DummyLinkProtocol () { }
-        public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols;
+        public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols ?? (m_SupportedCoProtocols = new Protocol[] { DummyProtocol.Key });
         public static readonly Protocol Key = new DummyLinkProtocol(); 
                                                                        
         public override string Kind => "link";

@@ -23,11 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// Only serial line and TCP are listed here; UDP link settings are defined elsewhere but
         /// are not offered as a co-protocol for Modbus.
         /// </summary>
-        Protocol[] m_SupportedCoProtocols = new[]
-            {
-                SerialLineLinkProtocol.Key,
-                TcpLinkProtocol.Key,
-            };
+        Protocol[] m_SupportedCoProtocols;
 
         public TimeSpan MaxTelegramDuration
         {
@@ -61,7 +57,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         {
             get
             {
-                return m_SupportedCoProtocols;
+                return m_SupportedCoProtocols ?? (m_SupportedCoProtocols = new[] { SerialLineLinkProtocol.Key, TcpLinkProtocol.Key });
             }
         }
 

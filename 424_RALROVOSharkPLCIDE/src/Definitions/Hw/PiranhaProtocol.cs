@@ -56,13 +56,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         public static readonly Protocol Key = new PiranhaProtocol();
 
         /// <summary>
-        /// This is an instance field that reads PiranhaLinkProtocol.Key at construction. If that
-        /// Key is still unset when Key above is created, the array holds null.
+        /// Filled on first read, after both protocols' Key fields are set.
         /// </summary>
-        private Protocol[] m_SupportedCoProtocols = new Protocol[] {
-            PiranhaLinkProtocol.Key
-        };
+        private Protocol[] m_SupportedCoProtocols;
 
-        public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols;
+        public override IEnumerable<Protocol> SupportedCoProtocols => m_SupportedCoProtocols ?? (m_SupportedCoProtocols = new Protocol[] { PiranhaLinkProtocol.Key });
     }
 }
