@@ -122,7 +122,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // byte Offset; bits are ORed, so several properties can share one register.
                     for (int j = 0; j < propsize; j++)
                     {
-                        defs[channelAddress][registerAddress] |= (ushort)(((result) >> (j << 3) & 0xFF) << (propoffset * 8));
+                        defs[channelAddress][registerAddress] |= (ushort)(((result) >> (j << 3) & 0xFF) << ((propoffset + j) * 8));
                     }
                 }
             }
