@@ -108,8 +108,8 @@ public static class RawApiHelper
 
             case RawValueType.Bool:
                 // When the value is not a boxed bool, parsing falls back to the text of the
-                // RawValue.
-                if (value.Value is not bool boolValue && !bool.TryParse(value.ToString(), out boolValue))
+                // RawValue's payload.
+                if (value.Value is not bool boolValue && !bool.TryParse(value.Value?.ToString(), out boolValue))
                     throw new ArgumentException("RawValue.Type is set to Bool but couldn't be parsed to bool.");
 
                 valueItem.BooleanValue = boolValue;
