@@ -406,7 +406,7 @@ public class RawApiPayloadBuilder
             return this;
         }
 
-        public RawApiSaveDataRequestBuilder AddKey(KeyValuePair idKey, bool checkIdKey = true)
+        public RawApiSaveDataRequestBuilder AddKey(KeyValuePair idKey, bool checkIdKey = false)
         {
             if (checkIdKey && !idKey.IsId)
             {
@@ -545,6 +545,7 @@ public class RawApiPayloadBuilder
 
         public RawApiRawDataBuilder AddRecord(RawRecord rawRecord)
         {
+            m_Data.Records ??= new List<RawRecord>();
             m_Data.Records.Add(rawRecord);
             return this;
         }
@@ -647,7 +648,7 @@ public class RawApiPayloadBuilder
             return this;
         }
 
-        public RawApiRawRecordBuilder AddKey(KeyValuePair idKey, bool checkIdKey = true)
+        public RawApiRawRecordBuilder AddKey(KeyValuePair idKey, bool checkIdKey = false)
         {
             if (checkIdKey && !idKey.IsId)
             {
