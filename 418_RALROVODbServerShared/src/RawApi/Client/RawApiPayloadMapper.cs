@@ -58,8 +58,7 @@ public class RawApiPayloadMapper
     /// </summary>
     public bool TryMapGetDataResponse(RawPayload getDataResponsePayload, out GetDataAsyncResult result)
     {
-        // These accumulate across bodies, so records in a later body also receive the header keys
-        // of every earlier body.
+        // These hold the header keys of the body being read and are reset for each body.
         List<KeyValuePair> idKeys = [];
         List<KeyValuePair> keys = [];
         result = new GetDataAsyncResult { Data = [] };
@@ -93,6 +92,8 @@ public class RawApiPayloadMapper
             result.NextVariableOffset = metadata.NextVariableOffset;
             result.ReturnCode = "0;OK;";
 
+            idKeys.Clear();
+            keys.Clear();
             idKeys.AddRange(MapToKeyValuePairs(metadata.IdKeys, true));
             keys.AddRange(MapToKeyValuePairs(metadata.Keys, false));
 
