@@ -103,7 +103,7 @@ public class GetDataRequest : RawMetadata
 
     internal override void AssignMetadataValue(string key, string value, ReadContext cx)
     {
-        if (key == "mode")
+        if (key == "mode" || key == "get_mode")
         {
             Mode = Helper.ReadEnum<GetMode>(value, key);
         }
