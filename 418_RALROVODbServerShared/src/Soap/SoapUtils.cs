@@ -426,7 +426,7 @@ namespace RALROVO.Db.Server.Shared.Soap
                 {
                     XElement maxElement = intervalElement.Element(SoapConstants.XName_Max);
                     char origin = ExtractChildElementValueAsAsciiChar(maxElement, SoapConstants.XName_O, 'N');
-                    DateTime? stamp = XmlConvert.ToDateTime(ExtractChildElementValue(maxElement, SoapConstants.XName_S, "0001-01-01T12:00:00Z"), XmlDateTimeSerializationMode.Utc);
+                    DateTime? stamp = maxElement.Element(SoapConstants.XName_S) != null ? XmlConvert.ToDateTime(maxElement.Element(SoapConstants.XName_S).Value, XmlDateTimeSerializationMode.Utc) : (DateTime?)null;
                     double value = XmlConvert.ToDouble(ExtractChildElementValue(maxElement, SoapConstants.XName_V, "0"));
                     interval.Max = new TimePoint(origin, stamp, value);
                 }
@@ -434,7 +434,7 @@ namespace RALROVO.Db.Server.Shared.Soap
                 {
                     XElement maxElement = intervalElement.Element(SoapConstants.XName_Min);
                     char origin = ExtractChildElementValueAsAsciiChar(maxElement, SoapConstants.XName_O, 'N');
-                    DateTime? stamp = XmlConvert.ToDateTime(ExtractChildElementValue(maxElement, SoapConstants.XName_S, "0001-01-01T12:00:00Z"), XmlDateTimeSerializationMode.Utc);
+                    DateTime? stamp = maxElement.Element(SoapConstants.XName_S) != null ? XmlConvert.ToDateTime(maxElement.Element(SoapConstants.XName_S).Value, XmlDateTimeSerializationMode.Utc) : (DateTime?)null;
                     double value = XmlConvert.ToDouble(ExtractChildElementValue(maxElement, SoapConstants.XName_V, "0"));
                     interval.Min = new TimePoint(origin, stamp, value);
                 }
@@ -442,7 +442,7 @@ namespace RALROVO.Db.Server.Shared.Soap
                 {
                     XElement maxElement = intervalElement.Element(SoapConstants.XName_First);
                     char origin = ExtractChildElementValueAsAsciiChar(maxElement, SoapConstants.XName_O, 'N');
-                    DateTime? stamp = XmlConvert.ToDateTime(ExtractChildElementValue(maxElement, SoapConstants.XName_S, "0001-01-01T12:00:00Z"), XmlDateTimeSerializationMode.Utc);
+                    DateTime? stamp = maxElement.Element(SoapConstants.XName_S) != null ? XmlConvert.ToDateTime(maxElement.Element(SoapConstants.XName_S).Value, XmlDateTimeSerializationMode.Utc) : (DateTime?)null;
                     double value = XmlConvert.ToDouble(ExtractChildElementValue(maxElement, SoapConstants.XName_V, "0"));
                     interval.First = new TimePoint(origin, stamp, value);
                 }
@@ -450,7 +450,7 @@ namespace RALROVO.Db.Server.Shared.Soap
                 {
                     XElement maxElement = intervalElement.Element(SoapConstants.XName_Last);
                     char origin = ExtractChildElementValueAsAsciiChar(maxElement, SoapConstants.XName_O, 'N');
-                    DateTime? stamp = XmlConvert.ToDateTime(ExtractChildElementValue(maxElement, SoapConstants.XName_S, "0001-01-01T12:00:00Z"), XmlDateTimeSerializationMode.Utc);
+                    DateTime? stamp = maxElement.Element(SoapConstants.XName_S) != null ? XmlConvert.ToDateTime(maxElement.Element(SoapConstants.XName_S).Value, XmlDateTimeSerializationMode.Utc) : (DateTime?)null;
                     double value = XmlConvert.ToDouble(ExtractChildElementValue(maxElement, SoapConstants.XName_V, "0"));
                     interval.Last = new TimePoint(origin, stamp, value);
                 }
@@ -458,7 +458,7 @@ namespace RALROVO.Db.Server.Shared.Soap
                 {
                     XElement maxElement = intervalElement.Element(SoapConstants.XName_Med);
                     char origin = ExtractChildElementValueAsAsciiChar(maxElement, SoapConstants.XName_O, 'N');
-                    DateTime? stamp = XmlConvert.ToDateTime(ExtractChildElementValue(maxElement, SoapConstants.XName_S, "0001-01-01T12:00:00Z"), XmlDateTimeSerializationMode.Utc);
+                    DateTime? stamp = maxElement.Element(SoapConstants.XName_S) != null ? XmlConvert.ToDateTime(maxElement.Element(SoapConstants.XName_S).Value, XmlDateTimeSerializationMode.Utc) : (DateTime?)null;
                     double value = XmlConvert.ToDouble(ExtractChildElementValue(maxElement, SoapConstants.XName_V, "0"));
                     interval.Median = new TimePoint(origin, stamp, value);
                 }
@@ -466,7 +466,7 @@ namespace RALROVO.Db.Server.Shared.Soap
                 {
                     XElement maxElement = intervalElement.Element(SoapConstants.XName_Integral);
                     char origin = ExtractChildElementValueAsAsciiChar(maxElement, SoapConstants.XName_O, 'N');
-                    DateTime? stamp = XmlConvert.ToDateTime(ExtractChildElementValue(maxElement, SoapConstants.XName_S, "0001-01-01T12:00:00Z"), XmlDateTimeSerializationMode.Utc);
+                    DateTime? stamp = maxElement.Element(SoapConstants.XName_S) != null ? XmlConvert.ToDateTime(maxElement.Element(SoapConstants.XName_S).Value, XmlDateTimeSerializationMode.Utc) : (DateTime?)null;
                     double value = XmlConvert.ToDouble(ExtractChildElementValue(maxElement, SoapConstants.XName_V, "0"));
                     interval.Integral = new TimePoint(origin, stamp, value);
                 }
@@ -474,7 +474,7 @@ namespace RALROVO.Db.Server.Shared.Soap
                 {
                     XElement maxElement = intervalElement.Element(SoapConstants.XName_WeightedAvg);
                     char origin = ExtractChildElementValueAsAsciiChar(maxElement, SoapConstants.XName_O, 'N');
-                    DateTime? stamp = XmlConvert.ToDateTime(ExtractChildElementValue(maxElement, SoapConstants.XName_S, "0001-01-01T12:00:00Z"), XmlDateTimeSerializationMode.Utc);
+                    DateTime? stamp = maxElement.Element(SoapConstants.XName_S) != null ? XmlConvert.ToDateTime(maxElement.Element(SoapConstants.XName_S).Value, XmlDateTimeSerializationMode.Utc) : (DateTime?)null;
                     double value = XmlConvert.ToDouble(ExtractChildElementValue(maxElement, SoapConstants.XName_V, "0"));
                     interval.WeightedAvg = new TimePoint(origin, stamp, value);
                 }
