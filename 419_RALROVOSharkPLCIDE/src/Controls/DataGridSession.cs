@@ -320,6 +320,7 @@ namespace RALROVO.SharkPLC.IDE.Controls
                 {
                     foreach (var pair in m_Columns)
                     {
+                        pair.Value.CleanSubscriptions(false);
                         ApplyColumnInfo(pair.Key, pair.Value);
                     }
                 }
