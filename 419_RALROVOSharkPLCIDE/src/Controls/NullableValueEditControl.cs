@@ -69,10 +69,11 @@ namespace RALROVO.SharkPLC.IDE.Controls
 
                             T newValue = e.NewValue is T ? (T)e.NewValue : default(T);
 
-                            // A null Value gets a blank Edit, and m_ValueBeforeEdit keeps the
-                            // earlier value.
+                            // A null Value gets a blank Edit, and m_ValueBeforeEdit becomes
+                            // null too.
                             if ( newValue == null )
                             {
+                                @this.m_ValueBeforeEdit = null;
                                 @this.Edit = Activator.CreateInstance(typeof(T)) as T;
                             }
                             else
