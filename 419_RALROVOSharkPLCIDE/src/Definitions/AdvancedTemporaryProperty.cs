@@ -130,7 +130,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
         IDisposable CreateApplicationPropertyChangeSubscription()
         {
             // The filter only passes events for m_ValueProperty, and only once
-            // m_RaisePropertyChangeDictionary has been created; events for other properties never
+            // m_ApplicationPropertyChangeDictionary has been created; events for other properties never
             // reach the lookup.
             return Core.Extensions.EventExtensions.Subscribe(RALROVO.ApplicationModel.Definitions.Events.ApplicationEvents.PropertyChangedEvent,
                                                              args =>
@@ -157,7 +157,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
                                                                  }
                                                              },
                                                              ThreadOption.UIThread,
-                                                             args => args.Item2 == m_ValueProperty && m_RaisePropertyChangeDictionary.IsValueCreated);
+                                                             args => args.Item2 == m_ValueProperty && m_ApplicationPropertyChangeDictionary.IsValueCreated);
         }
 
 
