@@ -136,6 +136,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 }
             }
             //id lookup failed, do a simpler lookup
+            type = target.GetType();
 
             if (HandlersForType.TryGetValue(key, out dictForType))
             {
