@@ -318,6 +318,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                         acteditemso is List<Item> actedItemsList)
                     {
                         foreach (Item targetCodeunit in actedItemsList.OfType<Item>()
+                                     .SelectMany(x => x.DescendantsAndSelf())
                                      .WhereIsItem("codeunit"))
                         {
                             Guid dataPath = CopyPasteMetadataTagProperty.Get(targetCodeunit);
@@ -453,11 +454,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                 return;
                             }
 
-                            // The operation is denied only when the dialog returns no value. A
-                            // returned value of either kind continues.
-                            if (!MessageBox.Show(GT._(
+                            // The operation is denied unless the dialog returns true. Any other
+                            // result stops the delete.
+                            if (MessageBox.Show(GT._(
                                         "There are Configuration profiles within selected items. Do you really want to delete them and their children ?"),
-                                    GT._("Delete Configuration profiles"), MessageBoxButton.YesNo).HasValue)
+                                    GT._("Delete Configuration profiles"), MessageBoxButton.YesNo) != true)
                             {
                                 DeleteCommandContract.DenyOperation();
                             }
