@@ -126,6 +126,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 								// derived from the old layout.
 								VariableValueNode newVarNode = CreateVariableNode(varSection, controllerRef);
 								m_VariableNodes[varsecKey] = newVarNode;
+								varNode.OnDeleted();
 								OldVariableSectionsList.Add(varsecKey);
 
 								addedSections.Add(varsecKey, newVarNode);
