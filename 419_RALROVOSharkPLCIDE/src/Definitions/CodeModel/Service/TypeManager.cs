@@ -165,11 +165,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 			return tbl;
 		}
 
+		private bool m_NeedsRetry;
+
+		private void ResetDefinitionLazies_NeedsLock()
+		{
+			m_CachedCallableDefinitionsLazy = new Lazy<IEnumerable<LibraryElement>>(() => { lock (m_Lock) { Update_NeedsLock(); return m_CachedCallableDefinitions; } }, true);
+			m_CachedVariableDefinitionsLazy = new Lazy<IEnumerable<LibraryElement>>(() => { lock (m_Lock) { Update_NeedsLock(); return m_CachedVariableDefinitions; } }, true);
+			m_CachedTypesLazy = new Lazy<IEnumerable<Type>>(() => { lock (m_Lock) { Update_NeedsLock(); return m_CachedTypes; } }, true);
+		}
+
 		private void Update_NeedsLock()
 		{
-			// The lists stay non-null after a pass, so there is no rebuild until Invalidate.
-			if (m_CachedTypes != null)
+			// The lists stay non-null after a complete pass, so there is no rebuild until Invalidate.
+			if (m_CachedTypes != null && !m_NeedsRetry)
 				return;
+			m_NeedsRetry = false;
 			m_CachedTypes = new List<Type>();
 			m_CachedVariableDefinitions = new List<LibraryElement>();
 			m_CachedCallableDefinitions = new List<LibraryElement>();
@@ -186,7 +196,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 						if (System.Threading.Monitor.TryEnter(res.CompilationResultsLock))
 							temp.Add(res.CompilationResultsLock);
 						else
+						{
+							m_NeedsRetry = true;
+							ResetDefinitionLazies_NeedsLock();
 							return;
+						}
 					}
 				}
 				// collect definitions from the default namespace of each library
