@@ -376,6 +376,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 				{
 					// Unlike the path with no field path, an unresolved origin leads to a null
 					// result here, not to the lookup by name alone.
+					parentElement = null;
 					if (isOriginResolved)
 					{
 						var key = new Variable2ModelMapKey { ModuleReference = origin, FullNameIdentifier = reference.GetFullNameIdent() };
@@ -441,10 +442,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 			// Goes down one structured level per pass, picking the child whose byte range holds
 			// the offset. For example, with child sizes 4 and 8 and offset 6, the first child
 			// covers 0 to 3, so totalOffset becomes 4 and the second child is taken because 4 + 8
-			// > 6. totalOffset is not reset per level, and the loop only ends once a
-			// non-structured child or the expected type is reached.
+			// > 6. totalOffset is not reset per level, and the loop ends once a
+			// non-structured child or the expected type is reached, or no child holds the offset.
 			while (BackendHelpers.IsStructured((Type)result.Type) && result.Type != expectedType)
 			{
+				TryUpdate(result);
+				var previous = result;
 				foreach (var child in result.Children)
 				{
 					if (sectionMap.TryGetValue(child.Type.GetSectionMapKey(), out var sect)
@@ -461,6 +464,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 						// not found, but we know the offset of the next value
 						totalOffset += sectionSize;
 					}
+				}
+
+				if (result == previous)
+				{
+					break;
 				}
 			}
 			
