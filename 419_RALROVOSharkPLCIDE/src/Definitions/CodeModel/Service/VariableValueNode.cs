@@ -222,15 +222,24 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 			//Find the nodes relative to all in scope offsets
 			VariableRuntimeInfo[] scopedEns = new VariableRuntimeInfo[scopedEnOffsets.Count];
 			// Matches the collected offsets against EnValues with a binary search per offset. This
-			// relies on EnValues being sorted by Offset and on the offsets being collected in
+			// relies on EnValues being sorted by Offset and on the offsets being sorted here in
 			// ascending order.
-			int enIndex = 0, minIndex = 0, maxIndex = EnValues.Length - 1;
-			while (enIndex < scopedEns.Length && minIndex <= maxIndex)
+			scopedEnOffsets.Sort();
+			int enIndex = 0, foundCount = 0, minIndex = 0, maxIndex = EnValues.Length - 1;
+			while (enIndex < scopedEns.Length)
 			{
+				if (minIndex > maxIndex)
+				{
+					// No node for this offset; continue with the next offset from the same lower bound.
+					enIndex++;
+					maxIndex = EnValues.Length - 1;
+					continue;
+				}
 				int midIndex = minIndex + (maxIndex - minIndex) / 2;
 				if (EnValues[midIndex].Offset == scopedEnOffsets[enIndex])
 				{
-					scopedEns[enIndex++] = EnValues[midIndex];
+					scopedEns[foundCount++] = EnValues[midIndex];
+					enIndex++;
 					// Each match narrows the lower bound past the found entry and reopens the
 					// upper bound, so the next search starts after it.
 					minIndex = midIndex + 1;
@@ -248,10 +257,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 					continue;
 				}
 			}
-			// When some offsets have no matching node, only the matched prefix is returned,
-			// because searching stops at the first unmatched offset once the range is used up.
-			if (enIndex == scopedEns.Length) return scopedEns;
-			else return new ReadOnlySpan<VariableRuntimeInfo>(scopedEns, 0, enIndex);
+			// When some offsets have no matching node, only the matched nodes are returned,
+			// because unmatched offsets are skipped.
+			if (foundCount == scopedEns.Length) return scopedEns;
+			else return new ReadOnlySpan<VariableRuntimeInfo>(scopedEns, 0, foundCount);
 		}
 
 		/// <summary>
