@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
                                     {
                                         // An invalid element marks the parent of this variable as
                                         // invalid and stops processing the remaining elements.
-                                        GetCreate(controller, variable.Parent).SetValue(controller, subvariable, InvalidValue);
+                                        GetCreate(controller, variable).SetValue(controller, variable, InvalidValue);
                                         return false;
                                     }
                                 }
