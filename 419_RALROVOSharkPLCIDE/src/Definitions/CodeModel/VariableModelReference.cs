@@ -137,7 +137,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         {
             if (variableFullNameEscaped == null || fieldPath == null || moduleName == null) ThrowArgumentNull();
 
-            return Create(IdentifierHelpers.Parse(variableFullNameEscaped) as ICompoundIdentifier, fieldPath, moduleName);
+            return Create(ParseNameFast(variableFullNameEscaped), fieldPath, moduleName);
         }
 
         [Obsolete]
