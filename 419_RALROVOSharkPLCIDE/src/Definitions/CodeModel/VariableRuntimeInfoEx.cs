@@ -80,7 +80,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         }
         private static bool TryGetInitializer(PropertyDefinitionBase prop, object target, out object value)
         {
-            if (!m_Cache.TryGetValue(prop, out var fact))
+            Func<object, Tuple<bool, object>> fact;
+            bool cached;
+            lock (m_Cache)
+            {
+                cached = m_Cache.TryGetValue(prop, out fact);
+            }
+            if (!cached)
             {
                 // Built outside the lock; if another thread stored a delegate first, GetCreate
                 // keeps that one and this one is dropped.
