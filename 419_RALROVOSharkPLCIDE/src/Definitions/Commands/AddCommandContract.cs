@@ -129,10 +129,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Commands
         public static void SetResult<T>(T result) => SetResult(CommandContext.Current, DefaultKey, result);
 
         /// <summary>
-        /// All types share one workspace key, so the cast fails if a dictionary for a different T
-        /// was created first in the same context.
+        /// The one workspace entry holds a dictionary for each type T, so dictionaries for
+        /// different types do not collide in the same context.
         /// </summary>
         private static Dictionary<object, T> GetDictionary<T>(CommandContext cc, T result)
-            => (Dictionary<object, T>)cc.Workspace.GetCreate(WorkspaceKey, () => new Dictionary<object, T>());
+            => (Dictionary<object, T>)((Dictionary<Type, object>)cc.Workspace.GetCreate(WorkspaceKey, () => new Dictionary<Type, object>()))
+                .GetCreate(typeof(T), () => new Dictionary<object, T>());
     }
 }
