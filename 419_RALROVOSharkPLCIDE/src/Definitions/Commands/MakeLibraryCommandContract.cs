@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Commands
         /// <summary>
         /// Deny operation end abort processing.
         /// </summary>
-        public static void DenyOperation() => SetResult("denied", true);
+        public static void DenyOperation() => GetCreateResult("denied", () => true);
 
         /// <summary>
         /// Returns whether the operation has not been denied.
