@@ -158,6 +158,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
             // On the stack path the temporary span is 64 bytes even when the value type is
             // smaller, so DecodeData gets the longer span.
             var tempBuffer = arr != null ? arr.AsSpan(0, valueTypeSize) : stackalloc byte[64];
+            tempBuffer.Clear();
 
             int reminder = 0;
             int subOffset = bitOffset & 7;
