@@ -143,7 +143,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         }
 
         /// <summary>
-        /// Any answer other than cancel continues in the current instance.
+        /// Only Yes continues in the current instance.
         /// </summary>
         private static bool OpenInCurrentInstance(string message)
         {
@@ -152,9 +152,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 title: GT._("Open solution"),
                 button: MessageBoxButton.YesNo);
 
-            if (result == null)
+            if (result != true)
             {
-                // Cancel - stops application
+                // No or cancel - stops application
                 return false;
             }
 
