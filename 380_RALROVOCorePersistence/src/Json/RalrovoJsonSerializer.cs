@@ -298,7 +298,7 @@ namespace RALROVO.Core.Persistence.Json
             {
                 return (T)Activator.CreateInstance(t, ctorParams);
             }
-            return (T)CreateGenericObject(generic);
+            return (T)CreateGenericObject(generic, ctorParams);
         }
 
         private IRalrovoSerializable CreateObject(Type t, string generic, params object[] ctorParams)
@@ -307,7 +307,7 @@ namespace RALROVO.Core.Persistence.Json
             {
                 return Activator.CreateInstance(t, ctorParams) as IRalrovoSerializable;
             }
-            return CreateGenericObject(generic) as IRalrovoSerializable;
+            return CreateGenericObject(generic, ctorParams) as IRalrovoSerializable;
         }
 
         private object CreateGenericObject(string generic, params object[] ctorParams)
@@ -446,8 +446,7 @@ namespace RALROVO.Core.Persistence.Json
         /// <param name="defaultValue">Pokud <param name="value"/>== <param name="defaultValue"></param>, nic se nezapisuje.</param>
         public void WriteValueAsAttribute<T>(string ns, string keyName, T value, T defaultValue)
         {
-            // Equals is called on value, so a null reference value with any default throws.
-            if (!value.Equals(defaultValue))
+            if (!Equals(value, defaultValue))
             {
                 WriteValueAsAttribute(ns, keyName, value);
             }
@@ -506,7 +505,7 @@ namespace RALROVO.Core.Persistence.Json
         /// <param name="defaultValue">Pokud <param name="value"/>== <param name="defaultValue"></param>, nic se nezapisuje.</param>
         public void WriteValueAsElement<T>(string ns, string keyName, T value, T defaultValue)
         {
-            if (!value.Equals(defaultValue))
+            if (!Equals(value, defaultValue))
             {
                 WriteValueAsElement<T>(ns, keyName, value);
             }

@@ -256,7 +256,7 @@ namespace RALROVO.Core.Persistence.Json
 			if (generic == null || generic == string.Empty)
 				return (T) Activator.CreateInstance(t, ctorParams);
 
-			return (T) CreateGenericObject(generic);
+			return (T) CreateGenericObject(generic, ctorParams);
         }
 
 		private IRalrovoSerializable CreateObject(Type t, string generic, params object[] ctorParams)
@@ -264,7 +264,7 @@ namespace RALROVO.Core.Persistence.Json
 			if (generic == null || generic == string.Empty)
 				return Activator.CreateInstance(t, ctorParams) as IRalrovoSerializable;
 
-			return CreateGenericObject(generic) as IRalrovoSerializable;
+			return CreateGenericObject(generic, ctorParams) as IRalrovoSerializable;
 		}
 
 		private object CreateGenericObject(string generic, params object[] ctorParams)

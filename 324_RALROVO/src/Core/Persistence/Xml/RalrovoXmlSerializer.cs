@@ -354,15 +354,15 @@ namespace RALROVO.Core.Persistence.Xml
 
         private T CreateObject<T>(Type t, string generic, params object[] ctorParams)
         {
-            // Without r:generic the expected type is created with the caller's ctorParams. The
-            // generic path builds the object with no constructor arguments.
+            // Without r:generic the expected type is created, else the named one, both with the
+            // caller's ctorParams.
             if (generic == null || generic == string.Empty)           // element isn't using any special generic type
             {
                 return (T)Activator.CreateInstance(t, ctorParams);
             }
 
             VerifyGenericType(generic, t);
-            return (T)CreateGenericObject(generic);
+            return (T)CreateGenericObject(generic, ctorParams);
         }
 
         private IRalrovoSerializable CreateObject(System.Type t, string generic, params object[] ctorParams)
@@ -373,7 +373,7 @@ namespace RALROVO.Core.Persistence.Xml
             }
 
             VerifyGenericType(generic, t);
-            return CreateGenericObject(generic) as IRalrovoSerializable;
+            return CreateGenericObject(generic, ctorParams) as IRalrovoSerializable;
         }
 
         /// <summary>
