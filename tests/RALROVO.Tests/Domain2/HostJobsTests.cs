@@ -6,6 +6,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
 using System.Threading;
+using RALROVO.Domain2.Auth.RfidSimple.Shared.DataModel;
 using RALROVO.Domain2.Auth.UsrPwd.Shared.DataModel;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.Exception;
@@ -303,6 +304,30 @@ namespace RALROVO.Tests.Domain2
                     PermissionsToDisable = new[] { new ChangeUsersPermissionRequestItem { Permission = createUser, Domain = SystemDomain } },
                 }).Result));
                 Assert.Equal(0, Query("select count(*) from t_user_permissions_diff where User = @u", Arg("@u", ida.Guid.Value.ToByteArray())).Select(int.Parse).Single());
+            });
+        }
+
+        [Fact]
+        public void Job8_AnRfidChipSignsItsUserIn()
+        {
+            if (Skipped()) return;
+            mHost.Check(() =>
+            {
+                // issue 66: the chip's credential is found by a query with no user
+                var t = mHost.Token("admin", "admin", "system");
+                var req = new SetUserRequest { AppId = AppId, Token = t, OperType = 0, Domain = SystemDomain };
+                req.SetUserInfo(new UserInfoFull
+                {
+                    UserInfoBase = new UserInfoBase { DomainInfoRole = new DomainInfoRole { Role = DomainInfoRole.DomainInfoRoleKeys_Role.STANDARD },
+                        UserInfoBaseData = new UserInfoBaseData { Login = "rita", Name = "rita" }, UserInfoDetail = new UserInfoDetail { Mail = "rita@test.invalid" } },
+                    AuthInfo = new List<AuthInfo> { new AuthInfo { Type = AuthInfo.AuthInfoKeys_Type.RFID_SIMPLE, AuthData = new AuthDataRfidSimple { ChipNumber = "0042" } } },
+                });
+                Assert.Equal((uint)DomainExceptionType.OK, Result(mHost.Client.SetUserAsync(req).Result));
+                var auth = new AuthRequest { AppId = AppId };
+                auth.SetAuthInfo(new AuthInfo { Type = AuthInfo.AuthInfoKeys_Type.RFID_SIMPLE, AuthData = new AuthDataRfidSimple { ChipNumber = "0042", Domain = "system" } });
+                var resp = mHost.Client.AuthenticateAsync(auth).Result;
+                Assert.Equal((uint)DomainExceptionType.OK, Result(resp));
+                Assert.Equal("rita", resp.Login);
             });
         }
 
