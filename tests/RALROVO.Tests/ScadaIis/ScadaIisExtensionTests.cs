@@ -156,6 +156,9 @@ namespace RALROVO.Tests.ScadaIis
                             throw new ArgumentException("project not here");
                         Write(ctx, "http://dev.vendor.example/scada/datapoints", "values", new DataPointValues(valuesRequest.ProjectId, Id, DateTime.UtcNow));
                         break;
+                    case "/api/set/projectPriorityRefresh":
+                        ctx.Response.OutputStream.Write(new byte[] { (byte)'o', (byte)'k' }, 0, 2);
+                        break;
                     default:
                         ctx.Response.StatusCode = 404;
                         break;
@@ -242,6 +245,18 @@ namespace RALROVO.Tests.ScadaIis
                 var rest = page(1, 5);
                 Assert.Equal("Pb@scada2,Pc@scada2", ids(rest));
                 Assert.Equal("-1", rest.Attribute("nextValOfs").Value);
+            }
+        }
+
+        [Fact]
+        public void ServerReplyWithoutContentType_PassesItsStatusThrough()
+        {
+            using (var first = new Peer("scada1", A))
+            using (var second = new Peer("scada2", B, C))
+            {
+                var site = StartSite(first, second);
+                // the server answers with a body but no Content-Type
+                Assert.Equal("200 ok", site.Send("set/projectPriorityRefresh", "format=xml", Json(new GetValuesRequest { ProjectId = B })));
             }
         }
 
