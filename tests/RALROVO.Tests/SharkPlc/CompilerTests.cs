@@ -125,5 +125,14 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Contains("prog $Main$.$P$", sasm);
             Assert.Contains("$Main$.$Twice$", sasm);
         }
+
+        // ROL of a BYTE: the bits rotated past bit 7 come back from bit 8, not from bit 24.
+        [Fact]
+        public void RolOfAByteBringsTheHighBitsBackLow()
+        {
+            Build("PROGRAM P\nVAR b : BYTE; END_VAR\n  b := ROL(b, 1);\nEND_PROGRAM\n", out string sasm);
+
+            Assert.Contains(Lines("ROL", "DUP", "LUB 8", "SHR", "OR"), sasm);
+        }
     }
 }
