@@ -134,5 +134,15 @@ namespace RALROVO.Tests.SharkPlc
 
             Assert.Contains(Lines("ROL", "DUP", "LUB 8", "SHR", "OR"), sasm);
         }
+
+        // Two enumerations with other values are other types: one is not assigned to the other.
+        [Fact]
+        public void EnumerationsOfOtherValuesDoNotConvert()
+        {
+            CompilationResults results = Build("TYPE A : (r, g); END_TYPE\nTYPE B : (u, v); END_TYPE\n" +
+                "PROGRAM P\nVAR a : A; b : B; END_VAR\n  a := b;\nEND_PROGRAM\n", out _);
+
+            Assert.Equal("can't implicitly cast from 'B' to 'A'", results.GetMessageBody(Assert.Single(results.Messages)));
+        }
     }
 }
