@@ -144,5 +144,14 @@ namespace RALROVO.Tests.SharkPlc
 
             Assert.Equal("can't implicitly cast from 'B' to 'A'", results.GetMessageBody(Assert.Single(results.Messages)));
         }
+
+        // $L in a string is a line feed (as $N), not a NUL.
+        [Fact]
+        public void LineFeedEscapeGivesALineFeed()
+        {
+            Build("PROGRAM P\nVAR s : STRING; END_VAR\n  s := 'a$lb';\nEND_PROGRAM\n", out string sasm);
+
+            Assert.Contains("= \"a\\nb\"", sasm);
+        }
     }
 }
