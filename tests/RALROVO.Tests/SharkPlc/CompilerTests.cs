@@ -153,5 +153,14 @@ namespace RALROVO.Tests.SharkPlc
 
             Assert.Contains("= \"a\\nb\"", sasm);
         }
+
+        // A date and time keeps the milliseconds its seconds' fraction names (12.29 s: 290 ms).
+        [Fact]
+        public void DateAndTimeKeepsTheMillisecondsOfItsSeconds()
+        {
+            Build("PROGRAM P\nVAR d : DT := DT#2020-01-01-00:00:12.29; END_VAR\n  d := d;\nEND_PROGRAM\n", out string sasm);
+
+            Assert.Contains("=637134336122900000", sasm);
+        }
     }
 }
