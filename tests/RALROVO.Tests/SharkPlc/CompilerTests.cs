@@ -162,5 +162,14 @@ namespace RALROVO.Tests.SharkPlc
 
             Assert.Contains("=637134336122900000", sasm);
         }
+
+        // A literal beyond REAL's range is an LREAL (ABS takes it as it is), not a REAL's infinity.
+        [Fact]
+        public void LiteralBeyondRealIsLoadedAsLreal()
+        {
+            Build("PROGRAM P\nVAR x : LREAL; END_VAR\n  x := ABS(1.0E300);\nEND_PROGRAM\n", out string sasm);
+
+            Assert.Contains(Lines("LL 1E+300", "ABS", "LA address($Main$.$P$.$x$)", "WRL"), sasm);
+        }
     }
 }
