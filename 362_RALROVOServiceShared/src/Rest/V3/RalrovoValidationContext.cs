@@ -69,8 +69,9 @@ namespace RALROVO.Service.Shared.Rest.V3
             if (m_Root.m_Validators == null)
                 m_Root.m_Validators = new Dictionary<Type, Action<RalrovoValidationContext, object>>();
 
-            // Registering the same type twice throws, since Dictionary.Add rejects duplicate keys.
-            m_Root.m_Validators.Add(typeof(T), (ctx, obj) => validate(ctx, (T)obj));
+            // A later registration for the same type replaces the earlier one, so each validatable of a list
+            // can register its validators on the shared root.
+            m_Root.m_Validators[typeof(T)] = (ctx, obj) => validate(ctx, (T)obj);
         }
 
         public RalrovoValidationContext NewSubContext(string name)
