@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using RALROVO.Core2.Rest;
 using RALROVO.SCADA.Shared.RemoteAccess;
 using Xunit;
@@ -29,6 +31,21 @@ namespace RALROVO.Tests.Scada
             var read = NewtonsoftHelper.DeserializeFromString<GetHistoryResponseV3>(NewtonsoftHelper.SerializeToString(response));
 
             Assert.Equal(TimeSpan.FromSeconds(90), (TimeSpan)read.HistoriesData[0].Values[0].Value);
+        }
+
+        // The client (014's ScadaClient) reads the server's answer from the HTTP response stream, which reports no Length.
+        [Fact]
+        public void AnswerIsReadFromAStreamWithoutLength()
+        {
+            var json = NewtonsoftHelper.SerializeToString(new ResponseV3<PingOutputV3>(new ResultV3(), new PingOutputV3 { IsReady = true }));
+            Assert.True(NewtonsoftHelper.DeserializeFromStream<ResponseV3<PingOutputV3>>(new ResponseBody(Encoding.UTF8.GetBytes(json))).Data.IsReady);
+        }
+
+        class ResponseBody : MemoryStream
+        {
+            public ResponseBody(byte[] bytes) : base(bytes) { }
+            public override bool CanSeek => false;
+            public override long Length => throw new NotSupportedException();
         }
     }
 }
