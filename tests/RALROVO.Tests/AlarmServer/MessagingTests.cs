@@ -14,6 +14,8 @@ using RALROVO.AlarmServer.Messaging.EngineV2.MessageProcessing;
 using RALROVO.JalmeDor.Domain.Shared.RemoteAccess;
 using Xunit;
 using Def = RALROVO.AlarmServer.Messaging.Definition.RuntimeV2;
+using MT = RALROVO.AlarmServer.Messaging.MessageTemplate;
+using AP = RALROVO.AlarmServer.Shared.Definition.AlarmPoint;
 
 namespace RALROVO.Tests.AlarmServer
 {
@@ -265,6 +267,42 @@ namespace RALROVO.Tests.AlarmServer
             }
             var map = typeof(RALROVO.AlarmServer.Messaging.EngineV2.MessagingTraceLogOp_).GetField("m_Activities", BindingFlags.Static | BindingFlags.NonPublic);
             Assert.True(((System.Collections.ICollection)map.GetValue(null)).Count < 5000);
+        }
+
+        // A message template's clip and limit tokens written without a parameter keep all that is
+        // nested in them, and the common prefix of "/"-rooted alarm point paths is "/site".
+        [Fact]
+        public void TemplateTokensWithoutParameter_KeepTheirOutput()
+        {
+            var dict = new MT.MessageTemplateParser<PathContext>.TokenDictionary
+            {
+                { "clip", typeof(MT.ClipMessageTemplateParser<PathContext>) },
+                { "limit", typeof(MT.LimitApMessageTemplateParser<PathContext>) },
+                { "ap", typeof(MT.ApMessageTemplateParser<PathContext>) },
+                { "comm", typeof(MT.ExtractCommonMessageTemplateParser<PathContext>) },
+                { "meta", typeof(MT.MetaMessageTemplateParser<PathContext>) },
+            };
+            var ctx = new PathContext(new AP { Name = "/site/a" }, new AP { Name = "/site/b" });
+            Assert.Equal("**", new MT.MessageTemplateParser<PathContext>(dict, "{clip#{limit#{ap#*}}}").ToString(ctx));
+            Assert.Equal("/site", new MT.MessageTemplateParser<PathContext>(dict, "{comm#{meta@CommonPrefix#}}").ToString(ctx));
+        }
+
+        // A metadata filter of a messaging definition, saved and read back, keeps its map.
+        [Fact]
+        public void MetadataFilter_KeepsItsMapThroughXml()
+        {
+            const string ns = "http://dev.jalmedor.eu/config/alarm-server-client/messaging";
+            var filter = new Def.MetadataFilter();
+            filter.MetadataMap["zone"] = "north";
+            string xml = RALROVO.Core.Persistence.Xml.RalrovoXmlSerializer.ToXml(ns, "filter", filter, null);
+            Assert.Equal("north", RALROVO.Core.Persistence.Xml.RalrovoXmlSerializer.ReadFromXml<Def.MetadataFilter>(ns, "filter", xml, null).MetadataMap["zone"]);
+        }
+
+        public class PathContext : MT.MessageTemplateContext
+        {
+            public PathContext() { }
+            public PathContext(params AP[] points) { Actual = Added = Removed = points; }
+            public override string GetPointPath(AP ap) => ap.Path;
         }
     }
 }
