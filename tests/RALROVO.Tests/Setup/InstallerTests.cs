@@ -45,6 +45,7 @@ namespace RALROVO.Tests.Setup
         [Fact] public void ConfigurationFile_ValuesAreReadChangedAndSaved() => _Jobs.Run(nameof(InstallerJobs.ConfigurationFile_ValuesAreReadChangedAndSaved));
         [Fact] public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider() => _Jobs.Run(nameof(InstallerJobs.WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider));
         [Fact] public void Licence_UnsignedFileIsRefused() => _Jobs.Run(nameof(InstallerJobs.Licence_UnsignedFileIsRefused));
+        [Fact] public void ServiceExecutable_OutputLongerThanThePipeIsReadWhole() => _Jobs.Run(nameof(InstallerJobs.ServiceExecutable_OutputLongerThanThePipeIsReadWhole));
     }
 
     public class InstallerJobs : MarshalByRefObject, IDisposable
@@ -177,6 +178,12 @@ namespace RALROVO.Tests.Setup
             Assert.Equal(WpfSetup.Helpers.StaticPaths.MariaDatabase_DS2_ConnectionString, reread.GetPropertyValue("storeModulesConfig.connectionStringMariaDb"));
             Assert.Equal("domain-1", reread.GetPropertyValue("authConfig.authDefaultDomain"));
             Assert.False(new JsonController(Path.Combine(_Dir, "none.json")).FileExist);
+        }
+
+        public void ServiceExecutable_OutputLongerThanThePipeIsReadWhole()
+        {
+            // seq prints about 580 kB, far more than a pipe holds, and ends at once
+            Assert.EndsWith("\n100000\n", ServiceController.RunServiceExecutable(_Dir, "/usr/bin/seq", "100000"));
         }
 
         public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider()
