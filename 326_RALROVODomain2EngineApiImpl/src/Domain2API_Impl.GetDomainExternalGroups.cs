@@ -62,7 +62,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                             // before the check. This mutates the group instance that is passed in.
                             if (groupToCheck.PermissionInfo_Effective != null) groupToCheck.PermissionInfo_Effective = groupToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
                             groupToCheck.GetKVData_CheckPermissions(authUser, permissionType, out bool permission, permissionCtx);
-                            checkPermissionCache[groupToCheck.OwnerContext_Domain] = permission;
+                            checkPermissionCache[groupToCheck.OwnerContext_Domain] = !permission;
                         }
                         catch (DomainException ex)
                         {
