@@ -54,13 +54,13 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                 Dictionary<Guid, bool> checkPermissionCache = new Dictionary<Guid, bool>();
                 Func<GroupInfo, DomainInfoRole.DomainInfoRoleKeys_Role, GroupInfo> checkPermissionHelperFunc = (groupToCheck, userRole) => 
                 {
+                    // Keeps only the effective permission entries for the requested domain, for
+                    // every group. This mutates the group instance that is passed in.
+                    if (groupToCheck.PermissionInfo_Effective != null) groupToCheck.PermissionInfo_Effective = groupToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
                     if (!checkPermissionCache.ContainsKey(groupToCheck.OwnerContext_Domain))
                     {
                         try
                         {
-                            // Keeps only the effective permission entries for the requested domain
-                            // before the check. This mutates the group instance that is passed in.
-                            if (groupToCheck.PermissionInfo_Effective != null) groupToCheck.PermissionInfo_Effective = groupToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
                             groupToCheck.GetKVData_CheckPermissions(authUser, permissionType, out bool permission, permissionCtx);
                             checkPermissionCache[groupToCheck.OwnerContext_Domain] = !permission;
                         }

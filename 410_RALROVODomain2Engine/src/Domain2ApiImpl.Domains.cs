@@ -80,21 +80,18 @@ namespace RALROVO.Domain2.Engine
                         }
                     }
 
+                    // Filter EffectivePermission Only For Given Domain
+                    if (groupToCheck.PermissionInfo_Effective != null)
+                    {
+                        groupToCheck.PermissionInfo_Effective = groupToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
+                    }
+
                     // The cache is keyed by the group's owning domain, so the first group seen
                     // from each domain decides the outcome for every later group from that domain.
-                    // The narrowing of effective permissions to the requested domain also runs
-                    // only for that first group.
                     if (!checkPermissionCache.ContainsKey(groupToCheck.OwnerContext_Domain))
                     {
-                        // Filter EffectivePermission Only For Given Domain
-
                         try
                         {
-                            if (groupToCheck.PermissionInfo_Effective != null)
-                            {
-                                groupToCheck.PermissionInfo_Effective = groupToCheck.PermissionInfo_Effective.Where(x => x.Domain == req.Domain.Value).ToList();
-                            }
-
                             bool isPermitted;
 
                             groupToCheck.GetKVData_CheckPermissions(authUser, permissionType, out isPermitted, permissionCtx, null);
