@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
                 CommonTaskHelpers.EmitTrace(SharkIdeInfTraceTags.RuntimeEngine, GT._("Load"), GT._("Cannot load and parse the library {0}: {1}"), libfile.ToString(), e.Message);
                 return null;
             }
-            catch (IOException e)
+            catch (Exception e) when (e is IOException || e is InvalidDataException)
             {
                 CommonTaskHelpers.EmitTrace(SharkIdeInfTraceTags.RuntimeEngine, GT._("Load"), GT._("Cannot load and parse the library {0}: {1}"), libfile.ToString(), e.Message);
                 return null;
