@@ -69,9 +69,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
                 var dependencyGraph = new DependencyGraph<Library>();
                 var unresolved = new List<Library>();
 
-                // ToDictionary throws ArgumentException if two library files report the same
-                // ModuleName, and that fails the whole load.
-                var libDict = libList.ToDictionary(lib => lib.ModuleName);
+                // If two library files report the same ModuleName, the first one found is kept
+                // and later duplicates are ignored.
+                var libDict = libList.GroupBy(lib => lib.ModuleName).ToDictionary(g => g.Key, g => g.First());
                 foreach (var lib in libDict.Values)
                 {
                     bool hasDependency = false;
