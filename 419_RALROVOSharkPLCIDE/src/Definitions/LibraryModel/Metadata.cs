@@ -73,7 +73,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
             {
                 var result = m_SelfReference;
                 if (result == null)
-                    result = System.Threading.Interlocked.CompareExchange(ref m_SelfReference, new System.WeakReference(this), null) ?? result;
+                    result = System.Threading.Interlocked.CompareExchange(ref m_SelfReference, new System.WeakReference(this), null) ?? m_SelfReference;
 
                 return result;
             }
@@ -280,7 +280,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
             {
                 var result = m_SelfReference;
                 if (result == null)
-                    result = System.Threading.Interlocked.CompareExchange(ref m_SelfReference, new System.WeakReference(this), null) ?? result;
+                    result = System.Threading.Interlocked.CompareExchange(ref m_SelfReference, new System.WeakReference(this), null) ?? m_SelfReference;
 
                 return result;
             }
