@@ -732,13 +732,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
             if (stateMappings == null || !stateMappings.Any()) return null;
             if (valueType == null) return null;
 
-            // The result of this call is not used; the range below comes from valueType itself.
-            valueType.TryToGetElementaryType(true);
+            // The range below comes from the elementary type behind valueType.
+            Compiler.STLib.Type elementaryType = valueType.TryToGetElementaryType(true) ?? valueType;
             try
             {
                 // Types with no number range throw ArgumentException and are treated as having no
                 // range error.
-                range = valueType.GetTypeNumberRange();
+                range = elementaryType.GetTypeNumberRange();
             }
             catch (ArgumentException)
             {
