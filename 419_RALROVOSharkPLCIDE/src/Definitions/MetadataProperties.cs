@@ -63,9 +63,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
 					return ItemProperties.NameProperty.Get(x);
 				}
 
-				// Under a deploy item only the type metadata is used, with no fallback to the item
-				// name, so this can return null when no display name is defined for the type.
-				return x.GetValue(DisplayName, m_IsOfType);
+				// Under a deploy item the type metadata is used, falling back to the item name
+				// when no display name is defined for the type.
+				return x.GetValue(DisplayName, m_IsOfType) ?? ItemProperties.NameProperty.Get(x);
 			}
 
 			// The type-dependent display name wins when present; otherwise the item name is used,
