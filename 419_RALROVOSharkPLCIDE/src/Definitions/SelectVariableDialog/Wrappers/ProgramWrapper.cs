@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SelectVariableDialog.Wrappers
         /// <summary>
         ///     Имя модуля.
         /// </summary>
-        public override string ModuleName => Program.GetModuleName();
+        public override string ModuleName => Program?.GetModuleName() ?? string.Empty;
 
         /// <summary>
         ///     Тип, если необходимо задать тип
