@@ -338,6 +338,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         private static void OpenDieviceDefinitionSelectionCallback(Document.Item channel, object par)
         {
             var newItems = new List<Document.Item>();
+            var defNames = new List<string>();
             //on extract the name from def folder
             if (par != null && par is IEnumerable<Document.Item>)
             {
@@ -378,12 +379,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             defName = "device";
                         }
 
-                        // Each name is checked against the channel's children only. The new items
-                        // are not in the tree yet, so two selections with the same name can end up
-                        // with the same result name.
-                        var name = SolutionRules.DetermineNonCollidingNewName(newItem, channel, defName);
-                        newItem.SetName(name);
+                        // Names are resolved together after the loop, so two selections with the
+                        // same name get distinct result names.
+                        defNames.Add(defName);
                         newItems.Add(newItem);
+                    }
+
+                    var names = SolutionRules.DetermineNonCollidingNewNames(newItems.ToArray(), channel, defNames.ToArray());
+                    for (var i = 0; i < newItems.Count; i++)
+                    {
+                        newItems[i].SetName(names[i]);
                     }
                 }
             }
