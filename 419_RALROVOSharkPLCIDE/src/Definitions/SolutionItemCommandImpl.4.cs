@@ -184,11 +184,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
                 // The AddDevice invocation may leave a keyed activity running. Awaiting it makes
                 // sure the replacement's view exists before it is searched for below.
-                // ConfigureAwait(false) means the code after it may not resume on the calling
+                // ConfigureAwait(true) means the code after it resumes on the calling
                 // context.
                 if (KeyedSingletonActivityContext.TryGet(SolutionItemCommands.AddDevice, out var context))
                 {
-                    await context.ConfigureAwait(false);
+                    await context.ConfigureAwait(true);
                 }
 
                 var channelView = view;
