@@ -124,8 +124,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 
         /// <summary>
         /// Writing a key that already exists appends instead of overwriting. A scalar turns into a
-        /// two-item list, typed by the new value, so repeated XML elements build up lists. With
-        /// forceAsList, even the first value is wrapped in a list.
+        /// two-item list, typed by the new value, so repeated XML elements build up lists; values of
+        /// mixed types make a list of texts. With forceAsList, even the first value is wrapped in a list.
         /// </summary>
         public void SetValueWithSimpleConvert(string key, string value, bool forceAsList = false)
         {
@@ -137,7 +137,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                     var tmp = m_Caps.Where(x => x.Name == key).FirstOrDefault().Value;
                     if (tmp is IList)
                     {
-                        (tmp as IList).Add(SimpleConvertFromString(value));
+                        var lv = SimpleConvertFromString(value);
+                        try
+                        {
+                            (tmp as IList).Add(lv);
+                        }
+                        catch (ArgumentException)
+                        {
+                            var mixed = (tmp as IList).Cast<object>().Select(x => Convert.ToString(x, System.Globalization.CultureInfo.InvariantCulture)).ToList();
+                            mixed.Add(value);
+                            SetValue(key, mixed);
+                        }
                     }
                     else
                     {
@@ -149,6 +159,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                             newList = new List<int>();
                         if (nv.GetType() == typeof(bool))
                             newList = new List<bool>();
+                        if (newList != null && tmp != null && tmp.GetType() != nv.GetType())
+                        {
+                            newList = new List<string>();
+                            tmp = Convert.ToString(tmp, System.Globalization.CultureInfo.InvariantCulture);
+                            nv = value;
+                        }
 
                         if (newList != null)
                         {
@@ -543,6 +559,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             var n = new ControllerHwCapabilities();
             n.m_Caps.AddRange(this.m_Caps);
             n.m_SerialMapping.AddRange(this.m_SerialMapping);
+            n.m_Verified = this.m_Verified;
             return n;
         }
 
