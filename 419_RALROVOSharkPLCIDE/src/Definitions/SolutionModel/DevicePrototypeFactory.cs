@@ -259,11 +259,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 
                     // Swaps the lightweight entry for the fully loaded one. This happens under the
                     // lock, so two callers cannot both load the same file.
-                    m_Prototypes.Remove(prototype);
-                    // If instantiation fails, MakePrototype yields nothing, so null is added to
-                    // the catalogue and returned.
-                    prototype = newprototype.FirstOrDefault();
-                    m_Prototypes.Add(prototype);
+                    // If instantiation fails, MakePrototype yields nothing, so the lightweight
+                    // entry stays in the catalogue and null is returned.
+                    var loadedPrototype = newprototype.FirstOrDefault();
+                    if (loadedPrototype != null)
+                    {
+                        m_Prototypes.Remove(prototype);
+                        m_Prototypes.Add(loadedPrototype);
+                    }
+                    prototype = loadedPrototype;
                 }
             }
             return prototype;
