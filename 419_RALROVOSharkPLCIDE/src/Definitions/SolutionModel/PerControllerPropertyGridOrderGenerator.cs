@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                         }
                         else
                         {
-                            m_UnknownCache[itemRef] = Interlocked.Increment(ref m_UnknownCounter);
+                            index = m_UnknownCache[itemRef] = Interlocked.Increment(ref m_UnknownCounter);
                         }
                     }
 
