@@ -314,8 +314,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                     else
                     {
                        // Ports unknown to the capabilities are looked up only among devices with
-                       // the Data role, and the first extension holding the number is used.
-                       var portProp = ctr.Descendants().WhereIsItem("device").Where(xx => DeviceProperties.DeviceRoleProperty.Get(xx) == DeviceRole.Data).Select(xx =>
+                       // the ServerChannel role, and the first extension holding the number is used.
+                       var portProp = ctr.Descendants().WhereIsItem("device").Where(xx => DeviceProperties.DeviceRoleProperty.Get(xx) == DeviceRole.ServerChannel).Select(xx =>
                         {
                             var ext = DeviceProperties.DeviceExtension.Get(xx);
                             if (ext != null && ext is SerialPortDeviceExtension)
