@@ -71,7 +71,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                             // Peers are sorted by first port, so this one pass moves the start
                             // past each overlapping block in turn. Example: start 100, 3 ports,
                             // peers at 100-101 and 102-105 gives 102, then 106.
-                            if ((nextStart + portsRequired) > otherPorts[0])
+                            if ((nextStart + portsRequired) > otherPorts[0] && nextStart < (otherPorts[0] + otherPorts.Length))
                                 nextStart = (ushort)(otherPorts[0] + otherPorts.Length);
                         }
 
