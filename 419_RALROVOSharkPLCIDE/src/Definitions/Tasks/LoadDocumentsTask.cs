@@ -118,14 +118,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			{
 				TryDocumentLoad(documentItem, definitionStreamDirInfo.GetFileInfo(currentDocumentStreamName));
 			}
+			loadedParts.Add(documentItem);
 
 			//update target file info because document name can change during it's edit
 			var calculatedDocumentName = SolutionRules.DetermineDocumentName(x);
-			// When the name changed, the property is updated first and the in-memory document is
-			// written to the new file; the old file is left in place.
+			// When the name changed, the in-memory document is written to the new file and the
+			// property is updated once the write succeeded; the old file is left in place.
 			if (calculatedDocumentName != currentDocumentStreamName)
 			{
-				ItemProperties.DocumentStreamPathProperty.Set(x, calculatedDocumentName);
+				bool written = false;
 
 				FileAccessLock.CreateDirectory(definitionStreamDirInfo, null, null);
 				FileInfo targetFileInfo = definitionStreamDirInfo.GetFileInfo(calculatedDocumentName);
@@ -147,15 +148,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 							targetMemoryStream.CopyTo(targetFs);
 							targetFs.Flush();
+							written = true;
 						},
 						FileMode.Create, FileAccess.Write, FileShare.None);
 				}
+
+				if (written) ItemProperties.DocumentStreamPathProperty.Set(x, calculatedDocumentName);
 			}
 			taskInstance.CompletionStatus = 100;
 			taskInstance.OperationResult = TaskOperationResult.Success;
 
-			// The loaded main document is never added here, so callers always get an empty
-			// sequence.
+			// Callers receive the main document in the returned sequence.
 			return loadedParts;
 		}
 
