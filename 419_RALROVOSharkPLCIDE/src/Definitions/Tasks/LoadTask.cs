@@ -356,10 +356,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // it is the responsibility of this task body to wait for the output to become available
                 // so we can safely let it go
-                previouswritetask.Wait();
+                try { previouswritetask.Wait(); } catch (AggregateException) { }
             }
 
-            TaskInstance.Current.OperationResult = TaskOperationResult.Success;
+            TaskInstance.Current.OperationResult = previouswritetask != null && previouswritetask.IsFaulted
+                ? TaskOperationResult.Error
+                : TaskOperationResult.Success;
             w.Stop();
             return param;
         }
@@ -379,7 +381,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             if (writeTask != null && writeTask.IsCompleted == false)
             {
                 // wait for the previous write to complete before starting the next one
-                writeTask.Wait();
+                try { writeTask.Wait(); } catch (AggregateException) { }
             }
 
             if (alt)
@@ -391,7 +393,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // The write runs on the thread pool. The caller must keep the returned task and
                 // wait on it before finishing.
-                return System.Threading.Tasks.Task.Run(() => WriteFile(stream, streamPath));
+                // A failed earlier write stays visible as a fault of the returned task.
+                var current = System.Threading.Tasks.Task.Run(() => WriteFile(stream, streamPath));
+                return writeTask == null ? current : System.Threading.Tasks.Task.WhenAll(writeTask, current);
             }
         }
 
@@ -426,8 +430,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                            if (op == ExceptionHandlingOption.Throw)
                            {
                                // The exception is rethrown with its stack preserved so the catch
-                               // below traces it. Exceptions never escape this method, because it
-                               // may run on a pool thread.
+                               // below traces it and rethrows it, so the write task faults.
                                ex.ThrowPreserved();
                            }
                        }
@@ -436,8 +439,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             catch (Exception ex2)
             {
-                // We can't communicate the exception since we are in a background worker
+                // The exception is traced and passed on through the write task
                 CommonTaskHelpers.EmitTrace(SharkIdeInfTraceTags.RuntimeEngine, GT._("Save"), GT._("{0} failed to save: {2} {1}"), outputPath.ToString(), ex2.ToString(), Environment.NewLine);
+                throw;
             }
         }
 
@@ -513,9 +517,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             {
                 // it is the responsibility of this task body to wait for the output to become available
                 // so we can safely let it go
-                previouswritetask.Wait();
+                try { previouswritetask.Wait(); } catch (AggregateException) { }
             }
 
+            if (previouswritetask != null && previouswritetask.IsFaulted)
+                TaskInstance.Current.OperationResult = TaskOperationResult.Error;
             w.Stop();
         }
 
