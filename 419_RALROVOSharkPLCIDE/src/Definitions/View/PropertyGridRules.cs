@@ -343,7 +343,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                     // lock again without deadlocking, and it never changes the set while the loop
                     // below walks it.
                     actions = new Action[m_Registrations.Count];
-                    foreach (var reg in m_Registrations)
+                    foreach (var reg in m_Registrations.ToList())
                     {
                         // A null Callback marks a registration that has already been disposed. It
                         // is dropped here, and counter counts only live callbacks, so the array
@@ -393,7 +393,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
             {
                 if (!MetadataProperties.IsWritableDuringRemoteDebug.Get(prop))
                 {
-                    return new SimplePropertyGridRules<String>
+                    return new SimplePropertyGridRules<T>
                     {
                         WriteabilityPredicate = (x) =>
                         {
