@@ -556,10 +556,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                                 return;
                             }
 
-                            // The chosen name is looked up among the factory's protocols by name
-                            // only, regardless of kind; the first match wins, and an unknown name
+                            // The chosen name is looked up among the factory's link protocols by
+                            // kind and name; the first match wins, and an unknown name
                             // changes nothing.
-                            Protocol requiredLinkProto = DevicePrototypeFactory.Current.Protocols.FirstOrDefault(y => y.Name == value);
+                            Protocol requiredLinkProto = DevicePrototypeFactory.Current.Protocols.FirstOrDefault(y => y.Kind == protocolKind && y.Name == value);
                             if (requiredLinkProto != null)
                             {
                                 // A clone is stored, so that editing the channel's link protocol
@@ -648,7 +648,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             }
                             string protoKind = ChannelProperties.CommunicationProtocolKind.Get(WrappedItem);
 
-                            // Unlike the link setter, this lookup matches both kind and name,
+                            // Like the link setter, this lookup matches both kind and name,
                             // because names alone may repeat across kinds.
                             Protocol requiredComProto = DevicePrototypeFactory.Current.Protocols.FirstOrDefault(y => y.Kind == protoKind && y.Name == value);
 

@@ -63,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                         {
                             // A null selection leaves the current protocol unchanged.
                             if (value == null) return;
-                            var newProtocol = DevicePrototypeFactory.Current.Protocols.FirstOrDefault(y => y.Name == value);
+                            var newProtocol = DevicePrototypeFactory.Current.Protocols.FirstOrDefault(y => y.Kind == "link" && y.Name == value);
                             if (newProtocol != null)
                             {
                                 // A clone is stored so that every channel owns its own protocol
