@@ -104,10 +104,11 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
 
                         var textTemplateDocument = XDocument.Load(textTemplateFileInfo.FullName);
 
-                        // A hit in a text template only ends this template loop; it never sets the
-                        // detection flag, so templates alone never raise IssueDetected.
+                        // A hit in a text template sets the detection flag and ends this template
+                        // loop.
                         if (CheckTemplateDocument(textTemplateDocument))
                         {
+                            metadataFileObsoleteDataDetected = true;
                             break;
                         }
                     }
