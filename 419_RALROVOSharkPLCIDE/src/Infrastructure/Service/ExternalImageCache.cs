@@ -190,7 +190,19 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure.Service
                     loadException = ex;
                 }
 
-                return img != null ? new LoadState(img) : new LoadState(loadException);
+                if (img != null)
+                {
+                    try
+                    {
+                        return new LoadState(img);
+                    }
+                    catch (Exception ex)
+                    {
+                        loadException = ex;
+                    }
+                }
+
+                return new LoadState(loadException);
             }
 
             private readonly object m_Locker = new object();
