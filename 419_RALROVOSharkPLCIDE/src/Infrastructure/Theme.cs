@@ -22,7 +22,7 @@ public class Theme
 		if( resourceUri.IsAbsoluteUri )
 			m_resourceUri = resourceUri;
 		else if( this.UriCheck( assembly, resourceUri.ToString() ) )
-			m_resourceUri = new Uri( new Uri( "pack://application:,,,/" ), string.Format( "{0};component/{1}", assembly.GetName(), resourceUri ) );
+			m_resourceUri = new Uri( new Uri( "pack://application:,,,/" ), string.Format( "{0};component/{1}", assembly.GetName().Name, resourceUri ) );
 
 		// Falls back to the file name of the last URI segment, e.g. ".../Themes/Dark.xaml" gives
 		// "Dark"; this throws when the URI stayed null and no name was passed.
