@@ -67,7 +67,7 @@ namespace RALROVO.Core.Extensions
     /// The namespace of an element is the full name of its parent; a top-level element without a
     /// parent gets an empty string, not null.
     /// </summary>
-    public static string GetNamespacePlain(this LibraryElement element) => element.ParentElement == null ? string.Empty : element.ParentElement.Get(m_FullNamePlain);
+    public static string GetNamespacePlain(this LibraryElement element) => element.Depth == 0 ? string.Empty : element.ParentElement.Get(m_FullNamePlain);
     /// <summary>
     /// An unresolved reference rebuilds the namespace by joining the parsed name parts, all but the
     /// last, with dots.
@@ -356,9 +356,8 @@ namespace RALROVO.Core.Extensions
 
     public static string[] GetNamespaceArray(this LibraryElement reference)
     {
-      // Assumes a parent element exists; the namespace getters above check for a missing parent,
-      // this one does not.
-      return reference.ParentElement.FullNameIdentifier.Value;
+      // A top-level element without a parent has an empty namespace.
+      return reference.Depth == 0 ? Array.Empty<string>() : reference.ParentElement.FullNameIdentifier.Value;
     }
 
     public static string[] GetNamespaceArray(this DeferredReference reference)
