@@ -223,6 +223,7 @@ namespace RALROVO.Core.Extensions
                 return default(T);
 
             Metadata mtdata = declElement.GetRef().GetMetadata();
+            if (mtdata == null) return default(T);
             return metadataProprety.Get(mtdata);
         }
 
