@@ -317,8 +317,8 @@ namespace RALROVO.Core.Extensions
 
         /// <summary>
         /// For each kind the range is the matching .NET type's MinValue and MaxValue, stored as
-        /// double. Bool is 0..1. Time, date and other kinds return false. isInteger is true even
-        /// for Real and Lreal, because only the default case clears it.
+        /// double. Bool is 0..1. Time, date and other kinds return false. isInteger is false
+        /// for Real and Lreal and for kinds that return false.
         /// </summary>
         [SuppressMessage("ReSharper", "StringLiteralTypo")]
         public static bool TryGetVariableNumberRange(ElementaryType.Kind kind, out Tuple<double, double> range, out bool isInteger)
@@ -360,9 +360,11 @@ namespace RALROVO.Core.Extensions
                     range = new Tuple<double, double>(ulong.MinValue, ulong.MaxValue);
                     return true;
                 case ElementaryType.Kind.Real:
+                    isInteger = false;
                     range = new Tuple<double, double>(float.MinValue, float.MaxValue);
                     return true;
                 case ElementaryType.Kind.Lreal:
+                    isInteger = false;
                     range = new Tuple<double, double>(double.MinValue, double.MaxValue);
                     return true;
                 default:
