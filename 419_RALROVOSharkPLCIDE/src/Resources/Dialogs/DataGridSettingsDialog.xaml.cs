@@ -172,6 +172,8 @@ namespace Resources.Dialogs
                     dgIndex = dg.SelectedIndex;
                 }
 
+                int rowIndex = dgIndex == -1 ? m_Model.GetIndex() : -1;
+
                 return await Task.Run(() =>
                 {
                     DataObject result = new DataObject();
@@ -182,7 +184,7 @@ namespace Resources.Dialogs
                     else
                     {
                         // With no selection the dragged row's own index is used instead.
-                        result.SetData(DataObjectKey, m_Model.GetIndex());
+                        result.SetData(DataObjectKey, rowIndex);
                     }
                     return result;
                 });
