@@ -226,6 +226,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Console
                         Entries.RemoveRange(map[item.Key]);
                     }
                 }
+                m_CurrentSet.Clear();
 
                 if (KeyedSingletonActivityContext.AnyKeyOfType<RoutedCommand>()) {
                     IsActive = Children.Count() > 0;
