@@ -386,6 +386,12 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 
             m_Lookup = null;
 
+            if (m_ControllerSubscription != null)
+            {
+                m_ControllerSubscription.Dispose();
+                m_ControllerSubscription = null;
+            }
+
             if (m_SubscriptionMap != null)
             {
                 // The values are copied first so that disposing a subscription cannot change the
