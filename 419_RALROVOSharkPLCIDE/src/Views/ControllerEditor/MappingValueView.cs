@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
                     .Select(x => StringView.Create(
                         new LibraryElementView(LibraryElementReference.Create(x)),
                         l => l.FullNamePlain,
-                        l => new LibraryElementView(LibraryElementReference.Create(x)),
+                        l => new LibraryElementView(LibraryElementReference.Create(l)),
                         () => CommitMapping())
                     ));
 
