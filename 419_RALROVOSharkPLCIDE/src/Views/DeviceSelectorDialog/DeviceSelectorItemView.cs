@@ -124,9 +124,13 @@ namespace RALROVO.SharkPLC.IDE.Views.DeviceSelectorDialog
     }
 
     private bool? m_IsExpandable;
+    private BitmapSource m_ImageShown;
     public bool  IsExpandable
     { get { return (m_IsExpandable ?? (m_IsExpandable = Children.FirstOrDefault() != null)).Value;  } 
-      private set { m_IsExpandable = value; }  
+      private set
+      { DoPropertyChange(ref m_IsExpandable, "IsExpandable", (bool?)value);
+        DoPropertyChange(ref m_ImageShown, "Image", Image);
+      }  
     }
 
     internal  bool IsExpandedByUser { get; set; }
