@@ -150,6 +150,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             set
             {
                 DoPropertyChange(ref m_DefaultImplementationLanguage, nameof(DefaultImplementationLanguage), value);
+                UpdateResult();
             }
         }
 
@@ -252,7 +253,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                 Name = Name,                
                 Path = searchLocation,
                 ProjectKind = ProjectKind.Executable,
-                DefaultImplementationLanguage = "ST"
+                DefaultImplementationLanguage = DefaultImplementationLanguage ?? "ST"
             };
             // On success, the hint shows the full path that will be created.
             HintMessage = string.Concat(Caption, " ", GT._("location:"), " ", searchLocation);
