@@ -107,7 +107,7 @@ public class GlobalSearchResultsToolView : ViewModelBase, IToolView, ISelector<G
         // Each result is wrapped through the view registered under
         // GlobalSearchResultsTool_ViewKey.
         var searchResutlViews = searchResults?.Select(
-            searchResult => (IViewModel)ViewsManager.GetView(GlobalSearchResultsTool_ViewKey, searchResult)).ToArray();
+            searchResult => (GlobalSearchResultView)ViewsManager.GetView(GlobalSearchResultsTool_ViewKey, searchResult)).ToArray();
 
         if (searchResutlViews != null)
         {
