@@ -69,7 +69,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HwEditor
         // Items that are neither datapoints nor groups sort before datapoints and groups.
         if (!itemX.IsAnyItemOf("datapoint", "group"))
         {
-          return -1;
+          return itemY.IsAnyItemOf("datapoint", "group") ? -1 : 0;
         }
 
         if (!itemY.IsAnyItemOf("datapoint", "group"))
