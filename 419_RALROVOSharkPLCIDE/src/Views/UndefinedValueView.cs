@@ -77,7 +77,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                 {
                     Item group = WrappedItem.Get(DataPointProperties.GroupReferenceProperty).Target as Item;
                     string groupName = WrappedItem.Get(DataPointProperties.GroupProperty);
-                    if (group.GetName().Equals(groupName, StringComparison.InvariantCultureIgnoreCase))
+                    if (group != null && group.GetName().Equals(groupName, StringComparison.InvariantCultureIgnoreCase))
                     {
                         return group;
                     }
