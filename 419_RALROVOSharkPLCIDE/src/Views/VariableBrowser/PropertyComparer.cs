@@ -36,10 +36,10 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
             // ties.
             for (int i = 0; (i < this.SortDescriptions.Count<SortDescription>()) && compareResult == 0; i++)
             {
-                // Descending maps to +1 and ascending to -1, so a column marked ascending produces
-                // reversed string order. Example: "A" vs "B" compares to -1, and with Ascending
+                // Ascending maps to +1 and descending to -1, so a column marked descending produces
+                // reversed string order. Example: "A" vs "B" compares to -1, and with Descending
                 // the result becomes +1.
-                int direction = (this.SortDescriptions.ElementAt<SortDescription>(i).Direction == ListSortDirection.Descending) ? 1 : -1;
+                int direction = (this.SortDescriptions.ElementAt<SortDescription>(i).Direction == ListSortDirection.Ascending) ? 1 : -1;
                 switch (this.SortDescriptions.ElementAt<SortDescription>(i).PropertyName)
                 {
                     default:
