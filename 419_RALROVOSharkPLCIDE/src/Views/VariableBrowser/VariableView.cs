@@ -516,16 +516,17 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
         m_ManualModes[controller] = value;
 
         if (HasChildrenCreated)
-          SetManualModeToChildren(value);
+          SetManualModeToChildren(m_ManualModesFromParent || m_ManualModes.Any(x => x.Value));
 
         RaisePropertyChanged(nameof(ManualMode));
 
         // Bumping the root's change counter before asking for a debounced refilter marks the
         // subtree as changed when the manual-mode filter uses this controller.
-        if (Parent.IsManualModeFilterActiveForController(controller))
+        var parent = Parent;
+        if (parent != null && parent.IsManualModeFilterActiveForController(controller))
         {
           IncrementRootChangeCounter();
-          Parent.RequestRefilterDebounced();
+          parent.RequestRefilterDebounced();
         }
       }
     }
