@@ -180,7 +180,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 
                             var tool = AddToWatchCommandContract.WatchTool;
 
-                            if (CommandContext.Current.CancelationSource.IsCancellationRequested)
+                            if (tool == null || CommandContext.Current.CancelationSource.IsCancellationRequested)
                             {
                                 return;
                             }
