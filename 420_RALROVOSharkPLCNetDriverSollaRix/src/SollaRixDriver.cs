@@ -233,8 +233,6 @@ namespace RALROVO.SharkPLC.NetDriver.SollaRix
 			}
 		}
 
-		private static readonly Dictionary<string, object> m_ValueSetterDictionary = new();
-
 		public async ValueTask<CommunicationFrame> WriteGroup(uint deviceId, uint groupId, byte protocolVersion, Memory<byte> buffer, int valueOffset)
 		{
 			//Make channel, device and group is ok
@@ -298,11 +296,11 @@ namespace RALROVO.SharkPLC.NetDriver.SollaRix
 			// replaces the value taken from the switch above.
 			if (address.ValueType == RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.ValueType.StringValue)
 				val = Transformations.GetStringFromValue(serializationInfo.UInt32Value, "", out var mValue);
-			// The dictionary is static and shared, so two encodes running at the same time would
-			// mix their entries. It is cleared so that only this one variable is serialized.
-			m_ValueSetterDictionary.Clear();
-			m_ValueSetterDictionary[address.VariableName] = val;
-			var var = JsonSerializer.Serialize(m_ValueSetterDictionary);
+			// A new dictionary is made for each call, so encodes running at the same time cannot
+			// mix their entries and only this one variable is serialized.
+			var valueSetterDictionary = new Dictionary<string, object>();
+			valueSetterDictionary[address.VariableName] = val;
+			var var = JsonSerializer.Serialize(valueSetterDictionary);
 
 			transform.SourceStream.SetLength(0);
 			transform.SourceStream.Write(Encoding.ASCII.GetBytes(var), 0, Encoding.ASCII.GetByteCount(var));
