@@ -72,7 +72,7 @@ namespace RALROVO.JalmeDor.RT2Com.Channels.BasicTransport
           // The shared event args must hold no buffer from an earlier call before the next
           // operation assigns one.
           this.m_Awaitable.m_EventArgs.SetBuffer((byte[]) null, 0, 0);
-          IPAddress[] hostAddresses = Dns.GetHostAddresses(this.m_Params[0].Host);
+          IPAddress[] hostAddresses = Dns.GetHostAddresses(this.m_Params[0].Host).Where(a => a.AddressFamily == AddressFamily.InterNetwork).ToArray();
           if (hostAddresses.Length == 0)
             throw new ArgumentException("Unresolved host name.");
           // Only the first resolved address is used, and the socket is IPv4 only.
