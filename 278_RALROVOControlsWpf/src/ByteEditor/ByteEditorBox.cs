@@ -191,7 +191,7 @@ namespace RALROVO.Controls.Wpf.ByteEditor
             var up = GetCharacterIndexFromPoint(e.GetPosition(this), true);
             // Only a click that releases on the same character selects it; a drag keeps the base
             // selection.
-            if (up == m_MouseDownCharacterIndex)
+            if (m_MouseDownCharacterIndex >= 0 && up == m_MouseDownCharacterIndex)
             {
                 this.Select(m_MouseDownCharacterIndex, 1);
             }

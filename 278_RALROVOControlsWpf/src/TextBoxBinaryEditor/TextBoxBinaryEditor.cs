@@ -187,7 +187,7 @@ namespace RALROVO.Controls.Wpf.TextBoxBinaryEditor
             var up = GetCharacterIndexFromPoint(e.GetPosition(this), true);
             // Only a click that releases on the same character selects it; a drag keeps the
             // selection the base control made.
-            if(up == m_MouseDownCharacterIndex)
+            if(m_MouseDownCharacterIndex >= 0 && up == m_MouseDownCharacterIndex)
             {
                 this.Select(m_MouseDownCharacterIndex, 1);
             }

@@ -287,8 +287,8 @@ namespace RALROVO.SharkPLC.IDE.Controls
 
         protected override void OnMouseUp(MouseButtonEventArgs e)
         {
-            // Gives -1 off-text; if press and release both give -1, Select(-1, 1) is called.
-            if (GetCharacterIndexFromPoint(e.GetPosition(this), true) == m_MouseDownCharacterIndex)
+            // Gives -1 off-text; when press and release both give -1, nothing is selected.
+            if (m_MouseDownCharacterIndex >= 0 && GetCharacterIndexFromPoint(e.GetPosition(this), true) == m_MouseDownCharacterIndex)
             {
                 Select(m_MouseDownCharacterIndex, 1);
             }
