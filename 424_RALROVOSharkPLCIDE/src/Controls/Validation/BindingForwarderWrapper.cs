@@ -97,8 +97,8 @@ namespace RALROVO.SharkPLC.IDE.Controls.Validation
 
 
         /// <summary>
-        /// Detaches everything on unload; if the element loads again, the handler is not reattached
-        /// until ProvideValue runs again.
+        /// Detaches everything on unload; if the element loads again, the handler is reattached
+        /// on Loaded.
         /// </summary>
         private static void Element_Unloaded(object sender, RoutedEventArgs e)
         {
@@ -107,6 +107,22 @@ namespace RALROVO.SharkPLC.IDE.Controls.Validation
                 fe.RemoveHandler(System.Windows.Controls.Validation.ErrorEvent, ValidationErrorHandler);
                 SetIsHandlerAttached(fe, false);
                 fe.Unloaded -= Element_Unloaded;
+                fe.Loaded -= Element_Loaded;
+                fe.Loaded += Element_Loaded;
+            }
+        }
+
+        private static void Element_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is FrameworkElement fe)
+            {
+                fe.Loaded -= Element_Loaded;
+                if (!GetIsHandlerAttached(fe))
+                {
+                    SetIsHandlerAttached(fe, true);
+                    fe.AddHandler(System.Windows.Controls.Validation.ErrorEvent, ValidationErrorHandler);
+                    fe.Unloaded += Element_Unloaded;
+                }
             }
         }
 
