@@ -118,8 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 								}
 							}
 
-							// The start event is raised only on the multi-controller path and
-							// lists all controllers, not only the selected ones.
+							// The start event lists all controllers, not only the selected ones.
 							AddressViewEvents.AddressViewModeEvent.Publish((AddressViewMode.Start, controllers));
 						}
 						else
@@ -132,6 +131,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 							ItemProperties.OverlayIconProperty.Set(controller,
 								BitmapCache.GetCreate(
 									"pack://application:,,,/RALROVO.SharkPLC.IDE.DebugEngine;component/Resources/Images/overlay_Unknown_16_Enabled.png"));
+
+							AddressViewEvents.AddressViewModeEvent.Publish((AddressViewMode.Start, controllers));
 						}
 					}
 				},
