@@ -87,10 +87,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                         for (int i = 0; i < cDevices.Length; i++)
                         {
                             var props = AssignedPortNumbersProperty.Get(cDevices[i]);
-                            // Only a range that ends past the other device's first port is
-                            // skipped; a range starting after this one is not checked against its
-                            // end, so the result is not guaranteed free of overlap.
-                            if (startIdx + numberOfPorts > props[0])
+                            // Only a range that overlaps the other device's ports is moved past
+                            // them.
+                            if (startIdx + numberOfPorts > props[0] && startIdx < props[0] + props.Length)
                             {
                                 // Devices are visited in order of first port, so moving past one
                                 // can push the range into a later one, which the rest of the loop
