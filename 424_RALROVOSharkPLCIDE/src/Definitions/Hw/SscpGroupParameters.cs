@@ -28,8 +28,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 			PropertyDefinitions.DefineSimple<byte>("Group.Sscp.Group.GID", 0, null, PropertyFlags.EditableFlags);
 
 		/// <summary>
-		/// This definition is separate from GroupParameters.ChangesOnlyProperty, which is the one
-		/// the ChangesOnly accessor below uses. The "Read Changes Only" editor entry is bound to
+		/// This definition is separate from GroupParameters.ChangesOnlyProperty. The ChangesOnly
+		/// accessor below uses this one. The "Read Changes Only" editor entry is bound to
 		/// this one.
 		/// </summary>
 		[ItemDefinition]
@@ -56,13 +56,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 		}
 
 		/// <summary>
-		/// Reads and writes the base GroupParameters.ChangesOnlyProperty, not
-		/// ReadChangesOnlyProperty.
+		/// Reads and writes ReadChangesOnlyProperty, not the base
+		/// GroupParameters.ChangesOnlyProperty.
 		/// </summary>
 		public bool ChangesOnly
 		{
-			get => GroupParameters.ChangesOnlyProperty.Get(this);
-			set => GroupParameters.ChangesOnlyProperty.Set(this, value);
+			get => ReadChangesOnlyProperty.Get(this);
+			set => ReadChangesOnlyProperty.Set(this, value);
 		}
 
 		public override Protocol DefiningProtocol => SscpProtocol.Key;
