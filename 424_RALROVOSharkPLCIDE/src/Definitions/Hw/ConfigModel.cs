@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                 // check and the hashed text come from the parent link.
                 if (channelOrDevice.IsItem("device") && channelOrDevice.Parent != null)
                 {
-                    if (ChannelProperties.LinkProtocol.Get(channelOrDevice.Parent).Name == TcpLinkProtocol.Key.Name)
+                    if (ChannelProperties.LinkProtocol.Get(channelOrDevice.Parent)?.Name == TcpLinkProtocol.Key.Name)
                     {
                         EndPoint endpoint = null;
                         ushort defaultPort;
@@ -118,7 +118,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
             {
                 if (channelOrDevice.IsItem("device") && channelOrDevice.Parent != null)
                 {
-                    if (ChannelProperties.LinkProtocol.Get(channelOrDevice.Parent).Name == UdpLinkProtocol.Key.Name)
+                    if (ChannelProperties.LinkProtocol.Get(channelOrDevice.Parent)?.Name == UdpLinkProtocol.Key.Name)
                     {
                         EndPoint endpoint;
                         ushort defaultPort;

@@ -43,8 +43,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                 {
                     var linkProtocol = ChannelProperties.LinkProtocol.Get(channelOrDevice.Parent);
 
-                    // This line reads linkProtocol.Name without a null check, unlike Match.
-                    if (linkProtocol.Name == TcpLinkProtocol.Key.Name)
+                    // This line checks linkProtocol for null before reading its name, as Match does.
+                    if (linkProtocol is not null && linkProtocol.Name == TcpLinkProtocol.Key.Name)
                     {
                         if (SetupImage.SscpDeploy.GetEndpointForSscpDevice(channelOrDevice, true, out EndPoint endPoint, out _, out _) &&
                             endPoint is SscpDnsEndPoint dnsEndPoint)
