@@ -63,7 +63,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModbusClientModel.Serial
             port.Write(request, 0, request.Length);
 
             // Apparently this is required on some modbus devices so do no remove this
-            await Task.Delay(Math.Min(port.ReadTimeout, 300), cancellationToken);
+            await Task.Delay(port.ReadTimeout == SerialPort.InfiniteTimeout ? 300 : Math.Min(port.ReadTimeout, 300), cancellationToken);
 
             return ReadResponse(port, functionParameters);
         }
