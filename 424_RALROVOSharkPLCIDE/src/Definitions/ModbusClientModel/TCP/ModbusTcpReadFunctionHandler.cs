@@ -57,13 +57,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModbusClientModel.TCP
 
                 try
                 {
-                    // The timeout, in milliseconds, limits only the connect; send and receive have
-                    // no timeout here beyond the cancellation token.
+                    // The timeout, in milliseconds, limits the connect and, separately, the receive;
+                    // send has no timeout here beyond the cancellation token.
                     if (connectTask == await Task.WhenAny(connectTask, Task.Delay((int)timeout, cancellationToken)) && socket.Connected)
                     {
                         var buffer = new ArraySegment<byte>(request);
                         await socket.SendAsync(buffer, SocketFlags.None);
-                        readResult = await HandleResponse(socket, functionParameters, cancellationToken);
+                        var responseTask = HandleResponse(socket, functionParameters, cancellationToken);
+                        if (responseTask == await Task.WhenAny(responseTask, Task.Delay((int)timeout, cancellationToken)))
+                        {
+                            readResult = await responseTask;
+                        }
+                        else
+                        {
+                            _ = responseTask.ContinueWith(t => t.Exception, TaskContinuationOptions.OnlyOnFaulted);
+                        }
                     }
                 }
                 catch { }
