@@ -203,7 +203,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                 m_Trace.TraceEvent(TraceEventType.Error, 0, "Communication error with controller {0}:{2}{1}", controllerName, error, Environment.NewLine);
 
                 // force UI update for failed connection
-                UpdateSessionStatus();
+                GlobalContext.UIContext.Post((_) => {
+                    UpdateSessionStatus();
+                }, null);
             },
             TaskContinuationOptions.NotOnRanToCompletion | TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.ExecuteSynchronously);
 
@@ -267,7 +269,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                     m_Access.Connect();
                     lock (m_CommSync)
                     {
-                        CommunicationState = CommunicationState.Connected;
+                        if (sessionTimer == m_Timer && CommunicationState != CommunicationState.Disconnected)
+                            CommunicationState = CommunicationState.Connected;
                     }
                 }
                 catch (SscpErrorException sexcp)
@@ -384,10 +387,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                             while (m_Priorities.TryDequeue(out var item))
                             {
                                 // read priority
-                                var priorityChannelId = wrapper.Id;
+                                var priorityChannelId = item.ChannelId;
                                 // Blocks that target a device address that device's channel id,
                                 // resolved through the current channel's generator. Otherwise the
-                                // block uses the channel's own id.
+                                // block uses the channel id stored with the item.
                                 if (item.Block.CommTarget is DeviceCommTarget dev)
                                 {
                                     priorityChannelId = HwChannelIdGenerators.Current.Get(wrapper.Channel)
@@ -442,6 +445,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
                     if (m_ActiveChannel != null && startNode.Value.Channel == m_ActiveChannel.Value.Channel)
                     {
                         m_ActiveChannel = FindNextActiveOrNull(m_ActiveChannel);
+                        startNode = m_ActiveChannel;
+                    }
+                    else
+                    {
                         startNode = m_ActiveChannel;
                     }
                 }
