@@ -309,30 +309,44 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
                     {
                         GlobalContext.UIContext.Post((_) =>
                         {
-                            UpdateAndNotifyAll(update, data);
+                            ApplyUpdate(update, data);
                         }, null);
                     }
 
                     return;
                 }
 
-                // The queue is filled under the lock, but a posted delegate drains it later
-                // without the lock. Consecutive updates can therefore add indices before an
-                // earlier post runs.
-                FillNotifyQueue(data);
+                // The queue is filled and drained on the UI thread under the lock, so each update
+                // is compared against the data the previous one left.
                 if (isUiThread)
                 {
+                    FillNotifyQueue(data);
                     UpdateAndNotifyFromQueue(update, data);
                 }
                 else
                 {
                     GlobalContext.UIContext.Post((_) =>
                     {
-                        UpdateAndNotifyFromQueue(update, data);
+                        ApplyUpdate(update, data);
                     }, null);
                 }
             }
 		}
+
+        private void ApplyUpdate(BlockUpdate update, Memory<byte> data)
+        {
+            lock (m_ChildrenNotifyIndices)
+            {
+                if ((data.IsEmpty && !m_Data.IsEmpty) || m_Data.IsEmpty && !data.IsEmpty)
+                {
+                    UpdateAndNotifyAll(update, data);
+                    return;
+                }
+
+                FillNotifyQueue(data);
+                UpdateAndNotifyFromQueue(update, data);
+            }
+        }
 
         /// <summary>
         /// Compares old and new bytes and queues the indices of the children whose value changed.
@@ -386,8 +400,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
             // children read it through GetSlice.
             m_Data = data;
             while (m_ChildrenNotifyIndices.Count > 0)
-                m_Children[m_ChildrenNotifyIndices.Dequeue()].OnDataChanged();
-            m_Children.ForEach(c =>
+            {
+                var childIndex = m_ChildrenNotifyIndices.Dequeue();
+                if (m_Children != null && childIndex < m_Children.Count) m_Children[childIndex].OnDataChanged();
+            }
+            m_Children?.ForEach(c =>
             {
                 if (c.IsWriteProcessed) c.OnWriteProcessed();
                 // DateTime.MinValue marks an update that carries no timestamp, so the last known
@@ -403,7 +420,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView
             BlockStatus = update.Status;
 
             m_Data = data;
-            m_Children.ForEach(c =>
+            m_Children?.ForEach(c =>
             {
                 if (c.IsWriteProcessed) c.OnWriteProcessed();
                 c.OnDataChanged();

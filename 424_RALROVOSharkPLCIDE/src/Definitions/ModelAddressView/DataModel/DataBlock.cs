@@ -463,9 +463,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel
 
       m_Data = update.Data;
 
-      // Assumes Children was read or InitChildren ran before the first update; m_Children is null
-      // until then.
-      m_Children.ForEach(c =>
+      // Before Children is first read or InitChildren runs, m_Children is null and no child is
+      // notified.
+      m_Children?.ForEach(c =>
           {
             if (c.IsWriteProcessed)
               c.OnWriteProcessed();
