@@ -67,7 +67,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel
 				return ValueProperty is null;
 			if (other.ValueProperty is null)
 				return ValueProperty is null;
-			return ValueProperty.Equals(other.ValueProperty);
+			return string.Equals(ValueProperty, other.ValueProperty);
 		}
 
 		public object Clone() => MemberwiseClone();

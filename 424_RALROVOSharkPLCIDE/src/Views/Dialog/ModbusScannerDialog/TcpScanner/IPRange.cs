@@ -260,7 +260,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
                 return false;
             }
             else
-                return ValueProperty.Equals(other.ValueProperty);
+                return string.Equals(ValueProperty, other.ValueProperty);
         }
 
         #region INotifyDataErrorInfo
