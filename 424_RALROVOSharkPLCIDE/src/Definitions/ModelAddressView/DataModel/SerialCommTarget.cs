@@ -41,8 +41,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel
 
     public void ReadFrom(IReader reader)
     {
-      // A missing address attribute loads as 1, so an unset address saved earlier comes back as 1.
-      Address = reader.ReadValueAsAttribute(XML_NAMESPACE, XML_ATTRIBUTE_address, (byte)1);
+      // A missing address attribute loads as null, so an unset address saved earlier stays unset.
+      Address = reader.ReadValueAsAttribute(XML_NAMESPACE, XML_ATTRIBUTE_address, (byte?)null);
     }
 
     /// <summary>
