@@ -446,10 +446,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
                 dataPointNames[name] = reference;
             }
 
+            // A custom escaped start marker is kept only while the start marker it begins with stays.
+            var escapedStartMarker = startMarker == m_StartMarker ? m_EscapedStartMarker : null;
+
             // On a text change the pooled buffer from IsDocumentEqual becomes the new template
             // storage and is never returned to the pool.
             if (!TemplateHelpers.IsDocumentEqual(document, m_Template.Span, out var buffer, out var length))
-                return new SimpleTextTemplate { m_StartMarker = startMarker, m_EndMarker = endMarker, m_Template = buffer.AsMemory(0, length), m_DataPointNames = dataPointNames };
+                return new SimpleTextTemplate { m_StartMarker = startMarker, m_EndMarker = endMarker, m_EscapedStartMarker = escapedStartMarker, m_Template = buffer.AsMemory(0, length), m_DataPointNames = dataPointNames };
 
             // Returning this only when text, markers and names all match lets the caller detect a
             // real change by reference.
@@ -457,7 +460,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
                 !m_DataPointNames.SetEquals(dataPointNames))
             {
                 // The new instance shares the unchanged template memory with this one.
-                return new SimpleTextTemplate { m_StartMarker = startMarker, m_EndMarker = endMarker, m_Template = m_Template, m_DataPointNames = dataPointNames };
+                return new SimpleTextTemplate { m_StartMarker = startMarker, m_EndMarker = endMarker, m_EscapedStartMarker = escapedStartMarker, m_Template = m_Template, m_DataPointNames = dataPointNames };
             }
 
             return this;
