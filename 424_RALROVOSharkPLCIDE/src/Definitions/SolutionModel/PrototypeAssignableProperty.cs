@@ -210,10 +210,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 fieldPropDef.Set(propertyTargetObject, val);
             }
             else if (valueObject is Single)
-                fieldPropDef.Set(propertyTargetObject, ((float)value));
+                fieldPropDef.Set(propertyTargetObject, BitConverter.ToSingle(BitConverter.GetBytes((UInt32)value), 0));
             else if (valueObject is double)
             {
-                double val = (double)value;
+                double val = BitConverter.Int64BitsToDouble((long)value);
                 fieldPropDef.Set(propertyTargetObject, val);
             }
             else if (valueObject is TimeSpan)
@@ -226,6 +226,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 fieldPropDef.Set(propertyTargetObject, (int)value);
             else if (valueObject is UInt32)
                 fieldPropDef.Set(propertyTargetObject, (UInt32)value);
+            else if (valueObject is Int16)
+                fieldPropDef.Set(propertyTargetObject, (Int16)value);
             else if (valueObject is UInt16)
                 fieldPropDef.Set(propertyTargetObject, (UInt16)value);
             else if (valueObject is Byte)
@@ -286,8 +288,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             }
             else
             {
-                // A negative Int32 or Int16 value sign-extends to a large ulong. Clamping then
-                // pulls it up to the limits' minimum.
+                // A negative Int32 or Int16 value sign-extends to a large ulong. Clamping reads it
+                // back as a signed value.
                 if (valueObject is Int32)
                     retval = (UInt64)(Int32)valueObject;
                 else if (valueObject is UInt32)
@@ -306,7 +308,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                     if (enumMap != null && enumMap.ContainsKey(valueObject))
                         retval = (UInt64)enumMap[valueObject];
                     else
-                        retval = (UInt64)(int)valueObject;
+                        retval = (UInt64)Convert.ToInt64(valueObject);
                 }
                 else
                     throw new ArgumentException(SH.Format("Unsupport type '{0}' for property '{1}'", valueObject.GetType().Name, PropertyName.Get(this)));
@@ -316,7 +318,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
                 var origValue = retval;
                 var limits = AssignableMetaProperties.Limits.Get(fieldPropDef);
                 if (limits != null)
-                    retval = (UInt64)Math.Max( Math.Min(limits.Maximal,(double)retval), limits.Minimal);
+                {
+                    var clamped = Math.Max( Math.Min(limits.Maximal,(double)(long)retval), limits.Minimal);
+                    retval = clamped < 0 ? (UInt64)(long)clamped : (UInt64)clamped;
+                }
 
                 var ranges = AssignableMetaProperties.Ranges.Get(fieldPropDef);
                 if (ranges != null)
