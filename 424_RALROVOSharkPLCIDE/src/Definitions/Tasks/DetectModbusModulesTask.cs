@@ -9,6 +9,7 @@ using RALROVO.Drivers.SscpClient;
 using RALROVO.Drivers.SscpParser;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
@@ -120,10 +121,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 						}
 					}
 
-					// Modules that were already in the list are appended after the newly found
-					// ones, not replaced.
+					// Modules that were already in the list with an address outside the scanned
+					// range are appended after the newly found ones.
 					if (param.DetectedModules != null)
-						ret_modules.AddRange(param.DetectedModules);
+						ret_modules.AddRange(param.DetectedModules.Where(m => m.Address < param.StartAddress || m.Address > param.EndAddress));
 
 					param.DetectedModules = ret_modules;
 
