@@ -494,9 +494,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             if (DataPointProperties.DataPointParameters.Get(dataPoint) is
                                 ModbusDataPointParameters dataPointParameters)
                             {
-                                // The key is the stored 0-based register, while the lookup below
-                                // uses the 1-based CSV Address. Several points on one register are
-                                // used in device order.
+                                // The key is the stored 0-based register, and the lookup below
+                                // converts the 1-based CSV Address to it. Several points on one
+                                // register are used in device order.
                                 var register = ModbusDataPointParameters.RegisterProperty.Get(dataPointParameters);
                                 imports.GetCreate(register, () => new Queue<Item>()).Enqueue(
                                     dataPoint);
@@ -510,7 +510,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                     for (int i = 0; i < prototypes.Length; i++)
                     {
-                        if (imports.TryGetValue(prototypes[i].Address, out var importDataPoints) &&
+                        if (imports.TryGetValue((ushort) (prototypes[i].Address - 1), out var importDataPoints) &&
                             importDataPoints.Count > 0)
                         {
                             // store the link between prototype and data point
