@@ -133,6 +133,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         deviceAddress.Variables.AddRange(serverVariableAddress);
                         deviceVariableGroups.Add(device, new ServerDeviceAddress[] { deviceAddress });
                     }
+                    else
+                        continue;
 
                     // Grouping by link parameters relies on DeviceParameters having value
                     // equality. Otherwise every device forms its own pool.
@@ -141,12 +143,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         var variablesInDict = deviceVariablesDict[deviceParameters].Device;
                         // Equality of ServerDeviceAddress decides merging. Two devices that
-                        // compare equal share one variable list, so their addresses are checked
-                        // together for overlaps.
+                        // compare equal are pooled together, keeping the pool's channel, so their
+                        // addresses are checked together for overlaps.
                         var existingDevice = variablesInDict.FirstOrDefault(x => x.Equals(deviceAddress));
                         if (existingDevice != null)
                         {
-                            existingDevice.Variables.AddRange(deviceAddress.Variables);
+                            deviceVariablesDict[deviceParameters] = new DeviceVariablesWithChannel(deviceVariablesDict[deviceParameters].Channel, variablesInDict.Concat(new[] { deviceAddress }).ToArray());
                         }
                         else
                         {
@@ -169,7 +171,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 for (int i = 0; i < dictItm.Value.Device.Length; i++)
                 {
                     var deviceAddr = dictItm.Value.Device[i];
-                    CheckForOverlappingAddresses(deviceAddr, dictItm.Value.Channel, deviceAddr.Variables);
+                    if (dictItm.Value.Device.Take(i).Any(x => x.Equals(deviceAddr)))
+                        continue;
+                    var pooledVariables = dictItm.Value.Device.Skip(i).Where(x => x.Equals(deviceAddr)).SelectMany(x => x.Variables).ToList();
+                    CheckForOverlappingAddresses(deviceAddr, dictItm.Value.Channel, pooledVariables);
                 }
             }
             return deviceVariableGroups;
