@@ -329,7 +329,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
 									var mv = ModbusDataPointParameters.MappedVariableProperty.Get(dpp);
 									// Both sides must agree on whether a variable is mapped before
 									// the names are compared.
-									if ((mv == null) == (sv.VariableAndOffset.VariableFqName == null) && mv.GetFullPathIdent().Equals(IdentifierHelpers.Parse(sv.VariableAndOffset.VariableFqName)))
+									if ((mv == null) == (sv.VariableAndOffset.VariableFqName == null) && (mv == null || mv.GetFullPathIdent().Equals(IdentifierHelpers.Parse(sv.VariableAndOffset.VariableFqName))))
 									{
 										return dp;
 									}
