@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var selection = false;
                 // Walks from the largest size down and places at most one device per pass; the
                 // break after a placement restarts from the largest remaining size.
-                for (var i = startOffsets.Count - 1; i >= 0; i--)
+                for (var i = startOffsets.Count - 1; i >= 0 && !selection; i--)
                 {
                     for (var j = startOffsets.Values[i].Count - 1; j >= 0; j--)
                     {
@@ -194,7 +194,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 // Frame length is the input data plus 3 bytes, plus 2 more when single-data
                 // security is on.
                 longestProtocol = PiranhaDeviceParameters.DataInAreaSizeProperty.Get(devParam) + 3u;
-                var security = PiranhaDeviceParameters.DeviceSecurityProperty.Get(device);
+                var security = PiranhaDeviceParameters.DeviceSecurityProperty.Get(devParam);
                 if (security == Security.SlaveMaster || security == Security.Full)
                 {
                     longestProtocol += 2;
@@ -214,7 +214,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (PiranhaDeviceParameters.ReplyForGroupRequestProperty.Get(devParam))
                 {
                     longestProtocol = 3;
-                    var security = PiranhaDeviceParameters.DeviceSecurityProperty.Get(device);
+                    var security = PiranhaDeviceParameters.DeviceSecurityProperty.Get(devParam);
                     if (security == Security.SlaveMaster || security == Security.Full)
                     {
                         longestProtocol += 2;
