@@ -290,14 +290,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         static uint GetUsedSegmentsCount(bool inMem, Dictionary<Item, ushort> offsets)
         {
-            // Only a strictly greater offset replaces the maximum, so all-zero offsets or an empty
-            // map give 0 segments.
+            // The first item, then only a strictly greater offset, sets the maximum, so an empty
+            // map gives 0 segments.
             ushort maxOffset = 0;
             uint result = 0;
             Item maxOffsetItem = null;
             foreach (var offset in offsets)
             {
-                if (offset.Value > maxOffset)
+                if (maxOffsetItem == null || offset.Value > maxOffset)
                 {
                     maxOffset = offset.Value;
                     maxOffsetItem = offset.Key;
