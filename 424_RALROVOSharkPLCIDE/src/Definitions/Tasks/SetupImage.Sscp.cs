@@ -358,7 +358,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         maxProtocolItem = 1968;
                         break;
                     case ModbusFunctionCodeEnum.WriteMultipleRegisters: //Write Multiple Register
-                        maxProtocolItem = 125;
+                        maxProtocolItem = 123;
                         break;
                     case ModbusFunctionCodeEnum.WriteSingleCoil: //Write Single Coil
                         maxProtocolItem = 1;

@@ -51,7 +51,7 @@ public sealed class UploadValueListTask
     /// Per-request protocol limits for Write Multiple Registers and Write Multiple Coils; serial
     /// links may lower them further in GetMaxBatchSize.
     /// </summary>
-    internal const ushort MaxRegistersPerWrite = 125;
+    internal const ushort MaxRegistersPerWrite = 123;
     internal const ushort MaxCoilsPerWrite = 2040;
 
     /// <summary>
