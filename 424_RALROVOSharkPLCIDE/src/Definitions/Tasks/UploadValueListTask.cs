@@ -210,8 +210,8 @@ public sealed class UploadValueListTask
             BatchCeiling = BatchCurrent;
 
             // Never drops below the last size that succeeded. While the floor is still 0, repeated
-            // failures can drive the size toward 0.
-            BatchCurrent = (ushort)Math.Max(BatchFloor, BatchCurrent * 0.5);
+            // failures can drive the size down to 1.
+            BatchCurrent = (ushort)Math.Max(1, Math.Max(BatchFloor, BatchCurrent * 0.5));
 
             RetriesLeft--;
         }
