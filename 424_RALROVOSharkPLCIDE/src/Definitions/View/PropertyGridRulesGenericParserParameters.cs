@@ -538,7 +538,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                 for (int i = 0; i < targets.Length; i++)
                 {
                     if (targets[i] is Item item
-                        && DataPointProperties.TypeProperty.Get(item).Element is STLib.Type type
+                        && DataPointProperties.TypeProperty.Get(item)?.Element is STLib.Type type
                         && types.Add(type)
                         && type.TryGetNumberRangeInfo(out rangeInfoHelper))
                         ranges.Add(rangeInfoHelper);
