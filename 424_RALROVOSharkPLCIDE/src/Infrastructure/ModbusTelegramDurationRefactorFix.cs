@@ -36,13 +36,14 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
         {
           // The Modbus names must be tested first: "MaxTelegramDuration" is not their prefix, but
           // the else-if keeps one element from filling both slots of a pair.
-          if(element.Name.LocalName.StartsWith(ModbusTelegramDuration))
+          if(element.Name.LocalName.StartsWith(ModbusTelegramDuration)
+            && !element.Name.LocalName.StartsWith(ModbusCommisioningTelegramDuration))
             modbusDurationElement = element;
           else if(element.Name.LocalName.StartsWith(GenericTelegramDuration))
             genericDurationElement = element;
 
           // A separate if, because "ModbusMaxTelegramDurationCommissioning" also starts with
-          // "ModbusMaxTelegramDuration" and so fills both Modbus slots.
+          // "ModbusMaxTelegramDuration"; the test above excludes it from the plain Modbus slot.
           if(element.Name.LocalName.StartsWith(ModbusCommisioningTelegramDuration))
             modbusComissioningDurationElement = element;
           else if(element.Name.LocalName.StartsWith(GenericCommisioningTelegramDuration))
@@ -77,7 +78,8 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
           modbusComissioningDurationElement = null, genericComissioningDurationElement = null;
         foreach (var element in block.Elements())
         {
-          if (element.Name.LocalName.StartsWith(ModbusTelegramDuration))
+          if (element.Name.LocalName.StartsWith(ModbusTelegramDuration)
+            && !element.Name.LocalName.StartsWith(ModbusCommisioningTelegramDuration))
             modbusDurationElement = element;
           else if (element.Name.LocalName.StartsWith(GenericTelegramDuration))
             genericDurationElement = element;
