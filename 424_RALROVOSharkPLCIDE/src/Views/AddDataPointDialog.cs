@@ -221,7 +221,7 @@ namespace RALROVO.SharkPLC.IDE.Views
         {
             var rootData=VariableDialogManager.Current.BuildCategoricalVariableTreeForController(controller);
             var preselectedWrapper = FindPreselected(rootData.Children, preselected);
-           return  Create(rootData.Children,preselectedWrapper,selectionMode,validationFilter,visibilityFilter,saveRefer);
+           return  Create(rootData.Children,preselectedWrapper,selectionMode,visibilityFilter,validationFilter,saveRefer);
         }
         #endregion
     }
