@@ -186,7 +186,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.BlockSections
                             // Coil rows hold single bits, which have no hexadecimal or binary
                             // form, so the cell shows a shared placeholder instead of a value
                             // view.
-                            if (rowview is CoilSectionValueView)
+                            if (rowview is CoilSectionView)
                             {
                                 return PlaceholderView.Instance;
                             }
@@ -208,7 +208,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.BlockSections
                         CellViewGenerator = (rowmodel, rowview) =>
                         {
                             // Same rule as the hexadecimal column: coil rows get the placeholder.
-                            if (rowview is CoilSectionValueView)
+                            if (rowview is CoilSectionView)
                             {
                                 return PlaceholderView.Instance;
                             }
