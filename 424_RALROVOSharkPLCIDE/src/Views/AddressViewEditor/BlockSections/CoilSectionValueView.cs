@@ -105,9 +105,10 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.BlockSections
                     return;
                 }
 
-                // Text equal to the read value queues no write.
+                // Text equal to the read value queues no write and clears any pending one.
                 if (value == this.Value)
                 {
+                    m_RowView.ValueToWrite = null;
                     return;
                 }
 
