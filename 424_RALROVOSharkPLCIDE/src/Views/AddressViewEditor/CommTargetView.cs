@@ -86,9 +86,12 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
             m_CommTargetChangedSubscription = m_RowView.AddPropertyChangedHandler(view =>
             {
                 // The editor is rebuilt only when the target kind switches between device and
-                // serial. A new target of the same kind only changes the displayed value.
+                // serial. A new target of the same kind keeps the editor, and a new device gets the
+                // device handlers.
                 if (IsDifferentType(view.CommTarget))
                     RefreshView(view);
+                else if (view.CommTarget is DeviceCommTarget)
+                    UpdateDeviceSubscription(DeviceRefOrNull);
 
                 RaisePropertyChanged(nameof(Value));
             }, nameof(m_RowView.CommTarget));
@@ -128,7 +131,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
                             new SimplePropertyGridRules<ItemView>
                             {
                                 View = new EnumeratedPropertyViewWrapper<ItemView>(new SimplePropertyView<ItemView>()),
-                                OptionGenerator = _ => AvailableDevices.Select(e => new ItemView(e))
+                                OptionGenerator = _ => AvailableDevices?.Select(e => new ItemView(e)) ?? Enumerable.Empty<ItemView>()
                             },
                             new CommonWrappingRules<object>());
                     });
@@ -172,8 +175,9 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
                     });
                     break;
                 default:
-                    // Any other target kind leaves no editor, so ValueEditor stays null unless an
-                    // earlier editor is still held.
+                    // Any other target kind leaves no editor, so ValueEditor stays null.
+                    m_InternalTargetType = TargetType.Unknown;
+                    m_ValueEditor = null;
                     return;
             }
         }
