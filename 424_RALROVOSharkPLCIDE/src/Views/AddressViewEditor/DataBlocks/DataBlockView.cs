@@ -163,9 +163,9 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks
                     Validate(propertyName);
                     break;
                 case nameof(StartingElement):
-                    // The out-of-bounds error is shown on both fields, so both are rechecked
-                    // whenever either one changes.
-                    Validate(nameof(StartingElement), nameof(ElementCount));
+                    // The out-of-bounds error is shown on all three fields, so all are rechecked
+                    // whenever one of them changes.
+                    Validate(nameof(StartingElement), nameof(ElementCount), nameof(Type));
                     break;
                 case nameof(ElementCount):
                     Validate(nameof(StartingElement), nameof(ElementCount), nameof(Type));
