@@ -300,6 +300,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
             // The channel gets a new list built from the current row order, which also makes adds,
             // deletes and pastes permanent.
             DataBlocks = Children.Select(rowmodel => rowmodel.WrappedItem).ToList();
+            m_HasCollectionChange = false;
             HasChange = false;
             ParentEditor.RecreateValueList();
         }
