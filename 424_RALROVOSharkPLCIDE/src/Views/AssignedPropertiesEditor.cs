@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 						 let protocols = AssignableMetaProperties.AssignableForProtocols.Get(s)
 						 where protocols == null
 							|| protocols.Any(x => x == m_DefiningProtocol)
-							|| m_DefiningProtocol.AvailableAssignableProperties.Any(x => x.Equals(s))
+							|| (m_DefiningProtocol != null && m_DefiningProtocol.AvailableAssignableProperties.Any(x => x.Equals(s)))
 						 where m_Targets != null && m_Targets.Length != 0 && m_Targets[0] != null && s.IsDefinedFor(m_Targets[0])
 						 let displayName = Definitions.MetadataProperties.DisplayName.Get(s)
 						 orderby string.IsNullOrEmpty(displayName) ? s.Name : displayName
