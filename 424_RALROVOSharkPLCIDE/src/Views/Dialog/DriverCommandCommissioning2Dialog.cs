@@ -92,7 +92,14 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     RunningAction = GT.@_("Executing command.");
                     // Awaited in an async lambda passed as an Action, so exceptions from
                     // SimpleTask are not seen by the caller of onSuccess.
-                    await result.SimpleTask(result);
+                    try
+                    {
+                        await result.SimpleTask(result);
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorMessage = ex.Message;
+                    }
                     if (result.CommandFailed)
                     {
                         ErrorMessage = result.ErrorStatusText;
@@ -129,6 +136,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     if (tb.TaskBundle.OperationResult == TaskOperationResult.Ok)
                     {
                         onSuccess?.Invoke();
+                    }
+                    else
+                    {
+                        // Switching was not successful, re-enable closing of the dialog to not block estudio
+                        m_CanClose = true;
                     }
                 });
             }
