@@ -62,7 +62,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 
         private readonly Dictionary<IIdentifier, LibraryElement> m_NamespaceMap;
         private readonly ImportModbusTableEditor m_Owner;
-        private readonly StringBuilder m_StringBuffer;
+        private readonly StringBuilder m_StringBuffer = new StringBuilder();
         private readonly string m_DefaultModule;
 
         /// <summary>
@@ -522,7 +522,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                                       out List<ModbusPrototypeItemView> variableTypeErrors,
                                       out List<ModbusPrototypeItemView> variableNameErrors)
         {
-            newVariables = new Dictionary<string, VariableDefinition>();
+            newVariables = new Dictionary<string, VariableDefinition>(StringComparer.InvariantCultureIgnoreCase);
             mappings = new List<MappedVariableNode>();
 
             divergingTypeErrors = new List<ModbusPrototypeItemView>();
@@ -563,9 +563,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                 }
             }
 
-            // Name errors are reported to the user but do not make the result fail. Only type
-            // errors and diverging definitions do.
-            return divergingTypeErrors.Count + divergingRetainErrors.Count + typeErrors.Count + variableTypeErrors.Count == 0;
+            // Type errors, name errors and diverging definitions make the result fail.
+            return divergingTypeErrors.Count + divergingRetainErrors.Count + typeErrors.Count + variableTypeErrors.Count +
+                   variableNameErrors.Count == 0;
         }
 
         /// <summary>
@@ -596,9 +596,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                 if (item.VariableErrorState == VariableErrorState.NoError && !string.IsNullOrEmpty(name) && // issue 27: None, the no-error state (332's Ok here)
                     reference != null && typeReference != null)
                 {
-                    // Names are compared with the dictionary's default comparer, which is
-                    // case-sensitive. Names that differ only in case therefore count as two
-                    // separate variables.
+                    // Names are compared with the dictionary's comparer, which ignores case.
+                    // Names that differ only in case therefore count as the same variable.
                     if (newVariables.TryGetValue(name, out VariableDefinition definition))
                     {
                         if (!definition.TypeReference.Equals(typeReference))
