@@ -191,7 +191,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 					HeaderGenerator = () => MetadataProperties.DisplayName.Get(
 						ModbusDataPointParameters.ModbusFunctionProperty),
 					Filter = new EnumEqualFilter<ModbusVariableType>(
-						(x) => (((ModbusRegisterItemView)x).Function, true),
+						(x) => (((ModbusPrototypeItemView)x).Function, true),
 						new EnumeratedFilterValue<ModbusVariableType>
 						{
 							
