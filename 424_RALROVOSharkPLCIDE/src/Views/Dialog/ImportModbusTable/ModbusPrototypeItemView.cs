@@ -194,6 +194,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
             else
             {
                 IsNew = false;
+                VariableReference = variablePrototype.Reference;
                 Variable = variablePrototype.Reference.GetFullPath();
                 TypeReference = variablePrototype.Reference.Element?.Type?.GetRef();
                 TypeString = (TypeReference?.FullNameIdentifier as IIdentifier)?.Value;
@@ -201,6 +202,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                 // Variable with retain persistency.
                 Retain = (variablePrototype.Reference.Element?.VariableParentOrSelf as Variable)?.VarPersistency == Compiler.STLib.Variable.Persistency.Retain;
             }
+
+            // Checked at load too, so a row the user never edits still shows its name and type
+            // errors.
+            UpdateImportState();
         }
 
         private void InitializeCommands()
@@ -291,8 +296,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
         private void UpdateImportState()
         {
             var type = TypeReference?.Element;
-            // isValid is never set to false here, so TypeError stays false and existing variables
-            // always get NoError.
+            // isValid is never set to false here, so existing variables always get NoError.
             bool isValid = true;
             if (IsNew)
             {
@@ -317,7 +321,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                         VariableErrorState = VariableErrorState.InvalidName;
                     }
                 }
-                TypeError = !string.IsNullOrEmpty(Variable) && !isValid;
+                TypeError = !string.IsNullOrEmpty(Variable) && (type == null || !isValid);
             }
             else
             {
