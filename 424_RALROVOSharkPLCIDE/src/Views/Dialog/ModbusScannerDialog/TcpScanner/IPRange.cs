@@ -185,6 +185,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
             {
                 m_EditProperty = ValueProperty;
                 RaisePropertyChanged(nameof(EditProperty));
+                UpdateValueProperty();
             }
         }
 
@@ -233,7 +234,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj as IPRangeValue);
+            return obj is IPRangeValue other && Equals(other);
         }
 
         public override int GetHashCode()
