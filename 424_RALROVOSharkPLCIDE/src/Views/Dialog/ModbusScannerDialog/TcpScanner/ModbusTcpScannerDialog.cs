@@ -270,6 +270,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
                 await Communicate();
                 FinishScan();
             }
+            catch (Exception) when (Token.IsCancellationRequested)
+            {
+                FinishScan();
+            }
             catch (Exception exc)
             {
                 // On failure FinishScan is not called, so ActionInProgress stays true and the
@@ -350,7 +354,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.TcpScanner
                             m_ScanSemaphore.Release();
                             GlobalContext.UIContext.Post(_ =>
                             {
-                                if (t.Result.IsSuccess)
+                                if (t.Status == TaskStatus.RanToCompletion && t.Result.IsSuccess)
                                     scanItem.Status = ScanStatus.Success;
                                 else
                                     scanItem.Status = ScanStatus.Failed;
