@@ -527,6 +527,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             // Every cached view is disposed, including views not active any more.
             foreach (var editorView in m_CachedViews.Values)
                 editorView.Dispose();
+            var activeView = ProcessorView;
+            if (activeView != null && !m_CachedViews.ContainsValue(activeView))
+                activeView.Dispose();
 
             // Buffers are taken from the fields before they are returned so they cannot go back to
             // the pool twice.
