@@ -311,6 +311,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
                     case ModbusFunctionCodeEnum.WriteMultipleCoils:
                         m_Access.WriteSingleCoil(sourceId, slaveAddress, startAddress, SectionDetails.CoilValue);
                         break;
+
+                    default:
+                        return ValueStatus.Invalid;
                 }
 
                 return ValueStatus.Valid;
