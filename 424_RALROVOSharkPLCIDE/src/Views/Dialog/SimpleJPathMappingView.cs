@@ -447,6 +447,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             {
                 var view = new SimpleJPathMappingView(dp, m_TypeSelectors);
                 ((IParentInfo<IViewModel>)view).ParentSetter = this;
+                view.PropertyChanged += OnDataPointViewPropertyChanged;
                 m_DataPoints.Add(view);
             }
             // Hooked after the initial rows are added, so the initial Add calls above do not pass
