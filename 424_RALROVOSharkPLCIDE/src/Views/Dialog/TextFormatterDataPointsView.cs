@@ -54,10 +54,12 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog {
 			foreach (var dp in dataPoints) {
 				var name = dp.GetName();
 				var view = new TextFormatterMappingView(dp, m_TypeSelectors);
+				((RALROVO.ApplicationModel.IParentInfo<RALROVO.ApplicationModel.IViewModel>)view).ParentSetter = this;
+				view.PropertyChanged += OnDataPointViewPropertyChanged;
 				m_DataPoints.Add(view);
 			}
-			// Attached after the initial items are added, so those items get no parent and no
-			// PropertyChanged handler from this class.
+			// Attached after the initial items are added, so those items are given their parent
+			// and PropertyChanged handler in the loop above.
 			m_DataPoints.CollectionChanged += OnDataPointViewsCollecitonChanged;
 			CommandList.AddRange(
 				new CommandModel(
