@@ -221,17 +221,18 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 						string[] names = parser.GetDataPointNames();
 						for (int i = 0; i < names.Length; i++)
 						{
-							if (m_NameToViewMap.TryGetValue(names[i], out var view))
+							if (m_NameToViewMap.TryGetValue(names[i], out var view) && viewUsageLookup.TryGetValue(view, out int useCount))
 							{
 								// Offset is overwritten on each use, so after the scan a view
 								// holds the offset of its last use; unused views are reset to -1
 								// further down.
 								view.Offset = parser.Offset;
-								// The post-increment compares the count before this use, so the
+								// The count before this use is compared, so the
 								// second and later uses of a name are reported, and only when the
 								// group type is Library; in other groups a name may be used many
 								// times.
-								if (viewUsageLookup[view]++ > 0 && groupType == GroupTypeEnum.Library)
+								viewUsageLookup[view] = useCount + 1;
+								if (useCount > 0 && groupType == GroupTypeEnum.Library)
 								{
 									duplicateList.Add(view.Name);
 								}
@@ -660,9 +661,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
 			var documentChars = m_Parent.EnsureCharBuffer().Span;
 
-			// The text inserted for a new link at a caret or selection contains a newline and a
-			// null character between the start marker and the name.
-			var newText = (StartMarker + "\n\0" + mapping.Name + EndMarker);
+			// The text inserted for a new link at a caret or selection is the name enclosed by
+			// the start and end markers.
+			var newText = (StartMarker + mapping.Name + EndMarker);
 
 			try
 			{
