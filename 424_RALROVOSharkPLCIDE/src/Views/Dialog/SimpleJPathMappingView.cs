@@ -139,10 +139,15 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             private set;
         }
 
+        private bool m_TypeError;
         /// <summary>
         /// Gets or sets the value indicating whether the input type is erroneous and should not be used.
         /// </summary>
-        public bool TypeError { get; set; }
+        public bool TypeError
+        {
+            get { return m_TypeError; }
+            set { ChangeProperty(ref m_TypeError, value); }
+        }
 
 
         /// <summary>

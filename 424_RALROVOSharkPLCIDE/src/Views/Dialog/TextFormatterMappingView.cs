@@ -112,9 +112,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
         public bool                                                                                          TypeError
         {
-            get;
-            set;
+            get { return m_TypeError; }
+            set { ChangeProperty(ref m_TypeError, value,         "TypeError"); }
         }
+
+        bool                                                                                             m_TypeError;
 
         public ActivableProxy                                                                                SelectorActivationProxy
         {
