@@ -124,7 +124,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 				// block; each RemoveAt uses OldStartingIndex + j on a list that is shrinking.
 				for (int j = 0; j < args.OldItems.Count; j++)
 				{
-					((global::System.Collections.ObjectModel.Collection<ModbusServerEditorItemView>)m_FlatView).RemoveAt(args.OldStartingIndex + j);
+					((global::System.Collections.ObjectModel.Collection<ModbusServerEditorItemView>)m_FlatView).RemoveAt(args.OldStartingIndex + j + (args.Action == NotifyCollectionChangedAction.Replace && args.NewItems != null ? args.NewItems.Count : 0));
 				}
 			}
 			// A reset carries no items, so the mirror is rebuilt from the current Children.
