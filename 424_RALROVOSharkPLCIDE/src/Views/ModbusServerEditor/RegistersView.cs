@@ -140,7 +140,8 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
                 {
                     for (int i = 0; i < args.OldItems.Count; i++)
                     {
-                        m_FlatView.RemoveAt(args.OldStartingIndex + i);
+                        int offset = (args.Action == NotifyCollectionChangedAction.Replace && args.NewItems != null) ? args.NewItems.Count : 0;
+                        m_FlatView.RemoveAt(args.OldStartingIndex + offset + i);
                     }
                 }
             }
