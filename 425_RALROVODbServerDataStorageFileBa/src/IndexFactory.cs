@@ -58,9 +58,9 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
             int valueChunkSpan,
             long permFileOffset)
         {
-            // The passed valueChunkSpan is not forwarded; every value chunk is created with a span
-            // of 1.
-            return new ValueChunkIndex(minTs, maxTs, maxGt, valueCount, 1, permFileOffset);
+            // The passed valueChunkSpan is forwarded; every value chunk is created with the given
+            // span.
+            return new ValueChunkIndex(minTs, maxTs, maxGt, valueCount, valueChunkSpan, permFileOffset);
         }
 
         IDataFileIndex IIndexFactory.CreateIndexFromData(HeaderFields permFileHeader, PreIndexData preIndexData)
