@@ -50,6 +50,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 				{
 					int magicId;
 					bool corrupted = false;
+					long endOfRecords = m_LogFile.Position;
 					ModificationRecord modification = new ModificationRecord();
 					// Record layout: marker (4), reserved byte, kind byte, timestamp ticks (8), id
 					// count (4), the ids as strings, From ticks (8), To ticks (8).
@@ -79,10 +80,16 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 						modification.From = new DateTime(PersistenceHelpers.ReadInt64FromStream(m_LogFile), DateTimeKind.Utc);
 						modification.To = new DateTime(PersistenceHelpers.ReadInt64FromStream(m_LogFile), DateTimeKind.Utc);
 						m_Modifications.Add(modification);
+						endOfRecords = m_LogFile.Position;
 					}
 
 					// When reaching the end then magicId is 0
 					isValid = !corrupted && magicId == 0;
+					if (!corrupted)
+					{
+						// New records are appended in place of the end marker.
+						m_LogFile.Position = endOfRecords;
+					}
 				}
 
 				if(!isValid)
