@@ -267,7 +267,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 									// within the ideal size. For example, with an ideal of 50000
 									// and items of 30000, 15000 and 10000, the first two (45000)
 									// are taken and the third stays queued.
-									if (dataSize <= m_IdealChunkDataSizeToStore)
+									if (dataSize <= m_IdealChunkDataSizeToStore || workItems.Count == 0)
 									{
 										workItems.Add(item);
 										m_QueueSize_ReqQueueLock -= item.Size;
@@ -867,6 +867,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 						}
 
 						saveNeeded = true; 
+						m_SaveInProgress_ReqQueueLock = true;
 					}
 				}
 
