@@ -183,7 +183,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend.UnitTests.UnitTests
 					}
 					else if (j == 0)
 					{
-						varTimeSum[j] = varTimeSum[j].Add(varTime[j]);
+						varTimeSum[j] = varTimeSum[variables.Length - 1].Add(varTime[j]);
 					}
 					else
 					{
@@ -252,7 +252,7 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend.UnitTests.UnitTests
 					}
 					else if (j == 0)
 					{
-						varTimeSum[j] = varTimeSum[j].Add(varTime[j]);
+						varTimeSum[j] = varTimeSum[variables.Length - 1].Add(varTime[j]);
 					}
 					else
 					{
