@@ -108,7 +108,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions
         return m_Values.Count;
 
       // Reached by an empty node, which happens when the source matrix has no rows.
-      throw new InvalidOperationException("Contact the developer, this should not be here. CalculateTotalRowCount#1.");
+      return 0;
     }
   }
   internal class AggregationBuckets
@@ -533,7 +533,7 @@ namespace RALROVO.Cymerex.Analytics.Expressions
 
 
       List<Tuple<DateTime, double[]>> values = new List<Tuple<DateTime, double[]>>();
-      var lines = File.ReadAllLines(m_FileName).Select(a => a.Split(m_SplitChars, StringSplitOptions.RemoveEmptyEntries)).ToList();
+      var lines = File.ReadAllLines(m_FileName).Select(a => a.Split(m_SplitChars, StringSplitOptions.None)).ToList();
       if (lines.Count() == 0)
         throw new Exception("No data found in file");
 
@@ -579,13 +579,16 @@ namespace RALROVO.Cymerex.Analytics.Expressions
     }
 
     /// <summary>
-    /// The column count comes from the first row. With no rows in range the matrix is left
-    /// untouched.
+    /// The column count comes from the first row. With no rows in range the matrix is set to an
+    /// empty matrix.
     /// </summary>
     private void FillMatrix(EvaluationContext context, List<Tuple<DateTime, double[]>> values)
     {
       if (values == null || values.Count == 0)
+      {
+        m_Matrix = MaMatrix.Empty;
         return;
+      }
 
       int rows = values.Count;
       int columns = 1 + values[0].Item2.Length;
