@@ -441,7 +441,7 @@ namespace QuaveTo
                 {
                     // File layout: 6 skipped bytes, four Int32 version numbers, then the variable
                     // list.
-                    using (BinaryReader reader = new BinaryReader(new FileStream(m_device_description.UseDefinitionFile, FileMode.Open)))
+                    using (BinaryReader reader = new BinaryReader(new FileStream(m_device_description.UseDefinitionFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                     {
                         reader.ReadBytes(6); // skip CID and \0
 
