@@ -333,7 +333,11 @@ namespace QuaveTo
                 }
                 catch { }
               }
-              // This format returns here, before the refresh thread below is started.
+              // Polls changed values once per second until ShutdownSignal creates StopThread.
+              refreshThread = new Thread(new ThreadStart(RefreshThreadExecute));
+              refreshThread.Name = "VariablesRefreshThread";
+              refreshThread.Priority = ThreadPriority.Normal;
+              refreshThread.Start();
               return 0;
             }
           }
@@ -550,6 +554,7 @@ namespace QuaveTo
       }
       try
       {
+        bool written = false;
         foreach (DeviceItemValue value in values)
         {
           ValueAttributes value_attributes = new ValueAttributes();
@@ -607,10 +612,12 @@ namespace QuaveTo
               vi.AddVariable(write_vi);
 
               refresher.SetVariables(vi);
-              return 0;
+              written = true;
             }
           }
         }
+        if (written)
+          return 0;
       }
       catch (Exception exc)
       {
@@ -662,8 +669,7 @@ namespace QuaveTo
     }
 
     /// <summary>
-    /// A null handle array means refresh every known item. Values, quality and time carry over from
-    /// one handle to the next unless they are reassigned.
+    /// A null handle array means refresh every known item.
     /// </summary>
     public int RefreshItems(int[] appHandles)
     {
@@ -752,6 +758,9 @@ namespace QuaveTo
               }
               else
               {
+                value = null;
+                quality = 0;
+                time = m_minimal_time;
                 // No image has been received yet. With CreateTypedFakeValues, a type-appropriate
                 // empty value is published so clients see the item's data type.
                 AlvoTixRefresher refr = m_ext_guid_var_image_owner_refresher_mapping[vd.ExtGUID] as AlvoTixRefresher;
