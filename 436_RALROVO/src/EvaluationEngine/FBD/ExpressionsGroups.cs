@@ -304,7 +304,7 @@ namespace RALROVO.EvaluationEngine.FBD
                 if (group_node_reader.NodeType == XmlNodeType.Element && !group_node_reader.IsEmptyElement)
                     if (group_node_reader.LocalName == "Expressions")
                     {
-                        ExpressionItemsList exprs = new ExpressionItemsList();
+                        ExpressionItemsList exprs = new ExpressionItemsList(Auxiliary.StringFromXMLAttribute(group_node_reader, "Name"));
                         AddExpressionsList(exprs);
                         exprs.LoadFromXML(loaded_nodes, node_creation_params, group_node_reader, import_mappings);
                     }
