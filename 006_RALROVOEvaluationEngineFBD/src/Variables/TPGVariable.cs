@@ -232,14 +232,19 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 			// effect.
 			if (destination is TPGVariable)
 			{
+				// The source lock is released before SetTPGValue takes the destination's lock.
+				TPGValue value;
+				ValueAttributes value_attribs;
 				lock (m_value_access_lock)
 				{
-					try
-					{
-						(destination as TPGVariable).SetTPGValue(m_value, m_value_attributes);
-					}
-					catch { }
+					value = m_value;
+					value_attribs = m_value_attributes;
 				}
+				try
+				{
+					(destination as TPGVariable).SetTPGValue(value, value_attribs);
+				}
+				catch { }
 			}
 		}
 

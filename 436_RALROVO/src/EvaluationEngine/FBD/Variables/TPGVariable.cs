@@ -171,20 +171,23 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         {
             if (destination is TPGVariable)
             {
-                // The source lock is held while the destination takes its own lock in SetTPGValue.
-                // Two variables copying into each other at the same time would take the two locks
-                // in opposite order.
+                // The source value and attributes are read under the source lock, which is released
+                // before the destination takes its own lock in SetTPGValue.
+                TPGValue src_value;
+                ValueAttributes src_attribs;
                 lock (m_value_access_lock)
                 {
-                    // Failures in the destination are swallowed, so one bad binding does not stop
-                    // the caller's evaluation pass.
-                    try
-                    {
-                        (destination as TPGVariable).SetTPGValue(m_value, m_value_attributes);
-                    }
-                    catch
-                    {
-                    }
+                    src_value = m_value;
+                    src_attribs = m_value_attributes;
+                }
+                // Failures in the destination are swallowed, so one bad binding does not stop
+                // the caller's evaluation pass.
+                try
+                {
+                    (destination as TPGVariable).SetTPGValue(src_value, src_attribs);
+                }
+                catch
+                {
                 }
             }
         }
@@ -490,6 +493,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
 				{
                     m_value = TPGValue.CreateMinimalWellDefined();
 				}
+                TPGValue.Assign(ref m_temp_value, m_value);
 			}
         }
         #endregion
