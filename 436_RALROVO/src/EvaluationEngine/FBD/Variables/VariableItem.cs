@@ -322,9 +322,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
                     // does it.
                     if (m_writing_state != WritingState.None)
                     {
-                        // Only WaitForWrite sets a deadline. A read wait keeps the MinValue
-                        // deadline, so it counts as already expired and is reported as None on the
-                        // next query.
+                        // WaitForWrite and WaitForRead both set a deadline; once it passes, the
+                        // pending state is reported as None on the next query.
                         if (DateTime.UtcNow >= m_writing_state_waiting_expiration)
                         {
                             Debug.WriteLine($"Current writing state {m_writing_state_waiting_expiration} - {m_engine_variable.Name}, {m_writing_state}");
@@ -390,8 +389,8 @@ namespace RALROVO.EvaluationEngine.FBD.Variables
         {
             lock (m_writing_state_lock)
             {
-                // The deadline is left unchanged, so expiry follows any earlier write deadline or
-                // happens at once if none was set.
+                // A pending read is held for at most 15 seconds, measured in UTC.
+                m_writing_state_waiting_expiration = DateTime.UtcNow + TimeSpan.FromSeconds(15);
                 m_writing_state = WritingState.WaitingForRead;
             }
         }
