@@ -855,8 +855,8 @@ public class StringVariable : IVariable
 		lock( m_value_access_lock )
 		{
 			m_temp_value_attributes = value_attribs;
-			// Formatted with the current culture.
-			m_temp_value = val.ToString();
+			// Formatted culture-invariant, so GetDoubleValue parses it back.
+			m_temp_value = val.ToString( CultureInfo.InvariantCulture );
 		}
 	}
 
