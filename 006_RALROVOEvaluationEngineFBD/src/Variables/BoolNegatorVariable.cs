@@ -127,7 +127,8 @@ internal class BoolNegatorVariable : IVariable, IInputTransformationVariable
 
     lock (m_value_access_lock)
     {
-      result = ((GetBoolValue() == val) ? VariableComparison.ValueSame : VariableComparison.ValueDifferent) | CompareUpdateTime((DateTime)runtimeValueAttributes.Time);                                        
+      // The source's attributes are taken as the negator's, so CompareUpdateTime uses the source's time.
+      result = ((GetBoolValue(out m_value_attributes) == val) ? VariableComparison.ValueSame : VariableComparison.ValueDifferent) | CompareUpdateTime((DateTime)runtimeValueAttributes.Time);                                        
     }
 
     return result;

@@ -774,8 +774,9 @@ namespace RALROVO.EvaluationEngine.FBD.Variables {
     /// <param name="value_attribs"></param>
     public override void SetStringValue(string val, ValueAttributes value_attribs) {
       try {
-        // Convert.ToInt64 without a culture parses with the current culture. On failure the staged
-        // value becomes 0 and the staged attributes are left unchanged.
+        // Convert.ToInt64 without a culture parses with the current culture. On failure a request
+        // byte of 0 is staged, keeping the alarm-state bits, and the staged attributes are left
+        // unchanged.
         SetInt64Value(Convert.ToInt64(val), value_attribs);
       } catch {
         lock(this.m_value_access_lock)
@@ -811,7 +812,7 @@ namespace RALROVO.EvaluationEngine.FBD.Variables {
         SetInt64Value(Convert.ToInt64(val), value_attribs);
       } catch {
         lock(this.m_value_access_lock)
-          this.m_temp_value = 0;
+          this.m_temp_value = this.m_value & 0xffffff00;
       }
     }
 
@@ -939,9 +940,16 @@ namespace RALROVO.EvaluationEngine.FBD.Variables {
       lock(this.m_value_access_lock) {
         VariableComparison result;
 
-        result = this.m_source.GetBoolValue() == other_val ? VariableComparison.ValueDifferent : VariableComparison.ValueEqual;
+        ValueAttributes source_attrs;
+        result = this.m_source.GetBoolValue(out source_attrs) == other_val ? VariableComparison.ValueDifferent : VariableComparison.ValueEqual;
 
-        result |= CompareUpdateTime(runtime_vals.Time);
+        DateTime source_time = source_attrs.RuntimeAttributes.Time;
+        if (source_time == runtime_vals.Time)
+          result |= VariableComparison.UpdateSame;
+        else if (source_time < runtime_vals.Time)
+          result |= VariableComparison.UpdateOlder;
+        else
+          result |= VariableComparison.UpdateNewer;
         return result;
       }
     }
