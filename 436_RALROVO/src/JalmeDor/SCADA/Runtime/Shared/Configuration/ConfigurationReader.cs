@@ -32,12 +32,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Configuration
 				// load therefore throws and leaves the previous settings in place.
 				m_config_properties.Clear();
 
-				if( document.ChildNodes.Count > 1 )
+				if( document.DocumentElement != null )
 				{
-					// Takes the second top-level node as the root, which assumes the XML
-					// declaration comes first. A file without a declaration is read from the wrong
-					// node.
-					XmlNode root_node = document.ChildNodes[1];
+					// Takes the document element as the root, whether or not an XML
+					// declaration comes first.
+					XmlNode root_node = document.DocumentElement;
 					foreach( XmlNode node in root_node.ChildNodes)
 					{
 						if( node.Name == "appSettings" )
