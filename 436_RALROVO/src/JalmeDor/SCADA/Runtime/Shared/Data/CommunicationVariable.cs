@@ -87,10 +87,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 			object value = variable.GetValue( ValueSelection.Input, out data, ValueTransformation.None );
 			// SetValue may raise OnValueSet on the new variable. No handlers are attached at this
 			// point, so nothing runs.
-			newvariable.SetValue( ValueSelection.Input, value, data, ValueTransformation.None );
+			if( newvariable is ByteArrayCommunicationVariable )
+				( (ByteArrayCommunicationVariable) newvariable ).SetByteArrayValue( ValueSelection.Input, (ByteArrayValue) value, data, ValueTransformation.None );
+			else
+				newvariable.SetValue( ValueSelection.Input, value, data, ValueTransformation.None );
 			newvariable.Access = variable.Access;
 	                newvariable.CommunicationBlock = variable.CommunicationBlock;
-	                newvariable.CommunicationParameters = variable.CommunicationParameters.CloneCommunicationParameters();
+	                if( variable.CommunicationParameters != null )
+	                        newvariable.CommunicationParameters = variable.CommunicationParameters.CloneCommunicationParameters();
 			newvariable.BoolNegated = variable.BoolNegated;
                         newvariable.KTransform = variable.KTransform;
                         newvariable.QTransform = variable.QTransform;
@@ -685,7 +689,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 		{
 			// Only millisecond precision is kept, and the time kind is not written. The text
 			// parses back as Unspecified.
-			text_writer.WriteElementString( "Time", Time.ToString( "yyyy-MM-dd HH:mm:ss.fff" ) );
+			text_writer.WriteElementString( "Time", Time.ToString( "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture ) );
 			text_writer.WriteElementString( "Quality", Quality.ToString() );
 		}
 
