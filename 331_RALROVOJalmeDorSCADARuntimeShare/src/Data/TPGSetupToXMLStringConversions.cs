@@ -61,27 +61,26 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
 				#region Equals and GetHashCode Methods
 
 				/// <summary>
-				/// Items compare by reference equality of the boxed Value, so two items each boxing
-				/// the number 5 are not equal, and a null Value equals another null Value.
+				/// Items compare by the boxed Value's own equality, so two items each boxing the
+				/// number 5 are equal, and a null Value equals another null Value.
 				/// </summary>
 				public override bool Equals(object obj)
 				{
 					if (obj is SelectorItem)
 					{
 						SelectorItem selItem_obj = (SelectorItem)obj;
-						return selItem_obj.Value == this.Value;
+						return object.Equals(selItem_obj.Value, this.Value);
 					}
 					else
 						return base.Equals (obj);
 				}
 
 				/// <summary>
-				/// Hash stays per instance, so items equal by Value can still hash differently and
-				/// hashed lookups will not treat them as equal.
+				/// Hash follows the Value, so items equal by Value hash alike.
 				/// </summary>
 				public override int GetHashCode()
 				{
-					return base.GetHashCode();
+					return Value == null ? 0 : Value.GetHashCode();
 				}
 				
 				#endregion

@@ -63,15 +63,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
                 public override bool Equals(object obj) {
                     if (obj is SelectorItem) {
                         SelectorItem vi = (SelectorItem)obj;
-                        // For boxed values, == compares references, so two separately boxed equal
-                        // numbers are not equal here. GetHashCode is likewise reference based.
-                        return vi.Value == Value;
+                        // Boxed values are compared by value, so two separately boxed equal
+                        // numbers are equal here. GetHashCode follows the value as well.
+                        return object.Equals(vi.Value, Value);
                     }
                     return base.Equals(obj);
                 }
 
                 public override int GetHashCode() {
-                    return base.GetHashCode();
+                    return Value == null ? 0 : Value.GetHashCode();
                 }
             }
         }
@@ -192,8 +192,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
                             vsi.Label = property_node.InnerText;
                             break;
                         case "V":
-                            // Values read back are bool or int only. A double such as 1.5 fails
-                            // the int parse and leaves Value null, and 2 saved as a double comes
+                            // Values read back are bool, int or double. A double such as 1.5 fails
+                            // the int parse and is read as a double, and 2 saved as a double comes
                             // back as an int.
                             if (property_node.InnerText.ToLower() == "false") {
                                 vsi.Value = false;
@@ -207,6 +207,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data
                                 vsi.Value = XmlConvert.ToInt32(property_node.InnerText);
                             }
                             catch (Exception) {
+                                try {
+                                    vsi.Value = XmlConvert.ToDouble(property_node.InnerText);
+                                }
+                                catch (Exception) {
+                                }
                             }
 
                             break;
