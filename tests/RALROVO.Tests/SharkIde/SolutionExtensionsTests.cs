@@ -7,7 +7,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// The solution module's (419) type extensions. Run in a domain based in the launcher's folder
+    /// The solution module's (419) code-model and type extensions. Run in a domain based in the launcher's folder
     /// (419 refers to WPF, which Mono lacks, so it is not loaded into the tests' domain).
     /// </summary>
     [Collection(OtherFoldersLast.Collection)]
@@ -29,6 +29,12 @@ namespace RALROVO.Tests.SharkIde
         }
 
         [Fact]
+        public void A_top_level_element_has_an_empty_namespace()
+        {
+            Assert.Equal("", Run(job => job.NamespaceNoVersionOfTopLevel("A")));
+        }
+
+        [Fact]
         public void Real_and_Lreal_ranges_are_not_integer()
         {
             Assert.Equal("Real False, Lreal False, Dint True", Run(job => job.IsInteger("Real", "Lreal", "Dint")));
@@ -38,6 +44,16 @@ namespace RALROVO.Tests.SharkIde
     public class SolutionExtensionsJob : MarshalByRefObject
     {
         static readonly Assembly Solution = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RALROVO.SharkPLC.IDE.Solution.dll"));
+
+        /// <summary>GetNamespaceNoVersion of a namespace element with no parent.</summary>
+        public string NamespaceNoVersionOfTopLevel(string name)
+        {
+            var compiler = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RALROVO.SharkPLC.Compiler.dll"));
+            var element = Activator.CreateInstance(compiler.GetType("RALROVO.SharkPLC.Compiler.STLib.Namespace", true), name);
+            return (string)Solution.GetType("RALROVO.Core.Extensions.CodeModelExtensions", true).GetMethods()
+                .First(m => m.Name == "GetNamespaceNoVersion" && m.GetParameters()[0].ParameterType.Name == "LibraryElement")
+                .Invoke(null, new[] { element });
+        }
 
         /// <summary>The isInteger that TryGetVariableNumberRange gives for each elementary kind.</summary>
         public string IsInteger(params string[] kinds)
