@@ -201,10 +201,9 @@ namespace RALROVO.JalmeDor.RT2Com.Channels.BasicTransport
                 {
                     if (await this.WaitForDataAsync(waitTime))
                     {
-                        // Reads whatever is buffered, not limited to count, so the buffer must
-                        // have room for any excess.
+                        // Reads whatever is buffered, limited to the bytes still missing from count.
                         var readCount = await this.m_SerialPort.BaseStream
-                                            .ReadAsync(buffer, offset, this.m_SerialPort.BytesToRead);
+                                            .ReadAsync(buffer, offset, Math.Min(this.m_SerialPort.BytesToRead, count - totalLength));
                         offset += readCount;
                         totalLength += readCount;
                     }
