@@ -11,8 +11,8 @@ namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
     /// 424's Modbus client side: the TCP scanner's read of a device that accepts but never answers ends at the read
-    /// timeout. Run in a domain based in the shell's folder, where the IDE loads 424 from (it refers to WPF, which
-    /// Mono lacks).
+    /// timeout, and an address-view block's serial target saved without an address loads without one. Run in a
+    /// domain based in the shell's folder, where the IDE loads 424 from (it refers to WPF, which Mono lacks).
     /// </summary>
     [Collection(OtherFoldersLast.Collection)]
     public class ModbusClientTests
@@ -35,6 +35,10 @@ namespace RALROVO.Tests.SharkIde
         [Fact]
         public void Tcp_read_of_a_silent_device_fails_at_the_timeout()
             => Assert.Equal("done False", InShellDomain(job => job.ReadSilentDevice()));
+
+        [Fact]
+        public void Serial_target_without_an_address_loads_without_one()
+            => Assert.Equal("n/a", InShellDomain(job => job.ReloadSerialTarget()));
     }
 
     public class ModbusClientJob : MarshalByRefObject
@@ -63,6 +67,16 @@ namespace RALROVO.Tests.SharkIde
             {
                 listener.Stop();
             }
+        }
+
+        /// <summary>A serial target with no address written and read back as the block's storage does.</summary>
+        public string ReloadSerialTarget()
+        {
+            var target = Hw.GetType("RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel.SerialCommTarget");
+            var serializer = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RALROVO.dll")).GetType("RALROVO.Core.Persistence.Xml.RalrovoXmlSerializer");
+            var xml = serializer.GetMethod("ToXml").Invoke(null, new[] { "urn:test", "target", Activator.CreateInstance(target, new object[] { null }), null });
+            var read = serializer.GetMethod("ReadFromXml").MakeGenericMethod(target).Invoke(null, new[] { "urn:test", "target", xml, null, new object[] { null } });
+            return (string)target.GetProperty("DisplayValue").GetValue(read);
         }
     }
 }
