@@ -303,7 +303,7 @@ namespace RALROVO.Controls.Wpf.Adapters
                                                                                        ContextMenuEventHandler opening = (sender, args) =>
                                                                                                                          {
                                                                                                                              var fe = (FrameworkElement)sender;
-                                                                                                                             var context = fe.ContextMenu.DataContext as MenuManager;
+                                                                                                                             var context = fe.ContextMenu?.DataContext as MenuManager;
                                                                                                                              if (context != null)
                                                                                                                              {                                                                                                                                 
                                                                                                                                  // Negative cursor coordinates mean the menu was
