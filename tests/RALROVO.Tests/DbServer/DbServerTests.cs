@@ -8,6 +8,7 @@ using System.Runtime.Serialization;
 using RALROVO.Core.Multithreading;
 using RALROVO.Core.ServerMonitor.Core;
 using RALROVO.Core.ServerMonitor.Server;
+using RALROVO.Db.Server.DataStorage.FileBackend;
 using RALROVO.Db.Server.Engine;
 using RALROVO.Db.Server.Engine.Administration;
 using RALROVO.Db.Server.Engine.Administration.Messages;
@@ -167,6 +168,16 @@ namespace RALROVO.Tests.DbServer
             var data = history.GetData(me, new List<KeyValuePair[]> { Keys("a") }, t0, t0.AddHours(1), 0, 10, out _, 0, 100, out _, out rc);
             Assert.Equal(ReturnCodes.OK, rc);
             Assert.Equal(new double?[] { 1, 3 }, data.Single().Values.Select(v => v.DoubleValue).ToArray());
+        }
+
+        [Fact]
+        public void Modification_log_keeps_a_record_added_after_a_reload()
+        {
+            // Each tracker loads the log before it adds its record, so the last load must find both.
+            var t0 = new DateTime(2024, 2, 1, 0, 0, 0, DateTimeKind.Utc);
+            for (int i = 1; i <= 2; i++)
+                new PermanentFileModificationTracker(m_Dir, "pf_mods", 4096, 4096).AddModification(ModificationRecord.CreateDeletionRecord(t0, new[] { "a" }, t0, t0.AddMinutes(i)));
+            Assert.Equal(2, new PermanentFileModificationTracker(m_Dir, "pf_mods", 4096, 4096).Count);
         }
 
         [Fact]
