@@ -51,6 +51,23 @@ namespace RALROVO.Tests.Cymerex
         }
 
         [Fact]
+        public void AnEmptyCsvCellKeepsItsColumnAndARangeWithoutRowsAggregatesToNoRows()
+        {
+            var csv = Path.Combine(Path.GetTempPath(), "cymerex-" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllLines(csv, new[] { "Time;A;B", "29.12.2016 10:00;;2" });
+            var src = new MaCsvDataSourceExpression(csv, DateTime.MinValue, DateTime.MaxValue);
+            src.Evaluate(Ctx());
+            File.Delete(csv);
+            Assert.Equal(2.0, src.Matrix[0, 2].GetDouble());
+
+            var expr = new MaComplexAggregationExpression(new MaCsvDataSourceExpression(Csv, new DateTime(2018, 1, 1), DateTime.MaxValue),
+                new BucketDefinition[] { new MaValueInputFromMatrixColumnBucketDefinition(0, new MaExtractDateIntervalExpression(MaDateInterval.Hour, MaDateKind.Discrete)) },
+                0, new[] { 1 }, new AggregationDefinition[] { new MatrixColumnAggregationDefinition(1, AggregationType.Avg) });
+            expr.Evaluate(Ctx());
+            Assert.Equal(0, expr.Matrix.RowCount);
+        }
+
+        [Fact]
         public void WeekBucketsSpanTheYearEndAndNestHourBuckets()
         {
             var expr = new MaComplexAggregationExpression(All(),
