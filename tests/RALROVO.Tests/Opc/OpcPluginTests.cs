@@ -82,6 +82,30 @@ namespace RALROVO.Tests.Opc
             }
         }
 
+        // A client writing two items in one call has both reach the runtime.
+        [Fact]
+        public void WritesEveryItemOfOneCall()
+        {
+            using (TestRuntime runtime = new TestRuntime())
+            {
+                AppPlugin plugin = Start(runtime);
+                try
+                {
+                    int[] errors;
+                    Assert.Equal(0, plugin.WriteItems(new[] {
+                        new DeviceItemValue { Handle = m_items["AlvoTix.Tank.Level"], Value = 3.5 },
+                        new DeviceItemValue { Handle = m_items["AlvoTix.Pump.On"], Value = false } }, out errors));
+                    for (int i = 0; i < 100 && !Equals(runtime.Values[Pump].Value, false); i++) Thread.Sleep(20);
+                    Assert.Equal(3.5, runtime.Values[Level].Value);
+                    Assert.Equal(false, runtime.Values[Pump].Value);
+                }
+                finally
+                {
+                    plugin.ShutdownSignal();
+                }
+            }
+        }
+
         // An OPC client configuration made with 167 (a connection, its variable selection and branch
         // separator set on its panel) is the one the plug-in reads.
         [Fact]
