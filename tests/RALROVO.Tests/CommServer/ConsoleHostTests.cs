@@ -135,7 +135,7 @@ namespace RALROVO.Tests.CommServer
             }
         }
 
-        /// <summary>Job 1: both plug-ins load, the serial channel opens, Enter stops the server.</summary>
+        /// <summary>Both plug-ins load, the serial channel opens, Enter stops the server.</summary>
         [Fact]
         public void StartsFromItsConfigOnASerialLineAndStopsOnEnter()
         {
@@ -150,7 +150,7 @@ namespace RALROVO.Tests.CommServer
             }
         }
 
-        /// <summary>Job 2: a Modbus RTU request on the serial line is answered from the mapped runtime variables.</summary>
+        /// <summary>A Modbus RTU request on the serial line is answered from the mapped runtime variables.</summary>
         [Fact]
         public void AnswersModbusRequestsFromTheRuntimeVariables()
         {
@@ -183,7 +183,7 @@ namespace RALROVO.Tests.CommServer
             }
         }
 
-        /// <summary>Job 3: a broken or missing config is reported and the program ends normally.</summary>
+        /// <summary>A broken or missing config is reported and the program ends normally.</summary>
         [Theory]
         [InlineData("<communicationServerConfig")]
         [InlineData(null)]

@@ -37,7 +37,7 @@ namespace RALROVO.Tests.Core
             Assert.False(JPathFactory.TryParse("a.b".AsSpan(), out JPathTokenBase[] _, out BitStack64 _));
         }
 
-        // issue 58: an empty or cut-off path is refused, not thrown out of TryParse.
+        // An empty or cut-off path is refused, not thrown out of TryParse.
         [Fact]
         public void Truncated_path_is_refused()
         {
@@ -45,7 +45,7 @@ namespace RALROVO.Tests.Core
                 Assert.False(JPathFactory.TryParse(path.AsSpan(), out JPathTokenBase[] _, out BitStack64 _), path);
         }
 
-        // issue 58: "$..a.b.c..d" needs b and c as a's child and grandchild; a.b.b.c.d has not.
+        // "$..a.b.c..d" needs b and c as a's child and grandchild; a.b.b.c.d has not.
         [Fact]
         public void Fixed_step_between_recursive_steps_skips_no_node()
         {
@@ -62,7 +62,7 @@ namespace RALROVO.Tests.Core
             Assert.False(JPathRunner.EvaluateJPath(tokens, recursive, stack, doc));
         }
 
-        // issue 58: each side of '||' counts, and the term closing an '&&' run is not an '||' branch of its own.
+        // Each side of '||' counts, and the term closing an '&&' run is not an '||' branch of its own.
         [Fact]
         public void Filter_keeps_every_or_branch()
         {
@@ -80,7 +80,7 @@ namespace RALROVO.Tests.Core
             Assert.False(Filter("$[?(@.a && @.b || @.c)]"));
         }
 
-        // issue 58: names compared with escapes on either side (an escaped backslash, a surrogate pair read backwards).
+        // Names compared with escapes on either side (an escaped backslash, a surrogate pair read backwards).
         [Fact]
         public void Escaped_text_compares_equal_to_its_plain_form()
         {

@@ -17,7 +17,6 @@ namespace RALROVO.Tests.Core
     {
         static readonly string ShellDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../301_RALROVO/bin/Debug/net48"));
 
-        // issue 62
         [Fact]
         public void Serializers_start_beside_an_assembly_whose_types_do_not_all_load()
         {

@@ -16,7 +16,7 @@ namespace RALROVO.Tests.Core
             return doc;
         }
 
-        // issue 62: attributes whose token id is 0x40 or above, the values sharing a string-table
+        // Attributes whose token id is 0x40 or above, the values sharing a string-table
         // entry that holds a markup character
         [Fact]
         public void A_written_document_loads_back_with_its_attributes()

@@ -82,7 +82,7 @@ namespace RALROVO.Tests.DbServer
             Assert.Equal(new[] { "login alice", "/api/get/tokensInfo t-1 t-1" }, seen);
         }
 
-        // issue 62: 350's DS3 domain client asked for another token's info looks that token up, not its own credentials'.
+        // 350's DS3 domain client asked for another token's info looks that token up, not its own credentials'.
         [Fact]
         public async Task Domain_client_reads_the_info_of_the_token_asked_for()
         {
@@ -117,7 +117,7 @@ namespace RALROVO.Tests.DbServer
             Assert.Equal("bob", info.Login);
         }
 
-        // issue 58: a token cache made without options (its constructor allows it) asks the service on a miss.
+        // A token cache made without options (its constructor allows it) asks the service on a miss.
         [Fact]
         public async Task Token_cache_without_options_looks_a_missing_token_up()
         {

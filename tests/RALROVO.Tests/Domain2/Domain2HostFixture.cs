@@ -17,7 +17,7 @@ using RALROVO.Domain2.Shared.RemoteData;
 namespace RALROVO.Tests.Domain2
 {
     /// <summary>
-    /// issue 29: the ASP.NET Core Domain2 server (406's Program) started as README.d/h29.md says, on the
+    /// The ASP.NET Core Domain2 server (406's Program) started as its README row says, on the
     /// MariaDB .ci/run starts (127.0.0.1:3307, the database made anew from 366's schema.sql by .ci/mariadb).
     /// When nothing answers on 3307 the fixture runs .ci/mariadb itself if mariadbd is installed; with no
     /// MariaDB at all it is not Available and the tests return at once, saying why. The server's mail goes to

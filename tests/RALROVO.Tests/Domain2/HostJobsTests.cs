@@ -20,7 +20,7 @@ using static RALROVO.Tests.Domain2.Domain2HostFixture;
 namespace RALROVO.Tests.Domain2
 {
     /// <summary>
-    /// issue 29: the jobs of the ASP.NET Core Domain2 server (406 on 410, 267, 366, 384, 395/338/349/429),
+    /// The jobs of the ASP.NET Core Domain2 server (406 on 410, 267, 366, 384, 395/338/349/429),
     /// started as its Program with the shipped schema, through its own client (259).
     /// </summary>
     [Collection("DomainClient")]
@@ -81,7 +81,7 @@ namespace RALROVO.Tests.Domain2
                 var info = c.GetTokenInfoAsync(new GetTokenInfoRequest { AppId = AppId, Token = auth.Token, ForeignToken = auth.Token }).Result;
                 Assert.Equal((uint)DomainExceptionType.OK, Result(info));
                 Assert.Equal("admin", info.GetUserBaseInfo().UserInfoBaseData.Login);
-                // issue 58: the last login read back is the sign-in time, not the store write's due time
+                // The last login read back is the sign-in time, not the store write's due time
                 var me = c.GetUserFullInfoAsync(new GetUserFullInfoRequest { AppId = AppId, Token = auth.Token, Domain = SystemDomain, Guid = info.GetUserBaseInfo().Guid, IncludingAuthInfo = true }).Result;
                 Assert.True(Assert.Single(me.GetUserInfoFull()).AuthInfo.Single(a => a.Type == AuthInfo.AuthInfoKeys_Type.USR_PWD).LastLogin <= DateTime.UtcNow);
                 Assert.Contains(auth.Token, Query("select Token from t_token"));
@@ -146,7 +146,7 @@ namespace RALROVO.Tests.Domain2
                 var ug = new SetGroupRequest { AppId = AppId, Token = t, OperType = 1, Domain = dom, Guid = grp.Guid };
                 ug.SetGroupInfo(new GroupInfo { Guid = grp.Guid, GroupDetail = new GroupDetail { Guid = grp.Guid, Name = "PlantOperators" } });
                 Assert.Equal((uint)DomainExceptionType.OK, Result(c.SetGroupAsync(ug).Result));
-                // issue 58: the change is recorded under the group's own id
+                // The change is recorded under the group's own id
                 Assert.True(c.GetIsChangeAsync(new GetIsChangeRequest { AppId = AppId, Token = t, From = beforeUpdate, DomainId = dom, GroupId = grp.Guid }).Result.IsChange);
                 Assert.Equal(new[] { "PlantOperators" }, Query("select Name from t_group where Guid = @g", Arg("@g", grp.Guid.Value.ToByteArray())));
 
@@ -278,7 +278,7 @@ namespace RALROVO.Tests.Domain2
             if (Skipped()) return;
             mHost.Check(() =>
             {
-                // issue 60: the second item has no key, so the request fails, and the first item's change is undone with it
+                // The second item has no key, so the request fails, and the first item's change is undone with it
                 var req = new SetSystemLimitsRequest { AppId = AppId, Token = mHost.Token("admin", "admin", "system") };
                 req.SetSystemimitation(new[] { new SystemLimitation { Key = SystemLimitation.SystemLimitationKeys_Key.Domains, Value = "5" }, new SystemLimitation { Value = "7" } });
                 Assert.NotEqual((uint)DomainExceptionType.OK, Result(mHost.Client.SetSystemLimitsAsync(req).Result));
@@ -292,7 +292,7 @@ namespace RALROVO.Tests.Domain2
             if (Skipped()) return;
             mHost.Check(() =>
             {
-                // issue 62: the enable list names a permission that does not exist, the disable list a valid one
+                // The enable list names a permission that does not exist, the disable list a valid one
                 var t = mHost.Token("admin", "admin", "system");
                 Assert.Equal((uint)DomainExceptionType.OK, Result(NewUser(t, SystemDomain, "ida", "ida-pw1")));
                 var ida = User(t, SystemDomain, "ida");
@@ -313,7 +313,7 @@ namespace RALROVO.Tests.Domain2
             if (Skipped()) return;
             mHost.Check(() =>
             {
-                // issue 66: the chip's credential is found by a query with no user
+                // The chip's credential is found by a query with no user
                 var t = mHost.Token("admin", "admin", "system");
                 var req = new SetUserRequest { AppId = AppId, Token = t, OperType = 0, Domain = SystemDomain };
                 req.SetUserInfo(new UserInfoFull

@@ -25,7 +25,7 @@ namespace RALROVO.Tests.Drivers
             return reader;
         }
 
-        // issue 62: a value too big for one message goes as the file /var/direct; a chunk whose reply
+        // A value too big for one message goes as the file /var/direct; a chunk whose reply
         // times out is sent again from the same offset, so the file arrives whole
         [Fact]
         public void A_value_sent_as_a_file_resends_the_chunk_whose_reply_timed_out()

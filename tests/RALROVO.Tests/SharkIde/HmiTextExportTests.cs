@@ -13,7 +13,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// Job 1 (HMI text panel exported through the export command): the command deploys the terminal, whose display
+    /// HMI text panel exported through the export command: the command deploys the terminal, whose display
     /// exporter (346's GraphicalTextTaskBundleExporter) marks its parameters as a text export and runs 357's page
     /// steps; 346's text-page steps join them under the same task ids, and a text page's model is the LCD menu
     /// CreateExportMenu builds from its template's entries, which the page writer writes with 399's writer. Under

@@ -9,7 +9,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// issue 66: the UPLC internal bus's two protocols (417) name each other as co-protocols; whichever Key is
+    /// The UPLC internal bus's two protocols (417) name each other as co-protocols; whichever Key is
     /// read first, the other's list holds its partner, not null. Run in a fresh domain based in the shell's folder
     /// (the module refers to WPF), so the link protocol's Key is the first one read.
     /// </summary>

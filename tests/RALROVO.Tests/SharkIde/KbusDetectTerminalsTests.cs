@@ -10,7 +10,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// Hardware configuration (issue 31, job 6): the K-bus module's terminal detection (368's DetectTerminals) lists
+    /// Hardware configuration: the K-bus module's terminal detection (368's DetectTerminals) lists
     /// the terminals a controller reports on its bus from the driver's versioned reply and marks those the project
     /// has not configured at their position (a project terminal of no given series matches any). Run in a domain
     /// based in the shell's folder, where the IDE loads the module from (it refers to WPF, which Mono lacks; the

@@ -11,7 +11,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// Hardware configuration (issue 31, job 6): the platforms a controller is attached to. Each platform module's
+    /// Hardware configuration: the platforms a controller is attached to. Each platform module's
     /// ResourcePlatforms (375) read their capabilities from the module's embedded HWCapabilities resource; only those
     /// that load are Valid and found by PlatformsManager, which the attach wizard and every platform lookup use; the
     /// terminal platforms read theirs alike (HWTerminalCapabilities). The ten platform modules are those the shell's

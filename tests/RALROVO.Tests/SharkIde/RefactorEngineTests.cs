@@ -16,7 +16,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// The refactoring module 283 (job 7: the Refactor command's logic is its refactoring bundle; Make Initial Value
+    /// The refactoring module 283 (the Refactor command's logic is its refactoring bundle; Make Initial Value
     /// and the FBD editor write values through its initial-value rule). Run in a domain based in the shell's folder,
     /// where the IDE loads the module from (it and AppCore refer to WPF, which Mono lacks; what runs here needs none
     /// of it): AppCore's task manager gets the module's tasks and bundle as the base module registers its exports.

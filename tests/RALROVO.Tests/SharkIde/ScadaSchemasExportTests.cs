@@ -13,7 +13,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// The SCADA export (issue 31, job 7; 156): the schemas configuration the export writes for a terminal's SCADA
+    /// The SCADA export (156): the schemas configuration the export writes for a terminal's SCADA
     /// project (one schema a page in the project's "schema_group", the group's default rights by the terminal's
     /// setting, written as ExportSchemasConfig writes it) is read back by the SCADA server's schema module (325's
     /// ProjectSchemas, as its schemas cache reads schemas.config). The writer runs in a domain based in the shell's

@@ -8,7 +8,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
-    /// Job 1, ST editing with completion (337): on a key the editor's completion source (KeywordsAndWordsCompletion)
+    /// ST editing with completion (337): on a key the editor's completion source (KeywordsAndWordsCompletion)
     /// recompiles the code unit into its project's build results (Compiler.Recompile, with the parameters it passes),
     /// takes the innermost node at the caret (StDocument.FindNodeByOffset) and lists the members of the scopes that
     /// node sees (GetIntroducingScopes: in code the program's block and namespaces, after "x." the type of x). The

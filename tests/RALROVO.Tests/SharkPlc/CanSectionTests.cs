@@ -11,7 +11,7 @@ namespace RALROVO.Tests.SharkPlc
 {
     public class CanSectionTests
     {
-        // Issue 31 (job 6, the CAN server of the hardware module 149): a CAN channel as 149's deploy builds it (one
+        // A CAN channel as 149's deploy builds it (one
         // endpoint on the channel's port and bit rate, a CAN server with a FenteVo device) is written with its port,
         // bit rate and redundancy fields, and the server's device reads back as written.
         [Fact]

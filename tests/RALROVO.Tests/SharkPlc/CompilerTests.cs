@@ -20,7 +20,7 @@ namespace RALROVO.Tests.SharkPlc
 
         private static string Lines(params string[] lines) => string.Join(Environment.NewLine + "\t", lines);
 
-        // Job 1: a program with variables, assignments, IF, WHILE and a function-block call compiles
+        // A program with variables, assignments, IF, WHILE and a function-block call compiles
         // to sasm; the lines are the generators' own (a store, the operators in precedence order, the
         // loop's test, the block's call, the duration literal's value).
         [Fact]
@@ -59,7 +59,7 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Contains("var $Main$.$Counter$.$period$: $base$.$time$ =36000300000", sasm);
         }
 
-        // Job 2: an undeclared name and a type mismatch are reported with their lines, and no sasm is
+        // An undeclared name and a type mismatch are reported with their lines, and no sasm is
         // written.
         [Fact]
         public void UndeclaredNameAndTypeMismatchAreReported()
@@ -75,7 +75,7 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Equal(string.Empty, sasm);
         }
 
-        // Job 3: a malformed literal is the lexer's error, with its line.
+        // A malformed literal is the lexer's error, with its line.
         [Fact]
         public void MalformedLiteralIsTheLexersError()
         {

@@ -9,7 +9,7 @@ namespace RALROVO.Tests.SharkPlc
 {
     public class ExecutableImageTests
     {
-        // Job 2: an image written by 236's writer is read back (its VM image by 257's parser) and
+        // An image written by 236's writer is read back (its VM image by 257's parser) and
         // printed as text and as ST.
         [Fact]
         public void ImageWrittenIsReadBackAndPrinted()

@@ -9,7 +9,7 @@ namespace RALROVO.Tests.SharkPlc
 {
     public class FentevoMtuSectionTests
     {
-        // Issue 31 (job 6, the FenteVo hardware module 151): an MTU CAN client section as 151's deploy builds it (the
+        // An MTU CAN client section as 151's deploy builds it (the
         // protocol's master address, the device's address and management frame period/timeout, a read group on a CAN id
         // and mux with an array data point and its 8-byte order) is written with its own fields first, and the section's
         // reader (its group and variable address factories) reads it back to the section's end.

@@ -15,7 +15,7 @@ using Xunit;
 namespace RALROVO.Tests.SharkPlc
 {
     /// <summary>
-    /// Job 4: the net-driver server made as its host makes it serves on loopback; a PLC uploads an
+    /// The net-driver server made as its host makes it serves on loopback; a PLC uploads an
     /// executable image naming SollaRix devices over the signaling channel and reads a group over
     /// the data channel; the driver reads the value from a stand-in device (an HTTP server on
     /// loopback answering with the device's encrypted JSON), and a device that does not answer

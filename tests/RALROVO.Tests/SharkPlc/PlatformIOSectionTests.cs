@@ -10,7 +10,7 @@ namespace RALROVO.Tests.SharkPlc
 {
     public class PlatformIOSectionTests
     {
-        // Issue 31 (job 6, the PlatformIO hardware of module 404): a group as 404's deploy makes it (an I2C register of
+        // A group as 404's deploy makes it (an I2C register of
         // its device, read with a status bit) is written with its device's index in the section, its register and
         // length, and the status bit only while a polarity is set.
         [Fact]

@@ -17,7 +17,7 @@ using static RALROVO.Tests.SharkPlc.NetDriverServerTests;
 namespace RALROVO.Tests.SharkPlc
 {
     /// <summary>
-    /// Job 4 with the text-parser driver over TCP: the net-driver server made as its host makes it
+    /// With the text-parser driver over TCP: the net-driver server made as its host makes it
     /// runs an image naming a web text-parser device; the driver asks the device (an HTTP server on
     /// loopback) for its page and reads the value the group's regular expression finds in it; a
     /// device that does not answer is reported with an internal error, as the driver's code says, a

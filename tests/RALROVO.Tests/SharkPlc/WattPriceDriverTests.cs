@@ -160,7 +160,7 @@ namespace RALROVO.Tests.SharkPlc
         }
 
         /// <summary>
-        /// Job 1: the day's ENTSO-E prices (asked with the token in its header, A44 for the area) land in the PLC
+        /// The day's ENTSO-E prices (asked with the token in its header, A44 for the area) land in the PLC
         /// variables: the average in "price", quarter-hour k's price in element k of "prices", the elements past the
         /// day's quarter-hours left at 0.
         /// </summary>
@@ -200,7 +200,7 @@ namespace RALROVO.Tests.SharkPlc
         }
 
         /// <summary>
-        /// Job 2: a 401, a 429 and an ENTSO-E "No matching data" acknowledgement (200) each make the group read
+        /// A 401, a 429 and an ENTSO-E "No matching data" acknowledgement (200) each make the group read
         /// answer RemoteDataProcessingError, with no value in it; the error holds the service back, so a second read
         /// asks the peer nothing more.
         /// </summary>
@@ -240,7 +240,7 @@ namespace RALROVO.Tests.SharkPlc
         }
 
         /// <summary>
-        /// Job 3: through the OTE SOAP service the driver asks the loopback peer for the day's quarter-hour prices
+        /// Through the OTE SOAP service the driver asks the loopback peer for the day's quarter-hour prices
         /// (GetDamPricePeriodE for today's Prague date, PT15M, periods 1 to 100). Mono's WCF client hands a
         /// Task-returning operation's reply back as no task at all, so the driver logs the failure and the group read
         /// answers RemoteDataProcessingError with no price in it (README: the rest is followed through the code).

@@ -35,15 +35,15 @@ namespace RALROVO.Tests.Sscp
             public readonly Dictionary<uint, byte[]> Variables = new Dictionary<uint, byte[]>();
             public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
             public bool CorruptChunks;
-            /// <summary>issue 62: this many file chunks sent to the peer get no reply (as if lost on the line).</summary>
+            /// <summary>This many file chunks sent to the peer get no reply (as if lost on the line).</summary>
             public int DropChunkReplies;
             /// <summary>System commands received (command, parameter byte); accepting takes AcceptTime.</summary>
             public readonly List<Tuple<SystemCommand, byte>> SystemCommands = new List<Tuple<SystemCommand, byte>>();
             public TimeSpan AcceptTime;
-            /// <summary>issue 32: the answer to a device-driver command (channel id, the driver's frame); the frames received.</summary>
+            /// <summary>The answer to a device-driver command (channel id, the driver's frame); the frames received.</summary>
             public Func<uint, byte[], byte[]> DriverCommand = (channel, frame) => new byte[0];
             public readonly List<Tuple<uint, byte[]>> DriverCommands = new List<Tuple<uint, byte[]>>();
-            /// <summary>issue 31: the identification GetBasicInfo answers, and the clock setups received (command, ticks).</summary>
+            /// <summary>The identification GetBasicInfo answers, and the clock setups received (command, ticks).</summary>
             public long SerialNumber = 0x1122334455667788;
             public readonly List<Tuple<TimeSetupCommand, long>> TimeSetups = new List<Tuple<TimeSetupCommand, long>>();
             /// <summary>The history records by history uid, in time order, and the history requests answered.</summary>
@@ -287,7 +287,7 @@ namespace RALROVO.Tests.Sscp
             }
         }
 
-        // issue 27, job 4: the deploy's last step (340 DeployTask.UploadImageImpl) after uploading /sys/sexm: the
+        // The deploy's last step (340 DeployTask.UploadImageImpl) after uploading /sys/sexm: the
         // system command's longer timeout, then AcceptNewImageV3 with its flags in the parameter byte
         [Fact]
         public void Uploaded_image_is_accepted_with_the_flags_within_the_system_command_timeout()
@@ -314,7 +314,7 @@ namespace RALROVO.Tests.Sscp
             }
         }
 
-        // issue 31, job 5: the requests the HW tools' controller operations (375's tasks behind the commands) send:
+        // The requests the HW tools' controller operations (375's tasks behind the commands) send:
         // the controller's identification, its clock, a reboot without retain data (cold), the factory reset and a
         // file removed (the certificate store's delete), each reaching the peer as its SSCP request
         [Fact]
@@ -346,7 +346,7 @@ namespace RALROVO.Tests.Sscp
             }
         }
 
-        // issue 31, job 4: the history download (330's DownloadHistoryImpl) reads a probe's history over the chosen time
+        // The history download (330's DownloadHistoryImpl) reads a probe's history over the chosen time
         // range from the controller, request after request from the newest time read until the device has no more
         [Fact]
         public void History_over_a_time_range_comes_in_pieces_each_value_once()
