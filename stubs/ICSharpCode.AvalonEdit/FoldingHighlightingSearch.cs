@@ -148,7 +148,7 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 		public FontStyle? FontStyle { get; set; }
 		public HighlightingBrush Foreground { get; set; }
 		public HighlightingBrush Background { get; set; }
-		// issue 17: 424's template editors copy a named colour, change the copy and freeze it
+		// 424's template editors copy a named colour, change the copy and freeze it
 		public bool IsFrozen { get; private set; }
 		public HighlightingColor Clone()
 		{

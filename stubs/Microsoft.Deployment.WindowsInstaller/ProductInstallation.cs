@@ -1,5 +1,5 @@
 // Stand-in for the Windows Installer DTF (Microsoft.Deployment.WindowsInstaller): the installed-product
-// query the SharkPLC IDE launcher (252) and the solution module (419) call (issue 17): the products
+// query the SharkPLC IDE launcher (252) and the solution module (419) call: the products
 // msi.dll lists (MsiEnumProducts) with their name, version and install location (MsiGetProductInfo).
 // msi.dll is Windows-only: here the enumeration ends in DllNotFoundException.
 using System;
