@@ -89,7 +89,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Mastervolt
 			{
 				//Notes:
 				//
-				//Issue#1 : If the UpdateItem() failed once due to some comm errors, we try
+				//If the UpdateItem() failed once due to some comm errors, we try
 				// a round with GetRelatedItems(). This may select items of same bundle or same
 				// device.
 				//Solution:

@@ -1,4 +1,4 @@
-// issue 31: namespaces the cloud access module's files import and no part declares (declared empty here: an
+// Namespaces the cloud access module's files import and no part declares (declared empty here: an
 // empty namespace of another assembly is not seen).
 namespace RALROVO.ApplicationModel.Presentation.DataManagement { }
 namespace RALROVO.ApplicationModel.Utility { }

@@ -1,4 +1,4 @@
-// issue 31: namespaces the FenteVo module's files import and no part it references declares (declared empty here:
+// Namespaces the FenteVo module's files import and no part it references declares (declared empty here:
 // an empty namespace of another assembly is not seen).
 namespace RALROVO.ApplicationModel.Controls.Document { }
 namespace RALROVO.ApplicationModel.Infrastructure.Document.Composite { }

@@ -1,4 +1,4 @@
-// issue 18: namespaces the SCADA export/import module's files import and no part declares (declared empty here: an
+// Namespaces the SCADA export/import module's files import and no part declares (declared empty here: an
 // empty namespace of another assembly is not seen).
 namespace CommunicationProtocolManager.Exceptions { }
 namespace CommunicationProtocolManager.Services { }

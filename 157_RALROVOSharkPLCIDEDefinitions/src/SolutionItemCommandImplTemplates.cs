@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
 	/// <summary>
-	/// issue 31: the HTML templates the Export I/O/L and Export enum states commands fill (written from
+	/// The HTML templates the Export I/O/L and Export enum states commands fill (written from
 	/// SolutionItemCommandImpl, their only caller; the file holds the template classes but not this one). Each
 	/// table is a fragment: the I/O/L export writes its three tables one after another into one file. The first
 	/// column spans the header row and one row per item (%count1%); the header names the count (%count%).

@@ -71,7 +71,7 @@ namespace RALROVO.SCADA.Shared.Data
         }
 
         /// <summary>
-        /// The newer properties' form (issue 30): both fields are taken as above; with
+        /// The newer properties' form: both fields are taken as above; with
         /// <paramref name="timeStampIsChange"/> false a new time stamp alone does not count as a change
         /// (the property's value or quality must differ).
         /// </summary>

@@ -11,7 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Views
   public partial class CloudAccessChannelsDialog
   {
     /// <summary>
-    /// issue 31 (this half of the dialog never came; written from its members): one view a channel given, in their
+    /// (this half of the dialog never came; written from its members): one view a channel given, in their
     /// order (OrderIndex 0, 1, …); a channel added or removed, or a field of one changed, rebuilds the result
     /// (UpdateResult); the list's commands as InitializeCommands gives them.
     /// </summary>

@@ -12,7 +12,7 @@ using RALROVO.SharkPLC.IDE.Views.Dialog;
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
     /// <summary>
-    /// issue 31: written from its callers (155's and 396's create and search commands) and the dialogs of 155: the
+    /// Written from its callers (155's and 396's create and search commands) and the dialogs of 155: the
     /// wizards that find SMA Net devices on a channel and add them to it. Create: the serial number, the device read
     /// (address, type, its variables), what was found. Search: the search settings, the search, the devices found,
     /// those marked for import added. A device is added with its address, serial number and type, named by the naming

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
     /// <summary>
-    /// How a SCADA analog output gadget sets its value (issue 18: never came; written from its callers:
+    /// How a SCADA analog output gadget sets its value (never came; written from its callers:
     /// the data point gadget's and the variable metadata's AnalogOutputType property, PlusMinusInit by
     /// default, and the data point storage's matching).
     /// </summary>

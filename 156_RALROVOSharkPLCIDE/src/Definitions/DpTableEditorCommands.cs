@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         /// <summary>
         /// Selects the row a validation result names (its line and column); the go-to of a result looks it up in the
-        /// editor's commands (issue 31: declared from that caller; the editor offers no such command yet).
+        /// editor's commands (declared from that caller; the editor offers no such command yet).
         /// </summary>
         public static readonly IUI.RoutedCommand ChangeSelectedVariableFromResults = new IUI.RoutedCommand(
             "RALROVO.SharkPLC.IDE.Definitions.SCADA.DpTableTemplate.ChangeSelectedVariableFromResults",

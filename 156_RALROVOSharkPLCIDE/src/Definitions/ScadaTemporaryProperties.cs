@@ -403,7 +403,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             if (!(variableModel.Type as RALROVO.SharkPLC.Compiler.STLib.Type is { } variableType))
                 return emptyResult;
 
-            // pokud se nepodarilo ziskat typovy deskriptor, viz issue 34240, tak se nic nenastavuje, 
+            // pokud se nepodarilo ziskat typovy deskriptor, tak se nic nenastavuje, 
             // tady se pouze zrusi export import tpg / alarmu na scade
             if (!StTypeDescriptorManager.Current.TryGetDescriptor<IStTypeTpgDescriptor>(variableType, out var typeTpgDescriptor))
                 return emptyResult;

@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 
         /// <summary>
         /// One row for each history profile the solution's terminals hold (the history profiles cache), the given
-        /// ones assigned; each assignment change rebuilds the result (issue 31: written from the dialog's members, its
+        /// ones assigned; each assignment change rebuilds the result (written from the dialog's members, its
         /// factory calls it). The controller is the one the profiles are assigned to.
         /// </summary>
         AssignHistoryProfilesDialog(IEnumerable<Guid> historyProfileIds, ItemReference plcReference)

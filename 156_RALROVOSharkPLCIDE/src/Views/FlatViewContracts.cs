@@ -1,4 +1,4 @@
-// issue 31: the contracts of the flat (tree-as-list) views the data point table editor is built on, written from
+// The contracts of the flat (tree-as-list) views the data point table editor is built on, written from
 // their callers: FlatViewRootBase walks its item views through IFlatViewItemBase, and an item view reaches its root's
 // selection tracker through ISelectionContextTracker.
 using RALROVO.ApplicationModel;

@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 
         /// <summary>
         /// One row for each given profile in its order; a row's changes, and each row added or removed, rebuild the
-        /// result (issue 31: written from the dialog's members, its factory calls it). New profiles' root key is the
+        /// result (written from the dialog's members, its factory calls it). New profiles' root key is the
         /// project id.
         /// </summary>
         private HistoryProfilesDialog(IEnumerable<HistoryProfileParameters> historyProfiles, Guid projectId)

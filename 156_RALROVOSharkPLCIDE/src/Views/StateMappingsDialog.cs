@@ -66,7 +66,7 @@ namespace RALROVO.SharkPLC.IDE.Views
 
         /// <summary>
         /// One row for each given mapping in its order; a row's changes, and each row added or removed, rebuild the
-        /// result (issue 31: written from the dialog's members, its factory calls it).
+        /// result (written from the dialog's members, its factory calls it).
         /// </summary>
         private StateMappingsDialog(StateMappings source)
         {

@@ -82,7 +82,7 @@ namespace RALROVO.SharkPLC.IDE.Views
         private BarGraphLimitsDialog() { }
 
         /// <summary>
-        /// issue 32 (written from its caller, the bar graph's property-grid rule, as the gauge segments'
+        /// (written from its caller, the bar graph's property-grid rule, as the gauge segments'
         /// dialog): a view per limit of <paramref name="barGraphLimits"/> (none when null); each view's
         /// changes, and added and removed views, update the result.
         /// </summary>

@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Views
         }
 
         /// <summary>
-        /// issue 32 (written from its caller, the gauge's property-grid rule, as 282's state-mapping dialog
+        /// (written from its caller, the gauge's property-grid rule, as 282's state-mapping dialog
         /// builds its list): a view per segment of <paramref name="gaugeSegments"/> (none when null); each
         /// view's changes, and added and removed views, update the result.
         /// </summary>

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31: the task names this module's steps take (Task.&lt;group&gt;.&lt;step&gt;), the keys of the HW tools'
+    /// The task names this module's steps take (Task.&lt;group&gt;.&lt;step&gt;), the keys of the HW tools'
     /// tasks they follow. Internal to the module: a public class Task here would hide System.Threading.Tasks.Task
     /// from the modules that import this namespace.
     /// </summary>

@@ -100,7 +100,7 @@ public class MtuCanSection : ClientDriverSection
 		base.ReadContent(br, sectionLength, strippedImage);
 	}
 
-	// issue 31: the readers' address factories (the section writes no devices, only its groups; a variable's byte order
+	// The readers' address factories (the section writes no devices, only its groups; a variable's byte order
 	// is the 8 bytes 424's TransformByteOrder gives)
 	public override DeviceAddress CreateDeviceAddress() => throw new System.NotSupportedException();
 

@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel {
         }
 
         /// <summary>
-        /// issue 31 (written from its caller; the controller-parameters task, 375's GetControllerParametersTask, has no
+        /// (written from its caller; the controller-parameters task, 375's GetControllerParametersTask, has no
         /// reader of a url element): the node's first url (urls/url, as WBXmlDocument.CreateUrlNode writes it:
         /// protocol, host, port, path, username) as a Uri with its protocol and user name, its timeout attribute (0
         /// without) and whether the protocol is a secured one (ending in "s"); the default uri where the node has no

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31: the deploy task ids the FenteVo module's setup-image tasks name, written from their callers: the
+    /// The deploy task ids the FenteVo module's setup-image tasks name, written from their callers: the
     /// build engine's (340) steps. The servers' step, which runs after every SetupImage task, is SetupImage2.
     /// </summary>
     internal static class TaskLabels

@@ -116,7 +116,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
 		public static readonly Protocol Key = new SmaNetProtocol();
 
 		/// <summary>
-		/// issue 31: the operation-class flags of a group's write command (written from its caller, the SMA Net
+		/// The operation-class flags of a group's write command (written from its caller, the SMA Net
 		/// deploy, which ORs the write PQ type into their low byte): the value chosen puts the class in the high byte.
 		/// </summary>
 		public enum SmaNetOperationClassConfigKey : ushort

@@ -1,4 +1,4 @@
-// issue 31: the SCADA deploy platform's validator as the export tasks call it (ScadaExport.GraphicalSchemas: the data
+// The SCADA deploy platform's validator as the export tasks call it (ScadaExport.GraphicalSchemas: the data
 // model before the export, each graphical schema's data model and export model); DefaultScadaValidator implements it.
 using RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor;
 using RALROVO.SharkPLC.IDE.Definitions.Task;

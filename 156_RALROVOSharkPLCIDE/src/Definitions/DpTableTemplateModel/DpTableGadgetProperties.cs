@@ -243,7 +243,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
 		#region TemporaryProperties
 
 		/// <summary>
-		/// issue 31: a gadget's lifetime mark in a data point import (DataPointStorage clears it on a gadget the import
+		/// A gadget's lifetime mark in a data point import (DataPointStorage clears it on a gadget the import
 		/// meets again); not saved.
 		/// </summary>
 		[ItemDefinitionAttribute]

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
 {
     /// <summary>
-    /// The type keys of the data point table's gadgets (issue 18: never came; written from its caller,
+    /// The type keys of the data point table's gadgets (never came; written from its caller,
     /// the gadget validators' constraints): the ids the gadgets are defined under ("dp_…", as the
     /// gadget properties and the data point storage name them).
     /// </summary>

@@ -51,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         public static readonly PropertyDefinitionBase<DpTableTemplate> ParentTemplate =
             PropertyDefinitions.DefineSimple<DpTableTemplate>("ExportImport.Scada.Item.ParentTemplate", null, null, PropertyFlags.Transient);
 
-        // issue 31: the data point's gadget (its type and SCADA settings), the id its validation errors carry and its
+        // The data point's gadget (its type and SCADA settings), the id its validation errors carry and its
         // type's definition, as the table's helpers, id generators, deploy platform and exports use them
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
         public UndoableCollection<DpTableItem> Items { get { return m_Items; } private set { m_Items = value; } }
 
         /// <summary>
-        /// issue 31: clears the error and warning marks the last deploy validation left on the data points (a build's
+        /// Clears the error and warning marks the last deploy validation left on the data points (a build's
         /// start calls it, BuildEventsHandlers.Scada).
         /// </summary>
         public void ClearErrorsAndWarnings()

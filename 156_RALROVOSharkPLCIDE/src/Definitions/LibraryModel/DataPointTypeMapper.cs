@@ -79,7 +79,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
             return DataPointType.NotSet;
         }
 
-        // issue 31: the default gadget (data point table row type) of a linked object, a variable type and an image's
+        // The default gadget (data point table row type) of a linked object, a variable type and an image's
         // type section, as the SCADA temporary properties and the table's helpers ask for it: the data point kind
         // above, as its input gadget
 

@@ -113,7 +113,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             PropertyDefinitions.DefineAggregable("SCADATerminalProperties.DeviceTemplate", (TemplateExportInfo)null);
     
         /// <summary>
-        /// issue 31: the data point table and the graphical schema exported to the terminal's SCADA project (the
+        /// The data point table and the graphical schema exported to the terminal's SCADA project (the
         /// deploy exporter and the schema export read them, removing a template clears them), as the device template.
         /// </summary>
         [ItemDefinition]

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {
     /// <summary>
-    /// What change of a value a history profile with hysteresis records (issue 18: never came; written
+    /// What change of a value a history profile with hysteresis records (never came; written
     /// from its callers: the history profile's Hysteresis property, AnyChange by default, and its display names).
     /// </summary>
     public enum HysteresisTrigger

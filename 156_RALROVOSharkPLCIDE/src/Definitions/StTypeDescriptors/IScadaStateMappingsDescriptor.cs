@@ -3,7 +3,7 @@ using RALROVO.SharkPLC.IDE.Definitions.LibraryModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 {
     /// <summary>
-    /// A type descriptor giving the SCADA state mappings a variable of its type starts with (issue 18:
+    /// A type descriptor giving the SCADA state mappings a variable of its type starts with (
     /// never came; written from its callers, the data point gadgets' default values and the SCADA
     /// temporary properties, and its implementers, the bool/alarm/alarm point descriptors).
     /// </summary>

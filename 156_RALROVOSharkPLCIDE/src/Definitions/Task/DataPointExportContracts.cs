@@ -1,4 +1,4 @@
-// issue 31: names the SCADA export's data-point parameters use and no part declares, written from their callers.
+// Names the SCADA export's data-point parameters use and no part declares, written from their callers.
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel;
 

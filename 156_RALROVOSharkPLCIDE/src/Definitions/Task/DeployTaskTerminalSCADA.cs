@@ -9,7 +9,7 @@ using RALROVO.SCADA.Shared.Authorization;
 namespace RALROVO.SharkPLC.IDE.Definitions.Task
 {
 	/// <summary>
-	/// issue 31: written from its callers (the SCADA schema export's default rights of a project's schema group):
+	/// Written from its callers (the SCADA schema export's default rights of a project's schema group):
 	/// the group is tagged with its permission assignments as the SCADA server reads them.
 	/// </summary>
 	internal static class DeployTaskTerminalSCADA

@@ -1,4 +1,4 @@
-// issue 31: the SCADA deploy bundle, written from its callers: DefaultScadaExporter builds ScadaExportTask.Bundle from
+// The SCADA deploy bundle, written from its callers: DefaultScadaExporter builds ScadaExportTask.Bundle from
 // the bundle parameters alone and waits for it; ScadaExportTaskMetadata names its start task ExportScadaStart; the
 // graphical-schemas half (ScadaExportTaskGraphicalSchemas.RegisterScadaPartsImpl) runs after RegisterConnections and
 // InitExportDirectory and reads what they set: the registered connections, the export working directory and the SCADA

@@ -305,7 +305,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
         #endregion Creation
 
         /// <summary>
-        /// issue 31: written from its caller (the SCADA task parameters): the controller's history probe of the
+        /// Written from its caller (the SCADA task parameters): the controller's history probe of the
         /// variable at the offset and the history definition its executable image keeps for it, matched by the
         /// variable's full name; false when the item has no environment or either is missing.
         /// </summary>

@@ -331,7 +331,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Task
 			return plcEnv;
 		}
 
-		/// <summary>issue 31: the environment already made for the controller, or null.</summary>
+		/// <summary>The environment already made for the controller, or null.</summary>
 		internal PlcEnvironmentItem TryGetPlcEnvironment(Document.Item plc)
 		{
 			return m_Mapping.TryGetValue(plc, out var plcEnv) ? plcEnv : null;

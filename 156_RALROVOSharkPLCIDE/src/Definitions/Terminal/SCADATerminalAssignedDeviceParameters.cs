@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 );
 
         /// <summary>
-        /// The period the SCADA reads the device's SSCP read groups at (issue 31: declared from its validator, which
+        /// The period the SCADA reads the device's SSCP read groups at (declared from its validator, which
         /// refuses a zero period; the default is chosen).
         /// </summary>
         [ItemDefinition]
@@ -94,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 );
     
         /// <summary>
-        /// issue 31: the history profile the assigned controller's saved variables are logged with (the history
+        /// The history profile the assigned controller's saved variables are logged with (the history
         /// profiles cache lists it as the controller's profile).
         /// </summary>
         [ItemDefinition]

@@ -135,7 +135,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
                 PropertyFlags.Serializable                                          // Property flags.
                 );
     
-        // issue 31: the SCADA project's domain and default schema rights (the schema export sets its groups' rights
+        // The SCADA project's domain and default schema rights (the schema export sets its groups' rights
         // from them) and the terminal's own history profiles (the history profiles cache lists them)
 
         [ItemDefinition]

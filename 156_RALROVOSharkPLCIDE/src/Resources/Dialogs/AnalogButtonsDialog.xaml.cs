@@ -44,7 +44,7 @@ public partial class AnalogButtonsDialog : ResourceDictionary
 	/// </summary>
 	public void SelectFirstItem(object sender, RoutedEventArgs e)
 	{
-		// issue #2058: Inital selection of the HMI Template element
+		// Inital selection of the HMI Template element
 		if (sender is not DataGrid dataGrid)
 			return;
 
@@ -63,7 +63,7 @@ public partial class AnalogButtonsDialog : ResourceDictionary
 	/// </summary>
 	public void FocusValueTextBox(object sender, SelectionChangedEventArgs e)
 	{
-		// issue #1974: Improvement of the Data Grids (Copy/Paste, Fill Down/Right)
+		// Improvement of the Data Grids (Copy/Paste, Fill Down/Right)
 		if (sender is not DataGrid grid)
 			return;
 
@@ -77,7 +77,7 @@ public partial class AnalogButtonsDialog : ResourceDictionary
 			return;
 		}
 
-		// issue #1974: Adjust the focus directly on the content control
+		// Adjust the focus directly on the content control
 		if (grid.Parent is not Grid parent)
 			return;
 

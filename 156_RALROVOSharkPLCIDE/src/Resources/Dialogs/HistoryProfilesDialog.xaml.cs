@@ -15,7 +15,7 @@ public partial class HistoryProfilesDialog : ResourceDictionary
 	/// </summary>
 	public void SelectFirstItem(object? sender, RoutedEventArgs e)
 	{
-		// issue #2126: Inital selection of the Histroy Profiles Dialog element
+		// Inital selection of the Histroy Profiles Dialog element
 		if (sender is not DataGrid dataGrid)
 			return;
 

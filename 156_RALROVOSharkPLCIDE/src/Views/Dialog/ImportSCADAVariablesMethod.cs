@@ -3,7 +3,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
     /// <summary>
     /// Values shown as choices for how imported variables are merged with those already present.
     /// </summary>
-    // issue 18: named as its callers (the dialog, the variables importer) name it; AddNew is the importer's
+    // Named as its callers (the dialog, the variables importer) name it; AddNew is the importer's
     // name for the dialog's AddNewOnly
     public enum ImportScadaVariablesMethod
     {

@@ -75,7 +75,7 @@ public class ImportScadaVariablesDialog : DialogLogicBase<ImportScadaVariablesMe
 		// Unhooks the handler added in Initialize before base disposal.
 		if (m_Subscription != null)
 		{
-			// issue #1845: Removes bound event from the 'AddPropertyChangedHandler'
+			// Removes bound event from the 'AddPropertyChangedHandler'
 			m_Subscription.Dispose();
 		}
 

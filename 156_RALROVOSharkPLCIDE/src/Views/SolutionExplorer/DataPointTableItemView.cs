@@ -40,7 +40,7 @@ public class DataPointTableItemView : SolutionItemView
 	/// <inheritdoc />
 	public override bool CanPaste(IRalrovoSerializable o)
 	{
-		// issue #180: Disable commands with exception of copy and export if design mode is not active
+		// Disable commands with exception of copy and export if design mode is not active
 		if (!EditingModes.Default.IsCurrent())
 		{
 			// Outside design mode pasting is refused, whatever the base class would allow.
@@ -54,7 +54,7 @@ public class DataPointTableItemView : SolutionItemView
 	/// <inheritdoc />
 	public override bool CanDelete()
 	{
-		// issue #180: Disable commands with exception of copy and export if design mode is not active
+		// Disable commands with exception of copy and export if design mode is not active
 		if (!EditingModes.Default.IsCurrent())
 		{
 			// Outside design mode deleting is refused, whatever the base class would allow.
@@ -67,7 +67,7 @@ public class DataPointTableItemView : SolutionItemView
 	/// <inheritdoc/>
 	public override bool CanCopy()
 	{
-		// issue #180: Disable commands with exception of copy and export if design mode is not active
+		// Disable commands with exception of copy and export if design mode is not active
 		if (!EditingModes.Default.IsCurrent())
 		{
 			// Copying stays available outside design mode, unlike paste and delete.

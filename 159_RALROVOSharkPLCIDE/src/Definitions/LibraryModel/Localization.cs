@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
 {
     /// <summary>
-    /// issue 32: the texts the state mappings' property attributes name (Category, DisplayName,
+    /// The texts the state mappings' property attributes name (Category, DisplayName,
     /// Description need constants); written from those callers, no resource came for them.
     /// </summary>
     internal static class Localization

@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Can.Communications.Drivers.Server
             BIN,
             BOUT,
             AIN32,
-            // issue 31: the IDE's default module of a FenteVo CAN device (149); no part gives its code: the next one
+            // The IDE's default module of a FenteVo CAN device (149); no part gives its code: the next one
             Controller
         };
 

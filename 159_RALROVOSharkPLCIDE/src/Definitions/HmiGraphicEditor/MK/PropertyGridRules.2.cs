@@ -1069,7 +1069,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     {
                         OptionGenerator = o =>
                         {
-                            // issue 32: the pages of the gadget's template that a link can open (PropertyGridRules.5's PageRules)
+                            // The pages of the gadget's template that a link can open (PropertyGridRules.5's PageRules)
                             return new PageRules<GraphicEditorPageBase>().GetSourceValues(o);
                         },
                         Setter = (x, value) =>

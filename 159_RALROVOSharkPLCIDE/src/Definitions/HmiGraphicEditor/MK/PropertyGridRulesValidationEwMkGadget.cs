@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             => typeSection.TryGetElementaryTypeKind(out var typeKind) && (typeKind == ElementaryType.Kind.DINT);
 
         /// <summary>
-        /// issue 32: the form the link dialog's predicate takes (a variable's type definition, as 357's
+        /// The form the link dialog's predicate takes (a variable's type definition, as 357's
         /// predicates have it): a data type section is tested as above, any other definition is rejected.
         /// </summary>
         public static bool DIntTypePredicate(RALROVO.SharkPLC.ImageParser.TypeModel.ITypeDefinition definition)

@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 {
-    // issue 32: the editor views of the standard set's gadgets that never came, written from
+    // The editor views of the standard set's gadgets that never came, written from
     // their definitions (EwMkGraphicGadgetDefinitions) and the factory that makes a view through
     // its (gadget, parent) constructor. Where the Oceanic set has the same gadget, the standard
     // view is the Oceanic one (as the two sets' vertical text indicators are).

@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
         public UInt16 m_WriteCommand;
 
         /// <summary>
-        /// Values are stored as given; no range checks are made here. issue 31: made for its variable group (236's
+        /// Values are stored as given; no range checks are made here. Made for its variable group (236's
         /// section API).
         /// </summary>
         public SmaNetGroupAddress(VariableGroup group, 

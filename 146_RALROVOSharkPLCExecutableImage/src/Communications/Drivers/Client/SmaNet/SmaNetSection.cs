@@ -8,7 +8,7 @@ using RALROVO.SharkPLC.ExecutableImage.SmaNet;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
 {
     public enum Flags { None = 0x00, IntegrationMode = 0x01 };
-    // issue 31: Undefined is 155's default (not set): it adds no bit to the write command, as PowerLimit's 0
+    // Undefined is 155's default (not set): it adds no bit to the write command, as PowerLimit's 0
     public enum WritePQType { PowerLimit = 0, PowerFactor, Undefined = PowerLimit };
 
     //------------------------------------------------------
@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
         //------------------------------------------------------
         public override DeviceAddress CreateDeviceAddress()
         {
-            // issue 31 (236's section API): the driver keeps no devices; group and variable addresses are built
+            // (236's section API): the driver keeps no devices; group and variable addresses are built
             // directly with their full constructors rather than through these factories, so calling them throws.
             throw new NotImplementedException();    //do not use in Plugin
         }

@@ -36,7 +36,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SmaNet
             base.Write(bw, uidMapper, partInfo);
             m_BaseParameters.Write(Image.Endianness, bw);
 
-            // Only multi-byte values (issue 31: 236's BuiltIn kind, the older Int32 and Float) carry a byte order
+            // Only multi-byte values (236's BuiltIn kind, the older Int32 and Float) carry a byte order
             // list; for other types nothing follows the base parameters, so a reader must know the type before
             // reading further.
             if (m_BaseParameters.Type == IOBinaryParsingBaseParameters.VariableType.BuiltIn)

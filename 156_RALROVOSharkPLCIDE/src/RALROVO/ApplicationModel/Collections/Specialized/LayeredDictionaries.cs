@@ -1,4 +1,4 @@
-// issue 31: the two dictionaries a data point table item's metadata is built of (DpTableItem.Initialize), written from
+// The two dictionaries a data point table item's metadata is built of (DpTableItem.Initialize), written from
 // that caller: its definition's metadata seen through a layer of its own (StackedDictionary) and handed out read-only
 // (ReadOnlyDictionary).
 using System;

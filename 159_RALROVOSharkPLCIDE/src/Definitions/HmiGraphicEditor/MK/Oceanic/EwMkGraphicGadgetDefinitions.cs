@@ -15,7 +15,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK.Oceanic
 {
-    using RALROVO.HmiData.EmbeddedWizard.MK.Oceanic; // issue 32: the Oceanic gadgets first, where both sets name one
+    using RALROVO.HmiData.EmbeddedWizard.MK.Oceanic; // The Oceanic gadgets first, where both sets name one
     /// <summary>
     /// This class holds one exported definition per Oceanic themed gadget. Each definition gives
     /// the editor a display name, a toolbox group, a 16 pixel icon, a type key, the WPF view used

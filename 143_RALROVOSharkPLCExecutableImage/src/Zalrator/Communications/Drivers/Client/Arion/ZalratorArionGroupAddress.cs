@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Clien
 		}
 
 		/// <summary>
-		/// issue 31: the five bytes in the order Write gives them (236's current group base declares it).
+		/// The five bytes in the order Write gives them (236's current group base declares it).
 		/// </summary>
 		public override void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
 		{

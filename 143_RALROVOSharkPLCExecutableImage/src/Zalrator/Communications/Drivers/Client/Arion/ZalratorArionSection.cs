@@ -46,7 +46,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Zalrator.Communications.Drivers.Clien
 		}
 		#endregion
 
-		// issue 31: reading these sections is not supported (their variables' Read throws, as in the first commit), so
+		// Reading these sections is not supported (their variables' Read throws, as in the first commit), so
 		// the reader's address factories, which 236's current section base declares, are not either
 		public override DeviceAddress CreateDeviceAddress() => throw new NotSupportedException();
 
