@@ -1,6 +1,6 @@
 namespace RALROVO.Diagrams.Graphs
 {
-    // The plain (non-generic) views of the graph model (issue 17: they never came; written from
+    // The plain (non-generic) views of the graph model (they never came; written from
     // their callers in 233/285 and the FBD editor 369, which casts a graph to
     // ILogicalGraphModel<ILogicalNodeModel, ILogicalPortModel, ILogicalLinkModel> and implements
     // ILogicalLinkModel<ILogicalPortModel>'s From/To beside its own typed ones).

@@ -60,7 +60,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 
 		Last = FLOAT64,
 
-		// issue 27: an enumerated variable of 424's Modbus server export; no part gives its code: the next free one
+		// An enumerated variable of 424's Modbus server export; no part gives its code: the next free one
 		ENUM = 12,
 
 		// the IDE's (419) names: the codes of the ST elementary types
@@ -68,7 +68,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		UdintTypeUid = UINT32, DintTypeUid = SINT32, UlintTypeUid = UINT64, LintTypeUid = SINT64,
 		RealTypeUid = FLOAT32, LrealTypeUid = FLOAT64,
 
-		// issue 31: the CAN server deploy's (149) names of the types a communication object takes: none (Invalid), one
+		// The CAN server deploy's (149) names of the types a communication object takes: none (Invalid), one
 		// byte, two bytes signed, REAL, LREAL, and the bit-string kind (BOOL, BYTE, WORD), which no part gives a code:
 		// the one free below ENUM (the deploy only tells it from Invalid; no image holds it)
 		Undefined = Invalid, U1 = UINT8, S2 = SINT16, R4 = FLOAT32, R8 = FLOAT64,

@@ -15,7 +15,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		Knx = 7,
 		Lon = 8,
 		SpecificBase = 128,
-		// issue 31: the UniPi controllers' serial port (382's device extension); no part gives its code: the first
+		// The UniPi controllers' serial port (382's device extension); no part gives its code: the first
 		// specific one after the base (chosen)
 		OpenDevice_UniPi = SpecificBase + 1
 	}

@@ -41,7 +41,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		ChangedByCommunication,
 
 		/// <summary>
-		/// issue 18: fired on both edges, the one condition 340's deploy check allows with more than one
+		/// Fired on both edges, the one condition 340's deploy check allows with more than one
 		/// variable; a new value, the next free one (no reader names it).
 		/// </summary>
 		EdgeBoth

@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
             // their codes, and the image's I/O tables hold neither (decoding treats them as unknown)
             DateAndTime = 0x03,
             VarUnknown = 0xFF,
-            // issue 31: a text data point, which the text-parser deploy (320) refuses to map; no part gives its code
+            // A text data point, which the text-parser deploy (320) refuses to map; no part gives its code
             // (the next free one; decoding treats it as unknown)
             StringAscii = 0x04,
             // the WattPrice driver's (251) name for a single value
@@ -49,7 +49,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
         public byte[] OrMask;
         public byte[] AndMask;
         /// <summary>
-        /// issue 27: the real-time net channel's (424) swap of a multi-byte value's bytes; the image layout has no
+        /// The real-time net channel's (424) swap of a multi-byte value's bytes; the image layout has no
         /// field for it, so it is not written.
         /// </summary>
         public bool SwapVariables;

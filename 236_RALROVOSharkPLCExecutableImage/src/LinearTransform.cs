@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
         }
 
         /// <summary>
-        /// issue 31: the FenteVo server deploy's (151) limit check: a scaled value out of the return type's range is
+        /// The FenteVo server deploy's (151) limit check: a scaled value out of the return type's range is
         /// replaced by OutOfRangeValue. Written as 236's LinearTransformSection (version 2) writes it, a flags byte (bit 0:
         /// check limits) and then the value in its own size, in the infrastructure sub-part version 5 only (the FenteVo
         /// server section's; no other section reaches it): the gate is chosen, no part gives it.

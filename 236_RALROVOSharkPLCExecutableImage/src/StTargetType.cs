@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		Date,
 		Tod,
 		DT,
-		// issue 27: the integration variables' target types 424's real-time net channel packs besides the ST types
+		// The integration variables' target types 424's real-time net channel packs besides the ST types
 		// (CANopen PDO offsets, a bit-offset variable, IEC 104 single points with quality/time); new values after DT
 		RPDOOffset,
 		TPDOOffset,

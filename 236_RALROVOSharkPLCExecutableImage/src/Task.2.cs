@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.ExecutableImage
 		/// <summary> Execution error task </summary>
 		ExecutionError = 1 << 2,
 
-		/// <summary> issue 18: the start-up, shutdown and suspend tasks 340's deploy check counts (one shutdown task;
+		/// <summary> the start-up, shutdown and suspend tasks 340's deploy check counts (one shutdown task;
 		/// start-up and suspend refused "at the moment"); new values, the next free bits (no reader names them) </summary>
 		Startup = 1 << 3,
 		Shutdown = 1 << 4,

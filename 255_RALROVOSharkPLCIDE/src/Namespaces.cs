@@ -1,4 +1,4 @@
-// issue 18: namespaces the BACnet module's files import and no part declares (declared empty here: an
+// Namespaces the BACnet module's files import and no part declares (declared empty here: an
 // empty namespace of another assembly is not seen).
 namespace Bindable.Linq.Combinators { }
 namespace Bindable.Linq.Helpers { }

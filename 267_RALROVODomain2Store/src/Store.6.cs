@@ -279,7 +279,7 @@ namespace RALROVO.Domain2.Store
                             {
                                 AuthInfo.AuthInfoKeys_Type usedAuthInfoType = (AuthInfo.AuthInfoKeys_Type)Enum.Parse(typeof(AuthInfo.AuthInfoKeys_Type), Enum.GetName(typeof(AuthInfo.AuthInfoKeys_Type), itemToUpdate.AuthInfoType));
 
-                                // issue 29: the store interface's last-login write, with the same values
+                                // The store interface's last-login write, with the same values
                                 StoreProvider.GetProvider().GetStore().UpdateUserAuthInfoLastLoginAsync(itemToUpdate.UserGuid, usedAuthInfoType, itemToUpdate.Times.Item1, ctx, null).Wait();
                             }, true);
 

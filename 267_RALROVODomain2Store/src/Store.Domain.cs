@@ -40,7 +40,7 @@ namespace RALROVO.Domain2.Store
                     {
                         // Name rules are checked only when the domain name is among the keys. An
                         // update that leaves it alone skips the uniqueness query.
-                        // issue 29: the rules check DomainName (the name a login names), so they run when it changes;
+                        // The rules check DomainName (the name a login names), so they run when it changes;
                         // gated on Name (the display name) an update of the display name alone was refused
                         if (keysToUpdate.Contains(DomainInfoDetail.DomainInfoDetailKeys.DomainName))
                         {

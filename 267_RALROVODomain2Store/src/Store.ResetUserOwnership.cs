@@ -8,7 +8,7 @@ namespace RALROVO.Domain2.Store
     public partial class Store
     {
         /// <summary>
-        /// issue 29: written from its caller (410's ChangeUserDomainRoleAsync, for a user leaving the Guest role): the
+        /// Written from its caller (410's ChangeUserDomainRoleAsync, for a user leaving the Guest role): the
         /// user's Owner roles in other domains are removed, so the domains it owned stop being owned by it.
         /// </summary>
         public async Task ResetUserOwnershipAsync(Guid userGuid, string transactionName, AuditMessageCtx auditMessageCtx)

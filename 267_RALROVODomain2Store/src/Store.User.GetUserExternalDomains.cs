@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using RALROVO.Domain2.Store.Cache;
 namespace RALROVO.Domain2.Store
 {
-    // issue 29: moved out of Store.User.cs and left out of the build: a copy of GetUserExternalDomainsAsync that only
+    // Moved out of Store.User.cs and left out of the build: a copy of GetUserExternalDomainsAsync that only
     // hands the call to a store method the store interface lacks; DomainManager.Store.GetUserExternalDomains.cs holds
     // the one built, on the interface's GetUserExternalDomainsFromRoleAsync
     public partial class Store

@@ -40,7 +40,7 @@ namespace RALROVO.Controls.Wpf
 		}
 
 		/// <summary>
-		/// issue 31 (369's note images): as GetCreate, with the load error given back beside the image
+		/// (369's note images): as GetCreate, with the load error given back beside the image
 		/// instead of thrown (unless throwOnException).
 		/// </summary>
 		public static BitmapCacheItem GetCreateEx(string uri, BitmapCachingOptions cachingOption, bool throwOnException)

@@ -6,7 +6,7 @@ namespace RALROVO.Controls.Wpf
 	public partial class BitmapHelpers
 	{
 		/// <summary>
-		/// The image at the (pack) URI, or null when there is none or it cannot be loaded (issue 17:
+		/// The image at the (pack) URI, or null when there is none or it cannot be loaded (
 		/// written from its callers, which pass icon URIs read from metadata that may be absent).
 		/// </summary>
 		public static BitmapImage TryGetBitmapImage(string uriString)

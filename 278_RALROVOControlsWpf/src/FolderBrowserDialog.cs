@@ -5,7 +5,7 @@ using RALROVO.Core.Extensibility;
 namespace RALROVO.Controls.Wpf
 {
     /// <summary>
-    /// issue 17: written from its callers (the IDE's browse-for-location commands in 255, 312, 377, 393,
+    /// Written from its callers (the IDE's browse-for-location commands in 255, 312, 377, 393,
     /// 419): a folder picker shown as a WPF common dialog (Microsoft.Win32.CommonDialog, as the property
     /// grid's open-dialog wrapper takes it, and ICommonDialog, as ShowCommonDialog shows it), opening at
     /// FolderPath under the caption Title and giving the chosen folder in FolderPath. It shows the

@@ -68,11 +68,11 @@ namespace RALROVO.Controls.Wpf
         OnLoad = 1,
         /// <summary>Images wider than 1920 px are decoded at 1920 px.</summary>
         DownscaleToFullHD = 2,
-        // issue 31 (369's note images): an image from an external file that may be moved away is read whole
+        // (369's note images): an image from an external file that may be moved away is read whole
         // at load (the file is not held); CacheEvickable names no behaviour here (nothing evicts the cache)
         SaveExternalFile = OnLoad,
         CacheEvickable = None,
-        // issue 32 (262's icons): names no behaviour here either
+        // (262's icons): names no behaviour here either
         CacheImageForSeconds = None,
         CommonAcrossModules = None,
         KeepTransientObjectsOnly = None
@@ -107,7 +107,7 @@ namespace RALROVO.Controls.Wpf
         private const int WS_SYSMENU = 0x80000;
 
         /// <summary>
-        /// issue 17 (419's dialog windows set it from ICloseDialogLogic.HideWindowTitleButtons): the
+        /// (419's dialog windows set it from ICloseDialogLogic.HideWindowTitleButtons): the
         /// title bar shows no icon and no buttons either (the system menu is dropped with its handle).
         /// </summary>
         public bool HideWindowTitleIconAndButtons { get; set; }

@@ -1,4 +1,4 @@
-// issue 18: the week-program (TPG) schedule blocks and their add strategy, which no part declares: written from
+// The week-program (TPG) schedule blocks and their add strategy, which no part declares: written from
 // their callers (TPGAddScheduleItemCanvasOverlay, TPGStateDescriptionDescriptionMultiValueConverter here; 282's
 // TpgDialog and TpgEditor).
 using System;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace RALROVO.Controls.Wpf
 {
     /// <summary>
-    /// issue 17: written from its callers (the tree rows of 262, 312, 357, 371, 375 and 419, which implement
+    /// Written from its callers (the tree rows of 262, 312, 357, 371, 375 and 419, which implement
     /// ITreeBranch). For one row, whether each of its ancestor branches is the last child of its own parent
     /// (the tree lines drawn through the row depend on it): taken from the ancestors when made, kept up to
     /// date by UpdateParentState, which an ancestor passes down when its IsLastChild changes. A change is

@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 		public static readonly PropertyDefinitionBase<SscpDeviceEndPoint> EndPointProperty = PropertyDefinitions.DefineAggregable<SscpDeviceEndPoint>("TerminalAssignedDevice.Sscp.EndPoint", SscpDeviceEndPoint.Default, flags: PropertyFlags.IsPersistable | PropertyFlags.CanBeSerialized | PropertyFlags.CanBeCopied);
 
 		/// <summary>
-		/// Issue 31: the controller's network interface (its identification in the controller's configuration) the
+		/// The controller's network interface (its identification in the controller's configuration) the
 		/// device is reached through, chosen where the endpoint is the controller's configuration (its grid rules).
 		/// </summary>
 		[ItemDefinition]

@@ -1,4 +1,4 @@
-// Namespaces the diagram files import and use nothing from (issue 17): declared empty so the
+// Namespaces the diagram files import and use nothing from: declared empty so the
 // usings stand. The application model's ones (RALROVO.ApplicationModel...) are RALROVO.AppCore's;
 // the diagram files use no type of theirs that this assembly or the library doesn't hold.
 namespace RALROVO.Commons { }

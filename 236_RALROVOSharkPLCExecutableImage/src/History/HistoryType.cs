@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.History
     {
         Synchronous = 0x00,
         Asynchronous = 0x01,
-        // issue 18: the IDE's third kind (330's history log grid shows the save period for it); the
+        // The IDE's third kind (330's history log grid shows the save period for it); the
         // image has no history class for it, so 330's deploy builds none
         StreamToFile = 0x02
     }

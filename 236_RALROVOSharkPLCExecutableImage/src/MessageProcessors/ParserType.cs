@@ -17,7 +17,7 @@ public enum ParserType : byte
     Raw,
     LocalBlob,
     Converter, // the text-parser net driver's (290) text converters, made at run time, never stored in an image
-    // issue 27: formatter kinds 424's generic-parser parameters offer that no image parser reads (the reader takes
+    // Formatter kinds 424's generic-parser parameters offer that no image parser reads (the reader takes
     // them as NoneParser); new values, at the end as the order asks
     IntegerDec,
     IntegerFormat,
@@ -25,7 +25,7 @@ public enum ParserType : byte
     BoolParser,
     SimpleJSON,
     SimpleText,
-    // issue 31: the formatter kinds the text-parser deploy (320) accepts for a data point's generic parser (text
+    // The formatter kinds the text-parser deploy (320) accepts for a data point's generic parser (text
     // encodings and fixed-width integers); no image parser reads them (the reader takes them as NoneParser)
     Utf8,
     Ascii,
@@ -37,6 +37,6 @@ public enum ParserType : byte
     LittleUInt16,
     LittleUInt32,
     LittleUInt64,
-    // issue 31: the MQTT data points' (315) raw-bytes formatter (any type, no settings); no image parser reads it
+    // The MQTT data points' (315) raw-bytes formatter (any type, no settings); no image parser reads it
     RawBytes,
 }

@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.View.Dialog;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 31 (written from its caller, the EDE import dialog's Browse command): a system file dialog shown
+    /// (written from its caller, the EDE import dialog's Browse command): a system file dialog shown
     /// from a dialog logic; the action takes the dialog when a file was chosen, nothing runs when cancelled.
     /// </summary>
     internal static class CommonDialogExtensions

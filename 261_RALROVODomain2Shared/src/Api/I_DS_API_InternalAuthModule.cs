@@ -12,7 +12,7 @@ namespace RALROVO.Domain2.Shared.Api {
     public enum DefaultDomainBehaviour {
         UseDefaultDomainByConfig = 0,
         FindDomainByAuthInfo = 1,
-        // issue 29: behaviours the auth modules (338, 349, 429) test for, which the setting Auth.FindDefaultDomainByLogin
+        // Behaviours the auth modules (338, 349, 429) test for, which the setting Auth.FindDefaultDomainByLogin
         // never selects (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
         FailIfDomainNotIdentified = 2,
         NoDomainWillNotFlyAndCheckUsers = 3,

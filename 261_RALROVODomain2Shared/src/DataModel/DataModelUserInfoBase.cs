@@ -115,7 +115,7 @@ namespace RALROVO.Domain2.Shared.DataModel
             INVALID = 3,
             PWD_CHANGE = 4,
             REGISTRATION = 5,
-            // issue 29: state names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
+            // State names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
             PreparedToDelete,
         }
 

@@ -21,7 +21,7 @@ namespace RALROVO.Domain2.Shared.DataModel
 			BLOCKED,
 			DELETED,
 			REGISTRATION,
-			// issue 29: state names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
+			// State names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
 			PreparedToDelete,
 		}
 

@@ -16,7 +16,7 @@ namespace RALROVO.Domain2.Shared.DataModel
 			STANDARD,
 			DOMAIN_ADMIN,
 			SYSTEM_ADMIN,
-			// issue 29: role names the ASP.NET Core generation uses with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md):
+			// Role names the ASP.NET Core generation uses with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md):
 			// no permission is bound to them; bits apart from the three roles, so a HasFlag test on a user's role never meets one
 			Owner = 0x100,
 			Admin = 0x200,

@@ -33,7 +33,7 @@ namespace RALROVO.Domain2.Shared.DataModel
 			TmpUserMaxLifetime,
 			AuthTypesEnable,
 			ExtGroups,
-			// issue 29: limits 267 and 410 check with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no limit row has them, so CheckDomainLimits refuses ('Limit not found')
+			// Limits 267 and 410 check with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no limit row has them, so CheckDomainLimits refuses ('Limit not found')
 			MaxPermissionPerGroup,
 			LIMITATION_INFO_MAX_ADMINS_IN_DOMAIN,
 			MaximumOfContactInformationPerContact,

@@ -30,7 +30,7 @@ namespace RALROVO.Domain2.Shared.DataModel
             OK,
             BLOCKED,
             DELETED,
-            // issue 29: state names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
+            // State names 267 and 410 use with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md)
             PreparedToDelete,
         }
 

@@ -638,7 +638,7 @@ namespace RALROVO.Domain2.Shared.DataModel
                         type == Domain2.Shared.Permissions.PermissionDataKeys.PermissionTypes.CREATE_SELF)
                     {
                         // On create, each writable key that is sent is checked as the record's Guid key
-                        // (issue 29: PermissionManager decides CREATE per record: it refuses CREATE on any
+                        // (PermissionManager decides CREATE per record: it refuses CREATE on any
                         // key but Guid, and 261's relations grant CREATE on Guid only; checked by its own
                         // name no create could pass). A refusal aborts with USR_NO_DATA_RIGHT, naming the
                         // type, action and key.

@@ -36,7 +36,7 @@ namespace RALROVO.Domain2.Shared.DataModel
             User = 2,
             Group = 3,
             Permission = 4,
-            // issue 29: the application scope 267's StoreRules names (no context reaches it)
+            // The application scope 267's StoreRules names (no context reaches it)
             PMC_APPLICATION = 5
         }
 

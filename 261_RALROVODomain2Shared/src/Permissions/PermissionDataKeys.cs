@@ -89,7 +89,7 @@ namespace RALROVO.Domain2.Shared.Permissions
             GetUserDevices,
             GetSystemLimits,
             SetSystemLimits,
-            // issue 29: names the ASP.NET Core generation uses with no operation of this list behind them (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no permission relation names them, so they grant nothing
+            // Names the ASP.NET Core generation uses with no operation of this list behind them (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no permission relation names them, so they grant nothing
             UPDATE_USER_PASSWORD,
             UPDATE_USER_INFO,
             UPDATE_USER_PERM,
@@ -235,7 +235,7 @@ namespace RALROVO.Domain2.Shared.Permissions
             // Devices
             User_CanManageDevicesSelf,
             User_CanManageDevicesNotSelf,
-            // issue 29: keys the ASP.NET Core generation names with no permission here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no table row and no GUID, so GetPermission finds none and they grant nothing
+            // Keys the ASP.NET Core generation names with no permission here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no table row and no GUID, so GetPermission finds none and they grant nothing
             DS_USERS_RANDOM_IMPERSON,
             DS_DATA_USERS_Read,
             DS_DATA_USERS_Write,
@@ -278,7 +278,7 @@ namespace RALROVO.Domain2.Shared.Permissions
             // no pair: SCHEMA reads and loads values without a permission check, PLACEHOLDER_NoRights grants nothing
             SCHEMA,
             PLACEHOLDER_NoRights,
-            // issue 29: type names the ASP.NET Core generation compares with DeterminePermissionType's result or only audits, with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no relation names them, DeterminePermissionType never gives them
+            // Type names the ASP.NET Core generation compares with DeterminePermissionType's result or only audits, with no counterpart here (406_RALROVONetCoreDomain2HostControl/Domain2Names-joins.md): no relation names them, DeterminePermissionType never gives them
             Organisationsbezogen,
             Context,
             PermitReadWrite,

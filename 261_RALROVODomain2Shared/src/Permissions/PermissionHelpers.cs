@@ -19,7 +19,7 @@ namespace RALROVO.Domain2.Shared.Permissions
         }
         public static Boolean IsPermissionType_WithoutSelfOrNotSelf(PermissionTypes type)
         {
-            // issue 29: AUTH and SCHEMA have no _SELF form either (PermissionTypes); without them here the
+            // AUTH and SCHEMA have no _SELF form either (PermissionTypes); without them here the
             // engine's sign-in check (AUTH, in the user's own domain) asked Enum.Parse for "AUTH_SELF" and failed
             return type == PermissionTypes.PLACEHOLDER_NoRights || type == PermissionTypes.LOGOUT
                 || type == PermissionTypes.AUTH || type == PermissionTypes.SCHEMA;

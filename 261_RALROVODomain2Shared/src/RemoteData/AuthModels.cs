@@ -93,7 +93,7 @@ namespace RALROVO.Domain2.Shared.RemoteData
     {
         public string ForeignToken { get; set; }
         /// <summary>
-        /// issue 29: the caller's mobile device, whose push token 410's GetTokenInfo keeps when it is sent.
+        /// The caller's mobile device, whose push token 410's GetTokenInfo keeps when it is sent.
         /// </summary>
         public MobileDeviceInfo MobileDeviceInfo { get; set; }
         public GetTokenInfoRequest() { }
@@ -734,7 +734,7 @@ namespace RALROVO.Domain2.Shared.RemoteData
 namespace RALROVO.Domain2.Shared.RemoteData
 {
     /// <summary>
-    /// issue 29: written from 410's GetTokenInfo, which reads a device's push token and the vendor of its push service.
+    /// Written from 410's GetTokenInfo, which reads a device's push token and the vendor of its push service.
     /// </summary>
     public class MobileDeviceInfo
     {

@@ -44,7 +44,7 @@ namespace RALROVO.Domain2.Shared.RemoteData
         public uint? IncludingParentTreeResultType { get; set; }
 
         /// <summary>
-        /// issue 29: the values of IncludingParentTreeResultType, written from 410's GetGroupInfo, which flattens the
+        /// The values of IncludingParentTreeResultType, written from 410's GetGroupInfo, which flattens the
         /// parent tree for FlatList; Tree (the default, 0) keeps it nested.
         /// </summary>
         public enum IncludingParentTreeResultTypes : uint

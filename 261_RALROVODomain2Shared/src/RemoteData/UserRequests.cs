@@ -376,7 +376,7 @@ namespace RALROVO.Domain2.Shared.RemoteData
         }
         public void SetUserInfo(UserInfoFull userInfo)
         {
-            // issue 29: with all keys, as the request setters of DomainTypes.cs wrap: a new user's password
+            // With all keys, as the request setters of DomainTypes.cs wrap: a new user's password
             // (AuthData, a write-only key) travels in it; without them SetUser could not create a login
             this.UserInfo = MessageBaseHelpers.WrapKVData<UserInfoFull>(userInfo, true);
         }

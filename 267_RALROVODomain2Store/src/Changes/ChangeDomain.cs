@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace RALROVO.Domain2.Store.Changes
 {
 	/// <summary>
-	/// issue 14: 267's ChangeController calls it and 267 does not declare it; 381's ChangeController.cs holds the
+	/// 267's ChangeController calls it and 267 does not declare it; 381's ChangeController.cs holds the
 	/// older generation's ChangeDomain beside a ChangeController of its own, so it can't be built with 267. This one
 	/// keeps 381's rules: when the domain, and each of its users and groups, last changed (UTC); a user or group
 	/// change (or removal) also marks the domain; with onlyIfExists an untracked user or group stays untracked.

@@ -341,7 +341,7 @@ namespace RALROVO.Domain2.Store.Rules
             // registration's first step in one that is REGISTRATION; every other caller needs the
             // domain OPENED.
             if (dom.State == DomainInfoDetailKeys_State.PreparedToDelete && auditMessageCtx.PermCtx == PermissionContext.PMC_DOMAIN_LOW_PERMANENTLY_DELETE_OLD_ONES) { return; }
-            // issue 29: the first step of a registration makes the domain in state REGISTRATION with its
+            // The first step of a registration makes the domain in state REGISTRATION with its
             // administrator, whom the second step activates together with the domain
             if (dom.State == DomainInfoDetailKeys_State.REGISTRATION && auditMessageCtx?.PermCtx == PermissionContext.RegisterDomain_phase1) { return; }
 

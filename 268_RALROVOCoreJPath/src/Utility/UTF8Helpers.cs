@@ -9,7 +9,7 @@ namespace RALROVO.Core.JPath.Utility
     /// Static helpers over UTF-8 byte spans that compare JSON text in which either side may still
     /// contain backslash escapes, and that size numbers printed in decimal or hex.
     /// </summary>
-    public static class UTF8Helpers // issue 17: static, so its span conversions are the extensions 424 calls
+    public static class UTF8Helpers // Static, so its span conversions are the extensions 424 calls
     {
 		private const ushort HighSurrogateStart = 0xd800;
 		private const ushort HighSurrogateEnd = 0xdbff;

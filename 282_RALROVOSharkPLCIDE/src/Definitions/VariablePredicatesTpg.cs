@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
     /// <summary>
-    /// issue 18 (written from its callers): the names the TPG and alarm variable predicates' keys end in
+    /// (written from its callers): the names the TPG and alarm variable predicates' keys end in
     /// (VariablePredicatesValueEditorsBase builds its keys with nameof of these; 262 and the metadata
     /// attributes name the keys as strings). Each member is its key.
     /// </summary>
@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     }
 
     /// <summary>
-    /// issue 18: as <see cref="VariablePredicatesTpg"/>, the alarm predicate's key.
+    /// As <see cref="VariablePredicatesTpg"/>, the alarm predicate's key.
     /// </summary>
     public static class VariablePredicatesAlarm
     {

@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Terminal
     }
 
     /// <summary>
-    /// Issue 31: the FTP client the terminal's FTP uploader (284) creates, written from that caller over the
+    /// The FTP client the terminal's FTP uploader (284) creates, written from that caller over the
     /// product's FTP client (007's RALROVOFtpClient, which transfers in binary mode): the server's host and port,
     /// passive mode, and a result code for each operation.
     /// </summary>

@@ -4,7 +4,7 @@ using System.Windows.Media;
 namespace RALROVO.Diagrams.Wpf
 {
     /// <summary>
-    /// issue 18: the placement helpers the FBD editor (369) calls as extensions
+    /// The placement helpers the FBD editor (369) calls as extensions
     /// (<c>node.GetTranslation()</c>, <c>diagram.GetMatrixFromDiagramTree()</c>); they are the
     /// diagram's own static helpers.
     /// </summary>

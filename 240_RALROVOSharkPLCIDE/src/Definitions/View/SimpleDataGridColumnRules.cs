@@ -7,7 +7,7 @@ using RALROVO.ApplicationModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
     /// <summary>
-    /// issue 31, written from its callers (the columns simple mode adds to the hardware and mapping editors): a
+    /// Written from its callers (the columns simple mode adds to the hardware and mapping editors): a
     /// column whose cell shows the view the factory makes of its row (a value view), under the given header.
     /// Lazy and CanRead are kept as the callers set them; nothing reads them.
     /// </summary>

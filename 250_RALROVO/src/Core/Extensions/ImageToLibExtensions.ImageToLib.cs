@@ -6,8 +6,8 @@ using RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.Core.Extensions
 {
-    // Moved here from ImageToLibExtensions.cs (issue 16): only ImageToLib (file.cs) calls it.
-    // Issue 17: it reads back the bits 390's backend writes (GetVariableSasmFlags), under 257's names.
+    // Moved here from ImageToLibExtensions.cs: only ImageToLib (file.cs) calls it.
+    // It reads back the bits 390's backend writes (GetVariableSasmFlags), under 257's names.
     public static partial class ImageToLibExtensions
     {
         public static Variable SetupVariable(this Variable variable, Metadata meta, Flags flags, bool global_scope)

@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         }
 
         /// <summary>
-        /// issue 31 (written from its callers: the data point's value-type choices and the deploy's check of the
+        /// (written from its callers: the data point's value-type choices and the deploy's check of the
         /// chosen one; the schedule export takes the first): the BACnet value tags a value of the ST type can be
         /// exchanged as, the type's natural one first; none for a type that isn't elementary. Chosen: BOOL as
         /// enumerated (a binary object's value), boolean or unsigned; the integers as signed or unsigned (the

@@ -10,7 +10,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     public partial class BacnetCoreFBExporter
     {
         /// <summary>
-        /// issue 31 (this half of the class never came; written from its caller): the BACnet tag and the image's
+        /// (this half of the class never came; written from its caller): the BACnet tag and the image's
         /// target type of a scheduler's output ($out$): the tag is the type's natural BACnet value type
         /// (BacnetProtocol.GetValueTypesForDataType); false for a type with none.
         /// </summary>

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31: the token ids of the BACnet variable properties in the BACnet code page
+    /// The token ids of the BACnet variable properties in the BACnet code page
     /// (PropertyGridRulesBacnetProperties.BacnetMetadataCodePage) of the project's metadata document, as
     /// 340's SectionContent gives code page 2's. No part gives the values: chosen here from 0x05 up, clear
     /// of the attributes the BACnet server deploy registers in that page (0x05 bacnetName, 0x07

@@ -56,7 +56,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
 
         #region BACNET - CONTROLLER SPECIFIC
         public const string BacnetVisibleTemporaryPropertyPrefix = "BacnetVisible.Temporary";
-        // issue 31: the name 255's property grid rules match the per-controller properties by (a prefix)
+        // The name 255's property grid rules match the per-controller properties by (a prefix)
         public const string BacnetVisibleTemporaryPropertyName = BacnetVisibleTemporaryPropertyPrefix;
 
         [VariablePropertyMetadata("RALROVO.SharkPLC.IDE.Definitions.VariablePropertyManager.ExportToMetadataSection", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.AnyVariable", "RALROVO.SharkPLC.IDE.Definitions.VariablePredicates.HasMetadata", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.BacnetVisible", "RALROVO.SharkPLC.IDE.Definitions.Hw.Bacnet.VariablePredicates.AnalogObjectTypeSet")]
@@ -279,7 +279,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         #region BacnetAssignedDevice
 
         public const string BacnetAssignedDeviceTemporaryPropertyPrefix = "BacnetAssignedDevice.Temporary";
-        // issue 31: the name 255's property grid rules match the per-controller properties by (a prefix)
+        // The name 255's property grid rules match the per-controller properties by (a prefix)
         public const string BacnetAssignedDeviceTemporaryPropertyName = BacnetAssignedDeviceTemporaryPropertyPrefix;
         /// <summary>
         /// Cached per controller the same way as GetBacnetVisible. The getter returns null when the
@@ -342,7 +342,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         #region BacnetNotificationClass
 
         public const string BacnetNotificationClassTemporaryPropertyPrefix = "BacnetNotificationClass.Temporary";
-        // issue 31: the name 255's property grid rules match the per-controller properties by (a prefix)
+        // The name 255's property grid rules match the per-controller properties by (a prefix)
         public const string BacnetNotificationClassTemporaryPropertyName = BacnetNotificationClassTemporaryPropertyPrefix;
         /// <summary>
         /// Cached per controller like the other two. The getter returns 0 when there is no metadata

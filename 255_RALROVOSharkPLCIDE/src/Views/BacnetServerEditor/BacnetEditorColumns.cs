@@ -15,7 +15,7 @@ using RALROVO.SharkPLC.IDE.Controls;
 namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
 {
     /// <summary>
-    /// issue 31: the column half of the BACnet server editor's two grids (the variables and the
+    /// The column half of the BACnet server editor's two grids (the variables and the
     /// notification classes) never came; written from their fields (a data-grid session under the
     /// editor's DataGridSessionKey, a column dispose callback, both released by CleanupColumnData).
     /// The columns are the rules registered for the editor's type, made through the session so

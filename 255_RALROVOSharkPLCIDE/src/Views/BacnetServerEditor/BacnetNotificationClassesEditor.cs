@@ -127,7 +127,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor
         #region Implement IColumnProvider
 
         /// <summary>
-        /// issue 31: the grid's columns (BacnetEditorColumns); a new call drops the previous ones.
+        /// The grid's columns (BacnetEditorColumns); a new call drops the previous ones.
         /// </summary>
         public IObservableEnumerable<DataGridColumn> GetColumns(FrameworkElement view)
         {

@@ -558,7 +558,7 @@ namespace RALROVO.SharkPLC.IDE.Views.BacnetServerEditor {
         }
 
         /// <summary>
-        /// issue 31: the grid's columns (BacnetEditorColumns); a new call drops the previous ones.
+        /// The grid's columns (BacnetEditorColumns); a new call drops the previous ones.
         /// </summary>
         public IObservableEnumerable<DataGridColumn> GetColumns(System.Windows.FrameworkElement view) {
             CleanupColumnData();

@@ -19,7 +19,7 @@ namespace RALROVO.Core.Collections
             Count = 0;
         }
 
-        /// <summary>issue 31 (369's namespace scope lookup): the items held, as a segment of the array.</summary>
+        /// <summary>(369's namespace scope lookup): the items held, as a segment of the array.</summary>
         public ArraySegment<T> AsSegment() => new ArraySegment<T>(Array ?? global::System.Array.Empty<T>(), 0, Count);
 
         public void Init(T[] array, int count)

@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.ImageParser
 		SystemVmt         = 1 << 30,
 
 		/// <summary>
-		/// issue 27: the bits the IDE's metadata export (340's SetupImage) tests to skip a variable: an
+		/// The bits the IDE's metadata export (340's SetupImage) tests to skip a variable: an
 		/// unnamed one, a resource's major part, a function-block instance (whose fields are skipped).
 		/// No part gives them: chosen on bits left free here and by the compiler's variable flags (6, 8,
 		/// 9, 12, 13); the parser passes the raw value through.
@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.ImageParser
 		fbinstance        = 1 << 18,
 
 		/// <summary>
-		/// issue 27: a variable the debug engine's retrieval (371) skips, marked as not written (a bit chosen free here).
+		/// A variable the debug engine's retrieval (371) skips, marked as not written (a bit chosen free here).
 		/// </summary>
 		NotWritten        = 1 << 19
 	}

@@ -108,7 +108,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 
         /// <summary>
         /// Both this entry and the download entry were marked as separators, unlike the first two
-        /// ribbon entries (issue 18: the framework's menu parts have no separator flag, so the mark is dropped).
+        /// ribbon entries (the framework's menu parts have no separator flag, so the mark is dropped).
         /// </summary>
         [Menu(MenuType = MenuType.Ribbon)]
         static readonly MenuPartDefinition m_Ribbon_Help_AboutBox_MenuItem = MenuPart.Define(

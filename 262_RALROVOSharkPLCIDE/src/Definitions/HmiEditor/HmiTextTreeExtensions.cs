@@ -4,7 +4,7 @@ using RALROVO.SharkPLC.IDE.Views.HmiEditor;
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
 {
     /// <summary>
-    /// issue 32: the entry, or the entry's view, and those above it in the text menu tree, nearest first (the
+    /// The entry, or the entry's view, and those above it in the text menu tree, nearest first (the
     /// editor's paste, copy and drag checks walk them as an item's ParentsAndSelf).
     /// </summary>
     public static class HmiTextTreeExtensions

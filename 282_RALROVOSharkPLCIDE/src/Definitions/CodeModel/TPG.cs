@@ -4,7 +4,7 @@ using RALROVO.ApplicationModel.Infrastructure.HelperStructures;
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 {
     /// <summary>
-    /// issue 18 (written from its callers, the TPG dialog and its exception rows): an exception period's
+    /// (written from its callers, the TPG dialog and its exception rows): an exception period's
     /// bound (ScheduleExceptionDefinition.From/To) is one packed unsigned value, the date and the time of day
     /// of the TPG block's Exceptions elements. No part gives that packing (nor which dates it can't hold, that
     /// ExceptionUIntToDateValue mends and reports through <c>fixedDate</c>), so the conversions are not

@@ -4,7 +4,7 @@ using RALROVO.SharkPLC.ImageParser;
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 {
     /// <summary>
-    /// issue 18 (written from its callers: the TPG descriptors, TimeProgramDefinition, 156): conversions of
+    /// (written from its callers: the TPG descriptors, TimeProgramDefinition, 156): conversions of
     /// a time program and its state descriptions. A state description is saved with its value as text
     /// (PersistentStateDescription), written and read back with the plain conversions the HMI's readers
     /// of the same text use (Convert.ToDecimal/ToBoolean).

@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         /// </summary>
         TextMapping = 2,
 
-        // issue 32: a range of values, a kind of its own that the graphic editor's alarm states dialog (357) offers
+        // A range of values, a kind of its own that the graphic editor's alarm states dialog (357) offers
         // beside the value mapping; no evaluator reads it
         Range = 3
     }

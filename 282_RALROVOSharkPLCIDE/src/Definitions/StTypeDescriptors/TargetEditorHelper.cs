@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 {
     /// <summary>
-    /// issue 18 (written from its callers, the boolean and float TPG descriptors): the editor sets
+    /// (written from its callers, the boolean and float TPG descriptors): the editor sets
     /// descriptors share. NewPage is the TPG descriptors' set, the property grid and the dialog (as the
     /// generic TpgTypeDescriptor declares its own).
     /// </summary>

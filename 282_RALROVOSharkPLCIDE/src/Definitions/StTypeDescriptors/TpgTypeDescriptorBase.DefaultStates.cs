@@ -4,7 +4,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 {
-    // issue 18: IStTypeTpgDescriptor's GetDefaultStates, which the Bool/Float/Uint TPG descriptors override and
+    // IStTypeTpgDescriptor's GetDefaultStates, which the Bool/Float/Uint TPG descriptors override and
     // GetTpgDesc reads, was missing from the base; as in its twin in View.STTypePropertyGridRules, the base throws.
     public partial class TpgTypeDescriptorBase<T>
     {

@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         return SH.Format("{0} → '{1}'", GetStateId(), Text);
     }
 
-    /// <summary>issue 32: the change subscriptions a row view makes when it is initialized (159's state-mapping rows
+    /// <summary>The change subscriptions a row view makes when it is initialized (159's state-mapping rows
     /// add theirs here); disposed with the row.</summary>
     protected readonly System.Collections.Generic.List<IDisposable> m_Subscriptions = new System.Collections.Generic.List<IDisposable>();
 

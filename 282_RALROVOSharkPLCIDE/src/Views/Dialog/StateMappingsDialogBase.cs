@@ -169,7 +169,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         }
 
         /// <summary>
-        /// issue 18 (written from its caller, StateMappingsDialog, and the members below): the dialog
+        /// (written from its caller, StateMappingsDialog, and the members below): the dialog
         /// edits a view per mapping of <paramref name="stateMappings"/> under its mapping type; each
         /// view's changes revalidate the set, as do added and removed views and a new mapping type.
         /// The mapping-type choice shows unless <paramref name="isMappingTypeVisible"/> is false

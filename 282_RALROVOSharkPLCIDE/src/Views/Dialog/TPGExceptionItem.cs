@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
     /// <summary>
-    /// issue 18 (written from its caller, the TPG dialog): a row that reports its own input error; the
+    /// (written from its caller, the TPG dialog): a row that reports its own input error; the
     /// dialog validates again on any change of a row but this one.
     /// </summary>
     public interface IInputControlValidator
@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
     }
 
     /// <summary>
-    /// issue 18 (written from its caller, the TPG dialog): an exception row, the period [From, To) edited as
+    /// (written from its caller, the TPG dialog): an exception row, the period [From, To) edited as
     /// a date and a time of day at each end, with the value the program takes over it. From and To are the
     /// bounds packed as the exception definitions hold them (<see cref="TPG"/>).
     /// </summary>

@@ -23,7 +23,7 @@ using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31: the refactoring engine, written from its callers (the refactor command, the rename dialogs, Make
+    /// The refactoring engine, written from its callers (the refactor command, the rename dialogs, Make
     /// Initial Value, simple mode) and from the tasks the editors hang on it (337's text, 369's FBD, 330's history,
     /// the HMI and mapping editors, this module's metadata). One request (a tree of chunks) runs as a bundle of
     /// six steps, each a task id the modules add their parts to: PrePrepare (start: the request; the editors give
@@ -235,7 +235,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         public static ItemReference GetCodeUnitFor(ItemReference project, DeferredReference element) => element?.GetCodeUnitFor(project);
 
         /// <summary>
-        /// issue 31 (369's project rename): the code unit of the project declaring the called element, whose
+        /// (369's project rename): the code unit of the project declaring the called element, whose
         /// reference still names the project's module by its old name (the rename already applied).
         /// </summary>
         public static ItemReference GetCodeUnitForReferenceAndOldProjectName(ItemReference project, DeferredReference element, string oldName)

@@ -9,7 +9,7 @@ using RALROVO.Diagrams.Wpf;
 namespace RALROVO.Diagrams.Graphs.Wpf
 {
     /// <summary>
-    /// The diagram element of a graph's link (issue 17: written from its callers in 285 and the
+    /// The diagram element of a graph's link (written from its callers in 285 and the
     /// FBD editor 369): it shows its link geometry between its two ends (the ports' snap points,
     /// or a free end point while a link is drawn) and follows its ports: when either port moves,
     /// or the model's ends change, the geometry is laid again.

@@ -10,7 +10,7 @@ using RALROVO.Diagrams.Wpf;
 namespace RALROVO.Diagrams.Graphs.Wpf
 {
     /// <summary>
-    /// The diagram element of a graph's node (issue 17: written from its callers in 285 and the FBD
+    /// The diagram element of a graph's node (written from its callers in 285 and the FBD
     /// editor 369). It stands where its view (<see cref="INodeView"/>: translation, rotation) puts
     /// it, and carries its ports: their views are the members of the node's port group, whose
     /// transform is the node's, so the ports move with the node.

@@ -10,7 +10,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf
     /// <summary>
     /// The diagram element of a model that is neither node, port nor link (the FBD editor's
     /// notes): its view shown through its data template, placed and sized by the view
-    /// (<see cref="IObjectView"/>: translation, size, minimum size). Issue 17: written from its
+    /// (<see cref="IObjectView"/>: translation, size, minimum size). Written from its
     /// callers in 285 and the FBD editor 369.
     /// </summary>
     public class GraphicalObject : DiagramElementBase

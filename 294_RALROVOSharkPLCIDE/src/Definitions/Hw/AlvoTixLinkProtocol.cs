@@ -199,7 +199,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
             null, PropertyFlags.IdeAssignable | PropertyFlags.VariantSpecific | PropertyFlags.PersistentProperty | PropertyFlags.WriteableParameter);
 
         /// <summary>
-        /// Issue 31: the full name of the variable the GUID was taken from (the hardware editor's column beside the
+        /// The full name of the variable the GUID was taken from (the hardware editor's column beside the
         /// GUID), set with it when a variable is chosen.
         /// </summary>
         [ItemDefinition]

@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.SharkPLC.Compiler.Utilities
 {
 	/// <summary>
-	/// Issue 17: <see cref="IIdentifier.CanonicalEquals"/> callable on the identifier classes, which
+	/// <see cref="IIdentifier.CanonicalEquals"/> callable on the identifier classes, which
 	/// implement it explicitly (424's, 312's and 315's type lookups call it on them).
 	/// </summary>
 	public static class IdentifierExtensions

@@ -3,7 +3,7 @@ using RALROVO.Core.Gettext;
 namespace RALROVO.SharkPLC.IDE.Definitions.Validation.HmiEditor
 {
     /// <summary>
-    /// issue 32: the message of the system date/time gadget's connection check (its connection has to be a
+    /// The message of the system date/time gadget's connection check (its connection has to be a
     /// controller's variable reached through the device).
     /// </summary>
     public static class DeviceLinkValidationErrors
@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation.HmiEditor
     }
 
     /// <summary>
-    /// issue 32: a link to a template, which the connection check refuses; no link of the HMI modules is one.
+    /// A link to a template, which the connection check refuses; no link of the HMI modules is one.
     /// </summary>
     public interface IHmiTemplateLink
     {

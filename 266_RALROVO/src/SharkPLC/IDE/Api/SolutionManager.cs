@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Api
     /// <summary>
     /// The API's root over one solution document: its services (communication, history, variables,
     /// types) build and read the solution's items through it and its argument checks.
-    /// (issue 17: written from the services' calls; the class never came.)
+    /// (written from the services' calls; the class never came.)
     /// </summary>
     public class SolutionManager
     {

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 namespace RALROVO.Core.RegularExpressions
 {
     /// <summary>
-    /// issue 18: written from its one caller (the licensing dialog's e-mail check); no part declares it.
+    /// Written from its one caller (the licensing dialog's e-mail check); no part declares it.
     /// The e-mail pattern is the one the Domain2 store checks mail addresses with (267 StoreRules.CheckMailValidity).
     /// </summary>
     public static class StandardRegularExpressions

@@ -5,7 +5,7 @@ using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
 {
     /// <summary>
-    /// issue 18: the rules part of this (partial) descriptor never came; its rules are those of the
+    /// The rules part of this (partial) descriptor never came; its rules are those of the
     /// Definitions.StTypeDescriptors descriptor of the same TPG block (the same editor, the same
     /// selected value and default states), which its dialog rules reuse.
     /// </summary>

@@ -7,7 +7,7 @@ using RALROVO.Diagrams.Graphs.Wpf.NodesBase;
 namespace RALROVO.Diagrams.Graphs.Wpf.Nodes
 {
     /// <summary>
-    /// The graph's default node (issue 17: written from its callers, the graph view factory and the
+    /// The graph's default node (written from its callers, the graph view factory and the
     /// FBD editor 369): its view shown through its data template, its input ports
     /// (<see cref="IPortView.Orientation"/> In) down its left side and its output ports down its
     /// right side, each side in the ports' layout order, pointing out of the node.

@@ -7,7 +7,7 @@ using RALROVO.Diagrams.Wpf;
 namespace RALROVO.Diagrams.Graphs.Wpf.Nodes
 {
     /// <summary>
-    /// The graph's default port (issue 17: written from its callers, the graph view factory and the
+    /// The graph's default port (written from its callers, the graph view factory and the
     /// FBD editor 369): its view shown through its data template, standing on its node's edge at
     /// its snap point (its left middle there) and reaching out in its direction; links meet it at
     /// its outer end (its right middle).
@@ -26,7 +26,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf.Nodes
                 SetBinding(VisibilityProperty, new Binding("Visibility"));
         }
 
-        /// <summary>issue 31 (369's port reordering): the port's position among its node's ports, its view's.</summary>
+        /// <summary>(369's port reordering): the port's position among its node's ports, its view's.</summary>
         public int LayoutOrder
         {
             get { return ((IPortView)AbstractView).LayoutOrder; }

@@ -7,7 +7,7 @@ namespace RALROVO.Diagrams.Graphs.Wpf.NodesBase
         /// </summary>
         In = 0,
         Out = 1,
-        // issue 18: the names the FBD editor (369) gives them: an input port sits on the node's
+        // The names the FBD editor (369) gives them: an input port sits on the node's
         // left side, an output port on its right ("en" Left, "eno" Right)
         Input = In,
         Output = Out,

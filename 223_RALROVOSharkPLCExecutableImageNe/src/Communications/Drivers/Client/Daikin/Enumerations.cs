@@ -15,7 +15,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
     LongName = 1,
     Type = 2,
     InnerType = 3,
-    // issue 31: the set-point limits the Daikin module (265) offers; no part gives their codes (the next free ones;
+    // The set-point limits the Daikin module (265) offers; no part gives their codes (the next free ones;
     // the driver (238) reads no such property)
     MinSetPoint = 4,
     MaxSetPoint = 5
@@ -39,7 +39,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
     FanSpeed = 9,
     FanDirection = 10,
     FilterSign = 11,
-    // issue 31: the status flags the Daikin module (265) offers; no part gives their codes (the next free ones; the
+    // The status flags the Daikin module (265) offers; no part gives their codes (the next free ones; the
     // driver (238) reads no such status)
     ThermoOn = 12,
     Defrost = 13,

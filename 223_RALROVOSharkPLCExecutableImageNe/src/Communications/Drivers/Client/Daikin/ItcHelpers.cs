@@ -54,7 +54,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
       }
 
     /// <summary>
-    /// issue 31, written from the Daikin module's (265) callers: the ST types a point of the property kind may have,
+    /// Written from the Daikin module's (265) callers: the ST types a point of the property kind may have,
     /// the one GetStType gives; the set-point limits are temperatures (REAL, as the set point).
     /// </summary>
     public static StTargetType[] GetCompatibleTypes(ItcPropertyKind propertyKind)
@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
       }
 
     /// <summary>
-    /// issue 31: the ST types a point of the status kind may have, the one GetStType gives; EnableDisableTemperature
+    /// The ST types a point of the status kind may have, the one GetStType gives; EnableDisableTemperature
     /// a UDINT (the driver (238) reads it as a 32-bit value), the status flags BOOL.
     /// </summary>
     public static StTargetType[] GetCompatibleTypes(ItcStatusKind statusKind)

@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Kbus
         /// </summary>
         TypeVariantSeries = 2,
         /// <summary>
-        /// issue 31: no check of the terminals (368's default until the user opts in); a new value after the others,
+        /// No check of the terminals (368's default until the user opts in); a new value after the others,
         /// written and read as the byte of the others.
         /// </summary>
         DoNotValidate = 3

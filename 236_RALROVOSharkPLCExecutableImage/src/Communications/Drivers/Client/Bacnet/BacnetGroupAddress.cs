@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Bacnet
 	public enum GroupAction
 	{
 		PropertyAccess,
-		// issue 31: the IDE's names of the same action (its label "Access Object Property", a group reading
+		// The IDE's names of the same action (its label "Access Object Property", a group reading
 		// its points' properties)
 		None = PropertyAccess,
 		ReadProperty = PropertyAccess,

@@ -168,7 +168,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Bacnet
 			base.ReadContent(br, sectionLength, strippedImage);
 		}
 
-		// issue 31: the address factories the client driver base asks for when it reads the devices, groups and variables
+		// The address factories the client driver base asks for when it reads the devices, groups and variables
 		public override DeviceAddress CreateDeviceAddress() => new BacnetDeviceAddress(this);
 
 		public override GroupAddress CreateGroupAddress(VariableGroup group) => new BacnetGroupAddress(group);

@@ -5,7 +5,7 @@ using RALROVO.Core.Platforms;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Mbus
 {
     /// <summary>
-    /// issue 31: written from its callers (323's M-Bus deploy, MbusSection's device list, MbusGroupAddressV2's device
+    /// Written from its callers (323's M-Bus deploy, MbusSection's device list, MbusGroupAddressV2's device
     /// index): a meter of an M-Bus driver (section version 7 and later), shared by the devices of one address. Layout
     /// (chosen here, the address fields in the order the older MbusGroupAddress wrote them inline): the device id and
     /// parameter mapping (DeviceAddress), the primary address (UInt8), the secondary address (UInt32, BCD), the response

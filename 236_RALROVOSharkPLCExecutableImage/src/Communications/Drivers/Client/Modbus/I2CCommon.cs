@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 		Register,
 		CoilMultiple,
 		RegisterMultiple,
-		// issue 31: the name 269's internal-bus Modbus deploy gives a single 16-bit register write
+		// The name 269's internal-bus Modbus deploy gives a single 16-bit register write
 		SingleRegister16 = Register
 	}
 
@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 	{
 		EveryStart,
 		AfterDeploy,
-		// issue 31: a write done outside the real-time cycle (269's module settings before the bus runs); a new value
+		// A write done outside the real-time cycle (269's module settings before the bus runs); a new value
 		OutOfRealTime
 	}
 

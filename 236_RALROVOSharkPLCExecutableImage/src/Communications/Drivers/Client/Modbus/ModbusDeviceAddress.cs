@@ -5,10 +5,10 @@ using RALROVO.Core.Platforms;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 {
     /// <summary>
-    /// issue 27: written from its caller (424's Modbus client deploy): a slave of a Modbus client driver, shared by the
+    /// Written from its caller (424's Modbus client deploy): a slave of a Modbus client driver, shared by the
     /// devices of one address. Layout (chosen here): the device id and parameter mapping (DeviceAddress), the slave
     /// address, the turnaround timeout in whole milliseconds (UInt32), then the device extension (a 0 byte without).
-    /// issue 31: then the initialization writes (269's internal-bus module settings): their count (UInt16) and each
+    /// Then the initialization writes (269's internal-bus module settings): their count (UInt16) and each
     /// as ModbusDeviceInitItem writes it.
     /// </summary>
     public class ModbusDeviceAddress : DeviceAddress

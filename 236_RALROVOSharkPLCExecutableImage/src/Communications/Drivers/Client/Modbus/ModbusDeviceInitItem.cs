@@ -4,7 +4,7 @@ using RALROVO.Core.Platforms;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 {
     /// <summary>
-    /// issue 31: written from its caller (269's internal-bus Modbus deploy): a value the driver writes to its device
+    /// Written from its caller (269's internal-bus Modbus deploy): a value the driver writes to its device
     /// when it starts, when (Activation) and where (Target kind, Address) as the caller gives them. Layout (chosen
     /// here): activation and target (a byte each), then address and value (UInt16 each).
     /// </summary>

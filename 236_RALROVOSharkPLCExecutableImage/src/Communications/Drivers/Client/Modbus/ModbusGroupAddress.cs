@@ -5,7 +5,7 @@ using RALROVO.Core.Platforms;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 {
     /// <summary>
-    /// issue 27: written from its caller (424's Modbus client deploy): the request of a Modbus variable group.
+    /// Written from its caller (424's Modbus client deploy): the request of a Modbus variable group.
     /// Layout (chosen here, the caller's argument order): slave address, function code, starting element (0-based),
     /// element count (UInt16 each), the telegram timeout in whole milliseconds (UInt32).
     /// </summary>

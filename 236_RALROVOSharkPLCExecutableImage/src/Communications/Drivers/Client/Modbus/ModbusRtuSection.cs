@@ -5,7 +5,7 @@ using RALROVO.Core.Platforms;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 {
     /// <summary>
-    /// issue 27: written from its caller (424's Modbus client deploy, one section per serial channel): the Modbus RTU
+    /// Written from its caller (424's Modbus client deploy, one section per serial channel): the Modbus RTU
     /// master of a serial line, its timing, slave devices and variable groups; the channel's primary and passive
     /// telegram-timeout attribute variables are its own. Only the writing is implemented, as in the other client
     /// sections here; layout (chosen here): the two timeout variables' UIDs (uint.MaxValue when the channel has

@@ -4,7 +4,7 @@ using System.IO;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 {
   /// <summary>
-  /// Ties Modbus drivers to the client driver base. issue 27: its sections (TCP, RTU) write the driver's own fields,
+  /// Ties Modbus drivers to the client driver base. Its sections (TCP, RTU) write the driver's own fields,
   /// then the devices, then the client driver content; they are written, not read back, so they make no addresses.
   /// </summary>
   public abstract class ModbusSection : ClientDriverSection

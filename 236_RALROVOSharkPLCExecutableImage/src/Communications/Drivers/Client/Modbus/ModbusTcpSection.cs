@@ -5,7 +5,7 @@ using RALROVO.Core.Platforms;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 {
     /// <summary>
-    /// issue 27: written from its caller (424's Modbus client deploy, one section per TCP endpoint): the Modbus TCP
+    /// Written from its caller (424's Modbus client deploy, one section per TCP endpoint): the Modbus TCP
     /// client driver of an endpoint, its slave devices and variable groups. Like the other client sections here only
     /// the writing is implemented; layout (chosen here): the integration-mode flag byte, the devices (WriteDevices),
     /// then the client driver content.

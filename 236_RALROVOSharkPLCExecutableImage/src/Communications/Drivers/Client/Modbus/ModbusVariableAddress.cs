@@ -6,7 +6,7 @@ using RALROVO.Core.Platforms;
 namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Modbus
 {
     /// <summary>
-    /// issue 27: written from its caller (424's Modbus client deploy): a data point of a Modbus variable group, as
+    /// Written from its caller (424's Modbus client deploy): a data point of a Modbus variable group, as
     /// Profibus' address writes one. Layout (chosen here): the VariableAddress fields, the parsing parameters, the
     /// write offset gap (UInt16), then the 8-byte byte order (the source byte of each output byte).
     /// </summary>

@@ -34,7 +34,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
         }
 
 
-        // issue 27: the reading the group address base asks for; only the writing is implemented, as in the other
+        // The reading the group address base asks for; only the writing is implemented, as in the other
         // client addresses here
         public override void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
         {

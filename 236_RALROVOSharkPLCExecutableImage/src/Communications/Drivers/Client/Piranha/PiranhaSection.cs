@@ -140,7 +140,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Piranha
         }
 
 
-        // issue 27: the address factories the client driver base asks for; as in the other client sections here
+        // The address factories the client driver base asks for; as in the other client sections here
         // only the writing is implemented
         public override DeviceAddress CreateDeviceAddress()
         {

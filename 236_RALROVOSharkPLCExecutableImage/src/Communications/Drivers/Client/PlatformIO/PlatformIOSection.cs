@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
             base.ReadContent(br, sectionLength, strippedImage);
         }
 
-        // issue 31: the addresses the base section's reader makes for its devices, groups and variables (the hardware
+        // The addresses the base section's reader makes for its devices, groups and variables (the hardware
         // module 404 writes this section); their fields are read into them
         public override DeviceAddress CreateDeviceAddress() => new PlatformIODeviceAddress(this);
 

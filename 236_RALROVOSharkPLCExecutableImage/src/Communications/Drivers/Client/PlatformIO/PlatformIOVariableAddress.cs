@@ -44,7 +44,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
 
             switch (this.m_BaseParameters.Type)
             {
-                // issue 31: a number is the image's built-in value (as the other sections' variables)
+                // A number is the image's built-in value (as the other sections' variables)
                 case IOBinaryParsingBaseParameters.VariableType.BuiltIn:
                 case IOBinaryParsingBaseParameters.VariableType.BuiltInWIthMasks:
                     // No count precedes the byte order bytes, so the reader must know their number

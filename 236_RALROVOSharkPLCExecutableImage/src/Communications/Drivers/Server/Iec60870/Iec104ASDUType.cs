@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Iec6087
         C_SC_TA_1 = 58,
         C_DC_TA_1 = 59,
         C_RC_TA_1 = 60,
-        // issue 31: the other type identifications 332's IEC 104 server editor, import and export name, with their
+        // The other type identifications 332's IEC 104 server editor, import and export name, with their
         // protocol codes (IEC 60870-5-101/104); 0 is no type (Undefined/Unspecified: not set)
         Undefined = 0,
         Unspecified = Undefined,

@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Iec6087
         /// </summary>
         Switch = 0x000C,
         Button = 0x0004,
-        // issue 31: the names 332's server editor, import and export give the default interval of a command point
+        // The names 332's server editor, import and export give the default interval of a command point
         // (written as its byte, read back as it is): not set is Unknown; the others are new values after these
         Undefined = Unknown,
         Default = 0x0010,

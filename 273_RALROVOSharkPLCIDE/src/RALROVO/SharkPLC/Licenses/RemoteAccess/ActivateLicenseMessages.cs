@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace RALROVO.SharkPLC.Licenses.RemoteAccess
 {
     /// <summary>
-    /// issue 18: the licence activation request, written from its one caller (the IDE's licensing dialog 273):
+    /// The licence activation request, written from its one caller (the IDE's licensing dialog 273):
     /// the licence number and the user's e-mail. Serialized as the licence server's other contract
     /// (<see cref="ResponseStatus"/>) is: a data contract with lower-case member names.
     /// </summary>
@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.Licenses.RemoteAccess
     }
 
     /// <summary>
-    /// issue 18: the licence server's answer to an activation: its status and, when the status is
+    /// The licence server's answer to an activation: its status and, when the status is
     /// success, the encoded licence the dialog keeps and uploads to the controller.
     /// </summary>
     [DataContract]

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 namespace RALROVO.SharkPLC.Licenses.RemoteAccess
 {
     /// <summary>
-    /// issue 18: stand-in for the licence server's client, written from its one caller (the IDE's licensing dialog
+    /// Stand-in for the licence server's client, written from its one caller (the IDE's licensing dialog
     /// 273). The licence server and its activation protocol are in no part, so this client always refuses: every
     /// activation answers "License cannot be activated." (the dialog's code 30) and no encoded licence.
     /// </summary>

@@ -9,7 +9,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.TextPar
         XPath = 0x01,
         JPath = 0x02,
         ProcessorTemplate = 0xFF,
-        // issue 31: the text-parser module's (320) group default before an evaluator is chosen; its deploy refuses it,
+        // The text-parser module's (320) group default before an evaluator is chosen; its deploy refuses it,
         // so it is never written (the driver takes it as no evaluator)
         None = 0xFE,
 
