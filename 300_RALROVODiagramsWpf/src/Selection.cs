@@ -22,7 +22,7 @@ namespace RALROVO.Diagrams.Wpf
             AddElementsOnly,
             AddTopMostGroup,
             AddLeastTopGroup,
-            // issue 18: the names the FBD editor (369) gives the element itself (selType is not consulted)
+            // The names the FBD editor (369) gives the element itself (selType is not consulted)
             Element = AddElementsOnly,
             Single = AddElementsOnly
         }
@@ -32,7 +32,7 @@ namespace RALROVO.Diagrams.Wpf
             Toggle,
             Add,
             Remove,
-            // issue 18: the names the FBD editor (369) uses right after clearing the selection, where
+            // The names the FBD editor (369) uses right after clearing the selection, where
             // they add the element as Add does
             OnlyAdd = Add,
             Set = Add

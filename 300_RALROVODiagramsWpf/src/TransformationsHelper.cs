@@ -20,7 +20,7 @@ namespace RALROVO.Diagrams.Wpf
             Layer,
             Local,
             Default,
-            // issue 31: the names the FBD editor (369) gives them: the diagram's own coordinates, shared by
+            // The names the FBD editor (369) gives them: the diagram's own coordinates, shared by
             // its elements, are the tool layer's; an object's own are its local ones
             Global = ToolLayer,
             CommonSurface = ToolLayer,
@@ -33,7 +33,7 @@ namespace RALROVO.Diagrams.Wpf
         {
             Transformed,
             Exact,
-            // issue 31: the FBD editor's (369) names: the transformed box, the full (rendered) box the exact one
+            // The FBD editor's (369) names: the transformed box, the full (rendered) box the exact one
             Global = Transformed,
             FullBoundingBox = Exact,
             RenderBounds = Exact
@@ -541,7 +541,7 @@ namespace RALROVO.Diagrams.Wpf
             return result;
         }
 
-        // issue 31: the bounds in the diagram's coordinates, and in the frame given (the FBD editor's (369) forms)
+        // The bounds in the diagram's coordinates, and in the frame given (the FBD editor's (369) forms)
         public static Rect ComputeBounds(DependencyObject o)
         {
             return ComputeBounds(o, CoordinatesFrameType.ToolLayer, BoundingBoxAccuracyType.Transformed);

@@ -3,7 +3,7 @@ using System.Windows;
 namespace RALROVO.Diagrams.Wpf
 {
     /// <summary>
-    /// issue 31: TransformationsHelper's translation called on the element, as the FBD editor (369) calls it
+    /// TransformationsHelper's translation called on the element, as the FBD editor (369) calls it
     /// on its handles.
     /// </summary>
     public static class TransformationsHelperExtensions

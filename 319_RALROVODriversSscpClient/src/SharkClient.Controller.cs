@@ -3,7 +3,7 @@ using RALROVO.Drivers.SscpParser;
 
 namespace RALROVO.Drivers.SscpClient
 {
-    // issue 31: the controller operations of the IDE's HW tools (375: reboot with or without retain data, factory
+    // The controller operations of the IDE's HW tools (375: reboot with or without retain data, factory
     // reset, boot project, clock setup, file removal), written from those callers through 334's requests: system
     // commands (cold restart = without retain data; the boot project's area is the parameter byte), the extended
     // time setup (SetUTC/SetLocal with the time) and the file removal message.

@@ -6,13 +6,13 @@ using RALROVO.Drivers.SscpParser;
 namespace RALROVO.Drivers.SscpClient
 {
     /// <summary>
-    /// issue 27: the progress of a read or write of variables split into several requests: the part of the
+    /// The progress of a read or write of variables split into several requests: the part of the
     /// variables and of their bytes done, in percent (the debug engine's retrieval and upload, 371).
     /// </summary>
     public delegate void OperationProgressReadOrWriteDelegate(object sender, double percentCount, double percentSize);
 
     /// <summary>
-    /// issue 27: how the project on a device stands to the local one (371's retrieval, upload and controller state).
+    /// How the project on a device stands to the local one (371's retrieval, upload and controller state).
     /// The order counts: a status up to VersionNotSpecifiedRuntimeCompatible may be read, one up to Empty written;
     /// an unset value (Empty) shows as not available. The values are chosen here.
     /// </summary>
@@ -30,7 +30,7 @@ namespace RALROVO.Drivers.SscpClient
         RemoteNewer = LocalOlder,
     }
 
-    // issue 27: the requests of the IDE's debug engine (371), written from its callers over 334's messages: the start
+    // The requests of the IDE's debug engine (371), written from its callers over 334's messages: the start
     // and stop of the PLC application (system commands), the debugger's and alarms' commands, reads and writes of variables split
     // to the device's data size with their progress, and the project status from what the login answered.
     public abstract partial class SharkClient<T>

@@ -4,7 +4,7 @@ using RALROVO.Drivers.SscpParser;
 
 namespace RALROVO.Drivers.SscpClient
 {
-    // issue 31: the history read of the IDE's history download (330's DownloadHistoryLog), written from that caller over
+    // The history read of the IDE's history download (330's DownloadHistoryLog), written from that caller over
     // 334's request (CreateReadHistoryMessage) and answer (ProcessReadHistoryMessage, the answer's raw data). No part
     // shows how that data splits: the layout is chosen here, and the tests' SSCP peer writes it.
     public abstract partial class SharkClient<T>

@@ -3,7 +3,7 @@ using RALROVO.Drivers.SscpParser;
 
 namespace RALROVO.Drivers.SscpClient
 {
-    // issue 27: the requests 424's address view sends (ControllerDriverModbusAccess), written from those callers like
+    // The requests 424's address view sends (ControllerDriverModbusAccess), written from those callers like
     // RebootPlc: the port monitor of a channel through 334's system command PortMonitorControl (0xc), its parameter
     // the callers' arguments in their order (channel id, big-endian, then the command byte; a layout chosen here), and
     // the controller's UTC clock through 334's extended time setup (GetUTC).

@@ -2,11 +2,11 @@ using RALROVO.Drivers.SscpParser;
 
 namespace RALROVO.Drivers.SscpClient
 {
-    // issue 18: the reboot the IDE's licensing dialog (273) sends after uploading a licence, written from that caller
+    // The reboot the IDE's licensing dialog (273) sends after uploading a licence, written from that caller
     // through 334's system command (0x601, SystemCommand.WarmRestart, no parameter); the two-argument form (a cold
     // restart or not) is in SharkClient.Controller.cs.
-    // issue 27: the new image's acceptance the deploy task (340) asks for after uploading /sys/sexm, the same way.
-    // issue 31: the terminals' directory clear (284), SystemCommand.ClearDirectory with the directory id as its
+    // The new image's acceptance the deploy task (340) asks for after uploading /sys/sexm, the same way.
+    // The terminals' directory clear (284), SystemCommand.ClearDirectory with the directory id as its
     // parameter byte.
     public abstract partial class SharkClient<T>
     {

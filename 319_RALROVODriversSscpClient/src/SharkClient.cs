@@ -15,7 +15,7 @@ namespace RALROVO.Drivers.SscpClient
     public delegate void OperationProgressEventHandler(object sender, double percent, object userData);
 
     /// <summary>
-    /// issue 31: a driver command's progress as the device reports it while busy (its completion and the driver's own
+    /// A driver command's progress as the device reports it while busy (its completion and the driver's own
     /// optional data, e.g. 323's M-Bus secondary search: the mask probed and its outcome), with the caller's userData.
     /// </summary>
     public delegate void OperationProgressDriverCommandEventHandler(object sender, DriverCommandProgress progress, object userData);

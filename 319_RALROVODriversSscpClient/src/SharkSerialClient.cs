@@ -6,7 +6,7 @@ using RALROVO.Drivers.SscpParser;
 namespace RALROVO.Drivers.SscpClient
 {
     /// <summary>
-    /// issue 17 (written from its caller, the IDE's controller connection, beside <see cref="SharkTcpClient"/>): the SSCP
+    /// (written from its caller, the IDE's controller connection, beside <see cref="SharkTcpClient"/>): the SSCP
     /// client over a serial line given by <see cref="SerialConnectionParameters"/>; frames as on TCP, the header byte
     /// being the slave address, with the checksum footer the caller chooses.
     /// </summary>

@@ -1,4 +1,4 @@
-// issue 18: namespaces the text-parser module's files import and no part declares (declared empty here: an
+// Namespaces the text-parser module's files import and no part declares (declared empty here: an
 // empty namespace of another assembly is not seen).
 namespace RALROVO.App.Types.Infrastructure.Attributes { }
 namespace RALROVO.ApplicationModel.Collections { }

@@ -1,4 +1,4 @@
-// issue 31: namespaces this module imports that no part declares (some of later framework versions).
+// Namespaces this module imports that no part declares (some of later framework versions).
 // Declared empty here (an empty namespace is not seen from another assembly) so the usings stand; what
 // the module needs from them shows as undeclared names. RALROVO.SharkPLC.IDE.Definitions.Task is not
 // declared: it would hide System.Threading.Tasks.Task in the module's Definitions namespaces.

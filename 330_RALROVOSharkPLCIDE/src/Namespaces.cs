@@ -1,4 +1,4 @@
-// issue 18: namespaces the history engine's files import and no part declares (declared empty here: an
+// Namespaces the history engine's files import and no part declares (declared empty here: an
 // empty namespace of another assembly is not seen).
 namespace RALROVO.ApplicationModel.Definitions.Data { }
 namespace RALROVO.ApplicationModel.Definitions.EntityModel { }

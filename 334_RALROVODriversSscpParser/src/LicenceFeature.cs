@@ -11,7 +11,7 @@ namespace RALROVO.Drivers.SscpParser
         None = 0,
         Mqtt = 1,
         Iec_60870_5_104 = 2,
-        // issue 27: the names 371's licence-feature state reads
+        // The names 371's licence-feature state reads
         MQTT = Mqtt,
         IEC104 = Iec_60870_5_104
     }

@@ -3190,7 +3190,7 @@ namespace RALROVO.Drivers.SscpParser
             None = 0,
             FNV1Hash = 1,
             ModbusCrc16 = 2,
-            // issue 33: the SSCP driver's (322) name
+            // The SSCP driver's (322) name
             ModbusCrc = ModbusCrc16
         }
 

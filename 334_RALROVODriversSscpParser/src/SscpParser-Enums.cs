@@ -19,19 +19,19 @@ namespace RALROVO.Drivers.SscpParser
         WrongDateTimeKind           = 0x00005,
         Disconnected                = 0x00006,
         Cancelled                   = 0x00007,
-        // issue 17: the IDE's own failures before a request is sent (invalid connection settings, connect failed);
+        // The IDE's own failures before a request is sent (invalid connection settings, connect failed);
         // a client-side code like the ones above (no device sends it), its value the next free one
         InternalError               = 0x00008,
-        // issue 18: the licence task's (273) starting result, kept when no SSCP error replaces it; a client-side
+        // The licence task's (273) starting result, kept when no SSCP error replaces it; a client-side
         // code like InternalError (no device sends it), its value the next free one
         SynchroLost                 = 0x00009,
-        // issue 18: the HMI upload's export over the terminal's limits (340's DeployTaskUploadHmi reports them: too many
+        // The HMI upload's export over the terminal's limits (340's DeployTaskUploadHmi reports them: too many
         // files, a file too big, the export too big); client-side codes like InternalError (no device sends them), new
         // values, the next free ones
         TooManyFiles                = 0x0000a,
         FileTooBig                  = 0x0000b,
         ExportTooBig                = 0x0000c,
-        // issue 33: the SSCP driver's (322) own failures: a file-transfer chunk unanswered after its tries is no response;
+        // The SSCP driver's (322) own failures: a file-transfer chunk unanswered after its tries is no response;
         // a reply it can't take (longer than its buffer, a file whose CRC doesn't match) a client-side code, a new value
         Timeout                     = NoResponse,
         InvalidDataFormat           = 0x00014,
@@ -106,7 +106,7 @@ namespace RALROVO.Drivers.SscpParser
 
         BusError                    = 0x00120,
 
-        // issue 33: the SSCP driver's (322) names. UserNotLogged is NotLogged (322 logs in again); MessageTooBig is
+        // The SSCP driver's (322) names. UserNotLogged is NotLogged (322 logs in again); MessageTooBig is
         // DataTooLong, what this parser throws when a write doesn't fit one message (322 then sends the value as a file).
         // A device's "no direct RAM access" (322 then reads the values as the file /var/direct) and "message lost or
         // corrupt" (322 then logs in with a lower protocol version) are in no part: new device codes
@@ -114,7 +114,7 @@ namespace RALROVO.Drivers.SscpParser
         MessageTooBig               = DataTooLong,
         NoDirectRamAccess           = 0x0012e,
         NetMsgLostOrCorrupt         = 0x0012f,
-        // issue 27: the debug engine's (371) names. Those a caller pairs with a code above join it: no error, the
+        // The debug engine's (371) names. Those a caller pairs with a code above join it: no error, the
         // device's wrong state and not-logged-in answers, no response in time. The codes its tasks set themselves are
         // client-side ones like InternalError (no device sends them), the next free values; the device answers no part
         // shows (a batched read's invalid range, a server yielding mastership it already holds) get new values that no
@@ -131,7 +131,7 @@ namespace RALROVO.Drivers.SscpParser
         InvalidRangeInParameterAccessMessage = 0x00122,
         SSCP_COMM_ERROR_SERVER_CSB_YIELD_MASTERSHIP_ALREADY_SERVER_STATE = 0x00123,
 
-        // issue 27: codes the hardware module 424 (Modbus/Caldelio module commissioning, the address view) tests and
+        // Codes the hardware module 424 (Modbus/Caldelio module commissioning, the address view) tests and
         // no part gives a value: new values. Device answers and the IDE's own states (a read
         // not yet made, a driver command without data) take the next free device and client-side values.
         FrameInvalid                = 0x00011,
@@ -147,15 +147,15 @@ namespace RALROVO.Drivers.SscpParser
         EROFS_address               = 0x0012b,
         EMODPAIR_VALUES             = 0x0012c,
         EMODRANGE_VALUE             = 0x0012d,
-        // issue 31: the HW tools' (375) runtime upload: a controller that didn't come back with the uploaded runtime
+        // The HW tools' (375) runtime upload: a controller that didn't come back with the uploaded runtime
         // (the wait after the upload; the upload doesn't retry the first chunk on it) and a platform with no runtime
         // image to upload; no part gives them: new values after the client-side ones above
         WrongApplicationType        = 0x00015,
         SizeOverflow                = 0x00016,
-        // issue 31: the FreeRTOS platforms' (363) runtime migration: the boot loader step interrupted or a runtime that
+        // The FreeRTOS platforms' (363) runtime migration: the boot loader step interrupted or a runtime that
         // would undo the migration; a client-side code, the next free value
         aRtBootLoadInterruptedOrFailed = 0x00017,
-        // issue 32: the HMI commissioning session (312) drops its cached controller statistics on a refused login: a
+        // The HMI commissioning session (312) drops its cached controller statistics on a refused login: a
         // wrong login is WrongLogin (the device's answer for user and password alike); its wrong-password and
         // wrong-address names are in no part and no device sends them: new client-side values, granting nothing
         InvalidLogin                = WrongLogin,
@@ -204,7 +204,7 @@ namespace RALROVO.Drivers.SscpParser
         GetStack            = 7,
         Halt                = 8,
         ResumeNormalTasks   = 9,
-        // issue 27: the names the debug engine (371) sends, joined to the commands above by the IDE command that sends
+        // The names the debug engine (371) sends, joined to the commands above by the IDE command that sends
         // each: Step Into a step, Step Over a single step over calls, Step Out a resume until the return, Continue a run,
         // Resume Normal Tasks a pause resume; Break pauses all (halt) and then the execution (break)
         DEBUG_EXEC_STEP     = StepInto,
@@ -281,7 +281,7 @@ namespace RALROVO.Drivers.SscpParser
         WaitingForDebugger              = 0x09,
         PreparedForStart                = 0x0a,
         LoadingImage                    = 0x0b,
-        // issue 27: the debug engine's (371) names: those its waits pair with a state above join it (a start waits for
+        // The debug engine's (371) names: those its waits pair with a state above join it (a start waits for
         // RUN, a commissioning start for COMM, a prepare-only start for POST_LOAD; a stop for STOP; loading; a task
         // paused at a breakpoint waits for the debugger); the others (a dropped start, a step, no state read) get
         // new values that no device state above gives
@@ -296,7 +296,7 @@ namespace RALROVO.Drivers.SscpParser
         DROP                            = 0x0c,
         ES_Step                         = 0x0d,
         Unknown                         = 0xff,
-        // issue 27: the states 424's commissioning dialog tells apart besides those above (a controller after an
+        // The states 424's commissioning dialog tells apart besides those above (a controller after an
         // online change, not written since power-up, with a valid application and configuration, in an internal
         // error, in its boot loader); no part gives them: new values after the others
         OnlineChange                    = 0x0e,
@@ -358,7 +358,7 @@ namespace RALROVO.Drivers.SscpParser
         Opening,
         Closing,
         Value,
-        // issue 27: the names of 371's port monitor: a structure's open and close tags, a value tag (a fixed numeric
+        // The names of 371's port monitor: a structure's open and close tags, a value tag (a fixed numeric
         // one), and the read and write request tags (new values)
         Open = Opening,
         Close = Closing,
@@ -445,17 +445,17 @@ namespace RALROVO.Drivers.SscpParser
         Generic29   = 0x01D0000,
         Generic30   = 0x01E0000,
         Generic31   = 0x01F0000,
-        // issue 31: the HW tools' (375) and the IdeKit platforms' (163) family: its controllers (a Windows runtime,
+        // The HW tools' (375) and the IdeKit platforms' (163) family: its controllers (a Windows runtime,
         // Linux, Raspberry Pi, Oblerio) are its devices; the platform labels tell it from the others (Windows, uPLC,
         // Linux, CaldelioOblerio), so it takes the first generic id. No part gives it: chosen
         Idekit      = Generic05,
         Legacy      = Idekit,
-        // issue 31: the families the Moxa UC-7112 Plus platforms (160) and the UniPi 2.0 (Neuron, Axon, Lite) platforms
+        // The families the Moxa UC-7112 Plus platforms (160) and the UniPi 2.0 (Neuron, Axon, Lite) platforms
         // (382) report: their device numbers (0, 1, …) are taken in the Linux family, so each is a family of its own.
         // No part gives them: chosen, from the top of the generic ids
         MOXA_UC7112PLUS = Generic30,
         UniPi       = Generic31,
-        // issue 31: the other platform modules' families: the FreeRTOS controllers (363) are the uPLCs; the old
+        // The other platform modules' families: the FreeRTOS controllers (363) are the uPLCs; the old
         // identifier of the Linux/Intel controllers (308's conversion entries) is Linux, their current one a family of
         // its own; the Caldelio WPLC (274) is the CaldelioOblerio family; the Fentevo IFG (162) and the MK SSCP 1.0
         // controllers (164) take the next generic ids. No part gives them: chosen
@@ -465,7 +465,7 @@ namespace RALROVO.Drivers.SscpParser
         Shark_Linux_Intel = Generic06,
         Ifg         = Generic07,
         SSCP_1_0_BASE = Generic08,
-        // issue 31: the Fentevo 1 platforms (161) are the Fentevo IFG family (their IFG 001 is 162's, device number 0x100);
+        // The Fentevo 1 platforms (161) are the Fentevo IFG family (their IFG 001 is 162's, device number 0x100);
         // the UPC 001 (165) takes the next generic id. No part gives it: chosen
         FentevoPlatform = Ifg,
         Upc001      = Generic09,
@@ -505,7 +505,7 @@ namespace RALROVO.Drivers.SscpParser
         SD = 2,
         InternalSDUnavail = 3,
         NotAvailable = 4,
-        // issue 27: the names 371's TorsaRix service model reads
+        // The names 371's TorsaRix service model reads
         SDCard = SD,
         InternalNoSD = InternalSDUnavail,
     };
@@ -530,7 +530,7 @@ namespace RALROVO.Drivers.SscpParser
         Disable         = 1,
         Clear           = 2,
         GetStatus       = 3,
-        // issue 27: the command 424's address view sends to turn a channel's monitor on while keeping what it
+        // The command 424's address view sends to turn a channel's monitor on while keeping what it
         // recorded ("enabling sends Pause rather than an explicit enable command"); a new value
         Pause           = 4
     };
@@ -572,7 +572,7 @@ namespace RALROVO.Drivers.SscpParser
         StartDisabledBySwitch       = 32,
         InvalidImageVersion         = 33,
         NoMemoryForImage            = 34,
-        // issue 27: the debug engine's (371) names: a plain run is the full run, commissioning and prepare-only the
+        // The debug engine's (371) names: a plain run is the full run, commissioning and prepare-only the
         // modes above; the failed starts are reasons a run did not start (from 32 up); the stop's idle, the
         // upload's init and the local (no state read) mode get new values
         Run                         = FullRun,
@@ -584,7 +584,7 @@ namespace RALROVO.Drivers.SscpParser
         M_ERROR                     = 35,
         M_ERROR_COMMISIONING        = 36,
         M_ERROR_PREPARE_ONLY        = 37,
-        // issue 27: the commissioning start 424's commissioning dialog asks for, without running program cycles
+        // The commissioning start 424's commissioning dialog asks for, without running program cycles
         // while its command runs; a new value after the others
         CommissioningSkipRunCycle   = 9,
     };
@@ -629,11 +629,11 @@ namespace RALROVO.Drivers.SscpParser
         CertStore   = 3,
         Storage     = 4,
         DynPar      = 5,
-        // issue 31: the FTP terminal's program folders (284's FTP uploader clears ProgramA by deleting its J.txt);
+        // The FTP terminal's program folders (284's FTP uploader clears ProgramA by deleting its J.txt);
         // no part gives their ids: the next free ones
         ProgramA    = 6,
         ProgramB    = 7,
-        // issue 32: the terminal's permanent logger data (262's terminal deploy clears it); no part gives its id: the
+        // The terminal's permanent logger data (262's terminal deploy clears it); no part gives its id: the
         // next free one
         PermanentLoggerData = 8,
     }
@@ -661,7 +661,7 @@ namespace RALROVO.Drivers.SscpParser
         UseVmUid                            = 0x40,
         UseOffsetAndLength                  = 0x80,
 
-        // issue 33: the SSCP driver's (322) names. None is the plain read (no mode, no option). TryToReadViaDirect is
+        // The SSCP driver's (322) names. None is the plain read (no mode, no option). TryToReadViaDirect is
         // UseOffsetAndLength: 322 sets it for variables at a nonzero offset and counts 12 request bytes a variable (uid,
         // offset, length). TryToWriteViaDirect is WriteLargeData: 322 first sends the value as the file /var/direct, and
         // the write then carries no data. AuthorizeChange (on each write of 322) is in no part, and the modes (the low
@@ -670,7 +670,7 @@ namespace RALROVO.Drivers.SscpParser
         TryToReadViaDirect                  = UseOffsetAndLength,
         TryToWriteViaDirect                 = WriteLargeData,
         AuthorizeChange                     = GetAllValues,
-        // issue 27: the two steps of the debug engine's variable upload (371), sent together in one write: no bit is
+        // The two steps of the debug engine's variable upload (371), sent together in one write: no bit is
         // left for them and nothing reads them, so they add nothing to the plain write
         Step0                               = GetAllValues,
         Step1                               = GetAllValues
@@ -685,7 +685,7 @@ namespace RALROVO.Drivers.SscpParser
         Invalid         = 4,
         WrongProduct    = 5,
         WrongHw         = 6,
-        // issue 27: the names 371's controller state shows (its labels pair them)
+        // The names 371's controller state shows (its labels pair them)
         OK              = Ok,
         EXPIRED         = Expired,
         NOT_ENTERED     = NotLicensed,

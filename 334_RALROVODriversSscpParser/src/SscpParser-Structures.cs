@@ -127,7 +127,7 @@ namespace RALROVO.Drivers.SscpParser
         public bool Empty { get { return Major == 0 && Minor == 0 && Day == 0 && Month == 0 && Revision == 0; } }
 
         /// <summary>
-        /// issue 31 (375's runtime upload warns when the device's or the IDE's runtime is one): a night build is a
+        /// (375's runtime upload warns when the device's or the IDE's runtime is one): a night build is a
         /// version without its release date (day and month 0), not the empty one. No part gives the rule: chosen.
         /// </summary>
         public bool IsNightBuild { get { return !Empty && Day == 0 && Month == 0; } }

@@ -14,7 +14,7 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase
         Element = 0x02,
         LogicalGroup = 0x04,
         Selection = 0x08,
-        // issue 31: the FBD editor's (369) names: an action on the whole selection, and on the one element
+        // The FBD editor's (369) names: an action on the whole selection, and on the one element
         Multiselection = Selection,
         PrimaryTarget = Element
     }

@@ -16,7 +16,7 @@ namespace RALROVO.Diagrams.Wpf
         /// <summary>Raised after each of the element's dependency properties changed, under its name.</summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>issue 31 (369's ladders): the diagram tree of the diagram the element is shown in.</summary>
+        /// <summary>(369's ladders): the diagram tree of the diagram the element is shown in.</summary>
         public DiagramTree DiagramTree => DiagramComponent.GetDiagramComponent(this)?.DiagramTree;
 
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)

@@ -12,7 +12,7 @@ namespace RALROVO.Diagrams.Wpf.Utilities
     {
         //this is a replacement for all the "CenteredResizeAction"-types
         N, S, W, E, NE, NW, SE, SW, Custom,
-        // issue 31: the FBD editor's (369) names of the compass points
+        // The FBD editor's (369) names of the compass points
         Right = E, CenteredRight = E, BottomRight = SE, RightBottom = SE, BottomLeft = SW, CenteredTopLeft = NW
     }
 }

@@ -18,7 +18,7 @@ namespace RALROVO.Core.Collections
 		private int m_Count;
 
 		/// <summary>
-		/// throwAway (issue 17: 419's per-model lock pool disposes its locks) gets each returned
+		/// throwAway (419's per-model lock pool disposes its locks) gets each returned
 		/// object the full pool does not keep.
 		/// </summary>
 		public ThrowawayObjectPool(int maxCount, Func<T> create, Action<T> reset = null, Action<T> throwAway = null)

@@ -3,7 +3,7 @@ namespace RALROVO.Core.Platforms
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Native library loading (issue 17: written from its callers, the IDE's and the launcher's start,
+    /// Native library loading (written from its callers, the IDE's and the launcher's start,
     /// which point the DLL search at the x86/x64 folder beside the program before anything loads).
     /// Kernel32's SetDllDirectory: Windows only (under Mono it throws EntryPointNotFound/DllNotFound).
     /// </summary>

@@ -144,7 +144,7 @@ namespace RALROVO.Core.Time
 			return kvpMatch.Key;
 		}
 
-		/// <summary>issue 31 (375's daylight editor preselects the stored zone): FindZone without throwing; false for an unknown or no id.</summary>
+		/// <summary>(375's daylight editor preselects the stored zone): FindZone without throwing; false for an unknown or no id.</summary>
 		public static bool TryFindZone(string timeZoneId, out TimeZoneInfo timeZoneInfo)
 		{
 			timeZoneInfo = null;

@@ -1,7 +1,7 @@
 namespace RALROVO.ApplicationModel
 {
     /// <summary>
-    /// issue 32, written from its caller (the template re-assign dialog's filter-following selection): selects an
+    /// Written from its caller (the template re-assign dialog's filter-following selection): selects an
     /// item while the text the user is typing stays as it was.
     /// </summary>
     public static class SelectorViewSelectionExtensions

@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
     /// <summary>
-    /// issue 31 (written from its callers: the variables' history grid rules and the log's Import Variables
+    /// (written from its callers: the variables' history grid rules and the log's Import Variables
     /// command): a variable's "for history import" flag, set in the variable browser's property grid on a
     /// variable model or an FBD node and saved with it; Import Variables takes the flagged variables of a
     /// controller into a history log (as 312's HMI import and 156's SCADA import flags).

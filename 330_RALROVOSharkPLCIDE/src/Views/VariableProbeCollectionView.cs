@@ -11,7 +11,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HistoryModel;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// The probe list of the history log editor (issue 18: never came; written from its callers,
+    /// The probe list of the history log editor (never came; written from its callers,
     /// the editor view, its grid columns and the copy/paste rule): one <see cref="VariableProbeView"/>
     /// per probe of the log's document, following its probe set.
     /// </summary>

@@ -12,7 +12,7 @@ using RALROVO.Core.Extensions;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 31: the column half of 332's grid views (IColumnProvider.GetColumns of the variable import tool and the
+    /// The column half of 332's grid views (IColumnProvider.GetColumns of the variable import tool and the
     /// server variables editor), which never came; written as 424's column providers: the grid's columns made from
     /// the column rules registered for the view (its DataGridRules), each row its own view model; a column that
     /// leaves the list releases what it holds.

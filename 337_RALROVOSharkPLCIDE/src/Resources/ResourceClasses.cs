@@ -1,4 +1,4 @@
-// issue 31: the ST editor's resource classes (their .resx and classes never came), each with the one key its
+// The ST editor's resource classes (their .resx and classes never came), each with the one key its
 // caller reads; embedded under these class names (RALROVO.SharkPLC.IDE.TextEditor.csproj).
 using System.Globalization;
 using System.Resources;

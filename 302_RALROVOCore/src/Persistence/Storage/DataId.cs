@@ -16,7 +16,7 @@ namespace RALROVO.Core.Persistence.Storage
 
         public static DataId FromPath(string path)
         {
-            // issue 13: the callers write Windows paths (clients\messaging\..., cfg\...), split at the platform's
+            // The callers write Windows paths (clients\messaging\..., cfg\...), split at the platform's
             // separator, which on Windows is '\'; under Mono on Linux it is '/' and the path stayed one segment
             return DataId.FromPath(path, '\\');
         }

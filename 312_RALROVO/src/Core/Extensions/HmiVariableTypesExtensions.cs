@@ -83,7 +83,7 @@ namespace RALROVO.Core.Extensions
         /// <returns>Id from IEC type.</returns>
         public static Int32 GetVariableTypeId(ElementaryType.Kind kind)
         {
-            // issue 32: the cases named kinds the compiler doesn't have and gave several kinds another kind's
+            // The cases named kinds the compiler doesn't have and gave several kinds another kind's
             // id; each kind now gives the id of its name in HmiVariableTypes (0..19 as the older TypeExtensions
             // numbered them, the long kinds 20..23).
             switch (kind)

@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// issue 32, written from its callers (the device editor factories of the dataset and graphic template editors):
+    /// Written from its callers (the device editor factories of the dataset and graphic template editors):
     /// watches an outer source and the inner object it currently yields. When the outer source changes, the inner
     /// object is taken again and its watch moved to it; a change of either calls <c>onChanged</c>. Disposing ends
     /// both watches.

@@ -364,7 +364,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
       }
 
       /// <summary>
-      /// issue 31: the deploy as 424's generic-parser helper reports to and maps the groups' data points through
+      /// The deploy as 424's generic-parser helper reports to and maps the groups' data points through
       /// (the identifiers of a group's processor, read back by CreateVariableAddress). MQTT data points get their
       /// parsers from their own parameters (CreateVariableAddress), not from the helper: no formatter or local blob
       /// is asked for here.

@@ -12,7 +12,7 @@ namespace RALROVO.Core.RemoteAccess
 
         public static Stream CreateWebRequestResultStream() => CreateWebRequestResultStream(OperationContext.Current);
 
-        // issue 13: through the operation's web context, whose outgoing headers Mono's web host sends (the alarm server's
+        // Through the operation's web context, whose outgoing headers Mono's web host sends (the alarm server's
         // gzip downloads arrived without their Content-Encoding when set on the plain context's message property)
         public static Stream FinishWebRequestResultStream(Stream resultStream) => FinishWebRequestResultStream(System.ServiceModel.Web.WebOperationContext.Current, resultStream);
 

@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         /// kinds take the top of the range.
         /// </summary>
         ParserValue = 0x00,
-        // issue 31: the data points' default (TextParserDataPointParameters); the image's signed 8-bit value, as the
+        // The data points' default (TextParserDataPointParameters); the image's signed 8-bit value, as the
         // deploy casts every kind but ParserValue to its TextParserVariableType
         INT8 = 0x05,
         ParserValue_Mappings = 0x0B,

@@ -120,7 +120,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         PowerGJh = 0x5C,
         ApparentPowekVA = 0x5D,
         /// <summary>
-        /// issue 31: the time points of the pressure VIF range (E1101 101a: a = 0 actual, 1 billing) that the VIF
+        /// The time points of the pressure VIF range (E1101 101a: a = 0 actual, 1 billing) that the VIF
         /// decoding names; new codes at the end.
         /// </summary>
         PressureTimePointActual = 0x5E,

@@ -398,7 +398,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         #region constructors
 
         /// <summary>
-        /// issue 31: written from its caller (the meter search's found stage) and its members: a row per found meter,
+        /// Written from its caller (the meter search's found stage) and its members: a row per found meter,
         /// the "all" checkboxes worked out from the rows before their changes are followed, and the address change of
         /// the selected meter (OnOk) as the dialog's SetPrimaryAddress command.
         /// </summary>

@@ -1378,7 +1378,7 @@ namespace System.Xml
             Attribute,
             AttributeValue,
             All,
-            // issue 31: the names the SSCP client's hardware-configuration table (319 SerializationHelpers) and the
+            // The names the SSCP client's hardware-configuration table (319 SerializationHelpers) and the
             // IDE modules register tokens under: a tag token, an attribute (field) name, all kinds
             TKN = Tag,
             Element = Tag,

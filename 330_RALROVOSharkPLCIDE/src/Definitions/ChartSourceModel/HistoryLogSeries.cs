@@ -391,7 +391,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ChartSourceModel
             ElementaryType.Kind.INT, ElementaryType.Kind.DINT, ElementaryType.Kind.LINT, ElementaryType.Kind.REAL, ElementaryType.Kind.LREAL
         };
 
-        /// <summary>issue 31: an error of the series on the results console, under the engine's tags.</summary>
+        /// <summary>An error of the series on the results console, under the engine's tags.</summary>
         private static void EmitError(TraceTags tags, string source, string format, params object[] args)
         {
             CommonTaskHelpers.EmitError(new CommonTraceEntryContent { Item = source, Category = source, Message = SH.Format(format, args) }, tags);

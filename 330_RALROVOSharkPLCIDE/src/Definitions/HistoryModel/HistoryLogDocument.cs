@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
     }
 
     /// <summary>
-    /// The document of a history log item (issue 18: never came; written from its callers in 330):
+    /// The document of a history log item (never came; written from its callers in 330):
     /// the log's probes (<see cref="Probeset"/>, following the item's
     /// <see cref="HistoryLogProperties.Probes"/>) and the values recorded for them while debugging,
     /// by time. A value for a probe the log doesn't have is not kept. The first value at a new

@@ -10,7 +10,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HistoryModel
 {
     /// <summary>
     /// The properties of a history log item ("historylog") and the history id of a controller
-    /// (issue 18: never came; written from their callers in 330, 156 and the API 266). The log's
+    /// (never came; written from their callers in 330, 156 and the API 266). The log's
     /// document is a <see cref="HistoryLogDocument"/>, made on demand.
     /// </summary>
     public static class HistoryLogProperties

@@ -4,7 +4,7 @@ using RALROVO.Core.Utility;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// A controller of a history download and whether its history is downloaded (issue 18: never
+    /// A controller of a history download and whether its history is downloaded (never
     /// came; written from its callers: the download command lists one per controller of the log's
     /// probes, the download task skips those not enabled).
     /// </summary>

@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
     /// <summary>
-    /// The history download dialog (issue 18: never came; written from its caller, the download
+    /// The history download dialog (never came; written from its caller, the download
     /// command): edits the download's controllers, time range, file, separator and time zone, and
     /// gives the download as its result once a file is named and a controller chosen.
     /// </summary>

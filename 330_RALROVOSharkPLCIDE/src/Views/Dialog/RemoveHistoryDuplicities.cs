@@ -3,7 +3,7 @@ using RALROVO.ApplicationModel.View.Dialog;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
     /// <summary>
-    /// issue 31: the Remove Duplicates dialog of a history log (never came; written from its caller, the log's
+    /// The Remove Duplicates dialog of a history log (never came; written from its caller, the log's
     /// RemoveDuplicates command): whether the log keeps the probes it shares with its sibling logs (they leave
     /// the siblings) or gives them up, and whether the duplicates are only listed. Its result is itself.
     /// </summary>

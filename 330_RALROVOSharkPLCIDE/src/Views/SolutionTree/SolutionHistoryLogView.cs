@@ -3,7 +3,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 {
     /// <summary>
-    /// issue 31: a history log's node in the solution explorer (registered by the module as the "historylog"
+    /// A history log's node in the solution explorer (registered by the module as the "historylog"
     /// item's default view; never came): the log's item view, its probes not shown as children.
     /// </summary>
     public class SolutionHistoryLogView : SolutionItemView

@@ -588,7 +588,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 switch (baseType.Type)
                 {
-                    // issue 31: the compiler's date and time kinds (the dates, dates and times, times of day and
+                    // The compiler's date and time kinds (the dates, dates and times, times of day and
                     // durations, short and long)
                     case SharkPLC.Compiler.STLib.ElementaryType.Kind.DATE:
                     case SharkPLC.Compiler.STLib.ElementaryType.Kind.DT:
@@ -630,7 +630,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             {
                 switch (baseType.Type)
                 {
-                    // issue 31: the compiler's one-byte kinds (it has no character kinds)
+                    // The compiler's one-byte kinds (it has no character kinds)
                     case SharkPLC.Compiler.STLib.ElementaryType.Kind.BYTE:
                     case SharkPLC.Compiler.STLib.ElementaryType.Kind.USINT:
                         return true;

@@ -15,7 +15,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using static RALROVO.SharkPLC.Compiler.STLib.Library; // issue 31: BaseLibrary, a member of the class (as 424 names it)
+using static RALROVO.SharkPLC.Compiler.STLib.Library; // BaseLibrary, a member of the class (as 424 names it)
 using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

@@ -11,7 +11,7 @@ using RALROVO.Core.Gettext;
 namespace RALROVO.SharkPLC.IDE.Controls.AddIn
 {
 	/// <summary>
-	/// issue 31: the editor's search and replace panel (it never came; written from its callers, the input handler
+	/// The editor's search and replace panel (it never came; written from its callers, the input handler
 	/// and ReplaceCommands): a pattern and a replacement over the text area's document, searched with the add-in's
 	/// RegexSearchStrategy (plain text escaped unless "Regex" is set), shown in a popup at the text area.
 	/// </summary>
@@ -138,7 +138,7 @@ namespace RALROVO.SharkPLC.IDE.Controls.AddIn
 	}
 
 	/// <summary>
-	/// issue 31: the editor's search and replace keys (Ctrl+F find, Alt+R replace, Alt+A replace all, F3 find next),
+	/// The editor's search and replace keys (Ctrl+F find, Alt+R replace, Alt+A replace all, F3 find next),
 	/// nested in the text area's default input handler; they open and drive one <see cref="SearchAndReplacePanel"/>.
 	/// </summary>
 	public class SearchAndReplaceInputHandler : TextAreaInputHandler

@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.Compiler.Ast;
 namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
 {
     /// <summary>
-    /// issue 31: the walk of the ST folding strategy (its other half, in CodeViews.cs, calls it; this one never
+    /// The walk of the ST folding strategy (its other half, in CodeViews.cs, calls it; this one never
     /// came): a folding for each namespace, declaring block (program, function block, function, method), variable
     /// section, structure and compound statement (IF, CASE, FOR, WHILE, REPEAT) whose text spans lines, nested ones
     /// included.

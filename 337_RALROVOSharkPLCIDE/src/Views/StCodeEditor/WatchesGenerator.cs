@@ -30,7 +30,7 @@ using Variable=RALROVO.SharkPLC.Compiler.STLib.Variable;
 
 namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
 {
-    // issue 31: the debug engine's value cell (371), not the solution module's ValueView factory this namespace's parent holds
+    // The debug engine's value cell (371), not the solution module's ValueView factory this namespace's parent holds
     using ValueView = RALROVO.SharkPLC.IDE.Views.VariableBrowser.ValueView;
 
     /// <summary>

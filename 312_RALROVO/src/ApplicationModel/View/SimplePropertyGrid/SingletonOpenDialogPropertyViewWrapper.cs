@@ -21,7 +21,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
                                                   string okButtonLabel = null,
                                                   string cancelButtonLabel = null,
                                                   bool invokeDirectly = false,
-                                                  // issue 32: the dialog window's size and resizing that 159's callers give; the
+                                                  // The dialog window's size and resizing that 159's callers give; the
                                                   // dialog layer (DialogLogicExtension.Show) takes no window parameters, so none applies
                                                   RALROVO.ApplicationModel.View.Dialog.WindowParameters windowParameters = null) : base(view)
     {

@@ -20,7 +20,7 @@ namespace RALROVO.Controls.Wpf.HmiDragAndDrop
         /// The dragged items are inserted after the drop target.
         /// </summary>
         After,
-        // issue 32: the names the HMI text editor (262) gives the same places
+        // The names the HMI text editor (262) gives the same places
         Above = Before,
         Onto = AsChild,
         Into = AsChild,

@@ -11,7 +11,7 @@ using System.Windows.Media;
 namespace RALROVO.Controls.Wpf.HmiDragAndDrop
 {
     /// <summary>
-    /// issue 32 (the HMI drag helpers never came; written from their adapters, the drag sources' and drop targets'
+    /// (the HMI drag helpers never came; written from their adapters, the drag sources' and drop targets'
     /// contracts and the readers of the dragged data in 357): a row of an HMI tree starts a drag of the selected
     /// drag sources of its grid (this one among them) once the left button moves past the system threshold. The
     /// data is a <see cref="DragAndDropDataContext"/> under <see cref="DataFormat"/>; copy and move are offered as
@@ -97,7 +97,7 @@ namespace RALROVO.Controls.Wpf.HmiDragAndDrop
     }
 
     /// <summary>
-    /// issue 32 (as <see cref="HmiDragHelper"/>): an element that takes HMI entries dropped on it. The pointer's
+    /// (as <see cref="HmiDragHelper"/>): an element that takes HMI entries dropped on it. The pointer's
     /// height in the element picks where they go: its upper quarter before the target, its lower quarter after,
     /// else as children; Ctrl asks for a copy, else a move. The target decides whether it takes them; the dragged
     /// entries are cleaned up by their source before they are handed over, and selected once inserted. While the

@@ -65,7 +65,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         }
 
         /// <summary>
-        /// issue 32 (262's unlock and 357's page check call it): checks the link against the data source's image and
+        /// (262's unlock and 357's page check call it): checks the link against the data source's image and
         /// takes the type of the linked member from it; false when the image holds no such variable or member.
         /// </summary>
         public bool UpdateFromImage(Image image)

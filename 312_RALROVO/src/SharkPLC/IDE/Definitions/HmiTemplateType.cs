@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         Terminal,
         UserDataset,
 
-        // issue 32: the names the HMI modules (156, 158, 159, 262, 276, 346, 357, 370, 393) give template types. The
+        // The names the HMI modules (156, 158, 159, 262, 276, 346, 357, 370, 393) give template types. The
         // spellings of the types above join them (a PLC template is the one assigned a controller); "no type" is
         // Undefined under all its names; the device's prefixed name joins Device
         Plc = PLC,

@@ -16,7 +16,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Infrastructure
 {
     /// <summary>
-    /// issue 32: the base of the HMI editors' old-link fixes (262's text, 357's graphic templates). A gadget
+    /// The base of the HMI editors' old-link fixes (262's text, 357's graphic templates). A gadget
     /// property stored the linked variable as an address in a Url element: "plc://{device id}/globvar://{variable[.field]}"
     /// or ".../prog://{program.variable[.field]}" for a controller's variable (the form 262's legacy LCD import builds),
     /// "ds://..." for a data source's variable. The derived fixes find such properties; this base finds the templates

@@ -1,7 +1,7 @@
 namespace System.Diagnostics.CodeAnalysis
 {
     /// <summary>
-    /// issue 32: internal copy of the compiler's nullable-analysis marker (net48 has none; the one a
+    /// Internal copy of the compiler's nullable-analysis marker (net48 has none; the one a
     /// referenced assembly carries is internal to it), as IsUnmanagedAttribute beside it.
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter)]

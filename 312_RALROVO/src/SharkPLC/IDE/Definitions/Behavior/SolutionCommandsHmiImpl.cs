@@ -21,7 +21,7 @@ using RALROVO.SharkPLC.IDE.Views.Dialog;
 namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 {
     /// <summary>
-    /// issue 32 (the HMI folders' menus offer these and no part implemented them; written as 419 adds code projects
+    /// (the HMI folders' menus offer these and no part implemented them; written as 419 adds code projects
     /// and as 312's paste creates an HMI project): a new HMI project or library, named and placed with the new-project
     /// dialog, saved as a .hmiproj beside the solution's other definitions; an existing .hmiproj loaded and added
     /// unless the solution has it already.

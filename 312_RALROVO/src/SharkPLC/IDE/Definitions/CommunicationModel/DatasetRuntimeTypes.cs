@@ -9,7 +9,7 @@ using RALROVO.SharkPLC.ImageParser.TypeModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
 {
     /// <summary>
-    /// issue 32, written from its callers (the user dataset's type composition): the type of a dataset node whose
+    /// Written from its callers (the user dataset's type composition): the type of a dataset node whose
     /// definition could not be resolved. It holds no bytes; its value is the invalid value. <see cref="Instance"/> is
     /// the shared placeholder the composition compares against.
     /// </summary>
@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
     }
 
     /// <summary>
-    /// issue 32, written from its caller (the dataset's derived type): a named type with the layout and values of its
+    /// Written from its caller (the dataset's derived type): a named type with the layout and values of its
     /// underlying type.
     /// </summary>
     public sealed class DerivedRuntimeType : RuntimeType, IDerivedTypeDefinition
@@ -59,7 +59,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
     }
 
     /// <summary>
-    /// issue 32, written from its caller (the dataset's struct type): a structure of fields at their byte offsets, its
+    /// Written from its caller (the dataset's struct type): a structure of fields at their byte offsets, its
     /// size the end of its last field; its value holds one sub-value per field in field order, read and written as the
     /// image's structure sections read and write theirs.
     /// </summary>

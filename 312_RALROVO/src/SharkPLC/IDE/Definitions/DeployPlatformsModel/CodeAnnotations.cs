@@ -1,6 +1,6 @@
 using System;
 
-// issue 32: the code-analysis marker the dataset editor puts on parameters ([NotNull]) through this
+// The code-analysis marker the dataset editor puts on parameters ([NotNull]) through this
 // namespace, as 340 declares it for its own callers (internal there). A marker only.
 namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 {

@@ -524,7 +524,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
 			};
 		}
 
-		// issue 31: the forms the SCADA data point table's gadget rules (156) call: their predicates judge an ST type
+		// The forms the SCADA data point table's gadget rules (156) call: their predicates judge an ST type
 		// and a data type section (the image's type, which is the dialog items' type definition where one is a section)
 
 		/// <summary>The link's data type section, else its ST type, judged by the predicates; false without either.</summary>

@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel;
 
 public static class CommissioningValueHelpers
 {
-    // issue 32 (chosen; the callers named them as the solution rules' texts, which no part has): the value cell's
+    // (chosen; the callers named them as the solution rules' texts, which no part has): the value cell's
     // text for a value that can't be shown and for a value not read yet
     private static readonly string ValueProcessingErrorMessage = RALROVO.Core.Gettext.GT._("<value error>");
     private static readonly string NoValueErrorMessage = RALROVO.Core.Gettext.GT._("<no value>");

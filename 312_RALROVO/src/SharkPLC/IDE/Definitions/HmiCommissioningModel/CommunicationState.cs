@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel
 {
     /// <summary>
-    /// issue 27, written from its caller (HmiCommissioningSession): the state of an HMI commissioning session. The
+    /// Written from its caller (HmiCommissioningSession): the state of an HMI commissioning session. The
     /// debug channel's CommunicationState (371) is another enum.
     /// </summary>
     public enum CommunicationState

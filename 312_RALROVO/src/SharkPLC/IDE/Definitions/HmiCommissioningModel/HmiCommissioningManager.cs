@@ -189,7 +189,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel
 			public ItemReference DeviceReference { get; }
 			public string PlatformKey { get; }
 
-			// issue 32: the key's constructor (its other part never came): a device and its deploy platform's key
+			// The key's constructor (its other part never came): a device and its deploy platform's key
 			public StoreKey(ItemReference deviceReference, DeployPlatform platform)
 			{
 				DeviceReference = deviceReference;

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiCommissioningModel
 {
     /// <summary>
-    /// issue 32, written from its caller (the Modbus value store): a value store whose root nodes are
+    /// Written from its caller (the Modbus value store): a value store whose root nodes are
     /// <typeparamref name="TNode"/>s, made of <typeparamref name="TSegment"/>s.
     /// </summary>
     public interface ICommissioningValueStore<TNode, TSegment> : ICommissioningValueStore

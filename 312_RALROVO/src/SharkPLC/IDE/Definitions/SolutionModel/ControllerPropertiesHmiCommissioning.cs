@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         [ItemDefinition, Definition("controller")]
         public static readonly PropertyDefinitionBase<HmiCommissioningSession> HmiCommissioningSession =
             PropertyDefinitions.DefineSimple(@"Controller.HmiCommissioning.Session",
-                // issue 32: Selectable is saved and copied (417's choice); a session is not: the ordinary category alone
+                // Selectable is saved and copied (417's choice); a session is not: the ordinary category alone
                 (HmiCommissioningSession)null, flags: PropertyFlags.CategoryNormal);
     }
 }

@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 	public partial class SelectHmiVariableDialogTreeView
 	{
 		/// <summary>
-		/// issue 32 (the class's column half never came; written from its fields, as 424's variable picker of the same
+		/// (the class's column half never came; written from its fields, as 424's variable picker of the same
 		/// base makes its columns): the column rules registered for this view, the grid settings kept under
 		/// DataGridSessionKey; a column that leaves the list releases what it holds. Each call drops what the
 		/// previous one made.

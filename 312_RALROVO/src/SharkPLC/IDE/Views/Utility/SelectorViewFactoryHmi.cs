@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Utility
 
         #region Selectors
 
-        // issue 32: the selectors of 419's factory the callers named as lazy ones it doesn't have, made from its own
+        // The selectors of 419's factory the callers named as lazy ones it doesn't have, made from its own
         // (function blocks by name among the library elements, programs, controller and terminal items)
         public static readonly Lazy<ISelectorView<LibraryElementView>> FunctionBlockViewSelector = new Lazy<ISelectorView<RALROVO.SharkPLC.Compiler.STLib.LibraryElement>>(() =>
             SelectorViewFactory.CreateLibraryElement(x => x is RALROVO.SharkPLC.Compiler.STLib.FunctionBlockType,

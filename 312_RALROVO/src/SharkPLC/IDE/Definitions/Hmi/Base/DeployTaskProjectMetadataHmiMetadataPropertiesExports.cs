@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
     {
         private const string DefaultStatesMappingFormatterKey = "DefaultStatesMappingFormatter";
         /// <summary>
-        /// issue 32 (chosen; the callers named it as the HMI section of the variable property manager): the code
+        /// (chosen; the callers named it as the HMI section of the variable property manager): the code
         /// page of the HMI entries in the deployed project metadata, beside the common page 2 (340).
         /// </summary>
         public const int HmiMetadataCodePage = 3;

@@ -1,4 +1,4 @@
-// issue 32: 284 (terminal definitions) is referenced under an alias: its View.PropertyGridRules repeats 419's name
+// 284 (terminal definitions) is referenced under an alias: its View.PropertyGridRules repeats 419's name
 extern alias Terminal;
 using System;
 using System.Collections.Generic;
@@ -720,7 +720,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
 					switch (endPointType)
 					{
-						case SscpDeviceEndPoint.Link: // issue 32: the names as 284 pairs them (the link parameters shown for Link; a data source's own connection under HwConfiguration or Proxy)
+						case SscpDeviceEndPoint.Link: // The names as 284 pairs them (the link parameters shown for Link; a data source's own connection under HwConfiguration or Proxy)
 							{
 								var linkProtocolParams = TerminalAssignedDeviceProperties.LinkProtocolParameters.Get(terminalAssignedDevice);
 
@@ -869,7 +869,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 		}
 
 		/// <summary>
-		/// issue 32: a data source that is the export's variable source itself (no terminal, no TAD): its own SSCP
+		/// A data source that is the export's variable source itself (no terminal, no TAD): its own SSCP
 		/// connection parameters under the given connection name; <paramref name="index"/> is its position among the
 		/// export's sources, which the name already carries. A data source names no user (empty).
 		/// </summary>

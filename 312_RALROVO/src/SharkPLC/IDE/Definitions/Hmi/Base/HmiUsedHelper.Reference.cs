@@ -3,7 +3,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
     abstract public partial class HmiUsedHelper<TRefer, TTarget>
     {
         /// <summary>
-        /// issue 32 (this part of the class never came; written from its subclasses and its callback): the helper of
+        /// (this part of the class never came; written from its subclasses and its callback): the helper of
         /// one reference, its target known at first when given; it follows the reference's changes (the subclasses
         /// react when its element changes) until disposed.
         /// </summary>

@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 {
   /// <summary>
-  /// issue 32, written from its callers (<see cref="LinkedVariableGeneratorFactory"/>.Create): the generator of
+  /// Written from its callers (<see cref="LinkedVariableGeneratorFactory"/>.Create): the generator of
   /// <see cref="LinkedPropertyDefaultValueGenerator{T}"/> over a link property of any link type: the default value
   /// is the source property of the object the gadget's link targets.
   /// </summary>

@@ -11,7 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
     public partial class HmiGadgetExplorerTool
     {
         /// <summary>
-        /// issue 32 (the tool's tree-view half never came; written from its members, as the variable dialogs' trees of
+        /// (the tool's tree-view half never came; written from its members, as the variable dialogs' trees of
         /// the same base keep theirs): one view a root entry of the gadget tree, the flat view kept in step with them,
         /// the name filter and the tree sort whose changes refresh it.
         /// </summary>
@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
             CurrentSort.PropertyChanged += OnSortPropertyChanged;
         }
 
-        /// <summary>issue 32: the tool's one column, the entry's name (its image and tree lines come with the row).</summary>
+        /// <summary>The tool's one column, the entry's name (its image and tree lines come with the row).</summary>
         private void InitializeColumns()
         {
             m_ColumnRules = new[] { new ResourceColumnDataGridRules("HmiGadgetExplorer_Name") { ComparisonKey = Tuple.Create(nameof(HmiGadgetViewBase.Name)) } };

@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 		private IDisposable m_Subscription2;
 
 		/// <summary>
-		/// issue 32 (the folder's constructor never came; written from its members, as 419's solution-tree item
+		/// (the folder's constructor never came; written from its members, as 419's solution-tree item
 		/// views are made): the solution's HMI projects of kind Library, each shown by the view registered for it
 		/// under "default"; the expanded state taken from the solution; its lookup, its children watch set up.
 		/// </summary>

@@ -52,7 +52,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
 		#region Constructors
 
 		/// <summary>
-		/// issue 32 (the folder's constructor never came; written from its members, as 419's solution-tree item
+		/// (the folder's constructor never came; written from its members, as 419's solution-tree item
 		/// views are made): the solution's HMI projects of kind Project, each shown by the view registered for it
 		/// under "default"; the expanded state taken from the solution; its lookup, its children watch and expand/collapse commands set up.
 		/// </summary>

@@ -70,7 +70,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
     protected Func<TMappings, Tuple<bool, string>> m_ExtraValidationMethod;
 
     /// <summary>
-    /// issue 32 (the dialog's constructor never came; written from its members and its subclass's call): the
+    /// (the dialog's constructor never came; written from its members and its subclass's call): the
     /// mappings' rows, each watched while edited, the bound types' ranges, the extra check, the commands; the
     /// result made at once.
     /// </summary>

@@ -11,7 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views
     public partial class LanguageTextsDialog
     {
         /// <summary>
-        /// issue 32 (this part of the dialog never came; written from its members and Create): the texts of the
+        /// (this part of the dialog never came; written from its members and Create): the texts of the
         /// initial value, one row a language, watched while they are edited; the name generator's settings as the
         /// last dialog left them (from the first character, all of it, the name only), previewed on the targets'
         /// full paths; the tab the caller asks for open.
